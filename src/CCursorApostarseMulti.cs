@@ -1,0 +1,116 @@
+using Lorlavo.Tacticops.Input;
+using Lorlavo.Tacticops.Debug;
+using UnityEngine;
+/// <summary>
+/// Guard-post mode for a group. A right release sends each controlled unit its own order, but only
+/// to units in the same scenario as the sector under the cursor.
+/// </summary>
+public class CCursorApostarseMulti : CCursorLogicoMulti {
+
+	// VARIABLES DE MIEMBRO
+	private CLinkedListPtrIterator<CBicho> m_CBicho_Iter = new CLinkedListPtrIterator<CBicho>();
+
+	// METODOS PUBLICOS
+	public CCursorApostarseMulti() {}
+
+	public override int Init() {
+		BorraVars();
+		base.Init();
+		if (!IsOk()) {
+			return(Constants.NOT_OK);
+		}
+		return Constants.OK;
+	}
+
+	public override void End() {
+		if (IsOk()) {
+			LiberaVars();
+			base.End();
+		}
+	}
+
+	public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CLinkedListPtr<CBicho> pListaBichosManejables) {
+		return (CursorGrafico.Val.SENSIBLE);
+	}
+
+	public override void EvVisor_MouseMove(TInfoEventoRaton pInfoRaton, CLinkedListPtr<CBicho> pListaBichosManejables) {
+	}
+
+	public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CLinkedListPtr<CBicho> pListaBichosManejables) {
+		if (pInfoPulsacion != null && pListaBichosManejables != null ) {
+			// A single order object is shared by the whole loop. Once one unit sets V_VIGILA_ZONA,
+			// the units after it that cannot take a post still get that verb.
+			TOrdenUsuario pNovaOrden = new TOrdenUsuario();
+			pNovaOrden.RellenaValoresPorDefecto();
+			if (pInfoPulsacion.pEvInput.Tipo == TEvInput.TTipo.RIGHTUNCLICK) {
+				TDescPosicionCursor pDescPosCursor = pInfoPulsacion.pDescPosCursor;
+				m_CBicho_Iter.Set(pListaBichosManejables);
+				while (!m_CBicho_Iter.IsAtEnd) {            
+					// comprobamos que están mirando en el mismo escenario
+					CBicho pBicho = (CBicho)m_CBicho_Iter;
+					if (pDescPosCursor.pSector != null && pBicho.m_nEscenario == pDescPosCursor.pSector.GetIndiceEscenario()) {
+						// si es un chusma, la orden es de vigilar
+						if (pBicho.GetTipoBicho() == TipoBicho.TPB_CHUSMA) {
+							pNovaOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_VIGILA_ZONA; 
+							pNovaOrden.u.Pos.Posicion = pDescPosCursor.PosMundo;
+							pNovaOrden.u.Pos.pSector = pDescPosCursor.pSector;
+						}	else {
+							// si es un bicho amigo, comprobar si estamos sobre un arma que pueda usar (puede apostarse), en ese caso la orden es vigilar
+							TInfoAliado pInfoAliado = pBicho.GetInfoAliado();
+							if (pInfoAliado != null) {
+								if (PuedeApostarse(pInfoAliado)) { // soy aliado y tengo un arma encima que puedo usar
+									pNovaOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_VIGILA_ZONA;
+									pNovaOrden.u.Pos.Posicion = pDescPosCursor.PosMundo;
+									pNovaOrden.u.Pos.pSector = pDescPosCursor.pSector;
+								}
+							}
+						}
+						// la manda
+						CSubInterfazMultiple pSubInterfaz = Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazMultiple();
+						if (pSubInterfaz != null) {
+							pSubInterfaz.MandaOrdenABichoSeleccionado(pNovaOrden, pBicho);
+						}
+					}
+					m_CBicho_Iter++;
+				}
+				// Releases the iterator, which is a member reused on every click.
+				m_CBicho_Iter.End();
+			}
+		}
+	}
+
+	public override int Serialise(ISavRW _pRW) {
+		int nRetVal = Constants.OK;
+		if (_pRW.IsReading()) {
+			BorraVars();
+		}
+		nRetVal = base.Serialise(_pRW);
+		return (nRetVal);
+	}
+
+	public override void  BorraVars() {}
+
+	public override void LiberaVars() {}
+
+	// METODOS PRIVADOS
+	private bool PuedeApostarse(TInfoAliado pInfoAliado) {
+		bool bPuede = false;
+		if (pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FLAGS_PUEDO.APOSTARSE)) {
+			switch(pInfoAliado.UltimaArmaUsadaGD) {
+				case TTipoArma.ARMA_PISTOLA:
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FLAGS_LLEVA.PISTOLA) && (pInfoAliado.uNumBalasPistola != 0);
+					break;
+				case TTipoArma.ARMA_RIFLECORTO:
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FLAGS_LLEVA.RIFLECORTO) && (pInfoAliado.uNumBalasRifleCorto != 0);
+					break;
+				case TTipoArma.ARMA_METRALLETA:
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FLAGS_LLEVA.METRALLETA) && (pInfoAliado.uNumBalasMetralleta != 0);
+					break;
+				case TTipoArma.ARMA_BAZOOKA:
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FLAGS_LLEVA.BAZOOKA) && (pInfoAliado.uNumBalasBazooka != 0);
+					break;
+			}
+		}
+		return bPuede;
+	}
+}

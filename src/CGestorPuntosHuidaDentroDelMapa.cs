@@ -1,0 +1,208 @@
+using UnityEngine;
+
+public class TPosicionHuida
+{
+	public string Nombre;
+
+	public int Serialise(ISavRW _pRW)
+	{
+		this.Nombre = _pRW.savStandardSerialise(this.Nombre);
+		return 0;
+	}
+}
+
+/// <summary>
+/// Map escape points are loaded by name in Init and resolved to positions in PostInit, after the
+/// world's position bank exists.
+/// </summary>
+public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
+{
+	private bool m_bOk;
+
+	private CLinkedListPtrIterator<TPosicionHuida> m_TPosicionHuida_Iter = new CLinkedListPtrIterator<TPosicionHuida>();
+
+	private CLinkedListPtrIterator<CPosicion> m_CPosicion_Iter = new CLinkedListPtrIterator<CPosicion>();
+
+	private CLinkedListPtr<TPosicionHuida> m_ListaTokensPosiciones = new CLinkedListPtr<TPosicionHuida>();
+
+	private CLinkedListPtr<CPosicion> m_ListaPosiciones = new CLinkedListPtr<CPosicion>();
+
+	public CGestorPuntosHuidaDentroDelMapa()
+	{
+		this.m_bOk = false;
+	}
+
+	/// <summary>
+	/// Returns 0 on success and 1 if the manager data or its POSICIONES key is missing, or any
+	/// indexed entry is null; m_bOk is set only on success.
+	/// </summary>
+	public int Init(CMsb pMsbGestor)
+	{
+		int num = 0;
+		this.BorraVars();
+		bool flag = pMsbGestor != null;
+		if (flag)
+		{
+			CMsb cMsb = pMsbGestor.FindKey("POSICIONES");
+			bool flag2 = cMsb != null;
+			if (flag2)
+			{
+				// Names that fail do not stop the loop, so later valid names are still queued.
+				for (int i = 0; i < cMsb.GetNumIndexed(); i++)
+				{
+					CMsb byIndex = cMsb.GetByIndex(i);
+					bool flag3 = byIndex != null;
+					if (flag3)
+					{
+						TPosicionHuida tposicionHuida = new TPosicionHuida();
+						bool flag4 = tposicionHuida != null;
+						if (flag4)
+						{
+							tposicionHuida.Nombre = byIndex.GetStr();
+							this.m_ListaTokensPosiciones.Inserta(tposicionHuida);
+						}
+						else
+						{
+							num = 1;
+						}
+					}
+					else
+					{
+						num = 1;
+					}
+				}
+			}
+			else
+			{
+				num = 1;
+			}
+		}
+		else
+		{
+			num = 1;
+		}
+		bool flag5 = num == 0;
+		if (flag5)
+		{
+			this.m_bOk = true;
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Names not found in the position bank are silently skipped, so GetNumPosiciones can be lower
+	/// than the number of names loaded.
+	/// </summary>
+	public void PostInit()
+	{
+		this.m_TPosicionHuida_Iter.Set(this.m_ListaTokensPosiciones, true);
+		while (!this.m_TPosicionHuida_Iter.IsAtEnd)
+		{
+			TPosicionHuida tposicionHuida = (TPosicionHuida)this.m_TPosicionHuida_Iter;
+			CPosicion posicionByName = Globals.g_pMundo.GetBancoPosiciones().GetPosicionByName(tposicionHuida.Nombre);
+			bool flag = posicionByName != null;
+			if (flag)
+			{
+				this.m_ListaPosiciones.Inserta(posicionByName);
+			}
+			this.m_TPosicionHuida_Iter++;
+		}
+		this.m_TPosicionHuida_Iter.End();
+		// The name tokens are needed only for this lookup and are removed once resolved.
+		this.BorraListaTokensPosiciones();
+	}
+
+	public void End()
+	{
+		bool bOk = this.m_bOk;
+		if (bOk)
+		{
+			this.LiberaVars();
+			this.m_bOk = false;
+		}
+	}
+
+	public void BorraVars()
+	{
+	}
+
+	public void LiberaVars()
+	{
+		this.BorraListaPosiciones();
+	}
+
+	public CLinkedListPtr<CPosicion> GetPosiciones()
+	{
+		return this.m_ListaPosiciones;
+	}
+
+	/// <summary>
+	/// Linear, case-insensitive name match; returns null when no position has that name.
+	/// </summary>
+	public CPosicion GetPosicion(string NombrePosicion)
+	{
+		this.m_CPosicion_Iter.Set(this.m_ListaPosiciones, true);
+		bool flag = false;
+		CPosicion result = null;
+		while (!this.m_CPosicion_Iter.IsAtEnd && !flag)
+		{
+			CPosicion cposicion = (CPosicion)this.m_CPosicion_Iter;
+			bool flag2 = cposicion != null && Base.stricmp(cposicion.GetNombre(), NombrePosicion) == 0;
+			if (flag2)
+			{
+				result = cposicion;
+				flag = true;
+			}
+			this.m_CPosicion_Iter++;
+		}
+		this.m_CPosicion_Iter.End();
+		return result;
+	}
+
+	public int GetNumPosiciones()
+	{
+		return (int)this.m_ListaPosiciones.Cuenta();
+	}
+
+	/// <summary>
+	/// Only the resolved position list is saved, since the name tokens no longer exist after
+	/// PostInit.
+	/// </summary>
+	public int Serialise(ISavRW _pRW)
+	{
+		bool flag = _pRW.IsReading();
+		if (flag)
+		{
+			this.BorraVars();
+		}
+		this.m_bOk = _pRW.savType(this.m_bOk);
+		bool bOk = this.m_bOk;
+		if (bOk)
+		{
+			_pRW.SavSerialisePtrList<CPosicion>(this.m_ListaPosiciones);
+		}
+		return 0;
+	}
+
+	private void BorraListaTokensPosiciones()
+	{
+		this.m_TPosicionHuida_Iter.Set(this.m_ListaTokensPosiciones, true);
+		while (!this.m_TPosicionHuida_Iter.IsAtEnd)
+		{
+			// BorraAct removes the current node and advances, so the loop ends once the list is
+			// empty.
+			this.m_TPosicionHuida_Iter.BorraAct();
+		}
+		this.m_TPosicionHuida_Iter.End();
+	}
+
+	private void BorraListaPosiciones()
+	{
+		this.m_CPosicion_Iter.Set(this.m_ListaPosiciones, true);
+		while (!this.m_CPosicion_Iter.IsAtEnd)
+		{
+			this.m_CPosicion_Iter.BorraAct();
+		}
+		this.m_CPosicion_Iter.End();
+	}
+}

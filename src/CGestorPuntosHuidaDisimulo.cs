@@ -1,0 +1,130 @@
+using UnityEngine;
+
+/// <summary>
+/// Escape points for the pretend-to-be-unaware behaviour, read from a list of XYZ and optional ESC
+/// scenario entries.
+/// </summary>
+public class CGestorPuntosHuidaDisimulo
+{
+	private bool m_bOk;
+
+	private CLinkedListPtrIterator<TDescriptorPosicion> m_TDescriptorPosicion_Iter = new CLinkedListPtrIterator<TDescriptorPosicion>();
+
+	private CLinkedListPtr<TDescriptorPosicion> m_ListaPuntosHuida = new CLinkedListPtr<TDescriptorPosicion>();
+
+	public CGestorPuntosHuidaDisimulo()
+	{
+		this.m_bOk = false;
+	}
+
+	/// <summary>
+	/// Returns 1 only when the list is null; null entries are skipped without error.
+	/// </summary>
+	public int Init(CMsb pMsbListaPuntos)
+	{
+		int num = 0;
+		bool flag = pMsbListaPuntos != null;
+		if (flag)
+		{
+			this.m_bOk = true;
+			for (int i = 0; i < pMsbListaPuntos.GetNumIndexed(); i++)
+			{
+				CMsb byIndex = pMsbListaPuntos.GetByIndex(i);
+				TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
+				tdescriptorPosicion.Posicion = TVector3.Zero;
+				tdescriptorPosicion.pSector = null;
+				bool flag2 = byIndex != null;
+				if (flag2)
+				{
+					byIndex.FindKeyedVector3("XYZ", ref tdescriptorPosicion.Posicion);
+					// With no ESC scenario name the point keeps a null sector and only its XYZ
+					// position.
+					string text = byIndex.FindKeyedStr("ESC", "");
+					bool flag3 = text.Length > 0;
+					if (flag3)
+					{
+						int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(text);
+						tdescriptorPosicion.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(idEscenarioMundoVisualByName).FindSector3D(tdescriptorPosicion.Posicion);
+					}
+					this.m_ListaPuntosHuida.Inserta(tdescriptorPosicion);
+				}
+			}
+		}
+		else
+		{
+			num = 1;
+		}
+		return num;
+	}
+
+	public void End()
+	{
+		bool bOk = this.m_bOk;
+		if (bOk)
+		{
+			this.LiberaVars();
+			this.m_bOk = false;
+		}
+	}
+
+	public void BorraVars()
+	{
+	}
+
+	public void LiberaVars()
+	{
+		this.BorraListaPuntosHuida();
+	}
+
+	/// <summary>
+	/// Each call rotates the list first, so successive callers start from a different point.
+	/// </summary>
+	public CLinkedListPtr<TDescriptorPosicion> GetPuntosHuida()
+	{
+		this.CiclaLista();
+		return this.m_ListaPuntosHuida;
+	}
+
+	public int GetNumPuntosHuida()
+	{
+		return (int)this.m_ListaPuntosHuida.Cuenta();
+	}
+
+	/// <summary>
+	/// Only m_bOk is saved; the point list is not part of the save data.
+	/// </summary>
+	public int Serialise(ISavRW _pRW)
+	{
+		bool flag = _pRW.IsReading();
+		if (flag)
+		{
+			this.BorraVars();
+		}
+		this.m_bOk = _pRW.savType(this.m_bOk);
+		return 0;
+	}
+
+	private void BorraListaPuntosHuida()
+	{
+		this.m_TDescriptorPosicion_Iter.Set(this.m_ListaPuntosHuida, true);
+		while (!this.m_TDescriptorPosicion_Iter.IsAtEnd)
+		{
+			this.m_TDescriptorPosicion_Iter.BorraAct();
+		}
+		this.m_TDescriptorPosicion_Iter.End();
+	}
+
+	/// <summary>
+	/// Moves the first Cuenta-1 elements to the back, one by one; with 3 points A,B,C this yields
+	/// C,A,B, a rotation by one step backwards. Empty or single-element lists are unchanged.
+	/// </summary>
+	private void CiclaLista()
+	{
+		TDescriptorPosicion pPtr = null;
+		for (uint num = 1u; num < this.m_ListaPuntosHuida.Cuenta(); num += 1u)
+		{
+			this.m_ListaPuntosHuida.SacaPrimero(ref pPtr);
+			this.m_ListaPuntosHuida.InsUltimo(pPtr);
+		}
+	}
+}

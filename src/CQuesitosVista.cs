@@ -1,0 +1,2270 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class CQuesitosVista
+{
+	public CQuesitosVista()
+	{
+		this.OrigenVista_CalculaQuesitos = new TOrigenVista();
+		this.DescQuesitoLimites_CalculaQuesitos = new TDescQuesitoLimites();
+		this.QuesitoTmp_CalculaQuesitos = new TQuesito();
+		this.TQuesitoPlanoCorte_CalculaQuesitos = new TQuesitoPlanoCorte();
+
+		this.m_ListaOclusores = new CDynamicSet<TDescOclusor>();
+		this.m_ListaSectores = new CDynamicSet<TSectorProc>();
+		this.m_ListaCachos = new CDynamicSet<TQuesito>();
+		this.m_ListaPared = new CDynamicSet<TDescParedOclusora>();
+
+		this.m_Obelisco = new TDatosObelisco();
+		this.m_bOk = false;
+		
+		this.m_DescQuesitoPadre = new TDescQuesito();
+		this.m_DescQuesitoPadre.fAmpli = 0.0f;
+		this.m_DescQuesitoPadre.fDistMax = 0.0f;
+		this.m_DescQuesitoPadre.fOri = 0.0f;
+		this.m_DescQuesitoPadre.vecObs = TVector3.Zero;
+		this.m_DescQuesitoPadre.vecOri = TVector2.Zero;
+		// An initial subtype of 87 makes the first comparison in CalculaQuesitos differ unless the
+		// view subtype is 87, which forces the first build.
+		this.m_DescQuesitoPadre.uTipoV = 87U;
+		this.m_DescQuesitoPadre.fDistAux = 0.0f;
+		
+		this.m_TDescOclusor_cache = new System.Collections.Generic.List<TDescOclusor>(8);
+		this.m_TSectorProc_cache = new System.Collections.Generic.List<TSectorProc>(128);
+		this.m_TDescParedOclusora_cache = new System.Collections.Generic.List<TDescParedOclusora>(64);
+		this.m_TQuesito_cache = new System.Collections.Generic.List<TQuesito>(64);
+		
+		this.m_abBackFacing = new bool[64];
+		this.QuesitoTmp_ClipCircularDeCachos = new TQuesito();
+
+		this.aWorkingQuesito_ClipOclusorDeCachos = Arrays.NewArray<TQuesito>(4);
+		this.m_aQuesitoUsado = new bool[4];
+		this.aWorkingQuesito_ClipOclusorParedesDeCachos = Arrays.NewArray<TQuesito>(4);
+		this.m_aQuesitoUsado_ClipOclusorParedesDeCachos = new bool[4];
+		this.QuesitoTmp_ClipSectorB = new TQuesito();
+		this.QuesitoTmp2_ClipSectorB = new TQuesito();
+		this.TmpQuesitoA_ClipSector = new TQuesito();
+		this.TmpQuesitoB_ClipSector = new TQuesito();
+		this.TmpQuesitoC_ClipSector = new TQuesito();
+		this.abIn_ClipSector = new bool[64];
+		this.abIn_ClipSector2 = new bool[64];
+		this.abIn_ClipSector3 = new bool[64];
+		this.QuesitoTmp_ClipSector = new TQuesito();
+		this.QuesitoOcluido_ClipSector = new TQuesito();
+		this.QuesitoResto_ClipSector = new TQuesito();
+		this.m_abResInOutTable = new bool[64];
+		this.OrigenVista_CalculaObelisco = new TOrigenVista();
+		this.QuesitoObelisco_ClipFormaObelisco = new TDescQuesito();
+		this.QuesitoTmp_ClipFormaObelisco = new TQuesito();
+		this.OrigenVista_ClipFormaObelisco = new TOrigenVista();
+	}
+
+	/// <summary>
+	/// Releases the lists only when initialised. Calling it again is harmless.
+	/// </summary>
+	public virtual void End()
+	{
+		if (this.IsOk())
+		{
+			this.m_ListaSectores.End();
+			this.m_ListaOclusores.End();
+			this.m_ListaCachos.End();
+			this.m_ListaPared.End();
+			m_TDescOclusor_cache.Clear();
+			m_TSectorProc_cache.Clear();
+			m_TDescParedOclusora_cache.Clear();
+			m_TQuesito_cache.Clear();
+			this.m_bOk = false;
+		}
+	}
+
+	/// <summary>
+	/// Only triangular views (type 1) are accepted.
+	/// </summary>
+	public virtual int Init(CVista pVista)
+	{
+		this.End();
+		if (pVista != null && pVista.GetTipoVista() == 1U)
+		{
+			this.m_pVista = (CVistaTriangular)pVista;
+			if (this.m_ListaSectores.Init(100) != 0)
+			{
+				this.m_bOk = false;
+			}
+			if (this.m_ListaOclusores.Init(100) != 0)
+			{
+				this.m_bOk = false;
+			}
+			if (this.m_ListaCachos.Init(100) != 0)
+			{
+				this.m_bOk = false;
+			}
+			if (this.m_ListaPared.Init(100) != 0)
+			{
+				this.m_bOk = false;
+			}
+			this.m_bOk = true;
+		}
+		TVector2 vecA = default(TVector2);
+		TVector2 vecADir = default(TVector2);
+		TVector2 vecB = default(TVector2);
+		TVector2 vecBDir = default(TVector2);
+		TVector2 vecRes = default(TVector2);
+		vecA.x = 0.0f;
+		vecA.y = 1.0f;
+		vecB.x = 2.0f;
+		vecB.y = -1.0f;
+		vecADir.x = 0.0f;
+		vecADir.y = 0.0f;
+		vecBDir.x = 2.0f;
+		vecBDir.y = 1.0f;
+		CQuesitosVista.LineIntersection(vecA, vecB, vecADir, vecBDir, out vecRes);
+		initCacheLists();
+		if (!this.m_bOk)
+		{
+			return 1;
+		}
+		return 0;
+	}
+
+	private void initCacheLists()
+	{
+		m_TDescOclusor_cache.Clear();
+		m_TSectorProc_cache.Clear();
+		m_TDescParedOclusora_cache.Clear();
+		m_TQuesito_cache.Clear();
+
+		m_TDescOclusor_cache_index = 0;
+		m_TSectorProc_cache_index = 0;
+		m_TDescOclusor_cache_index = 0;
+		m_TQuesito_cache_index = 0;		
+	}
+
+	public bool IsOk()
+	{
+		return this.m_bOk;
+	}
+
+	public bool CalculaQuesitos()
+	{
+		this.m_uProyecciones = 0U;
+		bool result = false;
+		if(m_pVista.EstaActiva())
+		{
+			m_pVista.CalcSourceVista(OrigenVista_CalculaQuesitos);
+			if (OrigenVista_CalculaQuesitos.DescPos.pSector != null)
+			{
+				m_pVista.UpdateRangoHorizontal();
+				m_pVista.PrecalculaConstantes(OrigenVista_CalculaQuesitos);
+			}
+			bool bNecesitoRecalcular = false;
+			// A recalculation is needed when the eye position, heading, half amplitude, subtype or
+			// horizontal range has changed since the last build.
+			bNecesitoRecalcular = (m_DescQuesitoPadre.vecObs.x != OrigenVista_CalculaQuesitos.DescPos.Posicion.x || m_DescQuesitoPadre.vecObs.y != OrigenVista_CalculaQuesitos.DescPos.Posicion.y || m_DescQuesitoPadre.vecObs.z != OrigenVista_CalculaQuesitos.DescPos.Posicion.z);
+			TAngulo aGir = new TAngulo();
+			aGir.SetSuma(m_pVista.GetAngCabeza(), OrigenVista_CalculaQuesitos.AngVidente);
+			if (!bNecesitoRecalcular)
+			{
+				bNecesitoRecalcular = !m_DescQuesitoPadre.aGir.EsIgual(aGir);
+			}
+			TAngulo aAmp = m_pVista.GetAmplitud();
+			aAmp.SetShiftR(1);
+			if (!bNecesitoRecalcular)
+			{
+				bNecesitoRecalcular = !m_DescQuesitoPadre.aAmp.EsIgual(aAmp);
+			}
+			if (!bNecesitoRecalcular)
+			{
+				bNecesitoRecalcular = m_DescQuesitoPadre.uTipoV != m_pVista.GetSubtipoTriangular();
+			}
+			float fRango = m_pVista.GetRangoHorizontal();
+			if (!bNecesitoRecalcular)
+			{
+				bNecesitoRecalcular = m_DescQuesitoPadre.fDistAux != fRango;
+			}
+			// Returns true when nothing changed or a rebuild was done. It returns false when a
+			// change was seen but there is no sector to build from.
+			result = !bNecesitoRecalcular;
+			if(OrigenVista_CalculaQuesitos.DescPos.pSector != null)
+			{
+				if (bNecesitoRecalcular || m_pVista.GetFuerzaCalculoDeQuesitos())
+				{
+					m_pVista.QuitaFuerzaCalculoDeQuesitos();
+					m_pMapa = OrigenVista_CalculaQuesitos.DescPos.pSector.GetMapa();
+					m_DescQuesitoPadre.aAmp.Set(aAmp);
+					m_DescQuesitoPadre.aGir.Set(aGir);
+					m_DescQuesitoPadre.fDistAux = fRango;
+					uint uTipoV = m_pVista.GetSubtipoTriangular();
+					m_DescQuesitoPadre.uTipoV = uTipoV;
+					// The obelisk data must exist before the parent wedge is built, because the
+					// wedge apex and reach depend on it.
+					if (uTipoV == 1U)
+					{
+						CalculaObelisco();
+					}
+					this.CreaQuesitoPadre(this.m_DescQuesitoPadre, this.m_pVista, this.OrigenVista_CalculaQuesitos);
+					this.CreaQuesitoLimites(this.DescQuesitoLimites_CalculaQuesitos, 4U, this.m_DescQuesitoPadre, this.m_pVista);
+					// Order matters. Sectors are gathered, turned into clipped pieces, then cut by
+					// sector occluders, then by wall steps, then by distance rings, and finally by
+					// the window and obelisk shapes.
+					this.ProcesaQuesito(OrigenVista_CalculaQuesitos.DescPos.pSector, m_DescQuesitoPadre);
+					this.SectoresSeleccionadosACachosClipeados(this.m_DescQuesitoPadre);
+					this.ClipOclusorDeCachos();
+					this.ClipOclusorParedesDeCachos(this.m_DescQuesitoPadre.vecOri);
+					if (this.m_pVista.VisionNocturna())
+					{
+						if (!this.m_pVista.VeAgachadosEnTodoRango())
+						{
+							// The label arguments turn the distance rings into bands. Pieces start
+							// with label 2 (see SectorToQuesito), and each call moves the parts
+							// beyond a ring onto the next label or drops them. The chain of labels
+							// passed from call to call must stay consistent.
+							this.ClipCircularDeCachos(this.DescQuesitoLimites_CalculaQuesitos, 0, 2, 3, -1);
+							this.ClipCircularDeCachos(this.DescQuesitoLimites_CalculaQuesitos, 1, 3, 4, 0);
+							this.ClipCircularDeCachos(this.DescQuesitoLimites_CalculaQuesitos, 2, 4, 2, 1);
+						}
+						else
+						{
+							this.ClipCircularDeCachos(this.DescQuesitoLimites_CalculaQuesitos, 0, 2, 3, -1);
+							this.ClipCircularDeCachos(this.DescQuesitoLimites_CalculaQuesitos, 1, 3, 2, 0);
+						}
+					}
+					else if (!this.m_pVista.VeAgachadosEnTodoRango())
+					{
+						this.ClipCircularDeCachos(this.DescQuesitoLimites_CalculaQuesitos, 1, 2, 0, -1);
+						this.ClipCircularDeCachos(this.DescQuesitoLimites_CalculaQuesitos, 2, 0, 2, 1);
+					}
+					else
+					{
+						this.ClipCircularDeCachos(this.DescQuesitoLimites_CalculaQuesitos, 1, 2, 2, -1);
+					}
+					if (this.m_pVista.GetRecortarPorDummyVentana() && this.m_pVista.GetBicho() != null && this.m_pVista.GetBicho().CompruebaEstaMirandoPorVentana())
+					{
+						CBicho cBicho = this.m_pVista.GetBicho().GetBichoVentanaAsomado();
+						if (cBicho != null && cBicho.GetTipoBicho() == TipoBicho.TPB_VENTANA && cBicho.GetInfoEspecial() != null && ((TInfoVentana)cBicho.GetInfoEspecial()).GetIndiceTratamientoVisibilidad() > 0)
+						{
+							TVector3 vecO = this.OrigenVista_CalculaQuesitos.DescPos.Posicion;
+							TVector3 vecDirSAH = default(TVector3);
+							TVector3 vecDirSH = default(TVector3);
+							// Builds a plane through the eye, lowered 50, that falls 2 units for
+							// every unit forward and is level sideways. Floor pieces lying below
+							// it are removed while looking out of a window.
+							GlobalMembers.AddVector(out vecDirSAH, new TVector3(this.OrigenVista_CalculaQuesitos.AngVidente.Cos(), this.OrigenVista_CalculaQuesitos.AngVidente.Sin(), -2.0f), vecO);
+							TAngulo ang = new TAngulo();
+							ang.SetSuma(this.m_pVista.GetAngCabeza(), this.OrigenVista_CalculaQuesitos.AngVidente);
+							ang.SetSuma(ang, TAngulo.c_90_Ang);
+							GlobalMembers.AddVector(out vecDirSH, new TVector3(ang.Cos(), ang.Sin(), 0.0f), vecDirSAH);
+							TVector3 b = default(TVector3);
+							TVector3 vecPunto = default(TVector3);
+							GlobalMembers.SubVector(out b, vecDirSAH, vecO);
+							GlobalMembers.SubVector(out vecPunto, vecDirSH, vecO);
+							vecO.z -= 50f;
+							CreaPlanoCorte(this.TQuesitoPlanoCorte_CalculaQuesitos, b, vecPunto, vecO);
+							for (int j = 0, num = this.m_ListaCachos.Cuenta(); j != num; j++)
+							{
+								TQuesito TmpQuesito = this.m_ListaCachos.GetpElem(j);
+								bool flag2 = false;
+								bool flag3 = false;
+								this.ClipSector(this.QuesitoTmp_CalculaQuesitos, TmpQuesito, this.TQuesitoPlanoCorte_CalculaQuesitos, out flag2, out flag3, false);
+								// A piece wholly below the plane is emptied in place. A partial
+								// piece is replaced by its part above the plane. A piece wholly
+								// above is left untouched.
+								if (flag3)
+								{
+									this.CreaSectorNulo(TmpQuesito, TmpQuesito);
+								}
+								else if (!flag2)
+								{
+									TmpQuesito = this.m_ListaCachos.GetpElem(j);
+									this.CopyQuesito(TmpQuesito, this.QuesitoTmp_CalculaQuesitos);
+								}
+							}
+						}
+					}
+					if (m_pVista.GetSubtipoTriangular() == 1U)
+					{
+						this.ClipFormaObelisco(this.DescQuesitoLimites_CalculaQuesitos);
+					}
+					result = true;
+				}
+			}
+		}
+		return result;
+	}
+
+	public CDynamicSet<TQuesito> GetListaCachos()
+	{
+		return this.m_ListaCachos;
+	}
+
+	public uint GetOclusoresSectorN()
+	{
+		return (uint)this.m_ListaOclusores.Cuenta();
+	}
+
+	public uint GetOclusoresParedN()
+	{
+		return (uint)this.m_ListaPared.Cuenta();
+	}
+
+	public uint GetProyeccionesN()
+	{
+		return this.m_uProyecciones;
+	}
+
+	public CMapa GetMapa()
+	{
+		return this.m_pMapa;
+	}
+
+	// ====================================================
+
+	TDescOclusor getCached_TDescOclusor()
+	{
+		if (m_TDescOclusor_cache_index < m_TDescOclusor_cache.Count)
+		{
+			return m_TDescOclusor_cache[m_TDescOclusor_cache_index++];
+		}
+		else
+		{
+			m_TDescOclusor_cache.Add(new TDescOclusor());
+			return m_TDescOclusor_cache[m_TDescOclusor_cache_index++];
+		}
+	}
+
+	TSectorProc getCached_TSectorProc()
+	{
+		if (m_TSectorProc_cache_index < m_TSectorProc_cache.Count)
+		{
+			return m_TSectorProc_cache[m_TSectorProc_cache_index++];
+		}
+		else
+		{
+			m_TSectorProc_cache.Add(new TSectorProc());
+			return m_TSectorProc_cache[m_TSectorProc_cache_index++];
+		}
+	}
+
+	TDescParedOclusora getCached_TDescParedOclusora()
+	{
+		if (m_TDescParedOclusora_cache_index < m_TDescParedOclusora_cache.Count)
+		{
+			return m_TDescParedOclusora_cache[m_TDescParedOclusora_cache_index++];
+		}
+		else
+		{
+			m_TDescParedOclusora_cache.Add(new TDescParedOclusora());
+			return m_TDescParedOclusora_cache[m_TDescParedOclusora_cache_index++];
+		}
+	}
+
+	TQuesito getCached_TQuesito()
+	{
+		if (m_TQuesito_cache_index < m_TQuesito_cache.Count)
+		{
+			return m_TQuesito_cache[m_TQuesito_cache_index++];
+		}
+		else
+		{
+			m_TQuesito_cache.Add(new TQuesito());
+			return m_TQuesito_cache[m_TQuesito_cache_index++];
+		}
+	}
+
+	// ====================================================
+
+	private void VaciaListas()
+	{
+		this.m_ListaOclusores.Vacia();
+		this.m_ListaSectores.Vacia();
+		this.m_ListaCachos.Vacia();
+		this.m_ListaPared.Vacia();
+
+		m_TDescOclusor_cache_index = 0;
+		m_TSectorProc_cache_index = 0;
+		m_TDescParedOclusora_cache_index = 0;
+		m_TQuesito_cache_index = 0;
+	}
+
+	/// <summary>
+	/// Derives the orientation and bounds every clipping test relies on. The normal is the
+	/// direction turned a quarter turn anticlockwise, and the min/max box spans both vertices. This
+	/// must run again whenever vecV0 or vecV1 changes.
+	/// </summary>
+	private void PrecalcLadoQuesito(TQuesitoLado pLadoQuesito)
+	{
+		GlobalMembers.SubVector(out pLadoQuesito.vecDirOrientada, pLadoQuesito.vecV1, pLadoQuesito.vecV0);
+		pLadoQuesito.vecNormOrientada.x = -pLadoQuesito.vecDirOrientada.y;
+		pLadoQuesito.vecNormOrientada.y = pLadoQuesito.vecDirOrientada.x;
+		pLadoQuesito.vecVMax.x = ((pLadoQuesito.vecV0.x > pLadoQuesito.vecV1.x) ? pLadoQuesito.vecV0.x : pLadoQuesito.vecV1.x);
+		pLadoQuesito.vecVMax.y = ((pLadoQuesito.vecV0.y > pLadoQuesito.vecV1.y) ? pLadoQuesito.vecV0.y : pLadoQuesito.vecV1.y);
+		pLadoQuesito.vecVMin.x = ((pLadoQuesito.vecV0.x < pLadoQuesito.vecV1.x) ? pLadoQuesito.vecV0.x : pLadoQuesito.vecV1.x);
+		pLadoQuesito.vecVMin.y = ((pLadoQuesito.vecV0.y < pLadoQuesito.vecV1.y) ? pLadoQuesito.vecV0.y : pLadoQuesito.vecV1.y);
+	}
+
+	/// <summary>
+	/// The occluder shadow is a triangle. Edge 0 runs along the silhouette from SH to SAH, and
+	/// edges 2 and 3 are the rays between the eye and the silhouette ends. Lado[1] is not filled,
+	/// which is why bIgnoraLadoLejano is set.
+	/// </summary>
+	private void CreaOclusor(TDescOclusor pDescOclusor, TVector2 pvecObs, TVector2 pvecV0, TVector2 pvecV1)
+	{
+		TVector2 vecSH = default(TVector2);
+		TVector2 vecSAH = default(TVector2);
+		this.OrdenaVertices(pvecObs, pvecV0, pvecV1, out vecSH, out vecSAH);
+		pDescOclusor.Lado[0].vecV1 = vecSAH;
+		pDescOclusor.Lado[0].vecV0 = vecSH;
+		this.PrecalcLadoQuesito(pDescOclusor.Lado[0]);
+		pDescOclusor.Lado[2].vecV1 = pvecObs;
+		pDescOclusor.Lado[2].vecV0 = vecSAH;
+		this.PrecalcLadoQuesito(pDescOclusor.Lado[2]);
+		pDescOclusor.Lado[3].vecV1 = vecSH;
+		pDescOclusor.Lado[3].vecV0 = pvecObs;
+		this.PrecalcLadoQuesito(pDescOclusor.Lado[3]);
+		pDescOclusor.bIgnoraLadoLejano = true;
+	}
+
+	/// <summary>
+	/// Vertex order sets which side is in for all three edges. Edge 0 runs from the anticlockwise
+	/// far corner to the clockwise one, edge 1 from the apex out, and edge 2 back in to the apex.
+	/// The wedge therefore lies on the in side of every edge. vecVFar and vecVNear record which end
+	/// is far from the apex.
+	/// </summary>
+	private void CreaQuesito(TDescQuesito pDescQuesito, TVector2 pvecVC, TVector2 pvecVAntiHorario, TVector2 pvecVHorario)
+	{
+		pDescQuesito.Lado[0].vecV0 = pvecVAntiHorario;
+		pDescQuesito.Lado[0].vecV1 = pvecVHorario;
+		pDescQuesito.Lado[0].vecVFar = pDescQuesito.Lado[0].vecV0;
+		pDescQuesito.Lado[0].vecVNear = pDescQuesito.Lado[0].vecV1;
+		this.PrecalcLadoQuesito(pDescQuesito.Lado[0]);
+		pDescQuesito.Lado[1].vecV0 = pvecVC;
+		pDescQuesito.Lado[1].vecV1 = pvecVAntiHorario;
+		pDescQuesito.Lado[1].vecVFar = pDescQuesito.Lado[1].vecV1;
+		pDescQuesito.Lado[1].vecVNear = pDescQuesito.Lado[1].vecV0;
+		this.PrecalcLadoQuesito(pDescQuesito.Lado[1]);
+		pDescQuesito.Lado[2].vecV0 = pvecVHorario;
+		pDescQuesito.Lado[2].vecV1 = pvecVC;
+		pDescQuesito.Lado[2].vecVFar = pDescQuesito.Lado[2].vecV0;
+		pDescQuesito.Lado[2].vecVNear = pDescQuesito.Lado[2].vecV1;
+		this.PrecalcLadoQuesito(pDescQuesito.Lado[2]);
+		pDescQuesito.bActivo = true;
+	}
+
+	private void CreaQuesitoPadre(TDescQuesito pDescQuesito, CVistaTriangular pVista, TOrigenVista pOrigenVista)
+	{
+		TAngulo ang = new TAngulo();
+		ang.SetSuma(pVista.GetAngCabeza(), pOrigenVista.AngVidente);
+		pDescQuesito.fOri = ang.GetRadianes();
+		pDescQuesito.vecObs = pOrigenVista.DescPos.Posicion;
+		if (m_pVista.GetSubtipoTriangular() == 1U)
+		{			
+			pDescQuesito.vecTri = m_Obelisco.v3OrigenTriangulo;
+		}
+		else
+		{
+			pDescQuesito.vecTri = pOrigenVista.DescPos.Posicion;
+		}
+		TAngulo angle = m_pVista.GetAmplitud();
+		// Shifting the angle right by one halves it, so fAmpli is the half-width measured from the
+		// view axis.
+		angle.SetShiftR(1);
+		pDescQuesito.fAmpli = angle.GetRadianes();
+		// The far side is a straight chord, so the corners sit at range / cos(half amplitude).
+		// This puts the chord's midpoint exactly at the horizontal range. Example: range 1000 and
+		// half amplitude 30 degrees give fDistMax of about 1154.7, with the far edge crossing the
+		// view axis at 1000.
+		pDescQuesito.fDistMax = (float)(m_pVista.GetRangoHorizontal() / Unity.Mathematics.math.cos(pDescQuesito.fAmpli));
+		if (m_pVista.GetSubtipoTriangular() == 1U)
+		{
+			pDescQuesito.fDistMax += m_Obelisco.fDistOrigenTriangulo;
+		}
+		float y, x;
+		Unity.Mathematics.math.sincos(pDescQuesito.fOri, out y, out x);
+		pDescQuesito.vecOri.x = x * pDescQuesito.fDistMax;
+		pDescQuesito.vecOri.y = y * pDescQuesito.fDistMax;
+		TVector2 vecO = default(TVector2);
+		TVector2 vec_antiH = default(TVector2);
+		TVector2 vec_H = default(TVector2);
+		vecO.x = pDescQuesito.vecTri.x;
+		vecO.y = pDescQuesito.vecTri.y;
+		float y2, x2;
+		Unity.Mathematics.math.sincos(pDescQuesito.fOri + pDescQuesito.fAmpli, out y2, out x2);
+		float y3, x3;
+		Unity.Mathematics.math.sincos(pDescQuesito.fOri - pDescQuesito.fAmpli, out y3, out x3);
+		vec_antiH.x = pDescQuesito.vecTri.x + x2 * pDescQuesito.fDistMax;
+		vec_antiH.y = pDescQuesito.vecTri.y + y2 * pDescQuesito.fDistMax;
+		vec_H.x = pDescQuesito.vecTri.x + x3 * pDescQuesito.fDistMax;
+		vec_H.y = pDescQuesito.vecTri.y + y3 * pDescQuesito.fDistMax;
+		this.CreaQuesito(pDescQuesito, vecO, vec_antiH, vec_H);
+	}
+
+	/// <summary>
+	/// Builds up to three concentric arcs of the view wedge, each split into uSegmentos straight
+	/// edges, for distance-ring clipping. Ring 0 is only filled with night vision. Ring 2 is
+	/// skipped when crouched characters are seen at every range.
+	/// </summary>
+	private void CreaQuesitoLimites(TDescQuesitoLimites pQuesitoLimites, uint uSegmentos, TDescQuesito pDescQuesito, CVistaTriangular pVista)
+	{
+		pQuesitoLimites.uSegmentos = uSegmentos;
+		float num = 0.0f;
+		if (m_pVista.GetSubtipoTriangular() == 1U)
+		{
+			num = m_Obelisco.fDistOrigenTriangulo;
+		}
+		if (pVista.VisionNocturna())
+		{
+			pQuesitoLimites.fDistLimites[0] = (float)pVista.GetRangoHorizontal();
+			pQuesitoLimites.fDistLimites[1] = (float)(pVista.GetRangoHorizontalParaFocos() + num);
+			pQuesitoLimites.fDistLimites[2] = (float)(pVista.GetRangoHorizontalAgachado() + num);
+		}
+		else
+		{
+			pQuesitoLimites.fDistLimites[0] = 0.0f;
+			pQuesitoLimites.fDistLimites[1] = (float)(pVista.GetRangoHorizontal() + num);
+			pQuesitoLimites.fDistLimites[2] = (float)(pVista.GetRangoHorizontalAgachado() + num);
+		}
+		uint num2 = 3U;
+		uint num3 = 0U;
+		if (!pVista.VisionNocturna())
+		{
+			num3 += 1U;
+		}
+		if (pVista.VeAgachadosEnTodoRango())
+		{
+			num2 -= 1U;
+		}
+		for (uint i = num3; i != num2; i += 1U)
+		{
+			// Each arc is sampled from fOri + fAmpli down to fOri - fAmpli, giving uSegmentos + 1
+			// points. Example: 4 segments over a 30 degree half amplitude gives a 15 degree step.
+			// Running clockwise puts the inside of the ring on the in side of every edge.
+			float num4 = pDescQuesito.fOri + pDescQuesito.fAmpli;
+			float num5 = pDescQuesito.fAmpli * 2f / uSegmentos;
+			for (uint j = 0U; j != uSegmentos + 1U; j += 1U)
+			{
+				float y;
+				float x;
+				Unity.Mathematics.math.sincos(num4, out y, out x);
+				float num6 = pDescQuesito.vecTri.x + x * pQuesitoLimites.fDistLimites[(int)i];
+				float num7 = pDescQuesito.vecTri.y + y * pQuesitoLimites.fDistLimites[(int)i];
+				pQuesitoLimites.avecVerticesTroceoCircular[(int)i][(int)j].x = num6;
+				pQuesitoLimites.avecVerticesTroceoCircular[(int)i][(int)j].y = num7;
+				num4 -= num5;
+			}
+		}
+		for (uint i = 0U; i != num2; i += 1U)
+		{
+			for (uint j = 0U; j != uSegmentos; j += 1U)
+			{
+				TQuesitoLado tQuesitoLado = pQuesitoLimites.aLadosDeTroceoCircular[(int)i][(int)j];
+				tQuesitoLado.vecV0 = pQuesitoLimites.avecVerticesTroceoCircular[(int)i][(int)j];
+				tQuesitoLado.vecV1 = pQuesitoLimites.avecVerticesTroceoCircular[(int)i][(int)(j + 1U)];
+				this.PrecalcLadoQuesito(tQuesitoLado);
+			}
+		}
+	}
+
+	private void CreaLado(TQuesitoLado pLadoQuesito, TVector3 pvecRaySAH, TVector3 pvecRaySH, bool bInvierteVertices = false)
+	{
+		if (bInvierteVertices)
+		{
+			pLadoQuesito.vecV0.x = pvecRaySH.x;
+			pLadoQuesito.vecV0.y = pvecRaySH.y;
+			pLadoQuesito.vecV1.x = pvecRaySAH.x;
+			pLadoQuesito.vecV1.y = pvecRaySAH.y;
+		}
+		else
+		{
+			pLadoQuesito.vecV0.x = pvecRaySAH.x;
+			pLadoQuesito.vecV0.y = pvecRaySAH.y;
+			pLadoQuesito.vecV1.x = pvecRaySH.x;
+			pLadoQuesito.vecV1.y = pvecRaySH.y;
+		}
+		this.PrecalcLadoQuesito(pLadoQuesito);
+	}
+
+	private void ApuntaSectorDeOclusion(TVector3 pvecObs, TSector pSector)
+	{
+		TDescOclusor desc = this.getCached_TDescOclusor();
+		TVector2 obs = new TVector2(pvecObs.x, pvecObs.y);
+		int numVertices = pSector.GetNumVertices();
+		// The back-facing table holds 64 entries, so sectors with 64 or more vertices are not
+		// registered as occluders.
+		if (numVertices < 64)
+		{
+			this.GeneraTablaParedBackFacing(obs, pSector, this.m_abBackFacing);
+			int index_SH_antiH = this.BuscaEnTablaParedBackFacing(this.m_abBackFacing, numVertices, true);
+			int index_SH_H = this.BuscaEnTablaParedBackFacing(this.m_abBackFacing, numVertices, false);
+			// Without both silhouette vertices, the pooled descriptor is inserted with whatever
+			// edges it last held.
+			if (index_SH_antiH != -1 && index_SH_H != -1)
+			{
+				this.CreaOclusor(desc, obs, pSector.GetPared((uint)index_SH_antiH).pV0.Coords, pSector.GetPared((uint)index_SH_H).pV0.Coords);
+			}
+			this.m_ListaOclusores.Inserta(desc);
+		}
+	}
+
+	private void ApuntaParedDeOclusion(TVector3 pvecObs, TVector2 pvecVistaDir, TSector pSector, uint uPared, TSector pSectorReal = null)
+	{
+		TPared pared = pSector.GetPared(uPared);
+		if (!pared.pSector.EsOclusor() && !pared.pOtroSector.EsOclusor())
+		{
+			TSector tsector = null;
+			TSector tsector2 = null;
+			if (pSectorReal != null)
+			{
+				tsector2 = pSectorReal;
+				tsector = pared.GetSector();
+			}
+			this.OrdenaSectoresRespectoObservador(pvecObs, pared, ref tsector, ref tsector2);
+			float altura = tsector.GetAltura(pared.pV0.Coords);
+			float altura2 = tsector.GetAltura(pared.pV1.Coords);
+			float altura3 = tsector2.GetAltura(pared.pV0.Coords);
+			float altura4 = tsector2.GetAltura(pared.pV1.Coords);
+			float num = (altura >= altura2) ? altura2 : altura;
+			float num2 = (altura <= altura2) ? altura2 : altura;
+			float num3 = (altura3 >= altura4) ? altura4 : altura3;
+			float b = (altura3 <= altura4) ? altura4 : altura3;
+			float a = Math.Abs(b - num);
+			float num4 = Math.Abs(num3 - num2);
+			// A wall counts as a height step only when one side's top rises more than 25 above the
+			// other side's bottom, in either direction.
+			if (a > 25.0f || num4 > 25.0f)
+			{
+				TDescParedOclusora desc = this.getCached_TDescParedOclusora();
+				TVector2 tvector;
+				TVector2 tvector2;
+				tvector = default(TVector2);
+				tvector2 = default(TVector2);
+				TVector2 vecObs = new TVector2(pvecObs.x, pvecObs.y);
+				this.OrdenaVertices(vecObs, pared.pV0.Coords, pared.pV1.Coords, out tvector, out tvector2);
+				float altura5 = tsector.GetAltura(tvector2);
+				float altura6 = tsector.GetAltura(tvector);
+				float altura7 = tsector2.GetAltura(tvector2);
+				float altura8 = tsector2.GetAltura(tvector);
+				// The wall end heights used for the shadow are the higher of the two sectors at
+				// each end.
+				float num5 = (altura8 <= altura6) ? altura6 : altura8;
+				float num6 = (altura7 <= altura5) ? altura5 : altura7;
+				desc.vecParedVertSAH = new TVector3(tvector2.x, tvector2.y, num6);
+				desc.vecParedVertSH = new TVector3(tvector.x, tvector.y, num5);
+				desc.pSectorOrigen = tsector;
+				desc.pSectorDestino = tsector2;
+				desc.pParedOclusora = pared;
+				desc.vecOrigen = pvecObs;
+				GlobalMembers.SubVector(out desc.vecRayoOrigenVertSAH, desc.vecParedVertSAH, pvecObs);
+				GlobalMembers.SubVector(out desc.vecRayoOrigenVertSH, desc.vecParedVertSH, pvecObs);
+				// The rays were taken from the original heights first. The origin and wall tops
+				// are then lowered by 50, so the cut plane keeps the same slope but sits 50 lower.
+				desc.vecOrigen.z = desc.vecOrigen.z - 50f;
+				desc.vecParedVertSH.z = desc.vecParedVertSH.z - 50f;
+				desc.vecParedVertSAH.z = desc.vecParedVertSAH.z - 50f;
+				if (this.CreaGeometriaDeOclusorPared(desc, pvecVistaDir))
+				{
+					this.m_ListaPared.Inserta(desc);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Collects every sector the view may reach. First it takes the vertical stack under the
+	/// observer, then overlapping sectors inside the wedge, then it spreads through shared walls.
+	/// Visit marks prevent any sector from being added twice.
+	/// </summary>
+	private void ProcesaQuesito(TSector pStartSector, TDescQuesito pDescQuesitoPadre)
+	{
+		this.VaciaListas();
+		if (!pStartSector.EsOclusor())
+		{
+			pStartSector.GetMapa().ResetVisitaSectoresExtra();
+			pStartSector.SetVisible(true);
+			// Starts far above the observer and moves down one sector at a time. Each next probe
+			// starts 1 unit below the current sector's height at the observer's x,y. The loop
+			// stops when no sector is found or the same one comes back.
+			TVector3 ray = new TVector3(pDescQuesitoPadre.vecObs.x, pDescQuesitoPadre.vecObs.y, 100000000f);
+			TVector2 origen = new TVector2(ray.x, ray.y);
+			TSector tsector = pStartSector.GetMapa().FindSector3D(ray);
+			TSector tsector2 = null;
+			while (tsector != null && tsector2 != tsector)
+			{
+				bool noPintar = false;
+				this.ApuntaASectoresSeleccionados(tsector, noPintar = !this.SectorVisible(pStartSector, tsector, pDescQuesitoPadre.vecObs));
+				tsector.SetVisitadoExtra();
+				tsector.SetVisible(!noPintar);
+				ray.z = tsector.GetAltura(origen) - 1f;
+				tsector2 = tsector;
+				tsector = tsector2.GetMapa().FindSector3D(ray);
+			}
+			for (uint i = 0U; i < pStartSector.GetMapa().GetNumSuperpuestos(); i += 1U)
+			{
+				TSector superpuesto = pStartSector.GetMapa().GetSectorSuperpuesto(i);
+				if (!superpuesto.EstaVisitadoExtra() && this.TestSectorEnQuesito(superpuesto, pDescQuesitoPadre))
+				{
+					bool noPintar = false;
+					this.ApuntaASectoresSeleccionados(superpuesto, noPintar = !this.SectorVisible(pStartSector, superpuesto, pDescQuesitoPadre.vecObs));
+					superpuesto.SetVisitadoExtra();
+					superpuesto.SetVisible(!noPintar);
+				}
+			}
+			// The count is read again on every pass, so sectors appended inside the loop are
+			// processed too. This makes the loop a flood fill across connected sectors.
+			for (int j = 0; j != this.m_ListaSectores.Cuenta(); j++)
+			{
+				TSector pSector = this.m_ListaSectores.GetpElem(j).pSector;
+				bool flag = false;
+				if (pSector.EstaVisitadoExtra())
+				{
+					flag = pSector.GetVisible();
+				}
+				else
+				{
+					flag = this.SectorVisible(pStartSector, pSector, pDescQuesitoPadre.vecObs);
+				}
+				for (uint i = 0U; i < pSector.GetNumParedes(); i += 1U)
+				{
+					TPared pared = pSector.GetPared(i);
+					TSector pOtroSector = pared.pOtroSector;
+					if (!this.DescartaSegmentoConQuesito(pDescQuesitoPadre, pared.pV0.Coords, pared.pV1.Coords))
+					{
+						if ((flag) && (pOtroSector == null))
+						{
+							// Walls with no neighbour, in sectors with flag 8 or 1048576, also
+							// pull in sectors that touch the wall, found by sampling just beside
+							// it.
+							if ((pSector.GetFlags() & 8U) != 0U || (pSector.GetFlags() & 1048576U) != 0U)
+							{
+								this.ApuntaPegadosAParedASectoresSeleccionados(pDescQuesitoPadre.vecObs, pSector, (int)i, pStartSector, pDescQuesitoPadre);
+							}
+						}
+						if (pOtroSector != null)
+						{
+							// Neighbours with flag 2 do not join the list. They become
+							// whole-sector occluders cast by their silhouette.
+							if ((pOtroSector.GetFlags() & 2U) != 0U)
+							{
+								if (!pOtroSector.EstaVisitadoExtra())
+								{
+									pOtroSector.SetVisitadoExtra();
+									pOtroSector.SetVisible(this.SectorVisible(pStartSector, pOtroSector, pDescQuesitoPadre.vecObs));
+									this.ApuntaSectorDeOclusion(pDescQuesitoPadre.vecObs, pOtroSector);
+								}
+							}
+							else
+							{
+								if (!pOtroSector.EstaVisitadoExtra())
+								{
+									pOtroSector.SetVisitadoExtra();
+									bool pbNoPintar = false;
+									this.ApuntaASectoresSeleccionados(pOtroSector, pbNoPintar = !this.SectorVisible(pStartSector, pOtroSector, pDescQuesitoPadre.vecObs));
+									pOtroSector.SetVisible(!pbNoPintar);
+								}
+								bool flag2 = false;
+								// Twin walls whose start and end heights match within 25 are
+								// treated as a seamless join and never become wall occluders.
+								if (pared.GetGemela() != null && Math.Abs(pared.GetZInicial() - pared.GetGemela().GetZFinal()) <= 25.0 && Math.Abs(pared.GetZFinal() - pared.GetGemela().GetZInicial()) <= 25.0)
+								{
+									flag2 = true;
+								}
+								if (!flag2 & flag && !this.CheckBackFacing(pDescQuesitoPadre.vecObs, pared.pV0.Coords, pared.pV1.Coords))
+								{
+									this.ApuntaParedDeOclusion(pDescQuesitoPadre.vecObs, pDescQuesitoPadre.vecOri, pSector, i, null);
+								}
+								else if (!flag2 & flag && pared.GetGemela().GetGemela() != pared)
+								{
+									this.ApuntaParedDeOclusion(pDescQuesitoPadre.vecObs, pDescQuesitoPadre.vecOri, pSector, i, null);
+								}
+							}
+						}
+						else if (pared.EsParedSolida() && !pSector.EstaCubierto() && this.CheckBackFacing(pDescQuesitoPadre.vecObs, pared.pV0.Coords, pared.pV1.Coords))
+						{
+							TDescOclusor desc = this.getCached_TDescOclusor();
+							TVector2 obs = new TVector2(pDescQuesitoPadre.vecObs.x, pDescQuesitoPadre.vecObs.y);
+							this.CreaOclusor(desc, obs, pSector.GetPared(i).pV0.Coords, pSector.GetPared((i + 1U) % pSector.GetNumParedes()).pV0.Coords);
+							this.m_ListaOclusores.Inserta(desc);
+						}
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Samples along the wall from V0 to V1, offset 0.1 units towards the side given by
+	/// (VecPared.y, -VecPared.x), to find every sector lying against it. Each newly met sector is
+	/// registered. A height occluder is added for it when the wall faces the observer and the eye
+	/// is not below the sample.
+	/// </summary>
+	private void ApuntaPegadosAParedASectoresSeleccionados(TVector3 vOri, TSector pSector, int iPared, TSector pStartSector, TDescQuesito pDescQuesito)
+	{
+		TPared tpared = pSector.GetPared((uint)iPared);
+		TVector3 a;
+		TVector3 c;
+		TVector3 a2;
+		TVector2 tvector = new TVector2(tpared.VecPared.y, -tpared.VecPared.x);
+		GlobalMembers.NormalizeVector(ref tvector);
+		TVector3 b = new TVector3(tpared.pV0.Coords.x + tvector.x * 0.1f, tpared.pV0.Coords.y + tvector.y * 0.1f, pSector.GetAltura(tpared.pV0.Coords.x, tpared.pV0.Coords.y));
+		TVector3 b2 = new TVector3(tpared.pV1.Coords.x + tvector.x * 0.1f, tpared.pV1.Coords.y + tvector.y * 0.1f, pSector.GetAltura(tpared.pV1.Coords.x, tpared.pV1.Coords.y));
+		GlobalMembers.SubVector(out a, b2, b);
+		TSector tsector = null;
+		bool flag = true;
+		TSector tsector2 = null;
+		for (float num = 0f; num <= 1f; num += 0.01f)
+		{
+			GlobalMembers.ScaleVector(out c, a, num);
+			GlobalMembers.AddVector(out a2, b, c);
+			if (flag || tsector2 == null)
+			{
+				tsector2 = pSector.GetMapa().FindSector3D(a2);
+				flag = false;
+			}
+			else
+			{
+				TPared tpared2 = null;
+				// After the first hit, the step jumps straight to where the ray leaves the current
+				// sector and crosses through the twin wall. With no twin, it moves 0.01 further
+				// and probes again, which avoids getting stuck at the exit point.
+				num = tsector2.GetMapa().GetLambdaSalidaSector(tsector2, b, new TVector2(a.x, a.y), out tpared2);
+				if (tpared2 != null && tpared2.GetGemela() != null)
+				{
+					tsector2 = tpared2.GetGemela().pSector;
+				}
+				else
+				{
+					num += 0.01f;
+					GlobalMembers.ScaleVector(out c, a, num);
+					GlobalMembers.AddVector(out a2, b, c);
+					tsector2 = pSector.GetMapa().FindSector3D(a2);
+				}
+			}
+			if (tsector2 != null && tsector != tsector2)
+			{
+				bool flag2 = true;
+				if (!tsector2.EstaVisitadoExtra())
+				{
+					this.ApuntaASectoresSeleccionados(tsector2, flag2 = !this.SectorVisible(pStartSector, tsector2, pDescQuesito.vecObs));
+					tsector2.SetVisitadoExtra();
+					tsector2.SetVisible(!flag2);
+				}
+				if (tsector != tsector2 && !this.CheckBackFacing(pDescQuesito.vecObs, tpared.pV0.Coords, tpared.pV1.Coords) && vOri.z >= a2.z)
+				{
+					this.ApuntaAlturaDeOclusion(pDescQuesito.vecObs, pDescQuesito.vecOri, pSector, tsector2, tpared);
+				}
+				tsector = tsector2;
+			}
+		}
+	}
+
+	private void ApuntaASectoresSeleccionados(TSector pSector, bool bNoPintar = false)
+	{
+		if (pSector != null)
+		{
+			var aux = this.getCached_TSectorProc();
+			if (!bNoPintar)
+			{
+				int bNoPintar2;
+				// Sectors with flag 16 are listed so their walls are still walked, but they
+				// produce no visible piece.
+				if ((pSector.GetFlags() & 16U) == 0U)
+				{
+					bNoPintar2 = 0;
+				}
+				else
+				{
+					bNoPintar2 = 1;
+				}
+				aux.bNoPintar = (bNoPintar2 != 0);
+			}
+			else
+			{
+				aux.bNoPintar = true;
+			}
+			aux.pSector = pSector;
+			this.m_ListaSectores.Inserta(aux);
+		}
+	}
+
+	private int SectoresSeleccionadosACachosClipeados(TDescQuesito pDescQuesito)
+	{
+		for (int i = 0; i < this.m_ListaSectores.Cuenta(); i++)
+		{
+			TSectorProc tsectorProc = this.m_ListaSectores.GetpElem(i);
+			if (!tsectorProc.bNoPintar)
+			{
+				bool flag = false;
+				bool flag2 = false;
+				TQuesito tQuesito = this.getCached_TQuesito();
+				this.SectorToQuesito(tQuesito, tsectorProc.pSector);
+				// Both flags start false and are only ANDed, so they stay false. Every listed
+				// sector's clipped piece is therefore inserted, empty ones included.
+				this.ClipSector(tQuesito, tQuesito, pDescQuesito, ref flag, ref flag2);
+				if (!flag2)
+				{
+					this.InsertaComoCachoNoCopy(tQuesito);
+				}
+			}
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// Cuts every piece labelled iProfCortables or iProf with each straight segment of ring
+	/// iLimite. The inside part takes label iProf. The outside part takes iProfResto, or is emptied
+	/// when iProfResto is -1. Pieces added during a pass are not revisited, because the count is
+	/// read before the loop. Fewer than 3 segments means no ring clipping at all.
+	/// </summary>
+	private void ClipCircularDeCachos(TDescQuesitoLimites pDescQuesitoLimites, int iLimite, int iProfCortables, int iProf, int iProfResto = -1)
+	{
+		uint uSegmentos = pDescQuesitoLimites.uSegmentos;
+		if (uSegmentos > 2U)
+		{
+			for (uint k = 0U; k != uSegmentos; k += 1U)
+			{
+				int i = 0;
+				int num = this.m_ListaCachos.Cuenta();
+				while (i != num)
+				{
+					TQuesito pElem = this.m_ListaCachos.GetpElem(i);
+					if (pElem.uProf == iProfCortables || pElem.uProf == iProf)
+					{
+						TQuesito tQuesito = this.getCached_TQuesito();
+						bool flag = false;
+						bool flag2 = false;
+						this.ClipSector(this.QuesitoTmp_ClipCircularDeCachos, pElem, pDescQuesitoLimites.aLadosDeTroceoCircular[iLimite][(int)k], out flag, out flag2, false);
+						if (flag2)
+						{
+							if (iProfResto != -1)
+							{
+								pElem.uProf = (uint)iProfResto;
+							}
+							else
+							{
+								this.CreaSectorNulo(pElem, pElem);
+							}
+						}
+						else if (flag)
+						{
+							pElem.uProf = (uint)iProf;
+						}
+						else
+						{
+							if (iProfResto != -1)
+							{
+								// The same piece is clipped a second time with the side inverted,
+								// to get the outside part as a separate piece. This must happen
+								// before the in-place copy below overwrites pElem.
+								this.ClipSector(tQuesito, pElem, pDescQuesitoLimites.aLadosDeTroceoCircular[iLimite][(int)k], out flag, out flag2, true);
+								tQuesito.uProf = (uint)iProfResto;
+								this.InsertaComoCacho(tQuesito);
+							}
+							pElem = this.m_ListaCachos.GetpElem(i);
+							this.QuesitoTmp_ClipCircularDeCachos.uProf = (uint)iProf;
+							this.CopyQuesito(pElem, this.QuesitoTmp_ClipCircularDeCachos);
+						}
+					}
+					i++;
+				}
+			}
+		}
+	}
+
+	private void ClipOclusorDeCachos()
+	{
+		int 	num = this.m_ListaOclusores.Cuenta();
+		for (int i = 0; i < num; i++)
+		{
+			TDescOclusor pElem = this.m_ListaOclusores.GetpElem(i);
+			int j = 0;
+			int num2 = this.m_ListaCachos.Cuenta();
+			while (j < num2)
+			{
+				TQuesito pElem2 = this.m_ListaCachos.GetpElem(j);
+				bool pbTotIn = false;
+				bool pbTotOut = false;
+				this.ClipSector(this.aWorkingQuesito_ClipOclusorDeCachos, this.m_aQuesitoUsado, pElem2, pElem, out pbTotIn, out pbTotOut);
+				if (!pbTotIn)
+				{
+					this.ApuntaNuevosQuesitos(this.aWorkingQuesito_ClipOclusorDeCachos, this.m_aQuesitoUsado, 4, pElem2);
+				}
+				j++;
+			}
+		}
+	}
+
+	private void ClipOclusorParedesDeCachos(TVector2 pvecOri)
+	{
+		int num = this.m_ListaPared.Cuenta();
+		for (int i = 0; i < num; i++)
+		{
+			TDescParedOclusora pElem = this.m_ListaPared.GetpElem(i);
+			int j = 0;
+			int num2 = this.m_ListaCachos.Cuenta();
+			while (j < num2)
+			{
+				TQuesito pElem2 = this.m_ListaCachos.GetpElem(j);
+				bool pbTotIn = false;
+				bool pbTotOut = false;
+				// Only pieces with at least 3 vertices are tested. Pieces emptied by earlier steps
+				// are skipped.
+				if (pElem2.iVertex > 2 && this.CheckAfectaOclusor(pElem2, pElem))
+				{
+					this.ClipSector(this.aWorkingQuesito_ClipOclusorParedesDeCachos, this.m_aQuesitoUsado_ClipOclusorParedesDeCachos, pElem2, pElem.DescOclusorParedGeo, out pbTotIn, out pbTotOut);
+					if (!pbTotIn)
+					{
+						// When the piece belongs to the wall's destination sector, slot 0 (the
+						// part on the wall line's inverted side) is dropped instead of being kept
+						// as visible.
+						if (pElem2.pSector.GetIdentificador() == pElem.pSectorDestino.GetIdentificador())
+						{
+							this.m_aQuesitoUsado_ClipOclusorParedesDeCachos[0] = false;
+						}
+						this.ApuntaNuevosQuesitos(this.aWorkingQuesito_ClipOclusorParedesDeCachos, this.m_aQuesitoUsado_ClipOclusorParedesDeCachos, 4, pElem2);
+					}
+					else if (pbTotOut)
+					{
+						pElem2.iVertex = 0;
+						this.m_aQuesitoUsado_ClipOclusorParedesDeCachos[0] = false;
+					}
+				}
+				j++;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Clips the segment against each side in turn and returns a bit mask of the sides that
+	/// actually cut it: far side 0 gives 4, side 1 gives 1, side 2 gives 2. bSemiRecta skips cuts
+	/// on sides 1 and 2 that fall behind the side's start vertex.
+	/// </summary>
+	private uint ClipeaSegmentoContraQuesito(TDescQuesito pDescQuesito, ref TVector2 pvecVertexA, ref TVector2 pvecVertexB, bool bSemiRecta = false)
+	{
+		int num = 0;
+		bool flag = this.ClipeaSegmentoConQuesitoLado(pDescQuesito.Lado[0], ref pvecVertexA, ref pvecVertexB, false);
+		int num2 = num | (flag ? 4 : 0);
+		flag = this.ClipeaSegmentoConQuesitoLado(pDescQuesito.Lado[1], ref pvecVertexA, ref pvecVertexB, bSemiRecta);
+		int num3 = num2 | (flag ? 1 : 0);
+		flag = this.ClipeaSegmentoConQuesitoLado(pDescQuesito.Lado[2], ref pvecVertexA, ref pvecVertexB, bSemiRecta);
+		return (uint)(num3 | (flag ? 2 : 0));
+	}
+
+	private bool ClipeaSegmentoConQuesitoLado(TQuesitoLado pLadoQuesito, ref TVector2 pvecVertexA, ref TVector2 pvecVertexB, bool bSemiRecta = false)
+	{
+		bool flag = false;
+		bool flag2 = false;
+		this.DescartaSegmentoConQuesitoLado(pLadoQuesito, pvecVertexA, pvecVertexB, out flag, out flag2);
+		bool flag3 = flag != flag2;
+		if (flag3)
+		{
+			TVector2 a = default(TVector2);
+			GlobalMembers.SubVector(out a, pvecVertexA, pvecVertexB);
+			TVector2 vecRes = default(TVector2);
+			CQuesitosVista.LineIntersection(pvecVertexA, a, pLadoQuesito.vecV0, pLadoQuesito.vecDirOrientada, out vecRes);
+			if (bSemiRecta)
+			{
+				flag3 &= !this.CheckBackSide(pLadoQuesito.vecV0, pLadoQuesito.vecDirOrientada, vecRes);
+			}
+			if (flag)
+			{
+				pvecVertexA = vecRes;
+			}
+			else
+			{
+				pvecVertexB = vecRes;
+			}
+		}
+		return flag3;
+	}
+
+	/// <summary>
+	/// Conservative rejection. A segment is dropped only when both ends lie outside one single
+	/// side. A segment that passes outside the wedge near a corner, with its ends beyond two
+	/// different sides, is kept.
+	/// </summary>
+	private bool DescartaSegmentoConQuesito(TDescQuesito pDescQuesito, TVector2 pvecVertexA, TVector2 pvecVertexB)
+	{
+		bool flag = false;
+		bool flag2 = false;
+		bool flag3 = false;
+		if (!flag)
+		{
+			flag = this.DescartaSegmentoConQuesitoLado(pDescQuesito.Lado[1], pvecVertexA, pvecVertexB, out flag2, out flag3);
+		}
+		if (!flag)
+		{
+			flag = this.DescartaSegmentoConQuesitoLado(pDescQuesito.Lado[2], pvecVertexA, pvecVertexB, out flag2, out flag3);
+		}
+		if (!flag)
+		{
+			flag = this.DescartaSegmentoConQuesitoLado(pDescQuesito.Lado[0], pvecVertexA, pvecVertexB, out flag2, out flag3);
+		}
+		return flag;
+	}
+
+	/// <summary>
+	/// A point is out when it lies strictly on the normal side (&gt; 0), so points on the line
+	/// count as in. The segment is rejected only if both endpoints are out of this same side.
+	/// </summary>
+	private bool DescartaSegmentoConQuesitoLado(TQuesitoLado pLadoQuesito, TVector2 pvecVertexA, TVector2 pvecVertexB, out bool pbAOut, out bool pbBOut)
+	{
+		float num = pLadoQuesito.vecNormOrientada.x * (pvecVertexA.x - pLadoQuesito.vecV0.x) + pLadoQuesito.vecNormOrientada.y * (pvecVertexA.y - pLadoQuesito.vecV0.y);
+		pbAOut = ((num > 0.0 ? 1 : 0) != 0);
+		num = pLadoQuesito.vecNormOrientada.x * (pvecVertexB.x - pLadoQuesito.vecV0.x) + pLadoQuesito.vecNormOrientada.y * (pvecVertexB.y - pLadoQuesito.vecV0.y);
+		pbBOut = ((num > 0.0 ? 1 : 0) != 0);
+		return pbAOut && pbBOut;
+	}
+
+	/// <summary>
+	/// Every new piece starts with depth label 2, the label the ring clipping expects for uncut
+	/// pieces. Vertex heights come from the sector's floor at each corner.
+	/// </summary>
+	private void SectorToQuesito(TQuesito pQuesitoDst, TSector pSector)
+	{
+		pQuesitoDst.uProf = 2U;
+		pQuesitoDst.pSector = pSector;
+		pQuesitoDst.iVertex = (int)pSector.GetNumParedes();
+		for (uint i = 0U; i < pSector.GetNumParedes(); i += 1U)
+		{
+			TVector2 coords = pSector.GetPared(i).pV0.Coords;
+			pQuesitoDst.aVertices[(int)i].x = coords.x;
+			pQuesitoDst.aVertices[(int)i].y = coords.y;
+			pQuesitoDst.aVertices[(int)i].z = pSector.GetAltura(coords.x, coords.y);
+		}
+	}
+
+	/// <summary>
+	/// Stores a pooled copy, so the source temporary can be reused right after this call.
+	/// </summary>
+	private TQuesito InsertaComoCacho(TQuesito pQuesito)
+	{
+		TQuesito tQuesito = this.getCached_TQuesito();
+		tQuesito.CopyFrom(pQuesito);
+		this.m_ListaCachos.Inserta(tQuesito);
+		return this.m_ListaCachos.GetpLastElem();
+	}
+
+	/// <summary>
+	/// Stores the object itself. The caller must not reuse it as a temporary afterwards.
+	/// </summary>
+	private TQuesito InsertaComoCachoNoCopy(TQuesito pQuesito)
+	{
+		this.m_ListaCachos.Inserta(pQuesito);
+		return this.m_ListaCachos.GetpLastElem();
+	}
+
+	/// <summary>
+	/// Returns true when the observer C lies on the clockwise-hand side of the wall direction
+	/// A-&gt;B. This is the sign of cross(B - A, A - C). Example: A = (0,0), B = (1,0), C = (0,-1)
+	/// gives -0*0 + 1*1 = 1 &gt; 0, so the wall is back-facing.
+	/// </summary>
+	private bool CheckBackFacing(TVector3 pvecC, TVector2 pvecA, TVector2 pvecB)
+	{
+		TVector2 pvecC2 = new TVector2(pvecC.x, pvecC.y);
+		return this.CheckBackFacing(pvecC2, pvecA, pvecB);
+	}
+
+	private bool CheckBackFacing(TVector2 pvecC, TVector2 pvecA, TVector2 pvecB)
+	{
+		float num = -(pvecB.y - pvecA.y) * (pvecA.x - pvecC.x) + (pvecB.x - pvecA.x) * (pvecA.y - pvecC.y);
+		return num > 0.0;
+	}
+
+	private bool CheckBackSide(TVector3 pvecC, TVector2 pvecDir, TVector3 pVertex)
+	{
+		TVector2 pvecC2;
+		TVector2 pVertex2;
+		pvecC2 = default(TVector2);
+		pVertex2 = default(TVector2);
+		pvecC2.x = pvecC.x;
+		pvecC2.y = pvecC.y;
+		pVertex2.x = pVertex.x;
+		pVertex2.y = pVertex.y;
+		return this.CheckBackSide(pvecC2, pvecDir, pVertex2);
+	}
+
+	/// <summary>
+	/// True when pVertex is behind pvecC with respect to pvecDir (negative dot product). Points
+	/// exactly level with pvecC count as in front.
+	/// </summary>
+	private bool CheckBackSide(TVector2 pvecC, TVector2 pvecDir, TVector2 pVertex)
+	{
+		float num = (pVertex.x - pvecC.x) * pvecDir.x + (pVertex.y - pvecC.y) * pvecDir.y;
+		return num < 0.0;
+	}
+
+	/// <summary>
+	/// Counts edges whose step exceeds 1.5 units in x or in y. Fewer than 3 such edges makes the
+	/// polygon negligible. Example: a triangle whose sides each move under 1.5 in both axes is
+	/// discarded.
+	/// </summary>
+	private bool CheckPoligonoDespreciable(TQuesito pQuesito)
+	{
+		int num = 0;
+		TVector3 tvector;
+		TVector3 tvector2;
+		TVector3 tvector3;
+		if (pQuesito.iVertex <= 0)
+		{
+			tvector = default(TVector3);
+			tvector3 = tvector;
+		}
+		else
+		{
+			tvector3 = pQuesito.aVertices[pQuesito.iVertex - 1];
+		}
+		tvector2 = tvector3;
+		for (int i = 0; i != pQuesito.iVertex; i++)
+		{
+			tvector = pQuesito.aVertices[i];
+			if (Math.Abs(tvector.x - tvector2.x) > 1.5 || Math.Abs(tvector.y - tvector2.y) > 1.5)
+			{
+				num++;
+			}
+			tvector2 = tvector;
+		}
+		return num < 3;
+	}
+
+	/// <summary>
+	/// Sorts the two wall ends by the observer's facing test. When the wall faces the observer, SH
+	/// is A and SAH is B; otherwise they swap. Occluder and wall-step edges therefore keep a fixed
+	/// winding whichever way the wall was stored.
+	/// </summary>
+	private void OrdenaVertices(TVector2 pvecC, TVector2 pvecA, TVector2 pvecB, out TVector2 pvecSH, out TVector2 pvecSAH)
+	{
+		if(!this.CheckBackFacing(pvecC, pvecA, pvecB))
+		{
+			pvecSH = pvecA;
+			pvecSAH = pvecB;
+		}
+		else
+		{
+			pvecSH = pvecB;
+			pvecSAH = pvecA;
+		}
+	}
+
+	private void OrdenaVertices(TVector3 pvecC, TVector2 pvecA, TVector2 pvecB, out TVector2 pvecSH, out TVector2 pvecSAH)
+	{
+		TVector2 pvecC2 = new TVector2(pvecC.x, pvecC.y);
+		this.OrdenaVertices(pvecC2, pvecA, pvecB, out pvecSH, out pvecSAH);
+	}
+
+	/// <summary>
+	/// Copies only the first iVertex vertices. Entries past that count keep old values.
+	/// </summary>
+	private void CopyQuesito(TQuesito pQuesitoDst, TQuesito pQuesito)
+	{
+		pQuesitoDst.pSector = pQuesito.pSector;
+		pQuesitoDst.uProf = pQuesito.uProf;
+		pQuesitoDst.iVertex = pQuesito.iVertex;
+		for (int i = 0; i != pQuesito.iVertex; i++)
+		{
+			pQuesitoDst.aVertices[i] = pQuesito.aVertices[i];
+		}
+	}
+
+	private void ClipSectorConTabla(TQuesito pQuesitoDst, TQuesito pQuesito, bool[] pbInOutTable, TQuesitoPlanoCorte pQuesitoPlano, ref TVector3 pvecClipA, ref TVector3 pvecClipB, bool bTotIn, bool bTotOut)
+	{
+		bool flag = false;
+		// Fewer than 3 vertices is already degenerate, so it is treated like fully outside and
+		// emptied.
+		if (pQuesito.iVertex < 3)
+		{
+			flag = true;
+		}
+		else if (!bTotOut)
+		{
+			if (bTotIn)
+			{
+				flag = false;
+				this.CopyQuesito(pQuesitoDst, pQuesito);
+			}
+			else
+			{
+				flag = false;
+				int num = pQuesito.iVertex - 1;
+				int num2 = 0;
+				pQuesitoDst.iVertex = 0;
+				pQuesitoDst.uProf = pQuesito.uProf;
+				pQuesitoDst.pSector = pQuesito.pSector;
+				// The walk keeps the polygon's in-part and adds two crossing points. First skip
+				// the leading in-run, then run to the first in vertex, then copy in vertices until
+				// the first out vertex. Next, emit the crossing on the edge where the ring left
+				// the in-run, skip forward to the next in vertex, and emit the crossing where it
+				// re-entered. This gives one in-run plus two cut points, so it assumes the
+				// boundary cuts the polygon in one contiguous stretch, as it does for a convex
+				// polygon.
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, false, false);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, true, false);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, false, true);
+				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, num2, num, pQuesitoPlano);
+				// pvecClipA and pvecClipB receive the two cut points just written, so the caller
+				// can see where the plane crossed the polygon.
+				pvecClipA = pQuesitoDst.aVertices[pQuesitoDst.iVertex - 1];
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, true, false);
+				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, num2, num, pQuesitoPlano);
+				pvecClipB = pQuesitoDst.aVertices[pQuesitoDst.iVertex - 1];
+			}
+		}
+		else
+		{
+			flag = true;
+		}
+		if (flag)
+		{
+			this.CreaSectorNulo(pQuesitoDst, pQuesito);
+		}
+	}
+
+	private void ClipSectorConTabla(TQuesito pQuesitoDst, TQuesito pQuesito, bool[] pbInOutTable, TQuesitoLado pLadoQuesito, bool bTotIn, bool bTotOut)
+	{
+		bool flag = false;
+		if (pQuesito.iVertex < 3)
+		{
+			flag = true;
+		}
+		else if (!bTotOut)
+		{
+			if (bTotIn)
+			{
+				flag = false;
+				this.CopyQuesito(pQuesitoDst, pQuesito);
+			}
+			else
+			{
+				flag = false;
+				// Starting with prev as the last vertex and cur as 0 makes the first edge examined
+				// the closing edge (last to first).
+				int num = pQuesito.iVertex - 1;
+				int num2 = 0;
+				pQuesitoDst.iVertex = 0;
+				pQuesitoDst.uProf = pQuesito.uProf;
+				pQuesitoDst.pSector = pQuesito.pSector;
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, false, false);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, true, false);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, false, true);
+				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, num2, num, pLadoQuesito);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, true, false);
+				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, num2, num, pLadoQuesito);
+			}
+		}
+		else
+		{
+			flag = true;
+		}
+		if (flag)
+		{
+			this.CreaSectorNulo(pQuesitoDst, pQuesito);
+		}
+	}
+
+	/// <summary>
+	/// Clips against sides 1, 2 and then 0, through two temporaries, so pQuesitoDst may be the same
+	/// object as pQuesito. The results are ANDed into the caller's flags, so the caller's starting
+	/// values limit what can be reported.
+	/// </summary>
+	private void ClipSector(TQuesito pQuesitoDst, TQuesito pQuesito, TDescQuesito pDescQuesito, ref bool pbTotIn, ref bool pbTotOut)
+	{
+		bool flag = true;
+		bool flag2 = true;
+		this.ClipSector(this.QuesitoTmp_ClipSectorB, pQuesito, pDescQuesito.Lado[1], out flag, out flag2, false);
+		pbTotIn = (pbTotIn && flag);
+		pbTotOut = (pbTotOut && flag2);
+		this.ClipSector(this.QuesitoTmp2_ClipSectorB, this.QuesitoTmp_ClipSectorB, pDescQuesito.Lado[2], out flag, out flag2, false);
+		pbTotIn = (pbTotIn && flag);
+		pbTotOut = (pbTotOut && flag2);
+		this.ClipSector(pQuesitoDst, this.QuesitoTmp2_ClipSectorB, pDescQuesito.Lado[0], out flag, out flag2, false);
+		pbTotIn = (pbTotIn && flag);
+		pbTotOut = (pbTotOut && flag2);
+	}
+
+	/// <summary>
+	/// Splits a piece around an occluder shadow into up to four pieces outside it. dst0 is the part
+	/// beyond the near edge, dst1 the part past the far edge (skipped when bIgnoraLadoLejano is
+	/// set), and dst3 and dst2 the parts outside the two side rays. abUsed flags which outputs are
+	/// valid. pbTotIn means the piece is wholly hidden.
+	/// </summary>
+	private void ClipSector(TQuesito[] aQuesitoDst, bool[] abUsed, TQuesito pQuesito, TDescOclusor pDescOclusor, out bool pbTotIn, out bool pbTotOut)
+	{
+		bool flag = true;
+		bool flag2 = true;
+		pbTotIn = (pbTotOut = false);
+		// The used flags are cleared on every call because the caller reuses the same four-slot
+		// arrays for every piece.
+		abUsed[1] = abUsed[0] = abUsed[3] = abUsed[2] = false;
+		this.GeneraListaInOut(pQuesito, pDescOclusor.Lado[0], out flag, out flag2, this.abIn_ClipSector, false);
+		pbTotIn = flag2;
+		if (!pbTotIn)
+		{
+			this.ClipSectorConTabla(this.TmpQuesitoA_ClipSector, pQuesito, this.abIn_ClipSector, pDescOclusor.Lado[0], flag, flag2);
+			TQuesito tsrc = this.TmpQuesitoA_ClipSector;
+			if (!pDescOclusor.bIgnoraLadoLejano)
+			{
+				this.GeneraListaInOut(this.TmpQuesitoA_ClipSector, pDescOclusor.Lado[1], out flag, out flag2, this.abIn_ClipSector, false);
+				pbTotIn = flag2;
+				if (!pbTotIn)
+				{
+					this.ClipSectorConTabla(this.TmpQuesitoB_ClipSector, this.TmpQuesitoA_ClipSector, this.abIn_ClipSector, pDescOclusor.Lado[1], flag, flag2);
+				}
+				tsrc = this.TmpQuesitoB_ClipSector;
+			}
+			if (!pbTotIn)
+			{
+				this.ClipSector(aQuesitoDst[0], pQuesito, pDescOclusor.Lado[0], out flag, out flag2, true);
+				abUsed[0] = !flag2;
+				if (!pDescOclusor.bIgnoraLadoLejano)
+				{
+					this.ClipSector(this.TmpQuesitoC_ClipSector, pQuesito, pDescOclusor.Lado[1], out flag, out flag2, true);
+					this.ClipSector(aQuesitoDst[1], this.TmpQuesitoC_ClipSector, pDescOclusor.Lado[0], out flag, out flag2, false);
+					abUsed[1] = !flag2;
+				}
+				this.GeneraListaInOut(tsrc, pDescOclusor.Lado[3], out flag, out flag2, this.abIn_ClipSector, false);
+				pbTotIn = flag;
+				if (!pbTotIn)
+				{
+					this.ClipSectorConTabla(aQuesitoDst[3], tsrc, this.abIn_ClipSector, pDescOclusor.Lado[3], flag, flag2);
+					abUsed[3] = !flag2;
+					this.GeneraListaInOut(tsrc, pDescOclusor.Lado[2], out flag, out flag2, this.abIn_ClipSector, false);
+					if (!pbTotIn)
+					{
+						this.ClipSectorConTabla(aQuesitoDst[2], tsrc, this.abIn_ClipSector, pDescOclusor.Lado[2], flag, flag2);
+					}
+					abUsed[2] = !flag2;
+					pbTotIn = flag;
+				}
+			}
+		}
+	}
+
+	private void ClipSector(TQuesito pQuesitoDst, TQuesito pQuesito, TQuesitoLado pLadoQuesito, out bool pbTotIn, out bool pbTotOut, bool bInverso = false)
+	{
+		if (pQuesito.iVertex < 3)
+		{
+			pbTotIn = false;
+			pbTotOut = true;
+			this.CreaSectorNulo(pQuesitoDst, pQuesito);
+			return;
+		}
+		this.GeneraListaInOut(pQuesito, pLadoQuesito, out pbTotIn, out pbTotOut, this.abIn_ClipSector2, bInverso);
+		this.ClipSectorConTabla(pQuesitoDst, pQuesito, this.abIn_ClipSector2, pLadoQuesito, pbTotIn, pbTotOut);
+	}
+
+	private void ClipSector(TQuesito pQuesitoDst, TQuesito pQuesito, TQuesitoPlanoCorte pQuesitoPlano, out bool pbTotIn, out bool pbTotOut, bool bInverso = false)
+	{
+		if (pQuesito.iVertex < 3)
+		{
+			pbTotIn = false;
+			pbTotOut = true;
+			this.CreaSectorNulo(pQuesitoDst, pQuesito);
+			return;
+		}
+		this.GeneraListaInOut(pQuesito, pQuesitoPlano, out pbTotIn, out pbTotOut, this.abIn_ClipSector3, bInverso);
+		TVector3 a;
+		TVector3 b;
+		a = (b = default(TVector3));
+		this.ClipSectorConTabla(pQuesitoDst, pQuesito, this.abIn_ClipSector3, pQuesitoPlano, ref a, ref b, pbTotIn, pbTotOut);
+	}
+
+	private void ClipSector(TQuesito pQuesitoDst, TQuesito pQuesito, TDescQuesitoLimites pQuesitoLimites, int iLimite, int iSegmento, ref bool pbTotIn, ref bool pbTotOut)
+	{
+		bool flag = true;
+		bool flag2 = true;
+		this.ClipSector(this.QuesitoTmp_ClipSector, pQuesito, pQuesitoLimites.aLadosDeTroceoCircular[iLimite][iSegmento], out flag, out flag2, false);
+		pbTotIn = (pbTotIn && flag);
+		pbTotOut = (pbTotOut && flag2);
+		this.CopyQuesito(pQuesitoDst, this.QuesitoTmp_ClipSector);
+	}
+
+	/// <summary>
+	/// Splits a piece against a wall-step occluder. dst0 is the part on the inverted side of the
+	/// wall line. The remainder is cut by the plane through the eye and the wall top: the part on
+	/// or above the plane goes to dst1, and what lies below is trimmed by the valid side rays into
+	/// dst3 and dst2.
+	/// </summary>
+	private void ClipSector(TQuesito[] aQuesitoDst, bool[] abUsed, TQuesito pQuesito, TDescOclusorParedGeometria pDescOclusorParedGeo, out bool pbTotIn, out bool pbTotOut)
+	{
+		bool flag = false;
+		bool flag2 = false;
+		pbTotIn = (pbTotOut = false);
+		abUsed[1] = abUsed[0] = abUsed[3] = abUsed[2] = false;
+		this.GeneraListaInOut(pQuesito, pDescOclusorParedGeo.LadoOclusor, out flag, out flag2, this.m_abResInOutTable, true);
+		pbTotIn = flag;
+		if (!flag)
+		{
+			this.ClipSectorConTabla(aQuesitoDst[0], pQuesito, this.m_abResInOutTable, pDescOclusorParedGeo.LadoOclusor, flag, flag2);
+			abUsed[0] = true;
+			this.GeneraListaInOut(pQuesito, pDescOclusorParedGeo.LadoOclusor, out flag, out flag2, this.m_abResInOutTable, false);
+			this.ClipSectorConTabla(this.QuesitoOcluido_ClipSector, pQuesito, this.m_abResInOutTable, pDescOclusorParedGeo.LadoOclusor, flag, flag2);
+			this.GeneraListaInOut(this.QuesitoOcluido_ClipSector, pDescOclusorParedGeo.PlanoCorte, out flag, out flag2, this.m_abResInOutTable, false);
+			pbTotIn = flag;
+			if (!flag)
+			{
+				TVector3 a = default(TVector3);
+				this.ClipSectorConTabla(aQuesitoDst[1], this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref a, ref a, flag, flag2);
+				abUsed[1] = true;
+				this.GeneraListaInOut(this.QuesitoOcluido_ClipSector, pDescOclusorParedGeo.PlanoCorte, out flag, out flag2, this.m_abResInOutTable, true);
+				this.ClipSectorConTabla(this.QuesitoResto_ClipSector, this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref a, ref a, flag, flag2);
+				// flag is forced false so both side-ray tests run on the remainder, whatever the
+				// last plane test left in it.
+				flag = false;
+				if (pDescOclusorParedGeo.bLadoSHvalido && !flag)
+				{
+					this.GeneraListaInOut(this.QuesitoResto_ClipSector, pDescOclusorParedGeo.LadoSH, out flag, out flag2, this.m_abResInOutTable, true);
+					pbTotIn = flag;
+					if (!flag)
+					{
+						this.ClipSectorConTabla(aQuesitoDst[3], this.QuesitoResto_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.LadoSH, flag, flag2);
+						abUsed[3] = true;
+					}
+				}
+				if (pDescOclusorParedGeo.bLadoSAHvalido && !flag)
+				{
+					this.GeneraListaInOut(this.QuesitoResto_ClipSector, pDescOclusorParedGeo.LadoSAH, out flag, out flag2, this.m_abResInOutTable, true);
+					pbTotIn = flag;
+					if (!flag)
+					{
+						this.ClipSectorConTabla(aQuesitoDst[2], this.QuesitoResto_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.LadoSAH, flag, flag2);
+						abUsed[2] = true;
+					}
+				}
+			}
+		}
+	}
+
+	private void GeneraVerticeDeInterseccion(TQuesito pQuesitoDst, TQuesito pQuesito, int iCurVertex, int iPrevVertex, TQuesitoLado pLadoQuesito)
+	{
+		TVector2 vecV = pLadoQuesito.vecV0;
+		TVector2 vecDirOrientada = pLadoQuesito.vecDirOrientada;
+		TVector3 a = pQuesito.aVertices[iPrevVertex];
+		TVector3 b = pQuesito.aVertices[iCurVertex];
+		TVector3 pvecB;
+		GlobalMembers.SubVector(out pvecB, b, a);
+		CQuesitosVista.LineIntersectionExt(vecV, vecDirOrientada, a, pvecB, out pQuesitoDst.aVertices[pQuesitoDst.iVertex++]);
+	}
+
+	private bool GeneraVerticeDeInterseccion(TQuesito pQuesitoDst, TQuesito pQuesito, int iCurVertex, int iPrevVertex, TQuesitoPlanoCorte pQuesitoPlano)
+	{
+		TVector3 tvector = pQuesito.aVertices[iPrevVertex];
+		TVector3 tvector2 = pQuesito.aVertices[iCurVertex];
+		TVector3 a;
+		GlobalMembers.SubVector(out a, tvector2, tvector);
+		float num = pQuesitoPlano.fPendienteX;
+		float num2 = pQuesitoPlano.fPendienteY;
+		float fOffSetZ = pQuesitoPlano.fOffSetZ;
+		// Solves for t along prev->cur where the vertex height meets the plane: t = (plane(prev) -
+		// prev.z) / (dz - px*dx - py*dy). Example: prev.z = 0, cur.z = 10, flat plane at z = 4
+		// gives t = 4/10 = 0.4. t is clamped to [0,1] so the new vertex stays on the edge.
+		float num3 = num * tvector.x + num2 * tvector.y + fOffSetZ - tvector.z;
+		float num4 = a.z - num * a.x - num2 * a.y;
+		// When the edge runs almost parallel to the plane (denominator under 0.001), no vertex is
+		// appended and true is returned. The output polygon then has one vertex fewer than
+		// planned.
+		bool flag = Math.Abs(num4) < 0.001f;
+		if (!flag)
+		{
+			float num5 = num3 / num4;
+			if (num5 > 1f)
+			{
+				num5 = 1f;
+			}
+			if (num5 < 0f)
+			{
+				num5 = 0f;
+			}
+			pQuesitoDst.aVertices[pQuesitoDst.iVertex].x = tvector.x + a.x * num5;
+			pQuesitoDst.aVertices[pQuesitoDst.iVertex].y = tvector.y + a.y * num5;
+			pQuesitoDst.aVertices[pQuesitoDst.iVertex].z = tvector.z + a.z * num5;
+			pQuesitoDst.iVertex++;
+		}
+		return flag;
+	}
+
+	/// <summary>
+	/// Walks the vertex ring from piCurVertex until it reaches a vertex whose in/out flag equals
+	/// bBuscaIn, wrapping from the last index to 0. When bCopiando is set, every vertex passed over
+	/// is appended to pQuesitoDst. piPrevVertex always trails one step behind, so the caller knows
+	/// which edge crossed the boundary. If no vertex has the wanted flag, this never ends; callers
+	/// must first rule out the all-in and all-out cases.
+	/// </summary>
+	private void RecorreSectorBuscando(TQuesito pQuesitoDst, TQuesito pQuesito, bool[] pbIn, ref int piCurVertex, ref int piPrevVertex, bool bBuscaIn, bool bCopiando)
+	{
+		while (pbIn[piCurVertex] != bBuscaIn)
+		{
+			if (bCopiando)
+			{
+				pQuesitoDst.aVertices[pQuesitoDst.iVertex++] = pQuesito.aVertices[piCurVertex];
+			}
+			piPrevVertex = piCurVertex++;
+			if (piCurVertex == pQuesito.iVertex)
+			{
+				piCurVertex = 0;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Empties the piece by setting its vertex count to 0 but keeps its sector and label, so later
+	/// passes still know where it came from.
+	/// </summary>
+	private void CreaSectorNulo(TQuesito pQuesitoDst, TQuesito pQuesito)
+	{
+		pQuesitoDst.iVertex = 0;
+		pQuesitoDst.uProf = pQuesito.uProf;
+		pQuesitoDst.pSector = pQuesito.pSector;
+	}
+
+	/// <summary>
+	/// Marks each vertex as in when it lies on the line or on the side opposite vecNormOrientada
+	/// (dot product &lt;= 0). Because the normal is the direction turned a quarter turn
+	/// anticlockwise, in means the clockwise-hand side of V0-&gt;V1. bInverso flips every flag, so
+	/// one side can select either half. pbTotalIn and pbTotalOut start true and are ANDed per
+	/// vertex, so an empty polygon reports both as true.
+	/// </summary>
+	private void GeneraListaInOut(TQuesito pQuesito, TQuesitoLado pLadoQuesito, out bool pbTotalIn, out bool pbTotalOut, bool[] pbIn, bool bInverso)
+	{
+		pbTotalIn = (pbTotalOut = true);
+		for (int i = 0; i != pQuesito.iVertex; i++)
+		{
+			TVector3 tvector = pQuesito.aVertices[i];
+			bool flag = (tvector.x - pLadoQuesito.vecV0.x) * pLadoQuesito.vecNormOrientada.x + (tvector.y - pLadoQuesito.vecV0.y) * pLadoQuesito.vecNormOrientada.y <= 0f;
+			flag = (flag ^ bInverso);
+			pbIn[i] = flag;
+			pbTotalIn &= flag;
+			pbTotalOut &= !flag;
+		}
+	}
+
+	/// <summary>
+	/// A vertex is in when the cut plane's height at its x,y is at or below the vertex's own z,
+	/// that is, the vertex is on or above the plane. bInverso selects the part below instead.
+	/// </summary>
+	private void GeneraListaInOut(TQuesito pQuesito, TQuesitoPlanoCorte pQuesitoPlano, out bool pbTotalIn, out bool pbTotalOut, bool[] pbIn, bool bInverso)
+	{
+		pbTotalIn = (pbTotalOut = true);
+		for (int i = 0; i != pQuesito.iVertex; i++)
+		{
+			bool flag = pQuesitoPlano.fOffSetZ + pQuesitoPlano.fPendienteX * pQuesito.aVertices[i].x + pQuesitoPlano.fPendienteY * pQuesito.aVertices[i].y <= pQuesito.aVertices[i].z;
+			flag = (flag ^ bInverso);
+			pbIn[i] = flag;
+			pbTotalIn &= flag;
+			pbTotalOut &= !flag;
+		}
+	}
+
+	private void TestIn(TVector3 pvecToTest, TQuesitoLado pLadoQuesito, out bool pbIn, bool bInverso)
+	{
+		pbIn = ((pvecToTest.x - pLadoQuesito.vecV0.x) * pLadoQuesito.vecNormOrientada.x + (pvecToTest.y - pLadoQuesito.vecV0.y) * pLadoQuesito.vecNormOrientada.y <= 0f);
+		pbIn ^= bInverso;
+	}
+
+	private void TestIn(TVector3 pvecToTest, TQuesitoPlanoCorte pQuesitoPlano, out bool pbIn, bool bInverso)
+	{
+		float num = pQuesitoPlano.fOffSetZ + pQuesitoPlano.fPendienteX * pvecToTest.x + pQuesitoPlano.fPendienteY * pvecToTest.y;
+		pbIn = (num <= pvecToTest.z);
+		pbIn ^= bInverso;
+	}
+
+	private void GeneraTablaParedBackFacing(TVector2 pvecC, TSector pSector, bool[] pbTablaBackFacing)
+	{
+		int numVertices = pSector.GetNumVertices();
+		for (int i = 0; i != numVertices; i++)
+		{
+			TPared tpared = pSector.GetPared((uint)i);
+			pbTablaBackFacing[i] = this.CheckBackFacing(pvecC, tpared.pV0.Coords, tpared.pV1.Coords);
+		}
+	}
+
+	/// <summary>
+	/// Returns the first wall whose flag equals bBuscaCambioFlag while the previous wall (wrapping
+	/// from the last back to 0) has the opposite flag. This is a silhouette vertex as seen from the
+	/// observer. It returns -1 when every wall has the same flag.
+	/// </summary>
+	private int BuscaEnTablaParedBackFacing(bool[] pbTablaBackFacing, int iParedes, bool bBuscaCambioFlag)
+	{
+		int result = -1;
+		for (int i = 0; i != iParedes; i++)
+		{
+			int num = i - 1;
+			if (num == -1)
+			{
+				num = iParedes - 1;
+			}
+			if (pbTablaBackFacing[i] == bBuscaCambioFlag && pbTablaBackFacing[num] == !bBuscaCambioFlag)
+			{
+				result = i;
+				break;
+			}
+		}
+		return result;
+	}
+
+	private void OrdenaSectoresRespectoObservador(TVector3 pvecObs, TPared pPared, ref TSector ppSectorOrigen, ref TSector ppSectorDestino)
+	{
+		if(ppSectorOrigen != null && ppSectorDestino != null)
+		{
+			TSector tmp = ppSectorOrigen;
+			if (this.CheckBackFacing(pvecObs, pPared.pV0.Coords, pPared.pV1.Coords))
+			{
+				ppSectorOrigen = ppSectorDestino;
+				ppSectorDestino = tmp;
+			}
+		}
+		else
+		{
+			if (this.CheckBackFacing(pvecObs, pPared.pV0.Coords, pPared.pV1.Coords))
+			{
+				ppSectorOrigen = pPared.pOtroSector;
+				ppSectorDestino = pPared.pSector;
+			}
+			else
+			{
+				ppSectorOrigen = pPared.pSector;
+				ppSectorDestino = pPared.pOtroSector;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The first surviving piece overwrites the original in place, so the list keeps its index.
+	/// Each further piece is appended as a copy. If nothing survives, the original is emptied
+	/// rather than removed, which leaves other indices unchanged.
+	/// </summary>
+	private void ApuntaNuevosQuesitos(TQuesito[] pQuesitos, bool[] pbQuesitoUsado, int iMaxQuesitos, TQuesito pQuesitoOriginal)
+	{
+		bool flag = true;
+		for (int i = 0; i != iMaxQuesitos; i++)
+		{
+			if (pbQuesitoUsado[i] && !this.CheckPoligonoDespreciable(pQuesitos[i]))
+			{
+				if (flag)
+				{
+					this.CopyQuesito(pQuesitoOriginal, pQuesitos[i]);
+					flag = false;
+				}
+				else
+				{
+					this.InsertaComoCacho(pQuesitos[i]);
+				}
+			}
+		}
+		if (flag)
+		{
+			this.CreaSectorNulo(pQuesitoOriginal, pQuesitoOriginal);
+		}
+	}
+
+	/// <summary>
+	/// Pieces of the wall's origin sector are never cut by that wall. Every other piece is tested,
+	/// the destination sector included.
+	/// </summary>
+	private bool CheckAfectaOclusor(TQuesito pQuesito, TDescParedOclusora pDescOclusorPared)
+	{
+		bool result = false;
+		if (pQuesito.pSector.GetIdentificador() == pDescOclusorPared.pSectorOrigen.GetIdentificador())
+		{
+			result = false;
+		}
+		else if (pQuesito.pSector.GetIdentificador() == pDescOclusorPared.pSectorDestino.GetIdentificador())
+		{
+			result = true;
+		}
+		else
+		{
+			result = true;
+		}
+		return result;
+	}
+
+	private bool InterseccionDeRayoConSector(TSector pSector, TVector3 pvecObs, ref TVector3 pvecRay, ref double pdU)
+	{
+		// Intersects the ray from pvecObs with the sector plane z = e0*x + e1*y + e2. pvecRay
+		// becomes the hit point and pdU the ray parameter. When the ray runs nearly parallel to
+		// the plane, it returns true and leaves both unchanged.
+		float num = pSector.EcuacionPlano[0];
+		float num2 = pSector.EcuacionPlano[1];
+		float num3 = pSector.EcuacionPlano[2];
+		double num4 = (double)(num * pvecObs.x + num2 * pvecObs.y + num3 - pvecObs.z);
+		double num5 = (double)(pvecRay.z - num * pvecRay.x - num2 * pvecRay.y);
+		bool flag = Math.Abs(num5) < 0.0010000000474974513;
+		if (!flag)
+		{
+			double num6 = num4 / num5;
+			pdU = num6;
+			pvecRay.x = pvecObs.x + (float)((double)pvecRay.x * num6);
+			pvecRay.y = pvecObs.y + (float)((double)pvecRay.y * num6);
+			pvecRay.z = pvecObs.z + (float)((double)pvecRay.z * num6);
+		}
+		return flag;
+	}
+
+	private void CreaPlanoCorte(TQuesitoPlanoCorte pPlanoCorte, TVector3 pvecDirSH, TVector3 pvecDirSAH, TVector3 pvecO)
+	{
+		TVector3 a = default(TVector3);
+		// The plane contains both direction vectors and passes through pvecO. With normal n =
+		// dirSH x dirSAH, n·(p - O) = 0 rearranges to z = offset + px*x + py*y, where px = -nx/nz,
+		// py = -ny/nz and offset = n·O/nz. This needs n.z != 0, meaning the plane must not be
+		// vertical.
+		GlobalMembers.CrossProdVector(out a, pvecDirSH, pvecDirSAH);
+		pPlanoCorte.fPendienteX = -a.x / a.z;
+		pPlanoCorte.fPendienteY = -a.y / a.z;
+		pPlanoCorte.fOffSetZ = (a.x * pvecO.x + a.y * pvecO.y + a.z * pvecO.z) / a.z;
+	}
+
+	/// <summary>
+	/// Returns false when both wall ends lie behind the eye along the view direction. No wall
+	/// occluder is kept in that case.
+	/// </summary>
+	private bool CreaGeometriaDeOclusorPared(TDescParedOclusora pParedOclusora, TVector2 pvecVistaDir)
+	{
+		TDescOclusorParedGeometria descOclusorParedGeo = pParedOclusora.DescOclusorParedGeo;
+		descOclusorParedGeo.LadoOclusor.vecV0.x = pParedOclusora.vecParedVertSH.x;
+		descOclusorParedGeo.LadoOclusor.vecV0.y = pParedOclusora.vecParedVertSH.y;
+		descOclusorParedGeo.LadoOclusor.vecV1.x = pParedOclusora.vecParedVertSAH.x;
+		descOclusorParedGeo.LadoOclusor.vecV1.y = pParedOclusora.vecParedVertSAH.y;
+		this.PrecalcLadoQuesito(descOclusorParedGeo.LadoOclusor);
+		descOclusorParedGeo.bLadoSHvalido = !this.CheckBackSide(pParedOclusora.vecOrigen, pvecVistaDir, pParedOclusora.vecParedVertSH);
+		if (descOclusorParedGeo.bLadoSHvalido)
+		{
+			descOclusorParedGeo.LadoSH.vecV0.x = pParedOclusora.vecParedVertSH.x;
+			descOclusorParedGeo.LadoSH.vecV0.y = pParedOclusora.vecParedVertSH.y;
+			descOclusorParedGeo.LadoSH.vecV1.x = pParedOclusora.vecOrigen.x;
+			descOclusorParedGeo.LadoSH.vecV1.y = pParedOclusora.vecOrigen.y;
+			this.PrecalcLadoQuesito(descOclusorParedGeo.LadoSH);
+		}
+		descOclusorParedGeo.bLadoSAHvalido = !this.CheckBackSide(pParedOclusora.vecOrigen, pvecVistaDir, pParedOclusora.vecParedVertSAH);
+		if (descOclusorParedGeo.bLadoSAHvalido)
+		{
+			descOclusorParedGeo.LadoSAH.vecV0.x = pParedOclusora.vecOrigen.x;
+			descOclusorParedGeo.LadoSAH.vecV0.y = pParedOclusora.vecOrigen.y;
+			descOclusorParedGeo.LadoSAH.vecV1.x = pParedOclusora.vecParedVertSAH.x;
+			descOclusorParedGeo.LadoSAH.vecV1.y = pParedOclusora.vecParedVertSAH.y;
+			this.PrecalcLadoQuesito(descOclusorParedGeo.LadoSAH);
+		}
+		this.CreaPlanoCorte(descOclusorParedGeo.PlanoCorte, pParedOclusora.vecRayoOrigenVertSH, pParedOclusora.vecRayoOrigenVertSAH, pParedOclusora.vecOrigen);
+		return descOclusorParedGeo.bLadoSAHvalido || descOclusorParedGeo.bLadoSHvalido;
+	}
+
+	/// <summary>
+	/// Traces from the eye to the target sector's centroid lifted 50 units. On failure it retries
+	/// against the sector's corners before declaring the sector hidden.
+	/// </summary>
+	private bool SectorVisible(TSector pSector0, TSector pSector1, TVector3 pObs)
+	{
+		bool result = true;
+		TVector3 centroide = pSector1.GetCentroide();
+		centroide.z += 50f;
+		if (!pSector0.GetMapa().TraceLineVisible(pObs, centroide, pSector0))
+		{
+			result = this.TestFuerteVisibilidadSector(pSector0, pSector1, pObs);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Corner targets are tested even indices first, then odd ones, to spread early hits around the
+	/// sector. A corner within 15 units in both x and y of the last tested point (initially the
+	/// centroid) is skipped. Each target is lifted 50 units and pulled towards the centroid before
+	/// tracing.
+	/// </summary>
+	private bool TestFuerteVisibilidadSector(TSector pSector0, TSector pSector1, TVector3 pObs)
+	{
+		bool result = false;
+		float num = pSector1.GetCentroide().x;
+		float num2 = pSector1.GetCentroide().y;
+		for (uint num3 = 0; num3 < pSector1.GetNumParedes(); num3 += 2U)
+		{
+			TVector3 target = new TVector3(pSector1.GetPared(num3).pV0.Coords.x, pSector1.GetPared(num3).pV0.Coords.y, pSector1.GetPared(num3).Z0);
+			if (Math.Abs(target.x - num) > 15f || Math.Abs(target.y - num2) > 15f)
+			{
+				num = target.x;
+				num2 = target.y;
+				target.z += 50f;
+				pSector1.TiraHaciaCentroide(ref target);
+				result = pSector0.GetMapa().TraceLineVisible(pObs, target, pSector0);
+			}
+			if (result)
+			{
+				return result;
+			}
+		}
+		for (uint num4 = 1U; num4 < pSector1.GetNumParedes(); num4 += 2U)
+		{
+			TVector3 target2 = new TVector3(pSector1.GetPared(num4).pV0.Coords.x, pSector1.GetPared(num4).pV0.Coords.y, pSector1.GetPared(num4).Z0);
+			if (Math.Abs(target2.x - num) > 15f || Math.Abs(target2.y - num2) > 15f)
+			{
+				num = target2.x;
+				num2 = target2.y;
+				target2.z += 50f;
+				pSector1.TiraHaciaCentroide(ref target2);
+				result = pSector0.GetMapa().TraceLineVisible(pObs, target2, pSector0);
+			}
+			if (result)
+			{
+				break;
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// True as soon as any wall is not entirely outside a single wedge side.
+	/// </summary>
+	private bool TestSectorEnQuesito(TSector pSector, TDescQuesito pDescQuesito)
+	{
+		bool flag = false;
+		for (uint num = 0; !flag && num < pSector.GetNumParedes(); num++)
+		{
+			flag = !this.DescartaSegmentoConQuesito(pDescQuesito, pSector.GetPared(num).pV0.Coords, pSector.GetPared(num).pV1.Coords);
+		}
+		return flag;
+	}
+
+	private void CalculaObelisco()
+	{
+		m_pVista.CalcSourceVista(this.OrigenVista_CalculaObelisco);
+		if (OrigenVista_CalculaObelisco.DescPos.pSector != null)
+		{
+			TAngulo angCabeza = m_pVista.GetAngCabeza();
+			TAngulo amplitud = m_pVista.GetAmplitud();
+			float num = (float)(m_pVista.CalcRangoHorizontal() / m_pVista.GetFactorVista());
+			TAngulo angulo = new TAngulo();
+			angulo.SetSuma(angCabeza, OrigenVista_CalculaObelisco.AngVidente);
+			TAngulo angulo2 = amplitud;
+			angulo2.SetShiftR(1);
+			TAngulo angulo3 = amplitud;
+			angulo3.SetShiftR(2);
+			float num2 = m_pVista.CalcRangoObelisco();
+			TAngulo angAmpPico = m_pVista.GetAmplitudPicoObelisco();
+			angAmpPico.SetShiftR(1);
+			TVector3 a = default(TVector3);
+			a.x = m_pVista.GetEsquinaIzquierdaObelisco().x;
+			a.y = m_pVista.GetEsquinaIzquierdaObelisco().y;
+			a.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
+			TVector3 vector = default(TVector3);
+			vector.x = m_pVista.GetEsquinaDerechaObelisco().x;
+			vector.y = m_pVista.GetEsquinaDerechaObelisco().y;
+			vector.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
+			TAngulo ang = new TAngulo();
+			ang.SetSuma(angulo, angulo2);
+			TAngulo ang2 = new TAngulo();
+			ang2.SetResta(angulo, angulo2);
+			TVector3 a2 = default(TVector3);
+			TVector3 vector2 = default(TVector3);
+			// Solves t^2 + a3*t + c = 0 for the distance along the wedge's edge direction from the
+			// left corner. It takes the first root when positive, otherwise the second. With no
+			// solution the extreme stays at zero.
+			float a3 = 2f * ((a.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang.Cos() + (a.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang.Sin());
+			float c = num2 * num2 - num * num;
+			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, out float a4, out float b) != 0)
+			{
+				float num3 = ((!(a4 > 0.0)) ? b : a4);
+				a2.x = a.x + ang.Cos() * num3;
+				a2.y = a.y + ang.Sin() * num3;
+				a2.z = a.z;
+				GlobalMembers.DistVector(a2, OrigenVista_CalculaObelisco.DescPos.Posicion);
+			}
+			a3 = 2f * ((vector.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang2.Cos() + (vector.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang2.Sin());
+			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, out a4, out b) != 0)
+			{
+				float num4 = ((!(a4 > 0.0)) ? b : a4);
+				vector2.x = vector.x + ang2.Cos() * num4;
+				vector2.y = vector.y + ang2.Sin() * num4;
+				vector2.z = vector.z;
+			}
+			TAngulo ang3 = new TAngulo();
+			ang3.SetSuma(angulo, angulo3);
+			TVector3 vector3 = default(TVector3);
+			vector3.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang3.Cos() * num;
+			vector3.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang3.Sin() * num;
+			vector3.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
+			TAngulo ang4 = new TAngulo();
+			ang4.SetResta(angulo, angulo3);
+			TVector3 vector4 = default(TVector3);
+			vector4.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang4.Cos() * num;
+			vector4.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang4.Sin() * num;
+			vector4.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
+			TVector3 vector5 = OrigenVista_CalculaObelisco.DescPos.Posicion;
+			vector5.x += angulo.Cos() * num;
+			vector5.y += angulo.Sin() * num;
+			TVector3 v = vector5;
+			m_Obelisco.v3Origen = OrigenVista_CalculaObelisco.DescPos.Posicion;
+			m_Obelisco.v3PosExtremoHorizontal = v;
+			m_Obelisco.v3ExtremoIzquierdoObelisco = a2;
+			m_Obelisco.v3ExtremoDerechoObelisco = vector2;
+			m_Obelisco.v3EsquinaIzquierdaObelisco = a;
+			m_Obelisco.v3EsquinaDerechaObelisco = vector;
+			m_Obelisco.v3ExtremoIntermedioIzquierdo = vector3;
+			m_Obelisco.v3ExtremoIntermedioDerecho = vector4;
+			m_Obelisco.v3ExtremoIntermedioDerecho = vector4;
+			float fDistExtremos = GlobalMembers.DistVector(m_Obelisco.v3ExtremoDerechoObelisco, m_Obelisco.v3ExtremoIzquierdoObelisco);
+			float fDistEsquinas = GlobalMembers.DistVector(m_Obelisco.v3EsquinaDerechaObelisco, m_Obelisco.v3EsquinaIzquierdaObelisco);
+			TVector3 midExtremos = default(TVector3);
+			GlobalMembers.AddVector(out midExtremos, m_Obelisco.v3ExtremoDerechoObelisco, m_Obelisco.v3ExtremoIzquierdoObelisco);
+			GlobalMembers.ScaleVector(out midExtremos, midExtremos, 0.5f);
+			TVector3 midEsquinas = default(TVector3);
+			GlobalMembers.AddVector(out midEsquinas, m_Obelisco.v3EsquinaDerechaObelisco, m_Obelisco.v3EsquinaIzquierdaObelisco);
+			GlobalMembers.ScaleVector(out midEsquinas, midEsquinas, 0.5f);
+			// The triangle origin is where the line through the two midpoints reaches zero width,
+			// by similar triangles. Example: extremes 400 apart and corners 100 apart give a
+			// factor of 400/300 = 1.33, beyond the corners' midpoint. The two widths must differ.
+			float fFactor = fDistExtremos / (fDistExtremos - fDistEsquinas);
+			TVector3 dirOrigen = default(TVector3);
+			GlobalMembers.SubVector(out dirOrigen, midEsquinas, midExtremos);
+			GlobalMembers.ScaleVector(out dirOrigen, dirOrigen, fFactor);
+			GlobalMembers.AddVector(out m_Obelisco.v3OrigenTriangulo, midExtremos, dirOrigen);
+			m_Obelisco.fDistOrigenTriangulo = GlobalMembers.DistVector(m_Obelisco.v3Origen, m_Obelisco.v3OrigenTriangulo);
+		}
+	}
+
+	private void ClipFormaObelisco(TDescQuesitoLimites pDescQuesitoLimites)
+	{
+		m_pVista.CalcSourceVista(this.OrigenVista_ClipFormaObelisco);
+		m_pMapa = OrigenVista_ClipFormaObelisco.DescPos.pSector.GetMapa();
+		this.CreaQuesitoObelisco(this.QuesitoObelisco_ClipFormaObelisco, this.m_pVista, this.OrigenVista_ClipFormaObelisco);		
+		// Only the three wedge sides are applied. Pieces wholly outside a side are emptied and
+		// partial ones replaced in place, so the list indices do not change.
+		for (uint num = 0; num < 3; num += 1U)
+		{
+			int i = 0;
+			int num2 = this.m_ListaCachos.Cuenta();
+			while (i != num2)
+			{
+				TQuesito pElem = this.m_ListaCachos.GetpElem(i);
+				bool flag = false;
+				bool flag2 = false;
+				this.ClipSector(this.QuesitoTmp_ClipFormaObelisco, pElem, this.QuesitoObelisco_ClipFormaObelisco.Lado[(int)num], out flag, out flag2, false);
+				if (flag2)
+				{
+					this.CreaSectorNulo(pElem, pElem);
+				}
+				else if (!flag)
+				{
+					pElem = this.m_ListaCachos.GetpElem(i);
+					this.CopyQuesito(pElem, this.QuesitoTmp_ClipFormaObelisco);
+				}
+				i++;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The obelisk wedge is centred on the observer. Its far corners are the obelisk corners pushed
+	/// outward from the observer by fDistMax over the distance to their midpoint, so the wedge
+	/// edges pass through both corners.
+	/// </summary>
+	private void CreaQuesitoObelisco(TDescQuesito pDescQuesito, CVistaTriangular pVista, TOrigenVista pOrigenVista)
+	{
+		TAngulo ang = new TAngulo();
+		ang.SetSuma(pVista.GetAngCabeza(), pOrigenVista.AngVidente);
+		pDescQuesito.fOri = ang.GetRadianes();
+		pDescQuesito.vecObs = m_Obelisco.v3Origen;
+		pDescQuesito.vecTri = m_Obelisco.v3OrigenTriangulo;
+		TAngulo possAng = m_pVista.GetAmplitudPicoObelisco();
+		possAng.SetShiftR(1);
+		pDescQuesito.fAmpli = possAng.GetRadianes();
+		pDescQuesito.fDistMax = (float)(m_pVista.GetRangoHorizontal() / Unity.Mathematics.math.cos(pDescQuesito.fAmpli));
+		float y;
+		float x;
+		Unity.Mathematics.math.sincos(pDescQuesito.fOri, out y, out x);
+		pDescQuesito.vecOri.x = x * pDescQuesito.fDistMax;
+		pDescQuesito.vecOri.y = y * pDescQuesito.fDistMax;
+		TVector2 vecO = default(TVector2);
+		TVector2 vec_antiH = default(TVector2);
+		TVector2 vec_H = default(TVector2);
+		vecO.x = pDescQuesito.vecObs.x;
+		vecO.y = pDescQuesito.vecObs.y;
+		TVector3 TV0 = m_Obelisco.v3EsquinaIzquierdaObelisco;
+		TVector3 center = new TVector3();
+		center.x = vecO.x;
+		center.y = vecO.y;
+		center.z = TV0.z;
+		GlobalMembers.SubVector(out TV0, TV0, center);
+		TVector3 midPoint = new TVector3();
+		GlobalMembers.AddVector(out midPoint, m_Obelisco.v3EsquinaIzquierdaObelisco, m_Obelisco.v3EsquinaDerechaObelisco);
+		GlobalMembers.ScaleVector(out midPoint, midPoint, 0.5f);
+		float distCenterToMidPoint = GlobalMembers.DistVector(midPoint, center);
+		float num = pDescQuesito.fDistMax / distCenterToMidPoint;
+		GlobalMembers.ScaleVector(out TV0, TV0, num);
+		GlobalMembers.AddVector(out TV0, TV0, center);
+		TVector3 TV1 = m_Obelisco.v3EsquinaDerechaObelisco;
+		GlobalMembers.SubVector(out TV1, TV1, center);
+		GlobalMembers.ScaleVector(out TV1, TV1, num);
+		GlobalMembers.AddVector(out TV1, TV1, center);
+		vec_antiH.x = TV0.x;
+		vec_antiH.y = TV0.y;
+		vec_H.x = TV1.x;
+		vec_H.y = TV1.y;
+		this.CreaQuesito(pDescQuesito, vecO, vec_antiH, vec_H);
+	}
+
+	private void ApuntaAlturaDeOclusion(TVector3 pvecObs, TVector2 pvecVistaDir, TSector pSectorO, TSector pSectorD, TPared pPared)
+	{
+		TSector tsector = pSectorO;
+		TSector tsector2 = pSectorD;
+		float altura = tsector.GetAltura(pPared.pV0.Coords);
+		float altura2 = tsector.GetAltura(pPared.pV1.Coords);
+		float altura3 = tsector2.GetAltura(pPared.pV0.Coords);
+		float altura4 = tsector2.GetAltura(pPared.pV1.Coords);
+		float num = (altura >= altura2) ? altura2 : altura;
+		float num2 = (altura <= altura2) ? altura2 : altura;
+		float num3 = (altura3 >= altura4) ? altura4 : altura3;
+		float num4 = (altura3 <= altura4) ? altura4 : altura3;
+		float a = Math.Abs(num4 - num);
+		float num5 = Math.Abs(num3 - num2);
+		// A height occluder is added only when the eye is above both sectors' highest points or
+		// below both. An eye between the two levels adds nothing.
+		if (pvecObs.z > num2 && pvecObs.z > num4 || pvecObs.z < num2 && pvecObs.z < num4)
+		{
+			if (a > 25.0f || num5 > 25.0f)
+			{
+				TDescParedOclusora desc = this.getCached_TDescParedOclusora();
+				TVector2 tvector;
+				TVector2 tvector2;
+				tvector = default(TVector2);
+				tvector2 = default(TVector2);
+				TVector2 vecObs = new TVector2(pvecObs.x, pvecObs.y);
+				this.OrdenaVertices(vecObs, pPared.pV0.Coords, pPared.pV1.Coords, out tvector, out tvector2);
+				float altura5 = tsector.GetAltura(tvector2);
+				float altura6 = tsector.GetAltura(tvector);
+				float altura7 = tsector2.GetAltura(tvector2);
+				float altura8 = tsector2.GetAltura(tvector);
+				float num6 = (altura8 <= altura6) ? altura6 : altura8;
+				float num7 = (altura7 <= altura5) ? altura5 : altura7;
+				desc.vecParedVertSAH = new TVector3(tvector2.x, tvector2.y, num7);
+				desc.vecParedVertSH = new TVector3(tvector.x, tvector.y, num6);
+				desc.pSectorOrigen = tsector;
+				desc.pSectorDestino = tsector2;
+				desc.pParedOclusora = pPared;
+				desc.vecOrigen = pvecObs;
+				GlobalMembers.SubVector(out desc.vecRayoOrigenVertSAH, desc.vecParedVertSAH, pvecObs);
+				GlobalMembers.SubVector(out desc.vecRayoOrigenVertSH, desc.vecParedVertSH, pvecObs);
+				desc.vecOrigen.z = desc.vecOrigen.z - 50f;
+				desc.vecParedVertSH.z = desc.vecParedVertSH.z - 50f;
+				desc.vecParedVertSAH.z = desc.vecParedVertSAH.z - 50f;
+				if (this.CreaGeometriaDeOclusorPared(desc, pvecVistaDir))
+				{
+					this.m_ListaPared.Inserta(desc);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Drops any piece whose vertex average, lifted 50 units, cannot be traced from the observer.
+	/// </summary>
+	private void UltimaLimpieza(TVector3 pvecObs, TSector pSector)
+	{
+		int i = 0;
+		int num = this.m_ListaCachos.Cuenta();
+		while (i < num)
+		{
+			TQuesito pElem = this.m_ListaCachos.GetpElem(i);
+			TVector3 vector = TVector3.Zero;
+			int j;
+			for (j = 0; j < pElem.iVertex; j++)
+			{
+				GlobalMembers.AddVector(out vector, vector, pElem.aVertices[j]);
+			}
+			GlobalMembers.ScaleVector(out vector, vector, 1f / (float)j);
+			vector.z += 50f;
+			if (!pSector.GetMapa().TraceLineVisible(pvecObs, vector, pSector))
+			{
+				this.CreaSectorNulo(pElem, pElem);
+			}
+			i++;
+		}
+	}
+
+	// globales
+	private static void LineIntersection(TVector2 pvecA, TVector2 pvecADir, TVector2 pvecB, TVector2 pvecBDir, out TVector2 pvecRes)
+	{
+		float a = 0.0f;
+		float b = 0.0f;
+		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, out a, out b);
+		// b is the parameter along the second line. Clamping it to [0,1] keeps the result on the
+		// segment pvecB..pvecB+pvecBDir even when the lines meet outside it or are nearly
+		// parallel.
+		if(b > 1.0)
+		{
+			b = 1f;
+		}
+		if(b < 0.0)
+		{
+			b = 0.0f;
+		}
+		pvecRes.x = pvecB.x + pvecBDir.x * b;
+		pvecRes.y = pvecB.y + pvecBDir.y * b;
+	}
+
+	private static void LineIntersectionExt(TVector2 pvecA, TVector2 pvecADir, TVector3 pvecB, TVector3 pvecBDir, out TVector3 pvecRes)
+	{
+		float a = 0.0f;
+		float b = 0.0f;
+		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, out a, out b);
+		// Same clamp as LineIntersection, but the second line carries z, so the new vertex's
+		// height is interpolated along the polygon edge.
+		if (b > 1.0)
+		{
+			b = 1f;
+		}
+		if (b < 0.0)
+		{
+			b = 0.0f;
+		}
+		pvecRes.x = pvecB.x + pvecBDir.x * b;
+		pvecRes.y = pvecB.y + pvecBDir.y * b;
+		pvecRes.z = pvecB.z + pvecBDir.z * b;
+	}
+
+	// variables
+	private bool m_bOk;
+	private uint m_uProyecciones;
+	private CVistaTriangular m_pVista;
+	private CMapa m_pMapa;
+	private TOrigenVista OrigenVista_CalculaQuesitos;
+	private TDescQuesitoLimites DescQuesitoLimites_CalculaQuesitos;
+	private TQuesito QuesitoTmp_CalculaQuesitos;
+	private TQuesitoPlanoCorte TQuesitoPlanoCorte_CalculaQuesitos;
+	private CDynamicSet<TDescOclusor> m_ListaOclusores;
+	private CDynamicSet<TSectorProc> m_ListaSectores;
+	private CDynamicSet<TQuesito> m_ListaCachos;
+	private CDynamicSet<TDescParedOclusora> m_ListaPared;
+	private TDatosObelisco m_Obelisco;
+	private TDescQuesito m_DescQuesitoPadre;
+
+
+	private List<TDescOclusor> m_TDescOclusor_cache;
+	int m_TDescOclusor_cache_index = 0;
+	private List<TSectorProc> m_TSectorProc_cache;
+	int m_TSectorProc_cache_index = 0;
+	private List<TDescParedOclusora> m_TDescParedOclusora_cache;
+	int m_TDescParedOclusora_cache_index = 0;
+	private List<TQuesito> m_TQuesito_cache;
+	int m_TQuesito_cache_index = 0;
+
+	private bool[] m_abBackFacing;
+	private TQuesito QuesitoTmp_ClipCircularDeCachos;
+
+	private TQuesito[] aWorkingQuesito_ClipOclusorDeCachos;
+	private bool[] m_aQuesitoUsado;
+	private TQuesito[] aWorkingQuesito_ClipOclusorParedesDeCachos;
+	private bool[] m_aQuesitoUsado_ClipOclusorParedesDeCachos;
+	private TQuesito QuesitoTmp_ClipSectorB;
+	private TQuesito QuesitoTmp2_ClipSectorB;
+	private TQuesito TmpQuesitoA_ClipSector;
+	private TQuesito TmpQuesitoB_ClipSector;
+	private TQuesito TmpQuesitoC_ClipSector;
+	private bool[] abIn_ClipSector;
+	private bool[] abIn_ClipSector2;
+	private bool[] abIn_ClipSector3;
+	private TQuesito QuesitoTmp_ClipSector;
+	private TQuesito QuesitoOcluido_ClipSector;
+	private TQuesito QuesitoResto_ClipSector;
+	private bool[] m_abResInOutTable;
+	private TOrigenVista OrigenVista_CalculaObelisco;
+	private TDescQuesito QuesitoObelisco_ClipFormaObelisco;
+	private TQuesito QuesitoTmp_ClipFormaObelisco;
+	private TOrigenVista OrigenVista_ClipFormaObelisco;
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Holds no data; the constructor does nothing.
+/// </summary>
+public class CTrazasParam
+{
+    public CTrazasParam()
+    {
+
+    }
+}

@@ -1,0 +1,262 @@
+using Unity.Mathematics;
+
+/// <summary>
+/// Ground rectangle of ANCHO by ALTO, turned by ANGULO degrees around m_Pos.
+/// </summary>
+public class CZonaSelCharcoRectangular : CZonaSeleccion
+{
+	private int m_iAnchoZona;
+	private int m_iAltoZona;
+	private TAngulo m_angAnguloZona;
+	private const uint NUM_PUNTOS_OCLUIBLES_POR_SECTOR_CHARCO_RECTANGULAR = 4U;
+	public override int Init(CMsb pMsb)
+	{
+		int num = 0;
+		this.End();
+		this.BorraVars();
+		float num2 = 0f;
+		if (num == 0)
+		{
+			CMsb cMsb = pMsb.FindKey("ANCHO");
+			if (cMsb != null)
+			{
+				this.m_iAnchoZona = cMsb.GetInt();
+			}
+			else
+			{
+				this.m_iAnchoZona = 0;
+			}
+			if (cMsb == null)
+			{
+				num = 1;
+			}
+		}
+		if (num == 0)
+		{
+			CMsb cMsb2 = pMsb.FindKey("ALTO");
+			if (cMsb2 != null)
+			{
+				this.m_iAltoZona = cMsb2.GetInt();
+			}
+			else
+			{
+				this.m_iAltoZona = 0;
+			}
+			if (cMsb2 == null)
+			{
+				num = 1;
+			}
+		}
+		if (num == 0)
+		{
+			CMsb cMsb3 = pMsb.FindKey("ANGULO");
+			if (cMsb3 != null)
+			{
+				num2 = cMsb3.GetFloat();
+			}
+			else
+			{
+				num2 = 0f;
+			}
+			if (cMsb3 == null)
+			{
+				num = 1;
+			}
+		}
+		// The angle is applied even when a key is missing, using 0 degrees in that case.
+		this.m_angAnguloZona = TAngulo.MakeAnguloGrados(num2);
+		// The base radius is the larger side, not the half-diagonal, so corners can stand outside
+		// it. For example, 10 by 10 gives radius 10, while the corners are about 7.07 from the
+		// centre.
+		int num3 = (this.m_iAnchoZona > this.m_iAltoZona) ? this.m_iAnchoZona : this.m_iAltoZona;
+		// Always overwrites num, so a missing key does not stop the base Init.
+		num = this.Init(num3);
+		if (num == 0)
+		{
+			num = this.Init_PosFija(pMsb);
+		}
+		return num;
+	}
+	public int Init(int _iAncho, int _iAlto, TAngulo _Angulo)
+	{
+		this.End();
+		this.BorraVars();
+		this.m_iAnchoZona = _iAncho;
+		this.m_iAltoZona = _iAlto;
+		this.m_angAnguloZona = _Angulo;
+		int num;
+		if (this.m_iAnchoZona > this.m_iAltoZona)
+		{
+			num = this.m_iAnchoZona;
+		}
+		else
+		{
+			num = this.m_iAltoZona;
+		}
+		return this.Init(num);
+	}
+	public override void End()
+	{
+		if (this.IsOk())
+		{
+			this.LiberaVars();
+			base.End();
+		}
+	}
+	public override int GetTipoZonaSeleccion()
+	{
+		return 15;
+	}
+	protected override bool ContieneAlPunto(CTransformacionMundo pTrans, TVectorI2 _PosMapaPunto, TVectorI2 PosMapaSel)
+	{
+		CPolygon2_Static cPolygon2_Static = new CPolygon2_Static();
+		bool poly2dMapa = this.GetPoly2dMapa(pTrans, cPolygon2_Static);
+		TVector2 v = new TVector2((float)_PosMapaPunto.x, (float)_PosMapaPunto.y);
+		return poly2dMapa && cPolygon2_Static.IsInside(v);
+	}
+	/// <summary>
+	/// Tests only the selection point against the drag box, and fails if the projection fails. The
+	/// polygon itself plays no part in the result.
+	/// </summary>
+	protected override bool ContieneAlPunto(CTransformacionMundo pTrans, TRect RectSeleccion, TVectorI2 PosMapaSel)
+	{
+		bool result = this.GetPoly2dMapa(pTrans, CZonaSeleccion.s_Poly_Temp1) && GlobalMembers.RectContains(RectSeleccion, PosMapaSel.x, PosMapaSel.y);
+		CZonaSeleccion.s_Poly_Temp1.End();
+		return result;
+	}
+	public override bool GetTraza(CTransformacionMundo pTrans, CPolygon2_Static pPoly)
+	{
+		return this.GetPoly2dMapa(pTrans, pPoly);
+	}
+	public int GetAncho()
+	{
+		return this.m_iAnchoZona;
+	}
+	public void SetAncho(int iAncho)
+	{
+		this.m_iAnchoZona = iAncho;
+	}
+	public int GetAlto()
+	{
+		return this.m_iAltoZona;
+	}
+	public void SetAlto(int iAlto)
+	{
+		this.m_iAltoZona = iAlto;
+	}
+	public TAngulo GetAngulo()
+	{
+		return this.m_angAnguloZona;
+	}
+	public void SetAngulo(TAngulo ang)
+	{
+		this.m_angAnguloZona = ang;
+	}
+	protected uint GetCantPuntosOcluiblesPorSectores()
+	{
+		return 4U;
+	}
+	protected override void RellenaListaPuntosOcluiblesPorSectores(TVector3[] pTabla, CTransformacionMundo pTrans)
+	{
+		TVector3[] array = new TVector3[4];
+		float num;
+		float num2;
+		this.m_angAnguloZona.SinCos(out num, out num2);
+		// The >>1 halves with integer rounding toward minus infinity, so odd sizes lose a unit.
+		// For example, a width of 7 gives half-widths of ±3, a span of 6.
+		array[0].x = -(float)(this.m_iAnchoZona >> 1);
+		array[0].y = (float)(this.m_iAltoZona >> 1);
+		array[0].z = 0f;
+		array[1].x = (float)(this.m_iAnchoZona >> 1);
+		array[1].y = (float)(this.m_iAltoZona >> 1);
+		array[1].z = 0f;
+		array[2].x = (float)(this.m_iAnchoZona >> 1);
+		array[2].y = -(float)(this.m_iAltoZona >> 1);
+		array[2].z = 0f;
+		array[3].x = -(float)(this.m_iAnchoZona >> 1);
+		array[3].y = -(float)(this.m_iAltoZona >> 1);
+		array[3].z = 0f;
+		for (int i = 0; i < 4; i++)
+		{
+			// A standard 2D turn: x' = x·cos − y·sin, y' = x·sin + y·cos.
+			pTabla[i].x = array[i].x * num2 - array[i].y * num;
+			pTabla[i].y = array[i].x * num + array[i].y * num2;
+			pTabla[i].z = 0f;
+			GlobalMembers.AddVector(ref pTabla[i], pTabla[i], this.m_Pos);
+		}
+	}
+	protected float GetDespZPosSel()
+	{
+		return 0f;
+	}
+	protected float GetFactorSalvarZonasSelTrasPared()
+	{
+		return 0f;
+	}
+	private void BorraVars()
+	{
+		this.m_iAnchoZona = 0;
+		this.m_iAltoZona = 0;
+		this.m_angAnguloZona = TAngulo.c_ZeroAng;
+	}
+	private void LiberaVars()
+	{
+	}
+	private bool GetPoly2dMapa(CTransformacionMundo pTrans, CPolygon2_Static pPoly)
+	{
+		float num;
+		float num2;
+		TVector3[] array = new TVector3[4];
+		TVector2 pPuntoMapa = default(TVector2);
+		this.m_angAnguloZona.SinCos(out num, out num2);
+		pPoly.Init(4U);
+		array[0].x = -(float)(this.m_iAnchoZona >> 1);
+		array[0].y = (float)(this.m_iAltoZona >> 1);
+		array[0].z = 0f;
+		array[1].x = (float)(this.m_iAnchoZona >> 1);
+		array[1].y = (float)(this.m_iAltoZona >> 1);
+		array[1].z = 0f;
+		array[2].x = (float)(this.m_iAnchoZona >> 1);
+		array[2].y = -(float)(this.m_iAltoZona >> 1);
+		array[2].z = 0f;
+		array[3].x = -(float)(this.m_iAnchoZona >> 1);
+		array[3].y = -(float)(this.m_iAltoZona >> 1);
+		array[3].z = 0f;
+		for (int i = 0; i < 4; i++)
+		{
+			// The original x is saved first, because the y formula needs it after x has been
+			// overwritten.
+			float x = array[i].x;
+			array[i].x = x * num2 - array[i].y * num;
+			array[i].y = x * num + array[i].y * num2;
+			array[i].z = 0f;
+			GlobalMembers.AddVector(ref array[i], array[i], this.m_Pos);
+			this.PuntoDelanteNearPlane(pTrans, array[i], ref pPuntoMapa);
+			pPoly.SetVertex((uint)i, pPuntoMapa);
+		}
+		return true;
+	}
+	/// <summary>
+	/// Field order is the save format; the angle follows the two sizes.
+	/// </summary>
+	public override int Serialise(ISavRW _pRW)
+	{
+		if (_pRW.IsReading())
+		{
+			this.BorraVars();
+		}
+		base.Serialise(_pRW);
+		if (this.IsOk())
+		{
+			this.m_iAnchoZona = _pRW.savType(this.m_iAnchoZona);
+			this.m_iAltoZona = _pRW.savType(this.m_iAltoZona);
+			this.m_angAnguloZona = _pRW.savType(this.m_angAnguloZona);
+		}
+		return 0;
+	}
+	public override void GenerateOutline(ZoneOutlineInstance anOutline)
+	{
+		UnityEngine.Debug.LogError("OUTLINE NOT IMPLEMENTED");
+		base.GenerateOutline(anOutline);
+	}
+}

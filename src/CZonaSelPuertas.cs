@@ -1,0 +1,366 @@
+using UnityEngine;
+
+/// <summary>
+/// Door selection zone: one leaf, or two when m_bDoble is set, each a vertical rectangle of width
+/// m_fAncho and height m_fAltura.
+/// </summary>
+public class CZonaSelPuertas : CZonaSeleccion
+{
+    private bool m_bDoble;
+
+    private TVector3 m_Pos1;
+
+    private TVector3 m_Pos2;
+
+    private TVector3 m_PosCentro;
+
+    private TAngulo m_Ang1;
+
+    private TAngulo m_Ang2;
+
+    private bool m_bOcultarCuandoInvertido;
+
+    private float m_fAncho;
+
+    private float m_fAltura;
+
+    public CZonaSelPuertas()
+    {
+    }
+
+    public override int Init(CMsb pMsb)
+    {
+        int result = 0;
+        End();
+        BorraVars();
+        // ALTURA, P1 and P2 are required; OCULTAR_INVERTIDO and DOBLE fall back to false.
+        if (result == 0)
+        {
+            CMsb cMsb = pMsb.FindKey("ALTURA");
+            if (cMsb != null)
+            {
+                m_fAltura = cMsb.GetFloat();
+            }
+            else
+            {
+                m_fAltura = 0f;
+            }
+
+            if (cMsb == null)
+            {
+                result = 1;
+            }
+        }
+
+        if (result == 0)
+        {
+            CMsb cMsb2 = pMsb.FindKey("P1");
+            if (cMsb2 != null)
+            {
+                cMsb2.GetVector3(ref m_Pos1);
+            }
+            else
+            {
+                m_Pos1 = TVector3.Zero;
+            }
+
+            if (cMsb2 == null)
+            {
+                result = 1;
+            }
+        }
+
+        if (result == 0)
+        {
+            CMsb cMsb3 = pMsb.FindKey("P2");
+            if (cMsb3 != null)
+            {
+                cMsb3.GetVector3(ref m_Pos2);
+            }
+            else
+            {
+                m_Pos2 = TVector3.Zero;
+            }
+
+            if (cMsb3 == null)
+            {
+                result = 1;
+            }
+        }
+
+        if (result == 0)
+        {
+            CMsb cMsb4 = pMsb.FindKey("OCULTAR_INVERTIDO");
+            if (cMsb4 != null)
+            {
+                m_bOcultarCuandoInvertido = cMsb4.GetBool();
+            }
+            else
+            {
+                m_bOcultarCuandoInvertido = false;
+            }
+        }
+
+        if (result == 0)
+        {
+            CMsb cMsb5 = pMsb.FindKey("DOBLE");
+            if (cMsb5 != null)
+            {
+                m_bDoble = cMsb5.GetBool();
+            }
+            else
+            {
+                m_bDoble = false;
+            }
+        }
+
+        // The width is the distance between the two hinge points; a width of 0 fails Init, even
+        // when no key was missing.
+        m_fAncho = GlobalMembers.DistVector(m_Pos1, m_Pos2);
+        if (m_fAncho == 0f)
+        {
+            result = 1;
+        }
+
+        if (result == 0)
+        {
+            // The base radius comes from the bounding box of the swept door volume; CalcularRadio
+            // also sets m_PosCentro.
+            result = Init(CalcularRadio());
+        }
+
+        return result;
+    }
+
+    public override void End()
+    {
+        if (IsOk())
+        {
+            base.End();
+        }
+    }
+
+    protected override bool ContieneAlPunto(CTransformacionMundo pTrans, TVectorI2 _PosMapaPunto,
+        TVectorI2 PosMapaSel)
+    {
+        bool result = false;
+        TVector2 pnt = new TVector2(_PosMapaPunto.x, _PosMapaPunto.y);
+        GetPoly2dMapa(pTrans, s_Poly_Temp1, m_Pos1, m_Ang1);
+        result = s_Poly_Temp1.IsInside(pnt);
+        // The second leaf is tested only for double doors, and only when the first misses.
+        if (!result && m_bDoble)
+        {
+            GetPoly2dMapa(pTrans, s_Poly_Temp2, m_Pos2, m_Ang2);
+            result = s_Poly_Temp2.IsInside(pnt);
+        }
+
+        s_Poly_Temp1.End();
+        s_Poly_Temp2.End();
+        return result;
+    }
+
+    protected override bool ContieneAlPunto(CTransformacionMundo pTrans, TRect RectSeleccion, TVectorI2 PosMapaSel)
+    {
+        bool result = false;
+        GetPoly2dMapa(pTrans, s_Poly_Temp1, m_Pos1, m_Ang1);
+        result = Intersecciones.IntersecaBoxPoly(RectSeleccion, s_Poly_Temp1);
+        if (!result && m_bDoble)
+        {
+            GetPoly2dMapa(pTrans, s_Poly_Temp1, m_Pos2, m_Ang2);
+            result = Intersecciones.IntersecaBoxPoly(RectSeleccion, s_Poly_Temp1);
+        }
+
+        s_Poly_Temp1.End();
+        return result;
+    }
+
+    public override bool GetTraza(CTransformacionMundo pTrans, CPolygon2_Static pPoly)
+    {
+        return GetPoly2dMapa(pTrans, pPoly, m_Pos1, m_Ang1);
+    }
+
+    /// <summary>
+    /// Quad from _vpos along the angle _ang; example: angle 0, width 2, height 3 from the origin
+    /// gives (0,0,0), (2,0,0), (2,0,3), (0,0,3).
+    /// </summary>
+    public bool GetPoly2dMapa(CTransformacionMundo pTrans, CPolygon2_Static pPoly, TVector3 _vpos, TAngulo _ang)
+    {
+        TVector3[] array = new TVector3[4];
+        TVector2 pntMapa = default(TVector2);
+        array[0].x = _vpos.x;
+        array[0].y = _vpos.y;
+        array[0].z = _vpos.z;
+        _ang.SinCos(out var sen, out var cs);
+        array[1].x = _vpos.x + cs * m_fAncho;
+        array[1].y = _vpos.y + sen * m_fAncho;
+        array[1].z = _vpos.z;
+        array[2].x = array[1].x;
+        array[2].y = array[1].y;
+        array[2].z = array[1].z + m_fAltura;
+        array[3].x = array[0].x;
+        array[3].y = array[0].y;
+        array[3].z = array[0].z + m_fAltura;
+        pPoly.Init(4u);
+        for (uint num = 0u; num < 4; num++)
+        {
+            PuntoDelanteNearPlane(pTrans, array[num], ref pntMapa);
+            pPoly.SetVertex(num, pntMapa);
+        }
+
+        return true;
+    }
+
+    public void SetDoble(bool bdoble)
+    {
+        m_bDoble = bdoble;
+    }
+
+    public void SetPos1(TVector3 p1)
+    {
+        m_Pos1 = p1;
+    }
+
+    public void SetPos2(TVector3 p2)
+    {
+        m_Pos2 = p2;
+    }
+
+    public void SetAng1(TAngulo a1)
+    {
+        m_Ang1 = a1;
+    }
+
+    public void SetAng2(TAngulo a2)
+    {
+        m_Ang2 = a2;
+    }
+
+    /// <summary>
+    /// Selection marker is the projected centre of the door volume rather than its outline.
+    /// </summary>
+    protected override TVectorI2 CalcPosMapaSel(CTransformacionMundo pTrans)
+    {
+        TVector2 pntMapa = default(TVector2);
+        pTrans.MundoAMapa(ref pntMapa, m_PosCentro);
+        return new TVectorI2((int)pntMapa.x, (int)pntMapa.y);
+    }
+
+    public override int Serialise(ISavRW _pRW)
+    {
+        int result = 0;
+        if (_pRW.IsReading())
+        {
+            BorraVars();
+        }
+
+        // Base data is stored first, then these fields in a fixed order that the save format
+        // depends on.
+        result = base.Serialise(_pRW);
+        if (IsOk() && result == 0)
+        {
+            m_bDoble = _pRW.savType(m_bDoble);
+            m_Pos1 = _pRW.savType(m_Pos1);
+            m_Pos2 = _pRW.savType(m_Pos2);
+            m_PosCentro = _pRW.savType(m_PosCentro);
+            m_Ang1 = _pRW.savType(m_Ang1);
+            m_Ang2 = _pRW.savType(m_Ang2);
+            m_bOcultarCuandoInvertido = _pRW.savType(m_bOcultarCuandoInvertido);
+            m_fAncho = _pRW.savType(m_fAncho);
+            m_fAltura = _pRW.savType(m_fAltura);
+        }
+
+        return result;
+    }
+
+    private void BorraVars()
+    {
+        m_Pos1 = TVector3.Zero;
+        m_Pos2 = TVector3.Zero;
+        m_PosCentro = TVector3.Zero;
+        m_Ang1.SetZero();
+        m_Ang2.SetZero();
+        m_bDoble = false;
+        m_bOcultarCuandoInvertido = false;
+        m_fAltura = 0f;
+        m_fAncho = 0f;
+    }
+
+    private void LiberaVars()
+    {
+    }
+
+    /// <summary>
+    /// The points are both hinge points, the point reached from P1 across the swing at a right
+    /// angle, and each of these raised by the height; the radius is the distance from the box
+    /// centre to P1.
+    /// </summary>
+    private int CalcularRadio()
+    {
+        TVector3[] array = new TVector3[6];
+        TVector3 v = default(TVector3);
+        array[0] = m_Pos1;
+        array[1] = m_Pos2;
+        GlobalMembers.SubVector(ref v, m_Pos2, m_Pos1);
+        GlobalMembers.NormalizeVector(ref v);
+        float x = v.x;
+        // Rotates the direction 90 degrees about z: (x, y) becomes (-y, x).
+        v.x = 0f - v.y;
+        v.y = x;
+        GlobalMembers.ScaleVector(ref v, v, m_fAncho);
+        GlobalMembers.AddVector(ref array[2], array[0], v);
+        array[3] = array[0];
+        array[3].z += m_fAltura;
+        array[4] = array[1];
+        array[4].z += m_fAltura;
+        array[5] = array[2];
+        array[5].z += m_fAltura;
+        m_PosCentro = CalcularCentro(array);
+        return (int)GlobalMembers.DistVector(m_PosCentro, array[0]);
+    }
+
+    private TVector3 CalcularCentro(TVector3[] _ppoly)
+    {
+        // The box starts from ±9999, so coordinates beyond that range yield a wrong centre.
+        float num = 9999f;
+        float num2 = -9999f;
+        float num3 = 9999f;
+        float num4 = -9999f;
+        float num5 = 9999f;
+        float num6 = -9999f;
+        for (uint num7 = 0u; num7 < 6; num7++)
+        {
+            TVector3 tVector = _ppoly[num7];
+            if (tVector.x > num2)
+            {
+                num2 = tVector.x;
+            }
+
+            if (tVector.x < num)
+            {
+                num = tVector.x;
+            }
+
+            if (tVector.y > num4)
+            {
+                num4 = tVector.y;
+            }
+
+            if (tVector.y < num3)
+            {
+                num3 = tVector.y;
+            }
+
+            if (tVector.z > num6)
+            {
+                num6 = tVector.z;
+            }
+
+            if (tVector.z < num5)
+            {
+                num5 = tVector.z;
+            }
+        }
+
+        return new TVector3((num2 + num) / 2f, (num4 + num3) / 2f, (num6 + num5) / 2f);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The Credits Menu.
+/// </summary>
+public class CreditsMenu : MonoBehaviour
+{
+}

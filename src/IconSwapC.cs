@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class IconSwapC : MonoBehaviour
+{
+    public GameObject[] iconArray;
+    int index = 0;
+
+    private void Awake()
+    {
+        foreach (GameObject icon in iconArray)
+        {
+            icon.SetActive(false);
+        }
+        // Needs at least one entry; an empty array throws here.
+        iconArray[index].SetActive(true);
+        Debug.Log("Icon array length: " + iconArray.Length.ToString());
+    }
+
+    private void Update()
+    {
+        if(Input.GetKeyDown(KeyCode.I))
+        {
+            iconArray[index].SetActive(false);
+            index++;
+            if (index == iconArray.Length)
+                index = 0;
+            iconArray[index].SetActive(true);
+
+            Debug.Log("Index: " + index.ToString());
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// Same cycling as IconSwap, bound to the P key.
+/// </summary>
+public class IconSwapZ : MonoBehaviour
+{
+    public GameObject[] iconArray;
+    int index = 0;
+
+    private void Awake()
+    {
+        foreach (GameObject icon in iconArray)
+        {
+            icon.SetActive(false);
+        }
+        // Needs at least one entry; an empty array throws here.
+        iconArray[index].SetActive(true);
+        Debug.Log("Icon array length: " + iconArray.Length.ToString());
+    }
+
+    private void Update()
+    {
+        if(Input.GetKeyDown(KeyCode.P))
+        {
+            iconArray[index].SetActive(false);
+            index++;
+            if (index == iconArray.Length)
+                index = 0;
+            iconArray[index].SetActive(true);
+
+            Debug.Log("Index: " + index.ToString());
+        }
+    }
+}

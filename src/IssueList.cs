@@ -1,0 +1,7 @@
+/// <summary>
+/// Result shape for an issue list query.
+/// </summary>
+public class IssueList
+{
+    public Issue[] issues;
+}

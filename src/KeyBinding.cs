@@ -1,0 +1,53 @@
+using Newtonsoft.Json;
+using System;
+using UnityEngine;
+
+[Serializable]
+public class KeyBind
+{
+    public int id;
+    public KeyCode defaultKeyCode;
+    public OptionsGroup optionsGroup;
+    public bool rebindableKey = false;
+    public bool usableKey;
+    /// <summary>
+    /// Key codes that fire for this binding, with a separate secondary set.
+    /// </summary>
+    public TJVKey[] action;
+    public TJVKey[] secondaryAction;
+    /// <summary>
+    /// Delegates default to the shared handlers, so each binding calls them unless it is
+    /// reassigned.
+    /// </summary>
+    public System.Action<TJVKey[]> ExecuteJvkeyAction = KeyBindActions.UseJVKey;
+
+    public bool characterSelect = false;
+    public IdAliado.Val characterID;
+    public System.Action<IdAliado.Val> ExecuteCharSelectAction = KeyBindActions.ChangeCharacter;
+    public bool openManual = false;
+    public System.Action openNotebook = KeyBindActions.OpenNotebookContentPage;
+    public bool Zoom = false;
+}
+
+[Serializable]
+public class KeyBindGroups
+{
+    public TJVKey[] action;
+    public TJVKey[] secondaryAction;
+}
+
+[Serializable]
+public class KeyBindCharacterGroups {
+    public TJVKey[] action;
+    public TJVKey[] secondaryAction;
+}
+
+[Serializable]
+public class KeyBindCommonGroups {
+    public TJVKey[] action;
+}
+
+[Serializable]
+public class KeyBindGeneralGroups {
+    public TJVKey[] action;
+}

@@ -1,0 +1,818 @@
+using System;
+using Gameplay;
+using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
+
+public partial class Misc
+{
+	public static bool CompruebaSectoresPertenecenAlMismoEscenario(TSector pSector1, TSector pSector2)
+	{
+		// Two sectors count as the same scenario only when both are non-null and report the same
+		// map.
+		return pSector1 != null && pSector2 != null && pSector1.GetMapa() == pSector2.GetMapa();
+	}
+
+	public static bool CompruebaPosicionesPertenecenAlMismoEscenario(TDescriptorPosicion DescPos1, TDescriptorPosicion DescPos2)
+	{
+		// This does not check DescPos1 or DescPos2 for null, only their sectors.
+		return Misc.CompruebaSectoresPertenecenAlMismoEscenario(DescPos1.pSector, DescPos2.pSector);
+	}
+
+	public static bool CompruebaPosicionEnEscenarioDeBicho(CBicho pBicho, TDescriptorPosicion DescPos)
+	{
+		return pBicho != null && Misc.CompruebaSectoresPertenecenAlMismoEscenario(pBicho.GetSector(), DescPos.pSector);
+	}
+
+	public static bool CompruebaPosicionEnEscenarioDeDummy(CDummy pDummy, TDescriptorPosicion DescPos)
+	{
+		return pDummy != null && Misc.CompruebaSectoresPertenecenAlMismoEscenario(pDummy.GetSector(), DescPos.pSector);
+	}
+
+	public static bool CompruebaBichoEnEscenarioDeBicho(CBicho pBicho1, CBicho pBicho2)
+	{
+		if (pBicho1 == null || pBicho2 == null)
+		{
+			return false;
+		}
+		// A character inside a vehicle or cabin is located by the sector of its container, so two
+		// occupants of vehicles can still be compared.
+		TSector pSector = pBicho1.GetSector();
+		if (pBicho1.GetBichoHabitaculoEnElQueEsta() != null)
+		{
+			pSector = pBicho1.GetBichoHabitaculoEnElQueEsta().GetSector();
+		}
+		TSector pSector2 = pBicho2.GetSector();
+		if (pBicho2.GetBichoHabitaculoEnElQueEsta() != null)
+		{
+			pSector2 = pBicho2.GetBichoHabitaculoEnElQueEsta().GetSector();
+		}
+		// The null checks repeated here can never fail, because both characters were already
+		// tested at the top of the method.
+		return pBicho1 != null && pBicho2 != null && Misc.CompruebaSectoresPertenecenAlMismoEscenario(pSector, pSector2);
+	}
+
+	public static bool CompruebaBichoEnEscenarioDeDummy(CDummy pDummy, CBicho pBicho)
+	{
+		return pBicho != null && pDummy != null && Misc.CompruebaSectoresPertenecenAlMismoEscenario(pBicho.GetSector(), pDummy.GetSector());
+	}
+
+	/// <summary>
+	/// Finds a reachable point _fDist away from the nearest point of the wall, measured
+	/// perpendicular to it. Returns false when the trace from the wall ends in no sector.
+	/// </summary>
+	public static bool CalcPuntoSeparadoDePared(TVector3 _vOrig, TPared _pPared, float _fDist, TTipoMovilidad _TipoMovilidad, ref TVector3 _vDestPos, ref TSector _ppDestSec, CFlagYVal _pFlagsExtraTest = null)
+	{
+		TVector2 coordInicial = _pPared.GetCoordInicial();
+		TVector2 coordFinal = _pPared.GetCoordFinal();
+		float num = coordFinal.x - coordInicial.x;
+		float num2 = coordFinal.y - coordInicial.y;
+		float distm = 0f;
+		float distLinea = 0f;
+		// distm comes back as a fraction of the wall vector, not a length: 0 is the start corner
+		// and 1 the end corner.
+		Geometry.geom2d_project_point_on_line(_vOrig.x, _vOrig.y, coordInicial.x, coordInicial.y, num, num2, ref distm, ref distLinea);
+		// Clamping to [0,1] keeps the foot of the perpendicular on the wall segment itself. For
+		// example, a point beyond the end corner projects to distm 1.4 and is pulled back to the
+		// end corner.
+		if (distm < 0f)
+		{
+			distm = 0f;
+		}
+		if (distm > 1f)
+		{
+			distm = 1f;
+		}
+		TVector3 tvector2;
+		tvector2 = default(TVector3);
+		tvector2.x = coordInicial.x + distm * num;
+		tvector2.y = coordInicial.y + distm * num2;
+		// The foot point is pulled toward the sector's centroid before the floor height is
+		// sampled, so the trace starts inside the sector rather than exactly on its border.
+		DefsMotores.TiraHaciaCentroide(ref tvector2, _pPared.pSector);
+		tvector2.z = _pPared.pSector.GetAltura(tvector2.x, tvector2.y);
+		TVector2 tvector3;
+		tvector3 = default(TVector2);
+		// (-dy, dx) is the wall direction turned 90 degrees left. Which side of the wall this
+		// points to depends on the winding of the wall's corners.
+		tvector3.x = -num2;
+		tvector3.y = num;
+		GlobalMembers.NormalizeVector(ref tvector3);
+		// After normalising, the offset is exactly _fDist long, whatever the wall length. For
+		// example, a wall from (0,0) to (10,0) gives an offset of (0,_fDist).
+		GlobalMembers.ScaleVector(ref tvector3, tvector3, _fDist);
+		_vDestPos.x = tvector2.x + tvector3.x;
+		_vDestPos.y = tvector2.y + tvector3.y;
+		_vDestPos.z = tvector2.z;
+		// The trace may shorten _vDestPos to where movement for this mobility type stops. The
+		// sector it ends in is written to _ppDestSec, and that sector decides the result.
+		_pPared.pSector.GetMapa().TraceLineMoveConMovilidadYEsquivables(tvector2, _vDestPos, _pPared.pSector, _TipoMovilidad, ref _ppDestSec, ref _vDestPos, _pFlagsExtraTest, null);
+		return _ppDestSec != null;
+	}
+
+	public static TPared DameLaParedDelSectorQueLindaConElOtroSector(TSector pSectorQueContienePared, TSector pElOtroSector)
+	{
+		TPared result = null;
+		int num = pSectorQueContienePared.GetNumParedes();
+		TPared[] paredes = pSectorQueContienePared.GetParedes();
+		int num2 = 0;
+		while (num > 0 && result == null)
+		{
+			if (paredes[num2].pOtroSector != null && paredes[num2].pOtroSector == pElOtroSector)
+			{
+				result = paredes[num2];
+			}
+			num2++;
+			num--;
+		}
+		return result;
+	}
+
+	public static void EncaraHacia(CBicho pBichoAEncarar, CBicho pBichoHacia)
+	{
+		TVector3 vect;
+		vect = default(TVector3);
+		GlobalMembers.SubVector(ref vect, pBichoHacia.GetPos(), pBichoAEncarar.GetPos());
+		TAngulo tangulo;
+		tangulo = default(TAngulo);
+		tangulo.SetFromVector(vect.x, vect.y);
+		pBichoAEncarar.GetMotor().Gira(tangulo);
+	}
+
+	public static bool SonPosicionesEquivalentes(TDescriptorPosicion DescPos1, TDescriptorPosicion DescPos2)
+	{
+		// The 25 is compared with a squared distance, so positions within 5 units count as
+		// equivalent.
+		return Misc.Dist2DescPos(DescPos1, DescPos2) <= 25f;
+	}
+
+	public static bool CompruebaEstaEncaradoATargetVisto(CBicho pBichoAEncarar, CTargetVisto pTargetVistoHacia, float AnguloMargen)
+	{
+		return Misc.CompruebaEstaEncaradoAPosicion(pBichoAEncarar, pTargetVistoHacia.GetDescPos().Posicion, AnguloMargen);
+	}
+
+	public static bool CompruebaEstaEncaradoABicho(CBicho pBichoAEncarar, CBicho pBichoHacia, float AnguloMargen)
+	{
+		return Misc.CompruebaEstaEncaradoAPosicion(pBichoAEncarar, pBichoHacia.GetPos(), AnguloMargen);
+	}
+
+	public static bool CompruebaEstaEncaradoADummy(CBicho pBichoAEncarar, CDummy pDummyHacia, float AnguloMargen)
+	{
+		return Misc.CompruebaEstaEncaradoAPosicion(pBichoAEncarar, pDummyHacia.GetPos(), AnguloMargen);
+	}
+
+	public static bool CompruebaEstaEncaradoAPosicion(CBicho pBichoAEncarar, TDescriptorPosicion DescPos, TAngulo AngMargen)
+	{
+		return (pBichoAEncarar.CompruebaEstaMirandoPorVentana() && Misc.CompruebaDummyEncaradoAPosicion(pBichoAEncarar.GetDummy(), DescPos, AngMargen)) || (!pBichoAEncarar.CompruebaEstaMirandoPorVentana() && Misc.CompruebaBichoEncaradoAPosicion(pBichoAEncarar, DescPos, AngMargen));
+	}
+
+	public static bool CompruebaEstaEncaradoAPosicion(CDummy pDummyAEncarar, TDescriptorPosicion DescPos, TAngulo AngMargen)
+	{
+		return Misc.CompruebaEstaEncaradoAPosicion(pDummyAEncarar.GetBicho(), DescPos, AngMargen);
+	}
+
+	public static TDescriptorPosicion CalculaPosRespecto(TDescriptorPosicion DescPos, TAngulo Angulo, float fDistDest, TAngulo AngDest)
+	{
+		TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
+		TVector3 vect;
+		vect = default(TVector3);
+		// SetSuma changes AngDest, the caller's angle, into the absolute direction.
+		AngDest.SetSuma(AngDest, Angulo);
+		tdescriptorPosicion.Posicion = new TVector3(AngDest.Cos(), AngDest.Sin(), 0f);
+		GlobalMembers.AddScaledVector(ref tdescriptorPosicion.Posicion, DescPos.Posicion, tdescriptorPosicion.Posicion, fDistDest);
+		CMapa mapa = DescPos.pSector.GetMapa();
+		TSector pSectorRes = null;
+		// When the trace is blocked, the end point is stepped 1 unit back toward the origin so it
+		// does not sit on the obstacle. pSectorRes is still taken from the trace.
+		if (!mapa.TraceLineMove(DescPos.Posicion, tdescriptorPosicion.Posicion, DescPos.pSector, 10f, 10f, ref pSectorRes, ref tdescriptorPosicion.Posicion))
+		{
+			GlobalMembers.SubVector(ref vect, DescPos.Posicion, tdescriptorPosicion.Posicion);
+			GlobalMembers.NormalizeVector(ref vect);
+			GlobalMembers.ScaleVector(ref vect, vect, 1f);
+			GlobalMembers.SubVector(ref tdescriptorPosicion.Posicion, tdescriptorPosicion.Posicion, vect);
+		}
+		tdescriptorPosicion.pSector = pSectorRes;
+		return tdescriptorPosicion;
+	}
+
+	public static TDescriptorPosicion CalcPosRespectoMasAllaDePunto(TDescriptorPosicion DescPosOrig, TDescriptorPosicion DescPosDest, float fDistMasAlla)
+	{
+		TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
+		TVector3 vect;
+		vect = default(TVector3);
+		GlobalMembers.SubVector(ref vect, DescPosDest.Posicion, DescPosOrig.Posicion);
+		GlobalMembers.NormalizeVector(ref vect);
+		// The point lies fDistMasAlla past the destination, along the line from the origin through
+		// it. If the origin equals the destination, the direction cannot be normalised.
+		GlobalMembers.AddScaledVector(ref tdescriptorPosicion.Posicion, DescPosDest.Posicion, vect, fDistMasAlla);
+		CMapa mapa = DescPosDest.pSector.GetMapa();
+		// When no sector contains the point, the sector above it is tried. The height is snapped
+		// only if one of the two is found.
+		TSector tsector = mapa.FindSector3D(tdescriptorPosicion.Posicion);
+		if (tsector == null)
+		{
+			tsector = mapa.FindSector3DPorEncima(tdescriptorPosicion.Posicion);
+		}
+		if (tsector != null)
+		{
+			tdescriptorPosicion.Posicion.z = tsector.GetAltura(tdescriptorPosicion.Posicion);
+		}
+		TSector tsector2 = null;
+		if (!mapa.TraceLineMove(DescPosDest.Posicion, tdescriptorPosicion.Posicion, DescPosDest.pSector, 10f, 10f, ref tsector2, ref tdescriptorPosicion.Posicion))
+		{
+			TVector3 vect2;
+			vect2 = default(TVector3);
+			GlobalMembers.SubVector(ref vect2, DescPosDest.Posicion, tdescriptorPosicion.Posicion);
+			GlobalMembers.NormalizeVector(ref vect2);
+			// The blocked end point is moved 1 unit back toward the destination, and its sector
+			// and height are then looked up again.
+			GlobalMembers.AddScaledVector(ref tdescriptorPosicion.Posicion, tdescriptorPosicion.Posicion, vect2, 1f);
+			tsector2 = mapa.FindSector3D(tdescriptorPosicion.Posicion);
+			if (tsector2 == null)
+			{
+				tsector2 = mapa.FindSector3DPorEncima(tdescriptorPosicion.Posicion);
+			}
+			if (tsector2 != null)
+			{
+				tdescriptorPosicion.Posicion.z = tsector2.GetAltura(tdescriptorPosicion.Posicion);
+			}
+		}
+		tdescriptorPosicion.pSector = tsector2;
+		return tdescriptorPosicion;
+	}
+
+	/// <summary>
+	/// Uses the destination as it is when its sector is valid for allied movement; otherwise it
+	/// uses the nearest valid point. DescPosCalc is written only when the result is true.
+	/// </summary>
+	public static bool CalculaBuenDestino(TDescriptorPosicion DescPosCalc, TDescriptorPosicion DescPosDest, CBicho pBicho)
+	{
+		bool result = false;
+		if (DescPosDest.pSector != null)
+		{
+			if (CSEC.SectorEsValido(DescPosDest.pSector, pBicho, TTipoMovilidad.TMOV_ALIADO, 0U))
+			{
+				DescPosCalc.Posicion = DescPosDest.Posicion;
+				DescPosCalc.pSector = DescPosDest.pSector;
+				result = true;
+			}
+			else
+			{
+				TSector pSectorRes = null;
+				TVector3 tvector = default(TVector3);
+				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref tvector, TTipoMovilidad.TMOV_ALIADO, 0U))
+				{
+					DescPosCalc.Posicion = tvector;
+					DescPosCalc.pSector = pSectorRes;
+					result = true;
+				}
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// This is the same as CalculaBuenDestino, but the mobility type and movement flags are chosen
+	/// by the caller.
+	/// </summary>
+	public static bool CalculaBuenDestinoConMovilidadYFlags(TDescriptorPosicion DescPosCalc, TDescriptorPosicion DescPosDest, CBicho pBicho, TTipoMovilidad Movilidad, uint FlagsMovimiento)
+	{
+		bool result = false;
+		if (DescPosDest.pSector != null)
+		{
+			if (CSEC.SectorEsValido(DescPosDest.pSector, pBicho, Movilidad, FlagsMovimiento))
+			{
+				DescPosCalc.Posicion = DescPosDest.Posicion;
+				DescPosCalc.pSector = DescPosDest.pSector;
+				result = true;
+			}
+			else
+			{
+				TSector pSectorRes = null;
+				TVector3 tvector = default(TVector3);
+				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref tvector, Movilidad, FlagsMovimiento))
+				{
+					DescPosCalc.Posicion = tvector;
+					DescPosCalc.pSector = pSectorRes;
+					result = true;
+				}
+			}
+		}
+		return result;
+	}
+
+	public static int PonDummyEnVentana(CBicho pBicho, CBicho pBichoTransfer)
+	{
+		int num = 0;
+		if (pBicho == null || pBicho.GetDummy() == null || pBichoTransfer == null)
+		{
+			num = 1;
+		}
+		if (num == 0)
+		{
+			TInfoVentana tinfoVentana = (TInfoVentana)pBichoTransfer.GetInfoEspecial();
+			if (tinfoVentana == null || !tinfoVentana.IsOk())
+			{
+				num = 1;
+			}
+			if (num == 0)
+			{
+				pBicho.GetDummy().ReposicionaEnVentana(tinfoVentana);
+				Globals.g_pMundo.ActivaDummy(pBicho.GetDummy());
+				if (pBicho.GetTipoBicho() == TipoBicho.TPB_SOLDADO)
+				{
+					pBicho.GetFlagsCursor().Set(512U);
+				}
+				pBicho.GetDummy().AddWindowMask(tinfoVentana);
+			}
+		}
+		return num;
+	}
+
+	public static void QuitaDummyDeVentana(CBicho pBicho)
+	{
+		pBicho.GetDummy().SetInvisible();
+		Globals.g_pMundo.DesactivaDummy(pBicho.GetDummy());
+		if (pBicho.GetTipoBicho() == TipoBicho.TPB_SOLDADO)
+		{
+			pBicho.GetFlagsCursor().Clear(512U);
+		}
+		AbiInstance abiInstance = pBicho.GetDummy().GetAbiInstance();
+		if (abiInstance != null)
+		{
+			abiInstance.RemoveWindowMask();
+		}
+	}
+
+	/// <summary>
+	/// This returns the same codes as PonDummyEnVentana, but the door path adds no window mask.
+	/// </summary>
+	public static int PonDummyEnPuerta(CBicho pBicho, CBicho pBichoTransfer)
+	{
+		int num = 0;
+		if (pBicho == null || pBicho.GetDummy() == null || pBichoTransfer == null)
+		{
+			num = 1;
+		}
+		if (num == 0)
+		{
+			TInfoPuerta tinfoPuerta = (TInfoPuerta)pBichoTransfer.GetInfoEspecial();
+			if (tinfoPuerta == null || !tinfoPuerta.IsOk())
+			{
+				num = 1;
+			}
+			if (num == 0)
+			{
+				pBicho.GetDummy().ReposicionaEnPuerta(tinfoPuerta);
+				Globals.g_pMundo.ActivaDummy(pBicho.GetDummy());
+				if (pBicho.GetTipoBicho() == TipoBicho.TPB_SOLDADO)
+				{
+					pBicho.GetFlagsCursor().Set(512U);
+				}
+			}
+		}
+		return num;
+	}
+
+	public static void QuitaDummyDePuerta(CBicho pBicho)
+	{
+		pBicho.GetDummy().SetInvisible();
+		Globals.g_pMundo.DesactivaDummy(pBicho.GetDummy());
+		if (pBicho.GetTipoBicho() == TipoBicho.TPB_SOLDADO)
+		{
+			pBicho.GetFlagsCursor().Clear(512U);
+		}
+	}
+
+	public static bool CompruebaAliadoScriptEsSeleccionable(CBicho pAliadoScript)
+	{
+		bool result = false;
+		if (Globals.g_pInfoJuegoParticular.PuedoControlarBichosDeBando(pAliadoScript.GetTipoBando()))
+		{
+			if (Globals.g_pJuego.IsControlaSinChequeoDistancia() || Globals.g_pInfoJuegoParticular.ControlarChusmaSinLimiteDistancia())
+			{
+				result = true;
+			}
+			else if (pAliadoScript.GetFlagsCursor().IsSet(128U))
+			{
+				result = true;
+			}
+			else
+			{
+				result = Misc.CompruebaHayAliadosCerca(pAliadoScript, 50000f, false);
+			}
+		}
+		return result;
+	}
+
+	public static CDescEscenario GetDescEscenario(int iEscenario)
+	{
+		return Globals.g_pMundo.GetDescEscenario(iEscenario);
+	}
+
+	public static CDescEscenario GetDescEscenarioSiEs2D(int iEscenario)
+	{
+		CDescEscenario descEscenario = Misc.GetDescEscenario(iEscenario);
+		// A sub-scenario is judged by its parent's descriptor, and only one level up is followed.
+		if (descEscenario.GetTieneEscenarioPadre())
+		{
+			descEscenario = Misc.GetDescEscenario((int)descEscenario.GetIndiceEscenarioPadre());
+		}
+		if (!descEscenario.Is2D())
+		{
+			return null;
+		}
+		return descEscenario;
+	}
+
+	public static CDescEscenario GetDescEscenarioSiEs3D(int iEscenario)
+	{
+		CDescEscenario descEscenario = Misc.GetDescEscenario(iEscenario);
+		if (descEscenario.GetTieneEscenarioPadre())
+		{
+			descEscenario = Misc.GetDescEscenario((int)descEscenario.GetIndiceEscenarioPadre());
+		}
+		if (!descEscenario.Is3D())
+		{
+			return null;
+		}
+		return descEscenario;
+	}
+
+	public static CDescEscenario GetDescEscenarioSiNOEsMirarEnSubjetiva(int iEscenario)
+	{
+		CDescEscenario descEscenario = Misc.GetDescEscenario(iEscenario);
+		if (descEscenario.GetTieneEscenarioPadre())
+		{
+			descEscenario = Misc.GetDescEscenario((int)descEscenario.GetIndiceEscenarioPadre());
+		}
+		if (descEscenario.MirarConCamaraSubjetiva())
+		{
+			return null;
+		}
+		return descEscenario;
+	}
+
+	public static CDescEscenario GetDescEscenarioSiEsMirarEnSubjetiva(int iEscenario)
+	{
+		CDescEscenario descEscenario = Misc.GetDescEscenario(iEscenario);
+		if (descEscenario.GetTieneEscenarioPadre())
+		{
+			descEscenario = Misc.GetDescEscenario((int)descEscenario.GetIndiceEscenarioPadre());
+		}
+		if (!descEscenario.MirarConCamaraSubjetiva())
+		{
+			return null;
+		}
+		return descEscenario;
+	}
+
+	public static CSubInterfaz GetSubInterfaz(CBicho pBicho)
+	{
+		CSubInterfaz subInterfazSiEsElActivo = Misc.GetSubInterfazSiEsElActivo(pBicho);
+		if (subInterfazSiEsElActivo == null)
+		{
+			subInterfazSiEsElActivo = Globals.g_pJuego.GetSupraInterfaz().BuscaSubInterfazPorBicho(pBicho);
+		}
+		return subInterfazSiEsElActivo;
+	}
+
+	public static CSubInterfaz GetSubInterfazSiEsElActivo(CBicho pBicho)
+	{
+		CSubInterfaz subInterfazActivo = Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo();
+		if (pBicho == null || subInterfazActivo == null || pBicho != subInterfazActivo.GetBicho())
+		{
+			return null;
+		}
+		return subInterfazActivo;
+	}
+
+	public static bool TestBichoEnMismoEscenarioQueVisorSel(CBicho pBicho)
+	{
+		return Misc.TestPosicionEnMismoEscenarioQueVisorSel(pBicho.GetDescPos_INSTANCE());
+	}
+
+	public static bool TestBichoEsElActivo(CBicho pBicho)
+	{
+		bool result = false;
+		if (pBicho != null)
+		{
+			if (!Globals.g_pJuego.GetSupraInterfaz().ElSubInterfazActivoEsMultiple())
+			{
+				result = (Misc.GetSubInterfazSiEsElActivo(pBicho) != null);
+			}
+			else
+			{
+				CSubInterfazMultiple subInterfazMultiple = Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazMultiple();
+				if (subInterfazMultiple != null && subInterfazMultiple.CompruebaEstaSeleccionado(pBicho))
+				{
+					// When several characters are selected and one already leads the camera
+					// change, only that one counts as active. The first to pass becomes the
+					// leader.
+					CBicho pBichoRequisito = subInterfazMultiple.GetBichoQueMandaEnCambioDeCamara();
+					result = (pBichoRequisito == null || pBicho == pBichoRequisito);
+				}
+				else
+				{
+					result = false;
+				}
+				if (result)
+				{
+					subInterfazMultiple.SetBichoQueMandaEnCambioDeCamara(pBicho, pBicho.m_nEscenario);
+				}
+			}
+		}
+		return result;
+	}
+
+	public static void GestionaCamaraAlTransferir(CBicho pBicho, CBicho pTransfer, bool bDesdeAsomado = false)
+	{
+		TAngulo giroActual = pTransfer.GetAngulo();
+		TAngulo tangulo = Misc.GetGiroVisorActual();
+		TAngulo angulo = pBicho.GetAngulo();
+		bool forzaAnguloCamara = false;
+		TAngulo anguloForzado;
+		anguloForzado = default(TAngulo);
+		anguloForzado.SetZero();
+		TDescriptorPosicion descPosCam = pTransfer.GetDescPos_INSTANCE();
+		bool isPlayerDisplayingEscenario = false;
+		// When the move starts from leaning out, and the character's scenario is not viewed in
+		// first person, the camera starts from the character instead of the transfer. The extra
+		// rotation is then skipped.
+		if (bDesdeAsomado)
+		{
+			TSector sector = pBicho.GetSector();
+			// This falls back to the container's sector when the character itself has no sector.
+			if (sector == null && pBicho.GetBichoHabitaculoEnElQueEsta() != null)
+			{
+				sector = pBicho.GetBichoHabitaculoEnElQueEsta().GetSector();
+			}
+			if (Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(Misc.GetEscenarioAPartirDeSectorYCogePadreSiLoTiene(sector)) != null)
+			{
+				descPosCam.CopyFrom(pBicho.GetDescPos_INSTANCE());
+				isPlayerDisplayingEscenario = true;
+			}
+		}
+		// This check comes after pTransfer was already used above, so a null pTransfer fails
+		// before it is reached.
+		if (pTransfer != null)
+		{
+			switch (pTransfer.GetTipoBicho())
+			{
+			case TipoBicho.TPB_VENTANA:
+				angulo.CopyFrom(Misc.GetAnguloDeTransferHermanoDeVentana(pTransfer));
+				forzaAnguloCamara = Misc.GetAnguloForzadoDeVentanaSiTiene(pTransfer, ref anguloForzado);
+				break;
+			case TipoBicho.TPB_PUERTA:
+				angulo.CopyFrom(Misc.GetAnguloDeTransferHermanoDePuerta(pTransfer));
+				forzaAnguloCamara = Misc.GetAnguloForzadoDePuertaSiTiene(pTransfer, ref anguloForzado);
+				break;
+			case TipoBicho.TPB_ACCESOESCALA:
+				// At a ladder access the target angle is the character's own heading turned 180
+				// degrees.
+				angulo.SetSuma(pBicho.GetAngulo(), TAngulo.c_180_Ang);
+				break;
+			default:
+				break;
+			}
+		}
+		if (!isPlayerDisplayingEscenario)
+		{
+			// The camera keeps its angle relative to the transfer: the turn from the transfer's
+			// angle to the new angle is added to the current viewer rotation.
+			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(giroActual, angulo));
+		}
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			bool moving_player_camera = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().Contains(descPosCam.Posicion);
+			Misc.TransicionCamara(descPosCam, pBicho.GetDescPos_INSTANCE(), tangulo, pBicho.GetAngulo(), pTransfer, moving_player_camera, false, forzaAnguloCamara, anguloForzado);
+		}
+	}
+
+	public static void GestionaCamaraAlAutotransferir(CBicho pBicho, TDescriptorPosicion DescPosOrig, TAngulo AngOrig)
+	{
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			TAngulo tangulo = Misc.GetGiroVisorActual();
+			TElementoTransfer ultimoElementoTransferPasado = pBicho.GetUltimoElementoTransferPasado();
+			if (ultimoElementoTransferPasado != null && ultimoElementoTransferPasado.pSectorAutoTransfer != null)
+			{
+				CAutoTransfers.TATInfo autoTransferInfo = Globals.g_pMundo.GetAutoTransferInfo(ultimoElementoTransferPasado.pSectorAutoTransfer);
+				if (autoTransferInfo != null)
+				{
+					tangulo.CopyFrom(AngOrig);
+					TAngulo tangulo2 = autoTransferInfo.GetAnguloOrigen();
+					// The origin angle is turned 180 degrees before the turn to the destination
+					// angle is computed. A passage whose origin and destination angles are
+					// opposite therefore adds no camera turn.
+					tangulo2.SetSuma(tangulo2, TAngulo.c_180_Ang);
+					tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(tangulo2, autoTransferInfo.GetAnguloDestino()));
+				}
+			}
+			TDescriptorPosicion pPosOrig = pBicho.GetpDescPos();
+			if (pBicho.GetBichoHabitaculoEnElQueEsta() != null)
+			{
+				pPosOrig = pBicho.GetBichoHabitaculoEnElQueEsta().GetpDescPos();
+			}
+			Misc.TransicionCamara(DescPosOrig, pPosOrig, tangulo, pBicho.GetAngulo(), null, true, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlSumergir(CBicho pBicho, TDescriptorPosicion DescPosOrig, TAngulo AngOrig)
+	{
+		TAngulo tangulo = Misc.GetGiroVisorActual();
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			Misc.TransicionCamara(DescPosOrig, pBicho.GetDescPos_INSTANCE(), tangulo, pBicho.GetAngulo(), null, true, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlEmerger(CBicho pBicho, TDescriptorPosicion DescPosOrig, TAngulo AngOrig)
+	{
+		Misc.GestionaCamaraAlSumergir(pBicho, DescPosOrig, AngOrig);
+	}
+
+	public static void GestionaCamaraAlAsomarAVentana(CBicho pBicho, CBicho pTransfer)
+	{
+		TAngulo angulo = pTransfer.GetAngulo();
+		TAngulo tangulo = Misc.GetGiroVisorActual();
+		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorVentana()));
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorVentana(), tangulo, pBicho.GetAnguloMirandoPorVentana(), pTransfer, false, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlAsomarAPuerta(CBicho pBicho, CBicho pTransfer)
+	{
+		TAngulo angulo = pTransfer.GetAngulo();
+		TAngulo tangulo = Misc.GetGiroVisorActual();
+		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorPuerta()));
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorPuerta(), tangulo, pBicho.GetAnguloMirandoPorPuerta(), pTransfer, false, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlAsomarAEscala(CBicho pBicho, CBicho pTransfer)
+	{
+		TAngulo angulo = pTransfer.GetAngulo();
+		TAngulo tangulo = Misc.GetGiroVisorActual();
+		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorEscala()));
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorEscala(), tangulo, pBicho.GetAnguloMirandoPorEscala(), pTransfer, false, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlAsomarAAccesoEscala(CBicho pBicho, CBicho pTransfer)
+	{
+		TAngulo angulo = pTransfer.GetAngulo();
+		TAngulo tangulo = Misc.GetGiroVisorActual();
+		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorAccesoEscala()));
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorAccesoEscala(), tangulo, pBicho.GetAnguloMirandoPorAccesoEscala(), pTransfer, false, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlAsomarAGancho(CBicho pBicho, CBicho pTransfer)
+	{
+		TAngulo angulo = pTransfer.GetAngulo();
+		TAngulo tangulo = Misc.GetGiroVisorActual();
+		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorGancho()));
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorGancho(), tangulo, pBicho.GetAnguloMirandoPorGancho(), pTransfer, false, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlDejarDeAsomarAVentana(CBicho pBicho, CBicho pTransfer)
+	{
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			// When the selected viewer already shows the character's scenario, the camera only
+			// turns to the transfer's angle, without a position transition.
+			if (Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario() == pBicho.m_nEscenario)
+			{
+				Misc.TransicionCamara(pBicho.GetDescPos_INSTANCE(), pBicho.GetDescPos_INSTANCE(), Misc.GetGiroVisorActual(), pTransfer.GetAngulo(), pTransfer, false, true, false);
+				return;
+			}
+			TAngulo angulo = pBicho.GetAnguloMirandoPorVentana();
+			TAngulo tangulo = Misc.GetGiroVisorActual();
+			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorVentana(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlDejarDeAsomarAPuerta(CBicho pBicho, CBicho pTransfer)
+	{
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			if (Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario() == pBicho.m_nEscenario)
+			{
+				Misc.TransicionCamara(pBicho.GetDescPos_INSTANCE(), pBicho.GetDescPos_INSTANCE(), Misc.GetGiroVisorActual(), pTransfer.GetAngulo(), pTransfer, false, true, false);
+				return;
+			}
+			TAngulo anguloDeTransferHermanoDePuerta = Misc.GetAnguloDeTransferHermanoDePuerta(pTransfer);
+			TAngulo tangulo = Misc.GetGiroVisorActual();
+			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(anguloDeTransferHermanoDePuerta, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorPuerta(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlDejarDeAsomarAEscala(CBicho pBicho, CBicho pTransfer)
+	{
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			if (Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario() == pBicho.m_nEscenario)
+			{
+				Misc.TransicionCamara(pBicho.GetDescPos_INSTANCE(), pBicho.GetDescPos_INSTANCE(), Misc.GetGiroVisorActual(), pTransfer.GetAngulo(), pTransfer, false, true, false);
+				return;
+			}
+			TAngulo angulo = pBicho.GetAnguloMirandoPorEscala();
+			TAngulo tangulo = Misc.GetGiroVisorActual();
+			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorEscala(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlDejarDeAsomarAAccesoEscala(CBicho pBicho, CBicho pTransfer)
+	{
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			if (Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario() == pBicho.m_nEscenario)
+			{
+				Misc.TransicionCamara(pBicho.GetDescPos_INSTANCE(), pBicho.GetDescPos_INSTANCE(), Misc.GetGiroVisorActual(), pTransfer.GetAngulo(), pTransfer, false, true, false);
+				return;
+			}
+			TAngulo angulo = pBicho.GetAnguloMirandoPorAccesoEscala();
+			TAngulo tangulo = Misc.GetGiroVisorActual();
+			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorAccesoEscala(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+		}
+	}
+
+	public static void GestionaCamaraAlDejarDeAsomarAGancho(CBicho pBicho, CBicho pTransfer)
+	{
+		if (Misc.TestBichoEsElActivo(pBicho))
+		{
+			if (Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario() == pBicho.m_nEscenario)
+			{
+				Misc.TransicionCamara(pBicho.GetDescPos_INSTANCE(), pBicho.GetDescPos_INSTANCE(), Misc.GetGiroVisorActual(), pTransfer.GetAngulo(), pTransfer, false, true, false);
+				return;
+			}
+			TAngulo angulo = pBicho.GetAnguloMirandoPorGancho();
+			TAngulo tangulo = Misc.GetGiroVisorActual();
+			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorGancho(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+		}
+	}
+
+	/// <summary>
+	/// Tries these in order until one succeeds: a direct move, reusing the current angles when the
+	/// scenario matches iAntSector, the sub-interface's associated camera, and finally computed
+	/// angles. The -1 default skips the second step.
+	/// </summary>
+	public static void CentraCamaraEnBicho(CBicho pBicho, int iAntSector = -1)
+	{
+		TDescriptorPosicion tdescriptorPosicion = Misc.GetDescPosBichoParaCamara(pBicho);
+		CVentanaVisorMundo ventanaVisorMundoSeleccionado = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado();
+		TAngulo tangulo;
+		tangulo = default(TAngulo);
+		tangulo.Set(ventanaVisorMundoSeleccionado.GetGiro());
+		TAngulo tangulo2;
+		tangulo2 = default(TAngulo);
+		tangulo2.Set(ventanaVisorMundoSeleccionado.GetInclinacion());
+		if (!Misc.CentraVisorEnPosicionYendo(tdescriptorPosicion, tangulo, tangulo2))
+		{
+			CSubInterfaz subInterfaz = Misc.GetSubInterfaz(pBicho);
+			TInfoCamaraAsociada infoCamaraAsociada = null;
+			if (subInterfaz != null)
+			{
+				infoCamaraAsociada = subInterfaz.GetInfoCamaraAsociada();
+			}
+			int escenarioAPartirDeSectorYCogePadreSiLoTiene = Misc.GetEscenarioAPartirDeSectorYCogePadreSiLoTiene(tdescriptorPosicion.pSector);
+			bool flag = true;
+			if (flag && iAntSector != -1 && escenarioAPartirDeSectorYCogePadreSiLoTiene == iAntSector)
+			{
+				flag = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, tangulo, tangulo2, false, false);
+			}
+			if (flag && infoCamaraAsociada != null)
+			{
+				flag = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, TAngulo.MakeAnguloGrados(infoCamaraAsociada.fGiro), TAngulo.MakeAnguloGrados(infoCamaraAsociada.fInclinacion), false, false);
+			}
+			if (flag)
+			{
+				if (Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(tdescriptorPosicion.pSector.GetIndiceEscenario()) != null)
+				{
+					Misc.SeleccionaGiroEInclinacionDesdeDondeSeVeLaPosicionEnEscenario2D(tdescriptorPosicion, ref tangulo, ref tangulo2);
+				}
+				else
+				{
+					Misc.SeleccionaGiroEInclinacionPredefinidosDesdeDondeSeVeLaPosicionEnEscenario3D(tdescriptorPosicion, ref tangulo, ref tangulo2);
+				}
+				Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, tangulo, tangulo2, false, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+
+/// <summary>
+/// A MonoBehaviour with no members; attaching it adds no behaviour.
+/// </summary>
+public class SwitchFMVContainer : MonoBehaviour
+{
+}

@@ -1,0 +1,6 @@
+public class TCorrespondenciaTipoUniformeMacro
+{
+	public TTiposUniforme TipoUniforme;
+
+	public string szMacro = "";
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Pairs a creature with an area.
+/// </summary>
+public class TCosaInteresante
+{
+	public CBicho pBicho;
+	public CArea pArea;
+};

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Firebomb inventory record. The inventory count is the saved number of grenades.
+/// </summary>
+public class TInfoMolotov : IInventoryItem
+{
+    public uint uNumeroGranadas;
+
+    public int Serialise(ISavRW _pRW)
+    {
+        uNumeroGranadas = _pRW.savType(uNumeroGranadas);
+
+        return (0);
+    }
+
+    public uint GetInventoryCount()
+    {
+        return (uNumeroGranadas);
+    }
+}
