@@ -1,11 +1,3 @@
-using velrevel.app;
-using velrevel.bicho;
-using velrevel.cmp;
-using velrevel.mnd;
-using velrevel.mus;
-using velrevel.prim;
-using velrevel.spr;
-using velrevel.tools;
 
 public class Alemanes
 {

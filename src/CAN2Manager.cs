@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
-using Assets.Scripts.Estructuras;
 
 public class CAN2Manager
 {
@@ -97,7 +96,7 @@ public class CAN2Manager
     string pszFullPathName = string.Format(CultureInfo.InvariantCulture, "{0}{1}", "DATA\\ANIMS\\", _pszFileName);
     CInfoCMsb pInfo;
 
-    pInfo=Globals.g_pGestorCMsb.LoadMsbDesdeFichero(pszFullPathName, Assets.Scripts.Estructuras.CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE);
+    pInfo=Globals.g_pGestorCMsb.LoadMsbDesdeFichero(pszFullPathName, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE);
     if(pInfo!=null) {
       CMsb lpMsb=pInfo.GetMsb();
 

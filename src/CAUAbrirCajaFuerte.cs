@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using static TMensajes;
 
 /// <summary>
 /// Walks to a safe, turns to face it, plays SEC_FORZAR for that sequence's frame count, then opens

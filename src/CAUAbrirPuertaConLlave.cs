@@ -1,5 +1,4 @@
 using static UnityEngine.UI.GridLayoutGroup;
-using static TMensajes;
 
 /// <summary>
 /// Walks to a locked door, turns to face it, plays the key animation, opens it and moves the

@@ -1,4 +1,3 @@
-using Greg;
 /// <summary>
 /// User action that walks the character to a visible enemy, turns it to face the enemy and plays
 /// the gag sequence, reporting compromised stealth from the accepted order until deactivation.

@@ -1,4 +1,3 @@
-using ADN.Generic;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,4 @@
-using DataPIA.Common;
 
-using static DataPIA.Common.Constants;
 
 /// <summary>
 /// Submachine gun action: draw, turn to a unit, dummy or position, fire, then holster after a wait

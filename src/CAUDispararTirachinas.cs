@@ -1,5 +1,4 @@
 using UnityEngine;
-using static CGestorConfigComportamientos;
 
 public class CAUDispararTirachinas : CAcUsuario
 {

@@ -1,5 +1,3 @@
-using GameToUnity;
-using IP_UnityPackages.GameToUnity;
 using UnityEngine;
 public class CAULlevarMuerto : CAcUsuario
 {

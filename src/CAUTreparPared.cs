@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Fruits;
 
 public class CAUTreparPared : CAcUsuario
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Utility;
-using CAT.Logistica;
 
 public class CAUUsarAscensor : CAcUsuario
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using NBases;
-using NAcciones;
 
 /// <summary>
 /// Driver seat counterpart of the gunner action. Once seated, it either sends destinations to the

@@ -1,10 +1,4 @@
 using System;
-using Fuego.Base;
-using Fuego.Gestores;
-using Fuego.MSB;
-using Fuego.Paths;
-using Fuego.Texto.Bancos;
-using Fuego.Texto.Effects;
 using Object = UnityEngine.Object;
 
 public class CAUUsarGarfio : CAcUsuario

@@ -1,5 +1,4 @@
 using UnityEngine;
-using static CCortina;
 
 public class CAUUsarVehiculo : CAcUsuario {
   private enum TEstado {

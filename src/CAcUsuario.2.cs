@@ -1,4 +1,3 @@
-using DataPIA.Common;
 
 /// <summary>
 /// Base for squad actions driven by player orders; the defaults report inactive, refuse every order

@@ -1,5 +1,4 @@
 using static UnityEngine.UI.GridLayoutGroup;
-using static TMensajes;
 using System;
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 
 #region MIS_USINGS
 using static CAlemanScript;
-using static TraductorMensajesScript;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 #endregion

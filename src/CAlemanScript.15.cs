@@ -1,5 +1,4 @@
 using System;
-using Tayx.Graphy.Utils.NumString;
 using UnityEngine;
 
 public partial class CAlemanScript : CCompor

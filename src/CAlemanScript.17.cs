@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Engine_Codebase___SOJUZCITY;
 using UnityEngine;
 
 public partial class CAlemanScript : CCompor

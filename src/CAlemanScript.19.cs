@@ -1,15 +1,8 @@
 using UnityEngine;
 
-using Script;
 
-using UQuat; // para tipo TAngulo
-using TiposC;
 using static Base;
 using static Globals;
-using static AI;
-using static Movimiento;
-using static EnCoMovimiento;
-using static BSGestSec;
 
 public partial class CAlemanScript : CCompor
 {

@@ -1,8 +1,6 @@
 using Unity.Profiling;
 using UnityEngine;
 using static CInvasion;
-using static CPatrulla;
-using static TutoManager;
 
 
 public partial class CAlemanScript : CCompor

@@ -1,24 +1,4 @@
 using System.Runtime.CompilerServices;
-using CAx;
-using CBool;
-using CBools;
-using CDCLA;
-using CEst;
-using CFx;
-using CIco;
-using CInvEnt;
-using CRebote;
-using CSon;
-using CTarget;
-using CWeb;
-using Cuentos;
-using FzGrf;
-using Ges;
-using GruInt;
-using Misc;
-using Mundo;
-using Sensores;
-using Snds;
 using UnityEngine;
 
 public partial class CAlemanScript : CCompor

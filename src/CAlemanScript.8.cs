@@ -1,4 +1,3 @@
-using Pregon;
 
 // Clase que representa el comportamiento de un aleman
 public partial class CAlemanScript : CCompor {

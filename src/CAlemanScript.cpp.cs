@@ -1,5 +1,4 @@
 using UnityEngine;
-using static SimCADHeaders;
 
 
 public partial class CAlemanScript : CCompor

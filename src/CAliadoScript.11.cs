@@ -1,10 +1,6 @@
 using UnityEngine;
 
-using static CCultura;
-using static CGestorMensajesMuyComunes;
-using static CSaboteable;
 
-using Logger;
 
 //===========================================================================//
 //

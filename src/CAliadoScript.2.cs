@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using static TATupu_tools;
 
 public partial class CAliadoScript: CCompor
 {

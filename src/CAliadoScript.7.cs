@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using OD;
 
 public partial class CAliadoScript : CCompor
 {

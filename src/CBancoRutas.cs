@@ -1,8 +1,3 @@
-using velrevel.bicho;
-using velrevel.cmp;
-using velrevel.mnd;
-using velrevel.spr;
-using velrevel.tools;
 
 /// <summary>
 /// Holds routes by name. Routes whose Init returns 1 are dropped.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TFlagsU32 = Tools.Flags;
 using TVectorGfx = System.Collections.Generic.List<UnityEngine.SpriteRenderer>;
 using TVectorGfx2D = System.Collections.Generic.List<UnityEngine.Sprite>;
 using TVectorMateriales = System.Collections.Generic.List<UnityEngine.Material>;

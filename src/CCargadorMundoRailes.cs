@@ -1,4 +1,3 @@
-using Assets.Scripts.Estructuras;
 
 public class CCargadorMundoRailes
 {

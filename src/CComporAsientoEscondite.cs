@@ -1,5 +1,5 @@
-using RALRAREX;
 using System.Runtime.CompilerServices;
+using Petardas;
 
 public class CComporAsientoEscondite : CCompor
 {

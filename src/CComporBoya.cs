@@ -3,7 +3,6 @@
 //----------------------------------------------------------------------------------------
 
 using System;
-using Norlaro.MSB;
 using UnityEngine;
 
 public class CComporBoya: CCompor

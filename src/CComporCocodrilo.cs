@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameToUnity;
 
 /// <summary>
 /// Crocodile behaviour as a state machine over m_uEstado, values 0 to 9 as named by the CROCO_

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameToUnity;
 
 /// <summary>
 /// Radio codes item. It fires its configured mission event at most once, when it ends up inside a

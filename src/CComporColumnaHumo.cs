@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameToUnity;
 
 /// <summary>
 /// Smoke column. Builds a cylinder volume plus particle smoke, and toggles it with the scene's

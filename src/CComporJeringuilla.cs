@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using System.Globalization;
-using BichoLab;
-using DravaRel;
 
 public class CComporJeringuilla : CCompor
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using FCCoreLib;
 using Newtonsoft.Json.Linq;
 
 public class CComporLanchaMotora : CCompor

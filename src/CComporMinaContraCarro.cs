@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameToUnity;
 
 /// <summary>
 /// Anti-tank mine component: while armed it explodes on contact with a vehicle or on a qualifying

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameToUnity;
 
 /// <summary>
 /// State of a sea mine that is saved to disk: whether it was defused and whether it exploded.

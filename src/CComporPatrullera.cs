@@ -1,4 +1,3 @@
-using Siconos.Sav;
 using System;
 using TMPro;
 using static CGestorImpactosBase;

@@ -1,4 +1,3 @@
-using OriginalGame;
 
 /// <summary>
 /// Radio that fires one configured event each time it is used.

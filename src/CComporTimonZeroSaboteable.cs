@@ -1,5 +1,4 @@
 using UnityEngine;
-using Base;
 
 /// <summary>
 /// Saboteable-rudder state shared with the character through SetTipoBicho.

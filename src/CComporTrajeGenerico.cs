@@ -1,4 +1,3 @@
-using CPPCast;
 using System;
 using System.Globalization;
 

@@ -1,4 +1,3 @@
-using CPPCast;
 using System;
 
 //---- Structs, Enums, Flags, Class & Delegates ----

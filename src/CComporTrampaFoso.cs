@@ -1,4 +1,3 @@
-using CPPCast;
 
 
 public class TInfoTrampaFoso

@@ -1,4 +1,4 @@
-using GameToUnity;
+using static GameToUnity;
 
 /// <summary>
 /// Steam vent cycle: E_INACTIVA, then E_VAPOR_CRECE, E_VAPOR_MANTIENE, E_VAPOR_DECRECE and back to

@@ -1,7 +1,3 @@
-using velrevel.app;
-using velrevel.mnd;
-using velrevel.spr;
-using velrevel.tools;
 
 /// <summary>
 /// A condition about one object named by the BICHO token; the object is looked up again before the

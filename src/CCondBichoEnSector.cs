@@ -1,4 +1,3 @@
-using velrevel.spr;
 
 /// <summary>
 /// Checks whether the object is in m_pSector. When either one is null, the previous result is left

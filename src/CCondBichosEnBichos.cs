@@ -1,8 +1,3 @@
-using velrevel.app;
-using velrevel.bicho;
-using velrevel.dis;
-using velrevel.spr;
-using velrevel.tools;
 
 /// <summary>
 /// Checks whether objects are inside containers. Each side is either one token or a named list; any

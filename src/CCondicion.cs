@@ -1,7 +1,3 @@
-using velrevel.cmp;
-using velrevel.cin;
-using velrevel.spr;
-using velrevel.tools;
 
 /// <summary>
 /// Base script condition. A derived class reports whether it holds on each checked tick; this class

@@ -2,9 +2,7 @@ using System;
 
 using Unity.Mathematics;
 
-using static GlobalDeclarations;
 using static GlobalMembers;
-using static CGameEngine;
 
 public class CControladorCaja3d : ISavRWSerialise {
     public CControladorCaja3d() {

@@ -1,5 +1,3 @@
-using Lorlavo.Tacticops.Input;
-using Lorlavo.Tacticops.Debug;
 using UnityEngine;
 /// <summary>
 /// Cursor mode for knifing with a single selected soldier. Which units light it up and which orders

@@ -1,5 +1,3 @@
-using Lorlavo.Tacticops.Input;
-using Lorlavo.Tacticops.Debug;
 using UnityEngine;
 /// <summary>
 /// Gagging mode: only living, conscious soldiers and patrollers react, and the cursor graphic is

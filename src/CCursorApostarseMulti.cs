@@ -1,5 +1,3 @@
-using Lorlavo.Tacticops.Input;
-using Lorlavo.Tacticops.Debug;
 using UnityEngine;
 /// <summary>
 /// Guard-post mode for a group. A right release sends each controlled unit its own order, but only

@@ -1,5 +1,3 @@
-using Lorlavo.Tacticops.Input;
-using Lorlavo.Tacticops.Debug;
 using UnityEngine;
 /// <summary>
 /// Guard-post mode for a single unit. The graphic is fixed and nothing reacts under the cursor;

@@ -1,5 +1,4 @@
 using Facepunch.Steamworks;
-using App;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.CompilerServices;
 using UnityEngine;

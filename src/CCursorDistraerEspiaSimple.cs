@@ -1,6 +1,5 @@
 using UnityEngine;
 using Facepunch.Steamworks;
-using App;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.CompilerServices;
 /// <summary>

@@ -1,5 +1,3 @@
-using Rotterdam;
-using Rotterdam.IA;
 
 /// <summary>
 /// Syringe cursor. A click injects a live soldier or patrol, otherwise it walks to the clicked

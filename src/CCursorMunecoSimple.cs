@@ -1,4 +1,3 @@
-using LibJuegoRV2;
 /// <summary>
 /// Decoy mode. A left click places the decoy on walkable dry ground.
 /// </summary>

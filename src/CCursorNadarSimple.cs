@@ -1,4 +1,3 @@
-using LibJuegoRV2;
 /// <summary>
 /// Swim mode. Clicking water swims there, clicking walkable ground climbs out, and any other spot
 /// is moved to the nearest valid point.

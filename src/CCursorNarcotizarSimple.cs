@@ -1,4 +1,3 @@
-using LibJuegoRV2;
 /// <summary>
 /// Drug mode. It drugs bottles or dog food when clicked, and otherwise moves the ally to the spot.
 /// </summary>

@@ -1,4 +1,3 @@
-using LibJuegoRV2;
 /// <summary>
 /// Wall-hug mode. A left click on a wall that can be leaned on moves along it, and other spots or a
 /// right release leave the wall.

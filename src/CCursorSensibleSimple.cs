@@ -1,4 +1,5 @@
 using UnityEngine;
+using Petardas;
 
 /// <summary>
 /// Cursor logic for the selected soldier. It picks the cursor shape from what lies under the

@@ -1,5 +1,3 @@
-using DranolorLib;
-using DranolorGlobals;
 
 /// <summary>
 /// Cursor mode that reacts only to objects accepted by the shared "asomado" sensitivity test, shows

@@ -1,5 +1,3 @@
-using DranolorLib;
-using DranolorGlobals;
 
 
 /// <summary>

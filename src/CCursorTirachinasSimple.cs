@@ -1,4 +1,3 @@
-using Logs;
 
 /// <summary>
 /// Slingshot cursor mode: shows an aim cursor where a shot is possible and turns left clicks into

@@ -1,4 +1,3 @@
-using Logs;
 
 /// <summary>
 /// Wire trap cursor: the first click records one end of the wire, the second lays the wire to the

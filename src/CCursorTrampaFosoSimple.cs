@@ -1,4 +1,3 @@
-using Logs;
 
 /// <summary>
 /// Pit trap cursor: digs where the ground can be dug, otherwise just walks the character to the

@@ -1,4 +1,3 @@
-using Logs;
 
 /// <summary>
 /// Climbing cursor: the pointer above the character means climb up, below means climb down, in map

@@ -1,4 +1,3 @@
-using Logs;
 
 /// <summary>
 /// Drugged bottle cursor: places a drugged bottle at the clicked point when the character carries

@@ -1,4 +1,3 @@
-using Logs;
 
 /// <summary>
 /// Plain bottle cursor: same rules as the drugged bottle mode but requires and places an ordinary

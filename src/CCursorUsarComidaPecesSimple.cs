@@ -1,4 +1,3 @@
-using Logs;
 
 /// <summary>
 /// Fish food cursor: feeds a fish school under the pointer, otherwise walks to the clicked point.

@@ -1,6 +1,4 @@
-using AssetsLib;
 using System.Globalization;
-using Tayx.Graphy.Utility;
 
 public class CDummy
 {

@@ -1,7 +1,4 @@
 using System;
-using Domain.Misc.Graphics;
-using Graphics_3D;
-using Runtime.Core;
 
 /// <summary>
 /// Loads a versioned visual level file in two stages: Init reads the header and per-camera tables,

@@ -1,6 +1,5 @@
 using System;
 
-using Graphics_Models;
 using UnityEngine;
 
 public class CEsqueleto_Objetos3d

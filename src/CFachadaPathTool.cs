@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using File = UnityEngine.Windows.File;
 
 /// <summary>
 /// Per-character route control. It plans and optimizes a route, follows it, and then carries out

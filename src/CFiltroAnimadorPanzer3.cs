@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Globalization;
 
-using static GlobalEnum;
 using Random = UnityEngine.Random;
 using Unity.Mathematics;
 using Unity.Collections;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using static GlobalEnum;
 using Random = UnityEngine.Random;
 using Unity.Mathematics;
 using Unity.Collections;

@@ -1,4 +1,3 @@
-using FENRARO_Wrapper;
 
 /// <summary>
 /// Decides each tick how the mission ends and which end or hint message to show, using priorities,

@@ -1,7 +1,6 @@
 using Unity.Mathematics; // math
 using UnityEngine;
 
-using BDDebug;
 
 /// <summary>
 /// One broken wall piece placed by an explosion. The scenario, sector, position, angle and look are

@@ -1,5 +1,4 @@
 using System;
-using HSLib.Sav;
 
 /// <summary>
 /// Keeps track of the sounds this manager starts, so it can set their volume and pan each frame

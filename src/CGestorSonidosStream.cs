@@ -1,4 +1,4 @@
-using OriginalGame;
+using static OriginalGame;
 
 /// <summary>
 /// A thin wrapper over the global stream player. The ids returned by Play and PlayLoop are that

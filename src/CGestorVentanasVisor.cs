@@ -1,8 +1,5 @@
 using System;
 
-using in_game;
-using General;
-using Core;
 public class CGestorVentanasVisor
 {
     public const int FORMATO_UNO_0 = 0;

@@ -1,4 +1,4 @@
-using Base;
+using static Base;
 using UnityEngine;
 using Unity.Mathematics;
 

@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using Sfs;
 
 public class CHabitaculo : ISavRWSerialise
 {

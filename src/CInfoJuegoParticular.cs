@@ -1,4 +1,3 @@
-using Base;
 
 /// <summary>
 /// Per-game limits on which side's units and which allies this player may control.

@@ -1,8 +1,3 @@
-using velrevel.bicho;
-using velrevel.cmp;
-using velrevel.mus;
-using velrevel.spr;
-using velrevel.tools;
 
 /// <summary>
 /// Alarm that turns a set of lights on and plays a looping sound. While on, the volume drops after

@@ -1,9 +1,3 @@
-using velrevel.app;
-using velrevel.cin;
-using velrevel.mnd;
-using velrevel.prim;
-using velrevel.spr;
-using velrevel.tools;
 
 /// <summary>
 /// Named flags that other code can set and test by id. Ids are given out in order of creation and

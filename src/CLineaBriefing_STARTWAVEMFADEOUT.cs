@@ -1,6 +1,5 @@
 using Facepunch.Steamworks;
 using Newtonsoft.Json;
-using OriginalGame;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.ResourceProviders;

@@ -1,6 +1,5 @@
 using Facepunch.Steamworks;
 using Newtonsoft.Json;
-using OriginalGame;
 using System;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

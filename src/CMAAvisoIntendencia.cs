@@ -1,4 +1,3 @@
-using Base;
 
 /// <summary>
 /// Mode that shows a mission notice and then opens the menu that matches the notice type.

@@ -1,5 +1,5 @@
 using System;
-using Base;
+using static Base;
 
 /// <summary>
 /// Plays a briefing, saves the view camera on entry and restores it on exit, then returns to

@@ -1,4 +1,3 @@
-using CDNetwork;
 using UnityEngine;
 
 //CMotorPeaton. Movimiento básico terrestre de un humano

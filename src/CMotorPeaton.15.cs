@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TSorigen;
 
 public partial class CMotorPeaton : CMotor
 {

@@ -1,29 +1,6 @@
 using static Base;
-using static C_BICHO_globals;
-using static Pool;
 using static Globals;
-using static MainOld;
 using static Misc;
-using static c_intersecta_plane;
-using static Precess_Databank;
-using static PrimitivaComportamiento2;
-using static CGestorAnimaciones;
-using static POOL_TEscalares;
-using static HumanAnims;
-using static Globals_Modelos;
-using static Globals_Anims_Naked;
-using static Globals_Escenarios;
-using static GLOBALS_SECCIONESMOTORANIMCONTROLLED;
-using static CAnimGroupUnica;
-using static CGestorProcesos;
-using static CGestorEventosImagen;
-using static CGestorSectores;
-using static Globals_Enemigos_Habilidades;
-using static Habilidades_Enemigos;
-using static Globals_Food;
-using static Globals_Comun_Habilidades;
-using static Habilidades_Comun;
-using static Beware;
 public partial class CMotorPeaton : CMotor
 {
 	/// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 using static CImpacto;
 using static CMotor;
 using static CMotorPeaton;
-using static CMoveableObj;
 using static DefsMotores;
 using static DefsMotores.TModoAvance;
 using static GlobalMembers;

@@ -1,7 +1,5 @@
 using System;
 using Unity.Mathematics;
-using EEGeometry;
-using Common.Sav;
 
 public partial class CMotorPeaton : CMotor
 {

@@ -1,5 +1,4 @@
 using System;
-using Galaxy.Scripts;
 using UnityEngine;
 
 public partial class CMundo

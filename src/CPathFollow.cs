@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using U3DEditor;
 
 
 public class CPathFollow : ISavRWSerialise

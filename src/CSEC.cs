@@ -5,14 +5,9 @@ using System.Linq;
 
 using static Geometry;
 using static GlobalMembers;
-using static ConstantesCentinela;
-using static Bichos;
-using static Personajes;
 using static CMapa;
 using static CBicho;
-using static RandHelper;
 
-using TStackedDescPos = TStack<TDescriptorPosicion>;
 
 using b8 = System.Boolean;
 using s32 = System.Int32;

@@ -1,4 +1,3 @@
-using Braille.AIForce;
 /// <summary>
 /// Grenadier weapon: a shot at a creature only arms a countdown, and the grenade is thrown by Run
 /// once the countdown reaches zero. Every other fire request is ignored.

@@ -1,4 +1,3 @@
-using Braille.AIForce;
 using Unity.Mathematics;
 using UnityEngine;
 /// <summary>

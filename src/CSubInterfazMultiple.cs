@@ -2,7 +2,6 @@
 
 using UnityEngine;
 using System;
-using Nettle;
 
 public class CSubInterfazMultiple : CSubInterfaz
 {

@@ -1,4 +1,3 @@
-using BiSDK.SaveRW;
 using Unity.Mathematics;
 
 public class CUsaHab : ISavRWSerialise

@@ -1,6 +1,4 @@
 using System;
-using MathUtils;
-using GameToUnity;
 
 /// <summary>
 /// Fence between m_vPosA and m_vPosB. It can be cut only while it is not live. Cutting while live

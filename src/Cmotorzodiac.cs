@@ -1,5 +1,4 @@
 using System;
-using Geom;
 
 public class CMotorZodiac : CMotor
 {

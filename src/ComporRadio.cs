@@ -1,4 +1,3 @@
-using OriginalGame;
 using System;
 
 /// <summary>

@@ -1,7 +1,6 @@
-using InputManager;
+using static InputManager;
 using UnityEngine;
 
-using com.ootii.Messages;
 
 public class ConsoleEscape : MonoBehaviour
 {

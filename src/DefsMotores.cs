@@ -1,13 +1,7 @@
 using System;
 using System.Globalization;
 using Object = System.Object;
-using pon3;
-using pon3.mapa;
 using Unity.Mathematics;
-using TVector3 = pon3.TVector3;
-using TVector2 = pon3.TVector2;
-using TRay = pon3.TRay;
-using pon3.apoWin32;
 using Random = System.Random;
 
 // __________________________________________________________________________

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Unity.Mathematics;
 using Newtonsoft.Json;
-using static loaderAnim;
 
 /// <summary>
 /// Shortens a facade route by unfolding the joined walls into one 2D plane and placing each

@@ -1,5 +1,4 @@
 using Assets._04_Scripts;
-using CompaPaco;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using CTV;
 using System;
 using System.Collections.Generic;
 using Tiempo = System.UInt32;

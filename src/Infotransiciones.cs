@@ -1,6 +1,3 @@
-using velrevel.mus;
-using velrevel.spr;
-using velrevel.tools;
 
 public class Infotransiciones
 {

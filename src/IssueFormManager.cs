@@ -5,11 +5,7 @@ using System.IO;
 using UnityEngine.Networking;
 using System;
 using Assets._04_Scripts.IssueReporting;
-using _04_Scripts.Enums;
 using Assets._04_Scripts;
-using Assets._04_Scripts.GestorAplicacion;
-using CommonStructs;
-using Assets._00_FenteTia2_Art.Art_art.Items.Hangar.Bonus_Book;
 
 public class IssueFormManager : MonoBehaviour
 {

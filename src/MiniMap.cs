@@ -1,4 +1,3 @@
-using static GlobalFunctions;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Collections;

@@ -1,5 +1,4 @@
 using System;
-using Device;
 
 public partial class Misc
 {

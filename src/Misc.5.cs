@@ -1,4 +1,5 @@
 using UnityEngine;
+using Petardas;
 
 public partial class Misc
 {

@@ -1,8 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using ComponentStuff;
-using Action = ActionStuff.Action;
-using ActionModifier = ActionStuff.ActionModifier;
 
 public partial class Misc
 {

@@ -1,5 +1,4 @@
 using System;
-using Gameplay;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 

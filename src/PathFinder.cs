@@ -1,15 +1,3 @@
-using BD.Bicho;
-using BD.Core;
-using BD.Core.Exceptions;
-using BD.Core.GameplayComponents;
-using BD.Core.Ini;
-using BD.Core.Logging;
-using BD.Level;
-using BD.NetSimu;
-using BD.Weapon;
-using BD.WorldState;
-using Level.Gfx;
-using Logic;
 using UnityEngine;
 
 public class PathFinder

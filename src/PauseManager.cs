@@ -1,7 +1,4 @@
-using _04_Scripts.Enums;
-using _04_Scripts.Extensions;
 using Assets._04_Scripts;
-using Compro.DebugUtility;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

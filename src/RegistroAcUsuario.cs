@@ -1,4 +1,5 @@
 using System;
+using SectionZero;
 
 /// <summary>
 /// Static registry of player actions. Each entry of TablaRegistroCAcUsuario pairs a name with a

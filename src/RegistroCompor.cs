@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Petardas;
+using Game.Scripts.Entities.Component.Vehicle;
 
 public class RegistroCompor
 {

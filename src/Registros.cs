@@ -1,20 +1,3 @@
-using velrevel.acc;
-using velrevel.ani;
-using velrevel.are;
-using velrevel.bicho;
-using velrevel.cmp;
-using velrevel.dis;
-using velrevel.ent;
-using velrevel.ldr;
-using velrevel.mcfg;
-using velrevel.mnd;
-using velrevel.mus;
-using velrevel.opt;
-using velrevel.prim;
-using velrevel.spr;
-using velrevel.tools;
-using velrevel.tra;
-using velrevel.vid;
 
 public class Registros
 {

@@ -1,4 +1,3 @@
-using Base = ConstantesBase.ConstantesBase;
 
 /// <summary>
 /// Registry that maps a type name to a factory for a collision volume and, once known, the runtime

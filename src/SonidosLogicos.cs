@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using OriginalGame;
 
 /// <summary>
 /// One entry in the static table of noise kinds, keyed by uFli. A uDuracion of uint.MaxValue means

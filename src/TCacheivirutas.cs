@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Base = ConstantesBase.ConstantesBase;
 
 /// <summary>
 /// One carried creature together with the list-membership state it had before it was picked up, so

@@ -1,4 +1,3 @@
-using static JVK;
 
 
 public class TEvInput

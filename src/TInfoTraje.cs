@@ -1,5 +1,4 @@
 using UnityEngine;
-using Base;
 /// <summary>
 /// Disguise inventory: slot 0 is the worn uniform, the used slots are packed from 0, and
 /// ID_UNIFORME_NULL marks the empty ones. The table holds at most 10.

@@ -1,4 +1,3 @@
-using OriginalGame;
 
 /// <summary>
 /// Saved state for a ramp; only its state value is stored.

@@ -1,15 +1,9 @@
 using Tayx.Graphy;
 using UnityEngine;
 
-using static xxl_tw;
 using static GlobalMembers;
-using static CControlEscenario;
 using static CControladorAnimacion3d;
-using static Personajes;
-using static RandHelper;
-using static InterfazUsuario;
 using static CMundo;
-using static Secuencia;
 
 using b8 = System.Boolean;
 using s32 = System.Int32;

@@ -1,4 +1,3 @@
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 public class V_CVentana_Raiz_Manual : V_CVentana

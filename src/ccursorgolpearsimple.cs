@@ -1,6 +1,3 @@
-using Rotterdam;
-using Rotterdam.IA;
-using Script.IA;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,3 @@
-using Rotterdam;
-using Rotterdam.Data;
-using Rotterdam.IA;
-using Script.IA;
 using UnityEngine;
 using UnityEngine.Video;
 using static UnityEngine.GraphicsBuffer;

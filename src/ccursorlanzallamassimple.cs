@@ -1,6 +1,3 @@
-using Rotterdam;
-using Script.IA;
-using Rotterdam.IA;
 
 /// <summary>
 /// Flamethrower cursor. Pressing or double clicking fires at the point, releasing stops, and moving

@@ -1,5 +1,4 @@
 using System;
-using Qualenex;
 using Newtonsoft.Json;
 using UnityEngine;
 
