@@ -890,20 +890,6 @@ public partial class CBicho : CReceptorMensajes
     }
 
     // Gestión del campo de la libreta donde saldra el bicho
-    public static readonly TInfoColorPuntoLibreta[] s_TablaInfoColoresLibreta =
-        new[] {
-            new TInfoColorPuntoLibreta("Azul Claro", TColorPuntoLibreta.COLORPUNTOLIBRETA_AZUL_CLARO),
-            new TInfoColorPuntoLibreta("Azul Oscuro", TColorPuntoLibreta.COLORPUNTOLIBRETA_AZUL_OSCURO),
-            new TInfoColorPuntoLibreta("Celeste", TColorPuntoLibreta.COLORPUNTOLIBRETA_CELESTE),
-            new TInfoColorPuntoLibreta("Rojo", TColorPuntoLibreta.COLORPUNTOLIBRETA_ROJO),
-            new TInfoColorPuntoLibreta("Naranja", TColorPuntoLibreta.COLORPUNTOLIBRETA_NARANJA),
-            new TInfoColorPuntoLibreta("Amarillo", TColorPuntoLibreta.COLORPUNTOLIBRETA_AMARILLO),
-            new TInfoColorPuntoLibreta("Verde Claro", TColorPuntoLibreta.COLORPUNTOLIBRETA_VERDE_CLARO),
-            new TInfoColorPuntoLibreta("Gris", TColorPuntoLibreta.COLORPUNTOLIBRETA_GRIS),
-            new TInfoColorPuntoLibreta("Objeto Interesante", TColorPuntoLibreta.COLORPUNTOLIBRETA_OBJETO_INTERESANTE)
-        };
-    public static TRelacionAniTamanoCuadricula[] s_TablaRelacionAniTamanoCuadricula;
-    private static TTipoArmaChusmaEnCoordenadas[] s_aTipoArmaChusmaEnCoordenadas;
     public static int GetNColoresLibreta() { return (int)s_TablaInfoColoresLibreta.Length; }
     public static string GetNombreColorLibreta(int i) { return s_TablaInfoColoresLibreta[i].pszNameColor; }
     public static TColorPuntoLibreta GetColorLibreta(int i) { return (s_TablaInfoColoresLibreta[i].Color); }
@@ -1142,70 +1128,6 @@ public partial class CBicho : CReceptorMensajes
     private CRemolque m_pRemolque;
     private bool m_bJugadorEstaIntercambiando;
 
-    /// <summary>
-    /// The table is indexed by the TipoBicho value, so its entries must stay in enum order.
-    /// </summary>
-    private static TStringDeTPB[] s_aTablaStringsTPB = new[] {
-        new TStringDeTPB((int)TipoBicho.TPB_INCORPOREO),
-        new TStringDeTPB((int)TipoBicho.TPB_COSAAPLANADA, "Superficie estática", FiguraSonora.Val.Superficie_estatica),
-        new TStringDeTPB((int)TipoBicho.TPB_CONTROLDEDIBUJO, "Sin_Nombre"),
-        new TStringDeTPB((int)TipoBicho.TPB_NUKE, "Tronco"),
-        new TStringDeTPB((int)TipoBicho.TPB_ELEVADOR, "Ascensor"),
-        new TStringDeTPB((int)TipoBicho.TPB_PUERTA, "Puerta"),
-        new TStringDeTPB((int)TipoBicho.TPB_PUERTASECTOR, "Puerta Sector"),
-        new TStringDeTPB((int)TipoBicho.TPB_PEATON, "Peatón", FiguraSonora.Val.Peaton),
-        new TStringDeTPB((int)TipoBicho.TPB_SIERRA, "Sierra"),
-        new TStringDeTPB((int)TipoBicho.TPB_CAMION, "Camion"),
-        new TStringDeTPB((int)TipoBicho.TPB_TANQUE, "Tanque"),
-
-        new TStringDeTPB((int)TipoBicho.TPB_ARMA_FIJA, "Artilleria Fija", FiguraSonora.Val.Arma_Fija),
-        new TStringDeTPB((int)TipoBicho.TPB_APOYABLE, "Apoyable", FiguraSonora.Val.Placa_Base),
-        new TStringDeTPB((int)TipoBicho.TPB_CARROCERIA, "Carroceria", FiguraSonora.Val.Carroceria),
-        new TStringDeTPB((int)TipoBicho.TPB_BOLA, "Bola de Remolque"),
-        new TStringDeTPB((int)TipoBicho.TPB_VACA, "Vaca Rumiante"),
-        new TStringDeTPB((int)TipoBicho.TPB_COLA, "Cola Rumiante"),
-        new TStringDeTPB((int)TipoBicho.TPB_BURBUJEADOR, "Burbujeador"),
-        new TStringDeTPB((int)TipoBicho.TPB_TACO, "Fake_Generico_Taco"),
-        new TStringDeTPB((int)TipoBicho.TPB_BICHO, "Fake_Bicho_Generico"),
-        new TStringDeTPB((int)TipoBicho.TPB_CUSTOM, "CUSTOM"),
-        new TStringDeTPB((int)TipoBicho.TPB_ALFOMBRA, "Alfombra"),
-        new TStringDeTPB((int)TipoBicho.TPB_OVNI, "Soldados del Futuro", FiguraSonora.Val.Helicoptero),
-
-        new TStringDeTPB((int)TipoBicho.TPB_PINCHO, "Pincho", FiguraSonora.Val.Pincho),
-        new TStringDeTPB((int)TipoBicho.TPB_ZANCUDO, "Zancudo"),
-        new TStringDeTPB((int)TipoBicho.TPB_CHOCAAGORRO, "Chocagorro"),
-        new TStringDeTPB((int)TipoBicho.TPB_CHUSMA, "Chusma"),
-        new TStringDeTPB((int)TipoBicho.TPB_ELEFANTE, "ELEFANTEEEE"),
-        new TStringDeTPB((int)TipoBicho.TPB_ITEM, "***item***", FiguraSonora.Val.objeto),
-        new TStringDeTPB((int)TipoBicho.TPB_ITEMBOTIQUIN, "Botiquin", FiguraSonora.Val.objeto),
-        new TStringDeTPB((int)TipoBicho.TPB_ITEMMUNICION, "Municion", FiguraSonora.Val.objeto),
-        new TStringDeTPB((int)TipoBicho.TPB_ITEMGRANADAS, "Granadas", FiguraSonora.Val.objeto),
-        new TStringDeTPB((int)TipoBicho.TPB_ITEMNITROGLICERINA, "Nitroglicerina", FiguraSonora.Val.objeto),
-        new TStringDeTPB((int)TipoBicho.TPB_ITEMMANZANA, "Manzana", FiguraSonora.Val.objeto),
-
-        new TStringDeTPB((int)TipoBicho.TPB_MUELLEZAMBOMBA, "Muelle"),
-        new TStringDeTPB((int)TipoBicho.TPB_NIDODEAMETRALLADORAS, "Nido de Ametralladoras"),
-        new TStringDeTPB((int)TipoBicho.TPB_CABALLO, "Caballo"),
-        new TStringDeTPB((int)TipoBicho.TPB_HELICOPTERO, "Helicoptero", FiguraSonora.Val.Helicoptero),
-        new TStringDeTPB((int)TipoBicho.TPB_AVIONETA, "Avioneta"),
-        new TStringDeTPB((int)TipoBicho.TPB_TRAINERA, "Trainera"),
-        new TStringDeTPB((int)TipoBicho.TPB_BARCAZA, "Barcaza"),
-        new TStringDeTPB((int)TipoBicho.TPB_LANCHA_MOTORA, "Lancha Motora"),
-        new TStringDeTPB((int)TipoBicho.TPB_GLOBO, "Globo"),
-        new TStringDeTPB((int)TipoBicho.TPB_PATRULLERA, "Patrullera"),
-        new TStringDeTPB((int)TipoBicho.TPB_SILLA_ALIADA, "Silla aliada"),
-        new TStringDeTPB((int)TipoBicho.TPB_SILLA, "Silla"),
-        new TStringDeTPB((int)TipoBicho.TPB_MESA, "Mesa"),
-        new TStringDeTPB((int)TipoBicho.TPB_CAJA, "Caja"),
-        new TStringDeTPB((int)TipoBicho.TPB_CAMA, "Cama"),
-        new TStringDeTPB((int)TipoBicho.TPB_ZODIAC, "Zodiac"),
-
-        new TStringDeTPB((int)TipoBicho.TPB_PANDA, "Panda"),
-        new TStringDeTPB((int)TipoBicho.TPB_MONTA, "Montaña alemana"),
-        new TStringDeTPB((int)TipoBicho.TPB_MONTA_ALEMANA, "Montaña All."),
-        new TStringDeTPB((int)TipoBicho.TPB_WILLIS, "Willis"),
-    };
-
     private static int m_WILLIS;
     private static int m_CAMION;
     private static int m_TANQUE;
@@ -1230,6 +1152,4 @@ public partial class CBicho : CReceptorMensajes
     private int m_PosTablaSonidosESA;
 
     private bool m_bEsFantasma;
-
-    private static bool s_currentDebugDummy = false;
 }

@@ -20,6 +20,8 @@ public partial class CGestorOrdenesUsuario
 		public bool bModo;
 		public TCampoUnion CampoUnion;
 		public TModificador Modificador;
+		public string pszDesc;
+		public uint uLenStrParams;
 
 		/// <summary>
 		/// The second set of names repeats the CU_ values under other spellings, so both spellings

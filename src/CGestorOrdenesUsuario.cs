@@ -13,12 +13,6 @@ public partial class CGestorOrdenesUsuario {
 
     ///////////
     // RES
-    struct TDescOrden {
-        public TOrdenUsuario.Verbo.Val Verbo;
-        public string pszLit;
-        public string pszDesc;
-        public uint uLenStrParams;
-    }
     private static TDescOrden[] m_aDescOrdenes;
 
     // Ctor

@@ -456,10 +456,3 @@ public class CGestorScriptsEventos : ISavRWSerialise
         }
     }
 }
-
-public class TRegistroEvento
-{
-    public string pszNombre;
-    public uint uEvento;
-    public TFuncionEvento pFunc;
-}

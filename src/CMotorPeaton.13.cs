@@ -9,39 +9,6 @@ using c_sbyte = System.SByte;
 
 public partial class CMotorPeaton : CMotor
 {
-    /// <summary>
-    /// Horizontal velocity is multiplied by this while falling. For example, a speed of 10 becomes
-    /// 8.
-    /// </summary>
-    private const float FACTOR_INERCIA = 0.8f;
-
-    private uint m_uEstado;
-    private CCable m_pCable;
-    private TPared m_pPared;
-    private TPared m_pParedARebasar;
-    private TSector m_pSectorDondeCaigo;
-    private bool m_bInercias;
-    private bool m_bPegadoParedHaciaIzquierda;
-    private TVector2 m_PasoPrecalculado;
-    private uint m_uTimerAnim;
-    private float m_fZBaseSalto;
-    private float m_fAParabola;
-    private float m_fBParabola;
-    private bool m_bPasaCableReverse;
-    private TAngulo m_AngDeseado;
-    private TAngulo m_VelAngActual;
-    private TVector3 m_Destino;
-    private TVector2 m_VecVelocidad;
-    private float m_fVelZ;
-    private float m_fVelDeseada;
-    private TVector2 m_Impulso;
-    private TVector3 m_PosPegadoPared;
-    private TVector2 m_VecPared;
-    private TVector2 m_VecNormalPared;
-    private bool m_bParedRebasada;
-    private uint m_uNumFaseAnimSaltarDesdeFachada;
-    private uint m_uNumFaseAnimMorirEnFachada;
-    private TEstadoEstaticoDinamico m_EstadoEstaticoDinamico;
 
     //Métodos:
 

@@ -3,51 +3,6 @@ using Unity.Mathematics;
 
 public partial class CMotorPeaton : CMotor
 {
-    public const float ACELERACION_MAX_DEFECTO = 0.1f;
-    private const float FACTOR_INERCIA_GOTOBUSC = 0.7f;
-    private const float MAX_VEL_Z_AL_SUMERGIRSE = 35.0f;
-    private const float RADIO_CHARCO_PEATON_DEFECTO = 30.0f;
-
-    /// Punteros
-    private CBicho m_pVentana;
-    private CBicho m_pBichoImpideMoverme = null;
-    private CBicho? m_pBichoQueMeAtropella;
-    private TSector m_pSectorDondeCaigo;    /// Aqui caigo cuando me echan por una ventana
-
-    /// Otros
-    private bool m_bInercias = false;
-    private bool m_bApartableInterno = false;
-    private uint m_uMaxSecExplosion;
-    private uint m_uSecExplosionUsada;
-    private bool m_bHaTerminadoDePalmar;
-    private bool m_bPalmando = false;
-    private bool m_bImpulsadoForzosamente;
-    private bool m_bMuertoBajoAgua;
-    private bool m_bMuertoAguaPuedeHundirse;
-    private float m_fMuertoVelCorriente;
-    private uint m_uTimerAnim;                 // Para no comernos toda la anim en el evadir y el girar, el airbag y demás tonterías.
-    private float m_fFrameAct;
-    private bool m_bSaltoVentanaImpulsadoLargo;
-    private float m_fVelSaltandoImpulsadoPrimerTick;
-    private TVector2 m_VecVelTrasImpulsoForzoso;
-    private uint m_uTipoActividad;
-
-    private ModoIninterrumpibleMotor m_ModoIninterrumpibleMotor;
-    private TVector2 m_VecVelocidad;
-    private float m_fVelZ;
-
-    private float m_fZInicioCaida;
-    private uint m_uNumFaseAnimMorirEnFachada;
-    private bool m_bLanzadaSecCaerseHeridoDesdeFachadaT3;
-
-    private CBicho? m_pVentanaVolando;
-
-    /// Vida de los bichos
-    private TEstadoEstaticoDinamico m_EstadoEstaticoDinamico;
-
-    /// Otros
-    public CUsaAnimadorHumano m_UsaAnim;
-    
     private void SubRunSTIN_MURIENDO_EN_FACHADA()
     {
         CalculaDesplazamientoMuriendo_EnFachada();

@@ -98,7 +98,7 @@ public class TEscalaInterescenario : ISavRWSerialise
         return 0;
     }
 }
-public class CMotorPeaton : CMotor
+public partial class CMotorPeaton : CMotor
 {
     /// <summary>
     /// Single-bit values, so several animation-end flags can be combined in one uint, with FL_NONE

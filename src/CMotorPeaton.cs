@@ -27,6 +27,10 @@ public partial class CMotorPeaton : CMotor {
     private const float Z_SOBRE_FONDO = 1.0f;
     private const float VELOCIDAD_ATROPELLADO = 4.5f;
     private const float UMBRAL_VELOCIDAD_MINIMA_ATROPELLADO = 4.0f;
+    /// <summary>
+    /// Horizontal velocity is multiplied by this while falling. For example, a speed of 10 becomes
+    /// 8.
+    /// </summary>
     private const float FACTOR_INERCIA = 0.8f;
     private const float FACTOR_INERCIA_GOTOVEL = 0.6f;
     private const float FACTOR_INERCIA_GOTOBUSC = 0.7f;
@@ -73,7 +77,7 @@ public partial class CMotorPeaton : CMotor {
     private CCable m_pCable;
     private TPared m_pPared,
                          m_pParedARebasar;               // Para el modo 3D tengo que saber que pared estoy rebasando
-    private TSector m_pSectorDondeCaigo;
+    private TSector m_pSectorDondeCaigo;    /// Aqui caigo cuando me echan por una ventana
     private TPared m_pParedSaltoAcantilado;
     private int m_iTramoARebasar;
     private bool m_bAgachado, m_bSubiendo, m_bInercias,
@@ -120,7 +124,7 @@ public partial class CMotorPeaton : CMotor {
     private bool m_bMuertoBajoAgua;
     private bool m_bMuertoAguaPuedeHundirse;
     private float m_fMuertoVelCorriente;
-    private uint m_uTimerAnim;
+    private uint m_uTimerAnim;                 // Para no comernos toda la anim en el evadir y el girar, el airbag y demás tonterías.
     private float m_fFrameAct;
     private uint m_uSecLibreGen, m_uSecLibreGen2;
     private uint m_uTickMarcaTiempo, m_uTickMarcaTiempoExtra, m_uNumTicksParabola;
@@ -142,18 +146,9 @@ public partial class CMotorPeaton : CMotor {
     private uint m_uTimerAnimTrasImpulsoForzoso;
 
     private uint m_uTimerFrenando;
-    private enum TTipoAnimalTorsionable {
-        ATE_NINGUNO = 0,
-        ATE_CHIMPANCE
-    };
     private TTipoAnimalTorsionable m_enmTipoAnimalTorsionable;
 
     // Fin del goto buscador
-    private enum TFinGotoBusc {
-        FIN_GOTOBUSC_RECTO,
-        FIN_GOTOBUSC_CURVA_DCHA,
-        FIN_GOTOBUSC_CURVA_IZDA
-    }
     private TFinGotoBusc m_TipoFinGotoBuscador;
 
     // --------------------------------------------------------------
@@ -173,53 +168,15 @@ public partial class CMotorPeaton : CMotor {
     // --------------------------------------------------
 
     // Modos posibles de movimiento horizontal del motor
-    private enum ModoHorizontalMotor {
-        MODO_HORIZONTAL_INVALIDO = -10,
-        MODO_HORIZONTAL_MOTOR_DESCONOCIDO = 0,
-        MODO_HORIZONTAL_MOTOR_NINGUNO,
-        MODO_HORIZONTAL_MOTOR_ANDANDO,
-        MODO_HORIZONTAL_MOTOR_SALTANDO,
-        MODO_HORIZONTAL_MOTOR_CAYENDO,
-        MODO_HORIZONTAL_MOTOR_NADANDO,
-        MODO_HORIZONTAL_MOTOR_ESCALANDO,
-        MODO_HORIZONTAL_MOTOR_SURFING,
-        MODO_HORIZONTAL_MOTOR_VOLANDO,
-        MODO_HORIZONTAL_MOTOR_AGACHADO,
-        MODO_HORIZONTAL_MOTOR_LLEVANDO_ALGO
-    };
     private ModoHorizontalMotor m_ModoHorizontalMotor;
 
     // Modos posibles de movimiento @3D del motor
-    private enum Modo3DFreeMotor {
-        M3D_INVALIDO = -10,
-        M3D_MOTOR_DESCONOCIDO = 0,
-        M3D_MOTOR_NINGUNO,
-        M3D_MOTOR_CLAVADO_EN_CABEZA,
-        M3D_MOTOR_TREPANDO,
-        M3D_MOTOR_CAYENDO
-    };
     private Modo3DFreeMotor m_Modo3DFreeMotor;
 
     // Modos posibles de movimiento ininterrumpible (saltos tipo UC)
-    private enum ModoIninterrumpibleMotor {
-        MII_INVALIDO = -10,
-        MII_MOTOR_DESCONOCIDO = 0,
-        MII_MOTOR_NINGUNO,
-        MII_MOTOR_SALTO_T3_SUAVE,
-        MII_MOTOR_SALTO_UC,
-        MII_MOTOR_SALTO_MGS1,
-        MII_MOTOR_SALTO_ACANTILADO_INICIO
-    };
     private ModoIninterrumpibleMotor m_ModoIninterrumpibleMotor;
 
     // Modos posibles de movimiento estatico del motor
-    private enum ModoEstaticoMotor {
-        ME_INVALIDO = -10,
-        ME_MOTOR_DESCONOCIDO = 0,
-        ME_MOTOR_NINGUNO,
-        ME_MOTOR_SOBRE_AGUA,
-        ME_MOTOR_SOBRE_SUELO
-    };
     private ModoEstaticoMotor m_ModoEstaticoMotor;
 
     // ------------------------------------------

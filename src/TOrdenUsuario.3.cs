@@ -1,8 +1,5 @@
 public partial class TOrdenUsuario
 {
-	public Verbo.Val m_Verbo;
-	public Modo.Val m_Modo;
-
 	/// <summary>
 	/// An order is redundant when the check for its action code says it repeats the previous order.
 	/// The action code picks that check from s_apfRedundante. An out-of-range code always counts as
