@@ -1,0 +1,59 @@
+using UnityEngine;
+
+/// <summary>
+/// The engine-side object of one scenario volume's masks for one camera view
+/// (CMascarasVolumenCamara): made from the collision volume prefab, put on that view's collision
+/// layer and handed to CollisionPrimitives, which shows it with its view.
+/// </summary>
+public class CollisionPrimitiveWrapper : MonoBehaviour
+{
+    private CMascarasVolumenCamara m_masks;
+    private int m_cameraIndex;
+
+    /// <summary>
+    /// Returns null when there is no prefab to make the object from.
+    /// </summary>
+    public static CollisionPrimitiveWrapper Init(CMascarasVolumenCamara aMasks, int aCameraIndex)
+    {
+        GameObject obj = GameToUnity.InstantiatePrefabInWorld(OriginalGame.Instance().m_collisionVolumePrefab, "COLLISION");
+        if (obj == null)
+        {
+            return null;
+        }
+        CollisionPrimitiveWrapper wrapper = obj.GetComponent<CollisionPrimitiveWrapper>();
+        if (wrapper == null)
+        {
+            wrapper = obj.AddComponent<CollisionPrimitiveWrapper>();
+        }
+        wrapper.m_masks = aMasks;
+        wrapper.m_cameraIndex = aCameraIndex;
+        int[] layers = MapCamera.Instance().m_collisionPrimitvesLayers;
+        if (layers != null && aCameraIndex >= 0 && aCameraIndex < layers.Length)
+        {
+            GameToUnity.SetLayer(obj, layers[aCameraIndex]);
+        }
+        if (CollisionPrimitives.instance != null)
+        {
+            CollisionPrimitives.instance.Add(wrapper);
+        }
+        return wrapper;
+    }
+
+    public CMascarasVolumenCamara GetMasks()
+    {
+        return m_masks;
+    }
+
+    public int GetCameraIndex()
+    {
+        return m_cameraIndex;
+    }
+
+    private void OnDestroy()
+    {
+        if (CollisionPrimitives.instance != null)
+        {
+            CollisionPrimitives.instance.Remove(this);
+        }
+    }
+}
