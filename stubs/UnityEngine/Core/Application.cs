@@ -1,0 +1,81 @@
+// Stand-in for UnityEngine (engine core): Application, its paths (set by the start) and state.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16,
+		WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20, PS4 = 25, XboxOne = 27, tvOS = 31, Switch = 32, Stadia = 34, GameCoreXboxSeries = 36, GameCoreXboxOne = 37, PS5 = 38
+	}
+	public enum SystemLanguage
+	{
+		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German,
+		Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian,
+		SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
+	}
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
+
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+		public static event LogCallback logMessageReceivedThreaded;
+		public static event Action quitting;
+		public static event Func<bool> wantsToQuit;
+		public static event Action<bool> focusChanged;
+		public static event Action lowMemory;
+
+		static string s_DataPath = Directory.GetCurrentDirectory();
+		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "persistent");
+		public static string streamingAssetsPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "StreamingAssets");
+		public static string dataPath { get => s_DataPath; set => s_DataPath = value; }
+		public static string temporaryCachePath { get; set; } = Path.GetTempPath();
+		public static string consoleLogPath => "";
+		public static string absoluteURL => "";
+
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+		public static bool isPlaying => true;
+		public static bool isEditor => false;
+		public static bool isBatchMode => true;
+		public static bool isFocused => true;
+		public static bool isMobilePlatform => false;
+		public static bool isConsolePlatform => false;
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static RuntimePlatform platform { get; set; } = OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+		public static string version { get; set; } = "1.0";
+		public static string unityVersion => "2021.3.0f1";
+		public static string productName { get; set; } = "Game";
+		public static string companyName { get; set; } = "";
+		public static string identifier { get; set; } = "";
+		public static string buildGUID => "";
+		public static bool genuine => true;
+		public static bool genuineCheckAvailable => false;
+		public static ApplicationInstallMode installMode => ApplicationInstallMode.Unknown;
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
+		public static bool isShowingSplashScreen => false;
+		public static string[] openedURLs { get; } = new string[0];
+		public static string lastOpenedURL { get; private set; }
+
+		public static void Quit() => Quit(0);
+		public static void Quit(int exitCode)
+		{
+			if (wantsToQuit != null) foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return;
+			EngineLoop.s_QuitRequested = true;
+		}
+		// No browser: the address is only noted.
+		public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL: " + url); }
+
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			logMessageReceived?.Invoke(condition, stackTrace, type);
+			logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+		}
+		internal static void RaiseQuitting() => quitting?.Invoke();
+	}
+}

@@ -1,0 +1,74 @@
+// Stand-in for UnityEngine (engine core): Debug, writing to standard output.
+using System;
+
+namespace UnityEngine
+{
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
+	public static class Debug
+	{
+		public static bool isDebugBuild { get; set; } = true;
+		public static bool developerConsoleVisible { get; set; }
+		public static ILogger unityLogger { get; } = new Logger();
+
+		internal static void Write(LogType type, object message, Object context = null)
+		{
+			string text = message is Exception ex ? ex.ToString() : message?.ToString() ?? "Null";
+			string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : type == LogType.Assert ? "Assert: " : "Error: ";
+			Console.Out.WriteLine(prefix + text);
+			Application.RaiseLog(text, type == LogType.Exception ? Environment.StackTrace : "", type);
+		}
+
+		public static void Log(object message) => Write(LogType.Log, message);
+		public static void Log(object message, Object context) => Write(LogType.Log, message, context);
+		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+		public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args), context);
+		public static void LogWarning(object message) => Write(LogType.Warning, message);
+		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
+		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
+		public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), context);
+		public static void LogError(object message) => Write(LogType.Error, message);
+		public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
+		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
+		public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args), context);
+		public static void LogException(Exception exception) => Write(LogType.Exception, exception);
+		public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
+		public static void LogAssertion(object message) => Write(LogType.Assert, message);
+
+		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+		public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
+		public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, message, context); }
+		public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args)); }
+
+		// Nothing is drawn.
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
+		public static void Break() { }
+		public static void ClearDeveloperConsole() { }
+	}
+
+	public interface ILogHandler
+	{
+		void LogFormat(LogType logType, Object context, string format, params object[] args);
+		void LogException(Exception exception, Object context);
+	}
+	public interface ILogger : ILogHandler
+	{
+		bool logEnabled { get; set; }
+		void Log(object message);
+	}
+	public class Logger : ILogger
+	{
+		public bool logEnabled { get; set; } = true;
+		public void Log(object message) { if (logEnabled) Debug.Write(LogType.Log, message); }
+		public void LogFormat(LogType logType, Object context, string format, params object[] args) { if (logEnabled) Debug.Write(logType, string.Format(format, args), context); }
+		public void LogException(Exception exception, Object context) { if (logEnabled) Debug.Write(LogType.Exception, exception, context); }
+	}
+}

@@ -1,0 +1,44 @@
+// Stand-in for UnityEngine (engine core): Time, advanced by a fixed step each frame of the loop.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public const float FrameStep = 1f / 60f;
+		static float s_TimeScale = 1f;
+
+		public static float timeScale { get => s_TimeScale; set => s_TimeScale = value < 0f ? 0f : value; }
+		public static int frameCount { get; private set; }
+		public static float time { get; private set; }
+		public static double timeAsDouble => time;
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static double unscaledTimeAsDouble => unscaledTime;
+		public static float unscaledDeltaTime { get; private set; }
+		public static float smoothDeltaTime { get; private set; }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedUnscaledDeltaTime => fixedDeltaTime;
+		public static float fixedTime { get; internal set; }
+		public static float fixedUnscaledTime => fixedTime;
+		public static float maximumDeltaTime { get; set; } = 1f / 3f;
+		public static float captureDeltaTime { get; set; }
+		public static int captureFramerate { get; set; }
+		public static float realtimeSinceStartup => unscaledTime;
+		public static double realtimeSinceStartupAsDouble => unscaledTime;
+		public static float timeSinceLevelLoad => time - s_LevelLoadTime;
+		public static bool inFixedTimeStep => false;
+		static float s_LevelLoadTime;
+
+		// The scene stand-in calls this when a scene is loaded.
+		internal static void MarkLevelLoad() { s_LevelLoadTime = time; }
+
+		internal static void Advance()
+		{
+			frameCount++;
+			unscaledDeltaTime = captureDeltaTime > 0f ? captureDeltaTime : FrameStep;
+			deltaTime = unscaledDeltaTime * s_TimeScale;
+			unscaledTime += unscaledDeltaTime;
+			time += deltaTime;
+			smoothDeltaTime = frameCount == 1 ? deltaTime : smoothDeltaTime + (deltaTime - smoothDeltaTime) * 0.2f;
+		}
+	}
+}

@@ -1,0 +1,164 @@
+// Stand-in for UnityEngine (maths): Matrix4x4 (column vectors, as the engine has them).
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Matrix4x4 : IEquatable<Matrix4x4>
+	{
+		public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
+
+		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
+		{
+			m00 = column0.x; m01 = column1.x; m02 = column2.x; m03 = column3.x;
+			m10 = column0.y; m11 = column1.y; m12 = column2.y; m13 = column3.y;
+			m20 = column0.z; m21 = column1.z; m22 = column2.z; m23 = column3.z;
+			m30 = column0.w; m31 = column1.w; m32 = column2.w; m33 = column3.w;
+		}
+
+		public float this[int row, int column] { get => this[row + column * 4]; set => this[row + column * 4] = value; }
+		public float this[int index]
+		{
+			get
+			{
+				switch (index)
+				{
+					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
+					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
+					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
+					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+			set
+			{
+				switch (index)
+				{
+					case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+					case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+					case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+		}
+
+		public static Matrix4x4 zero => new Matrix4x4();
+		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+		public bool isIdentity => this == identity;
+
+		public Vector4 GetColumn(int i) => new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
+		public Vector4 GetRow(int i) => new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
+		public void SetColumn(int i, Vector4 c) { this[0, i] = c.x; this[1, i] = c.y; this[2, i] = c.z; this[3, i] = c.w; }
+		public void SetRow(int i, Vector4 r) { this[i, 0] = r.x; this[i, 1] = r.y; this[i, 2] = r.z; this[i, 3] = r.w; }
+		public Vector3 GetPosition() => new Vector3(m03, m13, m23);
+		public Vector3 lossyScale => new Vector3(GetColumn(0).magnitude, GetColumn(1).magnitude, GetColumn(2).magnitude);
+		public Quaternion rotation
+		{
+			get
+			{
+				var s = lossyScale;
+				Vector3 r = (Vector3)GetColumn(0) / (s.x == 0 ? 1 : s.x), u = (Vector3)GetColumn(1) / (s.y == 0 ? 1 : s.y), f = (Vector3)GetColumn(2) / (s.z == 0 ? 1 : s.z);
+				return Quaternion.FromBasis(r, u, f);
+			}
+		}
+
+		public static Matrix4x4 Translate(Vector3 v) { var m = identity; m.m03 = v.x; m.m13 = v.y; m.m23 = v.z; return m; }
+		public static Matrix4x4 Scale(Vector3 v) => new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1f };
+		public static Matrix4x4 Rotate(Quaternion q)
+		{
+			float x = q.x * 2f, y = q.y * 2f, z = q.z * 2f;
+			float xx = q.x * x, yy = q.y * y, zz = q.z * z, xy = q.x * y, xz = q.x * z, yz = q.y * z, wx = q.w * x, wy = q.w * y, wz = q.w * z;
+			return new Matrix4x4
+			{
+				m00 = 1f - (yy + zz), m10 = xy + wz, m20 = xz - wy,
+				m01 = xy - wz, m11 = 1f - (xx + zz), m21 = yz + wx,
+				m02 = xz + wy, m12 = yz - wx, m22 = 1f - (xx + yy),
+				m33 = 1f
+			};
+		}
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => Translate(pos) * Rotate(q) * Scale(s);
+		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
+		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
+		{
+			var m = identity;
+			m.m00 = 2f / (right - left); m.m11 = 2f / (top - bottom); m.m22 = -2f / (zFar - zNear);
+			m.m03 = -(right + left) / (right - left); m.m13 = -(top + bottom) / (top - bottom); m.m23 = -(zFar + zNear) / (zFar - zNear);
+			return m;
+		}
+		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
+		{
+			float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad / 2f);
+			return new Matrix4x4 { m00 = f / aspect, m11 = f, m22 = (zFar + zNear) / (zNear - zFar), m23 = 2f * zFar * zNear / (zNear - zFar), m32 = -1f };
+		}
+		public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up) => TRS(from, Quaternion.LookRotation(to - from, up), Vector3.one);
+
+		public Vector3 MultiplyPoint(Vector3 p)
+		{
+			float x = m00 * p.x + m01 * p.y + m02 * p.z + m03, y = m10 * p.x + m11 * p.y + m12 * p.z + m13, z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
+			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+			w = w == 0f ? 1f : 1f / w;
+			return new Vector3(x * w, y * w, z * w);
+		}
+		public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
+		public Vector3 MultiplyVector(Vector3 v) => new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
+
+		public Matrix4x4 transpose
+		{
+			get { var r = new Matrix4x4(); for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i]; return r; }
+		}
+		public Matrix4x4 inverse => Inverse(this);
+		public static Matrix4x4 Inverse(Matrix4x4 m)
+		{
+			var a = new float[4, 8];
+			for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = m[i, j]; a[i, i + 4] = 1f; }
+			for (int c = 0; c < 4; c++)
+			{
+				int p = c;
+				for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+				if (Math.Abs(a[p, c]) < 1E-12f) return zero;
+				if (p != c) for (int j = 0; j < 8; j++) { float t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
+				float d = a[c, c];
+				for (int j = 0; j < 8; j++) a[c, j] /= d;
+				for (int r = 0; r < 4; r++)
+				{
+					if (r == c) continue;
+					float f = a[r, c];
+					if (f != 0f) for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j];
+				}
+			}
+			var res = new Matrix4x4();
+			for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) res[i, j] = a[i, j + 4];
+			return res;
+		}
+		public float determinant
+		{
+			get
+			{
+				float s0 = m00 * m11 - m10 * m01, s1 = m00 * m12 - m10 * m02, s2 = m00 * m13 - m10 * m03, s3 = m01 * m12 - m11 * m02, s4 = m01 * m13 - m11 * m03, s5 = m02 * m13 - m12 * m03;
+				float c5 = m22 * m33 - m32 * m23, c4 = m21 * m33 - m31 * m23, c3 = m21 * m32 - m31 * m22, c2 = m20 * m33 - m30 * m23, c1 = m20 * m32 - m30 * m22, c0 = m20 * m31 - m30 * m21;
+				return s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0;
+			}
+		}
+
+		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+		{
+			var r = new Matrix4x4();
+			for (int i = 0; i < 4; i++)
+				for (int j = 0; j < 4; j++)
+					r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
+			return r;
+		}
+		public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
+			m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
+			m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
+			m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
+			m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
+		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { for (int i = 0; i < 16; i++) if (a[i] != b[i]) return false; return true; }
+		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !(a == b);
+		public bool Equals(Matrix4x4 o) => this == o;
+		public override bool Equals(object o) => o is Matrix4x4 m && this == m;
+		public override int GetHashCode() { int h = 0; for (int i = 0; i < 16; i++) h = h * 31 + this[i].GetHashCode(); return h; }
+		public override string ToString() => $"{m00:F5}\t{m01:F5}\t{m02:F5}\t{m03:F5}\n{m10:F5}\t{m11:F5}\t{m12:F5}\t{m13:F5}\n{m20:F5}\t{m21:F5}\t{m22:F5}\t{m23:F5}\n{m30:F5}\t{m31:F5}\t{m32:F5}\t{m33:F5}\n";
+	}
+}
