@@ -50,6 +50,7 @@ namespace UnityEngine
 			s_EndOfFrameSeq++;
 			ResumeCoroutines(true);
 			RunDestroys();
+			Input.EndFrame();
 		}
 
 		static void Send(string message)
@@ -85,6 +86,7 @@ namespace UnityEngine
 			foreach (var mb in MonoBehaviour.s_All.ToArray())
 				if (!mb.m_Destroyed) MonoBehaviour.Send(mb, "OnApplicationQuit");
 			Application.RaiseQuitting();
+			PlayerPrefs.Save();
 		}
 	}
 }

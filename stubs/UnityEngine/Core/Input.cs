@@ -1,0 +1,140 @@
+// Stand-in for UnityEngine (engine core): Input, whose device state the start and tests set.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchType { Direct, Indirect, Stylus }
+	public enum IMECompositionMode { Auto, On, Off }
+	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 rawPosition { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+		public float pressure { get; set; }
+		public float maximumPossiblePressure { get; set; }
+		public TouchType type { get; set; }
+		public float radius { get; set; }
+		public float radiusVariance { get; set; }
+		public float altitudeAngle { get; set; }
+		public float azimuthAngle { get; set; }
+	}
+
+	public static class Input
+	{
+		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+		static readonly HashSet<string> s_ButtonHeld = new HashSet<string>(), s_ButtonDown = new HashSet<string>(), s_ButtonUp = new HashSet<string>();
+		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
+		static readonly List<Touch> s_Touches = new List<Touch>();
+
+		// Device state, set by the start or by tests. Pressed/released flags last until the end of the frame.
+		public static void SetKey(KeyCode key, bool down)
+		{
+			if (down) { if (s_Held.Add(key)) s_Down.Add(key); }
+			else if (s_Held.Remove(key)) s_Up.Add(key);
+		}
+		public static void SetButton(string buttonName, bool down)
+		{
+			if (down) { if (s_ButtonHeld.Add(buttonName)) s_ButtonDown.Add(buttonName); }
+			else if (s_ButtonHeld.Remove(buttonName)) s_ButtonUp.Add(buttonName);
+		}
+		public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
+		public static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
+		public static void SetTouches(params Touch[] touches) { s_Touches.Clear(); if (touches != null) s_Touches.AddRange(touches); }
+		public static void SetJoystickNames(params string[] names) { s_JoystickNames = names ?? new string[0]; }
+		public static void ResetInputAxes()
+		{
+			s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_ButtonHeld.Clear(); s_ButtonDown.Clear(); s_ButtonUp.Clear(); s_Axes.Clear();
+		}
+		internal static void EndFrame()
+		{
+			s_Down.Clear(); s_Up.Clear(); s_ButtonDown.Clear(); s_ButtonUp.Clear();
+			mouseScrollDelta = Vector2.zero;
+			inputString = "";
+		}
+
+		public static bool GetKey(KeyCode key) => s_Held.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
+		public static bool GetKey(string name) => s_Held.Contains(KeyFromName(name));
+		public static bool GetKeyDown(string name) => s_Down.Contains(KeyFromName(name));
+		public static bool GetKeyUp(string name) => s_Up.Contains(KeyFromName(name));
+		public static bool GetButton(string buttonName) => s_ButtonHeld.Contains(buttonName);
+		public static bool GetButtonDown(string buttonName) => s_ButtonDown.Contains(buttonName);
+		public static bool GetButtonUp(string buttonName) => s_ButtonUp.Contains(buttonName);
+		public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
+		public static float GetAxisRaw(string axisName) { float v = GetAxis(axisName); return v > 0f ? 1f : v < 0f ? -1f : 0f; }
+		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+		public static bool anyKey => s_Held.Count > 0 || s_ButtonHeld.Count > 0;
+		public static bool anyKeyDown => s_Down.Count > 0 || s_ButtonDown.Count > 0;
+
+		public static Vector3 mousePosition { get; set; }
+		public static Vector2 mouseScrollDelta { get; set; }
+		public static bool mousePresent { get; set; } = true;
+		public static string inputString { get; set; } = "";
+		public static string compositionString { get; set; } = "";
+		public static IMECompositionMode imeCompositionMode { get; set; }
+		public static Vector2 compositionCursorPos { get; set; }
+		public static bool imeIsSelected => false;
+		public static Vector3 acceleration { get; set; }
+		public static DeviceOrientation deviceOrientation { get; set; }
+		public static bool simulateMouseWithTouches { get; set; } = true;
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static bool touchSupported { get; set; }
+		public static bool stylusTouchSupported => false;
+		public static bool touchPressureSupported => false;
+		public static int touchCount => s_Touches.Count;
+		public static Touch[] touches => s_Touches.ToArray();
+		public static Touch GetTouch(int index) => s_Touches[index];
+		static string[] s_JoystickNames = new string[0];
+		public static string[] GetJoystickNames() => (string[])s_JoystickNames.Clone();
+
+		// The engine's key names: "a", "1", "left shift", "space", "up", "[1]", "f1", "mouse 0", "joystick button 0" ...
+		static KeyCode KeyFromName(string name)
+		{
+			string n = (name ?? "").Trim().ToLowerInvariant();
+			if (n.Length == 1)
+			{
+				char c = n[0];
+				if (c >= 'a' && c <= 'z') return KeyCode.A + (c - 'a');
+				if (c >= '0' && c <= '9') return KeyCode.Alpha0 + (c - '0');
+				return (KeyCode)c;
+			}
+			if (n.Length == 3 && n[0] == '[' && n[2] == ']')
+			{
+				char c = n[1];
+				if (c >= '0' && c <= '9') return KeyCode.Keypad0 + (c - '0');
+				switch (c) { case '.': return KeyCode.KeypadPeriod; case '/': return KeyCode.KeypadDivide; case '*': return KeyCode.KeypadMultiply; case '-': return KeyCode.KeypadMinus; case '+': return KeyCode.KeypadPlus; case '=': return KeyCode.KeypadEquals; }
+			}
+			switch (n)
+			{
+				case "up": return KeyCode.UpArrow;
+				case "down": return KeyCode.DownArrow;
+				case "left": return KeyCode.LeftArrow;
+				case "right": return KeyCode.RightArrow;
+				case "enter": return KeyCode.KeypadEnter;
+				case "left ctrl": return KeyCode.LeftControl;
+				case "right ctrl": return KeyCode.RightControl;
+				case "left cmd": return KeyCode.LeftCommand;
+				case "right cmd": return KeyCode.RightCommand;
+				case "numlock": return KeyCode.Numlock;
+				case "caps lock": return KeyCode.CapsLock;
+				case "scroll lock": return KeyCode.ScrollLock;
+				case "alt gr": return KeyCode.AltGr;
+			}
+			if (n.StartsWith("mouse ") && int.TryParse(n.Substring(6), out int mb)) return KeyCode.Mouse0 + mb;
+			if (n.StartsWith("joystick button ") && int.TryParse(n.Substring(16), out int jb)) return KeyCode.JoystickButton0 + jb;
+			if (Enum.TryParse(n.Replace(" ", ""), true, out KeyCode k)) return k;
+			throw new ArgumentException("Input Key named: " + name + " is unknown");
+		}
+	}
+}

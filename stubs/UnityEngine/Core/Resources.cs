@@ -1,0 +1,46 @@
+// Stand-in for UnityEngine (engine core): Resources and TextAsset. No asset files exist, so nothing is found.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		public static Object Load(string path) => null;
+		public static Object Load(string path, Type systemTypeInstance) => null;
+		public static T Load<T>(string path) where T : Object => null;
+		public static Object[] LoadAll(string path) => new Object[0];
+		public static Object[] LoadAll(string path, Type systemTypeInstance) => (Object[])Array.CreateInstance(systemTypeInstance, 0);
+		public static T[] LoadAll<T>(string path) where T : Object => new T[0];
+		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
+		public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest(); r.Finish(); return r; }
+		public static T GetBuiltinResource<T>(string path) where T : Object => null;
+		public static Object GetBuiltinResource(Type type, string path) => null;
+		public static void UnloadAsset(Object assetToUnload) { }
+		public static AsyncOperation UnloadUnusedAssets() { var r = new AsyncOperation(); r.Finish(); return r; }
+
+		// Every loaded object, inactive ones too; the array has the element type asked for.
+		public static Object[] FindObjectsOfTypeAll(Type type)
+		{
+			var r = new List<Object>();
+			foreach (var o in Object.AllObjects(true)) if (type.IsInstanceOfType(o)) r.Add(o);
+			var a = (Object[])Array.CreateInstance(type, r.Count);
+			r.CopyTo(a);
+			return a;
+		}
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object => (T[])FindObjectsOfTypeAll(typeof(T));
+	}
+
+	public class TextAsset : Object
+	{
+		readonly byte[] m_Bytes;
+		public TextAsset() : this("") { }
+		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+		public string text => Encoding.UTF8.GetString(m_Bytes);
+		public byte[] bytes => (byte[])m_Bytes.Clone();
+		public long dataSize => m_Bytes.Length;
+		public override string ToString() => text;
+	}
+}

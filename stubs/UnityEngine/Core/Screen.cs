@@ -1,0 +1,59 @@
+// Stand-in for UnityEngine (engine core): Screen, Resolution, Cursor: the display's state, settable.
+using System;
+
+namespace UnityEngine
+{
+	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+	public enum CursorLockMode { None, Locked, Confined }
+
+	public struct Resolution
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+		public int refreshRate { get; set; }
+		public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
+	}
+
+	public sealed class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public static class Screen
+	{
+		static Resolution[] s_Resolutions =
+		{
+			new Resolution { width = 1280, height = 720, refreshRate = 60 },
+			new Resolution { width = 1600, height = 900, refreshRate = 60 },
+			new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+		};
+		public static int width { get; set; } = 1920;
+		public static int height { get; set; } = 1080;
+		public static float dpi { get; set; } = 96f;
+		public static bool fullScreen { get; set; } = true;
+		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+		public static bool autorotateToPortrait { get; set; }
+		public static bool autorotateToPortraitUpsideDown { get; set; }
+		public static bool autorotateToLandscapeLeft { get; set; } = true;
+		public static bool autorotateToLandscapeRight { get; set; } = true;
+		public static float brightness { get; set; } = 1f;
+		public static Rect safeArea => new Rect(0f, 0f, width, height);
+		public static Resolution[] resolutions { get => (Resolution[])s_Resolutions.Clone(); set => s_Resolutions = value ?? new Resolution[0]; }
+		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+		public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) => SetResolution(w, h, fullscreen);
+		public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
+		public static void SetResolution(int w, int h, FullScreenMode mode, int preferredRefreshRate) => SetResolution(w, h, mode);
+	}
+
+	public static class Cursor
+	{
+		public static bool visible { get; set; } = true;
+		public static CursorLockMode lockState { get; set; }
+	}
+}

@@ -1,0 +1,83 @@
+// Stand-in for UnityEngine (maths): Bounds, Ray and Plane.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Bounds : IEquatable<Bounds>
+	{
+		Vector3 m_Center, m_Extents;
+
+		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+
+		public Vector3 center { get => m_Center; set => m_Center = value; }
+		public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
+		public Vector3 extents { get => m_Extents; set => m_Extents = value; }
+		public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
+		public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
+
+		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
+		public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+		public void Encapsulate(Bounds b) { Encapsulate(b.center - b.extents); Encapsulate(b.center + b.extents); }
+		public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
+		public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
+		public bool Contains(Vector3 p) { var a = min; var b = max; return p.x >= a.x && p.y >= a.y && p.z >= a.z && p.x <= b.x && p.y <= b.y && p.z <= b.z; }
+		public bool Intersects(Bounds o) { var a = min; var b = max; var c = o.min; var d = o.max; return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z; }
+		public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
+		public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
+		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
+		public bool IntersectRay(Ray ray, out float distance)
+		{
+			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+			Vector3 a = min, b = max, o = ray.origin, d = ray.direction;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1E-12f) { if (o[i] < a[i] || o[i] > b[i]) { distance = 0f; return false; } continue; }
+				float t1 = (a[i] - o[i]) / d[i], t2 = (b[i] - o[i]) / d[i];
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
+			}
+			if (tmax < Math.Max(tmin, 0f)) { distance = 0f; return false; }
+			distance = tmin < 0f ? 0f : tmin;
+			return true;
+		}
+
+		public static bool operator ==(Bounds a, Bounds b) => a.m_Center == b.m_Center && a.m_Extents == b.m_Extents;
+		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
+		public bool Equals(Bounds o) => m_Center.Equals(o.m_Center) && m_Extents.Equals(o.m_Extents);
+		public override bool Equals(object o) => o is Bounds b && Equals(b);
+		public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
+		public override string ToString() => $"Center: {m_Center}, Extents: {m_Extents}";
+	}
+
+	public struct Ray
+	{
+		Vector3 m_Origin, m_Direction;
+		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+		public Vector3 origin { get => m_Origin; set => m_Origin = value; }
+		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+		public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
+		public override string ToString() => $"Origin: {m_Origin}, Dir: {m_Direction}";
+	}
+
+	public struct Plane
+	{
+		Vector3 m_Normal; float m_Distance;
+		public Plane(Vector3 inNormal, Vector3 inPoint) { m_Normal = inNormal.normalized; m_Distance = -Vector3.Dot(m_Normal, inPoint); }
+		public Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
+		public Plane(Vector3 a, Vector3 b, Vector3 c) { m_Normal = Vector3.Normalize(Vector3.Cross(b - a, c - a)); m_Distance = -Vector3.Dot(m_Normal, a); }
+		public Vector3 normal { get => m_Normal; set => m_Normal = value; }
+		public float distance { get => m_Distance; set => m_Distance = value; }
+		public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(m_Normal, p) + m_Distance;
+		public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
+		public bool SameSide(Vector3 a, Vector3 b) => GetSide(a) == GetSide(b);
+		public Vector3 ClosestPointOnPlane(Vector3 p) => p - m_Normal * GetDistanceToPoint(p);
+		public bool Raycast(Ray ray, out float enter)
+		{
+			float vdot = Vector3.Dot(ray.direction, m_Normal), ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
+			if (Math.Abs(vdot) < Mathf.Epsilon) { enter = 0f; return false; }
+			enter = ndot / vdot;
+			return enter > 0f;
+		}
+	}
+}

@@ -1,0 +1,38 @@
+// Stand-in for UnityEngine (maths): LayerMask, a bit mask of the 32 layers and their names.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct LayerMask
+	{
+		// The engine's built-in layers. The project's own layers (8..31) come from its settings, which are not
+		// here: each name gets the next free user layer the first time it is asked for.
+		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
+			"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
+
+		int m_Mask;
+		public int value { get => m_Mask; set => m_Mask = value; }
+
+		public static implicit operator int(LayerMask mask) => mask.m_Mask;
+		public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+
+		public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Length ? s_Names[layer] : "";
+		public static int NameToLayer(string layerName)
+		{
+			if (string.IsNullOrEmpty(layerName)) return -1;
+			lock (s_Names)
+			{
+				for (int i = 0; i < s_Names.Length; i++) if (s_Names[i] == layerName) return i;
+				for (int i = 8; i < s_Names.Length; i++) if (s_Names[i].Length == 0) { s_Names[i] = layerName; return i; }
+			}
+			return -1;
+		}
+		public static int GetMask(params string[] layerNames)
+		{
+			int m = 0;
+			foreach (var n in layerNames) { int l = NameToLayer(n); if (l != -1) m |= 1 << l; }
+			return m;
+		}
+	}
+}
