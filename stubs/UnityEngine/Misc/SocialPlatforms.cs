@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.SocialPlatforms.Impl: src/ names the namespace only; one plain holder type gives it a body.
+namespace UnityEngine.SocialPlatforms.Impl
+{
+	public class UserProfile
+	{
+		public string userName = "", id = "";
+		public bool isFriend;
+		public override string ToString() => id + " - " + userName;
+	}
+}

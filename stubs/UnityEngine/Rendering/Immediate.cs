@@ -1,0 +1,119 @@
+// Stand-in for UnityEngine (rendering): Gradient, GL, GUI, Event, Gizmos, Graphics, FrameTimingManager. Draw calls draw nothing; state set is held.
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum GradientMode { Blend, Fixed }
+	public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
+	public struct GradientAlphaKey { public float alpha, time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }
+
+	public class Gradient
+	{
+		public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+		public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+		public GradientMode mode;
+		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys.ToArray(); this.alphaKeys = alphaKeys.ToArray(); }
+
+		static float Sample<K>(K[] keys, float t, System.Func<K, float> time, System.Func<K, float> val, bool fixedMode)
+		{
+			var k = keys.OrderBy(time).ToArray();
+			if (k.Length == 0) return 1f;
+			if (t <= time(k[0])) return val(k[0]);
+			for (int i = 1; i < k.Length; i++)
+				if (t <= time(k[i])) return fixedMode ? val(k[i]) : Mathf.Lerp(val(k[i - 1]), val(k[i]), (t - time(k[i - 1])) / Mathf.Max(time(k[i]) - time(k[i - 1]), 1e-6f));
+			return val(k[k.Length - 1]);
+		}
+		public Color Evaluate(float time)
+		{
+			bool f = mode == GradientMode.Fixed;
+			return new Color(Sample(colorKeys, time, k => k.time, k => k.color.r, f), Sample(colorKeys, time, k => k.time, k => k.color.g, f),
+				Sample(colorKeys, time, k => k.time, k => k.color.b, f), Sample(alphaKeys, time, k => k.time, k => k.alpha, f));
+		}
+	}
+
+	public static class GL
+	{
+		// Converts the engine's (OpenGL style) projection to a Direct3D style one, as on Windows: depth reversed into 1..0, y flipped into a texture.
+		public static Matrix4x4 GetGPUProjectionMatrix(Matrix4x4 proj, bool renderIntoTexture)
+		{
+			Matrix4x4 m = proj;
+			if (renderIntoTexture) { m.m10 = -m.m10; m.m11 = -m.m11; m.m12 = -m.m12; m.m13 = -m.m13; }
+			// Reversed depth: z' = (w - z) / 2.
+			m.m20 = 0.5f * (m.m30 - m.m20); m.m21 = 0.5f * (m.m31 - m.m21);
+			m.m22 = 0.5f * (m.m32 - m.m22); m.m23 = 0.5f * (m.m33 - m.m23);
+			return m;
+		}
+		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f) { }
+		public static void PushMatrix() { }
+		public static void PopMatrix() { }
+		public static void LoadOrtho() { }
+	}
+
+	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
+
+	// An input event for OnGUI; the start (or a test) may set Event.current as a device would.
+	public sealed class Event
+	{
+		public static Event current = new Event();
+		public EventType type = EventType.Layout;
+		public KeyCode keyCode;
+		public char character;
+		public Vector2 mousePosition, delta;
+		public int button, clickCount;
+		public bool shift, control, alt, command;
+		public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
+		public bool isMouse => type <= EventType.MouseDrag;
+		public void Use() => type = EventType.Used;
+	}
+
+	public static class GUI
+	{
+		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+		public static bool enabled = true;
+		public static int depth;
+		public static void DrawTexture(Rect position, Texture image) { }
+		public static void BeginGroup(Rect position) { }
+		public static void EndGroup() { }
+		public static void Label(Rect position, string text) { }
+	}
+
+	public static class Gizmos
+	{
+		public static Color color = Color.white;
+		public static Matrix4x4 matrix = Matrix4x4.identity;
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawWireSphere(Vector3 center, float radius) { }
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
+	}
+
+	public static class Graphics
+	{
+		public static void DrawTexture(Rect screenRect, Texture texture, Material mat = null) { }
+		public static void Blit(Texture source, RenderTexture dest) { }
+		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
+	}
+
+	public struct FrameTiming
+	{
+		public double cpuFrameTime, gpuFrameTime, cpuMainThreadFrameTime, cpuRenderThreadFrameTime;
+		public ulong frameStartTimestamp;
+	}
+
+	// No GPU: captured timings are the frame loop's own frame times, on the CPU side only.
+	public static class FrameTimingManager
+	{
+		static readonly System.Collections.Generic.List<FrameTiming> s_timings = new System.Collections.Generic.List<FrameTiming>();
+		public static void CaptureFrameTimings()
+		{
+			s_timings.Insert(0, new FrameTiming { cpuFrameTime = Time.unscaledDeltaTime * 1000.0, cpuMainThreadFrameTime = Time.unscaledDeltaTime * 1000.0 });
+			if (s_timings.Count > 64) s_timings.RemoveAt(s_timings.Count - 1);
+		}
+		public static uint GetLatestTimings(uint numFrames, FrameTiming[] timings)
+		{
+			int n = (int)System.Math.Min(System.Math.Min(numFrames, (uint)s_timings.Count), (uint)(timings?.Length ?? 0));
+			for (int i = 0; i < n; i++) timings[i] = s_timings[i];
+			return (uint)n;
+		}
+	}
+}

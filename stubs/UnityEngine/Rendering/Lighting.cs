@@ -1,0 +1,40 @@
+// Stand-in for UnityEngine (rendering): Light, LensFlare, ReflectionProbe, RenderSettings. They hold their settings; nothing is lit.
+namespace UnityEngine
+{
+	public enum LightType { Spot, Directional, Point, Area }
+	public enum LightShadows { None, Hard, Soft }
+
+	public class Light : Behaviour
+	{
+		public LightType type = LightType.Point;
+		public Color color = Color.white;
+		public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f, bounceIntensity = 1f;
+		public int cullingMask = -1;
+		public Texture cookie;
+		public LightShadows shadows;
+	}
+
+	public class LensFlare : Behaviour
+	{
+		public float brightness = 1f, fadeSpeed = 3f;
+		public Color color = Color.white;
+	}
+
+	public class ReflectionProbe : Behaviour
+	{
+		public float intensity = 1f;
+		public Vector3 size = new Vector3(10, 10, 10), center;
+		public Texture customBakedTexture, bakedTexture;
+		public int RenderProbe(RenderTexture targetTexture = null) => 0;
+	}
+
+	public static class RenderSettings
+	{
+		public static Material skybox;
+		public static Color ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
+		public static Color ambientSkyColor = ambientLight, fogColor = Color.gray;
+		public static float ambientIntensity = 1f, fogDensity = 0.01f, fogStartDistance, fogEndDistance = 300f;
+		public static bool fog;
+		public static Light sun;
+	}
+}

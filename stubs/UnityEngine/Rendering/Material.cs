@@ -1,0 +1,142 @@
+// Stand-in for UnityEngine (rendering): Shader, Material, MaterialPropertyBlock. Properties and keywords are really held; nothing is drawn.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public sealed class Shader : Object
+	{
+		static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
+		static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
+		internal static readonly PropertyTable s_globals = new PropertyTable();
+
+		public static int PropertyToID(string name)
+		{
+			lock (s_ids) { if (!s_ids.TryGetValue(name, out int id)) s_ids[name] = id = s_ids.Count + 1; return id; }
+		}
+		// No shader files exist: Find hands out one Shader per name.
+		public static Shader Find(string name)
+		{
+			if (name == null) return null;
+			if (!s_shaders.TryGetValue(name, out var s) || s == null) s_shaders[name] = s = new Shader { name = name };
+			return s;
+		}
+		public bool isSupported => true;
+		public int renderQueue = 2000;
+
+		public static void SetGlobalFloat(string name, float value) => s_globals.Set(PropertyToID(name), value);
+		public static void SetGlobalFloat(int id, float value) => s_globals.Set(id, value);
+		public static void SetGlobalInt(string name, int value) => s_globals.Set(PropertyToID(name), (float)value);
+		public static void SetGlobalInt(int id, int value) => s_globals.Set(id, (float)value);
+		public static void SetGlobalColor(string name, Color value) => s_globals.Set(PropertyToID(name), value);
+		public static void SetGlobalColor(int id, Color value) => s_globals.Set(id, value);
+		public static void SetGlobalVector(string name, Vector4 value) => s_globals.Set(PropertyToID(name), value);
+		public static void SetGlobalVector(int id, Vector4 value) => s_globals.Set(id, value);
+		public static void SetGlobalMatrix(string name, Matrix4x4 value) => s_globals.Set(PropertyToID(name), value);
+		public static void SetGlobalMatrix(int id, Matrix4x4 value) => s_globals.Set(id, value);
+		public static void SetGlobalTexture(string name, Texture value) => s_globals.Set(PropertyToID(name), value);
+		public static void SetGlobalTexture(int id, Texture value) => s_globals.Set(id, value);
+		public static float GetGlobalFloat(string name) => s_globals.Get(PropertyToID(name), 0f);
+		public static Vector4 GetGlobalVector(string name) => s_globals.Get(PropertyToID(name), Vector4.zero);
+		public static Matrix4x4 GetGlobalMatrix(string name) => s_globals.Get(PropertyToID(name), Matrix4x4.identity);
+		public static Texture GetGlobalTexture(string name) => s_globals.Get<Texture>(PropertyToID(name), null);
+		public static void EnableKeyword(string keyword) => s_globals.keywords.Add(keyword);
+		public static void DisableKeyword(string keyword) => s_globals.keywords.Remove(keyword);
+		public static bool IsKeywordEnabled(string keyword) => s_globals.keywords.Contains(keyword);
+	}
+
+	// Property values by id, shared by Material, MaterialPropertyBlock and the global shader state.
+	internal sealed class PropertyTable
+	{
+		internal Dictionary<int, object> values = new Dictionary<int, object>();
+		internal HashSet<string> keywords = new HashSet<string>();
+		internal void Set(int id, object v) => values[id] = v;
+		internal T Get<T>(int id, T fallback) => values.TryGetValue(id, out var v) && v is T t ? t : fallback;
+		internal PropertyTable Clone() => new PropertyTable { values = new Dictionary<int, object>(values), keywords = new HashSet<string>(keywords) };
+	}
+
+	public class Material : Object
+	{
+		internal PropertyTable m_props = new PropertyTable();
+		Shader m_shader;
+		int m_renderQueue = -1;
+
+		public Material(Shader shader) { m_shader = shader; name = shader != null ? shader.name : ""; }
+		public Material(Material source) { m_shader = source.m_shader; m_props = source.m_props.Clone(); m_renderQueue = source.m_renderQueue; name = source.name; }
+
+		public Shader shader { get => m_shader; set => m_shader = value; }
+		public int renderQueue { get => m_renderQueue >= 0 ? m_renderQueue : (m_shader != null ? m_shader.renderQueue : 2000); set => m_renderQueue = value; }
+		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
+		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
+		public string[] shaderKeywords { get => m_props.keywords.ToArray(); set => m_props.keywords = new HashSet<string>(value ?? new string[0]); }
+
+		public void SetFloat(string name, float value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetFloat(int id, float value) => m_props.Set(id, value);
+		public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
+		public float GetFloat(int id) => m_props.Get(id, 0f);
+		public void SetInt(string name, int value) => SetFloat(name, value);
+		public void SetInt(int id, int value) => SetFloat(id, value);
+		public int GetInt(string name) => (int)GetFloat(name);
+		public int GetInt(int id) => (int)GetFloat(id);
+		public void SetColor(string name, Color value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetColor(int id, Color value) => m_props.Set(id, value);
+		public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
+		public Color GetColor(int id) => m_props.values.TryGetValue(id, out var v) ? (v is Color c ? c : v is Vector4 q ? (Color)q : Color.white) : Color.white;
+		public void SetVector(string name, Vector4 value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetVector(int id, Vector4 value) => m_props.Set(id, value);
+		public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
+		public Vector4 GetVector(int id) => m_props.values.TryGetValue(id, out var v) ? (v is Vector4 q ? q : v is Color c ? (Vector4)c : Vector4.zero) : Vector4.zero;
+		public void SetMatrix(string name, Matrix4x4 value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetMatrix(int id, Matrix4x4 value) => m_props.Set(id, value);
+		public Matrix4x4 GetMatrix(string name) => m_props.Get(Shader.PropertyToID(name), Matrix4x4.identity);
+		public void SetTexture(string name, Texture value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetTexture(int id, Texture value) => m_props.Set(id, value);
+		public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
+		public Texture GetTexture(int id) => m_props.Get<Texture>(id, null);
+		public void SetTextureOffset(string name, Vector2 value) => m_props.Set(Shader.PropertyToID(name + "_ST.offset"), value);
+		public Vector2 GetTextureOffset(string name) => m_props.Get(Shader.PropertyToID(name + "_ST.offset"), Vector2.zero);
+		public void SetTextureScale(string name, Vector2 value) => m_props.Set(Shader.PropertyToID(name + "_ST.scale"), value);
+		public Vector2 GetTextureScale(string name) => m_props.Get(Shader.PropertyToID(name + "_ST.scale"), Vector2.one);
+		public void SetFloatArray(string name, float[] values) => m_props.Set(Shader.PropertyToID(name), (float[])values.Clone());
+		public void SetFloatArray(int id, float[] values) => m_props.Set(id, (float[])values.Clone());
+		public bool HasProperty(string name) => m_props.values.ContainsKey(Shader.PropertyToID(name));
+		public bool HasProperty(int id) => m_props.values.ContainsKey(id);
+		public void EnableKeyword(string keyword) => m_props.keywords.Add(keyword);
+		public void DisableKeyword(string keyword) => m_props.keywords.Remove(keyword);
+		public bool IsKeywordEnabled(string keyword) => m_props.keywords.Contains(keyword);
+		public void CopyPropertiesFromMaterial(Material mat) => m_props = mat.m_props.Clone();
+		public bool SetPass(int pass) => true;
+	}
+
+	public sealed class MaterialPropertyBlock
+	{
+		PropertyTable m_props = new PropertyTable();
+		public MaterialPropertyBlock() { }
+		internal MaterialPropertyBlock(MaterialPropertyBlock other) { m_props = other.m_props.Clone(); }
+		internal void CopyFrom(MaterialPropertyBlock other) { foreach (var kv in other.m_props.values) m_props.values[kv.Key] = kv.Value; }
+		public bool isEmpty => m_props.values.Count == 0;
+		public void Clear() => m_props.values.Clear();
+		public void SetFloat(string name, float value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetFloat(int id, float value) => m_props.Set(id, value);
+		public float GetFloat(string name) => m_props.Get(Shader.PropertyToID(name), 0f);
+		public float GetFloat(int id) => m_props.Get(id, 0f);
+		public void SetInt(string name, int value) => SetFloat(name, value);
+		public void SetInt(int id, int value) => SetFloat(id, value);
+		public int GetInt(string name) => (int)GetFloat(name);
+		public void SetColor(string name, Color value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetColor(int id, Color value) => m_props.Set(id, value);
+		public Color GetColor(string name) => m_props.Get(Shader.PropertyToID(name), Color.clear);
+		public void SetVector(string name, Vector4 value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetVector(int id, Vector4 value) => m_props.Set(id, value);
+		public Vector4 GetVector(string name) => m_props.Get(Shader.PropertyToID(name), Vector4.zero);
+		public void SetTexture(string name, Texture value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetTexture(int id, Texture value) => m_props.Set(id, value);
+		public Texture GetTexture(string name) => m_props.Get<Texture>(Shader.PropertyToID(name), null);
+		public void SetMatrix(string name, Matrix4x4 value) => m_props.Set(Shader.PropertyToID(name), value);
+		public void SetFloatArray(string name, float[] values) => m_props.Set(Shader.PropertyToID(name), (float[])values.Clone());
+		public void SetFloatArray(int id, float[] values) => m_props.Set(id, (float[])values.Clone());
+		public float[] GetFloatArray(string name) => m_props.Get<float[]>(Shader.PropertyToID(name), null);
+	}
+}

@@ -1,0 +1,101 @@
+// Stand-in for UnityEngine (rendering): Mesh. Holds its arrays and computes real bounds and normals; nothing is drawn.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Rendering;
+
+namespace UnityEngine
+{
+	public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+
+	public sealed class Mesh : Object
+	{
+		Vector3[] m_vertices = new Vector3[0], m_normals = new Vector3[0];
+		Vector4[] m_tangents = new Vector4[0];
+		Vector2[] m_uv = new Vector2[0], m_uv2 = new Vector2[0];
+		Color[] m_colors = new Color[0];
+		List<int[]> m_sub = new List<int[]> { new int[0] };
+		List<MeshTopology> m_topo = new List<MeshTopology> { MeshTopology.Triangles };
+		public Bounds bounds;
+		public IndexFormat indexFormat;
+
+		static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
+		public Vector3[] vertices { get => Copy(m_vertices); set => m_vertices = Copy(value); }
+		public Vector3[] normals { get => Copy(m_normals); set => m_normals = Copy(value); }
+		public Vector4[] tangents { get => Copy(m_tangents); set => m_tangents = Copy(value); }
+		public Vector2[] uv { get => Copy(m_uv); set => m_uv = Copy(value); }
+		public Vector2[] uv2 { get => Copy(m_uv2); set => m_uv2 = Copy(value); }
+		public Color[] colors { get => Copy(m_colors); set => m_colors = Copy(value); }
+		public Color32[] colors32 { get => m_colors.Select(c => (Color32)c).ToArray(); set => m_colors = value == null ? new Color[0] : value.Select(c => (Color)c).ToArray(); }
+		public int vertexCount => m_vertices.Length;
+		public int[] triangles
+		{
+			get => m_sub.Where((s, i) => m_topo[i] == MeshTopology.Triangles).SelectMany(s => s).ToArray();
+			set { m_sub = new List<int[]> { Copy(value) }; m_topo = new List<MeshTopology> { MeshTopology.Triangles }; RecalculateBounds(); }
+		}
+		public int subMeshCount
+		{
+			get => m_sub.Count;
+			set { while (m_sub.Count < value) { m_sub.Add(new int[0]); m_topo.Add(MeshTopology.Triangles); } if (m_sub.Count > value) { m_sub.RemoveRange(value, m_sub.Count - value); m_topo.RemoveRange(value, m_topo.Count - value); } }
+		}
+
+		public void SetVertices(List<Vector3> inVertices) => m_vertices = inVertices.ToArray();
+		public void SetVertices(Vector3[] inVertices) => vertices = inVertices;
+		public void SetNormals(List<Vector3> inNormals) => m_normals = inNormals.ToArray();
+		public void SetColors(List<Color> inColors) => m_colors = inColors.ToArray();
+		public void SetColors(List<Color32> inColors) => colors32 = inColors.ToArray();
+		public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) m_uv = uvs.ToArray(); else if (channel == 1) m_uv2 = uvs.ToArray(); }
+		public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true) => SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds);
+		public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds = true) => SetTriangles(triangles.ToArray(), submesh, calculateBounds);
+		public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds = true)
+		{
+			if (submesh < 0 || submesh >= m_sub.Count) throw new System.IndexOutOfRangeException("Specified submesh (" + submesh + ") is out of range. Must be greater or equal to 0 and less than subMeshCount (" + m_sub.Count + ").");
+			m_sub[submesh] = Copy(indices); m_topo[submesh] = topology;
+			if (calculateBounds) RecalculateBounds();
+		}
+		public void SetIndices(List<int> indices, MeshTopology topology, int submesh, bool calculateBounds = true) => SetIndices(indices.ToArray(), topology, submesh, calculateBounds);
+		public int[] GetTriangles(int submesh) => m_topo[submesh] == MeshTopology.Triangles ? Copy(m_sub[submesh]) : new int[0];
+		public int[] GetIndices(int submesh) => Copy(m_sub[submesh]);
+		public MeshTopology GetTopology(int submesh) => m_topo[submesh];
+
+		public void Clear(bool keepVertexLayout = true)
+		{
+			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_tangents = new Vector4[0]; m_uv = new Vector2[0]; m_uv2 = new Vector2[0]; m_colors = new Color[0];
+			for (int i = 0; i < m_sub.Count; i++) m_sub[i] = new int[0];
+			bounds = new Bounds();
+		}
+		public void RecalculateBounds()
+		{
+			if (m_vertices.Length == 0) { bounds = new Bounds(); return; }
+			Vector3 min = m_vertices[0], max = m_vertices[0];
+			foreach (var v in m_vertices) { min = Vector3.Min(min, v); max = Vector3.Max(max, v); }
+			bounds = new Bounds((min + max) * 0.5f, max - min);
+		}
+		public void RecalculateNormals()
+		{
+			var n = new Vector3[m_vertices.Length];
+			for (int s = 0; s < m_sub.Count; s++)
+			{
+				if (m_topo[s] != MeshTopology.Triangles) continue;
+				int[] t = m_sub[s];
+				for (int i = 0; i + 2 < t.Length; i += 3)
+				{
+					Vector3 f = Vector3.Cross(m_vertices[t[i + 1]] - m_vertices[t[i]], m_vertices[t[i + 2]] - m_vertices[t[i]]);
+					n[t[i]] += f; n[t[i + 1]] += f; n[t[i + 2]] += f;
+				}
+			}
+			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
+			m_normals = n;
+		}
+		public void RecalculateTangents() { }
+		public void MarkDynamic() { }
+		public void UploadMeshData(bool markNoLongerReadable) { }
+
+		internal Mesh Copy()
+		{
+			var m = new Mesh { m_vertices = Copy(m_vertices), m_normals = Copy(m_normals), m_tangents = Copy(m_tangents), m_uv = Copy(m_uv), m_uv2 = Copy(m_uv2), m_colors = Copy(m_colors), bounds = bounds, indexFormat = indexFormat };
+			m.m_sub = m_sub.Select(s => (int[])s.Clone()).ToList(); m.m_topo = new List<MeshTopology>(m_topo);
+			m.name = name + " Instance";
+			return m;
+		}
+	}
+}

@@ -1,0 +1,96 @@
+// Stand-in for UnityEngine (rendering): ParticleSystem and the modules src/ uses. It keeps play state and settings; nothing is simulated.
+namespace UnityEngine
+{
+	public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
+	public enum ParticleSystemCollisionType { Planes, World }
+	public enum ParticleSystemCollisionMode { Collision3D, Collision2D }
+
+
+	public class ParticleSystem : Component
+	{
+		public struct MinMaxGradient
+		{
+			public Color color, colorMin, colorMax;
+			public Gradient gradient;
+			public MinMaxGradient(Color color) { this.color = color; colorMin = colorMax = color; gradient = null; }
+			public MinMaxGradient(Gradient gradient) { this.gradient = gradient; color = colorMin = colorMax = Color.white; }
+			public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+			public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
+		}
+		public struct MinMaxCurve
+		{
+			public float constant, constantMin, constantMax;
+			public MinMaxCurve(float constant) { this.constant = constantMin = constantMax = constant; }
+			public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+		}
+
+		internal sealed class State
+		{
+			public MinMaxGradient startColor = new MinMaxGradient(Color.white);
+			public MinMaxCurve startSize = 1f, startSpeed = 5f, startLifetime = 5f, simulationSpeed = 1f;
+			public bool loop = true, playOnAwake = true, emission = true;
+			public float duration = 5f;
+			public int maxParticles = 1000;
+			public bool collisionEnabled;
+			public ParticleSystemCollisionType collisionType;
+			public ParticleSystemCollisionMode collisionMode;
+			public Transform[] planes = new Transform[6];
+		}
+		internal readonly State m_state = new State();
+
+		public struct MainModule
+		{
+			readonly State s;
+			internal MainModule(State s) { this.s = s; }
+			public MinMaxGradient startColor { get => s.startColor; set => s.startColor = value; }
+			public MinMaxCurve startSize { get => s.startSize; set => s.startSize = value; }
+			public MinMaxCurve startSpeed { get => s.startSpeed; set => s.startSpeed = value; }
+			public MinMaxCurve startLifetime { get => s.startLifetime; set => s.startLifetime = value; }
+			public float simulationSpeed { get => s.simulationSpeed.constant; set => s.simulationSpeed = value; }
+			public bool loop { get => s.loop; set => s.loop = value; }
+			public bool playOnAwake { get => s.playOnAwake; set => s.playOnAwake = value; }
+			public float duration { get => s.duration; set => s.duration = value; }
+			public int maxParticles { get => s.maxParticles; set => s.maxParticles = value; }
+		}
+		public struct EmissionModule
+		{
+			readonly State s;
+			internal EmissionModule(State s) { this.s = s; }
+			public bool enabled { get => s.emission; set => s.emission = value; }
+		}
+		public struct CollisionModule
+		{
+			readonly State s;
+			internal CollisionModule(State s) { this.s = s; }
+			public bool enabled { get => s.collisionEnabled; set => s.collisionEnabled = value; }
+			public ParticleSystemCollisionType type { get => s.collisionType; set => s.collisionType = value; }
+			public ParticleSystemCollisionMode mode { get => s.collisionMode; set => s.collisionMode = value; }
+			public void SetPlane(int index, Transform transform) => s.planes[index] = transform;
+			public Transform GetPlane(int index) => s.planes[index];
+			public int maxPlaneCount => s.planes.Length;
+		}
+
+		public MainModule main => new MainModule(m_state);
+		public EmissionModule emission => new EmissionModule(m_state);
+		public CollisionModule collision => new CollisionModule(m_state);
+
+		bool m_playing, m_paused, m_emitting;
+		public bool isPlaying => m_playing;
+		public bool isPaused => m_paused;
+		public bool isStopped => !m_playing && !m_paused;
+		public bool isEmitting => m_emitting;
+		public float time;
+		// No particle is ever made.
+		public int particleCount => 0;
+
+		ParticleSystem[] Family(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
+		public void Play(bool withChildren = true) { foreach (var p in Family(withChildren)) { p.m_playing = true; p.m_paused = false; p.m_emitting = true; } }
+		public void Pause(bool withChildren = true) { foreach (var p in Family(withChildren)) { if (p.m_playing) p.m_paused = true; p.m_playing = false; } }
+		public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
+		{ foreach (var p in Family(withChildren)) { p.m_playing = false; p.m_paused = false; p.m_emitting = false; if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) p.time = 0f; } }
+		public void Clear(bool withChildren = true) { }
+		public void Simulate(float t, bool withChildren = true, bool restart = true) { foreach (var p in Family(withChildren)) p.time = restart ? t : p.time + t; }
+		public void Emit(int count) { }
+		public bool IsAlive(bool withChildren = true) { foreach (var p in Family(withChildren)) if (p.m_playing || p.m_paused) return true; return false; }
+	}
+}

@@ -1,0 +1,60 @@
+// Stand-in for UnityEngine.SceneManagement: no scene files exist, so loading a scene only records it as active and raises the events callers wait on.
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single, Additive }
+
+	public struct Scene
+	{
+		internal int m_handle;
+		public string name { get; internal set; }
+		public string path => name;
+		public int buildIndex { get; internal set; }
+		public bool isLoaded => m_handle != 0;
+		public int handle => m_handle;
+		public bool IsValid() => m_handle != 0;
+		// Every root object belongs to the one scene the stand-in knows.
+		public GameObject[] GetRootGameObjects() => !IsValid() ? new GameObject[0]
+			: Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g != null && g.transform.parent == null).ToArray();
+		public static bool operator ==(Scene a, Scene b) => a.m_handle == b.m_handle;
+		public static bool operator !=(Scene a, Scene b) => a.m_handle != b.m_handle;
+		public override bool Equals(object other) => other is Scene s && s == this;
+		public override int GetHashCode() => m_handle;
+	}
+
+	public static class SceneManager
+	{
+		static int s_nextHandle = 1;
+		static Scene s_active = new Scene { m_handle = s_nextHandle++, name = "", buildIndex = 0 };
+
+		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+		public static event UnityAction<Scene> sceneUnloaded;
+		public static event UnityAction<Scene, Scene> activeSceneChanged;
+
+		public static int sceneCount => 1;
+		public static int sceneCountInBuildSettings => 0;
+		public static Scene GetActiveScene() => s_active;
+		public static Scene GetSceneAt(int index) => s_active;
+		public static bool SetActiveScene(Scene scene) { if (!scene.IsValid()) return false; var old = s_active; s_active = scene; activeSceneChanged?.Invoke(old, scene); return true; }
+
+		static void Load(string name, int buildIndex, LoadSceneMode mode)
+		{
+			var scene = new Scene { m_handle = s_nextHandle++, name = name, buildIndex = buildIndex };
+			if (mode == LoadSceneMode.Single)
+			{
+				var old = s_active;
+				s_active = scene;
+				sceneUnloaded?.Invoke(old);
+				activeSceneChanged?.Invoke(old, scene);
+			}
+			sceneLoaded?.Invoke(scene, mode);
+		}
+		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneName, -1, mode);
+		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneBuildIndex.ToString(), sceneBuildIndex, mode);
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Load(sceneName, -1, mode); return AsyncOperation.Done(); }
+		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(sceneBuildIndex, mode); return AsyncOperation.Done(); }
+		public static AsyncOperation UnloadSceneAsync(Scene scene) { sceneUnloaded?.Invoke(scene); return AsyncOperation.Done(); }
+	}
+}

@@ -1,0 +1,84 @@
+// Stand-in for UnityEngine.Video: VideoPlayer and VideoClip. State only: nothing is decoded or shown, so a video ends once its clip's length has gone by.
+namespace UnityEngine.Video
+{
+	public enum VideoSource { VideoClip, Url }
+	public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
+	public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
+	public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
+
+	public sealed class VideoClip : Object
+	{
+		public double length, frameRate = 30;
+		public ulong frameCount => (ulong)(length * frameRate);
+		public uint width, height;
+		public string originalPath = "";
+	}
+
+	public sealed class VideoPlayer : Behaviour
+	{
+		public delegate void EventHandler(VideoPlayer source);
+		public delegate void ErrorEventHandler(VideoPlayer source, string message);
+		public event EventHandler started, loopPointReached, prepareCompleted;
+		public event ErrorEventHandler errorReceived;
+
+		public VideoSource source;
+		public VideoClip clip;
+		public string url = "";
+		public Camera targetCamera;
+		public RenderTexture targetTexture;
+		public VideoRenderMode renderMode;
+		public VideoAspectRatio aspectRatio = VideoAspectRatio.FitVertically;
+		public VideoAudioOutputMode audioOutputMode = VideoAudioOutputMode.AudioSource;
+		public bool playOnAwake = true, isLooping, skipOnDrop = true, waitForFirstFrame = true;
+		public float playbackSpeed = 1f, targetCameraAlpha = 1f;
+
+		readonly AudioSource[] m_audio = new AudioSource[8];
+		bool m_prepared, m_playing, m_paused;
+		public bool isPrepared => m_prepared;
+		public bool isPlaying => m_playing && !m_paused;
+		public bool isPaused => m_paused;
+		public double time;
+		public double length => source == VideoSource.VideoClip && clip != null ? clip.length : 0;
+		public long frame => clip != null ? (long)(time * clip.frameRate) : 0;
+
+		public void SetTargetAudioSource(ushort trackIndex, AudioSource source) => m_audio[trackIndex] = source;
+		public AudioSource GetTargetAudioSource(ushort trackIndex) => m_audio[trackIndex];
+
+		// Ready at once when there is something to play.
+		public void Prepare()
+		{
+			m_prepared = source == VideoSource.VideoClip ? clip != null : !string.IsNullOrEmpty(url);
+			if (m_prepared) prepareCompleted?.Invoke(this);
+			else errorReceived?.Invoke(this, "VideoPlayer cannot play: no " + (source == VideoSource.VideoClip ? "clip" : "url") + " set");
+		}
+		public void Play()
+		{
+			if (!m_prepared) Prepare();
+			if (!m_prepared) return;
+			m_playing = true; m_paused = false;
+			if (s_playing.Count == 0) EngineHooks.frame += Tick;
+			if (!s_playing.Contains(this)) s_playing.Add(this);
+			started?.Invoke(this);
+		}
+		public void Pause() { if (m_playing) m_paused = true; }
+		public void Stop() { m_playing = false; m_paused = false; m_prepared = false; time = 0; }
+
+		static readonly System.Collections.Generic.List<VideoPlayer> s_playing = new System.Collections.Generic.List<VideoPlayer>();
+		// Once a frame while videos play: time goes by, and at the clip's end loopPointReached is raised.
+		static void Tick()
+		{
+			foreach (var v in s_playing.ToArray())
+			{
+				if (v == null || !v.m_playing) { s_playing.Remove(v); continue; }
+				if (v.m_paused) continue;
+				v.time += Time.deltaTime * v.playbackSpeed;
+				if (v.time >= v.length)
+				{
+					if (v.isLooping) v.time = 0; else { v.m_playing = false; v.time = 0; s_playing.Remove(v); }
+					v.loopPointReached?.Invoke(v);
+				}
+			}
+			if (s_playing.Count == 0) EngineHooks.frame -= Tick;
+		}
+	}
+}
