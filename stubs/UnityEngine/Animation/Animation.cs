@@ -42,7 +42,8 @@ namespace UnityEngine
 		public bool applyRootMotion, keepAnimatorControllerStateOnDisable;
 		public int layerCount => 1;
 
-		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
+		Dictionary<int, object> m_params = new Dictionary<int, object>();
+		protected internal override Object InstantiateCopy() { var a = (Animator)base.InstantiateCopy(); a.m_params = new Dictionary<int, object>(m_params); return a; }
 		int m_state;
 		string m_stateName;
 		float m_normalizedTime;

@@ -15,6 +15,7 @@ namespace UnityEngine
 		public float length => frequency > 0 ? (float)samples / frequency : 0f;
 		public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
 		public bool LoadAudioData() => true;
+		protected internal override Object InstantiateCopy() { var c = (AudioClip)base.InstantiateCopy(); c.m_data = (float[])m_data.Clone(); return c; }
 		public bool UnloadAudioData() => true;
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)

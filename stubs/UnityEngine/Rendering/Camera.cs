@@ -14,6 +14,7 @@ namespace UnityEngine
 
 		static readonly List<Camera> s_all = new List<Camera>();
 		public Camera() { s_all.Add(this); }
+		protected internal override Object InstantiateCopy() { var c = base.InstantiateCopy(); s_all.Add((Camera)c); return c; }
 
 		static IEnumerable<Camera> Live() { s_all.RemoveAll(c => c == null); return s_all.Where(c => c.isActiveAndEnabled); }
 		public static Camera main => Live().FirstOrDefault(c => c.gameObject.CompareTag("MainCamera"));

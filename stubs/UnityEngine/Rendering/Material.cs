@@ -108,6 +108,7 @@ namespace UnityEngine
 		public bool IsKeywordEnabled(string keyword) => m_props.keywords.Contains(keyword);
 		public void CopyPropertiesFromMaterial(Material mat) => m_props = mat.m_props.Clone();
 		public bool SetPass(int pass) => true;
+		protected internal override Object InstantiateCopy() { var m = (Material)base.InstantiateCopy(); m.m_props = m_props.Clone(); return m; }
 	}
 
 	public sealed class MaterialPropertyBlock

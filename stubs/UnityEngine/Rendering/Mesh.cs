@@ -90,6 +90,7 @@ namespace UnityEngine
 		public void MarkDynamic() { }
 		public void UploadMeshData(bool markNoLongerReadable) { }
 
+		protected internal override Object InstantiateCopy() { var m = Copy(); m.name = name; return m; }
 		internal Mesh Copy()
 		{
 			var m = new Mesh { m_vertices = Copy(m_vertices), m_normals = Copy(m_normals), m_tangents = Copy(m_tangents), m_uv = Copy(m_uv), m_uv2 = Copy(m_uv2), m_colors = Copy(m_colors), bounds = bounds, indexFormat = indexFormat };

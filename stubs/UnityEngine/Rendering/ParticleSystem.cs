@@ -35,8 +35,10 @@ namespace UnityEngine
 			public ParticleSystemCollisionType collisionType;
 			public ParticleSystemCollisionMode collisionMode;
 			public Transform[] planes = new Transform[6];
+			public State Clone() { var s = (State)MemberwiseClone(); s.planes = (Transform[])planes.Clone(); return s; }
 		}
-		internal readonly State m_state = new State();
+		internal State m_state = new State();
+		protected internal override Object InstantiateCopy() { var p = (ParticleSystem)base.InstantiateCopy(); p.m_state = m_state.Clone(); return p; }
 
 		public struct MainModule
 		{

@@ -33,6 +33,7 @@ namespace UnityEngine
 		public void SetPropertyBlock(MaterialPropertyBlock properties) { m_block = properties == null ? null : new MaterialPropertyBlock(properties); }
 		public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.Clear(); if (m_block != null) dest.CopyFrom(m_block); }
 		public bool HasPropertyBlock() => m_block != null;
+		protected internal override Object InstantiateCopy() { var r = (Renderer)base.InstantiateCopy(); r.m_shared = (Material[])m_shared.Clone(); r.m_instanced = false; return r; }
 
 		public virtual Bounds bounds
 		{
@@ -84,6 +85,7 @@ namespace UnityEngine
 		public void SetPosition(int index, Vector3 position) => m_positions[index] = position;
 		public Vector3 GetPosition(int index) => m_positions[index];
 		public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_positions.Length; i++) m_positions[i] = positions[i]; }
+		protected internal override Object InstantiateCopy() { var r = (LineRenderer)base.InstantiateCopy(); r.m_positions = (Vector3[])m_positions.Clone(); return r; }
 		public int GetPositions(Vector3[] positions) { int n = System.Math.Min(positions.Length, m_positions.Length); System.Array.Copy(m_positions, positions, n); return n; }
 	}
 

@@ -76,6 +76,7 @@ namespace UnityEngine
 		public void LoadRawTextureData(byte[] data) => m_raw = (byte[])data.Clone();
 		public byte[] GetRawTextureData() => m_raw != null ? (byte[])m_raw.Clone() : GetPixels32().SelectMany(c => new[] { c.r, c.g, c.b, c.a }).ToArray();
 		internal byte[] rawBytes => m_raw;
+		protected internal override Object InstantiateCopy() { var t = (Texture2D)base.InstantiateCopy(); t.m_pixels = (Color[])m_pixels.Clone(); return t; }
 	}
 
 	// Encoding is not done: the encoders give back the raw bytes a texture was loaded with, else its RGBA bytes.

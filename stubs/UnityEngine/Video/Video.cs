@@ -56,13 +56,16 @@ namespace UnityEngine.Video
 			if (!m_prepared) Prepare();
 			if (!m_prepared) return;
 			m_playing = true; m_paused = false;
-			if (s_playing.Count == 0) EngineHooks.frame += Tick;
+			if (s_ticker == null) { var go = new GameObject("VideoPlayer ticker") { hideFlags = HideFlags.HideAndDontSave }; Object.DontDestroyOnLoad(go); s_ticker = go.AddComponent<Ticker>(); }
 			if (!s_playing.Contains(this)) s_playing.Add(this);
 			started?.Invoke(this);
 		}
 		public void Pause() { if (m_playing) m_paused = true; }
 		public void Stop() { m_playing = false; m_paused = false; m_prepared = false; time = 0; }
 
+		// A hidden behaviour that the frame loop updates, to move playing videos on.
+		sealed class Ticker : MonoBehaviour { void Update() => Tick(); }
+		static Ticker s_ticker;
 		static readonly System.Collections.Generic.List<VideoPlayer> s_playing = new System.Collections.Generic.List<VideoPlayer>();
 		// Once a frame while videos play: time goes by, and at the clip's end loopPointReached is raised.
 		static void Tick()
@@ -70,7 +73,7 @@ namespace UnityEngine.Video
 			foreach (var v in s_playing.ToArray())
 			{
 				if (v == null || !v.m_playing) { s_playing.Remove(v); continue; }
-				if (v.m_paused) continue;
+				if (v.m_paused || !v.isActiveAndEnabled) continue;
 				v.time += Time.deltaTime * v.playbackSpeed;
 				if (v.time >= v.length)
 				{
@@ -78,7 +81,6 @@ namespace UnityEngine.Video
 					v.loopPointReached?.Invoke(v);
 				}
 			}
-			if (s_playing.Count == 0) EngineHooks.frame -= Tick;
 		}
 	}
 }
