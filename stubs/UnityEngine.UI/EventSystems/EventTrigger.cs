@@ -1,0 +1,57 @@
+// Stand-in for UnityEngine.EventSystems.EventTrigger (Unity UI): calls the callbacks of the entries for each event it gets.
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.EventSystems
+{
+	public enum EventTriggerType
+	{
+		PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7,
+		UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14,
+		Submit = 15, Cancel = 16
+	}
+
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
+		IPointerClickHandler, ISelectHandler, IDeselectHandler, IUpdateSelectedHandler, ISubmitHandler, ICancelHandler, IMoveHandler
+	{
+		[System.Serializable]
+		public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+		[System.Serializable]
+		public class Entry
+		{
+			public EventTriggerType eventID = EventTriggerType.PointerClick;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+
+		[SerializeField] List<Entry> m_Delegates;
+
+		public List<Entry> triggers
+		{
+			get => m_Delegates ??= new List<Entry>();
+			set => m_Delegates = value;
+		}
+
+		void Execute(EventTriggerType id, BaseEventData eventData)
+		{
+			for (int i = 0; i < triggers.Count; i++)
+			{
+				Entry ent = triggers[i];
+				if (ent.eventID == id && ent.callback != null)
+					ent.callback.Invoke(eventData);
+			}
+		}
+
+		public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
+		public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+		public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+		public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+		public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
+		public virtual void OnSelect(BaseEventData eventData) => Execute(EventTriggerType.Select, eventData);
+		public virtual void OnDeselect(BaseEventData eventData) => Execute(EventTriggerType.Deselect, eventData);
+		public virtual void OnUpdateSelected(BaseEventData eventData) => Execute(EventTriggerType.UpdateSelected, eventData);
+		public virtual void OnSubmit(BaseEventData eventData) => Execute(EventTriggerType.Submit, eventData);
+		public virtual void OnCancel(BaseEventData eventData) => Execute(EventTriggerType.Cancel, eventData);
+		public virtual void OnMove(AxisEventData eventData) => Execute(EventTriggerType.Move, eventData);
+	}
+}

@@ -1,0 +1,108 @@
+// Stand-in for UnityEngine.UI (Unity UI): Graphic, MaskableGraphic, Image, RawImage, Text, Mask; they hold their state, nothing is drawn.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	[RequireComponent(typeof(RectTransform))]
+	public abstract class Graphic : UIBehaviour
+	{
+		[SerializeField] protected Material m_Material;
+		[SerializeField] Color m_Color = Color.white;
+		[SerializeField] bool m_RaycastTarget = true;
+
+		public virtual Color color { get => m_Color; set => m_Color = value; }
+		public virtual Material material { get => m_Material; set => m_Material = value; }
+		public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
+		public RectTransform rectTransform => transform as RectTransform;
+		public Canvas canvas => GetComponentInParent<Canvas>();
+		public virtual Texture mainTexture => null;
+
+		// Nothing is drawn, so there is no mesh or material to rebuild.
+		public virtual void SetAllDirty() { }
+		public virtual void SetVerticesDirty() { }
+		public virtual void SetMaterialDirty() { }
+		public virtual void SetLayoutDirty() { }
+		public virtual void SetNativeSize() { }
+	}
+
+	public abstract class MaskableGraphic : Graphic
+	{
+		[SerializeField] bool m_Maskable = true;
+		public bool maskable { get => m_Maskable; set => m_Maskable = value; }
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+
+		[SerializeField] Sprite m_Sprite;
+		Sprite m_OverrideSprite;
+		[SerializeField] Type m_Type = Type.Simple;
+		[SerializeField] bool m_PreserveAspect;
+		[SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
+		[SerializeField] float m_FillAmount = 1f;
+		[SerializeField] bool m_FillClockwise = true;
+		[SerializeField] int m_FillOrigin;
+
+		public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+		public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : sprite; set => m_OverrideSprite = value; }
+		public Type type { get => m_Type; set => m_Type = value; }
+		public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
+		public FillMethod fillMethod { get => m_FillMethod; set => m_FillMethod = value; }
+		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+		public bool fillClockwise { get => m_FillClockwise; set => m_FillClockwise = value; }
+		public int fillOrigin { get => m_FillOrigin; set => m_FillOrigin = value; }
+		public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
+
+		// Sizes the rect to the sprite's pixel size.
+		public override void SetNativeSize()
+		{
+			Sprite s = overrideSprite;
+			if (s != null && rectTransform != null)
+				rectTransform.sizeDelta = new Vector2(s.rect.width, s.rect.height);
+		}
+	}
+
+	public class RawImage : MaskableGraphic
+	{
+		[SerializeField] Texture m_Texture;
+		[SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+
+		public Texture texture { get => m_Texture; set => m_Texture = value; }
+		public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
+		public override Texture mainTexture => m_Texture;
+
+		public override void SetNativeSize()
+		{
+			if (m_Texture != null && rectTransform != null)
+				rectTransform.sizeDelta = new Vector2(m_Texture.width * m_UVRect.width, m_Texture.height * m_UVRect.height);
+		}
+	}
+
+	public class Text : MaskableGraphic
+	{
+		[SerializeField] protected string m_Text = string.Empty;
+		[SerializeField] Font m_Font;
+		[SerializeField] int m_FontSize = 14;
+		[SerializeField] FontStyle m_FontStyle = FontStyle.Normal;
+		[SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
+		[SerializeField] float m_LineSpacing = 1f;
+		[SerializeField] bool m_RichText = true;
+
+		public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
+		public Font font { get => m_Font; set => m_Font = value; }
+		public int fontSize { get => m_FontSize; set => m_FontSize = value; }
+		public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
+		public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
+		public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
+		public bool supportRichText { get => m_RichText; set => m_RichText = value; }
+	}
+
+	public class Mask : UIBehaviour
+	{
+		[SerializeField] bool m_ShowMaskGraphic = true;
+		public bool showMaskGraphic { get => m_ShowMaskGraphic; set => m_ShowMaskGraphic = value; }
+		public RectTransform rectTransform => transform as RectTransform;
+	}
+}

@@ -1,0 +1,83 @@
+// Stand-in for UnityEngine.UI (Unity UI) layout: layout groups, LayoutElement, AspectRatioFitter, LayoutRebuilder; they hold their settings.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public abstract class LayoutGroup : UIBehaviour
+	{
+		protected RectTransform rectTransform => transform as RectTransform;
+	}
+
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+	{
+		[SerializeField] protected float m_Spacing;
+		[SerializeField] protected bool m_ChildForceExpandWidth = true;
+		[SerializeField] protected bool m_ChildForceExpandHeight = true;
+		[SerializeField] protected bool m_ChildControlWidth = true;
+		[SerializeField] protected bool m_ChildControlHeight = true;
+
+		public float spacing { get => m_Spacing; set => m_Spacing = value; }
+		public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set => m_ChildForceExpandWidth = value; }
+		public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => m_ChildForceExpandHeight = value; }
+		public bool childControlWidth { get => m_ChildControlWidth; set => m_ChildControlWidth = value; }
+		public bool childControlHeight { get => m_ChildControlHeight; set => m_ChildControlHeight = value; }
+	}
+
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+	public class GridLayoutGroup : LayoutGroup
+	{
+		public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
+		public enum Axis { Horizontal, Vertical }
+		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+
+		[SerializeField] protected Vector2 m_CellSize = new Vector2(100, 100);
+		[SerializeField] protected Vector2 m_Spacing = Vector2.zero;
+		[SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
+		[SerializeField] protected int m_ConstraintCount = 2;
+
+		public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
+		public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
+		public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
+		public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Mathf.Max(1, value); }
+	}
+
+	public class LayoutElement : UIBehaviour
+	{
+		[SerializeField] bool m_IgnoreLayout;
+		[SerializeField] float m_MinWidth = -1;
+		[SerializeField] float m_MinHeight = -1;
+		[SerializeField] float m_PreferredWidth = -1;
+		[SerializeField] float m_PreferredHeight = -1;
+		[SerializeField] float m_FlexibleWidth = -1;
+		[SerializeField] float m_FlexibleHeight = -1;
+
+		public virtual bool ignoreLayout { get => m_IgnoreLayout; set => m_IgnoreLayout = value; }
+		public virtual float minWidth { get => m_MinWidth; set => m_MinWidth = value; }
+		public virtual float minHeight { get => m_MinHeight; set => m_MinHeight = value; }
+		public virtual float preferredWidth { get => m_PreferredWidth; set => m_PreferredWidth = value; }
+		public virtual float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
+		public virtual float flexibleWidth { get => m_FlexibleWidth; set => m_FlexibleWidth = value; }
+		public virtual float flexibleHeight { get => m_FlexibleHeight; set => m_FlexibleHeight = value; }
+	}
+
+	public class AspectRatioFitter : UIBehaviour
+	{
+		public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+
+		[SerializeField] AspectMode m_AspectMode = AspectMode.None;
+		[SerializeField] float m_AspectRatio = 1;
+
+		public AspectMode aspectMode { get => m_AspectMode; set => m_AspectMode = value; }
+		public float aspectRatio { get => m_AspectRatio; set => m_AspectRatio = value; }
+	}
+
+	public static class LayoutRebuilder
+	{
+		// Nothing is laid out or drawn, so there is no layout to rebuild.
+		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+		public static void MarkLayoutForRebuild(RectTransform rect) { }
+	}
+}
