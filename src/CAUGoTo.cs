@@ -84,7 +84,7 @@ public class CAUGoTo : CAcUsuario
     {
         RecibeOrdenUsuario(pOrdenUsuario);
     }
-    public override void IniciaDesactivacion(CAcUsuario.TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION)
+    public override void IniciaDesactivacion(TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION)
     {
         // Stops first, then drops initiative, so the character does not keep walking under its own
         // control.

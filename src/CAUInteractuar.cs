@@ -64,7 +64,7 @@ public class CAUInteractuar : CAcUsuario
     {
         RecibeOrdenUsuario(pOrdenUsuario);
     }
-    public override void IniciaDesactivacion(CAcUsuario.TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION)
+    public override void IniciaDesactivacion(TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION)
     {
         m_pComporUsuario.Para();
         m_pComporUsuario.ActivaIniciativaPropia(false);

@@ -125,7 +125,7 @@ public class CAUTirarseDeCabeza : CAcUsuario
 		RecibeOrdenUsuario(pOrdenUsuario);
 	}
 
-	public override void IniciaDesactivacion(CAcUsuario.TMotivoDesactivacion Motivo = CAcUsuario.TMotivoDesactivacion.FIN_ACCION)
+	public override void IniciaDesactivacion(TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION)
 	{
 		// Nos frenamos
 		m_pComporUsuario.Para();

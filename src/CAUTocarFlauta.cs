@@ -124,7 +124,7 @@ public class CAUTocarFlauta : CAcUsuario
 		RecibeOrdenUsuario(pOrdenUsuario);
 	}
 
-	public override void IniciaDesactivacion(CAcUsuario.TMotivoDesactivacion Motivo = CAcUsuario.TMotivoDesactivacion.FIN_ACCION)
+	public override void IniciaDesactivacion(TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION)
 	{
 		// The loop is stopped first, whatever the reason.
 		if (m_pSonLog != null)

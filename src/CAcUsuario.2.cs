@@ -40,7 +40,7 @@ public class CAcUsuario: CAcBase
 
   public virtual bool RecibeOrdenUsuario (TOrdenUsuario pOrdenUsuario) { return false; }
   public virtual void IniciaActivacionPorOrdenUsuario (TOrdenUsuario pOrdenUsuario) { }
-  public virtual void IniciaDesactivacion (CAcBase.TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION) { }
+  public virtual void IniciaDesactivacion (TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION) { }
 
   public virtual bool CompruebaEstasActiva () { return false; }
   public virtual bool CompruebaPuedesSerDesactivada () { return false; }

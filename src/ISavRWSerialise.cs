@@ -1,0 +1,4 @@
+public interface ISavRWSerialise
+{
+	int Serialise(ISavRW _pRW);
+}
