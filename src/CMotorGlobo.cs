@@ -319,7 +319,7 @@ public class CMotorGlobo : CMotor
         return;
     }
 
-	protected override bool ImpulsoAsumible(CMotor.TEstadoEstaticoDinamico EstEstDin)
+	protected override bool ImpulsoAsumible(TEstadoEstaticoDinamico EstEstDin)
 	{
         // This motor accepts no impulses, so RecibeImpulso and LimpiaImpulsos do nothing.
         return(false);
@@ -432,7 +432,7 @@ public class CMotorGlobo : CMotor
 		return(0);
     }
 
-    protected override bool BichoImpideMoverme(CMotor.TEstadoEstaticoDinamico EstEstDin, CBicho pOtroBicho)
+    protected override bool BichoImpideMoverme(TEstadoEstaticoDinamico EstEstDin, CBicho pOtroBicho)
     {
         return(OtroBichoColisionaMiMovimiento(EstEstDin, pOtroBicho, pOtroBicho.GetPos(), pOtroBicho.GetAngulo()));
     }
@@ -518,7 +518,7 @@ public class CMotorGlobo : CMotor
             break;
         }
     }
-    protected override void ConfirmaEstaticoDinamicoAngular(CMotor.TEstadoEstaticoDinamico EstEstDin)
+    protected override void ConfirmaEstaticoDinamicoAngular(TEstadoEstaticoDinamico EstEstDin)
     {
         m_VelAngActual.CopyFrom(m_EstadoEstaticoDinamico.VelAng);
         m_pBicho.SetAngulo(m_EstadoEstaticoDinamico.Ang);
@@ -617,7 +617,7 @@ public class CMotorGlobo : CMotor
     }
 
 	/*---DATOS--------------------------------------------------------*/
-    private CMotor.TEstadoEstaticoDinamico m_EstadoEstaticoDinamico = new TEstadoEstaticoDinamico();
-    private CMotor.TEstadoEstaticoDinamico m_AntiguoEstEstDin = new TEstadoEstaticoDinamico(); //solo util para comparar en consola y ver que esta ocurriendo
+    private TEstadoEstaticoDinamico m_EstadoEstaticoDinamico = new TEstadoEstaticoDinamico();
+    private TEstadoEstaticoDinamico m_AntiguoEstEstDin = new TEstadoEstaticoDinamico(); //solo util para comparar en consola y ver que esta ocurriendo
 
 }

@@ -127,7 +127,7 @@ public partial class CMotorPeaton : CMotor
 	/// Plays landing sounds for falls of at least the noise distance. Shore ground and other ground
 	/// use different physical and logical sounds. Returns whether the fall damaged the character.
 	/// </summary>
-	private bool GestionaFinalCaida(float fAlturaCaida,CMotor.TEstadoEstaticoDinamico EstEstDin)
+	private bool GestionaFinalCaida(float fAlturaCaida,TEstadoEstaticoDinamico EstEstDin)
 	{
 		uint uFliCaida=0;
 	    if(this.m_pBicho.GetTipoBando()==0u)
@@ -325,7 +325,7 @@ public partial class CMotorPeaton : CMotor
 	   return fDistanciaFrenada;
 	}
 
-	private bool PuedoFrenar(CMotor.TEstadoEstaticoDinamico EstEstDin)
+	private bool PuedoFrenar(TEstadoEstaticoDinamico EstEstDin)
 	{
 	  bool bPuedoFrenar=false;
 		 switch(this.m_ModoHorizontalMotor)
@@ -340,7 +340,7 @@ public partial class CMotorPeaton : CMotor
 	   return bPuedoFrenar;
 	}
 
-	private bool PuedoFrenarPorOrden(CMotor.TEstadoEstaticoDinamico EstEstDin)
+	private bool PuedoFrenarPorOrden(TEstadoEstaticoDinamico EstEstDin)
 	{
 		bool bPuedoFrenarPorOrden=false;
 		switch(this.m_ModoHorizontalMotor)

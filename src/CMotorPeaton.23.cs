@@ -5,9 +5,7 @@ using static CMotor;
 using static CMotorPeaton;
 using static CMoveableObj;
 using static DefsMotores;
-using static DefsMotores.TModoAvance;
 using static GlobalMembers;
-using static GlobalMembers.TRepresentaVelocidad;
 using static SoltadorObjetos;
 
 

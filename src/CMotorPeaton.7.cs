@@ -135,7 +135,7 @@ public override void SetVelGiro(TAngulo VelAng)
     m_VelAngDeseada.CopyFrom(VelAng);
 }
 
-public override void Gira(TAngulo Ang, CMotor.TipoGiro TGiro)
+public override void Gira(TAngulo Ang, TipoGiro TGiro)
 {
     if (!m_bPalmando)
     {
@@ -191,10 +191,10 @@ public override void Gira(TAngulo Ang, CMotor.TipoGiro TGiro)
 
 public override void Gira(TAngulo Ang)
 {
-    Gira(Ang, CMotor.TipoGiro.TIPO_GIRO_RAPIDO);
+    Gira(Ang, TipoGiro.TIPO_GIRO_RAPIDO);
 }
 
-public override void GiraEnHabHastaEncararPunto(TVector3 pPos, CMotor.TipoGiro TGiro)
+public override void GiraEnHabHastaEncararPunto(TVector3 pPos, TipoGiro TGiro)
 {
     if (!m_bPalmando)
     {
@@ -217,9 +217,9 @@ public override void GiraEnHabHastaEncararPunto(TVector3 pPos, CMotor.TipoGiro T
         if (m_uTipoActividad == (uint)TTipoActividad.ACT_EN_VEHICULO && (pInfoV == null || pInfoV.GetGestorGirosTorreta() != null) && pAsiento != null)
         {
             // With any other turn type the turn speed left from the previous order is kept.
-            if (TGiro == CMotor.TipoGiro.TIPO_GIRO_RAPIDO)
+            if (TGiro == TipoGiro.TIPO_GIRO_RAPIDO)
                 m_VelAngOrdenGira = TAngulo.MakeAnguloGrados(15);
-            else if (TGiro == CMotor.TipoGiro.TIPO_GIRO_LENTO)
+            else if (TGiro == TipoGiro.TIPO_GIRO_LENTO)
                 m_VelAngOrdenGira = TAngulo.MakeAnguloGrados(4);
             
             if (pInfoV != null)
@@ -256,7 +256,7 @@ public override void GiraEnHabHastaEncararPunto(TVector3 pPos, CMotor.TipoGiro T
     }
 }
 
-public override void GiraEnHab(TAngulo aAngulo, CMotor.TipoGiro TGiro)
+public override void GiraEnHab(TAngulo aAngulo, TipoGiro TGiro)
 {
     if (!m_bPalmando)
     {
@@ -274,9 +274,9 @@ public override void GiraEnHab(TAngulo aAngulo, CMotor.TipoGiro TGiro)
 
         if (m_uTipoActividad == (uint)TTipoActividad.ACT_EN_VEHICULO && (pInfoV == null || pInfoV.GetGestorGirosTorreta() != null) && pAsiento != null)
         {
-            if (TGiro == CMotor.TipoGiro.TIPO_GIRO_RAPIDO)
+            if (TGiro == TipoGiro.TIPO_GIRO_RAPIDO)
                 m_VelAngOrdenGira = TAngulo.MakeAnguloGrados(15);
-            else if (TGiro == CMotor.TipoGiro.TIPO_GIRO_LENTO)
+            else if (TGiro == TipoGiro.TIPO_GIRO_LENTO)
                 m_VelAngOrdenGira = TAngulo.MakeAnguloGrados(4);
 
             AngDist.CopyFrom(m_pBicho.GetAngulo().GetDistancia(aAngulo));
@@ -599,22 +599,22 @@ public override void AvanzaControlPadFachada(bool bVertical, bool bAvance)
             case EstadosMotorPeaton.STIN_ENFACHADA_ANDANDO:
             case EstadosMotorPeaton.STIN_ENFACHADA_TREPANDO:
             case EstadosMotorPeaton.STIN_ENFACHADA_DETENIDO:
-                CBicho.TModoAvance NuevoModAvance;
+                TModoAvance NuevoModAvance;
                 // Vertical input climbs up or down and horizontal input walks right or left, with
                 // bAvance picking up or right.
                 if (bVertical)
                 {
                     if (bAvance)
-                        NuevoModAvance = CBicho.TModoAvance.MA_TREPANDO_ARRIBA;
+                        NuevoModAvance = TModoAvance.MA_TREPANDO_ARRIBA;
                     else
-                        NuevoModAvance = CBicho.TModoAvance.MA_TREPANDO_ABAJO;
+                        NuevoModAvance = TModoAvance.MA_TREPANDO_ABAJO;
                 }
                 else
                 {
                     if (bAvance)
-                        NuevoModAvance = CBicho.TModoAvance.MA_CAMINANDO_DRCH;
+                        NuevoModAvance = TModoAvance.MA_CAMINANDO_DRCH;
                     else
-                        NuevoModAvance = CBicho.TModoAvance.MA_CAMINANDO_IZQ;
+                        NuevoModAvance = TModoAvance.MA_CAMINANDO_IZQ;
                 }
                 m_UsaAnim.SetModoAvance(NuevoModAvance);
                 // The fixed speed is only set when pad facade movement starts. Later inputs change
@@ -630,16 +630,16 @@ public override void AvanzaControlPadFachada(bool bVertical, bool bAvance)
                 if (bVertical)
                 {
                     if (bAvance)
-                        NuevoModAvance = CBicho.TModoAvance.MA_TREPANDO_ARRIBA;
+                        NuevoModAvance = TModoAvance.MA_TREPANDO_ARRIBA;
                     else
-                        NuevoModAvance = CBicho.TModoAvance.MA_TREPANDO_ABAJO;
+                        NuevoModAvance = TModoAvance.MA_TREPANDO_ABAJO;
                 }
                 else
                 {
                     if (bAvance)
-                        NuevoModAvance = CBicho.TModoAvance.MA_CAMINANDO_DRCH;
+                        NuevoModAvance = TModoAvance.MA_CAMINANDO_DRCH;
                     else
-                        NuevoModAvance = CBicho.TModoAvance.MA_CAMINANDO_IZQ;
+                        NuevoModAvance = TModoAvance.MA_CAMINANDO_IZQ;
                 }
                 m_UsaAnim.SetModoAvance(NuevoModAvance);
                 m_bMoviendoConControlPad = true;
@@ -678,7 +678,7 @@ public override void SetDerribandoPuerta()
         m_bDerribandoPuerta = true;
         // Guarded by the flag so that repeated calls do not restart the door-breaking sequence.
         PonSecuenciaLibre(727, 0);
-        m_pBicho.Anim_SetModoAvance(CBicho.TModoAvance.MA_DERRIBANDO_PUERTA);
+        m_pBicho.Anim_SetModoAvance(TModoAvance.MA_DERRIBANDO_PUERTA);
     }
 }
 
