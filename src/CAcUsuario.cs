@@ -5,7 +5,7 @@ using System;
 /// Base for player-ordered actions on a character; subclasses drive a state machine from Run and
 /// keep Serialise in step with their fields.
 /// </summary>
-public partial class CAcUsuario
+public class CAcUsuario
 {
   bool m_bOk;
   protected CBicho m_pBicho;
