@@ -311,7 +311,7 @@ public class CMotorObjeto : CMotor
 		{
 			// The sector criterion is a delegate that is not in the save data, so it is rebuilt on
 			// every load.
-			this.m_pFCriterioSectorValido = new CMotor.FN_SECTOR_CRITERIA(CMotorObjeto.CondicionesValidezSectoresObjeto);
+			this.m_pFCriterioSectorValido = new FN_SECTOR_CRITERIA(CMotorObjeto.CondicionesValidezSectoresObjeto);
 		}
 		return 0;
 	}

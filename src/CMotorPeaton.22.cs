@@ -132,7 +132,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_MURIENDO_EN_FACHADA()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_MURIENDO_EN_FACHADA);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_MURIENDO_EN_FACHADA);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_bApartableInterno = false;
         m_bPalmando = true;
@@ -188,7 +188,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_MURIENDO_EXPLOS_ATROPELLO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_MURIENDO_EXPLOS_ATROPELLO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_MURIENDO_EXPLOS_ATROPELLO);
         m_bApartableInterno = false;
         m_bPalmando = true;
         ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
@@ -208,7 +208,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_VOLANDO_POR_LOS_AIRES()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_VOLANDO_POR_LOS_AIRES);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_VOLANDO_POR_LOS_AIRES);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         // Picks one of the sequences 450 to 453. A result outside 0 to 3 leaves the previous
         // m_uSecExplosionUsada in place.
@@ -255,7 +255,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F1()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F1);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F1);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_uSecExplosionUsada = 450;
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(m_uSecExplosionUsada);
@@ -298,7 +298,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F2()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F2);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F2);
         m_bApartableInterno = false;
         m_bPalmando = true;
         ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
@@ -405,7 +405,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_MURIENDO_EN_AGUA()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_MURIENDO_EN_AGUA);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_MURIENDO_EN_AGUA);
         m_pBicho.Anim_QuitaFuerzaPosOrdenacion();
 
         SetVelGiro(TAngulo.MakeAnguloGrados(2.0f));
@@ -430,7 +430,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_ESCALANDO_MURIENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_ESCALANDO_MURIENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_ESCALANDO_MURIENDO);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
         m_bApartableInterno = false;
@@ -504,7 +504,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_ESCALANDO_MURIENDO_CAYENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_ESCALANDO_MURIENDO_CAYENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_ESCALANDO_MURIENDO_CAYENDO);
         // A missing sequence 229 or 230 gives a timer of 1, so the next tick moves on at once.
         if (m_pBicho.Anim_TieneSecuencia(229))
         {
@@ -529,7 +529,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_ESCALANDO_MURIENDO_CAIDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_ESCALANDO_MURIENDO_CAIDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_ESCALANDO_MURIENDO_CAIDO);
         if (m_pBicho.Anim_TieneSecuencia(230))
         {
             m_UsaAnim.SetModoAnimLibre(230);
@@ -552,7 +552,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_TREPANDO_POSTE_MURIENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_TREPANDO_POSTE_MURIENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_TREPANDO_POSTE_MURIENDO);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
         m_bApartableInterno = false;
@@ -596,7 +596,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_TREPANDO_POSTE_MURIENDO_CAYENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_TREPANDO_POSTE_MURIENDO_CAYENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_TREPANDO_POSTE_MURIENDO_CAYENDO);
 
         m_UsaAnim.SetModoAnimLibre(267);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(267);
@@ -614,7 +614,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_TREPANDO_POSTE_MURIENDO_CAIDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_TREPANDO_POSTE_MURIENDO_CAIDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_TREPANDO_POSTE_MURIENDO_CAIDO);
         m_UsaAnim.SetModoAnimLibre(268);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(268);
     }
@@ -630,7 +630,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_PASANDO_VALLA_MURIENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_PASANDO_VALLA_MURIENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_PASANDO_VALLA_MURIENDO);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
         m_bApartableInterno = false;
@@ -676,7 +676,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_PASANDO_VALLA_MURIENDO_CAYENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_PASANDO_VALLA_MURIENDO_CAYENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_PASANDO_VALLA_MURIENDO_CAYENDO);
         m_UsaAnim.SetModoAnimLibre(267);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(267);
     }
@@ -692,7 +692,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_PASANDO_VALLA_MURIENDO_CAIDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_PASANDO_VALLA_MURIENDO_CAIDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_PASANDO_VALLA_MURIENDO_CAIDO);
         m_UsaAnim.SetModoAnimLibre(268);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(268);
     }
@@ -708,7 +708,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_COLGADO_CABLE_MURIENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_COLGADO_CABLE_MURIENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_COLGADO_CABLE_MURIENDO);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
         m_bApartableInterno = false;
@@ -763,7 +763,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_COLGADO_CABLE_MURIENDO_CAYENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_COLGADO_CABLE_MURIENDO_CAYENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_COLGADO_CABLE_MURIENDO_CAYENDO);
         m_UsaAnim.SetModoAnimLibre(271);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(271);
     }
@@ -780,7 +780,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_COLGADO_CABLE_MURIENDO_CAIDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_COLGADO_CABLE_MURIENDO_CAIDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_COLGADO_CABLE_MURIENDO_CAIDO);
         m_UsaAnim.SetModoAnimLibre(272);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(272);
     }
@@ -928,7 +928,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_CAYENDO_MUERTO_POR_VENTANA()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_CAYENDO_MUERTO_POR_VENTANA);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_CAYENDO_MUERTO_POR_VENTANA);
         m_ModoIninterrumpibleMotor = ModoIninterrumpibleMotor.MODO_ININTERRUMPIBLE_MOTOR_CAYENDO;
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_CAYENDO);
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
