@@ -116,3 +116,11 @@ namespace UnityEngine.Rendering.PostProcessing
 	{
 	}
 }
+
+namespace UnityEngine.Rendering
+{
+	// Names a render target of a command buffer; only the post-processing context hands these round.
+	public struct RenderTargetIdentifier
+	{
+	}
+}
