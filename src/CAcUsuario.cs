@@ -1,12 +1,11 @@
 using static UnityEngine.UI.GridLayoutGroup;
-using static TMensajes;
 using System;
 
 /// <summary>
 /// Base for player-ordered actions on a character; subclasses drive a state machine from Run and
 /// keep Serialise in step with their fields.
 /// </summary>
-public class CAcUsuario
+public partial class CAcUsuario
 {
   bool m_bOk;
   protected CBicho m_pBicho;
