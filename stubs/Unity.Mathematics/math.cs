@@ -3,7 +3,7 @@ using System;
 
 namespace Unity.Mathematics
 {
-	public static partial class math
+	public static class math
 	{
 		public const float PI = 3.14159265358979323846f;
 
