@@ -4,9 +4,7 @@ using static CImpacto;
 using static CMotor;
 using static CMotorPeaton;
 using static DefsMotores;
-using static DefsMotores.TModoAvance;
 using static GlobalMembers;
-using static GlobalMembers.TRepresentaVelocidad;
 using static SoltadorObjetos;
 
 
