@@ -14,7 +14,7 @@ namespace UnityEngine
 		public bool receiveShadows = true;
 		public LightProbeUsage lightProbeUsage = LightProbeUsage.BlendProbes;
 		public ReflectionProbeUsage reflectionProbeUsage = ReflectionProbeUsage.BlendProbes;
-		public int sortingOrder, sortingLayerID, lightmapIndex = -1;
+		public int sortingOrder, sortingLayerID, lightmapIndex = -1, realtimeLightmapIndex = -1;
 		public string sortingLayerName = "Default";
 
 		Material[] m_shared = new Material[0];
@@ -52,7 +52,7 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
+	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; public bool forceMatrixRecalculationPerRender, updateWhenOffscreen; }
 
 	public class SpriteRenderer : Renderer
 	{

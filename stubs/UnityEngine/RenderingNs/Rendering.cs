@@ -25,3 +25,18 @@ namespace UnityEngine.Rendering
 		public void Dispose() => Release();
 	}
 }
+
+namespace UnityEngine
+{
+	// Stand-in for UnityEngine.GraphicsBuffer: src/ only imports its members; it holds its size, nothing is uploaded.
+	public sealed class GraphicsBuffer : System.IDisposable
+	{
+		[System.Flags] public enum Target { Vertex = 1, Index = 2, CopySource = 4, CopyDestination = 8, Structured = 16, Raw = 32, Append = 64, Counter = 128, IndirectArguments = 256, Constant = 512 }
+		public Target target { get; }
+		public int count { get; }
+		public int stride { get; }
+		public GraphicsBuffer(Target target, int count, int stride) { this.target = target; this.count = count; this.stride = stride; }
+		public void Release() { }
+		public void Dispose() { }
+	}
+}

@@ -17,7 +17,7 @@ namespace UnityEngine.SceneManagement
 		public bool IsValid() => m_handle != 0;
 		// Every root object belongs to the one scene the stand-in knows.
 		public GameObject[] GetRootGameObjects() => !IsValid() ? new GameObject[0]
-			: Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g != null && g.transform.parent == null).ToArray();
+			: GameObject.s_All.Where(g => g != null && g.transform.parent == null).ToArray();
 		public static bool operator ==(Scene a, Scene b) => a.m_handle == b.m_handle;
 		public static bool operator !=(Scene a, Scene b) => a.m_handle != b.m_handle;
 		public override bool Equals(object other) => other is Scene s && s == this;
@@ -39,6 +39,7 @@ namespace UnityEngine.SceneManagement
 		public static Scene GetSceneAt(int index) => s_active;
 		public static bool SetActiveScene(Scene scene) { if (!scene.IsValid()) return false; var old = s_active; s_active = scene; activeSceneChanged?.Invoke(old, scene); return true; }
 
+		static AsyncOperation Done() { var op = new AsyncOperation(); op.Finish(); return op; }
 		static void Load(string name, int buildIndex, LoadSceneMode mode)
 		{
 			var scene = new Scene { m_handle = s_nextHandle++, name = name, buildIndex = buildIndex };
@@ -53,8 +54,8 @@ namespace UnityEngine.SceneManagement
 		}
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneName, -1, mode);
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneBuildIndex.ToString(), sceneBuildIndex, mode);
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Load(sceneName, -1, mode); return AsyncOperation.Done(); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(sceneBuildIndex, mode); return AsyncOperation.Done(); }
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { sceneUnloaded?.Invoke(scene); return AsyncOperation.Done(); }
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Load(sceneName, -1, mode); return Done(); }
+		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(sceneBuildIndex, mode); return Done(); }
+		public static AsyncOperation UnloadSceneAsync(Scene scene) { sceneUnloaded?.Invoke(scene); return Done(); }
 	}
 }
