@@ -58,6 +58,7 @@ namespace TMPro
 		float m_preferredWidth, m_preferredHeight;
 
 		public virtual string text { get => m_text; set { m_text = value ?? string.Empty; m_havePropertiesChanged = true; } }
+		public float alpha { get => color.a; set { Color c = color; c.a = value; color = c; } }
 		public TMP_FontAsset font { get => m_fontAsset; set { m_fontAsset = value; m_havePropertiesChanged = true; } }
 		public float fontSize { get => m_fontSize; set { m_fontSize = value; m_havePropertiesChanged = true; } }
 		public float lineSpacing { get => m_lineSpacing; set { m_lineSpacing = value; m_havePropertiesChanged = true; } }

@@ -85,16 +85,12 @@ namespace UnityEngine.UI
 		[SerializeField] protected string m_Text = string.Empty;
 		[SerializeField] Font m_Font;
 		[SerializeField] int m_FontSize = 14;
-		[SerializeField] FontStyle m_FontStyle = FontStyle.Normal;
-		[SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
 		[SerializeField] float m_LineSpacing = 1f;
 		[SerializeField] bool m_RichText = true;
 
 		public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
 		public Font font { get => m_Font; set => m_Font = value; }
 		public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-		public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
-		public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
 		public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
 		public bool supportRichText { get => m_RichText; set => m_RichText = value; }
 	}

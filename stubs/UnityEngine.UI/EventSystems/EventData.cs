@@ -60,6 +60,9 @@ namespace UnityEngine.EventSystems
 		public RaycastResult pointerPressRaycast;
 		public List<GameObject> hovered = new List<GameObject>();
 
+		// The camera of the raycaster that found the pressed object; no raycaster finds anything, so there is none.
+		public Camera pressEventCamera => null;
+
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
 
