@@ -20,26 +20,29 @@ namespace UnityEngine
 		public static void print(object message) => Debug.Log(message);
 
 		// Messages, found by reflection (private too) and cached per type.
-		static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
-		internal static MethodInfo FindMethod(Type type, string name)
+		// Life-cycle messages take no argument; SendMessage and StartCoroutine(name, value) may pass one.
+		static readonly Dictionary<(Type, string, bool), MethodInfo> s_Methods = new Dictionary<(Type, string, bool), MethodInfo>();
+		internal static MethodInfo FindMethod(Type type, string name, bool allowArgument = false)
 		{
 			lock (s_Methods)
 			{
-				if (s_Methods.TryGetValue((type, name), out var m)) return m;
+				if (s_Methods.TryGetValue((type, name, allowArgument), out var m)) return m;
 				for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && m == null; t = t.BaseType)
 				{
 					foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (mi.Name == name && !mi.IsGenericMethodDefinition && mi.GetParameters().Length <= 1) { if (m == null || mi.GetParameters().Length == 0) m = mi; }
+					{
+						int n = mi.GetParameters().Length;
+						if (mi.Name == name && !mi.IsGenericMethodDefinition && (n == 0 || (allowArgument && n == 1))) { if (m == null || n == 0) m = mi; }
+					}
 				}
-				s_Methods[(type, name)] = m;
+				s_Methods[(type, name, allowArgument)] = m;
 				return m;
 			}
 		}
-		internal static bool HasMessage(object target, string name) => FindMethod(target.GetType(), name) != null;
 		// Sends a message; returns what it returned (a coroutine for IEnumerator messages such as Start).
-		internal static object Send(object target, string name, object arg = null)
+		internal static object Send(object target, string name, object arg = null, bool allowArgument = false)
 		{
-			var m = FindMethod(target.GetType(), name);
+			var m = FindMethod(target.GetType(), name, allowArgument);
 			if (m == null) return null;
 			try
 			{
@@ -52,8 +55,8 @@ namespace UnityEngine
 		}
 		internal bool InvokeMessage(string name, object arg)
 		{
-			if (FindMethod(GetType(), name) == null) return false;
-			var r = Send(this, name, arg);
+			if (FindMethod(GetType(), name, true) == null) return false;
+			var r = Send(this, name, arg, true);
 			if (r is IEnumerator en && isActiveAndEnabled) StartCoroutine(en);
 			return true;
 		}
@@ -116,7 +119,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			var r = Send(this, methodName, value) as IEnumerator;
+			var r = Send(this, methodName, value, true) as IEnumerator;
 			if (r == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			var co = StartCoroutine(r);
 			if (co != null) co.m_MethodName = methodName;
