@@ -1,23 +1,5 @@
-// Stand-in for UnityEngine (engine core): UnityEngine.Device, UnityEngine.Windows.File and FrameTimingManager.
+// Stand-in for UnityEngine (engine core): UnityEngine.Device and UnityEngine.Windows.File.
 using System.IO;
-
-namespace UnityEngine
-{
-	// Frame timings come from the graphics driver; nothing is drawn here, so none are recorded.
-	public struct FrameTiming
-	{
-		public double cpuFrameTime, cpuMainThreadFrameTime, cpuRenderThreadFrameTime, gpuFrameTime;
-		public ulong frameStartTimestamp, firstSubmitTimestamp, cpuTimePresentCalled, cpuTimeFrameComplete;
-		public float heightScale, widthScale;
-		public uint syncInterval;
-	}
-	public static class FrameTimingManager
-	{
-		public static void CaptureFrameTimings() { }
-		public static uint GetLatestTimings(uint numFrames, FrameTiming[] timings) => 0;
-		public static bool IsFeatureEnabled() => false;
-	}
-}
 
 namespace UnityEngine.Device
 {
