@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Facepunch.Steamworks;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;

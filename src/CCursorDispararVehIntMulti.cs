@@ -1,4 +1,3 @@
-using Facepunch.Steamworks;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.CompilerServices;
 using UnityEngine;

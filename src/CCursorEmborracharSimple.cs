@@ -1,5 +1,4 @@
 using UnityEngine;
-using Facepunch.Steamworks;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.CompilerServices;
 using System;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Assertions;
-using Facepunch.Steamworks;
 
 public partial class CEntePatrulla : CEnte
 {

@@ -1,8 +1,6 @@
-using Facepunch.Steamworks;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using UnityEngine.ResourceManagement.ResourceProviders;
 using UnityEngine.SocialPlatforms.Impl;
 
 /// <summary>

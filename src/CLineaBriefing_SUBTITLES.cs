@@ -1,9 +1,7 @@
-using Facepunch.Steamworks;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using UnityEngine.ResourceManagement.ResourceProviders;
 using UnityEngine.SocialPlatforms.Impl;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Facepunch.Steamworks;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Facepunch.Steamworks;
 
 /// <summary>
 /// Maps one controller button onto a HUD multi-action button: a release before the hold threshold

@@ -1,4 +1,3 @@
-using Facepunch.Steamworks;
 using System;
 using static GlobalMembers;
 using Application = UnityEngine.Device.Application;
