@@ -17,7 +17,7 @@ public partial class CAlemanScript : CCompor
             // child is released, marked as sent, and the soldier turns to shooting at the seen
             // target.
             case CVigilador.TEstadoPublico.STP_FALLADO:
-                m_pNinoInANI.RecibeMensaje(TMensaje.MENSAJE_QUIERO_IRME, null);
+                m_pNinoInANI.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
                 m_bLoHaMandadoAConfinamiendoInANV = true;
                 CTargetVisto pTargetVistoTmp = new CTargetVisto();
                 pTargetVistoTmp.Asigna(m_BichoVistoInANI);
@@ -38,7 +38,7 @@ public partial class CAlemanScript : CCompor
         // change.
         if (0 >= m_iTimerEscuchandoInANI)
         {
-            m_pNinoInANI.RecibeMensaje(TMensaje.MENSAJE_QUIERO_IRME, null);
+            m_pNinoInANI.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
             m_bLoHaMandadoAConfinamiendoInANV = true;
             CTargetVisto pTargetVistoTmp = new CTargetVisto();
             pTargetVistoTmp.Asigna(m_BichoVistoInANI);
@@ -66,14 +66,14 @@ public partial class CAlemanScript : CCompor
                 {
                     // Si vamos a otro sitio antes de echar la charla y no le hemos mandado antes ya
                     // volvemos a dejar al niño tranquilo.
-                    m_NinoVistoInANV.pBicho.RecibeMensaje(TMensaje.MENSAJE_QUIERO_IRME, null);
+                    m_NinoVistoInANV.pBicho.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
                 }
                 break;
             case TSubEstadoIndep.SSTI_ANV_ECHANDO_CHARLA:
                 if (false == m_bLoHaMandadoAConfinamiendoInANV)
                 {
                     // Si estaba echando la charla y no le hemos mandado antes ya, volvemos a dejar al niño tranquilo.
-                    m_NinoVistoInANV.pBicho.RecibeMensaje(TMensaje.MENSAJE_QUIERO_IRME, null);
+                    m_NinoVistoInANV.pBicho.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
                 }
                 // Y hay que parar la animación.
                 QuitaSecuenciaAle();
@@ -112,7 +112,7 @@ public partial class CAlemanScript : CCompor
             m_bLoHaMandadoAConfinamiendoInANV = false;
             
             // Le avisamos a éste bicho de que alguien le busca:
-            m_NinoVistoInANV.pBicho.RecibeMensaje(TMensaje.MENSAJE_TE_BUSCAN, null);
+            m_NinoVistoInANV.pBicho.RecibeMensaje((int)TMensaje.MSG_ESTATE_QUIETO, null);
     
             PonEnSubEstado_In_AtendiendoNinoVisto_YendoHastaNino();
         }
@@ -131,7 +131,7 @@ public partial class CAlemanScript : CCompor
     {
         AlSalirDelSubEstadoActual_In_AtendiendoNinoVisto(TSubEstadoIndep.SSTI_ANV_ECHANDO_CHARLA);
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ANV_ECHANDO_CHARLA);
-        m_NinoVistoInANV.pBicho.RecibeMensaje(TMensaje.MENSAJE_PRIMER_PLANO, null);
+        m_NinoVistoInANV.pBicho.RecibeMensaje((int)TMensaje.MSG_TE_ESTOY_REGANANDO, null);
         PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_ANI_NINO_VISTO, true);
     }
 
@@ -176,7 +176,7 @@ public partial class CAlemanScript : CCompor
         // before returning, so the exit handler does not release the child a second time.
         if (CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO == m_pGestorAnimPeaton.GetEstado())
         {
-            m_NinoVistoInANV.pBicho.RecibeMensaje(TMensaje.MENSAJE_QUIERO_IRME, null);
+            m_NinoVistoInANV.pBicho.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
             m_bLoHaMandadoAConfinamiendoInANV = true;
             VuelveAlScriptSiHay();
         }
@@ -197,7 +197,7 @@ public partial class CAlemanScript : CCompor
                 {
                     // Si estaba echando la charla y no le hemos mandado antes ya, volvemos a dejar al misionero
                     // tranquilo.
-                    m_MisioneroInATM.pBicho.RecibeMensaje(TMensaje.MENSAJE_QUIERO_IRME, null);
+                    m_MisioneroInATM.pBicho.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
                 }
                 // Y hay que parar la animación.
                 if (TSubEstadoIndep.SSTI_ATM_ECHANDO_CHARLA == m_SubEstadoIn)
@@ -240,7 +240,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnSubEstado_In_AtendiendoMisionero_YendoHastaMisionero()
     {
         // Le avisamos a éste bicho de que el alemán le busca:
-        m_MisioneroInATM.pBicho.RecibeMensaje(TMensaje.MENSAJE_TE_BUSCA_ALEMAN, m_pBicho);
+        m_MisioneroInATM.pBicho.RecibeMensaje((int)TMensaje.MSG_ESTATE_QUIETO_Y_MIRAME, m_pBicho);
 
         // Si el misionero está lejos
         bool bBichosEstanMuyJuntos = false;
@@ -304,7 +304,7 @@ public partial class CAlemanScript : CCompor
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ATM_ECHANDO_CHARLA);
         // While talking the soldier cannot be pushed aside; the exit handler undoes this.
         m_pBicho.SetApartable(false);
-        m_MisioneroInATM.pBicho.RecibeMensaje(TMensaje.MENSAJE_PRIMER_PLANO, m_pBicho);
+        m_MisioneroInATM.pBicho.RecibeMensaje((int)TMensaje.MSG_TE_ESTOY_REGANANDO, m_pBicho);
         PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_ANI_NINO_VISTO, true);
     }
 
@@ -342,7 +342,7 @@ public partial class CAlemanScript : CCompor
                 // sent, and return to the script.
                 case CGestorMovimiento.TEstadoEjec.STE_FALLADO:
                     // No he podido llegar a él... Pues me vuelvo al script.
-                    m_MisioneroInATM.pBicho.RecibeMensaje(TMensaje.MENSAJE_QUIERO_IRME, null);
+                    m_MisioneroInATM.pBicho.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
                     m_bLoHaMandadoAConfinamiendoInATM = true;
                     VuelveAlScriptSiHay();
                     break;
@@ -377,7 +377,7 @@ public partial class CAlemanScript : CCompor
                     break;
                 case CVigilador.TEstadoPublico.STP_FALLADO:
                     // No he podido fijar la vista... Me doy por vencido.
-                    m_MisioneroInATM.pBicho.RecibeMensaje(TMensaje.MENSAJE_QUIERO_IRME, null);
+                    m_MisioneroInATM.pBicho.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
                     m_bLoHaMandadoAConfinamiendoInATM = true;
                     VuelveAlScriptSiHay();
                     break;
@@ -393,7 +393,7 @@ public partial class CAlemanScript : CCompor
     {
         if (CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO == m_pGestorAnimPeaton.GetEstado())
         {
-            m_MisioneroInATM.pBicho.RecibeMensaje(TMensaje.MENSAJE_QUIERO_IRME, null);
+            m_MisioneroInATM.pBicho.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
             m_bLoHaMandadoAConfinamiendoInATM = true;
             VuelveAlScriptSiHay();
         }
@@ -462,7 +462,7 @@ public partial class CAlemanScript : CCompor
             case TSubEstadoInvasion.SSTV_INV_CORTANDO_ALAMBRADA:
                 // Leaving the cut by any route releases the fence's hold on this soldier,
                 // including when the move to the fence failed.
-                m_pBichoAlambradaIv.RecibeMensaje(TMensaje.MENSAJE_GUARDAME_ALEMAN_EN_ESPERA, new MsgTypeContainer(false));
+                m_pBichoAlambradaIv.RecibeMensaje((int)TMensaje.MSG_VOY_A_CORTARTE, new MsgTypeContainer(false));
                 break;
             case TSubEstadoInvasion.SSTV_INV_AGACHANDO:
                 m_pGMov.Para();
@@ -563,7 +563,7 @@ public partial class CAlemanScript : CCompor
             // The fence is asked to hold this soldier in wait only once the move has started.
             // Leaving this substate sends the same message with false, which releases him.
             m_bYendoAAlambrada = true;
-            m_pBichoAlambradaIv.RecibeMensaje(TMensaje.MENSAJE_GUARDAME_ALEMAN_EN_ESPERA, new MsgTypeContainer(true));
+            m_pBichoAlambradaIv.RecibeMensaje((int)TMensaje.MSG_VOY_A_CORTARTE, new MsgTypeContainer(true));
         }
     }
 
@@ -740,7 +740,7 @@ public partial class CAlemanScript : CCompor
             if (bHayQueCortar)
             {
                 TInfoAlambrada pInfo = (TInfoAlambrada)m_pBichoAlambradaIv.GetInfoEspecial();
-                m_pBichoAlambradaIv.RecibeMensaje(TMensaje.MENSAJE_CORTASE_ALAMBRADA, null);
+                m_pBichoAlambradaIv.RecibeMensaje((int)TMensaje.MSG_ACTUASOBRE, null);
             }
             
             // Counts down once per run after the cut check, so the cut can still fire on the last

@@ -87,7 +87,7 @@ public class CComporCepo : CCompor
 
                             m_pBicho.GetAnimador2d().SetSecuencia(SEC_CERRADO, 0);
 
-                            pBicha.RecibeMensaje((int)TMensaje.MSG_DISPARO, MsgImpacto);
+                            pBicha.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, MsgImpacto);
 
                             PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('C', 'E', 'P', 'O'), m_pBicho.GetPos(), m_pBicho.m_nEscenario);
 

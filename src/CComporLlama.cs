@@ -73,7 +73,7 @@ public class CComporLlama : CCompor
                     impacto.pBicho = m_pUsuario;
                     impacto.DescPosOrigen.CopyFrom(m_pUsuario.GetpDescPos());
                     impacto.pImpacto = pImpacto;
-                    pColisionado.RecibeMensaje((int)TMensaje.MSG_IMPACTO, impacto);
+                    pColisionado.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, impacto);
                 }
             }//Desde la llamarada no se autoincendia a su dueño
         }//Si he colisionado...

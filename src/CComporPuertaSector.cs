@@ -646,7 +646,7 @@ public class CComporPuertaSector : CCompor {
 			msgImpacto.pBicho = m_pBicho;
 			msgImpacto.DescPosOrigen.CopyFrom( m_pBicho.GetpDescPos() );
 			msgImpacto.pImpacto = pImpacto;
-			_pBicho.RecibeMensaje( (int)TMensaje.MSG_IMPACTO, msgImpacto );
+			_pBicho.RecibeMensaje( (int)TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 			bTocada = true;
 			if ( m_pParticulasChispazo == null ) { fx_chispazo( _pBicho ); }
 		}

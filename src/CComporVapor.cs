@@ -331,7 +331,7 @@ public class CComporVapor : CCompor
                 aMsgInf.DescPosOrigen.CopyFrom (m_pBicho.GetpDescPos());
                 aMsgInf.pImpacto = pImpacto;
 
-                pBicho.RecibeMensaje((int)TMensaje.MSG_IMPACTO, aMsgInf);
+                pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, aMsgInf);
             }
         }
         m_CBicho_Iter.End();

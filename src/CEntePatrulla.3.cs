@@ -141,7 +141,7 @@ public partial class CEntePatrulla : CEnte {
         // The distracting creature is told it is no longer seen before the reference is cleared,
         // so it does not stay marked as watched.
         if (m_pBichoQueMeDistrae != null) {
-            m_pBichoQueMeDistrae.RecibeMensaje(TMensaje.M_FIN_SER_VISTO, null);
+            m_pBichoQueMeDistrae.RecibeMensaje((int)TMensaje.MSG_NO_ME_DISTRAIGAS, null);
             m_pBichoQueMeDistrae = null;
         }
         MandaADetenidos(DetDejasDeEstarDetenido());
@@ -279,7 +279,7 @@ public partial class CEntePatrulla : CEnte {
         // regroups.
         if (!AlgunPatrulleroVeABicho(m_pBichoQueMeDistrae)) {
             if (m_pBichoQueMeDistrae != null) {
-                m_pBichoQueMeDistrae.RecibeMensaje(TMensaje.M_FIN_SER_VISTO, null);
+                m_pBichoQueMeDistrae.RecibeMensaje((int)TMensaje.MSG_NO_ME_DISTRAIGAS, null);
             }
             QuitaTrazaSegunEstado();
             EntraEnReagrupando();
@@ -678,7 +678,7 @@ public partial class CEntePatrulla : CEnte {
         PausaScript();
         MandaATodos(DejaLoQueHaces());
         // The civilian is warned before the director walks over, using the director as the source.
-        m_EventoInteresante.GetBicho().RecibeMensaje(TMensaje.M_OYE_BULLA, GetBichoDirector());
+        m_EventoInteresante.GetBicho().RecibeMensaje((int)TMensaje.MSG_TE_ECHAN_BULLA, GetBichoDirector());
         MandaADirector(VeATargetAndando(m_EventoInteresante.GetTarget()));
     }
     //--- Run(TEstado_AtendiendoCivilEchandoBulla) ----------------------------
@@ -731,7 +731,7 @@ public partial class CEntePatrulla : CEnte {
     void EntraEnAtendiendoAtontadoEsperando() {
         // The target is sent M_SINCOCHE when the director reaches it, before the wait of 50
         // starts.
-        m_EventoInteresante.GetTarget().GetBichoAunqueSeaDummy().RecibeMensaje((TMensaje.M_SINCOCHE), null);
+        m_EventoInteresante.GetTarget().GetBichoAunqueSeaDummy().RecibeMensaje(((int)TMensaje.MSG_DEJAS_DE_ESTAR_ATONTADO), null);
         MandaADirector(Espera(50));
         PonTrazaLaser(GetBicho(0), m_EventoInteresante.GetBicho());
     }

@@ -249,7 +249,7 @@ public class CGestorImpactosExacto : CGestorImpactosBase
 			pHabitaculo.Begin_RecorridoListaPasajeros();
 			while (pHabitaculo.FinalListaPasajeros() == false)
 			{
-				pHabitaculo.GetPasajeroActual().pBicho.RecibeMensaje(TMensaje.TM_VEHICULO_HIZO_MORIR, null);
+				pHabitaculo.GetPasajeroActual().pBicho.RecibeMensaje((int)TMensaje.MSG_HABITACULO_DESTRUIDO, null);
 				pHabitaculo.NextPasajero();
 			}
 			pHabitaculo.End_RecorridoListaPasajeros();
@@ -398,7 +398,7 @@ public class CGestorImpactosExacto : CGestorImpactosBase
 			while (m_CBicho_Iter.IsAtEnd == false)
 			{
 				pBichoAJodarCuerpoYAlma = (CBicho)m_CBicho_Iter;
-				pBichoAJodarCuerpoYAlma.RecibeMensaje(TMensaje.TM_IMPACTO, msgImpactoLocal);
+				pBichoAJodarCuerpoYAlma.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, msgImpactoLocal);
 				if (pBichoAJodarCuerpoYAlma.EstaMuertoOMuriendo() == true)
 					nNumOcupantesAMorir--;
 
@@ -415,7 +415,7 @@ public class CGestorImpactosExacto : CGestorImpactosBase
 						(pPaxConductor.pBicho.GetVidaActual() > dmgPorPax)))
 				{
 					pBichoAJodarCuerpoYAlma = pPaxConductor.pBicho;
-					pBichoAJodarCuerpoYAlma.RecibeMensaje(TMensaje.TM_IMPACTO, msgImpactoLocal);
+					pBichoAJodarCuerpoYAlma.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, msgImpactoLocal);
 					if (pBichoAJodarCuerpoYAlma.EstaMuertoOMuriendo() == true)
 						nNumOcupantesAMorir--;
 					else
@@ -458,14 +458,14 @@ public class CGestorImpactosExacto : CGestorImpactosBase
 			 // are alone, otherwise a random passenger who is not the driver.
 			 if (nNumOcupantesVivos == 1 && pPaxConductor != null)
                 {
-                    pPaxConductor.pBicho.RecibeMensaje(TMensaje.TM_IMPACTO, pMensaje);
+                    pPaxConductor.pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, pMensaje);
                 }
                 else
                 {
                     pPaxAMorir = pHabitaculo.GetpRandPasajeroNoConductor();
                     if (pPaxAMorir != null)
                     {
-                        pPaxAMorir.pBicho.RecibeMensaje(TMensaje.TM_IMPACTO, pMensaje);
+                        pPaxAMorir.pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, pMensaje);
                     }
                 }
 
@@ -507,7 +507,7 @@ public class CGestorImpactosExacto : CGestorImpactosBase
 
 			while (m_CBicho_Iter.IsAtEnd == false)
 			{
-				((CBicho)m_CBicho_Iter).RecibeMensaje(TMensaje.TM_IMPACTO, msgImpactoLocal);
+				((CBicho)m_CBicho_Iter).RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, msgImpactoLocal);
 				m_CBicho_Iter++;
 			}
 

@@ -3400,7 +3400,7 @@ public class CPatrullero : CCompor
 		    Msg.pBicho = m_pBicho;
 		    Msg.pImpacto = Impacto;
 		    Msg.DescPosOrigen.CopyFrom(m_pBicho.GetDescPos_INSTANCE());
-		    pBicho.RecibeMensaje((int)TMensaje.MSG_LA_HAS_DIO_ERES_IMPACTADO, Impacto);
+		    pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, Impacto);
 	    }
     }
 

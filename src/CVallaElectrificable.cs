@@ -612,7 +612,7 @@ public class CVallaElectrificable : CCompor
             aMsgInf.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
             aMsgInf.pImpacto = pImpacto;
 
-            _pBicho.RecibeMensaje((int)TMensaje.MSG_IMPACTO, aMsgInf);
+            _pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, aMsgInf);
 
             bElectrocuta = true;
 

@@ -471,7 +471,7 @@ public class C_CarcelBambu : CCompor
                     pMsgImpacto.pBicho = pBichoImpacto;
                     pMsgImpacto.pImpacto = pImpacto;
 
-                    pBichoImpacto.RecibeMensaje((int)TMensaje.MSG_DISPARO, pMsgImpacto);
+                    pBichoImpacto.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, pMsgImpacto);
 
                     --uNumBichosDanables;
                 }
