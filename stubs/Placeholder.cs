@@ -1,1 +1,0 @@
-// Stand-in assembly for the outside libraries that src/ uses; each folder holds one.
