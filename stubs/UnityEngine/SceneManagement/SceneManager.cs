@@ -15,9 +15,9 @@ namespace UnityEngine.SceneManagement
 		public bool isLoaded => m_handle != 0;
 		public int handle => m_handle;
 		public bool IsValid() => m_handle != 0;
-		// Every root object belongs to the one scene the stand-in knows.
+		// Every root object not kept across loads belongs to the one scene the stand-in knows.
 		public GameObject[] GetRootGameObjects() => !IsValid() ? new GameObject[0]
-			: GameObject.s_All.Where(g => g != null && g.transform.parent == null).ToArray();
+			: GameObject.s_All.Where(g => g != null && !g.m_DontDestroyOnLoad && g.transform.parent == null).ToArray();
 		public static bool operator ==(Scene a, Scene b) => a.m_handle == b.m_handle;
 		public static bool operator !=(Scene a, Scene b) => a.m_handle != b.m_handle;
 		public override bool Equals(object other) => other is Scene s && s == this;
