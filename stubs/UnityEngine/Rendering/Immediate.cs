@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (rendering): Gradient, GL, GUI, Event, Gizmos, Graphics, FrameTimingManager. Draw calls draw nothing; state set is held.
+// Stand-in for UnityEngine (rendering): Gradient, GL, GUI, Event, Gizmos, Graphics. Draw calls draw nothing; state set is held.
 using System.Linq;
 
 namespace UnityEngine
@@ -92,28 +92,5 @@ namespace UnityEngine
 		public static void DrawTexture(Rect screenRect, Texture texture, Material mat = null) { }
 		public static void Blit(Texture source, RenderTexture dest) { }
 		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
-	}
-
-	public struct FrameTiming
-	{
-		public double cpuFrameTime, gpuFrameTime, cpuMainThreadFrameTime, cpuRenderThreadFrameTime;
-		public ulong frameStartTimestamp;
-	}
-
-	// No GPU: captured timings are the frame loop's own frame times, on the CPU side only.
-	public static class FrameTimingManager
-	{
-		static readonly System.Collections.Generic.List<FrameTiming> s_timings = new System.Collections.Generic.List<FrameTiming>();
-		public static void CaptureFrameTimings()
-		{
-			s_timings.Insert(0, new FrameTiming { cpuFrameTime = Time.unscaledDeltaTime * 1000.0, cpuMainThreadFrameTime = Time.unscaledDeltaTime * 1000.0 });
-			if (s_timings.Count > 64) s_timings.RemoveAt(s_timings.Count - 1);
-		}
-		public static uint GetLatestTimings(uint numFrames, FrameTiming[] timings)
-		{
-			int n = (int)System.Math.Min(System.Math.Min(numFrames, (uint)s_timings.Count), (uint)(timings?.Length ?? 0));
-			for (int i = 0; i < n; i++) timings[i] = s_timings[i];
-			return (uint)n;
-		}
 	}
 }
