@@ -20,8 +20,18 @@ namespace UnityEngine.Rendering
 		public IReadOnlyList<DrawCommand> draws => m_draws;
 		public void DrawRenderer(Renderer renderer, Material material, int submeshIndex = 0, int shaderPass = -1)
 			=> m_draws.Add(new DrawCommand { renderer = renderer, material = material, submeshIndex = submeshIndex, shaderPass = shaderPass });
-		public void Clear() => m_draws.Clear();
-		public void Release() => m_draws.Clear();
+		// Temporary targets by property id, and the target last set, as recorded state.
+		readonly Dictionary<int, RenderTexture> m_temporary = new Dictionary<int, RenderTexture>();
+		public object activeTarget { get; private set; }
+		public void GetTemporaryRT(int nameID, int width, int height, int depthBuffer = 0, FilterMode filter = FilterMode.Point, RenderTextureFormat format = RenderTextureFormat.Default)
+			=> m_temporary[nameID] = new RenderTexture(width, height, depthBuffer, format) { filterMode = filter };
+		public void ReleaseTemporaryRT(int nameID) => m_temporary.Remove(nameID);
+		public void SetRenderTarget(int nameID) => activeTarget = m_temporary.TryGetValue(nameID, out var rt) ? rt : (object)nameID;
+		public void SetRenderTarget(RenderTargetIdentifier rt) => activeTarget = rt;
+		public void SetRenderTarget(RenderTexture rt) => activeTarget = rt;
+		public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f) { }
+		public void Clear() { m_draws.Clear(); m_temporary.Clear(); activeTarget = null; }
+		public void Release() => Clear();
 		public void Dispose() => Release();
 	}
 }
