@@ -1,9 +1,6 @@
-using Facepunch.Steamworks;
 using Newtonsoft.Json;
-using OriginalGame;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using UnityEngine.ResourceManagement.ResourceProviders;
 using UnityEngine.SocialPlatforms.Impl;
 
 /// <summary>

@@ -1,29 +1,6 @@
 using static Base;
-using static C_BICHO_globals;
-using static Pool;
 using static Globals;
-using static MainOld;
 using static Misc;
-using static c_intersecta_plane;
-using static Precess_Databank;
-using static PrimitivaComportamiento2;
-using static CGestorAnimaciones;
-using static POOL_TEscalares;
-using static HumanAnims;
-using static Globals_Modelos;
-using static Globals_Anims_Naked;
-using static Globals_Escenarios;
-using static GLOBALS_SECCIONESMOTORANIMCONTROLLED;
-using static CAnimGroupUnica;
-using static CGestorProcesos;
-using static CGestorEventosImagen;
-using static CGestorSectores;
-using static Globals_Enemigos_Habilidades;
-using static Habilidades_Enemigos;
-using static Globals_Food;
-using static Globals_Comun_Habilidades;
-using static Habilidades_Comun;
-using static Beware;
 public partial class CMotorPeaton : CMotor
 {
 	/// <summary>
@@ -127,7 +104,7 @@ public partial class CMotorPeaton : CMotor
 	/// Plays landing sounds for falls of at least the noise distance. Shore ground and other ground
 	/// use different physical and logical sounds. Returns whether the fall damaged the character.
 	/// </summary>
-	private bool GestionaFinalCaida(float fAlturaCaida,CMotor.TEstadoEstaticoDinamico EstEstDin)
+	private bool GestionaFinalCaida(float fAlturaCaida,TEstadoEstaticoDinamico EstEstDin)
 	{
 		uint uFliCaida=0;
 	    if(this.m_pBicho.GetTipoBando()==0u)
@@ -325,7 +302,7 @@ public partial class CMotorPeaton : CMotor
 	   return fDistanciaFrenada;
 	}
 
-	private bool PuedoFrenar(CMotor.TEstadoEstaticoDinamico EstEstDin)
+	private bool PuedoFrenar(TEstadoEstaticoDinamico EstEstDin)
 	{
 	  bool bPuedoFrenar=false;
 		 switch(this.m_ModoHorizontalMotor)
@@ -340,7 +317,7 @@ public partial class CMotorPeaton : CMotor
 	   return bPuedoFrenar;
 	}
 
-	private bool PuedoFrenarPorOrden(CMotor.TEstadoEstaticoDinamico EstEstDin)
+	private bool PuedoFrenarPorOrden(TEstadoEstaticoDinamico EstEstDin)
 	{
 		bool bPuedoFrenarPorOrden=false;
 		switch(this.m_ModoHorizontalMotor)

@@ -3,51 +3,6 @@ using Unity.Mathematics;
 
 public partial class CMotorPeaton : CMotor
 {
-    public const float ACELERACION_MAX_DEFECTO = 0.1f;
-    private const float FACTOR_INERCIA_GOTOBUSC = 0.7f;
-    private const float MAX_VEL_Z_AL_SUMERGIRSE = 35.0f;
-    private const float RADIO_CHARCO_PEATON_DEFECTO = 30.0f;
-
-    /// Punteros
-    private CBicho m_pVentana;
-    private CBicho m_pBichoImpideMoverme = null;
-    private CBicho? m_pBichoQueMeAtropella;
-    private TSector m_pSectorDondeCaigo;    /// Aqui caigo cuando me echan por una ventana
-
-    /// Otros
-    private bool m_bInercias = false;
-    private bool m_bApartableInterno = false;
-    private uint m_uMaxSecExplosion;
-    private uint m_uSecExplosionUsada;
-    private bool m_bHaTerminadoDePalmar;
-    private bool m_bPalmando = false;
-    private bool m_bImpulsadoForzosamente;
-    private bool m_bMuertoBajoAgua;
-    private bool m_bMuertoAguaPuedeHundirse;
-    private float m_fMuertoVelCorriente;
-    private uint m_uTimerAnim;                 // Para no comernos toda la anim en el evadir y el girar, el airbag y demás tonterías.
-    private float m_fFrameAct;
-    private bool m_bSaltoVentanaImpulsadoLargo;
-    private float m_fVelSaltandoImpulsadoPrimerTick;
-    private TVector2 m_VecVelTrasImpulsoForzoso;
-    private uint m_uTipoActividad;
-
-    private ModoIninterrumpibleMotor m_ModoIninterrumpibleMotor;
-    private TVector2 m_VecVelocidad;
-    private float m_fVelZ;
-
-    private float m_fZInicioCaida;
-    private uint m_uNumFaseAnimMorirEnFachada;
-    private bool m_bLanzadaSecCaerseHeridoDesdeFachadaT3;
-
-    private CBicho? m_pVentanaVolando;
-
-    /// Vida de los bichos
-    private TEstadoEstaticoDinamico m_EstadoEstaticoDinamico;
-
-    /// Otros
-    public CUsaAnimadorHumano m_UsaAnim;
-    
     private void SubRunSTIN_MURIENDO_EN_FACHADA()
     {
         CalculaDesplazamientoMuriendo_EnFachada();
@@ -132,7 +87,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_MURIENDO_EN_FACHADA()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_MURIENDO_EN_FACHADA);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_MURIENDO_EN_FACHADA);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_bApartableInterno = false;
         m_bPalmando = true;
@@ -188,7 +143,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_MURIENDO_EXPLOS_ATROPELLO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_MURIENDO_EXPLOS_ATROPELLO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_MURIENDO_EXPLOS_ATROPELLO);
         m_bApartableInterno = false;
         m_bPalmando = true;
         ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
@@ -208,7 +163,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_VOLANDO_POR_LOS_AIRES()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_VOLANDO_POR_LOS_AIRES);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_VOLANDO_POR_LOS_AIRES);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         // Picks one of the sequences 450 to 453. A result outside 0 to 3 leaves the previous
         // m_uSecExplosionUsada in place.
@@ -255,7 +210,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F1()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F1);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F1);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_uSecExplosionUsada = 450;
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(m_uSecExplosionUsada);
@@ -298,7 +253,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F2()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F2);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F2);
         m_bApartableInterno = false;
         m_bPalmando = true;
         ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
@@ -405,7 +360,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_MURIENDO_EN_AGUA()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_MURIENDO_EN_AGUA);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_MURIENDO_EN_AGUA);
         m_pBicho.Anim_QuitaFuerzaPosOrdenacion();
 
         SetVelGiro(TAngulo.MakeAnguloGrados(2.0f));
@@ -430,7 +385,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_ESCALANDO_MURIENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_ESCALANDO_MURIENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_ESCALANDO_MURIENDO);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
         m_bApartableInterno = false;
@@ -504,7 +459,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_ESCALANDO_MURIENDO_CAYENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_ESCALANDO_MURIENDO_CAYENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_ESCALANDO_MURIENDO_CAYENDO);
         // A missing sequence 229 or 230 gives a timer of 1, so the next tick moves on at once.
         if (m_pBicho.Anim_TieneSecuencia(229))
         {
@@ -529,7 +484,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_ESCALANDO_MURIENDO_CAIDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_ESCALANDO_MURIENDO_CAIDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_ESCALANDO_MURIENDO_CAIDO);
         if (m_pBicho.Anim_TieneSecuencia(230))
         {
             m_UsaAnim.SetModoAnimLibre(230);
@@ -552,7 +507,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_TREPANDO_POSTE_MURIENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_TREPANDO_POSTE_MURIENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_TREPANDO_POSTE_MURIENDO);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
         m_bApartableInterno = false;
@@ -596,7 +551,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_TREPANDO_POSTE_MURIENDO_CAYENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_TREPANDO_POSTE_MURIENDO_CAYENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_TREPANDO_POSTE_MURIENDO_CAYENDO);
 
         m_UsaAnim.SetModoAnimLibre(267);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(267);
@@ -614,7 +569,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_TREPANDO_POSTE_MURIENDO_CAIDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_TREPANDO_POSTE_MURIENDO_CAIDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_TREPANDO_POSTE_MURIENDO_CAIDO);
         m_UsaAnim.SetModoAnimLibre(268);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(268);
     }
@@ -630,7 +585,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_PASANDO_VALLA_MURIENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_PASANDO_VALLA_MURIENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_PASANDO_VALLA_MURIENDO);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
         m_bApartableInterno = false;
@@ -676,7 +631,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_PASANDO_VALLA_MURIENDO_CAYENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_PASANDO_VALLA_MURIENDO_CAYENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_PASANDO_VALLA_MURIENDO_CAYENDO);
         m_UsaAnim.SetModoAnimLibre(267);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(267);
     }
@@ -692,7 +647,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_PASANDO_VALLA_MURIENDO_CAIDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_PASANDO_VALLA_MURIENDO_CAIDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_PASANDO_VALLA_MURIENDO_CAIDO);
         m_UsaAnim.SetModoAnimLibre(268);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(268);
     }
@@ -708,7 +663,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_COLGADO_CABLE_MURIENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_COLGADO_CABLE_MURIENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_COLGADO_CABLE_MURIENDO);
         m_pBicho.GetAnimador().Anim_QuitaSecHerido();
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
         m_bApartableInterno = false;
@@ -763,7 +718,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_COLGADO_CABLE_MURIENDO_CAYENDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_COLGADO_CABLE_MURIENDO_CAYENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_COLGADO_CABLE_MURIENDO_CAYENDO);
         m_UsaAnim.SetModoAnimLibre(271);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(271);
     }
@@ -780,7 +735,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_COLGADO_CABLE_MURIENDO_CAIDO()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_COLGADO_CABLE_MURIENDO_CAIDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_COLGADO_CABLE_MURIENDO_CAIDO);
         m_UsaAnim.SetModoAnimLibre(272);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(272);
     }
@@ -928,7 +883,7 @@ public partial class CMotorPeaton : CMotor
 
     private void SetEstadoSTIN_CAYENDO_MUERTO_POR_VENTANA()
     {
-        ActualizaEstado((uint)ESTADO_STIN.STIN_CAYENDO_MUERTO_POR_VENTANA);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_CAYENDO_MUERTO_POR_VENTANA);
         m_ModoIninterrumpibleMotor = ModoIninterrumpibleMotor.MODO_ININTERRUMPIBLE_MOTOR_CAYENDO;
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_CAYENDO);
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);

@@ -1,0 +1,42 @@
+// Stand-in for UnityEngine.Rendering: render enums and CommandBuffer. A command buffer records the draws asked of it; nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine.Rendering
+{
+	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+	public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2, CustomProvided = 4 }
+	public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
+	public enum IndexFormat { UInt16, UInt32 }
+	public enum BlendMode { Zero, One, DstColor, SrcColor, OneMinusDstColor, SrcAlpha, OneMinusSrcColor, DstAlpha, OneMinusDstAlpha, SrcAlphaSaturate, OneMinusSrcAlpha }
+	public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
+	public enum CameraEvent { BeforeDepthTexture, AfterDepthTexture, BeforeDepthNormalsTexture, AfterDepthNormalsTexture, BeforeGBuffer, AfterGBuffer, BeforeLighting, AfterLighting, BeforeFinalPass, AfterFinalPass, BeforeForwardOpaque, AfterForwardOpaque, BeforeImageEffectsOpaque, AfterImageEffectsOpaque, BeforeSkybox, AfterSkybox, BeforeForwardAlpha, AfterForwardAlpha, BeforeImageEffects, AfterImageEffects, AfterEverything }
+
+	public class CommandBuffer : System.IDisposable
+	{
+		public struct DrawCommand { public Renderer renderer; public Material material; public int submeshIndex, shaderPass; }
+		readonly List<DrawCommand> m_draws = new List<DrawCommand>();
+		public string name = "";
+		public int sizeInBytes => m_draws.Count;
+		public IReadOnlyList<DrawCommand> draws => m_draws;
+		public void DrawRenderer(Renderer renderer, Material material, int submeshIndex = 0, int shaderPass = -1)
+			=> m_draws.Add(new DrawCommand { renderer = renderer, material = material, submeshIndex = submeshIndex, shaderPass = shaderPass });
+		public void Clear() => m_draws.Clear();
+		public void Release() => m_draws.Clear();
+		public void Dispose() => Release();
+	}
+}
+
+namespace UnityEngine
+{
+	// Stand-in for UnityEngine.GraphicsBuffer: src/ only imports its members; it holds its size, nothing is uploaded.
+	public sealed class GraphicsBuffer : System.IDisposable
+	{
+		[System.Flags] public enum Target { Vertex = 1, Index = 2, CopySource = 4, CopyDestination = 8, Structured = 16, Raw = 32, Append = 64, Counter = 128, IndirectArguments = 256, Constant = 512 }
+		public Target target { get; }
+		public int count { get; }
+		public int stride { get; }
+		public GraphicsBuffer(Target target, int count, int stride) { this.target = target; this.count = count; this.stride = stride; }
+		public void Release() { }
+		public void Dispose() { }
+	}
+}
