@@ -865,7 +865,7 @@ public partial class CBicho : CReceptorMensajes
         return bRet;
     }
 
-    public override void RecibeMensaje(int iMensaje, object objParam)
+    public override void RecibeMensaje(int iMensaje, object objParam = null)
     {
         ComporRecibeMensaje(iMensaje, objParam);
     }

@@ -96,7 +96,7 @@ public class MsgTypeContainer
 
 public abstract class CReceptorMensajes
 {
-    public abstract void RecibeMensaje(int iMensaje, object objParam);
+    public abstract void RecibeMensaje(int iMensaje, object objParam = null);
     protected CToken m_Token = new CToken();
 
     public CReceptorMensajes()
