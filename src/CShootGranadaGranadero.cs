@@ -69,7 +69,7 @@ public class CShootGranadaGranadero : CShoot
 
 	public override void DisparaBicho(CBicho pBicho, TDescriptorPosicion pDescriptorPosTarget = null)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: false);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: false);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Bicho(m_InfoDisparo, pBicho);
 		// The distance is measured from the stored origin and target snapshots taken just above,
 		// so these two calls must come first.
@@ -79,7 +79,7 @@ public class CShootGranadaGranadero : CShoot
 
 	public override void DisparaBichoDeOtroEscenario(CBicho pBicho, TDescriptorPosicion pDescriptorPosTarget = null)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: false);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: false);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Bicho(m_InfoDisparo, pBicho);
 		ConfiguraTiempoDeDisparo(m_InfoOrigen.DescPosOrigen.Posicion, m_InfoDisparo.DescPosObjetivo.Posicion);
 		SetDisparando(_bDisparando: true);

@@ -84,7 +84,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparaFogueo()
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: false);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: false);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Fogueo(m_InfoDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -97,7 +97,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparaPos(TVector3 pDest)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: false);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: false);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Posicion(m_InfoDisparo, pDest, m_pBicho.m_nEscenario);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -108,7 +108,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparaPosFogueo(TVector3 pDest)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: false);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: false);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Fogueo(m_InfoDisparo, pDest, m_pBicho.m_nEscenario);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -119,7 +119,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparaPosDeOtroEscenario(TVector3 pDest, int iEscenario)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: true);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: true);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Posicion(m_InfoDisparo, pDest, iEscenario);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -133,7 +133,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparaPosFogueoDeOtroEscenario(TVector3 pDest, int iEscenario)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: true);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: true);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Fogueo(m_InfoDisparo, pDest, iEscenario);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -145,7 +145,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparaBicho(CBicho pBicho, TDescriptorPosicion pDescriptorPosTarget = null)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: false);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: false);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Bicho(m_InfoDisparo, pBicho);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -158,7 +158,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparaBichoDeOtroEscenario(CBicho pBicho, TDescriptorPosicion pDescriptorPosTarget = null)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: true);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: true);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Bicho(m_InfoDisparo, pBicho);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -170,7 +170,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparaDummy(CDummy pDummy, TDescriptorPosicion pDescriptorPosTarget = null)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: false);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: false);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Dummy(m_InfoDisparo, pDummy);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -183,7 +183,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparaDummyDeOtroEscenario(CDummy pDummy, TDescriptorPosicion pDescriptorPosTarget = null)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: true);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: true);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Dummy(m_InfoDisparo, pDummy);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -198,7 +198,7 @@ public class CShootMetralleta : CShoot
 	/// </summary>
 	public override void DisparoFallado(TDescriptorPosicion pDescriptorPosTarget)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: false);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: false);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Posicion(m_InfoDisparo, pDescriptorPosTarget, m_pBicho.m_nEscenario);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
@@ -206,7 +206,7 @@ public class CShootMetralleta : CShoot
 
 	public override void DisparoFalladoEnOtroEscenario(TDescriptorPosicion pDescriptorPosTarget)
 	{
-		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, _bDeOtroEscenario: false);
+		ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, bAsomado: false);
 		ArmaUtil.ArmaUtil_SetInfoDisparo_Posicion(m_InfoDisparo, pDescriptorPosTarget, m_pBicho.m_nEscenario);
 		ArmaUtil.ArmaUtil_PlaySonidosOrigen(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);
 		ArmaUtil.ArmaUtil_PlaySonidosDisparo(m_InfoOrigen, m_InfoDisparo, m_SonidosDisparo);

@@ -686,9 +686,9 @@ public class CSubInterfazMochila : CSubInterfaz
 		bool bOxigenoDebeVerse = CompruebaDebeVerseElOxigeno();
 		bool bEsfuerzoDebeVerse = CompruebaDebeVerseElEsfuerzo();
 		bool bResistenciaFrioDebeVerse = CompruebaDebeVerseLaResistenciaFrio();
-		aControles[puIndex++].SetTriBarras(IdElem.Val.ELEM_TRIBARRAS, bActiva: true, Globals.g_pJuego.GetSupraInterfaz().GrupoPrincipalInterfazMostrado(), bOxigenoDebeVerse, bEsfuerzoDebeVerse, bResistenciaFrioDebeVerse, (int)infoAliado.nOxigeno, (int)infoAliado.nEsfuerzo, (int)infoAliado.nResistenciaFrio, num, num2, num3);
+		aControles[puIndex++].SetTriBarras(IdElem.Val.ELEM_TRIBARRAS, _bDisponible: true, Globals.g_pJuego.GetSupraInterfaz().GrupoPrincipalInterfazMostrado(), bOxigenoDebeVerse, bEsfuerzoDebeVerse, bResistenciaFrioDebeVerse, (int)infoAliado.nOxigeno, (int)infoAliado.nEsfuerzo, (int)infoAliado.nResistenciaFrio, num, num2, num3);
 		// Life as an integer percentage. Example: 37 * 100 / 50 = 74.
-		aControles[puIndex++].SetBarra(IdElem.Val.ELEM_BARRA_VIDA, bActiva: true, m_pBichoManejable.GetVidaActual() * 100 / m_pBichoManejable.GetVidaInicial());
+		aControles[puIndex++].SetBarra(IdElem.Val.ELEM_BARRA_VIDA, _bDisponible: true, m_pBichoManejable.GetVidaActual() * 100 / m_pBichoManejable.GetVidaInicial());
 		RellenaVisualizacionBatch(ref puIndex, aControles);
 	}
 
@@ -1475,7 +1475,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -1491,7 +1491,7 @@ public class CSubInterfazMochila : CSubInterfaz
 		{
 			CItemSimple cItemSimple = M_CItemSimple_Iterator;
 			SetCurrentItem(ref puIndex, aControles, cItemSimple.GetIdElem(), bDisponible: false, bIluminado: false);
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -1719,7 +1719,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -1760,7 +1760,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -1821,7 +1821,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -1852,7 +1852,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 	}
 
@@ -2220,7 +2220,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -2291,7 +2291,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -2306,7 +2306,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			bool bIluminado = false;
 			bool bBloqueado = false;
 			SetCurrentItem(ref puIndex, aControles, cItemSimple.GetIdElem(), flag, bIluminado, bBloqueado);
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -2346,7 +2346,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -2397,7 +2397,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 		// Runs after the item slots and writes no slots itself.
@@ -2449,7 +2449,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -2569,7 +2569,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -2606,7 +2606,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -2647,7 +2647,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -2688,7 +2688,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -2718,7 +2718,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				DesactivaItemSubInterfaz();
 			}
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 	}
@@ -3502,7 +3502,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			IdItemSimple.Val value = cItemSimple.GetIdItem();
 			_pRW.savType((byte)value);
 			cItemSimple.Serialise(_pRW);
-			M_CItemSimple_Iterator.Next();
+			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 		return result;
@@ -3583,7 +3583,7 @@ public class CSubInterfazMochila : CSubInterfaz
 						m_pItemSubInterfazActivo = cItemSimple;
 						flag = true;
 					}
-					M_CItemSimple_Iterator.Next();
+					M_CItemSimple_Iterator++;
 				}
 				M_CItemSimple_Iterator.End();
 			}
@@ -3623,14 +3623,14 @@ public class CSubInterfazMochila : CSubInterfaz
 							m_bEsperandoParaSumergirCamara = true;
 							m_iTimerEsperandoParaSumergirCamara = 27u;
 							m_iEscenarioSumergirse = m_pBichoManejable.m_nEscenario;
-							m_pBichoManejable.SetRecienSumergido(bRecien: false);
+							m_pBichoManejable.SetRecienSumergido(bSum: false);
 						}
 						else
 						{
 							Misc.GestionaCamaraAlEmerger(m_pBichoManejable, m_pBichoManejable.GetDescPos_INSTANCE(), m_pBichoManejable.GetAngulo());
 							Flashea();
 							Globals.g_pJuego.GetSupraInterfaz().QuieroFlasheoDeEnemigosPorCambioDeEscenario(nIndiceEscenario);
-							m_pBichoManejable.SetRecienEmergido(bRecien: false);
+							m_pBichoManejable.SetRecienEmergido(bSum: false);
 						}
 					}
 				}
@@ -3827,7 +3827,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				result = true;
 			}
-			M_TInfoBichoLlevado_Iterator.Next();
+			M_TInfoBichoLlevado_Iterator++;
 		}
 		M_TInfoBichoLlevado_Iterator.End();
 		return result;

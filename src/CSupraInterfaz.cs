@@ -466,7 +466,7 @@ public class CSupraInterfaz
             // A request set by a right click on the eye button, applied here on the next frame.
             if (m_bQuieroQuitarVistas)
             {
-                Globals.g_pPreferencias.SetPermiteVistaAlemanes(bPermite: false);
+                Globals.g_pPreferencias.SetPermiteVistaAlemanes(b: false);
                 m_bQuieroQuitarVistas = false;
             }
             // Keyboard control, view lock, multi-select upkeep and the face animation only make
@@ -661,7 +661,7 @@ public class CSupraInterfaz
                             {
                                 if (tDescPosicionCursor2.pBichoBajoCursor != null && CompruebaCursorSupraEsSensibleABicho(tDescPosicionCursor2.pBichoBajoCursor))
                                 {
-                                    Globals.g_pJuego.GetGestorVentanasVisor().VisorSigueABicho(tDescPosicionCursor2.pBichoBajoCursor, bCentrarCamara: true);
+                                    Globals.g_pJuego.GetGestorVentanasVisor().VisorSigueABicho(tDescPosicionCursor2.pBichoBajoCursor, bPintarDibujitoCamara: true);
                                 }
                                 else
                                 {
@@ -992,7 +992,7 @@ public class CSupraInterfaz
                     if (GlobalMembers.GetJVKeyStatus(TJVKey.JVK_ACTIVAR_CHIVATO))
                     {
                         Globals.g_pMundo.SetPermiteActivarChivatoPorVistaInteresante(bPermite: true);
-                        Globals.g_pPreferencias.SetPermiteVistaAlemanes(bPermite: true);
+                        Globals.g_pPreferencias.SetPermiteVistaAlemanes(b: true);
                     }
                     else
                     {
@@ -1353,7 +1353,7 @@ public class CSupraInterfaz
                 }
                 if (flag)
                 {
-                    m_CBicho_Iter.AvanzaUna();
+                    m_CBicho_Iter++;
                     num2++;
                 }
             }
@@ -1395,7 +1395,7 @@ public class CSupraInterfaz
             {
                 cBicho2 = (CBicho)m_CBicho_Iter;
                 m_pSubInterfazMultiple.InsertaBicho(cBicho2);
-                m_CBicho_Iter.AvanzaUna();
+                m_CBicho_Iter++;
             }
             m_CBicho_Iter.End();
             ActivaSubInterfaz(m_pSubInterfazMultiple);
@@ -1420,7 +1420,7 @@ public class CSupraInterfaz
                 {
                     CBicho cBicho = (CBicho)m_CBicho_Iter;
                     m_pSubInterfazMultiple.InsertaBicho(cBicho);
-                    m_CBicho_Iter.AvanzaUna();
+                    m_CBicho_Iter++;
                     num2++;
                 }
                 m_CBicho_Iter.End();
@@ -1471,7 +1471,7 @@ public class CSupraInterfaz
             {
                 result = cSubInterfaz;
             }
-            m_ListaSubInterfaces_Iter.AvanzaUna();
+            m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
         return result;
@@ -1490,7 +1490,7 @@ public class CSupraInterfaz
                 {
                     result = cSubInterfaz;
                 }
-                m_ListaSubInterfaces_Iter.AvanzaUna();
+                m_ListaSubInterfaces_Iter++;
             }
             m_ListaSubInterfaces_Iter.End();
         }
@@ -1579,7 +1579,7 @@ public class CSupraInterfaz
                                             {
                                                 cBicho = cBicho2;
                                             }
-                                            m_CBicho_Iter.AvanzaUna();
+                                            m_CBicho_Iter++;
                                         }
                                         m_CBicho_Iter.End();
                                         CSubInterfaz cSubInterfaz2 = BuscaSubInterfazPorBicho(cBicho);
@@ -1727,7 +1727,7 @@ public class CSupraInterfaz
     public void FinDeInventario()
     {
         m_pTerminal.MuestraOculta(1, m_bGrupoPrincipalMostrado && m_bGrupoCarasMostrado);
-        m_pTerminal.MuestraOculta(2, muestra: true);
+        m_pTerminal.MuestraOculta(2, bMuestra: true);
         m_pTerminal.MuestraOculta(3, m_bGrupoPrincipalMostrado && m_bGrupoMochilaMostrado);
         m_pTerminal.MuestraOculta(4, m_bGrupoPrincipalMostrado && m_bGrupoPrincipalMostrado);
         m_pTerminal.MuestraOculta(5, m_bGrupoPrincipalMostrado && m_bGrupoGlobalMostrado);
@@ -1769,13 +1769,13 @@ public class CSupraInterfaz
         HUD_Inventory.Instance().openLeftPanel(m_pBichoIzq);
         HUD_Inventory.Instance().openOtherPanel(m_pBichoDer);
 
-        m_pTerminal.MuestraOculta(1, muestra: false);
-        m_pTerminal.MuestraOculta(2, muestra: false);
-        m_pTerminal.MuestraOculta(3, muestra: false);
-        m_pTerminal.MuestraOculta(4, muestra: false);
-        m_pTerminal.MuestraOculta(5, muestra: false);
-        m_pTerminal.MuestraOculta(6, muestra: false);
-        m_pTerminal.MuestraOculta(7, muestra: false);
+        m_pTerminal.MuestraOculta(1, bMuestra: false);
+        m_pTerminal.MuestraOculta(2, bMuestra: false);
+        m_pTerminal.MuestraOculta(3, bMuestra: false);
+        m_pTerminal.MuestraOculta(4, bMuestra: false);
+        m_pTerminal.MuestraOculta(5, bMuestra: false);
+        m_pTerminal.MuestraOculta(6, bMuestra: false);
+        m_pTerminal.MuestraOculta(7, bMuestra: false);
         if (m_pSubInterfazActivo != null)
         {
             m_pSubInterfazActivo.Quitar_Flashea();
@@ -1832,7 +1832,7 @@ public class CSupraInterfaz
                     cLinkedList.Inserta(bicho);
                 }
             }
-            m_ListaSubInterfaces_Iter.AvanzaUna();
+            m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
         Globals.g_pInventario.CreaCaras(cLinkedList, Id);
@@ -1987,7 +1987,7 @@ public class CSupraInterfaz
                         while (num <= num3)
                         {
                             cBicho = (CBicho)m_CBicho_Iter;
-                            m_CBicho_Iter.AvanzaUna();
+                            m_CBicho_Iter++;
                             num++;
                         }
                         if (IdAliado.GetIdAliadoPorBicho(cBicho) != IdAliado.Val.ID_WHISKY && !cBicho.EstaMuertoOMuriendo())
@@ -2180,7 +2180,7 @@ public class CSupraInterfaz
                 GameToUnity.EnableHudExtension(tElemAdicionalSupra.IdElem, tElemAdicionalSupra.bActivo);
                 if (tElemAdicionalSupra.bBloqueado)
                 {
-                    GameToUnity.LockHudExtension(tElemAdicionalSupra.IdElem, mostrarBloqueado: true);
+                    GameToUnity.LockHudExtension(tElemAdicionalSupra.IdElem, aSetting: true);
                 }
             }
         }
@@ -2206,9 +2206,9 @@ public class CSupraInterfaz
                 GameToUnity.EnableHudExtension(tElemAdicionalSupra.IdElem, tElemAdicionalSupra.bActivo);
                 if (tElemAdicionalSupra.bBloqueado)
                 {
-                    GameToUnity.LockHudExtension(tElemAdicionalSupra.IdElem, mostrarBloqueado: true);
+                    GameToUnity.LockHudExtension(tElemAdicionalSupra.IdElem, aSetting: true);
                 }
-                GameToUnity.EnableHudExtensionLayer(show: true);
+                GameToUnity.EnableHudExtensionLayer(aSetting: true);
                 if (tElemAdicionalSupra.IdElem == IdElem.Val.ELEM_CONTADOR)
                 {
                     Globals.g_pJuego.IniciaContadorSupra(tElemAdicionalSupra.iContador_Mins, tElemAdicionalSupra.iContador_Segs, tElemAdicionalSupra.iContador_Decs, tElemAdicionalSupra.EventoQueLanza);
@@ -2231,7 +2231,7 @@ public class CSupraInterfaz
                 tElemAdicionalSupra.bActivo = false;
                 GameToUnity.EnableHudExtension(tElemAdicionalSupra.IdElem, tElemAdicionalSupra.bActivo);
             }
-            m_ListaElemsAdicionales_Iter.AvanzaUna();
+            m_ListaElemsAdicionales_Iter++;
         }
         m_ListaElemsAdicionales_Iter.End();
     }
@@ -2252,7 +2252,7 @@ public class CSupraInterfaz
                 m_bHayCursorElementoAdicional = false;
                 GameToUnity.EnableHudExtension(tElemAdicionalSupra.IdElem, tElemAdicionalSupra.bActivo);
             }
-            m_ListaElemsAdicionales_Iter.AvanzaUna();
+            m_ListaElemsAdicionales_Iter++;
         }
         m_ListaElemsAdicionales_Iter.End();
     }
@@ -2346,7 +2346,7 @@ public class CSupraInterfaz
                             result = tPasajero.pBicho;
                         }
 
-                        cLinkedListIterator.AvanzaUna();
+                        cLinkedListIterator++;
                     }
                     num++;
                     // Stops once the index reaches the maximum passenger count, so seats 1..Max-1
@@ -2394,7 +2394,7 @@ public class CSupraInterfaz
     {
         if (m_pBichoIzq != null)
         {
-            Globals.g_pInventario.GeneraCuadriculaIzqInterfazInvPorBicho(m_pBichoIzq, bMetercajones: true, bMetejigos: true);
+            Globals.g_pInventario.GeneraCuadriculaIzqInterfazInvPorBicho(m_pBichoIzq, _bCuadriculaUsuario: true, bMetejigos: true);
         }
         if (m_pBichoDer != null)
         {
@@ -2416,7 +2416,7 @@ public class CSupraInterfaz
                 flag = true;
                 GameToUnity.EnableHudExtension(tElemAdicionalSupra.IdElem, tElemAdicionalSupra.bActivo);
             }
-            m_ListaElemsAdicionales_Iter.AvanzaUna();
+            m_ListaElemsAdicionales_Iter++;
         }
         m_ListaElemsAdicionales_Iter.End();
     }
@@ -2480,7 +2480,7 @@ public class CSupraInterfaz
                     {
                         TElemAdicionalSupra tElemAdicionalSupra = (TElemAdicionalSupra)m_ListaElemsAdicionales_Iter;
                         tElemAdicionalSupra.Serialise(_pRW);
-                        m_ListaElemsAdicionales_Iter.AvanzaUna();
+                        m_ListaElemsAdicionales_Iter++;
                     }
                     m_ListaElemsAdicionales_Iter.End();
                 }
@@ -2498,7 +2498,7 @@ public class CSupraInterfaz
                         GameToUnity.EnableHudExtension(tElemAdicionalSupra2.IdElem, tElemAdicionalSupra2.bActivo);
                         if (tElemAdicionalSupra2.bBloqueado)
                         {
-                            GameToUnity.LockHudExtension(tElemAdicionalSupra2.IdElem, mostrarBloqueado: true);
+                            GameToUnity.LockHudExtension(tElemAdicionalSupra2.IdElem, aSetting: true);
                         }
                     }
                     GameToUnity.EnableHudExtensionLayer(m_bGrupoElemsAdicionalesMostrado);
@@ -2602,7 +2602,7 @@ public class CSupraInterfaz
         while (!m_ListaBatchs_Iter.IsAtEnd)
         {
             ((CBatchUsuario)m_ListaBatchs_Iter).Run();
-            m_ListaBatchs_Iter.AvanzaUna();
+            m_ListaBatchs_Iter++;
         }
         m_ListaBatchs_Iter.End();
     }
@@ -2662,12 +2662,12 @@ public class CSupraInterfaz
             if (flag2)
             {
                 // The next base refresh is random, drawn with 400 and the base length as bounds.
-                m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniBase, bEstadoBase: true, 0, m_tCaraSolicitada.ForzarBase, uint.MaxValue, bForzarEstado: false, 0);
+                m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniBase, _bCacheable: true, 0, m_tCaraSolicitada.ForzarBase, uint.MaxValue, bForzarEstado: false, 0);
                 m_iContadorCambioSecuencia = m_pRandom.GetRandSigned(400, m_tCaraSolicitada.iNumFramesBase);
             }
             else if (flag)
             {
-                m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniPuntual, bEstadoBase: false, 0, m_tCaraSolicitada.ForzarPuntual, (uint)m_tCaraSolicitada.IdAniBase, bForzarEstado: true, 0);
+                m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniPuntual, _bCacheable: false, 0, m_tCaraSolicitada.ForzarPuntual, (uint)m_tCaraSolicitada.IdAniBase, bForzarEstado: true, 0);
                 if (m_tCaraSolicitada.ForzarPuntual)
                 {
                     // A forced gesture holds for its own length, less 2 frames.
@@ -3179,7 +3179,7 @@ public class CSupraInterfaz
                             {
                                 cBicho = cBicho2;
                             }
-                            m_CBicho_Iter.AvanzaUna();
+                            m_CBicho_Iter++;
                         }
                         m_CBicho_Iter.End();
                         CSubInterfaz pSubInterfazSel = BuscaSubInterfazPorBicho(cBicho);
@@ -3451,7 +3451,7 @@ public class CSupraInterfaz
             }
             if (val != IdElem.Val.ELEM_NULO)
             {
-                aControles[puIndex++].SetItem(val, bActivado: true, bMarcado: false, bBloqueado: false, -1, -1, bFicha3D: false);
+                aControles[puIndex++].SetItem(val, _bDisponible: true, bMarcado: false, bBloqueado: false, -1, -1, bFicha3D: false);
             }
             val = IdElem.Val.ELEM_NULO;
             switch (m_Estado)
@@ -3471,13 +3471,13 @@ public class CSupraInterfaz
             }
             if (val != IdElem.Val.ELEM_NULO)
             {
-                aControles[puIndex++].SetItem(val, bActivado: true, bMarcado: true, bBloqueado: false, -1, -1, bFicha3D: false);
+                aControles[puIndex++].SetItem(val, _bDisponible: true, bMarcado: true, bBloqueado: false, -1, -1, bFicha3D: false);
             }
         }
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_LIBRETA, m_Estado == TEstado.LIBRETA_ACTIVA, bMarcado: false, bBloqueado: false, -1, -1, bFicha3D: false);
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_PLAYBATCHGLOBAL, HayAlgunBatchGrabado(), TodosLosBatchEstanEjecutando(), bBloqueado: false, -1, -1, bFicha3D: false);
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CAMINO, CalculaSiapareceBotonCamino(), bMarcado: false, CalculaSiBloqueoCamino(), -1, -1, bFicha3D: false);
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_COLECCIONARIO, Globals.g_pJuego.GetColeccionario().HayColeccionario(), bMarcado: false, bBloqueado: false, -1, -1, bFicha3D: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_LIBRETA, m_Estado == TEstado.LIBRETA_ACTIVA, _bIluminado: false, bBloqueado: false, -1, -1, bFicha3D: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_PLAYBATCHGLOBAL, HayAlgunBatchGrabado(), TodosLosBatchEstanEjecutando(), _bBloqueado: false, -1, -1, bFicha3D: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CAMINO, CalculaSiapareceBotonCamino(), _bIluminado: false, CalculaSiBloqueoCamino(), -1, -1, bFicha3D: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_COLECCIONARIO, Globals.g_pJuego.GetColeccionario().HayColeccionario(), _bIluminado: false, bBloqueado: false, -1, -1, bFicha3D: false);
         m_EstadoAnterior = m_Estado;
         m_ListaElemsAdicionales_Iter.Set(m_ListaElemsAdicionales);
         while (!m_ListaElemsAdicionales_Iter.IsAtEnd)
@@ -3500,9 +3500,9 @@ public class CSupraInterfaz
             else
             {
                 bool bMarcado = m_IdElemAdicionalActivo == tElemAdicionalSupra.IdElem && m_bHayCursorElementoAdicional;
-                aControles[puIndex++].SetItem(tElemAdicionalSupra.IdElem, tElemAdicionalSupra.bActivo, bMarcado, tElemAdicionalSupra.bBloqueado, -1, -1, bFicha3D: false);
+                aControles[puIndex++].SetItem(tElemAdicionalSupra.IdElem, tElemAdicionalSupra.bActivo, bMarcado, tElemAdicionalSupra.bBloqueado, -1, -1, _bNumRojo: false);
             }
-            m_ListaElemsAdicionales_Iter.AvanzaUna();
+            m_ListaElemsAdicionales_Iter++;
         }
         m_ListaElemsAdicionales_Iter.End();
     }
@@ -3563,7 +3563,7 @@ public class CSupraInterfaz
                     while (!m_CBicho_Iter.IsAtEnd && !bMarcado)
                     {
                         bMarcado = bicho == (CBicho)m_CBicho_Iter;
-                        m_CBicho_Iter.AvanzaUna();
+                        m_CBicho_Iter++;
                     }
                     m_CBicho_Iter.End();
                 }
@@ -3575,17 +3575,17 @@ public class CSupraInterfaz
             }
             if (bicho.GetFlagsCursor().IsSet(1u) || bicho.EstaMuertoOMuriendo())
             {
-                aControles[puIndex++].SetCara(val2, bActivado: true, bMarcado, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
+                aControles[puIndex++].SetCara(val2, _bDisponible: true, bMarcado, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
             }
             else
             {
-                aControles[puIndex++].SetCara(val2, bActivado: false, bMarcado: false, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
+                aControles[puIndex++].SetCara(val2, _bDisponible: false, bMarcado: false, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
             }
-            m_ListaSubInterfaces_Iter.AvanzaUna();
+            m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
         // The selected-face slot lights up only for a single selected character.
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CARASELECCIONADA, (val != IdElem.Val.ELEM_NULO) ? true : false, bMarcado: false, bBloqueado: false, -1, -1, bFicha3D: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CARASELECCIONADA, (val != IdElem.Val.ELEM_NULO) ? true : false, _bIluminado: false, bBloqueado: false, -1, -1, bFicha3D: false);
     }
 
     private int AddSubInterfaz(CSubInterfaz pSubInterfaz)
@@ -3636,7 +3636,7 @@ public class CSupraInterfaz
         {
             CBatchUsuario cBatchUsuario = (CBatchUsuario)m_ListaBatchs_Iter;
             result = result || cBatchUsuario.CompruebaTieneOrdenes();
-            m_ListaBatchs_Iter.AvanzaUna();
+            m_ListaBatchs_Iter++;
         }
         m_ListaBatchs_Iter.End();
         return result;
@@ -3653,7 +3653,7 @@ public class CSupraInterfaz
         {
             CBatchUsuario cBatchUsuario = (CBatchUsuario)m_ListaBatchs_Iter;
             result = result && (!cBatchUsuario.CompruebaTieneOrdenes() || cBatchUsuario.CompruebaEstaEjecutando());
-            m_ListaBatchs_Iter.AvanzaUna();
+            m_ListaBatchs_Iter++;
         }
         m_ListaBatchs_Iter.End();
         return result;
@@ -3665,7 +3665,7 @@ public class CSupraInterfaz
         while (!m_ListaBatchs_Iter.IsAtEnd)
         {
             ((CBatchUsuario)m_ListaBatchs_Iter).Play();
-            m_ListaBatchs_Iter.AvanzaUna();
+            m_ListaBatchs_Iter++;
         }
         m_ListaBatchs_Iter.End();
     }
@@ -3680,7 +3680,7 @@ public class CSupraInterfaz
             {
                 cBatchUsuario.Stop();
             }
-            m_ListaBatchs_Iter.AvanzaUna();
+            m_ListaBatchs_Iter++;
         }
         m_ListaBatchs_Iter.End();
     }
@@ -3708,7 +3708,7 @@ public class CSupraInterfaz
         IniValoresAnimacionCara(m_tCaraSolicitada, -1, -1, -1, bForzar: true);
         IniValoresAnimacionCara(m_tCaraSolicitadaAnterior, -1, -1, -1, bForzar: true);
         pSubInterfaz.Activa();
-        m_pTerminal.ActivaDesactivaDueno(m_pSubInterfazActivo.GetDueno(), bActivar: true);
+        m_pTerminal.ActivaDesactivaDueno(m_pSubInterfazActivo.GetDueno(), bActiva: true);
         Globals.g_pJuego.GetGestorVentanasVisor().VisorCancelaSeguirOIr();
         m_EstadoAnterior = m_Estado;
         m_Estado = TEstado.NEUTRO;
@@ -3789,13 +3789,13 @@ public class CSupraInterfaz
             }
             m_bIniciadoControlPorTeclas = false;
             m_pBichoSubInterfazAnterior = m_pSubInterfazActivo.GetBicho();
-            m_pTerminal.ActivaDesactivaDueno(m_pSubInterfazActivo.GetDueno(), bActivar: false);
+            m_pTerminal.ActivaDesactivaDueno(m_pSubInterfazActivo.GetDueno(), bActiva: false);
             m_pSubInterfazActivo.Desactiva();
             if (m_pSubInterfazActivo == m_pSubInterfazMultiple)
             {
                 m_pSubInterfazMultiple.VaciaListaBichos();
             }
-            Globals.g_pJuego.ActivaDesactivaScrollPorTeclas(bPorTeclado: true);
+            Globals.g_pJuego.ActivaDesactivaScrollPorTeclas(bActiva: true);
             Globals.g_pJuego.GetGestorVentanasVisor().VisorCancelaSeguirOIr();
             m_bIniciadoControlPorTeclas = false;
             m_pSubInterfazActivo = null;
@@ -3912,7 +3912,7 @@ public class CSupraInterfaz
             {
                 result = cSubInterfaz;
             }
-            m_ListaSubInterfaces_Iter.AvanzaUna();
+            m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
         return result;
@@ -4123,7 +4123,7 @@ public class CSupraInterfaz
                     {
                         m_pSubInterfazActivo = cSubInterfaz;
                     }
-                    m_ListaSubInterfaces_Iter.AvanzaUna();
+                    m_ListaSubInterfaces_Iter++;
                 }
                 m_ListaSubInterfaces_Iter.End();
             }
@@ -4152,7 +4152,7 @@ public class CSupraInterfaz
         while (!m_ListaSubInterfaces_Iter.IsAtEnd)
         {
             ((CSubInterfaz)m_ListaSubInterfaces_Iter).Serialise(_pRW);
-            m_ListaSubInterfaces_Iter.AvanzaUna();
+            m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
         _pRW.savType(m_pSubInterfazMultiple != null);
@@ -4199,7 +4199,7 @@ public class CSupraInterfaz
         while (!m_ListaBatchs_Iter.IsAtEnd)
         {
             ((CBatchUsuario)m_ListaBatchs_Iter).Serialise(_pRW);
-            m_ListaBatchs_Iter.AvanzaUna();
+            m_ListaBatchs_Iter++;
         }
         m_ListaBatchs_Iter.End();
         return 0;
@@ -4267,7 +4267,7 @@ public class CSupraInterfaz
                     {
                         num = m_pTerminal.CreaControl(0, ElementTable.TABLA_SUPRA, tElemAdicionalSupra.IdElem);
                     }
-                    m_ListaElemsAdicionales_Iter.AvanzaUna();
+                    m_ListaElemsAdicionales_Iter++;
                 }
                 m_ListaElemsAdicionales_Iter.End();
             }
@@ -4277,7 +4277,7 @@ public class CSupraInterfaz
             }
             if (num == 0 && m_pSubInterfazActivo != null)
             {
-                m_pTerminal.ActivaDesactivaDueno(m_pSubInterfazActivo.GetDueno(), bActivar: true);
+                m_pTerminal.ActivaDesactivaDueno(m_pSubInterfazActivo.GetDueno(), bActiva: true);
             }
             if (num == 0 && m_pSubInterfazActivo != null)
             {
@@ -4347,7 +4347,7 @@ public class CSupraInterfaz
             CSubInterfaz cSubInterfaz = (CSubInterfaz)m_ListaSubInterfaces_Iter;
             IdElem.Val idElem = ElemsInterfaz.BuscaIdElemPorCadena("CARA" + cSubInterfaz.GetTokenString());
             num = CreaControl(0, ElementTable.TABLA_SUPRA, idElem);
-            m_ListaSubInterfaces_Iter.AvanzaUna();
+            m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
         return num;
@@ -4463,7 +4463,7 @@ public class CSupraInterfaz
                     }
                 }
             }
-            m_ListaElemsAdicionales_IterTopLevel.AvanzaUna();
+            m_ListaElemsAdicionales_IterTopLevel++;
         }
         m_ListaElemsAdicionales_IterTopLevel.End();
     }
@@ -4477,9 +4477,9 @@ public class CSupraInterfaz
             if (tElemAdicionalSupra.bBloqueado && Globals.g_pMundo.GetIntendencia().IsTrueCondicion(tElemAdicionalSupra.IdCondicionDesbloquea))
             {
                 tElemAdicionalSupra.bBloqueado = false;
-                GameToUnity.LockHudExtension(tElemAdicionalSupra.IdElem, mostrarBloqueado: false);
+                GameToUnity.LockHudExtension(tElemAdicionalSupra.IdElem, aSetting: false);
             }
-            m_ListaElemsAdicionales_Iter.AvanzaUna();
+            m_ListaElemsAdicionales_Iter++;
         }
         m_ListaElemsAdicionales_Iter.End();
     }
@@ -4505,15 +4505,15 @@ public class CSupraInterfaz
                 {
                     cBicho = cBicho.GetVehiculoInteriorEnElQueEsta();
                 }
-                Globals.g_pJuego.ActivaDesactivaScrollPorTeclas(bPorTeclado: false);
-                Globals.g_pJuego.GetGestorVentanasVisor().VisorSigueABicho(cBicho, bCentrarCamara: true);
+                Globals.g_pJuego.ActivaDesactivaScrollPorTeclas(bActiva: false);
+                Globals.g_pJuego.GetGestorVentanasVisor().VisorSigueABicho(cBicho, bPintarDibujitoCamara: true);
                 m_bIniciadoControlPorTeclas = true;
             }
             m_pPasajeroAscensor = null;
         }
         else if (m_bIniciadoControlPorTeclas)
         {
-            Globals.g_pJuego.ActivaDesactivaScrollPorTeclas(bPorTeclado: true);
+            Globals.g_pJuego.ActivaDesactivaScrollPorTeclas(bActiva: true);
             Globals.g_pJuego.GetGestorVentanasVisor().VisorCancelaSeguirOIr();
             m_bIniciadoControlPorTeclas = false;
         }
@@ -4533,13 +4533,13 @@ public class CSupraInterfaz
                     {
                         Globals.g_pJuego.GetGestorVentanasVisor().VisorCancelaSeguirOIr();
                     }
-                    Globals.g_pJuego.GetGestorVentanasVisor().VisorSigueABicho(bichoHabitaculoEnElQueEsta2, bCentrarCamara: true);
+                    Globals.g_pJuego.GetGestorVentanasVisor().VisorSigueABicho(bichoHabitaculoEnElQueEsta2, bPintarDibujitoCamara: true);
                     m_pPasajeroAscensor = bicho;
                 }
             }
             else if (m_pPasajeroAscensor != null)
             {
-                Globals.g_pJuego.ActivaDesactivaScrollPorTeclas(bPorTeclado: true);
+                Globals.g_pJuego.ActivaDesactivaScrollPorTeclas(bActiva: true);
                 Globals.g_pJuego.GetGestorVentanasVisor().VisorCancelaSeguirOIr();
                 m_pPasajeroAscensor = null;
             }
@@ -4560,7 +4560,7 @@ public class CSupraInterfaz
         while (!m_ListaSubInterfaces_Iter.IsAtEnd)
         {
             ((CSubInterfaz)m_ListaSubInterfaces_Iter).Run_VentanaDramatica();
-            m_ListaSubInterfaces_Iter.AvanzaUna();
+            m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
     }
@@ -4729,7 +4729,7 @@ public class CSupraInterfaz
                     }
                     else
                     {
-                        cLinkedListPtrIterator.AvanzaUna();
+                        cLinkedListPtrIterator++;
                         num++;
                     }
                 }
@@ -5213,7 +5213,7 @@ public class CSupraInterfaz
                     {
                         m_pGestorGruposAliados.AddMember(cBicho, num);
                     }
-                    m_CBicho_Iter.AvanzaUna();
+                    m_CBicho_Iter++;
                 }
                 m_CBicho_Iter.End();
             }
@@ -5264,7 +5264,7 @@ public class CSupraInterfaz
                 {
                     m_pSubInterfazMultiple.InsertaBicho(cBicho2);
                 }
-                m_CBicho_Iter.AvanzaUna();
+                m_CBicho_Iter++;
             }
             m_CBicho_Iter.End();
             num3 = 1;

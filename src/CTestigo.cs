@@ -91,7 +91,7 @@ public class CTestigo : ISavRWSerialise
 					cVisualGraficoSprite = null;
 				}
 			}
-			m_pVisualDinamico.Show(bIsActive: false);
+			m_pVisualDinamico.Show(bShow: false);
 			m_pVisualDinamico.SetPos(TVector3.Zero);
 		}
 		m_bActivo = false;
@@ -296,14 +296,14 @@ public class CTestigo : ISavRWSerialise
 	public void Activa()
 	{
 		m_bActivo = true;
-		m_pVisualDinamico.Show(bIsActive: true);
+		m_pVisualDinamico.Show(bShow: true);
 		ReseteaLosVistosAnteriormente();
 	}
 
 	public void DesActiva()
 	{
 		m_bActivo = false;
-		m_pVisualDinamico.Show(bIsActive: false);
+		m_pVisualDinamico.Show(bShow: false);
 		ReseteaLosVistosAnteriormente();
 	}
 

@@ -175,7 +175,7 @@ public class CVentanaControlTerminalLibreta : CVentanaControlTerminal
             // GetWidth and GetHeight return 0 here, so the window is created with zero size at
             // (0,80).
             num = base.Init(pControlTerminal, pMsb.FindKeyedInt("PESO", 0), -(int)GetWidth(), 80, (int)GetWidth(),
-                (int)GetHeight(), bInterpretaFila: false, bMarcos: false, bContiene3D: true);
+                (int)GetHeight(), bPintarCentrado: false, bAreaRectangular: false, bDobleClickComoClick: true);
         }
 
         if (num != 0)

@@ -640,12 +640,12 @@ public class CVistaTriangular : CVista
 		m_AngCabeza.SetZero();
 		m_PitchCabeza.SetZero();
 		m_VelGiroCabeza.SetZero();
-		m_VecLadoIzquierdo.SetZero();
-		m_VecLadoDerecho.SetZero();
-		m_VecLadoIzquierdoObelisco.SetZero();
-		m_VecLadoDerechoObelisco.SetZero();
-		m_EsquinaIzquierdaObelisco.SetZero();
-		m_EsquinaDerechaObelisco.SetZero();
+		m_VecLadoIzquierdo = TVector2.Zero;
+		m_VecLadoDerecho = TVector2.Zero;
+		m_VecLadoIzquierdoObelisco = TVector2.Zero;
+		m_VecLadoDerechoObelisco = TVector2.Zero;
+		m_EsquinaIzquierdaObelisco = TVector2.Zero;
+		m_EsquinaDerechaObelisco = TVector2.Zero;
 		m_AmplitudPicoObelisco.SetZero();
 		m_fRangoPicoObelisco_2 = 0.0f;		
 		m_uSubtipo = TRIANGULAR_QUESITO;
@@ -657,11 +657,11 @@ public class CVistaTriangular : CVista
 		m_bVeAgachadosEnTodoRango = false;
 		m_bEscenarioNocturno = false;
 
-		m_vP0.SetZero();
-		m_vP1.SetZero();
-		m_vP2.SetZero();
-		m_vLU.SetZero();
-		m_vRD.SetZero();
+		m_vP0 = TVector2.Zero;
+		m_vP1 = TVector2.Zero;
+		m_vP2 = TVector2.Zero;
+		m_vLU = TVector2.Zero;
+		m_vRD = TVector2.Zero;
 		m_fZBoundingFigure = 0.0f;
 
 		m_bRecortarPorDummyVentana = false;

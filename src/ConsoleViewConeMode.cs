@@ -60,12 +60,12 @@ public class ConsoleViewConeMode : MonoBehaviour
 
 		topText.text = KeyBindInfo.ParseHotKey(
 			LocalizationManager.GetTranslation("Additionals/HINT_TEXT"),
-			mouseKeySetSlot: mouseHintTop
+			false, mouseHintTop
 			);
 
 		bottomText.text = KeyBindInfo.ParseHotKey(
 			LocalizationManager.GetTranslation("Additionals/HINT_TEXT"),
-			mouseKeySetSlot: mouseHintBottom
+			false, mouseHintBottom
 			);
 
         cg = GetComponent<CanvasGroup>();

@@ -219,15 +219,15 @@ public class HUD_Inventory : MonoBehaviour
 			ConsoleCharacterHandler.Instance.expandedWheel.gameObject.SetActive(value: false);
 			ConsoleInteractionHandler.Instance.receivingHoldFrom = null;
 		}
-		HudComponents.Instance().enableTopRight(enable: false);
-		HudComponents.Instance().enableBottomRight(enable: false);
-		HudComponents.Instance().enableCharacters(enable: false);
+		HudComponents.Instance().enableTopRight(aState: false);
+		HudComponents.Instance().enableBottomRight(aState: false);
+		HudComponents.Instance().enableCharacters(aState: false);
 		m_leftInventory.setBicho(aBicho);
-		m_leftInventory.SetActive(setting: true);
+		m_leftInventory.SetActive(aFlag: true);
 		m_leftInventory.m_itemsParent.SetActive(value: true);
 		m_leftInventory.m_gridObjectParent.gameObject.SetActive(value: true);
         UnityEngine.Debug.Log("[ADF] Open Left panel");
-		Globals.g_pInventario.GetInterfazInventario().GeneraCuadriculaIzqPorBicho(aBicho, inLateral: true, bActivarSub: true);
+		Globals.g_pInventario.GetInterfazInventario().GeneraCuadriculaIzqPorBicho(aBicho, _bCuadriculaUsuario: true, bActivarSub: true);
 		m_leftInventory.SetTitle(Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow().GetNombre());
 		if (HUD_ConsoleHUDManager.Instance != null && aBicho.EsAliado() && aBicho.GetTipoBicho() != TipoBicho.TPB_CHUSMA)
 		{
@@ -266,15 +266,15 @@ public class HUD_Inventory : MonoBehaviour
 				ConsoleCharacterHandler.Instance.dockedWheel.gameObject.SetActive(value: true);
 				ConsoleCharacterHandler.Instance.expandedWheel.gameObject.SetActive(value: true);
 			}
-			m_leftInventory.SetActive(setting: false);
+			m_leftInventory.SetActive(aFlag: false);
 			m_leftInventory.m_itemsParent.SetActive(value: false);
 			m_leftInventory.m_gridObjectParent.gameObject.SetActive(value: false);
 			resetMove();
 			closeRightPanel();
 			closeSmallPanel();
-			HudComponents.Instance().enableTopRight(enable: true);
-			HudComponents.Instance().enableBottomRight(enable: true);
-			HudComponents.Instance().enableCharacters(enable: true);
+			HudComponents.Instance().enableTopRight(aState: true);
+			HudComponents.Instance().enableBottomRight(aState: true);
+			HudComponents.Instance().enableCharacters(aState: true);
 			// On close, the character whose inventory was shown is reselected if it is not already
 			// active. When several sub-interfaces share the bicho, the last one is used.
 			if (Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() == null || Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo().GetBicho() != m_leftInventory.getBicho())
@@ -291,7 +291,7 @@ public class HUD_Inventory : MonoBehaviour
 				}
 				GameToUnity.SelectCharacter(IdAliado.GetIdAliadoPorBicho(m_leftInventory.getBicho()), m_leftInventory.getBicho());
 			}
-			HudComponents.Instance().ToogleTooltip(show: false, "");
+			HudComponents.Instance().ToogleTooltip(enableTooltip: false, "");
 			resetUIButtons();
 			m_mode = Mode.NORMAL;
 			GameCursor.SetUiCursorMode(GameCursor.CursorMode.Default);
@@ -318,7 +318,7 @@ public class HUD_Inventory : MonoBehaviour
 		if (!(panelForBicho == null))
 		{
 			panelForBicho.setBicho(aBicho);
-			panelForBicho.SetActive(setting: true);
+			panelForBicho.SetActive(aFlag: true);
 			panelForBicho.m_itemsParent.SetActive(value: true);
 			panelForBicho.m_gridObjectParent.gameObject.SetActive(value: true);
             UnityEngine.Debug.Log("[ADF] Open Other panel");
@@ -358,14 +358,14 @@ public class HUD_Inventory : MonoBehaviour
 	public void openRightPanel(CBicho aBicho)
 	{
 		m_rightInventory.setBicho(aBicho);
-		m_rightInventory.SetActive(setting: true);
+		m_rightInventory.SetActive(aFlag: true);
 		m_rightInventory.m_itemsParent.SetActive(value: true);
 		m_rightInventory.m_gridObjectParent.gameObject.SetActive(value: true);
 	}
 
 	public void closeRightPanel()
 	{
-		m_rightInventory.SetActive(setting: false);
+		m_rightInventory.SetActive(aFlag: false);
 		m_rightInventory.m_itemsParent.SetActive(value: false);
 		m_rightInventory.m_gridObjectParent.gameObject.SetActive(value: false);
 	}
@@ -384,14 +384,14 @@ public class HUD_Inventory : MonoBehaviour
 
 	public void openSmallPanel()
 	{
-		m_smallInventory.SetActive(setting: true);
+		m_smallInventory.SetActive(aFlag: true);
 		m_smallInventory.m_itemsParent.SetActive(value: true);
 		m_smallInventory.m_gridObjectParent.gameObject.SetActive(value: true);
 	}
 
 	public void closeSmallPanel()
 	{
-		m_smallInventory.SetActive(setting: false);
+		m_smallInventory.SetActive(aFlag: false);
 		m_smallInventory.m_itemsParent.SetActive(value: false);
 		m_smallInventory.m_gridObjectParent.gameObject.SetActive(value: false);
 	}
@@ -487,7 +487,7 @@ public class HUD_Inventory : MonoBehaviour
 					id = Regex.Replace(id, "\\s+", "");
 					infoTranslation = LocalizationManager.GetTranslation(id);
 				}
-				UpdateText(translation, KeyBindInfo.ParseHotKey(infoTranslation, iJoystickSpritesPlatformOVR: false, iOpt));
+				UpdateText(translation, KeyBindInfo.ParseHotKey(infoTranslation, andHighlight: false, iOpt));
 				InventoryItemData inventoryItemData = aPanel.FindInventoryItemInstance(aGridRef);
 				if (consoleClipButton != null)
 				{
@@ -606,7 +606,7 @@ public class HUD_Inventory : MonoBehaviour
 		// keeps its list entry and only its grid position changes.
 		if (fromPanel != toPanel)
 		{
-			fromPanel.RemoveInventoryItem(m_moveItem, bDestroy: false);
+			fromPanel.RemoveInventoryItem(m_moveItem, andDestroy: false);
 			toPanel.InsertInventoryItem(m_moveItem);
 		}
 		// Re-layout comes before grid assignment, so the item occupies its new cells in the
@@ -674,7 +674,7 @@ public class HUD_Inventory : MonoBehaviour
 			animador.m_pVisualDinamico.SetPos(singleTDP.Posicion);
 		}
 		// The UI instance is destroyed, and m_moveItem is cleared so no later frame references it.
-		m_moveFromPanel.RemoveInventoryItem(m_moveItem, bDestroy: true);
+		m_moveFromPanel.RemoveInventoryItem(m_moveItem, andDestroy: true);
 		m_moveItem = null;
 		if (consoleDropButton != null)
 		{
@@ -1257,12 +1257,12 @@ public class HUD_Inventory : MonoBehaviour
 					else
 					{
 						cBicho = null;
-						HudComponents.Instance().ToogleTooltip(show: true, LocalizationManager.GetTranslation("GlobalText/GLOBAL_VINV"));
+						HudComponents.Instance().ToogleTooltip(enableTooltip: true, LocalizationManager.GetTranslation("GlobalText/GLOBAL_VINV"));
 					}
 				}
 				if (cBicho != null)
 				{
-					HudComponents.Instance().ToogleTooltip(show: true, cBicho.GetToolTip(bPulsaTecla: false));
+					HudComponents.Instance().ToogleTooltip(show: true, cBicho.GetToolTip(forceEnglish: false));
 				}
 			}
 			else
@@ -1304,7 +1304,7 @@ public class HUD_Inventory : MonoBehaviour
 		// Any cell change hides the tooltip and restarts the 1.5 s timer.
 		if (lastHighlight != m_highlightedGridRef && m_highlightedGridRef != new Vector2Int(-1, -1))
 		{
-			HudComponents.Instance().ToogleTooltip(show: false, "");
+			HudComponents.Instance().ToogleTooltip(enableTooltip: false, "");
 			hoverTime = 1.5f;
 		}
 		lastHighlight = m_highlightedGridRef;

@@ -296,7 +296,7 @@ public class HudComponents : MonoBehaviour
 		GameObject gameObject = new GameObject();
 		gameObject.name = "LoadSaveConfirmation";
 		UnityEngine.Object.DontDestroyOnLoad(gameObject);
-		gameObject.AddComponent<LoadSaveConfirmation>().Init(isSave: false);
+		gameObject.AddComponent<LoadSaveConfirmation>().Init(isLoad: false);
 	}
 
 	public void ClockUIReset()

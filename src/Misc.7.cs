@@ -493,7 +493,7 @@ public partial class Misc
 		cBicho.PostInit();
 		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
 		Globals.g_pMundo.MeteBichoEnListas(cBicho, 13u);
-		cBicho.SetPintable(bSetPintable: true);
+		cBicho.SetPintable(bPintable: true);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
 		// Same message that CreaCargador sends after unloading the script block; it is sent only
 		// once the mine is in the world and in its lists.
@@ -557,7 +557,7 @@ public partial class Misc
 		CBicho cBicho = new CBicho();
 		cBicho.Init(pMsb, null);
 		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable: true);
+		cBicho.SetPintable(bPintable: true);
 		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
 		Globals.g_pMundo.MeteBichoEnListas(cBicho, 129u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
@@ -576,7 +576,7 @@ public partial class Misc
 		CBicho cBicho = new CBicho();
 		cBicho.Init(pMsb, null);
 		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable: true);
+		cBicho.SetPintable(bPintable: true);
 		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
 		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
@@ -640,7 +640,7 @@ public partial class Misc
 		cBicho.PostInit();
 		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
 		Globals.g_pMundo.MeteBichoEnListas(cBicho, 193u);
-		cBicho.SetPintable(bSetPintable: true);
+		cBicho.SetPintable(bPintable: true);
 		TInfoCargador tInfoCargador = (TInfoCargador)cBicho.GetInfoEspecial();
 		// Zero means "keep the amount the macro gave", so a caller cannot force a clip to zero
 		// bullets or units through these parameters.

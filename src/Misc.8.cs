@@ -604,7 +604,9 @@ public partial class Misc
   	TDISP_NULO = 0, // Disparo nulo
   	TDISP_NORMAL = 1, 
   	TDISP_A_OTRO_ESCENARIO = 2,
-    TDISP_A_DISTANCIA = 3
+    TDISP_A_DISTANCIA = 3,
+    TDISP_VENTANA = 4,
+    TDISP_POR_VENTANA = 5
   }
 
   /// <summary>

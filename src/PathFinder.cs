@@ -116,14 +116,14 @@ public class PathFinder
 			// search-ignorable sector. If this fails, the search falls through to A*.
 			if (flag4 && !HaySectorIgnorableBusqueda(s_InfoBuscador.v3InitPoint, s_InfoBuscador.pInitSector, s_InfoBuscador.v3EndPoint, s_InfoBuscador.pEndSector))
 			{
-				pDestPath.SetDirectPath(bDirectPath: true);
+				pDestPath.SetDirectPath(bFlag: true);
 				pDestPath.SetInitPoint(s_InfoBuscador.v3InitPoint);
 				pDestPath.SetEndPoint(s_InfoBuscador.v3EndPoint);
 				pDestPath.SetEndSector(s_InfoBuscador.pEndSector);
 				pDestPath.SetInitSector(s_InfoBuscador.pInitSector);
 				pDestPath.SetEndSector(s_InfoBuscador.pEndSector);
 				pDestPath.SetBicho(s_InfoBuscador.pBicho);
-				pDestPath.SetFlagParada(bFlagParada: false);
+				pDestPath.SetFlagParada(bHayQuePararAntesDeMoverse: false);
 				num = 0;
 			}
 			else
@@ -187,14 +187,14 @@ public class PathFinder
 			if (flag && !HaySectorIgnorableBusqueda(pInitPoint, pInitSector, pEndPoint, pEndSector))
 			{
 				pDestPath.Init();
-				pDestPath.SetDirectPath(bDirectPath: true);
+				pDestPath.SetDirectPath(bFlag: true);
 				pDestPath.SetInitPoint(pInitPoint);
 				pDestPath.SetEndPoint(pEndPoint);
 				pDestPath.SetEndSector(pEndSector);
 				pDestPath.SetInitSector(pInitSector);
 				pDestPath.SetEndSector(pEndSector);
 				pDestPath.SetBicho(pBicho);
-				pDestPath.SetFlagParada(bFlagParada: false);
+				pDestPath.SetFlagParada(bHayQuePararAntesDeMoverse: false);
 				result = 0;
 			}
 			else
@@ -459,7 +459,7 @@ public class PathFinder
 		if (tInfoEscala != null)
 		{
 			tPathNode.enmType = TPathNode.TTipoNodo.NODO_ESCALA;
-			tPathNode.pOwnerSector = tInfoEscala.GetSectorBajo(bSiempreEscalara: true);
+			tPathNode.pOwnerSector = tInfoEscala.GetSectorBajo(bForzar: true);
 			tPathNode.nParam = (uint)CalcIndicePared(tPathNode.pOwnerSector, tInfoEscala.GetParedSubida());
 			tInfoEscala.GetParedSubida().SetVisitadaEscala();
 			tInfoEscala.GetParedBajada().SetVisitadaEscala();
@@ -1232,10 +1232,10 @@ public class PathFinder
 				pVIni4 = tPared.pV0.Coords;
 				pVFin3 = tPared.pV1.Coords;
 			}
-			tVector2.AddVector(pVIni4, pVFin3);
-			tVector2.ScaleVector(tVector2, 0.5f);
-			tVector.SubVector(pVFin3, pVIni4);
-			num2 = tVector.ModVector();
+			GlobalMembers.AddVector(ref tVector2, pVIni4, pVFin3);
+			GlobalMembers.ScaleVector(ref tVector2, tVector2, 0.5f);
+			GlobalMembers.SubVector(ref tVector, pVFin3, pVIni4);
+			num2 = GlobalMembers.ModVector(tVector);
 		}
 		tPared = pReferenceNode.pOwnerSector.GetPared(uParam);
 		TVector2 pVIni2;
@@ -1251,10 +1251,10 @@ public class PathFinder
 			pVIni2 = tPared.pV0.Coords;
 			pVFin = tPared.pV1.Coords;
 		}
-		tVector3.AddVector(pVIni2, pVFin);
-		tVector3.ScaleVector(tVector3, 0.5f);
-		tVector.SubVector(pVFin, pVIni2);
-		float num3 = tVector.ModVector();
+		GlobalMembers.AddVector(ref tVector3, pVIni2, pVFin);
+		GlobalMembers.ScaleVector(ref tVector3, tVector3, 0.5f);
+		GlobalMembers.SubVector(ref tVector, pVFin, pVIni2);
+		float num3 = GlobalMembers.ModVector(tVector);
 		float num5 = (num2 + num3) / 2f;
 		num = ((num5 <= 125f) ? 1f : (125f / num5));
 		// With flag 0x2000 each wall adds five times its jump height. For example, a jump of 20
@@ -1267,7 +1267,7 @@ public class PathFinder
 		{
 			num4 = 0f;
 		}
-		float v3 = tVector2.DistVector(tVector3) * num + num4;
+		float v3 = GlobalMembers.DistVector(tVector2, tVector3) * num + num4;
 		// Stepping from shore into deep water costs ten times as much, so routes stay on land when
 		// they can.
 		if (pReferenceNode.pOwnerSector.EsTerrenoOrilla() && pOtherNode.pOwnerSector.EsTerrenoAguaProfunda())
@@ -1329,7 +1329,7 @@ public class PathFinder
 			tVector2.x = posDestino.x;
 			tVector2.y = posDestino.y;
 		}
-		return tVector.DistVector(tVector2);
+		return GlobalMembers.DistVector(tVector, tVector2);
 	}
 
 	/// <summary>
@@ -1363,23 +1363,23 @@ public class PathFinder
 			if (!flag && !flag2)
 			{
 				ptoAux = ((pReferenceNode.pOwnerSector == tInfoEscala.GetSectorBajo(true)) ? tInfoEscala.GetPuntoBajo() : tInfoEscala.GetPuntoAlto());
-				result = tInfoEscala.GetAltura() / 2f + ptoAcceso.DistVector(ptoAux);
+				result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(ptoAcceso, ptoAux);
 			}
 			else
 			{
 				ptoAux = (flag ? tInfoEscala.GetPuntoBajo() : tInfoEscala.GetPuntoAlto());
-				result = tInfoEscala.GetAltura() / 2f + ptoAcceso.DistVector(ptoAux);
+				result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(ptoAcceso, ptoAux);
 			}
 		}
 		else if (!flag && !flag2)
 		{
 			ptoAux = ((pReferenceNode.pOwnerSector == tInfoEscala.GetSectorAlto()) ? tInfoEscala.GetPuntoAlto() : tInfoEscala.GetPuntoBajo());
-			result = tInfoEscala.GetAltura() / 2f + ptoAcceso.DistVector(ptoAux);
+			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(ptoAcceso, ptoAux);
 		}
 		else
 		{
 			ptoAux = (flag ? tInfoEscala.GetPuntoSubida() : tInfoEscala.GetPuntoBajada());
-			result = tInfoEscala.GetAltura() / 2f + ptoAcceso.DistVector(ptoAux);
+			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(ptoAcceso, ptoAux);
 		}
 		return result;
 	}
@@ -1396,7 +1396,7 @@ public class PathFinder
 			TInfoEscala tInfoEscala = ((pOutEscala != null) ? ((TInfoEscala)pOutEscala.GetInfoEspecial()) : null);
 			if (pOutEscala != null && pOutAccesoEscala != null && tInfoEscala != null)
 			{
-				result = tInfoEscala.GetAltura() / 2f + pReferenceNode.pOwnerSector.GetCentroide().DistVector(pOutAccesoEscala.m_DescPos.Posicion);
+				result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(pReferenceNode.pOwnerSector.GetCentroide(), pOutAccesoEscala.m_DescPos.Posicion);
 			}
 			return result;
 		}
@@ -1417,7 +1417,7 @@ public class PathFinder
 			{
 				ptoAux = tInfoEscala2.GetPuntoBajo();
 			}
-			result = tInfoEscala2.GetAltura() / 2f + pReferenceNode.pOwnerSector.GetCentroide().DistVector(ptoAux);
+			result = tInfoEscala2.GetAltura() / 2f + GlobalMembers.DistVector(pReferenceNode.pOwnerSector.GetCentroide(), ptoAux);
 		}
 		return result;
 	}
@@ -1455,7 +1455,7 @@ public class PathFinder
 				v = new TVector2(tConectividadValla.PosFin.x, tConectividadValla.PosFin.y);
 			}
 			TVector2 v2 = new TVector2(pEndPoint.x, pEndPoint.y);
-			num2 = ((!bDestEqEnd) ? (tVector.DistVector(v) * num) : (v2.DistVector(v) * num));
+			num2 = ((!bDestEqEnd) ? (GlobalMembers.DistVector(tVector, v) * num) : (GlobalMembers.DistVector(v2, v) * num));
 			num2 += 299f;
 		}
 		return num2;
@@ -1472,8 +1472,8 @@ public class PathFinder
 		tVector.y = pReferenceNode.pOwnerSector.GetCentroide().y;
 		TPared tPared = ((!bOrdenPorDefecto) ? pOtherNode.pOwnerSector.GetPared(uParam) : pReferenceNode.pOwnerSector.GetPared(uParam));
 		TVector2 tVector2 = new TVector2(tPared.pV1.Coords.x + tPared.pV0.Coords.x, tPared.pV1.Coords.y + tPared.pV0.Coords.y);
-		tVector2.ScaleVector(tVector2, 0.5f);
-		return 5f * (tPared.fSaltoMaximo / 2f) + tVector.DistVector(tVector2);
+		GlobalMembers.ScaleVector(ref tVector2, tVector2, 0.5f);
+		return 5f * (tPared.fSaltoMaximo / 2f) + GlobalMembers.DistVector(tVector, tVector2);
 	}
 
 	private static float GetCost_Acantilado(TInfoBuscador pInfoBuscador, TPathNode pReferenceNode, TPathNode pOtherNode, bool bDestEqEnd, TVector3 pEndPoint, bool bOrdenPorDefecto, uint uParam, int subParam, int fromParam, int fromSubParam, TVector3 pSrcNodePoint)
@@ -1483,8 +1483,8 @@ public class PathFinder
 		tVector.y = pReferenceNode.pOwnerSector.GetCentroide().y;
 		TPared tPared = ((!bOrdenPorDefecto) ? pOtherNode.pOwnerSector.GetPared(uParam) : pReferenceNode.pOwnerSector.GetPared(uParam));
 		TVector2 tVector2 = new TVector2(tPared.pV1.Coords.x + tPared.pV0.Coords.x, tPared.pV1.Coords.y + tPared.pV0.Coords.y);
-		tVector2.ScaleVector(tVector2, 0.5f);
-		return 5f * (tPared.fSaltoMaximo / 2f) + tVector.DistVector(tVector2);
+		GlobalMembers.ScaleVector(ref tVector2, tVector2, 0.5f);
+		return 5f * (tPared.fSaltoMaximo / 2f) + GlobalMembers.DistVector(tVector, tVector2);
 	}
 
 	/// <summary>
@@ -1542,29 +1542,29 @@ public class PathFinder
 			if (fromSubParam != -1)
 			{
 				TTramoPared pTramoPared = pPared.pConjuntoTramosPasables.GetpElem(fromSubParam);
-				pPoint.AddVector(pTramoPared.PosFin, pTramoPared.PosIni);
-				pPoint.ScaleVector(pPoint, 0.5f);
+				GlobalMembers.AddVector(ref pPoint, pTramoPared.PosFin, pTramoPared.PosIni);
+				GlobalMembers.ScaleVector(ref pPoint, pPoint, 0.5f);
 			}
 			else
 			{
-				pPoint.AddVector(pPared.pV1.Coords, pPared.pV0.Coords);
-				pPoint.ScaleVector(pPoint, 0.5f);
+				GlobalMembers.AddVector(ref pPoint, pPared.pV1.Coords, pPared.pV0.Coords);
+				GlobalMembers.ScaleVector(ref pPoint, pPoint, 0.5f);
 			}
 		}
 		if (flag)
 		{
 			if (pSrcNode.pOwnerSector == pDestNode.pOwnerSector)
 			{
-				result = pPoint.DistVector(tVector);
+				result = GlobalMembers.DistVector(pPoint, tVector);
 			}
 			else
 			{
-				result = pPoint.DistVector(tVector2) + tVector2.DistVector(tVector);
+				result = GlobalMembers.DistVector(pPoint, tVector2) + GlobalMembers.DistVector(tVector2, tVector);
 			}
 		}
 		else
 		{
-			result = pSrcNode.pOwnerSector.GetCentroide().DistVector(pDestNodePoint);
+			result = GlobalMembers.DistVector(pSrcNode.pOwnerSector.GetCentroide(), pDestNodePoint);
 		}
 		return result;
 	}
@@ -1582,13 +1582,13 @@ public class PathFinder
 		case TipoBicho.TPB_VENTANA:
 		{
 			TInfoVentana tInfoVentana = (TInfoVentana)cBicho.GetInfoEspecial();
-			result = tInfoVentana.GetPosDestino().DistVector(pDestNode.pOwnerSector.GetCentroide());
+			result = GlobalMembers.DistVector(tInfoVentana.GetPosDestino(), pDestNode.pOwnerSector.GetCentroide());
 			break;
 		}
 		case TipoBicho.TPB_PUERTA:
 		{
 			TInfoPuerta tInfoPuerta = (TInfoPuerta)cBicho.GetInfoEspecial();
-			result = tInfoPuerta.GetPosDestino().DistVector(pDestNode.pOwnerSector.GetCentroide());
+			result = GlobalMembers.DistVector(tInfoPuerta.GetPosDestino(), pDestNode.pOwnerSector.GetCentroide());
 			break;
 		}
 		}
@@ -1608,15 +1608,15 @@ public class PathFinder
 		if (!flag && !flag2)
 		{
 			bool flag3 = pSrcNode.pOwnerSector == tInfoEscala.GetSectorBajo(true);
-			result = tInfoEscala.GetAltura() / 2f + (flag3 ? tInfoEscala.GetPuntoAlto() : tInfoEscala.GetPuntoBajo()).DistVector(pDestNode.pOwnerSector.GetCentroide());
+			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector((flag3 ? tInfoEscala.GetPuntoAlto() : tInfoEscala.GetPuntoBajo()), pDestNode.pOwnerSector.GetCentroide());
 		}
 		else if (flag)
 		{
-			result = tInfoEscala.GetAltura() / 2f + tInfoEscala.GetPuntoSubida().DistVector(pDestNode.pOwnerSector.GetCentroide());
+			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(tInfoEscala.GetPuntoSubida(), pDestNode.pOwnerSector.GetCentroide());
 		}
 		else
 		{
-			result = tInfoEscala.GetAltura() / 2f + tInfoEscala.GetPuntoBajada().DistVector(pDestNode.pOwnerSector.GetCentroide());
+			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(tInfoEscala.GetPuntoBajada(), pDestNode.pOwnerSector.GetCentroide());
 		}
 		return result;
 	}
@@ -1644,7 +1644,7 @@ public class PathFinder
 			{
 				ptoAux = tInfoEscala.GetPuntoBajo();
 			}
-			result = tInfoEscala.GetAltura() / 2f + ptoAux.DistVector(pDestNode.pOwnerSector.GetCentroide());
+			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(ptoAux, pDestNode.pOwnerSector.GetCentroide());
 		}
 		return result;
 	}
@@ -1661,15 +1661,15 @@ public class PathFinder
 		if (tConectividadValla != null)
 		{
 			TVector3 tVector = default(TVector3);
-			tVector.SubVector(tConectividadValla.PosIni, tConectividadValla.PosFin);
-			float num2 = tVector.ModVector();
+			GlobalMembers.SubVector(ref tVector, tConectividadValla.PosIni, tConectividadValla.PosFin);
+			float num2 = GlobalMembers.ModVector(tVector);
 			if (pDestNode.pOwnerSector == tConectividadValla.pSectorFin)
 			{
-				result = (num2 + tConectividadValla.PosFin.DistVector(pDestNodePoint)) * num;
+				result = (num2 + GlobalMembers.DistVector(tConectividadValla.PosFin, pDestNodePoint)) * num;
 			}
 			else
 			{
-				result = (num2 + tConectividadValla.PosFin.DistVector(pDestNode.pOwnerSector.GetCentroide())) * num;
+				result = (num2 + GlobalMembers.DistVector(tConectividadValla.PosFin, pDestNode.pOwnerSector.GetCentroide())) * num;
 			}
 		}
 		return result;
@@ -1682,18 +1682,18 @@ public class PathFinder
 	{
 		TPared tPared = pSrcNode.pOwnerSector.GetPared(pSrcNode.nParam);
 		TVector2 tVector = new TVector2(tPared.pV1.Coords.x + tPared.pV0.Coords.x, tPared.pV1.Coords.y + tPared.pV0.Coords.y);
-		tVector.ScaleVector(tVector, 0.5f);
+		GlobalMembers.ScaleVector(ref tVector, tVector, 0.5f);
 		TVector3 pPoint = new TVector3(tVector.x, tVector.y, pDestNode.pOwnerSector.GetAltura(tVector));
-		return 5f * (tPared.fSaltoMaximo / 2f) + pPoint.DistVector(pDestNode.pOwnerSector.GetCentroide());
+		return 5f * (tPared.fSaltoMaximo / 2f) + GlobalMembers.DistVector(pPoint, pDestNode.pOwnerSector.GetCentroide());
 	}
 
 	private static float GetEstimation_Acantilado(TInfoBuscador pInfoBuscador, TPathNode pSrcNode, TPathNode pDestNode, TVector3 pSrcNodePoint, TVector3 pDestNodePoint, int fromParam, int fromSubParam)
 	{
 		TPared tPared = pSrcNode.pOwnerSector.GetPared(pSrcNode.nParam);
 		TVector2 tVector = new TVector2(tPared.pV1.Coords.x + tPared.pV0.Coords.x, tPared.pV1.Coords.y + tPared.pV0.Coords.y);
-		tVector.ScaleVector(tVector, 0.5f);
+		GlobalMembers.ScaleVector(ref tVector, tVector, 0.5f);
 		TVector3 pPoint = new TVector3(tVector.x, tVector.y, pDestNode.pOwnerSector.GetAltura(tVector));
-		return 5f * (tPared.fSaltoMaximo / 2f) + pPoint.DistVector(pDestNode.pOwnerSector.GetCentroide());
+		return 5f * (tPared.fSaltoMaximo / 2f) + GlobalMembers.DistVector(pPoint, pDestNode.pOwnerSector.GetCentroide());
 	}
 
 	//Expand
@@ -2735,7 +2735,7 @@ public class PathFinder
 		if (pTramoPared != null)
 		{
 			TVector2 pPoint = pTramoPared.PosFin;
-			result = (pPoint.Dist2Vector(pTramoPared.PosIni) >= 0.09f);
+			result = (GlobalMembers.Dist2Vector(pPoint, pTramoPared.PosIni) >= 0.09f);
 		}
 		return result;
 	}

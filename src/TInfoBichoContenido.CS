@@ -20,7 +20,7 @@ public class TInfoBichoContenido : ISavRWSerialise
 
 	public int Serialise(ISavRW _pRW)
 	{
-		pBicho = _pRW.savPtr(_val: pBicho);
+		pBicho = _pRW.savPtr(_pBicho: pBicho);
 		EstadoActualEnListas.Serialise(_pRW: _pRW);
 
 		if (_pRW.IsReading())

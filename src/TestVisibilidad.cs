@@ -116,7 +116,7 @@ public class TestVisibilidad
 			}
 			if (flag)
 			{
-				for (CLinkedListIterator<TVolColEspecial> cLinkedListIterator = new CLinkedListIterator<TVolColEspecial>(Globals.g_pMundo.GetListaVolColisionEspecial(), bIni: true); flag && !cLinkedListIterator.IsAtEnd; cLinkedListIterator++)
+				for (CLinkedListIterator<TVolColEspecial> cLinkedListIterator = new CLinkedListIterator<TVolColEspecial>(Globals.g_pMundo.GetListaVolColisionEspecial(), _bFF: true); flag && !cLinkedListIterator.IsAtEnd; cLinkedListIterator++)
 				{
 					TVolColEspecial tVolColEspecial = (TVolColEspecial)cLinkedListIterator;
 					// A special volume counts only if it occludes and either of its sectors lies

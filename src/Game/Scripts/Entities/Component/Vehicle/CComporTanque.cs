@@ -776,7 +776,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 			TMsgPilotoGira Msg = new TMsgPilotoGira();
 
 			//..Comprobar que estamos a distancia
-			float fDist = pPos.DistVector(m_pBicho.GetPos());
+			float fDist = GlobalMembers.DistVector(pPos, m_pBicho.GetPos());
 
 			bool bGirarTorreta;
 
@@ -800,9 +800,9 @@ namespace Game.Scripts.Entities.Component.Vehicle
 				m_uCntPonerLaTorretaA0Grados = NUM_TICKS_DE_ESPERA_PARA_PONER_LA_TORRETA_A_0_GRADOS_KE_NO;
 
 				//..Calcular angulo de la torreta
-				vec3Dir.SubVector(pPos, m_vec3PosTorreta);
-				vec3Dir.SubVector(vec3Dir, m_pBicho.GetPos());
-				vec3Dir.NormalizeVector();
+				GlobalMembers.SubVector(ref vec3Dir, pPos, m_vec3PosTorreta);
+				GlobalMembers.SubVector(ref vec3Dir, vec3Dir, m_pBicho.GetPos());
+				GlobalMembers.NormalizeVector(ref vec3Dir);
 
 				vec3PosDisparo = pPos;
 
@@ -1311,11 +1311,11 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					m_vec3PosAlDisparar = m_pBicho.GetPos();
 
 					//..Comprobar que estamos a distancia
-					fDist = m_vec3PosDisparo.DistVector(m_pBicho.GetPos());
+					fDist = GlobalMembers.DistVector(m_vec3PosDisparo, m_pBicho.GetPos());
 
 					//..Calcular angulo y mandar orden del giro
-					vec3Dir.SubVector(m_vec3PosDisparo, m_vec3PosTorreta);
-					vec3Dir.SubVector(vec3Dir, m_pBicho.GetPos());
+					GlobalMembers.SubVector(ref vec3Dir, m_vec3PosDisparo, m_vec3PosTorreta);
+					GlobalMembers.SubVector(ref vec3Dir, vec3Dir, m_pBicho.GetPos());
 
 					ang.SetFromVector(vec3Dir.x, vec3Dir.y);
 					Msg.angAngulo.SetResta(ang, m_angAnguloAlDisparar);
@@ -1392,7 +1392,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 				else
 				{
 					//..Continuar Giro de torreta
-					fDist = m_vec3PosDisparo.DistVector(m_pBicho.GetPos());
+					fDist = GlobalMembers.DistVector(m_vec3PosDisparo, m_pBicho.GetPos());
 					m_GestorGirosTorreta.Run();
 					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TEstado.GI_QUIETO)
 					{
@@ -2067,7 +2067,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 				// square root. A speed of 1.2 gives 1.44, so 1.2f * 1.2f matches
 				// UMBRAL_VELOCIDAD_PARTICULAS. The 2.0 degree limit matches
 				// UMBRAL_VELANGULAR_PARTICULAS.
-				var meh = vel.Mod2Vector();
+				var meh = GlobalMembers.Mod2Vector(vel);
 				bool vvBool = meh > 1.2f * 1.2f;
 				bool angBool = Math.Abs(ang.GetGrados()) > 2.0f;
 				// Spray is only emitted while moving or turning over deep water. Otherwise the
