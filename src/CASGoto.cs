@@ -1,3 +1,5 @@
+using static C_APLI;
+
 public class CASGoto : CAcScript
 {
     enum TEstado { ST_NULO, ST_LEVANTANDOSE_PARA_IR, ST_YENDO, ST_FRENANDO, ST_AVANZANDO_POR_PAD };
@@ -182,7 +184,7 @@ public class CASGoto : CAcScript
                 CGestorEstadosLogicos.TEstadoLogico EstadoLogico = m_pAliadoScript.GetEstadoLogicoMasAdecuadoParaMoverse();
 
                 TVector3D destino = descriptorDestino.Posicion;
-                CSector sectorDestino = descriptorDestino.pSector; 
+                TSector sectorDestino = descriptorDestino.pSector; 
 
                 // Own initiative is turned on before issuing the route and turned off again in
                 // IniciaDesactivacion.

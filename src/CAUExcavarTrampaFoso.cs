@@ -366,7 +366,7 @@ public class CAUExcavarTrampaFoso : CAcUsuario
 		bool bPuedo = false;
 
 		//comprobamos que la posición es válida
-		if (DescPos.pSector != null && (DescPos.pSector.GetFlags() & (uint)CSector.FLAGS.BLOQ_EXCAVABLE) != 0)
+		if (DescPos.pSector != null && DescPos.pSector.EsEnterrable())
 		{
 
 			// comprobamos que tenemos en inventario una pala

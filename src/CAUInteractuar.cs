@@ -132,7 +132,7 @@ public class CAUInteractuar : CAcUsuario
                 case CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO:
                     // The target is only pinged after the turn to face it completes; any failure
                     // ends without a ping.
-                    m_pBichoAInteractuar.RecibeMensaje(CMensaje.Type.PING, m_pBicho);
+                    m_pBichoAInteractuar.RecibeMensaje(TMensaje.PING, m_pBicho);
                     IniciaDesactivacion();
                     break;
                 case CGestorMovimiento.TEstadoEjec.STE_FALLADO: IniciaDesactivacion(); break;

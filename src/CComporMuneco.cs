@@ -1,3 +1,5 @@
+using static C_APLI;
+
 public class CComporMuneco : CCompor
 {
 	/// <summary>

@@ -35,8 +35,8 @@ public class CCursorNadarSimple : CCursorLogicoSimple{
 		{
 			uint nTipoTerreno;
 			nTipoTerreno = pDescPosCursor.pSector.GetTipoTerreno();
-			if(nTipoTerreno == (uint)CSector.TTipoTerreno.TT_TERRENOAGUAPROFUNDA ||
-			   nTipoTerreno == (uint)CSector.TTipoTerreno.TT_TERRENOAGUAALTA
+			if(nTipoTerreno == (uint)TipoTerreno.TT_TERRENOAGUAPROFUNDA ||
+			   nTipoTerreno == (uint)TipoTerreno.TT_TERRENOAGUAALTA
 			)
 			{
 				Cursor = CursorGrafico.Val.NADAR;
@@ -98,8 +98,8 @@ public class CCursorNadarSimple : CCursorLogicoSimple{
 				{
 					pOrden.u.Pos.Posicion = pInfoPulsacion.pDescPosCursor.PosMundo;
 					pOrden.u.Pos.pSector = pInfoPulsacion.pDescPosCursor.pSector;
-					if(nTipoTerreno == (uint)CSector.TTipoTerreno.TT_TERRENOAGUAPROFUNDA ||
-							nTipoTerreno == (uint)CSector.TTipoTerreno.TT_TERRENOAGUAALTA
+					if(nTipoTerreno == (uint)TipoTerreno.TT_TERRENOAGUAPROFUNDA ||
+							nTipoTerreno == (uint)TipoTerreno.TT_TERRENOAGUAALTA
 						)
 					{
 						pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_NADA_A_PUNTO;
@@ -126,8 +126,8 @@ public class CCursorNadarSimple : CCursorLogicoSimple{
 						{
 							pOrden.u.Pos.Posicion = posCorregida;
 							pOrden.u.Pos.pSector = pSectorCorregido;
-							if(pSectorCorregido.GetTipoTerreno() == (uint)CSector.TTipoTerreno.TT_TERRENOAGUAPROFUNDA ||
-								pSectorCorregido.GetTipoTerreno() == (uint)CSector.TTipoTerreno.TT_TERRENOAGUAALTA
+							if(pSectorCorregido.GetTipoTerreno() == (uint)TipoTerreno.TT_TERRENOAGUAPROFUNDA ||
+								pSectorCorregido.GetTipoTerreno() == (uint)TipoTerreno.TT_TERRENOAGUAALTA
 							)
 							{
 								pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_NADA_A_PUNTO;

@@ -217,10 +217,10 @@ public class CFiltroCamionJapo : CFiltroInfoRotacional
 				aRotation = Quaternion.Euler(
 						0f,
 						0f, 
-						-this.m_fGiroRuedas * GLOBALS.RAD_TO_DEG
+						-this.m_fGiroRuedas * Mathf.Rad2Deg
 					) * Quaternion.Euler(
 						0f,
-						-this.m_fAvanceRuedas * GLOBALS.RAD_TO_DEG, 
+						-this.m_fAvanceRuedas * Mathf.Rad2Deg, 
 						0f
 					);
 			}
@@ -228,7 +228,7 @@ public class CFiltroCamionJapo : CFiltroInfoRotacional
 			{
 				aRotation = Quaternion.Euler(
 						0f,
-						-this.m_fAvanceRuedas * GLOBALS.RAD_TO_DEG, 
+						-this.m_fAvanceRuedas * Mathf.Rad2Deg, 
 						0f
 					);
 			}

@@ -258,7 +258,7 @@ public class CIntendencia_IS
     {
         int iRes = C_APLI.C_OK;
 
-        if (C_DEFS.C_OK == C_DEFS.C_OK)
+        if (C_APLI.C_OK == C_APLI.C_OK)
         {
             CMsb pMsbActivarAvioConEVU3 = pMsb.FindKey( MSBKEY_ACTIVAR_AVION_CON_EVU3 );
 

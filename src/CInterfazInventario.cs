@@ -193,7 +193,7 @@ public partial class CInterfazInventario {
         if (m_pVCuadriculaIzq.GetPropietario() == null) return;
 
         CBicho pPropietario = m_pVCuadriculaIzq.GetPropietario();
-        CSector pSectorPropietario = pPropietario.GetSector();
+        TSector pSectorPropietario = pPropietario.GetSector();
 
         // Crea una lista con los bichos que pueden ser examinados. 
         CLinkedList<CBicho> Lista = new CLinkedList<CBicho>();

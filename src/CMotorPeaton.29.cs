@@ -684,7 +684,7 @@ public partial class CMotorPeaton : CMotor
                 MsgImpacto.pImpacto = Impacto;
                 MsgImpacto.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
 
-                m_pBicho.RecibeMensaje((int)CMensaje.TipoMensaje.MSG_HE_PEGADO_CON_ALGOOTROBICHO, MsgImpacto);
+                m_pBicho.RecibeMensaje((int)TMensaje.MSG_HE_PEGADO_CON_ALGOOTROBICHO, MsgImpacto);
             }
         }
         else
@@ -875,7 +875,7 @@ public partial class CMotorPeaton : CMotor
                 MsgImpacto.pImpacto = Impacto;
                 MsgImpacto.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
 
-                m_pBicho.RecibeMensaje((int)CMensaje.TipoMensaje.MSG_HE_PEGADO_CON_ALGOOTROBICHO, MsgImpacto);
+                m_pBicho.RecibeMensaje((int)TMensaje.MSG_HE_PEGADO_CON_ALGOOTROBICHO, MsgImpacto);
             }
         }
         else

@@ -684,7 +684,7 @@ public partial class CMundo
 			CMapa mapa = m_pMundoSectores.GetMapa((uint)m);
 			for (int n = (int)mapa.GetNumSectores(), num2 = 0; num2 < n; num2++)
 			{
-				CSector sector = mapa.GetSector((uint)num2);
+				TSector sector = mapa.GetSector((uint)num2);
 				for (int num3 = sector.GetNumParedes(), num4 = 0; num4 < num3; num4++)
 				{
 				}

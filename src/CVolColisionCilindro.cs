@@ -5,11 +5,11 @@ public class CVolColisionCilindro : CVolColision {
     /// Fails with 1 if the base data cannot be read or the RADIO key is absent; the radius is only
     /// set on success.
     /// </summary>
-    public override int Init (cmsb.CMsb pMsb){
+    public override int Init (CMsb pMsb){
     	End();
         int iError = 1;
-        if (InitBase(pMsb,(uint)cmsb.EVol.EV_CILINDRO)==0){
-            cmsb.CMsb pcMsb = pMsb.FindKey("RADIO");
+        if (InitBase(pMsb,(uint)FormaVolumen.FORMAVOL_CILINDRICO)==0){
+            CMsb pcMsb = pMsb.FindKey("RADIO");
             if (pcMsb!=null){
                 m_fRadio = pcMsb.GetFloat();
                 iError = 0;
@@ -22,7 +22,7 @@ public class CVolColisionCilindro : CVolColision {
 	public int Init (float fAltura, float fRadio)
 	{
 		End ();
-		int iError = base.Init ((uint)cmsb.EVol.EV_CILINDRO, fAltura);
+		int iError = base.Init ((uint)FormaVolumen.FORMAVOL_CILINDRICO, fAltura);
 		if (iError == 0)
 			m_fRadio = fRadio;
 

@@ -14,7 +14,7 @@ public class CVolColisionPoligonal : CVolColision {
         int iError = 1;
         // Vertices are copied one by one, so later changes to pPoly do not alter this volume's own
         // polygon.
-        if (pPoly.IsOk() && Init((uint)cmsb.EVol.EV_POLYGON, fAltura)==0) {
+        if (pPoly.IsOk() && Init((uint)FormaVolumen.FORMAVOL_POLIGONAL, fAltura)==0) {
             iError = m_Poly.Init(pPoly.GetNVertices ());
             if (iError == 0) {
                 for (uint i=0;i<pPoly.GetNVertices();++i) {
@@ -38,7 +38,7 @@ public class CVolColisionPoligonal : CVolColision {
 	      m_fMaxRadio22DCached      = -1f;
         
         int iError = 1;
-        if (Init((uint)cmsb.EVol.EV_POLYGON, fAltura)==0) {
+        if (Init((uint)FormaVolumen.FORMAVOL_POLIGONAL, fAltura)==0) {
             // pArray must hold at least iNumVertices entries, or the loop runs past its end.
             iError = m_Poly.Init((uint)iNumVertices);
             if (iError == 0) {
@@ -55,16 +55,16 @@ public class CVolColisionPoligonal : CVolColision {
     /// Reads VERTICES, forces the polygon convex and clockwise, then marks the faces listed as
     /// non-scraping. An empty or missing vertex list leaves iError at 0.
     /// </summary>
-    public override int Init (cmsb.CMsb pMsb){
+    public override int Init (CMsb pMsb){
     	End();
         m_pauFlags = null;
 	    m_fMaxRadio2DCached		= -1f;
 	    m_fMaxRadio22DCached   = -1f;
 	    
         int iError = 1;
-        if (InitBase(pMsb,(uint)cmsb.EVol.EV_POLYGON)==0) {
+        if (InitBase(pMsb,(uint)FormaVolumen.FORMAVOL_POLIGONAL)==0) {
             iError = 0;
-            cmsb.CMsb pVertices = pMsb.FindKey("VERTICES");
+            CMsb pVertices = pMsb.FindKey("VERTICES");
             if (pVertices != null){
                 uint iNumVertices = (uint)pVertices.GetNumIndexed();
                 if (iNumVertices>0){
@@ -75,7 +75,7 @@ public class CVolColisionPoligonal : CVolColision {
 						// The loop stops at the first missing vertex entry; flags are zeroed so
 						// every face scrapes unless listed.
 						for (uint i = 0; i < iNumVertices && iError == 0; ++i){
-							cmsb.CMsb pcMsb = pVertices.GetByIndex((int) i);
+							CMsb pcMsb = pVertices.GetByIndex((int) i);
 							if (pcMsb != null){
                                 TVector2 tVertice = new TVector2();
                                 pcMsb.GetVector2(ref tVertice);
@@ -96,7 +96,7 @@ public class CVolColisionPoligonal : CVolColision {
 								bool bCambiado = tPrimerVertice.x != m_Poly.GetVertex(0).x || tPrimerVertice.y != m_Poly.GetVertex(0).y;
 							
 								//comprueba que hay caras del poligono que arrascan y por tanto las marco
-								cmsb.CMsb pArrascaClockwise = pMsb.FindKey("VERTICES_CLOCKWISE_NOARRASCAR");
+								CMsb pArrascaClockwise = pMsb.FindKey("VERTICES_CLOCKWISE_NOARRASCAR");
 								if (pArrascaClockwise != null){
 									for (uint i = 0, iMax = (uint)pArrascaClockwise.GetNumIndexed(); i < iMax; ++i){
 										uint iIndice = (uint) pArrascaClockwise.GetByIndex((int)i).GetInt();
@@ -110,7 +110,7 @@ public class CVolColisionPoligonal : CVolColision {
 										m_pauFlags[iIndice] |= 1u;
 									}
 								}
-								cmsb.CMsb pArrascaAntiClockwise = pMsb.FindKey("VERTICES_ANTICLOCKWISE_NOARRASCAR");
+								CMsb pArrascaAntiClockwise = pMsb.FindKey("VERTICES_ANTICLOCKWISE_NOARRASCAR");
 								if (pArrascaAntiClockwise != null){
 									for (uint i = 0, iMax = (uint)pArrascaAntiClockwise.GetNumIndexed(); i < iMax; ++i){
 										uint iIndice = (uint) pArrascaAntiClockwise.GetByIndex((int)i).GetInt();

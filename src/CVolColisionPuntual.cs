@@ -3,9 +3,9 @@ public class CVolColisionPuntual : CVolColision {
     /// Clears any previous state first so a reused volume starts clean; on failure the base is torn
     /// down so IsOk() stays false.
     /// </summary>
-    public override int Init (cmsb.CMsb pMsb){
+    public override int Init (CMsb pMsb){
     	End();
-        int iError = InitBase(pMsb,(uint)cmsb.EVol.EV_PUNTUAL);
+        int iError = InitBase(pMsb,(uint)FormaVolumen.FORMAVOL_PUNTUAL);
         if (iError!=0)
             base.End();
         return iError;
@@ -15,7 +15,7 @@ public class CVolColisionPuntual : CVolColision {
 	public int Init (float fAltura)
 	{
 		End ();
-		int iError = Init ((uint) cmsb.EVol.EV_PUNTUAL, fAltura);
+		int iError = Init ((uint) FormaVolumen.FORMAVOL_PUNTUAL, fAltura);
 		if (iError != 0)
 			base.End ();
 		return iError;

@@ -8,14 +8,14 @@ public class CZonaAvisoAtropello : ISavRWSerialise {
     }
 
     // funciones de inicialización y finalización del objeto
-    public int Init (cmsb.CMsb pMsb){
+    public int Init (CMsb pMsb){
         int iError = 0;
         if (IsOk())
             End();
 
         //Busqueda de key zonas delante.
         if (iError == 0){
-	        cmsb.CMsb pZonaDelante = pMsb.FindKey("ZONA_AVISO_ATROPELLO_DELANTE");
+	        CMsb pZonaDelante = pMsb.FindKey("ZONA_AVISO_ATROPELLO_DELANTE");
 	        if (pZonaDelante != null){
                 int iNumPuntos = pZonaDelante.GetNumIndexed();
                 if (iNumPuntos == 4){
@@ -39,7 +39,7 @@ public class CZonaAvisoAtropello : ISavRWSerialise {
 
         //Busqueda de key zonas detras.
         if (iError == 0){
-	        cmsb.CMsb pZonaDetras = pMsb.FindKey("ZONA_AVISO_ATROPELLO_DETRAS");
+	        CMsb pZonaDetras = pMsb.FindKey("ZONA_AVISO_ATROPELLO_DETRAS");
 	        if (pZonaDetras != null){
 	            int iNumPuntos = pZonaDetras.GetNumIndexed();
                 if (iNumPuntos == 4){
@@ -61,7 +61,7 @@ public class CZonaAvisoAtropello : ISavRWSerialise {
 
         //Busqueda de key aristas de escape delante.
         if(iError == 0){
-	        cmsb.CMsb pAristasEscapeDelante = pMsb.FindKey("ARISTAS_ESCAPE_DELANTE");
+	        CMsb pAristasEscapeDelante = pMsb.FindKey("ARISTAS_ESCAPE_DELANTE");
 	        if (pAristasEscapeDelante != null){
 				int iNumAristas = pAristasEscapeDelante.GetNumIndexed();
                 if (iNumAristas == 2){
@@ -83,7 +83,7 @@ public class CZonaAvisoAtropello : ISavRWSerialise {
 
         //Busqueda de key aristas de escape detras.
         if (iError == 0){
-	        cmsb.CMsb pAristasEscapeDetras = pMsb.FindKey("ARISTAS_ESCAPE_DETRAS");
+	        CMsb pAristasEscapeDetras = pMsb.FindKey("ARISTAS_ESCAPE_DETRAS");
 	        if (pAristasEscapeDetras != null){
 	            int iNumAristas = pAristasEscapeDetras.GetNumIndexed();
                 if (iNumAristas == 2){

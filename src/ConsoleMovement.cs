@@ -812,7 +812,7 @@ public class ConsoleMovement : MonoBehaviour
 
                 if (chosenSector != null)
                 {
-                    if(chosenSector.GetTipoTerreno() != (int) CSector.TTerType.TT_WATER)
+                    if(chosenSector.GetTipoTerreno() != (int) TipoTerreno.TT_TERRENOAGUAPROFUNDA)
                     {
                         return;
                     }
