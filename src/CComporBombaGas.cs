@@ -132,7 +132,7 @@ public class CComporBombaGas : CCompor
         int iResultado = base.Attach(pBicho);
         if (iResultado == CErroresCodigo.nERR_SUCCESS) {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_BOMBA_GAS, m_Info);
-            m_pBicho.GetFlagsCogible().Set((uint)ECogerFlags._COGERFLAG_TRAMPA); // Me puedo meter en una tramp
+            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_BOMBA); // Me puedo meter en una tramp
         }
         return iResultado;
     }
@@ -227,8 +227,8 @@ public class CComporBombaGas : CCompor
         pBichoGranada.PostInit();
         //Insertar en mundo y en estructuras
         Globals.g_pMundo.MeteBichoEnMundo(pBichoGranada);
-        Globals.g_pMundo.MeteBichoEnListas(pBichoGranada, (uint)ECogerFlags._COGERFLAG_MOVIBLE, true);
-        Globals.g_pMundo.MeteBichoEnListas(pBichoGranada, (uint)ECogerFlags._COGERFLAG_RENDERIZABLE, true);
+        Globals.g_pMundo.MeteBichoEnListas(pBichoGranada, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
+        Globals.g_pMundo.MeteBichoEnListas(pBichoGranada, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI, true);
         Globals.g_pGestorCMsb.UnLoadMsb(pInfoMsb);
     }
 }

@@ -82,7 +82,7 @@ public class CComporRifle : CCompor
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RIFLE, m_Info);
 
-            m_pBicho.GetFlagsCogible().Set((UInt32)TFlagsCogible.TFCB_RIFLE_ALEMAN);
+            m_pBicho.GetFlagsCogible().Set((UInt32)CBicho.TFlagsCoger.FC_ARMA);
         }
         return iError;
     }

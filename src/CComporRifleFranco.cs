@@ -73,7 +73,7 @@ public class CComporRifleFranco : CCompor
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RIFLEFRANCO, m_Info);
 
             // Uses the same pickup flag as the other rifle.
-            m_pBicho.GetFlagsCogible().Set((uint)TFlagsCogible.TFCB_RIFLE_ALEMAN);
+            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_ARMA);
         }
         return iError;
     }

@@ -155,7 +155,7 @@ public class CComporTabaco : CCompor
         if(iRet == 0)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_TABACO, m_InfoTabaco);
-            m_pBicho.GetFlagsCogible().Set((uint)FlagsCogible.TPC_TABACO);
+            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_TABACO);
             m_pBicho.GetFlagsVisibilidad().Set((int)(FlagsVisibilidad.TPB_VISIBLE_FICHA | FlagsVisibilidad.TPB_VISIBLE_MAPA));
         }
 

@@ -258,7 +258,7 @@ public class CComporZodiac : CCompor
             pBicho.SetTipoTrazaBicho(TTipoTrazaBicho.TRAZA_TT_VEHICULO);
             pBicho.SetSubTipoTrazaBicho(TSubTipoTrazaBicho.TRAZA_TT_SUBTIPO_1);
             m_Info.SetPadre(pBicho);
-            m_pBicho.GetFlagsCogible().Set(TFlagsCogible.COGIBLE_VEHICULO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_ZODIAK);
             // The managers are attached in dependency order. The animation manager needs the
             // attached state manager, and the passenger manager needs both. The first failure
             // stops the chain and returns failure.
@@ -823,9 +823,9 @@ public class CComporZodiac : CCompor
     {
         // The boat can be picked up only while it is empty.
         if (m_pBicho.GetHabitaculo().GetNumPasajeros() > 0)
-            m_pBicho.GetFlagsCogible().Clear(TFlagsCogible.COGIBLE_VEHICULO);
+            m_pBicho.GetFlagsCogible().Clear(CBicho.TFlagsCoger.FC_ZODIAK);
         else
-            m_pBicho.GetFlagsCogible().Set(TFlagsCogible.COGIBLE_VEHICULO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_ZODIAK);
     }
 
     private void CargaPosicionesParticulas(CMsb pMsb)

@@ -111,7 +111,7 @@ public class CCursorBombaGasSimple : CCursorLogicoSimple
 		switch(pInfoPulsacion.pEvInput.Tipo)
 		{
 			case TEvInput.TTipo.RIGHTUNCLICK:
-				if(pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(BichoFlagsGenerales_B.BFG_B_SEGUIR_ORDENES))
+				if(pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 				{
 					orden.m_Verbo=TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					bCambio=true;
@@ -172,7 +172,7 @@ public class CCursorBombaGasSimple : CCursorLogicoSimple
 	{
 		// Returns true when the member is not following orders, so a right click only cancels
 		// while it has an order to follow.
-		return pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(BichoFlagsGenerales_B.BFG_B_SEGUIR_ORDENES)==false;
+		return pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)==false;
 	}
 
 	//from CPersistente

@@ -82,7 +82,7 @@ public class CCursorBombaHumoSimple : CCursorLogicoSimple
 			switch(pInfoPulsacion.pEvInput.Tipo)
 			{
 				case TEvInput.TTipo.RIGHTUNCLICK:
-					if(pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(BichoFlagsGenerales_B.BFG_B_SEGUIR_ORDENES))
+					if(pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 					{
 						orden.m_Verbo=TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 						bCambio=true;
@@ -127,7 +127,7 @@ public class CCursorBombaHumoSimple : CCursorLogicoSimple
 
 		// Right click cancels only when the member is following orders; with no ally info it
 		// counts as not following.
-		if(pInfoAliado!=null && pInfoAliado.FlagsGenerales.IsSet(BichoFlagsGenerales_B.BFG_B_SEGUIR_ORDENES))
+		if(pInfoAliado!=null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 		{
 			bSiguenOrdenes=false;
 		}

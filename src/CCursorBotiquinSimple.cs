@@ -80,7 +80,7 @@ public class CCursorBotiquinSimple : CCursorLogicoSimple
 			switch(pInfoPulsacion.pEvInput.Tipo)
 			{
 				case TEvInput.TTipo.RIGHTUNCLICK:
-					if(pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(BichoFlagsGenerales_B.BFG_B_SEGUIR_ORDENES))
+					if(pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 					{
 						orden.m_Verbo=TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}
@@ -117,7 +117,7 @@ public class CCursorBotiquinSimple : CCursorLogicoSimple
 		bool bSiguenOrdenes=true;
 		TInfoAliado pInfoAliado=pBichoManejable.GetInfoAliado();
 
-		if(pInfoAliado!=null && pInfoAliado.FlagsGenerales.IsSet(BichoFlagsGenerales_B.BFG_B_SEGUIR_ORDENES))
+		if(pInfoAliado!=null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 		{
 			bSiguenOrdenes=false;
 		}

@@ -62,7 +62,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
 
         // A transportable object needs a trailer with nothing in it. The soldier's own pick-up
         // flags are not checked on this path.
-        if( FlagsCogible.IsSet( DEFtipos.FL_CCOGIBLE_MICROONDAS_A_TRANSPORTAR ) )
+        if( FlagsCogible.IsSet( CBicho.TFlagsCoger.FC_TRANSPORTABLE ) )
         {
             // GetRemolque() is called twice, so it must return the same trailer both times within
             // one check.
@@ -108,7 +108,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
         }
         else
         {
-            if( pBicho.GetFlagsUsable().IsSet( DEFtipos.FL_CCOGIBLE_ESTO_LO_COGE_EL_ALEMAN_TRASPORTADO  ))
+            if( pBicho.GetFlagsUsable().IsSet( 33554432u  ))
                 bEsSensible = true;
         }
 
@@ -133,7 +133,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
             }
             else
             {
-                if( (pDescPosCursor.pBichoBajoCursor != null) && (pDescPosCursor.pBichoBajoCursor.GetFlagsUsable().IsSet( DEFtipos.FL_CCOGIBLE_ESTO_LO_COGE_EL_ALEMAN_TRASPORTADO )) && (pBichoSeleccionado.GetInfoAliado().pAlemanAlQueTransporto.EstaMuerto()) )
+                if( (pDescPosCursor.pBichoBajoCursor != null) && (pDescPosCursor.pBichoBajoCursor.GetFlagsUsable().IsSet( 33554432u )) && (pBichoSeleccionado.GetInfoAliado().pAlemanAlQueTransporto.EstaMuerto()) )
                     nCursorAux = CursorGrafico.Val.DESCOGER; 
                 else if( (pDescPosCursor.pSector != null) && ( pDescPosCursor.pSector.EsTerrenoAguaProfunda() ) && (pBichoSeleccionado.GetInfoAliado().pAlemanAlQueTransporto.EstaMuerto()) )
                     nCursorAux = CursorGrafico.Val.DESCOGER; 
@@ -157,7 +157,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
                 {
                     // Right button release stops a forward march that is in progress; otherwise
                     // the default order goes out.
-                    if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet( DEFtipos.FL_INFOALLEGADO_ORDEN_PALANTE_ACTIVADA ) )
+                    if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet( TInfoAliado.FL_EN_MOVIMIENTO ) )
                         pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
                 }
                 break;
@@ -190,7 +190,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
                         // Carrying a German: an item flagged for him gets the V_TIRA_MUERTO order
                         // whether he is alive or dead. The cursor only turns active for this when
                         // he is dead.
-                        if( (pPos.pBichoBajoCursor != null) && (pPos.pBichoBajoCursor.GetFlagsUsable().IsSet( DEFtipos.FL_CCOGIBLE_ESTO_LO_COGE_EL_ALEMAN_TRASPORTADO )) )
+                        if( (pPos.pBichoBajoCursor != null) && (pPos.pBichoBajoCursor.GetFlagsUsable().IsSet( 33554432u )) )
                         {
                             nFlagsAux |= FL_BICHO_SENSIBLE_DEBAJO;
                             pOrden.u.pBicho = pPos.pBichoBajoCursor;
@@ -231,7 +231,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
 
         if( pInfoAliado != null )
         {
-            if( pInfoAliado.FlagsGenerales.IsSet( DEFtipos.FL_INFOALLEGADO_ORDEN_PALANTE_ACTIVADA )  )
+            if( pInfoAliado.FlagsGenerales.IsSet( TInfoAliado.FL_EN_MOVIMIENTO )  )
                 bActiva = false;     //no desactives el boton derecho
         }
 
@@ -275,9 +275,9 @@ public class CCursorCogerSimple : CCursorLogicoSimple
 
         if( (pBichoSeleccionado.GetRemolque() != null) && (pBichoSeleccionado.GetRemolque().LlevaAlgunBicho() == false) )
         {
-            if( (pBichoBajoCursor.GetFlagsCogible().IsSet( DEFtipos.FL_CCOGIBLE_CADAVER )) )
+            if( (pBichoBajoCursor.GetFlagsCogible().IsSet( CBicho.TFlagsCoger.FC_CADAVER )) )
                 p_VerboSeleccionado = TOrdenUsuario.Verbo.Val.V_COGE_CADAVER;
-            else if( (pBichoBajoCursor.GetFlagsCogible().IsSet( DEFtipos.FL_CCOGIBLE_MICROONDAS_A_TRANSPORTAR )) )
+            else if( (pBichoBajoCursor.GetFlagsCogible().IsSet( CBicho.TFlagsCoger.FC_TRANSPORTABLE )) )
                 p_VerboSeleccionado = TOrdenUsuario.Verbo.Val.V_TRANSPORTA_OBJETO;
 			else if( (pBichoBajoCursor.GetFlagsCogible().IsSet( 2097152u )) )
                 p_VerboSeleccionado = TOrdenUsuario.Verbo.Val.V_COGE_A_WHISKY;

@@ -66,7 +66,7 @@ public class CCursorCogerZodiakSimple : CCursorLogicoSimple
             {
                 case TEvInput.TTipo.RIGHTUNCLICK:
                 {
-                    if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet( DEFtipos.FL_INFOALLEGADO_ORDEN_PALANTE_ACTIVADA ) )
+                    if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet( TInfoAliado.FL_EN_MOVIMIENTO ) )
                         pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
                 }
                 break;
@@ -108,7 +108,7 @@ public class CCursorCogerZodiakSimple : CCursorLogicoSimple
 
         if( pInfoAliado != null )
         {
-            if( pInfoAliado.FlagsGenerales.IsSet( DEFtipos.FL_INFOALLEGADO_ORDEN_PALANTE_ACTIVADA )  )
+            if( pInfoAliado.FlagsGenerales.IsSet( TInfoAliado.FL_EN_MOVIMIENTO )  )
                 bActiva = false;     //no desactives el boton derecho
         }
 

@@ -70,7 +70,7 @@ public class CCursorComidaPerroSimple : CCursorLogicoSimple
 
         if( pInfoAliado != null )
         {
-            if( pInfoAliado.FlagsGenerales.IsSet( DEFtipos.FL_INFOALLEGADO_ORDEN_PALANTE_ACTIVADA )  )
+            if( pInfoAliado.FlagsGenerales.IsSet( TInfoAliado.FL_EN_MOVIMIENTO )  )
                 bActiva = false;     //no desactives el boton derecho
         }
 

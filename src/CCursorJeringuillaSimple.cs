@@ -64,7 +64,7 @@ public class CCursorJeringuillaSimple
 			switch( pInfoPulsacion.pEvInput.Tipo )
 			{
 				case TEvInput.TTipo.RIGHTUNCLICK:
-					if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_ESTOY_EJECUTANDO_UNA_ORDEN) )
+					if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO) )
 					{
 						soc.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}
@@ -111,7 +111,7 @@ public class CCursorJeringuillaSimple
 		TInfoAliado pAliadoInfo = pBichoManejable.GetInfoAliado();
 		if( pAliadoInfo != null )
 		{
-			if( pAliadoInfo.FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_ESTOY_EJECUTANDO_UNA_ORDEN) )
+			if( pAliadoInfo.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO) )
 			{
 				bCancela = false;
 			}

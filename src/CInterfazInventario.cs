@@ -2759,7 +2759,7 @@ public partial class CInterfazInventario {
             TInfoAliado pInfoAliadoPropietario = pBichoPropietario.GetInfoAliado();
             if ((pInfoAliadoPropietario != null &&
                  pInfoAliadoPropietario.FlagsGenerales.IsSet(
-                     TFlags<TFlagsInfoAliado>.FLAG_BIT_TACTICO_ESTA_EN_EL_COCHE)) //0x080000
+                     TInfoAliado.FL_ENTERRADO)) //0x080000
                 || pBichoPropietario.GetSector() == null ||
                 pBichoPropietario.GetBichoHabitaculoEnElQueEsta() != null ||
                 !pBicho.EsTransferiblePorUso() ||
@@ -2778,7 +2778,7 @@ public partial class CInterfazInventario {
                                 m_pVCuadriculaDuena.GetCuadricula().GetPropietario().GetAngulo(),
                                 GetTipoSuelta(pBicho), null)
                             || pInfoAliadoPropietario.FlagsGenerales.IsSet(
-                                TFlags<TFlagsInfoAliado>.FLAG_BIT_CHINO_MONTANDO)) //0x0040000
+                                TInfoAliado.FL_ESCONDIDO)) //0x0040000
                         {
                             bPuedoSoltarBicho = false;
                         }
@@ -2837,14 +2837,14 @@ public partial class CInterfazInventario {
 
             if (pBicho1EnInventarioIzq != null && pBicho1EnInventarioIzq.GetInfoAliado() != null &&
                 pBicho1EnInventarioIzq.GetInfoAliado().FlagsPuedo.IsSet(
-                    TFlags<TFlagsInfoAliado>.FLAG_BIT_PUEDE_NARCOTIZAR)) //0x100000
+                    TInfoAliado.FL_PUEDO_NARCOTIZAR)) //0x100000
             {
                 pBicho1EnInventarioAli = pBicho1EnInventarioIzq;
             } else {
                 pBicho1EnInventarioAli =
                     (pBicho1EnInventarioDcha != null) && (pBicho1EnInventarioDcha.GetInfoAliado() != null) &&
                     pBicho1EnInventarioDcha.GetInfoAliado().FlagsPuedo.IsSet(
-                        TFlags<TFlagsInfoAliado>.FLAG_BIT_PUEDE_NARCOTIZAR)
+                        TInfoAliado.FL_PUEDO_NARCOTIZAR)
                         ? pBicho1EnInventarioDcha
                         : null;
             }
@@ -2854,7 +2854,7 @@ public partial class CInterfazInventario {
                 TInfoAliado pInfoAliadoPropietario1 = pBicho1EnMundo.GetInfoAliado();
                 if (pInfoAliadoPropietario1 != null &&
                     pInfoAliadoPropietario1.FlagsPuedo.IsSet(
-                        TFlags<TFlagsInfoAliado>.FLAG_BIT_PUEDE_NARCOTIZAR)) //0x00100000
+                        TInfoAliado.FL_PUEDO_NARCOTIZAR)) //0x00100000
                 {
                     TOrdenUsuario Orden = new TOrdenUsuario();
                     Orden.RellenaValoresPorDefecto();

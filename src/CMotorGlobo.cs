@@ -115,14 +115,14 @@ public class CMotorGlobo : CMotor
         /*Esta rutina hay que pasarsela a los derivados de CMotor*/
 
 
-		if((GetFlags() & (uint)CMotor.TFlags.ENMOVIMIENTO) != 0)
+		if((GetFlags() & (uint)CMotor.FlagsMotor.FL_MOTOR_ACTIVO) != 0)
 		{
             // While the entity is inside a habitaculo the motor stops moving for good, since only
             // Gira turns ENMOVIMIENTO back on.
             if(m_pBicho.GetBichoHabitaculoEnElQueEsta() != null)
             {
                 // si esta en una casa no entra ahca para nada
-                DesactivaFlags((uint)CMotor.TFlags.ENMOVIMIENTO);
+                DesactivaFlags((uint)CMotor.FlagsMotor.FL_MOTOR_ACTIVO);
             }
             else
             {
@@ -275,7 +275,7 @@ public class CMotorGlobo : CMotor
         {
             // A dead entity no longer blocks or is blocked by others. SetEstado(STIN_MUERTO) also
             // clears ENMOVIMIENTO.
-            ActivaFlags((uint)TFlags.IGNORA_CHOQUES_BICHOS);
+            ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
             SetEstado(TEstadoInterno.STIN_MUERTO);
             SetEstadoPublico(CMotor.TEstado.ST_CUMPLIDO);
             SetEstadoPublico(CMotor.TEstado.ST_CUMPLIDO);
@@ -364,20 +364,20 @@ public class CMotorGlobo : CMotor
         switch(Estado)
         {
             case TEstadoInterno.STIN_MUERTO:
-                DesactivaFlags((uint)TFlags.ENMOVIMIENTO);
+                DesactivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO);
             break;
             case TEstadoInterno.STIN_GIRANDO:
-                ActivaFlags((uint)TFlags.ENMOVIMIENTO);
+                ActivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO);
             break;
             case TEstadoInterno.STIN_PUNTOALCANZADO:
-                DesactivaFlags((uint)TFlags.ENMOVIMIENTO);
+                DesactivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO);
                 SetEstadoPublico(TEstado.ST_CUMPLIDO);
             break;
             case TEstadoInterno.STIN_SIN_HACER_NADA:
-                DesactivaFlags((uint)TFlags.ENMOVIMIENTO);
+                DesactivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO);
             break;
             case TEstadoInterno.STIN_FALLADO:
-                DesactivaFlags((uint)TFlags.ENMOVIMIENTO);
+                DesactivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO);
                 SetEstadoPublico(TEstado.ST_FALLADO);
             break;
             case TEstadoInterno.STIN_SOLO_SIENDO_IMPULSADO:

@@ -527,7 +527,7 @@ public class CMotorLanchaMotora : CMotor {
 
     public override void Muerete() {
         if (m_uEstado != (uint) TEstadoInterno.STIN_MUERTO) {
-            ActivaFlags((uint)TFlags.FLG_NO_HACER_NADA);
+            ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
             SetEstado(TEstadoInterno.STIN_MUERTO);
             SetEstadoPublico(TEstado.ST_CUMPLIDO);
             SetEstadoPublico(TEstado.ST_CUMPLIDO);
@@ -689,25 +689,25 @@ public class CMotorLanchaMotora : CMotor {
         m_uEstado = (uint)Estado;
         switch(Estado) {
             case TEstadoInterno.STIN_MUERTO:
-                DesactivaFlags((uint)TFlags.FLG_EN_MOVIMIENTO);    // Desactivando flag de movimiento
+                DesactivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO);    // Desactivando flag de movimiento
                 break;
             case TEstadoInterno.STIN_DETENIENDO:
                 m_fVelDeseada = 0.0f;
-                ActivaFlags((uint)TFlags.FLG_EN_MOVIMIENTO); // Activando flag de movimiento
+                ActivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO); // Activando flag de movimiento
                 SetEstadoPublico(TEstado.ST_CUMPLIDO);
                 m_bInercias = true;
                 break;
             case TEstadoInterno.STIN_ENCARANDO_NAVEGAR:
-                ActivaFlags((uint)TFlags.FLG_EN_MOVIMIENTO); // Activando flag de movimiento
+                ActivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO); // Activando flag de movimiento
                 break;
             case TEstadoInterno.STIN_ENCARANDO_LENTAMENTE:
-                ActivaFlags((uint)TFlags.FLG_EN_MOVIMIENTO); // Activando flag de movimiento
+                ActivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO); // Activando flag de movimiento
                 break;
             case TEstadoInterno.STIN_NAVEGANDO:
-                ActivaFlags((uint)TFlags.FLG_EN_MOVIMIENTO); // Activando flag de movimiento
+                ActivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO); // Activando flag de movimiento
                 break;
             case TEstadoInterno.STIN_GIRANDO:
-                ActivaFlags((uint)TFlags.FLG_EN_MOVIMIENTO); // Activando flag de movimiento
+                ActivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO); // Activando flag de movimiento
                 break;
             // Reaching the goal or idling always zeroes both the stored velocity and the candidate
             // velocity, so that no leftover drift carries into the next command.
@@ -715,29 +715,29 @@ public class CMotorLanchaMotora : CMotor {
                 SetVel(0.0f);
                 GlobalMembers.SetVector(ref m_VecVelocidad, 0.0f, 0.0f);
                 GlobalMembers.SetVector(ref m_EstadoEstaticoDinamico.VecVel, 0.0f, 0.0f);
-                DesactivaFlags((uint)TFlags.FLG_EN_MOVIMIENTO);			// Desactivando flag de movimiento
+                DesactivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO);			// Desactivando flag de movimiento
                 SetEstadoPublico(TEstado.ST_CUMPLIDO);
                 break;
             case TEstadoInterno.STIN_SIN_HACER_NADA:
                 SetVel(0.0f);
                 GlobalMembers.SetVector(ref m_VecVelocidad, 0.0f, 0.0f);
                 GlobalMembers.SetVector(ref m_EstadoEstaticoDinamico.VecVel, 0.0f, 0.0f);
-                DesactivaFlags((uint)TFlags.FLG_EN_MOVIMIENTO);// Desactivando flag de movimiento
+                DesactivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO);// Desactivando flag de movimiento
                 break;
             case TEstadoInterno.STIN_FALLADO:
                 SetVel(0.0f);
                 GlobalMembers.SetVector(ref m_VecVelocidad, 0.0f, 0.0f);
                 GlobalMembers.SetVector(ref m_EstadoEstaticoDinamico.VecVel, 0.0f, 0.0f);
                 m_VelAngActual = TAngulo.c_ZeroAng;
-                DesactivaFlags((uint)TFlags.FLG_EN_MOVIMIENTO);      // Desactivando flag de movimiento
+                DesactivaFlags((uint)FlagsMotor.FL_MOTOR_ACTIVO);      // Desactivando flag de movimiento
                 SetEstadoPublico(TEstado.ST_FALLADO);
                 break;
             case TEstadoInterno.STIN_SOLO_SIENDO_IMPULSADO:
-                ActivaFlags((uint) TFlags.FLG_EN_MOVIMIENTO);      // Activando flag de movimiento
+                ActivaFlags((uint) FlagsMotor.FL_MOTOR_ACTIVO);      // Activando flag de movimiento
                 m_bInercias = false;
                 break;
             case TEstadoInterno.STIN_KEYCONTROLLED:
-                ActivaFlags((uint) TFlags.FLG_EN_MOVIMIENTO);
+                ActivaFlags((uint) FlagsMotor.FL_MOTOR_ACTIVO);
                 m_bInercias = true;
                 break;
             case TEstadoInterno.STIN_PAUSADO:

@@ -92,7 +92,7 @@ public partial class CMotorPeaton : CMotor
         m_bApartableInterno = false;
         m_bPalmando = true;
         m_bHaTerminadoDePalmar = true;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_CAYENDO);
         m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
         m_UsaAnim.SetModoAnimLibre(680);
@@ -146,7 +146,7 @@ public partial class CMotorPeaton : CMotor
         ActualizaEstado((uint)EstadosMotorPeaton.STIN_MURIENDO_EXPLOS_ATROPELLO);
         m_bApartableInterno = false;
         m_bPalmando = true;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
     }
 
     private void SubRunSTIN_VOLANDO_POR_LOS_AIRES()
@@ -187,7 +187,7 @@ public partial class CMotorPeaton : CMotor
         // left.
         m_uTimerAnim++;
         m_bPalmando = true;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
         m_bApartableInterno = false;
     }
 
@@ -217,7 +217,7 @@ public partial class CMotorPeaton : CMotor
         PonSecuenciaLibre(m_uSecExplosionUsada, -1);
         m_uTimerAnim++;
         m_bPalmando = true;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
         m_bApartableInterno = false;
     }
 
@@ -256,7 +256,7 @@ public partial class CMotorPeaton : CMotor
         ActualizaEstado((uint)EstadosMotorPeaton.STIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F2);
         m_bApartableInterno = false;
         m_bPalmando = true;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
         m_fVelZ = -1.0f;
     }
 
@@ -368,7 +368,7 @@ public partial class CMotorPeaton : CMotor
         m_bApartableInterno = false;
         m_bPalmando = true;
         m_fVelZ = 0.0f;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
         // A body that dies already in underwater terrain starts as sunk, so it is not transferred
         // again.
         m_bMuertoBajoAgua = m_pBicho.GetSector().EsTerrenoSubmarino();
@@ -391,7 +391,7 @@ public partial class CMotorPeaton : CMotor
         m_bApartableInterno = false;
         m_bPalmando = true;
         m_bHaTerminadoDePalmar = true;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_CAYENDO);
         m_UsaAnim.SetModoAnimLibre(228);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(228);
@@ -513,7 +513,7 @@ public partial class CMotorPeaton : CMotor
         m_bApartableInterno = false;
         m_bPalmando = true;
         m_bHaTerminadoDePalmar = true;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_CAYENDO);
         m_UsaAnim.SetModoAnimLibre(266);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(266);
@@ -591,7 +591,7 @@ public partial class CMotorPeaton : CMotor
         m_bApartableInterno = false;
         m_bPalmando = true;
         m_bHaTerminadoDePalmar = true;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_CAYENDO);
         m_UsaAnim.SetModoAnimLibre(266);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(266);
@@ -669,7 +669,7 @@ public partial class CMotorPeaton : CMotor
         m_bApartableInterno = false;
         m_bPalmando = true;
         m_bHaTerminadoDePalmar = true;
-        ActivaFlags((uint)TFlags.DIBUJA_EN_FACHADA);
+        ActivaFlags((uint)FlagsMotor.FL_MOTOR_MUERTO);
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_CAYENDO);
         m_UsaAnim.SetModoAnimLibre(270);
         m_uTimerAnim = (uint)m_pBicho.Anim_GetLongitudSecuencia(270);

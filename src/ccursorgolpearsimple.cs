@@ -101,7 +101,7 @@ public class CCursorGolpearSimple
 				case TEvInput.TTipo.RIGHTUNCLICK:
 					// Right release only sends a stop order while an order is running. Otherwise
 					// the order goes out with its default values.
-					if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_ESTOY_EJECUTANDO_UNA_ORDEN) )
+					if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO) )
 					{
 						soc.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}
@@ -184,7 +184,7 @@ public class CCursorGolpearSimple
 		TInfoAliado pAliadoInfo = pBichoManejable.GetInfoAliado();
 		if( pAliadoInfo != null )
 		{
-			if( pAliadoInfo.FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_ESTOY_EJECUTANDO_UNA_ORDEN) )
+			if( pAliadoInfo.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO) )
 			{
 				bCancela = false;
 			}

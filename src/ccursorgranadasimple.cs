@@ -122,7 +122,7 @@ public class CCursorGranadaSimple
 		switch( pInfoPulsacion.pEvInput.Tipo )
 		{
 			case TEvInput.TTipo.RIGHTUNCLICK:
-				if( pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_ESTOY_EJECUTANDO_UNA_ORDEN) )
+				if( pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO) )
 				{
 					soc.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					bHayQueLanzarOrden = true;
@@ -185,7 +185,7 @@ public class CCursorGranadaSimple
 	public override bool CompruebaBotonDerechoDesactiva(CBicho pBichoManejable)
 	{							// metodo virtual
 		// Unlike the other cursors, this does not check for a null ally info.
-		return 	!pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_ESTOY_EJECUTANDO_UNA_ORDEN);
+		return 	!pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO);
 	}
 
 	public override int Serialise(ISavRW _pRW)

@@ -61,7 +61,7 @@ public class CCursorInterrogarSimple
 			switch( pInfoPulsacion.pEvInput.Tipo )
 			{
 				case TEvInput.TTipo.RIGHTUNCLICK:
-					if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_ESTOY_EJECUTANDO_UNA_ORDEN) )
+					if( pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO) )
 					{
 						soc.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}
@@ -124,7 +124,7 @@ public class CCursorInterrogarSimple
 		if( bEjecutaOrden )
 		{
 			TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
-			if(pInfoAliado!=null && pInfoAliado.FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_PUEDO_APUNTAR_DIRECCION))
+			if(pInfoAliado!=null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_PREPARADO_PARA_DISPARAR))
 			{
 				TOrdenUsuario soc = new TOrdenUsuario();
 				soc.RellenaValoresPorDefecto();
@@ -143,7 +143,7 @@ public class CCursorInterrogarSimple
 		// A missing ally info also means the right button deactivates the cursor.
 		bool bCancela =
 			pAliadoInfo == null ||
-			!pAliadoInfo.FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_ESTOY_EJECUTANDO_UNA_ORDEN);
+			!pAliadoInfo.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO);
 
 		return bCancela;
 	}

@@ -51,7 +51,7 @@ public class CCursorLanzaLlamasSimple
 				pInfoRaton.pDescPosCursor.pSector.GetIndiceEscenario()== pBichoSeleccionado.GetDummy().GetEscenario()) )
 			{
 				TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
-				if(pInfoAliado!=null && pInfoAliado.FlagsGenerales.IsSet(TAlifeFlagsGenerales.FL_PUEDO_APUNTAR_DIRECCION))
+				if(pInfoAliado!=null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_PREPARADO_PARA_DISPARAR))
 				{
 					TOrdenUsuario soc = new TOrdenUsuario();
 					soc.RellenaValoresPorDefecto();
