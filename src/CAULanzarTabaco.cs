@@ -112,7 +112,7 @@ public class CAULanzarTabaco : CAcUsuario
             TInfoTabaco pInfoTabaco = (TInfoTabaco)pTabaco.GetInfoEspecial();
             // Shows the pack's unit count so the panel can display how many cigarettes are left.
             pInfoAliado.uNumPaquetesTabaco = pInfoTabaco.uNumUnidades;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TFlagsInfoAliado.Val.IA_TABACO); //Flags para que pinte el icono correspondiente a este bicho,LLeva tabaco,muñeco, etc
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_TABACO); //Flags para que pinte el icono correspondiente a este bicho,LLeva tabaco,muñeco, etc
         }
     }
 
@@ -400,7 +400,7 @@ public class CAULanzarTabaco : CAcUsuario
             TeLanzo.pBichoLanzador = m_pBicho;
             TeLanzo.DescPosLanzamiento.CopyFrom(m_DescPosTarget);
             TeLanzo.pTransfer = null;
-            pTabaco.RecibeMensaje((int)TTipoMsg.TELANZO, TeLanzo);
+            pTabaco.RecibeMensaje((int)TMensaje.MSG_TE_LANZO, TeLanzo);
             m_bLanzadoTabaco = true;
         }
     }
