@@ -35,7 +35,7 @@ public partial class CAlemanScript : CCompor
 			tMsgDescolgar.pBichoQueDescuelga = m_pBicho;
 			tMsgDescolgar.bMandaBichoAPunto = false;
 			// The phone is told who answered it, and not to send that guard to a point.
-			m_pBichoTelefonoCET.RecibeMensaje(TMensajes.DESCOLGAR, tMsgDescolgar);
+			m_pBichoTelefonoCET.RecibeMensaje((int)TMensaje.MSG_TE_DESCUELGO, tMsgDescolgar);
 			m_pVigilador.SetCabezaLibre();
 			m_uTimerCET = 50u;
 			break;

@@ -51,9 +51,9 @@ public class CCursorSensibleNadandoSimple : CCursorLogicoSimple
         return Misc.CompruebaPuedeTreparPorFachada(pAreaBajoCursor, pBichoManejable);
     }
 
-    public override CCursorLogicoSimple.CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoManejable)
+    public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoManejable)
     {
-        CCursorLogicoSimple.CursorGrafico.Val curGr = CCursorLogicoSimple.CursorGrafico.Val.DEFECTO;
+        CursorGrafico.Val curGr = CursorGrafico.Val.DEFECTO;
 
         if (pDescPosCursor.pBichoBajoCursor != null && this.EsSensibleABicho(pDescPosCursor.pBichoBajoCursor, pBichoManejable))
         {
@@ -68,10 +68,10 @@ public class CCursorSensibleNadandoSimple : CCursorLogicoSimple
                 {
                     case CHabitaculo.TType.ZODIAC:
                     case CHabitaculo.TType.LANCHA_MOTORA:
-                        curGr = CCursorLogicoSimple.CursorGrafico.Val.USAR_VEHICAGUA;
+                        curGr = CursorGrafico.Val.USAR_VEHICAGUA;
                         break;
                     case CHabitaculo.TType.ELEFANTE:
-                        curGr = CCursorLogicoSimple.CursorGrafico.Val.USAR;
+                        curGr = CursorGrafico.Val.USAR;
                         break;
                 }
             }
@@ -85,12 +85,12 @@ public class CCursorSensibleNadandoSimple : CCursorLogicoSimple
                     case TipoBicho.TPB_PUERTA:
                         if (Misc.CompruebaElModoAlEntrarEsValido(pDescPosCursor.pBichoBajoCursor, pBichoManejable) == true)
                         {
-                            curGr = CCursorLogicoSimple.CursorGrafico.Val.AGUJERO;
+                            curGr = CursorGrafico.Val.AGUJERO;
                         }
                         break;
                     case TipoBicho.TPB_ESCALA:
                     case TipoBicho.TPB_ESCALA_SABANA:
-                        curGr = CCursorLogicoSimple.CursorGrafico.Val.USAR_ESCALA;
+                        curGr = CursorGrafico.Val.USAR_ESCALA;
                         break;
                 }
             }
@@ -118,12 +118,12 @@ public class CCursorSensibleNadandoSimple : CCursorLogicoSimple
                     // and the cursor stays at the default.
                     if (FachMasCerca.pSector != null && FachMasCerca.pSector.GetTipoTerreno() == 2u)
                     {
-                        curGr = CCursorLogicoSimple.CursorGrafico.Val.ESCALAR;
+                        curGr = CursorGrafico.Val.ESCALAR;
                     }
                 }
                 else if (uSectorTipoTerreno == 2u || uSectorTipoTerreno == 4u)
                 {//es agua
-                    curGr = CCursorLogicoSimple.CursorGrafico.Val.NADAR;
+                    curGr = CursorGrafico.Val.NADAR;
                 }
             }
         }

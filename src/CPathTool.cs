@@ -61,6 +61,15 @@ public class CPathTool : ISavRWSerialise
 
 	private CFlagYVal MueveEnLineaRecta_FlagsSec = new CFlagYVal();
 
+	/// <summary>
+	/// Search flags (nFlags) for PathFinder. PF_DEFAULT is the set the scripts' ordinary walks pass:
+	/// 0x01 (transfers), 0x02 (ladders), 0x08 and 0x40, as CAlemanScript.29 builds it.
+	/// </summary>
+	public enum TFlags : uint
+	{
+		PF_DEFAULT = 0x4B
+	}
+
 	public enum TPolSeleccion
 	{
 		POL_ELMASCORTO,

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Assertions;
+using static CJuego;
 
 /// <summary>
 /// Key-binding record: modifier mask, key code, help text, handler and two integer arguments passed

@@ -216,6 +216,27 @@ public class CursorGrafico
 		/// LAST is one past the final value and serves as the count of cursor kinds; it must follow
 		/// PARACAIDAS.
 		/// </summary>
-		LAST = PARACAIDAS + 1
+		LAST = PARACAIDAS + 1,
+		/// <summary>
+		/// The count of cursor kinds, as LAST.
+		/// </summary>
+		NUM_CURSORES = LAST,
+		/// <summary>
+		/// Picking up into the inventory: the item fits (the pick-up cursor) or it does not (NCABEENINV).
+		/// </summary>
+		COGER_INV = COGER,
+		COGER_INV_LLENO = NCABEENINV
+    }
+
+    /// <summary>
+    /// Cursor flags of a creature (CBicho.GetFlagsCursor) that the examine and mirror cursors test.
+    /// Examining is CBicho.TFlagsCursor.FL_CUR_EXAMINABLE (CComporCaja sets it); hooks and mirrors
+    /// take the next free bits after CBicho.TFlagsCursor's, in the order the code lists them.
+    /// </summary>
+    public enum Flags : uint
+    {
+		FL_BICHO_CRITERIOEXAMINAR = CBicho.TFlagsCursor.FL_CUR_EXAMINABLE,
+		FL_BICHO_CRITERIOGANCHO = 65536u,
+		FL_BICHO_CRITERIOESPEJO = 131072u
     }
 }

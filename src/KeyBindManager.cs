@@ -4,6 +4,7 @@ using I2.Loc;
 using Steamworks.Data;
 using Steamworks;
 using UnityEngine;
+using static KeyBindActions;
 
 /// <summary>
 /// Singleton that owns the live key-bind table, builds the option rows for a tab and resets

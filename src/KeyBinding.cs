@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
+using static KeyBindActions;
 
 [Serializable]
 public class KeyBind

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static KeyBindActions;
 using UnityEngine.UI;
 
 public class OptionsControlsKeys : MonoBehaviour 
