@@ -11,12 +11,12 @@ public partial class CAliadoScript : CCompor
 		return this.m_pGMov.VeABicho(pBicho, this.GetVel(bCorriendo, false), bCorriendo, EstadoLogico, this.GetTipoMovilidad(), this.GetFlagsMovimiento(), TipoUsoPuntoManejo);
 	}
 
-	public int EligeCaminoMasCorto(CObjetivo.TDescriptorPosicion[] pPosiciones, int iNumPosiciones, bool bCorriendo, ref uint pIndicePosicionElegida)
+	public int EligeCaminoMasCorto(TDescriptorPosicion[] pPosiciones, int iNumPosiciones, bool bCorriendo, ref uint pIndicePosicionElegida)
 	{
 		return this.EligeCaminoMasCorto(pPosiciones, iNumPosiciones, bCorriendo, ref pIndicePosicionElegida, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
 	}
 
-	public int EligeCaminoMasCorto(CObjetivo.TDescriptorPosicion[] pPosiciones, int iNumPosiciones, bool bCorriendo, ref uint pIndicePosicionElegida, CGestorEstadosLogicos.TEstadoLogico EstadoLogico = CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
+	public int EligeCaminoMasCorto(TDescriptorPosicion[] pPosiciones, int iNumPosiciones, bool bCorriendo, ref uint pIndicePosicionElegida, CGestorEstadosLogicos.TEstadoLogico EstadoLogico = CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
 	{
 		// Same rule as VeteABicho: the run request is dropped unless the state is EL_NORMAL, so
 		// speed and the running flag stay consistent.
@@ -32,7 +32,7 @@ public partial class CAliadoScript : CCompor
 		return this.m_pGMov.PasaPorTransfer(pBichoTransfer, this.GetVel(bCorriendo, false), bCorriendo, EstadoLogico, this.GetTipoMovilidad(), this.GetFlagsMovimiento(), false);
 	}
 
-	public void EncaraHaciaPosicion(CObjetivo.TDescriptorPosicion DescPosDest)
+	public void EncaraHaciaPosicion(TDescriptorPosicion DescPosDest)
 	{
 		this.m_pGMov.GiraHaciaPos(DescPosDest, TipoGiro.TIPO_GIRO_RAPIDO);
 	}

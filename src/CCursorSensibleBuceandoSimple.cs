@@ -44,7 +44,7 @@ public class CCursorSensibleBuceandoSimple : CCursorLogicoSimple
     public override bool EsSensibleAArea(CArea pAreaBajoCursor, CBicho pBichoManejable) { return false; }
 
     //------------------------------------------------------------------------
-    public override CursorGrafico.Val GetCursorGrafico(CSimpleCursorLogico.TDescPosicionCursor pDescPosCursor, CBicho pBichoManejable)
+    public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoManejable)
     {
         CursorGrafico.Val CursorGraf = CursorGrafico.Val.FLECHA;
         // Checks run in priority order: doors first, then a sea mine the boat ally can release,

@@ -53,7 +53,7 @@ public class CCursorSensibleCargandoCuerpoSimple : CCursorLogicoSimple
     public override bool EsSensibleAArea(CArea pAreaBajoCursor, CBicho pBichoManejable) { return false; }
 
     //------------------------------------------------------------------------
-    public override CursorGrafico.Val GetCursorGrafico(CSimpleCursorLogico.TDescPosicionCursor pDescPosCursor, CBicho pBichoManejable)
+    public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoManejable)
     {
         CursorGrafico.Val CursorGraf = CursorGrafico.Val.FLECHA;
 
@@ -309,7 +309,7 @@ public class CCursorSensibleCargandoCuerpoSimple : CCursorLogicoSimple
 
 
     //-----------------------
-    private CursorGrafico.Val GetCursorGraficoMientrasLlevoAlgo(CSimpleCursorLogico.TDescPosicionCursor pDescPosCursor, CBicho pBichoSeleccionado)
+    private CursorGrafico.Val GetCursorGraficoMientrasLlevoAlgo(TDescPosicionCursor pDescPosCursor, CBicho pBichoSeleccionado)
     {
         // The base icon is PASO over auto-transfer pedestrian sectors and is kept when nothing
         // below overrides it.

@@ -87,9 +87,9 @@ public class CVisualGraficoSprite : CVisualGrafico {
 			m_hasSetFirstFrame = true;
 			var firstBitmap = pFrameSprite.GetBitmapSprite(0) as CBitmapUnityTexture;
 			if (firstBitmap != null && firstBitmap.GetPrefab() != null) {
-				if (firstBitmap.GetEntry().m_cursorMode != CCachePrefabs.TCachePrefabSprite.TCursorMode.None) {
+				if (firstBitmap.GetEntry().m_cursorMode != SpriteInstance.CursorMode.None) {
 					m_spriteInstance.ChangeCursorMode(firstBitmap.GetEntry().m_cursorMode);
-				} else if (firstBitmap.GetPrefab().m_cursorMode != CCachePrefabs.TCachePrefabSprite.TCursorMode.None) {
+				} else if (firstBitmap.GetPrefab().m_cursorMode != SpriteInstance.CursorMode.None) {
 					m_spriteInstance.ChangeCursorMode(firstBitmap.GetPrefab().m_cursorMode);
 				}
 			}
