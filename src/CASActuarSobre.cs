@@ -263,7 +263,7 @@ public class CASActuarSobre : CAcScript
     {
         if (_pBichoActuable != null) 
         {
-            _pBichoActuable.RecibeMensaje(CBicho.TMensaje.MENSAJE_HAN_REALIZADO_USO_DEL_TOKEN, m_pBicho);
+            _pBichoActuable.RecibeMensaje(TMensaje.MENSAJE_HAN_REALIZADO_USO_DEL_TOKEN, m_pBicho);
         }
     }
     

@@ -266,12 +266,12 @@ public class CASGuia : CAcScript
     {
         // The order's unit is assumed to be set; this behaviour only forwards the message and its
         // own state does not change.
-        pOrdenUsuario.u.pBicho.RecibeMensaje(CInstanciador.TMensaje.MSG_DAME_TE_SIGO, null);
+        pOrdenUsuario.u.pBicho.RecibeMensaje(TMensaje.MSG_DAME_TE_SIGO, null);
     }
 
     void GestionaMandaQueEspere(TOrdenUsuario pOrdenUsuario)
     {
-        pOrdenUsuario.u.pBicho.RecibeMensaje(CInstanciador.TMensaje.MSG_DAME_TE_ESPERO, null);
+        pOrdenUsuario.u.pBicho.RecibeMensaje(TMensaje.MSG_DAME_TE_ESPERO, null);
     }
 
     //------------------------------------------------------------------

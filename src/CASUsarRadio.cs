@@ -274,7 +274,7 @@ public class CASUsarRadio : CAcScript
     {
         if (m_pRadio != null)
         {
-            m_pRadio.RecibeMensaje(CInstanciador.TMensaje.MSG_ESE_USA_RADIO, m_pBicho);
+            m_pRadio.RecibeMensaje(TMensaje.MSG_ESE_USA_RADIO, m_pBicho);
         }
     }
 

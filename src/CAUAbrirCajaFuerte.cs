@@ -228,8 +228,8 @@ public class CAUAbrirCajaFuerte : CAcUsuario
                     {
                         // Forcing starts directly when already within ANGULO_MARGEN of the safe,
                         // skipping the turn state.
-                        m_iTiempoEnEstado = m_pComporUsuario.GetNumFramesSecuencia(Sequence.SEC_FORZAR);
-                        m_pComporUsuario.PonSecuencia(Sequence.SEC_FORZAR);
+                        m_iTiempoEnEstado = m_pComporUsuario.GetNumFramesSecuencia((uint)Sequence.SEC_FORZAR);
+                        m_pComporUsuario.PonSecuencia((uint)Sequence.SEC_FORZAR);
                         m_uEstado = TEstado.ABRIENDO_CAJA;
                     }
                 }
@@ -250,8 +250,8 @@ public class CAUAbrirCajaFuerte : CAcUsuario
     {
         if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
         {
-            m_iTiempoEnEstado = m_pComporUsuario.GetNumFramesSecuencia(Sequence.SEC_FORZAR);
-            m_pComporUsuario.PonSecuencia(Sequence.SEC_FORZAR);
+            m_iTiempoEnEstado = m_pComporUsuario.GetNumFramesSecuencia((uint)Sequence.SEC_FORZAR);
+            m_pComporUsuario.PonSecuencia((uint)Sequence.SEC_FORZAR);
             m_uEstado = TEstado.ABRIENDO_CAJA;
         }
     }

@@ -634,14 +634,14 @@ public class CAUForzarCerradura : CAcUsuario
 			{
 				if (m_bConGanzua == true)
 				{	
-					m_pComporUsuario.PonSecuencia(Sequence.SEC_FORZAR);
+					m_pComporUsuario.PonSecuencia((uint)Sequence.SEC_FORZAR);
 				}
 			}
 			else
 			{
 				if (m_bConGanzua == true)
 				{	
-					m_pComporUsuario.PonSecuencia(Sequence.SEC_FORZAR);
+					m_pComporUsuario.PonSecuencia((uint)Sequence.SEC_FORZAR);
 				}
 			}
 

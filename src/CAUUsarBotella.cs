@@ -390,7 +390,7 @@ public class CAUUsarBotella : CAcUsuario
             Msg.DescPosLanzamiento.CopyFrom(m_DescPosTarget);
             Msg.pTransfer = null;
             
-            pBotella.RecibeMensaje((int)TMensaje.ID.MSG_TE_ARROJAN, Msg);
+            pBotella.RecibeMensaje((int)TMensaje.MSG_TE_ARROJAN, Msg);
             m_bBotellaLanzada = true;
         }
     }

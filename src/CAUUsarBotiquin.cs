@@ -143,7 +143,7 @@ public class CAUUsarBotiquin : CAcUsuario
                 // started so the end message below pairs with it.
                 if(!m_bUsado && m_pBichoACurar != null)
                 {
-                    m_pBichoACurar.RecibeMensaje((int)TMensaje.ID.MSG_TE_CURAN);
+                    m_pBichoACurar.RecibeMensaje((int)TMensaje.MSG_TE_CURAN);
                 }
                 //comunes a curar y acuclillandose
                 if(m_pBichoACurar.GetFlagsEspecialMision().IsSet((uint)TFlagsCandadoEspMis.ENUM.EM_CURABLE_CON_EL_TIEMPO))
@@ -158,7 +158,7 @@ public class CAUUsarBotiquin : CAcUsuario
                     // unless the heal already completed.
                     if(!m_bUsado && m_pBichoACurar != null)
                     {
-                        m_pBichoACurar.RecibeMensaje((int)TMensaje.ID.MSG_TE_YA_NO_ESTAN_CURANDO);
+                        m_pBichoACurar.RecibeMensaje((int)TMensaje.MSG_TE_YA_NO_ESTAN_CURANDO);
                         m_pBichoACurar.SetVidaActual(m_pBichoACurar.GetVidaInicial());
                     }
                 }
@@ -175,7 +175,7 @@ public class CAUUsarBotiquin : CAcUsuario
 
                     if(!m_bUsado && m_pBichoACurar != null)
                     {
-                        m_pBichoACurar.RecibeMensaje((int)TMensaje.ID.MSG_TE_YA_NO_ESTAN_CURANDO);
+                        m_pBichoACurar.RecibeMensaje((int)TMensaje.MSG_TE_YA_NO_ESTAN_CURANDO);
                         m_pBichoACurar.SetVidaActual(m_pBichoACurar.GetVidaInicial());
                     }
                 }
@@ -275,12 +275,12 @@ public class CAUUsarBotiquin : CAcUsuario
         if(pOrden.u.pBicho != null)
         {
             m_pBichoACurar = m_pBicho;
-            m_pBichoACurar.RecibeMensaje((int)TMensaje.ID.MSG_TE_CURAN);
+            m_pBichoACurar.RecibeMensaje((int)TMensaje.MSG_TE_CURAN);
             ModificaVidaPorLaCura(m_pBichoACurar); 
             
             CogeDosisDeBotiquin(pOrden.u.pBicho);
 
-            m_pBichoACurar.RecibeMensaje((int)TMensaje.ID.MSG_TE_YA_NO_ESTAN_CURANDO);
+            m_pBichoACurar.RecibeMensaje((int)TMensaje.MSG_TE_YA_NO_ESTAN_CURANDO);
 
             m_Estado = TEstado.ST_TODO_FINALIZADO;
             PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
@@ -290,9 +290,9 @@ public class CAUUsarBotiquin : CAcUsuario
     void GestionaOrdenComeDesdeInventario()
     {
         m_pBichoACurar = m_pBicho; 
-        m_pBicho.RecibeMensaje((int)TMensaje.ID.MSG_TE_CURAN);
+        m_pBicho.RecibeMensaje((int)TMensaje.MSG_TE_CURAN);
         ModificaVidaPorComer(m_pBichoACurar);
-        m_pBicho.RecibeMensaje((int)TMensaje.ID.MSG_TE_YA_NO_ESTAN_CURANDO);
+        m_pBicho.RecibeMensaje((int)TMensaje.MSG_TE_YA_NO_ESTAN_CURANDO);
         m_Estado = TEstado.ST_TODO_FINALIZADO;
         IniciaDesactivacion();
     }
@@ -367,7 +367,7 @@ public class CAUUsarBotiquin : CAcUsuario
         if(pB != null)
         {
             CogeDosisDeBotiquin(pB);
-            m_pBichoACurar.RecibeMensaje((int)TMensaje.ID.MSG_TE_CURAN);
+            m_pBichoACurar.RecibeMensaje((int)TMensaje.MSG_TE_CURAN);
             if(m_pBichoACurar.GetFlagsEspecialMision().IsSet((uint)TFlagsCandadoEspMis.ENUM.EM_CURABLE_CON_EL_TIEMPO))
             {
                 // Any missing animation completes the heal at once instead of waiting on a timer.
@@ -450,7 +450,7 @@ public class CAUUsarBotiquin : CAcUsuario
 
     void CuradoCumplido(CBicho pBichoACurar)
     {
-        pBichoACurar.RecibeMensaje((int)TMensaje.ID.MSG_TE_YA_NO_ESTAN_CURANDO);
+        pBichoACurar.RecibeMensaje((int)TMensaje.MSG_TE_YA_NO_ESTAN_CURANDO);
         
         // Units healed over time get full initial life and stand back up; others get the normal
         // kit recovery.
@@ -514,7 +514,7 @@ public class CAUUsarBotiquin : CAcUsuario
     void CogeDosisDeBotiquin(CBicho pBotiquin)
     {
         // The message takes one dose; the kit is destroyed once its count reaches zero or below.
-        pBotiquin.RecibeMensaje((int)TMensaje.ID.MSG_TE_LES_COGEN_DOLIPRANE);
+        pBotiquin.RecibeMensaje((int)TMensaje.MSG_TE_LES_COGEN_DOLIPRANE);
         if(((TInfoBotiquin)pBotiquin.GetInfoEspecial()).iCantDeDosis <= 0)
         {
             DestruyeBotiquin(pBotiquin);

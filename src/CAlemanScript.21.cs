@@ -55,7 +55,7 @@ public partial class CAlemanScript : CCompor
             {
                 // Reached only when the smash animation has no time mark; with a mark, the message
                 // is sent in the running case instead, so it is not sent twice.
-                m_SonLogInASE.pBicho.RecibeMensaje( (int)CGesBichos.TMensaje.MEN_APARECE_SENUELO_2, null );
+                m_SonLogInASE.pBicho.RecibeMensaje( (int)TMensaje.MEN_APARECE_SENUELO_2, null );
             }
             QuitaSecuenciaAle();
             QuitaPegote();
@@ -69,7 +69,7 @@ public partial class CAlemanScript : CCompor
                 // reacts in step with the blow rather than when the animation ends.
                 if( m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo((uint)CAlemanAnim.TMarcaDeTiempo_ALE.MT_ALE_DESTROZA_BOTES, null) == true )
                 {
-                    m_SonLogInASE.pBicho.RecibeMensaje( (int)CGesBichos.TMensaje.MEN_APARECE_SENUELO_2, null );
+                    m_SonLogInASE.pBicho.RecibeMensaje( (int)TMensaje.MEN_APARECE_SENUELO_2, null );
                 }
             }
             break;

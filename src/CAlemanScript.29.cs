@@ -20,7 +20,7 @@ public partial class CAlemanScript : CCompor
 				case CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO:
 					// The trap is told the soldier has come to look before its info is read, so
 					// bAlemanDentro is taken after the trap has had the message.
-					m_pBicho_Foso_in_ATF.RecibeMensaje(Mensajes.TMensaje.MSG_TF_ME_HE_ACERCADO_A_VER, null);
+					m_pBicho_Foso_in_ATF.RecibeMensaje(TMensaje.MSG_TF_ME_HE_ACERCADO_A_VER, null);
 					if (((TInfoTrampaFoso)m_pBicho_Foso_in_ATF.GetInfoEspecial()).bAlemanDentro)
 					{
 						PonEnSubEstado_In_AtendiendoFoso_Agachandose();

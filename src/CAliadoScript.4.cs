@@ -299,7 +299,7 @@ public partial class CAliadoScript : CCompor
 						Msg.pImpacto = Impacto;
 						Msg.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
 						
-						m_pBicho_STS_DISPARANDO.RecibeMensaje((int)CBicho.TMensaje.MENS_IMPACTA, Msg);
+						m_pBicho_STS_DISPARANDO.RecibeMensaje((int)TMensaje.MENS_IMPACTA, Msg);
 					}
 					PonEnSubEstado_SSTS_DIS_ENFUNDANDO();
 					break;

@@ -805,7 +805,7 @@ public partial class CBicho : CReceptorMensajes
 		// Only bando 0 units tell the transfer it has been taken.
 		if (flag && this.GetTipoBando() == 0U)
 		{
-			pBichoTransfer.RecibeMensaje(CReceptorMensajes.TTipoMensaje.MSG_TRANSFER_SE_HA_TOMADO, this);
+			pBichoTransfer.RecibeMensaje(TMensaje.MSG_TRANSFER_SE_HA_TOMADO, this);
 		}
 		return flag;
 	}
@@ -820,11 +820,11 @@ public partial class CBicho : CReceptorMensajes
 		this.m_MotivoUsoTransfer = MotivoUsoTransfer;
 		if (pBichoTransfer.GetTipoBicho() == TipoBicho.TPB_PUERTA)
 		{
-			pBichoTransfer.RecibeMensaje(CReceptorMensajes.TTipoMensaje.MSG_DECIDO_COMO_USO_LA_PUERTA, null);
+			pBichoTransfer.RecibeMensaje(TMensaje.MSG_DECIDO_COMO_USO_LA_PUERTA, null);
 			TInfoPuerta tinfoPuerta = (TInfoPuerta)pBichoTransfer.GetInfoEspecial();
 			if (tinfoPuerta != null && tinfoPuerta.TieneHermano() && tinfoPuerta.GetHermano() != null)
 			{
-				tinfoPuerta.GetHermano().RecibeMensaje(CReceptorMensajes.TTipoMensaje.MSG_DECIDO_COMO_USO_LA_PUERTA, null);
+				tinfoPuerta.GetHermano().RecibeMensaje(TMensaje.MSG_DECIDO_COMO_USO_LA_PUERTA, null);
 			}
 		}
 	}
@@ -837,11 +837,11 @@ public partial class CBicho : CReceptorMensajes
 	{
 		if (this.m_pTransferQueUsare != null && this.m_pTransferQueUsare.GetTipoBicho() == TipoBicho.TPB_PUERTA)
 		{
-			this.m_pTransferQueUsare.RecibeMensaje(CReceptorMensajes.TTipoMensaje.MSG_YA_NO_USARE_EL_TRANSFER, null);
+			this.m_pTransferQueUsare.RecibeMensaje(TMensaje.MSG_YA_NO_USARE_EL_TRANSFER, null);
 			TInfoPuerta tinfoPuerta = (TInfoPuerta)this.m_pTransferQueUsare.GetInfoEspecial();
 			if (tinfoPuerta != null && tinfoPuerta.TieneHermano() && tinfoPuerta.GetHermano() != null)
 			{
-				tinfoPuerta.GetHermano().RecibeMensaje(CReceptorMensajes.TTipoMensaje.MSG_YA_NO_USARE_EL_TRANSFER, null);
+				tinfoPuerta.GetHermano().RecibeMensaje(TMensaje.MSG_YA_NO_USARE_EL_TRANSFER, null);
 			}
 		}
 		this.m_pTransferQueUsare = null;
@@ -900,7 +900,7 @@ public partial class CBicho : CReceptorMensajes
 	{
 		if (this.m_pContenedor.InsertaBicho(pBicho) == 0)
 		{
-			pBicho.RecibeMensaje(CReceptorMensajes.TTipoMensaje.MSG_YO_CONTENIDO, null);
+			pBicho.RecibeMensaje(TMensaje.MSG_YO_CONTENIDO, null);
 		}
 		// Units with visibility flag 2 never take a grid slot. Passing CoordX of -1 lets the grid
 		// choose a slot and honour bAunqueNoQuepa; explicit coordinates ignore that argument.

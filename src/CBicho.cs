@@ -869,6 +869,7 @@ public partial class CBicho : CReceptorMensajes
     {
         ComporRecibeMensaje(iMensaje, objParam);
     }
+    public void RecibeMensaje(TMensaje Mensaje, object objParam) { RecibeMensaje((int)Mensaje, objParam); }
 
     // ***** Posición y Ángulo *****
     public TDescriptorPosicion GetpDescPos() { return m_DescPos; }

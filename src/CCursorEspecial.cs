@@ -51,7 +51,7 @@ public class CCursorEspecial : CCursorLogicoSimple
             {
                 if(pBicho != null && EsSensibleABicho(pBicho, pBichoSeleccionado))
                 {
-                    pBicho.RecibeMensaje(CBicho.TMensaje.MSG_CLICKADO, null);
+                    pBicho.RecibeMensaje(TMensaje.MSG_CLICKADO, null);
                     TAngulo angAntiDestino = new TAngulo();
                     // Starts as the reverse of the object's own heading. Door and window branches
                     // then subtract it from their destination angle, while ladder branches
@@ -232,7 +232,7 @@ public class CCursorEspecial : CCursorLogicoSimple
                 {
                     if(EsSensibleABicho(pBicho, pBichoSeleccionado))
                     {
-                        pBicho.RecibeMensaje(CBicho.TMensaje.MSG_RCLICK, null);
+                        pBicho.RecibeMensaje(TMensaje.MSG_RCLICK, null);
                     }
                 }
             }

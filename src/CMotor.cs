@@ -2449,12 +2449,12 @@ public class CMotor
                                 {
                                     OtrosBichosImpidenMoverme_MsgImpacto.pBicho = pBicho;
 
-                                    pBicho.RecibeMensaje(CBicho.TMensaje.MSG_CONTACTO, OtrosBichosImpidenMoverme_MsgImpacto);
+                                    pBicho.RecibeMensaje(TMensaje.MSG_CONTACTO, OtrosBichosImpidenMoverme_MsgImpacto);
                                 }
                                 else
                                 {
                                     OtrosBichosImpidenMoverme_MsgImpacto.pBicho = m_pBicho;
-                                    m_pBicho.RecibeMensaje(CBicho.TMensaje.MSG_CONTACTO, OtrosBichosImpidenMoverme_MsgImpacto);
+                                    m_pBicho.RecibeMensaje(TMensaje.MSG_CONTACTO, OtrosBichosImpidenMoverme_MsgImpacto);
                                 }
                             }
                         } //Fin comprobación para destrucción

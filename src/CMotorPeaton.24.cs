@@ -79,7 +79,7 @@ public partial class CMotorPeaton : CMotor
                     // used for UTR_DERRIBAR carries door information.
                     TInfoPuerta infoEspecial = (TInfoPuerta)pBicho.GetInfoEspecial();
                     PrimSonidos.PlaySonidoLogico(Base.STR2FLI('D', 'P', 'D', 'E'), this.m_pBicho.m_DescPos.Posicion, this.m_pBicho.GetSector(), this.m_pBicho);
-                    pBicho.RecibeMensaje(CMensaje.TMensaje.DESAPARECE, (object)null);
+                    pBicho.RecibeMensaje(TMensaje.DESAPARECE, (object)null);
                     this.m_EstadoEstaticoDinamico.Ang = infoEspecial.GetAnguloDestino();
                     this.m_EstadoEstaticoDinamico.Posicion = infoEspecial.GetPosDestino();
                     this.m_EstadoEstaticoDinamico.pSector = infoEspecial.GetSectorDestino();
