@@ -180,13 +180,13 @@ public partial class CMotorPeaton : CMotor
   }
   void SetEstadoSTIN_ESPALDANDO_ESQUINA()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_ESPALDANDO_ESQUINA);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_ESPALDANDO_ESQUINA);
     SetAnimModoGiro(m_AngDeseado);
   }
 
   void SetEstadoSTIN_APOSTADO_ESQUINA()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_APOSTADO_ESQUINA);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_APOSTADO_ESQUINA);
     PonSecuenciaLibre(m_uSecEscondidoEsquina, 0);
 
     m_pBicho!.SetEstadoFisico(CBicho.TEstadoFisico.FST_APOSTADO_ESQUINA);
@@ -194,7 +194,7 @@ public partial class CMotorPeaton : CMotor
 
   void SetEstadoSTIN_ASOMADO_ESQUINA()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_ASOMADO_ESQUINA);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_ASOMADO_ESQUINA);
     PonSecuenciaLibre(m_uSecAsomadoEsquina, 0);
   }
 
@@ -228,7 +228,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_APOSTANDOSE_ESQUINA()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_APOSTANDOSE_ESQUINA);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_APOSTANDOSE_ESQUINA);
     PonSecuenciaLibre(m_uSecEsconderseEsquina, -1);
   }
 
@@ -257,7 +257,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_ASOMANDOSE_ESQUINA()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_ASOMANDOSE_ESQUINA);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_ASOMANDOSE_ESQUINA);
     PonSecuenciaLibre(m_uSecSalirEsquina, -1);
   }
 
@@ -285,7 +285,7 @@ public partial class CMotorPeaton : CMotor
 
   void SetEstadoSTIN_ANDANDO_DE_LADO()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_ANDANDO_DE_LADO);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_ANDANDO_DE_LADO);
 
     if (m_bDeLadoDerecho)
     {
@@ -403,7 +403,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_SUMERGIENDOSE_PARA_EMERGER()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_SUMERGIENDOSE_PARA_EMERGER);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_SUMERGIENDOSE_PARA_EMERGER);
   }
 
   private void SubRunSTIN_KEYCONTROLLED_3DFREE()
@@ -468,7 +468,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_KEYCONTROLLED_3DFREE()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_KEYCONTROLLED_3DFREE);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_KEYCONTROLLED_3DFREE);
     SetAnimModo3DFree();
   }
 
@@ -532,7 +532,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_GOTO3D()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_GOTO3D);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_GOTO3D);
 
     SetAnimModo3DFree();
     GestionaCambioDeModoDeAvance_AnimalTorsionable();
@@ -604,7 +604,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_GOTOBUSCADOR3D()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_GOTOBUSCADOR3D);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_GOTOBUSCADOR3D);
 
     SetAnimModo3DFree();
     GestionaCambioDeModoDeAvance_AnimalTorsionable();
@@ -630,7 +630,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_HUNDIENDO()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_HUNDIENDO);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_HUNDIENDO);
     m_EstadoEstaticoDinamico.Posicion = m_pBicho!.m_DescPos.Posicion;
     m_EstadoEstaticoDinamico.pSector = m_pBicho!.GetSector();
 
@@ -702,7 +702,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_EMERGIENDO()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_EMERGIENDO);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_EMERGIENDO);
 
     SetAnimModo3DFree();
     GestionaCambioDeModoDeAvance_AnimalTorsionable();
@@ -836,7 +836,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_ENCARANDO_GOTOVEL()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_ENCARANDO_GOTOVEL);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_ENCARANDO_GOTOVEL);
     m_EstadoEstaticoDinamico.Posicion = m_pBicho!.m_DescPos.Posicion;
     m_EstadoEstaticoDinamico.pSector = m_pBicho!.GetSector();
 
@@ -876,7 +876,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_ENCARANDO_GOTOBUSCADOR()
   {
-    ActualizaEstado((uint)CMotor.TEstadoInterno.STIN_ENCARANDO_GOTOBUSCADOR);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_ENCARANDO_GOTOBUSCADOR);
     m_EstadoEstaticoDinamico.Posicion = m_pBicho!.m_DescPos.Posicion;
     m_EstadoEstaticoDinamico.pSector = m_pBicho!.GetSector();
 

@@ -6,6 +6,7 @@ public static class Globals
     public const string PATH_STREAM_SOUNDS = "DATA\\SONIDOS\\";
     public const int NUM_OF_CHANNELS_STATIC = 16;
     public const int NUM_OF_CHANNELS_STREAM = 8;
+    public const uint UI32_ERROR = Constantes.UI32_ERROR;
 
 
     public static CGestorDatosSonido g_pGestorDatosSonido;
