@@ -1,3 +1,4 @@
+using static C_APLI;
 public class CASActuarSobre : CAcScript
 {
     class TInicializacion

@@ -1,3 +1,4 @@
+using static C_APLI;
 public class CASCambiarPostura : CAcScript
 {
     enum TEstado { ST_NULO, ST_CAMBIANDO_POSTURA };

@@ -1,3 +1,4 @@
+using static C_APLI;
 public class CASEntrarEnVehiculo : CAcScript
 {
     enum eEstado { INACTIVO, YENDO_A_MONTAR, LEVANTANDOSE_PARA_MONTAR, DENTRO_VEHICULO };

@@ -1,3 +1,4 @@
+using static C_APLI;
 public class CASGoto : CAcScript
 {
     enum TEstado { ST_NULO, ST_LEVANTANDOSE_PARA_IR, ST_YENDO, ST_FRENANDO, ST_AVANZANDO_POR_PAD };

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static C_APLI;
 
 public class CAUDetenido : CAcUsuario
 {

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static Base;
 
 /// <summary>
 /// User action that turns the unit toward a target, raises binoculars and holds a close-up view

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static TConstantes;
 
 /// <summary>
 /// Anti-tank mine component: while armed it explodes on contact with a vehicle or on a qualifying

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static TConstantes;
 
 /// <summary>
 /// State of a sea mine that is saved to disk: whether it was defused and whether it exploded.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static TConstantes;
 
 /// <summary>
 /// Owner of a backpack, saved as an ally id and a token string.

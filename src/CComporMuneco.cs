@@ -1,3 +1,4 @@
+using static C_APLI;
 public class CComporMuneco : CCompor
 {
 	/// <summary>

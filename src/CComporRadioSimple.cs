@@ -1,3 +1,4 @@
+using static Constantes;
 
 /// <summary>
 /// Radio that fires one configured event each time it is used.

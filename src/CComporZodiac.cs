@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static TConstantes;
 
 // F COMPOR ZODÍAC
 public class CComporZodiac : CCompor

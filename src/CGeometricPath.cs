@@ -28,12 +28,12 @@ public class CGeometricPath : ISavRWSerialise
 
     public int Init()
     {
-        int iRet = constants.NOT_OK;
+        int iRet = Constants.NOT_OK;
 
         End();
         BorraVars();
 
-        iRet = constants.OK;
+        iRet = Constants.OK;
 
         m_bOk = true;
 
@@ -67,17 +67,17 @@ public class CGeometricPath : ISavRWSerialise
     /// </summary>
     public int SetUp(uint nNumeroDeNodos)
     {
-        int iRet = constants.NOT_OK;
+        int iRet = Constants.NOT_OK;
 
         LiberaVars();
         BorraVars();
 
         if (nNumeroDeNodos == 0)
-            iRet = constants.OK;
+            iRet = Constants.OK;
         else if (nNumeroDeNodos == 1)
         {
             m_nNumOfLinks = 0;
-            iRet = constants.OK;
+            iRet = Constants.OK;
         }
         else
         {
@@ -86,7 +86,7 @@ public class CGeometricPath : ISavRWSerialise
             if (m_paListOfLinks != null)
             {
                 m_nNumOfLinks = nNumeroDeNodos - 1;
-                iRet = constants.OK;
+                iRet = Constants.OK;
             }
         }
 
@@ -329,7 +329,7 @@ public class CGeometricPath : ISavRWSerialise
             m_fLong2D = _pRW.savType(m_fLong2D);
         }
 
-        return constants.OK;
+        return Constants.OK;
     }
 
     //---------------------------------------------------------------------------

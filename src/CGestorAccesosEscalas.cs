@@ -127,7 +127,7 @@ public class CGestorAccesosEscalas : ISavRWSerialise
     // Save & Load
     public int Serialise(ISavRW _pRW)
     {
-        int iRet = constants.OK;
+        int iRet = Constants.OK;
 
         if (_pRW.IsReading())
             BorraVars();
@@ -253,6 +253,6 @@ public class TEntradaGAE:ISavRWSerialise
         pSector = _pRW.savPtr(pSector);
         _pRW.SavSerialisePtrList(ListaAccesosEscala);
 
-        return constants.OK;
+        return Constants.OK;
     }
 }

@@ -113,7 +113,7 @@ public class CGestorAnimDisparoPeaton : ISavRWSerialise
         BorraVars();
 
         // Reservando
-        iRet = constants.OK;
+        iRet = Constants.OK;
 
         m_pBicho = pBicho;
         m_vPosObjetivo = vPosObj;
@@ -163,19 +163,19 @@ public class CGestorAnimDisparoPeaton : ISavRWSerialise
                 break;
 
             default:
-                iRet = constants.NOT_OK;
+                iRet = Constants.NOT_OK;
                 break;
             }
             
             // comprobando que esten las secuencias necesarias
-            if (iRet == constants.OK && (!m_pBicho.Anim_TieneSecuencia(m_uSecB0) || !m_pBicho.Anim_TieneSecuencia(m_uSecB1)))
+            if (iRet == Constants.OK && (!m_pBicho.Anim_TieneSecuencia(m_uSecB0) || !m_pBicho.Anim_TieneSecuencia(m_uSecB1)))
             {
-                iRet = constants.NOT_OK;
+                iRet = Constants.NOT_OK;
             }
         }
         else
         {   // no se dispone de esa animacion
-            iRet = constants.NOT_OK;
+            iRet = Constants.NOT_OK;
         }
 
         return iRet;
@@ -228,7 +228,7 @@ public class CGestorAnimDisparoPeaton : ISavRWSerialise
             m_uFotogramaActual = _pRW.savType(m_uFotogramaActual);
         }
 
-        return constants.OK;
+        return Constants.OK;
     }
 
     //---------------------------------------------------------------------------

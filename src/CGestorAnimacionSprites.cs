@@ -61,7 +61,7 @@ public class CGestorAnimacionSprites
     // Inicializa la tabla de animacion
     public int Init()
     {
-        int iRet = constants.OK;
+        int iRet = Constants.OK;
 
         End();
         BorraVars();
@@ -97,7 +97,7 @@ public class CGestorAnimacionSprites
         SetInfoAnimacion(TTipoAnimacion.NUMERO_19, paNumero_19, 2, 1u);
         SetInfoAnimacion(TTipoAnimacion.NUMERO_20, paNumero_20, 2, 1u);
 
-        if (iRet == constants.OK)
+        if (iRet == Constants.OK)
         {
             m_bOk = true;
         }
@@ -108,10 +108,10 @@ public class CGestorAnimacionSprites
 
         if (IsOk() == false)
         {
-            return constants.NOT_OK;
+            return Constants.NOT_OK;
         }
         else
-            return constants.OK;
+            return Constants.OK;
     }
 
     public void End()

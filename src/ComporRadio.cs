@@ -1,4 +1,5 @@
 using System;
+using static Constantes;
 
 /// <summary>
 /// Holds one sound file name; the full path is built by prefixing the configured sound directory

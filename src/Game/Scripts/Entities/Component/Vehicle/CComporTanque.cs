@@ -1,6 +1,7 @@
 using System;
 using Newtonsoft.Json;
 using UnityEngine;
+using static Base;
 
 namespace Game.Scripts.Entities.Component.Vehicle
 {

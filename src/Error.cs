@@ -1,0 +1,9 @@
+/// <summary>
+/// Result of the cursors' Init under the name some cursors use: CORRECTO is Base.RET_OK,
+/// NO_CORRECTO Base.RET_FAIL.
+/// </summary>
+public static class Error
+{
+	public const int CORRECTO = Base.RET_OK;
+	public const int NO_CORRECTO = Base.RET_FAIL;
+}
