@@ -299,7 +299,8 @@ public class CComporVentana : CCompor
                 m_Info.pHermano = (CBicho)_param;
             }
             break;
-            // Whoever goes through, or only passes by as a neutral, stays visible for a while.
+            // A character that went through (76), or a neutral one that passed it (75), stays
+            // visible for a while.
             case (int)TMensaje.MSG_TRANSFER_USADO:
             case (int)TMensaje.MSG_ME_HE_METIDO_POR_UN_TRANSFER:
             {
