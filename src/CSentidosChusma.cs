@@ -187,14 +187,14 @@ public class CSentidosChusma : ISavRWSerialise
             // This assumes the soldier is attached, since m_pBicho must be non-null.
             switch (m_pBicho.GetTipoBando())
             {
-                case TBando.TB_MALO:
+                case TipoBando.TBA_ALEMAN:
                     // Solo me interesan soldados y patrulleros
                     if ((pBichoOVehiculo.GetTipoBicho() == TipoBicho.TPB_SOLDADO) || (pBichoOVehiculo.GetTipoBicho() == TipoBicho.TPB_PATRULLERO))
                         bMiCambiar = true;
                     else if (m_bTengoBazooka && pBichoOVehiculo.GetFlagsVisibilidad().IsSet(16))
                         bMiCambiar = true;
                     break;
-                case TBando.TB_BUENO:
+                case TipoBando.TBA_ALIADO:
                     // Solo me interesan malos
                     if (pDatosColision.GetTipoBando() != m_pBicho.GetTipoBando())
                     {
@@ -204,7 +204,7 @@ public class CSentidosChusma : ISavRWSerialise
                             bMiCambiar = true;
                     }
                     break;
-                case TBando.TB_NEUTRAL:
+                case TipoBando.TBA_NEUTRAL:
                     // No hago nada
                     break;
             }

@@ -383,11 +383,11 @@ public class CShootPistola : CShoot
     uint uSon = 0;
     
     // A side that is neither ALIADO nor ALEMAN keeps sound 0.
-    if (pBicho.GetTipoBando()==CBicho.TTipoBando.ALIADO)
+    if (pBicho.GetTipoBando()==TipoBando.TBA_ALIADO)
       // Robado del aliado
       uSon = SHOOT.Aliado_GetFliPistola();
     else
-    if (pBicho.GetTipoBando()==CBicho.TTipoBando.ALEMAN)
+    if (pBicho.GetTipoBando()==TipoBando.TBA_ALEMAN)
       // Robado del aleman
       uSon = SHOOT.Aleman_GetFliPistola();
 
@@ -406,7 +406,7 @@ public class CShootPistola : CShoot
     puDanioEspecifico = 0;
     
     // Si el disparo lo ha hecho un bicho de bando alemán, se le poma un daño
-    if (pBicho.GetTipoBando()==CBicho.TTipoBando.ALEMAN)
+    if (pBicho.GetTipoBando()==TipoBando.TBA_ALEMAN)
     {
       // Asume que hay dano específico
       pbDanioEspecifico = true;

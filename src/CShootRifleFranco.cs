@@ -392,11 +392,11 @@ public class CShootRifleFranco : CShoot
     uint uSon = 0;
     
     // A side that is neither ALIADO nor ALEMAN keeps sound 0.
-    if (pBicho.GetTipoBando()==CBicho.TTipoBando.ALIADO)
+    if (pBicho.GetTipoBando()==TipoBando.TBA_ALIADO)
       // Robado del aliado
       uSon = SHOOT.Aliado_GetFliRifle();
     else
-    if (pBicho.GetTipoBando()==CBicho.TTipoBando.ALEMAN)
+    if (pBicho.GetTipoBando()==TipoBando.TBA_ALEMAN)
       // Robado del aleman
       uSon = SHOOT.Aleman_GetFliRifleFranco();
 

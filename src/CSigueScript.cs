@@ -471,7 +471,7 @@ public class CSigueScript : ISavRWSerialise
 		this.m_bActualizarLinRecontinuarACadaLinea = _pRW.savType(this.m_bActualizarLinRecontinuarACadaLinea);
 		this.m_uEventoInterrupcion = _pRW.savType(this.m_uEventoInterrupcion);
 		this.m_FlagsReactividad.Serialise(_pRW);
-		this.m_AngRecontinuar = _pRW.savType<TAngulo>(this.m_AngRecontinuar);
+		this.m_AngRecontinuar = _pRW.savType(this.m_AngRecontinuar);
 		this.m_nLineaActual = _pRW.savType(this.m_nLineaActual);
 		this.m_uIdLanzamiento = _pRW.savType(this.m_uIdLanzamiento);
 		this.m_uCantScriptsEnPila = _pRW.savType(this.m_uCantScriptsEnPila);
@@ -480,9 +480,9 @@ public class CSigueScript : ISavRWSerialise
 		// exactly this order; reordering or inserting a field breaks existing saves.
 		this.m_uNumVarLinRecontinuarScript = _pRW.savType(this.m_uNumVarLinRecontinuarScript);
 		this.m_nLineaRecontinuar = _pRW.savType(this.m_nLineaRecontinuar);
-		this.m_pPosRecontinuar = _pRW.savPtr<CPosicion>(this.m_pPosRecontinuar);
+		this.m_pPosRecontinuar = _pRW.savPtr(this.m_pPosRecontinuar);
 		this.m_PosRecontinuar.Serialise(_pRW);
-		this.m_pHabitaculoRecontinuar = _pRW.savPtr<CBicho>(this.m_pHabitaculoRecontinuar);
+		this.m_pHabitaculoRecontinuar = _pRW.savPtr(this.m_pHabitaculoRecontinuar);
 		this.m_aPilaScripts = _pRW.savSerialiseArray<CSigueScript.TDatosScriptEnPila>(this.m_aPilaScripts);
 		// Runs after the flat fields because it rebuilds the variable set from the script restored
 		// here, then re-links it to the group's variable set on load.
@@ -1157,7 +1157,7 @@ public class CSigueScript : ISavRWSerialise
 			this.nLineaRecontinuar = _pRW.savType(this.nLineaRecontinuar);
 			this.uEventoInterrupcion = _pRW.savType(this.uEventoInterrupcion);
 			this.FlagsReactividad.Serialise(_pRW);
-			this.pPosRecontinuar = _pRW.savPtr<CPosicion>(this.pPosRecontinuar);
+			this.pPosRecontinuar = _pRW.savPtr(this.pPosRecontinuar);
 			this.miSav(_pRW);
 			return 0;
 		}

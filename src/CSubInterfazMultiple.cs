@@ -493,7 +493,7 @@ public class CSubInterfazMultiple : CSubInterfaz
 
     public override void MandaOrden(TOrdenUsuario pOrden, bool bDesactivarItem=false)
     {
-        pOrden.IdMaquina = (int)(Globals.g_pInfoJuegoParticular.GetMiIdParticular());
+        pOrden.IdMaquina = (uint)(Globals.g_pInfoJuegoParticular.GetMiIdParticular());
         m_CBicho_Iterator.Set(m_ListaBichosSel, true);
 
         // The vehicle table is cleared on every call, so the rule of one teleport per vehicle
@@ -552,7 +552,7 @@ public class CSubInterfazMultiple : CSubInterfaz
 
     public override void MandaOrdenABichoSeleccionado(TOrdenUsuario pOrden, CBicho pBichoSeleccionado)
     {
-        pOrden.IdMaquina = (int)(Globals.g_pInfoJuegoParticular.GetMiIdParticular());
+        pOrden.IdMaquina = (uint)(Globals.g_pInfoJuegoParticular.GetMiIdParticular());
         Globals.g_pJuego.SendOrdenUsuario(pBichoSeleccionado, pOrden);
     }
 

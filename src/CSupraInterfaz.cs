@@ -2394,7 +2394,7 @@ public class CSupraInterfaz
     {
         if (m_pBichoIzq != null)
         {
-            Globals.g_pInventario.GeneraCuadriculaIzqInterfazInvPorBicho(m_pBichoIzq, _bCuadriculaUsuario: true, bMetejigos: true);
+            Globals.g_pInventario.GeneraCuadriculaIzqInterfazInvPorBicho(m_pBichoIzq, _bCuadriculaUsuario: true, _bMostrarBotones: true);
         }
         if (m_pBichoDer != null)
         {
@@ -2662,12 +2662,12 @@ public class CSupraInterfaz
             if (flag2)
             {
                 // The next base refresh is random, drawn with 400 and the base length as bounds.
-                m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniBase, _bCacheable: true, 0, m_tCaraSolicitada.ForzarBase, uint.MaxValue, bForzarEstado: false, 0);
+                m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniBase, _bCacheable: true, 0, m_tCaraSolicitada.ForzarBase, uint.MaxValue, _bCacheable2: false, 0);
                 m_iContadorCambioSecuencia = m_pRandom.GetRandSigned(400, m_tCaraSolicitada.iNumFramesBase);
             }
             else if (flag)
             {
-                m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniPuntual, _bCacheable: false, 0, m_tCaraSolicitada.ForzarPuntual, (uint)m_tCaraSolicitada.IdAniBase, bForzarEstado: true, 0);
+                m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniPuntual, _bCacheable: false, 0, m_tCaraSolicitada.ForzarPuntual, (uint)m_tCaraSolicitada.IdAniBase, _bCacheable2: true, 0);
                 if (m_tCaraSolicitada.ForzarPuntual)
                 {
                     // A forced gesture holds for its own length, less 2 frames.
@@ -3451,7 +3451,7 @@ public class CSupraInterfaz
             }
             if (val != IdElem.Val.ELEM_NULO)
             {
-                aControles[puIndex++].SetItem(val, _bDisponible: true, bMarcado: false, bBloqueado: false, -1, -1, bFicha3D: false);
+                aControles[puIndex++].SetItem(val, _bDisponible: true, _bIluminado: false, _bBloqueado: false, -1, -1, _bNumRojo: false);
             }
             val = IdElem.Val.ELEM_NULO;
             switch (m_Estado)
@@ -3471,13 +3471,13 @@ public class CSupraInterfaz
             }
             if (val != IdElem.Val.ELEM_NULO)
             {
-                aControles[puIndex++].SetItem(val, _bDisponible: true, bMarcado: true, bBloqueado: false, -1, -1, bFicha3D: false);
+                aControles[puIndex++].SetItem(val, _bDisponible: true, _bIluminado: true, _bBloqueado: false, -1, -1, _bNumRojo: false);
             }
         }
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_LIBRETA, m_Estado == TEstado.LIBRETA_ACTIVA, _bIluminado: false, bBloqueado: false, -1, -1, bFicha3D: false);
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_PLAYBATCHGLOBAL, HayAlgunBatchGrabado(), TodosLosBatchEstanEjecutando(), _bBloqueado: false, -1, -1, bFicha3D: false);
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CAMINO, CalculaSiapareceBotonCamino(), _bIluminado: false, CalculaSiBloqueoCamino(), -1, -1, bFicha3D: false);
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_COLECCIONARIO, Globals.g_pJuego.GetColeccionario().HayColeccionario(), _bIluminado: false, bBloqueado: false, -1, -1, bFicha3D: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_LIBRETA, m_Estado == TEstado.LIBRETA_ACTIVA, _bIluminado: false, _bBloqueado: false, -1, -1, _bNumRojo: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_PLAYBATCHGLOBAL, HayAlgunBatchGrabado(), TodosLosBatchEstanEjecutando(), _bBloqueado: false, -1, -1, _bNumRojo: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CAMINO, CalculaSiapareceBotonCamino(), _bIluminado: false, CalculaSiBloqueoCamino(), -1, -1, _bNumRojo: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_COLECCIONARIO, Globals.g_pJuego.GetColeccionario().HayColeccionario(), _bIluminado: false, _bBloqueado: false, -1, -1, _bNumRojo: false);
         m_EstadoAnterior = m_Estado;
         m_ListaElemsAdicionales_Iter.Set(m_ListaElemsAdicionales);
         while (!m_ListaElemsAdicionales_Iter.IsAtEnd)
@@ -3579,13 +3579,13 @@ public class CSupraInterfaz
             }
             else
             {
-                aControles[puIndex++].SetCara(val2, _bDisponible: false, bMarcado: false, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
+                aControles[puIndex++].SetCara(val2, _bDisponible: false, _bIluminado: false, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
             }
             m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
         // The selected-face slot lights up only for a single selected character.
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CARASELECCIONADA, (val != IdElem.Val.ELEM_NULO) ? true : false, _bIluminado: false, bBloqueado: false, -1, -1, bFicha3D: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CARASELECCIONADA, (val != IdElem.Val.ELEM_NULO) ? true : false, _bIluminado: false, _bBloqueado: false, -1, -1, _bNumRojo: false);
     }
 
     private int AddSubInterfaz(CSubInterfaz pSubInterfaz)

@@ -3432,7 +3432,7 @@ public class CUsoPuntoManejo : ISavRWSerialise
 								m_fSpeed, m_TipoMovilidad,
 								m_bCorriendo, m_nFlags,
 								m_fSeparacionExtra, m_bMovimientoFluido,
-								bInterrumpeMovimientoPrevioSiFalla: false, bProyectaLanzamientoSobreMalla: false
+								bInterrumpeMovimientoPrevioSiFalla: false, bEncaramienosIniciales: false
 							 );
 			if (Ret == 0)
 			{
@@ -3509,7 +3509,7 @@ public class CUsoPuntoManejo : ISavRWSerialise
 										m_fSpeed, m_TipoMovilidad,
 										m_bCorriendo, m_nFlags,
 										m_fSeparacionExtra, m_bMovimientoFluido,
-										bInterrumpeMovimientoPrevioSiFalla: false, bProyectaLanzamientoSobreMalla: false);
+										bInterrumpeMovimientoPrevioSiFalla: false, bEncaramienosIniciales: false);
 
 		}
 		else

@@ -327,11 +327,11 @@ public class CUsuarioScript : ISavRWSerialise
                                 // Visibility bit 1 is cleared to hide the character. On show it is
                                 // set again only for characters that are neither of the two named
                                 // allies, so those two stay hidden.
-                                m_pBicho.GetFlagsVisibilidad().Clear(1u);
+                                m_pBicho.GetFlagsVisibilidad().Clear(1);
                             }
                             else if (IdAliado.GetIdAliadoPorBicho(m_pBicho) != IdAliado.Val.ID_WHISKY && IdAliado.GetIdAliadoPorBicho(m_pBicho) != IdAliado.Val.ID_WILSON)
                             {
-                                m_pBicho.GetFlagsVisibilidad().Set(1u);
+                                m_pBicho.GetFlagsVisibilidad().Set(1);
                             }
                             m_bSinOrdenScript = true;
                             m_iTiempoEspera = 0;

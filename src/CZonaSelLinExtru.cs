@@ -467,19 +467,19 @@ public class CZonaSelLinExtru : CZonaSeleccion
         
         if (this.IsOk())
         {
-            this.m_bOcultarCuandoInvertido = _pRW.savType<bool>(this.m_bOcultarCuandoInvertido);
+            this.m_bOcultarCuandoInvertido = _pRW.savType(this.m_bOcultarCuandoInvertido);
             
-            this.m_fAnchDer = _pRW.savType<float>(this.m_fAnchDer);
+            this.m_fAnchDer = _pRW.savType(this.m_fAnchDer);
             
-            this.m_fAnchIzq = _pRW.savType<float>(this.m_fAnchIzq);
+            this.m_fAnchIzq = _pRW.savType(this.m_fAnchIzq);
             
-            this.m_fAltura = _pRW.savType<float>(this.m_fAltura);
+            this.m_fAltura = _pRW.savType(this.m_fAltura);
             
-            this.m_fDespZ = _pRW.savType<float>(this.m_fDespZ);
+            this.m_fDespZ = _pRW.savType(this.m_fDespZ);
             
-            this.m_fDespAtras = _pRW.savType<float>(this.m_fDespAtras);
+            this.m_fDespAtras = _pRW.savType(this.m_fDespAtras);
             
-            this.m_Angulo = _pRW.savType<TAngulo>(this.m_Angulo);
+            this.m_Angulo = _pRW.savType(this.m_Angulo);
         }
         return 0;
     }

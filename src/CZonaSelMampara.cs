@@ -251,13 +251,13 @@ public class CZonaSelMampara : CZonaSeleccion
         
         if (this.IsOk())
         {
-            this.m_vecBaseIzquierda = _pRW.savType<TVector3>(this.m_vecBaseIzquierda);
+            this.m_vecBaseIzquierda = _pRW.savType(this.m_vecBaseIzquierda);
             
-            this.m_vecBaseDerecha = _pRW.savType<TVector3>(this.m_vecBaseDerecha);
+            this.m_vecBaseDerecha = _pRW.savType(this.m_vecBaseDerecha);
             
-            this.m_fAltura = _pRW.savType<float>(this.m_fAltura);
+            this.m_fAltura = _pRW.savType(this.m_fAltura);
             
-            this.m_bReversible = _pRW.savType<bool>(this.m_bReversible);
+            this.m_bReversible = _pRW.savType(this.m_bReversible);
         }
         return 0;
     }

@@ -443,9 +443,9 @@ public class CZonaSelPoly3d : CZonaSeleccion
         
         if (this.IsOk() && result == 0)
         {
-            this.m_Angulo = _pRW.savType<TAngulo>(this.m_Angulo);
+            this.m_Angulo = _pRW.savType(this.m_Angulo);
             
-            this.m_fAltura = _pRW.savType<float>(this.m_fAltura);
+            this.m_fAltura = _pRW.savType(this.m_fAltura);
             
             this.m_Poligono.Serialise(_pRW);
         }

@@ -127,6 +127,8 @@ public class ConsoleInteractionHandler : MonoBehaviour
 
     BitArray lastActivatorValues = new BitArray(7);
     BitArray activatorValues = new BitArray(7);
+    // Slot of the decoy-off activator (m_activators[6]); it shares the wheel slot of decoy-on (5).
+    const int ELEM_CARGADOR = 6;
 
     Vector3 currentCamPos;
     Vector3 currentBPos;
@@ -460,7 +462,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         List<string> actionNames = new List<string>();
         List<TInfoBichoInteresante> infoBichos = new List<TInfoBichoInteresante>();
 
-        if (playerInfoAliado.FlagsPuedeUsar.IsSet((U32)UserFlags.TFlagsUsable.FGU_ES_PARED))
+        if (playerInfoAliado.FlagsPuedeUsar.IsSet((uint)UserFlags.TFlagsUsable.FGU_ES_PARED))
         {
             var sPared = interestingWall.pFachada;
             if(sPared != null)
@@ -532,7 +534,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         List<string> actionNames = new List<string>();
         List<TInfoBichoInteresante> infoBichos = new List<TInfoBichoInteresante>();
 
-        if (playerInfoAliado.FlagsPuedeUsar.IsSet((U32)UserFlags.TFlagsUsable.FGU_ES_VALLA))
+        if (playerInfoAliado.FlagsPuedeUsar.IsSet((uint)UserFlags.TFlagsUsable.FGU_ES_VALLA))
         {
             CBicho valla = InterestingFence.pValla;
             if (valla != null)
@@ -734,7 +736,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
                 break;
 
             case TJVKey.JVK_BOTON_JERINGUILLA:
-                if (otherBicho.GetTipoBando() == (uint)CBicho.TTipoBando.TB_ALEMAN && !otherBicho.EstaMuerto())
+                if (otherBicho.GetTipoBando() == TipoBando.TBA_ALEMAN && !otherBicho.EstaMuerto())
                 {
                     TInfoUsable tempInfoUsable = new TInfoUsable();
                     tempInfoUsable.Verbo = TOrdenUsuario.Verbo.Val.V_USA_JERINGUILLA;
@@ -790,10 +792,10 @@ public class ConsoleInteractionHandler : MonoBehaviour
                 // The medkit skips non-allies (except civilians) and full-health targets unless
                 // the target has the wants-to-be-healed mission flag. A flagged target is healed
                 // only while INERTE.
-                if (((otherBicho.GetTipoBando() != (uint)CBicho.TTipoBando.TB_ALIADO || IdAliado.GetIdAliadoPorBicho(otherBicho) == IdAliado.Val.ID_CHUSMA) && !otherBicho.GetFlagsEspecialMision().IsSet((U32)UserFlags.TFlagsEspecialMision.FGUEM_PERD_QUIERE_SERCURADO))
-                    || (otherBicho.GetPorcentajeVida() == 100 && !otherBicho.GetFlagsEspecialMision().IsSet((U32)UserFlags.TFlagsEspecialMision.FGUEM_PERD_QUIERE_SERCURADO)))
+                if (((otherBicho.GetTipoBando() != TipoBando.TBA_ALIADO || IdAliado.GetIdAliadoPorBicho(otherBicho) == IdAliado.Val.ID_CHUSMA) && !otherBicho.GetFlagsEspecialMision().IsSet((uint)UserFlags.TFlagsEspecialMision.FGUEM_PERD_QUIERE_SERCURADO))
+                    || (otherBicho.GetPorcentajeVida() == 100 && !otherBicho.GetFlagsEspecialMision().IsSet((uint)UserFlags.TFlagsEspecialMision.FGUEM_PERD_QUIERE_SERCURADO)))
                     break;
-                if(otherBicho.GetFlagsEspecialMision().IsSet((U32)UserFlags.TFlagsEspecialMision.FGUEM_PERD_QUIERE_SERCURADO) && otherBicho.GetInfoAliado().EstadoSalud != TEstadoSalud.INERTE)
+                if(otherBicho.GetFlagsEspecialMision().IsSet((uint)UserFlags.TFlagsEspecialMision.FGUEM_PERD_QUIERE_SERCURADO) && otherBicho.GetInfoAliado().EstadoSalud != TEstadoSalud.INERTE)
                 {
                     break;
                 }
@@ -1269,10 +1271,10 @@ public class ConsoleInteractionHandler : MonoBehaviour
         }
         // Peek and watch flags override the verb picked by state, and an active distraction
         // overrides them both; the last matching rule wins.
-        if (pInfoAliado.FlagsGenerales.IsAnySet((U32)UserFlags.TFlagsGenerales.FGU_ASOMADO_A_VENTANA
-            | (U32)UserFlags.TFlagsGenerales.FGU_ASOMADO_EN_EXTERIOR
-            | (U32)UserFlags.TFlagsGenerales.FGU_VIGILANDO_VENTANA
-            | (U32)UserFlags.TFlagsGenerales.FGU_VIGILANDO_PUERTA))
+        if (pInfoAliado.FlagsGenerales.IsAnySet((uint)UserFlags.TFlagsGenerales.FGU_ASOMADO_A_VENTANA
+            | (uint)UserFlags.TFlagsGenerales.FGU_ASOMADO_EN_EXTERIOR
+            | (uint)UserFlags.TFlagsGenerales.FGU_VIGILANDO_VENTANA
+            | (uint)UserFlags.TFlagsGenerales.FGU_VIGILANDO_PUERTA))
         {
             if (pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_PASANDO_CABLE)
                 tOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE_A_TRANSFER_EN_CABLE;
@@ -1321,7 +1323,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
             if (!IsPositionInView(bicho.GetPos()))
                 continue;
 
-            if (bicho.GetTipoBandoInicial() != (uint)CBicho.TTipoBando.TB_ALEMAN)
+            if (bicho.GetTipoBandoInicial() != TipoBando.TBA_ALEMAN)
                 continue;
 
             if (bicho.EstaMuerto())
@@ -1861,7 +1863,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         pVentana.CalculaDescripcionPosicionCursorVisor(tempInfo, pVentana.m_LastPosCursorX, pVentana.m_LastPosCursorY);
         if (tempInfo.pBichoBajoCursor != null)
         {
-            if (tempInfo.pBichoBajoCursor.GetTipoBando() == (uint)CBicho.TTipoBando.TB_ALEMAN)
+            if (tempInfo.pBichoBajoCursor.GetTipoBando() == TipoBando.TBA_ALEMAN)
             {
                 consoleViewConeMode.triggered = true;
                 Globals.g_pGestorEventos.EvLeftClick(ConsoleCursor.GetFakeMousePos[0], ConsoleCursor.GetFakeMousePos[1]);
@@ -1926,8 +1928,8 @@ public class ConsoleInteractionHandler : MonoBehaviour
             {
                 // Activator slots map one to one onto the wheel, except ELEM_CARGADOR, which shows
                 // at one slot lower. A newly shown activator becomes the selection.
-                if (i == (int)IdElem.Val.ELEM_CARGADOR)
-                    activatorWheel.currentItemSelectionId = (int)IdElem.Val.ELEM_CARGADOR - 1;
+                if (i == ELEM_CARGADOR)
+                    activatorWheel.currentItemSelectionId = ELEM_CARGADOR - 1;
                 else
                     activatorWheel.currentItemSelectionId = i;
             }
@@ -1936,16 +1938,16 @@ public class ConsoleInteractionHandler : MonoBehaviour
         // one.
         if (!activatorValues[activatorWheel.currentItemSelectionId] && falseCounter != activatorValues.Count)
         {
-            if ((activatorWheel.currentItemSelectionId == (int)IdElem.Val.ELEM_CARGADOR - 1 && !activatorValues[(int)IdElem.Val.ELEM_CARGADOR])
-                || (activatorWheel.currentItemSelectionId != (int)IdElem.Val.ELEM_CARGADOR - 1))
+            if ((activatorWheel.currentItemSelectionId == ELEM_CARGADOR - 1 && !activatorValues[ELEM_CARGADOR])
+                || (activatorWheel.currentItemSelectionId != ELEM_CARGADOR - 1))
             {
                 for (int i = 0; i < activatorValues.Length; ++i)
                 {
                     if (activatorValues[i])
                     {
-                        if (i == (int)IdElem.Val.ELEM_CARGADOR)
+                        if (i == ELEM_CARGADOR)
                         {
-                            activatorWheel.currentItemSelectionId = (int)IdElem.Val.ELEM_CARGADOR - 1;
+                            activatorWheel.currentItemSelectionId = ELEM_CARGADOR - 1;
                             break;
                         }
                         else
@@ -1981,11 +1983,11 @@ public class ConsoleInteractionHandler : MonoBehaviour
             if(sInfoAliado.uNumActivadoresDisponibles > 1 || (sInfoAliado.uNumActivadoresDisponibles == 1 & isDecoyOnPlayers))
                 hasExtraSpace = true;
 
-            if(sInfoAliado.uNumActivadoresDisponibles == 0 &  isDecoyOnPlayers && activatorWheel.currentItemSelectionId != (int)IdElem.Val.ELEM_CARGADOR - 1)
+            if(sInfoAliado.uNumActivadoresDisponibles == 0 &  isDecoyOnPlayers && activatorWheel.currentItemSelectionId != ELEM_CARGADOR - 1)
             {
-                activatorWheel.currentItemSelectionId = (int)IdElem.Val.ELEM_CARGADOR - 1;
+                activatorWheel.currentItemSelectionId = ELEM_CARGADOR - 1;
             }
-            if(sInfoAliado.uNumActivadoresDisponibles > 0 && !isDecoyOnPlayers && activatorWheel.currentItemSelectionId == (int)IdElem.Val.ELEM_CARGADOR - 1)
+            if(sInfoAliado.uNumActivadoresDisponibles > 0 && !isDecoyOnPlayers && activatorWheel.currentItemSelectionId == ELEM_CARGADOR - 1)
             {
                 activatorWheel.currentItemSelectionId = 0;
             }
@@ -2655,7 +2657,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
     /// </summary>
     bool isEnemyButNotTheSpy(CBicho aBicho)
     {
-        return aBicho != null && aBicho.GetTipoBando() == (uint)CBicho.TTipoBando.TB_ALEMAN && IdAliado.GetIdAliadoPorBicho(aBicho) != IdAliado.Val.ID_ESPIA;
+        return aBicho != null && aBicho.GetTipoBando() == TipoBando.TBA_ALEMAN && IdAliado.GetIdAliadoPorBicho(aBicho) != IdAliado.Val.ID_ESPIA;
     }
 
     void CloseOverlayIfCameraMoved()

@@ -207,7 +207,7 @@ public class ConsoleMultiSelect : MonoBehaviour
     {
         if (bichoToAdd != null)
         {
-            if (bichoToAdd.GetTipoBando() == (int)EBando.BANDO_ALIADO)
+            if (bichoToAdd.GetTipoBando() == TipoBando.TBA_ALIADO)
             {
                 aliados.AddMember(bichoToAdd);
             } else

@@ -1108,9 +1108,9 @@ if((pInfoEsp!=null)&&(m_aAnguloGirado.EsMenorQue(m_aAnguloArcoRafagaAmetrallador
 		{
 		switch(m_pBicho.GetTipoBando())
 		    {
-		    case CBicho.aliados: pBala= new CBalaAliada(); break;
-		    case CBicho.alemanes: pBala= new CBalaAlemana();break;
-		    case CBicho.neutral: pBala= new CBalaNeutral();break;
+		    case TipoBando.TBA_ALIADO: pBala= new CBalaAliada(); break;
+		    case TipoBando.TBA_ALEMAN: pBala= new CBalaAlemana();break;
+		    case TipoBando.TBA_NEUTRAL: pBala= new CBalaNeutral();break;
 		    }
 		
 		// Bullet type follows the owner's side; a side outside these three leaves pBala null and

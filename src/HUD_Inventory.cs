@@ -227,7 +227,7 @@ public class HUD_Inventory : MonoBehaviour
 		m_leftInventory.m_itemsParent.SetActive(value: true);
 		m_leftInventory.m_gridObjectParent.gameObject.SetActive(value: true);
         UnityEngine.Debug.Log("[ADF] Open Left panel");
-		Globals.g_pInventario.GetInterfazInventario().GeneraCuadriculaIzqPorBicho(aBicho, _bCuadriculaUsuario: true, bActivarSub: true);
+		Globals.g_pInventario.GetInterfazInventario().GeneraCuadriculaIzqPorBicho(aBicho, _bCuadriculaUsuario: true, _bMuestraBotones: true);
 		m_leftInventory.SetTitle(Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow().GetNombre());
 		if (HUD_ConsoleHUDManager.Instance != null && aBicho.EsAliado() && aBicho.GetTipoBicho() != TipoBicho.TPB_CHUSMA)
 		{
@@ -1262,7 +1262,7 @@ public class HUD_Inventory : MonoBehaviour
 				}
 				if (cBicho != null)
 				{
-					HudComponents.Instance().ToogleTooltip(show: true, cBicho.GetToolTip(forceEnglish: false));
+					HudComponents.Instance().ToogleTooltip(enableTooltip: true, cBicho.GetToolTip(forceEnglish: false));
 				}
 			}
 			else

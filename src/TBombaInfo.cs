@@ -101,7 +101,7 @@ public class TBombaInfo : IInventoryItem
     this.uNumUnidades = _pRW.savType(this.uNumUnidades);
     this.fRadio = _pRW.savType(this.fRadio);
     // The trap link is saved as a pointer, so it is resolved through the save system.
-    this.TrampaAsociada = (CBicho) _pRW.savPtr((object) this.TrampaAsociada);
+    this.TrampaAsociada = (CBicho) _pRW.savPtr(this.TrampaAsociada);
     this.m_fFactorPegote = _pRW.savType(this.m_fFactorPegote);
     return 0;
   }

@@ -195,7 +195,7 @@ public class TablaInfo
 
     // ID coincidira pues esta en el mismo orden de la estructura TInfoGeneralComando
     public static TInfoGeneralComando FindInfoGeneralComandoPorBicho(CBicho pBicho) {
-        uint id = IdAliado.GetIdAliadoPorBicho(pBicho);
+        uint id = (uint)IdAliado.GetIdAliadoPorBicho(pBicho);
 
         // Rows of every table in this class must stay in the same order as the ally ids, with the
         // null ally at index 0. Inserting or removing a row shifts every later character's data.
@@ -295,24 +295,24 @@ public class TablaInfo
                 case TTipoTraje.NINGUNTRAJE:
                     // The table is indexed directly with the ally id. The speed tables must have a
                     // row for every id that GetIdAliadoPorBicho can return.
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosNormal[IdAliado.GetIdAliadoPorBicho(pBicho)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosNormal[(int)IdAliado.GetIdAliadoPorBicho(pBicho)];
                     break;
 
                 case TTipoTraje.TRAJEBUZO:
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosDeBuzo[IdAliado.GetIdAliadoPorBicho(pBicho)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosDeBuzo[(int)IdAliado.GetIdAliadoPorBicho(pBicho)];
                     break;
 
                 case TTipoTraje.TRAJENIEVE:
                 case TTipoTraje.TRAJENIEVEALIADO:
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeNieve[IdAliado.GetIdAliadoPorBicho(pBicho)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeNieve[(int)IdAliado.GetIdAliadoPorBicho(pBicho)];
                     break;
 
                 case TTipoTraje.VESTIDONATACHA:
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeChicaAlegre[IdAliado.GetIdAliadoPorBicho(pBicho)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeChicaAlegre[(int)IdAliado.GetIdAliadoPorBicho(pBicho)];
                     break;
 
                 case TTipoTraje.UNIFORME:
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeAleman[IdAliado.GetIdAliadoPorBicho(pBicho)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeAleman[(int)IdAliado.GetIdAliadoPorBicho(pBicho)];
                     break;
             }
         }
@@ -402,19 +402,19 @@ public class TablaInfo
             case TTipoTraje.NINGUNTRAJE:
             case TTipoTraje.TRAJENIEVE:
             case TTipoTraje.TRAJENIEVEALIADO:
-                pInfoTablaVelComandos = s_aTablaInfoSonidosComandosNormal[IdAliado.GetIdAliadoPorBicho(pBicho)];
+                pInfoTablaVelComandos = s_aTablaInfoSonidosComandosNormal[(int)IdAliado.GetIdAliadoPorBicho(pBicho)];
                     break;
 
             case TTipoTraje.TRAJEBUZO:
-                pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeBuzo[IdAliado.GetIdAliadoPorBicho(pBicho)];
+                pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeBuzo[(int)IdAliado.GetIdAliadoPorBicho(pBicho)];
                 break;
 
             case TTipoTraje.VESTIDONATACHA:
-                pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeChicaAlegre[IdAliado.GetIdAliadoPorBicho(pBicho)];
+                pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeChicaAlegre[(int)IdAliado.GetIdAliadoPorBicho(pBicho)];
                 break;
 
             case TTipoTraje.UNIFORME:
-                pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeAleman[IdAliado.GetIdAliadoPorBicho(pBicho)];
+                pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeAleman[(int)IdAliado.GetIdAliadoPorBicho(pBicho)];
                 break;
         }
 
@@ -441,19 +441,19 @@ public class TablaInfo
                 case TTipoTraje.TRAJEPRESO:
                 case TTipoTraje.TRAJENIEVEALIADO:
                 case TTipoTraje.NINGUNTRAJE:
-                    pInfoTablaVelComandos = s_aTablaInfoSonidosComandosNormal[IdAliado.GetIdAliadoPorBicho(pAliado)];
+                    pInfoTablaVelComandos = s_aTablaInfoSonidosComandosNormal[(int)IdAliado.GetIdAliadoPorBicho(pAliado)];
                     break;
 
                 case TTipoTraje.TRAJEBUZO:
-                    pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeBuzo[IdAliado.GetIdAliadoPorBicho(pAliado)];
+                    pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeBuzo[(int)IdAliado.GetIdAliadoPorBicho(pAliado)];
                     break;
 
                 case TTipoTraje.VESTIDONATACHA:
-                    pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeChicaAlegre[IdAliado.GetIdAliadoPorBicho(pAliado)];
+                    pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeChicaAlegre[(int)IdAliado.GetIdAliadoPorBicho(pAliado)];
                     break;
 
                 case TTipoTraje.UNIFORME:
-                    pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeAleman[IdAliado.GetIdAliadoPorBicho(pAliado)];
+                    pInfoTablaVelComandos = s_aTablaInfoSonidosComandosConTrajeAleman[(int)IdAliado.GetIdAliadoPorBicho(pAliado)];
                     break;
             }
         }
@@ -462,7 +462,7 @@ public class TablaInfo
         {
             // When the ally has not been created yet, the result is always the no-suit row. Later
             // suit changes are applied by the scene, not here.
-            pInfoTablaVelComandos = s_aTablaInfoSonidosComandosNormal[IdAliado.GetIdAliadoPorToken(pszToken)];
+            pInfoTablaVelComandos = s_aTablaInfoSonidosComandosNormal[(int)IdAliado.GetIdAliadoPorToken(pszToken)];
         }
 
         return pInfoTablaVelComandos;
@@ -497,7 +497,7 @@ public class TablaInfo
     // ID coincidira pues esta en el mismo orden de la estructura TInfoGeneralComando
     public static TInfoGeneralComando FindInfoGeneralComandoPorToken(string pszToken)
     {
-        uint id = IdAliado.GetIdAliadoPorToken(pszToken);
+        uint id = (uint)IdAliado.GetIdAliadoPorToken(pszToken);
 
         // Same index contract as FindInfoGeneralComandoPorBicho. The token's id must be below the
         // table length.
@@ -592,24 +592,24 @@ public class TablaInfo
             {
                 case TTipoTraje.TRAJEPRESO:
                 case TTipoTraje.NINGUNTRAJE:
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosNormal[IdAliado.GetIdAliadoPorBicho(pAliado)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosNormal[(int)IdAliado.GetIdAliadoPorBicho(pAliado)];
                     break;
 
                 case TTipoTraje.TRAJEBUZO:
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosDeBuzo[IdAliado.GetIdAliadoPorBicho(pAliado)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosDeBuzo[(int)IdAliado.GetIdAliadoPorBicho(pAliado)];
                     break;
 
                 case TTipoTraje.TRAJENIEVE:
                 case TTipoTraje.TRAJENIEVEALIADO:
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeNieve[IdAliado.GetIdAliadoPorBicho(pAliado)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeNieve[(int)IdAliado.GetIdAliadoPorBicho(pAliado)];
                     break;
 
                 case TTipoTraje.VESTIDONATACHA:
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeChicaAlegre[IdAliado.GetIdAliadoPorBicho(pAliado)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeChicaAlegre[(int)IdAliado.GetIdAliadoPorBicho(pAliado)];
                     break;
 
                 case TTipoTraje.UNIFORME:
-                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeAleman[IdAliado.GetIdAliadoPorBicho(pAliado)];
+                    pInfoTablaVelComandos = s_aTablaInfoVelComandosConTrajeAleman[(int)IdAliado.GetIdAliadoPorBicho(pAliado)];
                     break;
             }
         }
@@ -618,7 +618,7 @@ public class TablaInfo
         {
             // Without a live creature, the normal table row for the token's id is used, regardless
             // of any suit the ally may later wear.
-            pInfoTablaVelComandos = s_aTablaInfoVelComandosNormal[IdAliado.GetIdAliadoPorToken(pszToken)];
+            pInfoTablaVelComandos = s_aTablaInfoVelComandosNormal[(int)IdAliado.GetIdAliadoPorToken(pszToken)];
         }
 
         return pInfoTablaVelComandos;

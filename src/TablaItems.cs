@@ -22,7 +22,7 @@ public class TablaItems
 
         // Error codes follow the convention that 0 is ERR_OK, so the chain below tests against 0
         // directly.
-        int iResultado = (int)TipoError.Err.ERR_OK;
+        int iResultado = Base.RET_OK;
 
         // AVOSimple
         iResultado = AddIAVOSimple("IT_PISTOLA_S", IdItemSimple.Val.IT_PISTOLA_S, IdElem.Val.ELEM_PISTOLA, TOrdenUsuario.Verbo.Val.V_DESENFUNDA_PISTOLA, TOrdenUsuario.Verbo.Val.V_ENFUNDA_ARMA, CLS.Val.CUR_PISTOLA_S);
@@ -181,7 +181,7 @@ public class TablaItems
                 // that order.
                 if (((CItemAVOSimple)pItemSimple).Init(s_aTablaIAVOSimple[i].pszToken, s_aTablaIAVOSimple[i].VerboAccion, s_aTablaIAVOSimple[i].VerboDesactivacion, s_aTablaIAVOSimple[i].CursorLogico, s_aTablaIAVOSimple[i].Id, s_aTablaIAVOSimple[i].uIdElem) == 0)
                 {
-                    iResultado = (int)TipoError.Err.ERR_OK;
+                    iResultado = Base.RET_OK;
                 }
                 // Set even when Init fails. A failed Init therefore stops the search and leads to
                 // null, and a later table with the same token is never tried.
@@ -200,7 +200,7 @@ public class TablaItems
                     // the field order in TInfoIVOSimple.
                     if (((CItemVOSimple)pItemSimple).Init(s_aTablaIVOSimple[i].pszToken, s_aTablaIVOSimple[i].CursorLogico, s_aTablaIVOSimple[i].VerboDesactivacion, s_aTablaIVOSimple[i].Id, s_aTablaIVOSimple[i].uIdElem) == 0)
                     {
-                        iResultado = (int)TipoError.Err.ERR_OK;
+                        iResultado = Base.RET_OK;
                     }
                    
                     bSeEncontroToken = 1;
@@ -218,7 +218,7 @@ public class TablaItems
                     // Action-only items get no cursor and no undo verb.
                     if (((CItemAccionSimple)pItemSimple).Init(s_aTablaIASimple[i].pszToken, s_aTablaIASimple[i].VerboAccion, s_aTablaIASimple[i].Id, s_aTablaIASimple[i].uIdElem)==0)
                     {
-                        iResultado = (int)TipoError.Err.ERR_OK;
+                        iResultado = Base.RET_OK;
                     }
 
                     bSeEncontroToken = 1;
@@ -227,7 +227,7 @@ public class TablaItems
         }
         // Drops the object built by a failed Init so that callers see only null or a fully
         // initialised item.
-        if (iResultado != (int)TipoError.Err.ERR_OK)
+        if (iResultado != Base.RET_OK)
         {
             pItemSimple = null;
         }
@@ -334,7 +334,7 @@ public class TablaItems
 
         // No entry is added to the VO multi table here, so its counter stays 0 after
         // initialisation and VO lookups for group items never match.
-        int iResultado = (int)TipoError.Err.ERR_OK;
+        int iResultado = Base.RET_OK;
 
         // IAMulti
         iResultado = AddIAMulti("IT_AGACHARSE_M", IdItemMulti.Val.IT_AGACHARSE_M, IdElem.Val.ELEM_AGACHARSEM, TOrdenUsuario.Verbo.Val.V_AGACHATE);
@@ -379,7 +379,7 @@ public class TablaItems
 
                 if (((CItemAVOMulti)pItemMulti).Init(pSubInterfazMultiple, s_aTablaIAVOMulti[i].pszToken, s_aTablaIAVOMulti[i].VerboAccion, s_aTablaIAVOMulti[i].VerboDesactivacion, s_aTablaIAVOMulti[i].CursorLogico, s_aTablaIAVOMulti[i].Id, s_aTablaIAVOMulti[i].uIdElem) == 0)
                 {
-                    iResultado = (int)TipoError.Err.ERR_OK;
+                    iResultado = Base.RET_OK;
                 }
 
                 // A match ends the search whether or not Init succeeded, exactly as in the simple
@@ -398,7 +398,7 @@ public class TablaItems
 
                     if (((CItemVOMulti)pItemMulti).Init(pSubInterfazMultiple, s_aTablaIVOMulti[i].pszToken, s_aTablaIVOMulti[i].CursorLogico, s_aTablaIVOMulti[i].VerboDesactivacion, s_aTablaIVOMulti[i].Id, s_aTablaIVOMulti[i].uIdElem)==0)
                     {
-                        iResultado = (int)TipoError.Err.ERR_OK;
+                        iResultado = Base.RET_OK;
                     }
 
                     bSeEncontroToken = 1;
@@ -416,7 +416,7 @@ public class TablaItems
 
                     if (((CItemAccionMulti)pItemMulti).Init(pSubInterfazMultiple, s_aTablaIAMulti[i].pszToken, s_aTablaIAMulti[i].VerboAccion, s_aTablaIAMulti[i].Id, s_aTablaIAMulti[i].uIdElem)==0)
                     {
-                        iResultado = (int)TipoError.Err.ERR_OK;
+                        iResultado = Base.RET_OK;
                     }
                    
                     bSeEncontroToken = 1;
@@ -424,7 +424,7 @@ public class TablaItems
             }
         }
         // Only a successful Init gives a non-null result.
-        if (iResultado != (int)TipoError.Err.ERR_OK)
+        if (iResultado != Base.RET_OK)
         {
             pItemMulti = null;
         }
@@ -530,7 +530,7 @@ public class TablaItems
             // The counter moves forward only after every field is written, so lookups bounded by
             // the counter never see a partly filled entry.
             s_uContadorIVOMulti++;
-            iResultado = (int)TipoError.Err.ERR_OK;
+            iResultado = Base.RET_OK;
         }
         return iResultado;
     }
@@ -552,7 +552,7 @@ public class TablaItems
             s_aTablaIAVOSimple[s_uContadorIAVOSimple].VerboDesactivacion = _VerboDesactivacion;
             s_aTablaIAVOSimple[s_uContadorIAVOSimple].CursorLogico = _CursorLogico;
             s_uContadorIAVOSimple++;
-            iResultado = (int)TipoError.Err.ERR_OK;
+            iResultado = Base.RET_OK;
         }
         return (iResultado);
     }
@@ -574,7 +574,7 @@ public class TablaItems
            
             s_uContadorIVOSimple++;
            
-            iResultado = (int)TipoError.Err.ERR_OK;
+            iResultado = Base.RET_OK;
         }
         return (iResultado);
     }
@@ -594,7 +594,7 @@ public class TablaItems
             
             s_uContadorIASimple++;
             
-            iResultado = (int)TipoError.Err.ERR_OK;
+            iResultado = Base.RET_OK;
         }
         return (iResultado);
     }
@@ -617,7 +617,7 @@ public class TablaItems
 
             s_uContadorIAVOMulti++;
             
-            iResultado = (int)TipoError.Err.ERR_OK;
+            iResultado = Base.RET_OK;
         }
         return (iResultado);
     }
@@ -635,7 +635,7 @@ public class TablaItems
             s_aTablaIAMulti[s_uContadorIAMulti].uIdElem = _IdElem;
             s_aTablaIAMulti[s_uContadorIAMulti].VerboAccion = _VerboAccion;
             s_uContadorIAMulti++;
-            iResultado = (int)TipoError.Err.ERR_OK;
+            iResultado = Base.RET_OK;
         }
         return iResultado;
     }

@@ -51,7 +51,7 @@ public class CCursorGolpearSimple
 					break;
 
 				case TipoBicho.TPB_CHUSMA:
-					if( pBicho.GetTipoBando() == CBando.TIPO_CHUSMA )
+					if( pBicho.GetTipoBando() == TipoBando.TBA_NEUTRAL )
 						bIs = true;
 					break;
 			}

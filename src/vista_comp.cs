@@ -240,7 +240,7 @@ public static class vista_comp
         {
             // A member leaving with a shared target is first taken off it, so the target lists do
             // not keep it.
-            if ((_pDCH.uFlags & DATOS_CH.F_ASIGNADO) > 0)
+            if ((_pDCH.uFlags & DATOS_CH.F_TARGET_ASIGNADO) > 0)
                 BorraTarget(_IDG, _pDCH.TV, _pDCH);
 
             pNG.ListaDCH.Saca(_pDCH);
@@ -290,7 +290,7 @@ public static class vista_comp
 
                 // A member that sees a target itself gives up any shared assignment and becomes
                 // busy, so PostRun skips it.
-                if ((_pDCH.uFlags & DATOS_CH.F_ASIGNADO) > 0)
+                if ((_pDCH.uFlags & DATOS_CH.F_TARGET_ASIGNADO) > 0)
                     DesAsignaTarget(pNG, _pDCH);
 
                 if (!pT.ListaDCHViendo.EstaInsertado(_pDCH))
@@ -324,7 +324,7 @@ public static class vista_comp
                 if (pT.ListaDCHAsignados.EstaInsertado(_pDCH))
                 {
                     pT.ListaDCHAsignados.Saca(_pDCH);
-                    _pDCH.uFlags = _pDCH.uFlags & (~DATOS_CH.F_ASIGNADO);
+                    _pDCH.uFlags = _pDCH.uFlags & (~(uint)DATOS_CH.F_TARGET_ASIGNADO);
                     _pDCH.TV.Clear();
                 }
 
@@ -344,8 +344,8 @@ public static class vista_comp
                                 if (pDCH != null)
                                 {
                                     pDCH.TV.Clear();
-                                    pDCH.uFlags = pDCH.uFlags | DATOS_CH.F_SIN_TARGET;
-                                    pDCH.uFlags = pDCH.uFlags & (~DATOS_CH.F_ASIGNADO);
+                                    pDCH.uFlags = pDCH.uFlags | DATOS_CH.F_TARGET_LOST;
+                                    pDCH.uFlags = pDCH.uFlags & (~(uint)DATOS_CH.F_TARGET_ASIGNADO);
                                 }
                             }
                             s_DATOS_CH_Iter.End();
@@ -480,7 +480,7 @@ public static class vista_comp
             if ((pT != null) && (pT.ListaDCHAsignados.EstaInsertado(_pDCH)))
             {
                 pT.ListaDCHAsignados.Saca(_pDCH);
-                _pDCH.uFlags = _pDCH.uFlags & (~DATOS_CH.F_ASIGNADO);
+                _pDCH.uFlags = _pDCH.uFlags & (~(uint)DATOS_CH.F_TARGET_ASIGNADO);
                 _pDCH.TV.Clear();
             }
         }
@@ -496,7 +496,7 @@ public static class vista_comp
 
                 if ((_pT.ListaDCHAsignados.SacaUltimo(ref pDCH)) && (pDCH != null))
                 {
-                    pDCH.uFlags = pDCH.uFlags & (~DATOS_CH.F_ASIGNADO);
+                    pDCH.uFlags = pDCH.uFlags & (~(uint)DATOS_CH.F_TARGET_ASIGNADO);
                     pDCH.TV.Clear();
                 }
             }
@@ -511,7 +511,7 @@ public static class vista_comp
             {
                 DATOS_CH pDCH = (DATOS_CH)s_DATOS_CH_Iter;
                 if (pDCH != null)
-                    pDCH.uFlags = pDCH.uFlags & (~DATOS_CH.F_OCUPADO);
+                    pDCH.uFlags = pDCH.uFlags & (~(uint)DATOS_CH.F_OCUPADO);
             }
             s_DATOS_CH_Iter.End();
         }
@@ -540,7 +540,7 @@ public static class vista_comp
 
             // Only members that neither see something themselves nor already have a shared target
             // get one.
-            if ((_pDCH.uFlags & (DATOS_CH.F_OCUPADO | DATOS_CH.F_ASIGNADO)) == 0)
+            if ((_pDCH.uFlags & (DATOS_CH.F_OCUPADO | DATOS_CH.F_TARGET_ASIGNADO)) == 0)
             {
                 for (s_TARGET_Iter.Set(_pNG.ListaTargets, true); !s_TARGET_Iter.IsAtEnd; s_TARGET_Iter++)
                 {
@@ -667,7 +667,7 @@ public static class vista_comp
         if ((_pT != null) && (_pDCH != null))
         {
             _pDCH.TV.Asigna(_pT.TV);
-            _pDCH.uFlags = _pDCH.uFlags | DATOS_CH.F_ASIGNADO;
+            _pDCH.uFlags = _pDCH.uFlags | DATOS_CH.F_TARGET_ASIGNADO;
             _pT.ListaDCHAsignados.InsUltimo(_pDCH);
         }
     }

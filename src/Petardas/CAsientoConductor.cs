@@ -149,8 +149,8 @@ namespace Petardas
             if (IsOk())
             {
 
-                m_pVehiculo = _pRW.savPtr<CBicho>(m_pVehiculo);
-                m_pOcupante = _pRW.savPtr<CBicho>(m_pOcupante);
+                m_pVehiculo = _pRW.savPtr(m_pVehiculo);
+                m_pOcupante = _pRW.savPtr(m_pOcupante);
                 m_szTokenVehiculo = _pRW.savStandardSerialise(m_szTokenVehiculo);
                 m_Estado = (TEstado)_pRW.savType((byte)m_Estado);
                 m_bEncarando = _pRW.savType(m_bEncarando);

@@ -71,7 +71,7 @@ namespace Petardas
 
             public int Serialise(ISavRW _pRW)
             {
-                pBicho = _pRW.savPtr<CBicho>(pBicho);
+                pBicho = _pRW.savPtr(pBicho);
                 uTiempoVisible = _pRW.savType(uTiempoVisible);
 
                 return (0);

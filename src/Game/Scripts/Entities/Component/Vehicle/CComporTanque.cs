@@ -713,7 +713,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					if (pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
 						pConductor.pBicho.Anim_SetSecLibre(
-							m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+							(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 					}
 				}
 
@@ -1150,7 +1150,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					if (pConductor != null && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
 						pConductor.pBicho.Anim_SetSecLibre(
-							m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+							(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 					}
 
 					break;
@@ -1164,7 +1164,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					if (pConductor != null && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
 						pConductor.pBicho.Anim_SetSecLibre(
-							m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+							(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 					}
 
 					break;
@@ -1179,12 +1179,12 @@ namespace Game.Scripts.Entities.Component.Vehicle
 						if (m_bOldMoviHaciaAtras)
 						{
 							pConductor.pBicho.Anim_SetSecLibre(
-								m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
+								(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
 						}
 						else
 						{
 							pConductor.pBicho.Anim_SetSecLibre(
-								m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+								(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 						}
 					}
 
@@ -1631,7 +1631,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 							if (pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 							{
 								pConductor.pBicho.Anim_SetSecLibre(
-									m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+									(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 							}
 						}
 					}
@@ -1659,12 +1659,12 @@ namespace Game.Scripts.Entities.Component.Vehicle
 							if (bRetrocediendoAhora)
 							{
 								pConductor.pBicho.Anim_SetSecLibre(
-									m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
+									(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
 							}
 							else
 							{
 								pConductor.pBicho.Anim_SetSecLibre(
-									m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+									(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 							}
 						}
 
@@ -1679,7 +1679,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 						if (bRetrocediendoAhora && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 						{
 							pConductor.pBicho.Anim_SetSecLibre(
-								m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
+								(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
 						}
 
 						m_bUltimaDireccionRetroceso = bRetrocediendoAhora;
