@@ -199,6 +199,8 @@ public class CMotor
 		}
     }
 
+	public const uint TIPO_MOTOR_PUNTOS = 6;		//m_uTipoMotor de CMotorPuntos
+
 	//----------------------------------------------------------------
 	//GetTipoMotor
 	//----------------------------------------------------------------

@@ -1208,7 +1208,7 @@ public class CSubInterfazMochila : CSubInterfaz
 					TEstadoInternoGloboAerostatico estadoInterno = tInfoGloboAerostatico.GetEstadoInterno();
 					// A balloon that is rising or falling shows the driving cursor. At other times
 					// the default stays.
-					if (estadoInterno == TEstadoInternoGloboAerostatico.SUBIENDO || estadoInterno == TEstadoInternoGloboAerostatico.BAJANDO)
+					if (estadoInterno == TEstadoInternoGloboAerostatico.E_GA_SUBIENDO || estadoInterno == TEstadoInternoGloboAerostatico.E_GA_BAJANDO)
 					{
 						val = CLS.Val.CUR_CONDUCIR_S;
 					}
@@ -1681,7 +1681,7 @@ public class CSubInterfazMochila : CSubInterfaz
 				if (bichoHabitaculoEnElQueEsta2 != null && bichoHabitaculoEnElQueEsta2.GetTipoBicho() == TipoBicho.TPB_GLOBOAEROSTATICO)
 				{
 					TInfoGloboAerostatico tInfoGloboAerostatico2 = (TInfoGloboAerostatico)bichoHabitaculoEnElQueEsta2.GetInfoEspecial();
-					if (tInfoGloboAerostatico2 != null && tInfoGloboAerostatico2.GetEstadoInterno() == TEstadoInternoGloboAerostatico.ESPERANDO)
+					if (tInfoGloboAerostatico2 != null && tInfoGloboAerostatico2.GetEstadoInterno() == TEstadoInternoGloboAerostatico.E_GA_INACTIVO)
 					{
 						_anIdElem = true;
 					}
@@ -1697,7 +1697,7 @@ public class CSubInterfazMochila : CSubInterfaz
 					if (tInfoGloboAerostatico != null)
 					{
 						TEstadoInternoGloboAerostatico estadoInterno = tInfoGloboAerostatico.GetEstadoInterno();
-						if (estadoInterno == TEstadoInternoGloboAerostatico.SUBIENDO || estadoInterno == TEstadoInternoGloboAerostatico.BAJANDO)
+						if (estadoInterno == TEstadoInternoGloboAerostatico.E_GA_SUBIENDO || estadoInterno == TEstadoInternoGloboAerostatico.E_GA_BAJANDO)
 						{
 							_anIdElem = true;
 						}

@@ -208,7 +208,7 @@ public class CUsaHab : ISavRWSerialise
         // The index must be inside the table and the entry at that index must carry the same
         // TipoSalida, so the table has to be laid out in enum order; any other value makes Salir
         // return false without touching state.
-        if ((((int)TipoSalida) < ((int)TEntradaTipoSalida.n_aTablaTiposDisparo)) && (TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TipoSalida].TipoSalida == TipoSalida))
+        if ((((int)TipoSalida) < TEntradaTipoSalida.s_aTablaTiposDisparo.Length) && (TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TipoSalida].TipoSalida == TipoSalida))
         {
             m_enmTipoSalida = TipoSalida;
             devolver = Salir_Interna(TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TipoSalida].EstadoFisicoSalida, TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TipoSalida].Movilidad, bUsaAnimacionDeSalirSiTiene);
@@ -278,14 +278,14 @@ public class CUsaHab : ISavRWSerialise
             // that is neither returns 1 without searching.
             if (BichoAnfitrion.GetSector().EsTerrenoAcuatico())
             {
-                EstFisico = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_BALANCE].EstadoFisicoSalida;
-                Movilidad = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_BALANCE].Movilidad;
+                EstFisico = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_NADANDO].EstadoFisicoSalida;
+                Movilidad = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_NADANDO].Movilidad;
                 estaEnAgua = true;
             }
             else if (BichoAnfitrion.GetSector().EsTerrenoSeco())
             {
-                EstFisico = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_MANUAL].EstadoFisicoSalida;
-                Movilidad = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_MANUAL].Movilidad;
+                EstFisico = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_DEPIE].EstadoFisicoSalida;
+                Movilidad = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_DEPIE].Movilidad;
                 estaEnAgua = true;
             }
 
@@ -317,7 +317,7 @@ public class CUsaHab : ISavRWSerialise
                 MensajeAntFi.pPasajero = m_pPasajero;
                 MensajeAntFi.bUsarAnimacion = false;
                 MensajeAntFi.EstadoFisicoEntrada = m_pOwner.GetEstadoFisico();
-                BichoAnfitrion.RecibeMensaje(TELMensajes.ELM_ENTERING_IN, MensajeAntFi);
+                BichoAnfitrion.RecibeMensaje((int)TMensaje.MSG_PASAJERO_RECIENENTRADO_POST_CARGA, MensajeAntFi);
             }
         }
     }
@@ -347,7 +347,7 @@ public class CUsaHab : ISavRWSerialise
                 MensajeAntFi.pPasajero = m_pPasajero;
                 MensajeAntFi.bUsarAnimacion = false;
                 MensajeAntFi.EstadoFisicoEntrada = m_pOwner.GetEstadoFisico();
-                BichoAnfitrion.RecibeMensaje(TELMensajes.ELM_ENTERED_IN, MensajeAntFi);
+                BichoAnfitrion.RecibeMensaje((int)TMensaje.MSG_PASAJERO_RECIENENTRADO_POST_INIT, MensajeAntFi);
             }
         }
     }
@@ -783,8 +783,8 @@ public class CUsaHab : ISavRWSerialise
 
         switch (m_enmTipoSalida)
         {
-            case TTipoSalida.TS_SIMP:
-            case TTipoSalida.TS_MANUAL:
+            case TTipoSalida.TS_AGACHADO:
+            case TTipoSalida.TS_DEPIE:
             {
                 EstFisico = m_enmEstadoFisicoSalida;
                 Movilidad = m_enmMovilidadSalida;
@@ -797,10 +797,10 @@ public class CUsaHab : ISavRWSerialise
                 EstFisico = m_enmEstadoFisicoSalida;
                 Movilidad = m_enmMovilidadSalida;
 
-                aTablaEstadosFisicos[0] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_MANUAL].EstadoFisicoSalida;
-                aTablaMovilidad[0] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_MANUAL].Movilidad;
-                aTablaEstadosFisicos[1] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_SIMP].EstadoFisicoSalida;
-                aTablaMovilidad[1] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_SIMP].Movilidad;
+                aTablaEstadosFisicos[0] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_DEPIE].EstadoFisicoSalida;
+                aTablaMovilidad[0] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_DEPIE].Movilidad;
+                aTablaEstadosFisicos[1] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_AGACHADO].EstadoFisicoSalida;
+                aTablaMovilidad[1] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_AGACHADO].Movilidad;
 
                 bUsarSalidaPrioritaria = true;
                 break;
@@ -893,8 +893,8 @@ public class CUsaHab : ISavRWSerialise
         {
             switch (m_enmTipoSalida)
             {
-                case TTipoSalida.TS_SIMP:
-                case TTipoSalida.TS_MANUAL:
+                case TTipoSalida.TS_AGACHADO:
+                case TTipoSalida.TS_DEPIE:
                 {
                     EstFisico = m_enmEstadoFisicoSalida;
                     Movilidad = m_enmMovilidadSalida;
@@ -907,10 +907,10 @@ public class CUsaHab : ISavRWSerialise
                     EstFisico = m_enmEstadoFisicoSalida;
                     Movilidad = m_enmMovilidadSalida;
 
-                    aTablaEstadosFisicos[0] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_MANUAL].EstadoFisicoSalida;
-                    aTablaMovilidad[0]      = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_MANUAL].Movilidad;
-                    aTablaEstadosFisicos[1] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_SIMP].EstadoFisicoSalida;
-                    aTablaMovilidad[1]      = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_SIMP].Movilidad;
+                    aTablaEstadosFisicos[0] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_DEPIE].EstadoFisicoSalida;
+                    aTablaMovilidad[0]      = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_DEPIE].Movilidad;
+                    aTablaEstadosFisicos[1] = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_AGACHADO].EstadoFisicoSalida;
+                    aTablaMovilidad[1]      = TEntradaTipoSalida.s_aTablaTiposDisparo[(int)TTipoSalida.TS_AGACHADO].Movilidad;
 
                     // For any exit type other than TS_SIMP and TS_MANUAL, the MANUAL and then the
                     // SIMP states are tried first. The requested state and mobility are restored
@@ -1025,8 +1025,8 @@ public class CUsaHab : ISavRWSerialise
 
         // Out-of-range state or mobility values are rejected before they reach table lookups.
         if ((pPasajero != null) && (BichoAnfitrion != null) && (ElQueEstoy != null) && 
-            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.FST_numEstadosFisicos)) && 
-            (((int)Movilidad) < ((int)TTipoMovilidad.n_TipoMovilidad)))
+            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)) && 
+            (((int)Movilidad) < ((int)TTipoMovilidad.TMOV_NUMERO_DE_MOVILIDADES)))
         {
             TAngulo Angletto = BichoAnfitrion.GetAngulo();
             UtilVehiculos.UTV_Local2Mundo(ElQueEstoy.GetpSalidaDefectoPos(),
@@ -1095,8 +1095,8 @@ public class CUsaHab : ISavRWSerialise
         CPuntoManejo PuntoManejo;
 
         if ((pPasajero != null) && (BichoAnfitrion != null) && (ElQueEstoy != null) && 
-            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.FST_numEstadosFisicos)) && 
-            (((int)Movilidad) < ((int)TTipoMovilidad.n_TipoMovilidad)))
+            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)) && 
+            (((int)Movilidad) < ((int)TTipoMovilidad.TMOV_NUMERO_DE_MOVILIDADES)))
         {
             PuntoManejo = BichoAnfitrion.GetPuntoManejo();
 
@@ -1125,10 +1125,10 @@ public class CUsaHab : ISavRWSerialise
         CHabitaculo ElQueEstoy = (BichoAnfitrion != null) ? BichoAnfitrion.GetHabitaculo() : null;
         CMotorPuntos BichoMotorPuntos = (BichoAnfitrion != null)?(CMotorPuntos)BichoAnfitrion.GetMotor():null;
 
-        if ((BichoAnfitrion != null) && (BichoAnfitrion.GetMotor().GetTipoMotor() == (uint)CMotor.TMotoresNum.MTR_PUNTOS) &&
+        if ((BichoAnfitrion != null) && (BichoAnfitrion.GetMotor().GetTipoMotor() == CMotor.TIPO_MOTOR_PUNTOS) &&
             (pPasajero != null) && (ElQueEstoy != null) && 
-            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.FST_numEstadosFisicos)) && 
-            (((int)Movilidad) < ((int)TTipoMovilidad.n_TipoMovilidad)) &&
+            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)) && 
+            (((int)Movilidad) < ((int)TTipoMovilidad.TMOV_NUMERO_DE_MOVILIDADES)) &&
             (BichoAnfitrion.GetPuntoManejo() != null) && 
             (BichoAnfitrion.GetPuntoManejo().GetPuntoType() == CPuntoManejo.TType.TYPE_SOLIDO_COMPLEJO_ASCENSOR))
         {
@@ -1226,8 +1226,8 @@ public class CUsaHab : ISavRWSerialise
         pDestSector = BichoAnfitrion.GetSector().GetMapa().FindSectorCercano(BichoAnfitrion.m_DescPos.Posicion, DestinoPos, BichoAnfitrion.GetSector());
 
         if ((pPasajero != null) && (BichoAnfitrion != null) && (ElQueEstoy != null) && 
-            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.FST_numEstadosFisicos)) && 
-            (((int)Movilidad) < ((int)TTipoMovilidad.n_TipoMovilidad)) &&
+            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)) && 
+            (((int)Movilidad) < ((int)TTipoMovilidad.TMOV_NUMERO_DE_MOVILIDADES)) &&
             (pDestSector != null)  && (ElQueEstoy.Sacar(m_pOwner, (uint)EstFisico, false)))
         {
             SetSonductorFlag(false);
@@ -1268,8 +1268,8 @@ public class CUsaHab : ISavRWSerialise
         CHabitaculo ElQueEstoy = (BichoAnfitrion != null) ? BichoAnfitrion.GetHabitaculo() : null;
 
         if ((pPasajero != null) && (BichoAnfitrion != null) && (ElQueEstoy != null) && 
-            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.FST_numEstadosFisicos)) && 
-            (((int)Movilidad) < ((int)TTipoMovilidad.n_TipoMovilidad)))
+            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)) && 
+            (((int)Movilidad) < ((int)TTipoMovilidad.TMOV_NUMERO_DE_MOVILIDADES)))
         {
             Angulo.Set(BichoAnfitrion.GetAngulo());
 
@@ -1340,8 +1340,8 @@ public class CUsaHab : ISavRWSerialise
         bool devolver = false;
 
         if ((pPasajero != null) &&
-            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.FST_numEstadosFisicos)) &&
-            (((int)Movilidad) < ((int)TTipoMovilidad.n_TipoMovilidad)) &&
+            (((int)EstFisico) < ((int)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)) &&
+            (((int)Movilidad) < ((int)TTipoMovilidad.TMOV_NUMERO_DE_MOVILIDADES)) &&
             (BuscaSalida(ref DestPos, ref pDestSector, ref DestAngSalida, EstFisico, Movilidad)))
         {
             // BuscaSalida has already set DestPos and the sector. Sacar is only asked to release
@@ -1378,7 +1378,7 @@ public class CUsaHab : ISavRWSerialise
     {
         // Nothing is moved if there is no sector or the state is out of range. Swimming and diving
         // hand placement to the motor's own modes.
-        if ((pSector != null) && (((int)EstadoFisico) < ((int)CBicho.TEstadoFisico.FST_numEstadosFisicos)))
+        if ((pSector != null) && (((int)EstadoFisico) < ((int)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)))
         {
             if (EstadoFisico == CBicho.TEstadoFisico.FST_NADANDO)
             {
