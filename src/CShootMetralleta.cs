@@ -572,7 +572,7 @@ public class CShootMetralleta : CShoot
 
 	protected void DescPosCompleta(int iEscenario, TDescriptorPosicion pDescPos)
 	{
-		CMapaSectores mapa = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)iEscenario);
+		CMapa mapa = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)iEscenario);
 		TSector tSector = mapa.FindSector3D(pDescPos.Posicion);
 		pDescPos.pSector = tSector;
 	}

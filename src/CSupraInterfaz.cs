@@ -1659,7 +1659,7 @@ public class CSupraInterfaz
             if (cSubInterfaz != null)
             {
                 CImpacto cImpacto = new CImpacto();
-                cImpacto.Set((!GlobalMembers.GetKeyStatus_CodigoDeveloper(13)) ? CImpacto.TTipoImpacto.TIMPAC_BALA : CImpacto.TTipoImpacto.TIMPAC_QUEMADO);
+                cImpacto.Set((!GlobalMembers.GetKeyStatus_CodigoDeveloper(13)) ? CImpacto.TTipoImpacto.PISTOLA : CImpacto.TTipoImpacto.LANZALLAMAS);
                 TMsgImpacto tMsgImpacto = new TMsgImpacto();
                 tMsgImpacto.pImpacto = cImpacto;
                 tMsgImpacto.pBicho = cSubInterfaz.GetBicho();

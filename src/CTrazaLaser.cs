@@ -68,7 +68,7 @@ public class CTrazaLaser
     {
         // Reads the underlying list directly; num is taken once, so the loop assumes the list does
         // not change while traces are created.
-        List<CBicho> blist = Globals.g_pMundo.GetListaBichosBandoAleman().realList;
+        List<CBicho> blist = new List<CBicho>(Globals.g_pMundo.GetListaBichosBandoAleman().realList);
         int num = blist.Count;
 
         // Por cada Bicho

@@ -125,7 +125,7 @@ public class CVPSExplosionTerreno : CVisualParticleSystem
                 // Frame offset is frames minus half the time: with 5 frames and time 10 the offset
                 // is 0, and with time 2 it is 4.
                 pGraf.SetFrameData(Globals.g_RecursosEfectosEspeciales.GetBitmap(m_uFrameStart +
-                                                                                    (m_uNumFrames - (m_time >> 1))));
+                                                                                    (m_uNumFrames - (m_time >> 1))), 0u);
             }
             else
             {

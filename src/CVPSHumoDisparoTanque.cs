@@ -85,7 +85,7 @@ public class CVPSHumoDisparoTanque : CVisualParticleSystem
                 {             // "RadRays95" en sprite.srx (incluído)
                     if (pYelCircleFrame != null)
                     {
-                        pGraf.SetFrameData(pYelCircleFrame);
+                        pGraf.SetFrameData(pYelCircleFrame, 0u);
                         if (InitParticle(m_aParticulas[j], m_vPos, 20.0F, FLARE_VIDA, pGraf) == 0)
                         {
                             GlobalMembers.SetVector(ref m_aParticulas[j].vVel, 0.0f, 0.0f, 0.0f);
@@ -96,7 +96,7 @@ public class CVPSHumoDisparoTanque : CVisualParticleSystem
                 }
                 else if (pBitmapHumo != null)
                 {
-                    pGraf.SetFrameData(pBitmapHumo);
+                    pGraf.SetFrameData(pBitmapHumo, 0u);
 
                     if (InitParticle(m_aParticulas[j], m_vPos, 10.0F,
                                                  (uint)(BASE_VIDA + RandomNumbers.NextNumber() % 10), pGraf) == 0)

@@ -116,7 +116,7 @@ public class CVallaElectrificable : CCompor
         // live changes immediately.
         _pBicho.SetTipoBicho(TipoBicho.TPB_VALLA_ELECTRIFICABLE, (object)m_Info);
 
-        _pBicho.GetFlagsUsable().Set(TUser.TUSER_ALLOW_CUT);     // ||| Flags de selección
+        _pBicho.GetFlagsUsable().Set(268435456u);     // ||| Flags de selección
         _pBicho.GetFlagsCursor().Set(TCursor.TCURSOR_ALLOW_SEL_BICHO);
 
         return iRes;
@@ -587,7 +587,7 @@ public class CVallaElectrificable : CCompor
             // Fallo: posición fuera de los sectores
             if (m_pBicho != null)
             {
-                int idBicho = m_pBicho.GetToken();
+                string idBicho = m_pBicho.GetToken();
             }
         }
 

@@ -1440,7 +1440,7 @@ public class CVentanaVisorMundo : V_CVentana
 						{
 							fInclinacion = m_pDesEmv.GetInclinacionDefecto();
 						}
-						m_pVisorMundo.SetTransformacionMundo(TAngulo.MakeAnguloGrados(fAngulo), TAngulo.MakeAnguloGrados(fInclinacion));
+						m_pVisorMundo.SetTransformacionMundo(TAngulo.MakeAnguloGrados(fAngulo), TAngulo.MakeAnguloGrados(fInclinacion), TVector2.Zero);
 					}
 					SetEsperarFondoDisponible(bEsperar: true);
 					// Limits must be updated for the new scenario and camera before Goto clamps
@@ -2805,9 +2805,9 @@ public class CVentanaVisorMundo : V_CVentana
 				TVector3 vResultAux = new TVector3();
 				TVector3 vResultMundoEsqUL = default(TVector3);
 				TVector3 vResultMundoEsqDR = default(TVector3);
-				m_pVisorMundo.GetTransformacionMundo().MapaAMundo(ref vResultMundoEsqUL, new TVector2(RectVisorMundo.x, RectVisorMundo.y));
-				m_pVisorMundo.GetTransformacionMundo().MapaAMundo(ref vResultMundoEsqDR, new TVector2(RectVisorMundo.x + RectVisorMundo.w, RectVisorMundo.y + RectVisorMundo.h));
-				m_pVisorMundo.GetTransformacionMundo().MapaAMundo(ref pPos, v2Pivote);
+				m_pVisorMundo.GetTransformacionMundo().MapaAMundo(ref vResultMundoEsqUL, new TVector2(RectVisorMundo.x, RectVisorMundo.y), 0f);
+				m_pVisorMundo.GetTransformacionMundo().MapaAMundo(ref vResultMundoEsqDR, new TVector2(RectVisorMundo.x + RectVisorMundo.w, RectVisorMundo.y + RectVisorMundo.h), 0f);
+				m_pVisorMundo.GetTransformacionMundo().MapaAMundo(ref pPos, v2Pivote, 0f);
 				CMapa pMapa = null;
 				if (m_pDesEmv.HayEscenariosAdicionales())
 				{

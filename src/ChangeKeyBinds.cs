@@ -172,4 +172,14 @@ public partial class ChangeKeyBinds : MonoBehaviour
 
         return false;
     }
+
+    /// <summary>
+    /// Text shown for the current key: its description in the key tables, else the key's name.
+    /// </summary>
+    private string GetStringName()
+    {
+        return ((KeyBindInfo.AvailableKeyCodes)currentKeyCode).GetDescription()
+            ?? ((KeyBindInfo.NonRebindableKeyCodes)currentKeyCode).GetDescription()
+            ?? currentKeyCode.ToString();
+    }
 }

@@ -614,11 +614,11 @@ public class CInfoParamMacroMsb {
         TItemParam pItem;
 
         // Leemos el '<' del principio de la especificacin de mscara....
-        int iToken = pTokenizer.ReadToken(ref pacCad);
+        int iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
         if (iToken != Lex.LEXP_ABRE)
             return 1;
 
-        iToken = pTokenizer.ReadToken(ref pacCad);
+        iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
         if(iToken != Lex.LEXP_IDENT)
             return 1;
 
@@ -641,7 +641,7 @@ public class CInfoParamMacroMsb {
         }
 
         // Leemos el cierre de mascara
-        iToken = pTokenizer.ReadToken(ref pacCad);
+        iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
         if(iSalir == 0 && iToken != Lex.LEXP_CIERRA)
         {
             iSalir=1;
@@ -662,7 +662,7 @@ public class CInfoParamMacroMsb {
         CCadenaDinamica pCad;
 
         // Leemos el id....
-        iToken = pTokenizer.ReadToken(ref pacCad);
+        iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
         
         if(iToken == Lex.LEXP_IDENT)
         {
@@ -687,9 +687,9 @@ public class CInfoParamMacroMsb {
                     // Difficulty maps to entry index: hard is 0, normal is 1, easy is 2. Any other
                     // difficulty leaves the raw value text unchanged.
                     switch(Globals.g_pPerfiles.GetDificultad()) {
-                        case EDificultad.DIFICIL: iNumDif=0; break;
-                        case EDificultad.NORMAL: iNumDif=1; break;
-                        case EDificultad.FACIL: iNumDif=2; break;
+                        case Dificultad.ND_DIFICIL: iNumDif=0; break;
+                        case Dificultad.ND_NORMAL: iNumDif=1; break;
+                        case Dificultad.ND_FACIL: iNumDif=2; break;
                     }
 
                     if(iNumDif != -1) {

@@ -373,4 +373,22 @@ public static partial class KeyBindInfo
 		}
 		return false;
 	}
+
+	/// <summary>
+	/// Text of the first key whose binding includes the action, as the key tables describe it
+	/// (else the key's name); "" when no key is bound to it.
+	/// </summary>
+	public static string GetKeyNameByJvkey(TJVKey jvKey)
+	{
+		foreach (System.Collections.Generic.KeyValuePair<KeyCode, KeyBind> keyBind in KeyBindManager.Instance().GetKeyBinds().configurableKeyBinds)
+		{
+			if (keyBind.Value.action != null && Array.IndexOf(keyBind.Value.action, jvKey) >= 0)
+			{
+				return ((AvailableKeyCodes)keyBind.Key).GetDescription()
+					?? ((NonRebindableKeyCodes)keyBind.Key).GetDescription()
+					?? keyBind.Key.ToString();
+			}
+		}
+		return "";
+	}
 }

@@ -10,7 +10,7 @@ public class TEstadoControl {
     public bool bDisponible;
     public TParamsEstadoControl Parametros;
 
-    public void SetItem(IdElem.Val _IdElem, bool _bDisponible, bool _bIluminado, bool _bBloqueado, int _iSec = -1, int _iNum = -1, bool _bNumRojo = false)
+    public void SetItem(IdElem.Val _IdElem, bool _bDisponible, bool _bIluminado, bool _bBloqueado = false, int _iSec = -1, int _iNum = -1, bool _bNumRojo = false)
     {
         // The interface is updated before the fields are stored.
         HUD_GameToUnity.Instance().SetItem(_IdElem, _bDisponible, _bIluminado, _bBloqueado, _iSec, _iNum, _bNumRojo);
@@ -61,7 +61,7 @@ public class TEstadoControl {
         Parametros.Item.JVKey = JVKey;
     }
 
-    public void SetTriBarras(IdElem.Val _IdElem, bool _bDisponible, bool _bGrupoPrincipalInterfazActivo, bool _bDisponibleOxigeno, bool _bDisponibleEsfuerzo, bool _bDisponibleResistencia, int _iPorcentajeOxigeno, int _iPorcentajeEsfuerzo, int _iPorcentajeResistencia, int _iPesoOxigeno, int _iPesoEsfuerzo, int _iPesoResistencia) {
+    public void SetTriBarras(IdElem.Val _IdElem, bool _bDisponible, bool _bGrupoPrincipalInterfazActivo, bool _bDisponibleOxigeno = false, bool _bDisponibleEsfuerzo = false, bool _bDisponibleResistencia = false, int _iPorcentajeOxigeno = 0, int _iPorcentajeEsfuerzo = 0, int _iPorcentajeResistencia = 0, int _iPesoOxigeno = 0, int _iPesoEsfuerzo = 0, int _iPesoResistencia = 0) {
         IdElem = _IdElem;
         bDisponible = _bDisponible;
         Parametros.TriBarras.bGrupoPrincipalInterfazActivo = _bGrupoPrincipalInterfazActivo;

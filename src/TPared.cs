@@ -14,6 +14,7 @@ using Debug = UnityEngine.Debug;
 
 public class TPared : ISavRWSerialise
 {
+    public const float c_fPrecision = 0.0000002f;      // Precision de los calculos con paredes (CTraceline la comprueba)
     public TVertice pV0;
     public TVertice pV1;														// Vertices del segmento
     public float Z0;

@@ -56,13 +56,16 @@ namespace UnityEngine.Rendering.PostProcessing
 
 	public abstract class PostProcessEffectRenderer<T> : PostProcessEffectRenderer where T : PostProcessEffectSettings
 	{
+		// The effect's settings as the stack hands them to its renderer.
+		public T settings { get; internal set; }
 	}
 
 	public sealed class PropertySheet
 	{
 		public Material material { get; private set; }
+		public MaterialPropertyBlock properties { get; private set; }
 
-		internal PropertySheet(Material material) { this.material = material; }
+		internal PropertySheet(Material material) { this.material = material; properties = new MaterialPropertyBlock(); }
 	}
 
 	public sealed class PropertySheetFactory
@@ -89,6 +92,9 @@ namespace UnityEngine.Rendering.PostProcessing
 		public RenderTargetIdentifier source { get; set; }
 		public RenderTargetIdentifier destination { get; set; }
 		public PropertySheetFactory propertySheets { get; internal set; } = new PropertySheetFactory();
+		// Size of the camera's target in pixels.
+		public int width { get; set; }
+		public int height { get; set; }
 	}
 
 	public static class RuntimeUtilities
