@@ -2798,7 +2798,7 @@ public partial class CInterfazInventario {
     /// Drop-placement rule: a water-capable vehicle prefers a nearby shore, a diving owner drops
     /// only into water, and anything else drops on walkable ground.
     /// </summary>
-    private TiposSuelta GetTipoSuelta(CBicho pBicho) {
+    public TiposSuelta GetTipoSuelta(CBicho pBicho) {
         TiposSuelta iTipoSuelta;
         if (pBicho.GetHabitaculo() != null &&
             (pBicho.GetHabitaculo().GetnFlags() & CHabitaculo.VHC_FLAG_FUNCIONA_SOBRE_AGUA) != 0 &&

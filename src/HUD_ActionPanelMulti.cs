@@ -181,7 +181,7 @@ public class HUD_ActionPanelMulti : MonoBehaviour
 		// Panel items are cleared and the stance panel shown only once when the active id turns
 		// ID_NULL or ID_CHUSMA; prevID blocks repeats while it stays the same, and any other id
 		// hides the stance panel again.
-		if ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo().GetId() == IdAliado.Val.ID_NULL
+		if ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo().GetId() == IdAliado.Val.ID_NULO
             || Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo().GetId() == IdAliado.Val.ID_CHUSMA)
             && Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo().GetId() != this.prevID)
         {

@@ -519,7 +519,7 @@ public class HUD_Inventory : MonoBehaviour
         UnityEngine.Debug.Log("[ADF] PickupItem");
 		// Only the left panel maps to the game's left window; the right and small panels both map
 		// to the right window.
-		CVentanaCuadriculaInv aVentana = ((aPanel.m_panelID != HUD_InventoryPanel.Panels.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
+		CVentanaCuadriculaInv aVentana = ((aPanel.m_panelID != HUD_InventoryPanel.PanelID.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
 		if (aCallGameLeftClick)
 		{
 			Globals.g_pInventario.GetInterfazInventario().Cuadricula_NotificaLEFTCLICK(aVentana, m_TEvInput, m_highlightedGridRef.x, m_highlightedGridRef.y);
@@ -546,7 +546,7 @@ public class HUD_Inventory : MonoBehaviour
 					{
 						consoleCancelButton.SetActive(value: false);
 					}
-					if (consoleDropButton != null && aPanel.m_panelID == HUD_InventoryPanel.Panels.LEFT)
+					if (consoleDropButton != null && aPanel.m_panelID == HUD_InventoryPanel.PanelID.LEFT)
 					{
 						consoleDropButton.SetActive(value: true);
 					}
@@ -595,7 +595,7 @@ public class HUD_Inventory : MonoBehaviour
 		{
 			toPanel.ClearHighlightTiles();
 		}
-		CVentanaCuadriculaInv aVentana = ((toPanel.m_panelID != HUD_InventoryPanel.Panels.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
+		CVentanaCuadriculaInv aVentana = ((toPanel.m_panelID != HUD_InventoryPanel.PanelID.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
 		// The game side must receive the target cell and window before
 		// GestionaLEFTCLICK_ArrastandoObjeto. That call resolves the drop from this state, and
 		// only then does the UI copy be updated to match.
@@ -664,13 +664,13 @@ public class HUD_Inventory : MonoBehaviour
 			singleTDP.DP_NULL();
 			// The world position comes from the left window's owner, so dropped items appear near
 			// the character whose inventory is open.
-			SoltadorObjetos.CalcPosicionSoltarObjeto(propietario, m_moveItem.GetBicho(), ref singleTDP.Posicion, ref singleTDP.pSector);
+			SoltadorObjetos.CalcPosicionSoltarObjeto(propietario, m_moveItem.GetBicho(), ref singleTDP.Posicion, ref singleTDP.pSector, Globals.g_pInventario.GetInterfazInventario().GetTipoSuelta(m_moveItem.GetBicho()));
 			animador2d.SetPosicion(singleTDP.Posicion);
 		}
 		else
 		{
 			CAnimador animador = m_moveItem.GetBicho().GetAnimador();
-			SoltadorObjetos.CalcPosicionSoltarObjeto(Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow().GetPropietario(), m_moveItem.GetBicho(), ref singleTDP.Posicion, ref singleTDP.pSector);
+			SoltadorObjetos.CalcPosicionSoltarObjeto(Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow().GetPropietario(), m_moveItem.GetBicho(), ref singleTDP.Posicion, ref singleTDP.pSector, Globals.g_pInventario.GetInterfazInventario().GetTipoSuelta(m_moveItem.GetBicho()));
 			animador.m_pVisualDinamico.SetPos(singleTDP.Posicion);
 		}
 		// The UI instance is destroyed, and m_moveItem is cleared so no later frame references it.
@@ -724,7 +724,7 @@ public class HUD_Inventory : MonoBehaviour
 		// Loader kits in the INV_KIT_CARGADOR_FRIKI..INV_VACUNA_CARGADOR_ESCROCIO range, ampoules
 		// and syringes are always candidates, even with no identical id in the panel. This relies
 		// on the enum order of IdGfxEnCuad.
-		if ((m_moveItem.m_IdVal >= IdGfxEnCuad.Val.INV_KIT_CARGADOR_FRIKI && m_moveItem.m_IdVal <= IdGfxEnCuad.Val.INV_VACUNA_CARGADOR_ESCROCIO) || m_moveItem.m_IdVal == IdGfxEnCuad.Val.INV_AMPOLLA || m_moveItem.m_IdVal == IdGfxEnCuad.Val.INV_JERINGUILLA)
+		if ((m_moveItem.m_IdVal >= IdGfxEnCuad.Val.INV_CARGADOR_RIFLE && m_moveItem.m_IdVal <= IdGfxEnCuad.Val.INV_CARGADOR_ARPON) || m_moveItem.m_IdVal == IdGfxEnCuad.Val.INV_AMPOLLA || m_moveItem.m_IdVal == IdGfxEnCuad.Val.INV_JERINGUILLA)
 		{
 			isStackable = true;
 		}
@@ -734,7 +734,7 @@ public class HUD_Inventory : MonoBehaviour
 		{
 			// The weapon type is read from the target item, while the limited-ammo check uses the
 			// moving item.
-			bool isLimitedAmmoWeapon = TiposArmas.GetTipoArmaPorTipoBicho(item.GetBicho().GetTipoBicho()) != TipoArma.NULO && Misc.EsArmaConMunicionLimitada(m_moveItem.GetBicho());
+			bool isLimitedAmmoWeapon = TiposArmas.GetTipoArmaPorTipoBicho(item.GetBicho().GetTipoBicho()) != TTipoArma.ARMA_NINGUNA && Misc.EsArmaConMunicionLimitada(m_moveItem.GetBicho());
 			isFusable = panel.getBicho().GetBichoEnInventarioFusionableConBicho(item.GetBicho()) != null;
 			isStackable = isLimitedAmmoWeapon || isFusable;
 		}
@@ -936,7 +936,7 @@ public class HUD_Inventory : MonoBehaviour
 				// syringes instead pulse the item they merged into. Each loop keeps the last
 				// match.
 				IdGfxEnCuad.Val itemToScale = m_moveItem.m_IdVal;
-				if (m_moveItem.m_IdVal >= IdGfxEnCuad.Val.INV_KIT_CARGADOR_FRIKI && m_moveItem.m_IdVal <= IdGfxEnCuad.Val.INV_VACUNA_CARGADOR_ESCROCIO)
+				if (m_moveItem.m_IdVal >= IdGfxEnCuad.Val.INV_CARGADOR_RIFLE && m_moveItem.m_IdVal <= IdGfxEnCuad.Val.INV_CARGADOR_ARPON)
 				{
 					for (int j = 0; j < m_highlightedPanel.GetInventoryList().Count; j++)
 					{
@@ -1025,7 +1025,7 @@ public class HUD_Inventory : MonoBehaviour
 				return;
 			}
 		}
-		CVentanaCuadriculaInv aVentana = ((m_highlightedPanel.m_panelID != HUD_InventoryPanel.Panels.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
+		CVentanaCuadriculaInv aVentana = ((m_highlightedPanel.m_panelID != HUD_InventoryPanel.PanelID.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
 		// The targets are set to (-1,-1) so the game treats the drop as outside the grid, the same
 		// as a mouse click off-grid.
 		m_moveToGridRef = new Vector2Int(-1, -1);
@@ -1144,7 +1144,7 @@ public class HUD_Inventory : MonoBehaviour
 						}
 					}
 				}
-				if (m_moveItem.m_IdVal >= IdGfxEnCuad.Val.INV_KIT_CARGADOR_FRIKI && m_moveItem.m_IdVal <= IdGfxEnCuad.Val.INV_VACUNA_CARGADOR_ESCROCIO)
+				if (m_moveItem.m_IdVal >= IdGfxEnCuad.Val.INV_CARGADOR_RIFLE && m_moveItem.m_IdVal <= IdGfxEnCuad.Val.INV_CARGADOR_ARPON)
 				{
 					for (int m = 0; m < inventoryList.Count; m++)
 					{
@@ -1227,7 +1227,7 @@ public class HUD_Inventory : MonoBehaviour
 		HUD_InventoryPanel highlightedPanel = GetHighlightedPanel();
 		if ((bool)highlightedPanel)
 		{
-			aVentana = ((highlightedPanel.m_panelID != HUD_InventoryPanel.Panels.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
+			aVentana = ((highlightedPanel.m_panelID != HUD_InventoryPanel.PanelID.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
 		}
 		Vector2Int highlightedGridRef = GetHighlightedGridRef();
 		Globals.g_pInventario.GetInterfazInventario().setCurrentGridAndPos(highlightedGridRef.x, highlightedGridRef.y, aVentana);
@@ -1693,7 +1693,7 @@ public class HUD_Inventory : MonoBehaviour
         // ModifKeyState 1 makes the game treat this click as a split. It is reset right after so
         // later clicks are ordinary.
         m_TEvInput.ModifKeyState = 1;
-		CVentanaCuadriculaInv aVentana = ((m_highlightedPanel.m_panelID != HUD_InventoryPanel.Panels.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
+		CVentanaCuadriculaInv aVentana = ((m_highlightedPanel.m_panelID != HUD_InventoryPanel.PanelID.LEFT) ? Globals.g_pInventario.GetInterfazInventario().GetRightInventoryWindow() : Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow());
 		Globals.g_pInventario.GetInterfazInventario().Cuadricula_NotificaLEFTCLICK(aVentana, m_TEvInput, m_highlightedGridRef.x, m_highlightedGridRef.y);
 		m_TEvInput.ModifKeyState = 0;
 		InventoryItemData stackItem = m_highlightedPanel.FindInventoryItemInstance(m_highlightedGridRef);

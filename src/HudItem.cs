@@ -41,5 +41,14 @@ public class HudItem : MonoBehaviour
         return true;
     }
 
+	/// <summary>
+	/// Text of the key bound to this item's action, as the key-bind texts give it; "" when none.
+	/// </summary>
+	public string getKeyString()
+	{
+		m_szJVKey = KeyBindInfo.GetKeyNameByJvkey(m_virtualKey);
+		return m_szJVKey;
+	}
+
     KeyCode m_lastkcode;
 }

@@ -202,7 +202,7 @@ public class Intersecciones
 
 		uint NumVertices = pPoly.GetNVertices();
 		TVector2 pEsquinaSE;
-		pEsquinaSE = Geometry.vzero;
+		pEsquinaSE = TVector2.Zero;
 
 		pEsquinaSE.x = pBox.x + pBox.w;
 		pEsquinaSE.y = pBox.y + pBox.h;
@@ -283,7 +283,7 @@ public class Intersecciones
 
 		uint NumVertices = pPoly.GetNVertices();
 		TVector2 pEsquinaSE;
-		pEsquinaSE = Geometry.vzero;
+		pEsquinaSE = TVector2.Zero;
 
 		pEsquinaSE.x = pBox.x + pBox.w;
 		pEsquinaSE.y = pBox.y + pBox.h;
@@ -359,13 +359,13 @@ public class Intersecciones
 	public static TLadosBox GetLadoSalidaBox(TVector2 EsquinaNO, TVector2 EsquinaSE, TVector2 PosFrom, TVector2 Direc)
 	{
 		TVector2 DirFrom;
-		DirFrom = Geometry.vzero;
+		DirFrom = TVector2.Zero;
 
 		TVector2 DirTo;
-		DirTo = Geometry.vzero;
+		DirTo = TVector2.Zero;
 
 		TVector2 Normal;
-		Normal = Geometry.vzero;
+		Normal = TVector2.Zero;
 		// Normal is perpendicular to Direc; only the sign of each dot product is used, so its
 		// length does not matter.
 		MapaDefs.HallaNormal(ref Normal, Direc);

@@ -189,7 +189,7 @@ public class IssueFormManager : MonoBehaviour
             switch (prevModo)
             {
                 case CGestorAplicacion.TModo.MODO_BRIEFING:
-                case CGestorAplicacion.TModo.MODO_CINEMATICA:
+                case CGestorAplicacion.TModo.MODO_INTERLUDIO:
                     break;
                 default:
                     Globals.g_pGestorAplicacion.SetModo(CGestorAplicacion.TModo.MODO_PAUSA);
@@ -207,7 +207,7 @@ public class IssueFormManager : MonoBehaviour
             switch (prevModo)
             {
                 case CGestorAplicacion.TModo.MODO_BRIEFING:
-                case CGestorAplicacion.TModo.MODO_CINEMATICA:
+                case CGestorAplicacion.TModo.MODO_INTERLUDIO:
                     Globals.g_pGestorAplicacion.SetModo(CGestorAplicacion.TModo.MODO_JUEGO);
                     return;
                 default:

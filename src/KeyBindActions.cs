@@ -872,7 +872,7 @@ public class KeyBindActions
 			// ID_NADIE from that lookup stops the selection, so only an object that maps back to a
 			// real squad id gets selected.
 			IdAliado.Val idAliadoPorBicho = IdAliado.GetIdAliadoPorBicho(sc);
-			if (idAliadoPorBicho != IdAliado.Val.ID_NADIE)
+			if (idAliadoPorBicho != IdAliado.Val.ID_NULO)
 			{
 				GameToUnity.SelectCharacter(idAliadoPorBicho, sc);
 			}

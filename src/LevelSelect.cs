@@ -69,7 +69,7 @@ public class LevelSelect : MonoBehaviour
     public void onClickSaveGame(int aSlot)
     {
         // A negative slot keeps the quick-save slot; any other slot is loaded from its file first.
-        UnitySaveData.Metadata tSlot = UnitySaveData.GetQuickSaveSlot();
+        UnitySaveData.Metadata tSlot = UnitySaveData.GetQuickSaveSlot(0);
         if (aSlot >= 0)
         {
             string bFilename = Globals.g_pGlobalInfo.GetNameFileSlot(aSlot);

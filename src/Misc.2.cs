@@ -309,7 +309,7 @@ public partial class Misc
 		{
 			// Scans the allied ids from ID_EDDIE up to NUM_ALIADOS and stops at the first ally
 			// found; distance is squared and compared only within the same scenario.
-			for (int i = (int)IdAliado.Val.ID_EDDIE; i < (int)IdAliado.Val.NUM_ALIADOS && !bExisteAliadoCerca; i++)
+			for (int i = (int)IdAliado.Val.ID_COMANDO; i < (int)IdAliado.Val.ID_CANTIDAD && !bExisteAliadoCerca; i++)
 			{
 				CBicho pBichoAliado = IdAliado.GetPunteroAliadoPorId((IdAliado.Val)i);
 				if (pBichoAliado != null && !ReferenceEquals(pBichoAliado, pBichoAComprobar) && CompruebaEsAliadoQuePuedeReclutarChusmas(pBichoAliado)
@@ -331,7 +331,7 @@ public partial class Misc
 		bool bExisteAliadoCerca = false;
 		if (pBichoAComprobar != null)
 		{
-			for (int i = (int)IdAliado.Val.ID_EDDIE; i < (int)IdAliado.Val.NUM_ALIADOS && !bExisteAliadoCerca; i++)
+			for (int i = (int)IdAliado.Val.ID_COMANDO; i < (int)IdAliado.Val.ID_CANTIDAD && !bExisteAliadoCerca; i++)
 			{
 				CBicho pBichoAliado = IdAliado.GetPunteroAliadoPorId((IdAliado.Val)i);
 				if (pBichoAliado != null && !ReferenceEquals(pBichoAliado, pBichoAComprobar) && !ReferenceEquals(pBichoAliado, pBichoExcepcion) &&

@@ -896,7 +896,7 @@ public partial class Misc
 		bool bEsAliado = false;
 		IdAliado.Val eIdAliado = IdAliado.GetIdAliadoPorBicho(pBicho);
 		// Allies are the ids in the range from ID_PECAS to ID_WHISKY, both ends included.
-		if (eIdAliado >= IdAliado.Val.ID_PECAS && eIdAliado <= IdAliado.Val.ID_WHISKY)
+		if (eIdAliado >= IdAliado.Val.ID_COMANDO && eIdAliado <= IdAliado.Val.ID_WHISKY)
 		{
 			bEsAliado = true;
 		}
@@ -958,7 +958,7 @@ public partial class Misc
 	static public bool GetHayAlgunBichoControlableEnEscenario(int iEscenario)
 	{
 		bool bHayAlgunBichoControlableEnEscenario = false;
-		for (int i = (int)IdAliado.Val.ID_PECAS; i < (int)IdAliado.Val.ID_ALIADO_MAX && bHayAlgunBichoControlableEnEscenario == false; i++)
+		for (int i = (int)IdAliado.Val.ID_COMANDO; i < (int)IdAliado.Val.ID_CANTIDAD && bHayAlgunBichoControlableEnEscenario == false; i++)
 		{
 			// ID_CAMALEON is skipped, so it never makes a scene count as controllable.
 			if (i != (int)IdAliado.Val.ID_CAMALEON)

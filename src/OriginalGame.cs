@@ -954,17 +954,17 @@ public class OriginalGame : MonoBehaviour {
                     TAngulo aGiroCamara = pCamara.GetGiro();
                     switch (aGiroCamara.GetValorBruto())
                     {
-                        case TAngulo.c_90:
+                        case TAngulo.sc_ANG_90:
                             {
                                 viewIndex = 1; // South
                             }
                             break;
-                        case TAngulo.c_180:
+                        case TAngulo.sc_ANG_180:
                             {
                                 viewIndex = 2; // West
                             }
                             break;
-                        case TAngulo.c_270:
+                        case TAngulo.sc_ANG_270:
                             {
                                 viewIndex = 3; // North
                             }

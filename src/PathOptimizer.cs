@@ -1279,10 +1279,10 @@ public static class PathOptimizer
                 }
                     break;
 
-                case CSectorAngular.TRelacion.REL_INTERSECTA:
-                case CSectorAngular.TRelacion.REL_TANGENTE:
-                case CSectorAngular.TRelacion.REL_LARGO0_DER:
-                case CSectorAngular.TRelacion.REL_LARGO1_DER:
+                case CSectorAngular.TRelacion.REL_INTERSECCION_IZ:
+                case CSectorAngular.TRelacion.REL_INTERSECCION_DER:
+                case CSectorAngular.TRelacion.REL_CONTENIDO:
+                case CSectorAngular.TRelacion.REL_CONTENEDOR:
                     pQuesoActual.CopyFrom(pQuesoInterseccion);
                     break;
             }

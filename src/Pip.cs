@@ -44,7 +44,14 @@ public class Pip : MonoBehaviour
         RenderTargetEnabled
     }
 
-    public PipManager.PipType m_type = PipManager.PipType.Scenario;
+    // What the pip shows: a scenario view, or a radar view that closes when its map is gone.
+    public enum Type
+    {
+        Scenario,
+        Radar
+    }
+
+    public Type m_type = Type.Scenario;
     public GameObject m_exterior;
     public GameObject m_interior;
     public PipInternalCamera m_pipInteriorCamera;
@@ -127,13 +134,13 @@ public class Pip : MonoBehaviour
         switch(m_state)
         {
             case State.ExteriorEnabled:
-                if (m_type == PipManager.PipType.Scenario)
+                if (m_type == Type.Scenario)
                 {
                     HideIfGamePaused();
                 }
                 break;
             case State.InteriorEnabled:
-                if (m_type == PipManager.PipType.Scenario)
+                if (m_type == Type.Scenario)
                 {
                     HideIfGamePaused();
                     var aViewMundo = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoDramatica();
@@ -366,7 +373,7 @@ public class Pip : MonoBehaviour
     /// </summary>
     public CVisorMundo GetVisorMundo()
     {
-        if (m_type == PipManager.PipType.Scenario && Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoDramatica() != null)
+        if (m_type == Type.Scenario && Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoDramatica() != null)
         { 
             return Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoDramatica().GetVisorMundo(); 
         }

@@ -53,7 +53,7 @@ public class PipManager : MonoBehaviour {
         for (PipType i = PipType.Game; i < PipType.NUM_PIPS; i++) {
             PipViewportHandler pip = GetPip(i);
 
-            if (pip != null && pip.GetAction() != PipViewportHandler.PipAction.None) {
+            if (pip != null && pip.GetAction() != PipViewportHandler.PipAction.Disable) {
                 s_enabledFlags |= (1u << (int)i);
             }
         }

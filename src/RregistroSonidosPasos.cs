@@ -122,7 +122,7 @@ public static class RregistroSonidosPasos {
     public static void PlaySonidoPasosSegunSector(TVector3 vPos, TSector pSector, bool bCorriendo, float fVol) {
       // Called with 3, so the result is meant to fall in 0..3 and index uFli; with a value of 4
       // the index would be out of range.
-      uint l_uNumVariacion = s_RandomSonidosPasos.GetRandUnsigned(VARIACIONES_SONIDO_PASOS-1);
+      uint l_uNumVariacion = s_RandomSonidosPasos.GetRandUnsigned(VARIACIONES_SONIDO_PASOS-1, 0);
       int l_iTipoSonidoPasos = SONIDOPASOS_INDEFINIDO;
       
       l_iTipoSonidoPasos = (int)(pSector.GetTipoTerrenoGrafico());

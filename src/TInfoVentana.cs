@@ -390,7 +390,7 @@ public class TInfoVentana
 	{
 		TVectorCyl tvectorCyl;
 		tvectorCyl.Dist = 0f;
-		tvectorCyl.Angle = 0f;
+		tvectorCyl.Ang = TAngulo.c_ZeroAng;
 		tvectorCyl.Altura = 0f;
 		TVector3 tvector;
 		tvector.x = 0f;
@@ -421,7 +421,7 @@ public class TInfoVentana
 	{
 		TVectorCyl tvectorCyl;
 		tvectorCyl.Dist = 0f;
-		tvectorCyl.Angle = 0f;
+		tvectorCyl.Ang = TAngulo.c_ZeroAng;
 		tvectorCyl.Altura = 0f;
 		TVector3 tvector;
 		tvector.x = 0f;

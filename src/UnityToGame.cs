@@ -6,7 +6,7 @@ public static class UnityToGame
     {
         if (Globals.g_pGestorEventos != null)
         {
-            Globals.g_pGestorEventos.EvKeyDown((int)aKey);
+            Globals.g_pGestorEventos.EvKeyDown((int)aKey, false, 0);
         }
     }
 
