@@ -203,7 +203,7 @@ public class ConsoleCamera : MonoBehaviour {
 
                         ConsoleInteractionHandler.Instance.CloseActionOverlay();
 
-                        HUD_ConsoleHUDManager.Instance.SetActiveUICategory();
+                        HUD_ConsoleHUDManager.Instance.SetActiveUICategory(null);
                         HUD_GameToUnity.Instance().m_bottomRightPanel.m_additionals.gameObject.SetActive(false);
 
                         SwitchView();

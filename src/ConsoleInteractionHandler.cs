@@ -216,8 +216,8 @@ public class ConsoleInteractionHandler : MonoBehaviour
     {
         if (playerObject == null)
             return;
-        if ((ConsoleInteractionHandler.Instance.currentState != ConsoleMovement.MovementState.IDLE
-            && ConsoleInteractionHandler.Instance.currentState != ConsoleMovement.MovementState.MOVING) ||
+        if ((ConsoleInteractionHandler.Instance.currentState != ConsoleMovement.MovementState.Idle
+            && ConsoleInteractionHandler.Instance.currentState != ConsoleMovement.MovementState.Moving) ||
             (playerObject.EstaMuertoOMuriendo() || playerObject.GetEstadoFisico() == CBicho.TEstadoFisico.FST_LLEVANDO_ALGO ||
             playerObject.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ENTRANDO_HABITACULO))
             return;
@@ -469,7 +469,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
             {
                 for(int i = 0; i < (int)TablasConsolas.GetNumPosiblesUsables(); ++i)
                 {
-                    var sActionInfo = TablasConsolas.GetInfoUsableSiValidoPorIndice(i);
+                    var sActionInfo = TablasConsolas.GetInfoUsableSiValidoPorIndice(i, 0, 0, 0);
                     if (sActionInfo == null)
                         continue;
                     if(sActionInfo.pnfChequea == null || sActionInfo.pnfChequea(MiscConsolas.Pri_GetBichoSeleccionado(), null, sPared))
@@ -613,7 +613,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
                     }
                     if (sActionInfo.Verbo == TOrdenUsuario.Verbo.Val.V_CORTA_ALAMBRADA)
                     {
-                        if (currentItems[2] != (int)TJVKey.JVK_BOTON_TIJERA)
+                        if (currentItems[2] != (int)TJVKey.JVK_BOTON_TENAZAS)
                             continue;
                     }
                     if (sActionInfo.Verbo == TOrdenUsuario.Verbo.Val.V_ABRE_CON_SOPLETE)
@@ -682,7 +682,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
             }
             else
             {
-                currentItems[i] = (int)TJVKey.JVK_BOTON_VACIO;
+                currentItems[i] = (int)TJVKey.JVK_NINGUNA;
             }
         }
 
@@ -895,7 +895,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         }
 
         if (tOrden.m_Verbo == TOrdenUsuario.Verbo.Val.V_USA_ESCALA_CON_PAD)
-            MiscConsolas.Pri_GetBichoSeleccionado().GetMotor().AvanzaControlPad(new TAngulo(0), 1, false);
+            MiscConsolas.Pri_GetBichoSeleccionado().GetMotor().AvanzaControlPad(TAngulo.c_ZeroAng, 1, false);
 
         // Fences are also bichos, so they are excluded here and fall to the fence branch, which
         // sends the InfoValla data in CORRE mode.
@@ -1175,7 +1175,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
             {
                 TOrdenUsuario overrideOrden = actionOverlay.transform.GetChild(i).GetComponent<HUD_ActionOverlayElement>().overrideOrden;
                 if (overrideOrden != null && overrideOrden.m_Verbo == TOrdenUsuario.Verbo.Val.V_DEJA_DE_COGER
-                    && currentState == ConsoleMovement.MovementState.IDLE && currentBichoOfInterest == null && !force)
+                    && currentState == ConsoleMovement.MovementState.Idle && currentBichoOfInterest == null && !force)
                     return;
             }
         }

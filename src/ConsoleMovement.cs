@@ -403,7 +403,7 @@ public class ConsoleMovement : MonoBehaviour
             {
                 currentState = MovementState.Idle;
                 ConsoleInteractionHandler.Instance.currentState = MovementState.Idle;
-                MiscConsolas.Pri_GetBichoSeleccionado().GetMotor().AvanzaControlPad(TAngulo.c_ZeroAng, 0.0f);
+                MiscConsolas.Pri_GetBichoSeleccionado().GetMotor().AvanzaControlPad(TAngulo.c_ZeroAng, 0.0f, false);
                 MiscConsolas.Pri_GetBichoSeleccionado().GetMotor().Frena();
             }
 
@@ -523,7 +523,7 @@ public class ConsoleMovement : MonoBehaviour
                 {
                     TOrdenUsuario ou = new TOrdenUsuario();
                     ou.RellenaValoresPorDefecto();
-                    ou.m_Verbo = (bicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_AGACHADO) ? TOrdenUsuario.Verbo.Val.V_LEVANTARSE : TOrdenUsuario.Verbo.Val.V_AGACHARSE;
+                    ou.m_Verbo = (bicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_AGACHADO) ? TOrdenUsuario.Verbo.Val.V_LEVANTATE : TOrdenUsuario.Verbo.Val.V_AGACHATE;
                     pSub.MandaOrden(ou);
                 }
             }
@@ -612,7 +612,7 @@ public class ConsoleMovement : MonoBehaviour
                 {
                     currentState = MovementState.Idle;
                     ConsoleInteractionHandler.Instance.currentState = MovementState.Idle;
-                    MiscConsolas.Pri_GetBichoSeleccionado().GetMotor().AvanzaControlPad(TAngulo.c_ZeroAng, 0.0f);
+                    MiscConsolas.Pri_GetBichoSeleccionado().GetMotor().AvanzaControlPad(TAngulo.c_ZeroAng, 0.0f, false);
                     MiscConsolas.Pri_GetBichoSeleccionado().GetMotor().Frena();
 
                     // Offer to drop what is being carried

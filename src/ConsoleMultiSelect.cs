@@ -209,7 +209,7 @@ public class ConsoleMultiSelect : MonoBehaviour
         {
             if (bichoToAdd.GetTipoBando() == TipoBando.TBA_ALIADO)
             {
-                aliados.AddMember(bichoToAdd);
+                aliados.AddMember(bichoToAdd, 0);
             } else
             {
                 Debug.LogError("Trying to add non ally to allies selection.  Don't do that");
@@ -220,7 +220,7 @@ public class ConsoleMultiSelect : MonoBehaviour
     public void ClearAllySelection()
     {
         aliados.BorraHistorial();
-        aliados.VaciaGrupo();
+        aliados.VaciaGrupo(0);
     }
 
     /// <summary>

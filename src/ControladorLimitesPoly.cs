@@ -852,7 +852,7 @@ public static class ControladorLimitesPoly
         int nPunto;
         int nCount = 0;
 
-        var vInterseccion = TVector2.Zero, vInterseccionMenor = TVector2.Zero;
+        TVector2 vInterseccion = TVector2.Zero, vInterseccionMenor = TVector2.Zero;
 
         var aPuntos = new int[] { 0, 0, 0, 0 };
         get_puntos_fuera(_pnewbox, _plim, ref nCount, aPuntos);
@@ -1510,7 +1510,7 @@ public static class ControladorLimitesPoly
         var vMejoresIntersecciones = new TVector2[4];
         for (i = 0; i < nCount; ++i) // buscamos el centroide, en el punto mas cercano a cada vertice
         {
-            var vP0 = TVector2.Zero, vP1 = TVector2.Zero;
+            TVector2 vP0 = TVector2.Zero, vP1 = TVector2.Zero;
             var vIntersec = TVector2.Zero;
             var v1 = _pboxout.GetVertex((uint)aFuera[i]);
             var v0 = pBoxCentro.GetVertex((uint)aFuera[i]);
