@@ -876,7 +876,7 @@ public class COperActivaAlarma : COperacion
 	}
 	public override void Exec()
 	{
-		CGestorAlarmas pGestorAlarmas = Globals.g_pMundo.GetIntendencia().GetGestorAlarmas();
+		CIntGestorAlarmas pGestorAlarmas = Globals.g_pMundo.GetIntendencia().GetGestorAlarmas();
 
             if (m_bActivar == true)
             {
@@ -1282,7 +1282,7 @@ public class COperSustituyeBicho : COperacion
 			if (pGestorVenVisores != null)
 			{
 				// Every viewer window that is following the removed unit stops following it.
-				for (int i = 0; i != (int)CGestorVentanasVisor.TIpoGestorVentanasVisor.GVENVISOR_MAX_VENTANAS; i++)
+				for (int i = 0; i != CGestorVentanasVisor.MAXVENTANAS; i++)
 				{
 					CVentanaVisorMundo pVV = pGestorVenVisores.GetVentanaVisorMundo(i);
 					if (pVV.VisorEstaSiguiendoABicho() && pVV.GetCamaraMovimientoVisor()!= null)

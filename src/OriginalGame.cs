@@ -275,7 +275,7 @@ public class OriginalGame : MonoBehaviour {
             msg.pBicho = pBicho;
             msg.pImpacto = pImpacto;
             msg.DescPosOrigen.CopyFrom(pBicho.GetDescPos_INSTANCE());
-            pBicho.RecibeMensaje((uint)I_CBicho.MENSAJE_EX.RECIBE_IMPACTO, msg);
+            pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, msg);
         }
     }
 
@@ -1185,7 +1185,7 @@ public class OriginalGame : MonoBehaviour {
 
         if (Input.GetKeyDown(KeyCode.Keypad1))
         {
-            for (GameObjectives.Group i = GameObjectives.Group.PRIMARY; i <= GameObjectives.Group.CHICHINABO; i++)
+            for (GameObjectives.Group i = GameObjectives.Group.PRIMARY; i <= GameObjectives.Group.SECRET; i++)
             {
                 Debug.Log("OBJECTIVES GROUP " + i);
                 if (GameObjectives.GetNumObjectives(i) != 0)

@@ -73,7 +73,7 @@ public class TDescriptorMovilidad
         new TDescriptorMovilidad(   0,      0,          12,      TFlagsMovilidades.FLG_MOV_NINGUNO,                 "TMOV_CADAVER                   "),
 
         new TDescriptorMovilidad(   10,     10,         12,      TFlagsMovilidades.FLG_MOV_INMERSION |
-                                                                 TFlagsMovilidades.FLG_MOV_PASAR_DEBAJO_PUERTAS,   "TMOV_RATA                      "),
+                                                                 TFlagsMovilidades.FLG_MOV_PASA_POR_DEBAJO_DE_PUERTAS,   "TMOV_RATA                      "),
 
         new TDescriptorMovilidad(   10,     10,         12,      TFlagsMovilidades.FLG_MOV_NINGUNO,                 "TMOV_ALEMAN                    "),
         new TDescriptorMovilidad(   10000,  10000,      12,      TFlagsMovilidades.FLG_MOV_NINGUNO,                 "TMOV_ALEMAN_BUCEANDO           "),

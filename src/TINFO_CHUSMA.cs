@@ -196,7 +196,7 @@ public class TINFO_CHUSMA
 		{
 			bool bTeCubro = false;
 
-			CImpacto.TInfo pInfo = _pImpacto.pImpacto.GetInfo();
+			CImpacto.TInfoImpacto pInfo = _pImpacto.pImpacto.GetInfo();
 
 			switch (pInfo.TipoImpacto)
 			{

@@ -127,7 +127,7 @@ namespace SectionZero
 			  // Si no se había soltado, lo soltamos ahora.
 			  if (!m_bSoltado)
 			  {
-				  uint SEC_SOLTAR = ((  m_pBicho.GetGEL().GetEstadoLogico()== EstadoLogicoPeaton.ELP_EN_PIE ) ? (uint)587 : 588);
+				  uint SEC_SOLTAR = ((  m_pBicho.GetGEL().GetEstadoLogico()== CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL ) ? (uint)587 : 588);
 				  m_pComporUsuario.ActivaFramesRepresentativos(SEC_SOLTAR);
 
 				  PonExplosivo();
@@ -166,23 +166,23 @@ namespace SectionZero
 		{
 			base.RellenaInfoAliado(pInfoAliado);
 			pInfoAliado.uNumBombas = m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_BOMBA);
-			pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)EFlagsLleva.TLE_BOMBAS, pInfoAliado.uNumBombas !=0);
+			pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA, pInfoAliado.uNumBombas !=0);
 			
 			pInfoAliado.uNumBombasAct = m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_BOMBA_ACT);
-			pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)EFlagsLleva.TLE_BOMBAS_ACT, pInfoAliado.uNumBombasAct !=0);
+			pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA_ACT, pInfoAliado.uNumBombasAct !=0);
 			
 			CBicho pBicho  = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_MINA, null);
 			if (pBicho != null)
 			{
 			  pInfoAliado.uNumMinas = ((TBombaInfo) pBicho.GetInfoEspecial()).GetNumUnidades();
-				pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)EFlagsLleva.TLE_MINAS_LAPA, pInfoAliado.uNumMinas !=0);
+				pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)TInfoAliado.FL_LLEVA_MINA, pInfoAliado.uNumMinas !=0);
 			}
 
 			pBicho = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_MINACONTRACARRO, null);
 			if (pBicho != null)
 			{
 			  pInfoAliado.uNumMinasContraCarro = ((TBombaInfo) pBicho.GetInfoEspecial()).GetNumUnidades();
-				pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)EFlagsLleva.TLE_MINAS_CONTRACARRO, pInfoAliado.uNumMinasContraCarro !=0);
+				pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)TInfoAliado.FL_LLEVA_MINACONTRACARRO, pInfoAliado.uNumMinasContraCarro !=0);
 			}
 
 		  ActivadorSenueloActivo(pInfoAliado);
@@ -344,7 +344,7 @@ namespace SectionZero
 		  }
 		  // The action ends on a completed or an interrupted animation.
 		  if (m_pComporUsuario.GetEstadoAnim() != CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO &&
-			(m_pComporUsuario.GetEstadoAnim() == CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO || m_pComporUsuario.GetEstadoAnim() == CGestorAnimPeaton.TEstadoEjecucion.STE_INTERRUMPIDO)) {
+			(m_pComporUsuario.GetEstadoAnim() == CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO || m_pComporUsuario.GetEstadoAnim() == CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA)) {
 			IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 		  }
 		}
@@ -381,7 +381,7 @@ namespace SectionZero
 				// A bomb is activated only when it lies loose or its container's bando is not 0.
 				if (pBichoCont == null || pBichoCont.GetTipoBando() != 0)
 				{
-				  pBicho.RecibeMensaje(Mensaje.MSG_ACTIVA, m_pBicho);
+				  pBicho.RecibeMensaje((int)TMensaje.MSG_ACTIVA_EXPLOSIVO, m_pBicho);
 				}
 			  }
 			}
@@ -441,7 +441,7 @@ namespace SectionZero
 			TAngulo AnguloFinal = TAngulo.c_ZeroAng;
 			TTipoMovilidad TipoMov = m_pComporUsuario.GetMovilidad();
 			bool bEsCarrera = (pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE);
-			TTipoFlagsMov Flags = m_pComporUsuario.GetFlagsMovimiento(bEsCarrera);
+			uint Flags = m_pComporUsuario.GetFlagsMovimiento(bEsCarrera);
 			// Buscamos dónde soltarlo
 			if (Misc.CalculaBuenDestinoConMovilidadYFlags(DescPosTemporal, pOrdenUsuario.u.Pos, m_pBicho, TipoMov, Flags))
 			{
@@ -507,7 +507,7 @@ namespace SectionZero
 		    case TipoBicho.TPB_MINA:
 		    case TipoBicho.TPB_MINACONTRACARRO:
 		    {
-			  m_pExplosivo.RecibeMensaje(Mensaje.MSG_ACTIVA, m_pBicho);
+			  m_pExplosivo.RecibeMensaje((int)TMensaje.MSG_ACTIVA_EXPLOSIVO, m_pBicho);
 		    }
 		    break;
 		  }
@@ -581,7 +581,7 @@ namespace SectionZero
 		{
 		  if (Misc.CompruebaPuedeDesactivarBomba(m_pExplosivo, m_pBicho))
 		  {
-			m_pExplosivo.RecibeMensaje(Mensaje.MSG_DESACTIVAME, m_pBicho);
+			m_pExplosivo.RecibeMensaje((int)TMensaje.MSG_DESACTIVA_EXPLOSIVO, m_pBicho);
 			m_bDesactivado = true;
 		  }
 		}
@@ -612,7 +612,7 @@ namespace SectionZero
 		  case TEstado.PONIENDO_EXPLOSIVO:
 			if (!m_bSoltado)
 			{
-			  uint SEC_SOLTAR = ((  m_pBicho.GetGEL().GetEstadoLogico()== EstadoLogicoPeaton.ELP_EN_PIE ) ? (uint)587 : 588);
+			  uint SEC_SOLTAR = ((  m_pBicho.GetGEL().GetEstadoLogico()== CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL ) ? (uint)587 : 588);
 			  m_pComporUsuario.ActivaFramesRepresentativos(SEC_SOLTAR);
 			  PonExplosivo();
 			}
@@ -645,14 +645,14 @@ namespace SectionZero
 			if (pInfoActivador != null)
 			  pDecoyInfo = ((TDecoyInfo) (pInfoActivador.pSenuelo).GetInfoEspecial());
 
-			if (pInfoAliado.FlagsLleva.IsSetFlagNum((uint)EFlagsLleva.TLE_ENCENDEDOR))
+			if (pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_ACTIVADOR_SENUELO))
 			{
-				if (pInfoAliado.FlagsGenerales.IsSet((uint)InfoBombaGeneral.IBC_ENCENDER_SENUELO) &&
+				if (pInfoAliado.FlagsGenerales.IsSet((uint)TInfoAliado.FL_SENUELO_ON) &&
 					pDecoyInfo != null && !pDecoyInfo.bRoto)
 				{
 					bActiva = true;
 				}
-				else if (pInfoAliado.FlagsGenerales.IsSet((uint)InfoBombaGeneral.IBC_APAGAR_SENUELO) ||
+				else if (pInfoAliado.FlagsGenerales.IsSet((uint)TInfoAliado.FL_SENUELO_OFF) ||
 				pDecoyInfo != null && pDecoyInfo.bRoto)
 				{
 					bActiva = true;
@@ -683,7 +683,7 @@ namespace SectionZero
 		/// </summary>
 		uint GetSecSoltar()
 		{
-		  if (m_pBicho.GetGEL().GetEstadoLogico()== EstadoLogicoPeaton.ELP_EN_PIE )
+		  if (m_pBicho.GetGEL().GetEstadoLogico()== CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL )
 		  {
 			return 587;
 		  }

@@ -64,7 +64,7 @@ namespace SectionZero
 					pInfoActivador.pSenuelo.GetBichoContenedorEnElQueEsta() == null)
             {
 				m_pComporUsuario.ActivaIniciativaPropia(true);
-				pSenaloid.RecibeMensaje(Mensaje.MSG_ENCIENDETE, null);
+				pSenaloid.RecibeMensaje((int)TMensaje.MSG_ENCIENDETE, null);
                 PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
             }
             else
@@ -86,7 +86,7 @@ namespace SectionZero
 					pInfoActivador.pSenuelo.GetBichoContenedorEnElQueEsta() == null)
            {
 				m_pComporUsuario.ActivaIniciativaPropia(true);
-				pSenaloid.RecibeMensaje(Mensaje.MSG_APAGATE, null);
+				pSenaloid.RecibeMensaje((int)TMensaje.MSG_APAGATE, null);
 				PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
            }
             else
@@ -145,7 +145,7 @@ namespace SectionZero
 	  CBicho pSenaloid = m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR);
 	  if (pSenaloid != null)
       {
-		pInfoAliado.FlagsLleva.SetFlagNum((uint)EFlagsLleva.TLE_ENCENDEDOR);
+		pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_ACTIVADOR_SENUELO);
         TInfoActivador pInfoActivador = (TInfoActivador) pSenaloid.GetInfoEspecial();
         // The far flag is cleared only when the decoy lies loose in the scene.
         if (pInfoActivador.pSenuelo.GetBichoContenedorEnElQueEsta() == null)
@@ -160,11 +160,11 @@ namespace SectionZero
 				// Está lo bastante cerca como para que de un feedback en pantalla principal.
 				if (pInfoDecoy.bEncendido)
 				{
-					pInfoAliado.FlagsGenerales.Set((uint)InfoBombaGeneral.IBC_ENCENDER_SENUELO);
+					pInfoAliado.FlagsGenerales.Set((uint)TInfoAliado.FL_SENUELO_ON);
 				}
 				else
 				{
-					pInfoAliado.FlagsGenerales.Set((uint)InfoBombaGeneral.IBC_APAGAR_SENUELO);
+					pInfoAliado.FlagsGenerales.Set((uint)TInfoAliado.FL_SENUELO_OFF);
 				}
 		  	}
 		  	else
@@ -173,11 +173,11 @@ namespace SectionZero
 				// recibir un feedback directo.
 				if (pInfoDecoy.bEncendido)
 				{
-					pInfoAliado.FlagsGenerales2.Set((uint)InfoBombaGeneral2.IBC2_SE_QUEDA_ENCENDIDO);
+					pInfoAliado.FlagsGenerales2.Set((uint)TInfoAliado.FL_SENUELO_ON_FUERA_RANGO);
 				}
 				else
 				{
-					pInfoAliado.FlagsGenerales2.Set((uint)InfoBombaGeneral2.IBC2_SE_QUEDA_APAGADO);
+					pInfoAliado.FlagsGenerales2.Set((uint)TInfoAliado.FL_SENUELO_OFF_FUERA_RANGO);
 		  		}
 			}
 		}
