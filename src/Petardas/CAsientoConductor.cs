@@ -260,7 +260,7 @@ namespace Petardas
             // The movement state follows the speed flag of the order: fast gives
             // ST_MOVIENDOSE_RAPIDO, normal gives ST_MOVIENDOSE_NORMAL.
             m_pGStVehiculo.SetEstadoMovimiento(pPilotoGoto.bVelRapida ? TEstadoMovVehiculo.ST_MOVIENDOSE_RAPIDO
-                                                                         : TEstadoMovVehiculo.ST_MOVIENDOSE_NORMAL);
+                                                                         : TEstadoMovVehiculo.ST_MOVIENDOSE);
         }
 
         private void Msg_PilotoPara()
@@ -316,7 +316,7 @@ namespace Petardas
                 {
                     m_pGStVehiculo.SetEstadoMovimiento(pInfoControl.bTurbo ?
                                                             TEstadoMovVehiculo.ST_MOVIENDOSE_RAPIDO
-                                                                : TEstadoMovVehiculo.ST_MOVIENDOSE_NORMAL);
+                                                                : TEstadoMovVehiculo.ST_MOVIENDOSE);
                 }
                 else
                 {
