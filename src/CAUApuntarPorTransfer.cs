@@ -387,7 +387,7 @@ public class CAUApuntarPorTransfer : CAcUsuario
 	{
 		if (m_uEstado == TEstado.INACTIVA)
 		{
-			m_pComporUsuario.ActivaIniciativaPropia(b: true);
+			m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 			m_pComporUsuario.PonSecuencia(353u);
 			m_pComporUsuario.PonSecuenciaDummy(353u);
 			m_uEstado = TEstado.EN_ANIMACION_APUNTANDO_DENTRO;
@@ -402,7 +402,7 @@ public class CAUApuntarPorTransfer : CAcUsuario
 		{
 			if (m_uEstado == TEstado.APUNTANDO_POR_TRANSFER || m_uEstado == TEstado.APUNTANDO_POR_OTRA_VENTANA)
 			{
-				m_pComporUsuario.ActivaIniciativaPropia(b: true);
+				m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 				m_pComporUsuario.ArmaDesenfundada();
 				TVector3 Posicion = pOrdenUsuario.u.Pos.Posicion;
 				DisparaPosicion(Posicion);
@@ -420,7 +420,7 @@ public class CAUApuntarPorTransfer : CAcUsuario
 		{
 			if (m_uEstado == TEstado.APUNTANDO_POR_TRANSFER || m_uEstado == TEstado.APUNTANDO_POR_OTRA_VENTANA)
 			{
-				m_pComporUsuario.ActivaIniciativaPropia(b: true);
+				m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 				m_pComporUsuario.ArmaDesenfundada();
 				CBicho pBichoADisparar = pOrdenUsuario.u.pBicho;
 				DisparaABicho(pBichoADisparar);
@@ -438,7 +438,7 @@ public class CAUApuntarPorTransfer : CAcUsuario
 		{
 			if (m_uEstado == TEstado.APUNTANDO_POR_TRANSFER || m_uEstado == TEstado.APUNTANDO_POR_OTRA_VENTANA)
 			{
-				m_pComporUsuario.ActivaIniciativaPropia(b: true);
+				m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 				m_pComporUsuario.ArmaDesenfundada();
 				CDummy pDummyADisparar = pOrdenUsuario.u.pDummy;
 				DisparaADummy(pDummyADisparar);
@@ -454,7 +454,7 @@ public class CAUApuntarPorTransfer : CAcUsuario
 	{
 		if (Misc.CompruebaPuedeApuntarMirillaPorVentana(pOrdenUsuario.u.pBicho, m_pBicho, true))
 		{
-			m_pComporUsuario.ActivaIniciativaPropia(b: true);
+			m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 			Pri_MeteMirillaEnTransfer(pOrdenUsuario.u.pBicho);
 		}
 	}
@@ -467,7 +467,7 @@ public class CAUApuntarPorTransfer : CAcUsuario
 	{
 		if (m_bVentanaDramatica)
 		{
-			m_pComporUsuario.ActivaIniciativaPropia(b: true);
+			m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 			m_pVentanaPorLaQueApuntoADistancia = null;
 			Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().DejoDeUtilizarLaVentanaDramatica(m_iNumVentanaDramatica);
 			m_bVentanaDramatica = false;
@@ -483,7 +483,7 @@ public class CAUApuntarPorTransfer : CAcUsuario
 	{
 		if (m_bVentanaDramatica)
 		{
-			m_pComporUsuario.ActivaIniciativaPropia(b: true);
+			m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 			m_pVentanaPorLaQueApuntoADistancia = null;
 			Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().DejoDeUtilizarLaVentanaDramatica(m_iNumVentanaDramatica);
 			m_bVentanaDramatica = false;

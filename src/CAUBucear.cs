@@ -653,13 +653,13 @@ public class CAUBucear : CAcUsuario
             switch (tInfoPuerta.GetModoAlEntrar())
             {
                 case 1:
-                    m_pBicho.GetMotor().Transfer(tInfoPuerta.GetSectorDestino(), tInfoPuerta.GetPosDestino(), tInfoPuerta.GetAnguloDestino(), bNotificarCambioEscenario: true, CBicho.TEstadoFisico.FST_ANDANDO);
+                    m_pBicho.GetMotor().Transfer(tInfoPuerta.GetSectorDestino(), tInfoPuerta.GetPosDestino(), tInfoPuerta.GetAnguloDestino(), bAnimar: true, CBicho.TEstadoFisico.FST_ANDANDO);
                     bTransferido = true;
                     break;
                 case 2:
                     if (m_pBicho.GetMotor().ModoBucearValido(tInfoPuerta.GetPosDestino(), tInfoPuerta.GetEscenarioDestino()) != null)
                     {
-                        m_pBicho.GetMotor().Transfer(tInfoPuerta.GetSectorDestino(), tInfoPuerta.GetPosDestino(), tInfoPuerta.GetAnguloDestino(), bNotificarCambioEscenario: true, CBicho.TEstadoFisico.FST_BUCEANDO);
+                        m_pBicho.GetMotor().Transfer(tInfoPuerta.GetSectorDestino(), tInfoPuerta.GetPosDestino(), tInfoPuerta.GetAnguloDestino(), bAnimar: true, CBicho.TEstadoFisico.FST_BUCEANDO);
                         bTransferido = true;
                     }
                     else
@@ -668,7 +668,7 @@ public class CAUBucear : CAcUsuario
                     }
                     break;
                 case 3:
-                    m_pBicho.GetMotor().Transfer(tInfoPuerta.GetSectorDestino(), tInfoPuerta.GetPosDestino(), tInfoPuerta.GetAnguloDestino(), bNotificarCambioEscenario: true, CBicho.TEstadoFisico.FST_AGACHADO);
+                    m_pBicho.GetMotor().Transfer(tInfoPuerta.GetSectorDestino(), tInfoPuerta.GetPosDestino(), tInfoPuerta.GetAnguloDestino(), bAnimar: true, CBicho.TEstadoFisico.FST_AGACHADO);
                     bTransferido = true;
                     break;
             }

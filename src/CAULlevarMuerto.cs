@@ -967,7 +967,7 @@ public class CAULlevarMuerto : CAcUsuario
 				CPSystemChapoteo cPSystemChapoteo = new CPSystemChapoteo();
 				if (cPSystemChapoteo.Init(GameToUnity.ParticleSystem.SplashMedium, GameToUnity.UpdateToBodgedPos(PosSoltar.Posicion), TVector3.Zero, ChapoteoType.CHAPOTEO_SUAVE, m_pBicho.m_nEscenario) != 1)
 				{
-					cPSystemChapoteo.ActivarSistema(bActivar: false);
+					cPSystemChapoteo.ActivarSistema(aForcePlayFlag: false);
 				}
 				cEfectoVPSimple.Start();
 				Globals.g_pMundo.MeteEfectoEnMundo(cEfectoVPSimple);
@@ -1031,7 +1031,7 @@ public class CAULlevarMuerto : CAcUsuario
 					CPSystemChapoteo cPSystemChapoteo = new CPSystemChapoteo();
 					if (cPSystemChapoteo.Init(GameToUnity.ParticleSystem.SplashMedium, GameToUnity.UpdateToBodgedPos(PosSoltar.Posicion), TVector3.Zero, ChapoteoType.CHAPOTEO_SUAVE, PosSoltar.pSector.GetIndiceEscenario()) != 1)
 					{
-						cPSystemChapoteo.ActivarSistema(bActivar: false);
+						cPSystemChapoteo.ActivarSistema(aForcePlayFlag: false);
 					}
 					cEfectoVPSimple.Start();
 					Globals.g_pMundo.MeteEfectoEnMundo(cEfectoVPSimple);
@@ -1057,7 +1057,7 @@ public class CAULlevarMuerto : CAcUsuario
 			if (m_bEliminar)
 			{
 				m_pMuerto.SetPintable(bPintable: false);
-				Globals.g_pMundo.SacaBichoDeListas(m_pMuerto, 13u, bNotificarMundoBicho: true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pMuerto, 13u, bComunicaErrorSoloEnProcesoDeCarga: true);
 				m_pMuerto.RecibeMensaje(270);
 			}
 		}
@@ -1085,7 +1085,7 @@ public class CAULlevarMuerto : CAcUsuario
 		m_pMuerto.RecibeMensaje(270);
 		m_pBicho.GetMotor().SetModoAndar();
 		m_pMuerto.SetPintable(bPintable: false);
-		Globals.g_pMundo.SacaBichoDeListas(m_pMuerto, 13u, bNotificarMundoBicho: true);
+		Globals.g_pMundo.SacaBichoDeListas(m_pMuerto, 13u, bComunicaErrorSoloEnProcesoDeCarga: true);
 	}
 
 	private void AutotransferBicho()

@@ -366,8 +366,8 @@ public class CAUSaltarPorTransfer : CAcUsuario
 		if (m_pBicho.m_nEscenario != m_iEscenarioInicio)
 		{
 			m_iEscenarioInicio = m_pBicho.m_nEscenario;
-			Misc.GestionaCamaraAlTransferir(m_pBicho, m_pTransfer, bSaltoGancho: false);
-			m_pBicho.SetEstoyCambiandoDeEscenario(bSet: false, 0);
+			Misc.GestionaCamaraAlTransferir(m_pBicho, m_pTransfer, bDesdeAsomado: false);
+			m_pBicho.SetEstoyCambiandoDeEscenario(bEstoy: false, 0);
 		}
 		CMotor.TEstado EstadoMotor = m_pBicho.GetMotor().GetEstado();
 		switch (EstadoMotor)
@@ -442,7 +442,7 @@ public class CAUSaltarPorTransfer : CAcUsuario
 		if (m_pBicho.m_nEscenario != m_iEscenarioInicio)
 		{
 			m_iEscenarioInicio = m_pBicho.m_nEscenario;
-			Misc.GestionaCamaraAlTransferir(m_pBicho, m_pTransfer, bSaltoGancho: false);
+			Misc.GestionaCamaraAlTransferir(m_pBicho, m_pTransfer, bDesdeAsomado: false);
 		}
 		EstadoMotor = m_pBicho.GetMotor().GetEstado();
 		switch (EstadoMotor)
@@ -590,19 +590,19 @@ public class CAUSaltarPorTransfer : CAcUsuario
 		{
 			m_pBicho.GetMotor().SaltaPorTransferImpulsado(m_pTransfer);
 			m_uEstado = TEstado.SALTANDO_CON_IMPULSO;
-			m_pBicho.SetEstoyCambiandoDeEscenario(bSet: true, nEscenarioFinSalto);
+			m_pBicho.SetEstoyCambiandoDeEscenario(bEstoy: true, nEscenarioFinSalto);
 		}
 		else if (pTIVSecundaria != null && pTIVSecundaria.TieneGancho() && m_bPuedoSaltarAGancho)
 		{
 			m_pBicho.GetMotor().SaltaPorTransferHastaGancho(m_pTransfer);
 			m_uEstado = TEstado.SALTANDO_POR_TRANSFER;
-			m_pBicho.SetEstoyCambiandoDeEscenario(bSet: true, nEscenarioFinSalto);
+			m_pBicho.SetEstoyCambiandoDeEscenario(bEstoy: true, nEscenarioFinSalto);
 		}
 		else if (TIVActual.TieneEscalaDesenrollable() && m_bPuedoSaltarAEscala)
 		{
 			m_pBicho.GetMotor().SaltaPorTransferHastaEscala(m_pTransfer);
 			m_uEstado = TEstado.SALTANDO_POR_TRANSFER;
-			m_pBicho.SetEstoyCambiandoDeEscenario(bSet: true, nEscenarioFinSalto);
+			m_pBicho.SetEstoyCambiandoDeEscenario(bEstoy: true, nEscenarioFinSalto);
 		}
 		else if (TIVActual.TieneCable() && m_bPuedoSaltarACable)
 		{
@@ -611,20 +611,20 @@ public class CAUSaltarPorTransfer : CAcUsuario
 			// it drop out of list 4, and only if it is in that list.
 			if (!m_bMeHanVisto && (m_pBicho.GetFlagsListas() & 4u) != 0)
 			{
-				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, 4u, bMenosPrioritario: true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, 4u, bComunicaErrorSoloEnProcesoDeCarga: true);
 			}
 		}
 		else if (TIVActual.TieneFachada() && m_bPuedoSaltarAFachada)
 		{
 			m_pBicho.GetMotor().CuelatePorVentanaHastaFachada(m_pTransfer);
 			m_uEstado = TEstado.SALTANDO_POR_TRANSFER;
-			m_pBicho.SetEstoyCambiandoDeEscenario(bSet: true, nEscenarioFinSalto);
+			m_pBicho.SetEstoyCambiandoDeEscenario(bEstoy: true, nEscenarioFinSalto);
 		}
 		else if (TIVActual.TieneCanalon() && m_bPuedoSaltarACanalon)
 		{
 			m_pBicho.GetMotor().SaltaPorTransferHastaCanalon(m_pTransfer);
 			m_uEstado = TEstado.SALTANDO_POR_TRANSFER;
-			m_pBicho.SetEstoyCambiandoDeEscenario(bSet: true, nEscenarioFinSalto);
+			m_pBicho.SetEstoyCambiandoDeEscenario(bEstoy: true, nEscenarioFinSalto);
 		}
 		else
 		{

@@ -164,7 +164,7 @@ public class CAUTransportaObjeto : CAcUsuario
 		}
 		m_pObjeto = null;
 		m_pTransferAlQueVoy = null;
-		m_pComporUsuario.ActivaIniciativaPropia(flag: false);
+		m_pComporUsuario.ActivaIniciativaPropia(bActiva: false);
 		m_uEstado = TEstado.INACTIVA;
 	}
 
@@ -239,7 +239,7 @@ public class CAUTransportaObjeto : CAcUsuario
 		m_pObjeto = pOrdenUsuario.u.pBicho;
 		if (m_pObjeto != null)
 		{
-			m_pComporUsuario.ActivaIniciativaPropia(flag: true);
+			m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 			bool pbPermiteCorrer = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
 			CGestorEstadosLogicos.TEstadoLogico estadoLog = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
 			if (m_pComporUsuario.VeteABicho(m_pObjeto, pbPermiteCorrer, estadoLog, TTipoUso.USO_APROXIMAR) == 0)
@@ -265,7 +265,7 @@ public class CAUTransportaObjeto : CAcUsuario
 		{
 			m_pComporUsuario.Para();
 		}
-		m_pComporUsuario.ActivaIniciativaPropia(flag: true);
+		m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 		bool flag = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
 		float pfVelocidad = Misc.CompruebaVelocidadBuscadorSegunBicho(m_pBicho, flag);
 		m_pBicho.GetMotor().AvanzaControlPad(pOrdenUsuario.u.Angulo, pfVelocidad, flag);
@@ -274,7 +274,7 @@ public class CAUTransportaObjeto : CAcUsuario
 
 	private void GestionaOrdenVeteAPunto(TOrdenUsuario pOrdenUsuario)
 	{
-		m_pComporUsuario.ActivaIniciativaPropia(flag: true);
+		m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 		// Point orders never run while carrying.
 		bool pbPermiteCorrer = false;
 		bool flag = false;

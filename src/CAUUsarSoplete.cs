@@ -134,7 +134,7 @@ public class CAUUsarSoplete : CAcUsuario
         // Releases the transfer lock taken when the order was accepted. This runs even when the
         // action never got past the approach, so the blowtorch never stays locked.
         CBicho bicho = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_SOPLETE);
-        bicho.SetNoTransferiblePorUso(bOnOff: false);
+        bicho.SetNoTransferiblePorUso(bNoTransferible: false);
         m_bUsado = false;
     }
 
@@ -201,7 +201,7 @@ public class CAUUsarSoplete : CAcUsuario
         CBicho cBicho = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_SOPLETE);
         // Locks the blowtorch against transfer while the action owns it. The lock is released in
         // IniciaDesactivacion on every exit.
-        cBicho.SetNoTransferiblePorUso(bOnOff: true);
+        cBicho.SetNoTransferiblePorUso(bNoTransferible: true);
         if (m_pComporUsuario.VeteABicho(m_pTarget, bCorre, eMovMinimo) == 0)
         {
             if (!m_bTargetHumano)

@@ -39,7 +39,7 @@ public class CAUUsarTelefono : CAcUsuario
         int result = base.Init(pMsb);
         if (result == 0)
         {
-            m_bPuedoMandarAPunto = pMsb.FindKeyedBool("PUEDO_MANDAR_A_PUNTO", bDefault: false);
+            m_bPuedoMandarAPunto = pMsb.FindKeyedBool("PUEDO_MANDAR_A_PUNTO", bValorDefecto: false);
         }
         return result;
     }

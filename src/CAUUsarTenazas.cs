@@ -160,7 +160,7 @@ public class CAUUsarTenazas : CAcUsuario
         CBicho cBicho = m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_TENAZAS);
         if (cBicho != null)
         {
-            cBicho.SetNoTransferiblePorUso(bNoTransferiblePorUso: false);
+            cBicho.SetNoTransferiblePorUso(bNoTransferible: false);
         }
 
         m_pComporUsuario.Para();
@@ -264,7 +264,7 @@ public class CAUUsarTenazas : CAcUsuario
             {
                 // The pliers are locked in the inventory while in use; every path that ends the
                 // action goes through IniciaDesactivacion, which unlocks them.
-                cBicho.SetNoTransferiblePorUso(bNoTransferiblePorUso: true);
+                cBicho.SetNoTransferiblePorUso(bNoTransferible: true);
             }
 
             uint piPosCOO = 0u;

@@ -107,7 +107,7 @@ private void SubRun_In_DisparandoQuieto_Encarando()
 	else
 	{
 		CVigilador.TEstadoPublico EstV = m_pVigilador.GetEstadoPublico();
-		if( EstV == CVigilador.TEstadoPublico.VS_FIJANDO_VISTA  ||  EstV == CVigilador.TEstadoPublico.VS_MOVIENDO_MIRA )
+		if( EstV == CVigilador.TEstadoPublico.STP_CUMPLIDO  ||  EstV == CVigilador.TEstadoPublico.STP_EJECUTANDO )
 		{
 			if( Si_VeoTargetVistoAhora_Actualiza(m_TargetVistoInDIQ) )
 			{
@@ -336,7 +336,7 @@ public TVector3 GetTorchPos()
 private void AlSalirDelSubEstadoActual_In_DisparandoFrancotirador(TSubEstadoIndep SubEstadoProximo)
 {
 	// Leaving any sub-state clears this visibility flag first, whichever sub-state comes next.
-	m_pBicho.GetFlagsVisibilidad().Clear( (int)EFlagsVisibilidadBicho.FLAG_BUSCASPIONE );
+	m_pBicho.GetFlagsVisibilidad().Clear( (int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES );
 
 	switch( m_SubEstadoIn )
 	{
@@ -378,7 +378,7 @@ private void PonEnEstado_In_DisparandoFrancotirador(CTargetVisto TargetVisto)
 	TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
 		// If leaving the previous state needs an intermediate step, the sniper state is stored and
 		// entered later instead of now.
-		if(AlSaRet != TAlSaRet.ALSA_CONTINUA)		{ AplazaEstado_In_DisparandoFrancotirador(AlSaRet, TargetVisto); return; }
+		if(AlSaRet != TAlSaRet.ASR_NORMAL)		{ AplazaEstado_In_DisparandoFrancotirador(AlSaRet, TargetVisto); return; }
 
 	// Notificaciones
 	Notifica_TeTomoDeTarget(TargetVisto);
@@ -394,7 +394,7 @@ private void PonEnEstado_In_DisparandoFrancotirador(CTargetVisto TargetVisto)
 	bool BNormalAntes = (m_EstadoGl==TEstadoGlobal.STG_INDEPENDIENTE && (m_EstadoIn==TEstadoIndep.STI_DISPARANDO || m_EstadoIn==TEstadoIndep.STI_DISPARANDO_QUIETO || m_EstadoIn==TEstadoIndep.STI_DISPARANDO_FRANCOTIRADOR));
 	SetEstadoIn( TEstadoIndep.STI_DISPARANDO_FRANCOTIRADOR, TSubEstadoIndep.SSTI_NULO );
 	m_TargetVistoInDIQ.CopyFrom( TargetVisto );
-	if( ! BNormalAntes )		{ PonPegote(21,15);  m_pBicho.FlagsFlash_Set( (int)EFlagsFlashBicho.FLAG_PERMITEFLASH_NALEMAN );	}
+	if( ! BNormalAntes )		{ PonPegote(21,15);  m_pBicho.FlagsFlash_Set( 4u );	}
 
 	//
 	if( ! m_pBicho.CompruebaEstaMirandoPorVentana() )									{ PonEnSubEstado_In_DisparandoFrancotirador_Encarando(); }
@@ -655,7 +655,7 @@ private void Run_In_DisparandoFrancotirador()
         CBicho BichoC = m_TargetVistoInDIQ.GetBichoAunqueSeaDummy();
         // Once the target has stopped seeing this soldier, firing stops and the soldier goes to
         // check the empty vehicle.
-        if( BichoC != null  &&  BichoC.GetFlagsVisibilidad().IsSet( (int)EFlagsVisibilidadBicho.FLAG_HADEJADODEVERME ) ) 
+        if( BichoC != null  &&  BichoC.GetFlagsVisibilidad().IsSet( (int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO_VACIO ) ) 
         {
             m_pDisparador.Para();
             PonEnEstado_In_AtendiendoHabVacio( m_TargetVistoInDIQ.GetBichoVisto() );
@@ -738,7 +738,7 @@ private void SubRun_In_DisparandoFrancotirador_Encarando()
 	else
 	{
 		CVigilador.TEstadoPublico EstV = m_pVigilador.GetEstadoPublico();
-		if( EstV == CVigilador.TEstadoPublico.VS_FIJANDO_VISTA  ||  EstV == CVigilador.TEstadoPublico.VS_MOVIENDO_MIRA )
+		if( EstV == CVigilador.TEstadoPublico.STP_CUMPLIDO  ||  EstV == CVigilador.TEstadoPublico.STP_EJECUTANDO )
 		{
 			if( Si_VeoTargetVistoAhora_Actualiza(m_TargetVistoInDIQ) )
 			{
@@ -902,7 +902,7 @@ private void SubRun_In_DisparandoFrancotirador_MirandoFijo()
 		// The stare timer only counts down once the watcher is fixing or moving its gaze, so the
 		// turn itself is not counted.
 		CVigilador.TEstadoPublico EstV = m_pVigilador.GetEstadoPublico();
-		if( EstV == CVigilador.TEstadoPublico.VS_FIJANDO_VISTA  ||  EstV == CVigilador.TEstadoPublico.VS_MOVIENDO_MIRA )
+		if( EstV == CVigilador.TEstadoPublico.STP_CUMPLIDO  ||  EstV == CVigilador.TEstadoPublico.STP_EJECUTANDO )
 		{
 			if(m_iTimerInDIQ <= 0)		{ VuelveAlScriptSiHay(); }
 			m_iTimerInDIQ--;

@@ -226,7 +226,7 @@ public partial class CAlemanScript : CCompor
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA_VINIENDO_DE_SCRIPT);
         // When leaving the current state needs an intermediate step, the request is stored and
         // replayed after it.
-        if (alSaRet != CAlemanScript.TAlSaRet.ALSR_NULO)
+        if (alSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_Sc_VigiaMirandoPorPrismaticos(alSaRet, iTiempo);
             return;
@@ -400,7 +400,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_DisparandoVigia(CTargetVisto TargetVisto)
     {
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA);
-        if (alSaRet != CAlemanScript.TAlSaRet.ALSR_NULO)
+        if (alSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_DisparandoVigia(alSaRet, TargetVisto);
             return;
@@ -571,8 +571,8 @@ public partial class CAlemanScript : CCompor
     private void SubRun_In_DisparandoVigia_Encarando()
     {
         CVigilador.TEstadoPublico estadoVigilador = m_pVigilador.GetEstadoPublico();
-        if (estadoVigilador == CVigilador.TEstadoPublico.EP_FINALIZADO_OK
-            || estadoVigilador == CVigilador.TEstadoPublico.EP_FINALIZADO_FALLO)
+        if (estadoVigilador == CVigilador.TEstadoPublico.STP_CUMPLIDO
+            || estadoVigilador == CVigilador.TEstadoPublico.STP_FALLADO)
         {
             if (Si_VeoTargetVistoAhora_Actualiza(m_TargetVistoInDIV)
                 && !m_TargetVistoInDIV.GetBichoAunqueSeaDummy().EstaMuertoOMuriendo())
@@ -648,7 +648,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_ArtilleroEstandoEnCanon()
     {
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA_VINIENDO_DE_SCRIPT);
-        if (alSaRet != CAlemanScript.TAlSaRet.ALSR_NULO)
+        if (alSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_ArtilleroEstandoEnCanon(alSaRet);
             return;
@@ -715,7 +715,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_ArtilleroVolviendoACanon()
     {
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-        if (alSaRet != CAlemanScript.TAlSaRet.ALSR_NULO)
+        if (alSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_ArtilleroVolviendoACanon(alSaRet);
             return;

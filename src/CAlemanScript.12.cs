@@ -114,7 +114,7 @@ public partial class CAlemanScript : CCompor {
         // angle rather than to a stale sound.
         m_DescPos_Orientar_In_CAE.DP_NULL();
 
-        if (AlSaRet != TAlSaRet.ALSA_CONTINUA) {
+        if (AlSaRet != TAlSaRet.ASR_NORMAL) {
             AplazaEstado_In_ConductorArmaEstatica(AlSaRet, m_DescPos_Orientar_In_CAE);
             return;
         }
@@ -137,7 +137,7 @@ public partial class CAlemanScript : CCompor {
     void PonEnEstado_In_ConductorArmaEstatica(TDescriptorPosicion DescPos) {
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
 
-        if (AlSaRet != TAlSaRet.ALSA_CONTINUA) {
+        if (AlSaRet != TAlSaRet.ASR_NORMAL) {
             AplazaEstado_In_ConductorArmaEstatica(AlSaRet, DescPos);
             return;
         }
@@ -594,7 +594,7 @@ public partial class CAlemanScript : CCompor {
     void PonEnEstado_In_AlemanIrPuntos() {
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
 
-        if (AlSaRet != TAlSaRet.ALSA_CONTINUA) {
+        if (AlSaRet != TAlSaRet.ASR_NORMAL) {
             AplazaEstado_In_AlemanIrPunto(AlSaRet);
             return;
         }

@@ -92,7 +92,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_AlemanDormilonDurmiendo()
     {
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-        if (AlSaRet != TAlSaRet.SIGUE_EN_EL_ESTADO)
+        if (AlSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_AlemanDormilonDurmiendo(AlSaRet);
         }
@@ -390,7 +390,7 @@ public partial class CAlemanScript : CCompor
         m_TargetVistoAEF.Asigna(_pTV);
 
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
-        if (AlSaRet != TAlSaRet.SIGUE_EN_EL_ESTADO)
+        if (AlSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_AtendiendoEnemigo_Facil(AlSaRet);
         }
@@ -507,7 +507,7 @@ public partial class CAlemanScript : CCompor
             CASSentidos.TEvento Evento = m_pSentidos.GetEventoInteres(true).Evento;
             if (
                 (Evento == CASSentidos.TEvento.EV_VEB_ALIADO) ||
-                (Evento == CASSentidos.TEvento.EV_VEB_ENEMIGO)
+                (Evento == CASSentidos.TEvento.EV_VEB_GRUPO_ALIADO)
             )
             {
                 // Another sighting of an ally or enemy only refocuses the gaze, and it makes him
@@ -559,7 +559,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_Sc_Torturador()
     {
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA_VINIENDO_DE_SCRIPT);
-        if (AlSaRet != TAlSaRet.SIGUE_EN_EL_ESTADO)
+        if (AlSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_Sc_Torturador(AlSaRet);
         }
@@ -596,23 +596,23 @@ public partial class CAlemanScript : CCompor
                     // The mask keeps only the lowest bit of a value in 0..5, so the result is 0 or
                     // 1 and picks one of the two slap types. Every other value of TTipoTortura is
                     // never chosen here.
-                    m_TipoTortura = (TTipoTortura)(m_pRandom.GetRandUnsigned(6) & 1);
+                    m_TipoTortura = (TTipoTortura)(m_pRandom.GetRandUnsigned(5, 0) & 1);
                     switch (m_TipoTortura)
                     {
                         case TTipoTortura.TTR_BOFETADA_MEJILLA_IZQUIERDA:
-                            PonSecuenciaAle((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_IZQUIERDA, true);
+                            PonSecuenciaAle(592u, true);
                             // The wait equals the slap animation length plus a fixed pad plus
                             // 0..29 random ticks, so the next slap only begins after this one has
                             // played out. For example, with a 40-frame sequence and a roll of 10,
                             // the wait is TICKS_ANIM_GOLPE + 10 + 40.
-                            m_iTimer = (int)(TICKS_ANIM_GOLPE + m_pRandom.GetRandUnsigned(30) + m_pGestorAnimPeaton.GetNumFramesSecuencia((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_IZQUIERDA));
+                            m_iTimer = (int)(TICKS_ANIM_GOLPE + m_pRandom.GetRandUnsigned(29, 0) + m_pGestorAnimPeaton.GetNumFramesSecuencia(592u));
                             break;
                         case TTipoTortura.TTR_BOFETADA_MEJILLA_DERECHA:
-                            PonSecuenciaAle((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_DERECHA, true);
+                            PonSecuenciaAle(593u, true);
                             // This branch pads with a literal 35 where the left slap uses
                             // TICKS_ANIM_GOLPE. The random part and the frame count are added the
                             // same way as for the left slap.
-                            m_iTimer = (int)(35u + m_pRandom.GetRandUnsigned(30) + m_pGestorAnimPeaton.GetNumFramesSecuencia((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_DERECHA));
+                            m_iTimer = (int)(35u + m_pRandom.GetRandUnsigned(29, 0) + m_pGestorAnimPeaton.GetNumFramesSecuencia(593u));
                             break;
                     }
                 }
@@ -621,7 +621,7 @@ public partial class CAlemanScript : CCompor
             {
                 // The line is tried only on the tick the countdown passes 50, and a roll of 0 or 1
                 // out of 0..7 gives it about a one-in-four chance per slap.
-                if ((m_iTimer == 50) && (m_pRandom.GetRandUnsigned(8) < 2))
+                if ((m_iTimer == 50) && (m_pRandom.GetRandUnsigned(7, 0) < 2))
                 {
                     // Dice algo.
                     if (m_pBicho.GetHabloEnAleman())
@@ -638,7 +638,7 @@ public partial class CAlemanScript : CCompor
                 switch (m_TipoTortura)
                 {
                     case TTipoTortura.TTR_BOFETADA_MEJILLA_IZQUIERDA:
-                        if (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_IZQUIERDA))
+                        if (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(592u))
                         {
                             // The prisoner is told which cheek was hit at the animation's time
                             // mark, so the reaction lines up with the contact frame. The left slap
@@ -647,7 +647,7 @@ public partial class CAlemanScript : CCompor
                         }
                         break;
                     case TTipoTortura.TTR_BOFETADA_MEJILLA_DERECHA:
-                        if (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_DERECHA))
+                        if (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(593u))
                         {
                             m_pBichoAQuienTortura.RecibeMensaje(161, new MsgTypeContainer(true));
                         }
@@ -659,7 +659,7 @@ public partial class CAlemanScript : CCompor
 
     private void AlSalirDelSubEstadoActual_In_AtendiendoPerro(TSubEstadoIndep SubEstadoProximo)
     {
-        m_pBicho.GetFlagsVisibilidad().Clear((uint)CBicho.TFlagsSVG.FL_SVG_ES_UNA_MIRILLA);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
     }
 
     private void AplazaEstado_In_AtendiendoPerro(TAlSaRet AlSaRet, CTargetVisto TargetVisto)
@@ -832,7 +832,7 @@ public partial class CAlemanScript : CCompor
             {
                 bContinuaNormal = true;
                 TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-                if (AlSaRet != TAlSaRet.SIGUE_EN_EL_ESTADO)
+                if (AlSaRet != TAlSaRet.ASR_NORMAL)
                 {
                     AplazaEstado_In_AtendiendoTabaco(AlSaRet, _pBichoTabaco);
                     bContinuaNormal = false;

@@ -192,7 +192,7 @@ public partial class CAlemanScript : CCompor
     {
         // Visibility flag 10 is cleared on every substate change, whichever substate is being
         // left.
-        m_pBicho.GetFlagsVisibilidad().Clear(10u);
+        m_pBicho.GetFlagsVisibilidad().Clear(10);
         switch (m_SubEstadoIn)
         {
             case TSubEstadoIndep.SSTI_ATA_YENDO_HASTA_ALEMAN_ATONTADO:
@@ -234,10 +234,10 @@ public partial class CAlemanScript : CCompor
         {
             AlSalirDelSubEstadoActual_In_AtendiendoAlemanAtontado(TSubEstadoIndep.SSTI_ATA_YENDO_HASTA_ALEMAN_ATONTADO);
             SetSubEstadoIn(TSubEstadoIndep.SSTI_ATA_YENDO_HASTA_ALEMAN_ATONTADO);
-            VeABicho(m_BichoAlemanAtontado_InATA.pBicho, VEL_SIGUE_RAPIDO);
+            VeABicho(m_BichoAlemanAtontado_InATA.pBicho, VEL_SIGUE_RAPIDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
             m_bYendoAAlemanAtontadoInATA = true;
         }
-        else if (!Misc.CompruebaEstaEncaradoABicho(m_pBicho, m_BichoAlemanAtontado_InATA.pBicho))
+        else if (!Misc.CompruebaEstaEncaradoABicho(m_pBicho, m_BichoAlemanAtontado_InATA.pBicho, ANG_MARGEN_ENCARADO))
         {
             AlSalirDelSubEstadoActual_In_AtendiendoAlemanAtontado(TSubEstadoIndep.SSTI_ATA_YENDO_HASTA_ALEMAN_ATONTADO);
             m_pGMov.Para();
@@ -363,7 +363,7 @@ public partial class CAlemanScript : CCompor
     }
     private void AlSalirDelSubEstadoActual_In_AtendiendoVictima(TSubEstadoIndep SubEstadoProximo)
     {
-        m_pBicho.GetFlagsVisibilidad().Clear(10u);
+        m_pBicho.GetFlagsVisibilidad().Clear(10);
         switch (m_SubEstadoIn)
         {
             case TSubEstadoIndep.SSTI_ATV_MIRANDO_MUERTO:
@@ -419,14 +419,14 @@ public partial class CAlemanScript : CCompor
         // The walk target is measured from the guard toward the point where the victim was seen,
         // with an offset of -10 along that line.
         cDescPto.CopyFrom(Misc.CalcPosRespectoMasAllaDePunto(m_pBicho.GetDescPos_INSTANCE(), m_BichoVictimaInATV.DescPosVisto, -10.0f));
-        VeAPunto(cDescPto, VEL_SIGUE_RAPIDO);
+        VeAPunto(cDescPto, VEL_SIGUE_RAPIDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
     }
     private void PonEnSubEstado_In_AtendiendoVictima_MirandoMuerto()
     {
         AlSalirDelSubEstadoActual_In_AtendiendoVictima(TSubEstadoIndep.SSTI_ATV_MIRANDO_MUERTO);
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ATV_MIRANDO_MUERTO);
         m_pBicho.SetApartable(false);
-        PonSecuenciaAle(544u, bEnBucle: false);
+        PonSecuenciaAle(544u, _bPermiteSecHerido: false);
     }
     private void PonEnSubEstado_In_AtendiendoVictima_MirandoAlrededor()
     {
@@ -498,7 +498,7 @@ public partial class CAlemanScript : CCompor
     }
     private void AlSalirDelSubEstadoActual_In_DisparandoMata(TSubEstadoIndep SubEstadoProximo)
     {
-        m_pBicho.GetFlagsVisibilidad().Clear(10u);
+        m_pBicho.GetFlagsVisibilidad().Clear(10);
         switch (m_SubEstadoIn)
         {
             case TSubEstadoIndep.SSTI_NULO:

@@ -3,6 +3,27 @@ using UnityEngine;
 
 public partial class CAlemanScript : CCompor
 {
+    // m_uFlags bits of the stun that TFlags does not name.
+    private const uint FLAG_ALEMAN_SORPRENDIDO_POR_VISUAL = 0x10000000u;
+    private const uint FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_FURTIVOS = 0x20000000u;
+    private const uint FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_HEMBRAS = 0x40000000u;
+    // Sequence numbers (positions in CInfoAnim.s_TablaConversionSecuencias).
+    private const uint SEC_ALE_ATONTADO_DE_PIE_INI = 630u;        // CAER_ATONTADO
+    private const uint SEC_ALE_ATONTADO_ARRODILLADO_INI = 631u;   // CAER_ATONTADO_ARROD
+    private const uint SEC_ALE_ATONTADO_TUMBADO_INI = 632u;       // CAER_ATONTADO_TUMB
+    private const uint SEC_ALE_ATONTADO_BUCLE = 633u;             // ESTAR_ATONTADO
+    private const uint SEC_ALE_ATONTADOSOR_INI = 634u;            // DESPERTAR_DE_ATONTADO
+    private const uint SEC_ALE_ATONTADO_POR_FURTIVOS_DE_PIE_INI = 630u;       // CAER_ATONTADO
+    private const uint SEC_ALE_ATONTADO_POR_FURTIVOS_ARRODILLADO_INI = 631u;  // CAER_ATONTADO_ARROD
+    private const uint SEC_ALE_ATONTADO_POR_FURTIVOS_TUMBADO_INI = 632u;      // CAER_ATONTADO_TUMB
+    private const uint SEC_ALE_AYA_INI = 708u;                    // SER_ATADO
+    private const uint SEC_ALE_AYA_BUCLE = 709u;                  // ESTAR_ATADO
+    private const uint SEC_ALE_AYA_FIN = 710u;                    // SER_LIBERADO
+    // Expression overlays (TiposPegoteExpresion): 23 SORPRESA, 24 ATOLONDRAO.
+    private const int ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO = 23;
+    private const int ID_PEGOTE_ANIM_ATONTADO = 24;
+    private const int ID_PEGOTE_ANIM_ATONTADO_FURTIVOS = 24;
+
     //---------------------------------------------------------------------------------------
     // Funciones privadas
     //---------------------------------------------------------------------------------------
@@ -36,9 +57,9 @@ public partial class CAlemanScript : CCompor
 
             m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN_ATONTADO);
             m_EstadoGl = TEstadoGlobal.STG_ATONTADO;
-            // FLAG_ALEMAN_ATONTADO_SECUENCIA marks a stun sequence already set up. Its setup runs
+            // (uint)TFlags.FL_ATONTADO marks a stun sequence already set up. Its setup runs
             // only once, until getting up or SalDelModoAtontado clears the flag.
-            if ((m_uFlags & FLAG_ALEMAN_ATONTADO_SECUENCIA) == 0)
+            if ((m_uFlags & (uint)TFlags.FL_ATONTADO) == 0)
             {
                 SetFlagsDeEstado_Gl(TEstadoGlobal.STG_ATONTADO);
                 // A guard inside a vehicle or room is taken out standing before the stun animation
@@ -57,7 +78,7 @@ public partial class CAlemanScript : CCompor
 
                     m_pGMov.CambiaPosturaASaco(CGestorEstadosLogicos.TEstadoLogico.EL_ARRODILLADO, null);
                 }
-                m_pBicho.GetFlagsVisibilidad().Set(EPO_FLAG_ATONTADO);
+                m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ATONTADO);
                 m_pBicho.SetApartable(false);
                 // Senses are off and memory is wiped, so after recovery the guard does not resume
                 // chasing earlier sightings.
@@ -67,7 +88,7 @@ public partial class CAlemanScript : CCompor
                 // A zero timer lets the first stage start its intro animation on the next
                 // Run_Gl_Atontado call.
                 m_iTimerGlAtontado = 0;
-                m_uFlags |= FLAG_ALEMAN_ATONTADO_SECUENCIA;
+                m_uFlags |= (uint)TFlags.FL_ATONTADO;
                 m_uFlags |= (FLAG_ALEMAN_SORPRENDIDO_POR_VISUAL);
                 // Zero here means "use the difficulty default"; the ATN_ESTAR_ATONTADO stage
                 // chooses between the two.
@@ -130,7 +151,7 @@ public partial class CAlemanScript : CCompor
                 m_pBicho.GetMotor().SetVolColisionYZonaSel(CGestorCambioModo.TIndicePostura.POSTURA_TUMBADO);
                 QuitaSecuenciaAleSiPuesta();
                 PonSecuenciaAle(SEC_ALE_ATONTADO_BUCLE, true);
-                m_iTimerGlAtontado = (Dificultad.GetNivelDificultadActual() == CGestorDificultad.TNivelDificultad.NIV_FACIL ? m_nTiempoEnModoAtontadoFacil : m_nTiempoEnModoAtontado);
+                m_iTimerGlAtontado = (Dificultad.GetNivelDificultadActual() == Dificultad.ND_FACIL ? m_nTiempoEnModoAtontadoFacil : m_nTiempoEnModoAtontado);
             }
         }
         else
@@ -140,7 +161,7 @@ public partial class CAlemanScript : CCompor
             m_pBicho.GetMotor().SetVolColisionYZonaSel(CGestorCambioModo.TIndicePostura.POSTURA_TUMBADO);
             QuitaSecuenciaAleSiPuesta();
             PonSecuenciaAle(SEC_ALE_ATONTADO_BUCLE, true);
-            m_iTimerGlAtontado = (Dificultad.GetNivelDificultadActual() == CGestorDificultad.TNivelDificultad.NIV_FACIL ? m_nTiempoEnModoAtontadoFacil : m_nTiempoEnModoAtontado);
+            m_iTimerGlAtontado = (Dificultad.GetNivelDificultadActual() == Dificultad.ND_FACIL ? m_nTiempoEnModoAtontadoFacil : m_nTiempoEnModoAtontado);
         }
     }
 
@@ -239,14 +260,14 @@ public partial class CAlemanScript : CCompor
                     {
                         QuitaSecuenciaAle();
                         m_pBicho.GetMotor().SetVolColisionYZonaSel(CGestorCambioModo.TIndicePostura.POSTURA_TUMBADO);
-                        // FLAG_ALEMAN_NO_PONER_BUCLE_ATONTADO suppresses only the animation; the
+                        // (uint)TFlags.FL_MODO_STANDBY suppresses only the animation; the
                         // timer is still computed from the loop length.
-                        if ((m_uFlags & FLAG_ALEMAN_NO_PONER_BUCLE_ATONTADO) == 0)
+                        if ((m_uFlags & (uint)TFlags.FL_MODO_STANDBY) == 0)
                         {
                             PonSecuenciaAle(SEC_ALE_ATONTADO_BUCLE, true);
                         }
                         m_iTimerGlAtontado = m_pGestorAnimPeaton.GetNumFramesSecuencia(SEC_ALE_ATONTADO_BUCLE);
-                        m_iTimerGlAtontado += (m_uTicksAtontado != 0) ? (int)m_uTicksAtontado : (Dificultad.GetNivelDificultadActual() == CGestorDificultad.TNivelDificultad.NIV_FACIL ? m_nTiempoEnModoAtontadoFacil : m_nTiempoEnModoAtontado);
+                        m_iTimerGlAtontado += (m_uTicksAtontado != 0) ? (int)m_uTicksAtontado : (Dificultad.GetNivelDificultadActual() == Dificultad.ND_FACIL ? m_nTiempoEnModoAtontadoFacil : m_nTiempoEnModoAtontado);
                         m_iTimerGlAtontado += (int)m_pRandom.GetRandUnsigned(TICKS_ANIM_GOLPE, 0);
 
 
@@ -289,7 +310,7 @@ public partial class CAlemanScript : CCompor
 
                         // From here on the guard no longer shows as stunned, although the surprise
                         // stages still follow.
-                        m_pBicho.GetFlagsVisibilidad().Clear(EPO_FLAG_ATONTADO);
+                        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATONTADO);
                         if ((m_uFlags & FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_HEMBRAS) == 0)
                         {
                             if (m_pBicho.GetHabloEnAleman())
@@ -306,7 +327,7 @@ public partial class CAlemanScript : CCompor
                         ReponArma(m_uArmaAntesDeAtontado);
                         // XOR with all ones clears the three stun-sequence bits, which lets a
                         // later stun run the full setup again.
-                        m_uFlags &= 0xffffffff ^ (FLAG_ALEMAN_ATONTADO_SECUENCIA | FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_FURTIVOS | FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_HEMBRAS);
+                        m_uFlags &= 0xffffffff ^ ((uint)TFlags.FL_ATONTADO | FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_FURTIVOS | FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_HEMBRAS);
                         m_pSentidos.SetActivo();
                     }
                     break;
@@ -384,7 +405,7 @@ public partial class CAlemanScript : CCompor
         {
             m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
             m_bSaliendoDeAtontado = true;
-            m_pBicho.GetFlagsVisibilidad().Clear(EPO_FLAG_ATONTADO);
+            m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATONTADO);
             QuitaPegote();
 
             if (m_NextAtontadoStage == TAtontadoStage.ATN_LEVANTANDOSE)
@@ -394,7 +415,7 @@ public partial class CAlemanScript : CCompor
 
             // The sequence flags are cleared so a new stun does the full setup instead of just
             // refreshing.
-            m_uFlags &= 0xffffffff ^ (FLAG_ALEMAN_ATONTADO_SECUENCIA | FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_FURTIVOS | FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_HEMBRAS);
+            m_uFlags &= 0xffffffff ^ ((uint)TFlags.FL_ATONTADO | FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_FURTIVOS | FLAG_ALEMAN_SECUENCIA_ATONTADO_POR_HEMBRAS);
         }
     }
 
@@ -419,11 +440,11 @@ public partial class CAlemanScript : CCompor
             m_pVigilador.SetCabezaLibre();
             m_pVigilador.Desactivar();
             m_pSentidos.SetDesactivo();
-            m_uFlags |= FLAG_ALEMAN_CTC;
+            m_uFlags |= (uint)TFlags.FL_TRAMPA_CABLE;
             m_uFlags |= FLAG_ALEMAN_SORPRENDIDO_POR_VISUAL;
             // The first step starts the trip motion. The per-tick run waits for the motor to
             // finish before the guard lies down.
-            TPasoECTC uSigEstado = TPasoECTC.CTC_COMPROBAR_COLISION;
+            uint uSigEstado = ECTC_CAYENDO_DE_PIE;
             PasaEstadoCTC((uint)uSigEstado);
         }
     }
@@ -449,12 +470,12 @@ public partial class CAlemanScript : CCompor
                     u32SubFuncStEntrada = 0;
                     SalDelModo_Cae_En_Trampa_Cable();
                     break;
-                case (uint)TPasoECTC.CTC_COMPROBAR_COLISION:
+                case ECTC_CAYENDO_DE_PIE:
                     m_pBicho.GetMotor().TropiezaConCable();
                     m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN_ATONTADO);
                     u32SubFuncStEntrada = 0;
                     break;
-                case (uint)TPasoECTC.CTC_MOVERTE:
+                case ECTC_EN_SUELO:
                     {
                         PonPegote(ID_PEGOTE_ANIM_ATONTADO, -1);
                         m_pBicho.GetMotor().Para();
@@ -467,27 +488,27 @@ public partial class CAlemanScript : CCompor
                         // loop's frame count. The loop is still played, because bit 1 stays set.
                         m_uTimerCTC = 200;
 
-                        m_pBicho.GetFlagsVisibilidad().Set(EPO_FLAG_ATONTADO_CABLE);
-                        m_pBicho.GetFlagsVisibilidad().Set(EPO_FLAG_ATONTADO);
+                        m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_CAIDO_EN_TRAMPA_CABLE);
+                        m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ATONTADO);
                         u32SubFuncStEntrada &= ~(uint)2;
                         break;
                     }
                 // Getting up restores senses, visibility and collision, then times the timer from
                 // the getting-up animation.
-                case (uint)TPasoECTC.CTC_ESTAR:
+                case ECTC_LEVANTANDOME:
                     QuitaPegote();
                     QuitaSecuenciaAle();
                     m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
-                    m_uFlags &= ~FLAG_ALEMAN_CTC;
+                    m_uFlags &= ~(uint)TFlags.FL_TRAMPA_CABLE;
                     m_pSentidos.SetActivo();
-                    m_pBicho.GetFlagsVisibilidad().Clear(EPO_FLAG_ATONTADO_CABLE);
-                    m_pBicho.GetFlagsVisibilidad().Clear(EPO_FLAG_ATONTADO);
+                    m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_CAIDO_EN_TRAMPA_CABLE);
+                    m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATONTADO);
                     u32Secuencia = SEC_ALE_ATONTADOSOR_INI;
                     m_pBicho.GetMotor().RestauraVolColisionYZonaSel();
                     break;
                 // Surprise keeps both bits set. u32Secuencia is still the default value here, so
                 // it is played and used for the timer as it stands.
-                case (uint)TPasoECTC.CTC_SORPRENDERTE:
+                case ECTC_MIRANDO_A_LOS_LADOS:
                     {
                         QuitaSecuenciaAle();
                         m_pVigilador.MirarAlrededor();
@@ -522,38 +543,38 @@ public partial class CAlemanScript : CCompor
             default:
                 SalDelModo_Cae_En_Trampa_Cable();
                 break;
-            case (uint)TPasoECTC.CTC_COMPROBAR_COLISION:
+            case ECTC_CAYENDO_DE_PIE:
                 if (m_pBicho.GetMotor().GetEstado() != CMotor.TEstado.ST_EJECUTANDO)
                 {
                     m_pBicho.GetMotor().Para();
-                    TPasoECTC uSigEstado = TPasoECTC.CTC_MOVERTE;
+                    uint uSigEstado = ECTC_EN_SUELO;
                     PasaEstadoCTC((uint)uSigEstado);
                 }
                 break;
-            case (uint)TPasoECTC.CTC_MOVERTE:
+            case ECTC_EN_SUELO:
                 {
-                    // FLAG_ALEMAN_CTC_FINALIZAR lets outside code cut the lying time short.
-                    if (m_uTimerCTC == 0 || (m_uFlagsCTC & FLAG_ALEMAN_CTC_FINALIZAR) != 0)
+                    // FCTC_LEVANTATE_Y_ANDA lets outside code cut the lying time short.
+                    if (m_uTimerCTC == 0 || (m_uFlagsCTC & FCTC_LEVANTATE_Y_ANDA) != 0)
                     {
-                        TPasoECTC uSigEstado = TPasoECTC.CTC_ESTAR;
+                        uint uSigEstado = ECTC_LEVANTANDOME;
                         PasaEstadoCTC((uint)uSigEstado);
                     }
                     break;
                 }
-            case (uint)TPasoECTC.CTC_ESTAR:
+            case ECTC_LEVANTANDOME:
                 {
                     if (m_uTimerCTC == 0)
                     {
                         m_uFlags &= ~FLAG_ALEMAN_SORPRENDIDO_POR_VISUAL;
-                        TPasoECTC uSigEstado = TPasoECTC.CTC_SORPRENDERTE;
+                        uint uSigEstado = ECTC_MIRANDO_A_LOS_LADOS;
                         PasaEstadoCTC((uint)uSigEstado);
                     }
                     break;
                 }
-            case (uint)TPasoECTC.CTC_SORPRENDERTE:
+            case ECTC_MIRANDO_A_LOS_LADOS:
                 // The mode ends once the vigilance component leaves its null state after the
                 // look-around starts.
-                if (m_pVigilador.GetEstadoPublico() != CVigilador.TEstado.NULO)
+                if (m_pVigilador.GetEstadoPublico() != CVigilador.TEstadoPublico.STP_EJECUTANDO)
                 {
                     SalDelModo_Cae_En_Trampa_Cable();
                 }
@@ -568,7 +589,7 @@ public partial class CAlemanScript : CCompor
     /// </summary>
     private void SalDelModo_Cae_En_Trampa_Cable()
     {
-        m_uFlags &= ~FLAG_ALEMAN_CTC;
+        m_uFlags &= ~(uint)TFlags.FL_TRAMPA_CABLE;
         m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
         m_pSentidos.SetActivo();
         VuelveAlScriptSiHay();
@@ -587,7 +608,7 @@ public partial class CAlemanScript : CCompor
         m_pSentidos.SetDesactivo();
         m_EstadoGl = TEstadoGlobal.STG_ATADO_Y_AMORDAZADO;
         m_pSentidos.BorraMemoria();
-        PasaEstadoAYA((uint)TIdleStEntradaAYA.IDLES_ENTRADA_AYA);
+        PasaEstadoAYA(EAYA_SER_ATADO);
     }
 
     /// <summary>
@@ -605,39 +626,39 @@ public partial class CAlemanScript : CCompor
                     SalDelModoAtadoYAmordazado();
                     bSeguro = false;
                     break;
-                case (uint)TIdleStEntradaAYA.IDLES_ENTRADA_AYA:
+                case EAYA_SER_ATADO:
                     {
-                        // FLAG_ALEMAN_AYA_PRESENTACION means the tying intro has already played;
+                        // (uint)TFlags.FL_ATADO_Y_AMORDAZADO means the tying intro has already played;
                         // it is cleared on untying or on leaving the mode.
-                        if ((m_uFlags & FLAG_ALEMAN_AYA_PRESENTACION) == 0)
+                        if ((m_uFlags & (uint)TFlags.FL_ATADO_Y_AMORDAZADO) == 0)
                         {
                             m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN_INUTIL);
                             SetFlagsDeEstado_Gl(TEstadoGlobal.STG_ATADO_Y_AMORDAZADO);
                             m_pVigilador.Desactivar();
                             m_pBicho.SetApartable(false);
-                            m_pBicho.GetFlagsVisibilidad().Set(EPO_FLAG_ATAR);
-                            m_pBicho.GetFlagsCogible().Set(CTarea_Recoger.ID_FLAG_COGIBLE_TIPO_ALEMAN);
+                            m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ATADO_Y_AMORDAZADO);
+                            m_pBicho.GetFlagsCogible().Set(1u);
                             PonSecuenciaAle(SEC_ALE_AYA_INI, false);
                             m_uTimerAYA = (uint)m_pGestorAnimPeaton.GetNumFramesSecuencia(SEC_ALE_AYA_INI);
                             m_pBicho.GetMotor().SetVolColisionYZonaSel(CGestorCambioModo.TIndicePostura.POSTURA_TUMBADO);
-                            m_uFlags |= FLAG_ALEMAN_AYA_PRESENTACION;
+                            m_uFlags |= (uint)TFlags.FL_ATADO_Y_AMORDAZADO;
                             // Assignment rather than OR, so all other tie-and-gag flags are reset,
                             // with only the keys sound pending.
-                            m_uFlagsAYA = FLAG_ALEMAN_AYA_FALTA_LLAVES_SONIDO;
+                            m_uFlagsAYA = FAYA_TOCA_SONIDO;
                         }
                         else
                         {
-                            if ((m_uFlagsAYA & FLAG_ALEMAN_AYA_FALTA_SALIR) != 0)
+                            if ((m_uFlagsAYA & FAYA_LEVANTANDOSE) != 0)
                             {
-                                PasaEstadoAYA((uint)TIdleStEntradaAYA.IDLES_SALIR_AYA);
+                                PasaEstadoAYA(EAYA_LEVANTANDOME);
                             }
-                            else if ((m_uFlagsAYA & FLAG_ALEMAN_AYA_FALTA_FINALIZAR) != 0)
+                            else if ((m_uFlagsAYA & FAYA_MIRANDO_ALREDEDOR) != 0)
                             {
-                                PasaEstadoAYA((uint)TIdleStEntradaAYA.IDLES_FINALIZACION_AYA);
+                                PasaEstadoAYA(EAYA_MIRANDO_ALREDEDOR);
                             }
                             else
                             {
-                                PasaEstadoAYA((uint)TIdleStEntradaAYA.IDLES_BUCLE_AYA);
+                                PasaEstadoAYA(EAYA_ESTAR_ATADO);
                                 // This clears the flags after the loop step has read them, so the
                                 // keys sound pending from the intro is dropped on this path.
                                 m_uFlagsAYA = 0;
@@ -648,12 +669,12 @@ public partial class CAlemanScript : CCompor
                         }
                         break;
                     }
-                case (uint)TIdleStEntradaAYA.IDLES_BUCLE_AYA:
+                case EAYA_ESTAR_ATADO:
                     QuitaSecuenciaAle();
                     m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN_INUTIL);
-                    if ((m_uFlags & FLAG_ALEMAN_NO_PONER_BUCLE_ATONTADO) == 0)
+                    if ((m_uFlags & (uint)TFlags.FL_MODO_STANDBY) == 0)
                     {
-                        if ((m_uFlagsAYA & FLAG_ALEMAN_AYA_FALTA_LLAVES_SONIDO) != 0)
+                        if ((m_uFlagsAYA & FAYA_TOCA_SONIDO) != 0)
                         {
                             if (m_pBicho.GetHabloEnAleman())
                             {
@@ -668,7 +689,7 @@ public partial class CAlemanScript : CCompor
                             }
                             // The sound plays once per tying. Clearing the bit keeps later loop
                             // entries silent.
-                            m_uFlagsAYA &= ~FLAG_ALEMAN_AYA_FALTA_LLAVES_SONIDO;
+                            m_uFlagsAYA &= ~FAYA_TOCA_SONIDO;
                         }
                         PonSecuenciaAle(SEC_ALE_AYA_BUCLE, true);
                     }
@@ -676,22 +697,22 @@ public partial class CAlemanScript : CCompor
                     // still waits the loop's length.
                     m_uTimerAYA = (uint)m_pGestorAnimPeaton.GetNumFramesSecuencia(SEC_ALE_AYA_BUCLE);
                     break;
-                case (uint)TIdleStEntradaAYA.IDLES_SALIR_AYA:
+                case EAYA_LEVANTANDOME:
                     QuitaSecuenciaAle();
                     m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
                     UnsetFlagsDeEstado_Gl(TEstadoGlobal.STG_ATADO_Y_AMORDAZADO);
                     SetFlagsDeEstado_Gl(TEstadoGlobal.STG_INDEPENDIENTE);
                     PonSecuenciaAle(SEC_ALE_AYA_FIN, false);
                     m_uTimerAYA = (uint)m_pGestorAnimPeaton.GetNumFramesSecuencia(SEC_ALE_AYA_FIN);
-                    m_pBicho.GetFlagsCogible().Clear(CTarea_Recoger.ID_FLAG_COGIBLE_TIPO_ALEMAN);
-                    m_uFlags &= ~FLAG_ALEMAN_AYA_PRESENTACION;
+                    m_pBicho.GetFlagsCogible().Clear(1u);
+                    m_uFlags &= ~(uint)TFlags.FL_ATADO_Y_AMORDAZADO;
                     m_pBicho.SetApartable(true);
                     m_pSentidos.SetActivo();
                     // The flag records that getting out was under way. An entry call made before
                     // the step finishes resumes here instead of replaying the intro.
-                    m_uFlagsAYA |= FLAG_ALEMAN_AYA_FALTA_SALIR;
+                    m_uFlagsAYA |= FAYA_LEVANTANDOSE;
                     break;
-                case (uint)TIdleStEntradaAYA.IDLES_FINALIZACION_AYA:
+                case EAYA_MIRANDO_ALREDEDOR:
                     m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
                     QuitaSecuenciaAle();
                     m_pSentidos.SetActivo();
@@ -712,7 +733,7 @@ public partial class CAlemanScript : CCompor
             }
             if (bSeguro)
             {
-                // NOTA: si _uEstadoAYA == TIdleStEntradaAYA.IDLES_ENTRADA_AYA entonces 
+                // NOTA: si _uEstadoAYA == EAYA_SER_ATADO entonces 
                 // puede que se haya quedado en el switch por una entrada anticipada.
                 m_uEstadoAYA = _uEstadoAYA;
             }
@@ -721,7 +742,7 @@ public partial class CAlemanScript : CCompor
 
     /// <summary>
     /// Per-tick driver for the tie-and-gag state. The timer is decremented first and each step
-    /// waits for it to reach zero. The loop step also needs FLAG_ALEMAN_AYA_QUITAR_LLAVES, which is
+    /// waits for it to reach zero. The loop step also needs FAYA_LEVANTATE_Y_ANDA, which is
     /// set outside this code.
     /// </summary>
     private void Run_Gl_AtadoYAmordazado()
@@ -731,25 +752,25 @@ public partial class CAlemanScript : CCompor
         {
             default:
                 break;
-            case (uint)TIdleStEntradaAYA.IDLES_ENTRADA_AYA:
+            case EAYA_SER_ATADO:
                 if (m_uTimerAYA == 0)
                 {
-                    PasaEstadoAYA((uint)TIdleStEntradaAYA.IDLES_BUCLE_AYA);
+                    PasaEstadoAYA(EAYA_ESTAR_ATADO);
                 }
                 break;
-            case (uint)TIdleStEntradaAYA.IDLES_BUCLE_AYA:
+            case EAYA_ESTAR_ATADO:
                 {
-                    if (m_uTimerAYA == 0 && (m_uFlagsAYA & FLAG_ALEMAN_AYA_QUITAR_LLAVES) != 0)
+                    if (m_uTimerAYA == 0 && (m_uFlagsAYA & FAYA_LEVANTATE_Y_ANDA) != 0)
                     {
-                        m_pBicho.GetFlagsVisibilidad().Clear(EPO_FLAG_ATAR);
+                        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATADO_Y_AMORDAZADO);
                         // Untying reselects the guard's normal weapon, not the one he held before,
                         // and only if it still has ammo.
                         ReponArma(m_uIdArmaNormal);
-                        PasaEstadoAYA((uint)TIdleStEntradaAYA.IDLES_SALIR_AYA);
+                        PasaEstadoAYA(EAYA_LEVANTANDOME);
                     }
                     break;
                 }
-            case (uint)TIdleStEntradaAYA.IDLES_SALIR_AYA:
+            case EAYA_LEVANTANDOME:
                 if (m_uTimerAYA == 0)
                 {
                     // Surprise-by-sight is cleared only after the get-up animation, so the guard
@@ -757,7 +778,7 @@ public partial class CAlemanScript : CCompor
                     m_uFlags &= ~FLAG_ALEMAN_SORPRENDIDO_POR_VISUAL;
                     if (m_pBicho.EsUtil())
                     {
-                        PasaEstadoAYA((uint)TIdleStEntradaAYA.IDLES_FINALIZACION_AYA);
+                        PasaEstadoAYA(EAYA_MIRANDO_ALREDEDOR);
                     }
                     else
                     {
@@ -765,7 +786,7 @@ public partial class CAlemanScript : CCompor
                     }
                 }
                 break;
-            case (uint)TIdleStEntradaAYA.IDLES_FINALIZACION_AYA:
+            case EAYA_MIRANDO_ALREDEDOR:
                 {
                     if (!TestSucedeAlgoEnVigilancia(true) && m_uTimerAYA == 0)
                     {
@@ -782,7 +803,7 @@ public partial class CAlemanScript : CCompor
     /// </summary>
     private void SalDelModoAtadoYAmordazado()
     {
-        m_uFlags &= ~(FLAG_ALEMAN_AYA_PRESENTACION);
+        m_uFlags &= ~((uint)TFlags.FL_ATADO_Y_AMORDAZADO);
         m_uFlagsAYA = 0;
         m_pSentidos.SetActivo();
         m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
@@ -825,7 +846,7 @@ public partial class CAlemanScript : CCompor
         {
             pDescPos.CopyFrom(pTablaExPt[i]);
             if (m_pGMov.VeAPunto(pDescPos, VEL_SIGUE_RAPIDO, true,
-                CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, (uint)CBicho.TTipoFrase.FRAS_ALEMAN_SIN_RAPIDO) == CGestorMovimiento.TEstadoMovimiento.FMOV_OK)
+                CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT) == 0)
             {
                 bEncontrado = true;
             }
@@ -834,7 +855,7 @@ public partial class CAlemanScript : CCompor
         {
             pDescPos.CopyFrom(m_pBicho.GetpDescPos());
             m_pGMov.VeAPunto(pDescPos, VEL_SIGUE_RAPIDO, true,
-                CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN, (uint)CBicho.TTipoFrase.FRAS_ALEMAN_SIN_PERDERTE);
+                CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT);
         }
         m_pBicho.PonFlagIncapacitado();
     }
@@ -904,7 +925,7 @@ public partial class CAlemanScript : CCompor
                 m_pVigilador.SetCabezaLibre();
                 m_pGMov.VeAPunto(pDescPos, VEL_SIGUE_RAPIDO, true,
                     CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN,
-                    (uint)CBicho.TTipoFrase.FRAS_ALEMAN_SIN_PERDERTE);
+                    (uint)CPathTool.TFlags.PF_DEFAULT);
             }
         }
     }
@@ -949,7 +970,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_Distraido(CBicho pBicho)
     {
         TAlSaRet eAlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-        if (eAlSaRet != TAlSaRet.ALSA_OK)
+        if (eAlSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_Distraido(eAlSaRet, pBicho);
         }
@@ -957,7 +978,7 @@ public partial class CAlemanScript : CCompor
         {
             m_pGMov.Para();
             SetEstadoIn(TEstadoIndep.STI_DISTRAIDO, TSubEstadoIndep.SSTI_NULO);
-            m_uEstadoIDO = (uint)TIDOStEntrada.ID_IDO_ENTRADA_ESPERA_REACCIONAR;
+            m_uEstadoIDO = ST_IDO_ESPERANDO;
             m_uTimerIDO = 0;
             m_TargetVistoQueMeDistrae.Asigna(pBicho);
             m_uTimerIDO = 0;
@@ -965,7 +986,7 @@ public partial class CAlemanScript : CCompor
             // the guard goes back to his script on the next run, leaving this state.
             if (PosicionValidaFijaVista(m_TargetVistoQueMeDistrae.GetDescPos()))
             {
-                m_pVigilador.FijaVistaEnTarget(m_TargetVistoQueMeDistrae, (uint)CBicho.TTipoFrase.FRAS_ALEMAN_SIN_ESPAÑOL);
+                m_pVigilador.FijaVistaEnTarget(m_TargetVistoQueMeDistrae, 73u);
             }
             else
             {

@@ -84,7 +84,7 @@ public partial class CAlemanScript : CCompor
 			if (estado != CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO && estado == CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO)
 			{
 				this.QuitaSecuenciaAle();
-				this.Pri_MarcaCadaveres(this.m_pSentidos, this.m_BichoCadaverInATC.GetBicho());
+				Pri_MarcaCadaveres(this.m_pSentidos, this.m_BichoCadaverInATC.GetBicho());
 				this.PonEnSubEstado_In_AtendiendoCadaver_MirandoAlrededor(true);
 			}
 		}
@@ -99,8 +99,8 @@ public partial class CAlemanScript : CCompor
 		// Waits until the lookout finishes a wide or aerial sweep. The alarm is raised only by a
 		// soldier who is not diving and who actually inspected the body; otherwise the script
 		// resumes.
-		case CVigilador.TEstadoPublico.STP_AEROSCOPICO:
-		case CVigilador.TEstadoPublico.STP_AMPLIOSCOPICO:
+		case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+		case CVigilador.TEstadoPublico.STP_FALLADO:
 			this.QuitaPegote();
 			if (this.m_pBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_BUCEANDO && this.m_bHaMiradoCadaverInATC)
 			{
@@ -272,7 +272,7 @@ public partial class CAlemanScript : CCompor
 		CAlemanScript.TAlSaRet tAlSaRet = this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA);
 		// If leaving the current state needs an intermediate step, the target and killer are
 		// stored and this state is entered later; otherwise it starts now.
-		if (tAlSaRet != CAlemanScript.TAlSaRet.ALS_SALIDA_INMEDIATA)
+		if (tAlSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
 		{
 			this.AplazaEstado_In_AtendiendoEnemigoAgachado(tAlSaRet, _BichoCadaver, _pBichoAsesino);
 		}
@@ -289,14 +289,14 @@ public partial class CAlemanScript : CCompor
 					// way.
 					TDescriptorPosicion tDescriptorPosicion = ((_pBichoAsesino == null) ? _BichoCadaver.DescPosVisto : _pBichoAsesino.GetpDescPos());
 					int num = ((_pBichoAsesino == null) ? _BichoCadaver.GetBicho().m_nEscenario : _pBichoAsesino.m_nEscenario);
-					CBicho cBicho = this.BuscaFrancotiradorCercano(tDescriptorPosicion, num);
+					CBicho cBicho = BuscaFrancotiradorCercano(tDescriptorPosicion, num);
 					if (cBicho != null)
 					{
 						cBicho.RecibeMensaje(207, tDescriptorPosicion);
 					}
 				}
 				this.SetEstadoIn(CAlemanScript.TEstadoIndep.STI_ATENDIENDO_ENEMIGO_AGACHADO, CAlemanScript.TSubEstadoIndep.SSTI_NULO);
-				this.PonPegote(23u, 50u);
+				this.PonPegote(23, 50);
 				this.PasaEstado_AEA(CAlemanScript.TSubEstadoIndep.SSTI_AEA_YENDO);
 			}
 			else
@@ -433,7 +433,7 @@ public partial class CAlemanScript : CCompor
 	private void PonEnEstado_In_FrancotiradorGotoPos(TDobleDescPos DDescPos)
 	{
 		CAlemanScript.TAlSaRet tAlSaRet = this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA);
-		if (tAlSaRet != CAlemanScript.TAlSaRet.ALS_SALIDA_INMEDIATA)
+		if (tAlSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
 		{
 			this.AplazaEstado_In_FrancotiradorGotoPos(tAlSaRet, DDescPos);
 		}
@@ -450,7 +450,7 @@ public partial class CAlemanScript : CCompor
 				this.SetTipoVista(CAlemanScript.TTipoVistaAlemanScript.VISTA_FRANCOTIRADOR_MIRA);
 				this.SetEstadoIn(CAlemanScript.TEstadoIndep.STI_FRANCOTIRADOR_GOTO_POS, CAlemanScript.TSubEstadoIndep.SSTI_NULO);
 				this.m_DDescPosDestinoFGP.CopyFrom(DDescPos);
-				this.PonPegote(23u, 50u);
+				this.PonPegote(23, 50);
 				this.PasaEstado_FGP(CAlemanScript.TSubEstadoIndep.SSTI_FGP_YENDO);
 				flag = false;
 			}
@@ -757,7 +757,7 @@ public partial class CAlemanScript : CCompor
 						CBicho cBicho3 = this.DameVentanaGemela(value);
 						// Looks for the nearest twin, in the same scenario, that still has
 						// visibility bits 36 set. Returns null when none is left.
-						if (cBicho3 != null && cBicho3.GetFlagsVisibilidad().IsSet(36u))
+						if (cBicho3 != null && cBicho3.GetFlagsVisibilidad().IsSet(36))
 						{
 							float num2 = Misc.Dist2Bichos(this.m_pBicho, cBicho3);
 							if (cBicho == null || num2 < num)

@@ -19,7 +19,7 @@ public partial class CAlemanScript : CCompor
         // The current state must agree to be left first. Any other result defers this state
         // instead of entering it.
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-        if (alSaRet != CAlemanScript.TAlSaRet.STE_OK)
+        if (alSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_GranaderoVeHaciaVentana(alSaRet, _pDescPos);
             return;
@@ -35,7 +35,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_GranaderoAtacaVentana(CTargetVisto _TargetVisto)
     {
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-        if (alSaRet != CAlemanScript.TAlSaRet.STE_OK)
+        if (alSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_GranaderoAtacaVentana(alSaRet, _TargetVisto);
             return;
@@ -487,7 +487,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_GranaderoVeHaciaGrupo(TDescriptorPosicion _pDescPos)
     {
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-        if (alSaRet != CAlemanScript.TAlSaRet.STE_OK)
+        if (alSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_GranaderoVeHaciaGrupo(alSaRet, _pDescPos);
             return;
@@ -501,7 +501,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_GranaderoAtacaGrupo(CTargetVisto _pTarget)
     {
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-        if (alSaRet != CAlemanScript.TAlSaRet.STE_OK)
+        if (alSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_GranaderoAtacaGrupo(alSaRet, _pTarget);
             return;
@@ -515,7 +515,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_GranaderoAtacaPos(TDescriptorPosicion _pDescPos)
     {
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-        if (alSaRet != CAlemanScript.TAlSaRet.STE_OK)
+        if (alSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_GranaderoAtacaPos(alSaRet, _pDescPos);
             return;

@@ -20,7 +20,7 @@ public partial class CAlemanScript : CCompor
         // The current state may need time to exit. In that case the request is stored and carried
         // out later by the intermediate state.
         TAlSaRet AlSaRet = AlSalirDelEstado();
-        if (AlSaRet != TAlSaRet.TERMINADO)
+        if (AlSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_GranaderoAtacaPosDesdePos(AlSaRet, _DDescPos);
             return;
@@ -207,7 +207,7 @@ public partial class CAlemanScript : CCompor
     {
         // The weapon is kept drawn on exit because this state aims and fires at the hiding place.
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
-        if (AlSaRet != TAlSaRet.TERMINADO)
+        if (AlSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_AtendiendoHab(AlSaRet, BichoHab);
             return;
@@ -317,7 +317,7 @@ public partial class CAlemanScript : CCompor
     void SubRun_In_AtendiendoHab_Encarando()
     {
         CVigilador.TEstadoPublico EstadoVig = m_pVigilador.GetEstadoPublico();
-        if (EstadoVig == CVigilador.TEstadoPublico.TERMINADO_ABIERTO || EstadoVig == CVigilador.TEstadoPublico.TERMINADO_FIJADO)
+        if (EstadoVig == CVigilador.TEstadoPublico.STP_CUMPLIDO || EstadoVig == CVigilador.TEstadoPublico.STP_FALLADO)
         {
             if (m_pSentidos.TestHayEventoInteres())
             {
@@ -459,7 +459,7 @@ public partial class CAlemanScript : CCompor
         else
         {
             CVigilador.TEstadoPublico EstadoVig = m_pVigilador.GetEstadoPublico();
-            if (EstadoVig == CVigilador.TEstadoPublico.TERMINADO_ABIERTO || EstadoVig == CVigilador.TEstadoPublico.TERMINADO_FIJADO)
+            if (EstadoVig == CVigilador.TEstadoPublico.STP_CUMPLIDO || EstadoVig == CVigilador.TEstadoPublico.STP_FALLADO)
                 VuelveAlScriptSiHay();
         }
     }
@@ -489,7 +489,7 @@ public partial class CAlemanScript : CCompor
         }
 
         TAlSaRet AlSaRet = AlSalirDelEstado();
-        if (AlSaRet != TAlSaRet.TERMINADO)
+        if (AlSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_AtendiendoHabVacio(AlSaRet, BichoHab);
             return;

@@ -216,10 +216,10 @@ public partial class CAlemanScript : CCompor
         // ticks become 600, and on the hardest level it is set to TIEMPO_INFINITO_BEBIENDO.
         switch (Dificultad.GetNivelDificultadActual())
         {
-            case (int)Dificultad.TDificultad.DIF_PERICO:
+            case Dificultad.ND_FACIL:
                 m_uParGlobalTicksParaCalma *= 2;
                 break;
-            case (int)Dificultad.TDificultad.DIF_RAMBO:
+            case Dificultad.ND_DIFICIL:
                 m_uParGlobalTicksParaCalma = TIEMPO_INFINITO_BEBIENDO; // Infinito, si
                 break;
         }

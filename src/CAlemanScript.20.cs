@@ -10,7 +10,7 @@ public partial class CAlemanScript : CCompor
 	{
 		// Every exit from a substate clears the "facing sound" visibility flag, whatever substate
 		// comes next.
-		m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagVisibilidad.VIS_ENCARANDO_SONIDO);
+		m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
 		switch (m_SubEstadoIn)
 		{
 
@@ -234,8 +234,8 @@ public partial class CAlemanScript : CCompor
 		switch(EstadoVigi)
 		{
 
-			case CVigilador.TEstadoPublico.EP_CABEZA_LIBRE:
-			case CVigilador.TEstadoPublico.EP_SIGUIENDO_PUNTO:
+			case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+			case CVigilador.TEstadoPublico.STP_FALLADO:
 			{
 				QuitaPegote();
 				PonEnSubEstado_In_AtendiendoPisadas_Encarando();
@@ -287,7 +287,7 @@ public partial class CAlemanScript : CCompor
 
 	private void AlSalirDelSubEstadoActual_In_AtendiendoYendoASonido(TSubEstadoIndep SubEstadoProximo)
 	{
-		m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagVisibilidad.VIS_ENCARANDO_SONIDO);
+		m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
 		switch(m_SubEstadoIn)
 		{
 
@@ -474,8 +474,8 @@ public partial class CAlemanScript : CCompor
 				switch(EstadoVigi)
 				{
 
-					case CVigilador.TEstadoPublico.EP_CABEZA_LIBRE:
-					case CVigilador.TEstadoPublico.EP_SIGUIENDO_PUNTO:
+					case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+					case CVigilador.TEstadoPublico.STP_FALLADO:
 					{
 						m_bYaEncaradoInAPA = true;
 					}
@@ -562,8 +562,8 @@ public partial class CAlemanScript : CCompor
 		switch(EstadoVigi)
 		{
 
-			case CVigilador.TEstadoPublico.EP_CABEZA_LIBRE:
-			case CVigilador.TEstadoPublico.EP_SIGUIENDO_PUNTO:
+			case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+			case CVigilador.TEstadoPublico.STP_FALLADO:
 			{
 
 
@@ -720,8 +720,8 @@ public partial class CAlemanScript : CCompor
 		switch(EstadoVigi)
 		{
 
-			case CVigilador.TEstadoPublico.EP_CABEZA_LIBRE:
-			case CVigilador.TEstadoPublico.EP_SIGUIENDO_PUNTO:
+			case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+			case CVigilador.TEstadoPublico.STP_FALLADO:
 			{
 				PonEnSubEstado_In_AtendiendoEncarandoSonido_MirandoFijo();
 			}
@@ -743,7 +743,7 @@ public partial class CAlemanScript : CCompor
 
 	private void AlSalirDelSubEstadoActual_In_AtendiendoSenuelo(TSubEstadoIndep SubEstadoProximo)
 	{
-		m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagVisibilidad.VIS_ENCARANDO_SONIDO);
+		m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
 
 
 		if(m_SubEstadoIn == TSubEstadoIndep.SSTI_ASE_ROMPIENDO_SENUELO)

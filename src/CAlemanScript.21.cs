@@ -12,7 +12,7 @@ public partial class CAlemanScript : CCompor
                 m_bHaLLegadoInASE = true;
                 // Arrival switches the check from the movement manager to the animation manager,
                 // so the else branch waits for the breaking animation to finish.
-                PonSecuenciaAle( (uint)CAnimador.TSecSimple_ALE.SEC_ALE_ROMPER_SENUELO, true );
+                PonSecuenciaAle( 657u, true );
                 // Vigila, pero cuando haya movimiento la seguirá igualmente.
                 PonPegote(22, -1);
                 break;
@@ -51,7 +51,7 @@ public partial class CAlemanScript : CCompor
         switch( m_pGestorAnimPeaton.GetEstado() )
         {
         case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:
-            if( m_pGestorAnimPeaton.TestTieneMarcaDeTiempo((uint)CAlemanAnim.TMarcaDeTiempo_ALE.MT_ALE_DESTROZA_BOTES) == false )
+            if( m_pGestorAnimPeaton.TestTieneMarcaDeTiempo(568u) == false )
             {
                 // Reached only when the smash animation has no time mark; with a mark, the message
                 // is sent in the running case instead, so it is not sent twice.
@@ -63,11 +63,11 @@ public partial class CAlemanScript : CCompor
             break;
                                 
         case CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO:
-            if( m_pGestorAnimPeaton.TestTieneMarcaDeTiempo((uint)CAlemanAnim.TMarcaDeTiempo_ALE.MT_ALE_DESTROZA_BOTES) == true )
+            if( m_pGestorAnimPeaton.TestTieneMarcaDeTiempo(568u) == true )
             {
                 // The message is sent when the animation crosses its time mark, so the decoy
                 // reacts in step with the blow rather than when the animation ends.
-                if( m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo((uint)CAlemanAnim.TMarcaDeTiempo_ALE.MT_ALE_DESTROZA_BOTES, null) == true )
+                if( m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(568u, null) == true )
                 {
                     m_SonLogInASE.pBicho.RecibeMensaje( (int)CGesBichos.TMensaje.MEN_APARECE_SENUELO_2, null );
                 }
@@ -82,7 +82,7 @@ public partial class CAlemanScript : CCompor
     private void AlSalirDelSubEstadoActual_In_AtendiendoExplosion(TSubEstadoIndep SubEstadoProximo)
     {
         // VISIBILIDAD
-        m_pBicho.GetFlagsVisibilidad().Clear((int)CFlagsVisibilidad.TFlagVisibilidad.FVB_CONGELADO_RESTAURA_ESTADO);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
 
         // PEGOTE
         switch (m_SubEstadoIn)
@@ -120,7 +120,7 @@ public partial class CAlemanScript : CCompor
         // The weapon is kept drawn when leaving the current state, since an explosion calls for
         // alertness.
         TAlSaRet AlSaRet = AlSalirDelEstado( TFlagAlSalir.FL_ALS_NO_ENFUNDA );
-        if( AlSaRet != TAlSaRet.AST_NULO )
+        if( AlSaRet != TAlSaRet.ASR_NORMAL )
         {
             AplazaEstado_In_AtendiendoExplosion( AlSaRet, _DescPos );
             return;
@@ -203,8 +203,8 @@ public partial class CAlemanScript : CCompor
     {
         switch( m_pVigilador.GetEstadoPublico() )
         {
-        case CVigilador.TEstadoPublico.STP_ACABADO:
-        case CVigilador.TEstadoPublico.STP_INTERRUMPIDO:
+        case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+        case CVigilador.TEstadoPublico.STP_FALLADO:
             QuitaPegote();
             // Hemos terminado Vigilador, continuamos el control del script.
             // La explosión no nos ha matado, sólo nos va a llamar la atención.
@@ -221,7 +221,7 @@ public partial class CAlemanScript : CCompor
         if( PosicionValidaFijaVista(m_DescPosDestinoATE) == true )
         {
             // Lo ponemos a mirar.
-            m_pVigilador.FijaVistaEnPunto( m_DescPosDestinoATE, (uint) TModoOjo.MOJ_ALE_AGITANDOSE );
+            m_pVigilador.FijaVistaEnPunto( m_DescPosDestinoATE, 73u );
 
             // Este valor es totalmente empírico. Es el tiempo que hemos probado 
             // que un alemán mira hacia la ventana tras oir la explosión.
@@ -264,7 +264,7 @@ public partial class CAlemanScript : CCompor
     private void AlSalirDelSubEstadoActual_In_AtendiendoDisparo(TSubEstadoIndep SubEstadoProximo)
     {
         // VISIBILIDAD
-        m_pBicho.GetFlagsVisibilidad().Clear((int)CFlagsVisibilidad.TFlagVisibilidad.FVB_CONGELADO_RESTAURA_ESTADO);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
 
         // PEGOTE
         switch (m_SubEstadoIn)
@@ -313,7 +313,7 @@ public partial class CAlemanScript : CCompor
             }
 
             TAlSaRet AlSaRet = AlSalirDelEstado(FlagAlSalir);
-            if (AlSaRet != TAlSaRet.AST_NULO)
+            if (AlSaRet != TAlSaRet.ASR_NORMAL)
             {
                 AplazaEstado_In_AtendiendoDisparo(AlSaRet, DescPos);
                 return;
@@ -399,8 +399,8 @@ public partial class CAlemanScript : CCompor
     {
         switch (m_pVigilador.GetEstadoPublico())
         {
-        case CVigilador.TEstadoPublico.STP_ACABADO:
-        case CVigilador.TEstadoPublico.STP_INTERRUMPIDO:
+        case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+        case CVigilador.TEstadoPublico.STP_FALLADO:
             QuitaPegote();
 
             // Hemos terminado Vigilador, continuamos el control del script.
@@ -426,7 +426,7 @@ public partial class CAlemanScript : CCompor
             SetSubEstadoIn(TSubEstadoIndep.SSTI_ATD_MIRANDO_FIJO);
 
             m_pGMov.Para();
-            m_pVigilador.FijaVistaEnPunto(m_DescPosInATD, (uint)TModoOjo.MOJ_ALE_AGITANDOSE);
+            m_pVigilador.FijaVistaEnPunto(m_DescPosInATD, 73u);
 
             // Este valor es totalmente empírico. Es el tiempo que hemos probado 
             // que un alemán mira hacia la ventana tras oir el disparo.
@@ -463,7 +463,7 @@ public partial class CAlemanScript : CCompor
         bool bAvanzaScriptAlFinal = true )
     {
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-        if( AlSaRet != TAlSaRet.AST_NULO )
+        if( AlSaRet != TAlSaRet.ASR_NORMAL )
         {
             AplazaEstado_Sc_EnganchandoAPosicion(
                 AlSaRet, pPosicion, bYendoHastaPosicion, EstadoLogico, _fVel, bAvanzaScriptAlFinal );
@@ -591,7 +591,7 @@ public partial class CAlemanScript : CCompor
     private void AlSalirDelSubEstadoActual_Sc_VigilandoZona(TSubEstadoScript SubEstadoProximo)
     {
         // Quitar el flag temporal del congelado.
-        m_pBicho.GetFlagsVisibilidad().Clear((int)CFlagsVisibilidad.TFlagVisibilidad.FVB_CONGELADO_RESTAURA_ESTADO);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
     }
     private void AplazaEstado_Sc_VigilandoZona(
         TAlSaRet AlSaRet, int iTiempo )
@@ -611,7 +611,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_Sc_VigilandoZona(int iTiempo)
     {
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-        if( AlSaRet != TAlSaRet.AST_NULO )
+        if( AlSaRet != TAlSaRet.ASR_NORMAL )
         {
             AplazaEstado_Sc_VigilandoZona( AlSaRet, iTiempo );
             return;
@@ -880,7 +880,7 @@ public partial class CAlemanScript : CCompor
         TAlSaRet _AlSaRet;
 
         _AlSaRet = AlSalirDelEstado( TFlagAlSalir.FL_ALS_NULO );
-        if( _AlSaRet != TAlSaRet.AST_NULO )
+        if( _AlSaRet != TAlSaRet.ASR_NORMAL )
         {
             AplazaEstado_Sc_AlemanEnHabitaculo( _AlSaRet );
             return;

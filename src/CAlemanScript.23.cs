@@ -96,7 +96,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_AtendiendoNinoVisto(TBichoVisto BichoVisto)
     {
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-        if (TAlSaRet.ALSA_NULO != AlSaRet)
+        if (TAlSaRet.ASR_NORMAL != AlSaRet)
         {
             AplazaEstado_In_AtendiendoNinoVisto(AlSaRet, BichoVisto);
         }
@@ -223,7 +223,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_AtendiendoMisionero(TBichoVisto BichoVisto)
     {
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-        if (TAlSaRet.ALSA_NULO != AlSaRet)
+        if (TAlSaRet.ASR_NORMAL != AlSaRet)
         {
             AplazaEstado_In_AtendiendoMisionero(AlSaRet, BichoVisto);
         }

@@ -522,7 +522,7 @@ public partial class CAlemanScript : CCompor
 		// A non-null result means an intermediate step must run first, so the dose is postponed
 		// rather than applied now.
 		CAlemanScript.TAlSaRet tAlSaRet = this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-		if (tAlSaRet != CAlemanScript.TAlSaRet.ASR_NULL)
+		if (tAlSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
 		{
 			this.AplazaEstado_In_DosisDeVeneno(tAlSaRet);
 		}
@@ -726,7 +726,7 @@ public partial class CAlemanScript : CCompor
 	private void PonEnEstado_In_ContestarElTelefono(CBicho _pBichoTelefono)
 	{
 		CAlemanScript.TAlSaRet tAlSaRet = this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-		if (tAlSaRet != CAlemanScript.TAlSaRet.ASR_NULL)
+		if (tAlSaRet != CAlemanScript.TAlSaRet.ASR_NORMAL)
 		{
 			this.AplazaEstado_In_ContestarElTelefono(tAlSaRet, _pBichoTelefono);
 		}

@@ -17,7 +17,7 @@ public partial class CAlemanScript : CCompor
 		case TSubEstadoIndep.SSTI_CET_YENDO:
 			// The guard approaches the phone with obstacle checks; arriving leads to turning to
 			// face it.
-			m_pGMov.VeABicho(m_pBichoTelefonoCET, 5.5f, bTestObst: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoUso.USO_APROXIMAR, TTipoMovilidad.TMOV_ALEMAN, 75u);
+			m_pGMov.VeABicho(m_pBichoTelefonoCET, 5.5f, bCorriendo: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoUso.USO_APROXIMAR, TTipoMovilidad.TMOV_ALEMAN, 75u);
 			m_pVigilador.SetCabezaLibre();
 			break;
 		case TSubEstadoIndep.SSTI_CET_ENCARANDO:
@@ -278,7 +278,7 @@ public partial class CAlemanScript : CCompor
 			else if (!m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet(CBicho.TFlagsVisibilidad.TFV_CoordinadoPorAleman))
 			{
 				PonPegote(23, 50);
-				VeAPunto(m_TargetVistoCBT.GetDescPos(), 3f, bTestObst: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bTestBicho: true, bDarPorBueno: true);
+				VeAPunto(m_TargetVistoCBT.GetDescPos(), 3f, bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bUsaTransfers: true, bUsaEscalas: true);
 				// Every path that leaves the walk (failure, drinking) clears this reservation so
 				// the bottle can be claimed again.
 				m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Set(CBicho.TFlagsVisibilidad.TFV_CoordinadoPorAleman);
@@ -294,7 +294,7 @@ public partial class CAlemanScript : CCompor
 			m_uTimerCBT = 50u;
 			break;
 		case TSubEstadoIndep.SSTI_CBT_COGIENDO:
-			PonSecuenciaAle(330u, bRepetir: false);
+			PonSecuenciaAle(330u, _bPermiteSecHerido: false);
 			m_uTimerCBT = (uint)m_pGestorAnimPeaton.GetNumFramesSecuencia(330u);
 			m_uTimerMarcaCBT = (uint)m_pGestorAnimPeaton.GetFrameMarcaDeTiempo(330u);
 			if (m_uTimerMarcaCBT < 0)
@@ -558,7 +558,7 @@ public partial class CAlemanScript : CCompor
 			// the route is over 600 units and over four times that distance, the guard raises the
 			// alarm instead of taking the long way. Example: a distance of 100 with a route of 700
 			// means raising the alarm.
-			if (VeAPunto(m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida(), 5.5f, bTestObst: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bTestBicho: true, bDarPorBueno: true) == 0)
+			if (VeAPunto(m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida(), 5.5f, bCorriendo: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bUsaTransfers: true, bUsaEscalas: true) == 0)
 			{
 				float num = Misc.Dist2DescPos(m_pBicho.GetpDescPos(), m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida());
 				if (!(num < 1E+08f) || !(m_pGMov.GetLongitudRutaActual() > 600f) || !(m_pGMov.GetLongitudRutaActual() > 4f * num))
@@ -595,7 +595,7 @@ public partial class CAlemanScript : CCompor
 			m_pVigilador.SetCabezaLibre();
 			// When the search route cannot be made the guard looks around where he stands; an
 			// overlong route does the same.
-			if (VeAPunto(m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida(), 5.5f, bTestObst: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bTestBicho: true, bDarPorBueno: true) == 1)
+			if (VeAPunto(m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida(), 5.5f, bCorriendo: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bUsaTransfers: true, bUsaEscalas: true) == 1)
 			{
 				PasaEstado_AAL(TSubEstadoIndep.SSTI_AAL_MIRANDO_ALREDEDOR);
 				break;

@@ -250,7 +250,7 @@ public partial class CAlemanScript : CCompor
 		// If leaving the current state cannot finish now, the request is stored with its target
 		// and replayed after the intermediate state.
 		TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-		if (AlSaRet != TAlSaRet.AL_SALIR_HECHO)
+		if (AlSaRet != TAlSaRet.ASR_NORMAL)
 		{
 			AplazaEstado_In_AtendiendoGarfio(AlSaRet, DescPos);
 			return;
@@ -318,7 +318,7 @@ public partial class CAlemanScript : CCompor
 	private void SubRun_In_AtendiendoGarfio_MirandoAlrededor()
 	{
 		CVigilador.TEstadoPublico EstadoPub = m_pVigilador.GetEstadoPublico();
-		if (EstadoPub == CVigilador.TEstadoPublico.ESTELIB_TERMINADO_SIN_RECHECK || EstadoPub == CVigilador.TEstadoPublico.ESTELIB_TERMINADO_CON_RECHECK)
+		if (EstadoPub == CVigilador.TEstadoPublico.STP_CUMPLIDO || EstadoPub == CVigilador.TEstadoPublico.STP_FALLADO)
 		{
 			QuitaPegote();
 			VuelveAlScriptSiHay();
@@ -366,7 +366,7 @@ public partial class CAlemanScript : CCompor
 		if (DescPos.pSector != null)
 		{
 			TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
-			if (AlSaRet != TAlSaRet.AL_SALIR_HECHO)
+			if (AlSaRet != TAlSaRet.ASR_NORMAL)
 			{
 				AplazaEstado_In_AtendiendoMolotov(AlSaRet, DescPos);
 				return;
@@ -486,7 +486,7 @@ public partial class CAlemanScript : CCompor
 	}
 	private void SubRun_In_AtendiendoMolotov_MirandoAlrededor()
 	{
-		if (m_pVigilador.GetEstadoPublico() != CVigilador.TEstadoPublico.ESTELIB_EJECUTANDO)
+		if (m_pVigilador.GetEstadoPublico() != CVigilador.TEstadoPublico.STP_EJECUTANDO)
 		{
 			VuelveAlScriptSiHay();
 		}
@@ -505,7 +505,7 @@ public partial class CAlemanScript : CCompor
 	private void PonEnEstado_In_DarAlarmaTarget(CTargetVisto Target)
 	{
 		TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
-		if (AlSaRet != TAlSaRet.AL_SALIR_HECHO)
+		if (AlSaRet != TAlSaRet.ASR_NORMAL)
 		{
 			AplazaEstado_In_DarAlarmaTarget(AlSaRet, Target);
 			return;
@@ -589,7 +589,7 @@ public partial class CAlemanScript : CCompor
 		if (m_EstadoGl != TEstadoGlobal.STG_INDEPENDIENTE || m_EstadoIn != TEstadoIndep.STI_ENCOGIENDO_HOMBROS)
 		{
 			TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
-			if (AlSaRet != TAlSaRet.AL_SALIR_HECHO)
+			if (AlSaRet != TAlSaRet.ASR_NORMAL)
 			{
 				AplazaEstado_In_EncogerHombros(AlSaRet);
 				return;
@@ -662,7 +662,7 @@ public partial class CAlemanScript : CCompor
 		TAlSaRet AlSaRet;
 
 		AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-		if (AlSaRet != TAlSaRet.AL_SALIR_HECHO)
+		if (AlSaRet != TAlSaRet.ASR_NORMAL)
 		{
 			AplazaEstado_In_AtendiendoFoso(AlSaRet, pBicho);
 			return;

@@ -486,7 +486,9 @@ public partial class CAlemanScript : CCompor
         FL_ALS_VA_A_EMPUJADO = 8,
         FL_ALS_VA_A_ATONTADO = 0x10,
         FL_ALS_VA_A_DESLUMBRADO = 0x20,
-        FL_ALS_VA_A_EMBORRACHADO = 0x40
+        FL_ALS_VA_A_EMBORRACHADO = 0x40,
+        FL_ALS_NO_ATONTA = 0x1000,
+        FL_ALS_NO_DISTRAIDO = 0x2000
     }
 
     /// <summary>

@@ -41,7 +41,8 @@ public class CVigilador : ISavRWSerialise
 	{
 		STP_EJECUTANDO,
 		STP_CUMPLIDO,
-		STP_FALLADO
+		STP_FALLADO,
+		STP_PAUSADO
 	}
 
 	public enum TOperacionAlFijar
