@@ -249,7 +249,7 @@ public class CASGuia : CAcScript
         {
             // Only a walking unit is braked gently. In any other movement state it is stopped at
             // once and the behaviour ends.
-            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.GEL_CAMINANDO)
+            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
             {
                 m_Estado = TEstado.ST_FRENANDO;
                 m_pAliadoScript.Frena();

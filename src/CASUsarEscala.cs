@@ -416,7 +416,7 @@ public class CASUsarEscala : CAcScript
     {
         if (m_uEstado == TEstado.YENDO_A_ESCALA)
         {
-            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.GEL_CAMINANDO)
+            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
             {
                 m_uEstado = TEstado.FRENANDO;
                 m_pAliadoScript.Frena();

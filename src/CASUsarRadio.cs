@@ -258,7 +258,7 @@ public class CASUsarRadio : CAcScript
         {
             // Only a walking unit brakes gently and waits in FRENANDO. Running or other movement
             // ends the behaviour at once.
-            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.GEL_CAMINANDO)
+            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
             {
                 m_uEstado = TEstado.FRENANDO;
                 m_pAliadoScript.Frena();

@@ -353,7 +353,7 @@ public class CAUAbrirCajaFuerte : CAcUsuario
         // simply ends the action.
         if(m_uEstado == TEstado.YENDO_A_ABRIR_CAJA)
         {
-            if(m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_QUIETO)
+            if(m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
             {
                 m_uEstado= TEstado.FRENANDO;
 

@@ -293,7 +293,7 @@ public class CAUAbrirPuertaConLlave : CAcUsuario
     {
         if (m_uEstado == (int)eEstado.E_VE)
         {
-            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_QUIETO)
+            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
             {
                 m_pComporUsuario.Frena();
                 m_uEstado = (int)eEstado.E_FRENA;

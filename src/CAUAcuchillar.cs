@@ -714,8 +714,8 @@ public class CAUAcuchillar : CAcUsuario
 			{
 				case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
 				case CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_LATERAL:
-				case CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_ARRODILLADO:
-				case CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_ARRODILLADO_LATERAL:
+				case CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_ABAJO:
+				case CGestorEstadosLogicos.TEstadoLogico.EL_VIGILANDO_VENTANA:
 					bCompruebaPuedoDegollar = true;
 					break;
 			}

@@ -110,10 +110,10 @@ public class CAUAmordazar : CAcUsuario
 	public override void RellenaInfoAliado(TInfoAliado pInfoAliado)
 	{
 		base.RellenaInfoAliado(pInfoAliado);
-		pInfoAliado.FlagsPuedo.Set(TInfoAliado.ePuedo.PUEDO_DECIR_AMORDAZA);
+		pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_AMORDAZAR);
 		if (m_bComprometoMiSigilo)
 		{
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.eAliadoGeneral.GENERAL_COMPROMETIDO_MI_SIGILO);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTOY_COMPROMETIENDO_MI_SIGILO);
 		}
 	}
 	public override IdAU.Val GetId()

@@ -134,7 +134,7 @@ public class CAUAsociarBombaATrampa : CAcUsuario
             {
                 AsociaBomba();
                 
-                if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_PARADO)
+                if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
                 {
                     m_pComporUsuario.ActivaFramesRepresentativos(ANM_ASOCIAR_BOMBA_PARADO);
                 }
@@ -233,7 +233,7 @@ public class CAUAsociarBombaATrampa : CAcUsuario
                 // stays at the placing spot.
                 m_pBicho.SetApartable(false);
 
-                if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_PARADO)
+                if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
                 {
                     m_pComporUsuario.PonSecuencia(ANM_ASOCIAR_BOMBA_PARADO);
                 }
@@ -259,7 +259,7 @@ public class CAUAsociarBombaATrampa : CAcUsuario
     {
         if (PuedoAsociarExplosivoATrampa(m_pExplosivo, m_pTrampa))
         {
-            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_PARADO)
+            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
             {
                 if (m_pBicho.GetAnimador().EstaSecEnMarcaTiempo(ANM_ASOCIAR_BOMBA_PARADO))
                 {
@@ -277,7 +277,7 @@ public class CAUAsociarBombaATrampa : CAcUsuario
             CGestorAnimPeaton.TEstadoEjecucion uAnim = m_pComporUsuario.GetEstadoAnim();
             if (uAnim != CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO)
             {
-                if (uAnim == CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO || uAnim == CGestorAnimPeaton.TEstadoEjecucion.STE_FALLADO)
+                if (uAnim == CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO || uAnim == CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA)
                 {
                     IniciaDesactivacion();
                 }

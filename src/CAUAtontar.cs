@@ -373,7 +373,7 @@ public class CAUAtontar : CAcUsuario
     {
         if (m_uEstado == eEstado.E_YENDO)
         {
-            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_PARADO)
+            if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
             {
                 m_uEstado = eEstado.E_FRENANDO;
                 m_pComporUsuario.Frena();

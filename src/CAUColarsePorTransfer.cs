@@ -113,7 +113,7 @@ public class CAUColarsePorTransfer: CAcUsuario {
 	public override void RellenaInfoAliado(TInfoAliado pInfoAliado) {
 		// Allies are told this character can climb only while it is not already climbing.
 		if(m_uEstado != CAUColarsePorTransfer.TEstado.COLANDOSE_POR_TRANSFER) {
-			pInfoAliado.FlagsPuedo.Set(TInfoAliado.eIndicesFlagsPuedos.PUEDO_COLARME);
+			pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_COLARME_POR_TRANSFERS);
 		}
 	}
 	public override IdAU.Val GetId() {
@@ -205,7 +205,7 @@ public class CAUColarsePorTransfer: CAcUsuario {
 		}
 		CMotor.TEstado uEM = m_pBicho.GetMotor().GetEstado();
 		// The climb ends when the motor stops or the character falls.
-		if((uEM == CMotor.TEstado.ST_PARADO)|| (uEM == CMotor.TEstado.ST_MOVIMIENTO_CAIDA)) {
+		if((uEM == CMotor.TEstado.ST_CUMPLIDO)|| (uEM == CMotor.TEstado.ST_FALLADO)) {
 		IniciaDesactivacion();
 		}
     }

@@ -105,7 +105,7 @@ public class CAUDerribarPuerta: CAcUsuario {
 
 	public override void RellenaInfoAliado(TInfoAliado pInfoAliado) {
 		if(pInfoAliado!=null) {
-			pInfoAliado.FlagsPuedo.Set(TInfoAliado.eIndicesFlagsPuedos.PUEDO_DERRIBAR_PUERTAS);
+			pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_DERRIBAR_PUERTAS);
 		}
 	}
 
@@ -173,7 +173,7 @@ public class CAUDerribarPuerta: CAcUsuario {
                     	m_bCambiadoDeEscenario=true;
 					}
 				}
-			} else if((uECM == CMotor.TEstado.ST_PARADO)|| (uECM == CMotor.TEstado.ST_MOVIMIENTO_CAIDA)){
+			} else if((uECM == CMotor.TEstado.ST_CUMPLIDO)|| (uECM == CMotor.TEstado.ST_FALLADO)){
 				IniciaDesactivacion();
 			}
 		} else {

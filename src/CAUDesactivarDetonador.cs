@@ -112,7 +112,7 @@ public class CAUDesactivarDetonador : CAcUsuario {
 
 	public override void RellenaInfoAliado(TInfoAliado pInfoAliado) {
 		base.RellenaInfoAliado(pInfoAliado);
-		pInfoAliado.FlagsPuedo.Set(TInfoAliado.eIndicesFlagsPuedos.PUEDO_DESACTIVAR_DETONADOR);
+		pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_DESACTIVAR_DETONADORES);
 	}
 
 	public override int Serialise(ISavRW _pRW) {

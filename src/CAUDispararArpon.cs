@@ -238,19 +238,19 @@ public class CAUDispararArpon : CAcUsuario
 		base.RellenaInfoAliado(pInfoAliado);
 		if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_ARPON)==true)
 		{
-			pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_ARPON);
+			pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_ARPON);
 		}
 		if(m_uEstado != TEstado.INACTIVA)
 		{
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FLG_USANDO_ARPON);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_PREPARADO_PARA_DISPARAR);
 		}
 		if(m_uEstado ==  TEstado.DESENFUNDANDO)
 		{
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FLG_SE_ESTA_DESENFUNDANDO);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_DESENFUNDANDO);
 		}
 		if(m_uEstado ==  TEstado.ENFUNDANDO)
 		{
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FLG_SE_ESTA_ENFUNDANDO);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_ENFUNDANDO);
 		}
 	}
 

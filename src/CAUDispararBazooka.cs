@@ -207,13 +207,13 @@ public class CAUDispararBazooka : CAcUsuario
         // Any state other than inactive, including the wait before holstering, reports the bazooka
         // as in action.
         if (m_uEstado != TEstado.INACTIVA)
-            pInfoAliado.FlagsGenerales.Set(TInfoAliado.TInfoAliadoFlags.IAA_BAZOOKA_EN_ACCION);
+            pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_PREPARADO_PARA_DISPARAR);
         
         if (m_uEstado == TEstado.DESENFUNDANDO)
-            pInfoAliado.FlagsGenerales.Set(TInfoAliado.TInfoAliadoFlags.IAA_DESENFUNDANDO_BAZOOKA);
+            pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_DESENFUNDANDO);
         
         if (m_uEstado == TEstado.ENFUNDANDO)
-            pInfoAliado.FlagsGenerales.Set(TInfoAliado.TInfoAliadoFlags.IAA_ENFUNDANDO_BAZOOKA);
+            pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_ENFUNDANDO);
     }
     
     public override bool CompruebaPermitesTeletransporte() {

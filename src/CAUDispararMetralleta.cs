@@ -237,19 +237,19 @@ public class CAUDispararMetralleta : CAcUsuario
 
     if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_METRALLETA))
     {
-      pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TLleva.ELLEVADESPLML_METRALLETA);
+      pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_METRALLETA);
     }
 
     // Any active state, including drawing and holstering, shows the gun as lowered on the ally
     // panel.
     if (m_uEstado != TEstado.INACTIVA)
-      pInfoAliado.FlagsGenerales.Set(TInfoAliado.TFlags.EMETRALLETABAJADA);
+      pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_PREPARADO_PARA_DISPARAR);
 
     if (m_uEstado == TEstado.DESENFUNDANDO)
-      pInfoAliado.FlagsGenerales.Set(TInfoAliado.TFlags.ESAQUEANDOMETRALLETA);
+      pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_DESENFUNDANDO);
 
     if (m_uEstado == TEstado.ENFUNDANDO)
-      pInfoAliado.FlagsGenerales.Set(TInfoAliado.TFlags.EENFUNDANDOMETRALLETA);
+      pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_ENFUNDANDO);
   }
 
   public override bool CompruebaPermitesTeletransporte()

@@ -572,7 +572,7 @@ public class CAUDistraerAleman : CAcUsuario
   /// </summary>
   private void GestionaOrdenDejaDeIr ( TOrdenUsuario pOrdenUsuario )
   {
-    if ( m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EST_NO_LO_VES )
+    if ( m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL )
     {
 		  switch ( m_uEstado )
 		  {

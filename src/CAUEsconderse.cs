@@ -181,7 +181,7 @@ public class CAUEsconderse : CAcUsuario
 		pInfoAliado.FlagsPuedeUsar.Set( TInfoAliado.FLAGS_PUEDE_USAR_PUEDE_ESCONDERSE );
 		if( m_bEscondido )
 		{
-			pInfoAliado.FlagsGenerales.Set( TInfoAliado.FLAGS_GENERALES_OFICIAL_ESTA_ESCONDIDO );
+			pInfoAliado.FlagsGenerales.Set( TInfoAliado.FL_ESCONDIDO );
 			pInfoAliado.pBichoEscondite = m_pEscondite;
 		}
 	}
@@ -315,7 +315,7 @@ public class CAUEsconderse : CAcUsuario
 		{
 			// Sólo aceptamos el parar al ir si todavía estamos en estad de ir de pie o correr
 			// si estamos agachados es que ya voy a donde está el bicho escondite y no puedo dejar de ir
-			if( m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_DE_PIE )
+			if( m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL )
 			{
 				m_pComporUsuario.Frena();
 				m_uEstado = (byte)eEstado.E_FRENANDO;

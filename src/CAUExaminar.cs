@@ -221,7 +221,7 @@ public class CAUExaminar : CAcUsuario
 		// Examining is offered only while this unit has both a container and a grid.
 		if( m_pBicho.GetContenedor() != null && m_pBicho.GetCuadricula() != null )
 		{
-			pInfoAliado.FlagsPuedo.Set( TInfoAliado.FLAGS_PUEDO_EXAMINAR );
+			pInfoAliado.FlagsPuedo.Set( TInfoAliado.FL_PUEDO_EXAMINAR );
 		}
 	}
 

@@ -237,7 +237,7 @@ public class CAUGolpearPared : CAcUsuario
                 }
                 break;
             case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:
-            case CGestorAnimPeaton.TEstadoEjecucion.STE_FALLADO:
+            case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA:
                 // Covers an animation that ended or failed before the mark was hit, so every knock
                 // makes exactly one noise here.
                 if (!m_bGolpeado)

@@ -155,13 +155,13 @@ public class CAUInterrogar : CAcUsuario
 		base.RellenaInfoAliado(pInfoAliado);
 		if(m_uEstado == TEstado.INTERROGANDO)
 		{
-			pInfoAliado.FlagsGenerales.Set((uint)TInfoAliado.TInfoAliado_FlagsGenerales.INTERROGANDO);
+			pInfoAliado.FlagsGenerales.Set((uint)TInfoAliado.FL_INTERROGANDO);
 		}
 		// The ability to launch the question is offered until a matching trigger arrives, even
 		// while the action is inactive.
 		if(m_bLaPreguntaHaSidoContestada==false)
 		{
-			pInfoAliado.FlagsPuedo.Set((uint)TInfoAliado.TInfoAliado_FlagsPuedo.P_LANZAR_PREGUNTA);
+			pInfoAliado.FlagsPuedo.Set((uint)TInfoAliado.FL_PUEDO_INTERROGAR);
 		}
 	}
 
@@ -353,7 +353,7 @@ public class CAUInterrogar : CAcUsuario
 	{
 		// Braking is only used in the plain logical state; in any other state the action simply
 		// ends.
-		if(m_pBicho.GetGEL().GetEstadoLogico()==CGestorEstadosLogicos.TEstadoLogico.PST_PLAIN)
+		if(m_pBicho.GetGEL().GetEstadoLogico()==CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
 		{
 			switch(m_uEstado)
 			{

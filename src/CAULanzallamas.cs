@@ -173,17 +173,17 @@ public class CAULanzallamas : CAcUsuario {
 		if (pLanzallamas != null) {
 			TInfoLanzallamas pInfoLanzallamas = (TInfoLanzallamas) pLanzallamas.GetInfoEspecial();
 			if ((pInfoLanzallamas != null) && (pInfoLanzallamas.iCantDeCombustible > 0)) {
-				pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.TFlagsLleva.TIN_FLLV_LANZALLAMAS);
+				pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_LANZALLAMAS);
 			}
 		}
 		if (m_Estado != TEstado.ST_INACTIVO) {
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.TFlagsGenerales.GEN_VALIDO);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_PREPARADO_PARA_DISPARAR);
 		}
 		if (m_Estado == TEstado.ST_DESENFUNDANDO) {
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.TFlagsGenerales.GEN_DESENFUNDANDO_ARMA);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_DESENFUNDANDO);
 		}
 		if (m_Estado == TEstado.ST_ENFUNDANDO) {
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.TFlagsGenerales.GEN_ENFUNDANDO_ARMA);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_ENFUNDANDO);
 		}
 		pInfoAliado.bDisparandoLanzallamas = m_bDisparando;
 	}

@@ -89,12 +89,12 @@ public class CAULanzarComidaPerro : CAcUsuario
         // The two flags are independent, so a character carrying both kinds reports both.
         if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_COMIDA_PERRO))
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagsLleva.SetFlagNum.FRN_COMIDAPERRO);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_COMIDAPERRO);
         }
 
         if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_COMIDA_PERRO_NARCOTIZADA))
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagsLleva.SetFlagNum.FRN_COMIDAPERRO_NARCOTIZADA);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_COMIDA_PERRO_NARCOTIZADA);
         }
     }
 

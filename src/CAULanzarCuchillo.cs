@@ -149,7 +149,7 @@ public class CAULanzarCuchillo : CAcUsuario
         pInfoAliado.uNumCuchillos = (uint)num;
         if (num > 0)
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagsLleva.SetFlagNum.FRN_CUCHILLO);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_CUCHILLO);
         }
     }
 

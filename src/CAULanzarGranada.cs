@@ -222,21 +222,21 @@ public class CAULanzarGranada : CAcUsuario
         if (pGranada != null)
         {
             pInfoAliado.uNumGranadas = ((TInfoGranada)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagLleva.EN_GRANADAS);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_GRANADA);
         }
         // Tiene bombas de gas
         pGranada = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOMBA_GAS, null);
         if (pGranada != null)
         {
             pInfoAliado.uNumBombasGas = ((TInfoBombaGas)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagLleva.EN_BOMBA_GAS);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA_GAS);
         }
         // Tiene bombas de humo
         pGranada = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOMBA_HUMO, null);
         if (pGranada != null)
         {
             pInfoAliado.uNumBotesHumo = ((TInfoBombaHumo)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagLleva.EN_BOMBA_HUMO);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA_HUMO);
 
         }
         // Tiene molotovs
@@ -244,7 +244,7 @@ public class CAULanzarGranada : CAcUsuario
         if (pGranada != null)
         {
             pInfoAliado.uNumMolotovs = ((TInfoMolotov)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagLleva.EN_MOLOTOVS);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_MOLOTOV);
 
         }
     }
@@ -554,7 +554,7 @@ public class CAULanzarGranada : CAcUsuario
         // leaned out of, unless the character is picking something up. Then comes the sibling of
         // the transfer window, when throwing through a window. Otherwise the character's own
         // position is used.
-        if (pInf.FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.ASOMADO_A_VENTANA) && !pInf.FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.COGIENDO_BICHO))
+        if (pInf.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMADO_A_VENTANA) && !pInf.FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.COGIENDO_BICHO))
         {
             CBicho pHermano = m_pBicho.GetBichoVentanaAsomado();
             if (pHermano != null)

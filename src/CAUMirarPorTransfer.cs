@@ -528,8 +528,8 @@ public class CAUMirarPorTransfer : CAcUsuario
         {
             // A blocked or fallen motor ends the slip; the transfer is dropped first so
             // deactivation does not act on it.
-            case CMotor.TEstado.ST_BLOQUEADO:
-            case CMotor.TEstado.ST_CAIDO:
+            case CMotor.TEstado.ST_FALLADO:
+            case CMotor.TEstado.ST_CUMPLIDO:
                 m_pTransfer = null;
                 IniciaDesactivacion();
                 break;
@@ -541,8 +541,8 @@ public class CAUMirarPorTransfer : CAcUsuario
     {
         switch (m_pBicho.GetMotor().GetEstado())
         {
-            case CMotor.TEstado.ST_BLOQUEADO:
-            case CMotor.TEstado.ST_CAIDO:
+            case CMotor.TEstado.ST_FALLADO:
+            case CMotor.TEstado.ST_CUMPLIDO:
                 PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
                 m_pTransfer = null;
                 IniciaDesactivacion();
@@ -555,8 +555,8 @@ public class CAUMirarPorTransfer : CAcUsuario
     {
         switch (m_pBicho.GetMotor().GetEstado())
         {
-            case CMotor.TEstado.ST_BLOQUEADO:
-            case CMotor.TEstado.ST_CAIDO:
+            case CMotor.TEstado.ST_FALLADO:
+            case CMotor.TEstado.ST_CUMPLIDO:
                 PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
                 m_pTransfer = null;
                 IniciaDesactivacion();
@@ -578,8 +578,8 @@ public class CAUMirarPorTransfer : CAcUsuario
 
         switch (m_pBicho.GetMotor().GetEstado())
         {
-            case CMotor.TEstado.ST_BLOQUEADO:
-            case CMotor.TEstado.ST_CAIDO:
+            case CMotor.TEstado.ST_FALLADO:
+            case CMotor.TEstado.ST_CUMPLIDO:
                 PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
                 m_pTransfer = null;
                 IniciaDesactivacion();
@@ -599,8 +599,8 @@ public class CAUMirarPorTransfer : CAcUsuario
 
         switch (m_pBicho.GetMotor().GetEstado())
         {
-            case CMotor.TEstado.ST_BLOQUEADO:
-            case CMotor.TEstado.ST_CAIDO:
+            case CMotor.TEstado.ST_FALLADO:
+            case CMotor.TEstado.ST_CUMPLIDO:
                 m_pTransfer = null;
                 IniciaDesactivacion();
                 break;
@@ -628,8 +628,8 @@ public class CAUMirarPorTransfer : CAcUsuario
                     m_pBicho.SetEstoyCambiandoDeEscenario(false, 0);
                 }
                 break;
-            case CMotor.TEstado.ST_CAIDO:
-            case CMotor.TEstado.ST_BLOQUEADO:
+            case CMotor.TEstado.ST_CUMPLIDO:
+            case CMotor.TEstado.ST_FALLADO:
                 IniciaDesactivacion();
                 break;
         }

@@ -110,7 +110,7 @@ public class CAUNadar : CAcUsuario {
             // When the action is limited to divers, it is only offered if the user carries diving
             // gear. Any container holding an armed or unarmed bomb blocks the offer completely.
             if (!m_bSoloDeBuzo || m_pComporUsuario.GetFlagsUsuario().IsSet(CComporUsuario.TFlagsUsuario.Val.FU_BUZO_EQUIPADO)) {
-                pInfoAliado.FlagsPuedo.Set(TInfoAliado.TFlags.Val.F_QUIERO_USAR);
+                pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_NADAR);
             }
         }
     }

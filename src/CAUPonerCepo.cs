@@ -208,11 +208,11 @@ public class CAUPonerCepo : CAcUsuario
 		CGestorAnimPeaton.TEstadoEjecucion uEstadoAnim = m_pComporUsuario.GetEstadoAnim();
 		switch ( uEstadoAnim )
 		{
-			case CGestorAnimPeaton.TEstadoEjecucion.STE_INICIANDO:
+			case CGestorAnimPeaton.TEstadoEjecucion.STE_SIN_HACER_NADA:
 			case CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO:
 				break;
-			case CGestorAnimPeaton.TEstadoEjecucion.STE_FALLADA:
-			case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDA:		
+			case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA:
+			case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:		
 				PlaySonidoESA( m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA );
 				IniciaDesactivacion( TMotivoDesactivacion.FIN_ACCION );
 				break;

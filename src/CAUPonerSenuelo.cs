@@ -216,13 +216,13 @@ public class CAUPonerSenuelo : CAcUsuario
 		CGestorAnimPeaton.TEstadoEjecucion uEstadoAnim = m_pComporUsuario.GetEstadoAnim();
 		switch ( uEstadoAnim )
 		{
-			case CGestorAnimPeaton.TEstadoEjecucion.STE_INICIANDO:
+			case CGestorAnimPeaton.TEstadoEjecucion.STE_SIN_HACER_NADA:
 			case CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO:
 				break;
-			case CGestorAnimPeaton.TEstadoEjecucion.STE_FALLADA:
+			case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA:
 			// A failed animation also counts as finished, and the drop is then forced during
 			// deactivation if it has not happened yet.
-			case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDA:		
+			case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:		
 				PlaySonidoESA( m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA );
 				IniciaDesactivacion( TMotivoDesactivacion.FIN_ACCION );
 				break;

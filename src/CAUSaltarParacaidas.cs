@@ -149,7 +149,7 @@ public class CAUSaltarParacaidas : CAcUsuario
 
         // A motor that is braking or out of its node counts as landed. The parachute is finished
         // before deactivating, so it is never left open.
-        if(pEstadoMotor == CMotor.TEstado.FRENANDO || pEstadoMotor == CMotor.TEstado.FUERA_DE_NODO)
+        if(pEstadoMotor == CMotor.TEstado.ST_CUMPLIDO || pEstadoMotor == CMotor.TEstado.ST_FALLADO)
         {
             m_pComporUsuario.FinalizaParacaidas();
             IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);

@@ -210,8 +210,8 @@ public class CAUSoltarBicho : CAcUsuario
 				PlaySonidoESA					( m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA );
 			}
 		break;
-		case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_TERMINADA:
-		case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_INTERRUMPIDA:
+		case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:
+		case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA:
 			// No hay marca de tiempo, lo suelto al final de todo.
 			if(m_pComporUsuario.CompruebaSecuenciaTieneMarcaDeTiempo( GetNumSec())== false )
 			{

@@ -301,7 +301,7 @@ public class CAUSoltarEscalaEnrollable : CAcUsuario
             case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:
             // The animation ended or failed. If it had no time mark, the drop never ran, so do it
             // here before deactivating.
-            case CGestorAnimPeaton.TEstadoEjecucion.STE_FALLADO:
+            case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA:
                 //Si no se ha consumido la marca de tiempo (La escala no se ha soltado) pero hay marca de tiempo, soltamos la escala
                 if(m_pComporUsuario.CompruebaSecuenciaTieneMarcaDeTiempo(GetNumSec()) == false)
                 {

@@ -176,7 +176,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 		{
 			// A unit that prefers crouching leaves by the mobile tail exit; any other unit leaves
 			// by the rear door.
-			TTipoSalida uTipoSalida = m_pBicho.EstaPreferentementeAgachado() ? TTipoSalida.TS_POR_COLA_MOVIL : TTipoSalida.TS_POR_PUERTA_TRASERA;
+			TTipoSalida uTipoSalida = m_pBicho.EstaPreferentementeAgachado() ? TTipoSalida.TS_AGACHADO : TTipoSalida.TS_DEPIE;
 			m_pBicho.GetUsaHab().Salir( uTipoSalida );
 		}
 

@@ -331,7 +331,7 @@ private enum TEstado
 	{
 		if ( m_uEstado == TEstado.DENTRO_ASCENSOR_QUIETO )
 		{
-			TTipoSalida uTipoSalida = m_pBicho.EstaPreferentementeAgachado() ? TTipoSalida.TS_POR_COLA_MOVIL : TTipoSalida.TS_POR_PUERTA_TRASERA;
+			TTipoSalida uTipoSalida = m_pBicho.EstaPreferentementeAgachado() ? TTipoSalida.TS_AGACHADO : TTipoSalida.TS_DEPIE;
 			if (m_pBicho.GetBichoHabitaculoEnElQueEsta() != null && m_pBicho.GetBichoHabitaculoEnElQueEsta().GetTipoBicho() == TipoBicho.TPB_ASCENSOR_INTERESCENARIOS)
 			{
 				// Keyboard control is handed back before the exit attempt, even if the exit then

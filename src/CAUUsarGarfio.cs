@@ -496,7 +496,7 @@ public class CAUUsarGarfio : CAcUsuario
 			}
 			break;
 		case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:
-		case CGestorAnimPeaton.TEstadoEjecucion.STE_FALLADO:
+		case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA:
 		default:
 			IniciaDesactivacion();
 			break;
@@ -726,7 +726,7 @@ public class CAUUsarGarfio : CAcUsuario
 			}
 			break;
 		case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:
-		case CGestorAnimPeaton.TEstadoEjecucion.STE_FALLADO:
+		case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA:
 		default:
 			MiraPorGarfio();
 			m_Estado=TEstado.MIRANDO_POR_GARFIO;

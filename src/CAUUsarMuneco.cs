@@ -231,7 +231,7 @@ public class CAUUsarMuneco : CAcUsuario
                     break;
 
                 case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:
-                case CGestorAnimPeaton.TEstadoEjecucion.STE_FALLADO:
+                case CGestorAnimPeaton.TEstadoEjecucion.STE_SEC_QUITADA:
                     {
                         // A sequence with no time mark never fires the drop while running, so the
                         // doll is dropped at the end instead. If the sequence has a mark that was

@@ -293,7 +293,7 @@ public class CAUUsarTenazas : CAcUsuario
     {
         // Only a relaxed soldier who is still walking brakes smoothly first; in every other case
         // the action ends at once.
-        if (m_uEstado == TEstado.YENDO_A_PUNTO && m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_RELAJADO)
+        if (m_uEstado == TEstado.YENDO_A_PUNTO && m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
         {
             m_uEstado = TEstado.FRENANDO;
             m_pComporUsuario.Frena();

@@ -210,7 +210,7 @@ public class CAUUsarVehiculo : CAcUsuario {
               // Parece que no funciona bien.
               // Los bichos normales solo sallen bien del tanque si están agachados
               // en lugar de depende de la orden recibida. (De momento se queda así)
-              TTipoSalida tipoDeSalida = bAgachado ? TTipoSalida.TS_POR_LADO : TTipoSalida.TS_POR_ARRIBA;
+              TTipoSalida tipoDeSalida = bAgachado ? TTipoSalida.TS_AGACHADO : TTipoSalida.TS_DEPIE;
               
               if (m_pBicho.GetUsaHab().Salir(tipoDeSalida)) {
                 if (m_bControladoPorTeclado) {
@@ -491,7 +491,7 @@ public class CAUUsarVehiculo : CAcUsuario {
 
     // Por si puede disparar
     if (m_bPuedoDisparar) {
-      pInfoAliado.FlagsPuedo.Set(TInfoAliado.INF_PUEDE_DISPARAR);
+      pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_DISPARAR_VEHICULOS);
     }
 
   }
