@@ -68,9 +68,9 @@ public class CAN2Manager
     m_TInfoAn2_Iter.Set(m_InfoList);
     // BorraAct removes the current node and moves on, so the loop needs no explicit step.
     while(!m_TInfoAn2_Iter.IsAtEnd) {
-      (m_TInfoAn2_Iter.Current()!).pszLibrary = null;
-      (m_TInfoAn2_Iter.Current()!).pszAn2File = null;
-      (m_TInfoAn2_Iter.Current()!).apSecuencias = null;
+      ((TInfoAn2)m_TInfoAn2_Iter).pszLibrary = null;
+      ((TInfoAn2)m_TInfoAn2_Iter).pszAn2File = null;
+      ((TInfoAn2)m_TInfoAn2_Iter).apSecuencias = null;
       m_TInfoAn2_Iter.BorraAct();
     }
     m_TInfoAn2_Iter.End();
@@ -81,7 +81,7 @@ public class CAN2Manager
 
     m_TInfoAn2_Iter.Set(m_InfoList);
     while(lpInfoAux==null && !m_TInfoAn2_Iter.IsAtEnd) {
-      TInfoAn2 pLpAux = m_TInfoAn2_Iter.Current();
+      TInfoAn2 pLpAux = (TInfoAn2)m_TInfoAn2_Iter;
       // Names are matched case-insensitively, so "A.AN2" and "a.an2" share one entry.
       if(Base.stricmp(pLpAux.pszAn2File, _pszFileName)==0)
         lpInfoAux=pLpAux;

@@ -26,14 +26,14 @@ public class CASUsarTransfer : CAcScript
 	// Inicializamos la Acción. Cuando esta función retorna, la acción YA FUNCIONA.
 	public override int Init(CMsb pMsb)
 	{
-		int iRes = EXIT_SUCCESS;
+		int iRes = Base.RET_OK;
 
 		BorraVars();
 
 		base.Init(pMsb);
 
 		if (!IsOk())
-			return EXIT_SUCCESS;
+			return Base.RET_OK;
 
 		return iRes;
 	}
@@ -45,7 +45,7 @@ public class CASUsarTransfer : CAcScript
 
 		base.Attach(pBicho);
 
-		return EXIT_SUCCESS;
+		return Base.RET_OK;
 	}
 
 	//---- Run -------------------------------------------------------------
@@ -186,10 +186,10 @@ public class CASUsarTransfer : CAcScript
 			// The state is stored as a byte, so the state enum must stay within byte range and
 			// keep its numeric values for old saves to load.
 			m_uEstado = (TEstado)_pRW.savType((byte)m_uEstado);
-			m_pBichoTransfer = _pRW.savPtr<CBicho>(m_pBichoTransfer);
+			m_pBichoTransfer = _pRW.savPtr(m_pBichoTransfer);
 		}
 
-		return EXIT_SUCCESS;
+		return Base.RET_OK;
 	}
 
 	//-------------------------------------------------------------
@@ -227,20 +227,20 @@ public class CASUsarTransfer : CAcScript
 							m_pAliadoScript.NotificaAcaboDePasarPorTransfer(m_pBichoTransfer);
 							GestionaCambioDeEscenario(m_pBichoTransfer);
 
-							IniciaDesactivacion(CASUsarTransfer.TMotivoDesactivacion.FIN_ACCION);
+							IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 						}
 					}
 					break;
 				// Other movement results, such as still in progress, leave the state unchanged
 				// until the next tick.
 				case CGestorMovimiento.TEstadoEjec.STE_FALLADO:
-					IniciaDesactivacion(CASUsarTransfer.TMotivoDesactivacion.FIN_ACCION);
+					IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 					break;
 			}
 		}
 		else
 		{
-			IniciaDesactivacion(CASUsarTransfer.TMotivoDesactivacion.FIN_ACCION);
+			IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 		}
 	}
 
@@ -270,16 +270,16 @@ public class CASUsarTransfer : CAcScript
 					}
 					else
 					{
-						IniciaDesactivacion(CASUsarTransfer.TMotivoDesactivacion.FIN_ACCION);
+						IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 					}
 				}
 				else
 				{
-					IniciaDesactivacion(CASUsarTransfer.TMotivoDesactivacion.FIN_ACCION);
+					IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 				}
 				break;
 			case CGestorMovimiento.TEstadoEjec.STE_FALLADO:
-				IniciaDesactivacion(CASUsarTransfer.TMotivoDesactivacion.FIN_ACCION);
+				IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 				break;
 		}
 	}
@@ -298,7 +298,7 @@ public class CASUsarTransfer : CAcScript
 			// Ends whether or not the stand-up finished, so a failed stand-up cannot leave the
 			// action stuck.
 			case CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO:
-				IniciaDesactivacion(CASUsarTransfer.TMotivoDesactivacion.FIN_ACCION);
+				IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 				break;
 		}
 	}
@@ -314,7 +314,7 @@ public class CASUsarTransfer : CAcScript
 		// Only a finished brake ends the action; a failed brake keeps waiting.
 		if (uEstadoMovimiento == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
 		{
-			IniciaDesactivacion(CASUsarTransfer.TMotivoDesactivacion.FIN_ACCION);
+			IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 		}
 	}
 
@@ -346,7 +346,7 @@ public class CASUsarTransfer : CAcScript
 					// Hay que ACERCARSE para probar a usar la TRANSFERENCIA
 					// Un VeteABicho + Aproxima
 					if (m_pAliadoScript.VeteABicho(m_pBichoTransfer, bCorre, uEstadoLogico,
-														TTipoUso.USO_APROXIMAR) == EXIT_SUCCESS)
+														TTipoUso.USO_APROXIMAR) == Base.RET_OK)
 					{
 						m_pBicho.ActivaIniciativaPropia(true);
 						m_uEstado = TEstado.YENDO_A_TRANSFERIRSE;
@@ -361,7 +361,7 @@ public class CASUsarTransfer : CAcScript
 					// Me pasado por la TRANSFERENCIA de pie, es transparente. Pasa y listo
 					// Ya estoy alineado
 					if (m_pAliadoScript.PasaPorTransfer(m_pBichoTransfer,
-														bCorre, uEstadoLogico) == EXIT_SUCCESS)
+														bCorre, uEstadoLogico) == Base.RET_OK)
 					{
 						m_pBicho.ActivaIniciativaPropia(true);
 						m_uEstado = TEstado.YENDO_A_TRANSFERIRSE;

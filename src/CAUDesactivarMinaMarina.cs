@@ -168,7 +168,7 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 			// The field order must match between writing and reading. The state is stored as a
 			// single byte.
 			this.m_uEstado = (CAUDesactivarMinaMarina.eEstado)_pRW.savType((byte)this.m_uEstado);
-			this.m_pMina = _pRW.savPtr<CBicho>(this.m_pMina);
+			this.m_pMina = _pRW.savPtr(this.m_pMina);
 			this.m_bDesactivando = _pRW.savType(this.m_bDesactivando);
 		}
 		return 0;

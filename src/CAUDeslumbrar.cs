@@ -102,7 +102,7 @@ public class CAUDeslumbrar : CAcUsuario
 		if (this.IsOk())
 		{
 			this.m_Estado = (CAUDeslumbrar.TEstado)_pRW.savType((byte)this.m_Estado);
-			this.m_pBichoADeslumbrar = _pRW.savPtr<CBicho>(this.m_pBichoADeslumbrar);
+			this.m_pBichoADeslumbrar = _pRW.savPtr(this.m_pBichoADeslumbrar);
 		}
 		return 0;
 	}

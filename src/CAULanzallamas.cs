@@ -147,7 +147,7 @@ public class CAULanzallamas : CAcUsuario {
 			// The flame object is kept for reuse and only taken out of the active lists;
 			// DisparaLanzallamas creates it once and then just re-inserts it.
 			if (m_pBichoLlama != null) {
-				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
 			}
 		}
 	}
@@ -266,7 +266,7 @@ public class CAULanzallamas : CAcUsuario {
 			if (m_bDisparando) {
 				PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
 				PrimSonidos.PlaySonidoFisicoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
-				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
 			}
 			if (m_pBicho.GetDummy() != null) {
 				m_pBicho.GetDummy().Anim_SetSecLibre(GetSecuenciaDesenfundarFinal(), -1);
@@ -307,7 +307,7 @@ public class CAULanzallamas : CAcUsuario {
 				if (m_bDisparando) {
 					PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
 					PrimSonidos.PlaySonidoFisicoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
-					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
 				}
 				m_bDisparando = false;
 				m_Estado = TEstado.ST_ENFUNDANDO;
@@ -381,13 +381,13 @@ public class CAULanzallamas : CAcUsuario {
 					TAngulo Angulo = m_pBicho.GetDummy().GetAngulo();
 					// When leaning out of a window the flame follows the dummy's position, angle
 					// and scenario; otherwise it follows the character itself.
-					m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, m_pBicho.GetDummy().GetEscenario(), m_pBicho.GetDummy().GetSector(), true);
+					m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, (uint)m_pBicho.GetDummy().GetEscenario(), m_pBicho.GetDummy().GetSector(), true);
 				} else {
 					TAngulo Angulo = m_pBicho.GetAngulo();
-					m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
+					m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, (uint)m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
 				}
 				if (pInfoLanzallamas.iCantDeCombustible < 0) {
-					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
 					PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
 				}
 				// In invulnerable mode the tank is refilled every tick instead of being drained,
@@ -457,13 +457,13 @@ public class CAULanzallamas : CAcUsuario {
 			}
 			if (m_pBicho.GetBichoVentanaAsomado() != null) {
 				TAngulo Angulo = m_pBicho.GetDummy().GetAngulo();
-				m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, m_pBicho.GetEscenarioAlQueMiroPorVentana(), m_pBicho.GetDummy().GetSector(), true);
-				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+				m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, (uint)m_pBicho.GetEscenarioAlQueMiroPorVentana(), m_pBicho.GetDummy().GetSector(), true);
+				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, 64u, true);
 				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
 			} else {
 				TAngulo Angulo = m_pBicho.GetAngulo();
-				m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
-				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+				m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, (uint)m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
+				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, 64u, true);
 				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario((uint) Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
 			}
 		}

@@ -236,7 +236,7 @@ public class CAULlevarMuerto : CAcUsuario
 			TDescriptorPosicion pSuelta = new TDescriptorPosicion();
 			// If no drop point can be computed, the body is released at the carrier's own position
 			// and sector.
-			if (SoltadorObjetos.CalcPosicionSoltarObjeto(m_pBicho, m_pMuerto, ref Posicion, ref pSectorSuelo))
+			if (SoltadorObjetos.CalcPosicionSoltarObjeto(m_pBicho, m_pMuerto, ref Posicion, ref pSectorSuelo, TiposSuelta.SUELTA_PREFERENTEMENTE_EN_SECO))
 			{
 				pSuelta.Posicion = Posicion;
 				pSuelta.pSector = pSectorSuelo;
@@ -872,11 +872,11 @@ public class CAULlevarMuerto : CAcUsuario
 			{
 				if (tInfoPuertaSector.EstaAbierta())
 				{
-					m_pPuerta.RecibeMensaje(143);
+					m_pPuerta.RecibeMensaje(143, null);
 				}
 				else
 				{
-					m_pPuerta.RecibeMensaje(142);
+					m_pPuerta.RecibeMensaje(142, null);
 				}
 			}
 			m_uEstado = TEstado.QUIETO_CON_MUERTO;
@@ -962,7 +962,7 @@ public class CAULlevarMuerto : CAcUsuario
 			uint iValidezCanales = 2u;
 			PrimSonidos.Play_SonidoFisicoPos(Base.STR2FLI('Z', 'A', 'M', 'B'), PosSoltar.Posicion, PosSoltar.pSector.GetIndiceEscenario(), iValidezCanales);
 			CEfectoVPSimple cEfectoVPSimple = new CEfectoVPSimple();
-			if (cEfectoVPSimple.Init(m_pMuerto, PosSoltar.Posicion, PosSoltar.pSector, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary(), 30f, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary().GetBitmapIndex("JumpSplash01")) == 0)
+			if (cEfectoVPSimple.Init(m_pMuerto, PosSoltar.Posicion, PosSoltar.pSector, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary(), 30f, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary().GetBitmapIndex("JumpSplash01"), 20u, 5u, 1f) == 0)
 			{
 				CPSystemChapoteo cPSystemChapoteo = new CPSystemChapoteo();
 				if (cPSystemChapoteo.Init(GameToUnity.ParticleSystem.SplashMedium, GameToUnity.UpdateToBodgedPos(PosSoltar.Posicion), TVector3.Zero, ChapoteoType.CHAPOTEO_SUAVE, m_pBicho.m_nEscenario) != 1)
@@ -983,13 +983,13 @@ public class CAULlevarMuerto : CAcUsuario
 		{
 			m_pMuerto.GetAnimador().DesenganchaAvance();
 			m_pMuerto.GetAnimador().Desengancha();
-			m_pMuerto.RecibeMensaje(198);
+			m_pMuerto.RecibeMensaje(198, null);
 		}
 		else
 		{
 			m_pMuerto.GetAnimador().DesenganchaAvance();
 			m_pMuerto.GetAnimador().Desengancha();
-			m_pMuerto.RecibeMensaje(202);
+			m_pMuerto.RecibeMensaje(202, null);
 		}
 	}
 
@@ -1026,7 +1026,7 @@ public class CAULlevarMuerto : CAcUsuario
 				uint iCanales = 2u;
 				PrimSonidos.Play_SonidoFisicoPos(Base.STR2FLI('Z', 'A', 'M', 'B'), PosSoltar.Posicion, PosSoltar.pSector.GetIndiceEscenario(), iCanales);
 				CEfectoVPSimple cEfectoVPSimple = new CEfectoVPSimple();
-				if (cEfectoVPSimple.Init(m_pMuerto, PosSoltar.Posicion, PosSoltar.pSector, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary(), 30f, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary().GetBitmapIndex("JumpSplash01")) == 0)
+				if (cEfectoVPSimple.Init(m_pMuerto, PosSoltar.Posicion, PosSoltar.pSector, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary(), 30f, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary().GetBitmapIndex("JumpSplash01"), 20u, 5u, 1f) == 0)
 				{
 					CPSystemChapoteo cPSystemChapoteo = new CPSystemChapoteo();
 					if (cPSystemChapoteo.Init(GameToUnity.ParticleSystem.SplashMedium, GameToUnity.UpdateToBodgedPos(PosSoltar.Posicion), TVector3.Zero, ChapoteoType.CHAPOTEO_SUAVE, PosSoltar.pSector.GetIndiceEscenario()) != 1)
@@ -1045,11 +1045,11 @@ public class CAULlevarMuerto : CAcUsuario
 			m_pMuerto.GetAnimador().Desengancha();
 			if (!m_bArrastrar)
 			{
-				m_pMuerto.RecibeMensaje(198);
+				m_pMuerto.RecibeMensaje(198, null);
 			}
 			else
 			{
-				m_pMuerto.RecibeMensaje(202);
+				m_pMuerto.RecibeMensaje(202, null);
 			}
 			m_pBicho.GetMotor().SetModoAndar();
 			// This removal happens only for a position throw or a thrown target other than a
@@ -1058,7 +1058,7 @@ public class CAULlevarMuerto : CAcUsuario
 			{
 				m_pMuerto.SetPintable(bPintable: false);
 				Globals.g_pMundo.SacaBichoDeListas(m_pMuerto, 13u, bComunicaErrorSoloEnProcesoDeCarga: true);
-				m_pMuerto.RecibeMensaje(270);
+				m_pMuerto.RecibeMensaje(270, null);
 			}
 		}
 		else
@@ -1075,14 +1075,14 @@ public class CAULlevarMuerto : CAcUsuario
 		m_pMuerto.GetAnimador().Desengancha();
 		if (!m_bArrastrar)
 		{
-			m_pMuerto.RecibeMensaje(198);
+			m_pMuerto.RecibeMensaje(198, null);
 		}
 		else
 		{
-			m_pMuerto.RecibeMensaje(202);
+			m_pMuerto.RecibeMensaje(202, null);
 		}
 		// The buried body is hidden and removed from the world lists.
-		m_pMuerto.RecibeMensaje(270);
+		m_pMuerto.RecibeMensaje(270, null);
 		m_pBicho.GetMotor().SetModoAndar();
 		m_pMuerto.SetPintable(bPintable: false);
 		Globals.g_pMundo.SacaBichoDeListas(m_pMuerto, 13u, bComunicaErrorSoloEnProcesoDeCarga: true);

@@ -334,7 +334,7 @@ public class CAUTransportaObjeto : CAcUsuario
 			// Unlike the other move orders, this uses the character's current logical state
 			// instead of the best one for moving. If the transfer cannot be used, the character
 			// stops and keeps holding the object rather than dropping it.
-			if (m_pComporUsuario.PasaPorTransfer(m_pTransferAlQueVoy, pbPermitirSalto: false, m_pBicho.GetGEL().GetEstadoLogico()) == 0)
+			if (m_pComporUsuario.PasaPorTransfer(m_pTransferAlQueVoy, bCorriendo: false, m_pBicho.GetGEL().GetEstadoLogico()) == 0)
 			{
 				m_uEstado = TEstado.YENDO_A_TRANSFERIRSE;
 				return;

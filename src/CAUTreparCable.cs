@@ -414,8 +414,8 @@ public class CAUTreparCable : CAcUsuario
             // or adding a field breaks older saves.
             m_uEstado = (TEstado)_pRW.savType((byte)m_uEstado);
             m_bConDramatica = _pRW.savType(m_bConDramatica);
-            m_pPoste = _pRW.savPtr<CBicho>(m_pPoste);
-            m_pVentana = _pRW.savPtr<CBicho>(m_pVentana);
+            m_pPoste = _pRW.savPtr(m_pPoste);
+            m_pVentana = _pRW.savPtr(m_pVentana);
             m_bMeHanVistoAlemanes = _pRW.savType(m_bMeHanVistoAlemanes);
             m_bUsoCables = _pRW.savType(m_bUsoCables);
             m_iTiempoChapuzon = _pRW.savType(m_iTiempoChapuzon);

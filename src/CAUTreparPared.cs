@@ -75,22 +75,22 @@ public class CAUTreparPared : CAcUsuario
 
 	public override int Init(CMsb pMsb)
 	{
-		int iResFunc = CNave.ALRIGHT;
+		int iResFunc = Base.RET_OK;
 		BorraVars();
 
-		if (iResFunc == CNave.ALRIGHT)
+		if (iResFunc == Base.RET_OK)
 		{
 			iResFunc = base.Init(pMsb);
 			m_bPuedeCrampear = pMsb.FindKeyedBool("CRAMPEA", false);
 			m_bPuedeEscalar = pMsb.FindKeyedBool("ESCALA", false);
 		}
 
-		if (iResFunc == CNave.ALRIGHT)
+		if (iResFunc == Base.RET_OK)
 		{
 			iResFunc = FachadaPathManager.FPM_CreateFachadaPathTool(ref m_pPathToolFachada);
 		}
 
-		if (iResFunc == CNave.ALRIGHT)
+		if (iResFunc == Base.RET_OK)
 		{
 			iResFunc = m_pPathToolFachada.Init();
 		}
@@ -100,14 +100,14 @@ public class CAUTreparPared : CAcUsuario
 
 	public override int Attach(CBicho pBicho, CComporUsuario pComporUsuario)
 	{
-		int iResFunc = CNave.ALRIGHT;
+		int iResFunc = Base.RET_OK;
 
-		if (iResFunc == CNave.ALRIGHT)
+		if (iResFunc == Base.RET_OK)
 		{
 			iResFunc = base.Attach(pBicho, pComporUsuario);
 		}
 
-		if (iResFunc == CNave.ALRIGHT)
+		if (iResFunc == Base.RET_OK)
 		{
 			iResFunc = m_pPathToolFachada.Attach(pBicho);
 		}
@@ -136,7 +136,7 @@ public class CAUTreparPared : CAcUsuario
 				m_bConVentanaDramatica = false;
 			}
 			// If detaching fails, there is no fall to wait for, so the action ends instead.
-			if (m_pBicho.GetMotor().DespegateDeFachada() == CNave.ALRIGHT)
+			if (m_pBicho.GetMotor().DespegateDeFachada() == Base.RET_OK)
 			{
 				m_uEstado = (UInt32)eEstado.E_CAYENDO;
 			}
@@ -336,7 +336,7 @@ public class CAUTreparPared : CAcUsuario
 		return bHeRecibidoOU;
 	}
 
-	public override bool RecibeMensaje(int iMensaje, Object objParam)
+	public override bool RecibeMensaje(int iMensaje, System.Object objParam)
 	{
 		bool bHeRecibidoMsg = true;
 
@@ -351,14 +351,14 @@ public class CAUTreparPared : CAcUsuario
 						TInfoVentana pInfoVentana = ((TInfoVentana)m_pVentana.GetInfoEspecial());
 						pInfoVentana.DejoDeBloquearte();
 						m_pBicho.QuitaDeLaVentana();
-						string sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoVentana.GetEscenarioDestino());
+						CDescEscenario sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoVentana.GetEscenarioDestino());
 						if(sInferiorSubjMirar != null)
 						{
 							Misc.QuitaDummyDeVentana(m_pBicho);
 						}
 						m_bConVentanaDramatica = false;
 					}
-					if (m_pBicho.GetMotor().DespegateDeFachada() == CNave.ALRIGHT)
+					if (m_pBicho.GetMotor().DespegateDeFachada() == Base.RET_OK)
 					{
 						m_uEstado = (UInt32) eEstado.E_CAYENDO;
 					}
@@ -399,7 +399,7 @@ public class CAUTreparPared : CAcUsuario
 			Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().DejoDeUtilizarLaVentanaDramatica(m_iVentana);
 			TInfoVentana pInfoV = (TInfoVentana)((TInfoVentana)m_pVentana.GetInfoEspecial());
 			pInfoV.DejoDeBloquearte();
-			string sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoV.GetEscenarioDestino());
+			CDescEscenario sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoV.GetEscenarioDestino());
 			if (sInferiorSubjMirar != null)
 			{
 				Misc.QuitaDummyDeVentana(m_pBicho);
@@ -469,7 +469,7 @@ public class CAUTreparPared : CAcUsuario
 
 	public int miSav(ISavRW _pRW)
 	{
-		int iResFunc = CNave.ALRIGHT;
+		int iResFunc = Base.RET_OK;
 
 		// ************************
 		// FACHADASPATHCOMP
@@ -488,7 +488,7 @@ public class CAUTreparPared : CAcUsuario
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int iResFunc = CNave.ALRIGHT;
+		int iResFunc = Base.RET_OK;
 
 		// Fields are reset before reading, so anything the save doesn't restore starts from the
 		// BorraVars defaults.
@@ -668,7 +668,7 @@ public class CAUTreparPared : CAcUsuario
 		{
 			if (m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ENFACHADA)
 			{
-				if (m_pBicho.GetMotor().DespegateDeFachada() == CNave.ALRIGHT)
+				if (m_pBicho.GetMotor().DespegateDeFachada() == Base.RET_OK)
 				{
 					m_uEstado = (UInt32) eEstado.E_CAYENDO;
 				}
@@ -786,7 +786,7 @@ public class CAUTreparPared : CAcUsuario
 					// The window is blocked while peeking. Every exit path calls DejoDeBloquearte
 					// to undo this.
 					pInfoV.TeEstoyBloqueando();
-					string sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoV.GetEscenarioDestino());
+					CDescEscenario sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoV.GetEscenarioDestino());
 					if (sInferiorSubjMirar != null)
 					{
 						Misc.PonDummyEnVentana(m_pBicho, m_pVentana);
@@ -973,7 +973,7 @@ public class CAUTreparPared : CAcUsuario
 			// with index 0 meaning top and 1 meaning bottom.
 			if (pDescArriba.pSector == null)
 			{
-				if (m_pComporUsuario.VeteAPunto(pDescAbajo.Posicion, pDescAbajo.pSector, bCorriendo, eEstadoLogico) == CNave.ALRIGHT)
+				if (m_pComporUsuario.VeteAPunto(pDescAbajo.Posicion, pDescAbajo.pSector, bCorriendo, eEstadoLogico) == Base.RET_OK)
 				{
 					m_uEstado = (uint) eEstado.E_YENDO;
 					m_pComporUsuario.ActivaIniciativaPropia(true);
@@ -987,7 +987,7 @@ public class CAUTreparPared : CAcUsuario
 				if (pDescAbajo.pSector == null)
 				{
 
-					if (m_pComporUsuario.VeteAPunto(pDescArriba.Posicion, pDescArriba.pSector, bCorriendo, eEstadoLogico) == CNave.ALRIGHT)
+					if (m_pComporUsuario.VeteAPunto(pDescArriba.Posicion, pDescArriba.pSector, bCorriendo, eEstadoLogico) == Base.RET_OK)
 					{
 						m_uEstado = (uint) eEstado.E_YENDO_A_PARED_POR_ARRIBA;
 						m_pComporUsuario.ActivaIniciativaPropia(true);
@@ -1001,7 +1001,7 @@ public class CAUTreparPared : CAcUsuario
 				{
 					// If no shorter path is found, the state is left unchanged and nothing is
 					// deactivated.
-					if (m_pComporUsuario.EligeCaminoMasCorto(pCaminos, iNumCaminos, bCorriendo, ref uIndiceEscogido, eEstadoLogico) == CNave.ALRIGHT)
+					if (m_pComporUsuario.EligeCaminoMasCorto(pCaminos, iNumCaminos, bCorriendo, ref uIndiceEscogido, eEstadoLogico) == Base.RET_OK)
 					{
 						if (uIndiceEscogido == 0)
 						{
@@ -1039,7 +1039,7 @@ public class CAUTreparPared : CAcUsuario
 				bool bCorriendo = pOU.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
 
 
-				if (m_pComporUsuario.VeteAPunto(pDescAbajo.Posicion, pDescAbajo.pSector, bCorriendo, eEstadoLogico) == CNave.ALRIGHT)
+				if (m_pComporUsuario.VeteAPunto(pDescAbajo.Posicion, pDescAbajo.pSector, bCorriendo, eEstadoLogico) == Base.RET_OK)
 				{
 					m_uEstado = (uint) eEstado.E_YENDO_NADANDO;
 					m_pComporUsuario.ActivaIniciativaPropia(true);
@@ -1091,7 +1091,7 @@ public class CAUTreparPared : CAcUsuario
 
 			if (pDescArriba.pSector == null)
 			{
-				if (m_pComporUsuario.VeteAPunto(pDescAbajo.Posicion, pDescAbajo.pSector, bCorriendo, eEstadoLogico) == CNave.ALRIGHT)
+				if (m_pComporUsuario.VeteAPunto(pDescAbajo.Posicion, pDescAbajo.pSector, bCorriendo, eEstadoLogico) == Base.RET_OK)
 				{
 					PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
 					m_uEstado = (uint) eEstado.E_YENDO;
@@ -1106,7 +1106,7 @@ public class CAUTreparPared : CAcUsuario
 			else
 				if (pDescAbajo.pSector == null)
 				{
-					if (m_pComporUsuario.VeteAPunto(pDescArriba.Posicion, pDescArriba.pSector, bCorriendo, eEstadoLogico) == CNave.ALRIGHT)
+					if (m_pComporUsuario.VeteAPunto(pDescArriba.Posicion, pDescArriba.pSector, bCorriendo, eEstadoLogico) == Base.RET_OK)
 					{
 						PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
 						m_uEstado = (uint) eEstado.E_YENDO_A_PARED_POR_VALLA;
@@ -1121,7 +1121,7 @@ public class CAUTreparPared : CAcUsuario
 				}
 				else
 				{
-					if (m_pComporUsuario.EligeCaminoMasCorto(pCaminos, iNumCaminos, bCorriendo, ref uIndiceEscogido, eEstadoLogico) == CNave.ALRIGHT)
+					if (m_pComporUsuario.EligeCaminoMasCorto(pCaminos, iNumCaminos, bCorriendo, ref uIndiceEscogido, eEstadoLogico) == Base.RET_OK)
 					{
 						m_pComporUsuario.ActivaIniciativaPropia(true);
 
@@ -1149,7 +1149,7 @@ public class CAUTreparPared : CAcUsuario
 		m_pPared = pOU.u.InfoMoversePorFachada.pFachada;
 
 		// The trailing argument is 1 here but 0 for window approaches.
-		if (m_pPathToolFachada.Mueve(pOU.u.InfoMoversePorFachada.Pos.Posicion, m_pPared, TablaInfo.FindVelocidadTreparPorBicho(m_pBicho), 1) == CNave.ALRIGHT)
+		if (m_pPathToolFachada.Mueve(pOU.u.InfoMoversePorFachada.Pos.Posicion, m_pPared, TablaInfo.FindVelocidadTreparPorBicho(m_pBicho), 1) == Base.RET_OK)
 		{
 			PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
 			m_pComporUsuario.ActivaIniciativaPropia(true);
@@ -1193,7 +1193,7 @@ public class CAUTreparPared : CAcUsuario
 			// state is left unchanged.
 			case eEstado.E_INACTIVO:
 			case eEstado.E_QUIETO_EN_FACHADA:
-				if (m_pBicho.GetMotor().DespegateDeFachada() == CNave.ALRIGHT)
+				if (m_pBicho.GetMotor().DespegateDeFachada() == Base.RET_OK)
 				{
 					PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
 					m_uEstado = (uint) eEstado.E_CAYENDO;
@@ -1221,7 +1221,7 @@ public class CAUTreparPared : CAcUsuario
 					{
 						m_iEscenarioVentana = m_pVentana.m_nEscenario;
 						if (m_pPathToolFachada.Mueve(pInfoVentana.GetEntradaDesdeFachada(), pInfoVentana.GetFachadaAsociada(),
-								TablaInfo.FindVelocidadTreparPorBicho(m_pBicho), 0) == CNave.ALRIGHT)
+								TablaInfo.FindVelocidadTreparPorBicho(m_pBicho), 0) == Base.RET_OK)
 						{
 							PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
 							m_uEstado = (uint) eEstado.E_YENDO_A_COLARSE_POR_VENTANA;
@@ -1258,7 +1258,7 @@ public class CAUTreparPared : CAcUsuario
 					{
 						m_iEscenarioVentana = m_pVentana.m_nEscenario;
 						if (m_pPathToolFachada.Mueve(pInfoVentana.GetEntradaDesdeFachada(), pInfoVentana.GetFachadaAsociada(),
-                                TablaInfo.FindVelocidadTreparPorBicho(m_pBicho), 0) == CNave.ALRIGHT)
+                                TablaInfo.FindVelocidadTreparPorBicho(m_pBicho), 0) == Base.RET_OK)
                         {
 							PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
 							m_uEstado = (uint) eEstado.E_YENDO_A_ASOMARSE_POR_VENTANA;
@@ -1300,7 +1300,7 @@ public class CAUTreparPared : CAcUsuario
 					}
 
 					m_pVentana = null;
-					string sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoV.GetEscenarioDestino());
+					CDescEscenario sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoV.GetEscenarioDestino());
 					if (sInferiorSubjMirar != null)
 					{
 						Misc.QuitaDummyDeVentana(m_pBicho);
@@ -1342,7 +1342,7 @@ public class CAUTreparPared : CAcUsuario
 
 			if (puedoColarmePorVentana(m_pVentana))
 			{
-                string sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoVentanaOrigen.GetEscenarioDestino());
+                CDescEscenario sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoVentanaOrigen.GetEscenarioDestino());
                 if (sInferiorSubjMirar != null)
                 {
                     Misc.QuitaDummyDeVentana(m_pBicho);
@@ -1387,7 +1387,7 @@ public class CAUTreparPared : CAcUsuario
 			if (pSalidaFachada != null)
 			{
 				if (m_pPathToolFachada.SalDeFachada(pOrdenUsuario.u.InfoMoversePorFachada.Pos.Posicion, pSalidaFachada,
-						TablaInfo.FindVelocidadTreparPorBicho(m_pBicho)) == CNave.ALRIGHT)
+						TablaInfo.FindVelocidadTreparPorBicho(m_pBicho)) == Base.RET_OK)
 				{
 					m_uEstado = (uint) eEstado.E_SALIENDO_DE_FACHADA;
 					m_pComporUsuario.ActivaIniciativaPropia(true);

@@ -390,13 +390,13 @@ public class CAUUsarSoplete : CAcUsuario
 
     private void RompeTransfer()
     {
-        m_pTarget.RecibeMensaje(78);
+        m_pTarget.RecibeMensaje(78, null);
         // The cast yields null for targets that carry no door info. In that case the padlock
         // message is skipped.
         TInfoPuerta tInfoPuerta = (TInfoPuerta)m_pTarget.GetInfoEspecial();
         if (tInfoPuerta != null && tInfoPuerta.EstaCandada())
         {
-            m_pTarget.RecibeMensaje(220);
+            m_pTarget.RecibeMensaje(220, null);
         }
         // Opening a door or window also sets bPuertaAbierta on the blowtorch. Torching an enemy
         // only spends the charge.

@@ -137,7 +137,7 @@ public class CAUUsarTelefono : CAcUsuario
             TInfoTelefono tInfoTelefono = (TInfoTelefono)m_pTelefono.GetInfoEspecial();
             if (tInfoTelefono.bOcupado || tInfoTelefono.bSonando)
             {
-                m_pTelefono.RecibeMensaje(237);
+                m_pTelefono.RecibeMensaje(237, null);
             }
         }
         // From the approach there is nothing to hang up. When already in COLGANDO, this is the
@@ -383,7 +383,7 @@ public class CAUUsarTelefono : CAcUsuario
             tInfoTelefono2.GetDatosPosVentanaDramatica(tInfoPosDramatica);
             if (tInfoPosDramatica.Pos.pSector != null)
             {
-                m_iNumVentanaDramatica = Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().QuieroUtilizarLaVentanaDramatica(m_pBicho, tInfoPosDramatica);
+                m_iNumVentanaDramatica = Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().QuieroUtilizarLaVentanaDramatica(m_pBicho, tInfoPosDramatica, CGestorVentanaDramatica.TUsoVD.UVD_MIRAR_PUNTO);
             }
             TMsgDescolgar tMsgDescolgar = new TMsgDescolgar();
             // PUEDO_MANDAR_A_PUNTO is read from config at Init and passed on when the phone is
