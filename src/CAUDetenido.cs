@@ -455,7 +455,7 @@ public class CAUDetenido : CAcUsuario
         m_pBicho.GetDummy().GetFlagsVisibilidad().Clear((int)CGestorVisibilidad.TFlagsPropiedad.FLAG_PROPIEDAD_VISIBLE_EN_NORMAL);
         // The jailed character is made invulnerable and incapacitated so it cannot be hurt or act
         // once inside.
-        m_pBicho.GetFlags().Set((uint)CBicho.TFlags.FLAG_BICHO_INVULNERABLE);
+        m_pBicho.GetFlags().Set((uint)CBicho.TFlags.FL_NO_RECIBE_IMPACTOS_DE_BALA);
         m_pBicho.PonFlagIncapacitado();
         m_pBicho.GetFlagsCursor().Set((uint)CBicho.TFlagsCursor.FLAG_CURSOR_MANO_ABIERTA_SOSPECHOSO);
     }

@@ -202,7 +202,7 @@ public class CAUInterrogar : CAcUsuario
 	{
 		if(m_pBichoAInterrogar!=null)
 		{
-			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.READY_TO_DIE))
+			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MURIENDO))
 			{
 				// Each tick rechecks the target: if it is missing, about to die, or no longer
 				// interrogable, the action ends instead of walking on.
@@ -240,7 +240,7 @@ public class CAUInterrogar : CAcUsuario
 	{
 		if(m_pBichoAInterrogar!=null)
 		{
-			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.READY_TO_DIE))
+			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MURIENDO))
 			{
 				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet((uint)CObjeto.TFlagsCursor.CLICKABLE))
 				{

@@ -261,7 +261,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 	{
 		CGestorMovimiento.TEstadoEjec uEstado = m_pComporUsuario.GetEstadoMovimiento();
 
-		if (m_pArmaEstatica != null && !m_pArmaEstatica.GetFlags().IsSet((uint)CBicho.TFlags.MUERTO))
+		if (m_pArmaEstatica != null && !m_pArmaEstatica.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MUERTO))
 		{
 			switch (uEstado)
 			{

@@ -124,7 +124,7 @@ public partial class CAlemanScript : CCompor
         AlSalirDelSubEstadoActual_In_AtendiendoNinoVisto(TSubEstadoIndep.SSTI_ANV_YENDO_HASTA_NINO);
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ANV_YENDO_HASTA_NINO);
         m_pGMov.VeABicho(m_NinoVistoInANV.pBicho, 3.0f, false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, 
-                         TTipoUso.USO_APROXIMAR, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN);
+                         TTipoUso.USO_APROXIMAR, TTipoMovilidad.TMOV_ALEMAN, 75u);
     }
 
     private void PonEnSubEstado_In_AtendiendoNinoVisto_EchandoCharla()
@@ -132,7 +132,7 @@ public partial class CAlemanScript : CCompor
         AlSalirDelSubEstadoActual_In_AtendiendoNinoVisto(TSubEstadoIndep.SSTI_ANV_ECHANDO_CHARLA);
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ANV_ECHANDO_CHARLA);
         m_NinoVistoInANV.pBicho.RecibeMensaje(TMensaje.MENSAJE_PRIMER_PLANO, null);
-        PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_ANI_NINO_VISTO, true);
+        PonSecuenciaAle(443u, true);
     }
 
     // Ejecutar estado:
@@ -305,7 +305,7 @@ public partial class CAlemanScript : CCompor
         // While talking the soldier cannot be pushed aside; the exit handler undoes this.
         m_pBicho.SetApartable(false);
         m_MisioneroInATM.pBicho.RecibeMensaje(TMensaje.MENSAJE_PRIMER_PLANO, m_pBicho);
-        PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_ANI_NINO_VISTO, true);
+        PonSecuenciaAle(443u, true);
     }
 
     // Ejecutar estado:
@@ -415,8 +415,8 @@ public partial class CAlemanScript : CCompor
         }
         m_bYaHeEntradoEnComportamientoHuida = true;
         CBitArray pFlagsAQuienVeo = m_pVigilador.GetFlagsAQuienVeo();
-        pFlagsAQuienVeo.Clear(CGestorVistas.FLAG_ATIENDE_PJ_VISTO);
-        pFlagsAQuienVeo.Clear(CGestorVistas.FLAG_ATIENDE_MISIONERO_VISTO);
+        pFlagsAQuienVeo.Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+        pFlagsAQuienVeo.Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_MISIONERO);
         pFlagsAQuienVeo.Clear(CGestorVistas.FLAG_ATIENDE_WINCHESTER);
         m_pGMov.Para();
         m_pVigilador.Desactivar();
@@ -440,15 +440,15 @@ public partial class CAlemanScript : CCompor
         }
         // Sniper mode is dropped and the pistol is selected before invading. Surveillance is then
         // narrowed to attending only the player character.
-        m_uFlags |= FL_EN_INVASION;
+        m_uFlags |= (uint)TFlags.FL_ESTA_INVADIENDO;
         m_bYaHeEntradoEnComportamientoInvasion = true;
         CBitArray pFlagsAQuienVeo = m_pVigilador.GetFlagsAQuienVeo();
-        pFlagsAQuienVeo.Clear(CGestorVistas.FLAG_ATIENDE_MISIONERO_VISTO);
+        pFlagsAQuienVeo.Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_MISIONERO);
         pFlagsAQuienVeo.Clear(CGestorVistas.FLAG_ATIENDE_WINCHESTER);
-        pFlagsAQuienVeo.Set(CGestorVistas.FLAG_ATIENDE_PJ_VISTO);
+        pFlagsAQuienVeo.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
         m_pVigilador.Activar();
         m_pSentidos.SetEnInvasion(true);
-        m_pBicho.GetFlags2().Set(TBichoFlags2.BICHO_FLAG2_STOP_POR_BICHO);
+        m_pBicho.GetFlags2().Set(CBicho.TFlags2.FL_ALEMAN_EN_INVASION);
     }
 
     // Salida de los subestados del estado correspondiente a Invasion:
@@ -496,11 +496,11 @@ public partial class CAlemanScript : CCompor
         // again.
         Globals.g_pMundo.MeteBichoEnListas(m_pBicho, m_uFlagsListas, true);
         m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
-        m_pBicho.GetFlags().Clear(TBichoFlags.BICHO_EN_EXTERIOR_MISION);
+        m_pBicho.GetFlags().Clear(CBicho.TFlags.FL_INUTILIZADO);
         m_pBicho.GetVista().PermiteVista(true);
         m_pBicho.GetOido().PermiteOido(true);
         m_pBicho.SetPintable(true);
-        m_uFlags &= ~FL_FANTASMAGORICO;
+        m_uFlags &= ~(uint)TFlags.FL_ES_FANTASMA;
         m_pBicho.SetFantasma(false);
         EntroEnComportamientoInvasion();
         EjecutaSiguienteOperacion(true);
@@ -525,7 +525,7 @@ public partial class CAlemanScript : CCompor
         // A nonzero return means the move could not be started. In that case we go straight to the
         // wait-after-failure substate instead of polling a move that does not exist.
         if (0 != m_pGMov.VeAPunto(m_pOpeAtenIvInv.DescPos, velocidad,
-                                  matarSiAtacado, EstadoLogico, false, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN))
+                                  matarSiAtacado, EstadoLogico, false, TTipoMovilidad.TMOV_ALEMAN, 75u))
         {
             PonEnSubEstado_Iv_Invadiendo_EsperandoGMovHaFallado();
         }
@@ -536,7 +536,7 @@ public partial class CAlemanScript : CCompor
         AlSalirDelSubEstadoActual_Iv_Invadiendo(TSubEstadoInvasion.SSTV_INV_YENDO_A_TRANSFER);
         SetSubEstadoIv(TSubEstadoInvasion.SSTV_INV_YENDO_A_TRANSFER);
         m_pGMov.PasaPorTransfer(m_pOpeAtenIvInv.pBicho, VEL_SIGUE_RAPIDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL,
-                                false, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN);
+                                false, TTipoMovilidad.TMOV_ALEMAN, 75u);
     }
 
     private void PonEnSubEstado_Iv_Invadiendo_CortandoAlambrada()
@@ -551,10 +551,10 @@ public partial class CAlemanScript : CCompor
         bool matarSiAtacado = m_iTimerYendoAgachado != -1 ? false : true;
         float velocidad = m_iTimerYendoAgachado != -1 ? 3.0f : VEL_SIGUE_RAPIDO;
         // Always takes the first cut position the fence offers for a soldier.
-        CPosicion Posicion = pInfo.GetPosicionCortarParaAleman()[0];
+        TDescriptorPosicion Posicion = pInfo.GetPosicionCortarParaAleman()[0];
         
         if (0 != m_pGMov.VeAPunto(Posicion, velocidad,
-                                  matarSiAtacado, EstadoLogico, false, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN))
+                                  matarSiAtacado, EstadoLogico, false, TTipoMovilidad.TMOV_ALEMAN, 75u))
         {
             PonEnSubEstado_Iv_Invadiendo_EsperandoGMovHaFallado();
         }
@@ -578,7 +578,7 @@ public partial class CAlemanScript : CCompor
         if (null != pPosEnganchada && false == pPosEnganchada.HayOcupante())
         {
             if (0 != m_pGMov.VeYEnganchaAPosicion(pPosEnganchada, VEL_SIGUE_RAPIDO, true,
-                                            CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN))
+                                            CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, 75u))
             {
                 PonEnSubEstado_Iv_Invadiendo_EsperandoGMovHaFallado();
             }
@@ -699,17 +699,17 @@ public partial class CAlemanScript : CCompor
                         || m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)
                     {
                         // Para cortar la alambrada agachado
-                        PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_TUMBADO, false);
+                        PonSecuenciaAle(667u, false);
                         // Timer is loaded with the full frame count of the sequence that was just
                         // started. For example, a sequence of 40 frames gives 40 runs before the
                         // animation is removed.
-                        m_iTimerAnimacionCAL = m_pGestorAnimPeaton.GetNumFramesSecuencia(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_TUMBADO);
+                        m_iTimerAnimacionCAL = m_pGestorAnimPeaton.GetNumFramesSecuencia(667u);
                     }
                     else
                     {
                         // En todos los demás casos cortamos la alambrada de pie
-                        PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_DE_PIE, false);
-                        m_iTimerAnimacionCAL = m_pGestorAnimPeaton.GetNumFramesSecuencia(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_DE_PIE);
+                        PonSecuenciaAle(666u, false);
+                        m_iTimerAnimacionCAL = m_pGestorAnimPeaton.GetNumFramesSecuencia(666u);
                     }
                     break;
                 case CGestorMovimiento.TEstadoEjec.STE_EJECUTANDO: break;
@@ -729,11 +729,11 @@ public partial class CAlemanScript : CCompor
             if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO
                 || m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)
             {
-                bHayQueCortar = m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_TUMBADO, MARCA_TIEMPO_CORTAR_ALAMBRADA);
+                bHayQueCortar = m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(667u, MARCA_TIEMPO_CORTAR_ALAMBRADA);
             }
             else
             {
-                bHayQueCortar = m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_DE_PIE, MARCA_TIEMPO_CORTAR_ALAMBRADA);
+                bHayQueCortar = m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(666u, MARCA_TIEMPO_CORTAR_ALAMBRADA);
             }
             // The fence is told to cut each run the animation reports being at the cut mark.
             // Whether that happens once or on several runs depends on how the mark check behaves.

@@ -26,7 +26,7 @@ public partial class CAlemanScript : CCompor
 		// While climbing, falling onto spikes or riding down a lift the guard ignores its senses
 		// entirely; the event is not fetched, so it stays queued for a later tick and the method
 		// returns false.
-		if (m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ESCALANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_CAYENDO_A_PINCHOS || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_CAYENDO_POR_ASCENSOR)
+		if (m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ESCALANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_CAYENDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ENHABITACULO)
 		{
 			bNoNosOcupamos = true;
 		}
@@ -69,7 +69,7 @@ public partial class CAlemanScript : CCompor
 				}
 				break;
 			case CASSentidos.TEvento.EV_VEB_GRUPO_ALIADO:
-				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.BICHO_GRANADERO) && m_uNumGranadas != 0)
+				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_GRANADERO_ALEMAN) && m_uNumGranadas != 0)
 				{
 					m_bHayQueOrientarseAlSalirDeHabitaculo = true;
 					m_DescposOrientarseAlSalirDeHabitaculo.CopyFrom(eventoTop.TargetVisto.GetDescPos());
@@ -79,7 +79,7 @@ public partial class CAlemanScript : CCompor
 				}
 				break;
 			case CASSentidos.TEvento.EV_VEB_VENTANA_INTERESANTE:
-				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.BICHO_GRANADERO) && m_uNumGranadas != 0)
+				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_GRANADERO_ALEMAN) && m_uNumGranadas != 0)
 				{
 					m_bHayQueOrientarseAlSalirDeHabitaculo = true;
 					m_DescposOrientarseAlSalirDeHabitaculo.CopyFrom(eventoTop.TargetVisto.GetDescPos());
@@ -89,7 +89,7 @@ public partial class CAlemanScript : CCompor
 				}
 				break;
 			case CASSentidos.TEvento.EV_GOTO_POS_GRUPO:
-				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.BICHO_GRANADERO) && m_uNumGranadas != 0)
+				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_GRANADERO_ALEMAN) && m_uNumGranadas != 0)
 				{
 					m_bHayQueOrientarseAlSalirDeHabitaculo = true;
 					m_DescposOrientarseAlSalirDeHabitaculo.CopyFrom(eventoTop.DescPos);
@@ -100,7 +100,7 @@ public partial class CAlemanScript : CCompor
 				break;
 
 			case CASSentidos.TEvento.EV_GOTO_POS_VENTANA:
-				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.BICHO_GRANADERO) && m_uNumGranadas != 0)
+				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_GRANADERO_ALEMAN) && m_uNumGranadas != 0)
 				{
 					m_bHayQueOrientarseAlSalirDeHabitaculo = true;
 					m_DescposOrientarseAlSalirDeHabitaculo.CopyFrom(eventoTop.DescPos);
@@ -110,7 +110,7 @@ public partial class CAlemanScript : CCompor
 				}
 				break;
 			case CASSentidos.TEvento.EV_ATACA_POS_DESDE_POS:
-				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.BICHO_GRANADERO) && m_uNumGranadas != 0)
+				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_GRANADERO_ALEMAN) && m_uNumGranadas != 0)
 				{
 					// This event carries a position pair (DDescPos) rather than a single spot, so
 					// no exit facing is stored.
@@ -132,7 +132,7 @@ public partial class CAlemanScript : CCompor
 					// A grenadier with grenades never alerts another grenadier, even when no twin
 					// window is found. In that case bNoSoyGranadero stays true and he falls
 					// through to shooting at the target himself.
-					if (m_pBicho.GetFlags().IsSet(CBicho.TFlags.BICHO_GRANADERO) && m_uNumGranadas != 0)
+					if (m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_GRANADERO_ALEMAN) && m_uNumGranadas != 0)
 					{
 						bOtrosPuedenEnterarse = false;
 						CBicho pBichoALienar = eventoTop.TargetVisto.GetBichoAunqueSeaDummy();
@@ -233,9 +233,9 @@ public partial class CAlemanScript : CCompor
 							// The D_ES_ALEMAN_VIGILANTE visibility flag on the corpse marks it as
 							// already handled, so the window killer is chased or reported only
 							// once per body, whichever guard sees it first.
-							if (pVentana != null && !TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet(CBicho.TDetectadoPor.D_ES_ALEMAN_VIGILANTE))
+							if (pVentana != null && !TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO))
 							{
-								TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Set(CBicho.TDetectadoPor.D_ES_ALEMAN_VIGILANTE);
+								TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
 								MarcaVentanasCercanas(pVentana);
 
 								CBicho pVentanaGemela = DameVentanaGemela(pVentana);
@@ -246,7 +246,7 @@ public partial class CAlemanScript : CCompor
 									Jarl.DP_NULL();
 									DamePosVentana(pVentanaGemela, Jarl);
 	
-									if (m_pBicho.GetFlags().IsSet(CBicho.TFlags.BICHO_GRANADERO) && m_uNumGranadas != 0)
+									if (m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_GRANADERO_ALEMAN) && m_uNumGranadas != 0)
 									{
 										IniciaModoIndependiente();
 	
@@ -280,9 +280,9 @@ public partial class CAlemanScript : CCompor
 							// Unlike the window branch, this one does not check the grenadier
 							// flag; it checks only the grenade count, so any guard still holding
 							// grenades attacks the group's position.
-							if (TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetBichoQueMeMato() != null && !TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet(CBicho.TDetectadoPor.D_ES_ALEMAN_VIGILANTE))
+							if (TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetBichoQueMeMato() != null && !TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO))
 							{
-								TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Set(CBicho.TDetectadoPor.D_ES_ALEMAN_VIGILANTE);
+								TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
 
 								TDescriptorPosicion Jarl = TargetVistoClonAdrede.GetBichoAunqueSeaDummy().GetPosDesdeLaQueMeMataron();
 
@@ -392,12 +392,12 @@ public partial class CAlemanScript : CCompor
 				}
 				break;
 
-			case CASSentidos.TEvento.EV_VEB_CADAVER_ALIADO:
+			case CASSentidos.TEvento.EV_OIR_MUERTO_VISTO:
 				// Esto no está considerado porque el aleman siempre comunica el caver de un aleman con un mensaje, en vez de visualmente
 				break;
 
 			case CASSentidos.TEvento.EV_GOTO_POS:
-				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.BICHO_FRANCOTIRADOR) && m_pDisparador.CheckArmaConBalas(IdArma.Val.ARMA_ALEMAN_RIFLEFRANCO))
+				if (!bDisparadorEjecutando && m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_FRANCOTIRADOR_ALEMAN) && m_pDisparador.CheckArmaConBalas(IdArma.Val.ARMA_ALEMAN_RIFLEFRANCO))
 				{
 					TDobleDescPos ddDondeMiraNormal = new TDobleDescPos();
 					ddDondeMiraNormal.DP1.CopyFrom(eventoTop.DescPos);
@@ -679,7 +679,7 @@ public partial class CAlemanScript : CCompor
 
 
 					// A stunned or bound missionary overrides both reasons above.
-					if (eventoTop.TargetVisto.GetBichoAunqueSeaDummy().GetFlags().IsSet(CBicho.TFlags.BICHO_TONTO_O_ATADO_Y_AMORDAZADO))
+					if (eventoTop.TargetVisto.GetBichoAunqueSeaDummy().GetFlags().IsSet(CBicho.TFlags.FL_BICHO_INCAPACITADO))
 					{
 						bVaAVer = false;
 					}
@@ -720,7 +720,7 @@ public partial class CAlemanScript : CCompor
 
 						// The flags must equal exactly the two bits together; any extra bit, or
 						// either bit missing, means the guard does nothing.
-						if (Info.uFlags == (TINFO_TIO_EN_PELOTAS.uREALMENTE_ESTA_EN_PELOTAS | TINFO_TIO_EN_PELOTAS.uADEMAS_TENGO_OTROS_PUNTOS))
+						if (Info.uFlags == (TINFO_TIO_EN_PELOTAS.F_DEBES_ATENDER | TINFO_TIO_EN_PELOTAS.F_MSJ_PROCESADO))
 						{
 							// A single destination is loaded into the point-walking set, which is
 							// reinitialised with capacity 8.
@@ -749,7 +749,7 @@ public partial class CAlemanScript : CCompor
 				// Si estoy delante del telefono ha podido suceder que el monga me toque los webs sin darme ni cuenta, con lo cual me lo trago
 				// Llamada normal.
 				// AIP -> AIP, u orden 'ir a telefono'.
-				m_uFlags |= CPreEntidad.m_uFASDFW_BY_AIP_CONTESTO_AL_TELEFONO_NO_DE_SORPRESA;		// Por si las moscas
+				m_uFlags |= (uint)TFlags.FL_LLAMADA_ACTIVA;		// Por si las moscas
 				// This event is not gated by the weapon handler or by invasion; the call is always
 				// answered.
 				PonEnModo_Independiente(TEstadoIndep.STI_CONTESTAR_EL_TELEFONO, eventoTop.pBicho, false);

@@ -15,8 +15,8 @@ public partial class CAlemanScript : CCompor
 		switch (m_pBicho.GetEstadoFisico())
 		{
 		case CBicho.TEstadoFisico.FST_ESCALANDO:
-		case CBicho.TEstadoFisico.FST_MONTADO_POR_TIROLINA:
-		case CBicho.TEstadoFisico.FST_MONTADO_POR_ASCENSOR:
+		case CBicho.TEstadoFisico.FST_PASANDO_CABLE:
+		case CBicho.TEstadoFisico.FST_ENHABITACULO:
 			flag2 = true;
 			break;
 		}

@@ -275,13 +275,13 @@ public partial class CAlemanScript : CCompor
 			{
 				PasaEstado_CBT(TSubEstadoIndep.SSTI_CBT_PIMPLANDO, _bLlamaASalirDelEstado: false);
 			}
-			else if (!m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet(CBicho.TFlagsVisibilidad.TFV_CoordinadoPorAleman))
+			else if (!m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO))
 			{
 				PonPegote(23, 50);
 				VeAPunto(m_TargetVistoCBT.GetDescPos(), 3f, bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bUsaTransfers: true, bUsaEscalas: true);
 				// Every path that leaves the walk (failure, drinking) clears this reservation so
 				// the bottle can be claimed again.
-				m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Set(CBicho.TFlagsVisibilidad.TFV_CoordinadoPorAleman);
+				m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
 			}
 			else
 			{
@@ -343,7 +343,7 @@ public partial class CAlemanScript : CCompor
 		case TSubEstadoIndep.SSTI_CBT_PIMPLANDO:
 			if (m_TargetVistoCBT.GetBichoAunqueSeaDummy() != null)
 			{
-				m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Clear(CBicho.TFlagsVisibilidad.TFV_CoordinadoPorAleman);
+				m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
 			}
 			QuitaSecuenciaAle();
 			break;
@@ -406,7 +406,7 @@ public partial class CAlemanScript : CCompor
 		case CGestorMovimiento.TEstadoEjec.STE_FALLADO:
 			if (m_TargetVistoCBT.GetBichoAunqueSeaDummy() != null)
 			{
-				m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Clear(CBicho.TFlagsVisibilidad.TFV_CoordinadoPorAleman);
+				m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
 			}
 			m_pSentidos.SetTiempoIgnorarEvento(CASSentidos.TEvento.EV_VEB_TINTORRO, 1000u);
 			VuelveAlScriptSiHay();
@@ -485,7 +485,7 @@ public partial class CAlemanScript : CCompor
 			}
 			else
 			{
-				PonEnModo_Emborrachado(150u);
+				PonEnModo_Emborrachado(150);
 			}
 			// The bottle is pulled from whichever container holds it and then sentenced, so it
 			// leaves both inventory and world after one drink.
@@ -581,7 +581,7 @@ public partial class CAlemanScript : CCompor
 			{
 				PonSecuenciaAle(759u);
 			}
-			else if (m_pRandom.GetRandUnsigned(1u) != 0)
+			else if (m_pRandom.GetRandUnsigned(1u, 0u) != 0)
 			{
 				PonSecuenciaAle(757u);
 			}
