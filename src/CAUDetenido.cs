@@ -102,8 +102,8 @@ public class CAUDetenido : CAcUsuario
                 // after a game load.
                 m_pPatrulla = (CEntePatrulla)objParam;
                 m_sTokenPatrulla = m_pPatrulla.GetToken();
-                m_pBicho.GetFlagsVisibilidad().Clear((int)CGestorVisibilidad.TFlagsPropiedad.FLAG_PROPIEDAD_VISIBLE_EN_NORMAL);
-                m_pBicho.GetFlagsVisibilidad().Set((int)CGestorVisibilidad.TFlagsPropiedad.FLAG_PROPIEDAD_OCULTO_ACCION_POR_AU);
+                m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+                m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_DETENIDO);
                 m_Estado = TEstado.ST_OCIOSO;
                 break;
 
@@ -138,7 +138,7 @@ public class CAUDetenido : CAcUsuario
 
             case (int)TMensaje.MSG_INTERACTUO_CONTIGO:
                 m_pComporUsuario.GetFlagsUsuario().Clear((uint)CGestorFlagsUsuario.TFlags.FLAG_USUARIO_NO_PUEDE_APUNTAR);
-                m_pComporUsuario.PonSecuencia(SECUENCIA.MOVIMIENTO_PEATON_LIBERANDOSE_POR_DISPARO);
+                m_pComporUsuario.PonSecuencia(766u);
                 m_Estado = TEstado.ST_LIBERANDOSE;
                 break;
 
@@ -170,9 +170,9 @@ public class CAUDetenido : CAcUsuario
                 {
                     ((CEntePatrulla)m_pPatrulla).MsgDetMeEscapo(m_pBicho);
                     m_pComporUsuario.GetFlagsUsuario().Clear((uint)CGestorFlagsUsuario.TFlags.FLAG_USUARIO_NO_PUEDE_APUNTAR);
-                    m_pBicho.GetFlagsVisibilidad().Clear((int)CGestorVisibilidad.TFlagsPropiedad.FLAG_PROPIEDAD_OCULTO_ACCION_POR_AU);
-                    m_pBicho.GetFlagsVisibilidad().Set((int)CGestorVisibilidad.TFlagsPropiedad.FLAG_PROPIEDAD_VISIBLE_EN_NORMAL);
-                    m_pBicho.GetDummy().GetFlagsVisibilidad().Set((int)CGestorVisibilidad.TFlagsPropiedad.FLAG_PROPIEDAD_VISIBLE_EN_NORMAL);
+                    m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_DETENIDO);
+                    m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+                    m_pBicho.GetDummy().GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
                 }
                 else
                 {
@@ -245,7 +245,7 @@ public class CAUDetenido : CAcUsuario
                 case CBicho.TEstadoFisico.FST_APOSTADO_ESQUINA:
                 case CBicho.TEstadoFisico.FST_PARAPETADO_ALTO:
                 case CBicho.TEstadoFisico.FST_SALIENDO_HABITACULO:
-                    pInfoAliado.FlagsPuedo.Set((uint)CGestorIA.TFlagsPuedo.FLAG_PUEDO_DETENERLE);
+                    pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_SER_DETENIDO);
                     break;
                 default:
                     break;
@@ -307,7 +307,7 @@ public class CAUDetenido : CAcUsuario
         switch (Estado)
         {
             case CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO:
-                m_pComporUsuario.PonSecuencia(SECUENCIA.MOVIMIENTO_PEATON_DETENIDO_ENTRANDO_EN_CARCEL);
+                m_pComporUsuario.PonSecuencia(764u);
                 m_Estado = TEstado.ST_EN_ANIMACION_DETENIENDOSE;
                 break;
             case CGestorMovimiento.TEstadoEjec.STE_FALLADO:
@@ -451,12 +451,12 @@ public class CAUDetenido : CAcUsuario
     private void PriAtate()
     {
         m_pBicho.GetFlagsEspecialMision().Set((uint)CGestorEspecialMision.TFlags.FLAGS_DETENIDO_CIVIL);
-        m_pBicho.GetFlagsVisibilidad().Clear((int)CGestorVisibilidad.TFlagsPropiedad.FLAG_PROPIEDAD_VISIBLE_EN_NORMAL);
-        m_pBicho.GetDummy().GetFlagsVisibilidad().Clear((int)CGestorVisibilidad.TFlagsPropiedad.FLAG_PROPIEDAD_VISIBLE_EN_NORMAL);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+        m_pBicho.GetDummy().GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
         // The jailed character is made invulnerable and incapacitated so it cannot be hurt or act
         // once inside.
         m_pBicho.GetFlags().Set((uint)CBicho.TFlags.FL_NO_RECIBE_IMPACTOS_DE_BALA);
         m_pBicho.PonFlagIncapacitado();
-        m_pBicho.GetFlagsCursor().Set((uint)CBicho.TFlagsCursor.FLAG_CURSOR_MANO_ABIERTA_SOSPECHOSO);
+        m_pBicho.GetFlagsCursor().Set((uint)CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
     }
 }

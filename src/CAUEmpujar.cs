@@ -125,7 +125,7 @@ public class CAUEmpujar : CAcUsuario
   public override void                            RellenaInfoAliado ( TInfoAliado pInfoAliado )
   {
     base.RellenaInfoAliado( pInfoAliado );
-    pInfoAliado.FlagsLleva.SetFlagNum ( (UInt32)TInfoAliado_LLEVA.EMPUJANDO_ENEMIGO );
+    pInfoAliado.FlagsLleva.SetFlagNum ( TInfoAliado.FL_LLEVA_EMPUJAR );
   }
   
   public override IdAU.Val GetId()
@@ -218,9 +218,9 @@ public class CAUEmpujar : CAcUsuario
         correr = true;
       }
       CGestorEstadosLogicos.TEstadoLogico eLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
-      CAcUsuario.TInfoAccionUsuario.TRetVeteA retVeteA = m_pComporUsuario.VeteABicho( m_pEnemigo, correr, eLogico, TTipoUso.USO_APROXIMAR );
+      int retVeteA = m_pComporUsuario.VeteABicho( m_pEnemigo, correr, eLogico, TTipoUso.USO_APROXIMAR );
 		
-		  if ( retVeteA == TInfoAccionUsuario.TRetVeteA.OK_VETE_A )
+		  if ( retVeteA == 0 )
 		  {
         // Own initiative is switched on only when the approach starts, and switched back off in
         // IniciaDesactivacion.
@@ -268,7 +268,7 @@ public class CAUEmpujar : CAcUsuario
   {
     if ( puedoEmpujar() )
     {
-      m_pComporUsuario.PonSecuencia ( (uint)EIds.TLPC_EMPUJAR_AHI );
+      m_pComporUsuario.PonSecuencia ( 668u );
       // Tells the enemy the push is happening now, at the moment the push sequence starts.
       m_pEnemigo.RecibeMensaje( (Int32)TMensaje.MSG_DEJA_QUIETO_YA, null );
       m_uEstado = (Int32)Estados.EMPUJANDO;
