@@ -72,8 +72,8 @@ public class CAULanzallamas : CAcUsuario {
 				GestionaApuntarADireccion(pOrdenUsuario);
 				break;
 			}
-			case TOrdenUsuario.Verbo.Val.V_DISPARA_A_DIRECCION:
-			case TOrdenUsuario.Verbo.Val.V_DISPARA_A_DIRECCION_CON_CIERTA_INCLINACION:
+			case TOrdenUsuario.Verbo.Val.V_DISPARA_A_POSICION_RAW:
+			case TOrdenUsuario.Verbo.Val.V_DISPARA_A_BICHO_RAW:
 			case TOrdenUsuario.Verbo.Val.V_DISPARA_LANZALLAMAS: {
 				GestionaDisparaLanzallamas();
 				break;
@@ -469,53 +469,53 @@ public class CAULanzallamas : CAcUsuario {
 		}
 	}
 	private uint GetSecuenciaEnfundar() {
-		uint IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DENEGADO;
+		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_ENFUNDAR_LANZALLAMAS_EN_VENTANA;
+			IdSecuencia = 405u;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_ENFUNDAR_LANZALLAMAS_AGACHADO;
+				IdSecuencia = 401u;
 			} else {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_ENFUNDAR_LANZALLAMAS;
+				IdSecuencia = 400u;
 			}
 		}
 		return IdSecuencia;
 	}
 	private uint GetSecuenciaDesenfundar() {
-		uint IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DENEGADO;
+		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_EN_VENTANA;
+			IdSecuencia = 402u;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_AGACHADO;
+				IdSecuencia = 396u;
 			} else {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS;
+				IdSecuencia = 394u;
 			}
 		}
 		return IdSecuencia;
 	}
 	private uint GetSecuenciaDesenfundarFinal() {
-		uint IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DENEGADO;
+		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_FIN_EN_VENTANA;
+			IdSecuencia = 403u;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_FIN_AGACHADO;
+				IdSecuencia = 397u;
 			} else {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_FIN;
+				IdSecuencia = 395u;
 			}
 		}
 		return IdSecuencia;
 	}
 	private uint GetSecuenciaDisparar() {
-		uint IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DENEGADO;
+		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DISPARAR_LANZALLAMAS_EN_VENTANA;
+			IdSecuencia = 404u;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DISPARAR_LANZALLAMAS_AGACHADO;
+				IdSecuencia = 399u;
 			} else {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DISPARAR_LANZALLAMAS;
+				IdSecuencia = 398u;
 			}
 		}
 		return IdSecuencia;
@@ -530,12 +530,12 @@ public class CAULanzallamas : CAcUsuario {
 		float MedioAncho = pInfoLanzallamas.fAncho / 2.0f;
 		// Adds "_L" to the owner's token when it fits within the maximum token length, leaving
 		// room for the suffix and terminator.
-		if (Convert.ToString(m_pBicho.GetToken()).Length + 3 <= TokenizableADN.MAX_LONGITUD_TOKEN) {
+		if (Convert.ToString(m_pBicho.GetToken()).Length + 3 <= DefineConstants.MAX_LONG_TOKEN) {
 			Token = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}_L", m_pBicho.GetToken());
 		} else {
-			Token = Base.ChangeCharacter(Token, TokenizableADN.MAX_LONGITUD_TOKEN-3, '_');
-			Token = Base.ChangeCharacter(Token, TokenizableADN.MAX_LONGITUD_TOKEN-2, 'L');
-			Token = Base.ChangeCharacter(Token, TokenizableADN.MAX_LONGITUD_TOKEN-1, '\0');
+			Token = Base.ChangeCharacter(Token, DefineConstants.MAX_LONG_TOKEN-3, '_');
+			Token = Base.ChangeCharacter(Token, DefineConstants.MAX_LONG_TOKEN-2, 'L');
+			Token = Base.ChangeCharacter(Token, DefineConstants.MAX_LONG_TOKEN-1, '\0');
 		}
 		// Numbers are formatted with the invariant culture so the decimal separator is always a
 		// dot when the description is parsed.
