@@ -208,7 +208,7 @@ public class CAUAcuchillar : CAcUsuario
 		base.RellenaInfoAliado ( pInfoAliado );
 		if ( m_pBicho.CompruebaHayAlgunBichoDeTipo ( TipoBicho.TPB_CUCHILLO ) )
 		{
-			pInfoAliado.FlagsLleva.SetFlagNum ( (uint)TFlagsInfoUsuario.Tipo.USA_CUCHILLO );
+			pInfoAliado.FlagsLleva.SetFlagNum ( TInfoAliado.FL_LLEVA_CUCHILLO );
 		}
 	}
 
@@ -490,7 +490,7 @@ public class CAUAcuchillar : CAcUsuario
 		// its stop-stalking message and is pushable again.
 		NoAceches ();
 		if ( pOrdenUsuario.u.pBicho != null && 
-			 pOrdenUsuario.u.pBicho.GetFlagsCursor().IsSet (  (uint)CBicho.TFlagsCursor.Val.APUNTABLE_ACUCHILLAR ) )
+			 pOrdenUsuario.u.pBicho.GetFlagsCursor().IsSet (  CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE ) )
 		{
 			Acecha ( pOrdenUsuario.u.pBicho );
 			// The knife is marked as in use so it cannot be handed over while the action runs;
@@ -533,11 +533,11 @@ public class CAUAcuchillar : CAcUsuario
 		{
 			if ( EnemigoDebeSerAcuchilladoAbajo () )
 			{
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR_D_A;
+				m_uNumSecuencia = 347u;
 			}
 			else
 			{
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR_D;
+				m_uNumSecuencia = 344u;
 			}
 		}
 		else
@@ -546,11 +546,11 @@ public class CAUAcuchillar : CAcUsuario
 			{
 				// Stab sequences: standing or low-cover poses use the D variants, and a gagged,
 				// stunned, lying or crouching target uses the A variants.
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR_A;;
+				m_uNumSecuencia = 348u;;
 			}
 			else
 			{
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR;
+				m_uNumSecuencia = 346u;
 			}
 		}
 		return m_uNumSecuencia;
@@ -666,7 +666,7 @@ public class CAUAcuchillar : CAcUsuario
 
 		m_pComporUsuario.EnganchaBichoParaAnimacion ( m_pBichoAcuchillable );
 
-		m_uNumSecuencia = (uint) TSec.SEC_HNA_DEGOLLAR;
+		m_uNumSecuencia = 345u;
 		TAngulo anguloRel = m_pComporUsuario.GetAnguloRelativoASecuencia ( m_uNumSecuencia );
 
 		TAngulo angulo = new TAngulo ();

@@ -300,7 +300,7 @@ public class CAUExcavarTrampaFoso : CAcUsuario
 				{
 					//comprobamos que podemos ir al destino
 					int uResultadoMovimiento = m_pComporUsuario.VeteAPuntoYEncara(m_PosicionExcavar.Posicion, m_PosicionExcavar.pSector, AnguloSuelta, bCorriendo, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
-					if (uResultadoMovimiento == (int)TOrdenUsuario.EErrorOrden.EXITO)
+					if (uResultadoMovimiento == Base.RET_OK)
 					{
 						m_uEstado = TEstado.YENDO;
 						// Locks the shovel in the inventory only once the walk has started, so it

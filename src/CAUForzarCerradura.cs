@@ -482,7 +482,7 @@ public class CAUForzarCerradura : CAcUsuario
 				case TipoBicho.TPB_PUERTA:
 				{
 					//comprobamos que podemos ir al destino
-					if (m_pComporUsuario.VeteABicho(m_pBichoAForzar, bCorriendo, uEstadoLogicoMasAdecuadoParaMoverse, TTipoUso.USO_FORZAR_PUERTA) == (int)TOrdenUsuario.EErrorOrden.EXITO)
+					if (m_pComporUsuario.VeteABicho(m_pBichoAForzar, bCorriendo, uEstadoLogicoMasAdecuadoParaMoverse, TTipoUso.USO_FORZAR_PUERTA) == Base.RET_OK)
 					{	
 						//afirmacion positiva
 						PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
@@ -507,7 +507,7 @@ public class CAUForzarCerradura : CAcUsuario
 					pDescPos[1] = new TDescriptorPosicion( pInfoPuerta.CalcP1(m_pBicho) );
 					int iNumDestinos = 2;
 					uint uIndiceDesc = 0;
-					if (m_pComporUsuario.EligeCaminoMasCorto(pDescPos, iNumDestinos, bCorriendo, ref uIndiceDesc, uEstadoLogicoMasAdecuadoParaMoverse) == (int)TOrdenUsuario.EErrorOrden.EXITO)
+					if (m_pComporUsuario.EligeCaminoMasCorto(pDescPos, iNumDestinos, bCorriendo, ref uIndiceDesc, uEstadoLogicoMasAdecuadoParaMoverse) == Base.RET_OK)
 					{	
 						//afirmacion positiva
 						PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
@@ -524,7 +524,7 @@ public class CAUForzarCerradura : CAcUsuario
 				case TipoBicho.TPB_CAJA:
 				{
 					//comprobamos que podemos ir al destino
-					if (m_pComporUsuario.VeteABicho(m_pBichoAForzar, bCorriendo, uEstadoLogicoMasAdecuadoParaMoverse, TTipoUso.USO_APROXIMAR) == (int)TOrdenUsuario.EErrorOrden.EXITO)
+					if (m_pComporUsuario.VeteABicho(m_pBichoAForzar, bCorriendo, uEstadoLogicoMasAdecuadoParaMoverse, TTipoUso.USO_APROXIMAR) == Base.RET_OK)
 					{	
 						//afirmacion positiva
 						PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
