@@ -1,3 +1,5 @@
+using static C_APLI;
+
 public class CASActuarSobre : CAcScript
 {
     class TInicializacion
@@ -263,7 +265,7 @@ public class CASActuarSobre : CAcScript
     {
         if (_pBichoActuable != null) 
         {
-            _pBichoActuable.RecibeMensaje(CBicho.TMensaje.MENSAJE_HAN_REALIZADO_USO_DEL_TOKEN, m_pBicho);
+            _pBichoActuable.RecibeMensaje((int)TMensaje.MSG_ACTUASOBRE, m_pBicho);
         }
     }
     
