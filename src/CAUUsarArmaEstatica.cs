@@ -43,10 +43,10 @@ public class CAUUsarArmaEstatica : CAcUsuario
 	{
 		BorraVars();
 		
-		int iRes = CTE.FAIL;
+		int iRes = Base.RET_FAIL;
       
-		if ( base.Init( pMsb ) == CTE.OK )
-			iRes = CTE.OK;
+		if ( base.Init( pMsb ) == Base.RET_OK )
+			iRes = Base.RET_OK;
 		
 		return iRes;
 	}
@@ -236,7 +236,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 			m_bEsperandoFinDisparo = _pRW.savType(m_bEsperandoFinDisparo);
 		}
 
-		return CTE.OK;
+		return Base.RET_OK;
 	}
 
 	//PRIVADOS-----------------------------------------------------------------------
@@ -317,7 +317,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 			bool bCorre = (pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE);
 			CGestorEstadosLogicos.TEstadoLogico eEstadoLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
 
-			if ( CTE.OK == m_pComporUsuario.VeteABicho( m_pArmaEstatica, bCorre, eEstadoLogico, TTipoUso.USO_ARMA_ESTATICA ) )
+			if ( Base.RET_OK == m_pComporUsuario.VeteABicho( m_pArmaEstatica, bCorre, eEstadoLogico, TTipoUso.USO_ARMA_ESTATICA ) )
 			{        
 				m_uEstado = TEstado.YENDO_A_ARMA;
 				PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);

@@ -43,9 +43,9 @@ private enum TEstado
 	public override int Init( CMsb pMsb )
 	{
 		BorraVars();
-		int iRes = CTE.FAIL;
-		if ( base.Init( pMsb ) == CTE.OK )
-			iRes = CTE.OK;
+		int iRes = Base.RET_FAIL;
+		if ( base.Init( pMsb ) == Base.RET_OK )
+			iRes = Base.RET_OK;
 		return iRes;
 	}
 	
@@ -191,7 +191,7 @@ private enum TEstado
 			m_pAscensor = _pRW.savPtr(m_pAscensor);
 
 		}
-		return CTE.OK;
+		return Base.RET_OK;
 	}
 
 	//PRIVADOS-----------------------------------------------------------------------
@@ -314,7 +314,7 @@ private enum TEstado
 		m_pAscensor = pOrdenUsuario.u.pBicho;
 
 		CGestorEstadosLogicos.TEstadoLogico eEstadoLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
-		if (m_pComporUsuario.VeteABicho(m_pAscensor, bCorre, eEstadoLogico, TTipoUso.USO_VEHICULO) == CTE.OK)
+		if (m_pComporUsuario.VeteABicho(m_pAscensor, bCorre, eEstadoLogico, TTipoUso.USO_VEHICULO) == Base.RET_OK)
 		{
 			PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
 			m_uEstado = TEstado.YENDO_A_ASCENSOR;

@@ -129,9 +129,9 @@ public class CAUUsarBotella : CAcUsuario
         base.RellenaInfoAliado(pInfoAliado);
         // Flags and counts are filled independently; a unit with both bottle types reports both.
         if(m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_BOTELLA))
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TFlagsInfoLleva.ENUM.LLEVA_BOTELLA);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_BOTELLA);
         if(m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_BOTELLA_NARCOTIZADA))
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TFlagsInfoLleva.ENUM.LLEVA_BOTELLA_NARCOTIZADA);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_BOTELLA_NARCOTIZADA);
         pInfoAliado.uNumBotellasNormales = m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_BOTELLA);
         pInfoAliado.uNumBotellasNarcotizadas = m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_BOTELLA_NARCOTIZADA);
 
@@ -235,7 +235,7 @@ public class CAUUsarBotella : CAcUsuario
                 // for it before ending.
                 if(m_pBicho.GetBichoVentanaAsomado() != null)
                 {
-                    m_pBicho.GetDummy().Anim_SetSecLibre((uint)TAnim.SdS_ASOMA_MIRA_YO, -1);
+                    m_pBicho.GetDummy().Anim_SetSecLibre(336u, -1);
                     m_Estado = TEstado.VUELVE_A_MIRAR_DESPUES_DE_LANZAR;
                 }
                 else
@@ -401,9 +401,9 @@ public class CAUUsarBotella : CAcUsuario
     uint GetSecuencia()
     {
         if(m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
-            return (uint)TAnim.SdS_PON_BOTELLA_NORMAL;
+            return 587u;
         else
-            return (uint)TAnim.SdS_PON_BOTELLA_AGACHADO;
+            return 588u;
     }
     /// <summary>
     /// Sequences without a time mark count as reaching it on frame 0, so the release happens at the
