@@ -202,7 +202,7 @@ public class CAUDispararBazooka : CAcUsuario
         base.RellenaInfoAliado(pInfoAliado);
         
         if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_BAZOOKA))
-            pInfoAliado.FlagsLleva.SetFlagNum(TGenericFlags.Flag.LLEVA_BAZOOKA);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_BAZOOKA);
         
         // Any state other than inactive, including the wait before holstering, reports the bazooka
         // as in action.
@@ -271,8 +271,8 @@ public class CAUDispararBazooka : CAcUsuario
     {
         if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_BAZOOKA))
         {
-            CComporDisparoPlayer.TEstDesenfundaArma aDesenfunda = m_pComporUsuario.GDisparoDesenfunda();
-            if (aDesenfunda == CComporDisparoPlayer.TEstDesenfundaArma.EDA_DESENFUNDANDO)
+            int aDesenfunda = m_pComporUsuario.GDisparoDesenfunda();
+            if (aDesenfunda == 0)
             {
                 // While drawn, the bazooka cannot be transferred from the inventory. The lock is
                 // released only in the final pass of IniciaDesactivacion.
@@ -313,7 +313,7 @@ public class CAUDispararBazooka : CAcUsuario
                     m_pComporUsuario.EncaraHaciaPosicion(pBicho.GetpDescPos());
                 }
                     
-                if (m_pComporUsuario.GDisparoDesenfunda() != CComporDisparoPlayer.TEstDesenfundaArma.EDA_DESENFUNDANDO)
+                if (m_pComporUsuario.GDisparoDesenfunda() != 0)
                     IniciaDesactivacion();
             }
             else
@@ -326,7 +326,7 @@ public class CAUDispararBazooka : CAcUsuario
                 }
                 else
                 {
-                    if (m_pComporUsuario.GDisparoDisparaABicho(m_pBichoADisparar) == CComporDisparoPlayer.TEstDisparo.EDP_DISPARANDO)
+                    if (m_pComporUsuario.GDisparoDisparaABicho(m_pBichoADisparar) == 0)
                     {
                         m_uEstado = TEstado.DISPARANDO_BICHO;
                         m_pBicho.ActivaIniciativaPropia(true);
@@ -359,7 +359,7 @@ public class CAUDispararBazooka : CAcUsuario
                     m_pComporUsuario.EncaraHaciaPosicion(Pos);
                 }
                     
-                if (m_pComporUsuario.GDisparoDesenfunda() != CComporDisparoPlayer.TEstDesenfundaArma.EDA_DESENFUNDANDO)
+                if (m_pComporUsuario.GDisparoDesenfunda() != 0)
                     IniciaDesactivacion();
             }
             else
@@ -372,7 +372,7 @@ public class CAUDispararBazooka : CAcUsuario
                 }
                 else
                 {
-                    if (m_pComporUsuario.GDisparoDisparaAPosicion(m_PosADisparar) == CComporDisparoPlayer.TEstDisparo.EDP_DISPARANDO)
+                    if (m_pComporUsuario.GDisparoDisparaAPosicion(m_PosADisparar) == 0)
                     {
                         m_uEstado = TEstado.DISPARANDO_POSICION;
                         m_pBicho.ActivaIniciativaPropia(true);
@@ -404,7 +404,7 @@ public class CAUDispararBazooka : CAcUsuario
                     m_pComporUsuario.EncaraHaciaPosicion(pDummy.GetDescPos());
                 }
                 
-                if (m_pComporUsuario.GDisparoDesenfunda() != CComporDisparoPlayer.TEstDesenfundaArma.EDA_DESENFUNDANDO)
+                if (m_pComporUsuario.GDisparoDesenfunda() != 0)
                     IniciaDesactivacion();
             }
             else
@@ -417,7 +417,7 @@ public class CAUDispararBazooka : CAcUsuario
                 }
                 else
                 {
-                    if (m_pComporUsuario.GDisparoDisparaADummy(m_pDummyADisparar) == CComporDisparoPlayer.TEstDisparo.EDP_DISPARANDO)
+                    if (m_pComporUsuario.GDisparoDisparaADummy(m_pDummyADisparar) == 0)
                     {
                         m_uEstado = TEstado.DISPARANDO_DUMMY;
                         m_pBicho.ActivaIniciativaPropia(true);

@@ -197,8 +197,8 @@ public class CAUDispararMetralleta : CAcUsuario
 
           if (m_pBicho.CompruebaEstaMirandoPorVentana())
           {
-            m_pComporUsuario.PonSecuencia((uint)CBicho.TAccionesEnQueVive.A_ENFUNDANDOMETRALLETAMIRANDOPORVENTANA);
-            m_pComporUsuario.PonSecuenciaDummy((uint)CBicho.TAccionesEnQueVive.A_ENFUNDANDOMETRALLETAMIRANDOPORVENTANA);
+            m_pComporUsuario.PonSecuencia(336u);
+            m_pComporUsuario.PonSecuenciaDummy(336u);
           }
         }
 
@@ -578,7 +578,7 @@ public class CAUDispararMetralleta : CAcUsuario
   {
     uint uEstado = m_pComporUsuario.GDisparoGetEstado();
     // Any state of the shot manager other than firing counts as the burst being over.
-    if (uEstado != (uint)CGestorComporDisparo.TEstado.GDS_DISPARANDO)
+    if (uEstado != CComporUsuario_Disparo.TDisparo_Estado.DISPARO_SECUENCIA)
     {
       ReseteaValoresDisparo();
       m_uEstado = TEstado.QUIETO_APUNTANDO;
@@ -591,7 +591,7 @@ public class CAUDispararMetralleta : CAcUsuario
   private void Run_DisparandoDummy()
   {
     uint uEstado = m_pComporUsuario.GDisparoGetEstado();
-    if (uEstado != (uint)CGestorComporDisparo.TEstado.GDS_DISPARANDO)
+    if (uEstado != CComporUsuario_Disparo.TDisparo_Estado.DISPARO_SECUENCIA)
     {
       ReseteaValoresDisparo();
       m_uEstado = TEstado.QUIETO_APUNTANDO;
@@ -604,7 +604,7 @@ public class CAUDispararMetralleta : CAcUsuario
   private void Run_DisparandoPosicion()
   {
     uint uEstado = m_pComporUsuario.GDisparoGetEstado();
-    if (uEstado != (uint)CGestorComporDisparo.TEstado.GDS_DISPARANDO)
+    if (uEstado != CComporUsuario_Disparo.TDisparo_Estado.DISPARO_SECUENCIA)
     {
       ReseteaValoresDisparo();
       m_uEstado = TEstado.QUIETO_APUNTANDO;
@@ -616,7 +616,7 @@ public class CAUDispararMetralleta : CAcUsuario
 
   private void Run_Desenfundando()
   {
-    if (m_pComporUsuario.GDisparoGetEstado() == (uint)CGestorComporDisparo.TEstado.GDS_DESENFUNDADA)
+    if (m_pComporUsuario.GDisparoGetEstado() == CComporUsuario_Disparo.TDisparo_Estado.DESENFUNDADO)
     {
       if (m_bPendienteDeEnfundar)
       {
@@ -641,7 +641,7 @@ public class CAUDispararMetralleta : CAcUsuario
   private void Run_Enfundando()
   {
     // The holster is taken as done once the shot manager is no longer in its firing state.
-    if (m_pComporUsuario.GDisparoGetEstado() != (uint)CGestorComporDisparo.TEstado.GDS_DISPARANDO)
+    if (m_pComporUsuario.GDisparoGetEstado() != CComporUsuario_Disparo.TDisparo_Estado.DISPARO_SECUENCIA)
     {
       PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
       IniciaDesactivacion();
