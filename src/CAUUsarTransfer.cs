@@ -290,7 +290,7 @@ public class CAUUsarTransfer : CAcUsuario
 					if(m_pComporUsuario.VeteABicho(m_pBichoTransfer,
 						bDebeCorrer,
 						nEstadoLogico,
-						Motor.TTipoUso.USO_APROXIMAR
+						TTipoUso.USO_APROXIMAR
 						)==0)
 					{
 						m_uEstado = TEstado.YENDO_A_TRANSFERIRSE;
@@ -305,7 +305,7 @@ public class CAUUsarTransfer : CAcUsuario
 					if(m_pComporUsuario.VeteABicho(m_pBichoTransfer,
 							bDebeCorrer,
 							nEstadoLogico,
-							Motor.TTipoUso.USO_APROXIMAR
+							TTipoUso.USO_APROXIMAR
 							)==0)
 					{
 						m_uEstado = TEstado.YENDO_A_TRANSFERIRSE;
@@ -445,16 +445,16 @@ public class CAUUsarTransfer : CAcUsuario
     {
 		if(bHacerVisible)
         {
-			if((m_pBicho.GetFlagsListas() & (uint)CBicho.TFlagsEnListas.GRAFICO)==0)
+			if((m_pBicho.GetFlagsListas() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI)==0)
 			{
-				Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CBicho.TFlagsEnListas.GRAFICO, true);
+				Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI, true);
 			}
 		}
 		else
         {
-			if((m_pBicho.GetFlagsListas() & (uint)CBicho.TFlagsEnListas.GRAFICO)!=0)
+			if((m_pBicho.GetFlagsListas() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI)!=0)
 			{
-				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CBicho.TFlagsEnListas.GRAFICO, true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI, true);
 			}
 		}
     }

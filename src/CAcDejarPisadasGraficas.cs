@@ -47,7 +47,7 @@ public class CAcDejarPisadasGraficas : CAccion
 		TSector pSector = m_pBicho.GetSector();
 		TVector3 NewPos = m_pBicho.m_DescPos.Posicion;
 		
-		if (pSector != null && ((pSector.GetFlags() & TSector.TSectorFlags.SFLAG_WALKABLE) != 0) //
+		if (pSector != null && pSector.EsTransitable() //
 		    && !(m_pBicho.GetFlags().IsSet((uint)CBicho.TBichoFlags.BICHO_INDOOR)) && estado_fisico_es_valido(m_pBicho.GetEstadoFisico()))
 		{
 			// Calculamos sólo cuando se está moviendo
@@ -93,18 +93,18 @@ public class CAcDejarPisadasGraficas : CAccion
 		int iEscenario = pSector.GetIndiceEscenario();
 		CEscenarioMundoVisual pEmv = Globals.g_pMundo.GetDescEscenario(iEscenario).GetEmv();
 
-		int iMaterial = (int)TSET.TPS_HUELLAS_FOOTSTEPS;
+		int iMaterial = CGestorHuellas.TONO_NEGRO;
 		// Other tones keep the default footprint material.
 		switch((CMundo.eTonoHuellas)Globals.g_pMundo.GetTonoHuellas())
 		{
 			case CMundo.eTonoHuellas.TH_GRIS:
-				iMaterial = (int)TSET.TPS_HUELLAS_FOOTSTEPS_WINTER;
+				iMaterial = CGestorHuellas.TONO_GRIS;
 				break;
 			case CMundo.eTonoHuellas.TH_AZUL:
-				iMaterial = (int)TSET.TPS_HUELLAS_FOOTSTEPS_NARCO;
+				iMaterial = CGestorHuellas.TONO_AZUL;
 				break;
 			case CMundo.eTonoHuellas.TH_AZULADO:
-				iMaterial = (int)TSET.TPS_HUELLAS_FOOTSTEPS_MANIAC;
+				iMaterial = CGestorHuellas.TONO_AZULADO;
 				break;
 		}
 		pEmv.GetGestorHuellas().CrearHuellaParticulas(vcNormal, m_pBicho.GetAngulo(), iMaterial, 200);

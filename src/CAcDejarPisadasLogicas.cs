@@ -18,7 +18,7 @@ public class CAcDejarPisadasLogicas : CAccion
 	public override int Init(CMsb _data)
 	{
 		int iRet = base.Init(_data);
-		if (iRet != MsbReturnValues.MSB_ERR)
+		if (iRet != Base.IERR_ERROR)
 		{
 			iRet = 0;
 		}
@@ -46,7 +46,7 @@ public class CAcDejarPisadasLogicas : CAccion
 	{
 		TSector pSector = m_pBicho.GetSector();
 		CMotor pMotor = m_pBicho.GetMotor();
-		if (pSector != null && pMotor != null && ((pSector.GetFlags() & TSector.TSectorFlags.SFLAG_WALKABLE) != 0) //
+		if (pSector != null && pMotor != null && pSector.EsTransitable() //
 		    && (!m_pBicho.GetFlagsVisibilidad().IsSet((uint)CBicho.Esta.Man_out)) && (pMotor.GetVel() != 0) //
 		    && !(m_pBicho.GetFlags().IsSet((uint)CBicho.TBichoFlags.BICHO_INDOOR)) && estado_fisico_es_valido(m_pBicho.GetEstadoFisico()))
 		{
@@ -99,12 +99,12 @@ public class CAcDejarPisadasLogicas : CAccion
 			PisadaInfo.uSecuencia = m_uSecuencia++;
 			// If the behaviour fails to start, the new body is not placed in the world, but the
 			// sequence number has already gone up.
-			if (pCPisada.Init(PisadaInfo) != MsbReturnValues.MSB_ERR)
+			if (pCPisada.Init(PisadaInfo) != Base.IERR_ERROR)
 			{
 				Pisadita.PonCompor(pCPisada);
 				Pisadita.PostInit();
 				Globals.g_pMundo.MeteBichoEnMundo(Pisadita);
-				Globals.g_pMundo.MeteBichoEnListas(Pisadita, (uint) (CMundo.TListas.LIST_OTROS), true);
+				Globals.g_pMundo.MeteBichoEnListas(Pisadita, (uint) (CEstadoListas.FlagsListasBichos.FL_LISTA_VISI), true);
 			}
 		}
 	}
