@@ -344,13 +344,13 @@ public static class ArmaUtil
         // Any faction other than these three leaves pIfBala null, so the method returns true.
         switch (pBicho.GetTipoBandoInicial())
         {
-            case TEAMS.TEAM_ALIADOS:
+            case TipoBando.TBA_ALIADO:
                 pIfBala = new CBalaAliada();
                 break;
-            case TEAMS.TEAM_ALEMANES:
+            case TipoBando.TBA_ALEMAN:
                 pIfBala = new CBalaAlemana();
                 break;
-            case TEAMS.TEAM_NEUTRAL:
+            case TipoBando.TBA_NEUTRAL:
                 pIfBala = new CBalaNeutral();
                 break;
         }
