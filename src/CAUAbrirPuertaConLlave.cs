@@ -362,9 +362,9 @@ public class CAUAbrirPuertaConLlave : CAcUsuario
         {
             // Diving and swimming move the character only when the motor accepts the destination;
             // otherwise the character stays and only the camera is handled.
-            switch((CBicho.TModoMoverseSector)pInfoPuerta.GetModoAlEntrar())
+            switch(pInfoPuerta.GetModoAlEntrar())
             {
-            case CBicho.TModoMoverseSector.MMS_A_BUCEAR:
+            case TInfoPuerta.ME_BUCEAR:
                 if (m_pBicho.GetMotor().ModoBucearValido(pInfoPuerta.GetPosDestino(), pInfoPuerta.GetEscenarioDestino()) != null)
                 {
                 m_pBicho.GetMotor().Transfer(pInfoPuerta.GetSectorDestino(), pInfoPuerta.GetPosDestino(), pInfoPuerta.GetAnguloDestino(), true, CBicho.TEstadoFisico.FST_BUCEANDO);
@@ -372,7 +372,7 @@ public class CAUAbrirPuertaConLlave : CAcUsuario
                 }
             break;
 
-            case CBicho.TModoMoverseSector.MMS_A_NADAR:
+            case TInfoPuerta.ME_NADAR:
                 if (m_pBicho.GetMotor().ModoNadarValido(ref Posicion, pInfoPuerta.GetEscenarioDestino()) != null)
                 {
                 m_pBicho.GetMotor().Transfer(pInfoPuerta.GetSectorDestino(), pInfoPuerta.GetPosDestino(), pInfoPuerta.GetAnguloDestino(), true, CBicho.TEstadoFisico.FST_NADANDO);

@@ -184,7 +184,7 @@ public class CAUAmordazar : CAcUsuario
 		if (m_uEstado == (int)eEstado.E_AMORDAZANDO)
 		{
 			m_pComporUsuario.QuitaSecuencia();
-			m_pComporUsuario.ActivaFramesRepresentativos((uint)TFrames.Val.F_REPRE_AMORDAZAR_1);
+			m_pComporUsuario.ActivaFramesRepresentativos(706u);
 			m_uEstado = (int)eEstado.E_INACTIVO;
 		}
 		// Si lo que nos han pedido no es un bicho o no está visible vamos a ignorar la orden
@@ -202,7 +202,7 @@ public class CAUAmordazar : CAcUsuario
 			// moving right now.
 			var estadoLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
 			// Si no tenemos mecanismos buenos para movernos rindete ahora mismo.
-			if (m_pComporUsuario.VeteABicho(m_pEnemigo, cuando, estadoLogico, TTipoUso.USO_APROXIMAR) == CGestorMovimiento.ERet.CORRECTO)
+			if (m_pComporUsuario.VeteABicho(m_pEnemigo, cuando, estadoLogico, TTipoUso.USO_APROXIMAR) == Base.RET_OK)
 			{
 				// COMPROMETER MI SIGILO
 				// Me acerco y amordazo, por lo que me convierto en alguien que no va a estar
@@ -258,7 +258,7 @@ public class CAUAmordazar : CAcUsuario
 			// The enemy is told to stay still before the gag sequence starts so it does not move
 			// away during the animation.
 			m_pEnemigo.RecibeMensaje(IdMSG.Val.I_QUIETO, null);
-			m_pComporUsuario.PonSecuencia((uint)TFrames.Val.F_REPRE_AMORDAZAR_1);
+			m_pComporUsuario.PonSecuencia(706u);
 			m_uEstado = (int)eEstado.E_AMORDAZANDO;
 		}
 		else

@@ -315,7 +315,7 @@ public class CAUApostarse : CAcUsuario
 					{
 						m_uEstado = (uint)State.ST_ENFUNDANDO;
 					}
-					else if (m_pComporUsuario.GDisparoGetEstado() == (uint)CAUDisparar.TEstado.ST_DISPARANDO)
+					else if (m_pComporUsuario.GDisparoGetEstado() == CComporUsuario_Disparo.TDisparo_Estado.DISPARO_SECUENCIA)
 					{
 						// Estamos disparando, allí se gestionará la baja de esta acción y no es necesario acción porque la orden no
 						// se ha dado aún.
@@ -518,7 +518,7 @@ public class CAUApostarse : CAcUsuario
 				m_pVigilador.FijaVistaEnPunto(m_pBichoAPorElQueVoy.GetpDescPos(), 73u);
 
 				// Está agachado o levantado, siempre que no se está disparando se dispara.
-				if (m_pComporUsuario.GDisparoGetEstado() != (uint)CAUDisparar.TEstado.ST_DISPARANDO && m_pComporUsuario.GDisparoArmaDesenfundada())
+				if (m_pComporUsuario.GDisparoGetEstado() != CComporUsuario_Disparo.TDisparo_Estado.DISPARO_SECUENCIA && m_pComporUsuario.GDisparoArmaDesenfundada())
 				{
 					m_pComporUsuario.GDisparoDisparaABicho(m_pBichoAPorElQueVoy);
 				}
@@ -530,7 +530,7 @@ public class CAUApostarse : CAcUsuario
 				m_pVigilador.FijaVistaEnPunto(m_pDummyAPorElQueVoy.GetDescPos(), 73u);
 
 				// Está agachado o levantado, siempre que no se está disparando se dispara.
-				if (m_pComporUsuario.GDisparoGetEstado() != (uint)CAUDisparar.TEstado.ST_DISPARANDO && m_pComporUsuario.GDisparoArmaDesenfundada())
+				if (m_pComporUsuario.GDisparoGetEstado() != CComporUsuario_Disparo.TDisparo_Estado.DISPARO_SECUENCIA && m_pComporUsuario.GDisparoArmaDesenfundada())
 				{
 					m_pComporUsuario.GDisparoDisparaADummy(m_pDummyAPorElQueVoy);
 				}

@@ -94,7 +94,7 @@ public class CAUExaminar : CAcUsuario
 						&& m_pBichoExaminable.GetTipoBicho() != TipoBicho.TPB_PATRULLERO
 						&& !Misc.BichoEsAliado(m_pBichoExaminable))
 					{
-						m_pBichoExaminable.GetFlags2().Set(TFlags2.EMPEZAR_DIALOGO_INTERRUPTOR);
+						m_pBichoExaminable.GetFlags2().Set(CBicho.TFlags2.FL_CONTENEDOR_EXAMINADO);
 					}
 				}
 
@@ -116,7 +116,7 @@ public class CAUExaminar : CAcUsuario
 						&& m_pBichoExaminable.GetTipoBicho() != TipoBicho.TPB_PATRULLERO
 						&& !Misc.BichoEsAliado(m_pBichoExaminable))
 					{
-						m_pBichoExaminable.GetFlags2().Set(TFlags2.EMPEZAR_DIALOGO_INTERRUPTOR);
+						m_pBichoExaminable.GetFlags2().Set(CBicho.TFlags2.FL_CONTENEDOR_EXAMINADO);
 					}
 				}
 
@@ -136,7 +136,7 @@ public class CAUExaminar : CAcUsuario
 						&& m_pBichoExaminable.GetTipoBicho() != TipoBicho.TPB_PATRULLERO
 						&& !Misc.BichoEsAliado(m_pBichoExaminable))
 					{
-						m_pBichoExaminable.GetFlags2().Set(TFlags2.EMPEZAR_DIALOGO_INTERRUPTOR);
+						m_pBichoExaminable.GetFlags2().Set(CBicho.TFlags2.FL_CONTENEDOR_EXAMINADO);
 					}
 				}
 

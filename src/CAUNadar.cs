@@ -389,17 +389,17 @@ public class CAUNadar : CAcUsuario {
                 // needs diving to be valid at the destination; otherwise the action ends and no
                 // transfer happens.
                 switch (pInfoTransfer.GetModoAlEntrar()) {
-                    case (int)TInfoPuerta.TMode.CAMINANDO:         m_pBicho.GetMotor().Transfer(pInfoTransfer.GetSectorDestino(), pInfoTransfer.GetPosDestino(), pInfoTransfer.GetAnguloDestino(), true, CBicho.TEstadoFisico.FST_ANDANDO );
+                    case TInfoPuerta.ME_ANDAR:         m_pBicho.GetMotor().Transfer(pInfoTransfer.GetSectorDestino(), pInfoTransfer.GetPosDestino(), pInfoTransfer.GetAnguloDestino(), true, CBicho.TEstadoFisico.FST_ANDANDO );
                                                                    bHaTransferido = true;
                                                                    break;
-                    case (int)TInfoPuerta.TMode.NADANDO: 
+                    case TInfoPuerta.ME_BUCEAR: 
                         if (m_pBicho.GetMotor().ModoBucearValido(pInfoTransfer.GetPosDestino(), pInfoTransfer.GetEscenarioDestino()) != null) {
                             m_pBicho.GetMotor().Transfer(pInfoTransfer.GetSectorDestino(), pInfoTransfer.GetPosDestino(), pInfoTransfer.GetAnguloDestino(), true, CBicho.TEstadoFisico.FST_BUCEANDO);
                             bHaTransferido = true;
                         }
                         else IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
                                                                    break;
-                    case (int)TInfoPuerta.TMode.AGACHADO:          m_pBicho.GetMotor().Transfer(pInfoTransfer.GetSectorDestino(), pInfoTransfer.GetPosDestino(), pInfoTransfer.GetAnguloDestino(), true, CBicho.TEstadoFisico.FST_AGACHADO);
+                    case TInfoPuerta.ME_AGACHARSE:          m_pBicho.GetMotor().Transfer(pInfoTransfer.GetSectorDestino(), pInfoTransfer.GetPosDestino(), pInfoTransfer.GetAnguloDestino(), true, CBicho.TEstadoFisico.FST_AGACHADO);
                                                                    bHaTransferido = true;
                                                                    break;
                 }
