@@ -189,9 +189,9 @@ public class CAUSoltarEscalaEnrollable : CAcUsuario
     {
         base.RellenaInfoAliado(pInfoAliado);
         if (m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ESCALA_ENROLLABLE) != null)
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)Flag.MISION_DEJAR_ESCALA_ENROLLADA_0);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_ESCALA_ENROLLABLE);
         if(m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ESCALA_SABANA) != null)
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)Flag.MISION_DEJAR_ESCALA_SABANA_0);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_ESCALA_SABANAS);
     }
 
     public override IdAU.Val GetId()
@@ -498,8 +498,8 @@ public class CAUSoltarEscalaEnrollable : CAcUsuario
         uint iSec = UInt32.MaxValue;
         switch (m_pBicho.GetGEL().GetEstadoLogico())
         {
-            case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL: iSec = (uint)CGestorAnimPeaton.TSecAnimPer.SAP2_SUELTA_ESCALA; break;
-            case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO: iSec = (uint)CGestorAnimPeaton.TSecAnimPer.SAP2_SUELTA_ESCALA_AGACHADO; break;
+            case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL: iSec = 587u; break;
+            case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO: iSec = 588u; break;
         }
 
         return (iSec);

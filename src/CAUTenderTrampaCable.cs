@@ -153,7 +153,7 @@ public class CAUTenderTrampaCable : CAcUsuario
         pContenedor = m_pBicho.GetContenedor();
         if (pContenedor != null && pContenedor.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_TRAMPACABLE))
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)Flag.MISION_COGER_TRAMPA_CABLE);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_CABLETRAMPA);
         }
         if (m_bRecibidoPrimerPunto)
         {
