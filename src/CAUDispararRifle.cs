@@ -503,7 +503,7 @@ public class CAUDispararRifle : CAcUsuario
             // The taller collision box is only set standing on the ground in the normal logical
             // state; climbing keeps the height of the pole pose.
             if (m_pBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_TREPANDO &&
-                m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadoLogico.TEstado.STG_NORMAL)
+                m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
             {
                 m_pBicho.GetVolColision().SetAltura(ALTURA_COLISION_DISPARANDO_RIFLE);//Colision del bicho
             }

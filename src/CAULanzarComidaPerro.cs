@@ -423,11 +423,11 @@ public class CAULanzarComidaPerro : CAcUsuario
         // sequence is checked.
         if (m_pBicho.EstaAgachado())
         {
-            uSec = (uint)TSecuencia.SEC_LANZAR_COMIDA_PERRO_SUELO;
+            uSec = 724u;
         }
         else
         {
-            uSec = (uint)TSecuencia.SEC_LANZAR_COMIDA_PERRO;
+            uSec = 723u;
         }
         return uSec;
     }

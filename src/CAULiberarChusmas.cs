@@ -328,7 +328,7 @@ public class CAULiberarChusmas : CAcUsuario
         if ((m_pChusmas != null))
         {
             // Comprobamos que tenga una multitud de chusmas encima
-            bResult = m_pChusmas.GetFlagsCursor().IsSet((uint)TFlagsDescBicho.Val.FLAG_CU_CHUSMAS_MUCHAS);
+            bResult = m_pChusmas.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ALIADO_CHUSMA_PRISIONERO);
         }
 
         return bResult;

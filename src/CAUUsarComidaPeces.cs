@@ -127,7 +127,7 @@ public class CAUUsarComidaPeces : CAcUsuario
 		// left.
 		if (m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_COMIDA_PECES) != null)
 		{
-			pInfoAliado.FlagsLleva.SetFlagNum((uint)FlagsLlevaBicho.LlevaComidaPeces);
+			pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_COMIDAPECES);
 		}
 	}
 

@@ -173,7 +173,7 @@ public class CAUUsarJeringuilla : CAcUsuario
             CBicho jeringuilla = pContenedor.GetBichoDeTipo(TipoBicho.TPB_JERINGUILLA);
             if(jeringuilla != null)
             {
-                pInfoAliado.FlagsLleva.SetFlagNum((uint)TPropiedadesLleva.PRPLL_JERINGUILLA);
+                pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_JERINGUILLA);
 
                 // The null test repeats the outer check, so the cast result is used without a
                 // further check. uNumDosis assumes the syringe info is a TInfoJeringuilla.

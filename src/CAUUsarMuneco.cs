@@ -141,7 +141,7 @@ public class CAUUsarMuneco : CAcUsuario
         // GetContenedor is assumed non-null here.
         if (m_pBicho.GetContenedor().CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_MUNECO))
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TPropiedadesLleva.PRPLL_MUNECO);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_MUNECO);
         }
     }
 
