@@ -380,7 +380,7 @@ public class CAUUsarVehiculo : CAcUsuario {
           if (pHabitaculo != null) {
             // When the game starts with the character already driving a keyboard-controlled cabin,
             // keyboard control is restored at once.
-            if (m_pBicho.GetUsaHab().EstaConduciendo() && ((pHabitaculo.GetnFlags() & CHabitaculo.SHabitaculo.CONTROLO_TECLADO) != 0)) {
+            if (m_pBicho.GetUsaHab().EstaConduciendo() && ((pHabitaculo.GetnFlags() & CHabitaculo.FLG_CONTROL_POR_TECLAS) != 0)) {
               Globals.g_pJuego.GetSupraInterfaz().NotificaComienzaControlPorTeclado(m_pBicho);
               m_pVehiculo.RecibeMensaje((int)(TMensaje.MSG_CONTROLA_VEHICULO_POR_TECLADO), null);
               m_bControladoPorTeclado = true;
@@ -716,7 +716,7 @@ public class CAUUsarVehiculo : CAcUsuario {
       CHabitaculo pHabitaculo = pVehiculo.GetHabitaculo();
 
       if (m_pBicho.GetUsaHab().Entrar(pVehiculo, false)) {
-        if (m_pBicho.GetUsaHab().EstaConduciendo() && ((pHabitaculo.GetnFlags() & CHabitaculo.SHabitaculo.CONTROLO_TECLADO) != 0)) {
+        if (m_pBicho.GetUsaHab().EstaConduciendo() && ((pHabitaculo.GetnFlags() & CHabitaculo.FLG_CONTROL_POR_TECLAS) != 0)) {
           Globals.g_pJuego.GetSupraInterfaz().NotificaComienzaControlPorTeclado(m_pBicho);
           // Keyboard control is only given to the vehicle when one character is selected; in
           // multi-select mode the interface is still told, but the flag stays false so that
