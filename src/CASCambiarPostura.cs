@@ -211,7 +211,7 @@ public class CASCambiarPostura : CAcScript
         if (pInfoAliado != null)
         {
             if ( m_Estado == TEstado.ST_CAMBIANDO_POSTURA )
-                pInfoAliado.FlagsGenerales.Set(CBicho.TFlagsGenerales.FLG_BICHO_CAMBIANDO_POSTURA);
+                pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_CAMBIANDO_DE_POSTURA);
         }
     }
 

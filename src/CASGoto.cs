@@ -183,7 +183,7 @@ public class CASGoto : CAcScript
 
                 CGestorEstadosLogicos.TEstadoLogico EstadoLogico = m_pAliadoScript.GetEstadoLogicoMasAdecuadoParaMoverse();
 
-                TVector3D destino = descriptorDestino.Posicion;
+                TVector3 destino = descriptorDestino.Posicion;
                 TSector sectorDestino = descriptorDestino.pSector; 
 
                 // Own initiative is turned on before issuing the route and turned off again in

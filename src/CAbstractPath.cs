@@ -55,7 +55,7 @@ public class CAbstractPath : ISavRWSerialise
 
 		BorraVars();
 
-		int iRet = (int)TAbstractPath_ERRCODE.APATH_ERROR_MEMORIA;
+		int iRet = Base.RET_FAIL;
 
 		// Errors are reported only if NewArray returns null; a count of 0 still succeeds, giving
 		// an empty list.
@@ -65,7 +65,7 @@ public class CAbstractPath : ISavRWSerialise
 		{
 			m_nNumeroDeNodos = nNumeroDeNodos;
 
-			iRet = (int)TAbstractPath_ERRCODE.APATH_SIN_ERRORES;
+			iRet = Base.RET_OK;
 		}
 		
 		return iRet;

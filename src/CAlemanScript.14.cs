@@ -178,7 +178,7 @@ public partial class CAlemanScript : CCompor
         if (m_pVisualDinMiraFranco != null)
         {
             CDescEscenario cDescEscenario = Globals.g_pMundo.GetDescEscenario(m_iEscenarioMiraFranco);
-            CEscenario cEscenario = null;
+            CEscenarioMundoVisual cEscenario = null;
             if (cDescEscenario != null)
                 cEscenario = cDescEscenario.GetEmv();
             if (cEscenario != null)
@@ -538,7 +538,7 @@ public partial class CAlemanScript : CCompor
         if (pBicho == null)
         {
             m_BichoTargetInDIM.pBicho = null;
-            m_BichoTargetInDIM.DescPosVisto.CopyFrom(Misc.CalculaPosRespecto(m_pBicho.GetDescPos_INSTANCE(), TAngulo.c_ZeroAng, DIST_CALC_PUNTO));
+            m_BichoTargetInDIM.DescPosVisto.CopyFrom(Misc.CalculaPosRespecto(m_pBicho.GetDescPos_INSTANCE(), m_pBicho.GetAngulo(), DIST_CALC_PUNTO, TAngulo.c_ZeroAng));
         }
         else
         {
