@@ -84,7 +84,7 @@ public class CAUDesactivarDetonador : CAcUsuario {
 		if((m_bDesactivado == false) &&(m_uEstado == TEstado.DESACTIVANDO_DETONADOR)&&(PuedoDesactivarDetonador())) {
 			// Shows the disarm animation's representative frames so the character does not just
 			// stop abruptly.
-			m_pBicho.Anim_ActivaFramesRepresentativos(647u); // Se lo dejo para que los desactive al final.
+			m_pBicho.Anim_ActivaFramesRepresentativos(647); // Se lo dejo para que los desactive al final.
 			m_pDetonador.RecibeMensaje((int)TMensaje.MSG_ACTUASOBRE,null);
 			PlaySonidoESA(m_pBicho,TTiposSonidos.TS_ORDEN_CUMPLIDA);
 		}

@@ -48,7 +48,7 @@ public class CAcDejarPisadasGraficas : CAccion
 		TVector3 NewPos = m_pBicho.m_DescPos.Posicion;
 		
 		if (pSector != null && pSector.EsTransitable() //
-		    && !(m_pBicho.GetFlags().IsSet((uint)CBicho.TBichoFlags.BICHO_INDOOR)) && estado_fisico_es_valido(m_pBicho.GetEstadoFisico()))
+		    && !(m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_QUE_NO_DEJA_HUELLAS)) && estado_fisico_es_valido(m_pBicho.GetEstadoFisico()))
 		{
 			// Calculamos sólo cuando se está moviendo
 			CMotor pMotor = m_pBicho.GetMotor();

@@ -18,7 +18,7 @@ public class CAcDejarPisadasLogicas : CAccion
 	public override int Init(CMsb _data)
 	{
 		int iRet = base.Init(_data);
-		if (iRet != Base.IERR_ERROR)
+		if (iRet != Base.RET_FAIL)
 		{
 			iRet = 0;
 		}
@@ -48,7 +48,7 @@ public class CAcDejarPisadasLogicas : CAccion
 		CMotor pMotor = m_pBicho.GetMotor();
 		if (pSector != null && pMotor != null && pSector.EsTransitable() //
 		    && (!m_pBicho.GetFlagsVisibilidad().IsSet((uint)CBicho.Esta.Man_out)) && (pMotor.GetVel() != 0) //
-		    && !(m_pBicho.GetFlags().IsSet((uint)CBicho.TBichoFlags.BICHO_INDOOR)) && estado_fisico_es_valido(m_pBicho.GetEstadoFisico()))
+		    && !(m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_QUE_NO_DEJA_HUELLAS)) && estado_fisico_es_valido(m_pBicho.GetEstadoFisico()))
 		{
 			TVector3 NewPos = m_pBicho.m_DescPos.Posicion;
 			TVector3 Diff = default(TVector3);
@@ -99,7 +99,7 @@ public class CAcDejarPisadasLogicas : CAccion
 			PisadaInfo.uSecuencia = m_uSecuencia++;
 			// If the behaviour fails to start, the new body is not placed in the world, but the
 			// sequence number has already gone up.
-			if (pCPisada.Init(PisadaInfo) != Base.IERR_ERROR)
+			if (pCPisada.Init(PisadaInfo) != Base.RET_FAIL)
 			{
 				Pisadita.PonCompor(pCPisada);
 				Pisadita.PostInit();
