@@ -216,7 +216,7 @@ public class CAUBucear : CAcUsuario
                 {
                     TVector3 tVector = m_pBicho.GetPos();
                     tVector.z = Globals.g_pMundo.GetDescEscenario(m_iEscenarioABucear).GetZSuperficie(m_pBicho.GetSector(), m_pBicho.GetPos());
-                    TPuntoPenaltyBuceo tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoBucearValido(tVector, m_iEscenarioABucear);
+                    TSector tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoBucearValido(tVector, m_iEscenarioABucear);
                     if (tPuntoPenaltyBuceo != null)
                     {
                         pInfoAliado.FlagsPuedo.Set(128u);
@@ -230,7 +230,7 @@ public class CAUBucear : CAcUsuario
                     // ModoNadarValido takes the position by ref. A copy is passed so the
                     // character's own position is not altered.
                     TVector3 tVector2 = new TVector3(m_pBicho.GetPos().x, m_pBicho.GetPos().y, m_pBicho.GetPos().z);
-                    TPuntoPenaltyBuceo tPuntoPenaltyBuceo2 = m_pBicho.GetMotor().ModoNadarValido(ref tVector2, m_iEscenarioANadar);
+                    TSector tPuntoPenaltyBuceo2 = m_pBicho.GetMotor().ModoNadarValido(ref tVector2, m_iEscenarioANadar);
                     if (tPuntoPenaltyBuceo2 != null)
                     {
                         pInfoAliado.FlagsPuedo.Set(64u);
@@ -556,7 +556,7 @@ public class CAUBucear : CAcUsuario
         {
             TVector3 tVector = m_pBicho.GetPos();
             tVector.z = Globals.g_pMundo.GetDescEscenario(m_iEscenarioABucear).GetZSuperficie(m_pBicho.GetSector(), m_pBicho.GetPos());
-            TPuntoPenaltyBuceo tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoBucearValido(tVector, m_iEscenarioABucear);
+            TSector tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoBucearValido(tVector, m_iEscenarioABucear);
             if (tPuntoPenaltyBuceo != null)
             {
                 // The current scenario is remembered as the one to swim back to.
@@ -586,7 +586,7 @@ public class CAUBucear : CAcUsuario
         {
             // Copy passed by ref so ModoNadarValido cannot change the character's position.
             TVector3 tVector = new TVector3(m_pBicho.GetPos().x, m_pBicho.GetPos().y, m_pBicho.GetPos().z);
-            TPuntoPenaltyBuceo tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoNadarValido(ref tVector, m_iEscenarioANadar);
+            TSector tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoNadarValido(ref tVector, m_iEscenarioANadar);
             // If surfacing is not valid here, the state is left unchanged.
             if (tPuntoPenaltyBuceo != null)
             {

@@ -206,7 +206,7 @@ public class CAUInterrogar : CAcUsuario
 			{
 				// Each tick rechecks the target: if it is missing, about to die, or no longer
 				// interrogable, the action ends instead of walking on.
-				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet((uint)CObjeto.TFlagsCursor.INTERROGABLE))
+				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_INTERROGABLE))
 				{
 					switch(m_pComporUsuario.GetEstadoMovimiento())
 					{
@@ -300,7 +300,7 @@ public class CAUInterrogar : CAcUsuario
 		if(pOrdenUsuario.u.pBicho!=null)
 		{
 			m_pBichoAInterrogar=pOrdenUsuario.u.pBicho;
-			if(m_pBichoAInterrogar!=null && m_pBichoAInterrogar.GetFlagsCursor().IsSet((uint)CObjeto.TFlagsCursor.INTERROGABLE))
+			if(m_pBichoAInterrogar!=null && m_pBichoAInterrogar.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_INTERROGABLE))
 			{
 				// Running or walking follows the order's mode; the movement state is chosen by the
 				// user behaviour.

@@ -1125,7 +1125,7 @@ public class CAULlevarMuerto : CAcUsuario
 			break;
 		case TipoBicho.TPB_ACCESOESCALA:
 		{
-			CInteractuableEscala dependencia = ((TInfoAccesoEscala)pBichoDest.GetInfoEspecial()).GetEscala();
+			CBicho dependencia = ((TInfoAccesoEscala)pBichoDest.GetInfoEspecial()).GetEscala();
 			TInfoEscala tInfoEscala = (TInfoEscala)dependencia.GetInfoEspecial();
 			desc_INSTANCE.Posicion = tInfoEscala.GetPuntoBajo();
 			desc_INSTANCE.pSector = tInfoEscala.GetSectorBajo();

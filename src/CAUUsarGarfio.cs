@@ -577,8 +577,8 @@ public class CAUUsarGarfio : CAcUsuario
 	private void Run_Escalando()
 	{
 		CMotor.TEstado EstadoMov=m_pBicho.GetMotor().GetEstado();
-		CGestorVisores pGestVis=Globals.g_pJuego.GetGestorVentanasVisor();
-		CVisorMundo pVisMundo=pGestVis.GetVisorMundoSeleccionado();
+		CGestorVentanasVisor pGestVis=Globals.g_pJuego.GetGestorVentanasVisor();
+		CVentanaVisorMundo pVisMundo=pGestVis.GetVisorMundoSeleccionado();
 		// Climbing can carry the character into another scenario. The camera follows once per
 		// change, and the new scenario becomes the reference for the next change.
 		if(m_pBicho.m_nEscenario != m_iEscenarioInicio)
