@@ -394,7 +394,7 @@ public static class ArmaUtil
             // The dummy is always null in the message, even for dummy shots.
             MsgImpacto.pDummy=null;
             MsgImpacto.pImpacto=pImpacto;
-            pBichoObjetivo.RecibeMensaje(MensajesGlobales.MSG_IMPACTO, MsgImpacto);
+            pBichoObjetivo.RecibeMensaje(TMensaje.MSG_ERES_IMPACTADO, MsgImpacto);
         }
     }
 

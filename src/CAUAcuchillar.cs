@@ -166,7 +166,7 @@ public class CAUAcuchillar : CAcUsuario
 						msgImpacto.DescPosOrigen.Posicion = m_pBicho.GetPos ();
 						msgImpacto.DescPosOrigen.pSector = m_pBicho.GetSector ();
 
-						m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+						m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 
 						PrimSonidos.PlaySonidoFisicoPos ( Base.STR2FLI ( 'C', 'U', 'C', 'H' ), m_pBicho.GetPos (), m_pBicho.m_nEscenario, m_pBicho.GetToken (), VOL_SONIDOS );
 					}
@@ -341,7 +341,7 @@ public class CAUAcuchillar : CAcUsuario
 				msgImpacto.DescPosOrigen.Posicion 	= m_pBicho.GetPos ();
 				msgImpacto.DescPosOrigen.pSector 	= m_pBicho.GetSector ();
 
-				m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+				m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 				m_bMandadoImpacto = true;
 			}
 		}
@@ -479,7 +479,7 @@ public class CAUAcuchillar : CAcUsuario
 				msgImpacto.DescPosOrigen.Posicion = m_pBicho.GetPos ();
 				msgImpacto.DescPosOrigen.pSector = m_pBicho.GetSector ();
 
-				m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+				m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 				
 				PrimSonidos.PlaySonidoFisicoPos ( Base.STR2FLI ( 'C', 'U', 'C', 'H' ), m_pBicho.GetPos (), m_pBicho.m_nEscenario, m_pBicho.GetToken (), VOL_SONIDOS );
 			}
@@ -634,7 +634,7 @@ public class CAUAcuchillar : CAcUsuario
 
 		// The target is told to prepare as for a gag, presumably so it holds still for the stab
 		// animation.
-		m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_PREPARA_PARA_RECIBIR_AMORDAZA, null );
+		m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_NO_TE_MUEVAS_QUE_TE_VOY_A_ACHUCHILLAR, null );
 
 		m_uEstado = TEstado.ACUCHILLANDO;
 		
@@ -653,7 +653,7 @@ public class CAUAcuchillar : CAcUsuario
 			msgImpacto.DescPosOrigen.Posicion = m_pBicho.GetPos ();
 			msgImpacto.DescPosOrigen.pSector = m_pBicho.GetSector ();
 
-			m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+			m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 			m_bMandadoImpacto = true;
 		}
 	}
@@ -695,7 +695,7 @@ public class CAUAcuchillar : CAcUsuario
 
 		// The throat cut sends its CUCHILLO_CUELLO hit as soon as the sequence is placed, not at a
 		// frame mark, so Run_Degollando only waits for the animation to stop.
-		m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+		m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 		m_bMandadoImpacto = true;
 
 		m_uEstado = TEstado.DEGOLLANDO;
@@ -757,7 +757,7 @@ public class CAUAcuchillar : CAcUsuario
 
 		// The attacker's motor will not push the target while approaching it.
 		m_pBicho.GetMotor ().SetNoEmpujarA ( m_pBichoAcuchillable );
-		m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_QUIERO_ACECHARTE, m_pBicho );
+		m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_TE_ACECHO_SIGILOSO, m_pBicho );
 	}
 
 	// -------------------------
@@ -765,7 +765,7 @@ public class CAUAcuchillar : CAcUsuario
 	{
 		if ( m_pBichoAcuchillable != null )
 		{
-			m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_PARA_DE_ACECHARTE, m_pBicho );
+			m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_DEJO_DE_ACECHARTE_SIGILOSO, m_pBicho );
 			m_pBichoAcuchillable.SetApartable ( true );
 			m_pBicho.SetApartable ( true );
 		}

@@ -257,7 +257,7 @@ public class CAUAmordazar : CAcUsuario
 		{
 			// The enemy is told to stay still before the gag sequence starts so it does not move
 			// away during the animation.
-			m_pEnemigo.RecibeMensaje(IdMSG.Val.I_QUIETO, null);
+			m_pEnemigo.RecibeMensaje(TMensaje.MSG_ERES_ATADO_Y_AMORDAZADO, null);
 			m_pComporUsuario.PonSecuencia(706u);
 			m_uEstado = (int)eEstado.E_AMORDAZANDO;
 		}

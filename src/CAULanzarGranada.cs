@@ -885,12 +885,12 @@ public class CAULanzarGranada : CAcUsuario
             {
                 case TipoBicho.TPB_GRANADA:
                     pGranada = LanzaBichoGranada(pGranada);
-                    pGranada.RecibeMensaje(Smsg.TE_LANZO, infoMsgTeLanzo);
+                    pGranada.RecibeMensaje(TMensaje.MSG_TE_LANZO, infoMsgTeLanzo);
                     break;
 
                 case TipoBicho.TPB_BOMBA_GAS:
                     pGranada = LanzaBichoBombaGas(pGranada);
-                    pGranada.RecibeMensaje(Smsg.TE_LANZO, infoMsgTeLanzo);
+                    pGranada.RecibeMensaje(TMensaje.MSG_TE_LANZO, infoMsgTeLanzo);
                     break;
 
                 // Smoke receives no TE_LANZO message; LanzaBichoBombaHumo spawns the canister
@@ -901,7 +901,7 @@ public class CAULanzarGranada : CAcUsuario
 
                 case TipoBicho.TPB_MOLOTOV:
                     pGranada = LanzaBichoMolotov(pGranada);
-                    pGranada.RecibeMensaje(Smsg.TE_LANZO, infoMsgTeLanzo);
+                    pGranada.RecibeMensaje(TMensaje.MSG_TE_LANZO, infoMsgTeLanzo);
                     break;
 
                 default:

@@ -610,7 +610,7 @@ public class CAURomperCuello : CAcUsuario
             Msg.DescPosOrigen.Posicion = m_pBicho.GetPos();
             Msg.DescPosOrigen.pSector = m_pBicho.GetSector();
             
-            m_pEnemigo.RecibeMensaje(BichoBase.eTypeMessage.MSG_SOY_GOLPEADO, Msg);
+            m_pEnemigo.RecibeMensaje(TMensaje.MSG_ERES_IMPACTADO, Msg);
             
             m_uEstado = (int) eEstado.E_MATA;
         }
@@ -632,7 +632,7 @@ public class CAURomperCuello : CAcUsuario
                 if (m_bAcechando == false)
                 {
                     //le decimos a bicho que le vamos a acechar
-                    pBicho.RecibeMensaje(BichoBase.eTypeMessage.MSG_ACECHADO, m_pBicho);
+                    pBicho.RecibeMensaje(TMensaje.MSG_TE_ACECHO_SIGILOSO, m_pBicho);
                     
                     //ponemos apartables a falso a ambos bichos
                     m_pEnemigo.SetApartable(false);
@@ -644,7 +644,7 @@ public class CAURomperCuello : CAcUsuario
             else
             {
                 //avisamos a bicho de que dejamos de acecharle
-                pBicho.RecibeMensaje(BichoBase.eTypeMessage.MSG_DEJO_DE_ACECHARME, m_pBicho);
+                pBicho.RecibeMensaje(TMensaje.MSG_DEJO_DE_ACECHARTE_SIGILOSO, m_pBicho);
                 
                 //ponemos apartables a ciertos a ambos bichos
                 m_pEnemigo.SetApartable(true);

@@ -216,7 +216,7 @@ public class CAUUsarComidaPeces : CAcUsuario
 			CBicho pComidaDePeces = m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_COMIDA_PECES);
 			if (pComidaDePeces != null)
 			{
-				pComidaDePeces.RecibeMensaje(MensajesBicho.MENSAJE_UTILIZATE, null);
+				pComidaDePeces.RecibeMensaje(TMensaje.MSG_USO_COMIDA_PECES, null);
 
 				m_pComporUsuario.ActivaIniciativaPropia(true);
 
@@ -227,7 +227,7 @@ public class CAUUsarComidaPeces : CAcUsuario
 					Globals.g_pMundo.SentenciaBicho(pComidaDePeces);
 				}
 
-				m_pBancoPeces.RecibeMensaje(MensajesBicho.MENSAJE_RECIBE_COMIDA, m_pBicho);
+				m_pBancoPeces.RecibeMensaje(TMensaje.MSG_PECES_VENID_A_COMER, m_pBicho);
 			}
 		}
 		else

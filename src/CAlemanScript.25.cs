@@ -178,7 +178,7 @@ public partial class CAlemanScript : CCompor
 
 							if (pGranadero != null)
 							{
-								pGranadero.RecibeMensaje(MSGID.MSG_NOTIFICACION_ENEMIGO_ASOMANDOSE, DescPosMio);
+								pGranadero.RecibeMensaje(TMensaje.MSG_GRANADERO_ATACA_ENEMIGO_EN_VENTANA, DescPosMio);
 							}
 						}
 
@@ -264,7 +264,7 @@ public partial class CAlemanScript : CCompor
 
 										if (pGranadero != null)
 										{
-											pGranadero.RecibeMensaje(MSGID.MSG_NOTIFICACION_ENEMIGO_ASOMANDOSE, Jarl);
+											pGranadero.RecibeMensaje(TMensaje.MSG_GRANADERO_ATACA_ENEMIGO_EN_VENTANA, Jarl);
 										}
 	
 									}
@@ -301,7 +301,7 @@ public partial class CAlemanScript : CCompor
 									CBicho pGranadero = BuscaGranaderoCercano(Jarl);
 									if (pGranadero != null)
 									{
-										pGranadero.RecibeMensaje(MSGID.MSG_NOTIFICACION_MUERTE_POR_GRUPO_ENEMIGOS, Jarl);;
+										pGranadero.RecibeMensaje(TMensaje.MSG_GRANADERO_ATACA_GRUPO_ENEMIGO, Jarl);;
 									}
 								}
 
@@ -715,7 +715,7 @@ public partial class CAlemanScript : CCompor
 						TINFO_TIO_EN_PELOTAS Info = new TINFO_TIO_EN_PELOTAS();
 
 						Info.pAlemanQueTeHaVisto = m_pBicho;
-						pConPelotas.RecibeMensaje(MSGID.MSG_TIO_EN_PELOTAS_DAME_INFORMACION_SOBRE_TUS_ATACANTES,
+						pConPelotas.RecibeMensaje(TMensaje.MSG_DIME_DONDE_TE_DESPELOTARON,
 												  Info);
 
 						// The flags must equal exactly the two bits together; any extra bit, or
