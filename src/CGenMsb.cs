@@ -99,7 +99,7 @@ public class CGenMsb
 		AddBuf_crlf(")");
 	}
 	//-------------------------------------------------------------
-	public void AddValInt(int iVal, string pszToken)
+	public void AddValInt(int iVal, string pszToken = "")
 	{
 		// Invariant culture keeps numbers culture-independent, e.g. 1.5 is never written as 1,5.
 		string szNum = iVal.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -119,7 +119,7 @@ public class CGenMsb
 		AddValStr(szNum, pszToken);
 	}
 	//-------------------------------------------------------------
-	public void AddValStr(string pszVal, string pszToken)
+	public void AddValStr(string pszVal, string pszToken = "")
 	{
 		AddIndent();
 		// An empty token writes a bare value line; otherwise the line reads ".token value".
@@ -140,7 +140,7 @@ public class CGenMsb
 		AddValStr(szCad, pszToken);
 	}
 	//-------------------------------------------------------------
-	public void AddKeyToken(string pszToken, int uTipoBloque)
+	public void AddKeyToken(string pszToken, int uTipoBloque = TPN_CORCHETE)
 	{
 		// Añadir el indentado.
 		AddIndent();

@@ -461,6 +461,21 @@ public class CLinkedListPtr<T>
         return (uint)m_list.Count;
     }
 
+    public int Size()
+    {
+        return m_list.Count;
+    }
+
+    public T Get(int i)
+    {
+        LinkedListNode<T> node = m_list.First;
+        for (; i > 0 && node != null; i--)
+        {
+            node = node.Next;
+        }
+        return (node != null) ? node.Value : default(T);
+    }
+
     /// <summary>
     /// Same rules as CLinkedList.BubbleSort: the predicate must never be true both ways for a pair,
     /// or the loop never ends.

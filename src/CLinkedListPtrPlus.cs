@@ -84,6 +84,8 @@ public class CLinkedListPtrPlus<T>
 	/// not counted.
 	/// </summary>
 	public uint Cuenta() { return m_ListaReal.Cuenta(); }
+	public int Size() { return m_ListaReal.Size(); }
+	public T Get(int i) { return m_ListaReal.Get(i); }
 	
 	// Actualización de la lista real con las ordenes de inserción/borrado
 	public void Actualiza()

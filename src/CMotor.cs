@@ -1167,25 +1167,25 @@ public class CMotor
 		// "within 1" test.
 		m_uTickActualEstadoTeclas = (uint)Globals.g_pJuego.GetVueltaPartida();
 
-		if ((uTeclasPulsadas & CJugador.TCL_TURBO) != 0)
+		if ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0)
 		{
 			KeyTurbo();
 		}
-		if ((uTeclasPulsadas & CJugador.TCL_SUPER_TURBO) != 0)
+		if ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0)
 		{
 			KeySuperTurbo();
 		}
 		// Opposite keys cancel each other: forward and reverse together fire neither KeyAcelera
 		// nor KeyFrena. The same holds for left/right and up/down.
-		if (((uTeclasPulsadas & CJugador.TCL_AVANCE) != 0) && ((uTeclasPulsadas & CJugador.TCL_RETROCESO) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0))
 		{
 			KeyAcelera();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_RETROCESO) != 0) && ((uTeclasPulsadas & CJugador.TCL_AVANCE) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0))
 		{
 			KeyFrena();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_IZQUIERDA) != 0) && ((uTeclasPulsadas & CJugador.TCL_DERECHA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0))
 		{
 			// Reverse movement is kept when a turn key is pressed right after reverse was
 			// released, within one turn. Steering just after backing up keeps the body moving
@@ -1200,7 +1200,7 @@ public class CMotor
 			m_uCntrMantenerMovimientoHaciaAtras = 2;
 			KeyIzquierda();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_DERECHA) != 0) && ((uTeclasPulsadas & CJugador.TCL_IZQUIERDA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0))
 		{
 			if (EstabaActivaKeyFrena() && !EstaActivaKeyFrena() && m_uTickActualEstadoTeclas - m_uTickAntiguoEstadoTeclas <= 1)
 			{
@@ -1209,11 +1209,11 @@ public class CMotor
 			m_uCntrMantenerMovimientoHaciaAtras = 2;
 			KeyDerecha();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_ARRIBA) != 0) && ((uTeclasPulsadas & CJugador.TCL_ABAJO) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0))
 		{
 			KeyArriba();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_ABAJO) != 0) && ((uTeclasPulsadas & CJugador.TCL_ARRIBA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0))
 		{
 			KeyAbajo();
 		}
@@ -2730,7 +2730,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyAcelera()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_AVANCE) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_RETROCESO) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2738,7 +2738,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyFrena()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_RETROCESO) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_AVANCE) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2746,7 +2746,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyIzquierda()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_IZQUIERDA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_DERECHA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2754,7 +2754,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyDerecha()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_DERECHA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_IZQUIERDA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2762,7 +2762,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyArriba()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_ARRIBA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_ABAJO) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2770,7 +2770,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyAbajo()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_ABAJO) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_ARRIBA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2778,7 +2778,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyTurbo()
 	{
-		return ((m_uAntiguoEstadoTeclas & CJugador.TCL_TURBO) != 0);
+		return ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2786,7 +2786,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeySuperTurbo()
 	{
-		return ((m_uAntiguoEstadoTeclas & CJugador.TCL_SUPER_TURBO) != 0);
+		return ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2794,7 +2794,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyAcelera()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_AVANCE) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_RETROCESO) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2802,7 +2802,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyFrena()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_RETROCESO) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_AVANCE) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2810,7 +2810,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyIzquierda()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_IZQUIERDA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_DERECHA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2818,7 +2818,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyDerecha()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_DERECHA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_IZQUIERDA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2826,7 +2826,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyArriba()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_ARRIBA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_ABAJO) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2834,7 +2834,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyAbajo()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_ABAJO) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_ARRIBA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2842,7 +2842,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyTurbo()
 	{
-		return ((m_uActualEstadoTeclas & CJugador.TCL_TURBO) != 0);
+		return ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2850,7 +2850,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeySuperTurbo()
 	{
-		return ((m_uActualEstadoTeclas & CJugador.TCL_SUPER_TURBO) != 0);
+		return ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------

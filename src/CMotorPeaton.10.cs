@@ -456,7 +456,7 @@ public partial class CMotorPeaton : CMotor
 			PrimSonidos.PlaySonidoLogico(Base.STR2FLI('C', 'H', 'P', '2'), Posicion, pSector, this.m_pBicho);
 		}
 		CEfectoVPSimple cEfectoVPSimple = new CEfectoVPSimple();
-		int bitmapIndex = Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary().GetBitmapIndex("JumpSplash01");
+		uint bitmapIndex = Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary().GetBitmapIndex("JumpSplash01");
 		// A zero return from Init means success. Only then are the particle splash created and the
 		// effect handed to the world, which keeps it from then on.
 		if (cEfectoVPSimple.Init(this.m_pBicho, Posicion, pSector, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary(), RADIO_CHARCO_PEATON_DEFECTO, bitmapIndex, 20u, 5u, 1f) == 0)

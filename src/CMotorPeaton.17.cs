@@ -132,6 +132,26 @@ public partial class CMotorPeaton: CMotor
         return !pSector.SoloAptoParaCanijos() ||  m_pBicho.GetFlags().IsSet(1024);
     }
 
+    private bool ModoNadarValido(TSector pSector)
+    {
+        return VolumenEnSectoresValidosNadando(pSector) && VolumenEnSectoresValidosSegunCanijez(pSector);
+    }
+
+    private bool ModoAndarValido(TSector pSector)
+    {
+        return VolumenEnSectoresValidosAndando(pSector) && VolumenEnSectoresValidosSegunCanijez(pSector);
+    }
+
+    private bool ModoAgachadoValido(TSector pSector)
+    {
+        return VolumenEnSectoresValidosAgachado(pSector) && VolumenEnSectoresValidosSegunCanijez(pSector);
+    }
+
+    private bool ModoLlevandoAlgoValido(TSector pSector)
+    {
+        return VolumenEnSectoresValidosAndando(pSector) && VolumenEnSectoresValidosSegunCanijez(pSector);
+    }
+
     private bool SectorValidoParaArrastrarse(TSector pSector)
     {
         bool bOK;

@@ -230,7 +230,7 @@ public partial class CMotorPeaton : CMotor
 			// minus signs cancel).
 			_Ang.SetAtan2(-m_pPared.VecPared.x, -(-m_pPared.VecPared.y));
 
-			int _FotogramaActual = this.m_pBicho.GetAnimador().GetFotogramaActual();
+			int _FotogramaActual = (int)this.m_pBicho.GetAnimador().GetFotogramaActual();
 
 			this.SetEstadoSTIN_DESENCARAMANDOSE_ESCALAR();
 			this.PonEnPosicionInicioEscalada(m_bSubiendo);
@@ -370,7 +370,7 @@ public partial class CMotorPeaton : CMotor
 			_Ang = default(TAngulo);
 			_Ang.SetAtan2(-m_pPared.VecPared.x, -(-m_pPared.VecPared.y));
 
-			int _FotogramaActual = this.m_pBicho.GetAnimador().GetFotogramaActual();
+			int _FotogramaActual = (int)this.m_pBicho.GetAnimador().GetFotogramaActual();
 
 			this.SetEstadoSTIN_INCORPORANDOSE_ESCALAR();
 			this.PonEnPosicionInicioEscalada(m_bSubiendo);

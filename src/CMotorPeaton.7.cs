@@ -200,8 +200,8 @@ public override void GiraEnHabHastaEncararPunto(TVector3 pPos, TipoGiro TGiro)
     {
         m_bOrdenActualFallara = false;
         TVector3 v3_Dist = new TVector3(0,0,0);
-        TAngulo ang = new TAngulo(0,0);
-        TAngulo AngDist = new TAngulo(0,0);
+        TAngulo ang = new TAngulo();
+        TAngulo AngDist = new TAngulo();
 
         CBicho pVeh = m_pBicho.GetBichoHabitaculoEnElQueEsta();
         // Needs a vehicle with a seat for this character. A vehicle with no vehicle info is
@@ -261,7 +261,7 @@ public override void GiraEnHab(TAngulo aAngulo, TipoGiro TGiro)
     if (!m_bPalmando)
     {
         m_bOrdenActualFallara = false;
-        TAngulo AngDist = new TAngulo(0,0);
+        TAngulo AngDist = new TAngulo();
 
         CBicho pVeh = m_pBicho.GetBichoHabitaculoEnElQueEsta();
         TInfoVehiculo pInfoV = pVeh != null ? pVeh.GetInfoEspecial() as TInfoVehiculo : null;

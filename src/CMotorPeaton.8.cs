@@ -498,11 +498,11 @@ public partial class CMotorPeaton : CMotor
 			    case TTipoElementoEnTejado.ELEMENTO_NINGUNO:
 				    break;
 			    case TTipoElementoEnTejado.ELEMENTO_VALLA:
-					CBicho pValla = _pRW.savPtr<CBicho>(null);
+					CBicho pValla = _pRW.savPtr((CBicho)null);
 					m_pElementoEnTejado = (System.Object)pValla;
 				    break;
 			    case TTipoElementoEnTejado.ELEMENTO_CANALON:
-					CCable pCanalon = _pRW.savPtr<CCable>(null);
+					CCable pCanalon = _pRW.savPtr((CCable)null);
                     m_pElementoEnTejado = (System.Object)pCanalon;
 				    break;
 			    case TTipoElementoEnTejado.ELEMENTO_SALIDA:
@@ -558,7 +558,7 @@ public partial class CMotorPeaton : CMotor
             // instead of being added to them.
             VaciaSubDestinosEsquivarVehiculos();
 
-			uint uSizeVehi = _pRW.savType<uint>(0);
+			uint uSizeVehi = _pRW.savType(0u);
 			for (uint ui = 0; ui < uSizeVehi; ++ui)
 			{
 				TVector3 v3 = _pRW.savType(TVector3.Zero);

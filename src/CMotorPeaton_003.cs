@@ -91,7 +91,7 @@ public partial class CMotorPeaton : CMotor
                     m_EstadoEstaticoDinamico.Posicion.z = m_Destino.z;
                     if (m_EstadoEstaticoDinamico.pSector.EsTerrenoAguaProfunda())
                     {
-                        CaeSobreAguaDesdeGancho(bConPitidoCaidaAgua: false);
+                        CaeSobreAguaDesdeGancho(bChapotear: false);
                     }
                     else
                     {
@@ -313,7 +313,7 @@ public partial class CMotorPeaton : CMotor
                 {
                     m_fVelZ = -1f;
                     PonSecuenciaLibre(581u, 0);
-                    SetSumergirse(boolean: true);
+                    SetSumergirse(bSum: true);
                     SetEstadoSTIN_CAYENDO();
                 }
                 else
@@ -369,7 +369,7 @@ public partial class CMotorPeaton : CMotor
         }
         if (m_uTimerAnim == 0)
         {
-            AcabaDeEncaramarteEscalarGanchoValla(bDespFinal: false);
+            AcabaDeEncaramarteEscalarGanchoValla(bEsParaInterrumpir: false);
             DaOrdenPorCumplida();
         }
     }
@@ -394,7 +394,7 @@ public partial class CMotorPeaton : CMotor
     {
         if (--m_uTimerAnim == 0)
         {
-            AcabaDeEncaramarteEscalarGancho(bDespFinal: false);
+            AcabaDeEncaramarteEscalarGancho(bEsParaInterrumpir: false);
             DaOrdenPorCumplida();
             return;
         }
@@ -425,7 +425,7 @@ public partial class CMotorPeaton : CMotor
     {
         if (--m_uTimerAnim == 0)
         {
-            AcabaDeDesincorporarteDeEscalarGancho(bDespFinal: false);
+            AcabaDeDesincorporarteDeEscalarGancho(bEsParaInterrumpir: false);
             DaOrdenPorCumplida();
         }
     }
@@ -478,7 +478,7 @@ public partial class CMotorPeaton : CMotor
         PonSecuenciaLibre(251u, -1);
         // Standing height is passed as both values, so the body height is set for being on the
         // pole.
-        CambiaAlturaBicho(m_fAlturaEnPie, m_fAlturaEnPie, bForzar: false);
+        CambiaAlturaBicho(m_fAlturaEnPie, m_fAlturaEnPie, bCharco: false);
         m_bApartableInterno = false;
     }
 
@@ -497,7 +497,7 @@ public partial class CMotorPeaton : CMotor
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_TREPANDO);
         m_UsaAnim.SetModoGiro(TModoGiro.MG_NINGUNO);
         PonSecuenciaLibre(251u, -1);
-        CambiaAlturaBicho(m_fAlturaEnPie, m_fAlturaEnPie, bForzar: false);
+        CambiaAlturaBicho(m_fAlturaEnPie, m_fAlturaEnPie, bCharco: false);
         m_bApartableInterno = false;
     }
 

@@ -35,7 +35,7 @@ public partial class CMundo
     {
         if (m_pGestorInfoUtilPlayer != null)
         {
-            m_pGestorInfoUtilPlayer.UnRegisterView(pBicho, bMePongoAlerta: true);
+            m_pGestorInfoUtilPlayer.UnRegisterView(pBicho, bPetarSiNoRegistrado: true);
         }
     }
 
@@ -43,7 +43,7 @@ public partial class CMundo
     {
         if (m_pGestorInfoUtilPlayer != null)
         {
-            m_pGestorInfoUtilPlayer.UnRegisterView(pBicho, bMePongoAlerta: false);
+            m_pGestorInfoUtilPlayer.UnRegisterView(pBicho, bPetarSiNoRegistrado: false);
         }
     }
 
@@ -182,7 +182,7 @@ public partial class CMundo
             num = MeteBichoEnLista(pElBicho, m_Bichos);
             // The in-world flag is set even when the list insertion reports an error. The
             // per-scenario manager, however, is only told when the insertion succeeded.
-            pElBicho.GetEstadoEnMundo().ActivaFlagsMundo(1u);
+            pElBicho.GetEstadoEnMundo().ActivaFlagsMundo(1);
             if (num == 0)
             {
                 m_pGestorBichosPorEsc.MeteBichoEnListaMundo(pElBicho);
@@ -201,7 +201,7 @@ public partial class CMundo
         if (pElEnte != null && !pElEnte.EstaEnMundo())
         {
             num = MeteEnteEnLista(pElEnte, m_Entes);
-            pElEnte.GetEstadoEnMundo().ActivaFlagsMundo(1u);
+            pElEnte.GetEstadoEnMundo().ActivaFlagsMundo(1);
         }
         else
         {
@@ -262,37 +262,37 @@ public partial class CMundo
             if ((uListas & 8) != 0 && (flagsListas & 8) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosChocables);
-                pElBicho.GetEstadoListas().MeteEnListas(8u);
+                pElBicho.GetEstadoListas().MeteEnListas(8);
                 num = 0;
             }
             if ((uListas & 0x10) != 0 && (flagsListas & 0x10) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosOclusores);
-                pElBicho.GetEstadoListas().MeteEnListas(16u);
+                pElBicho.GetEstadoListas().MeteEnListas(16);
                 num = 0;
             }
             if ((uListas & 4) != 0 && (flagsListas & 4) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosVisibles);
-                pElBicho.GetEstadoListas().MeteEnListas(4u);
+                pElBicho.GetEstadoListas().MeteEnListas(4);
                 num = 0;
             }
             if ((uListas & 1) != 0 && (flagsListas & 1) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosSeleccionables);
-                pElBicho.GetEstadoListas().MeteEnListas(1u);
+                pElBicho.GetEstadoListas().MeteEnListas(1);
                 num = 0;
             }
             if ((uListas & 2) != 0 && (flagsListas & 2) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosSelecPref);
-                pElBicho.GetEstadoListas().MeteEnListas(2u);
+                pElBicho.GetEstadoListas().MeteEnListas(2);
                 num = 0;
             }
             if ((uListas & 0x20) != 0 && (flagsListas & 0x20) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosEsquivables);
-                pElBicho.GetEstadoListas().MeteEnListas(32u);
+                pElBicho.GetEstadoListas().MeteEnListas(32);
                 // The wall segment creator is notified after the list insertion, so it sees the
                 // character already counted as avoidable.
                 m_pCreadorTramosPared.NotificaNuevoEsquivable(pElBicho);
@@ -301,7 +301,7 @@ public partial class CMundo
             if ((uListas & 0x40) != 0 && (flagsListas & 0x40) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosEjecutables);
-                pElBicho.GetEstadoListas().MeteEnListas(64u);
+                pElBicho.GetEstadoListas().MeteEnListas(64);
                 num = 0;
             }
             // The two flashable lists, world objects (0x80) and enemies (0x100), are mutually
@@ -310,15 +310,15 @@ public partial class CMundo
             if ((uListas & 0x80) != 0 && (flagsListas & 0x80) == 0 && (flagsListas & 0x100) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosFlasheables_ObjetosMundo);
-                pElBicho.GetEstadoListas().MeteEnListas(128u);
-                pElBicho.Anim_SetUsaSilueta(usar: false);
+                pElBicho.GetEstadoListas().MeteEnListas(128);
+                pElBicho.Anim_SetUsaSilueta(bUsarZonaSeleccion: false);
                 num = 0;
             }
             if ((uListas & 0x100) != 0 && (flagsListas & 0x100) == 0 && (flagsListas & 0x80) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosFlasheables_Enemigos);
-                pElBicho.GetEstadoListas().MeteEnListas(256u);
-                pElBicho.Anim_SetUsaSilueta(usar: false);
+                pElBicho.GetEstadoListas().MeteEnListas(256);
+                pElBicho.Anim_SetUsaSilueta(bUsarZonaSeleccion: false);
                 num = 0;
             }
             // The per-scenario manager receives the full requested mask, not just the bits that
@@ -344,44 +344,44 @@ public partial class CMundo
             if ((uListas & 8) != 0 && (flagsListas & 8) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosChocables);
-                pElBicho.GetEstadoListas().SacaDeListas(8u);
+                pElBicho.GetEstadoListas().SacaDeListas(8);
                 num = 0;
             }
             if ((uListas & 0x10) != 0 && (flagsListas & 0x10) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosOclusores);
-                pElBicho.GetEstadoListas().SacaDeListas(16u);
+                pElBicho.GetEstadoListas().SacaDeListas(16);
                 num = 0;
             }
             if ((uListas & 4) != 0 && (flagsListas & 4) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosVisibles);
-                pElBicho.GetEstadoListas().SacaDeListas(4u);
+                pElBicho.GetEstadoListas().SacaDeListas(4);
                 num = 0;
             }
             if ((uListas & 1) != 0 && (flagsListas & 1) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosSeleccionables);
-                pElBicho.GetEstadoListas().SacaDeListas(1u);
+                pElBicho.GetEstadoListas().SacaDeListas(1);
                 num = 0;
             }
             if ((uListas & 2) != 0 && (flagsListas & 2) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosSelecPref);
-                pElBicho.GetEstadoListas().SacaDeListas(2u);
+                pElBicho.GetEstadoListas().SacaDeListas(2);
                 num = 0;
             }
             if ((uListas & 0x20) != 0 && (flagsListas & 0x20) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosEsquivables);
-                pElBicho.GetEstadoListas().SacaDeListas(32u);
+                pElBicho.GetEstadoListas().SacaDeListas(32);
                 m_pCreadorTramosPared.NotificaEliminacionEsquivable(pElBicho);
                 num = 0;
             }
             if ((uListas & 0x40) != 0 && (flagsListas & 0x40) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosEjecutables);
-                pElBicho.GetEstadoListas().SacaDeListas(64u);
+                pElBicho.GetEstadoListas().SacaDeListas(64);
                 num = 0;
             }
             // On leaving either flashable list, the silhouette is switched off instantly and
@@ -389,7 +389,7 @@ public partial class CMundo
             if ((uListas & 0x80) != 0 && (flagsListas & 0x80) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosFlasheables_ObjetosMundo);
-                pElBicho.GetEstadoListas().SacaDeListas(128u);
+                pElBicho.GetEstadoListas().SacaDeListas(128);
                 pElBicho.Anim_ActivaSilueta(TipoSiluetaAnimador.SILUETA_NINGUNA_INSTANTANEA);
                 pElBicho.RunSilueta();
                 num = 0;
@@ -397,7 +397,7 @@ public partial class CMundo
             if ((uListas & 0x100) != 0 && (flagsListas & 0x100) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosFlasheables_Enemigos);
-                pElBicho.GetEstadoListas().SacaDeListas(256u);
+                pElBicho.GetEstadoListas().SacaDeListas(256);
                 pElBicho.Anim_ActivaSilueta(TipoSiluetaAnimador.SILUETA_NINGUNA_INSTANTANEA);
                 pElBicho.RunSilueta();
                 num = 0;
@@ -488,7 +488,7 @@ public partial class CMundo
         if (pBicho != null && pBicho.EstaEnMundo())
         {
             num = MeteBichoEnLista(pBicho, m_BichosSentenciados);
-            pBicho.GetEstadoEnMundo().ActivaFlagsMundo(4u);
+            pBicho.GetEstadoEnMundo().ActivaFlagsMundo(4);
         }
         else
         {

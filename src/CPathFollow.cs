@@ -323,7 +323,7 @@ public CPathFollow()
             case TTipoEvento.EV_PUERTA_SECTOR_CERRADA:
                 if (pRW.IsReading())
                 {
-                    CBicho pBicho = pRW.savPtr<CBicho>(null);
+                    CBicho pBicho = pRW.savPtr((CBicho)null);
                     m_pInfoEvento = pBicho;
                 }
                 else

@@ -427,7 +427,7 @@ public class CPatrullajeRail : ISavRWSerialise
 		m_Estado = TEstado.ST_DISPARANDO;
 		m_vPosDest = vPos;
 		m_bEncarandoParaDisp = true;
-		m_pVigTorreta.EncaraAPos(vPos, bNecesitaDisparo: true);
+		m_pVigTorreta.EncaraAPos(vPos, _bGiraVista: true);
 	}
 
 	private void Run_SiguiendoArista()
@@ -448,8 +448,8 @@ public class CPatrullajeRail : ISavRWSerialise
 		{
 			switch (m_pVigTorreta.GetEstado())
 			{
-			case CVigiladorTorreta.TEstadoEjec.STE_PAUSADO:
-			case CVigiladorTorreta.TEstadoEjec.STE_OK:
+			case CVigiladorTorreta.TEstadoEjec.STE_SIN_HACER_NADA:
+			case CVigiladorTorreta.TEstadoEjec.STE_CUMPLIDO:
 				m_StSigArista &= 4294967293u;
 				break;
 			}
@@ -475,8 +475,8 @@ public class CPatrullajeRail : ISavRWSerialise
 	{
 		switch (m_pVigTorreta.GetEstado())
 		{
-		case CVigiladorTorreta.TEstadoEjec.STE_PAUSADO:
-		case CVigiladorTorreta.TEstadoEjec.STE_OK:
+		case CVigiladorTorreta.TEstadoEjec.STE_SIN_HACER_NADA:
+		case CVigiladorTorreta.TEstadoEjec.STE_CUMPLIDO:
 			EjecutaSiguienteEscala();
 			break;
 		}
@@ -490,8 +490,8 @@ public class CPatrullajeRail : ISavRWSerialise
 		{
 			switch (m_pVigTorreta.GetEstado())
 			{
-			case CVigiladorTorreta.TEstadoEjec.STE_PAUSADO:
-			case CVigiladorTorreta.TEstadoEjec.STE_OK:
+			case CVigiladorTorreta.TEstadoEjec.STE_SIN_HACER_NADA:
+			case CVigiladorTorreta.TEstadoEjec.STE_CUMPLIDO:
 				m_bEncarandoParaDisp = false;
 				m_pBicho.RecibeMensaje(11, m_vPosDest);
 				break;
@@ -525,10 +525,10 @@ public class CPatrullajeRail : ISavRWSerialise
 			TMsgPilotoInforma tMsgPilotoInforma = new TMsgPilotoInforma();
 			tMsgPilotoInforma.uAccionPiloto = TipoVel switch
 			{
-				CTipoVel.TTipo.VEL_TURBO => TEnmAccionPiloto.AP_ACELERA, 
-				CTipoVel.TTipo.VEL_RAPIDA => TEnmAccionPiloto.AP_VEL_RAPIDA, 
-				CTipoVel.TTipo.VEL_NORMAL => TEnmAccionPiloto.AP_VEL_NORMAL, 
-				_ => TEnmAccionPiloto.AP_VEL_LENTA, 
+				CTipoVel.TTipo.VEL_TURBO => TEnmAccionPiloto.AP_MOVIMIENTO_SUPERTURBO, 
+				CTipoVel.TTipo.VEL_RAPIDA => TEnmAccionPiloto.AP_MOVIMIENTO_TURBO, 
+				CTipoVel.TTipo.VEL_NORMAL => TEnmAccionPiloto.AP_MOVIMIENTO, 
+				_ => TEnmAccionPiloto.AP_MOVIMIENTO, 
 			};
 			m_pBicho.RecibeMensaje(19, tMsgPilotoInforma);
 		}
@@ -540,13 +540,13 @@ public class CPatrullajeRail : ISavRWSerialise
 		switch (TipoEncTorreta)
 		{
 		case CEscalaRail.TTipoEncTorreta.TET_ANG_LOCAL:
-			m_pVigTorreta.EncaraAnguloLocal(AngDest, bNecesitaDisparo: true);
+			m_pVigTorreta.EncaraAnguloLocal(AngDest, _bGiraVista: true);
 			break;
 		case CEscalaRail.TTipoEncTorreta.TET_ANG_MUNDO:
-			m_pVigTorreta.EncaraAnguloMundo(AngDest, bNecesitaDisparo: true);
+			m_pVigTorreta.EncaraAnguloMundo(AngDest, _bGiraVista: true);
 			break;
 		case CEscalaRail.TTipoEncTorreta.TET_POS_MUNDO:
-			m_pVigTorreta.EncaraAPos(VectDest, bNecesitaDisparo: true);
+			m_pVigTorreta.EncaraAPos(VectDest, _bGiraVista: true);
 			break;
 		}
 	}

@@ -263,8 +263,8 @@ public class CPolygon2
     {
         // Order matters: the count is read or written before the array, and the two must stay
         // consistent.
-        m_nVertices		= _pRW.savType<uint>(m_nVertices);
-        m_paVertices	= _pRW.savStandardSerialise<TVector2>(m_paVertices);
+        m_nVertices		= _pRW.savType(m_nVertices);
+        m_paVertices	= _pRW.savStandardSerialise(m_paVertices);
 
         return 0;
     }

@@ -250,15 +250,15 @@ public class CQuesitosVista
 							// Builds a plane through the eye, lowered 50, that falls 2 units for
 							// every unit forward and is level sideways. Floor pieces lying below
 							// it are removed while looking out of a window.
-							GlobalMembers.AddVector(out vecDirSAH, new TVector3(this.OrigenVista_CalculaQuesitos.AngVidente.Cos(), this.OrigenVista_CalculaQuesitos.AngVidente.Sin(), -2.0f), vecO);
+							GlobalMembers.AddVector(ref vecDirSAH, new TVector3(this.OrigenVista_CalculaQuesitos.AngVidente.Cos(), this.OrigenVista_CalculaQuesitos.AngVidente.Sin(), -2.0f), vecO);
 							TAngulo ang = new TAngulo();
 							ang.SetSuma(this.m_pVista.GetAngCabeza(), this.OrigenVista_CalculaQuesitos.AngVidente);
 							ang.SetSuma(ang, TAngulo.c_90_Ang);
-							GlobalMembers.AddVector(out vecDirSH, new TVector3(ang.Cos(), ang.Sin(), 0.0f), vecDirSAH);
+							GlobalMembers.AddVector(ref vecDirSH, new TVector3(ang.Cos(), ang.Sin(), 0.0f), vecDirSAH);
 							TVector3 b = default(TVector3);
 							TVector3 vecPunto = default(TVector3);
-							GlobalMembers.SubVector(out b, vecDirSAH, vecO);
-							GlobalMembers.SubVector(out vecPunto, vecDirSH, vecO);
+							GlobalMembers.SubVector(ref b, vecDirSAH, vecO);
+							GlobalMembers.SubVector(ref vecPunto, vecDirSH, vecO);
 							vecO.z -= 50f;
 							CreaPlanoCorte(this.TQuesitoPlanoCorte_CalculaQuesitos, b, vecPunto, vecO);
 							for (int j = 0, num = this.m_ListaCachos.Cuenta(); j != num; j++)
@@ -394,7 +394,7 @@ public class CQuesitosVista
 	/// </summary>
 	private void PrecalcLadoQuesito(TQuesitoLado pLadoQuesito)
 	{
-		GlobalMembers.SubVector(out pLadoQuesito.vecDirOrientada, pLadoQuesito.vecV1, pLadoQuesito.vecV0);
+		GlobalMembers.SubVector(ref pLadoQuesito.vecDirOrientada, pLadoQuesito.vecV1, pLadoQuesito.vecV0);
 		pLadoQuesito.vecNormOrientada.x = -pLadoQuesito.vecDirOrientada.y;
 		pLadoQuesito.vecNormOrientada.y = pLadoQuesito.vecDirOrientada.x;
 		pLadoQuesito.vecVMax.x = ((pLadoQuesito.vecV0.x > pLadoQuesito.vecV1.x) ? pLadoQuesito.vecV0.x : pLadoQuesito.vecV1.x);
@@ -654,8 +654,8 @@ public class CQuesitosVista
 				desc.pSectorDestino = tsector2;
 				desc.pParedOclusora = pared;
 				desc.vecOrigen = pvecObs;
-				GlobalMembers.SubVector(out desc.vecRayoOrigenVertSAH, desc.vecParedVertSAH, pvecObs);
-				GlobalMembers.SubVector(out desc.vecRayoOrigenVertSH, desc.vecParedVertSH, pvecObs);
+				GlobalMembers.SubVector(ref desc.vecRayoOrigenVertSAH, desc.vecParedVertSAH, pvecObs);
+				GlobalMembers.SubVector(ref desc.vecRayoOrigenVertSH, desc.vecParedVertSH, pvecObs);
 				// The rays were taken from the original heights first. The origin and wall tops
 				// are then lowered by 50, so the cut plane keeps the same slope but sits 50 lower.
 				desc.vecOrigen.z = desc.vecOrigen.z - 50f;
@@ -807,14 +807,14 @@ public class CQuesitosVista
 		GlobalMembers.NormalizeVector(ref tvector);
 		TVector3 b = new TVector3(tpared.pV0.Coords.x + tvector.x * 0.1f, tpared.pV0.Coords.y + tvector.y * 0.1f, pSector.GetAltura(tpared.pV0.Coords.x, tpared.pV0.Coords.y));
 		TVector3 b2 = new TVector3(tpared.pV1.Coords.x + tvector.x * 0.1f, tpared.pV1.Coords.y + tvector.y * 0.1f, pSector.GetAltura(tpared.pV1.Coords.x, tpared.pV1.Coords.y));
-		GlobalMembers.SubVector(out a, b2, b);
+		GlobalMembers.SubVector(ref a, b2, b);
 		TSector tsector = null;
 		bool flag = true;
 		TSector tsector2 = null;
 		for (float num = 0f; num <= 1f; num += 0.01f)
 		{
-			GlobalMembers.ScaleVector(out c, a, num);
-			GlobalMembers.AddVector(out a2, b, c);
+			GlobalMembers.ScaleVector(ref c, a, num);
+			GlobalMembers.AddVector(ref a2, b, c);
 			if (flag || tsector2 == null)
 			{
 				tsector2 = pSector.GetMapa().FindSector3D(a2);
@@ -826,7 +826,7 @@ public class CQuesitosVista
 				// After the first hit, the step jumps straight to where the ray leaves the current
 				// sector and crosses through the twin wall. With no twin, it moves 0.01 further
 				// and probes again, which avoids getting stuck at the exit point.
-				num = tsector2.GetMapa().GetLambdaSalidaSector(tsector2, b, new TVector2(a.x, a.y), out tpared2);
+				num = tsector2.GetMapa().GetLambdaSalidaSector(tsector2, b, new TVector2(a.x, a.y), ref tpared2);
 				if (tpared2 != null && tpared2.GetGemela() != null)
 				{
 					tsector2 = tpared2.GetGemela().pSector;
@@ -834,8 +834,8 @@ public class CQuesitosVista
 				else
 				{
 					num += 0.01f;
-					GlobalMembers.ScaleVector(out c, a, num);
-					GlobalMembers.AddVector(out a2, b, c);
+					GlobalMembers.ScaleVector(ref c, a, num);
+					GlobalMembers.AddVector(ref a2, b, c);
 					tsector2 = pSector.GetMapa().FindSector3D(a2);
 				}
 			}
@@ -1058,7 +1058,7 @@ public class CQuesitosVista
 		if (flag3)
 		{
 			TVector2 a = default(TVector2);
-			GlobalMembers.SubVector(out a, pvecVertexA, pvecVertexB);
+			GlobalMembers.SubVector(ref a, pvecVertexA, pvecVertexB);
 			TVector2 vecRes = default(TVector2);
 			CQuesitosVista.LineIntersection(pvecVertexA, a, pLadoQuesito.vecV0, pLadoQuesito.vecDirOrientada, out vecRes);
 			if (bSemiRecta)
@@ -1540,7 +1540,7 @@ public class CQuesitosVista
 		TVector3 a = pQuesito.aVertices[iPrevVertex];
 		TVector3 b = pQuesito.aVertices[iCurVertex];
 		TVector3 pvecB;
-		GlobalMembers.SubVector(out pvecB, b, a);
+		GlobalMembers.SubVector(ref pvecB, b, a);
 		CQuesitosVista.LineIntersectionExt(vecV, vecDirOrientada, a, pvecB, out pQuesitoDst.aVertices[pQuesitoDst.iVertex++]);
 	}
 
@@ -1549,7 +1549,7 @@ public class CQuesitosVista
 		TVector3 tvector = pQuesito.aVertices[iPrevVertex];
 		TVector3 tvector2 = pQuesito.aVertices[iCurVertex];
 		TVector3 a;
-		GlobalMembers.SubVector(out a, tvector2, tvector);
+		GlobalMembers.SubVector(ref a, tvector2, tvector);
 		float num = pQuesitoPlano.fPendienteX;
 		float num2 = pQuesitoPlano.fPendienteY;
 		float fOffSetZ = pQuesitoPlano.fOffSetZ;
@@ -1806,7 +1806,7 @@ public class CQuesitosVista
 		// dirSH x dirSAH, n·(p - O) = 0 rearranges to z = offset + px*x + py*y, where px = -nx/nz,
 		// py = -ny/nz and offset = n·O/nz. This needs n.z != 0, meaning the plane must not be
 		// vertical.
-		GlobalMembers.CrossProdVector(out a, pvecDirSH, pvecDirSAH);
+		GlobalMembers.CrossProdVector(ref a, pvecDirSH, pvecDirSAH);
 		pPlanoCorte.fPendienteX = -a.x / a.z;
 		pPlanoCorte.fPendienteY = -a.y / a.z;
 		pPlanoCorte.fOffSetZ = (a.x * pvecO.x + a.y * pvecO.y + a.z * pvecO.z) / a.z;
@@ -1957,7 +1957,8 @@ public class CQuesitosVista
 			// solution the extreme stays at zero.
 			float a3 = 2f * ((a.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang.Cos() + (a.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang.Sin());
 			float c = num2 * num2 - num * num;
-			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, out float a4, out float b) != 0)
+			float a4 = 0f, b = 0f;
+			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, ref a4, ref b) != 0)
 			{
 				float num3 = ((!(a4 > 0.0)) ? b : a4);
 				a2.x = a.x + ang.Cos() * num3;
@@ -1966,7 +1967,7 @@ public class CQuesitosVista
 				GlobalMembers.DistVector(a2, OrigenVista_CalculaObelisco.DescPos.Posicion);
 			}
 			a3 = 2f * ((vector.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang2.Cos() + (vector.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang2.Sin());
-			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, out a4, out b) != 0)
+			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, ref a4, ref b) != 0)
 			{
 				float num4 = ((!(a4 > 0.0)) ? b : a4);
 				vector2.x = vector.x + ang2.Cos() * num4;
@@ -2001,19 +2002,19 @@ public class CQuesitosVista
 			float fDistExtremos = GlobalMembers.DistVector(m_Obelisco.v3ExtremoDerechoObelisco, m_Obelisco.v3ExtremoIzquierdoObelisco);
 			float fDistEsquinas = GlobalMembers.DistVector(m_Obelisco.v3EsquinaDerechaObelisco, m_Obelisco.v3EsquinaIzquierdaObelisco);
 			TVector3 midExtremos = default(TVector3);
-			GlobalMembers.AddVector(out midExtremos, m_Obelisco.v3ExtremoDerechoObelisco, m_Obelisco.v3ExtremoIzquierdoObelisco);
-			GlobalMembers.ScaleVector(out midExtremos, midExtremos, 0.5f);
+			GlobalMembers.AddVector(ref midExtremos, m_Obelisco.v3ExtremoDerechoObelisco, m_Obelisco.v3ExtremoIzquierdoObelisco);
+			GlobalMembers.ScaleVector(ref midExtremos, midExtremos, 0.5f);
 			TVector3 midEsquinas = default(TVector3);
-			GlobalMembers.AddVector(out midEsquinas, m_Obelisco.v3EsquinaDerechaObelisco, m_Obelisco.v3EsquinaIzquierdaObelisco);
-			GlobalMembers.ScaleVector(out midEsquinas, midEsquinas, 0.5f);
+			GlobalMembers.AddVector(ref midEsquinas, m_Obelisco.v3EsquinaDerechaObelisco, m_Obelisco.v3EsquinaIzquierdaObelisco);
+			GlobalMembers.ScaleVector(ref midEsquinas, midEsquinas, 0.5f);
 			// The triangle origin is where the line through the two midpoints reaches zero width,
 			// by similar triangles. Example: extremes 400 apart and corners 100 apart give a
 			// factor of 400/300 = 1.33, beyond the corners' midpoint. The two widths must differ.
 			float fFactor = fDistExtremos / (fDistExtremos - fDistEsquinas);
 			TVector3 dirOrigen = default(TVector3);
-			GlobalMembers.SubVector(out dirOrigen, midEsquinas, midExtremos);
-			GlobalMembers.ScaleVector(out dirOrigen, dirOrigen, fFactor);
-			GlobalMembers.AddVector(out m_Obelisco.v3OrigenTriangulo, midExtremos, dirOrigen);
+			GlobalMembers.SubVector(ref dirOrigen, midEsquinas, midExtremos);
+			GlobalMembers.ScaleVector(ref dirOrigen, dirOrigen, fFactor);
+			GlobalMembers.AddVector(ref m_Obelisco.v3OrigenTriangulo, midExtremos, dirOrigen);
 			m_Obelisco.fDistOrigenTriangulo = GlobalMembers.DistVector(m_Obelisco.v3Origen, m_Obelisco.v3OrigenTriangulo);
 		}
 	}
@@ -2080,18 +2081,18 @@ public class CQuesitosVista
 		center.x = vecO.x;
 		center.y = vecO.y;
 		center.z = TV0.z;
-		GlobalMembers.SubVector(out TV0, TV0, center);
+		GlobalMembers.SubVector(ref TV0, TV0, center);
 		TVector3 midPoint = new TVector3();
-		GlobalMembers.AddVector(out midPoint, m_Obelisco.v3EsquinaIzquierdaObelisco, m_Obelisco.v3EsquinaDerechaObelisco);
-		GlobalMembers.ScaleVector(out midPoint, midPoint, 0.5f);
+		GlobalMembers.AddVector(ref midPoint, m_Obelisco.v3EsquinaIzquierdaObelisco, m_Obelisco.v3EsquinaDerechaObelisco);
+		GlobalMembers.ScaleVector(ref midPoint, midPoint, 0.5f);
 		float distCenterToMidPoint = GlobalMembers.DistVector(midPoint, center);
 		float num = pDescQuesito.fDistMax / distCenterToMidPoint;
-		GlobalMembers.ScaleVector(out TV0, TV0, num);
-		GlobalMembers.AddVector(out TV0, TV0, center);
+		GlobalMembers.ScaleVector(ref TV0, TV0, num);
+		GlobalMembers.AddVector(ref TV0, TV0, center);
 		TVector3 TV1 = m_Obelisco.v3EsquinaDerechaObelisco;
-		GlobalMembers.SubVector(out TV1, TV1, center);
-		GlobalMembers.ScaleVector(out TV1, TV1, num);
-		GlobalMembers.AddVector(out TV1, TV1, center);
+		GlobalMembers.SubVector(ref TV1, TV1, center);
+		GlobalMembers.ScaleVector(ref TV1, TV1, num);
+		GlobalMembers.AddVector(ref TV1, TV1, center);
 		vec_antiH.x = TV0.x;
 		vec_antiH.y = TV0.y;
 		vec_H.x = TV1.x;
@@ -2138,8 +2139,8 @@ public class CQuesitosVista
 				desc.pSectorDestino = tsector2;
 				desc.pParedOclusora = pPared;
 				desc.vecOrigen = pvecObs;
-				GlobalMembers.SubVector(out desc.vecRayoOrigenVertSAH, desc.vecParedVertSAH, pvecObs);
-				GlobalMembers.SubVector(out desc.vecRayoOrigenVertSH, desc.vecParedVertSH, pvecObs);
+				GlobalMembers.SubVector(ref desc.vecRayoOrigenVertSAH, desc.vecParedVertSAH, pvecObs);
+				GlobalMembers.SubVector(ref desc.vecRayoOrigenVertSH, desc.vecParedVertSH, pvecObs);
 				desc.vecOrigen.z = desc.vecOrigen.z - 50f;
 				desc.vecParedVertSH.z = desc.vecParedVertSH.z - 50f;
 				desc.vecParedVertSAH.z = desc.vecParedVertSAH.z - 50f;
@@ -2165,9 +2166,9 @@ public class CQuesitosVista
 			int j;
 			for (j = 0; j < pElem.iVertex; j++)
 			{
-				GlobalMembers.AddVector(out vector, vector, pElem.aVertices[j]);
+				GlobalMembers.AddVector(ref vector, vector, pElem.aVertices[j]);
 			}
-			GlobalMembers.ScaleVector(out vector, vector, 1f / (float)j);
+			GlobalMembers.ScaleVector(ref vector, vector, 1f / (float)j);
 			vector.z += 50f;
 			if (!pSector.GetMapa().TraceLineVisible(pvecObs, vector, pSector))
 			{

@@ -224,9 +224,9 @@ public class CRegla : ISavRWSerialise {
         m_uVecesEjecutada = _pRW.savType(m_uVecesEjecutada);
         m_szNombre = _pRW.savStandardSerialise(m_szNombre);
 
-        m_papCondiciones = _pRW.savRegistroArray<CCondicion>(m_papCondiciones);
-        m_papOperaciones = _pRW.savRegistroArray<COperacion>(m_papOperaciones);
-        m_papOperacionesNo = _pRW.savRegistroArray<COperacion>(m_papOperacionesNo);
+        m_papCondiciones = _pRW.savRegistroArray(m_papCondiciones);
+        m_papOperaciones = _pRW.savRegistroArray(m_papOperaciones);
+        m_papOperacionesNo = _pRW.savRegistroArray(m_papOperacionesNo);
 
         return 0;
     }

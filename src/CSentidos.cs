@@ -153,7 +153,7 @@ public class CSentidos
 
 	public bool CumpleAlemanInteresante(CBicho pBicho)
 	{
-		return pBicho.GetFlagsVisibilidad().IsSet(10U);
+		return pBicho.GetFlagsVisibilidad().IsSet(10);
 	}
 
 	public bool CumpleAliado(CBicho pBicho)
@@ -237,7 +237,7 @@ public class CSentidos
 		uint num = 0U;
 		uint cantPatrulleros = this.m_pEntePatrulla.GetCantPatrulleros();
 		bool result = false;
-		if (!pBicho.EstaMuertoOMuriendo() && pBicho.GetFlagsVisibilidad().IsSet(29U))
+		if (!pBicho.EstaMuertoOMuriendo() && pBicho.GetFlagsVisibilidad().IsSet(29))
 		{
 			// This stops at the first patrol member whose last walrus to bite it is this
 			// character.
@@ -255,7 +255,7 @@ public class CSentidos
 
 	public bool CumpleVehiculoInteresa(CBicho pBicho)
 	{
-		return pBicho.GetFlagsVisibilidad().IsSet(11U) && (!pBicho.EstaACubierto() || !Globals.g_pParametrosGlobales.GetTeatrillo());
+		return pBicho.GetFlagsVisibilidad().IsSet(11) && (!pBicho.EstaACubierto() || !Globals.g_pParametrosGlobales.GetTeatrillo());
 	}
 
 	public bool CumpleDescubroEspiaYChica(CBicho pBicho)
@@ -654,7 +654,7 @@ public class CSentidos
 			case CEvento.TTipoEvento.VEO_ESPIA:
 			case CEvento.TTipoEvento.VEO_CHICA:
 			case CEvento.TTipoEvento.VEO_VEHICULO_ALIADO:
-				if (!cevento.GetBicho().GetFlagsVisibilidad().IsSet(5U))
+				if (!cevento.GetBicho().GetFlagsVisibilidad().IsSet(5))
 				{
 					this.InsertaTarget(cevento.GetTarget());
 				}
@@ -663,7 +663,7 @@ public class CSentidos
 			case CEvento.TTipoEvento.VDU_ALIADO_CHUSMA:
 			case CEvento.TTipoEvento.VDU_ESPIA:
 			case CEvento.TTipoEvento.VDU_CHICA:
-				if (!cevento.GetDummy().GetFlagsVisibilidad().IsSet(5U))
+				if (!cevento.GetDummy().GetFlagsVisibilidad().IsSet(5))
 				{
 					this.InsertaTarget(cevento.GetTarget());
 				}
@@ -680,14 +680,14 @@ public class CSentidos
 				// and 47 check the character, and 48 and 49 check the dummy.
 				if ((int)tipo == 46 || (int)tipo == 47)
 				{
-					if (!cevento.GetBicho().GetFlagsVisibilidad().IsSet(5U))
+					if (!cevento.GetBicho().GetFlagsVisibilidad().IsSet(5))
 					{
 						this.InsertaTarget(cevento.GetTarget());
 					}
 				}
 				else if ((int)tipo == 48 || (int)tipo == 49)
 				{
-					if (!cevento.GetDummy().GetFlagsVisibilidad().IsSet(5U))
+					if (!cevento.GetDummy().GetFlagsVisibilidad().IsSet(5))
 					{
 						this.InsertaTarget(cevento.GetTarget());
 					}
@@ -778,8 +778,8 @@ public class CSentidos
 			_pRW.SavSerialiseList<CEvento>(this.m_llEventos);
 			_pRW.SavSerialiseList<CEvento>(this.m_llEventosIgnorados);
 			_pRW.SavSerialiseList<CTargetVisto>(this.m_llTargets);
-			_pRW.SavSerialisePtrList<CBicho>(this.m_llBichosIgnorados);
-			_pRW.SavSerialisePtrList<CBicho>(this.m_llCadaveresVistos);
+			_pRW.SavSerialisePtrList(this.m_llBichosIgnorados);
+			_pRW.SavSerialisePtrList(this.m_llCadaveresVistos);
 			this.m_GestorPisadasVistas.Serialise(_pRW);
 			this.m_uPrioridadIgnorada = _pRW.savType(this.m_uPrioridadIgnorada);
 			this.m_abIgnoro = (bool[])_pRW.savStandardSerialise(this.m_abIgnoro);
