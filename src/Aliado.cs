@@ -35,7 +35,9 @@ public class IdAliado
     ID_WILSON      = 10,
     ID_CHUSMA      = 11,
     ID_CANTIDAD    = 12,
-    ID_SKULL       = 13
+    ID_SKULL       = 13,
+    ID_CURIE       = 14,
+    ID_COMONDANTE_MERCENARIOS = 15
   }
 
   static Dictionary<string, IdAliado.Val> s_stringToIdLookup = null;

@@ -351,7 +351,7 @@ public partial class CMotorPeaton : CMotor
                         if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_GIRAR_CORRIENDO) && //bien!
                             !m_bPreGirandoGotoBuscador && //bien!
 
-                            m_TipoFinGotoBuscador != TFinGotoBusc.FINGOTOBUSC_NONE)
+                            m_TipoFinGotoBuscador != TFinGotoBusc.FINGOTOBUSC_NINGUNO)
                         {
                             float fNumFramesPreGiroTumbado2 = NUM_FRAMES_PREGIRO_TUMBADO_2;
 
@@ -384,7 +384,7 @@ public partial class CMotorPeaton : CMotor
                     // With no end-of-path turn pending, or no pre-turn in progress, the lean
                     // target goes back to upright. Any current lean then eases back to zero over
                     // the following ticks.
-                    if (m_TipoFinGotoBuscador == TFinGotoBusc.FINGOTOBUSC_NONE || !m_bPreGirandoGotoBuscador)
+                    if (m_TipoFinGotoBuscador == TFinGotoBusc.FINGOTOBUSC_NINGUNO || !m_bPreGirandoGotoBuscador)
                     {
                         m_fInclinacionCorriendoDeseada = 0f;
                     }
@@ -656,7 +656,7 @@ public partial class CMotorPeaton : CMotor
                             m_UsaAnim.SetModoAvance(TModoAvance.MA_BUCEANDO_COCODRILO);
                             break;
 
-                        case TTipoAnimalTorsionable.TAT_NORMALES:
+                        case TTipoAnimalTorsionable.TAT_NINGUNO:
                             // Normal divers switch to the fast animation above the normal key
                             // speed.
                             if (GetVel() > m_fVelTeclasNormal) m_UsaAnim.SetModoAvance(TModoAvance.MA_BUCEANDO_RAPIDO);

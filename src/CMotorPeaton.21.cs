@@ -653,7 +653,7 @@ public partial class CMotorPeaton : CMotor
 			Angulo.SetAtan2(m_pBicho.m_DescPos.Posicion.y - m_pBichoImpideMoverme.m_DescPos.Posicion.y, m_pBicho.m_DescPos.Posicion.x - m_pBichoImpideMoverme.m_DescPos.Posicion.x);
 			TAngulo AnguloOrigen = default(TAngulo);
 			AnguloOrigen.SetFromVector(m_pBicho.m_DescPos.Posicion.x - m_pBichoImpideMoverme.m_DescPos.Posicion.x, m_pBicho.m_DescPos.Posicion.y - m_pBichoImpideMoverme.m_DescPos.Posicion.y);
-			if (SoltadorObjetos.CalcPosicionSoltarObjeto(m_pBichoImpideMoverme, m_pBicho, ref pv, ref ps, TiposSuelta.SUELTA_EN_CAMINABLE, null, bCompruebaMuro: false, AnguloOrigen))
+			if (SoltadorObjetos.CalcPosicionSoltarObjeto(m_pBichoImpideMoverme, m_pBicho, ref pv, ref ps, TiposSuelta.SUELTA_EN_CAMINABLE, null, bSinAngulo: false, AnguloOrigen))
 			{
 				// The found point gets the floor height of its sector before it is confirmed.
 				pv.z = ps.GetAltura(pv);

@@ -6,7 +6,7 @@ public partial class CMotorPeaton : CMotor
         bool bConfirmarPosicion = false;
         m_Destino = m_SubDestinosEsquivarVehiculos.GetPrimero();
         if(m_SubDestinosEsquivarVehiculos.Cuenta() > 1)
-            m_TipoFinGotoBuscador = !m_UltimoEsquivableEsquivado.EstaVacio() ? (m_bUltimoEsquivableClockwise ? TFinGotoBusc.FGBUSC_ESQ_CW : TFinGotoBusc.FGBUSC_ESQ_CCW) : TFinGotoBusc.FGBUSC_PEATON;
+            m_TipoFinGotoBuscador = !m_UltimoEsquivableEsquivado.EstaVacio() ? (m_bUltimoEsquivableClockwise ? TFinGotoBusc.FINGOTOBUSC_CLOCKW_ENRUTADO : TFinGotoBusc.FINGOTOBUSC_COUNTERCLOCW_ENRUTADO) : TFinGotoBusc.FINGOTOBUSC_NINGUNO;
         else
             m_bPreGirandoGotoBuscador = false;
 
@@ -160,7 +160,7 @@ public partial class CMotorPeaton : CMotor
             m_Destino = m_SubDestinosEsquivarVehiculos.GetPrimero();
             // The avoid-direction end type is chosen only while more sub-goals remain and an
             // avoidable object was recorded. Otherwise the plain pedestrian end type is used.
-            m_TipoFinGotoBuscador = m_SubDestinosEsquivarVehiculos.Cuenta() > 1 && !m_UltimoEsquivableEsquivado.EstaVacio() ? (m_bUltimoEsquivableClockwise ? TFinGotoBusc.FGBUSC_ESQ_CW : TFinGotoBusc.FGBUSC_ESQ_CCW) : TFinGotoBusc.FGBUSC_PEATON;
+            m_TipoFinGotoBuscador = m_SubDestinosEsquivarVehiculos.Cuenta() > 1 && !m_UltimoEsquivableEsquivado.EstaVacio() ? (m_bUltimoEsquivableClockwise ? TFinGotoBusc.FINGOTOBUSC_CLOCKW_ENRUTADO : TFinGotoBusc.FINGOTOBUSC_COUNTERCLOCW_ENRUTADO) : TFinGotoBusc.FINGOTOBUSC_NINGUNO;
             m_AngDeseado.SetAtan2(m_Destino.y - m_pBicho.m_DescPos.Posicion.y, m_Destino.x - m_pBicho.m_DescPos.Posicion.x);
             SetVelGiro(m_bCorriendo ? TAngulo.MakeAnguloGrados(15.0f) : TAngulo.MakeAnguloGrados(8.0f));
             CalculaGiro();

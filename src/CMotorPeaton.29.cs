@@ -60,7 +60,7 @@ public partial class CMotorPeaton : CMotor
 
     void SetEstadoSTIN_ZAMBULLENDOSE_BUSCADOR_SIN_ANIM()
     {
-        ActualizaEstado(TMO_State.STIN_ZAMBULLENDOSE_BUSCADOR_SIN_ANIM);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_ZAMBULLENDOSE_BUSCADOR_SIN_ANIM);
 
         CambiaAlturaBicho(m_fAlturaEnPie, m_fAlturaEnPie, false);
 
@@ -192,7 +192,7 @@ public partial class CMotorPeaton : CMotor
 
     void SetEstadoSTIN_SALTANDO_DE_ACANTILADO()
     {
-        ActualizaEstado(TMO_State.STIN_SALTANDO_DE_ACANTILADO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_SALTANDO_DE_ACANTILADO);
 
         m_ModoIninterrumpibleMotor = ModoIninterrumpibleMotor.MODO_ININTERRUMPIBLE_MOTOR_SALTANDO_ACANTILADO;
 
@@ -412,7 +412,7 @@ public partial class CMotorPeaton : CMotor
 
     void SetEstadoSTIN_ENCARANDO_ACANTILADO()
     {
-        ActualizaEstado(TMO_State.STIN_ENCARANDO_ACANTILADO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_ENCARANDO_ACANTILADO);
 
         m_EstadoEstaticoDinamico.Posicion = m_pBicho.m_DescPos.Posicion;
         m_EstadoEstaticoDinamico.pSector = m_pBicho.GetSector();
@@ -443,7 +443,7 @@ public partial class CMotorPeaton : CMotor
 
     void SetEstadoSTIN_ESPALDANDO_PEGADO_PARED()
     {
-        ActualizaEstado(TMO_State.STIN_ESPALDANDO_PEGADO_PARED);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_ESPALDANDO_PEGADO_PARED);
 
         SetAnimModoGiro(m_AngDeseado);
     }//
@@ -451,7 +451,7 @@ public partial class CMotorPeaton : CMotor
 
     void SetEstadoSTIN_PEGADO_PARED_DETENIDO()
     {
-        ActualizaEstado(TMO_State.STIN_PEGADO_PARED_DETENIDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_PEGADO_PARED_DETENIDO);
 
         m_bApartableInterno = false;
 
@@ -529,7 +529,7 @@ public partial class CMotorPeaton : CMotor
 
     void SetEstadoSTIN_PEGADO_PARED_ANDANDO()
     {
-        ActualizaEstado(TMO_State.STIN_PEGADO_PARED_ANDANDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_PEGADO_PARED_ANDANDO);
 
         m_UsaAnim.SetModoQuieto(TModoQuieto.MQ_NINGUNO);
         // The names are crossed: moving left uses the DRH advance mode and moving right uses the
@@ -702,7 +702,7 @@ public partial class CMotorPeaton : CMotor
 
     void SetEstadoSTIN_CAYENDO()
     {
-        ActualizaEstado(TMO_State.STIN_CAYENDO);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_CAYENDO);
 
         m_bCaeDeCabeza = false;
         m_ModoIninterrumpibleMotor = ModoIninterrumpibleMotor.MODO_ININTERRUMPIBLE_MOTOR_CAYENDO;
@@ -796,7 +796,7 @@ public partial class CMotorPeaton : CMotor
 
     void SetEstadoSTIN_CAYENDO_ATRAVESANDO_INTRANSITABLES()
     {
-        ActualizaEstado(TMO_State.STIN_CAYENDO_ATRAVESANDO_INTRANSITABLES);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_CAYENDO_ATRAVESANDO_INTRANSITABLES);
 
         m_bCaeDeCabeza = false;
         m_ModoIninterrumpibleMotor = ModoIninterrumpibleMotor.MODO_ININTERRUMPIBLE_MOTOR_CAYENDO;
@@ -895,7 +895,7 @@ public partial class CMotorPeaton : CMotor
 
     void SetEstadoSTIN_CAYENDO_AGUA()
     {
-        ActualizaEstado(TMO_State.STIN_CAYENDO_AGUA);
+        ActualizaEstado((uint)EstadosMotorPeaton.STIN_CAYENDO_AGUA);
 
         // A water fall is marked as head-first, unlike the other fall states.
         m_bCaeDeCabeza = true;

@@ -237,7 +237,10 @@ public partial class CMotorPeaton : CMotor
     {
         FINGOTOBUSC_RECTO,
         FINGOTOBUSC_IZQ,
-        FINGOTOBUSC_DER
+        FINGOTOBUSC_DER,
+        FINGOTOBUSC_CLOCKW_ENRUTADO,
+        FINGOTOBUSC_COUNTERCLOCW_ENRUTADO,
+        FINGOTOBUSC_NINGUNO
     }
     public enum TiposFuncionVolumenValido
     {

@@ -181,7 +181,7 @@ public class CMuerte : ISavRWSerialise
 				{
 					if (m_pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO)
 					{
-						if (Dificultad.GetNivelDificultadActual() == Dificultad.TNivelDificultad.ND_FACIL || IdAliado.GetIdAliadoPorBicho(m_pBicho) == IdAliado.Val.ID_WHISKY)
+						if (Dificultad.GetNivelDificultadActual() == Dificultad.ND_FACIL || IdAliado.GetIdAliadoPorBicho(m_pBicho) == IdAliado.Val.ID_WHISKY)
 						{
 							PonEnEstado(TEstadoInterno.ST_NORMAL);
 						}
@@ -282,7 +282,7 @@ public class CMuerte : ISavRWSerialise
 					// can take over. Only someone who can move runs, and that case depends on
 					// m_pGMov not being null.
 					QuitaSecuencia();
-					m_pGMov.VeAPunto(GetPosDestinoArdiendo(), VEL_ARDIENDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, GetTipoMovilidadTioArdiendo());
+					m_pGMov.VeAPunto(GetPosDestinoArdiendo(), VEL_ARDIENDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, GetTipoMovilidadTioArdiendo());
 				}
 
 				if (m_bMostrarCadaveres)
@@ -847,7 +847,7 @@ public class CMuerte : ISavRWSerialise
 				m_pBicho.GetFlagsCursor().Establecer(16u);
 			}
 
-			if (Dificultad.GetNivelDificultadActual() == Dificultad.TNivelDificultad.ND_FACIL || IdAliado.GetIdAliadoPorBicho(m_pBicho) == IdAliado.Val.ID_WHISKY)
+			if (Dificultad.GetNivelDificultadActual() == Dificultad.ND_FACIL || IdAliado.GetIdAliadoPorBicho(m_pBicho) == IdAliado.Val.ID_WHISKY)
 			{
 				// The visibility flags are saved so a revival can restore them; only revivable
 				// characters need them.
@@ -957,7 +957,7 @@ public class CMuerte : ISavRWSerialise
 			default:
 				// On the easy level ordinary allies are not reported as destroyed, since they can
 				// still be revived.
-				if (Dificultad.GetNivelDificultadActual() != Dificultad.TNivelDificultad.ND_FACIL)
+				if (Dificultad.GetNivelDificultadActual() != Dificultad.ND_FACIL)
 				{
 					Globals.g_pMundo.GetIntendencia().EVI_BichoDestruido(m_pBicho);
 				}
@@ -1000,7 +1000,7 @@ public class CMuerte : ISavRWSerialise
 				m_pBicho.GetMotor().HundeteMuerto();
 				break;
 			case TModoMuerte.M_NADANDO:
-				if (Dificultad.GetNivelDificultadActual() != Dificultad.TNivelDificultad.ND_FACIL)
+				if (Dificultad.GetNivelDificultadActual() != Dificultad.ND_FACIL)
 				{
 					m_pBicho.GetMotor().HundeteMuerto();
 					m_bTransferirCamaraAlMorir = true;
@@ -1817,18 +1817,18 @@ public class CMuerte : ISavRWSerialise
 		{
 			switch (Dificultad.GetNivelDificultadActual())
 			{
-				case Dificultad.TNivelDificultad.ND_FACIL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALIADOS_FACIL; break;
-				case Dificultad.TNivelDificultad.ND_NORMAL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALIADOS_NORMAL; break;
-				case Dificultad.TNivelDificultad.ND_DIFICIL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALIADOS_DIFICIL; break;
+				case Dificultad.ND_FACIL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALIADOS_FACIL; break;
+				case Dificultad.ND_NORMAL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALIADOS_NORMAL; break;
+				case Dificultad.ND_DIFICIL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALIADOS_DIFICIL; break;
 			}
 		}
 		else if (m_pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALEMAN)
 		{
 			switch (Dificultad.GetNivelDificultadActual())
 			{
-				case Dificultad.TNivelDificultad.ND_FACIL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALEMANES_FACIL; break;
-				case Dificultad.TNivelDificultad.ND_NORMAL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALEMANES_NORMAL; break;
-				case Dificultad.TNivelDificultad.ND_DIFICIL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALEMANES_DIFICIL; break;
+				case Dificultad.ND_FACIL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALEMANES_FACIL; break;
+				case Dificultad.ND_NORMAL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALEMANES_NORMAL; break;
+				case Dificultad.ND_DIFICIL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALEMANES_DIFICIL; break;
 			}
 		}
 
@@ -1875,7 +1875,7 @@ public class CMuerte : ISavRWSerialise
 					Globals.g_pMundo.GetIntendencia().EVI_BichoDestruido(m_pBicho);
 					break;
 				default:
-					if (Dificultad.GetNivelDificultadActual() != Dificultad.TNivelDificultad.ND_FACIL)
+					if (Dificultad.GetNivelDificultadActual() != Dificultad.ND_FACIL)
 					{
 						Globals.g_pMundo.GetIntendencia().EVI_BichoDestruido(m_pBicho);
 					}
@@ -1920,7 +1920,7 @@ public class CMuerte : ISavRWSerialise
 					m_pBicho.GetMotor().HundeteMuerto();
 					break;
 				case TModoMuerte.M_NADANDO:
-					if (Dificultad.GetNivelDificultadActual() != Dificultad.TNivelDificultad.ND_FACIL)
+					if (Dificultad.GetNivelDificultadActual() != Dificultad.ND_FACIL)
 					{
 						m_pBicho.GetMotor().HundeteMuerto();
 						m_bTransferirCamaraAlMorir = true;

@@ -520,7 +520,7 @@ public partial class CMundo
              && pActualBicho.GetBichoContenedorEnElQueEsta() != null)
         {
           CBicho pContenedorOri = pActualBicho.GetBichoContenedorEnElQueEsta();
-          if ((IdAliado.GetIdAliadoPorBicho(pContenedorOri) != IdAliado.Val.ID_ALEMAN) 
+          if ((IdAliado.GetIdAliadoPorBicho(pContenedorOri) != IdAliado.Val.ID_NULO) 
               && (IdAliado.GetIdAliadoPorBicho(pContenedorOri) != IdAliado.Val.ID_CHUSMA))
             bRecogidoPorAliado = true;
         }

@@ -34,7 +34,7 @@ public class CPSystemHumillo : CParticleSystem3D
         {
             // Hands the object over to its own self-destruct and clears the field, so the base End
             // does not destroy it outright.
-            m_particleObject.SelfDestruct();
+            m_particleObject.SelfDestruct(1f);
             m_particleObject = null;
         }
         base.End();

@@ -1073,7 +1073,7 @@ public CPathFollow()
                 m_bEjecutandoCambio = (m_pBicho.GetMotor().GetEstado() == CMotor.TEstado.ST_EJECUTANDO);
                 m_bAcaboDePasarDeModo = true;
             }
-            else if (m_enmTipoCambio == TPathNode.TTipoCambio.CHNG_INMERSION)
+            else if (m_enmTipoCambio == TPathNode.TTipoCambio.CHNG_NADAR)
             {
                 if (m_pBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_NADANDO)
                 {

@@ -2816,7 +2816,7 @@ public class CPatrullero : CCompor
                         {
                             m_iTimerAtontado += m_nTiempoEnModoEmpujado;
                         }
-                        else if (Dificultad.GetNivelDificultadActual() == Dificultad.NIVEL_DIFICULTAD_FACIL)
+                        else if (Dificultad.GetNivelDificultadActual() == Dificultad.ND_FACIL)
                         {
                             m_iTimerAtontado += m_nTiempoEnModoAtontadoFacil;
                         }

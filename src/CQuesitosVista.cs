@@ -800,9 +800,9 @@ public class CQuesitosVista
 	private void ApuntaPegadosAParedASectoresSeleccionados(TVector3 vOri, TSector pSector, int iPared, TSector pStartSector, TDescQuesito pDescQuesito)
 	{
 		TPared tpared = pSector.GetPared((uint)iPared);
-		TVector3 a;
-		TVector3 c;
-		TVector3 a2;
+		TVector3 a = default(TVector3);
+		TVector3 c = default(TVector3);
+		TVector3 a2 = default(TVector3);
 		TVector2 tvector = new TVector2(tpared.VecPared.y, -tpared.VecPared.x);
 		GlobalMembers.NormalizeVector(ref tvector);
 		TVector3 b = new TVector3(tpared.pV0.Coords.x + tvector.x * 0.1f, tpared.pV0.Coords.y + tvector.y * 0.1f, pSector.GetAltura(tpared.pV0.Coords.x, tpared.pV0.Coords.y));
@@ -1539,7 +1539,7 @@ public class CQuesitosVista
 		TVector2 vecDirOrientada = pLadoQuesito.vecDirOrientada;
 		TVector3 a = pQuesito.aVertices[iPrevVertex];
 		TVector3 b = pQuesito.aVertices[iCurVertex];
-		TVector3 pvecB;
+		TVector3 pvecB = default(TVector3);
 		GlobalMembers.SubVector(ref pvecB, b, a);
 		CQuesitosVista.LineIntersectionExt(vecV, vecDirOrientada, a, pvecB, out pQuesitoDst.aVertices[pQuesitoDst.iVertex++]);
 	}
@@ -1548,7 +1548,7 @@ public class CQuesitosVista
 	{
 		TVector3 tvector = pQuesito.aVertices[iPrevVertex];
 		TVector3 tvector2 = pQuesito.aVertices[iCurVertex];
-		TVector3 a;
+		TVector3 a = default(TVector3);
 		GlobalMembers.SubVector(ref a, tvector2, tvector);
 		float num = pQuesitoPlano.fPendienteX;
 		float num2 = pQuesitoPlano.fPendienteY;
@@ -2183,7 +2183,7 @@ public class CQuesitosVista
 	{
 		float a = 0.0f;
 		float b = 0.0f;
-		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, out a, out b);
+		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, ref a, ref b);
 		// b is the parameter along the second line. Clamping it to [0,1] keeps the result on the
 		// segment pvecB..pvecB+pvecBDir even when the lines meet outside it or are nearly
 		// parallel.
@@ -2203,7 +2203,7 @@ public class CQuesitosVista
 	{
 		float a = 0.0f;
 		float b = 0.0f;
-		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, out a, out b);
+		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, ref a, ref b);
 		// Same clamp as LineIntersection, but the second line carries z, so the new vertex's
 		// height is interpolated along the polygon edge.
 		if (b > 1.0)

@@ -106,7 +106,7 @@ public class CSEC
 					CVolColision.CalcVelEscapeCilindroDeVolumenConSectorValido(ref vEscape, descPos, 1f,
 																			pVolCol, new TUbicacionVolumenMundo(pAlgoEsq.GetPosicion(), pAlgoEsq.GetAngulo()),
 																			1f,
-																			_tTipoMovilidad, (CBicho) null, ref pDestSecEsquivado);
+																			_tTipoMovilidad, (CFlagYVal) null, ref pDestSecEsquivado);
 					if (pDestSecEsquivado != null)
 					{
 						_DestPos.x += vEscape.x;
@@ -427,7 +427,7 @@ public class CSEC
 				pPath.Init();
 				var epr = RutasAAgua.RI_CalculaRutaAAgua(_pLanzador, _pLanzador.m_DescPos.Posicion, _pLanzador.GetSector(), _vPosAgua, _pSecAgua, pPath);
 
-				if (epr != RutasAAgua.EPathResult.eRA_Imposible)
+				if (epr == 0)
 				{
 					b8 bEncontrado = false;
 

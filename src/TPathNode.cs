@@ -6,7 +6,7 @@ using System;
 public class TPathNode
 {
     public enum TTipoNodo { NODO_SECTOR, NODO_SECTOR_AUTOTRANSFERIDO, NODO_ESCALA, NODO_ACCESO_ESCALA, NODO_TRANSFER, NODO_PUERTA_SECTOR, NODO_BARRA, NODO_VALLA,
-                            NODO_ENCARAMARSE, NODO_ACANTILADO };
+                            NODO_ENCARAMARSE, NODO_ACANTILADO, NODO_OBJETIVO_ATAQUE };
     public enum TTipoCambio { CHNG_NADAR, CHNG_ZAMBULLIMIENTO, CHNG_ANDAR, CHNG_AGACHA, CHNG_DEPIE }
 
     public TPathNode.TTipoNodo enmType;
