@@ -65,6 +65,7 @@ public class CGestorMovimiento : ISavRWSerialise {
 	}
 
 	private const float DIST_PEGARSE_A_CULO = 25.0f;
+	public const float SIN_ESPECIFICAR_VELOCIDAD = 0.0f;
 
 	private CBicho m_pBicho;
 	private CPathTool m_pPathTool;

@@ -176,7 +176,7 @@ public partial class CMotorPeaton : CMotor
 
                 if ((bConsiderarPeaton) && (pMotorPeaton != null) && (pMotorPeaton.GetNoEmpujarA() != this.m_pBicho))
                 {
-                    TVector2 VecVolCol = pPeaton.GetVolColision();
+                    CVolColision VecVolCol = pPeaton.GetVolColision();
 
                     pMotorARebasar = pMotorPeaton;
 

@@ -837,7 +837,7 @@ public partial class CMotorPeaton : CMotor
 
 	 Estado = m_pBicho.GetEstadoFisico();
 
-         if (Estado == CBicho.TEstadoFisico.FST_ENHABITACULO || Estado == CBicho.TEstadoFisico.FST_EN_TRANSICION_INSERCION_HABITACULO || Estado == CBicho.TEstadoFisico.FST_EN_TRANSICION_EXTRACCION_HABITACULO)
+         if (Estado == CBicho.TEstadoFisico.FST_ENHABITACULO || Estado == CBicho.TEstadoFisico.FST_ENTRANDO_HABITACULO || Estado == CBicho.TEstadoFisico.FST_SALIENDO_HABITACULO)
          {
             m_uTipoActividad = TPeato_MMT.MMT_EN_HABITACULO;
 
@@ -857,7 +857,7 @@ public partial class CMotorPeaton : CMotor
 	 {
             Estado = m_pBicho.GetEstadoFisico();
 
-	    if (Estado == CBicho.TEstadoFisico.FST_ENHABITACULO || Estado == CBicho.TEstadoFisico.FST_EN_TRANSICION_INSERCION_HABITACULO || Estado == CBicho.TEstadoFisico.FST_EN_TRANSICION_EXTRACCION_HABITACULO)
+	    if (Estado == CBicho.TEstadoFisico.FST_ENHABITACULO || Estado == CBicho.TEstadoFisico.FST_ENTRANDO_HABITACULO || Estado == CBicho.TEstadoFisico.FST_SALIENDO_HABITACULO)
             {
                m_uTipoActividad = TPeato_MMT.MMT_EN_HABITACULO;
             }

@@ -220,6 +220,11 @@ public partial class CMotorPeaton : CMotor
     {
         return m_bEstoySiendoEsquivado;
     }
+    //==================================================
+    public bool EstaEnHabitaculo()
+    {
+        return m_bEnHabitaculo;
+    }
     //=================================================
     private CMotorPeaton.TFinGotoBusc CalculaDireccionSiguienteOrden(TVector3 pSiguientePunto)
     {

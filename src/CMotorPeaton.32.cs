@@ -743,7 +743,7 @@ public partial class CMotorPeaton : CMotor  {
 				// ponemos una secuencia libre determinada
 				if (fAltMin > m_EstadoEstaticoDinamico.Posicion.z)
 				{
-					CBicho.TTipoBando TipoBando;
+					uint TipoBando;
 					TipoBando = m_pBicho.GetTipoBando();
 
 					m_EstadoEstaticoDinamico.Posicion.z = fAltMin;

@@ -585,7 +585,7 @@ public partial class CMotorPeaton : CMotor {
                 m_pFachada.CalcUltimaPosValidaVertical(m_pBicho, m_pBicho.m_DescPos.Posicion, true, ref m_Destino, ref m_enmTipoElementoEnTejado, ref m_pElementoEnTejado);
                 // Any roof element found above marks the climb to go over the top once the last
                 // valid position is reached.
-                if (m_enmTipoElementoEnTejado != TTipoElementoEnTejado.TME_NULO) {
+                if (m_enmTipoElementoEnTejado != TTipoElementoEnTejado.ELEMENTO_NINGUNO) {
                     m_bOrdenSobrepasarFachadaPorArriba = true;
                 }
                 if (GlobalMembers.Dist2Vector(m_pBicho.m_DescPos.Posicion, m_Destino) > 4f) {

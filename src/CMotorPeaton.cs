@@ -537,10 +537,10 @@ public partial class CMotorPeaton : CMotor {
             // The death transition fires only after a tick in which a forced impulse was applied.
             // It happens if no impulse arrived this tick, or if the animation timer has run out,
             // which ends the knock-back.
-            if (m_uEstado == GlobalMembers.SIN_HACER_NADA && m_bImpulsadoForzosamenteAnterior) {
+            if (m_uEstado == (uint)EstadosMotorPeaton.STIN_SIN_HACER_NADA && m_bImpulsadoForzosamenteAnterior) {
                 // parar la animacion en caso de que no se sobreescribio.
                 if (!m_bImpulsadoForzosamente || m_uTimerAnim <= 0) PasaAEstadoMuriendoExplosAtropello();
-            } else if (m_uEstado == GlobalMembers.MUERTO_POR_VENTANA && m_bImpulsadoForzosamenteAnterior) {
+            } else if (m_uEstado == (uint)EstadosMotorPeaton.STIN_CAYENDO_MUERTO_POR_VENTANA && m_bImpulsadoForzosamenteAnterior) {
                 // parar la animacion en caso de que no se sobreescribio y 
                 // no se haya establecido un lanzamiento de secuencia por ventana.
                 if (!m_bImpulsadoForzosamente || m_uTimerAnim <= 0) PasaAEstadoMuriendoExplosAtropelloPorVentana();
@@ -589,7 +589,7 @@ public partial class CMotorPeaton : CMotor {
                 m_bDeboEsquivarPeatones = ((Flags & (uint)TFlagsGotoVel.PT_GOTOVEL_NO_ESQUIVAR_PEATONES) == 0);
 
                 // Miramos si estamos en secuencia libre, y si es así nos salimos para poder darle la orden
-                if ((RegistroEstados[m_uEstado].SecuenciaLibre()) || ((m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO) && (m_uEstado != GlobalMembers.NADANDO_LENTO))) QuitaSecuenciaLibre();
+                if ((RegistroEstados[m_uEstado].SecuenciaLibre()) || ((m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO) && (m_uEstado != 141u))) QuitaSecuenciaLibre();
 
                 SetVel(fVel);
                 // The turning speed is 15 degrees when running and 8 degrees when walking.
@@ -636,7 +636,7 @@ public partial class CMotorPeaton : CMotor {
                     m_bMovimientoFluido = ((Flags & (uint)TFlagsGotoVel.PT_GOTOVEL_FLUIDO) != 0);
                     // Slow swimming never counts as the first route node, so the NADANDO_AL_FRENAR
                     // start below is not retriggered while already swimming slowly.
-                    m_bPrimerNodoDeRuta = ((m_uEstado == GlobalMembers.NADANDO_LENTO) ? false : true);
+                    m_bPrimerNodoDeRuta = ((m_uEstado == 141u) ? false : true);
 
                     // Vemos cual es el angulo sobre el plano XY que hay que dar:
                     m_AngDeseado.SetAtan2(m_Destino.y - m_pBicho.m_DescPos.Posicion.y,

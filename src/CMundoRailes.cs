@@ -24,7 +24,7 @@ public class CMundoRailes
 		//Inicializa las iteraciones
 		UtilRailes.RAILUT_ResetNumIteration();
 
-		int iRes = EXIT_CODE.EXIT_WITH_SUCCESS;
+		int iRes = Base.RET_OK;
 
 		// Hemos Acabado
 		m_bOk = true;
@@ -101,7 +101,7 @@ public class CMundoRailes
 	//--------------------------------------------------------------------
 	public int InitListaSistemas(uint uNumSys)
 	{
-		int iRET = EXIT_CODE.EXIT_WITH_ERROR;
+		int iRET = Base.RET_FAIL;
 
 		ClearListaSistemas();
 

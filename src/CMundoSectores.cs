@@ -18,7 +18,7 @@ public class CMundoSectores
 	//--------------------------------------------------------------------
 	public int Init(uint uNumMapas, CMapa[] paMapas)
 	{
-		int iRES = EXIT_CODE.EXIT_WITH_ERROR;
+		int iRES = Base.RET_FAIL;
 		// Numero de sectores
 		m_uNumMapas = uNumMapas;
 
@@ -42,9 +42,9 @@ public class CMundoSectores
 			m_bOk = true;
 
 		if( !IsOk() )
-			iRES = EXIT_CODE.EXIT_WITH_ERROR;
+			iRES = Base.RET_FAIL;
 		else
-			iRES = EXIT_CODE.EXIT_WITH_SUCCESS;
+			iRES = Base.RET_OK;
 		
 
 		return iRES;

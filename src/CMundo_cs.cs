@@ -733,7 +733,7 @@ public partial class CMundo
       iResult = SacaBichoDeLista(pElBicho, m_Bichos);
 
       //Si esta en el mundo lo quitamos
-      pElBicho.GetEstadoEnMundo().DesactivaFlagsMundo(BichoEnMundoFlags.BICHO_EN_MUNDO);
+      pElBicho.GetEstadoEnMundo().DesactivaFlagsMundo((ushort)CEstadoEnMundo.FlagsEnMundo.FL_MUNDO_ESTA);
 
       //..Y lo sacamos del mapa en menos de nada si ha salido ok de la lista.
       if (iResult == OK)
@@ -756,7 +756,7 @@ public partial class CMundo
       iResult = SacaEnteDeLista(pElEnte, m_Entes);
 
       //Si esta en el mundo , o en algun mapa lo quitamos
-      pElEnte.GetEstadoEnMundo().DesactivaFlagsMundo(BichoEnMundoFlags.BICHO_EN_MUNDO);
+      pElEnte.GetEstadoEnMundo().DesactivaFlagsMundo((ushort)CEstadoEnMundo.FlagsEnMundo.FL_MUNDO_ESTA);
     }
     else
       iResult = ERROR;
@@ -1077,14 +1077,14 @@ public partial class CMundo
         CFlags pFlagsZona = pMapa.GetZonas()[(int)i].m_Flags;
 
         if (pMapa.ZonaTieneAlemanes(i))
-          pFlagsZona.Set((uint)CFlags.Flag.FLAG_ZON_TIENE_ALEMANES);
+          pFlagsZona.Set(CZona.FL_ZONA_CON_ALEMANES);
         else
-          pFlagsZona.Clear((uint)CFlags.Flag.FLAG_ZON_TIENE_ALEMANES);
+          pFlagsZona.Clear(CZona.FL_ZONA_CON_ALEMANES);
 
         if (pMapa.ZonaTieneAliados(i))
-          pFlagsZona.Set((uint)CFlags.Flag.FLAG_ZON_TIENE_ALIADOS);
+          pFlagsZona.Set(CZona.FL_ZONA_CON_ALIADOS);
         else
-          pFlagsZona.Clear((uint)CFlags.Flag.FLAG_ZON_TIENE_ALIADOS);
+          pFlagsZona.Clear(CZona.FL_ZONA_CON_ALIADOS);
 
       }
     }

@@ -97,7 +97,7 @@ public class COido : ISavRWSerialise
           VaciarListaSonidosOidos();
 
           // Precalcular si hay un cambio
-          if (!(Globals.g_pJuego.IsInvisiblePorAlemanes() && m_pBicho.GetTipoBando() == CBicho.TipoBando.TB_ALIADO))
+          if (!(Globals.g_pJuego.IsInvisiblePorAlemanes() && m_pBicho.GetTipoBando() == TipoBando.TBA_ALIADO))
           {
               // The precalc decides whether this character needs a recalculation this frame and
               // may hand back another character whose sector is used, such as the one containing

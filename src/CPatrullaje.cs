@@ -864,7 +864,7 @@ public class CPatrullaje : ISavRWSerialise
                 bRet = true;
                 break;
 
-            case CEscala.TModoIrAPunto.MIAP_CAMINANDO:
+            case CEscala.TModoIrAPunto.MIAP_ANDANDO:
             case CEscala.TModoIrAPunto.MIAP_ARRASTRANDO:
             default:
                 bRet = false;
@@ -884,7 +884,7 @@ public class CPatrullaje : ISavRWSerialise
                 eRet = CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO;
                 break;
 
-            case CEscala.TModoIrAPunto.MIAP_CAMINANDO:
+            case CEscala.TModoIrAPunto.MIAP_ANDANDO:
             case CEscala.TModoIrAPunto.MIAP_CORRIENDO:
             default:
                 eRet = CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL;

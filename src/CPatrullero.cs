@@ -750,13 +750,13 @@ public class CPatrullero : CCompor
                     TINFO_TIO_EN_PELOTAS pITEP = (TINFO_TIO_EN_PELOTAS)(objParam);
                     if (pITEP != null)
                     {
-                        pITEP.uFlags = TINFO_TIO_EN_PELOTAS.TIEP_YO_SE_DONDE_FUE;
+                        pITEP.uFlags = TINFO_TIO_EN_PELOTAS.F_MSJ_PROCESADO;
                         if (m_uNumAlemanesMeHanVistoATP < 3
                             && !m_ListaAlemanesEnCaminoATP.EstaInsertado(pITEP.pAlemanQueTeHaVisto))
                         {
                             m_uNumAlemanesMeHanVistoATP++;
                             m_ListaAlemanesEnCaminoATP.InsUltimo(pITEP.pAlemanQueTeHaVisto);
-                            pITEP.uFlags |= TINFO_TIO_EN_PELOTAS.TIEP_VAMOS_HACIA_EL_PUNTO_OP;
+                            pITEP.uFlags |= TINFO_TIO_EN_PELOTAS.F_DEBES_ATENDER;
                             pITEP.descPosDondeOcurrio.CopyFrom(m_descPosDondeMeQuitaronElUniforme);
                             pITEP.uNumAlemanesAtendiendo = m_uNumAlemanesMeHanVistoATP;
                         }
@@ -4253,10 +4253,10 @@ public class CPatrullero : CCompor
 	    // Only bodies within 40 units (1600 squared) in the same scenario are marked.
 	    const float DIST2_ACERCAMIENTO = 40.0f * 40.0f;
 
-        CLinkedListPtr<CBicho>.TNode iter = Globals.g_pMundo.GetListaBichosVisibles().First();
+        System.Collections.Generic.LinkedListNode<CBicho> iter = Globals.g_pMundo.GetListaBichosVisibles().realList.First;
         while (iter != null)
         {
-            CBicho pBicho = iter.realObject;
+            CBicho pBicho = iter.Value;
 
 		    if (pBicho.EstaMuertoOMuriendo()
 			    && pBicho.GetSector().GetIndiceEscenario() == m_pBicho.GetSector().GetIndiceEscenario()
@@ -4269,7 +4269,7 @@ public class CPatrullero : CCompor
 			    }
 		    }
 
-            iter = iter.Next();
+            iter = iter.Next;
 	    }
     }
 

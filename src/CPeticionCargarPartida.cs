@@ -16,7 +16,7 @@ public class CPeticionCargarPartida : CPeticion
         if (Globals.g_pGestorEventos != null)
         {
             IAppWindowEventHandler.Modo ModoActual = Globals.g_pGestorEventos.GetModo();
-            if (ModoActual == IAppWindowEventHandler.Modo.MODO_IN_GAME)
+            if (ModoActual == IAppWindowEventHandler.Modo.NORMAL)
             {
                 Globals.g_pGestorAplicacion.EjecutaPeticionCargarPartida(m_pszFile);
             }

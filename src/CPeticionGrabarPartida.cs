@@ -18,7 +18,7 @@ public class CPeticionGrabarPartida : CPeticion
             UnitySaveData.SetSaveSlotsDirty();
 
             IAppWindowEventHandler.Modo ModoActual = Globals.g_pGestorEventos.GetModo();
-            if (ModoActual == IAppWindowEventHandler.Modo.MODO_IN_GAME)
+            if (ModoActual == IAppWindowEventHandler.Modo.NORMAL)
             {
                 Globals.g_pGestorAplicacion.EjecutaPeticionGrabarPartida(m_pszFile);
             }

@@ -126,7 +126,7 @@ public class CRecPatrullaRail : ISavRWSerialise
             {
                 // The stop at the wrapped or advanced index is checked before skipping, so a stop
                 // 0 with a verb is taken straight after the wrap.
-                if (m_pRutaAct.GetEscala(m_iEscalaAct).m_Verbo != CEscalaRail.TVerboRail.RV_NADA)
+                if (m_pRutaAct.GetEscala(m_iEscalaAct).m_Verbo != CEscalaRail.TVerbo.V_NULO)
                 {
                     bEnd1 = true;
                     bEnd2 = true;
