@@ -282,6 +282,11 @@ public partial class CMotorPeaton : CMotor
         else m_UsaAnim.SetModoAvance(TModoAvance.MA_ANDANDO_LADO_IZQ);
     }
 
+    private bool DeboPonermeSigiloso()
+    {
+        return m_pBicho.EstaSigiloso();
+    }
+
     // ------------------ QUIETO DE PIE ---------------
     private void PonModoQuietoDePie()
     {

@@ -552,7 +552,7 @@ public partial class CMotorPeaton : CMotor
             TVector3 PosMaxDestinoTemp;
             PosMaxDestinoTemp = new TVector3();
             TSector pSectorDestino = null;
-            TMapa pMapa = m_pBicho.GetSector().GetMapa();
+            CMapa pMapa = m_pBicho.GetSector().GetMapa();
             TVector2 VecCable;
             VecCable = new TVector2();
             // Scales the cable direction to a fixed length of 80, so a cable 160 long gives a
@@ -635,7 +635,7 @@ public partial class CMotorPeaton : CMotor
             TVector3 PosMaxDestinoTemp;
             PosMaxDestinoTemp = new TVector3();
             TSector pSectorDestino = null;
-            TMapa pMapa = m_pBicho.GetSector().GetMapa();
+            CMapa pMapa = m_pBicho.GetSector().GetMapa();
             TVector2 VecBaseFachada;
             VecBaseFachada = new TVector2();
             TVector2 BaseInicioFachada;

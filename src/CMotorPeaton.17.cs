@@ -387,7 +387,7 @@ public partial class CMotorPeaton: CMotor
         }
         else
         {
-            CConjuntoTramos pConTramos = m_pParedARebasar.pConjuntoTramosPasables;
+            CDynamicSet<TTramoPared> pConTramos = m_pParedARebasar.pConjuntoTramosPasables;
             TTramoPared pTramo = pConTramos.GetpElem(m_iTramoARebasar);
 
             if(fLambda >= 1.0f)  { fLambda = 0.98f; }
@@ -442,7 +442,7 @@ public partial class CMotorPeaton: CMotor
         }
         else
         {
-            CConjuntoTramos pConTramos = m_pParedARebasar.pConjuntoTramosPasables;
+            CDynamicSet<TTramoPared> pConTramos = m_pParedARebasar.pConjuntoTramosPasables;
             TTramoPared pTramo = pConTramos.GetpElem(m_iTramoARebasar);
 
             Geometry.geom2d_project_point_on_line(m_pBicho.m_DescPos.Posicion.x, m_pBicho.m_DescPos.Posicion.y,

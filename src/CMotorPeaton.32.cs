@@ -644,7 +644,7 @@ public partial class CMotorPeaton : CMotor  {
             pSectorIni = m_pBicho.GetSector();
 
             bool bSeguimosMovimiento = true;
-            TVolColision pVol = m_pBicho.GetVolColision();
+            CVolColision pVol = m_pBicho.GetVolColision();
             if (PosicionEnMapaEsLegal(m_EstadoEstaticoDinamico))
             {
                 if (pSectorIni != m_EstadoEstaticoDinamico.pSector)

@@ -413,7 +413,7 @@ public partial class CMotorPeaton : CMotor {
             pMsbResult = pMsb.FindKey("ATRAVIESAALAMBRADAS");
             if (pMsbResult != null) {
                 // Activamos dicha bit.
-                if (pMsbResult.GetInt() == 1) ActivaFlags((uint)ClassFlagsCaps.FL_FUEGO_FRIEND);
+                if (pMsbResult.GetInt() == 1) ActivaFlags((uint)FlagsMotor.FL_MOTOR_ALAMBRADA);
             }
 
             // Comprobamos si tiene esqueleto de animales torsionables
@@ -503,7 +503,7 @@ public partial class CMotorPeaton : CMotor {
                     // Stepping aside is triggered only by generic people, or by characters whose
                     // initial side matches this one. The first such collision ends the loop, so
                     // the state change happens at most once per tick.
-                    if ((pBichoColisionado.GetTipoBandoInicial() == TGrupoBando.TB_PERSONAS) || (pBichoColisionado.GetTipoBandoInicial() == m_pBicho.GetTipoBandoInicial())) {
+                    if ((pBichoColisionado.GetTipoBandoInicial() == TipoBando.TBA_NEUTRAL) || (pBichoColisionado.GetTipoBandoInicial() == m_pBicho.GetTipoBandoInicial())) {
                         SetEstadoSTIN_APARTANDOSE();
                         SetAnimModoHorizontal();
 
@@ -671,7 +671,7 @@ public partial class CMotorPeaton : CMotor {
                                 if ((((Flags & (uint)TFlagsGotoVel.PT_GOTOVEL_NO_FRENAR_A_GIRAR) != 0) && m_bPrimerNodoDeRuta) || !m_bCorriendo) {
                                     if (m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_AGACHADO) {
                                         SetAnimModoGiro(m_AngDeseado);
-                                    } else if (m_FlagsAnims.IsSet((uint)TMotorPeatonFlags.MP_ANIMADO_WALK) && m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO) {
+                                    } else if (m_FlagsAnims.IsSet(32u) && m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO) {
                                         // Añade la animación de giro de 90.
                                         m_bGirandoConAnim = true;
                                         TModoGiro MGiro90 = ClassVariacionesAndar.GetMGiro90VariacionAndar(m_uVariacionAndar);
@@ -699,10 +699,10 @@ public partial class CMotorPeaton : CMotor {
                     // y ponemos la animación de giro de NADANDO_AL_FRENAR
                     if ((m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO) && (m_bPrimerNodoDeRuta)) {
                         // Si estoy en NADANDO_LENTO, pongo la secuencia de NADANDO_AL_FRENAR
-                        if (m_pBicho.GetAnimador().GetNumSecActual() == (ushort)TSecuencias.SEC_MNEO_NADANDO_LENTO) {
+                        if (m_pBicho.GetAnimador().GetNumSecActual() == 562) {
                             m_UsaAnim.SetModoAvance(TModoAvance.MA_NADANDO);
-                            PonSecuenciaLibre((uint)TSecuencias.SEC_MNEO_NADANDO_AL_FRENAR, 0);
-                        } else if (m_pBicho.GetAnimador().GetNumSecActual() == (ushort)TSecuencias.SEC_MNEO_SIN_HACER_NADA) QuitaSecuenciaLibre();
+                            PonSecuenciaLibre(563u, 0);
+                        } else if (m_pBicho.GetAnimador().GetNumSecActual() == 561) QuitaSecuenciaLibre();
                     }
 
                     // Hay que confirmar la animación.
