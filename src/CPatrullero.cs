@@ -692,7 +692,7 @@ public class CPatrullero : CCompor
                 
                 m_pBicho.Anim_CargaFicheroAni(szNombreAnim);
 
-                m_pBicho.GetFlags().Set(CBicho.FL_DENTRO_DE_ALGO_TRANSPARENTE);
+                m_pBicho.GetFlags().Set(CBicho.TFlags.FL_DESNUDO);
 
                 m_pBicho.GetFlagsVisibilidad().Set((int)CFlagsVisibilidad.TFlagEjecVis.FVIS_SOY_TIO_EN_PELOTAS);
 
@@ -724,7 +724,7 @@ public class CPatrullero : CCompor
 
                     m_pBicho.Anim_CargaFicheroAni(szNombreAnim);
 
-                    m_pBicho.GetFlags().Set(CBicho.FL_DENTRO_DE_ALGO_TRANSPARENTE);
+                    m_pBicho.GetFlags().Set(CBicho.TFlags.FL_DESNUDO);
 
                     m_pBicho.GetFlagsVisibilidad().Set((int)CFlagsVisibilidad.TFlagEjecVis.FVIS_SOY_TIO_EN_PELOTAS);
 
@@ -734,7 +734,7 @@ public class CPatrullero : CCompor
                 {
                     // Se ha quitado la pistola de casa. :-o
                     m_pBicho.QuitaNodoArma();
-                    m_pBicho.GetFlags().Set(CBicho.FL_AGUENADO_Y_DESARMADO);
+                    m_pBicho.GetFlags().Set(CBicho.TFlags.FL_DESARMADO);
                     m_Disparador.RecibeMensaje(iMensaje, objParam);
                 }
                 break;
@@ -745,7 +745,7 @@ public class CPatrullero : CCompor
                 // Reports to whoever asks where this soldier was stripped. At most 3 Germans are
                 // sent toward the spot, and each one is counted once. The fourth asker still gets
                 // TIEP_YO_SE_DONDE_FUE but is not sent.
-                if (m_pBicho != null && m_pBicho.GetFlags().IsSet(CBicho.FL_DENTRO_DE_ALGO_TRANSPARENTE))
+                if (m_pBicho != null && m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_DESNUDO))
                 {
                     TINFO_TIO_EN_PELOTAS pITEP = (TINFO_TIO_EN_PELOTAS)(objParam);
                     if (pITEP != null)
@@ -4277,7 +4277,7 @@ public class CPatrullero : CCompor
     {
 	    // Recording happens only while stripped. A new strip restarts the list of Germans and the
 	    // count, so up to 3 can be sent again.
-	    if (m_pBicho.GetFlags().IsSet(CBicho.FL_DENTRO_DE_ALGO_TRANSPARENTE))
+	    if (m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_DESNUDO))
 	    {
 		    m_descPosDondeMeQuitaronElUniforme.CopyFrom(_descPos);
 

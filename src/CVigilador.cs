@@ -153,6 +153,9 @@ public class CVigilador : ISavRWSerialise
 
 	private uint m_uComposicionDeLugar;
 
+	// Focused (2), long range (0x10) and widened (0x80): the operation FijaVistaEnTarget takes by default.
+	public const uint AQUIEN_VEO_TODO = 146u;
+
 	private uint m_uOperacionAlFijar;
 
 	private bool m_bPausado;
