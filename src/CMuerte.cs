@@ -179,7 +179,7 @@ public class CMuerte : ISavRWSerialise
 				// ID_WHISKY; any other curing message is ignored.
 				if (m_Estado == TEstadoInterno.ST_MUERTO || m_Estado == TEstadoInterno.ST_MURIENDO)
 				{
-					if (m_pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO)
+					if (m_pBicho.GetTipoBandoInicial() == CBichoEnums.TTipoBando.TB_ALIADO)
 					{
 						if (Dificultad.GetNivelDificultadActual() == Dificultad.ND_FACIL || IdAliado.GetIdAliadoPorBicho(m_pBicho) == IdAliado.Val.ID_WHISKY)
 						{
@@ -638,7 +638,7 @@ public class CMuerte : ISavRWSerialise
 		// and the body moves from list 256 to list 128.
 		if (Expired(ref m_iTimerFlags))
 		{
-			if (m_pBicho.GetTipoBando() == TipoBando.TBA_ALIADO || m_pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN || m_pBicho.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
+			if (m_pBicho.GetTipoBando() == CBichoEnums.TTipoBando.TB_ALIADO || m_pBicho.GetTipoBando() == CBichoEnums.TTipoBando.TB_ALEMAN || m_pBicho.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
 			{
 				m_pBicho.GetFlagsVisibilidad().ClearAll();
 				m_pBicho.GetFlagsVisibilidad().Set(2);
@@ -834,7 +834,7 @@ public class CMuerte : ISavRWSerialise
 	{
 		m_EstadoOrden = TEstado.ST_EJECUTANDO;
 
-		if (m_pBicho.GetTipoBando() == TipoBando.TBA_ALIADO || m_pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN)
+		if (m_pBicho.GetTipoBando() == CBichoEnums.TTipoBando.TB_ALIADO || m_pBicho.GetTipoBando() == CBichoEnums.TTipoBando.TB_ALEMAN)
 		{
 			// Bit 2048 is kept through the Establecer that resets the cursor to 16.
 			if (m_pBicho.GetFlagsCursor().IsSet(2048u))
@@ -919,7 +919,7 @@ public class CMuerte : ISavRWSerialise
 		InitCambiaAngulo();
 
 		// Esto puede ser cutre, pero al que le clavan el traje y el bicho mata es al AMIGO...
-		if (m_pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN && IdAliado.GetIdAliadoPorBicho(m_pBicho) != IdAliado.Val.ID_ESPIA)
+		if (m_pBicho.GetTipoBando() == CBichoEnums.TTipoBando.TB_ALEMAN && IdAliado.GetIdAliadoPorBicho(m_pBicho) != IdAliado.Val.ID_ESPIA)
 		{
 			AsignaValorTrajeDespuesDeMuerte();
 		}
@@ -964,7 +964,7 @@ public class CMuerte : ISavRWSerialise
 				break;
 		}
 
-		if (m_pBicho.GetTipoBando() == TipoBando.TBA_ALIADO)
+		if (m_pBicho.GetTipoBando() == CBichoEnums.TTipoBando.TB_ALIADO)
 		{
 			Globals.g_pJuego.GetSupraInterfaz().GetGestorGruposAliados().SacaMiembroDeGrupos(m_pBicho);
 		}
@@ -987,7 +987,7 @@ public class CMuerte : ISavRWSerialise
 				break;
 			case TModoMuerte.M_ARDIENDO:
 				m_iTimerQuemandose = TIEMPO_ARDIENDO_EN_SUELO;
-				if (m_pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN)
+				if (m_pBicho.GetTipoBando() == CBichoEnums.TTipoBando.TB_ALEMAN)
 				{
 					m_pBicho.GetFlags().Set(536870912u);
 				}
@@ -1031,7 +1031,7 @@ public class CMuerte : ISavRWSerialise
 	{
 		m_EstadoOrden = TEstado.ST_EJECUTANDO;
 
-		if (m_pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO)
+		if (m_pBicho.GetTipoBandoInicial() == CBichoEnums.TTipoBando.TB_ALIADO)
 		{
 			m_pBicho.QuitaFlagIncapacitado();
 			m_pBicho.GetFlagsCogible().Clear(1u);
@@ -1128,8 +1128,8 @@ public class CMuerte : ISavRWSerialise
 				// --- GESTIONAMOS SONIDOS DE USO COMÚN QUE DEPENDEN DE SI SOY ALIADO O SI SOY ALEMÁN
 				switch (m_pBicho.GetTipoBando())
 				{
-					case TipoBando.TBA_INDEFINIDO: break;
-					case TipoBando.TBA_ALIADO:
+					case CBichoEnums.TTipoBando.TB_NULO: break;
+					case CBichoEnums.TTipoBando.TB_ALIADO:
 						{
 							if (bMuerto == true)
 							{
@@ -1141,7 +1141,7 @@ public class CMuerte : ISavRWSerialise
 							}
 						}
 						break;
-					case TipoBando.TBA_ALEMAN:
+					case CBichoEnums.TTipoBando.TB_ALEMAN:
 						{
 							if (bMuerto == true)
 							{
@@ -1161,7 +1161,7 @@ public class CMuerte : ISavRWSerialise
 							}
 						}
 						break;
-					case TipoBando.TBA_NEUTRAL:
+					case CBichoEnums.TTipoBando.TB_CHUSMA:
 						{
 							if (m_pBicho.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
 							{
@@ -1182,13 +1182,13 @@ public class CMuerte : ISavRWSerialise
 				{
 					switch (m_pBicho.GetTipoBando())
 					{
-						case TipoBando.TBA_INDEFINIDO: break;
-						case TipoBando.TBA_ALIADO:
+						case CBichoEnums.TTipoBando.TB_NULO: break;
+						case CBichoEnums.TTipoBando.TB_ALIADO:
 							{
 								Globals.g_pJuego.GetSupraInterfaz().PlaySonidoESA(m_pBicho, TTiposSonidos.TS_MUERTO_BUCEANDO);
 							}
 							break;
-						case TipoBando.TBA_ALEMAN:
+						case CBichoEnums.TTipoBando.TB_ALEMAN:
 							{
 								uFli = GetFliFisicoMuerto(m_pBicho);
 								if (uFli != 0 && EsTipoBichoQueSeQueja(m_pBicho.GetTipoBicho()) == true)
@@ -1450,15 +1450,15 @@ public class CMuerte : ISavRWSerialise
 
 		switch (m_pBicho.GetTipoBandoInicial())
 		{
-			case TipoBando.TBA_INDEFINIDO:
+			case CBichoEnums.TTipoBando.TB_NULO:
 				{
 					uTipoMovilidad = TTipoMovilidad.TMOV_ALEMAN;
 				}
 				break;
-			case TipoBando.TBA_ALIADO:
+			case CBichoEnums.TTipoBando.TB_ALIADO:
 				uTipoMovilidad = TTipoMovilidad.TMOV_ALIADO;
 				break;
-			case TipoBando.TBA_ALEMAN:
+			case CBichoEnums.TTipoBando.TB_ALEMAN:
 				uTipoMovilidad = TTipoMovilidad.TMOV_ALEMAN;
 				break;
 			default:
@@ -1676,7 +1676,7 @@ public class CMuerte : ISavRWSerialise
 	/// </summary>
 	private void PausarMotorOGestorMovimientoSiToca()
 	{
-		if (m_pBicho.GetTipoBandoInicial() != TipoBando.TBA_ALIADO)
+		if (m_pBicho.GetTipoBandoInicial() != CBichoEnums.TTipoBando.TB_ALIADO)
 		{
 			if (m_pGMov != null && m_pGMov.GetEstadoAunqueHayaSidoParado() != CGestorMovimiento.TEstadoEjec.STE_PAUSADO && m_pBicho.GetMotor().PausarPorHerido() == true)
 			{
@@ -1800,7 +1800,7 @@ public class CMuerte : ISavRWSerialise
 
 		if (iVida <= 0)
 		{
-			if (m_pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO)
+			if (m_pBicho.GetTipoBandoInicial() == CBichoEnums.TTipoBando.TB_ALIADO)
 			{
 				iVida = m_pBicho.GetTipoBicho() == TipoBicho.TPB_CHUSMA ? TablaInfo.FindVidaPorToken("CHUSMA") : TablaInfo.FindVidaPorToken(m_pBicho.GetToken());
 			}
@@ -1813,7 +1813,7 @@ public class CMuerte : ISavRWSerialise
 
 		int iMultiplicador = 1;
 
-		if (m_pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO)
+		if (m_pBicho.GetTipoBandoInicial() == CBichoEnums.TTipoBando.TB_ALIADO)
 		{
 			switch (Dificultad.GetNivelDificultadActual())
 			{
@@ -1822,7 +1822,7 @@ public class CMuerte : ISavRWSerialise
 				case Dificultad.ND_DIFICIL: iMultiplicador = Globals.g_pParametrosGlobales.GetPorIndice_Int_MULTIPLO_VIDA_ALIADOS_DIFICIL; break;
 			}
 		}
-		else if (m_pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALEMAN)
+		else if (m_pBicho.GetTipoBandoInicial() == CBichoEnums.TTipoBando.TB_ALEMAN)
 		{
 			switch (Dificultad.GetNivelDificultadActual())
 			{
@@ -1882,7 +1882,7 @@ public class CMuerte : ISavRWSerialise
 					break;
 			}
 
-			if (m_pBicho.GetTipoBando() == TipoBando.TBA_ALIADO)
+			if (m_pBicho.GetTipoBando() == CBichoEnums.TTipoBando.TB_ALIADO)
 			{
 				Globals.g_pJuego.GetSupraInterfaz().GetGestorGruposAliados().SacaMiembroDeGrupos(m_pBicho);
 			}
@@ -1907,7 +1907,7 @@ public class CMuerte : ISavRWSerialise
 					// The burn timer is set to 0 so the fire ends on the next Run instead of
 					// lasting TIEMPO_ARDIENDO_EN_SUELO.
 					m_iTimerQuemandose = 0;
-					if (m_pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN)
+					if (m_pBicho.GetTipoBando() == CBichoEnums.TTipoBando.TB_ALEMAN)
 					{
 						m_pBicho.GetFlags().Set(536870912u);
 					}
