@@ -162,7 +162,7 @@ public partial class CMotorPeaton : CMotor
 
   private void SetEstadoSTIN_CAYENDO_MUERTO_POR_VENTANA_SUELO()
   {
-    ActualizaEstado((uint)TEstadoInterno.STIN_CAYENDO_MUERTO_POR_VENTANA_SUELO);
+    ActualizaEstado((uint)EstadosMotorPeaton.STIN_CAYENDO_MUERTO_POR_VENTANA_SUELO);
   }
 
   void SubRunSTIN_ESPALDANDO_ESQUINA()
