@@ -470,7 +470,7 @@ public partial class CMotorPeaton : CMotor
         float LambdaMin = 1.0f;
 
         // Pedestrians inside or on the outside of a vehicle skip avoidance entirely.
-        if (m_pBicho.GetVolColision() != null && m_pBicho.GetSector() != null && m_uTipoActividad != (uint)TipoActividad.ACTIVIDAD_EXTERIOR_HABITACULO && m_uTipoActividad != (uint)TipoActividad.ACTIVIDAD_HABITACULO)
+        if (m_pBicho.GetVolColision() != null && m_pBicho.GetSector() != null && m_uTipoActividad != TPeato_MMT.MMT_EN_EXTERIOR_HABITACULO && m_uTipoActividad != TPeato_MMT.MMT_EN_HABITACULO)
         {
             foreach (CBicho pBicho in Globals.g_pMundo.GetListaBichosEsquivables().realList)
             {
@@ -534,7 +534,7 @@ public partial class CMotorPeaton : CMotor
     {
         // Forced pushes are ignored in state 1 and inside or on vehicles. A push that moves the
         // pedestrian to a legal spot fails the current order, except in the listed states.
-        if (m_uEstado != 1 && m_uTipoActividad != (uint)TipoActividad.ACTIVIDAD_EXTERIOR_HABITACULO && m_uTipoActividad != (uint)TipoActividad.ACTIVIDAD_HABITACULO)
+        if (m_uEstado != 1 && m_uTipoActividad != TPeato_MMT.MMT_EN_EXTERIOR_HABITACULO && m_uTipoActividad != TPeato_MMT.MMT_EN_HABITACULO)
 	{
             if (AcumulaImpulsosForzosos())
             {
@@ -839,14 +839,14 @@ public partial class CMotorPeaton : CMotor
 
          if (Estado == CBicho.TEstadoFisico.FST_ENHABITACULO || Estado == CBicho.TEstadoFisico.FST_ENTRANDO_HABITACULO || Estado == CBicho.TEstadoFisico.FST_SALIENDO_HABITACULO)
          {
-            m_uTipoActividad = (uint)TipoActividad.ACTIVIDAD_HABITACULO;
+            m_uTipoActividad = TPeato_MMT.MMT_EN_HABITACULO;
 
             return;
          }
 
 	    if (Estado == CBicho.TEstadoFisico.FST_EN_EXTERIOR_HABITACULO)
             {
-            m_uTipoActividad = (uint)TipoActividad.ACTIVIDAD_EXTERIOR_HABITACULO;
+            m_uTipoActividad = TPeato_MMT.MMT_EN_EXTERIOR_HABITACULO;
             m_bApartableInterno = false;
 
             return;
@@ -859,11 +859,11 @@ public partial class CMotorPeaton : CMotor
 
 	    if (Estado == CBicho.TEstadoFisico.FST_ENHABITACULO || Estado == CBicho.TEstadoFisico.FST_ENTRANDO_HABITACULO || Estado == CBicho.TEstadoFisico.FST_SALIENDO_HABITACULO)
             {
-               m_uTipoActividad = (uint)TipoActividad.ACTIVIDAD_HABITACULO;
+               m_uTipoActividad = TPeato_MMT.MMT_EN_HABITACULO;
             }
             else if (Estado == CBicho.TEstadoFisico.FST_EN_EXTERIOR_HABITACULO)
             {
-               m_uTipoActividad = (uint)TipoActividad.ACTIVIDAD_EXTERIOR_HABITACULO;
+               m_uTipoActividad = TPeato_MMT.MMT_EN_EXTERIOR_HABITACULO;
                m_bApartableInterno = false;
             }
 

@@ -352,7 +352,7 @@ public partial class CMotorPeaton : CMotor
 			bCambiando=false;
 			// ComienzaCambioDeModo has already set this activity. It is set again right before
 			// finishing the change.
-			this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_CAMBIANDO_MODO;//para que no se confunda con el desenko de ningun otro tipo
+			this.m_uTipoActividad=CBicho.ACTIVIDAD_TransicionEntreModos;//para que no se confunda con el desenko de ningun otro tipo
 			this.FinalizaCambioDeModo();
 	    }
 		this.AnulaInclinacionHumanoSubitamente();
@@ -384,7 +384,7 @@ public partial class CMotorPeaton : CMotor
 		     this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_AGACHADO);
 		  }
 	   }
-	   this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_CAMBIANDO_MODO;
+	   this.m_uTipoActividad=CBicho.ACTIVIDAD_TransicionEntreModos;
 		this.m_fRadioZonaChoque=s_GestorCambioModo.GetInfoModoDestino(this.m_EstadoFisicoDestino).fRadioChoque;
 		this.m_fOffsetZonaChoque=s_GestorCambioModo.GetInfoModoDestino(this.m_EstadoFisicoDestino).fOffsetChoque;
 		TInfoModoDestino infoModo=s_GestorCambioModo.GetInfoModoDestino(this.m_EstadoFisicoDestino);
@@ -417,7 +417,7 @@ public partial class CMotorPeaton : CMotor
       switch(this.m_EstadoFisicoDestino)
       {
          case CBicho.TEstadoFisico.FST_ANDANDO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
             this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO;
 			// Criterion 5 is used when the character crosses wire fences but never crouches.
 			if(this.AtraviesaAlambradas()&&this.m_pBicho.EsBichoQueNoSeAgacha()) //NO ATRAVIESA ALAMBRADAS (5) SINO PUEDE SER INTERIOR
@@ -432,20 +432,20 @@ public partial class CMotorPeaton : CMotor
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break;
         case CBicho.TEstadoFisico.FST_AGACHADO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
             this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_AGACHADO;
             this.m_bApartableInterno=true;
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break;
 		case CBicho.TEstadoFisico.FST_NADANDO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
             this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO;
 		    this.SetCriterioValidezSectores(1u);
             this.m_bApartableInterno=true;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
         case CBicho.TEstadoFisico.FST_BUCEANDO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_3DFREE;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Nadando;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_BUCEANDO);
 		    this.m_AcelAng3DFree=TAngulo.MakeAnguloGrados(0.5f);
 		    this.m_UsaAnim.SetModoAvance(TModoAvance.MA_BUCEANDO);
@@ -459,104 +459,104 @@ public partial class CMotorPeaton : CMotor
             this.SetEstadoSTIN_KEYCONTROLLED_3DFREE();    
         break;
 		case CBicho.TEstadoFisico.FST_ENCORVADO://A modo Encorvado
-		    this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
+		    this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
 		    this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ENCORVADO;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
 		    this.m_bApartableInterno=true;
 		    this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
         case CBicho.TEstadoFisico.FST_ARRODILLADO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_ESTATICA;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_ARRODILLADO;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 	    break;
         case CBicho.TEstadoFisico.FST_TUMBADO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_ESTATICA;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_TUMBADO;
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 	    break;
 		case CBicho.TEstadoFisico.FST_VENTANA_ABAJO:
-			this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_ESTATICA;
+			this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_VENTANA_ABAJO;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break; 
 		case CBicho.TEstadoFisico.FST_VENTANA_LATERAL:
-			this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_ESTATICA;
+			this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_VENTANA_LATERAL;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break;
         case CBicho.TEstadoFisico.FST_VIGILANDO_VENTANA:
-           this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_ESTATICA;
+           this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_VIGILANDO_VENTANA;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();        
         break;
 		case CBicho.TEstadoFisico.FST_ANDANDO_DE_LADO://EN PRINCIPIO ESTE MODO NO ES PARA LOS LLUVIOSOS
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HORIZONTAL_DE_LADO;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_AndandoDeLado;
 	        this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=true;
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break;
         case CBicho.TEstadoFisico.FST_PARAPETADO_ABAJO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_ESTATICA;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_PARAPETADO_ABAJO;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
 		case CBicho.TEstadoFisico.FST_PARAPETADO_LATERAL:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_ESTATICA;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_PARAPETADO_LATERAL;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
 		case CBicho.TEstadoFisico.FST_PARAPETADO_ALTO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_ESTATICA;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_PARAPETADO_ALTO;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
 		 case CBicho.TEstadoFisico.FST_LLEVANDO_ALGO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
             this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_LLEVANDO_ALGO;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
      	break;
 		case CBicho.TEstadoFisico.FST_BUSCANDO_EN_VENTANA:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_ESTATICA;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_BUSCANDO_EN_VENTANA;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break;
 		case CBicho.TEstadoFisico.FST_ENTRANDO_HABITACULO:
-			this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HABITACULO;
+			this.m_uTipoActividad=CBicho.ACTIVIDAD_Habitaculo;
 			this.m_bApartableInterno=false;
 			this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
 		case CBicho.TEstadoFisico.FST_SALIENDO_HABITACULO:
-			this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HABITACULO;
+			this.m_uTipoActividad=CBicho.ACTIVIDAD_Habitaculo;
 			this.m_bApartableInterno=false;
 			this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
 		case CBicho.TEstadoFisico.FST_ENHABITACULO:
-			this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HABITACULO;
+			this.m_uTipoActividad=CBicho.ACTIVIDAD_Habitaculo;
 			this.m_bApartableInterno=false;
 			this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
 		case CBicho.TEstadoFisico.FST_EN_EXTERIOR_HABITACULO:
-            this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_EXTERIOR_HABITACULO;
+            this.m_uTipoActividad=CBicho.ACTIVIDAD_Habitaculo;
 		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
 			this.m_bApartableInterno=false;
 			this.SetEstadoSTIN_SIN_HACER_NADA();
@@ -629,7 +629,7 @@ public partial class CMotorPeaton : CMotor
 	private void CaeSobreAgua(bool bPreferentementeBucear)
 	{
 	   this.CreaChofAgua(this.m_pBicho.m_DescPos.Posicion,this.m_pBicho.GetSector());
-	   this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
+	   this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
 	   this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO;
 	   this.m_bApartableInterno=true;
 	   this.m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_NADANDO);
@@ -686,7 +686,7 @@ public partial class CMotorPeaton : CMotor
 	   {
 		  CreaChofAgua(this.m_pBicho.m_DescPos.Posicion,this.m_pBicho.GetSector());
 	   }
-	   this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
+	   this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
 	   this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO;
 	   this.m_bApartableInterno=true;
 	   this.m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_NADANDO);
@@ -711,7 +711,7 @@ public partial class CMotorPeaton : CMotor
 	   {
 		  CreaChofAgua(this.m_pBicho.m_DescPos.Posicion,this.m_pBicho.GetSector());
 	   }
-	   this.m_uTipoActividad=(uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
+	   this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
 	   this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO;
 	   this.m_bApartableInterno=true;
 	   this.m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_NADANDO);
@@ -730,7 +730,7 @@ public partial class CMotorPeaton : CMotor
 		this.m_pBicho.Anim_QuitaFuerzaPosOrdenacion();
 		// A transition still in progress is closed first, so the new one starts from a settled
 		// state.
-		if(this.m_uTipoActividad==(uint)TipoActividad.ACTIVIDAD_CAMBIANDO_MODO)
+		if(this.m_uTipoActividad==CBicho.ACTIVIDAD_TransicionEntreModos)
 		{
 			this.FinalizaCambioDeModo();
 		}

@@ -53,7 +53,7 @@ public partial class CMotorPeaton : CMotor {
 		bool bValido = false;
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
-			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL && pFachada != null && m_pBicho.GetSector() != null) {
+			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR && pFachada != null && m_pBicho.GetSector() != null) {
 				m_pFachadaDestino = pFachada;
 				// When there is no facade element at this position, the order fails through
 				// bValido.
@@ -102,7 +102,7 @@ public partial class CMotorPeaton : CMotor {
 			// While entering or leaving a ladder window, the order is dropped without failing, and
 			// the current state is kept.
 			if (m_uEstado != (uint)EstadosMotorPeaton.STIN_ENTRANDO_EN_VENTANA_ESCALERA && m_uEstado != (uint)EstadosMotorPeaton.STIN_SALIENDO_VENTANA_ESCALERA) {
-				if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL && pVentanaOrigenFachada != null && pVentanaDestinoFachada != null && pVentanaDestinoFachada.TieneFachada()) {
+				if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR && pVentanaOrigenFachada != null && pVentanaDestinoFachada != null && pVentanaDestinoFachada.TieneFachada()) {
 					m_pVentana = pVentana;
 					m_EstadoEstaticoDinamico.Posicion = pVentana.m_DescPos.Posicion;
 					m_EstadoEstaticoDinamico.pSector = pVentana.GetSector();
@@ -145,7 +145,7 @@ public partial class CMotorPeaton : CMotor {
 		}
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
-			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL && pInfoValla != null) {
+			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR && pInfoValla != null) {
 				m_pFachadaDestino = pInfoValla.pFachadaDestino;
 				CFachada.TElementoTejado pElemFachadaDestino = m_pFachadaDestino != null ? m_pFachadaDestino.CalcElementoSobreFachadaByElemento(pValla) : null;
 				if (pElemFachadaDestino != null) {
@@ -280,7 +280,7 @@ public partial class CMotorPeaton : CMotor {
 	public override void MueveteConCableGarfio(TDescriptorPosicion pDescPosDestino, TDescriptorPosicion pDescPosGarfio) {
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
-			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL && pDescPosDestino != null && pDescPosDestino.pSector != null && pDescPosGarfio != null && pDescPosGarfio.pSector != null) {
+			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR && pDescPosDestino != null && pDescPosDestino.pSector != null && pDescPosGarfio != null && pDescPosGarfio.pSector != null) {
 				m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_SUJETANDO_GANCHO);
 				m_Destino = pDescPosDestino.Posicion;
 				m_PosCableGarfio.Posicion = pDescPosGarfio.Posicion;
@@ -308,7 +308,7 @@ public partial class CMotorPeaton : CMotor {
 			if (m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_SUJETANDO_GANCHO) {
 				QuitaSecuenciaLibre();
 				DaOrdenPorCumplida();
-				m_uTipoActividad = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL;
+				m_uTipoActividad = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR;
 				RecalculaEstadoFisico();
 				SetAnimModoHorizontalParado();
 			}
@@ -378,7 +378,7 @@ public partial class CMotorPeaton : CMotor {
 	public override void SaltaValla(CAreaValla pAreaValla) {
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
-			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL && pAreaValla != null) {
+			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR && pAreaValla != null) {
 				TInfoValla VallaSeleccionada = pAreaValla.GetInfoValla();
 				TVector2 VDInfoValla = new TVector2();
 				VDInfoValla.x = VallaSeleccionada.PosFin.x - VallaSeleccionada.PosIni.x;
@@ -488,7 +488,7 @@ public partial class CMotorPeaton : CMotor {
 	public override void SaltaValla(CBicho pValla) {
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
-			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL && pValla != null) {
+			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR && pValla != null) {
 				TInfoValla VallaSeleccionada = (TInfoValla)pValla.GetInfoEspecial();
 				TVector2 VDInfoValla = new TVector2();
 				VDInfoValla.x = VallaSeleccionada.PosFin.x - VallaSeleccionada.PosIni.x;
@@ -579,7 +579,7 @@ public partial class CMotorPeaton : CMotor {
 	public override void SaltaVallaBuscador(CBicho pValla, TVector3 PosIni, TVector3 PosFin) {
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
-			if (pValla != null && m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL && pValla.GetTipoBicho() == TipoBicho.TPB_VALLA && pValla.GetInfoEspecial() != null) {
+			if (pValla != null && m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR && pValla.GetTipoBicho() == TipoBicho.TPB_VALLA && pValla.GetInfoEspecial() != null) {
 				TInfoValla VallaSeleccionada = (TInfoValla)pValla.GetInfoEspecial();
 				m_Destino = PosFin;
 				TVector2 VDInfoValla = new TVector2();
@@ -666,7 +666,7 @@ public partial class CMotorPeaton : CMotor {
 	public override void TirateAlAgua(TVector3 Pos, TSector pSector, TAngulo Ang) {
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
-			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL) {
+			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR) {
 				m_EstadoEstaticoDinamico.Posicion = Pos;
 				m_EstadoEstaticoDinamico.pSector = pSector;
 				m_EstadoEstaticoDinamico.Ang.CopyFrom(Ang);
@@ -704,7 +704,7 @@ public partial class CMotorPeaton : CMotor {
 	public override void Zambullete(TVector3 Pos, TSector pSector, TAngulo Angulo) {
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
-			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL) {
+			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR) {
 				m_EstadoEstaticoDinamico.Posicion = Pos;
 				m_EstadoEstaticoDinamico.pSector = pSector;
 				m_EstadoEstaticoDinamico.Ang.CopyFrom(Angulo);
@@ -743,7 +743,7 @@ public partial class CMotorPeaton : CMotor {
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
 			if (pSrcSector != null && pDestSector != null) {
-				if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL) {
+				if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR) {
 					m_bUsandoAnimacion = bConAnim;
 					m_EstadoEstaticoDinamico.Posicion = pSrcPos;
 					m_EstadoEstaticoDinamico.pSector = pSrcSector;
@@ -789,7 +789,7 @@ public partial class CMotorPeaton : CMotor {
 	public override void SaltaPorTransfer(CBicho pVentana) {
 		if (m_bPalmando == false) {
 			m_bOrdenActualFallara = false;
-			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL) {
+			if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR) {
 				if (pVentana != null && pVentana.GetTipoBicho() == TipoBicho.TPB_VENTANA && pVentana.GetInfoEspecial() != null) {
 					m_pVentana = pVentana;
 					TInfoVentana InfoVentana = (TInfoVentana)m_pVentana.GetInfoEspecial();
