@@ -17,6 +17,41 @@ public class CMotor
         FL_MOTOR_ZONAAVISO = 64,
     }
 
+    /// <summary>
+    /// The motors' own names for bits of m_uFlags: moving is FL_MOTOR_ACTIVO and the "do nothing more"
+    /// bit set on dying is FL_MOTOR_MUERTO, as the motors that write 1 and 2 use them; the others take
+    /// the next free bits.
+    /// </summary>
+    public enum TFlags : uint
+    {
+        FLG_EN_MOVIMIENTO = FlagsMotor.FL_MOTOR_ACTIVO,
+        ENMOVIMIENTO = FlagsMotor.FL_MOTOR_ACTIVO,
+        FLG_NO_HACER_NADA = FlagsMotor.FL_MOTOR_MUERTO,
+        IGNORA_CHOQUES_BICHOS = 128,
+        DIBUJA_EN_FACHADA = 256,
+    }
+
+    /// <summary>
+    /// The same bits as ActivaFlags takes them (uint): a stable state is the moving bit, stopping
+    /// after death the dying bit.
+    /// </summary>
+    public static class FOPCIONESESPECIALES
+    {
+        public const uint FOE_FLAG_ESTADO_ESTABLE = (uint)FlagsMotor.FL_MOTOR_ACTIVO;
+        public const uint FOE_FLAG_STOP_AFTER_DEAD = (uint)FlagsMotor.FL_MOTOR_MUERTO;
+    }
+
+    /// <summary>
+    /// Movement options of the Goto functions (their Flags), as CMotorPeaton reads them: 1 running,
+    /// 2 fluid, 4 facing the first node before going.
+    /// </summary>
+    public enum TMiFlag : uint
+    {
+        MOV_CORRIENDO = 1,
+        MOV_FLUIDO = 2,
+        MOV_ENCARAM_INICIAL = 4,
+    }
+
     public enum TEstado
     {
         ST_SIN_HACER_NADA,        //No se le ha mandado hacer nada
