@@ -143,7 +143,7 @@ public override void Gira(TAngulo Ang, TipoGiro TGiro)
         // A turn in place is only accepted while standing still, static in 3D, watching terrain,
         // in a vehicle, or playing ball while posted at the pole. Any other activity makes the
         // order fail.
-        if (m_uTipoActividad == (uint)TTipoActividad.ACT_QUIETO || m_uTipoActividad == (uint)TTipoActividad.ACT_ESTATICO3D || m_uTipoActividad == (uint)TTipoActividad.ACT_VIGILANDO_TERRENO || m_uTipoActividad == (uint)TTipoActividad.ACT_EN_VEHICULO || (m_uTipoActividad == (uint)TTipoActividad.ACT_JUGANDO_BOLA && m_bApostadoEnPoste))
+        if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HORIZONTAL || m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_ESTATICA || m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_3DFREE || m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HABITACULO || (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_TREPANDO_POSTE && m_bApostadoEnPoste))
         {
             TAngulo AngDist = m_pBicho.GetAngulo();
             AngDist = AngDist.GetDistancia(Ang);
@@ -161,7 +161,7 @@ public override void Gira(TAngulo Ang, TipoGiro TGiro)
                 m_EstadoEstaticoDinamico.Posicion = m_pBicho.m_DescPos.Posicion;
                 m_bPreGirandoGotoBuscador = false;
                 m_bCorriendo = false;
-                if (m_uTipoActividad == (uint)TTipoActividad.ACT_ESTATICO3D)
+                if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_ESTATICA)
                 {
                     SetAnimModoGiroEstatico(m_AngDeseado);
                 }
@@ -214,7 +214,7 @@ public override void GiraEnHabHastaEncararPunto(TVector3 pPos, TipoGiro TGiro)
             pAsiento = pCurrPas != null ? pCurrPas.pAsiento : null;
         }
 
-        if (m_uTipoActividad == (uint)TTipoActividad.ACT_EN_VEHICULO && (pInfoV == null || pInfoV.GetGestorGirosTorreta() != null) && pAsiento != null)
+        if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HABITACULO && (pInfoV == null || pInfoV.GetGestorGirosTorreta() != null) && pAsiento != null)
         {
             // With any other turn type the turn speed left from the previous order is kept.
             if (TGiro == TipoGiro.TIPO_GIRO_RAPIDO)
@@ -272,7 +272,7 @@ public override void GiraEnHab(TAngulo aAngulo, TipoGiro TGiro)
             pAsiento = pCurrPas != null ? pCurrPas.pAsiento : null;
         }
 
-        if (m_uTipoActividad == (uint)TTipoActividad.ACT_EN_VEHICULO && (pInfoV == null || pInfoV.GetGestorGirosTorreta() != null) && pAsiento != null)
+        if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HABITACULO && (pInfoV == null || pInfoV.GetGestorGirosTorreta() != null) && pAsiento != null)
         {
             if (TGiro == TipoGiro.TIPO_GIRO_RAPIDO)
                 m_VelAngOrdenGira = TAngulo.MakeAnguloGrados(15);
@@ -360,7 +360,7 @@ public override void Pausa()
         // Pausa does nothing while already paused, so a second call cannot overwrite the saved
         // state with STIN_PAUSADO itself. Characters with activity ACT_EXPLORADOR are never
         // paused.
-        if (m_uEstado != (uint)EstadosMotorPeaton.STIN_PAUSADO && m_uTipoActividad != (uint)TTipoActividad.ACT_EXPLORADOR)
+        if (m_uEstado != (uint)EstadosMotorPeaton.STIN_PAUSADO && m_uTipoActividad != (uint)TipoActividad.ACTIVIDAD_ININTERRUMPIBLE)
         {
             m_uEstadoPausa = m_uEstado;
             m_bApartableInternoPrePausa = m_bApartableInterno;
@@ -406,12 +406,12 @@ public override void Muerete()
         m_bOrdenActualFallara = false;
         // ACT_EXPLORADOR characters only get the dead flag and bit 2. Their internal state is left
         // as it was.
-        if (m_uTipoActividad != (uint)TTipoActividad.ACT_EXPLORADOR)
+        if (m_uTipoActividad != (uint)TipoActividad.ACTIVIDAD_ININTERRUMPIBLE)
         {
             m_bPalmando = true;
             // In a balloon or vehicle there is no dying animation, so the character goes straight
             // to dead and the order completes at once.
-            if (m_uTipoActividad == (uint)TTipoActividad.ACT_EN_GLOBO || m_uTipoActividad == (uint)TTipoActividad.ACT_EN_VEHICULO)
+            if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HABITACULO || m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HABITACULO)
             {
                 SetEstadoSTIN_MUERTO();
                 ActivaFlags(2u);
@@ -506,7 +506,7 @@ public override void AvanzaControlPad(TAngulo Ang, float fVelDeseada, bool bCorr
     // Each activity accepts its own set of starting states. The first input from such a state sets
     // up the pad state, later inputs only update the target. From any other state the input is
     // ignored.
-    if (m_uTipoActividad == (uint)TTipoActividad.ACT_QUIETO)
+    if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HORIZONTAL)
     {
         switch ((EstadosMotorPeaton)m_uEstado)
         {
@@ -534,7 +534,7 @@ public override void AvanzaControlPad(TAngulo Ang, float fVelDeseada, bool bCorr
                 break;
         }
     }
-    if (m_uTipoActividad == (uint)TTipoActividad.ACT_PASANDO_CABLE)
+    if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_PASANDO_CABLE)
     {
         switch ((EstadosMotorPeaton)m_uEstado)
         {
@@ -558,7 +558,7 @@ public override void AvanzaControlPad(TAngulo Ang, float fVelDeseada, bool bCorr
                 break;
         }
     }
-    if (m_uTipoActividad == (uint)TTipoActividad.ACT_VIGILANDO_TERRENO)
+    if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_3DFREE)
     {
         switch ((EstadosMotorPeaton)m_uEstado)
         {
@@ -590,7 +590,7 @@ public override void AvanzaControlPad(TAngulo Ang, float fVelDeseada, bool bCorr
 
 public override void AvanzaControlPadFachada(bool bVertical, bool bAvance)
 {
-    if (m_uTipoActividad == (uint)TTipoActividad.ACT_EN_FACHADA)
+    if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_FACHADA)
     {
         switch ((EstadosMotorPeaton)m_uEstado)
         {
@@ -802,11 +802,11 @@ public override void InterrumpeEstadoActual()
 public override bool EstadoActualEsInterrumpibleYTerminaHorizontal()
 {
     bool bRes = false;
-    if (m_uTipoActividad == (uint)TTipoActividad.ACT_CAMBIO_MODO)
+    if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_CAMBIANDO_MODO)
     {
         // During a mode change, the answer is whether the target mode ends in ACT_QUIETO, not what
         // the current state reports.
-        bRes = s_GestorCambioModo.GetInfoModoDestino(m_EstadoFisicoDestino).uActividadFinalizacion == (uint)TTipoActividad.ACT_QUIETO;
+        bRes = s_GestorCambioModo.GetInfoModoDestino(m_EstadoFisicoDestino).uActividadFinalizacion == (uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
     }
     else
     {

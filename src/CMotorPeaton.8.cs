@@ -226,7 +226,7 @@ public partial class CMotorPeaton : CMotor
     }
     public override CCable GetCable()
     {
-        if (m_uTipoActividad != (uint)TTipoActividad.ACT_CANAL)
+        if (m_uTipoActividad != (uint)TipoActividad.ACTIVIDAD_PASANDO_CABLE)
             return null;
         return m_pCable;
     }
@@ -245,7 +245,7 @@ public partial class CMotorPeaton : CMotor
     public override bool MotorAceptaOrdenes()
     {
         // An immobilised character, or one with no life left, ignores orders.
-        return (m_uTipoActividad != (uint)TTipoActividad.ACT_INMOVILIZADO && m_pBicho.GetVidaActual() > 0);
+        return (m_uTipoActividad != (uint)TipoActividad.ACTIVIDAD_FUNERARIA && m_pBicho.GetVidaActual() > 0);
     }
     public override bool EstaEnSombra()
     {
@@ -255,7 +255,7 @@ public partial class CMotorPeaton : CMotor
             // A shadow sector or a position off the map counts as shadow, except during activity
             // 10, ACT_CANAL or activity 6.
             if (m_pBicho.GetSector().EsSectorSombra() || m_pBicho.GetSector().EstaFueraDelMapa())
-                bEnSombra = m_uTipoActividad != 10 && m_uTipoActividad != (uint)TTipoActividad.ACT_CANAL && m_uTipoActividad != 6;
+                bEnSombra = m_uTipoActividad != 10 && m_uTipoActividad != (uint)TipoActividad.ACTIVIDAD_PASANDO_CABLE && m_uTipoActividad != 6;
         }
         return bEnSombra;
     }
@@ -430,7 +430,7 @@ public partial class CMotorPeaton : CMotor
 		    // This runs last so it overrides the activity set above when the character starts
 		    // outside a vehicle compartment.
 		    if (m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_EN_EXTERIOR_HABITACULO)
-			    m_uTipoActividad = (uint)TTipoActividad.ACT_EXTERIOR_HABITACULO;
+			    m_uTipoActividad = (uint)TipoActividad.ACTIVIDAD_EXTERIOR_HABITACULO;
 
 			// The random start spreads sound timers so characters do not all play at once.
 			m_iTimerSonido = (int)CalcRandom(0, 75);

@@ -16,7 +16,7 @@ public partial class CMotorPeaton : CMotor
             // the climb setup.
             m_pBicho.GetMotor().InterrumpeEstadoActual();
 
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_NORMAL && pPoste != null && pPoste.GetTipoBicho() == TipoBicho.TPB_POSTE)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HORIZONTAL && pPoste != null && pPoste.GetTipoBicho() == TipoBicho.TPB_POSTE)
             {
                 TInfoPoste pInfoPoste = (TInfoPoste)pPoste.GetInfoEspecial();
                 if (!pInfoPoste.TieneCable())
@@ -92,7 +92,7 @@ public partial class CMotorPeaton : CMotor
             this.m_bOrdenActualFallara = false;
 
             m_pBicho.GetMotor().InterrumpeEstadoActual();
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_TREPANDO_POSTE)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_TREPANDO_POSTE)
             {
                 TInfoPoste pInfoPoste = (TInfoPoste)m_pPoste.GetInfoEspecial();
                 if (!pInfoPoste.TieneCable())
@@ -127,7 +127,7 @@ public partial class CMotorPeaton : CMotor
             this.m_bOrdenActualFallara = false;
 
             m_pBicho.GetMotor().InterrumpeEstadoActual();
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_TREPANDO_POSTE)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_TREPANDO_POSTE)
             {
                 // Over a non-walkable sector or a fence, the descent is redirected to the point
                 // where the climb started, keeping the current height.
@@ -171,7 +171,7 @@ public partial class CMotorPeaton : CMotor
             m_pBicho.GetMotor().InterrumpeEstadoActual();
             //Sólo se puede saltar del poste si estamos en un sitio en el que no tenga que saltar a lo Peatonx o a lo Humanx, vamos que el destino es transitable, y que NO es Alambrada.
             //Si no lo es, se le puede seguir bajando encima de la alambrada y de la grúa del sumergible
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_TREPANDO_POSTE && this.m_pBicho.GetSector().EsTransitable() && this.VolumenEnSectoresValidosSegunCanijez(this.m_pBicho.GetSector()) && !this.m_pBicho.GetSector().EsAlambrada())
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_TREPANDO_POSTE && this.m_pBicho.GetSector().EsTransitable() && this.VolumenEnSectoresValidosSegunCanijez(this.m_pBicho.GetSector()) && !this.m_pBicho.GetSector().EsAlambrada())
             {
 
                 m_pPoste = null;
@@ -206,7 +206,7 @@ public partial class CMotorPeaton : CMotor
             this.m_bOrdenActualFallara = false;
 
             m_pBicho.GetMotor().InterrumpeEstadoActual();
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_TREPANDO_POSTE)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_TREPANDO_POSTE)
             {
                 TInfoPoste pInfoPoste = (TInfoPoste)m_pPoste.GetInfoEspecial();
 
@@ -236,7 +236,7 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_TREPANDO_POSTE)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_TREPANDO_POSTE)
             {
                 TInfoPoste pInfoPoste = (TInfoPoste)m_pPoste.GetInfoEspecial();
 
@@ -274,7 +274,7 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_NORMAL && this.m_ModoHorizontalMotor == CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HORIZONTAL && this.m_ModoHorizontalMotor == CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO)
             {
                 this.SetVel(fVel);
 
@@ -340,7 +340,7 @@ public partial class CMotorPeaton : CMotor
             this.m_bOrdenActualFallara = false;
 
             //Parece que si el bicho está aguantando un objeto, no se pega a la pared
-            if (pPared != null && pPared.EsParedArrimable() && this.m_uTipoActividad == CMotor.TTipoActividad.TA_NORMAL)
+            if (pPared != null && pPared.EsParedArrimable() && this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HORIZONTAL)
             {
                 m_pPared = pPared;
 
@@ -387,9 +387,9 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_PEGADO_PARED)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_PEGADO_PARED)
             {
-                this.m_uTipoActividad = TTipoActividad.TA_NORMAL;
+                this.m_uTipoActividad = (uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
 
                 this.m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ANDANDO);
 
@@ -405,7 +405,7 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_PEGADO_PARED)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_PEGADO_PARED)
             {
                 TVector2 Normal = new TVector2();
                 MapaDefs.HallaNormal(ref Normal, this.m_pPared.VecPared);
@@ -447,7 +447,7 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (pPared != null && pPared.GetGemela() != null && this.m_uTipoActividad == CMotor.TTipoActividad.TA_NORMAL)
+            if (pPared != null && pPared.GetGemela() != null && this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HORIZONTAL)
             {
                 this.m_pPared = pPared;
 
@@ -505,7 +505,7 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_PEGADO_ESQUINA && this.m_uEstado == CMotor.TEstadoInterno.STIN_APOSTADO_ESQUINA)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_ESQUINA && this.m_uEstado == CMotor.TEstadoInterno.STIN_APOSTADO_ESQUINA)
             {
                 //Calculando movimiento necesario
                 this.SetEstadoSTIN_ASOMANDOSE_ESQUINA();
@@ -547,7 +547,7 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_PEGADO_ESQUINA && this.m_uEstado == CMotor.TEstadoInterno.STIN_ASOMADO_ESQUINA)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_ESQUINA && this.m_uEstado == CMotor.TEstadoInterno.STIN_ASOMADO_ESQUINA)
             {
                 this.SetEstadoSTIN_APOSTANDOSE_ESQUINA();
 
@@ -575,10 +575,10 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_PEGADO_ESQUINA)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_ESQUINA)
             {
                 this.SetEstadoSTIN_SIN_HACER_NADA();
-                this.m_uTipoActividad = CMotor.TTipoActividad.TA_NORMAL;
+                this.m_uTipoActividad = (uint)TipoActividad.ACTIVIDAD_HORIZONTAL;
                 m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ANDANDO);
                 this.SetAnimModoHorizontal();
 
@@ -720,7 +720,7 @@ public partial class CMotorPeaton : CMotor
                         GlobalMembers.SetVector(ref this.m_VecVelocidad, 0.0f, 0.0f);
                         GlobalMembers.SetVector(ref this.m_EstadoEstaticoDinamico.VecVel, 0.0f, 0.0f);
 
-                        if (TActivity == CMotor.TTipoActividad.TA_CAMINANDO_POR_CABLE || TActivity == CMotor.TTipoActividad.TA_DANDO_VOLTA_CABLE)
+                        if (TActivity == (uint)TipoActividad.ACTIVIDAD_PASANDO_CABLE || TActivity == (uint)TipoActividad.ACTIVIDAD_PASANDO_CABLE)
                         {
                             this.m_pCable.DescuelgaBicho(m_pBicho);
                         }
@@ -813,14 +813,14 @@ public partial class CMotorPeaton : CMotor
                     }
                 }
 
-                if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_CAMINANDO_POR_CABLE || this.m_uTipoActividad == CMotor.TTipoActividad.TA_DANDO_VOLTA_CABLE)
+                if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_PASANDO_CABLE || this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_PASANDO_CABLE)
                 {
                     this.m_pCable.DescuelgaBicho(m_pBicho);
                 }
 
                 // Detaches the character from the facade on both sides, the facade's list and the
                 // character's reference, before moving away.
-                if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_PEGADO_FACHADA && m_pFachada != null)
+                if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_FACHADA && m_pFachada != null)
                 {
                     m_pFachada.DelBicho(m_pBicho);
                     m_pFachada = null;
@@ -847,7 +847,7 @@ public partial class CMotorPeaton : CMotor
             if (!m_bPalmando)
             {
                 //Si estaba en un microcambio avisarle que ha acabado con su cambio
-                if (this.m_uTipoActividad == CMotor.TTipoActividad.TA_MICROCAMBIO_POSTURA)
+                if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_CAMBIANDO_MODO)
                 {
                     this.FinalizaCambioDeModo();
                 }
@@ -859,7 +859,7 @@ public partial class CMotorPeaton : CMotor
                     this.RecalculaEstadoFisico();
                 }
 
-                if (m_uTipoActividad == CMotor.TTipoActividad.TA_NORMAL)
+                if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_HORIZONTAL)
                 {
                     m_bCorriendo = false;
                     SetEstadoSTIN_SIN_HACER_NADA();
