@@ -427,7 +427,7 @@ public class CAUEsconderse : CAcUsuario
 			if( ( pInfoEscondite != null && pInfoEscondite.EsParaCanijos() )
 				|| ( pInfoEsconditeFosa != null && pInfoEsconditeFosa.EsParaCanijos() ) )
 			{
-				bPuedo = m_pBicho.GetFlags().IsSet(TFlags.TB_CANIJO);
+				bPuedo = m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_CANIJO);
 			}
 			else
 			{

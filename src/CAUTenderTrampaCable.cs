@@ -157,11 +157,11 @@ public class CAUTenderTrampaCable : CAcUsuario
         }
         if (m_bRecibidoPrimerPunto)
         {
-            pInfoAliado.FlagsGenerales.Set((uint)TFlags.M_INFO_TENDIENDO_TRAMPA_DE_CABLE);
+            pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_HAY_PUNTO_TRAMPA_CABLE);
             pInfoAliado.PosPrimerPuntoTrampaCable.CopyFrom(m_DescPosPunto1);
         }
         if (m_uEstado == TEstado.COLOCANDO_TRAMPA_ENTRE_2_PUNTOS)
-            pInfoAliado.FlagsGenerales2.Set((uint)TFlags.M_INFO_TENDIENDO_TRAMPA_DE_CABLE2);
+            pInfoAliado.FlagsGenerales2.Set(TInfoAliado.FL_GESTIONANDO_PUNTO_2_TRAMPA_CABLE);
     }
 
     public override int Serialise(ISavRW _pRW)

@@ -431,7 +431,7 @@ public class CAUTreparPared : CAcUsuario
 	{
 		base.RellenaInfoAliado(pInfoAliado);
 
-		pInfoAliado.FlagsPuedeUsar.Set(TFlags.F_PE_SE_PUEDE_VER_EN_LAS_PER);
+		pInfoAliado.FlagsPuedeUsar.Set(262144u);
 		if ((m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ENFACHADA) || (m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_CAMBIANDO_DE_FACHADA))
 		{
 			CFachada pFachada = m_pBicho.GetFachadaEnLaQueEsta();
@@ -447,7 +447,7 @@ public class CAUTreparPared : CAcUsuario
 		// window it is using is published instead.
 		if (m_uEstado != (UInt32) eEstado.E_ASOMADO_A_VENTANA)
 		{
-			pInfoAliado.FlagsPuedeUsar.Set(TFlags.F_PE_COTILLEEN);
+			pInfoAliado.FlagsPuedeUsar.Set(8u);
 		}
 		else
 		{
@@ -457,11 +457,11 @@ public class CAUTreparPared : CAcUsuario
 
 		if (m_bPuedeCrampear)
 		{
-			pInfoAliado.FlagsPuedo.Set(TFlags.F_PED_CRAMPEAR);
+			pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_CRAMPEAR_FACHADAS);
 		}
 		if (m_bPuedeEscalar)
 		{
-			pInfoAliado.FlagsPuedo.Set(TFlags.F_PED_ESCALAR);
+			pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_ESCALAR_FACHADAS);
 		}
 	}
 

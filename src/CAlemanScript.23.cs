@@ -51,7 +51,7 @@ public partial class CAlemanScript : CCompor
     private void AlSalirDelSubEstadoActual_In_AtendiendoNinoVisto(TSubEstadoIndep SubEstadoProximo)
     {
         // Ya tenemos que bajar la creatividad...
-        m_pBicho.GetFlagsVisibilidad().Clear(TFlagsVisibilidad.VIS_IMPOSIBLE_CREATIVIDAD_VISUAL);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
 
         // The switch uses the substate being left, which is still current because SetSubEstadoIn
         // is called only after this method.
@@ -186,7 +186,7 @@ public partial class CAlemanScript : CCompor
     private void AlSalirDelSubEstadoActual_In_AtendiendoMisionero(TSubEstadoIndep SubEstadoProximo)
     {
         // Ya tenemos que bajar la creatividad...
-        m_pBicho.GetFlagsVisibilidad().Clear(TFlagsVisibilidad.VIS_IMPOSIBLE_CREATIVIDAD_VISUAL);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
 
         switch (m_SubEstadoIn)
         {
@@ -455,7 +455,7 @@ public partial class CAlemanScript : CCompor
     private void AlSalirDelSubEstadoActual_Iv_Invadiendo(TSubEstadoInvasion SubEstadoProximo)
     {
         // Ya tenemos que bajar la creatividad...
-        m_pBicho.GetFlagsVisibilidad().Clear(TFlagsVisibilidad.VIS_IMPOSIBLE_CREATIVIDAD_VISUAL);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
 
         switch (m_SubEstadoIv)
         {

@@ -263,7 +263,7 @@ public partial class CAlemanScript : CCompor {
         }
         // The seen-shooting flag is set whether a shot was fired or the weapon is only being
         // drawn.
-        m_pBicho.GetFlagsVisibilidad().Set(TFlagsVisibilidad.FV_PER_D_DISPARADO);
+        m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
     }
 
     private void PonEnSubEstado_In_Disparando_YendoATransfer(CBicho pBichoTransfer)
@@ -311,7 +311,7 @@ public partial class CAlemanScript : CCompor {
         m_pGMov.Para();
         SetSubEstadoIn(TSubEstadoIndep.SSTI_DIS_APUNTANDO_FIJO);
         m_pBicho.SetApartable(false);
-        m_pBicho.GetFlagsVisibilidad().Set(TFlagsVisibilidad.FV_PER_D_DISPARADO);
+        m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALEMAN_INTERES);
         // The alert voice is skipped underwater. The language chosen depends on the soldier's
         // speech flags.
         if (!m_pBicho.GetSector().EsTerrenoSubmarino())
@@ -839,7 +839,7 @@ public partial class CAlemanScript : CCompor {
             // This check runs even while the target is visible: a target flagged as in a searched
             // cubicle always ends the chase.
             if (pBichoBVBH != null
-            && pBichoBVBH.GetFlagsVisibilidad().IsSet(TFlagsVisibilidad.FV_BICHO_EN_HABITACULO_BUSCADO)) {
+            && pBichoBVBH.GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO_VACIO)) {
                 m_pDisparador.Para();
                 PonEnEstado_In_AtendiendoHabVacio(m_TargetVistoDisparadoInDIS.GetBichoVisto());
                 bContinuaNormal = false;

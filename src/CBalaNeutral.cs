@@ -145,7 +145,7 @@ public class CBalaNeutral : CBala
 	}
 	public override void NotificaChocaCon(CBicho pBicho)
 	{
-		if (pBicho != null && !((TMaskFlags)pBicho.GetFlags()).IsSet(FLG_EXCLUIDO_DISPAROS))
+		if (pBicho != null && !pBicho.GetFlags().IsSet(FLG_EXCLUIDO_DISPAROS))
 		{
 			// El bicho es sensible, informamos
 			TMsgImpacto mimpacto = new TMsgImpacto();

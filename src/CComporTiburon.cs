@@ -102,7 +102,7 @@ public class CComporTiburon : CCompor
         // Seeding with the token gives each shark its own repeatable random sequence.
         m_RandomGenerator.Init(m_pBicho.GetToken());
 
-        m_pBicho.GetFlagsVisibilidad().Set((uint)TFlagsVisibilidad.VISIBLE_POR_RADAR);
+        m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TIBURON);
         m_pBicho.GetFlagsCursor().Set((uint)TFlagCursor.TFC_TIBURON);
 
         m_pBicho.GetDummy().Anim_SetSecLibre((uint)TAnimation.ANIM_TIBURON_NADAR, -1.0f);
@@ -530,19 +530,19 @@ public class CComporTiburon : CCompor
         {
             CBitArray cBits = pBicho.GetFlagsVisibilidad();
 
-            if (cBits.IsSet((uint)TFlagsVisibilidad.DATOS_CADAVER))
+            if (cBits.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_CADAVER))
             {
                 iPrioridad = PRIORIDAD_CADAVER;
             }
-            else if (cBits.IsSet((uint)TFlagsVisibilidad.ES_ZODIAC))
+            else if (cBits.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO))
             {
                 iPrioridad = PRIORIDAD_ZODIAC;
             }
-            else if (cBits.IsSet((uint)TFlagsVisibilidad.ENEMIGO))
+            else if (cBits.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_SOLDADO))
             {
                 iPrioridad = PRIORIDAD_ALEMAN;
             }
-            else if (cBits.IsSet((uint)TFlagsVisibilidad.ALIADO))
+            else if (cBits.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO))
             {
                 iPrioridad = PRIORIDAD_ALIADO;
             }

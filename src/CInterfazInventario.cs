@@ -3426,7 +3426,7 @@ public partial class CInterfazInventario {
                 pszNombreAbi = pBicho.GetToken();
             } else {
                 if (pBicho.GetFlagsVisibilidad().IsSet(
-                        TFlags<TFlagsVisibilidad>.FLAG_BIT_MUESTRA_COMO_TH)) {
+                        (int)CBicho.TFlagsVisibilidad.FL_VIS_PERRO)) {
                     pszNombreAbi = "WHISKY";
                 } else {
                     pszNombreAbi = "ALEMAN";

@@ -324,7 +324,7 @@ public partial class CMotorPeaton : CMotor
             this.m_EstadoEstaticoDinamico.VecVel.y = this.m_VecVelocidad.y + this.m_PasoPrecalculado.y * -0.16f;
             // pSector is cleared before the lookup so that a failed FindSectorCercano leaves it
             // null, which the branches below treat as 'stay where you are'.
-            this.m_EstadoEstaticoDinamico.pSector = (CSector)null;
+            this.m_EstadoEstaticoDinamico.pSector = (TSector)null;
             this.m_EstadoEstaticoDinamico.pSector = this.m_pBicho.GetSector().GetMapa().FindSectorCercano(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector());
             if (this.m_EstadoEstaticoDinamico.pSector != null)
                 this.m_EstadoEstaticoDinamico.Posicion.z = this.m_EstadoEstaticoDinamico.pSector.GetAltura(this.m_EstadoEstaticoDinamico.Posicion);
@@ -393,7 +393,7 @@ public partial class CMotorPeaton : CMotor
         this.m_AngDeseado.SetAtan2(this.m_EstadoEstaticoDinamico.VecVel.y, this.m_EstadoEstaticoDinamico.VecVel.x);
         this.CalculaGiro();
         this.ConfirmaEstaticoDinamicoAngular();
-        this.m_EstadoEstaticoDinamico.pSector = (CSector)null;
+        this.m_EstadoEstaticoDinamico.pSector = (TSector)null;
         if (this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(this.Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
         {
             // A step that would leave the current sector is cancelled. Braking never changes
@@ -466,7 +466,7 @@ public partial class CMotorPeaton : CMotor
         this.m_AngDeseado.SetAtan2(this.m_EstadoEstaticoDinamico.VecVel.y, this.m_EstadoEstaticoDinamico.VecVel.x);
         this.CalculaGiro();
         this.ConfirmaEstaticoDinamicoAngular();
-        this.m_EstadoEstaticoDinamico.pSector = (CSector)null;
+        this.m_EstadoEstaticoDinamico.pSector = (TSector)null;
         if (this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(this.Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
         {
             if (this.m_EstadoEstaticoDinamico.pSector != this.m_pBicho.GetSector())
