@@ -275,7 +275,7 @@ public class CAULanzarMolotov : CAcUsuario
     private void ordenLanzar()
     {
         // Inicia anim de lanzar molotov
-        m_pComporUsuario.PonSecuencia((uint)TAnimacionTotalNino.ANIM_NINO_LANZAMOLOTOV);
+        m_pComporUsuario.PonSecuencia((uint)Sequence.SEC_LANZA_GRANADA);
         // Restart the countdown at each throw so a repeated order gets the full delay.
         m_uRetardo = RETARDO_LANZAR;
 

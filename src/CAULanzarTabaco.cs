@@ -225,9 +225,9 @@ public class CAULanzarTabaco : CAcUsuario
         // The sequence depends on the current crouch state, so every caller re-reads it. Crouching
         // or standing up mid-throw would switch the sequence being checked.
         if (m_pBicho.EstaAgachado())
-            return ((uint)TAnimacionTotalNino.ANIM_NINO_LANZACIGARROAGACHADO);
+            return ((uint)Sequence.SEC_LANZAR_OBJETO_EN_TIERRA);
         else
-            return ((uint)TAnimacionTotalNino.ANIM_NINO_LANZACIGARRO);
+            return ((uint)Sequence.SEC_LANZAR_OBJETO);
     }
 
     //------------------------------------------------------------------------
@@ -305,7 +305,7 @@ public class CAULanzarTabaco : CAcUsuario
             {
 				// The dummy goes back to its looking-out pose, and the action waits for that
 				// animation before ending.
-				m_pBicho.GetDummy().Anim_SetSecLibre((uint)TAnimacionTotalNino.ANIM_NINO_LOMUESTRATODO, -1);
+				m_pBicho.GetDummy().Anim_SetSecLibre((uint)Sequence.SEC_MIRAR_POR_VENTANA, -1);
                 m_uEstado = (int)EEstado.E_VUELVE_A_MIRAR_DESPUES_DE_LANZAR;
             }
             else

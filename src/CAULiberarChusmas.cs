@@ -306,7 +306,7 @@ public class CAULiberarChusmas : CAcUsuario
             // Le mandamos el mensaje al objeto de los chusmas de que le estan liberando
             m_pChusmas.RecibeMensaje((int)TMensaje.INICIO_ESDE_QUITAR_CHUSMAS, null);
 
-            m_pComporUsuario.PonSecuencia((uint)TAnimacionTotalNino.ANIM_NINO_QUITACHUSMAS);
+            m_pComporUsuario.PonSecuencia((uint)Sequence.SEC_LIBERAR);
 
             m_uEstado = ((int)eEstado.E_LIBERANDO);
         }
