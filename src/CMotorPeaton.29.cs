@@ -259,7 +259,7 @@ public partial class CMotorPeaton : CMotor
 
             // This path needs the cliff wall and the sector on its other side. Without them the
             // state fails.
-            if (m_uTipoActividad == TipoActividad.TA_NO_ESPECIAL_XA && m_pParedSaltoAcantilado != null
+            if (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_NO_ESPECIFICA && m_pParedSaltoAcantilado != null
                 && m_pParedSaltoAcantilado.GetOtroSector() != null)
             {
                 TSector Sector = m_pBicho.GetSector();

@@ -505,7 +505,7 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_ESQUINA && this.m_uEstado == EstadosMotorPeaton.STIN_APOSTADO_ESQUINA)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_ESQUINA && this.m_uEstado == (uint)EstadosMotorPeaton.STIN_APOSTADO_ESQUINA)
             {
                 //Calculando movimiento necesario
                 this.SetEstadoSTIN_ASOMANDOSE_ESQUINA();
@@ -547,7 +547,7 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bOrdenActualFallara = false;
 
-            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_ESQUINA && this.m_uEstado == EstadosMotorPeaton.STIN_ASOMADO_ESQUINA)
+            if (this.m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_ESQUINA && this.m_uEstado == (uint)EstadosMotorPeaton.STIN_ASOMADO_ESQUINA)
             {
                 this.SetEstadoSTIN_APOSTANDOSE_ESQUINA();
 
