@@ -328,7 +328,7 @@ public partial class CMotorPeaton : CMotor
             this.m_EstadoEstaticoDinamico.pSector = this.m_pBicho.GetSector().GetMapa().FindSectorCercano(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector());
             if (this.m_EstadoEstaticoDinamico.pSector != null)
                 this.m_EstadoEstaticoDinamico.Posicion.z = this.m_EstadoEstaticoDinamico.pSector.GetAltura(this.m_EstadoEstaticoDinamico.Posicion);
-            if (this.m_EstadoEstaticoDinamico.pSector != null && this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(this.Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
+            if (this.m_EstadoEstaticoDinamico.pSector != null && this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
             {
                 this.ConfirmaEstaticoDinamicoLineal();
             }

@@ -725,7 +725,7 @@ public partial class CMotorPeaton : CMotor
                             this.m_pCable.DescuelgaBicho(m_pBicho);
                         }
 
-                        if (this.RegistroEstados[this.m_uEstado].SecuenciaLibre())
+                        if (RegistroEstados[this.m_uEstado].SecuenciaLibre())
                         {
                             this.QuitaSecuenciaLibre();
                         }
@@ -827,7 +827,7 @@ public partial class CMotorPeaton : CMotor
                     m_pBicho.SetFachadaEnLaQueEsta(null);
                 }
 
-                if (this.RegistroEstados[this.m_uEstado].SecuenciaLibre())
+                if (RegistroEstados[this.m_uEstado].SecuenciaLibre())
                 {
                     this.QuitaSecuenciaLibre();
                 }
@@ -1057,7 +1057,7 @@ public partial class CMotorPeaton : CMotor
             this.m_bOrdenActualFallara = false;
 
             TSector pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(iEscenarioAndar).FindSector3D(Pos);
-            if (this.VolumenEnSectoresValidosAndando(pSector) && this.VolumenEnSectoresValidosSegunCanijez(pSector))
+            if (VolumenEnSectoresValidosAndando(pSector) && this.VolumenEnSectoresValidosSegunCanijez(pSector))
             {
                 this.PonteAAndarDirectamente(Pos, pSector, this.m_pBicho.GetAngulo());
                 this.DaOrdenPorCumplida();
@@ -1100,7 +1100,7 @@ public partial class CMotorPeaton : CMotor
             this.m_bOrdenActualFallara = false;
 
             TSector pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(iEscenarioAgacharse).FindSector3D(Pos);
-            if (this.VolumenEnSectoresValidosAgachado(pSector) && this.VolumenEnSectoresValidosSegunCanijez(pSector))
+            if (VolumenEnSectoresValidosAgachado(pSector) && this.VolumenEnSectoresValidosSegunCanijez(pSector))
             {
                 // Moves the character first, then starts and finishes the mode change in the same
                 // call, so no crouch transition is animated.
