@@ -101,7 +101,7 @@ public partial class CMotorPeaton : CMotor {
 			m_bOrdenActualFallara = false;
 			// While entering or leaving a ladder window, the order is dropped without failing, and
 			// the current state is kept.
-			if (m_uEstado != (uint)CMotorPeaton.Estado.STIN_ENTRANDO_EN_VENTANA_ESCALERA && m_uEstado != (uint)CMotorPeaton.Estado.STIN_SALIENDO_VENTANA_ESCALERA) {
+			if (m_uEstado != (uint)EstadosMotorPeaton.STIN_ENTRANDO_EN_VENTANA_ESCALERA && m_uEstado != (uint)EstadosMotorPeaton.STIN_SALIENDO_VENTANA_ESCALERA) {
 				if (m_uTipoActividad == (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ANDAR && pVentanaOrigenFachada != null && pVentanaDestinoFachada != null && pVentanaDestinoFachada.TieneFachada()) {
 					m_pVentana = pVentana;
 					m_EstadoEstaticoDinamico.Posicion = pVentana.m_DescPos.Posicion;
