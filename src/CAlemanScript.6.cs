@@ -148,32 +148,32 @@ public partial class CAlemanScript : CCompor
                     // Ghost mode hides the soldier and removes it from world lists, sight and
                     // hearing. The list flags are saved in m_uFlagsListas so TL_NOSEAS_FANTASMA
                     // can put the soldier back into the same lists.
-                    m_pBicho.SetPintable(_bPintame: false);
+                    m_pBicho.SetPintable(bPintable: false);
                     m_uFlagsListas = m_pBicho.GetFlagsListas();
                     Globals.g_pMundo.SacaBichoDeListas(m_pBicho, m_uFlagsListas);
                     m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_INDEFINIDO);
                     m_pBicho.GetFlags().Set(67108864u);
-                    m_pBicho.GetVista().PermiteVista(_bPermiteVista: false);
-                    m_pBicho.GetOido().PermiteOido(_bPermiteOido: false);
+                    m_pBicho.GetVista().PermiteVista(bPermiteVista: false);
+                    m_pBicho.GetOido().PermiteOido(bPermiteOido: false);
                     // Bit 2 of m_uFlags records that ghost mode is on. TL_NOSEAS_FANTASMA only
                     // undoes the ghost changes when this bit is set, so repeating the "not ghost"
                     // line does no harm.
                     m_uFlags |= 2u;
-                    m_pBicho.SetFantasma(_bFantasma: true);
+                    m_pBicho.SetFantasma(bEsFantasma: true);
                     EjecutaSiguienteLineaScript();
                     break;
                 case CScript.TTipoLinea.TL_NOSEAS_FANTASMA:
                     if ((m_uFlags & 2u) != 0)
                     {
-                        m_pBicho.SetPintable(_bPintame: true);
+                        m_pBicho.SetPintable(bPintable: true);
                         Globals.g_pMundo.MeteBichoEnListas(m_pBicho, m_uFlagsListas);
                         m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
                         m_pBicho.GetFlags().Clear(67108864u);
-                        m_pBicho.GetVista().PermiteVista(_bPermiteVista: true);
-                        m_pBicho.GetOido().PermiteOido(_bPermiteOido: true);
+                        m_pBicho.GetVista().PermiteVista(bPermiteVista: true);
+                        m_pBicho.GetOido().PermiteOido(bPermiteOido: true);
                         // 4294967293 is ~2u, which clears the ghost bit.
                         m_uFlags &= 4294967293u;
-                        m_pBicho.SetFantasma(_bFantasma: false);
+                        m_pBicho.SetFantasma(bEsFantasma: false);
                     }
                     EjecutaSiguienteLineaScript();
                     break;
@@ -296,7 +296,7 @@ public partial class CAlemanScript : CCompor
                 case CScript.TTipoLinea.TL_SAL_DEL_HABITACULO:
                     if (m_pBicho.GetBichoHabitaculoEnElQueEsta() != null)
                     {
-                        m_pBicho.GetUsaHab().Salir(TTipoSalida.TS_DEPIE, _bForzarSalida: true);
+                        m_pBicho.GetUsaHab().Salir(TTipoSalida.TS_DEPIE, bUsaAnimacionDeSalirSiTiene: true);
                     }
                     // 4261412863 is ~0x2000000, which clears that bit even when the soldier was
                     // not inside a vehicle.
@@ -500,7 +500,7 @@ public partial class CAlemanScript : CCompor
         if (m_pMuerte.GetSalud() != CMuerte.TEstadoSalud.STS_MUERTO)
         {
             m_pGestorAnimPeaton.QuitaSecuencia();
-            m_pMuerte.SetSoloSangre(_bSoloSangre: false);
+            m_pMuerte.SetSoloSangre(bSoloSangre: false);
         }
     }
 
@@ -523,7 +523,7 @@ public partial class CAlemanScript : CCompor
             return;
         }
         SetEstadoSc(TEstadoScript.STS_YENDO_A_POSICION, TSubEstadoScript.SSTS_NULO);
-        int num = m_pGMov.VeAPunto(DescPos, _fVel, _bCorriendo: _fVel > 3f, EstadoLogico, TTipoMovilidad.TMOV_ALEMAN, 203u);
+        int num = m_pGMov.VeAPunto(DescPos, _fVel, bCorriendo: _fVel > 3f, EstadoLogico, TTipoMovilidad.TMOV_ALEMAN, 203u);
         // A result of 1 from VeAPunto is taken to mean no travel is needed, so the soldier goes
         // straight to looking around.
         if (num == 1)
@@ -546,7 +546,7 @@ public partial class CAlemanScript : CCompor
     {
         // Vigilance checks run first each frame and may defer this state. Both completion and
         // failure of the move advance the script, so an unreachable point never blocks it.
-        if (!TestSucedeAlgoEnVigilancia_Script(_bAplaza: true))
+        if (!TestSucedeAlgoEnVigilancia_Script(_bNotifica: true))
         {
             switch (m_pGMov.GetEstado())
             {
@@ -569,7 +569,7 @@ public partial class CAlemanScript : CCompor
 
     private void Run_Sc_EsperandoParaContinuar()
     {
-        if (!TestSucedeAlgoEnVigilancia_Script(_bAplaza: true))
+        if (!TestSucedeAlgoEnVigilancia_Script(_bNotifica: true))
         {
             CVigilador.TEstadoVigilador estadoPublico = m_pVigilador.GetEstadoPublico();
             // Any non-default watcher state ends the look-around, and the soldier then resumes.
@@ -587,7 +587,7 @@ public partial class CAlemanScript : CCompor
         {
             // Message 156 with false withdraws this soldier's cutting claim, but only when leaving
             // while actually cutting.
-            m_pBichoAlambrada.RecibeMensaje(156, new MsgTypeContainer(_bBool: false));
+            m_pBichoAlambrada.RecibeMensaje(156, new MsgTypeContainer(aValue: false));
         }
     }
 
@@ -642,8 +642,8 @@ public partial class CAlemanScript : CCompor
         TInfoAlambrada tInfoAlambrada = (TInfoAlambrada)m_pBichoAlambrada.GetInfoEspecial();
         m_bYendoAAlambrada = true;
         // Always goes to the first cut position. Message 156 with true claims the fence.
-        m_pGMov.VeAPunto(tInfoAlambrada.GetPosicionCortarParaAleman()[0], 5.5f, _bCorriendo: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN, 75u);
-        m_pBichoAlambrada.RecibeMensaje(156, new MsgTypeContainer(_bBool: true));
+        m_pGMov.VeAPunto(tInfoAlambrada.GetPosicionCortarParaAleman()[0], 5.5f, bCorriendo: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN, 75u);
+        m_pBichoAlambrada.RecibeMensaje(156, new MsgTypeContainer(aValue: true));
         SetSubEstadoSc(TSubEstadoScript.SSTS_CAL_CORTANDO);
     }
 
@@ -653,7 +653,7 @@ public partial class CAlemanScript : CCompor
         CPosicion posicionEsperar = tInfoAlambrada.GetPosicionEsperar();
         if (posicionEsperar != null && !posicionEsperar.HayOcupante())
         {
-            m_pGMov.VeYEnganchaAPosicion(posicionEsperar, 5.5f, _bCorriendo: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, 75u);
+            m_pGMov.VeYEnganchaAPosicion(posicionEsperar, 5.5f, bCorriendo: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, 75u);
         }
         SetSubEstadoSc(TSubEstadoScript.SSTS_CAL_ENGANCHADO_ESPERANDO);
     }
@@ -722,7 +722,7 @@ public partial class CAlemanScript : CCompor
 
     private void Run_Sc_CortandoAlambrada_EnganchadoEsperando()
     {
-        if (TestSucedeAlgoEnVigilancia_Script(_bAplaza: true))
+        if (TestSucedeAlgoEnVigilancia_Script(_bNotifica: true))
         {
             return;
         }

@@ -56,7 +56,7 @@ public partial class CAlemanScript : CCompor
 		// manager walks and latches onto the anchor itself.
 		if (m_pPosicionInicial != null)
 		{
-			m_pGMov.VeYEnganchaAPosicion(m_pPosicionInicial, 3f, bEsAddTransferPorAccion: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN);
+			m_pGMov.VeYEnganchaAPosicion(m_pPosicionInicial, 3f, bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN);
 			return;
 		}
 		// The non-short-circuit & still evaluates the position comparison, but the result equals
@@ -68,7 +68,7 @@ public partial class CAlemanScript : CCompor
 		}
 		if (!bSoloGiro)
 		{
-			VeAPunto(m_DescPosInicial, 3f, bRun: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bEscribirCasillaInvasionRoja: true);
+			VeAPunto(m_DescPosInicial, 3f, bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bEscribirCasillaInvasionRoja: true);
 			m_bAndandoInPAT = true;
 		}
 		else
@@ -268,9 +268,9 @@ public partial class CAlemanScript : CCompor
 			m_iNumTicksParpadeando--;
 			if (m_iNumTicksParpadeando == -1)
 			{
-				m_pBicho.SetPintable(pintable: false);
+				m_pBicho.SetPintable(bPintable: false);
 				m_pBicho.GetAnimador().Anim_DisableAlfaModelo3d();
-				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, 64u, bCompruebaQueEstaEnLaListasAntes: true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, 64u, bComunicaErrorSoloEnProcesoDeCarga: true);
 			}
 		}
 	}
@@ -290,7 +290,7 @@ public partial class CAlemanScript : CCompor
 		m_bEsperaInfinitaScESP = iTiempo == -1;
 		m_pGMov.Para();
 		m_uAnimScESP = uAnimAPoner;
-		PonSecuenciaAle(uAnimAPoner, bLooping: true);
+		PonSecuenciaAle(uAnimAPoner, _bPermiteSecHerido: true);
 	}
 
 	private void AplazaEstado_Sc_Esperando(TAlSaRet AlSaRet, int iTiempoEspera, uint uAnimAPoner)
@@ -363,7 +363,7 @@ public partial class CAlemanScript : CCompor
 		}
 		m_pGMov.Para();
 		m_pDisparador.SetTiempoDisparo(CTiemposDisparador.TTiempo.TM_CORTO);
-		m_pBicho.SetApartable(apartable: false);
+		m_pBicho.SetApartable(bApart: false);
 		// A soldier in a window who is not yet looking out must lean out first. Leaning out draws
 		// the weapon, then goes on to aiming.
 		if (m_pBicho.GetGEL().CompruebaEstaEnVentana())
@@ -657,17 +657,17 @@ public partial class CAlemanScript : CCompor
 		case TSubEstadoIndep.SSTI_DIS_ENCARANDO:
 			// Every aiming or shooting substate sets the soldier non-movable. Leaving any of them
 			// restores it, so the flag cannot stay stuck.
-			m_pBicho.SetApartable(apartable: true);
+			m_pBicho.SetApartable(bApart: true);
 			break;
 		case TSubEstadoIndep.SSTI_DIS_SIGUIENDO_PISTA:
 			m_pBichoPistaInDIS = null;
 			break;
 		case TSubEstadoIndep.SSTI_DIS_DISPARANDO:
-			m_pBicho.SetApartable(apartable: true);
+			m_pBicho.SetApartable(bApart: true);
 			Notifica_TeDejoDeDisparar(m_TargetVistoDisparadoInDIS);
 			break;
 		case TSubEstadoIndep.SSTI_DIS_APUNTANDO_FIJO:
-			m_pBicho.SetApartable(apartable: true);
+			m_pBicho.SetApartable(bApart: true);
 			Notifica_TeDejoDeApuntar(m_TargetVistoDisparadoInDIS);
 			// Leaving fixed aiming resets its timer to the global value, so the next fixed aim
 			// starts a full count.
@@ -675,7 +675,7 @@ public partial class CAlemanScript : CCompor
 			QuitaPegote();
 			break;
 		case TSubEstadoIndep.SSTI_DIS_BUSCANDOFALLADO_ENCARANDO:
-			m_pBicho.SetApartable(apartable: true);
+			m_pBicho.SetApartable(bApart: true);
 			break;
 		}
 	}
@@ -699,7 +699,7 @@ public partial class CAlemanScript : CCompor
 			AplazaEstado_In_Disparando(aLSaRet, TargetVisto);
 			return;
 		}
-		m_pSentidos.SetDisparando(bDisparando: true);
+		m_pSentidos.SetDisparando(_bApuntando: true);
 		Notifica_TeTomoDeTarget(TargetVisto);
 		// This must be computed before SetEstadoIn. It records whether the soldier was already
 		// shooting, so the marker and the alarm fire only on a fresh entry into shooting, not when
@@ -714,7 +714,7 @@ public partial class CAlemanScript : CCompor
 			PonPegote(21, 15);
 			if (EstoyNervioso())
 			{
-				LanzaAlarma(bBoardeando: true);
+				LanzaAlarma(_bConsultarIntendencia: true);
 			}
 		}
 		bool flag2 = m_pBicho.CompruebaEstaMirandoPorVentana();

@@ -279,7 +279,7 @@ public partial class CAlemanScript : CCompor
 			// On release, the soldier is put into sequence 709 and the kill position, kill type
 			// and attending creature are reset, so later checks do not treat the drop spot as a
 			// murder scene.
-			PonSecuenciaAle(709u, bReplace: true);
+			PonSecuenciaAle(709u, _bPermiteSecHerido: true);
 			m_bLlevadoGlMUE = false;
 			m_pBichoQueMeLlevaGlMUE = null;
 			{
@@ -313,7 +313,7 @@ public partial class CAlemanScript : CCompor
 			}
 			m_pBicho.Anim_Desengancha();
 			m_pBicho.Anim_Muerto(false);
-			PonSecuenciaAle(709u, bReplace: true);
+			PonSecuenciaAle(709u, _bPermiteSecHerido: true);
 			{
 				if (m_pBicho.GetMotor() is CMotorPeaton cMotorPeaton4)
 				{
@@ -384,11 +384,11 @@ public partial class CAlemanScript : CCompor
 			{
 				if (m_pOpeAtenIvInv.pBicho != null)
 				{
-					m_pOpeAtenIvInv.pBicho.RecibeMensaje(156, new MsgTypeContainer(isEncanutado: false));
+					m_pOpeAtenIvInv.pBicho.RecibeMensaje(156, new MsgTypeContainer(aValue: false));
 				}
 				if (m_pBichoAlambrada != null)
 				{
-					m_pBichoAlambrada.RecibeMensaje(156, new MsgTypeContainer(isEncanutado: false));
+					m_pBichoAlambrada.RecibeMensaje(156, new MsgTypeContainer(aValue: false));
 				}
 			}
 			if (m_EstadoGl == TEstadoGlobal.STG_INDEPENDIENTE && m_EstadoIn == TEstadoIndep.STI_ATENDIENDO_TABACO)
@@ -410,9 +410,9 @@ public partial class CAlemanScript : CCompor
 			m_pSentidos.DesregistraGlobalizador();
 			if (m_pBicho.GetBichoHabitaculoEnElQueEsta() != null)
 			{
-				m_pBicho.GetUsaHab().Salir(TTipoSalida.TS_DEPIE, bAgachadoSiSePuede: true);
+				m_pBicho.GetUsaHab().Salir(TTipoSalida.TS_DEPIE, bUsaAnimacionDeSalirSiTiene: true);
 			}
-			m_pBicho.SetPintable(isPintable: false);
+			m_pBicho.SetPintable(bPintable: false);
 			// Each creature earlier told it was aimed at, targeted or shot at is told that this
 			// has stopped, so it does not keep reacting to a removed soldier.
 			if (m_pBicho_Notificado_TeEstoyApuntando != null)
@@ -589,19 +589,19 @@ public partial class CAlemanScript : CCompor
 			}
 			break;
 		case TMensaje.MSG_NO_DISPARES_QUE_VOY_A_EMPUJARTE:
-			m_pDisparador.SetHacerEfectoDeDisparoFogueo(bHacer: true);
+			m_pDisparador.SetHacerEfectoDeDisparoFogueo(bDebeHacerEfectoDeDisparoFogueo: true);
 			break;
 		case TMensaje.MSG_TE_EMPUJO:
 			// A push stuns a soldier who is not incapacitated, or one whose only relevant state
 			// includes bit 1024. The blank-fire effect is turned off first.
 			if ((m_uFlags & 4294400u) == 0 || (m_uFlags & 1024u) != 0)
 			{
-				m_pDisparador.SetHacerEfectoDeDisparoFogueo(bHacer: false);
+				m_pDisparador.SetHacerEfectoDeDisparoFogueo(bDebeHacerEfectoDeDisparoFogueo: false);
 				PonEnModo_Atontado((uint)m_nTiempoEnModoEmpujado);
 			}
 			break;
 		case TMensaje.MSG_PUEDES_DISPARAR_QUE_NO_VOY_A_EMPUJARTE:
-			m_pDisparador.SetHacerEfectoDeDisparoFogueo(bHacer: false);
+			m_pDisparador.SetHacerEfectoDeDisparoFogueo(bDebeHacerEfectoDeDisparoFogueo: false);
 			break;
 		case TMensaje.MSG_TE_ACECHO_SIGILOSO:
 			m_pBichoAcechandoSigiloso = (CBicho)objParam;
@@ -643,10 +643,10 @@ public partial class CAlemanScript : CCompor
 			break;
 		}
 		case TMensaje.MSG_IGNORAME_QUE_VOY_PEGADO_A_TI:
-			m_pSentidos.IgnoraBicho((CBicho)objParam, bIgnorar: true);
+			m_pSentidos.IgnoraBicho((CBicho)objParam, bIgnora: true);
 			break;
 		case TMensaje.MSG_NO_ME_IGNORES_QUE_YA_NO_VOY_PEGADO_A_TI:
-			m_pSentidos.IgnoraBicho((CBicho)objParam, bIgnorar: false);
+			m_pSentidos.IgnoraBicho((CBicho)objParam, bIgnora: false);
 			break;
 		case TMensaje.MSG_ESTAS_EN_ZONA_DE_ATROPELLO:
 			if (m_pBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_ESCALANDO && m_pBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_COGIENDO_ESCALA && m_pBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_SOLTANDO_ESCALA && (m_uFlags & 4294400u) == 0)
@@ -658,7 +658,7 @@ public partial class CAlemanScript : CCompor
 		{
 			CBicho pBichoQueHaCaidoEnTrampa = (CBicho)objParam;
 			SueltaObjetosImportantes();
-			ProcesaMensajeTrampaFoso(pBichoQueHaCaidoEnTrampa, bMsgTeMuerendo: true);
+			ProcesaMensajeTrampaFoso(pBichoQueHaCaidoEnTrampa, _bTrampaAsesina: true);
 			break;
 		}
 		case TMensaje.MSG_SUELTA_LA_PUTA_BOMBA:

@@ -70,7 +70,7 @@ public partial class CAliadoScript : CCompor
 			m_pSentidosCh.SetBichoAlQueEstoyAtacando(m_TargetVisto_STI_DISPARANDO.GetBichoAunqueSeaDummy());
 		}
 		SetEstadoIn(TEstadoIndep.STI_DISPARANDO);
-		Pri_ActivaCache(activa: false);
+		Pri_ActivaCache(bActiva: false);
 		PonEnSubEstado_SSTI_DIS_ENCARANDO();
 	}
 
@@ -320,14 +320,14 @@ public partial class CAliadoScript : CCompor
 	private void PonEnEstado_STI_RYAN_RETORCIENDOSE_DE_DOLOR()
 	{
 		SetEstadoIn(TEstadoIndep.STI_RYAN_RETORCIENDOSE_DE_DOLOR);
-		Pri_ActivaCache(activa: true);
+		Pri_ActivaCache(bActiva: true);
 		m_nTiempoSec_STI_RYAN_RETORCIENDOSE_DE_DOLOR = 0;
 		m_InfoAliado.EstadoSalud = TEstadoSalud.INERTE;
 		if (m_pVigilador != null)
 		{
 			m_pVigilador.Desactivar();
 		}
-		m_pBicho.SetApartable(bApartable: false);
+		m_pBicho.SetApartable(bApart: false);
 	}
 
 	private void Run_STI_RYAN_RETORCIENDOSE_DE_DOLOR()
@@ -353,7 +353,7 @@ public partial class CAliadoScript : CCompor
 	private void PonEnEstado_STI_RYAN_SIENDO_CURADO()
 	{
 		SetEstadoIn(TEstadoIndep.STI_RYAN_SIENDO_CURADO);
-		Pri_ActivaCache(activa: false);
+		Pri_ActivaCache(bActiva: false);
 		// An event value of zero means no healing event is launched.
 		if (m_uEventoCuracion != 0)
 		{
@@ -392,7 +392,7 @@ public partial class CAliadoScript : CCompor
 	private void PonEnEstado_STI_MATANDO_A_BICHO(CBicho pBicho)
 	{
 		SetEstadoIn(TEstadoIndep.STI_MATANDO_A_BICHO);
-		Pri_ActivaCache(activa: false);
+		Pri_ActivaCache(bActiva: false);
 		m_pBicho_STI_MATANDO_A_BICHO = pBicho;
 		if (m_pVigilador != null)
 		{
@@ -412,7 +412,7 @@ public partial class CAliadoScript : CCompor
 		{
 			m_pVigilador.FijaVistaEnPunto(m_pBicho_STI_MATANDO_A_BICHO.GetpDescPos(), 73u);
 		}
-		m_pBicho.SetApartable(bApartable: false);
+		m_pBicho.SetApartable(bApart: false);
 	}
 
 	private void PonEnSubEstado_SSTI_MAB_DISPARANDO()
@@ -422,7 +422,7 @@ public partial class CAliadoScript : CCompor
 		{
 			m_pDisparador.DisparoFogueo(m_pBicho_STI_MATANDO_A_BICHO.GetDescPos_INSTANCE());
 		}
-		m_pBicho.SetApartable(bApartable: false);
+		m_pBicho.SetApartable(bApart: false);
 	}
 
 	private void Run_STI_MATANDO_A_BICHO()
@@ -476,7 +476,7 @@ public partial class CAliadoScript : CCompor
 
 	private void PonEnEstado_STI_GIRA_HACIA_SONIDO(TDescriptorPosicion _DescPosSonido)
 	{
-		Pri_ActivaCache(activa: false);
+		Pri_ActivaCache(bActiva: false);
 		SetEstadoIn(TEstadoIndep.STI_GIRA_HACIA_SONIDO);
 		m_DescPosSonidoGHS.CopyFrom(_DescPosSonido);
 		PasaEstadoGHS(TSubEstadoIndep.SSTI_GHS_ESPERA_FIN_GIRO);
@@ -715,7 +715,7 @@ public partial class CAliadoScript : CCompor
 				TDescriptorPosicion value = linkedListNode.Value;
 				PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.Posicion = value.Posicion;
 				PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector = value.pSector;
-				if (PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector != null && m_pGMov.VeAPunto(PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos, GetVel(bCorriendo: false, bCovert: false), bModificarDescPos: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bSoloFisico: false, TTipoMovilidad.TMOV_ALEMAN, 203u) == CGestorMovimiento.TCodigoError.CE_OK)
+				if (PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector != null && m_pGMov.VeAPunto(PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos, GetVel(bCorriendo: false, bSLOW: false), bModificarDescPos: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bSoloFisico: false, TTipoMovilidad.TMOV_ALEMAN, 203u) == CGestorMovimiento.TCodigoError.CE_OK)
 				{
 					flag = true;
 				}
@@ -725,7 +725,7 @@ public partial class CAliadoScript : CCompor
 		// once, and Run_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE removes it from the world.
 		if (!flag)
 		{
-			m_pGMov.VeAPunto(m_pBicho.GetpDescPos(), GetVel(bCorriendo: false, bCovert: false), bModificarDescPos: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bSoloFisico: false, TTipoMovilidad.TMOV_ALEMAN, 75u);
+			m_pGMov.VeAPunto(m_pBicho.GetpDescPos(), GetVel(bCorriendo: false, bSLOW: false), bModificarDescPos: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bSoloFisico: false, TTipoMovilidad.TMOV_ALEMAN, 75u);
 		}
 	}
 
@@ -787,7 +787,7 @@ public partial class CAliadoScript : CCompor
 
 	private void PonEnEstado_STI_PRISIONERO()
 	{
-		Pri_ActivaCache(activa: false);
+		Pri_ActivaCache(bActiva: false);
 		SetEstadoIn(TEstadoIndep.STI_PRISIONERO);
 		PasaEstadoPRI(TSubEstadoIndep.SSTI_PRI_INACTIVO);
 		// The ally is taken out of list 8 only after the state and substate are set.

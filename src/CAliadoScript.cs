@@ -838,7 +838,7 @@ public partial class CAliadoScript : CCompor
             m_pMuerte = new CMuerte();
             if (m_pMuerte != null)
             {
-                i = m_pMuerte.Init(pMsb, bMuerto: true);
+                i = m_pMuerte.Init(pMsb, bSecuenciaArdiendo: true);
             }
             else
             {
@@ -945,7 +945,7 @@ public partial class CAliadoScript : CCompor
 
         // From here on the keys are read even if an earlier step failed, so flags may be set on a
         // character whose Init returns nonzero.
-        m_bAcuchillable = pMsb.FindKeyedBool("ACUCHILLABLE", bDef: false);
+        m_bAcuchillable = pMsb.FindKeyedBool("ACUCHILLABLE", bValorDefecto: false);
         m_szAniInicial = pMsb.FindKeyedStr("ANIMINICIAL", "");
         CMsb cMsb5 = pMsb.FindKey("EVENTO_CURACION");
         if (cMsb5 != null)

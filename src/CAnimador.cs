@@ -694,9 +694,9 @@ public class CAnimador : ISavRWSerialise
 				{
 					// The display object is created only if it does not exist yet, and then tied
 					// to this visual so a file swapped in mid-game is shown at once.
-					if (!m_pCtrlAnim.GetControladorAnimacion3d().GetDisplayObject(createIfDoesntExist: false))
+					if (!m_pCtrlAnim.GetControladorAnimacion3d().GetDisplayObject(aCreateFlag: false))
 					{
-						GameObject gameObject = m_pCtrlAnim.GetControladorAnimacion3d().GetDisplayObject(createIfDoesntExist: true);
+						GameObject gameObject = m_pCtrlAnim.GetControladorAnimacion3d().GetDisplayObject(aCreateFlag: true);
 						if (gameObject != null)
 						{
 							GameToUnity.SetGameVisualDinamico(gameObject, m_pCtrlAnim.GetControladorAnimacion3d(), m_pVisualDinamico, (m_pBichoSonidosLogicos != null) ? m_pBichoSonidosLogicos.GetToken() : null);
@@ -752,14 +752,14 @@ public class CAnimador : ISavRWSerialise
 				};
 				m_pHombreEnllamas = new CPSystemHombreEnLLamas();
 				m_pHombreEnllamas.Init(m_papBitmapsHombreEnllamas, m_nBitmapsHombreEnllamas, pos, 8u, m_nEscenario);
-				m_pHombreEnllamas.ActivarSistema(bOnece: false);
+				m_pHombreEnllamas.ActivarSistema(aForcePlayFlag: false);
 				CVisualParticulas3D pVisualParticulas = new CVisualParticulas3D();
 				pVisualParticulas.Init(m_pHombreEnllamas);
 				m_pVisualDinamico.SetVisualGrafico(pVisualParticulas, 5u);
 			}
 			else
 			{
-				m_pHombreEnllamas.ActivarSistema(bOnece: false);
+				m_pHombreEnllamas.ActivarSistema(aForcePlayFlag: false);
 			}
 		}
 		else if (m_pHombreEnllamas != null)
@@ -1882,7 +1882,7 @@ public class CAnimador : ISavRWSerialise
 			int[] aiJoints = new int[nJoints];
 			for (int i = 0; i < nJoints; i++)
 			{
-				aiJoints[i] = m_pInfoAnim.GetJointID(papszJoints[i], bComprueba: true);
+				aiJoints[i] = m_pInfoAnim.GetJointID(papszJoints[i], bShowError: true);
 			}
 			result = FindOffsetJoints(nJoints, aiJoints, paPos);
 			aiJoints = null;
@@ -1897,7 +1897,7 @@ public class CAnimador : ISavRWSerialise
 		{
 			int[] aiJoints = new int[1];
 			TVector3[] aPos = new TVector3[1];
-			aiJoints[0] = m_pInfoAnim.GetJointID(papszJoints, bComprueba: true);
+			aiJoints[0] = m_pInfoAnim.GetJointID(papszJoints, bShowError: true);
 			aPos[0] = TVector3.Zero;
 			result = FindOffsetJoints(nJoints, aiJoints, aPos);
 			paPos = aPos[0];
@@ -2076,7 +2076,7 @@ public class CAnimador : ISavRWSerialise
 			m_pBlood = new CPSystemBlood();
 			if (m_pBlood.Init(32u, pos, TVector3.Zero, 0, m_nEscenario) != 1)
 			{
-				m_pBlood.ActivarSistema(bOnece: false);
+				m_pBlood.ActivarSistema(aForcePlayFlag: false);
 				CVisualParticulas3D pVisualSangre = new CVisualParticulas3D();
 				pVisualSangre.Init(m_pBlood);
 				m_pVisualDinamico.SetVisualGrafico(pVisualSangre, 2u);
@@ -2090,7 +2090,7 @@ public class CAnimador : ISavRWSerialise
 			m_pBlood = new CPSystemBlood();
 			if (m_pBlood.Init(60u, pos, TVector3.Zero, 1, m_nEscenario) != 1)
 			{
-				m_pBlood.ActivarSistema(bOnece: false);
+				m_pBlood.ActivarSistema(aForcePlayFlag: false);
 				CVisualParticulas3D pVisualSangreIntensa = new CVisualParticulas3D();
 				pVisualSangreIntensa.Init(m_pBlood);
 				m_pVisualDinamico.SetVisualGrafico(pVisualSangreIntensa, 2u);
@@ -2851,7 +2851,7 @@ public class CAnimador : ISavRWSerialise
 			if (m_pVisualDinamico != null)
 			{
 				m_pVisualDinamico.Show(m_bPintable);
-				GameObject gameObject = m_pCtrlAnim.GetControladorAnimacion3d().GetDisplayObject(createIfDoesntExist: true);
+				GameObject gameObject = m_pCtrlAnim.GetControladorAnimacion3d().GetDisplayObject(aCreateFlag: true);
 				if (gameObject != null)
 				{
 					GameToUnity.SetGameVisualDinamico(gameObject, m_pCtrlAnim.GetControladorAnimacion3d(), m_pVisualDinamico, (m_pBichoSonidosLogicos != null) ? m_pBichoSonidosLogicos.GetToken() : null);
@@ -3097,7 +3097,7 @@ public class CAnimador : ISavRWSerialise
 		{
 			return null;
 		}
-		return m_pCtrlAnim.GetControladorAnimacion3d().GetDisplayObject(createIfDoesntExist: false);
+		return m_pCtrlAnim.GetControladorAnimacion3d().GetDisplayObject(aCreateFlag: false);
 	}
 
 	/// <summary>
@@ -3250,7 +3250,7 @@ public class CAnimador : ISavRWSerialise
 	{
 		if (m_pCtrlAnim != null)
 		{
-			int jointID = m_pInfoAnim.GetJointID(pszNodo, bComprueba: true);
+			int jointID = m_pInfoAnim.GetJointID(pszNodo, bShowError: true);
 			if (jointID != -1)
 			{
 				if (bPagar)
@@ -3273,7 +3273,7 @@ public class CAnimador : ISavRWSerialise
 	{
 		if (m_pCtrlAnim != null)
 		{
-			int jointID = m_pInfoAnim.GetJointID(pszNodo, bComprueba: true);
+			int jointID = m_pInfoAnim.GetJointID(pszNodo, bShowError: true);
 			if (jointID != -1)
 			{
 				if (bPagar)
@@ -3534,7 +3534,7 @@ public class CAnimador : ISavRWSerialise
 						{
 							m_pBubbles.SetColors(descEscenario.GetBubblesColorR1(), descEscenario.GetBubblesColorG1(), descEscenario.GetBubblesColorB1(), descEscenario.GetBubblesColorR2(), descEscenario.GetBubblesColorG2(), descEscenario.GetBubblesColorB2());
 						}
-						m_pBubbles.ActivarSistema(bOnece: false);
+						m_pBubbles.ActivarSistema(aForcePlayFlag: false);
 						CVisualParticulas3D pVisualBurbujas = new CVisualParticulas3D();
 						pVisualBurbujas.Init(m_pBubbles);
 						m_pVisualDinamico.SetVisualGrafico(pVisualBurbujas, 3u);
@@ -3542,7 +3542,7 @@ public class CAnimador : ISavRWSerialise
 				}
 				else
 				{
-					m_pBubbles.ActivarSistema(bOnece: false);
+					m_pBubbles.ActivarSistema(aForcePlayFlag: false);
 				}
 				if (m_pBubbles != null)
 				{
@@ -4013,13 +4013,13 @@ public class CAnimador : ISavRWSerialise
 			{
 				m_pLanzallamas = new CPSystemLanzaLLamas();
 				m_pLanzallamas.Init(GameToUnity.ParticleSystem.flameThrower, m_VecPosAct, TVector3.Zero, m_nEscenario);
-				m_pLanzallamas.ActivarSistema(bOnece: false);
+				m_pLanzallamas.ActivarSistema(aForcePlayFlag: false);
 				CVisualParticulas3D pVisualLlamas = new CVisualParticulas3D();
 				pVisualLlamas.Init(m_pLanzallamas);
 			}
 			else
 			{
-				m_pLanzallamas.ActivarSistema(bOnece: true);
+				m_pLanzallamas.ActivarSistema(aForcePlayFlag: true);
 			}
 		}
 		else if (m_pLanzallamas != null)

@@ -45,8 +45,8 @@ public class CComporAsientoEscondite : CCompor
 		// means success.
 		if (num != 1)
 		{
-			m_Info.bsolocanijos = _pdata.FindKeyedBool("SOLO_CANIJOS", defaultValue: false);
-			m_Info.bhayqueagacharse = _pdata.FindKeyedBool("AGACHARSE", defaultValue: false);
+			m_Info.bsolocanijos = _pdata.FindKeyedBool("SOLO_CANIJOS", bValorDefecto: false);
+			m_Info.bhayqueagacharse = _pdata.FindKeyedBool("AGACHARSE", bValorDefecto: false);
 			// CUANTOS_CABEN is read as an int and cast to uint, so a negative value becomes a very
 			// large capacity.
 			m_Info.ucuantoscaben = (uint)_pdata.FindKeyedInt("CUANTOS_CABEN", 1);
@@ -61,7 +61,7 @@ public class CComporAsientoEscondite : CCompor
 			}
 			if (num == 0)
 			{
-				m_bSoloUsableUnaVez = _pdata.FindKeyedBool("SOLO_USABLE_UNA_VEZ", defaultValue: false);
+				m_bSoloUsableUnaVez = _pdata.FindKeyedBool("SOLO_USABLE_UNA_VEZ", bValorDefecto: false);
 			}
 			CMsb cMsb = _pdata.FindKey("TIPO_RECEPCION_IMPACTO");
 			if (cMsb != null)
@@ -138,7 +138,7 @@ public class CComporAsientoEscondite : CCompor
 			// more and nothing is targeting the seat.
 			if (estan_todos_muertos() || (m_Info.BichosVisibles.Cuenta() == 0 && !m_pBicho.GetEncuesta().CompruebaEresTargetDeAlguien()))
 			{
-				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, 4u, User: true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, 4u, bComunicaErrorSoloEnProcesoDeCarga: true);
 				m_uestado = 0u;
 			}
 		}
@@ -193,7 +193,7 @@ public class CComporAsientoEscondite : CCompor
 			// does not add it twice.
 			if ((m_pBicho.GetEstadoListas().GetFlags() & 4u) == 0)
 			{
-				Globals.g_pMundo.MeteBichoEnListas(m_pBicho, 4u, User: true);
+				Globals.g_pMundo.MeteBichoEnListas(m_pBicho, 4u, bComunicaErrorSoloEnProcesoDeCarga: true);
 			}
 			m_uestado = 1u;
 			TInfoAsientoEscondite.TItemHistorial tItemHistorial = new TInfoAsientoEscondite.TItemHistorial();
@@ -312,11 +312,11 @@ public class CComporAsientoEscondite : CCompor
 		}
 		if (m_pGestorPasajeros != null)
 		{
-			m_pGestorPasajeros.GestionPasajeroEntrando(pPasajeroAEntrar, bInicialDesdePart: false);
+			m_pGestorPasajeros.GestionPasajeroEntrando(pPasajeroAEntrar, bPostCarga: false);
 		}
 		if (m_bSoloUsableUnaVez)
 		{
-			m_pBicho.GetHabitaculo().SetFlagEntradaPermitida(bPermitida: false);
+			m_pBicho.GetHabitaculo().SetFlagEntradaPermitida(bFlag: false);
 		}
 	}
 
@@ -328,11 +328,11 @@ public class CComporAsientoEscondite : CCompor
 		}
 		if (m_pGestorPasajeros != null)
 		{
-			m_pGestorPasajeros.GestionPasajeroEntrando(pPasajeroAEntrar, bInicialDesdePart: false);
+			m_pGestorPasajeros.GestionPasajeroEntrando(pPasajeroAEntrar, bPostCarga: false);
 		}
 		if (m_bSoloUsableUnaVez)
 		{
-			m_pBicho.GetHabitaculo().SetFlagEntradaPermitida(bPermitida: false);
+			m_pBicho.GetHabitaculo().SetFlagEntradaPermitida(bFlag: false);
 		}
 	}
 
@@ -340,7 +340,7 @@ public class CComporAsientoEscondite : CCompor
 	{
 		if (m_pGestorPasajeros != null)
 		{
-			m_pGestorPasajeros.GestionPasajeroEntrando(pPasajeroAEntrar, bInicialDesdePart: false);
+			m_pGestorPasajeros.GestionPasajeroEntrando(pPasajeroAEntrar, bPostCarga: false);
 		}
 	}
 
@@ -493,7 +493,7 @@ public class CComporAsientoEscondite : CCompor
 			}
 			if ((m_pBicho.GetEstadoListas().GetFlags() & 4u) != 0 && m_Info.BichosVisibles.Cuenta() == 0)
 			{
-				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, 4u, User: true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, 4u, bComunicaErrorSoloEnProcesoDeCarga: true);
 				m_uestado = 0u;
 			}
 		}
