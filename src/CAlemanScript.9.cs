@@ -67,8 +67,8 @@ public partial class CAlemanScript : CCompor {
             CVigilador.TEstadoPublico Estado = m_pVigilador.GetEstadoPublico();
             switch(Estado)
             {
-            case CVigilador.TEstadoPublico.VIGIL_EJEC_VEC_A_PUNTO:
-            case CVigilador.TEstadoPublico.VIGIL_EJEC_FIJ_VIS_ENC_TARGET_O_PUNTO:
+            case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+            case CVigilador.TEstadoPublico.STP_FALLADO:
                 // comprobamos si el target que estábamos mirando sigue muerto, en ese 
                 // caso no le disparamos más, y nos ponemos a buscarlo (claro que se seguirá
                 // alertando a los compañeros que estén lejos)
@@ -130,8 +130,8 @@ public partial class CAlemanScript : CCompor {
     {
         switch(m_pVigilador.GetEstadoPublico())
         {
-        case CVigilador.TEstadoPublico.VIGIL_EJEC_VEC_A_PUNTO:
-        case CVigilador.TEstadoPublico.VIGIL_EJEC_FIJ_VIS_ENC_TARGET_O_PUNTO:
+        case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+        case CVigilador.TEstadoPublico.STP_FALLADO:
             // The first run in which the watcher is facing a point or target ends the search:
             // control goes back to the script and the marker is removed.
             VuelveAlScriptSiHay();

@@ -260,7 +260,7 @@ public partial class CAliadoScript : CCompor
 	/// </summary>
 	private void CompruebaEjecutaOrdenUsuarioEnCola()
 	{
-		if (m_OrdenUsuarioEnCola.m_Verbo != TOrdenUsuario.Verbo.Val.NULO)
+		if (m_OrdenUsuarioEnCola.m_Verbo != TOrdenUsuario.Verbo.Val.V_NULO)
 		{
 			CAcScript cAcScript = BuscaASPorOrdenUsuario(m_OrdenUsuarioEnCola);
 			if (cAcScript != null)

@@ -24,35 +24,35 @@ public partial class CAliadoScript:CCompor
         // The trailing numbers record each verb's integer value. Keep them in step with
         // TOrdenUsuario.Verbo when verbs are renumbered, because each one is also the array slot
         // being written.
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.MANDADO_A_POSICION] = IdAS.Val.ID_AS_NULO;                         //  0
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.VE_A]     = IdAS.Val.ID_AS_GOTO;                                   // 21
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.GOTO]     = IdAS.Val.ID_AS_GOTO;                                   // 22
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.EN_FORMACION]   = IdAS.Val.ID_AS_GOTO;                             // 20
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.USA_ESCALA]     = IdAS.Val.ID_AS_USAR_ESCALA;                      // 63
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.USA_ESCALERA]   = IdAS.Val.ID_AS_USAR_ESCALA;                      // 64
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.USA_ESCALA_AL_REVES]   = IdAS.Val.ID_AS_USAR_ESCALA;              // 67
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.USA_ESCALERA_AL_REVES]   = IdAS.Val.ID_AS_USAR_ESCALA;             // 65
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.USA_TUBERIA_A_DESCENDER]   = IdAS.Val.ID_AS_USAR_ESCALA;           // 66
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_NULO] = IdAS.Val.ID_AS_NULO;                         //  0
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR]     = IdAS.Val.ID_AS_GOTO;                                   // 21
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_AVANZA_SEGUN_PAD]     = IdAS.Val.ID_AS_GOTO;                                   // 22
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_VETE_A_PUNTO]   = IdAS.Val.ID_AS_GOTO;                             // 20
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_USA_ESCALA]     = IdAS.Val.ID_AS_USAR_ESCALA;                      // 63
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_USA_ACCESO_A_ESCALA]   = IdAS.Val.ID_AS_USAR_ESCALA;                      // 64
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_BAJA_ESCALA]   = IdAS.Val.ID_AS_USAR_ESCALA;              // 67
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_PAUSA_ESCALADA]   = IdAS.Val.ID_AS_USAR_ESCALA;             // 65
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_SUBE_ESCALA]   = IdAS.Val.ID_AS_USAR_ESCALA;           // 66
         // At 352 this is the highest verb mapped here, close to the 358-slot limit of the table.
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.USA_TUBERIA_A_SUBIR]   = IdAS.Val.ID_AS_USAR_ESCALA;               // 352
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.BEAM_UP_SCOTTY]   = IdAS.Val.ID_AS_USAR_TRANSFER;                  // 43
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.AGACHATE] = IdAS.Val.ID_AS_CAMBIAR_POSTURA;                        // 23
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.ANDA]     = IdAS.Val.ID_AS_CAMBIAR_POSTURA;                        // 24
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.CORRE]    = IdAS.Val.ID_AS_CAMBIAR_POSTURA;                        // 25
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.PON_EN_APOSTADO]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;               // 145
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.NO_SE_DISPARA_CADA_VEZ]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;        // 146
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.ALERTA]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;                        // 147
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.LIMITATE_A_DISPARAR]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;           // 148
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.SE_DISPARA_CADA_VEZ]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;           // 149
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.GUIA_A]   = IdAS.Val.ID_AS_GUIA;                                   // 161
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.SIGUEME]  = IdAS.Val.ID_AS_GUIA;                                   // 162
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.COMUNICA_A]   = IdAS.Val.ID_AS_USAR_RADIO;                          // 222
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.ABRE_PUERTA]   = IdAS.Val.ID_AS_ABRIR_PUERTA_INTERIOR;             // 219
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.ENTRA_EN_VEHICULO]   = IdAS.Val.ID_AS_ENTRAR_EN_VEHICULO;          // 27
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.ACTUA_SOBRE]   = IdAS.Val.ID_AS_ACTUAR_SOBRE;                      // 342
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_USA_ESCALA_CON_PAD]   = IdAS.Val.ID_AS_USAR_ESCALA;               // 352
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_USA_TRANSFER]   = IdAS.Val.ID_AS_USAR_TRANSFER;                  // 43
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_AGACHATE] = IdAS.Val.ID_AS_CAMBIAR_POSTURA;                        // 23
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_LEVANTATE]     = IdAS.Val.ID_AS_CAMBIAR_POSTURA;                        // 24
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_AGACHA_LEVANTA]    = IdAS.Val.ID_AS_CAMBIAR_POSTURA;                        // 25
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_PONTE_DEPIE]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;               // 145
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_TUMBATE]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;        // 146
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_ARRODILLATE]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;                        // 147
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_PARAPETATE_ABAJO]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;           // 148
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_PARAPETATE_DE_PIE]   = IdAS.Val.ID_AS_CAMBIAR_POSTURA;           // 149
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_MANDA_QUE_TE_SIGA]   = IdAS.Val.ID_AS_GUIA;                                   // 161
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_MANDA_QUE_ESPERE]  = IdAS.Val.ID_AS_GUIA;                                   // 162
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_USA_RADIO]   = IdAS.Val.ID_AS_USAR_RADIO;                          // 222
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_ABRE_CIERRA_PUERTA_INTERIOR]   = IdAS.Val.ID_AS_ABRIR_PUERTA_INTERIOR;             // 219
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_MONTA_VEHICULO]   = IdAS.Val.ID_AS_ENTRAR_EN_VEHICULO;          // 27
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_ACTUAR_SOBRE]   = IdAS.Val.ID_AS_ACTUAR_SOBRE;                      // 342
         // This verb sends the character to the same routine as ABRE_PUERTA, not to a routine of
         // its own.
-        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.ACECHOS_ON]   = IdAS.Val.ID_AS_ABRIR_PUERTA_INTERIOR;              // 191
+        TablaVerboAS[(int)TOrdenUsuario.Verbo.Val.V_ABRE_CON_LLAVE]   = IdAS.Val.ID_AS_ABRIR_PUERTA_INTERIOR;              // 191
     }
 
 

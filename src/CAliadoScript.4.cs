@@ -264,8 +264,8 @@ public partial class CAliadoScript : CCompor
 		{
 			switch(m_pVigilador.GetEstadoPublico())
 			{
-				case CVigilador.TEstadoPublico.EP_MIRANDO:
-				case CVigilador.TEstadoPublico.EP_VIENDO:
+				case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+				case CVigilador.TEstadoPublico.STP_FALLADO:
 					PonEnSubEstado_SSTS_DIS_DISPARANDO();
 					break;
 			}
@@ -501,8 +501,8 @@ public partial class CAliadoScript : CCompor
 		{
 			switch(m_pVigilador.GetEstadoPublico())
 			{
-				case CVigilador.TEstadoPublico.EP_MIRANDO:
-				case CVigilador.TEstadoPublico.EP_VIENDO:
+				case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+				case CVigilador.TEstadoPublico.STP_FALLADO:
 					PonEnSubEstado_SSTS_APO_APOSTANDOSE();
 					break;
 			}

@@ -576,7 +576,7 @@ public partial class CAliadoScript : CCompor
 			CVigilador.TEstadoPublico estadoPublico = this.m_pVigilador.GetEstadoPublico();
 			// The script is resumed once the look-around reports either its start or its end
 			// state.
-			if (estadoPublico == CVigilador.TEstadoPublico.MIRANDO_LADOS_INI || estadoPublico == CVigilador.TEstadoPublico.MIRANDO_LADOS_FIN)
+			if (estadoPublico == CVigilador.TEstadoPublico.STP_CUMPLIDO || estadoPublico == CVigilador.TEstadoPublico.STP_FALLADO)
 			{
 				this.m_bHeInterrumpidoScript = true;
 				this.FinDeEstado();

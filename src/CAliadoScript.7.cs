@@ -51,7 +51,7 @@ public partial class CAliadoScript : CCompor
 			return;
 		}
 		m_nTiempo_STI_APOSTADO_VENTANA--;
-		if (m_TargetVisto_STI_APOSTADO_VENTANA.GetBichoAunqueSeaDummy() != null && m_pVigilador != null && m_pVigilador.GetEstadoPublico() != CVigilador.TEstadoPublico.EP_DEAMBULA)
+		if (m_TargetVisto_STI_APOSTADO_VENTANA.GetBichoAunqueSeaDummy() != null && m_pVigilador != null && m_pVigilador.GetEstadoPublico() != CVigilador.TEstadoPublico.STP_EJECUTANDO)
 		{
 			m_pVigilador.FijaVistaEnTarget(m_TargetVisto_STI_APOSTADO_VENTANA, 146u);
 		}
@@ -229,10 +229,10 @@ public partial class CAliadoScript : CCompor
 		{
 			switch (m_pVigilador.GetEstadoPublico())
 			{
-			case CVigilador.TEstadoPublico.EP_DEAMBULA:
+			case CVigilador.TEstadoPublico.STP_EJECUTANDO:
 				break;
-			case CVigilador.TEstadoPublico.EP_CABEZADO:
-			case CVigilador.TEstadoPublico.EP_ESCANEANDO:
+			case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+			case CVigilador.TEstadoPublico.STP_FALLADO:
 				if (m_TargetVisto_STI_DISPARANDO.Asignado())
 				{
 					PonEnSubEstado_SSTI_DIS_DISPARANDO();
@@ -444,8 +444,8 @@ public partial class CAliadoScript : CCompor
 		{
 			switch (m_pVigilador.GetEstadoPublico())
 			{
-			case CVigilador.TEstadoPublico.EP_CABEZADO:
-			case CVigilador.TEstadoPublico.EP_ESCANEANDO:
+			case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+			case CVigilador.TEstadoPublico.STP_FALLADO:
 				PonEnSubEstado_SSTI_MAB_DISPARANDO();
 				break;
 			}

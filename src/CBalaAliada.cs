@@ -149,7 +149,7 @@ public class CBalaAliada : CBala
 	public override bool EsSensible(CBicho pBicho)
 	{
 		// Es sensible a los alemanes y a las criaturas, salvo si el bicho empezó siendo personaje
-		return ((pBicho.GetTipoBando() == (uint)CBicho.TBichoTipoBando.BICHO_BANDO_ALEMAN || pBicho.GetTipoBando() == (uint)CBicho.TBichoTipoBando.BICHO_BANDO_CRIATURA) && pBicho.GetTipoBandoInicial() != (uint)CBicho.TBichoTipoBando.BICHO_BANDO_PERSONAJE);
+		return ((pBicho.GetTipoBando() == (uint)CBicho.TTipoBando.TB_ALEMAN || pBicho.GetTipoBando() == (uint)CBicho.TTipoBando.TB_NEUTRAL) && pBicho.GetTipoBandoInicial() != (uint)CBicho.TTipoBando.TB_ALIADO);
 	}
 	public override void NotificaChocaCon(CBicho pBicho)
 	{

@@ -51,7 +51,7 @@ public partial class CBicho : CReceptorMensajes
         // Every Init call takes a new frame ID from the shared counter, even when the
         // initialisation later fails.
         m_frameID = OriginalGame.s_fixedFrameGen++;
-        int iRetWin = (int)TRetCodes.RET_OK;
+        int iRetWin = Base.RET_OK;
 
         // End releases the previous state only if this entity was valid. BorraVars then resets the
         // fields, so calling Init again on a used instance starts from scratch.
@@ -59,7 +59,7 @@ public partial class CBicho : CReceptorMensajes
         BorraVars();
 
         // ***** Token *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             // A missing TOKEN still sets the token to "DESCONOCIDO" so it can be named in logs.
             // The whole Init still fails, and every later keyed step is skipped.
@@ -86,7 +86,7 @@ public partial class CBicho : CReceptorMensajes
         }
         else
         {
-            if (iRetWin == (int)TRetCodes.RET_OK)
+            if (iRetWin == Base.RET_OK)
             {
                 CMsb pMsbKey = pMsb.FindKey("POS");
                 if (pMsbKey != null)
@@ -97,11 +97,11 @@ public partial class CBicho : CReceptorMensajes
         }
 
         // ***** Bicho SIN colisión y SIN Render *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
             m_bEsFantasma = pMsb.FindKeyedBool("BICHO_ES_FANTASMA", false);
 
         // ***** Ángulo *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("ANGULO");
             if (pMsbKey != null)
@@ -111,7 +111,7 @@ public partial class CBicho : CReceptorMensajes
         }
 
         // ***** Radio Extra Manejo *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("RADIOEXTRAMANEJO");
             if (pMsbKey != null)
@@ -124,7 +124,7 @@ public partial class CBicho : CReceptorMensajes
         Init_Sector();
 
         // ***** Volumen de colisión *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("VOLCOLISION");
             // Every optional block below follows the same rule: a missing key leaves the defaults
@@ -135,12 +135,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_VolColision(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** Tipo de Colisión *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("TIPOCOLISION");
             int iRetCode = 1;
@@ -148,12 +148,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_TipoColision(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** Vista *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("VISTA");
             int iRetCode = 1;
@@ -161,12 +161,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_Vista(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** Animador *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("ANIMADOR");
             int iRetCode = 1;
@@ -174,12 +174,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_Animador(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** Motor *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("MOTOR");
             int iRetCode = 1;
@@ -187,12 +187,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_Motor(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** PuntoManejo *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("PUNTOMANEJO");
             int iRetCode = 1;
@@ -200,12 +200,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_PuntoManejo(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** UsaHab *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("USAHAB");
             int iRetCode = 1;
@@ -213,12 +213,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_UsaHab(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** Acciones *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("ACCIONES");
             int iRetCode = 1;
@@ -226,12 +226,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_Acciones(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** ColorPuntoLibreta *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("COLORPUNTOLIBRETA");
             int iRetCode = 1;
@@ -239,12 +239,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_ColorPuntoLibreta(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** ZonaSeleccion *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("ZONASELECCION");
             int iRetCode = 1;
@@ -252,7 +252,7 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_ZonaSeleccion(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
@@ -272,7 +272,7 @@ public partial class CBicho : CReceptorMensajes
         m_pEncuesta.Attach(this);
 
         // ***** ¿Puede Conducir? *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("PUEDE_CONDUCIR");
             int iRetCode = 1;
@@ -280,12 +280,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_PuedeConducir(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** Bicho en cuadricula *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("BICHOENCUAD");
             int iRetCode = 1;
@@ -293,12 +293,12 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_BichoEnCuadricula(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
         // ***** Remolque *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("REMOLQUE");
             int iRetCode = 1;
@@ -306,11 +306,11 @@ public partial class CBicho : CReceptorMensajes
             if (pMsbKey != null)
                 iRetCode = Init_Remolque(pMsbKey);
 
-            if (pMsbKey != null && iRetCode != (int)TRetCodes.RET_OK)
+            if (pMsbKey != null && iRetCode != Base.RET_OK)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             // m_bOk becomes true before the second block of initialisation, so the Init_* calls
             // below see the entity as valid. If any later step fails, the check near the end calls
@@ -336,7 +336,7 @@ public partial class CBicho : CReceptorMensajes
             }
 
             // Creaciones
-            if (iRetWin == (int)TRetCodes.RET_OK)
+            if (iRetWin == Base.RET_OK)
             {
                 // A grid built from the weapon animation replaces both the CONTENEDOR container
                 // and the MICUADRICULA and fallback grid steps, which check
@@ -357,7 +357,7 @@ public partial class CBicho : CReceptorMensajes
             }
 
             // ***** Cuadricula *****
-            if (iRetWin == (int)TRetCodes.RET_OK && !bCreadoCuadriculaNueva)
+            if (iRetWin == Base.RET_OK && !bCreadoCuadriculaNueva)
             {
                 CMsb pMsbKeyCuad = pMsb.FindKey("MICUADRICULA");
                 int iRetCode = 1;
@@ -365,7 +365,7 @@ public partial class CBicho : CReceptorMensajes
                 if (pMsbKeyCuad != null)
                     iRetCode = Init_MiCuadricula(pMsbKeyCuad);
 
-                if (pMsbKeyCuad != null && iRetCode != (int)TRetCodes.RET_OK)
+                if (pMsbKeyCuad != null && iRetCode != Base.RET_OK)
                     iRetWin = Base.RET_FAIL_TRAP();
             }
 
@@ -373,8 +373,8 @@ public partial class CBicho : CReceptorMensajes
             // or from the weapon animation and the entity is not marked SINMOCHILA. Its size and
             // type come from the info table entry for this token. An entry with CUADRICULA_NULA or
             // no entry leaves the entity without a grid.
-            if (iRetWin == (int)TRetCodes.RET_OK && !bCreadoCuadriculaNueva && !bSinMochila && m_pCuadricula == null
-                && GetTipoBandoInicial() == (uint)TipoTropa.TT_ALIADO) 
+            if (iRetWin == Base.RET_OK && !bCreadoCuadriculaNueva && !bSinMochila && m_pCuadricula == null
+                && GetTipoBandoInicial() == (uint)TTipoBando.TB_ALIADO) 
             {
                 TInfoCuadricula pInfoCuadricula = TablaInfo.FindInfoCuadriculaPorToken(GetToken());
                 if (pInfoCuadricula != null && pInfoCuadricula.TipoCuadricula != TipoCuadricula.Val.CUADRICULA_NULA)
@@ -384,19 +384,19 @@ public partial class CBicho : CReceptorMensajes
                     if (m_pContenedor == null)
                     {
                         m_pContenedor = new CContenedor();
-                        iRetWin = (m_pContenedor != null) ? (int)TRetCodes.RET_OK : Base.RET_FAIL_TRAP();
-                        if (iRetWin == (int)TRetCodes.RET_OK)
+                        iRetWin = (m_pContenedor != null) ? Base.RET_OK : Base.RET_FAIL_TRAP();
+                        if (iRetWin == Base.RET_OK)
                             iRetWin = m_pContenedor.Init(this);
                     }
 
-                    if (iRetWin == (int)TRetCodes.RET_OK)
+                    if (iRetWin == Base.RET_OK)
                     {
                         CCuadriculaInv pCuadricula = new CCuadriculaInv();
-                        iRetWin = (pCuadricula != null) ? (int)TRetCodes.RET_OK : Base.RET_FAIL_TRAP();
-                        if (iRetWin == (int)TRetCodes.RET_OK)
+                        iRetWin = (pCuadricula != null) ? Base.RET_OK : Base.RET_FAIL_TRAP();
+                        if (iRetWin == Base.RET_OK)
                             iRetWin = pCuadricula.Init(this, pInfoCuadricula.iAncho, pInfoCuadricula.iAlto, pInfoCuadricula.TipoCuadricula);
 
-                        if (iRetWin == (int)TRetCodes.RET_OK)
+                        if (iRetWin == Base.RET_OK)
                             PonCuadricula(pCuadricula);       
                     }
                 }
@@ -405,12 +405,12 @@ public partial class CBicho : CReceptorMensajes
             // ***** Velocidades prefijadas *****
             if (pMsb.FindKeyedBool("VELOCIDADES_PREFIJADAS", false)) 
             {
-                GetFlags().Set((uint)TFlags.BICHO_FLAG_EMOCIONES_PREFIJADAS);
+                GetFlags().Set((uint)TFlags.FL_VELOCIDADES_PREFIJADAS);
             }
 
 
             // ***** Dummy *****
-            if (iRetWin == (int)TRetCodes.RET_OK)
+            if (iRetWin == Base.RET_OK)
             {
                 CMsb pMsbKeyDummy = pMsb.FindKey("DUMMY");
                 int iRetCode = 1;
@@ -418,12 +418,12 @@ public partial class CBicho : CReceptorMensajes
                 if (pMsbKeyDummy != null)
                     iRetCode = Init_Dummy(pMsbKeyDummy);
 
-                if (pMsbKeyDummy != null && iRetCode != (int)TRetCodes.RET_OK)
+                if (pMsbKeyDummy != null && iRetCode != Base.RET_OK)
                     iRetWin = Base.RET_FAIL_TRAP();
             }
 
             // ***** GestorEstadosLogicos *****
-            if (iRetWin == (int)TRetCodes.RET_OK)
+            if (iRetWin == Base.RET_OK)
             {
                 CMsb pMsbKeyGel = pMsb.FindKey("GEL");
                 int iRetCode = 1;
@@ -431,12 +431,12 @@ public partial class CBicho : CReceptorMensajes
                 if (pMsbKeyGel != null)
                     iRetCode = Init_GestorEstadosLogicos(pMsbKeyGel);
 
-                if (pMsbKeyGel != null && iRetCode != (int)TRetCodes.RET_OK)
+                if (pMsbKeyGel != null && iRetCode != Base.RET_OK)
                     iRetWin = Base.RET_FAIL_TRAP();
             }
 
             // ***** Habitáculo *****
-            if (iRetWin == (int)TRetCodes.RET_OK)
+            if (iRetWin == Base.RET_OK)
             {
                 CMsb pMsbKeyHab = pMsb.FindKey("HABITACULO");
                 int iRetCode = 1;
@@ -444,12 +444,12 @@ public partial class CBicho : CReceptorMensajes
                 if (pMsbKeyHab != null)
                     iRetCode = Init_Habitaculo(pMsbKeyHab);
 
-                if (pMsbKeyHab != null && iRetCode != (int)TRetCodes.RET_OK)
+                if (pMsbKeyHab != null && iRetCode != Base.RET_OK)
                     iRetWin = Base.RET_FAIL_TRAP();
             }
 
             // ***** Bicho Variable *****
-            if (iRetWin == (int)TRetCodes.RET_OK)
+            if (iRetWin == Base.RET_OK)
             {
                 CMsb pMsbKeyBichos = pMsb.FindKey("BICHOS");
                 int iRetCode = 1;
@@ -457,12 +457,12 @@ public partial class CBicho : CReceptorMensajes
                 if (pMsbKeyBichos != null)
                     iRetCode = Globals.g_pMundo.Init_Bichos(pMsbKeyBichos, this);
 
-                if (pMsbKeyBichos != null && iRetCode != (int)TRetCodes.RET_OK)
+                if (pMsbKeyBichos != null && iRetCode != Base.RET_OK)
                     iRetWin = Base.RET_FAIL_TRAP();
             }
 
             // ***** Comportamiento *****
-            if (iRetWin == (int)TRetCodes.RET_OK)
+            if (iRetWin == Base.RET_OK)
             {
                 CMsb pMsbKeyCompor = pMsb.FindKey("COMPORTAMIENTO");
                 int iRetCode = 1;
@@ -470,7 +470,7 @@ public partial class CBicho : CReceptorMensajes
                 if (pMsbKeyCompor != null)
                     iRetCode = Init_Comportamiento(pMsbKeyCompor);
 
-                if (pMsbKeyCompor != null && iRetCode != (int)TRetCodes.RET_OK)
+                if (pMsbKeyCompor != null && iRetCode != Base.RET_OK)
                     iRetWin = Base.RET_FAIL_TRAP();
             }
 
@@ -487,15 +487,15 @@ public partial class CBicho : CReceptorMensajes
 
 
         // iHTip
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             // Si téngo ficha técnica en tabla info, me olvido de HTIP
-            m_iHTip = (uint)(GetTipoBandoInicial() == (uint)TipoTropa.TT_ALIADO ? TablaInfo.FindFLIPorToken(GetToken()) : 0);
+            m_iHTip = (uint)(GetTipoBandoInicial() == (uint)TTipoBando.TB_ALIADO ? TablaInfo.FindFLIPorToken(GetToken()) : 0);
             if (m_iHTip == 0)
             {
                 string pStr = "";
 
-                if (iRetWin == (int)TRetCodes.RET_OK)
+                if (iRetWin == Base.RET_OK)
                 {
                     CMsb pMsbKey = pMsb.FindKey("HTIP");
                     pStr = (pMsbKey != null) ? pMsbKey.GetStr() : "";
@@ -507,24 +507,24 @@ public partial class CBicho : CReceptorMensajes
 		}
 
         // ***** Transferible a Alemán *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
             m_bSoyTransferibleAAleman = pMsb.FindKeyedBool("TRANSFERIBLEAALEMAN", false);
 
         // ***** Transferible a Chusma *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
             m_bSoyTransferibleAChusma = pMsb.FindKeyedBool("TRANSFERIBLEACHUSMA", false);
 
         // ***** Peso en gramos *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
             m_uPesoEnGramos = (uint)pMsb.FindKeyedInt("PESOENGRAMOS", 0);
 
         // ***** Color para siluetas del Personaje virtual *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             // Flasheo
             if (pMsb.FindKeyedBool("NUNCA_FLASHEABLE", false)) 
             {
-                m_FlagsFlasheo.Set((uint)TFlagsFlasheo.BICHO_FLASHEO_NUNCA_FLASHEABLE);
+                m_FlagsFlasheo.Set((uint)TFlagsFlasheo.FL_NUNCA_FLASHEABLE);
             }
 
             // color flasheable
@@ -541,16 +541,16 @@ public partial class CBicho : CReceptorMensajes
 
             // Tipo silueta virtual
             m_uTipoSiluetaVirtual = (pMsb.FindKey("SILUETA_VIRTUAL_BITMAP_DUMMY") != null) ?
-                (uint)TTipoSiluetaVirtual.TIPO_SILUETA_VIRTUAL_BITMAP_DUMMY : m_uTipoSiluetaVirtual;
+                (uint)TTipoSiluetaVirtual.TSV_BITMAPDUMMY : m_uTipoSiluetaVirtual;
             m_uTipoSiluetaVirtual = pMsb.FindKeyedBool("SILUETA_VIRTUAL_ZONA_SELECCION", false) ?
-                (uint)TTipoSiluetaVirtual.TIPO_SILUETA_VIRTUAL_ZONA_SELECCION : m_uTipoSiluetaVirtual;
+                (uint)TTipoSiluetaVirtual.TSV_ZONASELECCION : m_uTipoSiluetaVirtual;
 
-            if (m_uTipoSiluetaVirtual == (uint)TTipoSiluetaVirtual.TIPO_SILUETA_VIRTUAL_BITMAP_DUMMY)
+            if (m_uTipoSiluetaVirtual == (uint)TTipoSiluetaVirtual.TSV_BITMAPDUMMY)
                 CreaSiluetaVirtual_BitmapDummy(pMsb.FindKey("SILUETA_VIRTUAL_BITMAP_DUMMY"));
         }
 
         // ***** Token de la foto JPG *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             CMsb pMsbKey = pMsb.FindKey("JPG");
             if (pMsbKey != null)
@@ -558,30 +558,30 @@ public partial class CBicho : CReceptorMensajes
         }
 
         // ***** Nuevo Elemento transfer de este punto *****
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        if (iRetWin == Base.RET_OK)
         {
             m_pElementoTransferPasado = new TElementoTransfer();
             if (m_pElementoTransferPasado == null)
                 iRetWin = Base.RET_FAIL_TRAP();
         }
 
-        if (iRetWin == (int)TRetCodes.RET_OK && pMsb.FindKeyedBool("NO_RECIBE_IMPACTOS_DE_BALA", false))
+        if (iRetWin == Base.RET_OK && pMsb.FindKeyedBool("NO_RECIBE_IMPACTOS_DE_BALA", false))
         {
-            m_Flags.Set((uint)TFlags.BICHO_FLAG_NO_RECIBE_IMPACTOS_DE_BALA);
+            m_Flags.Set((uint)TFlags.FL_NO_RECIBE_IMPACTOS_DE_BALA);
         }
 
         // Any failure releases everything allocated so far and leaves the entity invalid, so the
         // caller only gets RET_FAIL.
-        if (iRetWin != (int)TRetCodes.RET_OK)
+        if (iRetWin != Base.RET_OK)
         {
             LiberaVars();
             m_bOk = false;
         }
 
         // Ok o no?
-        if (!IsOk()) return (int)TRetCodes.RET_FAIL;
+        if (!IsOk()) return Base.RET_FAIL;
 
-        return (int)TRetCodes.RET_OK;
+        return Base.RET_OK;
     }
 
     /// <summary>
@@ -591,7 +591,7 @@ public partial class CBicho : CReceptorMensajes
     /// </summary>
     public int Init(string _psztoken, string _pszbando, string _psztip, CPuntoManejo _ppuntomanejo)
     {
-        int iRetWin = (int)TRetCodes.RET_FAIL;
+        int iRetWin = Base.RET_FAIL;
 
         End();
         BorraVars();
@@ -606,8 +606,8 @@ public partial class CBicho : CReceptorMensajes
         // Only takes a handle point that is already valid. Otherwise the one cleared by BorraVars
         // stays.
         if (_ppuntomanejo != null && _ppuntomanejo.IsOk()) m_pPuntoManejo = _ppuntomanejo;
-        m_bOk = iRetWin != (int)TRetCodes.RET_FAIL;
-        if (iRetWin == (int)TRetCodes.RET_OK)
+        m_bOk = iRetWin != Base.RET_FAIL;
+        if (iRetWin == Base.RET_OK)
         {
             m_pElementoTransferPasado = new TElementoTransfer();
             if (m_pElementoTransferPasado == null)
@@ -770,7 +770,7 @@ public partial class CBicho : CReceptorMensajes
             if(EstaMuerto() && MapData.Instance().GetMapID() == MapData.MapID.PA
                 && m_pAnimador.GetCtrlAnim().GetControladorAnimacion3d().m_lastClipIndex == 6)
             {
-                m_pAnimador.GetCtrlAnim().GetControladorAnimacion3d().Play(44);
+                m_pAnimador.GetCtrlAnim().GetControladorAnimacion3d().Play(44, false, 0f);
             }
         }
     }
@@ -837,9 +837,9 @@ public partial class CBicho : CReceptorMensajes
             bRet = bFlasheable || bRunSilDummy || bRunSilDummy2;
             if (!bRet)
             {
-                if (FlagsFlash_IsSet((uint)TFlashSeleccion.SEL_FLASH_SELECCION))
+                if (FlagsFlash_IsSet((uint)TFlagsFlasheo.FL_FLASHEABLE_SELECCION))
                 {
-                    FlagsFlash_Clear((uint)TFlashSeleccion.SEL_FLASH_SELECCION);
+                    FlagsFlash_Clear((uint)TFlagsFlasheo.FL_FLASHEABLE_SELECCION);
                     m_bPendienteLanzarFlasheadoPorSeleccion = false;
                 }
             }
@@ -850,7 +850,7 @@ public partial class CBicho : CReceptorMensajes
         // is used.
         if (m_pAnimadorSilueta != null)
         {
-            if (m_uTipoSiluetaVirtual == (uint)TTipoSiluetaVirtual.TIPO_SILUETA_VIRTUAL_ZONA_SELECCION)
+            if (m_uTipoSiluetaVirtual == (uint)TTipoSiluetaVirtual.TSV_ZONASELECCION)
             {
                 TVector3 v3PosFix = m_pZonaSeleccion.TienePosFijada() ? m_pZonaSeleccion.GetPos() : m_DescPos.Posicion;
                 TAngulo Ang = m_pZonaSeleccion.TienePosFijada() ? TAngulo.c_ZeroAng : m_Angulo;
@@ -886,7 +886,7 @@ public partial class CBicho : CReceptorMensajes
         m_eTipoBicho = _tb;
         m_pvInfoEspecial = _pvInfoEspecial;                
         // Setting the type also sets idAliado, which is CHUSMA only for TPB_CHUSMA.
-        idAliado = (m_eTipoBicho == TipoBicho.TPB_CHUSMA) ? IdAliado.Val.CHUSMA : IdAliado.Val.OTRO;
+        idAliado = (m_eTipoBicho == TipoBicho.TPB_CHUSMA) ? IdAliado.Val.ID_CHUSMA : IdAliado.Val.ID_NULO;
     }
 
     // Gestión del campo de la libreta donde saldra el bicho
@@ -914,6 +914,10 @@ public partial class CBicho : CReceptorMensajes
     public void SetColorPuntoLibreta(TColorPuntoLibreta Color) { m_ColorPuntoLibreta = Color; }
 
     // Bando
+    /// <summary>
+    /// Side numbers as Init_Bando sets them from the BANDO key: ALIADO 0, ALEMAN 1, NEUTRAL 2.
+    /// </summary>
+    public enum TTipoBando : uint { TB_ALIADO = 0, TB_ALEMAN = 1, TB_NEUTRAL = 2 }
     public uint GetTipoBando() { return m_uTipoBandoActual; }
     public uint GetTipoBandoInicial() { return m_uTipoBandoInicial; }
     /// <summary>
@@ -923,11 +927,11 @@ public partial class CBicho : CReceptorMensajes
     public void SetTipoBando(uint uBando)
     {
         // Primero lo sacamos de la lista del bando en el que está todavía
-        if (m_uTipoBandoActual == (uint)TipoTropa.TT_ALIADO)
+        if (m_uTipoBandoActual == (uint)TTipoBando.TB_ALIADO)
         {
             Globals.g_pMundo.SacaBichoDeListaBandoAliado(this);
         }
-        if (m_uTipoBandoActual == (uint)TipoTropa.TT_ALEMAN)
+        if (m_uTipoBandoActual == (uint)TTipoBando.TB_ALEMAN)
         {
             Globals.g_pMundo.SacaBichoDeListaBandoAleman(this);
         }
@@ -936,11 +940,11 @@ public partial class CBicho : CReceptorMensajes
         m_uTipoBandoActual = uBando;
 
         // Metemos el bicho en su nueva lista de bando
-        if (m_uTipoBandoActual == (uint)TipoTropa.TT_ALIADO)
+        if (m_uTipoBandoActual == (uint)TTipoBando.TB_ALIADO)
         {
             Globals.g_pMundo.MeteBichoEnListaBandoAliado(this);
         }
-        if (m_uTipoBandoActual == (uint)TipoTropa.TT_ALEMAN)
+        if (m_uTipoBandoActual == (uint)TTipoBando.TB_ALEMAN)
         {
             Globals.g_pMundo.MeteBichoEnListaBandoAleman(this);
         }

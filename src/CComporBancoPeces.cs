@@ -705,15 +705,15 @@ public class CComporBancoPeces : CCompor
                 CEscala pEscala = pRuta.GetEscala(EstadoRuta);                
                 switch(pRuta.Avanzar(EstadoRuta))
                 {
-                    case CRuta.TAccionAlAvanzar.PARAR:
-                    case CRuta.TAccionAlAvanzar.CIRCULAR_INDEFINIDAMENTE:
-                    case CRuta.TAccionAlAvanzar.REC_AVANCE_CIRCULAR_1_VEZ:
-                    case CRuta.TAccionAlAvanzar.AVANZAR_ALEATORIO_CON_CONTROL:
+                    case CRuta.TAccionAlAvanzar.TA_STOPPED:
+                    case CRuta.TAccionAlAvanzar.TA_JUMP:
+                    case CRuta.TAccionAlAvanzar.TA_RUTA_FINAL:
+                    case CRuta.TAccionAlAvanzar.TA_EXIT:
                         {
 
                         }
                         break;
-                    case CRuta.TAccionAlAvanzar.REC_AVANCE_CIRCULAR_INDEFINIDAMENTE:
+                    case CRuta.TAccionAlAvanzar.TA_SEGUIR:
                         {
                             CEscala.TVerbo verbo = pEscala.m_pAccion.Verbo;
                             if (verbo== CEscala.TVerbo.V_IR_A_PUNTO)

@@ -347,9 +347,9 @@ public class CComporCopilotoAleman : CCompor
         CVigilador.TEstadoPublico iEstado = m_pVigilador.GetEstadoPublico();
         switch (iEstado)
         {
-            case CVigilador.TEstadoPublico.ST_EJECUTANDO: break;
-            case CVigilador.TEstadoPublico.ST_CUMPLIDO:
-            case CVigilador.TEstadoPublico.ST_FALLADO:
+            case CVigilador.TEstadoPublico.STP_EJECUTANDO: break;
+            case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+            case CVigilador.TEstadoPublico.STP_FALLADO:
                 {
                     PonEnEstado_Vigilando();
                 }
@@ -399,9 +399,9 @@ public class CComporCopilotoAleman : CCompor
         CVigilador.TEstadoPublico iEstado = m_pVigilador.GetEstadoPublico();
         switch (iEstado)
         {
-            case CVigilador.TEstadoPublico.ST_EJECUTANDO: break;
-            case CVigilador.TEstadoPublico.ST_CUMPLIDO:
-            case CVigilador.TEstadoPublico.ST_FALLADO:
+            case CVigilador.TEstadoPublico.STP_EJECUTANDO: break;
+            case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+            case CVigilador.TEstadoPublico.STP_FALLADO:
                 {
                     // Facing ends both on success and failure; fire only if the target is still
                     // seen, else look around.

@@ -977,7 +977,7 @@ public class CComporPajaro : CCompor
 
                 switch (Resultado)
                 {
-                    case CRuta.TAccionAlAvanzar.AAA_OK_AVANZA:
+                    case CRuta.TAccionAlAvanzar.TA_SEGUIR:
                         {
                             switch (pEscalapajaro.m_pAccion.Verbo)
                             {
@@ -1023,9 +1023,9 @@ public class CComporPajaro : CCompor
                             }
                         }
                         break;
-                    case CRuta.TAccionAlAvanzar.AAA_ERROR_NO_ESCALA_DISPONIBLE:
-                    case CRuta.TAccionAlAvanzar.AAA_ERROR_VERSION_RUTA_INEXISTENTE:
-                    case CRuta.TAccionAlAvanzar.AAA_ERROR_ESTADO_INDEFINIDO:
+                    case CRuta.TAccionAlAvanzar.TA_RUTA_FINAL:
+                    case CRuta.TAccionAlAvanzar.TA_EXIT:
+                    case CRuta.TAccionAlAvanzar.TA_STOPPED:
                         continue;
                 }
             }
