@@ -90,7 +90,7 @@ public partial class CAlemanScript : CCompor
         CBicho.TEstadoFisico estadoFisico = this.m_pBicho.GetEstadoFisico();
         // The item timer only runs in these body states. In any other state it freezes at its
         // current value rather than resetting.
-        if (estadoFisico == CBicho.TEstadoFisico.FST_NULO || estadoFisico == CBicho.TEstadoFisico.FST_ANDANDO || estadoFisico == CBicho.TEstadoFisico.FST_AGACHADO || estadoFisico == CBicho.TEstadoFisico.FST_ENCORVADO || estadoFisico == CBicho.TEstadoFisico.FST_PEGADO_PARED || estadoFisico == CBicho.TEstadoFisico.FST_ARRODILLADO || estadoFisico == CBicho.TEstadoFisico.FST_TUMBADO || estadoFisico == CBicho.TEstadoFisico.FST_VENTANA_ABAJO || estadoFisico == CBicho.TEstadoFisico.FST_VENTANA_LATERAL || estadoFisico == CBicho.TEstadoFisico.FST_ANDANDO_DE_LADO || estadoFisico == CBicho.TEstadoFisico.FST_PARAPETADO_LATERAL || estadoFisico == CBicho.TEstadoFisico.FST_APOSTADO_ESQUINA || estadoFisico == CBicho.TEstadoFisico.FST_PARAPETADO_ALTO)
+        if (estadoFisico == CBicho.TEstadoFisico.FST_NINGUNO || estadoFisico == CBicho.TEstadoFisico.FST_ANDANDO || estadoFisico == CBicho.TEstadoFisico.FST_AGACHADO || estadoFisico == CBicho.TEstadoFisico.FST_ENCORVADO || estadoFisico == CBicho.TEstadoFisico.FST_PEGADO_PARED || estadoFisico == CBicho.TEstadoFisico.FST_ARRODILLADO || estadoFisico == CBicho.TEstadoFisico.FST_TUMBADO || estadoFisico == CBicho.TEstadoFisico.FST_VENTANA_ABAJO || estadoFisico == CBicho.TEstadoFisico.FST_VENTANA_LATERAL || estadoFisico == CBicho.TEstadoFisico.FST_ANDANDO_DE_LADO || estadoFisico == CBicho.TEstadoFisico.FST_PARAPETADO_LATERAL || estadoFisico == CBicho.TEstadoFisico.FST_APOSTADO_ESQUINA || estadoFisico == CBicho.TEstadoFisico.FST_PARAPETADO_ALTO)
         {
 			if (this.m_uTimerPendiente != 0)
 			{
@@ -364,7 +364,7 @@ public partial class CAlemanScript : CCompor
 		TAlSaRet tAlSaRet = this.AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
 		// If the current state does not exit normally, entering invasion is deferred, and none of
 		// the invasion flags are set this tick.
-		if (tAlSaRet != TAlSaRet.AL_SA_SALIDA_NORMAL)
+		if (tAlSaRet != TAlSaRet.ASR_NORMAL)
 		{
 			this.AplazaEstado_Gl_Invasion(tAlSaRet, ModoInv);
 			return;

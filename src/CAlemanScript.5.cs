@@ -129,7 +129,7 @@ public partial class CAlemanScript : CCompor {
         this.AlSalirDelModo(CAlemanScript.TFlagAlSaModo.FLASM_NULO);
         // FL_ALS_NO_ENFUNDA stops the independent-state exit from asking to holster, so being
         // pushed never waits on a holster animation.
-        this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA | CAlemanScript.TFlagAlSalir.FL_ALS_ADIOS);
+        this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA | CAlemanScript.TFlagAlSalir.FL_ALS_VA_A_EMPUJADO);
         this.SetFlagsDeEstado_Gl(CAlemanScript.TEstadoGlobal.STG_EMPUJADO);
         this.m_EstadoGl = CAlemanScript.TEstadoGlobal.STG_EMPUJADO;
         this.m_uFlags |= 524288;
@@ -146,7 +146,7 @@ public partial class CAlemanScript : CCompor {
     /// global mode is therefore skipped when the soldier is dazzled.
     /// </summary>
     private void PonEnModo_Deslumbrado(int _iNumTicks) {
-        this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA | CAlemanScript.TFlagAlSalir.FL_ALS_PASO_A_D);
+        this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA | CAlemanScript.TFlagAlSalir.FL_ALS_VA_A_DESLUMBRADO);
         this.SetFlagsDeEstado_Gl(CAlemanScript.TEstadoGlobal.STG_DESLUMBRADO);
         this.m_EstadoGl = CAlemanScript.TEstadoGlobal.STG_DESLUMBRADO;
         this.m_pGMov.Para();
@@ -162,7 +162,7 @@ public partial class CAlemanScript : CCompor {
     /// As with the dazzled mode, AlSalirDelModo is not called here. Only the state exit runs.
     /// </summary>
     private void PonEnModo_Emborrachado(int _iNumTicks) {
-        this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA | CAlemanScript.TFlagAlSalir.FL_ALS_PASO_E);
+        this.AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NO_ENFUNDA | CAlemanScript.TFlagAlSalir.FL_ALS_VA_A_EMBORRACHADO);
         this.SetFlagsDeEstado_Gl(CAlemanScript.TEstadoGlobal.STG_EMBORRACHADO);
         this.m_EstadoGl = CAlemanScript.TEstadoGlobal.STG_EMBORRACHADO;
         // Only German or Japanese speakers get a drunk voice line. Anyone else is silent.

@@ -246,12 +246,12 @@ public partial class CAlemanScript : CCompor
                     {
                         // Making the soldier invisible clears visibility bits 0 and 10. Making it
                         // visible again sets only bit 0.
-                        m_pBicho.GetFlagsVisibilidad().Clear(0u);
-                        m_pBicho.GetFlagsVisibilidad().Clear(10u);
+                        m_pBicho.GetFlagsVisibilidad().Clear(0);
+                        m_pBicho.GetFlagsVisibilidad().Clear(10);
                     }
                     else
                     {
-                        m_pBicho.GetFlagsVisibilidad().Set(0u);
+                        m_pBicho.GetFlagsVisibilidad().Set(0);
                     }
                     EjecutaSiguienteLineaScript();
                     break;
@@ -571,9 +571,9 @@ public partial class CAlemanScript : CCompor
     {
         if (!TestSucedeAlgoEnVigilancia_Script(_bNotifica: true))
         {
-            CVigilador.TEstadoVigilador estadoPublico = m_pVigilador.GetEstadoPublico();
+            CVigilador.TEstadoPublico estadoPublico = m_pVigilador.GetEstadoPublico();
             // Any non-default watcher state ends the look-around, and the soldier then resumes.
-            if (estadoPublico != default(CVigilador.TEstadoVigilador))
+            if (estadoPublico != default(CVigilador.TEstadoPublico))
             {
                 VuelveAlScriptSiHay();
             }

@@ -690,7 +690,7 @@ public partial class CAlemanScript : CCompor {
         TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
         // If the current state cannot be left yet, the request is stored as the pending state and
         // is run later with the same target.
-        if (AlSaRet != TAlSaRet.ALSA_OK)
+        if (AlSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_DisparandoQuieto(AlSaRet, TargetVisto);
             return;

@@ -144,18 +144,18 @@ public partial class CAlemanScript : CCompor
 						}
 						else
 						{
-							((CBicho)objParam).RecibeMensaje(87);
+							((CBicho)objParam).RecibeMensaje(87, null);
 						}
 					}
 				}
 				else
 				{
-					((CBicho)objParam).RecibeMensaje(87);
+					((CBicho)objParam).RecibeMensaje(87, null);
 				}
 			}
 			else
 			{
-				((CBicho)objParam).RecibeMensaje(87);
+				((CBicho)objParam).RecibeMensaje(87, null);
 			}
 			break;
 		case TMensaje.MSG_MIRA_HACIA_ALLI:

@@ -576,7 +576,7 @@ public partial class CAliadoScript : CCompor
 			if (_pRW.savType(false))
 			{
 				IdAS.Val id2 = (IdAS.Val)_pRW.savType((byte)0);
-				if (id2 != IdAS.Val.AS_NULO)
+				if (id2 != IdAS.Val.ID_AS_NULO)
 				{
 					m_pASActiva = Ut_BuscaASPorId(id2);
 				}

@@ -824,10 +824,10 @@ public partial class CAliadoScript : CCompor
 				switch (eventoInteres.Evento)
 				{
 				case CSentidosChusma.TEvento.EV_VER_ENEMIGO:
-				case CSentidosChusma.TEvento.EV_VER_PUNTO_INTERES:
-				case CSentidosChusma.TEvento.EV_OIR_SONIDO:
-				case CSentidosChusma.TEvento.EV_VER_MUERTO:
-				case CSentidosChusma.TEvento.EV_TOCAR_MUERTO:
+				case CSentidosChusma.TEvento.EV_VER_HAB_ENEMIGO:
+				case CSentidosChusma.TEvento.EV_OIR_DISPARO_ENEMIGO:
+				case CSentidosChusma.TEvento.EV_COL_ENEMIGO:
+				case CSentidosChusma.TEvento.EV_OIR_HAB_ENEMIGO:
 					if ((this.m_uFlagsChusma & 4096U) != 0U)
 					{
 						this.SeleccionaArmaSegunTipoBicho(eventoInteres.TargetVisto.GetBichoAunqueSeaDummy());

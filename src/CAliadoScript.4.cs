@@ -859,8 +859,8 @@ public partial class CAliadoScript : CCompor
 		{
 			// Motor state is read directly; the state ends as soon as the motor reports emerging
 			// or submerging.
-			case CMotor.TEstado.STE_EMERGIENDO:
-			case CMotor.TEstado.STE_SUMERGIENDO:
+			case CMotor.TEstado.ST_CUMPLIDO:
+			case CMotor.TEstado.ST_FALLADO:
 				FinDeEstado();
 				break;
 		}

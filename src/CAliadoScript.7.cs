@@ -715,7 +715,7 @@ public partial class CAliadoScript : CCompor
 				TDescriptorPosicion value = linkedListNode.Value;
 				PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.Posicion = value.Posicion;
 				PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector = value.pSector;
-				if (PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector != null && m_pGMov.VeAPunto(PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos, GetVel(bCorriendo: false, bSLOW: false), bModificarDescPos: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bSoloFisico: false, TTipoMovilidad.TMOV_ALEMAN, 203u) == CGestorMovimiento.TCodigoError.CE_OK)
+				if (PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector != null && m_pGMov.VeAPunto(PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos, GetVel(bCorriendo: false, bSLOW: false), bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bFluido: false, TTipoMovilidad.TMOV_ALEMAN, 203u) == Base.RET_OK)
 				{
 					flag = true;
 				}
@@ -725,7 +725,7 @@ public partial class CAliadoScript : CCompor
 		// once, and Run_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE removes it from the world.
 		if (!flag)
 		{
-			m_pGMov.VeAPunto(m_pBicho.GetpDescPos(), GetVel(bCorriendo: false, bSLOW: false), bModificarDescPos: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bSoloFisico: false, TTipoMovilidad.TMOV_ALEMAN, 75u);
+			m_pGMov.VeAPunto(m_pBicho.GetpDescPos(), GetVel(bCorriendo: false, bSLOW: false), bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bFluido: false, TTipoMovilidad.TMOV_ALEMAN, 75u);
 		}
 	}
 

@@ -2219,7 +2219,7 @@ public class CAnimador : ISavRWSerialise
 	/// target's "from any" rule; the current sequence's "to any" rule. Otherwise the caller's
 	/// arguments stand. Returns 1 if the sequence does not exist.
 	/// </summary>
-	protected int LanzaNumSecMirarTransicion(uint nSecuencia, bool bHayInfoTransPorTabla, bool bConTransicion, uint uTicks, bool bSincronizada, float fFrame = -1f, uint uSentido = 1u)
+	protected int LanzaNumSecMirarTransicion(uint nSecuencia, bool bHayInfoTransPorTabla = false, bool bConTransicion = false, uint uTicks = 0u, bool bSincronizada = false, float fFrame = -1f, uint uSentido = 1u)
 	{
 		int result = 1;
 		bool bDecidido = false;

@@ -67,7 +67,7 @@ public partial class CBicho : CReceptorMensajes
             m_pVista.EstaActiva() && 
             m_pVista.GetTipoVista()==1 &&
             !GetFlags().IsSet((uint)TFlagsComunes.FB_VISTA_SOLOMIRAR) &&
-            !GetFlags().IsSet((uint)TFlagsComunes.FB_MUERTO)) 
+            !GetFlags().IsSet((uint)TFlags.FL_BICHO_MUERTO)) 
             pVista = m_pVista;
 
         return pVista;
@@ -1182,25 +1182,25 @@ public partial class CBicho : CReceptorMensajes
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     public bool EstaMuerto()
     {
-        return m_Flags.IsSet((uint)(TFlagsComunes.FB_MUERTO));
+        return m_Flags.IsSet((uint)(TFlags.FL_BICHO_MUERTO));
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     public bool EstaAmordazado()
     {
-        return m_FlagsVisibilidad.IsSet((int)TFlagsVisiblidad.AMORDAZADO);
+        return m_FlagsVisibilidad.IsSet((int)TFlagsVisibilidad.FL_VIS_ATADO_Y_AMORDAZADO);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     public bool EstaAtontado()
     {
-        return m_FlagsVisibilidad.IsSet((int)TFlagsVisiblidad.HECHOF) || m_FlagsVisibilidad.IsSet((int)TFlagsVisiblidad.ATONTADO) ;
+        return m_FlagsVisibilidad.IsSet((int)TFlagsVisiblidad.HECHOF) || m_FlagsVisibilidad.IsSet((int)TFlagsVisibilidad.FL_VIS_ATONTADO) ;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     public bool EstaMuriendo()
     {
-        return m_Flags.IsSet((uint)(TFlagsComunes.FB_MURIENDO));    
+        return m_Flags.IsSet((uint)(TFlags.FL_BICHO_MURIENDO));    
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]

@@ -63,11 +63,11 @@ public partial class CBicho:  CReceptorMensajes
 	  uint contra_Tipo = pBichoPadre.GetTipoBando() ;
 	  switch (contra_Tipo)
 	  {
-	    case Const.BichoOBJETO :
+	    case (uint)TTipoBando.TB_NEUTRAL :
 	      // From an object container, a German may take it only if the German is dead, dying,
 	      // gagged or stunned, has visibility bit 8 set, or this bicho is marked transferable to
 	      // Germans.
-	      if (pBicho.GetTipoBando() == Const.BichoALEMAN)
+	      if (pBicho.GetTipoBando() == (uint)TTipoBando.TB_ALEMAN)
 	      {
 		// mirar entrar en bolsa
 		bRet = pBicho.EstaMuertoOMuriendo() || pBicho.EstaAmordazado()
@@ -75,7 +75,7 @@ public partial class CBicho:  CReceptorMensajes
 		       || this.m_bSoyTransferibleAAleman ;
 	      }
 	      break ;
-	    case Const.BichoALEMAN :
+	    case (uint)TTipoBando.TB_ALEMAN :
 	      // From a German holder it may be taken only if that holder is dead, dying or gagged, or
 	      // if EsMovible allows it.
 	      bRet = pBichoPadre.EstaMuertoOMuriendo() || pBichoPadre.EstaAmordazado() 
@@ -123,7 +123,7 @@ public partial class CBicho:  CReceptorMensajes
 	  bRet = true ;
 	}
       }
-      else if ((pDuenyo.GetTipoBando() == Const.BichoALEMAN && pDuenyo.GetFlagsVisibilidad().IsSet(8) == false ) 
+      else if ((pDuenyo.GetTipoBando() == (uint)TTipoBando.TB_ALEMAN && pDuenyo.GetFlagsVisibilidad().IsSet(8) == false ) 
 	       || pDuenyo.EstaAtontado() )
       {
 	bQuitting = true ;
@@ -202,7 +202,7 @@ public partial class CBicho:  CReceptorMensajes
     }
     // Unlike SacaDeInventarioEnPos, this ignores the return code and always sends message 42.
     m_pContenedor.SacaBichoEnPos(pBicho, PosDestino, pSectorDestino, this.m_nEscenario);
-    _ = pBicho.RecibeMensaje(42, null);
+    pBicho.RecibeMensaje(42, null);
     if (m_pCompor != null)
     {
       m_pCompor.DecrementaPesoAcarreado(pBicho.GetPesoEnGramos());
@@ -226,10 +226,10 @@ public partial class CBicho:  CReceptorMensajes
   {
     // Message 42 is sent only when the container reports _NO_ERROR, but the weight and grid
     // cleanup below still runs on failure.
-    if (m_pContenedor.SacaBichoEnPos(pBicho, PosMundo, pSector, iEscenario) == Const._NO_ERROR)
+    if (m_pContenedor.SacaBichoEnPos(pBicho, PosMundo, pSector, iEscenario) == Base.RET_OK)
     {
       //	Habrá caso que esto no sea tan seguro....
-      _ = pBicho.RecibeMensaje(42, null);
+      pBicho.RecibeMensaje(42, null);
     }
     if (m_pCompor != null)
     {
@@ -256,7 +256,7 @@ public partial class CBicho:  CReceptorMensajes
     // Takes the bicho out with no world position, for cases where another system becomes
     // responsible for it, like the worn suit above.
     m_pContenedor.SacaBichoSinPos(pBicho);
-    _ = pBicho.RecibeMensaje(42, null);
+    pBicho.RecibeMensaje(42, null);
 
     if (m_pCuadricula != null)
     {
@@ -310,10 +310,10 @@ public partial class CBicho:  CReceptorMensajes
   public void CreateInventario()
   {
     // Mirem si se li ha de posar inventari pel token que te, això abans era de l'inventory.
-    int iRet = Const._NO_ERROR;
+    int iRet = Base.RET_OK;
     // A grid is created only for object-faction bichos with neither a grid nor a container yet, so
     // calling this twice builds nothing new.
-    if (this.GetTipoBandoInicial() == Const.BichoOBJETO && this.m_pCuadricula == null && this.m_pContenedor == null)
+    if (this.GetTipoBandoInicial() == (uint)TTipoBando.TB_NEUTRAL && this.m_pCuadricula == null && this.m_pContenedor == null)
     {
       TInfoCuadricula pInfoCuadricula = TablaInfo.FindInfoCuadriculaPorToken(this.GetToken());
       // A missing entry or CUADRICULA_NULA means this token gets no inventory.
@@ -323,26 +323,26 @@ public partial class CBicho:  CReceptorMensajes
 	if (m_pContenedor == null)
 	{
 	  m_pContenedor = new CContenedor();
-	  iRet = m_pContenedor != null ? Const._NO_ERROR : Base.RET_FAIL_TRAP();
+	  iRet = m_pContenedor != null ? Base.RET_OK : Base.RET_FAIL_TRAP();
 	  
-	  if (iRet == Const._NO_ERROR)
+	  if (iRet == Base.RET_OK)
 	  {
 	    iRet = m_pContenedor.Init(this);
 	  }
 	}
 
 	// The default container is built first; the grid is set only when both Init calls succeed.
-	if (iRet == Const._NO_ERROR)
+	if (iRet == Base.RET_OK)
 	{
 	  //	Ara el inventari (Cuadricula)
 	  CCuadriculaInv pInventario = new CCuadriculaInv();
-	  iRet = pInventario != null ? Const._NO_ERROR : Base.RET_FAIL_TRAP();
+	  iRet = pInventario != null ? Base.RET_OK : Base.RET_FAIL_TRAP();
 		
-	  if (iRet == Const._NO_ERROR)
+	  if (iRet == Base.RET_OK)
 	  {
 	    iRet = pInventario.Init(this, pInfoCuadricula.iAncho, pInfoCuadricula.iAlto, pInfoCuadricula.TipoCuadricula);
 	  }
-	  if (iRet == Const._NO_ERROR)
+	  if (iRet == Base.RET_OK)
 	  {
 	    this.PonCuadricula(pInventario);
 	  }
@@ -357,7 +357,7 @@ public partial class CBicho:  CReceptorMensajes
   {
     //	Notificar al cacharro que el tiempo del contenedor en el que estaba se acaba, para que no se dispare un trigger 
     //	cutre después de que lo haya metido en otro contender los putos mapas
-    _ = pBichoATransferir.RecibeMensaje(44, pDestino) ;
+    pBichoATransferir.RecibeMensaje(44, pDestino) ;
     // Order matters here: the container transfer comes first, then the grid removal, then the
     // insertion into the destination grid, and the weights are adjusted only after both grids are
     // updated.
@@ -383,7 +383,7 @@ public partial class CBicho:  CReceptorMensajes
       pDestino.GetCompor().IncrementaPesoAcarreado(pBichoATransferir.GetPesoEnGramos()) ;
     }
     // Message 45 is sent only after the container, grid and weights already reflect the new owner.
-    _ = pBichoATransferir.RecibeMensaje(45,null) ;
+    pBichoATransferir.RecibeMensaje(45,null) ;
     // Clausulas empiricas:
     if (pBichoATransferir.GetTipoBicho() == TipoBicho.TPB_RIFLEFRANCO)			// Si es el rifle francotirador
     {

@@ -149,7 +149,7 @@ public partial class CBicho : CReceptorMensajes {
 	/// </summary>
 	public void Anim_SetAspecto(TipoAspecto Aspecto) {
 		if(m_pAnimador != null) {
-			if(Aspecto == TipoAspecto.TA_ASPECTONORMAL) {	// ASPECTONORMAL siempre se escribe en ese aspecto automaticamente.
+			if(Aspecto == TipoAspecto.ASPECTO_DEFAULT) {	// ASPECTONORMAL siempre se escribe en ese aspecto automaticamente.
 				m_pAnimador.Anim_QuitaFuerzaAspecto();
 			}
 			else {
@@ -456,7 +456,7 @@ public partial class CBicho : CReceptorMensajes {
 		if(bVisto == false) {
 			// The flash path needs both the flag and a light. SetFocoAsociado keeps these two in
 			// step.
-			if(m_Flags.IsSet(BichoFlags.TBF_DENTRO_DE_FLASH) && (m_pFocoAsociado != null)) {
+			if(m_Flags.IsSet(TFlags.FL_ASOCIADO_A_FOCO) && (m_pFocoAsociado != null)) {
 				LinkedListNode<CBicho> pNodoFoco = m_pFocoAsociado.GetListaBichosIluminados().realList.First;
 				while(pNodoFoco != null && !bVisto) {
 					if(_pBicho == pNodoFoco.Value) {
@@ -484,7 +484,7 @@ public partial class CBicho : CReceptorMensajes {
 		}
 		// 1) Estoy viendo un bicho iluminándolo con un flash:
 		if(bVisto == false) {
-			if(m_Flags.IsSet(BichoFlags.TBF_DENTRO_DE_FLASH) && (m_pFocoAsociado != null)) {
+			if(m_Flags.IsSet(TFlags.FL_ASOCIADO_A_FOCO) && (m_pFocoAsociado != null)) {
 				LinkedListNode<CDummy> pNodoFoco = m_pFocoAsociado.GetListaDummysIluminados().realList.First;
 				while(pNodoFoco != null && !bVisto) {
 					if(_pDummy == pNodoFoco.Value) {
@@ -505,10 +505,10 @@ public partial class CBicho : CReceptorMensajes {
 	public void SetFocoAsociado(CFocoLogico _pFL) {
 		m_pFocoAsociado = _pFL;
 		if(_pFL != null) {
-			m_Flags.Set(BichoFlags.TBF_DENTRO_DE_FLASH);
+			m_Flags.Set(TFlags.FL_ASOCIADO_A_FOCO);
 		}
 		else {
-			m_Flags.Clear(BichoFlags.TBF_DENTRO_DE_FLASH);
+			m_Flags.Clear(TFlags.FL_ASOCIADO_A_FOCO);
 		}
 	}
 	
@@ -568,7 +568,7 @@ public partial class CBicho : CReceptorMensajes {
 		}
 		if(m_pAnimadorSilueta != null) {
 			if( m_pAnimadorSilueta.TieneUsaSilueta() ) {
-				if(m_uTipoSiluetaVirtual == tTipoSiluetaVirtual.SIV_UTILIZAZONADESELECCION) {
+				if(m_uTipoSiluetaVirtual == (uint)TTipoSiluetaVirtual.TSV_ZONASELECCION) {
 					m_pAnimadorSilueta.SetUsaSilueta( m_pZonaSeleccion );
 				}
 				else {
@@ -636,7 +636,7 @@ public partial class CBicho : CReceptorMensajes {
 		// The selection zone is positioned first, so a virtual silhouette built from it starts at
 		// the bicho's current place.
 		ActualizaPosicionZonaSeleccion();
-		if(m_uTipoSiluetaVirtual == tTipoSiluetaVirtual.SIV_UTILIZAZONADESELECCION) {
+		if(m_uTipoSiluetaVirtual == (uint)TTipoSiluetaVirtual.TSV_ZONASELECCION) {
 			CreaSiluetaVirtual_ZonaSeleccion();
 		}
 		SetYippeeFlags();
@@ -735,13 +735,13 @@ public partial class CBicho : CReceptorMensajes {
 	}
 
 	public bool TestMeMatoUnBichoAgachado() {
-		return (m_uTipoAsesinato == (uint)TiposAsesinato.TA_POR_BICHOAGACHADO);
+		return (m_uTipoAsesinato == (uint)TTipoAsesino.TA_BICHO_AGACHADO);
 	}
 	public bool TestMeMatoDesdeUnaVentana() {
-		return (m_uTipoAsesinato == (uint)TiposAsesinato.TA_POR_VENTANA);
+		return (m_uTipoAsesinato == (uint)TTipoAsesino.TA_DESDE_VENTANA);
 	}
 	public bool TestMeMatoUnGrupoEnemigo() {
-		return (m_uTipoAsesinato == (uint)TiposAsesinato.TA_POR_BANDO);
+		return (m_uTipoAsesinato == (uint)TTipoAsesino.TA_GRUPO_ENEMIGO);
 	}
 
 

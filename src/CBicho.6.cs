@@ -210,7 +210,7 @@ public partial class CBicho : CReceptorMensajes
     public float GetVelocidadEscalar()
     {
         float result = -1f;
-        if (GetTipoBando() == 0 || GetFlagsVisibilidad().IsSet(8u) || GetFlagsVisibilidad().IsSet(9u))
+        if (GetTipoBando() == 0 || GetFlagsVisibilidad().IsSet(8) || GetFlagsVisibilidad().IsSet(9))
         {
             result = 2f;
         }
@@ -239,7 +239,7 @@ public partial class CBicho : CReceptorMensajes
     public float GetAlturaMinimaImpactoAliado()
     {
         float result = -1f;
-        if (GetTipoBando() == 0 || GetFlagsVisibilidad().IsSet(8u) || GetFlagsVisibilidad().IsSet(9u))
+        if (GetTipoBando() == 0 || GetFlagsVisibilidad().IsSet(8) || GetFlagsVisibilidad().IsSet(9))
         {
             TInfoGeneralComando tInfoGeneralComando = TablaInfo.FindInfoGeneralComandoPorBicho(this);
             if (tInfoGeneralComando != null)

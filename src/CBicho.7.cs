@@ -41,10 +41,10 @@ public partial class CBicho : CReceptorMensajes
                 Ang = GetAngulo();
             }
 
-            TTipoZonaSeleccion TipoZonaSel = m_pZonaSeleccion.GetTipoZonaSeleccion();
+            int TipoZonaSel = m_pZonaSeleccion.GetTipoZonaSeleccion();
             switch (TipoZonaSel)
             {
-                case TTipoZonaSeleccion.ZONASELECCION_POLYZ:
+                case (int)CZonaSeleccion.ZONASELECCION_POLY3D:
                     CZonaSelPoly3d pPolyz = (CZonaSelPoly3d)m_pZonaSeleccion;
                     TVector2[] pvVert = pPolyz.GetPoligono().GetVertices();
                     m_pAnimadorSilueta.Init(m_nEscenario, pPolyz.GetPoligono().GetNVertices(), pvVert, pPolyz.GetAltura(), DUMMY_SILUETA_VIRTUAL);
@@ -52,7 +52,7 @@ public partial class CBicho : CReceptorMensajes
                     m_pAnimadorSilueta.SetAngulo(Ang);
                     bEsSilueta = true;
                     break;
-                case TTipoZonaSeleccion.ZONASELECCION_CILINDRO:
+                case (int)CZonaSeleccion.ZONASELECCION_CILINDRO:
                     CZonaSelCilindro pCil = (CZonaSelCilindro)m_pZonaSeleccion;
                     float fRadio = pCil.GetRadio();
                     float fAltura = pCil.GetAltura();
@@ -61,7 +61,7 @@ public partial class CBicho : CReceptorMensajes
                     m_pAnimadorSilueta.SetAngulo(Ang);
                     bEsSilueta = true;
                     break;
-                case TTipoZonaSeleccion.ZONASELECCION_LINEXTRU:
+                case (int)CZonaSeleccion.ZONASELECCION_LINEXTRU:
                     CZonaSelLinExtru pLinExtru = (CZonaSelLinExtru)m_pZonaSeleccion;
                     float izda = 0.0f;
                     float der = 0.0f;
@@ -86,7 +86,7 @@ public partial class CBicho : CReceptorMensajes
                     m_pAnimadorSilueta.SetAngulo(Ang);
                     bEsSilueta = true;
                     break;
-                case TTipoZonaSeleccion.ZONASELECCION_ESCALAS:
+                case (int)CZonaSeleccion.ZONASELECCION_ESCALA:
                     CZonaSeleccionEscala pEscala = (CZonaSeleccionEscala)m_pZonaSeleccion;
                     float fSemiAnchura = pEscala.GetSemiAnchura();
                     CPolygon2 PolyLin = new CPolygon2();
@@ -100,7 +100,7 @@ public partial class CBicho : CReceptorMensajes
                     m_pAnimadorSilueta.SetAngulo(Ang);
                     bEsSilueta = true;
                     break;
-                case TTipoZonaSeleccion.ZONASELECCION_CHARCO:
+                case (int)CZonaSeleccion.ZONASELECCION_CHARCO:
                     CZonaSelCharco pCharco = (CZonaSelCharco)m_pZonaSeleccion;
                     // A puddle is drawn as a cylinder of height 1 around its radius.
                     m_pAnimadorSilueta.Init(m_nEscenario, (float)pCharco.GetRadio(), 1.0f, DUMMY_SILUETA_VIRTUAL);

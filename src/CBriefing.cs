@@ -57,7 +57,7 @@ public class CBriefing
 
 	public int Init(string pszFile)
 	{
-		int iRetVal = Base.SI;
+		int iRetVal = Base.RET_OK;
 
 		// Any previous briefing is released before the variables are reset, so calling Init twice
 		// does not leave background processes from the first load running.
@@ -166,7 +166,7 @@ public class CBriefing
 				iNumLineaNonMarca = 0;
 				// Parsing stops at the first instruction that cannot be interpreted. Init then
 				// reports failure and frees everything.
-				for( i = 0 ; i < iNumLineas && iRetVal == Base.SI ; i++ )
+				for( i = 0 ; i < iNumLineas && iRetVal == Base.RET_OK ; i++ )
 				{
 					CMsb pIbject = pMsb.GetByIndex( i );
 					// Null entries and labels are skipped. Only executable lines advance
@@ -201,7 +201,7 @@ public class CBriefing
 		{
 			iRetVal = Base.RET_FAIL_TRAP();
 		}
-		if( iRetVal == Base.SI )
+		if( iRetVal == Base.RET_OK )
 		{
 			m_bOk = true;
 		}
@@ -210,8 +210,8 @@ public class CBriefing
 			LiberaVars();
 		}
 
-		// 1 signals failure and Base.SI signals success, based only on m_bOk.
-		return !IsOk() ? 1 : Base.SI;
+		// 1 signals failure and Base.RET_OK signals success, based only on m_bOk.
+		return !IsOk() ? 1 : Base.RET_OK;
 	}
 
 	public void End()

@@ -211,7 +211,7 @@ public class CChivato : ISavRWSerialise
                 lejos = ColorMonoCache.ColourID.TBA_NEUTRAL_uiColorLejos;
                 rangofoco = ColorMonoCache.ColourID.TBA_NEUTRAL_uiColorRangoFoco;
             }
-            else if (m_pBichoActual.GetFlags2().IsSet((uint)TBIC_flags2_es.FL_ESTOY_NERVIOSO))
+            else if (m_pBichoActual.GetFlags2().IsSet(CBicho.TFlags2.FL_ESTOY_NERVIOSO))
             {
                 cerca = ColorMonoCache.ColourID.FL_ESTOY_NERVIOSO_uiColorCerca;
                 lejos = ColorMonoCache.ColourID.FL_ESTOY_NERVIOSO_uiColorLejos;

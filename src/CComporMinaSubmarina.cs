@@ -424,7 +424,7 @@ public class CComporMinaSubmarina : CCompor
         CMotor.TEstado eEstado = m_pBicho.GetMotor().GetEstado();
         // When movement stops or the path ends, the mine is hidden, its dummy is turned off, and
         // the object is handed to SentenciaBicho.
-        if ((eEstado == CMotor.TEstado.ME_STOP) || (eEstado == CMotor.TEstado.ME_FINALDEPATH))
+        if ((eEstado == CMotor.TEstado.ST_FALLADO) || (eEstado == CMotor.TEstado.ST_CUMPLIDO))
         {
             m_pBicho.SetPintable(false);
             m_pBicho.GetDummy().SetInvisible();
