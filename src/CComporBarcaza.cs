@@ -19,8 +19,8 @@ public class CComporBarcaza : CCompor
 
         int iRetVar = 1;
 
-        if (base.Init(pMsb) == TDefines.NO_ERROR &&
-            RailPathManager.RPM_CreateRailPathTool(ref m_pRailPathTool) == TDefines.NO_ERROR)
+        if (base.Init(pMsb) == Base.RET_OK &&
+            RailPathManager.RPM_CreateRailPathTool(ref m_pRailPathTool) == Base.RET_OK)
         {
             m_Info.SetTipoVehiculo(TTipoVehiculo.TV_BARCAZA);
 
@@ -55,16 +55,16 @@ public class CComporBarcaza : CCompor
                 {
                     CMsb pMsbGestorImpactos = pMsb.FindKey("RECEPTOR_IMPACTOS");
 
-                    if (m_pGestorImpactos.Init(pMsbGestorImpactos) == TDefines.NO_ERROR)
+                    if (m_pGestorImpactos.Init(pMsbGestorImpactos) == Base.RET_OK)
                     {
                         m_TipoGestor = m_pGestorImpactos.GetTipoGestor();
-                        iRetVar = TDefines.NO_ERROR;
+                        iRetVar = Base.RET_OK;
                     }
                 }
 
                 // The state handler is initialised only after the impact handler succeeds, so a
                 // failure there skips it.
-                if (iRetVar == TDefines.NO_ERROR)
+                if (iRetVar == Base.RET_OK)
                 {
                     CMsb pMsbGestorEstados = pMsb.FindKey("GESTOR_ESTADOS");
                     iRetVar = m_GestorEstados.Init(pMsbGestorEstados);
@@ -72,17 +72,17 @@ public class CComporBarcaza : CCompor
             }
         }
 
-        if (iRetVar == TDefines.NO_ERROR)
+        if (iRetVar == Base.RET_OK)
         {
             iRetVar = InitGestorAnimaciones(pMsb);
         }
 
-        if (iRetVar == TDefines.NO_ERROR)
+        if (iRetVar == Base.RET_OK)
         {
             iRetVar = InitGestorPasajeros(pMsb);
         }
 
-        if (iRetVar != TDefines.NO_ERROR)
+        if (iRetVar != Base.RET_OK)
         {
             base.End();
         }
@@ -234,25 +234,25 @@ public class CComporBarcaza : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iRetVar = 1;
-        if (base.Attach(pBicho) == TDefines.NO_ERROR)
+        if (base.Attach(pBicho) == Base.RET_OK)
         {
             pBicho.SetTipoBicho(TipoBicho.TPB_VEHICULO, m_Info);
             pBicho.SetTipoTrazaBicho(TTipoTrazaBicho.TRAZA_TT_VEHICULO);
             pBicho.SetSubTipoTrazaBicho(TSubTipoTrazaBicho.TRAZA_TT_SUBTIPO_0);
             m_Info.SetPadre(pBicho);
 
-            if ((m_pRailPathTool.Init() == TDefines.NO_ERROR) &&
-                (m_pRailPathTool.Attach(m_pBicho) == TDefines.NO_ERROR) &&
-                (m_pGestorImpactos.Attach(m_pBicho) == TDefines.NO_ERROR) &&
-                (m_pGestorAnimVehiculo.Attach(m_pBicho) == TDefines.NO_ERROR) &&
-                (m_GestorEstados.Attach(pBicho) == TDefines.NO_ERROR) &&
+            if ((m_pRailPathTool.Init() == Base.RET_OK) &&
+                (m_pRailPathTool.Attach(m_pBicho) == Base.RET_OK) &&
+                (m_pGestorImpactos.Attach(m_pBicho) == Base.RET_OK) &&
+                (m_pGestorAnimVehiculo.Attach(m_pBicho) == Base.RET_OK) &&
+                (m_GestorEstados.Attach(pBicho) == Base.RET_OK) &&
                 (m_pGestorPasajerosVehiculo.LigaConGestorAnimBarcaza(m_pBicho,
                                                                      m_pGestorAnimVehiculo,
-                                                                     m_GestorEstados) == TDefines.NO_ERROR)
+                                                                     m_GestorEstados) == Base.RET_OK)
               )
             {
                 m_bEnListas = true;
-                iRetVar = TDefines.NO_ERROR;
+                iRetVar = Base.RET_OK;
             }
         }
 
@@ -974,7 +974,7 @@ public class CComporBarcaza : CCompor
             if (m_pParticulas.Init(
                 (uint)m_pBicho.GetSector().GetIndiceEscenario(), m_pBicho.GetPos(), m_pBicho.GetAngulo(), (uint)(m_nManguerasL + m_nManguerasR),
                 -1.0f, -1.0f,
-                true) != TDefines.NO_ERROR)
+                true) != Base.RET_OK)
             {
                 return;
             }
@@ -1143,7 +1143,7 @@ public class CComporBarcaza : CCompor
             m_pGestorImpactos.Serialise(_pRW);
         }
 
-        return TDefines.NO_ERROR;
+        return Base.RET_OK;
     }
 
     /// <summary>
@@ -1219,7 +1219,7 @@ public class CComporBarcaza : CCompor
             MiSav(_pRW);
 
         }
-        return TDefines.NO_ERROR;
+        return Base.RET_OK;
     }
 
     const int CACHE_TICKS_RETARDO_ACTIVACION = 6;

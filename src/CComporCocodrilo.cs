@@ -499,7 +499,7 @@ public class CComporCocodrilo : CCompor
 		if (this.m_Victima.Asignado())
 		{
 			this.m_pGMov.Para();
-			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_SUBMARINO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
+			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 			// Mobility flag 8192 is used only on underwater terrain.
 			uint num = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
 			this.m_uEstado = 2U;
@@ -542,7 +542,7 @@ public class CComporCocodrilo : CCompor
 			this.m_iTiempoEsperando = -1;
 			this.m_pAgresor = null;
 			this.m_pGMov.Para();
-			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_SUBMARINO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
+			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 			uint num = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
 			if (this.m_pGMov.VeABicho(this.m_Victima.GetBichoAunqueSeaDummy(), 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, num, TTipoUso.USO_APROXIMAR) == 1)
 			{
@@ -637,7 +637,7 @@ public class CComporCocodrilo : CCompor
 			GlobalMembers.ScaleVector(ref vector2, vector2, 250f);
 			GlobalMembers.AddVector(ref tdescriptorPosicion.Posicion, this.m_pBicho.GetPos(), vector2);
 			TSector tsector = null;
-			TTipoMovilidad movilidad = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_SUBMARINO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
+			TTipoMovilidad movilidad = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 			flag = this.m_pBicho.GetSector().GetMapa().TraceLineMoveConMovilidadYEsquivables(this.m_pBicho.GetPos(), tdescriptorPosicion.Posicion, this.m_pBicho.GetSector(), movilidad, ref tsector);
 			tdescriptorPosicion.pSector = tsector;
 			num++;
@@ -645,7 +645,7 @@ public class CComporCocodrilo : CCompor
 		if (flag)
 		{
 			this.m_pGMov.Para();
-			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_SUBMARINO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
+			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 			uint num5 = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
 			this.m_pGMov.VeAPunto(tdescriptorPosicion, 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, num5);
 			this.m_uEstado = 5U;
@@ -684,7 +684,7 @@ public class CComporCocodrilo : CCompor
 	private void PonEstado_YendoUltimoPunto()
 	{
 		this.m_pVigilador.SetCabezaLibre();
-		TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_SUBMARINO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
+		TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 		uint num = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
 		this.m_pGMov.Para();
 		// Without a recorded sector no move is issued. The state is still 9 and reverts to the

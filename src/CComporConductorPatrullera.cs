@@ -97,13 +97,13 @@ public class CComporConductorPatrullera : CCompor
     //
     public override int Init(CMsb _pMsb) 
     {
-        int iErr = CCodigosError.ERR_ERROR;
+        int iErr = Base.RET_FAIL;
 
         // Inicializa variables a NULL
         BorraVars();
 
         // Verifica parámetros de entrada
-        if (base.Init(_pMsb) == CCodigosError.ERR_OK)
+        if (base.Init(_pMsb) == Base.RET_OK)
         {
             // Crea objeto de gestión de patrulla de rieles e inicializa
             m_pPatrullajeRail = new CPatrullajeRail();
@@ -144,7 +144,7 @@ public class CComporConductorPatrullera : CCompor
             m_uEstado = E_PARADA_EN_PUERTO;
 
             // Init ok
-            iErr = CCodigosError.ERR_OK;
+            iErr = Base.RET_OK;
         }
 
         return iErr;
@@ -170,16 +170,16 @@ public class CComporConductorPatrullera : CCompor
 
     public override int Attach(CBicho _pBicho) 
     {
-        int iErr = CCodigosError.ERR_ERROR;
+        int iErr = Base.RET_FAIL;
 
         // Attach por defecto
-        if (base.Attach(_pBicho) == CCodigosError.ERR_OK)
+        if (base.Attach(_pBicho) == Base.RET_OK)
         {
             // Copia punto de inicio
             m_DescPosInicio.CopyFrom(_pBicho.GetpDescPos());
 
             // Attach ok
-            iErr = CCodigosError.ERR_OK;
+            iErr = Base.RET_OK;
         }
 
         return iErr;
@@ -290,9 +290,9 @@ public class CComporConductorPatrullera : CCompor
     private void PrimerRun()
     {
         // Primera vuelta. Le pone las flags correspondientes al bicho asociado
-        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((uint)EnmFlagsVisibilidad.FLAG_VISIBILIDAD_ENEMIGO);
-        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((uint)EnmFlagsVisibilidad.FLAG_VISIBILIDAD_ESPECIAL_BOT);
-        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((uint)EnmFlagsVisibilidad.FLAG_VISIBILIDAD_PROTAGONISTA);
+        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA);
+        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
+        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
 
         // Ve a todos agachados en todo su rango.
         m_pBicho.GetVista().SetVeAgachadosEnTodoRango(true);
@@ -316,7 +316,7 @@ public class CComporConductorPatrullera : CCompor
         m_pVigTorreta.SalvaPosAct();
 
         // Se registra en el intendente
-        if (m_uEventoInicioPatrulla != CFLI.FLI_NULL)
+        if (m_uEventoInicioPatrulla != 0u)
         {
             Globals.g_pMundo.GetIntendencia().Registra(m_uEventoInicioPatrulla, m_pBicho);
         }
@@ -649,18 +649,18 @@ public class CComporConductorPatrullera : CCompor
             int iResult = (int)m_pPathToolRail.GetEstado();
             switch (iResult)
             {
-                case CRailPathTool.EN_MOVIMIENTO:
+                case (int)CRailPathFollower.TEstado.EJECUTANDO:
                     // Sigue en movimiento. No hace nada
                     break;
 
                 // With a retry, the route to m_DescPosVigilar is reissued. If the path tool
                 // accepts it and reports movement, the trip counts as finished, and the caller
                 // then moves to its next state.
-                case CRailPathTool.PARADO_TIMEOUT:
+                case (int)CRailPathFollower.TEstado.FALLADO:
                     if (_bReintentaDestino == true)
                     {
                         // Reintenta el camino
-                        if(GotoRail(m_DescPosVigilar) == CRailPathTool.EN_MOVIMIENTO)
+                        if(GotoRail(m_DescPosVigilar) == Base.RET_OK)
                         {
                             // Da el trayecto por terminado
                             bRet = true;
@@ -728,9 +728,9 @@ public class CComporConductorPatrullera : CCompor
                 CBitArray FlagsBicho = pBicho.GetFlagsVisibilidad();
 
                 // Chequea la flag de visibilidad
-                if (FlagsBicho.IsSet((uint)EnmFlagsVisibilidad.FLAG_VISIBILIDAD_ENEMIGO) ||
-                    FlagsBicho.IsSet((uint)EnmFlagsVisibilidad.FLAG_VISIBILIDAD_PROTAGONISTA) ||
-                    FlagsBicho.IsSet((uint)EnmFlagsVisibilidad.FLAG_VISIBILIDAD_ESPECIAL_BOT))
+                if (FlagsBicho.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA) ||
+                    FlagsBicho.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) ||
+                    FlagsBicho.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO))
                 {                    
                     // Chequea que no esté muerto
                     if (!pBicho.EstaMuertoOMuriendo())
@@ -768,7 +768,7 @@ public class CComporConductorPatrullera : CCompor
     // Ir haci el raíl indicado. 
     private int GotoRail(TDescriptorPosicion _pDescPos)
     {
-        int iRet = CRailPathTool.FIN_CAMINO_ERROR;
+        int iRet = Base.RET_FAIL;
 
         // Va hacia el destino indicado
         if (m_pPathToolRail != null)
@@ -779,7 +779,7 @@ public class CComporConductorPatrullera : CCompor
         }
 
         // Comportamiento por defecto
-        if (iRet != CRailPathTool.FIN_CAMINO_ERROR)
+        if (iRet != Base.RET_FAIL)
         {
             // Informa al piloto
             TMsgPilotoInforma pMsg = new TMsgPilotoInforma();
@@ -852,7 +852,7 @@ public class CComporConductorPatrullera : CCompor
         // Estado
         m_uEstado = E_NULO;
         m_uFlags = F_NULO;
-        m_uEventoInicioPatrulla = CFLI.FLI_NULL;
+        m_uEventoInicioPatrulla = 0u;
         m_v3PosDestino = TVector3.Zero;
         m_uTiempoRecarga = 0;
         m_bSentidoVista = false;
@@ -896,7 +896,7 @@ public class CComporConductorPatrullera : CCompor
         
         // Path Tool rails
         _pRW.savSerialiseInstance(ref m_pPathToolRail);
-        return CCodigosError.ERR_OK;
+        return Base.RET_OK;
     }
 
     //
@@ -937,6 +937,6 @@ public class CComporConductorPatrullera : CCompor
             // Serializa lo de la clase
             MiSav(_pRW);
         }
-        return CCodigosError.ERR_OK;
+        return Base.RET_OK;
     }
 }

@@ -34,12 +34,12 @@ public class CComporConductorRailes : CCompor
         End();
         BorraVars();
 
-        int iRetVal = CCodigosError.ERR_ERROR;
+        int iRetVal = Base.RET_FAIL;
 
         CMsb pMsbRutas = null;
 
 
-        if (base.Init(pMsb) == CCodigosError.ERR_OK)
+        if (base.Init(pMsb) == Base.RET_OK)
         {
             m_pGestorRutasRailes = new CGestorRutasRailes();
             if (m_pGestorRutasRailes != null)
@@ -77,7 +77,7 @@ public class CComporConductorRailes : CCompor
 
         // On failure, base End runs and the route manager is dropped, so IsOk is false and End
         // releases nothing twice.
-        if (iRetVal != CCodigosError.ERR_OK)
+        if (iRetVal != Base.RET_OK)
         {
             base.End();
             m_pGestorRutasRailes = null;
@@ -112,8 +112,8 @@ public class CComporConductorRailes : CCompor
                 m_pGestorRutasRailes.FollowRutaByIndex(0);
                 if(m_pBicho.GetVista() != null)
                 {
-                    m_pBicho.GetVista().GetFlagsAQuienVeo().Set((uint)EnmFlagsVisibilidad.FLAG_VISIBILIDAD_PROTAGONISTA);
-                    m_pBicho.GetVista().GetFlagsAQuienVeo().Set((uint)EnmFlagsVisibilidad.FLAG_VISIBILIDAD_ESPECIAL_BOT);
+                    m_pBicho.GetVista().GetFlagsAQuienVeo().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+                    m_pBicho.GetVista().GetFlagsAQuienVeo().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                 }
             }
             else
@@ -170,14 +170,14 @@ public class CComporConductorRailes : CCompor
     public override int Attach(CBicho pBicho)
     {
         
-        if (base.Attach(pBicho) == CCodigosError.ERR_OK)
+        if (base.Attach(pBicho) == Base.RET_OK)
         {
             pBicho.SetTipoTrazaBicho(TTipoTrazaBicho.TRAZA_TT_ALEMAN);
             pBicho.SetSubTipoTrazaBicho(TSubTipoTrazaBicho.TRAZA_TT_SUBTIPO_0);
         }
 
         // Always reports success, even when base Attach fails.
-        return CCodigosError.ERR_OK;
+        return Base.RET_OK;
     }
 
     public override void Detach()
@@ -223,7 +223,7 @@ public class CComporConductorRailes : CCompor
     {
         // Only the first passenger to arrive binds the route manager and places the rail vehicle.
         if (m_pGestorRutasRailes.HayBichoLigado() == false &&
-            m_pGestorRutasRailes.Attach(pBicho) == CCodigosError.ERR_OK)
+            m_pGestorRutasRailes.Attach(pBicho) == Base.RET_OK)
         {
             GestionRailes();
         }
@@ -244,13 +244,13 @@ public class CComporConductorRailes : CCompor
         CImpacto.TTipoDano eTipoDano = pImpacto.pImpacto.GetInfo().TipoDano;
         switch (eTipoDano)
         {
-            case CImpacto.TTipoDano.TIPO_DANO_NORMAL:
+            case CImpacto.TTipoDano.TD_ENERGIA:
                 {
                     m_pBicho.SetVidaActual(m_pBicho.GetVidaActual() - pImpacto.pImpacto.GetInfo().iDano);
                     break;
                 }
-            case CImpacto.TTipoDano.TIPO_DANO_INSTAKILL:
-            case CImpacto.TTipoDano.TIPO_DANO_EMPUJON_MATRIZ:
+            case CImpacto.TTipoDano.TD_MUERTE_INSTANTANEA:
+            case CImpacto.TTipoDano.TD_UN_IMPACTO:
                 {
                     m_pBicho.SetVidaActual(0);
                     break;
@@ -390,7 +390,7 @@ public class CComporConductorRailes : CCompor
             m_puEventosRuta = _pRW.savStandardSerialise(m_puEventosRuta);
         }
 
-        return CCodigosError.ERR_OK;
+        return Base.RET_OK;
     }
     #endregion
 }

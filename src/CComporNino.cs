@@ -123,7 +123,7 @@ public class CComporNino : CCompor {
 
 		nError = base.Init(pMsb);
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			m_szTokenMisionero = pMsb.FindKeyedStr("MISIONERO", "");
 			m_szTokenCompaneroDeJuego = pMsb.FindKeyedStr("COMPANEROJUEGO", "");
 			m_InfoNino.m_bEstoyConMisionero = pMsb.FindKeyedBool("EMPIEZOCONMISIONERO", false);
@@ -134,7 +134,7 @@ public class CComporNino : CCompor {
 			if (m_fVelCorrer == 0) m_fVelCorrer = VEL_CORRIENDO_POR_DEFECTO;
 		}
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			CMsb pMsbPuntoConfinamiento = pMsb.FindKey("POS_CONFINAMIENTO");
 			if (pMsbPuntoConfinamiento != null) {
 				pMsbPuntoConfinamiento.FindKeyedVector3("XYZ", ref m_DescPos_PuntoDeConfinamiento.Posicion);
@@ -146,23 +146,23 @@ public class CComporNino : CCompor {
 			if (m_DescPos_PuntoDeConfinamiento.pSector == null) nError = 1;
 		}
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			m_szZonaHuida = pMsb.FindKeyedStr("ZONA_HUIDA", "");
 		}
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			m_szZonaDeLaQueNoPuedoSalir = pMsb.FindKeyedStr("ZONA_DE_LA_QUE_NO_PUEDO_SALIR", "");
 		}
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			nError = Globals.g_pMundo.GetpSonidosFisicos().PreloadSound(Base.STR2FLI('P', 'E', 'R', '1'));
 		}
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			nError = Globals.g_pMundo.GetpSonidosFisicos().PreloadSound(Base.STR2FLI('P', 'E', 'R', '2'));
 		}
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			m_pVigilador = new CVigilador();
 
 			if (m_pVigilador == null) {
@@ -174,7 +174,7 @@ public class CComporNino : CCompor {
 			}
 		}
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			m_pGMov = new CGestorMovimiento();
 
 			if (m_pGMov != null) {
@@ -377,17 +377,17 @@ public class CComporNino : CCompor {
 	//Enganches
 
 	public override int Attach(CBicho pBicho) {
-		int nError = Errors.SUCCESS;
+		int nError = Base.RET_OK;
 
 		nError = base.Attach(pBicho);
 
 		m_pBicho.SetTipoBicho(TipoBicho.TPB_NINO, m_InfoNino);
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			nError = m_Random.Init(m_pBicho.GetToken());
 		}
 
-		if (nError == Errors.SUCCESS) {
+		if (nError == Base.RET_OK) {
 			nError = m_pVigilador.Attach(m_pBicho);
 			m_pVigilador.LigaGestorMovimiento(m_pGMov);
 			m_pVigilador.SetCabezaLibre();
@@ -492,7 +492,7 @@ public class CComporNino : CCompor {
 			m_pVigilador.LigaGestorMovimiento(m_pGMov);
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_NINO, m_InfoNino);
 		}
-		return Errors.SUCCESS;
+		return Base.RET_OK;
 	}
 
 	public override int Serialise(ISavRW _pRW) {
@@ -560,7 +560,7 @@ public class CComporNino : CCompor {
 			MiSav(_pRW);
 		}
 
-		return Errors.SUCCESS;
+		return Base.RET_OK;
 	}
 
 	//Privados
@@ -623,7 +623,7 @@ public class CComporNino : CCompor {
 				}
 
 				if (bCorreccionOK) {
-					m_pGMov.VeAPunto(DescPosVueltas, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN);
+					m_pGMov.VeAPunto(DescPosVueltas, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TipoMovilidad: TTipoMovilidad.TMOV_ALEMAN);
 					m_bRecienEntradoEn_ST_JUGANDO_VUELTAS_ALREDEDOR_DE_PUNTO_DE_JUEGO = false;
 				}
 				else {
@@ -632,7 +632,7 @@ public class CComporNino : CCompor {
 					TDescriptorPosicion DescPosCorreccion = new TDescriptorPosicion();
 					DescPosCorreccion.Posicion = v3UltimoPuntoVisto;
 					DescPosCorreccion.pSector = pSectorUltimoRecalculado;
-					m_pGMov.VeAPunto(DescPosCorreccion, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN);
+					m_pGMov.VeAPunto(DescPosCorreccion, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TipoMovilidad: TTipoMovilidad.TMOV_ALEMAN);
 					m_bRecienEntradoEn_ST_JUGANDO_VUELTAS_ALREDEDOR_DE_PUNTO_DE_JUEGO = false;
 					m_angAnguloJugandoVueltas.SetGrados(m_Random.GetRandFloat(360, 0));
 				}
@@ -877,7 +877,7 @@ public class CComporNino : CCompor {
 							if (m_uEstado == TEstado.ST_CORRIENDO_HACIA_CERCA_DE_MISIONERO || m_uEstado == TEstado.ST_YENDO_A_PUNTO_DE_CONFINAMIENTO || m_uEstado == TEstado.ST_HUYENDO_DE_ZONA_PELIGROSA || m_uEstado == TEstado.ST_YENDO_A_MISIONERO_DESPUES_DE_OIR_DISPARO_O_EXPLOSION) {
 								// When a route fails, the child stops and refuses to advance. On
 								// success it just keeps moving along the new route.
-								if (m_pGMov.VeAPunto(m_DescPos_Destino, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN) != Errors.SUCCESS) {
+								if (m_pGMov.VeAPunto(m_DescPos_Destino, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TipoMovilidad: TTipoMovilidad.TMOV_ALEMAN) != Base.RET_OK) {
 									m_DescPos_UltimaZonaPeligrosa.CopyFrom(pBicho.GetpDescPos());
 									PonEnEstado(TEstado.ST_NEGANDOME_A_AVANZAR_A_ZONA_PELIGROSA);
 									bOK = true;
@@ -1261,8 +1261,8 @@ public class CComporNino : CCompor {
 		m_bCorre = true;
 		// If the route with TMOV_ALEMAN fails, the child tries again with ally mobility. The
 		// destination is recorded even when both attempts fail.
-		if (m_pGMov.VeAPunto(m_DescPos_PuntoDeConfinamiento, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN) != Errors.SUCCESS) {
-			m_pGMov.VeAPunto(m_DescPos_PuntoDeConfinamiento, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALIADO); //puedo intentarlo igual con movilidad aliado si no lo he conseguido
+		if (m_pGMov.VeAPunto(m_DescPos_PuntoDeConfinamiento, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TipoMovilidad: TTipoMovilidad.TMOV_ALEMAN) != Base.RET_OK) {
+			m_pGMov.VeAPunto(m_DescPos_PuntoDeConfinamiento, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TipoMovilidad: TTipoMovilidad.TMOV_ALIADO); //puedo intentarlo igual con movilidad aliado si no lo he conseguido
 		}
 		m_DescPos_Destino.CopyFrom(m_DescPos_PuntoDeConfinamiento);
 	}
@@ -1293,7 +1293,7 @@ public class CComporNino : CCompor {
 
 			DescPosHuida.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)m_pBicho.m_nEscenario).FindSector(DescPosHuida.Posicion);
 			if (DescPosHuida.pSector != null) {
-				if (m_pGMov.VeAPunto(DescPosHuida, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN) == Errors.SUCCESS) {
+				if (m_pGMov.VeAPunto(DescPosHuida, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TipoMovilidad: TTipoMovilidad.TMOV_ALEMAN) == Base.RET_OK) {
 					bOk = true;
 				}
 			}
@@ -1323,7 +1323,7 @@ public class CComporNino : CCompor {
 
 			DescPosHuida.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)m_pBicho.m_nEscenario).FindSector(DescPosHuida.Posicion);
 			if (DescPosHuida.pSector != null) {
-				if (m_pGMov.VeAPunto(DescPosHuida, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN) == Errors.SUCCESS) {
+				if (m_pGMov.VeAPunto(DescPosHuida, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TipoMovilidad: TTipoMovilidad.TMOV_ALEMAN) == Base.RET_OK) {
 					bOk = true;
 				}
 				m_DescPos_Destino.CopyFrom(DescPosHuida);
@@ -1411,7 +1411,7 @@ public class CComporNino : CCompor {
 			uint iElCercano = 0;
 			// iElCercano is an index into aDescPos, which lines up with Resultados because both
 			// are filled in the same order.
-			if (m_pGMov.CalculaCaminoMasCorto(aDescPos, (int)nNumDescPosHayEnLaLista, ref iElCercano, m_fVelCorrer, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN) == Errors.SUCCESS) {
+			if (m_pGMov.CalculaCaminoMasCorto(aDescPos, (int)nNumDescPosHayEnLaLista, ref iElCercano, m_fVelCorrer, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN) == Base.RET_OK) {
 				m_pBichoJaponesAlQueVoyAChivarme = Resultados[iElCercano].pBicho;
 				m_DescPos_PuntoDondeViAlAliado.CopyFrom(m_pBichoJaponesAlQueVoyAChivarme.GetpDescPos());
 				m_pGMov.SigueABicho(m_pBichoJaponesAlQueVoyAChivarme, m_fVelCorrer, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, 1u, TTipoUso.USO_APROXIMAR);
@@ -1471,7 +1471,7 @@ public class CComporNino : CCompor {
 				// the trace passes, even if VeAPunto then fails.
 				if (DescPos.pSector.GetMapa().TraceLineMoveConMovilidadYEsquivables(m_pBichoMisionero.GetPos(), DescPos.Posicion, m_pBichoMisionero.GetSector(), eTipoMovilidad, ref pSector, ref v3, null, null)) {
 
-					if (m_pGMov.VeAPunto(DescPos, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, eTipoMovilidad) == Errors.SUCCESS) {
+					if (m_pGMov.VeAPunto(DescPos, (m_bCorre) ? m_fVelCorrer : m_fVelAndar, m_bCorre, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TipoMovilidad: eTipoMovilidad) == Base.RET_OK) {
 						m_DescPos_Destino.CopyFrom(DescPos);
 					}
 

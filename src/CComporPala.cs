@@ -28,7 +28,7 @@ public class CComporPala : CCompor
         End();
         int iRes = base.Init(pMsb);
 
-        if (iRes == GLB.GLB_OK)
+        if (iRes == Base.RET_OK)
         {
             // Falls back to 3 uses when the configuration has no NUMDEUSOS key.
             m_InfoPala.iNumUsos = pMsb.FindKeyedInt("NUMDEUSOS", NUM_USOS_DEFECTO);
@@ -48,7 +48,7 @@ public class CComporPala : CCompor
     {
         int iRes = base.Attach(pBicho);
 
-        if (iRes == GLB.GLB_OK)
+        if (iRes == Base.RET_OK)
         {
             // Nos aseguramos de que al primer tick, se inicialice el tipo de bicho correcto
             m_pBicho.SetTipoBicho(TipoBicho.TPB_PALA, m_InfoPala);
@@ -100,6 +100,6 @@ public class CComporPala : CCompor
                 m_pBicho.SetTipoBicho(TipoBicho.TPB_PALA, m_InfoPala);
             }
         }
-        return GLB.GLB_OK;
+        return Base.RET_OK;
     }
 }

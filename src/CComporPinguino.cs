@@ -58,11 +58,11 @@ public class CComporPinguino : CCompor
 	//INITS ---------------------------------------------------
 	public override int Init(CMsb _pMsb)
 	{			
-		int iRes = Base.IERR_ERROR;
+		int iRes = Base.RET_FAIL;
 		BorraVars();
 
 		// Inicia el padre
-		if (base.Init(_pMsb) == Base.IERR_OK)
+		if (base.Init(_pMsb) == Base.RET_OK)
 		{
 			// Inicia interfaces
 			UInt32 uFlags = F_NULO;
@@ -71,7 +71,7 @@ public class CComporPinguino : CCompor
 			if (m_pGestorMov != null)
 			{
 				CMsb pMsbGestorMovimiento = _pMsb.FindKey(STR_MSB_GESTOR_MOV);
-				if (m_pGestorMov.Init(pMsbGestorMovimiento) == Base.IERR_OK)
+				if (m_pGestorMov.Init(pMsbGestorMovimiento) == Base.RET_OK)
 				{
 					uFlags |= F_GESTOR_MOV;
 				}
@@ -80,7 +80,7 @@ public class CComporPinguino : CCompor
 			m_pGestorAnimP = new CGestorAnimPeaton();
 			if (m_pGestorAnimP != null)
 			{
-				if (m_pGestorAnimP.Init() == Base.IERR_OK)
+				if (m_pGestorAnimP.Init() == Base.RET_OK)
 				{
 					uFlags |= F_GESTOR_ANIM;
 				}
@@ -90,7 +90,7 @@ public class CComporPinguino : CCompor
 			if( m_pVigilador != null )
 			{
 				CMsb pMsbVigilador = _pMsb.FindKey( STR_MSB_VIGILADOR );
-				if( m_pVigilador.Init( pMsbVigilador ) == Base.IERR_OK )
+				if( m_pVigilador.Init( pMsbVigilador ) == Base.RET_OK )
 				{
 					uFlags |= F_VIGILADOR;
 				}
@@ -100,7 +100,7 @@ public class CComporPinguino : CCompor
 			if (m_pMuerte != null)
 			{
 				CMsb pMsbMuerte = _pMsb.FindKey(STR_MSB_MUERTE);
-				if (m_pMuerte.Init(pMsbMuerte, false) == Base.IERR_OK)
+				if (m_pMuerte.Init(pMsbMuerte, false) == Base.RET_OK)
 				{
 					uFlags |= F_MUERTE;
 				}
@@ -112,7 +112,7 @@ public class CComporPinguino : CCompor
 				PrimSonidos.PreloadSonido(Base.STR2FLI('P', 'N', 'G', 'N'));
 
 				m_uEstado = E_INACTIVA;
-				iRes = Base.IERR_OK;
+				iRes = Base.RET_OK;
 			}
 		}
 		return iRes;
@@ -139,9 +139,9 @@ public class CComporPinguino : CCompor
 
 	public override int Attach(CBicho _pBicho)
 	{
-		int iRes = Base.IERR_ERROR;
+		int iRes = Base.RET_FAIL;
 
-		if (base.Attach(_pBicho) == Base.IERR_OK)
+		if (base.Attach(_pBicho) == Base.RET_OK)
 		{
 			m_pGestorMov.Attach(_pBicho);
 			m_pGestorAnimP.Attach(_pBicho);
@@ -163,7 +163,7 @@ public class CComporPinguino : CCompor
 			// mover
 			m_pGestorMov.SetFlagsYMovilidadPatrullaje(0u, TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 			
-			iRes = Base.IERR_OK;
+			iRes = Base.RET_OK;
 		}
 		return iRes;
 	}
@@ -423,14 +423,14 @@ public class CComporPinguino : CCompor
 				// pira a punto
 				// depende de si estamos en el agua o no
 				TTipoMovilidad _ttmov = m_pBicho.GetSector().EsTerrenoSubmarino() ?
-							TTipoMovilidad.TMOV_ALEMAN_SUBMARINO : TTipoMovilidad.TMOV_ALEMAN;
+							TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN;
 
 				uint _uFlagsYMovilidad = m_pBicho.GetSector().EsTerrenoSubmarino() ?
 							8192u : 0u;
 
 				if (m_pGestorMov.VeAPunto(tDescPosDestino, VEL_PING_HISTERICO, false,
 						m_pBicho.GetGEL().GetEstadoLogico(),
-						_ttmov, _uFlagsYMovilidad) == Base.IERR_OK)
+						_ttmov, _uFlagsYMovilidad) == Base.RET_OK)
 					bVeAPunto = true;
 				iNumIntentos++;
 			}
@@ -458,14 +458,14 @@ public class CComporPinguino : CCompor
 					// pira a punto
 					// depende de si estamos en el agua o no
 					TTipoMovilidad _ttmov = m_pBicho.GetSector().EsTerrenoSubmarino() ?
-								TTipoMovilidad.TMOV_ALEMAN_SUBMARINO : TTipoMovilidad.TMOV_ALEMAN;
+								TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN;
 
 					uint _uFlagsYMovilidad = m_pBicho.GetSector().EsTerrenoSubmarino() ?
 								8192u : 0u;
 
 					if (m_pGestorMov.VeAPunto(m_tDescPosInicial, VEL_PING_RETORNO, false,
 							m_pBicho.GetGEL().GetEstadoLogico(),
-							_ttmov, _uFlagsYMovilidad) == Base.IERR_OK)
+							_ttmov, _uFlagsYMovilidad) == Base.RET_OK)
 						bVeAPunto = true;
 					iNumIntentos++;
 				}
@@ -657,7 +657,7 @@ public class CComporPinguino : CCompor
 				// mira a ver si ve a la siguiente posicion
 				// evalua con todos los obstaculos
 				TTipoMovilidad _ttmov = m_pBicho.GetSector().EsTerrenoSubmarino() ?
-									TTipoMovilidad.TMOV_ALEMAN_SUBMARINO : TTipoMovilidad.TMOV_ALEMAN;
+									TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN;
 				if (m_pBicho.GetSector().GetMapa().TraceLineMoveConMovilidadYEsquivables(_pPosOrigen.Posicion, pPosOut,
 					_pPosOrigen.pSector, _ttmov,
 					ref pSectorOut, ref puntoColision))

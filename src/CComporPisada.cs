@@ -39,7 +39,7 @@ public class CComporPisada : CCompor
 
 		int iRes = base.Init(_data);
 
-		if (Base.IERR_ERROR != iRes )
+		if (Base.RET_FAIL != iRes )
 		{		
 			// info de la pisada
 			string strDuenyo = _data.FindKeyedStr( "DUENOPISADA", "" );

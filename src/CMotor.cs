@@ -29,6 +29,7 @@ public class CMotor
     public const uint FLM_MOVIMIENTO_FLUIDO = 0x0002;
     public const uint FLM_NO_ENCARAR_PRIMER_NODO = 0x0004;
     public const uint FLM_NO_ESQUIVAR_PEATONES = 0x0008;
+    public const uint TIPO_MOTOR_RAIL = 5;           //m_uTipoMotor de CMotorRailes
     protected bool m_bOk;
     protected TEstado m_EstadoPublico;
     protected uint m_uTipoMotor;            //Tipo de este motor
