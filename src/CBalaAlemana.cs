@@ -147,7 +147,7 @@ public class CBalaAlemana : CBala
 	public override bool EsSensible(CBicho pBicho)
 	{
 		// Es sensible a los personajes y a las criaturas
-		 return (pBicho.GetTipoBando() == (uint)CBicho.TTipoBando.TB_ALIADO || pBicho.GetTipoBando() == (uint)CBicho.TTipoBando.TB_NEUTRAL);
+		 return (pBicho.GetTipoBando() == TipoBando.TBA_ALIADO || pBicho.GetTipoBando() == TipoBando.TBA_NEUTRAL);
 	}
 	public override void NotificaChocaCon(CBicho pBicho)
 	{

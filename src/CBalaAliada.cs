@@ -149,7 +149,7 @@ public class CBalaAliada : CBala
 	public override bool EsSensible(CBicho pBicho)
 	{
 		// Es sensible a los alemanes y a las criaturas, salvo si el bicho empezó siendo personaje
-		return ((pBicho.GetTipoBando() == (uint)CBicho.TTipoBando.TB_ALEMAN || pBicho.GetTipoBando() == (uint)CBicho.TTipoBando.TB_NEUTRAL) && pBicho.GetTipoBandoInicial() != (uint)CBicho.TTipoBando.TB_ALIADO);
+		return ((pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN || pBicho.GetTipoBando() == TipoBando.TBA_NEUTRAL) && pBicho.GetTipoBandoInicial() != TipoBando.TBA_ALIADO);
 	}
 	public override void NotificaChocaCon(CBicho pBicho)
 	{

@@ -141,7 +141,7 @@ public class CBalaNeutral : CBala
 	public override bool EsSensible(CBicho pBicho)
 	{
 		// Es sensible solo a los alemanes
-		 return pBicho.GetTipoBando() == (uint)CBicho.TTipoBando.TB_ALEMAN;
+		 return pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN;
 	}
 	public override void NotificaChocaCon(CBicho pBicho)
 	{

@@ -63,11 +63,11 @@ public partial class CBicho:  CReceptorMensajes
 	  uint contra_Tipo = pBichoPadre.GetTipoBando() ;
 	  switch (contra_Tipo)
 	  {
-	    case (uint)TTipoBando.TB_NEUTRAL :
+	    case TipoBando.TBA_NEUTRAL :
 	      // From an object container, a German may take it only if the German is dead, dying,
 	      // gagged or stunned, has visibility bit 8 set, or this bicho is marked transferable to
 	      // Germans.
-	      if (pBicho.GetTipoBando() == (uint)TTipoBando.TB_ALEMAN)
+	      if (pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN)
 	      {
 		// mirar entrar en bolsa
 		bRet = pBicho.EstaMuertoOMuriendo() || pBicho.EstaAmordazado()
@@ -75,7 +75,7 @@ public partial class CBicho:  CReceptorMensajes
 		       || this.m_bSoyTransferibleAAleman ;
 	      }
 	      break ;
-	    case (uint)TTipoBando.TB_ALEMAN :
+	    case TipoBando.TBA_ALEMAN :
 	      // From a German holder it may be taken only if that holder is dead, dying or gagged, or
 	      // if EsMovible allows it.
 	      bRet = pBichoPadre.EstaMuertoOMuriendo() || pBichoPadre.EstaAmordazado() 
@@ -123,7 +123,7 @@ public partial class CBicho:  CReceptorMensajes
 	  bRet = true ;
 	}
       }
-      else if ((pDuenyo.GetTipoBando() == (uint)TTipoBando.TB_ALEMAN && pDuenyo.GetFlagsVisibilidad().IsSet(8) == false ) 
+      else if ((pDuenyo.GetTipoBando() == TipoBando.TBA_ALEMAN && pDuenyo.GetFlagsVisibilidad().IsSet(8) == false ) 
 	       || pDuenyo.EstaAtontado() )
       {
 	bQuitting = true ;
@@ -313,7 +313,7 @@ public partial class CBicho:  CReceptorMensajes
     int iRet = Base.RET_OK;
     // A grid is created only for object-faction bichos with neither a grid nor a container yet, so
     // calling this twice builds nothing new.
-    if (this.GetTipoBandoInicial() == (uint)TTipoBando.TB_NEUTRAL && this.m_pCuadricula == null && this.m_pContenedor == null)
+    if (this.GetTipoBandoInicial() == TipoBando.TBA_NEUTRAL && this.m_pCuadricula == null && this.m_pContenedor == null)
     {
       TInfoCuadricula pInfoCuadricula = TablaInfo.FindInfoCuadriculaPorToken(this.GetToken());
       // A missing entry or CUADRICULA_NULA means this token gets no inventory.

@@ -374,7 +374,7 @@ public partial class CBicho : CReceptorMensajes
             // type come from the info table entry for this token. An entry with CUADRICULA_NULA or
             // no entry leaves the entity without a grid.
             if (iRetWin == Base.RET_OK && !bCreadoCuadriculaNueva && !bSinMochila && m_pCuadricula == null
-                && GetTipoBandoInicial() == (uint)TTipoBando.TB_ALIADO) 
+                && GetTipoBandoInicial() == TipoBando.TBA_ALIADO) 
             {
                 TInfoCuadricula pInfoCuadricula = TablaInfo.FindInfoCuadriculaPorToken(GetToken());
                 if (pInfoCuadricula != null && pInfoCuadricula.TipoCuadricula != TipoCuadricula.Val.CUADRICULA_NULA)
@@ -490,7 +490,7 @@ public partial class CBicho : CReceptorMensajes
         if (iRetWin == Base.RET_OK)
         {
             // Si téngo ficha técnica en tabla info, me olvido de HTIP
-            m_iHTip = (uint)(GetTipoBandoInicial() == (uint)TTipoBando.TB_ALIADO ? TablaInfo.FindFLIPorToken(GetToken()) : 0);
+            m_iHTip = (uint)(GetTipoBandoInicial() == TipoBando.TBA_ALIADO ? TablaInfo.FindFLIPorToken(GetToken()) : 0);
             if (m_iHTip == 0)
             {
                 string pStr = "";
@@ -914,10 +914,6 @@ public partial class CBicho : CReceptorMensajes
     public void SetColorPuntoLibreta(TColorPuntoLibreta Color) { m_ColorPuntoLibreta = Color; }
 
     // Bando
-    /// <summary>
-    /// Side numbers as Init_Bando sets them from the BANDO key: ALIADO 0, ALEMAN 1, NEUTRAL 2.
-    /// </summary>
-    public enum TTipoBando : uint { TB_ALIADO = 0, TB_ALEMAN = 1, TB_NEUTRAL = 2 }
     public uint GetTipoBando() { return m_uTipoBandoActual; }
     public uint GetTipoBandoInicial() { return m_uTipoBandoInicial; }
     /// <summary>
@@ -927,11 +923,11 @@ public partial class CBicho : CReceptorMensajes
     public void SetTipoBando(uint uBando)
     {
         // Primero lo sacamos de la lista del bando en el que está todavía
-        if (m_uTipoBandoActual == (uint)TTipoBando.TB_ALIADO)
+        if (m_uTipoBandoActual == TipoBando.TBA_ALIADO)
         {
             Globals.g_pMundo.SacaBichoDeListaBandoAliado(this);
         }
-        if (m_uTipoBandoActual == (uint)TTipoBando.TB_ALEMAN)
+        if (m_uTipoBandoActual == TipoBando.TBA_ALEMAN)
         {
             Globals.g_pMundo.SacaBichoDeListaBandoAleman(this);
         }
@@ -940,11 +936,11 @@ public partial class CBicho : CReceptorMensajes
         m_uTipoBandoActual = uBando;
 
         // Metemos el bicho en su nueva lista de bando
-        if (m_uTipoBandoActual == (uint)TTipoBando.TB_ALIADO)
+        if (m_uTipoBandoActual == TipoBando.TBA_ALIADO)
         {
             Globals.g_pMundo.MeteBichoEnListaBandoAliado(this);
         }
-        if (m_uTipoBandoActual == (uint)TTipoBando.TB_ALEMAN)
+        if (m_uTipoBandoActual == TipoBando.TBA_ALEMAN)
         {
             Globals.g_pMundo.MeteBichoEnListaBandoAleman(this);
         }

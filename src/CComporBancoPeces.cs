@@ -1653,7 +1653,7 @@ public class CComporBancoPeces : CCompor
         for (int i = 0; i < conjunto.Cuenta(); i++)
         {
             CBicho pBichoSensado = conjunto.GetpElem(i).pBicho;
-            if ((pBichoSensado != null) && ((pBichoSensado.GetTipoBando() == TipoBando.BICHOBANDO_INDIFERENTE) || (pBichoSensado.GetTipoBando() == TipoBando.BICHOBANDO_HOSTIL)))
+            if ((pBichoSensado != null) && ((pBichoSensado.GetTipoBando() == TipoBando.TBA_NEUTRAL) || (pBichoSensado.GetTipoBando() == TipoBando.TBA_ALEMAN)))
             {
                 float fDist_A_Bicho = GlobalMembers.Dist2Vector(pBichoSensado.GetPos(), m_v3PosBanco);
                 if (fDist_A_Bicho < pfDist2_A_BichoMasCercano)

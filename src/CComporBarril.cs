@@ -109,7 +109,7 @@ public class CComporBarril : CCompor
       this.BorraVars();
     base.Serialise(_pRW);
     if (IsOk())
-      m_pBichoQueMeLleva = (CBicho) _pRW.savPtr((object) m_pBichoQueMeLleva);
+      m_pBichoQueMeLleva = (CBicho) _pRW.savPtr(m_pBichoQueMeLleva);
     return 0;
   }
 
@@ -118,12 +118,12 @@ public class CComporBarril : CCompor
     // The barrel leaves the grid, the world lists and the drawn set, so it cannot be hit or
     // collided with again after exploding.
     this.QuitaDeRejillaHash();
-    Globals.g_pMundo.InsertaExplosion(m_pBicho.GetPos(), m_pBicho.GetSector(), TTipoExplosion.EXPLO_GRANADA, m_pBicho, false);
+    Globals.g_pMundo.InsertaExplosion(m_pBicho.GetPos(), m_pBicho.GetSector(), TTipoExplosion.EXPLO_GRANADA, m_pBicho);
     Globals.g_pMundo.GetDescEscenario(m_pBicho.m_nEscenario).GetEmv();
     TRegistroTiposExplosionGrafica.InsertaExplosionGraficaEnMundo(m_pBicho.GetPos(), m_pBicho.GetSector(), TTipoExplosionGrafica.EXPLO_GRA_SIMPLE, true);
     Globals.g_pMundo.SacaBichoDeListas(m_pBicho, m_pBicho.GetFlagsListas(), true);
-    PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('E', 'X', 'B', '1'), m_pBicho.GetpPos(), m_pBicho.m_nEscenario, m_pBicho.GetToken(), 0.75f, false);
-    PrimSonidos.PlaySonidoLogico(Base.STR2FLI('E', 'X', 'P', 'L'), m_pBicho.GetPos(), m_pBicho.GetSector(), m_pBicho, false);
+    PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('E', 'X', 'B', '1'), m_pBicho.GetpPos(), m_pBicho.m_nEscenario, m_pBicho.GetToken(), 0.75f);
+    PrimSonidos.PlaySonidoLogico(Base.STR2FLI('E', 'X', 'P', 'L'), m_pBicho.GetPos(), m_pBicho.GetSector(), m_pBicho);
     m_pBicho.SetPintable(false);
   }
 

@@ -285,7 +285,7 @@ public class CComporBomba : CCompor
 
   private void Explosiona()
   {
-    Globals.g_pMundo.InsertaExplosion(m_pBicho.GetPos(), m_pBicho.GetSector(), TTipoExplosion.EXPLO_BOMBA, m_pBicho, false);
+    Globals.g_pMundo.InsertaExplosion(m_pBicho.GetPos(), m_pBicho.GetSector(), TTipoExplosion.EXPLO_BOMBA, m_pBicho);
     if (this.m_iTipoEfecto != TE_NINGUNO)
     {
       switch (this.m_iTipoEfecto)
@@ -329,12 +329,12 @@ public class CComporBomba : CCompor
   {
   }
 
-  private void PonSonidoTicTac() => this.m_uIdSonidoTicTac = PrimSonidos.PlaySonidoFisicoBucladoPos(Base.STR2FLI('T', 'C', 'T', 'C'), m_pBicho.GetpPos(), m_pBicho.m_nEscenario, 0.75f, false);
+  private void PonSonidoTicTac() => this.m_uIdSonidoTicTac = PrimSonidos.PlaySonidoFisicoBucladoPos(Base.STR2FLI('T', 'C', 'T', 'C'), m_pBicho.GetpPos(), m_pBicho.m_nEscenario, 0.75f);
 
   private void PonSonidoExplosion()
   {
-    PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('E', 'X', 'B', '1'), m_pBicho.GetpPos(), m_pBicho.m_nEscenario, m_pBicho.GetToken(), 0.75f, false);
-    PrimSonidos.PlaySonidoLogico(Base.STR2FLI('E', 'X', 'P', 'L'), m_pBicho.GetPos(), m_pBicho.GetSector(), m_pBicho, false);
+    PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('E', 'X', 'B', '1'), m_pBicho.GetpPos(), m_pBicho.m_nEscenario, m_pBicho.GetToken(), 0.75f);
+    PrimSonidos.PlaySonidoLogico(Base.STR2FLI('E', 'X', 'P', 'L'), m_pBicho.GetPos(), m_pBicho.GetSector(), m_pBicho);
   }
 
   private void ParaSonidoTicTac()

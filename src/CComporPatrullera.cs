@@ -659,7 +659,7 @@ public class CComporPatrullera : CCompor {
         // Damage is applied unless the game is invulnerable, the boat belongs to JUGADOR_1, and
         // the cabin holds allies. An empty cabin still takes damage.
         if (!Globals.g_pJuego.IsInvulnerable() || (m_pBicho.GetTipoBando() !=
-        (uint)CBicho.TTipoBando.TB_ALIADO) || ((m_pBicho.GetHabitaculo() !=  null) && (m_pBicho.GetHabitaculo().CalcNumAliados() == 0))) {
+        TipoBando.TBA_ALIADO) || ((m_pBicho.GetHabitaculo() !=  null) && (m_pBicho.GetHabitaculo().CalcNumAliados() == 0))) {
             m_pGestorImpactos.RecibeImpacto(pImpacto);
 
             // Checking m_bActivo makes the explosion sequence run only once, however many impacts
@@ -982,7 +982,7 @@ public class CComporPatrullera : CCompor {
                                                                   true);
                 // The bando is changed after the hull is removed from those lists, which keeps the
                 // wreck from being treated as an ally.
-                m_pBicho.SetTipoBando((uint)CBicho.TTipoBando.TB_NEUTRAL);
+                m_pBicho.SetTipoBando(TipoBando.TBA_NEUTRAL);
                 m_bEnListas = false;
             }
             // Final removal is flagged only once the explosion has ended, the engine is fully off
