@@ -131,7 +131,7 @@ public class CComporAscensor : CCompor
     {
         // GetHabitaculo is dereferenced before the m_bActivo check, so it must be non-null even
         // after destruction.
-        CPersona pConductor = m_pBicho.GetHabitaculo().GetpConductor();
+        TPasajero pConductor = m_pBicho.GetHabitaculo().GetpConductor();
         
         if (m_bActivo)
         {
@@ -212,8 +212,8 @@ public class CComporAscensor : CCompor
         if (base.Attach(pBicho) == 0)
         {
             pBicho.SetTipoBicho(TipoBicho.TPB_ASCENSOR, m_Info);
-            pBicho.SetTipoTrazaBicho(ClasesGlobales.TTipoTrazaBicho.TRAZA_TT_VEHICULO);
-            pBicho.SetSubTipoTrazaBicho(ClasesGlobales.TSubTipoTrazaBicho.TRAZA_TT_SUBTIPO_0);
+            pBicho.SetTipoTrazaBicho(TTipoTrazaBicho.TRAZA_TT_VEHICULO);
+            pBicho.SetSubTipoTrazaBicho(TSubTipoTrazaBicho.TRAZA_TT_SUBTIPO_0);
             
             // Both handlers are dereferenced, so Init must have succeeded before Attach.
             if (m_pGestorImpactos.Attach(m_pBicho) == 0 && m_pGestorPasajerosEstandar.Attach(m_pBicho) == 0)

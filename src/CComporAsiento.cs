@@ -122,7 +122,7 @@ public class CComporAsiento : CCompor
     public override void Run()
     {
         // GetHabitaculo is dereferenced before the m_bActivo check, so it must be non-null.
-        CPersona pConductor = m_pBicho.GetHabitaculo().GetpConductor();
+        TPasajero pConductor = m_pBicho.GetHabitaculo().GetpConductor();
 
         if (m_bActivo)
         {

@@ -1346,7 +1346,7 @@ public class CComporBancoPeces : CCompor
 
     void RunAnimador()
     {
-        TMapa pMapa = m_pBicho.GetSector().GetMapa();
+        CMapa pMapa = m_pBicho.GetSector().GetMapa();
         for (int i = 0; i < m_nCantidadMultiPeces; i++)
         {
             m_pMultiPez[i].m_pAnm3D.SetPosicion(m_pMultiPez[i].m_v3Pos);

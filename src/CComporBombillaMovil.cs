@@ -1097,7 +1097,7 @@ public class CComporBombillaMovil : CCompor {
             this.m_fVelocidad = _pRW.savType(this.m_fVelocidad);
             this.m_fVelocidadZ = _pRW.savType(this.m_fVelocidadZ);
             this.m_fAceleracion = _pRW.savType(this.m_fAceleracion);
-            this.m_pFoco = _pRW.savPtr<CFocoLogico>(this.m_pFoco);
+            this.m_pFoco = _pRW.savPtr(this.m_pFoco);
             this.m_TargetVisto.Serialise(_pRW);
             this.m_bHaySiguienteCurva = _pRW.savType(this.m_bHaySiguienteCurva);
             this.m_uCurrSegmento = _pRW.savType(this.m_uCurrSegmento);

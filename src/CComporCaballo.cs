@@ -581,7 +581,7 @@ public class CComporCaballo : CCompor
 
         // Impacts are skipped only when the game is invulnerable, the horse is on the player side
         // and its compartment is not left with zero allies.
-        if (!Globals.g_pJuego.IsInvulnerable() || m_pBicho.GetTipoBando() != (uint)TConstantesEntidades.TBANDO.TBANDO_PJS ||
+        if (!Globals.g_pJuego.IsInvulnerable() || m_pBicho.GetTipoBando() != TipoBando.TBA_ALIADO ||
            (m_pBicho.GetHabitaculo() != null && m_pBicho.GetHabitaculo().CalcNumAliados() == 0))
         {
 
@@ -635,8 +635,8 @@ public class CComporCaballo : CCompor
 
 
                     uint uFlags = 0;
-                    uFlags |= ((uint)TConstantesEntidades.TLISTA.TL_ACTUAR);
-                    uFlags |= ((uint)TConstantesEntidades.TLISTA.TL_USABLE);
+                    uFlags |= ((uint)CEstadoListas.FlagsListasBichos.FL_LISTA_SELE);
+                    uFlags |= ((uint)CEstadoListas.FlagsListasBichos.FL_LISTA_SELP);
                     Globals.g_pMundo.SacaBichoDeListas(m_pBicho, uFlags, true);
 
                     #endregion
@@ -645,7 +645,7 @@ public class CComporCaballo : CCompor
                     #region INFORMAR DEL ESTADO DEL BICHO
                     // Moving the horse to the dead side comes last, after it has left the act and
                     // usable lists.
-                    m_pBicho.SetTipoBando((uint)TConstantesEntidades.TBANDO.TBANDO_MUERTOS);
+                    m_pBicho.SetTipoBando(TipoBando.TBA_NEUTRAL);
                     #endregion
 
 

@@ -91,7 +91,7 @@ public class CComporCaja : CCompor
             case TMensaje.MSG_TRIGGER:
                 if (msgParam.m_uint == m_uEventoQueMeHaceSeleccionable)
                 {
-                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)TConstantesEntidades.TLISTA.TL_ACTUAR, true);
+                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_SELE, true);
                 }
                 break;
 
@@ -181,7 +181,7 @@ public class CComporCaja : CCompor
         if (m_uEventoQueMeHaceSeleccionable !=0)
         {
             Globals.g_pMundo.GetIntendencia().Registra(m_uEventoQueMeHaceSeleccionable, m_pBicho);
-            Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)TConstantesEntidades.TLISTA.TL_ACTUAR, true);
+            Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_SELE, true);
         }
 
     }
@@ -238,7 +238,7 @@ public class CComporCaja : CCompor
 
         if (IsOk())
         {
-            m_pBichoQueMeLleva = _pRW.savPtr<CBicho>(m_pBichoQueMeLleva);
+            m_pBichoQueMeLleva = _pRW.savPtr(m_pBichoQueMeLleva);
 
             m_InfoCaja.Serialise(_pRW);
 

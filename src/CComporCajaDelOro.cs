@@ -129,7 +129,7 @@ public class CComporCajaDelOro : CCompor
 
         if (IsOk())
         {
-            m_pBichoQueMeLleva = _pRW.savPtr<CBicho>(m_pBichoQueMeLleva);
+            m_pBichoQueMeLleva = _pRW.savPtr(m_pBichoQueMeLleva);
         }
 
 
