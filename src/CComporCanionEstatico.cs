@@ -375,7 +375,7 @@ public class CComporCanionEstatico
         if (_bEmpiezaGiroAqui)
         {
             m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
-            if (TEstadoGiroTorreta.STGT_DETENIDA != m_GestorGirosTorreta.GetEstado())
+            if (CGestorGiros.TState.ST_PARADO != m_GestorGirosTorreta.GetEstado())
                 m_GestorEstados.SetEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
             else
                 m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
@@ -479,7 +479,7 @@ public class CComporCanionEstatico
         if (_bEmpiezaGiroAqui)
         {
             m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
-            if (TEstadoGiroTorreta.STGT_DETENIDA != m_GestorGirosTorreta.GetEstado())
+            if (CGestorGiros.TState.ST_PARADO != m_GestorGirosTorreta.GetEstado())
                 m_GestorEstados.SetEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
             else
                 m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
@@ -576,11 +576,11 @@ public class CComporCanionEstatico
     {
         TPasajero _pConductor = m_pBicho.GetHabitaculo().GetpConductor();
 
-        if (TEstadoGiroTorreta.STGT_DETENIDA == m_GestorGirosTorreta.GetEstado())
+        if (CGestorGiros.TState.ST_PARADO == m_GestorGirosTorreta.GetEstado())
             m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 
         if (
-          TEstadoGiroTorreta.STGT_DETENIDA == m_GestorGirosTorreta.GetEstado() &&
+          CGestorGiros.TState.ST_PARADO == m_GestorGirosTorreta.GetEstado() &&
           !m_pGestorAnimCanionEstatico.EstaDisparando() &&
           0 == m_iCounterEsperaDisparo
         )
@@ -778,7 +778,7 @@ public class CComporCanionEstatico
 
         int _iNumPasajeros = 0;
         if (m_pBicho.GetHabitaculo() != null)
-            _iNumPasajeros = m_pBicho.GetHabitaculo().GetNumPasajeros();
+            _iNumPasajeros = (int)m_pBicho.GetHabitaculo().GetNumPasajeros();
 
         if (m_angUltimoAngulo.EsIgual(m_pBicho.GetAngulo()))
         {

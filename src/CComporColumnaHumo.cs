@@ -164,7 +164,7 @@ public class CComporColumnaHumo : CCompor
 					GameToUnity.ParticleSystem particleSystem = GameToUnity.ParticleSystem.SmokeChimneyLight;
 					if (!flag && !flag2)
 					{
-						particleSystem = (this.m_bOscuro ? GameToUnity.ParticleSystem.Chimney : GameToUnity.ParticleSystem.BlackSmokeVehicle);
+						particleSystem = (this.m_bOscuro ? GameToUnity.ParticleSystem.SmokeChimneyDark : GameToUnity.ParticleSystem.SmokeChimneyLight);
 					}
 					else if (flag)
 					{

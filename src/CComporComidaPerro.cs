@@ -170,7 +170,7 @@ public class CComporComidaPerro : CCompor
 		if (result == 0)
 		{
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO, (object)m_Info);
-			m_pBicho.GetFlagsVisibilidad().Set(23u);
+			m_pBicho.GetFlagsVisibilidad().Set(23);
 			m_pBicho.GetFlagsCogible().Set(262144u);
 			m_pBicho.GetFlagsCursor().Set(4096u);
 		}

@@ -145,7 +145,7 @@ public class CComporCopilotoAleman : CCompor
                             CImpacto.TTipoDano TipoDano = pMsgImp.pImpacto.GetInfo().TipoDano;
                             switch (TipoDano)
                             {
-                                case CImpacto.TTipoDano.TPD_DISPAROBALA:
+                                case CImpacto.TTipoDano.TD_ENERGIA:
                                     {
                                         // Bullets subtract iDano from life; reaching 0 or below
                                         // kills, so 10 life hit for 10 dies.
@@ -158,8 +158,8 @@ public class CComporCopilotoAleman : CCompor
                                     break;
                                 // Attack explosions and death hits kill outright regardless of
                                 // remaining life.
-                                case CImpacto.TTipoDano.TPD_EXPLOSIONATAQUE:
-                                case CImpacto.TTipoDano.TPD_MUERTE:
+                                case CImpacto.TTipoDano.TD_UN_IMPACTO:
+                                case CImpacto.TTipoDano.TD_MUERTE_INSTANTANEA:
                                     PonEnEstado_Muerto();
                                     break;
                             }

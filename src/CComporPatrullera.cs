@@ -589,7 +589,7 @@ public class CComporPatrullera : CCompor {
                 }
                 if (bEjecutarOrden) {
                     m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
-                    if (m_pGestorGirosTorreta.GetEstado() != ETipoGiroTorreta.TGT_PARADO)
+                    if (m_pGestorGirosTorreta.GetEstado() != CGestorGiros.TState.ST_PARADO)
                         m_GestorEstados.SetEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
                     else
                         m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
@@ -689,7 +689,7 @@ public class CComporPatrullera : CCompor {
     //+-----------------------------------------------------------------------------
     private void Run_Girando_Torreta() {
         m_pGestorGirosTorreta.Run();
-        if (m_pGestorGirosTorreta.GetEstado() == ETipoGiroTorreta.TGT_PARADO)
+        if (m_pGestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO)
             m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
     }
 
@@ -697,11 +697,11 @@ public class CComporPatrullera : CCompor {
     //| Run_Preparando_Disparo_Punto
     //+-----------------------------------------------------------------------------
     private void Run_Preparando_Disparo_Punto() {
-        if (m_pGestorGirosTorreta.GetEstado() == ETipoGiroTorreta.TGT_PARADO)
+        if (m_pGestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO)
             m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
         // Fires only once the turret has stopped and the previous shot animation has finished.
         // Until then the state stays as it is and is checked again next tick.
-        if ((m_pGestorGirosTorreta.GetEstado() == ETipoGiroTorreta.TGT_PARADO) && !m_pGestorAnimVehiculo.EstaDisparando()) {
+        if ((m_pGestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO) && !m_pGestorAnimVehiculo.EstaDisparando()) {
             TSector pSectorDestino;
             //El sector no debe de ser NULL, el vehiculo no ha podido llegar a fuera del mapa
             pSectorDestino = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), m_vec3PosDisparo, m_pBicho.GetSector());
@@ -938,7 +938,7 @@ public class CComporPatrullera : CCompor {
 
         // Clears the turret flag in case the turret stopped this tick, as a safety net for orders
         // that set the flag.
-        if (m_GestorEstados.EstaActivado(TEstadoExtra.STX_GIRATORRETA) && (m_pGestorGirosTorreta.GetEstado() == ETipoGiroTorreta.TGT_PARADO))
+        if (m_GestorEstados.EstaActivado(TEstadoExtra.STX_GIRATORRETA) && (m_pGestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO))
             m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 
         switch (m_EstadoDisparo) {
@@ -1047,12 +1047,12 @@ public class CComporPatrullera : CCompor {
                     GlobalMembers.AddVector(ref v, v, m_pBicho.GetPos());
                     // The left offsets go in slots 0 to nL-1 and the right offsets follow, so j
                     // keeps counting across both loops.
-                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, CPart.TMode.MD_NORMAL, -1);
+                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, 0, -1);
                 }
                 for (i = 0; i < m_nManguerasR; i++, j++) {
                     GlobalMembers.RotateVectorZ(ref v, m_aOffsetsManguerasR[i], cos, sin);
                     GlobalMembers.AddVector(ref v, v, m_pBicho.GetPos());
-                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, CPart.TMode.MD_NORMAL, -1);
+                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, 0, -1);
                 }
             }
         }
