@@ -420,7 +420,7 @@ public class CComporElefante : CCompor
     public override void Detach()
     {
         // desregistramos
-        m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, (TInfoBloque)null);
+        m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, null);
         base.Detach();
 
         // detach
