@@ -865,10 +865,11 @@ public partial class CBicho : CReceptorMensajes
         return bRet;
     }
 
-    public override void RecibeMensaje(int iMensaje, object objParam)
+    public override void RecibeMensaje(int iMensaje, object objParam = null)
     {
         ComporRecibeMensaje(iMensaje, objParam);
     }
+    public void RecibeMensaje(TMensaje Mensaje, object objParam) { RecibeMensaje((int)Mensaje, objParam); }
 
     // ***** Posición y Ángulo *****
     public TDescriptorPosicion GetpDescPos() { return m_DescPos; }
