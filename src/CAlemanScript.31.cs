@@ -123,7 +123,7 @@ public partial class CAlemanScript : CCompor
                         if (pBichoFus == pBichoACoger)
                         {
                             pBichoFus.SetPintable(false);
-                            Globals.g_pMundo.SacaBichoDeListas(pBichoFus); // por defecto: Las saca todas.
+                            Globals.g_pMundo.SacaBichoDeListas(pBichoFus, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_TODAS); // por defecto: Las saca todas.
                         }
                         else
                         {
@@ -131,7 +131,7 @@ public partial class CAlemanScript : CCompor
                             // leaves the inventory and the world, and the picked-up item takes its
                             // slot.
                             m_pBicho.SacaDeInventarioSinPintar(pBichoFus);
-                            Globals.g_pMundo.SacaBichoDeListas(pBichoFus);
+                            Globals.g_pMundo.SacaBichoDeListas(pBichoFus, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_TODAS);
                             m_pBicho.InsertaEnInventario(pBichoACoger, false);
                         }
                         // Whichever item lost the merge is prepared and then sentenced, so it must

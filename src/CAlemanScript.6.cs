@@ -153,8 +153,8 @@ public partial class CAlemanScript : CCompor
                     Globals.g_pMundo.SacaBichoDeListas(m_pBicho, m_uFlagsListas);
                     m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_INDEFINIDO);
                     m_pBicho.GetFlags().Set(67108864u);
-                    m_pBicho.GetVista().PermiteVista(bPermiteVista: false);
-                    m_pBicho.GetOido().PermiteOido(bPermiteOido: false);
+                    m_pBicho.GetVista().PermiteVista(bPerm: false);
+                    m_pBicho.GetOido().PermiteOido(bPerm: false);
                     // Bit 2 of m_uFlags records that ghost mode is on. TL_NOSEAS_FANTASMA only
                     // undoes the ghost changes when this bit is set, so repeating the "not ghost"
                     // line does no harm.
@@ -169,8 +169,8 @@ public partial class CAlemanScript : CCompor
                         Globals.g_pMundo.MeteBichoEnListas(m_pBicho, m_uFlagsListas);
                         m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
                         m_pBicho.GetFlags().Clear(67108864u);
-                        m_pBicho.GetVista().PermiteVista(bPermiteVista: true);
-                        m_pBicho.GetOido().PermiteOido(bPermiteOido: true);
+                        m_pBicho.GetVista().PermiteVista(bPerm: true);
+                        m_pBicho.GetOido().PermiteOido(bPerm: true);
                         // 4294967293 is ~2u, which clears the ghost bit.
                         m_uFlags &= 4294967293u;
                         m_pBicho.SetFantasma(bEsFantasma: false);

@@ -68,7 +68,7 @@ public partial class CAlemanScript : CCompor
 		}
 		if (!bSoloGiro)
 		{
-			VeAPunto(m_DescPosInicial, 3f, bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bEscribirCasillaInvasionRoja: true);
+			VeAPunto(m_DescPosInicial, 3f, bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bUsaTransfers: true);
 			m_bAndandoInPAT = true;
 		}
 		else

@@ -689,7 +689,7 @@ public class CComporGancho:CCompor
 		    if( m_bHayAnim == true )
 		    {
 			    m_pBicho.Anim_QuitaSecLibre();
-				int aProgresoDeAnim = m_pBicho.GetAnimador().GetFotogramaActual();
+				int aProgresoDeAnim = (int)m_pBicho.GetAnimador().GetFotogramaActual();
 		    }
 			
 			v3PosRefVisualDinamico = m_pBicho.GetPos();
@@ -802,7 +802,7 @@ public class CComporGancho:CCompor
 		    if( m_bHayAnim == true )
 		    {
 			    m_pBicho.Anim_QuitaSecLibre();
-				int aProgresoDeAnim = m_pBicho.GetAnimador().GetFotogramaActual();
+				int aProgresoDeAnim = (int)m_pBicho.GetAnimador().GetFotogramaActual();
 		    }
 		    
 	        // Ponemos la animacion de 'quieto' de nuevo

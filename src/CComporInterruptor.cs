@@ -305,7 +305,8 @@ public class CComporInterruptor : CCompor
 		{
 			while (m_ListaNombresBichos.Cuenta() != 0)
 			{
-				if (m_ListaNombresBichos.SacaPrimero(out var item))
+				CToken item = null;
+				if (m_ListaNombresBichos.SacaPrimero(ref item))
 				{
 					CBicho bichoPorToken = Globals.g_pMundo.GetBichoPorToken(item.GetString());
 					if (bichoPorToken != null)
@@ -318,7 +319,8 @@ public class CComporInterruptor : CCompor
 			{
 				continue;
 			}
-			if (m_ListaNombresCables.SacaPrimero(out var item2))
+			CToken item2 = null;
+			if (m_ListaNombresCables.SacaPrimero(ref item2))
 			{
 				CCable cCable = Globals.g_pMundo.FindCablePorToken(item2.GetString());
 				if (cCable != null)
@@ -451,7 +453,8 @@ public class CComporInterruptor : CCompor
 	{
 		while (m_ListaNombresBichosElectrificados.Cuenta() != 0)
 		{
-			if (m_ListaNombresBichosElectrificados.SacaPrimero(out var item))
+			CToken item = null;
+			if (m_ListaNombresBichosElectrificados.SacaPrimero(ref item))
 			{
 				CBicho bichoPorToken = Globals.g_pMundo.GetBichoPorToken(item.GetString());
 				if (bichoPorToken != null)
@@ -531,7 +534,8 @@ public class CComporInterruptor : CCompor
 	{
 		while (m_ListaTokensHermanos.Cuenta() != 0)
 		{
-			if (m_ListaTokensHermanos.SacaPrimero(out var item))
+			CToken item = null;
+			if (m_ListaTokensHermanos.SacaPrimero(ref item))
 			{
 				CBicho bichoPorToken = Globals.g_pMundo.GetBichoPorToken(item.GetString());
 				if (bichoPorToken != null)

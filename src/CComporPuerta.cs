@@ -167,24 +167,24 @@ public class CComporPuerta : CCompor
             // which is 0.
             if (Base.strcmp(szModoAlEntrar, "ANDAR") == 0)
             {
-                m_Info.iModoAlEntrar = (int)TTipoMod.TIPOMOD_ANDAR;
+                m_Info.iModoAlEntrar = TInfoPuerta.ME_ANDAR;
             }
             else if (Base.strcmp(szModoAlEntrar, "BUCEAR") == 0)
             {
-                m_Info.iModoAlEntrar = (int)TTipoMod.TIPOMOD_BUCEAR;
+                m_Info.iModoAlEntrar = TInfoPuerta.ME_BUCEAR;
             }
             else if (Base.strcmp(szModoAlEntrar, "AGACHARSE") == 0)
             {
-                m_Info.iModoAlEntrar = (int)TTipoMod.TIPOMOD_AGACHADO;
+                m_Info.iModoAlEntrar = TInfoPuerta.ME_AGACHARSE;
             }
             else if (Base.strcmp(szModoAlEntrar, "NADAR") == 0)
             {
-                m_Info.iModoAlEntrar = (int)TTipoMod.TIPOMOD_NADANDO;
+                m_Info.iModoAlEntrar = TInfoPuerta.ME_NADAR;
             }
 		
             if (_pData.FindKeyedBool("INVERTIR_ANGULO_APERTURA", false))
             {
-                m_Info.wFlags |= TInfoPuerta.WFLAG_INVERTIR_ANGULO_APERTURA;
+                m_Info.wFlags |= TInfoPuerta.FL_INVERTIR_ANGULO_APERTURA;
             }
 		
             //Extraemos los datos de salida de la puerta	
@@ -223,35 +223,35 @@ public class CComporPuerta : CCompor
             string szTipoPuerta = _pData.FindKeyedStr("TIPO_PUERTA", "");
             if (Base.strcmp(szTipoPuerta, "PUERTA") == 0)
             {
-                m_Info.iTipoPuerta = (int)TTipoPuerta.TIPOPTA_PUERTA;
+                m_Info.iTipoPuerta = TInfoPuerta.TP_PUERTA;
             }
             else if (Base.strcmp(szTipoPuerta, "TRAMPILLA_SUBMARINA") == 0)
             {
-                m_Info.iTipoPuerta = (int)TTipoPuerta.TIPOPTA_TRAMPILLA_SUBMARINA;
+                m_Info.iTipoPuerta = TInfoPuerta.TP_TRAMPILLA_SUBMARINA;
             }
             else if (Base.strcmp(szTipoPuerta, "PASO_ENTRE_INTERIORES") == 0)
             {
-                m_Info.iTipoPuerta =  (int)TTipoPuerta.TIPOPTA_PASO_ENTRE_INTERIORES;
+                m_Info.iTipoPuerta =  TInfoPuerta.TP_PASO_ENTRE_INTERIORES;
             }
             else if (Base.strcmp(szTipoPuerta, "AGUJERO") == 0)
             {
-                m_Info.iTipoPuerta = (int)TTipoPuerta.TIPOPTA_AGUJERO;
+                m_Info.iTipoPuerta = TInfoPuerta.TP_AGUJERO;
             }
             else if (Base.strcmp(szTipoPuerta, "AVION") == 0)
             {
-                m_Info.iTipoPuerta = (int)TTipoPuerta.TIPOPTA_AVION;
+                m_Info.iTipoPuerta = TInfoPuerta.TP_AVION;
             }
             else if (Base.strcmp(szTipoPuerta, "PUERTA_SUBMARINA_AGACHADO") == 0)
             {
-                m_Info.iTipoPuerta = (int)TTipoPuerta.TIPOPTA_PUERTA_SUBMARINA_AGACHADO;
+                m_Info.iTipoPuerta = TInfoPuerta.TP_PUERTA_SUBMARINA_AGACHADO;
             }
             else if (Base.strcmp(szTipoPuerta, "PUERTA_ACUATICA") == 0)
             {
-                m_Info.iTipoPuerta = (int)TTipoPuerta.TIPOPTA_PUERTA_ACUATICA;
+                m_Info.iTipoPuerta = TInfoPuerta.TP_PUERTA_ACUATICA;
             }
             else if (Base.strcmp(szTipoPuerta, "PUERTA_ESCALA") == 0)
             {
-                m_Info.iTipoPuerta = (int)TTipoPuerta.TIPOPTA_PUERTA_ESCALA;
+                m_Info.iTipoPuerta = TInfoPuerta.TP_PUERTA_ESCALA;
             }
 
             m_Info.bSoloAgachado = _pData.FindKeyedBool("SOLO_AGACHADO", false);
@@ -630,7 +630,7 @@ public class CComporPuerta : CCompor
         // Unless the angle is inverted, the closed angle is the door's facing plus 180 degrees,
         // then offset ±90 degrees by interior or exterior. The open angle is always closed plus 90
         // degrees.
-        if((m_Info.wFlags & TInfoPuerta.WFLAG_INVERTIR_ANGULO_APERTURA) == 0)
+        if((m_Info.wFlags & TInfoPuerta.FL_INVERTIR_ANGULO_APERTURA) == 0)
         {
             fAng += 180;
         }
@@ -694,7 +694,7 @@ public class CComporPuerta : CCompor
                     }
                     else
                     {
-                        bool bHayQueInvertirAng = ((m_Info.wFlags & TInfoPuerta.WFLAG_INVERTIR_ANGULO_APERTURA) != 0);
+                        bool bHayQueInvertirAng = ((m_Info.wFlags & TInfoPuerta.FL_INVERTIR_ANGULO_APERTURA) != 0);
                         TAngulo tAngAng = new TAngulo();
                         // The line is projected onto the doorway, which is double width for double
                         // doors, to split it into a selectable part and a free part around the

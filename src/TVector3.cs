@@ -25,6 +25,13 @@ public struct TVector3
 
 	// Public Methods
 
+	public void Set(float _x, float _y, float _z)
+	{
+		x = _x;
+		y = _y;
+		z = _z;
+	}
+
 	public void CopyFrom(TVector3 aVec)
 	{
 		x = aVec.x;
