@@ -74,7 +74,7 @@ public class CComporDetonadorAlicates : CCompor
                             Globals.g_pMundo.GetIntendencia().LanzarEvento(m_uEvento);
                         }
                 		m_bActivo = false;
-                        m_pBicho.GetFlagsCursor().Clear((uint)CBicho.TEnumFlagsCursor.TCUR_INTERRUPTOR);
+                        m_pBicho.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_DESACTIVABLE);
 
                         if (m_pLuz != null)
                         {
@@ -90,7 +90,7 @@ public class CComporDetonadorAlicates : CCompor
         int iSts = base.Attach(pBicho);
         if (iSts == 0)
         {
-    		m_pBicho.GetFlagsCursor().Set((uint)CBicho.TEnumFlagsCursor.TCUR_INTERRUPTOR);
+    		m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DESACTIVABLE);
 
             // Without a configured light position the light is placed at the object's own
             // position.

@@ -397,7 +397,7 @@ public class CComporPatrullera : CCompor {
     //| OnArranca
     //+-----------------------------------------------------------------------------
     private void OnArranca(CBicho pBicho) {
-        if ((pBicho != null) && !m_bEstropeado && (m_pBicho.GetHabitaculo() != null) && (m_pBicho.GetHabitaculo().PuedeConducirme(pBicho)) && (m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_APAGADO))
+        if ((pBicho != null) && !m_bEstropeado && (m_pBicho.GetHabitaculo() != null) && (m_pBicho.GetHabitaculo().PuedeConducirme(pBicho)) && (m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_INACTIVO))
             m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_ARRANCANDO);
     }
 
@@ -405,7 +405,7 @@ public class CComporPatrullera : CCompor {
     //| OnApaga
     //+-----------------------------------------------------------------------------
     private void OnApaga(TPasajero pPasajero) {
-        if ((pPasajero != null) && (pPasajero.pAsiento != null) && (pPasajero.pAsiento.bUsadoPorConductor) && (m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_APAGADO))
+        if ((pPasajero != null) && (pPasajero.pAsiento != null) && (pPasajero.pAsiento.bUsadoPorConductor) && (m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_INACTIVO))
             m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_APAGANDO);
     }
 
@@ -987,7 +987,7 @@ public class CComporPatrullera : CCompor {
             }
             // Final removal is flagged only once the explosion has ended, the engine is fully off
             // and the particles have finished. Run then carries it out on the next tick.
-            if (!m_pGestorAnimVehiculo.EstaExplosionando() && (m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_APAGADO) && ParticulasAcabadas()) {
+            if (!m_pGestorAnimVehiculo.EstaExplosionando() && (m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_INACTIVO) && ParticulasAcabadas()) {
                 m_bQuitaDeEjecutablesSiguienteRun = true;
                 m_pBicho.Anim_SetAlturaVolRender(1.0f);
                 m_pBicho.GetAnimador().Anim_SetVolRenderCaja(1.0f, -142.0f, 114.0f, -93.0f, 117.0f);

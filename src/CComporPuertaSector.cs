@@ -672,7 +672,7 @@ public class CComporPuertaSector : CCompor {
 				GlobalMembers.SubVector( ref vDirParticula, vPosDestino, posMedia );
 				GlobalMembers.NormalizeVector( ref vDirParticula );
 				GlobalMembers.ScaleVector( ref vDirParticula, vDirParticula, m_Randomizer.GetRandFloat( 10.0f, 5.0f ) );
-				m_pParticulasChispazo.SetParticula( (int)i, (int)CGestorParticulas.TParticulas.PTC_DEBULLA, vPosDestino, vDirParticula, 0, (int)m_Randomizer.GetRandUnsigned( TIEMPO_VIDA_CHISPAZO_MAYOR, TIEMPO_VIDA_CHISPAZO_MENOR ) );
+				m_pParticulasChispazo.SetParticula( (int)i, CGestorParticulas.GPS_CHISPA_NORMAL, vPosDestino, vDirParticula, 0, (int)m_Randomizer.GetRandUnsigned( TIEMPO_VIDA_CHISPAZO_MAYOR, TIEMPO_VIDA_CHISPAZO_MENOR ) );
 				m_pParticulasChispazo.ParticulaSetOnce( (int)i, true );
 				// Each particle starts inactive and is turned on by run_fx_electricidad when its
 				// delay expires.

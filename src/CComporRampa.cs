@@ -166,27 +166,27 @@ public class CComporRampa : CCompor  // : public CCompor
                             }
                             else
                             {                               
-                                _iError = (int)(ECompor_Rampa_CargaProblemas.ERROR_COMPORRAMPA_LOAD_PARAMS);            //ERROR FATAL: falta la caja/tapa de la rampa
+                                _iError = Base.RET_FAIL;            //ERROR FATAL: falta la caja/tapa de la rampa
                             }
                         }
                         else
                         {
-                            _iError = (int)(ECompor_Rampa_CargaProblemas.ERROR_COMPORRAMPA_LOAD_PARAMS); //ERROR: m_pSecConexion.EncuentraParedAlSector(m_pSecEncima) es null 
+                            _iError = Base.RET_FAIL; //ERROR: m_pSecConexion.EncuentraParedAlSector(m_pSecEncima) es null 
                         }
                     }
                     else
                     {
-                        _iError = (int)(ECompor_Rampa_CargaProblemas.ERROR_COMPORRAMPA_LOAD_PARAMS);                              //ERROR: m_pSecEncima.EncuentraParedAlSector(m_pSecPlataforma) es null 
+                        _iError = Base.RET_FAIL;                              //ERROR: m_pSecEncima.EncuentraParedAlSector(m_pSecPlataforma) es null 
                     }
                 }
                 else
                 {
-                    _iError = (int)(ECompor_Rampa_CargaProblemas.ERROR_COMPORRAMPA_LOAD_PARAMS); //ERROR comporrampa: alguna pared hacia m_pSecConexion es null 
+                    _iError = Base.RET_FAIL; //ERROR comporrampa: alguna pared hacia m_pSecConexion es null 
                 }
             }
             else
             {
-                _iError = (int)(ECompor_Rampa_CargaProblemas.ERROR_COMPORRAMPA_LOAD_PARAMS);                        //ERROR comporrampa: alguno de los sectores es null  
+                _iError = Base.RET_FAIL;                        //ERROR comporrampa: alguno de los sectores es null  
             }
         }
         return _iError;
