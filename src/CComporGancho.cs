@@ -157,7 +157,7 @@ public class CComporGancho:CCompor
     {
         // Flags are cleared before base.Detach because they are reached through m_pBicho.
         m_pBicho.SetTipoBicho( TipoBicho.TPB_NULL, null );
-        m_pBicho.GetFlagsUsable().Clear( (uint)TFlagUsable.FBU_PUEDOCOLGARME );
+        m_pBicho.GetFlagsUsable().Clear( CBicho.TFlagsUsar.FU_GANCHO );
        
         m_pBicho.GetFlagsCogible().Clear( (uint)TFlagCogible.FBC_GANCHO );
 
@@ -463,7 +463,7 @@ public class CComporGancho:CCompor
             else
                 Globals.g_pMundo.DesactivaGancho( m_pBicho );
 
-            m_pBicho.GetFlagsUsable().Clear((uint)TFlagUsable.FBU_PUEDOCOLGARME);
+            m_pBicho.GetFlagsUsable().Clear(CBicho.TFlagsUsar.FU_GANCHO);
 	        m_Estado = TEstado.ST_DESCOLGANDOSE;	
 		    m_pBichoQueMeHaMandadoOrden = pBicho;
             m_Info.bEsUsable = false;
@@ -705,7 +705,7 @@ public class CComporGancho:CCompor
 			else
 				Globals.g_pMundo.ActivaGancho( m_pBicho );
 
-            m_pBicho.GetFlagsUsable().Set((uint)TFlagUsable.FBU_PUEDOCOLGARME);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_GANCHO);
 
 		    // The requester is told at the end and then forgotten. Any later message must find the
 		    // component idle.
@@ -814,7 +814,7 @@ public class CComporGancho:CCompor
 			else
 				Globals.g_pMundo.ActivaGancho( m_pBicho );
 
-            m_pBicho.GetFlagsUsable().Set((uint)TFlagUsable.FBU_PUEDOCOLGARME);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_GANCHO);
 		    
 		    m_pBichoQueMeHaMandadoOrden.RecibeMensaje( (int)TMensaje.MSG_TERMINASTE_DESCOLGAR, null );
             m_pBichoQueMeHaMandadoOrden = null;

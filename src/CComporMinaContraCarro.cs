@@ -208,7 +208,7 @@ public class CComporMinaContraCarro : CCompor
                 {
                     // Only the first detection adds the mine to the drawable list. Later
                     // detections change nothing.
-                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, TBichoLista.LISTA_PINTABLES, true);
+                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI, true);
                     m_pBicho.SetPintable(true);
 
                     m_Info.SetDetectada();
@@ -290,9 +290,9 @@ public class CComporMinaContraCarro : CCompor
                 m_bMeHaPuestoUnAleman = false;
                 // The mine is added to the drawable list only when it is not already there, so it
                 // is never put in twice.
-                if ((m_pBicho.GetFlagsListas() & TBichoLista.LISTA_PINTABLES) == 0)
+                if ((m_pBicho.GetFlagsListas() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI) == 0)
                 {
-                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, TBichoLista.LISTA_PINTABLES, true);
+                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI, true);
                 }
                 // A mine that leaves a container is made collectable and counts as detected, so it
                 // is drawn from then on.

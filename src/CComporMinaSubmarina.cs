@@ -259,7 +259,7 @@ public class CComporMinaSubmarina : CCompor
     {
         if (m_bActiva == true)
         {
-            Globals.g_pMundo.SacaBichoDeListas(m_pBicho, TBichoLista.LISTA_PINTABLES, true);
+            Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI, true);
             m_bActiva = false;
         }
     }
@@ -306,7 +306,7 @@ public class CComporMinaSubmarina : CCompor
     {
         // Every contact overwrites the flag, so a later harmless contact can clear an earlier
         // trigger that Run has not handled yet.
-        m_bColisionada = (m_pBichoArtificiero != pColisionDatos) && (pColisionDatos.GetTipoBando() != TBandos.BND_PERSONAJE_PLAYER);
+        m_bColisionada = (m_pBichoArtificiero != pColisionDatos) && (pColisionDatos.GetTipoBando() != TipoBando.TBA_ALIADO);
     }
     void OnNoMeExplotesQueVoyADesarmarte(CBicho pBichoArtificiero)
     {

@@ -127,9 +127,9 @@ public class CComporMoribundo : CCompor
                 Globals.g_pMundo.GetIntendencia().LanzarEvento(m_uEventoALanzar);
 
                 //quito el flag interactuable
-                if (m_pBicho.GetFlagsCursor().IsSet(TFlagsCursor.IB_INTERACTUA))
+                if (m_pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE))
                 {
-                    m_pBicho.GetFlagsCursor().Clear(TFlagsCursor.IB_INTERACTUA);
+                    m_pBicho.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
                 }
 
                 //si interactuan conmigo, le comunico al whisky
@@ -149,7 +149,7 @@ public class CComporMoribundo : CCompor
     { 
 	    int iResult = base.Attach( pBicho );
 
-	    m_pBicho.GetFlagsCursor().Set(TFlagsCursor.IB_INTERACTUA);
+	    m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
 
 	    m_pBicho.Anim_SetSecLibre( 752, -1.0f, 1.0f );
 	    m_iTicksSecuencia= m_pBicho.Anim_GetLongitudSecuencia( 752 );
