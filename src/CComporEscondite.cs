@@ -36,7 +36,7 @@ public class CComporEscondite : CCompor {
 		End();
 		BorraVars();
 		int ret = base.Init(_pdata);
-		if (ret!=E.ERR) {
+		if (ret!=Base.RET_FAIL) {
 			m_info.bCuadricula = _pdata.FindKeyedBool("CUADRICULA", false);
 			m_info.bsolocanijos = _pdata.FindKeyedBool("SOLO_CANIJOS", false);
 			m_info.bhayqueagacharse = _pdata.FindKeyedBool("AGACHARSE", false);
@@ -77,15 +77,15 @@ public class CComporEscondite : CCompor {
 		// m_info is registered as the special info so the static queries below can cast it back to
 		// TInfoEscondite.
 		m_pBicho.SetTipoBicho(TipoBicho.TPB_ESCONDITE, m_info);
-		m_pBicho.GetFlagsUsable().Set(E.FL_USEA_ESCONDITE);
-		m_pBicho.GetFlagsVisibilidad().Set(E.FLB_VISIBLE_ENEMIGO);
+		m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_ESCONDITE);
+		m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ESCONDITE);
 		m_escondite.Init(pBicho);
-		if (m_info.bCuadricula)  m_pBicho.GetFlagsCursor().Set(E.FLC_CURSOR_ESCONDITE);
-		return E.OK;
+		if (m_info.bCuadricula)  m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_EXAMINABLE);
+		return Base.RET_OK;
 	}
 	public override void Detach() {
-		m_pBicho.GetFlagsVisibilidad().Clear(E.FLB_VISIBLE_ENEMIGO);
-		m_pBicho.GetFlagsUsable().Clear(E.FL_USEA_ESCONDITE);
+		m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ESCONDITE);
+		m_pBicho.GetFlagsUsable().Clear(CBicho.TFlagsUsar.FU_ESCONDITE);
 		m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, 0);		// Siempre tipo bicho NULL.
 		base.Detach();
 	}
@@ -103,8 +103,8 @@ public class CComporEscondite : CCompor {
 				// refused character is never inserted into the hiding place.
 				if (
 					(m_info.ucuantoshay<m_info.ucuantoscaben)
-					&& ((!m_info.bsolocanijos) || pBicho.GetFlags().IsSet(E.FL_ES_CANIJO))			// cumple las condiciones
-					&& (m_escondite.InsertaBicho_Ret(pBicho)!=E.ERR)									// consigue meterlo en el escondite
+					&& ((!m_info.bsolocanijos) || pBicho.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_CANIJO))			// cumple las condiciones
+					&& (m_escondite.InsertaBicho_Ret(pBicho)!=Base.RET_FAIL)									// consigue meterlo en el escondite
 					) {
 					m_info.ucuantoshay++;
 					pBicho.Anim_SetModoAvance(TModoAvance.MA_NINGUNO);
@@ -256,7 +256,7 @@ public class CComporEscondite : CCompor {
 	{
         // The counter and visible list change only when the hiding place actually released the
         // character.
-        if (m_escondite.SacaBichoEnPos_Ret(pBichoASacar, DescPosSalida, AnguloSalida) != E.ERR) {
+        if (m_escondite.SacaBichoEnPos_Ret(pBichoASacar, DescPosSalida, AnguloSalida) != Base.RET_FAIL) {
             // Si esta visible, lo saca.
             m_info.ucuantoshay--;
 			bool bencontrado = false;
