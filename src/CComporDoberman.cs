@@ -193,7 +193,7 @@ public partial class CComporDoberman : CCompor
 
         // Cleared every tick and set again only while the dog actually sees and chases or bites
         // its target. Other code therefore sees the flag only on ticks where that is true.
-        m_pBicho.GetFlagsVisibilidad().Clear((int)TFlagVisibilidad.FV_ALIADO_VIENDO_RIVAL);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ANIMAL_ATACANDO_ALIADO);
 
         // Death and wounding are checked before events. No sighting or sound can pull the dog out
         // of them.
@@ -535,7 +535,7 @@ public partial class CComporDoberman : CCompor
         // State-local flags never survive a transition.
         m_uFlags.ClearAll();
 
-        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_NULO);
+        m_pBicho.Anim_SetPegoteExpresion(0);
 
         switch (m_nEstado)
         {
@@ -544,7 +544,7 @@ public partial class CComporDoberman : CCompor
             case TEstado.ST_DURMIENDO:
                 {
                     m_pBicho.GetVista().ActivaVista();
-                    m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_NULO);
+                    m_pBicho.Anim_SetPegoteExpresion(0);
 
                     m_pGestorAnim.QuitaSecuencia();
                     break;
@@ -678,7 +678,7 @@ public partial class CComporDoberman : CCompor
     void PonEnEstado_ST_ATONTADO()
     {
         SetEstado(TEstado.ST_ATONTADO);
-        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_GENERICO_NUMEROS);
+        m_pBicho.Anim_SetPegoteExpresion(24);
         m_pBicho.GetVista().DesactivaVista();
 
         Pri_PonSecuencia((uint)Sequence.SEC_COMER_A_QUIETO);
@@ -713,7 +713,7 @@ public partial class CComporDoberman : CCompor
     void PonEnEstado_ST_YENDO_A_ULTIMO_PUNTO_ALIADO()
     {
         SetEstado(TEstado.ST_YENDO_A_ULTIMO_PUNTO_ALIADO);
-        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_GENERICO_INTERGOGATORIO);
+        m_pBicho.Anim_SetPegoteExpresion(22);
 
         m_pGMov.Para();
         m_pGMov.VeAPunto(
@@ -733,7 +733,7 @@ public partial class CComporDoberman : CCompor
     void PonEnEstado_ST_BUSCANDO_ALIADO()
     {
         SetEstado(TEstado.ST_BUSCANDO_ALIADO);
-        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_GENERICO_INTERGOGATORIO);  
+        m_pBicho.Anim_SetPegoteExpresion(22);  
 
         TAngulo Destino = new TAngulo();
         Destino.SetSuma(m_pBicho.GetAngulo(), TAngulo.c_120_Ang);
@@ -759,7 +759,7 @@ public partial class CComporDoberman : CCompor
         SetEstado(TEstado.ST_LADRANDO_A_ALIADO);
      
 
-        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_FURIOSO);
+        m_pBicho.Anim_SetPegoteExpresion(21);
 
         m_UltimoPunto.CopyFrom(m_DescPosBichoTarget);
 
@@ -775,7 +775,7 @@ public partial class CComporDoberman : CCompor
     {
         SetEstado(TEstado.ST_LADRANDO_A_DUMMY);
 
-        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_FURIOSO);
+        m_pBicho.Anim_SetPegoteExpresion(21);
 
         m_nTiempoEnEstado = TIEMPO_ENTRE_LADRIDOS;
         Pri_PonSecuencia((uint)Sequence.SEC_LADRANDO_ENEMIGO);
@@ -795,7 +795,7 @@ public partial class CComporDoberman : CCompor
         if (DescPos.pSector.GetIndiceEscenario() == m_pBicho.m_nEscenario)
         {
             SetEstado(TEstado.ST_ATENDIENDO_PASOS);
-            m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_HUELE);
+            m_pBicho.Anim_SetPegoteExpresion(22);
 
             m_PosSonidoAAtender.CopyFrom(DescPos);
 
@@ -818,7 +818,7 @@ public partial class CComporDoberman : CCompor
         if (DescPos.pSector.GetIndiceEscenario() == m_pBicho.m_nEscenario)
         {
             SetEstado(TEstado.ST_ATENDIENDO_RUIDO);
-            m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_HUELE);
+            m_pBicho.Anim_SetPegoteExpresion(22);
 
             m_PosSonidoAAtender.CopyFrom(DescPos);
             m_nTiempoEnEstado = TIEMPO_ESPERANDO;
@@ -836,7 +836,7 @@ public partial class CComporDoberman : CCompor
     void PonEnEstado_ST_DURMIENDO()
     {
         SetEstado(TEstado.ST_DURMIENDO);
-        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_DURMIENDO);
+        m_pBicho.Anim_SetPegoteExpresion(25);
         m_pBicho.GetVista().DesactivaVista();
 
         // Set while the crouch into sleep is playing. It is cleared by Run_ST_DURMIENDO once
@@ -880,7 +880,7 @@ public partial class CComporDoberman : CCompor
     {
         SetEstado(TEstado.ST_LADRANDO_A_ALIADO);
 
-        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_FURIOSO);
+        m_pBicho.Anim_SetPegoteExpresion(21);
 
         m_UltimoPunto.CopyFrom(m_DescPosBichoTarget);
 
@@ -922,7 +922,7 @@ public partial class CComporDoberman : CCompor
                         // Tells the target it is seen and flags this bicho as seeing a rival, for
                         // this tick only.
                         m_pBichoTarget.RecibeMensaje((int)TMensaje.MSG_QUE_ESTAS_VIENDO, m_pBicho);
-                        m_pBicho.GetFlagsVisibilidad().Set((int)TFlagVisibilidad.FV_ALIADO_VIENDO_RIVAL);
+                        m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ANIMAL_ATACANDO_ALIADO);
 
                         // The gaze is fixed on the target only while it is within the view cone,
                         // so the head does not twist past ANGULORANGOMIRADA.
@@ -972,7 +972,7 @@ public partial class CComporDoberman : CCompor
         if ((m_pBicho.Anim_EstaSecEnMarcaTiempo((uint)CBicho.Tag_Tiempo.TIEMPO_DOBERMAN_ATAQUE)))
         {
             m_pBichoTarget.RecibeMensaje((int)TMensaje.MSG_QUE_ESTAS_VIENDO, m_pBicho);
-            m_pBicho.GetFlagsVisibilidad().Set((int)TFlagVisibilidad.FV_ALIADO_VIENDO_RIVAL);
+            m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ANIMAL_ATACANDO_ALIADO);
 
             Pri_EnviaImpacto();
 
@@ -1291,7 +1291,7 @@ public partial class CComporDoberman : CCompor
         {
             m_uFlags.Clear((uint)AnonymousEnum.F_DURMIENDOSE);
 
-            m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_DURMIENDO);
+            m_pBicho.Anim_SetPegoteExpresion(25);
         }
     }
 
@@ -1602,20 +1602,20 @@ public partial class CComporDoberman : CCompor
 
                 // Rival or threatening wins over hostile dog, food and vehicle when one bicho
                 // carries several flags.
-                if (FlagsVis.IsSet((int)TFlagVisibilidad.FV_RIVAL) || FlagsVis.IsSet((int)TFlagVisibilidad.FV_AMENAZANTE))
+                if (FlagsVis.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) || FlagsVis.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA))
                 {
                     EventoNuevo.Asigna(pBichoAux, BichosViendose.GetpElem(i).DescPos, TTipoEvento.EV_VEO_ALIADO);
                     m_bVeoAliadoEnEsteTick = true;
                 }
-                else if (FlagsVis.IsSet((int)TFlagVisibilidad.FV_PERRO_HOSTIL))
+                else if (FlagsVis.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_PERRO))
                 {
                     EventoNuevo.Asigna(pBichoAux, BichosViendose.GetpElem(i).DescPos, TTipoEvento.EV_VEO_PERRO);
                 }
-                else if (FlagsVis.IsSet((int)TFlagVisibilidad.FV_COMIDA_VIENDO))
+                else if (FlagsVis.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_COMIDA_PERRO))
                 {
                     EventoNuevo.Asigna(pBichoAux, BichosViendose.GetpElem(i).DescPos, TTipoEvento.EV_SIENTO_COMIDA);
                 }
-                else if (FlagsVis.IsSet((int)TFlagVisibilidad.FV_HABITACULO))
+                else if (FlagsVis.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO))
                 {
                     EventoNuevo.Asigna(pBichoAux, BichosViendose.GetpElem(i).DescPos, TTipoEvento.EV_VEO_HABITACULO);
                 }
@@ -1640,7 +1640,7 @@ public partial class CComporDoberman : CCompor
             {
                 CBitArray FlagsVis = pDummyAux.GetBicho().GetFlagsVisibilidad();
 
-                if (FlagsVis.IsSet((int)TFlagVisibilidad.FV_RIVAL) || FlagsVis.IsSet((int)TFlagVisibilidad.FV_AMENAZANTE))
+                if (FlagsVis.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) || FlagsVis.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA))
                 {
                     EventoNuevo.Asigna(pDummyAux, DummysViendose.GetpElem(i).DescPos, TTipoEvento.EV_VEO_ALIADO_DUMMY);
                     m_bVeoAliadoEnEsteTick = true;
