@@ -56,7 +56,7 @@ public partial class CAliadoScript : CCompor
 
             case TSubEstadoIndep.SSTI_PRI_ESPERA_ANTES_DE_LIBERAR:
                 m_pGMov.Para();
-                PonSecuencia(CAnimaBase.SEC_SER_LIBERADO_RECIBIENDOME);
+                PonSecuencia((uint)Sequence.SEC_LIBERAR);
 
 		        CBicho pTargetALiberar = m_TargetALiberar.GetBicho();
                 if (m_pBicho.EstaEnAreaDeManejo(pTargetALiberar))
@@ -66,7 +66,7 @@ public partial class CAliadoScript : CCompor
 		            // The prisoner was reached and messaged, so its claim flag stays set for good.
 		            // The wait lasts exactly one play of the receiving animation.
 		            m_bTengoQueBorrarFlagLibre = false;
-		            m_uTimerPRI = (uint)m_pGestorAnim.GetNumFramesSecuencia((uint)CAnimaBase.SEC_SER_LIBERADO_RECIBIENDOME);
+		            m_uTimerPRI = (uint)m_pGestorAnim.GetNumFramesSecuencia((uint)Sequence.SEC_LIBERAR);
                 }
                 else
                 {

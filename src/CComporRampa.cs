@@ -198,8 +198,8 @@ public class CComporRampa : CCompor  // : public CCompor
     /// </summary>
     public override void PostInit()
     {
-        m_uNumTicksUp = (uint)(m_pBicho.Anim_GetLongitudSecuencia(TGlobalSecLibres.TGlobalSecLibres_SubirRampa));
-        m_uNumTicksDn = (uint)(m_pBicho.Anim_GetLongitudSecuencia(TGlobalSecLibres.TGlobalSecLibres_BajarRampa));
+        m_uNumTicksUp = (uint)(m_pBicho.Anim_GetLongitudSecuencia((uint)Sequence.SEC_RAMPA_SUBIR));
+        m_uNumTicksDn = (uint)(m_pBicho.Anim_GetLongitudSecuencia((uint)Sequence.SEC_RAMPA_BAJAR));
         if (m_uNumTicksUp == 1)
         {
             m_uNumTicksUp = NUM_TICKS_SECUENCIA_DEFECTO;
@@ -282,7 +282,7 @@ public class CComporRampa : CCompor  // : public CCompor
 
                     m_pSecDebajo.DesactivaFlags(SAFlags.SA_SECTOR_BICHOS);
                     m_pSecDebajo.DesactivaFlags(SAFlags.SA_SECTOR_FLOTA_HELIBICHO);
-                    m_pBicho.Anim_SetSecLibre(TGlobalSecLibres.TGlobalSecLibres_SubirRampa, 0, 1);
+                    m_pBicho.Anim_SetSecLibre((uint)Sequence.SEC_RAMPA_SUBIR, 0, 1);
 
                     m_pParedEncima.fSaltoMaximo = m_fSaltoOriginal;
 
@@ -320,7 +320,7 @@ public class CComporRampa : CCompor  // : public CCompor
 
                         //no dejamos que el bicho llegue al sector superior
                         m_pSecDebajo.DesactivaFlags(SAFlags.SA_SECTOR_BICHOS);
-                        m_pBicho.Anim_SetSecLibre(TGlobalSecLibres.TGlobalSecLibres_BajarRampa, 0, 1);
+                        m_pBicho.Anim_SetSecLibre((uint)Sequence.SEC_RAMPA_BAJAR, 0, 1);
 
 
 
@@ -440,7 +440,7 @@ public class CComporRampa : CCompor  // : public CCompor
 
                     m_fAltura[0] = m_fAlturaMax[0];
                     m_fAltura[1] = m_fAlturaMax[1];
-                    m_pBicho.Anim_SetSecLibre(TGlobalSecLibres.TGlobalSecLibres_SubirRampa, (int)(m_uNumTicksUp - 1), 1);
+                    m_pBicho.Anim_SetSecLibre((uint)Sequence.SEC_RAMPA_SUBIR, (int)(m_uNumTicksUp - 1), 1);
                     //ACTUALIZA CAMINOS HUEVOS
                     PathManager.PM_ProcessChange_PorHuevos_Sector(m_pSecDebajo);
                     PathManager.PM_ProcessChange_PorHuevos_Sector(m_pSecEncima);
@@ -470,7 +470,7 @@ public class CComporRampa : CCompor  // : public CCompor
 
                     if (aResetAnimFlag)
                     {
-                        m_pBicho.Anim_SetSecLibre(TGlobalSecLibres.TGlobalSecLibres_BajarRampa, (int)(m_uNumTicksDn - 1), 1);
+                        m_pBicho.Anim_SetSecLibre((uint)Sequence.SEC_RAMPA_BAJAR, (int)(m_uNumTicksDn - 1), 1);
                     }
 
                     //ACTUALIZA CAMINOS HUEVOS
