@@ -377,7 +377,7 @@ public partial class CAlemanScript : CCompor
             for (System.Collections.Generic.LinkedListNode<CBicho> pNodo = Globals.g_pMundo.GetListaBichosChocables().realList.First; pNodo != null; pNodo = pNodo.Next)
             {
                 CBicho pBichoLista = pNodo.Value;
-                if (pBichoLista != null && !pBichoLista.EstaMuertoOMuriendo() && pBichoLista.GetFlags().IsSet((ulong)TFlag.TF_FRANCOTIRADOR))
+                if (pBichoLista != null && !pBichoLista.EstaMuertoOMuriendo() && pBichoLista.GetFlags().IsSet(CBicho.TFlags.FL_FRANCOTIRADOR_ALEMAN))
                 {
                     // The distance is a plain straight line that ignores scene; the scene index
                     // parameter is not used here.

@@ -82,7 +82,7 @@ public class CComporBotella : CCompor
 		{
 			// Tipo de bicho y propiedades
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_BOTELLA, null);
-			m_pBicho.GetFlagsCogible().Set((uint)BichoFlagsCogible.COGIBLE);
+			m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_BOTELLA);
 			m_pBicho.GetFlagsCursor().Set(4096u);
 			m_pBicho.GetFlagsVisibilidad().Set(38);
 

@@ -37,7 +37,7 @@ public class CComporCuchillo : CCompor
         if (iSts == 0)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CUCHILLO, null);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagCogible.TCOG_CUCHILLO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_ARMA);
         }
         return iSts;
     }

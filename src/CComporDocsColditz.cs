@@ -76,7 +76,7 @@ public class CComporDocsColditz : CCompor
 
             GetTipoString(ref strTmp);
             m_pBicho.SetTipoBicho(TipoBicho.TPB_DOCS_COLDITZ, m_InfoDocs);
-            m_pBicho.GetFlagsCogible().Set((uint)CBichoCogible.TCogible.BICHO_DOCUMENT_COLGATE);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
             m_pBicho.GetAnimador2d().SetSecuencia(strTmp, 0.0f);
         }
         return (iRdo);

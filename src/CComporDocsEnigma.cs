@@ -34,7 +34,7 @@ public class CComporDocsEnigma : CCompor
         {
             // This document type carries no extra data, so null is passed as its info.
             m_pBicho.SetTipoBicho(TipoBicho.TPB_DOCS_ENIGMA, null);
-            m_pBicho.GetFlagsCogible().Set((uint)CBichoCogible.TCogible.BICHO_DOCUMENT_COLGATE);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
         }
         return(iRdo);
     }

@@ -296,7 +296,7 @@ public class CComporMinaContraCarro : CCompor
                 }
                 // A mine that leaves a container is made collectable and counts as detected, so it
                 // is drawn from then on.
-                m_pBicho.GetFlagsCogible().Set(TBichoCogible.CBL_BOMBA_COGIBLE);
+                m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_MINA);
                 m_Info.SetDetectada();
                 break;
             case TMensaje.MSG_TE_PONGO_EN_TRAMPA:
@@ -428,7 +428,7 @@ public class CComporMinaContraCarro : CCompor
             // A mine placed by an enemy cannot be picked up while it is armed.
             if (m_bMeHaPuestoUnAleman)
             {
-                m_pBicho.GetFlagsCogible().Clear(TBichoCogible.CBL_BOMBA_COGIBLE);
+                m_pBicho.GetFlagsCogible().Clear(CBicho.TFlagsCoger.FC_MINA);
             }
             m_Info.SetActivada();
             m_pBicho.GetAnimador2d().SetSecuencia(SEC_ARMADA);
@@ -443,7 +443,7 @@ public class CComporMinaContraCarro : CCompor
         if (m_Info.GetActivada() == true)
         {
             m_pBicho.GetFlagsCursor().Clear(TBichoCursor.CURSOR_ALIADO_EXPLOSIVO);
-            m_pBicho.GetFlagsCogible().Set(TBichoCogible.CBL_BOMBA_COGIBLE);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_MINA);
             Globals.g_pMundo.SacaBombaDeLista(m_pBicho);
             m_Info.ClrActivada();
             m_pBicho.GetAnimador2d().SetSecuencia(SEC_DESARMADA);

@@ -73,7 +73,7 @@ public class CComporMochila : CCompor
             }
 
             m_pBicho.SetTipoBicho(TipoBicho.TPB_MOCHILA, m_InfoMochila);
-            m_pBicho.GetFlagsCogible().Set(TBichoCogible.CBL_MOCHILA);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_MOCHILA);
         }
         return (iRes);
     }

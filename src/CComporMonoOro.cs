@@ -71,7 +71,7 @@ public class CComporMonoOro : CCompor
 		{ 
 			m_pBicho.SetTipoBicho( TipoBicho.TPB_MONO_ORO, null  );
 
-            m_pBicho.GetFlagsCogible().Set(COGE_FLAGS.COGE_MONO_ORO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
         }
 
 		return iResult;

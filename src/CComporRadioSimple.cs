@@ -84,7 +84,7 @@ public class CComporRadioSimple : CCompor
         if (iResultado == OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RADIO_SIMPLE, null);
-            m_pBicho.GetFlagsUsable().Set(FlagsUsable.FLG_USABLE_BUSCAR);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_RADIO);
         }
 
         return iResultado;
