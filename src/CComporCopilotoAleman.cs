@@ -262,8 +262,8 @@ public class CComporCopilotoAleman : CCompor
     {
         m_pVehiculo = m_pBicho.GetBichoHabitaculoEnElQueEsta();
         m_pVigilador.Attach(m_pBicho);
-        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((byte)CVista.TipoAQuienVeoObjetivo.TPM_ENEMIGO);
-        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((byte)CVista.TipoAQuienVeoObjetivo.TPM_VEHICULO_ALIADO);
+        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
 
         // A ghost starts blind and deaf and waits for the reaction event; with event 0 it never
         // registers and stays ghost.
@@ -299,7 +299,7 @@ public class CComporCopilotoAleman : CCompor
                     m_pVehiculo.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
                     m_pBicho.GetVista().PermiteVista(true);
                     m_pBicho.GetOido().PermiteOido(true);
-                    m_pVehiculo.GetFlagsCursor().Set((byte)CBicho.TEnumFlagsCursor.TCUR_ENEMIGO_VIVO);
+                    m_pVehiculo.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
                     m_pVehiculo.GetFlagsVisibilidad().Set((byte)TipoImpacto.TPI_PROYECTIL);
                 }
                 break;
@@ -446,7 +446,7 @@ public class CComporCopilotoAleman : CCompor
 
         m_Estado = TEstado.ST_MUERTO;
         m_pBicho.PonFlagMuerto();
-        m_pVehiculo.GetFlagsCursor().Clear((byte)CBicho.TEnumFlagsCursor.TCUR_ENEMIGO_VIVO);
+        m_pVehiculo.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
         m_pVehiculo.GetFlagsVisibilidad().Clear((byte)TipoImpacto.TPI_PROYECTIL);
         m_pBicho.GetVista().DesactivaVista();
         m_pBicho.GetOido().PermiteOido(false);
