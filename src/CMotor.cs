@@ -17,6 +17,41 @@ public class CMotor
         FL_MOTOR_ZONAAVISO = 64,
     }
 
+    /// <summary>
+    /// The motors' own names for bits of m_uFlags: moving is FL_MOTOR_ACTIVO and the "do nothing more"
+    /// bit set on dying is FL_MOTOR_MUERTO, as the motors that write 1 and 2 use them; the others take
+    /// the next free bits.
+    /// </summary>
+    public enum TFlags : uint
+    {
+        FLG_EN_MOVIMIENTO = FlagsMotor.FL_MOTOR_ACTIVO,
+        ENMOVIMIENTO = FlagsMotor.FL_MOTOR_ACTIVO,
+        FLG_NO_HACER_NADA = FlagsMotor.FL_MOTOR_MUERTO,
+        IGNORA_CHOQUES_BICHOS = 128,
+        DIBUJA_EN_FACHADA = 256,
+    }
+
+    /// <summary>
+    /// The same bits as ActivaFlags takes them (uint): a stable state is the moving bit, stopping
+    /// after death the dying bit.
+    /// </summary>
+    public static class FOPCIONESESPECIALES
+    {
+        public const uint FOE_FLAG_ESTADO_ESTABLE = (uint)FlagsMotor.FL_MOTOR_ACTIVO;
+        public const uint FOE_FLAG_STOP_AFTER_DEAD = (uint)FlagsMotor.FL_MOTOR_MUERTO;
+    }
+
+    /// <summary>
+    /// Movement options of the Goto functions (their Flags), as CMotorPeaton reads them: 1 running,
+    /// 2 fluid, 4 facing the first node before going.
+    /// </summary>
+    public enum TMiFlag : uint
+    {
+        MOV_CORRIENDO = 1,
+        MOV_FLUIDO = 2,
+        MOV_ENCARAM_INICIAL = 4,
+    }
+
     public enum TEstado
     {
         ST_SIN_HACER_NADA,        //No se le ha mandado hacer nada
@@ -1168,25 +1203,25 @@ public class CMotor
 		// "within 1" test.
 		m_uTickActualEstadoTeclas = (uint)Globals.g_pJuego.GetVueltaPartida();
 
-		if ((uTeclasPulsadas & CJugador.TCL_TURBO) != 0)
+		if ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0)
 		{
 			KeyTurbo();
 		}
-		if ((uTeclasPulsadas & CJugador.TCL_SUPER_TURBO) != 0)
+		if ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0)
 		{
 			KeySuperTurbo();
 		}
 		// Opposite keys cancel each other: forward and reverse together fire neither KeyAcelera
 		// nor KeyFrena. The same holds for left/right and up/down.
-		if (((uTeclasPulsadas & CJugador.TCL_AVANCE) != 0) && ((uTeclasPulsadas & CJugador.TCL_RETROCESO) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0))
 		{
 			KeyAcelera();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_RETROCESO) != 0) && ((uTeclasPulsadas & CJugador.TCL_AVANCE) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0))
 		{
 			KeyFrena();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_IZQUIERDA) != 0) && ((uTeclasPulsadas & CJugador.TCL_DERECHA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0))
 		{
 			// Reverse movement is kept when a turn key is pressed right after reverse was
 			// released, within one turn. Steering just after backing up keeps the body moving
@@ -1201,7 +1236,7 @@ public class CMotor
 			m_uCntrMantenerMovimientoHaciaAtras = 2;
 			KeyIzquierda();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_DERECHA) != 0) && ((uTeclasPulsadas & CJugador.TCL_IZQUIERDA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0))
 		{
 			if (EstabaActivaKeyFrena() && !EstaActivaKeyFrena() && m_uTickActualEstadoTeclas - m_uTickAntiguoEstadoTeclas <= 1)
 			{
@@ -1210,11 +1245,11 @@ public class CMotor
 			m_uCntrMantenerMovimientoHaciaAtras = 2;
 			KeyDerecha();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_ARRIBA) != 0) && ((uTeclasPulsadas & CJugador.TCL_ABAJO) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0))
 		{
 			KeyArriba();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_ABAJO) != 0) && ((uTeclasPulsadas & CJugador.TCL_ARRIBA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0))
 		{
 			KeyAbajo();
 		}
@@ -2731,7 +2766,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyAcelera()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_AVANCE) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_RETROCESO) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2739,7 +2774,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyFrena()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_RETROCESO) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_AVANCE) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2747,7 +2782,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyIzquierda()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_IZQUIERDA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_DERECHA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2755,7 +2790,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyDerecha()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_DERECHA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_IZQUIERDA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2763,7 +2798,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyArriba()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_ARRIBA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_ABAJO) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2771,7 +2806,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyAbajo()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_ABAJO) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_ARRIBA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2779,7 +2814,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyTurbo()
 	{
-		return ((m_uAntiguoEstadoTeclas & CJugador.TCL_TURBO) != 0);
+		return ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2787,7 +2822,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeySuperTurbo()
 	{
-		return ((m_uAntiguoEstadoTeclas & CJugador.TCL_SUPER_TURBO) != 0);
+		return ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2795,7 +2830,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyAcelera()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_AVANCE) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_RETROCESO) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2803,7 +2838,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyFrena()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_RETROCESO) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_AVANCE) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2811,7 +2846,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyIzquierda()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_IZQUIERDA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_DERECHA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2819,7 +2854,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyDerecha()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_DERECHA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_IZQUIERDA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2827,7 +2862,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyArriba()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_ARRIBA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_ABAJO) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2835,7 +2870,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyAbajo()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_ABAJO) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_ARRIBA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2843,7 +2878,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyTurbo()
 	{
-		return ((m_uActualEstadoTeclas & CJugador.TCL_TURBO) != 0);
+		return ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2851,7 +2886,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeySuperTurbo()
 	{
-		return ((m_uActualEstadoTeclas & CJugador.TCL_SUPER_TURBO) != 0);
+		return ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------

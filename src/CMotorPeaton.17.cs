@@ -132,6 +132,26 @@ public partial class CMotorPeaton: CMotor
         return !pSector.SoloAptoParaCanijos() ||  m_pBicho.GetFlags().IsSet(1024);
     }
 
+    private bool ModoNadarValido(TSector pSector)
+    {
+        return VolumenEnSectoresValidosNadando(pSector) && VolumenEnSectoresValidosSegunCanijez(pSector);
+    }
+
+    private bool ModoAndarValido(TSector pSector)
+    {
+        return VolumenEnSectoresValidosAndando(pSector) && VolumenEnSectoresValidosSegunCanijez(pSector);
+    }
+
+    private bool ModoAgachadoValido(TSector pSector)
+    {
+        return VolumenEnSectoresValidosAgachado(pSector) && VolumenEnSectoresValidosSegunCanijez(pSector);
+    }
+
+    private bool ModoLlevandoAlgoValido(TSector pSector)
+    {
+        return VolumenEnSectoresValidosAndando(pSector) && VolumenEnSectoresValidosSegunCanijez(pSector);
+    }
+
     private bool SectorValidoParaArrastrarse(TSector pSector)
     {
         bool bOK;
@@ -367,7 +387,7 @@ public partial class CMotorPeaton: CMotor
         }
         else
         {
-            CConjuntoTramos pConTramos = m_pParedARebasar.pConjuntoTramosPasables;
+            CDynamicSet<TTramoPared> pConTramos = m_pParedARebasar.pConjuntoTramosPasables;
             TTramoPared pTramo = pConTramos.GetpElem(m_iTramoARebasar);
 
             if(fLambda >= 1.0f)  { fLambda = 0.98f; }
@@ -422,7 +442,7 @@ public partial class CMotorPeaton: CMotor
         }
         else
         {
-            CConjuntoTramos pConTramos = m_pParedARebasar.pConjuntoTramosPasables;
+            CDynamicSet<TTramoPared> pConTramos = m_pParedARebasar.pConjuntoTramosPasables;
             TTramoPared pTramo = pConTramos.GetpElem(m_iTramoARebasar);
 
             Geometry.geom2d_project_point_on_line(m_pBicho.m_DescPos.Posicion.x, m_pBicho.m_DescPos.Posicion.y,
