@@ -66,7 +66,7 @@ public class CComporNotificadorImpacto : CCompor {
 
     public override int Attach(CBicho pBicho) {
         int returnValue = base.Attach(pBicho);
-        if(returnValue == (int)TAttach.ATT_OK) {
+        if(returnValue == Base.RET_OK) {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_NOTIFICADOR_IMPACTO, null);
             // Always marked as activatable; the optional flags below only add further cursor
             // states.
