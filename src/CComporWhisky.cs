@@ -94,7 +94,7 @@ public class CComporWhisky : CCompor
             BorraVars();
             //Llama a la clase base virtual
             iResultado = base.Init(pMsb);
-            if (iResultado == CGlobalVars.PR_OK)
+            if (iResultado == Base.RET_OK)
             {
                 m_szTokenDueno = pMsb.FindKeyedStr("DUENO", "");
                 //--------------------------------//
@@ -108,15 +108,15 @@ public class CComporWhisky : CCompor
                     m_fVelCorrer = VEL_WHISKY_CORRIENDO;
                 //--------------------------------//
                 //Ruidos ladrar
-                if(iResultado == CGlobalVars.PR_OK)
+                if(iResultado == Base.RET_OK)
                 {
                     // Both bark sounds are preloaded here. Any load failure becomes the Init
                     // result.
                     iResultado = Globals.g_pMundo.GetpSonidosFisicos().PreloadSound(Base.STR2FLI('P', 'E', 'R', '1'));
-                    if(iResultado == CGlobalVars.PR_OK)
+                    if(iResultado == Base.RET_OK)
                         iResultado = Globals.g_pMundo.GetpSonidosFisicos().PreloadSound(Base.STR2FLI('P', 'E', 'R', '2'));
-                }//fin -if(iResultado == CGlobalVars.PR_OK)-
-            }//fin -if(iResultado == CGlobalVars.PR_OK)-
+                }//fin -if(iResultado == Base.RET_OK)-
+            }//fin -if(iResultado == Base.RET_OK)-
             //---------------------------------------------------------------//
             return iResultado;
         }
@@ -217,7 +217,7 @@ public class CComporWhisky : CCompor
         {
             int iResultado = 0;
             iResultado = base.Attach(pBicho);
-            if(iResultado == CGlobalVars.PR_OK)
+            if(iResultado == Base.RET_OK)
             {
                 // The path tool is created, initialised and attached in that order. Each step runs
                 // only if the one before returned 0.
@@ -230,7 +230,7 @@ public class CComporWhisky : CCompor
                         iResultado = m_pPathTool.Attach(pBicho);
                     }//fin -if(iResultado == 0)-
                 }//fin -if(m_pPathTool != null)-
-                if(iResultado == CGlobalVars.PR_OK)
+                if(iResultado == Base.RET_OK)
                 {
                     // The random generator is seeded from the bicho's token.
                     iResultado = m_Random.Init(m_pBicho.GetToken());
@@ -240,7 +240,7 @@ public class CComporWhisky : CCompor
                 m_pBicho.GetMotor().MuerePorIniciativaPropia(false);
                 m_pBicho.GetFlagsVisibilidad().Set(22);
                 //------------------------------------//
-            }//fin -if(iResultado == CGlobalVars.PR_OK)-
+            }//fin -if(iResultado == Base.RET_OK)-
             return iResultado;
         }
         //-------------------------------------------------------------------//
@@ -281,7 +281,7 @@ public class CComporWhisky : CCompor
     public int MiSav(ISavRW _pRW)
         {
             _pRW.savSerialiseInstance(ref m_pPathTool);
-            return CGlobalVars.PR_OK;
+            return Base.RET_OK;
         }
         //-------------------------------------------------------------------//
     public override int Serialise(ISavRW _pRW)
@@ -324,7 +324,7 @@ public class CComporWhisky : CCompor
                 //----------------------------//
                 MiSav(_pRW);
             }//fin -if(IsOk())-
-            return CGlobalVars.PR_OK;
+            return Base.RET_OK;
         }
         //-------------------------------------------------------------------//
         private void Run_QuietoConDuenoDePie()

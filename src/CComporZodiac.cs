@@ -79,7 +79,7 @@ public class CComporZodiac : CCompor
         // The order matters here. End and BorraVars reset any earlier state before the base is
         // initialised. Without a VEL block, or with an unknown or missing TIPO_RECEPCION_IMPACTO,
         // iRes stays at failure.
-        int iRes = RESULTADO_FALLO;
+        int iRes = Base.RET_FAIL;
         End();
         BorraVars();
         if (base.Init(pMsb) == RESULTADO_OK) {
@@ -251,7 +251,7 @@ public class CComporZodiac : CCompor
     // F ATTACH
     public override int Attach(CBicho pBicho)
     {
-        int iRes = RESULTADO_FALLO;
+        int iRes = Base.RET_FAIL;
         if (base.Attach(pBicho) == RESULTADO_OK) {
             pBicho.SetTipoBicho(TipoBicho.TPB_VEHICULO, m_Info);
             pBicho.SetTipoTrazaBicho(TTipoTrazaBicho.TRAZA_TT_VEHICULO);
@@ -651,7 +651,7 @@ public class CComporZodiac : CCompor
     // F INIT GESTOR ANIMACIONES
     private int InitGestorAnimaciones(CMsb pMsb)
     {
-        int iRes = RESULTADO_FALLO;
+        int iRes = Base.RET_FAIL;
         CMsb pMsbAnims = pMsb.FindKey("GESTOR_ANIMACIONES");
         m_pGestorAnimVehiculo = new CGestorAnimVehiculo();
         if (m_pGestorAnimVehiculo != null)
@@ -662,7 +662,7 @@ public class CComporZodiac : CCompor
     // F INIT GESTOR PASAJEROS
     private int InitGestorPasajeros(CMsb pMsb)
     {
-        int iRes = RESULTADO_FALLO;
+        int iRes = Base.RET_FAIL;
         CMsb pMsbPasajeros = pMsb.FindKey("GESTOR_PASAJEROS");
         m_pGestorPasajerosVehiculo = new CGestorPasajerosVehiculo();
         if (m_pGestorPasajerosVehiculo != null)

@@ -35,7 +35,7 @@ public class CContenedor : ISavRWSerialise
 
 		if(m_ListaBichosContenidos.Cuenta() != 0)
 		{
-			m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+			m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 			
             while(!m_ListaBichosContenidos_iter.IsAtEnd)
 			{
@@ -56,7 +56,7 @@ public class CContenedor : ISavRWSerialise
 					pPropietarioSector = pBichoPropietario.GetSector();
 					nEscenarioPropietario = pBichoPropietario.m_nEscenario;
 
-					pInfoBicho.pBicho.Transfer(_iEscenario: nEscenarioPropietario, _rPos: vPropietarioPos, _pSector: pPropietarioSector);
+					pInfoBicho.pBicho.Transfer(nEscenarioPropietario, vPropietarioPos, pPropietarioSector);
 				}
 				
                 // El siguiente...
@@ -74,20 +74,20 @@ public class CContenedor : ISavRWSerialise
 
 		pInfoBicho.pBicho = pBicho;
 
-		pInfoBicho.EstadoActualEnListas.CopyFrom(originalObj: pBicho.GetEstadoListas());
+		pInfoBicho.EstadoActualEnListas.CopyFrom(aSrc: pBicho.GetEstadoListas());
 
 		pInfoBicho.uFlags = 0u;
 
 		// El bicho se saca de listas
 		// Aunque ponemos el flag de UPDATEAR_AL_EXTRAER_LISTAS
 		// ya que de revivir, se hara afuera    
-		Globals.g_pMundo.SacaBichoDeListas(pBicho: pBicho, _flags: 511u, _bRestauraEstado: false);
+		Globals.g_pMundo.SacaBichoDeListas(pElBicho: pBicho, uListas: 511u, bComunicaErrorSoloEnProcesoDeCarga: false);
 
-		pBicho.SetBichoContenedorEnElQueEsta(pBicho: m_pBichoPropietario);
+		pBicho.SetBichoContenedorEnElQueEsta(pBichoEnElQueEstoyContenido: m_pBichoPropietario);
 		pBicho.SetPintable(bPintable: false);
 
 		// El nuevo nodo se inserta en la lista.
-		m_ListaBichosContenidos.Inserta(p: pInfoBicho);
+		m_ListaBichosContenidos.Inserta(_t: pInfoBicho);
 
 		return 0;
 	}
@@ -101,15 +101,15 @@ public class CContenedor : ISavRWSerialise
 		   (pInfoBicho.uFlags & (uint)TInfoBichoContenido.TFlags.FL_ESTA_DE_VIAJE) == 0u
 		   ) 
         {
-			m_ListaBichosContenidos.Saca(p: pInfoBicho);
+			m_ListaBichosContenidos.Saca(_t: pInfoBicho);
 
 			// El bicho se saca de listas?? no parece
 			// relacionarlo con su propietario.
-			pBicho.SetBichoContenedorEnElQueEsta(pBicho: null);
+			pBicho.SetBichoContenedorEnElQueEsta(pBichoEnElQueEstoyContenido: null);
 
 			// El bicho recupera su posicion y sector, no estamos seguros de que vaya a estar
 			// en el estado que estaba antes de meterlo en el contenedor
-			pBicho.Transfer(_iEscenario: iEscenario, _rPos: Pos, _pSector: pSector);
+			pBicho.Transfer(iEscenario, Pos, pSector);
 			pBicho.SetPintable(bPintable: true);
 
 			uint uFlagsListas = pInfoBicho.EstadoActualEnListas.GetFlags();
@@ -124,12 +124,12 @@ public class CContenedor : ISavRWSerialise
 			   pSector.GetIdentificador() == 0x65d
 			   ) 
             {
-				Globals.g_pMundo.SacaBichoDeListas(pBicho: pInfoBicho.pBicho, _flags: uFlagsListas, 
-					_bRestauraEstado: false);
+				Globals.g_pMundo.SacaBichoDeListas(pElBicho: pInfoBicho.pBicho, uListas: uFlagsListas, 
+					bComunicaErrorSoloEnProcesoDeCarga: false);
 			}
 
-			Globals.g_pMundo.MeteBichoEnListas(pBicho: pInfoBicho.pBicho, _flags: uFlagsListas,
-				_bRestauraEstado: false);
+			Globals.g_pMundo.MeteBichoEnListas(pElBicho: pInfoBicho.pBicho, uListas: uFlagsListas,
+				bComunicaErrorSoloEnProcesoDeCarga: false);
 
 			//El bicho se desinserta de la lista y hay que borrarlo
 			pInfoBicho = null;
@@ -146,8 +146,8 @@ public class CContenedor : ISavRWSerialise
 		   (pInfoBicho.uFlags & (uint)TInfoBichoContenido.TFlags.FL_ESTA_DE_VIAJE) == 0u
 		   ) 
         {
-			m_ListaBichosContenidos.Saca(p: pInfoBicho);
-			pBicho.SetBichoContenedorEnElQueEsta(pBicho: null);
+			m_ListaBichosContenidos.Saca(_t: pInfoBicho);
+			pBicho.SetBichoContenedorEnElQueEsta(pBichoEnElQueEstoyContenido: null);
 
 			pInfoBicho = null;
 		}
@@ -209,7 +209,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		uint					uNumBichos;
 
-		m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+		m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		uNumBichos = 0u;
 
@@ -235,7 +235,7 @@ public class CContenedor : ISavRWSerialise
 		uint					uNumBichos;
 		TInfoBichoContenido		pInfoBicho;
 
-		m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+		m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		uNumBichos = 0u;
 
@@ -263,7 +263,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		int 					iNumBichos;
 		
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		iNumBichos = 0;
 
@@ -291,7 +291,7 @@ public class CContenedor : ISavRWSerialise
 		CBicho					pBicho;
 		uint					uPesoEnGramos;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		uPesoEnGramos = 0u;
 
@@ -315,7 +315,7 @@ public class CContenedor : ISavRWSerialise
 		CBicho					pBicho;
 		uint					uPesoEnGramos;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		uPesoEnGramos = 0u;
 
@@ -346,7 +346,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		CBicho					pBicho;
 
-		m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+		m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		pBicho = null;
 
@@ -378,7 +378,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		CBicho					pBicho;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		pBicho = null;
 
@@ -416,7 +416,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		CBicho					pBicho;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		pBicho = null;
 
@@ -458,7 +458,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		CBicho					pBicho;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		pBicho = null;
 		
@@ -485,7 +485,7 @@ public class CContenedor : ISavRWSerialise
 		CBicho					pBicho;
 		TipoBicho				TipoBichoAuxiliar;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		pBicho = null;
 		TipoBichoAuxiliar = TipoBicho.TPB_NULL;
@@ -557,7 +557,7 @@ public class CContenedor : ISavRWSerialise
 		CBicho					pBicho;
 		TipoBicho				TipoBichoAuxiliar;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		pBicho = null;
 		TipoBichoAuxiliar = TipoBicho.TPB_NULL;
@@ -632,7 +632,7 @@ public class CContenedor : ISavRWSerialise
 		CBicho					pBicho;
 		TipoBicho				TipoBichoAuxiliar;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		pBicho = null;
 		TipoBichoAuxiliar = TipoBicho.TPB_NULL;
@@ -701,7 +701,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		CBicho					pBicho;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		pBicho = null;
 		
@@ -753,7 +753,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		CBicho					pBicho;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		pBicho = null;
 		
@@ -785,7 +785,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		bool					bEncontrado;
        
-	   m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+	   m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		bEncontrado = false;
 		while(!m_ListaBichosContenidos_iter.IsAtEnd && bEncontrado == false)
@@ -815,7 +815,7 @@ public class CContenedor : ISavRWSerialise
 		TInfoBichoContenido		pInfoBicho;
 		bool					bEncontrado, bResult;
 
-		m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+		m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 
 		bEncontrado = false;
 		bResult = false;
@@ -846,7 +846,7 @@ public class CContenedor : ISavRWSerialise
 	{
 		TInfoBichoContenido		pInfoBicho, pInfoBichoAux, pResult;
 
-        m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+        m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 		
         pInfoBichoAux = null;
 		
@@ -878,17 +878,17 @@ public class CContenedor : ISavRWSerialise
 			BorraVars();
 		}
 
-		m_bOk = _pRW.savType(_val: m_bOk);
+		m_bOk = _pRW.savType(m_bOk);
 
 		if(m_bOk) 
         {
-			m_pBichoPropietario = _pRW.savPtr(_val: m_pBichoPropietario);
+			m_pBichoPropietario = _pRW.savPtr(m_pBichoPropietario);
 
-			_pRW.SavSerialiseList<TInfoBichoContenido>(_list: m_ListaBichosContenidos);
+			_pRW.SavSerialiseList<TInfoBichoContenido>(m_ListaBichosContenidos);
 
 			// Eliminamos los nodos con bichos null (puede existir si el bicho a sido eliminado
 			// del mundo estando en su contenedor)
-			m_ListaBichosContenidos_iter.Set(pList: m_ListaBichosContenidos, bInc: true);
+			m_ListaBichosContenidos_iter.Set(_List: m_ListaBichosContenidos, _bFF: true);
 			
             while(!m_ListaBichosContenidos_iter.IsAtEnd)
 			{
@@ -916,7 +916,7 @@ public class CContenedor : ISavRWSerialise
 		{
 			pInfoBicho.uFlags = unchecked(pInfoBicho.uFlags & 0xfffffffeu);
 
-			pInfoBicho.pBicho.SetBichoContenedorEnElQueEsta(pBicho: m_pBichoPropietario);
+			pInfoBicho.pBicho.SetBichoContenedorEnElQueEsta(pBichoEnElQueEstoyContenido: m_pBichoPropietario);
 
 			m_ListaBichosContenidos.Inserta(pInfoBicho);
 
@@ -940,15 +940,15 @@ public class CContenedor : ISavRWSerialise
 		   (pInfoBicho.uFlags & (uint)TInfoBichoContenido.TFlags.FL_ESTA_DE_VIAJE) == 0u
 		   )
         {
-			Globals.g_pMundo.MeteBichoEnListas(pBicho: pInfoBicho.pBicho, _flags: pInfoBicho.EstadoActualEnListas.GetFlags(),
-				_bRestauraEstado: true);
+			Globals.g_pMundo.MeteBichoEnListas(pElBicho: pInfoBicho.pBicho, uListas: pInfoBicho.EstadoActualEnListas.GetFlags(),
+				bComunicaErrorSoloEnProcesoDeCarga: true);
 
 			//2/6: Desvinculamos el bicho de su propietario poniendo su puntero a NULL
-			pInfoBicho.pBicho.SetBichoContenedorEnElQueEsta(pBicho: null);
+			pInfoBicho.pBicho.SetBichoContenedorEnElQueEsta(pBichoEnElQueEstoyContenido: null);
 			pInfoBicho.pBicho.SetPintable(bPintable: true);
 
 			//3/6: Borramos el bicho de la lista de bichos contenidos por cada bloque
-			m_ListaBichosContenidos.Saca(p: pInfoBicho);
+			m_ListaBichosContenidos.Saca(_t: pInfoBicho);
 
 			//4/6: Eliminamos el nodo de la lista
 			pInfoBicho = null;

@@ -40,7 +40,7 @@ public class CControlTerminalMulti : CControlTerminal
         m_pVentanaBoton = pVentana;
         if (iError == 0)
         {
-            iError = pVentana.Init(this, FindLayoutMsb(pMsb), null, bSeleccionable: true);
+            iError = pVentana.Init(this, FindLayoutMsb(pMsb), null, bMulti: true);
         }
         if (iError != 0)
         {
@@ -88,7 +88,7 @@ public class CControlTerminalMulti : CControlTerminal
         else
         {
             m_pTerminal.ReleaseMulti(this);
-            m_pVentanaBoton.SetBotonHundido(bBotonHundido: false);
+            m_pVentanaBoton.SetBotonHundido(bHundido: false);
         }
         CControlTerminal pControlElegido = null;
         m_CControlTerminal_Iter.Set(m_ListaControles);
@@ -129,7 +129,7 @@ public class CControlTerminalMulti : CControlTerminal
         if (VisualizaLosQueMePertenecen())
         {
             m_pTerminal.ReleaseMulti(this);
-            m_pVentanaBoton.SetBotonHundido(bBotonHundido: false);
+            m_pVentanaBoton.SetBotonHundido(bHundido: false);
             return;
         }
         m_pTerminal.ReleaseMultiTodos(GetDueno());
@@ -138,7 +138,7 @@ public class CControlTerminalMulti : CControlTerminal
         if (MasDeUnoDisponible())
         {
             m_pTerminal.AttemptMulti(this);
-            m_pVentanaBoton.SetBotonHundido(bBotonHundido: true);
+            m_pVentanaBoton.SetBotonHundido(bHundido: true);
             // Eight Autogestiona calls of grace before the group closes without the cursor over
             // it.
             m_iTimerSinCursor = 8;
@@ -158,7 +158,7 @@ public class CControlTerminalMulti : CControlTerminal
                 if (!pControl.GetBloqueado())
                 {
                     m_pTerminal.ReleaseMulti(this);
-                    m_pVentanaBoton.SetBotonHundido(bBotonHundido: false);
+                    m_pVentanaBoton.SetBotonHundido(bHundido: false);
                     if (m_pTerminal != null)
                     {
                         m_pTerminal.NotificaLeftClick(m_iDueno, m_IdElemSeleccionado);
@@ -177,7 +177,7 @@ public class CControlTerminalMulti : CControlTerminal
     public override void NotificaClickLeftFromControl(CControlTerminal pControl)
     {
         m_pTerminal.ReleaseMulti(this);
-        m_pVentanaBoton.SetBotonHundido(bBotonHundido: false);
+        m_pVentanaBoton.SetBotonHundido(bHundido: false);
         Restaura(pControl);
         m_pTerminal.SetCurrentMulti(this, m_IdElemSeleccionado);
     }
@@ -211,7 +211,7 @@ public class CControlTerminalMulti : CControlTerminal
         // Zeroing the timer makes the next Autogestiona close the group right away.
         m_iTimerSinCursor = 0;
         m_pTerminal.ReleaseMulti(this);
-        m_pVentanaBoton.SetBotonHundido(bBotonHundido: false);
+        m_pVentanaBoton.SetBotonHundido(bHundido: false);
     }
 
     public bool GetTePerteneceElControlTerminal(CControlTerminal pControl)

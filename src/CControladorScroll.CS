@@ -22,7 +22,7 @@ public class CControladorScroll
 		BorraVars();
 
 		string sTemp = pmsbControladorScroll.FindKeyedStr("ID", "");
-		m_Token.SetString(sz: sTemp);
+		m_Token.SetString(aString: sTemp);
 
 		//Offset de posicion del scroll
 		pmsbControladorScroll.FindKeyedVectorI2("OFFSET", ref m_VectorScroll);
@@ -238,20 +238,20 @@ public class CControladorScroll
 	{
 		m_Token.Serialise(_pRW: _pRW);
 
-		m_iTickSinNotificacionAbrete = _pRW.savType(_val: m_iTickSinNotificacionAbrete);
+		m_iTickSinNotificacionAbrete = _pRW.savType(m_iTickSinNotificacionAbrete);
 
-		m_VectorScroll = _pRW.savType(_val: m_VectorScroll);
-		m_iPasosIntermedios = _pRW.savType(_val: m_iPasosIntermedios);
-		m_iTimerEntrePasos = _pRW.savType(_val: m_iTimerEntrePasos);
-		m_iTimerActual = _pRW.savType(_val: m_iTimerActual);
-		m_iPasoIntermedioActual = _pRW.savType(_val: m_iPasoIntermedioActual);
+		m_VectorScroll = _pRW.savType(m_VectorScroll);
+		m_iPasosIntermedios = _pRW.savType(m_iPasosIntermedios);
+		m_iTimerEntrePasos = _pRW.savType(m_iTimerEntrePasos);
+		m_iTimerActual = _pRW.savType(m_iTimerActual);
+		m_iPasoIntermedioActual = _pRW.savType(m_iPasoIntermedioActual);
 
-		m_bInterfazXFlip = _pRW.savType(_val: m_bInterfazXFlip);
+		m_bInterfazXFlip = _pRW.savType(m_bInterfazXFlip);
 
-		m_iModo = _pRW.savType(_val: m_iModo);
-		m_bHaCambiado = _pRW.savType(_val: m_bHaCambiado);
+		m_iModo = _pRW.savType(m_iModo);
+		m_bHaCambiado = _pRW.savType(m_bHaCambiado);
 
-		m_bFija = _pRW.savType(_val: m_bFija);
+		m_bFija = _pRW.savType(m_bFija);
 
 		return 0;
 	}

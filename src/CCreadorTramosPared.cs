@@ -205,7 +205,7 @@ public class CCreadorTramosPared
 	public void NotificaNuevoEsquivable(CBicho pElBicho)
 	{
 		pElBicho.FuerzaRegenaracionTramos();
-		m_CBicho_Iter.Set(m_BichosEliminables, isReverseOrder: true);
+		m_CBicho_Iter.Set(m_BichosEliminables, _bFF: true);
 		while (!m_CBicho_Iter.IsAtEnd)
 		{
 			if ((CBicho)m_CBicho_Iter == pElBicho)
@@ -231,7 +231,7 @@ public class CCreadorTramosPared
 	public void NotificaNuevoEsquivable(TVolColEspecial pElVolEsp)
 	{
 		pElVolEsp.FuerzaRegeneracionTramos();
-		m_TVolColEspecial_Iter.Set(m_VolEspEliminables, isReverseOrder: true);
+		m_TVolColEspecial_Iter.Set(m_VolEspEliminables, _bFF: true);
 		while (!m_TVolColEspecial_Iter.IsAtEnd)
 		{
 			if ((TVolColEspecial)m_TVolColEspecial_Iter == pElVolEsp)

@@ -216,35 +216,35 @@ public class CCursorChusmaSensibleSimple : CCursorLogicoSimple
         {
             switch (InfoPuertaSector.GetTipoPuerta())
             {
-                case (int)GlobalTypes.EPuertaSectorTipo.AGUJERO:
-                case (int)GlobalTypes.EPuertaSectorTipo.VENTANA:
+                case TInfoPuerta.TP_AGUJERO:
+                case TInfoPuerta.TP_TRAMPILLA_SUBMARINA:
                     if (bUsable)
                         NuevoCursor = CursorGrafico.Val.AGUJERO;
                     else
                         NuevoCursor = CursorGrafico.Val.NAGUJERO;
                     break;
 
-                case (int)GlobalTypes.EPuertaSectorTipo.VENTILA:
+                case TInfoPuerta.TP_PASO_ENTRE_INTERIORES:
                     // An unusable vent keeps the icon chosen above.
                     if (bUsable)
                         NuevoCursor = CursorGrafico.Val.PASO;
                     break;
 
-                case (int)GlobalTypes.EPuertaSectorTipo.NORMAL:
+                case TInfoPuerta.TP_PUERTA:
                     if (bUsable)
                         NuevoCursor = CursorGrafico.Val.PUERTA;
                     else
                         NuevoCursor = CursorGrafico.Val.PUERTA_CERR;
                     break;
 
-                case (int)GlobalTypes.EPuertaSectorTipo.ZODIAC:
+                case TInfoPuerta.TP_PUERTA_ACUATICA:
                     if (bUsable)
                         NuevoCursor = CursorGrafico.Val.USAR_VEHICAGUA;
                     else
                         NuevoCursor = CursorGrafico.Val.NUSAR_VEHICAGUA;
                     break;
 
-                case (int)GlobalTypes.EPuertaSectorTipo.AVION:
+                case TInfoPuerta.TP_AVION:
                     if (bUsable)
                         NuevoCursor = CursorGrafico.Val.USAR_VEHICAIRE;
                     else
@@ -287,20 +287,20 @@ public class CCursorChusmaSensibleSimple : CCursorLogicoSimple
             {
                 switch (InfoPuerta.GetTipoPuerta())
                 {
-                    case (int)GlobalTypes.EPuertaTipo.AGUJERO:
-                    case (int)GlobalTypes.EPuertaTipo.VENTANA:
+                    case TInfoPuerta.TP_AGUJERO:
+                    case TInfoPuerta.TP_TRAMPILLA_SUBMARINA:
                         if (bUsable)
                             NuevoCursor = CursorGrafico.Val.AGUJERO;
                         else
                             NuevoCursor = CursorGrafico.Val.NAGUJERO;
                         break;
 
-                    case (int)GlobalTypes.EPuertaTipo.VENTILA:
+                    case TInfoPuerta.TP_PASO_ENTRE_INTERIORES:
                         if (bUsable)
                             NuevoCursor = CursorGrafico.Val.PASO;
                         break;
 
-                    case (int)GlobalTypes.EPuertaTipo.NORMAL:
+                    case TInfoPuerta.TP_PUERTA:
                         if (InfoPuerta.EstaCerradaConLLave())
                         {
                             // Both branches give PUERTA_CERR, so a door locked with a key always
@@ -329,7 +329,7 @@ public class CCursorChusmaSensibleSimple : CCursorLogicoSimple
                         }
                         break;
 
-                    case (int)GlobalTypes.EPuertaTipo.ZODIAC:
+                    case TInfoPuerta.TP_PUERTA_ACUATICA:
                         if (bUsable)
                             NuevoCursor = CursorGrafico.Val.USAR_VEHICAGUA;
                         else
@@ -338,7 +338,7 @@ public class CCursorChusmaSensibleSimple : CCursorLogicoSimple
 
                     // A sealed beacon shows the torch icons; an unsealed one reuses the
                     // air-vehicle icons.
-                    case (int)GlobalTypes.EPuertaTipo.BALIZA:
+                    case TInfoPuerta.TP_AVION:
                         if (InfoPuerta.EstaSellada())
                         { 
                             if(bUsable)

@@ -17,7 +17,7 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 			return 1;
 		}
 		
-		return GlobalMembers.TODO_OK;
+		return Base.RET_OK;
 	}
 
 	public override void End()
@@ -246,7 +246,7 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 			TSector pSectorValido = pSectorCursor;
 			// The destination is checked against every ally. If any ally has neither a valid
 			// sector nor a valid nearest point, no order is sent to anyone.
-			if (Pri_CompruebaCalculaPosYSectorValido(pListaBichosManejables, PosCursor, pSectorCursor, ref PosValida, ref pSectorValido) == GlobalMembers.TODO_OK)
+			if (Pri_CompruebaCalculaPosYSectorValido(pListaBichosManejables, PosCursor, pSectorCursor, ref PosValida, ref pSectorValido) == Base.RET_OK)
 			{
 			
 				//////////////////////////////////////////////////////////////////////////
@@ -395,12 +395,12 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 	 */
 	private int Pri_CompruebaCalculaPosYSectorValido(CLinkedListPtr<CBicho> pListaBichosManejables, TVector3 PosObjetivo, TSector pSectorObjetivo, ref TVector3 PosValida, ref TSector ppSectorValido)
 	{
-		int eRes = GlobalMembers.TODO_OK;
+		int eRes = Base.RET_OK;
 		// Compruebo si es válido el punto destino y me traigo uno bueno en otro caso...
 		if (pSectorObjetivo != null)
 		{
 			m_CBicho_Iter.Set(pListaBichosManejables, true);
-			while(!m_CBicho_Iter.IsAtEnd && eRes == GlobalMembers.TODO_OK)
+			while(!m_CBicho_Iter.IsAtEnd && eRes == Base.RET_OK)
 			{
 				CBicho pBicho = (CBicho)m_CBicho_Iter;
 				

@@ -16,7 +16,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 			return 1;
 		}
 		
-		return GlobalMembers.TODO_OK;
+		return Base.RET_OK;
 	}
 
 	public override void End()

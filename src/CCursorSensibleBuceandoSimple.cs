@@ -245,19 +245,19 @@ public class CCursorSensibleBuceandoSimple : CCursorLogicoSimple
                 {
                     switch (InfoPu.GetTipoPuerta())
                     {
-                        case TInfoPuerta.TTipoPuerta.TIPO_PORTILLOVENT:
-                        case TInfoPuerta.TTipoPuerta.TIPO_PORTILLOVENTABJO:
+                        case TInfoPuerta.TP_AGUJERO:
+                        case TInfoPuerta.TP_TRAMPILLA_SUBMARINA:
                             if (esUsable)
                                 CursorGraf = CursorGrafico.Val.AGUJERO;
                             else
                                 CursorGraf = CursorGrafico.Val.NAGUJERO;
                             break;
                         // An auto-transfer door that is not usable keeps the default PUERTA icon.
-                        case TInfoPuerta.TTipoPuerta.TIPO_AUTOTRANS:
+                        case TInfoPuerta.TP_PASO_ENTRE_INTERIORES:
                             if (esUsable)
                                 CursorGraf = CursorGrafico.Val.PASO;
                             break;
-                        case TInfoPuerta.TTipoPuerta.TIPO_NORMAL:
+                        case TInfoPuerta.TP_PUERTA:
                             // Every locked normal door shows PUERTA_CERR, whichever branch below
                             // is taken.
                             if (!InfoPu.EstaCerradaConLLave())
@@ -269,19 +269,19 @@ public class CCursorSensibleBuceandoSimple : CCursorLogicoSimple
                             else
                                 CursorGraf = CursorGrafico.Val.PUERTA_CERR;
                             break;
-                        case TInfoPuerta.TTipoPuerta.TIPO_COMPUERTA:
+                        case TInfoPuerta.TP_PUERTA_ACUATICA:
                             if (esUsable)
                                 CursorGraf = CursorGrafico.Val.USAR_VEHICAGUA;
                             else
                                 CursorGraf = CursorGrafico.Val.NUSAR_VEHICAGUA;
                             break;
-                        case TInfoPuerta.TTipoPuerta.TIPO_ESCOTILLA:
+                        case TInfoPuerta.TP_AVION:
                             if (InfoPu.EstaSellada())
                                 CursorGraf = (esUsable) ? CursorGrafico.Val.SOPLETE : CursorGrafico.Val.CONSOPLETE;
                             else
                                 CursorGraf = (esUsable) ? CursorGrafico.Val.USAR_VEHICAIRE : CursorGrafico.Val.NUSAR_VEHICAIRE;
                             break;
-                        case TInfoPuerta.TTipoPuerta.TIPO_ESCALA:
+                        case TInfoPuerta.TP_PUERTA_ESCALA:
                             CursorGraf = CursorGrafico.Val.USAR_ESCALA;
                             break;
                     }

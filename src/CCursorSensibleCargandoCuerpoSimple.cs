@@ -187,18 +187,18 @@ public class CCursorSensibleCargandoCuerpoSimple : CCursorLogicoSimple
                 {
                     switch (InfoPu.GetTipoPuerta())
                     {
-                        case TInfoPuerta.TTipoPuerta.TIPO_PORTILLOVENT:
-                        case TInfoPuerta.TTipoPuerta.TIPO_PORTILLOVENTABJO:
+                        case TInfoPuerta.TP_AGUJERO:
+                        case TInfoPuerta.TP_TRAMPILLA_SUBMARINA:
                             if (esUsable)
                                 CursorGraf = CursorGrafico.Val.AGUJERO;
                             else
                                 CursorGraf = CursorGrafico.Val.NAGUJERO;
                             break;
-                        case TInfoPuerta.TTipoPuerta.TIPO_AUTOTRANS:
+                        case TInfoPuerta.TP_PASO_ENTRE_INTERIORES:
                             if (esUsable)
                                 CursorGraf = CursorGrafico.Val.PASO;
                             break;
-                        case TInfoPuerta.TTipoPuerta.TIPO_NORMAL:
+                        case TInfoPuerta.TP_PUERTA:
                             if (!InfoPu.EstaCerradaConLLave())
                             {
                                 CursorGraf = (esUsable) ? CursorGrafico.Val.PUERTA : CursorGrafico.Val.PUERTA_CERR;
@@ -208,13 +208,13 @@ public class CCursorSensibleCargandoCuerpoSimple : CCursorLogicoSimple
                             else
                                 CursorGraf = CursorGrafico.Val.PUERTA_CERR;
                             break;
-                        case TInfoPuerta.TTipoPuerta.TIPO_COMPUERTA:
+                        case TInfoPuerta.TP_PUERTA_ACUATICA:
                             if (esUsable)
                                 CursorGraf = CursorGrafico.Val.USAR_VEHICAGUA;
                             else
                                 CursorGraf = CursorGrafico.Val.NUSAR_VEHICAGUA;
                             break;
-                        case TInfoPuerta.TTipoPuerta.TIPO_ESCOTILLA:
+                        case TInfoPuerta.TP_AVION:
                             if (InfoPu.EstaSellada())
                                 CursorGraf = (esUsable) ? CursorGrafico.Val.SOPLETE : CursorGrafico.Val.CONSOPLETE;
                             else
@@ -263,30 +263,30 @@ public class CCursorSensibleCargandoCuerpoSimple : CCursorLogicoSimple
         {
             switch (InfoPu.GetTipoPuerta())
             {
-                case TInfoPuertaSector.TTipoPuerta.TIPO_PORTILLOVENT:
-                case TInfoPuertaSector.TTipoPuerta.TIPO_PORTILLOVENTABJO:
+                case TInfoPuerta.TP_AGUJERO:
+                case TInfoPuerta.TP_TRAMPILLA_SUBMARINA:
                     if (esUsable)
                         CursorGraf = CursorGrafico.Val.AGUJERO;
                     else
                         CursorGraf = CursorGrafico.Val.NAGUJERO;
                     break;
-                case TInfoPuertaSector.TTipoPuerta.TIPO_AUTOTRANS:
+                case TInfoPuerta.TP_PASO_ENTRE_INTERIORES:
                     if (esUsable)
                         CursorGraf = CursorGrafico.Val.PASO;
                     break;
-                case TInfoPuertaSector.TTipoPuerta.TIPO_NORMAL:
+                case TInfoPuerta.TP_PUERTA:
                     if (esUsable)
                         CursorGraf = CursorGrafico.Val.PUERTA;
                     else
                         CursorGraf = CursorGrafico.Val.PUERTA_CERR;
                     break;
-                case TInfoPuertaSector.TTipoPuerta.TIPO_COMPUERTA:
+                case TInfoPuerta.TP_PUERTA_ACUATICA:
                     if (esUsable)
                         CursorGraf = CursorGrafico.Val.USAR_VEHICAGUA;
                     else
                         CursorGraf = CursorGrafico.Val.NUSAR_VEHICAGUA;
                     break;
-                case TInfoPuertaSector.TTipoPuerta.TIPO_ESCOTILLA:
+                case TInfoPuerta.TP_AVION:
                     {
                         if (esUsable)
                             CursorGraf = CursorGrafico.Val.USAR_VEHICAIRE;

@@ -1244,8 +1244,8 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
       {
         switch (TPuerta.GetTipoPuerta())
         {
-          case TInfoPuerta.TTipoPuerta.PUERTA_VENTANA:
-          case TInfoPuerta.TTipoPuerta.PUERTA_ROTA:
+          case TInfoPuerta.TP_AGUJERO:
+          case TInfoPuerta.TP_TRAMPILLA_SUBMARINA:
             if (bUsable)
             {
               result = CursorGrafico.Val.AGUJERO;
@@ -1255,13 +1255,13 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
               result = CursorGrafico.Val.NAGUJERO;
             }
             break;
-          case TInfoPuerta.TTipoPuerta.PUERTA_DERRIBABLE:
+          case TInfoPuerta.TP_PASO_ENTRE_INTERIORES:
             if (bUsable)
             {
               result = CursorGrafico.Val.PASO;
             }
             break;
-          case TInfoPuerta.TTipoPuerta.PUERTA_FISICA:
+          case TInfoPuerta.TP_PUERTA:
             if (TPuerta.EstaCerradaConLLave())
             {
               if (!TPuerta.EstaDerribada() && bUsable && Aliado.FlagsPuedo.IsSet(131072u))
@@ -1282,7 +1282,7 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
               result = CursorGrafico.Val.PUERTA;
             }
             break;
-          case TInfoPuerta.TTipoPuerta.PUERTA_HIDROFOIL:
+          case TInfoPuerta.TP_PUERTA_ACUATICA:
             if (bUsable)
             {
               result = CursorGrafico.Val.USAR_VEHICAGUA;
@@ -1292,7 +1292,7 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
               result = CursorGrafico.Val.NUSAR_VEHICAGUA;
             }
             break;
-          case TInfoPuerta.TTipoPuerta.PUERTA_SECTORIAL:
+          case TInfoPuerta.TP_AVION:
             if (TPuerta.EstaSellada())
             {
               if (bUsable)
@@ -1313,7 +1313,7 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
               result = CursorGrafico.Val.USAR_VEHICAIRE;
             }
             break;
-          case TInfoPuerta.TTipoPuerta.PUERTA_ESCALA:
+          case TInfoPuerta.TP_PUERTA_ESCALA:
             result = CursorGrafico.Val.USAR_ESCALA;
             break;
         }
@@ -1366,8 +1366,8 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
     {
       switch (infoPuertaSector.GetTipoPuerta())
       {
-        case TInfoPuerta.TTipoPuerta.PUERTA_VENTANA:
-        case TInfoPuerta.TTipoPuerta.PUERTA_ROTA:
+        case TInfoPuerta.TP_AGUJERO:
+        case TInfoPuerta.TP_TRAMPILLA_SUBMARINA:
           if (bUsable)
           {
             result = CursorGrafico.Val.AGUJERO;
@@ -1377,13 +1377,13 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
             result = CursorGrafico.Val.NAGUJERO;
           }
           break;
-        case TInfoPuerta.TTipoPuerta.PUERTA_DERRIBABLE:
+        case TInfoPuerta.TP_PASO_ENTRE_INTERIORES:
           if (bUsable)
           {
             result = CursorGrafico.Val.PASO;
           }
           break;
-        case TInfoPuerta.TTipoPuerta.PUERTA_FISICA:
+        case TInfoPuerta.TP_PUERTA:
           if (bUsable)
           {
             result = CursorGrafico.Val.PUERTA;
@@ -1393,7 +1393,7 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
             result = CursorGrafico.Val.PUERTA_CERR;
           }
           break;
-        case TInfoPuerta.TTipoPuerta.PUERTA_HIDROFOIL:
+        case TInfoPuerta.TP_PUERTA_ACUATICA:
           if (bUsable)
           {
             result = CursorGrafico.Val.USAR_VEHICAGUA;
@@ -1403,7 +1403,7 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
             result = CursorGrafico.Val.NUSAR_VEHICAGUA;
           }
           break;
-        case TInfoPuerta.TTipoPuerta.PUERTA_SECTORIAL:
+        case TInfoPuerta.TP_AVION:
           if (bUsable)
           {
             result = CursorGrafico.Val.USAR_VEHICAIRE;

@@ -148,7 +148,7 @@ public class CDummy
         Ang.SetSuma(m_AnguloBase, m_AnguloRel);
         if (m_pAnimador != null)
         {
-            m_pAnimador.Run(GetSector(), Ang, GetPos(), bEjecutaAbis: false);
+            m_pAnimador.Run(GetSector(), Ang, GetPos(), bSoyTuPadreDeAvance: false);
         }
         else if (m_pAnimador2d != null)
         {
@@ -349,11 +349,11 @@ public class CDummy
         if (m_pAnimador != null)
         {
             InstantiatePrefabForDummy();
-            m_pAnimador.SetPintable(_flagPintable: true);
+            m_pAnimador.SetPintable(bPintable: true);
         }
         else if (m_pAnimador2d != null)
         {
-            m_pAnimador2d.SetPintable(_flagPintable: true);
+            m_pAnimador2d.SetPintable(_bPintable: true);
         }
         m_Flags.Set(4u);
     }
@@ -362,11 +362,11 @@ public class CDummy
     {
         if (m_pAnimador != null)
         {
-            m_pAnimador.SetPintable(_flagPintable: false);
+            m_pAnimador.SetPintable(bPintable: false);
         }
         else if (m_pAnimador2d != null)
         {
-            m_pAnimador2d.SetPintable(_flagPintable: false);
+            m_pAnimador2d.SetPintable(_bPintable: false);
         }
         m_Flags.Clear(4u);
     }
@@ -826,7 +826,7 @@ public class CDummy
                 m_pAnimador = RegistroAnimadores.CreaAnimador(strTypereg);
                 if (m_pAnimador != null)
                 {
-                    if (m_pAnimador.Init(GetBicho().GetToken(), pMsbAnim.GetByIndex(1), GetBicho().m_nEscenario, bAutoconfigura: true) != 0)
+                    if (m_pAnimador.Init(GetBicho().GetToken(), pMsbAnim.GetByIndex(1), GetBicho().m_nEscenario, bConSombra: true) != 0)
                     {
                         num = 1;
                     }

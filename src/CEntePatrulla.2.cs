@@ -24,7 +24,7 @@ public partial class CEntePatrulla : CEnte
                         // missing members is tolerated.
                         if (bicho != null)
                         {
-                            bicho.SetApartable(hacer: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -37,7 +37,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho2 = GetBicho(num);
                         if (bicho2 != null)
                         {
-                            bicho2.SetApartable(hacer: true);
+                            bicho2.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -50,7 +50,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho3 = GetBicho(num);
                         if (bicho3 != null)
                         {
-                            bicho3.SetApartable(hacer: true);
+                            bicho3.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -63,7 +63,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho4 = GetBicho(num);
                         if (bicho4 != null)
                         {
-                            bicho4.SetApartable(hacer: true);
+                            bicho4.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -76,7 +76,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho5 = GetBicho(num);
                         if (bicho5 != null)
                         {
-                            bicho5.SetApartable(hacer: true);
+                            bicho5.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -89,7 +89,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho6 = GetBicho(num);
                         if (bicho6 != null)
                         {
-                            bicho6.SetApartable(hacer: true);
+                            bicho6.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -102,7 +102,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho7 = GetBicho(num);
                         if (bicho7 != null)
                         {
-                            bicho7.SetApartable(hacer: true);
+                            bicho7.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -115,7 +115,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho8 = GetBicho(num);
                         if (bicho8 != null)
                         {
-                            bicho8.SetApartable(hacer: true);
+                            bicho8.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -130,7 +130,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho9 = GetBicho(num);
                         if (bicho9 != null)
                         {
-                            bicho9.SetApartable(hacer: false);
+                            bicho9.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -143,7 +143,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho10 = GetBicho(num);
                         if (bicho10 != null)
                         {
-                            bicho10.SetApartable(hacer: false);
+                            bicho10.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -157,7 +157,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho11 = GetBicho(num);
                         if (bicho11 != null)
                         {
-                            bicho11.SetApartable(hacer: false);
+                            bicho11.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -173,7 +173,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho12 = GetBicho(num);
                         if (bicho12 != null)
                         {
-                            bicho12.SetApartable(hacer: true);
+                            bicho12.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -186,7 +186,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho13 = GetBicho(num);
                         if (bicho13 != null)
                         {
-                            bicho13.SetApartable(hacer: false);
+                            bicho13.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -199,7 +199,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho14 = GetBicho(num);
                         if (bicho14 != null)
                         {
-                            bicho14.SetApartable(hacer: false);
+                            bicho14.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -212,7 +212,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho15 = GetBicho(num);
                         if (bicho15 != null)
                         {
-                            bicho15.SetApartable(hacer: true);
+                            bicho15.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -225,7 +225,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho16 = GetBicho(num);
                         if (bicho16 != null)
                         {
-                            bicho16.SetApartable(hacer: true);
+                            bicho16.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -238,7 +238,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho17 = GetBicho(num);
                         if (bicho17 != null)
                         {
-                            bicho17.SetApartable(hacer: false);
+                            bicho17.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -251,7 +251,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho18 = GetBicho(num);
                         if (bicho18 != null)
                         {
-                            bicho18.SetApartable(hacer: false);
+                            bicho18.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -264,7 +264,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho19 = GetBicho(num);
                         if (bicho19 != null)
                         {
-                            bicho19.SetApartable(hacer: true);
+                            bicho19.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -277,7 +277,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho20 = GetBicho(num);
                         if (bicho20 != null)
                         {
-                            bicho20.SetApartable(hacer: true);
+                            bicho20.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -290,7 +290,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho21 = GetBicho(num);
                         if (bicho21 != null)
                         {
-                            bicho21.SetApartable(hacer: false);
+                            bicho21.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -303,7 +303,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho22 = GetBicho(num);
                         if (bicho22 != null)
                         {
-                            bicho22.SetApartable(hacer: false);
+                            bicho22.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -316,7 +316,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho23 = GetBicho(num);
                         if (bicho23 != null)
                         {
-                            bicho23.SetApartable(hacer: true);
+                            bicho23.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -329,7 +329,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho24 = GetBicho(num);
                         if (bicho24 != null)
                         {
-                            bicho24.SetApartable(hacer: true);
+                            bicho24.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -342,7 +342,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho25 = GetBicho(num);
                         if (bicho25 != null)
                         {
-                            bicho25.SetApartable(hacer: true);
+                            bicho25.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -355,7 +355,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho26 = GetBicho(num);
                         if (bicho26 != null)
                         {
-                            bicho26.SetApartable(hacer: true);
+                            bicho26.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -370,7 +370,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho27 = GetBicho(num);
                         if (bicho27 != null)
                         {
-                            bicho27.SetApartable(hacer: true);
+                            bicho27.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -383,7 +383,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho28 = GetBicho(num);
                         if (bicho28 != null)
                         {
-                            bicho28.SetApartable(hacer: false);
+                            bicho28.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -396,7 +396,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho29 = GetBicho(num);
                         if (bicho29 != null)
                         {
-                            bicho29.SetApartable(hacer: true);
+                            bicho29.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -409,7 +409,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho30 = GetBicho(num);
                         if (bicho30 != null)
                         {
-                            bicho30.SetApartable(hacer: false);
+                            bicho30.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -422,7 +422,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho31 = GetBicho(num);
                         if (bicho31 != null)
                         {
-                            bicho31.SetApartable(hacer: true);
+                            bicho31.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -435,7 +435,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho32 = GetBicho(num);
                         if (bicho32 != null)
                         {
-                            bicho32.SetApartable(hacer: false);
+                            bicho32.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -448,7 +448,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho33 = GetBicho(num);
                         if (bicho33 != null)
                         {
-                            bicho33.SetApartable(hacer: true);
+                            bicho33.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -461,7 +461,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho34 = GetBicho(num);
                         if (bicho34 != null)
                         {
-                            bicho34.SetApartable(hacer: false);
+                            bicho34.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -474,7 +474,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho35 = GetBicho(num);
                         if (bicho35 != null)
                         {
-                            bicho35.SetApartable(hacer: true);
+                            bicho35.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -487,7 +487,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho36 = GetBicho(num);
                         if (bicho36 != null)
                         {
-                            bicho36.SetApartable(hacer: false);
+                            bicho36.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -500,7 +500,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho37 = GetBicho(num);
                         if (bicho37 != null)
                         {
-                            bicho37.SetApartable(hacer: true);
+                            bicho37.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -513,7 +513,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho38 = GetBicho(num);
                         if (bicho38 != null)
                         {
-                            bicho38.SetApartable(hacer: false);
+                            bicho38.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -526,7 +526,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho39 = GetBicho(num);
                         if (bicho39 != null)
                         {
-                            bicho39.SetApartable(hacer: false);
+                            bicho39.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -539,7 +539,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho40 = GetBicho(num);
                         if (bicho40 != null)
                         {
-                            bicho40.SetApartable(hacer: true);
+                            bicho40.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -552,7 +552,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho41 = GetBicho(num);
                         if (bicho41 != null)
                         {
-                            bicho41.SetApartable(hacer: false);
+                            bicho41.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -565,7 +565,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho42 = GetBicho(num);
                         if (bicho42 != null)
                         {
-                            bicho42.SetApartable(hacer: false);
+                            bicho42.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -581,7 +581,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho43 = GetBicho(num);
                         if (bicho43 != null)
                         {
-                            bicho43.SetApartable(hacer: true);
+                            bicho43.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -594,7 +594,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho44 = GetBicho(num);
                         if (bicho44 != null)
                         {
-                            bicho44.SetApartable(hacer: false);
+                            bicho44.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -607,7 +607,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho45 = GetBicho(num);
                         if (bicho45 != null)
                         {
-                            bicho45.SetApartable(hacer: false);
+                            bicho45.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -620,7 +620,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho46 = GetBicho(num);
                         if (bicho46 != null)
                         {
-                            bicho46.SetApartable(hacer: false);
+                            bicho46.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -633,7 +633,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho47 = GetBicho(num);
                         if (bicho47 != null)
                         {
-                            bicho47.SetApartable(hacer: false);
+                            bicho47.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -646,7 +646,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho48 = GetBicho(num);
                         if (bicho48 != null)
                         {
-                            bicho48.SetApartable(hacer: false);
+                            bicho48.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -659,7 +659,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho49 = GetBicho(num);
                         if (bicho49 != null)
                         {
-                            bicho49.SetApartable(hacer: true);
+                            bicho49.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -672,7 +672,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho50 = GetBicho(num);
                         if (bicho50 != null)
                         {
-                            bicho50.SetApartable(hacer: true);
+                            bicho50.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -685,7 +685,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho51 = GetBicho(num);
                         if (bicho51 != null)
                         {
-                            bicho51.SetApartable(hacer: true);
+                            bicho51.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -698,7 +698,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho52 = GetBicho(num);
                         if (bicho52 != null)
                         {
-                            bicho52.SetApartable(hacer: true);
+                            bicho52.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -713,7 +713,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho53 = GetBicho(num);
                         if (bicho53 != null)
                         {
-                            bicho53.SetApartable(hacer: true);
+                            bicho53.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -726,7 +726,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho54 = GetBicho(num);
                         if (bicho54 != null)
                         {
-                            bicho54.SetApartable(hacer: false);
+                            bicho54.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -739,7 +739,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho55 = GetBicho(num);
                         if (bicho55 != null)
                         {
-                            bicho55.SetApartable(hacer: true);
+                            bicho55.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -752,7 +752,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho56 = GetBicho(num);
                         if (bicho56 != null)
                         {
-                            bicho56.SetApartable(hacer: true);
+                            bicho56.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -765,7 +765,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho57 = GetBicho(num);
                         if (bicho57 != null)
                         {
-                            bicho57.SetApartable(hacer: true);
+                            bicho57.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -778,7 +778,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho58 = GetBicho(num);
                         if (bicho58 != null)
                         {
-                            bicho58.SetApartable(hacer: true);
+                            bicho58.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -793,7 +793,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho59 = GetBicho(num);
                         if (bicho59 != null)
                         {
-                            bicho59.SetApartable(hacer: true);
+                            bicho59.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -806,7 +806,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho60 = GetBicho(num);
                         if (bicho60 != null)
                         {
-                            bicho60.SetApartable(hacer: false);
+                            bicho60.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -819,7 +819,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho61 = GetBicho(num);
                         if (bicho61 != null)
                         {
-                            bicho61.SetApartable(hacer: false);
+                            bicho61.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -832,7 +832,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho62 = GetBicho(num);
                         if (bicho62 != null)
                         {
-                            bicho62.SetApartable(hacer: true);
+                            bicho62.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -845,7 +845,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho63 = GetBicho(num);
                         if (bicho63 != null)
                         {
-                            bicho63.SetApartable(hacer: true);
+                            bicho63.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -858,7 +858,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho64 = GetBicho(num);
                         if (bicho64 != null)
                         {
-                            bicho64.SetApartable(hacer: true);
+                            bicho64.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -871,7 +871,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho65 = GetBicho(num);
                         if (bicho65 != null)
                         {
-                            bicho65.SetApartable(hacer: true);
+                            bicho65.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -884,7 +884,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho66 = GetBicho(num);
                         if (bicho66 != null)
                         {
-                            bicho66.SetApartable(hacer: true);
+                            bicho66.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -897,7 +897,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho67 = GetBicho(num);
                         if (bicho67 != null)
                         {
-                            bicho67.SetApartable(hacer: true);
+                            bicho67.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -910,7 +910,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho68 = GetBicho(num);
                         if (bicho68 != null)
                         {
-                            bicho68.SetApartable(hacer: true);
+                            bicho68.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -923,7 +923,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho69 = GetBicho(num);
                         if (bicho69 != null)
                         {
-                            bicho69.SetApartable(hacer: false);
+                            bicho69.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -936,7 +936,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho70 = GetBicho(num);
                         if (bicho70 != null)
                         {
-                            bicho70.SetApartable(hacer: false);
+                            bicho70.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -949,7 +949,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho71 = GetBicho(num);
                         if (bicho71 != null)
                         {
-                            bicho71.SetApartable(hacer: false);
+                            bicho71.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -962,7 +962,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho72 = GetBicho(num);
                         if (bicho72 != null)
                         {
-                            bicho72.SetApartable(hacer: false);
+                            bicho72.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -975,7 +975,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho73 = GetBicho(num);
                         if (bicho73 != null)
                         {
-                            bicho73.SetApartable(hacer: false);
+                            bicho73.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -988,7 +988,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho74 = GetBicho(num);
                         if (bicho74 != null)
                         {
-                            bicho74.SetApartable(hacer: true);
+                            bicho74.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1001,7 +1001,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho75 = GetBicho(num);
                         if (bicho75 != null)
                         {
-                            bicho75.SetApartable(hacer: true);
+                            bicho75.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1014,7 +1014,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho76 = GetBicho(num);
                         if (bicho76 != null)
                         {
-                            bicho76.SetApartable(hacer: true);
+                            bicho76.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1027,7 +1027,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho77 = GetBicho(num);
                         if (bicho77 != null)
                         {
-                            bicho77.SetApartable(hacer: true);
+                            bicho77.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1040,7 +1040,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho78 = GetBicho(num);
                         if (bicho78 != null)
                         {
-                            bicho78.SetApartable(hacer: false);
+                            bicho78.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -1055,7 +1055,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho79 = GetBicho(num);
                         if (bicho79 != null)
                         {
-                            bicho79.SetApartable(hacer: true);
+                            bicho79.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1068,7 +1068,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho80 = GetBicho(num);
                         if (bicho80 != null)
                         {
-                            bicho80.SetApartable(hacer: false);
+                            bicho80.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -1081,7 +1081,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho81 = GetBicho(num);
                         if (bicho81 != null)
                         {
-                            bicho81.SetApartable(hacer: false);
+                            bicho81.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -1094,7 +1094,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho82 = GetBicho(num);
                         if (bicho82 != null)
                         {
-                            bicho82.SetApartable(hacer: true);
+                            bicho82.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1107,7 +1107,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho83 = GetBicho(num);
                         if (bicho83 != null)
                         {
-                            bicho83.SetApartable(hacer: false);
+                            bicho83.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -1120,7 +1120,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho84 = GetBicho(num);
                         if (bicho84 != null)
                         {
-                            bicho84.SetApartable(hacer: true);
+                            bicho84.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1133,7 +1133,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho85 = GetBicho(num);
                         if (bicho85 != null)
                         {
-                            bicho85.SetApartable(hacer: true);
+                            bicho85.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1146,7 +1146,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho86 = GetBicho(num);
                         if (bicho86 != null)
                         {
-                            bicho86.SetApartable(hacer: true);
+                            bicho86.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1159,7 +1159,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho87 = GetBicho(num);
                         if (bicho87 != null)
                         {
-                            bicho87.SetApartable(hacer: true);
+                            bicho87.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1174,7 +1174,7 @@ public partial class CEntePatrulla : CEnte
                         CBicho bicho88 = GetBicho(num);
                         if (bicho88 != null)
                         {
-                            bicho88.SetApartable(hacer: true);
+                            bicho88.SetApartable(bApart: true);
                         }
                     }
                     break;

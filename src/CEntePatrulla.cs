@@ -361,12 +361,12 @@ public partial class CEntePatrulla : CEnte
 			}
 			if (m_iTimerNerviosos == 0)
 			{
-				SetNerviosos(pNerv: false);
+				SetNerviosos(bNerviosos: false);
 			}
 		}
 		else
 		{
-			SetNerviosos(pNerv: true);
+			SetNerviosos(bNerviosos: true);
 		}
 		// PreRun and PostRun bracket exactly one state handler per tick. A new state must be added
 		// to this switch, or it will run nothing between them.

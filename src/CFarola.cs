@@ -95,10 +95,10 @@ public class CFarola : ISavRWSerialise
         // m_bOk was just set to true, so this branch is never taken.
         if (m_bOk == false)
         {
-            return Base.S_FALSE;
+            return Base.RET_FAIL;
         }
 
-        return Base.S_OK;
+        return Base.RET_OK;
     }
 
     public void End()
@@ -235,7 +235,7 @@ public class CFarola : ISavRWSerialise
 
             // If the post fails to initialise it is never inserted into the world, and the lamp
             // still breaks.
-            if (pPoste.Init("FAROLA_POSTE.ABI", null, m_iEscenario, lPos, lAngDestino) != Base.S_FALSE)
+            if (pPoste.Init("FAROLA_POSTE.ABI", null, m_iEscenario, lPos, lAngDestino) != Base.RET_FAIL)
             {
                 Globals.g_pMundo.Inserta_Chuminada(pPoste);
             }
@@ -276,7 +276,7 @@ public class CFarola : ISavRWSerialise
 
         if (lpBicho != null)
         {
-            if (lpBicho.Init(_ptoken, "NEUTRAL", null, null) != Base.S_OK)
+            if (lpBicho.Init(_ptoken, "NEUTRAL", null, null) != Base.RET_OK)
             {
                 lpBicho = null;
 
@@ -297,7 +297,7 @@ public class CFarola : ISavRWSerialise
 
                 if (lpCompor != null)
                 {
-                    if (lpCompor.Init("FAROLA_FAROL.ABI") != Base.S_OK)
+                    if (lpCompor.Init("FAROLA_FAROL.ABI") != Base.RET_OK)
                     {
                         lpCompor = null;
 
@@ -313,7 +313,7 @@ public class CFarola : ISavRWSerialise
 
                         if (lpMotor != null)
                         {
-                            if (lpMotor.Init(lpBicho) != Base.S_OK)
+                            if (lpMotor.Init(lpBicho) != Base.RET_OK)
                             {
                                 lpMotor = null;
                                 lbOk = false;

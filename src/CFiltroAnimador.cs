@@ -15,13 +15,13 @@ public class CFiltroAnimador
     /// </summary>
     public virtual int Init(CInfoAnim pInfoAnim)
     {
-        int hr = Base.S_OK;
+        int hr = Base.RET_OK;
 
         End();
 
         BorraVars();
 
-        if (hr == Base.S_OK)
+        if (hr == Base.RET_OK)
         {
             m_bOk = true;
             return hr;
@@ -161,7 +161,7 @@ public class CFiltroAnimador
 
         m_bOk = _pRW.savType(m_bOk);
 
-        return Base.S_OK;
+        return Base.RET_OK;
     }
 
     /////////////////////////////////////////////////////////////////

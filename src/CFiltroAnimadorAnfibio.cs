@@ -65,20 +65,20 @@ public class CFiltroAnimadorAnfibio : CFiltroAnimador
 
     public override int Init(CInfoAnim pInfoAnim)
     {
-        int lRes = Base.S_OK;
+        int lRes = Base.RET_OK;
 
         End();
 
         BorraVars();
 
-        if (base.Init(pInfoAnim) == Base.S_OK)
+        if (base.Init(pInfoAnim) == Base.RET_OK)
         {
             m_pFiltroAnfibio = new CFiltroAnfibio();
             GetJointsID(pInfoAnim);
             UpdateFiltroJointsID();
 
             // lRes is never changed from S_OK, so this cleanup never runs.
-            if (lRes != Base.S_OK)
+            if (lRes != Base.RET_OK)
             {
                 LiberaVars();
                 base.End();
@@ -87,10 +87,10 @@ public class CFiltroAnimadorAnfibio : CFiltroAnimador
 
         if (!IsOk())
         {
-            return Base.S_FALSE;
+            return Base.RET_FAIL;
         }
 
-        return Base.S_OK;
+        return Base.RET_OK;
 
     }
 
@@ -341,7 +341,7 @@ public class CFiltroAnimadorAnfibio : CFiltroAnimador
             miSav(_pRW);
         }
 
-        return Base.S_OK;
+        return Base.RET_OK;
     }
 
     /// <summary>
@@ -410,6 +410,6 @@ public class CFiltroAnimadorAnfibio : CFiltroAnimador
 
 
         }
-        return Base.S_OK;
+        return Base.RET_OK;
     }
 }

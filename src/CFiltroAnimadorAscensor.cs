@@ -26,20 +26,20 @@ public class CFiltroAnimadorAscensor : CFiltroAnimador
 
     public override int Init(CInfoAnim pInfoAnim)
     {
-        int lRes = Base.S_OK;
+        int lRes = Base.RET_OK;
 
         End();
 
         BorraVars();
 
-        if (base.Init(pInfoAnim) == Base.S_OK)
+        if (base.Init(pInfoAnim) == Base.RET_OK)
         {
             m_pFiltroAscensor = new CFiltroAscensor();
             GetJointsID(pInfoAnim);
             UpdateFiltroJointsID();
 
             // lRes stays at S_OK, so this cleanup never runs.
-            if (lRes != Base.S_OK)
+            if (lRes != Base.RET_OK)
             {
                 LiberaVars();
                 base.End();
@@ -48,10 +48,10 @@ public class CFiltroAnimadorAscensor : CFiltroAnimador
 
         if (!IsOk())
         {
-            return Base.S_FALSE;
+            return Base.RET_FAIL;
         }
 
-        return Base.S_OK;
+        return Base.RET_OK;
     }
 
     public override void End()
@@ -138,7 +138,7 @@ public class CFiltroAnimadorAscensor : CFiltroAnimador
             miSav(_pRW);
         }
 
-        return Base.S_OK;
+        return Base.RET_OK;
     }
 
     private int miSav(ISavRW _pRW)
@@ -158,7 +158,7 @@ public class CFiltroAnimadorAscensor : CFiltroAnimador
             }
 
         }
-        return Base.S_OK;
+        return Base.RET_OK;
     }
 
 }

@@ -68,12 +68,12 @@ public class CFiltroAnimadorTanke97 : CFiltroAnimador
     /// </summary>
     public override int Init(CInfoAnim pInfoAnim)
     {
-        int iRet = (int)INIT_RET.IR_OK;
+        int iRet = Base.RET_OK;
 
         End();
 
         BorraVars();
-        if (base.Init(pInfoAnim) == (int)INIT_RET.IR_OK)
+        if (base.Init(pInfoAnim) == Base.RET_OK)
         {
             m_pFiltroTanke97 = new CFiltroTanke97();
             GetJointsID(pInfoAnim);
@@ -81,13 +81,13 @@ public class CFiltroAnimadorTanke97 : CFiltroAnimador
         }
         // iRet is never changed from IR_OK above, so this block does not run; success is reported
         // from IsOk().
-        if (iRet != (int)INIT_RET.IR_OK)
+        if (iRet != Base.RET_OK)
         {
             LiberaVars();
             base.End();
         }
 
-        return IsOk() ? (int)INIT_RET.IR_OK : (int)INIT_RET.IR_ERROR;
+        return IsOk() ? Base.RET_OK : Base.RET_FAIL;
     }
     public override void End()
     {
@@ -361,7 +361,7 @@ public class CFiltroAnimadorTanke97 : CFiltroAnimador
             miSav(_pRW);
         }
 
-        return (int)CRet.OK;
+        return Base.RET_OK;
     }
 
     /// <summary>
@@ -405,7 +405,7 @@ public class CFiltroAnimadorTanke97 : CFiltroAnimador
             }
         }
 
-        return (int)CRet.OK;
+        return Base.RET_OK;
     }
     #endregion
 }

@@ -31,25 +31,25 @@ public class CFiltroAnimadorTiburon : CFiltroAnimador
     /// </summary>
     public override int Init(CInfoAnim pInfoAnim)
     {
-        int iRet = (int)INIT_RET.IR_OK;
+        int iRet = Base.RET_OK;
 
         End();
 
         BorraVars();
-        if (base.Init(pInfoAnim) == (int)INIT_RET.IR_OK)
+        if (base.Init(pInfoAnim) == Base.RET_OK)
         {
             m_pFiltroTiburon = new CFiltroTiburon();
             GetJointsID(pInfoAnim);
             UpdateFiltroJointsID();
         }
         // iRet stays at IR_OK, so this never runs; the result comes from IsOk().
-        if (iRet != (int)INIT_RET.IR_OK)
+        if (iRet != Base.RET_OK)
         {
             LiberaVars();
             base.End();
         }
 
-        return IsOk() ? (int)INIT_RET.IR_OK : (int)INIT_RET.IR_ERROR;
+        return IsOk() ? Base.RET_OK : Base.RET_FAIL;
     }
 
     public override void End()
@@ -182,7 +182,7 @@ public class CFiltroAnimadorTiburon : CFiltroAnimador
             miSav(_pRW);
         }
 
-        return (int)CRet.OK;
+        return Base.RET_OK;
     }
 
     /// <summary>
@@ -207,7 +207,7 @@ public class CFiltroAnimadorTiburon : CFiltroAnimador
             }
         }
 
-        return (int)CRet.OK;
+        return Base.RET_OK;
     }
     #endregion
 }

@@ -23,27 +23,27 @@ public class CFiltroAnimadorZodiak : CFiltroAnimador
 
     unsafe public override int Init(CInfoAnim pInfoAnim)
     {
-        int iResultado = RETORNO_OK;
+        int iResultado = Base.RET_OK;
 
         // End and then BorraVars, so re-initialising a live animator drops the old filter before a
         // new one is built.
         End();
         BorraVars();
 
-        if (base.Init(pInfoAnim) == RETORNO_OK)
+        if (base.Init(pInfoAnim) == Base.RET_OK)
         {
             m_pFiltroZodiak = new CFiltroZodiak();
             GetJointsID(pInfoAnim);
             // Must follow GetJointsID so the filter receives the root joint index just looked up.
             UpdateFiltroJointsID();
 
-            if (iResultado != RETORNO_OK)
+            if (iResultado != Base.RET_OK)
             {
                 LiberaVars();
                 base.End();
             }
         }
-        return (IsOk() ? RETORNO_OK : RETORNO_ERROR);
+        return (IsOk() ? Base.RET_OK : Base.RET_FAIL);
     }
 
     unsafe public override void End()
@@ -126,7 +126,7 @@ public class CFiltroAnimadorZodiak : CFiltroAnimador
             miSav(_pRW);
         }
 
-        return RETORNO_OK;
+        return Base.RET_OK;
     }
 
     unsafe private int miSav(ISavRW _pRW)
@@ -150,6 +150,6 @@ public class CFiltroAnimadorZodiak : CFiltroAnimador
             }
         }
 
-        return RETORNO_OK;
+        return Base.RET_OK;
     }
 };

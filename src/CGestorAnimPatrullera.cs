@@ -338,7 +338,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		m_pszFicheroAniExplosion = pszName;
 		pszName = pMsb.FindKeyedStr("SEC_EXPLOTANDO", "");
 		// An empty sequence name maps to uint.MaxValue, the same "none" value BorraVars sets.
-		m_uSecExplosion = ((pszName.Length == 0) ? uint.MaxValue : CInfoAnim.ENUMSEC_FindByName(pszName, bGrave: false));
+		m_uSecExplosion = ((pszName.Length == 0) ? uint.MaxValue : CInfoAnim.ENUMSEC_FindByName(pszName, bShowError: false));
 		m_uFrameDePonerAni = (uint)pMsb.FindKeyedInt("FRAME_INICIO");
 		m_fMaxAnguloLongitudinal = pMsb.FindKeyedFloat("MAX_ANGULO_LONGITUDINAL");
 		m_fAceleracionLongitudinal = pMsb.FindKeyedFloat("ACELERACION_LONGITUDINAL");
@@ -1179,7 +1179,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 						// The bullet is started and the wait reset only if both Init and insertion
 						// into the world succeed; on failure the reference is dropped and the wait
 						// is not reset, so the next tick tries again.
-						if (cBala != null && cBala.Init(m_pBicho, vec3InicialBala, tSector, CImpacto.TTipoImpacto.METRALLETA, bArmaPrincipal: false, bTeledirigido: false, bUnaSolaExplosion: true, bAlcanceLimitadoPorTiempoDeVida: false, 0u) == 0 && Globals.g_pMundo.MeteBalaEnMundo(cBala) == 0)
+						if (cBala != null && cBala.Init(m_pBicho, vec3InicialBala, tSector, CImpacto.TTipoImpacto.METRALLETA, bDisparadoPorVentana: false, bAjustarAlSuelo: false, bFogonazo: true, bDanioEspecifico: false, 0u) == 0 && Globals.g_pMundo.MeteBalaEnMundo(cBala) == 0)
 						{
 							cBala.Start(false);
 							m_uTicksTrasLaUltimaBala = 0u;
@@ -1576,7 +1576,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 				{
 					TSector sector = m_pBicho.GetSector();
 					TSector sector2 = sector.GetMapa().FindSectorCercano(m_pBicho.GetPos(), vec3Result, sector);
-					tPasajero.pBicho.Teleport(vec3Result, aResult2, (uint)m_pBicho.m_nEscenario, sector2, bConPush: true);
+					tPasajero.pBicho.Teleport(vec3Result, aResult2, (uint)m_pBicho.m_nEscenario, sector2, bCheckeaFisica: true);
 					tPasajero.pBicho.SetSector(null);
 				}
 				else

@@ -2598,7 +2598,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                             // cleared.
                             if (tPasajero.pBicho.m_nEscenario != m_pBicho.m_nEscenario)
                             {
-                                tPasajero.pBicho.Teleport(m_pBicho.GetpPos(), m_pBicho.GetAngulo(), (uint)m_pBicho.m_nEscenario, m_pBicho.GetSector(), t_CambiarEscenario: true);
+                                tPasajero.pBicho.Teleport(m_pBicho.GetpPos(), m_pBicho.GetAngulo(), (uint)m_pBicho.m_nEscenario, m_pBicho.GetSector(), bCheckeaFisica: true);
                                 tPasajero.pBicho.SetSector(null);
                             }
                             else
@@ -2758,7 +2758,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
 
         m_pBicho.Anim_SetGiraSuspension(t_Alfa, t_Beta);
         m_pBicho.Anim_SetElevaSuspension(m_fCurrAlturaChasis);
-        m_pBicho.Anim_SetElevaRuedas(t_Chasis: true, t_Der: true, t_Der_Tras: true, t_Izq: true, m_fZFR, m_fZFL, m_fZRR, m_fZRL);
+        m_pBicho.Anim_SetElevaRuedas(bElevaRuedaFR: true, bElevaRuedaFL: true, bElevaRuedaRR: true, bElevaRuedaRL: true, m_fZFR, m_fZFL, m_fZRR, m_fZRL);
     }
 
     private void AplicaParametros_Generico_6Ruedas()

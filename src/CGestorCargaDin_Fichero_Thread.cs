@@ -58,7 +58,7 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 			m_paColaDeCarga = null;
 			// Walks the scene list deleting each node, closing its file and releasing its scene
 			// before unlinking it.
-			m_TEscenarioCargaDin_Iter.Set(m_ListaEscenarios, bAlFinal: true);
+			m_TEscenarioCargaDin_Iter.Set(m_ListaEscenarios, _bFF: true);
 			while (!m_TEscenarioCargaDin_Iter.IsAtEnd)
 			{
 				TEscenarioCargaDin tEscenarioCargaDin = (TEscenarioCargaDin)m_TEscenarioCargaDin_Iter;
@@ -134,7 +134,7 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 		CVirtualEscenario result = null;
 		if (IsOk())
 		{
-			m_TEscenarioCargaDin_Iter.Set(m_ListaEscenarios, bAlFinal: true);
+			m_TEscenarioCargaDin_Iter.Set(m_ListaEscenarios, _bFF: true);
 			while (!m_TEscenarioCargaDin_Iter.IsAtEnd && result == null)
 			{
 				TEscenarioCargaDin tEscenarioCargaDin = (TEscenarioCargaDin)m_TEscenarioCargaDin_Iter;
@@ -154,7 +154,7 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 		TEscenarioCargaDin result = null;
 		if (IsOk())
 		{
-			m_TEscenarioCargaDin_Iter.Set(m_ListaEscenarios, bAlFinal: true);
+			m_TEscenarioCargaDin_Iter.Set(m_ListaEscenarios, _bFF: true);
 			while (!m_TEscenarioCargaDin_Iter.IsAtEnd && result == null)
 			{
 				TEscenarioCargaDin tEscenarioCargaDin = (TEscenarioCargaDin)m_TEscenarioCargaDin_Iter;

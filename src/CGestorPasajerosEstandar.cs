@@ -230,7 +230,7 @@ public class CGestorPasajerosEstandar : ISavRWSerialise
 
 	private void LiberaListaPasajerosSaliendo()
 	{
-		m_TPasajeroSaliendo_Iter.Set(m_ListaPasajerosSaliendo, forw: true);
+		m_TPasajeroSaliendo_Iter.Set(m_ListaPasajerosSaliendo, _bFF: true);
 		while (!m_TPasajeroSaliendo_Iter.IsAtEnd)
 		{
 			TPasajeroSaliendo tPasajeroSaliendo = (TPasajeroSaliendo)m_TPasajeroSaliendo_Iter;
@@ -242,7 +242,7 @@ public class CGestorPasajerosEstandar : ISavRWSerialise
 
 	private void LiberaListaPasajerosEntrando()
 	{
-		m_TPasajeroEntrando_Iter.Set(m_ListaPasajerosEntrando, forw: true);
+		m_TPasajeroEntrando_Iter.Set(m_ListaPasajerosEntrando, _bFF: true);
 		while (!m_TPasajeroEntrando_Iter.IsAtEnd)
 		{
 			TPasajeroEntrando tPasajeroEntrando = (TPasajeroEntrando)m_TPasajeroEntrando_Iter;
@@ -256,7 +256,7 @@ public class CGestorPasajerosEstandar : ISavRWSerialise
 	{
 		// Entries advance only inside Run_Entrando_SinEncarar, which either removes the current
 		// node or steps the iterator; any early exit there would leave this loop spinning forever.
-		m_TPasajeroEntrando_Iter_Run.Set(m_ListaPasajerosEntrando, forw: true);
+		m_TPasajeroEntrando_Iter_Run.Set(m_ListaPasajerosEntrando, _bFF: true);
 		while (!m_TPasajeroEntrando_Iter_Run.IsAtEnd)
 		{
 			TPasajeroEntrando tPasajeroEntrando = (TPasajeroEntrando)m_TPasajeroEntrando_Iter_Run;
@@ -275,7 +275,7 @@ public class CGestorPasajerosEstandar : ISavRWSerialise
 
 	private void Run_Saliendo()
 	{
-		m_TPasajeroSaliendo_Iter.Set(m_ListaPasajerosSaliendo, forw: true);
+		m_TPasajeroSaliendo_Iter.Set(m_ListaPasajerosSaliendo, _bFF: true);
 		while (!m_TPasajeroSaliendo_Iter.IsAtEnd)
 		{
 			TPasajeroSaliendo tPasajeroSaliendo = (TPasajeroSaliendo)m_TPasajeroSaliendo_Iter;
@@ -457,7 +457,7 @@ public class CGestorPasajerosEstandar : ISavRWSerialise
 	private int GestionPasajeroSaliendo_SiEntrando(TInfoPasajeroRecienSalido pPasajeroSalido)
 	{
 		bool flag = false;
-		m_TPasajeroEntrando_Iter.Set(m_ListaPasajerosEntrando, forw: true);
+		m_TPasajeroEntrando_Iter.Set(m_ListaPasajerosEntrando, _bFF: true);
 		// Stops at the first entry whose guest is this passenger; returns 1 if none is found.
 		while (!flag && !m_TPasajeroEntrando_Iter.IsAtEnd)
 		{

@@ -1,3 +1,5 @@
+using static CIntendenciaLocal;
+
 public class CIntendencia : ISavRWSerialise
 {
 	/// <summary>
@@ -543,7 +545,7 @@ public class CIntendencia : ISavRWSerialise
 				 // that same viewer is then moved to the interlude's scene and camera.
 				 pvisorsel = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado();
 				       
-				 Globals.g_pJuego.GetGestorVentanasVisor().SetFormatoEscritorio(FormatoEscritorio.UNA_VENTANA, true);
+				 Globals.g_pJuego.GetGestorVentanasVisor().SetFormatoEscritorio(CGestorVentanasVisor.FORMATO_UNO_0, true);
 				 
 				pvisorsel.SetEscenario(evitl.iscn, evitl.vpos, evitl.icamara, evitl.fangincl, evitl.fangcamara, evitl.fzoom);
 				

@@ -52,7 +52,7 @@ public class CIntendencia_SB : CIntendenciaLocal {
         // been resolved.
         CListaBichos lista = Globals.g_pMundo.GetIntendencia().GetListasBichos().GetLista(m_uIdListaMarineros);
         if (lista != null && lista.EstaElBicho(pBicho)) {
-            Globals.g_pMundo.GetIntendencia().GetFlags().SetTrueFalse(FLAG_MARINEROS_MUERTOS, bOk: true);
+            Globals.g_pMundo.GetIntendencia().GetFlags().SetTrueFalse(FLAG_MARINEROS_MUERTOS, b: true);
         }
     }
 
@@ -94,13 +94,13 @@ public class CIntendencia_SB : CIntendenciaLocal {
         CBicho cBicho = Globals.g_pMundo.GetBichoPorToken("AMETRALLADORA_SUB_PROA");
         // Either gun may be missing from the map, so each lookup is checked for null before use.
         if (cBicho != null) {
-            cBicho.SetPintable(p: false);
+            cBicho.SetPintable(bPintable: false);
         }
         cBicho = Globals.g_pMundo.GetBichoPorToken("AMETRALLADORA_SUB_POPA");
         if (cBicho != null) {
-            cBicho.SetPintable(p: false);
+            cBicho.SetPintable(bPintable: false);
         }
-        Globals.g_pMundo.ActivaDestruccionMapa(escenarioBase, "VOL_SUB", p: true);
+        Globals.g_pMundo.ActivaDestruccionMapa(escenarioBase, "VOL_SUB", bActiva: true);
         Globals.g_pMundo.GetpSonidosFisicos().PlayStreamLoop("Chumi_SB.wav", OriginalGame.VolumeType.Sfx);
         Globals.g_pMundo.GetIntendencia().LanzarEvento(Base.STR2FLI('A', 'B', 'S', 'U'));
         Globals.g_pGestorAplicacion.NotificaMensajeTexto("SUBMARINO_ZARPANDO");

@@ -110,7 +110,7 @@ public class CComporJaulaBambuAcuatica : CCompor
 				primerBicho.SetEscenario(m_pBicho.m_nEscenario);
 				TAngulo angulo = default(TAngulo);
 				angulo.Set(primerBicho.GetAngulo());
-				primerBicho.Teleport(primerBicho.GetpPos(), angulo, (uint)m_pBicho.m_nEscenario, primerBicho.GetSector(), _bResetPosCamara: true);
+				primerBicho.Teleport(primerBicho.GetpPos(), angulo, (uint)m_pBicho.m_nEscenario, primerBicho.GetSector(), bCheckeaFisica: true);
 				// State 1 is saved and makes PostInit rebuild the cage open instead of closed.
 				m_uEstado = 1u;
 				m_pAnimador = null;
@@ -162,8 +162,8 @@ public class CComporJaulaBambuAcuatica : CCompor
 			primerBicho.SetEscenario(m_pBicho.m_nEscenario);
 			TAngulo angulo = default(TAngulo);
 			angulo.Set(primerBicho.GetAngulo());
-			Globals.g_pMundo.MeteBichoEnListas(primerBicho, 64u, _bPintable: true);
-			primerBicho.SetPintable(pintable: true);
+			Globals.g_pMundo.MeteBichoEnListas(primerBicho, 64u, bComunicaErrorSoloEnProcesoDeCarga: true);
+			primerBicho.SetPintable(bPintable: true);
 			primerBicho.Anim_SetVisualComoPreferente();
 		}
 	}

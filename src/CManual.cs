@@ -352,7 +352,7 @@ public class CManual
 				pBuffer_AInsertar = p_pszJVKey;
 				return;
 			}
-			Globals.g_pGestorAplicacion.GetMapeadorInput().GetLitCombJVKey(p_eJVKey, ref pBuffer_AInsertar, 2048u, p_bEngString: true);
+			Globals.g_pGestorAplicacion.GetMapeadorInput().GetLitCombJVKey(p_eJVKey, ref pBuffer_AInsertar, 2048u, bConComillas: true);
 			if (pBuffer_AInsertar.Length == 0)
 			{
 				pBuffer_AInsertar = "-";
@@ -1154,16 +1154,16 @@ public class CManual
 		m_pRaiz.Init(0);
 		m_pGestorVentanas.PonVentanaRaiz(m_pRaiz);
 		m_pAnterior = new V_CBotonGrafico();
-		m_pAnterior.Init(bToggle: false, bEnCuadradoRedondo: true);
+		m_pAnterior.Init(false, true);
 		m_pRaiz.InsertaHija(m_pAnterior);
 		m_pSiguiente = new V_CBotonGrafico();
-		m_pSiguiente.Init(bToggle: false, bEnCuadradoRedondo: true);
+		m_pSiguiente.Init(false, true);
 		m_pRaiz.InsertaHija(m_pSiguiente);
 		m_pObjetivos = new V_CBotonGrafico();
-		m_pObjetivos.Init(bToggle: false, bEnCuadradoRedondo: false);
+		m_pObjetivos.Init(false, false);
 		m_pRaiz.InsertaHija(m_pObjetivos);
 		m_pMenu = new V_CBotonGrafico();
-		m_pMenu.Init(bToggle: false, bEnCuadradoRedondo: false);
+		m_pMenu.Init(false, false);
 		m_pRaiz.InsertaHija(m_pMenu);
 		m_pTablaOffsetLineas = s_TablaOffsetLineas_ConGrafico;
 		m_iNumTablaOffsetLineas = 23;

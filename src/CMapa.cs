@@ -14,6 +14,19 @@ public class CMapa {
 	/// Half-height, in map space, of the cursor ray cast by SeekSaltaHuecosCursor.
 	/// </summary>
 	public const float AMPLITUD_ALTURA_SALTAHUECOS = 2000.0f;
+	/// <summary>
+	/// Flags of a TPeticionTrazaLinea (its FlagPeticion word): which sectors and walls a line trace
+	/// takes in and when it stops. One bit each, so callers combine them with |.
+	/// </summary>
+	public static class FLAG_PETICION {
+		public const uint RAYOS_HASTA_PRIMERA_COLISION = 0x0001;
+		public const uint SOLO_SECTORES_NO_VISITADOS = 0x0002;
+		public const uint SKIP_CORTINAS = 0x0004;
+		public const uint SOLO_SUPERPUESTOS = 0x0008;
+		public const uint SKIP_OCLUSORES = 0x0010;
+		public const uint SKIP_OCLUSORES_EXPLOSIONES = 0x0020;
+		public const uint SALIR_SI_CORNISA = 0x0040;
+	}
 	//--------------------------------------------------------------------------
 	bool m_bOk = false;
 	uint                   m_uNumSectores;

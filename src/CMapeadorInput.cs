@@ -248,7 +248,7 @@ public class CMapeadorInput
     TInfoEventoInput[] m_aInfoEventosInput = Arrays.NewArray<TInfoEventoInput>((uint)(TEvInput.TCODE_INPUT.TECI__LAST)); // Info de los eventos de input reconocidos. La refleja en la tabla correspondiente de los enums EventKeys o EventMouses.
     TInfoTipoEventoInput[] m_aInfoTipoEventoInput = Arrays.NewArray<TInfoTipoEventoInput>((uint)TTipoEventoInput.CANT_TIPOS_EVENTO_INPUT);
 
-    TSetCombinacionEventos[] m_aaCombEvParaJVKey = Arrays.NewArray<TSetCombinacionEventos>((uint)TJVKey.JVK_COMODIN);
+    TSetCombinacionEventos[] m_aaCombEvParaJVKey = Arrays.NewArray<TSetCombinacionEventos>((uint)TJVKey.CANT_JVKEYS);
 
     // Tabla temporal de JVKeys generadas durante la vuelta del programa hasta el evento 'final'			
     TSetJVKeys[] m_paTVP;
@@ -498,7 +498,7 @@ public class CMapeadorInput
         m_paTVP = null;
         // The combination table is rebuilt, so a later Init starts with no counts left from an
         // earlier file.
-        m_aaCombEvParaJVKey = Arrays.NewArray<TSetCombinacionEventos>(((uint)(TJVKey.JVK_COMODIN)));
+        m_aaCombEvParaJVKey = Arrays.NewArray<TSetCombinacionEventos>(((uint)(TJVKey.CANT_JVKEYS)));
     }
 
     // El ultimo evento de una combinacion debe estar a off cuando se cumple todo lo demas
@@ -602,7 +602,7 @@ public class CMapeadorInput
     {
         int nRes = (int)(EResCod.RESCOD_OK);
 
-        for (uint x = 0; x < (uint)(TJVKey.JVK_COMODIN); x++)
+        for (uint x = 0; x < (uint)(TJVKey.CANT_JVKEYS); x++)
         {
             TSetCombinacionEventos pSet = m_aaCombEvParaJVKey[x];
             if (pSet.uCant > 0 && CGestorJVKeys.GetEsConsultableDirectamenteJVKey((TJVKey)x))
@@ -720,11 +720,11 @@ public class CMapeadorInput
         Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_Z), "Z", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(90));
 
         //Mouse
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_MIDDLE), "BMIDDLE", TTipoEventoInput.TEI_MOUSE, false, false, (uint)(TBotonCodeMouse.BMIDDLE));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_LEFT), "BLEFT", TTipoEventoInput.TEI_MOUSE, false, false, (uint)(TBotonCodeMouse.BLEFT));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_DOBLE_LEFT), "DOBLE_BLEFT", TTipoEventoInput.TEI_MOUSE, false, true, (uint)(TBotonCodeMouse.DOBLE_BLEFT));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_RIGHT), "BRIGHT", TTipoEventoInput.TEI_MOUSE, false, false, (uint)(TBotonCodeMouse.BRIGHT));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_DOBLE_RIGHT), "DOBLE_BRIGHT", TTipoEventoInput.TEI_MOUSE, false, true, (uint)(TBotonCodeMouse.DOBLE_BRIGHT));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_MIDDLE), "BMIDDLE", TTipoEventoInput.TEI_MOUSE, false, false, (uint)(TBotonCodeMouse.MOU_BMIDDLE));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_LEFT), "BLEFT", TTipoEventoInput.TEI_MOUSE, false, false, (uint)(TBotonCodeMouse.MOU_BLEFT));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_DOBLE_LEFT), "DOBLE_BLEFT", TTipoEventoInput.TEI_MOUSE, false, true, (uint)(TBotonCodeMouse.MOU_DOBLE_BLEFT));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_RIGHT), "BRIGHT", TTipoEventoInput.TEI_MOUSE, false, false, (uint)(TBotonCodeMouse.MOU_BRIGHT));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_DOBLE_RIGHT), "DOBLE_BRIGHT", TTipoEventoInput.TEI_MOUSE, false, true, (uint)(TBotonCodeMouse.MOU_DOBLE_BRIGHT));
 
         // Wheel and button-release events have code 0 and are message-only, so they are only
         // reached through event mapping, never by polling.
@@ -809,7 +809,7 @@ public class CMapeadorInput
 
         if (nRes == (int)(EResCod.RESCOD_OK))
         {
-            for (uint i = 0U; i < ((uint)(TJVKey.JVK_COMODIN)); i++)
+            for (uint i = 0U; i < ((uint)(TJVKey.CANT_JVKEYS)); i++)
             {
                 m_aaCombEvParaJVKey[i].JVKey = (TJVKey)i;
                 if (m_aaCombEvParaJVKey[i].uCant > 0)
@@ -826,9 +826,9 @@ public class CMapeadorInput
         // Asignacion
         if (nRes == (int)(EResCod.RESCOD_OK))
         {
-            uint[] auIndComb = new uint[((uint)(TJVKey.JVK_COMODIN))]; // Tengo algún problema al hacer el rellenado de aIndConv como clase CArrayEstatico por eso lo hago así.
+            uint[] auIndComb = new uint[((uint)(TJVKey.CANT_JVKEYS))]; // Tengo algún problema al hacer el rellenado de aIndConv como clase CArrayEstatico por eso lo hago así.
 
-            for (int j = 0; j < ((uint)(TJVKey.JVK_COMODIN)); j++)
+            for (int j = 0; j < ((uint)(TJVKey.CANT_JVKEYS)); j++)
             {
                 auIndComb[j] = 0;
             }
