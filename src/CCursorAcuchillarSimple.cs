@@ -107,7 +107,7 @@ public class CCursorAcuchillarSimple : CCursorLogicoSimple {
 				case TEvInput.TTipo.RIGHTUNCLICK:
 					// Right release only gives the right-button verb while Ctrl is held; otherwise
 					// the order keeps its default verb.
-					if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FLAG_GENERALES.CTRL_PULSADO)) {
+					if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) {
 						pOrden.m_Verbo = this.m_VerboBotonDerecho;
 					}
 				break;
@@ -156,7 +156,7 @@ public class CCursorAcuchillarSimple : CCursorLogicoSimple {
 		bool bDesactiva = true;
 		TInfoAliado pInfoAliado = pBichoManejable.GetInfoAliado();
 		if (pInfoAliado != null) {
-			if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FLAG_GENERALES.CTRL_PULSADO)) {
+			if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) {
 				bDesactiva = false;
 			}
 		}

@@ -57,7 +57,7 @@ public class CCursorAmordazarSimple : CCursorLogicoSimple {
 			}
 			switch (pInfoPulsacion.pEvInput.Tipo) {
 				case TEvInput.TTipo.RIGHTUNCLICK:
-					if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FLAG_GENERALES.CTRL_PULSADO)) {
+					if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) {
 						pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}
 				break;
@@ -87,7 +87,7 @@ public class CCursorAmordazarSimple : CCursorLogicoSimple {
 		bool bDesactiva = true;
 		TInfoAliado pInfoAliado = pBichoManejable.GetInfoAliado();
 		if (pInfoAliado != null) {
-			if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FLAG_GENERALES.CTRL_PULSADO)) {
+			if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) {
 				bDesactiva = false;
 			}
 		}

@@ -93,19 +93,19 @@ public class CCursorApostarseMulti : CCursorLogicoMulti {
 	// METODOS PRIVADOS
 	private bool PuedeApostarse(TInfoAliado pInfoAliado) {
 		bool bPuede = false;
-		if (pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FLAGS_PUEDO.APOSTARSE)) {
+		if (pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_APOSTARME)) {
 			switch(pInfoAliado.UltimaArmaUsadaGD) {
 				case TTipoArma.ARMA_PISTOLA:
-					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FLAGS_LLEVA.PISTOLA) && (pInfoAliado.uNumBalasPistola != 0);
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_PISTOLA) && (pInfoAliado.uNumBalasPistola != 0);
 					break;
 				case TTipoArma.ARMA_RIFLECORTO:
-					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FLAGS_LLEVA.RIFLECORTO) && (pInfoAliado.uNumBalasRifleCorto != 0);
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_RIFLECORTO) && (pInfoAliado.uNumBalasRifleCorto != 0);
 					break;
 				case TTipoArma.ARMA_METRALLETA:
-					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FLAGS_LLEVA.METRALLETA) && (pInfoAliado.uNumBalasMetralleta != 0);
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_METRALLETA) && (pInfoAliado.uNumBalasMetralleta != 0);
 					break;
 				case TTipoArma.ARMA_BAZOOKA:
-					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FLAGS_LLEVA.BAZOOKA) && (pInfoAliado.uNumBalasBazooka != 0);
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_BAZOOKA) && (pInfoAliado.uNumBalasBazooka != 0);
 					break;
 			}
 		}

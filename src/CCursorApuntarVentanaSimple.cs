@@ -88,7 +88,7 @@ public  class CCursorApuntarVentanaSimple : CCursorLogicoSimple {
 		bool bDesactiva = true;
 		TInfoAliado pInfoAliado = pBichoManejable.GetInfoAliado();
 		if (pInfoAliado != null) {
-			if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FLAG_GENERALES.CTRL_PULSADO)) {
+			if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) {
 				bDesactiva = false;
 			}
 		}

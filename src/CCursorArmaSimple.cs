@@ -59,7 +59,7 @@ public class CCursorArmaSimple : CCursorLogicoSimple {
 
         // The result of the cast to the backpack sub-interface is not checked for null. The batch
         // state decides the last argument of every firing check.
-        bool bEstaEnBatch = ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.NADA);
+        bool bEstaEnBatch = ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO);
 
         if (pDescPosCursor != null) {
             bool bPuedoDispararABicho = Misc.CompruebaPuedeDispararABicho(pDescPosCursor.pBichoBajoCursor, pBichoManejable, m_TipoArma, !bEstaEnBatch);
@@ -84,7 +84,7 @@ public class CCursorArmaSimple : CCursorLogicoSimple {
         TOrdenUsuario OrdenCursor = new TOrdenUsuario();
         OrdenCursor.RellenaValoresPorDefecto();
 
-        bool bEstaEnBatch = ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.NADA);
+        bool bEstaEnBatch = ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO);
 
         if (pInfoPulsacion != null && pInfoPulsacion.pDescPosCursor != null && pBichoManejable != null) {
             if (pInfoPulsacion.pEvInput.Tipo == TEvInput.TTipo.LEFTCLICK ||

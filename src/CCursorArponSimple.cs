@@ -27,7 +27,7 @@ public class CCursorArponSimple : CCursorLogicoSimple {
     }
 
     public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoManejable) {
-        bool bEstaEnBatch = ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.NADA);
+        bool bEstaEnBatch = ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO);
 
         CursorGrafico.Val retVal = CursorGrafico.Val.NPUNTOMIRAGEN;
 
@@ -51,7 +51,7 @@ public class CCursorArponSimple : CCursorLogicoSimple {
     /// click.
     /// </summary>
     public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CBicho pBichoSeleccionado) {
-        bool bEstaEnBatch = ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.NADA);
+        bool bEstaEnBatch = ((Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO);
 
         if (pInfoPulsacion != null && pBichoSeleccionado != null) {
             TOrdenUsuario OrdenCursor = new TOrdenUsuario();

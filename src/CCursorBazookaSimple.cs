@@ -43,7 +43,7 @@ using UnityEngine;
       CursorGrafico.Val nCursorGrafico = CursorGrafico.Val.NPUNTOMIRAGEN;
       // The active sub-interface is assumed to be the backpack one; the cast throws if not.
       // Outside batch mode the checks are asked with true, inside with false.
-      bool bEnModoBatch = (((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.NO_BATCH);
+      bool bEnModoBatch = (((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO);
 
       if (pDescPosCursor != null)
       {
@@ -63,7 +63,7 @@ using UnityEngine;
     
     public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CBicho pBichoSeleccionado)
     {
-      bool bEnModoBatch = (((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.NO_BATCH);
+      bool bEnModoBatch = (((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO);
 
       if ((pInfoPulsacion != null) && (pBichoSeleccionado != null))
       {

@@ -207,7 +207,7 @@ public class CCursorBombaGasSimple : CCursorLogicoSimple
 		// While the inventory interface is in batch mode, range and line-of-fire tests are skipped
 		// and any target that reaches another place counts as valid. The cast assumes the active
 		// sub-interface is the inventory one.
-		if(((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch()!=TEstadoBatchInterfazMochila.ESTADO_INACTIVO)
+		if(((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch()!=CSubInterfazMochila.TEstadoBatch.INACTIVO)
 		{
 			bSoySupervisorCaca=true;
 		}

@@ -114,7 +114,7 @@ public class CCursorComidaPerroNarcotizadaSimple : CCursorLogicoSimple
 
         // The active sub-interface is cast to CSubInterfazMochila; this code expects the backpack
         // interface to be active while this cursor is in use.
-        bool bModoBatch = ( Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoMochila.F_NORMAL;
+        bool bModoBatch = ( Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO;
         
         if( bSePuedeLanzar )
         {

@@ -113,7 +113,7 @@ public class CCursorComidaPerroSimple : CCursorLogicoSimple
 
         // The sub-interface is read through an "as" cast; outside batch mode, range is checked
         // with the throw test.
-        bool bModoBatch = ( Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoMochila.F_NORMAL;
+        bool bModoBatch = ( Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo() as CSubInterfazMochila).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO;
         
         if( bSePuedeLanzar )
         {

@@ -58,7 +58,7 @@ public class CCursorConducirMulti : CCursorLogicoMulti
         // afterwards.
         while( (m_CBicho_Iter.IsAtEnd == false) & bOk )
         {
-            CBicho pBicho = m_CBicho_Iter.Get().GetBichoHabitaculoEnElQueEsta();
+            CBicho pBicho = ((CBicho)m_CBicho_Iter).GetBichoHabitaculoEnElQueEsta();
             if( pBicho != null )
             {
                 CHabitaculo pHabitaculo = pBicho.GetHabitaculo();
@@ -70,7 +70,7 @@ public class CCursorConducirMulti : CCursorLogicoMulti
             if( (pBicho == null) || (pBicho.GetHabitaculo() == null) )
                 bOk = false;
 
-            m_CBicho_Iter.Next();
+            m_CBicho_Iter++;
         }
         // The iterator must be released before it is Set again by another call.
         m_CBicho_Iter.End();
@@ -126,7 +126,7 @@ public class CCursorConducirMulti : CCursorLogicoMulti
 	        // pasarle la orden de conducir
             while( m_CBicho_Iter.IsAtEnd == false )
             {
-                CBicho pBicho = m_CBicho_Iter.Get();
+                CBicho pBicho = ((CBicho)m_CBicho_Iter);
                 switch( pInfoPulsacion.pEvInput.Tipo )
                 {
                     case TEvInput.TTipo.LEFTCLICK:
@@ -179,7 +179,7 @@ public class CCursorConducirMulti : CCursorLogicoMulti
                 if( bOrdenValida && Misc.AliadoPuedeRecibirOrdenesEstandoEnMultiseleccion( pBicho ) )
                     pSubInterfazMultipleActiva.MandaOrdenABichoSeleccionado( pOrden, pBicho );                                            
 
-                m_CBicho_Iter.Next();
+                m_CBicho_Iter++;
             }
             m_CBicho_Iter.End();
         }

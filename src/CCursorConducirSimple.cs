@@ -259,7 +259,7 @@ public class CCursorConducirSimple : CCursorLogicoSimple
     public override int Serialise(ISavRW _pRW)
     {
         // Valor de retorno
-        int nRet = (int)ISavRW.TRet.OK;
+        int nRet = Base.RET_OK;
 
         // On load the fields are reset first, so anything the stream does not set keeps its
         // default instead of stale values.
@@ -274,7 +274,7 @@ public class CCursorConducirSimple : CCursorLogicoSimple
 
         // If the base part failed, the fields are skipped and the error code is returned
         // unchanged.
-        if (IsOk() && (nRet == (int)ISavRW.TRet.OK))
+        if (IsOk() && (nRet == Base.RET_OK))
         {
             // The cursor value is stored as one byte, so it must fit in 0..255.
             m_nCursor   = (CursorGrafico.Val)_pRW.savType((byte)m_nCursor);

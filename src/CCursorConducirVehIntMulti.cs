@@ -300,7 +300,7 @@ public class CCursorConducirVehIntMulti : CCursorLogicoMulti
     public override int Serialise(ISavRW _pRW)
     {
         // Valor de retorno
-        int nRet = (int)ISavRW.TRet.OK;
+        int nRet = Base.RET_OK;
 
         // On load the fields are reset first; m_bBotonDerechoDesactiva returns to true before the
         // stream overwrites it.
@@ -313,7 +313,7 @@ public class CCursorConducirVehIntMulti : CCursorLogicoMulti
         // save layout.
         nRet = base.Serialise(_pRW);
 
-        if (IsOk() && (nRet == (int)ISavRW.TRet.OK))
+        if (IsOk() && (nRet == Base.RET_OK))
         {
             // The cursor is stored as a single byte.
             m_nCursor   = (CursorGrafico.Val)_pRW.savType((byte)m_nCursor);

@@ -272,7 +272,7 @@ public class CCursorCrampearSimple : CCursorLogicoSimple
     public override int Serialise(ISavRW _pRW)
     {
         // Valor de retorno
-        int nRet = (int)ISavRW.TRet.OK;
+        int nRet = Base.RET_OK;
 
         // No fields of its own; the reset only keeps the load path uniform with the other cursors.
         if (_pRW.IsReading())

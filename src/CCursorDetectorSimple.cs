@@ -162,7 +162,7 @@ public class CCursorDetectorSimple : CCursorLogicoSimple
     public override int Serialise(ISavRW _pRW)
     {
         // Valor de retorno
-        int nRet = (int)ISavRW.TRet.OK;
+        int nRet = Base.RET_OK;
 
         if (_pRW.IsReading())
         {

@@ -55,7 +55,7 @@ public class CCursorEspejoSimple : CCursorLogicoSimple
             case TEvInput.TTipo.RIGHTUNCLICK:
                 {
                 // Salir de interior seleccionado
-                if(pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FG_BICHO_ESTAINTERIOR))
+                if(pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
                 {
                     orden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;                    
                 }
@@ -100,7 +100,7 @@ public class CCursorEspejoSimple : CCursorLogicoSimple
         TInfoAliado pInfoAliado = pBichoManejable.GetInfoAliado();
         // While inside an interior, the right button does not deactivate this cursor, because the
         // click is used to leave the interior.
-        if (pInfoAliado != null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FG_BICHO_ESTAINTERIOR))
+        if (pInfoAliado != null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
             bValido = false;
         return (bValido);
     }

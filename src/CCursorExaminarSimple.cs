@@ -103,7 +103,7 @@ public class CCursorExaminarSimple : CCursorLogicoSimple
     {
         bool bValido = true;
         TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
-        if (pInfoAliado != null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FG_BICHO_ESTAINTERIOR))
+        if (pInfoAliado != null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
             bValido = false;
         return (bValido);
     }
@@ -133,7 +133,7 @@ public class CCursorExaminarSimple : CCursorLogicoSimple
                 { 
                     pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_EXAMINAR;
                     // Si estoy interior VuelveA No Interior (me deja en la puerta)
-                    if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FG_BICHO_ESTAINTERIOR))
+                    if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
                     {
                         pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
                     }

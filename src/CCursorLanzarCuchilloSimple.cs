@@ -15,7 +15,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
     public override void End() { LiberaVars(); BorraVars(); base.End(); }
 
     //Si el bicho dado es sensible a la busqueda
-    public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) { return pBicho.GetFlagsCursor().IsSet(TFlagsCursorBicho.ATIZABLE_OBJETIVO); }
+    public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) { return pBicho.GetFlagsCursor().IsSet(4u); }
 
 
     /// <summary>
@@ -107,7 +107,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
     private bool CompruebaPuedeLanzarCuchilloABicho(CBicho pBichoBajoCursor,CBicho pBichoSeleccionado, bool bComprobarRango)
     {
         bool bRet = false;
-        if (pBichoBajoCursor != null && pBichoBajoCursor.GetFlagsCursor().IsSet(TFlagsCursorBicho.ATIZABLE_OBJETIVO))
+        if (pBichoBajoCursor != null && pBichoBajoCursor.GetFlagsCursor().IsSet(4u))
         {
             if (pBichoSeleccionado != null)
             {
@@ -120,7 +120,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
                     {
                         if (pBichoSeleccionado.GetEscenarioAlQueMiroPorVentana() == pBichoBajoCursor.m_nEscenario)
                         {
-                            IdAliado nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
+                            IdAliado.Val nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
                             // The range comes from the table for this ally. The trailing 0 and 1f
                             // are passed unchanged to every SHOOT test in this class.
                             bRet = SHOOT.Aliado_TestLanzaCuchilloBichoDeOtroEscenario(pBichoSeleccionado, pBichoBajoCursor, AlcancesAliados.GetAlcancePorAliado(nIDAliado), 0, 1f);
@@ -128,7 +128,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
                     }
                     else
                     {
-                        IdAliado nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
+                        IdAliado.Val nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
                         bRet = SHOOT.Aliado_TestLanzaCuchilloBicho(pBichoSeleccionado, pBichoBajoCursor, AlcancesAliados.GetAlcancePorAliado(nIDAliado), 0, 1f);
                     }
                 }
@@ -145,7 +145,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
     private bool CompruebaPuedeLanzarCuchilloADummy(CDummy pDummyBajoCursor, CBicho pBichoSeleccionado, bool bComprobarRango)
     {
         bool bRet = false;
-        if (pDummyBajoCursor != null && pDummyBajoCursor.GetBicho().GetFlagsCursor().IsSet(TFlagsCursorBicho.ATIZABLE_OBJETIVO))
+        if (pDummyBajoCursor != null && pDummyBajoCursor.GetBicho().GetFlagsCursor().IsSet(4u))
         {
             if(pBichoSeleccionado !=null)
             {
@@ -155,14 +155,14 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
                     {
                         if (pBichoSeleccionado.GetEscenarioAlQueMiroPorVentana() == pDummyBajoCursor.GetEscenario())
                         {
-                            IdAliado nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
+                            IdAliado.Val nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
                             bRet = SHOOT.Aliado_TestLanzaCuchilloDummyDeOtroEscenario(pBichoSeleccionado, pDummyBajoCursor, AlcancesAliados.GetAlcancePorAliado(nIDAliado), 0, 1f);
 
                         }
                     }
                     else
                     {
-                        IdAliado nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
+                        IdAliado.Val nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
                         bRet = SHOOT.Aliado_TestLanzaCuchilloDummy(pBichoSeleccionado, pDummyBajoCursor, AlcancesAliados.GetAlcancePorAliado(nIDAliado), 0, 1f);
                     }
                 }
@@ -189,7 +189,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
                     //Alguien que no esta en tu escenario? (la ventana)
                     if (pBichoSeleccionado.GetEscenarioAlQueMiroPorVentana() == pSector.GetIndiceEscenario())
                     {
-                        IdAliado nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
+                        IdAliado.Val nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
                         // Only this cross-scenario variant casts the range to int and passes
                         // TA_COMANDO.
                         bRet = SHOOT.Aliado_TestLanzaCuchilloPosDeOtroEscenario(pBichoSeleccionado, Posicion, (int)AlcancesAliados.GetAlcancePorAliado(nIDAliado), TShootAliado.TA_COMANDO, 0, 1f);
@@ -199,7 +199,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
                 }
                 else
                 {
-                    IdAliado nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
+                    IdAliado.Val nIDAliado = IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado);
                     bRet = SHOOT.Aliado_TestLanzaCuchilloPos(pBichoSeleccionado, Posicion, AlcancesAliados.GetAlcancePorAliado(nIDAliado), 0, 1f);
                 }
             }

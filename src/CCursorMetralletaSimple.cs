@@ -26,7 +26,7 @@ public class CCursorMetralletaSimple : CCursorLogicoSimple
     }
 
     //Si el bicho dado es sensible a la busqueda de la pistola
-    public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) { return pBicho.GetFlagsCursor().IsSet(TFlagsCursorBicho.TIRABLE); }
+    public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) { return pBicho.GetFlagsCursor().IsSet(2u); }
 
 
     //Obtiene el CursorGrafico apropiado para lo que hay debajo del cursor
@@ -97,7 +97,7 @@ public class CCursorMetralletaSimple : CCursorLogicoSimple
 
                     // A shift right release asks the soldier to watch a zone; a plain right
                     // release sends nothing.
-                    if (pInfoPulsacion.ModifKeyState == TEvInput.TState.INST_SHIFT)
+                    if (pInfoPulsacion.ModifKeyState == 2)
                     {
                         pPos = pInfoPulsacion.pDescPosCursor;
                         if (pPos.pSector != null)
@@ -169,7 +169,7 @@ public class CCursorMetralletaSimple : CCursorLogicoSimple
         if (bIndicadorActivo)
         {
             TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
-            if (pInfoAliado != null && pInfoAliado.FlagsGenerales.IsSet(TFlagsGenerales.INDICADOR_DIRECCION_USR))
+            if (pInfoAliado != null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_PREPARADO_PARA_DISPARAR))
             {
                 TOrdenUsuario uOrden = new TOrdenUsuario();
                 uOrden.RellenaValoresPorDefecto();
@@ -186,7 +186,7 @@ public class CCursorMetralletaSimple : CCursorLogicoSimple
     {
         TInfoAliado pInfoAliado = pBichoManejable.GetInfoAliado();
         // A missing ally info also lets the right button cancel.
-        return pInfoAliado == null || !pInfoAliado.FlagsGenerales.IsSet(TFlagsGenerales.DISPARO_FORZADO);//Si tienes el disparo forzado no interrumpe la acción del botón derecho, les deja la opción de seguir apuntando
+        return pInfoAliado == null || !pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ESTA_DESENFUNDANDO);//Si tienes el disparo forzado no interrumpe la acción del botón derecho, les deja la opción de seguir apuntando
     }
 
     public override int Serialise(ISavRW _pRW)
@@ -218,24 +218,24 @@ public class CCursorMetralletaSimple : CCursorLogicoSimple
     private bool PuedeApostarse(TInfoAliado pInfoAliado)
     {
         bool bPuedeApostarse = false;
-        if (pInfoAliado.FlagsPuedo.IsSet(TFlagsPuedo.APOSTARSE))
+        if (pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_APOSTARME))
         {
             switch (pInfoAliado.UltimaArmaUsadaGD)
             {
                 case TTipoArma.ARMA_PISTOLA:
-                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TFlagsLleva.TIENE_PISTOLA) && pInfoAliado.uNumBalasPistola > 0;
+                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TInfoAliado.FL_LLEVA_PISTOLA) && pInfoAliado.uNumBalasPistola > 0;
                     break;
 
                 case TTipoArma.ARMA_RIFLECORTO:
-                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TFlagsLleva.RIFLECORTO) && pInfoAliado.uNumBalasRifleCorto > 0;
+                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TInfoAliado.FL_LLEVA_RIFLECORTO) && pInfoAliado.uNumBalasRifleCorto > 0;
                     break;
 
                 case TTipoArma.ARMA_METRALLETA:
-                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TFlagsLleva.METRALLETA) && pInfoAliado.uNumBalasMetralleta > 0;
+                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TInfoAliado.FL_LLEVA_METRALLETA) && pInfoAliado.uNumBalasMetralleta > 0;
                     break;
 
                 case TTipoArma.ARMA_BAZOOKA:
-                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TFlagsLleva.BAZOOKA) && pInfoAliado.uNumBalasBazooka > 0;
+                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TInfoAliado.FL_LLEVA_BAZOOKA) && pInfoAliado.uNumBalasBazooka > 0;
                     break;
             }
 

@@ -97,7 +97,7 @@ public class CCursorMirillaSimple : CCursorLogicoSimple {
 			TInfoAliado pInfoAliado;			
 			pInfoAliado = pBichoSeleccionado.GetInfoAliado();
 			// Mouse movement turns the ally only while it is already aiming with the sight.
-			if( (pInfoAliado!=null) && (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.APUNTA_MIRILLA)))
+			if( (pInfoAliado!=null) && (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_PREPARADO_PARA_DISPARAR)))
 			{
 				TOrdenUsuario pOrden;
 				pOrden = new TOrdenUsuario();

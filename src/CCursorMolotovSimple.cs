@@ -69,7 +69,7 @@ public class CCursorMolotovSimple : CCursorLogicoSimple {
 		{
 			case TEvInput.TTipo.RIGHTUNCLICK:
 			{
-				if(pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.YENDOAPUNTO))
+				if(pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 				{
 					pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					bMandarOrden = true;
@@ -125,7 +125,7 @@ public class CCursorMolotovSimple : CCursorLogicoSimple {
 	public override bool CompruebaBotonDerechoDesactiva(CBicho pBichoManejable) {
 		// While the ally is walking to a point, right release stops the walk instead of turning
 		// the cursor off.
-		return( ! (pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.YENDOAPUNTO)));
+		return( ! (pBichoManejable.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)));
 	}	
 
 

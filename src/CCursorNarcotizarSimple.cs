@@ -106,7 +106,7 @@ public class CCursorNarcotizarSimple : CCursorLogicoSimple{
 			{
 				case TEvInput.TTipo.RIGHTUNCLICK:
 				{
-					if(pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.YENDOAPUNTO))
+					if(pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 					{
 						pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}
@@ -150,7 +150,7 @@ public class CCursorNarcotizarSimple : CCursorLogicoSimple{
 		pInfoAliado = pBichoSeleccionado.GetInfoAliado();
 		// While the ally is walking to a point, right release stops the walk instead of turning
 		// this cursor off.
-		if(pInfoAliado != null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.YENDOAPUNTO))
+		if(pInfoAliado != null && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 		{
 			bActiva = false;
 		}

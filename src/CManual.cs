@@ -504,7 +504,7 @@ public class CManual
 		{
 			for (CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken); !cLinkedListIterator.IsAtEnd; cLinkedListIterator++)
 			{
-				cLinkedListIterator.Current.CargaDatos();
+				((TInfoToken)cLinkedListIterator).CargaDatos();
 			}
 		}
 
@@ -512,7 +512,7 @@ public class CManual
 		{
 			for (CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken); !cLinkedListIterator.IsAtEnd; cLinkedListIterator++)
 			{
-				cLinkedListIterator.Current.DesCargaDatos();
+				((TInfoToken)cLinkedListIterator).DesCargaDatos();
 			}
 		}
 
@@ -525,7 +525,7 @@ public class CManual
 		{
 			string result = null;
 			// The first token reporting a link wins; later tokens are not asked.
-			for (CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken); !cLinkedListIterator.IsAtEnd && result == null; result = cLinkedListIterator.Current.CompruebaClick(iLinea), cLinkedListIterator++)
+			for (CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken); !cLinkedListIterator.IsAtEnd && result == null; result = ((TInfoToken)cLinkedListIterator).CompruebaClick(iLinea), cLinkedListIterator++)
 			{
 			}
 			return result;
@@ -560,7 +560,7 @@ public class CManual
 			int num = 0;
 			for (CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken); !cLinkedListIterator.IsAtEnd && num < iNumTablaOffsetLineas; cLinkedListIterator++)
 			{
-				TInfoToken current = cLinkedListIterator.Current;
+				TInfoToken current = ((TInfoToken)cLinkedListIterator);
 				if (current.TipoToken == TTipoToken.TOKEN_TEXTO_FORMATEADO || current.TipoToken == TTipoToken.TOKEN_TEXTO_FORMATEADO_OBJETIVO)
 				{
 					TInfoTokenTextoFormateado tInfoTokenTextoFormateado = (TInfoTokenTextoFormateado)current;
@@ -596,7 +596,7 @@ public class CManual
 			CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken);
 			while (!cLinkedListIterator.IsAtEnd)
 			{
-				_ = cLinkedListIterator.Current;
+				_ = ((TInfoToken)cLinkedListIterator);
 				cLinkedListIterator.BorraAct();
 			}
 		}
@@ -623,7 +623,7 @@ public class CManual
 			CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken);
 			while (!cLinkedListIterator.IsAtEnd)
 			{
-				_ = cLinkedListIterator.Current;
+				_ = ((TInfoToken)cLinkedListIterator);
 				cLinkedListIterator.BorraAct();
 			}
 		}
@@ -663,8 +663,8 @@ public class CManual
 			if (Globals.g_pManual.GetLink().Length == 0)
 			{
 				CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken);
-				TInfoTokenBMP pInfoBMP = (TInfoTokenBMP)cLinkedListIterator.Current;
-				TInfoTokenBMP pInfoApuntador = (TInfoTokenBMP)(++cLinkedListIterator).Current;
+				TInfoTokenBMP pInfoBMP = (TInfoTokenBMP)(TInfoToken)cLinkedListIterator;
+				TInfoTokenBMP pInfoApuntador = (TInfoTokenBMP)(TInfoToken)(++cLinkedListIterator);
 				// End clears the old names so the tokens can be reinitialised for the new angle.
 				pInfoBMP.End();
 				pInfoApuntador.End();
@@ -1440,7 +1440,7 @@ public class CManual
 			m_TInfoManual_Set_Iter.Set(m_ListaInfoManual);
 			while (!m_TInfoManual_Set_Iter.IsAtEnd && !flag)
 			{
-				TInfoManual current = m_TInfoManual_Set_Iter.Current;
+				TInfoManual current = m_TInfoManual_Set_Iter.GetRefElemento();
 				if (Base.strcmp(current.pszToken, pszToken) == 0)
 				{
 					CambiaElActual(p_iActual);
@@ -2053,7 +2053,7 @@ public class CManual
 		m_TInfoManual_Set_Iter.Set(m_ListaInfoManual);
 		while (!m_TInfoManual_Set_Iter.IsAtEnd)
 		{
-			_ = m_TInfoManual_Set_Iter.Current;
+			_ = m_TInfoManual_Set_Iter.GetRefElemento();
 			m_TInfoManual_Set_Iter.BorraAct();
 		}
 		m_TInfoManual_Set_Iter.End();
@@ -2460,7 +2460,7 @@ public class CManual
 		m_TInfoManual_Set_Iter.Set(m_ListaInfoManual);
 		while (!flag && !m_TInfoManual_Set_Iter.IsAtEnd)
 		{
-			TInfoManual current = m_TInfoManual_Set_Iter.Current;
+			TInfoManual current = m_TInfoManual_Set_Iter.GetRefElemento();
 			if (Base.strcmp(pszToken, current.pszToken) == 0)
 			{
 				flag = true;
@@ -2498,7 +2498,7 @@ public class CManual
 			m_CBicho_Set_Iter.Set(listaChusmas);
 			while (!m_CBicho_Set_Iter.IsAtEnd)
 			{
-				if (m_CBicho_Set_Iter.Current.GetFlagsVisibilidad().IsSet(42u))
+				if (m_CBicho_Set_Iter.GetRefElemento().GetFlagsVisibilidad().IsSet(42u))
 				{
 					num++;
 				}
@@ -2559,7 +2559,7 @@ public class CManual
 		while (!cLinkedListIterator.IsAtEnd)
 		{
 			bool flag2 = true;
-			TInfoToken current = cLinkedListIterator.Current;
+			TInfoToken current = ((TInfoToken)cLinkedListIterator);
 			switch (current.TipoToken)
 			{
 			case TTipoToken.TOKEN_BITMAP:
@@ -2652,7 +2652,7 @@ public class CManual
 		CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(pInfoOrigen.m_ListaToken);
 		while (!cLinkedListIterator.IsAtEnd)
 		{
-			TInfoToken current = cLinkedListIterator.Current;
+			TInfoToken current = ((TInfoToken)cLinkedListIterator);
 			if (current.TipoToken == TTipoToken.TOKEN_BITMAP)
 			{
 				pInfoDestino.Inserta(current);
@@ -2675,7 +2675,7 @@ public class CManual
 			m_TInfoManual_Set_Iter.Set(m_ListaInfoManual);
 			while (!m_TInfoManual_Set_Iter.IsAtEnd && !flag2)
 			{
-				TInfoManual tInfoManual = m_TInfoManual_Set_Iter.Current;
+				TInfoManual tInfoManual = m_TInfoManual_Set_Iter.GetRefElemento();
 				if (tInfoManual == m_pInfoManualObjetivos)
 				{
 					flag2 = tInfoManual.bUltimaParte;
