@@ -1,9 +1,7 @@
 /// <summary>
-/// Result codes of CMapeadorInput's set-up steps. RESCOD_OK is 0, the value the steps it chains
-/// (CStatusKeyboard.Init, CStatusMouseBotones.Init, CGestorJVKeys.GetIndJVKey_Err) return or set
-/// on success.
+/// Result codes under the name some callers use: RESCOD_OK is Base.RET_OK.
 /// </summary>
-public enum EResCod
+public static class EResCod
 {
-	RESCOD_OK = 0
+	public const int RESCOD_OK = Base.RET_OK;
 }
