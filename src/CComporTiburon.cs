@@ -103,7 +103,7 @@ public class CComporTiburon : CCompor
         m_RandomGenerator.Init(m_pBicho.GetToken());
 
         m_pBicho.GetFlagsVisibilidad().Set((uint)TFlagsVisibilidad.VISIBLE_POR_RADAR);
-        m_pBicho.GetFlagsCursor().Set((uint)TFlagCursor.TFC_TIBURON);
+        m_pBicho.GetFlagsCursor().Set(2u);
 
         m_pBicho.GetDummy().Anim_SetSecLibre((uint)TAnimation.ANIM_TIBURON_NADAR, -1.0f);
 
@@ -115,7 +115,7 @@ public class CComporTiburon : CCompor
         CAnimador pAnim = m_pBicho.GetDummy().m_pAnimador;
         CControladorAnimacion3d pAnimCtrl = pAnim.GetCtrlAnim().GetControladorAnimacion3d();
 
-        GameToUnity.SetGameVisualDinamico(pAnimCtrl.GetDisplayObject(true), pAnim.GetCtrlAnim().GetControladorAnimacion3d(), pAnim.m_pVisualDinamico);
+        GameToUnity.SetGameVisualDinamico(pAnimCtrl.GetDisplayObject(true), pAnim.GetCtrlAnim().GetControladorAnimacion3d(), pAnim.m_pVisualDinamico, m_pBicho.GetToken());
 
         pAnimCtrl.m_abiPrefab.m_visualDinamico.SetEscenario(0u);
 
@@ -566,11 +566,11 @@ public class CComporTiburon : CCompor
             {
                 uTiempoAcoso = TIEMPOACOSO_CADAVER;
             }
-            else if (pBicho.GetTipoBando() == (uint)TTipoBando2.TPBA_ALIADOS)
+            else if (pBicho.GetTipoBando() == TipoBando.TBA_ALIADO)
             {
                 uTiempoAcoso = TIEMPOACOSO_ALIADO;
             }
-            else if (pBicho.GetTipoBando() == (uint)TTipoBando2.TPBA_ENEMIGOS)
+            else if (pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN)
             {
                 uTiempoAcoso = TIEMPOACOSO_ALEMAN;
             }

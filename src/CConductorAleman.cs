@@ -371,9 +371,9 @@ public class CConductorAleman : CCompor
          // Sight is restricted to the player, allies and allied habitables. These are the units
          // the senses report as EV_VEB_ALIADO or EV_VEB_HAB_ALIADO.
          CBitArray MisBits =  m_pBicho.GetVista().GetFlagsAQuienVeo();
-         MisBits.Set((int)CBicho.TTipo.IND_JUGADOR);
-         MisBits.Set((int)CBicho.TTipo.IND_ALIADO);
-         MisBits.Set((int)CBicho.TTipo.IND_HABITABLE_ALIADO);
+         MisBits.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+         MisBits.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+         MisBits.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
 
          if (m_bQuitarVista==false)
          {
@@ -561,8 +561,8 @@ public class CConductorAleman : CCompor
          CVigiladorTorreta.TEstadoEjec Estado = m_pVigTorreta.GetEstado();
 
          // Si no está encarando a nada (porque ya se ha encarado) me disparo y me voy a ST_DIS_DISPARANDO ------
-         if ((Estado==CVigiladorTorreta.TEstadoEjec.EJEC_ATENTO_A_ALGO) ||
-             (Estado==CVigiladorTorreta.TEstadoEjec.EJEC_ATENTO_A_EMBOSCADA))
+         if ((Estado==CVigiladorTorreta.TEstadoEjec.STE_SIN_HACER_NADA) ||
+             (Estado==CVigiladorTorreta.TEstadoEjec.STE_CUMPLIDO))
          {
             if (m_pVigTorreta.EstaEncaradoABicho(m_BichoTargetDIS.pBicho)==true)
             {
@@ -653,8 +653,8 @@ public class CConductorAleman : CCompor
       {
          CVigiladorTorreta.TEstadoEjec Estado = m_pVigTorreta.GetEstado();
 
-         if ((Estado==CVigiladorTorreta.TEstadoEjec.EJEC_ATENTO_A_ALGO) ||
-             (Estado==CVigiladorTorreta.TEstadoEjec.EJEC_ATENTO_A_EMBOSCADA))
+         if ((Estado==CVigiladorTorreta.TEstadoEjec.STE_SIN_HACER_NADA) ||
+             (Estado==CVigiladorTorreta.TEstadoEjec.STE_CUMPLIDO))
          {
             PonEnSubEstado_AtendiendoExplosion_Esperando();
          }
@@ -781,7 +781,7 @@ public class CConductorAleman : CCompor
       {
          switch (pMsgImpacto.pImpacto.GetInfo().TipoDano)
          {
-            case CImpacto.TTipoDano.US_NORMAL:
+            case CImpacto.TTipoDano.TD_ENERGIA:
             {
                m_pBicho.SetVidaActual(m_pBicho.GetVidaActual() - pMsgImpacto.pImpacto.GetInfo().iDano);
                // Zero or negative life kills the vehicle. Life is not clamped, so it may go below
@@ -793,7 +793,7 @@ public class CConductorAleman : CCompor
                }
                break;
             }
-            case CImpacto.TTipoDano.US_DESTRUCCION:
+            case CImpacto.TTipoDano.TD_MUERTE_INSTANTANEA:
             // Any unlisted damage type is treated as outright destruction.
             default:
                   // STATE CHANGE -----------------------------------
@@ -801,7 +801,7 @@ public class CConductorAleman : CCompor
                break;
 
             // This damage type changes nothing here.
-            case CImpacto.TTipoDano.US_RETENCION_UNIDADES:
+            case CImpacto.TTipoDano.TD_MITAD_VIDA_INICIAL:
                break;
          }
       }

@@ -8,6 +8,8 @@ using Array = System.Array;
 
 public class CCuadriculaInv : ISavRWSerialise
 {
+    /// <summary> Side of one grid cell in pixels, as CVentanaCuadriculaInv draws and hit-tests the cells. </summary>
+    public const int TAM_CELDACUAD_PIXELS = 50;
     private bool m_bOk;
     private CBicho m_pBichoPropietario;
     private TInfoCuadricula m_InfoCuadricula = new TInfoCuadricula();

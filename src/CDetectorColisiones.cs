@@ -511,7 +511,7 @@ public class CDetectorColisiones {
             for (int i = 0; i < nBichos; i++) {
                 CBicho pOtroBicho = pabBichos[i];
                 // Only pedestrians on the BANDO_ALIADO side are considered.
-                if (pOtroBicho != null && pOtroBicho.GetTipoBando() == (uint)TTipoBando.BANDO_ALIADO) {
+                if (pOtroBicho != null && pOtroBicho.GetTipoBando() == TipoBando.TBA_ALIADO) {
                     CVolColision pVolOtroBicho = (pOtroBicho != null) ? pOtroBicho.GetVolColision() : null;
                     if (pVolOtroBicho != null
                         && CVolColision.SiIntersecanVolumenes(pVol, pBicho.m_DescPos.Posicion, pBicho.GetAngulo(), pVolOtroBicho, pOtroBicho.m_DescPos.Posicion, pOtroBicho.GetAngulo())) {

@@ -723,13 +723,13 @@ public class CGestorAnimCanionEstatico : ISavRWSerialise
                     {
                         switch (m_pBicho.GetTipoBando())
                         {
-                            case CBicho.TBando.BANDO_DE_ALIADOS:
+                            case TipoBando.TBA_ALIADO:
                                 pBala = new CBalaAliada();
                                 break;
-                            case CBicho.TBando.BANDO_DE_ALEMANES:
+                            case TipoBando.TBA_ALEMAN:
                                 pBala = new CBalaAlemana();
                                 break;
-                            case CBicho.TBando.BANDO_NEUTRAL:
+                            case TipoBando.TBA_NEUTRAL:
                                 pBala = new CBalaNeutral();
                                 break;
                         }
@@ -806,13 +806,13 @@ public class CGestorAnimCanionEstatico : ISavRWSerialise
                         {
                             switch (m_pBicho.GetTipoBando())
                             {
-                                case CBicho.TBando.BANDO_DE_ALIADOS:
+                                case TipoBando.TBA_ALIADO:
                                     pBala = new CBalaAliada();
                                     break;
-                                case CBicho.TBando.BANDO_DE_ALEMANES:
+                                case TipoBando.TBA_ALEMAN:
                                     pBala = new CBalaAlemana();
                                     break;
-                                case CBicho.TBando.BANDO_NEUTRAL:
+                                case TipoBando.TBA_NEUTRAL:
                                     pBala = new CBalaNeutral();
                                     break;
                             }

@@ -1166,13 +1166,13 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 					{
 						switch (m_pBicho.GetTipoBando())
 						{
-						case CMotor.TBando.BANDO_ALIADO:
+						case TipoBando.TBA_ALIADO:
 							cBala = new CBalaAliada();
 							break;
-						case CMotor.TBando.BANDO_ENEMIGO:
+						case TipoBando.TBA_ALEMAN:
 							cBala = new CBalaAlemana();
 							break;
-						case CMotor.TBando.BANDO_NEUTRAL:
+						case TipoBando.TBA_NEUTRAL:
 							cBala = new CBalaNeutral();
 							break;
 						}

@@ -190,7 +190,7 @@ public class CHabitaculo : ISavRWSerialise
 
         // Active and Ok both come from the DATOS read alone; a MSB with no DATOS never becomes
         // active.
-        m_bActivo = (iErrorType == CError.NO_ERROR);
+        m_bActivo = (iErrorType == Base.RET_OK);
         m_bOk = m_bActivo;
 
         if (!m_bOk)
@@ -383,7 +383,7 @@ public class CHabitaculo : ISavRWSerialise
             m_TPasajero_Iter.Set(m_ListaPasajeros, true);
             while (!m_TPasajero_Iter.IsAtEnd)
             {
-                if (((TPasajero)m_TPasajero_Iter).pBicho.GetTipoBandoInicial() == CBicho.BANDO_ALEMAN)
+                if (((TPasajero)m_TPasajero_Iter).pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALEMAN)
                 {
                     iNumAl++;
                 }
@@ -402,7 +402,7 @@ public class CHabitaculo : ISavRWSerialise
             m_TPasajero_Iter.Set(m_ListaPasajeros, true);
             while (!m_TPasajero_Iter.IsAtEnd)
             {
-                if (((TPasajero)m_TPasajero_Iter).pBicho.GetTipoBandoInicial() == CBicho.BANDO_ALIADO)
+                if (((TPasajero)m_TPasajero_Iter).pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO)
                 {
                     iNumAl++;
                 }
@@ -421,7 +421,7 @@ public class CHabitaculo : ISavRWSerialise
             m_TPasajero_Iter.Set(m_ListaPasajeros, true);
             while (!m_TPasajero_Iter.IsAtEnd)
             {
-                if (((TPasajero)m_TPasajero_Iter).pBicho.GetFlagsVisibilidad().IsSet( CBicho.VISIBLE_PARA_ALIADOS ))
+                if (((TPasajero)m_TPasajero_Iter).pBicho.GetFlagsVisibilidad().IsSet( (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO ))
                 {
                     iNumAl++;
                 }
@@ -442,7 +442,7 @@ public class CHabitaculo : ISavRWSerialise
             while (!m_TPasajero_Iter.IsAtEnd)
             {
                 pPasajero = (TPasajero)m_TPasajero_Iter;
-                if (pPasajero.pBicho.GetTipoBandoInicial() == CBicho.BANDO_ALIADO && !pPasajero.pBicho.EstaMuertoOMuriendo())
+                if (pPasajero.pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO && !pPasajero.pBicho.EstaMuertoOMuriendo())
                 {
                     iNumAl++;
                 }
@@ -473,14 +473,14 @@ public class CHabitaculo : ISavRWSerialise
             if(!bRet)
             {
                 // Comprueba si permite bandos aliados y alemanes
-                if (pBicho.GetTipoBandoInicial() == CBicho.BANDO_ALIADO)
+                if (pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO)
                 {
                     // 0x80000000 and 0x40000000 are the side bits: the owner must advertise the
                     // bit (set by GestionFlagsConduccion) and the bicho must carry the same one. A
                     // bicho of any other side may always board.
                     bRet = m_pOwner.GetFlagsConducible().IsSet(0x80000000) && pBicho.GetFlagsPuedeConducir().IsSet(0x80000000);
                 }
-                else if (pBicho.GetTipoBandoInicial() == CBicho.BANDO_ALEMAN)
+                else if (pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALEMAN)
                 {
                     bRet = m_pOwner.GetFlagsConducible().IsSet(0x40000000) && pBicho.GetFlagsPuedeConducir().IsSet(0x40000000);
                 }
@@ -558,7 +558,7 @@ public class CHabitaculo : ISavRWSerialise
         if( !m_pOwner.GetEncuesta().CompruebaEresTargetDeAlguien() && m_bMantenFlagHabAliadoDestruido )
 		{
 			m_bMantenFlagHabAliadoDestruido = false;
-		    m_pOwner.GetFlagsVisibilidad().Clear(CBicho.VISIBLE_PARA_ALIADOS_DESTRUIDO);
+		    m_pOwner.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_DESTRUIDO);
 		}
     }
     /// <summary>
@@ -567,7 +567,7 @@ public class CHabitaculo : ISavRWSerialise
     public void TuVehiculoHaAtropelladoAUnPeaton( CBicho pBichoAtropellado )
 	{
         bool bCambiaFlags = false;
-		if( pBichoAtropellado != null && pBichoAtropellado.GetTipoBando() == CBicho.BANDO_ALEMAN )
+		if( pBichoAtropellado != null && pBichoAtropellado.GetTipoBando() == TipoBando.TBA_ALEMAN )
 		{
 		    m_TPasajero_Iter.Set(m_ListaPasajeros, true);
 			while( !m_TPasajero_Iter.IsAtEnd )
@@ -575,9 +575,9 @@ public class CHabitaculo : ISavRWSerialise
                 TPasajero pPasajeroActual = (TPasajero)m_TPasajero_Iter;
                 pPasajeroActual.pBicho.GetFlagsVisibilidad();
 				// Spies and passengers hidden from allies are found out when a German is run over.
-				if( (pPasajeroActual.pBicho.GetFlags().IsSet(CBicho.ES_ESPIA) || !pPasajeroActual.pBicho.GetFlagsVisibilidad().IsSet(CBicho.VISIBLE_PARA_ALIADOS))  )
+				if( (pPasajeroActual.pBicho.GetFlags().IsSet(CBicho.TFlags.FL_DISFRAZADO_PARA_VISTA) || !pPasajeroActual.pBicho.GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO))  )
 				{
-					pPasajeroActual.pBicho.RecibeMensaje( C_te.MSG_ESPIA_DESCUBIERTO , null );
+					pPasajeroActual.pBicho.RecibeMensaje( TMensaje.MSG_HAS_SIDO_DESCUBIERTO_ESPIA , null );
 					m_bEspiaDescubierto = true;
 					bCambiaFlags = true;
 				}
@@ -723,7 +723,7 @@ public class CHabitaculo : ISavRWSerialise
         m_bSiempreContiene = true;
         m_bEnganchaAvance = false;
         // Bandos y visibilidad de los desplazables
-        m_uUltimoBando = CBicho.BANDO_NEUTRAL;
+        m_uUltimoBando = TipoBando.TBA_NEUTRAL;
         m_bMantenFlagHabAliadoDestruido = false;
         // Habitáculo activo a false
         m_bActivo = false;
@@ -779,8 +779,8 @@ public class CHabitaculo : ISavRWSerialise
             if (m_paListaAsientos != null)
             {
 
-                iError = CError.NO_ERROR;
-                for (uint i = 0; iError == CError.NO_ERROR && i < uNumItems; i++)
+                iError = Base.RET_OK;
+                for (uint i = 0; iError == Base.RET_OK && i < uNumItems; i++)
                 {
                     CMsb pMsbAux = pMsbDatos.GetByIndex((int)i);
 
@@ -820,10 +820,10 @@ public class CHabitaculo : ISavRWSerialise
 
                 // A drivable type is only accepted when some seat has the COND flag; a
                 // non-drivable one only needs all seats read. m_nNumAsientos stays 0 otherwise.
-                if ((iError == CError.NO_ERROR && (m_nFlags & FLG_CONDUCIBLE) == 0) || bEncontradoConductor)
+                if ((iError == Base.RET_OK && (m_nFlags & FLG_CONDUCIBLE) == 0) || bEncontradoConductor)
                 {
                     m_bOk = true;
-                    iError = CError.NO_ERROR;
+                    iError = Base.RET_OK;
                     // Aqui esta el numero de plazas maximo en el habitáculo
                     m_nNumAsientos = uNumItems;
                 }
@@ -1494,7 +1494,7 @@ public class CHabitaculo : ISavRWSerialise
                 TPasajero ppaux = GetpConductor();
                 // A driver who is hidden from allies makes the vehicle fall back to its initial
                 // side, even with visible allies aboard.
-                if( ppaux == null || ppaux.pBicho.GetFlagsVisibilidad().IsSet(CBicho.VISIBLE_PARA_ALIADOS) )
+                if( ppaux == null || ppaux.pBicho.GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) )
                 {
                     if( GetNumPasajeros() > 0 )
                     {
@@ -1595,7 +1595,7 @@ public class CHabitaculo : ISavRWSerialise
                 TPasajero pPasaj = (TPasajero)m_TPasajero_Iter;
                 // The truck search stops at the first visible ally being seen by Germans; only
                 // then are spies and hidden passengers found out.
-                bHayAlemanProxy = pPasaj != null && pPasaj.pBicho != null && pPasaj.pBicho.EstaSiendoVistoPorAlemanes() && pPasaj.pBicho.GetFlagsVisibilidad().IsSet(CBicho.VISIBLE_PARA_ALIADOS) && (pPasaj.pBicho.GetTipoBando() == CBicho.BANDO_ALIADO);
+                bHayAlemanProxy = pPasaj != null && pPasaj.pBicho != null && pPasaj.pBicho.EstaSiendoVistoPorAlemanes() && pPasaj.pBicho.GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) && (pPasaj.pBicho.GetTipoBando() == TipoBando.TBA_ALIADO);
                 m_TPasajero_Iter++;
             }
             m_TPasajero_Iter.End();
@@ -1606,29 +1606,29 @@ public class CHabitaculo : ISavRWSerialise
                 {
                     TPasajero pPasaj = (TPasajero)m_TPasajero_Iter;
 
-                    if (pPasaj.pBicho.GetFlags().IsSet(CBicho.ES_ESPIA) || !pPasaj.pBicho.GetFlagsVisibilidad().IsSet(CBicho.VISIBLE_PARA_ALIADOS))
+                    if (pPasaj.pBicho.GetFlags().IsSet(CBicho.TFlags.FL_DISFRAZADO_PARA_VISTA) || !pPasaj.pBicho.GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO))
                     {
-                        pPasaj.pBicho.RecibeMensaje(C_te.MSG_ESPIA_DESCUBIERTO, null);
+                        pPasaj.pBicho.RecibeMensaje(TMensaje.MSG_HAS_SIDO_DESCUBIERTO_ESPIA, null);
                     }
                     m_TPasajero_Iter++;
                 }
                 m_TPasajero_Iter.End();
                 if (!m_bMantenFlagHabAliadoDestruido)
                 {
-                    m_pOwner.GetFlagsVisibilidad().Set(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                    m_pOwner.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                 }
             } // Si no hay alemanes al entrar un nuevo pasajero mantenemos la visibilidad que tiene
             else
             {
                 // Otherwise the body shows only when some living ally is seen as ally and the
                 // driver, if any, is not hidden.
-                if (CalcNumAliadosVivosVistosComoAliados() == 0 || (GetpConductor() != null && !GetpConductor().pBicho.GetFlagsVisibilidad().IsSet(CBicho.VISIBLE_PARA_ALIADOS)))
+                if (CalcNumAliadosVivosVistosComoAliados() == 0 || (GetpConductor() != null && !GetpConductor().pBicho.GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO)))
                 {
-                    m_pOwner.GetFlagsVisibilidad().Clear(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                    m_pOwner.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                 }
                 else
                 {
-                    m_pOwner.GetFlagsVisibilidad().Set(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                    m_pOwner.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                 }
             }
         }
@@ -1636,15 +1636,15 @@ public class CHabitaculo : ISavRWSerialise
         {
             // With no new passenger, a visible driver shows the body. Otherwise it is hidden only
             // when no visible allies remain; in every other case the flag is left as it was.
-            if (GetpConductor() != null && GetpConductor().pBicho.GetFlagsVisibilidad().IsSet(CBicho.VISIBLE_PARA_ALIADOS))
+            if (GetpConductor() != null && GetpConductor().pBicho.GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO))
             {
-                m_pOwner.GetFlagsVisibilidad().Set(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                m_pOwner.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
             }
             else
             {
                 if (CalcNumAliadosVivosVistosComoAliados() == 0)
                 {
-                    m_pOwner.GetFlagsVisibilidad().Clear(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                    m_pOwner.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                 }
             }
         }
@@ -1662,11 +1662,11 @@ public class CHabitaculo : ISavRWSerialise
 		    {
 			    // After destruction the body flag is not set again, so the "destroyed" look stays.
 			    if(!m_bMantenFlagHabAliadoDestruido )
-				    m_pOwner.GetFlagsVisibilidad().Set( CBicho.VISIBLE_PARA_ALIADOS_CUERPO ) ;
+				    m_pOwner.GetFlagsVisibilidad().Set( (int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO ) ;
 		    }
             else
             {
-                m_pOwner.GetFlagsVisibilidad().Clear(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                m_pOwner.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
             }
         }
     }
@@ -1694,11 +1694,11 @@ public class CHabitaculo : ISavRWSerialise
                         {
                             if (uNumAliadosVivistosComoAliados > 0)
                             {
-                                m_pOwner.GetFlagsVisibilidad().Set(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                                m_pOwner.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                             }
                             else
                             {
-                                m_pOwner.GetFlagsVisibilidad().Clear(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                                m_pOwner.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                             }
 
                             // Remembers whether Germans see the balloon, so the broken states
@@ -1720,16 +1720,16 @@ public class CHabitaculo : ISavRWSerialise
                                 m_bMantenerFlagHabAliado = m_pOwner.EstaSiendoVistoPorAlemanes();
                                 if (m_bMantenerFlagHabAliado)
                                 {
-                                    m_pOwner.GetFlagsVisibilidad().Set(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                                    m_pOwner.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                                 }
                                 else
                                 {
-                                    m_pOwner.GetFlagsVisibilidad().Clear(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                                    m_pOwner.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                                 }
                             }
                             else
                             {
-                                m_pOwner.GetFlagsVisibilidad().Clear(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                                m_pOwner.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                             }
                             break;
                         }
@@ -1737,7 +1737,7 @@ public class CHabitaculo : ISavRWSerialise
             }
             else
             {
-                m_pOwner.GetFlagsVisibilidad().Clear(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                m_pOwner.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
             }
         }
     }
@@ -1754,7 +1754,7 @@ public class CHabitaculo : ISavRWSerialise
             {
                 TPasajero pPasaj = (TPasajero)m_TPasajero_Iter;
                 // The lift is found out only by a visible allied spy being seen by Germans.
-                bHayAlemanProxy = pPasaj != null && pPasaj.pBicho != null && pPasaj.pBicho.EstaSiendoVistoPorAlemanes() && pPasaj.pBicho.GetFlagsVisibilidad().IsSet(CBicho.VISIBLE_PARA_ALIADOS) && (pPasaj.pBicho.GetTipoBando() == CBicho.BANDO_ALIADO) && pPasaj.pBicho.GetFlags().IsSet(CBicho.ES_ESPIA);
+                bHayAlemanProxy = pPasaj != null && pPasaj.pBicho != null && pPasaj.pBicho.EstaSiendoVistoPorAlemanes() && pPasaj.pBicho.GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) && (pPasaj.pBicho.GetTipoBando() == TipoBando.TBA_ALIADO) && pPasaj.pBicho.GetFlags().IsSet(CBicho.TFlags.FL_DISFRAZADO_PARA_VISTA);
                 m_TPasajero_Iter++;
             }
             m_TPasajero_Iter.End();
@@ -1764,22 +1764,22 @@ public class CHabitaculo : ISavRWSerialise
                 while (!m_TPasajero_Iter.IsAtEnd)
                 {
                     TPasajero pPasaj = (TPasajero)m_TPasajero_Iter;
-                    if (pPasaj.pBicho.GetFlags().IsSet(CBicho.ES_ESPIA) || !pPasaj.pBicho.GetFlagsVisibilidad().IsSet(CBicho.VISIBLE_PARA_ALIADOS))
+                    if (pPasaj.pBicho.GetFlags().IsSet(CBicho.TFlags.FL_DISFRAZADO_PARA_VISTA) || !pPasaj.pBicho.GetFlagsVisibilidad().IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO))
                     {
-                        pPasaj.pBicho.RecibeMensaje(C_te.MSG_ESPIA_DESCUBIERTO, null);
+                        pPasaj.pBicho.RecibeMensaje(TMensaje.MSG_HAS_SIDO_DESCUBIERTO_ESPIA, null);
                     }
                     m_TPasajero_Iter++;
                 }
                 if (!m_bMantenFlagHabAliadoDestruido)
                 {
-                    m_pOwner.GetFlagsVisibilidad().Set(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+                    m_pOwner.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
                 }
                 m_TPasajero_Iter.End();
             }
         }
         else if (CalcNumAliadosVivosVistosComoAliados() == 0)
         {
-            m_pOwner.GetFlagsVisibilidad().Clear(CBicho.VISIBLE_PARA_ALIADOS_CUERPO);
+            m_pOwner.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
         }
     }
     /// <summary>
@@ -1902,7 +1902,7 @@ public class CHabitaculo : ISavRWSerialise
     {
         bool bRetorno = false;
         // EstadoFisico must be below FST_NUM_ESTADOS since it indexes the per-state exit array.
-        if (pPasajero != null && pPasajero.pBicho != null && (uint)EstadoFisico < (uint)CBicho.TEstadoFisico.FST_NUM_ESTADOS)
+        if (pPasajero != null && pPasajero.pBicho != null && (uint)EstadoFisico < (uint)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)
         {
             int iSec = (int)pPasajero.pAsiento.arraySecSalir[EstadoFisico].uNumSec;
             bRetorno = pPasajero.pAsiento.arraySecSalir[EstadoFisico].bSec
@@ -1918,7 +1918,7 @@ public class CHabitaculo : ISavRWSerialise
         TVector3 vDestPosMundo = new TVector3();
         TAngulo aDestAngMundo = new TAngulo();
 
-        if (pPasajero != null && (uint)EstadoFisico < (uint)CBicho.TEstadoFisico.FST_NUM_ESTADOS)
+        if (pPasajero != null && (uint)EstadoFisico < (uint)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)
         {
             // Ajusta los parámetros que se devuelven por defecto
             iSec = (int)pPasajero.pAsiento.arraySecSalir[EstadoFisico].uNumSec;
@@ -1948,7 +1948,7 @@ public class CHabitaculo : ISavRWSerialise
         int iSec;
         TVectorCyl vVecRelat = new TVectorCyl();
 
-        if (pPasajero != null && (uint)EstadoFisico < (uint)CBicho.TEstadoFisico.FST_NUM_ESTADOS)
+        if (pPasajero != null && (uint)EstadoFisico < (uint)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)
         {
             // Ajusta los parámetros que se devuelven por defecto
             iSec = (int)pPasajero.pAsiento.arraySecSalir[EstadoFisico].uNumSec;
@@ -2053,7 +2053,7 @@ public class CHabitaculo : ISavRWSerialise
 
                         if (pPasPuaj != null)
                         {
-                            m_pOwner.RecibeMensaje(C_te.MSG_PASAJERO_ENTRADO, TMPasajeroAEntrar);
+                            m_pOwner.RecibeMensaje(TMensaje.MSG_PASAJERO_RECIENENTRADO, TMPasajeroAEntrar);
                         }
                     }
                 }
@@ -2145,7 +2145,7 @@ public class CHabitaculo : ISavRWSerialise
                 // Actualiza flags de conducción y visibilidad del habitáculo
                 ActualizaFlags();
 
-                m_pOwner.RecibeMensaje(C_te.MSG_PASAJERO_RECIEN_SALIDO, InfoRecienSalido);
+                m_pOwner.RecibeMensaje(TMensaje.MSG_PASAJERO_RECIENSALIDO, InfoRecienSalido);
             }
         }
 
@@ -2349,8 +2349,8 @@ public class CHabitaculo : ISavRWSerialise
 		m_bActivo = false ;
 		m_bMantenFlagHabAliadoDestruido = true;
 		// Marks the vehicle inactive, so Meter refuses boarding and Run stops updating its side.
-		m_pOwner.GetFlagsVisibilidad().Clear( CBicho.VISIBLE_PARA_ALIADOS_CUERPO );
-        m_pOwner.GetFlagsVisibilidad().Set( CBicho.VISIBLE_PARA_ALIADOS_DESTRUIDO );
+		m_pOwner.GetFlagsVisibilidad().Clear( (int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO );
+        m_pOwner.GetFlagsVisibilidad().Set( (int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_DESTRUIDO );
     }
     public void AvisaFinEntrando(	TPasajero	pPasajero )
 	{
@@ -2437,7 +2437,7 @@ public class CHabitaculo : ISavRWSerialise
                 pReserva.bAnim = bPeticionConAsiento;
                 if (m_ListaReservas.Inserta(pReserva))
                 {
-                    iRetorno = CError.NO_ERROR;
+                    iRetorno = Base.RET_OK;
                     // Each reservation counts once on its seat; DelPeticionAsiento undoes the
                     // count, so only one reservation per bicho should exist for the counts to
                     // match.

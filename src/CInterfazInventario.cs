@@ -328,7 +328,7 @@ public partial class CInterfazInventario {
                             SalDeInventario();
                         }
                     }
-                } else if (pEvInput.ModifKeyState == (int)TPSMODKEY.MKS_ALT) {
+                } else if (pEvInput.ModifKeyState == 4) {
                     switch (pEvInput.Keyboard.nKeyCode) {
                         case Base.KEY.KEY_F1:
                             Globals.g_pPreferencias.SetModoVideoJuego(0);
@@ -531,7 +531,7 @@ public partial class CInterfazInventario {
                             // && binds tighter than ||. Clicking the magazine area of a
                             // limited-ammo weapon, or the special area of a uniform, takes this
                             // branch.
-                            if (TipoArma != TTipoArma.TARMA_NULO &&
+                            if (TipoArma != TTipoArma.ARMA_NINGUNA &&
                                 Misc.EsArmaConMunicionLimitada(pObjeto.pBicho) &&
                                 TablaSeleccionCargadores.EstaPosEnZonaDeCargador((int)PosCursor.x,
                                     (int)PosCursor.y, TipoArma)
@@ -548,7 +548,7 @@ public partial class CInterfazInventario {
                                 } else {
                                     pObjeto = null;
                                 }
-                            } else if (pEvInput.ModifKeyState == (int)TPSMODKEY.MKS_ALT) {
+                            } else if (pEvInput.ModifKeyState == 4) {
                                 DuplicaSiPuedes(pObjeto);
                                 TInfoObjeto pObjFusionable = BuscaObjetoFusionableCon(pObjeto);
                                 if (pObjFusionable != null) {
@@ -850,7 +850,7 @@ public partial class CInterfazInventario {
 
             // The face of the character whose inventory was opened starts highlighted. IDALI_NULO
             // never highlights any face.
-            if (IdAliado.GetIdAliadoPorBicho(pBicho) == IdCaraPulsada && IdCaraPulsada != IdAliado.Val.IDALI_NULO) {
+            if (IdAliado.GetIdAliadoPorBicho(pBicho) == IdCaraPulsada && IdCaraPulsada != IdAliado.Val.ID_NULO) {
                 pVCara.Activa(true);
             }
 
@@ -2801,7 +2801,7 @@ public partial class CInterfazInventario {
     private TiposSuelta GetTipoSuelta(CBicho pBicho) {
         TiposSuelta iTipoSuelta;
         if (pBicho.GetHabitaculo() != null &&
-            (pBicho.GetHabitaculo().GetnFlags() & CHabitaculo.VHC_FLAG_FUNCIONA_SOBRE_AGUA) != 0 &&
+            (pBicho.GetHabitaculo().GetnFlags() & CHabitaculo.FLG_AGUA) != 0 &&
             pBicho.GetTipoBicho() == TipoBicho.TPB_VEHICULO) {
             // vhc pateras y dumy barco.
             iTipoSuelta = TiposSuelta.SUELTA_PREFERENTEMENTE_EN_ORILLA_CERCANA;
@@ -2979,8 +2979,8 @@ public partial class CInterfazInventario {
                 // is placed in the owner's own grid.
                 if (pBichoQueRecibe != null && pBichoQueRecibe != pBichoDueno) {
                     Orden.m_Verbo = pBichoQueRecibe != null
-                        ? TOrdenUsuario.Verbo.Val.V_INTERCAMBIA_OBJETO_DESDE_INVENTARIO
-                        : TOrdenUsuario.Verbo.Val.V_COLOCA_OBJETO_DESDE_INVENTARIO;
+                        ? TOrdenUsuario.Verbo.Val.V_PASA_OBJETO
+                        : TOrdenUsuario.Verbo.Val.V_COLOCA_OBJETO;
                     Orden.u.InfoIntercambiar.pObjeto = pObjeto;
                     Orden.u.InfoIntercambiar.x = Coorcuadx;
                     Orden.u.InfoIntercambiar.y = Coorcuady;
@@ -2989,8 +2989,8 @@ public partial class CInterfazInventario {
                     Orden.u.InfoIntercambiar.pBichoQueRecibe = pBichoQueRecibe;
                 } else {
                     Orden.m_Verbo = pBichoQueRecibe != null
-                        ? TOrdenUsuario.Verbo.Val.V_INTERCAMBIA_OBJETO_DESDE_INVENTARIO
-                        : TOrdenUsuario.Verbo.Val.V_COLOCA_OBJETO_DESDE_INVENTARIO;
+                        ? TOrdenUsuario.Verbo.Val.V_PASA_OBJETO
+                        : TOrdenUsuario.Verbo.Val.V_COLOCA_OBJETO;
                     Orden.u.InfoColocar.pObjeto = pObjeto;
                     Orden.u.InfoColocar.x = Coorcuadx;
                     Orden.u.InfoColocar.y = Coorcuady;
@@ -3373,7 +3373,7 @@ public partial class CInterfazInventario {
             CBicho pBicho = ((CVentanaCaraInventario)m_CVentanaCaraInventario_Iter).GetPropietario();
             if (pBicho.EsAliado()) {
                 IdAliado.Val IdAli = IdAliado.GetIdAliadoPorBicho(pBicho);
-                TablaAnimsCarasInterfaz.TdSecuenciaCaraAliado IdTablaAnimsCara =
+                int IdTablaAnimsCara =
                     TablaAnimsCarasInterfaz.GetSecuenciaCaraAliado(IdAli);
                 if (pBicho.EstaMuertoOMuriendo() && Dificultad.GetNivelDificultadActual() != 0) {
                     IdAliado.GetIdAliadoPorBicho(pBicho);
@@ -3414,7 +3414,7 @@ public partial class CInterfazInventario {
 
         CHabitaculo pHabitaculo = pBicho.GetHabitaculo();
         if (pHabitaculo != null) {
-            if ((pHabitaculo.GetnFlags() & (uint)TFlagsHabitaculo.TFlag.VHC_FLAG_ES_VEHICULO) != 0) {
+            if ((pHabitaculo.GetnFlags() & CHabitaculo.FLG_TRANSLADABLE) != 0) {
                 pszNombreAbi = "VEHICULO";
             }
         } else {

@@ -7,6 +7,11 @@ using Unity.Mathematics;
 /// </summary>
 public class CLineaColision : ISavRWSerialise
 {
+	/// <summary>
+	/// How the line is drawn (m_iTipoRepresentacion). Only LC_REPR_GANCHO_GARFIO (1, what the cable
+	/// trap and the grappling hook pass to SetRepresentacion) owns a cable graphic between the ends.
+	/// </summary>
+	public enum TRepresentacionLineaColision { LC_REPR_CABLE = 0, LC_REPR_GANCHO_GARFIO = 1 }
 	private bool m_bOk;
 	private bool m_bSeleccionable;
 	private bool m_bActiva;
@@ -324,7 +329,7 @@ public class CLineaColision : ISavRWSerialise
 		this.m_iEscenario = _pRW.savType(this.m_iEscenario);
 		this.m_iTipoRepresentacion = _pRW.savType(this.m_iTipoRepresentacion);
 		this.m_uID = _pRW.savType(this.m_uID);
-		this.m_Bicho_a_Avisar = _pRW.savPtr<CBicho>(this.m_Bicho_a_Avisar);
+		this.m_Bicho_a_Avisar = _pRW.savPtr(this.m_Bicho_a_Avisar);
 		this.miSav(_pRW);
 		return 0;
 	}

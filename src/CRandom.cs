@@ -56,7 +56,7 @@ public class CRandom : ISavRWSerialise
         return (int)GetRand() & ((1 << (int)uBits) - 1);
     }
 
-    public UInt32 GetRandUnsigned(UInt32 uMax, UInt32 uMin)
+    public UInt32 GetRandUnsigned(UInt32 uMax, UInt32 uMin = 0)
     {
         // The range includes both ends, so arguments go max first; with max 5 and min 2 the result
         // is 2 + (r % 4).
