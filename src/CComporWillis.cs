@@ -436,7 +436,7 @@ public class CComporWillis : CCompor
 	private void OnArranca(CBicho pBicho)
 	{
 		// Starting only works from the fully off state, with a driver the cabin accepts.
-		if (pBicho != null && !this.m_bEstropeado && this.m_pBicho.GetHabitaculo() != null && this.m_pBicho.GetHabitaculo().PuedeConducirme(pBicho) && this.m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_APAGADO)
+		if (pBicho != null && !this.m_bEstropeado && this.m_pBicho.GetHabitaculo() != null && this.m_pBicho.GetHabitaculo().PuedeConducirme(pBicho) && this.m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_INACTIVO)
 		{
 			this.m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_ARRANCANDO);
 		}
@@ -444,7 +444,7 @@ public class CComporWillis : CCompor
 	private void OnApaga(TPasajero pPasajero)
 	{
 		// Only a passenger sitting in the driver's seat can switch the engine off.
-		if (pPasajero != null && pPasajero.pAsiento != null && pPasajero.pAsiento.bUsadoPorConductor && this.m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_APAGADO)
+		if (pPasajero != null && pPasajero.pAsiento != null && pPasajero.pAsiento.bUsadoPorConductor && this.m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_INACTIVO)
 		{
 			this.m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_APAGANDO);
 		}

@@ -362,7 +362,7 @@ public class CCreadorTramosPared
 		for (int num = pVolEspSource.Cuenta(); i < num; i++)
 		{
 			TVolColEspecial pElem = m_paElementos[i];
-			pVolEspDestination.Inserta(in pElem);
+			pVolEspDestination.Inserta(pElem);
 		}
 	}
 
@@ -682,7 +682,7 @@ public class CCreadorTramosPared
 		pElem.bLambdaComienzoTramo = bSalida;
 		pElem.EnteResponsable.Init(m_EsquivableActual);
 		pElem.iIndiceAristaPoly = iAristaPoly;
-		cDynamicSet.Inserta(in pElem);
+		cDynamicSet.Inserta(pElem);
 		if (pPared.GetGemela() == null)
 		{
 			return;
@@ -705,7 +705,7 @@ public class CCreadorTramosPared
 		pElem2.bLambdaComienzoTramo = !bSalida;
 		pElem2.EnteResponsable.Init(m_EsquivableActual);
 		pElem2.iIndiceAristaPoly = iAristaPoly;
-		cDynamicSet.Inserta(in pElem2);
+		cDynamicSet.Inserta(pElem2);
 	}
 
 	/// <summary>
@@ -728,7 +728,7 @@ public class CCreadorTramosPared
 					PosFin = tPared.GetCoordFinal(),
 					uIdGrupo = 0u
 				};
-				tPared.pConjuntoTramosPasables.Inserta(in pElem);
+				tPared.pConjuntoTramosPasables.Inserta(pElem);
 			}
 		}
 		m_TAlgoEsquivable_Set_Iter.Set(pSector.m_pEntesEsquivables, false);
@@ -1014,7 +1014,7 @@ public class CCreadorTramosPared
 		{
 			tInfoGrupoTramos.pRestricciones = null;
 		}
-		pSector.m_pGruposTramos.Inserta(in tInfoGrupoTramos);
+		pSector.m_pGruposTramos.Inserta(tInfoGrupoTramos);
 	}
 
 	/// <summary>
@@ -1036,8 +1036,8 @@ public class CCreadorTramosPared
 		TAlgoEsquivable tAlgoEsquivable = new TAlgoEsquivable();
 		if (tAlgoEsquivable != null)
 		{
-			tAlgoEsquivable.Init(in _Vol);
-			pSector.m_pEntesEsquivables.Inserta(in tAlgoEsquivable);
+			tAlgoEsquivable.Init(_Vol);
+			pSector.m_pEntesEsquivables.Inserta(tAlgoEsquivable);
 		}
 		CLinkedListPtr<TSector> cLinkedListPtr = null;
 		cLinkedListPtr = ((!tAlgoEsquivable.EsUnBicho()) ? tAlgoEsquivable.GetVolEspecial().SectoresTrameados : tAlgoEsquivable.GetBicho().GetpListaSectoresTrameados());
@@ -1196,8 +1196,8 @@ public class CCreadorTramosPared
 				continue;
 			}
 			TLambdaPared elem = pLambdasPared.GetElem(num3);
-			pLambdasPared.SetElem(num3, in pElem);
-			pLambdasPared.SetElem(i, in elem);
+			pLambdasPared.SetElem(num3, pElem);
+			pLambdasPared.SetElem(i, elem);
 		}
 	}
 

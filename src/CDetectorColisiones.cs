@@ -420,7 +420,7 @@ public class CDetectorColisiones {
                     if (pOtroBicho.GetMotor() != null) {
                         // The other bicho is told about a pedestrian collision or a non-pedestrian
                         // collision depending on the motor type of the dummy's bicho.
-                        if (pBichoDummy.GetMotor().GetTipoMotor() == (uint)TTipoMotor.TMOTOR_PEATON) {
+                        if (pBichoDummy.GetMotor().GetTipoMotor() == 0u) {
                             pOtroBicho.GetMotor().RecibeColisionPeatones(pBichoDummy);
                         }
                         else {
@@ -933,7 +933,7 @@ public class CDetectorColisiones {
                 // The classification order matters: a pedestrian with a motor first, then the
                 // one-frame flag, then TPB_PISTA, and everything else counts as paralitico. A
                 // pedestrian without a motor falls through to the later branches.
-                if (pMotor != null && pBicho.m_uTipoColision == (uint)TColisionador.PEATON) {
+                if (pMotor != null && pBicho.m_uTipoColision == 4u) {
                     m_BichosPeatones.Inserta(pBicho);
                     // Pedestrians are reinserted into the hash here, before any cell is read. All
                     // the cell sweeps later in this frame depend on the hash being current.
@@ -1044,8 +1044,8 @@ public class CDetectorColisiones {
 
                 /* Comprobamos la colision de la farola */
                 if (pBicho.GetMotor() != null) {
-                    if (pBicho.GetTipoColision() == (uint)TColisionador.CONDUCTOR
-                        || pBicho.GetTipoColision() == (uint)TColisionador.MOTORISTA) {
+                    if (pBicho.GetTipoColision() == 3u
+                        || pBicho.GetTipoColision() == 2u) {
                         ColisionaFarolas(pBicho);
 
                         ColisionaZonaAvisoAtropello(pBicho);
@@ -1066,8 +1066,8 @@ public class CDetectorColisiones {
 
                     /* Comprobamos la colision de la farola */
                     if (pBicho.GetMotor() != null) {
-                        if (pBicho.GetTipoColision() == (uint)TColisionador.CONDUCTOR
-                            || pBicho.GetTipoColision() == (uint)TColisionador.MOTORISTA) {
+                        if (pBicho.GetTipoColision() == 3u
+                            || pBicho.GetTipoColision() == 2u) {
                             ColisionaFarolas(pBicho);
 
                             ColisionaZonaAvisoAtropello(pBicho);

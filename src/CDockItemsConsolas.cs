@@ -26,7 +26,7 @@ public class CDockItemsConsolas
     /// <summary>
     /// One slot per item id. Ids at or above ID_ITEMS_NUM are out of range.
     /// </summary>
-    private CBitmap[] m_aBitmapsItems = Arrays.NewArray<CBitmap>((int)IdElem.Val.ID_ITEMS_NUM);
+    private CBitmap[] m_aBitmapsItems = Arrays.NewArray<CBitmap>((int)IdElem.Val.NUM_ELEMS);
 
     public int Init()
     {
@@ -42,11 +42,11 @@ public class CDockItemsConsolas
         if (iRes == 0) { pBitmapCursoresRaton[0] = Globals.g_pJuego.GetTerminalResourceLibrary().GetBitmapByName("CURSORCARAS1"); }
         if (iRes == 0) { pBitmapCursoresRaton[1] = Globals.g_pJuego.GetTerminalResourceLibrary().GetBitmapByName("CURSORCARAS2"); }
         // The capacity is the number of item ids.
-        if (iRes == 0) { iRes = m_pDockItems.Init((int)IdElem.Val.DOCK_CARAS, null, m_vi2TamIconos, (uint)IdElem.Val.ID_ITEMS_NUM, pBitmapCursoresRaton, 2); }
+        if (iRes == 0) { iRes = m_pDockItems.Init((int)IdElem.Val.DOCK_CARAS, null, m_vi2TamIconos, (uint)IdElem.Val.NUM_ELEMS, pBitmapCursoresRaton, 2); }
         if (iRes == 0) { m_pDockFondos = new V_CDock(); iRes = m_pDockFondos != null ? 0 : 1; }
         if (iRes == 0)
         {
-            iRes = m_pDockFondos.Init((int)IdElem.Val.DOCK_FONDOSCARAS, null, m_vi2TamIconos, (uint)IdElem.Val.ID_ITEMS_NUM, null, 0);
+            iRes = m_pDockFondos.Init((int)IdElem.Val.DOCK_FONDOSCARAS, null, m_vi2TamIconos, (uint)IdElem.Val.NUM_ELEMS, null, 0);
         }
 
         V_CVentana pVSup = null;
@@ -76,8 +76,8 @@ public class CDockItemsConsolas
     /// </summary>
     public void Muestra(TItem[] pItems, uint uItems, uint uCursor, TVectorI2 vi2PosCentro)
     {
-        CBitmap[] aBitmapItems = Arrays.NewArray<CBitmap>((int)IdElem.Val.ID_ITEMS_NUM);
-        CBitmap[] aBitmapFondos = Arrays.NewArray<CBitmap>((int)IdElem.Val.ID_ITEMS_NUM);
+        CBitmap[] aBitmapItems = Arrays.NewArray<CBitmap>((int)IdElem.Val.NUM_ELEMS);
+        CBitmap[] aBitmapFondos = Arrays.NewArray<CBitmap>((int)IdElem.Val.NUM_ELEMS);
         TVectorI2 vi2NumIconos = new TVectorI2((int)uItems, 1);
         TVectorI2 vi2Cursor = new TVectorI2((int)uCursor, 0);
         while (uItems-- != 0)

@@ -26,7 +26,7 @@ public class CGestorFuncionesScript
     /// One reusable return value per script data type, indexed by TTipoDatoScript. It is static, so
     /// it is shared by every instance of this gestor.
     /// </summary>
-    private static CDatoScript[] m_DatoRetFuncion = Arrays.NewArray<CDatoScript>((uint)TTipoDatoScript.TDS_NUMBER_OF_TYPES);
+    private static CDatoScript[] m_DatoRetFuncion = Arrays.NewArray<CDatoScript>((uint)TTipoDatoScript.TDS_CANT_TIPOS);
 
     private static bool m_bEstaOrdenadaTablaDescFunciones = false;
 
@@ -84,7 +84,7 @@ public class CGestorFuncionesScript
 
         // Every return slot is initialised with its own type here, so GetDatoFuncionScript can
         // reinitialise any slot later without allocating.
-        for (int i = 0; i < (int)TTipoDatoScript.TDS_NUMBER_OF_TYPES; i++)
+        for (int i = 0; i < (int)TTipoDatoScript.TDS_CANT_TIPOS; i++)
         {
             m_DatoRetFuncion[i].Init((TTipoDatoScript)i);
         }
@@ -115,11 +115,11 @@ public class CGestorFuncionesScript
 
         // The unsigned cast folds negative enum values, including any negative FS_INDEFINIDO, into
         // the same bounds test as values that are too large. Either case returns null.
-        if ((uint)NumFuncion < (uint)TEnumFuncionScript.FS_NUM_MAX_FUNCIONES)
+        if ((uint)NumFuncion < (uint)TEnumFuncionScript.FS_CANT_FUNCIONES_SCRIPT)
         {
             TTipoDatoScript TipoDatoDevuelto = m_aTablaDescFunciones[(int)NumFuncion].TipoDatoDevuelto;
 
-            if ((uint)TipoDatoDevuelto < (uint)TTipoDatoScript.TDS_NUMBER_OF_TYPES)
+            if ((uint)TipoDatoDevuelto < (uint)TTipoDatoScript.TDS_CANT_TIPOS)
             {
                 // Inicializa el CDatoScript que se devolverá
                 m_DatoRetFuncion[(int)TipoDatoDevuelto].Init(TipoDatoDevuelto);
@@ -140,7 +140,7 @@ public class CGestorFuncionesScript
 
         // Linear, case-insensitive scan that stops at the first matching literal. If two entries
         // shared a name, the earlier one would win. An unknown name returns FS_INDEFINIDO.
-        for (uint i = 0; i < (uint)TEnumFuncionScript.FS_NUM_MAX_FUNCIONES && NumFuncion == TEnumFuncionScript.FS_INDEFINIDO; i++)
+        for (uint i = 0; i < (uint)TEnumFuncionScript.FS_CANT_FUNCIONES_SCRIPT && NumFuncion == TEnumFuncionScript.FS_INDEFINIDO; i++)
         {
             if (Base.EqualStringNoCase(m_aTablaDescFunciones[i].pszLitFuncion, pszLit))
             {
@@ -155,7 +155,7 @@ public class CGestorFuncionesScript
     {
         string pszLit = "DESCONOCIDO"; // char*
 
-        if ((uint)NumFuncion < (uint)TEnumFuncionScript.FS_NUM_MAX_FUNCIONES)
+        if ((uint)NumFuncion < (uint)TEnumFuncionScript.FS_CANT_FUNCIONES_SCRIPT)
         {
             pszLit = m_aTablaDescFunciones[(int)NumFuncion].pszLitFuncion;
         }
@@ -173,7 +173,7 @@ public class CGestorFuncionesScript
     {
         TDescGrupoPar pDesc = null;
 
-        if ((uint)NumFuncion < (uint)TEnumFuncionScript.FS_NUM_MAX_FUNCIONES)
+        if ((uint)NumFuncion < (uint)TEnumFuncionScript.FS_CANT_FUNCIONES_SCRIPT)
         {
             pDesc = m_aTablaDescFunciones[(int)NumFuncion].DescGrupoPar;
         }
@@ -184,7 +184,7 @@ public class CGestorFuncionesScript
     {
         TTipoDatoScript TipoRet = TTipoDatoScript.TDS_INDEFINIDO;
 
-        if ((uint)NumFuncion < (uint)TEnumFuncionScript.FS_NUM_MAX_FUNCIONES)
+        if ((uint)NumFuncion < (uint)TEnumFuncionScript.FS_CANT_FUNCIONES_SCRIPT)
         {
             TipoRet = m_aTablaDescFunciones[(int)NumFuncion].TipoDatoDevuelto;
         }
@@ -224,7 +224,7 @@ public class CGestorFuncionesScript
     // implementación
     private static void LiberaVars()
     {
-        for (uint i = 0; i < (uint)TTipoDatoScript.TDS_NUMBER_OF_TYPES; i++)
+        for (uint i = 0; i < (uint)TTipoDatoScript.TDS_CANT_TIPOS; i++)
         {
             m_DatoRetFuncion[i].End();
         }
@@ -239,13 +239,13 @@ public class CGestorFuncionesScript
         {
             // Ajustar los valores de los elementos de la tabla para que nunca puedan referenciar a un elemento que estará más adelante
             // Se hará todo esto poniendo la c)rdenes de estos elementos de la tabla en el orden en el que se definen los identificadores de los sfs en el enum
-            for (int j = 0; j < (int)TEnumFuncionScript.FS_NUM_MAX_FUNCIONES; j++)
+            for (int j = 0; j < (int)TEnumFuncionScript.FS_CANT_FUNCIONES_SCRIPT; j++)
             {
                 if (m_aTablaDescFunciones[j].NumFuncion != (TEnumFuncionScript)j)
                 {
                     bool bYaIntercambiado = false;
 
-                    for (int k = j + 1; k < (int)TEnumFuncionScript.FS_NUM_MAX_FUNCIONES && !bYaIntercambiado; k++)
+                    for (int k = j + 1; k < (int)TEnumFuncionScript.FS_CANT_FUNCIONES_SCRIPT && !bYaIntercambiado; k++)
                     {
                         if (m_aTablaDescFunciones[k].NumFuncion == (TEnumFuncionScript)j)
                         {

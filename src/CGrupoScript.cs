@@ -292,7 +292,7 @@ public class CGrupoScript
             {
                 TCondicion pCondicion = m_pScriptDeGrupo.Linea_GetCondicion(i);
 
-                if (pCondicion != null && pCondicion.Tipo == TTipoCondicion.TC_EVENTO)
+                if (pCondicion != null && pCondicion.Tipo == TTipoCondicion.TCND_EVENTO)
                 {
                     uint uEv = Scripts_IncludeInterno.GetEventoCondicion(pCondicion);
 
@@ -727,7 +727,7 @@ public class CGrupoScript
         // can kill the victim. Otherwise another member able to kill is searched for.
         if (pAsesinoPreferente != null && BichoA_PuedeMatar_BichoB(pAsesinoPreferente, pBichoVictima))
         {
-            pAsesino.RecibeMensaje((uint)TiposMensaje.MENS_INTENTAMATARA, pBichoVictima);
+            pAsesino.RecibeMensaje((int)TMensaje.MSG_MATA_AL_BICHO, pBichoVictima);
             return;
         }
 
@@ -736,7 +736,7 @@ public class CGrupoScript
         
         if (pMiembroGS != null && pMiembroGS.HayPunteroValido())
         {
-            pMiembroGS.GetReceptorMensajes().RecibeMensaje((uint)TiposMensaje.MENS_INTENTAMATARA, pBichoVictima);
+            pMiembroGS.GetReceptorMensajes().RecibeMensaje((int)TMensaje.MSG_MATA_AL_BICHO, pBichoVictima);
         }
     }
 
@@ -753,7 +753,7 @@ public class CGrupoScript
         {
             // An event wait ends as soon as its event arrives, without waiting for the next Run to
             // test the condition.
-            if (m_pCondicionEspera.Tipo == TTipoCondicion.TC_EVENTO)
+            if (m_pCondicionEspera.Tipo == TTipoCondicion.TCND_EVENTO)
             {
                 if (Scripts_IncludeInterno.GetEventoCondicion(m_pCondicionEspera) == uEv)
                 {
@@ -764,7 +764,7 @@ public class CGrupoScript
         for (uint i = 0; i < m_uCantOCP; i++)
         {
             TCondicion pCondicion = m_aListaOCP[i].pCondicion;
-            if (pCondicion.Tipo == TTipoCondicion.TC_EVENTO)
+            if (pCondicion.Tipo == TTipoCondicion.TCND_EVENTO)
             {
                 TCondicion_Evento pCondEv = (TCondicion_Evento)pCondicion;
 
@@ -980,7 +980,7 @@ public class CGrupoScript
         // handling the message.
         pMsgPuedes.bPuedes = false;
 
-        pBichoA.RecibeMensaje((uint)TiposMensaje.MENS_PUEDESMATARA, pMsgPuedes);
+        pBichoA.RecibeMensaje((int)TMensaje.MSG_PUEDES_MATAR_AL_BICHO, pMsgPuedes);
 
         return (pMsgPuedes.bPuedes);
     }
@@ -1096,7 +1096,7 @@ public class CGrupoScript
             }
 
 
-            pMiembro.GetReceptorMensajes().RecibeMensaje((uint)TiposMensaje.MENS_EJECUTASCRIPT, pMensajeEjecutaScript);
+            pMiembro.GetReceptorMensajes().RecibeMensaje((int)TMensaje.MSG_EJECUTA_SCRIPT, pMensajeEjecutaScript);
             bLoHeLanzado = pMensajeEjecutaScript.bLanzado;
 
             // The parameters are ended once the message has been delivered, whether or not the
@@ -1126,7 +1126,7 @@ public class CGrupoScript
 
             if (pMiembro != null && pMiembro.HayPunteroValido())
             {
-                pMiembro.GetReceptorMensajes().RecibeMensaje((uint)TiposMensaje.MENS_FINALIZASCRIPT, null);
+                pMiembro.GetReceptorMensajes().RecibeMensaje((int)TMensaje.MSG_FINALIZA_SCRIPT, null);
 
                 // The member list records the finished script for each member that received the
                 // stop message.

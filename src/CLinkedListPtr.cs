@@ -333,7 +333,7 @@ public class CDatoListaScript : ISavRWSerialise
             // up to TDS_NUM_TIPOS_LISTA must find its own type in the matching slot, and that slot
             // must pair a list type with a simple type. The flag is only set when the whole table
             // passes, so a bad table is checked again on every Init and makes each Init fail.
-            for (TTipoDatoScript Tipo = TTipoDatoScript.TDS_LISTA_POSPREDEF; Tipo < TTipoDatoScript.TDS_NUM_TIPOS_LISTA; Tipo++)
+            for (TTipoDatoScript Tipo = TTipoDatoScript.TDS_LISTA_POSPREDEF; Tipo < TTipoDatoScript.TDS_CANT_TIPOS; Tipo++)
             {
                 if (ST_CorrTipoSimple[(int)Tipo - (int)TTipoDatoScript.TDS_LISTA_POSPREDEF].Tipo != Tipo)
                 {
@@ -756,7 +756,7 @@ public class CDatoScript : ISavRWSerialise
     public static bool EsTipoLista(TTipoDatoScript Tipo)
     {
         return ((Tipo >= TTipoDatoScript.TDS_LISTA_POSPREDEF) &&
-            (Tipo < TTipoDatoScript.TDS_NUM_TIPOS_LISTA));
+            (Tipo < TTipoDatoScript.TDS_CANT_TIPOS));
     }
 } // CDatoScript
 
