@@ -12,6 +12,9 @@ public static class Base
     public const int RET_FAIL = 1;
     public const int ERR_START = 2;
     public const int RET_REPEAT = 3;
+    // The success code under the names some callers use.
+    public const int S_OK = RET_OK;
+    public const int IERR_OK = RET_OK;
 
     public const int KEY_LBUTTON = 0x01;
     public const int KEY_RBUTTON = 0x02;

@@ -85,7 +85,7 @@ public class CAUDesactivarDetonador : CAcUsuario {
 			// Shows the disarm animation's representative frames so the character does not just
 			// stop abruptly.
 			m_pBicho.Anim_ActivaFramesRepresentativos(fgAnimPersonajeSec.SEC_DESARMA); // Se lo dejo para que los desactive al final.
-			m_pDetonador.RecibeMensaje((int)TTipoMsg.MENS_DESACTIVA_UN_DETONADOR,null);
+			m_pDetonador.RecibeMensaje((int)TMensaje.MSG_ACTUASOBRE,null);
 			PlaySonidoESA(m_pBicho,TTiposSonidos.TS_ORDEN_CUMPLIDA);
 		}
 		// The character cannot be pushed aside while at the detonator; this lets it be pushed
@@ -168,7 +168,7 @@ public class CAUDesactivarDetonador : CAcUsuario {
 	void Run_DesactivandoDetonador() {
         if (PuedoDesactivarDetonador()) {
             if (m_pComporUsuario.GetEstadoAnim() != CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO) {
-                m_pDetonador.RecibeMensaje((int)TTipoMsg.MENS_DESACTIVA_UN_DETONADOR,null);
+                m_pDetonador.RecibeMensaje((int)TMensaje.MSG_ACTUASOBRE,null);
                 // Set before deactivation so it does not send a second disarm message.
                 m_bDesactivado=true;
                 PlaySonidoESA(m_pBicho,TTiposSonidos.TS_ORDEN_CUMPLIDA); 

@@ -295,7 +295,7 @@ public class CAULanzarMolotov : CAcUsuario
             TMsgTeLanzo TeLanzo = new TMsgTeLanzo();
             TeLanzo.pBichoLanzador = m_pBicho;
             TeLanzo.DescPosLanzamiento.CopyFrom(m_Posicion);
-            pMolotov.RecibeMensaje((int)TTipoMsg.TELANZO, TeLanzo);
+            pMolotov.RecibeMensaje((int)TMensaje.MSG_TE_LANZO, TeLanzo);
         }
     }
 

@@ -400,7 +400,7 @@ public class CAULanzarTabaco : CAcUsuario
             TeLanzo.pBichoLanzador = m_pBicho;
             TeLanzo.DescPosLanzamiento.CopyFrom(m_DescPosTarget);
             TeLanzo.pTransfer = null;
-            pTabaco.RecibeMensaje((int)TTipoMsg.TELANZO, TeLanzo);
+            pTabaco.RecibeMensaje((int)TMensaje.MSG_TE_LANZO, TeLanzo);
             m_bLanzadoTabaco = true;
         }
     }

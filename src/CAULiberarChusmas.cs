@@ -304,7 +304,7 @@ public class CAULiberarChusmas : CAcUsuario
         if (puedoLiberarChusmas() == true)
         {
             // Le mandamos el mensaje al objeto de los chusmas de que le estan liberando
-            m_pChusmas.RecibeMensaje((int)TTipoMsg.INICIO_ESDE_QUITAR_CHUSMAS, null);
+            m_pChusmas.RecibeMensaje((int)TMensaje.MSG_JAULA_BAMBU_LIBERAR_PRISIONERO, null);
 
             m_pComporUsuario.PonSecuencia((uint)TAnimacionTotalNino.ANIM_NINO_QUITACHUSMAS);
 

@@ -41,7 +41,7 @@ public partial class CAlemanScript : CCompor {
     void SubRun_In_ArtilleroVolviendoACanon_GirandoCanon() {
         TMsgPilotoGira msg = new TMsgPilotoGira();
         msg.angAngulo.Set(m_AnguloInicialCanonDeArtillero);
-        m_pBichoCanonDeArtillero.RecibeMensaje((uint)TTipoMsg.PILOTO_GIRA, msg);
+        m_pBichoCanonDeArtillero.RecibeMensaje((int)TMensaje.MSG_COPILOTO_GIRA_CANION, msg);
         PonEnEstado_In_ArtilleroEstandoEnCanon();
     }
 
@@ -205,7 +205,7 @@ public partial class CAlemanScript : CCompor {
         // With no visible target the shot is abandoned and the soldier goes to searching in the
         // same call.
         if (m_TargetVisto_In_CAE.Asignado()) {
-            m_pBichoCanonDeArtillero.RecibeMensaje((uint)TTipoMsg.PILOTO_POSICION, m_TargetVisto_In_CAE.GetDescPos().Posicion);
+            m_pBichoCanonDeArtillero.RecibeMensaje((int)TMensaje.MSG_COPILOTO_DISPARA_PUNTO, m_TargetVisto_In_CAE.GetDescPos().Posicion);
         } else {
             PonEnSubEstado_In_ConductorArmaEstatica_BuscandoEnemigo();
         }
@@ -238,7 +238,7 @@ public partial class CAlemanScript : CCompor {
 
         TMsgPilotoGira msg = new TMsgPilotoGira();
         msg.angAngulo.Set(m_AnguloInicialCanonDeArtillero);
-        m_pBichoCanonDeArtillero.RecibeMensaje((uint)TTipoMsg.PILOTO_GIRA, msg);            
+        m_pBichoCanonDeArtillero.RecibeMensaje((int)TMensaje.MSG_COPILOTO_GIRA_CANION, msg);            
     }
 
     void PonEnSubEstado_In_ConductorArmaEstatica_GirandoHaciaSonido(TVector3 v3PosDest) {
@@ -257,7 +257,7 @@ public partial class CAlemanScript : CCompor {
         // small offsets leave the gun still; the 50-tick timer below is armed either way, so the
         // sub-state still times out into searching.
         if (angDif.EsMayorQue(TAngulo.MakeAnguloGrados(5.0f))) { // 5 grados de margen de error.
-            m_pBichoCanonDeArtillero.RecibeMensaje((uint)TTipoMsg.PILOTO_GIRA, msg);
+            m_pBichoCanonDeArtillero.RecibeMensaje((int)TMensaje.MSG_COPILOTO_GIRA_CANION, msg);
         }
         m_nTimer_In_ConductorArmaEstatica = 50;
     }
@@ -334,7 +334,7 @@ public partial class CAlemanScript : CCompor {
                         // with his own weapon.
                         default:
                             if (m_SubEstadoIn != TSubEstadoIndep.SSTI_CAE_YENDO_A_ARMA) {
-                                m_pBichoCanonDeArtillero.RecibeMensaje((uint)TTipoMsg.PILOTO_FRENA, null);
+                                m_pBichoCanonDeArtillero.RecibeMensaje((int)TMensaje.MSG_COPILOTO_PARA_CANION, null);
                             }
                             PonEnModo_Independiente_DisparandoTarget(Sensacion.TargetVisto);
 
@@ -496,7 +496,7 @@ public partial class CAlemanScript : CCompor {
         // aimed and no turn is sent.
         TAngulo angDif = msg.angAngulo.GetDistancia(m_pBicho.GetAngulo());
         if (angDif.EsMayorQue(TAngulo.MakeAnguloGrados(5.0f))) { // 5 grados de margen de error.
-            m_pBichoCanonDeArtillero.RecibeMensaje((uint)TTipoMsg.PILOTO_GIRA, msg);
+            m_pBichoCanonDeArtillero.RecibeMensaje((int)TMensaje.MSG_COPILOTO_GIRA_CANION, msg);
             m_bConductorArmaEstatica_EstaEncaradaATarget = false;
         } else {
             m_bConductorArmaEstatica_EstaEncaradaATarget = true;

@@ -112,14 +112,14 @@ public partial class CAlemanScript : CCompor
 					CBicho cBicho = this.m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOTELLA_NARCOTIZADA, null);
 					if (cBicho != null)
 					{
-						this.m_pBicho.RecibeMensaje(TTipoMensaje.MSG_POSAR_EN_SUELO, cBicho);
+						this.m_pBicho.RecibeMensaje(TMensaje.MSG_TOMA_UN_TRAGUITO, cBicho);
 					}
 					else
 					{
 						cBicho = this.m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOTELLA, null);
 						if (cBicho != null)
 						{
-							this.m_pBicho.RecibeMensaje(TTipoMensaje.MSG_POSAR_EN_SUELO, cBicho);
+							this.m_pBicho.RecibeMensaje(TMensaje.MSG_TOMA_UN_TRAGUITO, cBicho);
 						}
 					}
 				}
@@ -128,7 +128,7 @@ public partial class CAlemanScript : CCompor
 					CBicho bichoDeTipo = this.m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_TABACO, null);
 					if (bichoDeTipo != null)
 					{
-						this.m_pBicho.RecibeMensaje(TTipoMensaje.MSG_ESTAS_URGIDO, bichoDeTipo);
+						this.m_pBicho.RecibeMensaje(TMensaje.MSG_FUMATE_UN_PITILLO, bichoDeTipo);
 					}
 				}
 			}
@@ -227,7 +227,7 @@ public partial class CAlemanScript : CCompor
 							TPasajero value = first.Value;
 							if (value != null && value.pBicho != null && value.pBicho != _pBichoOriginal)
 							{
-								value.pBicho.RecibeMensaje(TTipoMensaje.MSG_NARCOTIZALO, null);
+								value.pBicho.RecibeMensaje(TMensaje.MSG_PONTE_EN_MODO_NARCOTIZADO, null);
 							}
 							first = first.Next;
 						}

@@ -411,12 +411,12 @@ public class CDetectorColisiones {
                 // Entries of pLista always have a volume, because ExtraeSubListasChocables only
                 // inserts bichos with m_pVolColision.
                 if (CVolColision.SiIntersecanVolumenes(pVol, vPosDummy, AnguloDummy, pVolOtroBicho, pOtroBicho.m_DescPos.Posicion, pOtroBicho.GetAngulo())) {
-                    pBichoDummy.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_DUMMY_CONTRA_BICHO, pOtroBicho);
+                    pBichoDummy.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA_DE_MI_DUMMY, pOtroBicho);
                     if (pBichoDummy.GetMotor() != null) {
                         pBichoDummy.GetMotor().RecibeColisionPeatones(pOtroBicho);
                     }
 
-                    pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_CONTRA_BICHO, pBichoDummy);
+                    pOtroBicho.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA, pBichoDummy);
                     if (pOtroBicho.GetMotor() != null) {
                         // The other bicho is told about a pedestrian collision or a non-pedestrian
                         // collision depending on the motor type of the dummy's bicho.
@@ -461,10 +461,10 @@ public class CDetectorColisiones {
                 if (CVolColision.IntersecanEnZ(pBicho.m_DescPos.Posicion.z, fAlturaMax, pOtroBicho.m_DescPos.Posicion.z, fOtraAlturaMax)
                     && pOtroBicho.GetMotor().GetNoEmpujarA() != pBicho
                     && pBicho.GetMotor().GetNoEmpujarA() != pOtroBicho) {
-                    pBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_CONTRA_BICHO, pOtroBicho);
+                    pBicho.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA, pOtroBicho);
                     pBicho.GetMotor().RecibeColisionPeatones(pOtroBicho);
 
-                    pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_CONTRA_BICHO, pBicho);
+                    pOtroBicho.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA, pBicho);
                     pOtroBicho.GetMotor().RecibeColisionPeatones(pBicho);
                 }
             }
@@ -486,12 +486,12 @@ public class CDetectorColisiones {
                 CVolColision pVolOtroBicho = (pOtroBicho != null) ? pOtroBicho.GetVolColision() : null;
                 if (pOtroBicho != null && pVolOtroBicho != null
                     && CVolColision.SiIntersecanVolumenes(pVol, pBicho.m_DescPos.Posicion, pBicho.GetAngulo(), pVolOtroBicho, pOtroBicho.m_DescPos.Posicion, pOtroBicho.GetAngulo())) {
-                    pBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_CONTRA_BICHO, pOtroBicho);
+                    pBicho.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA, pOtroBicho);
                     if (pBicho.GetMotor() != null) {
                         pBicho.GetMotor().RecibeColisionPeatones(pOtroBicho);
                     }
 
-                    pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_CONTRA_BICHO, pBicho);
+                    pOtroBicho.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA, pBicho);
                     if (pOtroBicho.GetMotor() != null) {
                         pOtroBicho.GetMotor().RecibeColisionNoPeatones(pBicho);
                     }
@@ -515,12 +515,12 @@ public class CDetectorColisiones {
                     CVolColision pVolOtroBicho = (pOtroBicho != null) ? pOtroBicho.GetVolColision() : null;
                     if (pVolOtroBicho != null
                         && CVolColision.SiIntersecanVolumenes(pVol, pBicho.m_DescPos.Posicion, pBicho.GetAngulo(), pVolOtroBicho, pOtroBicho.m_DescPos.Posicion, pOtroBicho.GetAngulo())) {
-                        pBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_CONTRA_BICHO, pOtroBicho);
+                        pBicho.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA, pOtroBicho);
                         if (pBicho.GetMotor() != null) {
                             pBicho.GetMotor().RecibeColisionPeatones(pOtroBicho);
                         }
 
-                        pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_CONTRA_BICHO, pBicho);
+                        pOtroBicho.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA, pBicho);
                         if (pOtroBicho.GetMotor() != null) {
                             pOtroBicho.GetMotor().RecibeColisionNoPeatones(pBicho);
                         }
@@ -582,7 +582,7 @@ public class CDetectorColisiones {
                 MsgImpato.Impacto.pImpacto.Set(CImpacto.TTipoImpacto.IMPACTO_SALVAJE);
                 MsgImpato.AnguloImpacto.CopyFrom(vAux);
 
-                pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_IMPACTO_ANGULAR, MsgImpato);
+                pOtroBicho.RecibeMensaje((int)TMensaje.MSG_IMPACTO_ANGULAR, MsgImpato);
             }
             item = item.Next;
         }
@@ -717,7 +717,7 @@ public class CDetectorColisiones {
                                                 // vehicle's position, not from the bicho that
                                                 // receives the message.
                                                 m_DescPosEscape.pSector = pBicho.GetSector().GetMapa().FindSectorDirec(pBicho.m_DescPos.Posicion, m_DescPosEscape.Posicion, pBicho.GetSector());
-                                                pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_ZONA_PELIGROSA, m_DescPosEscape);
+                                                pOtroBicho.RecibeMensaje((int)TMensaje.MSG_ESTAS_EN_ZONA_DE_ATROPELLO, m_DescPosEscape);
                                             }
                                         }
 
@@ -734,7 +734,7 @@ public class CDetectorColisiones {
                                             if (fAlturaEnemigo >= fMinAltura && fAlturaEnemigo <= fMaxAltura) {
                                                 pZonaAviso.CalculaPuntoEscapeDetras(pOtroBicho, ref m_DescPosEscape.Posicion);
                                                 m_DescPosEscape.pSector = pBicho.GetSector().GetMapa().FindSectorDirec(pBicho.m_DescPos.Posicion, m_DescPosEscape.Posicion, pBicho.GetSector());
-                                                pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_ZONA_PELIGROSA, m_DescPosEscape);
+                                                pOtroBicho.RecibeMensaje((int)TMensaje.MSG_ESTAS_EN_ZONA_DE_ATROPELLO, m_DescPosEscape);
                                             }
                                         }
 
@@ -752,7 +752,7 @@ public class CDetectorColisiones {
                                                 if (fAlturaEnemigo >= fMinAltura && fAlturaEnemigo <= fMaxAltura) {
                                                     pZonaAviso.CalculaPuntoEscapeDelante(pOtroBicho, ref m_DescPosEscape.Posicion);
                                                     m_DescPosEscape.pSector = pBicho.GetSector().GetMapa().FindSectorDirec(pBicho.m_DescPos.Posicion, m_DescPosEscape.Posicion, pBicho.GetSector());
-                                                    pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_ZONA_PELIGROSA, m_DescPosEscape);
+                                                    pOtroBicho.RecibeMensaje((int)TMensaje.MSG_ESTAS_EN_ZONA_DE_ATROPELLO, m_DescPosEscape);
                                                 }
                                             }
 
@@ -768,7 +768,7 @@ public class CDetectorColisiones {
                                                 if (fAlturaEnemigo >= fMinAltura && fAlturaEnemigo <= fMaxAltura) {
                                                     pZonaAviso.CalculaPuntoEscapeDetras(pOtroBicho, ref m_DescPosEscape.Posicion);
                                                     m_DescPosEscape.pSector = pBicho.GetSector().GetMapa().FindSectorDirec(pBicho.m_DescPos.Posicion, m_DescPosEscape.Posicion, pBicho.GetSector());
-                                                    pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_ZONA_PELIGROSA, m_DescPosEscape);
+                                                    pOtroBicho.RecibeMensaje((int)TMensaje.MSG_ESTAS_EN_ZONA_DE_ATROPELLO, m_DescPosEscape);
                                                 }
                                             }
                                         }
@@ -894,7 +894,7 @@ public class CDetectorColisiones {
                                         if (pSectorDeducido != null) {
                                             m_DescPosEscape.Posicion = vPuntoEscape;
                                             m_DescPosEscape.pSector = pSectorDeducido;
-                                            pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_ZONA_PELIGROSA, m_DescPosEscape);
+                                            pOtroBicho.RecibeMensaje((int)TMensaje.MSG_ESTAS_EN_ZONA_DE_ATROPELLO, m_DescPosEscape);
                                         }
                                     }
                                 }
@@ -1421,13 +1421,13 @@ public class CDetectorColisiones {
     void NotificaColision(CBicho _pBicho, CBicho _pOtroBicho) {
         /* Notificamos la colisión a los dos bichos. */
         CBicho pAux = _pOtroBicho;
-        _pBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_CONTRA_BICHO, pAux);
+        _pBicho.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA, pAux);
         if (_pBicho.GetMotor() != null) {
             _pBicho.GetMotor().RecibeColisionNoPeatones(pAux);
         }
 
         pAux = _pBicho;
-        _pOtroBicho.RecibeMensaje((uint)TTipoMensaje.MSG_GOLPE_CONTRA_BICHO, pAux);
+        _pOtroBicho.RecibeMensaje((int)TMensaje.MSG_COLISION_DINAMICA, pAux);
         if (_pOtroBicho.GetMotor() != null) {
             _pOtroBicho.GetMotor().RecibeColisionNoPeatones(pAux);
         }

@@ -30,25 +30,25 @@ public partial class CEntePatrulla : CEnte
 			{
 			case TOrden.TTipoOrden.VE_A_PUNTO:
 			case TOrden.TTipoOrden.VE_A_PUNTO_EN_FORMACION:
-				pDetenido.RecibeMensaje((int)TTipoMensaje.TM_VE_A_PUNTO, Orden.DescPos);
+				pDetenido.RecibeMensaje((int)TMensaje.MSG_PATRULLA_VE_A_PUNTO, Orden.DescPos);
 				break;
 
 			case TOrden.TTipoOrden.VE_A_PUNTO_Y_ENCARA:
 				TMsgVeAPuntoYEncara msgVeAPuntoYEncara = new TMsgVeAPuntoYEncara();
 				msgVeAPuntoYEncara.DescPos.CopyFrom(Orden.GetDescPos());
 				msgVeAPuntoYEncara.Orientacion.CopyFrom(Orden.GetAngulo());
-				pDetenido.RecibeMensaje((int)TTipoMensaje.TM_VE_A_PUNTO_Y_ENCARA, msgVeAPuntoYEncara);
+				pDetenido.RecibeMensaje((int)TMensaje.MSG_PATRULLA_VE_A_PUNTO_Y_ENCARA, msgVeAPuntoYEncara);
 				break;
 
 			case TOrden.TTipoOrden.ENTRA_EN_CARCEL:
-				pDetenido.RecibeMensaje((int)TTipoMensaje.TM_ENTRA_EN_CARCEL, Orden.pBicho);
+				pDetenido.RecibeMensaje((int)TMensaje.MSG_PATRULLA_ENTRA_EN_CARCEL, Orden.pBicho);
 				break;
 
 			case TOrden.TTipoOrden.VE_A_TARGET:
 			case TOrden.TTipoOrden.PASA_POR_TRANSFER:
 			// Any other order type frees the prisoner instead of moving it.
 			default:
-				pDetenido.RecibeMensaje((int)TTipoMensaje.TM_LIBERA, null);
+				pDetenido.RecibeMensaje((int)TMensaje.MSG_PATRULLA_DEJAS_DE_ESTAR_DETENIDO, null);
 				break;
 			}
 		}
@@ -366,7 +366,7 @@ public partial class CEntePatrulla : CEnte
 		MsgTypeContainer pMsg = new MsgTypeContainer(false);
 		if(pDetenido != null)
 		{
-			pDetenido.RecibeMensaje((int)TTipoMensaje.TM_HAY_ALGO_PARA_MI, pMsg);
+			pDetenido.RecibeMensaje((int)TMensaje.MSG_PATRULLA_QUERY_HAS_CUMPLIDO, pMsg);
 		}
 		return pMsg.m_bool;
 	}

@@ -1,3 +1,5 @@
+using static CIntendenciaLocal;
+
 public class CIntendencia : ISavRWSerialise
 {
 	/// <summary>

@@ -3,7 +3,7 @@ public class CIntendenciaLocal {
     /// These values must match GetId() in each subclass and the position of each entry in
     /// st_aInfoIntLocal.
     /// </summary>
-    private enum Local : uint {
+    public enum Local : uint {
         IL_NINGUNA = 0u,
         IL_BU = 1u,
         IL_CZ = 2u,

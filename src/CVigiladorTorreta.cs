@@ -116,7 +116,7 @@ public class CVigiladorTorreta : ISavRWSerialise
                 {
                     // The vehicle is told to stop only when a turn is in progress; in every case
                     // the order ends as fulfilled, not failed.
-                    m_pVehiculo.RecibeMensaje((int)TTipoMens.MSG_PARA_GIRO, null);
+                    m_pVehiculo.RecibeMensaje((int)TMensaje.MSG_PILOTO_PARA_TORRETA, null);
 
                     break;
                 }
@@ -137,7 +137,7 @@ public class CVigiladorTorreta : ISavRWSerialise
 
         GiraAng.fVelAngular = VEL_ANGULAR;
 
-        m_pVehiculo.RecibeMensaje((int)TTipoMens.MSG_PILOTO_GIRA, GiraAng);
+        m_pVehiculo.RecibeMensaje((int)TMensaje.MSG_PILOTO_GIRA_TORRETA, GiraAng);
 
         m_Estado = TEstado.ST_GIRANDO;
         m_EstadoEjec = TEstadoEjec.STE_EJECUTANDO;
@@ -151,7 +151,7 @@ public class CVigiladorTorreta : ISavRWSerialise
         GiraAng.angAngulo.CopyFrom(Angulo);
         GiraAng.fVelAngular = VEL_ANGULAR;
 
-        m_pVehiculo.RecibeMensaje((int)TTipoMens.MSG_PILOTO_GIRA, GiraAng);
+        m_pVehiculo.RecibeMensaje((int)TMensaje.MSG_PILOTO_GIRA_TORRETA, GiraAng);
 
         m_Estado = TEstado.ST_GIRANDO;
         m_EstadoEjec = TEstadoEjec.STE_EJECUTANDO;
@@ -181,7 +181,7 @@ public class CVigiladorTorreta : ISavRWSerialise
         GiraAng.angAngulo.SetResta(GiraAng.angAngulo, m_pVehiculo.GetAngulo());
         GiraAng.fVelAngular = VEL_ANGULAR;
 
-        m_pVehiculo.RecibeMensaje((int)TTipoMens.MSG_PILOTO_GIRA, GiraAng);
+        m_pVehiculo.RecibeMensaje((int)TMensaje.MSG_PILOTO_GIRA_TORRETA, GiraAng);
 
         m_Estado = TEstado.ST_GIRANDO;
         m_EstadoEjec = TEstadoEjec.STE_EJECUTANDO;
@@ -215,7 +215,7 @@ public class CVigiladorTorreta : ISavRWSerialise
 
         // Unlike the other orders, the state is set before the message is sent; nothing between
         // the two depends on the order.
-        m_pVehiculo.RecibeMensaje((int)TTipoMens.MSG_PILOTO_GIRA, GiraAng);
+        m_pVehiculo.RecibeMensaje((int)TMensaje.MSG_PILOTO_GIRA_TORRETA, GiraAng);
     }
     public bool EstaEncaradoABicho(CBicho pBicho)
     {
