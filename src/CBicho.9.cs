@@ -35,6 +35,30 @@ public class TInfoAccesoCable
 
 public partial class CBicho : CReceptorMensajes
 {
+    /// <summary>
+    /// Factions (GetTipoBando, a uint) under the names the shooting code and the vehicles use: the
+    /// player's side is the allies (TipoBando.TBA_ALIADO); a wreck that must no longer count as an
+    /// ally (INFECTED) goes to the neutral faction.
+    /// </summary>
+    public static class TTipoBando
+    {
+        public const uint ALIADO = TipoBando.TBA_ALIADO;
+        public const uint TB_ALIADO = TipoBando.TBA_ALIADO;
+        public const uint JUGADOR_1 = TipoBando.TBA_ALIADO;
+        public const uint ALEMAN = TipoBando.TBA_ALEMAN;
+        public const uint TB_ALEMAN = TipoBando.TBA_ALEMAN;
+        public const uint INFECTED = TipoBando.TBA_NEUTRAL;
+    }
+
+    // A pedestrian's activity (CMotorPeaton.m_uTipoActividad) under the names CMotorPeaton's mode
+    // changes use; swimming ends in the horizontal activity, as CGestorCambioModo's table has it.
+    public const uint ACTIVIDAD_Normal = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL;
+    public const uint ACTIVIDAD_Nadando = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL;
+    public const uint ACTIVIDAD_AndandoDeLado = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL_DE_LADO;
+    public const uint ACTIVIDAD_Estatico = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ESTATICA;
+    public const uint ACTIVIDAD_Habitaculo = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HABITACULO;
+    public const uint ACTIVIDAD_TransicionEntreModos = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_CAMBIANDO_MODO;
+
     public enum TColorPuntoLibreta
     {
         COLORPUNTOLIBRETA_INDEFINIDO = 0,

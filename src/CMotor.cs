@@ -52,6 +52,37 @@ public class CMotor
         MOV_ENCARAM_INICIAL = 4,
     }
 
+    /// <summary>
+    /// A pedestrian's activity (CMotorPeaton.m_uTipoActividad, a uint) under the names some of its
+    /// code uses. Those that name a CMotorPeaton.TipoActividad are that activity (the normal, still
+    /// one is ACTIVIDAD_HORIZONTAL, the activity walking postures end in); the others take the
+    /// numbers after that enum's, in the order the code lists them.
+    /// </summary>
+    public static class TTipoActividad
+    {
+        public const uint TA_NORMAL = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL;
+        public const uint ACT_QUIETO = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL;
+        public const uint TA_PEGADO_ESQUINA = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ESQUINA;
+        public const uint TA_CAMINANDO_POR_CABLE = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_PASANDO_CABLE;
+        public const uint ACT_PASANDO_CABLE = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_PASANDO_CABLE;
+        public const uint TA_PEGADO_PARED = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_PEGADO_PARED;
+        public const uint TA_TREPANDO_POSTE = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_TREPANDO_POSTE;
+        public const uint TA_MICROCAMBIO_POSTURA = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_CAMBIANDO_MODO;
+        public const uint ACT_CAMBIO_MODO = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_CAMBIANDO_MODO;
+        public const uint TA_PEGADO_FACHADA = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_FACHADA;
+        public const uint ACT_EN_FACHADA = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_FACHADA;
+        public const uint ACT_EXTERIOR_HABITACULO = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_EXTERIOR_HABITACULO;
+        public const uint ACT_EN_VEHICULO = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HABITACULO;
+        public const uint ACT_ESTATICO3D = 20;
+        public const uint ACT_JUGANDO_BOLA = 21;
+        public const uint ACT_VIGILANDO_TERRENO = 22;
+        public const uint ACT_EXPLORADOR = 23;
+        public const uint ACT_EN_GLOBO = 24;
+        public const uint ACT_CANAL = 25;
+        public const uint ACT_INMOVILIZADO = 26;
+        public const uint TA_DANDO_VOLTA_CABLE = 27;
+    }
+
     public enum TEstado
     {
         ST_SIN_HACER_NADA,        //No se le ha mandado hacer nada

@@ -231,7 +231,9 @@ public partial class CMotorPeaton : CMotor
         ACTIVIDAD_EXTERIOR_HABITACULO,
         ACTIVIDAD_HABITACULO,
         ACTIVIDAD_ARRASTRANDO_CABLE_GARFIO,
-        ACTIVIDAD_NO_ESPECIFICA
+        ACTIVIDAD_NO_ESPECIFICA,
+        // Walking is the horizontal activity, under the name some callers use.
+        ACTIVIDAD_ANDAR = ACTIVIDAD_HORIZONTAL
     }
     private enum TFinGotoBusc
     {
