@@ -20,8 +20,6 @@ using UnityEngine.ResourceManagement.Diagnostics;
 using TMPro;
 
 public class OriginalGame : MonoBehaviour {
-    // Which volume setting a sound follows (Unknown follows none).
-    public enum VolumeType { Unknown, Music, Sfx, AlliedSoldier, Briefing }
 
 // <summary>
 //      Steam Support
