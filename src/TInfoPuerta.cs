@@ -3,6 +3,30 @@
 
 public class TInfoPuerta
 {
+	/// <summary>
+	/// GetTipoPuerta's numbers (global::TTipoPuerta) under the names the cursors switch on, each
+	/// matched by the cursor it shows: a hole for the window and low porthole kinds, a passage for
+	/// the passage between interiors, a door for the plain door, the water vehicle for the water
+	/// door, the air vehicle for the plane door, a ladder for the ladder door.
+	/// </summary>
+	public static class TTipoPuerta
+	{
+		public const int PUERTA_FISICA = (int)global::TTipoPuerta.TIPOPTA_PUERTA;
+		public const int TIPO_NORMAL = (int)global::TTipoPuerta.TIPOPTA_PUERTA;
+		public const int PUERTA_DERRIBABLE = (int)global::TTipoPuerta.TIPOPTA_PASO_ENTRE_INTERIORES;
+		public const int TIPO_AUTOTRANS = (int)global::TTipoPuerta.TIPOPTA_PASO_ENTRE_INTERIORES;
+		public const int PUERTA_VENTANA = (int)global::TTipoPuerta.TIPOPTA_AGUJERO;
+		public const int TIPO_PORTILLOVENT = (int)global::TTipoPuerta.TIPOPTA_AGUJERO;
+		public const int PUERTA_SECTORIAL = (int)global::TTipoPuerta.TIPOPTA_AVION;
+		public const int TIPO_ESCOTILLA = (int)global::TTipoPuerta.TIPOPTA_AVION;
+		public const int PUERTA_ROTA = (int)global::TTipoPuerta.TIPOPTA_PUERTA_SUBMARINA_AGACHADO;
+		public const int TIPO_PORTILLOVENTABJO = (int)global::TTipoPuerta.TIPOPTA_PUERTA_SUBMARINA_AGACHADO;
+		public const int PUERTA_HIDROFOIL = (int)global::TTipoPuerta.TIPOPTA_PUERTA_ACUATICA;
+		public const int TIPO_COMPUERTA = (int)global::TTipoPuerta.TIPOPTA_PUERTA_ACUATICA;
+		public const int PUERTA_ESCALA = (int)global::TTipoPuerta.TIPOPTA_PUERTA_ESCALA;
+		public const int TIPO_ESCALA = (int)global::TTipoPuerta.TIPOPTA_PUERTA_ESCALA;
+	}
+
 	public const int ME_NINGUNO	=  0;
 	public const int ME_ANDAR	=  1;
 	public const int ME_BUCEAR	=  2;

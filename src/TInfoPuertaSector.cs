@@ -3,6 +3,20 @@ using UnityEngine;
 /// Clase interna que almacena informacion sobre puertas de sector
 public class TInfoPuertaSector
 {
+	/// <summary>
+	/// GetTipoPuerta's numbers under the names the cursors switch on, as TInfoPuerta.TTipoPuerta has
+	/// them.
+	/// </summary>
+	public static class TTipoPuerta
+	{
+		public const int TIPO_NORMAL = TInfoPuerta.TTipoPuerta.TIPO_NORMAL;
+		public const int TIPO_AUTOTRANS = TInfoPuerta.TTipoPuerta.TIPO_AUTOTRANS;
+		public const int TIPO_PORTILLOVENT = TInfoPuerta.TTipoPuerta.TIPO_PORTILLOVENT;
+		public const int TIPO_PORTILLOVENTABJO = TInfoPuerta.TTipoPuerta.TIPO_PORTILLOVENTABJO;
+		public const int TIPO_ESCOTILLA = TInfoPuerta.TTipoPuerta.TIPO_ESCOTILLA;
+		public const int TIPO_COMPUERTA = TInfoPuerta.TTipoPuerta.TIPO_COMPUERTA;
+	}
+
 	// Estados p?blicos
     public bool babierta;
     public bool bbloqueada;
