@@ -51,9 +51,10 @@ public partial class CBicho : CReceptorMensajes
     }
 
     // A pedestrian's activity (CMotorPeaton.m_uTipoActividad) under the names CMotorPeaton's mode
-    // changes use; swimming ends in the horizontal activity, as CGestorCambioModo's table has it.
+    // changes use; ACTIVIDAD_Nadando is what a diver gets, the 3D activity that CGestorCambioModo's
+    // table ends diving in.
     public const uint ACTIVIDAD_Normal = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL;
-    public const uint ACTIVIDAD_Nadando = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL;
+    public const uint ACTIVIDAD_Nadando = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_3DFREE;
     public const uint ACTIVIDAD_AndandoDeLado = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL_DE_LADO;
     public const uint ACTIVIDAD_Estatico = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ESTATICA;
     public const uint ACTIVIDAD_Habitaculo = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HABITACULO;

@@ -599,6 +599,14 @@ public partial class Misc
   static CLinkedListPtrIterator<TInfoBichoLlevado> s_TInfoBichoLlevado_Iter = new CLinkedListPtrIterator<TInfoBichoLlevado>();
 
 
+  // Sector validity criteria of a pedestrian (CMotorPeaton.SetCriterioValidezSectores): the
+  // CMotorPeaton.TiposFuncionVolumenValido a walking, crouched (with or without crossing wire
+  // fences) or diving character uses.
+  public const uint CRITERIO_VALIDEZ_SECTORES_NORMAL = (uint)CMotorPeaton.TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO;
+  public const uint CRITERIO_VALIDEZ_SECTORES_PUEDE_SER_INTERIOR = (uint)CMotorPeaton.TiposFuncionVolumenValido.PF_VOLVALIDO_AGACHADO;
+  public const uint CRITERIO_VALIDEZ_SECTORES_SIN_OBSTACULOS = (uint)CMotorPeaton.TiposFuncionVolumenValido.PF_VOLVALIDO_AGACHADO_ALAMBRADA;
+  public const uint CRITERIO_VALIDEZ_SECTORES_SUBACUATICO = (uint)CMotorPeaton.TiposFuncionVolumenValido.PF_VOLVALIDO_BUCEANDO;
+
   private enum TTipoDisparo
   {  
   	TDISP_NULO = 0, // Disparo nulo
