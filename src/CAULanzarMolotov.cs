@@ -151,7 +151,7 @@ public class CAULanzarMolotov : CAcUsuario
             // the inventory.
             if (pContenedor.GetNumBichosDeTipo(TipoBicho.TPB_MOLOTOV) != 0)
                 if (m_uEstado != (int)TEstado.E_LANZANDO)
-                    pInfoAliado.FlagsLleva.SetFlagNum((uint)(TFlagsInfoAliado.Val.IA_LLEVA_MOLOTOV));
+                    pInfoAliado.FlagsLleva.SetFlagNum((uint)(TInfoAliado.FL_LLEVA_MOLOTOV));
         }
     }
 
@@ -275,7 +275,7 @@ public class CAULanzarMolotov : CAcUsuario
     private void ordenLanzar()
     {
         // Inicia anim de lanzar molotov
-        m_pComporUsuario.PonSecuencia((uint)TAnimacionTotalNino.ANIM_NINO_LANZAMOLOTOV);
+        m_pComporUsuario.PonSecuencia((uint)Sequence.SEC_LANZA_GRANADA);
         // Restart the countdown at each throw so a repeated order gets the full delay.
         m_uRetardo = RETARDO_LANZAR;
 

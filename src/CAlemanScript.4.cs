@@ -215,7 +215,7 @@ public partial class CAlemanScript : CCompor
 			{
 				CHabitaculo habitaculo = bichoHabitaculoEnElQueEsta.GetHabitaculo();
 				// With a single passenger there is nobody else to affect. The original creature is
-				// skipped when walking the list, so it gets no MSG_NARCOTIZALO from here.
+				// skipped when walking the list, so it gets no MSG_PONTE_EN_MODO_NARCOTIZADO from here.
 				if (habitaculo != null && habitaculo.GetNumPasajeros() > 1u)
 				{
 					CLinkedList<TPasajero> listaPasajeros = habitaculo.GetListaPasajeros();

@@ -1,5 +1,5 @@
 /// <summary>
-/// Result codes under the name some callers use: nERR_SUCCESS is Base.RET_OK.
+/// Result codes of some components' Init/Attach (bombs, lamp, route focus): success is Base.RET_OK.
 /// </summary>
 public static class CErroresCodigo
 {

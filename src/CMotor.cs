@@ -1233,25 +1233,25 @@ public class CMotor
 		// "within 1" test.
 		m_uTickActualEstadoTeclas = (uint)Globals.g_pJuego.GetVueltaPartida();
 
-		if ((uTeclasPulsadas & CJugador.TCL_TURBO) != 0)
+		if ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0)
 		{
 			KeyTurbo();
 		}
-		if ((uTeclasPulsadas & CJugador.TCL_SUPER_TURBO) != 0)
+		if ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0)
 		{
 			KeySuperTurbo();
 		}
 		// Opposite keys cancel each other: forward and reverse together fire neither KeyAcelera
 		// nor KeyFrena. The same holds for left/right and up/down.
-		if (((uTeclasPulsadas & CJugador.TCL_AVANCE) != 0) && ((uTeclasPulsadas & CJugador.TCL_RETROCESO) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0))
 		{
 			KeyAcelera();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_RETROCESO) != 0) && ((uTeclasPulsadas & CJugador.TCL_AVANCE) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0))
 		{
 			KeyFrena();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_IZQUIERDA) != 0) && ((uTeclasPulsadas & CJugador.TCL_DERECHA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0))
 		{
 			// Reverse movement is kept when a turn key is pressed right after reverse was
 			// released, within one turn. Steering just after backing up keeps the body moving
@@ -1266,7 +1266,7 @@ public class CMotor
 			m_uCntrMantenerMovimientoHaciaAtras = 2;
 			KeyIzquierda();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_DERECHA) != 0) && ((uTeclasPulsadas & CJugador.TCL_IZQUIERDA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0))
 		{
 			if (EstabaActivaKeyFrena() && !EstaActivaKeyFrena() && m_uTickActualEstadoTeclas - m_uTickAntiguoEstadoTeclas <= 1)
 			{
@@ -1275,11 +1275,11 @@ public class CMotor
 			m_uCntrMantenerMovimientoHaciaAtras = 2;
 			KeyDerecha();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_ARRIBA) != 0) && ((uTeclasPulsadas & CJugador.TCL_ABAJO) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0))
 		{
 			KeyArriba();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_ABAJO) != 0) && ((uTeclasPulsadas & CJugador.TCL_ARRIBA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0))
 		{
 			KeyAbajo();
 		}
@@ -2515,12 +2515,12 @@ public class CMotor
                                 {
                                     OtrosBichosImpidenMoverme_MsgImpacto.pBicho = pBicho;
 
-                                    pBicho.RecibeMensaje(TMensaje.MSG_CONTACTO, OtrosBichosImpidenMoverme_MsgImpacto);
+                                    pBicho.RecibeMensaje((int)TMensaje.MSG_CONTACTO, OtrosBichosImpidenMoverme_MsgImpacto);
                                 }
                                 else
                                 {
                                     OtrosBichosImpidenMoverme_MsgImpacto.pBicho = m_pBicho;
-                                    m_pBicho.RecibeMensaje(TMensaje.MSG_CONTACTO, OtrosBichosImpidenMoverme_MsgImpacto);
+                                    m_pBicho.RecibeMensaje((int)TMensaje.MSG_CONTACTO, OtrosBichosImpidenMoverme_MsgImpacto);
                                 }
                             }
                         } //Fin comprobación para destrucción
@@ -2796,7 +2796,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyAcelera()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_AVANCE) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_RETROCESO) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2804,7 +2804,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyFrena()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_RETROCESO) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_AVANCE) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2812,7 +2812,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyIzquierda()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_IZQUIERDA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_DERECHA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2820,7 +2820,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyDerecha()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_DERECHA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_IZQUIERDA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2828,7 +2828,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyArriba()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_ARRIBA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_ABAJO) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2836,7 +2836,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyAbajo()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_ABAJO) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_ARRIBA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2844,7 +2844,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyTurbo()
 	{
-		return ((m_uAntiguoEstadoTeclas & CJugador.TCL_TURBO) != 0);
+		return ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2852,7 +2852,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeySuperTurbo()
 	{
-		return ((m_uAntiguoEstadoTeclas & CJugador.TCL_SUPER_TURBO) != 0);
+		return ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2860,7 +2860,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyAcelera()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_AVANCE) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_RETROCESO) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2868,7 +2868,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyFrena()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_RETROCESO) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_AVANCE) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2876,7 +2876,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyIzquierda()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_IZQUIERDA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_DERECHA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2884,7 +2884,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyDerecha()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_DERECHA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_IZQUIERDA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2892,7 +2892,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyArriba()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_ARRIBA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_ABAJO) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2900,7 +2900,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyAbajo()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_ABAJO) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_ARRIBA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2908,7 +2908,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyTurbo()
 	{
-		return ((m_uActualEstadoTeclas & CJugador.TCL_TURBO) != 0);
+		return ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2916,7 +2916,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeySuperTurbo()
 	{
-		return ((m_uActualEstadoTeclas & CJugador.TCL_SUPER_TURBO) != 0);
+		return ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------

@@ -644,7 +644,7 @@ public partial class CMotorPeaton : CMotor  {
             pSectorIni = m_pBicho.GetSector();
 
             bool bSeguimosMovimiento = true;
-            TVolColision pVol = m_pBicho.GetVolColision();
+            CVolColision pVol = m_pBicho.GetVolColision();
             if (PosicionEnMapaEsLegal(m_EstadoEstaticoDinamico))
             {
                 if (pSectorIni != m_EstadoEstaticoDinamico.pSector)
@@ -743,7 +743,7 @@ public partial class CMotorPeaton : CMotor  {
 				// ponemos una secuencia libre determinada
 				if (fAltMin > m_EstadoEstaticoDinamico.Posicion.z)
 				{
-					CBicho.TTipoBando TipoBando;
+					uint TipoBando;
 					TipoBando = m_pBicho.GetTipoBando();
 
 					m_EstadoEstaticoDinamico.Posicion.z = fAltMin;

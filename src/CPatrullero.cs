@@ -549,7 +549,7 @@ public class CPatrullero : CCompor
 		        // A collision counts as a target contact only under an attack order, and only when
 		        // the other body started on the TPB_ALEMAN side.
 		        if (esOrdenDeAtaque(m_Orden) 
-		            && pBicho.GetTipoBandoInicial() == (uint)(TipoBando.TPB_ALEMAN))
+		            && pBicho.GetTipoBandoInicial() == (uint)(TipoBando.TBA_ALEMAN))
 		        {
                     if (GetBichoTarget() == pBicho 
                         || Misc.BichoEstaDelanteDeBicho(pBicho, m_pBicho)) 
@@ -692,7 +692,7 @@ public class CPatrullero : CCompor
                 
                 m_pBicho.Anim_CargaFicheroAni(szNombreAnim);
 
-                m_pBicho.GetFlags().Set(CBicho.FL_DENTRO_DE_ALGO_TRANSPARENTE);
+                m_pBicho.GetFlags().Set(CBicho.TFlags.FL_DESNUDO);
 
                 m_pBicho.GetFlagsVisibilidad().Set((int)CFlagsVisibilidad.TFlagEjecVis.FVIS_SOY_TIO_EN_PELOTAS);
 
@@ -724,7 +724,7 @@ public class CPatrullero : CCompor
 
                     m_pBicho.Anim_CargaFicheroAni(szNombreAnim);
 
-                    m_pBicho.GetFlags().Set(CBicho.FL_DENTRO_DE_ALGO_TRANSPARENTE);
+                    m_pBicho.GetFlags().Set(CBicho.TFlags.FL_DESNUDO);
 
                     m_pBicho.GetFlagsVisibilidad().Set((int)CFlagsVisibilidad.TFlagEjecVis.FVIS_SOY_TIO_EN_PELOTAS);
 
@@ -734,7 +734,7 @@ public class CPatrullero : CCompor
                 {
                     // Se ha quitado la pistola de casa. :-o
                     m_pBicho.QuitaNodoArma();
-                    m_pBicho.GetFlags().Set(CBicho.FL_AGUENADO_Y_DESARMADO);
+                    m_pBicho.GetFlags().Set(CBicho.TFlags.FL_DESARMADO);
                     m_Disparador.RecibeMensaje(iMensaje, objParam);
                 }
                 break;
@@ -745,18 +745,18 @@ public class CPatrullero : CCompor
                 // Reports to whoever asks where this soldier was stripped. At most 3 Germans are
                 // sent toward the spot, and each one is counted once. The fourth asker still gets
                 // TIEP_YO_SE_DONDE_FUE but is not sent.
-                if (m_pBicho != null && m_pBicho.GetFlags().IsSet(CBicho.FL_DENTRO_DE_ALGO_TRANSPARENTE))
+                if (m_pBicho != null && m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_DESNUDO))
                 {
                     TINFO_TIO_EN_PELOTAS pITEP = (TINFO_TIO_EN_PELOTAS)(objParam);
                     if (pITEP != null)
                     {
-                        pITEP.uFlags = TINFO_TIO_EN_PELOTAS.TIEP_YO_SE_DONDE_FUE;
+                        pITEP.uFlags = TINFO_TIO_EN_PELOTAS.F_MSJ_PROCESADO;
                         if (m_uNumAlemanesMeHanVistoATP < 3
                             && !m_ListaAlemanesEnCaminoATP.EstaInsertado(pITEP.pAlemanQueTeHaVisto))
                         {
                             m_uNumAlemanesMeHanVistoATP++;
                             m_ListaAlemanesEnCaminoATP.InsUltimo(pITEP.pAlemanQueTeHaVisto);
-                            pITEP.uFlags |= TINFO_TIO_EN_PELOTAS.TIEP_VAMOS_HACIA_EL_PUNTO_OP;
+                            pITEP.uFlags |= TINFO_TIO_EN_PELOTAS.F_DEBES_ATENDER;
                             pITEP.descPosDondeOcurrio.CopyFrom(m_descPosDondeMeQuitaronElUniforme);
                             pITEP.uNumAlemanesAtendiendo = m_uNumAlemanesMeHanVistoATP;
                         }
@@ -2816,7 +2816,7 @@ public class CPatrullero : CCompor
                         {
                             m_iTimerAtontado += m_nTiempoEnModoEmpujado;
                         }
-                        else if (Dificultad.GetNivelDificultadActual() == Dificultad.NIVEL_DIFICULTAD_FACIL)
+                        else if (Dificultad.GetNivelDificultadActual() == Dificultad.ND_FACIL)
                         {
                             m_iTimerAtontado += m_nTiempoEnModoAtontadoFacil;
                         }
@@ -3400,7 +3400,7 @@ public class CPatrullero : CCompor
 		    Msg.pBicho = m_pBicho;
 		    Msg.pImpacto = Impacto;
 		    Msg.DescPosOrigen.CopyFrom(m_pBicho.GetDescPos_INSTANCE());
-		    pBicho.RecibeMensaje((int)TMensaje.MSG_LA_HAS_DIO_ERES_IMPACTADO, Impacto);
+		    pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, Impacto);
 	    }
     }
 
@@ -4253,10 +4253,10 @@ public class CPatrullero : CCompor
 	    // Only bodies within 40 units (1600 squared) in the same scenario are marked.
 	    const float DIST2_ACERCAMIENTO = 40.0f * 40.0f;
 
-        CLinkedListPtr<CBicho>.TNode iter = Globals.g_pMundo.GetListaBichosVisibles().First();
+        System.Collections.Generic.LinkedListNode<CBicho> iter = Globals.g_pMundo.GetListaBichosVisibles().realList.First;
         while (iter != null)
         {
-            CBicho pBicho = iter.realObject;
+            CBicho pBicho = iter.Value;
 
 		    if (pBicho.EstaMuertoOMuriendo()
 			    && pBicho.GetSector().GetIndiceEscenario() == m_pBicho.GetSector().GetIndiceEscenario()
@@ -4269,7 +4269,7 @@ public class CPatrullero : CCompor
 			    }
 		    }
 
-            iter = iter.Next();
+            iter = iter.Next;
 	    }
     }
 
@@ -4277,7 +4277,7 @@ public class CPatrullero : CCompor
     {
 	    // Recording happens only while stripped. A new strip restarts the list of Germans and the
 	    // count, so up to 3 can be sent again.
-	    if (m_pBicho.GetFlags().IsSet(CBicho.FL_DENTRO_DE_ALGO_TRANSPARENTE))
+	    if (m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_DESNUDO))
 	    {
 		    m_descPosDondeMeQuitaronElUniforme.CopyFrom(_descPos);
 

@@ -1,7 +1,6 @@
 /// <summary>
-/// Return codes under the names some classes use: OK, ALL_OK and CFINOK are Base.RET_OK (0), KO
-/// and ERROR are Base.RET_FAIL (1). UI32_ERROR is the "no value" of a uint id (uint.MaxValue, as
-/// TPeticionSecuenciaCaraSeleccionada's uIdAnim2 defaults to).
+/// Result codes of Init/Serialise-style calls as CDescEscenario, ControlTerminal, CMotorRailes and
+/// the cursors name them: the success codes are Base.RET_OK (0), the failures Base.RET_FAIL (1).
 /// </summary>
 public static class Constantes
 {
@@ -10,5 +9,7 @@ public static class Constantes
 	public const int CFINOK = Base.RET_OK;
 	public const int KO = Base.RET_FAIL;
 	public const int ERROR = Base.RET_FAIL;
+
+	/// <summary>No animation given (TPeticionSecuenciaCaraSeleccionada.uIdAnim2's default).</summary>
 	public const uint UI32_ERROR = uint.MaxValue;
 }

@@ -1,7 +1,7 @@
 /// <summary>
-/// Constants under the name some classes use. OK and TRUE are the success of an Init or Attach
-/// (Base.RET_OK, 0), NOT_OK and FALSE its failure (Base.RET_FAIL); UINT32_MAX is uint.MaxValue;
-/// CTRL_PULSADO is the Ctrl bit of TEvInput.ModifKeyState (1 shift, 2 ctrl, 4 alt).
+/// Result codes and small values as the cursors, the path and animation managers and
+/// CComporZeroMovil name them. TRUE and FALSE are result codes here: CComporZeroMovil returns
+/// TRUE when its base Init succeeded (Base.RET_OK) and FALSE when it failed (Base.RET_FAIL).
 /// </summary>
 public static class Constants
 {
@@ -10,5 +10,7 @@ public static class Constants
 	public const int TRUE = Base.RET_OK;
 	public const int FALSE = Base.RET_FAIL;
 	public const uint UINT32_MAX = uint.MaxValue;
+
+	/// <summary>Control bit of TInfoPulsacion.ModifKeyState (Shift = 1, Control = 2, Alt = 4).</summary>
 	public const int CTRL_PULSADO = 2;
 }

@@ -1,9 +1,7 @@
-/// <summary>
-/// Who executes a user order (TOrdenUsuario.GetFlagsOrdenPorVerbo): OBJ_USER the controlled
-/// character, OBJ_SECT the game sector. Single bits of a CFlags.
-/// </summary>
+// Banderas de destino de una orden de usuario (TOrdenUsuario.GetFlagsOrdenPorVerbo):
+// la ejecuta el personaje controlado (OBJ_USER) o el sector de juego (OBJ_SECT).
 public static class DB
 {
-	public const uint OBJ_USER = 1;
-	public const uint OBJ_SECT = 2;
+	public const uint OBJ_USER = 0x00000001;
+	public const uint OBJ_SECT = 0x00000002;
 }

@@ -1,6 +1,6 @@
 /// <summary>
-/// Result of the cursors' Init under the name some cursors use: CORRECTO is Base.RET_OK,
-/// NO_CORRECTO Base.RET_FAIL.
+/// Result codes of the logical cursors' Init/Serialise: CORRECTO is Base.RET_OK, NO_CORRECTO
+/// Base.RET_FAIL.
 /// </summary>
 public static class Error
 {

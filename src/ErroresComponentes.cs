@@ -1,5 +1,6 @@
 /// <summary>
-/// Result of the components' and cursors' Init: ERR_NINGUNO is Base.RET_OK, ERR_CRITICO Base.RET_FAIL.
+/// Result codes of the logical cursors' Init/Serialise: ERR_NINGUNO is success (Base.RET_OK);
+/// ERR_CRITICO is a failure that the cursors' Serialise leaves to the caller.
 /// </summary>
 public static class ErroresComponentes
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Result of the logical cursors' Init under the name some cursors use: OK is Base.RET_OK, ERROR Base.RET_FAIL.
+/// Result codes of the logical cursors' Init, cast to int: OK is Base.RET_OK, ERROR Base.RET_FAIL.
 /// </summary>
 public enum LOGRC
 {

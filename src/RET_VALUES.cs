@@ -1,5 +1,5 @@
 /// <summary>
-/// Result codes under the name the shooting helpers use: RET_ERR_NONE is Base.RET_OK.
+/// Result codes of the shot classes' Init/Serialise (CShoot*): no error is Base.RET_OK.
 /// </summary>
 public static class RET_VALUES
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Result codes under the name some save helpers use: ERR_NONE is Base.RET_OK.
+/// Result codes of the shot classes' serialisation (CShoot*, ArmaUtil): no error is Base.RET_OK.
 /// </summary>
 public static class SAV
 {

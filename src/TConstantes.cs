@@ -1,6 +1,5 @@
 /// <summary>
-/// Return codes under the names some classes use: RESULTADO_OK is Base.RET_OK, RESULTADO_FAIL and RESULTADO_TODO_MAL
-/// Base.RET_FAIL.
+/// Result codes of the components' Init/Attach as CCompor* name them (Base.RET_OK and Base.RET_FAIL).
 /// </summary>
 public static class TConstantes
 {

@@ -1,12 +1,12 @@
 /// <summary>
-/// Data of MSG_TE_LANZO: who throws the object, where it is thrown to and the transfer it is thrown
-/// through (null when none).
+/// "You are thrown" message (TMensaje.MSG_TE_LANZO): who threw the item, where it lands and, when
+/// thrown into a transfer, that transfer (whose position then sets the flight time).
 /// </summary>
 public class TMsgTeLanzo
 {
     public CBicho pBichoLanzador;
     /// <summary>
-    /// Initialized here so a new message always carries a position, as senders copy into it.
+    /// Initialized here so the sender can CopyFrom into a new message.
     /// </summary>
     public TDescriptorPosicion DescPosLanzamiento = new TDescriptorPosicion();
     public CBicho pTransfer;

@@ -1,5 +1,6 @@
 /// <summary>
-/// Result codes under the name some components use: ERR_NINGUNO is Base.RET_OK, ERR_COMPORTAMIENTO Base.RET_FAIL.
+/// Result codes of the components' Init/Attach as CComporPoste and its siblings name them, cast to
+/// int: ERR_NINGUNO is success (Base.RET_OK), ERR_COMPORTAMIENTO a failed component.
 /// </summary>
 public enum erroresmotor
 {
