@@ -242,7 +242,7 @@ public class CAUInterrogar : CAcUsuario
 		{
 			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MURIENDO))
 			{
-				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet((uint)CObjeto.TFlagsCursor.CLICKABLE))
+				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_INTERROGABLE))
 				{
 					switch(m_pComporUsuario.GetEstadoMovimiento())
 					{

@@ -391,7 +391,7 @@ public class CAULanzarComidaPerro : CAcUsuario
             pMensajeTeLanzo.pBichoLanzador = m_pBicho;
             pMensajeTeLanzo.DescPosLanzamiento.CopyFrom(m_DescPosTarget);
             // The food is told it was thrown, who threw it and where it landed, so it can react.
-            pComida.RecibeMensaje((uint)TMensaje.MSG_TE_LANZO, pMensajeTeLanzo);
+            pComida.RecibeMensaje((int)TMensaje.MSG_TE_LANZO, pMensajeTeLanzo);
 
             // Marks the throw as done so IniciaDesactivacion does not drop a second item.
             m_bLanzadaComidaPerro = true;

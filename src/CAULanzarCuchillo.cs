@@ -350,7 +350,7 @@ public class CAULanzarCuchillo : CAcUsuario
                     mensaje.pBicho = m_pBicho;
                     mensaje.DescPosOrigen.Posicion = m_pBicho.GetPos();
                     mensaje.DescPosOrigen.pSector = m_pBicho.GetSector();
-                    m_pDummyAcuchillable.GetBicho().RecibeMensaje((uint)TMensaje.MSG_ERES_IMPACTADO, mensaje);
+                    m_pDummyAcuchillable.GetBicho().RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, mensaje);
                 }
 
                 // The knife lands at the target's position. If the target sits in a vehicle, the
@@ -420,7 +420,7 @@ public class CAULanzarCuchillo : CAcUsuario
                     mensaje.pBicho = m_pBicho;
                     mensaje.DescPosOrigen.Posicion = m_pBicho.GetPos();
                     mensaje.DescPosOrigen.pSector = m_pBicho.GetSector();
-                    m_pBichoAcuchillable.RecibeMensaje((uint)TMensaje.MSG_ERES_IMPACTADO, mensaje);
+                    m_pBichoAcuchillable.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, mensaje);
                 }
 
             // Same drop rules as the dummy branch: vehicle entry point, nearest valid point, else

@@ -27,7 +27,7 @@ public class CAUPrismaticos : CAcUsuario
 		public override Int32 Init(CMsb pMsb)
 		{
 			BorraVars();
-			Int32 retorno = RET_ERROR;
+			Int32 retorno = RET_FAIL;
 
 			if (base.Init(pMsb) == RET_OK)
 			{

@@ -44,7 +44,7 @@ public class CAUReparar : CAcUsuario
 		base.Init(pMsb);
 
 		if (IsOk() == false)
-			return RET_ERROR;
+			return RET_FAIL;
 
 		return RET_OK;
 	}
@@ -52,7 +52,7 @@ public class CAUReparar : CAcUsuario
 
 	public override Int32 Attach(CBicho pBicho, CComporUsuario pComporUsuario)
 	{
-		Int32 iRetorno = RET_ERROR;
+		Int32 iRetorno = RET_FAIL;
 		BorraVars();
 		if (base.Attach(pBicho, pComporUsuario) == RET_OK)
 		{
