@@ -264,8 +264,8 @@ public partial class CAliadoScript : CCompor
 		{
 			switch(m_pVigilador.GetEstadoPublico())
 			{
-				case CVigilador.TEstadoPublico.EP_MIRANDO:
-				case CVigilador.TEstadoPublico.EP_VIENDO:
+				case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+				case CVigilador.TEstadoPublico.STP_FALLADO:
 					PonEnSubEstado_SSTS_DIS_DISPARANDO();
 					break;
 			}
@@ -501,8 +501,8 @@ public partial class CAliadoScript : CCompor
 		{
 			switch(m_pVigilador.GetEstadoPublico())
 			{
-				case CVigilador.TEstadoPublico.EP_MIRANDO:
-				case CVigilador.TEstadoPublico.EP_VIENDO:
+				case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+				case CVigilador.TEstadoPublico.STP_FALLADO:
 					PonEnSubEstado_SSTS_APO_APOSTANDOSE();
 					break;
 			}
@@ -859,8 +859,8 @@ public partial class CAliadoScript : CCompor
 		{
 			// Motor state is read directly; the state ends as soon as the motor reports emerging
 			// or submerging.
-			case CMotor.TEstado.STE_EMERGIENDO:
-			case CMotor.TEstado.STE_SUMERGIENDO:
+			case CMotor.TEstado.ST_CUMPLIDO:
+			case CMotor.TEstado.ST_FALLADO:
 				FinDeEstado();
 				break;
 		}

@@ -157,7 +157,7 @@ public class CComporGancho:CCompor
     {
         // Flags are cleared before base.Detach because they are reached through m_pBicho.
         m_pBicho.SetTipoBicho( TipoBicho.TPB_NULL, null );
-        m_pBicho.GetFlagsUsable().Clear( (uint)TFlagUsable.FBU_PUEDOCOLGARME );
+        m_pBicho.GetFlagsUsable().Clear( CBicho.TFlagsUsar.FU_GANCHO );
        
         m_pBicho.GetFlagsCogible().Clear( (uint)TFlagCogible.FBC_GANCHO );
 
@@ -463,7 +463,7 @@ public class CComporGancho:CCompor
             else
                 Globals.g_pMundo.DesactivaGancho( m_pBicho );
 
-            m_pBicho.GetFlagsUsable().Clear((uint)TFlagUsable.FBU_PUEDOCOLGARME);
+            m_pBicho.GetFlagsUsable().Clear(CBicho.TFlagsUsar.FU_GANCHO);
 	        m_Estado = TEstado.ST_DESCOLGANDOSE;	
 		    m_pBichoQueMeHaMandadoOrden = pBicho;
             m_Info.bEsUsable = false;
@@ -689,7 +689,7 @@ public class CComporGancho:CCompor
 		    if( m_bHayAnim == true )
 		    {
 			    m_pBicho.Anim_QuitaSecLibre();
-				int aProgresoDeAnim = m_pBicho.GetAnimador().GetFotogramaActual();
+				int aProgresoDeAnim = (int)m_pBicho.GetAnimador().GetFotogramaActual();
 		    }
 			
 			v3PosRefVisualDinamico = m_pBicho.GetPos();
@@ -705,7 +705,7 @@ public class CComporGancho:CCompor
 			else
 				Globals.g_pMundo.ActivaGancho( m_pBicho );
 
-            m_pBicho.GetFlagsUsable().Set((uint)TFlagUsable.FBU_PUEDOCOLGARME);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_GANCHO);
 
 		    // The requester is told at the end and then forgotten. Any later message must find the
 		    // component idle.
@@ -802,7 +802,7 @@ public class CComporGancho:CCompor
 		    if( m_bHayAnim == true )
 		    {
 			    m_pBicho.Anim_QuitaSecLibre();
-				int aProgresoDeAnim = m_pBicho.GetAnimador().GetFotogramaActual();
+				int aProgresoDeAnim = (int)m_pBicho.GetAnimador().GetFotogramaActual();
 		    }
 		    
 	        // Ponemos la animacion de 'quieto' de nuevo
@@ -814,7 +814,7 @@ public class CComporGancho:CCompor
 			else
 				Globals.g_pMundo.ActivaGancho( m_pBicho );
 
-            m_pBicho.GetFlagsUsable().Set((uint)TFlagUsable.FBU_PUEDOCOLGARME);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_GANCHO);
 		    
 		    m_pBichoQueMeHaMandadoOrden.RecibeMensaje( (int)TMensaje.MSG_TERMINASTE_DESCOLGAR, null );
             m_pBichoQueMeHaMandadoOrden = null;
