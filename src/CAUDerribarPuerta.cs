@@ -105,7 +105,7 @@ public class CAUDerribarPuerta: CAcUsuario {
 
 	public override void RellenaInfoAliado(TInfoAliado pInfoAliado) {
 		if(pInfoAliado!=null) {
-			pInfoAliado.FlagsPuedo.Set(TInfoAliado.eIndicesFlagsPuedos.PUEDO_DERRIBAR_PUERTAS);
+			pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_DERRIBAR_PUERTAS);
 		}
 	}
 
@@ -173,7 +173,7 @@ public class CAUDerribarPuerta: CAcUsuario {
                     	m_bCambiadoDeEscenario=true;
 					}
 				}
-			} else if((uECM == CMotor.TEstado.ST_PARADO)|| (uECM == CMotor.TEstado.ST_MOVIMIENTO_CAIDA)){
+			} else if((uECM == CMotor.TEstado.ST_CUMPLIDO)|| (uECM == CMotor.TEstado.ST_FALLADO)){
 				IniciaDesactivacion();
 			}
 		} else {
@@ -251,7 +251,7 @@ public class CAUDerribarPuerta: CAcUsuario {
             m_pComporUsuario.ActivaIniciativaPropia(false);
             m_pBicho.NoUsareTransfer();
 			m_pComporUsuario.Para();
-			m_pComporUsuario.PonSecuencia(fgAnimPersonajeSec.SEC_GOLPEA_PUERTA);
+			m_pComporUsuario.PonSecuencia(725u);
             // Logical sound identifier built from four characters.
             PrimSonidos.PlaySonidoLogico(Base.STR2FLI('D','P','I','N'), m_pBicho.GetPos(), m_pBicho.GetSector(), m_pBicho);
 

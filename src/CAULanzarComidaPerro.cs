@@ -89,12 +89,12 @@ public class CAULanzarComidaPerro : CAcUsuario
         // The two flags are independent, so a character carrying both kinds reports both.
         if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_COMIDA_PERRO))
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagsLleva.SetFlagNum.FRN_COMIDAPERRO);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_COMIDAPERRO);
         }
 
         if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_COMIDA_PERRO_NARCOTIZADA))
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagsLleva.SetFlagNum.FRN_COMIDAPERRO_NARCOTIZADA);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_COMIDA_PERRO_NARCOTIZADA);
         }
     }
 
@@ -391,7 +391,7 @@ public class CAULanzarComidaPerro : CAcUsuario
             pMensajeTeLanzo.pBichoLanzador = m_pBicho;
             pMensajeTeLanzo.DescPosLanzamiento.CopyFrom(m_DescPosTarget);
             // The food is told it was thrown, who threw it and where it landed, so it can react.
-            pComida.RecibeMensaje((uint)MENS.MENS_TE_LANZO, pMensajeTeLanzo);
+            pComida.RecibeMensaje((int)TMensaje.MSG_TE_LANZO, pMensajeTeLanzo);
 
             // Marks the throw as done so IniciaDesactivacion does not drop a second item.
             m_bLanzadaComidaPerro = true;
@@ -423,11 +423,11 @@ public class CAULanzarComidaPerro : CAcUsuario
         // sequence is checked.
         if (m_pBicho.EstaAgachado())
         {
-            uSec = (uint)TSecuencia.SEC_LANZAR_COMIDA_PERRO_SUELO;
+            uSec = 724u;
         }
         else
         {
-            uSec = (uint)TSecuencia.SEC_LANZAR_COMIDA_PERRO;
+            uSec = 723u;
         }
         return uSec;
     }

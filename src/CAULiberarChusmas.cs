@@ -304,7 +304,7 @@ public class CAULiberarChusmas : CAcUsuario
         if (puedoLiberarChusmas() == true)
         {
             // Le mandamos el mensaje al objeto de los chusmas de que le estan liberando
-            m_pChusmas.RecibeMensaje((int)TMensaje.INICIO_ESDE_QUITAR_CHUSMAS, null);
+            m_pChusmas.RecibeMensaje((int)TMensaje.MSG_JAULA_BAMBU_LIBERAR_PRISIONERO, null);
 
             m_pComporUsuario.PonSecuencia((uint)TAnimacionTotalNino.ANIM_NINO_QUITACHUSMAS);
 
@@ -328,7 +328,7 @@ public class CAULiberarChusmas : CAcUsuario
         if ((m_pChusmas != null))
         {
             // Comprobamos que tenga una multitud de chusmas encima
-            bResult = m_pChusmas.GetFlagsCursor().IsSet((uint)TFlagsDescBicho.Val.FLAG_CU_CHUSMAS_MUCHAS);
+            bResult = m_pChusmas.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ALIADO_CHUSMA_PRISIONERO);
         }
 
         return bResult;

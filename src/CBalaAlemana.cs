@@ -147,11 +147,11 @@ public class CBalaAlemana : CBala
 	public override bool EsSensible(CBicho pBicho)
 	{
 		// Es sensible a los personajes y a las criaturas
-		 return (pBicho.GetTipoBando() == (uint)CBicho.TBichoTipoBando.BICHO_BANDO_PERSONAJE || pBicho.GetTipoBando() == (uint)CBicho.TBichoTipoBando.BICHO_BANDO_CRIATURA);
+		 return (pBicho.GetTipoBando() == TipoBando.TBA_ALIADO || pBicho.GetTipoBando() == TipoBando.TBA_NEUTRAL);
 	}
 	public override void NotificaChocaCon(CBicho pBicho)
 	{
-		if (pBicho != null && !((TMaskFlags)pBicho.GetFlags()).IsSet(FLG_EXCLUIDO_DISPAROS))
+		if (pBicho != null && !pBicho.GetFlags().IsSet(FLG_EXCLUIDO_DISPAROS))
 		{
 			// El bicho es sensible, informamos
 			TMsgImpacto mimpacto= new TMsgImpacto();

@@ -149,11 +149,11 @@ public class CBalaAliada : CBala
 	public override bool EsSensible(CBicho pBicho)
 	{
 		// Es sensible a los alemanes y a las criaturas, salvo si el bicho empezó siendo personaje
-		return ((pBicho.GetTipoBando() == (uint)CBicho.TBichoTipoBando.BICHO_BANDO_ALEMAN || pBicho.GetTipoBando() == (uint)CBicho.TBichoTipoBando.BICHO_BANDO_CRIATURA) && pBicho.GetTipoBandoInicial() != (uint)CBicho.TBichoTipoBando.BICHO_BANDO_PERSONAJE);
+		return ((pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN || pBicho.GetTipoBando() == TipoBando.TBA_NEUTRAL) && pBicho.GetTipoBandoInicial() != TipoBando.TBA_ALIADO);
 	}
 	public override void NotificaChocaCon(CBicho pBicho)
 	{
-		if (pBicho != null && !((TMaskFlags)pBicho.GetFlags()).IsSet(FLG_EXCLUIDO_DISPAROS))
+		if (pBicho != null && !pBicho.GetFlags().IsSet(FLG_EXCLUIDO_DISPAROS))
 		{
 			// El bicho es sensible, informamos
 			TMsgImpacto mimpacto = new TMsgImpacto();

@@ -102,8 +102,8 @@ public class CComporTiburon : CCompor
         // Seeding with the token gives each shark its own repeatable random sequence.
         m_RandomGenerator.Init(m_pBicho.GetToken());
 
-        m_pBicho.GetFlagsVisibilidad().Set((uint)TFlagsVisibilidad.VISIBLE_POR_RADAR);
-        m_pBicho.GetFlagsCursor().Set((uint)TFlagCursor.TFC_TIBURON);
+        m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TIBURON);
+        m_pBicho.GetFlagsCursor().Set(2u);
 
         m_pBicho.GetDummy().Anim_SetSecLibre((uint)TAnimation.ANIM_TIBURON_NADAR, -1.0f);
 
@@ -115,7 +115,7 @@ public class CComporTiburon : CCompor
         CAnimador pAnim = m_pBicho.GetDummy().m_pAnimador;
         CControladorAnimacion3d pAnimCtrl = pAnim.GetCtrlAnim().GetControladorAnimacion3d();
 
-        GameToUnity.SetGameVisualDinamico(pAnimCtrl.GetDisplayObject(true), pAnim.GetCtrlAnim().GetControladorAnimacion3d(), pAnim.m_pVisualDinamico);
+        GameToUnity.SetGameVisualDinamico(pAnimCtrl.GetDisplayObject(true), pAnim.GetCtrlAnim().GetControladorAnimacion3d(), pAnim.m_pVisualDinamico, m_pBicho.GetToken());
 
         pAnimCtrl.m_abiPrefab.m_visualDinamico.SetEscenario(0u);
 
@@ -530,19 +530,19 @@ public class CComporTiburon : CCompor
         {
             CBitArray cBits = pBicho.GetFlagsVisibilidad();
 
-            if (cBits.IsSet((uint)TFlagsVisibilidad.DATOS_CADAVER))
+            if (cBits.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_CADAVER))
             {
                 iPrioridad = PRIORIDAD_CADAVER;
             }
-            else if (cBits.IsSet((uint)TFlagsVisibilidad.ES_ZODIAC))
+            else if (cBits.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO))
             {
                 iPrioridad = PRIORIDAD_ZODIAC;
             }
-            else if (cBits.IsSet((uint)TFlagsVisibilidad.ENEMIGO))
+            else if (cBits.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_SOLDADO))
             {
                 iPrioridad = PRIORIDAD_ALEMAN;
             }
-            else if (cBits.IsSet((uint)TFlagsVisibilidad.ALIADO))
+            else if (cBits.IsSet((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO))
             {
                 iPrioridad = PRIORIDAD_ALIADO;
             }
@@ -566,11 +566,11 @@ public class CComporTiburon : CCompor
             {
                 uTiempoAcoso = TIEMPOACOSO_CADAVER;
             }
-            else if (pBicho.GetTipoBando() == (uint)TTipoBando2.TPBA_ALIADOS)
+            else if (pBicho.GetTipoBando() == TipoBando.TBA_ALIADO)
             {
                 uTiempoAcoso = TIEMPOACOSO_ALIADO;
             }
-            else if (pBicho.GetTipoBando() == (uint)TTipoBando2.TPBA_ENEMIGOS)
+            else if (pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN)
             {
                 uTiempoAcoso = TIEMPOACOSO_ALEMAN;
             }

@@ -17,6 +17,72 @@ public class CMotor
         FL_MOTOR_ZONAAVISO = 64,
     }
 
+    /// <summary>
+    /// The motors' own names for bits of m_uFlags: moving is FL_MOTOR_ACTIVO and the "do nothing more"
+    /// bit set on dying is FL_MOTOR_MUERTO, as the motors that write 1 and 2 use them; the others take
+    /// the next free bits.
+    /// </summary>
+    public enum TFlags : uint
+    {
+        FLG_EN_MOVIMIENTO = FlagsMotor.FL_MOTOR_ACTIVO,
+        ENMOVIMIENTO = FlagsMotor.FL_MOTOR_ACTIVO,
+        FLG_NO_HACER_NADA = FlagsMotor.FL_MOTOR_MUERTO,
+        IGNORA_CHOQUES_BICHOS = 128,
+        DIBUJA_EN_FACHADA = 256,
+    }
+
+    /// <summary>
+    /// The same bits as ActivaFlags takes them (uint): a stable state is the moving bit, stopping
+    /// after death the dying bit.
+    /// </summary>
+    public static class FOPCIONESESPECIALES
+    {
+        public const uint FOE_FLAG_ESTADO_ESTABLE = (uint)FlagsMotor.FL_MOTOR_ACTIVO;
+        public const uint FOE_FLAG_STOP_AFTER_DEAD = (uint)FlagsMotor.FL_MOTOR_MUERTO;
+    }
+
+    /// <summary>
+    /// Movement options of the Goto functions (their Flags), as CMotorPeaton reads them: 1 running,
+    /// 2 fluid, 4 facing the first node before going.
+    /// </summary>
+    public enum TMiFlag : uint
+    {
+        MOV_CORRIENDO = 1,
+        MOV_FLUIDO = 2,
+        MOV_ENCARAM_INICIAL = 4,
+    }
+
+    /// <summary>
+    /// A pedestrian's activity (CMotorPeaton.m_uTipoActividad, a uint) under the names some of its
+    /// code uses. Those that name a CMotorPeaton.TipoActividad are that activity (the normal, still
+    /// one is ACTIVIDAD_HORIZONTAL, the activity walking postures end in); the others take the
+    /// numbers after that enum's, in the order the code lists them.
+    /// </summary>
+    public static class TTipoActividad
+    {
+        public const uint TA_NORMAL = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL;
+        public const uint ACT_QUIETO = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL;
+        public const uint TA_PEGADO_ESQUINA = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_ESQUINA;
+        public const uint TA_CAMINANDO_POR_CABLE = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_PASANDO_CABLE;
+        public const uint ACT_PASANDO_CABLE = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_PASANDO_CABLE;
+        public const uint TA_PEGADO_PARED = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_PEGADO_PARED;
+        public const uint TA_TREPANDO_POSTE = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_TREPANDO_POSTE;
+        public const uint TA_MICROCAMBIO_POSTURA = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_CAMBIANDO_MODO;
+        public const uint ACT_CAMBIO_MODO = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_CAMBIANDO_MODO;
+        public const uint TA_PEGADO_FACHADA = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_FACHADA;
+        public const uint ACT_EN_FACHADA = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_FACHADA;
+        public const uint ACT_EXTERIOR_HABITACULO = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_EXTERIOR_HABITACULO;
+        public const uint ACT_EN_VEHICULO = (uint)CMotorPeaton.TipoActividad.ACTIVIDAD_HABITACULO;
+        public const uint ACT_ESTATICO3D = 20;
+        public const uint ACT_JUGANDO_BOLA = 21;
+        public const uint ACT_VIGILANDO_TERRENO = 22;
+        public const uint ACT_EXPLORADOR = 23;
+        public const uint ACT_EN_GLOBO = 24;
+        public const uint ACT_CANAL = 25;
+        public const uint ACT_INMOVILIZADO = 26;
+        public const uint TA_DANDO_VOLTA_CABLE = 27;
+    }
+
     public enum TEstado
     {
         ST_SIN_HACER_NADA,        //No se le ha mandado hacer nada
@@ -29,6 +95,7 @@ public class CMotor
     public const uint FLM_MOVIMIENTO_FLUIDO = 0x0002;
     public const uint FLM_NO_ENCARAR_PRIMER_NODO = 0x0004;
     public const uint FLM_NO_ESQUIVAR_PEATONES = 0x0008;
+    public const uint TIPO_MOTOR_RAIL = 5;           //m_uTipoMotor de CMotorRailes
     protected bool m_bOk;
     protected TEstado m_EstadoPublico;
     protected uint m_uTipoMotor;            //Tipo de este motor
@@ -1169,25 +1236,25 @@ public class CMotor
 		// "within 1" test.
 		m_uTickActualEstadoTeclas = (uint)Globals.g_pJuego.GetVueltaPartida();
 
-		if ((uTeclasPulsadas & CJugador.TCL_TURBO) != 0)
+		if ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0)
 		{
 			KeyTurbo();
 		}
-		if ((uTeclasPulsadas & CJugador.TCL_SUPER_TURBO) != 0)
+		if ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0)
 		{
 			KeySuperTurbo();
 		}
 		// Opposite keys cancel each other: forward and reverse together fire neither KeyAcelera
 		// nor KeyFrena. The same holds for left/right and up/down.
-		if (((uTeclasPulsadas & CJugador.TCL_AVANCE) != 0) && ((uTeclasPulsadas & CJugador.TCL_RETROCESO) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0))
 		{
 			KeyAcelera();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_RETROCESO) != 0) && ((uTeclasPulsadas & CJugador.TCL_AVANCE) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0))
 		{
 			KeyFrena();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_IZQUIERDA) != 0) && ((uTeclasPulsadas & CJugador.TCL_DERECHA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0))
 		{
 			// Reverse movement is kept when a turn key is pressed right after reverse was
 			// released, within one turn. Steering just after backing up keeps the body moving
@@ -1202,7 +1269,7 @@ public class CMotor
 			m_uCntrMantenerMovimientoHaciaAtras = 2;
 			KeyIzquierda();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_DERECHA) != 0) && ((uTeclasPulsadas & CJugador.TCL_IZQUIERDA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0))
 		{
 			if (EstabaActivaKeyFrena() && !EstaActivaKeyFrena() && m_uTickActualEstadoTeclas - m_uTickAntiguoEstadoTeclas <= 1)
 			{
@@ -1211,11 +1278,11 @@ public class CMotor
 			m_uCntrMantenerMovimientoHaciaAtras = 2;
 			KeyDerecha();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_ARRIBA) != 0) && ((uTeclasPulsadas & CJugador.TCL_ABAJO) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0))
 		{
 			KeyArriba();
 		}
-		if (((uTeclasPulsadas & CJugador.TCL_ABAJO) != 0) && ((uTeclasPulsadas & CJugador.TCL_ARRIBA) == 0))
+		if (((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((uTeclasPulsadas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0))
 		{
 			KeyAbajo();
 		}
@@ -2732,7 +2799,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyAcelera()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_AVANCE) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_RETROCESO) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2740,7 +2807,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyFrena()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_RETROCESO) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_AVANCE) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2748,7 +2815,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyIzquierda()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_IZQUIERDA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_DERECHA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2756,7 +2823,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyDerecha()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_DERECHA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_IZQUIERDA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2764,7 +2831,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyArriba()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_ARRIBA) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_ABAJO) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2772,7 +2839,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyAbajo()
 	{
-		return (((m_uAntiguoEstadoTeclas & CJugador.TCL_ABAJO) != 0) && ((m_uAntiguoEstadoTeclas & CJugador.TCL_ARRIBA) == 0));
+		return (((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2780,7 +2847,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeyTurbo()
 	{
-		return ((m_uAntiguoEstadoTeclas & CJugador.TCL_TURBO) != 0);
+		return ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2788,7 +2855,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstabaActivaKeySuperTurbo()
 	{
-		return ((m_uAntiguoEstadoTeclas & CJugador.TCL_SUPER_TURBO) != 0);
+		return ((m_uAntiguoEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2796,7 +2863,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyAcelera()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_AVANCE) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_RETROCESO) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2804,7 +2871,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyFrena()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_RETROCESO) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_AVANCE) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_FRENA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ACELERA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2812,7 +2879,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyIzquierda()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_IZQUIERDA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_DERECHA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2820,7 +2887,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyDerecha()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_DERECHA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_IZQUIERDA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_DERECHA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_IZQUIERDA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2828,7 +2895,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyArriba()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_ARRIBA) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_ABAJO) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2836,7 +2903,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyAbajo()
 	{
-		return (((m_uActualEstadoTeclas & CJugador.TCL_ABAJO) != 0) && ((m_uActualEstadoTeclas & CJugador.TCL_ARRIBA) == 0));
+		return (((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ABAJO) != 0) && ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_ARRIBA) == 0));
 	}
 
 	//-------------------------------------------------------------------
@@ -2844,7 +2911,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeyTurbo()
 	{
-		return ((m_uActualEstadoTeclas & CJugador.TCL_TURBO) != 0);
+		return ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_TURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------
@@ -2852,7 +2919,7 @@ public class CMotor
 	//-------------------------------------------------------------------
 	protected bool EstaActivaKeySuperTurbo()
 	{
-		return ((m_uActualEstadoTeclas & CJugador.TCL_SUPER_TURBO) != 0);
+		return ((m_uActualEstadoTeclas & (uint)TTeclasPulsadas.MOTOR_KEY_SUPERTURBO) != 0);
 	}
 
 	//-------------------------------------------------------------------

@@ -366,22 +366,22 @@ public partial class CMotorPeaton : CMotor
 	   {
 		  if(this.AtraviesaAlambradas()) 
 	      {
-		     this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_SIN_OBSTACULOS);
+		     this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_AGACHADO_ALAMBRADA);
 		  }
 	      else
 	      {
-		     this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_PUEDE_SER_INTERIOR);
+		     this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_AGACHADO);
 		  }
 	   }
 	   else if(this.m_EstadoFisicoDestino==CBicho.TEstadoFisico.FST_TUMBADO)//en tumbado es como si pudiera ser interior
 	   {
 		  if(this.AtraviesaAlambradas()) 
 	      {
-		     this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_SIN_OBSTACULOS);
+		     this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_AGACHADO_ALAMBRADA);
 		  }
 	      else
 	      {
-		     this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_PUEDE_SER_INTERIOR);
+		     this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_AGACHADO);
 		  }
 	   }
 	   this.m_uTipoActividad=CBicho.ACTIVIDAD_TransicionEntreModos;
@@ -426,7 +426,7 @@ public partial class CMotorPeaton : CMotor
 			}
 			else
 		    {
-		       this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		       this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
 			}
             this.m_bApartableInterno=true;
             this.SetEstadoSTIN_SIN_HACER_NADA();
@@ -446,7 +446,7 @@ public partial class CMotorPeaton : CMotor
 		break;
         case CBicho.TEstadoFisico.FST_BUCEANDO:
             this.m_uTipoActividad=CBicho.ACTIVIDAD_Nadando;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_SUBACUATICO);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_BUCEANDO);
 		    this.m_AcelAng3DFree=TAngulo.MakeAnguloGrados(0.5f);
 		    this.m_UsaAnim.SetModoAvance(TModoAvance.MA_BUCEANDO);
 			this.m_UsaAnim.SetModoQuieto(TModoQuieto.MQ_BUCEANDO);
@@ -461,14 +461,14 @@ public partial class CMotorPeaton : CMotor
 		case CBicho.TEstadoFisico.FST_ENCORVADO://A modo Encorvado
 		    this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
 		    this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ENCORVADO;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
 		    this.m_bApartableInterno=true;
 		    this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
         case CBicho.TEstadoFisico.FST_ARRODILLADO:
             this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_ARRODILLADO;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 	    break;
@@ -481,62 +481,62 @@ public partial class CMotorPeaton : CMotor
 		case CBicho.TEstadoFisico.FST_VENTANA_ABAJO:
 			this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_VENTANA_ABAJO;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break; 
 		case CBicho.TEstadoFisico.FST_VENTANA_LATERAL:
 			this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_VENTANA_LATERAL;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break;
         case CBicho.TEstadoFisico.FST_VIGILANDO_VENTANA:
            this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_VIGILANDO_VENTANA;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();        
         break;
 		case CBicho.TEstadoFisico.FST_ANDANDO_DE_LADO://EN PRINCIPIO ESTE MODO NO ES PARA LOS LLUVIOSOS
             this.m_uTipoActividad=CBicho.ACTIVIDAD_AndandoDeLado;
-	        this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+	        this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=true;
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break;
         case CBicho.TEstadoFisico.FST_PARAPETADO_ABAJO:
             this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_PARAPETADO_ABAJO;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
 		case CBicho.TEstadoFisico.FST_PARAPETADO_LATERAL:
             this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_PARAPETADO_LATERAL;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
 		case CBicho.TEstadoFisico.FST_PARAPETADO_ALTO:
             this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_PARAPETADO_ALTO;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
 		 case CBicho.TEstadoFisico.FST_LLEVANDO_ALGO:
             this.m_uTipoActividad=CBicho.ACTIVIDAD_Normal;
             this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_LLEVANDO_ALGO;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
      	break;
 		case CBicho.TEstadoFisico.FST_BUSCANDO_EN_VENTANA:
             this.m_uTipoActividad=CBicho.ACTIVIDAD_Estatico;
             this.m_ModoEstaticoMotor=ModoEstaticoMotor.MODO_ESTATICO_MOTOR_BUSCANDO_EN_VENTANA;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
             this.m_bApartableInterno=false;
             this.SetEstadoSTIN_SIN_HACER_NADA();
         break;
@@ -557,7 +557,7 @@ public partial class CMotorPeaton : CMotor
 		break;
 		case CBicho.TEstadoFisico.FST_EN_EXTERIOR_HABITACULO:
             this.m_uTipoActividad=CBicho.ACTIVIDAD_Habitaculo;
-		    this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		    this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
 			this.m_bApartableInterno=false;
 			this.SetEstadoSTIN_SIN_HACER_NADA();
 		break;
@@ -618,7 +618,7 @@ public partial class CMotorPeaton : CMotor
 		this.m_ModoHorizontalMotor=CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO;
 		this.m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ANDANDO);
 		this.PonModoQuietoDePie();
-		this.SetCriterioValidezSectores(Misc.CRITERIO_VALIDEZ_SECTORES_NORMAL);
+		this.SetCriterioValidezSectores((uint)TiposFuncionVolumenValido.PF_VOLVALIDO_ANDANDO);
 	}
 
 	/// <summary>

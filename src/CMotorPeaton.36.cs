@@ -231,13 +231,18 @@ public partial class CMotorPeaton : CMotor
         ACTIVIDAD_EXTERIOR_HABITACULO,
         ACTIVIDAD_HABITACULO,
         ACTIVIDAD_ARRASTRANDO_CABLE_GARFIO,
-        ACTIVIDAD_NO_ESPECIFICA
+        ACTIVIDAD_NO_ESPECIFICA,
+        // Walking is the horizontal activity, under the name some callers use.
+        ACTIVIDAD_ANDAR = ACTIVIDAD_HORIZONTAL
     }
     private enum TFinGotoBusc
     {
         FINGOTOBUSC_RECTO,
         FINGOTOBUSC_IZQ,
-        FINGOTOBUSC_DER
+        FINGOTOBUSC_DER,
+        FINGOTOBUSC_CLOCKW_ENRUTADO,
+        FINGOTOBUSC_COUNTERCLOCW_ENRUTADO,
+        FINGOTOBUSC_NINGUNO
     }
     public enum TiposFuncionVolumenValido
     {

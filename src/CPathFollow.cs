@@ -323,7 +323,7 @@ public CPathFollow()
             case TTipoEvento.EV_PUERTA_SECTOR_CERRADA:
                 if (pRW.IsReading())
                 {
-                    CBicho pBicho = pRW.savPtr<CBicho>(null);
+                    CBicho pBicho = pRW.savPtr((CBicho)null);
                     m_pInfoEvento = pBicho;
                 }
                 else
@@ -1073,7 +1073,7 @@ public CPathFollow()
                 m_bEjecutandoCambio = (m_pBicho.GetMotor().GetEstado() == CMotor.TEstado.ST_EJECUTANDO);
                 m_bAcaboDePasarDeModo = true;
             }
-            else if (m_enmTipoCambio == TPathNode.TTipoCambio.CHNG_INMERSION)
+            else if (m_enmTipoCambio == TPathNode.TTipoCambio.CHNG_NADAR)
             {
                 if (m_pBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_NADANDO)
                 {
