@@ -311,7 +311,7 @@ public class CSubInterfazMultiple : CSubInterfaz
             CBicho pBicho = (CBicho)m_CBicho_Iterator;
             TInfoAliado pInfoAliado = pBicho.GetInfoAliado();
             CBicho.TEstadoFisico nEstadoFisico = pBicho.GetEstadoFisico();
-            CGEL.Val nEstadoLogico = pInfoAliado.EstadoLogicoApostarse;
+            CGestorEstadosLogicos.TEstadoLogico nEstadoLogico = pInfoAliado.EstadoLogicoApostarse;
 
             // A unit with flag bit 1 set is dropped from the selection during this pass, and it
             // adds nothing to the counts, flags or bars.

@@ -224,7 +224,7 @@ public class CComporRadio : CCompor
                             case ESPERANDO_RYAN:
                                 {
                                     PonSonido(pBicho);
-                                    ListaFlags pFlags = pBicho.GetFlagsEspecialMision();
+                                    CFlags pFlags = pBicho.GetFlagsEspecialMision();
                                     // Only a use by a creature carrying the rescue-visit flag
                                     // fires the event and moves the phase on; everyone else just
                                     // hears a clip.

@@ -500,7 +500,7 @@ public class HUD_ItemWheelHandler : MonoBehaviour
                             TOrdenUsuario orden = new TOrdenUsuario();
                             orden.RellenaValoresPorDefecto();
                             HUD_Inventory.Instance().RellenaOrdenUsuarioDesdeInventarioPorObjeto(orden, candidate);
-                            if (orden.m_Verbo != TVerboOrden.VERBO_ORDEN_NADA)
+                            if (orden.m_Verbo != TOrdenUsuario.Verbo.Val.V_NULO)
                             {
                                 CSubInterfaz id = Globals.g_pJuego.GetSupraInterfaz().BuscaSubInterfazPorBicho(inventoryOwner);
                                 if (id != null)

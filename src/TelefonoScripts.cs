@@ -135,7 +135,7 @@ public class CComporTelefono : CCompor
         int iResult = 0;
         BorraVars();
         iResult = base.Init(pMsb);
-        if (iResult == PROCESS_CONTINUE)
+        if (iResult == Base.RET_OK)
         {
             m_szTokenHermano = pMsb.FindKeyedStr("TOKEN_HERMANO");
             m_szTokenBichoAlQueLlaman = pMsb.FindKeyedStr("TOKEN_BICHO_AL_QUE_LLAMAN");
@@ -250,7 +250,7 @@ public class CComporTelefono : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iResult = base.Attach(pBicho);
-        if (iResult == PROCESS_CONTINUE)
+        if (iResult == Base.RET_OK)
         {
             // Indicamos que estamos en un telefono
             m_pBicho.SetTipoBicho(TipoBicho.TPB_TELEFONO, m_InfoTelefono);
@@ -647,7 +647,7 @@ public class CComporTenazas : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iResult = base.Attach(pBicho);
-        if (iResult == PROCESS_CONTINUE)
+        if (iResult == Base.RET_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_TENAZAS, null);
             // Marks the pliers as something that can be picked up. They keep no state of their

@@ -847,7 +847,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					{
 						m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 
-						if (m_GestorGirosTorreta.GetEstado() != CGestorGiros.TState.GI_QUIETO)
+						if (m_GestorGirosTorreta.GetEstado() != CGestorGiros.TState.ST_PARADO)
 						{
 							m_GestorEstados.SetEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 						}
@@ -858,7 +858,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					}
 
 					//..Si estamos dentro de los margenes de precision del giro lanzar el misil ya
-					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO &&
+					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO &&
 					    m_pGestorAnimTanque.EstaDisparando() == false && m_bPermitidoDisparo &&
 					    m_iCounterEsperaDisparo == 0)
 					{
@@ -1260,7 +1260,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 		private void Run_Girando_Torreta()
 		{
 			m_GestorGirosTorreta.Run();
-			if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO)
+			if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO)
 			{
 				m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 				m_GestorGirosTorreta.GetAnguloDestino();
@@ -1325,7 +1325,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 
 					//..Ordenar Movimiento
 					m_GestorGirosTorreta.Gira(Msg, true);
-					if (m_GestorGirosTorreta.GetEstado() != CGestorGiros.TState.GI_QUIETO)
+					if (m_GestorGirosTorreta.GetEstado() != CGestorGiros.TState.ST_PARADO)
 					{
 						m_GestorEstados.SetEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 					}
@@ -1335,7 +1335,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					}
 
 					//..Si estamos dentro de los margenes de precision del giro lanzar el misil ya
-					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO &&
+					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO &&
 					    m_pGestorAnimTanque.EstaDisparando() == false && m_bPermitidoDisparo &&
 					    m_iCounterEsperaDisparo == 0)
 					{
@@ -1395,13 +1395,13 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					//..Continuar Giro de torreta
 					fDist = GlobalMembers.DistVector(m_vec3PosDisparo, m_pBicho.GetPos());
 					m_GestorGirosTorreta.Run();
-					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO)
+					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO)
 					{
 						m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 					}
 
 					//..Si estamos dentro de los margenes de precision del giro lanzar el misil ya
-					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO &&
+					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO &&
 					    m_pGestorAnimTanque.EstaDisparando() == false && m_bPermitidoDisparo &&
 					    m_iCounterEsperaDisparo == 0)
 					{
