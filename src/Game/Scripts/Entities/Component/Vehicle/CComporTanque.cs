@@ -1495,7 +1495,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 		{
 			var vol = (CVolColisionPoligonal)m_pBicho.GetVolColision();
 			TVector2 pos = new TVector2(pPos.x, pPos.y);
-			CPoliVertsPLANO poly = vol.GetPolyMundo(m_pBicho.GetPos(), m_pBicho.GetAngulo());
+			CPolygonRegion2 poly = vol.GetPolyMundo(m_pBicho.GetPos(), m_pBicho.GetAngulo());
 			return poly.IsInside(pos);
 		}
 
