@@ -260,7 +260,7 @@ public class CSubInterfazChusma : CSubInterfaz
         TInfoAliado pInfoAliado = m_pBichoChusma.GetInfoAliado();
         // Checks run in priority order and the first match wins. Any blocking flag, inert health,
         // or not being seen by the player gives an empty table before posture is looked at.
-        if (m_pBichoChusma.GetFlags().IsSet(CBicho.FLAG_IGNORA_ITEMS))
+        if (m_pBichoChusma.GetFlags().IsSet(CBicho.TFlags.FL_INUTILIZADO))
         {
             // sigue sin poder realizar acción chusma
             uiModoTablaVisualizacion = NINGUNO_DISPONIBLE;

@@ -615,18 +615,18 @@ public class CInfoParamMacroMsb {
 
         // Leemos el '<' del principio de la especificacin de mscara....
         int iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
-        if (iToken != Lex.LEXP_ABRE)
+        if (iToken != CTokenizer.TOKEN_OPEN_MACRO_BLOCK)
             return 1;
 
         iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
-        if(iToken != Lex.LEXP_IDENT)
+        if(iToken != CTokenizer.TOKEN_VALUE)
             return 1;
 
         m_pacFileMacro = pacCad;
 
         // Leemos los parmetros de la mascara hasta su cierre
         iToken = pTokenizer.PeekToken();
-        for (; (iToken != Lex.LEXP_PUNTO) && (iToken != Lex.LEXP_CIERRA) && (iToken != Lex.FIN) && (iSalir == 0);
+        for (; (iToken != CTokenizer.TOKEN_TAG) && (iToken != CTokenizer.TOKEN_CLOSE_MACRO_BLOCK) && (iToken != CTokenizer.TOKEN_EOF) && (iSalir == 0);
             iToken = pTokenizer.PeekToken())
         {
             pItem = CargarItemParam(pTokenizer);
@@ -642,7 +642,7 @@ public class CInfoParamMacroMsb {
 
         // Leemos el cierre de mascara
         iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
-        if(iSalir == 0 && iToken != Lex.LEXP_CIERRA)
+        if(iSalir == 0 && iToken != CTokenizer.TOKEN_CLOSE_MACRO_BLOCK)
         {
             iSalir=1;
         }
@@ -664,7 +664,7 @@ public class CInfoParamMacroMsb {
         // Leemos el id....
         iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
         
-        if(iToken == Lex.LEXP_IDENT)
+        if(iToken == CTokenizer.TOKEN_VALUE)
         {
 
             bool bEncontrado = false;

@@ -315,7 +315,7 @@ public class CNotificador : ISavRWSerialise
                     switch (pReg.Tipo)
                     {
                         case TTipoReg.TR_RECEPTORMENSAJES:
-                            pReg.pRm.RecibeMensaje((int)HAModMsgs.RM_EVENTONOTIFICADO, new MsgTypeContainer(Ev));
+                            pReg.pRm.RecibeMensaje((int)TMensaje.MSG_TRIGGER, new MsgTypeContainer(Ev));
                             break;
                         case TTipoReg.TR_GRUPOSCRIPT:
                             pReg.pGrupo.NotificaEvento(Ev);
@@ -762,7 +762,7 @@ public class COperMataBicho : COperacion
 		CImpacto pImp = new CImpacto();
 		pImp.Set(CImpacto.TTipoImpacto.IMPACTO_SALVAJE);
 		TMsgImpacto MsgImp = new TMsgImpacto();
-		m_pBicho.RecibeMensaje((int)HAModMsgs.RM_IMPACTOSEREVIVO, MsgImp);
+		m_pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, MsgImp);
 	}
 
 	public override int Serialise(ISavRW _pRW)
