@@ -381,7 +381,7 @@ namespace SectionZero
 				// A bomb is activated only when it lies loose or its container's bando is not 0.
 				if (pBichoCont == null || pBichoCont.GetTipoBando() != 0)
 				{
-				  pBicho.RecibeMensaje((int)TMensaje.MSG_ACTIVA_EXPLOSIVO, m_pBicho);
+				  pBicho.RecibeMensaje(Mensaje.MSG_ACTIVA, m_pBicho);
 				}
 			  }
 			}
@@ -507,7 +507,7 @@ namespace SectionZero
 		    case TipoBicho.TPB_MINA:
 		    case TipoBicho.TPB_MINACONTRACARRO:
 		    {
-			  m_pExplosivo.RecibeMensaje((int)TMensaje.MSG_ACTIVA_EXPLOSIVO, m_pBicho);
+			  m_pExplosivo.RecibeMensaje(Mensaje.MSG_ACTIVA, m_pBicho);
 		    }
 		    break;
 		  }
@@ -581,7 +581,7 @@ namespace SectionZero
 		{
 		  if (Misc.CompruebaPuedeDesactivarBomba(m_pExplosivo, m_pBicho))
 		  {
-			m_pExplosivo.RecibeMensaje((int)TMensaje.MSG_DESACTIVA_EXPLOSIVO, m_pBicho);
+			m_pExplosivo.RecibeMensaje(Mensaje.MSG_DESACTIVAME, m_pBicho);
 			m_bDesactivado = true;
 		  }
 		}
