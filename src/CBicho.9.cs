@@ -50,6 +50,12 @@ public partial class CBicho : CReceptorMensajes
         public const uint INFECTED = TipoBando.TBA_NEUTRAL;
     }
 
+    // Visibility flag numbers (GetFlagsVisibilidad) under the names CHabitaculo uses: a passenger seen
+    // as an ally, and the vehicle's body seen as an allied, or destroyed, vehicle.
+    public const int VISIBLE_PARA_ALIADOS = (int)TFlagsVisibilidad.FL_VIS_ALIADO;
+    public const int VISIBLE_PARA_ALIADOS_CUERPO = (int)TFlagsVisibilidad.FL_VIS_HAB_ALIADO;
+    public const int VISIBLE_PARA_ALIADOS_DESTRUIDO = (int)TFlagsVisibilidad.FL_VIS_HAB_DESTRUIDO;
+
     // A pedestrian's activity (CMotorPeaton.m_uTipoActividad) under the names CMotorPeaton's mode
     // changes use; ACTIVIDAD_Nadando is what a diver gets, the 3D activity that CGestorCambioModo's
     // table ends diving in.
