@@ -155,11 +155,11 @@ public class CAUForzarCerradura : CAcUsuario
 					{
 						if (m_bConGanzua)
 						{
-							m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_PUERTA_ABRIR_CONGANZUA, null);
+							m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CERRADURA, null);
 						}
 						else
 						{
-							m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_PUERTA_ABRIR_FORZADA, null);
+							m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CERRADURA, null);
 						}
 					}
 					break;
@@ -171,7 +171,7 @@ public class CAUForzarCerradura : CAcUsuario
 					if (puedoAbrir(m_pBichoAForzar))
 					{
 						// Chests always receive the lockpick message, even on the key path.
-						m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_CAJA_ABRIR_CONGANZUA, null);
+						m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CAJA, null);
 					}
 					break;
 				}
@@ -348,11 +348,11 @@ public class CAUForzarCerradura : CAcUsuario
 							//dispara el evento de abrir la puerta
 							if (m_bConGanzua)
 							{
-								m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_PUERTA_ABRIR_CONGANZUA, null);
+								m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CERRADURA, null);
 							}
 							else
 							{
-								m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_PUERTA_ABRIR_FORZADA, null);
+								m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CERRADURA, null);
 							}
 							m_bAbierto = true;
 						}
@@ -363,7 +363,7 @@ public class CAUForzarCerradura : CAcUsuario
 						//dispara el evento de abrir la caja
 						if (puedoAbrir(m_pBichoAForzar))
 						{
-							m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_CAJA_ABRIR_CONGANZUA, null);
+							m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CAJA, null);
 							m_bAbierto = true;
 						}
 						break;
@@ -375,11 +375,11 @@ public class CAUForzarCerradura : CAcUsuario
 						{
 							if (m_bConGanzua)
 							{
-								m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_PUERTA_ABRIR_CONGANZUA, null);
+								m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CERRADURA, null);
 							}
 							else
 							{
-								m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_PUERTA_ABRIR_FORZADA, null);
+								m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CERRADURA, null);
 							}
 							m_bAbierto = true;
 						}
@@ -420,12 +420,12 @@ public class CAUForzarCerradura : CAcUsuario
 						{
 							if (m_bConGanzua)
 							{
-								m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_PUERTA_ABRIR_CONGANZUA, null);
+								m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CERRADURA, null);
 								Misc.PonBichoDeInventarioNoTransferiblePorUso(m_pBicho, TipoBicho.TPB_GANZUA, false);
 							}
 							else
 							{
-								m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_PUERTA_ABRIR_FORZADA, null);
+								m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CERRADURA, null);
 								Misc.PonBichoDeInventarioNoTransferiblePorUso(m_pBicho, TipoBicho.TPB_LLAVE, false);
 							}
 						}
@@ -437,7 +437,7 @@ public class CAUForzarCerradura : CAcUsuario
 						//dispara el evento de forzar la caja
 						if (puedoAbrir(m_pBichoAForzar))
 						{
-							m_pBichoAForzar.RecibeMensaje((int)CMensajeMundo.TTipo.MP_CAJA_ABRIR_CONGANZUA, null);
+							m_pBichoAForzar.RecibeMensaje((int)TMensaje.MSG_FUERZA_CAJA, null);
 							Misc.PonBichoDeInventarioNoTransferiblePorUso(m_pBicho, TipoBicho.TPB_GANZUA, false);
 						}
 						break;
