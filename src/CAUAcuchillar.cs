@@ -166,7 +166,7 @@ public class CAUAcuchillar : CAcUsuario
 						msgImpacto.DescPosOrigen.Posicion = m_pBicho.GetPos ();
 						msgImpacto.DescPosOrigen.pSector = m_pBicho.GetSector ();
 
-						m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+						m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 
 						PrimSonidos.PlaySonidoFisicoPos ( Base.STR2FLI ( 'C', 'U', 'C', 'H' ), m_pBicho.GetPos (), m_pBicho.m_nEscenario, m_pBicho.GetToken (), VOL_SONIDOS );
 					}
@@ -208,7 +208,7 @@ public class CAUAcuchillar : CAcUsuario
 		base.RellenaInfoAliado ( pInfoAliado );
 		if ( m_pBicho.CompruebaHayAlgunBichoDeTipo ( TipoBicho.TPB_CUCHILLO ) )
 		{
-			pInfoAliado.FlagsLleva.SetFlagNum ( (uint)TFlagsInfoUsuario.Tipo.USA_CUCHILLO );
+			pInfoAliado.FlagsLleva.SetFlagNum ( TInfoAliado.FL_LLEVA_CUCHILLO );
 		}
 	}
 
@@ -341,7 +341,7 @@ public class CAUAcuchillar : CAcUsuario
 				msgImpacto.DescPosOrigen.Posicion 	= m_pBicho.GetPos ();
 				msgImpacto.DescPosOrigen.pSector 	= m_pBicho.GetSector ();
 
-				m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+				m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 				m_bMandadoImpacto = true;
 			}
 		}
@@ -479,7 +479,7 @@ public class CAUAcuchillar : CAcUsuario
 				msgImpacto.DescPosOrigen.Posicion = m_pBicho.GetPos ();
 				msgImpacto.DescPosOrigen.pSector = m_pBicho.GetSector ();
 
-				m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+				m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 				
 				PrimSonidos.PlaySonidoFisicoPos ( Base.STR2FLI ( 'C', 'U', 'C', 'H' ), m_pBicho.GetPos (), m_pBicho.m_nEscenario, m_pBicho.GetToken (), VOL_SONIDOS );
 			}
@@ -490,7 +490,7 @@ public class CAUAcuchillar : CAcUsuario
 		// its stop-stalking message and is pushable again.
 		NoAceches ();
 		if ( pOrdenUsuario.u.pBicho != null && 
-			 pOrdenUsuario.u.pBicho.GetFlagsCursor().IsSet (  (uint)CBicho.TFlagsCursor.Val.APUNTABLE_ACUCHILLAR ) )
+			 pOrdenUsuario.u.pBicho.GetFlagsCursor().IsSet (  CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE ) )
 		{
 			Acecha ( pOrdenUsuario.u.pBicho );
 			// The knife is marked as in use so it cannot be handed over while the action runs;
@@ -533,11 +533,11 @@ public class CAUAcuchillar : CAcUsuario
 		{
 			if ( EnemigoDebeSerAcuchilladoAbajo () )
 			{
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR_D_A;
+				m_uNumSecuencia = 347u;
 			}
 			else
 			{
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR_D;
+				m_uNumSecuencia = 344u;
 			}
 		}
 		else
@@ -546,11 +546,11 @@ public class CAUAcuchillar : CAcUsuario
 			{
 				// Stab sequences: standing or low-cover poses use the D variants, and a gagged,
 				// stunned, lying or crouching target uses the A variants.
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR_A;;
+				m_uNumSecuencia = 348u;;
 			}
 			else
 			{
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR;
+				m_uNumSecuencia = 346u;
 			}
 		}
 		return m_uNumSecuencia;
@@ -634,7 +634,7 @@ public class CAUAcuchillar : CAcUsuario
 
 		// The target is told to prepare as for a gag, presumably so it holds still for the stab
 		// animation.
-		m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_PREPARA_PARA_RECIBIR_AMORDAZA, null );
+		m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_NO_TE_MUEVAS_QUE_TE_VOY_A_ACHUCHILLAR, null );
 
 		m_uEstado = TEstado.ACUCHILLANDO;
 		
@@ -653,7 +653,7 @@ public class CAUAcuchillar : CAcUsuario
 			msgImpacto.DescPosOrigen.Posicion = m_pBicho.GetPos ();
 			msgImpacto.DescPosOrigen.pSector = m_pBicho.GetSector ();
 
-			m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+			m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 			m_bMandadoImpacto = true;
 		}
 	}
@@ -666,7 +666,7 @@ public class CAUAcuchillar : CAcUsuario
 
 		m_pComporUsuario.EnganchaBichoParaAnimacion ( m_pBichoAcuchillable );
 
-		m_uNumSecuencia = (uint) TSec.SEC_HNA_DEGOLLAR;
+		m_uNumSecuencia = 345u;
 		TAngulo anguloRel = m_pComporUsuario.GetAnguloRelativoASecuencia ( m_uNumSecuencia );
 
 		TAngulo angulo = new TAngulo ();
@@ -695,7 +695,7 @@ public class CAUAcuchillar : CAcUsuario
 
 		// The throat cut sends its CUCHILLO_CUELLO hit as soon as the sequence is placed, not at a
 		// frame mark, so Run_Degollando only waits for the animation to stop.
-		m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_IMPACTO, msgImpacto );
+		m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_ERES_IMPACTADO, msgImpacto );
 		m_bMandadoImpacto = true;
 
 		m_uEstado = TEstado.DEGOLLANDO;
@@ -714,8 +714,8 @@ public class CAUAcuchillar : CAcUsuario
 			{
 				case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
 				case CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_LATERAL:
-				case CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_ARRODILLADO:
-				case CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_ARRODILLADO_LATERAL:
+				case CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_ABAJO:
+				case CGestorEstadosLogicos.TEstadoLogico.EL_VIGILANDO_VENTANA:
 					bCompruebaPuedoDegollar = true;
 					break;
 			}
@@ -757,7 +757,7 @@ public class CAUAcuchillar : CAcUsuario
 
 		// The attacker's motor will not push the target while approaching it.
 		m_pBicho.GetMotor ().SetNoEmpujarA ( m_pBichoAcuchillable );
-		m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_QUIERO_ACECHARTE, m_pBicho );
+		m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_TE_ACECHO_SIGILOSO, m_pBicho );
 	}
 
 	// -------------------------
@@ -765,7 +765,7 @@ public class CAUAcuchillar : CAcUsuario
 	{
 		if ( m_pBichoAcuchillable != null )
 		{
-			m_pBichoAcuchillable.RecibeMensaje ( MENSAJE_BICHO.MSG_PARA_DE_ACECHARTE, m_pBicho );
+			m_pBichoAcuchillable.RecibeMensaje ( TMensaje.MSG_DEJO_DE_ACECHARTE_SIGILOSO, m_pBicho );
 			m_pBichoAcuchillable.SetApartable ( true );
 			m_pBicho.SetApartable ( true );
 		}

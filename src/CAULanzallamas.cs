@@ -72,8 +72,8 @@ public class CAULanzallamas : CAcUsuario {
 				GestionaApuntarADireccion(pOrdenUsuario);
 				break;
 			}
-			case TOrdenUsuario.Verbo.Val.V_DISPARA_A_DIRECCION:
-			case TOrdenUsuario.Verbo.Val.V_DISPARA_A_DIRECCION_CON_CIERTA_INCLINACION:
+			case TOrdenUsuario.Verbo.Val.V_DISPARA_A_POSICION_RAW:
+			case TOrdenUsuario.Verbo.Val.V_DISPARA_A_BICHO_RAW:
 			case TOrdenUsuario.Verbo.Val.V_DISPARA_LANZALLAMAS: {
 				GestionaDisparaLanzallamas();
 				break;
@@ -147,7 +147,7 @@ public class CAULanzallamas : CAcUsuario {
 			// The flame object is kept for reuse and only taken out of the active lists;
 			// DisparaLanzallamas creates it once and then just re-inserts it.
 			if (m_pBichoLlama != null) {
-				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
 			}
 		}
 	}
@@ -173,17 +173,17 @@ public class CAULanzallamas : CAcUsuario {
 		if (pLanzallamas != null) {
 			TInfoLanzallamas pInfoLanzallamas = (TInfoLanzallamas) pLanzallamas.GetInfoEspecial();
 			if ((pInfoLanzallamas != null) && (pInfoLanzallamas.iCantDeCombustible > 0)) {
-				pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.TFlagsLleva.TIN_FLLV_LANZALLAMAS);
+				pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_LANZALLAMAS);
 			}
 		}
 		if (m_Estado != TEstado.ST_INACTIVO) {
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.TFlagsGenerales.GEN_VALIDO);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_PREPARADO_PARA_DISPARAR);
 		}
 		if (m_Estado == TEstado.ST_DESENFUNDANDO) {
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.TFlagsGenerales.GEN_DESENFUNDANDO_ARMA);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_DESENFUNDANDO);
 		}
 		if (m_Estado == TEstado.ST_ENFUNDANDO) {
-			pInfoAliado.FlagsGenerales.Set(TInfoAliado.TFlagsGenerales.GEN_ENFUNDANDO_ARMA);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ESTA_ENFUNDANDO);
 		}
 		pInfoAliado.bDisparandoLanzallamas = m_bDisparando;
 	}
@@ -266,7 +266,7 @@ public class CAULanzallamas : CAcUsuario {
 			if (m_bDisparando) {
 				PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
 				PrimSonidos.PlaySonidoFisicoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
-				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
 			}
 			if (m_pBicho.GetDummy() != null) {
 				m_pBicho.GetDummy().Anim_SetSecLibre(GetSecuenciaDesenfundarFinal(), -1);
@@ -307,7 +307,7 @@ public class CAULanzallamas : CAcUsuario {
 				if (m_bDisparando) {
 					PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
 					PrimSonidos.PlaySonidoFisicoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
-					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
 				}
 				m_bDisparando = false;
 				m_Estado = TEstado.ST_ENFUNDANDO;
@@ -381,13 +381,13 @@ public class CAULanzallamas : CAcUsuario {
 					TAngulo Angulo = m_pBicho.GetDummy().GetAngulo();
 					// When leaning out of a window the flame follows the dummy's position, angle
 					// and scenario; otherwise it follows the character itself.
-					m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, m_pBicho.GetDummy().GetEscenario(), m_pBicho.GetDummy().GetSector(), true);
+					m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, (uint)m_pBicho.GetDummy().GetEscenario(), m_pBicho.GetDummy().GetSector(), true);
 				} else {
 					TAngulo Angulo = m_pBicho.GetAngulo();
-					m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
+					m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, (uint)m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
 				}
 				if (pInfoLanzallamas.iCantDeCombustible < 0) {
-					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
 					PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
 				}
 				// In invulnerable mode the tank is refilled every tick instead of being drained,
@@ -457,65 +457,65 @@ public class CAULanzallamas : CAcUsuario {
 			}
 			if (m_pBicho.GetBichoVentanaAsomado() != null) {
 				TAngulo Angulo = m_pBicho.GetDummy().GetAngulo();
-				m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, m_pBicho.GetEscenarioAlQueMiroPorVentana(), m_pBicho.GetDummy().GetSector(), true);
-				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+				m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, (uint)m_pBicho.GetEscenarioAlQueMiroPorVentana(), m_pBicho.GetDummy().GetSector(), true);
+				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, 64u, true);
 				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
 			} else {
 				TAngulo Angulo = m_pBicho.GetAngulo();
-				m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
-				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
+				m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, (uint)m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
+				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, 64u, true);
 				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario((uint) Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
 			}
 		}
 	}
 	private uint GetSecuenciaEnfundar() {
-		uint IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DENEGADO;
+		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_ENFUNDAR_LANZALLAMAS_EN_VENTANA;
+			IdSecuencia = 405u;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_ENFUNDAR_LANZALLAMAS_AGACHADO;
+				IdSecuencia = 401u;
 			} else {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_ENFUNDAR_LANZALLAMAS;
+				IdSecuencia = 400u;
 			}
 		}
 		return IdSecuencia;
 	}
 	private uint GetSecuenciaDesenfundar() {
-		uint IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DENEGADO;
+		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_EN_VENTANA;
+			IdSecuencia = 402u;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_AGACHADO;
+				IdSecuencia = 396u;
 			} else {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS;
+				IdSecuencia = 394u;
 			}
 		}
 		return IdSecuencia;
 	}
 	private uint GetSecuenciaDesenfundarFinal() {
-		uint IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DENEGADO;
+		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_FIN_EN_VENTANA;
+			IdSecuencia = 403u;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_FIN_AGACHADO;
+				IdSecuencia = 397u;
 			} else {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_FIN;
+				IdSecuencia = 395u;
 			}
 		}
 		return IdSecuencia;
 	}
 	private uint GetSecuenciaDisparar() {
-		uint IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DENEGADO;
+		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DISPARAR_LANZALLAMAS_EN_VENTANA;
+			IdSecuencia = 404u;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DISPARAR_LANZALLAMAS_AGACHADO;
+				IdSecuencia = 399u;
 			} else {
-				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DISPARAR_LANZALLAMAS;
+				IdSecuencia = 398u;
 			}
 		}
 		return IdSecuencia;
@@ -530,12 +530,12 @@ public class CAULanzallamas : CAcUsuario {
 		float MedioAncho = pInfoLanzallamas.fAncho / 2.0f;
 		// Adds "_L" to the owner's token when it fits within the maximum token length, leaving
 		// room for the suffix and terminator.
-		if (Convert.ToString(m_pBicho.GetToken()).Length + 3 <= TokenizableADN.MAX_LONGITUD_TOKEN) {
+		if (Convert.ToString(m_pBicho.GetToken()).Length + 3 <= DefineConstants.MAX_LONG_TOKEN) {
 			Token = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}_L", m_pBicho.GetToken());
 		} else {
-			Token = Base.ChangeCharacter(Token, TokenizableADN.MAX_LONGITUD_TOKEN-3, '_');
-			Token = Base.ChangeCharacter(Token, TokenizableADN.MAX_LONGITUD_TOKEN-2, 'L');
-			Token = Base.ChangeCharacter(Token, TokenizableADN.MAX_LONGITUD_TOKEN-1, '\0');
+			Token = Base.ChangeCharacter(Token, DefineConstants.MAX_LONG_TOKEN-3, '_');
+			Token = Base.ChangeCharacter(Token, DefineConstants.MAX_LONG_TOKEN-2, 'L');
+			Token = Base.ChangeCharacter(Token, DefineConstants.MAX_LONG_TOKEN-1, '\0');
 		}
 		// Numbers are formatted with the invariant culture so the decimal separator is always a
 		// dot when the description is parsed.

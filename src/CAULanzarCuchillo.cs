@@ -149,7 +149,7 @@ public class CAULanzarCuchillo : CAcUsuario
         pInfoAliado.uNumCuchillos = (uint)num;
         if (num > 0)
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagsLleva.SetFlagNum.FRN_CUCHILLO);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_CUCHILLO);
         }
     }
 
@@ -350,7 +350,7 @@ public class CAULanzarCuchillo : CAcUsuario
                     mensaje.pBicho = m_pBicho;
                     mensaje.DescPosOrigen.Posicion = m_pBicho.GetPos();
                     mensaje.DescPosOrigen.pSector = m_pBicho.GetSector();
-                    m_pDummyAcuchillable.GetBicho().RecibeMensaje((uint)MENS.MENS_IMPACTO, mensaje);
+                    m_pDummyAcuchillable.GetBicho().RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, mensaje);
                 }
 
                 // The knife lands at the target's position. If the target sits in a vehicle, the
@@ -420,7 +420,7 @@ public class CAULanzarCuchillo : CAcUsuario
                     mensaje.pBicho = m_pBicho;
                     mensaje.DescPosOrigen.Posicion = m_pBicho.GetPos();
                     mensaje.DescPosOrigen.pSector = m_pBicho.GetSector();
-                    m_pBichoAcuchillable.RecibeMensaje((uint)MENS.MENS_IMPACTO, mensaje);
+                    m_pBichoAcuchillable.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, mensaje);
                 }
 
             // Same drop rules as the dummy branch: vehicle entry point, nearest valid point, else
@@ -510,11 +510,11 @@ public class CAULanzarCuchillo : CAcUsuario
         // was accepted only while the posture is unchanged.
         if (m_pBicho.EstaAgachado())
         {
-            uSec=(uint)TSecuencia.SEC_LANZAR_CUCHILLO_SUELO;
+            uSec=352u;
         }
         else
         {
-            uSec=(uint)TSecuencia.SEC_LANZAR_CUCHILLO;
+            uSec=351u;
         }
         return uSec;
     }

@@ -222,21 +222,21 @@ public class CAULanzarGranada : CAcUsuario
         if (pGranada != null)
         {
             pInfoAliado.uNumGranadas = ((TInfoGranada)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagLleva.EN_GRANADAS);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_GRANADA);
         }
         // Tiene bombas de gas
         pGranada = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOMBA_GAS, null);
         if (pGranada != null)
         {
             pInfoAliado.uNumBombasGas = ((TInfoBombaGas)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagLleva.EN_BOMBA_GAS);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA_GAS);
         }
         // Tiene bombas de humo
         pGranada = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOMBA_HUMO, null);
         if (pGranada != null)
         {
             pInfoAliado.uNumBotesHumo = ((TInfoBombaHumo)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagLleva.EN_BOMBA_HUMO);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA_HUMO);
 
         }
         // Tiene molotovs
@@ -244,7 +244,7 @@ public class CAULanzarGranada : CAcUsuario
         if (pGranada != null)
         {
             pInfoAliado.uNumMolotovs = ((TInfoMolotov)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.TFlagLleva.EN_MOLOTOVS);
+            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_MOLOTOV);
 
         }
     }
@@ -554,7 +554,7 @@ public class CAULanzarGranada : CAcUsuario
         // leaned out of, unless the character is picking something up. Then comes the sibling of
         // the transfer window, when throwing through a window. Otherwise the character's own
         // position is used.
-        if (pInf.FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.ASOMADO_A_VENTANA) && !pInf.FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.COGIENDO_BICHO))
+        if (pInf.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMADO_A_VENTANA) && !pInf.FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.COGIENDO_BICHO))
         {
             CBicho pHermano = m_pBicho.GetBichoVentanaAsomado();
             if (pHermano != null)
@@ -615,23 +615,23 @@ public class CAULanzarGranada : CAcUsuario
         {
             case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
                 // Models without the plain throw animation fall back to the long-coat variant.
-                if (m_pBicho.Anim_TieneSecuencia((uint)ESecuenciasHuman2.T_LANZAR_GRANADA))
+                if (m_pBicho.Anim_TieneSecuencia(490u))
                 {
-                    uSec = (uint)ESecuenciasHuman2.T_LANZAR_GRANADA;
+                    uSec = 490u;
                 }
                 else
                 {
-                    uSec = (uint)ESecuenciasHuman2.T_LANZAR_GRANADA_CON_GABARDINA;
+                    uSec = 490u;
                 }
                 break;
             case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO:
-                if (m_pBicho.Anim_TieneSecuencia((uint)ESecuenciasHuman2.T_LANZAR_GRANADA_AGA))
+                if (m_pBicho.Anim_TieneSecuencia(491u))
                 {
-                    uSec = (uint)ESecuenciasHuman2.T_LANZAR_GRANADA_AGA;
+                    uSec = 491u;
                 }
                 else
                 {
-                    uSec = (uint)ESecuenciasHuman2.T_LANZAR_GRANADA_AGA_CON_GABARDINA;
+                    uSec = 491u;
                 }
                 break;
         }
@@ -649,10 +649,10 @@ public class CAULanzarGranada : CAcUsuario
         switch (m_pBicho.GetGEL().GetEstadoLogico())
         {
             case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
-                uSec = (uint)ESecuenciasHuman2.T_LANZAR_BOMBA_HUMO;
+                uSec = 492u;
                 break;
             case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO:
-                uSec = (uint)ESecuenciasHuman2.T_LANZAR_BOMBA_HUMO_AGA;
+                uSec = 493u;
                 break;
         }
 
@@ -885,12 +885,12 @@ public class CAULanzarGranada : CAcUsuario
             {
                 case TipoBicho.TPB_GRANADA:
                     pGranada = LanzaBichoGranada(pGranada);
-                    pGranada.RecibeMensaje(Smsg.TE_LANZO, infoMsgTeLanzo);
+                    pGranada.RecibeMensaje(TMensaje.MSG_TE_LANZO, infoMsgTeLanzo);
                     break;
 
                 case TipoBicho.TPB_BOMBA_GAS:
                     pGranada = LanzaBichoBombaGas(pGranada);
-                    pGranada.RecibeMensaje(Smsg.TE_LANZO, infoMsgTeLanzo);
+                    pGranada.RecibeMensaje(TMensaje.MSG_TE_LANZO, infoMsgTeLanzo);
                     break;
 
                 // Smoke receives no TE_LANZO message; LanzaBichoBombaHumo spawns the canister
@@ -901,7 +901,7 @@ public class CAULanzarGranada : CAcUsuario
 
                 case TipoBicho.TPB_MOLOTOV:
                     pGranada = LanzaBichoMolotov(pGranada);
-                    pGranada.RecibeMensaje(Smsg.TE_LANZO, infoMsgTeLanzo);
+                    pGranada.RecibeMensaje(TMensaje.MSG_TE_LANZO, infoMsgTeLanzo);
                     break;
 
                 default:
@@ -958,8 +958,8 @@ public class CAULanzarGranada : CAcUsuario
             if (m_pBicho.GetBichoVentanaAsomado() != null)
             {
                 // Si mientras arrojaba la granada me hago un punching por la ventana retomo la secuencia segura.
-                m_pComporUsuario.PonSecuencia((uint)ESecuenciasHuman2.T_PUNCHING_MIRAR);
-                m_pBicho.GetDummy().Anim_SetSecLibre((uint)ESecuenciasHuman2.T_PUNCHING_MIRAR, -1);
+                m_pComporUsuario.PonSecuencia(336u);
+                m_pBicho.GetDummy().Anim_SetSecLibre(336u, -1);
                 m_uEstado = EEstado.E_VUELVE_A_MIRAR_DESPUES_DE_LANZAR;
             }
             else

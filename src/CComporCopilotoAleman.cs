@@ -145,7 +145,7 @@ public class CComporCopilotoAleman : CCompor
                             CImpacto.TTipoDano TipoDano = pMsgImp.pImpacto.GetInfo().TipoDano;
                             switch (TipoDano)
                             {
-                                case CImpacto.TTipoDano.TPD_DISPAROBALA:
+                                case CImpacto.TTipoDano.TD_ENERGIA:
                                     {
                                         // Bullets subtract iDano from life; reaching 0 or below
                                         // kills, so 10 life hit for 10 dies.
@@ -158,8 +158,8 @@ public class CComporCopilotoAleman : CCompor
                                     break;
                                 // Attack explosions and death hits kill outright regardless of
                                 // remaining life.
-                                case CImpacto.TTipoDano.TPD_EXPLOSIONATAQUE:
-                                case CImpacto.TTipoDano.TPD_MUERTE:
+                                case CImpacto.TTipoDano.TD_UN_IMPACTO:
+                                case CImpacto.TTipoDano.TD_MUERTE_INSTANTANEA:
                                     PonEnEstado_Muerto();
                                     break;
                             }
@@ -262,8 +262,8 @@ public class CComporCopilotoAleman : CCompor
     {
         m_pVehiculo = m_pBicho.GetBichoHabitaculoEnElQueEsta();
         m_pVigilador.Attach(m_pBicho);
-        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((byte)CVista.TipoAQuienVeoObjetivo.TPM_ENEMIGO);
-        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((byte)CVista.TipoAQuienVeoObjetivo.TPM_VEHICULO_ALIADO);
+        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+        m_pBicho.GetVista().GetFlagsAQuienVeo().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
 
         // A ghost starts blind and deaf and waits for the reaction event; with event 0 it never
         // registers and stays ghost.
@@ -299,7 +299,7 @@ public class CComporCopilotoAleman : CCompor
                     m_pVehiculo.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
                     m_pBicho.GetVista().PermiteVista(true);
                     m_pBicho.GetOido().PermiteOido(true);
-                    m_pVehiculo.GetFlagsCursor().Set((byte)CBicho.TEnumFlagsCursor.TCUR_ENEMIGO_VIVO);
+                    m_pVehiculo.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
                     m_pVehiculo.GetFlagsVisibilidad().Set((byte)TipoImpacto.TPI_PROYECTIL);
                 }
                 break;
@@ -347,9 +347,9 @@ public class CComporCopilotoAleman : CCompor
         CVigilador.TEstadoPublico iEstado = m_pVigilador.GetEstadoPublico();
         switch (iEstado)
         {
-            case CVigilador.TEstadoPublico.ST_EJECUTANDO: break;
-            case CVigilador.TEstadoPublico.ST_CUMPLIDO:
-            case CVigilador.TEstadoPublico.ST_FALLADO:
+            case CVigilador.TEstadoPublico.STP_EJECUTANDO: break;
+            case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+            case CVigilador.TEstadoPublico.STP_FALLADO:
                 {
                     PonEnEstado_Vigilando();
                 }
@@ -399,9 +399,9 @@ public class CComporCopilotoAleman : CCompor
         CVigilador.TEstadoPublico iEstado = m_pVigilador.GetEstadoPublico();
         switch (iEstado)
         {
-            case CVigilador.TEstadoPublico.ST_EJECUTANDO: break;
-            case CVigilador.TEstadoPublico.ST_CUMPLIDO:
-            case CVigilador.TEstadoPublico.ST_FALLADO:
+            case CVigilador.TEstadoPublico.STP_EJECUTANDO: break;
+            case CVigilador.TEstadoPublico.STP_CUMPLIDO:
+            case CVigilador.TEstadoPublico.STP_FALLADO:
                 {
                     // Facing ends both on success and failure; fire only if the target is still
                     // seen, else look around.
@@ -446,7 +446,7 @@ public class CComporCopilotoAleman : CCompor
 
         m_Estado = TEstado.ST_MUERTO;
         m_pBicho.PonFlagMuerto();
-        m_pVehiculo.GetFlagsCursor().Clear((byte)CBicho.TEnumFlagsCursor.TCUR_ENEMIGO_VIVO);
+        m_pVehiculo.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
         m_pVehiculo.GetFlagsVisibilidad().Clear((byte)TipoImpacto.TPI_PROYECTIL);
         m_pBicho.GetVista().DesactivaVista();
         m_pBicho.GetOido().PermiteOido(false);

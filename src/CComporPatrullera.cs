@@ -183,7 +183,7 @@ public class CComporPatrullera : CCompor {
         if (m_bQuitaDeEjecutablesSiguienteRun) {
             m_bQuitaDeEjecutablesSiguienteRun = false;
             m_pBicho.Anim_Quieto(true);
-            Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CMundo.TGestionListasGeom.GESTION_LISTAS_TODAS, true);
+            Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_TODAS, true);
         }
 
         //aqui indicamos si se mueve o no
@@ -397,7 +397,7 @@ public class CComporPatrullera : CCompor {
     //| OnArranca
     //+-----------------------------------------------------------------------------
     private void OnArranca(CBicho pBicho) {
-        if ((pBicho != null) && !m_bEstropeado && (m_pBicho.GetHabitaculo() != null) && (m_pBicho.GetHabitaculo().PuedeConducirme(pBicho)) && (m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_APAGADO))
+        if ((pBicho != null) && !m_bEstropeado && (m_pBicho.GetHabitaculo() != null) && (m_pBicho.GetHabitaculo().PuedeConducirme(pBicho)) && (m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_INACTIVO))
             m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_ARRANCANDO);
     }
 
@@ -405,7 +405,7 @@ public class CComporPatrullera : CCompor {
     //| OnApaga
     //+-----------------------------------------------------------------------------
     private void OnApaga(TPasajero pPasajero) {
-        if ((pPasajero != null) && (pPasajero.pAsiento != null) && (pPasajero.pAsiento.bUsadoPorConductor) && (m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_APAGADO))
+        if ((pPasajero != null) && (pPasajero.pAsiento != null) && (pPasajero.pAsiento.bUsadoPorConductor) && (m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_INACTIVO))
             m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_APAGANDO);
     }
 
@@ -589,7 +589,7 @@ public class CComporPatrullera : CCompor {
                 }
                 if (bEjecutarOrden) {
                     m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
-                    if (m_pGestorGirosTorreta.GetEstado() != ETipoGiroTorreta.TGT_PARADO)
+                    if (m_pGestorGirosTorreta.GetEstado() != CGestorGiros.TState.ST_PARADO)
                         m_GestorEstados.SetEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
                     else
                         m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
@@ -659,7 +659,7 @@ public class CComporPatrullera : CCompor {
         // Damage is applied unless the game is invulnerable, the boat belongs to JUGADOR_1, and
         // the cabin holds allies. An empty cabin still takes damage.
         if (!Globals.g_pJuego.IsInvulnerable() || (m_pBicho.GetTipoBando() !=
-        (uint)CBicho.TTipoBando.JUGADOR_1) || ((m_pBicho.GetHabitaculo() !=  null) && (m_pBicho.GetHabitaculo().CalcNumAliados() == 0))) {
+        TipoBando.TBA_ALIADO) || ((m_pBicho.GetHabitaculo() !=  null) && (m_pBicho.GetHabitaculo().CalcNumAliados() == 0))) {
             m_pGestorImpactos.RecibeImpacto(pImpacto);
 
             // Checking m_bActivo makes the explosion sequence run only once, however many impacts
@@ -689,7 +689,7 @@ public class CComporPatrullera : CCompor {
     //+-----------------------------------------------------------------------------
     private void Run_Girando_Torreta() {
         m_pGestorGirosTorreta.Run();
-        if (m_pGestorGirosTorreta.GetEstado() == ETipoGiroTorreta.TGT_PARADO)
+        if (m_pGestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO)
             m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
     }
 
@@ -697,11 +697,11 @@ public class CComporPatrullera : CCompor {
     //| Run_Preparando_Disparo_Punto
     //+-----------------------------------------------------------------------------
     private void Run_Preparando_Disparo_Punto() {
-        if (m_pGestorGirosTorreta.GetEstado() == ETipoGiroTorreta.TGT_PARADO)
+        if (m_pGestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO)
             m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
         // Fires only once the turret has stopped and the previous shot animation has finished.
         // Until then the state stays as it is and is checked again next tick.
-        if ((m_pGestorGirosTorreta.GetEstado() == ETipoGiroTorreta.TGT_PARADO) && !m_pGestorAnimVehiculo.EstaDisparando()) {
+        if ((m_pGestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO) && !m_pGestorAnimVehiculo.EstaDisparando()) {
             TSector pSectorDestino;
             //El sector no debe de ser NULL, el vehiculo no ha podido llegar a fuera del mapa
             pSectorDestino = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), m_vec3PosDisparo, m_pBicho.GetSector());
@@ -938,7 +938,7 @@ public class CComporPatrullera : CCompor {
 
         // Clears the turret flag in case the turret stopped this tick, as a safety net for orders
         // that set the flag.
-        if (m_GestorEstados.EstaActivado(TEstadoExtra.STX_GIRATORRETA) && (m_pGestorGirosTorreta.GetEstado() == ETipoGiroTorreta.TGT_PARADO))
+        if (m_GestorEstados.EstaActivado(TEstadoExtra.STX_GIRATORRETA) && (m_pGestorGirosTorreta.GetEstado() == CGestorGiros.TState.ST_PARADO))
             m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 
         switch (m_EstadoDisparo) {
@@ -982,12 +982,12 @@ public class CComporPatrullera : CCompor {
                                                                   true);
                 // The bando is changed after the hull is removed from those lists, which keeps the
                 // wreck from being treated as an ally.
-                m_pBicho.SetTipoBando((uint)CBicho.TTipoBando.INFECTED);
+                m_pBicho.SetTipoBando(TipoBando.TBA_NEUTRAL);
                 m_bEnListas = false;
             }
             // Final removal is flagged only once the explosion has ended, the engine is fully off
             // and the particles have finished. Run then carries it out on the next tick.
-            if (!m_pGestorAnimVehiculo.EstaExplosionando() && (m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_APAGADO) && ParticulasAcabadas()) {
+            if (!m_pGestorAnimVehiculo.EstaExplosionando() && (m_GestorEstados.GetEstadoMovimiento() == TEstadoMovVehiculo.ST_INACTIVO) && ParticulasAcabadas()) {
                 m_bQuitaDeEjecutablesSiguienteRun = true;
                 m_pBicho.Anim_SetAlturaVolRender(1.0f);
                 m_pBicho.GetAnimador().Anim_SetVolRenderCaja(1.0f, -142.0f, 114.0f, -93.0f, 117.0f);
@@ -1047,12 +1047,12 @@ public class CComporPatrullera : CCompor {
                     GlobalMembers.AddVector(ref v, v, m_pBicho.GetPos());
                     // The left offsets go in slots 0 to nL-1 and the right offsets follow, so j
                     // keeps counting across both loops.
-                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, CPart.TMode.MD_NORMAL, -1);
+                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, 0, -1);
                 }
                 for (i = 0; i < m_nManguerasR; i++, j++) {
                     GlobalMembers.RotateVectorZ(ref v, m_aOffsetsManguerasR[i], cos, sin);
                     GlobalMembers.AddVector(ref v, v, m_pBicho.GetPos());
-                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, CPart.TMode.MD_NORMAL, -1);
+                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, 0, -1);
                 }
             }
         }

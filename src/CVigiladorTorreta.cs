@@ -297,7 +297,7 @@ public class CVigiladorTorreta : ISavRWSerialise
 
         // Completion depends only on the turret's turn manager stopping, not on reaching the
         // requested angle.
-        if (pInfoVehiculo.GetGestorGirosTorreta().GetEstado() == CGestorGiros.TEstado.ST_PARADO)
+        if (pInfoVehiculo.GetGestorGirosTorreta().GetEstado() == CGestorGiros.TState.ST_PARADO)
         {
             m_Estado = TEstado.ST_NULO;
             m_EstadoEjec = TEstadoEjec.STE_CUMPLIDO;

@@ -713,7 +713,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					if (pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
 						pConductor.pBicho.Anim_SetSecLibre(
-							m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+							(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 					}
 				}
 
@@ -777,7 +777,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 			TMsgPilotoGira Msg = new TMsgPilotoGira();
 
 			//..Comprobar que estamos a distancia
-			float fDist = pPos.DistVector(m_pBicho.GetPos());
+			float fDist = GlobalMembers.DistVector(pPos, m_pBicho.GetPos());
 
 			bool bGirarTorreta;
 
@@ -801,9 +801,9 @@ namespace Game.Scripts.Entities.Component.Vehicle
 				m_uCntPonerLaTorretaA0Grados = NUM_TICKS_DE_ESPERA_PARA_PONER_LA_TORRETA_A_0_GRADOS_KE_NO;
 
 				//..Calcular angulo de la torreta
-				vec3Dir.SubVector(pPos, m_vec3PosTorreta);
-				vec3Dir.SubVector(vec3Dir, m_pBicho.GetPos());
-				vec3Dir.NormalizeVector();
+				GlobalMembers.SubVector(ref vec3Dir, pPos, m_vec3PosTorreta);
+				GlobalMembers.SubVector(ref vec3Dir, vec3Dir, m_pBicho.GetPos());
+				GlobalMembers.NormalizeVector(ref vec3Dir);
 
 				vec3PosDisparo = pPos;
 
@@ -847,7 +847,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					{
 						m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 
-						if (m_GestorGirosTorreta.GetEstado() != CGestorGiros.TEstado.GI_QUIETO)
+						if (m_GestorGirosTorreta.GetEstado() != CGestorGiros.TState.GI_QUIETO)
 						{
 							m_GestorEstados.SetEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 						}
@@ -858,7 +858,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					}
 
 					//..Si estamos dentro de los margenes de precision del giro lanzar el misil ya
-					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TEstado.GI_QUIETO &&
+					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO &&
 					    m_pGestorAnimTanque.EstaDisparando() == false && m_bPermitidoDisparo &&
 					    m_iCounterEsperaDisparo == 0)
 					{
@@ -1150,7 +1150,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					if (pConductor != null && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
 						pConductor.pBicho.Anim_SetSecLibre(
-							m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+							(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 					}
 
 					break;
@@ -1164,7 +1164,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					if (pConductor != null && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
 						pConductor.pBicho.Anim_SetSecLibre(
-							m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+							(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 					}
 
 					break;
@@ -1179,12 +1179,12 @@ namespace Game.Scripts.Entities.Component.Vehicle
 						if (m_bOldMoviHaciaAtras)
 						{
 							pConductor.pBicho.Anim_SetSecLibre(
-								m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
+								(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
 						}
 						else
 						{
 							pConductor.pBicho.Anim_SetSecLibre(
-								m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+								(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 						}
 					}
 
@@ -1260,7 +1260,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 		private void Run_Girando_Torreta()
 		{
 			m_GestorGirosTorreta.Run();
-			if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TEstado.GI_QUIETO)
+			if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO)
 			{
 				m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 				m_GestorGirosTorreta.GetAnguloDestino();
@@ -1312,11 +1312,11 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					m_vec3PosAlDisparar = m_pBicho.GetPos();
 
 					//..Comprobar que estamos a distancia
-					fDist = m_vec3PosDisparo.DistVector(m_pBicho.GetPos());
+					fDist = GlobalMembers.DistVector(m_vec3PosDisparo, m_pBicho.GetPos());
 
 					//..Calcular angulo y mandar orden del giro
-					vec3Dir.SubVector(m_vec3PosDisparo, m_vec3PosTorreta);
-					vec3Dir.SubVector(vec3Dir, m_pBicho.GetPos());
+					GlobalMembers.SubVector(ref vec3Dir, m_vec3PosDisparo, m_vec3PosTorreta);
+					GlobalMembers.SubVector(ref vec3Dir, vec3Dir, m_pBicho.GetPos());
 
 					ang.SetFromVector(vec3Dir.x, vec3Dir.y);
 					Msg.angAngulo.SetResta(ang, m_angAnguloAlDisparar);
@@ -1325,7 +1325,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 
 					//..Ordenar Movimiento
 					m_GestorGirosTorreta.Gira(Msg, true);
-					if (m_GestorGirosTorreta.GetEstado() != CGestorGiros.TEstado.GI_QUIETO)
+					if (m_GestorGirosTorreta.GetEstado() != CGestorGiros.TState.GI_QUIETO)
 					{
 						m_GestorEstados.SetEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 					}
@@ -1335,7 +1335,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 					}
 
 					//..Si estamos dentro de los margenes de precision del giro lanzar el misil ya
-					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TEstado.GI_QUIETO &&
+					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO &&
 					    m_pGestorAnimTanque.EstaDisparando() == false && m_bPermitidoDisparo &&
 					    m_iCounterEsperaDisparo == 0)
 					{
@@ -1393,15 +1393,15 @@ namespace Game.Scripts.Entities.Component.Vehicle
 				else
 				{
 					//..Continuar Giro de torreta
-					fDist = m_vec3PosDisparo.DistVector(m_pBicho.GetPos());
+					fDist = GlobalMembers.DistVector(m_vec3PosDisparo, m_pBicho.GetPos());
 					m_GestorGirosTorreta.Run();
-					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TEstado.GI_QUIETO)
+					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO)
 					{
 						m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
 					}
 
 					//..Si estamos dentro de los margenes de precision del giro lanzar el misil ya
-					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TEstado.GI_QUIETO &&
+					if (m_GestorGirosTorreta.GetEstado() == CGestorGiros.TState.GI_QUIETO &&
 					    m_pGestorAnimTanque.EstaDisparando() == false && m_bPermitidoDisparo &&
 					    m_iCounterEsperaDisparo == 0)
 					{
@@ -1631,7 +1631,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 							if (pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 							{
 								pConductor.pBicho.Anim_SetSecLibre(
-									m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+									(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 							}
 						}
 					}
@@ -1659,12 +1659,12 @@ namespace Game.Scripts.Entities.Component.Vehicle
 							if (bRetrocediendoAhora)
 							{
 								pConductor.pBicho.Anim_SetSecLibre(
-									m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
+									(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
 							}
 							else
 							{
 								pConductor.pBicho.Anim_SetSecLibre(
-									m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
+									(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante());
 							}
 						}
 
@@ -1679,7 +1679,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 						if (bRetrocediendoAhora && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 						{
 							pConductor.pBicho.Anim_SetSecLibre(
-								m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
+								(uint)m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras());
 						}
 
 						m_bUltimaDireccionRetroceso = bRetrocediendoAhora;
@@ -2068,7 +2068,7 @@ namespace Game.Scripts.Entities.Component.Vehicle
 				// square root. A speed of 1.2 gives 1.44, so 1.2f * 1.2f matches
 				// UMBRAL_VELOCIDAD_PARTICULAS. The 2.0 degree limit matches
 				// UMBRAL_VELANGULAR_PARTICULAS.
-				var meh = vel.Mod2Vector();
+				var meh = GlobalMembers.Mod2Vector(vel);
 				bool vvBool = meh > 1.2f * 1.2f;
 				bool angBool = Math.Abs(ang.GetGrados()) > 2.0f;
 				// Spray is only emitted while moving or turning over deep water. Otherwise the
