@@ -338,9 +338,9 @@ public class CFiltroAnfibio : CFiltroInfoRotacional
 		{
 			// Inputs are in radians and are converted to degrees for Quaternion.Euler.
 			aRotation = Quaternion.Euler(
-					this.m_fArbitrarioX * GLOBALS.RAD_TO_DEG,
-					this.m_fArbitrarioY * GLOBALS.RAD_TO_DEG, 
-					this.m_fArbitrarioZ * GLOBALS.RAD_TO_DEG
+					this.m_fArbitrarioX * Globals.RAD_TO_DEG,
+					this.m_fArbitrarioY * Globals.RAD_TO_DEG, 
+					this.m_fArbitrarioZ * Globals.RAD_TO_DEG
 				);
 		}
 		else if (aJoint == this.m_nJointCarroceria)
@@ -348,8 +348,8 @@ public class CFiltroAnfibio : CFiltroInfoRotacional
 			// Twist drives X and tilt drives Y; m_fPlataforma is checked in HayFiltroJoint but
 			// gives no translation here.
 			aRotation = Quaternion.Euler(
-					this.m_fSuspTorcida * GLOBALS.RAD_TO_DEG,
-					this.m_fSuspInclinacion * GLOBALS.RAD_TO_DEG, 
+					this.m_fSuspTorcida * Globals.RAD_TO_DEG,
+					this.m_fSuspInclinacion * Globals.RAD_TO_DEG, 
 					0f
 				);
 		}
@@ -357,7 +357,7 @@ public class CFiltroAnfibio : CFiltroInfoRotacional
 		{
 			// Tapa dequalenex
 			aRotation = Quaternion.Euler(
-					-this.m_fAperturaTapa * (float)Math.PI * GLOBALS.RAD_TO_DEG,
+					-this.m_fAperturaTapa * (float)Math.PI * Globals.RAD_TO_DEG,
 					0f, 
 					0f
 				);
@@ -366,7 +366,7 @@ public class CFiltroAnfibio : CFiltroInfoRotacional
 		{
 			// Tapa trasera
 			aRotation = Quaternion.Euler(
-					this.m_fAperturaTapa * (float)Math.PI * GLOBALS.RAD_TO_DEG,
+					this.m_fAperturaTapa * (float)Math.PI * Globals.RAD_TO_DEG,
 					0f, 
 					0f
 				);
@@ -376,7 +376,7 @@ public class CFiltroAnfibio : CFiltroInfoRotacional
 			// Tractoras izquierdas
 			aRotation = Quaternion.Euler(
 					0f,
-					-this.m_fAvanceCadenaL * CFiltroAnfibio.FACTOR_AVANCE_TRACTORA * GLOBALS.RAD_TO_DEG,
+					-this.m_fAvanceCadenaL * CFiltroAnfibio.FACTOR_AVANCE_TRACTORA * Globals.RAD_TO_DEG,
 					0f
 				);
 		}
@@ -385,7 +385,7 @@ public class CFiltroAnfibio : CFiltroInfoRotacional
 			// Tractoras derechas
 			aRotation = Quaternion.Euler(
 					0f,
-					-this.m_fAvanceCadenaR * CFiltroAnfibio.FACTOR_AVANCE_TRACTORA * GLOBALS.RAD_TO_DEG,
+					-this.m_fAvanceCadenaR * CFiltroAnfibio.FACTOR_AVANCE_TRACTORA * Globals.RAD_TO_DEG,
 					0f
 				);
 		}

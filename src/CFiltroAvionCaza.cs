@@ -75,8 +75,8 @@ public class CFiltroAvionCaza : CFiltroInfoRotacional
 		{
 			// Radians are converted to degrees: twist drives X, tilt drives Y.
 			aRotation = Quaternion.Euler(
-					this.m_fSuspTorcida * GLOBALS.RAD_TO_DEG,
-					this.m_fSuspInclinacion * GLOBALS.RAD_TO_DEG, 
+					this.m_fSuspTorcida * Globals.RAD_TO_DEG,
+					this.m_fSuspInclinacion * Globals.RAD_TO_DEG, 
 					0f
 				);
 			// Platform height lifts the root along Z.

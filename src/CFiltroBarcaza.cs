@@ -76,8 +76,8 @@ public class CFiltroBarcaza : CFiltroInfoRotacional
 		{
 			// Twist drives X and tilt drives Y; the inputs are radians.
 			aRotation = Quaternion.Euler(
-					this.m_fSuspTorcida * GLOBALS.RAD_TO_DEG,
-					this.m_fSuspInclinacion * GLOBALS.RAD_TO_DEG, 
+					this.m_fSuspTorcida * Globals.RAD_TO_DEG,
+					this.m_fSuspInclinacion * Globals.RAD_TO_DEG, 
 					0f
 				);
 		}

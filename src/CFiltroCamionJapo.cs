@@ -217,10 +217,10 @@ public class CFiltroCamionJapo : CFiltroInfoRotacional
 				aRotation = Quaternion.Euler(
 						0f,
 						0f, 
-						-this.m_fGiroRuedas * GLOBALS.RAD_TO_DEG
+						-this.m_fGiroRuedas * Globals.RAD_TO_DEG
 					) * Quaternion.Euler(
 						0f,
-						-this.m_fAvanceRuedas * GLOBALS.RAD_TO_DEG, 
+						-this.m_fAvanceRuedas * Globals.RAD_TO_DEG, 
 						0f
 					);
 			}
@@ -228,7 +228,7 @@ public class CFiltroCamionJapo : CFiltroInfoRotacional
 			{
 				aRotation = Quaternion.Euler(
 						0f,
-						-this.m_fAvanceRuedas * GLOBALS.RAD_TO_DEG, 
+						-this.m_fAvanceRuedas * Globals.RAD_TO_DEG, 
 						0f
 					);
 			}

@@ -251,7 +251,7 @@ public class CFiltroCamionL3000 : CFiltroInfoRotacional
 		if(aJoint == this.m_nJointCarroceria)
 		{
 			// Full radian-to-degree factor, unlike the damped factor in CFiltroCamionJapo.
-			float factor = GLOBALS.RAD_TO_DEG;
+			float factor = Globals.RAD_TO_DEG;
 			
 			aRotation = Quaternion.Euler(
 					this.m_fSuspTorcida * factor,
@@ -283,10 +283,10 @@ public class CFiltroCamionL3000 : CFiltroInfoRotacional
 				aRotation = Quaternion.Euler(
 						0f,
 						0f, 
-						-this.m_fGiroRuedas * GLOBALS.RAD_TO_DEG
+						-this.m_fGiroRuedas * Globals.RAD_TO_DEG
 					) * Quaternion.Euler(
 						0f,
-						-this.m_aInfoRuedas[uRueda].fAvance * GLOBALS.RAD_TO_DEG, 
+						-this.m_aInfoRuedas[uRueda].fAvance * Globals.RAD_TO_DEG, 
 						0f
 					);
 			}
@@ -294,7 +294,7 @@ public class CFiltroCamionL3000 : CFiltroInfoRotacional
 			{
 				aRotation = Quaternion.Euler(
 						0,
-						-this.m_aInfoRuedas[uRueda].fAvance * GLOBALS.RAD_TO_DEG, 
+						-this.m_aInfoRuedas[uRueda].fAvance * Globals.RAD_TO_DEG, 
 						0f
 					);
 			}

@@ -131,7 +131,7 @@ public class CFiltroCocodrilo : CFiltroInfoRotacional
 		, ref Vector3  aTranslation)
 	{
 		// Inputs are radians; the root turns about Y and each torso or tail joint twists about Z.
-		float factor = GLOBALS.RAD_TO_DEG;
+		float factor = Globals.RAD_TO_DEG;
 		
 		if(aJoint == this.m_nJointRaiz)
 		{

@@ -65,7 +65,7 @@ public class CFiltroFoco : CFiltroInfoRotacional
 			// Turns the light about Y; the angle is in radians.
 			aRotation = Quaternion.Euler(
 					0,
-					this.m_fInclinacion * GLOBALS.RAD_TO_DEG, 
+					this.m_fInclinacion * Globals.RAD_TO_DEG, 
 					0f
 				);
 		}

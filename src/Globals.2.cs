@@ -6,6 +6,8 @@ public static class Globals
     public const string PATH_STREAM_SOUNDS = "DATA\\SONIDOS\\";
     public const int NUM_OF_CHANNELS_STATIC = 16;
     public const int NUM_OF_CHANNELS_STREAM = 8;
+    // Turns radians into degrees (the vehicle filters' suspension angles).
+    public const float RAD_TO_DEG = 180f / (float)System.Math.PI;
     public const uint UI32_ERROR = Constantes.UI32_ERROR;
 
 
