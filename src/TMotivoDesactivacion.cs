@@ -24,5 +24,7 @@ public enum TMotivoDesactivacion
 	NORMALIZANDO = 17,
 	PROXY_NOMBRARA = 18,
 	INTERNA = 19,
-	FIN_PROCESO_GOTO = 20
+	FIN_PROCESO_GOTO = 20,
+	// A new user order takes over from the active action: a new user action.
+	NUEVA_ORDEN = NUEVA_ACCION_USER
 }
