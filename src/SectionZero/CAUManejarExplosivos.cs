@@ -381,7 +381,7 @@ namespace SectionZero
 				// A bomb is activated only when it lies loose or its container's bando is not 0.
 				if (pBichoCont == null || pBichoCont.GetTipoBando() != 0)
 				{
-				  pBicho.RecibeMensaje(Mensaje.MSG_ACTIVA, m_pBicho);
+				  pBicho.RecibeMensaje(TMensaje.MSG_ACTIVA_EXPLOSIVO, m_pBicho);
 				}
 			  }
 			}
@@ -412,7 +412,7 @@ namespace SectionZero
 			);
 			// Tells the explosive it is being targeted. AbortaUltimaOrden sends MSG_ABORTA_ORDEN
 			// to undo this.
-			m_pExplosivo.RecibeMensaje(Mensaje.MSG_VOY_A_DESACTIVARTE, m_pBicho);
+			m_pExplosivo.RecibeMensaje(TMensaje.MSG_NO_ME_EXPLOTES_QUE_VOY_A_DESARMARTE, m_pBicho);
 			m_uEstado = TEstado.YENDO_A_DESACTIVAR;
 			
 			PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
@@ -507,7 +507,7 @@ namespace SectionZero
 		    case TipoBicho.TPB_MINA:
 		    case TipoBicho.TPB_MINACONTRACARRO:
 		    {
-			  m_pExplosivo.RecibeMensaje(Mensaje.MSG_ACTIVA, m_pBicho);
+			  m_pExplosivo.RecibeMensaje(TMensaje.MSG_ACTIVA_EXPLOSIVO, m_pBicho);
 		    }
 		    break;
 		  }
@@ -581,7 +581,7 @@ namespace SectionZero
 		{
 		  if (Misc.CompruebaPuedeDesactivarBomba(m_pExplosivo, m_pBicho))
 		  {
-			m_pExplosivo.RecibeMensaje(Mensaje.MSG_DESACTIVAME, m_pBicho);
+			m_pExplosivo.RecibeMensaje(TMensaje.MSG_DESACTIVA_EXPLOSIVO, m_pBicho);
 			m_bDesactivado = true;
 		  }
 		}
@@ -602,12 +602,12 @@ namespace SectionZero
 			  m_pComporUsuario.ActivaFramesRepresentativos(647);
 			  DesactivaExplosivo();
 			}
-			m_pExplosivo.RecibeMensaje(Mensaje.MSG_ABORTA_ORDEN, m_pBicho);
+			m_pExplosivo.RecibeMensaje(TMensaje.MSG_PUEDES_EXPLOTARME_QUE_NO_VOY_A_DESARMARTE, m_pBicho);
 			break;
 		  case TEstado.YENDO_A_DESACTIVAR:
 		  case TEstado.ENCARANDO_A_EXPLOSIVO:
 		  case TEstado.DESACTIVADO:
-			m_pExplosivo.RecibeMensaje(Mensaje.MSG_ABORTA_ORDEN, m_pBicho);
+			m_pExplosivo.RecibeMensaje(TMensaje.MSG_PUEDES_EXPLOTARME_QUE_NO_VOY_A_DESARMARTE, m_pBicho);
 			break;
 		  case TEstado.PONIENDO_EXPLOSIVO:
 			if (!m_bSoltado)
