@@ -64,7 +64,7 @@ namespace SectionZero
 					pInfoActivador.pSenuelo.GetBichoContenedorEnElQueEsta() == null)
             {
 				m_pComporUsuario.ActivaIniciativaPropia(true);
-				pSenaloid.RecibeMensaje(Mensaje.MSG_ENCIENDETE, null);
+				pSenaloid.RecibeMensaje(TMensaje.MSG_ENCIENDE_SENUELO, null);
                 PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
             }
             else
@@ -86,7 +86,7 @@ namespace SectionZero
 					pInfoActivador.pSenuelo.GetBichoContenedorEnElQueEsta() == null)
            {
 				m_pComporUsuario.ActivaIniciativaPropia(true);
-				pSenaloid.RecibeMensaje(Mensaje.MSG_APAGATE, null);
+				pSenaloid.RecibeMensaje(TMensaje.MSG_APAGA_SENUELO, null);
 				PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
            }
             else
