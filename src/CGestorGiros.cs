@@ -26,7 +26,9 @@ public class CGestorGiros : ISavRWSerialise
 	{
 		ST_PARADO,
 		ST_GIRANDO,
-		ST_GIRANDO_UNITARIO
+		ST_GIRANDO_UNITARIO,
+		// Stopped, under the name the tank's turret code uses.
+		GI_QUIETO = ST_PARADO
 	}
 
 

@@ -253,7 +253,7 @@ namespace Petardas
         {
             if (m_bGirandoParaDisparo)
             {
-                if (m_pInfoIntVeh.pGGirosTorreta.GetEstado() == CMotorGiros.TEstado.EJECUTANDO)
+                if (m_pInfoIntVeh.pGGirosTorreta.GetEstado() != CGestorGiros.TState.ST_PARADO)
                 {
                     // A shot is skipped while the tank animation is still firing, but the turn
                     // state is cleared anyway, so that request is dropped.
