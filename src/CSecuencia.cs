@@ -562,3 +562,17 @@ public int Serialise(ISavRW _pRW)
 
 
 };	// fin clase CSecuencia
+
+//==========================================================================
+
+/// <summary>
+/// Sequence numbers under the names CMotorPeaton's facade changes use: each name carries its
+/// position in CInfoAnim.s_TablaConversionSecuencias (FACHADA_CAMBIO_FACHADA(2)_DRH/_IZQ).
+/// </summary>
+public static class CSecuencia
+{
+	public const uint SEC_683_BAJA_SUAVE = (uint)Sequence.SEC_FACHADA_CAMBIO_FACHADA_DRH;
+	public const uint SEC_684_SUBE_SUAVE = (uint)Sequence.SEC_FACHADA_CAMBIO_FACHADA_IZQ;
+	public const uint SEC_685_BAJA_DERECHA_SUBIENDO_LA_ARISTA = (uint)Sequence.SEC_FACHADA_CAMBIO_FACHADA2_DRH;
+	public const uint SEC_686_SUBE_DERECHA_BAJANDO_LA_ARISTA = (uint)Sequence.SEC_FACHADA_CAMBIO_FACHADA2_IZQ;
+}
