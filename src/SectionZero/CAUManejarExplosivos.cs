@@ -127,7 +127,7 @@ namespace SectionZero
 			  // Si no se había soltado, lo soltamos ahora.
 			  if (!m_bSoltado)
 			  {
-				  uint SEC_SOLTAR = ((  m_pBicho.GetGEL().GetEstadoLogico()== EstadoLogicoPeaton.ELP_EN_PIE ) ? (uint)587 : 588);
+				  uint SEC_SOLTAR = ((  m_pBicho.GetGEL().GetEstadoLogico()== CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL ) ? (uint)587 : 588);
 				  m_pComporUsuario.ActivaFramesRepresentativos(SEC_SOLTAR);
 
 				  PonExplosivo();
@@ -612,7 +612,7 @@ namespace SectionZero
 		  case TEstado.PONIENDO_EXPLOSIVO:
 			if (!m_bSoltado)
 			{
-			  uint SEC_SOLTAR = ((  m_pBicho.GetGEL().GetEstadoLogico()== EstadoLogicoPeaton.ELP_EN_PIE ) ? (uint)587 : 588);
+			  uint SEC_SOLTAR = ((  m_pBicho.GetGEL().GetEstadoLogico()== CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL ) ? (uint)587 : 588);
 			  m_pComporUsuario.ActivaFramesRepresentativos(SEC_SOLTAR);
 			  PonExplosivo();
 			}
@@ -683,7 +683,7 @@ namespace SectionZero
 		/// </summary>
 		uint GetSecSoltar()
 		{
-		  if (m_pBicho.GetGEL().GetEstadoLogico()== EstadoLogicoPeaton.ELP_EN_PIE )
+		  if (m_pBicho.GetGEL().GetEstadoLogico()== CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL )
 		  {
 			return 587;
 		  }
