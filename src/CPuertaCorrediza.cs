@@ -109,8 +109,8 @@ public class CPuertaCorrediza : CCompor {
   // bichos estén creados.
   public override void PostInit() {
     CFlags pPuertaFlags = Globals.g_pMundo.GetModifDatPostInit().GetFlagsPuerta( m_pBicho.GetToken() );
-    m_Info.bElectrificable = pPuertaFlags.IsSetFlagNum( (uint)TFlagsPuerta.pues_ElectrificableActiva );
-    m_Info.bElectrificada  = pPuertaFlags.IsSetFlagNum( (uint)TFlagsPuerta.pues_ElectrificableElectrificada );
+    m_Info.bElectrificable = pPuertaFlags.IsSetFlagNum( (int)TFlagsPuerta.pues_ElectrificableActiva );
+    m_Info.bElectrificada  = pPuertaFlags.IsSetFlagNum( (int)TFlagsPuerta.pues_ElectrificableElectrificada );
 
     // Obtenemos el vector de movimiento
     GlobalMembers.SubVector(ref m_vVelA, m_vPosB, m_vPosA);
