@@ -1023,7 +1023,7 @@ public class CComporWhisky : CCompor
             bool bCorreSigue = m_bCorre;
             uint uOpcion = 1;
             // EndMultiPath is called whether or not BeginMultiPath succeeded.
-            if(m_pPathTool.BeginMultiPath(TTipoMovilidad.TMOV_ALIADO, fVelocidad, bCorreSigue, uOpcion) == 0)
+            if(m_pPathTool.BeginMultiPath(TTipoMovilidad.TMOV_ALIADO, fVelocidad, bCorreSigue, uOpcion, 0f) == 0)
             {
                 m_pPathTool.CalcPath(pSectorFinal, pPosicionFinal);
                 //--------//
@@ -1288,7 +1288,7 @@ public class CComporWhisky : CCompor
                 // Option value 1 is the same one used by every other path request in this class.
                 uint uOpcionPath = 1;
                 if(m_pPathTool.BeginMultiPath(TTipoMovilidad.TMOV_ALIADO,fVelocidad,
-                    bCorreSigue, uOpcionPath) == 0)
+                    bCorreSigue, uOpcionPath, 0f) == 0)
                 {
                     m_pPathTool.CalcPath(pSectorMiDueno, PosicionMiDueno);
                     CGeometricPath pPath = m_pPathTool.ChoosePath(CPathTool.TPolSeleccion.POL_ELMASCORTO);

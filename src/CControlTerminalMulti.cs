@@ -192,7 +192,7 @@ public class CControlTerminalMulti : CControlTerminal
             strPalabra = Globals.g_pGestorStrGlobal.FindString(m_HTipSeleccionado);
             strPalabra += " ";
             string strFinal = "";
-            Globals.g_pGestorAplicacion.GetMapeadorInput().GetLitCombJVKey(m_JVKeySeleccionado, ref strFinal);
+            Globals.g_pGestorAplicacion.GetMapeadorInput().GetLitCombJVKey(m_JVKeySeleccionado, ref strFinal, 2048u);
             strPalabra += strFinal;
         }
         return strPalabra;

@@ -258,7 +258,7 @@ using UnityEngine;
       }
 
       TTipoElementoEnTejado pTipoTop = TTipoElementoEnTejado.ELEMENTO_NINGUNO;
-      Object pCableOValla = null;
+      object pCableOValla = null;
 
 
       // The roof point also reports what sits at the top, choosing between plain climb, climb by

@@ -51,7 +51,7 @@ public partial class CEntePatrulla : CEnte
 		CGestorEstadosLogicos.TEstadoLogico PoseCargando;
 		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_CORRIENDO) bCorriendo = true ;
 		else bCorriendo = false;
-		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_ARRASTRANDO) PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_CARGANDO;
+		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_ARRASTRANDO) PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO;
 		else PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL;
 
 		// Si la posicion es invalida significa que es el punto donde estaba el director lo utilizamos
@@ -160,7 +160,7 @@ public partial class CEntePatrulla : CEnte
 		CGestorEstadosLogicos.TEstadoLogico PoseCargando;
 		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_CORRIENDO) bCorriendo = true ;
 		else bCorriendo = false;
-		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_ARRASTRANDO) PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_CARGANDO;
+		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_ARRASTRANDO) PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO;
 		else PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL;
 		MandaATodos(PasaPorTransfer(pAccion.pTransfer, pAccion.fVel, bCorriendo, PoseCargando));	
 	}
@@ -516,7 +516,7 @@ public partial class CEntePatrulla : CEnte
 		CGestorEstadosLogicos.TEstadoLogico PoseCargando;
 		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_CORRIENDO) bCorriendo = true ;
 		else bCorriendo = false;
-		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_ARRASTRANDO) PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_CARGANDO;
+		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_ARRASTRANDO) PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO;
 		else PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL;
 
 		// Si la posicion es invalida significa que es el punto donde estaba el director lo utilizamos
@@ -625,7 +625,7 @@ public partial class CEntePatrulla : CEnte
 		CGestorEstadosLogicos.TEstadoLogico PoseCargando;
 		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_CORRIENDO) bCorriendo = true ;
 		else bCorriendo = false;
-		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_ARRASTRANDO) PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_CARGANDO;
+		if(pAccion.Modo == CEscala.TModoIrAPunto.MIAP_ARRASTRANDO) PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO;
 		else PoseCargando = CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL;
 		MandaATodos(PasaPorTransfer(pAccion.pTransfer, pAccion.fVel, bCorriendo, PoseCargando));	
 	}

@@ -211,7 +211,7 @@ public class CFachadaMap : ISavRWSerialise {
 			m_fMaxY = _pRW.savType(m_fMaxY);
 			m_fPendienteBase = _pRW.savType(m_fPendienteBase);
 			m_uNumPuntos = _pRW.savType(m_uNumPuntos);
-			m_paPuntos = _pRW.savStandardSerialise<TVector2>(m_paPuntos);
+			m_paPuntos = _pRW.savStandardSerialise(m_paPuntos);
 			m_uNumTramosBase = _pRW.savType(m_uNumTramosBase);
 			m_paListaTramosBase = _pRW.savSerialiseArray<TTramoBase>(m_paListaTramosBase);
 			m_uNumObstaculos = _pRW.savType(m_uNumObstaculos);

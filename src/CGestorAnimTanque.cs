@@ -3085,7 +3085,7 @@ public class CGestorAnimTanque : ISavRWSerialise
 
     private bool EsVelRapida()
     {
-        return m_TipoVel >= TTipoVelVeh.VEL_RAPIDA;
+        return m_TipoVel >= TTipoVelVeh.VEL_TURBO;
     }
 
     /// <summary>

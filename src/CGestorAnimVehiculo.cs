@@ -2897,7 +2897,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     private bool EsVelRapida()
     {
         // Any speed class ordered at or above VEL_RAPIDA counts as fast.
-        return m_TipoVel >= TTipoVelVeh.VEL_RAPIDA;
+        return m_TipoVel >= TTipoVelVeh.VEL_TURBO;
     }
 
     /// <summary>

@@ -75,7 +75,7 @@ public class CGestorCambioModo {
     /// 0–15. POSTURA_ERRONEO itself and POSTURA_COUNT have no row or column.
     /// </summary>
     private TInfoTransicionModo[][] m_TablaCambiosModo = Arrays.NewArray<TInfoTransicionModo>(
-        (uint) (int) TIndicePostura.POSTURA_ERRONEO, (uint) (int) TIndicePostura.POSTURA_ERRONEO);
+        (int) TIndicePostura.POSTURA_ERRONEO, (int) TIndicePostura.POSTURA_ERRONEO);
     /// <summary>
     /// There is one entry per posture index 0–15, filled once by RellenaTablaModosDestino.
     /// </summary>

@@ -117,7 +117,7 @@ public class CGestorDisparadorAliado : ISavRWSerialise
     }
     this.BorraVars();
     this.m_bOk = true;
-    int nivelDificultadActual = Dificultad.GetNivelDificultadActual();
+    uint nivelDificultadActual = Dificultad.GetNivelDificultadActual();
     if (nivelDificultadActual != 0)
     {
       if (nivelDificultadActual != 1)

@@ -407,7 +407,7 @@ public class CGestorEstadosLogicos: ISavRWSerialise
    /// </summary>
    public int Init( CMsb pMsb )
    {
-      int iRes = (int) TError.ERR_NO_ERROR;
+      int iRes = Base.RET_OK;
       BorraVars();
 
       m_bOk = true;
@@ -816,7 +816,7 @@ public class CGestorEstadosLogicos: ISavRWSerialise
       }
 
 
-      return (int) TError.ERR_NO_ERROR;
+      return Base.RET_OK;
    }
 
    #endregion INTERFAZ_SERIALISE
@@ -832,7 +832,7 @@ public class CGestorEstadosLogicos: ISavRWSerialise
                                                      string pszLugar             ,
                                                      TEstadoLogico EstadoLogicoDefecto  = TEstadoLogico.EL_INVALIDO )
    {
-      int iRes = (int) TError.ERR_NO_ERROR;
+      int iRes = Base.RET_OK;
 
       // With bYaTaMsb set, pMsb is taken as already pointing at the state key.
       if( !bYaTaMsb && pMsb != null )

@@ -35,12 +35,12 @@ public class CGestorGrabaCargaSencillo
    /// </summary>
    public int Init()
    {
-      int iRes = (int) TError.ERR_NO_ERROR;
+      int iRes = Base.RET_OK;
 
       End();
       BorraVars();
 
-      if( iRes == (int)TError.ERR_NO_ERROR )
+      if( iRes == Base.RET_OK )
       {
          m_bOk = true;
       }
@@ -53,7 +53,7 @@ public class CGestorGrabaCargaSencillo
       {
          return 1;
       }
-      return (int) TError.ERR_NO_ERROR;
+      return Base.RET_OK;
    }
 
    public void End()
@@ -71,7 +71,7 @@ public class CGestorGrabaCargaSencillo
    /// </summary>
    public int Load( string pszFichero )
    {
-      int iRes = (int) TError.ERR_NO_ERROR;
+      int iRes = Base.RET_OK;
 
       Logging.Output("******************************************************************");
       Logging.Output("NOT SUPPORTED! CGestorGrabaCargaSencillo is not supported!");
@@ -86,7 +86,7 @@ public class CGestorGrabaCargaSencillo
    /// </summary>
    public int Save( string pszFichero)
    {
-      int iRes = (int) TError.ERR_NO_ERROR;
+      int iRes = Base.RET_OK;
 
       Logging.Output("******************************************************************");
       Logging.Output("NOT SUPPORTED! CGestorGrabaCargaSencillo is not supported!");

@@ -711,7 +711,7 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 		{
 			// The engine is told to shut down only when the driver of a motorised type leaves and
 			// the vehicle is not already stopped.
-			if (this.DeboApagarAlSalir(pPasajeroSalido) && this.m_pGestorEstadosVehiculo.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_PARADO)
+			if (this.DeboApagarAlSalir(pPasajeroSalido) && this.m_pGestorEstadosVehiculo.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_INACTIVO)
 			{
 				this.m_pGestorEstadosVehiculo.SetEstadoMovimiento(TEstadoMovVehiculo.ST_APAGANDO);
 			}

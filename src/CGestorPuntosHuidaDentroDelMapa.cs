@@ -179,7 +179,7 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 		bool bOk = this.m_bOk;
 		if (bOk)
 		{
-			_pRW.SavSerialisePtrList<CPosicion>(this.m_ListaPosiciones);
+			_pRW.SavSerialisePtrList(this.m_ListaPosiciones);
 		}
 		return 0;
 	}

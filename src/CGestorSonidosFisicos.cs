@@ -580,7 +580,7 @@ public class CGestorSonidosFisicos : ISavRWSerialise
 	/// restarted after a load. PostCarga splits that string on ',', so the file name must not
 	/// contain a comma. If the player returns id 0, nothing is tracked and 0 is returned.
 	/// </summary>
-	public uint PlayStreamLoop(string pSoundFileName, OriginalGame.VolumeType aVolumeType, float fVol)
+	public uint PlayStreamLoop(string pSoundFileName, OriginalGame.VolumeType aVolumeType, float fVol = 1f)
     {
 		TSonidoStream pSonidoStream = new TSonidoStream();
 

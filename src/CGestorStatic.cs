@@ -36,7 +36,7 @@ public class CGestorStatic
 	/// finished loading yet, because clips load asynchronously.
 	/// </summary>
 	public uint	PlaySonidoEstatico(uint Fli, uint uTipoSonidoFisico, uint Flags=0, float fPan= 0.0f,
-						float fVol=1.0f, String pszId = null)
+						float fVol=1.0f, string pszId = null)
 	{
 		CWaveSound		pSonido = m_pGestorDatosSonido.GetSonido(Fli); // recogemos el sonido asociado al Fli obtenido.
 

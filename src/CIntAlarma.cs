@@ -314,7 +314,7 @@ public class CIntAlarma : ISavRWSerialise
 			{
 				if (m_paLuces[num].pBicho != null)
 				{
-					m_paLuces[num].pBicho.RecibeMensaje(227u, null);
+					m_paLuces[num].pBicho.RecibeMensaje(227, null);
 				}
 			}
 			m_fVolumenActual = 1f;
@@ -331,7 +331,7 @@ public class CIntAlarma : ISavRWSerialise
 		{
 			if (m_paLuces[num].pBicho != null)
 			{
-				m_paLuces[num].pBicho.RecibeMensaje(226u, null);
+				m_paLuces[num].pBicho.RecibeMensaje(226, null);
 			}
 		}
 		PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);

@@ -24,10 +24,10 @@ public class CIntZonas : ISavRWSerialise
 
 		public int Serialise(ISavRW _pRW)
 		{
-			szNombre = _pRW.savStandardSerialise<string>(szNombre);
+			szNombre = _pRW.savStandardSerialise(szNombre);
 			uCantZonas = _pRW.savType(uCantZonas);
-			paiNumZonas = _pRW.savStandardSerialise<int>(paiNumZonas);
-			paiNumEsc = _pRW.savStandardSerialise<int>(paiNumEsc);
+			paiNumZonas = _pRW.savStandardSerialise(paiNumZonas);
+			paiNumEsc = _pRW.savStandardSerialise(paiNumEsc);
 			_pRW.SavSerialisePtrList(ListaEntes);
 			// Must follow the two index arrays, since rebuilding papZonas reads paiNumEsc and
 			// paiNumZonas.

@@ -101,7 +101,7 @@ public class CLineaBriefing_STARTGOTO : CLineaBriefing_STARTGENERICOOPERASOBREVI
         {
             // Enables smooth camera movement globally before the pan starts; nothing here turns it
             // back off.
-            OriginalGame.OriginalGame.Instance().smoothCamera = true;
+            OriginalGame.Instance().smoothCamera = true;
             CTransformacionMundo pTransMundo = m_pVisor.GetTransformacionMundo();
             TVector2 vPosVisor = default(TVector2);
             if ( m_pBicho != null )

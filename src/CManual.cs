@@ -1696,11 +1696,11 @@ public class CManual
 					SetModificadoEstadoActualVisores();
 					if (posVisorSecundario.bInicializado)
 					{
-						gestorVentanasVisor.SetFormatoEscritorio(CGestorVentanasVisor.TFormatoEscritorio.FORMATOESCRITORIO_2VISORESMUNDO);
+						gestorVentanasVisor.SetFormatoEscritorio(CGestorVentanasVisor.FORMATO_DOS_0);
 					}
 					else
 					{
-						gestorVentanasVisor.SetFormatoEscritorio(CGestorVentanasVisor.TFormatoEscritorio.FORMATOESCRITORIO_1VISORMUNDO_GRANDE);
+						gestorVentanasVisor.SetFormatoEscritorio(CGestorVentanasVisor.FORMATO_UNO_0);
 					}
 					CVentanaVisorMundo cVentanaVisorMundo;
 					CVentanaVisorMundo cVentanaVisorMundo2;
@@ -2498,7 +2498,7 @@ public class CManual
 			m_CBicho_Set_Iter.Set(listaChusmas);
 			while (!m_CBicho_Set_Iter.IsAtEnd)
 			{
-				if (m_CBicho_Set_Iter.GetRefElemento().GetFlagsVisibilidad().IsSet(42u))
+				if (m_CBicho_Set_Iter.GetRefElemento().GetFlagsVisibilidad().IsSet(42))
 				{
 					num++;
 				}

@@ -231,6 +231,10 @@ public class TEvInput
 	public sJoystick Joystick;
 
 	public int ModifKeyState;
+	/// <summary> Bits of ModifKeyState, as CGeva fills it: Shift 1, Control 2, Alt 4. </summary>
+	public const int MKSTATE_SHIFT = 1;
+	public const int MKSTATE_CTRL = 2;
+	public const int MKSTATE_ALT = 4;
 
 	/// <summary>
 	/// Each Is* test checks only the family bit, so RESET (0) matches none, while DESCONOCIDO, with

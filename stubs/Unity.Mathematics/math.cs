@@ -27,6 +27,7 @@ namespace Unity.Mathematics
 		public static double acos(double x) { return Math.Acos(x); }
 		public static float atan(float x) { return MathF.Atan(x); }
 		public static double atan(double x) { return Math.Atan(x); }
+		public static float atan2(float y, float x) { return MathF.Atan2(y, x); }
 
 		public static void sincos(float x, out float s, out float c) { s = MathF.Sin(x); c = MathF.Cos(x); }
 		public static void sincos(double x, out double s, out double c) { s = Math.Sin(x); c = Math.Cos(x); }
