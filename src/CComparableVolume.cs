@@ -45,6 +45,11 @@ public class CComparableVolume
 
 	public const uint FLAG_CAP_VISIBLE = 32u;
 
+	/// <summary>
+	/// Set by CGraphicVolume.SetupComparable on a polygon whose silhouette turns out concave.
+	/// </summary>
+	public const uint FLAG_CONCAVE = 64u;
+
 	private bool m_bIsComparable;
 
 	public uint m_flags;

@@ -298,7 +298,7 @@ public class CComporUsuario : CCompor
 				if (m_pUsuarioScript.EstamosEnScript())
 					m_pUsuarioScript.InterrumpeScripting();
 				if (m_pAUActiva != null && m_pAUActiva != pAcUsuario && m_pAUActiva.CompruebaEstasActiva())
-					m_pAUActiva.IniciaDesactivacion(TMotivoDesactivacion.NUEVA_ORDEN);
+					m_pAUActiva.IniciaDesactivacion(TMotivoDesactivacion.ACTIVACION_DE_OTRA_ACCION);
 				m_pAUProximaActivacion = pAcUsuario;
 				m_pOrdenProximaActivacion = pOrdenUsuario;
 				RunActivacionPendiente();

@@ -44,7 +44,7 @@ public class CCursorLogicoSimple
     /// </summary>
     public void MandaOrden(TOrdenUsuario Orden,bool bDesactivarItem = false)
     {
-        if (Orden.m_Verbo != TOrdenUsuario.Verbo.Val.INVALIDO)
+        if (Orden.m_Verbo != TOrdenUsuario.Verbo.Val.V_NULO)
         {
             CSubInterfaz pSub = Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo();
             if (pSub != null)

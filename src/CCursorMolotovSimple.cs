@@ -165,7 +165,7 @@ public class CCursorMolotovSimple : CCursorLogicoSimple {
 		bool bBatchEnCurso;
         // The active sub-interface is cast to the backpack type without a check. During a batch
         // every range test below counts as passed.
-        bBatchEnCurso = (((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.EST_BATCH_INERTE);
+        bBatchEnCurso = (((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO);
 
 
         // pPosCursor was already used above, so this null check only guards the code after it.

@@ -304,7 +304,7 @@ public class CCursorPonerExplosivoSimple : CCursorLogicoSimple
 		bool PuedoPonerExplosivo = false;
 		// Casts the active sub-interface to the backpack interface; this assumes it is that type
 		// while this cursor is in use.
-		bool OpcionBatch = ((CSubInterfazMochila)(Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo())).GetEstadoBatch() != CSubInterfazMochila.TEstado.NONE;
+		bool OpcionBatch = ((CSubInterfazMochila)(Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo())).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO;
 
 		if (DescPosDestino.pSector != null && Pri_CompruebaTerrenoEsValido(DescPosDestino.pSector))
 		{

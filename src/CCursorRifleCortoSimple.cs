@@ -50,7 +50,7 @@ public class CCursorRifleCortoSimple : CCursorLogicoSimple {
 		// Cast assumes the active subinterface is the backpack one; flag is true while its batch
 		// state is not stable, and then the position check below is called with its last argument
 		// false.
-		bool flag = ((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TBatch.BATCH_ESTABLE;
+		bool flag = ((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO;
 		if (pInfoPulsacion != null && pBichoSeleccionado != null)
 		{
 			TOrdenUsuario torden = new TOrdenUsuario();

@@ -78,7 +78,7 @@ public class CCursorRifleVentanaSimple : CCursorLogicoSimple {
 				{
 					// Right unclick leaves the window if a transfer is being aimed through;
 					// otherwise it only stops aiming.
-					torden.m_Verbo = ((infoAliado.pTransferPorElQueApuntoADistancia != null) ? TOrdenUsuario.Verbo.Val.V_DEJA_DE_MIRAR_POR_VENTANA : TOrdenUsuario.Verbo.Val.V_DEJA_DE_APUNTAR);
+					torden.m_Verbo = ((infoAliado.pTransferPorElQueApuntoADistancia != null) ? TOrdenUsuario.Verbo.Val.V_DEJA_DE_APUNTAR_POR_TRANSFER : TOrdenUsuario.Verbo.Val.V_SACA_MIRA_DE_VENTANA);
 				}
 			}
 			else if (Misc.CompruebaPuedeApuntarMirillaPorVentana(pBichoBajoCursor, pBichoSeleccionado, true))

@@ -648,7 +648,7 @@ public class CDummy
     {
         if (m_pAnimador != null)
         {
-            if (Aspecto == TipoAspecto.TIPO_NULL)
+            if (Aspecto == TipoAspecto.ASPECTO_INVALID)
             {
                 m_pAnimador.Anim_QuitaFuerzaAspecto();
             }

@@ -134,7 +134,7 @@ public class CEscondite
             pImpactoNuevo.SetDano(iPowerNuevoImpacto);
             pParamsNuevos.pImpacto = pImpactoNuevo;
 
-            ListaBichos.GetElem((int)i).RecibeMensaje(OPTICALH_MENSAJES.OPTMSG_EresImpactado, pParamsNuevos);
+            ListaBichos.GetElem((int)i).RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, pParamsNuevos);
         }
     }
     public CLinkedListPtr<TInfoBichoEscondido> GetListaBichosEscondidos()

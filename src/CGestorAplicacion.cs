@@ -308,7 +308,7 @@ public class CGestorAplicacion {
         // Only the game cursor and the crosshair effect types report a bitmap name here. Every
         // other cursor type yields an empty string.
         CCursoresGraficos.TTipoEfecto TipoEfecto = m_pTablaCursoresGraficos.GetTipoEfecto(m_CursorGrafico);
-        if (TipoEfecto == CCursoresGraficos.TTipoEfecto.CURSORESGRAFICOS_TIPOEFECTO_CURSORJUEGO || TipoEfecto == CCursoresGraficos.TTipoEfecto.CURSORESGRAFICOS_TIPOEFECTO_MIRILLA) {
+        if (TipoEfecto == CCursoresGraficos.TTipoEfecto.TE_LUPA_FRANCOTIRADOR || TipoEfecto == CCursoresGraficos.TTipoEfecto.TE_LUPA_FRANCOTIRADOR_ROJA) {
             return m_pTablaCursoresGraficos.GetBitmapName(m_CursorGrafico);
         }
 

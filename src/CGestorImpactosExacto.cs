@@ -421,7 +421,7 @@ public class CGestorImpactosExacto : CGestorImpactosBase
 					else
 					{
 						if (pHabitaculo.GetTipo() == CHabitaculo.TType.GLOBO)
-							pBichoAJodarCuerpoYAlma.Anim_SetSecLibre(ANIM.ANIM_CONDUCIR, -1.0f, 1.0f);
+							pBichoAJodarCuerpoYAlma.Anim_SetSecLibre((uint)pHabitaculo.GetAnimConducirHaciaAdelante(), -1.0f, 1.0f);
 					}
 				}
 

@@ -156,7 +156,7 @@ public partial class CGestorOrdenesUsuario {
     // Manda el mensaje de orden
     void MandarElMensajeDeLaOrdenAlBicho(CBicho pBicho, TOrdenUsuario pOrden) {
         // Mandar mensaje
-        pBicho.RecibeMensaje(CMsg.Tipo.ORDEN_USUARIA, pOrden);
+        pBicho.RecibeMensaje(TMensaje.MSG_ORDEN_USUARIO, pOrden);
     }
 
     // Anyadir hist debug

@@ -490,7 +490,7 @@ public class CGraphicVolume
             if (fArea >= 0.0f)
             {
                 // VOLUMEN CONCAVO
-                pComparable.m_flags |= TCmpPolygon.CONCAVE;
+                pComparable.m_flags |= CComparableVolume.FLAG_CONCAVE;
                 //Suministrarle el comparable los vértices
                 //En el caso cóncavo, podemos hacer el rectángulo (con float) ligeramente inferior hasta que
                 // la línea del suelo desde minX a maxX se haya traspasado

@@ -147,7 +147,7 @@ public class CGraphicsResourceLibrary
             pFactory.GetBitmapInfo(i, m_paBitmapInfos[i]);
             //Observar qué tipo de bitmap es
             uint loTipo = (uint)(m_paBitmapInfos[i].flags & 0x0f /* BMP_TYPEMASK*/);
-            if (loTipo == (uint)CBitmap.TYPE.RLE)
+            if (loTipo == (uint)CBitmap.FLAG_TYPE_RLE)
             {
                 m_nRLEBitmaps++;
             }
@@ -169,7 +169,7 @@ public class CGraphicsResourceLibrary
         for (i = 0; i < m_nTotalBitmaps; i++)
         {
             uint loTipo = (uint)(m_paBitmapInfos[i].flags & 0x0f /* BMP_TYPEMASK*/);
-            if (loTipo == (uint)CBitmap.TYPE.RLE)
+            if (loTipo == (uint)CBitmap.FLAG_TYPE_RLE)
             {
                 m_papBitmaps[i] = m_paRLEBitmaps[j++];
             }

@@ -454,11 +454,11 @@ public class CInfoAnim
             m_pTablaAspectos = new TTablaAspectos();
             // -1 in aOffTraducciones or aGeometrias means the character has no material swap or no
             // geometry for that appearance.
-            for (i = 0; i < (int)TipoAspecto.AspectoTotal; i++)
+            for (i = 0; i < (int)TipoAspecto.ASPECTO_NASPECTOS; i++)
             {
                 m_pTablaAspectos.aOffTraducciones[i] = (int)-1;
             }
-            for (i = 0; i < (int)TipoAspecto.AspectoTotal; i++)
+            for (i = 0; i < (int)TipoAspecto.ASPECTO_NASPECTOS; i++)
             {
                 m_pTablaAspectos.aGeometrias[i] = (int)-1;
             }
@@ -491,7 +491,7 @@ public class CInfoAnim
                 CMsb pMsbAspecto = pMsb.GetByIndex(i);
                 TipoAspecto nAspecto = Aspectos.GetTipoAspectoPorNombre(pMsbAspecto.FindKeyedStr("NOMBRE", ""));
                 //Si no encuentra el nombre, se salta el aspecto silenciosamente.
-                if (nAspecto != TipoAspecto.AspectoDefecto)
+                if (nAspecto != TipoAspecto.ASPECTO_DEFAULT)
                 {
                     CMsb pMsbGeometriaAspecto = pMsbAspecto.FindKey("GEOMETRIA");
                     if (pMsbGeometriaAspecto != null)
@@ -962,7 +962,7 @@ public class CInfoAnim
     //Devuelve si tiene el Aspecto
     public bool TieneAspecto(TipoAspecto Aspecto)
     {
-        return (Aspecto < TipoAspecto.AspectoTotal && m_pTablaAspectos.aOffTraducciones[(int)Aspecto] != -1) ||
+        return (Aspecto < TipoAspecto.ASPECTO_NASPECTOS && m_pTablaAspectos.aOffTraducciones[(int)Aspecto] != -1) ||
             (m_pTablaAspectos.aGeometrias[(int)Aspecto] != -1);
     }
 

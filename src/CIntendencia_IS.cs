@@ -103,7 +103,7 @@ public class CIntendencia_IS
                 && Globals.g_pMundo.GetIntendencia().GetZonas().EstaSectorEnZona(DPos.pSector, (uint)m_uZonaMandarLancha) == true
             )
         {
-            m_PilotoLancha.pBicho.RecibeMensaje(AUXILIO, DPos);
+            m_PilotoLancha.pBicho.RecibeMensaje(TMensaje.MSG_TE_MANDO_A_PUNTO, DPos);
         }
     } //de la funci�n EVI_PerdidoAliado(...)
 

@@ -88,7 +88,7 @@ public class CItemAccionMulti : CItemMulti
                 // outnumber them. Otherwise it stands. For example, 0 crouched and 2 standing
                 // gives V_AGACHA. 3 crouched and 1 standing gives V_AGACHA. 2 crouched and 0
                 // standing gives V_LEVANTA. 1 crouched and 1 standing gives V_LEVANTA.
-                nVerboAccion = ((uCongelados == 0 || (uNoCongelados > 0 && uCongelados > uNoCongelados)) ? TOrdenUsuario.Verbo.Val.V_AGACHA : TOrdenUsuario.Verbo.Val.V_LEVANTA);
+                nVerboAccion = ((uCongelados == 0 || (uNoCongelados > 0 && uCongelados > uNoCongelados)) ? TOrdenUsuario.Verbo.Val.V_AGACHATE : TOrdenUsuario.Verbo.Val.V_LEVANTATE);
             }
             Orden = new TOrdenUsuario();
             Orden.RellenaValoresPorDefecto();
