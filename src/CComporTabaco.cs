@@ -156,7 +156,7 @@ public class CComporTabaco : CCompor
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_TABACO, m_InfoTabaco);
             m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_TABACO);
-            m_pBicho.GetFlagsVisibilidad().Set((int)(FlagsVisibilidad.TPB_VISIBLE_FICHA | FlagsVisibilidad.TPB_VISIBLE_MAPA));
+            m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TABACO);
         }
 
         return iRet;

@@ -483,7 +483,7 @@ public class CComporTiburon : CCompor
         m_pBicho.GetVista().DesactivaVista();
         m_pBicho.GetFlagsVisibilidad().ClearAll();
         m_pBicho.SetVidaActual(0);
-        m_pBicho.GetFlagsCursor().Clear((uint)TFlagCursor.TFC_TIBURON);
+        m_pBicho.GetFlagsCursor().Clear(2u);
         m_pBicho.PonFlagMuerto();
 
         m_pBicho.Anim_SetSecLibre((uint)TAnimation.ANIM_TIBURON_NOQUEADO, -1.0f, 1.0f);

@@ -314,7 +314,7 @@ public class CControladorLimites
 				Ut_CreaCajaAPartirDeMapa(array, mapaSectoresById);
 				// A standard configuration or the polyline mode uses the plain map box. Other
 				// scenes use the house variant.
-				m_pCajaLimite.Init(array, (descEscenario.GetUsaCfgControladorLimitesStandard() || m_pVVM.m_pDesEmv.GetTipoPivotado3d() == CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_POLILINEA) ? CControladorCaja3d.TTipoInit.TINIT_CAJA_MAPA : CControladorCaja3d.TTipoInit.TINIT_CASA_MAPA);
+				m_pCajaLimite.Init(array, (descEscenario.GetUsaCfgControladorLimitesStandard() || m_pVVM.m_pDesEmv.GetTipoPivotado3d() == CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_POLILINEA) ? CControladorCaja3d.TTipoInit.TINIT_CAJA_SECTORES : CControladorCaja3d.TTipoInit.TINIT_CAJA_LIMITE);
 				flag = true;
 			}
 		}

@@ -45,7 +45,7 @@ public class CCursorBotiquinSimple : CCursorLogicoSimple
 			{
 				// The dying can be healed only on the easiest difficulty, or when the target is
 				// ID_WHISKY.
-				if(pBicho.EstaMuertoOMuriendo()==false || Dificultad.GetNivelDificultadActual()==Dificultad.NOVATO || IdAliado.GetIdAliadoPorBicho(pBicho)==IdAliado.Val.ID_WHISKY)
+				if(pBicho.EstaMuertoOMuriendo()==false || Dificultad.GetNivelDificultadActual()==Dificultad.ND_FACIL || IdAliado.GetIdAliadoPorBicho(pBicho)==IdAliado.Val.ID_WHISKY)
 				{
 					bEsSensible=true;
 				}

@@ -101,7 +101,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
                 else
                 {
                     //en otro caso, ya nos sirve
-                    if( (pBicho.GetTipoBando() != DEFcomunes.BANDO_NINGUNO) && (pBicho.GetpDescPos().pSector.EsTerrenoAguaProfunda() == false) )
+                    if( (pBicho.GetTipoBando() != TipoBando.TBA_INDEFINIDO) && (pBicho.GetpDescPos().pSector.EsTerrenoAguaProfunda() == false) )
                         bEsSensible = true;
                 }
             }

@@ -156,7 +156,7 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 				if (Misc.AliadoPuedeRecibirOrdenesEstandoEnMultiseleccion(pBicho) && (IdAliado.GetIdAliadoPorToken(pBicho.GetToken()) != IdAliado.Val.ID_WHISKY || bDuenoWhiskyEnSeleccion))
 				{
 					// Si esta apostado, en on clic derecho se le activa
-					if (pBicho.GetFlags().IsSet((uint)CBicho.TFlags.F_ESTA_APOSTADO))
+					if (pBicho.GetFlags().IsSet(CBicho.TFlags.FL_APOSTADO))
 					{
 						pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DESAPOSTATE;
 					}
@@ -174,7 +174,7 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int iEstado = (int)TConstantesGlobales.TErrorGuardarCargar.TERROR_OK;
+		int iEstado = Base.RET_OK;
 
 		if (_pRW.IsReading())
 		{

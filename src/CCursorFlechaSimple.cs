@@ -61,7 +61,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 			{
 				eCursorGrafico = CursorGrafico.Val.PASO;
 			}
-			else if( pDescPosCursor.pSector != null && Globals.g_pMundo.GetIntendencia().GetZonasVisParaPlayer().EstaSecEnZonaConTipo(pDescPosCursor.pSector, (uint) ZonasVisParaPlayer.TZonas_Visibles_Para_Player.TIPO_LUGAR_ESCONDITE ))
+			else if( pDescPosCursor.pSector != null && Globals.g_pMundo.GetIntendencia().GetZonasVisParaPlayer().EstaSecEnZonaConTipo(pDescPosCursor.pSector, CZonasVisParaPlayer.TZVP_HUIDA ))
 			{
 				eCursorGrafico = CursorGrafico.Val.ESCAPE;
 			}
@@ -70,7 +70,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 				uint uTipoTerreno = pDescPosCursor.pSector.GetTipoTerreno();
 				
 				//---- Swim => T_TERRENO_AGUA_PROFUNDA || T_TERRENO_SUBMARINO
-				if( uTipoTerreno == (uint) TSector.TTerrenosVarios.T_TERRENO_AGUA_PROFUNDA || uTipoTerreno == (uint) TSector.TTerrenosVarios.T_TERRENO_SUBMARINO)
+				if( uTipoTerreno == 2u || uTipoTerreno == 4u)
 				{
 					// The hideout check above already reads pInfoAliado without checking it for
 					// null.
@@ -224,7 +224,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 	
 	public override int Serialise(ISavRW _pRW)
 	{
-		int iEstado = (int)TConstantesGlobales.TErrorGuardarCargar.TERROR_OK;
+		int iEstado = Base.RET_OK;
 
 		if (_pRW.IsReading())
 		{

@@ -77,7 +77,7 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
             {
                 val = CursorGrafico.Val.PASO;
             }
-            else if (pDescPosCursor.pSector != null && Globals.g_pMundo.GetIntendencia().GetZonasVisParaPlayer().EstaSecEnZonaConTipo(pDescPosCursor.pSector, TZona.TTipo.TZ_PELIGRO))
+            else if (pDescPosCursor.pSector != null && Globals.g_pMundo.GetIntendencia().GetZonasVisParaPlayer().EstaSecEnZonaConTipo(pDescPosCursor.pSector, CZonasVisParaPlayer.TZVP_HUIDA))
             {
                 val = CursorGrafico.Val.ESCAPE;
             }

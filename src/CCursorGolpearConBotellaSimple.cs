@@ -39,7 +39,7 @@ public class CCursorGolpearConBotellaSimple : CCursorLogicoSimple
                     break;
                 // Crowd members count as targets only when they belong to the police side.
                 case TipoBicho.TPB_CHUSMA:
-                    if (pBicho.GetTipoBando() == JBando.TBando.TB_POLICIA)
+                    if (pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN)
                     {
                         result = true;
                     }

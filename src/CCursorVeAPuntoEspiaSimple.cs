@@ -125,7 +125,7 @@ public class CCursorVeAPuntoEspiaSimple : CCursorLogicoSimple
     }
     public override bool CompruebaBotonDerechoDesactiva(CBicho pBichoManejable)
     {
-        CInfoAliadoBicho pInfoAliadoMesa = pBichoManejable.GetInfoAliado();
+        TInfoAliado pInfoAliadoMesa = pBichoManejable.GetInfoAliado();
 
         return true;
     }

@@ -2299,7 +2299,7 @@ public class CInterfazConsolas
         if (pSectorChecker != null)
         {
 			CMapa pMapaSectorChecker = pSectorChecker.GetMapa();
-			ushort usEscenario = pBichoChecker.m_nEscenario;
+			ushort usEscenario = (ushort)pBichoChecker.m_nEscenario;
 			CLinkedListPtr<CSubInterfaz> pListaSubInterfazCencana = Globals.g_pJuego.GetSupraInterfaz().GetListaSubInterfaces();
 			m_CSubInterfaz_Iter.Set(pListaSubInterfazCencana, true);
 			while (!m_CSubInterfaz_Iter.IsAtEnd)
