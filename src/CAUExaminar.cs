@@ -94,7 +94,7 @@ public class CAUExaminar : CAcUsuario
 						&& m_pBichoExaminable.GetTipoBicho() != TipoBicho.TPB_PATRULLERO
 						&& !Misc.BichoEsAliado(m_pBichoExaminable))
 					{
-						m_pBichoExaminable.GetFlags2().Set(TFlags2.EMPEZAR_DIALOGO_INTERRUPTOR);
+						m_pBichoExaminable.GetFlags2().Set(CBicho.TFlags2.FL_CONTENEDOR_EXAMINADO);
 					}
 				}
 
@@ -116,7 +116,7 @@ public class CAUExaminar : CAcUsuario
 						&& m_pBichoExaminable.GetTipoBicho() != TipoBicho.TPB_PATRULLERO
 						&& !Misc.BichoEsAliado(m_pBichoExaminable))
 					{
-						m_pBichoExaminable.GetFlags2().Set(TFlags2.EMPEZAR_DIALOGO_INTERRUPTOR);
+						m_pBichoExaminable.GetFlags2().Set(CBicho.TFlags2.FL_CONTENEDOR_EXAMINADO);
 					}
 				}
 
@@ -136,7 +136,7 @@ public class CAUExaminar : CAcUsuario
 						&& m_pBichoExaminable.GetTipoBicho() != TipoBicho.TPB_PATRULLERO
 						&& !Misc.BichoEsAliado(m_pBichoExaminable))
 					{
-						m_pBichoExaminable.GetFlags2().Set(TFlags2.EMPEZAR_DIALOGO_INTERRUPTOR);
+						m_pBichoExaminable.GetFlags2().Set(CBicho.TFlags2.FL_CONTENEDOR_EXAMINADO);
 					}
 				}
 
@@ -221,7 +221,7 @@ public class CAUExaminar : CAcUsuario
 		// Examining is offered only while this unit has both a container and a grid.
 		if( m_pBicho.GetContenedor() != null && m_pBicho.GetCuadricula() != null )
 		{
-			pInfoAliado.FlagsPuedo.Set( TInfoAliado.FLAGS_PUEDO_EXAMINAR );
+			pInfoAliado.FlagsPuedo.Set( TInfoAliado.FL_PUEDO_EXAMINAR );
 		}
 	}
 
@@ -436,7 +436,7 @@ public class CAUExaminar : CAcUsuario
 		bool bPuedo = false;
 		if( pBicho != null )
 		{
-			if( pBicho.GetFlagsCursor().IsSet( TFlags.TBC_MANEJABLE ) || pBicho.GetFlagsCursor().IsSet( TFlags.TBC_INTERRUPTOR ) )
+			if( pBicho.GetFlagsCursor().IsSet( 1u ) || pBicho.GetFlagsCursor().IsSet( 32u ) )
 			{
 				if( !pBicho.GetFlags().IsSet( TFlags.TB_ESTA_DENTRO_DE_VEHICULO_MIO ) && !m_pBicho.GetFlags().IsSet( TFlags.TB_ESTA_DENTRO_DE_VEHICULO_MIO ) )
 				{

@@ -155,13 +155,13 @@ public class CAUInterrogar : CAcUsuario
 		base.RellenaInfoAliado(pInfoAliado);
 		if(m_uEstado == TEstado.INTERROGANDO)
 		{
-			pInfoAliado.FlagsGenerales.Set((uint)TInfoAliado.TInfoAliado_FlagsGenerales.INTERROGANDO);
+			pInfoAliado.FlagsGenerales.Set((uint)TInfoAliado.FL_INTERROGANDO);
 		}
 		// The ability to launch the question is offered until a matching trigger arrives, even
 		// while the action is inactive.
 		if(m_bLaPreguntaHaSidoContestada==false)
 		{
-			pInfoAliado.FlagsPuedo.Set((uint)TInfoAliado.TInfoAliado_FlagsPuedo.P_LANZAR_PREGUNTA);
+			pInfoAliado.FlagsPuedo.Set((uint)TInfoAliado.FL_PUEDO_INTERROGAR);
 		}
 	}
 
@@ -202,11 +202,11 @@ public class CAUInterrogar : CAcUsuario
 	{
 		if(m_pBichoAInterrogar!=null)
 		{
-			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.READY_TO_DIE))
+			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MURIENDO))
 			{
 				// Each tick rechecks the target: if it is missing, about to die, or no longer
 				// interrogable, the action ends instead of walking on.
-				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet((uint)CObjeto.TFlagsCursor.INTERROGABLE))
+				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_INTERROGABLE))
 				{
 					switch(m_pComporUsuario.GetEstadoMovimiento())
 					{
@@ -240,9 +240,9 @@ public class CAUInterrogar : CAcUsuario
 	{
 		if(m_pBichoAInterrogar!=null)
 		{
-			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.READY_TO_DIE))
+			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MURIENDO))
 			{
-				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet((uint)CObjeto.TFlagsCursor.CLICKABLE))
+				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_INTERROGABLE))
 				{
 					switch(m_pComporUsuario.GetEstadoMovimiento())
 					{
@@ -300,7 +300,7 @@ public class CAUInterrogar : CAcUsuario
 		if(pOrdenUsuario.u.pBicho!=null)
 		{
 			m_pBichoAInterrogar=pOrdenUsuario.u.pBicho;
-			if(m_pBichoAInterrogar!=null && m_pBichoAInterrogar.GetFlagsCursor().IsSet((uint)CObjeto.TFlagsCursor.INTERROGABLE))
+			if(m_pBichoAInterrogar!=null && m_pBichoAInterrogar.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_INTERROGABLE))
 			{
 				// Running or walking follows the order's mode; the movement state is chosen by the
 				// user behaviour.
@@ -353,7 +353,7 @@ public class CAUInterrogar : CAcUsuario
 	{
 		// Braking is only used in the plain logical state; in any other state the action simply
 		// ends.
-		if(m_pBicho.GetGEL().GetEstadoLogico()==CGestorEstadosLogicos.TEstadoLogico.PST_PLAIN)
+		if(m_pBicho.GetGEL().GetEstadoLogico()==CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
 		{
 			switch(m_uEstado)
 			{

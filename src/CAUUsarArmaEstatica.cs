@@ -43,10 +43,10 @@ public class CAUUsarArmaEstatica : CAcUsuario
 	{
 		BorraVars();
 		
-		int iRes = CTE.FAIL;
+		int iRes = Base.RET_FAIL;
       
-		if ( base.Init( pMsb ) == CTE.OK )
-			iRes = CTE.OK;
+		if ( base.Init( pMsb ) == Base.RET_OK )
+			iRes = Base.RET_OK;
 		
 		return iRes;
 	}
@@ -176,7 +176,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 		{
 			// A unit that prefers crouching leaves by the mobile tail exit; any other unit leaves
 			// by the rear door.
-			TTipoSalida uTipoSalida = m_pBicho.EstaPreferentementeAgachado() ? TTipoSalida.TS_POR_COLA_MOVIL : TTipoSalida.TS_POR_PUERTA_TRASERA;
+			TTipoSalida uTipoSalida = m_pBicho.EstaPreferentementeAgachado() ? TTipoSalida.TS_AGACHADO : TTipoSalida.TS_DEPIE;
 			m_pBicho.GetUsaHab().Salir( uTipoSalida );
 		}
 
@@ -236,7 +236,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 			m_bEsperandoFinDisparo = _pRW.savType(m_bEsperandoFinDisparo);
 		}
 
-		return CTE.OK;
+		return Base.RET_OK;
 	}
 
 	//PRIVADOS-----------------------------------------------------------------------
@@ -261,7 +261,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 	{
 		CGestorMovimiento.TEstadoEjec uEstado = m_pComporUsuario.GetEstadoMovimiento();
 
-		if (m_pArmaEstatica != null && !m_pArmaEstatica.GetFlags().IsSet((uint)CBicho.TFlags.MUERTO))
+		if (m_pArmaEstatica != null && !m_pArmaEstatica.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MUERTO))
 		{
 			switch (uEstado)
 			{
@@ -317,7 +317,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 			bool bCorre = (pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE);
 			CGestorEstadosLogicos.TEstadoLogico eEstadoLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
 
-			if ( CTE.OK == m_pComporUsuario.VeteABicho( m_pArmaEstatica, bCorre, eEstadoLogico, TTipoUso.USO_ARMA_ESTATICA ) )
+			if ( Base.RET_OK == m_pComporUsuario.VeteABicho( m_pArmaEstatica, bCorre, eEstadoLogico, TTipoUso.USO_ARMA_ESTATICA ) )
 			{        
 				m_uEstado = TEstado.YENDO_A_ARMA;
 				PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);

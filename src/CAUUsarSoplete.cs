@@ -134,7 +134,7 @@ public class CAUUsarSoplete : CAcUsuario
         // Releases the transfer lock taken when the order was accepted. This runs even when the
         // action never got past the approach, so the blowtorch never stays locked.
         CBicho bicho = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_SOPLETE);
-        bicho.SetNoTransferiblePorUso(bOnOff: false);
+        bicho.SetNoTransferiblePorUso(bNoTransferible: false);
         m_bUsado = false;
     }
 
@@ -201,7 +201,7 @@ public class CAUUsarSoplete : CAcUsuario
         CBicho cBicho = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_SOPLETE);
         // Locks the blowtorch against transfer while the action owns it. The lock is released in
         // IniciaDesactivacion on every exit.
-        cBicho.SetNoTransferiblePorUso(bOnOff: true);
+        cBicho.SetNoTransferiblePorUso(bNoTransferible: true);
         if (m_pComporUsuario.VeteABicho(m_pTarget, bCorre, eMovMinimo) == 0)
         {
             if (!m_bTargetHumano)
@@ -390,13 +390,13 @@ public class CAUUsarSoplete : CAcUsuario
 
     private void RompeTransfer()
     {
-        m_pTarget.RecibeMensaje(78);
+        m_pTarget.RecibeMensaje(78, null);
         // The cast yields null for targets that carry no door info. In that case the padlock
         // message is skipped.
         TInfoPuerta tInfoPuerta = (TInfoPuerta)m_pTarget.GetInfoEspecial();
         if (tInfoPuerta != null && tInfoPuerta.EstaCandada())
         {
-            m_pTarget.RecibeMensaje(220);
+            m_pTarget.RecibeMensaje(220, null);
         }
         // Opening a door or window also sets bPuertaAbierta on the blowtorch. Torching an enemy
         // only spends the charge.

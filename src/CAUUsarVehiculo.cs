@@ -210,7 +210,7 @@ public class CAUUsarVehiculo : CAcUsuario {
               // Parece que no funciona bien.
               // Los bichos normales solo sallen bien del tanque si están agachados
               // en lugar de depende de la orden recibida. (De momento se queda así)
-              TTipoSalida tipoDeSalida = bAgachado ? TTipoSalida.TS_POR_LADO : TTipoSalida.TS_POR_ARRIBA;
+              TTipoSalida tipoDeSalida = bAgachado ? TTipoSalida.TS_AGACHADO : TTipoSalida.TS_DEPIE;
               
               if (m_pBicho.GetUsaHab().Salir(tipoDeSalida)) {
                 if (m_bControladoPorTeclado) {
@@ -380,7 +380,7 @@ public class CAUUsarVehiculo : CAcUsuario {
           if (pHabitaculo != null) {
             // When the game starts with the character already driving a keyboard-controlled cabin,
             // keyboard control is restored at once.
-            if (m_pBicho.GetUsaHab().EstaConduciendo() && ((pHabitaculo.GetnFlags() & CHabitaculo.SHabitaculo.CONTROLO_TECLADO) != 0)) {
+            if (m_pBicho.GetUsaHab().EstaConduciendo() && ((pHabitaculo.GetnFlags() & CHabitaculo.FLG_CONTROL_POR_TECLAS) != 0)) {
               Globals.g_pJuego.GetSupraInterfaz().NotificaComienzaControlPorTeclado(m_pBicho);
               m_pVehiculo.RecibeMensaje((int)(TMensaje.MSG_CONTROLA_VEHICULO_POR_TECLADO), null);
               m_bControladoPorTeclado = true;
@@ -491,7 +491,7 @@ public class CAUUsarVehiculo : CAcUsuario {
 
     // Por si puede disparar
     if (m_bPuedoDisparar) {
-      pInfoAliado.FlagsPuedo.Set(TInfoAliado.INF_PUEDE_DISPARAR);
+      pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_DISPARAR_VEHICULOS);
     }
 
   }
@@ -716,7 +716,7 @@ public class CAUUsarVehiculo : CAcUsuario {
       CHabitaculo pHabitaculo = pVehiculo.GetHabitaculo();
 
       if (m_pBicho.GetUsaHab().Entrar(pVehiculo, false)) {
-        if (m_pBicho.GetUsaHab().EstaConduciendo() && ((pHabitaculo.GetnFlags() & CHabitaculo.SHabitaculo.CONTROLO_TECLADO) != 0)) {
+        if (m_pBicho.GetUsaHab().EstaConduciendo() && ((pHabitaculo.GetnFlags() & CHabitaculo.FLG_CONTROL_POR_TECLAS) != 0)) {
           Globals.g_pJuego.GetSupraInterfaz().NotificaComienzaControlPorTeclado(m_pBicho);
           // Keyboard control is only given to the vehicle when one character is selected; in
           // multi-select mode the interface is still told, but the flag stays false so that

@@ -141,11 +141,11 @@ public class CBalaNeutral : CBala
 	public override bool EsSensible(CBicho pBicho)
 	{
 		// Es sensible solo a los alemanes
-		 return pBicho.GetTipoBando() == (uint)CBicho.TBichoTipoBando.BICHO_BANDO_ALEMAN;
+		 return pBicho.GetTipoBando() == TipoBando.TBA_ALEMAN;
 	}
 	public override void NotificaChocaCon(CBicho pBicho)
 	{
-		if (pBicho != null && !((TMaskFlags)pBicho.GetFlags()).IsSet(FLG_EXCLUIDO_DISPAROS))
+		if (pBicho != null && !pBicho.GetFlags().IsSet(FLG_EXCLUIDO_DISPAROS))
 		{
 			// El bicho es sensible, informamos
 			TMsgImpacto mimpacto = new TMsgImpacto();

@@ -705,15 +705,15 @@ public class CComporBancoPeces : CCompor
                 CEscala pEscala = pRuta.GetEscala(EstadoRuta);                
                 switch(pRuta.Avanzar(EstadoRuta))
                 {
-                    case CRuta.TAccionAlAvanzar.PARAR:
-                    case CRuta.TAccionAlAvanzar.CIRCULAR_INDEFINIDAMENTE:
-                    case CRuta.TAccionAlAvanzar.REC_AVANCE_CIRCULAR_1_VEZ:
-                    case CRuta.TAccionAlAvanzar.AVANZAR_ALEATORIO_CON_CONTROL:
+                    case CRuta.TAccionAlAvanzar.TA_STOPPED:
+                    case CRuta.TAccionAlAvanzar.TA_JUMP:
+                    case CRuta.TAccionAlAvanzar.TA_RUTA_FINAL:
+                    case CRuta.TAccionAlAvanzar.TA_EXIT:
                         {
 
                         }
                         break;
-                    case CRuta.TAccionAlAvanzar.REC_AVANCE_CIRCULAR_INDEFINIDAMENTE:
+                    case CRuta.TAccionAlAvanzar.TA_SEGUIR:
                         {
                             CEscala.TVerbo verbo = pEscala.m_pAccion.Verbo;
                             if (verbo== CEscala.TVerbo.V_IR_A_PUNTO)
@@ -1346,7 +1346,7 @@ public class CComporBancoPeces : CCompor
 
     void RunAnimador()
     {
-        TMapa pMapa = m_pBicho.GetSector().GetMapa();
+        CMapa pMapa = m_pBicho.GetSector().GetMapa();
         for (int i = 0; i < m_nCantidadMultiPeces; i++)
         {
             m_pMultiPez[i].m_pAnm3D.SetPosicion(m_pMultiPez[i].m_v3Pos);
@@ -1653,7 +1653,7 @@ public class CComporBancoPeces : CCompor
         for (int i = 0; i < conjunto.Cuenta(); i++)
         {
             CBicho pBichoSensado = conjunto.GetpElem(i).pBicho;
-            if ((pBichoSensado != null) && ((pBichoSensado.GetTipoBando() == TipoBando.BICHOBANDO_INDIFERENTE) || (pBichoSensado.GetTipoBando() == TipoBando.BICHOBANDO_HOSTIL)))
+            if ((pBichoSensado != null) && ((pBichoSensado.GetTipoBando() == TipoBando.TBA_NEUTRAL) || (pBichoSensado.GetTipoBando() == TipoBando.TBA_ALEMAN)))
             {
                 float fDist_A_Bicho = GlobalMembers.Dist2Vector(pBichoSensado.GetPos(), m_v3PosBanco);
                 if (fDist_A_Bicho < pfDist2_A_BichoMasCercano)

@@ -41,7 +41,8 @@ public class CVigilador : ISavRWSerialise
 	{
 		STP_EJECUTANDO,
 		STP_CUMPLIDO,
-		STP_FALLADO
+		STP_FALLADO,
+		STP_PAUSADO
 	}
 
 	public enum TOperacionAlFijar
@@ -152,6 +153,9 @@ public class CVigilador : ISavRWSerialise
 	private uint m_uFaseAlrededor;
 
 	private uint m_uComposicionDeLugar;
+
+	// Focused (2), long range (0x10) and widened (0x80): the operation FijaVistaEnTarget takes by default.
+	public const uint AQUIEN_VEO_TODO = 146u;
 
 	private uint m_uOperacionAlFijar;
 
