@@ -290,7 +290,7 @@ public class CGZonasReact: ISavRWSerialise {
 		// Variable para ligar el tipo de perturbacion con el tipo de reacciones
 		switch(TipoReact) {
 			case TTipoReact.TR_SOLO_EXPLOSIONES:
-				bReacciona = TipoSonLog == (uint)E_TIPO_SONIDO_ID.SON_EXPLOSION;
+				bReacciona = TipoSonLog == (uint)TipoSonidoLogico.TSL_EXPLOSION;
 				break;
 				
 			case TTipoReact.TR_TODO_PELIGRO:
@@ -300,7 +300,7 @@ public class CGZonasReact: ISavRWSerialise {
 			case TTipoReact.TR_NO_DISPAROS:
 				// Reacts to every sound except bicho impacts, human noise and gunfire. This is
 				// also the type for a missing or unknown TIPO.
-				bReacciona = TipoSonLog != (uint)E_TIPO_SONIDO_ID.SON_IMPACTO_BICHO && TipoSonLog != (uint)E_TIPO_SONIDO_ID.SON_RUIDO_HUMANO && TipoSonLog != (uint)E_TIPO_SONIDO_ID.SON_DISPARO_FUEGO;
+				bReacciona = TipoSonLog != (uint)TipoSonidoLogico.TSL_CAER_CUERPO && TipoSonLog != (uint)TipoSonidoLogico.TSL_MOVIMIENTO_PERSONA && TipoSonLog != (uint)TipoSonidoLogico.TSL_DISPARO_PERSONA;
 				break;
 		}
 		
