@@ -2231,7 +2231,7 @@ public class CInterfazConsolas
 		CBicho pBichoSel = Pri_GetBichoSeleccionado();
 		TInfoAliado pInfoAlidoSel = pBichoSel.GetInfoAliado();
 		Globals.g_pMundo.GetFachadasInteresantesCercanas(m_ListaFachadasInteresantesCercanas, pBichoSel.GetDescPos_INSTANCE(), pBichoSel.GetAngulo(), 100f);
-		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet((uint)TInfoAliado.TFlagUsable.PUEDE_ENTRAR_FACHADAS))
+		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet(262144u))
 		{
 			for (CLinkedListIterator<TFachadaInteresante> it = new CLinkedListIterator<TFachadaInteresante>(m_ListaFachadasInteresantesCercanas, true); !it.IsAtEnd && !CompruebaSiSoloQueremosUnBichoYYaLoHay(); it++)
 			{
