@@ -95,7 +95,7 @@ public class CGestorGeneralSecuencias3D
                     CMsb.INIT_STR(pMsbNodeI, "ABI", out pszAbi, "");
                     CDatosAnimacion3d pDatosAnimSecuen = new CDatosAnimacion3d();
                     string pszAbiPath = System.String.Format(System.Globalization.CultureInfo.InvariantCulture,
-                    "{0}{1}.ABI", STR.DATA_ANIMS_ABI_PATH, pszAbi);
+                    "{0}{1}.ABI", Base.DIRFILEABI, pszAbi);
                     CSecuencia3D pSecuencia3D = new CSecuencia3D();
                     // All animations of one sequence share this single CSecuencia3D, which is why
                     // teardown ends it only once, at index 0.
