@@ -103,7 +103,7 @@ public class CComporTiburon : CCompor
         m_RandomGenerator.Init(m_pBicho.GetToken());
 
         m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TIBURON);
-        m_pBicho.GetFlagsCursor().Set(2u);
+        m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
 
         m_pBicho.GetDummy().Anim_SetSecLibre((uint)TAnimation.ANIM_TIBURON_NADAR, -1.0f);
 
@@ -483,7 +483,7 @@ public class CComporTiburon : CCompor
         m_pBicho.GetVista().DesactivaVista();
         m_pBicho.GetFlagsVisibilidad().ClearAll();
         m_pBicho.SetVidaActual(0);
-        m_pBicho.GetFlagsCursor().Clear(2u);
+        m_pBicho.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
         m_pBicho.PonFlagMuerto();
 
         m_pBicho.Anim_SetSecLibre((uint)TAnimation.ANIM_TIBURON_NOQUEADO, -1.0f, 1.0f);

@@ -402,11 +402,11 @@ public class CConductorAleman : CCompor
          else
          {
             // El puntero siempre debe cambiar cuando se pone encima del vehículo ------------------------------
-            m_pVehiculo.GetFlagsCursor().Set((uint)CBicho.TFlagCursor.FLAGCURSOR_CAMBIA_PUNTERO);
+            m_pVehiculo.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
             // On a normal start the vehicle goes straight onto its route. If it has already been
             // stopped, it goes into ST_PARADO instead.
             PonEnEstado_SiguiendoRuta();
-            m_pVehiculo.GetFlagsVisibilidad().Set((int)CBicho.TFlagVisibilidadHab.FLAGVISIBILIDADHAB_BOTONINTERIOR);
+            m_pVehiculo.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TANKE_ALEMAN);
          }
 
          // Registration is skipped for a zero event code, so only events set up in Init reach
@@ -442,8 +442,8 @@ public class CConductorAleman : CCompor
                   m_pVehiculo.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN);
                   m_pBicho.GetVista().PermiteVista(true);
                   m_pBicho.GetOido().PermiteOido(true);
-                  m_pVehiculo.GetFlagsCursor().Set((uint)CBicho.TFlagCursor.FLAGCURSOR_CAMBIA_PUNTERO);
-                  m_pVehiculo.GetFlagsVisibilidad().Set((int)CBicho.TFlagVisibilidadHab.FLAGVISIBILIDADHAB_BOTONINTERIOR);
+                  m_pVehiculo.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
+                  m_pVehiculo.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TANKE_ALEMAN);
 
                   m_pVehiculo.SetPintable(true);
                }
@@ -687,8 +687,8 @@ public class CConductorAleman : CCompor
          m_pBicho.PonFlagMuerto();
 
          // Quito interacciones -----------------------------------------
-         m_pVehiculo.GetFlagsCursor().Clear((uint)CBicho.TFlagCursor.FLAGCURSOR_CAMBIA_PUNTERO);
-         m_pVehiculo.GetFlagsVisibilidad().Clear((int)CBicho.TFlagVisibilidadHab.FLAGVISIBILIDADHAB_BOTONINTERIOR);
+         m_pVehiculo.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
+         m_pVehiculo.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_TANKE_ALEMAN);
 
          // Quito visión y oido -----------------------------------------
          m_pBicho.GetVista().DesactivaVista();

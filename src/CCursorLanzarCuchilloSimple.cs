@@ -15,7 +15,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
     public override void End() { LiberaVars(); BorraVars(); base.End(); }
 
     //Si el bicho dado es sensible a la busqueda
-    public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) { return pBicho.GetFlagsCursor().IsSet(4u); }
+    public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) { return pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE); }
 
 
     /// <summary>
@@ -107,7 +107,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
     private bool CompruebaPuedeLanzarCuchilloABicho(CBicho pBichoBajoCursor,CBicho pBichoSeleccionado, bool bComprobarRango)
     {
         bool bRet = false;
-        if (pBichoBajoCursor != null && pBichoBajoCursor.GetFlagsCursor().IsSet(4u))
+        if (pBichoBajoCursor != null && pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE))
         {
             if (pBichoSeleccionado != null)
             {
@@ -145,7 +145,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
     private bool CompruebaPuedeLanzarCuchilloADummy(CDummy pDummyBajoCursor, CBicho pBichoSeleccionado, bool bComprobarRango)
     {
         bool bRet = false;
-        if (pDummyBajoCursor != null && pDummyBajoCursor.GetBicho().GetFlagsCursor().IsSet(4u))
+        if (pDummyBajoCursor != null && pDummyBajoCursor.GetBicho().GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE))
         {
             if(pBichoSeleccionado !=null)
             {

@@ -26,7 +26,7 @@ public class CCursorMetralletaSimple : CCursorLogicoSimple
     }
 
     //Si el bicho dado es sensible a la busqueda de la pistola
-    public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) { return pBicho.GetFlagsCursor().IsSet(2u); }
+    public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) { return pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_DISPARABLE); }
 
 
     //Obtiene el CursorGrafico apropiado para lo que hay debajo del cursor

@@ -39,7 +39,7 @@ public class CCursorNarcotizarSimple : CCursorLogicoSimple{
 		bool bSensible=false;
 		bool bPuedePoner=true;
 		if( (pBicho != null) &&
-			(pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.TPBF_SEPUEDECOCHARBICHOBAJOCURSOR))
+			(pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_NARCOTIZABLE))
 		)
 		{
 			CBicho pBichoNarcoticos;

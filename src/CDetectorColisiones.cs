@@ -933,7 +933,7 @@ public class CDetectorColisiones {
                 // The classification order matters: a pedestrian with a motor first, then the
                 // one-frame flag, then TPB_PISTA, and everything else counts as paralitico. A
                 // pedestrian without a motor falls through to the later branches.
-                if (pMotor != null && pBicho.m_uTipoColision == 4u) {
+                if (pMotor != null && pBicho.m_uTipoColision == CBicho.TTipoColision.TCOL_PEATON) {
                     m_BichosPeatones.Inserta(pBicho);
                     // Pedestrians are reinserted into the hash here, before any cell is read. All
                     // the cell sweeps later in this frame depend on the hash being current.
@@ -1044,8 +1044,8 @@ public class CDetectorColisiones {
 
                 /* Comprobamos la colision de la farola */
                 if (pBicho.GetMotor() != null) {
-                    if (pBicho.GetTipoColision() == 3u
-                        || pBicho.GetTipoColision() == 2u) {
+                    if (pBicho.GetTipoColision() == CBicho.TTipoColision.TCOL_VEHICULO
+                        || pBicho.GetTipoColision() == CBicho.TTipoColision.TCOL_VEHICULO_PESADO) {
                         ColisionaFarolas(pBicho);
 
                         ColisionaZonaAvisoAtropello(pBicho);
@@ -1066,8 +1066,8 @@ public class CDetectorColisiones {
 
                     /* Comprobamos la colision de la farola */
                     if (pBicho.GetMotor() != null) {
-                        if (pBicho.GetTipoColision() == 3u
-                            || pBicho.GetTipoColision() == 2u) {
+                        if (pBicho.GetTipoColision() == CBicho.TTipoColision.TCOL_VEHICULO
+                            || pBicho.GetTipoColision() == CBicho.TTipoColision.TCOL_VEHICULO_PESADO) {
                             ColisionaFarolas(pBicho);
 
                             ColisionaZonaAvisoAtropello(pBicho);

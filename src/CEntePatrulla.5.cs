@@ -766,11 +766,11 @@ public partial class CEntePatrulla : CEnte
          {
             if (bNerviosos)
             {
-               GetBicho(i).GetFlags2().Set((uint)CBicho.TFlag2.TF2PERIFERIA__EMBESTIR);
+               GetBicho(i).GetFlags2().Set(CBicho.TFlags2.FL_ESTOY_NERVIOSO);
             }
             else
             {
-               GetBicho(i).GetFlags2().Clear((uint)CBicho.TFlag2.TF2PERIFERIA__EMBESTIR);
+               GetBicho(i).GetFlags2().Clear(CBicho.TFlags2.FL_ESTOY_NERVIOSO);
             }
          }
       }

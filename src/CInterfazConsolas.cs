@@ -2195,7 +2195,7 @@ public class CInterfazConsolas
 		CBicho pBichoSel = Pri_GetBichoSeleccionado();
 		TInfoAliado pInfoAlidoSel = pBichoSel.GetInfoAliado();
 		Globals.g_pMundo.GetVallasInteresantesCercanas(m_ListaVallasInteresantesCercanas, pBichoSel.GetDescPos_INSTANCE(), pBichoSel.GetAngulo(), 100f);
-		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet((uint)TInfoAliado.TFlagUsable.PUEDE_USAR_VALLAS))
+		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet(CBicho.TFlagsUsar.FU_VALLA))
 		{
 			for (CLinkedListIterator<TVallaInteresante> it = new CLinkedListIterator<TVallaInteresante>(m_ListaVallasInteresantesCercanas, true); !it.IsAtEnd && !CompruebaSiSoloQueremosUnBichoYYaLoHay(); it++)
 			{
@@ -2231,7 +2231,7 @@ public class CInterfazConsolas
 		CBicho pBichoSel = Pri_GetBichoSeleccionado();
 		TInfoAliado pInfoAlidoSel = pBichoSel.GetInfoAliado();
 		Globals.g_pMundo.GetFachadasInteresantesCercanas(m_ListaFachadasInteresantesCercanas, pBichoSel.GetDescPos_INSTANCE(), pBichoSel.GetAngulo(), 100f);
-		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet(262144u))
+		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet(CBicho.TFlagsUsar.FU_FACHADA))
 		{
 			for (CLinkedListIterator<TFachadaInteresante> it = new CLinkedListIterator<TFachadaInteresante>(m_ListaFachadasInteresantesCercanas, true); !it.IsAtEnd && !CompruebaSiSoloQueremosUnBichoYYaLoHay(); it++)
 			{
