@@ -90,10 +90,10 @@ public class CComporTiburon : CCompor
         // Only players, allies, investigating allies and Germans are marked as visible to the
         // shark; the vision range comes from RADIO_VISTA.
         CBitArray cVisibles = m_pBicho.GetVista().GetFlagsAQuienVeo();
-        cVisibles.Set((uint)TBicho.TPB_PLAYER);
-        cVisibles.Set((uint)TBicho.TPB_ALIADO);
-        cVisibles.Set((uint)TBicho.TPB_ALIADO_INVESTIGADOR);
-        cVisibles.Set((uint)TBicho.TPB_ALEMAN);
+        cVisibles.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+        cVisibles.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA);
+        cVisibles.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ESPIA);
+        cVisibles.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_SOLDADO);
 
         m_pBicho.GetVista().SetSubtipoTriangular(2u);
         m_pBicho.GetVista().SetRangoMaximo(RADIO_VISTA);

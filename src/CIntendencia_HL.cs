@@ -195,7 +195,7 @@ public class CIntendencia_HL
     private void DesactivarGhostArtificiero()
     {
         // Skipped if the ghost is missing or already marked TF_MATA, so repeat calls do nothing.
-        if (m_pGhostArtificiero != null && (m_pGhostArtificiero.GetFlags().IsSet( TFlag.TF_MATA ) == false))
+        if (m_pGhostArtificiero != null && (m_pGhostArtificiero.GetFlags().IsSet( CBicho.TFlags.FL_BICHO_MUERTO ) == false))
         {
             // Lo puse as� ya que me parece m�s intuitivo
             m_pGhostArtificiero.GetVista().GetFlagsAQuienVeo().Clear(1);

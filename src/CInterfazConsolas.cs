@@ -2055,7 +2055,7 @@ public class CInterfazConsolas
 					Orden.m_Verbo = TOrdenUsuario.Verbo.Val.V_SAL_DE_VEHICULO;
 					break;
 			}
-			if (pInfoAliado.FlagsGenerales.IsAnySet((uint)(TInfoAliado.TFlagGeneral.FLG_ACCION_ASOMARSE_NORMAL | TInfoAliado.TFlagGeneral.FLG_ACCION_ASOMARSE_POR_ESQUINA | TInfoAliado.TFlagGeneral.FLG_ACCION_ASOMARSE_ESPIANDO_ESPADOWN | TInfoAliado.TFlagGeneral.FLG_ACCION_ASOMARSE_CASI_ASOMANDOSE)))
+			if (pInfoAliado.FlagsGenerales.IsAnySet(TInfoAliado.FL_ASOMADO_A_VENTANA | TInfoAliado.FL_ASOMADO_A_PUERTA | TInfoAliado.FL_ASOMADO_A_ESCALA | TInfoAliado.FL_ASOMADO_A_ACCESO_A_ESCALA | TInfoAliado.FL_ASOMADO_A_GANCHO))
 			{
 				Orden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE;
 			}
@@ -2077,7 +2077,7 @@ public class CInterfazConsolas
 		if (pBichoSeleccionado != null && pBichoSeleccionado.GetBichoHabitaculoEnElQueEsta() == null)
 		{
 			TInfoAliado pInfoAliado = Pri_GetBichoSeleccionado().GetInfoAliado();
-			if (pInfoAliado != null && !pInfoAliado.FlagsGenerales.IsSet((uint)TInfoAliado.TFlagGeneral.FLG_AGACHADO_RAPTUSCO))
+			if (pInfoAliado != null && !pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_CAMBIANDO_DE_POSTURA))
 			{
 				TOrdenUsuario Orden = new TOrdenUsuario();
 				Orden.RellenaValoresPorDefecto();
