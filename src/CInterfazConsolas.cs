@@ -2055,7 +2055,7 @@ public class CInterfazConsolas
 					Orden.m_Verbo = TOrdenUsuario.Verbo.Val.V_SAL_DE_VEHICULO;
 					break;
 			}
-			if (pInfoAliado.FlagsGenerales.IsAnySet((uint)(TInfoAliado.TFlagGeneral.FLG_ACCION_ASOMARSE_NORMAL | TInfoAliado.TFlagGeneral.FLG_ACCION_ASOMARSE_POR_ESQUINA | TInfoAliado.TFlagGeneral.FLG_ACCION_ASOMARSE_ESPIANDO_ESPADOWN | TInfoAliado.TFlagGeneral.FLG_ACCION_ASOMARSE_CASI_ASOMANDOSE)))
+			if (pInfoAliado.FlagsGenerales.IsAnySet(TInfoAliado.FL_ASOMADO_A_VENTANA | TInfoAliado.FL_ASOMADO_A_PUERTA | TInfoAliado.FL_ASOMADO_A_ESCALA | TInfoAliado.FL_ASOMADO_A_ACCESO_A_ESCALA | TInfoAliado.FL_ASOMADO_A_GANCHO))
 			{
 				Orden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE;
 			}
@@ -2077,7 +2077,7 @@ public class CInterfazConsolas
 		if (pBichoSeleccionado != null && pBichoSeleccionado.GetBichoHabitaculoEnElQueEsta() == null)
 		{
 			TInfoAliado pInfoAliado = Pri_GetBichoSeleccionado().GetInfoAliado();
-			if (pInfoAliado != null && !pInfoAliado.FlagsGenerales.IsSet((uint)TInfoAliado.TFlagGeneral.FLG_AGACHADO_RAPTUSCO))
+			if (pInfoAliado != null && !pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_CAMBIANDO_DE_POSTURA))
 			{
 				TOrdenUsuario Orden = new TOrdenUsuario();
 				Orden.RellenaValoresPorDefecto();
@@ -2195,7 +2195,7 @@ public class CInterfazConsolas
 		CBicho pBichoSel = Pri_GetBichoSeleccionado();
 		TInfoAliado pInfoAlidoSel = pBichoSel.GetInfoAliado();
 		Globals.g_pMundo.GetVallasInteresantesCercanas(m_ListaVallasInteresantesCercanas, pBichoSel.GetDescPos_INSTANCE(), pBichoSel.GetAngulo(), 100f);
-		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet((uint)TInfoAliado.TFlagUsable.PUEDE_USAR_VALLAS))
+		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet(CBicho.TFlagsUsar.FU_VALLA))
 		{
 			for (CLinkedListIterator<TVallaInteresante> it = new CLinkedListIterator<TVallaInteresante>(m_ListaVallasInteresantesCercanas, true); !it.IsAtEnd && !CompruebaSiSoloQueremosUnBichoYYaLoHay(); it++)
 			{
@@ -2231,7 +2231,7 @@ public class CInterfazConsolas
 		CBicho pBichoSel = Pri_GetBichoSeleccionado();
 		TInfoAliado pInfoAlidoSel = pBichoSel.GetInfoAliado();
 		Globals.g_pMundo.GetFachadasInteresantesCercanas(m_ListaFachadasInteresantesCercanas, pBichoSel.GetDescPos_INSTANCE(), pBichoSel.GetAngulo(), 100f);
-		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet((uint)TInfoAliado.TFlagUsable.PUEDE_ENTRAR_FACHADAS))
+		if (pInfoAlidoSel.FlagsPuedeUsar.IsSet(CBicho.TFlagsUsar.FU_FACHADA))
 		{
 			for (CLinkedListIterator<TFachadaInteresante> it = new CLinkedListIterator<TFachadaInteresante>(m_ListaFachadasInteresantesCercanas, true); !it.IsAtEnd && !CompruebaSiSoloQueremosUnBichoYYaLoHay(); it++)
 			{
@@ -2299,7 +2299,7 @@ public class CInterfazConsolas
         if (pSectorChecker != null)
         {
 			CMapa pMapaSectorChecker = pSectorChecker.GetMapa();
-			ushort usEscenario = pBichoChecker.m_nEscenario;
+			ushort usEscenario = (ushort)pBichoChecker.m_nEscenario;
 			CLinkedListPtr<CSubInterfaz> pListaSubInterfazCencana = Globals.g_pJuego.GetSupraInterfaz().GetListaSubInterfaces();
 			m_CSubInterfaz_Iter.Set(pListaSubInterfazCencana, true);
 			while (!m_CSubInterfaz_Iter.IsAtEnd)
