@@ -396,7 +396,7 @@ public class CCable : ISavRWSerialise {
 			MsgImpacto.pImpacto = Impacto;
 			MsgImpacto.DescPosOrigen.DP_NULL();
 
-			_pBicho.RecibeMensaje(TMessage.ID.MSG_RECIBIO_IMPACTO, MsgImpacto);
+			_pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, MsgImpacto);
 		}
 	}
 	public bool DescuelgaBicho(CBicho _pBicho) {
@@ -728,7 +728,7 @@ public class CCable : ISavRWSerialise {
 					MsgImpacto.pImpacto = Impacto;
 					MsgImpacto.DescPosOrigen.DP_NULL();
 
-					pBicho.RecibeMensaje(TMessage.ID.MSG_RECIBIO_IMPACTO, MsgImpacto);
+					pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, MsgImpacto);
 				}
 				m_TPosBichoCable_Iter++;
 			}

@@ -587,10 +587,10 @@ public class CComporPuerta : CCompor
         CFlags pflMods = Globals.g_pMundo.GetModifDatPostInit().GetFlagsPuerta(m_pBicho.GetToken());
         //Leemos los flags que hayan quedado almacenados
         {
-            m_Info.bCerradaConLLave = pflMods.IsSetFlagNum((int)EFlagPuerta.EF_CERRADA_CON_LLAVE);
-            m_Info.bCandada = pflMods.IsSetFlagNum((int)EFlagPuerta.EF_CERRADA_CON_CANDADO);
-            m_Info.bBloqueado = pflMods.IsSetFlagNum((int)EFlagPuerta.EF_BLOQUEADO);
-            m_Info.bInutilizada = pflMods.IsSetFlagNum((int)EFlagPuerta.EF_INUTILIZADA);
+            m_Info.bCerradaConLLave = pflMods.IsSetFlagNum(CModifDatPostInit.FP_CERRADA_CON_LLAVE);
+            m_Info.bCandada = pflMods.IsSetFlagNum(CModifDatPostInit.FP_CANDADA);
+            m_Info.bBloqueado = pflMods.IsSetFlagNum(CModifDatPostInit.FP_BLOQUEADA);
+            m_Info.bInutilizada = pflMods.IsSetFlagNum(CModifDatPostInit.FP_INUTILIZADA);
         }
         if (m_szDestruccion.Length > 0)
         {
@@ -736,7 +736,7 @@ public class CComporPuerta : CCompor
                 // A disabled door gets a selection zone but is not put in the selectable list.
                 if(!m_Info.bInutilizada)
                 {
-                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)ELO_Listas.ELO_SELECCIONABLE, true);
+                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_SELE, true);
                 }
             }
         }
@@ -898,9 +898,9 @@ public class CComporPuerta : CCompor
             break;
             case TMensaje.MSG_TIENEN_INTENCION_DE_PASAR:
             {
-                if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE) == 0)
+                if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC) == 0)
                 {
-                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
+                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
                 }
                 // Each MSG_TIENEN_INTENCION_DE_PASAR must be balanced by a
                 // MSG_DEJAN_DE_TENER_INTENCION_DE_PASAR; the door leaves the
@@ -979,9 +979,9 @@ public class CComporPuerta : CCompor
     
     public void FuerzaPuerta()
     {
-        if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE) == 0)
+        if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC) == 0)
         {
-            Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
+            Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
         }
         m_Info.bCerradaConLLave = false;
         m_Info.bForzable = false;
@@ -1084,7 +1084,7 @@ public class CComporPuerta : CCompor
             {
                 //Metemos a la puerta dentro de la lista de bichos con historial.
                 //La ponemos en la lista de historial.
-                Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)ELO_Listas.ELO_CON_HISTORIAL, true);
+                Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
             }
             m_Historial.InsUltimo(pItem);//insertamos el nuevo bicho con historial.
             m_Info.Visibles.InsUltimo(_pb);
@@ -1221,10 +1221,10 @@ public class CComporPuerta : CCompor
             // ELO_COMPROBAR_INTERESANTE list if it is idle and no one is waiting to pass.
             if (m_Historial.Cuenta() == 0)
             {
-                Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)ELO_Listas.ELO_CON_HISTORIAL, true);
+                Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
                 if (m_iEstado == EST_ESPERA_PARA_ABRIR && m_uCantRef == 0)
                 {
-                    Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
+                    Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
                 }
             }
         }
@@ -1284,7 +1284,7 @@ public class CComporPuerta : CCompor
                     // is in the history and no one has announced an intention to pass.
                     if (m_Historial.Cuenta() == 0 && m_uCantRef == 0)
                     {
-                        Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
+                        Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
                     }
                 }
             }
@@ -1333,7 +1333,7 @@ public class CComporPuerta : CCompor
                 SetEstado(EST_ESPERA_PARA_ABRIR);
                 if (m_Historial.Cuenta() == 0 && m_uCantRef == 0)
                 {
-                    Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
+                    Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
                 }
             }
         }
@@ -1481,7 +1481,7 @@ public class CComporPuerta : CCompor
                         m_pVolColEspSimple.pSector = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), m_tPosGrafico, m_pBicho.GetSector());
                         m_pVolColEspSimple.vPosSecundaria = m_pBicho.GetPos();
                         m_pVolColEspSimple.pSectorSecundario = m_pBicho.GetSector();
-                        m_pVolColEspSimple.SetFlags((uint)EFVolCol.EFVOL_COL_BICHO);
+                        m_pVolColEspSimple.SetFlags((uint)TVolColEspecial.EFlags.FL_CHOCABLE);
                         Globals.g_pMundo.RegVolColisionEspecial(m_pVolColEspSimple);
                     }
                 }
@@ -1509,7 +1509,7 @@ public class CComporPuerta : CCompor
                             m_pVolColEspDoble.pSector = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), m_tPosGraficoDoble, m_pBicho.GetSector());
                             m_pVolColEspDoble.vPosSecundaria = m_pBicho.GetPos();
                             m_pVolColEspDoble.pSectorSecundario = m_pBicho.GetSector();
-                            m_pVolColEspDoble.SetFlags((uint)EFVolCol.EFVOL_COL_BICHO);
+                            m_pVolColEspDoble.SetFlags((uint)TVolColEspecial.EFlags.FL_CHOCABLE);
                             Globals.g_pMundo.RegVolColisionEspecial(m_pVolColEspDoble);
                         }
                     }

@@ -513,7 +513,7 @@ public partial class CMotorPeaton : CMotor
             Msg.DescPosOrigen.pSector = EstEstDin.pSector;
             Msg.DescPosOrigen.Posicion = EstEstDin.Posicion;
             Msg.pImpacto = pImp;
-            m_pBicho.RecibeMensaje(MSG_ID.MSG_ID_IMPACTO, Msg);
+            m_pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, Msg);
             resultado = true;
         }
         return resultado;

@@ -147,7 +147,7 @@ public partial class CMotorPeaton : CMotor
           Msg.pImpacto = pImp;
           Msg.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
 
-          m_pBicho.RecibeMensaje(MENSAJEBICHO.MSG_IMPACTO, Msg);
+          m_pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, Msg);
         }
       }
       else

@@ -975,8 +975,8 @@ public partial class CMundo
 				ReposEscala.v3PosEnPared = new(v2PosFinal.x, v2PosFinal.y, fPosZ);
 				// The unroll message is sent before the one telling the ladder it is being stood
 				// on.
-				pEscala.RecibeMensaje(TIPO_MENSAJE.MSG_DESENROLLAR_ESCALA, ReposEscala);
-				pEscala.RecibeMensaje(TIPO_MENSAJE.MSG_AVISA_A_ESCALA_DE_QUE_LA_ESTOY_PISANDO, pBicho);
+				pEscala.RecibeMensaje((int)TMensaje.MSG_REPOSICIONAESCALA, ReposEscala);
+				pEscala.RecibeMensaje((int)TMensaje.MSG_DESENROLLATE, pBicho);
 
 				iError = 0;
 			}
@@ -998,7 +998,7 @@ public partial class CMundo
 			{
 				if (pInfoEspecial != null && pInfoEspecial.EstaDesplegada() && !pInfoEspecial.HayAlguienEnLaEscala())
 				{
-					pEscala.RecibeMensaje(TIPO_MENSAJE.MSG_ENROLLAR_ESCALA, pBicho);
+					pEscala.RecibeMensaje((int)TMensaje.MSG_ENROLLATE, pBicho);
 					iError = 0;
 				}
 			}
@@ -1022,8 +1022,8 @@ public partial class CMundo
 			{
 				// Generamos un mensaje para desplegar la escala que busca el NPC por medio de la ventana
 				ReposicionadoVentana.pVentana = pVentana;			
-				pEscala.RecibeMensaje(TIPO_MENSAJE.MSG_DESENROLLAR_ESCALA_POR_VENTANA, ReposicionadoVentana);
-				pEscala.RecibeMensaje(TIPO_MENSAJE.MSG_AVISA_A_ESCALA_DE_QUE_LA_ESTOY_PISANDO, pBicho);
+				pEscala.RecibeMensaje((int)TMensaje.MSG_REPOSICIONAESCALA_EN_VENTANA, ReposicionadoVentana);
+				pEscala.RecibeMensaje((int)TMensaje.MSG_DESENROLLATE, pBicho);
 				iError = 0;
 			}
 		}
@@ -1043,7 +1043,7 @@ public partial class CMundo
 			{
 				if ((pInfoEspecial != null) && pInfoEspecial.EstaDesplegada() && !pInfoEspecial.HayAlguienEnLaEscala())
 				{
-					pEscala.RecibeMensaje(TIPO_MENSAJE.MSG_ENROLLAR_ESCALA, pBicho);
+					pEscala.RecibeMensaje((int)TMensaje.MSG_ENROLLATE, pBicho);
 					iError = 0;
 				}
 			}

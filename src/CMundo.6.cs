@@ -350,7 +350,7 @@ public partial class CMundo
 					cMensaje.pImpacto = cImpacto;
 					cMensaje.pBicho = datosExplosion.pBicho;
 					cMensaje.DescPosOrigen.CopyFrom(TDescriptorPosicion.MakeDescPos(datosExplosion.Posicion, datosExplosion.pSector));
-					pBicho.RecibeMensaje(MsgId.IMPACTO, cMensaje);
+					pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, cMensaje);
 					pExplosion.BichosAvisados.Inserta(pBicho);
 				}
 				if (pBicho.GetMotor() != null)
@@ -408,7 +408,7 @@ public partial class CMundo
 					cMensaje.pImpacto = cImpacto;
 					cMensaje.pBicho = datosExplosion.pBicho;
 					cMensaje.DescPosOrigen.CopyFrom(TDescriptorPosicion.MakeDescPos(datosExplosion.Posicion, datosExplosion.pSector));
-					pBicho.RecibeMensaje(MsgId.IMPACTO, cMensaje);
+					pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, cMensaje);
 					pExplosion.BichosAvisados.Inserta(pBicho);
 				}
 				if (pBicho.GetMotor() != null)
@@ -469,7 +469,7 @@ public partial class CMundo
 					cMensaje.pImpacto = cImpacto;
 					cMensaje.pBicho = datosExplosion.pBicho;
 					cMensaje.DescPosOrigen.CopyFrom(TDescriptorPosicion.MakeDescPos(datosExplosion.Posicion, datosExplosion.pSector));
-					pBicho.RecibeMensaje(MsgId.IMPACTO, cMensaje);
+					pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, cMensaje);
 					pExplosion.BichosAvisados.Inserta(pBicho);
 				}
 				if (pBicho.GetMotor() != null)
@@ -553,7 +553,7 @@ public partial class CMundo
 							cMensaje.pImpacto = cImpacto;
 							cMensaje.pBicho = datosExplosion.pBicho;
 							cMensaje.DescPosOrigen.CopyFrom(TDescriptorPosicion.MakeDescPos(datosExplosion.Posicion, datosExplosion.pSector));
-							cBicho.RecibeMensaje(MsgId.IMPACTO, cMensaje);
+							cBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, cMensaje);
 							pExplosion.BichosAvisados.Inserta(cBicho);
 						}
 					}

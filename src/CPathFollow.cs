@@ -917,7 +917,7 @@ public CPathFollow()
         {
             if (!m_bPasarPorDebajoDePuerta)
             {
-                pBichoPuertaSector.RecibeMensaje(ENUM.MSG.MSG_PUERTA_SECTOR_PERSONA_ANDANDO_ADELANTE, m_pBicho);
+                pBichoPuertaSector.RecibeMensaje((int)TMensaje.MSG_ABRE_PUERTASECTOR, m_pBicho);
                 // The door is tested only against states 0 and 2. When passing under the door the
                 // character always waits, so the door sequence always runs.
                 bEsperandoParaRecorrerla = pInfoPuertaSector.GetEstado() == 0 || pInfoPuertaSector.GetEstado() == 2;

@@ -109,8 +109,8 @@ public class CPuertaCorrediza : CCompor {
   // bichos estén creados.
   public override void PostInit() {
     CFlags pPuertaFlags = Globals.g_pMundo.GetModifDatPostInit().GetFlagsPuerta( m_pBicho.GetToken() );
-    m_Info.bElectrificable = pPuertaFlags.IsSetFlagNum( (uint)TFlagsPuerta.pues_ElectrificableActiva );
-    m_Info.bElectrificada  = pPuertaFlags.IsSetFlagNum( (uint)TFlagsPuerta.pues_ElectrificableElectrificada );
+    m_Info.bElectrificable = pPuertaFlags.IsSetFlagNum( CModifDatPostInit.FP_ELECTRIFICABLE );
+    m_Info.bElectrificada  = pPuertaFlags.IsSetFlagNum( CModifDatPostInit.FP_ELECTRIFICADA );
 
     // Obtenemos el vector de movimiento
     GlobalMembers.SubVector(ref m_vVelA, m_vPosB, m_vPosA);
@@ -875,7 +875,7 @@ public class CPuertaCorrediza : CCompor {
       // Solid OFF por defecto
 
       // Nos fijamos ahora en el OCCLUDER 2
-      uFlags = (uint)(m_bHojasOclusoras ? TOCUPANCIA.TOCUPANCIA_OCCLUDER2 : TOCUPANCIA.TOCUPANCIA_EMPTY);
+      uFlags = (uint)(m_bHojasOclusoras ? TVolColEspecial.EFlags.FL_OCLUSOR : TVolColEspecial.EFlags.FL_CLEAR);
 
       // Actualizamos el flag de VolColEspecial
       m_pVolCol_A.UpdateFlags(uFlags);
