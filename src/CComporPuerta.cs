@@ -736,7 +736,7 @@ public class CComporPuerta : CCompor
                 // A disabled door gets a selection zone but is not put in the selectable list.
                 if(!m_Info.bInutilizada)
                 {
-                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_SELE, true);
+                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)ELO_Listas.ELO_SELECCIONABLE, true);
                 }
             }
         }
@@ -898,9 +898,9 @@ public class CComporPuerta : CCompor
             break;
             case TMensaje.MSG_TIENEN_INTENCION_DE_PASAR:
             {
-                if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC) == 0)
+                if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE) == 0)
                 {
-                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
+                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
                 }
                 // Each MSG_TIENEN_INTENCION_DE_PASAR must be balanced by a
                 // MSG_DEJAN_DE_TENER_INTENCION_DE_PASAR; the door leaves the
@@ -979,9 +979,9 @@ public class CComporPuerta : CCompor
     
     public void FuerzaPuerta()
     {
-        if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC) == 0)
+        if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE) == 0)
         {
-            Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
+            Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
         }
         m_Info.bCerradaConLLave = false;
         m_Info.bForzable = false;
@@ -1084,7 +1084,7 @@ public class CComporPuerta : CCompor
             {
                 //Metemos a la puerta dentro de la lista de bichos con historial.
                 //La ponemos en la lista de historial.
-                Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
+                Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)ELO_Listas.ELO_CON_HISTORIAL, true);
             }
             m_Historial.InsUltimo(pItem);//insertamos el nuevo bicho con historial.
             m_Info.Visibles.InsUltimo(_pb);
@@ -1221,10 +1221,10 @@ public class CComporPuerta : CCompor
             // ELO_COMPROBAR_INTERESANTE list if it is idle and no one is waiting to pass.
             if (m_Historial.Cuenta() == 0)
             {
-                Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
+                Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)ELO_Listas.ELO_CON_HISTORIAL, true);
                 if (m_iEstado == EST_ESPERA_PARA_ABRIR && m_uCantRef == 0)
                 {
-                    Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
+                    Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
                 }
             }
         }
@@ -1284,7 +1284,7 @@ public class CComporPuerta : CCompor
                     // is in the history and no one has announced an intention to pass.
                     if (m_Historial.Cuenta() == 0 && m_uCantRef == 0)
                     {
-                        Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
+                        Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
                     }
                 }
             }
@@ -1333,7 +1333,7 @@ public class CComporPuerta : CCompor
                 SetEstado(EST_ESPERA_PARA_ABRIR);
                 if (m_Historial.Cuenta() == 0 && m_uCantRef == 0)
                 {
-                    Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
+                    Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
                 }
             }
         }

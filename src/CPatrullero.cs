@@ -1489,7 +1489,7 @@ public class CPatrullero : CCompor
 	    // The final arguments are movement settings shared by every path in this class: the German
 	    // mobility type and the climbable German sector set.
 	    m_GestorMovimiento.VeAPunto(m_Orden.GetDescPos(), GetVelOrden(), m_Orden.GetCorriendo(), m_Orden.GetPostura(),
-                    true, TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT);
+                    true, TTipoMovilidad.TMOV_ALEMAN, CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
     }
 
     // EstadoYendoATarget
@@ -1549,7 +1549,7 @@ public class CPatrullero : CCompor
 	    else
 	    {
 		    fVel = m_pEntePatrulla.VelocidadFormacion(m_GestorMovimiento
-				    .GetDistancia(m_Orden.GetpDescPos(), TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT));
+				    .GetDistancia(m_Orden.GetpDescPos(), TTipoMovilidad.TMOV_ALEMAN, CSectores.AL_SECTOR_ALEMAN_ESCALABLE));
 	    }
 
 	    float fVelocidadMaxAndando;
@@ -1579,7 +1579,7 @@ public class CPatrullero : CCompor
 	    if (fVel > fVelocidadMaxCorriendo)
 	    {
 		    m_GestorMovimiento.VeAPunto(m_Orden.GetDescPos(), fVel, m_Orden.GetCorriendo(), m_Orden.GetPostura(),
-                    true, TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT);
+                    true, TTipoMovilidad.TMOV_ALEMAN, CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
 	    }
 	    else
 	    {
@@ -1612,7 +1612,7 @@ public class CPatrullero : CCompor
 		    else 
                 m_GestorMovimiento.PasaPorTransfer(m_Orden.GetBicho(),
 				    GetVelOrden(), m_Orden.GetCorriendo(), m_Orden.GetPostura(),
-                    true, TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT);
+                    true, TTipoMovilidad.TMOV_ALEMAN, CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
 	    }
 	    else
 	    {
@@ -1636,7 +1636,7 @@ public class CPatrullero : CCompor
 	    }
 	    m_GestorMovimiento.VeAPuntoYEncara(m_Orden.GetDescPos(),
 			    m_Orden.GetAngulo(), GetVelOrden(), m_Orden.GetCorriendo(), m_Orden.GetPostura(), false,
-                TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT);
+                TTipoMovilidad.TMOV_ALEMAN, CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
     }
 
     // EstadoEntrando
@@ -1673,7 +1673,7 @@ public class CPatrullero : CCompor
 
 	    // Vamos a un punto 50 mm delante de la puerta.
 	    m_GestorMovimiento.VeAPunto(DescPos, 6.5f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false,
-                TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT);
+                TTipoMovilidad.TMOV_ALEMAN, CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
     }
 
     // EstadoCambiandoPostura
@@ -2557,7 +2557,7 @@ public class CPatrullero : CCompor
 	    m_uEstadoCostumbrista = 1;
 	    m_GestorMovimiento.VeAPunto(m_Orden.GetpPose().DescPos, 3.0f, false,
             CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN,
-            (uint)CPathTool.TFlags.PF_DEFAULT);
+            CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
 	    m_pBicho.SetApartable(false);
     }
 
@@ -2612,7 +2612,7 @@ public class CPatrullero : CCompor
             descPos.CopyFrom(m_pBicho.GetDescPos_INSTANCE());
             m_GestorMovimiento.VeAPunto(descPos, 5.5f, true, 
                 CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN, 
-                (uint)CPathTool.TFlags.PF_DEFAULT);
+                CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
         }
 
         m_pBicho.PonFlagIncapacitado();
@@ -2664,7 +2664,7 @@ public class CPatrullero : CCompor
 	    {
 		    m_GestorMovimiento.VeABicho(m_pEntePatrulla.GetBichoDirector(), 5.5f, true, 
                 CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoUso.USO_APROXIMAR, TTipoMovilidad.TMOV_ALEMAN,
-                (uint)CPathTool.TFlags.PF_DEFAULT);
+                CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
 	    }
     }
 
@@ -3235,7 +3235,7 @@ public class CPatrullero : CCompor
 				    .FindSectorDirec(m_pBicho.GetPos(), descPos.Posicion, m_pBicho.GetSector());
 		    m_GestorMovimiento.Para();
 		    m_GestorMovimiento.VeAPunto(descPos, 6.5f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, 
-                false, TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT);
+                false, TTipoMovilidad.TMOV_ALEMAN, CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
 	    }
     }
 
@@ -3904,7 +3904,7 @@ public class CPatrullero : CCompor
     {
     	m_GestorMovimiento.VeABicho(GetBichoTarget(),
 				    fVel, bCorriendo, Postura, TTipoUso.USO_APROXIMAR, TTipoMovilidad.TMOV_ALEMAN,
-                    (uint)CPathTool.TFlags.PF_DEFAULT);
+                    CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
     }
 	
     private void VeATargetCorriendo()
@@ -3925,10 +3925,10 @@ public class CPatrullero : CCompor
 	    // A non-zero result from VeAPunto means the chase point could not be reached. The soldier
 	    // then heads for the support position of the patroller closest to the target.
 	    if (m_GestorMovimiento.VeAPunto(descPosPersecucion, fVel, bCorriendo, Postura, false,
-                TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT) != 0)
+                TTipoMovilidad.TMOV_ALEMAN, CSectores.AL_SECTOR_ALEMAN_ESCALABLE) != 0)
 	    {
 		    m_GestorMovimiento.VeAPunto(GetDescPosApoyarAOtro(), fVel, bCorriendo, Postura, false,
-                    TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT);
+                    TTipoMovilidad.TMOV_ALEMAN, CSectores.AL_SECTOR_ALEMAN_ESCALABLE);
 	    }
     }
 
