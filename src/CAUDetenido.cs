@@ -451,7 +451,7 @@ public class CAUDetenido : CAcUsuario
 
     private void PriAtate()
     {
-        m_pBicho.GetFlagsEspecialMision().Set((uint)CGestorEspecialMision.TFlags.FLAGS_DETENIDO_CIVIL);
+        m_pBicho.GetFlagsEspecialMision().Set(CBicho.TFlagsEspecialesMision.FL_ESP_ATADO);
         m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
         m_pBicho.GetDummy().GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
         // The jailed character is made invulnerable and incapacitated so it cannot be hurt or act

@@ -160,7 +160,7 @@ public class CAUInteractuar : CAcUsuario
             ELidoneo = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
 
             // Si el bicho tiene especial misión de estar en el habitáculo, vamos al habitáculo
-            if (pBichoAInteractuar.GetFlagsEspecialMision().IsSet(CGestorEspecialMision.TFlagsEspecialMision.IgnorarPosteriores) &&
+            if (pBichoAInteractuar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_EN_HABITACULO) &&
                 pBichoAInteractuar.GetBichoHabitaculoEnElQueEsta() != null)
             {
                 pBichoDestino = pBichoAInteractuar.GetBichoHabitaculoEnElQueEsta();

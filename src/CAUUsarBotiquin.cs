@@ -146,7 +146,7 @@ public class CAUUsarBotiquin : CAcUsuario
                     m_pBichoACurar.RecibeMensaje((int)TMensaje.MSG_TE_CURAN);
                 }
                 //comunes a curar y acuclillandose
-                if(m_pBichoACurar.GetFlagsEspecialMision().IsSet((uint)TFlagsCandadoEspMis.ENUM.EM_CURABLE_CON_EL_TIEMPO))
+                if(m_pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
                 {
                     m_pComporUsuario.QuitaSecuencia();
                     m_pComporUsuario.ActivaFramesRepresentativos(342u);
@@ -166,7 +166,7 @@ public class CAUUsarBotiquin : CAcUsuario
             break;
             case TEstado.ST_CURANDO: 
             {//comunes con acuclillandose
-                if(m_pBichoACurar.GetFlagsEspecialMision().IsSet((uint)TFlagsCandadoEspMis.ENUM.EM_CURABLE_CON_EL_TIEMPO))
+                if(m_pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
                 {
                     m_pComporUsuario.QuitaSecuencia();
                     m_pComporUsuario.ActivaFramesRepresentativos(342u);
@@ -342,7 +342,7 @@ public class CAUUsarBotiquin : CAcUsuario
         {
             // Units healed over time need the kneeling step before the heal; others go straight to
             // healing.
-            if(m_pBichoACurar.GetFlagsEspecialMision().IsSet((uint)TFlagsCandadoEspMis.ENUM.EM_CURABLE_CON_EL_TIEMPO))
+            if(m_pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
                 PonEnEstado_Acuclillandose();
             else
                 PonEnEstado_Curando();
@@ -368,7 +368,7 @@ public class CAUUsarBotiquin : CAcUsuario
         {
             CogeDosisDeBotiquin(pB);
             m_pBichoACurar.RecibeMensaje((int)TMensaje.MSG_TE_CURAN);
-            if(m_pBichoACurar.GetFlagsEspecialMision().IsSet((uint)TFlagsCandadoEspMis.ENUM.EM_CURABLE_CON_EL_TIEMPO))
+            if(m_pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
             {
                 // Any missing animation completes the heal at once instead of waiting on a timer.
                 if(m_pBicho.Anim_TieneSecuencia(343u))
@@ -454,7 +454,7 @@ public class CAUUsarBotiquin : CAcUsuario
         
         // Units healed over time get full initial life and stand back up; others get the normal
         // kit recovery.
-        if(m_pBichoACurar.GetFlagsEspecialMision().IsSet((uint)TFlagsCandadoEspMis.ENUM.EM_CURABLE_CON_EL_TIEMPO))
+        if(m_pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
         {
             m_pBichoACurar.SetVidaActual(pBichoACurar.GetVidaInicial());
             if(m_pBicho.Anim_TieneSecuencia(342u))
@@ -488,7 +488,7 @@ public class CAUUsarBotiquin : CAcUsuario
     }
     void ModificaVidaPorLaCura(CBicho pBichoACurar)
     {
-        if(pBichoACurar.GetFlagsEspecialMision().IsSet((uint)TFlagsCandadoEspMis.ENUM.EM_CURABLE_CON_EL_TIEMPO))
+        if(pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
         {
             pBichoACurar.SetVidaActual(pBichoACurar.GetVidaInicial());
         }

@@ -591,7 +591,7 @@ public partial class CAlemanScript : CCompor
 
                 // A new slap is chosen only when the victim carries the FL_ESPMIS_NUM_SENALADO
                 // flag. Otherwise the timer stays at 0, and this check runs again every tick.
-                if (m_pBichoAQuienTortura.GetFlagsEspecialMision().IsSet((uint)CBicho.TFlagsEspecialMision.FL_ESPMIS_NUM_SENALADO))
+                if (m_pBichoAQuienTortura.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_TORTURADO))
                 {
                     // The mask keeps only the lowest bit of a value in 0..5, so the result is 0 or
                     // 1 and picks one of the two slap types. Every other value of TTipoTortura is

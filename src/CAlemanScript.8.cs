@@ -106,7 +106,7 @@ public partial class CAlemanScript : CCompor {
     {
         // No bicho null check is made here, and a target seen at a window ends the search and
         // returns to the script.
-        if ( m_TargetVistoDisparadoInDIS.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet(TFlagsVisibilidad.FV_EN_VENTANA)) {
+        if ( m_TargetVistoDisparadoInDIS.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet(CBicho.FLAG_VISIBILIDAD_EN_VENTANA)) {
             VuelveAlScriptSiHay();
             return;
         }
@@ -195,7 +195,7 @@ public partial class CAlemanScript : CCompor {
         SetSubEstadoIn(TSubEstadoIndep.SSTI_DIS_MIRANDO_ALREDEDOR);
         m_pVigilador.MirarAlrededor();
         // The -1 is passed through to PonPegote unchanged.
-        PonPegote((int)CTareasComportamiento.TPegotes.PEG_BUSCAn, -1);
+        PonPegote(22, -1);
     }
 
     private void PonEnSubEstado_In_Disparando_SiguiendoPista(CBicho pBichoPista)

@@ -66,7 +66,7 @@ public partial class CBicho : CReceptorMensajes
         if(m_pVista!=null && 
             m_pVista.EstaActiva() && 
             m_pVista.GetTipoVista()==1 &&
-            !GetFlags().IsSet((uint)TFlagsComunes.FB_VISTA_SOLOMIRAR) &&
+            !GetFlags().IsSet(TFlags.FL_BICHO_CON_VISTA_INTERNA) &&
             !GetFlags().IsSet((uint)TFlags.FL_BICHO_MUERTO)) 
             pVista = m_pVista;
 
@@ -208,13 +208,13 @@ public partial class CBicho : CReceptorMensajes
     /// </summary>
     public void FlagsFlash_Set(uint uFlag)
     {
-        if(!m_FlagsFlasheo.IsSet((uint)TFlagsFlasher.FLASHER_DESHABILITADO))
+        if(!m_FlagsFlasheo.IsSet(CBicho.TFlagsFlasheo.FL_NUNCA_FLASHEABLE))
         {
             // Grid flashing replaces window flashing. The window flag is cleared and the click
             // flash timer restarts from zero.
-            if((uFlag & (uint) TFlagsFlasher.FLASHER_ENCUADRICULA)!=0)
+            if((uFlag & CBicho.TFlagsFlasheo.FL_FLASHEABLE_SELECCION)!=0)
             {
-                FlagsFlash_Clear((uint)TFlagsFlasher.FLASHER_VENTANA);
+                FlagsFlash_Clear(CBicho.TFlagsFlasheo.FL_FLASHEABLE_PORCLICK);
                 m_iTiempoFlasheadoPorClick = 0;                
             }
 
@@ -1194,7 +1194,7 @@ public partial class CBicho : CReceptorMensajes
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
     public bool EstaAtontado()
     {
-        return m_FlagsVisibilidad.IsSet((int)TFlagsVisiblidad.HECHOF) || m_FlagsVisibilidad.IsSet((int)TFlagsVisibilidad.FL_VIS_ATONTADO) ;
+        return m_FlagsVisibilidad.IsSet((int)TFlagsVisibilidad.FL_VIS_CAIDO_EN_TRAMPA_CABLE) || m_FlagsVisibilidad.IsSet((int)TFlagsVisibilidad.FL_VIS_ATONTADO) ;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]

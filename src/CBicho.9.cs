@@ -381,6 +381,13 @@ public partial class CBicho : CReceptorMensajes
         public const uint FL_CUR_DESACTIVABLE = 32768u;
     }
 
+    // Visibility flag numbers (GetFlagsVisibilidad) under the names CMotorPeaton reads: the dead are
+    // seen as corpses; being seen as police has no bit of its own, and nor has being seen at a
+    // window: they take the next free ones after CFlagsVisibilidad's (53).
+    public const int FLAG_VISIBILIDAD_MUERTO = (int)TFlagsVisibilidad.FL_VIS_CADAVER;
+    public const int FLAG_VISIBILIDAD_BANDO_POLICIAS = 54;
+    public const int FLAG_VISIBILIDAD_EN_VENTANA = 55;
+
     public static class TFlagsEspecialesMision
     {
         public const uint FL_ESP_RYAN = 1u;
@@ -394,6 +401,14 @@ public partial class CBicho : CReceptorMensajes
         public const uint FL_ESP_ALIADO_CHUSMA_DESARMADO = 16u;
 
         public const uint FL_ESP_ATADO = 32u;
+
+        // Bits nothing in the data sets, read by callers under their own names: the next free
+        // bits, in the order the code lists them.
+        public const uint FL_ESP_INVISIBLE = 64u;
+
+        public const uint FL_ESP_EN_HABITACULO = 128u;
+
+        public const uint FL_ESP_CURABLE_CON_EL_TIEMPO = 256u;
     }
 
     public static class TFlagsFlasheo

@@ -1082,63 +1082,63 @@ public class CBriefing
             if (Base.strcmp(pszInstruccion, "SETFORMATOESCRITORIO_UNO_0") == 0)
             {
                 CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_UNO_0);
+                pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_UNO_0);
                 pLinea = pLineaBriefing;
             }
 
             if (Base.strcmp(pszInstruccion, "SETFORMATOESCRITORIO_DOS_0") == 0)
             {
                 CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_DOS_0);
+                pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_DOS_0);
                 pLinea = pLineaBriefing;
             }
 
             if (Base.strcmp(pszInstruccion, "SETFORMATOESCRITORIO_DOS_1") == 0)
             {
                 CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_DOS_1);
+                pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_DOS_1);
                 pLinea = pLineaBriefing;
             }
 
             if (Base.strcmp(pszInstruccion, "SETFORMATOESCRITORIO_TRES_0") == 0)
             {
                 CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_TRES_0);
+                pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_TRES_0);
                 pLinea = pLineaBriefing;
             }
 
             if (Base.strcmp(pszInstruccion, "SETFORMATOESCRITORIO_TRES_1") == 0)
             {
                 CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_TRES_1);
+                pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_TRES_1);
                 pLinea = pLineaBriefing;
             }
 
             if (Base.strcmp(pszInstruccion, "SETFORMATOESCRITORIO_CUATRO_0") == 0)
             {
                 CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_CUATRO_0);
+                pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_CUATRO_0);
                 pLinea = pLineaBriefing;
             }
 
             if (Base.strcmp(pszInstruccion, "SETFORMATOESCRITORIO_CUATRO_1") == 0)
             {
                 CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_CUATRO_1);
+                pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_CUATRO_1);
                 pLinea = pLineaBriefing;
             }
 
             if (Base.strcmp(pszInstruccion, "SETFORMATOESCRITORIO_CINCO_0") == 0)
             {
                 CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_CINCO_0);
+                pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_CINCO_0);
                 pLinea = pLineaBriefing;
             }
 
             if (Base.strcmp(pszInstruccion, "SETFORMATOESCRITORIO_SEIS_0") == 0)
             {
                 CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_SEIS_0);
+                pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_SEIS_0);
                 pLinea = pLineaBriefing;
             }
 
@@ -1174,7 +1174,7 @@ public class CBriefing
 	        if (Base.EqualStringNoCase( pszInstruccion , "SETFORMATOESCRITORIO_LIBRE" ))
             {
                     CLineaBriefing_SETFORMATOESCRITORIO pLineaBriefing = new CLineaBriefing_SETFORMATOESCRITORIO();
-                    pLineaBriefing.Init(this, pCampoVal, (int)CVisorEscritorio.TFormatos.FORMATOESCRITORIO_LIBRE);
+                    pLineaBriefing.Init(this, pCampoVal, CGestorVentanasVisor.FORMATO_LIBRE);
                     pLinea = pLineaBriefing;
             }
 

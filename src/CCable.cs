@@ -381,7 +381,7 @@ public class CCable : ISavRWSerialise {
 
 	public void CuelgaBicho(CBicho _pBicho) {
 		// Only creatures with a ground motor are listed as hanging; others are not added.
-		if (_pBicho != null && _pBicho.GetMotor() != null && _pBicho.GetMotor().GetTipoMotor() == TMotor.ETipo.TERRESTRE) {
+		if (_pBicho != null && _pBicho.GetMotor() != null && _pBicho.GetMotor().GetTipoMotor() == CMotor.TIPO_MOTOR_PEATON) {
 			TPosBichoCable NuevoBicho = new TPosBichoCable();
 			NuevoBicho.Bicho = _pBicho;
 			m_BichosColgando.Inserta(NuevoBicho);
@@ -403,7 +403,7 @@ public class CCable : ISavRWSerialise {
 		bool bRet = false;
 
 		// Entries with a null creature found during the search are removed as well.
-		if (_pBicho != null && _pBicho.GetMotor() != null && _pBicho.GetMotor().GetTipoMotor() == TMotor.ETipo.TERRESTRE) {
+		if (_pBicho != null && _pBicho.GetMotor() != null && _pBicho.GetMotor().GetTipoMotor() == CMotor.TIPO_MOTOR_PEATON) {
 
 			m_TPosBichoCable_Iter.Set(m_BichosColgando, true);
 			TPosBichoCable PosBichoActual;

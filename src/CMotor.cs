@@ -95,7 +95,11 @@ public class CMotor
     public const uint FLM_MOVIMIENTO_FLUIDO = 0x0002;
     public const uint FLM_NO_ENCARAR_PRIMER_NODO = 0x0004;
     public const uint FLM_NO_ESQUIVAR_PEATONES = 0x0008;
+    public const uint TIPO_MOTOR_PEATON = 0;         //m_uTipoMotor de CMotorPeaton; also the value BorraVars leaves before a motor sets its own
+    public const uint TIPO_MOTOR_NO_INICIALIZADO = 0;
     public const uint TIPO_MOTOR_RAIL = 5;           //m_uTipoMotor de CMotorRailes
+    public const uint TIPO_MOTOR_GLOBO = 9;          //m_uTipoMotor de CMotorGlobo: the free numbers 9 and 11, in file order
+    public const uint TIPO_MOTOR_LANCHA_MOTORA = 11; //m_uTipoMotor de CMotorLanchaMotora
     protected bool m_bOk;
     protected TEstado m_EstadoPublico;
     protected uint m_uTipoMotor;            //Tipo de este motor

@@ -79,7 +79,7 @@ public class CMotorGlobo : CMotor
             BorraVars();
             m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ANDANDO);
             SetEstado(TEstadoInterno.STIN_SIN_HACER_NADA);
-            m_uTipoMotor = (uint)CMotor.TTipo.MO_GLOBO;
+            m_uTipoMotor = CMotor.TIPO_MOTOR_GLOBO;
             bRet = 0;
         }
         else
@@ -488,7 +488,7 @@ public class CMotorGlobo : CMotor
                 // at the first blocker.
                 if((m_pBicho != pOtroBicho) &&
                     (pOtroBicho.GetMotor() != null) &&
-                    (pOtroBicho.GetMotor().GetTipoMotor() != (uint)CMotor.TTipo.MO_NO_INICIALIZADO)
+                    (pOtroBicho.GetMotor().GetTipoMotor() != CMotor.TIPO_MOTOR_NO_INICIALIZADO)
                     )
                 {
                     bRet = BichoImpideMoverme(EstEstDin, pOtroBicho);

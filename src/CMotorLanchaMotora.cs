@@ -121,7 +121,7 @@ public class CMotorLanchaMotora : CMotor {
             SetEstado(TEstadoInterno.STIN_SIN_HACER_NADA);
 
             // Tipo Motor [Representa la fisica del estado, no su tipo]
-            m_uTipoMotor = (uint) CMotor.TTipoMotor.PHF_VEHICULO_MOTORA;
+            m_uTipoMotor = CMotor.TIPO_MOTOR_LANCHA_MOTORA;
 
             // Sectores válidos para ir
             m_pFCriterioSectorValido = CondicionesValidezSectoresLanchaMotora;

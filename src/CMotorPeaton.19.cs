@@ -23,7 +23,7 @@ public partial class CMotorPeaton : CMotor
         // matches the default m_fRadioZonaChoque set in BorraVars.
         float fRadioExtra = 12.0f;
         if (pOtroBicho.GetMotor() != null &&
-            pOtroBicho.GetMotor().GetTipoMotor() == TMotor.TIPO_PEATON)
+            pOtroBicho.GetMotor().GetTipoMotor() == CMotor.TIPO_MOTOR_PEATON)
         {
             fRadioExtra = ((CMotorPeaton)(pOtroBicho.GetMotor()))
                 .GetRadioZonaChoque();
@@ -198,7 +198,7 @@ public partial class CMotorPeaton : CMotor
             // calls where no new search ran. Nothing here clears that mark.
             if (m_pBichoAEsquivar != null &&
                 m_pBichoAEsquivar.GetMotor() != null &&
-                m_pBichoAEsquivar.GetMotor().GetTipoMotor() == TMotor.TIPO_PEATON)
+                m_pBichoAEsquivar.GetMotor().GetTipoMotor() == CMotor.TIPO_MOTOR_PEATON)
             {
                 ((CMotorPeaton)(m_pBichoAEsquivar.GetMotor())).SetEstoySiendoEsquivado(true);
             }

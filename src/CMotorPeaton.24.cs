@@ -394,7 +394,7 @@ public partial class CMotorPeaton : CMotor
         this.CalculaGiro();
         this.ConfirmaEstaticoDinamicoAngular();
         this.m_EstadoEstaticoDinamico.pSector = (TSector)null;
-        if (this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(this.Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
+        if (this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
         {
             // A step that would leave the current sector is cancelled. Braking never changes
             // sector.
@@ -467,7 +467,7 @@ public partial class CMotorPeaton : CMotor
         this.CalculaGiro();
         this.ConfirmaEstaticoDinamicoAngular();
         this.m_EstadoEstaticoDinamico.pSector = (TSector)null;
-        if (this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(this.Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
+        if (this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
         {
             if (this.m_EstadoEstaticoDinamico.pSector != this.m_pBicho.GetSector())
             {

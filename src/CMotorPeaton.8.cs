@@ -149,7 +149,7 @@ public partial class CMotorPeaton : CMotor
                     CBicho pElem = apElem[ui];
                     CMotorPeaton pMotorPeatonColision = (CMotorPeaton)pElem.GetMotor();
                     // Tengo que comprobar que el esta caminando no nadando
-                    if ((pMotorPeatonColision != null) && ((pMotorPeatonColision.GetTipoMotor() == RegistroTipoMotor.TIPO_MOTOR_PEATON))
+                    if ((pMotorPeatonColision != null) && ((pMotorPeatonColision.GetTipoMotor() == CMotor.TIPO_MOTOR_PEATON))
                         && (pMotorPeatonColision.EsRestringibleVelocidad()) && (math.abs(pMotorPeatonColision.GetVelDeseada() - GetVelDeseada()) <= 1.5f))
                     {
                         TAngulo aAngulo = new TAngulo();

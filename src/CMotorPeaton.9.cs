@@ -349,7 +349,7 @@ public partial class CMotorPeaton : CMotor
         // Cleared on every call, so after a call it names only a character found by this call. It
         // stays null when nothing blocks or when the blocker is a special volume.
         m_pBichoImpideMoverme = null;
-        if ((m_pBicho.GetVolColision() != null) && (m_pBicho.GetSector() != null) && (m_uTipoActividad != (int)CBicho.EActividad.APUNTANDO_POSTE) && (m_uTipoActividad != (int)CBicho.EActividad.TREPANDO_POSTE_HACIA_VALLA) &&
+        if ((m_pBicho.GetVolColision() != null) && (m_pBicho.GetSector() != null) && (m_uTipoActividad != (int)TipoActividad.ACTIVIDAD_TREPANDO_POSTE) && (m_uTipoActividad != (int)TipoActividad.ACTIVIDAD_TREPANDO_POSTE) &&
             (EstEstDin.pSector != null) && (EstEstDin.pSector.m_pEntesEsquivables != null))
         {
             int iNBichosColisionables = EstEstDin.pSector.m_pEntesEsquivables.Cuenta();

@@ -438,7 +438,7 @@ public partial class CMotorPeaton : CMotor {
             } else {
                 m_fVelDeseada = 0f;
                 SetEstadoSTIN_SIN_HACER_NADA();
-                m_uTipoMotor = (ushort)CMotor.TMotor.TM_PEATON;
+                m_uTipoMotor = CMotor.TIPO_MOTOR_PEATON;
             }
         } else {
             // When the base Init fails, iOk is still 1 from its initial value. That skips the
@@ -487,7 +487,7 @@ public partial class CMotorPeaton : CMotor {
 
         // Collision, avoidance and impulse handling runs when the character is outside the cabin,
         // or when the activity is pure AI even inside it.
-        if ((m_bEnHabitaculo == false) || (m_uTipoActividad == (uint)TTipoActividadMotorPeaton.APM_IA_PURA)) {
+        if ((m_bEnHabitaculo == false) || (m_uTipoActividad == (uint)TipoActividad.ACTIVIDAD_EXTERIOR_HABITACULO)) {
             RecuentaColisiones();
 
             // Colisionando con peatones
