@@ -587,10 +587,10 @@ public class CComporPuerta : CCompor
         CFlags pflMods = Globals.g_pMundo.GetModifDatPostInit().GetFlagsPuerta(m_pBicho.GetToken());
         //Leemos los flags que hayan quedado almacenados
         {
-            m_Info.bCerradaConLLave = pflMods.IsSetFlagNum(CModifDatPostInit.FP_CERRADA_CON_LLAVE);
-            m_Info.bCandada = pflMods.IsSetFlagNum(CModifDatPostInit.FP_CANDADA);
-            m_Info.bBloqueado = pflMods.IsSetFlagNum(CModifDatPostInit.FP_BLOQUEADA);
-            m_Info.bInutilizada = pflMods.IsSetFlagNum(CModifDatPostInit.FP_INUTILIZADA);
+            m_Info.bCerradaConLLave = pflMods.IsSetFlagNum((int)EFlagPuerta.EF_CERRADA_CON_LLAVE);
+            m_Info.bCandada = pflMods.IsSetFlagNum((int)EFlagPuerta.EF_CERRADA_CON_CANDADO);
+            m_Info.bBloqueado = pflMods.IsSetFlagNum((int)EFlagPuerta.EF_BLOQUEADO);
+            m_Info.bInutilizada = pflMods.IsSetFlagNum((int)EFlagPuerta.EF_INUTILIZADA);
         }
         if (m_szDestruccion.Length > 0)
         {

@@ -674,8 +674,8 @@ public partial class CMotorPeaton: CMotor
             float fLongitudComunPared = MATH_SQRT_2X12X12;
 
             // Secuencias para cambios de fachada.
-            uLadoParedCom = (uint) (bCamaradaContiguaALaDerecha == true ? (bAnguloEsMenorQuePi == true ? 683u : 685u)
-                                                                   : (bAnguloEsMenorQuePi == true ? 684u : 686u));
+            uLadoParedCom = (uint) (bCamaradaContiguaALaDerecha == true ? (bAnguloEsMenorQuePi == true ? CSecuencia.SEC_683_BAJA_SUAVE : CSecuencia.SEC_685_BAJA_DERECHA_SUBIENDO_LA_ARISTA)
+                                                                   : (bAnguloEsMenorQuePi == true ? CSecuencia.SEC_684_SUBE_SUAVE : CSecuencia.SEC_686_SUBE_DERECHA_BAJANDO_LA_ARISTA));
 
 
             // Pongo la animación que haya que hacer al subir o bajar la cornisa.
