@@ -381,7 +381,7 @@ public class CCable : ISavRWSerialise {
 
 	public void CuelgaBicho(CBicho _pBicho) {
 		// Only creatures with a ground motor are listed as hanging; others are not added.
-		if (_pBicho != null && _pBicho.GetMotor() != null && _pBicho.GetMotor().GetTipoMotor() == TMotor.ETipo.TERRESTRE) {
+		if (_pBicho != null && _pBicho.GetMotor() != null && _pBicho.GetMotor().GetTipoMotor() == CMotor.TIPO_MOTOR_PEATON) {
 			TPosBichoCable NuevoBicho = new TPosBichoCable();
 			NuevoBicho.Bicho = _pBicho;
 			m_BichosColgando.Inserta(NuevoBicho);
@@ -396,14 +396,14 @@ public class CCable : ISavRWSerialise {
 			MsgImpacto.pImpacto = Impacto;
 			MsgImpacto.DescPosOrigen.DP_NULL();
 
-			_pBicho.RecibeMensaje(TMessage.ID.MSG_RECIBIO_IMPACTO, MsgImpacto);
+			_pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, MsgImpacto);
 		}
 	}
 	public bool DescuelgaBicho(CBicho _pBicho) {
 		bool bRet = false;
 
 		// Entries with a null creature found during the search are removed as well.
-		if (_pBicho != null && _pBicho.GetMotor() != null && _pBicho.GetMotor().GetTipoMotor() == TMotor.ETipo.TERRESTRE) {
+		if (_pBicho != null && _pBicho.GetMotor() != null && _pBicho.GetMotor().GetTipoMotor() == CMotor.TIPO_MOTOR_PEATON) {
 
 			m_TPosBichoCable_Iter.Set(m_BichosColgando, true);
 			TPosBichoCable PosBichoActual;
@@ -728,7 +728,7 @@ public class CCable : ISavRWSerialise {
 					MsgImpacto.pImpacto = Impacto;
 					MsgImpacto.DescPosOrigen.DP_NULL();
 
-					pBicho.RecibeMensaje(TMessage.ID.MSG_RECIBIO_IMPACTO, MsgImpacto);
+					pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, MsgImpacto);
 				}
 				m_TPosBichoCable_Iter++;
 			}

@@ -1481,7 +1481,7 @@ public class CComporPuerta : CCompor
                         m_pVolColEspSimple.pSector = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), m_tPosGrafico, m_pBicho.GetSector());
                         m_pVolColEspSimple.vPosSecundaria = m_pBicho.GetPos();
                         m_pVolColEspSimple.pSectorSecundario = m_pBicho.GetSector();
-                        m_pVolColEspSimple.SetFlags((uint)EFVolCol.EFVOL_COL_BICHO);
+                        m_pVolColEspSimple.SetFlags((uint)TVolColEspecial.EFlags.FL_CHOCABLE);
                         Globals.g_pMundo.RegVolColisionEspecial(m_pVolColEspSimple);
                     }
                 }
@@ -1509,7 +1509,7 @@ public class CComporPuerta : CCompor
                             m_pVolColEspDoble.pSector = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), m_tPosGraficoDoble, m_pBicho.GetSector());
                             m_pVolColEspDoble.vPosSecundaria = m_pBicho.GetPos();
                             m_pVolColEspDoble.pSectorSecundario = m_pBicho.GetSector();
-                            m_pVolColEspDoble.SetFlags((uint)EFVolCol.EFVOL_COL_BICHO);
+                            m_pVolColEspDoble.SetFlags((uint)TVolColEspecial.EFlags.FL_CHOCABLE);
                             Globals.g_pMundo.RegVolColisionEspecial(m_pVolColEspDoble);
                         }
                     }
