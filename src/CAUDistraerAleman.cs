@@ -252,11 +252,11 @@ public class CAUDistraerAleman : CAcUsuario
   public override void RellenaInfoAliado ( TInfoAliado	pInfoAliado )
   {
 	  base.RellenaInfoAliado ( pInfoAliado );
-	  if ( m_pComporUsuario.GetFlagsUsuario().IsSet(ECUsuario.USUARIO_ESCONDIDO) )
+	  if ( m_pComporUsuario.GetFlagsUsuario().IsSet(CComporUsuario.TFlagsUsuario.Val.FU_ESCONDIDO) )
 	  {
 	    pInfoAliado.FlagsLleva.SetFlagNum ( (UInt32)TInfoAliado_LLEVA.ESCONDIDO );
 	  }
-	  if ( m_pComporUsuario.GetFlagsUsuario().IsSet(ECUsuario.EN_ACCION_CUERPO_A_CUERPO) )
+	  if ( m_pComporUsuario.GetFlagsUsuario().IsSet(CComporUsuario.TFlagsUsuario.Val.FU_EN_ACCION_CUERPO_A_CUERPO) )
 	  {
 	    pInfoAliado.FlagsLleva.SetFlagNum ( (UInt32)TInfoAliado_LLEVA.CCUERPO );
 	  }

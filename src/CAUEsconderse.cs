@@ -178,7 +178,7 @@ public class CAUEsconderse : CAcUsuario
 	public override void RellenaInfoAliado(TInfoAliado pInfoAliado)
 	{
 		base.RellenaInfoAliado(pInfoAliado);
-		pInfoAliado.FlagsPuedeUsar.Set( TInfoAliado.FLAGS_PUEDE_USAR_PUEDE_ESCONDERSE );
+		pInfoAliado.FlagsPuedeUsar.Set( CBicho.TFlagsUsar.FU_ESCONDITE );
 		if( m_bEscondido )
 		{
 			pInfoAliado.FlagsGenerales.Set( TInfoAliado.FL_ESCONDIDO );

@@ -219,7 +219,7 @@ public class CAUForzarCerradura : CAcUsuario
 			{
 				// Flag 30 marks a lockpick carried, flag 48 a key, for the ally info.
 				pInfoAliado.FlagsLleva.SetFlagNum(30);
-				pInfoAliado.FlagsPuedeUsar.Set((uint)TAccionUsuario.Flags.TIENE_GANZUA);
+				pInfoAliado.FlagsPuedeUsar.Set(CBicho.TFlagsUsar.FU_CAJAFUERTE);
 			}
 			if (pContenedor.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_LLAVE))
 			{

@@ -210,8 +210,8 @@ public class CAUUsarArmaEstatica : CAcUsuario
 		// isn't offered the same gun again.
 		if (m_uEstado != TEstado.EN_ARMA)
 		{
-			pInfoAliado.FlagsPuedeUsar.Set((uint)TInfoAliado.TFlagsPuedeUsar.CON_VEHICULO);
-			pInfoAliado.FlagsPuedeConducir.Set((uint)TInfoAliado.TFlagsPuedeConducir.ARMA_ESTATICA);
+			pInfoAliado.FlagsPuedeUsar.Set(CBicho.TFlagsUsar.FU_COND_ARMA_ESTATICA);
+			pInfoAliado.FlagsPuedeConducir.Set(CBicho.TFlagsConducir.FCOND_NIDO_AMETRALLADORAS | CBicho.TFlagsConducir.FCOND_CANON);
 		}
 	}
 

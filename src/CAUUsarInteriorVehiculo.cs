@@ -198,12 +198,12 @@ public class CAUUsarInteriorVehiculo : CAcUsuario
   
   public override void RellenaInfoAliado(TInfoAliado pInfoAliado) 
   {
-    pInfoAliado.FlagsPuedeUsar.Set(TInfoAliado.TPuedeUsar.FLAG_PUEDEUSAR_INTERIOR_VEHICULOS);
+    pInfoAliado.FlagsPuedeUsar.Set(CBicho.TFlagsUsar.FU_ESCOTILLA);
     pInfoAliado.FlagsPuedeConducir.Set(TInfoAliado.TPuedeConducir.FLAG_PUEDECONDUCIR_VEHICULOS);
     
     if (m_Estado == TEstado.ST_ENTRANDO_EN_VEHICULO)
     {
-      pInfoAliado.FlagsGenerales.Set(TInfoAliado.TMascara.FLAG_MONTADO_INT_VEHICULO);
+      pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_SALIENDO_ENTRANDO_HABITACULO);
     }
   }
   

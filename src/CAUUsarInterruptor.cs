@@ -221,7 +221,7 @@ public class CAUUsarInterruptor : CAcUsuario
 
     if (_pInfoAliado != null)
     {
-      _pInfoAliado.FlagsPuedeUsar.Set(TInfoAliado.TPuedeUsar.FLAG_PUEDEUSAR_INTERRUPTOR);
+      _pInfoAliado.FlagsPuedeUsar.Set(CBicho.TFlagsUsar.FU_INTERRUPTOR);
 
       _pInfoAliado.uTipoInterruptoresUsables = m_uTiposInterruptorUsables;
 

@@ -472,15 +472,15 @@ public class CAUUsarVehiculo : CAcUsuario {
       case TEstado.A_BORDO:
       case TEstado.CONDUCIENDO:
         if (m_bControladoPorTeclado) {
-          pInfoAliado.FlagsGenerales.Set(TInfoAliado.FLG_CONDUCE_MANUAL);
+          pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_TECLADO_ON);
         }
         else {
-          pInfoAliado.FlagsGenerales.Set(TInfoAliado.FLG_CONDUCE_AUTO);
+          pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_TECLADO_OFF);
         }
         break;
 
       case TEstado.SALIENDO:
-        pInfoAliado.FlagsGenerales.Set(TInfoAliado.FLG_ZODIAC_ACERCANDOSE);
+        pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_SALIENDO_ENTRANDO_HABITACULO);
         break;
 
       default:

@@ -112,8 +112,8 @@ public class CComporEscondite : CCompor {
 					else						pBicho.Anim_SetModoQuieto(TModoQuieto.MQ_DE_PIE);
 
 					// Lo metemos en la listas
-					if ((m_pBicho.GetEstadoListas().GetFlags() & E.FLL_LISTA_ESCONDIDOS) == 0) { Globals.g_pMundo.MeteBichoEnListas(m_pBicho, E.FLL_LISTA_ESCONDIDOS, true); }
-					if ((m_pBicho.GetEstadoListas().GetFlags() & E.FLL_LISTA_ESCUCHABLES) == 0) { Globals.g_pMundo.MeteBichoEnListas(m_pBicho, E.FLL_LISTA_ESCUCHABLES, true); }
+					if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI) == 0) { Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI, true); }
+					if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC) == 0) { Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true); }
 
 					m_uestado = ST_VISIBLE;
 					pItemEsc = new TInfoEscondite.TItemHistorial();
@@ -178,7 +178,7 @@ public class CComporEscondite : CCompor {
 			// The hiding place leaves the lists when everyone inside is dead, or when nobody is
 			// visible and no one targets it.
 			if (estan_todos_muertos() || (m_info.BichosVisibles.Cuenta() == 0 && (!m_pBicho.GetEncuesta().CompruebaEresTargetDeAlguien()))) {
-				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, E.FLL_LISTA_ESCONDIDOS | E.FLL_LISTA_ESCUCHABLES, true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI | (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
 				m_uestado = ST_NADA;
 			}
 		}
@@ -271,8 +271,8 @@ public class CComporEscondite : CCompor {
                 else { iter++; }
             }
 			// Si ya no hay visibles, borramos tb a este bicho de listas (no merece la pena)
-			if ((m_pBicho.GetEstadoListas().GetFlags() & E.FLL_LISTA_ESCONDIDOS) != 0 && m_info.BichosVisibles.Cuenta() == 0) {
-				Globals.g_pMundo.SacaBichoDeListas(m_pBicho,E.FLL_LISTA_ESCONDIDOS | E.FLL_LISTA_ESCUCHABLES, true);
+			if ((m_pBicho.GetEstadoListas().GetFlags() & (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI) != 0 && m_info.BichosVisibles.Cuenta() == 0) {
+				Globals.g_pMundo.SacaBichoDeListas(m_pBicho,(uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI | (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
 				m_uestado = ST_NADA;
 			}
 		}

@@ -148,7 +148,7 @@ public class CComporGancho:CCompor
         // Establecemos el tipo de especializacion con los valores calculados
         m_pBicho.SetTipoBicho( TipoBicho.TPB_GANCHO, m_Info );
 
-        m_pBicho.GetFlagsCogible().Set( (uint)TFlagCogible.FBC_GANCHO );
+        m_pBicho.GetFlagsCogible().Set( CBicho.TFlagsCoger.FC_GENERICO );
 
         return 0;
     }
@@ -159,7 +159,7 @@ public class CComporGancho:CCompor
         m_pBicho.SetTipoBicho( TipoBicho.TPB_NULL, null );
         m_pBicho.GetFlagsUsable().Clear( CBicho.TFlagsUsar.FU_GANCHO );
        
-        m_pBicho.GetFlagsCogible().Clear( (uint)TFlagCogible.FBC_GANCHO );
+        m_pBicho.GetFlagsCogible().Clear( CBicho.TFlagsCoger.FC_GENERICO );
 
         base.Detach();
     }

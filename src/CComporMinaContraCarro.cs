@@ -246,7 +246,7 @@ public class CComporMinaContraCarro : CCompor
                         m_bDeboExplosionar = true;
                     if (m_bDeboExplosionar)
                     {
-                        Globals.g_pMundo.MeteBichoEnListas(m_pBicho, TBichoLista.LISTA_EXPLOSIONES, true);
+                        Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
                     }
                     // A trap linked to this mine is told to go off as soon as the mine is
                     // triggered, without waiting for the actual explosion on the next Run.
@@ -261,7 +261,7 @@ public class CComporMinaContraCarro : CCompor
                 {
                     m_bExplotaYPunto = true;
                     //explosiona en la proxima pasada y desaparece
-                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, TBichoLista.LISTA_EXPLOSIONES, true);
+                    Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
                     break;
                 }
 
@@ -274,7 +274,7 @@ public class CComporMinaContraCarro : CCompor
 
                     if (m_bDeboExplosionar)
                     {
-                        Globals.g_pMundo.MeteBichoEnListas(m_pBicho, TBichoLista.LISTA_EXPLOSIONES, true);
+                        Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
                     }
                     if (m_bDeboExplosionar && m_Info.GetBichoTrampa() != null)
                     {
@@ -424,7 +424,7 @@ public class CComporMinaContraCarro : CCompor
         if (m_Info.GetActivada() == false)
         {
             Globals.g_pMundo.MeteBombaEnLista(m_pBicho);
-            m_pBicho.GetFlagsCursor().Set(TBichoCursor.CURSOR_ALIADO_EXPLOSIVO);
+            m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DESACTIVABLE);
             // A mine placed by an enemy cannot be picked up while it is armed.
             if (m_bMeHaPuestoUnAleman)
             {
@@ -442,7 +442,7 @@ public class CComporMinaContraCarro : CCompor
     {
         if (m_Info.GetActivada() == true)
         {
-            m_pBicho.GetFlagsCursor().Clear(TBichoCursor.CURSOR_ALIADO_EXPLOSIVO);
+            m_pBicho.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_DESACTIVABLE);
             m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_MINA);
             Globals.g_pMundo.SacaBombaDeLista(m_pBicho);
             m_Info.ClrActivada();

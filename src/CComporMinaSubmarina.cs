@@ -102,8 +102,8 @@ public class CComporMinaSubmarina : CCompor
         if (iRes == RESULTADO_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_MINA_SUBMARINA, m_Info);
-            m_pBicho.GetFlagsCursor().Set(TBichoCursor.CURSOR_ALIADO_EXPLOSIVO);
-            m_pBicho.GetFlagsUsable().Set(TBichoUsable.TBU_BOTE);
+            m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DESACTIVABLE);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_MINA_SUBMARINA);
             ActivaMina();
             ActivaDummy();
             Visible(true);
@@ -118,7 +118,7 @@ public class CComporMinaSubmarina : CCompor
         base.Detach();
 
         m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, 0);
-        m_pBicho.GetFlagsCursor().Clear(TBichoCursor.CURSOR_ALIADO_EXPLOSIVO);
+        m_pBicho.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_DESACTIVABLE);
         DesactivaMina();
         DesactivaDummy();
     }

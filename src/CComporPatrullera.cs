@@ -976,9 +976,9 @@ public class CComporPatrullera : CCompor {
         if (m_pGestorImpactos.HayExplosion() && m_pGestorAnimVehiculo.EstaExplosionando()) {
             m_pGestorAnimVehiculo.Run();
             if (m_bEnListas && (m_pBicho.GetMotor().GetEstado() != CMotor.TEstado.ST_EJECUTANDO)) {
-                Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)(CMundo.TGestionListasGeom.GESTION_LISTAS_RENDER |
-                                                                  CMundo.TGestionListasGeom.GESTION_LISTAS_ACCIONABLE|
-                                                                  CMundo.TGestionListasGeom.GESTION_LISTAS_RCVR_FLASH),
+                Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)(CEstadoListas.FlagsListasBichos.FL_LISTA_VISI |
+                                                                  CEstadoListas.FlagsListasBichos.FL_LISTA_SELE|
+                                                                  CEstadoListas.FlagsListasBichos.FL_LISTA_FLAS | CEstadoListas.FlagsListasBichos.FL_LISTA_FLAE),
                                                                   true);
                 // The bando is changed after the hull is removed from those lists, which keeps the
                 // wreck from being treated as an ally.

@@ -363,8 +363,8 @@ public class CComporPuerta : CCompor
             }
 
             m_pBicho.SetTipoBicho(TipoBicho.TPB_PUERTA, m_Info);
-            m_pBicho.GetFlagsVisibilidad().Set((int)EFVisibilidad.EFV_USABLE);
-            m_pBicho.GetFlagsUsable().Set((int)EFUsable.EFU_FIJO);
+            m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TRANSFER);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_TRANSFER_PASAR);
 
             if (m_szAbiFile.Length > 0)
             {
@@ -458,7 +458,7 @@ public class CComporPuerta : CCompor
         }
         m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, null);
         m_pBicho.GetFlagsUsable().ClearAll();
-        m_pBicho.GetFlagsVisibilidad().Clear((int)EFVisibilidad.EFV_USABLE);
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_TRANSFER);
         Globals.g_pMundo.DesactivaTransfer(m_pBicho);
         m_pBicho = null;
     }
@@ -648,7 +648,7 @@ public class CComporPuerta : CCompor
         if (m_szAbiFile.Length > 0)
         {
             m_Animadores[ANIMADOR_SIMPLE].Init(m_pBicho.m_nEscenario, m_szAbiFile, null,
-                                               m_pBicho.GetToken(), (m_bEnInterior ? ETipoVisualDinamico.TIPO_VISUAL_DIN_INTERIOR : ETipoVisualDinamico.TIPO_VISUAL_DIN_EXTERIOR));
+                                               m_pBicho.GetToken(), (m_bEnInterior ? ETipoVisualDinamico.TVD_FONDO : ETipoVisualDinamico.TVD_NORMAL));
             m_Animadores[ANIMADOR_SIMPLE].SetAngulo(tAngPta);
             m_Animadores[ANIMADOR_SIMPLE].SetPosicion(m_tPosGrafico);
 
@@ -660,7 +660,7 @@ public class CComporPuerta : CCompor
                     m_szAbiDobleFile = m_szAbiFile;
                 }
                 m_Animadores[ANIMADOR_DOBLE].Init(m_pBicho.m_nEscenario, m_szAbiDobleFile, null,
-                                                  m_pBicho.GetToken(), (m_bEnInterior ? ETipoVisualDinamico.TIPO_VISUAL_DIN_INTERIOR : ETipoVisualDinamico.TIPO_VISUAL_DIN_EXTERIOR));
+                                                  m_pBicho.GetToken(), (m_bEnInterior ? ETipoVisualDinamico.TVD_FONDO : ETipoVisualDinamico.TVD_NORMAL));
                 m_Animadores[ANIMADOR_DOBLE].SetAngulo(tAngPta);
                 m_Animadores[ANIMADOR_DOBLE].SetPosicion(m_tPosGraficoDoble);
             }

@@ -32,6 +32,9 @@ public class CComporUsuario : CCompor
 			public const uint FU_TRAJE_NIEVE_PUESTO		= 0x00000020;
 			public const uint FU_BUZO_EQUIPADO			= 0x00000040;
 			public const uint FU_TRAJE_PUESTO			= 0x00000100;
+			// Nothing sets these two; they take the free low bits, in the order CAUDistraerAleman reads them.
+			public const uint FU_ESCONDIDO				= 0x00000001;
+			public const uint FU_EN_ACCION_CUERPO_A_CUERPO = 0x00000002;
 		}
 	}
 

@@ -1505,9 +1505,9 @@ public class CPatrullero : CCompor
             // same bit PasaEstadoAYA sets while someone is being tied, and FL_HE_ATRAPADO_TARGET
             // stops sequence 707 from being replayed each tick.
             CBicho pTarget = GetTarget().GetBichoAunqueSeaDummy();
-            if (pTarget.GetFlagsVisibilidad().IsSet(27) && !pTarget.GetFlags().IsSet(CBicho.FL_HE_ATRAPADO_TARGET))
+            if (pTarget.GetFlagsVisibilidad().IsSet(27) && !pTarget.GetFlags().IsSet(CBicho.TFlags.FL_SIENDO_ATENDIDO))
             {
-                pTarget.GetFlags().Set(CBicho.FL_HE_ATRAPADO_TARGET);
+                pTarget.GetFlags().Set(CBicho.TFlags.FL_SIENDO_ATENDIDO);
                 // Hacemos al bicho "encontrado" hablar y rendirse.
                 m_GestorAnimPeaton.PonSecuencia(707);
             }
@@ -2499,7 +2499,7 @@ public class CPatrullero : CCompor
             m_pEntePatrulla.MsgMeHeMuerto(m_pBicho);
         }
         
-        m_pBicho.GetFlagsCogible().Set((uint)CFlagsCogible.TFlagEjecCog.FCOG_COGIBLE_CON_CABLE_GARFIO);
+        m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_CADAVER);
         
         // The squad link is dropped last, after the death report, so that later messages and ticks
         // reach no squad.
@@ -2692,7 +2692,7 @@ public class CPatrullero : CCompor
                 if (m_uTimerAYA == 0 && (m_uFlagsAYA & FAYA_LEVANTATE_Y_ANDA) != 0) 
                 {
                     m_pBicho.GetFlagsVisibilidad().Clear(27);
-                    m_pBicho.GetFlags().Clear(CBicho.FL_HE_ATRAPADO_TARGET);
+                    m_pBicho.GetFlags().Clear(CBicho.TFlags.FL_SIENDO_ATENDIDO);
                     PasaEstadoAYA(EAYA_LEVANTANDOME);
                 }
                 break;
@@ -2727,8 +2727,8 @@ public class CPatrullero : CCompor
         m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN_INUTIL);
         m_pBicho.GetFlagsVisibilidad().Clear((int)CFlagsVisibilidad.TFlagEjecVis.FVIS_RECIBO_COLISIONES_DIRECTAS);
         m_pBicho.GetFlagsCursor().Set(FL_EN_CASA);
-        m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_EJECUTAR);
-        m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_AMPLIAR);
+        m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
+        m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE);
         PasaEstadoAYA((uint)(EAYA_SER_ATADO));
     }
 
@@ -2851,7 +2851,7 @@ public class CPatrullero : CCompor
                         // Para permitir los sonidos que emite aqui que no le escuchen y que no se le vea, la visibilidad 
                         // del pobre queda aqui perjudicada.
                         m_pBicho.GetFlagsVisibilidad().Clear((int)CFlagsVisibilidad.TFlagEjecVis.FVIS_RECIBO_COLISIONES_DIRECTAS);
-                        m_pBicho.GetFlags().Clear(CBicho.FL_HE_ATRAPADO_TARGET);
+                        m_pBicho.GetFlags().Clear(CBicho.TFlags.FL_SIENDO_ATENDIDO);
                         if (m_pBicho.GetHabloEnAleman())
                         {
                             PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('A', 'L', '0', '3'), m_pBicho.GetPos(), m_pBicho.m_nEscenario, "AL02", VOLUMEN_SONIDO);
@@ -2946,8 +2946,8 @@ public class CPatrullero : CCompor
                 bEstoyEnLaPatrulla = false;
                 m_pBicho.GetFlagsCursor().ClearAll();
                 m_pBicho.GetFlagsCursor().Set(CPatrullero.FL_EN_CASA);
-                m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_EJECUTAR);
-                m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_AMPLIAR);
+                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
+                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE);
                 if (!EnEstadoAutonomo())
                 {
                     m_pEntePatrulla.MsgSacameQueMeHanAtontado(m_pBicho);
@@ -3069,8 +3069,8 @@ public class CPatrullero : CCompor
             bEstoyEnLaPatrulla = false;
             m_pBicho.GetFlagsCursor().ClearAll();
             m_pBicho.GetFlagsCursor().Set(CPatrullero.FL_EN_CASA);
-            m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_EJECUTAR);
-            m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_AMPLIAR);
+            m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
+            m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE);
             if (!EnEstadoAutonomo())
             {
                 m_pEntePatrulla.MsgSacameQueMeHanAtontado(m_pBicho);
@@ -4083,7 +4083,7 @@ public class CPatrullero : CCompor
                 m_Vigilador.Desactivar();
                 m_pBicho.SetApartable(false);
                 m_pBicho.GetFlagsVisibilidad().Set(27);
-                m_pBicho.GetFlagsCogible().Set((uint)CFlagsCogible.TFlagEjecCog.FCOG_COGIBLE_CON_CABLE_GARFIO);
+                m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_CADAVER);
                 m_GestorAnimPeaton.PonSecuencia(708);
                 m_uTimerAYA = (uint)m_GestorAnimPeaton.GetNumFramesSecuencia(708);
                 m_pBicho.GetMotor().SetVolColisionYZonaSel(CGestorCambioModo.TIndicePostura.POSTURA_TUMBADO);
@@ -4218,8 +4218,8 @@ public class CPatrullero : CCompor
         // The cursor is reset to execute and expand only, which removes the flag set in
         // EntraEnAtontado.
         m_pBicho.GetFlagsCursor().ClearAll();
-	    m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_EJECUTAR);
-	    m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_AMPLIAR);	
+	    m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
+	    m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE);	
 	    m_GestorPegotes.QuitaPegote();
 	    // Runs only once per stun. If the soldier is already in the getting-up stage, the timer is
 	    // zeroed so he stands at once.
@@ -4238,11 +4238,11 @@ public class CPatrullero : CCompor
     {
         m_uFlagsAYA = FAYA_NULO;
         m_pBicho.GetFlagsCursor().ClearAll();
-	    m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_EJECUTAR);
-	    m_pBicho.GetFlagsCursor().Set((uint)CFlagsCursor.TFlagEjecCur.FMC_AMPLIAR);
+	    m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
+	    m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE);
         m_Vigilador.Activar();
 	    m_pBicho.GetFlagsVisibilidad().Clear(27);
-        m_pBicho.GetFlagsCogible().Clear((uint)CFlagsCogible.TFlagEjecCog.FCOG_COGIBLE_CON_CABLE_GARFIO);
+        m_pBicho.GetFlagsCogible().Clear(CBicho.TFlagsCoger.FC_CADAVER);
 	    m_pBicho.GetMotor().RestauraVolColisionYZonaSel();
     }
 

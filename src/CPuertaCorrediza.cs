@@ -875,7 +875,7 @@ public class CPuertaCorrediza : CCompor {
       // Solid OFF por defecto
 
       // Nos fijamos ahora en el OCCLUDER 2
-      uFlags = (uint)(m_bHojasOclusoras ? TOCUPANCIA.TOCUPANCIA_OCCLUDER2 : TOCUPANCIA.TOCUPANCIA_EMPTY);
+      uFlags = (uint)(m_bHojasOclusoras ? TVolColEspecial.EFlags.FL_OCLUSOR : TVolColEspecial.EFlags.FL_CLEAR);
 
       // Actualizamos el flag de VolColEspecial
       m_pVolCol_A.UpdateFlags(uFlags);
