@@ -100,7 +100,7 @@ public class CAUExaminar : CAcUsuario
 
 				// The vehicle flag on this unit decides whether its own being-examined mark is
 				// cleared here; otherwise IniciaDesactivacion clears it in the EXAMINANDO state.
-				if( m_pBicho.GetFlags().IsSet(TFlags.TB_ESTA_DENTRO_DE_VEHICULO_MIO) )
+				if( m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_ESTAN_EXAMINANDOLO) )
 				{
 					m_pBicho.QuitaFlagEstanExaminandolo();
 				}
@@ -120,7 +120,7 @@ public class CAUExaminar : CAcUsuario
 					}
 				}
 
-				if( m_pBicho.GetFlags().IsSet(TFlags.TB_ESTA_DENTRO_DE_VEHICULO_MIO) )
+				if( m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_ESTAN_EXAMINANDOLO) )
 				{
 					m_pBicho.QuitaFlagEstanExaminandolo();
 				}
@@ -140,7 +140,7 @@ public class CAUExaminar : CAcUsuario
 					}
 				}
 
-				if( m_pBicho.GetFlags().IsSet(TFlags.TB_ESTA_DENTRO_DE_VEHICULO_MIO) )
+				if( m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_ESTAN_EXAMINANDOLO) )
 				{
 					m_pBicho.QuitaFlagEstanExaminandolo();
 				}
@@ -438,7 +438,7 @@ public class CAUExaminar : CAcUsuario
 		{
 			if( pBicho.GetFlagsCursor().IsSet( 1u ) || pBicho.GetFlagsCursor().IsSet( 32u ) )
 			{
-				if( !pBicho.GetFlags().IsSet( TFlags.TB_ESTA_DENTRO_DE_VEHICULO_MIO ) && !m_pBicho.GetFlags().IsSet( TFlags.TB_ESTA_DENTRO_DE_VEHICULO_MIO ) )
+				if( !pBicho.GetFlags().IsSet( CBicho.TFlags.FL_ESTAN_EXAMINANDOLO ) && !m_pBicho.GetFlags().IsSet( CBicho.TFlags.FL_ESTAN_EXAMINANDOLO ) )
 				{
 					bPuedo = ( pBicho.GetBichoRemolqueEnElQueEsta() == null );
 				}

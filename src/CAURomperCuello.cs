@@ -669,7 +669,7 @@ public class CAURomperCuello : CAcUsuario
 			if (m_pEnemigo.EstaMuerto() == false)
 			{
 				//comprobamos que el flag de sedado lo tenga a zero
-				if (m_pBicho.GetFlags().IsSet((uint) FlagsBicho.Val.FL_SEDADO) == false)
+				if (m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_INCAPACITADO) == false)
 				{
 					bOk = true;
 				}

@@ -417,7 +417,7 @@ public partial class CAlemanScript : CCompor
         CBitArray pFlagsAQuienVeo = m_pVigilador.GetFlagsAQuienVeo();
         pFlagsAQuienVeo.Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
         pFlagsAQuienVeo.Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_MISIONERO);
-        pFlagsAQuienVeo.Clear(CGestorVistas.FLAG_ATIENDE_WINCHESTER);
+        pFlagsAQuienVeo.Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
         m_pGMov.Para();
         m_pVigilador.Desactivar();
     }
@@ -444,7 +444,7 @@ public partial class CAlemanScript : CCompor
         m_bYaHeEntradoEnComportamientoInvasion = true;
         CBitArray pFlagsAQuienVeo = m_pVigilador.GetFlagsAQuienVeo();
         pFlagsAQuienVeo.Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_MISIONERO);
-        pFlagsAQuienVeo.Clear(CGestorVistas.FLAG_ATIENDE_WINCHESTER);
+        pFlagsAQuienVeo.Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
         pFlagsAQuienVeo.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
         m_pVigilador.Activar();
         m_pSentidos.SetEnInvasion(true);

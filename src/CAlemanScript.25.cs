@@ -541,7 +541,7 @@ public partial class CAlemanScript : CCompor
 				break;
 
 			case CASSentidos.TEvento.EV_VEB_HAB_ALIADO:
-				if ((m_uFlags & CPreEntidad.FASDFW_DARA_ALARMA_CUANDO_VUELVA_A_ENCONTRARSE_EL_AVION) != 0)
+				if ((m_uFlags & (uint)TFlags.FL_ALARMA_AL_REENCONTRAR_AVION) != 0)
 				{
 					// Va a por su alarma
 					m_TargetInDarAlarmaTarget.CopyFrom(eventoTop.TargetVisto);

@@ -525,6 +525,8 @@ public partial class CAlemanScript : CCompor
         FL_SSTS_DENTRO_HABITACULO = 0x2000000u,
         FL_NARCOTIZATE = 0x4000000u,
         FL_ATACAR_A_LECHES = 0x8000000u,
+        // Read when the plane is seen again (EV_VEB_HAB_ALIADO); nothing sets it yet: the next free bit.
+        FL_ALARMA_AL_REENCONTRAR_AVION = 0x10000000u,
         FL_MODO_HERIDO = 0x80000000u,
         /// <summary>
         /// Combined mask: ATADO_Y_AMORDAZADO | ATONTADO | EMPUJADO | TRAMPA_CABLE | TRAMPA_FOSO |

@@ -38,7 +38,7 @@ public partial class CAliadoScript : CCompor
                 // If another ally has already claimed this prisoner, no claim is taken and no
                 // movement is started. The next tick in this substate then finds m_TargetALiberar
                 // unassigned and ends the state.
-                if (m_TargetVistoPRI.GetBicho().GetFlags().IsSet((int)CBicho.FBichoFlags.FLAG_PRISIONERO_ES_YA_LIBRE))
+                if (m_TargetVistoPRI.GetBicho().GetFlags().IsSet(CBicho.TFlags.FL_PRISIONERO_VA_A_SER_LIBERADO))
                     break;
 
                 m_bTengoQueBorrarFlagLibre = true;
@@ -50,7 +50,7 @@ public partial class CAliadoScript : CCompor
 		        // The flag is set on the target as soon as this ally heads for it, so a second
 		        // freed ally seeing the same prisoner skips it. m_bTengoQueBorrarFlagLibre records
 		        // that the claim must be undone if this approach is abandoned.
-		        m_TargetVistoPRI.GetBicho().GetFlags().Set((int)CBicho.FBichoFlags.FLAG_PRISIONERO_ES_YA_LIBRE);
+		        m_TargetVistoPRI.GetBicho().GetFlags().Set(CBicho.TFlags.FL_PRISIONERO_VA_A_SER_LIBERADO);
 		        m_pGMov.VeAPunto(m_TargetVistoPRI.GetBicho().GetpDescPos(),VEL_IR_PRI,false,m_pBicho.GetGEL().GetEstadoLogico(),false,TTipoMovilidad.TMOV_ALEMAN,75);
                 break;
 
@@ -61,7 +61,7 @@ public partial class CAliadoScript : CCompor
 		        CBicho pTargetALiberar = m_TargetALiberar.GetBicho();
                 if (m_pBicho.EstaEnAreaDeManejo(pTargetALiberar))
                 {
-                    pTargetALiberar.RecibeMensaje((int)COMMON_DESC_MENSAJE.M_VE_COMO_HABLO_ALIADO, null);
+                    pTargetALiberar.RecibeMensaje((int)TMensaje.MSG_TE_LIBERO, null);
 
 		            // The prisoner was reached and messaged, so its claim flag stays set for good.
 		            // The wait lasts exactly one play of the receiving animation.
@@ -89,8 +89,8 @@ public partial class CAliadoScript : CCompor
                 {
                     // The flag is cleared only when the target was out of reach on entry. In that
                     // case nobody freed it, and another ally must be able to claim it again.
-                    if (m_bTengoQueBorrarFlagLibre && m_TargetALiberar.GetBicho().GetFlags().IsSet((int)CBicho.FBichoFlags.FLAG_PRISIONERO_ES_YA_LIBRE))
-                        m_TargetALiberar.GetBicho().GetFlags().Clear((int)CBicho.FBichoFlags.FLAG_PRISIONERO_ES_YA_LIBRE);
+                    if (m_bTengoQueBorrarFlagLibre && m_TargetALiberar.GetBicho().GetFlags().IsSet(CBicho.TFlags.FL_PRISIONERO_VA_A_SER_LIBERADO))
+                        m_TargetALiberar.GetBicho().GetFlags().Clear(CBicho.TFlags.FL_PRISIONERO_VA_A_SER_LIBERADO);
 
 			        m_TargetALiberar.Clear();
                 }
@@ -110,8 +110,8 @@ public partial class CAliadoScript : CCompor
                 // FLAG_PRISIONERO_ES_YA_LIBRE.
                 if (m_bTengoQueBorrarFlagLibre && m_TargetALiberar.Asignado())
                 {
-                    if (m_bTengoQueBorrarFlagLibre && m_TargetALiberar.GetBicho().GetFlags().IsSet((int)CBicho.FBichoFlags.FLAG_PRISIONERO_ES_YA_LIBRE))
-                        m_TargetALiberar.GetBicho().GetFlags().Clear((int)CBicho.FBichoFlags.FLAG_PRISIONERO_ES_YA_LIBRE);
+                    if (m_bTengoQueBorrarFlagLibre && m_TargetALiberar.GetBicho().GetFlags().IsSet(CBicho.TFlags.FL_PRISIONERO_VA_A_SER_LIBERADO))
+                        m_TargetALiberar.GetBicho().GetFlags().Clear(CBicho.TFlags.FL_PRISIONERO_VA_A_SER_LIBERADO);
 
                     m_TargetALiberar.Clear();
                 }
@@ -263,7 +263,7 @@ public partial class CAliadoScript : CCompor
                 {
                     // The claim flag is checked again here because another ally may have taken
                     // this prisoner since it was sensed this tick.
-                    if (m_TargetVistoPRI.GetBicho().GetFlags().IsSet((int)CBicho.FBichoFlags.FLAG_PRISIONERO_ES_YA_LIBRE) == false)
+                    if (m_TargetVistoPRI.GetBicho().GetFlags().IsSet(CBicho.TFlags.FL_PRISIONERO_VA_A_SER_LIBERADO) == false)
                         PasaEstadoPRI(TSubEstadoIndep.SSTI_PRI_VE_A_LIBERAR_PRISIONERO);
                     break;
                 }
@@ -274,7 +274,7 @@ public partial class CAliadoScript : CCompor
         // state, and the ally then goes idle.
         if (bSalirseDelEstado == true)
         {
-		    if (m_pVigilador != null && m_pVigilador.GetEstadoPublico() != CAsisteVigilar.TEstadoAsisteVigilar.NULO)
+		    if (m_pVigilador != null && m_pVigilador.GetEstadoPublico() != CVigilador.TEstadoPublico.STP_EJECUTANDO)
 			    PonEnEstado_STI_HACIENDO_NADA();
         }
     }
@@ -873,7 +873,7 @@ public partial class CAliadoScript : CCompor
             m_pGMov.CambiaPosturaASaco(m_EstadoLogicoInicial, null);
         }
 
-        m_pBicho.GetFlagsTarget().Actualizar((uint)CBicho.FlagsCapacidades.FLAG_BICHO_PUEDE_SER_RECLUTADO_SCRIPT,m_pBicho.GetFlagsEspecialMision().IsSet((uint)CGameData.Data.CBicho.FBichoFlags.FLAG_ESMISION_BASE_ARMABLE));
+        m_pBicho.GetFlagsTarget().Actualizar(CBicho.TFlagsTarget.FL_TARGET_RECLUTABLE_SCRIPT,m_pBicho.GetFlagsEspecialMision().IsSet((uint)CGameData.Data.CBicho.FBichoFlags.FLAG_ESMISION_BASE_ARMABLE));
 	    // ONLY RYAN
         if (SoyRyan())
         {

@@ -449,6 +449,9 @@ public partial class CBicho : CReceptorMensajes
         public const uint FL_TARGET_ALIADO_ESPECIAL = 64u;
 
         public const uint FL_TARGET_COMANDO = 128u;
+
+        // A script ally that may be recruited (CAliadoScript): nothing reads it yet; the next free bit.
+        public const uint FL_TARGET_RECLUTABLE_SCRIPT = 256u;
     }
 
     /// <summary>
