@@ -108,8 +108,8 @@ public partial class CBicho : CReceptorMensajes
                     m_pAnimadorSilueta.SetAngulo(Ang);
                     bEsSilueta = true;
                     break;
-                case TTipoZonaSeleccion.ZONASELECCION_POLYZ_ROTOVAR:
-                case TTipoZonaSeleccion.ZONASELECCION_CILINDRO_ROTOVAR:
+                case (int)CZonaSeleccion.ZONASELECCION_POLYZ_ROTOVAR:
+                case (int)CZonaSeleccion.ZONASELECCION_CILINDRO_ROTOVAR:
                     break;
                 default:
                     break;

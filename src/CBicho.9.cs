@@ -247,7 +247,7 @@ public partial class CBicho : CReceptorMensajes
 
     /// <summary>
     /// Power-of-two masks for what can be picked up, combinable in one uint; bits 1u through
-    /// 4194304u (1u &lt;&lt; 22) are used.
+    /// 8388608u (1u &lt;&lt; 23) are used.
     /// </summary>
     public static class TFlagsCoger
     {
@@ -296,6 +296,9 @@ public partial class CBicho : CReceptorMensajes
         public const uint FC_WHISKY = 2097152u;
 
         public const uint FC_BREADCRUMB = 4194304u;
+
+        // Set on a molotov while it flies so that no hand picks it up (CComporMolotov); the next free bit.
+        public const uint FC_IMPEDIR_COGER_LANZANDOSE = 8388608u;
     }
 
     /// <summary>

@@ -300,7 +300,7 @@ public class CComporCopilotoAleman : CCompor
                     m_pBicho.GetVista().PermiteVista(true);
                     m_pBicho.GetOido().PermiteOido(true);
                     m_pVehiculo.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
-                    m_pVehiculo.GetFlagsVisibilidad().Set((byte)TipoImpacto.TPI_PROYECTIL);
+                    m_pVehiculo.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TANKE_ALEMAN);
                 }
                 break;
         }
@@ -376,7 +376,7 @@ public class CComporCopilotoAleman : CCompor
         // current view; otherwise facing ends on the watcher's own state.
         if (PosicionValidaFijaVista(m_TargetVisto.GetDescPos()))
         {
-            m_pVigilador.FijaVistaEnTarget(m_TargetVisto, 1u << (int)CVista.TipoAQuienVeoObjetivo.TPM_ENEMIGO);
+            m_pVigilador.FijaVistaEnTarget(m_TargetVisto, (uint)CVigilador.TOperacionAlFijar.OF_ENF_ENFOCAR);
         }
     }
     private void PonEnSubEstado_Disparando_Disparando()
@@ -447,7 +447,7 @@ public class CComporCopilotoAleman : CCompor
         m_Estado = TEstado.ST_MUERTO;
         m_pBicho.PonFlagMuerto();
         m_pVehiculo.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
-        m_pVehiculo.GetFlagsVisibilidad().Clear((byte)TipoImpacto.TPI_PROYECTIL);
+        m_pVehiculo.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_TANKE_ALEMAN);
         m_pBicho.GetVista().DesactivaVista();
         m_pBicho.GetOido().PermiteOido(false);
     }

@@ -359,17 +359,17 @@ public partial class CComporDoberman : CCompor
         CBitArray pFlags = pBicho.GetVista().GetFlagsAQuienVeo();
         // The vision flags are set even if an earlier step failed. These are the kinds of bicho
         // the vision reports to ActualizaEventoDeMayorPrioridad.
-        pFlags.Set((int)TFlagAQuienVeo.AQV_ENEMIGO);
-        pFlags.Set((int)TFlagAQuienVeo.AQV_ENEMIGO_POR_COLISION);
-        pFlags.Set((int)TFlagAQuienVeo.AQV_PATROL);
-        pFlags.Set((int)TFlagAQuienVeo.AQV_PERRO_HOSTIL);
+        pFlags.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
+        pFlags.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA);
+        pFlags.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_HAB_ALIADO);
+        pFlags.Set((int)CBicho.TFlagsVisibilidad.FL_VIS_PERRO);
 
         if (ret == 0)
         {
             m_pGestorAnim.Attach(m_pBicho);
         }
 
-        m_pBicho.GetFlagsCursor().Set((int)TFlagCursor.FC_BICHO_VIVO);
+        m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
 
         return ret;
     }
@@ -969,7 +969,7 @@ public partial class CComporDoberman : CCompor
     /// </summary>
     void Run_ST_ATACANDO_ALIADO()
     {
-        if ((m_pBicho.Anim_EstaSecEnMarcaTiempo((uint)CBicho.Tag_Tiempo.TIEMPO_DOBERMAN_ATAQUE)))
+        if ((m_pBicho.Anim_EstaSecEnMarcaTiempo((uint)Sequence.SEC_ATACAR_CENTRADO)))
         {
             m_pBichoTarget.RecibeMensaje((int)TMensaje.MSG_QUE_ESTAS_VIENDO, m_pBicho);
             m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ANIMAL_ATACANDO_ALIADO);

@@ -130,7 +130,7 @@ public class CComporMolotov : CCompor
 		    m_pBicho.SetTipoBicho( TipoBicho.TPB_MOLOTOV, m_Info );
 
             // While the bomb is flying, it must not be picked up by hand.
-            m_pBicho.GetFlagsCogible().Set(COGE_FLAGS.COGE_IMPEDIR_COGER_MANUALMENTE_POR_ESTAR_LANZANDOSE);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_IMPEDIR_COGER_LANZANDOSE);
         }
 
 	    return iResult;

@@ -15,7 +15,12 @@ public class CGestorAplicacion {
         MODO_MANUAL,
         MODO_AYUDA,
         MODO_VERJPG,
-        MODO_COLECCIONARIO
+        MODO_COLECCIONARIO,
+        // The preference screens (CColeccionario centres its background for them); the front end
+        // runs them itself, so they come after the game's own modes, in the order the code lists them.
+        MODO_PREFERENCIAS_IMAGEN,
+        MODO_PREFERENCIAS_SONIDO,
+        MODO_PREFERENCIAS_CONTROLES
     };
 
     public enum TipoCpu {

@@ -278,6 +278,16 @@ public class CPizarra : ISavRWSerialise
 public class CGestorReaccionAlemanes : ISavRWSerialise
 {
 	/// <summary>
+	/// How many soldiers a globalized event draws (Registra's last argument): a wall knock fewer
+	/// than a shot, and a shot fewer than the default of 3.
+	/// </summary>
+	public enum TPrioridadGlobalizador : uint
+	{
+		GE_NIVEL_BAJO = 1,
+		GE_NIVEL_MEDIO = 2
+	}
+
+	/// <summary>
 	/// Pair of blackboard index and slot index; nPizarraID -1 marks it invalid.
 	/// </summary>
 	public class TRegID : ISavRWSerialise

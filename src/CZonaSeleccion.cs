@@ -25,6 +25,9 @@ public class CZonaSeleccion
     public const uint ZONASELECCION_FACHADA = 14;
     public const uint ZONASELECCION_CHARCO_RECTANGULAR = 15;
     public const uint ZONASELECCION_CIRCULAR_VERTICAL = 16;
+    // Named by CBicho's silhouette switch, which draws none for them; no zone returns them yet.
+    public const uint ZONASELECCION_POLYZ_ROTOVAR = 17;
+    public const uint ZONASELECCION_CILINDRO_ROTOVAR = 18;
 
     /// Variables locales /////
     ///////////////////////////
