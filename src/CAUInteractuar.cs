@@ -204,7 +204,7 @@ public class CAUInteractuar : CAcUsuario
    /// </summary>
    bool PuedoInteractuar(CBicho pBichoAInteractuar)
     {
-        return ((pBichoAInteractuar != null) && (!pBichoAInteractuar.GetFlags().IsSet(CBicho.TBichoFlags.marca_fea_bicho_no_es_interactuable)));
+        return ((pBichoAInteractuar != null) && (!pBichoAInteractuar.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_IGNORABLE)));
     }
 
 }

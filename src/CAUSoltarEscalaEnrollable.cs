@@ -491,7 +491,7 @@ public class CAUSoltarEscalaEnrollable : CAcUsuario
     {
         //Obtenemos numero de la secuencia en funcin de si estamos de pie o agachados
         bool bFlancoIzq, bAgachado;
-        bFlancoIzq = m_pEscala.GetFlagsCogible().IsSet(TFlags.M_OBJ_FLANCO_IZQ);
+        bFlancoIzq = m_pEscala.GetFlagsCogible().IsSet(CBicho.TFlagsCoger.FC_FLANCO_IZQ);
 
         // UInt32.MaxValue is what callers get for any logical state other than standing or
         // crouched.

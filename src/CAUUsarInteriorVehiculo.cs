@@ -199,7 +199,7 @@ public class CAUUsarInteriorVehiculo : CAcUsuario
   public override void RellenaInfoAliado(TInfoAliado pInfoAliado) 
   {
     pInfoAliado.FlagsPuedeUsar.Set(CBicho.TFlagsUsar.FU_ESCOTILLA);
-    pInfoAliado.FlagsPuedeConducir.Set(TInfoAliado.TPuedeConducir.FLAG_PUEDECONDUCIR_VEHICULOS);
+    pInfoAliado.FlagsPuedeConducir.Set(CBicho.TFlagsConducir.FCOND_WILLIS | CBicho.TFlagsConducir.FCOND_TANQUE | CBicho.TFlagsConducir.FCOND_ZODIAK | CBicho.TFlagsConducir.FCOND_CAMION | CBicho.TFlagsConducir.FCOND_PATRULLERA | CBicho.TFlagsConducir.FCOND_LANCHA_MOTORA | CBicho.TFlagsConducir.FCOND_BARCAZA);
     
     if (m_Estado == TEstado.ST_ENTRANDO_EN_VEHICULO)
     {

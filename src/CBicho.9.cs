@@ -247,7 +247,7 @@ public partial class CBicho : CReceptorMensajes
 
     /// <summary>
     /// Power-of-two masks for what can be picked up, combinable in one uint; bits 1u through
-    /// 8388608u (1u &lt;&lt; 23) are used.
+    /// 16777216u (1u &lt;&lt; 24) are used.
     /// </summary>
     public static class TFlagsCoger
     {
@@ -299,6 +299,9 @@ public partial class CBicho : CReceptorMensajes
 
         // Set on a molotov while it flies so that no hand picks it up (CComporMolotov); the next free bit.
         public const uint FC_IMPEDIR_COGER_LANZANDOSE = 8388608u;
+
+        // Read by CAUSoltarEscalaEnrollable for the ladder's carrying side; nothing sets it yet.
+        public const uint FC_FLANCO_IZQ = 16777216u;
     }
 
     /// <summary>

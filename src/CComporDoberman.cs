@@ -868,7 +868,7 @@ public partial class CComporDoberman : CCompor
             CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL,
             false,
             TTipoMovilidad.TMOV_ALEMAN,
-            (uint)TFlagYVal.TFY_IGNORA_BICHOS_ESTATICOS);
+            (uint)CPathTool.TFlags.PF_IGNORA_BICHOS_ESTATICOS);
     }
 
 

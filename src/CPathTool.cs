@@ -67,7 +67,9 @@ public class CPathTool : ISavRWSerialise
 	/// </summary>
 	public enum TFlags : uint
 	{
-		PF_DEFAULT = 0x4B
+		PF_DEFAULT = 0x4B,
+		// Asked for by the dog's chase (CComporDoberman); no search reads it yet. 0x04 is the free bit.
+		PF_IGNORA_BICHOS_ESTATICOS = 0x04
 	}
 
 	public enum TPolSeleccion
