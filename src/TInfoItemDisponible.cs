@@ -23,6 +23,14 @@ public class TInfoItemDisponible {
     uint aFlag,
     bool aArm,
     TInfoItemDisponible.pnfChequeaDelegate aFunc) {
+    this.IdElem = anElem;
+    this.uCombinacionesDisponible = (uint)aCom;
+    this.Verbo = aVerb;
+    this.nFormaRelleno = aForm;
+    this.iTipoBichoSoltar = (int)aType;
+    this.FlagLleva = aFlag;
+    this.bEsArma = aArm;
+    this.pnfChequea = aFunc;
   }
 
   /// <summary>
