@@ -1,0 +1,23 @@
+using System.Text;
+using Xunit;
+
+public class PackTests
+{
+	[Fact]
+	public void FilesAreFoundInThePackByNameWhateverTheCase()
+	{
+		GameStart.Ensure();
+		CFichero f = Globals.g_pSistemaFicheros.Open("data\\interfaz\\mapeadoinput.msb", CSistemaFicheros.TTipoOpen.READ);
+		Assert.NotNull(f);
+		byte[] buf = new byte[f.Length()];
+		Assert.Equal(buf.Length, f.Read(buf, buf.Length));
+		Assert.Equal(StartPack.MapeadoInputText, Encoding.ASCII.GetString(buf));
+	}
+
+	[Fact]
+	public void AFileThatNoPackHoldsIsNotOpened()
+	{
+		GameStart.Ensure();
+		Assert.Null(Globals.g_pSistemaFicheros.Open("DATA\\NO\\SUCH.DAT", CSistemaFicheros.TTipoOpen.READ));
+	}
+}
