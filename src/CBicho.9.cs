@@ -296,6 +296,8 @@ public partial class CBicho : CReceptorMensajes
         public const uint FC_WHISKY = 2097152u;
 
         public const uint FC_BREADCRUMB = 4194304u;
+
+        public const uint FC_IMPEDIR_COGER_MANUALMENTE_POR_ESTAR_LANZANDOSE = 8388608u;
     }
 
     /// <summary>

@@ -108,7 +108,7 @@ public class CComporBombaRetardo : CCompor
         int iResultado = base.Attach(pBicho);
         if (iResultado == CErroresCodigo.nERR_SUCCESS) {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_BOMBA_RETARDO, m_Info);
-            m_pBicho.GetFlagsUsable().Set((uint)ECogerFlags._COGERFLAG_ARMABLE);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_BOMBA_RETARDO);
         }
         return iResultado;
     }
@@ -154,7 +154,7 @@ public class CComporBombaRetardo : CCompor
     }
     private void DesArmaBombaRetardo() {
         if (null != m_pBicho) {
-            m_pBicho.GetFlagsUsable().Clear((uint)ECogerFlags._COGERFLAG_ARMABLE);
+            m_pBicho.GetFlagsUsable().Clear(CBicho.TFlagsUsar.FU_BOMBA_RETARDO);
             m_Info.bBombaActivada = false;
             m_Info.bBombaExplotada = true;
         }

@@ -91,7 +91,7 @@ public class CComporGranada : CCompor
                     }
 
                     // While the grenade is flying, it must not be picked up by hand.
-                    m_pBicho.GetFlagsCogible().Set(COGE_FLAGS.COGE_IMPEDIR_COGER_MANUALMENTE_POR_ESTAR_LANZANDOSE);
+                    m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_IMPEDIR_COGER_MANUALMENTE_POR_ESTAR_LANZANDOSE);
 
                     // Saco de todas mis listas y solo me dejo, pintar, mover, y con dialogeer, y en la celda
                     Globals.g_pMundo.SacaBichoDeListas(m_pBicho, 5u, true);

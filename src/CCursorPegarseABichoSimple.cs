@@ -157,7 +157,7 @@ public class CCursorPegarseABichoSimple : CCursorLogicoSimple
 	/// </summary>
 	static bool PuedeRobar(CBicho pManejable, CBicho pObjetivo)
 	{
-		return (pManejable.GetInfoAliado().pBichoAlQueEstaPegado == pObjetivo) && (pObjetivo.GetCuadricula() != null) && pManejable.GetInfoAliado().FlagsPuedo.IsSet((uint)TInfoAliado.PuedoVerbos.ROBAR_INVENTARIO);
+		return (pManejable.GetInfoAliado().pBichoAlQueEstaPegado == pObjetivo) && (pObjetivo.GetCuadricula() != null) && pManejable.GetInfoAliado().FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_ROBAR_INVENTARIO);
 	}
 
 	public override bool CompruebaBotonDerechoDesactiva(CBicho pBichoManejable)

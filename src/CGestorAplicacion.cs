@@ -15,7 +15,8 @@ public class CGestorAplicacion {
         MODO_MANUAL,
         MODO_AYUDA,
         MODO_VERJPG,
-        MODO_COLECCIONARIO
+        MODO_COLECCIONARIO,
+        MODO_DEBRIEFINGFINAL
     };
 
     public enum TipoCpu {

@@ -570,7 +570,7 @@ public class CGestorSonidosFisicos : ISavRWSerialise
         }
     }
 
-    public uint PlayStream(string pSoundFileName, OriginalGame.VolumeType aVolumeType, float fVol)
+    public uint PlayStream(string pSoundFileName, OriginalGame.VolumeType aVolumeType, float fVol = 1f)
     {
         return Globals.g_pGestorSonidosStream.Play(pSoundFileName, aVolumeType, fVol);
     }

@@ -309,7 +309,7 @@ public class CUsaHab : ISavRWSerialise
         {
             // After loading, the passenger link is not stored in the save and is rebuilt from the
             // host's cabin. Both sides are told about it without animation.
-            m_pOwner.RecibeMensaje(TELMensajes.ELM_ENTERING_IN, BichoAnfitrion);
+            m_pOwner.RecibeMensaje((int)TMensaje.MSG_EMPIEZO_EN_HABITACULO, BichoAnfitrion);
 
             m_pPasajero = BichoAnfitrion.GetHabitaculo().GetPasajero(m_pOwner);
             if (m_pPasajero != null)
@@ -339,7 +339,7 @@ public class CUsaHab : ISavRWSerialise
 
         if ((BichoAnfitrion != null) && (BichoAnfitrion.GetHabitaculo() != null))
         {
-            m_pOwner.RecibeMensaje(TELMensajes.ELM_ENTERED_IN, BichoAnfitrion);
+            m_pOwner.RecibeMensaje((int)TMensaje.MSG_EMPIEZO_EN_HABITACULO, BichoAnfitrion);
 
             m_pPasajero = BichoAnfitrion.GetHabitaculo().GetPasajero(m_pOwner);
             if (m_pPasajero != null)

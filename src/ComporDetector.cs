@@ -55,7 +55,7 @@ public class CComporDetector : CCompor
         {
             // The info object is passed by reference, so the object sees the radius stored here.
             m_pBicho.SetTipoBicho(TipoBicho.TPB_DETECTOR, m_Info);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagCogible.TCOG_DETECTOR);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_DETECTOR);
         }
         return iSts;
     }

@@ -50,7 +50,7 @@ public class TInfoEsconditeFosa
 		bCuadricula = _pRW.savType(bCuadricula);
 		bhayqueagacharse = _pRW.savType(bhayqueagacharse);
 		_pRW.SavSerialiseList(BichosVisibles);
-		return E.OK;
+		return Base.RET_OK;
 	}
 
 	public class TItemHistorial : ISavRWSerialise
@@ -61,7 +61,7 @@ public class TInfoEsconditeFosa
 		{
 			pBicho = _pRW.savPtr(pBicho);
 			uTiempoVisible = _pRW.savType(uTiempoVisible);
-			return E.OK;
+			return Base.RET_OK;
 		}
 	}
 }
@@ -95,7 +95,7 @@ public class CComporEsconditeFosa : CCompor {
 		End();
 		BorraVars();
 		int ret = base.Init(pMsb);
-		if (ret != E.ERR) {			
+		if (ret != Base.RET_FAIL) {			
 			m_info.bCuadricula = pMsb.FindKeyedBool("CUADRICULA", false);
 			m_info.bsolocanijos = pMsb.FindKeyedBool("SOLO_CANIJOS", false);
 			m_info.bhayqueagacharse = pMsb.FindKeyedBool("AGACHARSE", false);
@@ -137,7 +137,7 @@ public class CComporEsconditeFosa : CCompor {
 				
 			// The pit leaves the enemy lists once nobody inside is visible and nothing targets it.
 			if (m_info.BichosVisibles.Cuenta()==0 && (! m_pBicho.GetEncuesta().CompruebaEresTargetDeAlguien())) {
-				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, E.FLL_LISTA_ESCONDIDOS | E.FLL_LISTA_ESCUCHABLES, true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI | (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);
 				m_uestado = ST_NADA;
 			}
 		}	
@@ -145,20 +145,20 @@ public class CComporEsconditeFosa : CCompor {
 
 	public override int Attach(CBicho pBicho) {
 		int ret = base.Attach(pBicho);
-		if (ret == E.OK) {
-			if (m_info.bCuadricula) m_pBicho.GetFlagsCursor().Set(E.FLC_CURSOR_ESCONDITE);
+		if (ret == Base.RET_OK) {
+			if (m_info.bCuadricula) m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_EXAMINABLE);
 			// The info is registered under TPB_ESCONDITEFOSA, and the static query below relies on
 			// that type.
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_ESCONDITEFOSA, m_info);
-			m_pBicho.GetFlagsUsable().Set(E.FL_USEA_ESCONPOS | E.FLU_USEA_COCHE);
-			m_pBicho.GetFlagsVisibilidad().Set(E.FLB_VISIBLE_ENEMIGO);
+			m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_ESCONDITEFOSA);
+			m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ESCONDITE);
 			m_escondite.Init(pBicho);
 		}
 		return ret;
 	}
 
 	public override void Detach() {
-		m_pBicho.GetFlagsVisibilidad().Clear(E.FLB_VISIBLE_ENEMIGO);
+		m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ESCONDITE);
 		// m_pBicho is cleared before base.Detach, so the base class sees it as null.
 		m_pBicho = null;
 		base.Detach();
@@ -190,15 +190,15 @@ public class CComporEsconditeFosa : CCompor {
 				CBicho pBicho = (CBicho)_uparam;
 				if (
 					(m_info.ucuantoshay<m_info.ucuantoscaben)
-					&& ((!m_info.bsolocanijos) ||  pBicho.GetFlags().IsSet(E.FL_ES_CANIJO))				// cumple las condiciones
-					&& (m_escondite.InsertaBicho_Ret(pBicho)!=E.ERR)									// consigue meterlo en el escondite
+					&& ((!m_info.bsolocanijos) ||  pBicho.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_CANIJO))				// cumple las condiciones
+					&& (m_escondite.InsertaBicho_Ret(pBicho)!=Base.RET_FAIL)									// consigue meterlo en el escondite
 					)
 				{
 					m_info.ucuantoshay++;
 					pBicho.Anim_SetModoAvance(TModoAvance.MA_NINGUNO);
 					// Added to both lists on every entry, without first checking whether it is
 					// already there.
-					Globals.g_pMundo.MeteBichoEnListas(m_pBicho, E.FLL_LISTA_ESCONDIDOS | E.FLL_LISTA_ESCUCHABLES, true);	// lo metemos en las listas de escondidos y escuchables
+					Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_VISI | (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_EJEC, true);	// lo metemos en las listas de escondidos y escuchables
 
 					m_uestado = ST_VISIBLE;
                     TInfoEsconditeFosa.TItemHistorial pItemEsc = new TInfoEsconditeFosa.TItemHistorial();
@@ -259,7 +259,7 @@ public class CComporEsconditeFosa : CCompor {
 	public void SacaBichoDeEscondite(CBicho pBichoASacar, TDescriptorPosicion DescPosSalida, TAngulo AnguloSalida)
 	{
 		// The counter and visible list change only when the release succeeds.
-		if (m_escondite.SacaBichoEnPos_Ret(pBichoASacar, DescPosSalida, AnguloSalida) != E.ERR) {
+		if (m_escondite.SacaBichoEnPos_Ret(pBichoASacar, DescPosSalida, AnguloSalida) != Base.RET_FAIL) {
             // Si esta visible, lo saca.
             m_info.ucuantoshay--;
 			bool bencontrado = false;
@@ -289,7 +289,7 @@ public class CComporEsconditeFosa : CCompor {
 			if (_pRW.IsReading())  m_pBicho.SetTipoBicho(TipoBicho.TPB_ESCONDITEFOSA, m_info);
 			m_info.pEscondite = m_escondite;
 		}
-		return E.OK;
+		return Base.RET_OK;
 	}
 
 	#region Funciones privados
@@ -339,7 +339,7 @@ public class CComporEsconditeFosa : CCompor {
 	/// </summary>
 	private void do_patch()
 	{
-		if (m_pBicho.GetZonaSeleccion().GetTipoZonaSeleccion() == TZonaSeleccion.ZONASEL_POLY3D) return;
+		if (m_pBicho.GetZonaSeleccion().GetTipoZonaSeleccion() == (int)CZonaSeleccion.ZONASELECCION_POLY3D) return;
 		if (strcmp(m_pBicho.GetToken(),"ESCON_CAMA_SBE04_1")==0 || strcmp(m_pBicho.GetToken(),"ESCON_CAMA_SBE04_2")==0 ||
 			strcmp(m_pBicho.GetToken(),"ESCON_CAMA_SBE04_3")==0 || strcmp(m_pBicho.GetToken(),"ESCON_CAMA_SBE04_4")==0)
 		{

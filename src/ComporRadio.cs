@@ -228,7 +228,7 @@ public class CComporRadio : CCompor
                                     // Only a use by a creature carrying the rescue-visit flag
                                     // fires the event and moves the phase on; everyone else just
                                     // hears a clip.
-                                    if (pFlags.IsSet(FlagsEspecialMision.FLG_ESPMIS_RYAN_VISITA_MISION) && m_uEventoRyan != 0)
+                                    if (pFlags.IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_RYAN) && m_uEventoRyan != 0)
                                     {
                                         // lanzamos el evento para Ryan...
                                         CIntendencia pIntendencia = Globals.g_pMundo.GetIntendencia();
@@ -274,7 +274,7 @@ public class CComporRadio : CCompor
         if (iResultado == OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RADIO, null);
-            m_pBicho.GetFlagsUsable().Set(FlagsUsable.FLG_USABLE_BUSCAR);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_RADIO);
         }
 
         return iResultado;

@@ -860,7 +860,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         ConsoleCamera.OverrideCameraLock(false);
 
         currentSelection.OnLeftClick();
-        if (HUD_ActionPanelMulti.Instance().GetCurrentCategory() == HUD_ActionPanelMulti.Category.MELEE)
+        if (HUD_ActionPanelMulti.Instance().GetCurrentCategory() == HudItem.ItemCatagory.WEAPONS)
         {
             var item = actionButtons[(int)HUD_ActionPanelMulti.Instance().GetCurrentCategory()].currentSelection;
             if (item != null)
@@ -1586,7 +1586,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         
 
         if ((currentSelection.currentSelection.consoleThrowable && !pBicho.EstoyMirandoPorTransfer())
-            || (currentSelection.currentSelection.hasConsoleActionMode && currentSelection.currentSelection.m_itemCatagory != HUD_ActionPanelMulti.Category.MELEE))
+            || (currentSelection.currentSelection.hasConsoleActionMode && currentSelection.currentSelection.m_itemCatagory != HudItem.ItemCatagory.WEAPONS))
         {
             Globals.g_pGestorAplicacion.ShowCursorDeMundo(true);
             float speed = 15.0f;
@@ -1650,7 +1650,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
 
         }
 
-        if (currentSelection.currentSelection != null && currentSelection.currentSelection.m_itemCatagory == HUD_ActionPanelMulti.Category.MELEE && !currentSelection.currentSelection.consoleThrowable && !pBicho.EstoyMirandoPorTransfer())
+        if (currentSelection.currentSelection != null && currentSelection.currentSelection.m_itemCatagory == HudItem.ItemCatagory.WEAPONS && !currentSelection.currentSelection.consoleThrowable && !pBicho.EstoyMirandoPorTransfer())
         {
             TTipoArmaShoot tipoArmaShoot = TTipoArmaShoot.TW_PISTOLA;
             TShootAliado tAlcance = AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pBicho));

@@ -44,7 +44,7 @@ public class HUD_ControllerButtonToMultiAction : MonoBehaviour
 
         // Only NORMAL category buttons start highlighted at full scale; the rest start shrunk to
         // inactiveScale.
-        if (thisCategory == HudItem.ItemCatagory.NORMAL)
+        if (thisCategory == HudItem.ItemCatagory.WEAPONS)
         {
             ToggleHighlight(true);
         }
@@ -292,7 +292,7 @@ public class HUD_ControllerButtonToMultiAction : MonoBehaviour
             }
             else
             {
-                if (thisButton.currentSelection.m_itemCatagory == HudItem.ItemCatagory.NORMAL)
+                if (thisButton.currentSelection.m_itemCatagory == HudItem.ItemCatagory.WEAPONS)
                 {
                     if (thisButton.currentSelection.isLocked ||
                         thisButton.currentSelection.m_itemInterfazID == IdElem.Val.ELEM_GOLPEAR ||

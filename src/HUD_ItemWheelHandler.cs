@@ -442,7 +442,7 @@ public class HUD_ItemWheelHandler : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        if (HUD_ActionPanelMulti.Instance().GetCurrentCategory() == HUD_ActionPanelMulti.Category.INVENTORY)
+        if (HUD_ActionPanelMulti.Instance().GetCurrentCategory() == HudItem.ItemCatagory.WEAPONS)
         {
             // In the inventory category the wheel only stays open while the right trigger is held,
             // and letting go closes it.

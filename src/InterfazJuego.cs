@@ -178,6 +178,8 @@ public class IdElem
         ELEM_FLAUTA,
         ELEM_CONTADOR,
         ELEM_ESCALA_DE_SABANAS,
+        DOCK_CARAS,
+        DOCK_FONDOSCARAS,
 
         // Control del numero maximo de elementos. No añadir entradas debajo de esta.
         NUM_ELEMS
@@ -203,6 +205,8 @@ public class IdGrupo
         GRUPO_GLOBAL,
         GRUPO_ACTIVADORES,
         GRUPO_ELEMS_ADICIONALES,
+        GRUPO_FIGHT2,
+        GRUPO_BRAINWASH,
 
         // Control del numero maximo de elementos. No añadir entradas debajo de esta.
         NUM_GRUPOS
@@ -382,6 +386,8 @@ public static class ElemsInterfaz
         "FLAUTA",
         "CONTADOR",
         "ESCALA_DE_SABANAS",
+        "DOCK_CARAS",
+        "DOCK_FONDOSCARAS",
     };
 
 
@@ -398,6 +404,8 @@ public static class ElemsInterfaz
     "GRUPO_GLOBAL",
     "GRUPO_ACTIVADORES",
     "GRUPO_ELEMS_ADICIONALES",
+    "GRUPO_FIGHT2",
+    "GRUPO_BRAINWASH",
     };
 
     //Busca en la tabla de elementos. Si puede devuelve el id, en caso contrario, devuelve

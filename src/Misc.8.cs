@@ -869,7 +869,7 @@ public partial class Misc
 
     Globals.g_pGestorCMsb.UnLoadMsb(InfoMacro);
     // Forces the animation state once the weapon is fully set up.
-    pBicho.RecibeMensaje(E_TIPO_MENSAJE.__FORCE_ANIM_STATE, null);
+    pBicho.RecibeMensaje((int)TMensaje.MSG_FORCE_ANIM_STATE, null);
 
     return pBicho;
   }

@@ -163,6 +163,8 @@ public class TInfoAliado
     public const uint FL_PUEDO_TOCAR = 0x400000;
     public const uint FL_PUEDO_DESACTIVAR_DETONADORES = 0x800000;
     public const uint FL_PUEDO_DISPARAR_VEHICULOS = 0x1000000;
+    public const uint FL_PUEDO_ROBAR_INVENTARIO = 0x2000000;
+    public const uint FL_NO_PUEDO_ATONTAR = 0x4000000;
 
     /// <summary>
     /// FlagsLleva is indexed by FL_LLEVA_* bit numbers; the other CFlags fields take the uint masks

@@ -5,5 +5,5 @@ using static Base;
 /// </summary>
 public class TMsgSalirEscotilla {
     public CBicho pBicho;
-    public int Error=E.OK;
+    public int Error=RET_OK;
 }

@@ -255,7 +255,7 @@ public class CComporTelefono : CCompor
             // Indicamos que estamos en un telefono
             m_pBicho.SetTipoBicho(TipoBicho.TPB_TELEFONO, m_InfoTelefono);
             // Como máximo puede ser usable
-            m_pBicho.GetFlagsUsable().Set(BichoTiposUsable.BICHO_TIPOS_USABLE_TELEFONO);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_TELEFONO);
         }
         return iResult;
     }
@@ -508,7 +508,7 @@ public class CComporTelefono : CCompor
                                 m_InfoTelefono.bSonando = false;
                                 // The phone stops being usable while a call is in progress. Cuelga
                                 // is the only place that sets the flag again.
-                                m_pBicho.GetFlagsUsable().Clear(BichoTiposUsable.BICHO_TIPOS_USABLE_TELEFONO);
+                                m_pBicho.GetFlagsUsable().Clear(CBicho.TFlagsUsar.FU_TELEFONO);
                                 // The event fires when the call is placed, not when it is
                                 // answered. It fires even if no one ever picks up the partner
                                 // phone.
@@ -529,7 +529,7 @@ public class CComporTelefono : CCompor
                     m_iContadorTiempo = m_iTiempoAlTelefonoLlamadaBuena;
                     m_InfoTelefono.bSonando = false;
                     m_InfoTelefono.bOcupado = true;
-                    m_pBicho.GetFlagsUsable().Clear(BichoTiposUsable.BICHO_TIPOS_USABLE_TELEFONO);
+                    m_pBicho.GetFlagsUsable().Clear(CBicho.TFlagsUsar.FU_TELEFONO);
                     // Only a right call plays the conversation audio. A wrong call simply keeps
                     // the character on the line for its own time.
                     Globals.g_pMundo.GetpSonidosFisicos().PlayStream(CONVERSACION_TELEFONICA, OriginalGame.VolumeType.Sfx, VOL_CONVERSACION);
@@ -540,7 +540,7 @@ public class CComporTelefono : CCompor
                     m_iContadorTiempo = m_iTiempoAlTelefonoLlamadaErronea;
                     m_InfoTelefono.bSonando = false;
                     m_InfoTelefono.bOcupado = true;
-                    m_pBicho.GetFlagsUsable().Clear(BichoTiposUsable.BICHO_TIPOS_USABLE_TELEFONO);
+                    m_pBicho.GetFlagsUsable().Clear(CBicho.TFlagsUsar.FU_TELEFONO);
                     m_uEstado = TEstado.CON_TIO_LLAMADA_ERRONEA;
                     break;
             }
@@ -596,7 +596,7 @@ public class CComporTelefono : CCompor
         m_uEstado = TEstado.INACTIVO;
         m_iContadorTiempo = 0;
         m_pBichoQueMeDescuelga = null;
-        m_pBicho.GetFlagsUsable().Set(BichoTiposUsable.BICHO_TIPOS_USABLE_TELEFONO);
+        m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_TELEFONO);
     }
     #endregion
 }
@@ -652,7 +652,7 @@ public class CComporTenazas : CCompor
             m_pBicho.SetTipoBicho(TipoBicho.TPB_TENAZAS, null);
             // Marks the pliers as something that can be picked up. They keep no state of their
             // own, so only the base class is saved.
-            m_pBicho.GetFlagsCogible().Set(BichoTiposCogible.BICHO_TIPOS_COGIBLE_TENAZAS);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_TENAZAS);
         }
         return iResult;
     }

@@ -40,8 +40,8 @@ public class CCursorGolpearSimple
 
 		if( !pBicho.EstaMuertoOMuriendo() &&
 			IdAliado.GetIdAliadoPorBicho(pBichoSeleccionado) != IdAliado.Val.ID_ESPIA &&
-			pAliado.FlagsPuedo.IsSet(TAlifePuedo.FL_PUEDO_ATONTAR) &&
-			!pAliado.FlagsPuedo.IsSet(TAlifePuedo.FL_NO_PUEDO_ATONTAR) )
+			pAliado.FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_GOLPEAR) &&
+			!pAliado.FlagsPuedo.IsSet(TInfoAliado.FL_NO_PUEDO_ATONTAR) )
 		{
 			switch( pBicho.GetTipoBicho() )
 			{

@@ -29,7 +29,7 @@ public class CCursorInterrogarSimple
 	public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado)
 	{									// METODO VIRTUAL
 		// Only characters flagged as needing interrogation are targets.
-		bool bEs = 	pBicho.GetFlagsCursor().IsSet(FlagsCursorBicho.CUR_DEBE_INTERROGARME);
+		bool bEs = 	pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_INTERROGABLE);
 
 		return bEs;
 	}

@@ -75,7 +75,7 @@ public class CComporBotiquin : CCompor
         if( base.Attach( pBicho ) == 0 )
         {
             m_pBicho.SetTipoBicho( TipoBicho.TPB_BOTIQUIN, m_InfoBotiquin );
-            m_pBicho.GetFlagsCogible().Set((uint)BichoFlagsCogible.COGIBLE_BOTIQUIN);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_BOTIQUIN);
         }
 
         // Ok
@@ -89,7 +89,7 @@ public class CComporBotiquin : CCompor
     public override void Detach()
     {
         m_pBicho.SetTipoBicho( TipoBicho.TPB_NULL, null );
-        m_pBicho.GetFlagsCogible().Clear((uint)BichoFlagsCogible.COGIBLE_BOTIQUIN);
+        m_pBicho.GetFlagsCogible().Clear(CBicho.TFlagsCoger.FC_BOTIQUIN);
         base.Detach();
     }
     // ****************************************************************************
