@@ -247,7 +247,7 @@ public partial class CBicho : CReceptorMensajes
 
     /// <summary>
     /// Power-of-two masks for what can be picked up, combinable in one uint; bits 1u through
-    /// 4194304u (1u &lt;&lt; 22) are used.
+    /// 16777216u (1u &lt;&lt; 24) are used.
     /// </summary>
     public static class TFlagsCoger
     {
@@ -297,7 +297,11 @@ public partial class CBicho : CReceptorMensajes
 
         public const uint FC_BREADCRUMB = 4194304u;
 
-        public const uint FC_IMPEDIR_COGER_MANUALMENTE_POR_ESTAR_LANZANDOSE = 8388608u;
+        // Set on a molotov while it flies so that no hand picks it up (CComporMolotov); the next free bit.
+        public const uint FC_IMPEDIR_COGER_LANZANDOSE = 8388608u;
+
+        // Read by CAUSoltarEscalaEnrollable for the ladder's carrying side; nothing sets it yet.
+        public const uint FC_FLANCO_IZQ = 16777216u;
     }
 
     /// <summary>
@@ -451,6 +455,9 @@ public partial class CBicho : CReceptorMensajes
         public const uint FL_TARGET_ALIADO_ESPECIAL = 64u;
 
         public const uint FL_TARGET_COMANDO = 128u;
+
+        // A script ally that may be recruited (CAliadoScript): nothing reads it yet; the next free bit.
+        public const uint FL_TARGET_RECLUTABLE_SCRIPT = 256u;
     }
 
     /// <summary>
