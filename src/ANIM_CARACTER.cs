@@ -11,5 +11,7 @@ public enum ANIM_CARACTER
 	ESFUERZO,
 	HERIDO,
 	NEGACION,
-	SIGILO
+	SIGILO,
+	// Count of the animations above (a face sequence holds one of each).
+	TOTAL_ANIMACIONES
 }

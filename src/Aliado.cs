@@ -37,7 +37,11 @@ public class IdAliado
     ID_CANTIDAD    = 12,
     ID_SKULL       = 13,
     ID_CURIE       = 14,
-    ID_COMONDANTE_MERCENARIOS = 15
+    ID_COMONDANTE_MERCENARIOS = 15,
+    ID_ROYAEL      = 16,
+    ID_PANCHO      = 17,
+    ID_ESTEVE      = 18,
+    ID_CAMALEON    = 19
   }
 
   static Dictionary<string, IdAliado.Val> s_stringToIdLookup = null;

@@ -136,11 +136,17 @@ public partial class CBicho : CReceptorMensajes
         FST_ESCALANDO_GANCHO = 41,
         FST_EN_PARACAIDAS = 42,
         FST_SUJETANDO_GANCHO = 43,
+        FST_PARAPETADO_BAJO_CARTUCHO = 44,
+        FST_LANZANDO = 45,
+        FST_LANZANDO_CUCHILLO = 46,
+        FST_LANZANDO_BOTELLA = 47,
+        FST_CEDIENDO_POSICION_ESCALERA = 48,
+        FST_CEDIENDO_POSICION_ESCALERA_POS = 49,
         /// <summary>
-        /// Count marker for the physical states (44); new states go before it so its value keeps
+        /// Count marker for the physical states (50); new states go before it so its value keeps
         /// matching the count.
         /// </summary>
-        NUM_ESTADOS_FISICOS = 44
+        NUM_ESTADOS_FISICOS = 50
     }
 
     /// <summary>
@@ -385,6 +391,10 @@ public partial class CBicho : CReceptorMensajes
         public const uint FL_CUR_TENAZAS = 16384u;
 
         public const uint FL_CUR_DESACTIVABLE = 32768u;
+
+        public const uint FL_CUR_IRREPETIBLE = 65536u;
+
+        public const uint FL_CUR_CHUSMA_BUSCA_INVENTARIO = 131072u;
     }
 
     // Visibility flag numbers (GetFlagsVisibilidad) under the names CMotorPeaton reads: the dead are
@@ -393,6 +403,15 @@ public partial class CBicho : CReceptorMensajes
     public const int FLAG_VISIBILIDAD_MUERTO = (int)TFlagsVisibilidad.FL_VIS_CADAVER;
     public const int FLAG_VISIBILIDAD_BANDO_POLICIAS = 54;
     public const int FLAG_VISIBILIDAD_EN_VENTANA = 55;
+    // Numbers nothing sets yet, read by the medkit cursor, the patrol and the footstep noise: the
+    // next free ones, in the order the code lists them.
+    public const int FLAG_VISIBILIDAD_TODO_PENTRUDO = 56;
+    public const int FLAG_VISIBILIDAD_PAPALARGO = 57;
+    public const int FLAG_VISIBILIDAD_CALLADO = 58;
+    public const int FLAG_VISIBILIDAD_INVISIBLE = 59;
+
+    // Length of a grid graphic's library name (GetGfxEnCuad), the names' usual limit.
+    public const uint CUAD_ID_LIBRERIA = DefineConstants.MAX_LONG_NOMBRE;
 
     public static class TFlagsEspecialesMision
     {
@@ -415,6 +434,10 @@ public partial class CBicho : CReceptorMensajes
         public const uint FL_ESP_EN_HABITACULO = 128u;
 
         public const uint FL_ESP_CURABLE_CON_EL_TIEMPO = 256u;
+
+        public const uint FL_ESP_FINALIZA_DE_MENTIRIJILLA = 512u;
+
+        public const uint FL_ESP_FAZ_MISION = 1024u;
     }
 
     public static class TFlagsFlasheo

@@ -105,7 +105,7 @@ public class CComporTiburon : CCompor
         m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TIBURON);
         m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
 
-        m_pBicho.GetDummy().Anim_SetSecLibre((uint)TAnimation.ANIM_TIBURON_NADAR, -1.0f);
+        m_pBicho.GetDummy().Anim_SetSecLibre((uint)Sequence.SEC_NADAR, -1.0f);
 
         return iRes;
     }
@@ -417,7 +417,7 @@ public class CComporTiburon : CCompor
         }
         else
         {
-            m_pBicho.Anim_SetSecLibre((uint)TAnimation.ANIM_TIBURON_MUERTO, -1.0f, 1.0f);
+            m_pBicho.Anim_SetSecLibre((uint)Sequence.SEC_MORIR_NADANDO_QUIETO, -1.0f, 1.0f);
             SetNuevoEstado(TEstado.ST_MUERTO);
         }
     }
@@ -486,9 +486,9 @@ public class CComporTiburon : CCompor
         m_pBicho.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
         m_pBicho.PonFlagMuerto();
 
-        m_pBicho.Anim_SetSecLibre((uint)TAnimation.ANIM_TIBURON_NOQUEADO, -1.0f, 1.0f);
+        m_pBicho.Anim_SetSecLibre((uint)Sequence.SEC_MORIR_NADANDO, -1.0f, 1.0f);
         // The timer in RunMuriendo is loaded with the sequence length.
-        m_iTimerSecuencia = m_pBicho.Anim_GetLongitudSecuencia((uint)TAnimation.ANIM_TIBURON_NOQUEADO);
+        m_iTimerSecuencia = m_pBicho.Anim_GetLongitudSecuencia((uint)Sequence.SEC_MORIR_NADANDO);
 
         m_pBicho.GetMotor().Muerete();
         DesactivaDummy();

@@ -29,7 +29,7 @@ public class CCursorBotiquinSimple : CCursorLogicoSimple
 		bool bEsSensible=false;
 
 		// Special mission targets are healable only while inert, whatever their side.
-		if(pBicho.GetFlagsEspecialMision().IsSet(CMisiones.FlagsEspecialMision.ESTE_OBJETIVO_NO_ES_NUMERICO_PROGRESIVO))
+		if(pBicho.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
 		{
 			TInfoAliado pInfoAliado=pBicho.GetInfoAliado();
 			if(pInfoAliado!=null &&
@@ -39,7 +39,7 @@ public class CCursorBotiquinSimple : CCursorLogicoSimple
 			}
 		}
 		else if(pBicho.GetTipoBandoInicial()==pBichoSeleccionado.GetTipoBando() ||
-				pBichoSeleccionado.GetFlagsVisibilidad().IsSet((int)CBicho.FlagsVisibilidad.TODO_PENTRUDO))
+				pBichoSeleccionado.GetFlagsVisibilidad().IsSet(CBicho.FLAG_VISIBILIDAD_TODO_PENTRUDO))
 		{
 			if(pBicho.GetVidaActual()!=pBicho.GetVidaInicial() && pBicho.GetTipoBicho()!=TipoBicho.TPB_CHUSMA)
 			{

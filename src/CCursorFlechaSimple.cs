@@ -53,7 +53,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 			TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();	
 						
 			//---
-			if( pInfoAliado.FlagsGenerales.IsSet((uint) TInfoAliado.TFlags.F_ESTA_EN_ESCONDITE ))
+			if( pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ESCONDIDO ))
 			{
 				eCursorGrafico = CursorGrafico.Val.SALIR_ESCONDITE;	
 			}
@@ -126,7 +126,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 						pOrden.m_Modo = TOrdenUsuario.Modo.Val.CORRE;
 					}
 					
-					if (pInfoAliado.FlagsGenerales.IsSet((uint) TInfoAliado.TFlags.F_ESTA_EN_ESCONDITE))
+					if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ESCONDIDO))
 					{
 						CBicho pBichoEscondite = pBichoSeleccionado.GetInfoAliado().pBichoEscondite;
 						
@@ -327,11 +327,11 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 			
 			// The order of these checks sets priority. Aiming through a transfer wins over leaning
 			// out of a window, the gutter, the hideout, the pit and the wall.
-			if (pInfoAliado.FlagsGenerales.IsSet((uint) TInfoAliado.TFlags.F_ESTA_APUNTANDO_POR_TRANSFER))
+			if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_APUNTANDO_POR_VENTANA))
 			{
 				pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_APUNTAR_POR_TRANSFER;
 			}
-			else if (pInfoAliado.FlagsGenerales.IsAnySet((uint) (TInfoAliado.TFlags.F_ESTA_APUNTANDO_POR_VENTANA_L |TInfoAliado.TFlags.F_ESTA_APUNTANDO_POR_VENTANA_B|TInfoAliado.TFlags.F_ESTA_MIRANDO)))
+			else if (pInfoAliado.FlagsGenerales.IsAnySet((TInfoAliado.FL_ASOMADO_A_VENTANA | TInfoAliado.FL_APUNTANDO_POR_VENTANA_A_TRAVES_DE_VENTANA | TInfoAliado.FL_ASOMANDO)))
 			{
 				pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE;	// En el compor decido si es ventana o transfer en función del flag.
 			}
@@ -340,7 +340,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 				// Deja el canalón
 				pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_CANALON;
 			}
-			else if (pInfoAliado.FlagsGenerales.IsSet((uint) TInfoAliado.TFlags.F_ESTA_EN_ESCONDITE))
+			else if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ESCONDIDO))
 			{
 				CBicho pBichoEscondite = pBichoSeleccionado.GetInfoAliado().pBichoEscondite;
 				
@@ -356,7 +356,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 					pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_SAL_DEL_ESCONDITE;
 				}
 			}
-			else if (pInfoAliado.FlagsGenerales.IsSet((uint) TInfoAliado.TFlags.F_ESTA_DENTRO_DE_HOYO))
+			else if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ENTERRADO))
 			{
 				pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_SAL_DEL_HOYO;
 			}

@@ -513,7 +513,7 @@ public partial class CEntePatrulla : CEnte
             case CEvento.TTipoEvento.VDU_CHICA:
                // Targets flagged TV_ES_PAPALARGO do not trigger aiming. The loop keeps reading
                // events instead.
-               if (!m_EventoInteresante.GetBicho().GetFlagsVisibilidad().IsSet((uint)CBicho.TFlagVisibilidad.TV_ES_PAPALARGO))
+               if (!m_EventoInteresante.GetBicho().GetFlagsVisibilidad().IsSet(CBicho.FLAG_VISIBILIDAD_PAPALARGO))
                {
                   QuitaTrazaSegunEstado();
                   EntraEnConflictoApuntando();

@@ -52,7 +52,7 @@ public class CGestorGeneralSecuencias3D
             {
                 pMsbNodeI = pMsb.GetByIndex(x);
                 pSecuenGestor = new TSecuencia3DGestorCompleta();
-                pSecuenGestor.Lista = new CDynamicSet<TSecuencia3DGestor>(TIPO_CARACTER_JUGADOR.TOTAL_ANIMACIONES);
+                pSecuenGestor.Lista = new CDynamicSet<TSecuencia3DGestor>((int)ANIM_CARACTER.TOTAL_ANIMACIONES);
                 // Aspect 0 is the default look, and Set_AspectoSecuencia compares against it to
                 // decide whether the cache must be cleared.
                 pSecuenGestor.Aspecto = 0;  //% Conviene poner un valor coherente
@@ -100,7 +100,7 @@ public class CGestorGeneralSecuencias3D
                     // All animations of one sequence share this single CSecuencia3D, which is why
                     // teardown ends it only once, at index 0.
                     pSecuencia3D.Init(pszAbiPath);
-                    uint iNumAnimSecuen = (uint)(TIPO_CARACTER_JUGADOR.TOTAL_ANIMACIONES);
+                    uint iNumAnimSecuen = (uint)(ANIM_CARACTER.TOTAL_ANIMACIONES);
                     uint i;
                     for (i = 0; i < iNumAnimSecuen; ++i)
                     {

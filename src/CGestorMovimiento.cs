@@ -983,9 +983,9 @@ public class CGestorMovimiento : ISavRWSerialise {
 				&& EsRuidosaPrimitivaActual()
 				&& GetCorriendo()
 				&& m_pBicho.GetBichoHabitaculoEnElQueEsta() == null
-				&& !m_pBicho.GetFlagsEspecialMision().IsSet((uint)CBicho.TFlagsEspMision.FL_FINALIZA_DE_MENTIRIJILLA)
-				&& !m_pBicho.GetFlagsVisibilidad().IsSet( (int)TFlagsVisibilidadBicho.FLBIT_CALLADO)
-				&& !m_pBicho.GetFlagsVisibilidad().IsSet( (int)TFlagsVisibilidadBicho.FLBIT_INVISIBLE)
+				&& !m_pBicho.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_FINALIZA_DE_MENTIRIJILLA)
+				&& !m_pBicho.GetFlagsVisibilidad().IsSet( CBicho.FLAG_VISIBILIDAD_CALLADO)
+				&& !m_pBicho.GetFlagsVisibilidad().IsSet( CBicho.FLAG_VISIBILIDAD_INVISIBLE)
 				&& !m_bNoHagoRuido
 				;
 		}

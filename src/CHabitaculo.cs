@@ -36,6 +36,12 @@ public class CHabitaculo : ISavRWSerialise
         GLOBO ,
         ELEFANTE ,					// Permite cabalgar en elefantes
         CABALLO ,					// Permite cabalgar en caballos
+        // Kinds the console tables name and no data type (CacheStrings) gives yet.
+        ESCUPIDOR ,
+        ASIENTO ,
+        COCHE1 ,
+        COCHE2 ,
+        COCHE3 ,
 
         NUM_TIPOS
     };
@@ -1690,7 +1696,7 @@ public class CHabitaculo : ISavRWSerialise
                 TEstadoInternoGloboAerostatico eEstadoInterno = pBichoInfo.GetEstadoInterno();
                 switch (eEstadoInterno)
                 {
-                    case TEstadoInternoGloboAerostatico.NORMAL:
+                    case TEstadoInternoGloboAerostatico.E_GA_INACTIVO: case TEstadoInternoGloboAerostatico.E_GA_SUBIENDO: case TEstadoInternoGloboAerostatico.E_GA_BAJANDO: case TEstadoInternoGloboAerostatico.E_GA_FLOTANDO: case TEstadoInternoGloboAerostatico.E_GA_YENDO:
                         {
                             if (uNumAliadosVivistosComoAliados > 0)
                             {

@@ -762,9 +762,9 @@ public partial class CInterfazInventario {
                 // Side 0 or either inventory-visibility flag shows the grid as an ally's.
                 // Otherwise it is treated as a non-ally's.
                 if (pBicho.GetTipoBando() == 0 || pBicho.GetFlagsVisibilidad().IsSet(
-                        TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO) ||
+                        (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) ||
                     pBicho.GetFlagsVisibilidad().IsSet(
-                        TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO_ALIADO)) {
+                        (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA)) {
                     m_Modo = CInterfazInventario.TModo.MODO_INVENTARIO_ALIADO;
                 } else {
                     m_Modo = CInterfazInventario.TModo.MODO_INVENTARIO_NOALIADO;
@@ -806,9 +806,9 @@ public partial class CInterfazInventario {
                 }
 
                 if (pBicho.GetTipoBando() == 0 || pBicho.GetFlagsVisibilidad().IsSet(
-                        TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO) ||
+                        (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) ||
                     pBicho.GetFlagsVisibilidad().IsSet(
-                        TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO_ALIADO)) {
+                        (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA)) {
                     m_Modo = CInterfazInventario.TModo.MODO_INVENTARIO_ALIADO;
                 } else {
                     m_Modo = CInterfazInventario.TModo.MODO_INVENTARIO_NOALIADO;
@@ -889,9 +889,9 @@ public partial class CInterfazInventario {
             }
 
             if (pBicho.GetTipoBando() == 0 || pBicho.GetFlagsVisibilidad().IsSet(
-                    TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO) ||
+                    (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) ||
                 pBicho.GetFlagsVisibilidad().IsSet(
-                    TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO_ALIADO)) {
+                    (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA)) {
                 m_Modo = CInterfazInventario.TModo.MODO_INTERCAMBIO_ALIADOS;
             } else {
                 m_Modo = CInterfazInventario.TModo.MODO_INTERCAMBIO_ALIADO_NOALIADO;
@@ -932,9 +932,9 @@ public partial class CInterfazInventario {
             }
 
             if (pBicho.GetTipoBando() == 0 || pBicho.GetFlagsVisibilidad().IsSet(
-                    TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO) ||
+                    (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) ||
                 pBicho.GetFlagsVisibilidad().IsSet(
-                    TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO_ALIADO)) {
+                    (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA)) {
                 m_Modo = CInterfazInventario.TModo.MODO_INTERCAMBIO_ALIADOS;
             } else {
                 m_Modo = CInterfazInventario.TModo.MODO_INTERCAMBIO_ALIADO_NOALIADO;
@@ -3420,9 +3420,9 @@ public partial class CInterfazInventario {
         } else {
             if (pBicho.GetTipoBando() == 0 ||
                 pBicho.GetFlagsVisibilidad().IsSet(
-                    TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO) ||
+                    (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO) ||
                 pBicho.GetFlagsVisibilidad().IsSet(
-                    TFlags<TFlagsVisibilidad>.FLAG_BIT_VISIBLE_INVENTARIO_ALIADO)) {
+                    (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA)) {
                 pszNombreAbi = pBicho.GetToken();
             } else {
                 if (pBicho.GetFlagsVisibilidad().IsSet(

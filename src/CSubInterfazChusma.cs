@@ -577,7 +577,7 @@ public class CSubInterfazChusma : CSubInterfaz
         m_CItemSimple_Iter.Set(m_ListaItems, true); // iterador de items solo para activos
         TInfoAliado pInfoAliado = m_pBichoChusma.GetInfoAliado();
 
-        bool bEsMision = m_pBichoChusma.GetFlagsEspecialMision().IsSet(CBicho.FEM_FLAG_BICHO_FAZ_MISION);
+        bool bEsMision = m_pBichoChusma.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_FAZ_MISION);
         while (!m_CItemSimple_Iter.IsAtEnd)
         {
             CItemSimple pItemSimple = (CItemSimple)m_CItemSimple_Iter;
@@ -602,7 +602,7 @@ public class CSubInterfazChusma : CSubInterfaz
                     (TEstadoControl[] aControles, ref uint puIndex)
     {
         TInfoAliado pInfoAliado = m_pBichoChusma.GetInfoAliado();
-        bool bEsMision = m_pBichoChusma.GetFlagsEspecialMision().IsSet(CBicho.FEM_FLAG_BICHO_FAZ_MISION);
+        bool bEsMision = m_pBichoChusma.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_FAZ_MISION);
 
         m_CItemSimple_Iter.Set(m_ListaItems, true); // iterador de items solo para activos
         while (!m_CItemSimple_Iter.IsAtEnd)

@@ -462,7 +462,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         List<string> actionNames = new List<string>();
         List<TInfoBichoInteresante> infoBichos = new List<TInfoBichoInteresante>();
 
-        if (playerInfoAliado.FlagsPuedeUsar.IsSet((uint)UserFlags.TFlagsUsable.FGU_ES_PARED))
+        if (playerInfoAliado.FlagsPuedeUsar.IsSet(CBicho.TFlagsUsar.FU_FACHADA))
         {
             var sPared = interestingWall.pFachada;
             if(sPared != null)
@@ -534,7 +534,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         List<string> actionNames = new List<string>();
         List<TInfoBichoInteresante> infoBichos = new List<TInfoBichoInteresante>();
 
-        if (playerInfoAliado.FlagsPuedeUsar.IsSet((uint)UserFlags.TFlagsUsable.FGU_ES_VALLA))
+        if (playerInfoAliado.FlagsPuedeUsar.IsSet(CBicho.TFlagsUsar.FU_VALLA))
         {
             CBicho valla = InterestingFence.pValla;
             if (valla != null)
@@ -639,7 +639,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         // A civilian with at most one action gets a switch-character entry, pushed as a null info;
         // OpenActionOverlay must handle null actionInfos for this row.
         if (otherBicho.GetTipoBicho() == TipoBicho.TPB_CHUSMA && possibleActions.Count <= 1 && activeSubInterfaz.GetType() != typeof(CSubInterfazMultiple)
-            && !otherBicho.GetFlagsCursor().IsSet((uint)UserFlags.TFlagsCursor.FGUC_IRREPETIBLE) && !otherBicho.GetFlagsCursor().IsSet((uint)UserFlags.TFlagsCursor.FGUC_CHUSMA_BUSCA_INVENTARIO))
+            && !otherBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_IRREPETIBLE) && !otherBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_CHUSMA_BUSCA_INVENTARIO))
         {
             possibleActions.Add(null);
             actionNames.Add(I2.Loc.LocalizationManager.GetTranslation("ContextStrings/SWITCH_CHARACTER"));
@@ -761,7 +761,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
             case TJVKey.JVK_BOTON_INSIGNIA:
             case TJVKey.JVK_BOTON_PINTALABIOS:
                 if (isEnemyButNotTheSpy(otherBicho) && !otherBicho.EstaMuerto() && !otherBicho.EstaAmordazado() && !otherBicho.EstaAtontado() &&
-                    !otherBicho.EstaDesnudo() && otherBicho.GetFlagsCursor().IsSet((uint)UserFlags.TFlagsCursor.FGUC_OBJETIVO_INSIGNIA))
+                    !otherBicho.EstaDesnudo() && otherBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_DISTRAIBLE))
                 {
                     TInfoUsable tempInfoUsable = new TInfoUsable();
                     tempInfoUsable.Verbo = TOrdenUsuario.Verbo.Val.V_DISTRAE_A_BICHO;
@@ -792,10 +792,10 @@ public class ConsoleInteractionHandler : MonoBehaviour
                 // The medkit skips non-allies (except civilians) and full-health targets unless
                 // the target has the wants-to-be-healed mission flag. A flagged target is healed
                 // only while INERTE.
-                if (((otherBicho.GetTipoBando() != TipoBando.TBA_ALIADO || IdAliado.GetIdAliadoPorBicho(otherBicho) == IdAliado.Val.ID_CHUSMA) && !otherBicho.GetFlagsEspecialMision().IsSet((uint)UserFlags.TFlagsEspecialMision.FGUEM_PERD_QUIERE_SERCURADO))
-                    || (otherBicho.GetPorcentajeVida() == 100 && !otherBicho.GetFlagsEspecialMision().IsSet((uint)UserFlags.TFlagsEspecialMision.FGUEM_PERD_QUIERE_SERCURADO)))
+                if (((otherBicho.GetTipoBando() != TipoBando.TBA_ALIADO || IdAliado.GetIdAliadoPorBicho(otherBicho) == IdAliado.Val.ID_CHUSMA) && !otherBicho.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
+                    || (otherBicho.GetPorcentajeVida() == 100 && !otherBicho.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO)))
                     break;
-                if(otherBicho.GetFlagsEspecialMision().IsSet((uint)UserFlags.TFlagsEspecialMision.FGUEM_PERD_QUIERE_SERCURADO) && otherBicho.GetInfoAliado().EstadoSalud != TEstadoSalud.INERTE)
+                if(otherBicho.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO) && otherBicho.GetInfoAliado().EstadoSalud != TEstadoSalud.INERTE)
                 {
                     break;
                 }
@@ -1271,10 +1271,10 @@ public class ConsoleInteractionHandler : MonoBehaviour
         }
         // Peek and watch flags override the verb picked by state, and an active distraction
         // overrides them both; the last matching rule wins.
-        if (pInfoAliado.FlagsGenerales.IsAnySet((uint)UserFlags.TFlagsGenerales.FGU_ASOMADO_A_VENTANA
-            | (uint)UserFlags.TFlagsGenerales.FGU_ASOMADO_EN_EXTERIOR
-            | (uint)UserFlags.TFlagsGenerales.FGU_VIGILANDO_VENTANA
-            | (uint)UserFlags.TFlagsGenerales.FGU_VIGILANDO_PUERTA))
+        if (pInfoAliado.FlagsGenerales.IsAnySet(TInfoAliado.FL_ASOMADO_A_VENTANA
+            | TInfoAliado.FL_ASOMANDO
+            | TInfoAliado.FL_APUNTANDO_POR_VENTANA
+            | TInfoAliado.FL_ASOMADO_A_PUERTA))
         {
             if (pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_PASANDO_CABLE)
                 tOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE_A_TRANSFER_EN_CABLE;

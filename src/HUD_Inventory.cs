@@ -553,7 +553,7 @@ public class HUD_Inventory : MonoBehaviour
 				}
 			}
 		}
-		else if (Globals.g_pInventario.GetInterfazInventario().GetCurrentState() == CInterfazInventario.TEstado.CONTENIDO_INVENTARIO)
+		else if (Globals.g_pInventario.GetInterfazInventario().GetCurrentState() == CInterfazInventario.TEstado.NEUTRO)
 		{
             UnityEngine.Debug.Log("[ADF] PickupItem 2");
             InventoryItemData bonusItem = m_highlightedPanel.FindInventoryItemInstance(m_highlightedGridRef);

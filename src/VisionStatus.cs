@@ -119,7 +119,7 @@ public enum TAspectosCaras3D
 
 };
 
-public enum TEstadoInternoGloboAerostatico { E_GA_INACTIVO, E_GA_SUBIENDO, E_GA_BAJANDO, E_GA_FLOTANDO, E_GA_YENDO };
+public enum TEstadoInternoGloboAerostatico { E_GA_INACTIVO, E_GA_SUBIENDO, E_GA_BAJANDO, E_GA_FLOTANDO, E_GA_YENDO, ASPAS_ROTAS_Y_NO_LE_VEN_BICHO, ASPAS_ROTAS_Y_ME_ACABAN_DE_VER, ATADO_Y_ME_ACABAN_DE_VER, CONTINUO_ME_NECESITA_VISIBLE };
 
 public enum TEstadoPublicoGloboAerostatico { E_ACTIVO, E_CUMPLIDO, E_FALLADO };
 
@@ -558,6 +558,11 @@ public enum TFlagsCombinacionesDisponible
 	FL_DISP_PASANDO_CABLE = 0x4000,
 	FL_DISP_ESCALANDO = 0x8000,
 	FL_DISP_FUERA_DE_RANGO = 0x10000,
+	// Situation masks the console item table (TablasConsolas) combines: weapons in the normal
+	// situation, the rifle swimming too, and out of the water for the diving suit.
+	FL_SIEMPRE_COMBAT_Y_ARMAS = FL_TODOS_DISP,
+	FL_SIEMPRE_COMBAT_Y_NADANDO = FL_TODOS_DISP | FL_DISP_NADANDO,
+	FL_DISP_EMERGIDO = FL_TODOS_DISP,
 };
 
 // Funciones de script invocables. Se identifican por un ID del tipo enum y se incluyen en la tabla
