@@ -163,11 +163,11 @@ public class CComporVapor : CCompor
                 // transitable when steam began. A sector that was already blocked stays blocked.
                 if ((m_uFlags & F_SECTOR_ERA_TRANSITABLE) != 0)
                 {
-                    Globals.g_pMundo.GetCambiaSectores().DesactivaFlags(m_pBicho.GetSector(), DatosConst.SECFLAG_NO_TRANSITABLE);
+                    Globals.g_pMundo.GetCambiaSectores().DesactivaFlags(m_pBicho.GetSector(), TSECS.TSEC_CP_TOHIS);
                 }
                 // The vent leaves the LSTAVG_ZVALLAS list while inactive and rejoins it in
                 // E_VAPOR_CRECE.
-                Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)TipoListaBichos.LSTAVG_ZVALLAS, true);
+                Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_ESQU, true);
                 m_pBicho.SetPintable(false);
                 // Clearing F_MSJ_INTERRUPTOR_USADO here discards any switch message received
                 // during the fade-out, so it does not restart the steam at once.
@@ -175,7 +175,7 @@ public class CComporVapor : CCompor
                 BorraListaBichos();
                 break;
             case E_VAPOR_CRECE:
-                Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)TipoListaBichos.LSTAVG_ZVALLAS, true);
+                Globals.g_pMundo.MeteBichoEnListas(m_pBicho, (uint)CEstadoListas.FlagsListasBichos.FL_LISTA_ESQU, true);
                 m_uFlags |= F_TEST_COLISIONES;
                 if (Globals.g_pMundo.EsVisibleEscenario(m_pBicho.m_nEscenario))
                 {
@@ -288,7 +288,7 @@ public class CComporVapor : CCompor
                 // outer test is false.
                 if (m_uTimer >= FRAMES_PARA_NO_TRANSITABLE)
                 {
-                    Globals.g_pMundo.GetCambiaSectores().ActivaFlags(m_pBicho.GetSector(), DatosConst.SECFLAG_NO_TRANSITABLE);
+                    Globals.g_pMundo.GetCambiaSectores().ActivaFlags(m_pBicho.GetSector(), TSECS.TSEC_CP_TOHIS);
                 }
             }
         }
