@@ -20,7 +20,8 @@ public class CGestorAplicacion {
         // runs them itself, so they come after the game's own modes, in the order the code lists them.
         MODO_PREFERENCIAS_IMAGEN,
         MODO_PREFERENCIAS_SONIDO,
-        MODO_PREFERENCIAS_CONTROLES
+        MODO_PREFERENCIAS_CONTROLES,
+        MODO_DEBRIEFINGFINAL
     };
 
     public enum TipoCpu {
