@@ -362,7 +362,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 			}
 			else if (pBichoSeleccionado.GetEstadoFisico() == CBicho.TEstadoFisico.FST_PEGADO_PARED)
 			{
-				if(pInfoAliado != null && pInfoAliado.FlagsGenerales.IsSet((uint) TInfoAliado.TFlags.F_CONSIGO_NO_IR_PEGADO_PARED))
+				if(pInfoAliado != null && pInfoAliado.FlagsGenerales2.IsSet(TInfoAliado.FL_CONSIGO_NO_IR_PEGADO_PARED))
 				{
 					pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DESPEGATE_DE_PARED;
 				}

@@ -940,7 +940,7 @@ public class CDetectorColisiones {
                     pSector.GetMapa().GetHashBichos().InsertaBicho(pBicho); /* Reinsertado */
 
                     /* Además, comprobamos si algún bicho se ha metido en un volumen de colisión de mapa */
-                    if ((pSector.GetFlags() & ((uint)(EESFlags.ESF_COLISION_DURA | EESFlags.ESF_RAYO_DE_LUZ))) != 0) {
+                    if (pSector.EsProximamenteIntransitable()) {
                         TSector pSectorEscape = Globals.g_pMundo.GetSectorEscapeDeSectorConBichos(pSector);
                         if (pSectorEscape != null) {
                             pMotor.SalteDeSectorPuerta(pSectorEscape);

@@ -9,6 +9,8 @@ public class CEscenarioMundoVisual
 	public const uint TYPE_MASK = 15u;
 	public const uint FLAG_INITIALIZED = 16u;
 	public const uint FLAG_LOADED = 32u;
+	// What the scene descriptions ask InitFondo3d for: lighting, and a background still to be loaded.
+	public enum Flags : uint { ILUMINACION = 1u, FONDO_3D_PROVISORIO = 2u }
 
 	public bool m_bNevando = false;
 	public bool m_bLloviendo = false;

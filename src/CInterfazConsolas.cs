@@ -2849,7 +2849,7 @@ public class CInterfazConsolas
 		switch (pBichoSel.GetEstadoFisico())
 		{
 			default:
-				if (pBichoSel.GetInfoAliado().FlagsGenerales.IsAnySet((uint)(TInfoAliado.TFlagGeneral.FLG_AESPERAS_ASOMARTE | TInfoAliado.TFlagGeneral.FLG_PONTE_DE_ESPALDAS)))
+				if (pBichoSel.GetInfoAliado().FlagsGenerales.IsAnySet(TInfoAliado.FL_ASOMANDO | TInfoAliado.FL_ESTOY_APOSTADO))
 				{
 					pResult = BichoInteresanteAsomado;
 				}

@@ -133,6 +133,7 @@ public class TInfoAliado
     public const uint FL_GESTIONANDO_PUNTO_2_TRAMPA_CABLE = 0x8000;
     public const uint FL_RATA_ACTIVA = 0x10000;
     public const uint FL_ESFUERZO_SUJETANDO_GANCHO = 0x20000;
+    public const uint FL_CONSIGO_NO_IR_PEGADO_PARED = 0x40000;
 
     /// <summary>
     /// Masks for FlagsPuedo. Same overlap rule: 0x1 here and 0x1 in the other two sets are

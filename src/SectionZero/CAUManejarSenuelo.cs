@@ -150,7 +150,7 @@ namespace SectionZero
         // The far flag is cleared only when the decoy lies loose in the scene.
         if (pInfoActivador.pSenuelo.GetBichoContenedorEnElQueEsta() == null)
 		{
-		  	pInfoAliado.FlagsLleva.ClearFlagNum((uint)EFlagsLleva.TLE_ENCENDEDOR_LEJANO);
+		  	pInfoAliado.FlagsGenerales2.Clear(TInfoAliado.FL_SENUELO_ON_FUERA_RANGO | TInfoAliado.FL_SENUELO_OFF_FUERA_RANGO);
 		
 		  	TDecoyInfo pInfoDecoy = (TDecoyInfo) pInfoActivador.pSenuelo.GetInfoEspecial();
 		  	// Compares squared distance, so 360000 means within 600 units, and only in the same
