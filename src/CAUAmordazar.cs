@@ -274,9 +274,9 @@ public class CAUAmordazar : CAcUsuario
 		// IsSet is given all three flags at once, so the target must be visible, perceived by
 		// sight and inside the vision cone; a null target fails.
 		return (null != m_pEnemigo) && m_pEnemigo.GetFlagsVisibilidad().IsSet(
-			(uint)CBichoComportamiento.TFlagsVisibilidad.Val.V_VISIBLE |
-			(uint)CBichoComportamiento.TFlagsVisibilidad.Val.T_PERCIBIDO_VISION |
-			(uint)CBichoComportamiento.TFlagsVisibilidad.Val.T_DENTRO_DE_CONO_VISION);
+			(int)CFlagsVisibilidad.TFlagVisibilidad.V_VISIBLE) && m_pEnemigo.GetFlagsVisibilidad().IsSet(
+			(int)CFlagsVisibilidad.TFlagVisibilidad.T_PERCIBIDO_VISION) && m_pEnemigo.GetFlagsVisibilidad().IsSet(
+			(int)CFlagsVisibilidad.TFlagVisibilidad.T_DENTRO_DE_CONO_VISION);
 	}
 	private void BorraVars()
 	{

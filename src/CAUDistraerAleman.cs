@@ -254,11 +254,11 @@ public class CAUDistraerAleman : CAcUsuario
 	  base.RellenaInfoAliado ( pInfoAliado );
 	  if ( m_pComporUsuario.GetFlagsUsuario().IsSet(CComporUsuario.TFlagsUsuario.Val.FU_ESCONDIDO) )
 	  {
-	    pInfoAliado.FlagsLleva.SetFlagNum ( (UInt32)TInfoAliado_LLEVA.ESCONDIDO );
+	    pInfoAliado.FlagsGenerales.Set ( TInfoAliado.FL_ESCONDIDO );
 	  }
 	  if ( m_pComporUsuario.GetFlagsUsuario().IsSet(CComporUsuario.TFlagsUsuario.Val.FU_EN_ACCION_CUERPO_A_CUERPO) )
 	  {
-	    pInfoAliado.FlagsLleva.SetFlagNum ( (UInt32)TInfoAliado_LLEVA.CCUERPO );
+	    pInfoAliado.FlagsGenerales2.Set ( TInfoAliado.FL_CCUERPO );
 	  }
   }
   

@@ -554,7 +554,7 @@ public class CAULanzarGranada : CAcUsuario
         // leaned out of, unless the character is picking something up. Then comes the sibling of
         // the transfer window, when throwing through a window. Otherwise the character's own
         // position is used.
-        if (pInf.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMADO_A_VENTANA) && !pInf.FlagsGenerales.IsSet(TInfoAliado.TFlagsGenerales.COGIENDO_BICHO))
+        if (pInf.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMADO_A_VENTANA) && !pInf.FlagsGenerales2.IsSet(TInfoAliado.FL_COGIENDO_BICHO))
         {
             CBicho pHermano = m_pBicho.GetBichoVentanaAsomado();
             if (pHermano != null)

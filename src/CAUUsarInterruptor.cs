@@ -227,7 +227,7 @@ public class CAUUsarInterruptor : CAcUsuario
 
       if (m_uEstado == TEstado.E_USANDO_INTERRUPTOR)
       {
-        _pInfoAliado.FlagsGenerales.Set(TInfoAliado.TMascara.FLAG_ESTA_USANDO_INTERRUPTOR);
+        _pInfoAliado.FlagsGenerales2.Set(TInfoAliado.FL_ESTA_USANDO_INTERRUPTOR);
       }
     }
   }

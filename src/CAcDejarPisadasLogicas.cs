@@ -47,7 +47,7 @@ public class CAcDejarPisadasLogicas : CAccion
 		TSector pSector = m_pBicho.GetSector();
 		CMotor pMotor = m_pBicho.GetMotor();
 		if (pSector != null && pMotor != null && pSector.EsTransitable() //
-		    && (!m_pBicho.GetFlagsVisibilidad().IsSet((uint)CBicho.Esta.Man_out)) && (pMotor.GetVel() != 0) //
+		    && (!m_pBicho.GetFlagsVisibilidad().IsSet((int)CFlagsVisibilidad.TFlagVisibilidad.Man_out)) && (pMotor.GetVel() != 0) //
 		    && !(m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_QUE_NO_DEJA_HUELLAS)) && estado_fisico_es_valido(m_pBicho.GetEstadoFisico()))
 		{
 			TVector3 NewPos = m_pBicho.m_DescPos.Posicion;

@@ -351,7 +351,7 @@ public partial class CAlemanScript : CCompor
                         && (GlobalMembers.Dist2Vector(pCadaver.GetPos(), pBichoCentro.GetPos()) < 1600f))
                     {
                         // Si se cumplen las dos condiciones anteriores, se añade el cadáver a la lista de cadáveres posibles.
-                        pCadaver.RecibeMensaje((int)TipoMensajeBicho.TMSG_ALEMAN_HEMOS_LLEGADO_A_CADAVER, new MsgTypeContainer((int)CCadaver.TEstado.TE_PDE_SER_ATENDIDO));
+                        pCadaver.RecibeMensaje((int)TMensaje.TMSG_ALEMAN_HEMOS_LLEGADO_A_CADAVER, new MsgTypeContainer((int)CCadaver.TEstado.TE_PDE_SER_ATENDIDO));
                         pSentidos.SetCadaverAtendido(pCadaver);
                     }
                 }

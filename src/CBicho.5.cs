@@ -926,7 +926,7 @@ public partial class CBicho : CReceptorMensajes {
 		bool bSoltarDialogo = bForzar;
 		if(!bSoltarDialogo && !bMostradoHastaAhora) {
 			// Solo para CLASE_DE_BICHOS_COGIBLES (no armas):
-			if(GetFlagsCogible().GetVal()>0 && !GetFlagsCogible().IsSet(CogibleFlags.TCOGF_ARMA_DESARMADA) && !GetFlagsCogible().IsSet(CogibleFlags.TCOGF_INTELIGENCIA) && !GetFlagsCogible().IsSet(CogibleFlags.TCOGF_APROX_CARGASPESA) && !GetFlagsCogible().IsSet(CogibleFlags.TCOGF_ARMABLE) && !GetFlagsCogible().IsSet(CogibleFlags.TCOGF_MISION)) {
+			if(GetFlagsCogible().GetVal()>0 && !GetFlagsCogible().IsSet(TFlagsCoger.FC_ARMA) && !GetFlagsCogible().IsSet(TFlagsCoger.TCOGF_INTELIGENCIA) && !GetFlagsCogible().IsSet(TFlagsCoger.FC_TRANSPORTABLE) && !GetFlagsCogible().IsSet(TFlagsCoger.TCOGF_ARMABLE) && !GetFlagsCogible().IsSet(TFlagsCoger.TCOGF_MISION)) {
 				bSoltarDialogo = true;
 			}
 		}

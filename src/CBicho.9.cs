@@ -84,6 +84,19 @@ public partial class CBicho : CReceptorMensajes
         COLORPUNTOLIBRETA_ULTIMO = 9
     }
 
+    // Notebook bits read from the list word (CEstadoListas) by GetColorPuntoLibreta, above its list
+    // bits (0x1FF); nothing sets them yet.
+    public enum TEstadoItemLibreta
+    {
+        LIBRETA_ACTIVO = 0x200
+    }
+
+    public enum TFlagsLibreta
+    {
+        SCRIPT_OBJETO_INTERESANTE = 0x400,
+        BICHO_INTERESANTE = 0x800
+    }
+
     public class TInfoColorPuntoLibreta
     {
         public TColorPuntoLibreta Color;
@@ -233,6 +246,9 @@ public partial class CBicho : CReceptorMensajes
         public const uint FL_ALEMAN_EN_INVASION = 16u;
 
         public const uint FL_IGNORAR_PARA_CRC = 32u;
+
+        // A dummy whose senses, motor and animation stay still (CBicho.Run); TFlags is full.
+        public const uint BICHO_FLAG_NERVIO_DUMMY = 64u;
     }
 
     /// <summary>
@@ -302,6 +318,22 @@ public partial class CBicho : CReceptorMensajes
 
         // Read by CAUSoltarEscalaEnrollable for the ladder's carrying side; nothing sets it yet.
         public const uint FC_FLANCO_IZQ = 16777216u;
+
+        // Kinds kept out of the first-pick-up explanation (CBicho.SacaExplicacionBichoSiTipoNoExplicado,
+        // CMundo's explained-types pass); nothing sets them yet. The word is full after these.
+        public const uint TCOGF_INTELIGENCIA = 33554432u;
+
+        public const uint TCOGF_ARMABLE = 67108864u;
+
+        public const uint TCOGF_MISION = 134217728u;
+
+        public const uint BFLAGCG_To_Ramasear = 268435456u;
+
+        public const uint BFLAGCG_ImpedirRamaseoEnCfg = 536870912u;
+
+        public const uint BFLAGCG_EncimaMesa = 1073741824u;
+
+        public const uint BFLAGCG_DisimuladoCon_CanCab_o_Similar = 2147483648u;
     }
 
     /// <summary>

@@ -663,7 +663,7 @@ public partial class CBicho : CReceptorMensajes
     /// </summary>
     public void Run()
     {
-        if (!m_Flags.IsSet((uint)TFlags.BICHO_FLAG_NERVIO_DUMMY))
+        if (!m_Flags2.IsSet((uint)TFlags2.BICHO_FLAG_NERVIO_DUMMY))
         {
             if (m_pMotor != null) m_pMotor.Run();
             if (m_pVista != null)
@@ -685,7 +685,7 @@ public partial class CBicho : CReceptorMensajes
 
         if (m_pCompor != null) m_pCompor.Run();
 
-        if (!m_Flags.IsSet((uint)TFlags.BICHO_FLAG_NERVIO_DUMMY))
+        if (!m_Flags2.IsSet((uint)TFlags2.BICHO_FLAG_NERVIO_DUMMY))
         {
             ComprobacionesRespectoAFocos();
 
@@ -783,7 +783,7 @@ public partial class CBicho : CReceptorMensajes
     {
         bool bRet = false;
         bool bFlasheable = false;
-        if (!m_Flags.IsSet((uint)TFlags.BICHO_FLAG_NERVIO_DUMMY))
+        if (!m_Flags2.IsSet((uint)TFlags2.BICHO_FLAG_NERVIO_DUMMY))
         {
             bFlasheable = ComprobacionesFlasheable();
 

@@ -577,7 +577,7 @@ public class CChumi_HuidaHidroavion : CChuminada
 		bool flag = bichoPorToken != null;
 		if (flag)
 		{
-			bichoPorToken.RecibeMensaje(CBicho.EInput.EST_Wallow_Bk, null);
+			bichoPorToken.RecibeMensaje((int)TMensaje.EST_Wallow_Bk, null);
 		}
 	}
 

@@ -844,7 +844,7 @@ public class CComporCanionEstatico
     {
         bool _bEstaDentro = true;
         CVolColisionPoligonal _pColPoli = ((m_pBicho != null) ? m_pBicho.GetVolColision() : null) as CVolColisionPoligonal;
-        if (IsOk() && m_pBicho != null && _pColPoli != null && _pColPoli.GetFormaVolumen() != TVolColision.TPG_OCAEDRO)
+        if (IsOk() && m_pBicho != null && _pColPoli != null && _pColPoli.GetFormaVolumen() != CVolColision.FormaVolumen.TPG_OCAEDRO)
         {
             TVector2 _v2Pos = new TVector2(pPos.x, pPos.y);
             _bEstaDentro = _pColPoli.GetPolyMundo(m_pBicho.GetPos(), m_pBicho.GetAngulo()).IsInside(_v2Pos);

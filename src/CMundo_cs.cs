@@ -513,11 +513,11 @@ public partial class CMundo
         bool bRecogidoPorAliado = false;
 
         // Vemos si el bicho lo lleva un aliado o es un bicho que recogen los aliados
-        if (!(pActualBicho.GetFlagsCogible().IsSet(TBichoFlagsCogible.BFLAGCG_To_Ramasear)
-              || pActualBicho.GetFlagsCogible().IsSet(TBichoFlagsCogible.BFLAGCG_ImpedirRamsaeoTirado)
-              || pActualBicho.GetFlagsCogible().IsSet(TBichoFlagsCogible.BFLAGCG_ImpedirRamaseoEnCfg)
-              || pActualBicho.GetFlagsCogible().IsSet(TBichoFlagsCogible.BFLAGCG_EncimaMesa)
-              || pActualBicho.GetFlagsCogible().IsSet(TBichoFlagsCogible.BFLAGCG_DisimuladoCon_CanCab_o_Similar))
+        if (!(pActualBicho.GetFlagsCogible().IsSet(CBicho.TFlagsCoger.BFLAGCG_To_Ramasear)
+              || pActualBicho.GetFlagsCogible().IsSet(CBicho.TFlagsCoger.FC_IMPEDIR_COGER_LANZANDOSE)
+              || pActualBicho.GetFlagsCogible().IsSet(CBicho.TFlagsCoger.BFLAGCG_ImpedirRamaseoEnCfg)
+              || pActualBicho.GetFlagsCogible().IsSet(CBicho.TFlagsCoger.BFLAGCG_EncimaMesa)
+              || pActualBicho.GetFlagsCogible().IsSet(CBicho.TFlagsCoger.BFLAGCG_DisimuladoCon_CanCab_o_Similar))
              && pActualBicho.GetBichoContenedorEnElQueEsta() != null)
         {
           CBicho pContenedorOri = pActualBicho.GetBichoContenedorEnElQueEsta();

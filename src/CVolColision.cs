@@ -14,7 +14,9 @@ public class CVolColision
 		FORMAVOL_GENERICO,
 		FORMAVOL_CILINDRICO,
 		FORMAVOL_POLIGONAL,
-		FORMAVOL_PUNTUAL
+		FORMAVOL_PUNTUAL,
+		// The octahedron that the static cannon's firing test lets through (CComporCanionEstatico).
+		TPG_OCAEDRO
 	}
 
 	private enum TLado

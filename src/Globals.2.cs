@@ -36,6 +36,7 @@ public static class Globals
 	public static CGestionEspecialMouse g_pGestionEspecialMouse;
 	public static CInfoJuegoParticular g_pInfoJuegoParticular;
 	public static CMundo g_pMundo;
+	public static CGestorSenyales g_pGestorSenyales = new CGestorSenyales();
 
     public static CGestorStr g_pGestorStrMision;
     public static CRecursosEfectosEspeciales g_RecursosEfectosEspeciales;

@@ -133,6 +133,11 @@ public class TInfoAliado
     public const uint FL_GESTIONANDO_PUNTO_2_TRAMPA_CABLE = 0x8000;
     public const uint FL_RATA_ACTIVA = 0x10000;
     public const uint FL_ESFUERZO_SUJETANDO_GANCHO = 0x20000;
+    // Picking something up (read by CAULanzarGranada), using a switch (CAUUsarInterruptor) and
+    // hand-to-hand action (CAUDistraerAleman): FlagsGenerales is full, so they live here.
+    public const uint FL_COGIENDO_BICHO = 0x40000;
+    public const uint FL_ESTA_USANDO_INTERRUPTOR = 0x80000;
+    public const uint FL_CCUERPO = 0x100000;
 
     /// <summary>
     /// Masks for FlagsPuedo. Same overlap rule: 0x1 here and 0x1 in the other two sets are
