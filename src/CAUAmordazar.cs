@@ -271,7 +271,7 @@ public class CAUAmordazar : CAcUsuario
 	#region Funciones privadas
 	private bool puedoAmordazar()
 	{
-		// IsSet is given all three flags at once, so the target must be visible, perceived by
+		// All three flags must be set (one IsSet each, as they are bit numbers), so the target must be visible, perceived by
 		// sight and inside the vision cone; a null target fails.
 		return (null != m_pEnemigo) && m_pEnemigo.GetFlagsVisibilidad().IsSet(
 			(int)CFlagsVisibilidad.TFlagVisibilidad.V_VISIBLE) && m_pEnemigo.GetFlagsVisibilidad().IsSet(
