@@ -255,6 +255,8 @@ public partial class CBicho : CReceptorMensajes
 
         // A dummy whose senses, motor and animation stay still (CBicho.Run); TFlags is full.
         public const uint BICHO_FLAG_NERVIO_DUMMY = 64u;
+
+        public const uint FL_PISTA_VIRTUAL_HECHA_OBJET_PARA_TRAZA = 128u;
     }
 
     /// <summary>

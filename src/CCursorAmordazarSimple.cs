@@ -20,13 +20,13 @@ public class CCursorAmordazarSimple : CCursorLogicoSimple {
 	}
 
 	/// <summary>
-	/// Both visibility flags must be set, as IsSet is given their combined value. A conscious but
-	/// dead-flagged unit is already rejected by the first check.
+	/// A live, conscious soldier or patrol shows as one (bits 0 and 3, as the sticking cursor reads
+	/// them); a dead-flagged unit is already rejected by the first check.
 	/// </summary>
 	public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) {
 		if (!pBicho.EstaMuertoOMuriendo()) {
 			if ((pBicho.GetTipoBicho() == TipoBicho.TPB_SOLDADO) || (pBicho.GetTipoBicho() == TipoBicho.TPB_PATRULLERO)) {
-				return (pBicho.GetFlagsVisibilidad().IsSet(CBichoFlagsVisibilidad.FL_VIVO | CBichoFlagsVisibilidad.FL_CONSCIENTE));
+				return (pBicho.GetFlagsVisibilidad().IsSet(0) || pBicho.GetFlagsVisibilidad().IsSet(3));
 			}
 		}
 		return (false);

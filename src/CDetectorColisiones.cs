@@ -947,11 +947,11 @@ public class CDetectorColisiones {
                         }
                     }
                 }
-                else if (pBicho.GetFlags().IsSet((uint)TEBicho.EB_PISTA_VIRTUAL_HECHA_OBJET_PARA_TRAZA)) {
+                else if (pBicho.GetFlags2().IsSet(CBicho.TFlags2.FL_PISTA_VIRTUAL_HECHA_OBJET_PARA_TRAZA)) {
                     m_BichosNoPeatones.Inserta(pBicho);
                     // The flag is consumed, so the bicho goes back to the other sets next frame
                     // unless it is set again.
-                    pBicho.GetFlags().Clear((uint)TEBicho.EB_PISTA_VIRTUAL_HECHA_OBJET_PARA_TRAZA);
+                    pBicho.GetFlags2().Clear(CBicho.TFlags2.FL_PISTA_VIRTUAL_HECHA_OBJET_PARA_TRAZA);
                 }
                 else if (pBicho.GetTipoBicho() == TipoBicho.TPB_PISTA) {
                     m_BichosNoPeatonesParaliticos_SoloColisionanConAliados.Inserta(pBicho);
