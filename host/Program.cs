@@ -18,7 +18,10 @@ static class Program
         Directory.CreateDirectory(Application.persistentDataPath);
         int frames = args.Length > 2 ? int.Parse(args[2]) : 60;
 
-        new GameObject("OriginalGame").AddComponent<OriginalGame>();
+        // The first scene's game object: its default preferences, then the game itself.
+        GameObject game = new GameObject("OriginalGame");
+        game.AddComponent<GameDefaultPrefs>();
+        game.AddComponent<OriginalGame>();
         EngineLoop.RunFrames(frames);
         return 0;
     }

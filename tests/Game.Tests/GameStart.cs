@@ -20,7 +20,9 @@ static class GameStart
 		Application.streamingAssetsPath = Path.Combine(root, "data");
 		Application.persistentDataPath = Path.Combine(root, "persistent");
 		Directory.CreateDirectory(Application.persistentDataPath);
-		new GameObject("OriginalGame").AddComponent<OriginalGame>();
+		GameObject game = new GameObject("OriginalGame");
+		game.AddComponent<GameDefaultPrefs>();
+		game.AddComponent<OriginalGame>();
 		EngineLoop.RunFrames(2);
 	}
 }
