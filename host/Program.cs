@@ -18,7 +18,10 @@ static class Program
         Directory.CreateDirectory(Application.persistentDataPath);
         int frames = args.Length > 2 ? int.Parse(args[2]) : 60;
 
-        // The first scene's game object: its default preferences, then the game itself.
+        // The first scene's camera and game object (its default preferences, then the game itself).
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
         GameObject game = new GameObject("OriginalGame");
         game.AddComponent<GameDefaultPrefs>();
         game.AddComponent<OriginalGame>();

@@ -20,6 +20,9 @@ static class GameStart
 		Application.streamingAssetsPath = Path.Combine(root, "data");
 		Application.persistentDataPath = Path.Combine(root, "persistent");
 		Directory.CreateDirectory(Application.persistentDataPath);
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
 		GameObject game = new GameObject("OriginalGame");
 		game.AddComponent<GameDefaultPrefs>();
 		game.AddComponent<OriginalGame>();
