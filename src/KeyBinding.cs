@@ -20,14 +20,23 @@ public class KeyBind
     /// Delegates default to the shared handlers, so each binding calls them unless it is
     /// reassigned.
     /// </summary>
-    public System.Action<TJVKey[]> ExecuteJvkeyAction = KeyBindActions.UseJVKey;
+    [NonSerialized] public System.Action<TJVKey[]> ExecuteJvkeyAction = KeyBindActions.UseJVKey;
 
     public bool characterSelect = false;
     public IdAliado.Val characterID;
-    public System.Action<IdAliado.Val> ExecuteCharSelectAction = KeyBindActions.ChangeCharacter;
+    [NonSerialized] public System.Action<IdAliado.Val> ExecuteCharSelectAction = KeyBindActions.ChangeCharacter;
     public bool openManual = false;
-    public System.Action openNotebook = KeyBindActions.OpenNotebookContentPage;
+    [NonSerialized] public System.Action openNotebook = KeyBindActions.OpenNotebookContentPage;
     public bool Zoom = false;
+
+    // Delegates are not saved (the load refuses them), so a loaded binding gets the shared handlers back.
+    [System.Runtime.Serialization.OnDeserialized]
+    void RestoreActions(System.Runtime.Serialization.StreamingContext context)
+    {
+        ExecuteJvkeyAction = KeyBindActions.UseJVKey;
+        ExecuteCharSelectAction = KeyBindActions.ChangeCharacter;
+        openNotebook = KeyBindActions.OpenNotebookContentPage;
+    }
 }
 
 [Serializable]
