@@ -616,8 +616,8 @@ public partial class CBicho : CReceptorMensajes
         bFound = false;
         if (pszString != null)
         {
-            // 131 entries of s_aTablaStringsTPB are searched.
-            while (i < 131 && !bFound)
+            // Every entry of s_aTablaStringsTPB is searched.
+            while (i < s_aTablaStringsTPB.Length && !bFound)
             {
                 if (Base.EqualStringNoCase(pszString, s_aTablaStringsTPB[i].pszString))
                 {
