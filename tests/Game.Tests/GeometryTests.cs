@@ -37,3 +37,18 @@ public class GeometryTests
 		Assert.Equal(-5f, Geometry.geom2d_signed_dist_point_to_segment(-3f, -4f, 0f, 0f, 4f, 0f));
 	}
 }
+
+public class VectorTests
+{
+	[Fact]
+	public void AQuarterTurnTakesXOntoYAndTheCrossProductFollowsTheRightHand()
+	{
+		TVector3 d = new TVector3();
+		GlobalMembers.AddRotatedVectorZ(ref d, new TVector3(10f, 0f, 1f), new TVector3(2f, 0f, 3f), 0f, 1f);
+		Assert.Equal((10f, 2f, 4f), (d.x, d.y, d.z));
+		GlobalMembers.RotateVectorZ(ref d, new TVector3(0f, 2f, 3f), 0f, 1f);
+		Assert.Equal((-2f, 0f, 3f), (d.x, d.y, d.z));
+		GlobalMembers.CrossProdVector(ref d, new TVector3(1f, 0f, 0f), new TVector3(0f, 1f, 0f));
+		Assert.Equal((0f, 0f, 1f), (d.x, d.y, d.z));
+	}
+}
