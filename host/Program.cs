@@ -25,7 +25,31 @@ static class Program
         GameObject game = new GameObject("OriginalGame");
         game.AddComponent<GameDefaultPrefs>();
         game.AddComponent<OriginalGame>();
+        FrontEnd();
         EngineLoop.RunFrames(frames);
         return 0;
+    }
+
+    // The first scene's front end: the objects its MonoBehaviours look up, with the components
+    // their code needs, and the FEManager's menus (direct children holding a CanvasGroup).
+    public static void FrontEnd()
+    {
+        new GameObject("CommonPersistent").AddComponent<CommonPersistent>();
+        GameObject events = new GameObject("EventSystem");
+        events.AddComponent<UnityEngine.EventSystems.EventSystem>();
+        events.AddComponent<InputModuleOverride>();
+        new GameObject("FEManagerIntro").AddComponent<FEManagerIntro>();
+        GameObject fe = new GameObject("FEManager");
+        FEManager manager = fe.AddComponent<FEManager>();
+        manager.MainMenu = Menu(fe, "MainMenu");
+        manager.MainMenu.gameObject.AddComponent<MainMenu>();
+        manager.ExitGameMenu = Menu(fe, "ExitGameMenu");
+    }
+
+    static CanvasGroup Menu(GameObject fe, string name)
+    {
+        GameObject menu = new GameObject(name);
+        menu.transform.SetParent(fe.transform, false);
+        return menu.AddComponent<CanvasGroup>();
     }
 }
