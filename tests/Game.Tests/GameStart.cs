@@ -39,6 +39,7 @@ static class GameStart
 		events.AddComponent<InputModuleOverride>();
 		new GameObject("FEManagerIntro").AddComponent<FEManagerIntro>();
 		GameObject fe = new GameObject("FEManager");
+		fe.AddComponent<AudioUI>();
 		FEManager manager = fe.AddComponent<FEManager>();
 		manager.MainMenu = Menu(fe, "MainMenu");
 		manager.MainMenu.gameObject.AddComponent<MainMenu>();
