@@ -15,7 +15,7 @@ public class TAUT_InfoDisparo
 
   public int Serialise(ISavRW _pRW)
   {
-    int iERR = SAV.ERR_NONE;
+    int iERR = Base.RET_OK;
     {
       // The shot type is stored as a single byte, so its values must fit in 0..255.
       TipoDisparo = (TAUT_TipoDisparo)_pRW.savType((byte)TipoDisparo);
@@ -46,7 +46,7 @@ public class TAUT_InfoOrigen
   /// </summary>
   public int Serialise(ISavRW _pRW)
   {
-    int iERR = SAV.ERR_NONE;
+    int iERR = Base.RET_OK;
         
     pBichoOrigen = (CBicho)_pRW.savPtr( pBichoOrigen );
     bAsomadoOrigen = _pRW.savType( (bool)bAsomadoOrigen );
@@ -68,7 +68,7 @@ public class TAUT_SonidosDisparo
 
   public int Serialise(ISavRW _pRW)
   {
-    int iERR = SAV.ERR_NONE;
+    int iERR = Base.RET_OK;
     {
       // The order is physical, disparo, fogueo, ping, which is not the declaration order; save and
       // load depend on it.

@@ -130,7 +130,7 @@ public class CComporBombaGas : CCompor
     #region "Funciones de attach, borraVars, ..."
     public override int Attach(CBicho pBicho) {
         int iResultado = base.Attach(pBicho);
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_BOMBA_GAS, m_Info);
             m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_BOMBA); // Me puedo meter en una tramp
         }

@@ -14,7 +14,7 @@ public class TInfoBombaHumo : IInventoryItem
 
     public int Serialise(ISavRW _pRW) {
         uNumeroGranadas = _pRW.savType(uNumeroGranadas);
-        return CErroresCodigo.nERR_SUCCESS;
+        return Base.RET_OK;
     }
 
     public uint GetInventoryCount() { return uNumeroGranadas; }
@@ -61,7 +61,7 @@ public class CComporBombaHumo : CCompor
     #region "Funciones de attach, borraVars, ..."
     public override int Attach(CBicho pBicho) {
         int iResultado = base.Attach(pBicho);
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_BOMBA_HUMO, m_Info);
             m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_BOMBA); // Me puedo meter en una tramp
         }
@@ -105,14 +105,14 @@ public class CComporBombaHumo : CCompor
             m_Info.Serialise(_pRW);
             this.MiSav(_pRW);
         }
-        return CErroresCodigo.nERR_SUCCESS;
+        return Base.RET_OK;
     }
     private int MiSav(ISavRW pRW) {
         if (pRW.IsReading()) {
             // Re-registers the type with the reloaded info object after a load.
             m_pBicho.SetTipoBicho(TipoBicho.TPB_BOMBA_HUMO, m_Info);
         }
-        return CErroresCodigo.nERR_SUCCESS;
+        return Base.RET_OK;
     }
     #endregion
 }

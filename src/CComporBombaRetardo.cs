@@ -12,7 +12,7 @@ public class TInfoBombaRet
     public int Serialise(ISavRW _pRW) {
         bBombaActivada = _pRW.savType(bBombaActivada);
         bBombaExplotada = _pRW.savType(bBombaExplotada);
-        return CErroresCodigo.nERR_SUCCESS;
+        return Base.RET_OK;
     }
 }
 
@@ -36,12 +36,12 @@ public class CComporBombaRetardo : CCompor
     public override int Init(CMsb pMsb) {
         End();
 
-        int iResultado = CErroresCodigo.nERR_SUCCESS;
+        int iResultado = Base.RET_OK;
 
         BorraVars();
 
         iResultado = base.Init(pMsb);
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             m_uNumBrazos = (uint)pMsb.FindKeyedInt("NUM_BRAZOS", 5);
             m_uNumTrozos = (uint)pMsb.FindKeyedInt("NUM_TROZOS", 3);
             m_szTrozos = pMsb.FindKeyedStr("TROZOS", "CscTierra");
@@ -106,7 +106,7 @@ public class CComporBombaRetardo : CCompor
 
     public override int Attach(CBicho pBicho) {
         int iResultado = base.Attach(pBicho);
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_BOMBA_RETARDO, m_Info);
             m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_BOMBA_RETARDO);
         }
@@ -181,7 +181,7 @@ public class CComporBombaRetardo : CCompor
                 this.m_pBicho.SetTipoBicho(TipoBicho.TPB_BOMBA_RETARDO, m_Info);
             }
         }
-        return CErroresCodigo.nERR_SUCCESS;
+        return Base.RET_OK;
     }
     #endregion
 }

@@ -30,12 +30,12 @@ public class CComporBombilla : CCompor
     public CComporBombilla() { }
 
     public override int Init(CMsb pMsb) {
-        int iResultado = CErroresCodigo.nERR_SUCCESS;
+        int iResultado = Base.RET_OK;
         End();
         BorraVars();
 
         // Inicialización de la posición del foco
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             CMsb pSub = pMsb.FindKey("POS_TARGET_LUZ");
             if (pSub != null) {
                 pSub.GetVector3(ref m_vPosTargetLuz);
@@ -51,7 +51,7 @@ public class CComporBombilla : CCompor
         }
 
         //Si hay radio de luz lo metemos, y si no le damos un valor por defecto
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             CMsb pCMsbRadioLuz = pMsb.FindKey("RADIO_LUZ");
             if (pCMsbRadioLuz != null) {
                 m_fRadioLuz = pCMsbRadioLuz.GetFloat();
@@ -61,7 +61,7 @@ public class CComporBombilla : CCompor
         }
 
         //Si tiene velocidad de giro lo inicializamos, y si no ponemos un valor por defecto
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             CMsb pCMsbVelGiro = pMsb.FindKey("VEL_GIRO");
             if (pCMsbVelGiro != null) {
                 m_iVelGiro = pCMsbVelGiro.GetInt();
@@ -70,7 +70,7 @@ public class CComporBombilla : CCompor
             }
         }
 
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             CMsb pCMsbParpadear = pMsb.FindKey("PARPADEANTE");
             if (pCMsbParpadear != null) {
                 m_bParpadeante = pCMsbParpadear.GetBool();
@@ -79,7 +79,7 @@ public class CComporBombilla : CCompor
             }
         }
 
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             CMsb pCMsbConFocoGrafico = pMsb.FindKey("CON_FOCOGRAFICO");
             if (pCMsbConFocoGrafico != null) {
                 m_bConFocoGrafico = pCMsbConFocoGrafico.GetBool();
@@ -97,12 +97,12 @@ public class CComporBombilla : CCompor
         if (m_bParpadeante) { AvanzaValParpadear(); }
 
         // Inicialización de si es rompible o no
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             m_bEsRompible = pMsb.FindKeyedBool("ROMPIBLE", false);
         }
 
         // Llamada al ancestro
-        if (iResultado == CErroresCodigo.nERR_SUCCESS) {
+        if (iResultado == Base.RET_OK) {
             iResultado = base.Init(pMsb);
         }
         return iResultado;
@@ -322,7 +322,7 @@ public class CComporBombilla : CCompor
             // The spotlight is restored as a saved pointer, not recreated.
             m_pFoco = _pRW.savPtr(m_pFoco);
         }
-        return CErroresCodigo.nERR_SUCCESS;
+        return Base.RET_OK;
     }
     #endregion
 

@@ -28,7 +28,7 @@ public class CComporPista : CCompor
 		BorraVars();
 
 		int i_res = base.Init(_pdata);
-		if (i_res != (int)erroresmotor.ERR_COMPORTAMIENTO)
+		if (i_res != Base.RET_FAIL)
 		{
 			s_pdata = _pdata;
 			s_pdata.FindKeyedVector3(("PUNTO_INICIAL"), ref vPuntoInicial);

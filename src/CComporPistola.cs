@@ -45,7 +45,7 @@ public class CComporPistola : CCompor
 	{
 		End();
 		int iRes = base.Init(pMsb);
-		if (iRes == (int)erroresmotor.ERR_NINGUNO)
+		if (iRes == Base.RET_OK)
 		{
 			if (pMsb.FindKeyedBool(("ALEMANA"), false))
 			{
@@ -104,7 +104,7 @@ public class CComporPistola : CCompor
 	public override int Attach(CBicho pBicho)
 	{
 		int iRes = base.Attach(pBicho);
-		if (iRes == (int)erroresmotor.ERR_NINGUNO)
+		if (iRes == Base.RET_OK)
 		{
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_PISTOLA, m_Info);
 			// Pick-up flag 16 marks this character as a pistol that can be taken.

@@ -157,7 +157,7 @@ public class CComporPoste : CCompor
 
 		int i_res = base.Init(_pdata);
 
-		if (i_res == (int)erroresmotor.ERR_NINGUNO)
+		if (i_res == Base.RET_OK)
 		{
 			m_infoposte.faltura = _pdata.FindKeyedFloat("ALTURA", 0.0f);
 			m_infoposte.iradio = _pdata.FindKeyedInt("RADIO_POSTE_OCLUSOR", 0);
@@ -181,8 +181,8 @@ public class CComporPoste : CCompor
 		}
 
 		// Success depends only on m_bOk, which is set only when the base Init returned no error.
-		if (!(m_bOk)) { return (int)erroresmotor.ERR_COMPORTAMIENTO; }
-		return (int)erroresmotor.ERR_NINGUNO;
+		if (!(m_bOk)) { return Base.RET_FAIL; }
+		return Base.RET_OK;
 	}
 
 	public override void End()
@@ -197,7 +197,7 @@ public class CComporPoste : CCompor
 	public override int Attach(CBicho _pbicho)
 	{
 		int i_res = base.Attach(_pbicho);
-		if (i_res == (int)erroresmotor.ERR_NINGUNO)
+		if (i_res == Base.RET_OK)
 		{
 			// The facing angle is taken on attach, from the character's current angle.
 			m_infoposte.tang = m_pBicho.GetAngulo();

@@ -23,7 +23,7 @@ public class CComporPrismaticos : CCompor
 	public override int Attach(CBicho pBicho)
 	{
 		int iRes = base.Attach(pBicho);
-		if (iRes == (int)erroresmotor.ERR_NINGUNO)
+		if (iRes == Base.RET_OK)
 		{
 			// Binoculars carry no extra info object, only the type and pick-up flag 16384.
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_PRISMATICOS, null);

@@ -17,9 +17,9 @@ public class CCursorBombaGasSimple : CCursorLogicoSimple
 		base.Init();
 
 		if(!IsOk())
-			return Error.NO_CORRECTO;
+			return Base.RET_FAIL;
 
-		return Error.CORRECTO;
+		return Base.RET_OK;
 	}
 
 	public override void End()
@@ -178,7 +178,7 @@ public class CCursorBombaGasSimple : CCursorLogicoSimple
 	//from CPersistente
 	public override int Serialise(ISavRW _pRW)
 	{
-		int nRes=Error.CORRECTO;
+		int nRes=Base.RET_OK;
 
 		if(_pRW.IsReading())
 		{

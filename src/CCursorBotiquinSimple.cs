@@ -141,7 +141,7 @@ public class CCursorBotiquinSimple : CCursorLogicoSimple
 	//from CPersistente
 	public override int Serialise(ISavRW _pRW)
 	{
-		int nRes=Error.CORRECTO;
+		int nRes=Base.RET_OK;
 
 		if(_pRW.IsReading())
 		{

@@ -17,7 +17,7 @@ public class CCursorCableSimple : CCursorLogicoSimple
 	{
 		BorraVars();
 
-		if(base.Init()==Error.CORRECTO)
+		if(base.Init()==Base.RET_OK)
 		{
 			// Set only when base.Init succeeds; otherwise it keeps the DEFECTO value from
 			// BorraVars.
@@ -25,9 +25,9 @@ public class CCursorCableSimple : CCursorLogicoSimple
 		}
 
 		if(IsOk()==false)
-			return Error.NO_CORRECTO;
+			return Base.RET_FAIL;
 
-		return Error.CORRECTO;
+		return Base.RET_OK;
 	}
 
 	public override void End()
@@ -181,7 +181,7 @@ public class CCursorCableSimple : CCursorLogicoSimple
 	//from CPersistente
 	public override int Serialise(ISavRW _pRW)
 	{
-		int nRes=Error.CORRECTO;
+		int nRes=Base.RET_OK;
 
 		if(_pRW.IsReading())
 		{
@@ -190,7 +190,7 @@ public class CCursorCableSimple : CCursorLogicoSimple
 
 		nRes=base.Serialise(_pRW);
 
-		if(IsOk() && nRes==Error.CORRECTO)
+		if(IsOk() && nRes==Base.RET_OK)
 		{
 			// Written as one byte, so every CursorGrafico value stored here must fit in 0..255.
 			m_nCursor=(CursorGrafico.Val)_pRW.savType((byte)m_nCursor);

@@ -15,9 +15,9 @@ public class CCursorCepoSimple : CCursorLogicoSimple
 		base.Init();
 
 		if(IsOk()==false)
-			return Error.NO_CORRECTO;
+			return Base.RET_FAIL;
 
-		return Error.CORRECTO;
+		return Base.RET_OK;
 	}
 
 	public override void End()
@@ -108,7 +108,7 @@ public class CCursorCepoSimple : CCursorLogicoSimple
 	//from CPersistente
 	public override int Serialise(ISavRW _pRW)
 	{
-		int nRes=Error.CORRECTO;
+		int nRes=Base.RET_OK;
 
 		if(_pRW.IsReading())
 		{

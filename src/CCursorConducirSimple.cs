@@ -68,7 +68,7 @@ public class CCursorConducirSimple : CCursorLogicoSimple
 		// Reset before the base Init so a reused cursor starts from defaults even if base Init
 		// fails and the fields below are never assigned.
 		BorraVars();
-        if (base.Init() == (int)LOGRC.OK)
+        if (base.Init() == Base.RET_OK)
         {
             m_nCursor = _Cursor;
 
@@ -82,10 +82,10 @@ public class CCursorConducirSimple : CCursorLogicoSimple
 		// earlier call also makes Init return ERROR.
 		if (IsOk() == false)					// Lo del "Init" detecta si alguna llamada retorno error
 		{
-			return (int)LOGRC.ERROR;
+			return Base.RET_FAIL;
 		}
 
-		return (int)LOGRC.OK;
+		return Base.RET_OK;
 	}
 
 	//-----------------------------------------------------------------------------------

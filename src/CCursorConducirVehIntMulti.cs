@@ -46,7 +46,7 @@ public class CCursorConducirVehIntMulti : CCursorLogicoMulti
 		// Defaults go in before the base Init; the CONDUCIR graphic is set only if the base
 		// succeeds.
 		BorraVars();
-        if (base.Init() == (int)LOGRC.OK)
+        if (base.Init() == Base.RET_OK)
         {
 			m_nCursor = CursorGrafico.Val.CONDUCIR;
 
@@ -55,10 +55,10 @@ public class CCursorConducirVehIntMulti : CCursorLogicoMulti
 
 		if (IsOk() == false)					// Lo del "Init" detecta si alguna llamada retorno error
 		{
-			return (int)LOGRC.ERROR;
+			return Base.RET_FAIL;
 		}
 
-		return (int)LOGRC.OK;
+		return Base.RET_OK;
 	}
 
 	//-------------------------------------------------------------------------------------------

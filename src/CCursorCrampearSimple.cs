@@ -32,10 +32,10 @@ public class CCursorCrampearSimple : CCursorLogicoSimple
 		base.Init();
 		if (IsOk() == false)					// Lo del "Init" detecta si alguna llamada retorno error
 		{
-			return (int)LOGRC.ERROR;
+			return Base.RET_FAIL;
 		}
 
-		return (int)LOGRC.OK;
+		return Base.RET_OK;
 	}
 
 	//-----------------------------------------------------------------------------------

@@ -92,7 +92,7 @@ public class CCursorLanzarCuchilloSimple : CCursorLogicoSimple
         int nErr = 0;
         if (_pRW.IsReading()) { BorraVars(); }
         nErr = base.Serialise(_pRW);
-        if (IsOk() && nErr != ErroresComponentes.ERR_NINGUNO && nErr != ErroresComponentes.ERR_CRITICO)
+        if (IsOk() && nErr != Base.RET_OK && nErr != Base.RET_FAIL)
         {
             LiberaVars();
             base.End();

@@ -8,7 +8,7 @@ public class CCursorLogicoMulti
     public CCursorLogicoMulti() { m_bOk = false; }
 
     //Init y End
-    public virtual int Init() { m_bOk = true; BorraVars(); return ErroresComponentes.ERR_NINGUNO; }
+    public virtual int Init() { m_bOk = true; BorraVars(); return Base.RET_OK; }
     public virtual void End() { LiberaVars(); m_bOk = false; }
     public bool IsOk() { return m_bOk; }
 
@@ -39,12 +39,12 @@ public class CCursorLogicoMulti
     {
         // nErr is never changed, so the error branch below cannot run here. Derived classes see
         // only ERR_NINGUNO from this method.
-        int nErr = ErroresComponentes.ERR_NINGUNO;
+        int nErr = Base.RET_OK;
         if (_pRW.IsReading()) { BorraVars(); }
         // The ok flag is the only state saved at this level. It must be read and written in the
         // same order to keep the save stream aligned.
         m_bOk = _pRW.savType(m_bOk);
-        if (m_bOk && nErr != ErroresComponentes.ERR_NINGUNO)
+        if (m_bOk && nErr != Base.RET_OK)
         {
             LiberaVars();
             m_bOk = false;

@@ -8,7 +8,7 @@ public class CCursorLogicoSimple
     public CCursorLogicoSimple() { m_bOk = false; }
 
     //Init y End
-    public virtual int  Init() { m_bOk = true; BorraVars(); return ErroresComponentes.ERR_NINGUNO; }
+    public virtual int  Init() { m_bOk = true; BorraVars(); return Base.RET_OK; }
     public virtual void End () { LiberaVars(); m_bOk = false; }
     public         bool IsOk() { return m_bOk; }
 
@@ -75,10 +75,10 @@ public class CCursorLogicoSimple
     public virtual int Serialise(ISavRW _pRW)
     {
         // As in the multi cursor, nErr stays ERR_NINGUNO, so only the ok flag is read or written.
-        int nErr = ErroresComponentes.ERR_NINGUNO;
+        int nErr = Base.RET_OK;
         if (_pRW.IsReading()) { BorraVars(); }
         m_bOk = _pRW.savType(m_bOk);
-        if (m_bOk && nErr != ErroresComponentes.ERR_NINGUNO)
+        if (m_bOk && nErr != Base.RET_OK)
         {
             LiberaVars();
             m_bOk = false;

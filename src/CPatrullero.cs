@@ -128,16 +128,16 @@ public class CPatrullero : CCompor
         BorraVars();
         End();
 
-        int iRes = MsbError.MSB_OK;
+        int iRes = Base.RET_OK;
 
         iRes = base.Init(pMsb);
 
-        if (iRes == MsbError.MSB_OK) iRes = m_Vigilador.Init(pMsb.FindKey("VIGILADOR"));
-        if (iRes == MsbError.MSB_OK) iRes = m_Muerte.Init(pMsb.FindKey("MUERTE"), true);
-        if (iRes == MsbError.MSB_OK) iRes = m_Disparador.Init(pMsb.FindKey("DISPARADOR"));
-        if (iRes == MsbError.MSB_OK) iRes = m_GestorAnimPeaton.Init();
-        if (iRes == MsbError.MSB_OK) iRes = m_GestorMovimiento.Init(pMsb.FindKey("GESTOR_MOVIMIENTO"));
-        if (iRes == MsbError.MSB_OK) iRes = m_GestorPegotes.Init();
+        if (iRes == Base.RET_OK) iRes = m_Vigilador.Init(pMsb.FindKey("VIGILADOR"));
+        if (iRes == Base.RET_OK) iRes = m_Muerte.Init(pMsb.FindKey("MUERTE"), true);
+        if (iRes == Base.RET_OK) iRes = m_Disparador.Init(pMsb.FindKey("DISPARADOR"));
+        if (iRes == Base.RET_OK) iRes = m_GestorAnimPeaton.Init();
+        if (iRes == Base.RET_OK) iRes = m_GestorMovimiento.Init(pMsb.FindKey("GESTOR_MOVIMIENTO"));
+        if (iRes == Base.RET_OK) iRes = m_GestorPegotes.Init();
 
         m_nTiempoEnModoAtontadoFacil = Globals.g_pParametrosGlobales.GetPorIndice_Int_TIEMPO_ATONTADO_FACIL;
         m_nTiempoEnModoAtontado = Globals.g_pParametrosGlobales.GetPorIndice_Int_TIEMPO_ATONTADO;
@@ -149,7 +149,7 @@ public class CPatrullero : CCompor
 
         m_Random.Init("MANABLOW");
 
-        m_bOk = (iRes == MsbError.MSB_OK);
+        m_bOk = (iRes == Base.RET_OK);
 
         if (!m_bOk)
         {
@@ -589,7 +589,7 @@ public class CPatrullero : CCompor
 	
 		        // Sacar el objeto de nuestro inventario dejandolo bajo nuestros pies ;-)
 		        if (m_pBicho.GetContenedor().SacaBichoEnPos(pBicho, m_pBicho.GetPos(),
-		            m_pBicho.GetSector(), m_pBicho.m_nEscenario) != MsbError.MSB_OK) 
+		            m_pBicho.GetSector(), m_pBicho.m_nEscenario) != Base.RET_OK) 
                 {
                     // Si no se ha podido sacar pues se queda donde está.
                 }	
@@ -876,17 +876,17 @@ public class CPatrullero : CCompor
     /// </summary>
     public override int Attach(CBicho pBicho)
     {
-        int iRes = MsbError.MSB_OK;
+        int iRes = Base.RET_OK;
 
-        if (iRes == MsbError.MSB_OK) iRes = base.Attach(pBicho);
-        if (iRes == MsbError.MSB_OK) iRes = m_Muerte.Attach(pBicho);
-        if (iRes == MsbError.MSB_OK) iRes = m_GestorMovimiento.Attach(pBicho);
-        if (iRes == MsbError.MSB_OK) iRes = m_GestorAnimPeaton.Attach(m_pBicho);
-        if (iRes == MsbError.MSB_OK) iRes = m_Vigilador.Attach(pBicho);
-        if (iRes == MsbError.MSB_OK) iRes = m_Vigilador.LigaGestorMovimiento(m_GestorMovimiento);
-        if (iRes == MsbError.MSB_OK) iRes = m_Muerte.LigaGestorMovimiento(m_GestorMovimiento);
-        if (iRes == MsbError.MSB_OK) iRes = m_GestorPegotes.Attach(pBicho);
-        if (iRes == MsbError.MSB_OK) iRes = m_GestorMovimiento.LigaDisparador(m_Disparador);
+        if (iRes == Base.RET_OK) iRes = base.Attach(pBicho);
+        if (iRes == Base.RET_OK) iRes = m_Muerte.Attach(pBicho);
+        if (iRes == Base.RET_OK) iRes = m_GestorMovimiento.Attach(pBicho);
+        if (iRes == Base.RET_OK) iRes = m_GestorAnimPeaton.Attach(m_pBicho);
+        if (iRes == Base.RET_OK) iRes = m_Vigilador.Attach(pBicho);
+        if (iRes == Base.RET_OK) iRes = m_Vigilador.LigaGestorMovimiento(m_GestorMovimiento);
+        if (iRes == Base.RET_OK) iRes = m_Muerte.LigaGestorMovimiento(m_GestorMovimiento);
+        if (iRes == Base.RET_OK) iRes = m_GestorPegotes.Attach(pBicho);
+        if (iRes == Base.RET_OK) iRes = m_GestorMovimiento.LigaDisparador(m_Disparador);
 
         pBicho.SetTipoTrazaBicho(TTipoTrazaBicho.TRAZA_TT_ALEMAN);
 
@@ -903,11 +903,11 @@ public class CPatrullero : CCompor
             PrimSonidos.PreloadSonido(Base.STR2FLI('J', 'P', 'A', 'L'));
         }
 
-        if (iRes != MsbError.MSB_OK)
+        if (iRes != Base.RET_OK)
         {
             return 1;
         }
-        return MsbError.MSB_OK;
+        return Base.RET_OK;
     }
 
     /// <summary>
@@ -916,12 +916,12 @@ public class CPatrullero : CCompor
     /// </summary>
     public int LigaEntePatrulla(CEntePatrulla pEntePatrulla)
     {
-        int iRes = MsbError.MSB_OK;
+        int iRes = Base.RET_OK;
 
         iRes = LigaEntePatrullaEnCarga(pEntePatrulla);
 
         // Si no hay uniforme virtual y no lleva ningun uniforme, metemos uno al inicio.
-        if (iRes == MsbError.MSB_OK 
+        if (iRes == Base.RET_OK 
             && !Globals.g_pParametrosGlobales.GetUniformeVirtual() 
             && !m_pBicho.GetContenedor().CompruebaHayAlgunTrajeDeTipo(TTipoTraje.UNIFORME))
         {
@@ -993,12 +993,12 @@ public class CPatrullero : CCompor
             m_pBicho.SetToolTip(Base.STR2FLI('P', 'A', 'T', 'U'));
         }
 
-        if (iRes == MsbError.MSB_OK) 
+        if (iRes == Base.RET_OK) 
         {
             ArmaInventario.CreaArmaEnInventarioDelAni(m_pBicho, m_pEntePatrulla.GetNombreAnim(m_pBicho));
         }
         
-        if (iRes == MsbError.MSB_OK) 
+        if (iRes == Base.RET_OK) 
         {
             iRes = m_Disparador.Attach(m_pBicho, m_pEntePatrulla.GetNombreAnim(m_pBicho), 
                 Globals.g_pParametrosGlobales.GetArmaVirtual() ? 
@@ -1011,7 +1011,7 @@ public class CPatrullero : CCompor
     public int LigaEntePatrullaEnCarga(CEntePatrulla pEntePatrulla)
     {
         m_pEntePatrulla=pEntePatrulla;
-        return MsbError.MSB_OK;
+        return Base.RET_OK;
     }
 
     public void DesligaEntePatrulla()
@@ -1462,7 +1462,7 @@ public class CPatrullero : CCompor
 
 		// Always reports MSB_OK, even when IsOk() is false and nothing beyond the base class was
 		// read or written.
-		return MsbError.MSB_OK;
+		return Base.RET_OK;
     }
 	
     // ESTADOS
@@ -2599,7 +2599,7 @@ public class CPatrullero : CCompor
         {
             descPos.CopyFrom(paTablaExitPoints[i]);
             
-            if (MsbError.MSB_OK == m_GestorMovimiento.VeAPunto(descPos, 5.5f, true, 
+            if (Base.RET_OK == m_GestorMovimiento.VeAPunto(descPos, 5.5f, true, 
                 CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, 
                 203u))
             {
@@ -4208,7 +4208,7 @@ public class CPatrullero : CCompor
 			m_Muerte.LigaGestorMovimiento(m_GestorMovimiento);
 		}
 
-        return (MsbError.MSB_OK);
+        return (Base.RET_OK);
     }
 
     // EstadoAtontado

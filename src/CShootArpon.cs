@@ -40,7 +40,7 @@ public class CShootArpon : CShoot
 		int iRes = base.Init(pBicho);
 
 		// comprobamos que la base ha ido bien
-		if (iRes == RET_VALUES.RET_ERR_NONE)
+		if (iRes == Base.RET_OK)
 		{
 			// determinamos los sonidos del disparo si todo ha ido bien
 			uint uiSonidoFisicoDisparo = GetSonidoDisparo(pBicho);
@@ -360,7 +360,7 @@ public class CShootArpon : CShoot
 	public override int Serialise(
 				ISavRW _pRW)
 	{
-		int iRes = RET_VALUES.RET_ERR_NONE;
+		int iRes = Base.RET_OK;
 
 		// desde el principio si lectura
 		if (_pRW.IsReading())
@@ -370,7 +370,7 @@ public class CShootArpon : CShoot
 		iRes = base.Serialise(_pRW);
 	
 		// si ha ido bien
-		if (IsOk() && iRes == RET_VALUES.RET_ERR_NONE)
+		if (IsOk() && iRes == Base.RET_OK)
 		{
 			// info de disparo
 			m_InfoOrigen.Serialise(_pRW);
@@ -380,7 +380,7 @@ public class CShootArpon : CShoot
 			m_SonidosDisparo.Serialise(_pRW);
 
 			// si estamos leyendo
-			if (iRes != RET_VALUES.RET_ERR_NONE)
+			if (iRes != Base.RET_OK)
 			{
 				// liberamos la info y la clase base
 				LiberaVars();
@@ -460,7 +460,7 @@ public class CShootArpon : CShoot
 		}
 
 		// retornamos ok
-		return RET_VALUES.RET_ERR_NONE;
+		return Base.RET_OK;
 	}
 
 	/// <summary>

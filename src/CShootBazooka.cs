@@ -176,7 +176,7 @@ public class CShootBazooka : CShoot
 	public override int Serialise(
 				ISavRW _pRW)
 	{
-		int iRes = RET_VALUES.RET_ERR_NONE;
+		int iRes = Base.RET_OK;
 
 		// desde el principio si lectura
 		if (_pRW.IsReading())
@@ -186,7 +186,7 @@ public class CShootBazooka : CShoot
 		iRes = base.Serialise(_pRW);
 	
 		// si ha ido bien
-		if (IsOk() && iRes == RET_VALUES.RET_ERR_NONE)
+		if (IsOk() && iRes == Base.RET_OK)
 		{
 			// info de disparo
 			m_InfoOrigen.Serialise(_pRW);
@@ -199,7 +199,7 @@ public class CShootBazooka : CShoot
 			m_uTiempoDisparo = _pRW.savType(m_uTiempoDisparo);
 
 			// si estamos leyendo
-			if (iRes != RET_VALUES.RET_ERR_NONE)
+			if (iRes != Base.RET_OK)
 			{
 				// liberamos la info y la clase base
 				LiberaVars();

@@ -51,7 +51,7 @@ public class CShootFusil : CShoot
 		int iRes = base.Init(pBicho);
 
 		// comprobamos que la base ha ido bien
-		if (iRes == RET_VALUES.RET_ERR_NONE)
+		if (iRes == Base.RET_OK)
 		{
 			// determinamos los sonidos del disparo si todo ha ido bien
 			uint uiSonidoFisicoDisparo = GetSonidoDisparo(pBicho);
@@ -431,7 +431,7 @@ public class CShootFusil : CShoot
 	public override int Serialise(
 				ISavRW _pRW)
 	{
-		int iRes = RET_VALUES.RET_ERR_NONE;
+		int iRes = Base.RET_OK;
 
 		// desde el principio si lectura
 		if (_pRW.IsReading())
@@ -441,7 +441,7 @@ public class CShootFusil : CShoot
 		iRes = base.Serialise(_pRW);
 	
 		// si ha ido bien
-		if (IsOk() && iRes == RET_VALUES.RET_ERR_NONE)
+		if (IsOk() && iRes == Base.RET_OK)
 		{
 			// info de disparo
 			m_InfoOrigen.Serialise(_pRW);
@@ -450,7 +450,7 @@ public class CShootFusil : CShoot
 			m_SonidosDisparo.Serialise(_pRW);
 			
 			// si estamos leyendo
-			if (iRes != RET_VALUES.RET_ERR_NONE)
+			if (iRes != Base.RET_OK)
 			{
 				// liberamos la info y la clase base
 				LiberaVars();
@@ -593,7 +593,7 @@ public class CShootFusil : CShoot
 		}
 
 		// retornamos ok
-		return RET_VALUES.RET_ERR_NONE;
+		return Base.RET_OK;
 	}
 
 	protected void BorraVars()

@@ -29,7 +29,7 @@ public class CShootPistola : CShoot
     int iERR = base.Init(pBicho);
 
     // Inicializaciones
-    if (iERR==SAV.ERR_NONE)
+    if (iERR==Base.RET_OK)
     {
       // Determina el sonido de la clase
       uint uSon = GetSonidoDisparo(pBicho);
@@ -312,7 +312,7 @@ public class CShootPistola : CShoot
   {
     // Stays ERR_NONE unless base.Serialise reports an error; the struct Serialise results are not
     // assigned to it.
-    int iERR = SAV.ERR_NONE;
+    int iERR = Base.RET_OK;
     {
       // On load, everything is cleared first so no state from the previous shot mixes with the
       // loaded values.
@@ -325,7 +325,7 @@ public class CShootPistola : CShoot
       // The base data comes first in the stream; writing and reading must keep the same order.
       iERR = base.Serialise( _pRW );
   
-      if ( IsOk() && iERR==SAV.ERR_NONE )
+      if ( IsOk() && iERR==Base.RET_OK )
       {
         // Origin, then shot, then sounds: this order is part of the save format and must match on
         // load and save.
@@ -333,7 +333,7 @@ public class CShootPistola : CShoot
         m_InfoDisparo.   Serialise(_pRW);
         m_SonidosDisparo.Serialise(_pRW);
 
-        if (iERR!=SAV.ERR_NONE) { LiberaVars();     base.End(); }
+        if (iERR!=Base.RET_OK) { LiberaVars();     base.End(); }
 			}
 		}
     return iERR;

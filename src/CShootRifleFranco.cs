@@ -28,7 +28,7 @@ public class CShootRifleFranco : CShoot
     int iERR = base.Init(pBicho);
 
     // Inicializaciones
-    if (iERR==SAV.ERR_NONE)
+    if (iERR==Base.RET_OK)
     {
       // Determina el sonido de la clase
       uint uSon = GetSonidoDisparo(pBicho);
@@ -323,7 +323,7 @@ public class CShootRifleFranco : CShoot
   {
     // Stays ERR_NONE unless base.Serialise reports an error; the struct results are not assigned
     // to it.
-    int iERR = SAV.ERR_NONE;
+    int iERR = Base.RET_OK;
     {
       // On load, everything is cleared first so no state from the previous shot mixes with the
       // loaded values.
@@ -335,14 +335,14 @@ public class CShootRifleFranco : CShoot
     
       iERR = base.Serialise( _pRW );
   
-      if ( IsOk() && iERR==SAV.ERR_NONE )
+      if ( IsOk() && iERR==Base.RET_OK )
       {
         // Origin, then shot, then sounds: this order is part of the save format.
         m_InfoOrigen.    Serialise(_pRW);
         m_InfoDisparo.   Serialise(_pRW);
         m_SonidosDisparo.Serialise(_pRW);
 
-        if (iERR!=SAV.ERR_NONE) { LiberaVars();     base.End(); }
+        if (iERR!=Base.RET_OK) { LiberaVars();     base.End(); }
 			}
 		}
     return iERR;

@@ -14,7 +14,7 @@ public class TAristaCambioTipoMovimiento : ISavRWSerialise
         uArista = _pRW.savType(uArista);
         fLambda = _pRW.savType(fLambda);
         bUsado = _pRW.savType(bUsado);
-        return CErroresCodigo.nERR_SUCCESS;
+        return Base.RET_OK;
     }
     public TAristaCambioTipoMovimiento() {
         bUsado = false;

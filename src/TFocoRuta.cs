@@ -15,7 +15,7 @@ public class TFocoNodo : ISavRWSerialise
     {
         v3Pos = _pRW.savType(v3Pos);
         uId = _pRW.savType(uId);
-        return CErroresCodigo.nERR_SUCCESS;
+        return Base.RET_OK;
     }
 }
 
@@ -50,7 +50,7 @@ public class TFocoSegmentoRuta : ISavRWSerialise
     r4 = _pRW.savType(r4);
 
 
-    return CErroresCodigo.nERR_SUCCESS;
+    return Base.RET_OK;
 
 }
 }
