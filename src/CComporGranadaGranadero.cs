@@ -8,12 +8,6 @@ using System.Globalization;
 /// </summary>
 public class CComporGranadaGranadero : CCompor
 {
-    /// <summary>
-    /// Sentinel for unlimited ammunition; PostInit skips the ammo cap and the grid counter is hidden
-    /// while uNumBalas holds this value.
-    /// </summary>
-    private const uint BALAS_INFINITAS = 32000;
-
     private TInfoArma m_Info = new TInfoArma();
 
     public CComporGranadaGranadero()
@@ -30,7 +24,7 @@ public class CComporGranadaGranadero : CCompor
         {
             // Without NUMBALAS the launcher fires without limit: the grenadier's own grenade count
             // (NUM_GRANADAS in its script) is what runs out.
-            m_Info.uNumBalas = (uint)pMsb.FindKeyedInt("NUMBALAS", (int)BALAS_INFINITAS);
+            m_Info.uNumBalas = (uint)pMsb.FindKeyedInt("NUMBALAS", (int)TInfoArma.BALASINFINITAS);
             m_Info.uNumUnidades = (uint)pMsb.FindKeyedInt("NUMUNIDADES", 1);
             m_Info.bArmaJapo = pMsb.FindKeyedBool("ARMAJAPO", false);
         }
@@ -51,7 +45,7 @@ public class CComporGranadaGranadero : CCompor
             m_Info.uNumUnidades = 1;
         }
 
-        if (m_Info.uNumBalas != BALAS_INFINITAS)
+        if (m_Info.uNumBalas != TInfoArma.BALASINFINITAS)
         {
             uint uMaxBalas = TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho());
             if (m_Info.uNumBalas > uMaxBalas)
@@ -107,7 +101,7 @@ public class CComporGranadaGranadero : CCompor
     {
         bool bRes = false;
 
-        if (m_Info.uNumBalas != BALAS_INFINITAS)
+        if (m_Info.uNumBalas != TInfoArma.BALASINFINITAS)
         {
             // "units/maxUnits     ammo/maxAmmo", as the other guns show it.
             pszNum = string.Format(CultureInfo.InvariantCulture, "{0:D}/{1:D}     {2:D}/{3:D}",
