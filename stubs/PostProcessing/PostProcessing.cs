@@ -32,7 +32,6 @@ namespace UnityEngine.Rendering.PostProcessing
 	[Serializable]
 	public class ParameterOverride<T>
 	{
-		public bool overrideState;
 		public T value;
 
 		public static implicit operator T(ParameterOverride<T> prop) { return prop.value; }

@@ -34,13 +34,8 @@ namespace TMPro
 
 		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 		public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-		public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
-		public SelectionEvent onSelect { get => m_OnSelect; set => m_OnSelect = value; }
-		public SelectionEvent onDeselect { get => m_OnDeselect; set => m_OnDeselect = value; }
 		public OnValidateInput onValidateInput { get => m_OnValidateInput; set => m_OnValidateInput = value; }
 		public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
-		public LineType lineType { get => m_LineType; set => m_LineType = value; }
-		public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
 		public bool isFocused => m_HasFocus;
 
 		public string text
@@ -49,7 +44,6 @@ namespace TMPro
 			set => SetText(value, true);
 		}
 
-		public void SetTextWithoutNotify(string input) => SetText(input, false);
 
 		void SetText(string value, bool sendCallback)
 		{

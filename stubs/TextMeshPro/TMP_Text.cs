@@ -63,13 +63,10 @@ namespace TMPro
 		public float fontSize { get => m_fontSize; set { m_fontSize = value; m_havePropertiesChanged = true; } }
 		public float lineSpacing { get => m_lineSpacing; set { m_lineSpacing = value; m_havePropertiesChanged = true; } }
 		public float characterSpacing { get => m_characterSpacing; set { m_characterSpacing = value; m_havePropertiesChanged = true; } }
-		public bool enableWordWrapping { get => m_enableWordWrapping; set { m_enableWordWrapping = value; m_havePropertiesChanged = true; } }
-		public bool richText { get => m_isRichText; set { m_isRichText = value; m_havePropertiesChanged = true; } }
 		public TMP_SpriteAsset spriteAsset { get => m_spriteAsset; set { m_spriteAsset = value; m_havePropertiesChanged = true; } }
 		public TMP_Text linkedTextComponent { get => m_linkedTextComponent; set { m_linkedTextComponent = value; m_havePropertiesChanged = true; } }
 		// The index, in the text, of the first character shown; an overflow (linked) text shows its source's text from there.
 		public int firstVisibleCharacter { get => m_firstVisibleCharacter; set { m_firstVisibleCharacter = value; m_havePropertiesChanged = true; } }
-		public bool havePropertiesChanged { get => m_havePropertiesChanged; set => m_havePropertiesChanged = value; }
 
 		public TMP_TextInfo textInfo => m_textInfo ??= new TMP_TextInfo(this);
 		public float preferredWidth { get { UpdateIfChanged(); return m_preferredWidth; } }

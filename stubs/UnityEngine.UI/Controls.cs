@@ -190,7 +190,6 @@ namespace UnityEngine.UI
 			set => this.value = Mathf.Lerp(minValue, maxValue, value);
 		}
 
-		public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
 		float ClampValue(float input)
 		{

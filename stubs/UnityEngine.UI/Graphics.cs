@@ -12,23 +12,17 @@ namespace UnityEngine.UI
 
 		public virtual Color color { get => m_Color; set => m_Color = value; }
 		public virtual Material material { get => m_Material; set => m_Material = value; }
-		public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
 		public RectTransform rectTransform => transform as RectTransform;
 		public Canvas canvas => GetComponentInParent<Canvas>();
 		public virtual Texture mainTexture => null;
 
 		// Nothing is drawn, so there is no mesh or material to rebuild.
-		public virtual void SetAllDirty() { }
-		public virtual void SetVerticesDirty() { }
-		public virtual void SetMaterialDirty() { }
-		public virtual void SetLayoutDirty() { }
 		public virtual void SetNativeSize() { }
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
 		[SerializeField] bool m_Maskable = true;
-		public bool maskable { get => m_Maskable; set => m_Maskable = value; }
 	}
 
 	public class Image : MaskableGraphic
@@ -49,10 +43,8 @@ namespace UnityEngine.UI
 		public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : sprite; set => m_OverrideSprite = value; }
 		public Type type { get => m_Type; set => m_Type = value; }
 		public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
-		public FillMethod fillMethod { get => m_FillMethod; set => m_FillMethod = value; }
 		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 		public bool fillClockwise { get => m_FillClockwise; set => m_FillClockwise = value; }
-		public int fillOrigin { get => m_FillOrigin; set => m_FillOrigin = value; }
 		public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
 
 		// Sizes the rect to the sprite's pixel size.
@@ -70,7 +62,6 @@ namespace UnityEngine.UI
 		[SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
 		public Texture texture { get => m_Texture; set => m_Texture = value; }
-		public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
 		public override Texture mainTexture => m_Texture;
 
 		public override void SetNativeSize()
@@ -92,7 +83,6 @@ namespace UnityEngine.UI
 		public Font font { get => m_Font; set => m_Font = value; }
 		public int fontSize { get => m_FontSize; set => m_FontSize = value; }
 		public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
-		public bool supportRichText { get => m_RichText; set => m_RichText = value; }
 	}
 
 	public class Mask : UIBehaviour

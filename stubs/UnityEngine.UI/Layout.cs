@@ -17,10 +17,6 @@ namespace UnityEngine.UI
 		[SerializeField] protected bool m_ChildControlHeight = true;
 
 		public float spacing { get => m_Spacing; set => m_Spacing = value; }
-		public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set => m_ChildForceExpandWidth = value; }
-		public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => m_ChildForceExpandHeight = value; }
-		public bool childControlWidth { get => m_ChildControlWidth; set => m_ChildControlWidth = value; }
-		public bool childControlHeight { get => m_ChildControlHeight; set => m_ChildControlHeight = value; }
 	}
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
@@ -38,10 +34,7 @@ namespace UnityEngine.UI
 		[SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
 		[SerializeField] protected int m_ConstraintCount = 2;
 
-		public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
 		public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
-		public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
-		public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Mathf.Max(1, value); }
 	}
 
 	public class LayoutElement : UIBehaviour
@@ -54,13 +47,8 @@ namespace UnityEngine.UI
 		[SerializeField] float m_FlexibleWidth = -1;
 		[SerializeField] float m_FlexibleHeight = -1;
 
-		public virtual bool ignoreLayout { get => m_IgnoreLayout; set => m_IgnoreLayout = value; }
-		public virtual float minWidth { get => m_MinWidth; set => m_MinWidth = value; }
-		public virtual float minHeight { get => m_MinHeight; set => m_MinHeight = value; }
 		public virtual float preferredWidth { get => m_PreferredWidth; set => m_PreferredWidth = value; }
 		public virtual float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
-		public virtual float flexibleWidth { get => m_FlexibleWidth; set => m_FlexibleWidth = value; }
-		public virtual float flexibleHeight { get => m_FlexibleHeight; set => m_FlexibleHeight = value; }
 	}
 
 	public class AspectRatioFitter : UIBehaviour
@@ -70,7 +58,6 @@ namespace UnityEngine.UI
 		[SerializeField] AspectMode m_AspectMode = AspectMode.None;
 		[SerializeField] float m_AspectRatio = 1;
 
-		public AspectMode aspectMode { get => m_AspectMode; set => m_AspectMode = value; }
 		public float aspectRatio { get => m_AspectRatio; set => m_AspectRatio = value; }
 	}
 
@@ -78,6 +65,5 @@ namespace UnityEngine.UI
 	{
 		// Nothing is laid out or drawn, so there is no layout to rebuild.
 		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-		public static void MarkLayoutForRebuild(RectTransform rect) { }
 	}
 }

@@ -22,7 +22,6 @@ namespace UnityEngine.UI
 		public bool vertical { get => m_Vertical; set => m_Vertical = value; }
 		public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 		public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
-		public void StopMovement() { m_Velocity = Vector2.zero; }
 
 		RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
 

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 		public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
 
 		public Mode mode { get; set; }
-		public bool wrapAround { get; set; }
 		public Selectable selectOnUp { get; set; }
 		public Selectable selectOnDown { get; set; }
 		public Selectable selectOnLeft { get; set; }
@@ -47,9 +46,6 @@ namespace UnityEngine.UI
 	public struct SpriteState
 	{
 		public Sprite highlightedSprite { get; set; }
-		public Sprite pressedSprite { get; set; }
-		public Sprite selectedSprite { get; set; }
-		public Sprite disabledSprite { get; set; }
 	}
 
 	public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
@@ -69,13 +65,11 @@ namespace UnityEngine.UI
 		protected bool isPointerDown { get; set; }
 		protected bool hasSelection { get; set; }
 
-		public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
 
 		public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
 		public Transition transition { get => m_Transition; set => m_Transition = value; }
 		public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
 		public SpriteState spriteState { get => m_SpriteState; set => m_SpriteState = value; }
-		public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
 		public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
 
 		public bool interactable

@@ -49,15 +49,8 @@ namespace UnityEngine.EventSystems
 		public int pointerId;
 		public Vector2 position;
 		public Vector2 delta;
-		public Vector2 pressPosition;
 		public InputButton button;
 		public int clickCount;
-		public float clickTime;
-		public bool eligibleForClick;
-		public GameObject pointerEnter;
-		public GameObject pointerPress;
-		public RaycastResult pointerCurrentRaycast;
-		public RaycastResult pointerPressRaycast;
 		public List<GameObject> hovered = new List<GameObject>();
 
 		// The camera of the raycaster that found the pressed object; no raycaster finds anything, so there is none.
@@ -73,7 +66,6 @@ namespace UnityEngine.EventSystems
 		public int index;
 		public int depth;
 		public Vector3 worldPosition;
-		public Vector2 screenPosition;
 		public bool isValid => gameObject != null;
 		public void Clear() { this = default; }
 	}

@@ -41,8 +41,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public bool sendNavigationEvents { get => m_sendNavigationEvents; set => m_sendNavigationEvents = value; }
-		public int pixelDragThreshold { get => m_DragThreshold; set => m_DragThreshold = value; }
-		public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
 		public GameObject currentSelectedGameObject => m_CurrentSelected;
 		public BaseInputModule currentInputModule => m_CurrentInputModule;
 		public bool alreadySelecting => m_SelectionGuard;

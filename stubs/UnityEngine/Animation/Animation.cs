@@ -29,8 +29,6 @@ namespace UnityEngine
 		public int fullPathHash, shortNameHash;
 		public float normalizedTime, length, speed;
 		public bool loop;
-		public bool IsName(string name) => Animator.StringToHash(name) == fullPathHash || Animator.StringToHash(name) == shortNameHash;
-		public int nameHash => fullPathHash;
 	}
 
 	public class Animator : Behaviour
@@ -38,9 +36,7 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public float speed = 1f;
 		public AnimatorCullingMode cullingMode;
-		public AnimatorUpdateMode updateMode;
 		public bool applyRootMotion, keepAnimatorControllerStateOnDisable;
-		public int layerCount => 1;
 
 		Dictionary<int, object> m_params = new Dictionary<int, object>();
 		protected internal override Object InstantiateCopy() { var a = (Animator)base.InstantiateCopy(); a.m_params = new Dictionary<int, object>(m_params); return a; }
@@ -81,8 +77,6 @@ namespace UnityEngine
 		}
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateName, layer, normalizedTimeOffset);
 		public void StopPlayback() => m_playback = false;
-		public void StartPlayback() => m_playback = true;
-		public void Rebind() { m_params.Clear(); m_state = 0; m_stateName = null; m_normalizedTime = 0f; }
 		public bool IsInTransition(int layerIndex) => false;
 
 		float StateLength()

@@ -13,10 +13,7 @@ namespace UnityEngine
 		public int channels { get; private set; }
 		public int frequency { get; private set; }
 		public float length => frequency > 0 ? (float)samples / frequency : 0f;
-		public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-		public bool LoadAudioData() => true;
 		protected internal override Object InstantiateCopy() { var c = (AudioClip)base.InstantiateCopy(); c.m_data = (float[])m_data.Clone(); return c; }
-		public bool UnloadAudioData() => true;
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 			=> new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, m_data = new float[lengthSamples * channels] };
@@ -43,18 +40,13 @@ namespace UnityEngine
 		bool m_playing, m_paused;
 		public bool isPlaying => m_playing && !m_paused;
 		public float time;
-		public int timeSamples { get => clip != null ? (int)(time * clip.frequency) : 0; set => time = clip != null && clip.frequency > 0 ? (float)value / clip.frequency : 0f; }
 
 		public void Play() { m_playing = clip != null; m_paused = false; time = 0f; }
 		public void Play(ulong delay) => Play();
-		public void PlayDelayed(float delay) => Play();
-		public void PlayScheduled(double time) => Play();
 		public void Stop() { m_playing = false; m_paused = false; time = 0f; }
 		public void Pause() { if (m_playing) m_paused = true; }
 		public void UnPause() { m_paused = false; }
 		// A one-shot leaves the source's own clip and state alone.
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
 	}
 
 	public class AudioListener : Behaviour
@@ -65,8 +57,5 @@ namespace UnityEngine
 
 	public sealed class AudioSettings
 	{
-		public static int outputSampleRate = 48000;
-		public static AudioSpeakerMode speakerMode = AudioSpeakerMode.Stereo;
-		public static double dspTime => Time.realtimeSinceStartup;
 	}
 }

@@ -26,40 +26,20 @@ namespace UnityEngine
 		public static event LogCallback logMessageReceivedThreaded;
 		public static event Action quitting;
 		public static event Func<bool> wantsToQuit;
-		public static event Action<bool> focusChanged;
-		public static event Action lowMemory;
 
 		static string s_DataPath = Directory.GetCurrentDirectory();
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "persistent");
 		public static string streamingAssetsPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "StreamingAssets");
-		public static string dataPath { get => s_DataPath; set => s_DataPath = value; }
-		public static string temporaryCachePath { get; set; } = Path.GetTempPath();
-		public static string consoleLogPath => "";
-		public static string absoluteURL => "";
 
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
 		public static bool isPlaying => true;
-		public static bool isEditor => false;
-		public static bool isBatchMode => true;
 		public static bool isFocused => true;
 		public static bool isMobilePlatform => false;
-		public static bool isConsolePlatform => false;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static RuntimePlatform platform { get; set; } = OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 		public static string version { get; set; } = "1.0";
-		public static string unityVersion => "2021.3.0f1";
-		public static string productName { get; set; } = "Game";
-		public static string companyName { get; set; } = "";
 		public static string identifier { get; set; } = "";
-		public static string buildGUID => "";
-		public static bool genuine => true;
-		public static bool genuineCheckAvailable => false;
-		public static ApplicationInstallMode installMode => ApplicationInstallMode.Unknown;
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-		public static bool isShowingSplashScreen => false;
-		public static string[] openedURLs { get; } = new string[0];
 		public static string lastOpenedURL { get; private set; }
 
 		public static void Quit() => Quit(0);

@@ -120,7 +120,6 @@ namespace UnityEngine
 		public virtual bool isDone => m_IsDone;
 		public float progress { get; internal set; }
 		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 		public event Action<AsyncOperation> completed
 		{
 			add { if (isDone) value?.Invoke(this); else m_Completed += value; }

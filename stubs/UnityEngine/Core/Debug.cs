@@ -8,8 +8,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static bool isDebugBuild { get; set; } = true;
-		public static bool developerConsoleVisible { get; set; }
-		public static ILogger unityLogger { get; } = new Logger();
 
 		internal static void Write(LogType type, object message, Object context = null)
 		{
@@ -33,13 +31,11 @@ namespace UnityEngine
 		public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args), context);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception);
 		public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
-		public static void LogAssertion(object message) => Write(LogType.Assert, message);
 
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
 		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
 		public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
 		public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, message, context); }
-		public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args)); }
 
 		// Nothing is drawn.
 		public static void DrawLine(Vector3 start, Vector3 end) { }
@@ -51,7 +47,6 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 		public static void Break() { }
-		public static void ClearDeveloperConsole() { }
 	}
 
 	public interface ILogHandler

@@ -256,7 +256,6 @@ namespace UnityEngine
 			foreach (var go in s_All) if (!go.m_Destroyed && go.m_Name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (var go in s_All) if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy) return go;

@@ -11,20 +11,11 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
-		public float pressure { get; set; }
-		public float maximumPossiblePressure { get; set; }
 		public TouchType type { get; set; }
 		public float radius { get; set; }
-		public float radiusVariance { get; set; }
-		public float altitudeAngle { get; set; }
-		public float azimuthAngle { get; set; }
 	}
 
 	public static class Input
@@ -45,10 +36,6 @@ namespace UnityEngine
 			if (down) { if (s_ButtonHeld.Add(buttonName)) s_ButtonDown.Add(buttonName); }
 			else if (s_ButtonHeld.Remove(buttonName)) s_ButtonUp.Add(buttonName);
 		}
-		public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
-		public static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
-		public static void SetTouches(params Touch[] touches) { s_Touches.Clear(); if (touches != null) s_Touches.AddRange(touches); }
-		public static void SetJoystickNames(params string[] names) { s_JoystickNames = names ?? new string[0]; }
 		public static void ResetInputAxes()
 		{
 			s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_ButtonHeld.Clear(); s_ButtonDown.Clear(); s_ButtonUp.Clear(); s_Axes.Clear();
@@ -73,25 +60,12 @@ namespace UnityEngine
 		public static float GetAxisRaw(string axisName) { float v = GetAxis(axisName); return v > 0f ? 1f : v < 0f ? -1f : 0f; }
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-		public static bool anyKey => s_Held.Count > 0 || s_ButtonHeld.Count > 0;
-		public static bool anyKeyDown => s_Down.Count > 0 || s_ButtonDown.Count > 0;
 
 		public static Vector3 mousePosition { get; set; }
 		public static Vector2 mouseScrollDelta { get; set; }
 		public static bool mousePresent { get; set; } = true;
 		public static string inputString { get; set; } = "";
-		public static string compositionString { get; set; } = "";
-		public static IMECompositionMode imeCompositionMode { get; set; }
-		public static Vector2 compositionCursorPos { get; set; }
-		public static bool imeIsSelected => false;
 		public static Vector3 acceleration { get; set; }
-		public static DeviceOrientation deviceOrientation { get; set; }
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported { get; set; }
-		public static bool stylusTouchSupported => false;
-		public static bool touchPressureSupported => false;
 		public static int touchCount => s_Touches.Count;
 		public static Touch[] touches => s_Touches.ToArray();
 		public static Touch GetTouch(int index) => s_Touches[index];

@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		internal sealed class InvokeEntry { public string name; public float time; public float repeat; }
 
-		public bool useGUILayout { get; set; } = true;
-		public bool runInEditMode { get; set; }
 		public static void print(object message) => Debug.Log(message);
 
 		// Messages, found by reflection (private too) and cached per type.

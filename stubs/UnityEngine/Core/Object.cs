@@ -54,7 +54,6 @@ namespace UnityEngine
 			if (!IsAlive(obj)) return;
 			obj.DestroyNow();
 		}
-		public static void DestroyObject(Object obj, float t = 0f) => Destroy(obj, t);
 		internal virtual void DestroyNow() { m_Destroyed = true; }
 
 		public static void DontDestroyOnLoad(Object target)

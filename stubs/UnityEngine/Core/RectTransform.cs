@@ -11,7 +11,6 @@ namespace UnityEngine
 		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
 		Vector2 m_AnchoredPosition, m_SizeDelta = new Vector2(100f, 100f), m_Pivot = new Vector2(0.5f, 0.5f);
 
-		public static event Action<RectTransform> reapplyDrivenProperties;
 
 		internal override void TakeOver(Transform old)
 		{
@@ -115,6 +114,5 @@ namespace UnityEngine
 			ap[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
 			m_AnchoredPosition = ap;
 		}
-		public void ForceUpdateRectTransforms() { }
 	}
 }

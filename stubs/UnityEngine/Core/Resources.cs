@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest(); r.Finish(); return r; }
 		public static T GetBuiltinResource<T>(string path) where T : Object => null;
 		public static Object GetBuiltinResource(Type type, string path) => null;
-		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets() { var r = new AsyncOperation(); r.Finish(); return r; }
 
 		// Every loaded object, inactive ones too; the array has the element type asked for.

@@ -17,7 +17,6 @@ namespace UnityEngine
 
 	public sealed class SleepTimeout
 	{
-		public const int NeverSleep = -1;
 		public const int SystemSetting = -2;
 	}
 
@@ -31,17 +30,11 @@ namespace UnityEngine
 		};
 		public static int width { get; set; } = 1920;
 		public static int height { get; set; } = 1080;
-		public static float dpi { get; set; } = 96f;
 		public static bool fullScreen { get; set; } = true;
 		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; } = true;
-		public static bool autorotateToLandscapeRight { get; set; } = true;
 		public static float brightness { get; set; } = 1f;
-		public static Rect safeArea => new Rect(0f, 0f, width, height);
 		public static Resolution[] resolutions { get => (Resolution[])s_Resolutions.Clone(); set => s_Resolutions = value ?? new Resolution[0]; }
 		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 

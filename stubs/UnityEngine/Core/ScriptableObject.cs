@@ -42,6 +42,5 @@ namespace UnityEngine
 			return null;
 		}
 		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-		public void SetDirty() { }
 	}
 }

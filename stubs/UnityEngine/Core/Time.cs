@@ -9,23 +9,14 @@ namespace UnityEngine
 		public static float timeScale { get => s_TimeScale; set => s_TimeScale = value < 0f ? 0f : value; }
 		public static int frameCount { get; private set; }
 		public static float time { get; private set; }
-		public static double timeAsDouble => time;
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static double unscaledTimeAsDouble => unscaledTime;
 		public static float unscaledDeltaTime { get; private set; }
 		public static float smoothDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedUnscaledDeltaTime => fixedDeltaTime;
 		public static float fixedTime { get; internal set; }
-		public static float fixedUnscaledTime => fixedTime;
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float captureDeltaTime { get; set; }
-		public static int captureFramerate { get; set; }
 		public static float realtimeSinceStartup => unscaledTime;
-		public static double realtimeSinceStartupAsDouble => unscaledTime;
-		public static float timeSinceLevelLoad => time - s_LevelLoadTime;
-		public static bool inFixedTimeStep => false;
 		static float s_LevelLoadTime;
 
 		// The scene stand-in calls this when a scene is loaded.

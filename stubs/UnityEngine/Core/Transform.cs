@@ -31,7 +31,6 @@ namespace UnityEngine
 		}
 
 		public bool hasChanged { get; set; } = true;
-		public int hierarchyCapacity { get; set; }
 		public int hierarchyCount { get { int n = 1; foreach (var c in m_Children) n += c.hierarchyCount; return n; } }
 
 		public virtual Vector3 localPosition { get => m_LocalPosition; set { m_LocalPosition = value; hasChanged = true; } }
@@ -56,9 +55,6 @@ namespace UnityEngine
 		public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-		public void GetPositionAndRotation(out Vector3 p, out Quaternion r) { p = position; r = rotation; }
-		public void SetLocalPositionAndRotation(Vector3 p, Quaternion r) { localPosition = p; localRotation = r; }
 
 		public Matrix4x4 localToWorldMatrix => m_Parent == null ? Matrix4x4.TRS(localPosition, m_LocalRotation, m_LocalScale) : m_Parent.localToWorldMatrix * Matrix4x4.TRS(localPosition, m_LocalRotation, m_LocalScale);
 		public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
@@ -163,7 +159,6 @@ namespace UnityEngine
 		{
 			if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent = null; s_Roots.Add(this); }
 		}
-		public void DetachChildren() { foreach (var c in m_Children.ToArray()) c.SetParent(null, true); }
 		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 		public Transform Find(string n)
 		{
@@ -181,14 +176,12 @@ namespace UnityEngine
 		}
 		[Obsolete] public Transform FindChild(string n) => Find(n);
 		List<Transform> Siblings => m_Parent != null ? m_Parent.m_Children : s_Roots;
-		public int GetSiblingIndex() => Siblings.IndexOf(this);
 		public void SetSiblingIndex(int index)
 		{
 			var s = Siblings;
 			s.Remove(this);
 			s.Insert(Mathf.Clamp(index, 0, s.Count), this);
 		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 	}
 

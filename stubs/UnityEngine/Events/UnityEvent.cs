@@ -16,10 +16,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		// No persistent (inspector) listeners exist: there are no scenes to hold them.
-		public int GetPersistentEventCount() => 0;
-		public string GetPersistentMethodName(int index) => throw new ArgumentOutOfRangeException(nameof(index));
-		public UnityEngine.Object GetPersistentTarget(int index) => throw new ArgumentOutOfRangeException(nameof(index));
-		public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 		public abstract void RemoveAllListeners();
 	}
 
@@ -29,7 +25,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<D> m_calls = new List<D>();
 		public void AddListener(D call) { if (call != null) m_calls.Add(call); }
-		public void RemoveListener(D call) { int i = m_calls.LastIndexOf(call); if (i >= 0) m_calls.RemoveAt(i); }
 		public override void RemoveAllListeners() => m_calls.Clear();
 		protected void Call(Action<D> invoke) { foreach (var c in m_calls.ToArray()) invoke(c); }
 	}

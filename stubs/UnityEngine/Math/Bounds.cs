@@ -24,7 +24,6 @@ namespace UnityEngine
 		public bool Contains(Vector3 p) { var a = min; var b = max; return p.x >= a.x && p.y >= a.y && p.z >= a.z && p.x <= b.x && p.y <= b.y && p.z <= b.z; }
 		public bool Intersects(Bounds o) { var a = min; var b = max; var c = o.min; var d = o.max; return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z; }
 		public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
-		public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
 		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
 		public bool IntersectRay(Ray ray, out float distance)
 		{
@@ -56,7 +55,6 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 		public Vector3 origin { get => m_Origin; set => m_Origin = value; }
 		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-		public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
 		public override string ToString() => $"Origin: {m_Origin}, Dir: {m_Direction}";
 	}
 
@@ -70,8 +68,6 @@ namespace UnityEngine
 		public float distance { get => m_Distance; set => m_Distance = value; }
 		public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(m_Normal, p) + m_Distance;
 		public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
-		public bool SameSide(Vector3 a, Vector3 b) => GetSide(a) == GetSide(b);
-		public Vector3 ClosestPointOnPlane(Vector3 p) => p - m_Normal * GetDistanceToPoint(p);
 		public bool Raycast(Ray ray, out float enter)
 		{
 			float vdot = Vector3.Dot(ray.direction, m_Normal), ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;

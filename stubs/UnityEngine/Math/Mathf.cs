@@ -35,7 +35,6 @@ namespace UnityEngine
 		public static float Log(float f, float p) => (float)Math.Log(f, p);
 		public static float Log(float f) => (float)Math.Log(f);
 		public static float Log10(float f) => (float)Math.Log10(f);
-		public static float Ceil(float f) => (float)Math.Ceiling(f);
 		public static float Floor(float f) => (float)Math.Floor(f);
 		public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
 		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
@@ -114,9 +113,7 @@ namespace UnityEngine
 			if (d > 180f) d -= 360f;
 			return d;
 		}
-		public static bool IsPowerOfTwo(int value) => value > 0 && (value & (value - 1)) == 0;
 		public static int NextPowerOfTwo(int value) { int p = 1; while (p < value) p <<= 1; return p; }
-		public static int ClosestPowerOfTwo(int value) { int n = NextPowerOfTwo(value); int l = n >> 1; return (value - l < n - value) && l > 0 ? l : n; }
 		public static float Gamma(float value, float absmax, float gamma)
 		{
 			bool neg = value < 0f;

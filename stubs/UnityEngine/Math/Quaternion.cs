@@ -131,7 +131,6 @@ namespace UnityEngine
 			Vector3 c = Vector3.Cross(from, to);
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
 		}
-		public void SetFromToRotation(Vector3 from, Vector3 to) { this = FromToRotation(from, to); }
 
 		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
 		{

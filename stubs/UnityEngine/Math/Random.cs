@@ -47,7 +47,6 @@ namespace UnityEngine
 		{
 			get { float z = Range(-1f, 1f), a = value * Mathf.PI * 2f, r = Mathf.Sqrt(1f - z * z); return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z); }
 		}
-		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
 		public static Quaternion rotation => rotationUniform;
 		public static Quaternion rotationUniform
 		{

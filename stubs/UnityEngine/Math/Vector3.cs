@@ -65,7 +65,6 @@ namespace UnityEngine
 			float sq = Dot(onNormal, onNormal);
 			return sq < Mathf.Epsilon ? zero : onNormal * Dot(v, onNormal) / sq;
 		}
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal) => v - Project(v, planeNormal);
 		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) => -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
 		public static float Angle(Vector3 from, Vector3 to)
 		{

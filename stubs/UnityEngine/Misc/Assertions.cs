@@ -18,11 +18,9 @@ namespace UnityEngine.Assertions
 			Debug.LogError(userMessage == null ? message : message + "\n" + userMessage);
 		}
 		public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Value was False", message); }
-		public static void IsFalse(bool condition, string message = null) { if (condition) Fail("Value was True", message); }
 		public static void IsNull<T>(T value, string message = null) where T : class { if (!(value is Object o ? o == null : value == null)) Fail("Value was not Null", message); }
 		public static void IsNotNull<T>(T value, string message = null) where T : class { if (value is Object o ? o == null : value == null) Fail("Value was Null", message); }
 		public static void AreEqual<T>(T expected, T actual, string message = null) { if (!EqualityComparer<T>.Default.Equals(actual, expected)) Fail("Values are not equal.\nExpected: " + expected + " == " + actual, message); }
 		public static void AreNotEqual<T>(T expected, T actual, string message = null) { if (EqualityComparer<T>.Default.Equals(actual, expected)) Fail("Values are equal.\nExpected: " + expected + " != " + actual, message); }
-		public static void AreApproximatelyEqual(float expected, float actual, float tolerance = 1E-05f, string message = null) { if (Math.Abs(actual - expected) > tolerance) Fail("Values are not close enough.\nExpected: " + expected + " == " + actual, message); }
 	}
 }

@@ -13,12 +13,9 @@ namespace UnityEngine.Playables
 		public bool IsValid() => m_data != null;
 		public void SetTime(double value) => D.time = value;
 		public double GetTime() => D.time;
-		public void SetDuration(double value) => D.duration = value;
-		public double GetDuration() => D.duration;
 		public void SetSpeed(double value) => D.speed = value;
 		public double GetSpeed() => D.speed;
 		public void Play() => D.state = PlayState.Playing;
 		public void Pause() => D.state = PlayState.Paused;
-		public PlayState GetPlayState() => D.state;
 	}
 }

@@ -4,7 +4,6 @@ namespace UnityEngine.SocialPlatforms.Impl
 	public class UserProfile
 	{
 		public string userName = "", id = "";
-		public bool isFriend;
 		public override string ToString() => id + " - " + userName;
 	}
 }

@@ -21,7 +21,6 @@ namespace UnityEngine.Networking
 	public sealed class DownloadHandlerFile : DownloadHandler
 	{
 		readonly string m_path;
-		public bool removeFileOnAbort;
 		public DownloadHandlerFile(string path) { m_path = path; }
 		internal override void Receive(byte[] bytes) { Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(m_path))); File.WriteAllBytes(m_path, bytes); }
 	}
@@ -31,7 +30,6 @@ namespace UnityEngine.Networking
 		public DownloadHandlerTexture(bool readable = true) { }
 		// The image bytes are kept in the texture, not decoded.
 		public Texture2D texture { get { if (m_texture == null && m_data != null) { m_texture = new Texture2D(2, 2); m_texture.LoadImage(m_data); } return m_texture; } }
-		public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
 	}
 
 	public class UploadHandler : IDisposable
@@ -67,8 +65,6 @@ namespace UnityEngine.Networking
 		public bool isDone { get; private set; }
 		public bool isNetworkError => result == Result.ConnectionError;
 		public bool isHttpError => result == Result.ProtocolError;
-		public float downloadProgress => isDone ? 1f : 0f;
-		public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
 
 		public UnityWebRequest() { }
 		public UnityWebRequest(string url) { this.url = url; }
@@ -81,10 +77,7 @@ namespace UnityEngine.Networking
 			=> new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(Uri.EscapeDataString(postData ?? ""))) { contentType = "application/x-www-form-urlencoded" });
 
 		public void SetRequestHeader(string name, string value) => m_headers[name] = value;
-		public string GetRequestHeader(string name) => m_headers.TryGetValue(name, out var v) ? v : null;
 		Dictionary<string, string> m_responseHeaders = new Dictionary<string, string>();
-		public string GetResponseHeader(string name) => m_responseHeaders.TryGetValue(name, out var v) ? v : null;
-		public Dictionary<string, string> GetResponseHeaders() => new Dictionary<string, string>(m_responseHeaders);
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
@@ -132,7 +125,6 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public void Abort() { }
 		public void Dispose() { downloadHandler?.Dispose(); uploadHandler?.Dispose(); }
 	}
 

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public static Camera current => null;
 		public static Camera[] allCameras => Live().ToArray();
 		public static int allCamerasCount => Live().Count();
-		public static int GetAllCameras(Camera[] cameras) { var a = allCameras; int n = System.Math.Min(a.Length, cameras.Length); System.Array.Copy(a, cameras, n); return n; }
 
 		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
 		public bool orthographic, allowHDR, allowMSAA, useOcclusionCulling = true;
@@ -35,7 +34,6 @@ namespace UnityEngine
 		Matrix4x4? m_proj, m_worldToCamera;
 		public float aspect { get => m_aspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); set => m_aspect = value; }
 		float? m_aspect;
-		public void ResetAspect() => m_aspect = null;
 		public Rect pixelRect
 		{
 			get { float w = targetTexture != null ? targetTexture.width : Screen.width, h = targetTexture != null ? targetTexture.height : Screen.height; return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h); }
@@ -51,13 +49,11 @@ namespace UnityEngine
 				: Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane));
 			set => m_proj = value;
 		}
-		public void ResetProjectionMatrix() => m_proj = null;
 		public Matrix4x4 worldToCameraMatrix
 		{
 			get => m_worldToCamera ?? (Matrix4x4.Scale(new Vector3(1, 1, -1)) * transform.worldToLocalMatrix);
 			set => m_worldToCamera = value;
 		}
-		public void ResetWorldToCameraMatrix() => m_worldToCamera = null;
 		public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
 		public Vector3 WorldToViewportPoint(Vector3 p)

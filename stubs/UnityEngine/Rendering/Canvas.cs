@@ -11,10 +11,7 @@ namespace UnityEngine
 		public int sortingOrder, sortingLayerID, targetDisplay;
 		public string sortingLayerName = "Default";
 		public bool overrideSorting, pixelPerfect;
-		public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-		public Canvas rootCanvas { get { Canvas c = this; for (Transform t = transform.parent; t != null; t = t.parent) { var p = t.GetComponent<Canvas>(); if (p != null) c = p; } return c; } }
 		public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
-		public static void ForceUpdateCanvases() { }
 	}
 
 	public sealed class CanvasGroup : Behaviour

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public struct FrameTiming
 	{
 		public double cpuFrameTime, gpuFrameTime, cpuMainThreadFrameTime, cpuRenderThreadFrameTime;
-		public ulong frameStartTimestamp;
 	}
 
 	// No GPU: captured timings are the frame loop's own frame times, on the CPU side only.

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
 		public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 		public GradientMode mode;
-		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys.ToArray(); this.alphaKeys = alphaKeys.ToArray(); }
 
 		static float Sample<K>(K[] keys, float t, System.Func<K, float> time, System.Func<K, float> val, bool fixedMode)
 		{
@@ -44,9 +43,6 @@ namespace UnityEngine
 			return m;
 		}
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f) { }
-		public static void PushMatrix() { }
-		public static void PopMatrix() { }
-		public static void LoadOrtho() { }
 	}
 
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
@@ -61,8 +57,6 @@ namespace UnityEngine
 		public Vector2 mousePosition, delta;
 		public int button, clickCount;
 		public bool shift, control, alt, command;
-		public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-		public bool isMouse => type <= EventType.MouseDrag;
 		public void Use() => type = EventType.Used;
 	}
 
@@ -83,8 +77,6 @@ namespace UnityEngine
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 
 	public static class Graphics

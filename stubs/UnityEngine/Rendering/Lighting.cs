@@ -25,16 +25,11 @@ namespace UnityEngine
 		public float intensity = 1f;
 		public Vector3 size = new Vector3(10, 10, 10), center;
 		public Texture customBakedTexture, bakedTexture;
-		public int RenderProbe(RenderTexture targetTexture = null) => 0;
 	}
 
 	public static class RenderSettings
 	{
 		public static Material skybox;
 		public static Color ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
-		public static Color ambientSkyColor = ambientLight, fogColor = Color.gray;
-		public static float ambientIntensity = 1f, fogDensity = 0.01f, fogStartDistance, fogEndDistance = 300f;
-		public static bool fog;
-		public static Light sun;
 	}
 }

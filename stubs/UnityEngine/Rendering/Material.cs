@@ -21,7 +21,6 @@ namespace UnityEngine
 			if (!s_shaders.TryGetValue(name, out var s) || s == null) s_shaders[name] = s = new Shader { name = name };
 			return s;
 		}
-		public bool isSupported => true;
 		public int renderQueue = 2000;
 
 		public static void SetGlobalFloat(string name, float value) => s_globals.Set(PropertyToID(name), value);
@@ -36,10 +35,6 @@ namespace UnityEngine
 		public static void SetGlobalMatrix(int id, Matrix4x4 value) => s_globals.Set(id, value);
 		public static void SetGlobalTexture(string name, Texture value) => s_globals.Set(PropertyToID(name), value);
 		public static void SetGlobalTexture(int id, Texture value) => s_globals.Set(id, value);
-		public static float GetGlobalFloat(string name) => s_globals.Get(PropertyToID(name), 0f);
-		public static Vector4 GetGlobalVector(string name) => s_globals.Get(PropertyToID(name), Vector4.zero);
-		public static Matrix4x4 GetGlobalMatrix(string name) => s_globals.Get(PropertyToID(name), Matrix4x4.identity);
-		public static Texture GetGlobalTexture(string name) => s_globals.Get<Texture>(PropertyToID(name), null);
 		public static void EnableKeyword(string keyword) => s_globals.keywords.Add(keyword);
 		public static void DisableKeyword(string keyword) => s_globals.keywords.Remove(keyword);
 		public static bool IsKeywordEnabled(string keyword) => s_globals.keywords.Contains(keyword);
@@ -68,9 +63,6 @@ namespace UnityEngine
 		public int renderQueue { get => m_renderQueue >= 0 ? m_renderQueue : (m_shader != null ? m_shader.renderQueue : 2000); set => m_renderQueue = value; }
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-		public string[] shaderKeywords { get => m_props.keywords.ToArray(); set => m_props.keywords = new HashSet<string>(value ?? new string[0]); }
 
 		public void SetFloat(string name, float value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetFloat(int id, float value) => m_props.Set(id, value);
@@ -106,8 +98,6 @@ namespace UnityEngine
 		public void EnableKeyword(string keyword) => m_props.keywords.Add(keyword);
 		public void DisableKeyword(string keyword) => m_props.keywords.Remove(keyword);
 		public bool IsKeywordEnabled(string keyword) => m_props.keywords.Contains(keyword);
-		public void CopyPropertiesFromMaterial(Material mat) => m_props = mat.m_props.Clone();
-		public bool SetPass(int pass) => true;
 		protected internal override Object InstantiateCopy() { var m = (Material)base.InstantiateCopy(); m.m_props = m_props.Clone(); return m; }
 	}
 
@@ -117,7 +107,6 @@ namespace UnityEngine
 		public MaterialPropertyBlock() { }
 		internal MaterialPropertyBlock(MaterialPropertyBlock other) { m_props = other.m_props.Clone(); }
 		internal void CopyFrom(MaterialPropertyBlock other) { foreach (var kv in other.m_props.values) m_props.values[kv.Key] = kv.Value; }
-		public bool isEmpty => m_props.values.Count == 0;
 		public void Clear() => m_props.values.Clear();
 		public void SetFloat(string name, float value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetFloat(int id, float value) => m_props.Set(id, value);
@@ -138,6 +127,5 @@ namespace UnityEngine
 		public void SetMatrix(string name, Matrix4x4 value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetFloatArray(string name, float[] values) => m_props.Set(Shader.PropertyToID(name), (float[])values.Clone());
 		public void SetFloatArray(int id, float[] values) => m_props.Set(id, (float[])values.Clone());
-		public float[] GetFloatArray(string name) => m_props.Get<float[]>(Shader.PropertyToID(name), null);
 	}
 }

@@ -23,10 +23,8 @@ namespace UnityEngine
 		public Vector3[] normals { get => Copy(m_normals); set => m_normals = Copy(value); }
 		public Vector4[] tangents { get => Copy(m_tangents); set => m_tangents = Copy(value); }
 		public Vector2[] uv { get => Copy(m_uv); set => m_uv = Copy(value); }
-		public Vector2[] uv2 { get => Copy(m_uv2); set => m_uv2 = Copy(value); }
 		public Color[] colors { get => Copy(m_colors); set => m_colors = Copy(value); }
 		public Color32[] colors32 { get => m_colors.Select(c => (Color32)c).ToArray(); set => m_colors = value == null ? new Color[0] : value.Select(c => (Color)c).ToArray(); }
-		public int vertexCount => m_vertices.Length;
 		public int[] triangles
 		{
 			get => m_sub.Where((s, i) => m_topo[i] == MeshTopology.Triangles).SelectMany(s => s).ToArray();
@@ -40,10 +38,8 @@ namespace UnityEngine
 
 		public void SetVertices(List<Vector3> inVertices) => m_vertices = inVertices.ToArray();
 		public void SetVertices(Vector3[] inVertices) => vertices = inVertices;
-		public void SetNormals(List<Vector3> inNormals) => m_normals = inNormals.ToArray();
 		public void SetColors(List<Color> inColors) => m_colors = inColors.ToArray();
 		public void SetColors(List<Color32> inColors) => colors32 = inColors.ToArray();
-		public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) m_uv = uvs.ToArray(); else if (channel == 1) m_uv2 = uvs.ToArray(); }
 		public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true) => SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds);
 		public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds = true) => SetTriangles(triangles.ToArray(), submesh, calculateBounds);
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds = true)
@@ -53,9 +49,6 @@ namespace UnityEngine
 			if (calculateBounds) RecalculateBounds();
 		}
 		public void SetIndices(List<int> indices, MeshTopology topology, int submesh, bool calculateBounds = true) => SetIndices(indices.ToArray(), topology, submesh, calculateBounds);
-		public int[] GetTriangles(int submesh) => m_topo[submesh] == MeshTopology.Triangles ? Copy(m_sub[submesh]) : new int[0];
-		public int[] GetIndices(int submesh) => Copy(m_sub[submesh]);
-		public MeshTopology GetTopology(int submesh) => m_topo[submesh];
 
 		public void Clear(bool keepVertexLayout = true)
 		{
@@ -86,9 +79,6 @@ namespace UnityEngine
 			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			m_normals = n;
 		}
-		public void RecalculateTangents() { }
-		public void MarkDynamic() { }
-		public void UploadMeshData(bool markNoLongerReadable) { }
 
 		protected internal override Object InstantiateCopy() { var m = Copy(); m.name = name; return m; }
 		internal Mesh Copy()

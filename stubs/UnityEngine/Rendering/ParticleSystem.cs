@@ -68,8 +68,6 @@ namespace UnityEngine
 			public ParticleSystemCollisionType type { get => s.collisionType; set => s.collisionType = value; }
 			public ParticleSystemCollisionMode mode { get => s.collisionMode; set => s.collisionMode = value; }
 			public void SetPlane(int index, Transform transform) => s.planes[index] = transform;
-			public Transform GetPlane(int index) => s.planes[index];
-			public int maxPlaneCount => s.planes.Length;
 		}
 
 		public MainModule main => new MainModule(m_state);
@@ -79,8 +77,6 @@ namespace UnityEngine
 		bool m_playing, m_paused, m_emitting;
 		public bool isPlaying => m_playing;
 		public bool isPaused => m_paused;
-		public bool isStopped => !m_playing && !m_paused;
-		public bool isEmitting => m_emitting;
 		public float time;
 		// No particle is ever made.
 		public int particleCount => 0;
@@ -91,8 +87,6 @@ namespace UnityEngine
 		public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
 		{ foreach (var p in Family(withChildren)) { p.m_playing = false; p.m_paused = false; p.m_emitting = false; if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) p.time = 0f; } }
 		public void Clear(bool withChildren = true) { }
-		public void Simulate(float t, bool withChildren = true, bool restart = true) { foreach (var p in Family(withChildren)) p.time = restart ? t : p.time + t; }
-		public void Emit(int count) { }
 		public bool IsAlive(bool withChildren = true) { foreach (var p in Family(withChildren)) if (p.m_playing || p.m_paused) return true; return false; }
 	}
 }

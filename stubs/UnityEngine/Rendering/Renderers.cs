@@ -31,8 +31,6 @@ namespace UnityEngine
 
 		MaterialPropertyBlock m_block;
 		public void SetPropertyBlock(MaterialPropertyBlock properties) { m_block = properties == null ? null : new MaterialPropertyBlock(properties); }
-		public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.Clear(); if (m_block != null) dest.CopyFrom(m_block); }
-		public bool HasPropertyBlock() => m_block != null;
 		protected internal override Object InstantiateCopy() { var r = (Renderer)base.InstantiateCopy(); r.m_shared = (Material[])m_shared.Clone(); r.m_instanced = false; return r; }
 
 		public virtual Bounds bounds
@@ -59,7 +57,6 @@ namespace UnityEngine
 		public Sprite sprite;
 		public Color color = Color.white;
 		public bool flipX, flipY;
-		public SpriteMaskInteraction maskInteraction;
 		public Vector2 size;
 		public override Bounds bounds
 		{
@@ -79,14 +76,12 @@ namespace UnityEngine
 		public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
 		public Color startColor = Color.white, endColor = Color.white;
 		public AnimationCurve widthCurve = new AnimationCurve();
-		public Gradient colorGradient = new Gradient();
 		public bool useWorldSpace = true, loop;
 		public int positionCount { get => m_positions.Length; set => System.Array.Resize(ref m_positions, value); }
 		public void SetPosition(int index, Vector3 position) => m_positions[index] = position;
 		public Vector3 GetPosition(int index) => m_positions[index];
 		public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_positions.Length; i++) m_positions[i] = positions[i]; }
 		protected internal override Object InstantiateCopy() { var r = (LineRenderer)base.InstantiateCopy(); r.m_positions = (Vector3[])m_positions.Clone(); return r; }
-		public int GetPositions(Vector3[] positions) { int n = System.Math.Min(positions.Length, m_positions.Length); System.Array.Copy(m_positions, positions, n); return n; }
 	}
 
 	public class TrailRenderer : Renderer { public float time = 5f; public bool emitting = true; public void Clear() { } }
@@ -107,8 +102,6 @@ namespace UnityEngine
 	public class SpriteMask : Renderer
 	{
 		public Sprite sprite;
-		public float alphaCutoff = 0.2f;
-		public bool isCustomRangeActive;
 		public int frontSortingOrder, backSortingOrder;
 	}
 }

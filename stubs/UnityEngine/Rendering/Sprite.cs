@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Rect textureRect => rect;
 		// Pivot in pixels from the rect's bottom left corner, as the engine gives it.
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }

@@ -16,9 +16,6 @@ namespace UnityEngine
 		public virtual int height { get => m_height; set => m_height = value; }
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode;
-		public int anisoLevel = 1;
-		public float mipMapBias;
-		public Vector2 texelSize => new Vector2(1f / width, 1f / height);
 	}
 
 	public class Texture2D : Texture
@@ -26,9 +23,6 @@ namespace UnityEngine
 		Color[] m_pixels;
 		byte[] m_raw;
 		public TextureFormat format { get; private set; }
-		public bool alphaIsTransparency;
-		public int mipmapCount => 1;
-		public bool isReadable => true;
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
@@ -41,12 +35,8 @@ namespace UnityEngine
 		static Texture2D s_white, s_black, s_clear;
 		static Texture2D Filled(Color c, string n) { var t = new Texture2D(4, 4) { name = n }; t.SetPixels(Enumerable.Repeat(c, 16).ToArray()); return t; }
 		public static Texture2D whiteTexture => s_white != null ? s_white : (s_white = Filled(Color.white, "UnityWhite"));
-		public static Texture2D blackTexture => s_black != null ? s_black : (s_black = Filled(Color.black, "UnityBlack"));
-		public static Texture2D normalTexture => Filled(new Color(0.5f, 0.5f, 1f, 0.5f), "UnityNormalMap");
-		public static Texture2D clearTexture => s_clear != null ? s_clear : (s_clear = Filled(Color.clear, "UnityClear"));
 
 		public Color GetPixel(int x, int y) => m_pixels[Wrap(y, m_height) * m_width + Wrap(x, m_width)];
-		public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * m_width), (int)(v * m_height));
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color; }
 		int Wrap(int v, int n) => wrapMode == TextureWrapMode.Repeat ? ((v % n) + n) % n : Mathf.Clamp(v, 0, n - 1);
 		public Color[] GetPixels() => (Color[])m_pixels.Clone();
@@ -62,7 +52,6 @@ namespace UnityEngine
 			for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) m_pixels[(y + j) * m_width + x + i] = colors[j * blockWidth + i];
 		}
 		public Color32[] GetPixels32() => m_pixels.Select(c => (Color32)c).ToArray();
-		public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 		public bool Reinitialize(int width, int height) { m_width = width; m_height = height; m_pixels = new Color[width * height]; return true; }
 		public bool Resize(int width, int height) => Reinitialize(width, height);
@@ -73,7 +62,6 @@ namespace UnityEngine
 		}
 		// The bytes are kept as given: no image is decoded.
 		public bool LoadImage(byte[] data, bool markNonReadable = false) { m_raw = data == null ? null : (byte[])data.Clone(); return data != null && data.Length > 0; }
-		public void LoadRawTextureData(byte[] data) => m_raw = (byte[])data.Clone();
 		public byte[] GetRawTextureData() => m_raw != null ? (byte[])m_raw.Clone() : GetPixels32().SelectMany(c => new[] { c.r, c.g, c.b, c.a }).ToArray();
 		internal byte[] rawBytes => m_raw;
 		protected internal override Object InstantiateCopy() { var t = (Texture2D)base.InstantiateCopy(); t.m_pixels = (Color[])m_pixels.Clone(); return t; }
@@ -119,9 +107,7 @@ namespace UnityEngine
 		public bool Create() { m_created = true; return true; }
 		public bool IsCreated() => m_created;
 		public void Release() => m_created = false;
-		public void DiscardContents() { }
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default) => new RenderTexture(width, height, depthBuffer, format);
 		public static RenderTexture GetTemporary(RenderTextureDescriptor desc) => new RenderTexture(desc);
-		public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
 	}
 }

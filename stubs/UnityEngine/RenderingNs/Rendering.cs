@@ -16,7 +16,6 @@ namespace UnityEngine.Rendering
 		public struct DrawCommand { public Renderer renderer; public Material material; public int submeshIndex, shaderPass; }
 		readonly List<DrawCommand> m_draws = new List<DrawCommand>();
 		public string name = "";
-		public int sizeInBytes => m_draws.Count;
 		public IReadOnlyList<DrawCommand> draws => m_draws;
 		public void DrawRenderer(Renderer renderer, Material material, int submeshIndex = 0, int shaderPass = -1)
 			=> m_draws.Add(new DrawCommand { renderer = renderer, material = material, submeshIndex = submeshIndex, shaderPass = shaderPass });

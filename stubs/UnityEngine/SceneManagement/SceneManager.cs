@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get; internal set; }
 		public string path => name;
 		public int buildIndex { get; internal set; }
-		public bool isLoaded => m_handle != 0;
 		public int handle => m_handle;
 		public bool IsValid() => m_handle != 0;
 		// Every root object not kept across loads belongs to the one scene the stand-in knows.
@@ -33,11 +32,7 @@ namespace UnityEngine.SceneManagement
 		public static event UnityAction<Scene> sceneUnloaded;
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-		public static int sceneCount => 1;
-		public static int sceneCountInBuildSettings => 0;
 		public static Scene GetActiveScene() => s_active;
-		public static Scene GetSceneAt(int index) => s_active;
-		public static bool SetActiveScene(Scene scene) { if (!scene.IsValid()) return false; var old = s_active; s_active = scene; activeSceneChanged?.Invoke(old, scene); return true; }
 
 		static AsyncOperation Done() { var op = new AsyncOperation(); op.Finish(); return op; }
 		static void Load(string name, int buildIndex, LoadSceneMode mode)
@@ -56,6 +51,5 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneBuildIndex.ToString(), sceneBuildIndex, mode);
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Load(sceneName, -1, mode); return Done(); }
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(sceneBuildIndex, mode); return Done(); }
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { sceneUnloaded?.Invoke(scene); return Done(); }
 	}
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.Video
 		public double length, frameRate = 30;
 		public ulong frameCount => (ulong)(length * frameRate);
 		public uint width, height;
-		public string originalPath = "";
 	}
 
 	public sealed class VideoPlayer : Behaviour
@@ -42,7 +41,6 @@ namespace UnityEngine.Video
 		public long frame => clip != null ? (long)(time * clip.frameRate) : 0;
 
 		public void SetTargetAudioSource(ushort trackIndex, AudioSource source) => m_audio[trackIndex] = source;
-		public AudioSource GetTargetAudioSource(ushort trackIndex) => m_audio[trackIndex];
 
 		// Ready at once when there is something to play.
 		public void Prepare()
