@@ -19,7 +19,6 @@ namespace UnityEngine.UI
 		public float spacing { get => m_Spacing; set => m_Spacing = value; }
 	}
 
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 

@@ -49,21 +49,4 @@ namespace UnityEngine
 		public static void Break() { }
 	}
 
-	public interface ILogHandler
-	{
-		void LogFormat(LogType logType, Object context, string format, params object[] args);
-		void LogException(Exception exception, Object context);
-	}
-	public interface ILogger : ILogHandler
-	{
-		bool logEnabled { get; set; }
-		void Log(object message);
-	}
-	public class Logger : ILogger
-	{
-		public bool logEnabled { get; set; } = true;
-		public void Log(object message) { if (logEnabled) Debug.Write(LogType.Log, message); }
-		public void LogFormat(LogType logType, Object context, string format, params object[] args) { if (logEnabled) Debug.Write(logType, string.Format(format, args), context); }
-		public void LogException(Exception exception, Object context) { if (logEnabled) Debug.Write(LogType.Exception, exception, context); }
-	}
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public enum TouchType { Direct, Indirect, Stylus }
-	public enum IMECompositionMode { Auto, On, Off }
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 
 	public struct Touch
 	{

@@ -1,14 +1,9 @@
-// Stand-in for UnityEngine (engine core): QualitySettings and SystemInfo, settable state.
+// Stand-in for UnityEngine (engine core): QualitySettings, settable state.
 using System;
 
 namespace UnityEngine
 {
 	public enum ShadowQuality { Disable, HardOnly, All }
-	public enum ShadowResolution { Low, Medium, High, VeryHigh }
-	public enum AnisotropicFiltering { Disable, Enable, ForceEnable }
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
-	public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
-	public enum BatteryStatus { Unknown, Charging, Discharging, NotCharging, Full }
 
 	public static class QualitySettings
 	{
@@ -20,9 +15,5 @@ namespace UnityEngine
 		public static int pixelLightCount { get; set; } = 4;
 		public static int antiAliasing { get; set; }
 		public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
-	}
-
-	public static class SystemInfo
-	{
 	}
 }

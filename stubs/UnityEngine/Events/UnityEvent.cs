@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-	public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
 
 	[Serializable]
 	public abstract class UnityEventBase

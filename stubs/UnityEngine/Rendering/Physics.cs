@@ -14,7 +14,6 @@ namespace UnityEngine
 		public bool enabled = true, isTrigger;
 		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
-	public class BoxCollider : Collider { public Vector3 center, size = Vector3.one; }
 	public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex; }
 
 	public static class Physics

@@ -3,7 +3,6 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-	public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
 
 	public class Renderer : Component
 	{
@@ -84,7 +83,6 @@ namespace UnityEngine
 		protected internal override Object InstantiateCopy() { var r = (LineRenderer)base.InstantiateCopy(); r.m_positions = (Vector3[])m_positions.Clone(); return r; }
 	}
 
-	public class TrailRenderer : Renderer { public float time = 5f; public bool emitting = true; public void Clear() { } }
 
 	public class MeshFilter : Component
 	{
