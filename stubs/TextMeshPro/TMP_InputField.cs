@@ -33,7 +33,6 @@ namespace TMPro
 		bool m_HasFocus;
 
 		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
 		public OnValidateInput onValidateInput { get => m_OnValidateInput; set => m_OnValidateInput = value; }
 		public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
 		public bool isFocused => m_HasFocus;

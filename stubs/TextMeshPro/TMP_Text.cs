@@ -69,7 +69,6 @@ namespace TMPro
 		public int firstVisibleCharacter { get => m_firstVisibleCharacter; set { m_firstVisibleCharacter = value; m_havePropertiesChanged = true; } }
 
 		public TMP_TextInfo textInfo => m_textInfo ??= new TMP_TextInfo(this);
-		public float preferredWidth { get { UpdateIfChanged(); return m_preferredWidth; } }
 		public float preferredHeight { get { UpdateIfChanged(); return m_preferredHeight; } }
 
 		public void SetText(string sourceText) => text = sourceText;

@@ -17,7 +17,6 @@ namespace UnityEngine.UI
 		public virtual Texture mainTexture => null;
 
 		// Nothing is drawn, so there is no mesh or material to rebuild.
-		public virtual void SetNativeSize() { }
 	}
 
 	public abstract class MaskableGraphic : Graphic
@@ -48,12 +47,6 @@ namespace UnityEngine.UI
 		public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
 
 		// Sizes the rect to the sprite's pixel size.
-		public override void SetNativeSize()
-		{
-			Sprite s = overrideSprite;
-			if (s != null && rectTransform != null)
-				rectTransform.sizeDelta = new Vector2(s.rect.width, s.rect.height);
-		}
 	}
 
 	public class RawImage : MaskableGraphic
@@ -64,11 +57,6 @@ namespace UnityEngine.UI
 		public Texture texture { get => m_Texture; set => m_Texture = value; }
 		public override Texture mainTexture => m_Texture;
 
-		public override void SetNativeSize()
-		{
-			if (m_Texture != null && rectTransform != null)
-				rectTransform.sizeDelta = new Vector2(m_Texture.width * m_UVRect.width, m_Texture.height * m_UVRect.height);
-		}
 	}
 
 	public class Text : MaskableGraphic

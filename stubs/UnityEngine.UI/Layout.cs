@@ -46,7 +46,6 @@ namespace UnityEngine.UI
 		[SerializeField] float m_FlexibleWidth = -1;
 		[SerializeField] float m_FlexibleHeight = -1;
 
-		public virtual float preferredWidth { get => m_PreferredWidth; set => m_PreferredWidth = value; }
 		public virtual float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
 	}
 

@@ -85,7 +85,6 @@ namespace UnityEngine.UI
 		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
 		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
 
 		public string text
 		{

@@ -19,7 +19,6 @@ namespace UnityEngine.EventSystems
 
 		public GameObject m_FirstSelected;
 		public bool m_sendNavigationEvents = true;
-		public int m_DragThreshold = 10;
 
 		GameObject m_CurrentSelected;
 		bool m_SelectionGuard;

@@ -58,14 +58,8 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) => m_params[id] = value;
 		public float GetFloat(string name) => GetFloat(StringToHash(name));
 		public float GetFloat(int id) => m_params.TryGetValue(id, out var v) && v is float f ? f : 0f;
-		public void SetInteger(string name, int value) => m_params[StringToHash(name)] = value;
-		public void SetInteger(int id, int value) => m_params[id] = value;
 		public int GetInteger(string name) => GetInteger(StringToHash(name));
 		public int GetInteger(int id) => m_params.TryGetValue(id, out var v) && v is int i ? i : 0;
-		public void SetTrigger(string name) => m_params[StringToHash(name)] = true;
-		public void SetTrigger(int id) => m_params[id] = true;
-		public void ResetTrigger(string name) => m_params.Remove(StringToHash(name));
-		public void ResetTrigger(int id) => m_params.Remove(id);
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_stateName = stateName; Play(StringToHash(stateName), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -114,8 +108,6 @@ namespace UnityEngine
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
 		}
 		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-			=> new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
 		// Cubic Hermite between the two keys around the time, clamped at the ends.
 		public float Evaluate(float time)

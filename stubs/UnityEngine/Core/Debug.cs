@@ -19,16 +19,12 @@ namespace UnityEngine
 
 		public static void Log(object message) => Write(LogType.Log, message);
 		public static void Log(object message, Object context) => Write(LogType.Log, message, context);
-		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-		public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args), context);
 		public static void LogWarning(object message) => Write(LogType.Warning, message);
 		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
 		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
 		public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), context);
 		public static void LogError(object message) => Write(LogType.Error, message);
 		public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
-		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-		public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args), context);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception);
 		public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
 
@@ -42,10 +38,6 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 		public static void Break() { }
 	}
 

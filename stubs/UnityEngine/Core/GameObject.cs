@@ -256,17 +256,6 @@ namespace UnityEngine
 			foreach (var go in s_All) if (!go.m_Destroyed && go.m_Name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (var go in s_All) if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy) return go;
-			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var r = new List<GameObject>();
-			foreach (var go in s_All) if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy) r.Add(go);
-			return r.ToArray();
-		}
 		public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
 
 		// Destroying: the whole tree, children first as the engine does.

@@ -24,20 +24,6 @@ namespace UnityEngine
 		static readonly List<Touch> s_Touches = new List<Touch>();
 
 		// Device state, set by the start or by tests. Pressed/released flags last until the end of the frame.
-		public static void SetKey(KeyCode key, bool down)
-		{
-			if (down) { if (s_Held.Add(key)) s_Down.Add(key); }
-			else if (s_Held.Remove(key)) s_Up.Add(key);
-		}
-		public static void SetButton(string buttonName, bool down)
-		{
-			if (down) { if (s_ButtonHeld.Add(buttonName)) s_ButtonDown.Add(buttonName); }
-			else if (s_ButtonHeld.Remove(buttonName)) s_ButtonUp.Add(buttonName);
-		}
-		public static void ResetInputAxes()
-		{
-			s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_ButtonHeld.Clear(); s_ButtonDown.Clear(); s_ButtonUp.Clear(); s_Axes.Clear();
-		}
 		internal static void EndFrame()
 		{
 			s_Down.Clear(); s_Up.Clear(); s_ButtonDown.Clear(); s_ButtonUp.Clear();

@@ -145,10 +145,6 @@ namespace UnityEngine
 			m_Invokes.Add(new InvokeEntry { name = methodName, time = Time.time + Math.Max(0f, time), repeat = repeatRate });
 			if (!EngineLoop.s_Invokers.Contains(this)) EngineLoop.s_Invokers.Add(this);
 		}
-		public void CancelInvoke() => m_Invokes.Clear();
-		public void CancelInvoke(string methodName) => m_Invokes.RemoveAll(e => e.name == methodName);
-		public bool IsInvoking() => m_Invokes.Count > 0;
-		public bool IsInvoking(string methodName) => m_Invokes.Exists(e => e.name == methodName);
 		internal void RunInvokes()
 		{
 			foreach (var e in m_Invokes.ToArray())

@@ -86,22 +86,7 @@ namespace UnityEngine
 			fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
 			fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
 		}
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			GetLocalCorners(fourCornersArray);
-			if (fourCornersArray == null || fourCornersArray.Length < 4) return;
-			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-		}
 
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			int i = (int)axis;
-			var sd = m_SizeDelta;
-			var pr = ParentRect;
-			float parentSize = pr != null ? pr.rect.size[i] : 0f;
-			sd[i] = size - parentSize * (m_AnchorMax[i] - m_AnchorMin[i]);
-			m_SizeDelta = sd;
-		}
 		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
 		{
 			int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;

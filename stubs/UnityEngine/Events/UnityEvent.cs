@@ -15,7 +15,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		// No persistent (inspector) listeners exist: there are no scenes to hold them.
-		public abstract void RemoveAllListeners();
 	}
 
 	// Listeners kept in order; Invoke calls a snapshot, so a listener may add or remove listeners.
@@ -24,7 +23,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<D> m_calls = new List<D>();
 		public void AddListener(D call) { if (call != null) m_calls.Add(call); }
-		public override void RemoveAllListeners() => m_calls.Clear();
 		protected void Call(Action<D> invoke) { foreach (var c in m_calls.ToArray()) invoke(c); }
 	}
 

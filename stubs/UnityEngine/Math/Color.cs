@@ -35,18 +35,6 @@ namespace UnityEngine
 		public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 		public static Color LerpUnclamped(Color a, Color b, float t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 
-		public static void RGBToHSV(Color c, out float H, out float S, out float V)
-		{
-			float max = Math.Max(c.r, Math.Max(c.g, c.b)), min = Math.Min(c.r, Math.Min(c.g, c.b)), d = max - min;
-			V = max;
-			S = max > 0f ? d / max : 0f;
-			if (d <= 0f) { H = 0f; return; }
-			if (max == c.r) H = (c.g - c.b) / d;
-			else if (max == c.g) H = 2f + (c.b - c.r) / d;
-			else H = 4f + (c.r - c.g) / d;
-			H /= 6f;
-			if (H < 0f) H += 1f;
-		}
 		public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
 		public static Color HSVToRGB(float H, float S, float V, bool hdr)
 		{

@@ -27,11 +27,5 @@ namespace UnityEngine
 			}
 			return -1;
 		}
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (var n in layerNames) { int l = NameToLayer(n); if (l != -1) m |= 1 << l; }
-			return m;
-		}
 	}
 }

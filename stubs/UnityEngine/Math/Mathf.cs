@@ -46,28 +46,10 @@ namespace UnityEngine
 		public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float d = Repeat(b - a, 360f);
-			if (d > 180f) d -= 360f;
-			return a + d * Clamp01(t);
-		}
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
 			if (Abs(target - current) <= maxDelta) return target;
 			return current + Sign(target - current) * maxDelta;
-		}
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float d = DeltaAngle(current, target);
-			if (-maxDelta < d && d < maxDelta) return target;
-			return MoveTowards(current, current + d, maxDelta);
-		}
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
 		}
 		public static bool Approximately(float a, float b) => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
@@ -112,24 +94,6 @@ namespace UnityEngine
 			float d = Repeat(target - current, 360f);
 			if (d > 180f) d -= 360f;
 			return d;
-		}
-		public static int NextPowerOfTwo(int value) { int p = 1; while (p < value) p <<= 1; return p; }
-		public static float Gamma(float value, float absmax, float gamma)
-		{
-			bool neg = value < 0f;
-			float abs = Abs(value);
-			if (abs > absmax) return neg ? -abs : abs;
-			float r = Pow(abs / absmax, gamma) * absmax;
-			return neg ? -r : r;
-		}
-		public static float PerlinNoise(float x, float y)
-		{
-			// Plain value noise in [0,1]: smooth, deterministic.
-			int xi = FloorToInt(x), yi = FloorToInt(y);
-			float xf = x - xi, yf = y - yi;
-			float u = xf * xf * (3 - 2 * xf), v = yf * yf * (3 - 2 * yf);
-			float a = Hash(xi, yi), b = Hash(xi + 1, yi), c = Hash(xi, yi + 1), d = Hash(xi + 1, yi + 1);
-			return LerpUnclamped(LerpUnclamped(a, b, u), LerpUnclamped(c, d, u), v);
 		}
 		static float Hash(int x, int y)
 		{

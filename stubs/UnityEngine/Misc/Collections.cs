@@ -14,7 +14,6 @@ namespace Unity.Collections
 		public NativeArray(int length, Allocator allocator, NativeArrayOptions options = NativeArrayOptions.ClearMemory) { m_array = new T[length]; }
 		public NativeArray(T[] array, Allocator allocator) { m_array = (T[])array.Clone(); }
 		public int Length => m_array?.Length ?? 0;
-		public bool IsCreated => m_array != null;
 		public T this[int index] { get => m_array[index]; set => m_array[index] = value; }
 		public T[] ToArray() => (T[])m_array.Clone();
 		public void CopyFrom(T[] array) => Array.Copy(array, m_array, m_array.Length);

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public Camera worldCamera;
 		public float scaleFactor = 1f, planeDistance = 100f, referencePixelsPerUnit = 100f;
 		public int sortingOrder, sortingLayerID, targetDisplay;
-		public string sortingLayerName = "Default";
 		public bool overrideSorting, pixelPerfect;
 		public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
 	}

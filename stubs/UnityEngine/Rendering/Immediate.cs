@@ -82,7 +82,5 @@ namespace UnityEngine
 	public static class Graphics
 	{
 		public static void DrawTexture(Rect screenRect, Texture texture, Material mat = null) { }
-		public static void Blit(Texture source, RenderTexture dest) { }
-		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
 	}
 }

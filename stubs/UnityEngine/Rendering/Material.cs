@@ -23,21 +23,10 @@ namespace UnityEngine
 		}
 		public int renderQueue = 2000;
 
-		public static void SetGlobalFloat(string name, float value) => s_globals.Set(PropertyToID(name), value);
-		public static void SetGlobalFloat(int id, float value) => s_globals.Set(id, value);
-		public static void SetGlobalInt(string name, int value) => s_globals.Set(PropertyToID(name), (float)value);
-		public static void SetGlobalInt(int id, int value) => s_globals.Set(id, (float)value);
-		public static void SetGlobalColor(string name, Color value) => s_globals.Set(PropertyToID(name), value);
-		public static void SetGlobalColor(int id, Color value) => s_globals.Set(id, value);
-		public static void SetGlobalVector(string name, Vector4 value) => s_globals.Set(PropertyToID(name), value);
-		public static void SetGlobalVector(int id, Vector4 value) => s_globals.Set(id, value);
 		public static void SetGlobalMatrix(string name, Matrix4x4 value) => s_globals.Set(PropertyToID(name), value);
 		public static void SetGlobalMatrix(int id, Matrix4x4 value) => s_globals.Set(id, value);
 		public static void SetGlobalTexture(string name, Texture value) => s_globals.Set(PropertyToID(name), value);
 		public static void SetGlobalTexture(int id, Texture value) => s_globals.Set(id, value);
-		public static void EnableKeyword(string keyword) => s_globals.keywords.Add(keyword);
-		public static void DisableKeyword(string keyword) => s_globals.keywords.Remove(keyword);
-		public static bool IsKeywordEnabled(string keyword) => s_globals.keywords.Contains(keyword);
 	}
 
 	// Property values by id, shared by Material, MaterialPropertyBlock and the global shader state.
@@ -87,17 +76,11 @@ namespace UnityEngine
 		public void SetTexture(int id, Texture value) => m_props.Set(id, value);
 		public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
 		public Texture GetTexture(int id) => m_props.Get<Texture>(id, null);
-		public void SetTextureOffset(string name, Vector2 value) => m_props.Set(Shader.PropertyToID(name + "_ST.offset"), value);
-		public Vector2 GetTextureOffset(string name) => m_props.Get(Shader.PropertyToID(name + "_ST.offset"), Vector2.zero);
-		public void SetTextureScale(string name, Vector2 value) => m_props.Set(Shader.PropertyToID(name + "_ST.scale"), value);
 		public Vector2 GetTextureScale(string name) => m_props.Get(Shader.PropertyToID(name + "_ST.scale"), Vector2.one);
 		public void SetFloatArray(string name, float[] values) => m_props.Set(Shader.PropertyToID(name), (float[])values.Clone());
 		public void SetFloatArray(int id, float[] values) => m_props.Set(id, (float[])values.Clone());
 		public bool HasProperty(string name) => m_props.values.ContainsKey(Shader.PropertyToID(name));
 		public bool HasProperty(int id) => m_props.values.ContainsKey(id);
-		public void EnableKeyword(string keyword) => m_props.keywords.Add(keyword);
-		public void DisableKeyword(string keyword) => m_props.keywords.Remove(keyword);
-		public bool IsKeywordEnabled(string keyword) => m_props.keywords.Contains(keyword);
 		protected internal override Object InstantiateCopy() { var m = (Material)base.InstantiateCopy(); m.m_props = m_props.Clone(); return m; }
 	}
 

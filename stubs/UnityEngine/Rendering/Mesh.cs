@@ -36,8 +36,6 @@ namespace UnityEngine
 			set { while (m_sub.Count < value) { m_sub.Add(new int[0]); m_topo.Add(MeshTopology.Triangles); } if (m_sub.Count > value) { m_sub.RemoveRange(value, m_sub.Count - value); m_topo.RemoveRange(value, m_topo.Count - value); } }
 		}
 
-		public void SetVertices(List<Vector3> inVertices) => m_vertices = inVertices.ToArray();
-		public void SetVertices(Vector3[] inVertices) => vertices = inVertices;
 		public void SetColors(List<Color> inColors) => m_colors = inColors.ToArray();
 		public void SetColors(List<Color32> inColors) => colors32 = inColors.ToArray();
 		public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true) => SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds);

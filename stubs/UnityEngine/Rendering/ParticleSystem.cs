@@ -76,7 +76,6 @@ namespace UnityEngine
 
 		bool m_playing, m_paused, m_emitting;
 		public bool isPlaying => m_playing;
-		public bool isPaused => m_paused;
 		public float time;
 		// No particle is ever made.
 		public int particleCount => 0;

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public LightProbeUsage lightProbeUsage = LightProbeUsage.BlendProbes;
 		public ReflectionProbeUsage reflectionProbeUsage = ReflectionProbeUsage.BlendProbes;
 		public int sortingOrder, sortingLayerID, lightmapIndex = -1, realtimeLightmapIndex = -1;
-		public string sortingLayerName = "Default";
 
 		Material[] m_shared = new Material[0];
 		bool m_instanced;

@@ -39,13 +39,6 @@ namespace UnityEngine
 		public Color GetPixel(int x, int y) => m_pixels[Wrap(y, m_height) * m_width + Wrap(x, m_width)];
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color; }
 		int Wrap(int v, int n) => wrapMode == TextureWrapMode.Repeat ? ((v % n) + n) % n : Mathf.Clamp(v, 0, n - 1);
-		public Color[] GetPixels() => (Color[])m_pixels.Clone();
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			var r = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = m_pixels[(y + j) * m_width + x + i];
-			return r;
-		}
 		public void SetPixels(Color[] colors) { if (colors.Length != m_pixels.Length) throw new System.ArgumentException("Texture2D.SetPixels: size of data to be filled was larger than the size of data available"); m_pixels = (Color[])colors.Clone(); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
 		{
@@ -105,9 +98,6 @@ namespace UnityEngine
 		{ m_width = desc.width; m_height = desc.height; depth = desc.depthBufferBits; format = desc.colorFormat; autoGenerateMips = desc.autoGenerateMips; useMipMap = desc.useMipMap; antiAliasing = desc.msaaSamples; }
 
 		public bool Create() { m_created = true; return true; }
-		public bool IsCreated() => m_created;
 		public void Release() => m_created = false;
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default) => new RenderTexture(width, height, depthBuffer, format);
-		public static RenderTexture GetTemporary(RenderTextureDescriptor desc) => new RenderTexture(desc);
 	}
 }

@@ -35,7 +35,6 @@ namespace UnityEngine.Video
 		bool m_prepared, m_playing, m_paused;
 		public bool isPrepared => m_prepared;
 		public bool isPlaying => m_playing && !m_paused;
-		public bool isPaused => m_paused;
 		public double time;
 		public double length => source == VideoSource.VideoClip && clip != null ? clip.length : 0;
 		public long frame => clip != null ? (long)(time * clip.frameRate) : 0;
