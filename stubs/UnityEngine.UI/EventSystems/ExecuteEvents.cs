@@ -55,12 +55,5 @@ namespace UnityEngine.EventSystems
 			return null;
 		}
 
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-		{
-			GameObject handler = GetEventHandler<T>(root);
-			if (handler != null)
-				Execute(handler, eventData, callbackFunction);
-			return handler;
-		}
 	}
 }

@@ -151,7 +151,5 @@ namespace UnityEngine
 			foreach (var o in AllObjects(includeInactive)) if (o is T t) r.Add(t);
 			return r.ToArray();
 		}
-		public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
-		public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
 	}
 }

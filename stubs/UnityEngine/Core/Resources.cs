@@ -10,14 +10,9 @@ namespace UnityEngine
 		public static Object Load(string path) => null;
 		public static Object Load(string path, Type systemTypeInstance) => null;
 		public static T Load<T>(string path) where T : Object => null;
-		public static Object[] LoadAll(string path) => new Object[0];
-		public static Object[] LoadAll(string path, Type systemTypeInstance) => (Object[])Array.CreateInstance(systemTypeInstance, 0);
-		public static T[] LoadAll<T>(string path) where T : Object => new T[0];
 		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
 		public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest(); r.Finish(); return r; }
-		public static T GetBuiltinResource<T>(string path) where T : Object => null;
-		public static Object GetBuiltinResource(Type type, string path) => null;
 		public static AsyncOperation UnloadUnusedAssets() { var r = new AsyncOperation(); r.Finish(); return r; }
 
 		// Every loaded object, inactive ones too; the array has the element type asked for.

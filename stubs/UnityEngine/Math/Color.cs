@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static Color clear => new Color(0f, 0f, 0f, 0f);
 
 		public Color linear => new Color(ToLinear(r), ToLinear(g), ToLinear(b), a);
-		public Color gamma => new Color(ToGamma(r), ToGamma(g), ToGamma(b), a);
 		static float ToLinear(float c) => c <= 0.04045f ? c / 12.92f : (float)Math.Pow((c + 0.055f) / 1.055f, 2.4f);
 		static float ToGamma(float c) => c <= 0.0031308f ? c * 12.92f : 1.055f * (float)Math.Pow(c, 1f / 2.4f) - 0.055f;
 
