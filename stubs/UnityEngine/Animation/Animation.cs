@@ -35,7 +35,6 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public float speed = 1f;
 		public AnimatorCullingMode cullingMode;
-		public bool applyRootMotion, keepAnimatorControllerStateOnDisable;
 
 		Dictionary<int, object> m_params = new Dictionary<int, object>();
 		protected internal override Object InstantiateCopy() { var a = (Animator)base.InstantiateCopy(); a.m_params = new Dictionary<int, object>(m_params); return a; }
@@ -93,7 +92,6 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		List<Keyframe> m_keys = new List<Keyframe>();
-		public WrapMode preWrapMode, postWrapMode;
 
 		public AnimationCurve(params Keyframe[] keys) { if (keys != null) m_keys.AddRange(keys.OrderBy(k => k.time)); }
 		public Keyframe[] keys { get => m_keys.ToArray(); set => m_keys = value.OrderBy(k => k.time).ToList(); }

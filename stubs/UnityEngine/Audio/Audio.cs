@@ -32,8 +32,8 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, panStereo, spatialBlend, minDistance = 1f, maxDistance = 500f, dopplerLevel = 1f;
-		public bool loop, mute, playOnAwake = true, ignoreListenerPause, ignoreListenerVolume, bypassEffects;
+		public float volume = 1f, pitch = 1f, panStereo, maxDistance = 500f;
+		public bool loop, mute, playOnAwake = true;
 		public int priority = 128;
 		bool m_playing, m_paused;
 		public bool isPlaying => m_playing && !m_paused;

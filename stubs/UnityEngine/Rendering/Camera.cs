@@ -23,8 +23,8 @@ namespace UnityEngine
 		public static int allCamerasCount => Live().Count();
 
 		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
-		public bool orthographic, allowHDR, allowMSAA, useOcclusionCulling = true;
-		public int cullingMask = -1, eventMask = -1;
+		public bool orthographic;
+		public int cullingMask = -1;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public DepthTextureMode depthTextureMode;

@@ -7,9 +7,8 @@ namespace UnityEngine
 	{
 		public RenderMode renderMode;
 		public Camera worldCamera;
-		public float scaleFactor = 1f, planeDistance = 100f, referencePixelsPerUnit = 100f;
-		public int sortingOrder, sortingLayerID, targetDisplay;
-		public bool overrideSorting, pixelPerfect;
+		public float scaleFactor = 1f;
+		public int sortingOrder, sortingLayerID;
 		public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
 	}
 

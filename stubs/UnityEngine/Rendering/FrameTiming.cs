@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public struct FrameTiming
 	{
-		public double cpuFrameTime, gpuFrameTime, cpuMainThreadFrameTime, cpuRenderThreadFrameTime;
+		public double cpuFrameTime, gpuFrameTime, cpuMainThreadFrameTime;
 	}
 
 	// No GPU: captured timings are the frame loop's own frame times, on the CPU side only.

@@ -62,7 +62,7 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+		public static Color color = Color.white, backgroundColor = Color.white;
 		public static bool enabled = true;
 		public static int depth;
 		public static void DrawTexture(Rect position, Texture image) { }

@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 		public LightType type = LightType.Point;
 		public Color color = Color.white;
-		public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f, bounceIntensity = 1f;
+		public float intensity = 1f, range = 10f, spotAngle = 30f;
 		public int cullingMask = -1;
 		public Texture cookie;
 		public LightShadows shadows;
@@ -16,7 +16,7 @@ namespace UnityEngine
 
 	public class LensFlare : Behaviour
 	{
-		public float brightness = 1f, fadeSpeed = 3f;
+		public float brightness = 1f;
 		public Color color = Color.white;
 	}
 
@@ -24,7 +24,6 @@ namespace UnityEngine
 	{
 		public float intensity = 1f;
 		public Vector3 size = new Vector3(10, 10, 10), center;
-		public Texture customBakedTexture, bakedTexture;
 	}
 
 	public static class RenderSettings

@@ -11,7 +11,7 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		public bool enabled = true, isTrigger;
+		public bool enabled = true;
 		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 	public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex; }

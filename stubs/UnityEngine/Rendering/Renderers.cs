@@ -54,7 +54,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 		public Vector2 size;
 		public override Bounds bounds
 		{
@@ -71,7 +70,7 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		Vector3[] m_positions = new Vector3[2];
-		public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
+		public float startWidth = 1f, endWidth = 1f;
 		public Color startColor = Color.white, endColor = Color.white;
 		public AnimationCurve widthCurve = new AnimationCurve();
 		public bool useWorldSpace = true, loop;
@@ -99,6 +98,5 @@ namespace UnityEngine
 	public class SpriteMask : Renderer
 	{
 		public Sprite sprite;
-		public int frontSortingOrder, backSortingOrder;
 	}
 }

@@ -28,8 +28,8 @@ namespace UnityEngine.Video
 		public VideoRenderMode renderMode;
 		public VideoAspectRatio aspectRatio = VideoAspectRatio.FitVertically;
 		public VideoAudioOutputMode audioOutputMode = VideoAudioOutputMode.AudioSource;
-		public bool playOnAwake = true, isLooping, skipOnDrop = true, waitForFirstFrame = true;
-		public float playbackSpeed = 1f, targetCameraAlpha = 1f;
+		public bool playOnAwake = true, isLooping;
+		public float playbackSpeed = 1f;
 
 		readonly AudioSource[] m_audio = new AudioSource[8];
 		bool m_prepared, m_playing, m_paused;
