@@ -1,4 +1,3 @@
-using static C_APLI;
 
 public class CASActuarSobre : CAcScript
 {
@@ -42,7 +41,7 @@ public class CASActuarSobre : CAcScript
     {
         BorraVars();
         int r = base.Init(pMsb);
-        if (r == C_OK)
+        if (r == Base.RET_OK)
         {
             InicializaListaTokensActuables(pMsb);
         }
@@ -159,7 +158,7 @@ public class CASActuarSobre : CAcScript
             _pRW.SavSerialisePtrList(m_ListaBichosActuables);
         }
 
-        return C_OK;
+        return Base.RET_OK;
     }
     //---------------------------------------
 
@@ -178,7 +177,7 @@ public class CASActuarSobre : CAcScript
 
             int iError = m_pAliadoScript.VeteABicho(pBichoACoger, bCorriendo, EstadoLogico, TTipoUso.USO_APROXIMAR);
         
-            if (iError == C_OK)
+            if (iError == Base.RET_OK)
             {
                 // The start sound plays and the state changes only after VeteABicho accepted the
                 // route; on failure the order ends and the unit plays the negation sound instead.

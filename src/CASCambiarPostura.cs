@@ -1,4 +1,3 @@
-using static C_APLI;
 
 public class CASCambiarPostura : CAcScript
 {
@@ -16,7 +15,7 @@ public class CASCambiarPostura : CAcScript
     {
         int iResult = base.Init(pMsb);
 
-        if (iResult == C_OK)
+        if (iResult == Base.RET_OK)
         {
             // Init releases any earlier setup through End before clearing state, so
             // re-initialising a live instance starts from a clean slate; m_bOk is set afterwards
@@ -25,7 +24,7 @@ public class CASCambiarPostura : CAcScript
             BorraVars();
         }
 
-        m_bOk 		= (iResult == C_OK);
+        m_bOk 		= (iResult == Base.RET_OK);
 
         return iResult;
     }
@@ -232,7 +231,7 @@ public class CASCambiarPostura : CAcScript
             m_EstadoAlQueCambia = (CGestorEstadosLogicos.TEstadoLogico)_pRW.savType((uint)m_EstadoAlQueCambia);
         }
 
-        return C_OK;
+        return Base.RET_OK;
     }
     //---------------------------------------
 

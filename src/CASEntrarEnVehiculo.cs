@@ -1,4 +1,3 @@
-using static C_APLI;
 
 public class CASEntrarEnVehiculo : CAcScript
 {
@@ -123,7 +122,7 @@ public class CASEntrarEnVehiculo : CAcScript
             m_pVehiculo     = _pRW.savPtr(m_pVehiculo);
         }
 
-        return C_OK;
+        return Base.RET_OK;
     }
     //---------------------------------------
     
@@ -140,7 +139,7 @@ public class CASEntrarEnVehiculo : CAcScript
 
             int iError = m_pAliadoScript.VeteABicho(m_pVehiculo, bCorriendo, EstadoLogico, TTipoUso.USO_VEHICULO);
             
-            if (iError == C_OK)
+            if (iError == Base.RET_OK)
             {
                 Globals.g_pJuego.GetSupraInterfaz().PlaySonidoESA(m_pBicho, TTiposSonidos.TS_EMPEZAR);
                 m_uEstado = eEstado.YENDO_A_MONTAR;

@@ -1,4 +1,3 @@
-using static C_APLI;
 
 public class CASGoto : CAcScript
 {
@@ -16,13 +15,13 @@ public class CASGoto : CAcScript
     {
         int iResult = base.Init(pMsb);
 
-        if (iResult == C_OK)
+        if (iResult == Base.RET_OK)
         {
             End();
             BorraVars();
         }
 
-        m_bOk 		= (iResult == C_OK);
+        m_bOk 		= (iResult == Base.RET_OK);
 
         return iResult;
     }
@@ -123,7 +122,7 @@ public class CASGoto : CAcScript
             m_Estado		= (TEstado)_pRW.savType((byte)m_Estado);
         }
 
-        return C_OK;
+        return Base.RET_OK;
     }
     //---------------------------------------
 

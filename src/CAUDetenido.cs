@@ -1,5 +1,4 @@
 using UnityEngine;
-using static C_APLI;
 
 public class CAUDetenido : CAcUsuario
 {
@@ -40,25 +39,25 @@ public class CAUDetenido : CAcUsuario
     {
         int iError = 0;
         // iError is always zero here, so the check depends only on the base result.
-        if ((iError | base.Init(pMsb)) != C_OK)
+        if ((iError | base.Init(pMsb)) != Base.RET_OK)
         {
-            return C_FAIL;
+            return Base.RET_FAIL;
         }
 
-        return C_OK;
+        return Base.RET_OK;
     }
 
     public override int Attach(CBicho pBicho, CComporUsuario pComporUsuario)
     {
-        int iErr = C_OK;
+        int iErr = Base.RET_OK;
         // Clearing state before attaching makes a reused behaviour start inactive with no patrol.
         BorraVars();
-        if ((iErr | base.Attach(pBicho, pComporUsuario)) != C_OK)
+        if ((iErr | base.Attach(pBicho, pComporUsuario)) != Base.RET_OK)
         {
-            return C_FAIL;
+            return Base.RET_FAIL;
         }
 
-        return C_OK;
+        return Base.RET_OK;
     }
 
     public override void Run()
@@ -94,7 +93,7 @@ public class CAUDetenido : CAcUsuario
         // msg is null unless the parameter is a MsgTypeContainer, and only the query case
         // dereferences it.
         MsgTypeContainer msg = objParam as MsgTypeContainer;
-        bool bMensajeDetectado = C_TRUE;
+        bool bMensajeDetectado = true;
 
         switch (iMensaje)
         {
@@ -144,7 +143,7 @@ public class CAUDetenido : CAcUsuario
                 break;
 
             default:
-                bMensajeDetectado = C_FALSE;
+                bMensajeDetectado = false;
                 break;
         }
         // Handled messages never reach the base class; unknown ones are passed on.
@@ -221,7 +220,7 @@ public class CAUDetenido : CAcUsuario
     // Este AU siempre puede ser desactivado.
     public override bool CompruebaPuedesSerDesactivada()
     {
-        return C_TRUE;
+        return true;
     }
 
     public override void RellenaInfoAliado(TInfoAliado pInfoAliado)
@@ -266,7 +265,7 @@ public class CAUDetenido : CAcUsuario
         // An empty token means no patrol was bound at save time, so the reference stays null.
         if (m_sTokenPatrulla.Length > 0)
         {
-            m_pPatrulla = Globals.g_pMundo.GetEntePorToken(m_sTokenPatrulla, C_TRUE);
+            m_pPatrulla = Globals.g_pMundo.GetEntePorToken(m_sTokenPatrulla, true);
         }
     }
 
@@ -286,7 +285,7 @@ public class CAUDetenido : CAcUsuario
             m_Angulo = _pRW.savType(m_Angulo);
             m_sTokenPatrulla = _pRW.savStandardSerialise(m_sTokenPatrulla);
         }
-        return C_OK;
+        return Base.RET_OK;
     }
 
     // Metodos privados
@@ -435,7 +434,7 @@ public class CAUDetenido : CAcUsuario
             if (pPosicionEnCarcel != null)
             {
                 PriAtate();
-                m_pComporUsuario.VeYEnganchaAPosicion(pPosicionEnCarcel, C_FALSE, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
+                m_pComporUsuario.VeYEnganchaAPosicion(pPosicionEnCarcel, false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
                 m_Estado = TEstado.ST_ENCARCELANDOSE;
             }
             else

@@ -81,10 +81,10 @@ public class CComporCaballo : CCompor
         BorraVars();
 
 
-        int iReturn = TConstantes.RESULTADO_FAIL;
+        int iReturn = Base.RET_FAIL;
 
 
-        if(base.Init(pMsb) == TConstantes.RESULTADO_OK)
+        if(base.Init(pMsb) == Base.RET_OK)
         {
         
             m_Info.SeTTipoAnimal(TTipoAnimal.TA_CABALLO);
@@ -125,11 +125,11 @@ public class CComporCaballo : CCompor
                 {
                     CMsb pMsbGestorImpactos = pMsb.FindKey("RECEPTOR_IMPACTOS");
 
-                    if (m_pGestorImpactos.Init(pMsbGestorImpactos) == TConstantes.RESULTADO_OK)
+                    if (m_pGestorImpactos.Init(pMsbGestorImpactos) == Base.RET_OK)
                     {
                         m_TipoGestor = m_pGestorImpactos.GetTipoGestor();
 
-                        iReturn = TConstantes.RESULTADO_OK;
+                        iReturn = Base.RET_OK;
                     }
                 }
 
@@ -138,17 +138,17 @@ public class CComporCaballo : CCompor
         }
 
 
-        if (iReturn == TConstantes.RESULTADO_OK)
+        if (iReturn == Base.RET_OK)
         {
             iReturn = InitGestorAnimaciones(pMsb);
         }
         
-        if (iReturn == TConstantes.RESULTADO_OK)
+        if (iReturn == Base.RET_OK)
         {
             iReturn = InitGestorPasajeros(pMsb);
         }
 
-        if (iReturn != TConstantes.RESULTADO_OK)
+        if (iReturn != Base.RET_OK)
         {
             // On any failure the base is ended and m_bActivo stays false, so Run and RecibeMensaje
             // do nothing.
@@ -364,10 +364,10 @@ public class CComporCaballo : CCompor
     public override int Attach(CBicho pBicho)
     {
 
-        int iReturn = TConstantes.RESULTADO_FAIL;
+        int iReturn = Base.RET_FAIL;
 
 
-        if (base.Attach(pBicho) == TConstantes.RESULTADO_OK)
+        if (base.Attach(pBicho) == Base.RET_OK)
         {
                    
             // Registers the horse as an animal with m_Info as its typed data, which has to point
@@ -382,12 +382,12 @@ public class CComporCaballo : CCompor
 
             // Attach assumes Init succeeded; with a failed Init these handlers are null and this
             // throws.
-            if (m_pGestorImpactos.Attach(m_pBicho) == TConstantes.RESULTADO_OK &&
-                m_pGestorPasajerosEstandar.Attach(m_pBicho) == TConstantes.RESULTADO_OK &&
-                m_pGestorAnimAnimal.Attach(m_pBicho) == TConstantes.RESULTADO_OK
+            if (m_pGestorImpactos.Attach(m_pBicho) == Base.RET_OK &&
+                m_pGestorPasajerosEstandar.Attach(m_pBicho) == Base.RET_OK &&
+                m_pGestorAnimAnimal.Attach(m_pBicho) == Base.RET_OK
                    )
             {
-                iReturn = TConstantes.RESULTADO_OK;
+                iReturn = Base.RET_OK;
             }
 
 
@@ -671,7 +671,7 @@ public class CComporCaballo : CCompor
     int InitGestorAnimaciones(CMsb pMsb)
     {
 
-        int iReturn = TConstantes.RESULTADO_FAIL;
+        int iReturn = Base.RET_FAIL;
 
         // Obtenemos el mensaje con la info
 
@@ -698,7 +698,7 @@ public class CComporCaballo : CCompor
     {
 
 
-        int iReturn = TConstantes.RESULTADO_FAIL;
+        int iReturn = Base.RET_FAIL;
 
         // Obtenemos el mensaje con la info
 
@@ -904,7 +904,7 @@ public class CComporCaballo : CCompor
             m_pGestorImpactos.Serialise(_pRW);
         }
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
 
@@ -975,7 +975,7 @@ public class CComporCaballo : CCompor
 
 
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
 }

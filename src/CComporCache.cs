@@ -60,7 +60,7 @@ public class CComporCache : CCompor
         base.Serialise(_pRW);
 
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
 

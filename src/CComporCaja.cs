@@ -16,7 +16,7 @@ public class TInfoCaja
     {
         bEstaCerradaConLlaves = _pRW.savType(bEstaCerradaConLlaves);
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
 }
@@ -50,7 +50,7 @@ public class CComporCaja : CCompor
 
         int iReturn = base.Init(pMsb);
 
-        if (iReturn == TConstantes.RESULTADO_OK)
+        if (iReturn == Base.RET_OK)
         {
             // A crate counts as locked unless the config says otherwise.
             m_InfoCaja.bEstaCerradaConLlaves = pMsb.FindKeyedBool("CERRADA", true);
@@ -140,7 +140,7 @@ public class CComporCaja : CCompor
 
         int iReturn = base.Attach(pBicho);
         
-        if (iReturn == TConstantes.RESULTADO_OK)
+        if (iReturn == Base.RET_OK)
         {
             
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CAJA, m_InfoCaja);
@@ -254,7 +254,7 @@ public class CComporCaja : CCompor
         }
 
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
     
 }

@@ -9,7 +9,7 @@ public class TInfoCajaDeBotellas
     {
         bNarcotizada = _pRW.savType(bNarcotizada);
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
 
@@ -42,7 +42,7 @@ public class CComporCajaDeBotellas : CCompor
 
         int iReturn = base.Init(pMsb);
 
-        if (iReturn == TConstantes.RESULTADO_OK)
+        if (iReturn == Base.RET_OK)
         {
 
             String sEvento = pMsb.FindKeyedStr("EVENTO_AL_ENVENENARSE", "");
@@ -111,7 +111,7 @@ public class CComporCajaDeBotellas : CCompor
 
         int iReturn = base.Attach(pBicho);
 
-        if (iReturn == TConstantes.RESULTADO_OK)
+        if (iReturn == Base.RET_OK)
         {
 
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CAJADEBOTELLAS, m_InfoCaja);
@@ -194,7 +194,7 @@ public class CComporCajaDeBotellas : CCompor
 
         }
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
 }

@@ -83,7 +83,7 @@ public class CComporCajaDelOro : CCompor
         int iReturn = base.Attach(pBicho);
 
 
-        if (iReturn == TConstantes.RESULTADO_OK)
+        if (iReturn == Base.RET_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CAJADELORO, null);
             m_pBicho.GetFlagsCogible().Set(65536u);
@@ -133,7 +133,7 @@ public class CComporCajaDelOro : CCompor
         }
 
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
     
 }

@@ -6,7 +6,7 @@ public class TInfoCajaFuerte
     {
         bAbierta = _pRW.savType(bAbierta);
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
 
@@ -36,7 +36,7 @@ public class CCompor_CajaFuerte : CCompor
 
         int sal = base.Init(_data);
         // Any result other than FAIL sets m_bOk.
-        if (sal != TConstantes.RESULTADO_FAIL)
+        if (sal != Base.RET_FAIL)
         {
             m_bOk = true;
         }
@@ -69,7 +69,7 @@ public class CCompor_CajaFuerte : CCompor
         m_pBicho.Anim_Quieto(true);
 
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
     public override void Detach()
@@ -153,7 +153,7 @@ public class CCompor_CajaFuerte : CCompor
 
         }
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
 }

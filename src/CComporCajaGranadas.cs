@@ -44,7 +44,7 @@ public class CComporCajaGranadas : CCompor
         int iReturn = base.Attach(pBicho);
 
 
-        if (iReturn == TConstantes.RESULTADO_OK)
+        if (iReturn == Base.RET_OK)
         {
 
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CAJA_GRANADAS, null);
@@ -104,7 +104,7 @@ public class CComporCajaGranadas : CCompor
 
 
 
-        return TConstantes.RESULTADO_OK;
+        return Base.RET_OK;
     }
 
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using static TConstantes;
 
 /// <summary>
 /// Anti-tank mine component: while armed it explodes on contact with a vehicle or on a qualifying
@@ -44,12 +43,12 @@ public class CComporMinaContraCarro : CCompor
 
         // Each key below is read only while every earlier key was found; the first missing key
         // leaves the rest at zero and makes Init fail.
-        int iRes = RESULTADO_OK;
-        if (iRes == RESULTADO_OK)
+        int iRes = Base.RET_OK;
+        if (iRes == Base.RET_OK)
         {
             iRes = base.Init(pMsb);
         }
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pPar = pMsb.FindKey("RADIOINI");
             if (pPar != null)
@@ -59,11 +58,11 @@ public class CComporMinaContraCarro : CCompor
             else
             {
                 m_fRadioIni = 0.0f;
-                iRes = RESULTADO_TODO_MAL;
+                iRes = Base.RET_FAIL;
             }
         }
         float fRadio = 0f;
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pPar = pMsb.FindKey("RADIOFIN");
             if (pPar != null)
@@ -73,12 +72,12 @@ public class CComporMinaContraCarro : CCompor
             else
             {
                 fRadio = 0.0f;
-                iRes = RESULTADO_TODO_MAL;
+                iRes = Base.RET_FAIL;
             }
         }
         // The radius is stored even when RADIOFIN was missing, in which case it is 0.
         m_Info.SetRadio(fRadio);
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pPar = pMsb.FindKey("ALTURA");
             if (pPar != null)
@@ -88,10 +87,10 @@ public class CComporMinaContraCarro : CCompor
             else
             {
                 m_fAltura = 0.0f;
-                iRes = RESULTADO_TODO_MAL;
+                iRes = Base.RET_FAIL;
             }
         }
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pPar = pMsb.FindKey("VELEXPANSION");
             if (pPar != null)
@@ -101,10 +100,10 @@ public class CComporMinaContraCarro : CCompor
             else
             {
                 m_fVelExpansion = 0.0f;
-                iRes = RESULTADO_TODO_MAL;
+                iRes = Base.RET_FAIL;
             }
         }
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pPar = pMsb.FindKey("DURACION");
             if (pPar != null)
@@ -114,10 +113,10 @@ public class CComporMinaContraCarro : CCompor
             else
             {
                 m_uDuracion = 0;
-                iRes = RESULTADO_TODO_MAL;
+                iRes = Base.RET_FAIL;
             }
         }
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pPar = pMsb.FindKey("NUM_BRAZOS");
             if (pPar != null)
@@ -127,10 +126,10 @@ public class CComporMinaContraCarro : CCompor
             else
             {
                 m_uNumBrazos = 0;
-                iRes = RESULTADO_TODO_MAL;
+                iRes = Base.RET_FAIL;
             }
         }
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pPar = pMsb.FindKey("NUM_TROZOS");
             if (pPar != null)
@@ -140,7 +139,7 @@ public class CComporMinaContraCarro : CCompor
             else
             {
                 m_uNumTrozos = 0;
-                iRes = RESULTADO_TODO_MAL;
+                iRes = Base.RET_FAIL;
             }
         }
 
@@ -149,7 +148,7 @@ public class CComporMinaContraCarro : CCompor
         // NUMUNIDADES defaults to 1 and is only clamped later, in PostInit.
         m_Info.SetNumUnidades((uint)pMsb.FindKeyedInt("NUMUNIDADES", 1));
         // On failure, LiberaVars runs but the result code is still returned to the caller.
-        if (iRes != RESULTADO_OK)
+        if (iRes != Base.RET_OK)
         {
             LiberaVars();
         }
@@ -179,7 +178,7 @@ public class CComporMinaContraCarro : CCompor
         // Only a "//" comment on line 166 is needed here.
         SetRenderingOrder();
 
-        return RESULTADO_OK;
+        return Base.RET_OK;
     }
 
     public override void Detach()
@@ -510,7 +509,7 @@ public class CComporMinaContraCarro : CCompor
             SetRenderingOrder();
         }
 
-        return (RESULTADO_OK);
+        return (Base.RET_OK);
     }
 
     private void SetRenderingOrder()

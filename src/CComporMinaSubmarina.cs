@@ -1,5 +1,4 @@
 using UnityEngine;
-using static TConstantes;
 
 /// <summary>
 /// State of a sea mine that is saved to disk: whether it was defused and whether it exploded.
@@ -56,7 +55,7 @@ public class CComporMinaSubmarina : CCompor
         End();
         BorraVars();
         int iRes = base.Init(pMsb);
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             string szEvento = pMsb.FindKeyedStr("EVENTO_AL_DESACTIVAR", "");
             // An empty EVENTO_AL_DESACTIVAR leaves the event at 0, which means no event is raised.
@@ -99,7 +98,7 @@ public class CComporMinaSubmarina : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iRes = base.Attach(pBicho);
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_MINA_SUBMARINA, m_Info);
             m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_DESACTIVABLE);
@@ -109,7 +108,7 @@ public class CComporMinaSubmarina : CCompor
             Visible(true);
             // Attach fails when the mine's scene has no surface exit scene, that is, when
             // GetDestinoSalidaBuceo is negative.
-            iRes = CheckEscenarioValido() ? RESULTADO_OK : RESULTADO_TODO_MAL;
+            iRes = CheckEscenarioValido() ? Base.RET_OK : Base.RET_FAIL;
         }
         return (iRes);
     }
@@ -187,7 +186,7 @@ public class CComporMinaSubmarina : CCompor
     public int MiSav(ISavRW _pRW)
     {
         _pRW.savSerialiseInstance(ref m_pCadenaCayendo);
-        return (RESULTADO_OK);
+        return (Base.RET_OK);
     }
     public override int Serialise(ISavRW _pRW)
     {
@@ -217,7 +216,7 @@ public class CComporMinaSubmarina : CCompor
             MiSav(_pRW);
         }
 
-        return (RESULTADO_OK);
+        return (Base.RET_OK);
     }
 
     bool CheckEscenarioValido()
@@ -370,7 +369,7 @@ public class CComporMinaSubmarina : CCompor
         pParticula = new CPSystemSmoke();
         // When the smoke system fails to start, the field is set to null so it holds no half-built
         // system.
-        if (pParticula.Init(GameToUnity.ParticleSystem.WaterMine, m_pBicho.GetPos(), TVector3.Zero, m_pBicho.m_nEscenario) != RESULTADO_TODO_MAL)
+        if (pParticula.Init(GameToUnity.ParticleSystem.WaterMine, m_pBicho.GetPos(), TVector3.Zero, m_pBicho.m_nEscenario) != Base.RET_FAIL)
         {
             pParticula.ActivarSistema(false);
 
@@ -398,7 +397,7 @@ public class CComporMinaSubmarina : CCompor
     {
         m_pCadenaCayendo = new CChumi_Anim2d();
         // A chain effect from an earlier defuse is overwritten, not ended.
-        if ((m_pCadenaCayendo != null) && (m_pCadenaCayendo.Init(m_pBicho.m_nEscenario, m_pBicho.GetPos(), m_pBicho.GetAngulo(), RADIO_EFECTO, ALTURA_EFECTO, 0.0f, EFECTO) != RESULTADO_OK))
+        if ((m_pCadenaCayendo != null) && (m_pCadenaCayendo.Init(m_pBicho.m_nEscenario, m_pBicho.GetPos(), m_pBicho.GetAngulo(), RADIO_EFECTO, ALTURA_EFECTO, 0.0f, EFECTO) != Base.RET_OK))
         {
             DestruyeCadenaCayendo();
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using static TConstantes;
 
 /// <summary>
 /// Owner of a backpack, saved as an ally id and a token string.
@@ -33,7 +32,7 @@ public class CComporMochila : CCompor
         BorraVars();
 
         int iRes = base.Init(pMsb);
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             // "CLAVEPEICH" marks a backpack with no owner.
             m_InfoMochila.TokenPropietario = pMsb.FindKeyedStr("PROPIETARIO", "CLAVEPEICH");
@@ -63,7 +62,7 @@ public class CComporMochila : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iRes = base.Attach(pBicho);
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
         {
             // The comparison ignores case. With the no-owner marker, AliadoPropietario stays at
             // its default.
@@ -104,6 +103,6 @@ public class CComporMochila : CCompor
         {
             m_InfoMochila.Serialise(_pRW);
         }
-        return (RESULTADO_OK);
+        return (Base.RET_OK);
     }
 };

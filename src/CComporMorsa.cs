@@ -1,10 +1,9 @@
-using static C_APLI;
 
 public class CComporMorsa : CCompor
 {
 
 	/// <summary>
-	/// Each sub-object sets its bit only when its Init succeeds; Init returns C_OK only when all
+	/// Each sub-object sets its bit only when its Init succeeds; Init returns Base.RET_OK only when all
 	/// four bits make up F_OK.
 	/// </summary>
 	const uint F_NULO = 0x0;
@@ -136,27 +135,27 @@ public class CComporMorsa : CCompor
 	// ----------------------------------------------------------------------
 	override public int Init (CMsb _pMsb)
 	{
-		int iRes = C_FAIL;
+		int iRes = Base.RET_FAIL;
 
 		BorraVars ();
 
 		// BorraVars has to run first so that an object being reused starts again from E_NULO with
 		// no sub-objects.
-		if (base.Init (_pMsb) == C_OK) {
+		if (base.Init (_pMsb) == Base.RET_OK) {
 			uint uiFlagOk = F_NULO;
 
 			// Inicializamos el GESTOR MOVIMIENTO 
 			m_pGestorMov = new CGestorMovimiento ();
 			if (m_pGestorMov != null) {
 				CMsb pMsb = _pMsb.FindKey (STR_MSB_GESTOR_MOV);
-				if (m_pGestorMov.Init (pMsb) == C_OK) {
+				if (m_pGestorMov.Init (pMsb) == Base.RET_OK) {
 					uiFlagOk |= F_GESTOR_MOV;
 				}
 			}
 
 			// Inicializamos el GESTOR DE ANIMACIONES DE PEATÓN
 			m_pGestorAnimP = new CGestorAnimPeaton ();
-			if (m_pGestorAnimP != null && (m_pGestorAnimP.Init () == C_OK))
+			if (m_pGestorAnimP != null && (m_pGestorAnimP.Init () == Base.RET_OK))
 			{
 				uiFlagOk |= F_GESTOR_ANIM;
 			}
@@ -164,7 +163,7 @@ public class CComporMorsa : CCompor
 			m_pVigilador = new CVigilador ();
 			if (m_pVigilador != null) {
 				CMsb pMsb = _pMsb.FindKey (STR_MSB_VIGILADOR);
-				if (m_pVigilador.Init (pMsb) == C_OK) {
+				if (m_pVigilador.Init (pMsb) == Base.RET_OK) {
 					uiFlagOk |= F_VIGILADOR;
 				}
 			}
@@ -172,7 +171,7 @@ public class CComporMorsa : CCompor
 			m_pMuerte = new CMuerte ();
 			if (m_pMuerte != null) {
 				CMsb pMsb = _pMsb.FindKey (STR_MSB_MUERTE);
-				if (m_pMuerte.Init (pMsb, false) == C_OK) // No comprueba si el
+				if (m_pMuerte.Init (pMsb, false) == Base.RET_OK) // No comprueba si el
 				// entorno es invulnerable
 				{
 					uiFlagOk |= F_MUERTE;
@@ -185,9 +184,9 @@ public class CComporMorsa : CCompor
 				// Sonidos
 				PrimSonidos.PreloadSonido (Base.STR2FLI ('M', 'O', 'R', 'S'));
 
-				iRes = C_OK;
+				iRes = Base.RET_OK;
 			} else {
-				iRes = C_FAIL;
+				iRes = Base.RET_FAIL;
 			}
 
 			// This runs even when Init fails, so the ignore list is always initialised whenever
@@ -227,9 +226,9 @@ public class CComporMorsa : CCompor
 	// ----------------------------------------------------------------------
 	override public int Attach (CBicho _pBicho)
 	{
-		int iRes = C_FAIL;
+		int iRes = Base.RET_FAIL;
 
-		if (base.Attach (_pBicho) == C_OK) {
+		if (base.Attach (_pBicho) == Base.RET_OK) {
 			// These calls assume Init succeeded. The sub-objects are dereferenced without null
 			// checks.
 			m_pGestorMov.Attach (m_pBicho);
@@ -262,7 +261,7 @@ public class CComporMorsa : CCompor
 			// Seteamos los parámetros de por donde nos podemos mover
 			m_pGestorMov.SetFlagsYMovilidadPatrullaje (0, TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 
-			iRes = C_OK;
+			iRes = Base.RET_OK;
 		}
 
 		return iRes;
@@ -485,7 +484,7 @@ public class CComporMorsa : CCompor
 						m_pGestorMov.VeAPunto(m_tDescPos, VEL_MORSA_CABREADA, false,
 						                      m_pBicho.GetGEL().GetEstadoLogico(),
 						                      t_movi,
-						                      alg) != C_OK)
+						                      alg) != Base.RET_OK)
 					{
 						// The target is added to the ignore list on an unreachable or roundabout
 						// route, so BuscaTargetVistaMasCercano skips it and the chase does not
@@ -634,7 +633,7 @@ public class CComporMorsa : CCompor
 				m_pGestorMov.VeAPunto(m_tDescPos, VEL_MORSA_CABREADA, false,
 			                      m_pBicho.GetGEL().GetEstadoLogico(),
 			                      t_movi,
-			                      ap) != C_OK)
+			                      ap) != Base.RET_OK)
 			{
 				string dbg_szLogCad = "";
 				m_GVI.InsertaVictimaAIgnorar (m_pTarget);
@@ -926,7 +925,7 @@ public class CComporMorsa : CCompor
 
 		_pRW.savSerialiseInstance<CMuerte> (ref m_pMuerte);
 
-		return (C_OK);
+		return (Base.RET_OK);
 	}
 
 	// -------------------------------------------------------------------
@@ -959,6 +958,6 @@ public class CComporMorsa : CCompor
 			MiSav (_pRW);
 		}
 
-		return (C_OK);
+		return (Base.RET_OK);
 	}
 }

@@ -1,4 +1,3 @@
-using static C_APLI;
 
 public class CComporMuneco : CCompor
 {
@@ -257,7 +256,7 @@ public class CComporMuneco : CCompor
 		BorraVars();   // Borramos las variables de instancia
 
 		int _dbg_iResult = base.Init(pMsb);
-		if( _dbg_iResult == C_OK)
+		if( _dbg_iResult == Base.RET_OK)
 		{
 			// Inicialización de instancias
 			m_pGestorMov = new CGestorMovimiento ();
@@ -336,7 +335,7 @@ public class CComporMuneco : CCompor
 	{
 		int _dbg_iResult = base.Attach(pBicho);
 
-		if (_dbg_iResult == C_OK)
+		if (_dbg_iResult == Base.RET_OK)
 		{
 			// El bicho que se asocia es de tipo MUÑECO
 			m_pBicho.SetTipoBicho (TipoBicho.TPB_MUNECO, null);
@@ -422,7 +421,7 @@ public class CComporMuneco : CCompor
 		// Instancias
 		_pRW.savSerialiseInstance<CGestorMovimiento>(ref m_pGestorMov);
 
-		return (C_OK);
+		return (Base.RET_OK);
 	}
 
 	//---
@@ -452,6 +451,6 @@ public class CComporMuneco : CCompor
 
 			MiSav (_pRW);
 		}
-		return (C_OK);
+		return (Base.RET_OK);
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using static TConstantes;
 
 // F COMPOR ZODÍAC
 public class CComporZodiac : CCompor
@@ -83,7 +82,7 @@ public class CComporZodiac : CCompor
         int iRes = Base.RET_FAIL;
         End();
         BorraVars();
-        if (base.Init(pMsb) == RESULTADO_OK) {
+        if (base.Init(pMsb) == Base.RET_OK) {
             m_Info.SetTipoVehiculo(TTipoVehiculo.TV_ZODIAC);
             m_iNumTicksPeticionCambioMarchaLargaACorta = pMsb.FindKeyedInt("TICKS_PETICION_LARGA_A_CORTA", 0);
             m_bEstropeado = pMsb.FindKeyedBool("ESTROPEADO", false);
@@ -111,28 +110,28 @@ public class CComporZodiac : CCompor
                 if (m_pGestorImpactos != null) {
                     CMsb pMsbImp = pMsb.FindKey("RECEPTOR_IMPACTOS");
 
-                    if (m_pGestorImpactos.Init(pMsbImp) == RESULTADO_OK) {
+                    if (m_pGestorImpactos.Init(pMsbImp) == Base.RET_OK) {
                         m_TipoGestor = m_pGestorImpactos.GetTipoGestor();
-                        iRes = RESULTADO_OK;
+                        iRes = Base.RET_OK;
                     }
                 }
 
-                if (iRes == RESULTADO_OK) {
+                if (iRes == Base.RET_OK) {
                     CMsb pMsbEst = pMsb.FindKey("GESTOR_ESTADOS");
                     iRes = m_GestorEstados.Init(pMsbEst);
                 }
             }
         }
 
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
             iRes = InitGestorAnimaciones(pMsb);
 
-        if (iRes == RESULTADO_OK)
+        if (iRes == Base.RET_OK)
             iRes = InitGestorPasajeros(pMsb);
 
         // The boat becomes active only when every manager has initialised. On any failure the base
         // is ended again, so the boat never takes messages.
-        if (iRes != RESULTADO_OK)
+        if (iRes != Base.RET_OK)
             base.End();
         else
             m_bActivo = true;
@@ -253,7 +252,7 @@ public class CComporZodiac : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iRes = Base.RET_FAIL;
-        if (base.Attach(pBicho) == RESULTADO_OK) {
+        if (base.Attach(pBicho) == Base.RET_OK) {
             pBicho.SetTipoBicho(TipoBicho.TPB_VEHICULO, m_Info);
             pBicho.SetTipoTrazaBicho(TTipoTrazaBicho.TRAZA_TT_VEHICULO);
             pBicho.SetSubTipoTrazaBicho(TSubTipoTrazaBicho.TRAZA_TT_SUBTIPO_1);
@@ -262,11 +261,11 @@ public class CComporZodiac : CCompor
             // The managers are attached in dependency order. The animation manager needs the
             // attached state manager, and the passenger manager needs both. The first failure
             // stops the chain and returns failure.
-            if (m_pGestorImpactos.Attach(m_pBicho) == RESULTADO_OK)
-                if (m_GestorEstados.Attach(pBicho) == RESULTADO_OK)
-                    if (m_pGestorAnimVehiculo.LigaConGestorEstados(m_pBicho, m_GestorEstados) == RESULTADO_OK)
-                        if (m_pGestorPasajerosVehiculo.LigaConGestorAnimVehiculo(m_pBicho, m_pGestorAnimVehiculo, m_GestorEstados) == RESULTADO_OK)
-                            iRes = RESULTADO_OK;
+            if (m_pGestorImpactos.Attach(m_pBicho) == Base.RET_OK)
+                if (m_GestorEstados.Attach(pBicho) == Base.RET_OK)
+                    if (m_pGestorAnimVehiculo.LigaConGestorEstados(m_pBicho, m_GestorEstados) == Base.RET_OK)
+                        if (m_pGestorPasajerosVehiculo.LigaConGestorAnimVehiculo(m_pBicho, m_pGestorAnimVehiculo, m_GestorEstados) == Base.RET_OK)
+                            iRes = Base.RET_OK;
         }
         return iRes;
     }
@@ -860,7 +859,7 @@ public class CComporZodiac : CCompor
             // One particle slot for each hose, left hoses first, then right, matching iPart in
             // RunParticulas.
             if (m_pParticulas.Init((uint)m_pBicho.GetSector().GetIndiceEscenario(), m_pBicho.GetPos(), m_pBicho.GetAngulo(),
-                (uint)(m_nManguerasL + m_nManguerasR), -1, -1, true) == RESULTADO_OK) {
+                (uint)(m_nManguerasL + m_nManguerasR), -1, -1, true) == Base.RET_OK) {
                 TVector3 v3Aux = default(TVector3);
                 m_pBicho.GetAngulo().SinCos(out float fSin, out float fCos);
                 int i;
@@ -1064,6 +1063,6 @@ public class CComporZodiac : CCompor
             m_bEstropeado = _pRW.savType(m_bEstropeado);
             MiSav(_pRW);
         }
-        return RESULTADO_OK;
+        return Base.RET_OK;
     }
 }

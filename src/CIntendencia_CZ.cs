@@ -13,14 +13,14 @@ public class CIntendencia_CZ
 
     public override int Init(CMsb pMsb)
     {
-        int iRes = C_APLI.C_OK;
+        int iRes = Base.RET_OK;
 
         // End runs before the reset so a repeated Init starts from a clean state.
         End();
 
         BorraVars();
 
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             Init();
         }
@@ -85,7 +85,7 @@ public class CIntendencia_CZ
             m_aInfoDocumentos = _pRW.savSerialiseArray<TInfoDocumento>(m_aInfoDocumentos);
         }
 
-        return C_APLI.C_OK;
+        return Base.RET_OK;
     }
 
 
@@ -174,7 +174,7 @@ public class CIntendencia_CZ
             bCogidoAlgunaVez  = _pRW.savType(bCogidoAlgunaVez);
             uEvento           = _pRW.savType(uEvento);
 
-            return C_APLI.C_OK;
+            return Base.RET_OK;
         }
 
     } //de la clase CIntendencia_CZ::TInfoDocumento

@@ -14,26 +14,26 @@ public class CIntendencia_ECL
 
     public override int Init(CMsb pMsb)
     {
-        int iRes = C_APLI.C_OK;
+        int iRes = Base.RET_OK;
 
         End();
 
         BorraVars();
 
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             Init();
         }
         
         // Leer el numero de vueltas
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             // NUM_VUELTAS is required; if it is missing, Init returns an error.
             CMsb pMsbNumVueltas = pMsb.FindKey( "NUM_VUELTAS" );
 
             if (pMsbNumVueltas == null)
             {
-                iRes = C_APLI.C_ERROR;
+                iRes = Base.RET_FAIL;
             }
             else
             {
@@ -44,17 +44,17 @@ public class CIntendencia_ECL
         }
 
         // Leer la RUTA
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pMsbRuta = pMsb.FindKey( "RUTA" );
 
             if (pMsbRuta == null)
             {
-                iRes = C_APLI.C_ERROR;
+                iRes = Base.RET_FAIL;
             }
             else if (pMsbRuta.GetNumIndexed() < NUM_MINIMO_PUNTOS_RUTA)
             {
-                iRes = C_APLI.C_ERROR;
+                iRes = Base.RET_FAIL;
             }
             else
             {
@@ -212,7 +212,7 @@ public class CIntendencia_ECL
             m_RutaErronea.Serialise(_pRW);
         }
 
-        return C_APLI.C_OK;
+        return Base.RET_OK;
     }
 
 

@@ -13,7 +13,7 @@ public class CIntendencia_HL
 
     public override int Init(CMsb pMsb)
     {
-        int iRes = C_APLI.C_OK;
+        int iRes = Base.RET_OK;
 
         End();
 
@@ -22,11 +22,11 @@ public class CIntendencia_HL
         // The scene is built here and found again by its id, because the id is what gets saved.
         m_pChumiAvion = (CChumi_AvionetaHielo)RegistroChumis.CreaChuminada("AVIONETA_HIELO");
 
-        if ((m_pChumiAvion != null) && (iRes == C_APLI.C_OK))
+        if ((m_pChumiAvion != null) && (iRes == Base.RET_OK))
         {
             iRes = m_pChumiAvion.Init();
             
-            if (iRes == C_APLI.C_OK)
+            if (iRes == Base.RET_OK)
             {
                 m_iIDChumiAvion = m_pChumiAvion.GetID();
                 // Esta chuminada es de 3D... que narices tiene que ser pintada por la capa 2D?
@@ -34,7 +34,7 @@ public class CIntendencia_HL
             }
         }
 
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             Init();
         }
@@ -166,7 +166,7 @@ public class CIntendencia_HL
 
         //Par�metros pasados por m�sb no serializables
 
-        return C_APLI.C_OK;
+        return Base.RET_OK;
     } //de la funci�n Serialise(...)
 
 

@@ -13,7 +13,7 @@ public class CIntendencia_IS
 
     public override int Init(CMsb pMsb)
     {
-        int iRes = C_APLI.C_OK;
+        int iRes = Base.RET_OK;
 
         End();
 
@@ -37,10 +37,10 @@ public class CIntendencia_IS
         int iTicksAvanzar    = pMsb.FindKeyedInt( MSBKEY_TICKS_AVANZAR_AVION, 0);
 
         m_pChumiAvion = (CChumi_HuidaHidroavion)RegistroChumis.CreaChuminada("HUIDA_HIDROAVION");
-        if ((m_pChumiAvion != null) && (iRes == C_APLI.C_OK))
+        if ((m_pChumiAvion != null) && (iRes == Base.RET_OK))
         {
 			iRes = m_pChumiAvion.Init((uint)iTicksRetroceder, (uint)iTicksAvanzar);
-            if (iRes == C_APLI.C_OK)
+            if (iRes == Base.RET_OK)
             {
 			   m_iIDChumiAvion = m_pChumiAvion.GetID();
                 
@@ -49,10 +49,10 @@ public class CIntendencia_IS
             }
         }
 
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pMsbDepuracion     = pMsb.FindKey( "DEPURACION" );
-            int  iResDepuracion     = C_APLI.C_OK;
+            int  iResDepuracion     = Base.RET_OK;
 
             //NOTA, dejamos aqui la posibilidad de no tener MSBs de depuraci�n
             if (pMsbDepuracion != null)
@@ -61,13 +61,13 @@ public class CIntendencia_IS
             }
 
             // A DEPURACION block is optional, but if it is present and fails, Init fails as well.
-            if (pMsbDepuracion != null && iResDepuracion != C_APLI.C_OK)
+            if (pMsbDepuracion != null && iResDepuracion != Base.RET_OK)
             {
-                iRes = C_APLI.C_ERROR;
+                iRes = Base.RET_FAIL;
             }
         }
 
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             Init();
         }
@@ -197,7 +197,7 @@ public class CIntendencia_IS
             miSav(_pRW);
         }
 
-        return C_APLI.C_OK;
+        return Base.RET_OK;
     }
 
 
@@ -229,7 +229,7 @@ public class CIntendencia_IS
 
     private int miSav(ISavRW _pRW)
     {
-        return C_APLI.C_OK;
+        return Base.RET_OK;
     }
 
     // --------------------------------------
@@ -256,9 +256,9 @@ public class CIntendencia_IS
 
     private int Init_Depuracion(CMsb pMsb)
     {
-        int iRes = C_APLI.C_OK;
+        int iRes = Base.RET_OK;
 
-        if (C_APLI.C_OK == C_APLI.C_OK)
+        if (Base.RET_OK == Base.RET_OK)
         {
             CMsb pMsbActivarAvioConEVU3 = pMsb.FindKey( MSBKEY_ACTIVAR_AVION_CON_EVU3 );
 
@@ -275,7 +275,7 @@ public class CIntendencia_IS
         //EXPLICACI�N DEL TRUCO DE ENGA�O
         //En vez de ir a por (EVU4 || TOCO) vamos a hacer (EVU4 && m_Depuracion == true) || TOCO
         //si hemos seteado a false.
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             // Defaults to false, so EVU4 alone never starts the escape unless the data turns it
             // on.
@@ -338,7 +338,7 @@ public class CIntendencia_IS
             bActivarAvionConEVU3        = _pRW.savType(bActivarAvionConEVU3);
             bTodoConseguidoConEVU4      = _pRW.savType(bTodoConseguidoConEVU4);
             
-            return C_APLI.C_OK;
+            return Base.RET_OK;
         }
 
         // --------------------------------------

@@ -12,7 +12,7 @@ public class CIntendencia_ITK
     public override int Init(CMsb pMsb)
     {
         Init();
-        return C_APLI.C_OK;
+        return Base.RET_OK;
     } //de la funci�n Init(...)
 
 
@@ -34,7 +34,7 @@ public class CIntendencia_ITK
     {
         // Loading only repeats Init, because nothing of this class is stored.
         Init();
-        return C_APLI.C_OK;
+        return Base.RET_OK;
     }
 
     private readonly uint m_invasaionEvent = Base.Str2Fli("INVA");

@@ -13,13 +13,13 @@ public class CIntendencia_KW
 
     public override int Init(CMsb pMsb)
     {
-        int iRes = C_APLI.C_OK;
+        int iRes = Base.RET_OK;
     
         End();
     
         BorraVars();
     
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             Init();
         }
@@ -56,7 +56,7 @@ public class CIntendencia_KW
 
         base.Serialise(_pRW);
 
-        return C_APLI.C_OK;
+        return Base.RET_OK;
     }
 
 

@@ -14,13 +14,13 @@ public class CIntendencia_PT
 
     public override int Init(CMsb pMsb)
     {
-        int iRes = C_APLI.C_OK;
+        int iRes = Base.RET_OK;
     
         End();
     
         BorraVars();
     
-        if (iRes == C_APLI.C_OK)
+        if (iRes == Base.RET_OK)
         {
             Init();
         }
@@ -57,7 +57,7 @@ public class CIntendencia_PT
 
         base.Serialise(_pRW);
 
-        return C_APLI.C_OK;
+        return Base.RET_OK;
     }
 
 
