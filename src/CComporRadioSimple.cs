@@ -1,4 +1,3 @@
-using static Constantes;
 
 /// <summary>
 /// Radio that fires one configured event each time it is used.
@@ -21,7 +20,7 @@ public class CComporRadioSimple : CCompor
 
         int iResultado = base.Init(pMsb);
 
-        if (iResultado == OK)
+        if (iResultado == Base.RET_OK)
         {
             if (pMsb != null)
             {
@@ -81,7 +80,7 @@ public class CComporRadioSimple : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iResultado = base.Attach(pBicho);
-        if (iResultado == OK)
+        if (iResultado == Base.RET_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RADIO_SIMPLE, null);
             m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_RADIO);
@@ -120,6 +119,6 @@ public class CComporRadioSimple : CCompor
             m_szToolTip = _pRW.savStandardSerialise(m_szToolTip);
         }
 
-        return OK;
+        return Base.RET_OK;
     }
 }

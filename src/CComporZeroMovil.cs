@@ -118,12 +118,12 @@ public class CComporZeroMovil : CCompor
 	}
 	public override int Init(CMsb _pMsb)
 	{
-		int OK = Constants.TRUE;
+		int OK = Base.RET_OK;
 		BorraVars();
 
-		if (base.Init(_pMsb) == Constants.FALSE)
+		if (base.Init(_pMsb) == Base.RET_FAIL)
 		{
-			OK = Constants.FALSE;
+			OK = Base.RET_FAIL;
 		}
 
 		szNombre = _pMsb.FindKeyedStr("MOVIMIENTOS_AVION", "");
@@ -167,11 +167,11 @@ public class CComporZeroMovil : CCompor
 
 	public override int Attach(CBicho _pBicho)
 	{
-		int OK = Constants.TRUE;
+		int OK = Base.RET_OK;
 
 		// The starting move is only set up when the base Attach fails. A successful Attach skips
 		// this block.
-		if (base.Attach(_pBicho) == Constants.FALSE)
+		if (base.Attach(_pBicho) == Base.RET_FAIL)
 		{
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_ZEROMOVIL, null);
 			m_iIndMovActual = 0;
@@ -179,7 +179,7 @@ public class CComporZeroMovil : CCompor
 
 			m_pBicho.SetPintable(false);
 
-			OK = Constants.FALSE;
+			OK = Base.RET_FAIL;
 		}
 
 		return OK;

@@ -27,7 +27,7 @@ public class CCursorAcuchillarSimple : CCursorLogicoSimple {
 	public virtual int Init(CursorGrafico.Val _Cursor, CursorGrafico.Val _CursorActivo, uint _FlagsSensibilidad, TOrdenUsuario.Verbo.Val _VerboDefecto=TOrdenUsuario.Verbo.Val.V_NULO, TOrdenUsuario.Verbo.Val _VerboObjeto=TOrdenUsuario.Verbo.Val.V_NULO, 
 	TOrdenUsuario.Verbo.Val _VerboBotonDerecho=TOrdenUsuario.Verbo.Val.V_NULO, bool _bActuaSobreManejable = false) {
 		BorraVars();
-		if (base.Init() == Constants.OK) {
+		if (base.Init() == Base.RET_OK) {
 			m_nCursor = _Cursor;
 			m_nCursorActivo = _CursorActivo;
 			m_FlagsSensibilidad = _FlagsSensibilidad;
@@ -37,9 +37,9 @@ public class CCursorAcuchillarSimple : CCursorLogicoSimple {
 			m_bActuaSobreManejable = _bActuaSobreManejable;
 		}
 		if (!IsOk()) {
-			return (Constants.NOT_OK);
+			return (Base.RET_FAIL);
 		}
-		return Constants.OK;
+		return Base.RET_OK;
 	}
 
 	/// <summary>
@@ -168,12 +168,12 @@ public class CCursorAcuchillarSimple : CCursorLogicoSimple {
 	/// either breaks older saves. Reset on read so a failed base read leaves defaults.
 	/// </summary>
 	public override int Serialise(ISavRW _pRW) {
-		int nRetVal = Constants.OK;
+		int nRetVal = Base.RET_OK;
 		if (_pRW.IsReading()) {
 			BorraVars();
 		}
 		nRetVal = base.Serialise(_pRW);
-		if (IsOk() && nRetVal == Constants.OK) {
+		if (IsOk() && nRetVal == Base.RET_OK) {
 			m_FlagsSensibilidad = _pRW.savType(m_FlagsSensibilidad);
 			m_nCursor = (CursorGrafico.Val)_pRW.savType((byte)m_nCursor);
 			m_nCursorActivo = (CursorGrafico.Val)_pRW.savType((byte)m_nCursorActivo);

@@ -95,7 +95,7 @@ public class CCursorAmordazarSimple : CCursorLogicoSimple {
 	}
 
 	public override int Serialise(ISavRW _pRW) {
-		int nRetVal = Constants.OK;
+		int nRetVal = Base.RET_OK;
 		if (_pRW.IsReading()) {
 			BorraVars();
 		}

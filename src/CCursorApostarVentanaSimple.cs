@@ -21,16 +21,16 @@ public class CCursorApostarVentanaSimple : CCursorLogicoSimple {
 	/// </summary>
 	public virtual int Init(CursorGrafico.Val _Cursor, CursorGrafico.Val _CursorActivo, TOrdenUsuario.Verbo.Val _VerboObjeto = TOrdenUsuario.Verbo.Val.V_NULO, TOrdenUsuario.Verbo.Val _VerboBotonDerecho = TOrdenUsuario.Verbo.Val.V_NULO) {
 		BorraVars();
-		if (base.Init() == Constants.OK) {
+		if (base.Init() == Base.RET_OK) {
 			this.m_nCursor = _Cursor;
 			this.m_nCursorActivo = _CursorActivo;
 			this.m_VerboObjeto = _VerboObjeto;
 			this.m_VerboBotonDerecho = _VerboBotonDerecho;
 		}
 		if (!IsOk()) {
-			return (Constants.NOT_OK);
+			return (Base.RET_FAIL);
 		}
-		return (Constants.OK);
+		return (Base.RET_OK);
 	}
 
 	public override void End() {
@@ -96,12 +96,12 @@ public class CCursorApostarVentanaSimple : CCursorLogicoSimple {
 	/// Save order: byte, byte, short, short. It must match between saving and loading.
 	/// </summary>
 	public override int Serialise(ISavRW _pRW) {
-		int nRetVal = Constants.OK;
+		int nRetVal = Base.RET_OK;
 		if (_pRW.IsReading()) {
 			BorraVars();
 		}
 		nRetVal = base.Serialise(_pRW);
-		if (IsOk() && nRetVal == Constants.OK) {
+		if (IsOk() && nRetVal == Base.RET_OK) {
 			m_nCursor = (CursorGrafico.Val)_pRW.savType((byte)m_nCursor);
 			m_nCursorActivo = (CursorGrafico.Val)_pRW.savType((byte)m_nCursorActivo);
 			m_VerboObjeto = (TOrdenUsuario.Verbo.Val)_pRW.savType((short)m_VerboObjeto);

@@ -15,9 +15,9 @@ public class CCursorApostarseMulti : CCursorLogicoMulti {
 		BorraVars();
 		base.Init();
 		if (!IsOk()) {
-			return(Constants.NOT_OK);
+			return(Base.RET_FAIL);
 		}
-		return Constants.OK;
+		return Base.RET_OK;
 	}
 
 	public override void End() {
@@ -78,7 +78,7 @@ public class CCursorApostarseMulti : CCursorLogicoMulti {
 	}
 
 	public override int Serialise(ISavRW _pRW) {
-		int nRetVal = Constants.OK;
+		int nRetVal = Base.RET_OK;
 		if (_pRW.IsReading()) {
 			BorraVars();
 		}

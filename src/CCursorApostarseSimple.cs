@@ -11,9 +11,9 @@ public class CCursorApostarseSimple : CCursorLogicoSimple {
 		BorraVars();
 		base.Init();
 		if (!IsOk()) {
-			return(Constants.NOT_OK);
+			return(Base.RET_FAIL);
 		}
-		return Constants.OK;
+		return Base.RET_OK;
 	}
 
 	public override void End() {
@@ -91,7 +91,7 @@ public class CCursorApostarseSimple : CCursorLogicoSimple {
 	}
 
 	public override int Serialise(ISavRW _pRW) {
-		int nRetVal = Constants.OK;
+		int nRetVal = Base.RET_OK;
 		if (_pRW.IsReading()) {
 			BorraVars();
 		}

@@ -18,7 +18,7 @@ public  class CCursorApuntarVentanaSimple : CCursorLogicoSimple {
 	public virtual int Init(CursorGrafico.Val _Cursor, CursorGrafico.Val _CursorActivo, TOrdenUsuario.Verbo.Val _VerboDefecto = TOrdenUsuario.Verbo.Val.V_NULO, TOrdenUsuario.Verbo.Val _VerboObjeto = TOrdenUsuario.Verbo.Val.V_NULO,
 	TOrdenUsuario.Verbo.Val _VerboBotonDerecho = TOrdenUsuario.Verbo.Val.V_NULO) {
 		BorraVars();
-		if (base.Init() == Constants.OK) {
+		if (base.Init() == Base.RET_OK) {
 			m_nCursor = _Cursor;
 			m_nCursorActivo = _CursorActivo;
 			m_VerboDefecto = _VerboDefecto;
@@ -26,9 +26,9 @@ public  class CCursorApuntarVentanaSimple : CCursorLogicoSimple {
 			m_VerboBotonDerecho = _VerboBotonDerecho;
 		}
 		if (!IsOk()) {
-			return (Constants.NOT_OK);
+			return (Base.RET_FAIL);
 		}
-		return (Constants.OK);
+		return (Base.RET_OK);
 	}
 
 	public override void End() {
@@ -100,12 +100,12 @@ public  class CCursorApuntarVentanaSimple : CCursorLogicoSimple {
 	/// between saving and loading.
 	/// </summary>
 	public override int Serialise(ISavRW _pRW) {
-		int nRetVal = Constants.OK;
+		int nRetVal = Base.RET_OK;
 		if (_pRW.IsReading()) {
 			BorraVars();
 		}
 		nRetVal = base.Serialise(_pRW);
-		if (IsOk() && nRetVal == Constants.OK) {
+		if (IsOk() && nRetVal == Base.RET_OK) {
 			m_nCursor = (CursorGrafico.Val)_pRW.savType((byte)m_nCursor);
 			m_nCursorActivo = (CursorGrafico.Val)_pRW.savType((byte)m_nCursorActivo);
 			m_VerboDefecto = (TOrdenUsuario.Verbo.Val)_pRW.savType((short)m_VerboDefecto);

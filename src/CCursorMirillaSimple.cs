@@ -19,7 +19,7 @@ public class CCursorMirillaSimple : CCursorLogicoSimple {
 		{
 			return 1;
 		}
-		return Constantes.ALL_OK;
+		return Base.RET_OK;
 	}
 
 	public override void End() {
@@ -203,7 +203,7 @@ public class CCursorMirillaSimple : CCursorLogicoSimple {
 
 	public override int Serialise(ISavRW _pRW)  {
 		int nError;
-		nError = Constantes.ALL_OK;
+		nError = Base.RET_OK;
 
 		if(_pRW.IsReading()!=false)
 		{

@@ -135,7 +135,7 @@ public class CCursorMolotovSimple : CCursorLogicoSimple {
 
 	public override int Serialise(ISavRW _pRW)  {
 		int nError;
-		nError = Constantes.ALL_OK;
+		nError = Base.RET_OK;
 
 		if(_pRW.IsReading()!=false)
 		{

@@ -17,7 +17,7 @@ public class CCursorMunecoSimple : CCursorLogicoSimple {
 		{
 			return 1;
 		}
-		return(Constantes.ALL_OK);
+		return(Base.RET_OK);
 	}
 
 	public override void End() {
@@ -103,7 +103,7 @@ public class CCursorMunecoSimple : CCursorLogicoSimple {
 
 	public override int Serialise(ISavRW _pRW)  {
 		int nError;
-		nError = Constantes.ALL_OK;
+		nError = Base.RET_OK;
 
 		if(_pRW.IsReading()!=false)
 		{

@@ -18,7 +18,7 @@ public class CCursorNarcotizarSimple : CCursorLogicoSimple{
 		{
 			return 1;
 		}
-		return(Constantes.ALL_OK);
+		return(Base.RET_OK);
 	}
 
 	//-------------------------------------------
@@ -161,7 +161,7 @@ public class CCursorNarcotizarSimple : CCursorLogicoSimple{
 
 	public override int Serialise(ISavRW _pRW)  {
 		int nError;
-		nError = Constantes.ALL_OK;
+		nError = Base.RET_OK;
 
 		if(_pRW.IsReading()!=false)
 		{

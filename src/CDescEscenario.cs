@@ -560,10 +560,10 @@ public class CDescEscenario : ISavRWSerialise
 
         SetNombre(pszNombre);
 
-        if (iError == Constantes.OK) m_bOk = true;
+        if (iError == Base.RET_OK) m_bOk = true;
         else LiberaVars();
 
-        return m_bOk ? Constantes.OK : Constantes.KO;
+        return m_bOk ? Base.RET_OK : Base.RET_FAIL;
     }
     //-------------------------------------------------------------------------
     public void PostInit()
@@ -625,7 +625,7 @@ public class CDescEscenario : ISavRWSerialise
 
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -636,7 +636,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_TablaAlturasVisionDummysVentana[0] = 5000.0f;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -647,7 +647,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_TablaAlturasVisionDummysVentana[1] = 6000.0f;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -658,7 +658,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_TablaAlturasVisionDummysVentana[2] = 7000.0f;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -672,7 +672,7 @@ public class CDescEscenario : ISavRWSerialise
             bool bEsNocturno = false;
             bool bEsVirado = false;
             bool bEsColorize = false;
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -683,7 +683,7 @@ public class CDescEscenario : ISavRWSerialise
                     bEsNocturno = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -694,7 +694,7 @@ public class CDescEscenario : ISavRWSerialise
                     bEsVirado = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -705,7 +705,7 @@ public class CDescEscenario : ISavRWSerialise
                     bEsColorize = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -716,7 +716,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_bEsFrio = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -727,7 +727,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_bNevando = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -738,7 +738,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_bLloviendo = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -749,7 +749,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_bDeformableAgua = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -760,7 +760,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_bSePuedeMirarConPrismaticos = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -771,7 +771,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_bParedesSolidasFinalMundo = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb =
@@ -783,7 +783,7 @@ public class CDescEscenario : ISavRWSerialise
             }
 
             //------------------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
                 CMsb pMsb = pMsbEscenario.FindKey("METEOROLOGIA_EN_BRIEFING");
 
@@ -793,7 +793,7 @@ public class CDescEscenario : ISavRWSerialise
                     m_bGestorMeteorologicoDuranteBriefing = false;
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb = pMsbEscenario.FindKey("PRIMER_TICK_LLUVIA");
@@ -804,7 +804,7 @@ public class CDescEscenario : ISavRWSerialise
             }
 
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb = pMsbEscenario.FindKey("APLICAR_CURVA_AMBIENTE_AGUA");
@@ -816,7 +816,7 @@ public class CDescEscenario : ISavRWSerialise
 
             // Obtenemos datos del escenario padre visualizable
             string szEscenarioPadre = "";
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
                 CMsb pMsb = pMsbEscenario.FindKey("ESCENARIO_PADRE_VISUALIZABLE");
                 szEscenarioPadre = (pMsb != null) ? pMsb.GetStr() : "";
@@ -863,7 +863,7 @@ public class CDescEscenario : ISavRWSerialise
             //-----------------------------------------
             // Tenemos qué hacer de distinto si es 2D o 3D
             string pacTipo = "";
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 CMsb pMsb = pMsbEscenario.FindKey("TIPO");
@@ -871,11 +871,11 @@ public class CDescEscenario : ISavRWSerialise
                 // TIPO is required. Without it the load fails and no visual scene is made.
                 if (pMsb == null)
                 {
-                    iError = Constantes.KO;
+                    iError = Base.RET_FAIL;
                 }
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
 
                 if (Base.stricmp(pacTipo, "2D") == 0)
@@ -895,9 +895,9 @@ public class CDescEscenario : ISavRWSerialise
                 }
                 else
                 {
-                    iError = Constantes.KO;
+                    iError = Base.RET_FAIL;
                 }
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     m_pEmv = new CEscenarioMundoVisual();
@@ -907,14 +907,14 @@ public class CDescEscenario : ISavRWSerialise
                     // given. The water file and its night palette follow the same rule.
                     if (bEsNocturno)
                     {
-                        if (iError == Constantes.OK)
+                        if (iError == Base.RET_OK)
                         {
                             CMsb pMsb =
                                 pMsbEscenario.FindKey("FICHERO_NOCHE");
                             szF = pMsb != null ? pMsb.GetStr() : "";
                         }
                     }
-                    if (szF.Length == 0 && iError == Constantes.OK)
+                    if (szF.Length == 0 && iError == Base.RET_OK)
                     {
                         CMsb pMsb =
                             pMsbEscenario.FindKey("FICHERO");
@@ -926,13 +926,13 @@ public class CDescEscenario : ISavRWSerialise
 
                     if (bEsNocturno)
                     {
-                        if (iError == Constantes.OK)
+                        if (iError == Base.RET_OK)
                         {
                             CMsb pMsb =
                                 pMsbEscenario.FindKey("AGUA_NOCHE");
                             pszFileAgua = pMsb != null ? pMsb.GetStr() : "";
                         }
-                        if (iError == Constantes.OK)
+                        if (iError == Base.RET_OK)
                         {
                             CMsb pMsb =
                                 pMsbEscenario.FindKey("PALETA_NOCHE_AGUA");
@@ -941,7 +941,7 @@ public class CDescEscenario : ISavRWSerialise
                         m_pszPaletaNocheAgua = pszPaletaNocheAgua;
                     }
 
-                    if (pszFileAgua.Length == 0 && iError == Constantes.OK)
+                    if (pszFileAgua.Length == 0 && iError == Base.RET_OK)
                     {
                         CMsb pMsb =
                             pMsbEscenario.FindKey("AGUA");
@@ -958,7 +958,7 @@ public class CDescEscenario : ISavRWSerialise
 
                     string pszFileSuperBitmaps = "";
 
-                    if (iError == Constantes.OK)
+                    if (iError == Base.RET_OK)
                     {
                         CMsb pMsb =
                             _pDatosEspeciales.FindKey("SUPERBITMAPS");
@@ -987,13 +987,13 @@ public class CDescEscenario : ISavRWSerialise
                     m_iCamaraDefecto = pMsbEscenario.FindKeyedInt("CAMARADEFECTO", 1);
                     m_bSonidoPasosAmplio = pMsbEscenario.FindKeyedBool("SONIDOPASOSAMPLIO", false);
                     //---
-                    if (iError == Constantes.OK)
+                    if (iError == Base.RET_OK)
                     {
                         m_pacFichero = szF;
                         string szF2 =
                             String.Format(CultureInfo.InvariantCulture, "{0}{1}",
                                  pszDirectorio, szF);
-                        if (iError == Constantes.OK)
+                        if (iError == Base.RET_OK)
                         {
                             switch (m_Tipo)
                             {
@@ -1007,9 +1007,9 @@ public class CDescEscenario : ISavRWSerialise
                                             m_pszPaletaNocheAgua,
                                             m_pszFileSuperBitmaps,
                                             pGestorEscenarios.GetGestoCargaDin(),
-                                            bMetePredicho)!=Constantes.OK)
+                                            bMetePredicho)!=Base.RET_OK)
                                     {
-                                        iError = Constantes.KO;
+                                        iError = Base.RET_FAIL;
                                     }
                                     //-------------------
                                     m_DatosDinamicos.bDatosGraficosEnMemoria = true;
@@ -1025,9 +1025,9 @@ public class CDescEscenario : ISavRWSerialise
                                     if (m_pEmv.InitFondo3d(m_uEscenario,
                                             (uint)(CEscenarioMundoVisual.Flags.ILUMINACION |
                                                 CEscenarioMundoVisual.Flags.FONDO_3D_PROVISORIO)
-                                        )!=Constantes.OK)
+                                        )!=Base.RET_OK)
                                     {
-                                        iError = Constantes.KO;
+                                        iError = Base.RET_FAIL;
                                     }
                                     SetDescargable(true);
                                     //---------------------------------------
@@ -1038,7 +1038,7 @@ public class CDescEscenario : ISavRWSerialise
                 }
             }
             //------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
                 //---(sólo pone los valores si están)-------
                 if (_pDatosEspeciales.FindKey("COLORVISTAALEMANCERCA") != null)
@@ -1071,7 +1071,7 @@ public class CDescEscenario : ISavRWSerialise
                 //---
                 float fInclinacion = 0.0f;
 
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     //  lectura de la inclinacion (grados)
@@ -1151,7 +1151,7 @@ public class CDescEscenario : ISavRWSerialise
                         }
                     }
                     if (!bSigueOk)
-                        iError = Constantes.KO;
+                        iError = Base.RET_FAIL;
                 }
                 //-----
                 if((pMsb=
@@ -1320,18 +1320,18 @@ public class CDescEscenario : ISavRWSerialise
                             {
                                 // Malla
                                 string szNombreMallaSpeed = "";
-                                if (iError == Constantes.OK)
+                                if (iError == Base.RET_OK)
                                 {
                                     CMsb pMsbMalla = pMsbLocal.FindKey("MALLA");
                                     szNombreMallaSpeed = pMsbMalla != null ? pMsbMalla.GetStr() : "Desconocido";
                                     // A missing mesh or view fails the load. The entry is still
                                     // kept, with "Desconocido" or view 0.
                                     if (pMsbMalla == null)
-                                        iError = Constantes.KO;
+                                        iError = Base.RET_FAIL;
                                 }
 
                                 // Vista Objetivo
-                                if (iError == Constantes.OK)
+                                if (iError == Base.RET_OK)
                                 {
                                     CMsb pMsbVista = pMsbLocal.FindKey("VISTA");
                                     if (pMsbVista != null)
@@ -1340,7 +1340,7 @@ public class CDescEscenario : ISavRWSerialise
                                     else
                                         m_paSpeedAgua[i].uiVista = 0;
                                     if (pMsbVista == null)
-                                        iError = Constantes.KO;
+                                        iError = Base.RET_FAIL;
                                 }
 
                                 // Speed
@@ -1366,7 +1366,7 @@ public class CDescEscenario : ISavRWSerialise
                             {
                                 m_paContornos[i].pContorno = null;
                                 //-----
-                                if (iError == Constantes.OK)
+                                if (iError == Base.RET_OK)
                                 {
 
                                     CMsb pMsbVista = pMsbContorno.FindKey("VISTA");
@@ -1376,7 +1376,7 @@ public class CDescEscenario : ISavRWSerialise
                                     else
                                         m_paContornos[i].uiVista = 0;
                                     if (pMsbVista == null)
-                                        iError = Constantes.KO;
+                                        iError = Base.RET_FAIL;
                                 }
                                 //-----
                                 CMsb pMsbPoly =
@@ -1405,7 +1405,7 @@ public class CDescEscenario : ISavRWSerialise
                     }
                 }
                 //-----
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     CMsb pMsbDatosAdic =
@@ -1418,7 +1418,7 @@ public class CDescEscenario : ISavRWSerialise
                             (uint)pMsbDatosAdic.GetNumIndexed();
                         m_paEscenariosAdicionales =
                             Arrays.NewArray<TDatosEscenarioAdicional>(m_uCantEscenariosAdicionales);
-                        for (uint i = 0; i < m_uCantEscenariosAdicionales && iError == Constantes.OK; i++)
+                        for (uint i = 0; i < m_uCantEscenariosAdicionales && iError == Base.RET_OK; i++)
                         {
                             iError =
                                 Init_EscenarioAdicional(pMsbDatosAdic.
@@ -1428,7 +1428,7 @@ public class CDescEscenario : ISavRWSerialise
                     }
                 }
                 //----------------------------------
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     CMsb pMsbDatosAdic =
@@ -1453,10 +1453,10 @@ public class CDescEscenario : ISavRWSerialise
 
                 //----------------------------------
                 //-----
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
                     string szNombreEscenarioDestino = "";
-                    if (iError == Constantes.OK)
+                    if (iError == Base.RET_OK)
                     {
                         CMsb pMsb2 =
                             pMsbEscenario.FindKey("DESTINOBUCEO");
@@ -1470,7 +1470,7 @@ public class CDescEscenario : ISavRWSerialise
                                 szNombreEscenarioDestino);
                     }
                     string szNombreEscenarioDestinoSalidaBuceo = "";
-                    if (iError == Constantes.OK)
+                    if (iError == Base.RET_OK)
                     {
                         CMsb pMsb2 =
                             pMsbEscenario.FindKey("DESTINOSALIDABUCEO");
@@ -1484,7 +1484,7 @@ public class CDescEscenario : ISavRWSerialise
                     }
                 }
                 //----------------------------------
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     CMsb pMsb2 =
@@ -1507,7 +1507,7 @@ public class CDescEscenario : ISavRWSerialise
                             (uint8)pMsb2.GetByIndex(5).GetInt();
                     }
                 }
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     CMsb pMsb2 =
@@ -1519,7 +1519,7 @@ public class CDescEscenario : ISavRWSerialise
                         m_uSombraB = (uint8)pMsb2.GetByIndex(2).GetInt();
                     }
                     //-
-                    if (iError == Constantes.OK)
+                    if (iError == Base.RET_OK)
                     {
 
                         CMsb pMsbElongSombra =
@@ -1531,7 +1531,7 @@ public class CDescEscenario : ISavRWSerialise
                         else
                             m_fAnguloSombra = 160.0f;
                     }
-                    if (iError == Constantes.OK)
+                    if (iError == Base.RET_OK)
                     {
 
                         CMsb pMsbElongSombra =
@@ -1542,7 +1542,7 @@ public class CDescEscenario : ISavRWSerialise
                             m_fElongSombra = 0.5f;
                     }
                 }
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     CMsb pMsb2 =
@@ -1558,7 +1558,7 @@ public class CDescEscenario : ISavRWSerialise
                     }
                 }
                 //------ESCENARIOS RESONANTES
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     CMsb pMsbResonantes =
@@ -1591,7 +1591,7 @@ public class CDescEscenario : ISavRWSerialise
                 }
                 //--------------------
                 //-----
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     CMsb pMsbMusica =
@@ -1600,7 +1600,7 @@ public class CDescEscenario : ISavRWSerialise
                 }
                 //---
                 //-----
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     CMsb pMsbRiverLines =
@@ -1638,7 +1638,7 @@ public class CDescEscenario : ISavRWSerialise
                 //----
                 //-----
                 // Carga las velocidades de las corrientes
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
 
                     CMsb pMsbCorrientes =
@@ -1672,7 +1672,7 @@ public class CDescEscenario : ISavRWSerialise
                 }
                 // Hand the water speeds to the visual scene. This only runs if no earlier step
                 // failed.
-                if (iError == Constantes.OK)
+                if (iError == Base.RET_OK)
                 {
                     // Parte para vista 2d o 3d. A traspasar la vista 2d al EMV.
                     for (int32 i = 0; i < m_iNumSpeedAgua; i++)
@@ -1684,7 +1684,7 @@ public class CDescEscenario : ISavRWSerialise
             }
             //--------------------------------------------------------------------------
             //  Puntos interesantes del mapa
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
                 CMsb pMsb =
                     pMsbEscenario.FindKey("PUNTOS_INTERESANTES");
@@ -1720,7 +1720,7 @@ public class CDescEscenario : ISavRWSerialise
 
             //--------------------------------------------------------------------------------
             // Carga de los controladores de limite
-            if (iError == Constantes.OK && m_Tipo == TTipo.TIPO3D)
+            if (iError == Base.RET_OK && m_Tipo == TTipo.TIPO3D)
             {
                 CMsb pMsb = pMsbEscenario.FindKey("CONTROLADOR_LIMITES_3D");
                 if (pMsb != null)
@@ -1731,7 +1731,7 @@ public class CDescEscenario : ISavRWSerialise
             else
                 m_pCtrlLimites3d = null;
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
                 if (m_Tipo == TTipo.TIPO3D)
                 {
@@ -1750,7 +1750,7 @@ public class CDescEscenario : ISavRWSerialise
                 }
             }
             //-----------------------------------------
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
                 if (m_Tipo == TTipo.TIPO3D)
                 {
@@ -1841,9 +1841,9 @@ public class CDescEscenario : ISavRWSerialise
         // Load never sets the ready flag itself. Init must have been called first, or this returns
         // KO even when every step worked.
         if (!IsOk())
-            return Constantes.KO;
+            return Base.RET_FAIL;
 
-        return Constantes.OK;
+        return Base.RET_OK;
     }
     //-------------------------------------------------------------------------
     public void End()
@@ -2460,7 +2460,7 @@ public class CDescEscenario : ISavRWSerialise
             }
         }
 
-        return Constantes.OK;
+        return Base.RET_OK;
     }
     //-------------------------------------------------------------------------
     public string GetNombreFile()
@@ -3184,7 +3184,7 @@ public class CDescEscenario : ISavRWSerialise
             MiSav(_pRW);
         }
 
-        return Constantes.OK;
+        return Base.RET_OK;
 
     }
     //-------------------------------------------------------------------------
@@ -3637,13 +3637,13 @@ public class CDescEscenario : ISavRWSerialise
             }
         }
 
-        return Constantes.OK;
+        return Base.RET_OK;
     }
     //-------------------------------------------------------------------------
     private int32 Init_EscenarioAdicional(CMsb pMsb, uint nEscAd,
         CGestorEscenarios pGestorEscenarios)
     {
-        int32 iError = Constantes.OK;
+        int32 iError = Base.RET_OK;
         TDatosEscenarioAdicional pEscAd = m_paEscenariosAdicionales[nEscAd];
         pEscAd.pInfo = new TInfoEscenarioAdicional();
 
@@ -3901,22 +3901,22 @@ public class CDescEscenario : ISavRWSerialise
     //-------------------------------------------------------------------------
     private int32 Init_ControladorLimites(CMsb pMsb)
     {
-        int32 iError = Constantes.OK;
+        int32 iError = Base.RET_OK;
         //---
-        if (iError == Constantes.OK)
+        if (iError == Base.RET_OK)
         {
             m_pCtrlLimites3d = new TCtrlLimites3d();
             if (m_pCtrlLimites3d == null)
-                iError = Constantes.KO;
+                iError = Base.RET_FAIL;
         }
         //---
-        if (iError == Constantes.OK)
+        if (iError == Base.RET_OK)
         {
             m_pCtrlLimites3d.bUsaCfgStandard =
                 pMsb.FindKeyedBool("USA_STANDARD", false);
         }
         //---
-        if (iError == Constantes.OK)
+        if (iError == Base.RET_OK)
         {
             CMsb pMsbPivotado3d =
                 pMsb.FindKey("PIVOTADO3D");
@@ -3928,13 +3928,13 @@ public class CDescEscenario : ISavRWSerialise
                 if (m_pCtrlLimites3d.pPivotado3d != null)
                     m_pCtrlLimites3d.pPivotado3d.TipoPivotado =
                             TPivotado3d.TTipoPivotado3d.TPV3D_TIENDE_A_POSGIRO;
-                else iError = Constantes.KO;
+                else iError = Base.RET_FAIL;
             }
             else
-                iError = Constantes.KO;
+                iError = Base.RET_FAIL;
         }
         //---
-        if (iError == Constantes.OK)
+        if (iError == Base.RET_OK)
         {
             CMsb pMsbCaja3d =
                 pMsb.FindKey("CAJA_LIMITE_3D");
@@ -3944,10 +3944,10 @@ public class CDescEscenario : ISavRWSerialise
                      m_pCtrlLimites3d.pPivotado3d.TipoPivotado !=
                      TPivotado3d.TTipoPivotado3d.TPV3D_POLILINEA
                     )
-                iError = Constantes.KO;
+                iError = Base.RET_FAIL;
         }
         //---
-        if (iError == Constantes.OK)
+        if (iError == Base.RET_OK)
         {
             CMsb pMsbCaja3d =
                 pMsb.FindKey("CAJA_ZOOM_MAXIMO_3D");
@@ -3961,23 +3961,23 @@ public class CDescEscenario : ISavRWSerialise
     //-------------------------------------------------------------------------
     private int32 Init_ControladorLimitesFalso()
     {
-        int32 iError = Constantes.OK;
+        int32 iError = Base.RET_OK;
         //---
-        if (iError == Constantes.OK)
+        if (iError == Base.RET_OK)
         {
             m_pCtrlLimites3d = new TCtrlLimites3d();
             if (m_pCtrlLimites3d == null)
-                iError = Constantes.KO;
+                iError = Base.RET_FAIL;
         }
         //---
-        if (iError == Constantes.OK)
+        if (iError == Base.RET_OK)
         {
             m_pCtrlLimites3d.pPivotado3d = new TPivotado3d();
             if (m_pCtrlLimites3d.pPivotado3d == null)
-                iError = Constantes.KO;
+                iError = Base.RET_FAIL;
         }
         //---
-        if (iError == Constantes.OK)
+        if (iError == Base.RET_OK)
         {
             m_pCtrlLimites3d.pPivotado3d.TipoPivotado =
                 TPivotado3d.TTipoPivotado3d.TPV3D_TIENDE_A_POSGIRO;
@@ -3988,13 +3988,13 @@ public class CDescEscenario : ISavRWSerialise
     //-------------------------------------------------------------------------
     private int32 Init_ControladorLimites_Pivotado3d(CMsb pMsbPivotado3d)
     {
-        int32 iError = Constantes.OK;
+        int32 iError = Base.RET_OK;
         //---
-        if (iError == Constantes.OK)
+        if (iError == Base.RET_OK)
         {
             m_pCtrlLimites3d.pPivotado3d = new TPivotado3d();
             if (m_pCtrlLimites3d.pPivotado3d == null)
-                iError = Constantes.KO;
+                iError = Base.RET_FAIL;
             else
             {
                 TPivotado3d p =
@@ -4062,11 +4062,11 @@ public class CDescEscenario : ISavRWSerialise
     //-------------------------------------------------------------------------
     private int32 Init_ControladorLimites_CajaLimite3d(CMsb pMsbCaja3d)
     {
-        int32 iError = Constantes.OK;
+        int32 iError = Base.RET_OK;
         //---
         m_pCtrlLimites3d.pCajaLimite3d = new TCaja3d();
         if (m_pCtrlLimites3d.pCajaLimite3d == null)
-            iError = Constantes.KO;
+            iError = Base.RET_FAIL;
         else if (pMsbCaja3d.GetNumIndexed() == 2)
         {
             TVector3 vVert0;
@@ -4093,11 +4093,11 @@ public class CDescEscenario : ISavRWSerialise
     //-------------------------------------------------------------------------
     private int32 Init_ControladorLimites_CajaZoomMaximo3d(CMsb pMsbCajaZoom)
     {
-        int32 iError = Constantes.OK;
+        int32 iError = Base.RET_OK;
         //---
         m_pCtrlLimites3d.pCajaZoomMaximo3d = new TCaja3d();
         if (m_pCtrlLimites3d.pCajaZoomMaximo3d == null)
-            iError = Constantes.KO;
+            iError = Base.RET_FAIL;
         else if (pMsbCajaZoom.GetNumIndexed() == 2)
         {
             TVector3 vVert0;
@@ -4201,11 +4201,11 @@ public class CDescEscenario : ISavRWSerialise
     private int32 CargarCorrespondenciaPosicionEnEscenario2D(CMsb pMsbEscenario)
     {
         CMsb pMsbCorrespondencia = pMsbEscenario.FindKey("CORRESPONDENCIA");
-        int32 iError = Constantes.OK;
+        int32 iError = Base.RET_OK;
         if (pMsbCorrespondencia != null)
         {
             string szTipoCorrespondencia = "";
-            if (iError == Constantes.OK)
+            if (iError == Base.RET_OK)
             {
                 CMsb pMsb =
                     pMsbCorrespondencia.FindKey("TIPO");
@@ -4238,9 +4238,9 @@ public class CDescEscenario : ISavRWSerialise
 
         // This only reflects the ready flag from Init, not whether the keys were found.
         if (!IsOk())
-            return Constantes.KO;
+            return Base.RET_FAIL;
 
-        return Constantes.OK;
+        return Base.RET_OK;
     }
 
     //-------------------------------------------------------------------------

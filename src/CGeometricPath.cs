@@ -28,12 +28,12 @@ public class CGeometricPath : ISavRWSerialise
 
     public int Init()
     {
-        int iRet = Constants.NOT_OK;
+        int iRet = Base.RET_FAIL;
 
         End();
         BorraVars();
 
-        iRet = Constants.OK;
+        iRet = Base.RET_OK;
 
         m_bOk = true;
 
@@ -67,17 +67,17 @@ public class CGeometricPath : ISavRWSerialise
     /// </summary>
     public int SetUp(uint nNumeroDeNodos)
     {
-        int iRet = Constants.NOT_OK;
+        int iRet = Base.RET_FAIL;
 
         LiberaVars();
         BorraVars();
 
         if (nNumeroDeNodos == 0)
-            iRet = Constants.OK;
+            iRet = Base.RET_OK;
         else if (nNumeroDeNodos == 1)
         {
             m_nNumOfLinks = 0;
-            iRet = Constants.OK;
+            iRet = Base.RET_OK;
         }
         else
         {
@@ -86,7 +86,7 @@ public class CGeometricPath : ISavRWSerialise
             if (m_paListOfLinks != null)
             {
                 m_nNumOfLinks = nNumeroDeNodos - 1;
-                iRet = Constants.OK;
+                iRet = Base.RET_OK;
             }
         }
 
@@ -329,7 +329,7 @@ public class CGeometricPath : ISavRWSerialise
             m_fLong2D = _pRW.savType(m_fLong2D);
         }
 
-        return Constants.OK;
+        return Base.RET_OK;
     }
 
     //---------------------------------------------------------------------------

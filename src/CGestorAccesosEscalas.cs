@@ -127,7 +127,7 @@ public class CGestorAccesosEscalas : ISavRWSerialise
     // Save & Load
     public int Serialise(ISavRW _pRW)
     {
-        int iRet = Constants.OK;
+        int iRet = Base.RET_OK;
 
         if (_pRW.IsReading())
             BorraVars();
@@ -253,6 +253,6 @@ public class TEntradaGAE:ISavRWSerialise
         pSector = _pRW.savPtr(pSector);
         _pRW.SavSerialisePtrList(ListaAccesosEscala);
 
-        return Constants.OK;
+        return Base.RET_OK;
     }
 }

@@ -113,7 +113,7 @@ public class CGestorAnimDisparoPeaton : ISavRWSerialise
         BorraVars();
 
         // Reservando
-        iRet = Constants.OK;
+        iRet = Base.RET_OK;
 
         m_pBicho = pBicho;
         m_vPosObjetivo = vPosObj;
@@ -163,19 +163,19 @@ public class CGestorAnimDisparoPeaton : ISavRWSerialise
                 break;
 
             default:
-                iRet = Constants.NOT_OK;
+                iRet = Base.RET_FAIL;
                 break;
             }
             
             // comprobando que esten las secuencias necesarias
-            if (iRet == Constants.OK && (!m_pBicho.Anim_TieneSecuencia(m_uSecB0) || !m_pBicho.Anim_TieneSecuencia(m_uSecB1)))
+            if (iRet == Base.RET_OK && (!m_pBicho.Anim_TieneSecuencia(m_uSecB0) || !m_pBicho.Anim_TieneSecuencia(m_uSecB1)))
             {
-                iRet = Constants.NOT_OK;
+                iRet = Base.RET_FAIL;
             }
         }
         else
         {   // no se dispone de esa animacion
-            iRet = Constants.NOT_OK;
+            iRet = Base.RET_FAIL;
         }
 
         return iRet;
@@ -228,7 +228,7 @@ public class CGestorAnimDisparoPeaton : ISavRWSerialise
             m_uFotogramaActual = _pRW.savType(m_uFotogramaActual);
         }
 
-        return Constants.OK;
+        return Base.RET_OK;
     }
 
     //---------------------------------------------------------------------------

@@ -61,7 +61,7 @@ public class CGestorAnimacionSprites
     // Inicializa la tabla de animacion
     public int Init()
     {
-        int iRet = Constants.OK;
+        int iRet = Base.RET_OK;
 
         End();
         BorraVars();
@@ -97,7 +97,7 @@ public class CGestorAnimacionSprites
         SetInfoAnimacion(TTipoAnimacion.NUMERO_19, paNumero_19, 2, 1u);
         SetInfoAnimacion(TTipoAnimacion.NUMERO_20, paNumero_20, 2, 1u);
 
-        if (iRet == Constants.OK)
+        if (iRet == Base.RET_OK)
         {
             m_bOk = true;
         }
@@ -108,10 +108,10 @@ public class CGestorAnimacionSprites
 
         if (IsOk() == false)
         {
-            return Constants.NOT_OK;
+            return Base.RET_FAIL;
         }
         else
-            return Constants.OK;
+            return Base.RET_OK;
     }
 
     public void End()

@@ -113,7 +113,7 @@ public partial class CMotorRailes : CMotor
         int uResult = 1;
         if((pMsb != null) && (pBicho != null))
         {
-            if(base.Init(pMsb, pBicho) == Constantes.CFINOK)
+            if(base.Init(pMsb, pBicho) == Base.RET_OK)
             {
                 // Obtiene los atributos del motor.
                 CMsb pMsbVelAngMax = pMsb.FindKey("VELANGULARMAX");
@@ -139,7 +139,7 @@ public partial class CMotorRailes : CMotor
 
                 SetEstado(TEstadoInterno.STIN_SIN_HACER_NADA);
                 m_uTipoMotor = 5;
-                uResult = Constantes.CFINOK;
+                uResult = Base.RET_OK;
             }
             else
             {

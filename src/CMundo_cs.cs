@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using static Constantes;
 
 public partial class CMundo
 {
   public int SacaBombaDeLista(CBicho pBomba)
   {
-    int Retorno = ERROR;
+    int Retorno = Base.RET_FAIL;
 
     // A bomb that is not in the bomb list returns ERROR without touching the map, but once it is
     // found, its removal from the mine map happens whether or not the list removal succeeds.
@@ -14,7 +13,7 @@ public partial class CMundo
       return Retorno;
 
     if (m_ListaBombas.Saca(pBomba))
-      Retorno = OK;
+      Retorno = Base.RET_OK;
 
     SacaMinaDeMapa(pBomba);
 
@@ -25,7 +24,7 @@ public partial class CMundo
 
   public int MeteMinaEnMapa(CBicho pMina)
   {
-    int Retorno = ERROR;
+    int Retorno = Base.RET_FAIL;
 
     // The map hash is updated before the duplicate check, so calling this twice for the same mine
     // inserts it into the hash again even though the second call returns ERROR.
@@ -36,14 +35,14 @@ public partial class CMundo
         !m_ListaMinasEnMapa.Inserta(pMina))
       return Retorno;
 
-    Retorno = OK;
+    Retorno = Base.RET_OK;
 
     return Retorno;
   }
 
   public int SacaMinaDeMapa(CBicho pMina)
   {
-    int Retorno = ERROR;
+    int Retorno = Base.RET_FAIL;
 
     // As in MeteMinaEnMapa, the hash removal runs before the list check, so it happens even when
     // the mine was not in the list.
@@ -53,20 +52,20 @@ public partial class CMundo
     if (pMina == null || !m_ListaMinasEnMapa.EstaInsertado(pMina) || !m_ListaMinasEnMapa.Saca(pMina))
       return Retorno;
 
-    Retorno = OK;
+    Retorno = Base.RET_OK;
 
     return Retorno;
   }
 
   public int GetListaMinasCercanas(TDescriptorPosicion Posicion, float fRadio, CDynamicSet<CBicho> pConjunto)
   {
-    int Retorno = ERROR;
+    int Retorno = Base.RET_FAIL;
 
     // The output set is always emptied, so on a null sector or missing hash the result is an empty
     // set with OK.
     pConjunto.Vacia();
 
-    Retorno = OK;
+    Retorno = Base.RET_OK;
 
     // The mine collision radius is computed lazily: -10000 marks "not yet known". It is taken from
     // the first mine found in the world list, and only if that mine has a cylindrical collision
@@ -152,7 +151,7 @@ public partial class CMundo
 
   public int MeteChusmaEnLista(CBicho pChusma)
   {
-    int Retorno = OK;
+    int Retorno = Base.RET_OK;
 
     // Membership is tested with EstaInsertado_NotSameRef, so insertion and removal both return OK
     // whether or not the list changed.
@@ -164,7 +163,7 @@ public partial class CMundo
 
   public int SacaChusmaDeLista(CBicho pChusma)
   {
-    int Retorno = OK;
+    int Retorno = Base.RET_OK;
 
     if (pChusma != null && m_ListaChusmas.EstaInsertado_NotSameRef(pChusma))
       m_ListaChusmas.Saca(pChusma);
@@ -176,7 +175,7 @@ public partial class CMundo
 
   public int MeteTipoBichoEnArrayExplicados(TipoBicho IdTipoBicho)
   {
-    int Retorno = OK;
+    int Retorno = Base.RET_OK;
 
     // Despite the array name, true means the type counts as explained. Profiles are notified only
     // on the false-to-true transition, so repeated calls cause a single notification.
@@ -194,7 +193,7 @@ public partial class CMundo
 
   public int ActualizaTipoBichoEnArrayExplicados(TipoBicho IdTipoBicho)
   {
-    int Retorno = OK;
+    int Retorno = Base.RET_OK;
 
     // Unlike MeteTipoBichoEnArrayExplicados, this sets the flag without notifying profiles; it is
     // used while rebuilding the table.
@@ -205,26 +204,26 @@ public partial class CMundo
 
   public int MeteEnListaNoPermiteBombaCerca(CBicho pBicho)
   {
-    int Retorno = ERROR;
+    int Retorno = Base.RET_FAIL;
 
     if (pBicho == null || m_ListaNoPermitenBombaCerca.EstaInsertado(pBicho) ||
         !m_ListaNoPermitenBombaCerca.Inserta(pBicho))
       return Retorno;
 
-    Retorno = OK;
+    Retorno = Base.RET_OK;
 
     return Retorno;
   }
 
   public int SacaDeListaNoPermiteBombaCerca(CBicho pBicho)
   {
-    int Retorno = ERROR;
+    int Retorno = Base.RET_FAIL;
 
     if (pBicho == null || !m_ListaNoPermitenBombaCerca.EstaInsertado(pBicho) ||
         !m_ListaNoPermitenBombaCerca.Saca(pBicho))
       return Retorno;
 
-    Retorno = OK;
+    Retorno = Base.RET_OK;
 
     return Retorno;
   }
@@ -240,7 +239,7 @@ public partial class CMundo
   /// </summary>
   public int CreaChuminada_FromScript(CMsb _pChumiBlock)
   {
-    int Retorno = ERROR;
+    int Retorno = Base.RET_FAIL;
 
     // Tipo Chuminada.
     string sTipoChumi = _pChumiBlock.GetByIndex(0).GetStr();
@@ -253,7 +252,7 @@ public partial class CMundo
     if (pChumi != null)
     {
       Retorno = pChumi.Init(pBlockInitData);
-      if (Retorno != ERROR)
+      if (Retorno != Base.RET_FAIL)
       {
         // Insertamos la chuminada.
         m_Chuminadas.InsUltimo(pChumi);
@@ -336,7 +335,7 @@ public partial class CMundo
     // Init throw.
     CChumi_Humo pChumi = (CChumi_Humo)RegistroChumis.CreaChuminada("HUMO");
     int Retorno = pChumi.Init(_iEscenario, _tPos, _uNumParticulas, _uEsperaCreacion, _bDark, _uDuracion, _pVel);
-    if (Retorno != ERROR)
+    if (Retorno != Base.RET_FAIL)
       m_Chuminadas.InsUltimo(pChumi);
     else
       pChumi = null;
@@ -349,7 +348,7 @@ public partial class CMundo
     CChumi_Humo pChumi = (CChumi_Humo)RegistroChumis.CreaChuminada("HUMO");
     // TVector3.Invalid stands for "no velocity" in this overload.
     int Retorno = pChumi.Init(_iEscenario, _tPos, _uNumParticulas, _uEsperaCreacion, _bDark, _uDuracion, TVector3.Invalid);
-    if (Retorno != ERROR)
+    if (Retorno != Base.RET_FAIL)
       m_Chuminadas.InsUltimo(pChumi);
     else
       pChumi = null;
@@ -362,7 +361,7 @@ public partial class CMundo
     CChumi_HumoBote pChumi = (CChumi_HumoBote)RegistroChumis.CreaChuminada("HUMO_BOTE");
     // The duration is passed twice to Init, as both of its duration arguments.
     int Retorno = pChumi.Init(_iEscenario, _tPos, _uNumParticulas, _uEsperaCreacion, _bDark, _uDuracion, _uDuracion, _pVel, false);
-    if (Retorno != ERROR)
+    if (Retorno != Base.RET_FAIL)
       m_Chuminadas.InsUltimo(pChumi);
     else
       pChumi = null;
@@ -374,7 +373,7 @@ public partial class CMundo
   {
     CChumi_HumoBote pChumi = (CChumi_HumoBote)RegistroChumis.CreaChuminada("HUMO_BOTE");
     int Retorno = pChumi.Init(_iEscenario, _tPos, _uNumParticulas, _uEsperaCreacion, _bDark, _uDuracion, _uDuracion, TVector3.Invalid, false);
-    if (Retorno != ERROR)
+    if (Retorno != Base.RET_FAIL)
       m_Chuminadas.InsUltimo(pChumi);
     else
       pChumi = null;
@@ -685,7 +684,7 @@ public partial class CMundo
         this.PostCarga();
     }
 
-    return OK;
+    return Base.RET_OK;
   }
 
   private void ReparteMensajesDiferidos() => m_Buzon.ReparteMensajesDiferidos();
@@ -737,11 +736,11 @@ public partial class CMundo
       pElBicho.GetEstadoEnMundo().DesactivaFlagsMundo((ushort)CEstadoEnMundo.FlagsEnMundo.FL_MUNDO_ESTA);
 
       //..Y lo sacamos del mapa en menos de nada si ha salido ok de la lista.
-      if (iResult == OK)
+      if (iResult == Base.RET_OK)
         m_pGestorBichosPorEsc.SacaBichoDeListaMundo(pElBicho);
     }
     else
-      iResult = ERROR;
+      iResult = Base.RET_FAIL;
 
     return iResult;
   }
@@ -760,7 +759,7 @@ public partial class CMundo
       pElEnte.GetEstadoEnMundo().DesactivaFlagsMundo((ushort)CEstadoEnMundo.FlagsEnMundo.FL_MUNDO_ESTA);
     }
     else
-      iResult = ERROR;
+      iResult = Base.RET_FAIL;
 
     return iResult;
   }

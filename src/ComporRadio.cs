@@ -1,5 +1,4 @@
 using System;
-using static Constantes;
 
 /// <summary>
 /// Holds one sound file name; the full path is built by prefixing the configured sound directory
@@ -69,12 +68,12 @@ public class CComporRadio : CCompor
         // Releases any earlier state first so Init can run again on a reused component.
         End();
 
-        int iResultado = KO;
-        if (base.Init(pMsb) == OK)
+        int iResultado = Base.RET_FAIL;
+        if (base.Init(pMsb) == Base.RET_OK)
         {
             if (pMsb != null)
             {
-                iResultado = OK;
+                iResultado = Base.RET_OK;
 
                 for (int i = 0; i < NUM_FASES; i++)
                 {
@@ -82,12 +81,12 @@ public class CComporRadio : CCompor
                     {
                         // After the first failed allocation, the remaining slots are left null
                         // with a count of zero.
-                        if (iResultado == OK)
+                        if (iResultado == Base.RET_OK)
                         {
                             m_uNumSonidos[i][j] = 0;
 
                             m_apSonidos[i][j] = new CDynamicSet<TNombreSonido>(8);
-                            iResultado = m_apSonidos[i][j] != null ? OK : KO;
+                            iResultado = m_apSonidos[i][j] != null ? Base.RET_OK : Base.RET_FAIL;
                         }
                         else
                         {
@@ -139,13 +138,13 @@ public class CComporRadio : CCompor
                 apMsbSonidos[HUIDA_ACABADA] = pMsbSonidos.FindKey("SONIDOS_ESPERANDO_HUIDA");
                 apMsbSonidos[EN_INVASION] = pMsbSonidos.FindKey("SONIDOS_INVASION");
 
-                if (iResultado == OK)
+                if (iResultado == Base.RET_OK)
                 {
                     for (int i = 0; i < NUM_FASES; i++)
                     {
                         // InitSonidos fails when a phase block is missing, and this stops the
                         // inner loop for the later phases.
-                        for (int j = 0; j < NUM_POSIBLES_ACTUADORES && iResultado == OK; j++)
+                        for (int j = 0; j < NUM_POSIBLES_ACTUADORES && iResultado == Base.RET_OK; j++)
                         {
                             switch (j)
                             {
@@ -170,7 +169,7 @@ public class CComporRadio : CCompor
             }
             else
             {
-                iResultado = KO;
+                iResultado = Base.RET_FAIL;
             }
         }
 
@@ -271,7 +270,7 @@ public class CComporRadio : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iResultado = base.Attach(pBicho);
-        if (iResultado == OK)
+        if (iResultado == Base.RET_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RADIO, null);
             m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_RADIO);
@@ -365,7 +364,7 @@ public class CComporRadio : CCompor
 
         _pRW.savSerialiseInstance(ref m_pRandom);
 
-        return OK;
+        return Base.RET_OK;
     }
 
     public override int Serialise(ISavRW _pRW)
@@ -404,12 +403,12 @@ public class CComporRadio : CCompor
             MiSav(_pRW);
         }
 
-        return OK;
+        return Base.RET_OK;
     }
 
     int InitSonidos(CMsb pMsbSonidos, string szClave, CDynamicSet<TNombreSonido> pConj)
     {
-        int iResultado = OK;
+        int iResultado = Base.RET_OK;
 
         if (null != pMsbSonidos)
         {
@@ -417,14 +416,14 @@ public class CComporRadio : CCompor
             if (null != pMsbSonidosAliado)
             {
                 int iSonidos = pMsbSonidosAliado.GetNumIndexed();
-                for (int i = 0; i < iSonidos && iResultado == OK; i++)
+                for (int i = 0; i < iSonidos && iResultado == Base.RET_OK; i++)
                 {
                     string strNombreSonido = pMsbSonidosAliado.GetByIndex(i).GetStr();
                     // Names longer than 20 characters make the whole config load fail.
                     if (Convert.ToString(strNombreSonido).Length > 20)
                     {
                         // error al leer el fichero
-                        iResultado = KO;
+                        iResultado = Base.RET_FAIL;
                     }
                     else
                     {
@@ -438,7 +437,7 @@ public class CComporRadio : CCompor
         else
         {
             // error al leer el fichero
-            iResultado = KO;
+            iResultado = Base.RET_FAIL;
         }
         return iResultado;
     }

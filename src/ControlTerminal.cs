@@ -25,7 +25,7 @@ public class CControlTerminal
 
     public virtual int Init(CTerminal pTerminal, int iDueno, CMsb pMsb, CControlTerminal pControlNotificar)
     {
-        int iRes = Constantes.OK;
+        int iRes = Base.RET_OK;
         End();
         BorraVars();
 
@@ -37,19 +37,19 @@ public class CControlTerminal
 
         string strElem;
         CMsb.INIT_STR_OBLIGATORIO_FMT(pMsb, "ELEM", out strElem, "Desconocido", "ERR: No he encontrado el tipo del elemento\n");
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             m_IdElem = ElemsInterfaz.BuscaIdElemPorCadena(strElem);
-            iRes = (m_IdElem != IdElem.Val.ELEM_NULO ? Constantes.OK : Constantes.ERROR);
+            iRes = (m_IdElem != IdElem.Val.ELEM_NULO ? Base.RET_OK : Base.RET_FAIL);
         }
 
         CMsb.INIT_STR(pMsb, "GRUPO", out strElem, "");
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             m_iGrupo = ElemsInterfaz.BuscaIdGrupoPorCadena(strElem);
         }
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pMsg = pMsb.FindKey("EMPIEZADISPONIBLE");
             bEmpiezaDisponible = pMsg != null ? pMsg.GetBool() : false;
@@ -67,12 +67,12 @@ public class CControlTerminal
             m_JVKey = CGestorJVKeys.GetEnumJVKey_Err(strElem, "ControlTerminal.cpp", ref iRes);
         }
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             HazDisponible(bEmpiezaDisponible);
         }
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             m_bOk = true;
         }
@@ -81,7 +81,7 @@ public class CControlTerminal
             LiberaVars();
         }
 
-        return IsOk() ? Constantes.OK : Constantes.ERROR;
+        return IsOk() ? Base.RET_OK : Base.RET_FAIL;
     }
 
     public virtual void End()
@@ -441,28 +441,28 @@ public class CControlTerminalBarra : CControlTerminal
 
     public override int Init(CTerminal pTerminal, int iDueno, CMsb pMsb, CControlTerminal pControlNotificar)
     {
-        int iRes = Constantes.OK;
+        int iRes = Base.RET_OK;
         End();
         BorraVars();
 
-        if (base.Init(pTerminal, iDueno, pMsb, pControlNotificar) != Constantes.OK)
-        { iRes = Constantes.ERROR; }
+        if (base.Init(pTerminal, iDueno, pMsb, pControlNotificar) != Base.RET_OK)
+        { iRes = Base.RET_FAIL; }
 
         CVentanaControlTerminalBarrita pVenBarra = null;
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             pVenBarra = new CVentanaControlTerminalBarrita();
-            iRes = (pVenBarra != null ? Constantes.OK : Constantes.ERROR);
+            iRes = (pVenBarra != null ? Base.RET_OK : Base.RET_FAIL);
         }
 
         m_pVentanaControl = pVenBarra;
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             iRes = pVenBarra.Init(this, pMsb);
         }
 
-        if (iRes != Constantes.OK)
+        if (iRes != Base.RET_OK)
         {
             LiberaVars();
             base.End();
@@ -511,28 +511,28 @@ public class CControlTerminalBoton : CControlTerminal
 
     public override int Init(CTerminal pTerminal, int iDueno, CMsb pMsb, CControlTerminal pControlNotificar)
     {
-        int iRes = Constantes.OK;
+        int iRes = Base.RET_OK;
         End();
         BorraVars();
 
-        if (base.Init(pTerminal, iDueno, pMsb, pControlNotificar) != Constantes.OK)
-        { iRes = Constantes.ERROR; }
+        if (base.Init(pTerminal, iDueno, pMsb, pControlNotificar) != Base.RET_OK)
+        { iRes = Base.RET_FAIL; }
 
         CVentanaControlTerminalBoton pVenBoton = null;
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             pVenBoton = new CVentanaControlTerminalBoton();
-            iRes = (pVenBoton != null ? Constantes.OK : Constantes.ERROR);
+            iRes = (pVenBoton != null ? Base.RET_OK : Base.RET_FAIL);
         }
 
         m_pVentanaControl = pVenBoton;
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             iRes = pVenBoton.Init(this, FindLayoutMsb(pMsb), FindInfoBmps(pMsb));
         }
 
-        if (iRes != Constantes.OK)
+        if (iRes != Base.RET_OK)
         {
             LiberaVars();
             base.End();
@@ -599,36 +599,36 @@ public class CControlTerminalCara : CControlTerminal
 
     public override int Init(CTerminal pTerminal, int iDueno, CMsb pMsb, CControlTerminal pControlNotificar)
     {
-        int iRes = Constantes.OK;
+        int iRes = Base.RET_OK;
         End();
         BorraVars();
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             iRes = base.Init(pTerminal, iDueno, pMsb, pControlNotificar);
         }
 
         CVentanaControlTerminalCara pVenCara = null;
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             pVenCara = new CVentanaControlTerminalCara();
-            iRes = (pVenCara != null ? Constantes.OK : Constantes.ERROR);
+            iRes = (pVenCara != null ? Base.RET_OK : Base.RET_FAIL);
         }
 
         m_pVentanaControl = pVenCara;
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             iRes = pVenCara.Init(this, FindLayoutMsb(pMsb), FindInfoBmps(pMsb));
         }
 
-        if (iRes != Constantes.OK)
+        if (iRes != Base.RET_OK)
         {
             LiberaVars();
             base.End();
         }
 
-        return IsOk() ? Constantes.OK : Constantes.ERROR;
+        return IsOk() ? Base.RET_OK : Base.RET_FAIL;
     }
 
     public override void End()
@@ -680,7 +680,7 @@ public class CControlTerminalCaraSeleccionada : CControlTerminal
         BorraVars();
 
         int iRes = base.Init(pTerminal, iDueno, pMsb, pControlNotificar);
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             CVentanaControlTerminalCaraSeleccionada pVenCaraSel = new CVentanaControlTerminalCaraSeleccionada();
 
@@ -691,13 +691,13 @@ public class CControlTerminalCaraSeleccionada : CControlTerminal
             m_bOk = true;
         }
 
-        if (iRes != Constantes.OK)
+        if (iRes != Base.RET_OK)
         {
             LiberaVars();
             base.End();
         }
 
-        return IsOk() ? Constantes.OK : Constantes.ERROR;
+        return IsOk() ? Base.RET_OK : Base.RET_FAIL;
     }
 
     public override void End()
@@ -725,7 +725,7 @@ public class CControlTerminalCaraSeleccionada : CControlTerminal
             CVentanaControlTerminalCaraSeleccionada pVenCaraSel = (CVentanaControlTerminalCaraSeleccionada)m_pVentanaControl;
             TPeticionSecuenciaCaraSeleccionada pPeticion = (TPeticionSecuenciaCaraSeleccionada)objParam;
 
-            if (pPeticion.uIdAnim2 != Constantes.UI32_ERROR)
+            if (pPeticion.uIdAnim2 != Constants.UINT32_MAX)
             {
                 pVenCaraSel.Get_Visor().PedirSecuencias((int)pPeticion.IdSecV, (int)pPeticion.uIdAnim, pPeticion.bCacheable, (uint)pPeticion.iIncRojos, pPeticion.bForzar, (int)pPeticion.uIdAnim2, pPeticion.bCacheable2, (uint)pPeticion.iIncRojos2);
             }
@@ -758,33 +758,33 @@ public class CControlTerminalContador : CControlTerminal
 
     public override int Init(CTerminal pTerminal, int iDueno, CMsb pMsb, CControlTerminal pControlNotificar)
     {
-        int iRes = Constantes.OK;
+        int iRes = Base.RET_OK;
         End();
         BorraVars();
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             iRes = base.Init(pTerminal, iDueno, pMsb, pControlNotificar);
         }
 
         CVentanaControlTerminalContador pVentanaFin = null;
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             pVentanaFin = new CVentanaControlTerminalContador();
-            iRes = (pVentanaFin != null ? Constantes.OK : Constantes.ERROR);
+            iRes = (pVentanaFin != null ? Base.RET_OK : Base.RET_FAIL);
         }
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             m_pVentanaControl = pVentanaFin;
         }
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             iRes = pVentanaFin.Init(this, pMsb);
         }
 
-        if (iRes != Constantes.OK)
+        if (iRes != Base.RET_OK)
         {
             LiberaVars();
             base.End();
@@ -853,11 +853,11 @@ public class CControlTerminalGestorCaras : CControlTerminal
 
     public override int Init(CTerminal pTerminal, int iDueno, CMsb pMsb, CControlTerminal pControlNotificar)
     {
-        int iRes = Constantes.OK;
+        int iRes = Base.RET_OK;
         End();
         BorraVars();
 
-        if (iRes == Constantes.OK)
+        if (iRes == Base.RET_OK)
         {
             CMsb pCoords = pMsb.FindKey("COORDS");
             if (pCoords != null)
@@ -869,16 +869,16 @@ public class CControlTerminalGestorCaras : CControlTerminal
                 m_vi2Coords = new TVectorI2(0, 0);
             }
 
-            iRes = (pCoords != null ? Constantes.OK : Constantes.ERROR);
+            iRes = (pCoords != null ? Base.RET_OK : Base.RET_FAIL);
         }
 
-        if (base.Init(pTerminal, iDueno, pMsb, pControlNotificar) == Constantes.OK && iRes != Constantes.OK)
+        if (base.Init(pTerminal, iDueno, pMsb, pControlNotificar) == Base.RET_OK && iRes != Base.RET_OK)
         {
             LiberaVars();
             base.End();
         }
 
-        return IsOk() ? Constantes.OK : Constantes.ERROR;
+        return IsOk() ? Base.RET_OK : Base.RET_FAIL;
     }
 
     public override void End()
@@ -1133,32 +1133,32 @@ public class CControlTerminalLibreta : CControlTerminal
 
     public int Init(CTerminal pTerminal, int iDueno, CMsb pMsb, CControlTerminal pControlNotificar, string pacBmp, int Xm1, int Xl0, int Yl0, int Xl1, int Yl1, int OffsetX, int OffsetY)
     {
-        int iRes = Constantes.OK;
+        int iRes = Base.RET_OK;
         End();
         BorraVars();
 
-        if (base.Init(pTerminal, iDueno, pMsb, pControlNotificar) == Constantes.OK)
+        if (base.Init(pTerminal, iDueno, pMsb, pControlNotificar) == Base.RET_OK)
         {
             //Creamos la ventana asociada
-            if (iRes == Constantes.OK)
+            if (iRes == Base.RET_OK)
             {
                 CVentanaControlTerminalLibreta pVenNotebook = new CVentanaControlTerminalLibreta();
 
                 m_pVentanaControl = pVenNotebook;
-                if (pVenNotebook.Init(this, pMsb, pacBmp, Xm1, Xl0, Yl0, Xl1, Yl1, OffsetX, OffsetY) != Constantes.OK)
+                if (pVenNotebook.Init(this, pMsb, pacBmp, Xm1, Xl0, Yl0, Xl1, Yl1, OffsetX, OffsetY) != Base.RET_OK)
                 {
-                    iRes = Constantes.ERROR;
+                    iRes = Base.RET_FAIL;
                 }
             }
 
-            if (iRes != Constantes.OK)
+            if (iRes != Base.RET_OK)
             {
                 LiberaVars();
                 base.End();
             }
         }
 
-        return IsOk() ? Constantes.OK : Constantes.ERROR;
+        return IsOk() ? Base.RET_OK : Base.RET_FAIL;
     }
 
     public override void End()

@@ -8,7 +8,7 @@ public static class Globals
     public const int NUM_OF_CHANNELS_STREAM = 8;
     // Turns radians into degrees (the vehicle filters' suspension angles).
     public const float RAD_TO_DEG = 180f / (float)System.Math.PI;
-    public const uint UI32_ERROR = Constantes.UI32_ERROR;
+    public const uint UI32_ERROR = Constants.UINT32_MAX;
 
 
     public static CGestorDatosSonido g_pGestorDatosSonido;

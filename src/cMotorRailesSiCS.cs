@@ -30,7 +30,7 @@ public partial class CMotorRailes
             }
         }
 
-        return Constantes.CFINOK;
+        return Base.RET_OK;
     }
 
     //----------------------------------------------------------------------------------------------
@@ -70,7 +70,7 @@ public partial class CMotorRailes
 	    // find the destination edge again.
 	    MiSav(_pRW);
 	}
-	return Constantes.CFINOK;
+	return Base.RET_OK;
     }
 
   //----------------------------------------------------------------------------------------------
