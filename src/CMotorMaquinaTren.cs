@@ -23,13 +23,13 @@ public class CMotorMaquinaTren : CMotor
         // the fields are reset before the base setup.
         End();
         BorraVars();
-        if (base.Init(pMsb, pBicho) == GlobalMembers.OK)
+        if (base.Init(pMsb, pBicho) == Base.RET_OK)
         {
             m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ANDANDO);
             // Type code 12 marks this motor kind; its meaning lies with the readers of
             // m_uTipoMotor.
             m_uTipoMotor = 12u;
-            iRes = GlobalMembers.OK;
+            iRes = Base.RET_OK;
         }
         else
         {
@@ -125,7 +125,7 @@ public class CMotorMaquinaTren : CMotor
             // validity test as the rest of this class.
             m_pFCriterioSectorValido = CondicionesValidezSectoresObjeto;
         }
-        return GlobalMembers.OK;
+        return Base.RET_OK;
     }
 
     //Estado Estatico-dinamico
@@ -178,7 +178,7 @@ public class CMotorMaquinaTren : CMotor
             m_EstadoEstaticoDinamico.Serialise(_pRW);
             m_AntiguoEstEstDin.Serialise(_pRW);
         }
-        return GlobalMembers.OK;
+        return Base.RET_OK;
     }
 
     //_________________________________________________________________________________________________

@@ -37,7 +37,7 @@ public class CMotorMina : CMotor
     {
         int iRes = 1;
         End();
-        if (base.Init(pMsb, pBicho) == GlobalMembers.OK)
+        if (base.Init(pMsb, pBicho) == Base.RET_OK)
         {
             BorraVars();
             // SetEstado runs after BorraVars, so the idle state also clears velocity and flag 1 on
@@ -46,7 +46,7 @@ public class CMotorMina : CMotor
             m_uTipoMotor = 7u;
             // The mine's own water-sector rule replaces the base rule for choosing valid sectors.
             m_pFCriterioSectorValido = CondicionesValidezSectoresMina;
-            iRes = GlobalMembers.OK;
+            iRes = Base.RET_OK;
         }
         else
         {
@@ -228,7 +228,7 @@ public class CMotorMina : CMotor
             // On load the water-sector rule is hooked up again, as Init does.
             m_pFCriterioSectorValido = CondicionesValidezSectoresMina;
         }
-        return GlobalMembers.OK;
+        return Base.RET_OK;
     }
 
 
@@ -254,7 +254,7 @@ public class CMotorMina : CMotor
             m_EstadoEstaticoDinamico.Serialise(_pRW);
             m_AntiguoEstEstDin.Serialise(_pRW);
         }
-        return GlobalMembers.OK;
+        return Base.RET_OK;
     }
 
 

@@ -5,9 +5,6 @@ using UnityEngine.Networking;
 
 public static partial class GlobalMembers
 {
-	// The success code under the name some motors use (Base.RET_OK).
-	public const int OK = Base.RET_OK;
-
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	public static void Swap<T>(ref T a, ref T b)
 	{
