@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
 	public class Motion : Object { }
 
@@ -29,8 +28,6 @@ namespace UnityEngine
 		public int fullPathHash, shortNameHash;
 		public float normalizedTime, length, speed;
 		public bool loop;
-		public bool IsName(string name) => Animator.StringToHash(name) == fullPathHash || Animator.StringToHash(name) == shortNameHash;
-		public int nameHash => fullPathHash;
 	}
 
 	public class Animator : Behaviour
@@ -38,9 +35,6 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public float speed = 1f;
 		public AnimatorCullingMode cullingMode;
-		public AnimatorUpdateMode updateMode;
-		public bool applyRootMotion, keepAnimatorControllerStateOnDisable;
-		public int layerCount => 1;
 
 		Dictionary<int, object> m_params = new Dictionary<int, object>();
 		protected internal override Object InstantiateCopy() { var a = (Animator)base.InstantiateCopy(); a.m_params = new Dictionary<int, object>(m_params); return a; }
@@ -63,14 +57,8 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) => m_params[id] = value;
 		public float GetFloat(string name) => GetFloat(StringToHash(name));
 		public float GetFloat(int id) => m_params.TryGetValue(id, out var v) && v is float f ? f : 0f;
-		public void SetInteger(string name, int value) => m_params[StringToHash(name)] = value;
-		public void SetInteger(int id, int value) => m_params[id] = value;
 		public int GetInteger(string name) => GetInteger(StringToHash(name));
 		public int GetInteger(int id) => m_params.TryGetValue(id, out var v) && v is int i ? i : 0;
-		public void SetTrigger(string name) => m_params[StringToHash(name)] = true;
-		public void SetTrigger(int id) => m_params[id] = true;
-		public void ResetTrigger(string name) => m_params.Remove(StringToHash(name));
-		public void ResetTrigger(int id) => m_params.Remove(id);
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_stateName = stateName; Play(StringToHash(stateName), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -81,8 +69,6 @@ namespace UnityEngine
 		}
 		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateName, layer, normalizedTimeOffset);
 		public void StopPlayback() => m_playback = false;
-		public void StartPlayback() => m_playback = true;
-		public void Rebind() { m_params.Clear(); m_state = 0; m_stateName = null; m_normalizedTime = 0f; }
 		public bool IsInTransition(int layerIndex) => false;
 
 		float StateLength()
@@ -106,7 +92,6 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		List<Keyframe> m_keys = new List<Keyframe>();
-		public WrapMode preWrapMode, postWrapMode;
 
 		public AnimationCurve(params Keyframe[] keys) { if (keys != null) m_keys.AddRange(keys.OrderBy(k => k.time)); }
 		public Keyframe[] keys { get => m_keys.ToArray(); set => m_keys = value.OrderBy(k => k.time).ToList(); }
@@ -121,8 +106,6 @@ namespace UnityEngine
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
 		}
 		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-			=> new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
 		// Cubic Hermite between the two keys around the time, clamped at the ends.
 		public float Evaluate(float time)

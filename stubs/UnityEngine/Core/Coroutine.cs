@@ -74,7 +74,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -120,7 +119,6 @@ namespace UnityEngine
 		public virtual bool isDone => m_IsDone;
 		public float progress { get; internal set; }
 		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 		public event Action<AsyncOperation> completed
 		{
 			add { if (isDone) value?.Invoke(this); else m_Completed += value; }

@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		internal sealed class InvokeEntry { public string name; public float time; public float repeat; }
 
-		public bool useGUILayout { get; set; } = true;
-		public bool runInEditMode { get; set; }
 		public static void print(object message) => Debug.Log(message);
 
 		// Messages, found by reflection (private too) and cached per type.
@@ -147,10 +145,6 @@ namespace UnityEngine
 			m_Invokes.Add(new InvokeEntry { name = methodName, time = Time.time + Math.Max(0f, time), repeat = repeatRate });
 			if (!EngineLoop.s_Invokers.Contains(this)) EngineLoop.s_Invokers.Add(this);
 		}
-		public void CancelInvoke() => m_Invokes.Clear();
-		public void CancelInvoke(string methodName) => m_Invokes.RemoveAll(e => e.name == methodName);
-		public bool IsInvoking() => m_Invokes.Count > 0;
-		public bool IsInvoking(string methodName) => m_Invokes.Exists(e => e.name == methodName);
 		internal void RunInvokes()
 		{
 			foreach (var e in m_Invokes.ToArray())

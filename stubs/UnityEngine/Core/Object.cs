@@ -54,7 +54,6 @@ namespace UnityEngine
 			if (!IsAlive(obj)) return;
 			obj.DestroyNow();
 		}
-		public static void DestroyObject(Object obj, float t = 0f) => Destroy(obj, t);
 		internal virtual void DestroyNow() { m_Destroyed = true; }
 
 		public static void DontDestroyOnLoad(Object target)
@@ -152,7 +151,5 @@ namespace UnityEngine
 			foreach (var o in AllObjects(includeInactive)) if (o is T t) r.Add(t);
 			return r.ToArray();
 		}
-		public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
-		public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
 	}
 }

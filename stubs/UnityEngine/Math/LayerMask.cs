@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask mask) => mask.m_Mask;
 		public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
-		public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Length ? s_Names[layer] : "";
 		public static int NameToLayer(string layerName)
 		{
 			if (string.IsNullOrEmpty(layerName)) return -1;
@@ -27,12 +26,6 @@ namespace UnityEngine
 				for (int i = 8; i < s_Names.Length; i++) if (s_Names[i].Length == 0) { s_Names[i] = layerName; return i; }
 			}
 			return -1;
-		}
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (var n in layerNames) { int l = NameToLayer(n); if (l != -1) m |= 1 << l; }
-			return m;
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 		public LightType type = LightType.Point;
 		public Color color = Color.white;
-		public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f, bounceIntensity = 1f;
+		public float intensity = 1f, range = 10f, spotAngle = 30f;
 		public int cullingMask = -1;
 		public Texture cookie;
 		public LightShadows shadows;
@@ -16,7 +16,7 @@ namespace UnityEngine
 
 	public class LensFlare : Behaviour
 	{
-		public float brightness = 1f, fadeSpeed = 3f;
+		public float brightness = 1f;
 		public Color color = Color.white;
 	}
 
@@ -24,17 +24,11 @@ namespace UnityEngine
 	{
 		public float intensity = 1f;
 		public Vector3 size = new Vector3(10, 10, 10), center;
-		public Texture customBakedTexture, bakedTexture;
-		public int RenderProbe(RenderTexture targetTexture = null) => 0;
 	}
 
 	public static class RenderSettings
 	{
 		public static Material skybox;
 		public static Color ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
-		public static Color ambientSkyColor = ambientLight, fogColor = Color.gray;
-		public static float ambientIntensity = 1f, fogDensity = 0.01f, fogStartDistance, fogEndDistance = 300f;
-		public static bool fog;
-		public static Light sun;
 	}
 }

@@ -21,28 +21,12 @@ namespace UnityEngine
 			if (!s_shaders.TryGetValue(name, out var s) || s == null) s_shaders[name] = s = new Shader { name = name };
 			return s;
 		}
-		public bool isSupported => true;
 		public int renderQueue = 2000;
 
-		public static void SetGlobalFloat(string name, float value) => s_globals.Set(PropertyToID(name), value);
-		public static void SetGlobalFloat(int id, float value) => s_globals.Set(id, value);
-		public static void SetGlobalInt(string name, int value) => s_globals.Set(PropertyToID(name), (float)value);
-		public static void SetGlobalInt(int id, int value) => s_globals.Set(id, (float)value);
-		public static void SetGlobalColor(string name, Color value) => s_globals.Set(PropertyToID(name), value);
-		public static void SetGlobalColor(int id, Color value) => s_globals.Set(id, value);
-		public static void SetGlobalVector(string name, Vector4 value) => s_globals.Set(PropertyToID(name), value);
-		public static void SetGlobalVector(int id, Vector4 value) => s_globals.Set(id, value);
 		public static void SetGlobalMatrix(string name, Matrix4x4 value) => s_globals.Set(PropertyToID(name), value);
 		public static void SetGlobalMatrix(int id, Matrix4x4 value) => s_globals.Set(id, value);
 		public static void SetGlobalTexture(string name, Texture value) => s_globals.Set(PropertyToID(name), value);
 		public static void SetGlobalTexture(int id, Texture value) => s_globals.Set(id, value);
-		public static float GetGlobalFloat(string name) => s_globals.Get(PropertyToID(name), 0f);
-		public static Vector4 GetGlobalVector(string name) => s_globals.Get(PropertyToID(name), Vector4.zero);
-		public static Matrix4x4 GetGlobalMatrix(string name) => s_globals.Get(PropertyToID(name), Matrix4x4.identity);
-		public static Texture GetGlobalTexture(string name) => s_globals.Get<Texture>(PropertyToID(name), null);
-		public static void EnableKeyword(string keyword) => s_globals.keywords.Add(keyword);
-		public static void DisableKeyword(string keyword) => s_globals.keywords.Remove(keyword);
-		public static bool IsKeywordEnabled(string keyword) => s_globals.keywords.Contains(keyword);
 	}
 
 	// Property values by id, shared by Material, MaterialPropertyBlock and the global shader state.
@@ -68,9 +52,6 @@ namespace UnityEngine
 		public int renderQueue { get => m_renderQueue >= 0 ? m_renderQueue : (m_shader != null ? m_shader.renderQueue : 2000); set => m_renderQueue = value; }
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-		public string[] shaderKeywords { get => m_props.keywords.ToArray(); set => m_props.keywords = new HashSet<string>(value ?? new string[0]); }
 
 		public void SetFloat(string name, float value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetFloat(int id, float value) => m_props.Set(id, value);
@@ -95,19 +76,11 @@ namespace UnityEngine
 		public void SetTexture(int id, Texture value) => m_props.Set(id, value);
 		public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
 		public Texture GetTexture(int id) => m_props.Get<Texture>(id, null);
-		public void SetTextureOffset(string name, Vector2 value) => m_props.Set(Shader.PropertyToID(name + "_ST.offset"), value);
-		public Vector2 GetTextureOffset(string name) => m_props.Get(Shader.PropertyToID(name + "_ST.offset"), Vector2.zero);
-		public void SetTextureScale(string name, Vector2 value) => m_props.Set(Shader.PropertyToID(name + "_ST.scale"), value);
 		public Vector2 GetTextureScale(string name) => m_props.Get(Shader.PropertyToID(name + "_ST.scale"), Vector2.one);
 		public void SetFloatArray(string name, float[] values) => m_props.Set(Shader.PropertyToID(name), (float[])values.Clone());
 		public void SetFloatArray(int id, float[] values) => m_props.Set(id, (float[])values.Clone());
 		public bool HasProperty(string name) => m_props.values.ContainsKey(Shader.PropertyToID(name));
 		public bool HasProperty(int id) => m_props.values.ContainsKey(id);
-		public void EnableKeyword(string keyword) => m_props.keywords.Add(keyword);
-		public void DisableKeyword(string keyword) => m_props.keywords.Remove(keyword);
-		public bool IsKeywordEnabled(string keyword) => m_props.keywords.Contains(keyword);
-		public void CopyPropertiesFromMaterial(Material mat) => m_props = mat.m_props.Clone();
-		public bool SetPass(int pass) => true;
 		protected internal override Object InstantiateCopy() { var m = (Material)base.InstantiateCopy(); m.m_props = m_props.Clone(); return m; }
 	}
 
@@ -117,7 +90,6 @@ namespace UnityEngine
 		public MaterialPropertyBlock() { }
 		internal MaterialPropertyBlock(MaterialPropertyBlock other) { m_props = other.m_props.Clone(); }
 		internal void CopyFrom(MaterialPropertyBlock other) { foreach (var kv in other.m_props.values) m_props.values[kv.Key] = kv.Value; }
-		public bool isEmpty => m_props.values.Count == 0;
 		public void Clear() => m_props.values.Clear();
 		public void SetFloat(string name, float value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetFloat(int id, float value) => m_props.Set(id, value);
@@ -138,6 +110,5 @@ namespace UnityEngine
 		public void SetMatrix(string name, Matrix4x4 value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetFloatArray(string name, float[] values) => m_props.Set(Shader.PropertyToID(name), (float[])values.Clone());
 		public void SetFloatArray(int id, float[] values) => m_props.Set(id, (float[])values.Clone());
-		public float[] GetFloatArray(string name) => m_props.Get<float[]>(Shader.PropertyToID(name), null);
 	}
 }

@@ -11,10 +11,9 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		public bool enabled = true, isTrigger;
+		public bool enabled = true;
 		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
-	public class BoxCollider : Collider { public Vector3 center, size = Vector3.one; }
 	public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex; }
 
 	public static class Physics

@@ -11,7 +11,6 @@ namespace UnityEngine.Video
 		public double length, frameRate = 30;
 		public ulong frameCount => (ulong)(length * frameRate);
 		public uint width, height;
-		public string originalPath = "";
 	}
 
 	public sealed class VideoPlayer : Behaviour
@@ -29,20 +28,18 @@ namespace UnityEngine.Video
 		public VideoRenderMode renderMode;
 		public VideoAspectRatio aspectRatio = VideoAspectRatio.FitVertically;
 		public VideoAudioOutputMode audioOutputMode = VideoAudioOutputMode.AudioSource;
-		public bool playOnAwake = true, isLooping, skipOnDrop = true, waitForFirstFrame = true;
-		public float playbackSpeed = 1f, targetCameraAlpha = 1f;
+		public bool playOnAwake = true, isLooping;
+		public float playbackSpeed = 1f;
 
 		readonly AudioSource[] m_audio = new AudioSource[8];
 		bool m_prepared, m_playing, m_paused;
 		public bool isPrepared => m_prepared;
 		public bool isPlaying => m_playing && !m_paused;
-		public bool isPaused => m_paused;
 		public double time;
 		public double length => source == VideoSource.VideoClip && clip != null ? clip.length : 0;
 		public long frame => clip != null ? (long)(time * clip.frameRate) : 0;
 
 		public void SetTargetAudioSource(ushort trackIndex, AudioSource source) => m_audio[trackIndex] = source;
-		public AudioSource GetTargetAudioSource(ushort trackIndex) => m_audio[trackIndex];
 
 		// Ready at once when there is something to play.
 		public void Prepare()
