@@ -24,6 +24,20 @@ namespace UnityEngine
 		static readonly List<Touch> s_Touches = new List<Touch>();
 
 		// Device state, set by the start or by tests. Pressed/released flags last until the end of the frame.
+		public static void SetKey(KeyCode key, bool down)
+		{
+			if (down) { if (s_Held.Add(key)) s_Down.Add(key); }
+			else if (s_Held.Remove(key)) s_Up.Add(key);
+		}
+		public static void SetButton(string buttonName, bool down)
+		{
+			if (down) { if (s_ButtonHeld.Add(buttonName)) s_ButtonDown.Add(buttonName); }
+			else if (s_ButtonHeld.Remove(buttonName)) s_ButtonUp.Add(buttonName);
+		}
+		public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
+		public static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
+		public static void SetTouches(params Touch[] touches) { s_Touches.Clear(); if (touches != null) s_Touches.AddRange(touches); }
+		public static void SetJoystickNames(params string[] names) { s_JoystickNames = names ?? new string[0]; }
 		internal static void EndFrame()
 		{
 			s_Down.Clear(); s_Up.Clear(); s_ButtonDown.Clear(); s_ButtonUp.Clear();
