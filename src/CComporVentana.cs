@@ -193,8 +193,8 @@ public class CComporVentana : CCompor
 
     /// <summary>
     /// Registers the creature as a window: in its scenario's window list and with its TInfoVentana
-    /// as special info. The usable bits follow the window's kind (pass 4, look 8, aim 16, jump 32);
-    /// every window can be aimed through.
+    /// as special info, and seen as a transfer (FL_VIS_TRANSFER, as a door). The usable bits follow
+    /// the window's kind (pass 4, look 8, aim 16, jump 32); every window can be aimed through.
     /// </summary>
     public override int Attach(CBicho _pb)
     {
@@ -211,6 +211,7 @@ public class CComporVentana : CCompor
             }
             m_Info.pYo = m_pBicho;
             m_pBicho.SetTipoBicho(TipoBicho.TPB_VENTANA, m_Info);
+            m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TRANSFER);
             m_pBicho.GetFlagsUsable().Set(GetFlagsUsables());
         }
         return iError;
@@ -228,6 +229,7 @@ public class CComporVentana : CCompor
         }
         m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, null);
         m_pBicho.GetFlagsUsable().Clear(GetFlagsUsables());
+        m_pBicho.GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_TRANSFER);
         Globals.g_pMundo.DesactivaTransfer(m_pBicho);
         m_pBicho = null;
     }
