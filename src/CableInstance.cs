@@ -85,7 +85,7 @@ public class CableInstance : MonoBehaviour
     private void Update()
     {
         CVisualDinamico visual = m_visualGrafico != null ? m_visualGrafico.GetVisualDinamico() : null;
-        bool visible = visual != null && !visual.IsHidden() && (int)visual.m_uEscenario == OriginalGame.s_visibleScenario;
+        bool visible = visual != null && !visual.IsHidden() && OriginalGame.IsScenarioVisibleSafe((int)visual.m_uEscenario);
         if (visible != m_visible)
         {
             m_visible = visible;

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The engine-side object of one scenario volume's masks for one camera view
 /// (CMascarasVolumenCamara): made from the collision volume prefab, put on that view's collision
-/// layer and handed to CollisionPrimitives, which shows it with its view.
+/// layer (the depth cameras cull by it) and handed to CollisionPrimitives.
 /// </summary>
 public class CollisionPrimitiveWrapper : MonoBehaviour
 {

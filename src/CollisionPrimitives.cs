@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the collision volume objects of every camera view (CollisionPrimitiveWrapper) and shows
-/// only those of the view the map is drawn from, so the depth camera sees that view's walls.
+/// Keeps the collision volume objects of every camera view (CollisionPrimitiveWrapper). Each sits on
+/// its view's collision layer, and the depth cameras' culling masks pick the layer of the view drawn
+/// (MapManager.ChangeViewIndex and Pip), so the objects themselves stay active.
 /// </summary>
 public class CollisionPrimitives : MonoBehaviour
 {
@@ -25,16 +26,12 @@ public class CollisionPrimitives : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// A new primitive takes the current view's visibility at once.
-    /// </summary>
     public void Add(CollisionPrimitiveWrapper aPrimitive)
     {
         if (!m_primitives.Contains(aPrimitive))
         {
             m_primitives.Add(aPrimitive);
         }
-        aPrimitive.gameObject.SetActive(aPrimitive.GetCameraIndex() == m_viewIndex);
     }
 
     public void Remove(CollisionPrimitiveWrapper aPrimitive)
@@ -43,16 +40,13 @@ public class CollisionPrimitives : MonoBehaviour
     }
 
     /// <summary>
-    /// A negative index (3D scenario) hides them all. Destroyed objects are dropped on the way.
+    /// Records the view set for a pip render (negative for a 3D scenario). Destroyed objects are
+    /// dropped on the way.
     /// </summary>
     public void SetViewIndex(int aView)
     {
         m_viewIndex = aView;
         m_primitives.RemoveAll(p => p == null);
-        for (int i = 0; i < m_primitives.Count; i++)
-        {
-            m_primitives[i].gameObject.SetActive(m_primitives[i].GetCameraIndex() == aView);
-        }
     }
 
     public int GetViewIndex()

@@ -305,7 +305,7 @@ public class SpriteInstance : OutlineRenderObject
 	{
 		CVisualDinamico visual = m_visualGrafico != null ? m_visualGrafico.GetVisualDinamico() : null;
 		// Shown while its visual is shown in the scenario being viewed.
-		bool visible = visual != null && !visual.IsHidden() && (int)visual.m_uEscenario == OriginalGame.s_visibleScenario;
+		bool visible = visual != null && !visual.IsHidden() && OriginalGame.IsScenarioVisibleSafe((int)visual.m_uEscenario);
 		CBitmap bitmap = visible ? GetCurrentBitmap(visual) : null;
 		if (bitmap == null && !m_hasHeightMesh)
 		{
