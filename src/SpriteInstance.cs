@@ -70,7 +70,9 @@ public class SpriteInstance : OutlineRenderObject
 				m_mesh = new Mesh();
 				m_proxy.m_mesh.mesh = m_mesh;
 			}
-			// It starts hidden and off screen; the first update places it.
+			// It starts hidden and off screen; the first update places it. Its local space is in game
+			// units (CPuertaGaraje scales it by the world scale, the sniper crosshair sits 90 up).
+			m_gameObject.transform.localScale = Vector3.one * OriginalGame.Instance().m_worldScale;
 			m_gameObject.transform.localPosition = s_offscreenPos;
 			m_gameObject.SetActive(false);
 			ApplyCursorMode();
@@ -231,9 +233,8 @@ public class SpriteInstance : OutlineRenderObject
 		{
 			return;
 		}
-		float scale = OriginalGame.Instance().m_worldScale / OriginalGame.Instance().m_objectScale.x;
-		float halfWidth = aWidth * 0.5f * scale;
-		float height = aHeight * scale;
+		float halfWidth = aWidth * 0.5f;
+		float height = aHeight;
 		float repeats = aWidth > 0 ? aHeight / aWidth : 1f;
 
 		m_mesh.Clear();
@@ -250,16 +251,15 @@ public class SpriteInstance : OutlineRenderObject
 	}
 
 	/// <summary>
-	/// Quad of the bitmap's size with its hot spot at the origin, in object space (the object is
-	/// scaled by the object scale, so sizes are divided by it).
+	/// Quad of the bitmap's size with its hot spot at the origin, in object space (game units; the
+	/// object is scaled by the world scale).
 	/// </summary>
 	private void BuildQuad(CBitmap aBitmap)
 	{
-		float scale = OriginalGame.Instance().m_worldScale / OriginalGame.Instance().m_objectScale.x;
-		float left = -aBitmap.GetHotSpotX() * scale;
-		float right = ((int)aBitmap.GetWidth() - aBitmap.GetHotSpotX()) * scale;
-		float top = aBitmap.GetHotSpotY() * scale;
-		float bottom = (aBitmap.GetHotSpotY() - (int)aBitmap.GetHeight()) * scale;
+		float left = -aBitmap.GetHotSpotX();
+		float right = (int)aBitmap.GetWidth() - aBitmap.GetHotSpotX();
+		float top = aBitmap.GetHotSpotY();
+		float bottom = aBitmap.GetHotSpotY() - (int)aBitmap.GetHeight();
 
 		m_mesh.Clear();
 		m_mesh.vertices = new Vector3[] {
