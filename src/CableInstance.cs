@@ -56,10 +56,6 @@ public class CableInstance : MonoBehaviour
         PlacePoints();
     }
 
-    public bool IsShadow()
-    {
-        return m_isShadow;
-    }
 
     /// <summary>
     /// In a 3D scenario the points are the real positions; on a 2D map they are flattened along

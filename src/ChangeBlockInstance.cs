@@ -176,10 +176,6 @@ public class ChangeBlockInstance : MonoBehaviour
         RefreshVisibility();
     }
 
-    public bool IsShown()
-    {
-        return m_meshRenderer.enabled;
-    }
 
     private void RefreshVisibility()
     {

@@ -49,8 +49,4 @@ public class CollisionPrimitives : MonoBehaviour
         m_primitives.RemoveAll(p => p == null);
     }
 
-    public int GetViewIndex()
-    {
-        return m_viewIndex;
-    }
 }
