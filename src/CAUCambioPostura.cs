@@ -116,7 +116,7 @@ public class CAUCambioPostura : CAcUsuario
 
     public override bool CompruebaPuedesSerDesactivada()
     {
-        return true;
+        return false;
     }
 
     public override bool CompruebaPuedesSerDesactivadaPorGoto()

@@ -259,6 +259,13 @@ public class CComporUsuario : CCompor
 				if (m_pMuerte.GetSalud() != CMuerte.TEstadoSalud.STS_MUERTO)
 					RecibeOrdenUsuario((TOrdenUsuario)objParam);
 				break;
+			case TMensaje.MSG_EJECUTA_SCRIPT:
+				if (m_pMuerte.GetSalud() != CMuerte.TEstadoSalud.STS_MUERTO)
+					m_pUsuarioScript.SetNuevoScript((TMsgEjecutaScript)objParam);
+				break;
+			case TMensaje.MSG_DAME_TU_STRUCT_ESTADO_SCRIPT:
+				((CListaMiembrosGrupoScript.TDatMiembro)objParam).pStScript = m_pUsuarioScript.GetEstadoScript();
+				break;
 			case TMensaje.MSG_ERES_IMPACTADO:
 				m_bEstoySiendoHerido = true;
 				for (LinkedListNode<CAcUsuario> pNode = m_ListaAcUsuario.realList.First; pNode != null; pNode = pNode.Next)
@@ -288,20 +295,30 @@ public class CComporUsuario : CCompor
 	}
 
 	/// <summary>
-	/// The first action that takes the order is kept for activation; the active one is asked to
-	/// stop first unless it is the same action.
+	/// The active action gets the order first. Otherwise the action the verb names (TablaVerbo) is
+	/// kept for activation; the active one is asked to stop first unless it is the same action,
+	/// and only if it may be switched off (a go-to order by the narrower go-to rule).
 	/// </summary>
 	private void RecibeOrdenUsuario(TOrdenUsuario pOrdenUsuario)
 	{
-		for (LinkedListNode<CAcUsuario> pNode = m_ListaAcUsuario.realList.First; pNode != null; pNode = pNode.Next)
+		if (m_pAUActiva != null && m_pAUActiva.CompruebaEstasActiva() && m_pAUActiva.RecibeOrdenUsuario(pOrdenUsuario))
+			return;
+		IdAU.Val IdAUOrden = TablaVerbo.BuscaAUPorVerbo(pOrdenUsuario.m_Verbo);
+		for (LinkedListNode<CAcUsuario> pNode = m_ListaAcUsuario.realList.First; pNode != null && IdAUOrden != IdAU.Val.ID_AU_NULO; pNode = pNode.Next)
 		{
 			CAcUsuario pAcUsuario = pNode.Value;
-			if (pAcUsuario.RecibeOrdenUsuario(pOrdenUsuario))
+			if (pAcUsuario.GetId() == IdAUOrden)
 			{
+				if (m_pAUActiva != null && m_pAUActiva != pAcUsuario && m_pAUActiva.CompruebaEstasActiva())
+				{
+					if (!m_pAUActiva.CompruebaPuedesSerDesactivada() && !(pOrdenUsuario.m_Verbo == TOrdenUsuario.Verbo.Val.V_VETE_A_PUNTO && m_pAUActiva.CompruebaPuedesSerDesactivadaPorGoto()))
+						return;
+					// The next action is known before the active one stops (it asks GetIdAUProximaActivacion)
+					m_pAUProximaActivacion = pAcUsuario;
+					m_pAUActiva.IniciaDesactivacion(TMotivoDesactivacion.ACTIVACION_DE_OTRA_ACCION);
+				}
 				if (m_pUsuarioScript.EstamosEnScript())
 					m_pUsuarioScript.InterrumpeScripting();
-				if (m_pAUActiva != null && m_pAUActiva != pAcUsuario && m_pAUActiva.CompruebaEstasActiva())
-					m_pAUActiva.IniciaDesactivacion(TMotivoDesactivacion.ACTIVACION_DE_OTRA_ACCION);
 				m_pAUProximaActivacion = pAcUsuario;
 				m_pOrdenProximaActivacion = pOrdenUsuario;
 				RunActivacionPendiente();
@@ -688,14 +705,14 @@ public class CComporUsuario : CCompor
 		if (m_bParacaidasAbierto)
 			return false;
 		m_bParacaidasAbierto = true;
-		ActivaIniciativaPropia(false);
+		ActivaIniciativaPropia(true);
 		return true;
 	}
 
 	public void FinalizaParacaidas()
 	{
 		m_bParacaidasAbierto = false;
-		ActivaIniciativaPropia(true);
+		ActivaIniciativaPropia(false);
 	}
 
 	//---------------------------------------------------------------------------
