@@ -306,9 +306,9 @@ public abstract class CSubInterfaz
 		ActualizaCamaraAsociada();
 	}
 
+	// Corre en todas las subinterfaces cada tick; sin ventana dramatica propia no hay nada que hacer
 	public virtual void Run_VentanaDramatica()
 	{
-		Run();
 	}
 
 	//---------------------------------------------------------------------------
