@@ -389,7 +389,7 @@ public class CComporUsuario : CCompor
 	{
 		if (pBicho.GetVidaActual() <= 0)
 			return TEstadoSalud.INERTE;
-		return (pBicho.GetPorcentajeVida() < 0.5f) ? TEstadoSalud.DEBIL : TEstadoSalud.NORMAL;
+		return (pBicho.GetPorcentajeVida() < 50.0f) ? TEstadoSalud.DEBIL : TEstadoSalud.NORMAL;
 	}
 
 	/// <summary>
