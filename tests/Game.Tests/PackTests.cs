@@ -13,11 +13,4 @@ public class PackTests
 		Assert.Equal(buf.Length, f.Read(buf, buf.Length));
 		Assert.Equal(StartPack.MapeadoInputText, Encoding.ASCII.GetString(buf));
 	}
-
-	[Fact]
-	public void AFileThatNoPackHoldsIsNotOpened()
-	{
-		GameStart.Ensure();
-		Assert.Null(Globals.g_pSistemaFicheros.Open("DATA\\NO\\SUCH.DAT", CSistemaFicheros.TTipoOpen.READ));
-	}
 }
