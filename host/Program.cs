@@ -4,7 +4,7 @@ using System;
 using System.IO;
 using UnityEngine;
 
-static class Program
+public static partial class Program
 {
     static int Main(string[] args)
     {
@@ -13,10 +13,18 @@ static class Program
             Console.Error.WriteLine("usage: Host <data folder> [persistent data folder] [frames]");
             return 2;
         }
-        Application.streamingAssetsPath = Path.GetFullPath(args[0]);
-        Application.persistentDataPath = Path.GetFullPath(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "game-persistent"));
-        Directory.CreateDirectory(Application.persistentDataPath);
         int frames = args.Length > 2 ? int.Parse(args[2]) : 60;
+        Start(args[0], args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "game-persistent"));
+        EngineLoop.RunFrames(frames);
+        return 0;
+    }
+
+    // The engine's start: the application's folders, then what the first scene holds.
+    public static void Start(string data, string persistent)
+    {
+        Application.streamingAssetsPath = Path.GetFullPath(data);
+        Application.persistentDataPath = Path.GetFullPath(persistent);
+        Directory.CreateDirectory(Application.persistentDataPath);
 
         // The first scene's camera and game object (its default preferences, then the game itself).
         GameObject camera = new GameObject("Main Camera");
@@ -26,8 +34,6 @@ static class Program
         game.AddComponent<GameDefaultPrefs>();
         game.AddComponent<OriginalGame>();
         FrontEnd();
-        EngineLoop.RunFrames(frames);
-        return 0;
     }
 
     // The first scene's front end: the objects its MonoBehaviours look up, with the components
