@@ -25,6 +25,7 @@ public static partial class Program
         Application.streamingAssetsPath = Path.GetFullPath(data);
         Application.persistentDataPath = Path.GetFullPath(persistent);
         Directory.CreateDirectory(Application.persistentDataPath);
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += LevelScene;
 
         // The first scene's camera and game object (its default preferences, then the game itself).
         GameObject camera = new GameObject("Main Camera");

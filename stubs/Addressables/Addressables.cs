@@ -1,6 +1,8 @@
 // Stand-in for Addressables (UnityEngine.AddressableAssets, .ResourceLocations, .Diagnostics): the loading calls,
-// asset references and locators. No asset catalogue exists here: no locator is
-// registered, and every load completes as failed (Status Failed, Result default) on the next frame.
+// asset references and locators. No asset catalogue exists here, and no locator is registered: every
+// load completes on the next frame with a blank placeholder of the kind asked for (art that can't be
+// had), or with the placeholder the start registered for the key where the game's code reads its
+// components.
 using System;
 using System.Collections.Generic;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -12,27 +14,50 @@ namespace UnityEngine.AddressableAssets
 	{
 		static readonly List<IResourceLocator> s_locators = new List<IResourceLocator>();
 
+		static readonly Dictionary<object, Object> s_placeholders = new Dictionary<object, Object>();
+
 		public static IEnumerable<IResourceLocator> ResourceLocators => s_locators;
+
+		// The start registers the placeholder that loads of key hand back (one with the components
+		// the game's code reads on that asset).
+		public static void Register(object key, Object placeholder)
+		{
+			s_placeholders[key] = placeholder;
+		}
+
+		// The registered placeholder for key, else a blank asset of the kind asked for, named after
+		// the key (a plain Texture where only the base kind is asked for).
+		internal static Object Placeholder(object key, Type type)
+		{
+			if (s_placeholders.TryGetValue(key, out Object asset) && asset != null)
+				return asset;
+			asset = type == typeof(GameObject) ? new GameObject() : (Object)Activator.CreateInstance(type, true);
+			asset.name = key.ToString();
+			return asset;
+		}
 
 		public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
 		{
-			return AsyncOperationHandle<TObject>.Failed(key);
+			return AsyncOperationHandle<TObject>.Loaded(Placeholder(key, typeof(TObject)));
 		}
 
-		// The callback runs once for each asset loaded: none, as the load fails.
+		// A label's load hands back one placeholder, and the callback runs once for it.
 		public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
 		{
-			return AsyncOperationHandle<IList<TObject>>.Failed(key);
+			TObject asset = (TObject)(object)Placeholder(key, typeof(TObject));
+			AsyncOperationHandle<IList<TObject>> handle = AsyncOperationHandle<IList<TObject>>.Loaded(new List<TObject> { asset });
+			handle.m_op.m_loaded = () => callback?.Invoke(asset);
+			return handle;
 		}
 
 		public static void Release<TObject>(TObject obj)
 		{
-			// No load ever succeeds, so no asset is held for obj and there is nothing to let go.
+			// Placeholders are plain objects: nothing holds them for the caller.
 		}
 
 		public static void Release<TObject>(AsyncOperationHandle<TObject> handle)
 		{
-			// A failed operation holds no asset: releasing it only drops its pending callbacks.
+			// Releasing an operation drops its pending callbacks.
 			handle.m_op?.m_callbacks.Clear();
 		}
 	}
@@ -68,7 +93,8 @@ namespace UnityEngine.AddressableAssets
 
 		public virtual AsyncOperationHandle<GameObject> Instantiate(Transform parent = null, bool instantiateInWorldSpace = false)
 		{
-			return AsyncOperationHandle<GameObject>.Failed(RuntimeKey);
+			GameObject prefab = (GameObject)Addressables.Placeholder(RuntimeKey, typeof(GameObject));
+			return AsyncOperationHandle<GameObject>.Loaded(Object.Instantiate(prefab, parent, instantiateInWorldSpace));
 		}
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for Addressables (UnityEngine.ResourceManagement.AsyncOperations): load operations and their handles.
-// No asset catalogue exists here, so every operation completes as failed on the frame after it starts.
+// Every operation completes, with its placeholder asset, on the frame after it starts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +19,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 	{
 		internal AsyncOperationStatus m_status;
 		internal object m_result;
-		internal Exception m_exception;
+		// Runs as the operation completes, before the Completed handlers (a label's per-asset callback).
+		internal Action m_loaded;
 		// Each Completed handler, with the call that passes it the handle.
 		internal List<KeyValuePair<Delegate, Action>> m_callbacks = new List<KeyValuePair<Delegate, Action>>();
 		internal bool IsDone => m_status != AsyncOperationStatus.None;
@@ -27,13 +28,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 		internal AsyncOperationBase()
 		{
 			AsyncOperationUpdater.Add(this);
-		}
-
-		internal void Fail(Exception e)
-		{
-			m_status = AsyncOperationStatus.Failed;
-			m_exception = e;
-			Debug.LogError(e.Message);
 		}
 
 		internal void AddCallback(Delegate handler, Action call)
@@ -88,7 +82,10 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 			foreach (AsyncOperationBase op in ops)
 			{
 				if (!op.IsDone)
-					op.Fail(op.m_exception ?? new Exception("Unknown error in AsyncOperation"));
+				{
+					op.m_status = AsyncOperationStatus.Succeeded;
+					op.m_loaded?.Invoke();
+				}
 				op.InvokeCallbacks();
 			}
 		}
@@ -113,11 +110,11 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
 		internal AsyncOperationHandle(AsyncOperationBase op) { m_op = op; }
 
-		// A key that no catalogue knows: the operation fails with this error on its next frame.
-		internal static AsyncOperationHandle<TObject> Failed(object key)
+		// An operation that completes with result on its next frame.
+		internal static AsyncOperationHandle<TObject> Loaded(object result)
 		{
 			AsyncOperationBase op = new AsyncOperationBase();
-			op.m_exception = new Exception("InvalidKeyException: No Location found for Key=" + key + ", Type=" + typeof(TObject));
+			op.m_result = result;
 			return new AsyncOperationHandle<TObject>(op);
 		}
 

@@ -1,5 +1,5 @@
-// Starts the game once for the tests the way the start (host/) does: the pack in the data folder,
-// then host's Program.Start (the OriginalGame object and the front end), a few frames of the loop.
+// Starts the game once for the tests the way the start (host/) does: the repo's data folder (its
+// BASE.PCK), then host's Program.Start (the OriginalGame object and the front end), a few frames of the loop.
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -16,8 +16,7 @@ static class GameStart
 			return;
 		s_started = true;
 		string root = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
-		StartPack.Write(Path.Combine(root, "data"));
-		Program.Start(Path.Combine(root, "data"), Path.Combine(root, "persistent"));
+		Program.Start(HostRun.DataFolder, Path.Combine(root, "persistent"));
 		EngineLoop.RunFrames(2);
 	}
 }

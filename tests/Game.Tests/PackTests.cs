@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text;
 using Xunit;
 
@@ -11,6 +12,6 @@ public class PackTests
 		Assert.NotNull(f);
 		byte[] buf = new byte[f.Length()];
 		Assert.Equal(buf.Length, f.Read(buf, buf.Length));
-		Assert.Equal(StartPack.MapeadoInputText, Encoding.ASCII.GetString(buf));
+		Assert.Equal(File.ReadAllText(Path.Combine(HostRun.DataFolder, "DATA", "INTERFAZ", "MAPEADOINPUT.MSB")), Encoding.ASCII.GetString(buf));
 	}
 }

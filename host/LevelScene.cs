@@ -1,0 +1,131 @@
+// The start's part when SceneLoad loads the game scene (build index 1): the objects that scene
+// holds, each with the fields its script uses, its art blank placeholders.
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static partial class Program
+{
+    const int GAME_SCENE = 1, VIEWS = 4;
+
+    static void LevelScene(Scene scene, LoadSceneMode mode)
+    {
+        if (scene.buildIndex != GAME_SCENE)
+            return;
+        string dir = LevelSelect.s_mapFolder, mission = LevelSelect.s_mapMission;
+
+        // The level prefab that OriginalGame.LoadAssets loads: a placeholder holding its LevelData.
+        GameObject level = new GameObject(dir + "_" + mission + ".level");
+        level.SetActive(false);
+        LevelData data = level.AddComponent<LevelData>();
+        data.m_abiFiles = new LevelData.AbiEntry[0];
+        data.m_mbiFiles = new LevelData.MbiEntry[0];
+        data.m_grlFiles = new LevelData.GrlEntry[0];
+        data.m_breadCrumbs = new LevelData.BreadCrumb[0];
+        data.m_disableInViews = new LevelData.DisableBichoInViewEntry[0];
+        Addressables.Register(level.name, level);
+
+        // The cursor (PrepareLevelLoading hides and shows it), with no cursor bitmaps.
+        GameObject cursor = Inactive("GameCursor");
+        cursor.AddComponent<GameCursor>().m_bitmaps = new GameCursor.BitmapLookup[0];
+        cursor.SetActive(true);
+
+        // The map camera and the transforms it moves.
+        GameObject camera = Inactive("MapCamera");
+        MapCamera mapCamera = camera.AddComponent<MapCamera>();
+        GameObject world = new GameObject("World");
+        world.AddComponent<World>().m_mainCamera = Camera.main;
+        mapCamera.m_worldTransform = world.transform;
+        mapCamera.m_preCamTransform = new GameObject("PreCam").transform;
+        mapCamera.m_postCamTransform = new GameObject("PostCam").transform;
+        mapCamera.m_MainCamera = Camera.main;
+        mapCamera.m_collisionPrimitvesLayers = new int[VIEWS];
+        mapCamera.m_WorldCamera = Child(camera, "WorldCamera", true).AddComponent<Camera>();
+        mapCamera.m_shadowCamera = Child(camera, "ShadowCamera", true).AddComponent<Camera>();
+        mapCamera.m_forgroundCamera = Child(camera, "ForegroundCamera", true).AddComponent<Camera>();
+        mapCamera.m_depthCamera = Child(camera, "DepthCamera", true).AddComponent<Camera>();
+        mapCamera.m_shadowRenderTextureCamera = Child(camera, "ShadowTextureCamera", true).AddComponent<Camera>();
+        camera.SetActive(true);
+
+        // The key bindings the HUD reads (its Awake keeps the first one, across loads).
+        new GameObject("KeyBindManager").AddComponent<KeyBindManager>();
+
+        // The HUD root, its tooltip and the panels the game's code reads (the panels stay hidden).
+        GameObject hud = Inactive("HUD");
+        HudComponents components = hud.AddComponent<HudComponents>();
+        components.m_mainCanvas = hud.AddComponent<Canvas>();
+        components.m_characterSelect = Child(hud, "CharacterSelect", false).AddComponent<HUD_CharacterSelect>();
+        components.m_bottomRight = Child(hud, "BottomRight", false).AddComponent<HUD_BottomRightPanel>();
+        components.m_bottomRight.m_items = new HudItem[0];
+        GameObject actions = Child(components.m_bottomRight.gameObject, "ActionPanelMulti", true);
+        components.m_bottomRight.m_actionPanelMulti = actions.AddComponent<HUD_ActionPanelMulti>();
+        HUD_ActionPopoutMenu popout = Child(actions, "Popout", false).AddComponent<HUD_ActionPopoutMenu>();
+        popout.m_buttons = new HUD_ActionPopupElement[8];
+        for (int i = 0; i < popout.m_buttons.Length; i++)
+        {
+            GameObject button = Child(popout.gameObject, "Button" + i, false);
+            button.AddComponent<Image>();
+            popout.m_buttons[i] = button.AddComponent<HUD_ActionPopupElement>();
+            popout.m_buttons[i].m_IconImage = Child(button, "Icon", true).AddComponent<Image>();
+        }
+        components.m_bottomRight.m_actionPanelMulti.m_menu = popout;
+        components.clockUI = Child(hud, "Clock", true);
+        components.tooltip = Child(hud, "Tooltip", false).AddComponent<RectTransform>();
+        hud.AddComponent<HUD_GameToUnity>().m_bottomRightPanel = components.m_bottomRight;
+        hud.SetActive(true);
+
+        // The map list with the chosen map and its four views (one for each quarter turn), their
+        // art blank placeholders; the map manager with a constructor for each view (its
+        // background, foreground, masks and shadow masks). The manager's Start starts the game.
+        GameObject maps = new GameObject("MapData");
+        MapEntry entry = maps.AddComponent<MapEntry>();
+        entry.m_Directory = dir;
+        entry.m_missionBaseName = mission;
+        entry.m_Allies = new string[0];
+        entry.m_bonusBookAssetRef = new AssetReference();
+        entry.m_changeBlocks = new MapEntry.ChangeBlock[0];
+        entry.m_pegotesBlocks = new MapEntry.PegotesPatch[0];
+        entry.Views = new MapEntry.MapEntryView[VIEWS];
+        entry.m_shadowTextures = new AssetReference[VIEWS];
+        entry.m_lightingPrefabs = new AssetReference[VIEWS];
+        GameObject manager = Inactive("MapManager");
+        ViewConstructor[] views = new ViewConstructor[VIEWS];
+        for (int i = 0; i < VIEWS; i++)
+        {
+            entry.Views[i] = new MapEntry.MapEntryView {
+                m_TextureLabelReference = new AssetLabelReference { labelString = level.name + ".background" + i },
+                m_MaskLabelReference = new AssetLabelReference { labelString = level.name + ".masks" + i },
+                m_maskLookupReference = new AssetReference(),
+                m_bitmapSizes = new Vector2Int(1024, 1024), m_tileSizes = Vector2Int.one, m_giro = 90 * i };
+            entry.m_shadowTextures[i] = new AssetReference();
+            entry.m_lightingPrefabs[i] = new AssetReference();
+            GameObject view = Child(manager, "View" + i, true);
+            views[i] = view.AddComponent<ViewConstructor>();
+            views[i].m_view = i;
+            views[i].m_BackgroundObject = Child(view, "Background", true);
+            views[i].m_BackgroundObject.AddComponent<MeshCollider>();
+            views[i].m_ForegroundObject = Child(view, "Foreground", true);
+            views[i].m_MasksObject = Child(view, "Masks", true);
+            views[i].m_ShadowMasksObject = Child(view, "ShadowMasks", true);
+        }
+        maps.AddComponent<MapData>().m_maps = new[] { entry };
+        manager.AddComponent<MapManager>().m_views = views;
+        manager.SetActive(true);
+    }
+
+    static GameObject Inactive(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+
+    static GameObject Child(GameObject parent, string name, bool active)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(active);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+}
