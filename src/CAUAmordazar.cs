@@ -271,12 +271,9 @@ public class CAUAmordazar : CAcUsuario
 	#region Funciones privadas
 	private bool puedoAmordazar()
 	{
-		// All three flags must be set (one IsSet each, as they are bit numbers), so the target must be visible, perceived by
-		// sight and inside the vision cone; a null target fails.
-		return (null != m_pEnemigo) && m_pEnemigo.GetFlagsVisibilidad().IsSet(
-			(int)CFlagsVisibilidad.TFlagVisibilidad.V_VISIBLE) && m_pEnemigo.GetFlagsVisibilidad().IsSet(
-			(int)CFlagsVisibilidad.TFlagVisibilidad.T_PERCIBIDO_VISION) && m_pEnemigo.GetFlagsVisibilidad().IsSet(
-			(int)CFlagsVisibilidad.TFlagVisibilidad.T_DENTRO_DE_CONO_VISION);
+		// Only a stunned target (or one caught in a cable trap) can be gagged, as the cursor offers
+		// the order and the soldiers accept it; a null target fails.
+		return (null != m_pEnemigo) && m_pEnemigo.EstaAtontado();
 	}
 	private void BorraVars()
 	{

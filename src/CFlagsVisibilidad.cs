@@ -9,11 +9,7 @@ public class CFlagsVisibilidad
 	public enum TFlagVisibilidad
 	{
 		FVB_CONGELADO_RESTAURA_ESTADO = 46,
-		// Gagging (CAUAmordazar) needs the target visible, perceived by sight and inside the vision
-		// cone; footprints (CAcDejarPisadasLogicas) are not left with Man_out. Nothing sets them yet.
-		V_VISIBLE = 54,
-		T_PERCIBIDO_VISION = 55,
-		T_DENTRO_DE_CONO_VISION = 56,
+		// Footprints (CAcDejarPisadasLogicas) are not left with Man_out. Nothing sets it yet.
 		Man_out = 57
 	}
 

@@ -2,7 +2,8 @@
 /// Logical animation sequences. Each SEC_ value is the position of its name in
 /// CInfoAnim.s_TablaConversionSecuencias (the sequence number the animation files are read by);
 /// the sequences that table does not name come after it, in the order the code lists them.
-/// Only the sequences the code names are listed.
+/// Only the sequences the code names are listed. SEC_PALA (digging a pit) is the table's
+/// EXCAVAR_TRAMPA_FOSO; SEC_MORIR0-2, the standing deaths, are MUERTO, MUERTO2 and MUERTO3.
 /// NUM_INVALIDO_SECUENCIALOG marks "no sequence", as DefineConstants has it.
 /// </summary>
 public enum Sequence : uint
@@ -238,7 +239,7 @@ public enum Sequence : uint
 	SEC_CONDUCE_ELEFANTE_RETROCEDER = 778,
 	SEC_COND_ELEFANTE_NADAR = 779,
 	SEC_COND_ELEFANTE_NADAR_MA = 780,
-	SEC_PALA = 865,
+	SEC_PALA = 697,
 	SEC_DESENFUNDAR_FUSIL_Z = 866,
 	SEC_Z_APUNTAR_DERECHA = 867,
 	SEC_Z_APUNTAR_IZQUIERDA = 868,
@@ -246,8 +247,8 @@ public enum Sequence : uint
 	SEC_P_APUNTAR_DERECHA = 870,
 	SEC_P_APUNTAR_IZQUIERDA = 871,
 	SEC_DESENFUNDAR_Z_Z = 872,
-	SEC_MORIR0 = 873,
-	SEC_MORIR1 = 874,
-	SEC_MORIR2 = 875,
+	SEC_MORIR0 = SEC_MUERTO,
+	SEC_MORIR1 = SEC_MUERTO2,
+	SEC_MORIR2 = SEC_MUERTO3,
 	NUM_INVALIDO_SECUENCIALOG = uint.MaxValue
 }
