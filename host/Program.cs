@@ -1,5 +1,5 @@
 // The start: does the engine's part of starting the game, as the first scene would, and no more.
-// Usage: Host <data folder (streamingAssetsPath, holds BASE.PCK)> [persistentDataPath] [frames]
+// Usage: Host <data folder (streamingAssetsPath, holds BASE.PCK)> [persistentDataPath] [frames] [--input FILE]
 using System;
 using System.IO;
 using UnityEngine;
@@ -14,8 +14,9 @@ public static partial class Program
             return 2;
         }
         int frames = args.Length > 2 ? int.Parse(args[2]) : 60;
+        string input = args.Length > 4 && args[3] == "--input" ? args[4] : null;
         Start(args[0], args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "game-persistent"));
-        EngineLoop.RunFrames(frames);
+        Run(frames, input);
         return 0;
     }
 

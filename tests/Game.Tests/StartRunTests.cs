@@ -3,9 +3,9 @@ using Xunit;
 public class StartRunTests
 {
 	[Fact]
-	public void TheStartRunsFramesToTheMainMenuWithoutAnException()
+	public void TheStartRuns300FramesWithoutAnException()
 	{
-		string log = HostRun.Run(30);
+		string log = HostRun.Run(300);
 		Assert.DoesNotContain("Exception", log);
 	}
 }

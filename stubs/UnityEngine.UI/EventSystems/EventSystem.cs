@@ -90,8 +90,16 @@ namespace UnityEngine.EventSystems
 
 		public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 
-		// Nothing is drawn, so no raycaster finds anything under the pointer.
-		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
+		// Nothing is drawn, so no raycaster finds the UI under the pointer: the start names the object
+		// that a click lands on (pointerOver), or none.
+		public static GameObject pointerOver { get; set; }
+
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+		{
+			raycastResults.Clear();
+			if (pointerOver != null && pointerOver.activeInHierarchy)
+				raycastResults.Add(new RaycastResult { gameObject = pointerOver });
+		}
 
 		public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
 		public bool IsPointerOverGameObject(int pointerId) => m_CurrentInputModule != null && m_CurrentInputModule.IsPointerOverGameObject(pointerId);

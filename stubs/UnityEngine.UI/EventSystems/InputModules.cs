@@ -1,10 +1,13 @@
 // Stand-in for UnityEngine.EventSystems (Unity UI): BaseInput, BaseInputModule, StandaloneInputModule.
+using System.Collections.Generic;
+
 namespace UnityEngine.EventSystems
 {
 	public class BaseInput : UIBehaviour
 	{
 		public virtual Vector2 mousePosition => Input.mousePosition;
 		public virtual bool GetMouseButtonDown(int button) => Input.GetMouseButtonDown(button);
+		public virtual bool GetMouseButtonUp(int button) => Input.GetMouseButtonUp(button);
 		public virtual bool GetButtonDown(string buttonName) => Input.GetButtonDown(buttonName);
 		public virtual float GetAxisRaw(string axisName) => Input.GetAxisRaw(axisName);
 	}
@@ -61,8 +64,8 @@ namespace UnityEngine.EventSystems
 		public virtual bool IsPointerOverGameObject(int pointerId) => false;
 	}
 
-	// Sends submit, cancel and move to the selected object from the named buttons and axes.
-	// No raycaster finds anything, so pointer events are not sent from here.
+	// Sends submit, cancel and move to the selected object from the named buttons and axes, and the
+	// pointer's enter, exit, down, up and click to the object under it (see EventSystem.RaycastAll).
 	public class StandaloneInputModule : BaseInputModule
 	{
 		public string m_HorizontalAxis = "Horizontal";
@@ -71,16 +74,28 @@ namespace UnityEngine.EventSystems
 		public string m_CancelButton = "Cancel";
 
 		Vector2 m_LastMove;
+		GameObject m_PointerEnter;
+		readonly GameObject[] m_PointerPress = new GameObject[3];
+		readonly List<RaycastResult> m_RaycastResults = new List<RaycastResult>();
 
 		public string horizontalAxis { get => m_HorizontalAxis; set => m_HorizontalAxis = value; }
 		public string verticalAxis { get => m_VerticalAxis; set => m_VerticalAxis = value; }
 		public string submitButton { get => m_SubmitButton; set => m_SubmitButton = value; }
 		public string cancelButton { get => m_CancelButton; set => m_CancelButton = value; }
 
+		public override bool IsPointerOverGameObject(int pointerId) => m_PointerEnter != null;
+
 		public override void Process()
 		{
-			if (eventSystem == null || !eventSystem.sendNavigationEvents)
+			if (eventSystem == null)
 				return;
+			if (eventSystem.sendNavigationEvents)
+				ProcessNavigation();
+			ProcessMouse();
+		}
+
+		void ProcessNavigation()
+		{
 			GameObject selected = eventSystem.currentSelectedGameObject;
 			if (selected == null)
 				return;
@@ -107,6 +122,40 @@ namespace UnityEngine.EventSystems
 			else
 				axis.moveDir = move.y > 0 ? MoveDirection.Up : MoveDirection.Down;
 			ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, axis, ExecuteEvents.moveHandler);
+		}
+
+		// Enter and exit as the pointer's object changes; for each button, down (which selects) on
+		// press, then up, and a click when it is released over the object that took the press.
+		void ProcessMouse()
+		{
+			var data = new PointerEventData(eventSystem) { position = input.mousePosition };
+			eventSystem.RaycastAll(data, m_RaycastResults);
+			GameObject over = m_RaycastResults.Count > 0 ? m_RaycastResults[0].gameObject : null;
+			if (over != m_PointerEnter)
+			{
+				for (Transform t = m_PointerEnter != null ? m_PointerEnter.transform : null; t != null; t = t.parent)
+					ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerExitHandler);
+				m_PointerEnter = over;
+				for (Transform t = over != null ? over.transform : null; t != null; t = t.parent)
+					ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);
+			}
+			for (int button = 0; button < m_PointerPress.Length; button++)
+			{
+				data = new PointerEventData(eventSystem) { position = input.mousePosition, button = (PointerEventData.InputButton)button, clickCount = 1 };
+				if (input.GetMouseButtonDown(button))
+				{
+					if (ExecuteEvents.GetEventHandler<ISelectHandler>(over) != eventSystem.currentSelectedGameObject)
+						eventSystem.SetSelectedGameObject(null, data);
+					m_PointerPress[button] = ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
+				}
+				if (input.GetMouseButtonUp(button) && m_PointerPress[button] != null)
+				{
+					ExecuteEvents.Execute(m_PointerPress[button], data, ExecuteEvents.pointerUpHandler);
+					if (m_PointerPress[button] == ExecuteEvents.GetEventHandler<IPointerClickHandler>(over))
+						ExecuteEvents.Execute(m_PointerPress[button], data, ExecuteEvents.pointerClickHandler);
+					m_PointerPress[button] = null;
+				}
+			}
 		}
 	}
 }

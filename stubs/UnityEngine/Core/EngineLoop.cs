@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal static int s_EndOfFrameSeq;
 		static readonly List<(Object obj, float time)> s_Destroys = new List<(Object, float)>();
 		internal static bool s_QuitRequested;
+		static bool s_Quit;
 
 		internal static void QueueDestroy(Object obj, float t)
 		{
@@ -47,6 +48,10 @@ namespace UnityEngine
 			}
 			ResumeCoroutines(false);
 			Send("LateUpdate");
+			// OnGUI once for each key event of the frame, then for the repaint.
+			foreach (Event e in Input.s_Events.ToArray()) { Event.current = e; Send("OnGUI"); }
+			Event.current = new Event { type = EventType.Repaint, mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) };
+			Send("OnGUI");
 			s_EndOfFrameSeq++;
 			ResumeCoroutines(true);
 			RunDestroys();
@@ -80,9 +85,11 @@ namespace UnityEngine
 			}
 		}
 
-		// Application.Quit: the engine finishes the frame, then tells every behaviour.
-		static void Quit()
+		// Application.Quit, or the start's last frame: the engine finishes the frame, then tells every behaviour once.
+		public static void Quit()
 		{
+			if (s_Quit) return;
+			s_Quit = true;
 			foreach (var mb in MonoBehaviour.s_All.ToArray())
 				if (!mb.m_Destroyed) MonoBehaviour.Send(mb, "OnApplicationQuit");
 			Application.RaiseQuitting();

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine (engine core): Input, whose device state the start and tests set.
+// Stand-in for UnityEngine (engine core): Input, whose device state the start and tests set; named
+// inputs as the engine's default input settings map keys and the mouse.
 using System;
 using System.Collections.Generic;
 
@@ -22,12 +23,22 @@ namespace UnityEngine
 		static readonly HashSet<string> s_ButtonHeld = new HashSet<string>(), s_ButtonDown = new HashSet<string>(), s_ButtonUp = new HashSet<string>();
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static readonly List<Touch> s_Touches = new List<Touch>();
+		internal static readonly List<Event> s_Events = new List<Event>();
+		static Vector3 s_MousePosition;
+		static Vector2 s_MouseDelta;
+		// The engine's default input settings: the keys of each button that src/ names.
+		static readonly KeyCode[] s_Submit = { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Space, KeyCode.JoystickButton0 };
+		static readonly KeyCode[] s_Cancel = { KeyCode.Escape, KeyCode.JoystickButton1 };
 
 		// Device state, set by the start or by tests. Pressed/released flags last until the end of the frame.
 		public static void SetKey(KeyCode key, bool down)
 		{
-			if (down) { if (s_Held.Add(key)) s_Down.Add(key); }
+			if (down) { if (s_Held.Add(key)) s_Down.Add(key); else return; }
 			else if (s_Held.Remove(key)) s_Up.Add(key);
+			else return;
+			// A keyboard key is also an event for OnGUI.
+			if (key < KeyCode.Mouse0)
+				s_Events.Add(new Event { type = down ? EventType.KeyDown : EventType.KeyUp, keyCode = key, mousePosition = new Vector2(s_MousePosition.x, Screen.height - s_MousePosition.y) });
 		}
 		public static void SetButton(string buttonName, bool down)
 		{
@@ -42,6 +53,8 @@ namespace UnityEngine
 		{
 			s_Down.Clear(); s_Up.Clear(); s_ButtonDown.Clear(); s_ButtonUp.Clear();
 			mouseScrollDelta = Vector2.zero;
+			s_MouseDelta = Vector2.zero;
+			s_Events.Clear();
 			inputString = "";
 		}
 
@@ -51,15 +64,30 @@ namespace UnityEngine
 		public static bool GetKey(string name) => s_Held.Contains(KeyFromName(name));
 		public static bool GetKeyDown(string name) => s_Down.Contains(KeyFromName(name));
 		public static bool GetKeyUp(string name) => s_Up.Contains(KeyFromName(name));
-		public static bool GetButton(string buttonName) => s_ButtonHeld.Contains(buttonName);
-		public static bool GetButtonDown(string buttonName) => s_ButtonDown.Contains(buttonName);
-		public static bool GetButtonUp(string buttonName) => s_ButtonUp.Contains(buttonName);
-		public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
+		public static bool GetButton(string buttonName) => s_ButtonHeld.Contains(buttonName) || Array.Exists(ButtonKeys(buttonName), GetKey);
+		public static bool GetButtonDown(string buttonName) => s_ButtonDown.Contains(buttonName) || Array.Exists(ButtonKeys(buttonName), GetKeyDown);
+		public static bool GetButtonUp(string buttonName) => s_ButtonUp.Contains(buttonName) || Array.Exists(ButtonKeys(buttonName), GetKeyUp);
+		static KeyCode[] ButtonKeys(string buttonName) => buttonName == "Submit" ? s_Submit : buttonName == "Cancel" ? s_Cancel : Array.Empty<KeyCode>();
+		// The default settings' axes read keys (arrows and WASD) and the mouse (0.1 a pixel, or a wheel step); the others are set.
+		public static float GetAxis(string axisName)
+		{
+			switch (axisName)
+			{
+				case "Horizontal": return Keys(KeyCode.RightArrow, KeyCode.D) - Keys(KeyCode.LeftArrow, KeyCode.A);
+				case "Vertical": return Keys(KeyCode.UpArrow, KeyCode.W) - Keys(KeyCode.DownArrow, KeyCode.S);
+				case "Mouse X": return s_MouseDelta.x * 0.1f;
+				case "Mouse Y": return s_MouseDelta.y * 0.1f;
+				case "Mouse ScrollWheel": return mouseScrollDelta.y * 0.1f;
+			}
+			return s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
+		}
+		static float Keys(KeyCode key, KeyCode altKey) => GetKey(key) || GetKey(altKey) ? 1f : 0f;
 		public static float GetAxisRaw(string axisName) { float v = GetAxis(axisName); return v > 0f ? 1f : v < 0f ? -1f : 0f; }
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
-		public static Vector3 mousePosition { get; set; }
+		public static Vector3 mousePosition { get => s_MousePosition; set { s_MouseDelta += (Vector2)(value - s_MousePosition); s_MousePosition = value; } }
 		public static Vector2 mouseScrollDelta { get; set; }
 		public static bool mousePresent { get; set; } = true;
 		public static string inputString { get; set; } = "";

@@ -1,0 +1,69 @@
+// The start's input: the player's keys, clicks, pad and taps, read from the file named by --input
+// (one event a line, "<frame> <device> ...", frames counted from 1; see README, "Start"). It stands
+// in for the devices, and for the UI raycast that finds the object a click lands on.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public static partial class Program
+{
+	// Runs the frames, each with its events, then closes the game as the engine does on quitting.
+	public static void Run(int frames, string inputFile)
+	{
+		var actions = new List<(int frame, int order, Action action)>();
+		if (inputFile != null)
+			foreach (string line in File.ReadAllLines(inputFile))
+			{
+				string[] e = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+				if (e.Length == 3)
+					InputEvent(int.Parse(e[0]), e[1], e[2], actions);
+			}
+		actions.Sort((a, b) => a.frame != b.frame ? a.frame - b.frame : a.order - b.order);
+		int next = 0;
+		for (int frame = 1; frame <= frames; frame++)
+		{
+			for (; next < actions.Count && actions[next].frame <= frame; next++)
+				actions[next].action();
+			EngineLoop.RunFrames(1);
+		}
+		EngineLoop.Quit();
+	}
+
+	// One line's event: what it sets at its frame (order 1) and what it lets go of the next (order 0).
+	static void InputEvent(int frame, string device, string what, List<(int, int, Action)> actions)
+	{
+		string[] a = what.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		switch (device)
+		{
+			case "key":
+				KeyCode key = Enum.Parse<KeyCode>(a[0], true);
+				actions.Add((frame, 1, () => Input.SetKey(key, true)));
+				actions.Add((frame + 1, 0, () => Input.SetKey(key, false)));
+				break;
+			case "click":
+				actions.Add((frame, 1, () => { EventSystem.pointerOver = GameObject.Find(what); Input.SetMouseButton(0, true); }));
+				actions.Add((frame + 1, 0, () => Input.SetMouseButton(0, false)));
+				break;
+			case "mouse":
+				var at = new Vector3(float.Parse(a[0]), float.Parse(a[1]), 0f);
+				actions.Add((frame, 1, () => { EventSystem.pointerOver = null; Input.mousePosition = at; }));
+				if (a.Length > 2)
+				{
+					int button = a[2] == "right" ? 1 : 0;
+					actions.Add((frame, 1, () => Input.SetMouseButton(button, true)));
+					actions.Add((frame + 1, 0, () => Input.SetMouseButton(button, false)));
+				}
+				break;
+			case "touch":
+				var tap = new Vector2(float.Parse(a[0]), float.Parse(a[1]));
+				actions.Add((frame, 1, () => Input.SetTouches(new Touch { position = tap, phase = TouchPhase.Began })));
+				actions.Add((frame + 1, 0, () => Input.SetTouches(new Touch { position = tap, phase = TouchPhase.Ended })));
+				actions.Add((frame + 2, 0, () => Input.SetTouches()));
+				break;
+			default:
+				throw new InvalidDataException("input file: unknown device '" + device + "' at frame " + frame);
+		}
+	}
+}
