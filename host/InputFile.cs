@@ -4,11 +4,30 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 public static partial class Program
 {
+	// The pad that pad lines press: plugged in from the first frame, as the engine and the pad reader report it.
+	const string PadName = "Xbox Controller";
+
+	[DllImport("TestPlugin")]
+	static extern void _SetControllers(string payload);
+
+	// The first scene's input objects: InputManager, and the cursor that it shows and hides.
+	public static void InputObjects()
+	{
+		new GameObject("InputManager").AddComponent<InputManager>();
+		GameObject cursor = new GameObject("GameCursor");
+		cursor.SetActive(false);
+		GameCursor gameCursor = cursor.AddComponent<GameCursor>();
+		gameCursor.m_uiCursor = new GameCursor.BitmapLookup();
+		gameCursor.m_bitmaps = new GameCursor.BitmapLookup[0];
+		cursor.SetActive(true);
+	}
+
 	// Runs the frames, each with its events, then closes the game as the engine does on quitting.
 	public static void Run(int frames, string inputFile)
 	{
@@ -61,6 +80,22 @@ public static partial class Program
 				actions.Add((frame, 1, () => Input.SetTouches(new Touch { position = tap, phase = TouchPhase.Began })));
 				actions.Add((frame + 1, 0, () => Input.SetTouches(new Touch { position = tap, phase = TouchPhase.Ended })));
 				actions.Add((frame + 2, 0, () => Input.SetTouches()));
+				break;
+			case "pad":
+				// A button of the pad as the game's input settings name it, or an axis pushed to its end (name+ or name-).
+				string name = a[0].TrimEnd('+', '-');
+				float value = a[0].EndsWith("-") ? -1f : 1f;
+				actions.Add((0, 0, () => { Input.SetJoystickNames(PadName); _SetControllers("<CONTROLLER=0><NAME=" + PadName + "><BUTTONS=0>"); }));
+				if (name.Length < a[0].Length)
+				{
+					actions.Add((frame, 1, () => Input.SetAxis(name, value)));
+					actions.Add((frame + 1, 0, () => Input.SetAxis(name, 0f)));
+				}
+				else
+				{
+					actions.Add((frame, 1, () => Input.SetButton(name, true)));
+					actions.Add((frame + 1, 0, () => Input.SetButton(name, false)));
+				}
 				break;
 			default:
 				throw new InvalidDataException("input file: unknown device '" + device + "' at frame " + frame);

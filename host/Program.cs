@@ -35,6 +35,7 @@ public static partial class Program
         game.AddComponent<GameDefaultPrefs>();
         game.AddComponent<OriginalGame>();
         FrontEnd();
+        InputObjects();
     }
 
     // The first scene's front end: the objects its MonoBehaviours look up, with the components
