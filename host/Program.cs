@@ -37,7 +37,7 @@ public static partial class Program
     }
 
     // The first scene's front end: the objects its MonoBehaviours look up, with the components
-    // their code needs, and the FEManager's menus (direct children holding a CanvasGroup).
+    // their code needs, and the FEManager's menus (host/Menus.cs).
     public static void FrontEnd()
     {
         new GameObject("CommonPersistent").AddComponent<CommonPersistent>();
@@ -47,16 +47,6 @@ public static partial class Program
         new GameObject("FEManagerIntro").AddComponent<FEManagerIntro>();
         GameObject fe = new GameObject("FEManager");
         fe.AddComponent<AudioUI>();
-        FEManager manager = fe.AddComponent<FEManager>();
-        manager.MainMenu = Menu(fe, "MainMenu");
-        manager.MainMenu.gameObject.AddComponent<MainMenu>();
-        manager.ExitGameMenu = Menu(fe, "ExitGameMenu");
-    }
-
-    static CanvasGroup Menu(GameObject fe, string name)
-    {
-        GameObject menu = new GameObject(name);
-        menu.transform.SetParent(fe.transform, false);
-        return menu.AddComponent<CanvasGroup>();
+        Menus(fe.AddComponent<FEManager>());
     }
 }

@@ -30,7 +30,8 @@ public class KeyBindManager : MonoBehaviour
 
 	/// <summary>
 	/// The first instance is kept across scene loads and later copies remove this component. The
-	/// table is still rebuilt at version 0.3 whichever branch runs.
+	/// table is still rebuilt at version 0.3 whichever branch runs, then the saved bindings, if any,
+	/// replace it.
 	/// </summary>
 	public void Awake()
 	{
@@ -47,6 +48,7 @@ public class KeyBindManager : MonoBehaviour
 		KeyBindActions keyBindActions = new KeyBindActions();
 		keyBindActions.keyBindVersion = keyBindVersion;
 		this.keyBindActions = keyBindActions;
+		LoadSaveKeybinds.Load(ref this.keyBindActions);
 	}
 
 	public static KeyBindManager Instance()

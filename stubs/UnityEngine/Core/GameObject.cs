@@ -307,37 +307,54 @@ namespace UnityEngine
 			}
 			return go;
 		}
-		// Re-points the copies' references to the original's own objects at their copies.
+		// Re-points the copies' references to the original's own objects at their copies, and copies
+		// what the engine serializes: [Serializable] objects and events' persistent listeners (a
+		// listener added at run time stays with the original).
 		internal static void FixReferences(Dictionary<Object, Object> map)
 		{
 			foreach (var kv in map)
-			{
-				if (!(kv.Value is Component c) || c is Transform) continue;
-				for (var t = c.GetType(); t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
-					foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						if (f.IsInitOnly && f.FieldType.IsValueType) continue;
-						var v = f.GetValue(c);
-						var nv = Remap(v, map);
-						if (!ReferenceEquals(nv, v)) f.SetValue(c, nv);
-					}
-			}
+				if (kv.Value is Component c && !(c is Transform))
+					RemapFields(c, map, 0);
 		}
-		static object Remap(object v, Dictionary<Object, Object> map)
+		static void RemapFields(object c, Dictionary<Object, Object> map, int depth)
+		{
+			for (var t = c.GetType(); t != null && t != typeof(object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly && f.FieldType.IsValueType) continue;
+					bool serialized = (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly;
+					var v = f.GetValue(c);
+					var nv = Remap(v, map, serialized ? depth : -1);
+					if (!ReferenceEquals(nv, v)) f.SetValue(c, nv);
+				}
+		}
+		static readonly MethodInfo s_MemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+		// depth: how deep in serialized objects the value lies (the engine stops at 10); -1 for a field
+		// the engine does not serialize.
+		static object Remap(object v, Dictionary<Object, Object> map, int depth)
 		{
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : v;
 			if (v is Array a)
 			{
 				if (a.GetType().GetElementType().IsValueType) return a.Clone();
 				var na = (Array)a.Clone();
-				for (int i = 0; i < na.Length; i++) na.SetValue(Remap(na.GetValue(i), map), i);
+				for (int i = 0; i < na.Length; i++) na.SetValue(Remap(na.GetValue(i), map, depth), i);
 				return na;
 			}
 			if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
 			{
 				var nl = (IList)Activator.CreateInstance(v.GetType());
-				foreach (var e in l) nl.Add(Remap(e, map));
+				foreach (var e in l) nl.Add(Remap(e, map, depth));
 				return nl;
+			}
+			if (depth < 0 || depth >= 10 || v == null) return v;
+			if (v is Events.UnityEventBase ev) return ev.CopyPersistent(x => Remap(x, map, -1));
+			var type = v.GetType();
+			if (type.IsClass && type.IsSerializable && !(v is Delegate) && !type.Assembly.GetName().Name.StartsWith("System"))
+			{
+				var copy = s_MemberwiseClone.Invoke(v, null);
+				RemapFields(copy, map, depth + 1);
+				return copy;
 			}
 			return v;
 		}

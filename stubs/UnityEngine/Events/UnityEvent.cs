@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent; listeners added are really called.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -11,24 +12,46 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 
+	// Persistent listeners, as a scene or prefab holds them (UnityEditor.Events.UnityEventTools adds
+	// them): a target object, its method and the argument set with it (none: the event's own). They
+	// are serialized, so Instantiate copies them onto the copy's objects; listeners added at run time
+	// are not.
 	[Serializable]
 	public abstract class UnityEventBase
 	{
-		// No persistent (inspector) listeners exist: there are no scenes to hold them.
+		internal List<(Object target, MethodInfo method, object[] arguments)> m_PersistentCalls = new List<(Object, MethodInfo, object[])>();
+
+		// The copy that Instantiate makes: the persistent listeners, re-pointed by remap.
+		internal UnityEventBase CopyPersistent(Func<object, object> remap)
+		{
+			var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
+			foreach (var p in m_PersistentCalls)
+				copy.m_PersistentCalls.Add(((Object)remap(p.target), p.method, p.arguments == null ? null : Array.ConvertAll(p.arguments, a => remap(a))));
+			return copy;
+		}
+
+		// A persistent listener whose target was destroyed is skipped, as the engine does.
+		protected void CallPersistent(object[] eventArguments)
+		{
+			foreach (var p in m_PersistentCalls.ToArray())
+				if (p.target)
+					p.method.Invoke(p.target, BindingFlags.DoNotWrapExceptions, null, p.arguments ?? eventArguments, null);
+		}
 	}
 
-	// Listeners kept in order; Invoke calls a snapshot, so a listener may add or remove listeners.
+	// Listeners kept in order, persistent ones first; Invoke calls a snapshot, so a listener may add
+	// or remove listeners.
 	[Serializable]
 	public abstract class UnityEventBase<D> : UnityEventBase where D : Delegate
 	{
 		readonly List<D> m_calls = new List<D>();
 		public void AddListener(D call) { if (call != null) m_calls.Add(call); }
-		protected void Call(Action<D> invoke) { foreach (var c in m_calls.ToArray()) invoke(c); }
+		protected void Call(Action<D> invoke, params object[] arguments) { CallPersistent(arguments); foreach (var c in m_calls.ToArray()) invoke(c); }
 	}
 
 	[Serializable] public class UnityEvent : UnityEventBase<UnityAction> { public void Invoke() => Call(c => c()); }
-	[Serializable] public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>> { public void Invoke(T0 arg0) => Call(c => c(arg0)); }
-	[Serializable] public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>> { public void Invoke(T0 arg0, T1 arg1) => Call(c => c(arg0, arg1)); }
-	[Serializable] public class UnityEvent<T0, T1, T2> : UnityEventBase<UnityAction<T0, T1, T2>> { public void Invoke(T0 arg0, T1 arg1, T2 arg2) => Call(c => c(arg0, arg1, arg2)); }
-	[Serializable] public class UnityEvent<T0, T1, T2, T3> : UnityEventBase<UnityAction<T0, T1, T2, T3>> { public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) => Call(c => c(arg0, arg1, arg2, arg3)); }
+	[Serializable] public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>> { public void Invoke(T0 arg0) => Call(c => c(arg0), arg0); }
+	[Serializable] public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>> { public void Invoke(T0 arg0, T1 arg1) => Call(c => c(arg0, arg1), arg0, arg1); }
+	[Serializable] public class UnityEvent<T0, T1, T2> : UnityEventBase<UnityAction<T0, T1, T2>> { public void Invoke(T0 arg0, T1 arg1, T2 arg2) => Call(c => c(arg0, arg1, arg2), arg0, arg1, arg2); }
+	[Serializable] public class UnityEvent<T0, T1, T2, T3> : UnityEventBase<UnityAction<T0, T1, T2, T3>> { public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) => Call(c => c(arg0, arg1, arg2, arg3), arg0, arg1, arg2, arg3); }
 }

@@ -1,0 +1,253 @@
+// The first scene's front-end menus: each a direct child of FEManager holding a CanvasGroup, named as
+// the scripts open it, with its script, only the fields that its code uses, and its buttons wired as
+// the scene wires them (persistent listeners on scene objects). Each is made inactive and gets its
+// fields before it wakes, as a scene's objects do; FEManager opens one at a time.
+using System;
+using UnityEditor.Events;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static partial class Program
+{
+    static readonly string[] s_menuLanguages = { "english", "french", "italian", "german", "spanish", "latam", "japanese", "koreana", "schinese", "schinese_ENGLISH", "tchinese", "polish", "russian" };
+
+    static void Menus(FEManager fe)
+    {
+        // Prefabs are assets, not scene objects: an inactive holder kept across scene loads.
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        UnityEngine.Object.DontDestroyOnLoad(prefabs);
+
+        fe.MainMenu = Menu(fe, "MainMenu");
+        fe.MainMenu.gameObject.AddComponent<MainMenu>();
+        CanvasGroup options = Menu(fe, "OptionsMenu");
+        CanvasGroup load = Menu(fe, "LoadGameMenu");
+        CanvasGroup credits = Menu(fe, "CreditsMenu");
+        fe.ExitGameMenu = Menu(fe, "ExitGameMenu");
+        Transform main = fe.MainMenu.transform;
+        // With one level available New Game starts it at once; the level selector is not needed.
+        MenuButton(main, "NewGame", fe.OnNewGame, null);
+        MenuButton(main, "LoadGame", fe.OpenMenu, load);
+        MenuButton(main, "Options", fe.OpenMenu, options);
+        MenuButton(main, "Credits", fe.OpenMenu, credits);
+        MenuButton(main, "Exit", fe.OpenMenu, fe.ExitGameMenu);
+
+        // Options and its pages.
+        options.gameObject.AddComponent<OptionsMenu>();
+        CanvasGroup audioMenu = Menu(fe, "OptionsAudioMenu");
+        CanvasGroup videoMenu = Menu(fe, "OptionsVideoMenu");
+        CanvasGroup gameplayMenu = Menu(fe, "OptionsGameplayMenu");
+        CanvasGroup languageMenu = Menu(fe, "OptionsLanguageMenu");
+        CanvasGroup resetGameMenu = Menu(fe, "OptionsResetGameMenu");
+        MenuButton(options.transform, "Audio", fe.OpenMenu, audioMenu);
+        MenuButton(options.transform, "Video", fe.OpenMenu, videoMenu);
+        MenuButton(options.transform, "Gameplay", fe.OpenMenu, gameplayMenu);
+        MenuButton(options.transform, "Language", fe.OpenMenu, languageMenu);
+        MenuButton(options.transform, "Controls", fe.OpenControlsMenu);
+        MenuButton(options.transform, "ResetGame", fe.OpenMenu, resetGameMenu);
+        MenuNav(options, MenuButton(options.transform, "Back", fe.OpenMenu, fe.MainMenu));
+
+        Transform t = audioMenu.transform;
+        OptionsAudioMenu audio = audioMenu.gameObject.AddComponent<OptionsAudioMenu>();
+        audio.m_audio = fe.GetComponent<AudioUI>();
+        audio.m_masterVolumeSlider = MenuSlider(t, "MasterVolume");
+        audio.m_musicVolumeSlider = MenuSlider(t, "MusicVolume");
+        audio.m_sfxVolumeSlider = MenuSlider(t, "SfxVolume");
+        audio.m_alliesVolumeSlider = MenuSlider(t, "AlliesVolume");
+        audio.m_briefingVolumeSlider = MenuSlider(t, "BriefingVolume");
+        UnityEventTools.AddObjectPersistentListener<Slider>(audio.m_masterVolumeSlider.onValueChanged, audio.OnMasterVolumeChanged, audio.m_masterVolumeSlider);
+        UnityEventTools.AddObjectPersistentListener<Slider>(audio.m_musicVolumeSlider.onValueChanged, audio.OnMusicVolumeChanged, audio.m_musicVolumeSlider);
+        audio.m_subtitlesEnum = MenuEnum(t, "Subtitles", "SetSubtitleVisibility");
+        MenuButton(t, "Apply", audio.OnApplyPressed);
+        MenuButton(t, "Reset", audio.OnResetPressed);
+        MenuNav(audioMenu, MenuButton(t, "Back", audio.OnBackPressed));
+
+        t = videoMenu.transform;
+        OptionsVideoMenu video = videoMenu.gameObject.AddComponent<OptionsVideoMenu>();
+        video.m_resolutionEnum = MenuEnum(t, "Resolution", "");
+        video.m_qualityEnum = MenuEnum(t, "Quality", "");
+        video.m_antiAliasEnum = MenuEnum(t, "AntiAlias", "");
+        video.m_fullScreenEnum = MenuEnum(t, "FullScreen", "");
+        video.m_refreshRateEnum = MenuEnum(t, "RefreshRate", "");
+        MenuButton(t, "Apply", video.OnApplyPressed);
+        MenuButton(t, "Reset", video.OnResetPressed);
+        MenuNav(videoMenu, MenuButton(t, "Back", fe.OpenMenu, options));
+
+        t = gameplayMenu.transform;
+        OptionsGameplayMenu gameplay = gameplayMenu.gameObject.AddComponent<OptionsGameplayMenu>();
+        gameplay.m_scrollSpeedSlider = MenuSlider(t, "ScrollSpeed");
+        gameplay.m_viewconeStrengthSlider = MenuSlider(t, "ViewconeStrength");
+        gameplay.m_outlineStrengthSlider = MenuSlider(t, "OutlineStrength");
+        gameplay.m_difficultyEnum = MenuEnum(t, "Difficulty", "");
+        gameplay.m_vibrationEnum = MenuEnum(t, "Vibration", "");
+        gameplay.m_saveReminderEnum = MenuEnum(t, "SaveReminder", "SetClockVisibility");
+        MenuButton(t, "Apply", gameplay.OnApplyPressed);
+        MenuButton(t, "Reset", gameplay.OnResetPressed);
+        MenuNav(gameplayMenu, MenuButton(t, "Back", fe.OpenMenu, options));
+
+        // A toggle in one group for each language the game knows.
+        t = languageMenu.transform;
+        OptionsLanguageMenu language = languageMenu.gameObject.AddComponent<OptionsLanguageMenu>();
+        language.m_List = MenuChild(t, "List").AddComponent<RectTransform>();
+        ToggleGroup group = language.m_List.gameObject.AddComponent<ToggleGroup>();
+        foreach (string name in s_menuLanguages)
+        {
+            GameObject node = MenuChild(language.m_List, name);
+            node.AddComponent<Toggle>().group = group;
+            node.AddComponent<LanguageNode>().m_language = name;
+        }
+        MenuButton(t, "Apply", language.OnApplyPressed);
+        MenuButton(t, "Reset", language.OnResetPressed);
+        MenuNav(languageMenu, MenuButton(t, "Back", fe.OpenMenu, options));
+
+        t = resetGameMenu.transform;
+        MenuButton(t, "Yes", resetGameMenu.gameObject.AddComponent<OptionsResetGameMenu>().OnClickYesButton);
+        MenuNav(resetGameMenu, MenuButton(t, "No", fe.OpenMenu, options));
+
+        // Controls (keyboard): its rows come from the KeyBindManager's row prefab; the rebind prompt
+        // and the confirmations are menus of their own.
+        fe.KeyRebindMenu = Menu(fe, "OptionsControlsKeyboardMenu");
+        t = fe.KeyRebindMenu.transform;
+        OptionsControlsKeys keys = fe.KeyRebindMenu.gameObject.AddComponent<OptionsControlsKeys>();
+        keys.m_List = MenuChild(t, "List").transform;
+        keys.commonToggle = MenuChild(t, "Common").AddComponent<Toggle>();
+        keys.generalToggle = MenuChild(t, "General").AddComponent<Toggle>();
+        keys.characterToggle = MenuChild(t, "Character").AddComponent<Toggle>();
+        MenuButton(t, "Apply", keys.OnApplyPressed);
+        MenuButton(t, "Reset", keys.OnResetPressed);
+        MenuNav(fe.KeyRebindMenu, MenuButton(t, "Back", keys.OnBackPressed));
+        Menu(fe, "OptionsChangeKeyBind");
+        MenuConfirm(fe, "OptionsApplyKeyBind", keys.OnApplyConfirmed, "OptionsControlsKeyboardMenu");
+        MenuConfirm(fe, "OptionsBackKeyBind", keys.OnBackConfirmed, "OptionsControlsKeyboardMenu");
+        MenuConfirm(fe, "OptionsResetKeyBind", keys.OnResetConfirm, "OptionsControlsKeyboardMenu");
+
+        GameObject row = MenuChild(prefabs.transform, "KeyBindRow");
+        Button rowButton = row.AddComponent<Button>();
+        row.AddComponent<Animator>();
+        ChangeKeyBinds rowKeys = row.AddComponent<ChangeKeyBinds>();
+        rowKeys.keyBindText = MenuText(row.transform, "Key");
+        rowKeys.keyBindName = MenuText(row.transform, "Name");
+        UnityEventTools.AddPersistentListener(rowButton.onClick, rowKeys.ChangeKeyBind);
+        GameObject keyBinds = new GameObject("KeyBindManager");
+        keyBinds.SetActive(false);
+        keyBinds.AddComponent<KeyBindManager>().keyBindPrefab = row;
+        keyBinds.SetActive(true);
+
+        // Load game: its slots, the delete confirmation (a panel whose group ignores the list's, so it
+        // stays usable while the list is blocked) and the LoadLevel menu that a load opens.
+        t = load.transform;
+        LoadSaveMenu loadSave = load.gameObject.AddComponent<LoadSaveMenu>();
+        loadSave.m_slotAction = LoadSaveMenu.SlotAction.Load;
+        foreach (LoadSaveSlot.SlotType type in Enum.GetValues(typeof(LoadSaveSlot.SlotType)))
+            for (int i = 0; i < 3; i++)
+            {
+                LoadSaveSlot slot = MenuChild(t, type.ToString() + i).AddComponent<LoadSaveSlot>();
+                slot.m_slotManager = loadSave;
+                slot.m_slotType = type;
+                slot.m_slot = i;
+                slot.m_levelName = MenuText(slot.transform, "LevelName");
+                slot.m_saveDate = MenuText(slot.transform, "SaveDate");
+                slot.m_gameInfo = MenuText(slot.transform, "GameInfo");
+                slot.m_buttonDelete = MenuButton(slot.transform, "Delete", loadSave.Delete);
+                UnityEventTools.AddPersistentListener(slot.GetComponent<Button>().onClick, loadSave.Action);
+            }
+        GameObject delete = MenuChild(t, "DeleteGame");
+        delete.SetActive(false);
+        loadSave.m_DeleteMenu = delete.AddComponent<RectTransform>();
+        delete.AddComponent<CanvasGroup>().ignoreParentGroups = true;
+        MenuButton(delete.transform, "Yes", loadSave.ConfirmDelete);
+        MenuNav(delete.GetComponent<CanvasGroup>(), MenuButton(delete.transform, "No", loadSave.CloseDeleteMenu));
+        delete.AddComponent<DeleteGameMenu>();
+        MenuNav(load, MenuButton(t, "Back", fe.OpenMenu, fe.MainMenu));
+        Menu(fe, "LoadLevel").gameObject.AddComponent<LoadLevel>();
+
+        // Credits: a slot prefab of three texts (group, title, names) spawned under the scroll's
+        // content.
+        t = credits.transform;
+        credits.gameObject.AddComponent<CreditsMenu>();
+        Credits roll = credits.gameObject.AddComponent<Credits>();
+        roll.m_creditSlot = MenuChild(prefabs.transform, "CreditSlot");
+        foreach (string name in new[] { "Group", "Title", "Names" })
+            MenuText(roll.m_creditSlot.transform, name).gameObject.SetActive(false);
+        roll.scrollRect = MenuChild(t, "Scroll").AddComponent<ScrollRect>();
+        roll.spawnParent = MenuChild(roll.scrollRect.transform, "Content").transform;
+        roll.backButton = MenuButton(t, "Back", fe.OpenMenu, fe.MainMenu);
+        MenuNav(credits, roll.backButton);
+
+        t = fe.ExitGameMenu.transform;
+        MenuButton(t, "Yes", fe.ExitGameMenu.gameObject.AddComponent<ExitGameMenu>().onExitGame);
+        MenuNav(fe.ExitGameMenu, MenuButton(t, "No", fe.OpenMenu, fe.MainMenu));
+    }
+
+    static CanvasGroup Menu(FEManager fe, string name)
+    {
+        GameObject menu = new GameObject(name);
+        menu.SetActive(false);
+        menu.transform.SetParent(fe.transform, false);
+        return menu.AddComponent<CanvasGroup>();
+    }
+
+    // A confirmation: Yes calls yes, No (its back button) opens the menu named back.
+    static void MenuConfirm(FEManager fe, string name, UnityAction yes, string back)
+    {
+        CanvasGroup menu = Menu(fe, name);
+        MenuButton(menu.transform, "Yes", yes);
+        MenuNav(menu, MenuButton(menu.transform, "No", fe.OpenMenuByName, back));
+    }
+
+    static GameObject MenuChild(Transform parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent, false);
+        return child;
+    }
+
+    static Text MenuText(Transform parent, string name)
+    {
+        return MenuChild(parent, name).AddComponent<Text>();
+    }
+
+    static Button MenuButton(Transform parent, string name, UnityAction call)
+    {
+        Button button = MenuChild(parent, name).AddComponent<Button>();
+        UnityEventTools.AddPersistentListener(button.onClick, call);
+        return button;
+    }
+
+    static Button MenuButton(Transform parent, string name, UnityAction<CanvasGroup> call, CanvasGroup menu)
+    {
+        Button button = MenuChild(parent, name).AddComponent<Button>();
+        UnityEventTools.AddObjectPersistentListener(button.onClick, call, menu);
+        return button;
+    }
+
+    static Button MenuButton(Transform parent, string name, UnityAction<string> call, string menu)
+    {
+        Button button = MenuChild(parent, name).AddComponent<Button>();
+        UnityEventTools.AddStringPersistentListener(button.onClick, call, menu);
+        return button;
+    }
+
+    // A slider of 0 to 10, as the options pages read it.
+    static Slider MenuSlider(Transform parent, string name)
+    {
+        Slider slider = MenuChild(parent, name).AddComponent<Slider>();
+        slider.maxValue = 10;
+        return slider;
+    }
+
+    // An option row with its value text; method: GameDefaultPrefs' method that takes the shown value.
+    static OptionEnum MenuEnum(Transform parent, string name, string method)
+    {
+        OptionEnum option = MenuChild(parent, name).AddComponent<OptionEnum>();
+        option.m_valueTargetString = MenuText(option.transform, "Value");
+        option.defaultPrefsMethodToCall = method;
+        return option;
+    }
+
+    static void MenuNav(CanvasGroup menu, Button back)
+    {
+        menu.gameObject.AddComponent<NavigationScreen>().m_backButton = back.gameObject;
+    }
+}
