@@ -1,5 +1,6 @@
 // The start's part when SceneLoad loads the game scene (build index 1): the objects that scene
 // holds, each with the fields its script uses, its art blank placeholders.
+using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
@@ -26,11 +27,6 @@ public static partial class Program
         data.m_disableInViews = new LevelData.DisableBichoInViewEntry[0];
         Addressables.Register(level.name, level);
 
-        // The cursor (PrepareLevelLoading hides and shows it), with no cursor bitmaps.
-        GameObject cursor = Inactive("GameCursor");
-        cursor.AddComponent<GameCursor>().m_bitmaps = new GameCursor.BitmapLookup[0];
-        cursor.SetActive(true);
-
         // The map camera and the transforms it moves.
         GameObject camera = Inactive("MapCamera");
         MapCamera mapCamera = camera.AddComponent<MapCamera>();
@@ -48,11 +44,10 @@ public static partial class Program
         mapCamera.m_shadowRenderTextureCamera = Child(camera, "ShadowTextureCamera", true).AddComponent<Camera>();
         camera.SetActive(true);
 
-        // The key bindings the HUD reads (its Awake keeps the first one, across loads).
-        new GameObject("KeyBindManager").AddComponent<KeyBindManager>();
-
-        // The HUD root, its tooltip and the panels the game's code reads (the panels stay hidden).
-        GameObject hud = Inactive("HUD");
+        // The HUD prefab (an asset: kept under an inactive holder): its root, tooltip and the
+        // panels the game's code reads (the panels stay hidden).
+        GameObject prefabs = Inactive("LevelPrefabs");
+        GameObject hud = Child(prefabs, "HUD", true);
         HudComponents components = hud.AddComponent<HudComponents>();
         components.m_mainCanvas = hud.AddComponent<Canvas>();
         components.m_characterSelect = Child(hud, "CharacterSelect", false).AddComponent<HUD_CharacterSelect>();
@@ -73,7 +68,29 @@ public static partial class Program
         components.clockUI = Child(hud, "Clock", true);
         components.tooltip = Child(hud, "Tooltip", false).AddComponent<RectTransform>();
         hud.AddComponent<HUD_GameToUnity>().m_bottomRightPanel = components.m_bottomRight;
-        hud.SetActive(true);
+
+        // The game UI: its Start makes the HUD from the prefab; the loading screen's bar and texts
+        // and the game's menu screens (hidden).
+        GameObject ui = Inactive("GameUIManager");
+        GameUIManager manager = ui.AddComponent<GameUIManager>();
+        manager.m_hudPrefabDesktop = manager.m_hudPrefabConsole = hud;
+        manager.m_UICamera = Camera.main;
+        manager.skipButtons = new[] { Child(ui, "SkipConsole", false), Child(ui, "SkipDesktop", false) };
+        manager.levelName = Child(ui, "LevelName", true).AddComponent<TextMeshProUGUI>();
+        manager.subtitleText = Child(ui, "Subtitle", true).AddComponent<TextMeshProUGUI>();
+        manager.briefingText = Child(ui, "Briefing", true).AddComponent<TextMeshProUGUI>();
+        manager.background = Child(ui, "Background", true).AddComponent<RawImage>();
+        manager.loadingBar = Child(ui, "LoadingBar", true).AddComponent<Image>();
+        manager.sparkTransform = Child(ui, "Spark", true).AddComponent<RectTransform>();
+        manager.m_pauseMenu = Child(ui, "PauseMenu", false);
+        manager.m_missionCompletedMenu = Child(ui, "MissionCompleted", false);
+        manager.m_missionFailedMenu = Child(ui, "MissionFailed", false);
+        manager.m_missionInfoMenu = Child(ui, "MissionInfo", false);
+        manager.m_scoreMenu = Child(ui, "Score", false);
+        manager.m_notebook = Child(ui, "Notebook", false);
+        manager.m_bonusBook = Child(ui, "BonusBook", false);
+        manager.m_breadcrumb = Child(ui, "Breadcrumb", false);
+        ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their
         // art blank placeholders; the map manager with a constructor for each view (its
@@ -89,7 +106,7 @@ public static partial class Program
         entry.Views = new MapEntry.MapEntryView[VIEWS];
         entry.m_shadowTextures = new AssetReference[VIEWS];
         entry.m_lightingPrefabs = new AssetReference[VIEWS];
-        GameObject manager = Inactive("MapManager");
+        GameObject mapManager = Inactive("MapManager");
         ViewConstructor[] views = new ViewConstructor[VIEWS];
         for (int i = 0; i < VIEWS; i++)
         {
@@ -100,7 +117,7 @@ public static partial class Program
                 m_bitmapSizes = new Vector2Int(1024, 1024), m_tileSizes = Vector2Int.one, m_giro = 90 * i };
             entry.m_shadowTextures[i] = new AssetReference();
             entry.m_lightingPrefabs[i] = new AssetReference();
-            GameObject view = Child(manager, "View" + i, true);
+            GameObject view = Child(mapManager, "View" + i, true);
             views[i] = view.AddComponent<ViewConstructor>();
             views[i].m_view = i;
             views[i].m_BackgroundObject = Child(view, "Background", true);
@@ -110,8 +127,8 @@ public static partial class Program
             views[i].m_ShadowMasksObject = Child(view, "ShadowMasks", true);
         }
         maps.AddComponent<MapData>().m_maps = new[] { entry };
-        manager.AddComponent<MapManager>().m_views = views;
-        manager.SetActive(true);
+        mapManager.AddComponent<MapManager>().m_views = views;
+        mapManager.SetActive(true);
     }
 
     static GameObject Inactive(string name)
