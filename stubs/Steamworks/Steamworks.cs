@@ -1,6 +1,8 @@
 // Stand-in for Facepunch.Steamworks (namespaces Steamworks, Steamworks.Data): a sign-in service that is not rebuilt.
-// The client starts as a plain local stand-in: it owns nothing, sells nothing, and keeps achievements in memory.
+// The client starts as a plain local stand-in: it owns nothing, sells nothing, and keeps achievements in memory:
+// the app's achievement ids (ACHIEVEMENTS.TXT in the data folder, one a line), locked until the game triggers one.
 using System.Collections.Generic;
+using System.IO;
 using Steamworks.Data;
 
 namespace Steamworks
@@ -12,6 +14,11 @@ namespace Steamworks
 		public static void Init(uint appid, bool asyncCallbacks = true)
 		{
 			s_running = true;
+			string ids = Path.Combine(UnityEngine.Application.streamingAssetsPath, "ACHIEVEMENTS.TXT");
+			if (File.Exists(ids))
+				foreach (string id in File.ReadAllLines(ids))
+					if (id != "")
+						SteamUserStats.s_achievements.TryAdd(id, false);
 		}
 
 		public static void RunCallbacks()
@@ -27,8 +34,7 @@ namespace Steamworks
 
 	public static class SteamUserStats
 	{
-		// Achievement states by identifier. The service defines no achievements here, so the list
-		// holds only those triggered on this run.
+		// Achievement states by identifier: the app's achievements, which Init reads.
 		internal static readonly Dictionary<string, bool> s_achievements = new Dictionary<string, bool>();
 
 		public static IEnumerable<Achievement> Achievements
@@ -79,7 +85,7 @@ namespace Steamworks.Data
 
 		public bool Trigger(bool apply = true)
 		{
-			if (Value == null)
+			if (Value == null || !SteamUserStats.s_achievements.ContainsKey(Value))
 				return false;
 			SteamUserStats.s_achievements[Value] = true;
 			return true;
