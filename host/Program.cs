@@ -1,5 +1,5 @@
 // The start: does the engine's part of starting the game, as the first scene would, and no more.
-// Usage: Host <data folder (streamingAssetsPath, holds BASE.PCK)> [persistentDataPath] [frames]
+// Usage: Host <data folder (streamingAssetsPath, holds BASE.PCK)> [persistentDataPath] [frames] [--input FILE]
 using System;
 using System.IO;
 using UnityEngine;
@@ -14,8 +14,9 @@ public static partial class Program
             return 2;
         }
         int frames = args.Length > 2 ? int.Parse(args[2]) : 60;
+        string input = args.Length > 4 && args[3] == "--input" ? args[4] : null;
         Start(args[0], args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "game-persistent"));
-        EngineLoop.RunFrames(frames);
+        Run(frames, input);
         return 0;
     }
 
@@ -25,6 +26,7 @@ public static partial class Program
         Application.streamingAssetsPath = Path.GetFullPath(data);
         Application.persistentDataPath = Path.GetFullPath(persistent);
         Directory.CreateDirectory(Application.persistentDataPath);
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += LevelScene;
 
         // The first scene's camera and game object (its default preferences, then the game itself).
         GameObject camera = new GameObject("Main Camera");
@@ -34,10 +36,11 @@ public static partial class Program
         game.AddComponent<GameDefaultPrefs>();
         game.AddComponent<OriginalGame>();
         FrontEnd();
+        InputObjects();
     }
 
     // The first scene's front end: the objects its MonoBehaviours look up, with the components
-    // their code needs, and the FEManager's menus (direct children holding a CanvasGroup).
+    // their code needs, and the FEManager's menus (host/Menus.cs).
     public static void FrontEnd()
     {
         new GameObject("CommonPersistent").AddComponent<CommonPersistent>();
@@ -47,16 +50,6 @@ public static partial class Program
         new GameObject("FEManagerIntro").AddComponent<FEManagerIntro>();
         GameObject fe = new GameObject("FEManager");
         fe.AddComponent<AudioUI>();
-        FEManager manager = fe.AddComponent<FEManager>();
-        manager.MainMenu = Menu(fe, "MainMenu");
-        manager.MainMenu.gameObject.AddComponent<MainMenu>();
-        manager.ExitGameMenu = Menu(fe, "ExitGameMenu");
-    }
-
-    static CanvasGroup Menu(GameObject fe, string name)
-    {
-        GameObject menu = new GameObject(name);
-        menu.transform.SetParent(fe.transform, false);
-        return menu.AddComponent<CanvasGroup>();
+        Menus(fe.AddComponent<FEManager>());
     }
 }
