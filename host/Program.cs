@@ -37,6 +37,7 @@ public static partial class Program
         game.AddComponent<OriginalGame>();
         FrontEnd();
         InputObjects();
+        IntroVideo();
     }
 
     // The first scene's front end: the objects its MonoBehaviours look up, with the components

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Video: VideoPlayer and VideoClip. State only: nothing is decoded or shown, so a video ends once its clip's length has gone by.
+// In place of the picture, the log tells when a video starts and when it ends or is stopped.
 namespace UnityEngine.Video
 {
 	public enum VideoSource { VideoClip, Url }
@@ -55,10 +56,16 @@ namespace UnityEngine.Video
 			m_playing = true; m_paused = false;
 			if (s_ticker == null) { var go = new GameObject("VideoPlayer ticker") { hideFlags = HideFlags.HideAndDontSave }; Object.DontDestroyOnLoad(go); s_ticker = go.AddComponent<Ticker>(); }
 			if (!s_playing.Contains(this)) s_playing.Add(this);
+			Show("plays, " + length + " s");
 			started?.Invoke(this);
 		}
 		public void Pause() { if (m_playing) m_paused = true; }
-		public void Stop() { m_playing = false; m_paused = false; m_prepared = false; time = 0; }
+		public void Stop()
+		{
+			if (m_playing) Show("stopped at " + time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " s");
+			m_playing = false; m_paused = false; m_prepared = false; time = 0;
+		}
+		void Show(string what) => Debug.Log("[VIDEOPLAYER] " + (source == VideoSource.VideoClip ? clip?.name : url) + " " + what);
 
 		// A hidden behaviour that the frame loop updates, to move playing videos on.
 		sealed class Ticker : MonoBehaviour { void Update() => Tick(); }
@@ -74,7 +81,7 @@ namespace UnityEngine.Video
 				v.time += Time.deltaTime * v.playbackSpeed;
 				if (v.time >= v.length)
 				{
-					if (v.isLooping) v.time = 0; else { v.m_playing = false; v.time = 0; s_playing.Remove(v); }
+					if (v.isLooping) v.time = 0; else { v.Show("ends"); v.m_playing = false; v.time = 0; s_playing.Remove(v); }
 					v.loopPointReached?.Invoke(v);
 				}
 			}
