@@ -222,7 +222,8 @@ public class CComporUsuario : CCompor
 
 	/// <summary>
 	/// One tick: death first, then (while alive) the script or the active action, the managers, the
-	/// pending activation and the dramatic window timer; the ally info is rebuilt last.
+	/// pending activation and the meters; then the dramatic window timer, and the ally info is rebuilt
+	/// last.
 	/// </summary>
 	public override void Run()
 	{
@@ -241,6 +242,7 @@ public class CComporUsuario : CCompor
 			m_pGestorAnim.Run();
 			m_pGMov.Run();
 			RunActivacionPendiente();
+			RunMedidores();
 		}
 		if (m_bEstoySiendoHerido && GetEstadoMuerte() == TEstadoMuerte.ST_MUERTE_CUMPLIDO)
 			m_bEstoySiendoHerido = false;
@@ -249,7 +251,9 @@ public class CComporUsuario : CCompor
 	}
 
 	/// <summary>
-	/// Orders go to the action list; impacts to death and every action; the rest to the active one.
+	/// Orders go to the action list; an impact to the active action (with none, straight to death);
+	/// the rest to death and the active action, and one the active action does not answer may start
+	/// an inactive one.
 	/// </summary>
 	public override void RecibeMensaje(int iMensaje, System.Object objParam)
 	{
@@ -268,15 +272,15 @@ public class CComporUsuario : CCompor
 				break;
 			case TMensaje.MSG_ERES_IMPACTADO:
 				m_bEstoySiendoHerido = true;
-				for (LinkedListNode<CAcUsuario> pNode = m_ListaAcUsuario.realList.First; pNode != null; pNode = pNode.Next)
-				{
-					pNode.Value.RecibeMensaje(iMensaje, objParam);
-				}
+				if (CompruebaHayAUActiva())
+					m_pAUActiva.RecibeMensaje(iMensaje, objParam);
+				else
+					RecibidoImpacto((TMsgImpacto)objParam);
 				break;
 			default:
 				m_pMuerte.RecibeMensaje(iMensaje, objParam);
-				if (m_pAUActiva != null)
-					m_pAUActiva.RecibeMensaje(iMensaje, objParam);
+				if (!(m_pAUActiva != null && m_pAUActiva.RecibeMensaje(iMensaje, objParam)) && m_pMuerte.GetSalud() != CMuerte.TEstadoSalud.STS_MUERTO)
+					IniciaActivacionPorMensaje(iMensaje, objParam);
 				break;
 		}
 	}
@@ -343,6 +347,35 @@ public class CComporUsuario : CCompor
 		m_pAUActiva.IniciaActivacionPorOrdenUsuario(pOrden);
 	}
 
+	/// <summary>
+	/// Offers the message to each inactive action (arrest, diving, hiding, suit, climbing, vehicles,
+	/// ladders start this way); the first that becomes active takes over, and the active one, if it
+	/// may be switched off, is asked to stop.
+	/// </summary>
+	private void IniciaActivacionPorMensaje(int iMensaje, System.Object objParam)
+	{
+		if (CompruebaHayAUActiva() && !m_pAUActiva.CompruebaPuedesSerDesactivada())
+			return;
+		for (LinkedListNode<CAcUsuario> pNode = m_ListaAcUsuario.realList.First; pNode != null; pNode = pNode.Next)
+		{
+			CAcUsuario pAcUsuario = pNode.Value;
+			if (pAcUsuario.CompruebaEstasActiva())
+				continue;
+			pAcUsuario.IniciaActivacionPorMensaje(iMensaje, objParam);
+			if (pAcUsuario.CompruebaEstasActiva())
+			{
+				if (CompruebaHayAUActiva())
+				{
+					m_pAUProximaActivacion = pAcUsuario;
+					m_pAUActiva.IniciaDesactivacion(TMotivoDesactivacion.ACTIVACION_DE_OTRA_ACCION);
+					m_pAUProximaActivacion = null;
+				}
+				m_pAUActiva = pAcUsuario;
+				return;
+			}
+		}
+	}
+
 	public IdAU.Val GetIdAUProximaActivacion()
 	{
 		return (m_pAUProximaActivacion != null) ? m_pAUProximaActivacion.GetId() : IdAU.Val.ID_AU_NULO;
@@ -366,9 +399,25 @@ public class CComporUsuario : CCompor
 	//---------------------------------------------------------------------------
 	// Info aliado
 	//---------------------------------------------------------------------------
+	/// <summary>
+	/// Rebuilt each tick but for the meters, which run on (RunMedidores); moving, looking through a
+	/// window and being hit are set from the managers as the allies set them.
+	/// </summary>
 	private void ActualizaInfoAliado()
 	{
+		float nOxigeno = m_InfoAliado.nOxigeno;
+		float nEsfuerzo = m_InfoAliado.nEsfuerzo;
+		float nResistenciaFrio = m_InfoAliado.nResistenciaFrio;
 		m_InfoAliado.RellenaValoresPorDefecto();
+		m_InfoAliado.nOxigeno = nOxigeno;
+		m_InfoAliado.nEsfuerzo = nEsfuerzo;
+		m_InfoAliado.nResistenciaFrio = nResistenciaFrio;
+		if (m_pGMov.GetEstadoAunqueHayaSidoParado() == CGestorMovimiento.TEstadoEjec.STE_EJECUTANDO)
+			m_InfoAliado.FlagsGenerales.Set(TInfoAliado.FL_EN_MOVIMIENTO);
+		if (m_pBicho.CompruebaEstaMirandoPorVentana())
+			m_InfoAliado.FlagsGenerales.Set(TInfoAliado.FL_ASOMADO_A_VENTANA);
+		if (m_bEstoySiendoHerido)
+			m_InfoAliado.FlagsGenerales2.Set(TInfoAliado.FL_ESTOY_SIENDO_HERIDO);
 		m_InfoAliado.pDuenoWhisky = m_pDuenoWhisky;
 		m_InfoAliado.uNumBombasAct = m_InfoAliado.ListaBombasAct.Cuenta();
 		if (m_pTrajePuesto != null)
@@ -390,6 +439,64 @@ public class CComporUsuario : CCompor
 		if (pBicho.GetVidaActual() <= 0)
 			return TEstadoSalud.INERTE;
 		return (pBicho.GetPorcentajeVida() < 50.0f) ? TEstadoSalud.DEBIL : TEstadoSalud.NORMAL;
+	}
+
+	/// <summary>
+	/// Oxygen runs out while diving, effort while hanging or climbing, cold resistance in a cold
+	/// scenario without the snow suit: each over the commando's capacity in ticks (TablaInfo) on the
+	/// MAX_* scale, and is full again at rest; a capacity under 0 never runs out. Out of oxygen or
+	/// cold, a drowning or freezing hit lands each time the last hit is over; running out of effort
+	/// is told to the active action.
+	/// </summary>
+	private void RunMedidores()
+	{
+		m_InfoAliado.nOxigeno = RunMedidor(m_InfoAliado.nOxigeno, DefineConstants.MAX_OXIGENO, TablaInfo.FindCantidadOxigenoPorBicho(m_pBicho), m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_BUCEANDO);
+		bool bFrio = Globals.g_pMundo.GetDescEscenario(m_pBicho.m_nEscenario).EsFrio() && !m_FlagsUsuario.IsSet(TFlagsUsuario.Val.FU_TRAJE_NIEVE_PUESTO);
+		m_InfoAliado.nResistenciaFrio = RunMedidor(m_InfoAliado.nResistenciaFrio, DefineConstants.MAX_RESISTENCIAFRIO, TablaInfo.FindCantidadResistenciaFrioPorBicho(m_pBicho), bFrio);
+		bool bTeniaEsfuerzo = m_InfoAliado.nEsfuerzo > 0;
+		m_InfoAliado.nEsfuerzo = RunMedidor(m_InfoAliado.nEsfuerzo, DefineConstants.MAX_ESFUERZO, TablaInfo.FindCantidadEsfuerzoPorBicho(m_pBicho), EstadoFisicoGastaEsfuerzo());
+		if (bTeniaEsfuerzo && m_InfoAliado.nEsfuerzo == 0 && CompruebaHayAUActiva())
+			m_pAUActiva.RecibeMensaje((int)TMensaje.MSG_ESFUERZO_AGOTADO, null);
+		if (!m_bEstoySiendoHerido && m_InfoAliado.nOxigeno == 0)
+			ImpactoPropio(CImpacto.TTipoImpacto.AHOGO);
+		else if (!m_bEstoySiendoHerido && m_InfoAliado.nResistenciaFrio == 0)
+			ImpactoPropio(CImpacto.TTipoImpacto.CONGELACION);
+	}
+
+	private static float RunMedidor(float fValor, float fMax, float fCapacidad, bool bGasta)
+	{
+		if (!bGasta || fCapacidad < 0)
+			return fMax;
+		return Math.Max(0.0f, fValor - fMax / fCapacidad);
+	}
+
+	// Hanging or climbing: the states the exhausted actions drop from
+	private bool EstadoFisicoGastaEsfuerzo()
+	{
+		switch (m_pBicho.GetEstadoFisico())
+		{
+			case CBicho.TEstadoFisico.FST_ESCALANDO:
+			case CBicho.TEstadoFisico.FST_ESCALANDO_MURO:
+			case CBicho.TEstadoFisico.FST_TREPANDO:
+			case CBicho.TEstadoFisico.FST_PASANDO_CABLE:
+			case CBicho.TEstadoFisico.FST_ENFACHADA:
+			case CBicho.TEstadoFisico.FST_CAMBIANDO_DE_FACHADA:
+			case CBicho.TEstadoFisico.FST_ESCALANDO_GANCHO:
+			case CBicho.TEstadoFisico.FST_SUJETANDO_GANCHO:
+				return true;
+		}
+		return false;
+	}
+
+	private void ImpactoPropio(CImpacto.TTipoImpacto TipoImpacto)
+	{
+		CImpacto pImpacto = new CImpacto();
+		pImpacto.Set(TipoImpacto);
+		TMsgImpacto Msg = new TMsgImpacto();
+		Msg.pBicho = m_pBicho;
+		Msg.DescPosOrigen.CopyFrom(m_pBicho.m_DescPos);
+		Msg.pImpacto = pImpacto;
+		m_pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, Msg);
 	}
 
 	/// <summary>
@@ -852,23 +959,43 @@ public class CComporUsuario : CCompor
 	// Grabar / cargar
 	//---------------------------------------------------------------------------
 	/// <summary>
-	/// Read and write order must match. Actions are saved by registry name with their own data.
+	/// Read and write order must match. A load builds this behaviour without Init (CCompor.sav_registro),
+	/// so the managers are created as they are read, the actions are saved as a count and then each
+	/// registry name with its own data and rebuilt from the name, and the links Attach made are made
+	/// again.
 	/// </summary>
 	public override int Serialise(ISavRW _pRW)
 	{
 		base.Serialise(_pRW);
 		if (!m_bOk)
 			return 0;
-		m_pMuerte.Serialise(_pRW);
-		m_pGestorAnim.Serialise(_pRW);
-		m_pGMov.Serialise(_pRW);
-		m_pGDisparo.Serialise(_pRW);
+		_pRW.savSerialiseInstance<CMuerte>(ref m_pMuerte);
+		_pRW.savSerialiseInstance<CGestorAnimPeaton>(ref m_pGestorAnim);
+		_pRW.savSerialiseInstance<CGestorMovimiento>(ref m_pGMov);
+		_pRW.savSerialiseInstance<CGestorDisparadorAliado>(ref m_pGDisparo);
 		m_pGDisparo.SavEx(_pRW, this);
-		m_pUsuarioScript.Serialise(_pRW);
+		_pRW.savSerialiseInstance<CUsuarioScript>(ref m_pUsuarioScript);
 		m_InfoAliado.Serialise(_pRW);
-		for (LinkedListNode<CAcUsuario> pNode = m_ListaAcUsuario.realList.First; pNode != null; pNode = pNode.Next)
+		uint uNumAcUsuario = _pRW.savType(m_ListaAcUsuario.Cuenta());
+		if (_pRW.IsWriting())
 		{
-			pNode.Value.SavEx(_pRW, this);
+			for (LinkedListNode<CAcUsuario> pNode = m_ListaAcUsuario.realList.First; pNode != null; pNode = pNode.Next)
+			{
+				_pRW.savType(CAcUsuario.RegistroName(pNode.Value));
+				pNode.Value.SavEx(_pRW, this);
+			}
+		}
+		else
+		{
+			for (uint i = 0; i < uNumAcUsuario; i++)
+			{
+				CAcUsuario pAcUsuario = CAcUsuario.RegistroCreate(_pRW.savType(""));
+				pAcUsuario.SavEx(_pRW, this);
+				InsertaAcUsuario(pAcUsuario);
+			}
+			m_pMuerte.LigaGestorMovimiento(m_pGMov);
+			m_pUsuarioScript.Attach(m_pBicho, this);
+			m_pBicho.SetInfoAliado(m_InfoAliado);
 		}
 		uint uActiva = IndiceAcUsuario(m_pAUActiva);
 		uActiva = _pRW.savType(uActiva);
@@ -921,6 +1048,9 @@ public class CComporUsuario : CCompor
 		m_pAUProximaActivacion = null;
 		m_pOrdenProximaActivacion = null;
 		m_InfoAliado.RellenaValoresPorDefecto();
+		m_InfoAliado.nOxigeno = DefineConstants.MAX_OXIGENO;
+		m_InfoAliado.nEsfuerzo = DefineConstants.MAX_ESFUERZO;
+		m_InfoAliado.nResistenciaFrio = DefineConstants.MAX_RESISTENCIAFRIO;
 		m_FlagsUsuario.ClearAll();
 		m_pBichoDistraido = null;
 		m_pBichoInterrogado = null;
