@@ -39,4 +39,15 @@ public class ComporUsuarioTests
 		leido.RecibeMensaje((int)TMensaje.MSG_PATRULLA_ESTAS_DETENIDO, new CEntePatrulla());
 		Assert.Equal(IdAU.Val.ID_AU_DETENIDO, leido.GetActiveAUScript().GetId());
 	}
+
+	[Fact]
+	public void AHitOnAnIdleCommandoGoesToDeathAloneNotToEachIdleAction()
+	{
+		CBicho bicho = new CBicho();
+		CComporUsuario compor = Commando(bicho);
+		CImpacto impacto = new CImpacto();
+		impacto.Set(CImpacto.TTipoImpacto.RIFLE);
+		compor.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, new TMsgImpacto { pImpacto = impacto });
+		Assert.True(bicho.EstaMuertoOMuriendo());
+	}
 }
