@@ -237,12 +237,15 @@ public static partial class Program
         return slider;
     }
 
-    // An option row with its value text; method: GameDefaultPrefs' method that takes the shown value.
+    // An option row with its value text and its arrows; method: GameDefaultPrefs' method that takes
+    // the shown value.
     static OptionEnum MenuEnum(Transform parent, string name, string method)
     {
         OptionEnum option = MenuChild(parent, name).AddComponent<OptionEnum>();
         option.m_valueTargetString = MenuText(option.transform, "Value");
         option.defaultPrefsMethodToCall = method;
+        MenuButton(option.transform, "Previous", option.OnDecreaseEnum);
+        MenuButton(option.transform, "Next", option.OnIncreaseEnum);
         return option;
     }
 
