@@ -1,18 +1,26 @@
 // The front-end menus' jobs, through the start with the player's input: clicks on the menus'
-// objects and keys, across a restart where a job keeps something.
+// objects and keys, once the intro movies have ended, across a restart where a job keeps something.
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class MenuTests
 {
-	const string Options = "10 click FEManager/MainMenu/Options\n";
+	const int MainMenuShown = 320;
+
+	// Runs the start with one event every 10 frames from when the main menu shows.
+	static string Run(string persistent, params string[] events)
+	{
+		string input = string.Concat(events.Select((e, i) => (MainMenuShown + 10 * i) + " " + e + "\n"));
+		return HostRun.Run(MainMenuShown + 10 * events.Length + 10, input, persistent);
+	}
 
 	[Fact]
 	public void AResolutionAppliedOnTheVideoPageIsInForceAfterARestart()
 	{
 		string persistent = HostRun.NewPersistentFolder();
-		HostRun.Run(50, Options + "20 click FEManager/OptionsMenu/Video\n30 click FEManager/OptionsVideoMenu/Resolution/Previous\n40 click FEManager/OptionsVideoMenu/Apply\n", persistent);
+		Run(persistent, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Video", "click FEManager/OptionsVideoMenu/Resolution/Previous", "click FEManager/OptionsVideoMenu/Apply");
 		Assert.Contains("Set resolution = w:1600  - h:900", HostRun.Run(5, null, persistent));
 	}
 
@@ -20,10 +28,9 @@ public class MenuTests
 	public void AKeyReboundAndAppliedIsStillBoundAfterARestart()
 	{
 		string persistent = HostRun.NewPersistentFolder();
-		string controls = Options + "20 click FEManager/OptionsMenu/Controls\n";
-		HostRun.Run(70, controls + "30 click FEManager/OptionsControlsKeyboardMenu/List/JVK_BOTON_DISFRAZSOLDADO\n40 key Minus\n50 click FEManager/OptionsControlsKeyboardMenu/Apply\n60 click FEManager/OptionsApplyKeyBind/Yes\n", persistent);
+		Run(persistent, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Controls", "click FEManager/OptionsControlsKeyboardMenu/List/JVK_BOTON_DISFRAZSOLDADO", "key Minus", "click FEManager/OptionsControlsKeyboardMenu/Apply", "click FEManager/OptionsApplyKeyBind/Yes");
 		// After the restart, Apply saves the bindings in force.
-		HostRun.Run(40, controls + "30 click FEManager/OptionsControlsKeyboardMenu/Apply\n", persistent);
+		Run(persistent, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Controls", "click FEManager/OptionsControlsKeyboardMenu/Apply");
 		string tests = Application.persistentDataPath;
 		Application.persistentDataPath = persistent;
 		KeyBindActions saved = null;
@@ -45,7 +52,7 @@ public class MenuTests
 		string persistent = HostRun.NewPersistentFolder();
 		Directory.CreateDirectory(persistent);
 		File.Move(UnitySaveData.GetUnityName(name), Path.Combine(persistent, name));
-		string log = HostRun.Run(40, "10 click FEManager/MainMenu/LoadGame\n20 click FEManager/LoadGameMenu/Normal0/Delete\n30 click FEManager/LoadGameMenu/DeleteGame/Yes\n", persistent);
+		string log = Run(persistent, "click FEManager/MainMenu/LoadGame", "click FEManager/LoadGameMenu/Normal0/Delete", "click FEManager/LoadGameMenu/DeleteGame/Yes");
 		Assert.Contains("Populate slot --> 0 (Normal) - " + name, log);
 		Assert.Contains("Populate slot --> 0 (Normal) Empty", log);
 		Assert.False(File.Exists(Path.Combine(persistent, name)));
@@ -54,7 +61,7 @@ public class MenuTests
 	[Fact]
 	public void YesOnTheExitMenuQuitsTheGame()
 	{
-		string log = HostRun.Run(40, "10 click FEManager/MainMenu/Exit\n20 click FEManager/ExitGameMenu/Yes\n30 key Escape\n");
+		string log = Run(null, "click FEManager/MainMenu/Exit", "click FEManager/ExitGameMenu/Yes", "key Escape");
 		string exit = "[FEMANAGER] Enable new menu --> ExitGameMenu";
 		Assert.Contains(exit, log);
 		Assert.DoesNotContain("Enable new menu --> MainMenu", log.Substring(log.IndexOf(exit)));
