@@ -90,6 +90,7 @@ public static partial class Program
         manager.m_notebook = Child(ui, "Notebook", false);
         manager.m_bonusBook = Child(ui, "BonusBook", false);
         manager.m_breadcrumb = Child(ui, "Breadcrumb", false);
+        EndScene(manager);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their
