@@ -16,6 +16,11 @@ public static partial class Program
             return;
         string dir = LevelSelect.s_mapFolder, mission = LevelSelect.s_mapMission;
 
+        // The scene's camera, event system and input manager (the first scene's went with it).
+        SceneCamera();
+        SceneEventSystem();
+        new GameObject("InputManager").AddComponent<InputManager>();
+
         // The level prefab that OriginalGame.LoadAssets loads: a placeholder holding its LevelData.
         GameObject level = new GameObject(dir + "_" + mission + ".level");
         level.SetActive(false);
@@ -90,6 +95,7 @@ public static partial class Program
         manager.m_notebook = Child(ui, "Notebook", false);
         manager.m_bonusBook = Child(ui, "BonusBook", false);
         manager.m_breadcrumb = Child(ui, "Breadcrumb", false);
+        PauseScene(manager, components);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their

@@ -27,11 +27,16 @@ public static partial class Program
         Application.persistentDataPath = Path.GetFullPath(persistent);
         Directory.CreateDirectory(Application.persistentDataPath);
         UnityEngine.SceneManagement.SceneManager.sceneLoaded += LevelScene;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => { if (scene.buildIndex == 0) FirstScene(); };
+        FirstScene();
+    }
 
-        // The first scene's camera and game object (its default preferences, then the game itself).
-        GameObject camera = new GameObject("Main Camera");
-        camera.tag = "MainCamera";
-        camera.AddComponent<Camera>();
+    // What the first scene holds; made again when a return to the main menu loads it again (the
+    // objects kept across loads then find their first copy and remove themselves).
+    static void FirstScene()
+    {
+        // The scene's camera and game object (its default preferences, then the game itself).
+        SceneCamera();
         GameObject game = new GameObject("OriginalGame");
         game.AddComponent<GameDefaultPrefs>();
         game.AddComponent<OriginalGame>();
@@ -40,14 +45,27 @@ public static partial class Program
         IntroVideo();
     }
 
+    // A scene's main camera, and its event system with the game's input module.
+    static void SceneCamera()
+    {
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+    }
+
+    static void SceneEventSystem()
+    {
+        GameObject events = new GameObject("EventSystem");
+        events.AddComponent<UnityEngine.EventSystems.EventSystem>();
+        events.AddComponent<InputModuleOverride>();
+    }
+
     // The first scene's front end: the objects its MonoBehaviours look up, with the components
     // their code needs, and the FEManager's menus (host/Menus.cs).
     public static void FrontEnd()
     {
         new GameObject("CommonPersistent").AddComponent<CommonPersistent>();
-        GameObject events = new GameObject("EventSystem");
-        events.AddComponent<UnityEngine.EventSystems.EventSystem>();
-        events.AddComponent<InputModuleOverride>();
+        SceneEventSystem();
         new GameObject("FEManagerIntro").AddComponent<FEManagerIntro>();
         GameObject fe = new GameObject("FEManager");
         fe.AddComponent<AudioUI>();

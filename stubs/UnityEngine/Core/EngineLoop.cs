@@ -55,6 +55,7 @@ namespace UnityEngine
 			s_EndOfFrameSeq++;
 			ResumeCoroutines(true);
 			RunDestroys();
+			SceneManagement.SceneManager.CompleteLoads();
 			Input.EndFrame();
 		}
 

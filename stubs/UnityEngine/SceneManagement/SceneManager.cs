@@ -1,4 +1,7 @@
-// Stand-in for UnityEngine.SceneManagement: no scene files exist, so loading a scene only records it as active and raises the events callers wait on.
+// Stand-in for UnityEngine.SceneManagement: no scene files exist. A load completes at the end of the frame, as the
+// engine's does: a single load destroys the objects of the scene it replaces (all but those kept across loads), records
+// the new scene as active and raises the events callers wait on (the start makes what the scene holds on sceneLoaded).
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
 
@@ -34,22 +37,37 @@ namespace UnityEngine.SceneManagement
 
 		public static Scene GetActiveScene() => s_active;
 
-		static AsyncOperation Done() { var op = new AsyncOperation(); op.Finish(); return op; }
-		static void Load(string name, int buildIndex, LoadSceneMode mode)
+		static readonly List<(Scene scene, LoadSceneMode mode, AsyncOperation op)> s_pending = new List<(Scene, LoadSceneMode, AsyncOperation)>();
+
+		static AsyncOperation Load(string name, int buildIndex, LoadSceneMode mode)
 		{
-			var scene = new Scene { m_handle = s_nextHandle++, name = name, buildIndex = buildIndex };
-			if (mode == LoadSceneMode.Single)
+			var op = new AsyncOperation();
+			s_pending.Add((new Scene { m_handle = s_nextHandle++, name = name, buildIndex = buildIndex }, mode, op));
+			return op;
+		}
+
+		// Called by the frame loop at the end of each frame.
+		internal static void CompleteLoads()
+		{
+			while (s_pending.Count > 0)
 			{
-				var old = s_active;
-				s_active = scene;
-				sceneUnloaded?.Invoke(old);
-				activeSceneChanged?.Invoke(old, scene);
+				var (scene, mode, op) = s_pending[0];
+				s_pending.RemoveAt(0);
+				if (mode == LoadSceneMode.Single)
+				{
+					var old = s_active;
+					foreach (var go in old.GetRootGameObjects()) go.DestroyNow();
+					s_active = scene;
+					sceneUnloaded?.Invoke(old);
+					activeSceneChanged?.Invoke(old, scene);
+				}
+				sceneLoaded?.Invoke(scene, mode);
+				op.Finish();
 			}
-			sceneLoaded?.Invoke(scene, mode);
 		}
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneName, -1, mode);
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneBuildIndex.ToString(), sceneBuildIndex, mode);
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Load(sceneName, -1, mode); return Done(); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(sceneBuildIndex, mode); return Done(); }
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneName, -1, mode);
+		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneBuildIndex.ToString(), sceneBuildIndex, mode);
 	}
 }

@@ -1,0 +1,42 @@
+using System;
+using Xunit;
+
+// One run of the start through the jobs of the pause menu, in order: New Game once the intro has
+// ended; Escape opens the pause menu, Continue resumes (Escape opens it again); Restart, Yes
+// restarts TU01; Exit, Yes returns to the main menu.
+public class PauseTests
+{
+	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(950,
+		"330 click FEManager/MainMenu/NewGame\n" +
+		"500 key Escape\n540 click GameUIManager/PauseMenu/MainMenu/Continue\n560 key Escape\n" +
+		"600 click GameUIManager/PauseMenu/MainMenu/RestartMission\n620 click GameUIManager/PauseMenu/PauseRestartMissionMenu/Yes\n" +
+		"800 key Escape\n840 click GameUIManager/PauseMenu/MainMenu/ExitGame\n860 click GameUIManager/PauseMenu/PauseExitGameMenu/Yes\n"));
+
+	static int After(string line, int from)
+	{
+		int at = s_log.Value.IndexOf(line, from + 1, StringComparison.Ordinal);
+		Assert.True(at > from, "expected after " + from + ": " + line + "\n" + s_log.Value);
+		return at;
+	}
+
+	[Fact]
+	public void EscapeOpensThePauseMenuAndContinueReturnsToTheGame()
+	{
+		int opened = After("[PAUSE MANAGER] Open menu --> MainMenu", After("[GAMEUIMANAGER] --> ActivatePauseMenu", 0));
+		Assert.True(After("[GAMEUIMANAGER] --> ActivatePauseMenu", opened) < s_log.Value.IndexOf("[GAME] Restart game"));
+	}
+
+	[Fact]
+	public void RestartRestartsTheMission()
+	{
+		int restarted = After("MapManager.Start(): BaseName=TU01", After("[GAME] Restart game", 0));
+		After("[GAMEUIMANAGER] --> ActivatePauseMenu", After("Set loading state to: Nowt", restarted));
+	}
+
+	[Fact]
+	public void ExitReturnsToTheMainMenu()
+	{
+		After("[FEMANAGER] Enable new menu --> MainMenu", After("[SCENELOAD] loadFE.. end", After("[GAME] Quit game", 0)));
+		Assert.DoesNotContain("Exception", s_log.Value);
+	}
+}
