@@ -33,6 +33,7 @@ def grl(*names):
 files['DATA\\INTERFAZ\\TESTIGO.GRL'] = grl()
 files['DATA\\INTERFAZ\\CURMUNDO.GRL'] = grl()
 files['DATA\\INTERFAZ\\INFOPRISMATICOS.GRL'] = grl('FondoInfoPrismaticos', 'BarraVidaInfoPrismaticos')
+files['DATA\\ANIMS\\GRL\\SILUETAVOID.GRL'] = grl('SiluetaVoid')
 
 names = sorted(files)
 out = struct.pack('<i', len(names))

@@ -50,6 +50,13 @@ public static partial class Program
 		EngineLoop.Quit();
 	}
 
+	static void Show(string token)
+	{
+		CBicho bicho = Globals.g_pMundo.GetBichoPorToken(token);
+		TVector3 pos = bicho.GetPos();
+		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual());
+	}
+
 	// One line's event: what it sets at its frame (order 1) and what it lets go of the next (order 0).
 	static void InputEvent(int frame, string device, string what, List<(int, int, Action)> actions)
 	{
@@ -96,6 +103,10 @@ public static partial class Program
 					actions.Add((frame, 1, () => Input.SetButton(name, true)));
 					actions.Add((frame + 1, 0, () => Input.SetButton(name, false)));
 				}
+				break;
+			case "show":
+				// What the player sees of a character of the world: where it stands and its life.
+				actions.Add((frame, 1, () => Show(a[0])));
 				break;
 			default:
 				throw new InvalidDataException("input file: unknown device '" + device + "' at frame " + frame);

@@ -73,6 +73,7 @@ public static partial class Program
         components.clockUI = Child(hud, "Clock", true);
         components.tooltip = Child(hud, "Tooltip", false).AddComponent<RectTransform>();
         hud.AddComponent<HUD_GameToUnity>().m_bottomRightPanel = components.m_bottomRight;
+        PlayHud(components);
 
         // The game UI: its Start makes the HUD from the prefab; the loading screen's bar and texts
         // and the game's menu screens (hidden).

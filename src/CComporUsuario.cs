@@ -158,6 +158,7 @@ public class CComporUsuario : CCompor
 			return iRet;
 
 		m_pBicho.SetInfoAliado(m_InfoAliado);
+		m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_MANEJABLE);
 
 		iRet = m_pMuerte.Attach(pBicho);
 		if (iRet == 0)
