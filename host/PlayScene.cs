@@ -45,6 +45,17 @@ public static partial class Program
 		actions.m_scenaryButton = ActionButton(actions, "ScenaryButton");
 		actions.m_onePressButton = ActionButton(actions, "OnePressButton");
 		actions.m_twoPressButton = ActionButton(actions, "TwoPressButton");
+
+		// The view cone's prefab (a soldier's sight line drawn on the ground; its meshes blank),
+		// the one OriginalGame holds.
+		GameObject cone = Child(Inactive("LaserPrefabs"), "ViewCone", true);
+		LaserInstance laser = cone.AddComponent<LaserInstance>();
+		laser.m_renderer = cone.AddComponent<MeshRenderer>();
+		laser.m_mesh = cone.AddComponent<MeshFilter>();
+		GameObject water = Child(cone, "Water", true);
+		laser.m_waterRenderer = water.AddComponent<MeshRenderer>();
+		laser.m_waterMesh = water.AddComponent<MeshFilter>();
+		OriginalGame.Instance().m_laserInstancePrefab = cone;
 	}
 
 	static HUD_MultiActionButton ActionButton(HUD_ActionPanelMulti actions, string name)

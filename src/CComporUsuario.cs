@@ -159,6 +159,7 @@ public class CComporUsuario : CCompor
 
 		m_pBicho.SetInfoAliado(m_InfoAliado);
 		m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_MANEJABLE);
+		m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
 
 		iRet = m_pMuerte.Attach(pBicho);
 		if (iRet == 0)

@@ -14,4 +14,18 @@ public class PlayTests
 		Assert.True(start > 0 && log.IndexOf("[SHOW] COMANDO at 1105 1110 0", start) > start);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// The commando walks past the soldier's post (1100 1000) to 1309 1003: the soldier at his post
+	// sees him, comes after him and shoots (the commando's life of 800 drops).
+	[Fact]
+	public void TheSoldierAtHisPostSeesTheCommandoChasesAndShootsHim()
+	{
+		string log = HostRun.Run(1700, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n"
+			+ "1040 mouse 1652 545\n1050 mouse 1652 545 left\n1100 show SOLDADO\n1700 show SOLDADO\n1700 show COMANDO\n");
+		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0", log);
+		Assert.DoesNotContain("[SHOW] SOLDADO at 1100 1000 0", log.Substring(log.LastIndexOf("[SHOW] SOLDADO")));
+		Assert.DoesNotContain("[SHOW] COMANDO at 1309 1003 0 life 800", log);
+		Assert.Contains("[SHOW] COMANDO at 1309 1003 0 life", log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
