@@ -495,6 +495,14 @@ public static class UnitySaveData
 				s_normalSaveSlots[i_slotNum] = lpMetaData;
 			}
 
+			if (i_slotType == LoadSaveSlot.SlotType.Latest)
+			{
+				Debug.Log("[SAVE] Refresh single LATEST slot: " + i_slotNum + " - file: " + locFilename);
+				Metadata lpMetaData = new Metadata();
+				lpMetaData.LoadFromFile(locFilename);
+				s_allSaveSlots[i_slotNum] = lpMetaData;
+			}
+
 		}
 	}
 }

@@ -41,7 +41,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void ASaveDeletedFromTheLoadMenuIsGoneFromTheList()
+	public void ASaveDeletedFromEitherSlotTypeIsGoneFromTheList()
 	{
 		GameStart.Ensure();
 		string name = Globals.g_pGlobalInfo.GetNameFileSlot(0);
@@ -52,8 +52,11 @@ public class MenuTests
 		string persistent = HostRun.NewPersistentFolder();
 		Directory.CreateDirectory(persistent);
 		File.Move(UnitySaveData.GetUnityName(name), Path.Combine(persistent, name));
-		string log = Run(persistent, "click FEManager/MainMenu/LoadGame", "click FEManager/LoadGameMenu/Normal0/Delete", "click FEManager/LoadGameMenu/DeleteGame/Yes");
-		Assert.Contains("Populate slot --> 0 (Normal) - " + name, log);
+		// Listed in both a Latest and a Normal slot: deleted from the Latest one, then from the Normal one.
+		string log = Run(persistent, "click FEManager/MainMenu/LoadGame", "click FEManager/LoadGameMenu/Latest0/Delete", "click FEManager/LoadGameMenu/DeleteGame/Yes",
+			"click FEManager/LoadGameMenu/Normal0/Delete", "click FEManager/LoadGameMenu/DeleteGame/Yes");
+		Assert.Contains("Populate slot --> 0 (Latest) - " + name, log);
+		Assert.Contains("Populate slot --> 0 (Latest) Empty", log);
 		Assert.Contains("Populate slot --> 0 (Normal) Empty", log);
 		Assert.False(File.Exists(Path.Combine(persistent, name)));
 	}
