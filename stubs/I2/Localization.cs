@@ -1,7 +1,11 @@
-// Stand-in for I2 Localization (I2.Loc): terms come from the language sources added to
+// Stand-in for I2 Localization (I2.Loc): terms come from the language sources in
 // LocalizationManager.Sources; with none loaded a term has no translation (null), as in the library.
+// The global source loads when the manager starts, as the library loads its I2Languages asset: here
+// I2Languages.txt in the data folder (Application.streamingAssetsPath), if it is there.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace I2.Loc
@@ -36,11 +40,38 @@ namespace I2.Loc
 		{
 			return mTerms.Find(t => t.Term == term);
 		}
+
+		// A spreadsheet of tab-separated columns, as the library imports one: the header "Key" and
+		// a column for each language, "Name [code]"; then a line for each term and its translations.
+		public void Import_TSV(string[] lines)
+		{
+			foreach (string language in lines[0].Split('\t').Skip(1))
+			{
+				int code = language.IndexOf(" [");
+				mLanguages.Add(new LanguageData { Name = language.Substring(0, code), Code = language.Substring(code + 2).TrimEnd(']') });
+			}
+			foreach (string line in lines.Skip(1).Where(l => l.Length > 0))
+			{
+				string[] cells = line.Split('\t');
+				mTerms.Add(new TermData { Term = cells[0], Languages = cells.Skip(1).ToArray() });
+			}
+		}
 	}
 
 	public static class LocalizationManager
 	{
 		public static List<LanguageSourceData> Sources = new List<LanguageSourceData>();
+
+		static LocalizationManager()
+		{
+			string global = Path.Combine(Application.streamingAssetsPath, "I2Languages.txt");
+			if (File.Exists(global))
+			{
+				LanguageSourceData source = new LanguageSourceData();
+				source.Import_TSV(File.ReadAllLines(global));
+				Sources.Add(source);
+			}
+		}
 
 		static string mCurrentLanguage = "English";
 		static string mLanguageCode = "en";

@@ -62,6 +62,17 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void TheCreditsRollTheirRowsAndEscapeGoesBack()
+	{
+		// Credits.Start reads the rows of the language source's "Credits" category (data/I2Languages.txt).
+		string log = Run(null, "click FEManager/MainMenu/Credits", "key Escape");
+		string credits = "[FEMANAGER] Enable new menu --> CreditsMenu";
+		Assert.Contains(credits, log);
+		Assert.DoesNotContain("Exception", log);
+		Assert.Contains("Enable new menu --> MainMenu", log.Substring(log.IndexOf(credits)));
+	}
+
+	[Fact]
 	public void YesOnTheExitMenuQuitsTheGame()
 	{
 		string log = Run(null, "click FEManager/MainMenu/Exit", "click FEManager/ExitGameMenu/Yes", "key Escape");
