@@ -27,11 +27,19 @@ public static partial class Program
         fe.ExitGameMenu = Menu(fe, "ExitGameMenu");
         Transform main = fe.MainMenu.transform;
         // With one level available New Game starts it at once; the level selector is not needed.
-        MenuButton(main, "NewGame", fe.OnNewGame, null);
-        MenuButton(main, "LoadGame", fe.OpenMenu, load);
-        MenuButton(main, "Options", fe.OpenMenu, options);
-        MenuButton(main, "Credits", fe.OpenMenu, credits);
-        MenuButton(main, "Exit", fe.OpenMenu, fe.ExitGameMenu);
+        // The buttons stand in a column, top to bottom, for the automatic navigation; New Game is
+        // the menu's default selection.
+        Button[] mainButtons =
+        {
+            MenuButton(main, "NewGame", fe.OnNewGame, null),
+            MenuButton(main, "LoadGame", fe.OpenMenu, load),
+            MenuButton(main, "Options", fe.OpenMenu, options),
+            MenuButton(main, "Credits", fe.OpenMenu, credits),
+            MenuButton(main, "Exit", fe.OpenMenu, fe.ExitGameMenu),
+        };
+        for (int i = 0; i < mainButtons.Length; i++)
+            mainButtons[i].transform.localPosition = new Vector3(0, -60 * i, 0);
+        main.gameObject.AddComponent<NavigationScreen>().m_defaultSelection = mainButtons[0].gameObject;
 
         // Options and its pages.
         options.gameObject.AddComponent<OptionsMenu>();

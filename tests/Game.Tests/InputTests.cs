@@ -11,11 +11,14 @@ public class InputTests
 	}
 
 	[Fact]
-	public void APadNamedInTheInputIsConnectedAndItsStickTakesTheMenus()
+	public void APadNamedInTheInputIsConnectedAndItsStickMovesTheMainMenusSelection()
 	{
-		string log = HostRun.Run(60, "30 pad Vertical_Joy-\n");
+		// Once the main menu shows: the first push takes the menus for the pad, the second moves down.
+		string log = HostRun.Run(350, "330 pad Vertical_Joy-\n340 pad Vertical_Joy-\n");
 		Assert.Contains("[INPUTMANAGER] --> Controller connected", log);
-		Assert.Contains("[INPUTMANAGER] Set controller in use: YES", log);
+		string inUse = "[INPUTMANAGER] Set controller in use: YES";
+		Assert.Contains("[EVENTSYSTEM] Selected NewGame", log.Substring(0, log.IndexOf(inUse)));
+		Assert.Contains("[EVENTSYSTEM] Selected LoadGame", log.Substring(log.IndexOf(inUse)));
 		Assert.DoesNotContain("Exception", log);
 	}
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, the EventSystem and its selection.
+// Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, the EventSystem and its selection
+// (logged, as nothing shows it).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -84,6 +85,8 @@ namespace UnityEngine.EventSystems
 			}
 			ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
 			m_CurrentSelected = selected;
+			if (selected != null)
+				Debug.Log("[EVENTSYSTEM] Selected " + selected.name);
 			ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
 			m_SelectionGuard = false;
 		}
