@@ -20,7 +20,8 @@ public static partial class Program
         UnityEngine.Object.DontDestroyOnLoad(prefabs);
 
         fe.MainMenu = Menu(fe, "MainMenu");
-        fe.MainMenu.gameObject.AddComponent<MainMenu>();
+        // The front end that MainMenu hides while the intro movies play: the menus and FEManager itself.
+        fe.MainMenu.gameObject.AddComponent<MainMenu>().m_feCanvas = fe.gameObject;
         CanvasGroup options = Menu(fe, "OptionsMenu");
         CanvasGroup load = Menu(fe, "LoadGameMenu");
         CanvasGroup credits = Menu(fe, "CreditsMenu");

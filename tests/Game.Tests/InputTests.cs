@@ -6,7 +6,7 @@ public class InputTests
 	[Fact]
 	public void EscapeOnTheMainMenuOpensTheExitGameMenu()
 	{
-		string log = HostRun.Run(30, "20 key Escape\n");
+		string log = HostRun.Run(330, "320 key Escape\n");
 		Assert.Contains("[FEMANAGER] Enable new menu --> ExitGameMenu", log);
 	}
 
