@@ -96,6 +96,7 @@ public static partial class Program
         manager.m_bonusBook = Child(ui, "BonusBook", false);
         manager.m_breadcrumb = Child(ui, "Breadcrumb", false);
         PauseScene(manager, components);
+        EndScene(manager);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their
