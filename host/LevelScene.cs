@@ -15,6 +15,7 @@ public static partial class Program
         if (scene.buildIndex != GAME_SCENE)
             return;
         string dir = LevelSelect.s_mapFolder, mission = LevelSelect.s_mapMission;
+        SavedMap(ref dir, ref mission);
 
         // The level prefab that OriginalGame.LoadAssets loads: a placeholder holding its LevelData.
         GameObject level = new GameObject(dir + "_" + mission + ".level");
@@ -68,6 +69,7 @@ public static partial class Program
         components.clockUI = Child(hud, "Clock", true);
         components.tooltip = Child(hud, "Tooltip", false).AddComponent<RectTransform>();
         hud.AddComponent<HUD_GameToUnity>().m_bottomRightPanel = components.m_bottomRight;
+        SaveScene(hud);
 
         // The game UI: its Start makes the HUD from the prefab; the loading screen's bar and texts
         // and the game's menu screens (hidden).

@@ -16,6 +16,8 @@ namespace UnityEngine
 		internal Transform m_Transform;
 		internal bool m_ActiveSelf = true;
 		string m_Tag = "Untagged";
+		// The scene an object is made in: the active one, as the engine puts it.
+		public SceneManagement.Scene scene { get; } = SceneManagement.SceneManager.GetActiveScene();
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, Type.EmptyTypes) { }

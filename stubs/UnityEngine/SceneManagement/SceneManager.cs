@@ -14,9 +14,13 @@ namespace UnityEngine.SceneManagement
 		public int buildIndex { get; internal set; }
 		public int handle => m_handle;
 		public bool IsValid() => m_handle != 0;
-		// Every root object not kept across loads belongs to the one scene the stand-in knows.
-		public GameObject[] GetRootGameObjects() => !IsValid() ? new GameObject[0]
-			: GameObject.s_All.Where(g => g != null && !g.m_DontDestroyOnLoad && g.transform.parent == null).ToArray();
+		// The root objects made in this scene and not kept across loads.
+		public GameObject[] GetRootGameObjects()
+		{
+			Scene self = this;
+			return !IsValid() ? new GameObject[0]
+				: GameObject.s_All.Where(g => g != null && !g.m_DontDestroyOnLoad && g.transform.parent == null && g.scene == self).ToArray();
+		}
 		public static bool operator ==(Scene a, Scene b) => a.m_handle == b.m_handle;
 		public static bool operator !=(Scene a, Scene b) => a.m_handle != b.m_handle;
 		public override bool Equals(object other) => other is Scene s && s == this;
