@@ -17,6 +17,11 @@ public static partial class Program
         string dir = LevelSelect.s_mapFolder, mission = LevelSelect.s_mapMission;
         SavedMap(ref dir, ref mission);
 
+        // The scene's camera, event system and input manager (the first scene's went with it).
+        SceneCamera();
+        SceneEventSystem();
+        new GameObject("InputManager").AddComponent<InputManager>();
+
         // The level prefab that OriginalGame.LoadAssets loads: a placeholder holding its LevelData.
         GameObject level = new GameObject(dir + "_" + mission + ".level");
         level.SetActive(false);
@@ -69,7 +74,6 @@ public static partial class Program
         components.clockUI = Child(hud, "Clock", true);
         components.tooltip = Child(hud, "Tooltip", false).AddComponent<RectTransform>();
         hud.AddComponent<HUD_GameToUnity>().m_bottomRightPanel = components.m_bottomRight;
-        SaveScene(hud);
 
         // The game UI: its Start makes the HUD from the prefab; the loading screen's bar and texts
         // and the game's menu screens (hidden).
@@ -93,6 +97,8 @@ public static partial class Program
         manager.m_bonusBook = Child(ui, "BonusBook", false);
         manager.m_breadcrumb = Child(ui, "Breadcrumb", false);
         EndScene(manager);
+        PauseScene(manager, components);
+        SaveScene(manager, components);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their

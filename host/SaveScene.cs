@@ -1,39 +1,48 @@
 // The start's part of the game scene that saving and loading a game reads: the HUD's load/save
-// message (LoadSaveConfirmation finds it by name), its extra buttons panel, and the picture-in-picture manager with its three
-// insets, which stopping the game for a load quits (their cameras stay off). A load reloads the game
-// scene: the engine then unloads the old one, destroying what it held (the first scene's front end
-// stays loaded, as the start keeps it).
+// message (LoadSaveConfirmation finds it by name) and its extra buttons panel (a load sets them),
+// and the pause menu's save page: its slots, the overwrite confirmation and Back, wired as the
+// scene wires them.
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEditor.Events;
 
 public static partial class Program
 {
-    static void SaveScene(GameObject hud)
+    static void SaveScene(GameUIManager manager, HudComponents hud)
     {
-        GameObject text = Child(hud, "LoadSavedText", true);
+        GameObject text = Child(hud.gameObject, "LoadSavedText", true);
         text.AddComponent<TextMeshProUGUI>();
         text.AddComponent<CanvasGroup>();
-        // The bottom right panel's extra buttons, which a load shows or hides as saved.
-        HUD_BottomRightPanel panel = hud.GetComponent<HudComponents>().m_bottomRight;
+        HUD_BottomRightPanel panel = hud.m_bottomRight;
         panel.m_additionals = Child(panel.gameObject, "Additionals", false).AddComponent<HUD_Additionals>();
 
-        GameObject pips = Inactive("PipManager");
-        PipViewportHandler[] handlers = new PipViewportHandler[(int)PipManager.PipType.NUM_PIPS];
-        for (int i = 0; i < handlers.Length; i++)
+        // The save page: a slot for each normal save, Save on the pause menu opens it.
+        PauseManager pause = manager.m_pauseMenu.GetComponent<PauseManager>();
+        CanvasGroup page = PauseMenu(pause, "SaveGameMenu");
+        Transform t = page.transform;
+        MenuButton(pause.MainMenu.transform, "SaveGame", pause.OpenMenu, page);
+        LoadSaveMenu save = page.gameObject.AddComponent<LoadSaveMenu>();
+        save.m_slotAction = LoadSaveMenu.SlotAction.Save;
+        for (int i = 0; i < 3; i++)
         {
-            GameObject view = Child(pips, "Pip" + i, true);
-            Pip pip = view.AddComponent<Pip>();
-            pip.m_exteriorCamera = Child(view, "Exterior", true).AddComponent<Camera>();
-            pip.m_interiorCamera = Child(view, "Interior", true).AddComponent<Camera>();
-            handlers[i] = view.AddComponent<PipViewportHandler>();
-            handlers[i].m_pip = pip;
-            handlers[i].m_borderCamera = Child(view, "Border", true).AddComponent<Camera>();
+            LoadSaveSlot slot = MenuChild(t, "Normal" + i).AddComponent<LoadSaveSlot>();
+            slot.m_slotManager = save;
+            slot.m_slotType = LoadSaveSlot.SlotType.Normal;
+            slot.m_slot = i;
+            slot.m_levelName = MenuText(slot.transform, "LevelName");
+            slot.m_saveDate = MenuText(slot.transform, "SaveDate");
+            slot.m_gameInfo = MenuText(slot.transform, "GameInfo");
+            slot.m_buttonDelete = MenuButton(slot.transform, "Delete", save.Delete);
+            UnityEventTools.AddPersistentListener(slot.GetComponent<Button>().onClick, save.Action);
         }
-        pips.AddComponent<PipManager>().m_pips = handlers;
-        pips.SetActive(true);
-        SceneManager.sceneUnloaded -= GameSceneUnloaded;
-        SceneManager.sceneUnloaded += GameSceneUnloaded;
+        GameObject overwrite = MenuChild(t, "OverwriteGame");
+        overwrite.SetActive(false);
+        save.m_OverwriteMenu = overwrite.AddComponent<RectTransform>();
+        overwrite.AddComponent<CanvasGroup>().ignoreParentGroups = true;
+        MenuButton(overwrite.transform, "Yes", save.ConfirmSave);
+        MenuNav(overwrite.GetComponent<CanvasGroup>(), MenuButton(overwrite.transform, "No", save.CloseOverwriteMenu));
+        MenuNav(page, MenuButton(t, "Back", pause.OpenMenu, pause.MainMenu));
     }
 
     // A load names no map: the scene holds the map that the save was made in, as its header tells.
@@ -45,12 +54,5 @@ public static partial class Program
         saved.LoadFromFile(LevelSelect.s_saveGame);
         dir = saved.m_directory;
         mission = saved.m_mission;
-    }
-
-    static void GameSceneUnloaded(Scene scene)
-    {
-        if (scene.buildIndex == GAME_SCENE)
-            foreach (GameObject root in scene.GetRootGameObjects())
-                Object.DestroyImmediate(root);
     }
 }
