@@ -15,6 +15,7 @@ public static partial class Program
         if (scene.buildIndex != GAME_SCENE)
             return;
         string dir = LevelSelect.s_mapFolder, mission = LevelSelect.s_mapMission;
+        SavedMap(ref dir, ref mission);
 
         // The scene's camera, event system and input manager (the first scene's went with it).
         SceneCamera();
@@ -97,6 +98,7 @@ public static partial class Program
         manager.m_breadcrumb = Child(ui, "Breadcrumb", false);
         EndScene(manager);
         PauseScene(manager, components);
+        SaveScene(manager, components);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their

@@ -1,0 +1,58 @@
+// The start's part of the game scene that saving and loading a game reads: the HUD's load/save
+// message (LoadSaveConfirmation finds it by name) and its extra buttons panel (a load sets them),
+// and the pause menu's save page: its slots, the overwrite confirmation and Back, wired as the
+// scene wires them.
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEditor.Events;
+
+public static partial class Program
+{
+    static void SaveScene(GameUIManager manager, HudComponents hud)
+    {
+        GameObject text = Child(hud.gameObject, "LoadSavedText", true);
+        text.AddComponent<TextMeshProUGUI>();
+        text.AddComponent<CanvasGroup>();
+        HUD_BottomRightPanel panel = hud.m_bottomRight;
+        panel.m_additionals = Child(panel.gameObject, "Additionals", false).AddComponent<HUD_Additionals>();
+
+        // The save page: a slot for each normal save, Save on the pause menu opens it.
+        PauseManager pause = manager.m_pauseMenu.GetComponent<PauseManager>();
+        CanvasGroup page = PauseMenu(pause, "SaveGameMenu");
+        Transform t = page.transform;
+        MenuButton(pause.MainMenu.transform, "SaveGame", pause.OpenMenu, page);
+        LoadSaveMenu save = page.gameObject.AddComponent<LoadSaveMenu>();
+        save.m_slotAction = LoadSaveMenu.SlotAction.Save;
+        for (int i = 0; i < 3; i++)
+        {
+            LoadSaveSlot slot = MenuChild(t, "Normal" + i).AddComponent<LoadSaveSlot>();
+            slot.m_slotManager = save;
+            slot.m_slotType = LoadSaveSlot.SlotType.Normal;
+            slot.m_slot = i;
+            slot.m_levelName = MenuText(slot.transform, "LevelName");
+            slot.m_saveDate = MenuText(slot.transform, "SaveDate");
+            slot.m_gameInfo = MenuText(slot.transform, "GameInfo");
+            slot.m_buttonDelete = MenuButton(slot.transform, "Delete", save.Delete);
+            UnityEventTools.AddPersistentListener(slot.GetComponent<Button>().onClick, save.Action);
+        }
+        GameObject overwrite = MenuChild(t, "OverwriteGame");
+        overwrite.SetActive(false);
+        save.m_OverwriteMenu = overwrite.AddComponent<RectTransform>();
+        overwrite.AddComponent<CanvasGroup>().ignoreParentGroups = true;
+        MenuButton(overwrite.transform, "Yes", save.ConfirmSave);
+        MenuNav(overwrite.GetComponent<CanvasGroup>(), MenuButton(overwrite.transform, "No", save.CloseOverwriteMenu));
+        MenuNav(page, MenuButton(t, "Back", pause.OpenMenu, pause.MainMenu));
+    }
+
+    // A load names no map: the scene holds the map that the save was made in, as its header tells.
+    static void SavedMap(ref string dir, ref string mission)
+    {
+        if (LevelSelect.s_saveGame == null)
+            return;
+        UnitySaveData.Metadata saved = new UnitySaveData.Metadata();
+        saved.LoadFromFile(LevelSelect.s_saveGame);
+        dir = saved.m_directory;
+        mission = saved.m_mission;
+    }
+}
