@@ -20,7 +20,8 @@ public static partial class Program
         GameObject level = new GameObject(dir + "_" + mission + ".level");
         level.SetActive(false);
         LevelData data = level.AddComponent<LevelData>();
-        data.m_abiFiles = new LevelData.AbiEntry[0];
+        // The level's 3D models (ABI), blank: the commando's, which his animation file names.
+        data.m_abiFiles = new[] { new LevelData.AbiEntry { m_name = "DATA\\ANIMS\\ABI\\COMANDO", m_geometries = new GameObject[0], m_animations = new AnimationClip[0], m_animationIndex = new int[0], m_boneNames = new string[0] } };
         data.m_mbiFiles = new LevelData.MbiEntry[0];
         data.m_grlFiles = new LevelData.GrlEntry[0];
         data.m_breadCrumbs = new LevelData.BreadCrumb[0];

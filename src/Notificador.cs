@@ -762,6 +762,7 @@ public class COperMataBicho : COperacion
 		CImpacto pImp = new CImpacto();
 		pImp.Set(CImpacto.TTipoImpacto.IMPACTO_SALVAJE);
 		TMsgImpacto MsgImp = new TMsgImpacto();
+		MsgImp.pImpacto = pImp;
 		m_pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, MsgImp);
 	}
 
