@@ -24,7 +24,7 @@ public class MissionFailedTests
 		File.WriteAllText(mis, File.ReadAllText(mis).Replace(".INTENDENCIA [", ".INTENDENCIA [ " + Regla));
 		Process.Start("python3", Path.Combine(data, "pack.py")).WaitForExit();
 
-		string log = HostRun.Run(1000, "20 click FEManager/MainMenu/NewGame\n", null, data);
+		string log = HostRun.Run(1310, "330 click FEManager/MainMenu/NewGame\n", null, data);
 		Assert.Contains("[GAMEUIMANAGER] ActivateMissionFailedMenu", log);
 		Assert.DoesNotContain("Exception", log);
 	}
