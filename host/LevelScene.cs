@@ -15,6 +15,7 @@ public static partial class Program
         if (scene.buildIndex != GAME_SCENE)
             return;
         string dir = LevelSelect.s_mapFolder, mission = LevelSelect.s_mapMission;
+        SavedMap(ref dir, ref mission);
 
         // The scene's camera, event system and input manager (the first scene's went with it).
         SceneCamera();
@@ -25,7 +26,8 @@ public static partial class Program
         GameObject level = new GameObject(dir + "_" + mission + ".level");
         level.SetActive(false);
         LevelData data = level.AddComponent<LevelData>();
-        data.m_abiFiles = new LevelData.AbiEntry[0];
+        // The level's 3D models (ABI), blank: the commando's, which his animation file names.
+        data.m_abiFiles = new[] { new LevelData.AbiEntry { m_name = "DATA\\ANIMS\\ABI\\COMANDO", m_geometries = new GameObject[0], m_animations = new AnimationClip[0], m_animationIndex = new int[0], m_boneNames = new string[0] } };
         data.m_mbiFiles = new LevelData.MbiEntry[0];
         data.m_grlFiles = new LevelData.GrlEntry[0];
         data.m_breadCrumbs = new LevelData.BreadCrumb[0];
@@ -98,6 +100,7 @@ public static partial class Program
         manager.m_breadcrumb = Child(ui, "Breadcrumb", false);
         EndScene(manager);
         PauseScene(manager, components);
+        SaveScene(manager, components);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their

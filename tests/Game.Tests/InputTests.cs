@@ -6,16 +6,19 @@ public class InputTests
 	[Fact]
 	public void EscapeOnTheMainMenuOpensTheExitGameMenu()
 	{
-		string log = HostRun.Run(30, "20 key Escape\n");
+		string log = HostRun.Run(330, "320 key Escape\n");
 		Assert.Contains("[FEMANAGER] Enable new menu --> ExitGameMenu", log);
 	}
 
 	[Fact]
-	public void APadNamedInTheInputIsConnectedAndItsStickTakesTheMenus()
+	public void APadNamedInTheInputIsConnectedAndItsStickMovesTheMainMenusSelection()
 	{
-		string log = HostRun.Run(60, "30 pad Vertical_Joy-\n");
+		// Once the main menu shows: the first push takes the menus for the pad, the second moves down.
+		string log = HostRun.Run(350, "330 pad Vertical_Joy-\n340 pad Vertical_Joy-\n");
 		Assert.Contains("[INPUTMANAGER] --> Controller connected", log);
-		Assert.Contains("[INPUTMANAGER] Set controller in use: YES", log);
+		string inUse = "[INPUTMANAGER] Set controller in use: YES";
+		Assert.Contains("[EVENTSYSTEM] Selected NewGame", log.Substring(0, log.IndexOf(inUse)));
+		Assert.Contains("[EVENTSYSTEM] Selected LoadGame", log.Substring(log.IndexOf(inUse)));
 		Assert.DoesNotContain("Exception", log);
 	}
 
