@@ -1,7 +1,7 @@
 // The start's part of the game scene that saving and loading a game reads: the HUD's load/save
-// message (LoadSaveConfirmation finds it by name) and its extra buttons panel (a load sets them),
-// and the pause menu's save page: its slots, the overwrite confirmation and Back, wired as the
-// scene wires them.
+// message (LoadSaveConfirmation finds it by name), its extra buttons panel (a load sets them), the
+// action pop-out (the action buttons close it while a load leaves game mode), and the pause menu's
+// save page: its slots, the overwrite confirmation and Back, wired as the scene wires them.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,6 +16,7 @@ public static partial class Program
         text.AddComponent<CanvasGroup>();
         HUD_BottomRightPanel panel = hud.m_bottomRight;
         panel.m_additionals = Child(panel.gameObject, "Additionals", false).AddComponent<HUD_Additionals>();
+        panel.m_popOutPanel = panel.m_actionPanelMulti.m_menu.gameObject;
 
         // The save page: a slot for each normal save, Save on the pause menu opens it.
         PauseManager pause = manager.m_pauseMenu.GetComponent<PauseManager>();
