@@ -84,7 +84,7 @@ public static partial class Program
 				break;
 			case "touch":
 				var tap = new Vector2(float.Parse(a[0]), float.Parse(a[1]));
-				actions.Add((frame, 1, () => Input.SetTouches(new Touch { position = tap, phase = TouchPhase.Began })));
+				actions.Add((frame, 1, () => { EventSystem.pointerOver = null; Input.SetTouches(new Touch { position = tap, phase = TouchPhase.Began }); }));
 				actions.Add((frame + 1, 0, () => Input.SetTouches(new Touch { position = tap, phase = TouchPhase.Ended })));
 				actions.Add((frame + 2, 0, () => Input.SetTouches()));
 				break;

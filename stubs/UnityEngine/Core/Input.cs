@@ -47,7 +47,16 @@ namespace UnityEngine
 		}
 		public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
 		public static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
-		public static void SetTouches(params Touch[] touches) { s_Touches.Clear(); if (touches != null) s_Touches.AddRange(touches); }
+		// The engine mirrors the first touch into the mouse (simulateMouseWithTouches, on by default):
+		// the pointer goes where it lands, and the left button is held until it ends.
+		public static void SetTouches(params Touch[] touches)
+		{
+			s_Touches.Clear();
+			if (touches != null) s_Touches.AddRange(touches);
+			if (s_Touches.Count == 0) return;
+			mousePosition = s_Touches[0].position;
+			SetMouseButton(0, s_Touches[0].phase != TouchPhase.Ended && s_Touches[0].phase != TouchPhase.Canceled);
+		}
 		public static void SetJoystickNames(params string[] names) { s_JoystickNames = names ?? new string[0]; }
 		internal static void EndFrame()
 		{
