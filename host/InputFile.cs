@@ -89,19 +89,21 @@ public static partial class Program
 				actions.Add((frame + 2, 0, () => Input.SetTouches()));
 				break;
 			case "pad":
-				// A button of the pad as the game's input settings name it, or an axis pushed to its end (name+ or name-).
+				// A button of the pad as the game's input settings name it, or an axis pushed to its end (name+ or name-),
+				// held for a number of frames (one if not given).
 				string name = a[0].TrimEnd('+', '-');
 				float value = a[0].EndsWith("-") ? -1f : 1f;
+				int held = a.Length > 1 ? int.Parse(a[1]) : 1;
 				actions.Add((0, 0, () => { Input.SetJoystickNames(PadName); _SetControllers("<CONTROLLER=0><NAME=" + PadName + "><BUTTONS=0>"); }));
 				if (name.Length < a[0].Length)
 				{
 					actions.Add((frame, 1, () => Input.SetAxis(name, value)));
-					actions.Add((frame + 1, 0, () => Input.SetAxis(name, 0f)));
+					actions.Add((frame + held, 0, () => Input.SetAxis(name, 0f)));
 				}
 				else
 				{
 					actions.Add((frame, 1, () => Input.SetButton(name, true)));
-					actions.Add((frame + 1, 0, () => Input.SetButton(name, false)));
+					actions.Add((frame + held, 0, () => Input.SetButton(name, false)));
 				}
 				break;
 			case "show":

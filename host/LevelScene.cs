@@ -101,6 +101,7 @@ public static partial class Program
         EndScene(manager);
         PauseScene(manager, components);
         SaveScene(manager, components);
+        PadScene(manager, components);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their

@@ -1,0 +1,146 @@
+// The start's part of the level scene for the pad: the HUD's inventory, whose list of valid heads
+// the character select fills as the interface's faces come and go; and the console HUD prefab that
+// GameUIManager swaps in while a pad is in use: the desktop HUD's panels with the console's own
+// parts (interaction handler, stick movement, character wheels), its art blank.
+using Coffee.UIExtensions;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Program
+{
+	const int WHEEL_SLOTS = 5;
+
+	static void PadScene(GameUIManager manager, HudComponents components)
+	{
+		GameObject inventory = Child(components.gameObject, "Inventory", true);
+		HUD_Inventory hudInventory = inventory.AddComponent<HUD_Inventory>();
+		hudInventory.m_leftInventory = Child(inventory, "Left", false).AddComponent<HUD_InventoryPanel>();
+		hudInventory.m_rightInventory = Child(inventory, "Right", false).AddComponent<HUD_InventoryPanel>();
+		hudInventory.m_smallInventory = Child(inventory, "Small", false).AddComponent<HUD_InventoryPanel>();
+		Serialized(hudInventory, "itemTitle", Child(inventory, "ItemTitle", true).AddComponent<Text>());
+		Serialized(hudInventory, "itemInfo", Child(inventory, "ItemInfo", true).AddComponent<TextMeshProUGUI>());
+
+		GameObject hud = Object.Instantiate(components.gameObject, components.transform.parent);
+		hud.name = "ConsoleHUD";
+		manager.m_hudPrefabConsole = hud;
+		HudComponents console = hud.GetComponent<HudComponents>();
+
+		HUD_ConsoleHUDManager hudManager = hud.AddComponent<HUD_ConsoleHUDManager>();
+		Serialized(hudManager, "uiCategories", new GameObject[0]);
+		Serialized(hudManager, "blurCanvasGroup", Child(hud, "Blur", true).AddComponent<CanvasGroup>());
+
+		// The interaction handler: its prompts and panels (hidden), the action overlay, the cursor
+		// and the console modes, each idle.
+		ConsoleInteractionHandler interaction = hud.AddComponent<ConsoleInteractionHandler>();
+		GameObject overlay = Child(Child(hud, "ActionOverlayParent", true).AddComponent<RectTransform>().gameObject, "ActionOverlay", true);
+		Child(overlay, "Item", false);
+		Serialized(interaction, "actionOverlay", overlay.AddComponent<RectTransform>());
+		foreach (string name in new[] { "overWatchPanel", "drivingPanel", "showAimPrompt", "showTankAimPrompt", "inventoryIcon" })
+			Serialized(interaction, name, Child(hud, name, false));
+		GameObject swimming = Child(hud, "swimmingPrompt", false);
+		Child(swimming, "Swim", false);
+		Child(swimming, "Dive", false);
+		Serialized(interaction, "swimmingPrompt", swimming);
+		interaction.bottomItemPanel = Child(hud, "BottomItemPanel", true);
+		interaction.activatorPrompt = Child(hud, "ActivatorPrompt", false);
+		interaction.activatorPrompt.AddComponent<CanvasGroup>();
+		interaction.activatorPrompt.AddComponent<Button>();
+		Serialized(interaction, "aCanvas", console.m_mainCanvas);
+		HUD_ActionPanelMulti actions = console.m_bottomRight.m_actionPanelMulti;
+		Serialized(interaction, "actionButtons", new[] { actions.m_WeaponButton, actions.m_scenaryButton, actions.m_onePressButton, actions.m_twoPressButton });
+		Serialized(interaction, "consoleActionButtons", new HUD_ControllerButtonToMultiAction[0]);
+		Serialized(interaction, "consoleCursor", Child(hud, "ConsoleCursor", true).AddComponent<ConsoleCursor>());
+		interaction.multiSelect = Child(hud, "MultiSelect", false).AddComponent<ConsoleMultiSelect>();
+		interaction.consoleParachuteMode = Child(hud, "ParachuteMode", false).AddComponent<ConsoleParachuteMode>();
+		interaction.consoleViewConeMode = Child(hud, "ViewConeMode", false).AddComponent<ConsoleViewConeMode>();
+		interaction.consoleLoadSaveMode = Child(hud, "LoadSaveMode", false).AddComponent<ConsoleLoadSaveMode>();
+		interaction.consolePeekingMode = Child(hud, "PeekingMode", false).AddComponent<ConsolePeekingMode>();
+		interaction.consoleUniform = Child(hud, "Uniform", false).AddComponent<ConsoleUniform>();
+		GameObject activators = Child(hud, "ActivatorWheel", false);
+		interaction.activatorWheel = activators.AddComponent<HUD_ActivatorWheel>();
+		interaction.activatorWheel.expandContainer = Child(activators, "Expand", false);
+		interaction.activatorWheel.holdRadial = Child(activators, "HoldRadial", true).AddComponent<Image>();
+		GameObject activator = Child(activators, "Activator", true);
+		Child(activator, "Highlight", true);
+		Child(Child(activator, "Icon", false), "Image", true).AddComponent<Image>();
+		Serialized(interaction.activatorWheel, "activators", new[] { activator });
+		console.m_bottomRight.m_activators = new HUD_ActivatorItem[0];
+
+		// The stick's movement of the selected character, and its stance indicator (hidden).
+		ConsoleMovement movement = hud.AddComponent<ConsoleMovement>();
+		foreach (string name in new[] { "crouchIcon", "proneIcon", "standIcon", "proneIconMulti", "standIconMulti", "dropIndicator" })
+			Serialized(movement, name, Child(hud, name, false));
+		GameObject stance = Child(hud, "stanceIndicator", false);
+		stance.AddComponent<CanvasGroup>();
+		Serialized(movement, "stanceIndicator", stance);
+
+		// The character select's slots are the expanded wheel's: a slot's head holds its mask and
+		// its render; the one after the allies becomes the group select button (a frame and a highlight).
+		GameObject[] slots = console.m_characterSelect.m_characterSlots;
+		foreach (GameObject slot in slots)
+		{
+			slot.AddComponent<RectTransform>();
+			slot.AddComponent<Image>();
+			slot.transform.GetChild(0).gameObject.AddComponent<SpriteMask>();
+			Child(slot, "Frame", true);
+			Child(slot, "Highlight", true).AddComponent<Image>();
+			HUD_CharacterSlot characterSlot = slot.GetComponent<HUD_CharacterSlot>();
+			Child(characterSlot.m_headContainer, "Mask", true).AddComponent<SpriteMask>();
+			GameObject render = Child(characterSlot.m_headContainer, "Render", true);
+			render.AddComponent<RawImage>();
+			render.AddComponent<UIEffect>();
+			slot.AddComponent<HUD_ControlUIEffects>();
+		}
+		// The wheels and their handler come after the character select, which counts the allies first.
+		GameObject wheels = Child(hud, "CharacterWheels", true);
+		GameObject expanded = Child(wheels, "CharacterWheel", true);
+		HUD_CharacterWheelHandler wheel = expanded.AddComponent<HUD_CharacterWheelHandler>();
+		Serialized(wheel, "characterTitle", Child(expanded, "Title", true).AddComponent<TextMeshProUGUI>());
+		Serialized(wheel, "characterInfo", Child(expanded, "Info", true).AddComponent<TextMeshProUGUI>());
+		Serialized(wheel, "ringSpriteRenderer", Child(expanded, "Ring", true).AddComponent<SpriteRenderer>());
+		Serialized(wheel, "holdRadial", Child(Child(Child(expanded, "RadialButton", true), "Radial", true), "Fill", true).AddComponent<Image>());
+
+		// The docked wheel at the bottom: five slots, each with a small frame and a big one.
+		GameObject docked = Child(wheels, "DockedWheel", true);
+		HUD_CharacterWheelBottom bottom = docked.AddComponent<HUD_CharacterWheelBottom>();
+		bottom.Slots = new GameObject[WHEEL_SLOTS];
+		bottom.smallFrames = new GameObject[WHEEL_SLOTS];
+		bottom.bigFrames = new GameObject[WHEEL_SLOTS];
+		bottom.headContainers = new RawImage[WHEEL_SLOTS];
+		bottom.healthBars = new Image[WHEEL_SLOTS];
+		bottom.bigHeadContainers = new RawImage[WHEEL_SLOTS];
+		bottom.bigHealthBars = new Image[WHEEL_SLOTS];
+		bottom.contextBars = new Image[WHEEL_SLOTS];
+		bottom.effects = new HUD_ControlUIEffects[WHEEL_SLOTS];
+		for (int i = 0; i < WHEEL_SLOTS; i++)
+		{
+			bottom.Slots[i] = Child(docked, "Slot" + i, true);
+			Child(bottom.Slots[i], "Head", true);
+			bottom.smallFrames[i] = Frame(bottom.Slots[i], "SmallFrame", 5);
+			bottom.bigFrames[i] = Frame(bottom.Slots[i], "BigFrame", 6);
+			bottom.headContainers[i] = Child(bottom.Slots[i], "SmallHead", true).AddComponent<RawImage>();
+			bottom.bigHeadContainers[i] = Child(bottom.Slots[i], "BigHead", true).AddComponent<RawImage>();
+			bottom.healthBars[i] = Child(bottom.Slots[i], "Health", true).AddComponent<Image>();
+			bottom.bigHealthBars[i] = Child(bottom.Slots[i], "BigHealth", true).AddComponent<Image>();
+			bottom.contextBars[i] = Child(bottom.Slots[i], "Context", true).AddComponent<Image>();
+			bottom.effects[i] = bottom.Slots[i].AddComponent<HUD_ControlUIEffects>();
+			bottom.effects[i].uiEffect = bottom.Slots[i].AddComponent<UIEffect>();
+		}
+		bottom.circleSprite = Child(docked, "Circle", true).AddComponent<SpriteRenderer>();
+
+		ConsoleCharacterHandler characters = wheels.AddComponent<ConsoleCharacterHandler>();
+		characters.characterSlots = slots;
+		characters.expandedWheel = wheel;
+		characters.dockedWheel = bottom;
+	}
+
+	static GameObject Frame(GameObject slot, string name, int children)
+	{
+		GameObject frame = Child(slot, name, false);
+		frame.AddComponent<Image>();
+		for (int i = 0; i < children; i++)
+			Child(frame, name + i, false);
+		return frame;
+	}
+}
