@@ -54,7 +54,8 @@ public static partial class Program
 	{
 		CBicho bicho = Globals.g_pMundo.GetBichoPorToken(token);
 		TVector3 pos = bicho.GetPos();
-		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual());
+		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual()
+			+ (bicho.EstaAtontado() ? " stunned" : "") + (bicho.EstaAmordazado() ? " gagged" : ""));
 	}
 
 	// One line's event: what it sets at its frame (order 1) and what it lets go of the next (order 0).
@@ -105,7 +106,7 @@ public static partial class Program
 				}
 				break;
 			case "show":
-				// What the player sees of a character of the world: where it stands and its life.
+				// What the player sees of a character of the world: where it stands, its life, and whether it lies stunned or gagged.
 				actions.Add((frame, 1, () => Show(a[0])));
 				break;
 			default:

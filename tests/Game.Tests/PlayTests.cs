@@ -28,4 +28,18 @@ public class PlayTests
 		Assert.Contains("[SHOW] COMANDO at 1309 1003 0 life", log);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// Behind the soldier at his post (screen 1189 545), the commando takes the stun action by its key
+	// (Q) and clicks him: the soldier lies stunned. Then, Shift held for the sensitive cursor, a click
+	// on him gags him.
+	[Fact]
+	public void TheCommandoStunsTheSoldierThenGagsHim()
+	{
+		string log = HostRun.Run(1500, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 key Q\n"
+			+ "1060 mouse 1189 545\n1070 mouse 1189 545 left\n1300 show SOLDADO\n"
+			+ "1318 key LeftShift\n1319 key LeftShift\n1320 key LeftShift\n1320 mouse 1189 545 left\n1500 show SOLDADO\n");
+		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", log);
+		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 gagged", log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
