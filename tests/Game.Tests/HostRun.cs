@@ -21,11 +21,11 @@ static class HostRun
 		return Path.Combine(Path.GetTempPath(), "game-run-" + System.Guid.NewGuid().ToString("N"));
 	}
 
-	// input: the input file's lines (see README, "Start"), or null for none; data: another data folder.
-	public static string Run(int frames, string input = null, string persistent = null, string data = null)
+	// input: the input file's lines (see README, "Start"), or null for none.
+	public static string Run(int frames, string input = null, string persistent = null)
 	{
 		persistent = persistent ?? NewPersistentFolder();
-		string args = "\"" + Path.Combine(System.AppContext.BaseDirectory, "Host.dll") + "\" \"" + (data ?? DataFolder) + "\" \"" + persistent + "\" " + frames;
+		string args = "\"" + Path.Combine(System.AppContext.BaseDirectory, "Host.dll") + "\" \"" + DataFolder + "\" \"" + persistent + "\" " + frames;
 		if (input != null)
 		{
 			string file = Path.Combine(Path.GetTempPath(), "game-input-" + System.Guid.NewGuid().ToString("N") + ".txt");

@@ -1,30 +1,15 @@
-// The mission failed: TU01 with one more rule of the mission's own kind (its intendencia's REGLAS), whose
-// operation kills the commando, its only VIP, once the mission runs; packed with data/pack.py into a data
-// folder of the test's own.
-using System.Diagnostics;
-using System.IO;
 using Xunit;
 
 public class MissionFailedTests
 {
-	const string Regla = ".REGLAS ( [ .CUANDOEJECUTAR \"SOLOLAPRIMERAVEZ\" .CONDICIONES ( ( \"CondMisionNoAbortada\" [ .TICKSPARATRUE 50 ] ) )"
-		+ " .OPERACIONES ( ( \"OperMataBicho\" [ .BICHO \"COMANDO\" ] ) ) ] )";
-
+	// The commando walks into the soldier's view (as in PlayTests); the soldier shoots him until
+	// he dies, near frame 2850, and TU01 fails, near frame 3090 (before its completion timer, near 4100).
 	[Fact]
-	public void TheCommandoKilledFailsTU01AndShowsMissionFailed()
+	public void TheCommandoShotDeadFailsTU01AndShowsMissionFailed()
 	{
-		string data = HostRun.NewPersistentFolder();
-		foreach (string file in Directory.GetFiles(HostRun.DataFolder, "*", SearchOption.AllDirectories))
-		{
-			string copy = Path.Combine(data, Path.GetRelativePath(HostRun.DataFolder, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(copy));
-			File.Copy(file, copy);
-		}
-		string mis = Path.Combine(data, "DATA", "MISIONES", "TU01", "TU01.MIS");
-		File.WriteAllText(mis, File.ReadAllText(mis).Replace(".INTENDENCIA [", ".INTENDENCIA [ " + Regla));
-		Process.Start("python3", Path.Combine(data, "pack.py")).WaitForExit();
-
-		string log = HostRun.Run(1310, "330 click FEManager/MainMenu/NewGame\n", null, data);
+		string log = HostRun.Run(3120, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n"
+			+ "1040 mouse 1652 545\n1050 mouse 1652 545 left\n3000 show COMANDO\n");
+		Assert.Contains("[SHOW] COMANDO at 1309 1003 0 life 0", log);
 		Assert.Contains("[GAMEUIMANAGER] ActivateMissionFailedMenu", log);
 		Assert.DoesNotContain("Exception", log);
 	}
