@@ -52,6 +52,13 @@ public static partial class Program
 
 	static void Show(string token)
 	{
+		int root = token.IndexOf('/');
+		if (root > 0)
+		{
+			GameObject shown = GameObject.Find(token.Substring(0, root)).transform.Find(token.Substring(root + 1)).gameObject;
+			Debug.Log("[SHOW] " + token + (shown.activeInHierarchy ? " shown" : " hidden"));
+			return;
+		}
 		CBicho bicho = Globals.g_pMundo.GetBichoPorToken(token);
 		TVector3 pos = bicho.GetPos();
 		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual());
@@ -105,8 +112,9 @@ public static partial class Program
 				}
 				break;
 			case "show":
-				// What the player sees of a character of the world: where it stands and its life.
-				actions.Add((frame, 1, () => Show(a[0])));
+				// What the player sees of a character of the world (its token): where it stands and its
+				// life; or of a scene object (its path): whether it is shown.
+				actions.Add((frame, 1, () => Show(what)));
 				break;
 			default:
 				throw new InvalidDataException("input file: unknown device '" + device + "' at frame " + frame);

@@ -1,0 +1,21 @@
+using System.Linq;
+using Xunit;
+
+public class HudTests
+{
+	// TU01 runs from about frame 930 with the minimap shown. The map button hides it and shows it
+	// again; the notebook button opens the notebook on its objectives page, and Escape closes it.
+	[Fact]
+	public void TheHudsMapButtonHidesAndShowsTheMapAndItsNotebookButtonOpensTheNotebook()
+	{
+		string log = HostRun.Run(1120, "330 click FEManager/MainMenu/NewGame\n1000 show HUD(Clone)/TopRight/MiniMap\n"
+			+ "1010 click HUD(Clone)/TopRight/MapButton    /Icon\n1030 show HUD(Clone)/TopRight/MiniMap\n"
+			+ "1040 click HUD(Clone)/TopRight/MapButton    /Icon\n1060 show HUD(Clone)/TopRight/MiniMap\n"
+			+ "1070 click HUD(Clone)/TopRight/Notebook\n1090 show GameUIManager/Notebook/Objectives\n"
+			+ "1100 key Escape\n1120 show GameUIManager/Notebook\n");
+		Assert.Equal(new[] { "[SHOW] HUD(Clone)/TopRight/MiniMap shown", "[SHOW] HUD(Clone)/TopRight/MiniMap hidden",
+			"[SHOW] HUD(Clone)/TopRight/MiniMap shown", "[SHOW] GameUIManager/Notebook/Objectives shown",
+			"[SHOW] GameUIManager/Notebook hidden" }, log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
+		Assert.DoesNotContain("Exception", log);
+	}
+}
