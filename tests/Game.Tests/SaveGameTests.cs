@@ -1,6 +1,6 @@
-// Saving and loading a game through the start: in the running mission a quick save and a save from
-// the pause menu, then a quick load; after a restart the pause menu's save is listed in the main
-// menu's load menu and loads from there.
+// Saving and loading a game through the start: in the running mission a quick save, a walk, a save
+// from the pause menu, then a quick load brings the commando back where the quick save had him;
+// after a restart the pause menu's save is listed in the main menu's load menu and loads from there.
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -11,23 +11,38 @@ public class SaveGameTests
 	public void SavesMadeInTheMissionLoadThereAndFromTheLoadMenuAfterARestart()
 	{
 		string persistent = HostRun.NewPersistentFolder();
-		string log = HostRun.Run(1100, "330 click FEManager/MainMenu/NewGame\n600 key LeftControl\n600 key S\n"
-			+ "650 key Escape\n680 click GameUIManager/PauseMenu/MainMenu/SaveGame\n700 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n"
-			+ "720 click GameUIManager/PauseMenu/SaveGameMenu/Back\n740 click GameUIManager/PauseMenu/MainMenu/Continue\n"
-			+ "800 key LeftControl\n800 key L\n", persistent);
+		string log = HostRun.Run(1700, "330 click FEManager/MainMenu/NewGame\n1000 key LeftControl\n1000 key S\n"
+			+ "1010 key Alpha1\n1040 mouse 1200 700\n1050 mouse 1200 700 left\n1300 show COMANDO\n"
+			+ "1310 key Escape\n1340 click GameUIManager/PauseMenu/MainMenu/SaveGame\n1360 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n"
+			+ "1380 click GameUIManager/PauseMenu/SaveGameMenu/Back\n1400 click GameUIManager/PauseMenu/MainMenu/Continue\n"
+			+ "1450 key LeftControl\n1450 key L\n1700 show COMANDO\n1700 show SOLDADO\n", persistent);
 		string file = Regex.Match(log, @"Request save game: (\S+)").Groups[1].Value;
 		int quick = log.IndexOf("[UNITYSAVEDATA] Write --> " + Path.Combine(persistent, "QS0000.SAV"));
-		int saved = log.IndexOf("[UNITYSAVEDATA] Write --> " + Path.Combine(persistent, file), quick);
+		int walked = log.IndexOf("[SHOW] COMANDO at 1105 1110 0", quick);
+		int saved = log.IndexOf("[UNITYSAVEDATA] Write --> " + Path.Combine(persistent, file), walked);
 		int loaded = log.IndexOf("MapManager.Start(): Load=QS0000.SAV", saved);
-		Assert.True(quick > 0 && saved > quick && loaded > saved);
-		Assert.Contains("Set loading state to: LoadGameFinished", log.Substring(loaded));
+		Assert.True(quick > 0 && walked > quick && saved > walked && loaded > saved);
+		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800\n[SHOW] SOLDADO at 1100 1000 0 life 100", log.Substring(loaded));
 		Assert.DoesNotContain("Exception", log);
 
-		log = HostRun.Run(700, "330 click FEManager/MainMenu/LoadGame\n340 click FEManager/LoadGameMenu/Normal0\n", persistent);
+		log = HostRun.Run(1000, "330 click FEManager/MainMenu/LoadGame\n340 click FEManager/LoadGameMenu/Normal0\n1000 show COMANDO\n", persistent);
 		int listed = log.IndexOf("Populate slot --> 0 (Normal) - " + file);
 		loaded = log.IndexOf("MapManager.Start(): Load=" + file, listed);
 		Assert.True(listed > 0 && loaded > listed);
-		Assert.Contains("Set loading state to: LoadGameFinished", log.Substring(loaded));
+		Assert.Contains("[SHOW] COMANDO at 1105 1110 0", log.Substring(loaded));
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	// The commando walks past the soldier's post; saved while the soldier comes after him, and
+	// loaded, the soldier goes on after him and shoots (his shooter comes back with the save).
+	[Fact]
+	public void ASoldierSavedWhileChasingTheCommandoChasesAndShootsHimAfterALoad()
+	{
+		string log = HostRun.Run(1800, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 1652 545\n"
+			+ "1050 mouse 1652 545 left\n1200 key LeftControl\n1200 key S\n1210 key LeftControl\n1210 key L\n1800 show COMANDO\n");
+		int loaded = log.IndexOf("Set loading state to: LoadGameFinished");
+		Assert.True(loaded > 0);
+		Assert.Matches(@"\[SHOW\] COMANDO at 1309 1003 0 life [1-7]", log.Substring(loaded));
 		Assert.DoesNotContain("Exception", log);
 	}
 }
