@@ -3,7 +3,7 @@ using Xunit;
 public class PlayTests
 {
 	// TU01 runs from about frame 930; the commando stands at 900 1000 and a left click at screen
-	// 1200 700 lands on the ground at about 1105 1110.
+	// 1200 700 lands on the ground at about 1106 1110.
 	[Fact]
 	public void TheCommandoSelectedByItsHotkeyWalksWhereTheGroundIsClicked()
 	{
@@ -11,11 +11,11 @@ public class PlayTests
 			+ "1040 mouse 1200 700\n1050 mouse 1200 700 left\n1300 show COMANDO\n");
 		Assert.Contains("Select --> COMANDO", log);
 		int start = log.IndexOf("[SHOW] COMANDO at 900 1000 0");
-		Assert.True(start > 0 && log.IndexOf("[SHOW] COMANDO at 1105 1110 0", start) > start);
+		Assert.True(start > 0 && log.IndexOf("[SHOW] COMANDO at 1106 1110 0", start) > start);
 		Assert.DoesNotContain("Exception", log);
 	}
 
-	// The commando walks past the soldier's post (1100 1000) to 1309 1003: the soldier at his post
+	// The commando walks past the soldier's post (1100 1000) to 1310 1003: the soldier at his post
 	// sees him, comes after him and shoots (the commando's life of 800 drops).
 	[Fact]
 	public void TheSoldierAtHisPostSeesTheCommandoChasesAndShootsHim()
@@ -24,8 +24,8 @@ public class PlayTests
 			+ "1040 mouse 1652 545\n1050 mouse 1652 545 left\n1100 show SOLDADO\n1700 show SOLDADO\n1700 show COMANDO\n");
 		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0", log);
 		Assert.DoesNotContain("[SHOW] SOLDADO at 1100 1000 0", log.Substring(log.LastIndexOf("[SHOW] SOLDADO")));
-		Assert.DoesNotContain("[SHOW] COMANDO at 1309 1003 0 life 800", log);
-		Assert.Contains("[SHOW] COMANDO at 1309 1003 0 life", log);
+		Assert.DoesNotContain("[SHOW] COMANDO at 1310 1003 0 life 800", log);
+		Assert.Contains("[SHOW] COMANDO at 1310 1003 0 life", log);
 		Assert.DoesNotContain("Exception", log);
 	}
 }

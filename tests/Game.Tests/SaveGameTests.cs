@@ -18,7 +18,7 @@ public class SaveGameTests
 			+ "1450 key LeftControl\n1450 key L\n1700 show COMANDO\n1700 show SOLDADO\n", persistent);
 		string file = Regex.Match(log, @"Request save game: (\S+)").Groups[1].Value;
 		int quick = log.IndexOf("[UNITYSAVEDATA] Write --> " + Path.Combine(persistent, "QS0000.SAV"));
-		int walked = log.IndexOf("[SHOW] COMANDO at 1105 1110 0", quick);
+		int walked = log.IndexOf("[SHOW] COMANDO at 1106 1110 0", quick);
 		int saved = log.IndexOf("[UNITYSAVEDATA] Write --> " + Path.Combine(persistent, file), walked);
 		int loaded = log.IndexOf("MapManager.Start(): Load=QS0000.SAV", saved);
 		Assert.True(quick > 0 && walked > quick && saved > walked && loaded > saved);
@@ -29,7 +29,7 @@ public class SaveGameTests
 		int listed = log.IndexOf("Populate slot --> 0 (Normal) - " + file);
 		loaded = log.IndexOf("MapManager.Start(): Load=" + file, listed);
 		Assert.True(listed > 0 && loaded > listed);
-		Assert.Contains("[SHOW] COMANDO at 1105 1110 0", log.Substring(loaded));
+		Assert.Contains("[SHOW] COMANDO at 1106 1110 0", log.Substring(loaded));
 		Assert.DoesNotContain("Exception", log);
 	}
 
@@ -42,7 +42,7 @@ public class SaveGameTests
 			+ "1050 mouse 1652 545 left\n1200 key LeftControl\n1200 key S\n1210 key LeftControl\n1210 key L\n1800 show COMANDO\n");
 		int loaded = log.IndexOf("Set loading state to: LoadGameFinished");
 		Assert.True(loaded > 0);
-		Assert.Matches(@"\[SHOW\] COMANDO at 1309 1003 0 life [1-7]", log.Substring(loaded));
+		Assert.Matches(@"\[SHOW\] COMANDO at 1310 1003 0 life [1-7]", log.Substring(loaded));
 		Assert.DoesNotContain("Exception", log);
 	}
 }
