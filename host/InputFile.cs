@@ -61,7 +61,8 @@ public static partial class Program
 		}
 		CBicho bicho = Globals.g_pMundo.GetBichoPorToken(token);
 		TVector3 pos = bicho.GetPos();
-		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual());
+		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual()
+			+ (bicho.EstaAtontado() ? " stunned" : "") + (bicho.EstaAmordazado() ? " gagged" : ""));
 	}
 
 	// One line's event: what it sets at its frame (order 1) and what it lets go of the next (order 0).
@@ -112,8 +113,8 @@ public static partial class Program
 				}
 				break;
 			case "show":
-				// What the player sees of a character of the world (its token): where it stands and its
-				// life; or of a scene object (its path): whether it is shown.
+				// What the player sees of a character of the world (its token): where it stands, its
+				// life, whether it lies stunned or gagged; or of a scene object (its path): whether it is shown.
 				actions.Add((frame, 1, () => Show(what)));
 				break;
 			default:
