@@ -150,17 +150,7 @@ public static partial class Program
         loadSave.m_slotAction = LoadSaveMenu.SlotAction.Load;
         foreach (LoadSaveSlot.SlotType type in Enum.GetValues(typeof(LoadSaveSlot.SlotType)))
             for (int i = 0; i < 3; i++)
-            {
-                LoadSaveSlot slot = MenuChild(t, type.ToString() + i).AddComponent<LoadSaveSlot>();
-                slot.m_slotManager = loadSave;
-                slot.m_slotType = type;
-                slot.m_slot = i;
-                slot.m_levelName = MenuText(slot.transform, "LevelName");
-                slot.m_saveDate = MenuText(slot.transform, "SaveDate");
-                slot.m_gameInfo = MenuText(slot.transform, "GameInfo");
-                slot.m_buttonDelete = MenuButton(slot.transform, "Delete", loadSave.Delete);
-                UnityEventTools.AddPersistentListener(slot.GetComponent<Button>().onClick, loadSave.Action);
-            }
+                SaveSlot(t, loadSave, type, i);
         GameObject delete = MenuChild(t, "DeleteGame");
         delete.SetActive(false);
         loadSave.m_DeleteMenu = delete.AddComponent<RectTransform>();
@@ -261,5 +251,19 @@ public static partial class Program
     static void MenuNav(CanvasGroup menu, Button back)
     {
         menu.gameObject.AddComponent<NavigationScreen>().m_backButton = back.gameObject;
+    }
+
+    // A load/save slot of a LoadSaveMenu: its three texts, its Delete button, a click runs the menu's action.
+    static void SaveSlot(Transform t, LoadSaveMenu menu, LoadSaveSlot.SlotType type, int i)
+    {
+        LoadSaveSlot slot = MenuChild(t, type.ToString() + i).AddComponent<LoadSaveSlot>();
+        slot.m_slotManager = menu;
+        slot.m_slotType = type;
+        slot.m_slot = i;
+        slot.m_levelName = MenuText(slot.transform, "LevelName");
+        slot.m_saveDate = MenuText(slot.transform, "SaveDate");
+        slot.m_gameInfo = MenuText(slot.transform, "GameInfo");
+        slot.m_buttonDelete = MenuButton(slot.transform, "Delete", menu.Delete);
+        UnityEventTools.AddPersistentListener(slot.GetComponent<Button>().onClick, menu.Action);
     }
 }

@@ -26,17 +26,7 @@ public static partial class Program
         LoadSaveMenu save = page.gameObject.AddComponent<LoadSaveMenu>();
         save.m_slotAction = LoadSaveMenu.SlotAction.Save;
         for (int i = 0; i < 3; i++)
-        {
-            LoadSaveSlot slot = MenuChild(t, "Normal" + i).AddComponent<LoadSaveSlot>();
-            slot.m_slotManager = save;
-            slot.m_slotType = LoadSaveSlot.SlotType.Normal;
-            slot.m_slot = i;
-            slot.m_levelName = MenuText(slot.transform, "LevelName");
-            slot.m_saveDate = MenuText(slot.transform, "SaveDate");
-            slot.m_gameInfo = MenuText(slot.transform, "GameInfo");
-            slot.m_buttonDelete = MenuButton(slot.transform, "Delete", save.Delete);
-            UnityEventTools.AddPersistentListener(slot.GetComponent<Button>().onClick, save.Action);
-        }
+            SaveSlot(t, save, LoadSaveSlot.SlotType.Normal, i);
         GameObject overwrite = MenuChild(t, "OverwriteGame");
         overwrite.SetActive(false);
         save.m_OverwriteMenu = overwrite.AddComponent<RectTransform>();
