@@ -1,5 +1,6 @@
 // The start's part of the game scene's end screens: the mission complete and mission failed menus
-// and the score screen on GameUIManager's menu objects, each with the fields its script uses.
+// and the score screen on GameUIManager's menu objects, each with the fields its script uses, their
+// buttons wired as the scene wires them.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,6 +20,7 @@ public static partial class Program
         failedMenu.m_loadGameMenu = Child(failed, "LoadGame", false).AddComponent<CanvasGroup>();
         failedMenu.m_messageText = Child(failed, "Message", true).AddComponent<TextMeshProUGUI>();
         failedMenu.m_selectButton = Child(failed, "Select", true);
+        FailedPages(failedMenu);
 
         // The score screen: its medal (an asset: kept under an inactive holder), a spawn point and
         // a panel for each medal category, the info panels and their texts.
@@ -41,5 +43,33 @@ public static partial class Program
         scoring.elapsedTime = Child(scoring.infoPanels[0], "Time", true).AddComponent<TextMeshProUGUI>();
         scoring.difficultyLevel = Child(scoring.infoPanels[1], "Difficulty", true).AddComponent<TextMeshProUGUI>();
         scoring.timesLoaded = Child(scoring.infoPanels[2], "Loaded", true).AddComponent<TextMeshProUGUI>();
+    }
+
+    // Mission failed's pages: the main one (Restart, Load game, Main menu) and the load page (a slot
+    // for each save, as the main menu's load menu lists them, the delete confirmation, and Back).
+    static void FailedPages(MissionFailedMenu menu)
+    {
+        Transform t = menu.m_mainMenu.transform;
+        Button restart = MenuButton(t, "Restart", menu.OnRestartPressed);
+        MenuButton(t, "LoadGame", menu.OnLoadGamePressed);
+        MenuButton(t, "MainMenu", menu.OnMainMenuPressed);
+        menu.m_mainMenu.gameObject.AddComponent<NavigationScreen>().m_defaultSelection = restart.gameObject;
+
+        t = menu.m_loadGameMenu.transform;
+        LoadSaveMenu load = t.gameObject.AddComponent<LoadSaveMenu>();
+        load.m_slotAction = LoadSaveMenu.SlotAction.Load;
+        foreach (LoadSaveSlot.SlotType type in System.Enum.GetValues(typeof(LoadSaveSlot.SlotType)))
+            for (int i = 0; i < 3; i++)
+                SaveSlot(t, load, type, i);
+        GameObject delete = MenuChild(t, "DeleteGame");
+        delete.SetActive(false);
+        load.m_DeleteMenu = delete.AddComponent<RectTransform>();
+        delete.AddComponent<CanvasGroup>().ignoreParentGroups = true;
+        MenuButton(delete.transform, "Yes", load.ConfirmDelete);
+        MenuNav(delete.GetComponent<CanvasGroup>(), MenuButton(delete.transform, "No", load.CloseDeleteMenu));
+        NavigationScreen nav = t.gameObject.AddComponent<NavigationScreen>();
+        nav.m_defaultSelection = t.GetChild(0).gameObject;
+        nav.m_backButton = MenuButton(t, "Back", menu.OnBackPressed).gameObject;
+        t.gameObject.AddComponent<MissionFailedLoadGameMenu>().m_mainMenu = menu;
     }
 }
