@@ -18,4 +18,17 @@ public class HudTests
 			"[SHOW] GameUIManager/Notebook hidden" }, log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// TU01's objectives file (MANUAL_LIBRETA) names its one objective, which the notebook's
+	// objectives page lists with its checkbox.
+	[Fact]
+	public void TheNotebooksObjectivesPageListsTU01sObjective()
+	{
+		string log = HostRun.Run(960, "330 click FEManager/MainMenu/NewGame\n940 click HUD(Clone)/TopRight/Notebook\n"
+			+ "960 show GameUIManager/Notebook/Objectives/CheckBox(Clone)\n");
+		Assert.Contains("[GAMEOBJECTIVE]. Nombre: HUIR", log);
+		Assert.Contains("[SHOW] GameUIManager/Notebook/Objectives/CheckBox(Clone) shown", log);
+		Assert.DoesNotContain("LOAD ERROR", log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
