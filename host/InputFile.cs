@@ -56,7 +56,8 @@ public static partial class Program
 		if (root > 0)
 		{
 			GameObject shown = GameObject.Find(token.Substring(0, root)).transform.Find(token.Substring(root + 1)).gameObject;
-			Debug.Log("[SHOW] " + token + (shown.activeInHierarchy ? " shown" : " hidden"));
+			TMPro.TMP_Text text = shown.GetComponent<TMPro.TMP_Text>();
+			Debug.Log("[SHOW] " + token + (shown.activeInHierarchy ? " shown" : " hidden") + (text != null ? " \"" + text.text + "\"" : ""));
 			return;
 		}
 		CBicho bicho = Globals.g_pMundo.GetBichoPorToken(token);

@@ -35,9 +35,9 @@ public class PlayTests
 	[Fact]
 	public void TheCommandoStunsTheSoldierThenGagsHim()
 	{
-		string log = HostRun.Run(1500, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 key Q\n"
-			+ "1060 mouse 1189 545\n1070 mouse 1189 545 left\n1300 show SOLDADO\n"
-			+ "1318 key LeftShift\n1319 key LeftShift\n1320 key LeftShift\n1320 mouse 1189 545 left\n1500 show SOLDADO\n");
+		string log = HostRun.Run(1501, "330 click FEManager/MainMenu/NewGame\n1011 key Alpha1\n1041 key Q\n"
+			+ "1061 mouse 1189 545\n1071 mouse 1189 545 left\n1301 show SOLDADO\n"
+			+ "1319 key LeftShift\n1320 key LeftShift\n1321 key LeftShift\n1321 mouse 1189 545 left\n1501 show SOLDADO\n");
 		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", log);
 		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 gagged", log);
 		Assert.DoesNotContain("Exception", log);
