@@ -18,7 +18,7 @@ for dirpath, _, names in os.walk(os.path.join(root, 'DATA')):
 # flags); sectors (uint walls, terrain, flags (1 walkable | 4 horizontal), float plane[3], move[2],
 # uint zones[4] (bit n: map zone n), float bbox[2][3], then uint wall indices). A flat walkable
 # SIZE x SIZE square cut at x = WEST into two sectors; the west one is the map zone META (TU01's goal);
-# the second mission MI02 has the same map.
+# the campaign's other missions, MI02 and MI03, have the same map.
 SIZE, WEST = 2000.0, 700.0
 sec = struct.pack('<3I', 0, 1, 1) + b'META'.ljust(32, b'\0') + b'ESC0'.ljust(32, b'\0') + struct.pack('<4I', 6, 8, 2, 0)
 sec += struct.pack('<12f', 0, 0, WEST, 0, WEST, SIZE, 0, SIZE, SIZE, 0, SIZE, SIZE)
@@ -26,7 +26,8 @@ walls = [(0, 1, 0, -1), (1, 2, 0, 1), (2, 3, 0, -1), (3, 0, 0, -1), (1, 4, 1, -1
 sec += b''.join(struct.pack('<3IiI', *w, 0) for w in walls)
 sec += struct.pack('<3I5f4I6f4I', 4, 0, 0x1 | 0x4, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 0, WEST, SIZE, 0, 0, 1, 2, 3)
 sec += struct.pack('<3I5f4I6f4I', 4, 0, 0x1 | 0x4, 0, 0, 0, 0, 0, 0, 0, 0, 0, WEST, 0, 0, SIZE, SIZE, 0, 4, 5, 6, 7)
-files['DATA\\MISIONES\\TU01\\ESC0.SEC'] = files['DATA\\MISIONES\\MI02\\ESC0.SEC'] = sec
+for mission in ('TU01', 'MI02', 'MI03'):
+    files['DATA\\MISIONES\\' + mission + '\\ESC0.SEC'] = sec
 
 # Graphics libraries (CGraphicsResourceLoader.Init / GetBitmapInfo): uint id, version (100),
 # bitmaps, palettes, bitmap entry size (64), palette entry size (44); per bitmap char[32] name,

@@ -27,12 +27,12 @@ public static partial class Program
         CanvasGroup credits = Menu(fe, "CreditsMenu");
         fe.ExitGameMenu = Menu(fe, "ExitGameMenu");
         Transform main = fe.MainMenu.transform;
-        // With one level available New Game starts it at once; the level selector is not needed.
+        // With one level available New Game starts it at once, with more it opens the level selector.
         // The buttons stand in a column, top to bottom, for the automatic navigation; New Game is
         // the menu's default selection.
         Button[] mainButtons =
         {
-            MenuButton(main, "NewGame", fe.OnNewGame, null),
+            MenuButton(main, "NewGame", fe.OnNewGame, LevelSelector(fe)),
             MenuButton(main, "LoadGame", fe.OpenMenu, load),
             MenuButton(main, "Options", fe.OpenMenu, options),
             MenuButton(main, "Credits", fe.OpenMenu, credits),

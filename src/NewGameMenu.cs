@@ -5,6 +5,22 @@ public class NewGameMenu : MonoBehaviour
     public GameObject m_resetGamePanel;
 
     /// <summary>
+    /// Fills the menu's mission slots each time it opens: a slot a campaign mission, in campaign
+    /// order, with its image, its name and whether it is locked at the current difficulty.
+    /// </summary>
+    private void OnEnable()
+    {
+        CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
+        MissionSlot[] slots = GetComponentsInChildren<MissionSlot>(true);
+        for (int i = 0; i < slots.Length && i < campaign.GetNumMisiones(); i++)
+        {
+            CCampaign.TInfoMision mision = campaign.GetInfoMision(i);
+            slots[i].Populate(LevelImages.FindImage(mision.m_sDirectorio, mision.m_sMision), campaign.GetLevelName(mision.m_sDirectorio, mision.m_sMision), "",
+                mision.m_sDirectorio, mision.m_sMision, UnityToGame.IsLevelLocked(mision.m_sDirectorio, mision.m_sMision), false);
+        }
+    }
+
+    /// <summary>
     /// Resets all level progress, then queues the first mission and opens the loading screen.
     /// </summary>
     public void OnStartNewGame()

@@ -32,4 +32,23 @@ public class CampaignTests
 		int shown = After("[SHOW] GameUIManager/MissionInfo/Message shown \"GLOBAL_IT01\"", 0);
 		After("[SHOW] COMANDO at 697 998 0", After("[SHOW] GameUIManager/MissionInfo hidden", shown));
 	}
+
+	// TU01 completed makes MI02 available: after a restart New Game opens the level selector
+	// (Escape returns to the main menu); the locked slot MI03 refuses, the slot MI02 starts it.
+	[Fact]
+	public void WithTwoMissionsAvailableNewGameOpensTheSelectorWhoseUnlockedSlotStartsItsMission()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		Assert.Contains("[MISSIONCOMPLETEMENU] UpdateStateInitialise", HostRun.Run(1400, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n"
+			+ "1040 mouse 200 540\n1050 mouse 200 540 left\n", persistent));
+		string log = HostRun.Run(500, "330 click FEManager/MainMenu/NewGame\n340 key Escape\n350 click FEManager/MainMenu/NewGame\n"
+			+ "360 show FEManager/NewGameMenu/Mission2/Lock\n360 click FEManager/NewGameMenu/Mission2\n380 click FEManager/NewGameMenu/Mission1\n500 show COMANDO\n", persistent);
+		int back = log.IndexOf("[FEMANAGER] Enable new menu --> MainMenu", log.IndexOf("[FEMANAGER] Enable new menu --> NewGameMenu"));
+		Assert.True(back > 0 && log.IndexOf("[FEMANAGER] Enable new menu --> NewGameMenu", back) > back);
+		int locked = log.IndexOf("[SHOW] FEManager/NewGameMenu/Mission2/Lock shown");
+		int unlocked = log.IndexOf("[EVENTSYSTEM] Selected Mission1", locked);
+		Assert.True(locked > 0 && unlocked > locked && !log.Substring(locked, unlocked - locked).Contains("LoadLevel"));
+		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", log.Substring(log.IndexOf("MapManager.Start(): BaseName=MI02 Dir=MI02", unlocked)));
+		Assert.DoesNotContain("Exception", log);
+	}
 }
