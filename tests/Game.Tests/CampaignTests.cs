@@ -2,15 +2,32 @@ using System;
 using Xunit;
 
 // One run of the start through the campaign, in order: New Game starts TU01; the commando walks
-// into its escape zone and a click on mission complete continues into the second mission, MI02,
-// where the sapper already stands in the zone: the notice tells that a VIP is left behind and
-// Continue returns to the game, where the commando walks into the zone.
+// into its escape zone and Escape on mission complete continues into the second mission, MI02,
+// whose opening briefing shows its subtitle line; there the sapper already stands in the zone: the
+// notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
+// into the zone.
 public class CampaignTests
 {
-	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2300,
+	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2280,
 		"330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n"
-		+ "1410 key Escape\n1500 show COMANDO\n1900 show GameUIManager/MissionInfo/Message\n1910 click GameUIManager/MissionInfo/Continue\n"
-		+ "1930 show GameUIManager/MissionInfo\n1940 key Alpha1\n1970 mouse 200 540\n1980 mouse 200 540 left\n2300 show COMANDO\n"));
+		+ "1410 key Escape\n1470 show GameUIManager/Subtitle\n1500 show COMANDO\n1880 show GameUIManager/MissionInfo/Message\n"
+		+ "1890 click GameUIManager/MissionInfo/Continue\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
+		+ "1960 mouse 200 540 left\n2280 show COMANDO\n"));
+
+	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
+	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
+	// menu); the locked slot MI03 refuses, the slot MI02 starts it.
+	static readonly Lazy<string> s_selector = new Lazy<string>(() =>
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		Assert.Contains("[MISSIONCOMPLETEMENU] UpdateStateInitialise", HostRun.Run(1400, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n"
+			+ "1040 mouse 200 540\n1050 mouse 200 540 left\n", persistent));
+		return HostRun.Run(560, "330 click FEManager/MainMenu/Options\n340 click FEManager/OptionsMenu/Audio\n"
+			+ "350 click FEManager/OptionsAudioMenu/Subtitles/Next\n360 click FEManager/OptionsAudioMenu/Apply\n370 click FEManager/OptionsAudioMenu/Back\n"
+			+ "380 click FEManager/OptionsMenu/Back\n390 click FEManager/MainMenu/NewGame\n400 key Escape\n410 click FEManager/MainMenu/NewGame\n"
+			+ "420 show FEManager/NewGameMenu/Mission2/Lock\n420 click FEManager/NewGameMenu/Mission2\n430 click FEManager/NewGameMenu/Mission1\n"
+			+ "550 show GameUIManager/Subtitle\n560 show COMANDO\n", persistent);
+	});
 
 	static int After(string line, int from)
 	{
@@ -27,22 +44,23 @@ public class CampaignTests
 	}
 
 	[Fact]
+	public void TheSecondMissionsBriefingShowsItsSubtitleUnlessSubtitlesAreOff()
+	{
+		After("[SHOW] GameUIManager/Subtitle shown \"COMANDO: MI02_COMANDO_01\"", After("MapManager.Start(): BaseName=MI02 Dir=MI02", 0));
+		Assert.Contains("[SHOW] GameUIManager/Subtitle hidden \"COMANDO: MI02_COMANDO_01\"", s_selector.Value);
+	}
+
+	[Fact]
 	public void TheNoticeOfAVIPLeftBehindShowsItsTextAndContinueGoesOn()
 	{
 		int shown = After("[SHOW] GameUIManager/MissionInfo/Message shown \"GLOBAL_IT01\"", 0);
 		After("[SHOW] COMANDO at 697 998 0", After("[SHOW] GameUIManager/MissionInfo hidden", shown));
 	}
 
-	// TU01 completed makes MI02 available: after a restart New Game opens the level selector
-	// (Escape returns to the main menu); the locked slot MI03 refuses, the slot MI02 starts it.
 	[Fact]
 	public void WithTwoMissionsAvailableNewGameOpensTheSelectorWhoseUnlockedSlotStartsItsMission()
 	{
-		string persistent = HostRun.NewPersistentFolder();
-		Assert.Contains("[MISSIONCOMPLETEMENU] UpdateStateInitialise", HostRun.Run(1400, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n"
-			+ "1040 mouse 200 540\n1050 mouse 200 540 left\n", persistent));
-		string log = HostRun.Run(500, "330 click FEManager/MainMenu/NewGame\n340 key Escape\n350 click FEManager/MainMenu/NewGame\n"
-			+ "360 show FEManager/NewGameMenu/Mission2/Lock\n360 click FEManager/NewGameMenu/Mission2\n380 click FEManager/NewGameMenu/Mission1\n500 show COMANDO\n", persistent);
+		string log = s_selector.Value;
 		int back = log.IndexOf("[FEMANAGER] Enable new menu --> MainMenu", log.IndexOf("[FEMANAGER] Enable new menu --> NewGameMenu"));
 		Assert.True(back > 0 && log.IndexOf("[FEMANAGER] Enable new menu --> NewGameMenu", back) > back);
 		int locked = log.IndexOf("[SHOW] FEManager/NewGameMenu/Mission2/Lock shown");
