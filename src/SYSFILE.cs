@@ -46,20 +46,17 @@ public class SYSFILE : IDisposable
 		UnityEngine.Debug.Log("[SYSFILE] Open --> " + pszFile);
 
 		// Read mode uses OpenOrCreate, so a missing pack becomes an empty file instead of failing.
-		// A pack opened to read stays readable by other readers.
 		System.IO.FileMode mode = System.IO.FileMode.OpenOrCreate;
 		System.IO.FileAccess access = System.IO.FileAccess.Read;
-		System.IO.FileShare share = System.IO.FileShare.Read;
 		if (iTypeOpen == SYSOPENWRITE)
 		{
 			mode = System.IO.FileMode.Create;
 			access = System.IO.FileAccess.Write;
-			share = System.IO.FileShare.None;
 		}
 
 		try
 		{
-			m_file = System.IO.File.Open(pszFile, mode, access, share);
+			m_file = System.IO.File.Open(pszFile, mode, access);
 		}
 		catch
 		{
