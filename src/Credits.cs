@@ -42,7 +42,7 @@ public class Credits : MonoBehaviour
 
         //now go through the list of terms and make the changes where required
         GameObject temp = null;
-        for (int i = 0; i < keyList.Count - 1; i++)
+        for (int i = 0; i < keyList.Count; i++)
         {
             // GROUP keys fill child 0 and TITLE keys child 1 of a new slot; any other key appends
             // a line to child 2 of the latest slot. For GROUP_A, TITLE_B, N1, N2 this gives two
