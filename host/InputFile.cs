@@ -41,11 +41,16 @@ public static partial class Program
 			}
 		actions.Sort((a, b) => a.frame != b.frame ? a.frame - b.frame : a.order - b.order);
 		int next = 0;
-		for (int frame = 1; frame <= frames; frame++)
+		// Application.Quit ends the start as it ends the program, after that frame.
+		bool quit = false;
+		Application.quitting += () => quit = true;
+		for (int frame = 1; frame <= frames && !quit; frame++)
 		{
 			for (; next < actions.Count && actions[next].frame <= frame; next++)
 				actions[next].action();
 			EngineLoop.RunFrames(1);
+			if (quit)
+				Debug.Log("[START] The game quit at frame " + frame);
 		}
 		EngineLoop.Quit();
 	}
@@ -55,11 +60,18 @@ public static partial class Program
 		int root = token.IndexOf('/');
 		if (root > 0)
 		{
-			GameObject shown = GameObject.Find(token.Substring(0, root)).transform.Find(token.Substring(root + 1)).gameObject;
-			Debug.Log("[SHOW] " + token + (shown.activeInHierarchy ? " shown" : " hidden"));
+			// Hidden also where the object is not loaded; a shown text says what it reads.
+			Transform shown = GameObject.Find(token.Substring(0, root))?.transform.Find(token.Substring(root + 1));
+			UnityEngine.UI.Text text = shown != null ? shown.GetComponent<UnityEngine.UI.Text>() : null;
+			Debug.Log("[SHOW] " + token + (shown != null && shown.gameObject.activeInHierarchy ? " shown" + (text != null ? " \"" + text.text.Replace("\n", "|") + "\"" : "") : " hidden"));
 			return;
 		}
-		CBicho bicho = Globals.g_pMundo.GetBichoPorToken(token);
+		CBicho bicho = Globals.g_pMundo?.GetBichoPorToken(token);
+		if (bicho == null)
+		{
+			Debug.Log("[SHOW] " + token + ": no character has it");
+			return;
+		}
 		TVector3 pos = bicho.GetPos();
 		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual()
 			+ (bicho.EstaAtontado() ? " stunned" : "") + (bicho.EstaAmordazado() ? " gagged" : ""));

@@ -65,9 +65,11 @@ public class MenuTests
 	public void TheCreditsRollTheirRowsAndEscapeGoesBack()
 	{
 		// Credits.Start reads the rows of the language source's "Credits" category (data/I2Languages.txt).
-		string log = Run(null, "click FEManager/MainMenu/Credits", "key Escape");
+		string log = Run(null, "click FEManager/MainMenu/Credits", "show FEManager/CreditsMenu/Scroll/Content/CreditSlot_4/Names", "key Escape");
 		string credits = "[FEMANAGER] Enable new menu --> CreditsMenu";
 		Assert.Contains(credits, log);
+		// The last credited line too.
+		Assert.Contains("CreditSlot_4/Names shown \"NAME_3|\"", log);
 		Assert.DoesNotContain("Exception", log);
 		Assert.Contains("Enable new menu --> MainMenu", log.Substring(log.IndexOf(credits)));
 	}
@@ -79,5 +81,6 @@ public class MenuTests
 		string exit = "[FEMANAGER] Enable new menu --> ExitGameMenu";
 		Assert.Contains(exit, log);
 		Assert.DoesNotContain("Enable new menu --> MainMenu", log.Substring(log.IndexOf(exit)));
+		Assert.Contains("[START] The game quit at frame 331", log);
 	}
 }
