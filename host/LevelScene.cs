@@ -102,6 +102,7 @@ public static partial class Program
         PauseScene(manager, components);
         SaveScene(manager, components);
         PadScene(manager, components);
+        HudScene(components);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their

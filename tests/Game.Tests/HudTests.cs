@@ -18,4 +18,16 @@ public class HudTests
 			"[SHOW] GameUIManager/Notebook hidden" }, log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// The top-right panel's eye button, then a click on the soldier at his post (screen 1189 545):
+	// his view cone shows (the first of the level's view cone objects), hidden before.
+	[Fact]
+	public void TheEyeButtonThenAClickOnTheSoldierShowsHisViewCone()
+	{
+		string log = HostRun.Run(1100, "330 click FEManager/MainMenu/NewGame\n1000 show World/ViewCone_00000000\n"
+			+ "1010 click HUD(Clone)/TopRight/Eye\n1030 mouse 1189 545\n1040 mouse 1189 545 left\n1100 show World/ViewCone_00000000\n");
+		Assert.Equal(new[] { "[SHOW] World/ViewCone_00000000 hidden", "[SHOW] World/ViewCone_00000000 shown" },
+			log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
+		Assert.DoesNotContain("Exception", log);
+	}
 }
