@@ -56,7 +56,8 @@ public static partial class Program
 		if (root > 0)
 		{
 			GameObject shown = GameObject.Find(token.Substring(0, root)).transform.Find(token.Substring(root + 1)).gameObject;
-			Debug.Log("[SHOW] " + token + (shown.activeInHierarchy ? " shown" : " hidden"));
+			TMPro.TMP_Text text = shown.GetComponent<TMPro.TMP_Text>();
+			Debug.Log("[SHOW] " + token + (shown.activeInHierarchy ? " shown" : " hidden") + (text != null ? " \"" + text.text + "\"" : ""));
 			return;
 		}
 		CBicho bicho = Globals.g_pMundo.GetBichoPorToken(token);
@@ -116,7 +117,7 @@ public static partial class Program
 				break;
 			case "show":
 				// What the player sees of a character of the world (its token): where it stands, its
-				// life, whether it lies stunned or gagged; or of a scene object (its path): whether it is shown.
+				// life, whether it lies stunned or gagged; or of a scene object (its path): whether it is shown, and its text.
 				actions.Add((frame, 1, () => Show(what)));
 				break;
 			default:

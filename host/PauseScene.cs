@@ -8,6 +8,7 @@ using System.Reflection;
 using TMPro;
 using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Program
@@ -31,7 +32,7 @@ public static partial class Program
 
         manager.m_bonusBook.AddComponent<BonusBook>();
 
-        // The notebook: its exit hints, and its pages (contents, an entry, the objectives), one shown at a time.
+        // The notebook: its exit hints, and its pages (the manual's contents and entry, the objectives), one shown at a time.
         GameObject book = manager.m_notebook;
         Notebook notebook = book.AddComponent<Notebook>();
         notebook.helpText = MenuChild(book.transform, "HelpText").AddComponent<TextMeshProUGUI>();
@@ -39,8 +40,25 @@ public static partial class Program
         NotebookManager pages = book.AddComponent<NotebookManager>();
         pages.prevButton = MenuChild(book.transform, "Prev");
         pages.nextButton = MenuChild(book.transform, "Next");
-        pages.contentsPage = NotebookPage<NoteBookContentsPage>(book, "Contents").gameObject;
-        pages.infoPageWithPicture = NotebookPage<NotebookInfoPage>(book, "Info").gameObject;
+        // The manual: the contents page (its title, the two page holders its rows go in, and the row
+        // prefab: a button with its text, the pad's EventTrigger and NoteBookContentsItem), and the
+        // entry page (title, body, picture), each text hidden until a page opens.
+        NoteBookContentsPage contents = NotebookPage<NoteBookContentsPage>(book, "Contents");
+        pages.contentsPage = contents.gameObject;
+        Serialized(contents, "contentsTitle", NotebookText(contents, "Title"));
+        Serialized(contents, "contentsPage1", MenuChild(contents.transform, "Page1").transform);
+        Serialized(contents, "contentsPage2", MenuChild(contents.transform, "Page2").transform);
+        GameObject row = MenuChild(Inactive("NotebookPrefabs").transform, "ContentsItem");
+        NoteBookContentsItem item = row.AddComponent<NoteBookContentsItem>();
+        item.button = row.AddComponent<Button>();
+        item.text = MenuChild(row.transform, "Text").AddComponent<TextMeshProUGUI>();
+        row.AddComponent<EventTrigger>();
+        Serialized(contents, "contentsItem", row);
+        NotebookInfoPage info = NotebookPage<NotebookInfoPage>(book, "Info");
+        pages.infoPageWithPicture = info.gameObject;
+        Serialized(info, "titleText", NotebookText(info, "Title"));
+        Serialized(info, "bodyText", NotebookText(info, "Body"));
+        Serialized(info, "entryImage", MenuChild(info.transform, "Image").AddComponent<Image>());
         NotebookObjectivesPage objectives = NotebookPage<NotebookObjectivesPage>(book, "Objectives");
         pages.objectivePage = objectives.gameObject;
         Serialized(objectives, "objectivePage1", MenuChild(objectives.transform, "Page1").AddComponent<TextMeshProUGUI>());
@@ -89,6 +107,13 @@ public static partial class Program
         GameObject page = MenuChild(book.transform, name);
         page.SetActive(false);
         return page.AddComponent<T>();
+    }
+
+    static TextMeshProUGUI NotebookText(Component page, string name)
+    {
+        GameObject text = MenuChild(page.transform, name);
+        text.SetActive(false);
+        return text.AddComponent<TextMeshProUGUI>();
     }
 
     // A field the scene sets that its script keeps private ([SerializeField]).

@@ -39,4 +39,18 @@ public class PauseTests
 		After("[FEMANAGER] Enable new menu --> MainMenu", After("[SCENELOAD] loadFE.. end", After("[GAME] Quit game", 0)));
 		Assert.DoesNotContain("Exception", s_log.Value);
 	}
+
+	// The manual: F1 opens its contents, a row its category's entries, a row that entry; Escape steps back.
+	[Fact]
+	public void F1OpensTheManualAndAnEntry()
+	{
+		const string page = "GameUIManager/Notebook/Contents/", row = "click " + page + "Page1/ContentsItem(Clone)\n";
+		string log = HostRun.Run(610, "330 click FEManager/MainMenu/NewGame\n500 key F1\n510 show " + page + "Title\n520 " + row +
+			"530 show " + page + "Title\n540 " + row + "550 show GameUIManager/Notebook/Info/Title\n560 key Escape\n570 show " + page + "Title\n");
+		int at = 0;
+		foreach (string line in new[] { "Contents/Title shown \"MANUAL_MENUPRIN_1\"", "Contents/Title shown \"MANUAL_ARMAS_1\"",
+			"Info/Title shown \"MANUAL_ARMAS_2\"", "Contents/Title shown \"MANUAL_ARMAS_1\"" })
+			Assert.True((at = log.IndexOf(line, at + 1, StringComparison.Ordinal)) > 0, line + "\n" + log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
