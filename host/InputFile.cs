@@ -62,8 +62,8 @@ public static partial class Program
 		{
 			// Hidden also where the object is not loaded; a shown text says what it reads.
 			Transform shown = GameObject.Find(token.Substring(0, root))?.transform.Find(token.Substring(root + 1));
-			UnityEngine.UI.Text text = shown != null ? shown.GetComponent<UnityEngine.UI.Text>() : null;
-			Debug.Log("[SHOW] " + token + (shown != null && shown.gameObject.activeInHierarchy ? " shown" + (text != null ? " \"" + text.text.Replace("\n", "|") + "\"" : "") : " hidden"));
+			string text = shown == null ? null : shown.GetComponent<UnityEngine.UI.Text>()?.text ?? shown.GetComponent<TMPro.TMP_Text>()?.text;
+			Debug.Log("[SHOW] " + token + (shown != null && shown.gameObject.activeInHierarchy ? " shown" + (text != null ? " \"" + text.Replace("\n", "|") + "\"" : "") : " hidden"));
 			return;
 		}
 		CBicho bicho = Globals.g_pMundo?.GetBichoPorToken(token);
@@ -128,7 +128,7 @@ public static partial class Program
 				break;
 			case "show":
 				// What the player sees of a character of the world (its token): where it stands, its
-				// life, whether it lies stunned or gagged; or of a scene object (its path): whether it is shown.
+				// life, whether it lies stunned or gagged; or of a scene object (its path): whether it is shown, and its text.
 				actions.Add((frame, 1, () => Show(what)));
 				break;
 			default:
