@@ -59,6 +59,14 @@ public static partial class Program
 			Debug.Log("[SHOW] " + token + (shown.activeInHierarchy ? " shown" : " hidden"));
 			return;
 		}
+		if (token == "VISOR")
+		{
+			// The view the player looks through: the map point at its top left corner (its scroll).
+			TVector2 offset = default(TVector2);
+			Globals.g_pJuego.GetGestorVentanasVisor().GetpVisorMundoSeleccionado().GetOffset(ref offset);
+			Debug.Log("[SHOW] VISOR at " + (int)offset.x + " " + (int)offset.y);
+			return;
+		}
 		CBicho bicho = Globals.g_pMundo.GetBichoPorToken(token);
 		TVector3 pos = bicho.GetPos();
 		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual()
@@ -72,9 +80,10 @@ public static partial class Program
 		switch (device)
 		{
 			case "key":
+				// Held for a number of frames (one if not given).
 				KeyCode key = Enum.Parse<KeyCode>(a[0], true);
 				actions.Add((frame, 1, () => Input.SetKey(key, true)));
-				actions.Add((frame + 1, 0, () => Input.SetKey(key, false)));
+				actions.Add((frame + (a.Length > 1 ? int.Parse(a[1]) : 1), 0, () => Input.SetKey(key, false)));
 				break;
 			case "click":
 				actions.Add((frame, 1, () => { EventSystem.pointerOver = GameObject.Find(what); Input.SetMouseButton(0, true); }));

@@ -24,7 +24,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static readonly List<Touch> s_Touches = new List<Touch>();
 		internal static readonly List<Event> s_Events = new List<Event>();
-		static Vector3 s_MousePosition;
+		// The pointer rests mid-screen until the mouse moves it (not at a screen edge, where the game scrolls the view).
+		static Vector3 s_MousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
 		static Vector2 s_MouseDelta;
 		// The engine's default input settings: the keys of each button that src/ names.
 		static readonly KeyCode[] s_Submit = { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Space, KeyCode.JoystickButton0 };
