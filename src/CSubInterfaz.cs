@@ -120,11 +120,10 @@ public abstract class CSubInterfaz
 	public abstract void RellenaTablaVisualizacionSubInterfaz(ref uint puIndex, TEstadoControl[] aControles);
 	public abstract void GetSecuenciaCara(TValoresAnimacionCara tCaraSolicitada);
 
-	// Sin bicho propio (seleccion multiple): el primero de la seleccion
+	// Sin bicho propio (seleccion multiple): ninguno; quien quiere el primero de la seleccion lo pide a la lista
 	public virtual CBicho GetBicho()
 	{
-		CLinkedListPtr<CBicho> pLista = GetListaBichosSeleccionados();
-		return (pLista != null && !pLista.IsVacio()) ? pLista.GetPrimero() : null;
+		return null;
 	}
 
 	public virtual IdAliado.Val GetId()

@@ -42,4 +42,17 @@ public class PlayTests
 		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 gagged", log);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// The commando selected by his hotkey, Ctrl with the sapper's hotkey (4) adds the sapper (far
+	// off at 300 300): the group stays, and one click at screen 410 115 walks both to about 750 700.
+	[Fact]
+	public void TwoCommandosSelectedTogetherWalkToOneClick()
+	{
+		string log = HostRun.Run(1500, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1020 key LeftControl 3\n1021 key Alpha4\n"
+			+ "1040 mouse 410 115\n1050 mouse 410 115 left\n1500 show COMANDO\n1500 show ARTIFICIERO\n");
+		Assert.DoesNotContain("Select --> COMANDO", log.Substring(log.IndexOf("Select --> ARTIFICIERO")));
+		Assert.Contains("[SHOW] COMANDO at 766 701 0", log);
+		Assert.Contains("[SHOW] ARTIFICIERO at 734 701 0", log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
