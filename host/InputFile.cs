@@ -63,7 +63,15 @@ public static partial class Program
 			// Hidden also where the object is not loaded; a shown text says what it reads.
 			Transform shown = GameObject.Find(token.Substring(0, root))?.transform.Find(token.Substring(root + 1));
 			UnityEngine.UI.Text text = shown != null ? shown.GetComponent<UnityEngine.UI.Text>() : null;
-			Debug.Log("[SHOW] " + token + (shown != null && shown.gameObject.activeInHierarchy ? " shown" + (text != null ? " \"" + text.text.Replace("\n", "|") + "\"" : "") : " hidden"));
+			UnityEngine.UI.Slider slider = shown != null ? shown.GetComponent<UnityEngine.UI.Slider>() : null;
+			Debug.Log("[SHOW] " + token + (shown != null && shown.gameObject.activeInHierarchy ? " shown" + (text != null ? " \"" + text.text.Replace("\n", "|") + "\"" : "")
+				+ (slider != null ? " at " + slider.value : "") : " hidden"));
+			return;
+		}
+		// What the player hears: the listener's volume.
+		if (token == "AudioListener")
+		{
+			Debug.Log("[SHOW] AudioListener volume " + AudioListener.volume);
 			return;
 		}
 		CBicho bicho = Globals.g_pMundo?.GetBichoPorToken(token);

@@ -55,7 +55,7 @@ public static partial class Program
         MenuButton(options.transform, "Language", fe.OpenMenu, languageMenu);
         MenuButton(options.transform, "Controls", fe.OpenControlsMenu);
         MenuButton(options.transform, "ResetGame", fe.OpenMenu, resetGameMenu);
-        MenuNav(options, MenuButton(options.transform, "Back", fe.OpenMenu, fe.MainMenu));
+        MenuPage(options, MenuButton(options.transform, "Back", fe.OpenMenu, fe.MainMenu));
 
         Transform t = audioMenu.transform;
         OptionsAudioMenu audio = audioMenu.gameObject.AddComponent<OptionsAudioMenu>();
@@ -70,7 +70,7 @@ public static partial class Program
         audio.m_subtitlesEnum = MenuEnum(t, "Subtitles", "SetSubtitleVisibility");
         MenuButton(t, "Apply", audio.OnApplyPressed);
         MenuButton(t, "Reset", audio.OnResetPressed);
-        MenuNav(audioMenu, MenuButton(t, "Back", audio.OnBackPressed));
+        MenuPage(audioMenu, MenuButton(t, "Back", audio.OnBackPressed));
 
         t = videoMenu.transform;
         OptionsVideoMenu video = videoMenu.gameObject.AddComponent<OptionsVideoMenu>();
@@ -81,7 +81,7 @@ public static partial class Program
         video.m_refreshRateEnum = MenuEnum(t, "RefreshRate", "");
         MenuButton(t, "Apply", video.OnApplyPressed);
         MenuButton(t, "Reset", video.OnResetPressed);
-        MenuNav(videoMenu, MenuButton(t, "Back", fe.OpenMenu, options));
+        MenuPage(videoMenu, MenuButton(t, "Back", fe.OpenMenu, options));
 
         t = gameplayMenu.transform;
         OptionsGameplayMenu gameplay = gameplayMenu.gameObject.AddComponent<OptionsGameplayMenu>();
@@ -93,7 +93,7 @@ public static partial class Program
         gameplay.m_saveReminderEnum = MenuEnum(t, "SaveReminder", "SetClockVisibility");
         MenuButton(t, "Apply", gameplay.OnApplyPressed);
         MenuButton(t, "Reset", gameplay.OnResetPressed);
-        MenuNav(gameplayMenu, MenuButton(t, "Back", fe.OpenMenu, options));
+        MenuPage(gameplayMenu, MenuButton(t, "Back", fe.OpenMenu, options));
 
         // A toggle in one group for each language the game knows.
         t = languageMenu.transform;
@@ -108,35 +108,49 @@ public static partial class Program
         }
         MenuButton(t, "Apply", language.OnApplyPressed);
         MenuButton(t, "Reset", language.OnResetPressed);
-        MenuNav(languageMenu, MenuButton(t, "Back", fe.OpenMenu, options));
+        MenuPage(languageMenu, MenuButton(t, "Back", fe.OpenMenu, options));
 
         t = resetGameMenu.transform;
         MenuButton(t, "Yes", resetGameMenu.gameObject.AddComponent<OptionsResetGameMenu>().OnClickYesButton);
-        MenuNav(resetGameMenu, MenuButton(t, "No", fe.OpenMenu, options));
+        MenuPage(resetGameMenu, MenuButton(t, "No", fe.OpenMenu, options));
 
-        // Controls (keyboard): its rows come from the KeyBindManager's row prefab; the rebind prompt
-        // and the confirmations are menus of their own.
+        // Controls (keyboard): its rows come from the KeyBindManager's row prefab, stacked down the list;
+        // the tabs (a toggle group) above them spawn their group's rows; the rebind prompt and the
+        // confirmations are menus of their own.
         fe.KeyRebindMenu = Menu(fe, "OptionsControlsKeyboardMenu");
         t = fe.KeyRebindMenu.transform;
         OptionsControlsKeys keys = fe.KeyRebindMenu.gameObject.AddComponent<OptionsControlsKeys>();
-        keys.m_List = MenuChild(t, "List").transform;
-        keys.commonToggle = MenuChild(t, "Common").AddComponent<Toggle>();
-        keys.generalToggle = MenuChild(t, "General").AddComponent<Toggle>();
-        keys.characterToggle = MenuChild(t, "Character").AddComponent<Toggle>();
-        MenuButton(t, "Apply", keys.OnApplyPressed);
-        MenuButton(t, "Reset", keys.OnResetPressed);
-        MenuNav(fe.KeyRebindMenu, MenuButton(t, "Back", keys.OnBackPressed));
+        ToggleGroup tabs = fe.KeyRebindMenu.gameObject.AddComponent<ToggleGroup>();
+        keys.commonToggle = MenuTab(t, "Common", tabs, keys, KeyBindActions.OptionsGroup.Common, 760);
+        keys.generalToggle = MenuTab(t, "General", tabs, keys, KeyBindActions.OptionsGroup.General, 960);
+        keys.characterToggle = MenuTab(t, "Character", tabs, keys, KeyBindActions.OptionsGroup.Character, 1160);
+        RectTransform list = MenuChild(t, "List").AddComponent<RectTransform>();
+        list.gameObject.AddComponent<VerticalLayoutGroup>();
+        list.position = new Vector3(960, 740, 0);
+        keys.m_List = list;
+        Button[] keyButtons = { MenuButton(t, "Apply", keys.OnApplyPressed), MenuButton(t, "Reset", keys.OnResetPressed), MenuButton(t, "Back", keys.OnBackPressed) };
+        for (int i = 0; i < keyButtons.Length; i++)
+            keyButtons[i].transform.position = new Vector3(760 + 200 * i, -1000, 0);
+        NavigationScreen keysNav = fe.KeyRebindMenu.gameObject.AddComponent<NavigationScreen>();
+        keysNav.m_backButton = keyButtons[2].gameObject;
+        keysNav.m_defaultSelection = keys.commonToggle.gameObject;
         Menu(fe, "OptionsChangeKeyBind");
         MenuConfirm(fe, "OptionsApplyKeyBind", keys.OnApplyConfirmed, "OptionsControlsKeyboardMenu");
         MenuConfirm(fe, "OptionsBackKeyBind", keys.OnBackConfirmed, "OptionsControlsKeyboardMenu");
         MenuConfirm(fe, "OptionsResetKeyBind", keys.OnResetConfirm, "OptionsControlsKeyboardMenu");
 
+        // The row: its highlight, name and key texts, and the character name that a Character tab's
+        // header shows in their place; its bindings an empty set, as a prefab's serialized class is.
         GameObject row = MenuChild(prefabs.transform, "KeyBindRow");
+        row.AddComponent<RectTransform>().sizeDelta = new Vector2(400, 40);
         Button rowButton = row.AddComponent<Button>();
         row.AddComponent<Animator>();
         ChangeKeyBinds rowKeys = row.AddComponent<ChangeKeyBinds>();
-        rowKeys.keyBindText = MenuText(row.transform, "Key");
+        rowKeys.keyBindActions = new KeyBindActions();
+        MenuChild(row.transform, "Highlight").AddComponent<Image>();
         rowKeys.keyBindName = MenuText(row.transform, "Name");
+        rowKeys.keyBindText = MenuText(row.transform, "Key");
+        MenuText(row.transform, "CharacterName").gameObject.SetActive(false);
         UnityEventTools.AddPersistentListener(rowButton.onClick, rowKeys.ChangeKeyBind);
         GameObject keyBinds = new GameObject("KeyBindManager");
         keyBinds.SetActive(false);
@@ -172,11 +186,11 @@ public static partial class Program
         roll.scrollRect = MenuChild(t, "Scroll").AddComponent<ScrollRect>();
         roll.spawnParent = MenuChild(roll.scrollRect.transform, "Content").transform;
         roll.backButton = MenuButton(t, "Back", fe.OpenMenu, fe.MainMenu);
-        MenuNav(credits, roll.backButton);
+        MenuPage(credits, roll.backButton);
 
         t = fe.ExitGameMenu.transform;
         MenuButton(t, "Yes", fe.ExitGameMenu.gameObject.AddComponent<ExitGameMenu>().onExitGame);
-        MenuNav(fe.ExitGameMenu, MenuButton(t, "No", fe.OpenMenu, fe.MainMenu));
+        MenuPage(fe.ExitGameMenu, MenuButton(t, "No", fe.OpenMenu, fe.MainMenu));
     }
 
     static CanvasGroup Menu(FEManager fe, string name)
@@ -192,7 +206,7 @@ public static partial class Program
     {
         CanvasGroup menu = Menu(fe, name);
         MenuButton(menu.transform, "Yes", yes);
-        MenuNav(menu, MenuButton(menu.transform, "No", fe.OpenMenuByName, back));
+        MenuPage(menu, MenuButton(menu.transform, "No", fe.OpenMenuByName, back));
     }
 
     static GameObject MenuChild(Transform parent, string name)
@@ -228,29 +242,57 @@ public static partial class Program
         return button;
     }
 
-    // A slider of 0 to 10, as the options pages read it.
+    // A slider of 0 to 10, as the options pages read it, 200 wide.
     static Slider MenuSlider(Transform parent, string name)
     {
-        Slider slider = MenuChild(parent, name).AddComponent<Slider>();
+        GameObject child = MenuChild(parent, name);
+        child.AddComponent<RectTransform>().sizeDelta = new Vector2(200, 20);
+        Slider slider = child.AddComponent<Slider>();
         slider.maxValue = 10;
         return slider;
     }
 
     // An option row with its value text and its arrows; method: GameDefaultPrefs' method that takes
-    // the shown value.
+    // the shown value. The row is selected by Up and Down (Left and Right step its value); its arrows
+    // are for the mouse only.
     static OptionEnum MenuEnum(Transform parent, string name, string method)
     {
         OptionEnum option = MenuChild(parent, name).AddComponent<OptionEnum>();
+        option.gameObject.AddComponent<Selectable>().navigation = new Navigation { mode = Navigation.Mode.Vertical };
         option.m_valueTargetString = MenuText(option.transform, "Value");
         option.defaultPrefsMethodToCall = method;
-        MenuButton(option.transform, "Previous", option.OnDecreaseEnum);
-        MenuButton(option.transform, "Next", option.OnIncreaseEnum);
+        MenuButton(option.transform, "Previous", option.OnDecreaseEnum).navigation = new Navigation { mode = Navigation.Mode.None };
+        MenuButton(option.transform, "Next", option.OnIncreaseEnum).navigation = new Navigation { mode = Navigation.Mode.None };
         return option;
+    }
+
+    // A tab of the controls page at x along its top: turned on, it spawns its group's rows.
+    static Toggle MenuTab(Transform parent, string name, ToggleGroup tabs, OptionsControlsKeys keys, KeyBindActions.OptionsGroup group, float x)
+    {
+        Toggle tab = MenuChild(parent, name).AddComponent<Toggle>();
+        tab.group = tabs;
+        tab.transform.position = new Vector3(x, 800, 0);
+        UnityEventTools.AddIntPersistentListener(tab.onValueChanged, keys.ChangeGroup, (int)group);
+        return tab;
     }
 
     static void MenuNav(CanvasGroup menu, Button back)
     {
         menu.gameObject.AddComponent<NavigationScreen>().m_backButton = back.gameObject;
+    }
+
+    // A menu page as the scene lays it out for the keys and the pad: its selectables (buttons, sliders,
+    // option rows, toggles, in the order made; not what navigation leaves out) in a column for the
+    // automatic navigation, the first its default selection, and its back button.
+    static NavigationScreen MenuPage(CanvasGroup menu, Button back)
+    {
+        Selectable[] column = Array.FindAll(menu.GetComponentsInChildren<Selectable>(true), s => s.navigation.mode != Navigation.Mode.None);
+        for (int i = 0; i < column.Length; i++)
+            column[i].transform.position = new Vector3(960, 800 - 60 * i, 0);
+        NavigationScreen nav = menu.gameObject.AddComponent<NavigationScreen>();
+        nav.m_backButton = back.gameObject;
+        nav.m_defaultSelection = column[0].gameObject;
+        return nav;
     }
 
     // A load/save slot of a LoadSaveMenu: its three texts, its Delete button, a click runs the menu's action.

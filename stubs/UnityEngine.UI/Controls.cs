@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.UI (Unity UI): Button, Toggle, ToggleGroup, Slider; they hold their value and call their listeners.
+// A slider moves by a step on Left/Right while selected, and takes the value at a pointer press on its rectangle.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -190,6 +191,38 @@ namespace UnityEngine.UI
 			set => this.value = Mathf.Lerp(minValue, maxValue, value);
 		}
 
+
+		// A tenth of the range, or 1 for whole numbers.
+		float stepSize => wholeNumbers ? 1 : (maxValue - minValue) * 0.1f;
+
+		public override void OnMove(AxisEventData eventData)
+		{
+			if (!IsActive() || !IsInteractable())
+			{
+				base.OnMove(eventData);
+				return;
+			}
+			if (eventData.moveDir == MoveDirection.Left)
+				Set(value - stepSize);
+			else if (eventData.moveDir == MoveDirection.Right)
+				Set(value + stepSize);
+			else
+				base.OnMove(eventData);
+		}
+
+		// Left and right move the value, so the automatic navigation leaves them.
+		public override Selectable FindSelectableOnLeft() => navigation.mode == Navigation.Mode.Automatic ? null : base.FindSelectableOnLeft();
+		public override Selectable FindSelectableOnRight() => navigation.mode == Navigation.Mode.Automatic ? null : base.FindSelectableOnRight();
+
+		public override void OnPointerDown(PointerEventData eventData)
+		{
+			if (!IsActive() || !IsInteractable() || eventData.button != PointerEventData.InputButton.Left)
+				return;
+			base.OnPointerDown(eventData);
+			RectTransform clickRect = transform as RectTransform;
+			if (clickRect != null && clickRect.rect.width > 0 && RectTransformUtility.ScreenPointToLocalPointInRectangle(clickRect, eventData.position, eventData.pressEventCamera, out Vector2 local))
+				normalizedValue = Mathf.Clamp01((local.x - clickRect.rect.x) / clickRect.rect.width);
+		}
 
 		float ClampValue(float input)
 		{

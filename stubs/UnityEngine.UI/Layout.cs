@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.UI (Unity UI) layout: layout groups, LayoutElement, AspectRatioFitter, LayoutRebuilder; they hold their settings.
+// A vertical layout group stacks its active children top down each frame (their rectangles' heights and the spacing).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -20,7 +21,21 @@ namespace UnityEngine.UI
 	}
 
 
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+	{
+		protected virtual void LateUpdate()
+		{
+			float y = 0;
+			foreach (Transform child in transform)
+			{
+				if (!child.gameObject.activeSelf)
+					continue;
+				float height = child is RectTransform r ? r.rect.height : 0;
+				child.localPosition = new Vector3(0, y - height / 2, 0);
+				y -= height + m_Spacing;
+			}
+		}
+	}
 
 	public class GridLayoutGroup : LayoutGroup
 	{

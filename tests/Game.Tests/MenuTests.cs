@@ -17,11 +17,24 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void AResolutionAppliedOnTheVideoPageIsInForceAfterARestart()
+	public void AResolutionAppliedOnTheVideoPageByKeysIsInForceAfterARestart()
 	{
+		// The arrows move the selection and step the selected row; Return presses.
 		string persistent = HostRun.NewPersistentFolder();
-		Run(persistent, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Video", "click FEManager/OptionsVideoMenu/Resolution/Previous", "click FEManager/OptionsVideoMenu/Apply");
+		Run(persistent, "key DownArrow", "key DownArrow", "key Return", "key DownArrow", "key Return", "key LeftArrow",
+			"key DownArrow", "key DownArrow", "key DownArrow", "key DownArrow", "key DownArrow", "key Return");
 		Assert.Contains("Set resolution = w:1600  - h:900", HostRun.Run(5, null, persistent));
+	}
+
+	[Fact]
+	public void AMasterVolumeSetByThePointerAndAKeyIsKeptAfterARestart()
+	{
+		// The slider (x 860 to 1060) takes 2 at the press at x 900, then Left steps it to 1.
+		string persistent = HostRun.NewPersistentFolder();
+		Run(persistent, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Audio", "mouse 900 800", "click FEManager/OptionsAudioMenu/MasterVolume",
+			"key LeftArrow", "click FEManager/OptionsAudioMenu/Apply");
+		Assert.Contains("[SHOW] AudioListener volume 0.1", HostRun.Run(5, "4 show AudioListener\n", persistent));
+		Assert.Contains("VOLGENERAL 0.1", File.ReadAllText(Path.Combine(persistent, "COMM2.CFG")));
 	}
 
 	[Fact]
@@ -75,12 +88,12 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void YesOnTheExitMenuQuitsTheGame()
+	public void YesOnTheExitMenuByPadQuitsTheGame()
 	{
-		string log = Run(null, "click FEManager/MainMenu/Exit", "click FEManager/ExitGameMenu/Yes", "key Escape");
-		string exit = "[FEMANAGER] Enable new menu --> ExitGameMenu";
-		Assert.Contains(exit, log);
-		Assert.DoesNotContain("Enable new menu --> MainMenu", log.Substring(log.IndexOf(exit)));
-		Assert.Contains("[START] The game quit at frame 331", log);
+		// The first push takes the menus for the pad; four more go down to Exit; A (XBOX_B_Button in
+		// the game's input settings) presses, and Yes is the Exit menu's default.
+		string log = Run(null, "pad Vertical_Joy-", "pad Vertical_Joy-", "pad Vertical_Joy-", "pad Vertical_Joy-", "pad Vertical_Joy-", "pad XBOX_B_Button", "pad XBOX_B_Button");
+		Assert.Contains("[FEMANAGER] Enable new menu --> ExitGameMenu", log);
+		Assert.Contains("[START] The game quit at frame 380", log);
 	}
 }

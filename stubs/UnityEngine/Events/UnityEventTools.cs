@@ -11,6 +11,7 @@ namespace UnityEditor.Events
 	{
 		public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) => Add(unityEvent, call, new object[0]);
 		public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : Object => Add(unityEvent, call, new object[] { argument });
+		public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument) => Add(unityEvent, call, new object[] { argument });
 		public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) => Add(unityEvent, call, new object[] { argument });
 		public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument) => Add(unityEvent, call, new object[] { argument });
 
