@@ -53,6 +53,20 @@ public class MenuTests
 		Assert.False(saved.configurableKeyBinds.ContainsKey(KeyCode.U));
 	}
 
+	// The General tab lists the fixed keys (pause on Esc); on the Character tab the stun key (Q) is
+	// rebound to Z: after a restart Z takes the commando's stun action in TU01 (see PlayTests).
+	[Fact]
+	public void TheStunKeyReboundOnTheCharacterTabIsInForceInTheMissionAfterARestart()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		string keys = "FEManager/OptionsControlsKeyboardMenu/";
+		string log = Run(persistent, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Controls", "click " + keys + "General", "show " + keys + "List/JVK_PAUSA/Key",
+			"click " + keys + "Character", "click " + keys + "List/JVK_BOTON_ATONTAR", "key Z", "click " + keys + "Apply", "click FEManager/OptionsApplyKeyBind/Yes");
+		Assert.Contains("List/JVK_PAUSA/Key shown \"Esc\"", log);
+		log = HostRun.Run(1300, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 key Z\n1060 mouse 1189 545\n1070 mouse 1189 545 left\n1300 show SOLDADO\n", persistent);
+		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", log);
+	}
+
 	[Fact]
 	public void ASaveDeletedFromEitherSlotTypeIsGoneFromTheList()
 	{
