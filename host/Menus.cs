@@ -22,6 +22,7 @@ public static partial class Program
         fe.MainMenu = Menu(fe, "MainMenu");
         // The front end that MainMenu hides while the intro movies play: the menus and FEManager itself.
         fe.MainMenu.gameObject.AddComponent<MainMenu>().m_feCanvas = fe.gameObject;
+        WelcomePanel(fe.MainMenu.GetComponent<MainMenu>());
         CanvasGroup options = Menu(fe, "OptionsMenu");
         CanvasGroup load = Menu(fe, "LoadGameMenu");
         CanvasGroup credits = Menu(fe, "CreditsMenu");

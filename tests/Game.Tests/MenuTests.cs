@@ -89,6 +89,15 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void TheWelcomePanelClosedStaysClosedAfterARestart()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		string panel = "show FEManager/MainMenu/Welcome/Panel";
+		Assert.Contains("Panel shown", Run(persistent, panel, "click FEManager/MainMenu/Welcome/Panel/Close", panel));
+		Assert.Contains("Panel hidden", Run(persistent, panel));
+	}
+
+	[Fact]
 	public void TheCreditsRollTheirRowsAndEscapeGoesBack()
 	{
 		// Credits.Start reads the rows of the language source's "Credits" category (data/I2Languages.txt).
