@@ -140,6 +140,20 @@ public static partial class Program
         MenuConfirm(fe, "OptionsBackKeyBind", keys.OnBackConfirmed, "OptionsControlsKeyboardMenu");
         MenuConfirm(fe, "OptionsResetKeyBind", keys.OnResetConfirm, "OptionsControlsKeyboardMenu");
 
+        // Controls with a pad in use: the pad's layout page, Xbox, PS4 and Switch in that order, each
+        // the layout (OptionsControls) and the console instance of the controls page (it tells FEManager
+        // the controls are open, so a change of device opens the matching page), with Back.
+        CanvasGroup[] padMenus = new CanvasGroup[3];
+        string[] pads = { "Xbox", "PS4", "Switch" };
+        for (int i = 0; i < pads.Length; i++)
+        {
+            padMenus[i] = Menu(fe, "OptionsControls" + pads[i] + "Menu");
+            padMenus[i].gameObject.AddComponent<OptionsControls>();
+            Serialized(padMenus[i].gameObject.AddComponent<OptionsControlsKeys>(), "isConsoleInstance", true);
+            MenuPage(padMenus[i], MenuButton(padMenus[i].transform, "Back", fe.OpenMenu, options));
+        }
+        Serialized(fe, "consoleControllerMenus", padMenus);
+
         // The row: its highlight, name and key texts, and the character name that a Character tab's
         // header shows in their place; its bindings an empty set, as a prefab's serialized class is.
         GameObject row = MenuChild(prefabs.transform, "KeyBindRow");

@@ -111,6 +111,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void WithThePadInUseControlsOpensThePadsPageAndBLeavesIt()
+	{
+		// Down to Options, A; down to Controls, A; then B (XBOX_X_Button in the game's input settings).
+		string down = "pad Vertical_Joy-", a = "pad XBOX_B_Button";
+		string log = Run(null, down, down, down, a, down, down, down, down, a, "pad XBOX_X_Button");
+		string page = "[FEMANAGER] Enable new menu --> OptionsControlsXboxMenu";
+		Assert.Contains(page, log);
+		Assert.Contains("Enable new menu --> OptionsMenu", log.Substring(log.IndexOf(page)));
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
 	public void YesOnTheExitMenuByPadQuitsTheGame()
 	{
 		// The first push takes the menus for the pad; four more go down to Exit; A (XBOX_B_Button in
