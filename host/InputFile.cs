@@ -63,7 +63,9 @@ public static partial class Program
 			// Hidden also where the object is not loaded; a shown text says what it reads.
 			Transform shown = GameObject.Find(token.Substring(0, root))?.transform.Find(token.Substring(root + 1));
 			string text = shown == null ? null : shown.GetComponent<UnityEngine.UI.Text>()?.text ?? shown.GetComponent<TMPro.TMP_Text>()?.text;
-			Debug.Log("[SHOW] " + token + (shown != null && shown.gameObject.activeInHierarchy ? " shown" + (text != null ? " \"" + text.Replace("\n", "|") + "\"" : "") : " hidden"));
+			UnityEngine.UI.Slider slider = shown != null ? shown.GetComponent<UnityEngine.UI.Slider>() : null;
+			Debug.Log("[SHOW] " + token + (shown != null && shown.gameObject.activeInHierarchy ? " shown" + (text != null ? " \"" + text.Replace("\n", "|") + "\"" : "")
+				+ (slider != null ? " at " + slider.value : "") : " hidden"));
 			return;
 		}
 		if (token == "VISOR")
@@ -72,6 +74,12 @@ public static partial class Program
 			TVector2 offset = default(TVector2);
 			Globals.g_pJuego.GetGestorVentanasVisor().GetpVisorMundoSeleccionado().GetOffset(ref offset);
 			Debug.Log("[SHOW] VISOR at " + (int)offset.x + " " + (int)offset.y);
+			return;
+		}
+		// What the player hears: the listener's volume.
+		if (token == "AudioListener")
+		{
+			Debug.Log("[SHOW] AudioListener volume " + AudioListener.volume);
 			return;
 		}
 		CBicho bicho = Globals.g_pMundo?.GetBichoPorToken(token);
