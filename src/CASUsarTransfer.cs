@@ -167,7 +167,7 @@ public class CASUsarTransfer : CAcScript
 	// RellenaInfoAliado
 	public override void RellenaInfoAliado(TInfoAliado pInfoAliado)
 	{
-		pInfoAliado.FlagsPuedeUsar.Set(4u);
+		pInfoAliado.FlagsPuedeUsar.Set((uint)TInfoAliado.ACCIONES_PUEDE_USAR.PUEDE_USAR_TRANSFER);
 	}
 
 	// Serialise

@@ -184,7 +184,7 @@ public class CAUAmordazar : CAcUsuario
 		if (m_uEstado == (int)eEstado.E_AMORDAZANDO)
 		{
 			m_pComporUsuario.QuitaSecuencia();
-			m_pComporUsuario.ActivaFramesRepresentativos(706u);
+			m_pComporUsuario.ActivaFramesRepresentativos((uint)TFrames.Val.F_REPRE_AMORDAZAR_1);
 			m_uEstado = (int)eEstado.E_INACTIVO;
 		}
 		// Si lo que nos han pedido no es un bicho o no está visible vamos a ignorar la orden
@@ -258,7 +258,7 @@ public class CAUAmordazar : CAcUsuario
 			// The enemy is told to stay still before the gag sequence starts so it does not move
 			// away during the animation.
 			m_pEnemigo.RecibeMensaje(TMensaje.MSG_ERES_ATADO_Y_AMORDAZADO, null);
-			m_pComporUsuario.PonSecuencia(706u);
+			m_pComporUsuario.PonSecuencia((uint)TFrames.Val.F_REPRE_AMORDAZAR_1);
 			m_uEstado = (int)eEstado.E_AMORDAZANDO;
 		}
 		else

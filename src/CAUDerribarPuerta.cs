@@ -251,7 +251,7 @@ public class CAUDerribarPuerta: CAcUsuario {
             m_pComporUsuario.ActivaIniciativaPropia(false);
             m_pBicho.NoUsareTransfer();
 			m_pComporUsuario.Para();
-			m_pComporUsuario.PonSecuencia(725u);
+			m_pComporUsuario.PonSecuencia(fgAnimPersonajeSec.SEC_GOLPEA_PUERTA);
             // Logical sound identifier built from four characters.
             PrimSonidos.PlaySonidoLogico(Base.STR2FLI('D','P','I','N'), m_pBicho.GetPos(), m_pBicho.GetSector(), m_pBicho);
 

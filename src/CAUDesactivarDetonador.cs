@@ -84,7 +84,7 @@ public class CAUDesactivarDetonador : CAcUsuario {
 		if((m_bDesactivado == false) &&(m_uEstado == TEstado.DESACTIVANDO_DETONADOR)&&(PuedoDesactivarDetonador())) {
 			// Shows the disarm animation's representative frames so the character does not just
 			// stop abruptly.
-			m_pBicho.Anim_ActivaFramesRepresentativos(647); // Se lo dejo para que los desactive al final.
+			m_pBicho.Anim_ActivaFramesRepresentativos(fgAnimPersonajeSec.SEC_DESARMA); // Se lo dejo para que los desactive al final.
 			m_pDetonador.RecibeMensaje((int)TMensaje.MSG_ACTUASOBRE,null);
 			PlaySonidoESA(m_pBicho,TTiposSonidos.TS_ORDEN_CUMPLIDA);
 		}
@@ -138,7 +138,7 @@ public class CAUDesactivarDetonador : CAcUsuario {
 			// Se supone q estoy cerca
 				m_pBicho.SetApartable(false);
 				if(Misc.CompruebaEstaEncaradoABicho(m_pBicho,m_pDetonador,ANGULO_MARGEN)) {
-					m_pComporUsuario.PonSecuencia(647u);
+					m_pComporUsuario.PonSecuencia(fgAnimPersonajeSec.SEC_DESARMA);
 					m_uEstado = TEstado.DESACTIVANDO_DETONADOR;
 				} else {
 					m_pComporUsuario.EncaraHaciaPosicion(m_pDetonador.GetpDescPos());// hay q encararse con las pos del bicho
@@ -157,7 +157,7 @@ public class CAUDesactivarDetonador : CAcUsuario {
 	void Run_GirandoseParaDesactivarDetonador() {
         if (PuedoDesactivarDetonador()) {
             if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO) {
-				m_pComporUsuario.PonSecuencia(647u);
+				m_pComporUsuario.PonSecuencia(fgAnimPersonajeSec.SEC_DESARMA);
 				m_uEstado = TEstado.DESACTIVANDO_DETONADOR;
             }
         } else {

@@ -138,7 +138,7 @@ public class CAUDetenido : CAcUsuario
 
             case (int)TMensaje.MSG_INTERACTUO_CONTIGO:
                 m_pComporUsuario.GetFlagsUsuario().Clear((uint)CGestorFlagsUsuario.TFlags.FLAG_USUARIO_NO_PUEDE_APUNTAR);
-                m_pComporUsuario.PonSecuencia(766u);
+                m_pComporUsuario.PonSecuencia(SECUENCIA.MOVIMIENTO_PEATON_LIBERANDOSE_POR_DISPARO);
                 m_Estado = TEstado.ST_LIBERANDOSE;
                 break;
 
@@ -307,7 +307,7 @@ public class CAUDetenido : CAcUsuario
         switch (Estado)
         {
             case CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO:
-                m_pComporUsuario.PonSecuencia(764u);
+                m_pComporUsuario.PonSecuencia(SECUENCIA.MOVIMIENTO_PEATON_DETENIDO_ENTRANDO_EN_CARCEL);
                 m_Estado = TEstado.ST_EN_ANIMACION_DETENIENDOSE;
                 break;
             case CGestorMovimiento.TEstadoEjec.STE_FALLADO:

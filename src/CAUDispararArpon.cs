@@ -205,8 +205,8 @@ public class CAUDispararArpon : CAcUsuario
 				m_pComporUsuario.QuitaSecuencia();
 				if(m_pBicho.CompruebaEstaMirandoPorVentana() == true)
 				{
-					m_pComporUsuario.PonSecuencia(336u);
-					m_pComporUsuario.PonSecuenciaDummy(336u);
+					m_pComporUsuario.PonSecuencia(TAniIds.ATB_ARPON_ENFUNDADO);
+					m_pComporUsuario.PonSecuenciaDummy(TAniIds.ATB_ARPON_ENFUNDADO);
 				}
 			}
 			m_pComporUsuario.ActivaIniciativaPropia(false);

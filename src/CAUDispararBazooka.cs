@@ -272,7 +272,7 @@ public class CAUDispararBazooka : CAcUsuario
         if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_BAZOOKA))
         {
             int aDesenfunda = m_pComporUsuario.GDisparoDesenfunda();
-            if (aDesenfunda == 0)
+            if (aDesenfunda == CComporDisparoPlayer.TEstDesenfundaArma.EDA_DESENFUNDANDO)
             {
                 // While drawn, the bazooka cannot be transferred from the inventory. The lock is
                 // released only in the final pass of IniciaDesactivacion.
@@ -313,7 +313,7 @@ public class CAUDispararBazooka : CAcUsuario
                     m_pComporUsuario.EncaraHaciaPosicion(pBicho.GetpDescPos());
                 }
                     
-                if (m_pComporUsuario.GDisparoDesenfunda() != 0)
+                if (m_pComporUsuario.GDisparoDesenfunda() != CComporDisparoPlayer.TEstDesenfundaArma.EDA_DESENFUNDANDO)
                     IniciaDesactivacion();
             }
             else
@@ -326,7 +326,7 @@ public class CAUDispararBazooka : CAcUsuario
                 }
                 else
                 {
-                    if (m_pComporUsuario.GDisparoDisparaABicho(m_pBichoADisparar) == 0)
+                    if (m_pComporUsuario.GDisparoDisparaABicho(m_pBichoADisparar) == CComporDisparoPlayer.TEstDisparo.EDP_DISPARANDO)
                     {
                         m_uEstado = TEstado.DISPARANDO_BICHO;
                         m_pBicho.ActivaIniciativaPropia(true);
@@ -359,7 +359,7 @@ public class CAUDispararBazooka : CAcUsuario
                     m_pComporUsuario.EncaraHaciaPosicion(Pos);
                 }
                     
-                if (m_pComporUsuario.GDisparoDesenfunda() != 0)
+                if (m_pComporUsuario.GDisparoDesenfunda() != CComporDisparoPlayer.TEstDesenfundaArma.EDA_DESENFUNDANDO)
                     IniciaDesactivacion();
             }
             else
@@ -372,7 +372,7 @@ public class CAUDispararBazooka : CAcUsuario
                 }
                 else
                 {
-                    if (m_pComporUsuario.GDisparoDisparaAPosicion(m_PosADisparar) == 0)
+                    if (m_pComporUsuario.GDisparoDisparaAPosicion(m_PosADisparar) == CComporDisparoPlayer.TEstDisparo.EDP_DISPARANDO)
                     {
                         m_uEstado = TEstado.DISPARANDO_POSICION;
                         m_pBicho.ActivaIniciativaPropia(true);
@@ -404,7 +404,7 @@ public class CAUDispararBazooka : CAcUsuario
                     m_pComporUsuario.EncaraHaciaPosicion(pDummy.GetDescPos());
                 }
                 
-                if (m_pComporUsuario.GDisparoDesenfunda() != 0)
+                if (m_pComporUsuario.GDisparoDesenfunda() != CComporDisparoPlayer.TEstDesenfundaArma.EDA_DESENFUNDANDO)
                     IniciaDesactivacion();
             }
             else
@@ -417,7 +417,7 @@ public class CAUDispararBazooka : CAcUsuario
                 }
                 else
                 {
-                    if (m_pComporUsuario.GDisparoDisparaADummy(m_pDummyADisparar) == 0)
+                    if (m_pComporUsuario.GDisparoDisparaADummy(m_pDummyADisparar) == CComporDisparoPlayer.TEstDisparo.EDP_DISPARANDO)
                     {
                         m_uEstado = TEstado.DISPARANDO_DUMMY;
                         m_pBicho.ActivaIniciativaPropia(true);

@@ -197,8 +197,8 @@ public class CAUDispararMetralleta : CAcUsuario
 
           if (m_pBicho.CompruebaEstaMirandoPorVentana())
           {
-            m_pComporUsuario.PonSecuencia(336u);
-            m_pComporUsuario.PonSecuenciaDummy(336u);
+            m_pComporUsuario.PonSecuencia((uint)CBicho.TAccionesEnQueVive.A_ENFUNDANDOMETRALLETAMIRANDOPORVENTANA);
+            m_pComporUsuario.PonSecuenciaDummy((uint)CBicho.TAccionesEnQueVive.A_ENFUNDANDOMETRALLETAMIRANDOPORVENTANA);
           }
         }
 

@@ -540,7 +540,7 @@ public class CAUDistraerAleman : CAcUsuario
 		      CGestorEstadosLogicos.TEstadoLogico EstadoLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
   
  				  int eRetVeteA = m_pComporUsuario.VeteABicho ( m_pBichoADistraer, m_bCorriendo, EstadoLogico, TTipoUso.USO_APROXIMAR);
-		      if ( eRetVeteA == 0 )
+		      if ( eRetVeteA == TInfoAccionUsuario.TRetVeteA.OK_VETE_A )
 		      {
 				    m_uEstado = TEstado.YENDO_A_DISTRAER;
 
@@ -624,11 +624,11 @@ public class CAUDistraerAleman : CAcUsuario
 		{
 		  CGestorEstadosLogicos.TEstadoLogico EstadoLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
 
-		  if ( !CSEC.SectorEsValido( pOrdenUsuario.u.Pos.pSector, m_pBicho, TTipoMovilidad.TMOV_ALIADO, 0u ) )
+		  if ( !CSEC.SectorEsValido( pOrdenUsuario.u.Pos.pSector, m_pBicho, TTipoMovilidad.TMOV_ALIADO, ( uint ) STipoSectorOp.TS_NINGUNO ) )
 		  {
-		    if ( CSEC.PuntoValidoMasCercano ( pOrdenUsuario.u.Pos.Posicion, pOrdenUsuario.u.Pos.pSector, m_pBicho, ref pSecRes, ref PosDestino, TTipoMovilidad.TMOV_ALIADO, 0u ) )
+		    if ( CSEC.PuntoValidoMasCercano ( pOrdenUsuario.u.Pos.Posicion, pOrdenUsuario.u.Pos.pSector, m_pBicho, ref pSecRes, ref PosDestino, TTipoMovilidad.TMOV_ALIADO, ( uint ) STipoSectorOp.TS_NINGUNO ) )
 		    {
-		      if ( m_pComporUsuario.VeteAPunto( PosDestino, pSecRes, EsCorrer, EstadoLogico ) == 0 )
+		      if ( m_pComporUsuario.VeteAPunto( PosDestino, pSecRes, EsCorrer, EstadoLogico ) == TInfoAccionUsuario.TRetVeteA.OK_VETE_A )
 		      {
             // For ID_ESPIA, the distraction ends once the walk is accepted.
             if ( ( m_pComporUsuario.GetBichoDistraido() != null ) && ( IdAliado.GetIdAliadoPorBicho ( m_pBicho ) == IdAliado.Val.ID_ESPIA ) )
@@ -648,7 +648,7 @@ public class CAUDistraerAleman : CAcUsuario
 		  }
 		  else
 		  {
-		    if ( m_pComporUsuario.VeteAPunto( pOrdenUsuario.u.Pos.Posicion, pOrdenUsuario.u.Pos.pSector, EsCorrer, EstadoLogico ) == 0 )
+		    if ( m_pComporUsuario.VeteAPunto( pOrdenUsuario.u.Pos.Posicion, pOrdenUsuario.u.Pos.pSector, EsCorrer, EstadoLogico ) == TInfoAccionUsuario.TRetVeteA.OK_VETE_A )
 		    {
             if ( ( m_pComporUsuario.GetBichoDistraido() != null ) && ( IdAliado.GetIdAliadoPorBicho ( m_pBicho ) == IdAliado.Val.ID_ESPIA ) )
             {
@@ -696,7 +696,7 @@ public class CAUDistraerAleman : CAcUsuario
 	    // GetBichoDistraido and was checked for null, so this branch is always taken.
 	    if ( m_pComporUsuario.EstoyCercaDe( m_pBichoADistraer, MAX_DISTANCIA_DISTRAER2) || ( m_pComporUsuario.GetBichoDistraido() != null ) )
 	    {
- 	      m_pComporUsuario.PonSecuencia ( 760u );
+ 	      m_pComporUsuario.PonSecuencia ( (UInt32) EIds.TLPC_COGER_DOCUMENTO );
  	      m_bSePusoSecuencia = true;
 
 	      // When already facing the point, no state is set, so Run does not advance this order.
@@ -714,7 +714,7 @@ public class CAUDistraerAleman : CAcUsuario
 		    CGestorEstadosLogicos.TEstadoLogico EstadoLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
   
  				  int eRetVeteA = m_pComporUsuario.VeteABicho(m_pBichoADistraer, m_bCorriendo, EstadoLogico, TTipoUso.USO_APROXIMAR);
-		      if ( eRetVeteA == 0 )
+		      if ( eRetVeteA == TInfoAccionUsuario.TRetVeteA.OK_VETE_A )
 		      {
 				    m_uEstado = TEstado.YENDO_A_DISTRAER;
 		      }
@@ -748,7 +748,7 @@ public class CAUDistraerAleman : CAcUsuario
       
 	    if ( m_pComporUsuario.EstoyCercaDe( m_pBichoADistraer, MAX_DISTANCIA_DISTRAER2) || ( m_pComporUsuario.GetBichoDistraido() != null ) )
 	    {
- 	      m_pComporUsuario.PonSecuencia ( 760u );
+ 	      m_pComporUsuario.PonSecuencia ( (UInt32) EIds.TLPC_COGER_DOCUMENTO );
  	      m_bSePusoSecuencia = true;
 
 	      if ( !Misc.CompruebaEstaEncaradoAPosicion ( m_pBicho, m_PosAOrdenar, TAngulo.MakeAnguloGrados ( 2.0f ) ) )
@@ -764,7 +764,7 @@ public class CAUDistraerAleman : CAcUsuario
   
 		    CGestorEstadosLogicos.TEstadoLogico EstadoLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
  				  int eRetVeteA = m_pComporUsuario.VeteABicho(m_pBichoADistraer, m_bCorriendo, EstadoLogico, TTipoUso.USO_APROXIMAR);
-				  if ( eRetVeteA == 0 )
+				  if ( eRetVeteA == TInfoAccionUsuario.TRetVeteA.OK_VETE_A )
 				  {
 		          PonerEfectoAfirmacion( m_pBicho, TTiposSonidos.TS_EMPEZAR );		  
 				    m_uEstado = TEstado.YENDO_A_DISTRAER;
@@ -844,9 +844,9 @@ public class CAUDistraerAleman : CAcUsuario
     }
     else
     {
- 	    if ( m_pComporUsuario.CompruebaSecuenciaTieneMarcaDeTiempo( 760u ) )
+ 	    if ( m_pComporUsuario.CompruebaSecuenciaTieneMarcaDeTiempo( (UInt32)EIds.TLPC_COGER_DOCUMENTO ) )
 	    {		    
-  	    if ( m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo( 760u, null ) )
+  	    if ( m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo( (UInt32)EIds.TLPC_COGER_DOCUMENTO, null ) )
   	    {
 	        Res = true;
 	      }

@@ -220,7 +220,7 @@ public class CAUEmpujar : CAcUsuario
       CGestorEstadosLogicos.TEstadoLogico eLogico = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
       int retVeteA = m_pComporUsuario.VeteABicho( m_pEnemigo, correr, eLogico, TTipoUso.USO_APROXIMAR );
 		
-		  if ( retVeteA == 0 )
+		  if ( retVeteA == TInfoAccionUsuario.TRetVeteA.OK_VETE_A )
 		  {
         // Own initiative is switched on only when the approach starts, and switched back off in
         // IniciaDesactivacion.
@@ -268,7 +268,7 @@ public class CAUEmpujar : CAcUsuario
   {
     if ( puedoEmpujar() )
     {
-      m_pComporUsuario.PonSecuencia ( 668u );
+      m_pComporUsuario.PonSecuencia ( (uint)EIds.TLPC_EMPUJAR_AHI );
       // Tells the enemy the push is happening now, at the moment the push sequence starts.
       m_pEnemigo.RecibeMensaje( (Int32)TMensaje.MSG_DEJA_QUIETO_YA, null );
       m_uEstado = (Int32)Estados.EMPUJANDO;

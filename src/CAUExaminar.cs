@@ -436,7 +436,7 @@ public class CAUExaminar : CAcUsuario
 		bool bPuedo = false;
 		if( pBicho != null )
 		{
-			if( pBicho.GetFlagsCursor().IsSet( 1u ) || pBicho.GetFlagsCursor().IsSet( 32u ) )
+			if( pBicho.GetFlagsCursor().IsSet( TFlags.TBC_MANEJABLE ) || pBicho.GetFlagsCursor().IsSet( TFlags.TBC_INTERRUPTOR ) )
 			{
 				if( !pBicho.GetFlags().IsSet( CBicho.TFlags.FL_ESTAN_EXAMINANDOLO ) && !m_pBicho.GetFlags().IsSet( CBicho.TFlags.FL_ESTAN_EXAMINANDOLO ) )
 				{

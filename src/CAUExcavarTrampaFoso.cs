@@ -425,9 +425,9 @@ public class CAUExcavarTrampaFoso : CAcUsuario
 			{
 				pTrampaFoso.PostInit();
 				Globals.g_pMundo.MeteBichoEnMundo( pTrampaFoso );
-				Globals.g_pMundo.MeteBichoEnListas(pTrampaFoso, 4u, true);
-				Globals.g_pMundo.MeteBichoEnListas(pTrampaFoso, 8u, true);
-				Globals.g_pMundo.MeteBichoEnListas(pTrampaFoso, 64u, true);
+				Globals.g_pMundo.MeteBichoEnListas(pTrampaFoso, (uint)ESuperficieInstancia.ESI_ESCENARIO, true);
+				Globals.g_pMundo.MeteBichoEnListas(pTrampaFoso, (uint)ESuperficieInstancia.ESI_BICHO, true);
+				Globals.g_pMundo.MeteBichoEnListas(pTrampaFoso, (uint)ESuperficieInstancia.ESI_ACTIVABLE, true);
 				pTrampaFoso.Anim_SetVisualComoPreferente();
 			}
 			// The description is unloaded whether or not the pit was built.

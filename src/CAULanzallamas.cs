@@ -147,7 +147,7 @@ public class CAULanzallamas : CAcUsuario {
 			// The flame object is kept for reuse and only taken out of the active lists;
 			// DisparaLanzallamas creates it once and then just re-inserts it.
 			if (m_pBichoLlama != null) {
-				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
 			}
 		}
 	}
@@ -266,7 +266,7 @@ public class CAULanzallamas : CAcUsuario {
 			if (m_bDisparando) {
 				PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
 				PrimSonidos.PlaySonidoFisicoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
-				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
+				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
 			}
 			if (m_pBicho.GetDummy() != null) {
 				m_pBicho.GetDummy().Anim_SetSecLibre(GetSecuenciaDesenfundarFinal(), -1);
@@ -307,7 +307,7 @@ public class CAULanzallamas : CAcUsuario {
 				if (m_bDisparando) {
 					PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
 					PrimSonidos.PlaySonidoFisicoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
-					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
+					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
 				}
 				m_bDisparando = false;
 				m_Estado = TEstado.ST_ENFUNDANDO;
@@ -387,7 +387,7 @@ public class CAULanzallamas : CAcUsuario {
 					m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, (uint)m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
 				}
 				if (pInfoLanzallamas.iCantDeCombustible < 0) {
-					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, 64u, true);
+					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
 					PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
 				}
 				// In invulnerable mode the tank is refilled every tick instead of being drained,
@@ -458,12 +458,12 @@ public class CAULanzallamas : CAcUsuario {
 			if (m_pBicho.GetBichoVentanaAsomado() != null) {
 				TAngulo Angulo = m_pBicho.GetDummy().GetAngulo();
 				m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, (uint)m_pBicho.GetEscenarioAlQueMiroPorVentana(), m_pBicho.GetDummy().GetSector(), true);
-				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, 64u, true);
+				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
 				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
 			} else {
 				TAngulo Angulo = m_pBicho.GetAngulo();
 				m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, (uint)m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
-				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, 64u, true);
+				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
 				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario((uint) Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
 			}
 		}
@@ -471,12 +471,12 @@ public class CAULanzallamas : CAcUsuario {
 	private uint GetSecuenciaEnfundar() {
 		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = 405u;
+			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_ENFUNDAR_LANZALLAMAS_EN_VENTANA;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = 401u;
+				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_ENFUNDAR_LANZALLAMAS_AGACHADO;
 			} else {
-				IdSecuencia = 400u;
+				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_ENFUNDAR_LANZALLAMAS;
 			}
 		}
 		return IdSecuencia;
@@ -484,12 +484,12 @@ public class CAULanzallamas : CAcUsuario {
 	private uint GetSecuenciaDesenfundar() {
 		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = 402u;
+			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_EN_VENTANA;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = 396u;
+				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_AGACHADO;
 			} else {
-				IdSecuencia = 394u;
+				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS;
 			}
 		}
 		return IdSecuencia;
@@ -497,12 +497,12 @@ public class CAULanzallamas : CAcUsuario {
 	private uint GetSecuenciaDesenfundarFinal() {
 		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = 403u;
+			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_FIN_EN_VENTANA;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = 397u;
+				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_FIN_AGACHADO;
 			} else {
-				IdSecuencia = 395u;
+				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DESENFUNDAR_LANZALLAMAS_FIN;
 			}
 		}
 		return IdSecuencia;
@@ -510,12 +510,12 @@ public class CAULanzallamas : CAcUsuario {
 	private uint GetSecuenciaDisparar() {
 		uint IdSecuencia = DefineConstants.NUM_INVALIDO_SECUENCIALOG;
 		if (m_pBicho.CompruebaEstaMirandoPorVentana()) {
-			IdSecuencia = 404u;
+			IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DISPARAR_LANZALLAMAS_EN_VENTANA;
 		} else {
 			if ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO) || (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)) {
-				IdSecuencia = 399u;
+				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DISPARAR_LANZALLAMAS_AGACHADO;
 			} else {
-				IdSecuencia = 398u;
+				IdSecuencia = GestorAnimaciones.ID_SECUENCIA_DISPARAR_LANZALLAMAS;
 			}
 		}
 		return IdSecuencia;

@@ -423,11 +423,11 @@ public class CAULanzarComidaPerro : CAcUsuario
         // sequence is checked.
         if (m_pBicho.EstaAgachado())
         {
-            uSec = 724u;
+            uSec = (uint)TSecuencia.SEC_LANZAR_COMIDA_PERRO_SUELO;
         }
         else
         {
-            uSec = 723u;
+            uSec = (uint)TSecuencia.SEC_LANZAR_COMIDA_PERRO;
         }
         return uSec;
     }

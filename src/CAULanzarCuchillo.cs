@@ -510,11 +510,11 @@ public class CAULanzarCuchillo : CAcUsuario
         // was accepted only while the posture is unchanged.
         if (m_pBicho.EstaAgachado())
         {
-            uSec=352u;
+            uSec=(uint)TSecuencia.SEC_LANZAR_CUCHILLO_SUELO;
         }
         else
         {
-            uSec=351u;
+            uSec=(uint)TSecuencia.SEC_LANZAR_CUCHILLO;
         }
         return uSec;
     }

@@ -615,23 +615,23 @@ public class CAULanzarGranada : CAcUsuario
         {
             case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
                 // Models without the plain throw animation fall back to the long-coat variant.
-                if (m_pBicho.Anim_TieneSecuencia(490u))
+                if (m_pBicho.Anim_TieneSecuencia((uint)ESecuenciasHuman2.T_LANZAR_GRANADA))
                 {
-                    uSec = 490u;
+                    uSec = (uint)ESecuenciasHuman2.T_LANZAR_GRANADA;
                 }
                 else
                 {
-                    uSec = 490u;
+                    uSec = (uint)ESecuenciasHuman2.T_LANZAR_GRANADA_CON_GABARDINA;
                 }
                 break;
             case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO:
-                if (m_pBicho.Anim_TieneSecuencia(491u))
+                if (m_pBicho.Anim_TieneSecuencia((uint)ESecuenciasHuman2.T_LANZAR_GRANADA_AGA))
                 {
-                    uSec = 491u;
+                    uSec = (uint)ESecuenciasHuman2.T_LANZAR_GRANADA_AGA;
                 }
                 else
                 {
-                    uSec = 491u;
+                    uSec = (uint)ESecuenciasHuman2.T_LANZAR_GRANADA_AGA_CON_GABARDINA;
                 }
                 break;
         }
@@ -649,10 +649,10 @@ public class CAULanzarGranada : CAcUsuario
         switch (m_pBicho.GetGEL().GetEstadoLogico())
         {
             case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
-                uSec = 492u;
+                uSec = (uint)ESecuenciasHuman2.T_LANZAR_BOMBA_HUMO;
                 break;
             case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO:
-                uSec = 493u;
+                uSec = (uint)ESecuenciasHuman2.T_LANZAR_BOMBA_HUMO_AGA;
                 break;
         }
 
@@ -958,8 +958,8 @@ public class CAULanzarGranada : CAcUsuario
             if (m_pBicho.GetBichoVentanaAsomado() != null)
             {
                 // Si mientras arrojaba la granada me hago un punching por la ventana retomo la secuencia segura.
-                m_pComporUsuario.PonSecuencia(336u);
-                m_pBicho.GetDummy().Anim_SetSecLibre(336u, -1);
+                m_pComporUsuario.PonSecuencia((uint)ESecuenciasHuman2.T_PUNCHING_MIRAR);
+                m_pBicho.GetDummy().Anim_SetSecLibre((uint)ESecuenciasHuman2.T_PUNCHING_MIRAR, -1);
                 m_uEstado = EEstado.E_VUELVE_A_MIRAR_DESPUES_DE_LANZAR;
             }
             else

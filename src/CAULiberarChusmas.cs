@@ -306,7 +306,7 @@ public class CAULiberarChusmas : CAcUsuario
             // Le mandamos el mensaje al objeto de los chusmas de que le estan liberando
             m_pChusmas.RecibeMensaje((int)TMensaje.MSG_JAULA_BAMBU_LIBERAR_PRISIONERO, null);
 
-            m_pComporUsuario.PonSecuencia(707u);
+            m_pComporUsuario.PonSecuencia((uint)TAnimacionTotalNino.ANIM_NINO_QUITACHUSMAS);
 
             m_uEstado = ((int)eEstado.E_LIBERANDO);
         }

@@ -498,8 +498,8 @@ public class CAUSoltarEscalaEnrollable : CAcUsuario
         uint iSec = UInt32.MaxValue;
         switch (m_pBicho.GetGEL().GetEstadoLogico())
         {
-            case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL: iSec = 587u; break;
-            case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO: iSec = 588u; break;
+            case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL: iSec = (uint)CGestorAnimPeaton.TSecAnimPer.SAP2_SUELTA_ESCALA; break;
+            case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO: iSec = (uint)CGestorAnimPeaton.TSecAnimPer.SAP2_SUELTA_ESCALA_AGACHADO; break;
         }
 
         return (iSec);

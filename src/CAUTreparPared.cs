@@ -431,7 +431,7 @@ public class CAUTreparPared : CAcUsuario
 	{
 		base.RellenaInfoAliado(pInfoAliado);
 
-		pInfoAliado.FlagsPuedeUsar.Set(262144u);
+		pInfoAliado.FlagsPuedeUsar.Set(TFlags.F_PE_SE_PUEDE_VER_EN_LAS_PER);
 		if ((m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ENFACHADA) || (m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_CAMBIANDO_DE_FACHADA))
 		{
 			CFachada pFachada = m_pBicho.GetFachadaEnLaQueEsta();
@@ -447,7 +447,7 @@ public class CAUTreparPared : CAcUsuario
 		// window it is using is published instead.
 		if (m_uEstado != (UInt32) eEstado.E_ASOMADO_A_VENTANA)
 		{
-			pInfoAliado.FlagsPuedeUsar.Set(8u);
+			pInfoAliado.FlagsPuedeUsar.Set(TFlags.F_PE_COTILLEEN);
 		}
 		else
 		{

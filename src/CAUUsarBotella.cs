@@ -235,7 +235,7 @@ public class CAUUsarBotella : CAcUsuario
                 // for it before ending.
                 if(m_pBicho.GetBichoVentanaAsomado() != null)
                 {
-                    m_pBicho.GetDummy().Anim_SetSecLibre(336u, -1);
+                    m_pBicho.GetDummy().Anim_SetSecLibre((uint)TAnim.SdS_ASOMA_MIRA_YO, -1);
                     m_Estado = TEstado.VUELVE_A_MIRAR_DESPUES_DE_LANZAR;
                 }
                 else
@@ -401,9 +401,9 @@ public class CAUUsarBotella : CAcUsuario
     uint GetSecuencia()
     {
         if(m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL)
-            return 587u;
+            return (uint)TAnim.SdS_PON_BOTELLA_NORMAL;
         else
-            return 588u;
+            return (uint)TAnim.SdS_PON_BOTELLA_AGACHADO;
     }
     /// <summary>
     /// Sequences without a time mark count as reaching it on frame 0, so the release happens at the

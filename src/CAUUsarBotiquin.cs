@@ -149,7 +149,7 @@ public class CAUUsarBotiquin : CAcUsuario
                 if(m_pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
                 {
                     m_pComporUsuario.QuitaSecuencia();
-                    m_pComporUsuario.ActivaFramesRepresentativos(342u);
+                    m_pComporUsuario.ActivaFramesRepresentativos((uint)TAnim.SdS_UNDIDO_ZURIEGA_INCORPORATE);
 
                     if(m_StLogAnt != CGestorEstadosLogicos.TEstadoLogico.EL_INVALIDO)
                         m_pComporUsuario.CambiaEstadoLogico(m_StLogAnt);
@@ -169,7 +169,7 @@ public class CAUUsarBotiquin : CAcUsuario
                 if(m_pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
                 {
                     m_pComporUsuario.QuitaSecuencia();
-                    m_pComporUsuario.ActivaFramesRepresentativos(342u);
+                    m_pComporUsuario.ActivaFramesRepresentativos((uint)TAnim.SdS_UNDIDO_ZURIEGA_INCORPORATE);
                     if(m_StLogAnt != CGestorEstadosLogicos.TEstadoLogico.EL_INVALIDO)
                         m_pComporUsuario.CambiaEstadoLogico(m_StLogAnt);
 
@@ -371,9 +371,9 @@ public class CAUUsarBotiquin : CAcUsuario
             if(m_pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
             {
                 // Any missing animation completes the heal at once instead of waiting on a timer.
-                if(m_pBicho.Anim_TieneSecuencia(343u))
+                if(m_pBicho.Anim_TieneSecuencia((uint)TAnim.SdS_UNDIDO_ZURIEGA_CURADO))
                 {
-                    m_pComporUsuario.PonSecuencia(343u);
+                    m_pComporUsuario.PonSecuencia((uint)TAnim.SdS_UNDIDO_ZURIEGA_CURADO);
                     m_Estado = TEstado.ST_CURANDO;
                     m_iTimer = TIEMPO_CURANDO;
                 }
@@ -386,11 +386,11 @@ public class CAUUsarBotiquin : CAcUsuario
             {
                 if(m_pBicho != m_pBichoACurar)
                 {
-                    if(m_pBicho.Anim_TieneSecuencia(585u))
+                    if(m_pBicho.Anim_TieneSecuencia((uint)TAnim.SdS_CURA_A_OTRO))
                     {
-                        m_pComporUsuario.PonSecuencia(585u);
+                        m_pComporUsuario.PonSecuencia((uint)TAnim.SdS_CURA_A_OTRO);
                         m_Estado = TEstado.ST_CURANDO;
-                        m_iTimer = m_pBicho.Anim_GetLongitudSecuencia(585u);
+                        m_iTimer = m_pBicho.Anim_GetLongitudSecuencia((uint)TAnim.SdS_CURA_A_OTRO);
                     }
                     else 
                     {
@@ -399,11 +399,11 @@ public class CAUUsarBotiquin : CAcUsuario
                 }
                 else
                 {
-                    if(m_pBicho.Anim_TieneSecuencia(586u))
+                    if(m_pBicho.Anim_TieneSecuencia((uint)TAnim.SdS_SE_CURA_A_SI_MISMO))
                     {
-                        m_pComporUsuario.PonSecuencia(586u);
+                        m_pComporUsuario.PonSecuencia((uint)TAnim.SdS_SE_CURA_A_SI_MISMO);
                         m_Estado = TEstado.ST_CURANDO;
-                        m_iTimer = m_pBicho.Anim_GetLongitudSecuencia(586u);
+                        m_iTimer = m_pBicho.Anim_GetLongitudSecuencia((uint)TAnim.SdS_SE_CURA_A_SI_MISMO);
                     }
                     else 
                     {
@@ -418,9 +418,9 @@ public class CAUUsarBotiquin : CAcUsuario
     /// </summary>
     void PonEnEstado_Acuclillandose()
     {
-        if(m_pBicho.Anim_TieneSecuencia(74u))
+        if(m_pBicho.Anim_TieneSecuencia((uint)TAnim.SdS_UNDIDO_ZURIEGA_B))
         {
-            m_pComporUsuario.PonSecuencia(74u);
+            m_pComporUsuario.PonSecuencia((uint)TAnim.SdS_UNDIDO_ZURIEGA_B);
             m_Estado = TEstado.ST_ACUCLILLANDOSE;
         }
         else PonEnEstado_Curando();
@@ -457,9 +457,9 @@ public class CAUUsarBotiquin : CAcUsuario
         if(m_pBichoACurar.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_CURABLE_CON_EL_TIEMPO))
         {
             m_pBichoACurar.SetVidaActual(pBichoACurar.GetVidaInicial());
-            if(m_pBicho.Anim_TieneSecuencia(342u))
+            if(m_pBicho.Anim_TieneSecuencia((uint)TAnim.SdS_UNDIDO_ZURIEGA_INCORPORATE))
             {
-                m_pComporUsuario.PonSecuencia(342u);
+                m_pComporUsuario.PonSecuencia((uint)TAnim.SdS_UNDIDO_ZURIEGA_INCORPORATE);
                 m_Estado = TEstado.ST_INCORPORANDOSE;
             }
             else

@@ -849,9 +849,9 @@ public class CAUUsarEscala : CAcUsuario
                 {
                     // The keyhole gesture is optional per character. Without it the peek starts at
                     // once; with it the peek waits for the animation's time mark.
-                    if (m_pBicho.Anim_TieneSecuencia(221u))
+                    if (m_pBicho.Anim_TieneSecuencia((uint)CAnimaciones.TSecuencia.SEC_GESTO_PEEK_THRU_KEYHOLE))
                     {
-                        m_pComporUsuario.PonSecuencia(221u);
+                        m_pComporUsuario.PonSecuencia((uint)CAnimaciones.TSecuencia.SEC_GESTO_PEEK_THRU_KEYHOLE);
                         m_uEstado = CAUUsarEscala.TEstado.ESPERANDO_ANIMACION;
                     }
                     else
@@ -877,7 +877,7 @@ public class CAUUsarEscala : CAcUsuario
         // starts anyway so the state cannot hang when the mark is never reached.
         if (uRespAnim == CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO)
         {
-            if (m_pComporUsuario.CompruebaSecuenciaTieneMarcaDeTiempo(221u) && m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo(221u))
+            if (m_pComporUsuario.CompruebaSecuenciaTieneMarcaDeTiempo((uint)CAnimaciones.TSecuencia.SEC_GESTO_PEEK_THRU_KEYHOLE) && m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo((uint)CAnimaciones.TSecuencia.SEC_GESTO_PEEK_THRU_KEYHOLE))
             {
                 MiraPorEscala();
                 m_uEstado = CAUUsarEscala.TEstado.MIRANDO_POR_ESCALA;

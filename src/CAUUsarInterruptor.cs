@@ -44,7 +44,7 @@ public class CAUUsarInterruptor : CAcUsuario
     
     // The plain switch type is always allowed; types from the INTERRUPTORES key are OR'd on top as
     // bit flags.
-    m_uTiposInterruptorUsables = 4u;
+    m_uTiposInterruptorUsables = (uint) CComporInterruptor.TipoInterruptor.INTERRUPTOR;
 
     if (base.Init(_pMsb) == 0)
     {

@@ -164,7 +164,7 @@ public class CAUUsarRadio : CAcUsuario
         base.RellenaInfoAliado(pInfoAliado);
 
         // Always reports that it can use a radio, whether or not a radio is near.
-        pInfoAliado.FlagsPuedeUsar.Set(8388608u);
+        pInfoAliado.FlagsPuedeUsar.Set(TObjFlgs.PUEDE_USAR_RADIO);
 
     }
 

@@ -119,7 +119,7 @@ public class CAUUsarTransfer : CAcUsuario
     {
 		base.RellenaInfoAliado(pInfoAliado);
 
-		pInfoAliado.FlagsPuedeUsar.Set(4u);
+		pInfoAliado.FlagsPuedeUsar.Set((uint)TInfoAliado.TFlagsPuedeUsar.PU_TRANSFER);
     }
 
 	public override int Serialise(ISavRW _pRW)

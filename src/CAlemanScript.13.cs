@@ -600,19 +600,19 @@ public partial class CAlemanScript : CCompor
                     switch (m_TipoTortura)
                     {
                         case TTipoTortura.TTR_BOFETADA_MEJILLA_IZQUIERDA:
-                            PonSecuenciaAle(592u, true);
+                            PonSecuenciaAle((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_IZQUIERDA, true);
                             // The wait equals the slap animation length plus a fixed pad plus
                             // 0..29 random ticks, so the next slap only begins after this one has
                             // played out. For example, with a 40-frame sequence and a roll of 10,
                             // the wait is TICKS_ANIM_GOLPE + 10 + 40.
-                            m_iTimer = (int)(TICKS_ANIM_GOLPE + m_pRandom.GetRandUnsigned(29, 0) + m_pGestorAnimPeaton.GetNumFramesSecuencia(592u));
+                            m_iTimer = (int)(TICKS_ANIM_GOLPE + m_pRandom.GetRandUnsigned(29, 0) + m_pGestorAnimPeaton.GetNumFramesSecuencia((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_IZQUIERDA));
                             break;
                         case TTipoTortura.TTR_BOFETADA_MEJILLA_DERECHA:
-                            PonSecuenciaAle(593u, true);
+                            PonSecuenciaAle((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_DERECHA, true);
                             // This branch pads with a literal 35 where the left slap uses
                             // TICKS_ANIM_GOLPE. The random part and the frame count are added the
                             // same way as for the left slap.
-                            m_iTimer = (int)(35u + m_pRandom.GetRandUnsigned(29, 0) + m_pGestorAnimPeaton.GetNumFramesSecuencia(593u));
+                            m_iTimer = (int)(35u + m_pRandom.GetRandUnsigned(29, 0) + m_pGestorAnimPeaton.GetNumFramesSecuencia((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_DERECHA));
                             break;
                     }
                 }
@@ -638,7 +638,7 @@ public partial class CAlemanScript : CCompor
                 switch (m_TipoTortura)
                 {
                     case TTipoTortura.TTR_BOFETADA_MEJILLA_IZQUIERDA:
-                        if (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(592u))
+                        if (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_IZQUIERDA))
                         {
                             // The prisoner is told which cheek was hit at the animation's time
                             // mark, so the reaction lines up with the contact frame. The left slap
@@ -647,7 +647,7 @@ public partial class CAlemanScript : CCompor
                         }
                         break;
                     case TTipoTortura.TTR_BOFETADA_MEJILLA_DERECHA:
-                        if (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(593u))
+                        if (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo((uint)CHandler.TSecuenciaAlemanHandler.SSAHA_BOFETADA_DERECHA))
                         {
                             m_pBichoAQuienTortura.RecibeMensaje(161, new MsgTypeContainer(true));
                         }

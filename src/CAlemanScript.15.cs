@@ -637,7 +637,7 @@ public partial class CAlemanScript : CCompor
                             m_pVigilador.Desactivar();
                             m_pBicho.SetApartable(false);
                             m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ATADO_Y_AMORDAZADO);
-                            m_pBicho.GetFlagsCogible().Set(1u);
+                            m_pBicho.GetFlagsCogible().Set(CTarea_Recoger.ID_FLAG_COGIBLE_TIPO_ALEMAN);
                             PonSecuenciaAle(SEC_ALE_AYA_INI, false);
                             m_uTimerAYA = (uint)m_pGestorAnimPeaton.GetNumFramesSecuencia(SEC_ALE_AYA_INI);
                             m_pBicho.GetMotor().SetVolColisionYZonaSel(CGestorCambioModo.TIndicePostura.POSTURA_TUMBADO);
@@ -704,7 +704,7 @@ public partial class CAlemanScript : CCompor
                     SetFlagsDeEstado_Gl(TEstadoGlobal.STG_INDEPENDIENTE);
                     PonSecuenciaAle(SEC_ALE_AYA_FIN, false);
                     m_uTimerAYA = (uint)m_pGestorAnimPeaton.GetNumFramesSecuencia(SEC_ALE_AYA_FIN);
-                    m_pBicho.GetFlagsCogible().Clear(1u);
+                    m_pBicho.GetFlagsCogible().Clear(CTarea_Recoger.ID_FLAG_COGIBLE_TIPO_ALEMAN);
                     m_uFlags &= ~(uint)TFlags.FL_ATADO_Y_AMORDAZADO;
                     m_pBicho.SetApartable(true);
                     m_pSentidos.SetActivo();
@@ -846,7 +846,7 @@ public partial class CAlemanScript : CCompor
         {
             pDescPos.CopyFrom(pTablaExPt[i]);
             if (m_pGMov.VeAPunto(pDescPos, VEL_SIGUE_RAPIDO, true,
-                CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT) == 0)
+                CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, (uint)CPathTool.TFlags.PF_DEFAULT) == CGestorMovimiento.TEstadoMovimiento.FMOV_OK)
             {
                 bEncontrado = true;
             }
@@ -986,7 +986,7 @@ public partial class CAlemanScript : CCompor
             // the guard goes back to his script on the next run, leaving this state.
             if (PosicionValidaFijaVista(m_TargetVistoQueMeDistrae.GetDescPos()))
             {
-                m_pVigilador.FijaVistaEnTarget(m_TargetVistoQueMeDistrae, 73u);
+                m_pVigilador.FijaVistaEnTarget(m_TargetVistoQueMeDistrae, (uint)CBicho.TTipoFrase.FRAS_ALEMAN_SIN_ESPAÑOL);
             }
             else
             {

@@ -12,7 +12,7 @@ public partial class CAlemanScript : CCompor
                 m_bHaLLegadoInASE = true;
                 // Arrival switches the check from the movement manager to the animation manager,
                 // so the else branch waits for the breaking animation to finish.
-                PonSecuenciaAle( 657u, true );
+                PonSecuenciaAle( (uint)CAnimador.TSecSimple_ALE.SEC_ALE_ROMPER_SENUELO, true );
                 // Vigila, pero cuando haya movimiento la seguirá igualmente.
                 PonPegote(22, -1);
                 break;
@@ -51,7 +51,7 @@ public partial class CAlemanScript : CCompor
         switch( m_pGestorAnimPeaton.GetEstado() )
         {
         case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:
-            if( m_pGestorAnimPeaton.TestTieneMarcaDeTiempo(568u) == false )
+            if( m_pGestorAnimPeaton.TestTieneMarcaDeTiempo((uint)CAlemanAnim.TMarcaDeTiempo_ALE.MT_ALE_DESTROZA_BOTES) == false )
             {
                 // Reached only when the smash animation has no time mark; with a mark, the message
                 // is sent in the running case instead, so it is not sent twice.
@@ -63,11 +63,11 @@ public partial class CAlemanScript : CCompor
             break;
                                 
         case CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO:
-            if( m_pGestorAnimPeaton.TestTieneMarcaDeTiempo(568u) == true )
+            if( m_pGestorAnimPeaton.TestTieneMarcaDeTiempo((uint)CAlemanAnim.TMarcaDeTiempo_ALE.MT_ALE_DESTROZA_BOTES) == true )
             {
                 // The message is sent when the animation crosses its time mark, so the decoy
                 // reacts in step with the blow rather than when the animation ends.
-                if( m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(568u, null) == true )
+                if( m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo((uint)CAlemanAnim.TMarcaDeTiempo_ALE.MT_ALE_DESTROZA_BOTES, null) == true )
                 {
                     m_SonLogInASE.pBicho.RecibeMensaje( (int)TMensaje.MEN_APARECE_SENUELO_2, null );
                 }
@@ -221,7 +221,7 @@ public partial class CAlemanScript : CCompor
         if( PosicionValidaFijaVista(m_DescPosDestinoATE) == true )
         {
             // Lo ponemos a mirar.
-            m_pVigilador.FijaVistaEnPunto( m_DescPosDestinoATE, 73u );
+            m_pVigilador.FijaVistaEnPunto( m_DescPosDestinoATE, (uint) TModoOjo.MOJ_ALE_AGITANDOSE );
 
             // Este valor es totalmente empírico. Es el tiempo que hemos probado 
             // que un alemán mira hacia la ventana tras oir la explosión.
@@ -426,7 +426,7 @@ public partial class CAlemanScript : CCompor
             SetSubEstadoIn(TSubEstadoIndep.SSTI_ATD_MIRANDO_FIJO);
 
             m_pGMov.Para();
-            m_pVigilador.FijaVistaEnPunto(m_DescPosInATD, 73u);
+            m_pVigilador.FijaVistaEnPunto(m_DescPosInATD, (uint)TModoOjo.MOJ_ALE_AGITANDOSE);
 
             // Este valor es totalmente empírico. Es el tiempo que hemos probado 
             // que un alemán mira hacia la ventana tras oir el disparo.

@@ -124,7 +124,7 @@ public partial class CAlemanScript : CCompor
         AlSalirDelSubEstadoActual_In_AtendiendoNinoVisto(TSubEstadoIndep.SSTI_ANV_YENDO_HASTA_NINO);
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ANV_YENDO_HASTA_NINO);
         m_pGMov.VeABicho(m_NinoVistoInANV.pBicho, 3.0f, false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, 
-                         TTipoUso.USO_APROXIMAR, TTipoMovilidad.TMOV_ALEMAN, 75u);
+                         TTipoUso.USO_APROXIMAR, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN);
     }
 
     private void PonEnSubEstado_In_AtendiendoNinoVisto_EchandoCharla()
@@ -132,7 +132,7 @@ public partial class CAlemanScript : CCompor
         AlSalirDelSubEstadoActual_In_AtendiendoNinoVisto(TSubEstadoIndep.SSTI_ANV_ECHANDO_CHARLA);
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ANV_ECHANDO_CHARLA);
         m_NinoVistoInANV.pBicho.RecibeMensaje((int)TMensaje.MSG_TE_ESTOY_REGANANDO, null);
-        PonSecuenciaAle(443u, true);
+        PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_ANI_NINO_VISTO, true);
     }
 
     // Ejecutar estado:
@@ -305,7 +305,7 @@ public partial class CAlemanScript : CCompor
         // While talking the soldier cannot be pushed aside; the exit handler undoes this.
         m_pBicho.SetApartable(false);
         m_MisioneroInATM.pBicho.RecibeMensaje((int)TMensaje.MSG_TE_ESTOY_REGANANDO, m_pBicho);
-        PonSecuenciaAle(443u, true);
+        PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_ANI_NINO_VISTO, true);
     }
 
     // Ejecutar estado:
@@ -525,7 +525,7 @@ public partial class CAlemanScript : CCompor
         // A nonzero return means the move could not be started. In that case we go straight to the
         // wait-after-failure substate instead of polling a move that does not exist.
         if (0 != m_pGMov.VeAPunto(m_pOpeAtenIvInv.DescPos, velocidad,
-                                  matarSiAtacado, EstadoLogico, false, TTipoMovilidad.TMOV_ALEMAN, 75u))
+                                  matarSiAtacado, EstadoLogico, false, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN))
         {
             PonEnSubEstado_Iv_Invadiendo_EsperandoGMovHaFallado();
         }
@@ -536,7 +536,7 @@ public partial class CAlemanScript : CCompor
         AlSalirDelSubEstadoActual_Iv_Invadiendo(TSubEstadoInvasion.SSTV_INV_YENDO_A_TRANSFER);
         SetSubEstadoIv(TSubEstadoInvasion.SSTV_INV_YENDO_A_TRANSFER);
         m_pGMov.PasaPorTransfer(m_pOpeAtenIvInv.pBicho, VEL_SIGUE_RAPIDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL,
-                                false, TTipoMovilidad.TMOV_ALEMAN, 75u);
+                                false, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN);
     }
 
     private void PonEnSubEstado_Iv_Invadiendo_CortandoAlambrada()
@@ -554,7 +554,7 @@ public partial class CAlemanScript : CCompor
         TDescriptorPosicion Posicion = pInfo.GetPosicionCortarParaAleman()[0];
         
         if (0 != m_pGMov.VeAPunto(Posicion, velocidad,
-                                  matarSiAtacado, EstadoLogico, false, TTipoMovilidad.TMOV_ALEMAN, 75u))
+                                  matarSiAtacado, EstadoLogico, false, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN))
         {
             PonEnSubEstado_Iv_Invadiendo_EsperandoGMovHaFallado();
         }
@@ -578,7 +578,7 @@ public partial class CAlemanScript : CCompor
         if (null != pPosEnganchada && false == pPosEnganchada.HayOcupante())
         {
             if (0 != m_pGMov.VeYEnganchaAPosicion(pPosEnganchada, VEL_SIGUE_RAPIDO, true,
-                                            CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, 75u))
+                                            CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, TTipoMovilidad.TMOV_ALEMAN, TipoMovimiento.ALEMAN_RUN))
             {
                 PonEnSubEstado_Iv_Invadiendo_EsperandoGMovHaFallado();
             }
@@ -699,17 +699,17 @@ public partial class CAlemanScript : CCompor
                         || m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)
                     {
                         // Para cortar la alambrada agachado
-                        PonSecuenciaAle(667u, false);
+                        PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_TUMBADO, false);
                         // Timer is loaded with the full frame count of the sequence that was just
                         // started. For example, a sequence of 40 frames gives 40 runs before the
                         // animation is removed.
-                        m_iTimerAnimacionCAL = m_pGestorAnimPeaton.GetNumFramesSecuencia(667u);
+                        m_iTimerAnimacionCAL = m_pGestorAnimPeaton.GetNumFramesSecuencia(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_TUMBADO);
                     }
                     else
                     {
                         // En todos los demás casos cortamos la alambrada de pie
-                        PonSecuenciaAle(666u, false);
-                        m_iTimerAnimacionCAL = m_pGestorAnimPeaton.GetNumFramesSecuencia(666u);
+                        PonSecuenciaAle(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_DE_PIE, false);
+                        m_iTimerAnimacionCAL = m_pGestorAnimPeaton.GetNumFramesSecuencia(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_DE_PIE);
                     }
                     break;
                 case CGestorMovimiento.TEstadoEjec.STE_EJECUTANDO: break;
@@ -729,11 +729,11 @@ public partial class CAlemanScript : CCompor
             if (m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO
                 || m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO)
             {
-                bHayQueCortar = m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(667u, MARCA_TIEMPO_CORTAR_ALAMBRADA);
+                bHayQueCortar = m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_TUMBADO, MARCA_TIEMPO_CORTAR_ALAMBRADA);
             }
             else
             {
-                bHayQueCortar = m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(666u, MARCA_TIEMPO_CORTAR_ALAMBRADA);
+                bHayQueCortar = m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(MaletaDeAnimacionesScriptableObject.ALEMAN_CORTAR_ALAMBRADA_DE_PIE, MARCA_TIEMPO_CORTAR_ALAMBRADA);
             }
             // The fence is told to cut each run the animation reports being at the cut mark.
             // Whether that happens once or on several runs depends on how the mark check behaves.

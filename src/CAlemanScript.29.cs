@@ -103,8 +103,8 @@ public partial class CAlemanScript : CCompor
 		{
 			// The alarm goes off on the frame the sequence hits the last-frame time mark, and only
 			// if the sequence carries that mark.
-			if ((m_pGestorAnimPeaton.TestTieneMarcaDeTiempo(471u))
-			&& (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(471u, null)))
+			if ((m_pGestorAnimPeaton.TestTieneMarcaDeTiempo((uint)Globals.eSecAle._FW07AB_TRAMPA_AVISAR_CON_QUEJIDO_ASQUEROSO_ULTIMO_FOTOGRAMA))
+			&& (m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo((uint)Globals.eSecAle._FW07AB_TRAMPA_AVISAR_CON_QUEJIDO_ASQUEROSO_ULTIMO_FOTOGRAMA, null)))
 			{
 				LanzaAlarma();
 			}
@@ -138,7 +138,7 @@ public partial class CAlemanScript : CCompor
 			// -1 means the beam has no time limit; any other value counts down once per
 			// RunTrazaNaranja call.
 			m_iTimerTrazaNaranja    = i_Timer;
-			Globals.g_pMundo.GetGestorTrazasLaser().ActivaTrazaLaser( m_pBicho, m_pBichoConTrazaNaranja, 7u, true );
+			Globals.g_pMundo.GetGestorTrazasLaser().ActivaTrazaLaser( m_pBicho, m_pBichoConTrazaNaranja, (uint)(Globals.eTipoTrazaLaser.TL_PUNTERO_NARANJA), true );
 		}
 	}
 	void QuitaTrazaNaranja()

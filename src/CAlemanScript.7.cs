@@ -227,7 +227,7 @@ public partial class CAlemanScript : CCompor
 		m_pBicho.GetFlagsCursor().Set(ms_TblEstadosGl[4].uFlagsCursor);
 		// Window and grenadier alerts only apply once invasion behaviour has been entered and the
 		// soldier belongs to a real scenario.
-		if (!m_bYaHeEntradoEnComportamientoInvasion || m_pBicho.m_nEscenario == 0)
+		if (!m_bYaHeEntradoEnComportamientoInvasion || m_pBicho.m_nEscenario == EEscenarioID.ESC_00_NULO)
 		{
 			return;
 		}

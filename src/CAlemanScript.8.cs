@@ -195,7 +195,7 @@ public partial class CAlemanScript : CCompor {
         SetSubEstadoIn(TSubEstadoIndep.SSTI_DIS_MIRANDO_ALREDEDOR);
         m_pVigilador.MirarAlrededor();
         // The -1 is passed through to PonPegote unchanged.
-        PonPegote(22, -1);
+        PonPegote((int)CTareasComportamiento.TPegotes.PEG_BUSCAn, -1);
     }
 
     private void PonEnSubEstado_In_Disparando_SiguiendoPista(CBicho pBichoPista)

@@ -3,6 +3,10 @@ using static GlobalMembers;
 
 public class CAnimador : ISavRWSerialise
 {
+	public enum TSecSimple_ALE
+	{
+		SEC_ALE_ROMPER_SENUELO = 657,
+	}
 	public const int Bip01 = 19;
 
 	public const int Bip01_Pelvis = 20;

@@ -5,6 +5,16 @@ using System.Linq;
 
 public partial class CBicho : CReceptorMensajes
 {
+    public enum TAccionesEnQueVive
+    {
+        A_ENFUNDANDOMETRALLETAMIRANDOPORVENTANA = 336,
+    }
+    public enum TTipoFrase
+    {
+        FRAS_ALEMAN_SIN_ESPAÑOL = 73,
+    }
+    /// <summary> The visibility bit of a flying character (GetFlagsVisibilidad). </summary>
+    public const int C_BIT_VOLADOR = 16;
     private const int ROJO_TARGET_FLASHEABLE = 80;
     private const int VERDE_TARGET_FLASHEABLE = 0;
     private const int AZUL_TARGET_FLASHEABLE = 0;

@@ -245,7 +245,7 @@ public class CComporBombilla : CCompor
         m_pFoco.SetIluminando(true);
 
         // Por ahora también es un mensajero y que se pueda activar
-        m_pBicho.GetFlagsCursor().Set(32u);
+        m_pBicho.GetFlagsCursor().Set((uint)ECogeCursor.CoCuMensajero);
 
         if (m_szDestrozoAsociado.Length > 0) {
             // A name that is not found presumably yields an id that casts to -1, which keeps the

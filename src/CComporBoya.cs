@@ -168,7 +168,7 @@ public class CComporBoya: CCompor
 	public override void PostInit()
 	{
         //La boya está moviendose siempre tengo que tener esta secuencia repe
-		m_pBicho.Anim_SetSecLibre( 864u , -1.0f, 1f  );
+		m_pBicho.Anim_SetSecLibre( (uint)ESecLibre.ESecLibre_BOTELLAS_Y_BOYA_RELAJAR , -1.0f, 1f  );
     }
 
     // ***********************************************************************************

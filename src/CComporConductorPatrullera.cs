@@ -316,7 +316,7 @@ public class CComporConductorPatrullera : CCompor
         m_pVigTorreta.SalvaPosAct();
 
         // Se registra en el intendente
-        if (m_uEventoInicioPatrulla != 0u)
+        if (m_uEventoInicioPatrulla != CFLI.FLI_NULL)
         {
             Globals.g_pMundo.GetIntendencia().Registra(m_uEventoInicioPatrulla, m_pBicho);
         }
@@ -852,7 +852,7 @@ public class CComporConductorPatrullera : CCompor
         // Estado
         m_uEstado = E_NULO;
         m_uFlags = F_NULO;
-        m_uEventoInicioPatrulla = 0u;
+        m_uEventoInicioPatrulla = CFLI.FLI_NULL;
         m_v3PosDestino = TVector3.Zero;
         m_uTiempoRecarga = 0;
         m_bSentidoVista = false;

@@ -535,7 +535,7 @@ public partial class CComporDoberman : CCompor
         // State-local flags never survive a transition.
         m_uFlags.ClearAll();
 
-        m_pBicho.Anim_SetPegoteExpresion(0);
+        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_NULO);
 
         switch (m_nEstado)
         {
@@ -544,7 +544,7 @@ public partial class CComporDoberman : CCompor
             case TEstado.ST_DURMIENDO:
                 {
                     m_pBicho.GetVista().ActivaVista();
-                    m_pBicho.Anim_SetPegoteExpresion(0);
+                    m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_NULO);
 
                     m_pGestorAnim.QuitaSecuencia();
                     break;
@@ -678,7 +678,7 @@ public partial class CComporDoberman : CCompor
     void PonEnEstado_ST_ATONTADO()
     {
         SetEstado(TEstado.ST_ATONTADO);
-        m_pBicho.Anim_SetPegoteExpresion(24);
+        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_GENERICO_NUMEROS);
         m_pBicho.GetVista().DesactivaVista();
 
         Pri_PonSecuencia((uint)Sequence.SEC_COMER_A_QUIETO);
@@ -713,7 +713,7 @@ public partial class CComporDoberman : CCompor
     void PonEnEstado_ST_YENDO_A_ULTIMO_PUNTO_ALIADO()
     {
         SetEstado(TEstado.ST_YENDO_A_ULTIMO_PUNTO_ALIADO);
-        m_pBicho.Anim_SetPegoteExpresion(22);
+        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_GENERICO_INTERGOGATORIO);
 
         m_pGMov.Para();
         m_pGMov.VeAPunto(
@@ -733,7 +733,7 @@ public partial class CComporDoberman : CCompor
     void PonEnEstado_ST_BUSCANDO_ALIADO()
     {
         SetEstado(TEstado.ST_BUSCANDO_ALIADO);
-        m_pBicho.Anim_SetPegoteExpresion(22);  
+        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_GENERICO_INTERGOGATORIO);  
 
         TAngulo Destino = new TAngulo();
         Destino.SetSuma(m_pBicho.GetAngulo(), TAngulo.c_120_Ang);
@@ -759,7 +759,7 @@ public partial class CComporDoberman : CCompor
         SetEstado(TEstado.ST_LADRANDO_A_ALIADO);
      
 
-        m_pBicho.Anim_SetPegoteExpresion(21);
+        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_FURIOSO);
 
         m_UltimoPunto.CopyFrom(m_DescPosBichoTarget);
 
@@ -775,7 +775,7 @@ public partial class CComporDoberman : CCompor
     {
         SetEstado(TEstado.ST_LADRANDO_A_DUMMY);
 
-        m_pBicho.Anim_SetPegoteExpresion(21);
+        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_FURIOSO);
 
         m_nTiempoEnEstado = TIEMPO_ENTRE_LADRIDOS;
         Pri_PonSecuencia((uint)Sequence.SEC_LADRANDO_ENEMIGO);
@@ -795,7 +795,7 @@ public partial class CComporDoberman : CCompor
         if (DescPos.pSector.GetIndiceEscenario() == m_pBicho.m_nEscenario)
         {
             SetEstado(TEstado.ST_ATENDIENDO_PASOS);
-            m_pBicho.Anim_SetPegoteExpresion(22);
+            m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_HUELE);
 
             m_PosSonidoAAtender.CopyFrom(DescPos);
 
@@ -818,7 +818,7 @@ public partial class CComporDoberman : CCompor
         if (DescPos.pSector.GetIndiceEscenario() == m_pBicho.m_nEscenario)
         {
             SetEstado(TEstado.ST_ATENDIENDO_RUIDO);
-            m_pBicho.Anim_SetPegoteExpresion(22);
+            m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_HUELE);
 
             m_PosSonidoAAtender.CopyFrom(DescPos);
             m_nTiempoEnEstado = TIEMPO_ESPERANDO;
@@ -836,7 +836,7 @@ public partial class CComporDoberman : CCompor
     void PonEnEstado_ST_DURMIENDO()
     {
         SetEstado(TEstado.ST_DURMIENDO);
-        m_pBicho.Anim_SetPegoteExpresion(25);
+        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_DURMIENDO);
         m_pBicho.GetVista().DesactivaVista();
 
         // Set while the crouch into sleep is playing. It is cleared by Run_ST_DURMIENDO once
@@ -880,7 +880,7 @@ public partial class CComporDoberman : CCompor
     {
         SetEstado(TEstado.ST_LADRANDO_A_ALIADO);
 
-        m_pBicho.Anim_SetPegoteExpresion(21);
+        m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_FURIOSO);
 
         m_UltimoPunto.CopyFrom(m_DescPosBichoTarget);
 
@@ -1291,7 +1291,7 @@ public partial class CComporDoberman : CCompor
         {
             m_uFlags.Clear((uint)AnonymousEnum.F_DURMIENDOSE);
 
-            m_pBicho.Anim_SetPegoteExpresion(25);
+            m_pBicho.Anim_SetPegoteExpresion((int)TPegoteObjetos.PO_DOBERMAN_DURMIENDO);
         }
     }
 

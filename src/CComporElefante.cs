@@ -497,7 +497,7 @@ public class CComporElefante : CCompor
             // hay una tecla lateral pulsada
             if (pControl.bUpKey || pControl.bDownKey)
             {
-                uKeys |= 4u;
+                uKeys |= Bicho.BicOrient.KEY_PULSADA_BIT_ALT;
             }
         }
         if (pControl.bRightKey)
@@ -505,29 +505,29 @@ public class CComporElefante : CCompor
             // hay una tecla lateral pulsada
             if (pControl.bUpKey || pControl.bDownKey)
             {
-                uKeys |= 8u;
+                uKeys |= Bicho.BicOrient.KEY_PULSADA_BIT_ART;
             }
         }
         if (pControl.bUpKey)
         {
-            uKeys |= 1u;
+            uKeys |= Bicho.BicOrient.KEY_PULSADA_BIT_ADELANTE;
         }
         if (pControl.bDownKey)
         {
-            uKeys |= 2u;
+            uKeys |= Bicho.BicOrient.KEY_PULSADA_BIT_ATRAS;
         }
         
         if (uKeys != 0 && m_pGestorPasajerosEstandar.HayPasajerosEntrandoOSaliendo() == false)
         {
             // filtramos las contridicciones
-            if ((uKeys & 4u) != 0 && (uKeys & 8u) != 0)
+            if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ALT) != 0 && (uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ART) != 0)
             {
-                uKeys &= ~4u;
-                uKeys &= ~8u;
+                uKeys &= ~Bicho.BicOrient.KEY_PULSADA_BIT_ALT;
+                uKeys &= ~Bicho.BicOrient.KEY_PULSADA_BIT_ART;
             }
 
             // lanzamos la animacion si no hay ninguna reproduciendose ya
-            if (((uKeys & 1u) != 0 ^ (uKeys & 2u) != 0) || ((uKeys & 4u) != 0 ^ (uKeys & 8u) != 0))
+            if (((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ADELANTE) != 0 ^ (uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ATRAS) != 0) || ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ALT) != 0 ^ (uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ART) != 0))
             {
                 // como alguna de las teclas arriba / abajo o izquierda / derecha esta pulsada llamamos a la animación correspondiente
                 // si tenemos una animación en marcha no interrumpimos la transicion y nos quedamos donde estabamos
@@ -537,17 +537,17 @@ public class CComporElefante : CCompor
 
                 if (m_pBicho.GetAnimador().Anim_HayTransicionEnCurso() == false)
                 {
-                    if ((uKeys & 1u) != 0)
+                    if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ADELANTE) != 0)
                     {
                         // seleccionamos el modo
                         m_pBicho.GetAnimador().Anim_SetModoGiroAnimal(TModoGiroAnimal.MGA_NINGUNO, TAngulo.c_ZeroAng);
                         if (m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_NADANDO)
                         {
-                            if ((uKeys & 4u) != 0)
+                            if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ALT) != 0)
                             {
                                 m_pBicho.GetAnimador().Anim_SetModoAvanceAnimal(TModoAvanceAnimal.MAA_AVANZANDO_IZQ_NADAR);
                             }
-                            else if ((uKeys & 8u) != 0)
+                            else if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ART) != 0)
                             {
                                 m_pBicho.GetAnimador().Anim_SetModoAvanceAnimal(TModoAvanceAnimal.MAA_AVANZANDO_DER_NADAR);
                             }
@@ -559,11 +559,11 @@ public class CComporElefante : CCompor
                         }
                         else
                         {
-                            if ((uKeys & 4u) != 0)
+                            if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ALT) != 0)
                             {
                                 m_pBicho.GetAnimador().Anim_SetModoAvanceAnimal(TModoAvanceAnimal.MAA_AVANZANDO_IZQ);
                             }
-                            else if ((uKeys & 8u) != 0)
+                            else if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ART) != 0)
                             {
                                 m_pBicho.GetAnimador().Anim_SetModoAvanceAnimal(TModoAvanceAnimal.MAA_AVANZANDO_DER);
                             }
@@ -579,13 +579,13 @@ public class CComporElefante : CCompor
                         // gestion del giro de la cabeza está modificada       
                         if (m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_NADANDO)
                         {
-                            if ((uKeys & 2u) != 0)
+                            if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ATRAS) != 0)
                             {
                                 m_pBicho.GetAnimador().Anim_SetModoGiroAnimal(TModoGiroAnimal.MGA_NINGUNO, TAngulo.c_ZeroAng);
                                 m_pBicho.GetAnimador().Anim_SetModoAvanceAnimal(TModoAvanceAnimal.MAA_RETROCEDIENDO_NADAR);
                                 GestionaEstanciaEnAgua(false);
                             }
-                            else if ((uKeys & 4u) != 0)
+                            else if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ALT) != 0)
                             {
                                 m_pBicho.GetAnimador().Anim_SetModoGiroAnimal(TModoGiroAnimal.MGA_PARADO_22_IZ_NADAR, TAngulo.MakeAnguloGrados(22.0f));
                             }
@@ -596,13 +596,13 @@ public class CComporElefante : CCompor
                         }
                         else
                         {
-                            if ((uKeys & 2u) != 0)
+                            if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ATRAS) != 0)
                             {
                                 m_pBicho.GetAnimador().Anim_SetModoGiroAnimal(TModoGiroAnimal.MGA_NINGUNO, TAngulo.c_ZeroAng);
                                 m_pBicho.GetAnimador().Anim_SetModoAvanceAnimal(TModoAvanceAnimal.MAA_RETROCEDIENDO);
                                 GestionaEstanciaEnAgua(true);
                             }
-                            else if ((uKeys & 4u) != 0)
+                            else if ((uKeys & Bicho.BicOrient.KEY_PULSADA_BIT_ALT) != 0)
                             {
                                 m_pBicho.GetAnimador().Anim_SetModoGiroAnimal(TModoGiroAnimal.MGA_PARADO_22_IZ, TAngulo.MakeAnguloGrados(22.0f));
                             }

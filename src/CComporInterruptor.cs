@@ -4,6 +4,10 @@
 /// </summary>
 public class CComporInterruptor : CCompor
 {
+	public enum TipoInterruptor
+	{
+		INTERRUPTOR = 4,
+	}
 	public class TTABLAINTERRUPTORES
 	{
 		public uint uTipo;

@@ -1047,12 +1047,12 @@ public class CComporPatrullera : CCompor {
                     GlobalMembers.AddVector(ref v, v, m_pBicho.GetPos());
                     // The left offsets go in slots 0 to nL-1 and the right offsets follow, so j
                     // keeps counting across both loops.
-                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, 0, -1);
+                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, CPart.TMode.MD_NORMAL, -1);
                 }
                 for (i = 0; i < m_nManguerasR; i++, j++) {
                     GlobalMembers.RotateVectorZ(ref v, m_aOffsetsManguerasR[i], cos, sin);
                     GlobalMembers.AddVector(ref v, v, m_pBicho.GetPos());
-                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, 0, -1);
+                    m_pParticulas.SetParticula(j, 13, v, TVector3.Zero, CPart.TMode.MD_NORMAL, -1);
                 }
             }
         }

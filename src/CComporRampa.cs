@@ -280,8 +280,8 @@ public class CComporRampa : CCompor  // : public CCompor
                     m_pParedEncima.pParedGemela = null;
                     m_pParedConexionDebajo.pParedGemela = null;
 
-                    m_pSecDebajo.DesactivaFlags(1u);
-                    m_pSecDebajo.DesactivaFlags(1u);
+                    m_pSecDebajo.DesactivaFlags(SAFlags.SA_SECTOR_BICHOS);
+                    m_pSecDebajo.DesactivaFlags(SAFlags.SA_SECTOR_FLOTA_HELIBICHO);
                     m_pBicho.Anim_SetSecLibre((uint)Sequence.SEC_RAMPA_SUBIR, 0, 1);
 
                     m_pParedEncima.fSaltoMaximo = m_fSaltoOriginal;
@@ -319,7 +319,7 @@ public class CComporRampa : CCompor  // : public CCompor
                         m_pParedEncima.fSaltoMaximo = (m_fAlturaMin[0] - m_fAlturaMax[0]);
 
                         //no dejamos que el bicho llegue al sector superior
-                        m_pSecDebajo.DesactivaFlags(1u);
+                        m_pSecDebajo.DesactivaFlags(SAFlags.SA_SECTOR_BICHOS);
                         m_pBicho.Anim_SetSecLibre((uint)Sequence.SEC_RAMPA_BAJAR, 0, 1);
 
 
@@ -435,8 +435,8 @@ public class CComporRampa : CCompor  // : public CCompor
                     m_pParedConexion.pParedGemela = m_pParedConexionDebajo;
                     m_pParedConexionDebajo.pParedGemela = m_pParedConexion;
 
-                    m_pSecDebajo.ActivaFlags(1u);
-                    m_pSecEncima.DesactivaFlags(1u);
+                    m_pSecDebajo.ActivaFlags(SAFlags.SA_SECTOR_BICHOS);
+                    m_pSecEncima.DesactivaFlags(SAFlags.SA_SECTOR_FLOTA_HELIBICHO);
 
                     m_fAltura[0] = m_fAlturaMax[0];
                     m_fAltura[1] = m_fAlturaMax[1];
@@ -462,8 +462,8 @@ public class CComporRampa : CCompor  // : public CCompor
                     m_pParedConexion.pParedGemela = m_pParedEncima;
                     m_pParedConexionDebajo.pParedGemela = null;
 
-                    m_pSecDebajo.DesactivaFlags(1u);
-                    m_pSecEncima.ActivaFlags(1u);
+                    m_pSecDebajo.DesactivaFlags(SAFlags.SA_SECTOR_BICHOS);
+                    m_pSecEncima.ActivaFlags(SAFlags.SA_SECTOR_FLOTA_HELIBICHO);
 
                     m_fAltura[0] = m_fAlturaMin[0];
                     m_fAltura[1] = m_fAlturaMin[1];

@@ -441,10 +441,10 @@ public class CComporZodiac : CCompor
         uint uTeclas = 0;
         bool oInEspec = m_bEstoyEsperandoEstadoEspecial;
 
-        if (pControl.bLeftKey) uTeclas |= 4u;
-        if (pControl.bRightKey) uTeclas |= 8u;
-        if (pControl.bUpKey) uTeclas |= 1u;
-        if (pControl.bDownKey) uTeclas |= 2u;
+        if (pControl.bLeftKey) uTeclas |= (uint)TTeclaMov.TE_IZQ;
+        if (pControl.bRightKey) uTeclas |= (uint)TTeclaMov.TE_DER;
+        if (pControl.bUpKey) uTeclas |= (uint)TTeclaMov.TE_ARR;
+        if (pControl.bDownKey) uTeclas |= (uint)TTeclaMov.TE_ABA;
 
         // Keys are ignored while passengers are getting in or out, and while the boat is switching
         // off.
@@ -456,13 +456,13 @@ public class CComporZodiac : CCompor
             // Moves only when exactly one key of the up/down pair, or exactly one of the
             // left/right pair, is held. With both up and down held and no side key, the state is
             // left untouched, although the keys still reach the motor.
-            if ((((uTeclas & 1u) != 0) ^ ((uTeclas & 2u) != 0)) || (((uTeclas & 4u) != 0) ^ ((uTeclas & 8u) != 0))) {
+            if ((((uTeclas & (uint)TTeclaMov.TE_ARR) != 0) ^ ((uTeclas & (uint)TTeclaMov.TE_ABA) != 0)) || (((uTeclas & (uint)TTeclaMov.TE_IZQ) != 0) ^ ((uTeclas & (uint)TTeclaMov.TE_DER) != 0))) {
                 // Up and left count as forward and down and right as backward. Up/down take
                 // priority over the side keys.
-                if ((uTeclas & 1u) != 0) m_IniciativaTipoAvance = TAvance.TIPOAVANCE_PALANTE;
-                else if ((uTeclas & 2u) != 0) m_IniciativaTipoAvance = TAvance.TIPOAVANCE_PATRAS;
-                else if ((uTeclas & 4u) != 0) m_IniciativaTipoAvance = TAvance.TIPOAVANCE_PALANTE;
-                else if ((uTeclas & 8u) != 0) m_IniciativaTipoAvance = TAvance.TIPOAVANCE_PATRAS;
+                if ((uTeclas & (uint)TTeclaMov.TE_ARR) != 0) m_IniciativaTipoAvance = TAvance.TIPOAVANCE_PALANTE;
+                else if ((uTeclas & (uint)TTeclaMov.TE_ABA) != 0) m_IniciativaTipoAvance = TAvance.TIPOAVANCE_PATRAS;
+                else if ((uTeclas & (uint)TTeclaMov.TE_IZQ) != 0) m_IniciativaTipoAvance = TAvance.TIPOAVANCE_PALANTE;
+                else if ((uTeclas & (uint)TTeclaMov.TE_DER) != 0) m_IniciativaTipoAvance = TAvance.TIPOAVANCE_PATRAS;
 
                 // The delay is started only when no wait is already running, so holding keys does
                 // not keep restarting the countdown. It is kept only when the turbo key is
@@ -494,7 +494,7 @@ public class CComporZodiac : CCompor
             switch (m_TipoVel) {
                 case TTipoVelVeh.VEL_TURBO:
                 case TTipoVelVeh.VEL_SUPER_TURBO:
-                    uTeclas |= 64u;
+                    uTeclas |= (uint)TTeclaMov.TE_TURBO;
                     break;
                 default:
                     break;

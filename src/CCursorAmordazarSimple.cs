@@ -26,7 +26,7 @@ public class CCursorAmordazarSimple : CCursorLogicoSimple {
 	public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) {
 		if (!pBicho.EstaMuertoOMuriendo()) {
 			if ((pBicho.GetTipoBicho() == TipoBicho.TPB_SOLDADO) || (pBicho.GetTipoBicho() == TipoBicho.TPB_PATRULLERO)) {
-				return (pBicho.GetFlagsVisibilidad().IsSet(0) || pBicho.GetFlagsVisibilidad().IsSet(3));
+				return (pBicho.GetFlagsVisibilidad().IsSet(CBichoFlagsVisibilidad.FL_VIVO) || pBicho.GetFlagsVisibilidad().IsSet(CBichoFlagsVisibilidad.FL_CONSCIENTE));
 			}
 		}
 		return (false);

@@ -108,7 +108,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
         }
         else
         {
-            if( pBicho.GetFlagsUsable().IsSet( 33554432u  ))
+            if( pBicho.GetFlagsUsable().IsSet( DEFtipos.FL_CCOGIBLE_ESTO_LO_COGE_EL_ALEMAN_TRASPORTADO  ))
                 bEsSensible = true;
         }
 
@@ -133,7 +133,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
             }
             else
             {
-                if( (pDescPosCursor.pBichoBajoCursor != null) && (pDescPosCursor.pBichoBajoCursor.GetFlagsUsable().IsSet( 33554432u )) && (pBichoSeleccionado.GetInfoAliado().pAlemanAlQueTransporto.EstaMuerto()) )
+                if( (pDescPosCursor.pBichoBajoCursor != null) && (pDescPosCursor.pBichoBajoCursor.GetFlagsUsable().IsSet( DEFtipos.FL_CCOGIBLE_ESTO_LO_COGE_EL_ALEMAN_TRASPORTADO )) && (pBichoSeleccionado.GetInfoAliado().pAlemanAlQueTransporto.EstaMuerto()) )
                     nCursorAux = CursorGrafico.Val.DESCOGER; 
                 else if( (pDescPosCursor.pSector != null) && ( pDescPosCursor.pSector.EsTerrenoAguaProfunda() ) && (pBichoSeleccionado.GetInfoAliado().pAlemanAlQueTransporto.EstaMuerto()) )
                     nCursorAux = CursorGrafico.Val.DESCOGER; 
@@ -190,7 +190,7 @@ public class CCursorCogerSimple : CCursorLogicoSimple
                         // Carrying a German: an item flagged for him gets the V_TIRA_MUERTO order
                         // whether he is alive or dead. The cursor only turns active for this when
                         // he is dead.
-                        if( (pPos.pBichoBajoCursor != null) && (pPos.pBichoBajoCursor.GetFlagsUsable().IsSet( 33554432u )) )
+                        if( (pPos.pBichoBajoCursor != null) && (pPos.pBichoBajoCursor.GetFlagsUsable().IsSet( DEFtipos.FL_CCOGIBLE_ESTO_LO_COGE_EL_ALEMAN_TRASPORTADO )) )
                         {
                             nFlagsAux |= FL_BICHO_SENSIBLE_DEBAJO;
                             pOrden.u.pBicho = pPos.pBichoBajoCursor;

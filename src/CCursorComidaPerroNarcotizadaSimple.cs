@@ -136,7 +136,7 @@ public class CCursorComidaPerroNarcotizadaSimple : CCursorLogicoSimple
                         AlcancesAliados.GetAlcancePorAliado(
                         IdAliado.GetIdAliadoPorBicho( pBichoManejable ) 
                         ) , 
-                        0, 
+                        DEFescenografia.ALCANCE_ALIADO_FUERA_DE_ESCENARIO, 
                         1.0f );
                 }
                 else
@@ -149,7 +149,7 @@ public class CCursorComidaPerroNarcotizadaSimple : CCursorLogicoSimple
                         AlcancesAliados.GetAlcancePorAliado(
                         IdAliado.GetIdAliadoPorBicho( pBichoManejable ) 
                     ),
-                    0, 
+                    DEFescenografia.ALCANCE_ALIADO_FUERA_DE_ESCENARIO, 
                     1.0f );
                 }
             }

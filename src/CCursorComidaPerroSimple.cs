@@ -134,7 +134,7 @@ public class CCursorComidaPerroSimple : CCursorLogicoSimple
                         AlcancesAliados.GetAlcancePorAliado(
                         IdAliado.GetIdAliadoPorBicho( pBichoManejable ) 
                         ) , 
-                        0, 
+                        DEFescenografia.ALCANCE_ALIADO_FUERA_DE_ESCENARIO, 
                         1.0f );
                 }
                 else
@@ -147,7 +147,7 @@ public class CCursorComidaPerroSimple : CCursorLogicoSimple
                         AlcancesAliados.GetAlcancePorAliado(
                         IdAliado.GetIdAliadoPorBicho( pBichoManejable ) 
                     ),
-                    0, 
+                    DEFescenografia.ALCANCE_ALIADO_FUERA_DE_ESCENARIO, 
                     1.0f );
                 }
             }

@@ -70,7 +70,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 				uint uTipoTerreno = pDescPosCursor.pSector.GetTipoTerreno();
 				
 				//---- Swim => T_TERRENO_AGUA_PROFUNDA || T_TERRENO_SUBMARINO
-				if( uTipoTerreno == 2u || uTipoTerreno == 4u)
+				if( uTipoTerreno == (uint) TSector.TTerrenosVarios.T_TERRENO_AGUA_PROFUNDA || uTipoTerreno == (uint) TSector.TTerrenosVarios.T_TERRENO_SUBMARINO)
 				{
 					// The hideout check above already reads pInfoAliado without checking it for
 					// null.

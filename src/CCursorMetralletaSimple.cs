@@ -97,7 +97,7 @@ public class CCursorMetralletaSimple : CCursorLogicoSimple
 
                     // A shift right release asks the soldier to watch a zone; a plain right
                     // release sends nothing.
-                    if (pInfoPulsacion.ModifKeyState == 2)
+                    if (pInfoPulsacion.ModifKeyState == TEvInput.TState.INST_SHIFT)
                     {
                         pPos = pInfoPulsacion.pDescPosCursor;
                         if (pPos.pSector != null)

@@ -420,7 +420,7 @@ public class CDetectorColisiones {
                     if (pOtroBicho.GetMotor() != null) {
                         // The other bicho is told about a pedestrian collision or a non-pedestrian
                         // collision depending on the motor type of the dummy's bicho.
-                        if (pBichoDummy.GetMotor().GetTipoMotor() == 0u) {
+                        if (pBichoDummy.GetMotor().GetTipoMotor() == (uint)TTipoMotor.TMOTOR_PEATON) {
                             pOtroBicho.GetMotor().RecibeColisionPeatones(pBichoDummy);
                         }
                         else {

@@ -332,7 +332,7 @@ public class CFarola : ISavRWSerialise
                         {
                             lpBicho.PostInit();
                             Globals.g_pMundo.MeteBichoEnMundo(lpBicho);
-                            Globals.g_pMundo.MeteBichoEnListas(lpBicho, 197u,
+                            Globals.g_pMundo.MeteBichoEnListas(lpBicho, (uint)Globals.MeteBichosParaEscenario.DINAMICOS,
                             true);
                         }
                     }

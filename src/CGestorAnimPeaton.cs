@@ -3,6 +3,11 @@
 /// </summary>
 public class CGestorAnimPeaton : ISavRWSerialise
 {
+	public enum TSecAnimPer
+	{
+		SAP2_SUELTA_ESCALA = 587,
+		SAP2_SUELTA_ESCALA_AGACHADO = 588,
+	}
 	public enum TEstadoEjecucion
 	{
 		STE_SIN_HACER_NADA,

@@ -1,4 +1,9 @@
 public class CGestorMovimiento : ISavRWSerialise {
+	/// <summary> What the movement orders (VeABicho, VeAPunto) return: 0, the move is under way. </summary>
+	public static class TEstadoMovimiento
+	{
+		public const int FMOV_OK = 0;
+	}
 	public enum TEstadoEjec {
 		STE_SIN_HACER_NADA,
 		STE_EJECUTANDO,

@@ -254,7 +254,7 @@ public class CGestorTrazasLaser : ISavRWSerialise {
     CVista pVista = pTrazaLaser.pBichoOrigen.GetVista();
     if(pVista != null) { // CPV_Humano o CPV_HumanoBot o CPV_Natural o CPV_CameraMan, por poner un ejemplo
       if(pVista.EstaActiva()) {
-        if(pVista.GetTipoVista() == 1) {
+        if(pVista.GetTipoVista() == CVista.TIPO_VS.TV_LOCAL) {
           TOrigenVista OrigenVista = new TOrigenVista();
           pVista.CalcSourceVista(OrigenVista);
           if(OrigenVista.DescPos.pSector != null) {

@@ -328,7 +328,7 @@ public partial class CInterfazInventario {
                             SalDeInventario();
                         }
                     }
-                } else if (pEvInput.ModifKeyState == 4) {
+                } else if (pEvInput.ModifKeyState == (int)TPSMODKEY.MKS_ALT) {
                     switch (pEvInput.Keyboard.nKeyCode) {
                         case Base.KEY.KEY_F1:
                             Globals.g_pPreferencias.SetModoVideoJuego(0);
@@ -548,7 +548,7 @@ public partial class CInterfazInventario {
                                 } else {
                                     pObjeto = null;
                                 }
-                            } else if (pEvInput.ModifKeyState == 4) {
+                            } else if (pEvInput.ModifKeyState == (int)TPSMODKEY.MKS_ALT) {
                                 DuplicaSiPuedes(pObjeto);
                                 TInfoObjeto pObjFusionable = BuscaObjetoFusionableCon(pObjeto);
                                 if (pObjFusionable != null) {

@@ -12,7 +12,7 @@ public partial class CMotorPeaton : CMotor
         switch (m_ModoHorizontalMotor)
         {
             case ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO:
-                if (m_FlagsAnims.IsSet(32u))
+                if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_GIRO_ANDANDO))
                 {
                     m_pBicho.Anim_SetInhibeAngulaCabeza(true);
 
@@ -49,7 +49,7 @@ public partial class CMotorPeaton : CMotor
                 break;
 
             case ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_AGACHADO:
-                if (m_FlagsAnims.IsSet(1024u))
+                if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_ARRASTRARSE))
                 {
                     // The crawling turn speed is set to 4 degrees before the turn is chosen.
                     SetVelGiro(TAngulo.MakeAnguloGrados(4f));
@@ -83,7 +83,7 @@ public partial class CMotorPeaton : CMotor
                 break;
 
             case ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_LLEVANDO_ALGO:
-                if (m_FlagsAnims.IsSet(32u))
+                if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_GIRO_ANDANDO))
                 {
                     m_pBicho.Anim_SetInhibeAngulaCabeza(true);
 
@@ -133,7 +133,7 @@ public partial class CMotorPeaton : CMotor
             switch (m_ModoHorizontalMotor)
             {
                 case ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO:
-                    if (m_FlagsAnims.IsSet(64u)) //con el flag de giro parado no hace falta más
+                    if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_GIRO_PARADO)) //con el flag de giro parado no hace falta más
                     {
                         m_pBicho.Anim_SetInhibeAngulaCabeza(true);
 
@@ -177,7 +177,7 @@ public partial class CMotorPeaton : CMotor
                     break;
 
                 case ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_AGACHADO:
-                    if (m_FlagsAnims.IsSet(1024u))
+                    if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_ARRASTRARSE))
                     {
                         m_pBicho.Anim_SetInhibeAngulaCabeza(true);
 
@@ -234,7 +234,7 @@ public partial class CMotorPeaton : CMotor
             switch (m_ModoEstaticoMotor)
             {
                 case ModoEstaticoMotor.MODO_ESTATICO_MOTOR_TUMBADO:
-                    if (m_FlagsAnims.IsSet(1024u))
+                    if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_ARRASTRARSE))
                     {
                         m_pBicho.Anim_SetInhibeAngulaCabeza(true);
 
@@ -329,10 +329,10 @@ public partial class CMotorPeaton : CMotor
             // down.
             if (m_fZAntigua < m_pBicho.m_DescPos.Posicion.z)
             {
-                if (m_FlagsAnims.IsSet(4u))
+                if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_CORRER_SUBIR_ESCALERAS))
                     m_UsaAnim.SetModoAvance(TModoAvance.MA_CORRIENDO_SUBIR_ESCALERAS);
             }
-            else if (m_FlagsAnims.IsSet(8u))
+            else if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_CORRER_BAJAR_ESCALERAS))
                 m_UsaAnim.SetModoAvance(TModoAvance.MA_CORRIENDO_BAJAR_ESCALERAS);
         }
         else
@@ -353,7 +353,7 @@ public partial class CMotorPeaton : CMotor
                     case EstadosMotorPeaton.STIN_BREAKING_HACIAPUNTO:
                     case EstadosMotorPeaton.STIN_BREAKING_FIN:
                         //gotoBusc------
-                        if (m_FlagsAnims.IsSet(128u) && //bien!
+                        if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_GIRAR_CORRIENDO) && //bien!
                             !m_bPreGirandoGotoBuscador && //bien!
 
                             m_TipoFinGotoBuscador != TFinGotoBusc.FINGOTOBUSC_NINGUNO)
@@ -422,12 +422,12 @@ public partial class CMotorPeaton : CMotor
         {
             if (m_fZAntigua < m_pBicho.m_DescPos.Posicion.z)
             {
-                if (m_FlagsAnims.IsSet(1u))
+                if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_ANDAR_SUBIR_ESCALERAS))
                     m_UsaAnim.SetModoAvance(TModoAvance.MA_ANDANDO_SUBIR_ESCALERAS);
             }
             else
             {
-                if (m_FlagsAnims.IsSet(2u))
+                if (m_FlagsAnims.IsSet(CDatosHumano.TOFAnim.ANIM_HUMANO_ANDAR_BAJAR_ESCALERAS))
                     m_UsaAnim.SetModoAvance(TModoAvance.MA_ANDANDO_BAJAR_ESCALERAS);
             }
         }

@@ -417,7 +417,7 @@ public partial class CMotorPeaton : CMotor {
 					// The total frames of the facing animation plus the jump animation. The whole
 					// 42.7 jump vector is spread over them, so 20 + 30 frames gives 0.854 units
 					// per frame. If both lengths are zero, the float division yields infinity.
-					uint FrameMaximoSaltandoValla = (uint)(m_pBicho.Anim_GetLongitudSecuencia(579u) + m_pBicho.Anim_GetLongitudSecuencia(580u));
+					uint FrameMaximoSaltandoValla = (uint)(m_pBicho.Anim_GetLongitudSecuencia((uint)CClasePeaton.TipoAnimacion.ID_ANIMACION_ENCARARSE_VALLA) + m_pBicho.Anim_GetLongitudSecuencia((uint)CClasePeaton.TipoAnimacion.ID_ANIMACION_SALTO_VALLA));
 					m_PasoPrecalculado.x = Normal.x / FrameMaximoSaltandoValla;
 					m_PasoPrecalculado.y = Normal.y / FrameMaximoSaltandoValla;
 					if (pSectorDestino != null && pSectorDestino.EsTransitable() == true) {
@@ -518,7 +518,7 @@ public partial class CMotorPeaton : CMotor {
 					PosDestino.x = PosInicioSalto.x + Normal.x;
 					PosDestino.y = PosInicioSalto.y + Normal.y;
 					TSector pSectorDestino = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.m_DescPos.Posicion, PosDestino, m_pBicho.GetSector());
-					uint FrameMaximoSaltandoValla = (uint)(m_pBicho.Anim_GetLongitudSecuencia(579u) + m_pBicho.Anim_GetLongitudSecuencia(580u));
+					uint FrameMaximoSaltandoValla = (uint)(m_pBicho.Anim_GetLongitudSecuencia((uint)CClasePeaton.TipoAnimacion.ID_ANIMACION_ENCARARSE_VALLA) + m_pBicho.Anim_GetLongitudSecuencia((uint)CClasePeaton.TipoAnimacion.ID_ANIMACION_SALTO_VALLA));
 					m_PasoPrecalculado.x = Normal.x / FrameMaximoSaltandoValla;
 					m_PasoPrecalculado.y = Normal.y / FrameMaximoSaltandoValla;
 					if (pSectorDestino != null && pSectorDestino.EsTransitable() == true) {
@@ -601,7 +601,7 @@ public partial class CMotorPeaton : CMotor {
 					}
 					TSector pSectorDestinoVallaBuscador = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.m_DescPos.Posicion, PosFin, m_pBicho.GetSector());
 					m_pSectorDondeCaigo = pSectorDestinoVallaBuscador;
-					uint FrameMaximoSaltandoValla = (uint)(m_pBicho.Anim_GetLongitudSecuencia(579u) + m_pBicho.Anim_GetLongitudSecuencia(580u));
+					uint FrameMaximoSaltandoValla = (uint)(m_pBicho.Anim_GetLongitudSecuencia((uint)CClasePeaton.TipoAnimacion.ID_ANIMACION_ENCARARSE_VALLA) + m_pBicho.Anim_GetLongitudSecuencia((uint)CClasePeaton.TipoAnimacion.ID_ANIMACION_SALTO_VALLA));
 					m_PasoPrecalculado.x = Normal.x / FrameMaximoSaltandoValla;
 					m_PasoPrecalculado.y = Normal.y / FrameMaximoSaltandoValla;
 					if (pSectorDestinoVallaBuscador != null && pSectorDestinoVallaBuscador.EsTransitable() == true) {
@@ -671,8 +671,8 @@ public partial class CMotorPeaton : CMotor {
 				m_EstadoEstaticoDinamico.pSector = pSector;
 				m_EstadoEstaticoDinamico.Ang.CopyFrom(Ang);
 				ConfirmaEstadoEstatico();
-				m_uSecLibreGen = 744u;
-				m_uSecLibreGen2 = 745u;
+				m_uSecLibreGen = (uint)CClasePeaton.TipoAnimacion.ID_ANIMACION_SALTO_AGUA;
+				m_uSecLibreGen2 = (uint)CClasePeaton.TipoAnimacion.ID_ANIMACION_VUELO_SALTO_AGUA;
 				TVectorCyl AVPrecalculado = new TVectorCyl();
 				m_pBicho.Anim_GetPosRelGenSecuencia(m_uSecLibreGen2, ref AVPrecalculado);
 				Ang.SinCos(out var seno, out var coseno);

@@ -589,7 +589,7 @@ public partial class CMotorPeaton : CMotor {
                 m_bDeboEsquivarPeatones = ((Flags & (uint)TFlagsGotoVel.PT_GOTOVEL_NO_ESQUIVAR_PEATONES) == 0);
 
                 // Miramos si estamos en secuencia libre, y si es así nos salimos para poder darle la orden
-                if ((RegistroEstados[m_uEstado].SecuenciaLibre()) || ((m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO) && (m_uEstado != 141u))) QuitaSecuenciaLibre();
+                if ((RegistroEstados[m_uEstado].SecuenciaLibre()) || ((m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO) && (m_uEstado != GlobalMembers.NADANDO_LENTO))) QuitaSecuenciaLibre();
 
                 SetVel(fVel);
                 // The turning speed is 15 degrees when running and 8 degrees when walking.
@@ -636,7 +636,7 @@ public partial class CMotorPeaton : CMotor {
                     m_bMovimientoFluido = ((Flags & (uint)TFlagsGotoVel.PT_GOTOVEL_FLUIDO) != 0);
                     // Slow swimming never counts as the first route node, so the NADANDO_AL_FRENAR
                     // start below is not retriggered while already swimming slowly.
-                    m_bPrimerNodoDeRuta = ((m_uEstado == 141u) ? false : true);
+                    m_bPrimerNodoDeRuta = ((m_uEstado == GlobalMembers.NADANDO_LENTO) ? false : true);
 
                     // Vemos cual es el angulo sobre el plano XY que hay que dar:
                     m_AngDeseado.SetAtan2(m_Destino.y - m_pBicho.m_DescPos.Posicion.y,
@@ -671,7 +671,7 @@ public partial class CMotorPeaton : CMotor {
                                 if ((((Flags & (uint)TFlagsGotoVel.PT_GOTOVEL_NO_FRENAR_A_GIRAR) != 0) && m_bPrimerNodoDeRuta) || !m_bCorriendo) {
                                     if (m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_AGACHADO) {
                                         SetAnimModoGiro(m_AngDeseado);
-                                    } else if (m_FlagsAnims.IsSet(32u) && m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO) {
+                                    } else if (m_FlagsAnims.IsSet((uint)TMotorPeatonFlags.MP_ANIMADO_WALK) && m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO) {
                                         // Añade la animación de giro de 90.
                                         m_bGirandoConAnim = true;
                                         TModoGiro MGiro90 = ClassVariacionesAndar.GetMGiro90VariacionAndar(m_uVariacionAndar);
@@ -699,10 +699,10 @@ public partial class CMotorPeaton : CMotor {
                     // y ponemos la animación de giro de NADANDO_AL_FRENAR
                     if ((m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO) && (m_bPrimerNodoDeRuta)) {
                         // Si estoy en NADANDO_LENTO, pongo la secuencia de NADANDO_AL_FRENAR
-                        if (m_pBicho.GetAnimador().GetNumSecActual() == 562) {
+                        if (m_pBicho.GetAnimador().GetNumSecActual() == (ushort)TSecuencias.SEC_MNEO_NADANDO_LENTO) {
                             m_UsaAnim.SetModoAvance(TModoAvance.MA_NADANDO);
-                            PonSecuenciaLibre(563u, 0);
-                        } else if (m_pBicho.GetAnimador().GetNumSecActual() == 561) QuitaSecuenciaLibre();
+                            PonSecuenciaLibre((uint)TSecuencias.SEC_MNEO_NADANDO_AL_FRENAR, 0);
+                        } else if (m_pBicho.GetAnimador().GetNumSecActual() == (ushort)TSecuencias.SEC_MNEO_SIN_HACER_NADA) QuitaSecuenciaLibre();
                     }
 
                     // Hay que confirmar la animación.

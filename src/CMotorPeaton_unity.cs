@@ -904,7 +904,7 @@ public partial class CMotorPeaton : CMotor
 
                 //Marco el autotransfer como reciente, para que los hipperactividades no vuelvan a cambiarle al bicho de
                 //hipperactividad a las primeras de cambio
-                this.m_ucAccionesRecientes |= (byte)1; m_ucTimeAutotransferReciente = 2;
+                this.m_ucAccionesRecientes |= (byte)TAccionReciente.TAR_AUTO_TRANSFER; m_ucTimeAutotransferReciente = 2;
                 this.m_pSectorAutotransfer = m_pBicho.GetSector();
             }
             else

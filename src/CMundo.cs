@@ -2,6 +2,11 @@ using System.Collections.Generic;
 
 public partial class CMundo
 {
+	/// <summary> Bits of the world's character lists (MeteBichoEnListas/SacaBichoDeListas). </summary>
+	public static class TTipoListaBicho
+	{
+		public const uint TL_ACTIVOS_QUE_COMEN = 64u;
+	}
     private int m_InitBicho_index;
     private int m_InitBocho_Count;
     private int m_InitBocho_Split;

@@ -427,7 +427,7 @@ public class CSEC
 				pPath.Init();
 				var epr = RutasAAgua.RI_CalculaRutaAAgua(_pLanzador, _pLanzador.m_DescPos.Posicion, _pLanzador.GetSector(), _vPosAgua, _pSecAgua, pPath);
 
-				if (epr == 0)
+				if (epr != RutasAAgua.EPathResult.eRA_Imposible)
 				{
 					b8 bEncontrado = false;
 

@@ -296,6 +296,10 @@ public short[] aGeometrias= new short[51];
 
 public class TSecuencia
 {
+	public const uint SEC_LANZAR_CUCHILLO = 351u;
+	public const uint SEC_LANZAR_CUCHILLO_SUELO = 352u;
+	public const uint SEC_LANZAR_COMIDA_PERRO = 723u;
+	public const uint SEC_LANZAR_COMIDA_PERRO_SUELO = 724u;
 public enum TFlags
 {
   AVANCEMANUAL					= 0x0001,

@@ -116,8 +116,8 @@ public class CVallaElectrificable : CCompor
         // live changes immediately.
         _pBicho.SetTipoBicho(TipoBicho.TPB_VALLA_ELECTRIFICABLE, (object)m_Info);
 
-        _pBicho.GetFlagsUsable().Set(268435456u);     // ||| Flags de selección
-        _pBicho.GetFlagsCursor().Set(16384u);
+        _pBicho.GetFlagsUsable().Set(TUser.TUSER_ALLOW_CUT);     // ||| Flags de selección
+        _pBicho.GetFlagsCursor().Set(TCursor.TCURSOR_ALLOW_SEL_BICHO);
 
         return iRes;
     }
@@ -237,7 +237,7 @@ public class CVallaElectrificable : CCompor
                     // The cut fence stops offering the cut action and stops being selectable by
                     // cursor.
                     m_pBicho.GetFlagsUsable().Clear(268435456u);     // ||| Flags de selección
-                    m_pBicho.GetFlagsCursor().Clear(16384u);
+                    m_pBicho.GetFlagsCursor().Clear(TCursor.TCURSOR_ALLOW_SEL_BICHO);
                 }
                 break;
 

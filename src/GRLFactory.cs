@@ -204,6 +204,11 @@ public class CGRLFactory
 
 public class TSec : ISavRWSerialise
 {
+    public const uint SEC_HNA_APUNALAR_D = 344u;
+    public const uint SEC_HNA_DEGOLLAR = 345u;
+    public const uint SEC_HNA_APUNALAR = 346u;
+    public const uint SEC_HNA_APUNALAR_D_A = 347u;
+    public const uint SEC_HNA_APUNALAR_A = 348u;
     public bool bSec;
     public uint uNumSec;
 

@@ -1,5 +1,7 @@
 public static partial class GlobalMembers
 {
+	/// <summary> The pedestrian motor's state of slow swimming (CMotorPeaton.m_uEstado). </summary>
+	public const uint NADANDO_LENTO = 141u;
 	/// <summary>
 	/// Segments are P+t*D0 and Q+s*D1. True only when both parameters lie in [0,1) of a proper
 	/// crossing; parallel or collinear segments (zero cross product) always return false.

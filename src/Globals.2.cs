@@ -2,6 +2,21 @@ using UnityEngine;
 
 public static class Globals
 {    
+	/// <summary> A German's sequence time marks. </summary>
+	public enum eSecAle
+	{
+		_FW07AB_TRAMPA_AVISAR_CON_QUEJIDO_ASQUEROSO_ULTIMO_FOTOGRAMA = 471,
+	}
+	/// <summary> The kinds of laser trace (CGestorTrazasLaser.ActivaTrazaLaser). </summary>
+	public enum eTipoTrazaLaser
+	{
+		TL_PUNTERO_NARANJA = 7,
+	}
+	/// <summary> The lists a scenario's characters are put in. </summary>
+	public enum MeteBichosParaEscenario
+	{
+		DINAMICOS = 197,
+	}
     public const string PATH_STATIC_SOUNDS = "DATA\\SONIDOS\\";
     public const string PATH_STREAM_SOUNDS = "DATA\\SONIDOS\\";
     public const int NUM_OF_CHANNELS_STATIC = 16;

@@ -350,6 +350,11 @@ public class CRemolque : ISavRWSerialise
 /// </summary>
 public static class RutasAAgua
 {
+    /// <summary> What RI_CalculaRutaAAgua returns: 1, no path to the water (0 when one is found). </summary>
+    public static class EPathResult
+    {
+        public const int eRA_Imposible = 1;
+    }
     //-------------------------------------------------------------------------
     /// <summary>
     /// Realiza todos los calculos del path (abstracto y espacial) para ir a un agua.

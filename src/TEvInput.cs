@@ -2,6 +2,10 @@
 
 public class TEvInput
 {
+	public static class TState
+	{
+		public const int INST_SHIFT = 2;
+	}
 	/// <summary>
 	/// Input events that CMapeadorInput knows, each the slot of m_aInfoEventosInput that its Init fills
 	/// (in that order); TECI__LAST is their count.

@@ -5,6 +5,14 @@
 /// </summary>
 public class TInfoAliado
 {
+    public enum ACCIONES_PUEDE_USAR
+    {
+        PUEDE_USAR_TRANSFER = 4,
+    }
+    public enum TFlagsPuedeUsar
+    {
+        PU_TRANSFER = 4,
+    }
     /// <summary>
     /// FL_LLEVA_* are bit numbers (0..63), not masks; they go through FlagsLleva, a CFlagsEx tested
     /// with IsSetFlagNum. Values run up to 63, so they do not fit a single 32-bit mask.

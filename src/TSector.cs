@@ -3,6 +3,12 @@ using UnityEngine;
 
 public class TSector
 {
+    /// <summary> Kinds of terrain (GetTipoTerreno) a character swims in. </summary>
+    public enum TTerrenosVarios
+    {
+        T_TERRENO_AGUA_PROFUNDA = 2,
+        T_TERRENO_SUBMARINO = 4,
+    }
     // --- Private helpers ---
     private class _NombreFlagsSector
     {

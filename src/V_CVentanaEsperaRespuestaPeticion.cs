@@ -131,7 +131,7 @@ public class V_CVentanaEsperaRespuestaPeticion : V_CVentana
 		bool result = false;
 		// Enter and Esc with no modifiers both cancel, and only then is the key reported as
 		// handled.
-		if (pEv.Tipo == TEvInput.TTipo.KEYDOWN && pEv.ModifKeyState == 0)
+		if (pEv.Tipo == TEvInput.TTipo.KEYDOWN && pEv.ModifKeyState == ModifKey.MK_NONE)
 		{
 			Base.KEY nKeyCode = pEv.Keyboard.nKeyCode;
 			if (nKeyCode == Base.KEY.KEY_ENTER || nKeyCode == Base.KEY.KEY_ESC)

@@ -65,6 +65,10 @@ public class TTrazaLaserEspecificaBicho : ISavRWSerialise
 //**************************************************************************************************
 public class CVista
 {
+    public static class TIPO_VS
+    {
+        public const uint TV_LOCAL = 1u;
+    }
     public static string RegistroName(CVista pObj)
     {
         return RegistroVistas.GetTipoVista(pObj);

@@ -625,7 +625,7 @@ public static class vista_comp
 
         // Flying targets can only be given to bazooka carriers; every other target passes this
         // check.
-        if ((_pT != null) && (_pT.TV.Asignado()) && (_pT.TV.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet(16)))
+        if ((_pT != null) && (_pT.TV.Asignado()) && (_pT.TV.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().IsSet(CBicho.C_BIT_VOLADOR)))
         {
             if (_pDCH.TPB_Arma == TipoBicho.TPB_BAZOOKA)
                 bRes = true;

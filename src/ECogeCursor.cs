@@ -1,0 +1,7 @@
+/// <summary>
+/// What the cursor picks.
+/// </summary>
+public enum ECogeCursor
+{
+	CoCuMensajero = 32,
+}

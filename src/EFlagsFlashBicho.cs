@@ -1,0 +1,7 @@
+/// <summary>
+/// Flags of a character's flash.
+/// </summary>
+public enum EFlagsFlashBicho
+{
+	FLAG_PERMITEFLASH_NALEMAN = 4,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The kinds of motor.
+/// </summary>
+public enum TTipoMotor
+{
+	TMOTOR_PEATON = 0,
+}
