@@ -240,8 +240,8 @@ public class CAUDispararMetralleta : CAcUsuario
       pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_METRALLETA);
     }
 
-    // Any active state, including drawing and holstering, shows the gun as lowered on the ally
-    // panel.
+    // Any active state, including drawing and holstering, shows the ally as ready to fire on the
+    // ally panel.
     if (m_uEstado != TEstado.INACTIVA)
       pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_PREPARADO_PARA_DISPARAR);
 

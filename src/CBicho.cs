@@ -5,6 +5,12 @@ using System.Linq;
 
 public partial class CBicho : CReceptorMensajes
 {
+    public enum CLAnimBicho
+    {
+        CLANIM_BICHO_TREPASCALA_GRANDGIR = 215,
+        CLANIM_BICHO_TREPABALCON = 275,
+        CLANIM_BICHO_NADCAM = 563,
+    }
     public enum TAccionesEnQueVive
     {
         A_ENFUNDANDOMETRALLETAMIRANDOPORVENTANA = 336,

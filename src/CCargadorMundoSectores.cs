@@ -188,7 +188,7 @@ public class CCargadorMundoSectores
 					{
 
 						// apuntar en la pared de arriba, que hay una escalera colgada o que se le puede colgar una escalera
-						if (pPared.GetZInicial() > pGemela.GetZFinal() && (pPared.pSector.EsTransitable() || (pPared.pSector.GetFlags() & 0x8u) != 0)) 
+						if (pPared.GetZInicial() > pGemela.GetZFinal() && (pPared.pSector.EsTransitable() || (pPared.pSector.GetFlags() & (uint)TSector.TSECTOR_FLAG.FLAG_SECTOR_SUPERPUESTO) != 0)) 
 						{
 
 							if (pGemela.pSector != null && pGemela.pSector.EsTransitable()) 
@@ -243,7 +243,7 @@ public class CCargadorMundoSectores
 					GlobalMembers.ScaleVector(ref v2Centro, v2Centro, 0.5f);
 					if (pPared != null && (pPared.GetFlags() & (uint)TPARED_FLAG.FLAG_GANCHO_EVASION_HORIZONTAL) == 0 && pGemela != null && fMinimaDistInferior >= 12.0f
 						 && pPared.pSector.GetAltura(v2Centro) > pGemela.pSector.GetAltura(v2Centro)
-                         && (pPared.pSector.EsTransitable() || (pPared.pSector.GetFlags() & 0x8u) != 0)
+                         && (pPared.pSector.EsTransitable() || (pPared.pSector.GetFlags() & (uint)TSector.TSECTOR_FLAG.FLAG_SECTOR_SUPERPUESTO) != 0)
 						 && !pPared.pSector.EsTerrenoAguaProfunda() && !pPared.pSector.EsTerrenoSubmarino()
 						 && pGemela.pSector != null && pGemela.pSector.EsTransitable() && !pGemela.pSector.EsTerrenoAguaProfunda() && !pGemela.pSector.EsTerrenoSubmarino())
 					{
@@ -917,7 +917,7 @@ public class CCargadorMundoSectores
 			m_TSector_Set_Iter.Set(pSet, false);
 			while (!m_TSector_Set_Iter.IsAtEnd) 
 			{
-				((TSector)m_TSector_Set_Iter).ActivaFlags(0x100000u);
+				((TSector)m_TSector_Set_Iter).ActivaFlags((uint)TSector.TSECTOR_FLAG.FLAG_SECTOR_CUBIERTO);
 				m_TSector_Set_Iter++;
 			}
 			m_TSector_Set_Iter.End();

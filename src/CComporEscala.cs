@@ -347,7 +347,7 @@ public class CComporEscala : CCompor
                         if (!pSecAux.EsTransitable())
                         {
                             /* ESTA SOBRE UNHA VALLA */
-                            m_Info.bEstaDesplegadaSobreValla = ((m_Info.GetSectorAlto().GetFlags() & 0x2000u) > 0);
+                            m_Info.bEstaDesplegadaSobreValla = ((m_Info.GetSectorAlto().GetFlags() & (uint)SectorFlag.FLAG_SECTOR_VALLA) > 0);
                             /* Busco la pared contra la que choco con el rayo entre el Alto y el Bajo (con Alto+0.01*(Alto-Bajo)) */
                             TPared pPared = null;
                             TVector2 MoveForPbicho = new TVector2(m_Info.PuntoAlto.x - m_Info.PuntoBajo.x,
@@ -750,7 +750,7 @@ public class CComporEscala : CCompor
 
                 m_pBicho.Transfer(vPosADesplegar, pPared.GetSector(), angle);
 
-                bool bSectorAlto = (pRep.pPared.GetSector().GetFlags() & 0x2000u) > 0;
+                bool bSectorAlto = (pRep.pPared.GetSector().GetFlags() & (uint)SectorFlag.FLAG_SECTOR_VALLA) > 0;
                 m_Info.pSecAlto = pRep.pPared.GetSector();
                 m_Info.pSecBajo = pRep.pPared.GetOtroSector();
                 m_Info.pParedSubida = pRep.pPared.GetGemela();

@@ -726,7 +726,7 @@ public class CComporTiburon : CCompor
         GlobalMembers.NormalizeVector(ref m_vecInerciaParaDerrape);
 
         m_pPathTool.Para();
-        m_pPathTool.Mueve(auxDescPos.pSector, auxDescPos.Posicion, fSpeed, TTipoMovilidad.TMOV_TIBURON, true, 0x2000u, 0.0f, true);
+        m_pPathTool.Mueve(auxDescPos.pSector, auxDescPos.Posicion, fSpeed, TTipoMovilidad.TMOV_TIBURON, true, (uint)CCond.TMODIF_NO_AGUA, 0.0f, true);
 
     }
     private void RunGoTo()

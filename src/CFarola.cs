@@ -81,8 +81,8 @@ public class CFarola : ISavRWSerialise
             CCambiaSectores lCambiaSectores = Globals.g_pMundo.GetCambiaSectores();
             if (lCambiaSectores != null)
             {
-                lCambiaSectores.ActivaFlags(m_pSector, 0x8000000u);
-                lCambiaSectores.DesactivaFlags(m_pSector, 0x1u);
+                lCambiaSectores.ActivaFlags(m_pSector, (uint)TTipoSector.TS_ES_COLISIONABLE_CON_HUMANO);
+                lCambiaSectores.DesactivaFlags(m_pSector, (uint)TTipoSector.TS_ES_TRANSITABLE);
             }
         }
 

@@ -311,7 +311,7 @@ public partial class CMotorPeaton : CMotor
 		   bPuedoFrenar=(!this.m_bMovimientoFluido&&GlobalMembers.Mod2Vector(EstEstDin.VecVel)>=9.0f&&!this.m_bAnimFrenando&&EstEstDin.pSector!=null);
 		   break;
 	   case CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO://ANDANDO
-   		   bPuedoFrenar=(0==this.m_uVariacionAndar&&this.m_bCorriendo&&!this.m_bMovimientoFluido&&this.m_FlagsAnims.IsSet(512u)&&GlobalMembers.Mod2Vector(EstEstDin.VecVel)>=30.25f&&!this.m_bAnimFrenando&&EstEstDin.pSector!=null&&!EstEstDin.pSector.EsEscalera()&&EstEstDin.Ang.GetDistancia(this.m_AngDeseado).EsMenorQue(TAngulo.MakeAnguloGrados(RADIO_CHARCO_PEATON_DEFECTO))&&!this.m_bDerribandoPuerta);
+   		   bPuedoFrenar=(0==this.m_uVariacionAndar&&this.m_bCorriendo&&!this.m_bMovimientoFluido&&this.m_FlagsAnims.IsSet(FA_PRESET_ANDANDO)&&GlobalMembers.Mod2Vector(EstEstDin.VecVel)>=30.25f&&!this.m_bAnimFrenando&&EstEstDin.pSector!=null&&!EstEstDin.pSector.EsEscalera()&&EstEstDin.Ang.GetDistancia(this.m_AngDeseado).EsMenorQue(TAngulo.MakeAnguloGrados(RADIO_CHARCO_PEATON_DEFECTO))&&!this.m_bDerribandoPuerta);
 		   break;
 	   }
 	   return bPuedoFrenar;
@@ -326,7 +326,7 @@ public partial class CMotorPeaton : CMotor
 		   bPuedoFrenarPorOrden=(GlobalMembers.Mod2Vector(EstEstDin.VecVel)>=9.0f&&!this.m_bAnimFrenando&&EstEstDin.pSector!=null);
 		   break;
 	   case CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO://ANDANDO
- 		   bPuedoFrenarPorOrden=(0==this.m_uVariacionAndar&&this.m_bCorriendo&&this.m_FlagsAnims.IsSet(512u)&&GlobalMembers.Mod2Vector(EstEstDin.VecVel)>=30.25f&&!this.m_bAnimFrenando&&EstEstDin.pSector!=null&&!EstEstDin.pSector.EsEscalera()&&EstEstDin.Ang.GetDistancia(this.m_AngDeseado).EsMenorQue(TAngulo.MakeAnguloGrados(RADIO_CHARCO_PEATON_DEFECTO))&&!this.m_bDerribandoPuerta);
+ 		   bPuedoFrenarPorOrden=(0==this.m_uVariacionAndar&&this.m_bCorriendo&&this.m_FlagsAnims.IsSet(FA_PRESET_ANDANDO)&&GlobalMembers.Mod2Vector(EstEstDin.VecVel)>=30.25f&&!this.m_bAnimFrenando&&EstEstDin.pSector!=null&&!EstEstDin.pSector.EsEscalera()&&EstEstDin.Ang.GetDistancia(this.m_AngDeseado).EsMenorQue(TAngulo.MakeAnguloGrados(RADIO_CHARCO_PEATON_DEFECTO))&&!this.m_bDerribandoPuerta);
 		   break;
 	   }
 	   return bPuedoFrenarPorOrden;

@@ -148,7 +148,7 @@ public partial class CMotorPeaton : CMotor
         if(!m_bPreGirandoGotoBuscador)
             SetAnimModoHorizontal();
         if(m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO && m_bPrimerNodoDeRuta && m_pBicho.GetAnimador().GetModoAvanceActual() == TModoAvance.MA_NINGUNO)
-            PonSecuenciaLibre(563U, -1);
+            PonSecuenciaLibre((uint)CBicho.CLAnimBicho.CLANIM_BICHO_NADCAM, -1);
     }
     void SubRunSTIN_GOTOBUSC_ESQUIV()
     {
@@ -274,7 +274,7 @@ public partial class CMotorPeaton : CMotor
         ActualizaEstado(45);
         SetAnimModoHorizontal();
         if(m_ModoHorizontalMotor == ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO && m_bPrimerNodoDeRuta && m_pBicho.GetAnimador().GetModoAvanceActual() == TModoAvance.MA_NINGUNO)
-            PonSecuenciaLibre(563U, -1);
+            PonSecuenciaLibre((uint)CBicho.CLAnimBicho.CLANIM_BICHO_NADCAM, -1);
     }
     void SubRunSTIN_GIRANDO()
     {
@@ -562,9 +562,9 @@ public partial class CMotorPeaton : CMotor
                                 TVectorCyl PosRel = new TVectorCyl();
                                 PosRel.Altura = 0.0f;//por defecto no sube
                                 if(m_pEscala != null)
-                                    m_pBicho.Anim_GetPosRelGenSecuencia(215U, ref PosRel);
-                                else if(m_FlagsAnims.IsSet(16U))
-                                    m_pBicho.Anim_GetPosRelGenSecuencia(275U, ref PosRel);
+                                    m_pBicho.Anim_GetPosRelGenSecuencia((uint)CBicho.CLAnimBicho.CLANIM_BICHO_TREPASCALA_GRANDGIR, ref PosRel);
+                                else if(m_FlagsAnims.IsSet((uint)TFlagsAnims.FANIM_ES_TREPABALCON))
+                                    m_pBicho.Anim_GetPosRelGenSecuencia((uint)CBicho.CLAnimBicho.CLANIM_BICHO_TREPABALCON, ref PosRel);
                                 // Forcing the walking physical state before moving the visual
                                 // keeps the height change from triggering physical-state
                                 // reactions.
@@ -707,9 +707,9 @@ public partial class CMotorPeaton : CMotor
     {
         ActualizaEstado(53);
         if(m_pEscala != null)
-            PonSecuenciaLibre(215U, -1);
-        else if(m_FlagsAnims.IsSet(16U))
-            PonSecuenciaLibre(275U, -1);
+            PonSecuenciaLibre((uint)CBicho.CLAnimBicho.CLANIM_BICHO_TREPASCALA_GRANDGIR, -1);
+        else if(m_FlagsAnims.IsSet((uint)TFlagsAnims.FANIM_ES_TREPABALCON))
+            PonSecuenciaLibre((uint)CBicho.CLAnimBicho.CLANIM_BICHO_TREPABALCON, -1);
         else
             m_uTimerAnim = 1;//por si acaso, para que ni se planteé el salirse
         // m_uTickMarcaTiempo must be a tick the countdown in SubRunSTIN_ENCARAMANDOSE_ESCALAR

@@ -249,7 +249,7 @@ public partial class CMotorPeaton: CMotor
         {
             PonSecuenciaLibre(215u, (int)-1);
         }
-        else if (m_FlagsAnims.IsSet(16U))
+        else if (m_FlagsAnims.IsSet((uint)CMotorAvanzada.TFlagsBaseAnimacion.TFBA_SUBIENDO))
         {
             PonSecuenciaLibre(275u, (int)-1);
         }

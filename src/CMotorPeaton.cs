@@ -1,6 +1,8 @@
 using System;
 
 public partial class CMotorPeaton : CMotor {
+    /// <summary> The bit of m_FlagsAnims of a model with the preset walk. </summary>
+    private const uint FA_PRESET_ANDANDO = 512u;
     public CMotorPeaton() {
     }
 

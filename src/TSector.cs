@@ -3,6 +3,12 @@ using UnityEngine;
 
 public class TSector
 {
+    /// <summary> Bits of a sector's flags (GetFlags: EsSuperpuesto 0x8, EstaCubierto 0x100000). </summary>
+    public enum TSECTOR_FLAG
+    {
+        FLAG_SECTOR_SUPERPUESTO = 0x8,
+        FLAG_SECTOR_CUBIERTO = 0x100000,
+    }
     /// <summary> Kinds of terrain (GetTipoTerreno) a character swims in. </summary>
     public enum TTerrenosVarios
     {
