@@ -57,8 +57,6 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) => m_params[id] = value;
 		public float GetFloat(string name) => GetFloat(StringToHash(name));
 		public float GetFloat(int id) => m_params.TryGetValue(id, out var v) && v is float f ? f : 0f;
-		public int GetInteger(string name) => GetInteger(StringToHash(name));
-		public int GetInteger(int id) => m_params.TryGetValue(id, out var v) && v is int i ? i : 0;
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_stateName = stateName; Play(StringToHash(stateName), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -97,8 +95,6 @@ namespace UnityEngine
 		public Keyframe[] keys { get => m_keys.ToArray(); set => m_keys = value.OrderBy(k => k.time).ToList(); }
 		public int length => m_keys.Count;
 		public Keyframe this[int index] => m_keys[index];
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe key) { int i = m_keys.FindIndex(k => k.time > key.time); if (i < 0) i = m_keys.Count; m_keys.Insert(i, key); return i; }
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{

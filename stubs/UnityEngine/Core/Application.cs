@@ -32,7 +32,6 @@ namespace UnityEngine
 		public static bool runInBackground { get; set; }
 		public static bool isPlaying => true;
 		public static bool isFocused => true;
-		public static bool isMobilePlatform => false;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static RuntimePlatform platform { get; set; } = OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 		public static string version { get; set; } = "1.0";

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public GameObject gameObject => m_GameObject;
 		public Transform transform => m_GameObject?.m_Transform;
 		public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
-		public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
 
 		public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 		public T GetComponent<T>() => m_GameObject.GetComponent<T>();
@@ -45,8 +44,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
 		public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.BroadcastMessage(methodName, parameter, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_GameObject.SendMessageUpwards(methodName, value, options);
 
 		internal override void DestroyNow()
 		{

@@ -10,7 +10,6 @@ namespace UnityEngine.Device
 		public static string streamingAssetsPath => UnityEngine.Application.streamingAssetsPath;
 		public static RuntimePlatform platform => UnityEngine.Application.platform;
 		public static SystemLanguage systemLanguage => UnityEngine.Application.systemLanguage;
-		public static bool isMobilePlatform => UnityEngine.Application.isMobilePlatform;
 		public static int targetFrameRate { get => UnityEngine.Application.targetFrameRate; set => UnityEngine.Application.targetFrameRate = value; }
 		public static bool runInBackground { get => UnityEngine.Application.runInBackground; set => UnityEngine.Application.runInBackground = value; }
 		public static bool isPlaying => UnityEngine.Application.isPlaying;

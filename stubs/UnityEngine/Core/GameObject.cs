@@ -227,14 +227,6 @@ namespace UnityEngine
 			if (!any && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (var go in Tree()) if (go.activeInHierarchy) go.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (var tr = m_Transform; tr != null; tr = tr.m_Parent) tr.m_GameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
 
 		// Finding
 		public static GameObject Find(string name)

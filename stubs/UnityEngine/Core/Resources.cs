@@ -10,7 +10,6 @@ namespace UnityEngine
 		public static Object Load(string path) => null;
 		public static Object Load(string path, Type systemTypeInstance) => null;
 		public static T Load<T>(string path) where T : Object => null;
-		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
 		public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest(); r.Finish(); return r; }
 		public static AsyncOperation UnloadUnusedAssets() { var r = new AsyncOperation(); r.Finish(); return r; }

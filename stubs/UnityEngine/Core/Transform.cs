@@ -31,7 +31,6 @@ namespace UnityEngine
 		}
 
 		public bool hasChanged { get; set; } = true;
-		public int hierarchyCount { get { int n = 1; foreach (var c in m_Children) n += c.hierarchyCount; return n; } }
 
 		public virtual Vector3 localPosition { get => m_LocalPosition; set { m_LocalPosition = value; hasChanged = true; } }
 		public Quaternion localRotation { get => m_LocalRotation; set { m_LocalRotation = value.normalized; hasChanged = true; } }
@@ -75,8 +74,6 @@ namespace UnityEngine
 		static float Div(float a, float b) => b == 0f ? 0f : a / b;
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
 		public Vector3 TransformVector(Vector3 v)
 		{
 			var r = m_LocalRotation * Vector3.Scale(m_LocalScale, v);

@@ -67,8 +67,6 @@ namespace UnityEngine
 		public Color GetColor(int id) => m_props.values.TryGetValue(id, out var v) ? (v is Color c ? c : v is Vector4 q ? (Color)q : Color.white) : Color.white;
 		public void SetVector(string name, Vector4 value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetVector(int id, Vector4 value) => m_props.Set(id, value);
-		public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-		public Vector4 GetVector(int id) => m_props.values.TryGetValue(id, out var v) ? (v is Vector4 q ? q : v is Color c ? (Vector4)c : Vector4.zero) : Vector4.zero;
 		public void SetMatrix(string name, Matrix4x4 value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetMatrix(int id, Matrix4x4 value) => m_props.Set(id, value);
 		public Matrix4x4 GetMatrix(string name) => m_props.Get(Shader.PropertyToID(name), Matrix4x4.identity);
@@ -103,7 +101,6 @@ namespace UnityEngine
 		public Color GetColor(string name) => m_props.Get(Shader.PropertyToID(name), Color.clear);
 		public void SetVector(string name, Vector4 value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetVector(int id, Vector4 value) => m_props.Set(id, value);
-		public Vector4 GetVector(string name) => m_props.Get(Shader.PropertyToID(name), Vector4.zero);
 		public void SetTexture(string name, Texture value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetTexture(int id, Texture value) => m_props.Set(id, value);
 		public Texture GetTexture(string name) => m_props.Get<Texture>(Shader.PropertyToID(name), null);

@@ -27,10 +27,8 @@ namespace UnityEngine
 		internal sealed class State
 		{
 			public MinMaxGradient startColor = new MinMaxGradient(Color.white);
-			public MinMaxCurve startSize = 1f, startSpeed = 5f, startLifetime = 5f, simulationSpeed = 1f;
 			public bool loop = true, playOnAwake = true, emission = true;
 			public float duration = 5f;
-			public int maxParticles = 1000;
 			public bool collisionEnabled;
 			public ParticleSystemCollisionType collisionType;
 			public ParticleSystemCollisionMode collisionMode;
@@ -45,14 +43,9 @@ namespace UnityEngine
 			readonly State s;
 			internal MainModule(State s) { this.s = s; }
 			public MinMaxGradient startColor { get => s.startColor; set => s.startColor = value; }
-			public MinMaxCurve startSize { get => s.startSize; set => s.startSize = value; }
-			public MinMaxCurve startSpeed { get => s.startSpeed; set => s.startSpeed = value; }
-			public MinMaxCurve startLifetime { get => s.startLifetime; set => s.startLifetime = value; }
-			public float simulationSpeed { get => s.simulationSpeed.constant; set => s.simulationSpeed = value; }
 			public bool loop { get => s.loop; set => s.loop = value; }
 			public bool playOnAwake { get => s.playOnAwake; set => s.playOnAwake = value; }
 			public float duration { get => s.duration; set => s.duration = value; }
-			public int maxParticles { get => s.maxParticles; set => s.maxParticles = value; }
 		}
 		public struct EmissionModule
 		{
