@@ -197,8 +197,8 @@ public class CAUDispararMetralleta : CAcUsuario
 
           if (m_pBicho.CompruebaEstaMirandoPorVentana())
           {
-            m_pComporUsuario.PonSecuencia(336u);
-            m_pComporUsuario.PonSecuenciaDummy(336u);
+            m_pComporUsuario.PonSecuencia((uint)CBicho.TAccionesEnQueVive.A_ENFUNDANDOMETRALLETAMIRANDOPORVENTANA);
+            m_pComporUsuario.PonSecuenciaDummy((uint)CBicho.TAccionesEnQueVive.A_ENFUNDANDOMETRALLETAMIRANDOPORVENTANA);
           }
         }
 
@@ -240,8 +240,8 @@ public class CAUDispararMetralleta : CAcUsuario
       pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_METRALLETA);
     }
 
-    // Any active state, including drawing and holstering, shows the gun as lowered on the ally
-    // panel.
+    // Any active state, including drawing and holstering, shows the ally as ready to fire on the
+    // ally panel.
     if (m_uEstado != TEstado.INACTIVA)
       pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_PREPARADO_PARA_DISPARAR);
 
