@@ -77,6 +77,8 @@ public static partial class Program
 				actions.Add((frame + 1, 0, () => Input.SetKey(key, false)));
 				break;
 			case "click":
+				// The pointer rests on the object from the frame before, as a player's does before the press.
+				actions.Add((frame - 1, 1, () => EventSystem.pointerOver = GameObject.Find(what)));
 				actions.Add((frame, 1, () => { EventSystem.pointerOver = GameObject.Find(what); Input.SetMouseButton(0, true); }));
 				actions.Add((frame + 1, 0, () => Input.SetMouseButton(0, false)));
 				break;

@@ -30,4 +30,16 @@ public class HudTests
 			log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// The pointer over the ground (screen 1200 700), the commando's portrait selects him, then a
+	// click on the map button (over it, not the ground) sends him nowhere.
+	[Fact]
+	public void APortraitSelectsTheCommandoAndAClickOnAHudButtonMovesNoOne()
+	{
+		string log = HostRun.Run(1200, "330 click FEManager/MainMenu/NewGame\n1030 mouse 1200 700\n"
+			+ "1040 click HUD(Clone)/CharacterSelect/Slot1\n1060 click HUD(Clone)/TopRight/MapButton    /Icon\n1200 show COMANDO\n");
+		Assert.Contains("Select --> COMANDO", log);
+		Assert.Contains("[SHOW] COMANDO at 900 1000 0", log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
