@@ -42,4 +42,17 @@ public class PlayTests
 		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 gagged", log);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// The commando stands at screen 749 545: a right click on him selects him (the game's
+	// DESACTIVAR_CURSOR_ACTIVO, which selects the ally under the cursor); after the sapper's
+	// portrait, a right click selects him again (its release cleared the click's selection).
+	[Fact]
+	public void ARightClickOnTheCommandoSelectsHim()
+	{
+		string log = HostRun.Run(1090, "330 click FEManager/MainMenu/NewGame\n1000 mouse 749 545\n1010 mouse 749 545 right\n"
+			+ "1040 click HUD(Clone)/CharacterSelect/Slot0\n1060 mouse 749 545\n1070 mouse 749 545 right\n");
+		int first = log.IndexOf("Select --> COMANDO"), sapper = log.IndexOf("Select --> ARTIFICIERO");
+		Assert.True(first > 0 && sapper > first && log.IndexOf("Select --> COMANDO", sapper) > sapper);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
