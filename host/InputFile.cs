@@ -77,10 +77,12 @@ public static partial class Program
 				actions.Add((frame + 1, 0, () => Input.SetKey(key, false)));
 				break;
 			case "click":
+			case "rightclick":
 				// The pointer rests on the object from the frame before, as a player's does before the press.
+				int uiButton = device == "rightclick" ? 1 : 0;
 				actions.Add((frame - 1, 1, () => EventSystem.pointerOver = GameObject.Find(what)));
-				actions.Add((frame, 1, () => { EventSystem.pointerOver = GameObject.Find(what); Input.SetMouseButton(0, true); }));
-				actions.Add((frame + 1, 0, () => Input.SetMouseButton(0, false)));
+				actions.Add((frame, 1, () => { EventSystem.pointerOver = GameObject.Find(what); Input.SetMouseButton(uiButton, true); }));
+				actions.Add((frame + 1, 0, () => Input.SetMouseButton(uiButton, false)));
 				break;
 			case "mouse":
 				var at = new Vector3(float.Parse(a[0]), float.Parse(a[1]), 0f);

@@ -42,4 +42,19 @@ public class HudTests
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0", log);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// A right click on the weapon button (the stun) opens its pop-out, which offers the commando's
+	// other weapon (sticking to a soldier, slot 5); taken, it goes on the button and the pop-out
+	// closes. The pop-out then offers the stun: taken, a click on the soldier stuns him.
+	[Fact]
+	public void TheActionPopoutOpensOnARightClickAndItsActionRuns()
+	{
+		const string panel = "HUD(Clone)/BottomRight/ActionPanelMulti/";
+		string log = HostRun.Run(1340, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 rightclick " + panel + "WeaponButton\n"
+			+ "1050 show " + panel + "Popout\n1060 click " + panel + "Popout/Button5\n1070 show " + panel + "Popout\n"
+			+ "1080 rightclick " + panel + "WeaponButton\n1090 click " + panel + "Popout/Button5\n1100 mouse 1189 545\n1110 mouse 1189 545 left\n1340 show SOLDADO\n");
+		Assert.Equal(new[] { "[SHOW] " + panel + "Popout shown", "[SHOW] " + panel + "Popout hidden", "[SHOW] SOLDADO at 1100 1000 0 life 100 stunned" },
+			log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
+		Assert.DoesNotContain("Exception", log);
+	}
 }

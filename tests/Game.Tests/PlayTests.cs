@@ -55,4 +55,15 @@ public class PlayTests
 		Assert.True(first > 0 && sapper > first && log.IndexOf("Select --> COMANDO", sapper) > sapper);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// The action panel's weapon button holds the stun: a click on it takes the stun action (as Q
+	// does), and a click on the soldier at his post stuns him.
+	[Fact]
+	public void TheStunButtonThenAClickOnTheSoldierStunsHim()
+	{
+		string log = HostRun.Run(1300, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n"
+			+ "1040 click HUD(Clone)/BottomRight/ActionPanelMulti/WeaponButton\n1060 mouse 1189 545\n1070 mouse 1189 545 left\n1300 show SOLDADO\n");
+		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
