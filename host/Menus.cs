@@ -143,22 +143,13 @@ public static partial class Program
         keyBinds.AddComponent<KeyBindManager>().keyBindPrefab = row;
         keyBinds.SetActive(true);
 
-        // Load game: its slots, the delete confirmation (a panel whose group ignores the list's, so it
-        // stays usable while the list is blocked) and the LoadLevel menu that a load opens.
-        t = load.transform;
-        LoadSaveMenu loadSave = load.gameObject.AddComponent<LoadSaveMenu>();
-        loadSave.m_slotAction = LoadSaveMenu.SlotAction.Load;
-        foreach (LoadSaveSlot.SlotType type in Enum.GetValues(typeof(LoadSaveSlot.SlotType)))
-            for (int i = 0; i < 3; i++)
-                SaveSlot(t, loadSave, type, i);
-        GameObject delete = MenuChild(t, "DeleteGame");
-        delete.SetActive(false);
-        loadSave.m_DeleteMenu = delete.AddComponent<RectTransform>();
-        delete.AddComponent<CanvasGroup>().ignoreParentGroups = true;
-        MenuButton(delete.transform, "Yes", loadSave.ConfirmDelete);
-        MenuNav(delete.GetComponent<CanvasGroup>(), MenuButton(delete.transform, "No", loadSave.CloseDeleteMenu));
-        delete.AddComponent<DeleteGameMenu>();
-        MenuNav(load, MenuButton(t, "Back", fe.OpenMenu, fe.MainMenu));
+        // Load game: one list of saves at a time, each a menu of its own that lists its saves again
+        // whenever it shows (LoadSaveMenu.OnEnable): the latest saves (all, newest first), which Load
+        // Game opens, the quick saves and the normal saves; each list's buttons open the other two.
+        CanvasGroup[] lists = { Menu(fe, "LoadGameNormalMenu"), Menu(fe, "LoadGameQuickMenu"), load };
+        LoadList(fe, lists, LoadSaveSlot.SlotType.Latest);
+        LoadList(fe, lists, LoadSaveSlot.SlotType.Quick);
+        LoadList(fe, lists, LoadSaveSlot.SlotType.Normal);
         Menu(fe, "LoadLevel").gameObject.AddComponent<LoadLevel>();
 
         // Credits: a slot prefab of three texts (group, title, names) spawned under the scroll's
@@ -253,10 +244,43 @@ public static partial class Program
         menu.gameObject.AddComponent<NavigationScreen>().m_backButton = back.gameObject;
     }
 
-    // A load/save slot of a LoadSaveMenu: its three texts, its Delete button, a click runs the menu's action.
+    // A list of the load menu (lists: the Normal, Quick and Latest ones, as SlotType numbers them):
+    // the other lists' buttons in a row above its column of slots, Back below; the first slot is the
+    // default selection. The delete confirmation is a panel whose group ignores the list's, so it
+    // stays usable while the list is blocked; No is its default selection.
+    static void LoadList(FEManager fe, CanvasGroup[] lists, LoadSaveSlot.SlotType type)
+    {
+        CanvasGroup menu = lists[(int)type];
+        Transform t = menu.transform;
+        LoadSaveMenu loadSave = menu.gameObject.AddComponent<LoadSaveMenu>();
+        loadSave.m_slotAction = LoadSaveMenu.SlotAction.Load;
+        for (int i = 0; i < lists.Length; i++)
+            if (i != (int)type)
+                MenuButton(t, ((LoadSaveSlot.SlotType)i).ToString(), fe.OpenMenu, lists[i]).transform.localPosition = new Vector3(150 * i - 100, 60, 0);
+        for (int i = 0; i < 3; i++)
+            SaveSlot(t, loadSave, type, i);
+        GameObject delete = MenuChild(t, "DeleteGame");
+        delete.SetActive(false);
+        loadSave.m_DeleteMenu = delete.AddComponent<RectTransform>();
+        delete.AddComponent<CanvasGroup>().ignoreParentGroups = true;
+        MenuButton(delete.transform, "Yes", loadSave.ConfirmDelete).transform.localPosition = new Vector3(-100, 0, 0);
+        Button no = MenuButton(delete.transform, "No", loadSave.CloseDeleteMenu);
+        no.transform.localPosition = new Vector3(100, 0, 0);
+        MenuNav(delete.GetComponent<CanvasGroup>(), no);
+        delete.GetComponent<NavigationScreen>().m_defaultSelection = no.gameObject;
+        delete.AddComponent<DeleteGameMenu>();
+        Button back = MenuButton(t, "Back", fe.OpenMenu, fe.MainMenu);
+        back.transform.localPosition = new Vector3(0, -180, 0);
+        MenuNav(menu, back);
+        menu.GetComponent<NavigationScreen>().m_defaultSelection = t.Find(type.ToString() + 0).gameObject;
+    }
+
+    // A load/save slot of a LoadSaveMenu, the i-th of a column: its three texts, its Delete button
+    // to its right, a click runs the menu's action.
     static void SaveSlot(Transform t, LoadSaveMenu menu, LoadSaveSlot.SlotType type, int i)
     {
         LoadSaveSlot slot = MenuChild(t, type.ToString() + i).AddComponent<LoadSaveSlot>();
+        slot.transform.localPosition = new Vector3(0, -60 * i, 0);
         slot.m_slotManager = menu;
         slot.m_slotType = type;
         slot.m_slot = i;
@@ -264,6 +288,7 @@ public static partial class Program
         slot.m_saveDate = MenuText(slot.transform, "SaveDate");
         slot.m_gameInfo = MenuText(slot.transform, "GameInfo");
         slot.m_buttonDelete = MenuButton(slot.transform, "Delete", menu.Delete);
+        slot.m_buttonDelete.transform.localPosition = new Vector3(300, 0, 0);
         UnityEventTools.AddPersistentListener(slot.GetComponent<Button>().onClick, menu.Action);
     }
 }

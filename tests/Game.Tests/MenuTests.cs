@@ -2,6 +2,7 @@
 // objects and keys, once the intro movies have ended, across a restart where a job keeps something.
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -40,25 +41,31 @@ public class MenuTests
 		Assert.False(saved.configurableKeyBinds.ContainsKey(KeyCode.U));
 	}
 
+	// A quick save and a save in TU01, then back in the main menu the keys open the load menu (its
+	// latest saves), select the quick save's Delete, and its question's Yes. No list offers the
+	// deleted save again (each lists its saves when shown); the other save loads.
 	[Fact]
-	public void ASaveDeletedFromEitherSlotTypeIsGoneFromTheList()
+	public void ASaveDeletedWithTheKeysIsGoneFromEveryListAndTheOtherStillLoads()
 	{
-		GameStart.Ensure();
-		string name = Globals.g_pGlobalInfo.GetNameFileSlot(0);
-		ISavRW w = new SavW(name);
-		new UnitySaveData.Metadata().Serialise(w);
-		w.savType(0);
-		w.End();
 		string persistent = HostRun.NewPersistentFolder();
-		Directory.CreateDirectory(persistent);
-		File.Move(UnitySaveData.GetUnityName(name), Path.Combine(persistent, name));
-		// Listed in both a Latest and a Normal slot: deleted from the Latest one, then from the Normal one.
-		string log = Run(persistent, "click FEManager/MainMenu/LoadGame", "click FEManager/LoadGameMenu/Latest0/Delete", "click FEManager/LoadGameMenu/DeleteGame/Yes",
-			"click FEManager/LoadGameMenu/Normal0/Delete", "click FEManager/LoadGameMenu/DeleteGame/Yes");
-		Assert.Contains("Populate slot --> 0 (Latest) - " + name, log);
-		Assert.Contains("Populate slot --> 0 (Latest) Empty", log);
-		Assert.Contains("Populate slot --> 0 (Normal) Empty", log);
-		Assert.False(File.Exists(Path.Combine(persistent, name)));
+		string log = HostRun.Run(1050, "330 click FEManager/MainMenu/NewGame\n500 key LeftControl\n500 key S\n520 key Escape\n"
+			+ "550 click GameUIManager/PauseMenu/MainMenu/SaveGame\n570 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n"
+			+ "650 click GameUIManager/PauseMenu/SaveGameMenu/Back\n670 click GameUIManager/PauseMenu/MainMenu/ExitGame\n"
+			+ "690 click GameUIManager/PauseMenu/PauseExitGameMenu/Yes\n750 key DownArrow\n760 key Return\n780 key DownArrow\n"
+			+ "790 key RightArrow\n800 key Return\n820 key LeftArrow\n830 key Return\n850 click FEManager/LoadGameMenu/Quick\n"
+			+ "870 click FEManager/LoadGameQuickMenu/Normal\n890 click FEManager/LoadGameNormalMenu/Latest\n"
+			+ "910 click FEManager/LoadGameMenu/Latest0\n1050 show COMANDO\n", persistent);
+		string file = Regex.Match(log, @"Request save game: (\S+)").Groups[1].Value;
+		int keys = log.IndexOf("[EVENTSYSTEM] Selected Latest0\n[EVENTSYSTEM] Selected Latest1\n[EVENTSYSTEM] Selected Delete\n"
+			+ "[EVENTSYSTEM] Selected No\n[EVENTSYSTEM] Selected Yes\n[LOADSAVESLOT] Delete slot --> 1  - File: QS0000.SAV");
+		Assert.True(keys > 0);
+		string after = log.Substring(keys);
+		Assert.DoesNotContain("- QS0000.SAV", after);
+		Assert.Contains("Enable new menu --> LoadGameQuickMenu", after);
+		Assert.Contains("Enable new menu --> LoadGameNormalMenu", after);
+		Assert.Contains("MapManager.Start(): Load=" + file, after);
+		Assert.Contains("[SHOW] COMANDO at 900 1000 0", after);
+		Assert.False(File.Exists(Path.Combine(persistent, "QS0000.SAV")));
 	}
 
 	[Fact]
