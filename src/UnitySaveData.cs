@@ -425,7 +425,7 @@ public static class UnitySaveData
 				}
 				if (s_slotType == LoadSaveSlot.SlotType.Normal)
 				{
-					string lp_nameFileSlot = Globals.g_pGlobalInfo.GetNameFileSlot(s_slotNum);
+					string lp_nameFileSlot = s_normalSaveSlots[s_slotNum].m_filename;
 					Debug.Log("[SAVE] Refresh single NORMAL slot: " + s_slotNum + " - file: " + lp_nameFileSlot);
 					Metadata lpMetaData = new Metadata();
 					lpMetaData.LoadFromFile(lp_nameFileSlot);

@@ -33,6 +33,27 @@ public class SaveGameTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
+	// A save on the pause menu's save page, then Back at once (before the slot's delayed refresh):
+	// reopened, the page lists the slot with that save, and saving there again asks first and
+	// writes the same file.
+	[Fact]
+	public void ASaveFollowedAtOnceByBackIsListedAndASecondSaveThereAsksBeforeOverwriting()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		string log = HostRun.Run(700, "330 click FEManager/MainMenu/NewGame\n520 key Escape\n"
+			+ "550 click GameUIManager/PauseMenu/MainMenu/SaveGame\n570 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n"
+			+ "580 click GameUIManager/PauseMenu/SaveGameMenu/Back\n600 click GameUIManager/PauseMenu/MainMenu/SaveGame\n"
+			+ "620 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n630 show GameUIManager/PauseMenu/SaveGameMenu/OverwriteGame\n"
+			+ "640 click GameUIManager/PauseMenu/SaveGameMenu/OverwriteGame/Yes\n", persistent);
+		string file = Regex.Match(log, @"Request save game: (\S+)").Groups[1].Value;
+		int reopened = log.IndexOf("Open menu --> SaveGameMenu", log.IndexOf("Open menu --> MainMenu", log.IndexOf("Request save game")));
+		string after = log.Substring(reopened);
+		Assert.Contains("Populate slot --> 0 (Normal) - " + file, after);
+		Assert.Contains("[SHOW] GameUIManager/PauseMenu/SaveGameMenu/OverwriteGame shown", after);
+		Assert.Contains("Request save game: " + file, after);
+		Assert.Single(Directory.GetFiles(persistent, "P*.SAV"));
+	}
+
 	// The commando walks past the soldier's post; saved while the soldier comes after him, and
 	// loaded, the soldier goes on after him and shoots (his shooter comes back with the save).
 	[Fact]
