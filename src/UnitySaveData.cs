@@ -389,7 +389,7 @@ public static class UnitySaveData
 
 	public static void SetSaveSlotsDirty()
 	{
-		if ( s_slotsDirty == false )
+		if ( s_slotsDirty == false || s_slotNum >= 0 )
 		{
 			Debug.Log( "[SAVE] Request Refresh all slots" );
 			s_slotsDirty = true;

@@ -50,7 +50,7 @@ public class MenuTests
 		string persistent = HostRun.NewPersistentFolder();
 		string log = HostRun.Run(1050, "330 click FEManager/MainMenu/NewGame\n500 key LeftControl\n500 key S\n520 key Escape\n"
 			+ "550 click GameUIManager/PauseMenu/MainMenu/SaveGame\n570 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n"
-			+ "650 click GameUIManager/PauseMenu/SaveGameMenu/Back\n670 click GameUIManager/PauseMenu/MainMenu/ExitGame\n"
+			+ "580 click GameUIManager/PauseMenu/SaveGameMenu/Back\n670 click GameUIManager/PauseMenu/MainMenu/ExitGame\n"
 			+ "690 click GameUIManager/PauseMenu/PauseExitGameMenu/Yes\n750 key DownArrow\n760 key Return\n780 key DownArrow\n"
 			+ "790 key RightArrow\n800 key Return\n820 key LeftArrow\n830 key Return\n850 click FEManager/LoadGameMenu/Quick\n"
 			+ "870 click FEManager/LoadGameQuickMenu/Normal\n890 click FEManager/LoadGameNormalMenu/Latest\n"
