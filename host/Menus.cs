@@ -246,8 +246,7 @@ public static partial class Program
 
     // A list of the load menu (lists: the Normal, Quick and Latest ones, as SlotType numbers them):
     // the other lists' buttons in a row above its column of slots, Back below; the first slot is the
-    // default selection. The delete confirmation is a panel whose group ignores the list's, so it
-    // stays usable while the list is blocked; No is its default selection.
+    // default selection; its delete question.
     static void LoadList(FEManager fe, CanvasGroup[] lists, LoadSaveSlot.SlotType type)
     {
         CanvasGroup menu = lists[(int)type];
@@ -259,20 +258,27 @@ public static partial class Program
                 MenuButton(t, ((LoadSaveSlot.SlotType)i).ToString(), fe.OpenMenu, lists[i]).transform.localPosition = new Vector3(150 * i - 100, 60, 0);
         for (int i = 0; i < 3; i++)
             SaveSlot(t, loadSave, type, i);
-        GameObject delete = MenuChild(t, "DeleteGame");
-        delete.SetActive(false);
-        loadSave.m_DeleteMenu = delete.AddComponent<RectTransform>();
-        delete.AddComponent<CanvasGroup>().ignoreParentGroups = true;
-        MenuButton(delete.transform, "Yes", loadSave.ConfirmDelete).transform.localPosition = new Vector3(-100, 0, 0);
-        Button no = MenuButton(delete.transform, "No", loadSave.CloseDeleteMenu);
-        no.transform.localPosition = new Vector3(100, 0, 0);
-        MenuNav(delete.GetComponent<CanvasGroup>(), no);
-        delete.GetComponent<NavigationScreen>().m_defaultSelection = no.gameObject;
-        delete.AddComponent<DeleteGameMenu>();
+        DeleteQuestion(loadSave);
         Button back = MenuButton(t, "Back", fe.OpenMenu, fe.MainMenu);
         back.transform.localPosition = new Vector3(0, -180, 0);
         MenuNav(menu, back);
         menu.GetComponent<NavigationScreen>().m_defaultSelection = t.Find(type.ToString() + 0).gameObject;
+    }
+
+    // A LoadSaveMenu's delete question: a panel whose group ignores the list's, so it stays usable
+    // while the list is blocked; No is its default selection.
+    static void DeleteQuestion(LoadSaveMenu menu)
+    {
+        GameObject delete = MenuChild(menu.transform, "DeleteGame");
+        delete.SetActive(false);
+        menu.m_DeleteMenu = delete.AddComponent<RectTransform>();
+        delete.AddComponent<CanvasGroup>().ignoreParentGroups = true;
+        MenuButton(delete.transform, "Yes", menu.ConfirmDelete).transform.localPosition = new Vector3(-100, 0, 0);
+        Button no = MenuButton(delete.transform, "No", menu.CloseDeleteMenu);
+        no.transform.localPosition = new Vector3(100, 0, 0);
+        MenuNav(delete.GetComponent<CanvasGroup>(), no);
+        delete.GetComponent<NavigationScreen>().m_defaultSelection = no.gameObject;
+        delete.AddComponent<DeleteGameMenu>();
     }
 
     // A load/save slot of a LoadSaveMenu, the i-th of a column: its three texts, its Delete button

@@ -1,7 +1,7 @@
 // The start's part of the game scene that saving and loading a game reads: the HUD's load/save
 // message (LoadSaveConfirmation finds it by name), its extra buttons panel (a load sets them), the
 // action pop-out (the action buttons close it while a load leaves game mode), and the pause menu's
-// save page: its slots, the overwrite confirmation and Back, wired as the scene wires them.
+// save page: its slots, the overwrite and delete confirmations and Back, wired as the scene wires them.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,6 +27,7 @@ public static partial class Program
         save.m_slotAction = LoadSaveMenu.SlotAction.Save;
         for (int i = 0; i < 3; i++)
             SaveSlot(t, save, LoadSaveSlot.SlotType.Normal, i);
+        DeleteQuestion(save);
         GameObject overwrite = MenuChild(t, "OverwriteGame");
         overwrite.SetActive(false);
         save.m_OverwriteMenu = overwrite.AddComponent<RectTransform>();
