@@ -103,6 +103,7 @@ public static partial class Program
         SaveScene(manager, components);
         PadScene(manager, components);
         AfterScene(manager, components);
+        HudScene(components);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their

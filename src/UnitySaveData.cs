@@ -389,7 +389,7 @@ public static class UnitySaveData
 
 	public static void SetSaveSlotsDirty()
 	{
-		if ( s_slotsDirty == false )
+		if ( s_slotsDirty == false || s_slotNum >= 0 )
 		{
 			Debug.Log( "[SAVE] Request Refresh all slots" );
 			s_slotsDirty = true;
@@ -425,7 +425,7 @@ public static class UnitySaveData
 				}
 				if (s_slotType == LoadSaveSlot.SlotType.Normal)
 				{
-					string lp_nameFileSlot = Globals.g_pGlobalInfo.GetNameFileSlot(s_slotNum);
+					string lp_nameFileSlot = s_normalSaveSlots[s_slotNum].m_filename;
 					Debug.Log("[SAVE] Refresh single NORMAL slot: " + s_slotNum + " - file: " + lp_nameFileSlot);
 					Metadata lpMetaData = new Metadata();
 					lpMetaData.LoadFromFile(lp_nameFileSlot);

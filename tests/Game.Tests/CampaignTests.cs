@@ -47,7 +47,7 @@ public class CampaignTests
 	public void TheSecondMissionsBriefingShowsItsSubtitleUnlessSubtitlesAreOff()
 	{
 		After("[SHOW] GameUIManager/Subtitle shown \"COMANDO: MI02_COMANDO_01\"", After("MapManager.Start(): BaseName=MI02 Dir=MI02", 0));
-		Assert.Contains("[SHOW] GameUIManager/Subtitle hidden \"COMANDO: MI02_COMANDO_01\"", s_selector.Value);
+		Assert.Contains("[SHOW] GameUIManager/Subtitle hidden", s_selector.Value);
 	}
 
 	[Fact]

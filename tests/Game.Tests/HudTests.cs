@@ -19,6 +19,45 @@ public class HudTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
+	// The top-right panel's eye button, then a click on the soldier at his post (screen 1189 545):
+	// his view cone shows (the first of the level's view cone objects), hidden before.
+	[Fact]
+	public void TheEyeButtonThenAClickOnTheSoldierShowsHisViewCone()
+	{
+		string log = HostRun.Run(1100, "330 click FEManager/MainMenu/NewGame\n1000 show World/ViewCone_00000000\n"
+			+ "1010 click HUD(Clone)/TopRight/Eye\n1030 mouse 1189 545\n1040 mouse 1189 545 left\n1100 show World/ViewCone_00000000\n");
+		Assert.Equal(new[] { "[SHOW] World/ViewCone_00000000 hidden", "[SHOW] World/ViewCone_00000000 shown" },
+			log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	// The pointer over the ground (screen 1200 700), the commando's portrait selects him, then a
+	// click on the map button (over it, not the ground) sends him nowhere.
+	[Fact]
+	public void APortraitSelectsTheCommandoAndAClickOnAHudButtonMovesNoOne()
+	{
+		string log = HostRun.Run(1200, "330 click FEManager/MainMenu/NewGame\n1030 mouse 1200 700\n"
+			+ "1040 click HUD(Clone)/CharacterSelect/Slot1\n1060 click HUD(Clone)/TopRight/MapButton    /Icon\n1200 show COMANDO\n");
+		Assert.Contains("Select --> COMANDO", log);
+		Assert.Contains("[SHOW] COMANDO at 900 1000 0", log);
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	// A right click on the weapon button (the stun) opens its pop-out, which offers the commando's
+	// other weapon (sticking to a soldier, slot 5); taken, it goes on the button and the pop-out
+	// closes. The pop-out then offers the stun: taken, a click on the soldier stuns him.
+	[Fact]
+	public void TheActionPopoutOpensOnARightClickAndItsActionRuns()
+	{
+		const string panel = "HUD(Clone)/BottomRight/ActionPanelMulti/";
+		string log = HostRun.Run(1340, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 rightclick " + panel + "WeaponButton\n"
+			+ "1050 show " + panel + "Popout\n1060 click " + panel + "Popout/Button5\n1070 show " + panel + "Popout\n"
+			+ "1080 rightclick " + panel + "WeaponButton\n1090 click " + panel + "Popout/Button5\n1100 mouse 1189 545\n1110 mouse 1189 545 left\n1340 show SOLDADO\n");
+		Assert.Equal(new[] { "[SHOW] " + panel + "Popout shown", "[SHOW] " + panel + "Popout hidden", "[SHOW] SOLDADO at 1100 1000 0 life 100 stunned" },
+			log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	// TU01's objectives file (MANUAL_LIBRETA) names its one objective, which the notebook's
 	// objectives page lists with its checkbox.
 	[Fact]

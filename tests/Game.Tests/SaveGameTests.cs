@@ -25,12 +25,33 @@ public class SaveGameTests
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800\n[SHOW] SOLDADO at 1100 1000 0 life 100", log.Substring(loaded));
 		Assert.DoesNotContain("Exception", log);
 
-		log = HostRun.Run(1000, "330 click FEManager/MainMenu/LoadGame\n340 click FEManager/LoadGameMenu/Normal0\n1000 show COMANDO\n", persistent);
+		log = HostRun.Run(1000, "330 click FEManager/MainMenu/LoadGame\n340 click FEManager/LoadGameMenu/Normal\n350 click FEManager/LoadGameNormalMenu/Normal0\n1000 show COMANDO\n", persistent);
 		int listed = log.IndexOf("Populate slot --> 0 (Normal) - " + file);
 		loaded = log.IndexOf("MapManager.Start(): Load=" + file, listed);
 		Assert.True(listed > 0 && loaded > listed);
 		Assert.Contains("[SHOW] COMANDO at 1106 1110 0", log.Substring(loaded));
 		Assert.DoesNotContain("Exception", log);
+	}
+
+	// A save on the pause menu's save page, then Back at once (before the slot's delayed refresh):
+	// reopened, the page lists the slot with that save, and saving there again asks first and
+	// writes the same file.
+	[Fact]
+	public void ASaveFollowedAtOnceByBackIsListedAndASecondSaveThereAsksBeforeOverwriting()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		string log = HostRun.Run(700, "330 click FEManager/MainMenu/NewGame\n520 key Escape\n"
+			+ "550 click GameUIManager/PauseMenu/MainMenu/SaveGame\n570 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n"
+			+ "580 click GameUIManager/PauseMenu/SaveGameMenu/Back\n600 click GameUIManager/PauseMenu/MainMenu/SaveGame\n"
+			+ "620 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n630 show GameUIManager/PauseMenu/SaveGameMenu/OverwriteGame\n"
+			+ "640 click GameUIManager/PauseMenu/SaveGameMenu/OverwriteGame/Yes\n", persistent);
+		string file = Regex.Match(log, @"Request save game: (\S+)").Groups[1].Value;
+		int reopened = log.IndexOf("Open menu --> SaveGameMenu", log.IndexOf("Open menu --> MainMenu", log.IndexOf("Request save game")));
+		string after = log.Substring(reopened);
+		Assert.Contains("Populate slot --> 0 (Normal) - " + file, after);
+		Assert.Contains("[SHOW] GameUIManager/PauseMenu/SaveGameMenu/OverwriteGame shown", after);
+		Assert.Contains("Request save game: " + file, after);
+		Assert.Single(Directory.GetFiles(persistent, "P*.SAV"));
 	}
 
 	// The commando walks past the soldier's post; saved while the soldier comes after him, and
