@@ -5,14 +5,16 @@ using Xunit;
 // into its escape zone and Escape on mission complete continues into the second mission, MI02,
 // whose opening briefing shows its subtitle line; there the sapper already stands in the zone: the
 // notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
-// into the zone.
+// into the zone: MI02's score screen shows its figures; Escape skips its medals, and again closes it
+// into mission complete.
 public class CampaignTests
 {
-	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2280,
+	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2350,
 		"330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n"
 		+ "1410 key Escape\n1470 show GameUIManager/Subtitle\n1500 show COMANDO\n1880 show GameUIManager/MissionInfo/Message\n"
 		+ "1890 click GameUIManager/MissionInfo/Continue\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
-		+ "1960 mouse 200 540 left\n2280 show COMANDO\n"));
+		+ "1960 mouse 200 540 left\n2280 show COMANDO\n2290 show GameUIManager/Score\n2300 key Escape\n"
+		+ "2320 show GameUIManager/Score/InfoPanel0/Time\n2320 show GameUIManager/Score/InfoPanel2/Loaded\n2330 key Escape\n2350 show GameUIManager/Score\n"));
 
 	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
@@ -68,5 +70,14 @@ public class CampaignTests
 		Assert.True(locked > 0 && unlocked > locked && !log.Substring(locked, unlocked - locked).Contains("LoadLevel"));
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", log.Substring(log.IndexOf("MapManager.Start(): BaseName=MI02 Dir=MI02", unlocked)));
 		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
+	public void TheSecondMissionsScoreScreenShowsItsFiguresAndEndsIntoMissionComplete()
+	{
+		int score = After("[SHOW] GameUIManager/Score shown", After("[SHOW] COMANDO at 697 998 0", 0));
+		int figures = After("[SHOW] GameUIManager/Score/InfoPanel2/Loaded shown \"0\"", After("[SHOW] GameUIManager/Score/InfoPanel0/Time shown \"00:00:10\"", score));
+		After("[SHOW] GameUIManager/Score hidden", After("TriggerAchievement --> MI02", After("[MISSIONCOMPLETEMENU] UpdateStateInitialise", figures)));
+		Assert.DoesNotContain("Exception", s_log.Value);
 	}
 }
