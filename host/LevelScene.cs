@@ -49,6 +49,7 @@ public static partial class Program
         mapCamera.m_forgroundCamera = Child(camera, "ForegroundCamera", true).AddComponent<Camera>();
         mapCamera.m_depthCamera = Child(camera, "DepthCamera", true).AddComponent<Camera>();
         mapCamera.m_shadowRenderTextureCamera = Child(camera, "ShadowTextureCamera", true).AddComponent<Camera>();
+        ViewScene(mapCamera);
         camera.SetActive(true);
 
         // The HUD prefab (an asset: kept under an inactive holder): its root, tooltip and the

@@ -74,6 +74,11 @@ public static partial class Program
         MenuChild(map.minimap.transform, "Image").AddComponent<RawImage>();
         map.spawnTransform = MenuChild(map.minimap.transform, "Spawn").AddComponent<RectTransform>();
         map.boxSelect = MenuChild(map.minimap.transform, "BoxSelect").AddComponent<Image>();
+        // The map's image (blank) and the prefab of a character's dot on it (its border the first child).
+        Resources.Register("MapImages/TU01", new Texture2D(64, 64));
+        map.miniMapCharacters = MenuChild(Inactive("MiniMapPrefabs").transform, "Character");
+        map.miniMapCharacters.AddComponent<Image>();
+        MenuChild(map.miniMapCharacters.transform, "Border");
         map.inDoorsLabel = MenuChild(map.minimap.transform, "InDoors");
         map.inDoorsLabel.SetActive(false);
         // The button's name as the map's code reads it; the player clicks its icon.

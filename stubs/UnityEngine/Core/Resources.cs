@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine (engine core): Resources and TextAsset. No asset files exist, so nothing is found.
+// Stand-in for UnityEngine (engine core): Resources and TextAsset. No asset files exist, so nothing is found but
+// the placeholders that the start registers for a path.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -7,9 +8,14 @@ namespace UnityEngine
 {
 	public static class Resources
 	{
-		public static Object Load(string path) => null;
-		public static Object Load(string path, Type systemTypeInstance) => null;
-		public static T Load<T>(string path) where T : Object => null;
+		static readonly Dictionary<string, Object> s_placeholders = new Dictionary<string, Object>();
+
+		// The start registers the blank asset that loads of path hand back.
+		public static void Register(string path, Object placeholder) => s_placeholders[path] = placeholder;
+
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static Object Load(string path, Type systemTypeInstance) => s_placeholders.TryGetValue(path, out Object o) && o && systemTypeInstance.IsInstanceOfType(o) ? o : null;
+		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
 		public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest(); r.Finish(); return r; }
