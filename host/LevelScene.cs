@@ -103,6 +103,7 @@ public static partial class Program
         PauseScene(manager, components);
         SaveScene(manager, components);
         PadScene(manager, components);
+        HintScene(data, manager);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their
