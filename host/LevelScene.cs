@@ -103,6 +103,7 @@ public static partial class Program
         PauseScene(manager, components);
         SaveScene(manager, components);
         PadScene(manager, components);
+        HudScene(components);
         HintScene(data, manager);
         ui.SetActive(true);
 

@@ -17,11 +17,24 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void AResolutionAppliedOnTheVideoPageIsInForceAfterARestart()
+	public void AResolutionAppliedOnTheVideoPageByKeysIsInForceAfterARestart()
 	{
+		// The arrows move the selection and step the selected row; Return presses.
 		string persistent = HostRun.NewPersistentFolder();
-		Run(persistent, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Video", "click FEManager/OptionsVideoMenu/Resolution/Previous", "click FEManager/OptionsVideoMenu/Apply");
+		Run(persistent, "key DownArrow", "key DownArrow", "key Return", "key DownArrow", "key Return", "key LeftArrow",
+			"key DownArrow", "key DownArrow", "key DownArrow", "key DownArrow", "key DownArrow", "key Return");
 		Assert.Contains("Set resolution = w:1600  - h:900", HostRun.Run(5, null, persistent));
+	}
+
+	[Fact]
+	public void AMasterVolumeSetByThePointerAndAKeyIsKeptAfterARestart()
+	{
+		// The slider (x 860 to 1060) takes 2 at the press at x 900, then Left steps it to 1.
+		string persistent = HostRun.NewPersistentFolder();
+		Run(persistent, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Audio", "mouse 900 800", "click FEManager/OptionsAudioMenu/MasterVolume",
+			"key LeftArrow", "click FEManager/OptionsAudioMenu/Apply");
+		Assert.Contains("[SHOW] AudioListener volume 0.1", HostRun.Run(5, "4 show AudioListener\n", persistent));
+		Assert.Contains("VOLGENERAL 0.1", File.ReadAllText(Path.Combine(persistent, "COMM2.CFG")));
 	}
 
 	[Fact]
@@ -38,6 +51,20 @@ public class MenuTests
 		Application.persistentDataPath = tests;
 		Assert.Equal(3, saved.configurableKeyBinds[KeyCode.Minus].id);
 		Assert.False(saved.configurableKeyBinds.ContainsKey(KeyCode.U));
+	}
+
+	// The General tab lists the fixed keys (pause on Esc); on the Character tab the stun key (Q) is
+	// rebound to Z: after a restart Z takes the commando's stun action in TU01 (see PlayTests).
+	[Fact]
+	public void TheStunKeyReboundOnTheCharacterTabIsInForceInTheMissionAfterARestart()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		string keys = "FEManager/OptionsControlsKeyboardMenu/";
+		string log = Run(persistent, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Controls", "click " + keys + "General", "show " + keys + "List/JVK_PAUSA/Key",
+			"click " + keys + "Character", "click " + keys + "List/JVK_BOTON_ATONTAR", "key Z", "click " + keys + "Apply", "click FEManager/OptionsApplyKeyBind/Yes");
+		Assert.Contains("List/JVK_PAUSA/Key shown \"Esc\"", log);
+		log = HostRun.Run(1300, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 key Z\n1060 mouse 1189 545\n1070 mouse 1189 545 left\n1300 show SOLDADO\n", persistent);
+		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", log);
 	}
 
 	[Fact]
@@ -62,22 +89,46 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void TheWelcomePanelClosedStaysClosedAfterARestart()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		string panel = "show FEManager/MainMenu/Welcome/Panel";
+		Assert.Contains("Panel shown", Run(persistent, panel, "click FEManager/MainMenu/Welcome/Panel/Close", panel));
+		Assert.Contains("Panel hidden", Run(persistent, panel));
+	}
+
+	[Fact]
 	public void TheCreditsRollTheirRowsAndEscapeGoesBack()
 	{
 		// Credits.Start reads the rows of the language source's "Credits" category (data/I2Languages.txt).
-		string log = Run(null, "click FEManager/MainMenu/Credits", "key Escape");
+		string log = Run(null, "click FEManager/MainMenu/Credits", "show FEManager/CreditsMenu/Scroll/Content/CreditSlot_4/Names", "key Escape");
 		string credits = "[FEMANAGER] Enable new menu --> CreditsMenu";
 		Assert.Contains(credits, log);
+		// The last credited line too.
+		Assert.Contains("CreditSlot_4/Names shown \"NAME_3|\"", log);
 		Assert.DoesNotContain("Exception", log);
 		Assert.Contains("Enable new menu --> MainMenu", log.Substring(log.IndexOf(credits)));
 	}
 
 	[Fact]
-	public void YesOnTheExitMenuQuitsTheGame()
+	public void WithThePadInUseControlsOpensThePadsPageAndBLeavesIt()
 	{
-		string log = Run(null, "click FEManager/MainMenu/Exit", "click FEManager/ExitGameMenu/Yes", "key Escape");
-		string exit = "[FEMANAGER] Enable new menu --> ExitGameMenu";
-		Assert.Contains(exit, log);
-		Assert.DoesNotContain("Enable new menu --> MainMenu", log.Substring(log.IndexOf(exit)));
+		// Down to Options, A; down to Controls, A; then B (XBOX_X_Button in the game's input settings).
+		string down = "pad Vertical_Joy-", a = "pad XBOX_B_Button";
+		string log = Run(null, down, down, down, a, down, down, down, down, a, "pad XBOX_X_Button");
+		string page = "[FEMANAGER] Enable new menu --> OptionsControlsXboxMenu";
+		Assert.Contains(page, log);
+		Assert.Contains("Enable new menu --> OptionsMenu", log.Substring(log.IndexOf(page)));
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
+	public void YesOnTheExitMenuByPadQuitsTheGame()
+	{
+		// The first push takes the menus for the pad; four more go down to Exit; A (XBOX_B_Button in
+		// the game's input settings) presses, and Yes is the Exit menu's default.
+		string log = Run(null, "pad Vertical_Joy-", "pad Vertical_Joy-", "pad Vertical_Joy-", "pad Vertical_Joy-", "pad Vertical_Joy-", "pad XBOX_B_Button", "pad XBOX_B_Button");
+		Assert.Contains("[FEMANAGER] Enable new menu --> ExitGameMenu", log);
+		Assert.Contains("[START] The game quit at frame 380", log);
 	}
 }
