@@ -23,6 +23,22 @@ namespace UnityEngine
 		public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
 		public bool Contains(Vector3 p) { var a = min; var b = max; return p.x >= a.x && p.y >= a.y && p.z >= a.z && p.x <= b.x && p.y <= b.y && p.z <= b.z; }
 		public bool Intersects(Bounds o) { var a = min; var b = max; var c = o.min; var d = o.max; return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z; }
+		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
+		public bool IntersectRay(Ray ray, out float distance)
+		{
+			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+			Vector3 a = min, b = max, o = ray.origin, d = ray.direction;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1E-12f) { if (o[i] < a[i] || o[i] > b[i]) { distance = 0f; return false; } continue; }
+				float t1 = (a[i] - o[i]) / d[i], t2 = (b[i] - o[i]) / d[i];
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
+			}
+			if (tmax < Math.Max(tmin, 0f)) { distance = 0f; return false; }
+			distance = tmin < 0f ? 0f : tmin;
+			return true;
+		}
 
 		public static bool operator ==(Bounds a, Bounds b) => a.m_Center == b.m_Center && a.m_Extents == b.m_Extents;
 		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
