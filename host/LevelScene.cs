@@ -20,7 +20,7 @@ public static partial class Program
         // The scene's camera, event system and input manager (the first scene's went with it).
         SceneCamera();
         SceneEventSystem();
-        new GameObject("InputManager").AddComponent<InputManager>();
+        SceneInputManager();
 
         // The level prefab that OriginalGame.LoadAssets loads: a placeholder holding its LevelData.
         GameObject level = new GameObject(dir + "_" + mission + ".level");
@@ -108,7 +108,7 @@ public static partial class Program
         // art blank placeholders; the map manager with a constructor for each view (its
         // background, foreground, masks and shadow masks). The manager's Start starts the game.
         GameObject maps = new GameObject("MapData");
-        MapEntry entry = maps.AddComponent<MapEntry>();
+        MapEntry entry = Child(maps, mission, true).AddComponent<MapEntry>();
         entry.m_Directory = dir;
         entry.m_missionBaseName = mission;
         entry.m_Allies = new string[0];

@@ -1,7 +1,8 @@
 // The start's part of the level scene for the pad: the HUD's inventory, whose list of valid heads
 // the character select fills as the interface's faces come and go; and the console HUD prefab that
 // GameUIManager swaps in while a pad is in use: the desktop HUD's panels with the console's own
-// parts (interaction handler, stick movement, character wheels), its art blank.
+// parts (interaction handler, stick movement, character wheels, action buttons and their items, item
+// wheel, help overlay), its art blank.
 using Coffee.UIExtensions;
 using TMPro;
 using UnityEngine;
@@ -34,8 +35,17 @@ public static partial class Program
 		// and the console modes, each idle.
 		ConsoleInteractionHandler interaction = hud.AddComponent<ConsoleInteractionHandler>();
 		GameObject overlay = Child(Child(hud, "ActionOverlayParent", true).AddComponent<RectTransform>().gameObject, "ActionOverlay", true);
-		Child(overlay, "Item", false);
 		Serialized(interaction, "actionOverlay", overlay.AddComponent<RectTransform>());
+		overlay.AddComponent<VerticalLayoutGroup>();
+		Serialized(interaction, "interactionParentLayout", overlay.transform.parent.gameObject.AddComponent<VerticalLayoutGroup>());
+		// The overlay's two fixed rows (the title, the cycle prompt), then a row an action: its text and its button's image.
+		Serialized(interaction, "actionTitle", Child(Child(overlay, "Title", false), "Text", true).AddComponent<TextMeshProUGUI>());
+		Child(overlay, "Cycle", false);
+		GameObject row = Child(Inactive("ConsolePrefabs"), "ActionRow", true);
+		HUD_ActionOverlayElement element = row.AddComponent<HUD_ActionOverlayElement>();
+		element.actionText = Child(row, "Text", true).AddComponent<TextMeshProUGUI>();
+		element.actionButton = Child(row, "Button", true).AddComponent<Image>();
+		Serialized(interaction, "actionMenuItemPrefab", row);
 		foreach (string name in new[] { "overWatchPanel", "drivingPanel", "showAimPrompt", "showTankAimPrompt", "inventoryIcon" })
 			Serialized(interaction, name, Child(hud, name, false));
 		GameObject swimming = Child(hud, "swimmingPrompt", false);
@@ -49,7 +59,9 @@ public static partial class Program
 		Serialized(interaction, "aCanvas", console.m_mainCanvas);
 		HUD_ActionPanelMulti actions = console.m_bottomRight.m_actionPanelMulti;
 		Serialized(interaction, "actionButtons", new[] { actions.m_WeaponButton, actions.m_scenaryButton, actions.m_onePressButton, actions.m_twoPressButton });
-		Serialized(interaction, "consoleActionButtons", new HUD_ControllerButtonToMultiAction[0]);
+		Serialized(interaction, "consoleActionButtons", ConsoleActionButtons(console.m_bottomRight));
+		ItemWheel(actions);
+		HelpOverlay(hud);
 		Serialized(interaction, "consoleCursor", Child(hud, "ConsoleCursor", true).AddComponent<ConsoleCursor>());
 		interaction.multiSelect = Child(hud, "MultiSelect", false).AddComponent<ConsoleMultiSelect>();
 		interaction.consoleParachuteMode = Child(hud, "ParachuteMode", false).AddComponent<ConsoleParachuteMode>();
@@ -133,6 +145,90 @@ public static partial class Program
 		characters.characterSlots = slots;
 		characters.expandedWheel = wheel;
 		characters.dockedWheel = bottom;
+	}
+
+	// The console HUD's items (the HUD's item a game element: its key, its category and slot on
+	// the console), and its action buttons, each pressed by its pad button (the right trigger the
+	// weapon, X the scenery, B one press, Y two presses; held, the button opens the item wheel).
+	static HUD_ControllerButtonToMultiAction[] ConsoleActionButtons(HUD_BottomRightPanel panel)
+	{
+		GameObject items = Child(panel.gameObject, "Items", false);
+		panel.m_items = new[] {
+			ConsoleItem(items, "Strike", IdElem.Val.ELEM_GOLPEAR, TJVKey.JVK_BOTON_ATONTAR, HudItem.ItemCatagory.WEAPONS, 0),
+			ConsoleItem(items, "Knife", IdElem.Val.ELEM_CUCHILLO, TJVKey.JVK_BOTON_CUCHILLO, HudItem.ItemCatagory.WEAPONS, 1) };
+		HUD_ActionPanelMulti actions = panel.m_actionPanelMulti;
+		var buttons = new[] { actions.m_WeaponButton, actions.m_scenaryButton, actions.m_onePressButton, actions.m_twoPressButton };
+		var pad = new[] { InputManager.InputAction.TriggerRight, InputManager.InputAction.ButtonX, InputManager.InputAction.ButtonB, InputManager.InputAction.ButtonY };
+		var controls = new HUD_ControllerButtonToMultiAction[buttons.Length];
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			buttons[i].m_catagory = (HudItem.ItemCatagory)i;
+			controls[i] = buttons[i].gameObject.AddComponent<HUD_ControllerButtonToMultiAction>();
+			controls[i].inactiveScale = Vector3.one;
+			Serialized(controls[i], "consoleButtonAction", pad[i]);
+			Serialized(controls[i], "isAxis", pad[i] == InputManager.InputAction.TriggerRight);
+			Serialized(controls[i], "buttonImage", Child(buttons[i].gameObject, "PadButton", true).AddComponent<Image>());
+			Serialized(controls[i], "buttonHighlight", Child(buttons[i].gameObject, "Highlight", true).AddComponent<Image>());
+			Serialized(controls[i], "expandHint", Child(buttons[i].gameObject, "ExpandHint", false));
+			Serialized(controls[i], "holdRadial", Child(buttons[i].gameObject, "HoldRadial", true).AddComponent<Image>());
+		}
+		return controls;
+	}
+
+	static HudItem ConsoleItem(GameObject items, string name, IdElem.Val id, TJVKey key, HudItem.ItemCatagory category, int slot)
+	{
+		HudItem item = Child(items, name, true).AddComponent<HudItem>();
+		item.m_itemInterfazID = id;
+		item.m_virtualKey = key;
+		item.m_itemCatagory = item.m_consoleItemCatagory = category;
+		item.m_itemSlot = item.m_consoleItemSlot = slot;
+		return item;
+	}
+
+	// The item wheel: the action panel's pop-out, its eight slots shown, each with its coloured icon
+	// (its second child); the item's title and text, the heal prompt and the close button's image.
+	static void ItemWheel(HUD_ActionPanelMulti actions)
+	{
+		GameObject menu = actions.m_menu.gameObject;
+		menu.AddComponent<RectTransform>();
+		foreach (HUD_ActionPopupElement button in actions.m_menu.m_buttons)
+		{
+			button.gameObject.SetActive(true);
+			Child(button.gameObject, "Colour", false);
+		}
+		HUD_ItemWheelHandler wheel = menu.AddComponent<HUD_ItemWheelHandler>();
+		Serialized(wheel, "itemTitle", Child(menu, "Title", true).AddComponent<TextMeshProUGUI>());
+		Serialized(wheel, "itemText", Child(menu, "Text", true).AddComponent<TextMeshProUGUI>());
+		Serialized(wheel, "categoryButtons", new[] { actions.m_WeaponButton, actions.m_scenaryButton, actions.m_onePressButton, actions.m_twoPressButton });
+		Serialized(wheel, "healInfo", Child(menu, "HealInfo", false));
+		wheel.circleSprite = Child(menu, "Circle", true).AddComponent<SpriteRenderer>();
+		GameObject close = Child(menu, "Close", true);
+		close.AddComponent<Image>();
+		Serialized(wheel, "closeButtonImage", close.AddComponent<HUD_ShowConsoleButtonImage>());
+	}
+
+	// The help overlay (HUD_Help): its panel (hidden) with the stance text and the parts it shows.
+	static void HelpOverlay(GameObject hud)
+	{
+		GameObject help = Child(hud, "Help", true);
+		GameObject panel = Child(help, "Panel", false);
+		HUD_Help hudHelp = help.AddComponent<HUD_Help>();
+		hudHelp.m_helpPenel = panel;
+		hudHelp.m_stanceAndDrivingTextObject = Child(panel, "StanceText", true).AddComponent<TextMeshProUGUI>();
+		hudHelp.m_bottomRightPanel = Child(panel, "BottomRight", true);
+		hudHelp.m_stanceObject = Child(panel, "Stance", true);
+		hudHelp.m_stanceDot = Child(panel, "StanceDot", true);
+		hudHelp.m_stanceLine = Child(panel, "StanceLine", true);
+	}
+
+	// The level scene's input manager, with the pad buttons' images (blank) that the console HUD shows.
+	static void SceneInputManager()
+	{
+		GameObject go = Inactive("InputManager");
+		InputManager input = go.AddComponent<InputManager>();
+		Serialized(input, "s_XBOXButtons", new Sprite[(int)InputManager.InputAction.MaxInputActions]);
+		Serialized(input, "s_PS4Buttons", new Sprite[(int)InputManager.InputAction.MaxInputActions]);
+		go.SetActive(true);
 	}
 
 	static GameObject Frame(GameObject slot, string name, int children)
