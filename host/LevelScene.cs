@@ -95,7 +95,7 @@ public static partial class Program
         manager.m_missionFailedMenu = Child(ui, "MissionFailed", false);
         manager.m_missionInfoMenu = Child(ui, "MissionInfo", false);
         manager.m_scoreMenu = Child(ui, "Score", false);
-        manager.m_notebook = Child(ui, "Notebook", false);
+        manager.m_notebook = Child(ui, "Notebook", true);
         manager.m_bonusBook = Child(ui, "BonusBook", false);
         manager.m_breadcrumb = Child(ui, "Breadcrumb", false);
         EndScene(manager);

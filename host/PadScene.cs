@@ -21,6 +21,7 @@ public static partial class Program
 		hudInventory.m_smallInventory = Child(inventory, "Small", false).AddComponent<HUD_InventoryPanel>();
 		Serialized(hudInventory, "itemTitle", Child(inventory, "ItemTitle", true).AddComponent<Text>());
 		Serialized(hudInventory, "itemInfo", Child(inventory, "ItemInfo", true).AddComponent<TextMeshProUGUI>());
+		InventoryPanels(hudInventory);
 
 		GameObject hud = Object.Instantiate(components.gameObject, components.transform.parent);
 		hud.name = "ConsoleHUD";

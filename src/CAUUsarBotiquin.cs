@@ -118,6 +118,8 @@ public class CAUUsarBotiquin : CAcUsuario
         switch(nVerbo)
         {
             case TOrdenUsuario.Verbo.Val.V_CURA_A_BICHO : GestionaOrdenCuraABicho(pOrdenUsuario); break;
+            case TOrdenUsuario.Verbo.Val.V_CURATE_DESDE_INVENTARIO : GestionaOrdenCurateDesdeInventario(pOrdenUsuario); break;
+            case TOrdenUsuario.Verbo.Val.V_COME_DESDE_INVENTARIO : GestionaOrdenComeDesdeInventario(); break;
             default: bEstaAceptada = false; break;
         }
         return bEstaAceptada;

@@ -502,16 +502,20 @@ public class CComporUsuario : CCompor
 	}
 
 	/// <summary>
-	/// After a first-aid kit or food the cured character's health state follows its new life; a
-	/// character cured by someone else (bPorOtro) also stops being handled as wounded.
+	/// After a dose of a first-aid kit (bBotiquin) or a can of food the cured character gets back
+	/// the life each gives (VIDA_CURA_DOSIS_BOTIQUIN, VIDA_CURA_LATA_COMIDA), up to its initial
+	/// life, and its health state follows its new life; cured by a kit it also stops being handled
+	/// as wounded.
 	/// </summary>
-	public void ActualizaVidaTrasRecuperacionPorBotiquinOComida(CBicho pBichoCurado, bool bPorOtro)
+	public void ActualizaVidaTrasRecuperacionPorBotiquinOComida(CBicho pBichoCurado, bool bBotiquin)
 	{
+		int iCura = bBotiquin ? Globals.g_pParametrosGlobales.GetPorIndice_Int_VIDA_CURA_DOSIS_BOTIQUIN : Globals.g_pParametrosGlobales.GetPorIndice_Int_VIDA_CURA_LATA_COMIDA;
+		pBichoCurado.SetVidaActual(Math.Min(pBichoCurado.GetVidaActual() + iCura, pBichoCurado.GetVidaInicial()));
 		TInfoAliado pInfo = pBichoCurado.GetInfoAliado();
 		if (pInfo != null)
 			pInfo.EstadoSalud = EstadoSaludPorVida(pBichoCurado);
 		CComporUsuario pCompor = pBichoCurado.GetCompor() as CComporUsuario;
-		if (pCompor != null && (bPorOtro || pCompor == this))
+		if (pCompor != null && (bBotiquin || pCompor == this))
 			pCompor.m_bEstoySiendoHerido = false;
 	}
 

@@ -139,7 +139,7 @@ public class IdGfxEnCuad {
     "Uniform", "Uniform", "Uniform", "Uniform", "Uniform", "Uniform",
     "Uniform", "Uniform", "Uniform", "Uniform", "Uniform", "Uniform",
     "Uniform", "Uniform", "Uniform", "Uniform", "Uniform", "Uniform",
-    "Uniform", "Uniform", "Uniform", "Uniform", "Uniform",
+    "Uniform", "Uniform", "Uniform", "Uniform", "Uniform", "Uniform",
     "RifleAmmo", "BazookaAmmo", "RifleAmmo", "Ammo", "PistolAmmo",
     "HarpoonAmmo", "StunBottle", "Tabacco", "FirstAidKit",
     "WireCutters", "BlowTorch", "FlameThrower", "Bazooka", "Grenade",

@@ -163,7 +163,7 @@ public class TablaVerbo {
     IdAU.Val.ID_AU_APOSTARSE,          // _APUNTAR_CALLE_LAMPARA_ARTILLERO_CAZA,
     IdAU.Val.ID_AU_NULO,              // _RECARGAR,
     IdAU.Val.ID_AU_USAR_BOTIQUIN,       // _CURAR_MAÑA,
-    IdAU.Val.ID_AU_NULO,              // _ABRIR_BOLSA_ALEMAN,
+    IdAU.Val.ID_AU_USAR_BOTIQUIN,       // _ABRIR_BOLSA_ALEMAN,
     IdAU.Val.ID_AU_USAR_TENAZAS,        // _USAR_TENAZAS,
     IdAU.Val.ID_AU_USAR_SOPLETE,        // _USAR_SOPLETE,
     IdAU.Val.ID_AU_NULO,              // _IR_A_CALLE_TUMBADO,
@@ -292,7 +292,7 @@ public class TablaVerbo {
     IdAU.Val.ID_AU_USAR_SOPLETE,           // _SOPLAR_SOPLETE,
     IdAU.Val.ID_AU_APOSTARSE,      // _APOSTARSE_JUNTO_LAMPARA_TIEMBLAR
     IdAU.Val.ID_AU_APOSTARSE,      // _APOSTARSE_JUNTO_LAMPARA_TIEMBLAR_ROMPIENDO
-    IdAU.Val.ID_AU_NULO,              // _PONER_CONCERVA,
+    IdAU.Val.ID_AU_USAR_BOTIQUIN,       // _PONER_CONCERVA,
     IdAU.Val.ID_AU_NULO,              // _ENCENDER_CONCERVA,
     IdAU.Val.ID_AU_DERRIBAR_PUERTA,        // _DERRIBAR_PUERTA,
     IdAU.Val.ID_AU_LADRAR_DISTRAER,        // _PERRO_LADRAR_DISTRAER,

@@ -1,0 +1,66 @@
+// The start's part of the HUD prefab for the inventory (HUD_Inventory): its panels, each with the
+// holder of its grid's tiles and of its items (hidden till the panel opens); the tile and the items'
+// prefabs (an item a picture of the grid, blank); the console's cursor and the buttons the pad
+// presses (use: Y); and the HUD's faces (GameHudFaces), which the inventory's faces animate through.
+using UnityEditor.Events;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Program
+{
+	// A commando's grid, as the game's table gives it (TablaInfo: 4 by 6).
+	const int GRID_X = 4, GRID_Y = 6;
+
+	static void InventoryPanels(HUD_Inventory inventory)
+	{
+		GameObject go = inventory.gameObject;
+		go.transform.parent.gameObject.AddComponent<GameHudFaces>();
+		foreach (HUD_InventoryPanel panel in new[] { inventory.m_leftInventory, inventory.m_rightInventory, inventory.m_smallInventory })
+		{
+			panel.m_gridSizeX = GRID_X;
+			panel.m_gridSizeY = GRID_Y;
+			panel.m_gridObjectParent = Child(panel.gameObject, "Grid", false).AddComponent<InventoryGridParent>();
+			panel.m_itemsParent = Child(panel.gameObject, "Items", false);
+			panel.m_titleText = Child(panel.gameObject, "Title", false).AddComponent<TextMeshProUGUI>();
+			panel.weaponSilhouettes = new GameObject[0];
+		}
+
+		// The prefabs: a tile of the grid, and an item for each picture the mission's objects show.
+		GameObject prefabs = Inactive("InventoryPrefabs");
+		GameObject tile = Child(prefabs, "Tile", true);
+		tile.AddComponent<RectTransform>();
+		tile.AddComponent<Image>();
+		tile.AddComponent<InventoryTile>();
+		inventory.m_inventoryTilePrefab = tile;
+		inventory.m_inventoryItemData = new[] { InventoryItem(prefabs, IdGfxEnCuad.Val.INV_LATA_COMIDA), InventoryItem(prefabs, IdGfxEnCuad.Val.INV_CUCHILLO) };
+
+		inventory.m_consoleCursorObject = Child(go, "ConsoleCursor", false).AddComponent<Image>();
+		inventory.m_moveItemImage = Child(go, "MoveItem", false).AddComponent<Image>();
+		Serialized(inventory, "moveRect", inventory.m_moveItemImage.gameObject.AddComponent<RectTransform>());
+		inventory.m_overlaysParent = Child(go, "Overlays", true);
+		inventory.m_headModelParent = Child(go, "HeadModels", true);
+		inventory.m_exchangeImage = Child(go, "Exchange", true).AddComponent<Image>();
+		inventory.m_examineImage = Child(go, "Examine", true).AddComponent<Image>();
+		inventory.m_useImage = Child(go, "Use", true).AddComponent<Image>();
+		foreach (string name in new[] { "consoleDropButton", "consoleUnstackButton", "consoleClipButton", "consoleCancelButton" })
+			Serialized(inventory, name, Child(go, name, false));
+		// The use button (shown on a usable item): Y released uses the highlighted item.
+		GameObject use = Child(go, "consoleUseButton", false);
+		UnityEventTools.AddPersistentListener(use.AddComponent<Button>().onClick, inventory.ConsoleUseItem);
+		HUD_ControllerButtonToUIButton pad = use.AddComponent<HUD_ControllerButtonToUIButton>();
+		Serialized(pad, "consoleButtonActions", new[] { InputManager.InputAction.ButtonY });
+		Serialized(pad, "executeOnButtonUp", true);
+		Serialized(inventory, "consoleUseButton", use);
+	}
+
+	static InventoryItemData InventoryItem(GameObject prefabs, IdGfxEnCuad.Val picture)
+	{
+		GameObject item = Child(prefabs, picture.ToString(), true);
+		item.AddComponent<RectTransform>();
+		item.AddComponent<Image>();
+		InventoryItemData data = item.AddComponent<InventoryItemData>();
+		data.m_IdVal = picture;
+		return data;
+	}
+}

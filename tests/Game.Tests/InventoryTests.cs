@@ -1,0 +1,26 @@
+using Xunit;
+
+public class InventoryTests
+{
+	// The commando walks past the soldier's post and is shot (his life of 800 drops). Then with a
+	// pad: the bumper selects him, Select closes the help, the D-pad pushed up (JOYSTICK_Axis_5 and
+	// _6) opens his inventory on its first cell, the can of food he carries, whose use button shows
+	// as he is wounded; Y (XBOX_RB_Button) eats it: his life rises by the can's 50 and the can is gone.
+	[Fact]
+	public void TheCommandoOpensHisInventoryWithThePadAndEatsTheCanHeCarries()
+	{
+		string log = HostRun.Run(1660, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 1652 545\n"
+			+ "1050 mouse 1652 545 left\n1510 pad Vertical_Joy-\n1540 pad BUTTON7\n1580 pad BUTTON16\n"
+			+ "1610 pad JOYSTICK_Axis_5+\n1610 pad JOYSTICK_Axis_6-\n1630 show ConsoleHUD(Clone)/Inventory/Left\n1640 show COMANDO\n"
+			+ "1645 show ConsoleHUD(Clone)/Inventory/consoleUseButton\n1650 pad XBOX_RB_Button\n1660 show COMANDO\n"
+			+ "1660 show ConsoleHUD(Clone)/Inventory/consoleUseButton\n");
+		int open = log.IndexOf("[SHOW] ConsoleHUD(Clone)/Inventory/Left shown");
+		var life = System.Text.RegularExpressions.Regex.Matches(log, @"\[SHOW\] COMANDO at 1310 1003 0 life (\d+)");
+		Assert.True(open > 0 && life.Count == 2 && life[0].Index > open);
+		Assert.True(int.Parse(life[0].Groups[1].Value) < 800);
+		Assert.Equal(int.Parse(life[0].Groups[1].Value) + 50, int.Parse(life[1].Groups[1].Value));
+		int use = log.IndexOf("[SHOW] ConsoleHUD(Clone)/Inventory/consoleUseButton shown");
+		Assert.True(use > 0 && log.IndexOf("[SHOW] ConsoleHUD(Clone)/Inventory/consoleUseButton hidden", use) > use);
+		Assert.DoesNotContain("Exception", log);
+	}
+}
