@@ -1,7 +1,8 @@
 // The start's part of the HUD prefab for the inventory (HUD_Inventory): its panels, each with the
 // holder of its grid's tiles and of its items (hidden till the panel opens); the tile and the items'
 // prefabs (an item a picture of the grid, blank); the console's cursor and the buttons the pad
-// presses (use: Y); and the HUD's faces (GameHudFaces), which the inventory's faces animate through.
+// presses (use: Y); the HUD's faces (GameHudFaces), which the inventory's faces animate through; and
+// the binoculars' panel (BinocularsUI).
 using UnityEditor.Events;
 using TMPro;
 using UnityEngine;
@@ -33,7 +34,8 @@ public static partial class Program
 		tile.AddComponent<Image>();
 		tile.AddComponent<InventoryTile>();
 		inventory.m_inventoryTilePrefab = tile;
-		inventory.m_inventoryItemData = new[] { InventoryItem(prefabs, IdGfxEnCuad.Val.INV_LATA_COMIDA), InventoryItem(prefabs, IdGfxEnCuad.Val.INV_CUCHILLO) };
+		inventory.m_inventoryItemData = new[] { InventoryItem(prefabs, IdGfxEnCuad.Val.INV_LATA_COMIDA), InventoryItem(prefabs, IdGfxEnCuad.Val.INV_CUCHILLO),
+			InventoryItem(prefabs, IdGfxEnCuad.Val.INV_PRISMATICOS) };
 
 		inventory.m_consoleCursorObject = Child(go, "ConsoleCursor", false).AddComponent<Image>();
 		inventory.m_moveItemImage = Child(go, "MoveItem", false).AddComponent<Image>();
@@ -62,5 +64,21 @@ public static partial class Program
 		InventoryItemData data = item.AddComponent<InventoryItemData>();
 		data.m_IdVal = picture;
 		return data;
+	}
+
+	// The binoculars' panel: its display (hidden; its canvas group fades it) with the looked-at
+	// soldier's rank, weapon and patrol and his health bar.
+	static void BinocularsPanel(HudComponents components)
+	{
+		GameObject go = Child(components.gameObject, "Binoculars", true);
+		GameObject display = Child(go, "Display", false);
+		display.AddComponent<CanvasGroup>();
+		BinocularsUI binoculars = go.AddComponent<BinocularsUI>();
+		binoculars.m_display = display;
+		binoculars.m_canvasList = new Canvas[0];
+		binoculars.m_rank = Child(display, "Rank", true).AddComponent<TextMeshProUGUI>();
+		binoculars.m_weapon = Child(display, "Weapon", true).AddComponent<TextMeshProUGUI>();
+		binoculars.m_patrol = Child(display, "Patrol", true).AddComponent<TextMeshProUGUI>();
+		binoculars.m_healthBar = Child(display, "Health", true).AddComponent<RectTransform>();
 	}
 }

@@ -22,6 +22,7 @@ public static partial class Program
 		Serialized(hudInventory, "itemTitle", Child(inventory, "ItemTitle", true).AddComponent<Text>());
 		Serialized(hudInventory, "itemInfo", Child(inventory, "ItemInfo", true).AddComponent<TextMeshProUGUI>());
 		InventoryPanels(hudInventory);
+		BinocularsPanel(components);
 
 		GameObject hud = Object.Instantiate(components.gameObject, components.transform.parent);
 		hud.name = "ConsoleHUD";

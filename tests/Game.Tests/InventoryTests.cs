@@ -23,4 +23,19 @@ public class InventoryTests
 		Assert.True(use > 0 && log.IndexOf("[SHOW] ConsoleHUD(Clone)/Inventory/consoleUseButton hidden", use) > use);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// The commando carries binoculars: their key (F) and a click on the soldier at his post (screen
+	// 1189 545) and he looks through them, the HUD's binoculars panel showing the soldier; a right
+	// click puts them away and the panel fades out.
+	[Fact]
+	public void TheCommandoLooksAtTheSoldierThroughHisBinocularsAndPutsThemAway()
+	{
+		string log = HostRun.Run(1300, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 key F\n1060 mouse 1189 545\n"
+			+ "1070 mouse 1189 545 left\n1060 show HUD(Clone)/Binoculars/Display\n1200 show HUD(Clone)/Binoculars/Display\n"
+			+ "1210 mouse 1189 545 right\n1300 show HUD(Clone)/Binoculars/Display\n");
+		int hidden = log.IndexOf("[SHOW] HUD(Clone)/Binoculars/Display hidden");
+		int shown = log.IndexOf("[SHOW] HUD(Clone)/Binoculars/Display shown");
+		Assert.True(hidden > 0 && shown > hidden && log.IndexOf("[SHOW] HUD(Clone)/Binoculars/Display hidden", shown) > shown);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
