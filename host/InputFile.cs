@@ -41,11 +41,16 @@ public static partial class Program
 			}
 		actions.Sort((a, b) => a.frame != b.frame ? a.frame - b.frame : a.order - b.order);
 		int next = 0;
-		for (int frame = 1; frame <= frames; frame++)
+		// Application.Quit ends the start as it ends the program, after that frame.
+		bool quit = false;
+		Application.quitting += () => quit = true;
+		for (int frame = 1; frame <= frames && !quit; frame++)
 		{
 			for (; next < actions.Count && actions[next].frame <= frame; next++)
 				actions[next].action();
 			EngineLoop.RunFrames(1);
+			if (quit)
+				Debug.Log("[START] The game quit at frame " + frame);
 		}
 		EngineLoop.Quit();
 	}
@@ -55,11 +60,34 @@ public static partial class Program
 		int root = token.IndexOf('/');
 		if (root > 0)
 		{
-			GameObject shown = GameObject.Find(token.Substring(0, root)).transform.Find(token.Substring(root + 1)).gameObject;
-			Debug.Log("[SHOW] " + token + (shown.activeInHierarchy ? " shown" : " hidden"));
+			// Hidden also where the object is not loaded; a shown text says what it reads.
+			Transform shown = GameObject.Find(token.Substring(0, root))?.transform.Find(token.Substring(root + 1));
+			string text = shown == null ? null : shown.GetComponent<UnityEngine.UI.Text>()?.text ?? shown.GetComponent<TMPro.TMP_Text>()?.text;
+			UnityEngine.UI.Slider slider = shown != null ? shown.GetComponent<UnityEngine.UI.Slider>() : null;
+			Debug.Log("[SHOW] " + token + (shown != null && shown.gameObject.activeInHierarchy ? " shown" + (text != null ? " \"" + text.Replace("\n", "|") + "\"" : "")
+				+ (slider != null ? " at " + slider.value : "") : " hidden"));
 			return;
 		}
-		CBicho bicho = Globals.g_pMundo.GetBichoPorToken(token);
+		if (token == "VISOR")
+		{
+			// The view the player looks through: the map point at its top left corner (its scroll).
+			TVector2 offset = default(TVector2);
+			Globals.g_pJuego.GetGestorVentanasVisor().GetpVisorMundoSeleccionado().GetOffset(ref offset);
+			Debug.Log("[SHOW] VISOR at " + (int)offset.x + " " + (int)offset.y);
+			return;
+		}
+		// What the player hears: the listener's volume.
+		if (token == "AudioListener")
+		{
+			Debug.Log("[SHOW] AudioListener volume " + AudioListener.volume);
+			return;
+		}
+		CBicho bicho = Globals.g_pMundo?.GetBichoPorToken(token);
+		if (bicho == null)
+		{
+			Debug.Log("[SHOW] " + token + ": no character has it");
+			return;
+		}
 		TVector3 pos = bicho.GetPos();
 		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual()
 			+ (bicho.EstaAtontado() ? " stunned" : "") + (bicho.EstaAmordazado() ? " gagged" : ""));
@@ -72,13 +100,18 @@ public static partial class Program
 		switch (device)
 		{
 			case "key":
+				// Held for a number of frames (one if not given).
 				KeyCode key = Enum.Parse<KeyCode>(a[0], true);
 				actions.Add((frame, 1, () => Input.SetKey(key, true)));
-				actions.Add((frame + 1, 0, () => Input.SetKey(key, false)));
+				actions.Add((frame + (a.Length > 1 ? int.Parse(a[1]) : 1), 0, () => Input.SetKey(key, false)));
 				break;
 			case "click":
-				actions.Add((frame, 1, () => { EventSystem.pointerOver = GameObject.Find(what); Input.SetMouseButton(0, true); }));
-				actions.Add((frame + 1, 0, () => Input.SetMouseButton(0, false)));
+			case "rightclick":
+				// The pointer rests on the object from the frame before, as a player's does before the press.
+				int uiButton = device == "rightclick" ? 1 : 0;
+				actions.Add((frame - 1, 1, () => EventSystem.pointerOver = GameObject.Find(what)));
+				actions.Add((frame, 1, () => { EventSystem.pointerOver = GameObject.Find(what); Input.SetMouseButton(uiButton, true); }));
+				actions.Add((frame + 1, 0, () => Input.SetMouseButton(uiButton, false)));
 				break;
 			case "mouse":
 				var at = new Vector3(float.Parse(a[0]), float.Parse(a[1]), 0f);
@@ -116,7 +149,7 @@ public static partial class Program
 				break;
 			case "show":
 				// What the player sees of a character of the world (its token): where it stands, its
-				// life, whether it lies stunned or gagged; or of a scene object (its path): whether it is shown.
+				// life, whether it lies stunned or gagged; or of a scene object (its path): whether it is shown, and its text.
 				actions.Add((frame, 1, () => Show(what)));
 				break;
 			default:
