@@ -20,7 +20,7 @@ public static partial class Program
         // The scene's camera, event system and input manager (the first scene's went with it).
         SceneCamera();
         SceneEventSystem();
-        new GameObject("InputManager").AddComponent<InputManager>();
+        SceneInputManager();
 
         // The level prefab that OriginalGame.LoadAssets loads: a placeholder holding its LevelData.
         GameObject level = new GameObject(dir + "_" + mission + ".level");
@@ -49,6 +49,7 @@ public static partial class Program
         mapCamera.m_forgroundCamera = Child(camera, "ForegroundCamera", true).AddComponent<Camera>();
         mapCamera.m_depthCamera = Child(camera, "DepthCamera", true).AddComponent<Camera>();
         mapCamera.m_shadowRenderTextureCamera = Child(camera, "ShadowTextureCamera", true).AddComponent<Camera>();
+        ViewScene(mapCamera);
         camera.SetActive(true);
 
         // The HUD prefab (an asset: kept under an inactive holder): its root, tooltip and the
@@ -95,7 +96,7 @@ public static partial class Program
         manager.m_missionFailedMenu = Child(ui, "MissionFailed", false);
         manager.m_missionInfoMenu = Child(ui, "MissionInfo", false);
         manager.m_scoreMenu = Child(ui, "Score", false);
-        manager.m_notebook = Child(ui, "Notebook", false);
+        manager.m_notebook = Child(ui, "Notebook", true);
         manager.m_bonusBook = Child(ui, "BonusBook", false);
         manager.m_breadcrumb = Child(ui, "Breadcrumb", false);
         EndScene(manager);
@@ -104,13 +105,14 @@ public static partial class Program
         PadScene(manager, components);
         AfterScene(manager, components);
         HudScene(components);
+        HintScene(data, manager);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their
         // art blank placeholders; the map manager with a constructor for each view (its
         // background, foreground, masks and shadow masks). The manager's Start starts the game.
         GameObject maps = new GameObject("MapData");
-        MapEntry entry = maps.AddComponent<MapEntry>();
+        MapEntry entry = Child(maps, mission, true).AddComponent<MapEntry>();
         entry.m_Directory = dir;
         entry.m_missionBaseName = mission;
         entry.m_Allies = new string[0];
