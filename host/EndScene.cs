@@ -45,31 +45,33 @@ public static partial class Program
         scoring.timesLoaded = Child(scoring.infoPanels[2], "Loaded", true).AddComponent<TextMeshProUGUI>();
     }
 
-    // Mission failed's pages: the main one (Restart, Load game, Main menu) and the load page (a slot
-    // for each save, as the main menu's load menu lists them, the delete confirmation, and Back).
+    // Mission failed's pages: the main one (Restart, Load game, Main menu, in a column for the keys and
+    // the pad) and the load page. The failed menu opens only these two and the load page's Back (and
+    // Escape, MissionFailedLoadGameMenu) returns to the main one, so the load page is one list: the
+    // latest saves (all, newest first) as the main menu's Load Game opens them, listed again each time
+    // the page shows (LoadSaveMenu.OnEnable); its slots in a column, each slot's Delete to its right,
+    // the delete question, Back below; the first slot its default selection.
     static void FailedPages(MissionFailedMenu menu)
     {
         Transform t = menu.m_mainMenu.transform;
-        Button restart = MenuButton(t, "Restart", menu.OnRestartPressed);
-        MenuButton(t, "LoadGame", menu.OnLoadGamePressed);
-        MenuButton(t, "MainMenu", menu.OnMainMenuPressed);
-        menu.m_mainMenu.gameObject.AddComponent<NavigationScreen>().m_defaultSelection = restart.gameObject;
+        Button[] buttons = { MenuButton(t, "Restart", menu.OnRestartPressed), MenuButton(t, "LoadGame", menu.OnLoadGamePressed), MenuButton(t, "MainMenu", menu.OnMainMenuPressed) };
+        for (int i = 0; i < buttons.Length; i++)
+            buttons[i].transform.localPosition = new Vector3(0, -60 * i, 0);
+        menu.m_mainMenu.gameObject.AddComponent<NavigationScreen>().m_defaultSelection = buttons[0].gameObject;
 
         t = menu.m_loadGameMenu.transform;
         LoadSaveMenu load = t.gameObject.AddComponent<LoadSaveMenu>();
         load.m_slotAction = LoadSaveMenu.SlotAction.Load;
-        foreach (LoadSaveSlot.SlotType type in System.Enum.GetValues(typeof(LoadSaveSlot.SlotType)))
-            for (int i = 0; i < 3; i++)
-                SaveSlot(t, load, type, i);
-        GameObject delete = MenuChild(t, "DeleteGame");
-        delete.SetActive(false);
-        load.m_DeleteMenu = delete.AddComponent<RectTransform>();
-        delete.AddComponent<CanvasGroup>().ignoreParentGroups = true;
-        MenuButton(delete.transform, "Yes", load.ConfirmDelete);
-        MenuNav(delete.GetComponent<CanvasGroup>(), MenuButton(delete.transform, "No", load.CloseDeleteMenu));
-        NavigationScreen nav = t.gameObject.AddComponent<NavigationScreen>();
-        nav.m_defaultSelection = t.GetChild(0).gameObject;
-        nav.m_backButton = MenuButton(t, "Back", menu.OnBackPressed).gameObject;
+        for (int i = 0; i < 3; i++)
+            SaveSlot(t, load, LoadSaveSlot.SlotType.Latest, i);
+        // The list's active slot as the scene sets it (LoadSaveMenu.Start expands it): the first, which
+        // OnLoadGamePressed selects before the page shows, so that its select event is not sent.
+        load.m_activeSlot = t.GetChild(0).GetComponent<LoadSaveSlot>();
+        DeleteQuestion(load);
+        Button back = MenuButton(t, "Back", menu.OnBackPressed);
+        back.transform.localPosition = new Vector3(0, -180, 0);
+        MenuNav(menu.m_loadGameMenu, back);
+        menu.m_loadGameMenu.GetComponent<NavigationScreen>().m_defaultSelection = t.GetChild(0).gameObject;
         t.gameObject.AddComponent<MissionFailedLoadGameMenu>().m_mainMenu = menu;
     }
 }

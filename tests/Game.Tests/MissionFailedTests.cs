@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class MissionFailedTests
@@ -14,30 +15,51 @@ public class MissionFailedTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
-	// Mission failed's buttons from a failed TU01 (the walk above): Restart puts the commando and
-	// the soldier back at the start; Main menu returns to it and New Game starts TU01 again; Load
-	// game lists the pause-menu save made before the walk and loads it.
+	// Mission failed's Restart and Main menu from a failed TU01 (the walk above): Restart puts the
+	// commando and the soldier back at the start; Main menu returns to it and New Game starts TU01 again.
 	[Fact]
-	public void MissionFailedsButtonsRestartReturnToTheMainMenuAndLoadASave()
+	public void MissionFailedsRestartAndMainMenuButtons()
 	{
-		const string walk = "1010 key Alpha1\n1040 mouse 1652 545\n1050 mouse 1652 545 left\n";
-		string log = HostRun.Run(3200, "330 click FEManager/MainMenu/NewGame\n" + walk
+		string log = HostRun.Run(3200, "330 click FEManager/MainMenu/NewGame\n" + Walk
 			+ "3120 click GameUIManager/MissionFailed/Main/Restart\n3200 show COMANDO\n3200 show SOLDADO\n");
 		Assert.Contains("[GAME] Restart game", log);
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800\n[SHOW] SOLDADO at 1100 1000 0 life 100", log);
 
-		log = HostRun.Run(3300, "330 click FEManager/MainMenu/NewGame\n" + walk
+		log = HostRun.Run(3300, "330 click FEManager/MainMenu/NewGame\n" + Walk
 			+ "3120 click GameUIManager/MissionFailed/Main/MainMenu\n3200 click FEManager/MainMenu/NewGame\n3300 show COMANDO\n");
 		int menu = log.IndexOf("[FEMANAGER] Enable new menu --> MainMenu", log.IndexOf("[GAME] Quit game"));
 		Assert.True(menu > 0 && log.IndexOf("MapManager.Start(): BaseName=TU01", menu) > menu);
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", log);
+	}
 
-		log = HostRun.Run(3200, "330 click FEManager/MainMenu/NewGame\n900 key Escape\n920 click GameUIManager/PauseMenu/MainMenu/SaveGame\n"
-			+ "940 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n990 click GameUIManager/PauseMenu/SaveGameMenu/Back\n"
-			+ "1000 click GameUIManager/PauseMenu/MainMenu/Continue\n" + walk
-			+ "3120 click GameUIManager/MissionFailed/Main/LoadGame\n3140 click GameUIManager/MissionFailed/LoadGame/Normal0\n3200 show COMANDO\n");
-		Assert.Contains("MapManager.Start(): Load=P0000019.SAV", log);
-		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", log.Substring(log.IndexOf("[LOADSAVESLOT] Load slot --> 0")));
+	const string Walk = "1010 key Alpha1\n1040 mouse 1652 545\n1050 mouse 1652 545 left\n";
+
+	// A quick save, and a pause-menu save followed at once by Back (before its slot's 0.5 s refresh);
+	// TU01 failed, the keys open Load game: one list, the latest saves, lists both. They delete the
+	// second (Down, Right, Return, Left, Return); Escape and Load game again list only the other,
+	// which Down, Up and Return load.
+	[Fact]
+	public void MissionFailedsLoadPageListsTheSavesDeletesOneWithTheKeysAndLoadsTheOther()
+	{
+		string log = HostRun.Run(3265, "330 click FEManager/MainMenu/NewGame\n500 key LeftControl\n500 key S\n900 key Escape\n"
+			+ "920 click GameUIManager/PauseMenu/MainMenu/SaveGame\n940 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n"
+			+ "945 click GameUIManager/PauseMenu/SaveGameMenu/Back\n1000 click GameUIManager/PauseMenu/MainMenu/Continue\n" + Walk
+			+ "3120 key DownArrow\n3125 key Return\n3135 key DownArrow\n3140 key RightArrow\n3145 key Return\n3155 key LeftArrow\n"
+			+ "3160 key Return\n3170 key Escape\n3180 key DownArrow\n3185 key Return\n3195 key DownArrow\n3200 key UpArrow\n"
+			+ "3205 key Return\n3265 show COMANDO\n");
+		string failed = log.Substring(log.IndexOf("ActivateMissionFailedMenu"));
+		Assert.Contains("Selected Restart\n[EVENTSYSTEM] Selected LoadGame\n[EVENTSYSTEM] Selected Latest0\n", failed);
+		Match deleted = Regex.Match(failed, @"Selected Latest1\n.*Selected Delete\n.*Selected No\n.*Selected Yes\n.*Delete slot --> 1  - File: (\S+)");
+		Assert.True(deleted.Success);
+		Assert.Contains("(Latest) - P0000019.SAV", failed.Substring(0, deleted.Index));
+		Assert.Contains("(Latest) - QS0000.SAV", failed.Substring(0, deleted.Index));
+		string after = failed.Substring(deleted.Index + deleted.Length);
+		Assert.DoesNotContain("- " + deleted.Groups[1].Value, after);
+		string other = deleted.Groups[1].Value == "QS0000.SAV" ? "P0000019.SAV" : "QS0000.SAV";
+		Assert.Contains("Selected Restart\n[EVENTSYSTEM] Selected LoadGame\n[EVENTSYSTEM] Selected Latest0\n[LOAD SAVE MENU]", after);
+		Assert.Contains("Latest0 Populate slot --> 0 (Latest) - " + other, after);
+		Assert.Contains("MapManager.Start(): Load=" + other, after);
+		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", after.Substring(after.IndexOf("[LOADSAVESLOT] Load slot --> 0")));
 		Assert.DoesNotContain("Exception", log);
 	}
 }
