@@ -3,7 +3,7 @@
 # binary files written here: the mission's two-sector map and the graphics libraries.
 # Pack (CGestorPack.InitUnityPackFile, little-endian): int32 count, count x (char[64] name,
 # int32 size, int32 offset), then the data. Run: python3 data/pack.py
-import os, struct
+import math, os, struct
 
 root = os.path.dirname(os.path.abspath(__file__))
 files = {}
@@ -28,6 +28,34 @@ sec += struct.pack('<3I5f4I6f4I', 4, 0, 0x1 | 0x4, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0,
 sec += struct.pack('<3I5f4I6f4I', 4, 0, 0x1 | 0x4, 0, 0, 0, 0, 0, 0, 0, 0, 0, WEST, 0, 0, SIZE, SIZE, 0, 4, 5, 6, 7)
 for mission in ('TU01', 'MI02', 'MI03'):
     files['DATA\\MISIONES\\' + mission + '\\ESC0.SEC'] = sec
+
+# MI03's scenario ESC0 is a 2D exterior: its scenario file (CEscenarioVisualLoader, version 0):
+# uint version, cameras, volumes, links, bitmap masks, polygon masks; int offsets of cameras,
+# volumes, links, backgrounds, bitmaps, polygons, volume data; per camera (the zenith one first)
+# float pivot x, y, turn, incline, uint links, int links' offset and size, background's offset and
+# size, masks' offset and size, polygons' offset and size; then the one background header (uint
+# width, height, palettes, data length) the cameras share. No volumes, links or masks.
+CAMS, B = [(0, 90)] + [(90 * i, 40) for i in range(4)], 2048
+fondos = 4 + 5 * 4 + 7 * 4 + 52 * len(CAMS)
+esc = struct.pack('<6I', 0, len(CAMS), 0, 0, 0, 0) + struct.pack('<7i', 52, fondos, fondos, fondos, fondos + 16, fondos + 16, fondos + 16)
+# A camera's pivot puts the map in its background (CTransformacionMundo: map x = cos(turn) x + sin(turn) y
+# + pivot x, map y = sin(turn) sin(incline) x - cos(turn) sin(incline) y + pivot y).
+def pivot(g, i):
+    g, i = math.radians(g), math.radians(i)
+    corners = [(x, y) for x in (0, SIZE) for y in (0, SIZE)]
+    return (-min(math.cos(g) * x + math.sin(g) * y for x, y in corners),
+            -min(math.sin(g) * math.sin(i) * x - math.cos(g) * math.sin(i) * y for x, y in corners))
+esc += b''.join(struct.pack('<4fI8i', *pivot(g, i), g, i, 0, 0, 0, 0, 16, 0, 0, 0, 0) for g, i in CAMS)
+esc += struct.pack('<4I', B, B, 0, 0)
+# Its dynamic-load file, the background's blocks (CGestorCargaDin_Fichero_Thread.InitEscenarioCargaDin,
+# version 65536): the id EDCF, version, scenes (1); the scene's char[32] name and offset; the
+# palettes (256 + 32 + 32 bytes); at the offset uint views (5), zooms (1), a bitmap's offset for
+# each view; the one blank bitmap the views share: uint zoom, width, height, blocks, and a ushort
+# block index for each 64-pixel block.
+y64 = struct.pack('<3I', 0x45444346, 65536, 1) + b'ESC0'.ljust(32, b'\0') + struct.pack('<I', 368) + bytes(320)
+y64 += struct.pack('<2I', len(CAMS), 1) + struct.pack('<I', 368 + 8 + 4 * len(CAMS)) * len(CAMS)
+y64 += struct.pack('<4I', 0, B, B, (B // 64) ** 2) + bytes(2 * (B // 64) ** 2)
+files['DATA\\MISIONES\\MI03\\ESC0.ESC'], files['DATA\\MISIONES\\MI03\\ESC0.Y64'] = esc, y64
 
 # Graphics libraries (CGraphicsResourceLoader.Init / GetBitmapInfo): uint id, version (100),
 # bitmaps, palettes, bitmap entry size (64), palette entry size (44); per bitmap char[32] name,

@@ -73,7 +73,9 @@ public static partial class Program
 			// The view the player looks through: the map point at its top left corner (its scroll).
 			TVector2 offset = default(TVector2);
 			Globals.g_pJuego.GetGestorVentanasVisor().GetpVisorMundoSeleccionado().GetOffset(ref offset);
-			Debug.Log("[SHOW] VISOR at " + (int)offset.x + " " + (int)offset.y);
+			TVector3 centre = default(TVector3);
+			Globals.g_pJuego.GetGestorVentanasVisor().GetpVisorMundoSeleccionado().GetVisorMundo().GetCentroEnMundo(ref centre);
+			Debug.Log("[SHOW] VISOR at " + (int)offset.x + " " + (int)offset.y + " centre " + Mathf.RoundToInt(centre.x) + " " + Mathf.RoundToInt(centre.y));
 			return;
 		}
 		// What the player hears: the listener's volume.

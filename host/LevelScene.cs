@@ -115,6 +115,7 @@ public static partial class Program
         MapEntry entry = Child(maps, mission, true).AddComponent<MapEntry>();
         entry.m_Directory = dir;
         entry.m_missionBaseName = mission;
+        entry.m_y64Name = "ESC0.Y64";
         entry.m_Allies = new string[0];
         entry.m_bonusBookAssetRef = new AssetReference();
         entry.m_changeBlocks = new MapEntry.ChangeBlock[0];

@@ -6,15 +6,16 @@ using Xunit;
 // whose opening briefing shows its subtitle line; there the sapper already stands in the zone: the
 // notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
 // into the zone: MI02's score screen shows its figures; Escape skips its medals, and again closes it
-// into mission complete.
+// into mission complete; Escape continues into MI03, a 2D exterior, whose view Alt+Right turns.
 public class CampaignTests
 {
-	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2350,
+	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2540,
 		"330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n"
 		+ "1410 key Escape\n1470 show GameUIManager/Subtitle\n1500 show COMANDO\n1880 show GameUIManager/MissionInfo/Message\n"
 		+ "1890 click GameUIManager/MissionInfo/Continue\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
 		+ "1960 mouse 200 540 left\n2280 show COMANDO\n2290 show GameUIManager/Score\n2300 key Escape\n"
-		+ "2320 show GameUIManager/Score/InfoPanel0/Time\n2320 show GameUIManager/Score/InfoPanel2/Loaded\n2330 key Escape\n2350 show GameUIManager/Score\n"));
+		+ "2320 show GameUIManager/Score/InfoPanel0/Time\n2320 show GameUIManager/Score/InfoPanel2/Loaded\n2330 key Escape\n2350 show GameUIManager/Score\n"
+		+ "2360 key Escape\n2500 show VISOR\n2510 key LeftAlt 5\n2511 key RightArrow\n2540 show VISOR\n"));
 
 	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
@@ -79,5 +80,14 @@ public class CampaignTests
 		int figures = After("[SHOW] GameUIManager/Score/InfoPanel2/Loaded shown \"0\"", After("[SHOW] GameUIManager/Score/InfoPanel0/Time shown \"00:00:10\"", score));
 		After("[SHOW] GameUIManager/Score hidden", After("TriggerAchievement --> MI02", After("[MISSIONCOMPLETEMENU] UpdateStateInitialise", figures)));
 		Assert.DoesNotContain("Exception", s_log.Value);
+	}
+
+	// The view turns as the game's view does, about the map point at the screen's centre (its own
+	// pivot keeps it in the turned background).
+	[Fact]
+	public void TheExteriorsViewTurnsAboutTheScreensCentre()
+	{
+		int turned = After("[SHOW] VISOR at 569 399 centre 999 999", After("[SHOW] VISOR at 567 399 centre 999 1000", After("MapManager.Start(): BaseName=MI03 Dir=MI03", 0)));
+		Assert.DoesNotContain("Exception", s_log.Value.Substring(0, turned));
 	}
 }
