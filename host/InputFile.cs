@@ -78,6 +78,13 @@ public static partial class Program
 			Debug.Log("[SHOW] VISOR at " + (int)offset.x + " " + (int)offset.y + " centre " + Mathf.RoundToInt(centre.x) + " " + Mathf.RoundToInt(centre.y));
 			return;
 		}
+		// The minimap's box of what the screen shows: its corners on the map.
+		if (token == "MINIMAP")
+		{
+			RectTransform box = MiniMap.Instance.boxSelect.rectTransform;
+			Debug.Log("[SHOW] MINIMAP box " + box.offsetMin.x.ToString("F1") + " " + box.offsetMin.y.ToString("F1") + " " + box.offsetMax.x.ToString("F1") + " " + box.offsetMax.y.ToString("F1"));
+			return;
+		}
 		// What the player hears: the listener's volume.
 		if (token == "AudioListener")
 		{

@@ -106,6 +106,7 @@ public static partial class Program
         AfterScene(manager, components);
         HudScene(components);
         HintScene(data, manager);
+        MiniMapScene(data, mission);
         ui.SetActive(true);
 
         // The map list with the chosen map and its four views (one for each quarter turn), their
@@ -131,7 +132,7 @@ public static partial class Program
                 m_TextureLabelReference = new AssetLabelReference { labelString = level.name + ".background" + i },
                 m_MaskLabelReference = new AssetLabelReference { labelString = level.name + ".masks" + i },
                 m_maskLookupReference = new AssetReference(),
-                m_bitmapSizes = new Vector2Int(1024, 1024), m_tileSizes = Vector2Int.one, m_giro = 90 * i };
+                m_bitmapSizes = new Vector2Int(2048, 2048), m_tileSizes = Vector2Int.one, m_giro = 90 * i };
             entry.m_shadowTextures[i] = new AssetReference();
             entry.m_lightingPrefabs[i] = new AssetReference();
             GameObject view = Child(mapManager, "View" + i, true);

@@ -6,20 +6,22 @@ using Xunit;
 // whose opening briefing shows its subtitle line; there the sapper already stands in the zone: the
 // notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
 // into the zone: MI02's score screen shows its figures; Escape skips its medals, and again closes it
-// into mission complete; Escape continues into MI03, a 2D exterior, whose view Alt+Right turns.
+// into mission complete; Escape continues into TU02, a 2D exterior: its minimap's box follows the
+// view as it scrolls, and Alt+Right turns the view.
 public class CampaignTests
 {
-	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2540,
+	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2520,
 		"330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n"
 		+ "1410 key Escape\n1470 show GameUIManager/Subtitle\n1500 show COMANDO\n1880 show GameUIManager/MissionInfo/Message\n"
 		+ "1890 click GameUIManager/MissionInfo/Continue\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
 		+ "1960 mouse 200 540 left\n2280 show COMANDO\n2290 show GameUIManager/Score\n2300 key Escape\n"
 		+ "2320 show GameUIManager/Score/InfoPanel0/Time\n2320 show GameUIManager/Score/InfoPanel2/Loaded\n2330 key Escape\n2350 show GameUIManager/Score\n"
-		+ "2360 key Escape\n2500 show VISOR\n2510 key LeftAlt 5\n2511 key RightArrow\n2540 show VISOR\n"));
+		+ "2360 key Escape\n2400 show VISOR\n2400 show MINIMAP\n2410 key RightArrow 60\n2480 show VISOR\n2480 show MINIMAP\n2490 key LeftAlt 5\n"
+		+ "2491 key RightArrow\n2520 show VISOR\n"));
 
 	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
-	// menu); the locked slot MI03 refuses, the slot MI02 starts it.
+	// menu); the locked slot TU02 refuses, the slot MI02 starts it.
 	static readonly Lazy<string> s_selector = new Lazy<string>(() =>
 	{
 		string persistent = HostRun.NewPersistentFolder();
@@ -82,12 +84,15 @@ public class CampaignTests
 		Assert.DoesNotContain("Exception", s_log.Value);
 	}
 
-	// The view turns as the game's view does, about the map point at the screen's centre (its own
-	// pivot keeps it in the turned background).
+	// In an exterior the minimap's box follows the view as it scrolls (the view's centre 999 1000 ->
+	// 999 1340: the box one tenth of the minimap up), and the view turns about the map point at the
+	// screen's centre.
 	[Fact]
-	public void TheExteriorsViewTurnsAboutTheScreensCentre()
+	public void TheExteriorsMinimapBoxFollowsTheViewWhichTurnsAboutTheScreensCentre()
 	{
-		int turned = After("[SHOW] VISOR at 569 399 centre 999 999", After("[SHOW] VISOR at 567 399 centre 999 1000", After("MapManager.Start(): BaseName=MI03 Dir=MI03", 0)));
+		int start = After("[SHOW] MINIMAP box -9.3 -11.4 13.2 15.0", After("[SHOW] VISOR at 567 399 centre 999 1000", After("MapManager.Start(): BaseName=TU02 Dir=TU02", 0)));
+		int scrolled = After("[SHOW] MINIMAP box -9.3 -10.4 13.2 16.1", After("[SHOW] VISOR at 908 399 centre 999 1340", start));
+		int turned = After("[SHOW] VISOR at 569 619 centre 999 1341", scrolled);
 		Assert.DoesNotContain("Exception", s_log.Value.Substring(0, turned));
 	}
 }
