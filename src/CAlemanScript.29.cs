@@ -702,7 +702,7 @@ public partial class CAlemanScript : CCompor
 		{
 			// Reading the event of interest passes true, which may consume it.
 			CASSentidos.TEvento tEvento = m_pSentidos.GetEventoInteres(true).Evento;
-			if ((tEvento == CASSentidos.TEvento.EV_VEB_GRUPO_ALIADO) || (tEvento == CASSentidos.TEvento.EV_VEB_ALIADO) || (tEvento == CASSentidos.TEvento.EV_VED_ALIADO) || (tEvento == CASSentidos.TEvento.EV_COL_ALIADO) || (tEvento == CASSentidos.TEvento.EV_VEB_HAB_ALIADO))
+			if ((tEvento == Globals.g_tEvAlemanVeAliadoARango) || (tEvento == Globals.g_tEvAlemanVeAliadoMuerto) || (tEvento == Globals.g_tEvAlemanVeAliadoChillandoMuerto) || (tEvento == Globals.g_tEvAlemanVeAliadoGruñendoMuerto) || (tEvento == Globals.g_tEvAlemanVeAliadoCayendoMuerto) || (tEvento == Globals.g_tEvAlemanVeAliadoHaciendoNada))
 			{
 				Globals.g_pMundo.GetIntendencia().EVI_AlemanHaVistoUnAliado();
 			}

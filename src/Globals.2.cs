@@ -17,6 +17,19 @@ public static class Globals
 	{
 		DINAMICOS = 197,
 	}
+	/// <summary>
+	/// The events of interest on which a German counts as having seen an ally
+	/// (CAlemanScript.NotificaAIntendenciaSiAliadoVisto, the score's times detected). No file raises
+	/// events under these names: ARango is an ally in sight (CASSentidos.Veo_BichoAliado), HaciendoNada
+	/// one standing still (Veo_BichoAliadoDetenido); the four dying ones carry the other events the
+	/// senses raise on an ally (his group, his dummy, a collision, his vehicle).
+	/// </summary>
+	public static CASSentidos.TEvento g_tEvAlemanVeAliadoARango = CASSentidos.TEvento.EV_VEB_ALIADO;
+	public static CASSentidos.TEvento g_tEvAlemanVeAliadoMuerto = CASSentidos.TEvento.EV_VEB_GRUPO_ALIADO;
+	public static CASSentidos.TEvento g_tEvAlemanVeAliadoChillandoMuerto = CASSentidos.TEvento.EV_VED_ALIADO;
+	public static CASSentidos.TEvento g_tEvAlemanVeAliadoGruñendoMuerto = CASSentidos.TEvento.EV_COL_ALIADO;
+	public static CASSentidos.TEvento g_tEvAlemanVeAliadoCayendoMuerto = CASSentidos.TEvento.EV_VEB_HAB_ALIADO;
+	public static CASSentidos.TEvento g_tEvAlemanVeAliadoHaciendoNada = CASSentidos.TEvento.EV_VEB_DETENIDO;
     public const string PATH_STATIC_SOUNDS = "DATA\\SONIDOS\\";
     public const string PATH_STREAM_SOUNDS = "DATA\\SONIDOS\\";
     public const int NUM_OF_CHANNELS_STATIC = 16;
