@@ -589,7 +589,7 @@ public partial class CAlemanScript : CCompor
                 // Decido qué voy a ser.
                 QuitaSecuenciaAleSiPuesta();
 
-                // A new slap is chosen only when the victim carries the FL_ESPMIS_NUM_SENALADO
+                // A new slap is chosen only when the victim carries the FL_ESP_TORTURADO
                 // flag. Otherwise the timer stays at 0, and this check runs again every tick.
                 if (m_pBichoAQuienTortura.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_TORTURADO))
                 {

@@ -57,7 +57,7 @@ public partial class CAlemanScript : CCompor
 
             m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_ALEMAN_ATONTADO);
             m_EstadoGl = TEstadoGlobal.STG_ATONTADO;
-            // TFlags.FL_ATONTADO marks a stun sequence already set up. Its setup runs
+            // FL_ATONTADO marks a stun sequence already set up. Its setup runs
             // only once, until getting up or SalDelModoAtontado clears the flag.
             if ((m_uFlags & (uint)TFlags.FL_ATONTADO) == 0)
             {
@@ -260,7 +260,7 @@ public partial class CAlemanScript : CCompor
                     {
                         QuitaSecuenciaAle();
                         m_pBicho.GetMotor().SetVolColisionYZonaSel(CGestorCambioModo.TIndicePostura.POSTURA_TUMBADO);
-                        // TFlags.FL_MODO_STANDBY suppresses only the animation; the
+                        // FL_MODO_STANDBY suppresses only the animation; the
                         // timer is still computed from the loop length.
                         if ((m_uFlags & (uint)TFlags.FL_MODO_STANDBY) == 0)
                         {
@@ -628,7 +628,7 @@ public partial class CAlemanScript : CCompor
                     break;
                 case EAYA_SER_ATADO:
                     {
-                        // TFlags.FL_ATADO_Y_AMORDAZADO means the tying intro has already played;
+                        // FL_ATADO_Y_AMORDAZADO means the tying intro has already played;
                         // it is cleared on untying or on leaving the mode.
                         if ((m_uFlags & (uint)TFlags.FL_ATADO_Y_AMORDAZADO) == 0)
                         {

@@ -271,7 +271,7 @@ public partial class CBicho : CReceptorMensajes
 
     /// <summary>
     /// Power-of-two masks for what can be picked up, combinable in one uint; bits 1u through
-    /// 16777216u (1u &lt;&lt; 24) are used.
+    /// 2147483648u (1u &lt;&lt; 31) are used.
     /// </summary>
     public static class TFlagsCoger
     {

@@ -3,7 +3,7 @@ public class CComporMorsa : CCompor
 {
 
 	/// <summary>
-	/// Each sub-object sets its bit only when its Init succeeds; Init returns Base.RET_OK only when all
+	/// Each sub-object sets its bit only when its Init succeeds; Init returns RET_OK only when all
 	/// four bits make up F_OK.
 	/// </summary>
 	const uint F_NULO = 0x0;

@@ -20,7 +20,7 @@ public class CCursorAmordazarSimple : CCursorLogicoSimple {
 	}
 
 	/// <summary>
-	/// A live, conscious soldier or patrol shows as one (bits 0 and 3, as the sticking cursor reads
+	/// A live or conscious soldier or patrol shows as one (bit 0 or 3, as the sticking cursor reads
 	/// them); a dead-flagged unit is already rejected by the first check.
 	/// </summary>
 	public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado) {

@@ -66,8 +66,8 @@ public class CTrazaLaser
 
     private void ProcesaVistasAlemanes()
     {
-        // Reads the underlying list directly; num is taken once, so the loop assumes the list does
-        // not change while traces are created.
+        // Reads a copy of the underlying list; num is taken once, so the list may change while
+        // traces are created.
         List<CBicho> blist = new List<CBicho>(Globals.g_pMundo.GetListaBichosBandoAleman().realList);
         int num = blist.Count;
 
