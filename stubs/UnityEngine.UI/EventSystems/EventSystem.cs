@@ -19,7 +19,7 @@ namespace UnityEngine.EventSystems
 		static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
 
 		public GameObject m_FirstSelected;
-		public bool m_sendNavigationEvents = true;
+		bool m_sendNavigationEvents = true;
 
 		GameObject m_CurrentSelected;
 		bool m_SelectionGuard;

@@ -135,8 +135,4 @@ namespace UnityEngine
 			c?.Invoke(this);
 		}
 	}
-	public class ResourceRequest : AsyncOperation
-	{
-		public Object asset { get; internal set; }
-	}
 }

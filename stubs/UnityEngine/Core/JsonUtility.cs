@@ -22,16 +22,6 @@ namespace UnityEngine
 				WriteObject(w, obj, 0);
 			return Encoding.UTF8.GetString(ms.ToArray());
 		}
-		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-		public static object FromJson(string json, Type type)
-		{
-			if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
-			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-			var obj = New(type);
-			using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
-			return ReadObject(doc.RootElement, obj);
-		}
-
 		static object New(Type t) => t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t, true);
 
 		static IEnumerable<FieldInfo> Fields(Type type)
@@ -87,39 +77,6 @@ namespace UnityEngine
 				return;
 			}
 			WriteObject(w, v ?? (depth < 10 ? New(t) : null), depth);
-		}
-
-		static object ReadObject(JsonElement e, object target)
-		{
-			if (e.ValueKind != JsonValueKind.Object) return target;
-			foreach (var f in Fields(target.GetType()))
-				if (e.TryGetProperty(f.Name, out var p)) f.SetValue(target, ReadValue(p, f.FieldType, f.GetValue(target)));
-			return target;
-		}
-		static object ReadValue(JsonElement e, Type t, object current)
-		{
-			try
-			{
-				if (t == typeof(string)) return e.ValueKind == JsonValueKind.String ? e.GetString() : e.ValueKind == JsonValueKind.Null ? current : e.GetRawText();
-				if (t == typeof(bool)) return e.ValueKind == JsonValueKind.True || (e.ValueKind == JsonValueKind.Number && e.GetDouble() != 0);
-				if (t.IsEnum) return e.ValueKind == JsonValueKind.String ? Enum.Parse(t, e.GetString(), true) : Enum.ToObject(t, e.GetInt64());
-				if (t == typeof(char)) return (char)e.GetInt32();
-				if (t.IsPrimitive) return Convert.ChangeType(e.ValueKind == JsonValueKind.String ? double.Parse(e.GetString(), System.Globalization.CultureInfo.InvariantCulture) : e.GetDouble(), t, System.Globalization.CultureInfo.InvariantCulture);
-				if (typeof(Object).IsAssignableFrom(t)) return current;
-				if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
-				{
-					if (e.ValueKind != JsonValueKind.Array) return current;
-					var et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-					var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(et));
-					foreach (var item in e.EnumerateArray()) list.Add(ReadValue(item, et, null));
-					if (!t.IsArray) return list;
-					var arr = Array.CreateInstance(et, list.Count);
-					list.CopyTo(arr, 0);
-					return arr;
-				}
-				return ReadObject(e, current ?? New(t));
-			}
-			catch (Exception ex) when (!(ex is ArgumentException)) { throw new ArgumentException("JSON parse error: " + ex.Message, ex); }
 		}
 	}
 }

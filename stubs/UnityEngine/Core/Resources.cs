@@ -16,8 +16,6 @@ namespace UnityEngine
 		public static Object Load(string path) => Load(path, typeof(Object));
 		public static Object Load(string path, Type systemTypeInstance) => s_placeholders.TryGetValue(path, out Object o) && o && systemTypeInstance.IsInstanceOfType(o) ? o : null;
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-		public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest(); r.Finish(); return r; }
 		public static AsyncOperation UnloadUnusedAssets() { var r = new AsyncOperation(); r.Finish(); return r; }
 
 		// Every loaded object, inactive ones too; the array has the element type asked for.

@@ -3,7 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 	public enum CursorLockMode { None, Locked, Confined }
 
@@ -31,7 +30,6 @@ namespace UnityEngine
 		public static int width { get; set; } = 1920;
 		public static int height { get; set; } = 1080;
 		public static bool fullScreen { get; set; } = true;
-		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static float brightness { get; set; } = 1f;
@@ -40,8 +38,6 @@ namespace UnityEngine
 
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
 		public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) => SetResolution(w, h, fullscreen);
-		public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
-		public static void SetResolution(int w, int h, FullScreenMode mode, int preferredRefreshRate) => SetResolution(w, h, mode);
 	}
 
 	public static class Cursor

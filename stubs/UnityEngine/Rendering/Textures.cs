@@ -46,8 +46,6 @@ namespace UnityEngine
 		}
 		public Color32[] GetPixels32() => m_pixels.Select(c => (Color32)c).ToArray();
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
-		public bool Reinitialize(int width, int height) { m_width = width; m_height = height; m_pixels = new Color[width * height]; return true; }
-		public bool Resize(int width, int height) => Reinitialize(width, height);
 		// Reads from the active render target; nothing is ever drawn, so the pixels read are clear.
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
 		{
