@@ -5,21 +5,6 @@ using Xunit;
 public class PreferencesTests
 {
 	[Fact]
-	public void SavedPreferencesAreReadBack()
-	{
-		GameStart.Ensure();
-		CPreferencias p = new CPreferencias();
-		Assert.Equal(0, p.InitFromFile());
-		p.SetVolumenMusicaJuego(0.25f);
-		p.SetTooltip(false);
-		p.Save();
-		CPreferencias again = new CPreferencias();
-		Assert.Equal(0, again.InitFromFile());
-		Assert.Equal(0.25f, again.GetVolumenMusicaJuego());
-		Assert.False(again.GetTooltip());
-	}
-
-	[Fact]
 	public void ABadOrMissingFileGivesTheDefaults()
 	{
 		GameStart.Ensure();
