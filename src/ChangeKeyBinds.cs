@@ -131,6 +131,8 @@ public partial class ChangeKeyBinds : MonoBehaviour
                 PauseManager.Instance().inKeyRebindState = false;
                 PauseManager.Instance().GetGameobjectByName("OptionsChangeKeyBind").SetActive(false);
             }
+            // The hidden prompt held the selection: it goes back to this row, for the arrows.
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(gameObject);
         }
     }
 
@@ -155,6 +157,7 @@ public partial class ChangeKeyBinds : MonoBehaviour
                 PauseManager.Instance().inKeyRebindState = false;
                 PauseManager.Instance().GetGameobjectByName("OptionsChangeKeyBind").SetActive(false);
             }
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(gameObject);
             this.StopAllCoroutines();
             return false;
         }

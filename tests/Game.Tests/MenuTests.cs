@@ -68,6 +68,17 @@ public class MenuTests
 		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", log);
 	}
 
+	// A key rebound by the keys alone (Return on its row, then the new key): the prompt hands the
+	// selection back to the row, so the arrows go on down the list.
+	[Fact]
+	public void AKeyReboundByTheKeysLeavesTheArrowsOnItsRow()
+	{
+		string log = Run(null, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Controls", "key DownArrow", "key DownArrow", "key Return",
+			"key X", "show FEManager/OptionsControlsKeyboardMenu/List/JVK_BOTON_SALIR/Key", "key DownArrow");
+		Assert.Contains("Selected OptionsChangeKeyBind\n[EVENTSYSTEM] Selected JVK_BOTON_SALIR\n[SHOW] FEManager/OptionsControlsKeyboardMenu/List/"
+			+ "JVK_BOTON_SALIR/Key shown \"X\"\n[EVENTSYSTEM] Selected JVK_BOTON_EXAMINAR", log);
+	}
+
 	// A quick save and a save in TU01, then back in the main menu the keys open the load menu (its
 	// latest saves), select the quick save's Delete, and its question's Yes. No list offers the
 	// deleted save again (each lists its saves when shown); the other save loads.
