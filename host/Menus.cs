@@ -22,7 +22,6 @@ public static partial class Program
         fe.MainMenu = Menu(fe, "MainMenu");
         // The front end that MainMenu hides while the intro movies play: the menus and FEManager itself.
         fe.MainMenu.gameObject.AddComponent<MainMenu>().m_feCanvas = fe.gameObject;
-        WelcomePanel(fe.MainMenu.GetComponent<MainMenu>());
         CanvasGroup options = Menu(fe, "OptionsMenu");
         CanvasGroup load = Menu(fe, "LoadGameMenu");
         CanvasGroup credits = Menu(fe, "CreditsMenu");
@@ -42,6 +41,7 @@ public static partial class Program
         for (int i = 0; i < mainButtons.Length; i++)
             mainButtons[i].transform.localPosition = new Vector3(0, -60 * i, 0);
         main.gameObject.AddComponent<NavigationScreen>().m_defaultSelection = mainButtons[0].gameObject;
+        WelcomePanel(fe.MainMenu.GetComponent<MainMenu>(), mainButtons[0]);
 
         // Options and its pages.
         options.gameObject.AddComponent<OptionsMenu>();

@@ -115,6 +115,14 @@ public class MenuTests
 		Assert.Contains("Panel hidden", Run(persistent, panel));
 	}
 
+	// Closed by the keys, the welcome panel hands the selection back to the main menu for the arrows.
+	[Fact]
+	public void TheWelcomePanelClosedByTheKeysLeavesTheArrowsOnTheMainMenu()
+	{
+		string log = Run(null, "key RightArrow", "key Return", "key DownArrow");
+		Assert.Contains("Selected Close\n[EVENTSYSTEM] Selected NewGame\n[EVENTSYSTEM] Selected LoadGame", log);
+	}
+
 	[Fact]
 	public void TheCreditsRollTheirRowsAndEscapeGoesBack()
 	{
