@@ -1,6 +1,7 @@
 // The start's part of the first scene for New Game's level selector (NewGameMenu, which New Game
 // opens when more than one mission is available): a mission slot a campaign mission (its image,
-// name, locked name, info, lock and complete marks; a click plays it) and Back to the main menu.
+// name, locked name, info, lock and complete marks; a click plays it) and Back to the main menu, in a
+// column for the arrows and the pad's stick, the first slot the default selection.
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,8 +26,7 @@ public static partial class Program
             slot.m_completeImage = MenuChild(node.transform, "Complete");
             UnityEventTools.AddPersistentListener(node.AddComponent<Button>().onClick, slot.Play);
         }
-        MenuNav(menu, MenuButton(t, "Back", fe.OpenMenu, fe.MainMenu));
-        menu.GetComponent<NavigationScreen>().m_defaultSelection = t.GetChild(0).gameObject;
+        MenuPage(menu, MenuButton(t, "Back", fe.OpenMenu, fe.MainMenu));
         return menu;
     }
 }
