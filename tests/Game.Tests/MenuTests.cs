@@ -74,9 +74,9 @@ public class MenuTests
 	public void AKeyReboundByTheKeysLeavesTheArrowsOnItsRow()
 	{
 		string log = Run(null, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Controls", "key DownArrow", "key DownArrow", "key Return",
-			"key X", "show FEManager/OptionsControlsKeyboardMenu/List/JVK_BOTON_SALIR/Key", "key DownArrow");
+			"key Y", "show FEManager/OptionsControlsKeyboardMenu/List/JVK_BOTON_SALIR/Key", "key DownArrow");
 		Assert.Contains("Selected OptionsChangeKeyBind\n[EVENTSYSTEM] Selected JVK_BOTON_SALIR\n[SHOW] FEManager/OptionsControlsKeyboardMenu/List/"
-			+ "JVK_BOTON_SALIR/Key shown \"X\"\n[EVENTSYSTEM] Selected JVK_BOTON_EXAMINAR", log);
+			+ "JVK_BOTON_SALIR/Key shown \"Y\"\n[EVENTSYSTEM] Selected JVK_BOTON_EXAMINAR", log);
 	}
 
 	// A quick save and a save in TU01, then back in the main menu the keys open the load menu (its
