@@ -68,6 +68,17 @@ public class MenuTests
 		Assert.Contains("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", log);
 	}
 
+	// A key rebound by the keys alone (Return on its row, then the new key): the prompt hands the
+	// selection back to the row, so the arrows go on down the list.
+	[Fact]
+	public void AKeyReboundByTheKeysLeavesTheArrowsOnItsRow()
+	{
+		string log = Run(null, "click FEManager/MainMenu/Options", "click FEManager/OptionsMenu/Controls", "key DownArrow", "key DownArrow", "key Return",
+			"key Y", "show FEManager/OptionsControlsKeyboardMenu/List/JVK_BOTON_SALIR/Key", "key DownArrow");
+		Assert.Contains("Selected OptionsChangeKeyBind\n[EVENTSYSTEM] Selected JVK_BOTON_SALIR\n[SHOW] FEManager/OptionsControlsKeyboardMenu/List/"
+			+ "JVK_BOTON_SALIR/Key shown \"Y\"\n[EVENTSYSTEM] Selected JVK_BOTON_EXAMINAR", log);
+	}
+
 	// A quick save and a save in TU01, then back in the main menu the keys open the load menu (its
 	// latest saves), select the quick save's Delete, and its question's Yes. No list offers the
 	// deleted save again (each lists its saves when shown); the other save loads.
@@ -104,6 +115,14 @@ public class MenuTests
 		Assert.Contains("Panel hidden", Run(persistent, panel));
 	}
 
+	// Closed by the keys, the welcome panel hands the selection back to the main menu for the arrows.
+	[Fact]
+	public void TheWelcomePanelClosedByTheKeysLeavesTheArrowsOnTheMainMenu()
+	{
+		string log = Run(null, "key RightArrow", "key Return", "key DownArrow");
+		Assert.Contains("Selected Close\n[EVENTSYSTEM] Selected NewGame\n[EVENTSYSTEM] Selected LoadGame", log);
+	}
+
 	[Fact]
 	public void TheCreditsRollTheirRowsAndEscapeGoesBack()
 	{
@@ -127,6 +146,18 @@ public class MenuTests
 		Assert.Contains(page, log);
 		Assert.Contains("Enable new menu --> OptionsMenu", log.Substring(log.IndexOf(page)));
 		Assert.DoesNotContain("Exception", log);
+	}
+
+	// With TU01 completed New Game opens the level selector: by pad, the stick goes down from its
+	// first slot to MI02's and A starts it (the first push takes the menus for the pad).
+	[Fact]
+	public void ThePadsStickMovesTheLevelSelectorsSlotsAndAStartsMI02()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		HostRun.Run(1400, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n", persistent);
+		string log = HostRun.Run(480, "330 pad Vertical_Joy+\n340 pad XBOX_B_Button\n350 pad Vertical_Joy-\n360 pad XBOX_B_Button\n", persistent);
+		Assert.Contains("Selected Mission0\n[EVENTSYSTEM] Selected Mission1", log);
+		Assert.Contains("MapManager.Start(): BaseName=MI02", log);
 	}
 
 	[Fact]
