@@ -62,14 +62,14 @@ public static partial class Program
         t = menu.m_loadGameMenu.transform;
         LoadSaveMenu load = t.gameObject.AddComponent<LoadSaveMenu>();
         load.m_slotAction = LoadSaveMenu.SlotAction.Load;
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < LatestSlots; i++)
             SaveSlot(t, load, LoadSaveSlot.SlotType.Latest, i);
         // The list's active slot as the scene sets it (LoadSaveMenu.Start expands it): the first, which
         // OnLoadGamePressed selects before the page shows, so that its select event is not sent.
         load.m_activeSlot = t.GetChild(0).GetComponent<LoadSaveSlot>();
         DeleteQuestion(load);
         Button back = MenuButton(t, "Back", menu.OnBackPressed);
-        back.transform.localPosition = new Vector3(0, -180, 0);
+        back.transform.localPosition = new Vector3(0, -60 * LatestSlots, 0);
         MenuNav(menu.m_loadGameMenu, back);
         menu.m_loadGameMenu.GetComponent<NavigationScreen>().m_defaultSelection = t.GetChild(0).gameObject;
         t.gameObject.AddComponent<MissionFailedLoadGameMenu>().m_mainMenu = menu;

@@ -313,14 +313,19 @@ public static partial class Program
         for (int i = 0; i < lists.Length; i++)
             if (i != (int)type)
                 MenuButton(t, ((LoadSaveSlot.SlotType)i).ToString(), fe.OpenMenu, lists[i]).transform.localPosition = new Vector3(150 * i - 100, 60, 0);
-        for (int i = 0; i < 3; i++)
+        int slots = type == LoadSaveSlot.SlotType.Latest ? LatestSlots : 3;
+        for (int i = 0; i < slots; i++)
             SaveSlot(t, loadSave, type, i);
         DeleteQuestion(loadSave);
         Button back = MenuButton(t, "Back", fe.OpenMenu, fe.MainMenu);
-        back.transform.localPosition = new Vector3(0, -180, 0);
+        back.transform.localPosition = new Vector3(0, -60 * slots, 0);
         MenuNav(menu, back);
         menu.GetComponent<NavigationScreen>().m_defaultSelection = t.Find(type.ToString() + 0).gameObject;
     }
+
+    // A list of the latest saves (the load menu's, the failed screen's) holds a slot for each save the
+    // game keeps, quick and normal, as its all-saves list does (a Latest slot is never hidden).
+    static int LatestSlots => UnitySaveData.GetQuickSaveSlots() + UnitySaveData.GetNormalSaveSlots();
 
     // A LoadSaveMenu's delete question: a panel whose group ignores the list's, so it stays usable
     // while the list is blocked; No is its default selection.

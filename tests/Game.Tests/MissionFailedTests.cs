@@ -62,4 +62,24 @@ public class MissionFailedTests
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", after.Substring(after.IndexOf("[LOADSAVESLOT] Load slot --> 0")));
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// Four saves (three quick saves and a pause-menu save): TU01 failed, the load page lists all four
+	// (a slot for each save the game keeps), and the fourth loads; after a restart the main menu's
+	// latest list lists and loads it too.
+	[Fact]
+	public void MissionFailedsLoadPageListsAndLoadsTheFourthSave()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		string log = HostRun.Run(3200, "330 click FEManager/MainMenu/NewGame\n500 key LeftControl\n500 key S\n530 key LeftControl\n"
+			+ "530 key S\n560 key LeftControl\n560 key S\n600 key Escape\n620 click GameUIManager/PauseMenu/MainMenu/SaveGame\n"
+			+ "640 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n650 click GameUIManager/PauseMenu/SaveGameMenu/Back\n"
+			+ "670 click GameUIManager/PauseMenu/MainMenu/Continue\n" + Walk + "3120 click GameUIManager/MissionFailed/Main/LoadGame\n"
+			+ "3140 click GameUIManager/MissionFailed/LoadGame/Latest3\n", persistent);
+		string fourth = Regex.Match(log, @"Latest3 Populate slot --> 3 \(Latest\) - (\S+)").Groups[1].Value;
+		Assert.Contains("MapManager.Start(): Load=" + fourth + "\n", log);
+		log = HostRun.Run(450, "330 click FEManager/MainMenu/LoadGame\n340 click FEManager/LoadGameMenu/Latest3\n", persistent);
+		fourth = Regex.Match(log, @"Latest3 Populate slot --> 3 \(Latest\) - (\S+)").Groups[1].Value;
+		Assert.Contains("MapManager.Start(): Load=" + fourth + "\n", log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
