@@ -1,8 +1,8 @@
 // The start's part of the HUD prefab for the inventory (HUD_Inventory): its panels, each with the
 // holder of its grid's tiles and of its items (hidden till the panel opens); the tile and the items'
 // prefabs (an item a picture of the grid, blank); the console's cursor and the buttons the pad
-// presses (use: Y); the HUD's faces (GameHudFaces), which the inventory's faces animate through; and
-// the binoculars' panel (BinocularsUI).
+// presses (use: Y); the mouse's use button; the HUD's faces (GameHudFaces), which the inventory's
+// faces animate through; and the binoculars' panel (BinocularsUI).
 using UnityEditor.Events;
 using TMPro;
 using UnityEngine;
@@ -45,6 +45,8 @@ public static partial class Program
 		inventory.m_exchangeImage = Child(go, "Exchange", true).AddComponent<Image>();
 		inventory.m_examineImage = Child(go, "Examine", true).AddComponent<Image>();
 		inventory.m_useImage = Child(go, "Use", true).AddComponent<Image>();
+		// The use button: clicked, the next click on a kit or a can in the grid uses it.
+		UnityEventTools.AddPersistentListener(inventory.m_useImage.gameObject.AddComponent<Button>().onClick, inventory.onUsePress);
 		foreach (string name in new[] { "consoleDropButton", "consoleUnstackButton", "consoleClipButton", "consoleCancelButton" })
 			Serialized(inventory, name, Child(go, name, false));
 		// The use button (shown on a usable item): Y released uses the highlighted item.

@@ -301,12 +301,21 @@ public class CComporUsuario : CCompor
 	}
 
 	/// <summary>
-	/// The active action gets the order first. Otherwise the action the verb names (TablaVerbo) is
+	/// An object moved inside its owner's inventory (V_COLOCA_OBJETO, no action's verb) is placed at
+	/// once and the inventory, locked while the order was on its way, is unlocked. Otherwise the
+	/// active action gets the order first, then the action the verb names (TablaVerbo) is
 	/// kept for activation; the active one is asked to stop first unless it is the same action,
 	/// and only if it may be switched off (a go-to order by the narrower go-to rule).
 	/// </summary>
 	private void RecibeOrdenUsuario(TOrdenUsuario pOrdenUsuario)
 	{
+		if (pOrdenUsuario.m_Verbo == TOrdenUsuario.Verbo.Val.V_COLOCA_OBJETO)
+		{
+			TOrdenUsuario._InfoColocar info = pOrdenUsuario.u.InfoColocar;
+			info.pBichoDueno.RecolocaEnCoordenadasInv(info.pObjeto, info.x, info.y, info.bRotado);
+			Globals.g_pInventario.GetInterfazInventario().DesbloqueaInterfaz();
+			return;
+		}
 		if (m_pAUActiva != null && m_pAUActiva.CompruebaEstasActiva() && m_pAUActiva.RecibeOrdenUsuario(pOrdenUsuario))
 			return;
 		IdAU.Val IdAUOrden = TablaVerbo.BuscaAUPorVerbo(pOrdenUsuario.m_Verbo);

@@ -38,4 +38,21 @@ public class InventoryTests
 		Assert.True(hidden > 0 && shown > hidden && log.IndexOf("[SHOW] HUD(Clone)/Binoculars/Display hidden", shown) > shown);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// With the mouse: the commando shot by the soldier, a right click on his portrait opens his
+	// inventory; the can (first cell) is moved twice, row 2 column 3 then row 3 column 0 (the second
+	// move only once the game has placed it after the first), then the use button and a click on it
+	// eat it: his life rises by the can's 50, to at most his 800.
+	[Fact]
+	public void TheCommandoMovesTheCanInHisInventoryWithTheMouseAndEatsIt()
+	{
+		const string grid = "click HUD(Clone)/Inventory/Left/Grid/";
+		string log = HostRun.Run(1600, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 1652 545\n1050 mouse 1652 545 left\n"
+			+ "1510 rightclick HUD(Clone)/CharacterSelect/Slot1\n1520 show COMANDO\n1530 " + grid + "00\n1540 " + grid + "23\n1550 " + grid + "23\n"
+			+ "1560 " + grid + "30\n1570 click HUD(Clone)/Inventory/Use\n1580 " + grid + "30\n1600 show COMANDO\n");
+		var life = System.Text.RegularExpressions.Regex.Matches(log, @"\[SHOW\] COMANDO at 1310 1003 0 life (\d+)");
+		Assert.True(life.Count == 2 && int.Parse(life[0].Groups[1].Value) < 800, log);
+		Assert.Equal(System.Math.Min(int.Parse(life[0].Groups[1].Value) + 50, 800), int.Parse(life[1].Groups[1].Value));
+		Assert.DoesNotContain("Exception", log);
+	}
 }
