@@ -56,6 +56,7 @@ public static partial class Program
         // panels the game's code reads (the panels stay hidden).
         GameObject prefabs = Inactive("LevelPrefabs");
         GameObject hud = Child(prefabs, "HUD", true);
+        hud.AddComponent<RectTransform>();
         HudComponents components = hud.AddComponent<HudComponents>();
         components.m_mainCanvas = hud.AddComponent<Canvas>();
         components.m_characterSelect = Child(hud, "CharacterSelect", false).AddComponent<HUD_CharacterSelect>();

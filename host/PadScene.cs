@@ -65,12 +65,14 @@ public static partial class Program
 		ItemWheel(actions);
 		HelpOverlay(hud);
 		Serialized(interaction, "consoleCursor", Child(hud, "ConsoleCursor", true).AddComponent<ConsoleCursor>());
-		interaction.multiSelect = Child(hud, "MultiSelect", false).AddComponent<ConsoleMultiSelect>();
+		interaction.multiSelect = MultiSelect(hud, console.m_mainCanvas);
 		interaction.consoleParachuteMode = Child(hud, "ParachuteMode", false).AddComponent<ConsoleParachuteMode>();
 		interaction.consoleViewConeMode = Child(hud, "ViewConeMode", false).AddComponent<ConsoleViewConeMode>();
 		interaction.consoleLoadSaveMode = Child(hud, "LoadSaveMode", false).AddComponent<ConsoleLoadSaveMode>();
 		interaction.consolePeekingMode = Child(hud, "PeekingMode", false).AddComponent<ConsolePeekingMode>();
 		interaction.consoleUniform = Child(hud, "Uniform", false).AddComponent<ConsoleUniform>();
+		// The outfit the expanded character wheel shows (its holder shown for a character who can dress).
+		interaction.consoleUniform.currentUniformImage = Child(interaction.consoleUniform.gameObject, "Image", true).AddComponent<Image>();
 		GameObject activators = Child(hud, "ActivatorWheel", false);
 		interaction.activatorWheel = activators.AddComponent<HUD_ActivatorWheel>();
 		interaction.activatorWheel.expandContainer = Child(activators, "Expand", false);
@@ -99,16 +101,19 @@ public static partial class Program
 			slot.transform.GetChild(0).gameObject.AddComponent<SpriteMask>();
 			Child(slot, "Frame", true);
 			Child(slot, "Highlight", true).AddComponent<Image>();
+			// The slot's fifth child; the group slot's ring icon (lit while chosen) comes after it.
+			Child(slot, "Health", true).AddComponent<Image>();
 			HUD_CharacterSlot characterSlot = slot.GetComponent<HUD_CharacterSlot>();
 			Child(characterSlot.m_headContainer, "Mask", true).AddComponent<SpriteMask>();
 			GameObject render = Child(characterSlot.m_headContainer, "Render", true);
 			render.AddComponent<RawImage>();
 			render.AddComponent<UIEffect>();
-			slot.AddComponent<HUD_ControlUIEffects>();
+			slot.AddComponent<HUD_ControlUIEffects>().uiEffect = slot.AddComponent<UIEffect>();
 		}
 		// The wheels and their handler come after the character select, which counts the allies first.
 		GameObject wheels = Child(hud, "CharacterWheels", true);
 		GameObject expanded = Child(wheels, "CharacterWheel", true);
+		expanded.AddComponent<RectTransform>();
 		HUD_CharacterWheelHandler wheel = expanded.AddComponent<HUD_CharacterWheelHandler>();
 		Serialized(wheel, "characterTitle", Child(expanded, "Title", true).AddComponent<TextMeshProUGUI>());
 		Serialized(wheel, "characterInfo", Child(expanded, "Info", true).AddComponent<TextMeshProUGUI>());
@@ -207,6 +212,27 @@ public static partial class Program
 		GameObject close = Child(menu, "Close", true);
 		close.AddComponent<Image>();
 		Serialized(wheel, "closeButtonImage", close.AddComponent<HUD_ShowConsoleButtonImage>());
+	}
+
+	// The group select (ConsoleMultiSelect, the character wheels' last slot), active as the HUD holds
+	// it: the HUD's canvas, the stick's cursor and its box (hidden), the prompts; and the console
+	// camera (ConsoleCamera) it asks about: its controls (hidden), its hold radial, its follow marks.
+	static ConsoleMultiSelect MultiSelect(GameObject hud, Canvas canvas)
+	{
+		ConsoleMultiSelect select = Child(hud, "MultiSelect", true).AddComponent<ConsoleMultiSelect>();
+		Serialized(select, "mainCanvas", canvas);
+		GameObject cursor = Child(select.gameObject, "Cursor", false);
+		cursor.AddComponent<RectTransform>();
+		Serialized(select, "selectCursor", cursor.AddComponent<Image>());
+		Serialized(select, "boxSelect", Child(select.gameObject, "Box", false).AddComponent<Image>());
+		Serialized(select, "activeControls", Child(select.gameObject, "ActiveControls", false));
+		Serialized(select, "modeControls", Child(select.gameObject, "ModeControls", false));
+		ConsoleCamera camera = Child(hud, "ConsoleCamera", true).AddComponent<ConsoleCamera>();
+		camera.controls = Child(camera.gameObject, "Controls", false);
+		Serialized(camera, "holdRadial", Child(camera.gameObject, "HoldRadial", true).AddComponent<Image>());
+		camera.followIndicatorON = Child(camera.gameObject, "FollowOn", false);
+		camera.followIndicatorOFF = Child(camera.gameObject, "FollowOff", false);
+		return select;
 	}
 
 	// The help overlay (HUD_Help): its panel (hidden) with the stance text and the parts it shows.

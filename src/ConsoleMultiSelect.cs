@@ -73,6 +73,7 @@ public class ConsoleMultiSelect : MonoBehaviour
         mainCam = Camera.main;
 
         mainCanvasTransform = mainCanvas.GetComponent<RectTransform>();
+        aliados.Init();
     }
 
     /// <summary>

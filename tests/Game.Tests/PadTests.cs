@@ -36,4 +36,19 @@ public class PadTests
 		Assert.True(log.IndexOf("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", at) > at);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// With the help closed, the left bumper cycles the character wheel: the commando, then its last
+	// slot, the group select (ConsoleMultiSelect), then the sapper and the commando again; held, it
+	// opens the expanded wheel on the commando (his outfit, the slots' effects and highlight).
+	[Fact]
+	public void TheBumperCyclesTheCommandosAndTheGroupSelectAndHeldOpensTheWheel()
+	{
+		string log = HostRun.Run(1200, "330 click FEManager/MainMenu/NewGame\n1010 pad Vertical_Joy-\n1040 pad BUTTON7\n1070 pad BUTTON16\n"
+			+ "1090 pad BUTTON7\n1110 pad BUTTON7\n1130 pad BUTTON7\n1150 pad BUTTON7 40\n");
+		int at = 0;
+		foreach (string line in new[] { "Select --> COMANDO", "[SetCurrentCharacterId] --> 2", "Close multi select", "Select --> ARTIFICIERO",
+			"Select --> COMANDO", "[SetCurrentCharacterId] --> 1" })
+			Assert.True((at = log.IndexOf(line, at + 1, System.StringComparison.Ordinal)) > 0, line + "\n" + log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
