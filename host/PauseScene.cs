@@ -21,14 +21,16 @@ public static partial class Program
         CanvasGroup restart = PauseMenu(pause, "PauseRestartMissionMenu");
         CanvasGroup exit = PauseMenu(pause, "PauseExitGameMenu");
         Transform t = pause.MainMenu.transform;
-        MenuButton(t, "Continue", pause.OnContinuePressed);
+        Button resume = MenuButton(t, "Continue", pause.OnContinuePressed);
         MenuButton(t, "RestartMission", pause.OpenMenu, restart);
         MenuButton(t, "ExitGame", pause.OpenMenu, exit);
         Serialized(pause, "m_bonusBookButton", MenuChild(t, "BonusBook"));
         MenuButton(restart.transform, "Yes", restart.gameObject.AddComponent<PauseRestartMissionMenu>().OnRestartMissionPressed);
-        MenuNav(restart, MenuButton(restart.transform, "No", pause.OpenMenu, pause.MainMenu));
+        MenuPage(restart, MenuButton(restart.transform, "No", pause.OpenMenu, pause.MainMenu));
         MenuButton(exit.transform, "Yes", exit.gameObject.AddComponent<PauseExitGameMenu>().OnExitGamePressed);
-        MenuNav(exit, MenuButton(exit.transform, "No", pause.OpenMenu, pause.MainMenu));
+        MenuPage(exit, MenuButton(exit.transform, "No", pause.OpenMenu, pause.MainMenu));
+        // Laid out for the keys and the pad as the front end's pages: the main page's back resumes.
+        MenuPage(pause.MainMenu, resume);
 
         manager.m_bonusBook.AddComponent<BonusBook>();
 

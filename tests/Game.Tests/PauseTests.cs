@@ -53,4 +53,19 @@ public class PauseTests
 			Assert.True((at = log.IndexOf(line, at + 1, StringComparison.Ordinal)) > 0, line + "\n" + log);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// With a pad in use (the help closed), the pause menu opened by Escape is worked by the pad:
+	// Continue selected, the stick down twice to Exit, A opens its question (Yes selected), B goes
+	// back to the main page, Start resumes the game.
+	[Fact]
+	public void ThePadWorksThePauseMenu()
+	{
+		string log = HostRun.Run(1250, "330 click FEManager/MainMenu/NewGame\n1010 pad Vertical_Joy-\n1070 pad BUTTON16\n1100 key Escape\n"
+			+ "1130 pad Vertical_Joy-\n1150 pad Vertical_Joy-\n1170 pad XBOX_B_Button\n1190 pad XBOX_X_Button\n1210 pad BUTTON12\n1240 show GameUIManager/PauseMenu/MainMenu\n");
+		int at = 0;
+		foreach (string line in new[] { "Selected Continue", "Selected RestartMission", "Selected ExitGame", "Open menu --> PauseExitGameMenu",
+			"Selected Yes", "Open menu --> MainMenu", "Selected Continue", "[SHOW] GameUIManager/PauseMenu/MainMenu hidden" })
+			Assert.True((at = log.IndexOf(line, at + 1, StringComparison.Ordinal)) > 0, line + "\n" + log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
