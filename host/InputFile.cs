@@ -123,8 +123,10 @@ public static partial class Program
 				actions.Add((frame + 1, 0, () => Input.SetMouseButton(uiButton, false)));
 				break;
 			case "mouse":
+				// Over nothing of the UI, or over the object named after the button.
+				a = what.Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
 				var at = new Vector3(float.Parse(a[0]), float.Parse(a[1]), 0f);
-				actions.Add((frame, 1, () => { EventSystem.pointerOver = null; Input.mousePosition = at; }));
+				actions.Add((frame, 1, () => { EventSystem.pointerOver = a.Length > 3 ? GameObject.Find(a[3]) : null; Input.mousePosition = at; }));
 				if (a.Length > 2)
 				{
 					int button = a[2] == "right" ? 1 : 0;

@@ -73,7 +73,7 @@ public static partial class Program
         MenuButton(topRight.transform, "Notebook", hud.GetComponent<HUD_GameToUnity>().ToggleNoteBook);
         MiniMap map = topRight.AddComponent<MiniMap>();
         map.minimap = MenuChild(topRight.transform, "MiniMap");
-        MenuChild(map.minimap.transform, "Image").AddComponent<RawImage>();
+        MiniMapClick(map, MenuChild(map.minimap.transform, "Image").AddComponent<RawImage>());
         map.spawnTransform = MenuChild(map.minimap.transform, "Spawn").AddComponent<RectTransform>();
         map.boxSelect = MenuChild(map.minimap.transform, "BoxSelect").AddComponent<Image>();
         // The map's image (blank) and the prefab of a character's dot on it (its border the first child).

@@ -7,17 +7,19 @@ using Xunit;
 // notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
 // into the zone: MI02's score screen shows its figures; Escape skips its medals, and again closes it
 // into mission complete; Escape continues into TU02, a 2D exterior: its minimap's box follows the
-// view as it scrolls, and Alt+Right turns the view.
+// view as it scrolls, and Alt+Right turns the view; a click on the minimap centres the view there.
 public class CampaignTests
 {
-	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2520,
+	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2542,
 		"330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n"
 		+ "1410 key Escape\n1470 show GameUIManager/Subtitle\n1500 show COMANDO\n1880 show GameUIManager/MissionInfo/Message\n"
 		+ "1890 click GameUIManager/MissionInfo/Continue\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
 		+ "1960 mouse 200 540 left\n2280 show COMANDO\n2290 show GameUIManager/Score\n2300 key Escape\n"
 		+ "2320 show GameUIManager/Score/InfoPanel0/Time\n2320 show GameUIManager/Score/InfoPanel2/Loaded\n2330 key Escape\n2350 show GameUIManager/Score\n"
 		+ "2360 key Escape\n2400 show VISOR\n2400 show MINIMAP\n2410 key RightArrow 60\n2480 show VISOR\n2480 show MINIMAP\n2490 key LeftAlt 5\n"
-		+ "2491 key RightArrow\n2520 show VISOR\n"));
+		+ "2491 key RightArrow\n2520 show VISOR\n2521 key LeftAlt 5\n2522 key LeftArrow\n2530 show VISOR\n2530 show MINIMAP\n"
+		+ "2531 mouse 8.006 5.71 left HUD(Clone)/TopRight/MiniMap/Image\n2538 show VISOR\n2538 show MINIMAP\n"
+		+ "2540 rightclick HUD(Clone)/TopRight/MiniMap/Image\n2542 show HUD(Clone)/TopRight/MiniMap\n"));
 
 	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
@@ -94,5 +96,17 @@ public class CampaignTests
 		int scrolled = After("[SHOW] MINIMAP box -9.3 -10.4 13.2 16.1", After("[SHOW] VISOR at 908 399 centre 999 1340", start));
 		int turned = After("[SHOW] VISOR at 569 619 centre 999 1341", scrolled);
 		Assert.DoesNotContain("Exception", s_log.Value.Substring(0, turned));
+	}
+
+	// A left click on the minimap centres the view on the map point under it (a dot sits at TU02's
+	// minimap centre 0.01 0.38 + its position * m_worldScale / the map's size 10.88: the screen point
+	// 8.006 5.71 is 1500 1000), the box following; a right click on it hides the map.
+	[Fact]
+	public void AClickOnTheMinimapCentresTheViewThereAndARightClickHidesIt()
+	{
+		int tu02 = After("MapManager.Start(): BaseName=TU02 Dir=TU02", 0);
+		int before = Math.Max(After("[SHOW] VISOR at 909 399 centre 999 1342", tu02), After("[SHOW] MINIMAP box -9.3 -10.3 13.2 16.1", tu02));
+		After("[SHOW] VISOR at 567 721 centre 1500 1000", before);
+		After("[SHOW] HUD(Clone)/TopRight/MiniMap hidden", After("[SHOW] MINIMAP box -7.7 -11.4 14.8 15.0", before));
 	}
 }

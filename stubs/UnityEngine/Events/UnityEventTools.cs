@@ -10,6 +10,7 @@ namespace UnityEditor.Events
 	public static class UnityEventTools
 	{
 		public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) => Add(unityEvent, call, new object[0]);
+		public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) => Add(unityEvent, call, null);
 		public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : Object => Add(unityEvent, call, new object[] { argument });
 		public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument) => Add(unityEvent, call, new object[] { argument });
 		public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) => Add(unityEvent, call, new object[] { argument });
