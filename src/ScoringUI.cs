@@ -208,11 +208,12 @@ public class ScoringUI : MonoBehaviour
 		// StopAllCoroutines in Update.
 		if(skipVisuals) { yield return null; }
 		yield return new WaitForSeconds(0.15f);
+		int pulsedIndex = medalAmountIndex;
 		LeanTween.scale(medalPanels[medalAmountIndex], new Vector3(1.05f, 1.05f, 1.05f), 0.1f).setEaseOutBack().setOnComplete(()=> {
-			LeanTween.scale(medalPanels[medalAmountIndex], new Vector3(1f, 1f, 1f), 0.1f);
+			LeanTween.scale(medalPanels[pulsedIndex], new Vector3(1f, 1f, 1f), 0.1f);
 		});
 		LeanTween.scale(medalSpawnLoc[medalAmountIndex].gameObject, new Vector3(1.25f, 1.25f, 1.25f), 0.1f).setEaseOutBack().setOnComplete(()=> {
-			LeanTween.scale(medalSpawnLoc[medalAmountIndex].gameObject, new Vector3(1f, 1f, 1f), 0.1f);
+			LeanTween.scale(medalSpawnLoc[pulsedIndex].gameObject, new Vector3(1f, 1f, 1f), 0.1f);
 		});
 
 		yield return new WaitForSeconds(0.25f);

@@ -5,19 +5,20 @@ using Xunit;
 // into its escape zone and Escape on mission complete continues into the second mission, MI02,
 // whose opening briefing shows its subtitle line; there the sapper already stands in the zone: the
 // notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
-// into the zone: MI02's score screen shows its figures; Escape skips its medals, and again closes it
+// into the zone: MI02's score screen shows its figures; Escape skips its medals as the last category's
+// panel pulses (the pulse once read past the categories' end), and again closes it
 // into mission complete; Escape continues into TU02, a 2D exterior: its minimap's box follows the
 // view as it scrolls, and Alt+Right turns the view.
 public class CampaignTests
 {
-	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2520,
+	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2620,
 		"330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n"
 		+ "1410 key Escape\n1470 show GameUIManager/Subtitle\n1500 show COMANDO\n1880 show GameUIManager/MissionInfo/Message\n"
 		+ "1890 click GameUIManager/MissionInfo/Continue\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
-		+ "1960 mouse 200 540 left\n2280 show COMANDO\n2290 show GameUIManager/Score\n2300 key Escape\n"
-		+ "2320 show GameUIManager/Score/InfoPanel0/Time\n2320 show GameUIManager/Score/InfoPanel2/Loaded\n2330 key Escape\n2350 show GameUIManager/Score\n"
-		+ "2360 key Escape\n2400 show VISOR\n2400 show MINIMAP\n2410 key RightArrow 60\n2480 show VISOR\n2480 show MINIMAP\n2490 key LeftAlt 5\n"
-		+ "2491 key RightArrow\n2520 show VISOR\n"));
+		+ "1960 mouse 200 540 left\n2280 show COMANDO\n2290 show GameUIManager/Score\n2400 key Escape\n"
+		+ "2420 show GameUIManager/Score/InfoPanel0/Time\n2420 show GameUIManager/Score/InfoPanel2/Loaded\n2430 key Escape\n2450 show GameUIManager/Score\n"
+		+ "2460 key Escape\n2500 show VISOR\n2500 show MINIMAP\n2510 key RightArrow 60\n2580 show VISOR\n2580 show MINIMAP\n2590 key LeftAlt 5\n"
+		+ "2591 key RightArrow\n2620 show VISOR\n"));
 
 	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
