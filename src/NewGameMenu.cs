@@ -6,7 +6,8 @@ public class NewGameMenu : MonoBehaviour
 
     /// <summary>
     /// Fills the menu's mission slots each time it opens: a slot a campaign mission, in campaign
-    /// order, with its image, its name and whether it is locked at the current difficulty.
+    /// order, with its image, its name and whether it is locked and completed at the current difficulty (the
+    /// profile keeps a mission never played without an entry).
     /// </summary>
     private void OnEnable()
     {
@@ -15,8 +16,10 @@ public class NewGameMenu : MonoBehaviour
         for (int i = 0; i < slots.Length && i < campaign.GetNumMisiones(); i++)
         {
             CCampaign.TInfoMision mision = campaign.GetInfoMision(i);
+            CUserPerfil.CInfoMision infoMision = Globals.g_pGlobalInfo.GetUserPerfil().GetMisionByName(mision.m_sMision, mision.m_sDirectorio);
             slots[i].Populate(LevelImages.FindImage(mision.m_sDirectorio, mision.m_sMision), campaign.GetLevelName(mision.m_sDirectorio, mision.m_sMision), "",
-                mision.m_sDirectorio, mision.m_sMision, UnityToGame.IsLevelLocked(mision.m_sDirectorio, mision.m_sMision), false);
+                mision.m_sDirectorio, mision.m_sMision, UnityToGame.IsLevelLocked(mision.m_sDirectorio, mision.m_sMision),
+                infoMision != null && infoMision.EstaCompletada((uint)OriginalGameOptions.Difficulty));
         }
     }
 

@@ -22,7 +22,7 @@ public class CampaignTests
 
 	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
-	// menu); the locked slot TU02 refuses, the slot MI02 starts it.
+	// menu), TU01's slot marked done; the locked slot TU02 refuses, the slot MI02 starts it.
 	static readonly Lazy<string> s_selector = new Lazy<string>(() =>
 	{
 		string persistent = HostRun.NewPersistentFolder();
@@ -31,7 +31,8 @@ public class CampaignTests
 		return HostRun.Run(560, "330 click FEManager/MainMenu/Options\n340 click FEManager/OptionsMenu/Audio\n"
 			+ "350 click FEManager/OptionsAudioMenu/Subtitles/Next\n360 click FEManager/OptionsAudioMenu/Apply\n370 click FEManager/OptionsAudioMenu/Back\n"
 			+ "380 click FEManager/OptionsMenu/Back\n390 click FEManager/MainMenu/NewGame\n400 key Escape\n410 click FEManager/MainMenu/NewGame\n"
-			+ "420 show FEManager/NewGameMenu/Mission2/Lock\n420 click FEManager/NewGameMenu/Mission2\n430 click FEManager/NewGameMenu/Mission1\n"
+			+ "420 show FEManager/NewGameMenu/Mission2/Lock\n420 show FEManager/NewGameMenu/Mission0/Complete\n420 show FEManager/NewGameMenu/Mission1/Complete\n"
+			+ "420 click FEManager/NewGameMenu/Mission2\n430 click FEManager/NewGameMenu/Mission1\n"
 			+ "550 show GameUIManager/Subtitle\n560 show COMANDO\n", persistent);
 	});
 
@@ -72,6 +73,8 @@ public class CampaignTests
 		int locked = log.IndexOf("[SHOW] FEManager/NewGameMenu/Mission2/Lock shown");
 		int unlocked = log.IndexOf("[EVENTSYSTEM] Selected Mission1", locked);
 		Assert.True(locked > 0 && unlocked > locked && !log.Substring(locked, unlocked - locked).Contains("LoadLevel"));
+		Assert.Contains("Mission0/Complete shown", log);
+		Assert.Contains("Mission1/Complete hidden", log);
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", log.Substring(log.IndexOf("MapManager.Start(): BaseName=MI02 Dir=MI02", unlocked)));
 		Assert.DoesNotContain("Exception", log);
 	}
