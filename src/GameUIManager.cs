@@ -157,7 +157,6 @@ public class GameUIManager : MonoBehaviour
 
         s_instance.m_hudInstance.GetComponent<HudComponents>().m_mainCanvas.worldCamera = s_instance.m_UICamera;
 
-        s_instance.m_scoreMenu.SetActive(false);
         s_instance.m_notebook.SetActive(false);
         s_instance.m_bonusBook.SetActive(false);
 

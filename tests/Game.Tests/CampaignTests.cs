@@ -22,18 +22,20 @@ public class CampaignTests
 
 	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
-	// menu), TU01's slot marked done; the locked slot TU02 refuses, the slot MI02 starts it.
+	// menu), TU01's slot marked done; the locked slot TU02 refuses, the slot MI02 starts it. MI02
+	// completed, the player takes up the pad on its score screen (its A): the screen stays and ends.
 	static readonly Lazy<string> s_selector = new Lazy<string>(() =>
 	{
 		string persistent = HostRun.NewPersistentFolder();
 		Assert.Contains("[MISSIONCOMPLETEMENU] UpdateStateInitialise", HostRun.Run(1400, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n"
 			+ "1040 mouse 200 540\n1050 mouse 200 540 left\n", persistent));
-		return HostRun.Run(560, "330 click FEManager/MainMenu/Options\n340 click FEManager/OptionsMenu/Audio\n"
+		return HostRun.Run(1302, "330 click FEManager/MainMenu/Options\n340 click FEManager/OptionsMenu/Audio\n"
 			+ "350 click FEManager/OptionsAudioMenu/Subtitles/Next\n360 click FEManager/OptionsAudioMenu/Apply\n370 click FEManager/OptionsAudioMenu/Back\n"
 			+ "380 click FEManager/OptionsMenu/Back\n390 click FEManager/MainMenu/NewGame\n400 key Escape\n410 click FEManager/MainMenu/NewGame\n"
 			+ "420 show FEManager/NewGameMenu/Mission2/Lock\n420 show FEManager/NewGameMenu/Mission0/Complete\n420 show FEManager/NewGameMenu/Mission1/Complete\n"
 			+ "420 click FEManager/NewGameMenu/Mission2\n430 click FEManager/NewGameMenu/Mission1\n"
-			+ "550 show GameUIManager/Subtitle\n560 show COMANDO\n", persistent);
+			+ "550 show GameUIManager/Subtitle\n560 show COMANDO\n960 click GameUIManager/MissionInfo/Continue\n970 key Alpha1\n1000 mouse 200 540\n"
+			+ "1010 mouse 200 540 left\n1250 pad XBOX_B_Button\n1280 show GameUIManager/Score\n1290 key Escape\n1300 key Escape\n", persistent);
 	});
 
 	static int After(string line, int from)
@@ -77,6 +79,15 @@ public class CampaignTests
 		Assert.Contains("Mission1/Complete hidden", log);
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", log.Substring(log.IndexOf("MapManager.Start(): BaseName=MI02 Dir=MI02", unlocked)));
 		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
+	public void TheScoreScreenStaysAndEndsWhenThePlayerTakesUpThePad()
+	{
+		string log = s_selector.Value;
+		int pad = log.IndexOf("[INPUTMANAGER] Set controller in use: YES");
+		int shown = log.IndexOf("[SHOW] GameUIManager/Score shown", pad + 1);
+		Assert.True(pad > 0 && shown > pad && log.IndexOf("[GAMEUIMANAGER] ActivateMissionCompleteMenu", shown) > shown);
 	}
 
 	[Fact]
