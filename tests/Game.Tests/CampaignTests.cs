@@ -5,35 +5,39 @@ using Xunit;
 // into its escape zone and Escape on mission complete continues into the second mission, MI02,
 // whose opening briefing shows its subtitle line; there the sapper already stands in the zone: the
 // notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
-// into the zone: MI02's score screen shows its figures; Escape skips its medals, and again closes it
+// into the zone: MI02's score screen shows its figures; Escape skips its medals as the last category's
+// panel pulses (the pulse once read past the categories' end), and again closes it
 // into mission complete; Escape continues into TU02, a 2D exterior: its minimap's box follows the
 // view as it scrolls, and Alt+Right turns the view; a click on the minimap centres the view there.
 public class CampaignTests
 {
-	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2542,
+	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2642,
 		"330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n"
 		+ "1410 key Escape\n1470 show GameUIManager/Subtitle\n1500 show COMANDO\n1880 show GameUIManager/MissionInfo/Message\n"
 		+ "1890 click GameUIManager/MissionInfo/Continue\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
-		+ "1960 mouse 200 540 left\n2280 show COMANDO\n2290 show GameUIManager/Score\n2300 key Escape\n"
-		+ "2320 show GameUIManager/Score/InfoPanel0/Time\n2320 show GameUIManager/Score/InfoPanel2/Loaded\n2330 key Escape\n2350 show GameUIManager/Score\n"
-		+ "2360 key Escape\n2400 show VISOR\n2400 show MINIMAP\n2410 key RightArrow 60\n2480 show VISOR\n2480 show MINIMAP\n2490 key LeftAlt 5\n"
-		+ "2491 key RightArrow\n2520 show VISOR\n2521 key LeftAlt 5\n2522 key LeftArrow\n2530 show VISOR\n2530 show MINIMAP\n"
-		+ "2531 mouse 8.006 5.71 left HUD(Clone)/TopRight/MiniMap/Image\n2538 show VISOR\n2538 show MINIMAP\n"
-		+ "2540 rightclick HUD(Clone)/TopRight/MiniMap/Image\n2542 show HUD(Clone)/TopRight/MiniMap\n"));
+		+ "1960 mouse 200 540 left\n2280 show COMANDO\n2290 show GameUIManager/Score\n2400 key Escape\n"
+		+ "2420 show GameUIManager/Score/InfoPanel0/Time\n2420 show GameUIManager/Score/InfoPanel2/Loaded\n2430 key Escape\n2450 show GameUIManager/Score\n"
+		+ "2460 key Escape\n2500 show VISOR\n2500 show MINIMAP\n2510 key RightArrow 60\n2580 show VISOR\n2580 show MINIMAP\n2590 key LeftAlt 5\n"
+		+ "2591 key RightArrow\n2620 show VISOR\n2621 key LeftAlt 5\n2622 key LeftArrow\n2630 show VISOR\n2630 show MINIMAP\n"
+		+ "2631 mouse 8.006 5.71 left HUD(Clone)/TopRight/MiniMap/Image\n2638 show VISOR\n2638 show MINIMAP\n"
+		+ "2640 rightclick HUD(Clone)/TopRight/MiniMap/Image\n2642 show HUD(Clone)/TopRight/MiniMap\n"));
 
 	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
-	// menu); the locked slot TU02 refuses, the slot MI02 starts it.
+	// menu), TU01's slot marked done; the locked slot TU02 refuses, the slot MI02 starts it. MI02
+	// completed, the player takes up the pad on its score screen (its A): the screen stays and ends.
 	static readonly Lazy<string> s_selector = new Lazy<string>(() =>
 	{
 		string persistent = HostRun.NewPersistentFolder();
 		Assert.Contains("[MISSIONCOMPLETEMENU] UpdateStateInitialise", HostRun.Run(1400, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n"
 			+ "1040 mouse 200 540\n1050 mouse 200 540 left\n", persistent));
-		return HostRun.Run(560, "330 click FEManager/MainMenu/Options\n340 click FEManager/OptionsMenu/Audio\n"
+		return HostRun.Run(1302, "330 click FEManager/MainMenu/Options\n340 click FEManager/OptionsMenu/Audio\n"
 			+ "350 click FEManager/OptionsAudioMenu/Subtitles/Next\n360 click FEManager/OptionsAudioMenu/Apply\n370 click FEManager/OptionsAudioMenu/Back\n"
 			+ "380 click FEManager/OptionsMenu/Back\n390 click FEManager/MainMenu/NewGame\n400 key Escape\n410 click FEManager/MainMenu/NewGame\n"
-			+ "420 show FEManager/NewGameMenu/Mission2/Lock\n420 click FEManager/NewGameMenu/Mission2\n430 click FEManager/NewGameMenu/Mission1\n"
-			+ "550 show GameUIManager/Subtitle\n560 show COMANDO\n", persistent);
+			+ "420 show FEManager/NewGameMenu/Mission2/Lock\n420 show FEManager/NewGameMenu/Mission0/Complete\n420 show FEManager/NewGameMenu/Mission1/Complete\n"
+			+ "420 click FEManager/NewGameMenu/Mission2\n430 click FEManager/NewGameMenu/Mission1\n"
+			+ "550 show GameUIManager/Subtitle\n560 show COMANDO\n960 click GameUIManager/MissionInfo/Continue\n970 key Alpha1\n1000 mouse 200 540\n"
+			+ "1010 mouse 200 540 left\n1250 pad XBOX_B_Button\n1280 show GameUIManager/Score\n1290 key Escape\n1300 key Escape\n", persistent);
 	});
 
 	static int After(string line, int from)
@@ -73,8 +77,19 @@ public class CampaignTests
 		int locked = log.IndexOf("[SHOW] FEManager/NewGameMenu/Mission2/Lock shown");
 		int unlocked = log.IndexOf("[EVENTSYSTEM] Selected Mission1", locked);
 		Assert.True(locked > 0 && unlocked > locked && !log.Substring(locked, unlocked - locked).Contains("LoadLevel"));
+		Assert.Contains("Mission0/Complete shown", log);
+		Assert.Contains("Mission1/Complete hidden", log);
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", log.Substring(log.IndexOf("MapManager.Start(): BaseName=MI02 Dir=MI02", unlocked)));
 		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
+	public void TheScoreScreenStaysAndEndsWhenThePlayerTakesUpThePad()
+	{
+		string log = s_selector.Value;
+		int pad = log.IndexOf("[INPUTMANAGER] Set controller in use: YES");
+		int shown = log.IndexOf("[SHOW] GameUIManager/Score shown", pad + 1);
+		Assert.True(pad > 0 && shown > pad && log.IndexOf("[GAMEUIMANAGER] ActivateMissionCompleteMenu", shown) > shown);
 	}
 
 	[Fact]
