@@ -1,8 +1,8 @@
 // The start's part of the HUD prefab for the inventory (HUD_Inventory): its panels, each with the
 // holder of its grid's tiles and of its items (hidden till the panel opens); the tile and the items'
 // prefabs (an item a picture of the grid, blank); the console's cursor and the buttons the pad
-// presses (use: Y); the mouse's use button; the HUD's faces (GameHudFaces), which the inventory's
-// faces animate through; and the binoculars' panel (BinocularsUI).
+// presses (use: Y); the mouse's use and exchange buttons and the heads' slots; the HUD's faces
+// (GameHudFaces), which the inventory's faces animate through; and the binoculars' panel (BinocularsUI).
 using UnityEditor.Events;
 using TMPro;
 using UnityEngine;
@@ -26,6 +26,8 @@ public static partial class Program
 			panel.m_titleText = Child(panel.gameObject, "Title", false).AddComponent<TextMeshProUGUI>();
 			panel.weaponSilhouettes = new GameObject[0];
 		}
+		// The other character's panels stand for the game's right grid (the owner's, LEFT, the left one).
+		inventory.m_rightInventory.m_panelID = inventory.m_smallInventory.m_panelID = HUD_InventoryPanel.PanelID.RIGHT;
 
 		// The prefabs: a tile of the grid, and an item for each picture the mission's objects show.
 		GameObject prefabs = Inactive("InventoryPrefabs");
@@ -42,7 +44,13 @@ public static partial class Program
 		Serialized(inventory, "moveRect", inventory.m_moveItemImage.gameObject.AddComponent<RectTransform>());
 		inventory.m_overlaysParent = Child(go, "Overlays", true);
 		inventory.m_headModelParent = Child(go, "HeadModels", true);
+		// The heads' slots (the owner's first, then the allies near him): a click on one in the
+		// exchange mode opens that ally's inventory beside.
+		for (int i = 0; i < CHARACTER_SLOTS; i++)
+			UnityEventTools.AddIntPersistentListener(Child(inventory.m_headModelParent, "Head" + i, true).AddComponent<Button>().onClick, inventory.onClickedHead, i);
 		inventory.m_exchangeImage = Child(go, "Exchange", true).AddComponent<Image>();
+		// The exchange button: clicked, the next click on a head opens that ally's inventory.
+		UnityEventTools.AddPersistentListener(inventory.m_exchangeImage.gameObject.AddComponent<Button>().onClick, inventory.onExchangePressed);
 		inventory.m_examineImage = Child(go, "Examine", true).AddComponent<Image>();
 		inventory.m_useImage = Child(go, "Use", true).AddComponent<Image>();
 		// The use button: clicked, the next click on a kit or a can in the grid uses it.

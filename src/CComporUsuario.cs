@@ -302,7 +302,8 @@ public class CComporUsuario : CCompor
 
 	/// <summary>
 	/// An object moved inside its owner's inventory (V_COLOCA_OBJETO, no action's verb) is placed at
-	/// once and the inventory, locked while the order was on its way, is unlocked. Otherwise the
+	/// once, one handed to another's inventory (V_PASA_OBJETO) goes to his grid at the order's cell;
+	/// each time the inventory, locked while the order was on its way, is unlocked. Otherwise the
 	/// active action gets the order first, then the action the verb names (TablaVerbo) is
 	/// kept for activation; the active one is asked to stop first unless it is the same action,
 	/// and only if it may be switched off (a go-to order by the narrower go-to rule).
@@ -313,6 +314,13 @@ public class CComporUsuario : CCompor
 		{
 			TOrdenUsuario._InfoColocar info = pOrdenUsuario.u.InfoColocar;
 			info.pBichoDueno.RecolocaEnCoordenadasInv(info.pObjeto, info.x, info.y, info.bRotado);
+			Globals.g_pInventario.GetInterfazInventario().DesbloqueaInterfaz();
+			return;
+		}
+		if (pOrdenUsuario.m_Verbo == TOrdenUsuario.Verbo.Val.V_PASA_OBJETO)
+		{
+			TOrdenUsuario._InfoIntercambiar info = pOrdenUsuario.u.InfoIntercambiar;
+			info.pBichoDueno.TransfiereAOtroInventario(info.pObjeto, info.pBichoQueRecibe, info.x, info.y, info.bRotado);
 			Globals.g_pInventario.GetInterfazInventario().DesbloqueaInterfaz();
 			return;
 		}

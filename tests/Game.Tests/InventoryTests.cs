@@ -55,4 +55,21 @@ public class InventoryTests
 		Assert.Equal(System.Math.Min(int.Parse(life[0].Groups[1].Value) + 50, 800), int.Parse(life[1].Groups[1].Value));
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// With the mouse: the two commandos run to one click and meet; the commando's inventory, its
+	// Exchange button and the sapper's head beside his open the sapper's inventory on the right;
+	// the can moved from the commando's first cell to the sapper's is his: his own inventory, opened
+	// from his portrait, holds it (and not the commando's knife).
+	[Fact]
+	public void TheCommandoHandsTheCanToTheSapperThroughTheExchangeButton()
+	{
+		string log = HostRun.Run(1380, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1020 key LeftControl 3\n1021 key Alpha4\n"
+			+ "1040 mouse 410 115\n1050 mouse 410 115 left\n1053 mouse 410 115 left\n1300 key Alpha1\n1310 rightclick HUD(Clone)/CharacterSelect/Slot1\n"
+			+ "1320 click HUD(Clone)/Inventory/Exchange\n1330 click HUD(Clone)/Inventory/HeadModels/Head1\n1340 click HUD(Clone)/Inventory/Left/Grid/00\n"
+			+ "1350 click HUD(Clone)/Inventory/Right/Grid/00\n1360 key Escape\n1370 rightclick HUD(Clone)/CharacterSelect/Slot0\n"
+			+ "1380 show HUD(Clone)/Inventory/Left/Items/INV_LATA_COMIDA(Clone)\n1380 show HUD(Clone)/Inventory/Left/Items/INV_CUCHILLO(Clone)\n");
+		Assert.Contains("[SHOW] HUD(Clone)/Inventory/Left/Items/INV_LATA_COMIDA(Clone) shown", log);
+		Assert.Contains("[SHOW] HUD(Clone)/Inventory/Left/Items/INV_CUCHILLO(Clone) hidden", log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
