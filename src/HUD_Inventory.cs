@@ -653,9 +653,6 @@ public class HUD_Inventory : MonoBehaviour
 	private void DropItem()
 	{
         UnityEngine.Debug.Log("[ADF] DropItem");
-        // Notifying a click at (-1,-1) tells the game the object was released outside any grid, so
-        // it is dropped to the world.
-        Globals.g_pInventario.GetInterfazInventario().Cuadricula_NotificaLEFTCLICK(Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow(), m_TEvInput, -1, -1);
 		TDescriptorPosicion singleTDP = new TDescriptorPosicion();
 		if (m_moveItem.GetBicho().GetAnimador2d() != null)
 		{
@@ -673,6 +670,10 @@ public class HUD_Inventory : MonoBehaviour
 			SoltadorObjetos.CalcPosicionSoltarObjeto(Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow().GetPropietario(), m_moveItem.GetBicho(), ref singleTDP.Posicion, ref singleTDP.pSector, Globals.g_pInventario.GetInterfazInventario().GetTipoSuelta(m_moveItem.GetBicho()));
 			animador.m_pVisualDinamico.SetPos(singleTDP.Posicion);
 		}
+		// Notifying a click at (-1,-1) tells the game the object was released outside any grid, so
+		// it is dropped to the world (after the spot is found: the game ends the drag, and
+		// GetTipoSuelta reads the drag's grid).
+		Globals.g_pInventario.GetInterfazInventario().Cuadricula_NotificaLEFTCLICK(Globals.g_pInventario.GetInterfazInventario().GetLeftInventoryWindow(), m_TEvInput, -1, -1);
 		// The UI instance is destroyed, and m_moveItem is cleared so no later frame references it.
 		m_moveFromPanel.RemoveInventoryItem(m_moveItem, andDestroy: true);
 		m_moveItem = null;

@@ -56,6 +56,25 @@ public class InventoryTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
+	// With the mouse: the commando's inventory opened, the can (first cell) picked up and a click
+	// off the grid drops it: it lies on the ground beside him, and his inventory opened again no
+	// longer holds it.
+	[Fact]
+	public void TheCommandoDropsTheCanFromHisInventoryOntoTheGround()
+	{
+		const string can = "show HUD(Clone)/Inventory/Left/Items/INV_LATA_COMIDA(Clone)\n";
+		string log = HostRun.Run(1090, "330 click FEManager/MainMenu/NewGame\n1020 show LATA\n1030 rightclick HUD(Clone)/CharacterSelect/Slot1\n1035 " + can
+			+ "1040 click HUD(Clone)/Inventory/Left/Grid/00\n1050 mouse 300 900 left\n1060 show LATA\n1070 key Escape\n"
+			+ "1080 rightclick HUD(Clone)/CharacterSelect/Slot1\n1090 " + can);
+		var at = System.Text.RegularExpressions.Regex.Matches(log, @"\[SHOW\] LATA at (\d+) (\d+) 0");
+		Assert.True(at.Count == 2 && at[0].Value == "[SHOW] LATA at 900 1000 0", log);
+		int x = int.Parse(at[1].Groups[1].Value) - 900, y = int.Parse(at[1].Groups[2].Value) - 1000;
+		Assert.True(x * x + y * y > 0 && x * x + y * y < 30 * 30);
+		int shown = log.IndexOf("[SHOW] HUD(Clone)/Inventory/Left/Items/INV_LATA_COMIDA(Clone) shown");
+		Assert.True(shown > 0 && log.IndexOf("[SHOW] HUD(Clone)/Inventory/Left/Items/INV_LATA_COMIDA(Clone) hidden", shown) > shown);
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	// With the mouse: the two commandos run to one click and meet; the commando's inventory, its
 	// Exchange button and the sapper's head beside his open the sapper's inventory on the right;
 	// the can moved from the commando's first cell to the sapper's is his: his own inventory, opened
