@@ -67,6 +67,9 @@ public class CAUSoltarBicho : CAcUsuario
 		case TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR:
 			GestionaOrdenDejaDeIr				( p_OrdenUsuario );
 		break;
+		case TOrdenUsuario.Verbo.Val.V_SUELTA_BICHO_DESDE_INVENTARIO:
+			GestionaOrdenSueltaDesdeInventario	( p_OrdenUsuario );
+		break;
 		case TOrdenUsuario.Verbo.Val.V_SUELTA_BICHO_DESDE_JUEGO:
 			// A repeated order for the item already being dropped is ignored, so an ongoing drop
 			// is not restarted.

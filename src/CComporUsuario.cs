@@ -302,10 +302,8 @@ public class CComporUsuario : CCompor
 
 	/// <summary>
 	/// An object moved inside its owner's inventory (V_COLOCA_OBJETO, no action's verb) is placed at
-	/// once, one handed to another's inventory (V_PASA_OBJETO) goes to his grid at the order's cell,
-	/// one dropped from the inventory (V_SUELTA_BICHO_DESDE_INVENTARIO) is put on the ground beside
-	/// its owner where the inventory's drop rule finds room; each time the inventory, locked while the
-	/// order was on its way, is unlocked. Otherwise the
+	/// once, one handed to another's inventory (V_PASA_OBJETO) goes to his grid at the order's cell;
+	/// each time the inventory, locked while the order was on its way, is unlocked. Otherwise the
 	/// active action gets the order first, then the action the verb names (TablaVerbo) is
 	/// kept for activation; the active one is asked to stop first unless it is the same action,
 	/// and only if it may be switched off (a go-to order by the narrower go-to rule).
@@ -323,18 +321,6 @@ public class CComporUsuario : CCompor
 		{
 			TOrdenUsuario._InfoIntercambiar info = pOrdenUsuario.u.InfoIntercambiar;
 			info.pBichoDueno.TransfiereAOtroInventario(info.pObjeto, info.pBichoQueRecibe, info.x, info.y, info.bRotado);
-			Globals.g_pInventario.GetInterfazInventario().DesbloqueaInterfaz();
-			return;
-		}
-		if (pOrdenUsuario.m_Verbo == TOrdenUsuario.Verbo.Val.V_SUELTA_BICHO_DESDE_INVENTARIO)
-		{
-			TOrdenUsuario._InfoSoltar info = pOrdenUsuario.u.InfoSoltar;
-			TDescriptorPosicion DescPos = new TDescriptorPosicion();
-			if (SoltadorObjetos.CalcPosicionSoltarObjeto(info.pBichoDueno, info.pObjeto, ref DescPos.Posicion, ref DescPos.pSector, Globals.g_pInventario.GetInterfazInventario().GetTipoSuelta(info.pObjeto)))
-			{
-				info.pObjeto.SetEnInventarioDeViaje(false);
-				info.pBichoDueno.SacaDeInventarioEnPos(info.pObjeto, DescPos.Posicion, DescPos.pSector, info.pBichoDueno.m_nEscenario);
-			}
 			Globals.g_pInventario.GetInterfazInventario().DesbloqueaInterfaz();
 			return;
 		}

@@ -60,7 +60,7 @@ public class TablaVerbo {
     IdAU.Val.ID_AU_ESCALAR,            // _SUBIR_POR_2,
     IdAU.Val.ID_AU_NULO,              // _ATAR_ESCALA
     IdAU.Val.ID_AU_NULO,              // _BAJAR_ESCALA
-    IdAU.Val.ID_AU_NULO,              // _CLAVAR_ESCALA
+    IdAU.Val.ID_AU_SOLTAR_BICHO,       // _CLAVAR_ESCALA
     IdAU.Val.ID_AU_NULO,              // _FIJAR_DIRECCION,
     IdAU.Val.ID_AU_NULO,              // _TIRAR_POR,
     IdAU.Val.ID_AU_NULO,              // _TIRAR_POR_2,
