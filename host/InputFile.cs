@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -39,7 +40,8 @@ public static partial class Program
 				if (e.Length == 3)
 					InputEvent(int.Parse(e[0]), e[1], e[2], actions);
 			}
-		actions.Sort((a, b) => a.frame != b.frame ? a.frame - b.frame : a.order - b.order);
+		// A stable sort: the events of one frame and order run in the file's order.
+		actions = actions.OrderBy(a => a.frame).ThenBy(a => a.order).ToList();
 		int next = 0;
 		// Application.Quit ends the start as it ends the program, after that frame.
 		bool quit = false;

@@ -9,6 +9,9 @@ using UnityEngine.UI;
 public static partial class Program
 {
     const int GAME_SCENE = 1, VIEWS = 4;
+    // Each view's pivot, where the map's origin lies in its background (pixels): the pivots of the
+    // exterior's cameras turned 0, 90, 180 and 270 degrees (TU02's ESC0.ESC, data/pack.py).
+    static readonly Vector2[] PIVOTS = { new Vector2(0, 1285.6f), Vector2.zero, new Vector2(2000, 0), new Vector2(2000, 1285.6f) };
 
     static void LevelScene(Scene scene, LoadSceneMode mode)
     {
@@ -133,7 +136,7 @@ public static partial class Program
                 m_TextureLabelReference = new AssetLabelReference { labelString = level.name + ".background" + i },
                 m_MaskLabelReference = new AssetLabelReference { labelString = level.name + ".masks" + i },
                 m_maskLookupReference = new AssetReference(),
-                m_bitmapSizes = new Vector2Int(2048, 2048), m_tileSizes = Vector2Int.one, m_giro = 90 * i };
+                m_bitmapSizes = new Vector2Int(2048, 2048), m_tileSizes = Vector2Int.one, m_giro = 90 * i, m_viewPivot = PIVOTS[i] };
             entry.m_shadowTextures[i] = new AssetReference();
             entry.m_lightingPrefabs[i] = new AssetReference();
             GameObject view = Child(mapManager, "View" + i, true);

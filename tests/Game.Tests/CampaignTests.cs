@@ -8,10 +8,11 @@ using Xunit;
 // into the zone: MI02's score screen shows its figures; Escape skips its medals as the last category's
 // panel pulses (the pulse once read past the categories' end), and again closes it
 // into mission complete; Escape continues into TU02, a 2D exterior: its minimap's box follows the
-// view as it scrolls, and Alt+Right turns the view; a click on the minimap centres the view there.
+// view as it scrolls, and Alt+Right turns the view; a click on the minimap centres the view there,
+// also in a view turned again.
 public class CampaignTests
 {
-	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2642,
+	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2672,
 		"330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n"
 		+ "1410 key Escape\n1470 show GameUIManager/Subtitle\n1500 show COMANDO\n1880 show GameUIManager/MissionInfo/Message\n"
 		+ "1890 click GameUIManager/MissionInfo/Continue\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
@@ -20,7 +21,8 @@ public class CampaignTests
 		+ "2460 key Escape\n2500 show VISOR\n2500 show MINIMAP\n2510 key RightArrow 60\n2580 show VISOR\n2580 show MINIMAP\n2590 key LeftAlt 5\n"
 		+ "2591 key RightArrow\n2620 show VISOR\n2621 key LeftAlt 5\n2622 key LeftArrow\n2630 show VISOR\n2630 show MINIMAP\n"
 		+ "2631 mouse 8.006 5.71 left HUD(Clone)/TopRight/MiniMap/Image\n2638 show VISOR\n2638 show MINIMAP\n"
-		+ "2640 rightclick HUD(Clone)/TopRight/MiniMap/Image\n2642 show HUD(Clone)/TopRight/MiniMap\n"));
+		+ "2639 key LeftAlt 5\n2640 key RightArrow\n2649 show VISOR\n2650 show MINIMAP\n2651 mouse 5.34 7.04 left HUD(Clone)/TopRight/MiniMap/Image\n"
+		+ "2659 show VISOR\n2660 show MINIMAP\n2670 rightclick HUD(Clone)/TopRight/MiniMap/Image\n2672 show HUD(Clone)/TopRight/MiniMap\n"));
 
 	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
@@ -123,5 +125,15 @@ public class CampaignTests
 		int before = Math.Max(After("[SHOW] VISOR at 909 399 centre 999 1342", tu02), After("[SHOW] MINIMAP box -9.3 -10.3 13.2 16.1", tu02));
 		After("[SHOW] VISOR at 567 721 centre 1500 1000", before);
 		After("[SHOW] HUD(Clone)/TopRight/MiniMap hidden", After("[SHOW] MINIMAP box -7.7 -11.4 14.8 15.0", before));
+	}
+
+	// In a turned view (view 2, Alt+Right from the first) the box follows the view on both axes: a
+	// click centres it at 1000 1250 from 1500 1000 (the map's origin, each view's pivot, once lay
+	// off the background in this view, and the camera stayed at its edge in x).
+	[Fact]
+	public void InATurnedViewTheMinimapBoxFollowsAClickOnBothAxes()
+	{
+		int turned = After("[SHOW] MINIMAP box -9.9 -9.3 16.6 13.2", After("[SHOW] VISOR at 67 399 centre 1500 999", After("MapManager.Start(): BaseName=TU02 Dir=TU02", 0)));
+		After("[SHOW] MINIMAP box -11.4 -8.5 15.0 14.0", After("[SHOW] VISOR at 567 560 centre 1001 1249", turned));
 	}
 }
