@@ -51,4 +51,17 @@ public class PadTests
 			Assert.True((at = log.IndexOf(line, at + 1, System.StringComparison.Ordinal)) > 0, line + "\n" + log);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// Let go after a hold, the bumper closes the expanded wheel on the commando; the docked wheel,
+	// shown again that frame, takes no tap from it: the next tap moves it on to the group select.
+	[Fact]
+	public void TheBumperLetGoAfterAHoldMovesNoSlot()
+	{
+		string log = HostRun.Run(1160, "330 click FEManager/MainMenu/NewGame\n1010 pad Vertical_Joy-\n1040 pad BUTTON7\n1070 pad BUTTON16\n"
+			+ "1090 pad BUTTON7 40\n1150 pad BUTTON7\n");
+		string after = log.Substring(log.IndexOf("Select --> COMANDO"));
+		Assert.Equal("[SetCurrentCharacterId] --> 1 [SetCurrentCharacterId] --> 2",
+			string.Join(" ", System.Text.RegularExpressions.Regex.Matches(after, @"\[SetCurrentCharacterId\] --> \d")));
+		Assert.DoesNotContain("Exception", log);
+	}
 }

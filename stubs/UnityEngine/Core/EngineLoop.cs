@@ -9,6 +9,7 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		internal static readonly List<MonoBehaviour> s_Invokers = new List<MonoBehaviour>();
 		internal static int s_EndOfFrameSeq;
+		internal static int s_Pass;
 		static readonly List<(Object obj, float time)> s_Destroys = new List<(Object, float)>();
 		internal static bool s_QuitRequested;
 		static bool s_Quit;
@@ -59,10 +60,12 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
+		// As the engine, a behaviour enabled during a pass gets that message from the next pass on.
 		static void Send(string message)
 		{
+			s_Pass++;
 			foreach (var mb in MonoBehaviour.s_All.ToArray())
-				if (mb.m_Started && mb.isActiveAndEnabled) MonoBehaviour.Send(mb, message);
+				if (mb.m_Started && mb.isActiveAndEnabled && mb.m_EnabledPass != s_Pass) MonoBehaviour.Send(mb, message);
 		}
 
 		static void ResumeCoroutines(bool endOfFrame)

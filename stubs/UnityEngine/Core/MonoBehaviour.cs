@@ -10,6 +10,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<MonoBehaviour> s_All = new List<MonoBehaviour>();
 		internal bool m_Started;
+		internal int m_EnabledPass;
 		internal List<Coroutine> m_Coroutines = new List<Coroutine>();
 		internal List<InvokeEntry> m_Invokes = new List<InvokeEntry>();
 
@@ -80,7 +81,7 @@ namespace UnityEngine
 			if (m_Enabled && m_Awoken) OnDisabling();
 			StopAllCoroutines();
 		}
-		internal override void OnEnabling() { Send(this, "OnEnable"); }
+		internal override void OnEnabling() { m_EnabledPass = EngineLoop.s_Pass; Send(this, "OnEnable"); }
 		internal override void OnDisabling() { Send(this, "OnDisable"); }
 		internal override void OnDestroying(bool wasActive)
 		{
