@@ -64,6 +64,8 @@ public static partial class Program
 		Serialized(interaction, "consoleActionButtons", ConsoleActionButtons(console.m_bottomRight));
 		ItemWheel(actions);
 		HelpOverlay(hud);
+		// Start sends the game the Escape key (ConsoleEscape): its in-game menu, the pause menu.
+		hud.AddComponent<ConsoleEscape>().button = InputManager.InputAction.Start;
 		Serialized(interaction, "consoleCursor", Child(hud, "ConsoleCursor", true).AddComponent<ConsoleCursor>());
 		interaction.multiSelect = MultiSelect(hud, console.m_mainCanvas);
 		interaction.consoleParachuteMode = Child(hud, "ParachuteMode", false).AddComponent<ConsoleParachuteMode>();

@@ -68,4 +68,17 @@ public class PauseTests
 			Assert.True((at = log.IndexOf(line, at + 1, StringComparison.Ordinal)) > 0, line + "\n" + log);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// With a pad in use (the help closed), Start during play opens the pause menu (the console HUD's
+	// ConsoleEscape hands the game Escape); that press does not close it, the next Start does.
+	[Fact]
+	public void ThePadsStartOpensThePauseMenu()
+	{
+		const string menu = "[SHOW] GameUIManager/PauseMenu/MainMenu ";
+		string log = HostRun.Run(1200, "330 click FEManager/MainMenu/NewGame\n1010 pad Vertical_Joy-\n1070 pad BUTTON16\n1100 pad BUTTON12\n"
+			+ "1140 show GameUIManager/PauseMenu/MainMenu\n1160 pad BUTTON12\n1190 show GameUIManager/PauseMenu/MainMenu\n");
+		int at = log.IndexOf(menu + "shown", log.IndexOf("[GAMEUIMANAGER] --> ActivatePauseMenu", StringComparison.Ordinal), StringComparison.Ordinal);
+		Assert.True(at > 0 && log.IndexOf(menu + "hidden", at, StringComparison.Ordinal) > at, log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
