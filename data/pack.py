@@ -18,7 +18,7 @@ for dirpath, _, names in os.walk(os.path.join(root, 'DATA')):
 # flags); sectors (uint walls, terrain, flags (1 walkable | 4 horizontal), float plane[3], move[2],
 # uint zones[4] (bit n: map zone n), float bbox[2][3], then uint wall indices). A flat walkable
 # SIZE x SIZE square cut at x = WEST into two sectors; the west one is the map zone META (TU01's goal);
-# the campaign's other missions, MI02 and TU02, have the same map.
+# the campaign's other missions, PA and TU02, have the same map.
 SIZE, WEST = 2000.0, 700.0
 sec = struct.pack('<3I', 0, 1, 1) + b'META'.ljust(32, b'\0') + b'ESC0'.ljust(32, b'\0') + struct.pack('<4I', 6, 8, 2, 0)
 sec += struct.pack('<12f', 0, 0, WEST, 0, WEST, SIZE, 0, SIZE, SIZE, 0, SIZE, SIZE)
@@ -26,7 +26,7 @@ walls = [(0, 1, 0, -1), (1, 2, 0, 1), (2, 3, 0, -1), (3, 0, 0, -1), (1, 4, 1, -1
 sec += b''.join(struct.pack('<3IiI', *w, 0) for w in walls)
 sec += struct.pack('<3I5f4I6f4I', 4, 0, 0x1 | 0x4, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 0, WEST, SIZE, 0, 0, 1, 2, 3)
 sec += struct.pack('<3I5f4I6f4I', 4, 0, 0x1 | 0x4, 0, 0, 0, 0, 0, 0, 0, 0, 0, WEST, 0, 0, SIZE, SIZE, 0, 4, 5, 6, 7)
-for mission in ('TU01', 'MI02', 'TU02'):
+for mission in ('TU01', 'PA', 'TU02'):
     files['DATA\\MISIONES\\' + mission + '\\ESC0.SEC'] = sec
 
 # TU02's scenario EXTERIOR is a 2D exterior: its scenario file (CEscenarioVisualLoader, version 0):

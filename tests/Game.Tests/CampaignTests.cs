@@ -2,10 +2,10 @@ using System;
 using Xunit;
 
 // One run of the start through the campaign, in order: New Game starts TU01; the commando walks
-// into its escape zone and Escape on mission complete continues into the second mission, MI02,
+// into its escape zone and Escape on mission complete continues into the second mission, PA,
 // whose opening briefing shows its subtitle line; there the sapper already stands in the zone: the
 // notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
-// into the zone: MI02's score screen shows its figures; Escape skips its medals as the last category's
+// into the zone: PA's score screen shows its figures; Escape skips its medals as the last category's
 // panel pulses (the pulse once read past the categories' end), and again closes it
 // into mission complete; Escape continues into TU02, a 2D exterior: its minimap's box follows the
 // view as it scrolls, and Alt+Right turns the view; a click on the minimap centres the view there.
@@ -22,9 +22,9 @@ public class CampaignTests
 		+ "2631 mouse 8.006 5.71 left HUD(Clone)/TopRight/MiniMap/Image\n2638 show VISOR\n2638 show MINIMAP\n"
 		+ "2640 rightclick HUD(Clone)/TopRight/MiniMap/Image\n2642 show HUD(Clone)/TopRight/MiniMap\n"));
 
-	// A second player: TU01 completed makes MI02 available. After a restart, with the subtitles
+	// A second player: TU01 completed makes PA available. After a restart, with the subtitles
 	// switched off (Options, Audio), New Game opens the level selector (Escape returns to the main
-	// menu), TU01's slot marked done; the locked slot TU02 refuses, the slot MI02 starts it. MI02
+	// menu), TU01's slot marked done; the locked slot TU02 refuses, the slot PA starts it. PA
 	// completed, the player takes up the pad on its score screen (its A): the screen stays and ends.
 	static readonly Lazy<string> s_selector = new Lazy<string>(() =>
 	{
@@ -50,14 +50,14 @@ public class CampaignTests
 	[Fact]
 	public void CompletingTU01ContinuesIntoTheSecondMission()
 	{
-		int started = After("MapManager.Start(): BaseName=MI02 Dir=MI02", After("[MISSIONCOMPLETEMENU] UpdateStateInitialise", 0));
+		int started = After("MapManager.Start(): BaseName=PA Dir=PA", After("[MISSIONCOMPLETEMENU] UpdateStateInitialise", 0));
 		After("[SHOW] COMANDO at 900 1000 0 life 800", After("Set loading state to: Nowt", started));
 	}
 
 	[Fact]
 	public void TheSecondMissionsBriefingShowsItsSubtitleUnlessSubtitlesAreOff()
 	{
-		After("[SHOW] GameUIManager/Subtitle shown \"COMANDO: MI02_COMANDO_01\"", After("MapManager.Start(): BaseName=MI02 Dir=MI02", 0));
+		After("[SHOW] GameUIManager/Subtitle shown \"COMANDO: PA_COMANDO_01\"", After("MapManager.Start(): BaseName=PA Dir=PA", 0));
 		Assert.Contains("[SHOW] GameUIManager/Subtitle hidden", s_selector.Value);
 	}
 
@@ -79,7 +79,7 @@ public class CampaignTests
 		Assert.True(locked > 0 && unlocked > locked && !log.Substring(locked, unlocked - locked).Contains("LoadLevel"));
 		Assert.Contains("Mission0/Complete shown", log);
 		Assert.Contains("Mission1/Complete hidden", log);
-		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", log.Substring(log.IndexOf("MapManager.Start(): BaseName=MI02 Dir=MI02", unlocked)));
+		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800", log.Substring(log.IndexOf("MapManager.Start(): BaseName=PA Dir=PA", unlocked)));
 		Assert.DoesNotContain("Exception", log);
 	}
 
@@ -97,7 +97,7 @@ public class CampaignTests
 	{
 		int score = After("[SHOW] GameUIManager/Score shown", After("[SHOW] COMANDO at 697 998 0", 0));
 		int figures = After("[SHOW] GameUIManager/Score/InfoPanel2/Loaded shown \"0\"", After("[SHOW] GameUIManager/Score/InfoPanel0/Time shown \"00:00:10\"", score));
-		After("[SHOW] GameUIManager/Score hidden", After("TriggerAchievement --> MI02", After("[MISSIONCOMPLETEMENU] UpdateStateInitialise", figures)));
+		After("[SHOW] GameUIManager/Score hidden", After("TriggerAchievement --> PA", After("[MISSIONCOMPLETEMENU] UpdateStateInitialise", figures)));
 		Assert.DoesNotContain("Exception", s_log.Value);
 	}
 

@@ -149,15 +149,17 @@ public class MenuTests
 	}
 
 	// With TU01 completed New Game opens the level selector: by pad, the stick goes down from its
-	// first slot to MI02's and A starts it (the first push takes the menus for the pad).
+	// first slot to PA's and A starts it (the first push takes the menus for the pad); there a pad
+	// button takes up the pad, whose HUD selects the mission's default character, the commando.
 	[Fact]
-	public void ThePadsStickMovesTheLevelSelectorsSlotsAndAStartsMI02()
+	public void ThePadsStickMovesTheLevelSelectorsSlotsAndAStartsPAWhosePadHUDSelectsItsDefaultCharacter()
 	{
 		string persistent = HostRun.NewPersistentFolder();
 		HostRun.Run(1400, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n", persistent);
-		string log = HostRun.Run(480, "330 pad Vertical_Joy+\n340 pad XBOX_B_Button\n350 pad Vertical_Joy-\n360 pad XBOX_B_Button\n", persistent);
+		string log = HostRun.Run(520, "330 pad Vertical_Joy+\n340 pad XBOX_B_Button\n350 pad Vertical_Joy-\n360 pad XBOX_B_Button\n480 pad XBOX_B_Button\n", persistent);
 		Assert.Contains("Selected Mission0\n[EVENTSYSTEM] Selected Mission1", log);
-		Assert.Contains("MapManager.Start(): BaseName=MI02", log);
+		Assert.Contains("[SetCurrentCharacterId] --> 1\nSelect --> COMANDO", log.Substring(log.IndexOf("MapManager.Start(): BaseName=PA Dir=PA")));
+		Assert.DoesNotContain("Exception", log);
 	}
 
 	[Fact]
