@@ -28,6 +28,8 @@ public static partial class Program
 		hud.name = "ConsoleHUD";
 		manager.m_hudPrefabConsole = hud;
 		HudComponents console = hud.GetComponent<HudComponents>();
+		// Its load/save message, where the desktop HUD's sits (LoadSaveConfirmation finds it by name while the pad is in use).
+		hud.transform.Find("LoadSavedText").name = "ConsoleLoadSavedText";
 
 		HUD_ConsoleHUDManager hudManager = hud.AddComponent<HUD_ConsoleHUDManager>();
 		Serialized(hudManager, "uiCategories", new GameObject[0]);
@@ -70,7 +72,9 @@ public static partial class Program
 		interaction.multiSelect = MultiSelect(hud, console.m_mainCanvas);
 		interaction.consoleParachuteMode = Child(hud, "ParachuteMode", false).AddComponent<ConsoleParachuteMode>();
 		interaction.consoleViewConeMode = Child(hud, "ViewConeMode", false).AddComponent<ConsoleViewConeMode>();
-		interaction.consoleLoadSaveMode = Child(hud, "LoadSaveMode", false).AddComponent<ConsoleLoadSaveMode>();
+		// The pad's load/save panel (D-pad right): shown by its alpha, which the game fades.
+		interaction.consoleLoadSaveMode = Child(hud, "LoadSaveMode", true).AddComponent<ConsoleLoadSaveMode>();
+		interaction.consoleLoadSaveMode.gameObject.AddComponent<CanvasGroup>().alpha = 0f;
 		interaction.consolePeekingMode = Child(hud, "PeekingMode", false).AddComponent<ConsolePeekingMode>();
 		interaction.consoleUniform = Child(hud, "Uniform", false).AddComponent<ConsoleUniform>();
 		// The outfit the expanded character wheel shows (its holder shown for a character who can dress).
