@@ -32,9 +32,16 @@ public static partial class Program
         overwrite.SetActive(false);
         save.m_OverwriteMenu = overwrite.AddComponent<RectTransform>();
         overwrite.AddComponent<CanvasGroup>().ignoreParentGroups = true;
-        MenuButton(overwrite.transform, "Yes", save.ConfirmSave);
-        MenuNav(overwrite.GetComponent<CanvasGroup>(), MenuButton(overwrite.transform, "No", save.CloseOverwriteMenu));
-        MenuNav(page, MenuButton(t, "Back", pause.OpenMenu, pause.MainMenu));
+        MenuButton(overwrite.transform, "Yes", save.ConfirmSave).transform.localPosition = new Vector3(-100, 0, 0);
+        Button no = MenuButton(overwrite.transform, "No", save.CloseOverwriteMenu);
+        no.transform.localPosition = new Vector3(100, 0, 0);
+        MenuNav(overwrite.GetComponent<CanvasGroup>(), no);
+        overwrite.GetComponent<NavigationScreen>().m_defaultSelection = no.gameObject;
+        // For the keys and the pad, as the load menu's lists: Back below the slots, the first slot selected.
+        Button back = MenuButton(t, "Back", pause.OpenMenu, pause.MainMenu);
+        back.transform.localPosition = new Vector3(0, -180, 0);
+        MenuNav(page, back);
+        page.GetComponent<NavigationScreen>().m_defaultSelection = t.Find("Normal0").gameObject;
     }
 
     // A load names no map: the scene holds the map that the save was made in, as its header tells.

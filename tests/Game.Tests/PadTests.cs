@@ -64,4 +64,19 @@ public class PadTests
 			string.Join(" ", System.Text.RegularExpressions.Regex.Matches(after, @"\[SetCurrentCharacterId\] --> \d")));
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// With the pad in use, the D-pad right opens the load/save panel and the left trigger let go quick
+	// saves: the console HUD's message says so. Start opens the pause menu; the stick down to Save and
+	// A open its save page on its first slot, and A there saves.
+	[Fact]
+	public void ThePadQuickSavesAndSavesFromThePauseMenu()
+	{
+		string log = HostRun.Run(1260, "330 click FEManager/MainMenu/NewGame\n1010 pad Vertical_Joy-\n1070 pad BUTTON16\n1100 pad JOYSTICK_Axis_5+\n"
+			+ "1100 pad JOYSTICK_Axis_6+\n1120 pad JOYSTICK_Axis_3+ 5\n1140 show ConsoleHUD(Clone)/ConsoleLoadSavedText\n1150 pad BUTTON12\n"
+			+ "1170 pad Vertical_Joy-\n1190 pad Vertical_Joy-\n1210 pad Vertical_Joy-\n1230 pad XBOX_B_Button\n1250 pad XBOX_B_Button\n");
+		int at = log.IndexOf("[UNITYSAVEDATA] Write --> ", log.IndexOf("[GAME] Quick save...", System.StringComparison.Ordinal), System.StringComparison.Ordinal);
+		foreach (string line in new[] { "[SHOW] ConsoleHUD(Clone)/ConsoleLoadSavedText shown \"FE_GAME_SAVED\"", "Selected SaveGame", "Selected Normal0", "Request save game" })
+			Assert.True((at = log.IndexOf(line, at + 1, System.StringComparison.Ordinal)) > 0, line + "\n" + log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
