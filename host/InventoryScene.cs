@@ -1,7 +1,7 @@
 // The start's part of the HUD prefab for the inventory (HUD_Inventory): its panels, each with the
 // holder of its grid's tiles and of its items (hidden till the panel opens); the tile and the items'
 // prefabs (an item a picture of the grid, blank); the console's cursor and the buttons the pad
-// presses (use: Y); the mouse's use and exchange buttons and the heads' slots; the HUD's faces
+// presses (use: Y); the mouse's use, examine and exchange buttons and the heads' slots; the HUD's faces
 // (GameHudFaces), which the inventory's faces animate through; and the binoculars' panel (BinocularsUI).
 using UnityEditor.Events;
 using TMPro;
@@ -52,6 +52,8 @@ public static partial class Program
 		// The exchange button: clicked, the next click on a head opens that ally's inventory.
 		UnityEventTools.AddPersistentListener(inventory.m_exchangeImage.gameObject.AddComponent<Button>().onClick, inventory.onExchangePressed);
 		inventory.m_examineImage = Child(go, "Examine", true).AddComponent<Image>();
+		// The examine button: clicked, the next click on an item in the grid opens the manual at its page.
+		UnityEventTools.AddPersistentListener(inventory.m_examineImage.gameObject.AddComponent<Button>().onClick, inventory.onExaminePressed);
 		inventory.m_useImage = Child(go, "Use", true).AddComponent<Image>();
 		// The use button: clicked, the next click on a kit or a can in the grid uses it.
 		UnityEventTools.AddPersistentListener(inventory.m_useImage.gameObject.AddComponent<Button>().onClick, inventory.onUsePress);

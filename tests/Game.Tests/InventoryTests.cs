@@ -91,4 +91,17 @@ public class InventoryTests
 		Assert.Contains("[SHOW] HUD(Clone)/Inventory/Left/Items/INV_CUCHILLO(Clone) hidden", log);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	// With the mouse: the commando's inventory opened, the Examine button and a click on the can
+	// (first cell) open the notebook over it at the manual's entry for the can.
+	[Fact]
+	public void TheExamineButtonOpensTheManualAtTheCansEntry()
+	{
+		string log = HostRun.Run(1060, "330 click FEManager/MainMenu/NewGame\n1030 rightclick HUD(Clone)/CharacterSelect/Slot1\n"
+			+ "1040 click HUD(Clone)/Inventory/Examine\n1050 click HUD(Clone)/Inventory/Left/Grid/00\n1060 show GameUIManager/Notebook/Info/Title\n"
+			+ "1060 show GameUIManager/Notebook/Info/Body\n");
+		Assert.Contains("[SHOW] GameUIManager/Notebook/Info/Title shown \"MANUAL_EQUIPAMIENTO_16\"", log);
+		Assert.Contains("[SHOW] GameUIManager/Notebook/Info/Body shown \"Lata_Comida_1|Lata_Comida_2|Lata_Comida_3\"", log);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
