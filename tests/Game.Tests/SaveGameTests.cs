@@ -25,7 +25,10 @@ public class SaveGameTests
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800\n[SHOW] SOLDADO at 1100 1000 0 life 100", log.Substring(loaded));
 		Assert.DoesNotContain("Exception", log);
 
-		log = HostRun.Run(1000, "330 click FEManager/MainMenu/LoadGame\n340 click FEManager/LoadGameMenu/Normal\n350 click FEManager/LoadGameNormalMenu/Normal0\n1000 show COMANDO\n", persistent);
+		// The slot names its level by the campaign's title handle (MISIONES.DAT's HTIT, a GlobalText term).
+		log = HostRun.Run(1000, "330 click FEManager/MainMenu/LoadGame\n340 click FEManager/LoadGameMenu/Normal\n345 show FEManager/LoadGameNormalMenu/Normal0/LevelName\n"
+			+ "350 click FEManager/LoadGameNormalMenu/Normal0\n1000 show COMANDO\n", persistent);
+		Assert.Contains("Normal0/LevelName shown \"TU01\"", log);
 		int listed = log.IndexOf("Populate slot --> 0 (Normal) - " + file);
 		loaded = log.IndexOf("MapManager.Start(): Load=" + file, listed);
 		Assert.True(listed > 0 && loaded > listed);
