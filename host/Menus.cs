@@ -327,20 +327,27 @@ public static partial class Program
     // game keeps, quick and normal, as its all-saves list does (a Latest slot is never hidden).
     static int LatestSlots => UnitySaveData.GetQuickSaveSlots() + UnitySaveData.GetNormalSaveSlots();
 
-    // A LoadSaveMenu's delete question: a panel whose group ignores the list's, so it stays usable
-    // while the list is blocked; No is its default selection.
+    // A LoadSaveMenu's delete question; its DeleteGameMenu.
     static void DeleteQuestion(LoadSaveMenu menu)
     {
-        GameObject delete = MenuChild(menu.transform, "DeleteGame");
-        delete.SetActive(false);
-        menu.m_DeleteMenu = delete.AddComponent<RectTransform>();
-        delete.AddComponent<CanvasGroup>().ignoreParentGroups = true;
-        MenuButton(delete.transform, "Yes", menu.ConfirmDelete).transform.localPosition = new Vector3(-100, 0, 0);
-        Button no = MenuButton(delete.transform, "No", menu.CloseDeleteMenu);
-        no.transform.localPosition = new Vector3(100, 0, 0);
-        MenuNav(delete.GetComponent<CanvasGroup>(), no);
-        delete.GetComponent<NavigationScreen>().m_defaultSelection = no.gameObject;
-        delete.AddComponent<DeleteGameMenu>();
+        menu.m_DeleteMenu = Question(menu.transform, "DeleteGame", menu.ConfirmDelete, menu.CloseDeleteMenu);
+        menu.m_DeleteMenu.gameObject.AddComponent<DeleteGameMenu>();
+    }
+
+    // A question of a LoadSaveMenu (delete, overwrite): a hidden panel whose group ignores the list's,
+    // so it stays usable while the list is blocked; Yes and No side by side, No its default selection.
+    static RectTransform Question(Transform parent, string name, UnityAction yes, UnityAction no)
+    {
+        GameObject question = MenuChild(parent, name);
+        question.SetActive(false);
+        RectTransform rect = question.AddComponent<RectTransform>();
+        question.AddComponent<CanvasGroup>().ignoreParentGroups = true;
+        MenuButton(question.transform, "Yes", yes).transform.localPosition = new Vector3(-100, 0, 0);
+        Button noButton = MenuButton(question.transform, "No", no);
+        noButton.transform.localPosition = new Vector3(100, 0, 0);
+        MenuNav(question.GetComponent<CanvasGroup>(), noButton);
+        question.GetComponent<NavigationScreen>().m_defaultSelection = noButton.gameObject;
+        return rect;
     }
 
     // A load/save slot of a LoadSaveMenu, the i-th of a column: its three texts, its Delete button

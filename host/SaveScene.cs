@@ -28,15 +28,7 @@ public static partial class Program
         for (int i = 0; i < 3; i++)
             SaveSlot(t, save, LoadSaveSlot.SlotType.Normal, i);
         DeleteQuestion(save);
-        GameObject overwrite = MenuChild(t, "OverwriteGame");
-        overwrite.SetActive(false);
-        save.m_OverwriteMenu = overwrite.AddComponent<RectTransform>();
-        overwrite.AddComponent<CanvasGroup>().ignoreParentGroups = true;
-        MenuButton(overwrite.transform, "Yes", save.ConfirmSave).transform.localPosition = new Vector3(-100, 0, 0);
-        Button no = MenuButton(overwrite.transform, "No", save.CloseOverwriteMenu);
-        no.transform.localPosition = new Vector3(100, 0, 0);
-        MenuNav(overwrite.GetComponent<CanvasGroup>(), no);
-        overwrite.GetComponent<NavigationScreen>().m_defaultSelection = no.gameObject;
+        save.m_OverwriteMenu = Question(t, "OverwriteGame", save.ConfirmSave, save.CloseOverwriteMenu);
         // For the keys and the pad, as the load menu's lists: Back below the slots, the first slot selected.
         Button back = MenuButton(t, "Back", pause.OpenMenu, pause.MainMenu);
         back.transform.localPosition = new Vector3(0, -180, 0);
