@@ -26,7 +26,8 @@ public static partial class Program
         MissionInformationMenu notice = info.AddComponent<MissionInformationMenu>();
         notice.m_background = MenuChild(info.transform, "Background");
         notice.m_messageText = MenuChild(info.transform, "Message").AddComponent<TextMeshProUGUI>();
-        MenuButton(info.transform, "Continue", notice.OnContinuePressed);
+        // Laid out for the keys and the pad as the menus' pages: Continue selected, and its back.
+        MenuPage(info.AddComponent<CanvasGroup>(), MenuButton(info.transform, "Continue", notice.OnContinuePressed));
 
         GameObject fade = new GameObject("Fade");
         Fade cover = fade.AddComponent<Fade>();

@@ -4,7 +4,7 @@ using Xunit;
 // One run of the start through the campaign, in order: New Game starts TU01; the commando walks
 // into its escape zone and Escape on mission complete continues into the second mission, PA,
 // whose opening briefing shows its subtitle line; there the sapper already stands in the zone: the
-// notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
+// notice tells that a VIP is left behind and Return goes back to the game, where the commando walks
 // into the zone: PA's score screen shows its figures; Escape skips its medals as the last category's
 // panel pulses (the pulse once read past the categories' end), and again closes it
 // into mission complete; Escape continues into TU02, a 2D exterior: its minimap's box follows the
@@ -15,7 +15,7 @@ public class CampaignTests
 	static readonly Lazy<string> s_log = new Lazy<string>(() => HostRun.Run(2672,
 		"330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 mouse 200 540\n1050 mouse 200 540 left\n"
 		+ "1410 key Escape\n1470 show GameUIManager/Subtitle\n1500 show COMANDO\n1880 show GameUIManager/MissionInfo/Message\n"
-		+ "1890 click GameUIManager/MissionInfo/Continue\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
+		+ "1890 key Return\n1910 show GameUIManager/MissionInfo\n1920 key Alpha1\n1950 mouse 200 540\n"
 		+ "1960 mouse 200 540 left\n2280 show COMANDO\n2290 show GameUIManager/Score\n2400 key Escape\n"
 		+ "2420 show GameUIManager/Score/InfoPanel0/Time\n2420 show GameUIManager/Score/InfoPanel2/Loaded\n2430 key Escape\n2450 show GameUIManager/Score\n"
 		+ "2460 key Escape\n2500 show VISOR\n2500 show MINIMAP\n2510 key RightArrow 60\n2580 show VISOR\n2580 show MINIMAP\n2590 key LeftAlt 5\n"
@@ -64,7 +64,7 @@ public class CampaignTests
 	}
 
 	[Fact]
-	public void TheNoticeOfAVIPLeftBehindShowsItsTextAndContinueGoesOn()
+	public void TheNoticeOfAVIPLeftBehindShowsItsTextAndReturnGoesOn()
 	{
 		int shown = After("[SHOW] GameUIManager/MissionInfo/Message shown \"GLOBAL_IT01\"", 0);
 		After("[SHOW] COMANDO at 697 998 0", After("[SHOW] GameUIManager/MissionInfo hidden", shown));
