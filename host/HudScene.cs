@@ -42,12 +42,15 @@ public static partial class Program
 
     // The action panel's categories: the weapons (TablasConsolas' weapons, the knife, the stun...),
     // the items used on the scenery, those used at once and those aimed with a second click; the
-    // stances and examining (the bottom row) and the additionals. The interface's other elements
-    // (faces, backpack, batch, eye...) are buttons, only shown or hidden.
+    // stances and examining (the bottom row) and the additionals. An item's pop-out slot is its place
+    // in its category modulo eight, so the items one character carries (his own in KeyBindActions'
+    // character groups; TU01's commando the stun, the stick and the knife) are ordered into slots of
+    // their own. The interface's other elements (faces, backpack, batch, eye...) are buttons, only
+    // shown or hidden.
     static readonly (HudItem.ItemCatagory category, string[] elements)[] ItemCategories = {
         (HudItem.ItemCatagory.WEAPONS, new[] { "PISTOLA", "METRALLETA", "RIFLECORTO", "RIFLE", "CUCHILLO", "GOLPEAR", "CUCHILLO_LANZABLE", "BAZOOKA",
-            "GRANADA", "BOMBA_GAS", "LANZARTABACO", "INSIGNIA", "PINTALABIOS", "PEGARSE_A_BICHO", "DISPARAR_ARPON", "LANZALLAMAS", "RIFLE_ASOMADO",
-            "MOLOTOV", "GOLPEAR_CON_BOTELLA", "BOMBA_HUMO" }),
+            "GRANADA", "BOMBA_GAS", "PEGARSE_A_BICHO", "INSIGNIA", "PINTALABIOS", "LANZARTABACO", "DISPARAR_ARPON", "MOLOTOV",
+            "RIFLE_ASOMADO", "LANZALLAMAS", "GOLPEAR_CON_BOTELLA", "BOMBA_HUMO" }),
         (HudItem.ItemCatagory.SCENARY, new[] { "GANZUA", "TENAZAS", "SOPLETE", "REPARAR", "ESCALA_ENROLLABLE", "GARFIO", "ESCALA_DE_SABANAS", "PALA",
             "ZODIAK", "COGER_ZODIAK", "INT_EXT_VEHICULO", "PEGARSE", "DESPEGARSE", "APVEN", "APVEN_ALIADO" }),
         (HudItem.ItemCatagory.ONEPRESS, new[] { "SENUELOON", "SENUELOOFF", "TECLADOON", "TECLADOOFF", "DISFRAZSOLDADO", "DISFRAZCABO", "DISFRAZOFICIAL",

@@ -87,6 +87,12 @@ public static partial class Program
 			Debug.Log("[SHOW] MINIMAP box " + box.offsetMin.x.ToString("F1") + " " + box.offsetMin.y.ToString("F1") + " " + box.offsetMax.x.ToString("F1") + " " + box.offsetMax.y.ToString("F1"));
 			return;
 		}
+		// The cursor the player sees at the pointer: its graphic, the action a click there gives.
+		if (token == "CURSOR")
+		{
+			Debug.Log("[SHOW] CURSOR " + Globals.g_pJuego.GetSupraInterfaz().GetCursorGrafico());
+			return;
+		}
 		// What the player hears: the listener's volume.
 		if (token == "AudioListener")
 		{

@@ -43,17 +43,23 @@ public class HudTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
-	// A right click on the weapon button (the stun) opens its pop-out, which offers the commando's
-	// other weapon (sticking to a soldier, slot 5); taken, it goes on the button and the pop-out
-	// closes. The pop-out then offers the stun: taken, a click on the soldier stuns him.
+	// A right click on the weapon button (the stun) opens its pop-out; the knife taken from it (slot
+	// 4) goes on the button, the pop-out closes and the knife is armed: the cursor over the soldier
+	// (screen 1189 545) is the knife's. Disarmed by a right click, the knife's button arms it again.
+	// With the knife on the button the pop-out offers the stick (slot 2) and the stun (slot 5), each
+	// armed when taken; a click on the soldier then stuns him.
 	[Fact]
 	public void TheActionPopoutOpensOnARightClickAndItsActionRuns()
 	{
 		const string panel = "HUD(Clone)/BottomRight/ActionPanelMulti/";
-		string log = HostRun.Run(1340, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 rightclick " + panel + "WeaponButton\n"
-			+ "1050 show " + panel + "Popout\n1060 click " + panel + "Popout/Button5\n1070 show " + panel + "Popout\n"
-			+ "1080 rightclick " + panel + "WeaponButton\n1090 click " + panel + "Popout/Button5\n1100 mouse 1189 545\n1110 mouse 1189 545 left\n1340 show SOLDADO\n");
-		Assert.Equal(new[] { "[SHOW] " + panel + "Popout shown", "[SHOW] " + panel + "Popout hidden", "[SHOW] SOLDADO at 1100 1000 0 life 100 stunned" },
+		string log = HostRun.Run(1400, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 rightclick " + panel + "WeaponButton\n"
+			+ "1050 show " + panel + "Popout\n1060 click " + panel + "Popout/Button4\n1070 show " + panel + "Popout\n1075 mouse 1189 545\n1080 show CURSOR\n"
+			+ "1085 mouse 1200 700 right\n1090 mouse 1189 545\n1095 show CURSOR\n1100 click " + panel + "WeaponButton\n1105 mouse 1189 545\n1110 show CURSOR\n"
+			+ "1120 rightclick " + panel + "WeaponButton\n1130 click " + panel + "Popout/Button2\n1135 mouse 1189 545\n1140 show CURSOR\n"
+			+ "1150 rightclick " + panel + "WeaponButton\n1160 click " + panel + "Popout/Button5\n1165 mouse 1189 545\n1170 show CURSOR\n"
+			+ "1180 mouse 1189 545 left\n1400 show SOLDADO\n");
+		Assert.Equal(new[] { "[SHOW] " + panel + "Popout shown", "[SHOW] " + panel + "Popout hidden", "[SHOW] CURSOR CUCHILLO_ACT", "[SHOW] CURSOR DEFECTO",
+			"[SHOW] CURSOR CUCHILLO_ACT", "[SHOW] CURSOR PEGARSE_A_BICHO", "[SHOW] CURSOR ATONTAR", "[SHOW] SOLDADO at 1100 1000 0 life 100 stunned" },
 			log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
 		Assert.DoesNotContain("Exception", log);
 	}
