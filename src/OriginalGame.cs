@@ -445,12 +445,12 @@ public class OriginalGame : MonoBehaviour {
         {
             Debug.Log("[GAME] Quick Load --> slot: " + iFoundSlot);
 
+            LevelSelect.SetForLevelLoad();
             GameObject lsConfirmationGO = new GameObject();
             lsConfirmationGO.name = "LoadSaveConfirmation";
             DontDestroyOnLoad(lsConfirmationGO);
             lsConfirmationGO.AddComponent<LoadSaveConfirmation>().Init(true);
 
-            LevelSelect.SetForLevelLoad();
             LevelSelect.s_saveGame = Globals.g_pGlobalInfo.GetNameFileQSave(iFoundSlot);
             SceneLoad.loadGame();
         }

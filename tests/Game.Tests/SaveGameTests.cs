@@ -1,5 +1,6 @@
 // Saving and loading a game through the start: in the running mission a quick save, a walk, a save
-// from the pause menu, then a quick load brings the commando back where the quick save had him;
+// from the pause menu, then a quick load brings the commando back where the quick save had him
+// and the HUD's message says the game was loaded;
 // after a restart the pause menu's save is listed in the main menu's load menu and loads from there.
 using System.IO;
 using System.Text.RegularExpressions;
@@ -15,7 +16,7 @@ public class SaveGameTests
 			+ "1010 key Alpha1\n1040 mouse 1200 700\n1050 mouse 1200 700 left\n1300 show COMANDO\n"
 			+ "1310 key Escape\n1340 click GameUIManager/PauseMenu/MainMenu/SaveGame\n1360 click GameUIManager/PauseMenu/SaveGameMenu/Normal0\n"
 			+ "1380 click GameUIManager/PauseMenu/SaveGameMenu/Back\n1400 click GameUIManager/PauseMenu/MainMenu/Continue\n"
-			+ "1450 key LeftControl\n1450 key L\n1700 show COMANDO\n1700 show SOLDADO\n", persistent);
+			+ "1450 key LeftControl\n1450 key L\n1550 show HUD(Clone)/LoadSavedText\n1700 show COMANDO\n1700 show SOLDADO\n", persistent);
 		string file = Regex.Match(log, @"Request save game: (\S+)").Groups[1].Value;
 		int quick = log.IndexOf("[UNITYSAVEDATA] Write --> " + Path.Combine(persistent, "QS0000.SAV"));
 		int walked = log.IndexOf("[SHOW] COMANDO at 1106 1110 0", quick);
@@ -23,6 +24,7 @@ public class SaveGameTests
 		int loaded = log.IndexOf("MapManager.Start(): Load=QS0000.SAV", saved);
 		Assert.True(quick > 0 && walked > quick && saved > walked && loaded > saved);
 		Assert.Contains("[SHOW] COMANDO at 900 1000 0 life 800\n[SHOW] SOLDADO at 1100 1000 0 life 100", log.Substring(loaded));
+		Assert.Contains("[SHOW] HUD(Clone)/LoadSavedText shown \"FE_GAME_LOAD\"", log.Substring(loaded));
 		Assert.DoesNotContain("Exception", log);
 
 		// The slot names its level by the campaign's title handle (MISIONES.DAT's HTIT, a GlobalText term).
