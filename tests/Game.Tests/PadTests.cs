@@ -20,20 +20,24 @@ public class PadTests
 	// In TU01 the console HUD's help overlay shows by itself and Select (BUTTON16) closes it. The
 	// right trigger (JOYSTICK_Axis_7) held opens the item wheel on the commando's stun, the stick up
 	// and right turns it to the knife, let go it chooses it: held again, the wheel opens on the knife
-	// and the stick up turns it back to the stun. Walked up behind the soldier, the trigger stuns him.
+	// and the stick up turns it back to the stun. Walked up behind the soldier, the trigger stuns him;
+	// the wheel turned to the knife again, the trigger kills him, and his body lies there (his
+	// animator, SOLDADO.ANI) with no fault in the ticks after.
 	[Fact]
-	public void ThePadsHelpClosesItsItemWheelChoosesAndItsTriggerStuns()
+	public void ThePadsHelpClosesItsItemWheelChoosesAndItsTriggerStunsThenKnifes()
 	{
-		string log = HostRun.Run(1600, "330 click FEManager/MainMenu/NewGame\n1010 pad Vertical_Joy-\n1040 pad BUTTON7\n"
+		string log = HostRun.Run(2000, "330 click FEManager/MainMenu/NewGame\n1010 pad Vertical_Joy-\n1040 pad BUTTON7\n"
 			+ "1100 show ConsoleHUD(Clone)/Help/Panel\n1110 pad BUTTON16\n1130 show ConsoleHUD(Clone)/Help/Panel\n"
 			+ "1140 pad JOYSTICK_Axis_7+ 60\n1170 pad XBOX_LS_Horizontal+ 20\n1170 pad XBOX_LS_Vertical+ 20\n"
 			+ "1220 pad JOYSTICK_Axis_7+ 60\n1250 pad XBOX_LS_Vertical+ 20\n1300 pad XBOX_LS_Horizontal+ 140\n"
-			+ "1460 pad JOYSTICK_Axis_7+ 5\n1600 show SOLDADO\n");
+			+ "1460 pad JOYSTICK_Axis_7+ 5\n1600 show SOLDADO\n1610 pad JOYSTICK_Axis_7+ 60\n1640 pad XBOX_LS_Horizontal+ 20\n"
+			+ "1640 pad XBOX_LS_Vertical+ 20\n1700 pad JOYSTICK_Axis_7+ 5\n2000 show SOLDADO\n");
 		int at = log.IndexOf("[SHOW] ConsoleHUD(Clone)/Help/Panel shown");
 		Assert.True(at > 0 && (at = log.IndexOf("[SHOW] ConsoleHUD(Clone)/Help/Panel hidden", at)) > 0);
 		foreach (string item in new[] { "Strike", "Knife", "Close", "Knife", "Strike", "Close" })
 			Assert.True((at = log.IndexOf(item == "Close" ? "[ITEMWHEELHANDLER] Close" : "key: ItemDescriptions/" + item + "Title", at + 1)) > 0, item);
-		Assert.True(log.IndexOf("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", at) > at);
+		Assert.True((at = log.IndexOf("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", at)) > 0);
+		Assert.True(log.IndexOf("[SHOW] SOLDADO at 1100 1000 0 life 0\n", at) > at);
 		Assert.DoesNotContain("Exception", log);
 	}
 
