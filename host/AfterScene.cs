@@ -1,4 +1,4 @@
-// The start's part of the level scene for what follows a mission's play (issue 22): the notebook
+// The start's part of the level scene for what follows a mission's play: the notebook
 // objectives page's prefabs (an objective's checkbox with its tick, the button over its text) and
 // the map it places under the text; the mission notice (MissionInformationMenu: its background, text
 // and Continue) and the scene's Fade, the cover over the level (its canvas group and the loading

@@ -6,7 +6,7 @@ using Xunit;
 // whose opening briefing shows its subtitle line; there the sapper already stands in the zone: the
 // notice tells that a VIP is left behind and Continue returns to the game, where the commando walks
 // into the zone: PA's score screen shows its figures; Escape skips its medals as the last category's
-// panel pulses (the pulse once read past the categories' end), and again closes it
+// panel pulses (the pulse reads no category past the last), and again closes it
 // into mission complete; Escape continues into TU02, a 2D exterior: its minimap's box follows the
 // view as it scrolls, and Alt+Right turns the view; a click on the minimap centres the view there,
 // also in a view turned again.
@@ -128,8 +128,8 @@ public class CampaignTests
 	}
 
 	// In a turned view (view 2, Alt+Right from the first) the box follows the view on both axes: a
-	// click centres it at 1000 1250 from 1500 1000 (the map's origin, each view's pivot, once lay
-	// off the background in this view, and the camera stayed at its edge in x).
+	// click centres it at 1000 1250 from 1500 1000 (the map's origin, each view's pivot, lies on
+	// the background in this view too, so the camera leaves its edge in x).
 	[Fact]
 	public void InATurnedViewTheMinimapBoxFollowsAClickOnBothAxes()
 	{

@@ -45,7 +45,7 @@ public class PlayTests
 
 	// The commando stands at screen 749 545: a right click on him selects him (the game's
 	// DESACTIVAR_CURSOR_ACTIVO, which selects the ally under the cursor); after the sapper's
-	// portrait, a right click selects him again (its release cleared the click's selection).
+	// portrait, a right click selects him again (each click's release clears its selection's hold on the key).
 	[Fact]
 	public void ARightClickOnTheCommandoSelectsHim()
 	{

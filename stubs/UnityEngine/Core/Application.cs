@@ -18,11 +18,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
-		public static event LogCallback logMessageReceivedThreaded;
 		public static event Action quitting;
-		public static event Func<bool> wantsToQuit;
 
 		static string s_DataPath = Directory.GetCurrentDirectory();
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "persistent");
@@ -36,22 +32,15 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 		public static string version { get; set; } = "1.0";
 		public static string identifier { get; set; } = "";
-		public static string lastOpenedURL { get; private set; }
 
 		public static void Quit() => Quit(0);
 		public static void Quit(int exitCode)
 		{
-			if (wantsToQuit != null) foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return;
 			EngineLoop.s_QuitRequested = true;
 		}
-		// No browser: the address is only noted.
-		public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL: " + url); }
+		// No browser: the address is only logged.
+		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 
-		internal static void RaiseLog(string condition, string stackTrace, LogType type)
-		{
-			logMessageReceived?.Invoke(condition, stackTrace, type);
-			logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
-		}
 		internal static void RaiseQuitting() => quitting?.Invoke();
 	}
 }

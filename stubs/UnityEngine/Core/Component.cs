@@ -18,8 +18,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 		public T GetComponent<T>() => m_GameObject.GetComponent<T>();
 		public Component GetComponent(string type) => m_GameObject.GetComponent(type);
-		public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
-		public bool TryGetComponent(Type type, out Component component) => m_GameObject.TryGetComponent(type, out component);
 		public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
 		public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
 		public void GetComponents<T>(List<T> results) => m_GameObject.GetComponents(results);

@@ -14,7 +14,6 @@ namespace UnityEngine
 			string text = message is Exception ex ? ex.ToString() : message?.ToString() ?? "Null";
 			string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : type == LogType.Assert ? "Assert: " : "Error: ";
 			Console.Out.WriteLine(prefix + text);
-			Application.RaiseLog(text, type == LogType.Exception ? Environment.StackTrace : "", type);
 		}
 
 		public static void Log(object message) => Write(LogType.Log, message);

@@ -37,7 +37,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get => m_Tag; set => m_Tag = value ?? "Untagged"; }
 		public bool CompareTag(string tag) => m_Tag == tag;
-		public bool isStatic { get; set; }
 		public bool activeSelf => m_ActiveSelf;
 		public bool activeInHierarchy => m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy);
 		[Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
@@ -141,8 +140,6 @@ namespace UnityEngine
 			foreach (var c in m_Components) if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
 			return null;
 		}
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-		public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
 		public Component[] GetComponents(Type type)
 		{
 			var r = new List<Component>();
@@ -277,7 +274,7 @@ namespace UnityEngine
 		internal GameObject CloneTree(Dictionary<Object, Object> map)
 		{
 			var go = new GameObject(true);
-			go.m_Name = m_Name; go.m_ActiveSelf = m_ActiveSelf; go.m_Tag = m_Tag; go.layer = layer; go.isStatic = isStatic; go.hideFlags = hideFlags;
+			go.m_Name = m_Name; go.m_ActiveSelf = m_ActiveSelf; go.m_Tag = m_Tag; go.layer = layer; go.hideFlags = hideFlags;
 			map[this] = go;
 			s_All.Add(go);
 			foreach (var c in m_Components)

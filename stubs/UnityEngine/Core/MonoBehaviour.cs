@@ -124,7 +124,6 @@ namespace UnityEngine
 			if (co != null) co.m_MethodName = methodName;
 			return co;
 		}
-		[Obsolete] public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public void StopCoroutine(IEnumerator routine)
 		{
 			foreach (var co in m_Coroutines.ToArray()) if (co.m_Root == routine) co.Stop();

@@ -77,12 +77,6 @@ namespace UnityEngine
 			var r = m_LocalRotation * Vector3.Scale(m_LocalScale, v);
 			return m_Parent == null ? r : m_Parent.TransformVector(r);
 		}
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			if (m_Parent != null) v = m_Parent.InverseTransformVector(v);
-			v = Quaternion.Inverse(m_LocalRotation) * v;
-			return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
-		}
 
 		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
 		public void Rotate(Vector3 eulers, Space relativeTo)

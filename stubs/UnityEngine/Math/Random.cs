@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (maths): Random, a seedable generator (xorshift128, as the engine's).
+// Stand-in for UnityEngine (maths): Random, a generator seeded from the clock (xorshift128, as the engine's).
 using System;
 
 namespace UnityEngine
@@ -26,8 +26,6 @@ namespace UnityEngine
 			return s_State.s3;
 		}
 
-		public static void InitState(int seed) { s_State = Seed(seed); }
-		[Obsolete] public static int seed { get => (int)s_State.s0; set => InitState(value); }
 		public static State state { get => s_State; set => s_State = value; }
 
 		public static float value => (Next() & 0x7FFFFF) / (float)0x7FFFFF;
