@@ -114,10 +114,16 @@ public class ConsoleCharacterHandler : MonoBehaviour {
         expandedWheel.Init();
 
         dockedWheel.Init();
+        hasStarted = true;
+        OnEnable();
     }
 
+    // The HUD made during play (a swap, GameUIManager.SetHUDInstance) is enabled inside Instantiate, before
+    // its Start and the swap's deselection: its first default selection waits for Start, the wheels set.
+    bool hasStarted;
     void OnEnable()
     {
+        if (!hasStarted) return;
         // Skipped when the selected character is of type TPB_CHUSMA.
         if(MiscConsolas.Pri_GetBichoSeleccionado() != null && MiscConsolas.Pri_GetBichoSeleccionado().GetTipoBicho() == TipoBicho.TPB_CHUSMA)
         {

@@ -93,15 +93,19 @@ public class InventoryTests
 	}
 
 	// With the mouse: the commando's inventory opened, the Examine button and a click on the can
-	// (first cell) open the notebook over it at the manual's entry for the can.
+	// (first cell) open the notebook over it at the manual's entry for the can. Escape closes the
+	// manual, back in the inventory; a second Escape closes the inventory.
 	[Fact]
 	public void TheExamineButtonOpensTheManualAtTheCansEntry()
 	{
-		string log = HostRun.Run(1060, "330 click FEManager/MainMenu/NewGame\n1030 rightclick HUD(Clone)/CharacterSelect/Slot1\n"
+		const string shows = " show GameUIManager/Notebook\n{0} show HUD(Clone)/Inventory/Left\n";
+		string log = HostRun.Run(1100, "330 click FEManager/MainMenu/NewGame\n1030 rightclick HUD(Clone)/CharacterSelect/Slot1\n"
 			+ "1040 click HUD(Clone)/Inventory/Examine\n1050 click HUD(Clone)/Inventory/Left/Grid/00\n1060 show GameUIManager/Notebook/Info/Title\n"
-			+ "1060 show GameUIManager/Notebook/Info/Body\n");
+			+ "1060 show GameUIManager/Notebook/Info/Body\n1070 key Escape\n1080" + string.Format(shows, 1080) + "1090 key Escape\n1100" + string.Format(shows, 1100));
 		Assert.Contains("[SHOW] GameUIManager/Notebook/Info/Title shown \"MANUAL_EQUIPAMIENTO_16\"", log);
 		Assert.Contains("[SHOW] GameUIManager/Notebook/Info/Body shown \"Lata_Comida_1|Lata_Comida_2|Lata_Comida_3\"", log);
+		int back = log.IndexOf("[SHOW] GameUIManager/Notebook hidden\n[SHOW] HUD(Clone)/Inventory/Left shown\n");
+		Assert.True(back > 0 && log.IndexOf("[SHOW] GameUIManager/Notebook hidden\n[SHOW] HUD(Clone)/Inventory/Left hidden", back) > back, log);
 		Assert.DoesNotContain("Exception", log);
 	}
 }

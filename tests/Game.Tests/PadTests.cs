@@ -2,14 +2,15 @@ using Xunit;
 
 public class PadTests
 {
-	// With a pad in use the console HUD takes over and selects TU01's default character, the sapper;
-	// the left bumper moves the character wheel to the commando, and (the help overlay closed by
-	// Select) the left stick, held right, walks him east.
+	// Played with the mouse first (a click on the map), the pad's left bumper as its first press takes
+	// up the pad: the console HUD takes over and selects TU01's default character, the sapper, and the
+	// bumper moves the character wheel to the commando; (the help overlay closed by Select) the left
+	// stick, held right, walks him east.
 	[Fact]
 	public void ThePadSelectsTheCommandoWithTheBumperAndWalksHimWithTheStick()
 	{
-		string log = HostRun.Run(1300, "330 click FEManager/MainMenu/NewGame\n1000 show COMANDO\n1010 pad Vertical_Joy-\n"
-			+ "1040 pad BUTTON7\n1070 pad BUTTON16\n1080 pad XBOX_LS_Horizontal+ 60\n1300 show COMANDO\n");
+		string log = HostRun.Run(1300, "330 click FEManager/MainMenu/NewGame\n1000 show COMANDO\n1010 mouse 1200 700 left\n"
+			+ "1040 pad BUTTON7\n1100 pad BUTTON16\n1110 pad XBOX_LS_Horizontal+ 60\n1300 show COMANDO\n");
 		int start = log.IndexOf("[SHOW] COMANDO at 900 1000 0");
 		int sapper = log.IndexOf("Select --> ARTIFICIERO", start);
 		Assert.True(start > 0 && sapper > start && log.IndexOf("Select --> COMANDO", sapper) > sapper);
@@ -19,20 +20,22 @@ public class PadTests
 
 	// In TU01 the console HUD's help overlay shows by itself and Select (BUTTON16) closes it. The
 	// right trigger (JOYSTICK_Axis_7) held opens the item wheel on the commando's stun, the stick up
-	// and right turns it to the knife, let go it chooses it: held again, the wheel opens on the knife
-	// and the stick up turns it back to the stun. Walked up behind the soldier, the trigger stuns him.
+	// and right turns it to the knife, let go it chooses it and the wheel closes: held again, the wheel
+	// opens on the knife and the stick up turns it back to the stun. Walked up behind the soldier, the
+	// trigger stuns him.
 	[Fact]
 	public void ThePadsHelpClosesItsItemWheelChoosesAndItsTriggerStuns()
 	{
+		const string wheel = "ConsoleHUD(Clone)/BottomRight/ActionPanelMulti/Popout";
 		string log = HostRun.Run(1600, "330 click FEManager/MainMenu/NewGame\n1010 pad Vertical_Joy-\n1040 pad BUTTON7\n"
 			+ "1100 show ConsoleHUD(Clone)/Help/Panel\n1110 pad BUTTON16\n1130 show ConsoleHUD(Clone)/Help/Panel\n"
-			+ "1140 pad JOYSTICK_Axis_7+ 60\n1170 pad XBOX_LS_Horizontal+ 20\n1170 pad XBOX_LS_Vertical+ 20\n"
-			+ "1220 pad JOYSTICK_Axis_7+ 60\n1250 pad XBOX_LS_Vertical+ 20\n1300 pad XBOX_LS_Horizontal+ 140\n"
+			+ "1140 pad JOYSTICK_Axis_7+ 60\n1170 pad XBOX_LS_Horizontal+ 20\n1170 pad XBOX_LS_Vertical+ 20\n1201 show " + wheel + "\n"
+			+ "1220 pad JOYSTICK_Axis_7+ 60\n1250 pad XBOX_LS_Vertical+ 20\n1281 show " + wheel + "\n1300 pad XBOX_LS_Horizontal+ 140\n"
 			+ "1460 pad JOYSTICK_Axis_7+ 5\n1600 show SOLDADO\n");
 		int at = log.IndexOf("[SHOW] ConsoleHUD(Clone)/Help/Panel shown");
 		Assert.True(at > 0 && (at = log.IndexOf("[SHOW] ConsoleHUD(Clone)/Help/Panel hidden", at)) > 0);
 		foreach (string item in new[] { "Strike", "Knife", "Close", "Knife", "Strike", "Close" })
-			Assert.True((at = log.IndexOf(item == "Close" ? "[ITEMWHEELHANDLER] Close" : "key: ItemDescriptions/" + item + "Title", at + 1)) > 0, item);
+			Assert.True((at = log.IndexOf(item == "Close" ? "[SHOW] " + wheel + " hidden" : "key: ItemDescriptions/" + item + "Title", at + 1)) > 0, item);
 		Assert.True(log.IndexOf("[SHOW] SOLDADO at 1100 1000 0 life 100 stunned", at) > at);
 		Assert.DoesNotContain("Exception", log);
 	}

@@ -43,7 +43,9 @@ namespace UnityEngine
 					continue;
 				}
 				var y = top.Current;
-				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { m_Stack.Push(nested); continue; }
+				// A yielded routine, a custom wait (WaitUntil) too, runs nested at once, as in the engine: a wait
+				// already met goes on that moment, else it is asked again each frame after Update.
+				if (y is IEnumerator nested) { m_Stack.Push(nested); continue; }
 				m_Wait = y;
 				m_WaitFrame = Time.frameCount;
 				m_WaitSeq = EngineLoop.s_EndOfFrameSeq;
@@ -60,8 +62,6 @@ namespace UnityEngine
 			{
 				case WaitForEndOfFrame _: return endOfFrame && EngineLoop.s_EndOfFrameSeq > m_WaitSeq;
 				case WaitForSeconds _: return !endOfFrame && Time.frameCount > m_WaitFrame && Time.time >= m_WaitUntil;
-				// A custom wait (WaitUntil, WaitForSecondsRealtime) is first asked the frame after it is yielded.
-				case CustomYieldInstruction c: return !endOfFrame && Time.frameCount > m_WaitFrame && !c.keepWaiting;
 				case Coroutine c: return !endOfFrame && c.m_Done;
 				case AsyncOperation a: return !endOfFrame && a.isDone;
 				default: return !endOfFrame && Time.frameCount > m_WaitFrame;

@@ -81,7 +81,8 @@ namespace UnityEngine
 			if (m_Enabled && m_Awoken) OnDisabling();
 			StopAllCoroutines();
 		}
-		internal override void OnEnabling() { m_EnabledPass = EngineLoop.s_Pass; Send(this, "OnEnable"); }
+		// As the engine, a behaviour enabled (again) joins the end of those the frame's passes run.
+		internal override void OnEnabling() { m_EnabledPass = EngineLoop.s_Pass; s_All.Remove(this); s_All.Add(this); Send(this, "OnEnable"); }
 		internal override void OnDisabling() { Send(this, "OnDisable"); }
 		internal override void OnDestroying(bool wasActive)
 		{
