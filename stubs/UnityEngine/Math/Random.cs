@@ -26,8 +26,6 @@ namespace UnityEngine
 			return s_State.s3;
 		}
 
-		public static State state { get => s_State; set => s_State = value; }
-
 		public static float value => (Next() & 0x7FFFFF) / (float)0x7FFFFF;
 		// Float range: min and max both included.
 		public static float Range(float min, float max) => min + (max - min) * value;
@@ -36,24 +34,6 @@ namespace UnityEngine
 		{
 			if (max <= min) return min;
 			return min + (int)(Next() % (uint)(max - min));
-		}
-		public static Vector2 insideUnitCircle
-		{
-			get { float a = value * Mathf.PI * 2f, r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
-		}
-		public static Vector3 onUnitSphere
-		{
-			get { float z = Range(-1f, 1f), a = value * Mathf.PI * 2f, r = Mathf.Sqrt(1f - z * z); return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z); }
-		}
-		public static Quaternion rotation => rotationUniform;
-		public static Quaternion rotationUniform
-		{
-			get
-			{
-				float u1 = value, u2 = value * Mathf.PI * 2f, u3 = value * Mathf.PI * 2f;
-				float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
-				return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
-			}
 		}
 	}
 }

@@ -10,18 +10,14 @@ namespace UnityEngine
 
 		public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
 		public Rect(Vector2 position, Vector2 size) { m_XMin = position.x; m_YMin = position.y; m_Width = size.x; m_Height = size.y; }
-		public Rect(Rect source) { this = source; }
 
-		public static Rect zero => new Rect(0f, 0f, 0f, 0f);
 		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
 		public float x { get => m_XMin; set => m_XMin = value; }
 		public float y { get => m_YMin; set => m_YMin = value; }
 		public float width { get => m_Width; set => m_Width = value; }
 		public float height { get => m_Height; set => m_Height = value; }
-		public Vector2 position { get => new Vector2(m_XMin, m_YMin); set { m_XMin = value.x; m_YMin = value.y; } }
 		public Vector2 size { get => new Vector2(m_Width, m_Height); set { m_Width = value.x; m_Height = value.y; } }
-		public Vector2 center { get => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; } }
 		public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
 		public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
 		public float xMin { get => m_XMin; set { float xm = xMax; m_XMin = value; m_Width = xm - m_XMin; } }
@@ -29,16 +25,8 @@ namespace UnityEngine
 		public float xMax { get => m_Width + m_XMin; set => m_Width = value - m_XMin; }
 		public float yMax { get => m_Height + m_YMin; set => m_Height = value - m_YMin; }
 
-		public void Set(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
 		public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
 		public bool Contains(Vector3 p) => Contains((Vector2)p);
-		public bool Contains(Vector3 p, bool allowInverse)
-		{
-			if (!allowInverse) return Contains(p);
-			bool xa = width < 0f && p.x <= xMin && p.x > xMax || width >= 0f && p.x >= xMin && p.x < xMax;
-			bool ya = height < 0f && p.y <= yMin && p.y > yMax || height >= 0f && p.y >= yMin && p.y < yMax;
-			return xa && ya;
-		}
 
 		public static bool operator ==(Rect a, Rect b) => a.m_XMin == b.m_XMin && a.m_YMin == b.m_YMin && a.m_Width == b.m_Width && a.m_Height == b.m_Height;
 		public static bool operator !=(Rect a, Rect b) => !(a == b);
@@ -46,21 +34,5 @@ namespace UnityEngine
 		public override bool Equals(object o) => o is Rect r && this == r;
 		public override int GetHashCode() => m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1);
 		public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
-	}
-
-	[Serializable]
-	public struct RectInt : IEquatable<RectInt>
-	{
-		public int x, y, width, height;
-		public RectInt(int x, int y, int width, int height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public int xMin => Math.Min(x, x + width);
-		public int yMin => Math.Min(y, y + height);
-		public int xMax => Math.Max(x, x + width);
-		public int yMax => Math.Max(y, y + height);
-		public bool Contains(Vector2Int p) => p.x >= xMin && p.y >= yMin && p.x < xMax && p.y < yMax;
-		public bool Equals(RectInt o) => x == o.x && y == o.y && width == o.width && height == o.height;
-		public override bool Equals(object o) => o is RectInt r && Equals(r);
-		public override int GetHashCode() => x ^ (y << 8) ^ (width << 16) ^ (height << 24);
-		public override string ToString() => $"(x:{x}, y:{y}, width:{width}, height:{height})";
 	}
 }
