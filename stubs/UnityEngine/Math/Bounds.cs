@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (maths): Bounds, Ray and Plane.
+// Stand-in for UnityEngine (maths): Bounds and Ray.
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (maths): Rect and RectInt.
+// Stand-in for UnityEngine (maths): Rect.
 using System;
 
 namespace UnityEngine

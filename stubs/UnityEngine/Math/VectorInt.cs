@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (maths): Vector2Int and Vector3Int.
+// Stand-in for UnityEngine (maths): Vector2Int.
 using System;
 
 namespace UnityEngine
