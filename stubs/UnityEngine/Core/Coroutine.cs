@@ -106,33 +106,18 @@ namespace UnityEngine
 		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
 		public override bool keepWaiting => !m_Predicate();
 	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting => m_Predicate();
-	}
 
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_IsDone;
-		Action<AsyncOperation> m_Completed;
 		public virtual bool isDone => m_IsDone;
 		public float progress { get; internal set; }
-		public int priority { get; set; }
-		public event Action<AsyncOperation> completed
-		{
-			add { if (isDone) value?.Invoke(this); else m_Completed += value; }
-			remove { m_Completed -= value; }
-		}
-		// Marks the operation finished and tells the listeners.
+		// Marks the operation finished.
 		internal void Finish()
 		{
 			if (m_IsDone) return;
 			m_IsDone = true;
 			progress = 1f;
-			var c = m_Completed; m_Completed = null;
-			c?.Invoke(this);
 		}
 	}
 }

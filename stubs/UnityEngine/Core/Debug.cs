@@ -9,7 +9,7 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild { get; set; } = true;
 
-		internal static void Write(LogType type, object message, Object context = null)
+		internal static void Write(LogType type, object message)
 		{
 			string text = message is Exception ex ? ex.ToString() : message?.ToString() ?? "Null";
 			string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : type == LogType.Assert ? "Assert: " : "Error: ";
@@ -17,27 +17,15 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) => Write(LogType.Log, message);
-		public static void Log(object message, Object context) => Write(LogType.Log, message, context);
 		public static void LogWarning(object message) => Write(LogType.Warning, message);
-		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
 		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-		public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), context);
 		public static void LogError(object message) => Write(LogType.Error, message);
-		public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-		public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
 
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-		public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
-		public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, message, context); }
 
 		// Nothing is drawn.
 		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-		public static void Break() { }
 	}
 
 }

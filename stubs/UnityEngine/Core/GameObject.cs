@@ -39,7 +39,6 @@ namespace UnityEngine
 		public bool CompareTag(string tag) => m_Tag == tag;
 		public bool activeSelf => m_ActiveSelf;
 		public bool activeInHierarchy => m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy);
-		[Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
 
 		public void SetActive(bool value)
 		{
@@ -96,8 +95,7 @@ namespace UnityEngine
 			}
 			if (componentType == typeof(Transform)) return m_Transform;
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			if (typeof(Transform).IsAssignableFrom(componentType))
 			{
 				if (componentType.IsInstanceOfType(m_Transform)) return m_Transform;
@@ -135,24 +133,12 @@ namespace UnityEngine
 			foreach (var c in m_Components) if (c is T t && !c.m_Destroyed) return t;
 			return default;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (var c in m_Components) if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
-		public Component[] GetComponents(Type type)
-		{
-			var r = new List<Component>();
-			foreach (var c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) r.Add(c);
-			return r.ToArray();
-		}
 		public T[] GetComponents<T>() { var r = new List<T>(); GetComponents(r); return r.ToArray(); }
 		public void GetComponents<T>(List<T> results)
 		{
 			results.Clear();
 			foreach (var c in m_Components) if (c is T t && !c.m_Destroyed) results.Add(t);
 		}
-		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			foreach (var go in Tree())
@@ -165,13 +151,6 @@ namespace UnityEngine
 		}
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) { var c = GetComponentInChildren(typeof(T), includeInactive); return c is T t ? t : default; }
-		public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			var r = new List<Component>();
-			foreach (var go in Tree()) if (includeInactive || go.activeInHierarchy) r.AddRange(go.GetComponents(type));
-			return r.ToArray();
-		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { var r = new List<T>(); GetComponentsInChildren(includeInactive, r); return r.ToArray(); }
 		public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
@@ -182,7 +161,6 @@ namespace UnityEngine
 				if (includeInactive || go.activeInHierarchy)
 					foreach (var c in go.m_Components) if (c is T t && !c.m_Destroyed) results.Add(t);
 		}
-		public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
 		public Component GetComponentInParent(Type type, bool includeInactive)
 		{
 			for (var tr = m_Transform; tr != null; tr = tr.m_Parent)
@@ -195,13 +173,6 @@ namespace UnityEngine
 		}
 		public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 		public T GetComponentInParent<T>(bool includeInactive) { var c = GetComponentInParent(typeof(T), includeInactive); return c is T t ? t : default; }
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-		{
-			var r = new List<Component>();
-			for (var tr = m_Transform; tr != null; tr = tr.m_Parent)
-				if (includeInactive || tr.m_GameObject.activeInHierarchy) r.AddRange(tr.m_GameObject.GetComponents(type));
-			return r.ToArray();
-		}
 		public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
 		public T[] GetComponentsInParent<T>(bool includeInactive)
 		{
@@ -213,9 +184,7 @@ namespace UnityEngine
 		}
 
 		// Messages
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool any = false;

@@ -6,15 +6,11 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum TouchType { Direct, Indirect, Stylus }
 
 	public struct Touch
 	{
 		public Vector2 position { get; set; }
-		public float deltaTime { get; set; }
 		public TouchPhase phase { get; set; }
-		public TouchType type { get; set; }
-		public float radius { get; set; }
 	}
 
 	public static class Input
@@ -72,7 +68,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
 		public static bool GetKey(string name) => s_Held.Contains(KeyFromName(name));
-		public static bool GetKeyDown(string name) => s_Down.Contains(KeyFromName(name));
 		public static bool GetKeyUp(string name) => s_Up.Contains(KeyFromName(name));
 		public static bool GetButton(string buttonName) => s_ButtonHeld.Contains(buttonName) || Array.Exists(ButtonKeys(buttonName), GetKey);
 		public static bool GetButtonDown(string buttonName) => s_ButtonDown.Contains(buttonName) || Array.Exists(ButtonKeys(buttonName), GetKeyDown);
@@ -101,9 +96,7 @@ namespace UnityEngine
 		public static Vector2 mouseScrollDelta { get; set; }
 		public static bool mousePresent { get; set; } = true;
 		public static string inputString { get; set; } = "";
-		public static Vector3 acceleration { get; set; }
 		public static int touchCount => s_Touches.Count;
-		public static Touch[] touches => s_Touches.ToArray();
 		public static Touch GetTouch(int index) => s_Touches[index];
 		static string[] s_JoystickNames = new string[0];
 		public static string[] GetJoystickNames() => (string[])s_JoystickNames.Clone();

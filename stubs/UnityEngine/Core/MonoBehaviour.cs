@@ -16,8 +16,6 @@ namespace UnityEngine
 
 		internal sealed class InvokeEntry { public string name; public float time; public float repeat; }
 
-		public static void print(object message) => Debug.Log(message);
-
 		// Messages, found by reflection (private too) and cached per type.
 		// Life-cycle messages take no argument; SendMessage and StartCoroutine(name, value) may pass one.
 		static readonly Dictionary<(Type, string, bool), MethodInfo> s_Methods = new Dictionary<(Type, string, bool), MethodInfo>();
@@ -129,7 +127,6 @@ namespace UnityEngine
 		{
 			foreach (var co in m_Coroutines.ToArray()) if (co.m_Root == routine) co.Stop();
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == this) routine.Stop(); }
 		public void StopCoroutine(string methodName)
 		{
 			foreach (var co in m_Coroutines.ToArray()) if (co.m_MethodName == methodName) co.Stop();

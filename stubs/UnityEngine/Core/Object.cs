@@ -48,7 +48,6 @@ namespace UnityEngine
 			EngineLoop.QueueDestroy(obj, t);
 		}
 		public static void Destroy(Object obj) => Destroy(obj, 0f);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyImmediate(obj);
 		public static void DestroyImmediate(Object obj)
 		{
 			if (!IsAlive(obj)) return;
@@ -75,7 +74,6 @@ namespace UnityEngine
 		}
 
 		public static Object Instantiate(Object original) => Instantiate(original, null, false);
-		public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
 		{
 			if (!IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -95,7 +93,6 @@ namespace UnityEngine
 			goCopy.ActivateTree();
 			return map[original];
 		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate(original, position, rotation, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
 		{
 			if (!IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -129,21 +126,6 @@ namespace UnityEngine
 			foreach (var so in ScriptableObject.s_All.ToArray())
 				if (!so.m_Destroyed) yield return so;
 		}
-		public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
-		public static Object FindObjectOfType(Type type, bool includeInactive)
-		{
-			foreach (var o in AllObjects(includeInactive)) if (type.IsInstanceOfType(o)) return o;
-			return null;
-		}
-		public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
-		public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-		{
-			var r = new List<Object>();
-			foreach (var o in AllObjects(includeInactive)) if (type.IsInstanceOfType(o)) r.Add(o);
-			return r.ToArray();
-		}
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
-		public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
 		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
 		public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
 		{

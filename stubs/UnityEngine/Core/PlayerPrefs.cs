@@ -47,14 +47,8 @@ namespace UnityEngine
 
 		static void Set(string key, object value) { Values[key] = value; Save(); }
 		public static void SetInt(string key, int value) => Set(key, value);
-		public static void SetFloat(string key, float value) => Set(key, value);
-		public static void SetString(string key, string value) => Set(key, value ?? "");
 		public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
 		public static int GetInt(string key) => GetInt(key, 0);
-		public static float GetFloat(string key, float defaultValue) => Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-		public static float GetFloat(string key) => GetFloat(key, 0f);
-		public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-		public static string GetString(string key) => GetString(key, "");
 		public static bool HasKey(string key) => Values.ContainsKey(key);
 
 		public static void Save()

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public sealed class RectTransform : Transform
 	{
 		public enum Edge { Left, Right, Top, Bottom }
-		public enum Axis { Horizontal, Vertical }
 
 		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
 		Vector2 m_AnchoredPosition, m_SizeDelta = new Vector2(100f, 100f), m_Pivot = new Vector2(0.5f, 0.5f);
@@ -36,11 +35,6 @@ namespace UnityEngine
 			set { var p = Reference(); m_AnchoredPosition = new Vector2(value.x - p.x, value.y - p.y); m_LocalPosition = value; hasChanged = true; }
 		}
 		public Vector2 anchoredPosition { get => m_AnchoredPosition; set { m_AnchoredPosition = value; hasChanged = true; } }
-		public Vector3 anchoredPosition3D
-		{
-			get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z);
-			set { m_AnchoredPosition = value; m_LocalPosition.z = value.z; hasChanged = true; }
-		}
 		public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
 		public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
 		public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
@@ -75,16 +69,6 @@ namespace UnityEngine
 				m_SizeDelta += d;
 				m_AnchoredPosition += Vector2.Scale(d, m_Pivot);
 			}
-		}
-
-		public void GetLocalCorners(Vector3[] fourCornersArray)
-		{
-			if (fourCornersArray == null || fourCornersArray.Length < 4) { Debug.LogError("Calling GetLocalCorners with an array that is null or has less than 4 elements."); return; }
-			var r = rect;
-			fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-			fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-			fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-			fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
 		}
 
 		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)

@@ -37,7 +37,6 @@ namespace UnityEngine
 		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		public string text => Encoding.UTF8.GetString(m_Bytes);
 		public byte[] bytes => (byte[])m_Bytes.Clone();
-		public long dataSize => m_Bytes.Length;
 		public override string ToString() => text;
 	}
 }

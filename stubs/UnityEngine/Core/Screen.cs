@@ -3,7 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 	public enum CursorLockMode { None, Locked, Confined }
 
 	public struct Resolution
@@ -12,11 +11,6 @@ namespace UnityEngine
 		public int height { get; set; }
 		public int refreshRate { get; set; }
 		public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
-	}
-
-	public sealed class SleepTimeout
-	{
-		public const int SystemSetting = -2;
 	}
 
 	public static class Screen
@@ -30,14 +24,11 @@ namespace UnityEngine
 		public static int width { get; set; } = 1920;
 		public static int height { get; set; } = 1080;
 		public static bool fullScreen { get; set; } = true;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static float brightness { get; set; } = 1f;
+		public static int sleepTimeout { get; set; } = -2;
 		public static Resolution[] resolutions { get => (Resolution[])s_Resolutions.Clone(); set => s_Resolutions = value ?? new Resolution[0]; }
 		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
-		public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) => SetResolution(w, h, fullscreen);
 	}
 
 	public static class Cursor

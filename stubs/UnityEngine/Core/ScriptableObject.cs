@@ -24,23 +24,5 @@ namespace UnityEngine
 			s_All.Remove(this);
 			m_Destroyed = true;
 		}
-
-		public static ScriptableObject CreateInstance(Type type)
-		{
-			var so = (ScriptableObject)Activator.CreateInstance(type, true);
-			so.OnCreated();
-			return so;
-		}
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				var t = asm.GetType(className);
-				if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-			}
-			Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
-			return null;
-		}
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 	}
 }

@@ -17,10 +17,6 @@ namespace UnityEngine
 		public static float fixedTime { get; internal set; }
 		public static float captureDeltaTime { get; set; }
 		public static float realtimeSinceStartup => unscaledTime;
-		static float s_LevelLoadTime;
-
-		// The scene stand-in calls this when a scene is loaded.
-		internal static void MarkLevelLoad() { s_LevelLoadTime = time; }
 
 		internal static void Advance()
 		{

@@ -8,8 +8,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 
 	// Persistent listeners, as a scene or prefab holds them (UnityEditor.Events.UnityEventTools adds
@@ -51,7 +49,4 @@ namespace UnityEngine.Events
 
 	[Serializable] public class UnityEvent : UnityEventBase<UnityAction> { public void Invoke() => Call(c => c()); }
 	[Serializable] public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>> { public void Invoke(T0 arg0) => Call(c => c(arg0), arg0); }
-	[Serializable] public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>> { public void Invoke(T0 arg0, T1 arg1) => Call(c => c(arg0, arg1), arg0, arg1); }
-	[Serializable] public class UnityEvent<T0, T1, T2> : UnityEventBase<UnityAction<T0, T1, T2>> { public void Invoke(T0 arg0, T1 arg1, T2 arg2) => Call(c => c(arg0, arg1, arg2), arg0, arg1, arg2); }
-	[Serializable] public class UnityEvent<T0, T1, T2, T3> : UnityEventBase<UnityAction<T0, T1, T2, T3>> { public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) => Call(c => c(arg0, arg1, arg2, arg3), arg0, arg1, arg2, arg3); }
 }

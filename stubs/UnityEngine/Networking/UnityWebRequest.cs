@@ -12,7 +12,6 @@ namespace UnityEngine.Networking
 	{
 		protected byte[] m_data;
 		public bool isDone { get; internal set; }
-		public byte[] data => m_data;
 		public string text => m_data == null ? null : Encoding.UTF8.GetString(m_data);
 		internal virtual void Receive(byte[] bytes) { m_data = bytes; }
 		public void Dispose() { }
@@ -66,9 +65,7 @@ namespace UnityEngine.Networking
 		public bool isNetworkError => result == Result.ConnectionError;
 		public bool isHttpError => result == Result.ProtocolError;
 
-		public UnityWebRequest() { }
 		public UnityWebRequest(string url) { this.url = url; }
-		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 		public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) { this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
 
 		public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
@@ -77,7 +74,6 @@ namespace UnityEngine.Networking
 			=> new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(Uri.EscapeDataString(postData ?? ""))) { contentType = "application/x-www-form-urlencoded" });
 
 		public void SetRequestHeader(string name, string value) => m_headers[name] = value;
-		Dictionary<string, string> m_responseHeaders = new Dictionary<string, string>();
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
@@ -108,8 +104,6 @@ namespace UnityEngine.Networking
 				using var cts = new System.Threading.CancellationTokenSource(timeout > 0 ? TimeSpan.FromSeconds(timeout) : System.Threading.Timeout.InfiniteTimeSpan);
 				using var resp = await s_client.SendAsync(req, cts.Token).ConfigureAwait(false);
 				responseCode = (long)resp.StatusCode;
-				foreach (var h in resp.Headers) m_responseHeaders[h.Key] = string.Join(", ", h.Value);
-				foreach (var h in resp.Content.Headers) m_responseHeaders[h.Key] = string.Join(", ", h.Value);
 				downloadHandler?.Receive(await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false));
 				if (responseCode >= 400) { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase; }
 				else result = Result.Success;
@@ -130,7 +124,6 @@ namespace UnityEngine.Networking
 
 	public static class UnityWebRequestTexture
 	{
-		public static UnityWebRequest GetTexture(string uri) => GetTexture(uri, false);
 		public static UnityWebRequest GetTexture(string uri, bool nonReadable) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable), null);
 	}
 }

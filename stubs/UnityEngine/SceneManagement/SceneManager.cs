@@ -13,9 +13,7 @@ namespace UnityEngine.SceneManagement
 	{
 		internal int m_handle;
 		public string name { get; internal set; }
-		public string path => name;
 		public int buildIndex { get; internal set; }
-		public int handle => m_handle;
 		public bool IsValid() => m_handle != 0;
 		// Every root object not kept across loads belongs to the one scene the stand-in knows.
 		public GameObject[] GetRootGameObjects() => !IsValid() ? new GameObject[0]
@@ -67,7 +65,6 @@ namespace UnityEngine.SceneManagement
 		}
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneName, -1, mode);
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneBuildIndex.ToString(), sceneBuildIndex, mode);
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneName, -1, mode);
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneBuildIndex.ToString(), sceneBuildIndex, mode);
 	}
 }
