@@ -107,7 +107,8 @@ public static partial class Program
 		}
 		TVector3 pos = bicho.GetPos();
 		Debug.Log("[SHOW] " + token + " at " + (int)pos.x + " " + (int)pos.y + " " + (int)pos.z + " life " + bicho.GetVidaActual()
-			+ (bicho.EstaAtontado() ? " stunned" : "") + (bicho.EstaAmordazado() ? " gagged" : ""));
+			+ (bicho.EstaAtontado() ? " stunned" : "") + (bicho.EstaAmordazado() ? " gagged" : "")
+			+ (bicho.GetInfoAliado()?.pBichoAlQueEstaPegado != null ? " stuck to " + bicho.GetInfoAliado().pBichoAlQueEstaPegado.GetToken() : ""));
 	}
 
 	// One line's event: what it sets at its frame (order 1) and what it lets go of the next (order 0).
@@ -168,7 +169,7 @@ public static partial class Program
 				break;
 			case "show":
 				// What the player sees of a character of the world (its token): where it stands, its
-				// life, whether it lies stunned or gagged; or of a scene object (its path): whether it is shown, and its text.
+				// life, whether it lies stunned or gagged, the one it is stuck to; or of a scene object (its path): whether it is shown, and its text.
 				actions.Add((frame, 1, () => Show(what)));
 				break;
 			default:

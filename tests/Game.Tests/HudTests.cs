@@ -64,6 +64,23 @@ public class HudTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
+	// The stick taken from the pop-out (slot 2) and clicked on the ground does nothing; clicked on the
+	// soldier (screen 1189 545), it walks the commando to the soldier's back (25 behind him, who faces
+	// east) and sticks him there. A right click lets go, and a click on the ground walks him away.
+	[Fact]
+	public void TheStickFromThePopoutSticksTheCommandoToTheSoldiersBackAndARightClickLetsGo()
+	{
+		const string panel = "HUD(Clone)/BottomRight/ActionPanelMulti/";
+		string log = HostRun.Run(1500, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 rightclick " + panel + "WeaponButton\n"
+			+ "1050 click " + panel + "Popout/Button2\n1055 mouse 1000 700\n1060 mouse 1000 700 left\n1070 show COMANDO\n1075 mouse 1189 545\n"
+			+ "1080 mouse 1189 545 left\n1300 show COMANDO\n1310 mouse 1189 545 right\n1320 show COMANDO\n1330 mouse 1000 700\n"
+			+ "1340 mouse 1000 700 left\n1500 show COMANDO\n");
+		Assert.Equal(new[] { "[SHOW] COMANDO at 900 1000 0 life 800", "[SHOW] COMANDO at 1075 1000 0 life 800 stuck to SOLDADO",
+			"[SHOW] COMANDO at 1075 1000 0 life 800", "[SHOW] COMANDO at 1016 1110 0 life 800" },
+			log.Split('\n').Where(l => l.StartsWith("[SHOW]")).Select(l => l.TrimEnd('\r')));
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	// TU01's objectives file (MANUAL_LIBRETA) names its one objective, which the notebook's
 	// objectives page lists with its checkbox.
 	[Fact]
