@@ -17,6 +17,15 @@ public static partial class Program
 	[DllImport("TestPlugin")]
 	static extern void _SetControllers(string payload);
 
+	// The buttons that the pad reader reports pressed.
+	static int padButtons;
+
+	static void PadReader(int button, bool down)
+	{
+		padButtons = down ? padButtons | button : padButtons & ~button;
+		_SetControllers("<CONTROLLER=0><NAME=" + PadName + "><BUTTONS=" + padButtons + ">");
+	}
+
 	// The first scene's input objects: InputManager, and the cursor that it shows and hides.
 	public static void InputObjects()
 	{
@@ -155,8 +164,15 @@ public static partial class Program
 				string name = a[0].TrimEnd('+', '-');
 				float value = a[0].EndsWith("-") ? -1f : 1f;
 				int held = a.Length > 1 ? int.Parse(a[1]) : 1;
-				actions.Add((0, 0, () => { Input.SetJoystickNames(PadName); _SetControllers("<CONTROLLER=0><NAME=" + PadName + "><BUTTONS=0>"); }));
-				if (name.Length < a[0].Length)
+				actions.Add((0, 0, () => { Input.SetJoystickNames(PadName); PadReader(0, false); }));
+				if (name == "LT")
+				{
+					// The left trigger as the pad reader reports it (bit 6 of its buttons), where the game reads an Xbox
+					// pad's: its axis in the game's input settings, JOYSTICK_Axis_3, is the right stick's too.
+					actions.Add((frame, 1, () => PadReader(1 << 6, true)));
+					actions.Add((frame + held, 0, () => PadReader(1 << 6, false)));
+				}
+				else if (name.Length < a[0].Length)
 				{
 					actions.Add((frame, 1, () => Input.SetAxis(name, value)));
 					actions.Add((frame + held, 0, () => Input.SetAxis(name, 0f)));

@@ -168,7 +168,10 @@ public static partial class Program
 		GameObject items = Child(panel.gameObject, "Items", false);
 		panel.m_items = new[] {
 			ConsoleItem(items, "Strike", IdElem.Val.ELEM_GOLPEAR, TJVKey.JVK_BOTON_ATONTAR, HudItem.ItemCatagory.WEAPONS, 0),
-			ConsoleItem(items, "Knife", IdElem.Val.ELEM_CUCHILLO, TJVKey.JVK_BOTON_CUCHILLO, HudItem.ItemCatagory.WEAPONS, 1) };
+			ConsoleItem(items, "Knife", IdElem.Val.ELEM_CUCHILLO, TJVKey.JVK_BOTON_CUCHILLO, HudItem.ItemCatagory.WEAPONS, 1),
+			ConsoleItem(items, "SneakSteal", IdElem.Val.ELEM_PEGARSE_A_BICHO, TJVKey.JVK_BOTON_PEGARSE_BICHO, HudItem.ItemCatagory.WEAPONS, 2) };
+		// The stick is aimed: the left trigger's action mode takes the soldier as its target, the right trigger clicks him.
+		panel.m_items[2].hasConsoleActionMode = true;
 		HUD_ActionPanelMulti actions = panel.m_actionPanelMulti;
 		var buttons = new[] { actions.m_WeaponButton, actions.m_scenaryButton, actions.m_onePressButton, actions.m_twoPressButton };
 		var pad = new[] { InputManager.InputAction.TriggerRight, InputManager.InputAction.ButtonX, InputManager.InputAction.ButtonB, InputManager.InputAction.ButtonY };
