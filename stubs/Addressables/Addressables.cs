@@ -73,7 +73,6 @@ namespace UnityEngine.AddressableAssets
 		[SerializeField] protected internal string m_AssetGUID = "";
 
 		public AssetReference() { }
-		public AssetReference(string guid) { m_AssetGUID = guid; }
 
 		public virtual object RuntimeKey => m_AssetGUID ?? "";
 
@@ -108,8 +107,6 @@ namespace UnityEngine.AddressableAssets
 			get { return m_LabelString; }
 			set { m_LabelString = value; }
 		}
-
-		public object RuntimeKey => m_LabelString ?? "";
 	}
 }
 

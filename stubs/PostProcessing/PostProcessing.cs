@@ -33,8 +33,6 @@ namespace UnityEngine.Rendering.PostProcessing
 	public class ParameterOverride<T>
 	{
 		public T value;
-
-		public static implicit operator T(ParameterOverride<T> prop) { return prop.value; }
 	}
 
 	[Serializable] public sealed class FloatParameter : ParameterOverride<float> { }

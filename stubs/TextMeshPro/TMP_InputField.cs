@@ -32,9 +32,7 @@ namespace TMPro
 		OnValidateInput m_OnValidateInput;
 		bool m_HasFocus;
 
-		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 		public OnValidateInput onValidateInput { get => m_OnValidateInput; set => m_OnValidateInput = value; }
-		public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
 		public bool isFocused => m_HasFocus;
 
 		public string text

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 namespace TMPro
 {
 	public class TMP_Asset : ScriptableObject { }
-	public class TMP_FontAsset : TMP_Asset { }
 	public class TMP_SpriteAsset : TMP_Asset { }
 
 	public struct TMP_CharacterInfo
@@ -43,7 +42,6 @@ namespace TMPro
 	public abstract class TMP_Text : MaskableGraphic
 	{
 		[SerializeField] protected string m_text = string.Empty;
-		[SerializeField] protected TMP_FontAsset m_fontAsset;
 		[SerializeField] protected float m_fontSize = 36;
 		[SerializeField] protected float m_lineSpacing;
 		[SerializeField] protected float m_characterSpacing;
@@ -55,11 +53,10 @@ namespace TMPro
 		protected bool m_havePropertiesChanged = true;
 		protected TMP_TextInfo m_textInfo;
 		string m_parsedText = string.Empty;
-		float m_preferredWidth, m_preferredHeight;
+		float m_preferredWidth;
 
 		public virtual string text { get => m_text; set { m_text = value ?? string.Empty; m_havePropertiesChanged = true; } }
 		public float alpha { get => color.a; set { Color c = color; c.a = value; color = c; } }
-		public TMP_FontAsset font { get => m_fontAsset; set { m_fontAsset = value; m_havePropertiesChanged = true; } }
 		public float fontSize { get => m_fontSize; set { m_fontSize = value; m_havePropertiesChanged = true; } }
 		public float lineSpacing { get => m_lineSpacing; set { m_lineSpacing = value; m_havePropertiesChanged = true; } }
 		public float characterSpacing { get => m_characterSpacing; set { m_characterSpacing = value; m_havePropertiesChanged = true; } }
@@ -69,9 +66,6 @@ namespace TMPro
 		public int firstVisibleCharacter { get => m_firstVisibleCharacter; set { m_firstVisibleCharacter = value; m_havePropertiesChanged = true; } }
 
 		public TMP_TextInfo textInfo => m_textInfo ??= new TMP_TextInfo(this);
-		public float preferredHeight { get { UpdateIfChanged(); return m_preferredHeight; } }
-
-		public void SetText(string sourceText) => text = sourceText;
 
 		// The characters laid out in this component, rich text tags left out.
 		public string GetParsedText() { UpdateIfChanged(); return m_parsedText; }
@@ -164,7 +158,6 @@ namespace TMPro
 			}
 			m_parsedText = parsed.ToString();
 			m_preferredWidth = widest;
-			m_preferredHeight = info.lineCount * lineHeight;
 
 			// What does not fit goes on in the linked text, from the first character left out.
 			if (m_linkedTextComponent != null && m_linkedTextComponent != this)

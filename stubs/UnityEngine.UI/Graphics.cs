@@ -6,14 +6,11 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : UIBehaviour
 	{
-		[SerializeField] protected Material m_Material;
 		[SerializeField] Color m_Color = Color.white;
 		[SerializeField] bool m_RaycastTarget = true;
 
 		public virtual Color color { get => m_Color; set => m_Color = value; }
-		public virtual Material material { get => m_Material; set => m_Material = value; }
 		public RectTransform rectTransform => transform as RectTransform;
-		public Canvas canvas => GetComponentInParent<Canvas>();
 		public virtual Texture mainTexture => null;
 
 		// Nothing is drawn, so there is no mesh or material to rebuild.
@@ -26,21 +23,17 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
 		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
 		[SerializeField] Sprite m_Sprite;
 		Sprite m_OverrideSprite;
-		[SerializeField] Type m_Type = Type.Simple;
 		[SerializeField] bool m_PreserveAspect;
 		[SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
 		[SerializeField] float m_FillAmount = 1f;
 		[SerializeField] bool m_FillClockwise = true;
-		[SerializeField] int m_FillOrigin;
 
 		public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
 		public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : sprite; set => m_OverrideSprite = value; }
-		public Type type { get => m_Type; set => m_Type = value; }
 		public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
 		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 		public bool fillClockwise { get => m_FillClockwise; set => m_FillClockwise = value; }
@@ -63,20 +56,15 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] protected string m_Text = string.Empty;
 		[SerializeField] Font m_Font;
-		[SerializeField] int m_FontSize = 14;
-		[SerializeField] float m_LineSpacing = 1f;
 		[SerializeField] bool m_RichText = true;
 
 		public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
 		public Font font { get => m_Font; set => m_Font = value; }
-		public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-		public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
 	}
 
 	public class Mask : UIBehaviour
 	{
 		[SerializeField] bool m_ShowMaskGraphic = true;
 		public bool showMaskGraphic { get => m_ShowMaskGraphic; set => m_ShowMaskGraphic = value; }
-		public RectTransform rectTransform => transform as RectTransform;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.ScrollRect and InputField (Unity UI): scroll position from the content and viewport rects; input text.
+// Stand-in for UnityEngine.UI.ScrollRect and InputField (Unity UI): scroll position from the content and viewport rects.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -11,17 +11,9 @@ namespace UnityEngine.UI
 
 		[SerializeField] RectTransform m_Content;
 		[SerializeField] RectTransform m_Viewport;
-		[SerializeField] bool m_Horizontal = true;
-		[SerializeField] bool m_Vertical = true;
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-		Vector2 m_Velocity;
 
 		public RectTransform content { get => m_Content; set => m_Content = value; }
-		public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
-		public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-		public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-		public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
 
 		RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
 
@@ -67,7 +59,6 @@ namespace UnityEngine.UI
 				Vector3 local = m_Content.localPosition;
 				local[axis] += delta;
 				m_Content.localPosition = local;
-				m_Velocity[axis] = 0;
 				m_OnValueChanged.Invoke(normalizedPosition);
 			}
 		}
@@ -77,26 +68,6 @@ namespace UnityEngine.UI
 	{
 		[System.Serializable]
 		public class SubmitEvent : UnityEvent<string> { }
-		[System.Serializable]
-		public class OnChangeEvent : UnityEvent<string> { }
-
-		[SerializeField] protected string m_Text = string.Empty;
-		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-
-		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-
-		public string text
-		{
-			get => m_Text;
-			set
-			{
-				value ??= string.Empty;
-				if (m_Text == value)
-					return;
-				m_Text = value;
-				m_OnValueChanged.Invoke(m_Text);
-			}
-		}
 	}
 }

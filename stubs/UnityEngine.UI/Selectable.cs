@@ -50,15 +50,11 @@ namespace UnityEngine.UI
 
 	public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
 		static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
 		[SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
-		[SerializeField] Transition m_Transition = Transition.ColorTint;
 		[SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 		[SerializeField] SpriteState m_SpriteState;
-		[SerializeField] Graphic m_TargetGraphic;
 		[SerializeField] bool m_Interactable = true;
 
 		protected bool isPointerInside { get; set; }
@@ -67,10 +63,8 @@ namespace UnityEngine.UI
 
 
 		public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
-		public Transition transition { get => m_Transition; set => m_Transition = value; }
 		public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
 		public SpriteState spriteState { get => m_SpriteState; set => m_SpriteState = value; }
-		public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
 
 		public bool interactable
 		{

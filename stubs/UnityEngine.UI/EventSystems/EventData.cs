@@ -26,8 +26,6 @@ namespace UnityEngine.EventSystems
 		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
 
 		public void Use() { used = true; }
-		public void Reset() { used = false; }
-		public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
 		public GameObject selectedObject
 		{
 			get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
@@ -48,7 +46,6 @@ namespace UnityEngine.EventSystems
 
 		public int pointerId;
 		public Vector2 position;
-		public Vector2 delta;
 		public InputButton button;
 		public int clickCount;
 		public List<GameObject> hovered = new List<GameObject>();
@@ -62,11 +59,5 @@ namespace UnityEngine.EventSystems
 	public struct RaycastResult
 	{
 		public GameObject gameObject;
-		public float distance;
-		public int index;
-		public int depth;
-		public Vector3 worldPosition;
-		public bool isValid => gameObject != null;
-		public void Clear() { this = default; }
 	}
 }

@@ -13,9 +13,6 @@ namespace UnityEngine
 	{
 		public float length { get; set; }
 		public float frameRate = 60f;
-		public WrapMode wrapMode;
-		public bool isLooping => wrapMode == WrapMode.Loop;
-		public bool legacy;
 	}
 
 	public class RuntimeAnimatorController : Object
@@ -27,7 +24,6 @@ namespace UnityEngine
 	{
 		public int fullPathHash, shortNameHash;
 		public float normalizedTime, length, speed;
-		public bool loop;
 	}
 
 	public class Animator : Behaviour
@@ -50,13 +46,6 @@ namespace UnityEngine
 		}
 
 		public void SetBool(string name, bool value) => m_params[StringToHash(name)] = value;
-		public void SetBool(int id, bool value) => m_params[id] = value;
-		public bool GetBool(string name) => GetBool(StringToHash(name));
-		public bool GetBool(int id) => m_params.TryGetValue(id, out var v) && v is bool b && b;
-		public void SetFloat(string name, float value) => m_params[StringToHash(name)] = value;
-		public void SetFloat(int id, float value) => m_params[id] = value;
-		public float GetFloat(string name) => GetFloat(StringToHash(name));
-		public float GetFloat(int id) => m_params.TryGetValue(id, out var v) && v is float f ? f : 0f;
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_stateName = stateName; Play(StringToHash(stateName), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -65,7 +54,6 @@ namespace UnityEngine
 			if (!float.IsNegativeInfinity(normalizedTime)) m_normalizedTime = normalizedTime;
 			m_playback = true;
 		}
-		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Play(stateName, layer, normalizedTimeOffset);
 		public void StopPlayback() => m_playback = false;
 		public bool IsInTransition(int layerIndex) => false;
 
@@ -83,7 +71,6 @@ namespace UnityEngine
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
 		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
@@ -92,16 +79,12 @@ namespace UnityEngine
 		List<Keyframe> m_keys = new List<Keyframe>();
 
 		public AnimationCurve(params Keyframe[] keys) { if (keys != null) m_keys.AddRange(keys.OrderBy(k => k.time)); }
-		public Keyframe[] keys { get => m_keys.ToArray(); set => m_keys = value.OrderBy(k => k.time).ToList(); }
-		public int length => m_keys.Count;
-		public Keyframe this[int index] => m_keys[index];
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float t = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
 		}
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
 
 		// Cubic Hermite between the two keys around the time, clamped at the ends.
 		public float Evaluate(float time)

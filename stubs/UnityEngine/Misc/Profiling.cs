@@ -6,7 +6,6 @@ namespace UnityEngine.Profiling
 {
 	public static class Profiler
 	{
-		public static bool enabled;
 		public static long GetTotalAllocatedMemoryLong() => GC.GetTotalMemory(false);
 		public static long GetTotalReservedMemoryLong() => GC.GetGCMemoryInfo().HeapSizeBytes + GC.GetGCMemoryInfo().FragmentedBytes;
 		public static long GetTotalUnusedReservedMemoryLong() => Math.Max(0, GetTotalReservedMemoryLong() - GetTotalAllocatedMemoryLong());
@@ -19,7 +18,5 @@ namespace Unity.Profiling
 {
 	public readonly struct ProfilerMarker
 	{
-		public readonly string name;
-		public ProfilerMarker(string name) { this.name = name; }
 	}
 }

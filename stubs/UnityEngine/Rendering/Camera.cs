@@ -18,7 +18,6 @@ namespace UnityEngine
 
 		static IEnumerable<Camera> Live() { s_all.RemoveAll(c => c == null); return s_all.Where(c => c.isActiveAndEnabled); }
 		public static Camera main => Live().FirstOrDefault(c => c.gameObject.CompareTag("MainCamera"));
-		public static Camera current => null;
 		public static Camera[] allCameras => Live().ToArray();
 		public static int allCamerasCount => Live().Count();
 
@@ -27,7 +26,6 @@ namespace UnityEngine
 		public int cullingMask = -1;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public DepthTextureMode depthTextureMode;
 		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
@@ -83,12 +81,5 @@ namespace UnityEngine
 
 		// Nothing is drawn: the render callbacks still run, as the engine would call them.
 		public void Render() { onPreCull?.Invoke(this); onPreRender?.Invoke(this); onPostRender?.Invoke(this); }
-		public void CopyFrom(Camera other)
-		{
-			fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane; orthographicSize = other.orthographicSize;
-			depth = other.depth; orthographic = other.orthographic; cullingMask = other.cullingMask; backgroundColor = other.backgroundColor;
-			clearFlags = other.clearFlags; depthTextureMode = other.depthTextureMode; targetTexture = other.targetTexture; rect = other.rect;
-			transform.position = other.transform.position; transform.rotation = other.transform.rotation;
-		}
 	}
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
 		public RenderMode renderMode;
 		public Camera worldCamera;
 		public float scaleFactor = 1f;
-		public int sortingOrder, sortingLayerID;
-		public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
 	}
 
 	public sealed class CanvasGroup : Behaviour
@@ -45,8 +43,5 @@ namespace UnityEngine
 			if (cam != null) return cam.ScreenPointToRay(screenPos);
 			return new Ray(new Vector3(screenPos.x, screenPos.y, -100f), Vector3.forward);
 		}
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
-			=> ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 p) && rect.rect.Contains(p);
-		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint);
 	}
 }

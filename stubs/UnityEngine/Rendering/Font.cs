@@ -4,7 +4,6 @@ namespace UnityEngine
     public class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }

@@ -42,7 +42,6 @@ namespace UnityEngine
 			m.m22 = 0.5f * (m.m32 - m.m22); m.m23 = 0.5f * (m.m33 - m.m23);
 			return m;
 		}
-		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f) { }
 	}
 
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
@@ -53,22 +52,16 @@ namespace UnityEngine
 		public static Event current = new Event();
 		public EventType type = EventType.Layout;
 		public KeyCode keyCode;
-		public char character;
-		public Vector2 mousePosition, delta;
-		public int button, clickCount;
-		public bool shift, control, alt, command;
-		public void Use() => type = EventType.Used;
+		public Vector2 mousePosition;
 	}
 
 	public static class GUI
 	{
 		public static Color color = Color.white, backgroundColor = Color.white;
 		public static bool enabled = true;
-		public static int depth;
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static void BeginGroup(Rect position) { }
 		public static void EndGroup() { }
-		public static void Label(Rect position, string text) { }
 	}
 
 	public static class Gizmos

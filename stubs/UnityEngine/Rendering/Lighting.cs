@@ -2,7 +2,6 @@
 namespace UnityEngine
 {
 	public enum LightType { Spot, Directional, Point, Area }
-	public enum LightShadows { None, Hard, Soft }
 
 	public class Light : Behaviour
 	{
@@ -11,7 +10,6 @@ namespace UnityEngine
 		public float intensity = 1f, range = 10f, spotAngle = 30f;
 		public int cullingMask = -1;
 		public Texture cookie;
-		public LightShadows shadows;
 	}
 
 	public class LensFlare : Behaviour
@@ -23,7 +21,7 @@ namespace UnityEngine
 	public class ReflectionProbe : Behaviour
 	{
 		public float intensity = 1f;
-		public Vector3 size = new Vector3(10, 10, 10), center;
+		public Vector3 size = new Vector3(10, 10, 10);
 	}
 
 	public static class RenderSettings

@@ -24,9 +24,7 @@ namespace UnityEngine
 		public int renderQueue = 2000;
 
 		public static void SetGlobalMatrix(string name, Matrix4x4 value) => s_globals.Set(PropertyToID(name), value);
-		public static void SetGlobalMatrix(int id, Matrix4x4 value) => s_globals.Set(id, value);
 		public static void SetGlobalTexture(string name, Texture value) => s_globals.Set(PropertyToID(name), value);
-		public static void SetGlobalTexture(int id, Texture value) => s_globals.Set(id, value);
 	}
 
 	// Property values by id, shared by Material, MaterialPropertyBlock and the global shader state.
@@ -50,35 +48,14 @@ namespace UnityEngine
 
 		public Shader shader { get => m_shader; set => m_shader = value; }
 		public int renderQueue { get => m_renderQueue >= 0 ? m_renderQueue : (m_shader != null ? m_shader.renderQueue : 2000); set => m_renderQueue = value; }
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
 		public void SetFloat(string name, float value) => m_props.Set(Shader.PropertyToID(name), value);
-		public void SetFloat(int id, float value) => m_props.Set(id, value);
-		public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-		public float GetFloat(int id) => m_props.Get(id, 0f);
-		public void SetInt(string name, int value) => SetFloat(name, value);
-		public void SetInt(int id, int value) => SetFloat(id, value);
-		public int GetInt(string name) => (int)GetFloat(name);
-		public int GetInt(int id) => (int)GetFloat(id);
 		public void SetColor(string name, Color value) => m_props.Set(Shader.PropertyToID(name), value);
-		public void SetColor(int id, Color value) => m_props.Set(id, value);
-		public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-		public Color GetColor(int id) => m_props.values.TryGetValue(id, out var v) ? (v is Color c ? c : v is Vector4 q ? (Color)q : Color.white) : Color.white;
-		public void SetVector(string name, Vector4 value) => m_props.Set(Shader.PropertyToID(name), value);
-		public void SetVector(int id, Vector4 value) => m_props.Set(id, value);
-		public void SetMatrix(string name, Matrix4x4 value) => m_props.Set(Shader.PropertyToID(name), value);
-		public void SetMatrix(int id, Matrix4x4 value) => m_props.Set(id, value);
-		public Matrix4x4 GetMatrix(string name) => m_props.Get(Shader.PropertyToID(name), Matrix4x4.identity);
 		public void SetTexture(string name, Texture value) => m_props.Set(Shader.PropertyToID(name), value);
-		public void SetTexture(int id, Texture value) => m_props.Set(id, value);
 		public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
 		public Texture GetTexture(int id) => m_props.Get<Texture>(id, null);
-		public Vector2 GetTextureScale(string name) => m_props.Get(Shader.PropertyToID(name + "_ST.scale"), Vector2.one);
-		public void SetFloatArray(string name, float[] values) => m_props.Set(Shader.PropertyToID(name), (float[])values.Clone());
-		public void SetFloatArray(int id, float[] values) => m_props.Set(id, (float[])values.Clone());
 		public bool HasProperty(string name) => m_props.values.ContainsKey(Shader.PropertyToID(name));
-		public bool HasProperty(int id) => m_props.values.ContainsKey(id);
 		protected internal override Object InstantiateCopy() { var m = (Material)base.InstantiateCopy(); m.m_props = m_props.Clone(); return m; }
 	}
 
@@ -87,25 +64,11 @@ namespace UnityEngine
 		PropertyTable m_props = new PropertyTable();
 		public MaterialPropertyBlock() { }
 		internal MaterialPropertyBlock(MaterialPropertyBlock other) { m_props = other.m_props.Clone(); }
-		internal void CopyFrom(MaterialPropertyBlock other) { foreach (var kv in other.m_props.values) m_props.values[kv.Key] = kv.Value; }
-		public void Clear() => m_props.values.Clear();
 		public void SetFloat(string name, float value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetFloat(int id, float value) => m_props.Set(id, value);
-		public float GetFloat(string name) => m_props.Get(Shader.PropertyToID(name), 0f);
-		public float GetFloat(int id) => m_props.Get(id, 0f);
 		public void SetInt(string name, int value) => SetFloat(name, value);
-		public void SetInt(int id, int value) => SetFloat(id, value);
-		public int GetInt(string name) => (int)GetFloat(name);
 		public void SetColor(string name, Color value) => m_props.Set(Shader.PropertyToID(name), value);
-		public void SetColor(int id, Color value) => m_props.Set(id, value);
-		public Color GetColor(string name) => m_props.Get(Shader.PropertyToID(name), Color.clear);
-		public void SetVector(string name, Vector4 value) => m_props.Set(Shader.PropertyToID(name), value);
-		public void SetVector(int id, Vector4 value) => m_props.Set(id, value);
 		public void SetTexture(string name, Texture value) => m_props.Set(Shader.PropertyToID(name), value);
-		public void SetTexture(int id, Texture value) => m_props.Set(id, value);
-		public Texture GetTexture(string name) => m_props.Get<Texture>(Shader.PropertyToID(name), null);
-		public void SetMatrix(string name, Matrix4x4 value) => m_props.Set(Shader.PropertyToID(name), value);
 		public void SetFloatArray(string name, float[] values) => m_props.Set(Shader.PropertyToID(name), (float[])values.Clone());
-		public void SetFloatArray(int id, float[] values) => m_props.Set(id, (float[])values.Clone());
 	}
 }

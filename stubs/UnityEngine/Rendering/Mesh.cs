@@ -10,7 +10,6 @@ namespace UnityEngine
 	public sealed class Mesh : Object
 	{
 		Vector3[] m_vertices = new Vector3[0], m_normals = new Vector3[0];
-		Vector4[] m_tangents = new Vector4[0];
 		Vector2[] m_uv = new Vector2[0], m_uv2 = new Vector2[0];
 		Color[] m_colors = new Color[0];
 		List<int[]> m_sub = new List<int[]> { new int[0] };
@@ -20,10 +19,7 @@ namespace UnityEngine
 
 		static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
 		public Vector3[] vertices { get => Copy(m_vertices); set => m_vertices = Copy(value); }
-		public Vector3[] normals { get => Copy(m_normals); set => m_normals = Copy(value); }
-		public Vector4[] tangents { get => Copy(m_tangents); set => m_tangents = Copy(value); }
 		public Vector2[] uv { get => Copy(m_uv); set => m_uv = Copy(value); }
-		public Color[] colors { get => Copy(m_colors); set => m_colors = Copy(value); }
 		public Color32[] colors32 { get => m_colors.Select(c => (Color32)c).ToArray(); set => m_colors = value == null ? new Color[0] : value.Select(c => (Color)c).ToArray(); }
 		public int[] triangles
 		{
@@ -36,21 +32,17 @@ namespace UnityEngine
 			set { while (m_sub.Count < value) { m_sub.Add(new int[0]); m_topo.Add(MeshTopology.Triangles); } if (m_sub.Count > value) { m_sub.RemoveRange(value, m_sub.Count - value); m_topo.RemoveRange(value, m_topo.Count - value); } }
 		}
 
-		public void SetColors(List<Color> inColors) => m_colors = inColors.ToArray();
-		public void SetColors(List<Color32> inColors) => colors32 = inColors.ToArray();
 		public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true) => SetIndices(triangles, MeshTopology.Triangles, submesh, calculateBounds);
-		public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds = true) => SetTriangles(triangles.ToArray(), submesh, calculateBounds);
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds = true)
 		{
 			if (submesh < 0 || submesh >= m_sub.Count) throw new System.IndexOutOfRangeException("Specified submesh (" + submesh + ") is out of range. Must be greater or equal to 0 and less than subMeshCount (" + m_sub.Count + ").");
 			m_sub[submesh] = Copy(indices); m_topo[submesh] = topology;
 			if (calculateBounds) RecalculateBounds();
 		}
-		public void SetIndices(List<int> indices, MeshTopology topology, int submesh, bool calculateBounds = true) => SetIndices(indices.ToArray(), topology, submesh, calculateBounds);
 
 		public void Clear(bool keepVertexLayout = true)
 		{
-			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_tangents = new Vector4[0]; m_uv = new Vector2[0]; m_uv2 = new Vector2[0]; m_colors = new Color[0];
+			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_uv = new Vector2[0]; m_uv2 = new Vector2[0]; m_colors = new Color[0];
 			for (int i = 0; i < m_sub.Count; i++) m_sub[i] = new int[0];
 			bounds = new Bounds();
 		}
@@ -81,7 +73,7 @@ namespace UnityEngine
 		protected internal override Object InstantiateCopy() { var m = Copy(); m.name = name; return m; }
 		internal Mesh Copy()
 		{
-			var m = new Mesh { m_vertices = Copy(m_vertices), m_normals = Copy(m_normals), m_tangents = Copy(m_tangents), m_uv = Copy(m_uv), m_uv2 = Copy(m_uv2), m_colors = Copy(m_colors), bounds = bounds, indexFormat = indexFormat };
+			var m = new Mesh { m_vertices = Copy(m_vertices), m_normals = Copy(m_normals), m_uv = Copy(m_uv), m_uv2 = Copy(m_uv2), m_colors = Copy(m_colors), bounds = bounds, indexFormat = indexFormat };
 			m.m_sub = m_sub.Select(s => (int[])s.Clone()).ToList(); m.m_topo = new List<MeshTopology>(m_topo);
 			m.name = name + " Instance";
 			return m;

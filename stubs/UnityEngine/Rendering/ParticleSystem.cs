@@ -11,24 +11,13 @@ namespace UnityEngine
 		public struct MinMaxGradient
 		{
 			public Color color, colorMin, colorMax;
-			public Gradient gradient;
-			public MinMaxGradient(Color color) { this.color = color; colorMin = colorMax = color; gradient = null; }
-			public MinMaxGradient(Gradient gradient) { this.gradient = gradient; color = colorMin = colorMax = Color.white; }
+			public MinMaxGradient(Color color) { this.color = color; colorMin = colorMax = color; }
 			public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-			public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
-		}
-		public struct MinMaxCurve
-		{
-			public float constant, constantMin, constantMax;
-			public MinMaxCurve(float constant) { this.constant = constantMin = constantMax = constant; }
-			public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
 		}
 
 		internal sealed class State
 		{
 			public MinMaxGradient startColor = new MinMaxGradient(Color.white);
-			public bool loop = true, playOnAwake = true, emission = true;
-			public float duration = 5f;
 			public bool collisionEnabled;
 			public ParticleSystemCollisionType collisionType;
 			public ParticleSystemCollisionMode collisionMode;
@@ -43,15 +32,6 @@ namespace UnityEngine
 			readonly State s;
 			internal MainModule(State s) { this.s = s; }
 			public MinMaxGradient startColor { get => s.startColor; set => s.startColor = value; }
-			public bool loop { get => s.loop; set => s.loop = value; }
-			public bool playOnAwake { get => s.playOnAwake; set => s.playOnAwake = value; }
-			public float duration { get => s.duration; set => s.duration = value; }
-		}
-		public struct EmissionModule
-		{
-			readonly State s;
-			internal EmissionModule(State s) { this.s = s; }
-			public bool enabled { get => s.emission; set => s.emission = value; }
 		}
 		public struct CollisionModule
 		{
@@ -64,7 +44,6 @@ namespace UnityEngine
 		}
 
 		public MainModule main => new MainModule(m_state);
-		public EmissionModule emission => new EmissionModule(m_state);
 		public CollisionModule collision => new CollisionModule(m_state);
 
 		bool m_playing, m_paused, m_emitting;
@@ -78,7 +57,5 @@ namespace UnityEngine
 		public void Pause(bool withChildren = true) { foreach (var p in Family(withChildren)) { if (p.m_playing) p.m_paused = true; p.m_playing = false; } }
 		public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
 		{ foreach (var p in Family(withChildren)) { p.m_playing = false; p.m_paused = false; p.m_emitting = false; if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) p.time = 0f; } }
-		public void Clear(bool withChildren = true) { }
-		public bool IsAlive(bool withChildren = true) { foreach (var p in Family(withChildren)) if (p.m_playing || p.m_paused) return true; return false; }
 	}
 }

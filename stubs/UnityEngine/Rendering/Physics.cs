@@ -11,7 +11,6 @@ namespace UnityEngine
 		public Vector3 point, normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 
 	public class Collider : Component

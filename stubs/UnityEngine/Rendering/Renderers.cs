@@ -13,7 +13,7 @@ namespace UnityEngine
 		public bool receiveShadows = true;
 		public LightProbeUsage lightProbeUsage = LightProbeUsage.BlendProbes;
 		public ReflectionProbeUsage reflectionProbeUsage = ReflectionProbeUsage.BlendProbes;
-		public int sortingOrder, sortingLayerID, lightmapIndex = -1, realtimeLightmapIndex = -1;
+		public int lightmapIndex = -1, realtimeLightmapIndex = -1;
 
 		Material[] m_shared = new Material[0];
 		bool m_instanced;
@@ -48,13 +48,12 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; public bool forceMatrixRecalculationPerRender, updateWhenOffscreen; }
+	public class SkinnedMeshRenderer : Renderer { public bool forceMatrixRecalculationPerRender; }
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public Vector2 size;
 		public override Bounds bounds
 		{
 			get
@@ -73,10 +72,9 @@ namespace UnityEngine
 		public float startWidth = 1f, endWidth = 1f;
 		public Color startColor = Color.white, endColor = Color.white;
 		public AnimationCurve widthCurve = new AnimationCurve();
-		public bool useWorldSpace = true, loop;
+		public bool useWorldSpace = true;
 		public int positionCount { get => m_positions.Length; set => System.Array.Resize(ref m_positions, value); }
 		public void SetPosition(int index, Vector3 position) => m_positions[index] = position;
-		public Vector3 GetPosition(int index) => m_positions[index];
 		public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_positions.Length; i++) m_positions[i] = positions[i]; }
 		protected internal override Object InstantiateCopy() { var r = (LineRenderer)base.InstantiateCopy(); r.m_positions = (Vector3[])m_positions.Clone(); return r; }
 	}

@@ -4,7 +4,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, R8 = 63 }
 	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16, DefaultHDR = 9 }
 	public enum RenderTextureReadWrite { Default, Linear, sRGB }
@@ -15,7 +14,6 @@ namespace UnityEngine
 		public virtual int width { get => m_width; set => m_width = value; }
 		public virtual int height { get => m_height; set => m_height = value; }
 		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode;
 	}
 
 	public class Texture2D : Texture
@@ -32,18 +30,12 @@ namespace UnityEngine
 			m_pixels = Enumerable.Repeat(new Color(0.804f, 0.804f, 0.804f, 1f), width * height).ToArray();
 		}
 
-		static Texture2D s_white, s_black, s_clear;
+		static Texture2D s_white;
 		static Texture2D Filled(Color c, string n) { var t = new Texture2D(4, 4) { name = n }; t.SetPixels(Enumerable.Repeat(c, 16).ToArray()); return t; }
 		public static Texture2D whiteTexture => s_white != null ? s_white : (s_white = Filled(Color.white, "UnityWhite"));
 
-		public Color GetPixel(int x, int y) => m_pixels[Wrap(y, m_height) * m_width + Wrap(x, m_width)];
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color; }
-		int Wrap(int v, int n) => wrapMode == TextureWrapMode.Repeat ? ((v % n) + n) % n : Mathf.Clamp(v, 0, n - 1);
 		public void SetPixels(Color[] colors) { if (colors.Length != m_pixels.Length) throw new System.ArgumentException("Texture2D.SetPixels: size of data to be filled was larger than the size of data available"); m_pixels = (Color[])colors.Clone(); }
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) m_pixels[(y + j) * m_width + x + i] = colors[j * blockWidth + i];
-		}
 		public Color32[] GetPixels32() => m_pixels.Select(c => (Color32)c).ToArray();
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 		// Reads from the active render target; nothing is ever drawn, so the pixels read are clear.
@@ -64,7 +56,6 @@ namespace UnityEngine
 		public static bool LoadImage(Texture2D tex, byte[] data, bool markNonReadable = false) => tex.LoadImage(data, markNonReadable);
 		public static byte[] EncodeToPNG(this Texture2D tex) => tex.rawBytes != null ? (byte[])tex.rawBytes.Clone() : tex.GetRawTextureData();
 		public static byte[] EncodeToJPG(this Texture2D tex, int quality = 75) => tex.EncodeToPNG();
-		public static byte[] EncodeToJPG(this Texture2D tex) => tex.EncodeToPNG();
 	}
 
 	public struct RenderTextureDescriptor
@@ -87,7 +78,6 @@ namespace UnityEngine
 		public int depth, antiAliasing = 1;
 		public RenderTextureFormat format;
 		public bool useMipMap, autoGenerateMips = true;
-		public RenderTextureDescriptor descriptor => new RenderTextureDescriptor(width, height, format, depth) { autoGenerateMips = autoGenerateMips, useMipMap = useMipMap, msaaSamples = antiAliasing };
 
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default)
@@ -96,6 +86,5 @@ namespace UnityEngine
 		{ m_width = desc.width; m_height = desc.height; depth = desc.depthBufferBits; format = desc.colorFormat; autoGenerateMips = desc.autoGenerateMips; useMipMap = desc.useMipMap; antiAliasing = desc.msaaSamples; }
 
 		public bool Create() { m_created = true; return true; }
-		public void Release() => m_created = false;
 	}
 }

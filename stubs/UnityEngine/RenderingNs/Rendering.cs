@@ -13,7 +13,6 @@ namespace UnityEngine.Rendering
 		public struct DrawCommand { public Renderer renderer; public Material material; public int submeshIndex, shaderPass; }
 		readonly List<DrawCommand> m_draws = new List<DrawCommand>();
 		public string name = "";
-		public IReadOnlyList<DrawCommand> draws => m_draws;
 		public void DrawRenderer(Renderer renderer, Material material, int submeshIndex = 0, int shaderPass = -1)
 			=> m_draws.Add(new DrawCommand { renderer = renderer, material = material, submeshIndex = submeshIndex, shaderPass = shaderPass });
 		// Temporary targets by property id, and the target last set, as recorded state.
@@ -23,8 +22,6 @@ namespace UnityEngine.Rendering
 			=> m_temporary[nameID] = new RenderTexture(width, height, depthBuffer, format) { filterMode = filter };
 		public void ReleaseTemporaryRT(int nameID) => m_temporary.Remove(nameID);
 		public void SetRenderTarget(int nameID) => activeTarget = m_temporary.TryGetValue(nameID, out var rt) ? rt : (object)nameID;
-		public void SetRenderTarget(RenderTargetIdentifier rt) => activeTarget = rt;
-		public void SetRenderTarget(RenderTexture rt) => activeTarget = rt;
 		public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f) { }
 		public void Clear() { m_draws.Clear(); m_temporary.Clear(); activeTarget = null; }
 		public void Release() => Clear();
@@ -34,15 +31,8 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine
 {
-	// Stand-in for UnityEngine.GraphicsBuffer: src/ only imports its members; it holds its size, nothing is uploaded.
-	public sealed class GraphicsBuffer : System.IDisposable
+	// Stand-in for UnityEngine.GraphicsBuffer: src/ only imports its members (a using static) and uses none of them.
+	public sealed class GraphicsBuffer
 	{
-		[System.Flags] public enum Target { Vertex = 1, Index = 2, CopySource = 4, CopyDestination = 8, Structured = 16, Raw = 32, Append = 64, Counter = 128, IndirectArguments = 256, Constant = 512 }
-		public Target target { get; }
-		public int count { get; }
-		public int stride { get; }
-		public GraphicsBuffer(Target target, int count, int stride) { this.target = target; this.count = count; this.stride = stride; }
-		public void Release() { }
-		public void Dispose() { }
 	}
 }

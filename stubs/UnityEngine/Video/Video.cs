@@ -9,9 +9,7 @@ namespace UnityEngine.Video
 
 	public sealed class VideoClip : Object
 	{
-		public double length, frameRate = 30;
-		public ulong frameCount => (ulong)(length * frameRate);
-		public uint width, height;
+		public double length;
 	}
 
 	public sealed class VideoPlayer : Behaviour
@@ -25,7 +23,6 @@ namespace UnityEngine.Video
 		public VideoClip clip;
 		public string url = "";
 		public Camera targetCamera;
-		public RenderTexture targetTexture;
 		public VideoRenderMode renderMode;
 		public VideoAspectRatio aspectRatio = VideoAspectRatio.FitVertically;
 		public VideoAudioOutputMode audioOutputMode = VideoAudioOutputMode.AudioSource;
@@ -38,7 +35,6 @@ namespace UnityEngine.Video
 		public bool isPlaying => m_playing && !m_paused;
 		public double time;
 		public double length => source == VideoSource.VideoClip && clip != null ? clip.length : 0;
-		public long frame => clip != null ? (long)(time * clip.frameRate) : 0;
 
 		public void SetTargetAudioSource(ushort trackIndex, AudioSource source) => m_audio[trackIndex] = source;
 
@@ -59,7 +55,6 @@ namespace UnityEngine.Video
 			Show("plays, " + length + " s");
 			started?.Invoke(this);
 		}
-		public void Pause() { if (m_playing) m_paused = true; }
 		public void Stop()
 		{
 			if (m_playing) Show("stopped at " + time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " s");
