@@ -53,7 +53,6 @@ namespace TMPro
 		protected bool m_havePropertiesChanged = true;
 		protected TMP_TextInfo m_textInfo;
 		string m_parsedText = string.Empty;
-		float m_preferredWidth;
 
 		public virtual string text { get => m_text; set { m_text = value ?? string.Empty; m_havePropertiesChanged = true; } }
 		public float alpha { get => color.a; set { Color c = color; c.a = value; color = c; } }
@@ -91,7 +90,7 @@ namespace TMPro
 			bool limit = m_linkedTextComponent != null && r.height > 0;
 
 			int count = 0, line = 0, overflowAt = -1;
-			float x = 0, widest = 0;
+			float x = 0;
 			for (int i = start; i < source.Count; i++)
 			{
 				char c = chars[i];
@@ -132,7 +131,6 @@ namespace TMPro
 				Place(ref info.characterInfo[count], line, x, advance, lineHeight, r);
 				if (c != '\n')
 					x += advance;
-				widest = Mathf.Max(widest, x);
 				count++;
 			}
 
@@ -157,7 +155,6 @@ namespace TMPro
 				info.wordInfo[info.wordCount++] = new TMP_WordInfo { firstCharacterIndex = i, lastCharacterIndex = end, characterCount = end - i + 1 };
 			}
 			m_parsedText = parsed.ToString();
-			m_preferredWidth = widest;
 
 			// What does not fit goes on in the linked text, from the first character left out.
 			if (m_linkedTextComponent != null && m_linkedTextComponent != this)

@@ -66,8 +66,5 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
-		[System.Serializable]
-		public class SubmitEvent : UnityEvent<string> { }
-		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 	}
 }

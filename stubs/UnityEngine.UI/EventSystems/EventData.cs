@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.EventSystems (Unity UI): event data, raycast results and the handler interfaces.
-using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
@@ -48,7 +47,6 @@ namespace UnityEngine.EventSystems
 		public Vector2 position;
 		public InputButton button;
 		public int clickCount;
-		public List<GameObject> hovered = new List<GameObject>();
 
 		// The camera of the raycaster that found the pressed object; no raycaster finds anything, so there is none.
 		public Camera pressEventCamera => null;

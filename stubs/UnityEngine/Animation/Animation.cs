@@ -12,7 +12,6 @@ namespace UnityEngine
 	public sealed class AnimationClip : Motion
 	{
 		public float length { get; set; }
-		public float frameRate = 60f;
 	}
 
 	public class RuntimeAnimatorController : Object

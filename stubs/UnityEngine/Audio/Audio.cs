@@ -10,9 +10,8 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, panStereo, maxDistance = 500f;
+		public float volume = 1f, panStereo;
 		public bool loop, playOnAwake = true;
-		public int priority = 128;
 		bool m_playing, m_paused;
 		public bool isPlaying => m_playing && !m_paused;
 		public float time;

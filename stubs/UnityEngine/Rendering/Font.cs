@@ -1,12 +1,8 @@
-// Stand-in for UnityEngine's fonts (Font, FontStyle, TextAnchor): held, never rasterised.
+// Stand-in for UnityEngine's fonts (Font): held, never rasterised.
 namespace UnityEngine
 {
     public class Font : Object
     {
         public Font() { }
     }
-
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }

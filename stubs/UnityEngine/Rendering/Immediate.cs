@@ -57,8 +57,7 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		public static Color color = Color.white, backgroundColor = Color.white;
-		public static bool enabled = true;
+		public static Color color = Color.white;
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static void BeginGroup(Rect position) { }
 		public static void EndGroup() { }
@@ -67,7 +66,6 @@ namespace UnityEngine
 	public static class Gizmos
 	{
 		public static Color color = Color.white;
-		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}

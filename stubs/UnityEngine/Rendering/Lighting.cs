@@ -1,11 +1,9 @@
 // Stand-in for UnityEngine (rendering): Light, LensFlare, ReflectionProbe, RenderSettings. They hold their settings; nothing is lit.
 namespace UnityEngine
 {
-	public enum LightType { Spot, Directional, Point, Area }
 
 	public class Light : Behaviour
 	{
-		public LightType type = LightType.Point;
 		public Color color = Color.white;
 		public float intensity = 1f, range = 10f, spotAngle = 30f;
 		public int cullingMask = -1;
@@ -15,13 +13,10 @@ namespace UnityEngine
 	public class LensFlare : Behaviour
 	{
 		public float brightness = 1f;
-		public Color color = Color.white;
 	}
 
 	public class ReflectionProbe : Behaviour
 	{
-		public float intensity = 1f;
-		public Vector3 size = new Vector3(10, 10, 10);
 	}
 
 	public static class RenderSettings

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (rendering): Shader, Material, MaterialPropertyBlock. Properties and keywords are really held; nothing is drawn.
+// Stand-in for UnityEngine (rendering): Shader, Material, MaterialPropertyBlock. Properties are really held; nothing is drawn.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -31,10 +31,9 @@ namespace UnityEngine
 	internal sealed class PropertyTable
 	{
 		internal Dictionary<int, object> values = new Dictionary<int, object>();
-		internal HashSet<string> keywords = new HashSet<string>();
 		internal void Set(int id, object v) => values[id] = v;
 		internal T Get<T>(int id, T fallback) => values.TryGetValue(id, out var v) && v is T t ? t : fallback;
-		internal PropertyTable Clone() => new PropertyTable { values = new Dictionary<int, object>(values), keywords = new HashSet<string>(keywords) };
+		internal PropertyTable Clone() => new PropertyTable { values = new Dictionary<int, object>(values) };
 	}
 
 	public class Material : Object

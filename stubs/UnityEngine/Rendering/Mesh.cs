@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine (rendering): Mesh. Holds its arrays and computes real bounds and normals; nothing is drawn.
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
@@ -10,12 +9,11 @@ namespace UnityEngine
 	public sealed class Mesh : Object
 	{
 		Vector3[] m_vertices = new Vector3[0], m_normals = new Vector3[0];
-		Vector2[] m_uv = new Vector2[0], m_uv2 = new Vector2[0];
+		Vector2[] m_uv = new Vector2[0];
 		Color[] m_colors = new Color[0];
 		List<int[]> m_sub = new List<int[]> { new int[0] };
 		List<MeshTopology> m_topo = new List<MeshTopology> { MeshTopology.Triangles };
 		public Bounds bounds;
-		public IndexFormat indexFormat;
 
 		static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
 		public Vector3[] vertices { get => Copy(m_vertices); set => m_vertices = Copy(value); }
@@ -42,7 +40,7 @@ namespace UnityEngine
 
 		public void Clear(bool keepVertexLayout = true)
 		{
-			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_uv = new Vector2[0]; m_uv2 = new Vector2[0]; m_colors = new Color[0];
+			m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_uv = new Vector2[0]; m_colors = new Color[0];
 			for (int i = 0; i < m_sub.Count; i++) m_sub[i] = new int[0];
 			bounds = new Bounds();
 		}
@@ -73,7 +71,7 @@ namespace UnityEngine
 		protected internal override Object InstantiateCopy() { var m = Copy(); m.name = name; return m; }
 		internal Mesh Copy()
 		{
-			var m = new Mesh { m_vertices = Copy(m_vertices), m_normals = Copy(m_normals), m_uv = Copy(m_uv), m_uv2 = Copy(m_uv2), m_colors = Copy(m_colors), bounds = bounds, indexFormat = indexFormat };
+			var m = new Mesh { m_vertices = Copy(m_vertices), m_normals = Copy(m_normals), m_uv = Copy(m_uv), m_colors = Copy(m_colors), bounds = bounds };
 			m.m_sub = m_sub.Select(s => (int[])s.Clone()).ToList(); m.m_topo = new List<MeshTopology>(m_topo);
 			m.name = name + " Instance";
 			return m;

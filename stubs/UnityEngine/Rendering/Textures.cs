@@ -60,14 +60,14 @@ namespace UnityEngine
 
 	public struct RenderTextureDescriptor
 	{
-		public int width, height, depthBufferBits, msaaSamples, volumeDepth;
+		public int width, height, depthBufferBits, msaaSamples;
 		public RenderTextureFormat colorFormat;
-		public bool autoGenerateMips, useMipMap, sRGB, enableRandomWrite;
+		public bool autoGenerateMips, useMipMap;
 		public RenderTextureDescriptor(int width, int height) : this(width, height, RenderTextureFormat.Default, 0) { }
 		public RenderTextureDescriptor(int width, int height, RenderTextureFormat colorFormat, int depthBufferBits)
 		{
 			this.width = width; this.height = height; this.colorFormat = colorFormat; this.depthBufferBits = depthBufferBits;
-			msaaSamples = 1; volumeDepth = 1; autoGenerateMips = true; useMipMap = false; sRGB = false; enableRandomWrite = false;
+			msaaSamples = 1; autoGenerateMips = true; useMipMap = false;
 		}
 	}
 

@@ -6,13 +6,11 @@ namespace UnityEngine.Rendering
 	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 	public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2, CustomProvided = 4 }
 	public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
-	public enum IndexFormat { UInt16, UInt32 }
 
 	public class CommandBuffer : System.IDisposable
 	{
 		public struct DrawCommand { public Renderer renderer; public Material material; public int submeshIndex, shaderPass; }
 		readonly List<DrawCommand> m_draws = new List<DrawCommand>();
-		public string name = "";
 		public void DrawRenderer(Renderer renderer, Material material, int submeshIndex = 0, int shaderPass = -1)
 			=> m_draws.Add(new DrawCommand { renderer = renderer, material = material, submeshIndex = submeshIndex, shaderPass = shaderPass });
 		// Temporary targets by property id, and the target last set, as recorded state.
