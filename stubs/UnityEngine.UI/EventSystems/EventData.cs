@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.EventSystems (Unity UI): event data, raycast results and the handler interfaces.
-using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
@@ -26,8 +25,6 @@ namespace UnityEngine.EventSystems
 		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
 
 		public void Use() { used = true; }
-		public void Reset() { used = false; }
-		public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
 		public GameObject selectedObject
 		{
 			get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
@@ -48,10 +45,8 @@ namespace UnityEngine.EventSystems
 
 		public int pointerId;
 		public Vector2 position;
-		public Vector2 delta;
 		public InputButton button;
 		public int clickCount;
-		public List<GameObject> hovered = new List<GameObject>();
 
 		// The camera of the raycaster that found the pressed object; no raycaster finds anything, so there is none.
 		public Camera pressEventCamera => null;
@@ -62,11 +57,5 @@ namespace UnityEngine.EventSystems
 	public struct RaycastResult
 	{
 		public GameObject gameObject;
-		public float distance;
-		public int index;
-		public int depth;
-		public Vector3 worldPosition;
-		public bool isValid => gameObject != null;
-		public void Clear() { this = default; }
 	}
 }
