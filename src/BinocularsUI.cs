@@ -71,11 +71,11 @@ public class BinocularsUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Fade up and fade down are not cancelled against each other, so overlapping calls can run
-    /// both coroutines; the last one to finish sets the final state.
+    /// A new fade stops any fade still running, so the last call made sets the final state.
     /// </summary>
     public void Fade(bool aFadeUpFlag)
     {
+        StopAllCoroutines();
         fading = true;
         if (aFadeUpFlag)
         {
