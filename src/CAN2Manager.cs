@@ -50,14 +50,24 @@ public class CAN2Manager
 
     if(an2 != null)
     {
-      // Keeps the entry in the cache so a later Load returns it without rereading the script; only
-      // the graphics and library reference are dropped.
+      // Removes the entry from the cache so a later Load rereads the script; the graphics and
+      // library reference are dropped first.
       for(uint i=0; i<an2.uNumSecuencias; i++)
         an2.apSecuencias[i].ResetBitmaps();
 
       Globals.g_pJuego.GetGestorLibreriasGRL().UnloadLib(an2.pszLibrary);
       an2.pLibrary = null;
       an2.pszLibrary = null;
+
+      m_TInfoAn2_Iter.Set(m_InfoList);
+      while(!m_TInfoAn2_Iter.IsAtEnd) {
+        if((TInfoAn2)m_TInfoAn2_Iter==an2) {
+          m_TInfoAn2_Iter.BorraAct();
+          break;
+        }
+        m_TInfoAn2_Iter++;
+      }
+      m_TInfoAn2_Iter.End();
     }
   }
 
@@ -124,7 +134,7 @@ public class CAN2Manager
     CGraphicsResourceLibrary lpLib;
 
     _pInfo.bOk=false;
-    lpszLibrary=_pData.FindKey("LIBRERIA").GetStr();
+    lpszLibrary=_pData.FindKey("LIBRERIA")?.GetStr() ?? "";
     if(lpszLibrary.Length > 0) {
       CMsb lpSecuenciasData;
 
