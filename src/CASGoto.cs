@@ -153,6 +153,7 @@ public class CASGoto : CAcScript
         switch (estadoMovimiento)
         {
             case CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO:
+            case CGestorMovimiento.TEstadoEjec.STE_FALLADO:
                     IniciaDesactivacion();
                     break;
         }
