@@ -559,8 +559,10 @@ public class CASUsarEscala : CAcScript
 
     void Run_Frenando()
     {
-        // Unlike the guide, a failed brake does not end this state.
-        if (m_pAliadoScript.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+        // A finished or a failed brake ends this state.
+        CGestorMovimiento.TEstadoEjec uEstadoFreno = m_pAliadoScript.GetEstadoMovimiento();
+        if ((uEstadoFreno == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO) ||
+            (uEstadoFreno == CGestorMovimiento.TEstadoEjec.STE_FALLADO))
         {
             IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
         }
