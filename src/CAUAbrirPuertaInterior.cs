@@ -265,7 +265,7 @@ public class CAUAbrirPuertaInterior : CAcUsuario
                     // Closing never needs a key.
                     if (this.m_bCandada && this.m_bAbrir && !Globals.g_pJuego.IsInvulnerable() && !Globals.g_pJuego.IsInvulnerableProtas())
                     {
-                        Misc.PonBichoDeInventarioNoTransferiblePorUso(this.m_pBicho, TipoBicho.TPB_LLAVE, false);
+                        Misc.PonBichoDeInventarioNoTransferiblePorUso(this.m_pBicho, TipoBicho.TPB_LLAVE, true);
                     }
                     this.m_uEstado = (int)eEstado.E_YENDO;
                     return;
