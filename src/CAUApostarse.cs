@@ -348,7 +348,10 @@ public class CAUApostarse : CAcUsuario
 						m_pArmaEnUso = null;
 					}
 					m_pComporUsuario.GDisparoQuitaArma();
-					m_pComporUsuario.QuitaSecuencia();
+					if (!m_pBicho.CompruebaEstaMirandoPorVentana())
+					{
+						m_pComporUsuario.QuitaSecuencia();
+					}
 					m_uEstado = (uint)State.ST_INACTIVA;
 					m_pBicho.QuitaFlagApostado();
 				}
