@@ -208,6 +208,11 @@ public class CAUApuntarPorTransfer : CAcUsuario
 			m_pComporUsuario.GetFlagsUsuario().Clear(16u);
 			Misc.PonBichoDeInventarioNoTransferiblePorUso(m_pBicho, TipoBicho.TPB_RIFLEFRANCO, false);
 			m_pBicho.SetApartable(true);
+			if (m_bVentanaDramatica)
+			{
+				Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().DejoDeUtilizarLaVentanaDramatica(m_iNumVentanaDramatica);
+				m_bVentanaDramatica = false;
+			}
 			m_pVentanaPorLaQueApunto = null;
 			m_pVentanaPorLaQueApuntoADistancia = null;
 			m_bPendienteDesactivacion = false;
@@ -487,6 +492,10 @@ public class CAUApuntarPorTransfer : CAcUsuario
 			m_pVentanaPorLaQueApuntoADistancia = null;
 			Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().DejoDeUtilizarLaVentanaDramatica(m_iNumVentanaDramatica);
 			m_bVentanaDramatica = false;
+			if (m_uEstado == TEstado.APUNTANDO_POR_OTRA_VENTANA)
+			{
+				m_uEstado = TEstado.APUNTANDO_POR_TRANSFER;
+			}
 		}
 		else if (m_uEstado != TEstado.ENFUNDANDO_FUERA)
 		{
