@@ -145,6 +145,16 @@ public class CAUAsociarBombaATrampa : CAcUsuario
             }
         }
 
+        if (m_pExplosivo != null)
+        {
+            Misc.PonBichoDeInventarioNoTransferiblePorUso(m_pBicho, m_pExplosivo.GetTipoBicho(), false);
+        }
+
+        if (m_uEstado == TEstado.PONIENDO)
+        {
+            m_pBicho.SetApartable(true);
+        }
+
         m_pExplosivo = null;
         m_pTrampa = null;
         m_pComporUsuario.Para();
