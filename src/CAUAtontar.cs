@@ -120,9 +120,8 @@ public class CAUAtontar : CAcUsuario
             GolpeaBicho();
         }
 
-        // Unlocks the inventory type only when bottles are not being used. In bottle mode the lock
-        // taken in ordenIrAAtontar is left as it is.
-        if (m_TipoBichoAComprobar != TipoBicho.TPB_NULL && !m_bConBotellas)
+        // Unlocks the inventory type whose lock was taken in ordenIrAAtontar.
+        if (m_TipoBichoAComprobar != TipoBicho.TPB_NULL)
         {
             Misc.PonBichoDeInventarioNoTransferiblePorUso(m_pBicho, m_TipoBichoAComprobar, false);
         }
