@@ -147,6 +147,7 @@ public class CAUBucear : CAcUsuario
                 GestionaOrdenDesasomarBuceando();
                 break;
             case TOrdenUsuario.Verbo.Val.V_EMERGE_A_ORILLA_EN_PUNTO:
+                GestionaOrdenSalirDelAguaEnPunto(pOrdenUsuario);
                 break;
             case TOrdenUsuario.Verbo.Val.V_BUCEA_SEGUN_TECLADO:
             default:
