@@ -251,6 +251,7 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 		this.m_pMina = pOrdenUsuario.u.pBicho;
 		if (!this.puedoDesactivar())
 		{
+			this.m_pMina = pBicho;
 			this.IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 		}
 		else
@@ -273,6 +274,20 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 			}
 			if (!flag)
 			{
+				// A previously handled mine is told it is no longer handled before the new one is claimed.
+				if (pBicho != null && pBicho != this.m_pMina)
+				{
+					if (this.m_uEstado == CAUDesactivarMinaMarina.eEstado.E_DESACTIVANDO)
+					{
+						pBicho.RecibeMensaje(125, this.m_pBicho);
+					}
+					else if (this.m_bDesactivando)
+					{
+						pBicho.RecibeMensaje(127, this.m_pBicho);
+					}
+					this.m_bDesactivando = false;
+					this.m_uEstado = CAUDesactivarMinaMarina.eEstado.E_INACTIVO;
+				}
 				bool flag1 = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
 				CGestorEstadosLogicos.TEstadoLogico estadoLogicoMasAdecuadoParaMoverse = this.m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
 				if (this.m_pComporUsuario.VeteABicho(this.m_pMina, flag1, estadoLogicoMasAdecuadoParaMoverse, TTipoUso.USO_APROXIMAR) == 0)
