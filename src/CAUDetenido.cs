@@ -124,10 +124,9 @@ public class CAUDetenido : CAcUsuario
                 break;
 
             case (int)TMensaje.MSG_PATRULLA_ENTRA_EN_CARCEL:
-                // The -1 argument always takes the "no cell" branch of OrdenEntraEnCarcel, so this
-                // order deactivates the behaviour as an escape, and the patrol hears
-                // MsgDetMeEscapo rather than a jail entry.
-                OrdenEntraEnCarcel(-1);
+                // The parameter carries the jail index; -1 takes the "no cell" branch of
+                // OrdenEntraEnCarcel and ends the detention as an escape.
+                OrdenEntraEnCarcel((int)objParam);
                 break;
 
             case (int)TMensaje.MSG_PATRULLA_QUERY_HAS_CUMPLIDO:
