@@ -487,7 +487,9 @@ public class CAUDispararBazooka : CAcUsuario
             }
             else if (m_PosADisparar.pSector != null)
             {
-                GestionaOrdenDispararAPosicion(m_PosADisparar);
+                TDescriptorPosicion PosPendiente = new TDescriptorPosicion();
+                PosPendiente.CopyFrom(m_PosADisparar);
+                GestionaOrdenDispararAPosicion(PosPendiente);
             }
             else
             {
