@@ -631,7 +631,11 @@ public class CAUDispararMetralleta : CAcUsuario
         else if (m_pDummyADisparar != null)
           GestionaOrdenDispararADummy(m_pDummyADisparar);
         else if (m_PosADisparar.pSector != null)
-          GestionaOrdenDispararAPosicion(m_PosADisparar);
+        {
+          TDescriptorPosicion PosGuardada = new TDescriptorPosicion();
+          PosGuardada.CopyFrom(m_PosADisparar);
+          GestionaOrdenDispararAPosicion(PosGuardada);
+        }
         else
           m_uEstado = TEstado.QUIETO_APUNTANDO;
       }
