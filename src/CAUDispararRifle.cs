@@ -592,9 +592,9 @@ public class CAUDispararRifle : CAcUsuario
 
     void Run_Disparando()
     {
-        // Only a finished animation returns to rest; an interrupted one leaves the state at
-        // DISPARANDO.
-        if (m_pComporUsuario.GetEstadoAnim() == CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO)
+        // Once the animation is no longer running, whether finished or interrupted, the state
+        // returns to rest.
+        if (m_pComporUsuario.GetEstadoAnim() != CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO)
         {
             SetEstadoReposo();
         }
