@@ -692,10 +692,11 @@ public class CAUDispararRifleCorto : CAcUsuario
             //Que compruebe que tiene alguna posición entre sus propiedades antes de hacer nada.
             else if(m_PosADisparar.pSector != null)
             {
-                // m_PosADisparar is passed as its own source; ReseteaValoresDisparo runs before
-                // CopyFrom and zeroes it, so the copy would read the cleared position and sector
-                // rather than the original target.
-                GestionaOrdenDispararAPosicion(m_PosADisparar);
+                // A copy of m_PosADisparar is passed; ReseteaValoresDisparo runs before CopyFrom
+                // and zeroes m_PosADisparar, so the copy keeps the original target.
+                TDescriptorPosicion PosCopia = new TDescriptorPosicion();
+                PosCopia.CopyFrom(m_PosADisparar);
+                GestionaOrdenDispararAPosicion(PosCopia);
             }
             else
             {
