@@ -699,13 +699,11 @@ public class CAUDistraerAleman : CAcUsuario
  	      m_pComporUsuario.PonSecuencia ( (UInt32) EIds.TLPC_COGER_DOCUMENTO );
  	      m_bSePusoSecuencia = true;
 
-	      // When already facing the point, no state is set, so Run does not advance this order.
-	      if ( !Misc.CompruebaEstaEncaradoAPosicion ( m_pBicho, m_PosAOrdenar, TAngulo.MakeAnguloGrados ( 2.0f ) ) )
-		    {
+	      // The turn is ordered even when already facing the point; it then ends at once and Run
+	      // sends the order.
 		PonerEfectoAfirmacion( m_pBicho, TTiposSonidos.TS_EMPEZAR );		  
 	        m_pComporUsuario.EncaraHaciaPosicion ( m_PosAOrdenar );
 		      m_uEstado = TEstado.GIRANDO_PARA_DISTRAER;
-		    }
 		  }
        else
 		  {
@@ -751,12 +749,9 @@ public class CAUDistraerAleman : CAcUsuario
  	      m_pComporUsuario.PonSecuencia ( (UInt32) EIds.TLPC_COGER_DOCUMENTO );
  	      m_bSePusoSecuencia = true;
 
-	      if ( !Misc.CompruebaEstaEncaradoAPosicion ( m_pBicho, m_PosAOrdenar, TAngulo.MakeAnguloGrados ( 2.0f ) ) )
-		    {
 		      PonerEfectoAfirmacion( m_pBicho, TTiposSonidos.TS_EMPEZAR );
 	        m_pComporUsuario.EncaraHaciaPosicion ( m_PosAOrdenar );
 		      m_uEstado = TEstado.GIRANDO_PARA_DISTRAER;
-		    }
 		  }
       else
 		  {
