@@ -209,6 +209,10 @@ public class CAUEmpujar : CAcUsuario
   //--
   private void ordenIrAEmpujar ( TOrdenUsuario pOrdenUsuario )
   {
+    if ( m_pEnemigo != null )
+    {
+      m_pEnemigo.RecibeMensaje( (Int32)TMensaje.MSG_DEJA_QUIETO_PARA_GENTE, null );
+    }
     m_pEnemigo = pOrdenUsuario.u.pBicho;
     if ( puedoEmpujar() )
     {
