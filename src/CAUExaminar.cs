@@ -389,6 +389,23 @@ public class CAUExaminar : CAcUsuario
 			{
 				// Hay que sacar la ventana dramática
 				Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().DejoDeUtilizarLaVentanaDramatica( m_iNumVentanaDramatica );
+				m_uEstado = TEstado.INACTIVA;
+			}
+			else if( m_pBichoExaminable != null && m_uEstado == TEstado.EXAMINANDO )
+			{
+				m_pBicho.QuitaFlagEstanExaminandolo();
+				m_pBichoExaminable.QuitaFlagEstanExaminandolo();
+				if (m_bPuestaVentanaEspera) 
+				{
+					Globals.g_pJuego.FinalizaVentanaEsperaRespuestaPeticion();
+					m_bPuestaVentanaEspera = false;
+				}
+				else if (m_bPuestaVentanaPeticion) 
+				{
+					Globals.g_pJuego.FinalizaVentanaPeticionIntercambio();
+					m_bPuestaVentanaPeticion = false;
+				}
+				m_uEstado = TEstado.INACTIVA;
 			}
 
 			m_pBichoExaminable = pOrdenUsuario.u.pBicho;
