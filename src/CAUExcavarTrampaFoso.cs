@@ -400,12 +400,12 @@ public class CAUExcavarTrampaFoso : CAcUsuario
 			}
 			else
 			{
-				// Long owner token: overwrite characters 26 to 31 with the first three padded
+				// Long owner token: overwrite characters 26 to 31 with the last three padded
 				// digits, "_T" and a terminator so the length does not grow.
 				sTrampaToken = m_pBicho.GetToken();
-				sTrampaToken = Base.ChangeCharacter(sTrampaToken, 26, sNumTrampaFosoMinify[0]);
-				sTrampaToken = Base.ChangeCharacter(sTrampaToken, 27, sNumTrampaFosoMinify[1]);
-				sTrampaToken = Base.ChangeCharacter(sTrampaToken, 28, sNumTrampaFosoMinify[2]);
+				sTrampaToken = Base.ChangeCharacter(sTrampaToken, 26, sNumTrampaFosoMinify[iStrLen - 3]);
+				sTrampaToken = Base.ChangeCharacter(sTrampaToken, 27, sNumTrampaFosoMinify[iStrLen - 2]);
+				sTrampaToken = Base.ChangeCharacter(sTrampaToken, 28, sNumTrampaFosoMinify[iStrLen - 1]);
 				sTrampaToken = Base.ChangeCharacter(sTrampaToken, 29, '_');
 				sTrampaToken = Base.ChangeCharacter(sTrampaToken, 30, 'T');
 				sTrampaToken = Base.ChangeCharacter(sTrampaToken, 31, '\0');
