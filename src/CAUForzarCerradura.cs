@@ -400,7 +400,12 @@ public class CAUForzarCerradura : CAcUsuario
 	//-------------------------------------------------------------------------
 	private void ordenAbreBicho(TOrdenUsuario pOrdenUsuario)
 	{
-		if (puedoAbrir(pOrdenUsuario.u.pBicho))
+		bool bConGanzuaAnterior = m_bConGanzua;
+		m_bConGanzua = (pOrdenUsuario.m_Verbo != TOrdenUsuario.Verbo.Val.V_ABRE_CON_LLAVE);
+		bool bPuedoAbrirNuevo = puedoAbrir(pOrdenUsuario.u.pBicho);
+		m_bConGanzua = bConGanzuaAnterior;
+
+		if (bPuedoAbrirNuevo)
 		{
 			//abortamos ultima orden si estabamos abriendo uno
 			if (m_uEstado == (int)eEstado.E_ABRE &&
