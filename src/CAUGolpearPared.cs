@@ -222,15 +222,15 @@ public class CAUGolpearPared : CAcUsuario
                 // sequences without one knock on the first running frame.
                 if (m_pComporUsuario.CompruebaSecuenciaTieneEstaMarcaDeTiempoEnConcreto(GetNumSec(), MARCA_TIEMPO_GOLPE))
                 {
-                    if (m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo(GetNumSec(), MARCA_TIEMPO_GOLPE))
+                    if (!m_bGolpeado && m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo(GetNumSec(), MARCA_TIEMPO_GOLPE))
                     {
-                        // This can fire again on later frames while the mark is current;
-                        // m_bGolpeado is not checked on this path.
+                        // m_bGolpeado keeps this from firing again on later frames while the
+                        // mark is current.
                         GolpeaPared();
                         m_bGolpeado = true;
                     }
                 }
-                else
+                else if (!m_bGolpeado)
                 {
                     GolpeaPared();
                     m_bGolpeado = true;
@@ -371,6 +371,7 @@ public class CAUGolpearPared : CAcUsuario
                 m_pComporUsuario.PonSecuencia(GetNumSec());
             else
                 m_pComporUsuario.PonSecuencia(GetNumSec());
+            m_bGolpeado = false;
             m_uEstado = (int)eEstado.E_GOLPEANDO;
         }
         else
@@ -383,6 +384,7 @@ public class CAUGolpearPared : CAcUsuario
         if (puedoGolpear())
         {
             m_pComporUsuario.PonSecuencia(GetNumSec());
+            m_bGolpeado = false;
             m_uEstado = (int)eEstado.E_GOLPEANDO;
         }
         else
