@@ -61,9 +61,9 @@ public class CAUInterrogar : CAcUsuario
 		switch(m_uEstado)
 		{
 		case TEstado.PRIMER_RUN:
-			// The state is not advanced here, so while the action sits in the first-run state this
-			// registration runs again on every tick.
+			// The question is registered once, then the action waits inactive for an order.
 			Globals.g_pMundo.GetIntendencia().Registra(m_uPreguntaAHacer, m_pBicho);
+			m_uEstado = TEstado.INACTIVA;
 			break;
 		case TEstado.YENDO_A_INTERROGAR:
 			Run_YendoAInterrogar();
@@ -143,9 +143,7 @@ public class CAUInterrogar : CAcUsuario
 		m_pBichoAInterrogar=null;
 		m_pComporUsuario.Para();
 		m_uEstado = TEstado.INACTIVA;
-		// Clearing the question here means a later question order sends a zero code until Init or
-		// a load sets it again.
-		m_uPreguntaAHacer = 0; //FLI vacuo
+		// The question is kept here so that a later question order still sends it.
 		m_pComporUsuario.ActivaIniciativaPropia(false);
 	}
 	public override bool 			CompruebaEstasActiva()	{ return(m_uEstado != TEstado.INACTIVA); }
