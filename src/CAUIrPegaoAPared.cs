@@ -259,11 +259,16 @@ public class CAUIrPegaoAPared : CAcUsuario
 			{
                 PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
                 // A crouched unit still walks to the point but the order is reported as refused
-                // and the state stays unchanged, so arriving does not hook the wall.
+                // and the walk is tracked as a plain walk to a point, so arriving does not hook the wall.
                 if (m_pBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_AGACHADO)
 				{
 					bResult		=true;
 					m_uEstado	=YENDO_A_PARED;
+				}
+				else
+				{
+					m_pPared	=null;
+					m_uEstado	=YENDO_A_PUNTO;
 				}
 			}
             else
