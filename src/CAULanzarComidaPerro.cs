@@ -333,7 +333,7 @@ public class CAULanzarComidaPerro : CAcUsuario
     {
         // DeboLanzar is true at the drop point of the animation. If the food was lost meanwhile,
         // the action ends instead.
-        if (DeboLanzar())
+        if (!m_bLanzadaComidaPerro && DeboLanzar())
         {
             //al entrar en estado me habia tomado la posicion del asomado
             if (PuedoLanzarComidaPerro())
