@@ -285,10 +285,11 @@ public class CAULanzarGranada : CAcUsuario
 
         m_uEstado = EEstado.E_INACTIVO;
 
-        // The target and the thrown flag are cleared here. The next order then starts with no
+        // The target, the transfer and the thrown flag are cleared here. The next order then starts with no
         // sector, so the forced throw above cannot fire again for a stale target.
         m_DescPosTarget.DP_NULL();
         m_bGranadaLanzada = false;
+        m_pBichoTransfer = null;
     }
 
     /// <summary>
