@@ -202,12 +202,12 @@ public class CAULanzarMolotov : CAcUsuario
     private void runLanzando()
     {
         // Post-decrement: with 60 loaded, the check sees 60, 59 and so on down to 0, so the throw
-        // fires once. Because no state change follows, the uint then wraps to its maximum and
-        // never reaches zero again.
+        // fires once. The action then deactivates, which resets the state and the delay.
         if ((m_uRetardo--) == 0)
         {
             ordenExplotar();
             PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
+            IniciaDesactivacion();
         }
     }
 
