@@ -282,8 +282,8 @@ public class CAULanzarTabaco : CAcUsuario
     private void runLanzando()
     {
         // DeboLanzar stays true after the release frame when there is no time mark, so the
-        // animation-end branch below is only reached when a mark exists.
-        if (DeboLanzar()) // si toca lanzar se lanza, sino se sigue
+        // thrown flag is checked to let the animation-end branch below be reached.
+        if (!m_bLanzadoTabaco && DeboLanzar()) // si toca lanzar se lanza, sino se sigue
         {
             if (PuedoLanzarTabaco())
             {
