@@ -251,6 +251,8 @@ public class CAULlevarWhisky : CAcUsuario
             {
                 m_pWhisky.RecibeMensaje(197, m_pBicho);
                 m_pBicho.Anim_EnciendeNodo(NODO_WHISKY);
+                // Any reason but FIN_ACCION ends the action and keeps the whisky on the tow.
+                IniciaDesactivacion(TMotivoDesactivacion.MOTIVO_INTERNO_ACCION);
             }
             else
             {
