@@ -1039,9 +1039,8 @@ public class CAUMirarPorTransfer : CAcUsuario
     //------------------------------------------
     private void MiraPorEscala()
     {
-        // Here the branches are inverted compared with windows and doors: a non-subjective scene
-        // uses the dramatic window.
-        if (Globals.g_pMundo.GetDescEscenario(m_pBicho.GetEscenarioAlQueMiroPorEscala()).MirarConCamaraSubjetiva() == false)
+        // As with windows and doors, a subjective scene uses the dramatic window.
+        if (Globals.g_pMundo.GetDescEscenario(m_pBicho.GetEscenarioAlQueMiroPorEscala()).MirarConCamaraSubjetiva() == true)
         {
             m_iVentana = Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().QuieroUtilizarLaVentanaDramatica(m_pBicho, CGestorVentanaDramatica.TUsoVD.UVD_MIRAR_POR_TRANSFER_COTILLEO, m_pTransfer);
             m_bConVentanaDramatica = true;
@@ -1143,8 +1142,8 @@ public class CAUMirarPorTransfer : CAcUsuario
             m_pComporUsuario.QuitaSecuencia();
             TInfoPuerta TInfo = (TInfoPuerta)m_pTransfer.GetInfoEspecial();
             // With door info present the transfer is done at once, either as diving for mode 2
-            // when valid or as a direct transfer, and the action deactivates; the state set below
-            // then only remains if the info is missing.
+            // when valid or as a direct transfer, and the action deactivates; the state below is
+            // set only when the info is missing.
             if (TInfo != null)
             {
                 if (TInfo.GetModoAlEntrar() == 2)
@@ -1166,7 +1165,10 @@ public class CAUMirarPorTransfer : CAcUsuario
 
             Misc.GetSubInterfaz(m_pBicho).NotificaDejoDeAsomarmeAEscenario2D();
 
-            m_uEstado = TEstado.COLANDOSE_POR_PUERTA;
+            if (TInfo == null)
+            {
+                m_uEstado = TEstado.COLANDOSE_POR_PUERTA;
+            }
         }
         else
         {
