@@ -242,7 +242,8 @@ public class CAUNadar : CAcUsuario {
     private void Run_SaliendoDelAgua() {
         // Climbing out waits on the motor, not the path, because the motor is playing the exit
         // move itself.
-        if (m_pBicho.GetMotor().GetEstado() == CMotor.TEstado.ST_CUMPLIDO) IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
+        CMotor.TEstado uEstadoMotor = m_pBicho.GetMotor().GetEstado();
+        if ((uEstadoMotor == CMotor.TEstado.ST_CUMPLIDO) || (uEstadoMotor == CMotor.TEstado.ST_FALLADO)) IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
     }
     private void Run_Zambullendose() {
         switch (m_pBicho.GetMotor().GetEstado()) {
