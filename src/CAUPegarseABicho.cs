@@ -283,6 +283,10 @@ public class CAUPegarseABicho : CAcUsuario
 
     void GestionaOrdenPegateABicho(CBicho pBicho)
     {
+        if (m_Estado != TEstado.INACTIVA)
+        {
+            IniciaDesactivacion();
+        }
         PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
         m_pBichoObjetivo = pBicho;
         // The approach always walks and never runs. The return value is ignored, and a failed path
@@ -312,6 +316,10 @@ public class CAUPegarseABicho : CAcUsuario
         }
         else
         {
+            if (m_Estado == TEstado.INACTIVA)
+            {
+                m_pBichoObjetivo = null;
+            }
             PonerEfectoNegacion(m_pBicho, TTiposSonidos.TS_NEGACION);
         }
     }
