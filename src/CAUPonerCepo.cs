@@ -290,6 +290,10 @@ public class CAUPonerCepo : CAcUsuario
 					IniciaDesactivacion( TMotivoDesactivacion.FIN_ACCION );
 				}
 			}
+			else
+			{
+				IniciaDesactivacion( TMotivoDesactivacion.FIN_ACCION );
+			}
 		}
 		else
 		{			
