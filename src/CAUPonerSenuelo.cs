@@ -302,6 +302,10 @@ public class CAUPonerSenuelo : CAcUsuario
 					IniciaDesactivacion( TMotivoDesactivacion.FIN_ACCION );
 				}
 			}
+			else
+			{
+				IniciaDesactivacion( TMotivoDesactivacion.FIN_ACCION );
+			}
 		}
 		else
 		{			
