@@ -342,7 +342,11 @@ public class CAUPonerseTraje : CAcUsuario
 	{
 		CBicho TrajeTipo = null;
 		CContenedor pContenedor = m_pBicho.GetContenedor();
-		// The container is fetched again here with no null check, unlike RellenaInfoAliado.
+		if( pContenedor == null )
+		{
+			return TrajeTipo;
+		}
+		// The container is fetched again here, after the same null check as RellenaInfoAliado.
 		CLinkedListPtr<TInfoBichoContenido> pListaBichosContenidos = m_pBicho.GetContenedor().GetListaBichosContenidos();
 		// Recorremos la lista buscando un traje
 		for( m_TInfoBichoContenido_Iterator.Set( pListaBichosContenidos ); m_TInfoBichoContenido_Iterator.IsAtEnd == false && TrajeTipo == null; ++m_TInfoBichoContenido_Iterator )
