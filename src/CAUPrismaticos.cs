@@ -190,7 +190,7 @@ public class CAUPrismaticos : CAcUsuario
 			m_pComporUsuario.QuitaSecuencia();
 			m_pBichoTarget = null;
 			m_Estado = TEstado.ST_INACTIVO;
-			m_pComporUsuario.ActivaIniciativaPropia(true);
+			m_pComporUsuario.ActivaIniciativaPropia(false);
 		}
 
 		public override bool CompruebaEstasActiva()
@@ -300,7 +300,7 @@ public class CAUPrismaticos : CAcUsuario
 				else
 					m_pTransferMiraTarget = null;
 
-				if (pBicho.m_nEscenario == pBicho.m_nEscenario)
+				if (m_bTargetEsUnDummy || (pBicho.m_nEscenario == m_pBicho.m_nEscenario))
 				{
 					TAngulo AngMargen = new TAngulo();
 					AngMargen.SetGrados(ANG_MARGEN_ENCARAR);
