@@ -162,10 +162,10 @@ public class CAUSilbato : CAcUsuario
 		}
 		else
 		{
-			// Whistles at the sequence's time mark; m_bHeSilbado is not checked here, so Silba
-			// runs on every frame the check returns true.
+			// Whistles at the sequence's time mark; m_bHeSilbado makes Silba run only once
+			// while the check returns true.
 			bool				bDentroDeMarcaDeTiempo = m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo( GetNumSecuencia(), null );
-			if( bDentroDeMarcaDeTiempo )
+			if( bDentroDeMarcaDeTiempo && ( m_bHeSilbado == false ) )
 			{
 				Silba									(				);
 			}
@@ -188,6 +188,7 @@ public class CAUSilbato : CAcUsuario
 			if(m_pPerro!=null){
 					PonerEfectoAfirmacion							( m_pBicho, TTiposSonidos.TS_EMPEZAR		);
 					m_pComporUsuario.PonSecuencia					( GetNumSecuencia()						);
+					m_bHeSilbado = false;
 					// With no time mark in the sequence, the whistle sounds at once.
 					if( m_pComporUsuario.CompruebaSecuenciaTieneMarcaDeTiempo( GetNumSecuencia() ) == false )
 					{
