@@ -183,6 +183,7 @@ public class CAUSoltarBicho : CAcUsuario
 			// computed drop spot.
 			m_pBicho.SetApartable							( false );
 			m_pComporUsuario.PonSecuencia					( GetNumSec(											));
+			m_bSoltado = false;
 			m_uEstado										= TEstado.SOLTANDO_BICHO;
 		break;
 		case CGestorMovimiento.TEstadoEjec.STE_FALLADO:
@@ -205,12 +206,14 @@ public class CAUSoltarBicho : CAcUsuario
 		default:
 		break;
 		case CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO:
-			if(m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo( GetNumSec()	,	null)	== true )
+			if( m_bSoltado == false && m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo( GetNumSec()	,	null)	== true )
 			{
 				// En el punto clave, suelto el bicho.
-				Suelta							(										);
-				m_bSoltado = true; // Ya he soltado el bicho, no lo suelto en DEJAR ACT.
-				PlaySonidoESA					( m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA );
+				if( Suelta						(										) == true )
+				{
+					m_bSoltado = true; // Ya he soltado el bicho, no lo suelto en DEJAR ACT.
+					PlaySonidoESA				( m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA );
+				}
 			}
 		break;
 		case CGestorAnimPeaton.TEstadoEjecucion.STE_CUMPLIDO:
