@@ -353,6 +353,9 @@ public class CAUSoltarEscalaEnrollable : CAcUsuario
     private void GestionaOrdenSoltarEscala(TOrdenUsuario pOrdenUsuario)
     {
         m_pComporUsuario.Para();
+        if (m_pEscala != null)
+            m_pEscala.SetNoTransferiblePorUso(false);
+        m_pVentana = null;
        
         // This can be null when the unit carries no ladder of this type; PuedoSoltar rejects that
         // case before it is used.
@@ -398,6 +401,8 @@ public class CAUSoltarEscalaEnrollable : CAcUsuario
     private void GestionaOrdenSoltarEscalaPorVentana(TOrdenUsuario pOrdenUsuario)
     {
         m_pComporUsuario.Para();
+        if (m_pEscala != null)
+            m_pEscala.SetNoTransferiblePorUso(false);
 
         m_pEscala = m_pBicho.GetContenedor().GetBichoDeTipo(m_TipoEscala, null);   
         // Set before the check because PuedoSoltarPorVentana reads it; the check needs a window
