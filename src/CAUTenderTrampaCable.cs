@@ -124,6 +124,8 @@ public class CAUTenderTrampaCable : CAcUsuario
     {
         m_pComporUsuario.Para();
         m_pComporUsuario.ActivaIniciativaPropia(false);
+        if (m_pTrampaCable != null)
+            m_pTrampaCable.SetNoTransferiblePorUso(false);
         // Deactivation restores the motor's push-aside flag that laying the trap turned off.
         m_pBicho.GetMotor().SetApartable(true);
         m_bRecibidoPrimerPunto = m_bRecibidoSegundoPunto = false;
@@ -325,10 +327,12 @@ public class CAUTenderTrampaCable : CAcUsuario
     {
        
         bool bRes = false;
+        if (m_pTrampaCable != null && m_pTrampaCable.GetBichoContenedorEnElQueEsta() != m_pBicho)
+            m_pTrampaCable = null;
         if (m_pTrampaCable == null)
         {
-            // The trap is looked up only once, and the unit is then linked to it as the one laying
-            // it.
+            // The trap is looked up when none carried is cached, and the unit is then linked to it
+            // as the one laying it.
             m_pTrampaCable = m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_TRAMPACABLE);
         if (m_pTrampaCable != null)
             {
@@ -341,6 +345,8 @@ public class CAUTenderTrampaCable : CAcUsuario
         {
             // Once cached, the trap is usable only while this unit still carries it.
             bRes = (m_pTrampaCable.GetBichoContenedorEnElQueEsta() == m_pBicho);
+            if (bRes)
+                ((TInfoTrampaCable)m_pTrampaCable.GetInfoEspecial()).pBichoQueMeTiende = m_pBicho;
         }
         return (bRes);
     }
