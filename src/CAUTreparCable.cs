@@ -178,6 +178,7 @@ public class CAUTreparCable : CAcUsuario
                     {
                         Misc.QuitaDummyDeVentana(m_pBicho);
                     }
+                    m_pBicho.SetApartable( true );
                     m_bConDramatica = false;
                 }
                 // When the character is already dropping, falling hurt or waiting to splash,
@@ -279,8 +280,8 @@ public class CAUTreparCable : CAcUsuario
                 GestionaOrdenSubePoste();
                 break;
             case TOrdenUsuario.Verbo.Val.V_SUBE_POSTE:
-                // This plain climb order also sets pad control.
-                m_TipoControl = TTipoControl.CONTROL_PAD;
+                // This plain climb order sets mouse control.
+                m_TipoControl = TTipoControl.CONTROL_RATON;
                 GestionaOrdenSubePoste();
                 break;
             case TOrdenUsuario.Verbo.Val.V_BAJA_POSTE_CON_PAD:
@@ -327,6 +328,7 @@ public class CAUTreparCable : CAcUsuario
             {
                 Misc.QuitaDummyDeVentana(m_pBicho);
             }
+            m_pBicho.SetApartable( true );
             m_bConDramatica = false;
         }
 
@@ -963,8 +965,10 @@ public class CAUTreparCable : CAcUsuario
                     {
                         Misc.QuitaDummyDeVentana(m_pBicho);
                     }
+                    m_pBicho.SetApartable( true );
                     m_bConDramatica = false;
                 }
+                m_uEstado = TEstado.PARADO_COLGADO;
                 break;
         }
     }
@@ -1020,6 +1024,7 @@ public class CAUTreparCable : CAcUsuario
                     pInfoVentana = (TInfoVentana)m_pVentana.GetInfoEspecial();
                     pInfoVentana.DejoDeBloquearte();
                     m_pBicho.QuitaDeLaVentana();
+                    m_pBicho.SetApartable( true );
                     if( Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoVentana.GetEscenarioDestino()) != null )
                     {
                         Misc.QuitaDummyDeVentana(m_pBicho);
