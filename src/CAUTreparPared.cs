@@ -133,6 +133,11 @@ public class CAUTreparPared : CAcUsuario
 				TInfoVentana pInfoVentana = ((TInfoVentana)m_pVentana.GetInfoEspecial());
 				pInfoVentana.DejoDeBloquearte();
 				m_pBicho.QuitaDeLaVentana();
+				CDescEscenario sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoVentana.GetEscenarioDestino());
+				if (sInferiorSubjMirar != null)
+				{
+					Misc.QuitaDummyDeVentana(m_pBicho);
+				}
 				m_bConVentanaDramatica = false;
 			}
 			// If detaching fails, there is no fall to wait for, so the action ends instead.
@@ -254,6 +259,7 @@ public class CAUTreparPared : CAcUsuario
 				(pOrdenUsuario.m_Verbo != TOrdenUsuario.Verbo.Val.V_DEJA_DE_TREPAR) &&
 				(pOrdenUsuario.m_Verbo != TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE_A_TRANSFER_EN_PARED))
 			{
+				m_pPathToolFachada.Para();
 				IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 			}
 		}
@@ -736,6 +742,11 @@ public class CAUTreparPared : CAcUsuario
                         m_pBicho.SetEstoyCambiandoDeEscenario(true, iHermanoScenarioIndex);                        
                     }
                 }
+				else
+				{
+					m_pPathToolFachada.Para();
+					IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
+				}
 
                 break;
 		}
@@ -1338,6 +1349,7 @@ public class CAUTreparPared : CAcUsuario
 			TInfoVentana pInfoVentanaOrigen = (TInfoVentana)m_pVentana.GetInfoEspecial();
 			pInfoVentanaOrigen.DejoDeBloquearte();
 			m_bConVentanaDramatica = false;
+			CBicho pVentanaOrigen = m_pVentana;
 			m_pVentana = pOrdenUsuario.u.pBicho;
 
 			if (puedoColarmePorVentana(m_pVentana))
@@ -1369,9 +1381,10 @@ public class CAUTreparPared : CAcUsuario
 			else
 			{
 				PonerEfectoNegacion(m_pBicho, TTiposSonidos.TS_NEGACION);
-				// This restores the block dropped above, but m_pVentana already points at the new
-				// window.
+				// This restores the block dropped above and the tracking of the old window.
 				pInfoVentanaOrigen.TeEstoyBloqueando();
+				m_pVentana = pVentanaOrigen;
+				m_bConVentanaDramatica = true;
 			}
 		}
 	}
