@@ -75,8 +75,6 @@ public class CAUUsarArmaEstatica : CAcUsuario
 			break;
 		}
 
-		base.Run();
-
 	}
 	
 	public override bool RecibeOrdenUsuario(TOrdenUsuario pOrdenUsuario)
