@@ -127,7 +127,9 @@ public class CAUUsarAsientoArtillero : CAcUsuario {
 			// The seat sends this when the sit-down finishes. bDevolver stays false, so the base
 			// class still sees the message.
 			case TMensaje.MSG_YA_ESTAS_SENTADO:	// actualiza
-				PontePreparadoParaDisparar();
+				if (m_Estado == TEstado.ST_SENTANDOSE && m_pAsiento != null) {
+					PontePreparadoParaDisparar();
+				}
 				break;
 		}
 		return (bDevolver || base.RecibeMensaje(iMensaje, objParam));
