@@ -212,9 +212,10 @@ public class CAUUsarBotella : CAcUsuario
     }
     void Run_Lanzando()
     {
-        // The release mark is checked every frame in LANZANDO; the call to LanzaBotella does not
-        // change state, so the end of the animation is what leaves this state.
-        if(SecuenciaEnMarcaDeTiempo(GetSecuencia()))
+        // The release mark is checked every frame in LANZANDO until the bottle is thrown; the call
+        // to LanzaBotella does not change state, so the end of the animation is what leaves this
+        // state.
+        if(!m_bBotellaLanzada && SecuenciaEnMarcaDeTiempo(GetSecuencia()))
         {
             if(PuedoPonerBotella())
             {
@@ -289,6 +290,7 @@ public class CAUUsarBotella : CAcUsuario
                 m_pComporUsuario.EncaraHaciaPosicion(pOrdenUsuario.u.Pos);
             }
 
+            m_bBotellaLanzada = false;
             m_Estado = TEstado.LANZANDO;
         }
         else
