@@ -333,8 +333,8 @@ public class CAUUsarBotiquin : CAcUsuario
     {
         if(m_iTimer<=0)
         {
-            CuradoCumplido(m_pBichoACurar);
             m_bUsado = true;
+            CuradoCumplido(m_pBichoACurar);
         }
         m_iTimer--;
     }
@@ -366,6 +366,11 @@ public class CAUUsarBotiquin : CAcUsuario
     {
         // The dose is taken when the heal starts, so an interrupted heal still uses it up.
         CBicho pB = BuscaBotiquin();
+        if(pB == null)
+        {
+            IniciaDesactivacion();
+            return;
+        }
         if(pB != null)
         {
             CogeDosisDeBotiquin(pB);
