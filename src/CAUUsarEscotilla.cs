@@ -234,6 +234,10 @@ public class CAUUsarEscotilla : CAcUsuario
 			{
 				SalPorEscotilla( m_pEscotilla );
 			}
+			else
+			{
+				IniciaDesactivacion( TMotivoDesactivacion.FIN_ACCION );
+			}
 		}
 	}
 
