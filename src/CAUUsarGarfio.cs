@@ -170,6 +170,7 @@ public class CAUUsarGarfio : CAcUsuario
 			else if( m_bConVentanaDramatica)
 			{
 				Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().DejoDeUtilizarLaVentanaDramatica(m_iVentana);
+				m_bConVentanaDramatica=false;
 			}
 			m_pBicho.QuitaDelGancho();
 			IniciaDesactivacion();
@@ -1061,6 +1062,7 @@ public class CAUUsarGarfio : CAcUsuario
 		else if( m_bConVentanaDramatica)
 		{
 			Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().DejoDeUtilizarLaVentanaDramatica(m_iVentana);
+			m_bConVentanaDramatica=false;
 			m_pBicho.QuitaDelGancho();
 		}
 		m_pBicho.GetMotor().SubePorGancho();
