@@ -128,9 +128,9 @@ public class CAUUsarJeringuilla : CAcUsuario
             m_pBicho.Anim_ActivaFramesRepresentativos((int)GetNumSec());
         }
         
-        // After any use, the syringe is marked as not transferable by use. GetBichoDeTipo is not
-        // null-checked here, so this assumes a container always holds a syringe.
-        if(m_pBicho.GetContenedor() != null)
+        // After any use, the syringe is marked as not transferable by use, when the container
+        // holds one.
+        if(m_pBicho.GetContenedor() != null && m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_JERINGUILLA) != null)
             m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_JERINGUILLA).SetNoTransferiblePorUso(true);
 
         // FIN_ACCION leaves the current sequence playing to finish on its own; every other reason
@@ -319,15 +319,14 @@ public class CAUUsarJeringuilla : CAcUsuario
 
     private void ordenUsaJeringuilla( TOrdenUsuario pOrdenUsuario)
     {
-        // The flag is cleared before the check below, so that check is always true. A new order
-        // received mid-injection therefore fires a dose at the new target, not the old one.
-        m_bHeInyectadoVeneno = false;
-        m_pBichoAInyectar = pOrdenUsuario.u.pBicho;
-        
+        // A new order received mid-injection first delivers the pending dose to the old target,
+        // then clears the flag and takes the new target.
         if(m_uEstado == eEstado.E_INYECTANDO && !m_bHeInyectadoVeneno)
         {
             PriInyecta();
         }
+        m_bHeInyectadoVeneno = false;
+        m_pBichoAInyectar = pOrdenUsuario.u.pBicho;
 
         // Stops a sequence left over from an earlier order before starting the approach.
         if(m_uEstado != eEstado.E_INACTIVO)
