@@ -76,9 +76,6 @@ public class CAUUsarSoplete : CAcUsuario
     public override bool RecibeOrdenUsuario(TOrdenUsuario pOrdenUsuario)
     {
         bool result = true;
-        // Reset on every order so a new order starts as a door or window job. Only
-        // V_SOPLETEA_BICHO sets it back to true before dispatching.
-        m_bTargetHumano = false;
         switch (pOrdenUsuario.m_Verbo)
         {
             case TOrdenUsuario.Verbo.Val.V_ABRE_CON_SOPLETE:
@@ -90,7 +87,6 @@ public class CAUUsarSoplete : CAcUsuario
             default:
                 if (pOrdenUsuario.m_Verbo == TOrdenUsuario.Verbo.Val.V_SOPLETEA_BICHO)
                 {
-                    m_bTargetHumano = true;
                     GestionaVerboAbreConSoplete(pOrdenUsuario);
                 }
                 else
@@ -194,6 +190,9 @@ public class CAUUsarSoplete : CAcUsuario
         {
             return;
         }
+        // The target kind is taken from the order only once the order is accepted. Only
+        // V_SOPLETEA_BICHO marks an enemy job.
+        m_bTargetHumano = pOrdenUsuario.m_Verbo == TOrdenUsuario.Verbo.Val.V_SOPLETEA_BICHO;
         m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
         bool bCorre = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
         m_pTarget = pOrdenUsuario.u.pBicho;
@@ -393,7 +392,7 @@ public class CAUUsarSoplete : CAcUsuario
         m_pTarget.RecibeMensaje(78, null);
         // The cast yields null for targets that carry no door info. In that case the padlock
         // message is skipped.
-        TInfoPuerta tInfoPuerta = (TInfoPuerta)m_pTarget.GetInfoEspecial();
+        TInfoPuerta tInfoPuerta = m_pTarget.GetInfoEspecial() as TInfoPuerta;
         if (tInfoPuerta != null && tInfoPuerta.EstaCandada())
         {
             m_pTarget.RecibeMensaje(220, null);
