@@ -125,7 +125,7 @@ public class CAUUsarTelefono : CAcUsuario
     }
 
     /// <summary>
-    /// Ending is two-step. From any active state except the approach, the hang-up animation starts
+    /// Ending is two-step. While picking up or talking on the phone, the hang-up animation starts
     /// and this method returns. Once it completes, the Run loop calls back here to finish.
     /// </summary>
     public override void IniciaDesactivacion(TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION)
@@ -140,9 +140,9 @@ public class CAUUsarTelefono : CAcUsuario
                 m_pTelefono.RecibeMensaje(237, null);
             }
         }
-        // From the approach there is nothing to hang up. When already in COLGANDO, this is the
-        // second call, which finishes the deactivation.
-        if (m_uEstado != TEstado.YENDO_A_TELEFONO && m_uEstado != TEstado.COLGANDO_TELEFONO)
+        // Only a phone being picked up or in use has anything to hang up. When already in COLGANDO,
+        // this is the second call, which finishes the deactivation.
+        if (m_uEstado == TEstado.DESCOLGANDO_TELEFONO || m_uEstado == TEstado.HABLANDO_POR_TELEFONO)
         {
             m_pComporUsuario.PonSecuencia(748u);
             m_uEstado = TEstado.COLGANDO_TELEFONO;
