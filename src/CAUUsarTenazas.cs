@@ -351,9 +351,9 @@ public class CAUUsarTenazas : CAcUsuario
     {
         if (PuedoUsarTenazas())
         {
-            // Breaking is repeated every frame while DeboRomper holds, and m_bCortada only records
-            // that it happened so a later interruption does not break the fence a second time.
-            if (DeboRomper() || m_pAlambrada.GetTipoBicho() == TipoBicho.TPB_TIMON_ZERO_SABOTEABLE)
+            // The fence is broken once; m_bCortada records that it happened so neither a later
+            // frame nor an interruption breaks the fence a second time.
+            if (!m_bCortada && (DeboRomper() || m_pAlambrada.GetTipoBicho() == TipoBicho.TPB_TIMON_ZERO_SABOTEABLE))
             {
                 RompeAlambrada();
                 m_bCortada = true;
