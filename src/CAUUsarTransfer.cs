@@ -275,13 +275,12 @@ public class CAUUsarTransfer : CAcUsuario
 						bPasaCanijos = true;
 				}
 			}
-			else
+			else if(pInfoPuerta!=null)
 				bPasaCanijos = true;
 
 			if(bPasaCanijos)
 			{
-				// pInfoPuerta is only checked for null on the normal path, so in invulnerable
-				// modes a door with no door info reaches this call as null.
+				// pInfoPuerta is checked for null on both paths before bPasaCanijos is set.
 				int nModoAlEntrar = pInfoPuerta.GetModoAlEntrar();
 				if(nModoAlEntrar==2 || nModoAlEntrar==4)
 				{
