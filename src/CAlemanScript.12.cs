@@ -141,6 +141,7 @@ public partial class CAlemanScript : CCompor {
             AplazaEstado_In_ConductorArmaEstatica(AlSaRet, DescPos);
             return;
         }
+        m_DescPos_Orientar_In_CAE.CopyFrom(DescPos);
 
         SetEstadoIn(TEstadoIndep.STI_CONDUCTOR_ARMA_ESTATICA, TSubEstadoIndep.SSTI_NULO);
 
@@ -148,8 +149,8 @@ public partial class CAlemanScript : CCompor {
         if (m_pBicho.GetBichoHabitaculoEnElQueEsta() == null) {
             PonEnSubEstado_In_ConductorArmaEstatica_YendoAArma();
         } else {
-            // Reads the member, not DescPos, so on the immediate path the orientation comes from
-            // whatever the member already held.
+            // Reads the member, which holds a copy of DescPos, so the orientation comes from the
+            // position passed in.
             if (m_DescPos_Orientar_In_CAE.pSector != null) {
                 PonEnSubEstado_In_ConductorArmaEstatica_GirandoHaciaSonido(m_DescPos_Orientar_In_CAE.Posicion);
             } else {
@@ -293,9 +294,8 @@ public partial class CAlemanScript : CCompor {
                 break;
 
             case CASSentidos.TEvento.EV_VEB_DETENIDO:
-                // Runs right after the clear above, so the target compared here is the unassigned
-                // one from this tick.
-                if (Sensacion.TargetVisto.GetBichoAunqueSeaDummy() == m_TargetVisto_In_CAE.GetBichoAunqueSeaDummy()) {
+                // Runs right after the clear above, so the comparison uses the last target seen.
+                if (Sensacion.TargetVisto.GetBichoAunqueSeaDummy() == m_LastTargetVisto_In_CAE.GetBichoAunqueSeaDummy()) {
                     QuitaPegote();
                     VuelveAlScriptSiHay();
                 }
@@ -350,7 +350,7 @@ public partial class CAlemanScript : CCompor {
                 }
                 break;
             case CASSentidos.TEvento.EV_OIR_EXPLOSION:
-                if (m_bConductorArmaEstatica_AtiendeSonidos) {
+                if (m_bConductorArmaEstatica_AtiendeSonidos && m_SubEstadoIn != TSubEstadoIndep.SSTI_CAE_YENDO_A_ARMA) {
                     PonEnSubEstado_In_ConductorArmaEstatica_GirandoHaciaSonido(Sensacion.SonLog.DescPos.Posicion);
                 }
                 break;
