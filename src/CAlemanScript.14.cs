@@ -27,11 +27,11 @@ public partial class CAlemanScript : CCompor
             case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO:
             case CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO:
                 PonSecuenciaAle(467u);
-                m_iTimerInATT = m_pGestorAnimPeaton.GetNumFramesSecuencia(461u);
+                m_iTimerInATT = m_pGestorAnimPeaton.GetNumFramesSecuencia(467u);
                 break;
             case CGestorEstadosLogicos.TEstadoLogico.EL_ARRODILLADO:
                 PonSecuenciaAle(464u);
-                m_iTimerInATT = m_pGestorAnimPeaton.GetNumFramesSecuencia(461u);
+                m_iTimerInATT = m_pGestorAnimPeaton.GetNumFramesSecuencia(464u);
                 break;
         }
     }
