@@ -504,9 +504,9 @@ public partial class CAlemanScript : CCompor
             PonTrazaNaranja(m_BichoCadaverInATC.pBicho, -1);
             TDescriptorPosicion DescPosAsesino = new TDescriptorPosicion();
             bool bHayPosAsesino = DamedescPosDelAsesinoOSuVentana(DescPosAsesino);
-            // A body of side 1 with no known killer position sends the guard toward the killer;
+            // A body of side 1 with a known killer position sends the guard toward the killer;
             // every other case walks to a point past the body.
-            if (BichoCadaver.pBicho.GetTipoBando() == 1u && !bHayPosAsesino)
+            if (BichoCadaver.pBicho.GetTipoBando() == 1u && bHayPosAsesino)
                 PonEnSubEstado_In_AtendiendoCadaver_YendoHastaAsesino();
             else
                 PonEnSubEstado_In_AtendiendoCadaver_YendoHastaPx();
