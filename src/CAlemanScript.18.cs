@@ -589,6 +589,7 @@ public partial class CAlemanScript : CCompor
                     Pri_CreaZonaPeligrosa(m_DescPosGrupoGAG);
                     return;
                 }
+                bEstadoValido = false;
                 break;
             case CAlemanScript.TSubEstadoIndep.SSTI_GAG_ESPERA_TRAS_LANZAR:
                 // A short fixed pause of 15 ticks between group throws.
