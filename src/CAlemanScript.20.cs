@@ -112,7 +112,7 @@ public partial class CAlemanScript : CCompor
 		if(!pMapa.TraceLineMove(m_SensaPisadaInATP.DescPos.Posicion, PtoDestino.Posicion, m_SensaPisadaInATP.DescPos.pSector,
 			10f, 10f, ref pSector, ref PtoDestino.Posicion))
 		{
-			GlobalMembers.SubVector(ref VectorNormal, m_SensaPisadaInATP.DescPos.Posicion, PtoDestino.Posicion);
+			GlobalMembers.SubVector(ref VectorNormal, PtoDestino.Posicion, m_SensaPisadaInATP.DescPos.Posicion);
 			GlobalMembers.NormalizeVector(ref VectorNormal);
 			GlobalMembers.ScaleVector(ref VectorNormal, VectorNormal, 1f);
 			GlobalMembers.SubVector(ref PtoDestino.Posicion, PtoDestino.Posicion, VectorNormal);
