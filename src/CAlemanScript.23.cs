@@ -191,6 +191,14 @@ public partial class CAlemanScript : CCompor
         switch (m_SubEstadoIn)
         {
             case TSubEstadoIndep.SSTI_ATM_YENDO_HASTA_MISIONERO:
+                if (   TSubEstadoIndep.SSTI_ATM_ECHANDO_CHARLA != SubEstadoProximo
+                    && TSubEstadoIndep.SSTI_ATM_YENDO_HASTA_MISIONERO != SubEstadoProximo
+                    && false == m_bLoHaMandadoAConfinamiendoInATM)
+                {
+                    // Si vamos a otro sitio antes de echar la charla y no le hemos mandado antes ya
+                    // volvemos a dejar al misionero tranquilo.
+                    m_MisioneroInATM.pBicho.RecibeMensaje((int)TMensaje.MSG_VE_A_PUNTO_DE_CONFINAMIENTO, null);
+                }
                 break;
             case TSubEstadoIndep.SSTI_ATM_ECHANDO_CHARLA:
                 if (false == m_bLoHaMandadoAConfinamiendoInATM)
