@@ -96,8 +96,8 @@ public partial class CAlemanScript : CCompor
 
             case TipoOperacion.ESCALA_CON_TRANSFER:     PonEnSubEstado_Iv_Invadiendo_YendoATransfer();  break;
 
-            // If there is no carrier, or the wire is already cut, no substate is set and the
-            // soldier keeps its previous substate.
+            // If there is no carrier, no substate is set and the soldier keeps its previous
+            // substate. If the wire is already cut, the soldier goes to the climb point.
             case TipoOperacion.ESCALA_CON_ALAMBRADA:
 
                 //-----------------------------------
@@ -121,6 +121,10 @@ public partial class CAlemanScript : CCompor
                             // the wire is cut.
                             PonEnSubEstado_Iv_Invadiendo_EnganchadoAAlambrada();
                         }
+                    }
+                    else
+                    {
+                        PonEnSubEstado_Iv_Invadiendo_YendoAPunto();
                     }
                 }
 
