@@ -383,6 +383,7 @@ public partial class CAlemanScript : CCompor
 				PasaEstado_CBT(TSubEstadoIndep.SSTI_CBT_ESPERA_JUNTO_BOTELLA);
 				break;
 			}
+			m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
 			VuelveAlScriptSiHay();
 			break;
 		case CGestorMovimiento.TEstadoEjec.STE_EJECUTANDO:
@@ -397,6 +398,7 @@ public partial class CAlemanScript : CCompor
 				}
 				else
 				{
+					m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
 					VuelveAlScriptSiHay();
 				}
 			}
@@ -430,6 +432,10 @@ public partial class CAlemanScript : CCompor
 			}
 			else
 			{
+				if (m_TargetVistoCBT.GetBichoAunqueSeaDummy() != null)
+				{
+					m_TargetVistoCBT.GetBichoAunqueSeaDummy().GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ATENDIDO);
+				}
 				VuelveAlScriptSiHay();
 			}
 		}
@@ -703,11 +709,10 @@ public partial class CAlemanScript : CCompor
 		{
 			FijaVista(m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida());
 		}
-		if (m_uTimerAAL <= 0)
+		if (m_uTimerAAL > 0)
 		{
-			return;
+			m_uTimerAAL--;
 		}
-		m_uTimerAAL--;
 		// The marker shrinks with the remaining time: with 100 ticks set and 50 left it shows
 		// 20*0.5 = 10.
 		PonPegote((int)(20f * ((float)m_uTimerAAL / (float)m_uParGlobalTicksApuntadoFijoDIS)), 50);
