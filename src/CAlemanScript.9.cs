@@ -449,13 +449,13 @@ public partial class CAlemanScript : CCompor {
         TPistaInfo Par = (TPistaInfo)m_pBichoPistaInDIS.GetInfoEspecial();
 
         // si estamos en el primer punto, ponemos la lista a seguir
-        if (m_nPuntoDePistaInDIS == 0)
+        if (m_nPuntoDePistaInDIS == 0 && Par != null)
         {
             // The trail list is chosen only on the first point; later calls reuse m_nPistaID, so
             // the target must not change in the middle of a trail.
             TPistaInfo.TItemHistorial pVictim = Par.GetInfoBicho(m_TargetVistoDisparadoInDIS.GetBichoAunqueSeaDummy());
-            // Par is used here before the null test below, so a trail owner without trail info
-            // fails on the first point rather than returning false.
+            // Par is tested before use here, so a trail owner without trail info returns false
+            // below on the first point.
             m_nPistaID = pVictim.GetIDList();
         }
 
