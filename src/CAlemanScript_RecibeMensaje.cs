@@ -53,12 +53,12 @@ public partial class CAlemanScript : CCompor
 				if (m_UltBichoImpacto.pBicho != null)
 				{
 					tMsgDimeLoQueHaces.Estado = TMsgDimeLoQueHaces.TEstado.ST_HERIDO_BICHO;
-					tMsgDimeLoQueHaces.BichoVisto = m_UltBichoImpacto;
+					tMsgDimeLoQueHaces.BichoVisto.CopyFrom(m_UltBichoImpacto);
 				}
 				else if (m_UltDummyImpacto.pDummy != null)
 				{
 					tMsgDimeLoQueHaces.Estado = TMsgDimeLoQueHaces.TEstado.ST_HERIDO_DUMMY;
-					tMsgDimeLoQueHaces.DummyVisto = m_UltDummyImpacto;
+					tMsgDimeLoQueHaces.DummyVisto.CopyFrom(m_UltDummyImpacto);
 				}
 			}
 			break;
