@@ -524,6 +524,7 @@ public partial class CAliadoScript : CCompor
                 {
                 case CScript.TTipoLinea.TL_ASOMA_POR_TRANSFER:
                 case CScript.TTipoLinea.TL_DEJA_DE_ASOMARTE:
+                    this.AbortaPonEnEstado();
                     break;
 
                 case CScript.TTipoLinea.TL_ESPERAR_TIEMPO:
