@@ -821,7 +821,10 @@ public partial class CAliadoScript : CCompor
                     }
                 }
             }
+        }
 
+        if (i == 0)
+        {
             m_pSigueScript = new CSigueScript();
             if (m_pSigueScript != null)
             {
