@@ -332,6 +332,7 @@ public class CAnimChumis : ISavRWSerialise
         m_pUsaSilueta = null;
         m_pCtrlAnim3D = null;
         m_pLados = null;
+        m_uNumLados = 0;
     }
 
     // inicializa atributos
@@ -506,7 +507,7 @@ public class CAnimChumis : ISavRWSerialise
         int iRetVal = 0;
         if (_pRW.IsReading())
         {
-            if (init_graficos())
+            if (m_bIsOk && init_graficos())
             {
                 // inicializo como estaba antes de salvar
                 // inicializo la secuencia de animación o la secuenciaI de por defecto
