@@ -707,8 +707,8 @@ public class CAnimadorHumano : CAnimador
 	}
 
 	/// <summary>
-	/// nSecHerido == uint.MaxValue re-evaluates the wound mode without launching a new wound
-	/// sequence.
+	/// nSecHerido == uint.MaxValue re-evaluates the wound mode without launching a new static wound
+	/// sequence; a switch from the static wound to a walking or running one still launches that one.
 	/// </summary>
 	private void GestionaPasoAAnimHerido(uint nSecHerido)
 	{
@@ -731,7 +731,7 @@ public class CAnimadorHumano : CAnimador
 			}
 			// Blends (10 ticks) from a static wound into a moving one only when a move has started
 			// since.
-			if (modoHerido == TModoHerido.MH_ESTATICO && m_ModoAvance != 0 && nSecHerido != uint.MaxValue)
+			if (modoHerido == TModoHerido.MH_ESTATICO && m_ModoAvance != 0 && (nSecHerido != uint.MaxValue || m_ModoHerido != TModoHerido.MH_ESTATICO))
 			{
 				LanzaHerido(nSecHerido, bHayInfoTransPorTabla: true, bConTransicion: true, 10);
 			}
@@ -1861,7 +1861,7 @@ public class CAnimadorHumano : CAnimador
 		if (flag)
 		{
 			float num3 = num / num2;
-			fFrameStep = m_fLongSecActual * num3;
+			fFrameStep = (num2 != 0f) ? m_fLongSecActual * num3 : 0f;
 		}
 		AvanzaAnimacion(fFrameStep);
 	}
