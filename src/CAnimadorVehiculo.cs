@@ -107,17 +107,22 @@ public class CAnimadorVehiculo : CAnimador
         iRes = base.Serialise(_pRW);
         if (IsOk() && iRes == 0)
         {
-            // m_Estado is not in the save, so the state after a load is whatever the field holds.
+            // m_Estado is not in the save; after a load it is derived from the saved free sequence.
             m_nSecLibre = _pRW.savType(m_nSecLibre);
             m_fSecLibreFrame = _pRW.savType(m_fSecLibreFrame);
             m_fVelAvanceSecLibre = _pRW.savType(m_fVelAvanceSecLibre);
             m_bHechoPrimerRun = _pRW.savType(m_bHechoPrimerRun);
+            if (_pRW.IsReading())
+            {
+                m_Estado = (m_nSecLibre == uint.MaxValue) ? CAnimadorVehiculo.TEstado.ANMST_AVANCE : CAnimadorVehiculo.TEstado.ANMST_LIBRE;
+            }
         }
         return iRes;
     }
     private void BorraVars()
     {
         m_bHechoPrimerRun = false;
+        m_nSecLibre = uint.MaxValue;
     }
     private void LiberaVars()
     {
