@@ -257,15 +257,15 @@ public class CAnm2D : ISavRWSerialise
             // stop cannot be requested through this argument.
             m_fActualFrame += (_fVelAvance == 0.0f) ? m_pInfoAn2.GetVelAvance() : _fVelAvance;
 
-            // The frame counter wraps or stops at the last index, numFrames - 1, not at numFrames.
-            // For example, with 5 frames and a position of 3.5 plus a step of 1, it reaches 4.5 ≥
-            // 4. A looping sequence wraps to 0.5; any other sequence returns 1 and keeps the
+            // The frame counter wraps or stops once it passes the last index, at numFrames.
+            // For example, with 5 frames and a position of 4.5 plus a step of 1, it reaches 5.5 ≥
+            // 5. A looping sequence wraps to 0.5; any other sequence returns 1 and keeps the
             // overshot value without updating the sprite.
-            if (m_fActualFrame >= (numFrames - 1.0f))
+            if (m_fActualFrame >= numFrames)
             {
                 if (m_pActualSeq.IsLoop())
                 {
-                    m_fActualFrame -= (numFrames - 1.0f);
+                    m_fActualFrame -= numFrames;
                 }
                 else
                 {
@@ -566,7 +566,7 @@ public class CAnm2D : ISavRWSerialise
     {
         int iRet = 0;
 
-        if (_pRW.IsReading())
+        if (_pRW.IsReading() && m_bOk)
         {
             post_init();
         }
