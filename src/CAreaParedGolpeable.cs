@@ -144,8 +144,12 @@ public class CAreaParedGolpeable : CArea
 		num = base.Serialise(_pRW);
 		if (IsOk() && num == 0)
 		{
-			// The wall itself is serialised in place, so on reading m_pParedGolpeable must already
-			// be set.
+			// The wall itself is serialised in place. On reading the area is a new one, so its wall,
+			// loaded before with the world's list of walls, is found by the area's name, the wall's.
+			if (_pRW.IsReading())
+			{
+				m_pParedGolpeable = Globals.g_pMundo.FindParedGolpeablePorToken(GetNombre());
+			}
 			m_pParedGolpeable.Serialise(_pRW);
 			m_AnguloNormal = _pRW.savType(m_AnguloNormal);
 		}
