@@ -369,22 +369,27 @@ public class CArmaGestionada : ISavRWSerialise
 			break;
 		case IdArma.Val.ARMA_ALIADO_FUSIL:
 		case IdArma.Val.ARMA_ALEMAN_RIFLEFRANCO:
+		case IdArma.Val.ARMA_CHUSMA_RIFLEFRANCO:
 			m_pShootArma = _pRW.savSerialiseInstanceNoRef(m_pShootArma as CShootRifleFranco);
 			break;
 		case IdArma.Val.ARMA_ALEMAN_FUSIL:
 		case IdArma.Val.ARMA_ALIADOSCRIPT_FUSIL:
+		case IdArma.Val.ARMA_CHUSMA_FUSIL:
 			m_pShootArma = _pRW.savSerialiseInstanceNoRef(m_pShootArma as CShootFusil);
 			break;
 		case IdArma.Val.ARMA_ALIADO_BAZOOKA:
+		case IdArma.Val.ARMA_CHUSMA_BAZOOKA:
 			m_pShootArma = _pRW.savSerialiseInstanceNoRef(m_pShootArma as CShootBazooka);
 			break;
 		case IdArma.Val.ARMA_ALEMAN_ARPON:
 		case IdArma.Val.ARMA_ALIADO_ARPON:
+		case IdArma.Val.ARMA_CHUSMA_ARPON:
 			m_pShootArma = _pRW.savSerialiseInstanceNoRef(m_pShootArma as CShootArpon);
 			break;
 		case IdArma.Val.ARMA_ALEMAN_GRANADA_GRANADERO:
 		case IdArma.Val.ARMA_ALIADO_GRANADA_GRANADERO:
-			m_pShootArma = _pRW.savSerialiseInstanceNoRef(m_pShootArma as CShootBazooka);
+		case IdArma.Val.ARMA_CHUSMA_GRANADA_GRANADERO:
+			m_pShootArma = _pRW.savSerialiseInstanceNoRef(m_pShootArma as CShootGranadaGranadero);
 			break;
 		default:
 			m_pShootArma = _pRW.savSerialiseInstanceNoRef(m_pShootArma as CShootPistola);
