@@ -143,15 +143,15 @@ public class CArrayDin<Tipo> where Tipo : new() {
     // si uInicio no es correcto no borra ninguno retornando false
     //***************************************************************************
     public bool Del(uint uInicio, uint uFin) {
-        // Range is inclusive of uFin. Each Del shifts the elements left while ui still advances,
-        // so only every other element of the range is removed. Example: Del(0,3) on five elements
-        // removes the original 0, 2 and 4.
+        // Range is inclusive of uFin. Each Del shifts the elements left, so the element at
+        // uInicio is deleted once per position of the range. Example: Del(0,3) on five elements
+        // removes the original 0, 1, 2 and 3.
         if ((uInicio > uFin) || (uInicio > this.m_uUsados)) {
             return (false);
         }
         bool bOk = true;
-        for (uint ui = uInicio; (ui <= uFin) && (ui < this.m_uUsados); ui++) {
-            bOk = bOk && this.Del(ui); // operacion logica AND volatil 
+        for (uint ui = uInicio; (ui <= uFin) && (uInicio < this.m_uUsados); ui++) {
+            bOk = bOk && this.Del(uInicio); // operacion logica AND volatil 
         }
         return (bOk);
     }
