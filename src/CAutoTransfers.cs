@@ -41,9 +41,8 @@ public class CAutoTransfers
 				}
 				else
 				{
-					// When ESC is absent, the id flag stays false and this branch runs with cmsb
-					// null.
-					cmapa = Globals.g_pMundo.GetMapaSectoresByName(cmsb.GetStr());
+					// When ESC is absent, the id flag stays false and no origin map is found.
+					cmapa = (cmsb != null) ? Globals.g_pMundo.GetMapaSectoresByName(cmsb.GetStr()) : null;
 				}
 				if (cmapa != null)
 				{
@@ -58,8 +57,9 @@ public class CAutoTransfers
 					}
 					if (tatinfo.psecorig != null)
 					{
-						string str = byIndex.FindKey("ESCDEST").GetStr();
-						tatinfo.iescdest = (flag2 ? byIndex.FindKeyedInt("ESCDEST", 0) : Globals.g_pMundo.GetIdEscenarioMundoVisualByName(str));
+						CMsb cmsbdest = byIndex.FindKey("ESCDEST");
+						string str = (!flag2 && cmsbdest != null) ? cmsbdest.GetStr() : null;
+						tatinfo.iescdest = (flag2 ? byIndex.FindKeyedInt("ESCDEST", 0) : (str != null ? Globals.g_pMundo.GetIdEscenarioMundoVisualByName(str) : -1));
 						cmapa = Globals.g_pMundo.GetMapaSectoresById(tatinfo.iescdest);
 						if (cmapa != null)
 						{
