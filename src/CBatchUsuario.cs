@@ -106,6 +106,7 @@ public class CBatchUsuario
         if (_pRW.IsReading())
         {
             //Borramos las variables
+            LiberaVars();
             BorraVars();
         }
         m_bOk = _pRW.savType(m_bOk);
