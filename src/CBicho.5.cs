@@ -665,10 +665,12 @@ public partial class CBicho : CReceptorMensajes {
 	
 	public void SetDummySeleccionable(bool bSel) {
 		// Asegurarse de que no esta ya definido (DUMMY 84->85):
-		Globals.g_pMundo.GetListaDummysSeleccionables().EstaInsertado(GetDummy());
+		bool bYaInsertado = Globals.g_pMundo.GetListaDummysSeleccionables().EstaInsertado(GetDummy());
 		
 		if(bSel) {
-			Globals.g_pMundo.GetListaDummysSeleccionables().Inserta(GetDummy());
+			if(!bYaInsertado) {
+				Globals.g_pMundo.GetListaDummysSeleccionables().Inserta(GetDummy());
+			}
 		}
 		else {
 			// Only the first matching node is removed. Afterwards the dummy's own seleccionable
