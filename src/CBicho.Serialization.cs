@@ -685,6 +685,7 @@ public partial class CBicho : CReceptorMensajes
             if (vpSect != null)
             {
                SetSector(vpSect);
+               retorno = 0;
             }
             else
             {
