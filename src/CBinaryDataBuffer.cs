@@ -165,7 +165,6 @@ public class CBinaryDataBuffer
 
         m_buffer.PutU8(m_uPosCursor, cDato);
         m_uPosCursor += (int)uTam;
-        m_uBytesUsados = m_uPosCursor;
         AjustaCantBytesUsados();
     }
     public void AddBool(bool bDato)
@@ -174,7 +173,6 @@ public class CBinaryDataBuffer
 
         m_buffer.PutU8(m_uPosCursor, (Byte)(bDato ? 1 : 0));
         m_uPosCursor += (int)uTam;
-        m_uBytesUsados = m_uPosCursor;
         AjustaCantBytesUsados();
     }
 
