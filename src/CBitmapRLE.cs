@@ -1,8 +1,8 @@
 using UnityEngine;
 
 public class CBitmapRLE : CBitmap {
-    public int Init(uint width, uint height, uint dataLen) { return 0; }
-    public void SetOffset(uint scan, uint offset) { }
+    public int Init(uint width, uint height, uint dataLen) { m_paOffsets = new uint[height]; return 0; }
+    public void SetOffset(uint scan, uint offset) { m_paOffsets[scan] = offset; }
     public void SetData(byte[] pData, uint dataLen) { }
     public uint GetScanData(uint uScan) { return m_paOffsets[uScan]; }
     public object GetDataBuffer() { return m_paOffsets; }
