@@ -255,11 +255,14 @@ public class CBriefing
 	public bool Run()
 	{
 		bool bRetVal = false;
-		m_pVisorSecuencias3D.Run();
+		if( m_pVisorSecuencias3D != null )
+		{
+			m_pVisorSecuencias3D.Run();
+		}
 		// The face timer counts down only while a face is shown. -1, set by PonerCaraAnimada,
 		// keeps the face until it is replaced or removed, because it never reaches 0. A value of 0
 		// removes the face on the next frame.
-		if( EstoyConCara3D() )
+		if( EstoyConCara3D() && m_pVisorSecuencias3D != null )
 		{
 			if( m_iTimerMantenerCara > 0 )
 			{
@@ -1347,6 +1350,7 @@ public class CBriefing
             m_ListaLineas[i] = null;
         }
         m_ListaLineas = null;
+        m_iNumListaLineas = 0;
         //No hay que borrar las de la CList de STARTGENERICO, ya que se borran al acabar
         //la linea correspondiente.
         m_paEtiquetas = null;
