@@ -182,9 +182,11 @@ public class CCable : ISavRWSerialise {
 
 		//  Inicializamos lo que compete a la electricidad del cable
 		// Comprobamos si es electrificable o no
-		iRet = Init_Electricidad();
+		if (iRet == RET_OK) {
+			iRet = Init_Electricidad();
+		}
 
-		// The result of the electricity setup replaces the earlier return code.
+		// When the cable data is valid, the result of the electricity setup becomes the return code.
 		return iRet;
 	}
 
@@ -1039,8 +1041,10 @@ public class CCable : ISavRWSerialise {
 				m_apParticulasCable[m_uIndiceChispaLibre].m_pVisualDinamico.Show(true);
 
 				m_uNumChispasActivas++;
-				// Round-robin advance; wrapping to 0 after the last slot.
-				m_uIndiceChispaLibre = m_uIndiceChispaLibre < m_uNumChispazosMaximo - 1 ? m_uIndiceChispaLibre + 1 : 0;
+				// Round-robin advance to the next unused slot; wrapping to 0 after the last slot.
+				do {
+					m_uIndiceChispaLibre = m_uIndiceChispaLibre < m_uNumChispazosMaximo - 1 ? m_uIndiceChispaLibre + 1 : 0;
+				} while (m_uNumChispasActivas < m_uNumChispazosMaximo && m_apParticulasCable[m_uIndiceChispaLibre].m_pSistemaParticulas != null);
 			}
 		}
 	}
