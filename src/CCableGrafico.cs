@@ -275,7 +275,7 @@ public class CCableGrafico : ISavRWSerialise
 		{
 			TSector tSector = (TSector)this.m_TSector_Iter;
 			TVector3 vB = (TVector3)cLinkedListIterator;
-			apVisualDinamicos[num2] = this.CreaVisualDinamico(pA, vB, tSector.EsSectorSombra(), bSombra, bIsCable);
+			apVisualDinamicos[num2] = this.CreaVisualDinamico(pA, vB, tSector != null && tSector.EsSectorSombra(), bSombra, bIsCable);
 			pA = vB;
 			cLinkedListIterator++;
 			this.m_TSector_Iter++;
