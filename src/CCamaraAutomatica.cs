@@ -405,9 +405,9 @@ public class CCamaraAutomatica
 		this.m_bDeseaMover = true;
 		float num6 = num3 - fGiroActual;
 		CInterpolador.AngNormalize(ref num6);
-		// Ticks scale with the signed turn, 5 degrees per tick, then clamp to 10..30. A 120 degree
-		// turn gives 24 ticks. Any turn under 50 degrees, and any negative turn, gives 10.
-		int nTicksTotales = (int)(num6 / 5f);
+		// Ticks scale with the size of the turn, 5 degrees per tick, then clamp to 10..30. A 120 degree
+		// turn gives 24 ticks. Any turn under 50 degrees either way gives 10.
+		int nTicksTotales = (int)(Math.Abs(num6) / 5f);
 		nTicksTotales = Mathf.Clamp(nTicksTotales, 10, 30);
 		this.m_intGiro.SetTarget(num3, nTicksTotales);
 		this.m_intInc.SetTarget(num4, nTicksTotales);
