@@ -130,8 +130,8 @@ public class CCampaign
 
 	public string GetRollingDeLaMision(string pszNombre, string pszDirectorio)
 	{
-		// The arguments are passed in swapped order into FindMision(name, directory).
-		CCampaign.TInfoMision infoMision = this.GetInfoMision(this.FindMision(pszDirectorio, pszNombre));
+		// The arguments are passed in order into FindMision(name, directory).
+		CCampaign.TInfoMision infoMision = this.GetInfoMision(this.FindMision(pszNombre, pszDirectorio));
 		string result;
 		if (infoMision != null)
 		{
