@@ -165,8 +165,10 @@ public class CCargadorMundoRailes
 
       pCurrArista=pCurrSistemaRailes.GetArista(i);
       tipo=pCurrArista.enmTipoArista;
-      if(tipo==TTipoArista.TA_NORMAL)
-        if(pCurrArista.uNodo0Id==pNodo.uId || pCurrArista.uNodo1Id==pNodo.uId) uCont++;
+      if(tipo==TTipoArista.TA_NORMAL) {
+        if(pCurrArista.uNodo0Id==pNodo.uId) uCont++;
+        if(pCurrArista.uNodo1Id==pNodo.uId) uCont++;
+      }
     }
 
     pNodo.ppAristasSalientes = new TRailArista[ uCont];
