@@ -124,10 +124,11 @@ public class CCargadorMundoSectores
 			{
 				m_pMapas =null;
 				m_pMundoSectores =null;
+				m_bCargaExitosa = false;
 			}
 			else 
 			{
-				m_bCargaExitosa = true;
+				m_bCargaExitosa = (m_uNumMapasCargados == m_uNumMapas);
 			}
 		}
 		
