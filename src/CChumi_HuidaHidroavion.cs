@@ -397,8 +397,8 @@ public class CChumi_HuidaHidroavion : CChuminada
 		bool flag2 = this.ve_a_destino();
 		if (flag2)
 		{
-			// After manoeuvring the sequence goes straight to the finished state.
-			this.m_uEstado = 4u;
+			// After manoeuvring the sequence takes off and goes to the flying state.
+			this.set_estado_volando();
 		}
 	}
 
