@@ -107,8 +107,8 @@ public class CChumi_HumoBote : CChuminada
             }
 
             m_pSmokeSystem.Run();
-            // m_bAcabado is latched here, and from then on Run does nothing and Sav neither
-            // rebuilds nor streams particles.
+            // m_bAcabado is latched here, and from then on Run does nothing and Sav no longer
+            // streams particles.
             if (m_pSmokeSystem.IsFinished())
                 m_bAcabado = true;
         }
@@ -118,7 +118,7 @@ public class CChumi_HumoBote : CChuminada
     {
         // This needs m_pSmokeSystem to be non-null, so it must not be called after End or after a
         // failed Init.
-        return m_pSmokeSystem.IsFinished();
+        return m_bAcabado || m_pSmokeSystem.IsFinished();
     }
 
     public void AcabaHumoBote()
@@ -153,12 +153,15 @@ public class CChumi_HumoBote : CChuminada
     {
         // On load the particle system is rebuilt from the restored fields, so this must run after
         // they have been read.
+        if (_pRW.IsReading())
+        {
+            crea_particulas();
+            if (m_bAcabado && m_pSmokeSystem != null)
+                m_pSmokeSystem.DesactivarSistema();
+        }
+
         if (!m_bAcabado)
         {
-            if (_pRW.IsReading())
-            {
-                crea_particulas();
-            }
 
             TParticula pPart = null;
             // The same scratch particle is reused for every entry, so each record is streamed
