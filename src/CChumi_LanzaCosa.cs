@@ -133,7 +133,11 @@ public class CChumi_LanzaCosa : CChuminada
 
         if (_pRW.IsReading())
         {
+            CVisualDinamico pVDin = m_pVDin;
+            CVolColision pVolCol = m_pVolCol;
             BorraVars();
+            m_pVDin = pVDin;
+            m_pVolCol = pVolCol;
         }
 
         iRet = base.Serialise(_pRW);
