@@ -94,8 +94,7 @@ public class CCjtoVarScript
         int iRes = 0;
         uint uCantNewVars = (uint)pMsbNewVars.GetNumIndexed();
         uint uNumVarsOld = m_uCantVars;
-        if ((uCantNewVars % 2) != 0)
-            iRes = 1;
+        bool bImpar = (uCantNewVars % 2) != 0;
 
         uCantNewVars /= 2;
         TVarScript[] papOldVars = m_papVars;
@@ -127,6 +126,9 @@ public class CCjtoVarScript
                 m_papVars[iVar].sNombre = pMsbNewVars.GetByIndex(iIndVar + 1).GetStr();
             }
         }
+
+        if (bImpar)
+            iRes = 1;
 
         return iRes;
     }
@@ -312,6 +314,7 @@ public class CCjtoVarScript
     int miSav(ISavRW _pRW)
     {
         m_papVars = _pRW.savSerialiseArray(m_papVars);
+        if (_pRW.IsReading()) m_uCantVars = m_papVars == null ? 0 : (uint)m_papVars.Length;
         // The parent link is not serialised; after loading, the caller must restore it with
         // SetCjtoPadre.
         if (_pRW.IsReading()) m_pCjtoPadre = null;
