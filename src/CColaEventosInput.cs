@@ -97,6 +97,8 @@ public class CColaEventosInput
                 }
                 m_ListaElemInput.Vacia();
                 m_input_cache_index = 0;
+                // Sacar del pool los elementos pendientes de repartir mientras dure el reparto
+                m_input_cache.RemoveRange(0, aux);
 
                 for (int i = 0; i < aux; i++) {
                     // Leer el cuerto mensaje
@@ -120,6 +122,11 @@ public class CColaEventosInput
                             Globals.g_pGestorAplicacion.NotificaEventoMouseOut();
                             break;
                     }
+                }
+
+                // Devolver al pool los elementos ya repartidos
+                for (int i = 0; i < aux; i++) {
+                    m_input_cache.Add(m_ListaElemInputTemporal.GetElem(i));
                 }
             }
         }
