@@ -393,6 +393,13 @@ public class CColeccionario
 		string szFich="DATA\\INTERFAZ\\";
 		szFich+=m_szFicheroBitMapsChichis;
 		m_pResourceLibraryChichis.Init(szFich);
+		for ( int i=0; i<m_iNumeroPaginas ; i++ )
+		{
+			for (uint j=0 ; j < m_aTablaPaginas[i].uNumChichi ; j++ )
+			{
+				m_aTablaPaginas[i].TablaChichis[j].m_pBitmap=m_pResourceLibraryChichis.GetBitmapByName(m_aTablaPaginas[i].TablaChichis[j].NombreBitmap);
+			}
+		}
 	}
 	private void CambiaElActual(int iActual)
 	{
