@@ -75,7 +75,8 @@ public class CComporAscensor : CCompor
                 CMsb pSubMsbImpacto;
 
                 // Impacto
-                string pszTipo = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+                CMsb pTipoMsb = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+                string pszTipo = (pTipoMsb != null) ? pTipoMsb.GetStr() : null;
 
                 if (!string.IsNullOrEmpty(pszTipo))
                 {
