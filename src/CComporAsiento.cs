@@ -88,13 +88,13 @@ public class CComporAsiento : CCompor
                     }
                 }
 
-                if (m_pGestorImpactos != null)
+                if (m_pGestorImpactos != null && iRes == 0)
                 {
                     CMsb pSubMsb = pMsb.FindKey("RECEPTOR_IMPACTOS");
-                    if (m_pGestorImpactos.Init(pSubMsb) == 0)
+                    iRes = m_pGestorImpactos.Init(pSubMsb);
+                    if (iRes == 0)
                     {
                         m_TipoGestor = m_pGestorImpactos.GetTipoGestor();
-                        iRes = 0;
                     }
                 }
             }
@@ -179,7 +179,8 @@ public class CComporAsiento : CCompor
             pBicho.SetTipoBicho(TipoBicho.TPB_ASIENTO, m_Info);
 
             // The impact handler is dereferenced, so a seat configured without one cannot attach.
-            if (m_pGestorImpactos.Attach(pBicho) == 0
+            if (m_pGestorImpactos != null
+                && m_pGestorImpactos.Attach(pBicho) == 0
                 && m_pGestorPasajeros.Attach(pBicho) == 0
                 && m_pGestorAnimAsiento.Attach(pBicho) == 0)
             {
