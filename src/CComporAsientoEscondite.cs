@@ -81,9 +81,9 @@ public class CComporAsientoEscondite : CCompor
 				if (m_pGestorImpactos != null)
 				{
 					CMsb pdata = _pdata.FindKey("RECEPTOR_IMPACTOS");
-					// A successful impact-handler init sets num back to 0, even if an earlier
-					// sub-handler failed.
-					if (m_pGestorImpactos.Init(pdata) == 0)
+					// The impact handler's type is kept only when it and every earlier sub-handler
+					// initialised successfully.
+					if (m_pGestorImpactos.Init(pdata) == 0 && num == 0)
 					{
 						m_TipoGestor = m_pGestorImpactos.GetTipoGestor();
 						num = 0;
@@ -229,6 +229,14 @@ public class CComporAsientoEscondite : CCompor
 			TDescriptorPosicion tDescriptorPosicion = new TDescriptorPosicion();
 			TAngulo tAngSalida = default(TAngulo);
 			calc_pos_salida(tParam_MsgSacaBichoDeEscondite_Ang.tAngDeseado, tDescriptorPosicion, ref tAngSalida);
+			// With no valid direction around the seat, the character leaves where it stands, turned
+			// 180 degrees from its current facing, as above.
+			if (tDescriptorPosicion.pSector == null)
+			{
+				tDescriptorPosicion.Posicion = tParam_MsgSacaBichoDeEscondite_Ang.pBichoASacar.GetPos();
+				tDescriptorPosicion.pSector = tParam_MsgSacaBichoDeEscondite_Ang.pBichoASacar.GetSector();
+				tAngSalida.SetResta(tParam_MsgSacaBichoDeEscondite_Ang.pBichoASacar.GetAngulo(), TAngulo.c_180_Ang);
+			}
 			SacaBichoDeEscondite(tParam_MsgSacaBichoDeEscondite_Ang.pBichoASacar, tDescriptorPosicion, tAngSalida);
 			return;
 		}
@@ -434,9 +442,11 @@ public class CComporAsientoEscondite : CCompor
 			TAngulo tAngulo = TAngulo.MakeAnguloGrados(10f);
 			TAngulo _tAngSalida2 = default(TAngulo);
 			_tDescPosSalida.pSector = null;
-			// The loop only ends once a valid sector is found. If no direction around the
-			// collision volume is valid, it never ends.
-			while (_tDescPosSalida.pSector == null)
+			int num = 0;
+			// The loop ends once a valid sector is found, or once every 10-degree direction
+			// around the collision volume has been tried; the search repeats two angles on its
+			// way, so that takes 38 tries.
+			while (_tDescPosSalida.pSector == null && num < 38)
 			{
 				CVolColision.CalcPuntoSalidaVolColision(m_pBicho.GetVolColision(), _tAngDeseado2, ref _vPosLocalSalida, ref _tAngSalida2, 0.1f);
 				GlobalMembers.AddVector(ref _vPosLocalSalida, _vPosLocalSalida, m_pBicho.GetPos());
@@ -465,6 +475,7 @@ public class CComporAsientoEscondite : CCompor
 				// wanted angle.
 				tAngulo.SetResta(TAngulo.c_ZeroAng, tAngulo);
 				flag = !flag;
+				num++;
 			}
 		}
 	}
