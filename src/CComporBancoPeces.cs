@@ -603,7 +603,7 @@ public class CComporBancoPeces : CCompor
         {
             TVector3 v3DirDeHuida = new TVector3();
             GlobalMembers.RotateVectorZ(ref v3DirDeHuida, v3NormDirDeHuida, aRotacion[i].fCos, aRotacion[i].fSin);
-            GlobalMembers.AddScaledVector(ref v3PosALaQueHuir, m_pBicho.GetPos(), v3DirDeHuida, -DISTANCIA_A_RECORRER_AL_HUIR);
+            GlobalMembers.AddScaledVector(ref v3PosALaQueHuir, m_pBicho.GetPos(), v3DirDeHuida, DISTANCIA_A_RECORRER_AL_HUIR);
             bHayCamino = PuntoDeHuidaSinObstaculos(ref v3PosALaQueHuir);
             i++;
         }
