@@ -910,9 +910,12 @@ public class CComporBarcaza : CCompor
     {
         m_GestorEstados.Run();
 
-        if (m_pGestorImpactos.HayExplosion() && m_pGestorAnimVehiculo.EstaExplosionando())
+        if (m_pGestorImpactos.HayExplosion())
         {
-            m_pGestorAnimVehiculo.Run();
+            if (m_pGestorAnimVehiculo.EstaExplosionando())
+            {
+                m_pGestorAnimVehiculo.Run();
+            }
 
             // m_bEnListas guards this so the list removal and the side change happen only once.
             if (m_bEnListas && (m_pBicho.GetMotor().GetEstado() != CMotor.TEstado.ST_EJECUTANDO))
