@@ -193,7 +193,7 @@ public class CComporBombaGas : CCompor
     #endregion
 
     private void Aliado_DisparaBombaGasPos(CBicho pSrcBicho, TVector3 pDestPoint) {
-        CreaExplosionGas(pDestPoint, m_DescPosLanzamiento.pSector.GetIndiceEscenario());
+        CreaExplosionGas(pDestPoint, pSrcBicho.m_nEscenario);
     }
     private void Aliado_DisparaBombaGasPosDeOtroEscenarioADistancia(CBicho pSrcBicho, TVector3 pDestPoint, int iEscenario) {
         CreaExplosionGas(pDestPoint, iEscenario);
