@@ -922,7 +922,7 @@ public class CComporBombillaMovil : CCompor {
         this.CalculaNumVisitasPorNodo();
         uint id = uint.MaxValue;
         // When no node has exactly one edge, for example a closed loop, id stays uint.MaxValue.
-        // Then no start edge is found and GetAristaById returns null.
+        // Then no start edge is found, GetAristaById returns null and the sort fails.
         for (uint num2 = 0U; id == uint.MaxValue && num2 < this.m_uNumNodos; num2 += 1U) {
             if (this.m_aNodos[(int)num2].uVisita == 1U) {
                 id = this.m_aNodos[(int)num2].uId;
@@ -940,6 +940,9 @@ public class CComporBombillaMovil : CCompor {
         this.m_TFocoSegmentoRuta_Iter.End();
         uint num3 = 0U;
         TFocoSegmentoRuta tFocoSegmentoRuta2 = this.GetAristaById(id2);
+        if (tFocoSegmentoRuta2 == null) {
+            return 1;
+        }
         for (;;) {
             if (num3 < this.m_uNumSegmentosRuta) {
                 // When the starting edge has to be flipped, the initial direction and lambda are
