@@ -822,9 +822,8 @@ public class CComporCaballo : CCompor
         }
 
 
-        // Always passes false, so bQuietoFinal only feeds the cached state and is never sent to
-        // the animator.
-        m_pBicho.Anim_Quieto(false);
+        // Sends the delayed still state to the animator and keeps it as the cached state.
+        m_pBicho.Anim_Quieto(bQuietoFinal);
 
 
         m_bUltimoEstadoCache = bQuietoFinal;
