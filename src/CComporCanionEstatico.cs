@@ -185,9 +185,12 @@ public class CComporCanionEstatico
         {
             m_GestorEstados.Run();
 
-            if (m_pGestorImpactos.HayExplosion() && m_pGestorAnimCanionEstatico.EstaExplosionando())
+            if (m_pGestorImpactos.HayExplosion())
             {
-                m_pGestorAnimCanionEstatico.Run();
+                if (m_pGestorAnimCanionEstatico.EstaExplosionando())
+                {
+                    m_pGestorAnimCanionEstatico.Run();
+                }
                 // On explosion it is removed once from the lists with mask 447 and moved to side
                 // 2. m_bEnListas guards against doing this twice.
                 if (m_bEnListas)
@@ -495,6 +498,7 @@ public class CComporCanionEstatico
         // Firing waits in this state until the turn has stopped and the reload counter has reached
         // zero.
         m_EstadoDisparo = TEstadoDisparo.ST_PREPARANDO_DISPARO;
+        m_EstadoGiro = TEstadoGiro.STG_VOID;
     }
     void OnPasajeroRecienEntrado(TMsgPasajeroAEntrar pPasajeroAEntrar)
     {
