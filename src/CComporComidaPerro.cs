@@ -6,6 +6,8 @@ public class CComporComidaPerro : CCompor
 {
 	private const float VEL_COMIDA = 30f;
 
+	private const string SEC_NORMAL = "BASE";
+
 	private const string SEC_NARCOTIZADA = "NARCOTIZADA";
 
 	private TInfoComidaPerro m_Info = new TInfoComidaPerro();
@@ -94,7 +96,7 @@ public class CComporComidaPerro : CCompor
 			}
 		}
 		// -1 means it never rots; otherwise it counts down one per Run until it reaches 0.
-		if (m_Info.iTiempoPudrirse != -1)
+		if (m_Info.iTiempoPudrirse > 0)
 		{
 			m_Info.iTiempoPudrirse--;
 		}
@@ -269,12 +271,17 @@ public class CComporComidaPerro : CCompor
 	}
 
 	/// <summary>
-	/// Clears the drugged flag and refills from the originals; the container takes priority over
-	/// the saved position, and with neither it stays where it is.
+	/// Clears the drugged flag, type and sequence and refills from the originals; the container
+	/// takes priority over the saved position, and with neither it stays where it is.
 	/// </summary>
 	private void VuelveATuSitio()
 	{
+		if (m_bNarcotizada)
+		{
+			m_pBicho.GetAnimador2d().SetSecuencia(SEC_NORMAL, 0f);
+		}
 		m_bNarcotizada = false;
+		m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO, (object)m_Info);
 		m_Info.iNumBocados = m_iNumBocadosOriginal;
 		m_Info.iTiempoPudrirse = m_iTiempoPudrirseOriginal;
 		if (m_pBichoEnElQueEstaba != null)
