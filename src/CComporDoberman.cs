@@ -1685,6 +1685,11 @@ public partial class CComporDoberman : CCompor
                 EventoNuevo.Asigna(pSonLog.Posicion, pSonLog.pSector, TTipoEvento.EV_OIGO_RUIDO);
             }
 
+            if ((int)EventoNuevo.m_eTipoEvento < (int)ms_TblEstadoParam[(int)m_nEstado].nPrioridad)
+            {
+                ComparaEventos_DevuelveElDeMayorPrioridad(EventoActual, EventoActual, EventoNuevo);
+            }
+
             m_TSonLog_Iter++;
         }
 
