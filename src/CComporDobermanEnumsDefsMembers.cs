@@ -144,5 +144,6 @@ public partial class CComporDoberman
 		new TEstadoParam{ nPrioridad = TTipoEvento.EV_NULO},	//! ST_DURMIENDO
 		new TEstadoParam{ nPrioridad = TTipoEvento.EV_VEO_ALIADO},	//! ST_HUYENDO_ATROPELLO
 		new TEstadoParam{ nPrioridad = TTipoEvento.EV_VEO_HABITACULO},	//! ST_ATENDIENDO_HABITACULO
+		new TEstadoParam{ nPrioridad = TTipoEvento.EV_VEO_ALIADO},	//! ST_HERIDO
     };
 }
