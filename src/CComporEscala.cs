@@ -216,11 +216,11 @@ public class CComporEscala : CCompor
                 m_Info.fAlturaSabana = m_Info.fAltura;
                 if (m_Info.SubeAOtroEscenario())
                 {
-                    m_Info.PuntoParaAsomarseAlEscenarioDeArriba.x = m_Info.PuntoBajo.x;
-                    m_Info.PuntoParaAsomarseAlEscenarioDeArriba.y = m_Info.PuntoBajo.y;
+                    m_Info.PuntoParaAsomarseAlEscenarioDeArriba.x = m_pb.x;
+                    m_Info.PuntoParaAsomarseAlEscenarioDeArriba.y = m_pb.y;
                     // The look-out point is 50 below the top of the ladder, placed straight above
                     // its foot.
-                    m_Info.PuntoParaAsomarseAlEscenarioDeArriba.z = (m_Info.fAltura - 50) + m_Info.PuntoBajo.z;
+                    m_Info.PuntoParaAsomarseAlEscenarioDeArriba.z = (m_Info.fAltura - 50) + m_pb.z;
                 }
                 
                 m_Info.PuntoBajo = m_pb;
@@ -407,10 +407,13 @@ public class CComporEscala : CCompor
             {
                 alt = m_pBicho.GetVolColision().GetAltura();
             }
-            // z is used even when null; the cast assumes every ladder has a ladder selection zone.
-            z.SetPos(m_pBicho.GetPos(), alt);
-            z.SetAng(m_pBicho.GetAngulo());
-            z.SetEscenario(m_pBicho.m_nEscenario);
+            // The zone is only placed when the ladder has a ladder selection zone.
+            if (z != null)
+            {
+                z.SetPos(m_pBicho.GetPos(), alt);
+                z.SetAng(m_pBicho.GetAngulo());
+                z.SetEscenario(m_pBicho.m_nEscenario);
+            }
 
             if (!m_Info.bEsEscalaDesplegable)
             {
