@@ -147,6 +147,12 @@ public class CComporEscondite : CCompor {
 				TDescriptorPosicion tDescPosSalida = new TDescriptorPosicion();
 				TAngulo tAngSalida = new TAngulo();
 				calc_pos_salida(pParam.tAngDeseado, tDescPosSalida, ref tAngSalida);
+				if (tDescPosSalida.pSector == null)
+				{
+					tDescPosSalida.Posicion = pParam.pBichoASacar.GetPos();
+					tDescPosSalida.pSector = pParam.pBichoASacar.GetSector();
+					tAngSalida.SetResta(pParam.pBichoASacar.GetAngulo(), TAngulo.c_180_Ang);
+				}
 				SacaBichoDeEscondite(pParam.pBichoASacar, tDescPosSalida, tAngSalida);
 			}
 			break;
@@ -208,8 +214,8 @@ public class CComporEscondite : CCompor {
 
     /// <summary>
     /// Sweeps outward from the desired angle in 10-degree steps that alternate in direction: +10,
-    /// -20, +30, and so on. The loop only ends when a valid sector is found, and if none exists it
-    /// never returns.
+    /// -20, +30, and so on. The loop ends when a valid sector is found or the full circle has been
+    /// swept, leaving the sector null if none exists.
     /// </summary>
     private void calc_pos_salida(TAngulo _tAngDeseado, TDescriptorPosicion _tDescPosSalida, ref TAngulo _tAngSalida)
 	{
@@ -220,9 +226,12 @@ public class CComporEscondite : CCompor {
 			TAngulo tAngGiro = _tAngDeseado;
 			TAngulo tDiferencial_giro = TAngulo.MakeAnguloGrados(10.0f);
 			TAngulo tAngSuma = new TAngulo();
+			int ipasos = 0;
 
 			_tDescPosSalida.pSector = null;
-			while (_tDescPosSalida.pSector == null)
+			// Los pasos alternados repiten dos ángulos, así que hacen falta 38 intentos para
+			// cubrir la vuelta completa de 10 en 10 grados.
+			while (_tDescPosSalida.pSector == null && ipasos < 38)
 			{
 				CVolColision.CalcPuntoSalidaVolColision(m_pBicho.GetVolColision(), tAngGiro, ref vPosSalida, ref tAngSuma, 0.1f);
 				GlobalMembers.AddVector(ref vPosSalida, vPosSalida, m_pBicho.GetPos());
@@ -246,6 +255,7 @@ public class CComporEscondite : CCompor {
 					// the desired angle.
 					tDiferencial_giro.SetResta(TAngulo.c_ZeroAng, tDiferencial_giro);
 					bsentido = !bsentido;
+					ipasos++;
 				}
 			}
 		}
