@@ -68,7 +68,7 @@ public class CComporFogata : CCompor
             {
                 // Entries are null when the scenario had no visual manager or particle init
                 // failed.
-                if (this.m_pFuego[i] != null)
+                if (this.m_pFuego != null && this.m_pFuego[i] != null)
                 {
                     this.m_pFuego[i].Run();
                     this.m_pFuego[i].ActivarSistema(false);
@@ -79,7 +79,7 @@ public class CComporFogata : CCompor
         }
         for (int j = 0; j < 1; j++)
         {
-            if (this.m_pFuego[j] != null)
+            if (this.m_pFuego != null && this.m_pFuego[j] != null)
             {
                 this.m_pFuego[j].DesactivarSistema();
                 this.m_pFuego[j].EnableParticleObjects(false);
@@ -103,7 +103,7 @@ public class CComporFogata : CCompor
 
     public void LiberaVars()
     {
-        for (int i = 0; i < 1; i++)
+        for (int i = 0; this.m_pFuego != null && i < 1; i++)
         {
             this.m_pFuego[i] = null;
         }
