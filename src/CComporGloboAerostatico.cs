@@ -838,11 +838,15 @@ public class CComporGloboAerostatico : CCompor
         }
         this.m_pGestorImpactos.RecibeImpacto(pImpacto);
         // An explosion happens only once: m_bActivo is cleared first so later hits cannot repeat
-        // it. The cabin must exist here, because InformaExplosion is called without a check.
+        // it. A balloon without a cabin skips the cabin notification.
         if (this.m_bActivo && this.m_pGestorImpactos.HayExplosion())
         {
             this.m_bActivo = false;
-            this.m_pBicho.GetHabitaculo().InformaExplosion();
+            CHabitaculo habitaculo = this.m_pBicho.GetHabitaculo();
+            if (habitaculo != null)
+            {
+                habitaculo.InformaExplosion();
+            }
             this.m_pBicho.GetEncuesta().MeHeMuerto();
             this.m_pBicho.GetMotor().Muerete();
             uint uVal = 5U;
