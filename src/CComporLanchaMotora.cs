@@ -984,7 +984,7 @@ public class CComporLanchaMotora : CCompor
         // Offsets are loaded only when the forward and backward lists have the same number of
         // entries. Otherwise the count stays at zero from BorraVars and no left-side array is
         // created.
-        if (iDatosLI == iDatosLR)
+        if (iDatosLI == iDatosLR && iDatosLI > 0)
         {
             m_nManguerasL = 2;
         }
