@@ -66,8 +66,10 @@ public class CComporMuneco : CCompor
 	{
 		m_Estado = TEstado.ST_INACTIVO;
 		PararSonido();
-		// BorraVars also clears m_pGestorMov, so the decoy cannot move again until Init runs.
+		// BorraVars also clears m_pGestorMov, so it is kept here and restored afterwards.
+		CGestorMovimiento pGestorMov = m_pGestorMov;
 		BorraVars();
+		m_pGestorMov = pGestorMov;
 	}
 
 	//---
