@@ -1282,14 +1282,15 @@ public class CComporNino : CCompor {
 		DescPosHuida.Posicion = m_pBicho.GetPos();
 
 		m_bCorre = true;
-		// The flee direction points away from the last dangerous spot. ScaleVector writes the
-		// scaled direction itself, not the position plus the offset. If no sector is found after 5
-		// tries, the child heads for the holding point.
+		// The flee direction points away from the last dangerous spot; the target is the child's
+		// position plus the scaled direction. If no sector is found after 5 tries, the child heads
+		// for the holding point.
 		GlobalMembers.SubVector(ref v3OrigenAHuida, m_pBicho.GetPos(), m_DescPos_UltimaZonaPeligrosa.Posicion);
 		GlobalMembers.NormalizeVector(ref v3OrigenAHuida);
 		while (!bOk && nIntentos != 0) {
 			nIntentos--;
 			GlobalMembers.ScaleVector(ref DescPosHuida.Posicion, v3OrigenAHuida, m_Random.GetRandFloat(MAX_DISTANCIA_DE_HUIDA_DE_ZONA_PELIGROSA, MIN_DISTANCIA_DE_HUIDA_DE_ZONA_PELIGROSA));
+			GlobalMembers.AddVector(ref DescPosHuida.Posicion, DescPosHuida.Posicion, m_pBicho.GetPos());
 
 			DescPosHuida.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)m_pBicho.m_nEscenario).FindSector(DescPosHuida.Posicion);
 			if (DescPosHuida.pSector != null) {
@@ -1320,6 +1321,7 @@ public class CComporNino : CCompor {
 		while (!bOk && nIntentos != 0) {
 			nIntentos--;
 			GlobalMembers.ScaleVector(ref DescPosHuida.Posicion, v3OrigenAHuida, m_Random.GetRandFloat(MAX_DISTANCIA_DE_HUIDA_CORRE_DESPAVORIDO_POR_VER_MUERTO, MIN_DISTANCIA_DE_HUIDA_CORRE_DESPAVORIDO_POR_VER_MUERTO));
+			GlobalMembers.AddVector(ref DescPosHuida.Posicion, DescPosHuida.Posicion, m_pBicho.GetPos());
 
 			DescPosHuida.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)m_pBicho.m_nEscenario).FindSector(DescPosHuida.Posicion);
 			if (DescPosHuida.pSector != null) {
