@@ -607,6 +607,7 @@ public class CComporPatrullera : CCompor {
     //| OnAbortaDisparo
     //+-----------------------------------------------------------------------------
     private void OnAbortaDisparo() {
+        m_EstadoDisparo = CComporPatrullera.TEstadoDisparo.ST_VOID;
         m_GestorEstados.ClearEstadoExtra(TEstadoExtra.STX_GIRATORRETA);
         m_pGestorGirosTorreta.Para();
     }
@@ -971,10 +972,12 @@ public class CComporPatrullera : CCompor {
     //+-----------------------------------------------------------------------------
     private void Run_Inactivo() {
         m_GestorEstados.Run();
-        // The dead hull keeps running only while the explosion animation plays. It is taken off
-        // the render, interaction and flash lists once the motor is no longer running.
-        if (m_pGestorImpactos.HayExplosion() && m_pGestorAnimVehiculo.EstaExplosionando()) {
-            m_pGestorAnimVehiculo.Run();
+        // The explosion animation runs while it plays; the dead hull is still checked after it
+        // ends. It is taken off the render, interaction and flash lists once the motor is no
+        // longer running.
+        if (m_pGestorImpactos.HayExplosion()) {
+            if (m_pGestorAnimVehiculo.EstaExplosionando())
+                m_pGestorAnimVehiculo.Run();
             if (m_bEnListas && (m_pBicho.GetMotor().GetEstado() != CMotor.TEstado.ST_EJECUTANDO)) {
                 Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)(CEstadoListas.FlagsListasBichos.FL_LISTA_VISI |
                                                                   CEstadoListas.FlagsListasBichos.FL_LISTA_SELE|
