@@ -1337,6 +1337,14 @@ public class CComporPuerta : CCompor
                 }
             }
         }
+        else
+        {
+            SetEstado(EST_ESPERA_PARA_ABRIR);
+            if (m_Historial.Cuenta() == 0 && m_uCantRef == 0)
+            {
+                Globals.g_pMundo.SacaBichoDeListas(m_pBicho, (uint)ELO_Listas.ELO_COMPROBAR_INTERESANTE, true);
+            }
+        }
     }
 
     private void run_gestiona_abrir_puerta()
