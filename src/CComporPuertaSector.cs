@@ -572,11 +572,11 @@ public class CComporPuertaSector : CCompor {
 	/********************************/
 	void registra_volcol_especiales() {
 		float volgrosor = GROSOR_VOLCOL;
-		float volanchosimple = m_fvolancho;
+		float volanchosimple = m_bdoble ? m_fvolancho * 0.5f : m_fvolancho;
 		float alturaVol = m_fvolalto;
 
-		// The collision box is 10 units thick (±5) and always uses the full door width, even for
-		// each leaf of a double door.
+		// The collision box is 10 units thick (±5) and uses the full door width, or half of it
+		// for each leaf of a double door.
 		m_pVolColEspSimple = new TVolColEspecial();
 		if ( m_pVolColEspSimple != null ) {
 			CVolColisionPoligonal pVolCol = new CVolColisionPoligonal();
