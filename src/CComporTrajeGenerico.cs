@@ -36,8 +36,8 @@ public class CComporTrajeGenerico : CCompor
 
 			m_szNombreZona = pMsb.FindKeyedStr("ZONAPRESO", "");
 
-			// When SEGASTA is false the wear counter is set to -1, but lines 48-49 always
-			// overwrite it, so this setting does not survive Init.
+			// When SEGASTA is false the wear counter is set to -1, and the wear setup below
+			// leaves it untouched in that case.
 			if (!pMsb.FindKeyedBool("SEGASTA", true))
 				m_Info.iNumRetales = -1;
 
@@ -47,7 +47,8 @@ public class CComporTrajeGenerico : CCompor
 			// Wear capacity scales with the stack size. For example, with a per-uniform maximum of
 			// 10 and NUMUNIDADES 3, iNumRetales starts at 30.
 			m_Info.iNumRetalesInicial = Globals.g_pParametrosGlobales.GetPorIndice_Int_MAXRETALESUNIFORME;
-			m_Info.iNumRetales = m_Info.iNumRetalesInicial * (int)m_Info.uNumUnidades;	
+			if (pMsb.FindKeyedBool("SEGASTA", true))
+				m_Info.iNumRetales = m_Info.iNumRetalesInicial * (int)m_Info.uNumUnidades;	
 		}
 
 		return iRes;
