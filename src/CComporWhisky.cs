@@ -1013,7 +1013,8 @@ public class CComporWhisky : CCompor
             }
             else
             {//No tiene bicho al que seguir.
-                PonEnEstado(TEstado.NO_PUEDO_LLEGAR);
+                if(m_uEstado != TEstado.NO_PUEDO_LLEGAR)
+                    PonEnEstado(TEstado.NO_PUEDO_LLEGAR);
             }
         }
         //-------------------------------------------------------------------//
