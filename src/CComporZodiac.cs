@@ -97,7 +97,8 @@ public class CComporZodiac : CCompor
                 m_fVelRapida = pMsbVel.FindKeyedFloat("RAPIDA", 0.0f);
                 m_fVelSuperRapida = pMsbVel.FindKeyedFloat("SUPER_RAPIDA", 0.0f);
                 m_angVelGiro = TAngulo.MakeAnguloGrados(pMsbVel.FindKeyedFloat("GIRO", 0.0f));
-                string sTipoGestor = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+                CMsb pMsbTipoGestor = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+                string sTipoGestor = (pMsbTipoGestor != null) ? pMsbTipoGestor.GetStr() : string.Empty;
 
                 if (sTipoGestor != string.Empty) {
                     if (Base.strcmp(sTipoGestor, "ENERGIA") == 0)
