@@ -613,7 +613,14 @@ public class CConductorAleman : CCompor
       private void PonEnSubEstado_AtendiendoExplosion_Encarando()
       {
          m_SubEstado = TSubEstado.SST_AEX_ENCARANDO;
-         m_pVigTorreta.EncaraAPos(m_SonExplAEX.DescPos.Posicion, true);    
+         if (m_pVigTorreta!=null)
+         {
+            m_pVigTorreta.EncaraAPos(m_SonExplAEX.DescPos.Posicion, true);    
+         }
+         else
+         {
+            PonEnSubEstado_AtendiendoExplosion_Esperando();
+         }
       }
 
       //--------------------------------------------------
