@@ -48,7 +48,8 @@ public class CControladorAnimacion3d
     public void LateInit()
     {
         //recreate if already destroyed
-        CreateDisplayObject(m_animObject.GetAbiEntry());
+        if (m_abiPrefab == null)
+            CreateDisplayObject(m_animObject.GetAbiEntry());
         // Forcing creation here builds the animator and plays any pending animation that was
         // queued before the model existed.
         GetDisplayObject(true);
@@ -336,6 +337,7 @@ public class CControladorAnimacion3d
             GameObject.Destroy(m_abiPrefab.gameObject);
             m_abiPrefab = null;
             m_animator = null;
+            m_lastState = null;
         }
     }
 
@@ -449,12 +451,12 @@ public class CControladorAnimacion3d
                         if(!string.IsNullOrEmpty(m_pendingAnimationName))
                         {
                             // A pending request runs once the animator exists; pending node flags
-                            // are applied only along with a pending animation.
+                            // are applied as well, with or without a pending animation.
                             Play(m_pendingAnimationName, -1, m_pendingAnimationReverseFlag, m_pendingAnimationFrame);
-
-                            if (m_pendingNodes0 != uint.MaxValue || m_pendingNodes1 != uint.MaxValue)
-                                m_abiPrefab.EnableNodes(m_pendingNodes0,m_pendingNodes1);
                         }
+
+                        if (m_pendingNodes0 != uint.MaxValue || m_pendingNodes1 != uint.MaxValue)
+                            m_abiPrefab.EnableNodes(m_pendingNodes0,m_pendingNodes1);
                     }
                     else
                     {
@@ -611,6 +613,8 @@ public class CControladorAnimacion3d
         // when missing.
         if (m_abiPrefab == null || m_abiPrefab.transform.childCount == 0)
         {
+            if (m_abiPrefab == null && m_animObject != null)
+                CreateDisplayObject(m_animObject.GetAbiEntry());
             this.GetDisplayObject(true);
         }
         return m_abiPrefab;
