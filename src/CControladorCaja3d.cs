@@ -144,8 +144,10 @@ public class CControladorCaja3d : ISavRWSerialise {
 
                    // The saved size is discarded on load, so the limit must be calculated again
                    // before the rectangle is used. Only its position survives.
-                   m_RectLimite.w = 0;
-                   m_RectLimite.h = 0;
+                   if (_pRW.IsReading()) {
+                       m_RectLimite.w = 0;
+                       m_RectLimite.h = 0;
+                   }
                }
 
 
