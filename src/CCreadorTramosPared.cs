@@ -889,9 +889,12 @@ public class CCreadorTramosPared
 			ObtieneSiguienteParedYTramo(ref ppParedBusqueda, ref piIndiceTramoBusqueda);
 			while (!flag && (piIndiceTramoBusqueda != iIndicePrimerTramo || pPrimeraParedConTramo != ppParedBusqueda))
 			{
-				ObtieneSiguienteParedYTramo(ref ppParedBusqueda, ref piIndiceTramoBusqueda);
 				tTramoPared = ppParedBusqueda.pConjuntoTramosPasables.GetpElem(piIndiceTramoBusqueda);
 				flag = tTramoPared.ExtremoInicial.EsIgualQue(_tVolEsq);
+				if (!flag)
+				{
+					ObtieneSiguienteParedYTramo(ref ppParedBusqueda, ref piIndiceTramoBusqueda);
+				}
 			}
 		}
 		if (!flag)
