@@ -735,7 +735,7 @@ public class CCtrlAnim
         if (iNumMateriales == 0)
           return;
         this.m_iNumTraduccionMateriales = iNumMateriales;
-        if (this.m_paiTraduccionMateriales == null)
+        if (this.m_paiTraduccionMateriales == null || this.m_paiTraduccionMateriales.Length != iNumMateriales)
           this.m_paiTraduccionMateriales = new uint[iNumMateriales];
         // Identity first, so materials without a pair map to themselves. For example, 3 materials
         // with one pair old 1 to new 2 gives {0, 2, 2}.
