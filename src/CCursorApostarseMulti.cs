@@ -36,8 +36,8 @@ public class CCursorApostarseMulti : CCursorLogicoMulti {
 
 	public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CLinkedListPtr<CBicho> pListaBichosManejables) {
 		if (pInfoPulsacion != null && pListaBichosManejables != null ) {
-			// A single order object is shared by the whole loop. Once one unit sets V_VIGILA_ZONA,
-			// the units after it that cannot take a post still get that verb.
+			// A fresh order object is built for each unit, so a unit that cannot take a post
+			// keeps the default verb instead of one set for an earlier unit.
 			TOrdenUsuario pNovaOrden = new TOrdenUsuario();
 			pNovaOrden.RellenaValoresPorDefecto();
 			if (pInfoPulsacion.pEvInput.Tipo == TEvInput.TTipo.RIGHTUNCLICK) {
@@ -46,6 +46,8 @@ public class CCursorApostarseMulti : CCursorLogicoMulti {
 				while (!m_CBicho_Iter.IsAtEnd) {            
 					// comprobamos que están mirando en el mismo escenario
 					CBicho pBicho = (CBicho)m_CBicho_Iter;
+					pNovaOrden = new TOrdenUsuario();
+					pNovaOrden.RellenaValoresPorDefecto();
 					if (pDescPosCursor.pSector != null && pBicho.m_nEscenario == pDescPosCursor.pSector.GetIndiceEscenario()) {
 						// si es un chusma, la orden es de vigilar
 						if (pBicho.GetTipoBicho() == TipoBicho.TPB_CHUSMA) {
