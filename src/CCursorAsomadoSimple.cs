@@ -44,8 +44,8 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
   {
     CursorGrafico.Val nCursorGrafico = CursorGrafico.Val.DEFECTO;
 
-    // The selected unit is assumed non-null here; pInfoAliado may be null and is only dereferenced
-    // when the cable test passes.
+    // The selected unit is assumed non-null here; pInfoAliado may be null, and a unit without it
+    // gets no cable cursor.
     TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
 
     // Order of priority: a ladder or hook under the cursor wins over the window cable, which wins
@@ -62,7 +62,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
           break;
       }
     }
-    else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pDescPosCursor)) && (pInfoAliado.FlagsGenerales2.IsSet(2u)))
+    else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pDescPosCursor)) && (pInfoAliado != null) && (pInfoAliado.FlagsGenerales2.IsSet(2u)))
     {
       nCursorGrafico = CursorGrafico.Val.PASAR_CABLE;
     }
