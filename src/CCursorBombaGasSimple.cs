@@ -83,7 +83,11 @@ public class CCursorBombaGasSimple : CCursorLogicoSimple
 
 		if(pDescPosCursor.pBichoBajoCursor!=null)
 		{
-			if(EsSensibleABicho(pDescPosCursor.pBichoBajoCursor,pBichoManejable) && PuedeLanzarGranada(pDescPosCursor,pBichoManejable))
+			if(pDescPosCursor.pBichoBajoCursor.GetTipoBicho()==TipoBicho.TPB_TRAMPACABLE && EsSensibleABicho(pDescPosCursor.pBichoBajoCursor,pBichoManejable))
+			{
+				nCursor=CursorGrafico.Val.BOMBATRAMPA;
+			}
+			else if(EsSensibleABicho(pDescPosCursor.pBichoBajoCursor,pBichoManejable) && PuedeLanzarGranada(pDescPosCursor,pBichoManejable))
 			{
 				nCursor=CursorGrafico.Val.GAS_POR_TRANSFER;
 			}
@@ -125,8 +129,8 @@ public class CCursorBombaGasSimple : CCursorLogicoSimple
 				}
 
 				// The order is chosen from the cursor shown, so a click does exactly what the
-				// cursor shows. BOMBATRAMPA is never returned by GetCursorGrafico here, so that
-				// case is not reached from this cursor.
+				// cursor shows. BOMBATRAMPA is returned by GetCursorGrafico for a cable trap that
+				// can take the grenade.
 				switch(GetCursorGrafico(pInfoPulsacion.pDescPosCursor,pBichoManejable))
 				{
 					case CursorGrafico.Val.GAS_POR_TRANSFER:
