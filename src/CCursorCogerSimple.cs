@@ -188,9 +188,8 @@ public class CCursorCogerSimple : CCursorLogicoSimple
                     else
                     {
                         // Carrying a German: an item flagged for him gets the V_TIRA_MUERTO order
-                        // whether he is alive or dead. The cursor only turns active for this when
-                        // he is dead.
-                        if( (pPos.pBichoBajoCursor != null) && (pPos.pBichoBajoCursor.GetFlagsUsable().IsSet( DEFtipos.FL_CCOGIBLE_ESTO_LO_COGE_EL_ALEMAN_TRASPORTADO )) )
+                        // only when he is dead, matching when the cursor turns active for this.
+                        if( (pPos.pBichoBajoCursor != null) && (pPos.pBichoBajoCursor.GetFlagsUsable().IsSet( DEFtipos.FL_CCOGIBLE_ESTO_LO_COGE_EL_ALEMAN_TRASPORTADO )) && (pBichoSeleccionado.GetInfoAliado().pAlemanAlQueTransporto.EstaMuerto()) )
                         {
                             nFlagsAux |= FL_BICHO_SENSIBLE_DEBAJO;
                             pOrden.u.pBicho = pPos.pBichoBajoCursor;
