@@ -104,9 +104,8 @@ public class CCursorDetectorSimple : CCursorLogicoSimple
 			case TEvInput.TTipo.LEFTCLICK:
 				// Desactivar la bomba
 				OrdenUsuario.u.pBicho = pInfoPulsacion.pDescPosCursor.pBichoBajoCursor;
-				// Any bicho under the pointer gets a defuse order, even one EsSensibleABicho
-				// rejects; the check decides only the cursor graphic.
-				if (OrdenUsuario.u.pBicho != null)
+				// Only a bicho that EsSensibleABicho accepts gets a defuse order.
+				if (OrdenUsuario.u.pBicho != null && EsSensibleABicho(OrdenUsuario.u.pBicho, pBichoManejable))
 				{
 					OrdenUsuario.m_Verbo = TOrdenUsuario.Verbo.Val.V_DESACTIVA_EXPLOSIVO;
 				}
