@@ -8,8 +8,8 @@ public class CCursorEscalarMulti : CCursorLogicoMulti
 	// Vars temporales para evitar allocs. Usado exclusivamente en EvVisor_ClickEnMundo().
 	CLinkedListPtrIterator<CBicho> m_CBicho_Iter_EvVisor_ClickEnMundo = new CLinkedListPtrIterator<CBicho>();
 	/// <summary>
-	/// Second iterator for BuscaBichoAscensorConTioDentro, which runs inside the click loop;
-	/// sharing the click iterator would reset it mid-walk.
+	/// Second iterator for BuscaBichoAscensorConTioDentro, kept apart from the click loop's
+	/// iterator.
 	/// </summary>
 	CLinkedListPtrIterator<CBicho> m_CBicho_Iter = new CLinkedListPtrIterator<CBicho>();
 
@@ -142,7 +142,7 @@ public class CCursorEscalarMulti : CCursorLogicoMulti
                                 bool bSoloSubir = false;
 
                                 // Miramos si el pare del bicho es un ascensor.
-                                CBicho pBichoHabitaculo = BuscaBichoAscensorConTioDentro(pListaBichosManejables);
+                                CBicho pBichoHabitaculo = pBichoManejable.GetBichoHabitaculoEnElQueEsta();
                                 if (pBichoHabitaculo != null) {
                                     if (pBichoHabitaculo.GetTipoBicho() == TipoBicho.TPB_ASCENSOR ||
                                         pBichoHabitaculo.GetTipoBicho() == TipoBicho.TPB_ASCENSOR_INTERESCENARIOS) {
