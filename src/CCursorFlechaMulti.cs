@@ -155,6 +155,7 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 				// Solo si están en estado de recibir ordenes seleccionarlos !
 				if (Misc.AliadoPuedeRecibirOrdenesEstandoEnMultiseleccion(pBicho) && (IdAliado.GetIdAliadoPorToken(pBicho.GetToken()) != IdAliado.Val.ID_WHISKY || bDuenoWhiskyEnSeleccion))
 				{
+					pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					// Si esta apostado, en on clic derecho se le activa
 					if (pBicho.GetFlags().IsSet(CBicho.TFlags.FL_APOSTADO))
 					{
