@@ -178,8 +178,8 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 						bool soyAnfibioConCapacidadParaNadaryClickEnAguaProfunda = false;
 
 						// The swim test runs before the null check on pDescPosCursor further down,
-						// so a null cursor description reaches this line.
-						if (pDescPosCursor.pSector != null)
+						// so it checks the cursor description itself.
+						if (pDescPosCursor != null && pDescPosCursor.pSector != null)
 						{
 							if (pDescPosCursor.pSector.EsTerrenoAguaProfunda() || pDescPosCursor.pSector.EsTerrenoSubmarino())
 							{
