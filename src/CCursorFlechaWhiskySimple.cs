@@ -173,7 +173,7 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
                             // skips the walk check below.
                             if (pDescPosCursor.pSector.EsTerrenoAguaProfunda() || pDescPosCursor.pSector.EsTerrenoSubmarino())
                             {
-                                if (GlobalMembers.Dist2Vector(pDescPosCursor.PosMundo, infoAliado.pDuenoWhisky.GetPos()) <= 90000f && infoAliado != null && infoAliado.FlagsPuedo.IsSet(4U))
+                                if (Misc.WhiskyDentroRangoControl(pBichoSeleccionado) && GlobalMembers.Dist2Vector(pDescPosCursor.PosMundo, infoAliado.pDuenoWhisky.GetPos()) <= 90000f && infoAliado != null && infoAliado.FlagsPuedo.IsSet(4U))
                                 {
                                     tordenUsuario.u.Pos.Posicion = pDescPosCursor.PosMundo;
                                     tordenUsuario.u.Pos.pSector = pDescPosCursor.pSector;
