@@ -113,6 +113,7 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
                 num = math.abs(pDescPosCursor.fZChoquePared - pDescPosCursor.pPared.GetZInicial());
             }
             TEvInput.TTipo tipo = pInfoPulsacion.pEvInput.Tipo;
+            bool flag = pBichoSeleccionado.GetInfoAliado() != null && pBichoSeleccionado.GetInfoAliado().FlagsGenerales2.IsSet(2048U);
             if (tipo != TEvInput.TTipo.RIGHTUNCLICK)
             {
                 if (tipo == TEvInput.TTipo.LEFTCLICK || tipo == TEvInput.TTipo.LEFTDOUBLECLICK)
@@ -121,7 +122,7 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
                     {
                         tordenUsuario.m_Modo = TOrdenUsuario.Modo.Val.CORRE;
                     }
-                    if (pDescPosCursor.pBichoBajoCursor != null && this.EsSensibleABicho(pDescPosCursor.pBichoBajoCursor, pBichoSeleccionado))
+                    if (pDescPosCursor.pBichoBajoCursor != null && this.EsSensibleABicho(pDescPosCursor.pBichoBajoCursor, pBichoSeleccionado) && !flag)
                     {
                         tordenUsuario.u.pBicho = pDescPosCursor.pBichoBajoCursor;
                         if (this.PuedeColgarGarfioEnVentana(pDescPosCursor.pBichoBajoCursor))
@@ -133,7 +134,7 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
                             tordenUsuario.m_Verbo = TOrdenUsuario.Verbo.Val.V_DESCUELGA_GARFIO_DE_VENTANA;
                         }
                     }
-                    else if (pDescPosCursor.pPared != null && pDescPosCursor.pPared.PuedeColgarGancho(pDescPosCursor.PosMundo, true) && num > 50f)
+                    else if (pDescPosCursor.pPared != null && pDescPosCursor.pPared.PuedeColgarGancho(pDescPosCursor.PosMundo, true) && num > 50f && !flag)
                     {
                         tordenUsuario.m_Verbo = TOrdenUsuario.Verbo.Val.V_CUELGA_GARFIO_DE_PARED;
                         if (tordenUsuario.u.InfoPared.Pos == null)
