@@ -47,9 +47,9 @@ public class CCursorMirillaSimple : CCursorLogicoSimple {
 	public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoManejable) {
 		CursorGrafico.Val	Cursor;
 		Cursor = CursorGrafico.Val.NMIRILLA;
-		// Aiming through a window wins over every shot check. This call runs before the null test
-		// on pDescPosCursor below, so that test never protects it.
-		if(Misc.CompruebaPuedeApuntarMirillaPorVentana(pDescPosCursor.pBichoBajoCursor, pBichoManejable, false))
+		// Aiming through a window wins over every shot check. It is only tried when a position
+		// description is given.
+		if((pDescPosCursor != null) && Misc.CompruebaPuedeApuntarMirillaPorVentana(pDescPosCursor.pBichoBajoCursor, pBichoManejable, false))
 		{
 			Cursor = CursorGrafico.Val.APUNVEN;
 		}
