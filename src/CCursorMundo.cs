@@ -54,12 +54,16 @@ public class CCursorMundo
             m_pResourceLibraryCursores = null;
         }
 
-        // A missing scenario or manager still counts as success, leaving m_pVisualDinamico and the
-        // sprite null; SetPos and Run then use the sprite without a check.
+        // A missing scenario or manager counts as failure, since SetPos and Run use the sprite
+        // without a check.
         if (iRes == 0)
         {
             CDescEscenario pDescEscenario = Globals.g_pMundo.GetDescEscenario(m_iNumEscenarioActual);
-            if ((pDescEscenario != null) && (pDescEscenario.GetEmv() != null))
+            if ((pDescEscenario == null) || (pDescEscenario.GetEmv() == null))
+            {
+                iRes = 1;
+            }
+            else
             {
                 m_pVisualDinamico = pDescEscenario.GetEmv().CrearVisualDinamico(ETipoVisualDinamico.TVD_PREFERENTE);
                 m_pVisualDinamico.SetNumVisualesGraficos(1);
