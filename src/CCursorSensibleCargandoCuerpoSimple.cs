@@ -398,14 +398,14 @@ public class CCursorSensibleCargandoCuerpoSimple : CCursorLogicoSimple
                 verbo = TOrdenUsuario.Verbo.Val.V_TIRA_MUERTO;
                 break;
             case TipoBicho.TPB_PUERTA:
-                // The door info is cast without a null check.
+                // Outside the invulnerable modes, a door without door info gets no verb.
                 TInfoPuerta pInfoPuerta = (TInfoPuerta)pBichoBajoCursor.GetInfoEspecial();
                 // Invulnerability modes let any door be crossed regardless of its lock state.
                 if (Globals.g_pJuego.IsInvulnerable() || Globals.g_pJuego.IsInvulnerableProtas())
                 {
                     verbo = TOrdenUsuario.Verbo.Val.V_USA_TRANSFER;
                 }
-                else if (!pInfoPuerta.EstaSellada() && !pInfoPuerta.EstaCerradaConLLave() && !pInfoPuerta.EstaCandada())
+                else if (pInfoPuerta != null && !pInfoPuerta.EstaSellada() && !pInfoPuerta.EstaCerradaConLLave() && !pInfoPuerta.EstaCandada())
                 {
                     if (!pInfoPuerta.EstaBloqueado())
                         verbo = TOrdenUsuario.Verbo.Val.V_USA_TRANSFER;
