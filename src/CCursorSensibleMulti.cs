@@ -733,7 +733,7 @@ public class CCursorSensibleMulti : CCursorLogicoMulti
                     {
                         // A value of -10000 marks a slot already taken by a closer unit, so each
                         // offset is handed out only once per call.
-                        if (pPosRel[iIndicePosAliado + j][0] == -10000 || pPosRel[iIndicePosAliado + j][1] == -10000)
+                        if (iIndicePosAliado + j >= pPosRel.Length || pPosRel[iIndicePosAliado + j][0] == -10000 || pPosRel[iIndicePosAliado + j][1] == -10000)
                             continue;
 
                         TVector3 pPosFinRel2 = new TVector3(pPosRel[iIndicePosAliado + j][0], pPosRel[iIndicePosAliado + j][1], 0);
@@ -1449,15 +1449,14 @@ public class CCursorSensibleMulti : CCursorLogicoMulti
             m_CBicho_Iter.Set(pListaBichosSel);
 
             // Second pass over the full selection to fill the remaining seats; it sends orders
-            // only to units with the high drive bit, so units already ordered in the first pass
-            // can be sent the order again.
+            // only to units left out of the driver list, so no unit is ordered twice.
             while (!m_CBicho_Iter.IsAtEnd && !bSalirWhile)
             {
                 CBicho pBichoAuxLista = m_CBicho_Iter;
 
                 if (iNumActual < iNumMontar)
                 {
-                    if (pBichoAuxLista.GetFlagsPuedeConducir().IsSet(2147483648u))
+                    if (!(pBichoAuxLista.GetFlagsPuedeConducir().IsSet(2147483648u) && pBichoAuxLista.GetFlagsPuedeConducir().IsSet(pVehiculo.GetFlagsConducible().GetVal())))
                     {
                         Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazMultiple().MandaOrdenABichoSeleccionado(Orden, pBichoAuxLista);
                         iNumActual++;
