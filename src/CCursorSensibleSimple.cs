@@ -491,7 +491,7 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
                 }
                 else
                 {
-                  result = CursorGrafico.Val.NESCONDERSE;
+                  result = CursorGrafico.Val.ESCONDERSE;
                 }
               }
               else
