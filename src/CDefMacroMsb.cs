@@ -183,9 +183,9 @@ public class CDefMacroMsb : IDisposable
 				InsertaParametroMacro( pszTipoParámetro, pszValorPorDefecto );
 			}
 		}
-		while ( !bFinLeido );
+		while ( !bFinLeido && aParser.PeekByte( 0 ) != 0 );
 
-		return 0;
+		return bFinLeido ? 0 : 1;
 	}
 
 	/// <summary>
@@ -313,6 +313,7 @@ public class CDefMacroMsb : IDisposable
 		if ( pItemParam != null ) {
 			ByteBuffer pBuff;
 			pBuff =  pItemParam.pacValor . GetCadena();
+			m_stringBuilder.Clear();
 			for ( int i = 0; i < pBuff.GetSize(); ++i ) {
 				// The passed value ends at its first 0 byte.
 				char c = ( char )pBuff.FetchU8( i );
