@@ -420,7 +420,7 @@ public class CDetectorColisiones {
                     if (pOtroBicho.GetMotor() != null) {
                         // The other bicho is told about a pedestrian collision or a non-pedestrian
                         // collision depending on the motor type of the dummy's bicho.
-                        if (pBichoDummy.GetMotor().GetTipoMotor() == (uint)TTipoMotor.TMOTOR_PEATON) {
+                        if (pBichoDummy.GetMotor() != null && pBichoDummy.GetMotor().GetTipoMotor() == (uint)TTipoMotor.TMOTOR_PEATON) {
                             pOtroBicho.GetMotor().RecibeColisionPeatones(pBichoDummy);
                         }
                         else {
@@ -635,14 +635,14 @@ public class CDetectorColisiones {
                         if (vAux.x < fMinX) {
                             fMinX = vAux.x;
                         }
-                        else if (vAux.x > fMaxX) {
+                        if (vAux.x > fMaxX) {
                             fMaxX = vAux.x;
                         }
 
                         if (vAux.y < fMinY) {
                             fMinY = vAux.y;
                         }
-                        else if (vAux.y > fMaxY) {
+                        if (vAux.y > fMaxY) {
                             fMaxY = vAux.y;
                         }
                     }
@@ -662,14 +662,14 @@ public class CDetectorColisiones {
                         if (vAux.x < fMinX) {
                             fMinX = vAux.x;
                         }
-                        else if (vAux.x > fMaxX) {
+                        if (vAux.x > fMaxX) {
                             fMaxX = vAux.x;
                         }
 
                         if (vAux.y < fMinY) {
                             fMinY = vAux.y;
                         }
-                        else if (vAux.y > fMaxY) {
+                        if (vAux.y > fMaxY) {
                             fMaxY = vAux.y;
                         }
                     }
