@@ -74,7 +74,7 @@ public class CDetectorExpl : ISavRWSerialise
         }
 
         // Intensidad de detección
-        string szIntensidadDeteccion = _pData.FindKey("INTENSIDAD_DETECCION").GetStr();
+        string szIntensidadDeteccion = _pData.FindKeyedStr("INTENSIDAD_DETECCION", "");
         // An unrecognised or missing intensity keeps the threshold at 0, so the weakest explosion
         // already suffices.
         if (Base.strcmp(szIntensidadDeteccion, "EXPLOSION_MENOR") == 0)
