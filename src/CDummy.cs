@@ -307,13 +307,13 @@ public class CDummy
         CVolColisionCilindro cVolColisionCilindro = (CVolColisionCilindro)GetVolColision();
         float volCilindricoRadio = cVolColisionCilindro.GetRadio();
         float num = cVolColisionCilindro.GetAltura();
-        // Transfer to the new scenario only when both old and new sectors exist and their scenario
-        // indices differ.
-        if (pSectorOld != null && GetSector() != null)
+        // Transfer to the new scenario when the new sector exists and there was no old sector or
+        // their scenario indices differ.
+        if (GetSector() != null)
         {
-            int indiceEscenario = pSectorOld.GetIndiceEscenario();
+            int indiceEscenario = (pSectorOld != null) ? pSectorOld.GetIndiceEscenario() : (-1);
             int escenario = GetEscenario();
-            if (escenario != indiceEscenario)
+            if (pSectorOld == null || escenario != indiceEscenario)
             {
                 if (m_pAnimador != null)
                 {
