@@ -273,8 +273,10 @@ public partial class CEntePatrulla : CEnte {
                 CambiaAEstado(TEstado.ST_Reagrupando);
                 return;
             }
+        } else {
+            return;
         }
-        // This runs even after GestionoEvento has handled an event in this tick. If no guard can
+        // This runs only when GestionoEvento has not handled an event in this tick. If no guard can
         // see the distracting creature any more, it is told it is no longer seen and the group
         // regroups.
         if (!AlgunPatrulleroVeABicho(m_pBichoQueMeDistrae)) {
