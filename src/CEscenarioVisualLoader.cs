@@ -117,15 +117,14 @@ public class CEscenarioVisualLoader
 
         // Abrir el fichero
         m_pEscenarioFile=Globals.g_pSistemaFicheros.Open(pszFileName, CSistemaFicheros.TTipoOpen.READ, true);
-        // If the open fails, Ok is set to 1 but the next line still reads the version from a null
-        // file.
+        // If the open fails, Ok is set to 1 and the version is not read.
         if(m_pEscenarioFile==null)
         {
             Ok=1;
         }
 
         // Leemos la versión del fichero
-        uint uVersion=m_pEscenarioFile.ReadUint();
+        uint uVersion=(Ok==0)?m_pEscenarioFile.ReadUint():0;
 
         TVersionEscenarioVisualLoader pVersionInfo=null;
 			
