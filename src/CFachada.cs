@@ -1387,6 +1387,7 @@ public class CFachada : ISavRWSerialise
                 for (r = 0; r < numrects; r += 1)
                 {
                     pidrectapi = -1;
+                    cListaTemp = new CLinkedListPtr<CBicho>();
                     cMsbRect = cMsbRects.GetByIndex((int)r);
                     cMsbRect.FindKeyedVector3("SUPERIOR_IZQUIERDA", ref lup, TVector3.Zero);
                     cMsbRect.FindKeyedVector3("INFERIOR_DERECHA", ref rdown, TVector3.Zero);
