@@ -203,7 +203,9 @@ public class CASUsarRadio : CAcScript
     }
     void Run_Frenando()
     {
-        if (m_pAliadoScript.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+        CGestorMovimiento.TEstadoEjec uEstado = m_pAliadoScript.GetEstadoMovimiento();
+        if (uEstado == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO ||
+            uEstado == CGestorMovimiento.TEstadoEjec.STE_FALLADO)
         {
             IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
         }
