@@ -112,6 +112,10 @@ public class TOrden
     {
         return fVel;
     }
+    public int GetValor()
+    {
+        return iValor;
+    }
     public uint GetTiempoDec()
     {
         // Returns the value before the decrement, so a caller polling until it gets 0 makes
