@@ -41,7 +41,7 @@ public partial class CEntePatrulla : CEnte
 				break;
 
 			case TOrden.TTipoOrden.ENTRA_EN_CARCEL:
-				pDetenido.RecibeMensaje((int)TMensaje.MSG_PATRULLA_ENTRA_EN_CARCEL, Orden.pBicho);
+				pDetenido.RecibeMensaje((int)TMensaje.MSG_PATRULLA_ENTRA_EN_CARCEL, Orden.GetValor());
 				break;
 
 			case TOrden.TTipoOrden.VE_A_TARGET:
