@@ -663,7 +663,11 @@ public class CAUDispararArma : CAcUsuario
 			else if (m_pDummyADisparar != null)
 				GestionaOrdenDispararPistolaADummy(m_pDummyADisparar);
 			else if (m_PosADisparar.pSector != null)
-				GestionaOrdenDispararPistolaAPosicion(m_PosADisparar);
+			{
+				TDescriptorPosicion PosPendiente = new TDescriptorPosicion();
+				PosPendiente.CopyFrom(m_PosADisparar);
+				GestionaOrdenDispararPistolaAPosicion(PosPendiente);
+			}
             else
                 m_uEstado = TEstado.QUIETO_APUNTANDO;
         }
