@@ -650,7 +650,9 @@ public class CAUDispararArpon : CAcUsuario
 				}
 				else if (m_PosADisparar.pSector != null)
 				{
-					GestionaOrdenDispararArponAPosicion(m_PosADisparar);
+					TDescriptorPosicion PosPendiente = new TDescriptorPosicion();
+					PosPendiente.CopyFrom(m_PosADisparar);
+					GestionaOrdenDispararArponAPosicion(PosPendiente);
 				}
 				else
 				{
