@@ -507,8 +507,11 @@ public class CAUDispararTirachinas : CAcUsuario
           GestionaOrdenDispararABicho(m_pBichoADisparar);
         else if(m_pDummyADisparar!=null)
           GestionaOrdenDispararADummy(m_pDummyADisparar);
-        else if(m_PosADisparar.pSector!=null)
-          GestionaOrdenDispararAPosicion(m_PosADisparar);
+        else if(m_PosADisparar.pSector!=null) {
+          TDescriptorPosicion PosPendiente=new TDescriptorPosicion();
+          PosPendiente.CopyFrom(m_PosADisparar);
+          GestionaOrdenDispararAPosicion(PosPendiente);
+        }
         else
           m_uEstado = TEstado.QUIETO_APUNTANDO;
       }
