@@ -39,6 +39,19 @@ public class InventoryTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
+	// The binoculars put away (right click) and taken out again (F, a click on the soldier) while
+	// the panel still fades out: the panel fades in again and stays shown.
+	[Fact]
+	public void TheCommandoTakesOutHisBinocularsAgainWhileThePanelFadesOut()
+	{
+		string log = HostRun.Run(1300, "330 click FEManager/MainMenu/NewGame\n1010 key Alpha1\n1040 key F\n1060 mouse 1189 545\n"
+			+ "1070 mouse 1189 545 left\n1210 mouse 1189 545 right\n1216 key F\n1217 mouse 1189 545\n1218 mouse 1189 545 left\n"
+			+ "1300 show HUD(Clone)/Binoculars/Display\n");
+		Assert.Contains("[SHOW] HUD(Clone)/Binoculars/Display shown", log);
+		Assert.DoesNotContain("[SHOW] HUD(Clone)/Binoculars/Display hidden", log);
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	// With the mouse: the commando shot by the soldier, a right click on his portrait opens his
 	// inventory; the can (first cell) is moved twice, row 2 column 3 then row 3 column 0 (the second
 	// move only once the game has placed it after the first), then the use button and a click on it
