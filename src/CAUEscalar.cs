@@ -233,9 +233,6 @@ public class CAUEscalar : CAcUsuario
 
 	private void Run_YendoAEscalar()
 	{
-		// base.Run already ran in Run this tick, so in this state it runs twice per tick.
-		base.Run();
-		
 		CGestorMovimiento.TEstadoEjec uEstado = m_pComporUsuario.GetEstadoMovimiento();
 		if (m_pParedAEscalar != null)
 		{
