@@ -265,7 +265,7 @@ public class CAUNarcotizar : CAcUsuario
             case CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO:
                 // The pill is applied at the sequence's time mark, not at the end, so the effect
                 // lines up with the hand motion.
-                if (m_pComporUsuario.CompruebaSecuenciaTieneMarcaDeTiempo(343) && m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo(343))
+                if (!m_bNarcotizado && m_pComporUsuario.CompruebaSecuenciaTieneMarcaDeTiempo(343) && m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo(343))
                 {
                     if (PuedoNarcotizar())
                     {
