@@ -222,10 +222,12 @@ public class CAUUsarMuneco : CAcUsuario
             {
                 case CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO:
                     {
-                        if (m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo(GetNumSec()))
+                        if (!m_bSoltado && m_pComporUsuario.CompruebaSecuenciaEstaEnMarcaDeTiempo(GetNumSec()))
                         {
-                            Suelta();
-                            m_bSoltado = true;
+                            if (Suelta())
+                            {
+                                m_bSoltado = true;
+                            }
                         }
                     }
                     break;
@@ -291,7 +293,7 @@ public class CAUUsarMuneco : CAcUsuario
 
         // The drop spot is checked again at release time, using the current facing. If it is no
         // longer valid, Suelta returns false and the doll stays in the inventory, though the
-        // callers still set m_bSoltado.
+        // drop at the sequence's end still sets m_bSoltado.
         if (SoltadorObjetos.PosicionSoltarBichoValida(m_pBicho, m_pMuneco, m_DescPosSoltar.Posicion, m_DescPosSoltar.pSector, m_pBicho.GetAngulo(), TiposSuelta.SUELTA_EN_CAMINABLE, null, true))
         {
             m_pComporUsuario.ActivaIniciativaPropia(true);
