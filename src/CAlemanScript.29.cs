@@ -541,7 +541,7 @@ public partial class CAlemanScript : CCompor
 		if (pMapa.TraceLineMove(m_pBicho.GetPos(), pDescPos.Posicion, m_pBicho.GetSector(), 10.0f, 10.0f, ref pDestTo, ref pDescPos.Posicion) == false)
 		{
 			TVector3 VectorDesacercamiento = new TVector3();
-			GlobalMembers.SubVector(ref VectorDesacercamiento, m_pBicho.GetPos(), pDescPos.Posicion);
+			GlobalMembers.SubVector(ref VectorDesacercamiento, pDescPos.Posicion, m_pBicho.GetPos());
 			GlobalMembers.NormalizeVector(ref VectorDesacercamiento);
 			GlobalMembers.ScaleVector(ref VectorDesacercamiento, VectorDesacercamiento, 1.0f);
 			GlobalMembers.SubVector(ref pDescPos.Posicion, pDescPos.Posicion, VectorDesacercamiento);
