@@ -184,7 +184,7 @@ public partial class Misc
 		// does not sit on the obstacle. pSectorRes is still taken from the trace.
 		if (!mapa.TraceLineMove(DescPos.Posicion, tdescriptorPosicion.Posicion, DescPos.pSector, 10f, 10f, ref pSectorRes, ref tdescriptorPosicion.Posicion))
 		{
-			GlobalMembers.SubVector(ref vect, DescPos.Posicion, tdescriptorPosicion.Posicion);
+			GlobalMembers.SubVector(ref vect, tdescriptorPosicion.Posicion, DescPos.Posicion);
 			GlobalMembers.NormalizeVector(ref vect);
 			GlobalMembers.ScaleVector(ref vect, vect, 1f);
 			GlobalMembers.SubVector(ref tdescriptorPosicion.Posicion, tdescriptorPosicion.Posicion, vect);
