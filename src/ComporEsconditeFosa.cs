@@ -230,6 +230,13 @@ public class CComporEsconditeFosa : CCompor {
 				calc_pos_salida(pParam.tAngDeseado, tDescPosSalida, ref tAngSalida);
 				// The height is set here because this calc_pos_salida does not fill it in.
 				if (tDescPosSalida.pSector!=null) tDescPosSalida.Posicion.z = tDescPosSalida.pSector.GetAltura(tDescPosSalida.Posicion);
+				else
+				{
+					// With no valid direction around the pit, the character leaves where it stands.
+					tDescPosSalida.Posicion = pParam.pBichoASacar.GetPos();
+					tDescPosSalida.pSector = pParam.pBichoASacar.GetSector();
+					tAngSalida.SetResta(pParam.pBichoASacar.GetAngulo(), TAngulo.c_180_Ang);
+				}
 				SacaBichoDeEscondite(pParam.pBichoASacar, tDescPosSalida, tAngSalida);
 			}			
 			break;
@@ -294,8 +301,8 @@ public class CComporEsconditeFosa : CCompor {
 
 	#region Funciones privados
 	/// <summary>
-	/// Alternating 10-degree sweep around the desired angle. It loops until a valid sector is
-	/// found.
+	/// Alternating 10-degree sweep around the desired angle, until a valid sector is found or the
+	/// whole turn is swept, leaving the sector null if none exists.
 	/// </summary>
 	private void calc_pos_salida(TAngulo _tAngDeseado, TDescriptorPosicion _tDescPosSalida, ref TAngulo _tAngSalida)
 	{
@@ -306,8 +313,11 @@ public class CComporEsconditeFosa : CCompor {
 			TAngulo tAngGiro = _tAngDeseado;
 			TAngulo tDiferencial_giro = TAngulo.MakeAnguloGrados(10.0f);
 			TAngulo tAngSuma = new TAngulo();
+			int ipasos = 0;
 			_tDescPosSalida.pSector = null;
-			while (_tDescPosSalida.pSector == null)
+			// Los pasos alternados repiten dos ángulos, así que hacen falta 38 intentos para
+			// cubrir la vuelta completa de 10 en 10 grados.
+			while (_tDescPosSalida.pSector == null && ipasos < 38)
 			{
 				CVolColision.CalcPuntoSalidaVolColision(m_pBicho.GetVolColision(), tAngGiro, ref vPosSalida, ref tAngSuma, 0.1f);
 				GlobalMembers.AddVector(ref vPosSalida, vPosSalida, m_pBicho.GetPos());
@@ -328,6 +338,7 @@ public class CComporEsconditeFosa : CCompor {
 	
 					tDiferencial_giro.SetResta(TAngulo.c_ZeroAng, tDiferencial_giro);
 					bsentido = !bsentido;
+					ipasos++;
 				}
 			}
 		}
