@@ -1880,9 +1880,12 @@ namespace Game.Scripts.Entities.Component.Vehicle
 				}
 
 				//..Si explosion...
-				if (m_pGestorImpactos.HayExplosion() && m_pGestorAnimTanque.EstaExplosionando())
+				if (m_pGestorImpactos.HayExplosion())
 				{
-					m_pGestorAnimTanque.Run();
+					if (m_pGestorAnimTanque.EstaExplosionando())
+					{
+						m_pGestorAnimTanque.Run();
+					}
 
 					//..Al finalizar la explosion sacar de listas
 					if (m_bEnListas && m_pBicho.GetMotor().GetEstado() != CMotor.TEstado.ST_EJECUTANDO && ParticulasAcabadas())
