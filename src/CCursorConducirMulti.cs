@@ -127,6 +127,7 @@ public class CCursorConducirMulti : CCursorLogicoMulti
             while( m_CBicho_Iter.IsAtEnd == false )
             {
                 CBicho pBicho = ((CBicho)m_CBicho_Iter);
+                bOrdenValida = false;
                 switch( pInfoPulsacion.pEvInput.Tipo )
                 {
                     case TEvInput.TTipo.LEFTCLICK:
@@ -138,7 +139,7 @@ public class CCursorConducirMulti : CCursorLogicoMulti
                         if( (pInfoPulsacion.pDescPosCursor != null) && (pInfoPulsacion.pDescPosCursor.pSector != null) )
                         {
 	                        // On foot he walks; in a vehicle he drives. Inside a cabin that is not
-	                        // a vehicle he gets no new verb.
+	                        // a vehicle he gets no order.
 	                        if( pBicho.GetBichoHabitaculoEnElQueEsta() == null )
 	                        {
 	                            pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_VETE_A_PUNTO;
