@@ -432,9 +432,6 @@ public class CASUsarEscala : CAcScript
 
     void Run_YendoAEscala()
     {
-        // base.Run already ran in Run, so in this state it runs twice per frame.
-        base.Run();
-
         // Si no es accesible la escala debemos de desactivarnos.
         if (PuedoLlegarAEscala() == true)
         {
