@@ -38,7 +38,8 @@ public class CComporBarcaza : CCompor
                 m_fVelRapida = pTMsb.FindKeyedFloat("RAPIDA");
                 m_fVelSuperRapida = pTMsb.FindKeyedFloat("SUPER_RAPIDA");
 
-                string sRecepcionImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+                CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+                string sRecepcionImpacto = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
                 if (sRecepcionImpacto.Length != 0)
                 {
                     if (Base.strcmp(sRecepcionImpacto, "ENERGIA") == 0)
