@@ -99,9 +99,8 @@ public class CComporCaballo : CCompor
                 m_fVelNormal      = pMsbVelocidades.FindKeyedFloat("NORMAL", 0.0f);
                 m_angVelGiro      = TAngulo.MakeAnguloGrados(pMsbVelocidades.FindKeyedFloat("GIRO", 0.0f));
 
-                // FindKey's result is used without a null check, so the config must always carry
-                // TIPO_RECEPCION_IMPACTO.
-                String sGestor = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+                CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+                String sGestor = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
                 
                 // An empty or unknown handler name leaves m_pGestorImpactos null, which makes Init
                 // fail.
