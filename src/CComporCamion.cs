@@ -42,7 +42,8 @@ public class CComporCamion : CCompor
 				this.m_angVelGiro = TAngulo.MakeAnguloGrados(cmsb.FindKeyedFloat("GIRO", 0f));
 				// TIPO_RECEPCION_IMPACTO and RECEPTOR_IMPACTOS are read from the top-level block,
 				// not from VEL.
-				string str = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+				CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+				string str = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
 				if (str.Length > 0)
 				{
 					if (Base.strcmp(str, "ENERGIA") == 0)
