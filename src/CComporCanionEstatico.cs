@@ -74,7 +74,8 @@ public class CComporCanionEstatico
             {
                 _iTodoEnOrden = 1;
                 string _sTipoGestor;
-                _sTipoGestor = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+                CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+                _sTipoGestor = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
                 if (_sTipoGestor.Length != 0)
                 {
                     if (0 == Base.strcmp(_sTipoGestor, "ENERGIA"))
