@@ -79,7 +79,8 @@ public class CComporElefante : CCompor
                 m_angVelGiro = TAngulo.MakeAnguloGrados(pVel.FindKeyedFloat("GIRO", 0.0f));
 
                 // impactos
-                string pValuePack = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+                CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+                string pValuePack = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
                 if (pValuePack.Length != 0)
                 {
                     if (Base.strcmp(pValuePack, "ENERGIA") == 0)
