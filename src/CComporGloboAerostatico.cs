@@ -37,7 +37,8 @@ public class CComporGloboAerostatico : CCompor
                     this.m_angVelGiro = TAngulo.MakeAnguloGrados(cmsb.FindKeyedFloat("GIRO", 0f));
                     // Only the two named impact types produce a manager. Any other value leaves it
                     // null and makes Init fail.
-                    string str = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+                    CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+                    string str = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
                     if (str.Length != 0)
                     {
                         if (Base.strcmp(str, "ENERGIA") == 0)
