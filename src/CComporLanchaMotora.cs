@@ -94,7 +94,8 @@ public class CComporLanchaMotora : CCompor
 
                 // The impact reception type must be either ENERGIA or EXACTO. Any other value, or
                 // an empty one, leaves no impact manager and makes Init fail.
-                pszAux = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+                CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+                pszAux = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
                 if (pszAux.Length != 0)
                 {
                     if (Base.strcmp(pszAux, "ENERGIA") == 0)
