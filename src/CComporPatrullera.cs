@@ -113,9 +113,10 @@ public class CComporPatrullera : CCompor {
                 m_fMinDistDisparoCanion = pMsgTorreta.FindKeyedFloat("MIN_DIST_DISPARO_CANION", 70);
                 if ((m_pGestorGirosTorreta.Init() == 0) && (m_pGestorGirosTorreta.Config(TAngulo.MakeAnguloGrados(fAngulo), fGiroVel, fGiroAceleracion, m_fUmbralDisparo) == 0)) {
                     string pStrTipoGestor;
-                    // TIPO_RECEPCION_IMPACTO is read without a null check. Any value other than
-                    // ENERGIA or EXACTO leaves the manager null, and Init then fails.
-                    pStrTipoGestor = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+                    // A TIPO_RECEPCION_IMPACTO other than ENERGIA or EXACTO, or none, leaves the
+                    // manager null, and Init then fails.
+                    CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+                    pStrTipoGestor = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
 
                     if (pStrTipoGestor.Length > 0) {
                         if (Base.strcmp(pStrTipoGestor, "ENERGIA") == 0)
