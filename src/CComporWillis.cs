@@ -78,7 +78,8 @@ public class CComporWillis : CCompor
 				this.m_fVelRapida = cMsb.FindKeyedFloat("RAPIDA", 0f);
 				this.m_fVelSuperRapida = cMsb.FindKeyedFloat("SUPER_RAPIDA", 0f);
 				this.m_angVelGiro = TAngulo.MakeAnguloGrados(cMsb.FindKeyedFloat("GIRO", 0f));
-				string str = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+				CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+				string str = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
 				if (str.Length != 0)
 				{
 					if (Base.strcmp(str, "ENERGIA") == 0)
