@@ -145,7 +145,8 @@ namespace Game.Scripts.Entities.Component.Vehicle
 						    fGiroCanionVel + 0.1f) == RET_OK)
 					{
 						//..Receptor de impactos
-						string szRecepcionImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO").GetStr();
+						CMsb pMsbTipoImpacto = pMsb.FindKey("TIPO_RECEPCION_IMPACTO");
+						string szRecepcionImpacto = (pMsbTipoImpacto != null) ? pMsbTipoImpacto.GetStr() : string.Empty;
 						// Only "ENERGIA" and "EXACTO" create an impact manager. An empty or
 						// unknown type leaves it null, and Init then fails.
 						if (szRecepcionImpacto.Length != 0)
