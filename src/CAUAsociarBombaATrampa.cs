@@ -301,7 +301,7 @@ public class CAUAsociarBombaATrampa : CAcUsuario
 
     private void Run_Frenando()
     {
-        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO)
         {
             IniciaDesactivacion();
         }
