@@ -363,12 +363,12 @@ public class CAUCoger : CAcUsuario
     }
 
     /// <summary>
-    /// Reached after V_DEJA_DE_IR while walking. It waits for the brake to complete before
-    /// deactivating.
+    /// Reached after V_DEJA_DE_IR while walking. It waits for the brake to complete or fail
+    /// before deactivating.
     /// </summary>
     private void Run_Frenando()
     {
-        if (this.m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+        if (this.m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || this.m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO)
         {
             this.IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
         }
