@@ -212,7 +212,7 @@ public class CAUColarsePorTransfer: CAcUsuario {
 
 
 	void Run_Frenando() {
-		if(m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO) {
+		if(m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO) {
 			IniciaDesactivacion();
 		}
 	}
