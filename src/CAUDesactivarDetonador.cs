@@ -180,7 +180,7 @@ public class CAUDesactivarDetonador : CAcUsuario {
     }
 
 	void Run_Frenando() {
-		if(m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO) {
+		if(m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO) {
 			IniciaDesactivacion(); 
 		}
 	}
