@@ -460,6 +460,7 @@ public class CAUDistraerAleman : CAcUsuario
 	  switch ( m_pComporUsuario.GetEstadoMovimiento () )
 		{
 			case CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO : 
+			case CGestorMovimiento.TEstadoEjec.STE_FALLADO :
 			  IniciaDesactivacion	( TMotivoDesactivacion.FIN_ACCION ); 
 			break;
 		}
