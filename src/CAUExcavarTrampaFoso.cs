@@ -269,6 +269,7 @@ public class CAUExcavarTrampaFoso : CAcUsuario
 		switch (m_pComporUsuario.GetEstadoMovimiento())
 		{
 			case CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO:
+			case CGestorMovimiento.TEstadoEjec.STE_FALLADO:
 				IniciaDesactivacion();
 				break;
 		}
