@@ -1047,7 +1047,7 @@ public class CAULanzarGranada : CAcUsuario
 
     private void Run_Frenando()
     {
-        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO) // Ya se ha detenido.
+        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO) // Ya se ha detenido.
         {
             IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
         }
