@@ -235,9 +235,8 @@ public class CAUNadar : CAcUsuario {
         }
     }
     private void Run_Frenando() {
-        // Braking only waits for the movement to finish; a failed movement leaves the action in
-        // this state.
-        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO) IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
+        // Braking waits for the movement to finish; a failed movement ends the action too.
+        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO) IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
     }
     private void Run_SaliendoDelAgua() {
         // Climbing out waits on the motor, not the path, because the motor is playing the exit
