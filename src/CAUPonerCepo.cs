@@ -226,7 +226,7 @@ public class CAUPonerCepo : CAcUsuario
 	{
 		// Ha llegado a su sitio
 
-		if( 	m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO ) 
+		if( 	m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO ) 
 		{					
 			IniciaDesactivacion( TMotivoDesactivacion.FIN_ACCION );							
 		}
