@@ -235,7 +235,7 @@ public class CAUPonerSenuelo : CAcUsuario
 	void	Run_Frenando()	
 	{
 		// Ha llegado ya al destino
-		if(  m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO ) 
+		if(  m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO ) 
 		{				
 			IniciaDesactivacion( TMotivoDesactivacion.FIN_ACCION );							
 		}
