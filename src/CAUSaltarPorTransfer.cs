@@ -462,7 +462,7 @@ public class CAUSaltarPorTransfer : CAcUsuario
 
 	private void Run_Frenando()
 	{
-		if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+		if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO)
 		{
 			IniciaDesactivacion();
 		}
