@@ -234,7 +234,7 @@ public class CAUSoltarBicho : CAcUsuario
 	private void				Run_Frenando						( )
 	{
 		// Voy detenido. Ya tengo dirección y estado logico corrrecto.
-		if( m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO )
+		if( m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO )
 		{
 			IniciaDesactivacion					( TMotivoDesactivacion.FIN_ACCION		);
 		}
