@@ -315,7 +315,7 @@ public class CAUSoltarEscalaEnrollable : CAcUsuario
     }
     private void Run_Frenando()
     {
-        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO)
             IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
     }
     private void Run_Esperando()
