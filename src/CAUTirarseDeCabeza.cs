@@ -358,6 +358,7 @@ public class CAUTirarseDeCabeza : CAcUsuario
 		switch (m_pComporUsuario.GetEstadoMovimiento())
 		{
 			case CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO:
+			case CGestorMovimiento.TEstadoEjec.STE_FALLADO:
 				IniciaDesactivacion();
 			break;
 		}
