@@ -594,7 +594,7 @@ public class CAUTreparCable : CAcUsuario
     private void Run_Frenando()
     {
         CGestorMovimiento.TEstadoEjec eEstadoMov = m_pComporUsuario.GetEstadoMovimiento();    
-        if( eEstadoMov == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO )
+        if( eEstadoMov == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || eEstadoMov == CGestorMovimiento.TEstadoEjec.STE_FALLADO )
         {
             IniciaDesactivacion();
         }
