@@ -296,7 +296,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 	//Cuando va frenando
 	private void Run_Frenando()
 	{
-		if ( m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO )
+		if ( m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO )
 		{
             IniciaDesactivacion();
         }
