@@ -262,7 +262,7 @@ private enum TEstado
 	//Cuando va frenando
 	private void Run_Frenando()
 	{
-		if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+		if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO)
 		{
             IniciaDesactivacion();
         }
