@@ -825,7 +825,7 @@ public class CAUUsarEscala : CAcUsuario
 
     private void Run_Frenando()
     {
-        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+        if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO)
         {
             IniciaDesactivacion();
         }
