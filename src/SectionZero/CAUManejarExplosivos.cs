@@ -351,7 +351,7 @@ namespace SectionZero
 
 		void Run_Frenando()
 		{
-		  if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+		  if (m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento() == CGestorMovimiento.TEstadoEjec.STE_FALLADO)
 		  {
 			IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 		  }
