@@ -311,10 +311,14 @@ public class CAUUsarAsientoArtillero : CAcUsuario {
 	//------------------------------------------
 	private void Run_LevantandoseParaSentarse() {
 
-		// Waits while the seat is null or dead. Nothing here cancels in that case, so the action
-		// stays active until ordered out.
-		if (m_pComporUsuario.GetEstadoMovimiento()==CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO && m_pAsiento!=null && m_pAsiento.EstaMuerto()==false) {
-			SientateEnArtillero(m_pAsiento);
+		// The seat may have died while the character stood up, so it is checked again before
+		// sitting down.
+		if (m_pComporUsuario.GetEstadoMovimiento()==CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO) {
+			if (m_pAsiento!=null && m_pAsiento.EstaMuerto()==false) {
+				SientateEnArtillero(m_pAsiento);
+			} else {
+				IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
+			}
 		}
 	}
 
