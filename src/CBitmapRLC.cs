@@ -28,10 +28,12 @@ public class CBitmapRLC : CBitmap {
     const int RUN_TYPE_MASK = 1;
 
     public int Init(uint width, uint height, uint dataLen) {
+        m_paOffsets = new uint[height];
         return 0;
     }
 
     public void SetOffset(uint scan, uint offset) {
+        m_paOffsets[scan] = offset;
     }
 
     public void SetData(byte[] pData, uint dataLen) {
