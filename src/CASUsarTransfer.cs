@@ -311,8 +311,9 @@ public class CASUsarTransfer : CAcScript
 	{
 		CGestorMovimiento.TEstadoEjec uEstadoMovimiento = m_pAliadoScript.GetEstadoMovimiento();
 
-		// Only a finished brake ends the action; a failed brake keeps waiting.
-		if (uEstadoMovimiento == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+		// A finished or a failed brake ends the action.
+		if (uEstadoMovimiento == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO ||
+			uEstadoMovimiento == CGestorMovimiento.TEstadoEjec.STE_FALLADO)
 		{
 			IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 		}
