@@ -325,7 +325,7 @@ public class CAUUsarAsientoArtillero : CAcUsuario {
 	//------------------------------------------
 	private void Run_Frenando() {
 
-		if (m_pComporUsuario.GetEstadoMovimiento()==CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO) {
+		if (m_pComporUsuario.GetEstadoMovimiento()==CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento()==CGestorMovimiento.TEstadoEjec.STE_FALLADO) {
 			IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 		}
 	}
