@@ -211,7 +211,7 @@ public class CAUUsarTransfer : CAcUsuario
 
 	void Run_Frenando()
     {	
-		if(m_pComporUsuario.GetEstadoMovimiento()==CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
+		if(m_pComporUsuario.GetEstadoMovimiento()==CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO || m_pComporUsuario.GetEstadoMovimiento()==CGestorMovimiento.TEstadoEjec.STE_FALLADO)
         {
         	IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
         }
