@@ -450,9 +450,9 @@ public partial class CBicho : CReceptorMensajes
             CContenedor? pCon = GetContenedor();
             if (!bFlag && pCon != null && GetTipoBando() != 0)
             {
-                // Contents are scanned only for side 0 objects, for objects not on side 1, and for
-                // side 1 objects that are dead or dying. A living side 1 object never shows its
-                // contents.
+                // Contents are scanned for objects on neither side 0 (the player's own, whose
+                // items are already picked up) nor side 1, and for side 1 objects that are dead
+                // or dying. A living side 1 object never shows its contents.
                 if (GetTipoBando() != 1 || EstaMuertoOMuriendo())
                 {
                     var currentNode = pCon.GetListaBichosContenidos().realList.First;
