@@ -280,8 +280,9 @@ public class CAUSaltarValla : CAcUsuario
 			if( nCaminosEvaluables > 1 )
 			{
 				uint	uDistanciaFinalUsada	= 0;
-				// Only index 0 leads to YENDO_A_SALTAR_VALLA; any other returned index ends the
-				// action.
+				// EligeCaminoMasCorto returns 0 once a side is chosen and the walk started (the
+				// side's index comes back through the ref argument), which leads to
+				// YENDO_A_SALTAR_VALLA; a failure ends the action.
 				int nIndiceElegido				= m_pComporUsuario.EligeCaminoMasCorto	(
 																		aPosCaminosPosibles, nCaminosEvaluables,
 																		bEsCorriendo, ref uDistanciaFinalUsada,
