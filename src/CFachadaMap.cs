@@ -415,10 +415,11 @@ public class CFachadaMap : ISavRWSerialise {
 						t = (TTramoBase)m_TTramoBase_Iter;
 
 						// Spans collide when either end of the new object lies inside an existing
-						// span, ends included.
+						// span, ends included, or when the new object encloses that span.
 						bFound =
 							((x0 >= t.x0) && (x0 <= t.x1)) ||
-							((x1 >= t.x0) && (x1 <= t.x1));
+							((x1 >= t.x0) && (x1 <= t.x1)) ||
+							((x0 <= t.x0) && (x1 >= t.x1));
 
 						m_TTramoBase_Iter++;
 					}
