@@ -136,6 +136,11 @@ public class CFachadaPathFollower : ISavRWSerialise {
                         m_bAllowedFollowing = false;
                         m_bGottaStop = false;
                         break;
+                    // An idle motor, for example one halted elsewhere, also ends following.
+                    default:
+                        m_bAllowedFollowing = false;
+                        m_bGottaStop = false;
+                        break;
                 }
                 enmEstadoMotor = m_pBicho.GetMotor().GetEstado();
             }
