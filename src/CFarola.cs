@@ -212,6 +212,16 @@ public class CFarola : ISavRWSerialise
         m_Animador.SetAnimQuieto(false);
         m_bRota = true;
 
+        if (m_pSector != null)
+        {
+            CCambiaSectores lCambiaSectores = Globals.g_pMundo.GetCambiaSectores();
+            if (lCambiaSectores != null)
+            {
+                lCambiaSectores.DesactivaFlags(m_pSector, (uint)TTipoSector.TS_ES_COLISIONABLE_CON_HUMANO);
+                lCambiaSectores.ActivaFlags(m_pSector, (uint)TTipoSector.TS_ES_TRANSITABLE);
+            }
+        }
+
         CCreadorNombresAutomatico pCreadorNombres = Globals.g_pMundo.GetCreadorNombresAutomatico();
         CToken lToken = new CToken();
 
@@ -249,7 +259,10 @@ public class CFarola : ISavRWSerialise
         // The head spawns 70 units above the base position; lPos is a local copy, and m_Posicion
         // is only read from it.
         lPos.z += 70;
-        crea_pieza_farola(lToken.GetString(), "FAROLA_FAROL.ANI", lPos, m_pSector, lfuerzaRebote, lAngDestino);
+        if (m_pSector != null)
+        {
+            crea_pieza_farola(lToken.GetString(), "FAROLA_FAROL.ANI", lPos, m_pSector, lfuerzaRebote, lAngDestino);
+        }
 
         float lffPitch = 1f;
 
