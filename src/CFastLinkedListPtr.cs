@@ -132,9 +132,9 @@ using System.Collections.Generic;
         public delegate bool pFnOrdenacionMayorQue(T k1, T k2);
         public void BubbleSort(pFnOrdenacionMayorQue _p)
         {
-            // The comparer returns 0 when _p(k1,k2) is true and 1 otherwise, so it never returns
-            // negative. The order is only as good as the sort FastList uses.
-            Comparer<T> pMyComparator = Comparer<T>.Create((k1, k2) => (_p(k1, k2)) ? 0 : 1);
+            // The comparer returns 1 when _p(k1,k2) is true, -1 when _p(k2,k1) is true and 0
+            // otherwise. The order is only as good as the sort FastList uses.
+            Comparer<T> pMyComparator = Comparer<T>.Create((k1, k2) => (_p(k1, k2)) ? 1 : ((_p(k2, k1)) ? -1 : 0));
             m_list.Sort(pMyComparator);
         }
         public void InsertedSort(pFnOrdenacionMayorQue _p)
