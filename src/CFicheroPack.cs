@@ -39,7 +39,7 @@ public class CFicheroPack : CFichero
 			char Car = '\0';
 
 			while ( true ) {
-				int iLeidos = m_pGestorPack.ReadFilePack( m_iOffsetInicio + m_iOffsetActual, pszCar, 1 );
+				int iLeidos = ( m_iOffsetActual < m_iTamano ) ? m_pGestorPack.ReadFilePack( m_iOffsetInicio + m_iOffsetActual, pszCar, 1 ) : 0;
 				Car = (char)pszCar[0];
 				m_iOffsetActual += iLeidos;
 				if( iLeidos != 1 || Car == '\r' || Car == '\n' )
@@ -49,7 +49,7 @@ public class CFicheroPack : CFichero
 
 			if( Car == '\r' ) {
 				// A lone CR also ends the line: the byte after it is put back unless it is LF.
-				int iLeidos = m_pGestorPack.ReadFilePack( m_iOffsetInicio + m_iOffsetActual, pszCar, 1 ); Car = (char)pszCar[0]; m_iOffsetActual += iLeidos; if( iLeidos == 1 && Car != '\n' ) { Seek( -1, CFichero.TTipoSeek.CUR ); }
+				int iLeidos = ( m_iOffsetActual < m_iTamano ) ? m_pGestorPack.ReadFilePack( m_iOffsetInicio + m_iOffsetActual, pszCar, 1 ) : 0; Car = (char)pszCar[0]; m_iOffsetActual += iLeidos; if( iLeidos == 1 && Car != '\n' ) { Seek( -1, CFichero.TTipoSeek.CUR ); }
 			}
 		}
 		return ( m_stringBuilder.ToString() );
