@@ -174,8 +174,8 @@ public class CFiltroAnimadorCamionJapo : CFiltroAnimador
         m_GiraSuspensionTransversal = TAngulo.c_ZeroAng;
         m_GiraRuedasLateral = TAngulo.c_ZeroAng;
         m_RuedasAvance = TAngulo.c_ZeroAng;
-        m_afSuspensionRuedas[0] = 0f;
-        m_abSuspensionRuedas[0] = false;
+        System.Array.Clear(m_afSuspensionRuedas, 0, m_afSuspensionRuedas.Length);
+        System.Array.Clear(m_abSuspensionRuedas, 0, m_abSuspensionRuedas.Length);
         m_fElevaSuspension = 0f;
     }
 
