@@ -121,6 +121,7 @@ public class CFiltroAnimadorHumano : CFiltroAnimador
 				
 				m_VecTargetAngulaCabezaHaciaPunto = TVector3.Zero;
 				m_FlagsModificadoresFiltro.Clear((uint)TFlagsModificadoresFiltro.FMF_CABEZAHACIAPUNTO);
+				m_FlagsModificadoresFiltro.Clear((uint)TFlagsModificadoresFiltro.FMF_CABEZAHACIAANGULO);
 			}
 		}
 	}
