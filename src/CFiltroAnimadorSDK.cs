@@ -422,6 +422,10 @@ public class CFiltroAnimadorSDK : CFiltroAnimador
             {
                 m_pFiltroSDK.SetGiroRuedas(m_GiraRuedasLateral.GetRadianes());
             }
+            if (m_FlagsModificadoresFiltro.IsSet((uint)TFlagsModificadoresFiltro.FMF_GIRARUEDASTRASERASLATERAL))
+            {
+                m_pFiltroSDK.SetGiroRuedasTraseras(m_GiraRuedasTraserasLateral.GetRadianes());
+            }
             if (m_FlagsModificadoresFiltro.IsSet((uint)TFlagsModificadoresFiltro.FMF_AVANCERUEDAS))
             {
                 m_pFiltroSDK.SetAvanceRuedas(m_RuedasAvance.GetRadianes());
