@@ -458,7 +458,11 @@ public class CFiltroAnimadorT18 : CFiltroAnimador
             UpdateFiltroJointsID();
 
             // Damos los valores guardados en el save a m_pFiltroT18
-            if (m_FlagsModificadoresFiltro.IsSet((uint)TFlagsModificadoresFiltro.FMF_GIRASUSPENSION) && m_FlagsModificadoresFiltro.IsSet((uint)TFlagsModificadoresFiltro.FMF_ELEVASUSPENSION))
+            if (m_FlagsModificadoresFiltro.IsSet((uint)TFlagsModificadoresFiltro.FMF_GIRASUSPENSION))
+            {
+                m_pFiltroT18.SetSuspension(m_GiraSuspensionLongitudinal.GetRadianes(), m_GiraSuspensionTransversal.GetRadianes());
+            }
+            if (m_FlagsModificadoresFiltro.IsSet((uint)TFlagsModificadoresFiltro.FMF_ELEVASUSPENSION))
             {
                 m_pFiltroT18.SetPlataforma(m_fElevaSuspension);
             }
