@@ -60,6 +60,7 @@ public class CFiltroLanchaMotora : CFiltroInfoRotacional
             // Values arrive in radians and Euler takes degrees. Twist goes on X with its sign
             // flipped and tilt goes on Y. For example, inc = 0.1 gives about 5.73 degrees on Y.
             aRotation = Quaternion.Euler(-m_fSuspTorcida * Mathf.Rad2Deg, m_fSuspInclinacion * Mathf.Rad2Deg, 0);
+            aTranslation.z += m_fPlataforma;
         }
 
         // This always returns false, so the result travels only through the ref arguments.
