@@ -217,6 +217,7 @@ public class CFiltroPanzer3 : CFiltroInfoRotacional
         // Por eso no se promueve HayAlgunFiltroMaterial() a HayFiltroMaterial().
 
         pfDeltaX = 0;
+        pfDeltaY = 0;
 
         // O materiais de orugas está situados nunha posición fixa na textura, polo que as coordenadas de textura
         // de calquera vértice sempre son as que indica a aniamción. Sen embargo, o que se move é a cadea, non a
@@ -228,10 +229,10 @@ public class CFiltroPanzer3 : CFiltroInfoRotacional
             // 1 gives 1 * 0.043 * 4096, about 176.1.
             pfDeltaY = m_fAvanceCadenaL * FACTOR_AVANCE_TEXTURA_CADENA * 4096;
         }
-        else
+        else if (uMat == m_nMatCadenaR)
         {
-            // Every material other than the left chain takes the right chain offset, including
-            // materials that belong to neither track.
+            // Only the right chain material takes the right chain offset. Other materials keep
+            // a zero offset.
             pfDeltaY = m_fAvanceCadenaR * FACTOR_AVANCE_TEXTURA_CADENA * 4096;
         }
     }
@@ -335,6 +336,17 @@ public class CFiltroPanzer3 : CFiltroInfoRotacional
         else if (aJoint == m_anJointTractoras[T_FR] || aJoint == m_anJointTractoras[T_RR])
         {
             aRotation = Quaternion.Euler(0, -m_fAvanceCadenaR * FACTOR_AVANCE_TRACTORA * Mathf.Rad2Deg, 0);
+        }
+        else
+        {
+            for (int i = 0; i < N_RUEDAS; i++)
+            {
+                if (aJoint == m_anJointRuedas[i])
+                {
+                    aTranslation.y = m_afSuspensionRuedas[i];
+                    break;
+                }
+            }
         }
         return false;
     }
