@@ -175,7 +175,7 @@ public class CFiltroSDK : CFiltroInfoRotacional
         if (aJoint == m_nJointCarroceria)
         {
             aRotation = Quaternion.Euler(m_fSuspTorcida * Mathf.Rad2Deg, m_fSuspInclinacion * Mathf.Rad2Deg, 0); // sdk3
-            aTranslation.y = m_fPlataforma * Mathf.Rad2Deg; // sdk3
+            aTranslation.y = m_fPlataforma; // sdk3
         }
         else if (aJoint == m_nJointTorreta)
         {
