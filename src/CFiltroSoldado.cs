@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Rotation filter for the soldier skeleton. Joint numbers are local (0 to 19); the engine's
-/// numbering is shifted by SKELETON_JOINT_OFFSET, and only eight joints have a slot in
+/// numbering is shifted by SKELETON_JOINT_OFFSET, and only ten joints have a slot in
 /// m_aInfoJoints, reached through m_TablaIndices.
 /// </summary>
 public class CFiltroSoldado : CFiltroInfoRotacional
@@ -38,19 +38,21 @@ public class CFiltroSoldado : CFiltroInfoRotacional
 	private const int INDICE_JOINT_HOMBRO_DE = 5;
 	private const int INDICE_JOINT_FEMUR_IZ = 6;
 	private const int INDICE_JOINT_FEMUR_DE = 7;
-	private const int JOINT_INDICE_MAX = 8;
+	private const int INDICE_JOINT_CODO_DE = 8;
+	private const int INDICE_JOINT_MUNECA_DE = 9;
+	private const int JOINT_INDICE_MAX = 10;
 	private uint m_uCapturas;
 	private uint m_nJointRaiz;
 	private uint m_nJointCabeza;
 	private uint m_nJointHombroDe;
-	private CFiltroSoldado.TInfoCaptura[] m_aInfoJoints = Arrays.NewArray<CFiltroSoldado.TInfoCaptura>(8);
+	private CFiltroSoldado.TInfoCaptura[] m_aInfoJoints = Arrays.NewArray<CFiltroSoldado.TInfoCaptura>(JOINT_INDICE_MAX);
 	private float m_fAlfaEnVehiculo;
 	private float m_fBetaEnVehiculo;
 	private CModelo_Objetos3d m_pModeloObjeto3DPadre;
 	/// <summary>
 	/// Maps a local joint number to its slot in m_aInfoJoints, with -1 for joints that have no
 	/// slot. GetIndice casts the entry to uint with no check, so only mapped joints (0, 1, 3, 5, 7,
-	/// 11, 14, 17) may be passed to any method that calls it.
+	/// 11, 12, 13, 14, 17) may be passed to any method that calls it.
 	/// </summary>
 	private static int[] m_TablaIndices = new int[]
 	{
@@ -89,6 +91,8 @@ public class CFiltroSoldado : CFiltroInfoRotacional
 			CFiltroSoldado.m_TablaIndices[JOINT_HOMBRO_DE] = 5;
 			CFiltroSoldado.m_TablaIndices[JOINT_FEMUR_IZ] = 6;
 			CFiltroSoldado.m_TablaIndices[JOINT_FEMUR_DE] = 7;
+			CFiltroSoldado.m_TablaIndices[JOINT_CODO_DE] = INDICE_JOINT_CODO_DE;
+			CFiltroSoldado.m_TablaIndices[JOINT_MUNECA_DE] = INDICE_JOINT_MUNECA_DE;
 			CFiltroSoldado.m_bInitTablaIndices = true;
 		}
 		this.m_uCapturas = 0u;
@@ -232,10 +236,10 @@ public class CFiltroSoldado : CFiltroInfoRotacional
 		this.TerminaEncorvamiento();
 		if (fPiernas != 0f || fBrazos != 0f)
 		{
-			this.AddCaptura(1u << (int)this.GetIndice(14u));
-			this.AddCaptura(1u << (int)this.GetIndice(17u));
-			this.AddCaptura(1u << (int)this.GetIndice(7u));
-			this.AddCaptura(1u << (int)this.GetIndice(11u));
+			this.AddCaptura(1u << 14);
+			this.AddCaptura(1u << 17);
+			this.AddCaptura(1u << 7);
+			this.AddCaptura(1u << 11);
 			this.m_aInfoJoints[(int)this.GetIndice(14u)].fAngulo_Eje_Z = fPiernas;
 			this.m_aInfoJoints[(int)this.GetIndice(17u)].fAngulo_Eje_Z = -fPiernas;
 			this.m_aInfoJoints[(int)this.GetIndice(7u)].fAngulo_Eje_Z = fBrazos;
