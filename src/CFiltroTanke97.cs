@@ -309,6 +309,13 @@ public class CFiltroTanke97 : CFiltroInfoRotacional {
       aRotation = Quaternion.Euler(0f, (0f - m_fAvanceCadenaL) * 0.080275655f * 57.29578f, 0f);
     } else if (aJoint == m_anJointTractoras[1] || aJoint == m_anJointTractoras[3]) {
       aRotation = Quaternion.Euler(0f, (0f - m_fAvanceCadenaR) * 0.080275655f * 57.29578f, 0f);
+    } else {
+      for (int i = 0; i < N_RUEDAS; i++) {
+        if (m_anJointRuedas[i] == aJoint) {
+          aTranslation.z = m_afSuspensionRuedas[i];
+          break;
+        }
+      }
     }
     // The result is always false, whether or not a transform was written.
     return false;
