@@ -251,7 +251,7 @@ public class CFinalMision : ISavRWSerialise
 
     /// <summary>
     /// After units are loaded from a save, target and VIP pointers have to be looked up again from
-    /// their tokens. The escape vehicle is not looked up here.
+    /// their tokens. The escape vehicle is looked up again too, when there is one.
     /// </summary>
     public void PostCargaBichos()
     {
@@ -261,6 +261,8 @@ public class CFinalMision : ISavRWSerialise
         uint index2 = 0;
         for (; index2 < this.m_uCantBichosVip; ++index2)
             this.m_paBichosVip[(int)index2].Bmt.BuscarPBicho();
+        if (this.m_bHayVehiculoHuida)
+            this.m_VehiculoHuida.BuscarPBicho();
     }
 
     /// <summary>
