@@ -25,6 +25,7 @@ public class CFindSectorFlood
         // Releases any earlier search first, which clears that map's visited flags before they are
         // reused.
         End();
+        m_bEnd = false;
         if(_pFirstSector != null)
         {
             m_pMapa = Globals.g_pMundo.GetMapaSectoresById(_pFirstSector.GetIndiceEscenario());
@@ -51,6 +52,12 @@ public class CFindSectorFlood
             m_pMapa.ResetVisitaSectores();
             m_bOk = false;
         }
+        m_TSector_Ptr_Iter.Set(m_Sectors, true);
+        while (m_TSector_Ptr_Iter.IsAtEnd == false)
+        {
+            m_TSector_Ptr_Iter.BorraAct();
+        }
+        m_TSector_Ptr_Iter.End();
     }
 
     public bool IsOk()
