@@ -184,7 +184,8 @@ public class CFocoLogico : ISavRWSerialise
 		// m_iEscenario changes, then created in the new scenario.
 		if (iEscenario != m_iEscenario)
 		{
-			if (m_bIluminando)
+			bool bHabiaFoco = (m_pFocoGrafico != null);
+			if (bHabiaFoco)
 			{
 				BorraFocoGraficoDelEmv();
 			}
@@ -195,7 +196,7 @@ public class CFocoLogico : ISavRWSerialise
 			m_fRadio = fRadio;
 			m_bDatosValidosElipses = false;
 
-			if (m_bIluminando)
+			if (m_bIluminando || bHabiaFoco)
 			{
 				CreaFocoGraficoEnElEmv();
 			}
