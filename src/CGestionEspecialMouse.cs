@@ -121,13 +121,13 @@ public class CGestionEspecialMouse
 
 
     /// <summary>
-    /// Adds the raw cursor position, not a delta, then clamps to [x, x+w-1] and [y, y+h-1].
+    /// Adds the current loop's movement delta, then clamps to [x, x+w-1] and [y, y+h-1].
     /// Example: x=0, w=640, sum 700 becomes 639.
     /// </summary>
     public void LeerDatosMouseSimulaRatonNormal(ref int px, ref int py)
     {
         // Actualizo la posición.
-        m_iXSimulaRatonNormal += (int)Input.mousePosition.x;
+        m_iXSimulaRatonNormal += m_DatosMouseVueltaAct.iX;
         if (m_iXSimulaRatonNormal < m_RectLimitesSimulaRatonNormal.x)
             m_iXSimulaRatonNormal = m_RectLimitesSimulaRatonNormal.x;
         // The upper bound is exclusive, so the result is always a valid pixel inside the
@@ -135,7 +135,7 @@ public class CGestionEspecialMouse
         if (m_iXSimulaRatonNormal >= m_RectLimitesSimulaRatonNormal.x + m_RectLimitesSimulaRatonNormal.w)
             m_iXSimulaRatonNormal = m_RectLimitesSimulaRatonNormal.x + m_RectLimitesSimulaRatonNormal.w - 1;
 
-        m_iYSimulaRatonNormal += (int)Input.mousePosition.y;
+        m_iYSimulaRatonNormal += m_DatosMouseVueltaAct.iY;
         if (m_iYSimulaRatonNormal < m_RectLimitesSimulaRatonNormal.y)
             m_iYSimulaRatonNormal = m_RectLimitesSimulaRatonNormal.y;
         if (m_iYSimulaRatonNormal >= m_RectLimitesSimulaRatonNormal.y + m_RectLimitesSimulaRatonNormal.h)
