@@ -186,7 +186,8 @@ public class CGestorAnimAsiento : ISavRWSerialise
                 CalcPosYAngAsiento(pPasajero.pAsiento, ref vec3DestPos, ref pSectorNuevo, ref angDestAng);
                 // Adds the turn the passenger has built up while outside the cabin, so that
                 // someone leaning out keeps their own facing on top of the seat's facing.
-                angDestAng.SetSuma(angDestAng, pPasajero.pBicho.GetMotor().GetAnguloAcumuladoGiroEnExtHab());
+                if (pPasajero.pBicho.GetMotor()!=null)
+                    angDestAng.SetSuma(angDestAng, pPasajero.pBicho.GetMotor().GetAnguloAcumuladoGiroEnExtHab());
                 // A passenger in a different scenario is teleported across. Setting position and
                 // sector alone would leave them on the old map.
                 if (m_pBicho.m_nEscenario!=pPasajero.pBicho.m_nEscenario)
