@@ -244,6 +244,7 @@ public class CGestorAnimCanionEstatico : ISavRWSerialise
             if (EsTipoDeDisparoDeCanionazo())
             {
                 m_uMarcaFrameInicioDisparo = pPas.pBicho.GetAnimador().GetFrameMarcaTiempoNumSec((uint) m_iSecCanionero, "MOV_CANION");
+                m_bHacerDisparoPorCojones = false;
                 // A sequence without the MOV_CANION time mark returns the max value; firing then
                 // falls back to frame 1 and the forced path, so the shot is not held waiting for a
                 // mark that never comes.
