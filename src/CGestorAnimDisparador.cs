@@ -118,6 +118,7 @@ public class CGestorAnimDisparador
     public void Stop()
     {
         StopAnimSecBicho();
+        StopAnimSecDummy();
         m_uAnimacion = TAnimacion.AN_NULA;
     }
     #endregion
