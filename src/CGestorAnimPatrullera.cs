@@ -562,6 +562,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 	public void ComienzaMamboleo()
 	{
 		m_EstadoQuieto = TEstadoQuieto.ST_QUIETO_MAMBOLEO;
+		m_bBloqueoAlfaTransicion = (m_bBloqueoBetaTransicion = (m_bBloqueoAlturaTransicion = false));
 		m_bIncAlfaFuncionMamboleo = (m_bIncBetaFuncionMamboleo = true);
 	}
 
@@ -1357,9 +1358,10 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		}
 		if (m_bBloqueoAlfaTransicion && m_bBloqueoBetaTransicion && m_bBloqueoAlturaTransicion)
 		{
-			// The freeze flags are not cleared here or in ComienzaMamboleo, so a later transition
-			// starts with channels already frozen.
+			// The freeze flags are cleared here, so a later transition starts with all channels
+			// free.
 			m_EstadoQuieto = TEstadoQuieto.ST_QUIETO_SIN_HACER_NADA;
+			m_bBloqueoAlfaTransicion = (m_bBloqueoBetaTransicion = (m_bBloqueoAlturaTransicion = false));
 		}
 	}
 
