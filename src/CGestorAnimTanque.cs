@@ -334,12 +334,12 @@ public class CGestorAnimTanque : ISavRWSerialise
 
         // These factors weight each wheel-group plane in the plane fit. BorraVars defaults them to
         // 1, which gives a plain average.
-        m_fTanquePlano0Factor = pMsb.FindKeyedFloat("PLANO0_FACTOR", 0);
-        m_fTanquePlano1Factor = pMsb.FindKeyedFloat("PLANO1_FACTOR", 0);
-        m_fTanquePlano2Factor = pMsb.FindKeyedFloat("PLANO2_FACTOR", 0);
-        m_fTanquePlano0Factor_Agua = pMsb.FindKeyedFloat("PLANO0_FACTOR_AGUA", 0);
-        m_fTanquePlano1Factor_Agua = pMsb.FindKeyedFloat("PLANO1_FACTOR_AGUA", 0);
-        m_fTanquePlano2Factor_Agua = pMsb.FindKeyedFloat("PLANO2_FACTOR_AGUA", 0);
+        m_fTanquePlano0Factor = pMsb.FindKeyedFloat("PLANO0_FACTOR", 1);
+        m_fTanquePlano1Factor = pMsb.FindKeyedFloat("PLANO1_FACTOR", 1);
+        m_fTanquePlano2Factor = pMsb.FindKeyedFloat("PLANO2_FACTOR", 1);
+        m_fTanquePlano0Factor_Agua = pMsb.FindKeyedFloat("PLANO0_FACTOR_AGUA", 1);
+        m_fTanquePlano1Factor_Agua = pMsb.FindKeyedFloat("PLANO1_FACTOR_AGUA", 1);
+        m_fTanquePlano2Factor_Agua = pMsb.FindKeyedFloat("PLANO2_FACTOR_AGUA", 1);
 
         // Retroceso canon
         // ---------------
@@ -937,8 +937,8 @@ public class CGestorAnimTanque : ISavRWSerialise
 
     /// <summary>
     /// Moves a seated passenger out to stand in the turret. It does nothing when already in use,
-    /// when the passenger is null or has no seat, or before Init. m_bCopilotoAsomado is always
-    /// rewritten at the end, true only if everything succeeded.
+    /// when the passenger is null or has no seat, or before Init. m_bCopilotoAsomado is set at
+    /// the end if everything succeeded; otherwise it keeps its previous value.
     /// </summary>
     public void PonCopilotoEnTorreta(TPasajero pPasajero)
     {
@@ -1002,7 +1002,7 @@ public class CGestorAnimTanque : ISavRWSerialise
         }
 
         // a correr
-        this.m_bCopilotoAsomado = bOk;
+        this.m_bCopilotoAsomado = this.m_bCopilotoAsomado || bOk;
     }
 
     /// <summary>
@@ -1113,6 +1113,9 @@ public class CGestorAnimTanque : ISavRWSerialise
     public void ComienzaMamboleo()
     {
         this.m_EstadoQuieto = TEstadoQuieto.ST_QUIETO_MAMBOLEO;
+        this.m_bBloqueoAlfaTransicion = false;
+        this.m_bBloqueoBetaTransicion = false;
+        this.m_bBloqueoAlturaTransicion = false;
 
         this.m_bIncAlfaFuncionMamboleo = true;
         this.m_bIncBetaFuncionMamboleo = true;
@@ -1185,8 +1188,8 @@ public class CGestorAnimTanque : ISavRWSerialise
 
     /// <summary>
     /// Keeps stepping each axis until its phase changes sign in the expected direction, then locks
-    /// that axis. When all three are locked, the state returns to idle. The lock flags are not
-    /// reset here or in ComienzaMamboleo; only BorraVars clears them.
+    /// that axis. When all three are locked, the state returns to idle. ComienzaMamboleo clears the
+    /// lock flags, so each transition starts with all three axes free.
     /// </summary>
     public void Run_MamboleoTransicion()
     {
