@@ -591,6 +591,9 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     public void ComienzaMamboleo()
     {
         m_EstadoQuieto = TEstadoQuieto.ST_QUIETO_MAMBOLEO;
+        m_bBloqueoAlfaTransicion = false;
+        m_bBloqueoBetaTransicion = false;
+        m_bBloqueoAlturaTransicion = false;
         m_bIncAlfaFuncionMamboleo = true;
         m_bIncBetaFuncionMamboleo = true;
         m_aAlfaFuncionMamboleo.SetZero();
