@@ -152,7 +152,9 @@ public class CGestorAplicacion {
 
         // Este mapeador de inputs se usa únicamente con los modos de juego.
         m_pMapeadorInput = new CMapeadorInput();
-        iRes = m_pMapeadorInput.Init();
+        if (m_pMapeadorInput.Init() != 0) {
+            iRes = Base.RET_FAIL_TRAP();
+        }
 
         // Juego
         m_pMAJuego = new CMAJuego();
