@@ -272,9 +272,18 @@ public class CGestorArmamento
                uPrioridadActual = pArmaEnTest.pArmaGestionada.GetPrioridad();
           }
 
-          // The current best is compared by its raw priority, even if it has no ammo. A usable
-          // weapon with lower priority does not replace it.
-          if( uPrioridadActual > pArma.pArmaGestionada.GetPrioridad() )
+          // The current best is compared by its priority, taken as 0 if it has no ammo. A usable
+          // weapon always replaces a current best without ammo.
+          bool bMejorConBalas   = CheckArmaConBalas(pArma);
+          uint uPrioridadMejor  = 0;
+
+          if( bMejorConBalas )
+          {
+               uPrioridadMejor = pArma.pArmaGestionada.GetPrioridad();
+          }
+
+          if( uPrioridadActual > uPrioridadMejor ||
+              ( !bMejorConBalas && CheckArmaConBalas(pArmaEnTest) ) )
           {
             pArma = pArmaEnTest;
           }
@@ -388,8 +397,10 @@ public class CGestorArmamento
 
  public int MiSav(ISavRW _pRW)
  {
-  // When writing, the count is taken before Actualiza. It assumes the refresh does not change the
-  // size of the set, or the loop below would index past it or miss entries.
+  // When writing, the set is refreshed before the count is taken, so the count matches the
+  // entries saved below.
+  if( _pRW.IsWriting() ) Actualiza(false);
+
   int iNArmasCargadas = _pRW.savType( m_CDArmasCargadas.Cuenta() );
 
   if( _pRW.IsWriting() )
