@@ -58,7 +58,7 @@ public class CGestorDestruccionesMapaLoader
     /// <summary>
     /// Reads in this order: generic header, versioned header, destructions, destructions switched
     /// on, masks off per camera. The scene is associated only when everything loads without error,
-    /// so a failed load leaves the manager unready. The header is read even when the loader is not
+    /// so a failed load leaves the manager unready. The header is read only when the loader is
     /// ready.
     /// </summary>
     public int Load(CEscenarioMundoVisual pEscenario)
@@ -68,10 +68,13 @@ public class CGestorDestruccionesMapaLoader
             iErr = 1;
 
         //Sacar la cabecera estandar que tiene que ser siempre la misma
-        TFicheroDES_Header_Base tCabeceraGenerica = TFicheroDES_Header_Base.Load(m_fEntrada);
-        // Magic value that every file of this family must start with.
-        if (tCabeceraGenerica.uMagic != 0x53454446)
-            iErr = (int)ERR_FICHERO_NOVALIDO;
+        if (iErr == 0)
+        {
+            TFicheroDES_Header_Base tCabeceraGenerica = TFicheroDES_Header_Base.Load(m_fEntrada);
+            // Magic value that every file of this family must start with.
+            if (tCabeceraGenerica.uMagic != 0x53454446)
+                iErr = (int)ERR_FICHERO_NOVALIDO;
+        }
 
         // Cabecera que contiene la información para esta versión concreta
         // Si este fichero se encuentra aquí, backref y el loader han arrancado correctamente la mision y por tanto ya han hecho comprobaciones de version
@@ -119,7 +122,7 @@ public class CGestorDestruccionesMapaLoader
                         int iCharPos = 0;
                         // Names are fixed 32-byte fields, ending at the first zero byte or at 32
                         // characters.
-                        while (buffer.FetchU8(iCharPos) != '\0' && iCharPos < 32)
+                        while (iCharPos < 32 && buffer.FetchU8(iCharPos) != '\0')
                         {
                             m_stringBuilder.Append(buffer.FetchChar(iCharPos));
                             iCharPos++;
