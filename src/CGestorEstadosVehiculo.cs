@@ -356,7 +356,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
             ParaSonidoCanion();
             bPonEstado = true;
         }
-        else if (Estado != TEstadoMovVehiculo.ST_ARRANCANDO || m_eEstadoMovimiento == TEstadoMovVehiculo.ST_INACTIVO)
+        else if (Estado != TEstadoMovVehiculo.ST_ARRANCANDO || m_eEstadoMovimiento == TEstadoMovVehiculo.ST_INACTIVO || m_eEstadoMovimiento == TEstadoMovVehiculo.ST_APAGANDO)
         {
             if (m_eEstadoMovimiento != Estado)
             {
@@ -912,6 +912,10 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
         // type ignores the request, plays the start one-shot and records ST_ARRANCANDO first.
         if (GetTipoVehiculo() == TTipoVehiculo.TV_ZODIAC)
         {
+            if (Estado == TEstadoMovVehiculo.ST_INFLANDOSE)
+            {
+                PonSonidoMovimientoPrim(m_uFliInflandose, false);
+            }
             PonEstadoInterno(Estado);
             m_eEstadoMovDelQueVengo = TEstadoMovVehiculo.ST_INACTIVO;
         }
@@ -1271,6 +1275,10 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
                 m_fVelFreq = -m_fVelMovARal;
 
                 m_eEstadoMovDelQueVengo = TEstadoMovVehiculo.ST_MOVIENDOSE;
+                if (m_bControlDinamicoFrecuencia)
+                {
+                    m_fFreqActual = m_fFreqDinamicaActual;
+                }
             }
             m_bInterpolandoFreq = true;
         }
@@ -1292,6 +1300,10 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
         }
         m_fFreqFinal = m_fFreqFinalMovAApagando;
         m_fVelFreq = -m_fVelMovAApagando;
+        if (m_bControlDinamicoFrecuencia)
+        {
+            m_fFreqActual = m_fFreqDinamicaActual;
+        }
         m_bInterpolandoFreq = true;
     }
     private void PasaDeMoviendoseAMoviendoseRapido()
@@ -1382,8 +1394,8 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
         {
             ClearEstadoExtraInclinaTorreta();
         }
-        m_fFreqFinal = m_fFreqFinalMovAApagando;
-        m_fVelFreq = -m_fVelMovAApagando;
+        m_fFreqFinal = m_fFreqFinalMovRapAApagando;
+        m_fVelFreq = -m_fVelMovRapAApagando;
         // The blend starts from the speed-scaled pitch when that mode is on, for the same reason.
         if (m_bControlDinamicoFrecuencia)
         {
@@ -1632,7 +1644,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
             else
             {
                 m_fFreqFinal = m_fFreqMovRap;
-                m_fVelFreq = m_fVelMovRapMovSRap;
+                m_fVelFreq = -m_fVelMovRapMovSRap;
 
                 m_eEstadoMovDelQueVengo = TEstadoMovVehiculo.ST_MOVIENDOSE_RAPIDO;
                 if (m_bControlDinamicoFrecuencia)
@@ -1644,20 +1656,23 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
         }
     }
     /// <summary>
-    /// The Zodiac goes from idle straight to the one-shot, with no blend.
+    /// The Zodiac goes from idle straight to the one-shot, with no blend; the idle loop is stopped
+    /// first.
     /// </summary>
     private void PasaDeRalentiAPinchandose()
     {
+        ParaSonidoMovimientoPrim();
         PonSonidoMovimientoPrim(m_uFliPinchandose, false);
     }
     private void PasaDeRalentiADesinflandose()
     {
+        ParaSonidoMovimientoPrim();
         PonSonidoMovimientoPrim(m_uFliDesinflandose, false);
     }
     private void PasaDeMoviendoseADesinflandose()
     {
-        // Only the normal moving state stops the engine loop first. The fast variants start the
-        // deflate or puncture one-shot without stopping the loop.
+        // The engine loop is stopped first, in every moving state, before the deflate or
+        // puncture one-shot starts.
         ParaSonidoMovimientoPrim();
         PonSonidoMovimientoPrim(m_uFliDesinflandose, false);
     }
@@ -1668,18 +1683,22 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
     }
     private void PasaDeMoviendoseRapidoADesinflandose()
     {
+        ParaSonidoMovimientoPrim();
         PonSonidoMovimientoPrim(m_uFliDesinflandose, false);
     }
     private void PasaDeMoviendoseRapidoAPinchandose()
     {
+        ParaSonidoMovimientoPrim();
         PonSonidoMovimientoPrim(m_uFliPinchandose, false);
     }
     private void PasaDeMoviendoseSRapidoADesinflandose()
     {
+        ParaSonidoMovimientoPrim();
         PonSonidoMovimientoPrim(m_uFliDesinflandose, false);
     }
     private void PasaDeMoviendoseSRapidoAPinchandose()
     {
+        ParaSonidoMovimientoPrim();
         PonSonidoMovimientoPrim(m_uFliPinchandose, false);
     }
     private void PasaDeInflandoseADesinflandose()
