@@ -58,7 +58,7 @@ public class CGestorFuncionesScript
         new TDescFuncion { NumFuncion = TEnumFuncionScript.FS_ESTA_DISPONIBLE_PARA_SCRIPT, pszLitFuncion = "EstaDisponibleParaScript", DescGrupoPar = new TDescGrupoPar { uCantParametros = 2, uCantParametrosOpc = 0, aTiposParametros = new TTipoDatoScript[]{ TTipoDatoScript.TDS_MIEMBRO, TTipoDatoScript.TDS_NUMERO } }, TipoDatoDevuelto = TTipoDatoScript.TDS_BOOL, pFunc = EstaDisponibleParaScript },
         new TDescFuncion { NumFuncion = TEnumFuncionScript.FS_GET_ANG_POSPREDEF_MIEMBRO, pszLitFuncion = "GetAngPosPredefMiembro", DescGrupoPar = new TDescGrupoPar { uCantParametros = 1, uCantParametrosOpc = 0, aTiposParametros = new TTipoDatoScript[]{ TTipoDatoScript.TDS_MIEMBRO } }, TipoDatoDevuelto = TTipoDatoScript.TDS_ANGULO, pFunc = GetAngPosPredefMiembro },
         new TDescFuncion { NumFuncion = TEnumFuncionScript.FS_GET_ANG_MIEMBRO, pszLitFuncion = "GetAngMiembro", DescGrupoPar = new TDescGrupoPar { uCantParametros = 1, uCantParametrosOpc = 0, aTiposParametros = new TTipoDatoScript[]{ TTipoDatoScript.TDS_MIEMBRO } }, TipoDatoDevuelto = TTipoDatoScript.TDS_ANGULO, pFunc = GetAngMiembro },
-        new TDescFuncion { NumFuncion = TEnumFuncionScript.FS_GET_CANT_ELEMENTOS_LISTA, pszLitFuncion = "GetCantElementosLista", DescGrupoPar = new TDescGrupoPar { uCantParametros = 1, uCantParametrosOpc = 0, aTiposParametros = new TTipoDatoScript[]{ TTipoDatoScript.TDS_MIEMBRO } }, TipoDatoDevuelto = TTipoDatoScript.TDS_ANGULO, pFunc = GetAngMiembro },
+        new TDescFuncion { NumFuncion = TEnumFuncionScript.FS_GET_CANT_ELEMENTOS_LISTA, pszLitFuncion = "GetCantElementosLista", DescGrupoPar = new TDescGrupoPar { uCantParametros = 1, uCantParametrosOpc = 0, aTiposParametros = new TTipoDatoScript[]{ TTipoDatoScript.TDS_OBTENER_TIPO } }, TipoDatoDevuelto = TTipoDatoScript.TDS_NUMERO, pFunc = GetLongLista },
         new TDescFuncion { NumFuncion = TEnumFuncionScript.FS_GET_INDICE_CADENA, pszLitFuncion = "GetIndiceCadena", DescGrupoPar = new TDescGrupoPar { uCantParametros = 2, uCantParametrosOpc = 0, aTiposParametros = new TTipoDatoScript[]{ TTipoDatoScript.TDS_CADENA, TTipoDatoScript.TDS_LISTA_CADENAS } }, TipoDatoDevuelto = TTipoDatoScript.TDS_NUMERO, pFunc = GetIndiceCadena },
         new TDescFuncion { NumFuncion = TEnumFuncionScript.FS_ESTA_MIEMBRO_EN_ZONAINTSZ, pszLitFuncion = "EstaMiembroEnZonaIntSz", DescGrupoPar = new TDescGrupoPar { uCantParametros = 2, uCantParametrosOpc = 0, aTiposParametros = new TTipoDatoScript[]{ TTipoDatoScript.TDS_MIEMBRO, TTipoDatoScript.TDS_CADENA } }, TipoDatoDevuelto = TTipoDatoScript.TDS_BOOL, pFunc = EstaMiembroEnZonaIntSz },
         new TDescFuncion { NumFuncion = TEnumFuncionScript.FS_GET_LONG_LISTA, pszLitFuncion = "GetLongLista", DescGrupoPar = new TDescGrupoPar { uCantParametros = 1, uCantParametrosOpc = 0, aTiposParametros = new TTipoDatoScript[]{ TTipoDatoScript.TDS_OBTENER_TIPO } }, TipoDatoDevuelto = TTipoDatoScript.TDS_NUMERO, pFunc = GetLongLista },
@@ -483,7 +483,7 @@ public class CGestorFuncionesScript
         s_CDatoScript_iter.Set(pLista_DescPos, true); // Como el iterador es estático, hay que reiniciarlo siempre que se quiera usar
         uint nPosBuscada = 0;
         uint i = 0;
-        float fDistMin = 0.0f;
+        float fDistMin = float.MaxValue;
         while (!s_CDatoScript_iter.IsAtEnd)
         {
             TDatoSimpleScript_PosXYZEsc pDatoSimp_Pos = DataSimpleScript.DSConv_PosXYZEsc((CDatoScript)s_CDatoScript_iter);
