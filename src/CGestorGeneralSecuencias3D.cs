@@ -36,9 +36,10 @@ public class CGestorGeneralSecuencias3D
         if (pInfoMsb != null)
             pMsb = pInfoMsb.GetMsb();
         m_ListaSecuenciasGestor = new CLinkedListPtr<TSecuencia3DGestorCompleta>();
-        // This runs even when the file failed to load, so pMsb can be null here; only the null
-        // check below guards the loop.
-        pMsb = pMsb.FindKey("SECUENCIAS");
+        // pMsb can be null here when the file failed to load, so both the lookup and the loop
+        // below are guarded.
+        if (pMsb != null)
+            pMsb = pMsb.FindKey("SECUENCIAS");
         int iNumParejas;
         TSecuencia3DGestorCompleta pSecuenGestor;
         CMsb pMsbNodeI;
@@ -368,7 +369,8 @@ public class CGestorGeneralSecuencias3D
                         // the stored slot are always set again; without 3D faces pSecuencia3D is
                         // null here.
                         CSecuencia3D pSecuencia3D = ((TSecuencia3DGestorCompleta)m_TSecuencia3DGestorCompleta_Iter).Lista.GetElem(0).pSecuencia3D;
-                        pSecuencia3D.SetMaterial_Aspecto(iAspecto);
+                        if (pSecuencia3D != null)
+                            pSecuencia3D.SetMaterial_Aspecto(iAspecto);
                         m_AspectosSecuencia.GetpElem(i).iIdAspecto = iAspecto;
                     }
                 }
