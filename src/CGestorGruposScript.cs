@@ -75,7 +75,7 @@ public class CGestorGruposScript {
                     num = m_papGrupos[(int)num3].Init_Parcial_Segundo(cMsb.GetByIndex((int)num3), bEsGrabaCarga);
                 }
             }
-            if (num == 0 && !bEsGrabaCarga) {
+            if (num == 0 && !bEsGrabaCarga && m_pCjtoVarScript != null) {
                 num = Init_VarEventos(pMsb.FindKey("VAR_EVENTOS"));
             }
         }
