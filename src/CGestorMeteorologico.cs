@@ -113,6 +113,7 @@ public class CGestorMeteorologico : ISavRWSerialise
     {
         if (IsOk())
         {
+            DesactivaSonidos();
             m_bOk = false;
         }
     }
