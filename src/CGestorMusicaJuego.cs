@@ -70,6 +70,7 @@ public class CGestorMusicaJuego
     if(pMsb!=null)
     {
         CMsb pMsbDef=pMsb.FindKey("MUSICA_POR_DEFECTO");
+        if(pMsbDef==null) iRes=1;
         if(iRes==0)
         {
             string strDef=pMsbDef.GetStr();
