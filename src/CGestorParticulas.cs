@@ -147,7 +147,8 @@ public class CGestorParticulas
 
             // Runs after the teardown above so that at the start tick the effect is killed and
             // recreated in the same pass.
-            if (m_iTickActual >= pInfoParticula.iTickIni && pInfoParticula.pParticula == null && !pInfoParticula.bDesactivada)
+            if (m_iTickActual >= pInfoParticula.iTickIni && (pInfoParticula.iTickEnd == -1 || m_iTickActual <= pInfoParticula.iTickEnd) &&
+                pInfoParticula.pParticula == null && !pInfoParticula.bDesactivada)
               this.InitParticula((int)uiCont);
 
             this.RunParticula( (int)uiCont );
@@ -268,7 +269,7 @@ public class CGestorParticulas
   public TInfoParticula GetInfoParticula( uint _uIDParticula )
   {
     TInfoParticula aux = null;
-    if( _uIDParticula < m_uParticulas )
+    if( _uIDParticula < m_uParticulas && this.m_aInfoParticulas != null )
       aux = this.m_aInfoParticulas[_uIDParticula];
 
     return aux;
