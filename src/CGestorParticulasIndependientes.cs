@@ -68,7 +68,7 @@ public class CGestorParticulasIndependientes
     {
       iEscenario = Globals.g_pMundo.GetGestorEscenarios().GetEscenario(pszLit);
       if (iEscenario == -1)
-        iResultado = 0;
+        iResultado = 1;
     }
     CMsb pMsbItem = pMsb.FindKey( "POSVOL" );
     if (pMsbItem != null && pMsbItem.GetNumIndexed() == 3)
