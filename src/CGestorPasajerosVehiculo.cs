@@ -860,9 +860,10 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 			// The splash keeps the boat's height. Only x and y are rotated.
 			vMundo.z = this.m_pBicho.GetPos().z;
 			TSector tSector = this.m_pBicho.GetSector().GetMapa().FindSectorCercano(this.m_pBicho.GetPos(), vMundo, this.m_pBicho.GetSector());
-			// The effect joins the world only if its Init returns 0. On failure it is dropped and
-			// no particle system is started. The sound below still plays in both cases.
-			if (cEfectoVPSimple.Init(this.m_pBicho, vMundo, tSector, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary(), 30f, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary().GetBitmapIndex("BuzoSplash01"), 20u, 5u, 1f) == 0)
+			// The effect joins the world only if a nearby sector is found and its Init returns 0.
+			// On failure it is dropped and no particle system is started. The sound below still
+			// plays in both cases.
+			if (tSector != null && cEfectoVPSimple.Init(this.m_pBicho, vMundo, tSector, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary(), 30f, Globals.g_RecursosEfectosEspeciales.GetGraphicsResourceLibrary().GetBitmapIndex("BuzoSplash01"), 20u, 5u, 1f) == 0)
 			{
 				CPSystemChapoteo cPSystemChapoteo = new CPSystemChapoteo();
 				if (cPSystemChapoteo.Init(GameToUnity.ParticleSystem.SplashMedium, GameToUnity.UpdateToBodgedPos(vMundo), TVector3.Zero, ChapoteoType.CHAPOTEO_SUAVE, tSector.GetIndiceEscenario()) != 1)
