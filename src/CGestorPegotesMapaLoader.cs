@@ -87,7 +87,7 @@ public class CGestorPegotesMapaLoader
     {
         int iErr = 0;
         if (!IsOk())
-            iErr = 1;
+            return 1;
 
         //Sacar la cabecera estandar que tiene que ser siempre la misma
         TFicheroDES_Header_Base tCabeceraGenerica = TFicheroDES_Header_Base.Load(m_fEntrada);
