@@ -55,7 +55,7 @@ public class CGestorRutasRailes : ISavRWSerialise
 			m_bOk = true;
 			num = 0;
 			CMsb cMsb = pMsb.FindKey("RUTAS");
-			uint numIndexed = (uint)cMsb.GetNumIndexed();
+			uint numIndexed = ((cMsb != null) ? ((uint)cMsb.GetNumIndexed()) : 0u);
 			if (numIndexed > 0)
 			{
 				m_pListaRegistroRutas = Arrays.NewArray<TRegRuta>(numIndexed);
@@ -359,6 +359,7 @@ public class CGestorRutasRailes : ISavRWSerialise
 		if (m_bRutaSeleccionada && tRegRuta != null && tRegRuta.uNumNodosRuta >= 2)
 		{
 			m_uCurrNodoRuta = 1u;
+			m_bRutaNormal = false;
 			m_bSiguiendoRuta = true;
 			// With exactly two nodes, the first leg is also the last, so the route stops when it
 			// is done.
