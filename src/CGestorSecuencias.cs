@@ -97,9 +97,8 @@ public class CGestorSecuencias
 
     public bool SetNextSecuencia(uint uSec, uint uSecPosterior)
     {
-        // The index is not range checked; an index past the table throws even though null slots
-        // are skipped.
-        if (m_animations != null && m_animations[uSec] != null)
+        // An index past the table, like a null slot, is skipped.
+        if (uSec < GetCantSecuencias() && m_animations[uSec] != null)
         {
             m_animations[uSec].SetNextSecuencia(uSecPosterior);
         }
@@ -109,7 +108,7 @@ public class CGestorSecuencias
 
     public bool SetPrevSecuencia(uint uSec, uint uSecAnterior)
     {
-        if (m_animations != null && m_animations[uSec] != null)
+        if (uSec < GetCantSecuencias() && m_animations[uSec] != null)
         {
             m_animations[uSec].SetPrevSecuencia(uSecAnterior);
         }
@@ -119,7 +118,7 @@ public class CGestorSecuencias
 
     public bool SetLoopSecuencia(uint uSec, bool bLoop)
     {
-        if (m_animations != null)
+        if (uSec < GetCantSecuencias())
         {
             if (m_animations[uSec] != null)
             {
