@@ -145,8 +145,8 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 		}
 		if (!m_bSonidosDesactivados)
 		{
-			// While muted, sounds are not run and loops are not restarted, yet the map is still
-			// recorded as last heard.
+			// While muted, sounds are not run and loops are not restarted; a map change while muted
+			// is not recorded as heard, so its loops restart once unmuted.
 			for (uint num = 0u; num < m_paTablaListasSon[escenario].uCant; num++)
 			{
 				CSonidoAmbiente cSonidoAmbiente = m_paTablaListasSon[escenario].pArray[num];
@@ -157,7 +157,7 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 				}
 			}
 		}
-		m_uUltEscenarioSonado = escenario;
+		m_uUltEscenarioSonado = (m_bSonidosDesactivados && flag) ? uint.MaxValue : escenario;
 	}
 
 	public void DesactivaSonidos()
@@ -180,7 +180,8 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 		// After loading, the saved mute state is reapplied to every sound so volumes match it.
 		if (_pRW.IsReading())
 		{
-			desactivaVolumenTodos(m_bSonidosDesactivados);
+			m_bSonidosDesactivados = !m_bSonidosDesactivados;
+			desactivaVolumenTodos(!m_bSonidosDesactivados);
 		}
 		return 0;
 	}
