@@ -989,8 +989,8 @@ public class CGestorSonidosFisicos : ISavRWSerialise
 		{
 			TSonidoStream p_TStreamFull = m_TSonidoStream_Iter;
 
-			// Streams paused by the game restart silent. They are then paused through their local
-			// id, and fOrgVolume is restored so that Run does not lose it.
+			// Streams paused by the game restart silent. They are then paused directly, and
+			// fOrgVolume is kept so that Run does not lose it.
 			float fAuxVol = (p_TStreamFull.bPausadoPorElJuego) ? 0.0f : p_TStreamFull.fOrgVolume;
 
 			string[] sValues = p_TStreamFull.sNameAndType.Split(',');
@@ -1001,8 +1001,7 @@ public class CGestorSonidosFisicos : ISavRWSerialise
 
 			if ((p_TStreamFull.uId != 0) && (p_TStreamFull.bPausadoPorElJuego))
 			{
-				PauseStream(p_TStreamFull.uIdLocal);
-				SetVolStream(p_TStreamFull.uIdLocal, p_TStreamFull.fOrgVolume);
+				Globals.g_pGestorSonidosStream.Pause(p_TStreamFull.uId);
 			}
 
 			m_TSonidoStream_Iter++;
