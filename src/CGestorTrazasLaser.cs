@@ -83,7 +83,7 @@ public class CGestorTrazasLaser : ISavRWSerialise {
   }
 
   /// <summary>
-  /// The colour type is not set in this overload, so the entry keeps the default colour value.
+  /// The colour type is stored on the entry, as in the other overload.
   /// </summary>
   public void ActivaTrazaLaser(CBicho pOrigen, CDummy pDestino, uint uTCL, bool bForever = false) {
     if(pOrigen != null && pDestino != null) {
@@ -91,11 +91,13 @@ public class CGestorTrazasLaser : ISavRWSerialise {
         TTrazaLaser pTrace = new TTrazaLaser();
         pTrace.pBichoOrigen = pOrigen;
         pTrace.pDummyDestino = pDestino;
+        pTrace.uTCL = uTCL;
         CreateTrazaLaser(pTrace);
       } else {
         TTrazaLaser pTrace = new TTrazaLaser();
         pTrace.pBichoOrigen = pOrigen;
         pTrace.pDummyDestino = pDestino;
+        pTrace.uTCL = uTCL;
         m_ListaTrazasLaser.Inserta(pTrace);
       }
     }
