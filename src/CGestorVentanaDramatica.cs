@@ -320,7 +320,7 @@ public class CGestorVentanaDramatica : ISavRWSerialise {
 
 			if ( bEncontradoEnVI ) {
 				m_TInfoCompetidor_Iter.BorraAct();
-				if ( m_InfoCompActUsandoVD.iNumCompetidor == pInfoCompetidor.iNumCompetidor ) {
+				if ( m_InfoCompActUsandoVD.iNumCompetidor == pInfoCompTmp.iNumCompetidor ) {
 					if ( m_InfoCompActUsandoVD.nUsoVD == CGestorVentanaDramatica.TUsoVD.UVD_MIRAR_SOLDADO_CON_PRISMATICOS || m_InfoCompActUsandoVD.nUsoVD == CGestorVentanaDramatica.TUsoVD.UVD_MIRAR_DUMMY_SOLDADO_CON_PRISMATICOS ) {
 						if ( m_bVentanaInfoPrismaticosActiva ) {
 							DesactivaVentanaInfoPrismaticos();
@@ -500,6 +500,9 @@ public class CGestorVentanaDramatica : ISavRWSerialise {
 			else {
                 // A new user reopens the window at the small size and sets the mask: binoculars
                 // for the binocular transfer, none otherwise.
+                if ( m_bVentanaDramaticaActiva ) {
+                    DesactivaVentanaDramatica();
+                }
                 ActivaVentanaDramatica(Misc.GetEscenarioAPartirDeSectorYCogePadreSiLoTiene(DescPosDramatica.pSector), CGestorVentanasVisor.TSizeVentanaDramatica.SIZEVENTANADRAMATICA_SMALL, DescPosDramatica.Posicion, false, ZOOM_VENTANA_DRAMATICA, -1, AngInclinacion.GetGrados(), AngGiroSinDeltaRaton.GetGrados());
 				Globals.g_pJuego.GetGestorVentanasVisor().SetTipoMascaraVisorVentanaDramatica(TipoMascara);
             }
@@ -604,6 +607,7 @@ public class CGestorVentanaDramatica : ISavRWSerialise {
 			m_bVentanaInfoPrismaticosActiva = true;
 			// The target flashes while it is being observed. DesactivaVentanaInfoPrismaticos
 			// clears the flag, so activation and deactivation must stay paired.
+			m_pTargetFlasheandoPorPrismaticos = m_InfoCompActUsandoVD.u.InfoBicho.pTarget;
 			m_InfoCompActUsandoVD.u.InfoBicho.pTarget.PonFlagFlasheandoPorPrismaticos();
 		}
 	}
@@ -613,7 +617,8 @@ public class CGestorVentanaDramatica : ISavRWSerialise {
 		Globals.g_pJuego.GetGestorVentanas().GetVentanaRaiz().SacaHija(m_pVentanaInfoPrismaticos);
 		m_bVentanaInfoPrismaticosActiva = false;
         BinocularsUI.Hide();
-		m_InfoCompActUsandoVD.u.InfoBicho.pTarget.QuitaFlagFlasheandoPorPrismaticos();
+		m_pTargetFlasheandoPorPrismaticos.QuitaFlagFlasheandoPorPrismaticos();
+		m_pTargetFlasheandoPorPrismaticos = null;
 	}
 
 
@@ -869,6 +874,7 @@ public class CGestorVentanaDramatica : ISavRWSerialise {
 	bool m_bVentanaDramaticaActiva;
 	CVentanaInfoPrismaticos m_pVentanaInfoPrismaticos;
 	bool m_bVentanaInfoPrismaticosActiva;
+	CBicho m_pTargetFlasheandoPorPrismaticos;
 	int m_iNumSiguienteInfoCompetidor;
 
 
