@@ -1245,7 +1245,10 @@ public class CGestorVentanasVisor
     {
         m_bInterfazXFlip= bInterfazXFlip;
         SetMargenes(this.m_bInterfazXFlip);
-        ReColocaLosVisores(m_iFormatoActual);
+        if(m_iFormatoActual != FORMATO_LIBRE)
+        {
+            ReColocaLosVisores(m_iFormatoActual);
+        }
 
     }
     public void InicializaPosicionInicialVisores(TPosicionInicialVisores pPosInicialVisor )
