@@ -510,11 +510,11 @@ public class CGeva : IAppWindowEventHandler
 
     private void UpdateStatusMouseBotonesFromWindows()
     {
-        // GetMouseButtonDown is true only on the frame the button is pressed, so this records the
-        // press edge, not whether the button is held.
-        m_pStatusMouseBotones.SetBotonStatus(TBotonCodeMouse.MOU_BLEFT, Input.GetMouseButtonDown(0));
-        m_pStatusMouseBotones.SetBotonStatus(TBotonCodeMouse.MOU_BRIGHT, Input.GetMouseButtonDown(1));
-        m_pStatusMouseBotones.SetBotonStatus(TBotonCodeMouse.MOU_BMIDDLE, Input.GetMouseButtonDown(2));
+        // GetMouseButton is true on every frame the button is down, so this records whether the
+        // button is held.
+        m_pStatusMouseBotones.SetBotonStatus(TBotonCodeMouse.MOU_BLEFT, Input.GetMouseButton(0));
+        m_pStatusMouseBotones.SetBotonStatus(TBotonCodeMouse.MOU_BRIGHT, Input.GetMouseButton(1));
+        m_pStatusMouseBotones.SetBotonStatus(TBotonCodeMouse.MOU_BMIDDLE, Input.GetMouseButton(2));
     }
 
     ////////////////////////////////////////////////////
