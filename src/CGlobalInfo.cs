@@ -161,8 +161,8 @@ public class CGlobalInfo
 
     public bool PeticionCargarPartidaQSave()
     {
-        // Loading always reads quick-save slot 0, whatever slot the last quick save used.
-        int iSlot = 0;
+        // Loading reads the quick-save slot that the last quick save used.
+        int iSlot = currentQuickSaveSlotIdx;
         bool bOk = false;
         string szName;
         if (m_idUser != -1)
