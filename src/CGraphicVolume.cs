@@ -636,8 +636,8 @@ public class CGraphicVolume
             }
             else
             {
-                // For a flat cap, this takes the plane's normal z (always 1) rather than a height.
-                pComparable.m_VolPoligonal.m_fMaxHeight = plane.z;
+                // For a flat cap, the maximum height is the base z plus the cap height.
+                pComparable.m_VolPoligonal.m_fMaxHeight = pos.z - m_VolPoligonal.m_planeCap.dist;
             }
         }
         return Base.RET_OK;
