@@ -113,9 +113,8 @@ public class CGrupoScript
                 {
                     nRetInitSDG = Init_ScriptDeGrupo(pMsbSDG);
                 }
-                // Same rule as for SCRIPTS: the script key may be absent, but if present it must
-                // init.
-                if (pMsbSDG != null && nRetInitSDG != 0)
+                // Unlike SCRIPTS, the group script key is required and must init.
+                if (nRetInitSDG != 0)
                 {
                     nRet = 1;
                 }
@@ -967,6 +966,10 @@ public class CGrupoScript
     private void AddAListaOCP(uint nLinea, TCondicion pCondicion)
     {
         // The list holds at most MAX_CANT_OCP (10) pending conditional jumps.
+        if (m_uCantOCP >= MAX_CANT_OCP)
+        {
+            return;
+        }
         m_aListaOCP[m_uCantOCP].nLinea = nLinea;
         m_aListaOCP[m_uCantOCP].pCondicion = pCondicion;
         m_uCantOCP++;
@@ -1228,9 +1231,10 @@ public class CGrupoScript
         bool bEncontrado = false;
         for (uint i = 0; i < m_pScriptDeGrupo.GetCantLineas() && !bEncontrado; i++)
         {
-            if (m_pScriptDeGrupo.GetLinea(i).Tipo == CScriptDeGrupo.TTipoLinea.TL_ELIMINA_ON_GOTOGOSUB)
+            if (m_pScriptDeGrupo.GetLinea(i).Tipo == CScriptDeGrupo.TTipoLinea.TL_ON_GOTO ||
+                m_pScriptDeGrupo.GetLinea(i).Tipo == CScriptDeGrupo.TTipoLinea.TL_ON_GOSUB)
             {
-                if(Base.EqualStringNoCase(((CScriptDeGrupo.TLineaEtiqueta)m_pScriptDeGrupo.GetLinea(i)).szEtiqueta, pLinea.szEtiqueta))
+                if(Base.EqualStringNoCase(((CScriptDeGrupo.TLineaGoto)m_pScriptDeGrupo.GetLinea(i)).szEtiqueta, pLinea.szEtiqueta))
                 {
                     bEncontrado = true;
                     nLineaBuscada = i;
