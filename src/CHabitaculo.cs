@@ -170,6 +170,14 @@ public class CHabitaculo : ISavRWSerialise
         // End and BorraVars run first so Init can be called again on a used object.
         End();
         BorraVars();
+        if (m_ListaPasajeros == null)
+        {
+            m_ListaPasajeros = new CLinkedList<TPasajero>();
+        }
+        if (m_ListaReservas == null)
+        {
+            m_ListaReservas = new CLinkedList<TReserva>();
+        }
 
         int iErrorType = 1;
         m_pOwner = pBicho;
@@ -750,8 +758,8 @@ public class CHabitaculo : ISavRWSerialise
     }
     private void LiberaVars()
     {
-        // Nulls the lists, so a later Init needs a fresh object; only the seat array is rebuilt by
-        // Init_Datos.
+        // Nulls the lists; a later Init creates them again and Init_Datos rebuilds the seat
+        // array.
         m_paListaAsientos = null;
         //  La lista de pasajeros la eliminamos al terminar
         m_ListaPasajeros = null;
