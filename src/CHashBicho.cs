@@ -128,8 +128,8 @@ public class CHashBicho
 	
 	private void InitCacheTCeldaUsada()
 	{
-		// Holds at most 1024 used-cell records per cycle across all grids. A 1025th newly occupied
-		// cell indexes past the end and throws.
+		// Holds 1024 preallocated used-cell records per cycle across all grids. Past that, records
+		// are allocated on demand.
 		m_TCeldaUsada_Cache	= new TCeldaUsada[1024];
 		
 		for (int i = 0; i < 1024; i++)
@@ -149,8 +149,11 @@ public class CHashBicho
 	}
 	private TCeldaUsada getCachedTCeldaUsada()
 	{
-		// Returns a preallocated record instead of allocating one, so steady-state insertion
+		// Returns a preallocated record while any remain, so steady-state insertion
 		// creates no garbage.
+		if (m_TCeldaUsada_CacheIndex >= m_TCeldaUsada_Cache.Length) {
+			return new TCeldaUsada();
+		}
 		return m_TCeldaUsada_Cache[m_TCeldaUsada_CacheIndex++];
 	}
 	TCeldaUsada[] m_TCeldaUsada_Cache;
