@@ -105,6 +105,10 @@ public class CIntAlarma : ISavRWSerialise
 	{
 		if (IsOk())
 		{
+			if (m_uEstado != 0u)
+			{
+				DesactivarDeVerdad();
+			}
 			m_bOk = false;
 			LiberaVars();
 		}
@@ -180,8 +184,8 @@ public class CIntAlarma : ISavRWSerialise
 	public void Activar(int iTiempo)
 	{
 		m_iTiempo = iTiempo;
-		m_bConTiempo = true;
 		ActivarDeVerdad();
+		m_bConTiempo = true;
 	}
 
 	public void ActivarConTiempoDefault()
