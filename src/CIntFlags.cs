@@ -103,7 +103,7 @@ public class CIntFlags: ISavRWSerialise {
 		uint uId = GetIdByNombre(pszNombre);
 
 		// Buscar este id y devolver su valor
-		return IsTrue(uId);
+		return uId != ID_FLAG_INTENDENCIA_INVALIDO && IsTrue(uId);
 	}
 
 	// Asignadores
@@ -114,7 +114,7 @@ public class CIntFlags: ISavRWSerialise {
 		uint uId = GetIdByNombre(pszNombre);
 
 		// Buscar este id y asignarle el valor
-		SetTrueFalse(uId, b);
+		if (uId != ID_FLAG_INTENDENCIA_INVALIDO) SetTrueFalse(uId, b);
 	}
 
 	// Serializador de ficheros
