@@ -340,6 +340,14 @@ public class CIntInfoJug : ISavRWSerialise
 					{
 						EjecutarAccionDeZonas( pSec.paAcciones[u] );
 					}
+
+					if( pSec.paAcciones[u].Tipo == TTipoAccion.TA_OCULTAR_TODO )
+					{
+						for( uint uInfo = 0; uInfo < m_uCantInfos; uInfo++ )
+						{
+							m_paInfos[uInfo].bVisible = false;
+						}
+					}
 				}
 			}
 			
