@@ -165,7 +165,7 @@ public class CIntendencia : ISavRWSerialise
                 // set up, and before PostCargaBichos, Run and Draw use it.
                 if (iRes == 0) iRes = CrearIntendenciaLocal(CIntendenciaLocal.GetIdIntendenciaLocalPorNombre(pszMision));
 			// pMsbLoc may be null here when the mission has no LOCAL block.
-			m_pIntendenciaLocal.Init(pMsbLoc);
+			if (iRes == 0) iRes = m_pIntendenciaLocal.Init(pMsbLoc);
 		}
 
         //Banco de rutas
