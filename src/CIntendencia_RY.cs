@@ -245,9 +245,8 @@ public class CIntendencia_RY : CIntendenciaLocal
 			CMsb pMsbOleadas = pMsb.FindKey("OLEADAS");
 			int nRet = 1;
 			if (pMsbOleadas != null) nRet = Init_Oleadas(pMsbOleadas);
-			// A missing OLEADAS block does not fail Init. A block that is present but invalid
-			// does.
-			if (pMsbOleadas != null && nRet != 0)
+			// A missing OLEADAS block fails Init, as does a block that is present but invalid.
+			if (nRet != 0)
 				ok = 1;
 		}
 		if (ok == 0)
