@@ -53,7 +53,7 @@ public class CIntendencia_Versus : CIntendenciaLocal {
             flag = true;
             // A controllable side other than 0 means the player is not Allied, so losing all
             // Allies counts as victory for them.
-            eMsgFM = ((Globals.g_pInfoJuegoParticular.GetBandoBichosPuedoControlar() != 0) ? EMsgFM.MFM_DERROTA : EMsgFM.MFM_VICTORIA);
+            eMsgFM = ((Globals.g_pInfoJuegoParticular.GetBandoBichosPuedoControlar() == 0) ? EMsgFM.MFM_DERROTA : EMsgFM.MFM_VICTORIA);
         }
         if (m_pListaAlemanes.GetCantBichosVivos_Fast() == 0) {
             flag = true;
