@@ -1256,7 +1256,7 @@ public class CInterfazConsolas
 		TAngulo pAngulo = new TAngulo();
 		pAngulo.SetZero();
 		float fRadio = 0f;
-		Pri_GetAnguloYRadioJoystick(pAngulo, ref fRadio);
+		Pri_GetAnguloYRadioJoystick(ref pAngulo, ref fRadio);
 		if (fRadio > 100f)
 		{
 			if (!m_bYaHeMovidoJoystick)
@@ -1324,7 +1324,7 @@ public class CInterfazConsolas
 		TAngulo pAngulo = new TAngulo();
 		pAngulo.SetZero();
 		float fRadio = 0f;
-		Pri_GetAnguloYRadioJoystick(pAngulo, ref fRadio);
+		Pri_GetAnguloYRadioJoystick(ref pAngulo, ref fRadio);
 		if (fRadio > 100f)
 		{
 			if (!m_bYaHeMovidoJoystick)
@@ -1385,7 +1385,7 @@ public class CInterfazConsolas
 		TAngulo pAngulo = new TAngulo();
 		pAngulo.SetZero();
 		float fRadio = 0f;
-		Pri_GetAnguloYRadioJoystick(pAngulo, ref fRadio);
+		Pri_GetAnguloYRadioJoystick(ref pAngulo, ref fRadio);
 		if (fRadio > 100f)
 		{
 			if (!m_bYaHeMovidoJoystick)
@@ -1448,7 +1448,7 @@ public class CInterfazConsolas
 		{
 			TAngulo Angulo = TAngulo.c_ZeroAng;
 			float fRadio = 0f;
-			Pri_GetAnguloYRadioJoystick(Angulo, ref fRadio);
+			Pri_GetAnguloYRadioJoystick(ref Angulo, ref fRadio);
 			if (MiscConsolas.CompruebaHaHabidoMovimientoJoystick(fRadio))
 			{
 				if (!m_bYaHeMovidoJoystick)
@@ -1501,7 +1501,7 @@ public class CInterfazConsolas
 		float fRadio = 0f;
 		TAngulo pAngulo = new TAngulo();
 		pAngulo.SetZero();
-		Pri_GetAnguloYRadioJoystick(pAngulo, ref fRadio);
+		Pri_GetAnguloYRadioJoystick(ref pAngulo, ref fRadio);
 		if (fRadio > m_fMinRadioMoverse)
 		{
 			if (Pri_GetSubInterfazSeleccionado() != null)
@@ -1542,7 +1542,7 @@ public class CInterfazConsolas
 					return;
 				}
 				TVector2 pCoordsJoy = default(TVector2);
-				Pri_GetVectorJoystick(pCoordsJoy);
+				Pri_GetVectorJoystick(ref pCoordsJoy);
 				bool bSentidoIzquierda = pCoordsJoy.x < 0f;
 				if (pVV.GetDescEscenario().Is2D())
 				{
@@ -1638,7 +1638,7 @@ public class CInterfazConsolas
 				return;
 			}
 			TVector2 pVectorJoystick = default(TVector2);
-			Pri_GetVectorJoystick(pVectorJoystick);
+			Pri_GetVectorJoystick(ref pVectorJoystick);
 			if (pVectorJoystick.x > 100f)
 			{
 				m_AnguloDeltaGiro.SetResta(m_AnguloDeltaGiro, TAngulo.MakeAnguloGrados(3f));
@@ -1792,7 +1792,7 @@ public class CInterfazConsolas
 		}
 	}
 
-	public void Pri_GetVectorJoystick(TVector2 pCoordsJoy)
+	public void Pri_GetVectorJoystick(ref TVector2 pCoordsJoy)
 	{
 		TDatosJoyIC pDatosJoy = new TDatosJoyIC();
 		pCoordsJoy.x = pDatosJoy.iEjes[0];
@@ -1803,10 +1803,10 @@ public class CInterfazConsolas
 	/// The y axis is negated so that the angle grows counter-clockwise with up at 90, which the
 	/// sector tests depend on. The radius is the stick vector length in raw axis units.
 	/// </summary>
-	public void Pri_GetAnguloYRadioJoystick(TAngulo pAngulo, ref float pfRadio)
+	public void Pri_GetAnguloYRadioJoystick(ref TAngulo pAngulo, ref float pfRadio)
 	{
 		TVector2 pVectorJoy = default(TVector2);
-		Pri_GetVectorJoystick(pVectorJoy);
+		Pri_GetVectorJoystick(ref pVectorJoy);
 		pfRadio = GlobalMembers.ModVector(pVectorJoy);
 		pAngulo.SetFromVector(pVectorJoy.x, 0f - pVectorJoy.y);
 	}
@@ -2402,7 +2402,7 @@ public class CInterfazConsolas
 			float fRadio = 0f;
 			TAngulo pAngulo = new TAngulo();
 			pAngulo.SetZero();
-			Pri_GetAnguloYRadioJoystick(pAngulo, ref fRadio);
+			Pri_GetAnguloYRadioJoystick(ref pAngulo, ref fRadio);
 			CSubInterfaz pSubInterp = Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo();
 			if (pSubInterp != null)
 			{
@@ -2469,7 +2469,7 @@ public class CInterfazConsolas
 			float fRadio = 0f;
 			TAngulo pAngulo = new TAngulo();
 			pAngulo.SetZero();
-			Pri_GetAnguloYRadioJoystick(pAngulo, ref fRadio);
+			Pri_GetAnguloYRadioJoystick(ref pAngulo, ref fRadio);
 			TOrdenUsuario Orden = new TOrdenUsuario();
 			Orden.RellenaValoresPorDefecto();
 			if (fRadio > m_fMinRadioMoverse)
@@ -2560,7 +2560,7 @@ public class CInterfazConsolas
 			TAngulo pAngulo = new TAngulo();
 			pAngulo.SetZero();
 			float fRadio = 0f;
-			Pri_GetAnguloYRadioJoystick(pAngulo, ref fRadio);
+			Pri_GetAnguloYRadioJoystick(ref pAngulo, ref fRadio);
 			if (fRadio > m_fMinRadioMoverse)
 			{
 				TOrdenUsuario Orden = new TOrdenUsuario();
