@@ -240,20 +240,20 @@ public partial class CInterfazInventario {
         }
 
         // Faces are rebuilt if the count differs. With equal counts, iCont reaches 0 only if every
-        // sub-interface character appears in the list, one step down per match.
+        // face's character appears in the list, one step down per match.
         if (m_ListaCaras.Cuenta() != Lista.Cuenta())
             bHayQueBorrar = true;
         else {
             // A character matched more than once lowers iCont more than once, so the test relies
             // on the list having no duplicates.
             uint iCont = Lista.Cuenta();
-            m_CSubInterfaz_Iter.Set(Globals.g_pJuego.GetSupraInterfaz().GetListaSubInterfaces());
-            while (!m_CSubInterfaz_Iter.IsAtEnd) {
-                CSubInterfaz pSubInterf = (CSubInterfaz)m_CSubInterfaz_Iter;
+            m_CVentanaCaraInventario_Iter.Set(m_ListaCaras);
+            while (!m_CVentanaCaraInventario_Iter.IsAtEnd) {
+                CVentanaCaraInventario pVCaraCont = (CVentanaCaraInventario)m_CVentanaCaraInventario_Iter;
                 m_CBicho_Iter.Set(Lista);
                 while (!m_CBicho_Iter.IsAtEnd) {
                     CBicho pBicho1 = (CBicho)m_CBicho_Iter;
-                    CBicho pBicho2 = pSubInterf.GetBicho();
+                    CBicho pBicho2 = pVCaraCont.GetPropietario();
                     if (pBicho1 == pBicho2) {
                         --iCont;
                     }
@@ -262,10 +262,10 @@ public partial class CInterfazInventario {
                 }
 
                 m_CBicho_Iter.End();
-                m_CSubInterfaz_Iter++;
+                m_CVentanaCaraInventario_Iter++;
             }
 
-            m_CSubInterfaz_Iter.End();
+            m_CVentanaCaraInventario_Iter.End();
 
             if (iCont != 0) bHayQueBorrar = true;
         }
@@ -279,6 +279,7 @@ public partial class CInterfazInventario {
                 m_pBotonIntercambiar.Activa(true);
                 m_pBotonActivo = m_pBotonIntercambiar;
                 pRaiz.SacaHija(m_pVCuadriculaDcha);
+                m_pVCuadriculaDcha = null;
 
                 if (m_pCaraDcha != null) {
                     m_pCaraDcha.Activa(false);
