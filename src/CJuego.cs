@@ -271,9 +271,9 @@ public class CJuego
                     iRetVal = Base.RET_FAIL_TRAP();
             }
 
-            // This overwrites iRetVal, so a failure found above is lost unless InitFicheros also
-            // fails.
-            iRetVal = InitFicheros(szNomMusic);
+            // The mission string file is loaded only if nothing above has failed.
+            if (iRetVal == 0)
+                iRetVal = InitFicheros(szNomMusic);
 
             // The notebook block is taken from the mission or, if missing there, from the base
             // file, as GetCMsbApropiado chooses.
@@ -1358,7 +1358,8 @@ public class CJuego
                 str = "DATA\\MISIONES\\";
                 str += m_sNombreDirectorio;
                 str += "\\";
-                iRetVal = InitFicheros(str);
+                if (iRetVal == 0)
+                    iRetVal = InitFicheros(str);
 
                 m_pGestorVentanas.Init();
                 if (m_pGestorVentanas.IsOk())
@@ -1384,21 +1385,25 @@ public class CJuego
                 m_pGestorMusicaJuego.Init(pMsbMision.FindKey("MUSICA"));
                 m_pGestorMusicaJuego.Serialise(pSav);
 
-                iRetVal = InitBuscador();
+                if (iRetVal == 0)
+                    iRetVal = InitBuscador();
 
                 RregistroSonidosPasos.InicializaSonidosPasos();
 
-                // m_bOk is set even if InitFicheros or InitBuscador failed above; their results
-                // are kept only in iRetVal.
-                m_bOk = true;
+                // m_bOk is set only if every step above, InitFicheros and InitBuscador included,
+                // succeeded.
+                m_bOk = (iRetVal == 0);
 
                 SetVolumenEfectosJuego(1.0f);
             }
 
-            // Both calls run even when the mission file could not be loaded; the 3D face data is
-            // still read so the stream stays in step with the write order.
-            Globals.g_pMundo.GetIntendencia().EVI_CargaDePartidaRealizada();
-            m_pGestorGeneralSecuencias3DCaras.Serialise(pSav);
+            // Both calls run only when the mission file was loaded; the 3D face data is read last
+            // so the stream stays in step with the write order.
+            if (pMsbMision != null)
+            {
+                Globals.g_pMundo.GetIntendencia().EVI_CargaDePartidaRealizada();
+                m_pGestorGeneralSecuencias3DCaras.Serialise(pSav);
+            }
 
             Globals.g_pGestorCMsb.UnLoadMsb(pInfoMsb);
             pSav.End();
