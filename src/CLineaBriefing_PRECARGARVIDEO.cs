@@ -67,7 +67,7 @@ public class CLineaBriefing_PRECARGARVIDEO : CLineaBriefing
         m_pszFile = null;
     }
 
-    private void NotificaPrimerRun ( )
+    public override void NotificaPrimerRun ( )
     {
         if ( IsOk() )
         {
