@@ -49,7 +49,7 @@ public class CLineaBriefing_STARTWAVEMFADEOUT : CLineaBriefing_STARTGENERICO
     public override void NotificaPrimerRun ( )
     {
         m_fVolumenActual = Globals.g_pPreferencias.GetVolumenMusicaJuego();
-        // This is null if no WAVEM line has run before, and RunBackGround then dereferences it.
+        // This is null if no WAVEM line has run before, and RunBackGround then ends at once.
         m_pUltimoSTARTWAVEM = m_pBriefing.GetUltimoSTARTWAVEM();
 
         base.NotificaPrimerRun();
@@ -62,6 +62,12 @@ public class CLineaBriefing_STARTWAVEMFADEOUT : CLineaBriefing_STARTGENERICO
 
     public override void RunBackGround ( )
     {
+        if ( m_pUltimoSTARTWAVEM == null )
+        {
+            SetHasAcabadoBackGround(true);
+            return;
+        }
+
         // SI NO HAY MUSICA, ELIMINO ESTO
         if ( m_fVolumenActual <= 0f )
         {
