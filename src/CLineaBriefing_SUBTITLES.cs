@@ -66,10 +66,10 @@ public class CLineaBriefing_SUBTITLES : CLineaBriefing
 
     public override bool Run ( )
     {
-        // The key is split on underscores. Index 2 must exist, so the key needs at least three
-        // parts.
+        // The key is split on underscores. A key with fewer than three parts is shown without
+        // subtitle text.
         string[] keyParts = m_subKey.Split('_');
-        if (keyParts[2] != "00")
+        if (keyParts.Length > 2 && keyParts[2] != "00")
         {
             string subtitleText;
             // With four parts the third part is passed as the text; with any other count the
