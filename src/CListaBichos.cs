@@ -216,7 +216,7 @@ public class CListaBichos : ISavRWSerialise
         while (!m_TBichoToken_Iter.IsAtEnd && flag)
         {
             TBichoToken tBichoToken = m_TBichoToken_Iter;
-            if (!tBichoToken.pBicho.EstaMuertoOMuriendo() && (tBichoToken.pBicho.GetSector().GetIndiceEscenario() != iEsc || !tBichoToken.pBicho.GetSector().GetEstaEnZona((uint)iZona)))
+            if (tBichoToken.pBicho != null && !tBichoToken.pBicho.EstaMuertoOMuriendo() && (tBichoToken.pBicho.GetSector().GetIndiceEscenario() != iEsc || !tBichoToken.pBicho.GetSector().GetEstaEnZona((uint)iZona)))
             {
                 flag = false;
             }
