@@ -666,8 +666,8 @@ public class CManual
 				TInfoTokenBMP pInfoBMP = (TInfoTokenBMP)(TInfoToken)cLinkedListIterator;
 				TInfoTokenBMP pInfoApuntador = (TInfoTokenBMP)(TInfoToken)(++cLinkedListIterator);
 				// End clears the old names so the tokens can be reinitialised for the new angle.
-				pInfoBMP.End();
-				pInfoApuntador.End();
+				pInfoBMP?.End();
+				pInfoApuntador?.End();
 				Globals.g_pManual.CreaMapaLibreta(this, m_iCamara, m_iAngulo, pInfoBMP, pInfoApuntador);
 				Globals.g_pManual.CambiarCamaraVisorExterior(m_iCamara);
 			}
@@ -1612,11 +1612,8 @@ public class CManual
 					if (byIndex.FindKey("FACTOR") != null)
 					{
 						m_InfoTransformacionesPorCamara[i].fFactorX = byIndex.FindKeyedFloat("FACTOR", 0.1f);
-						// When a single FACTOR key is given, the Y factor is copied from
-						// m_InfoCamaraActual.fFactorX, which at this point still holds whatever
-						// the current camera info carries (0.1 after entering the mode), not the
-						// FACTOR just read.
-						m_InfoTransformacionesPorCamara[i].fFactorY = m_InfoCamaraActual.fFactorX;
+						// When a single FACTOR key is given, the Y factor uses the same value.
+						m_InfoTransformacionesPorCamara[i].fFactorY = m_InfoTransformacionesPorCamara[i].fFactorX;
 					}
 					else
 					{
