@@ -698,10 +698,12 @@ public class CMapa {
 			if (pOtroSector.EstaCubierto()) {
 				bCubierto = true;
 			}
-			pOtroSector = pOtroSector.EncuentraOtraParedConVertice(pPrimerPared, pVertice).GetGemela().GetOtroSector();
+			TPared pSiguientePared = pOtroSector.EncuentraOtraParedConVertice(pGemela, pVertice);
+			pGemela = pSiguientePared.GetGemela();
+			pOtroSector = pSiguientePared.GetOtroSector();
 		}
 		if (pOtroSector == null) {
-			TPared PrimeraParedConVertice = pSector.EncuentraOtraParedConVertice(pPrimerPared, pVertice);
+			TPared PrimeraParedConVertice = pSector.EncuentraOtraParedConVertice(pPared, pVertice);
 			pOtroSector = PrimeraParedConVertice.GetOtroSector();
 			pGemela = PrimeraParedConVertice.GetGemela();
 			while (pOtroSector != null) {
@@ -709,7 +711,9 @@ public class CMapa {
 				if (pOtroSector.EstaCubierto()) {
 					bCubierto = true;
 				}
-				pOtroSector = pOtroSector.EncuentraOtraParedConVertice(pPrimerPared, pVertice).GetGemela().GetOtroSector();
+				TPared pSiguientePared = pOtroSector.EncuentraOtraParedConVertice(pGemela, pVertice);
+				pGemela = pSiguientePared.GetGemela();
+				pOtroSector = pSiguientePared.GetOtroSector();
 			}
 		}
 	}
@@ -2172,7 +2176,7 @@ public class CMapa {
 		pPosIntermedia.y = ((pPosIntermedia.z * (-cx)) - maxAltura) / (-sx);
 		TVector3 pPosTecho = new TVector3();
 		pPosTecho.x = pPosIntermedia.x * cz + pPosIntermedia.y * sz * cx + pPosIntermedia.z * sz * sx;
-		pPosTecho.y = pPosIntermedia.x * sz + pPosIntermedia.y * (-cz * sx)   + pPosIntermedia.z * (-cz * sx);
+		pPosTecho.y = pPosIntermedia.x * sz + pPosIntermedia.y * (-cz * cx)   + pPosIntermedia.z * (-cz * sx);
 		pPosTecho.z = maxAltura;
 
 		ppPared = null;
@@ -2249,7 +2253,7 @@ public class CMapa {
 		}
 		// Also visible when the trace stops at a wall with no sector beyond, meaning the ray left
 		// the map toward the viewer.
-		return(Tlocal.GetResult() || (Tlocal.GetPared().GetOtroSector() == null));
+		return(Tlocal.GetResult() || ((Tlocal.GetPared() != null) && (Tlocal.GetPared().GetOtroSector() == null)));
 	}
 
 	//////////////////////////////////////////
@@ -2264,7 +2268,7 @@ public class CMapa {
 		pPosIntermedia.y = ((pPosIntermedia.z * (-cx)) - maxAltura) / (-sx);
 		TVector3 pPosTecho = new TVector3();
 		pPosTecho.x = pPosIntermedia.x * cz + pPosIntermedia.y * sz * cx + pPosIntermedia.z * sz * sx;
-		pPosTecho.y = pPosIntermedia.x * sz + pPosIntermedia.y * (-cz * sx)   + pPosIntermedia.z * (-cz * sx);
+		pPosTecho.y = pPosIntermedia.x * sz + pPosIntermedia.y * (-cz * cx)   + pPosIntermedia.z * (-cz * sx);
 		pPosTecho.z = maxAltura;
 		
 
@@ -4333,6 +4337,7 @@ public class CMapa {
 		uint i = 0;
 		while ((((!bTodos) && (pSectorRetorno == null)) || bTodos) && (i < GetNumSuperpuestos())) {
 			TSector pSectorActual = GetSectorSuperpuesto(i);
+			bChocado = false;
 			TPared pPared1 = null;
 			TPared pPared2 = null;
 			float fLambdaChoque1 = -10000.0F;
@@ -4413,6 +4418,7 @@ public class CMapa {
 			}
 			if (bNuevoSector) {
 				pSectorRetorno = pSectorActual;
+				pfLambda = fLambdaMinima;
 			}
 			i++;
 		}
@@ -4429,6 +4435,7 @@ public class CMapa {
 		bool bChocado = false;
 		for (uint i = 0; i < GetNumSuperpuestos(); i++) {
 			TSector pSectorActual = GetSectorSuperpuesto(i);
+			bChocado = false;
 			TPared pPared1 = null;
 			TPared pPared2 = null;
 			TPared pParedChoque = null;
