@@ -781,6 +781,11 @@ public class CMapeadorInput
             infoMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(pszPath, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, null);
         }
 
+        if (infoMsb == null)
+        {
+            return (int)(Base.RET_FAIL);
+        }
+
         // Obtenemos el MSB del infoMsb
         if (nRes == (int)(Base.RET_OK))
         {
