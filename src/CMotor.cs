@@ -2515,10 +2515,10 @@ public class CMotor
                                 OtrosBichosImpidenMoverme_MsgImpacto.pImpacto = OtrosBichosImpidenMoverme_Impacto;
                                 OtrosBichosImpidenMoverme_MsgImpacto.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
 
-                                // m_bDestruyePorColision decides which branch above chose the
-                                // destroyer. If it is set, the other body receives the impact;
+                                // The same test as the first branch above decides which side was
+                                // the destroyer. If it holds, the other body receives the impact;
                                 // otherwise this motor's own body receives it.
-                                if (m_bDestruyePorColision)
+                                if (m_bDestruyePorColision && pMotor.GetEsDestruidoPorColision() && GetVel() > 0.0f)
                                 {
                                     OtrosBichosImpidenMoverme_MsgImpacto.pBicho = pBicho;
 
