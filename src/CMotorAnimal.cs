@@ -982,14 +982,14 @@ public class CMotorAnimal : CMotor {
 		void CalculaGiro(TEstadoEstaticoDinamico EstEstDin) {
 			TAngulo AngFinal = new TAngulo();
 			AngFinal.SetZero();
-			if (m_fVelDeseada > 0)
+			if (m_fVelDeseada >= 0)
 				AngFinal.Set(m_AngDeseado);
 			else
 				AngFinal.SetSuma(m_AngDeseado, TAngulo.c_180_Ang);
 			TAngulo AngDistancia = m_pBicho.GetAngulo();
 			AngDistancia = AngDistancia.GetDistancia(AngFinal);
 			// The creature turns by its angular speed each tick. When the remaining gap is smaller
-			// than that step, it snaps to the current angle. The angular speed rises by
+			// than that step, it snaps to the target angle. The angular speed rises by
 			// m_AcelAngMax per tick until it is within 1.6 degrees of the desired speed.
 			if (AngDistancia.EsMayorQue(EstEstDin.VelAng)) {
 				AngDistancia = m_VelAngActual.GetDistancia(m_VelAngDeseada);
@@ -1006,7 +1006,7 @@ public class CMotorAnimal : CMotor {
 				else
 					EstEstDin.Ang.SetResta(m_pBicho.GetAngulo(), EstEstDin.VelAng);
 			} else
-				EstEstDin.Ang.CopyFrom(m_pBicho.GetAngulo());
+				EstEstDin.Ang.CopyFrom(AngFinal);
 		}
 
 		void CalculaGiroProporcionalADesplazamiento(TEstadoEstaticoDinamico EstEstDin, TAngulo NuevoAnguloManiobrable) {
