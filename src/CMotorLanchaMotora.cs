@@ -229,12 +229,13 @@ public class CMotorLanchaMotora : CMotor {
             }
 
             // A move is accepted if it stays on valid water and no other character blocks it.
-            // Otherwise it is accepted if the hull can slide along a wall and the position is
-            // still legal. If neither holds, the move is cancelled.
+            // Otherwise it is accepted if the hull can slide along a wall, the position is still
+            // legal and no other character blocks it. If neither holds, the move is cancelled.
             if (PosicionEnMapaEsLegal(m_EstadoEstaticoDinamico) &&
                 !OtrosBichosImpidenMoverme(m_EstadoEstaticoDinamico)) {
                     ConfirmaEstaticoDinamico();
-            } else if (PuedeArrascarPared(m_EstadoEstaticoDinamico) && PosicionEnMapaEsLegal(m_EstadoEstaticoDinamico)) {
+            } else if (PuedeArrascarPared(m_EstadoEstaticoDinamico) && PosicionEnMapaEsLegal(m_EstadoEstaticoDinamico) &&
+                !OtrosBichosImpidenMoverme(m_EstadoEstaticoDinamico)) {
                 ConfirmaEstaticoDinamico();
             } else {
                 AnulaEstaticoDinamico();
