@@ -58,6 +58,7 @@ public class CMotorMaquinaTren : CMotor
             // velocity, and the previous copy matches it so no movement shows before the first
             // teleport.
             m_EstadoEstaticoDinamico.pSector = m_pBicho.GetSector();
+            m_EstadoEstaticoDinamico.Posicion = m_pBicho.GetPos();
             m_EstadoEstaticoDinamico.Ang.CopyFrom(m_pBicho.GetAngulo());
             m_EstadoEstaticoDinamico.VelAng = TAngulo.c_ZeroAng;
             m_AntiguoEstEstDin.CopyFrom(m_EstadoEstaticoDinamico);
