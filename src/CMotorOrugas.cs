@@ -555,6 +555,7 @@ public class CMotorOrugas : CMotor
 
 			//Fundamentacion
 			this.m_AngDeseado.CopyFrom(Ang);
+			this.m_bMarchaAtras = false;
 			this.m_EstadoEstaticoDinamico.pSector = this.m_pBicho.GetSector();
 			this.m_EstadoEstaticoDinamico.Posicion = this.m_pBicho.GetPos();
 			SetEstado(TEstadoInterno.STIN_GIRANDO);
