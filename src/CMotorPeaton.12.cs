@@ -467,6 +467,8 @@ public partial class CMotorPeaton : CMotor
         // fixed factor of 0.6. The projection below then scales the blended result.
         if (m_bInercias)
             GlobalMembers.LerpVector(ref m_EstadoEstaticoDinamico.VecVel, vecRef, m_VecVelocidad, 0.6f);
+        else
+            m_EstadoEstaticoDinamico.VecVel = vecRef;
 
         if (alfaYaLoCalculare > 0f)
             GlobalMembers.ScaleVector(ref m_EstadoEstaticoDinamico.VecVel, m_EstadoEstaticoDinamico.VecVel, alfaYaLoCalculare);
