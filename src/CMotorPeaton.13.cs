@@ -298,6 +298,9 @@ public partial class CMotorPeaton : CMotor
 
                 return;
             }
+
+            this.m_EstadoEstaticoDinamico.pSector = this.m_pBicho.GetSector();
+            this.m_EstadoEstaticoDinamico.Posicion = this.m_pBicho.m_DescPos.Posicion;
         }
         else
         {
