@@ -296,11 +296,11 @@ public partial class CMotorPeaton : CMotor
                             // one less than the vertex count.
                             int iNVert = (int)((CVolColisionPoligonal)pVol).GetPoly().GetNVertices() - 1;//-1 porque el ultimo es igual al primero
                             // Continuing around the same polygon moves one edge in the remembered
-                            // direction. Indices below 0 wrap to iNVert and above iNVert wrap to
-                            // 0. Example: 5 stored vertices give iNVert = 4, so -1 becomes 4 and 5
-                            // becomes 0.
+                            // direction. Indices below 0 wrap to iNVert - 1 and iNVert or above
+                            // wrap to 0. Example: 5 stored vertices give iNVert = 4, so -1 becomes
+                            // 3 and 4 becomes 0.
                             m_iUltimoEsquivableEdgeIni += (m_bUltimoEsquivableClockwise ? 1 : -1);
-                            m_iUltimoEsquivableEdgeIni = (m_iUltimoEsquivableEdgeIni < 0 ? iNVert : (m_iUltimoEsquivableEdgeIni > iNVert ? 0 : m_iUltimoEsquivableEdgeIni));
+                            m_iUltimoEsquivableEdgeIni = (m_iUltimoEsquivableEdgeIni < 0 ? iNVert - 1 : (m_iUltimoEsquivableEdgeIni >= iNVert ? 0 : m_iUltimoEsquivableEdgeIni));
                             // Bordering continues only while the current edge is not the saved
                             // exit edge and the path still cuts the polygon twice.
                             if (m_iUltimoEsquivableEdgeIni != m_iUltimoEsquivableEdgeEnd
