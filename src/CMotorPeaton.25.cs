@@ -487,7 +487,7 @@ public partial class CMotorPeaton : CMotor
                 ConfirmaEstadoEstaticoLineal(m_EstadoEstaticoDinamico.Posicion, m_EstadoEstaticoDinamico.pSector);//la nueva posición podría colar, luego nos movemos pero no actualizamos la posición
                 DesactivaModoGiro();
                 if(m_bSubiendo)//subimos, el subir siempre funcionará, es el bajar el que no tiene porqué
-                    if(pInfoEscala.PuedeSerUsada())
+                    if(pInfoEscala == null || pInfoEscala.PuedeSerUsada())
                         SetEstadoSTIN_INCORPORANDOSE_ESCALAR();
                     else
                         SetEstadoSTIN_FALLADO();
