@@ -555,7 +555,7 @@ public partial class CMotorPeaton : CMotor
         uint uLongSecuenciaSalto = (uint)m_pBicho.Anim_GetLongitudSecuencia(255);
         // These must match the timer set in SetEstadoSTIN_SALTANDO_AGUA_DESDE_CABLE: length minus
         // 2, or 10 when the sequence is too short.
-        if (uLongSecuenciaSalto == 1)
+        if (uLongSecuenciaSalto <= 2)
         {
             uLongSecuenciaSalto = 10;
         }
