@@ -194,9 +194,8 @@ public partial class CMotorPeaton : CMotor
                     if (!m_bEncararEscalas || bSinEncararse)
                     {
                         m_EstadoEstaticoDinamico.VelAng = TAngulo.c_ZeroAng;
-                        // Snaps to the reverse of the access angle. This differs from the angle
-                        // used in the facing branch.
-                        m_EstadoEstaticoDinamico.Ang.SetSuma(pInfoAccesoEscala.GetAngulo(), TAngulo.c_180_Ang);
+                        // Snaps to the access angle, the same angle used in the facing branch.
+                        m_EstadoEstaticoDinamico.Ang.Set(pInfoAccesoEscala.GetAngulo());
                         ConfirmaEstaticoDinamicoAngular();
                     }
                     Aux = m_pBicho.GetAngulo();
