@@ -222,8 +222,8 @@ public partial class CMotorPeaton: CMotor
     void SubRunSTIN_PEGANDOSE_A_ESCALA_ENCARA_DESDE_AGUA()
     {
         // Only when a ladder leads down to another scenario does it hand over at the halfway mark
-        // to the climbing start. In every other case the timer just counts down.
-        if (m_uTimerAnim == m_uTickMarcaTiempo && (m_pEscala != null) && ((TInfoEscala)m_pEscala.GetInfoEspecial()).BajaAOtroEscenario())
+        // to the climbing start. In every other case it hands over when the timer runs out.
+        if ((m_uTimerAnim == m_uTickMarcaTiempo && (m_pEscala != null) && ((TInfoEscala)m_pEscala.GetInfoEspecial()).BajaAOtroEscenario()) || m_uTimerAnim <= 1)
         {
             var fAng = new TAngulo();
             // The double negation of y leaves y unchanged, so the angle faces against the wall
