@@ -16,8 +16,7 @@ public partial class CMotorPeaton : CMotor
 		// is not carried into this one.
 		m_bOrdenActualFallara = false;
 
-		// Window jumps can only start from activity 0. Any other activity leaves this method
-		// without changing state, since this method has no failing branch for it.
+		// Window jumps can only start from activity 0. Any other activity fails the order.
 		if (m_uTipoActividad==0)//Off
 		{
 			//No comprobamos ningun ta ni direccion por que lo hizo el selector y seguro que todo es correcto
@@ -40,6 +39,14 @@ public partial class CMotorPeaton : CMotor
 					SetEstadoSTIN_FALLADO();
 				}
 			}
+			else
+			{
+				SetEstadoSTIN_FALLADO();
+			}
+		}
+		else
+		{
+			SetEstadoSTIN_FALLADO();
 		}
 	}
 
@@ -389,9 +396,9 @@ public partial class CMotorPeaton : CMotor
 			if ((pTrampolin != null) && (pTrampolin.GetTipoBicho() == TipoBicho.TPB_TRAMPOLIN) && (pTrampolin.GetInfoEspecial() != null))
 			{
 				// The character must already face the trampoline's throw angle within 5 degrees.
-				// The difference is taken as plain degrees, so for example 3 minus 0 gives 3,
+				// The difference is wrapped into -180..180 degrees, so for example 3 minus 0 gives 3,
 				// which is accepted.
-				float fAux = ((TInfoTrampolin)pTrampolin.GetInfoEspecial()).AnguloParaTirarse.GetGrados() - m_pBicho.GetAngulo().GetGrados();
+				float fAux = Mathf.DeltaAngle(m_pBicho.GetAngulo().GetGrados(), ((TInfoTrampolin)pTrampolin.GetInfoEspecial()).AnguloParaTirarse.GetGrados());
 
 				if (Mathf.Abs(fAux) < 5.0f)
 				{
