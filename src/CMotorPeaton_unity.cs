@@ -291,8 +291,8 @@ public partial class CMotorPeaton : CMotor
                 Dir.x = -fSen;
                 Dir.y = fCos;
 
-                // The sign of this mixed product decides which side the step goes to.
-                float Prod = Dir.x * Dif.y + Dir.y * Dif.x;
+                // The sign of this product decides which side the step goes to.
+                float Prod = Dir.x * Dif.x + Dir.y * Dif.y;
                 this.m_bDeLadoDerecho = (Prod > 0.0f ? true : false);
 
                 float fTIntersec = 0.0f;
