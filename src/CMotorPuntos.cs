@@ -179,6 +179,10 @@ public class CMotorPuntos : CMotor
                     }
 
                 }
+                else
+                {
+                    iRet = 1;
+                }
 
                 if (iRet == 0)
                 {
