@@ -212,6 +212,7 @@ public partial class CMotorRailes : CMotor
             // else makes the move fail without touching the position.
             if((pArista != null) && (pArista.pNodo0 != null) && (pArista.pNodo1 != null) && (0 <= fParam) && (fParam <= 1))
             {
+                m_AntiguoEstadoRailes.CopyFrom(m_EstadoRailes);
                 m_EstadoRailes.pArista  = pArista;
                 m_EstadoRailes.lambda   = fParam;
                 m_EstadoRailes.bSentidoDefecto       = bSentidoDefecto;
@@ -226,6 +227,8 @@ public partial class CMotorRailes : CMotor
                 // and the state becomes failed.
                 if(OtrosBichosImpidenMoverme(m_EstadoEstaticoDinamico))
                 {
+                    m_EstadoEstaticoDinamico.CopyFrom(m_AntiguoEstEstDin);
+                    m_EstadoRailes.CopyFrom(m_AntiguoEstadoRailes);
                     SetEstado(TEstadoInterno.STIN_FALLADO);
                 }
                 else 
@@ -254,6 +257,7 @@ public partial class CMotorRailes : CMotor
             {
                 // Turns the world position and angle into an edge, parameter and direction,
                 // written straight into the current rail state.
+                m_AntiguoEstadoRailes.CopyFrom(m_EstadoRailes);
                 UtilRailes.RAILUT_MundoARailes(pPos, pSector, Angulo, pSistemaRailes, 
                                                ref m_EstadoRailes.pArista, ref m_EstadoRailes.lambda, ref m_EstadoRailes.bSentidoDefecto,
                                                TTipoTransformacion.TT_SIN_MANIOBRABLES, uint.MaxValue);
@@ -264,6 +268,8 @@ public partial class CMotorRailes : CMotor
 
                 if(OtrosBichosImpidenMoverme(m_EstadoEstaticoDinamico))
                 {
+                    m_EstadoEstaticoDinamico.CopyFrom(m_AntiguoEstEstDin);
+                    m_EstadoRailes.CopyFrom(m_AntiguoEstadoRailes);
                     SetEstado(TEstadoInterno.STIN_FALLADO);
                 }
                 else 
