@@ -1464,7 +1464,7 @@ public class CMotorRuedas : CMotor
         TAngulo DestAng = new TAngulo();
         DestAng.SetZero();
 
-        if ( m_fVelDeseada > 0 )
+        if ( m_fVelDeseada >= 0 )
         {
             DestAng.Set( m_AngDeseado );
         }
