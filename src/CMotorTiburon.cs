@@ -345,7 +345,7 @@ public class CMotorTiburon : CMotor
         {
             if (SectorMeAutoTransfiere(m_pBicho.GetSector()))
             {
-                CAutoTransfers.TATInfo pAutotransfer = Globals.g_pMundo.GetAutoTransferInfo(m_EstadoEstaticoDinamico.pSector);
+                CAutoTransfers.TATInfo pAutotransfer = Globals.g_pMundo.GetAutoTransferInfo(m_pBicho.GetSector());
                 m_EstadoEstaticoDinamico.pSector = pAutotransfer.GetSectorDestino();
                 m_EstadoEstaticoDinamico.Posicion = pAutotransfer.GetPosicionDestino();
                 m_EstadoEstaticoDinamico.Ang.Set(pAutotransfer.GetAnguloDestino());
@@ -715,9 +715,10 @@ public class CMotorTiburon : CMotor
                 m_EstadoEstaticoDinamico.Posicion.z -= AVANCE_Z_MUERTE;
             }
             
-            // Only the angular confirm runs, so the adjusted Z in m_EstadoEstaticoDinamico is
-            // never passed to the creature through SetPos.
+            // Both confirms run, so the adjusted Z in m_EstadoEstaticoDinamico is passed to the
+            // creature through SetPos.
             ConfirmaEstaticoDinamicoAngular(m_EstadoEstaticoDinamico);
+            ConfirmaEstaticoDinamicoLineal(m_EstadoEstaticoDinamico);
         }
         else
         {
@@ -1037,7 +1038,7 @@ public class CMotorTiburon : CMotor
                 }
                 else
                 {
-                    m_afDestTorsion[uCurrVertebrae] = m_afMaxTorsion[uCurrVertebrae] * fVelAng / m_afMaxVelAngTorsion[uCurrVertebrae];
+                    m_afDestTorsion[uCurrVertebrae] = m_afMaxVelAngTorsion[uCurrVertebrae] > 0.0f ? m_afMaxTorsion[uCurrVertebrae] * fVelAng / m_afMaxVelAngTorsion[uCurrVertebrae] : 0.0f;
                 }
                 
                 if (uCurrVertebrae == (uint)THueso.HUESO_CABEZA)
