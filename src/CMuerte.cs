@@ -222,9 +222,12 @@ public class CMuerte : ISavRWSerialise
 		int iVidaTrasImpacto = 0;
 		TModoMuerte ModoMuerte = TModoMuerte.M_NORMAL;
 
-		// The pending value is reset to current life before the damage is computed, because
-		// GetDatosImpacto subtracts from it.
-		m_iVidaTrasImpacto = m_pBicho.GetVidaActual();
+		// When no earlier hit is still pending, the pending value is reset to current life before
+		// the damage is computed, because GetDatosImpacto subtracts from it.
+		if (m_iTimerImpacto < 0 && !(m_ModoMuerte == TModoMuerte.M_ARDIENDO && m_ModoMArdiendo == TModoMuerteArdiendo.MA_CON_MOVIMIENTO && m_iVidaTrasImpacto == 0))
+		{
+			m_iVidaTrasImpacto = m_pBicho.GetVidaActual();
+		}
 		GetDatosImpacto(pMsgImpacto, ref iVidaTrasImpacto, ref ModoMuerte);
 		RecibeImpacto(pMsgImpacto, iVidaTrasImpacto, ModoMuerte);
 	}
@@ -325,7 +328,8 @@ public class CMuerte : ISavRWSerialise
 		CImpacto.TInfoImpacto InfoImpacto = pMsgImpacto.pImpacto.GetInfo();
 
 		// The damage builds on m_iVidaTrasImpacto, which the public overload has just set to
-		// current life. Direct callers must make sure it holds a meaningful base value.
+		// current life unless a hit is still pending. Direct callers must make sure it holds a
+		// meaningful base value.
 		piVidaTrasImpacto = m_iVidaTrasImpacto;
 
 		switch (InfoImpacto.TipoDano)
@@ -1695,7 +1699,7 @@ public class CMuerte : ISavRWSerialise
 		{
 			m_pGMov.Despausa();
 		}
-		else if (m_pGMov != null && m_pBicho.GetMotor().EstaPausado())
+		else if (m_pBicho.GetMotor().EstaPausado())
 		{
 			m_pBicho.GetMotor().Despausa();
 		}
@@ -1851,6 +1855,7 @@ public class CMuerte : ISavRWSerialise
 
 		if (m_Estado == TEstadoInterno.ST_MURIENDO)
 		{
+			m_Estado = TEstadoInterno.ST_MUERTO;
 			m_EstadoOrden = TEstado.ST_CUMPLIDO;
 
 			if (m_pBicho.TestEstaEnganchadoAPosicion())
