@@ -153,7 +153,7 @@ public partial class CMundo
           if (this.m_InitBocho_Count == 0) 
           {
              this.m_InitBicho_pMsbInterno = apMsb.FindKey("BICHOS");
-             this.m_InitBocho_Count = this.m_InitBicho_pMsbInterno.GetNumIndexed();
+             this.m_InitBocho_Count = this.m_InitBicho_pMsbInterno != null ? this.m_InitBicho_pMsbInterno.GetNumIndexed() : 0;
 
              // Up to 50 creatures load one per call. Above that, the count is divided by 50, so
              // loading takes about 50 calls. For example, 120 creatures give a split of 2 and 60
