@@ -187,6 +187,10 @@ public partial class CMundo
 								{
 									tEstadoEstaticoDinamico.Posicion.x = tVector4.x;
 									tEstadoEstaticoDinamico.Posicion.y = tVector4.y;
+									if (tEstadoEstaticoDinamico.pSector == null)
+									{
+										tEstadoEstaticoDinamico.pSector = ppSectorFinal ?? tSector2;
+									}
 								}
 								pvVelocidad.z += -3f;
 								if (tEstadoEstaticoDinamico.pSector != null && tEstadoEstaticoDinamico.pSector.EsTransitable())
