@@ -866,9 +866,8 @@ public partial class CMundo
         {
             UnityEngine.Debug.Log((object)"[LoadGame] Split 2");
             Globals.g_pBarraProgreso.SetIndicePorDefecto(CBarraProgreso.InternalEnum.CM_ESCENARIOS);
-            // The return value of Init_Escenarios is discarded, so this step always passes on the
-            // RetVal it received.
-            Init_Escenarios(m_pMsb_Mis.FindKey("ESCENARIOS"), m_pMsb_Bas != null ? m_pMsb_Bas.FindKey("ESCENARIOS") : null, m_pszDirectorio, m_pMsb_Mis.FindKey("ESPECIAL_ESCENARIOS"));
+            // The return value of Init_Escenarios becomes the RetVal of this step.
+            RetVal = Init_Escenarios(m_pMsb_Mis.FindKey("ESCENARIOS"), m_pMsb_Bas != null ? m_pMsb_Bas.FindKey("ESCENARIOS") : null, m_pszDirectorio, m_pMsb_Mis.FindKey("ESPECIAL_ESCENARIOS"));
             Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CM, CBarraProgreso.InternalEnum.CM_ESCENARIOS, 100);
         }
         return RetVal;
