@@ -460,7 +460,7 @@ public partial class CMundo
   {
     foreach (CDummy pActualBicho in m_ListaDummysActivos.realList)
     {
-      if (pActualBicho != null)
+      if (pActualBicho != null && pActualBicho.GetSector() != null)
         pActualBicho.GetSector().GetMapa().GetHashBichosVisibles().InsertaDummy(pActualBicho);
     }
   }
