@@ -317,8 +317,8 @@ public class CParametrosGlobales
 
         iError = LeerFichero();
 
-        // The object counts as ready only when LeerFichero returns 0. As written, LeerFichero
-        // always returns 0, even when the file could not be loaded.
+        // The object counts as ready only when LeerFichero returns 0. LeerFichero returns a
+        // non-zero value when the file could not be loaded.
         m_bOk = iError == 0;
         return iError;
     }
@@ -638,6 +638,10 @@ public class CParametrosGlobales
             // The loaded data is unloaded only inside the success branch, because nothing was
             // loaded otherwise. Every value has been copied into fields before this call.
             Globals.g_pGestorCMsb.UnLoadMsb(pInfo);
+        }
+        else
+        {
+            iError = -1;
         }
 
 
