@@ -202,8 +202,8 @@ public class CParticula3D
     }
 
     /// <summary>
-    /// The field order must match between save and load. Serialising the plane needs a non-null
-    /// plane.
+    /// The field order must match between save and load. With no plane, an empty plane is written
+    /// in its place.
     /// </summary>
     public int Serialise(ISavRW _pRW)
     {
@@ -218,7 +218,19 @@ public class CParticula3D
         m_Flags = _pRW.savType(m_Flags);
         m_uUserId = _pRW.savType(m_uUserId);
 
-        m_pPlanoColision.Serialise(_pRW);
+        if (m_pPlanoColision != null)
+        {
+            m_pPlanoColision.Serialise(_pRW);
+        }
+        else
+        {
+            TColisionPlane pPlano = new TColisionPlane();
+            pPlano.Serialise(_pRW);
+            if (pPlano.Flags != 0)
+            {
+                m_pPlanoColision = pPlano;
+            }
+        }
 
         return iResult;
     }
