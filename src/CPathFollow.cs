@@ -469,8 +469,9 @@ public CPathFollow()
         if (m_bSeguimiento3D)
         {
             // When the cursor reaches the current height target, a new target and slope are
-            // computed from that point onward. The cursor then advances one point for every node
-            // processed.
+            // computed from that point onward. The cursor then moves to the point the current
+            // link leads to.
+            m_uCurrPunto3D = m_nCurrLink;
             if (m_uCurrPunto3D == m_uPuntoDestinoRuta3D)
             {
                 CalcZDestinoParcial(m_uPuntoDestinoRuta3D);
@@ -1617,6 +1618,7 @@ public CPathFollow()
                     m_bGottaStop = false;
                     m_bFrenando = false;
                     m_pBicho.NoUsareTransfer();
+                    m_enmEstado = TPathFollowerEstado.PFOL_FALLADO;
                 }
                 m_bEjecutandoOrdenIninterrumpible = false;
             }
@@ -1660,7 +1662,7 @@ public CPathFollow()
                     m_bGottaStop = false;
                     m_bFrenando = false;
                     m_pBicho.NoUsareTransfer();
-
+                    m_enmEstado = TPathFollowerEstado.PFOL_FALLADO;
                     break;
                 default:
                     break;
@@ -1683,7 +1685,7 @@ public CPathFollow()
                     m_bGottaStop = false;
                     m_bFrenando = false;
                     m_pBicho.NoUsareTransfer();
-
+                    m_enmEstado = TPathFollowerEstado.PFOL_FALLADO;
                     break;
                 default:
                     break;
@@ -1712,7 +1714,7 @@ public CPathFollow()
                     m_bGottaStop = false;
                     m_bFrenando = false;
                     m_pBicho.NoUsareTransfer();
-
+                    m_enmEstado = TPathFollowerEstado.PFOL_FALLADO;
                     break;
                 default:
                     break;
