@@ -940,10 +940,10 @@ public class CPathTool : ISavRWSerialise
 			if (GetBicho().GetSector() != null)
 			{
 				bool isInsideTheMap = (0x80 & nFlags) != 0L || GetBicho().GetSector().EstaFueraDelMapa();
-				// Unlike the other callers, this condition requires 0x2000 to be set rather than
-				// clear. It also calls GetAltura on pDestSector before the null check below, so a
+				// As in the other callers, this condition applies only when 0x2000 is clear. It
+				// also calls GetAltura on pDestSector before the null check below, so a
 				// null pDestSector reaching this line throws.
-				bool magneticPoint = (0x2000 & nFlags) != 0L && Math.Abs(pDestSector.GetAltura(destPoint) - destPoint.z) > 50f;
+				bool magneticPoint = (0x2000 & nFlags) == 0 && Math.Abs(pDestSector.GetAltura(destPoint) - destPoint.z) > 50f;
 				bool flag = (nFlags & 0x100) != 0 || ((nFlags & 0x1000) != 0 && ((nFlags & 1) == 0) && ((nFlags & 0x800) != 0));
 				TDescriptorMovilidad tDescriptorMovilidad = TDescriptorMovilidad.GetDescriptorMovilidad(TipoMovilidad);
 				if (tDescriptorMovilidad != null && !tDescriptorMovilidad.EsMovilidadEspecialTest())
