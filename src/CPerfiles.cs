@@ -459,7 +459,9 @@ public class CPerfiles
       }
     }
 
-    LoadBreadcrumbs(aByteBufferParser);
+    if (iResult == 0) {
+      LoadBreadcrumbs(aByteBufferParser);
+    }
     return iResult;
   }
 
