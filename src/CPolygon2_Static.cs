@@ -99,7 +99,7 @@ public class CPolygon2_Static
                 }
                 else
                 {	// Es horizontal, no hay que hacer nada...
-                    bHorizontalAnterior = false;
+                    // Se conserva bHorizontalAnterior para el siguiente lado no horizontal.
                 }
                 vLastPos = vPos0;
                 ++iiNextPos;
@@ -107,7 +107,7 @@ public class CPolygon2_Static
                 // again.
                 vPos0 = (iiNextPos < (int)m_nVertices) ? m_paVertices[iiNextPos] : m_paVertices[0];
                 // Si el anterior fue horizontal, hay que comprobar que el siguiente se halle en la misma dirección (dentro o fuera)...
-                bHorizontalAnterior = bHorizontalAnterior && ((vPos0.y - vLastPos.y >= 0) ? (variacionY_lado >= 0) : (variacionY_lado < 0));
+                bHorizontalAnterior = bHorizontalAnterior && ((vPos0.y == vLastPos.y) || ((vPos0.y - vLastPos.y >= 0) ? (variacionY_lado >= 0) : (variacionY_lado < 0)));
             }
             // Hay que echar el ciclo de nuevo, para comprobar que no está ante un vértice horizontal...
             if (bHorizontalAnterior && // El último fue horizontal
