@@ -150,7 +150,7 @@ public class CPool<T> where T : class, new()
     int nNext = (int)(m_nNextFree + nGetSize);
     T result = null;
     
-    if (nNext < (int)m_nMax)
+    if (nNext <= (int)m_nMax)
     {
       result = m_paItems[m_nNextFree];
       m_nNextFree = (uint)nNext;
@@ -167,7 +167,7 @@ public class CPool<T> where T : class, new()
     int nNext = (int)(m_nNextFree + nGetSize);
     T result = null;
 
-    if (nNext < m_nMax)
+    if (nNext <= m_nMax)
     {
       result = m_paItems[m_nNextFree];
     }
@@ -181,7 +181,7 @@ public class CPool<T> where T : class, new()
   public void Commit(int nGetSize = 1)
   {
     int nNext = (int)(m_nNextFree + nGetSize);
-    if (nNext < m_nMax)
+    if (nNext <= m_nMax)
     {
       m_nNextFree = (uint)nNext;
     }
