@@ -1175,6 +1175,11 @@ public class CPreferencias
 			{
 				iError = 0;
 			}
+			else
+			{
+				Globals.g_pGestorCMsb.UnLoadMsb(pInfoMsb);
+				return iError;
+			}
 			CMsb pMsbAux;
     // Quateno
 			pMsbAux = pMsb.FindKey("QUATENO");
