@@ -268,7 +268,7 @@ public class CComporPuertaGaraje : CCompor
 
         //
         // Por si cambiamos al estado logico
-        iMedio = ((m_iMaxY - m_iMinY) >> 1);
+        iMedio = m_iMinY + ((m_iMaxY - m_iMinY) >> 1);
         // Checking the current flag means ActualizaEstado runs only on an actual transition, not
         // on every frame.
         if(m_iOffsetY < iMedio && m_bAbiertaLogicamente == true)
