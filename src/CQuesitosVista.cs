@@ -772,7 +772,7 @@ public class CQuesitosVista
 								{
 									this.ApuntaParedDeOclusion(pDescQuesitoPadre.vecObs, pDescQuesitoPadre.vecOri, pSector, i, null);
 								}
-								else if (!flag2 & flag && pared.GetGemela().GetGemela() != pared)
+								else if (!flag2 & flag && pared.GetGemela() != null && pared.GetGemela().GetGemela() != pared)
 								{
 									this.ApuntaParedDeOclusion(pDescQuesitoPadre.vecObs, pDescQuesitoPadre.vecOri, pSector, i, null);
 								}
