@@ -154,6 +154,12 @@ public class CRailPathFollower: ISavRWSerialise
             m_bAllowedFollowing = false;
             m_bGottaStop = false;
             break;
+
+          // An idle motor, never given an order because Goto had none to send, also ends following.
+          default:
+            m_bAllowedFollowing = false;
+            m_bGottaStop = false;
+            break;
         }
         #if UNITY_EDITOR_WIN
         CMapa2DView.RefreshView();
@@ -247,6 +253,10 @@ public class CRailPathFollower: ISavRWSerialise
         m_pBicho.GetMotor().GotoRailes(m_pPath.GetParamFinal(), m_fSpeed);        
         m_bGottaStop = true;
       }
+    }
+    else
+    {
+      m_bGottaStop = true;
     }
   }
 
