@@ -237,10 +237,16 @@ public class CRailPathTool : ISavRWSerialise
 
   public void Para()
   {
+    // A paused follower is resumed first, so Stop releases its motor and its pause.
+    if(m_bEnPausa)
+    {
+      m_pRailPathFollower.Unpause();
+    }
     m_pRailPathFollower.Stop();
     m_enmState = m_pRailPathFollower.GetEstado();
     
     m_bHayRuta = false;
+    m_bEnPausa = false;
 
     // Clears the shared path object, which is also the one attached to the follower.
     m_pRailPath.Clear(); 
