@@ -67,6 +67,7 @@ public class CRecPatrulla : ISavRWSerialise
             if (flag)
             {
                 this.m_paRutas = null;
+                this.m_iCantRutas = 0;
                 result = 1;
             }
         }
