@@ -62,7 +62,7 @@ public class CRegla : ISavRWSerialise {
 
         //CONDICIONES
         CMsb pPars = _data.FindKey("CONDICIONES");
-        m_uCantCondiciones = (uint)pPars.GetNumIndexed();
+        if (pPars != null) m_uCantCondiciones = (uint)pPars.GetNumIndexed();
         if (m_uCantCondiciones > 0) {
             m_papCondiciones = new CCondicion[m_uCantCondiciones];
             // Condition creation stops at the first failing Init, so later slots stay null.
@@ -81,7 +81,7 @@ public class CRegla : ISavRWSerialise {
         //OPERACIONES
         if (iRes == 0) {
             CMsb pOps = _data.FindKey("OPERACIONES");
-            m_uCantOperaciones = (uint)pOps.GetNumIndexed();
+            if (pOps != null) m_uCantOperaciones = (uint)pOps.GetNumIndexed();
             if (m_uCantOperaciones > 0) {
                 m_papOperaciones = new COperacion[m_uCantOperaciones];
                 // After a failure the loop keeps creating operations but skips their Init.
@@ -192,6 +192,9 @@ public class CRegla : ISavRWSerialise {
             for (UInt32 i = 0; i < m_uCantOperaciones; i++) {
                 m_papOperaciones[i].AntesPrimerRun();
             }
+            for (UInt32 i = 0; i < m_uCantOperacionesNo; i++) {
+                m_papOperacionesNo[i].AntesPrimerRun();
+            }
         }
     }
 
@@ -202,6 +205,9 @@ public class CRegla : ISavRWSerialise {
             }
             for (UInt32 i = 0; i < m_uCantOperaciones; i++) {
                 m_papOperaciones[i].PostCargaBichos();
+            }
+            for (UInt32 i = 0; i < m_uCantOperacionesNo; i++) {
+                m_papOperacionesNo[i].PostCargaBichos();
             }
         }
     }
