@@ -437,8 +437,8 @@ public class CSEC
 
 					if (pPath.IsDirectPath())
 					{
-						pSectorTierra = pPared.pOtroSector;
-						pSectorAgua = pPared.pSector;
+						pSectorTierra = pPared?.pOtroSector;
+						pSectorAgua = pPared?.pSector;
 					}
 					else
 					{
@@ -485,7 +485,7 @@ public class CSEC
 							}
 						}
 					}
-					else
+					else if (pSectorAgua != null)
 					{
 						// Otherwise uses the shared wall's midpoint, moved one unit along its
 						// normal, facing the opposite way.
