@@ -433,12 +433,13 @@ public class CScore : ISavRWSerialise
         // then divided by the total weight of the concepts this mission rates, giving a weighted
         // average on the same one-to-five scale. Concepts the mission does not rate return 0 and
         // add nothing to the sum.
-        b = (byte)(Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_DANO_RECIBIDO * GetMediaDanoRecibido() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS * GetMediaEnemigosNeutralizados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS_SIN_DISPARAR * GetMediaEnemigosSinDisparar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_VECES_VISTO * GetMediaVecesVisto() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_ENEMIGOS_AMORDAZADOS * GetMediaEnemigosSinMatar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_TIEMPO_EMPLEADO * GetMediaTiempoEmpleado() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_ESCENARIOS_VISITADOS * GetMediaEscenariosVisitados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_OBJETIVOS_SECUNDARIOS_CONSEGUIDOS * GetMediaObjetivosSecundariosConseguidos());
+        int num = (Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_DANO_RECIBIDO * GetMediaDanoRecibido() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS * GetMediaEnemigosNeutralizados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS_SIN_DISPARAR * GetMediaEnemigosSinDisparar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_VECES_VISTO * GetMediaVecesVisto() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_ENEMIGOS_AMORDAZADOS * GetMediaEnemigosSinMatar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_TIEMPO_EMPLEADO * GetMediaTiempoEmpleado() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_ESCENARIOS_VISITADOS * GetMediaEscenariosVisitados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_OBJETIVOS_SECUNDARIOS_CONSEGUIDOS * GetMediaObjetivosSecundariosConseguidos());
+        b = (byte)num;
         // A mission that rates no concepts has a total weight of zero. The division is skipped in
         // that case, so the unweighted sum is returned unchanged.
         if (CalculaPonderacionSumaConceptosPuntuan() != 0)
         {
-            b = (byte)(b / CalculaPonderacionSumaConceptosPuntuan());
+            b = (byte)(num / CalculaPonderacionSumaConceptosPuntuan());
         }
         return b;
     }
