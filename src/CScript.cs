@@ -262,7 +262,7 @@ public class CScript
 	private CCjtoVarScript m_pCjtoVarScript;
 	/// <summary>
 	/// These counters and the m_uLin* stacks are static, so they are shared by every script being
-	/// loaded. Init_Lineas resets only the IF and ELSE counters and the wait for an immediate ELSE.
+	/// loaded. Init_Lineas resets all the counters and the wait for an immediate ELSE.
 	/// </summary>
 	private static uint m_uCantIf;
 	private static bool m_bEsperandoElseInmediato;
@@ -308,7 +308,7 @@ public class CScript
 			// A script with no SIMPLE key is treated as simple.
 			if(pMsbSimple!=null){m_bSimple=pMsbSimple.GetBool();}else{m_bSimple=true;}
 		}
-		idError=TCriSelBi.Init_CriSelBi(pMsb,false,ref m_pCriSelBi,m_szNombre,m_pGrupoScript.GetNombreString());
+		if(idError == 0){idError=TCriSelBi.Init_CriSelBi(pMsb,false,ref m_pCriSelBi,m_szNombre,m_pGrupoScript.GetNombreString());}
 		// Cargamos los flags de inicio si existen
 		CMsb pMsbFlagsReactividad=pMsb.FindKey("FLAGS_REACTIVIDAD");
 		if(idError == 0 && pMsbFlagsReactividad!=null)
@@ -513,6 +513,7 @@ public class CScript
 	{
 		int idError=0;
 		m_uCantIf=0;m_uCantElse=0;m_bEsperandoElseInmediato=false;
+		m_uCantFor=0;m_uCantDo=0;m_uCantWhileDo=0;
 		if(pMsb.GetNumIndexed()>0)
 		{
 			// Para saber cuantas son hay que ver cuantos separadores hay "!"
@@ -561,11 +562,14 @@ public class CScript
 			if(idError==0){idError=CalcNumerosLineaEtiquetas();}
 			paPrimerPar=null;
 		}
+		else{idError=1;}
 
-		// An IF, ELSE or FOR left open at the end of the script fails the load.
+		// An IF, ELSE, FOR, DO or WHILE_DO left open at the end of the script fails the load.
 		if(m_uCantIf>0){idError=1;}
 		if(m_uCantElse>0){idError=1;}
 		if(m_uCantFor>0){idError=1;}
+		if(m_uCantDo>0){idError=1;}
+		if(m_uCantWhileDo>0){idError=1;}
 		return idError;
 	}
 
@@ -625,7 +629,9 @@ public class CScript
 		// ver si la linea se trata de una estructura de control
 		if(idError==0 && pDescLinea.bEstructuraControl)
 		{
-			Init_LineaEstructuraControl(m_paLineas[nLinea],nLinea);
+			// Control structures cannot be used in simple scripts.
+			if(EsSimple()){idError=1;}
+			else{idError=Init_LineaEstructuraControl(m_paLineas[nLinea],nLinea);}
 		}
 
 		return idError;
