@@ -390,6 +390,7 @@ public class CScriptDeGrupo
                 case TTipoLinea.TL_SET_NEXT_CAMARA_VISOR:
                     {
                         TLineaSetNextCamaraVisor pLiSetNextCamaraVisor = (TLineaSetNextCamaraVisor)pLi;
+                        SeleccionarVisor(pLiSetNextCamaraVisor.nVisor);
                         Globals.g_pJuego.GetGestorVentanasVisor().SetNextCamara();
                     }
                     nLinea++;
@@ -398,6 +399,7 @@ public class CScriptDeGrupo
                 case TTipoLinea.TL_SET_PREV_CAMARA_VISOR:
                     {
                         TLineaSetNextCamaraVisor pLiSetNextCamaraVisor = (TLineaSetNextCamaraVisor)pLi;
+                        SeleccionarVisor(pLiSetNextCamaraVisor.nVisor);
                         Globals.g_pJuego.GetGestorVentanasVisor().SetPrevCamara();
                     }
                     nLinea++;
