@@ -82,9 +82,9 @@ public class CSentidos
 
 	public void IgnoraEvento(CEvento Evento)
 	{
-		CEvento pObj = this.getNewCached_Evento();
-		// A pooled event is copied from the given one. The list then keeps a reference into the
-		// pool, and VaciaListas can recycle that slot.
+		CEvento pObj = new CEvento();
+		// A new event outside the pool is copied from the given one, so VaciaListas never
+		// recycles it.
 		pObj.Init(Evento);
 		this.m_llEventosIgnorados.Inserta(pObj);
 	}
