@@ -50,7 +50,10 @@ public class CSeq2d
 				}
 
 				if (!m_bok)
+				{
 					m_apframes = null;
+					m_unumframes = 0;
+				}
 			}
 		}
 		// Returns 0 on success and 1 on failure, including null data or no FRAMES key.
@@ -62,6 +65,7 @@ public class CSeq2d
 		if (m_bok)
 		{
 			m_apframes = null;
+			m_unumframes = 0;
 			m_bok = false;
 		}
 	}
