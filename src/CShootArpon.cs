@@ -304,12 +304,13 @@ public class CShootArpon : CShoot
 				TDescriptorPosicion pDescriptorPosTarget = null)
 	{
 		// comprobamos la elaboraci?n de impacto
+		bool bDisparoDeChapuza = true;
 		if (pDescriptorPosTarget != null)
 		{
-			ArmaUtil.ArmaUtil_TestImpacto_Dummy(pDummy, pDescriptorPosTarget);
+			bDisparoDeChapuza = ArmaUtil.ArmaUtil_TestImpacto_Dummy(pDummy, pDescriptorPosTarget);
 		}
 		
-		if (ArmaUtil.ArmaUtil_TestImpacto_Dummy(pDummy, pDescriptorPosTarget))
+		if (bDisparoDeChapuza)
 		{
 			// configuramos la informaci?n del origen
 			ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, true);
