@@ -357,12 +357,13 @@ public class CShootFusil : CShoot
 				TDescriptorPosicion pDescriptorPosTarget = null)
 	{
 		// comprobamos la elaboraci?n de impacto
+		bool bDisparoDeChapuza = true;
 		if (pDescriptorPosTarget != null)
 		{
-			ArmaUtil.ArmaUtil_TestImpacto_Dummy(pDummy, pDescriptorPosTarget);
+			bDisparoDeChapuza = ArmaUtil.ArmaUtil_TestImpacto_Dummy(pDummy, pDescriptorPosTarget);
 		}
 		
-		if (ArmaUtil.ArmaUtil_TestImpacto_Dummy(pDummy, pDescriptorPosTarget))
+		if (bDisparoDeChapuza)
 		{
 			// configuramos la informaci?n del origen
 			ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, true);
@@ -443,6 +444,12 @@ public class CShootFusil : CShoot
 		// si ha ido bien
 		if (IsOk() && iRes == Base.RET_OK)
 		{
+			if (_pRW.IsReading())
+			{
+				m_pRandom = new CRandom();
+				m_pRandom.Init(m_pBicho.GetToken());
+			}
+
 			// info de disparo
 			m_InfoOrigen.Serialise(_pRW);
 			// These are skipped entirely when the base failed or IsOk is false.
