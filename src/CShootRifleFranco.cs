@@ -249,9 +249,10 @@ public class CShootRifleFranco : CShoot
   public override void DisparaDummyDeOtroEscenario(CDummy pDummy, TDescriptorPosicion pDescriptorPosTarget = null)
   {
     // Determina si es un tiro que debe impactar
+    bool   bImpacto = true; // Defecto: solo los tiros dirigidos/apuntados pueden fallar
     if (pDescriptorPosTarget!=null)
-      ArmaUtil.ArmaUtil_TestImpacto_Dummy(pDummy, pDescriptorPosTarget);
-    if (ArmaUtil.ArmaUtil_TestImpacto_Dummy(pDummy, pDescriptorPosTarget))
+      bImpacto = ArmaUtil.ArmaUtil_TestImpacto_Dummy(pDummy, pDescriptorPosTarget);
+    if (bImpacto)
     {
       // Inicializa la info de los structs
       ArmaUtil.ArmaUtil_SetInfoOrigen_Bicho(m_InfoOrigen, m_pBicho, true); // Su ubicación NO es la misma que la del disparador
@@ -337,6 +338,12 @@ public class CShootRifleFranco : CShoot
   
       if ( IsOk() && iERR==Base.RET_OK )
       {
+        if (_pRW.IsReading())
+        {
+          m_pRandom = new CRandom();
+          m_pRandom.Init( m_pBicho.GetToken() );
+        }
+
         // Origin, then shot, then sounds: this order is part of the save format.
         m_InfoOrigen.    Serialise(_pRW);
         m_InfoDisparo.   Serialise(_pRW);
