@@ -3274,9 +3274,9 @@ public class CSubInterfazMochila : CSubInterfaz
 				if (cBicho3 != null)
 				{
 					tInfoActivador3 = (TInfoActivador)m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR).GetInfoEspecial();
-					if (tInfoActivador3 != null)
+					if (tInfoActivador3 != null && tInfoActivador3.pSenuelo != null)
 					{
-						// pSenuelo is dereferenced without a null check.
+						// With no pSenuelo, tDecoyInfo3 stays null.
 						tDecoyInfo3 = (TDecoyInfo)tInfoActivador3.pSenuelo.GetInfoEspecial();
 					}
 					if (infoAliado.FlagsLleva.IsSetFlagNum(51u))
@@ -3302,7 +3302,7 @@ public class CSubInterfazMochila : CSubInterfaz
 				if (cBicho2 != null)
 				{
 					tInfoActivador2 = (TInfoActivador)m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR).GetInfoEspecial();
-					if (tInfoActivador2 != null)
+					if (tInfoActivador2 != null && tInfoActivador2.pSenuelo != null)
 					{
 						tDecoyInfo2 = (TDecoyInfo)tInfoActivador2.pSenuelo.GetInfoEspecial();
 					}
@@ -3333,7 +3333,7 @@ public class CSubInterfazMochila : CSubInterfaz
 				if (cBicho != null)
 				{
 					tInfoActivador = (TInfoActivador)m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR).GetInfoEspecial();
-					if (tInfoActivador != null)
+					if (tInfoActivador != null && tInfoActivador.pSenuelo != null)
 					{
 						tDecoyInfo = (TDecoyInfo)tInfoActivador.pSenuelo.GetInfoEspecial();
 					}
