@@ -1347,8 +1347,12 @@ public class CSubInterfazMultiple : CSubInterfaz
                             m_bGestionarCambioDeCamara = true;
                         }
                         //fin gestiona 2
-                        m_iEscenarioDelQueMandaEnCambioCamara = m_pBichoQueMandaEnCambioDeCamara.m_nEscenario;
                     }
+                    else if (iEscenarioSeleccionado == m_pBichoQueMandaEnCambioDeCamara.m_nEscenario)
+                    {
+                        m_bGestionarCambioDeCamara = true;
+                    }
+                    m_iEscenarioDelQueMandaEnCambioCamara = m_pBichoQueMandaEnCambioDeCamara.m_nEscenario;
                 }
             }
         }
@@ -1409,7 +1413,7 @@ public class CSubInterfazMultiple : CSubInterfaz
                 {
                     int iEscenarioSeleccionado = Globals.g_pJuego.GetGestorVentanasVisor().GetEscenarioSeleccionado();
                     int iEscenarioDestino = m_pBichoEscogidoPorVolutadPropiaParaCamara.m_nEscenario;
-                    int iEscenarioOrigen = m_iEscenarioDelQueMandaEnCambioCamara;
+                    int iEscenarioOrigen = m_iEscenarioEscogidoPorVolutadPropiaParaCamara;
                     if (m_bGestionarCambioDeCamara && iEscenarioDestino != -1 && iEscenarioOrigen != -1)
                     {
                         if ((iEscenarioDestino == m_pBichoEscogidoPorVolutadPropiaParaCamara.m_nEscenario) && (iEscenarioSeleccionado != m_pBichoEscogidoPorVolutadPropiaParaCamara.m_nEscenario) && (iEscenarioSeleccionado == iEscenarioOrigen))
@@ -1475,7 +1479,7 @@ public class CSubInterfazMultiple : CSubInterfaz
                             else if (pElemTransfer.pVentanaOPuerta != null)
                             {
                                 Misc.GestionaCamaraAlTransferir(m_pBichoEscogidoPorVolutadPropiaParaCamara, pElemTransfer.pVentanaOPuerta);
-                                if (Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario() != m_iEscenarioDelQueMandaEnCambioCamara)
+                                if (Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario() != m_iEscenarioEscogidoPorVolutadPropiaParaCamara)
                                 {
                                     Globals.g_pJuego.GetSupraInterfaz().QuieroFlasheoDeEnemigosPorCambioDeEscenario(iEscenarioDestino);
                                 }
