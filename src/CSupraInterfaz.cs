@@ -1848,7 +1848,19 @@ public class CSupraInterfaz
                 {
                     if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() == 2)
                     {
-                        CSubInterfaz cSubInterfaz = BuscaSubInterfazPorBicho(pBichoADeseleccionar);
+                        CBicho cBicho = null;
+                        m_CBicho_Iter.Set(m_pSubInterfazMultiple.GetListaBichosSeleccionados());
+                        while (cBicho == null && !m_CBicho_Iter.IsAtEnd)
+                        {
+                            CBicho cBicho2 = (CBicho)m_CBicho_Iter;
+                            if (cBicho2 != pBichoADeseleccionar)
+                            {
+                                cBicho = cBicho2;
+                            }
+                            m_CBicho_Iter++;
+                        }
+                        m_CBicho_Iter.End();
+                        CSubInterfaz cSubInterfaz = BuscaSubInterfazPorBicho(cBicho);
                         if (cSubInterfaz != null)
                         {
                             CompruebaCambiaSubInterfazActivo(cSubInterfaz);
