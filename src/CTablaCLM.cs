@@ -38,7 +38,7 @@ public class CTablaCLM
 
         // Sensible
         pSensibleMulti = new CCursorSensibleMulti();
-        if (pSensibleMulti != null)
+        if (pSensibleMulti != null && IRes == 0)
         {
             if (pSensibleMulti.Init(CursorGrafico.Val.FLECHA, CursorGrafico.Val.FLECHA,
                 0u,
