@@ -138,7 +138,7 @@ public class CTablaCLS
         {
             if (pCUR_FLECHA_WHISKY_S.Init() == 0)
             {
-                iError = AddCursorLogicoSimple(CLS.Val.CUR_FLECHA_WHISKY_S, pCUR_FLECHA_WHISKY_S);
+                iError |= AddCursorLogicoSimple(CLS.Val.CUR_FLECHA_WHISKY_S, pCUR_FLECHA_WHISKY_S);
             }
             else
             {
@@ -152,7 +152,7 @@ public class CTablaCLS
                                      TOrdenUsuario.Verbo.Val.V_VETE_A_PUNTO,
                                      TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR, false) == 0)
             {
-                iError = AddCursorLogicoSimple(CLS.Val.CUR_SENSIBLE_S, pCUR_SENSIBLE_S);
+                iError |= AddCursorLogicoSimple(CLS.Val.CUR_SENSIBLE_S, pCUR_SENSIBLE_S);
             }
             else
             {
@@ -494,10 +494,18 @@ public class CTablaCLS
         {
             iError = AddCursorLogicoSimple(CLS.Val.CUR_MARCAR_TARGET_S, pCUR_MARCAR_TARGET_S);
         }
+        else if (pCUR_MARCAR_TARGET_S != null && iError == 0)
+        {
+            iError = 1;
+        }
 
         if (pCUR_APOSTARSE_S != null && iError == 0 && pCUR_APOSTARSE_S.Init() == 0)
         {
             iError = AddCursorLogicoSimple(CLS.Val.CUR_APOSTARSE_S, pCUR_APOSTARSE_S);
+        }
+        else if (pCUR_APOSTARSE_S != null && iError == 0)
+        {
+            iError = 1;
         }
 
         if (pCUR_VIGILAR_VENTANA_S != null && iError == 0 &&
@@ -505,10 +513,18 @@ public class CTablaCLS
         {
             iError = AddCursorLogicoSimple(CLS.Val.CUR_VIGILAR_VENTANA_S, pCUR_VIGILAR_VENTANA_S);
         }
+        else if (pCUR_VIGILAR_VENTANA_S != null && iError == 0)
+        {
+            iError = 1;
+        }
 
         if (pCUR_BOTIQUIN_S != null && iError == 0 && pCUR_BOTIQUIN_S.Init() == 0)
         {
             iError = AddCursorLogicoSimple(CLS.Val.CUR_BOTIQUIN_S, pCUR_BOTIQUIN_S);
+        }
+        else if (pCUR_BOTIQUIN_S != null && iError == 0)
+        {
+            iError = 1;
         }
 
         if (iError == 0)
