@@ -311,6 +311,7 @@ public class CTestigo : ISavRWSerialise
 	{
 		m_pBichoQueTeHaVisto = null;
 		m_iTimerLastChange = 0;
+		m_iNumPendientesDeActivarse = 0;
 		m_TInfoVistos_Iter.Set(m_ListaUltimosVistos, true);
 		while (!m_TInfoVistos_Iter.IsAtEnd)
 		{
