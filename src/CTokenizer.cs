@@ -288,7 +288,7 @@ public class CTokenizer
 			char car;
 			car = PeekChar();
 			// The newline is left unread so line counting happens in the next whitespace skip.
-			if (car == '\n' || car == '\r')
+			if (car == '\n' || car == '\r' || car == '\0')
 			{
 				bEnd = true;
 			}
@@ -548,7 +548,7 @@ public class CTokenizer
 		m_TipoTokenPendiente = TOKEN_ERROR;
 		m_iLine = 1;
 		m_szLine = 0;
-		m_byteBuffer.Allocate(0);
+		m_byteBuffer = new ByteBuffer();
 	}
 
 	private void LiberaVars()
