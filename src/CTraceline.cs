@@ -60,15 +60,16 @@ public class CTraceline
 			m_pSectorAnterior=null;
 			m_pPared=null;
 
+			m_PosOrigen=PosOrigen;
+
 			// With zero XY movement, lambda starts at 1. The stepping loops then end at once, and
-			// the map and origin are not refreshed.
+			// the map is not refreshed.
 			if( m_VecDireccion.x != 0 || m_VecDireccion.y != 0)
 			{
 				m_pMapa = pSecOrigen.GetMapa();
 
 				m_pSectorAnterior=m_pSectorActual;
 
-				m_PosOrigen=PosOrigen;
                 m_fLambdaPared = 0.0f;
 			}
 			else
@@ -104,14 +105,15 @@ public class CTraceline
 
 			m_pSectorActual=pSecOrigen;
 
+			m_PosOrigen.x=PosOrigen.x;
+			m_PosOrigen.y=PosOrigen.y;
+
 			if( m_VecDireccion.x != 0 || m_VecDireccion.y != 0)
 			{
 				m_pMapa = pSecOrigen.GetMapa();
 
 				m_pSectorAnterior=m_pSectorActual;
 
-				m_PosOrigen.x=PosOrigen.x;
-				m_PosOrigen.y=PosOrigen.y;
                 m_fLambdaPared = 0.0f;
 			}
 			else
@@ -363,7 +365,7 @@ public class CTraceline
  	/// </summary>
  	public void CalcInterseccion3DAnterior( ref TVector3 pInters )
 	{
-		TSector	pSectorAnt = m_pPared.GetOtroSector()!=null ? m_pSectorAnterior : m_pSectorActual;
+		TSector	pSectorAnt = m_pPared!=null && m_pPared.GetOtroSector()!=null ? m_pSectorAnterior : m_pSectorActual;
 
 		// A wall at the origin (lambda under 0.001) returns the origin, so the step-back never
 		// goes behind the start.
