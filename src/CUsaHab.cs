@@ -125,10 +125,10 @@ public class CUsaHab : ISavRWSerialise
                                 Uso.m_bTienePuntoManejo = (pBichoAEntrar.GetPuntoManejo() != null);
                                 Uso.CalculaPuntoPorElQueHaEntradoPasajero(m_pPasajero, (uint)m_enmEstadoFisicoEntrada, ref m_pPasajero.DescPosEntrada.Posicion, ref m_pPasajero.DescPosEntrada.pSector, ref m_pPasajero.aAnguloEntrada);
 
-                                // For vehicles the cabin reference pose is the owner's pose after
-                                // Meter. For lifts and seats it is the host's pose.
-                                m_pPasajero.DescPosEntradaHabitaculo.CopyFrom(m_pOwner.GetDescPos_INSTANCE());
-                                m_pPasajero.aAnguloEntradaHabitaculo.CopyFrom(m_pOwner.GetAngulo());
+                                // For vehicles the cabin reference pose is the host's pose, as it
+                                // is for lifts and seats.
+                                m_pPasajero.DescPosEntradaHabitaculo.CopyFrom(pBichoAEntrar.GetDescPos_INSTANCE());
+                                m_pPasajero.aAnguloEntradaHabitaculo.CopyFrom(pBichoAEntrar.GetAngulo());
 
                                 //Si no hay punto de manejo (es el caso del submarino que bestioleo, por ejemplo) lo
                                 //dejamos como estaba antes del calcula, que pone datos invalidos
@@ -407,7 +407,7 @@ public class CUsaHab : ISavRWSerialise
         {
             //Primer intento, restulta en ángulo 0, lo que no es preocupante en bichos sin orientación,
             //en bichos con orientación lo resolvera el algoritmo del impulso
-            if ((CalcExitPoint(BichoAnfitrion, m_pOwner, Alguis, ref pDestPos, ref pDestAngSalida, TAngulo.c_ZeroAng)) &&
+            if ((!CalcExitPoint(BichoAnfitrion, m_pOwner, Alguis, ref pDestPos, ref pDestAngSalida, TAngulo.c_ZeroAng)) ||
                 (!FillZIfLegal(BichoAnfitrion, m_pOwner, ref pDestPos, ref ppDestSector, EstadoFisico, Movilidad)))
             {
                 //A buscar punto correcto para ella
