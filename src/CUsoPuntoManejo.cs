@@ -3565,7 +3565,7 @@ public class CUsoPuntoManejo : ISavRWSerialise
 
 	private bool GestionaPosibleEncaramientoTrasLlegar()
 	{
-		bool bRetVal = false;
+		bool bRetVal = true;
 		//Encaramos el bicho
 		m_pBichoManejador.GetMotor().Gira(m_aFinalAngle);
 		m_Estado = TEstado.EJECUTANDO;
@@ -3650,6 +3650,7 @@ public class CUsoPuntoManejo : ISavRWSerialise
 					if (ppDestSector != null)
 					{
 						pDestPoint.z = ppDestSector.GetAltura(pDestPoint.x, pDestPoint.y);
+						Ret = 0;
 					}
 				}
 			}
