@@ -183,6 +183,7 @@ public class CUsuarioScript : ISavRWSerialise
     private void FinalizaScript()
     {
         PonScript(TEstadoScript.NINGUNO);
+        m_uSiguienteEstadoScript = TEstadoScript.NINGUNO;
     }
 
     public void InterrumpeScripting()
@@ -190,6 +191,7 @@ public class CUsuarioScript : ISavRWSerialise
         if (EstamosEnScript())
         {
             PonScript(TEstadoScript.NINGUNO);
+            m_uSiguienteEstadoScript = TEstadoScript.NINGUNO;
         }
     }
 
