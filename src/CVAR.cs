@@ -328,7 +328,8 @@ public class CVAR
 	private void LiberaVars()
 	{
 		m_TablaVariables = null;
-		// m_iNumVariables,m_bOk no es preciso
+		m_iNumVariables = 0;
+		// m_bOk no es preciso
 		m_pszFile = "";
 	}
 }
