@@ -116,7 +116,7 @@ public class CVPSExplosionTerreno : CVisualParticleSystem
         {
             End();
         }
-        else
+        else if (m_pBombazo != null)
         {
             // Gráfico de visual dinámico del bombazo
             CVisualGraficoSprite pGraf = (CVisualGraficoSprite)m_pBombazo.GetVisualGrafico(0);
