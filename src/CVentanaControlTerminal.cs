@@ -655,9 +655,8 @@ public class CVentanaControlTerminalBarrita : CVentanaControlTerminal
 
         if (iRes == (int)0)
         {
-            // The base result is ignored, so a layout with bad position data still returns success
-            // here.
-            base.Init(pControlTerminal, pMsb);
+            // The base result is returned, so a layout with bad position data fails here too.
+            iRes = base.Init(pControlTerminal, pMsb);
         }
 
         if (iRes != (int)0)
