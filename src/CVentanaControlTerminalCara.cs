@@ -207,9 +207,11 @@ public class CVentanaControlTerminalCara : CVentanaControlTerminal
 
     public override void Run()
     {
-        // The viewer exists only when 3D faces are enabled, so Run must not be reached on the 2D
-        // path.
-        m_pVisorSecuencias.Run();
+        // The viewer exists only when 3D faces are enabled, so it is run only on the 3D path.
+        if (m_pVisorSecuencias != null)
+        {
+            m_pVisorSecuencias.Run();
+        }
         AvanzaAnimacion(bRegenerarBitMap: false);
     }
 }
