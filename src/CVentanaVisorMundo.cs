@@ -3767,6 +3767,12 @@ public class CVentanaVisorMundo : V_CVentana
 			pInfoAngCam = GetTablaAnguloCamaras();
 		}
 		TAngulo CurrentGiro = GetGiro();
+		if (pInfoAngCam == null)
+		{
+			pGiro = CurrentGiro;
+			pInclinacion = GetInclinacion();
+			return;
+		}
 		float fAngActual = CurrentGiro.GetGrados();
 		if (fAngActual < 0f)
 		{
@@ -3823,7 +3829,7 @@ public class CVentanaVisorMundo : V_CVentana
 				iAngulo = iCam;
 			}
 		}
-		// With no cameras the table is null and this index fails.
+		// The table is non-null here; the current view was kept above when it was missing.
 		pGiro = TAngulo.MakeAnguloGrados(pInfoAngCam[iAngulo].fAngulo);
 		pInclinacion = TAngulo.MakeAnguloGrados(pInfoAngCam[iAngulo].fInclinacion);
 	}
@@ -3972,7 +3978,7 @@ public class CVentanaVisorMundo : V_CVentana
 			pDescripcionPosicionCursor.pBichoBajoCursor = null;
 			pDescripcionPosicionCursor.pAreaBajoCursor = null;
 			pDescripcionPosicionCursor.pDummyBajoCursor = null;
-			if (SupraInter.IsOk())
+			if (SupraInter != null && SupraInter.IsOk())
 			{
 				TVector3 vMenorZAux = TVector3.Zero;
 				for (LinkedListNode<CArea> item = Globals.g_pMundo.GetListaAreas().realList.First; item != null; item = item.Next)
