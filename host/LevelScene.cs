@@ -52,6 +52,9 @@ public static partial class Program
         mapCamera.m_forgroundCamera = Child(camera, "ForegroundCamera", true).AddComponent<Camera>();
         mapCamera.m_depthCamera = Child(camera, "DepthCamera", true).AddComponent<Camera>();
         mapCamera.m_shadowRenderTextureCamera = Child(camera, "ShadowTextureCamera", true).AddComponent<Camera>();
+        // The weather's particles, off until the map rains or snows.
+        mapCamera.rainParticles = Child(camera, "RainParticles", false);
+        mapCamera.snowParticles = Child(camera, "SnowParticles", false);
         ViewScene(mapCamera);
         camera.SetActive(true);
 

@@ -426,14 +426,12 @@ public class CVisorMundo
         // off for any other scenario.
         if (Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario() == 0)
         {
-            if (this.m_pMundo.m_bLloviendo)
+            // Only the selected view's visor sets them, so another view of an interior does not
+            // switch them off.
+            if (Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetVisorMundo() == this)
             {
-                MapCamera.Instance().rainParticles.SetActive(true);
-            }
-            if (this.m_pMundo.m_bNevando)
-            {
-                MapCamera.Instance().snowParticles.SetActive(true);
-                return;
+                MapCamera.Instance().rainParticles.SetActive(this.m_pMundo.m_bLloviendo);
+                MapCamera.Instance().snowParticles.SetActive(this.m_pMundo.m_bNevando);
             }
         }
         else
@@ -643,6 +641,7 @@ public class CVisorMundo
         ModelRender.PreGeneratedMaskList resultado = new ModelRender.PreGeneratedMaskList();
         resultado.m_bichoName = aBicho.GetToken();
         resultado.m_lists = new ModelRender.PreGeneratedMaskListArray[4];
+        int nLongitudMax = -1;
         for (uint uCamara = 0U; uCamara < 4U; uCamara++)
         {
             List<float> indices = new List<float>();
@@ -656,8 +655,9 @@ public class CVisorMundo
             CComparableVolume volumenObjeto = anObject.GetComparableVolume(uCamara);
             CVisorMundo.AddMascarasDetras(indices, camara, uCamara, info, volumenObjeto, allowOverlapping);
             resultado.m_lists[(int)uCamara].m_array = indices.ToArray();
-            if (indices.Count > resultado.m_longestListIndex)
+            if (indices.Count > nLongitudMax)
             {
+                nLongitudMax = indices.Count;
                 resultado.m_longestListIndex = (int)uCamara;
             }
         }
@@ -685,6 +685,7 @@ public class CVisorMundo
         ModelRender.PreGeneratedMaskList resultado = new ModelRender.PreGeneratedMaskList();
         resultado.m_bichoName = aBicho.GetToken();
         resultado.m_lists = new ModelRender.PreGeneratedMaskListArray[4];
+        int nLongitudMax = -1;
         for (uint uCamara = 0U; uCamara < 4U; uCamara++)
         {
             List<float> indices = new List<float>();
@@ -696,8 +697,9 @@ public class CVisorMundo
             cilindro.SetupComparable(volumenObjeto, aBicho.m_DescPos.Posicion, aBicho.GetAngulo(), info);
             CVisorMundo.AddMascarasDetras(indices, camara, uCamara, info, volumenObjeto, allowOverlapping);
             resultado.m_lists[(int)uCamara].m_array = indices.ToArray();
-            if (indices.Count > resultado.m_longestListIndex)
+            if (indices.Count > nLongitudMax)
             {
+                nLongitudMax = indices.Count;
                 resultado.m_longestListIndex = (int)uCamara;
             }
         }
