@@ -137,6 +137,7 @@ public class CVisorYUV
 		{
 			m_pGestorCarga.InvalidaCargasVisor(this);
 		}
+		m_bOk = false;
 	}
 
 	/// <summary>
