@@ -9,8 +9,8 @@ public class TInfoVistaCable {
 }
 
 /// <summary>
-/// Unlike the other elements, the scene object is made in the constructor, not in Init. An instance
-/// that has been ended has no cable object, so a later Init would use a null instance.
+/// Unlike the other elements, the scene object is made in the constructor. An instance that has
+/// been ended has no cable object until a later Init makes it again.
 /// </summary>
 public class CVisualGraficoCable : CVisualGrafico {
 	public const uint PATTERN_UNIFORME = 0u;
@@ -21,6 +21,10 @@ public class CVisualGraficoCable : CVisualGrafico {
 
 
 	public CVisualGraficoCable() {
+		CreaCableInstance();
+	}
+
+	private void CreaCableInstance() {
 		GameObject obj = GameToUnity.GetCablePrefab();
 		if (obj != null) {
 			GameObject newCableObject = GameToUnity.InstantiatePrefabInWorld(obj, "SPRITE");
@@ -54,6 +58,9 @@ public class CVisualGraficoCable : CVisualGrafico {
 	/// </summary>
 	public int Init(TVector3 vA, TVector3 vB, uint uPattern, byte uR, byte uG, byte uB, bool bSombra = false) {
 		End();
+		if (m_cableInstance == null) {
+			CreaCableInstance();
+		}
 		if (Init() == 0) {
 			SetTipoVisualGrafico(TTipoVisualGrafico.VG_CABLE);
 			m_cableInstance.Init(vA, vB, uPattern, uR, uG, uB, bSombra);
