@@ -23,7 +23,7 @@ public class CVisualGraficoLupa : CVisualGrafico {
 	public int Init(TTipoLupa Tipo = TTipoLupa.LUPA_FRANCOTIRADOR) {
 		End();
 		m_Tipo = Tipo;
-		if (Init() == 0) {
+		if (base.Init() == 0) {
 			SetTipoVisualGrafico(TTipoVisualGrafico.VG_LUPA);
 			return 0;
 		}
