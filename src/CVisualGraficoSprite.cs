@@ -17,7 +17,7 @@ public class CVisualGraficoSprite : CVisualGrafico {
 
 	/// <summary>
 	/// A null name creates no sprite instance, so the GameObject getter returns null. SetFrameData
-	/// then uses a null instance when the first frame needs a cursor mode.
+	/// then skips setting a cursor mode.
 	/// </summary>
 	public CVisualGraficoSprite(string aName = "") {
 		if (aName != null) {
@@ -86,7 +86,7 @@ public class CVisualGraficoSprite : CVisualGrafico {
 		if (!m_hasSetFirstFrame && pFrameSprite != null) {
 			m_hasSetFirstFrame = true;
 			var firstBitmap = pFrameSprite.GetBitmapSprite(0) as CBitmapUnityTexture;
-			if (firstBitmap != null && firstBitmap.GetPrefab() != null) {
+			if (firstBitmap != null && firstBitmap.GetPrefab() != null && m_spriteInstance != null) {
 				if (firstBitmap.GetEntry().m_cursorMode != SpriteInstance.CursorMode.None) {
 					m_spriteInstance.ChangeCursorMode(firstBitmap.GetEntry().m_cursorMode);
 				} else if (firstBitmap.GetPrefab().m_cursorMode != SpriteInstance.CursorMode.None) {
