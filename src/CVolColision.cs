@@ -411,10 +411,13 @@ public class CVolColision
 										result = !HaySaltoEnPared(paredes[idxPared], 0.2f);
 										if (result)
 										{
-											// This push has no capacity check. A volume covering
-											// more than MAX_SECTORES_ABARCADOS_VOLUMEN (50)
-											// sectors overruns s_PoolSectores.
-											s_PoolSectores[numEnPool++] = sectorVecino;
+											// Pushes stop once MAX_SECTORES_ABARCADOS_VOLUMEN (50)
+											// sectors are pooled; sectors beyond the cap are not
+											// explored further.
+											if (numEnPool < MAX_SECTORES_ABARCADOS_VOLUMEN)
+											{
+												s_PoolSectores[numEnPool++] = sectorVecino;
+											}
 										}
 									}
 								}
@@ -453,7 +456,7 @@ public class CVolColision
 									if (result)
 									{
 										result = !HaySaltoEnPared(paredes[idxPared], 0.2f);
-										if (result)
+										if (result && numEnPool < MAX_SECTORES_ABARCADOS_VOLUMEN)
 										{
 											s_PoolSectores[numEnPool++] = sectorVecino;
 										}
@@ -513,7 +516,7 @@ public class CVolColision
 							if (sectorVecino != null && !sectorVecino.EstaVisitado() && numEnPool < MAX_SECTORES_ABARCADOS_VOLUMEN)
 							{
 								sectorVecino.SetVisitado();
-								if (IntersecaCilindroSectorParedesValidas(sectorVecino, Pos, radio, fSaltoMax, ref result, bGlobo))
+								if (IntersecaCilindroSectorParedesValidas(sectorVecino, Pos, radio, fSaltoMax, ref result, bGlobo) && result)
 								{
 									result = pFCriterioCorreccion(sectorVecino);
 									if (result)
@@ -557,7 +560,7 @@ public class CVolColision
 								if (IntersecaPoligonoSectorParedesValidas(sectorVecino, polyMundo, fSaltoMax, ref result, bGlobo) && result)
 								{
 									result = pFCriterioCorreccion(sectorVecino);
-									if (result)
+									if (result && numEnPool < MAX_SECTORES_ABARCADOS_VOLUMEN)
 									{
 										s_PoolSectores[numEnPool++] = sectorVecino;
 									}
@@ -1098,9 +1101,9 @@ public class CVolColision
 					{
 						paredes[idxPared].SetVisitada();
 						// When both sides have the same validity, the wall is kept only if its own
-						// sector's centroid is higher than the other side's. The other sector is
-						// dereferenced without a null check on this path.
-						if (Geometry.geom2d_if_intersect_segment_circle(paredes[idxPared].GetCoordInicial().x, paredes[idxPared].GetCoordInicial().y, paredes[idxPared].VecPared.x, paredes[idxPared].VecPared.y, PosCentroCil.x, PosCentroCil.y, VolCili.GetRadio()) != 0 && (sectorValido == !otroSectorValido || PosCentroCil.z - paredes[idxPared].pSector.GetCentroide().z < PosCentroCil.z - paredes[idxPared].GetOtroSector().GetCentroide().z))
+						// sector's centroid is higher than the other side's. A wall with no other
+						// sector is not kept on this path.
+						if (Geometry.geom2d_if_intersect_segment_circle(paredes[idxPared].GetCoordInicial().x, paredes[idxPared].GetCoordInicial().y, paredes[idxPared].VecPared.x, paredes[idxPared].VecPared.y, PosCentroCil.x, PosCentroCil.y, VolCili.GetRadio()) != 0 && (sectorValido == !otroSectorValido || (paredes[idxPared].GetOtroSector() != null && PosCentroCil.z - paredes[idxPared].pSector.GetCentroide().z < PosCentroCil.z - paredes[idxPared].GetOtroSector().GetCentroide().z)))
 						{
 							distancia = Geometry.geom2d_signed_dist_point_to_segment(PosCentroCil.x, PosCentroCil.y, paredes[idxPared].GetCoordInicial().x, paredes[idxPared].GetCoordInicial().y, paredes[idxPared].VecPared.x, paredes[idxPared].VecPared.y);
 							distancia = Math.Abs(distancia);
@@ -1472,9 +1475,8 @@ public class CVolColision
 				float zCorte = Origen.z + lambda1 * vSegmento.z;
 				result = zCorte >= PosVol.z && zCorte <= PosVol.z + Vol.GetAltura();
 			}
-			// The second crossing overwrites the first result instead of being combined with it,
-			// so only the exit height decides.
-			if (lambda2 != -10000f)
+			// The second crossing is tested only when the first one gave no hit.
+			if (!result && lambda2 != -10000f)
 			{
 				float zCorte = Origen.z + lambda2 * vSegmento.z;
 				result = zCorte >= PosVol.z && zCorte <= PosVol.z + Vol.GetAltura();
