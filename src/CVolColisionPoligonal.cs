@@ -10,6 +10,7 @@ public class CVolColisionPoligonal : CVolColision {
 	    m_pauFlags = null;
 	    m_fMaxRadio2DCached		= -1f;
 	    m_fMaxRadio22DCached    = -1f;
+	    GlobalMembers.SetVector(ref m_PosCached,1.0e8f,1.0e8f,1.0e8f);
 
         int iError = 1;
         // Vertices are copied one by one, so later changes to pPoly do not alter this volume's own
@@ -36,6 +37,7 @@ public class CVolColisionPoligonal : CVolColision {
 	      m_pauFlags = null;
 	      m_fMaxRadio2DCached		= -1f;
 	      m_fMaxRadio22DCached      = -1f;
+	      GlobalMembers.SetVector(ref m_PosCached,1.0e8f,1.0e8f,1.0e8f);
         
         int iError = 1;
         if (Init((uint)FormaVolumen.FORMAVOL_POLIGONAL, fAltura)==0) {
@@ -210,12 +212,12 @@ public class CVolColisionPoligonal : CVolColision {
     public bool VerticeArrascaClockwise (uint u)
     {	// Devuelve si (u) un vertice arrasca no (0 arrasca)
 		// Returns false for out-of-range indices. A clear bit means the face scrapes.
-		return u < m_Poly.GetNVertices () && (m_pauFlags [u] & 1u) == 0;
+		return u < m_Poly.GetNVertices () && (m_pauFlags == null || (m_pauFlags [u] & 1u) == 0);
 	}
 
 	public bool VerticeArrascaAntiClockwise (uint u)
     {	// Devuelve si (u) un vertice arrasca no (0 arrasca)
-		return u < m_Poly.GetNVertices () && (m_pauFlags [u] & 2u) == 0;
+		return u < m_Poly.GetNVertices () && (m_pauFlags == null || (m_pauFlags [u] & 2u) == 0);
 	}
 
 	//Esta cacheatoooo.
@@ -280,6 +282,7 @@ public class CVolColisionPoligonal : CVolColision {
 			fDistMax = Mathf.Sqrt(fDistMax);
 			m_fMaxRadio2DCached = fDistMax;
 			m_fMaxRadio22DCached = fDistMax * fDistMax;
+			fDistMax = m_fMaxRadio22DCached;
 		}else{
 			fDistMax = m_fMaxRadio22DCached;
 		}
