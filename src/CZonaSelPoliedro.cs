@@ -20,8 +20,8 @@ public class CZonaSelPoliedro : CZonaSeleccion
             {
                 case 0: return new TVector2(-10, -10);
                 case 1: return new TVector2(10, -10);
-                case 2: return new TVector2(-10, 10);
-                case 3: return new TVector2(10, 10);
+                case 2: return new TVector2(10, 10);
+                case 3: return new TVector2(-10, 10);
             }
 
             return TVector2.Zero;
