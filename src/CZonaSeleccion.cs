@@ -294,7 +294,7 @@ public class CZonaSeleccion
             float cos = math.cos(ang * Mathf.Deg2Rad);
             // Unity is Y-up, so the game's Z height goes into Y and its Y into Z; the vertices are
             // relative to the zone centre.
-            pVertices[i].Set(cos * m_iRadio, m_Pos.z, sin * m_iRadio);
+            pVertices[i].Set(cos * m_iRadio, 0.0f, sin * m_iRadio);
             pVertices[i] *= worldScale * outlineScale;
         }
 
