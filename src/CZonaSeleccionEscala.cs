@@ -232,15 +232,15 @@ public class CZonaSeleccionEscala : CZonaSeleccion
 
             float FrontierBichoY;
               // Only the lowest 25 screen units of a tall ladder count as the pick-up area; a
-              // shorter one uses its lower half. E.g. y from 100 to 200 gives a limit of 125; from
+              // shorter one uses its lower half. E.g. y from 100 to 200 gives a limit of 175; from
               // 100 to 120 gives 110.
               if ((VerticeMaxY-VerticeMinY) > 25)
-              FrontierBichoY = VerticeMinY+25;
+              FrontierBichoY = VerticeMaxY-25;
               else FrontierBichoY = (VerticeMinY+VerticeMaxY)*0.5f;
 
-            // This takes smaller y as the lower part of the zone, so it assumes map y grows
-            // upward.
-            if (v2Help.y <= FrontierBichoY)
+            // This takes larger y as the lower part of the zone, since map y grows
+            // downward.
+            if (v2Help.y >= FrontierBichoY)
               Retorno = true;
             else
               Retorno = false;
