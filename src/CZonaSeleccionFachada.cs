@@ -57,6 +57,7 @@ public class CZonaSeleccionFachada : CZonaSeleccion
         if (IsOk())
         {
             LiberaVars();
+            base.End();
         }
     }
 
