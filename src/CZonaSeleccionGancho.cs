@@ -445,7 +445,7 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 		array[3].x = tVector.x - num;
 		array[3].y = tVector.y - num4;
 		array[3].z = tVector.z;
-		GlobalMembers.AddVector(ref tVector, this.m_Pos, new TVector3(num2, num3, this.m_fAltura));
+		GlobalMembers.AddVector(ref tVector, tVector, new TVector3(0f, 0f, this.m_fAltura));
 		array[1].x = num + tVector.x;
 		array[1].y = num4 + tVector.y;
 		array[1].z = tVector.z;
