@@ -161,12 +161,31 @@ public class C_CarcelBambu : CCompor
                         m_pBicho.Anim_CargaFicheroAni("JaulaKwaiVacia.ani");
 
                         int iPrimeroFuera = 0;
-                        // The loop ends only when no living captive is left. It always takes the
-                        // first captive, so that captive has to leave the container on each pass,
-                        // or the loop would not end.
+                        // The loop ends when no living captive is left. It takes the first
+                        // living captive, which leaves the container on each pass, and stops
+                        // early if none is found.
                         while (m_pBicho.GetContenedor().GetNumBichosVivos() > 0)
                         {
-                            CBicho pBicho = m_pBicho.GetContenedor().GetPrimerBicho();
+                            CBicho pBicho = null;
+                            CLinkedListPtrIterator<TInfoBichoContenido> Iter = new CLinkedListPtrIterator<TInfoBichoContenido>();
+                            Iter.Set(m_pBicho.GetContenedor().GetListaBichosContenidos(), true);
+                            while (!Iter.IsAtEnd)
+                            {
+                                TInfoBichoContenido pInfo = (TInfoBichoContenido)Iter;
+                                // Captives on their way are neither counted alive nor let out.
+                                if ((pInfo.uFlags & (uint)TInfoBichoContenido.TFlags.FL_ESTA_DE_VIAJE) == 0u &&
+                                    !pInfo.pBicho.EstaMuertoOMuriendo())
+                                {
+                                    pBicho = pInfo.pBicho;
+                                    break;
+                                }
+                                ++Iter;
+                            }
+                            Iter.End();
+                            if (pBicho == null)
+                            {
+                                break;
+                            }
                             if (!pBicho.EstaMuertoOMuriendo())
                             {
                                 // sacamos el bicho en un punto rígido
