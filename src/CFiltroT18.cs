@@ -222,8 +222,7 @@ public class CFiltroT18 : CFiltroInfoRotacional {
     if (nRueda == 1000) {
       return false;
     }
-    // Wheel heights are reported here, but GetUnityJointModifier builds no transform for wheel
-    // joints.
+    // Wheel heights are reported here; GetUnityJointModifier applies them as a Z translation.
     return m_afSuspensionRuedas[nRueda] != 0f;
   }
 
@@ -330,6 +329,13 @@ public class CFiltroT18 : CFiltroInfoRotacional {
       aRotation = Quaternion.Euler(0f, (0f - m_fAvanceCadenaL) * 0.080275655f * 57.29578f, 0f);
     } else if (aJoint == m_anJointTractoras[1] || aJoint == m_anJointTractoras[3]) {
       aRotation = Quaternion.Euler(0f, (0f - m_fAvanceCadenaR) * 0.080275655f * 57.29578f, 0f);
+    } else {
+      for (int i = 0; i < N_RUEDAS; i++) {
+        if (m_anJointRuedas[i] == aJoint) {
+          aTranslation.z = m_afSuspensionRuedas[i];
+          break;
+        }
+      }
     }
     // Always returns false, also after writing a rotation or translation.
     return false;
