@@ -342,6 +342,17 @@ public class CFiltroTiger : CFiltroInfoRotacional
         { //Avance cadenas
             aRotation = Quaternion.Euler(0, -m_fAvanceCadenaR * FACTOR_AVANCE_TRACTORA * Mathf.Rad2Deg, 0);
         }
+        else
+        { //Ruedas
+            for (int i = 0; i < N_RUEDAS; i++)
+            {
+                if (aJoint == m_anJointRuedas[i])
+                {
+                    aTranslation.y = m_afSuspensionRuedas[i];
+                    break;
+                }
+            }
+        }
         return false;
     }//End callback
 
