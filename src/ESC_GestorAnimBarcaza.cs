@@ -413,6 +413,9 @@ public void AvisaFinEntrando(bool bConductor){}
 public void ComienzaMamboleo()
 {
 	m_EstadoQuieto       = TEstadoQuieto.ST_QUIETO_MAMBOLEO;
+	m_bBloqueoAlfaTransicion   = false;
+	m_bBloqueoBetaTransicion   = false;
+	m_bBloqueoAlturaTransicion = false;
 	m_bIncAlfaFuncionMamboleo  = true;
 	m_bIncBetaFuncionMamboleo  = true;
 }
