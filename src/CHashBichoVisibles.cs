@@ -83,7 +83,8 @@ public class CHashBichoVisibles
 	
 	private void InitCacheTCeldaUsadaVisibles()
 	{
-		// At most 1024 newly occupied cells per cycle across all visible grids; the 1025th throws.
+		// Holds 1024 preallocated used-cell records per cycle across all visible grids. Past that,
+		// records are allocated on demand.
 		m_TCeldaUsadaVisibles_Cache	= new TCeldaUsadaVisibles[1024];
 		
 		for (int i = 0; i < 1024; i++)
@@ -99,6 +100,9 @@ public class CHashBichoVisibles
 	}
 	private TCeldaUsadaVisibles getCachedTCeldaUsadaVisibles()
 	{
+		if (m_TCeldaUsadaVisibles_CacheIndex >= m_TCeldaUsadaVisibles_Cache.Length) {
+			return new TCeldaUsadaVisibles();
+		}
 		return m_TCeldaUsadaVisibles_Cache[m_TCeldaUsadaVisibles_CacheIndex++];
 	}
 	TCeldaUsadaVisibles[] m_TCeldaUsadaVisibles_Cache;
