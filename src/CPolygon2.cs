@@ -89,14 +89,14 @@ public class CPolygon2
                 }
                 else
                 {	// Es horizontal, no hay que hacer nada...
-                    bHorizontalAnterior = false;
+                    // Se conserva bHorizontalAnterior para el siguiente lado no horizontal.
                 }
                 // Steps (i, j) around the ring: (n-1,0), (0,1), ... (n-2,n-1).
                 i = j;
                 if (++j == m_nVertices)
                     j = 0;
                 // Si el anterior fue horizontal, hay que comprobar que el siguiente se halle en la misma dirección (dentro o fuera)...
-                bHorizontalAnterior = bHorizontalAnterior && ((m_paVertices[j].y - m_paVertices[i].y >= 0) ? (variacionY_lado >= 0) : (variacionY_lado < 0));
+                bHorizontalAnterior = bHorizontalAnterior && ((m_paVertices[j].y == m_paVertices[i].y) || ((m_paVertices[j].y - m_paVertices[i].y >= 0) ? (variacionY_lado >= 0) : (variacionY_lado < 0)));
             }
             // Hay que echar el ciclo de nuevo, para comprobar que no está ante un vértice horizontal...
             if (bHorizontalAnterior && // El último fue horizontal
