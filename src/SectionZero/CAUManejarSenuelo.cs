@@ -148,7 +148,7 @@ namespace SectionZero
 		pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_ACTIVADOR_SENUELO);
         TInfoActivador pInfoActivador = (TInfoActivador) pSenaloid.GetInfoEspecial();
         // The far flag is cleared only when the decoy lies loose in the scene.
-        if (pInfoActivador.pSenuelo.GetBichoContenedorEnElQueEsta() == null)
+        if (pInfoActivador.pSenuelo != null && pInfoActivador.pSenuelo.GetBichoContenedorEnElQueEsta() == null)
 		{
 		  	pInfoAliado.FlagsGenerales2.Clear(TInfoAliado.FL_SENUELO_ON_FUERA_RANGO | TInfoAliado.FL_SENUELO_OFF_FUERA_RANGO);
 		
