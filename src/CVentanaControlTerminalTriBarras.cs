@@ -45,8 +45,8 @@ public class CVentanaControlTerminalTriBarras : CVentanaControlTerminal
 	}
 
 	/// <summary>
-	/// Returns 0 on success and 1 if any required bitmap is missing; each later lookup runs only
-	/// while num is still 0, so the first missing bitmap stops the rest.
+	/// Returns 0 on success, 1 if any required bitmap is missing, or the base Init's error; each
+	/// later step runs only while num is still 0, so the first failure stops the rest.
 	/// </summary>
 	public override int Init(CControlTerminal pControlTerminal, CMsb pMsb)
 	{
@@ -106,7 +106,7 @@ public class CVentanaControlTerminalTriBarras : CVentanaControlTerminal
 		}
 		if (num == 0)
 		{
-			base.Init(pControlTerminal, pMsb);
+			num = base.Init(pControlTerminal, pMsb);
 		}
 		// On failure the window is torn down here, so callers must not call End again expecting
 		// cleanup.
