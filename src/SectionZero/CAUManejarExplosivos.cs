@@ -642,7 +642,7 @@ namespace SectionZero
 		  {
 			// Searches the inventory a second time for the same activator type.
 			pInfoActivador = ((TInfoActivador) m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR).GetInfoEspecial());
-			if (pInfoActivador != null)
+			if (pInfoActivador != null && pInfoActivador.pSenuelo != null)
 			  pDecoyInfo = ((TDecoyInfo) (pInfoActivador.pSenuelo).GetInfoEspecial());
 
 			if (pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_ACTIVADOR_SENUELO))
