@@ -253,8 +253,8 @@ public class C_MaquinaTren : CCompor
         GlobalMembers.SubVector( ref dir, m_vPosB, m_vPosA );	GlobalMembers.NormalizeVector( ref dir );
 
         m_uIdSonidoMarcha = PrimSonidos.PlaySonidoFisicoBucladoPos( Base.STR2FLI('T', 'R', 'M', 'A'), m_pBicho.GetPos(), m_pBicho.m_nEscenario, 1.0f );
-        // The second loop sound follows the last wagon, so at least one wagon is needed.
-        m_uIdSonidoMarchaFinal = PrimSonidos.PlaySonidoFisicoBucladoPos( Base.STR2FLI('T', 'R', 'M', 'A'), m_apVagones[m_uNumVagones-1].GetPos(), m_pBicho.m_nEscenario, 1.0f );
+        // The second loop sound follows the last wagon, or the engine when there are no wagons.
+        m_uIdSonidoMarchaFinal = PrimSonidos.PlaySonidoFisicoBucladoPos( Base.STR2FLI('T', 'R', 'M', 'A'), ( m_uNumVagones > 0 ? m_apVagones[m_uNumVagones-1] : m_pBicho ).GetPos(), m_pBicho.m_nEscenario, 1.0f );
 
         CMapa pMapa = m_pBicho.GetSector().GetMapa();
         for( uint i = 0; i < m_uNumVagones; ++i )
@@ -298,7 +298,7 @@ public class C_MaquinaTren : CCompor
         }
 
         PrimSonidos.UpdateFocoEmisorBucladoPos( m_uIdSonidoMarcha, m_pBicho.GetPos(), m_pBicho.m_nEscenario, 1.0f );
-        PrimSonidos.UpdateFocoEmisorBucladoPos( m_uIdSonidoMarchaFinal, m_apVagones[m_uNumVagones-1].GetPos(), m_pBicho.m_nEscenario, 1.0f );
+        PrimSonidos.UpdateFocoEmisorBucladoPos( m_uIdSonidoMarchaFinal, ( m_uNumVagones > 0 ? m_apVagones[m_uNumVagones-1] : m_pBicho ).GetPos(), m_pBicho.m_nEscenario, 1.0f );
 
         // -------------------
         // ¿Hemos terminado?
