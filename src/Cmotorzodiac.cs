@@ -573,6 +573,12 @@ public class CMotorZodiac : CMotor
 
 	public override void RecibeImpulso( TImpulso Impulso )
 	{
+		if( m_uEstado == (uint)TEstadoInterno.STIN_MUERTO ||
+			m_uEstado == (uint)TEstadoInterno.STIN_PAUSADO )
+		{
+			return;
+		}
+
 		// The count goes up even when the push is discarded below, so discarded pushes still
 		// dilute the average taken in Run.
 		m_uNumImpulsos++;
@@ -600,7 +606,13 @@ public class CMotorZodiac : CMotor
 			m_Impulso.y += AvanceCuerpo.y/DotProduct;
 		}
 
-		SetEstado(TEstadoInterno.STIN_SOLO_SIENDO_IMPULSADO);
+		if( m_uEstado != (uint)TEstadoInterno.STIN_ENCARANDO_NAVEGAR &&
+			m_uEstado != (uint)TEstadoInterno.STIN_NAVEGANDO &&
+			m_uEstado != (uint)TEstadoInterno.STIN_GIRANDO &&
+			m_uEstado != (uint)TEstadoInterno.STIN_KEYCONTROLLED )
+		{
+			SetEstado(TEstadoInterno.STIN_SOLO_SIENDO_IMPULSADO);
+		}
 	}
 
 	protected override bool ImpulsoAsumible(TEstadoEstaticoDinamico EstadoEstDin)
@@ -1153,7 +1165,11 @@ public class CMotorZodiac : CMotor
 	{
 		TAngulo AngHaciaDestino = new TAngulo();
 
-		if( !m_bMarchaAtras )
+		if( m_uEstado == (uint)TEstadoInterno.STIN_GIRANDO )
+		{
+			AngHaciaDestino.CopyFrom(m_AngDeseado);
+		}
+		else if( !m_bMarchaAtras )
         {
             AngHaciaDestino.SetAtan2(m_Destino.y - m_pBicho.GetPos().y, m_Destino.x - m_pBicho.GetPos().x);
         }
