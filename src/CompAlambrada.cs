@@ -68,7 +68,7 @@ public class TInfoAlambrada
 		this.bCortada = _pRW.savType(this.bCortada);
 		this.avDescPosCortar[0].Serialise(_pRW);
 		this.avDescPosCortar[1].Serialise(_pRW);
-		_pRW.savSerialiseArrayPtr(this.pvpPosEsperar);
+		this.pvpPosEsperar = _pRW.savSerialiseArrayPtr(this.pvpPosEsperar);
 		this.pcPosEsperar = _pRW.savStandardSerialise(this.pcPosEsperar);
 		return 0;
 	}
