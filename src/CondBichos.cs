@@ -755,8 +755,10 @@ public class CCondListaEventos: CCondicion
         int nErr = 0;
         BorraVars();
 
-        // A missing EVENTOS key leaves this reference null, and the count read below needs it.
+        // A missing EVENTOS key fails the init.
         CMsb pMsb = Par.FindKey("EVENTOS");
+        if (pMsb == null)
+            nErr = 1;
 
         if (nErr == 0)
         {
