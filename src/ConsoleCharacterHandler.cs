@@ -172,7 +172,10 @@ public class ConsoleCharacterHandler : MonoBehaviour {
                 Globals.g_pJuego.GetSupraInterfaz().ActivaSubInterfaz(subInterfaz);
             }
 
-            // subInterfaz is used here even when no match was found above.
+            // Without a matching sub-interface there is no default character to select.
+            if (subInterfaz == null) {
+                yield break;
+            }
             GameToUnity.SelectCharacter(IdAliado.GetIdAliadoPorBicho(subInterfaz.GetBicho()), subInterfaz.GetBicho());
             SetCurrentCharacterId(GetSlotIdForAliadoId(subInterfaz.GetId()));
             SelectCharacter();
