@@ -2188,8 +2188,9 @@ public class ConsoleInteractionHandler : MonoBehaviour
                                 peekPickup.u.pBicho = sInfoVentana.pEscala;
                             }
                             // peekPickup may be null here when pickupCall is null, in which case
-                            // this throws.
-                            consolePeekingMode.AddPickupText(I2.Loc.LocalizationManager.GetTranslation("ContextStrings/" + peekPickup.m_Verbo));
+                            // no pickup text is added.
+                            if (peekPickup != null)
+                                consolePeekingMode.AddPickupText(I2.Loc.LocalizationManager.GetTranslation("ContextStrings/" + peekPickup.m_Verbo));
                         }
                     }
 
