@@ -231,9 +231,14 @@ public class ConsoleMovement : MonoBehaviour
     public void MoveVehicle()
     {
         // The function returns early while the character is outside the cab or the free camera is
-        // active. In that case the vehicle flags keep whatever values they had last.
+        // active. In that case the vehicle flags are cleared so the vehicle receives no input.
         if (MiscConsolas.Pri_GetBichoSeleccionado().GetEstadoFisico() == CBicho.TEstadoFisico.FST_EN_EXTERIOR_HABITACULO || ConsoleCamera.isActive)
         {
+            Globals.g_pGestorEventos.consoleVehicleForward = false;
+            Globals.g_pGestorEventos.consoleVehicleReverse = false;
+            Globals.g_pGestorEventos.consoleVehicleLeft = false;
+            Globals.g_pGestorEventos.consoleVehicleRight = false;
+            Globals.g_pGestorEventos.consoleVehicleTurbo = false;
             return;
         }
 
