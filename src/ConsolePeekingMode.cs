@@ -172,7 +172,7 @@ public class ConsolePeekingMode : MonoBehaviour
                 cg.alpha = 0;
             }
 
-            if (!ConsoleCamera.isActive && isActive && cg.alpha == 0)
+            if (!ConsoleCamera.isActive && !ConsoleInteractionHandler.Instance.actionMode && isActive && cg.alpha == 0)
             {
                 cg.alpha = 1;
             }
