@@ -142,6 +142,7 @@ public class ConsoleUniform : MonoBehaviour
         {
             if(allyId == IdAliado.Val.ID_WHISKY)
             {
+                currentUniformId = 0;
                 SetUniformBichoAndName(character);
             }
             return;
