@@ -275,9 +275,8 @@ public static class ControladorLimitesCasa3d
 		TInfoPosVisor Res = new TInfoPosVisor();
 
 		Res.fZoom = Ut_GetZoomValido_LCASA3D(fZoomDeseado, -1.0f, vSizeVisorPixel, Limite, TRect.Zero, false);
-		// Position is computed with fZoomDeseado, not the validated Res.fZoom, so after the zoom
-		// is clamped the position can belong to a different zoom than the returned one.
-		Res.vPos = Ut_GetOffset_LCASA3D_Goto(fZoomDeseado, vSizeVisorPixel, Limite, vPosCenterDeseada, bCentroPrefijado, vPosCenterPrefijado);
+		// Position is computed with the validated Res.fZoom, so it belongs to the returned zoom.
+		Res.vPos = Ut_GetOffset_LCASA3D_Goto(Res.fZoom, vSizeVisorPixel, Limite, vPosCenterDeseada, bCentroPrefijado, vPosCenterPrefijado);
 		return Res;
 	}
 
@@ -298,14 +297,14 @@ public static class ControladorLimitesCasa3d
 		Res.fZoom = Ut_GetZoomValido_LCASA3D(fZoomDeseado, -1.0f, vSizeVisorPixel, Limite, TRect.Zero, false);
 		if (Res.fZoom <= fZommNoScroll)
 		{
-			Res.vPos = Ut_GetOffset_LCASA3D_Goto(fZoomDeseado, vSizeVisorPixel, Limite, pPosCenterPrefijado, bCentroPrefijado, pPosCenterPrefijado);
+			Res.vPos = Ut_GetOffset_LCASA3D_Goto(Res.fZoom, vSizeVisorPixel, Limite, pPosCenterPrefijado, bCentroPrefijado, pPosCenterPrefijado);
 		}// else == ELCASA3D_UserZoom
 		else
 		{
 			TVector2 vPos = new TVector2();
 			vPos.x = pPosCenterDeseada.x;
 			vPos.y = pPosCenterDeseada.y;
-			Res.vPos = Ut_GetOffset_LCASA3D_Goto(fZoomDeseado, vSizeVisorPixel, Limite, vPos, bCentroPrefijado, pPosCenterPrefijado);
+			Res.vPos = Ut_GetOffset_LCASA3D_Goto(Res.fZoom, vSizeVisorPixel, Limite, vPos, bCentroPrefijado, pPosCenterPrefijado);
 		}
 		return Res;
 	}
