@@ -94,6 +94,7 @@ public static class ControladorLimitesPoly
             {
                 punto_valido_4_dentro(ref PosDelta, Pbox, pLimitePoly);
                 GlobalMembers.AddVector(ref retorno.vPos, retorno.vPos, PosDelta);
+                box_from_pos(retorno.vPos, fZoomActual, vSizeVisorPixel, Pbox);
                 StatusPosicionValida = !es_posicion_visor_correcta(Pbox, pLimitePoly);
             }
         }
@@ -170,7 +171,7 @@ public static class ControladorLimitesPoly
                 if (punto_valido_4_dentro(ref vCorreccion, Pnew, pLimitePoly))
                 {
                     GlobalMembers.AddVector(ref retorno.vPos, retorno.vPos, vCorreccion);
-                    box_from_pos(retorno.vPos, fZoomActual, vSizeVisorPixel, Pnew);
+                    box_from_pos(retorno.vPos, fZoomDeseado, vSizeVisorPixel, Pnew);
                     bCorreccionValida = !es_posicion_visor_correcta(Pnew, pLimitePoly);
                 }
                 break;
@@ -309,6 +310,7 @@ public static class ControladorLimitesPoly
         if (bMeterPuntoCentroide)
         {
             var factorCorreccionZoom = TVector2.Zero;
+            bCorreccionValida = true;
             // meter_hacia_centroide has already written a position into retorno.vPos even when it
             // returns false.
             if (meter_hacia_centroide(pLimitePoly, Pnew, ref retorno.vPos, fZoomActual, vSizeVisorPixel, ref factorCorreccionZoom))
@@ -424,9 +426,9 @@ public static class ControladorLimitesPoly
                     var vIp1 = TVector2.Zero;
                     var vIp2 = TVector2.Zero;
 
-                    intersectan_arista_poligono(vR0, vP0, _plimite, ref vI0, ref vI1, vIp0);
-                    intersectan_arista_poligono(vR1, vP1, _plimite, ref vI0, ref vI1, vIp1);
-                    intersectan_arista_poligono(vR2, vP2, _plimite, ref vI0, ref vI1, vIp2);
+                    intersectan_arista_poligono(vR0, vP0, _plimite, ref vI0, ref vI1, ref vIp0);
+                    intersectan_arista_poligono(vR1, vP1, _plimite, ref vI0, ref vI1, ref vIp1);
+                    intersectan_arista_poligono(vR2, vP2, _plimite, ref vI0, ref vI1, ref vIp2);
 
                     var vIp0R0 = TVector2.Zero;
                     var vIp1R1 = TVector2.Zero;
@@ -523,8 +525,8 @@ public static class ControladorLimitesPoly
                 var vIp0 = TVector2.Zero;
                 var vIp1 = TVector2.Zero;
 
-                intersectan_arista_poligono(vR0, vP0, _plimite, ref vI0, ref vI1, vIp0);
-                intersectan_arista_poligono(vR1, vP1, _plimite, ref vI0, ref vI1, vIp1);
+                intersectan_arista_poligono(vR0, vP0, _plimite, ref vI0, ref vI1, ref vIp0);
+                intersectan_arista_poligono(vR1, vP1, _plimite, ref vI0, ref vI1, ref vIp1);
 
                 var vIp0R0 = TVector2.Zero;
                 var vIp1R1 = TVector2.Zero;
@@ -768,7 +770,7 @@ public static class ControladorLimitesPoly
                 var vPI = TVector2.Zero;
                 var vARes0 = TVector2.Zero;
                 var vARes1 = TVector2.Zero;
-                if (intersectan_arista_poligono(vV0, vV1, _plimite, ref vARes0, ref vARes1, vPI))
+                if (intersectan_arista_poligono(vV0, vV1, _plimite, ref vARes0, ref vARes1, ref vPI))
                 {
                     float fDist = GlobalMembers.DistVector(vP, vPI);
                     if (fDist > fMayorDist)
@@ -871,7 +873,7 @@ public static class ControladorLimitesPoly
 
                 var vInterNull = TVector2.Zero;
 
-                intersectan_arista_poligono(vVertexOld, vVertexNew, _plim, ref vInterNull, ref vInterNull, vInterseccion);
+                intersectan_arista_poligono(vVertexOld, vVertexNew, _plim, ref vInterNull, ref vInterNull, ref vInterseccion);
 
                 float fDistAux = GlobalMembers.DistVector(vVertexOld, vInterseccion);
                 if (fDistAux < fMenorDist)
@@ -959,7 +961,7 @@ public static class ControladorLimitesPoly
                 var vA0 = TVector2.Zero;
                 var vA1 = TVector2.Zero;
                 var vITemp = TVector2.Zero;
-                if (intersectan_arista_poligono(vBoxCenter, vP, _lim, ref vA0, ref vA1, vITemp))
+                if (intersectan_arista_poligono(vBoxCenter, vP, _lim, ref vA0, ref vA1, ref vITemp))
                 {
                     float fDist = GlobalMembers.DistVector(vITemp, vBoxCenter);
                     if (fDist < fMenorDist)
@@ -1105,7 +1107,7 @@ public static class ControladorLimitesPoly
                                                   TVector2 P1A,
                                                   TVector2 P0B,
                                                   TVector2 P1B,
-                                                  TVector2 _intersecc,
+                                                  ref TVector2 _intersecc,
                                                   ref float _flambda)
     {
         bool bRes = false;
@@ -1334,7 +1336,7 @@ public static class ControladorLimitesPoly
                                                     CPolygon2Concavo _ppoly,
                                                     ref TVector2 _poly_p0,
                                                     ref TVector2 _poly_p1,
-                                                    TVector2 _intersecc)
+                                                    ref TVector2 _intersecc)
     {
         bool bRes = false;
         for (int i = 0, icount = (int)_ppoly.GetNVertices(); !bRes && i < icount; ++i)
@@ -1346,7 +1348,7 @@ public static class ControladorLimitesPoly
                 _poly_p1 = _ppoly.GetVertex((uint)(i + 1));
 
             float f = 0.0f;
-            bRes = intersectan_seg_seg_point(_P0, _P1, _poly_p0, _poly_p1, _intersecc, ref f);
+            bRes = intersectan_seg_seg_point(_P0, _P1, _poly_p0, _poly_p1, ref _intersecc, ref f);
         }
         return bRes;
     } // intersectan_arista_poligono()
@@ -1361,6 +1363,7 @@ public static class ControladorLimitesPoly
     {
         bool bRes = false;
 
+        float fMenorDist = float.MaxValue;
         for (int i = 0, icount = (int)_ppoly.GetNVertices(); i < icount; ++i)
         {
             _poly_p0 = _ppoly.GetVertex((uint)i);
@@ -1371,10 +1374,9 @@ public static class ControladorLimitesPoly
 
             float fI = 0;
 
-            float fMenorDist = float.MaxValue;
             var v = new TVector2();
 
-            if (intersectan_seg_seg_point(_P0, _P1, _poly_p0, _poly_p1, v, ref fI))
+            if (intersectan_seg_seg_point(_P0, _P1, _poly_p0, _poly_p1, ref v, ref fI))
             {
                 bRes = true;
                 float fDist = GlobalMembers.DistVector(_punto, v);
@@ -1398,7 +1400,7 @@ public static class ControladorLimitesPoly
                                                        ref float _flambda)
     {
         bool bRes = false;
-        for (int i = 0, icount = (int)_ppoly.GetNVertices(); !bRes && i < icount; bRes = intersectan_seg_seg_point(_P0, _P1, _poly_p0, _poly_p1, _intersecc, ref _flambda), ++i)
+        for (int i = 0, icount = (int)_ppoly.GetNVertices(); !bRes && i < icount; bRes = intersectan_seg_seg_point(_P0, _P1, _poly_p0, _poly_p1, ref _intersecc, ref _flambda), ++i)
         {
             _poly_p0 = _ppoly.GetVertex((uint)i);
             if (i == icount - 1)
