@@ -189,7 +189,7 @@ public CGestorAnimBarcaza(){
 
 /// <summary>
 /// End then BorraVars reset everything first, so a second Init starts clean. Every key missing from
-/// the file reads as 0 or false, overriding the defaults BorraVars set.
+/// the file reads as 0 or false, overriding the defaults BorraVars set, except the two wave lengths.
 /// </summary>
 public int Init(CMsb pMsb){
 	int result=0;
@@ -254,8 +254,8 @@ public int Init(CMsb pMsb){
 	m_aVelAlfaMamboleo.SetGrados(pMsb.FindKeyedFloat("VEL_MAMBOLEO_ALFA",0.0f));
 	m_aVelBetaMamboleo.SetGrados(pMsb.FindKeyedFloat("VEL_MAMBOLEO_BETA",0.0f));
 	m_aVelVerticalMamboleo.SetGrados(pMsb.FindKeyedFloat("VEL_MAMBOLEO_VERTICAL",0.0f));
-	m_fLongMamboleoAlfa=pMsb.FindKeyedFloat("LONG_MAMBOLEO_ALFA",0.0f);
-	m_fLongMamboleoBeta=pMsb.FindKeyedFloat("LONG_MAMBOLEO_BETA",0.0f);
+	m_fLongMamboleoAlfa=pMsb.FindKeyedFloat("LONG_MAMBOLEO_ALFA",LONG_MAMBOLEO_DEFECTO_ALFA);
+	m_fLongMamboleoBeta=pMsb.FindKeyedFloat("LONG_MAMBOLEO_BETA",LONG_MAMBOLEO_DEFECTO_BETA);
 
 	m_bOk=true;
 
@@ -768,7 +768,8 @@ void BorraVars()
   
   
   
-  	// The wave defaults below apply only until Init reads the file.
+  	// The wave defaults below apply only until Init reads the file, except the two wave lengths,
+  	// which Init keeps when their keys are missing.
   	m_iAlturaAgua=ALTURA_AGUA_DEFECTO;
 
 	m_fAlturaMaximaMamboleoLongitudinal=ALTURA_MAXIMA_DEFECTO_BAMBOLEO_ALFA;
