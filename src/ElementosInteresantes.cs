@@ -439,8 +439,11 @@ public class ElementosInteresantes {
           // final sector.
           pDestPos.z = 0;
           ppDestSector = pAux;
-          pAux.TiraHaciaCentroide(ref pDestPos);
-          pDestPos.z = pAux.GetAltura(pDestPos);
+          if (pAux != null)
+          {
+              pAux.TiraHaciaCentroide(ref pDestPos);
+              pDestPos.z = pAux.GetAltura(pDestPos);
+          }
       }
       else
       {
