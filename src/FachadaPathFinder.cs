@@ -137,10 +137,11 @@ public class CFachadaPath : ISavRWSerialise {
     //--
     public int InitNumLinks(uint uNumLinks) {
         // Also returns 0 when the record is not initialised or the count is zero. In that case the
-        // array stays null and the stored count is not touched.
+        // array stays null and the stored count is zero.
         int nRes = 1;
 
         m_papListaLinks = null;
+        m_uNumLinks = 0;
 
         if(IsOk() && uNumLinks!=0) {
             //--
@@ -214,7 +215,7 @@ public static class FachadaPathFinder {
         // Re-initialising releases the previous pool and optimiser first.
         FACHADAPF_End();
 
-		int nRes = 0;
+		int nRes = 1;
 
         //--
 		if(s_poolOfSearchNodes.Init(nMaximoNumeroDePathsDeFachadas) == 0) {
@@ -465,14 +466,14 @@ public static class FachadaPathFinder {
 		if(pSrcFachada != null && pDestFachada != null){
 			// Buscar pared derecha de fachada origen
             for(i=0; pPared==null && i<pSrcFachada.GetNumParedesDerechas(); i++) {
-				if(pSrcFachada.GetParedDer(i).pDestFachada.GetId() == pDestFachada.GetId()) {
+				if(pSrcFachada.GetParedDer(i).pDestFachada != null && pSrcFachada.GetParedDer(i).pDestFachada.GetId() == pDestFachada.GetId()) {
 					pPared = pSrcFachada.GetParedDer(i);
 				}
 			}
 
 			// Buscar pared izquierda de fachada origen si no se encontro en la pared derecha
             for(i=0; pPared==null && i<pSrcFachada.GetNumParedesIzquierdas(); i++) {
-				if(pSrcFachada.GetParedIz(i).pDestFachada.GetId() == pDestFachada.GetId()) {
+				if(pSrcFachada.GetParedIz(i).pDestFachada != null && pSrcFachada.GetParedIz(i).pDestFachada.GetId() == pDestFachada.GetId()) {
 					pPared = pSrcFachada.GetParedIz(i);
 				}
 			}
@@ -552,16 +553,16 @@ public static class FachadaPathFinder {
            pHNodeRepetido      != null) {
 			nRes = 0; 
 
-			// Si es el fachada de origen o de destino, comprueba el coste, y si es mejor lo guarda.
-			if(pDestFachada == pInitFachada && pDestFachada == pEndFachada) {
+			// Si no es el fachada de origen, comprueba el coste, y si es mejor lo guarda.
+			if(pDestFachada != pInitFachada) {
 				pCurrFachada = pCurrHNode.GetpFachada();
 				fOldF = pHNodeRepetido.GetF();
 				fG = pCurrHNode.GetG() + GetCost(pCurrHNode.GetpFachada(), pDestFachada, 
-                                                 (pCurrHNode.GetpFather()!=null) ? pCurrHNode.GetpFachada() : null, 
+                                                 (pCurrHNode.GetpFather()!=null) ? pCurrHNode.GetpFather().GetpFachada() : null, 
                                                  pPosInicial, pPosFinal);
 				fH = GetEstimation(pDestFachada, pEndFachada, pPosInicial, pPosFinal);
 				if(fG + fH < fOldF) {
-					pHNodeRepetido.SetG(fH);
+					pHNodeRepetido.SetG(fG);
 					pHNodeRepetido.SetH(fH);
 					pHNodeRepetido.SetFachada(pDestFachada);
 					pHNodeRepetido.SetFatherParam(uNumNodoExpandiendose);
