@@ -140,6 +140,7 @@ public static class FachadaPathManager {
 
     //--
     private static void LiberaVars() {
+        s_nNumberOfFachadaPathTools = 0;
         s_papFachadaPathToolList = null;
     }
 }
