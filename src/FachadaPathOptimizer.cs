@@ -485,9 +485,13 @@ public static class FachadaPathOptimizer
                         for (uint uId = 0; uId < pInOutPath.GetNumConexiones(); uId++)
                         {
                             pLink = pInOutPath.GetConexion(uId);
-                            // Each connection here must have a shared wall, because pParedComun is
-                            // used without a null check.
-                            pParedComun = GetParedComun(pAPrev, pLink.pDestFachada);
+                            // A connection without a link or a shared wall makes the list fail.
+                            pParedComun = (pLink != null) ? GetParedComun(pAPrev, pLink.pDestFachada) : null;
+                            if (pParedComun == null)
+                            {
+                                iRes = 1;
+                                break;
+                            }
                             GlobalMembers.AddVector(ref s_aSegmentosPared[uId].p0, pParedComun.v2p0, v2PosInicial);
                             GlobalMembers.AddVector(ref s_aSegmentosPared[uId].p1, pParedComun.v2p1, v2PosInicial);
                             pAPrev = pLink.pDestFachada;
