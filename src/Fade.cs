@@ -57,6 +57,12 @@ public class Fade : MonoBehaviour
         }
     }
 
+    void OnEnable() {
+        if (s_instance == null) {
+            s_instance = this;
+        }
+    }
+
     void OnDisable() {
         if(s_instance == this) {
             s_instance = null;
