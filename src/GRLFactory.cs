@@ -78,7 +78,9 @@ public class CGRLFactory
         // Libraries are searched in load order; the first match wins when names repeat.
         while (pBitmap == null && !this.m_TGrlItem_Iter.IsAtEnd)
         {
-            pBitmap = ((TGrlItem)this.m_TGrlItem_Iter).plib.GetBitmapByName(_pszbitmapname);
+            CGraphicsResourceLibrary plib = ((TGrlItem)this.m_TGrlItem_Iter).plib;
+            if (plib != null)
+                pBitmap = plib.GetBitmapByName(_pszbitmapname);
             this.m_TGrlItem_Iter++;
         }
 
