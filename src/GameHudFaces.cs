@@ -23,7 +23,9 @@ public class GameHudFaces : MonoBehaviour
 
 	public void Start ()
 	{
-		ResetFaceAppearance ();
+		if (m_faceAppearances == null) {
+			ResetFaceAppearance ();
+		}
 	}
 
 	public void OnDestroy ()
@@ -56,6 +58,9 @@ public class GameHudFaces : MonoBehaviour
 		// Ids outside 1 to 13 are ignored, and handlers are told only when the appearance actually
 		// changes.
 		if ((int)anAlliedId >= 1 && (int)anAlliedId <= 13) {
+			if (m_faceAppearances == null) {
+				ResetFaceAppearance ();
+			}
 			int index = (int)anAlliedId;
 			if (m_faceAppearances [index] != anAppearance) {
 				m_faceAppearances [index] = anAppearance;
