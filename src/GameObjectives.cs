@@ -414,10 +414,10 @@ public class GameObjectives
 
                 // Explanation text
                 CMsb explanationMsb = objetiveMsb.FindKey("TEXTO_EXPLICATIVO");
-                if (explanationMsb != null)
+                if (explanationMsb != null && Globals.g_pGestorStrMision != null)
                 {
-                    // This dereferences g_pGestorStrMision without the null check used for the
-                    // description above.
+                    // The explanation key is built from the mission string manager's game name,
+                    // like the description above.
                     string explanationTitle = Globals.g_pGestorStrMision.m_gameName + "_OBJECTIVOS_" + explanationMsb.GetStr();
                     entry.m_explanationId = explanationTitle;
                 }
