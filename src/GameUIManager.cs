@@ -332,7 +332,7 @@ public class GameUIManager : MonoBehaviour
 
     public static void SetSubtitleText(string subKey, string nameKey) {
         CheckSubTitleVisibility();
-        if (s_instance.subtitleText != null) {
+        if (s_instance != null && s_instance.subtitleText != null) {
             
             s_instance.subtitleText.text = I2.Loc.LocalizationManager.GetTranslation("VO SubTitles/" + nameKey)+": " + I2.Loc.LocalizationManager.GetTranslation("VO SubTitles/" + subKey);
         }
@@ -340,24 +340,23 @@ public class GameUIManager : MonoBehaviour
 
     public static void SetSubtitleText(string subKey) {
         CheckSubTitleVisibility();
-        if (s_instance.briefingText != null) {
+        if (s_instance != null && s_instance.briefingText != null) {
             s_instance.briefingText.text = I2.Loc.LocalizationManager.GetTranslation("VO SubTitles/" + subKey);
         }
     }
 
     public static void SetSubtitleText() {
         CheckSubTitleVisibility();
-        if (s_instance.subtitleText != null) {
+        if (s_instance != null && s_instance.subtitleText != null) {
             s_instance.subtitleText.text = "";
         }
-        if (s_instance.briefingText != null) {
+        if (s_instance != null && s_instance.briefingText != null) {
             s_instance.briefingText.text = "";
         }
     }
 
     static void CheckSubTitleVisibility() {
-        // Other subtitle setters call this first, but they still use the instance without a null
-        // check.
+        // Other subtitle setters call this first, and they check the instance for null themselves.
         if (s_instance == null) return; //Level start will call this before instance is created
         if (s_instance.subtitleText.gameObject.activeInHierarchy != subTitleVisible) {
             s_instance.subtitleText.gameObject.SetActive(subTitleVisible);
