@@ -55,6 +55,7 @@ public class GameVideoPlayer : MonoBehaviour
 
     private bool m_playIsPending;
     private bool m_stopIsPending;
+    private int m_playRequestId;
 
     private bool m_isPretendPlaying;
     private float m_pretendTime;
@@ -129,6 +130,8 @@ public class GameVideoPlayer : MonoBehaviour
     {
         m_playIsPending = true;
         m_stopIsPending = false;
+        m_playRequestId++;
+        int requestId = m_playRequestId;
 
         OriginalGame.Instance().StopAllAudioChannels();
 
@@ -217,12 +220,15 @@ public class GameVideoPlayer : MonoBehaviour
             }
 
             // The completion callback may run after Stop. SetClip checks m_stopIsPending so a late
-            // load does not start playing.
+            // load does not start playing, and a load superseded by a newer Play is not set.
             UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<VideoClip>(assetName).Completed += (op) =>
             {
                 if (op.Result != null)
                 {
-                    SetClip(aVideo, op.Result);
+                    if (requestId == m_playRequestId)
+                    {
+                        SetClip(aVideo, op.Result);
+                    }
                     AddressablesLists.addAsset(op.Result);
                 }
                 else
@@ -304,6 +310,7 @@ public class GameVideoPlayer : MonoBehaviour
             else
             {
                 m_unityAudioComponent.clip = null;
+                m_unityVideoComponent.audioOutputMode = VideoAudioOutputMode.AudioSource;
             }
         }
         else
