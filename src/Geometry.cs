@@ -1512,8 +1512,9 @@ public static class Geometry
         {
             float rc2 = _rc*_rc;
 
-            // Only the min and max corners are tested; the other two corners are not checked.
-            if( dminx*dminx + dminy*dminy <= rc2 && dmaxx*dmaxx + dmaxy*dmaxy <= rc2 )
+            // All four corners must lie inside the circle.
+            if( dminx*dminx + dminy*dminy <= rc2 && dmaxx*dmaxx + dmaxy*dmaxy <= rc2 &&
+                dminx*dminx + dmaxy*dmaxy <= rc2 && dmaxx*dmaxx + dminy*dminy <= rc2 )
             {
                 return g2d_icc_first_contained_in_second;
             }
