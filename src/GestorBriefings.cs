@@ -110,6 +110,7 @@ public class CGestorBriefings : ISavRWSerialise
 		m_sBriefingInicial = "";
 		m_sBriefingPreview = "";
 		m_paBriefingsDeEvento = null;
+		m_uNumBriefingsDeEvento = 0;
 
 		m_sBriefingPendiente = "";
 	}
