@@ -271,6 +271,7 @@ public class CGestorDestrozosGraficos : ISavRWSerialise
     {
         if (_pRW.IsReading())
         {
+            LiberaVars();
             BorraVars();
         }
         // The ok flag is saved ahead of the list; if it was false the list is neither written nor
