@@ -358,7 +358,7 @@ public static partial class GlobalMembers
 	{
 		if (RectA.w < 0)
 		{
-			RectD.x = RectA.x - RectA.w;
+			RectD.x = RectA.x + RectA.w;
 			RectD.w = -RectA.w;
 		}
 		else
@@ -369,7 +369,7 @@ public static partial class GlobalMembers
 
 		if (RectA.h < 0)
 		{
-			RectD.y = RectA.y - RectA.h;
+			RectD.y = RectA.y + RectA.h;
 			RectD.h = -RectA.h;
 		}
 		else
