@@ -32,7 +32,7 @@ public static partial class GlobalMembers
 		IntPtr pEntryPointer = Marshal.AllocHGlobal(iStructSize);
 		var buff = new byte[iStructSize];
 
-		Marshal.StructureToPtr(anEntry, pEntryPointer, true);
+		Marshal.StructureToPtr(anEntry, pEntryPointer, false);
 		Marshal.Copy(pEntryPointer, buff, 0, iStructSize);
 		Marshal.FreeHGlobal(pEntryPointer);
 
