@@ -147,7 +147,9 @@ public static partial class GlobalMembers
 	// `qHijoObjeto` es la composición de `qHijoLocal` con `qPadre`:
 	public static void Componer(TQuaternion qHijoObjeto, TQuaternion qHijoLocal, TQuaternion qPadre)
 	{
-		MultiplicaQuaternion(ref qHijoObjeto, qHijoLocal, qPadre);
+		TQuaternion qQ = new TQuaternion();
+		MultiplicaQuaternion(ref qQ, qHijoLocal, qPadre);
+		HazQuaternion(qHijoObjeto, qQ);
 	}
 
 	// `qHijoLocal` es la componente de `qHijoObjeto` respecto de `qPadre`:
@@ -155,7 +157,9 @@ public static partial class GlobalMembers
 	{
 		TQuaternion qInvPadre = new TQuaternion();
 		InvertirQuaternion(ref qInvPadre, qPadre);
-		MultiplicaQuaternion(ref qHijoLocal, qHijoObjeto, qInvPadre);
+		TQuaternion qQ = new TQuaternion();
+		MultiplicaQuaternion(ref qQ, qHijoObjeto, qInvPadre);
+		HazQuaternion(qHijoLocal, qQ);
 	}
 
 	// interpolación esférica
