@@ -491,6 +491,9 @@ public class CInfoCMsbBin : CInfoCMsb
         m_CadenasValores = null;
         m_SizeCadenasValores = 0;
 
+        m_cadStrings.Clear();
+        m_cadValues.Clear();
+
     } // BORRAVARS ....
 
     // --
@@ -679,7 +682,7 @@ public class CInfoParamMacroMsb {
             // Leemos el parmetro en cuestin
             pCad = CargarItemParamValor(pTokenizer);
 
-            if (bEncontrado) {
+            if (bEncontrado && pCad != null) {
                 // Probamos a interpretar ste valor de referencia encontrado....
                 CInfoCMsb pInfoMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(pCad.GetCadena());
                 if (pInfoMsb != null) {
