@@ -366,10 +366,9 @@ public class HUD_ActionPanelMulti : MonoBehaviour
 		this.AddToList(m_activeItemList, ref prevList);
 		for (int i = 0; i < m_activeItemList.Count; i++)
 		{
-			// Reference comparison with the head of the list: any stored choice that is not that
-			// same object is replaced by the first item, so the branch below runs only when it
-			// already is.
-			if (selectedItemDictionary == null || selectedItemDictionary != m_activeItemList[0])
+			// A missing stored choice, or one no longer in the list, is replaced by the first item;
+			// otherwise the branch below keeps showing the stored choice.
+			if (selectedItemDictionary == null || !m_activeItemList.Contains(selectedItemDictionary))
 			{
 				selectedItemDictionary = m_activeItemList[0];
 				multiActionButton.SetItem(selectedItemDictionary, true, false);
