@@ -70,8 +70,8 @@ public class HUD_ActionPopupElement : MonoBehaviour, IPointerClickHandler, IPoin
     }
 
     /// <summary>
-    /// Reads the active unit's ammo for the weapon this button holds; items without ammo keep
-    /// whatever the box showed before.
+    /// Reads the active unit's ammo for the weapon this button holds; items without ammo reset
+    /// the box and the button.
     /// </summary>
     void WeaponAmmo()
     {
@@ -119,7 +119,7 @@ public class HUD_ActionPopupElement : MonoBehaviour, IPointerClickHandler, IPoin
                 DisableButton((int)infoAliado.uNumBalasArpon);
                 break;
             default:
-                //do nothing
+                ResetButton();
                 break;
         }
 
@@ -185,6 +185,10 @@ public class HUD_ActionPopupElement : MonoBehaviour, IPointerClickHandler, IPoin
         hover = false;
         // Clearing toolTipOn and resetting the timer lets the next hover wait the full delay
         // again.
+        if (toolTipOn)
+        {
+            HudComponents.Instance().ToogleTooltip(false, "");
+        }
         toolTipOn = false;
 
         currentHoverTime = 1.5f;
