@@ -21,8 +21,8 @@ public class HUD_CharacterSelect : MonoBehaviour
     private List<GameObject> m_bigRenderCams = new List<GameObject>(10);
     private List<GameObject> m_smallRenderCams = new List<GameObject>(10);
     /// <summary>
-    /// Small-view textures, appended once per SetHeadToRenderTexture call. Unlike the camera lists,
-    /// these are appended rather than inserted at the slot index.
+    /// Small-view textures, inserted at the slot index once per SetHeadToRenderTexture call, as the
+    /// camera lists are.
     /// </summary>
     private List<RenderTexture> renderTextures = new List<RenderTexture>();
     public List<RenderTexture> GetRenderTextures()
@@ -249,8 +249,9 @@ public class HUD_CharacterSelect : MonoBehaviour
                 HUD_Inventory.Instance().validHeads.Add(id);
                 m_validHeads.Add(id);
             }
-            // add the Whisky slot once the character is in action
-            if (IdAliado.GetPunteroAliadoPorId(id).GetInfoAliado().FlagsLleva.IsSetFlagNum(60)) // FLAG_ESTA_EN_ACCION
+            // add the Whisky slot once Whisky, where the mission has him, is in action
+            CBicho pWhisky = IdAliado.GetPunteroAliadoPorId(IdAliado.Val.ID_WHISKY);
+            if (pWhisky != null && pWhisky.GetInfoAliado().FlagsLleva.IsSetFlagNum(60)) // FLAG_ESTA_EN_ACCION
             {
                 if (!m_characterList.Contains(IdAliado.Val.ID_WHISKY))
                 {
@@ -317,10 +318,10 @@ public class HUD_CharacterSelect : MonoBehaviour
         newObject.transform.Rotate(0, 0, 40);
         RenderTexture renderTexture = new RenderTexture(256, 256, 16, RenderTextureFormat.ARGB32);
 
-        renderTextures.Add(renderTexture);
+        renderTextures.Insert(i, renderTexture);
         RenderTexture renderTextureOtherAngle = new RenderTexture(256, 256, 16, RenderTextureFormat.ARGB32);
 
-        renderTexturesOtherAngle.Add(renderTextureOtherAngle);
+        renderTexturesOtherAngle.Insert(i, renderTextureOtherAngle);
         Vector3 smallPos = smallHeadCameraTransform[((int)slot.GetAliadoID()) - 1][0];
         Vector3 bigPos = bigHeadCameraTransform[((int)slot.GetAliadoID()) - 1][0];
         Vector3 smallRotation = smallHeadCameraTransform[((int)slot.GetAliadoID()) - 1][1];
