@@ -186,7 +186,7 @@ public class HUD_CharacterWheelBottom : MonoBehaviour
 
             bigFrames[currentSelected].transform.GetChild(5).gameObject.SetActive(true);
             bigFrames[currentSelected].GetComponent<Image>().enabled = false;
-            for (int i = 1; i < 4; i++)
+            for (int i = 1; i < 5; i++)
                 bigFrames[currentSelected].transform.GetChild(i).gameObject.SetActive(false);
         }
 
