@@ -100,8 +100,7 @@ public class HUD_HeadStates : MonoBehaviour, IGameFace
             HeadStates[0].SetActive(true);
         }
 
-        // This runs after ActiveHeadState was set, so it hides the head that was just chosen
-        // unless that head is index 0.
+        // This runs after ActiveHeadState was set, so the chosen head is applied again below.
         for (var i = 1; i < HeadStates.Count; ++i)
         {
             if (HeadStates[i] != null)
@@ -109,6 +108,8 @@ public class HUD_HeadStates : MonoBehaviour, IGameFace
                 HeadStates[i].SetActive(false);
             }
         }
+
+        ActiveHeadState = m_activeHeadState;
     }
 
     void OnDisable()
