@@ -95,6 +95,10 @@ public class HUD_Help : MonoBehaviour
         // --- Disable activity on no controller.
         if ( !InputManager.ControllerInUse )
         {
+            if ( m_activeState )
+            {
+                Globals.g_pGestorAplicacion.SetModo(CGestorAplicacion.TModo.MODO_JUEGO);
+            }
             m_activeState = false;
             m_helpPenel.SetActive(m_activeState);
             return;
