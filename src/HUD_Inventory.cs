@@ -1616,10 +1616,10 @@ public class HUD_Inventory : MonoBehaviour
 		{
 			m_InputModuleOverride = InputModuleOverride.s_inputModuleOverride;
 			m_InputModuleOverride.DeactivateModule();
-			// The tile is taken as child index x * m_gridSizeX + y. This must follow the order in
+			// The tile is taken as child index y * m_gridSizeX + x. This must follow the order in
 			// which tiles were created under m_gridObjectParent. It is stored so Resume can
 			// reselect the same tile.
-			buttonToReactivate = m_highlightedPanel.m_gridObjectParent.transform.GetChild(m_highlightedGridRef.x * m_highlightedPanel.m_gridSizeX + m_highlightedGridRef.y).GetComponent<InventoryTile>().GetConsoleHackButton();
+			buttonToReactivate = m_highlightedPanel.m_gridObjectParent.transform.GetChild(m_highlightedGridRef.y * m_highlightedPanel.m_gridSizeX + m_highlightedGridRef.x).GetComponent<InventoryTile>().GetConsoleHackButton();
 		}
 	}
 
