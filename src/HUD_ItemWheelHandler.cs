@@ -170,7 +170,7 @@ public class HUD_ItemWheelHandler : MonoBehaviour
                 HUD_ActionPopupElement button = popOutMenu.m_buttons[i];
 
                 //Find the item from popout button object that matches the clicked item
-                if (button.m_prefab == currentButton.currentSelection)
+                if (button.m_prefab != null && button.m_prefab == currentButton.currentSelection)
                 {
                     // The wheel opens on the slot holding the item the category button had
                     // selected. When no slot matches, the earlier index is kept.
