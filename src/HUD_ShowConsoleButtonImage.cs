@@ -118,9 +118,9 @@ public class HUD_ShowConsoleButtonImage : MonoBehaviour
 
             else
             {
-                // The image is only restored when it is grey, so a Scale-only animation never
-                // resets the shrunken scale after release.
-                if (aImage.color == Color.grey)
+                // The image is restored when it is grey or shrunk, so every animation type
+                // resets after release.
+                if (aImage.color == Color.grey || aImage.transform.localScale != originalScale)
                 {
                     aImage.color = Color.white;
                     aImage.transform.localScale = originalScale;
