@@ -118,7 +118,10 @@ public class HUD_TopRightPanel : MonoBehaviour
 		{
 			// Deselecting first clears the button's selected look, which a right-click would
 			// otherwise leave behind.
-			pointerEventData.selectedObject.GetComponent<Button>().OnDeselect(null);
+			if (pointerEventData.selectedObject != null)
+			{
+				pointerEventData.selectedObject.GetComponent<Button>().OnDeselect(null);
+			}
 			Globals.g_pJuego.GetSupraInterfaz().NotificaElementoPulsadoRight(0, IdElem.Val.ELEM_CAMARA);
 		}
 	}
