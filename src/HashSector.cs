@@ -374,8 +374,8 @@ public class CHashSector
 
 		int i,j;
 		TVector2 PuntoInicialCelda=new TVector2(), PuntoFinalCelda=new TVector2();
-		// Fixed room for 20 wall start points. A sector with more walls would index past the end.
-		TVector2[] Paredes=new TVector2[20];
+		// Room for one start point per wall of the sector.
+		TVector2[] Paredes=new TVector2[(int)pSector.GetNumParedes()];
 
 		for(i=0; i<pSector.GetNumParedes(); i++)
 		{
