@@ -633,7 +633,7 @@ public class IdentificacionAni
             // returned.
             while ((pszAniName == null) && (pCorrespondenciaAni[i].pszAniName.Length > 0))
             {
-                if ((pDescApariencia.IdArma == IdArma.Val.ARMA_ALIADO_BAZOOKA) && (pCorrespondenciaAni[i].DescApariencia.IdArma == pDescApariencia.IdArma))
+                if (((pDescApariencia.IdArma == IdArma.Val.ARMA_ALIADO_BAZOOKA) && (pCorrespondenciaAni[i].DescApariencia.IdArma == pDescApariencia.IdArma)) || AniIdentif_ComparaDescs(pDescApariencia, pCorrespondenciaAni[i].DescApariencia))
                 {
                     pszAniName = pCorrespondenciaAni[i].pszAniName;
                 } //if
