@@ -87,24 +87,24 @@ public class Intersecciones
 						// Get X var on Y base (y=a+bx)
 						float x01 = LinePointY0 + height*(pEsquinaNO.x - LinePointX0)/width;
 						// Check if it is inside of the edge an the line
-						if(x01>pEsquinaNO.y && x01<pEsquinaSE.y) return true;
+						if(x01>pEsquinaNO.y && x01<pEsquinaSE.y && (pEsquinaNO.x - LinePointX0)*(pEsquinaNO.x - LinePointX1) <= 0.0f) return true;
 			
 						// Solves the edge's line for y at the box's right side, x = pEsquinaSE.x;
 						// strict bounds leave corner hits to the vertex test.
 						x01 = LinePointY0 + height*(pEsquinaSE.x - LinePointX0)/width;
-						if(x01>pEsquinaNO.y && x01<pEsquinaSE.y) return true;
+						if(x01>pEsquinaNO.y && x01<pEsquinaSE.y && (pEsquinaSE.x - LinePointX0)*(pEsquinaSE.x - LinePointX1) <= 0.0f) return true;
 					}
 					// Check the alterative orientation
 					if(height!=0)
 					{
 						// Get Y var on X base (x=a+by)
 						float y01 = LinePointX0 + width*(pEsquinaNO.y - LinePointY0)/height;
-						if(y01>pEsquinaNO.x && y01<pEsquinaSE.x) return true;
+						if(y01>pEsquinaNO.x && y01<pEsquinaSE.x && (pEsquinaNO.y - LinePointY0)*(pEsquinaNO.y - LinePointY1) <= 0.0f) return true;
 			
 						// Same idea with axes swapped: x where the line crosses the box's bottom
 						// side y = pEsquinaSE.y.
 						y01 = LinePointX0 + width*(pEsquinaSE.y - LinePointY0)/height;
-						if(y01>pEsquinaNO.x && y01<pEsquinaSE.x) return true;
+						if(y01>pEsquinaNO.x && y01<pEsquinaSE.x && (pEsquinaSE.y - LinePointY0)*(pEsquinaSE.y - LinePointY1) <= 0.0f) return true;
 					}
 
 					// When no edge crosses the box, the box may still lie inside the polygon;
@@ -161,20 +161,20 @@ public class Intersecciones
 			// Get X var on Y base (y=a+bx)
 			float x01 = LinePointY0 + height*(pEsquinaNO.x - LinePointX0)/width;
 			// Check if it is inside of the edge an the line
-			if(x01>pEsquinaNO.y && x01<pEsquinaSE.y) return true;
+			if(x01>pEsquinaNO.y && x01<pEsquinaSE.y && (pEsquinaNO.x - LinePointX0)*(pEsquinaNO.x - LinePointX1) <= 0.0f) return true;
 
 			x01 = LinePointY0 + height*(pEsquinaSE.x - LinePointX0)/width;
-			if(x01>pEsquinaNO.y && x01<pEsquinaSE.y) return true;
+			if(x01>pEsquinaNO.y && x01<pEsquinaSE.y && (pEsquinaSE.x - LinePointX0)*(pEsquinaSE.x - LinePointX1) <= 0.0f) return true;
 		}
 		// Check the alterative orientation
 		if(height!=0)
 		{
 			// Get Y var on X base (x=a+by)
 			float y01 = LinePointX0 + width*(pEsquinaNO.y - LinePointY0)/height;
-			if(y01>pEsquinaNO.x && y01<pEsquinaSE.x) return true;
+			if(y01>pEsquinaNO.x && y01<pEsquinaSE.x && (pEsquinaNO.y - LinePointY0)*(pEsquinaNO.y - LinePointY1) <= 0.0f) return true;
 
 			y01 = LinePointX0 + width*(pEsquinaSE.y - LinePointY0)/height;
-			if(y01>pEsquinaNO.x && y01<pEsquinaSE.x) return true;
+			if(y01>pEsquinaNO.x && y01<pEsquinaSE.x && (pEsquinaSE.y - LinePointY0)*(pEsquinaSE.y - LinePointY1) <= 0.0f) return true;
 		}
 
 	TVector2 line0_to_pEsquinaNO, perpendicularVector_0;
@@ -185,9 +185,9 @@ public class Intersecciones
 		perpendicularVector_0.x = -height;
 		perpendicularVector_0.y = width;
 		
-		// With a single segment there is nothing to count, so any positive side of the NO corner
-		// returns true.
-		if(GlobalMembers.DotProdVector(line0_to_pEsquinaNO,perpendicularVector_0) > 0.0f) return true;
+		// With a single segment there is nothing to count, so the side of the NO corner alone
+		// cannot show an intersection.
+		if(GlobalMembers.DotProdVector(line0_to_pEsquinaNO,perpendicularVector_0) > 0.0f) return false;
 		
 		return false;
 	}
@@ -236,18 +236,18 @@ public class Intersecciones
 				// Get X var on Y base (y=a+bx)
 				float x01 = LinePointY0 + height*(pBox.x - LinePointX0)/width;
 				// Check if it is inside of the edge an the line
-				if(x01>pBox.y && x01<pEsquinaSE.y) return true;
+				if(x01>pBox.y && x01<pEsquinaSE.y && (pBox.x - LinePointX0)*(pBox.x - LinePointX1) <= 0.0f) return true;
 				x01 = LinePointY0 + height*(pEsquinaSE.x - LinePointX0)/width;
-				if(x01>pBox.y && x01<pEsquinaSE.y) return true;
+				if(x01>pBox.y && x01<pEsquinaSE.y && (pEsquinaSE.x - LinePointX0)*(pEsquinaSE.x - LinePointX1) <= 0.0f) return true;
 			}
 			// Check the alterative orientation
 			if(height!=0)
 			{
 				// Get Y var on X base (x=a+by)
 				float y01 = LinePointX0 + width*(pBox.y - LinePointY0)/height;
-				if(y01>pBox.x && y01<pEsquinaSE.x) return true;
+				if(y01>pBox.x && y01<pEsquinaSE.x && (pBox.y - LinePointY0)*(pBox.y - LinePointY1) <= 0.0f) return true;
 				y01 = LinePointX0 + width*(pEsquinaSE.y - LinePointY0)/height;
-				if(y01>pBox.x && y01<pEsquinaSE.x) return true;
+				if(y01>pBox.x && y01<pEsquinaSE.x && (pEsquinaSE.y - LinePointY0)*(pEsquinaSE.y - LinePointY1) <= 0.0f) return true;
 			}
 
 			TVector2 line0_to_pEsquinaNO = default(TVector2);
@@ -255,10 +255,9 @@ public class Intersecciones
 			line0_to_pEsquinaNO.y = pBox.y - LinePointY0;
 
 			TVector2 perpendicularVector_0 = default(TVector2);
-			// This overload dots with the edge direction itself, not the perpendicular used in the
-			// array overload.
-			perpendicularVector_0.x = width;
-			perpendicularVector_0.y = height;
+			// This overload dots with the same perpendicular used in the array overload.
+			perpendicularVector_0.x = -height;
+			perpendicularVector_0.y = width;
 
 			if(GlobalMembers.DotProdVector(line0_to_pEsquinaNO, perpendicularVector_0) > 0.0f)
 				iCountInsidePoints++;
@@ -315,18 +314,18 @@ public class Intersecciones
 				// Get X var on Y base (y=a+bx)
 				float x01 = LinePointY0 + height*(pBox.x - LinePointX0)/width;
 				// Check if it is inside of the edge an the line
-				if(x01>pBox.y && x01<pEsquinaSE.y) return true;
+				if(x01>pBox.y && x01<pEsquinaSE.y && (pBox.x - LinePointX0)*(pBox.x - LinePointX1) <= 0.0f) return true;
 				x01 = LinePointY0 + height*(pEsquinaSE.x - LinePointX0)/width;
-				if(x01>pBox.y && x01<pEsquinaSE.y) return true;
+				if(x01>pBox.y && x01<pEsquinaSE.y && (pEsquinaSE.x - LinePointX0)*(pEsquinaSE.x - LinePointX1) <= 0.0f) return true;
 			}
 			// Check the alterative orientation
 			if(height!=0)
 			{
 				// Get Y var on X base (x=a+by)
 				float y01 = LinePointX0 + width*(pBox.y - LinePointY0)/height;
-				if(y01>pBox.x && y01<pEsquinaSE.x) return true;
+				if(y01>pBox.x && y01<pEsquinaSE.x && (pBox.y - LinePointY0)*(pBox.y - LinePointY1) <= 0.0f) return true;
 				y01 = LinePointX0 + width*(pEsquinaSE.y - LinePointY0)/height;
-				if(y01>pBox.x && y01<pEsquinaSE.x) return true;
+				if(y01>pBox.x && y01<pEsquinaSE.x && (pEsquinaSE.y - LinePointY0)*(pEsquinaSE.y - LinePointY1) <= 0.0f) return true;
 			}
 			
 			TVector2 line0_to_pEsquinaNO = default(TVector2);
@@ -334,8 +333,8 @@ public class Intersecciones
 			line0_to_pEsquinaNO.y = pBox.y - LinePointY0;
 			
 			TVector2 perpendicularVector_0 = default(TVector2);
-			perpendicularVector_0.x = width;
-			perpendicularVector_0.y = height;
+			perpendicularVector_0.x = -height;
+			perpendicularVector_0.y = width;
 			
 			if(GlobalMembers.DotProdVector(line0_to_pEsquinaNO, perpendicularVector_0) > 0.0f)
 				iCountInsidePoints++;
