@@ -42,7 +42,7 @@ public class IssueFormManager : MonoBehaviour
         get
         {
 
-            return "~/Library/Logs/Unity/Player.log";
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Library/Logs/Unity/Player.log");
         }
     }
     string ScreenshotPath
