@@ -247,7 +247,7 @@ public class LaserInstance : MonoBehaviour
 
         for( int i=0; i<s_cachedInstances.Length; ++i )
         {
-            if( s_cachedInstances[i].m_handle == 0 )
+            if( s_cachedInstances[i].m_handle == 0 && s_cachedInstances[i].m_instance != null )
             {
                 LaserInstance instance = s_cachedInstances[i].m_instance;
 
@@ -267,7 +267,7 @@ public class LaserInstance : MonoBehaviour
             }
         }
 
-        // All 16 slots are in use.
+        // All 16 slots are in use or hold no instance.
         return null;
     }
     
@@ -298,7 +298,7 @@ public class LaserInstance : MonoBehaviour
         LaserInstance instance;
         uint index = aHandle & (NUM_CACHED_INSTANCES-1);
 
-        if( aHandle == 0 || s_cachedInstances[index].m_handle != aHandle )
+        if( aHandle == 0 || s_cachedInstances == null || s_cachedInstances[index].m_handle != aHandle )
         {
             instance = AllocateInstance();
             if( instance == null )
