@@ -57,7 +57,10 @@ public class LevelData : MonoBehaviour
                 CreateNodeLookupTable();
             }
             int aIndex = -1;
-            m_NodelookupTable.TryGetValue(Globals.StringHash(aName), out aIndex);
+            if (!m_NodelookupTable.TryGetValue(Globals.StringHash(aName), out aIndex))
+            {
+                aIndex = -1;
+            }
             return aIndex;
         }
         public void CreateNodeLookupTable()
