@@ -180,7 +180,7 @@ public class CLineaBriefing_STARTSIGUEBICHO : CLineaBriefing_STARTGENERICOOPERAS
         // The counter is only checked when a tick count was given; with m_bPermanecerEnBack true
         // it just keeps counting down below -1.
         m_iTicksEnBack -= 1;
-        if (m_iTicksEnBack <= 0 || !m_bPermanecerEnBack)
+        if (!m_bPermanecerEnBack && m_iTicksEnBack <= 0)
         {
             SetHasAcabadoBackGround(true);
         }
@@ -442,7 +442,7 @@ public class CLineaBriefing_WAITMENSAJETEXTO : CLineaBriefing
         // Run returns true while the line must keep waiting.
         return m_bMensajeRecibido == false;
     }
-    void TerminaEjecucionForzosamente()
+    public override void TerminaEjecucionForzosamente()//virtual
     {
         m_bMensajeRecibido = true;
         base.TerminaEjecucionForzosamente();
@@ -508,7 +508,7 @@ public class CLineaBriefing_WAITEVENTO : CLineaBriefing
     {
         return m_bEventoRecibido == false;
     }
-    void TerminaEjecucionForzosamente()
+    public override void TerminaEjecucionForzosamente()//virtual
     {
         m_bEventoRecibido = true;
         base.TerminaEjecucionForzosamente();
