@@ -25,11 +25,6 @@ public class LoadingScreenFade : MonoBehaviour
 
 	private static LoadingScreenFade s_instance;
 
-	private void Awake()
-	{
-		UnityEngine.Object.Destroy(base.gameObject);
-	}
-
 	private void Update()
 	{
 		if (SceneLoad.loadLevelOp != null)
