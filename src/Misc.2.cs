@@ -21,6 +21,7 @@ public partial class Misc
 			TAngulo AngInclinacion = pAngInclinacion;
 
 			uint i = emvCamaras.GetNumCamaras();
+			bool bVisible = false;
 			if (i > 0)
 			{
 				do
@@ -48,11 +49,11 @@ public partial class Misc
 						}
 					}
 				}
-				while (!PosicionVisibleDesdeObservador(DescPos, AngGiro, AngInclinacion) && i != 0);
+				while (!(bVisible = PosicionVisibleDesdeObservador(DescPos, AngGiro, AngInclinacion)) && i != 0);
 			}
-			// When the visible camera is index 0, i is also 0 here, so that match is not copied
-			// back; with no cameras or none visible the caller's angles are left as they were.
-			if (i != 0)
+			// Only a camera that sees the position is copied back, index 0 included; with no
+			// cameras or none visible the caller's angles are left as they were.
+			if (bVisible)
 			{
 				pAngGiro.CopyFrom(AngGiro);
 				pAngInclinacion.CopyFrom(AngInclinacion);
