@@ -293,7 +293,7 @@ public partial class Misc
 							result = (tInfoTraje2.uNumUnidades + tInfoTraje3.uNumUnidades <= TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(TipoBicho.TPB_TRAJEGENERICO));
 						}
 					}
-					else if (pBicho2.GetTipoBicho() == TipoBicho.TPB_TRAPOS)
+					else if (pBicho2.GetTipoBicho() == TipoBicho.TPB_TRAPOS && SonTraposYUniformeDeMismoRango(pBicho2, pBicho1))
 					{
 						result = (((TInfoTrapos)pBicho2.GetInfoEspecial()).iNumRetales + tInfoTraje2.iNumRetales <= tInfoTraje2.uNumUnidades * TablaCantidadesFusion.GetMaxRetales());
 					}
