@@ -38,9 +38,9 @@ public partial class Misc
   /// </summary>
   public static CBicho CreaBreadcrumb(TVector3 posMundo, LevelData.BreadCrumb crumb)
   {
-    // The coordinates are concatenated with the current culture, not InvariantCulture. On a locale
-    // with a decimal comma, a value such as 1.5 is written as "1,5".
-    String sMundo = ".XYZ ( " + posMundo.x + " " + posMundo.y + " " + posMundo.z + " ) .ESC " + Globals.g_pMundo.GetNameEscenarioMundoVisual(crumb.m_scenarioID);
+    // The coordinates are formatted with InvariantCulture, so a value such as 1.5 is written as
+    // "1.5" on any locale.
+    String sMundo = string.Format(CultureInfo.InvariantCulture, ".XYZ ( {0} {1} {2} ) .ESC ", posMundo.x, posMundo.y, posMundo.z) + Globals.g_pMundo.GetNameEscenarioMundoVisual(crumb.m_scenarioID);
     CToken pToken = new CToken();
     Globals.g_pMundo.GetCreadorNombresAutomatico().GetName(pToken, "13ADIMOCATAL13");
     String Buffer = string.Format(CultureInfo.InvariantCulture, " MACRO LATACOMIDA " + " Token {0} " + " PosMundo [ {1} ] " + " ENDMACRO ", pToken.GetString(), sMundo);
