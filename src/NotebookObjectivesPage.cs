@@ -233,8 +233,8 @@ public class NotebookObjectivesPage : NotebookPage
                             }
                             SpawnCheckboxesAndButtons(curText, numWords - (1 + extraSecObjectiveWordCount), numWords2 - (extraSecObjectiveWordCount), mainCheckBoxes, previousLineCount, previousLineCount2, index, curGroup, i);
                             // A checkbox is only added when the word index was in range. If none
-                            // was added, indexing with i here throws.
-                            if (mainCheckBoxes != null)
+                            // was added, the count check skips indexing with i.
+                            if (mainCheckBoxes.Count > i)
                             {
                                 mainCheckBoxes[i].transform.GetChild(0).gameObject.SetActive(aComplete);
                             }
@@ -250,7 +250,7 @@ public class NotebookObjectivesPage : NotebookPage
                             string testString = objectivePage1.linkedTextComponent.GetParsedText();
 
                             SpawnCheckboxesAndButtons(curText, numWords - 1, numWords2, secondaryCheckBoxes, previousLineCount, previousLineCount2, index, curGroup, i);
-                            if (secondaryCheckBoxes != null)
+                            if (secondaryCheckBoxes.Count > i)
                             {
                                 secondaryCheckBoxes[i].transform.GetChild(0).gameObject.SetActive(aComplete);
                             }
@@ -263,7 +263,7 @@ public class NotebookObjectivesPage : NotebookPage
                             // Secret lines are appended last, so the page 1 count taken before the
                             // append is already the new first word's index.
                             SpawnCheckboxesAndButtons(curText, numWords, numWords2 + 1, secretCheckBoxes, previousLineCount, previousLineCount2, index, curGroup, i);
-                            if (secretCheckBoxes != null)
+                            if (secretCheckBoxes.Count > i)
                             {
                                 secretCheckBoxes[i].transform.GetChild(0).gameObject.SetActive(aComplete);
                             }
@@ -797,6 +797,7 @@ public class NotebookObjectivesPage : NotebookPage
         // Coroutines must stop before the picture-in-picture view is disabled, so a pending
         // ChangeView cannot re-enable it.
         StopAllCoroutines();
+        openingPIP = false;
         GameObjectives.DisablePip();
     }
 
