@@ -38,7 +38,7 @@ public class OptionsGameplayMenu : MonoBehaviour
         m_scrollSpeedSlider.value = OriginalGameOptions.ScrollSpeed * m_scrollSpeedSlider.maxValue;
         // Scaled by the scroll-speed slider's max, not the slider's own max.
         m_viewconeStrengthSlider.value = OriginalGameOptions.ViewconeAlpha * m_scrollSpeedSlider.maxValue;
-        m_outlineStrengthSlider.value = OriginalGameOptions.OutlineAlpha * m_scrollSpeedSlider.maxValue;
+        m_outlineStrengthSlider.value = OriginalGameOptions.OutlineAlpha * m_outlineStrengthSlider.maxValue;
 
         m_difficulty = OriginalGameOptions.Difficulty;
         m_vibration = OriginalGameOptions.IsVibrationEnabled ? 1 : 0;
