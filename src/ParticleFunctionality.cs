@@ -143,6 +143,7 @@ public abstract class ParticleFunctionality : MonoBehaviour
         {
             Destroy(m_collisionPlane);
             m_collisionPlane = null;
+            m_collisionEnabled = false;
         }
     }
 }
