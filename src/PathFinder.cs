@@ -139,7 +139,7 @@ public class PathFinder
 		}
 		// Failures are cached only for unlimited searches. A failure under fLimiteG depends on the
 		// limit, so caching it would block later searches that use a larger limit.
-		if (num == 1 && !flag3 && s_InfoBuscador.fLimiteG < 0f)
+		if (num == 1 && flag2 && !flag3 && fLimiteG < 0f)
 		{
 			AddPFCacheEntry(pBicho, pInitSector, pInitPoint, pEndSector, pEndPoint, TipoMovilidad, nFlags, pFlagAndVal);
 		}
@@ -172,7 +172,7 @@ public class PathFinder
 				if (flag2)
 				{
 					TSector pTraceSector = null;
-					flag = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, pEndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorConSectoresFueraMapa, ref pTraceSector, ref pIntersectionPoint2, ref pIntersectionPoint, pFlagAndVal, ref pOutObstaclePared, null, false, false);
+					flag = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, pEndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorConSectoresFueraMapa, ref pTraceSector, ref pIntersectionPoint2, ref pIntersectionPoint, pFlagAndVal, ref pOutObstaclePared, null, flag2, false);
 				}
 				else
 				{
@@ -2080,7 +2080,7 @@ public class PathFinder
 		result = (tInfoEscala != null && (!flag || !flag2) && ((pInfoBuscador.nFlags & 2) != 0 && !tInfoEscala.EsDesplegable() && pPared.GetEscala() != null && tPared != null) && tSector != null);
 		if (result)
 		{
-			if (!flag || !flag2)
+			if (!flag && !flag2)
 			{
 				if (tSector.TieneBichosEsquivables())
 				{
