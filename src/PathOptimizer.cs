@@ -718,7 +718,7 @@ public static class PathOptimizer
                     ref pDestPath.GetpInitNode().nLinkParam);
             else
                 CalcParedIndex(pTrace.GetSectorAnterior(), pTrace.GetPared(),
-                    ref pTransition.DestNode.nLinkParam);
+                    ref pDestPath.GetpLink(j - 1).DestNode.nLinkParam);
 
             j++;
             pTrace.ChocaSi(pTrace.GetSectorActual() == null);
@@ -808,7 +808,7 @@ public static class PathOptimizer
         for (i = 0; !bFound && i < pSector.GetNumParedes(); i++)
             bFound = pSector.GetPared(i) == pPared;
 
-        pDestIndex = i;
+        pDestIndex = bFound ? i - 1 : i;
     }
 
     /// <summary>
@@ -1571,6 +1571,8 @@ public static class PathOptimizer
                 GlobalMembers.NormalizeVector(ref vec2WRef2Src);
                 GlobalMembers.ScaleVector(ref vec2WRef2Src, vec2WRef2Src, Racio);
                 fCos = math.cos(fHyp);
+                if (!bSubespacioIzquierdo)
+                    fSin = -fSin;
                 pDestPoint.x = vec2WRef2Src.x * fCos - vec2WRef2Src.y * fSin + pSrc.x;
                 pDestPoint.y = vec2WRef2Src.x * fSin + vec2WRef2Src.y * fCos + pSrc.y;
             }
