@@ -60,8 +60,8 @@ public class PipExternalCamera : MonoBehaviour {
 
             world.EnableInterior(m_pip.m_saveInteriorEnabed);
 
-            // If no saved interior light settings can be restored, exterior lighting is switched
-            // off instead.
+            // If no saved interior light settings can be restored, the exterior lighting is kept
+            // instead.
             if (!world.RestoreInternalLightSettings()) {
                 world.SetExteriorLighting(false);
             }
