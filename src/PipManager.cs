@@ -333,8 +333,12 @@ public class PipManager : MonoBehaviour {
 
     public static void EndLevel() {
         for(PipType i = PipType.Game; i < PipType.NUM_PIPS; i++) {
-            // Every slot is assumed filled; GetPip returns null when no instance exists.
-            GetPip(i).QuitImmediately();
+            // Empty slots are skipped; GetPip returns null when no instance exists.
+            PipViewportHandler handler = GetPip(i);
+
+            if (handler != null) {
+                handler.QuitImmediately();
+            }
         }
     }
 }
