@@ -134,7 +134,8 @@ public class PipRenderTarget : MonoBehaviour {
 
     IEnumerator RenderObjectiveTask(Pip.GameState aState) {
         // Waits for its ticket so only one objective render changes world state at a time.
-        yield return new WaitUntil(() => m_renderTaskLockId == s_lockStartId);
+        uint lockId = m_renderTaskLockId;
+        yield return new WaitUntil(() => lockId == s_lockStartId);
 
         int currentScenario = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario();
 
