@@ -44,10 +44,29 @@ public class PreLoadPCK : MonoBehaviour
         // UnityWebRequest is used because streamingAssetsPath can be a URL inside the app package
         // rather than a plain folder.
         UnityWebRequest www = new UnityWebRequest(path);
-        // DownloadHandlerFile writes the response straight to the target path instead of holding
-        // the whole pack in memory.
-        www.downloadHandler = new DownloadHandlerFile(Application.persistentDataPath + "/" + pszFile);
+        // DownloadHandlerFile writes the response straight to a temporary file instead of holding
+        // the whole pack in memory; it replaces the target only once the copy has succeeded.
+        string target = Application.persistentDataPath + "/" + pszFile;
+        string tmp = target + ".tmp";
+        www.downloadHandler = new DownloadHandlerFile(tmp);
         yield return www.SendWebRequest();
+
+        string error = www.error;
+        www.Dispose();
+        if (!string.IsNullOrEmpty(error))
+        {
+            Debug.LogError("Failed to copy " + pszFile + ": " + error);
+            if (File.Exists(tmp))
+            {
+                File.Delete(tmp);
+            }
+            yield break;
+        }
+        if (File.Exists(target))
+        {
+            File.Delete(target);
+        }
+        File.Move(tmp, target);
 
         Debug.Log("Got " + pszFile);
 
