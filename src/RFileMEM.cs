@@ -38,7 +38,7 @@ public class RFileMEM
 	}
 
 	/// <summary>
-	/// Only moves the logical position; the disk is touched on the next Read.
+	/// Only moves the logical position; the disk is touched on the next Read or Write.
 	/// </summary>
 	public int Seek(int offset, int origin)
 	{
@@ -59,7 +59,11 @@ public class RFileMEM
 
 	public int Write(byte[] pBuf, int nBytes)
 	{
+		m_file.Seek(pos, System.IO.SeekOrigin.Begin);
 		m_file.Write(pBuf, 0, nBytes);
+		pos += nBytes;
+		// Drop the cached page so the next Read reloads it from disk.
+		hw_pos = 0;
 		return nBytes;
 	}
 
