@@ -26,6 +26,7 @@ public class ScoringUI : MonoBehaviour
 	float currentTime = 0;
 	CanvasGroup canvasGroup;
 	bool skipVisuals = false;
+	GameObject movingMedal;
 
 	[Header("Info Panel Text")]
 	public TextMeshProUGUI elapsedTime;
@@ -44,6 +45,12 @@ public class ScoringUI : MonoBehaviour
 		{
 			StopAllCoroutines();
 			skipVisuals = true;
+			if (movingMedal != null)
+			{
+				LeanTween.cancel(movingMedal);
+				Destroy(movingMedal);
+				movingMedal = null;
+			}
 		}
 		// Once skipped, one medal is placed per frame, so the remaining animation completes over a
 		// few frames instead of at once.
@@ -153,6 +160,7 @@ public class ScoringUI : MonoBehaviour
 			{
 				GameObject medalObj = Instantiate(medalPrefab, medalSpawnLoc[medalAmountIndex]);
 				UnityEngine.UI.Image medalImage = medalObj.GetComponent<UnityEngine.UI.Image>();
+				movingMedal = medalObj;
 
 				LeanTween.value(medalObj, 0, 1, 0.45f).setOnUpdate((float val) =>
 				{
@@ -163,6 +171,7 @@ public class ScoringUI : MonoBehaviour
 				{
 					// The next medal starts only once this one has arrived, so medals appear one
 					// at a time.
+					movingMedal = null;
 					currentMedalIndex ++;
 					SpawnMedals();
 				});
