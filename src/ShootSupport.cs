@@ -230,7 +230,8 @@ public class ShootSupport
 	{
 		// The window half-plane is checked from the duplicated source position (the spot seen
 		// through the window) before the usual range, obstacle and angle tests.
-		return EsPosAccesibleDesdeVentana(pInfoDisparo.pSrcBicho.GetAnguloMirandoPorVentana(), pInfoDisparo.vec3SrcPosDuplicada, pInfoDisparo.vec3DestPos)
+		return pInfoDisparo.pSrcBicho != null
+			&& EsPosAccesibleDesdeVentana(pInfoDisparo.pSrcBicho.GetAnguloMirandoPorVentana(), pInfoDisparo.vec3SrcPosDuplicada, pInfoDisparo.vec3DestPos)
 			&& TestDisparo(pInfoDisparo, TipoAliado, fFactorAlcance);
 	}
 
