@@ -27,10 +27,14 @@ public class SniperRenderer : PostProcessEffectRenderer<Sniper>
 	public override void Render(PostProcessRenderContext context)
 	{
 		PropertySheet sheet = context.propertySheets.Get(_sniperShader);
+		context.command.GetTemporaryRT(_GlobalSniperTex, context.width, context.height, 24, FilterMode.Bilinear);
+		context.command.SetRenderTarget(_GlobalSniperTex);
+		context.command.ClearRenderTarget(true, true, Color.clear);
 		// Registered sniper renderers are drawn into the command buffer before the fullscreen
 		// blit.
 		SniperManager.Instance.PopulateCommandBuffer(context.command);
 
 		RuntimeUtilities.BlitFullscreenTriangle(context.command, context.source, context.destination, sheet, 0);
+		context.command.ReleaseTemporaryRT(_GlobalSniperTex);
 	}
 }
