@@ -129,7 +129,8 @@ public class SoltadorObjetos
 
 	/// <summary>
 	/// Accepts any passable ground that does not auto-transfer. The loop stops at the first valid
-	/// spot, and the outputs are only written on success.
+	/// water spot, otherwise the first valid spot is kept, and the outputs are only written on
+	/// success.
 	/// </summary>
 	public static bool SueltaPreferentementeEnAgua(CBicho pBicho, CBicho pObjeto, float fRadio, ref TVector3 pPosSuelta, ref TSector ppSector, CVolColision pVolColObjeto, bool bSinAngulo, TAngulo Ang)
 	{
@@ -148,7 +149,7 @@ public class SoltadorObjetos
 		TSector pSector = null;
 		bool bEnAgua = false;
 		bool bSumar = true;
-		for (uint intento = 0u; (float)intento < 36f && !result; intento++)
+		for (uint intento = 0u; (float)intento < 36f && !bEnAgua; intento++)
 		{
 			angulo.SinCos(out var pSinAng, out var pCosAng);
 			pPosSuelta2.x = pBicho.GetPos().x + pCosAng * fRadio;
@@ -209,7 +210,7 @@ public class SoltadorObjetos
 		TSector pSector = null;
 		bool bEnSeco = false;
 		bool bSumar = true;
-		for (uint intento = 0u; (float)intento < 36f && !result; intento++)
+		for (uint intento = 0u; (float)intento < 36f && !bEnSeco; intento++)
 		{
 			angulo.SinCos(out var pSinAng, out var pCosAng);
 			pPosSuelta2.x = pBicho.GetPos().x + pCosAng * fRadio;
@@ -680,7 +681,7 @@ public class SoltadorObjetos
 							posIr.Posicion.z = posIr.pSector.GetAltura(posIr.Posicion);
 							if (posSoltar.pSector.GetMapa().TraceLineMove(posSoltar.Posicion, posIr.Posicion, posSoltar.pSector, 10f, 10f))
 							{
-								bPosIrValida = PosicionSoltarBichoValida(pBicho, pObjeto, posSoltar.Posicion, posSoltar.pSector, anguloObjeto, criteria, pVolColObjeto, bMirarAlturas: false);
+								bPosIrValida = PosicionSoltarBichoValida(pBicho, pBicho, posIr.Posicion, posIr.pSector, anguloIr, criteria, null, bMirarAlturas: false);
 							}
 						}
 						anguloIr.SetSuma(anguloIr, incrementoIr);
