@@ -109,9 +109,8 @@ public class TSonLog : ISavRWSerialise
 					visualDinamico.SetNumVisualesGraficos(1u);
 					visualDinamico.SetVisualGrafico(bitmapSonido, 0u);
 					visualDinamico.Show(true);
-					// The ring is kept only when InitCylinder returns something other than 1. Note
-					// that on failure the visual created above has already been shown and is not
-					// released here.
+					// The ring is kept only when InitCylinder returns something other than 1. On
+					// failure the visual created above is released here.
 					if (visualDinamico.GetVolume().InitCylinder(fRadio, 1f) != 1)
 					{
 						// The counter restarts only when a ring actually exists, so the fading
@@ -119,6 +118,11 @@ public class TSonLog : ISavRWSerialise
 						uCounter = 0u;
 						pVisualDinamico = visualDinamico;
 						pBitmapSonido = bitmapSonido;
+					}
+					else
+					{
+						visualDinamico.RemoveVisualGrafico(0u);
+						descEscenario.GetEmv().BorrarVisualDinamico(visualDinamico);
 					}
 				}
 			}
