@@ -740,7 +740,7 @@ public class TBichoToken : ISavRWSerialise
     {
         bool res = true;
 
-        if (pBicho != null)
+        if (pBicho == null || pBichoToken.pBicho == null)
         {
             res = Base.EqualString(szToken, pBichoToken.szToken);
         }
