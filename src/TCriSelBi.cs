@@ -126,7 +126,7 @@ public class TCriSelBi
         pCriSelBiXBicho.Tipo = TTipoCriSelBi.TC_BICHO;
         if (pMsb.GetNumIndexed() > piIndice)
         {
-            var pszBicho = pMsb.GetByIndex(piIndice).GetStr();
+            var pszBicho = pMsb.GetByIndex(piIndice++).GetStr();
             pCriSelBiXBicho.Bicho.SetToken(pszBicho);
         }
 
@@ -147,7 +147,7 @@ public class TCriSelBi
         pCriSelBiXMiembro.Tipo = TTipoCriSelBi.TC_MIEMBRO;
         if (pMsb.GetNumIndexed() > piIndice)
         {
-            var pszMiembro = pMsb.GetByIndex(piIndice).GetStr();
+            var pszMiembro = pMsb.GetByIndex(piIndice++).GetStr();
             pCriSelBiXMiembro.Miembro.SetToken(pszMiembro);
         }
         pCriSelBiXMiembro.Flags.Establecer(4u);
@@ -196,7 +196,7 @@ public class TCriSelBi
 
         // Este MsbKey es de tipo dpos
         return Scripts_IncludeInterno.Init_DPos(
-                            pMsb.GetByIndex(piIndice),
+                            pMsb.GetByIndex(piIndice++),
                             true,
                             pCriSelBiMasCercanoAPos.DPos,
                             pszNombreScript,
@@ -256,7 +256,7 @@ public class TCriSelBi
         ppCriterio = pCriSelBiXOcupaPosPredef;
         pCriSelBiXOcupaPosPredef.Tipo = TTipoCriSelBi.TC_OCUPA_POSPREDEF;
         Scripts_IncludeInterno.LeerListaPosPredefDesdeMsb(
-                pMsb.GetByIndex(piIndice),
+                pMsb.GetByIndex(piIndice++),
                 true,
                 ref pCriSelBiXOcupaPosPredef.uCantPosiciones,
                 ref pCriSelBiXOcupaPosPredef.papPosiciones,
