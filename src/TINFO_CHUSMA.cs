@@ -390,7 +390,7 @@ public class TINFO_CHUSMA
 
 			if (_pRW.IsReading())
 			{
-				if (0 != (uFlagsParapetado & F_PARAPETO_MOVIL))
+				if (0 != (uFlagsParapetado & F_PARAPETO_MOVIL) && !TestParapetoDestruido())
 				{
 					CreaVD(iEscVD, posVD, angVD);
 				}
