@@ -111,7 +111,7 @@ public class TParScript
 
 	/// <summary>
 	/// Only variables and list elements can be written; other classes are ignored. For list
-	/// elements the index is the fixed nIndice, not the one evaluated from pPar.
+	/// elements the index is evaluated from pPar, as in GetDato.
 	/// </summary>
 	public void SetDato(CDatoScript pDato, CCjtoVarScript pCjtoVar = null)
     {
@@ -128,7 +128,7 @@ public class TParScript
             case TClaseParScript.CPS_VARIABLE_INDICE:
 			    if (pCjtoVar != null)
 			    {
-				    pCjtoVar.SetDatoAElementoLista(nVar, pDato, nIndice);
+				    pCjtoVar.SetDatoAElementoLista(nVar, pDato, (uint) DataSimpleScript.DSConv_Numero(pPar.GetDato(pCjtoVar)).GetNumero());
 			    }
 			    break;
 	    }
