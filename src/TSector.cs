@@ -180,7 +180,7 @@ public class TSector
             m_vCentroide.z += GetAlturaUnsafe(x, y);
             idx++; uNumVerts--;
         }
-        GlobalMembers.ScaleVector(ref m_vCentroide, m_vCentroide, 1.0f / 3.0f);
+        GlobalMembers.ScaleVector(ref m_vCentroide, m_vCentroide, 1.0f / GetNumVertices());
     }
 
     public void TiraHaciaCentroide(ref TVector3 pPos)
@@ -604,9 +604,9 @@ public class TSector
                     uint ii = (i + 1) % n1;
                     uint jj = (j + n2 - 1) % n2;
                     uint jkont; uint ikont;
-                    // The start is offset by n2 so that later subtractions such as (ikont - 1)
+                    // The start is offset by n1 so that later subtractions such as (ikont - 1)
                     // stay positive before the modulo.
-                    for (ikont = ii + n2; (ikont % n1) != i && orientacion == 0; ikont++)
+                    for (ikont = ii + n1; (ikont % n1) != i && orientacion == 0; ikont++)
                     {
                         TVector2 C1 = pSector.GetPared(ikont % n1).GetCoordInicial();
                         for (jkont = jj + n2; (jkont % n2) != j && orientacion == 0; jkont--)
