@@ -55,6 +55,7 @@ public class TabletCameraDrag : MonoBehaviour
         {
             //Store the first touch detected.
             touch = Input.GetTouch(0);
+            startPos = new Vector2(Screen.width / 2, Screen.height / 2);
             //Set the direction of the drag relative to the screen centre
             switch (touch.phase)
             {
