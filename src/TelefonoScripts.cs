@@ -213,8 +213,8 @@ public class CComporTelefono : CCompor
     //-----------------------------------------------------------------------------------------
     public override void Run()
     {
-        // Idle and in-call right states have no per-frame work here. A right call on the line is
-        // only ended by a hang-up message.
+        // The idle state has no per-frame work here. A call on the line, right or wrong, is
+        // counted down and then hung up.
         switch (m_uEstado)
         {
             case TEstado.ESPERANDO_LLAMADA_BUENA: Run_EsperandoLlamadaBuena(); break;
@@ -222,6 +222,7 @@ public class CComporTelefono : CCompor
             case TEstado.SONANDO_LLAMADA_BUENA: Run_SonandoLlamadaBuena(); break;
             case TEstado.SONANDO_LLAMADA_ERRONEA: Run_SonandoLlamadaErronea(); break;
             case TEstado.CON_TIO_LLAMADA_ERRONEA: Run_ConTio(); break;
+            case TEstado.CON_TIO_LLAMADA_BUENA: Run_ConTio(); break;
         }
     }
     //-----------------------------------------------------------------------------------------
