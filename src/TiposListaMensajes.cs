@@ -329,9 +329,9 @@ public class TPosTargetIntuida
 			DescPosAnterior.CopyFrom(DescPosActual);			// este sería el último que leí en el ciclo anterior
 		}
 
-		// The current position is only refreshed once per turn, so extra calls in the same turn do
-		// not overwrite it.
-		if (uVueltaAct != uVuelta)
+		// The current position is only refreshed once per turn, so extra calls in the same turn for
+		// the same target do not overwrite it.
+		if (uVueltaAct != uVuelta || pBichoAEnemigo != pBicho)
 		{
 			DescPosActual.CopyFrom(pTarget.GetDescPos());
 		}
