@@ -409,7 +409,7 @@ public static class UnitySaveData
 	{
 		if ( s_slotsDirty )
 		{
-			// A single-slot refresh replaces by index, so it assumes the lists already hold a full
+			// A single-slot refresh replaces the entry for the slot's file, so it assumes the lists already hold a full
 			// scan and leaves their order and the combined list as they were.
 			if (s_slotNum >= 0)
 			{
@@ -421,7 +421,7 @@ public static class UnitySaveData
 					Debug.Log("[SAVE] Refresh single QUICK slot: " + s_slotNum + " - file: " + lp_nameFileQuickSave);
 					Metadata lpMetaData = new Metadata();
 					lpMetaData.LoadFromFile(lp_nameFileQuickSave);
-					s_quickSaveSlots[s_slotNum] = lpMetaData;
+					ReplaceSlot(s_quickSaveSlots, s_slotNum, lpMetaData);
 				}
 				if (s_slotType == LoadSaveSlot.SlotType.Normal)
 				{
@@ -429,7 +429,7 @@ public static class UnitySaveData
 					Debug.Log("[SAVE] Refresh single NORMAL slot: " + s_slotNum + " - file: " + lp_nameFileSlot);
 					Metadata lpMetaData = new Metadata();
 					lpMetaData.LoadFromFile(lp_nameFileSlot);
-					s_normalSaveSlots[s_slotNum] = lpMetaData;
+					ReplaceSlot(s_normalSaveSlots, s_slotNum, lpMetaData);
 				}
 			}
 			else
@@ -472,6 +472,12 @@ public static class UnitySaveData
 		}
 	}
 
+	private static void ReplaceSlot( List<Metadata> aList, int aSlot, Metadata aMeta )
+	{
+		int lpIndex = aList.FindIndex( m => m.m_filename == aMeta.m_filename );
+		aList[ lpIndex >= 0 ? lpIndex : aSlot ] = aMeta;
+	}
+
 	public static void RefreshSingleSlot(int i_slotNum, LoadSaveSlot.SlotType i_slotType, string locFilename )
     {
 		// A negative slot number leaves everything unchanged, including the dirty flag.
@@ -484,7 +490,7 @@ public static class UnitySaveData
 				Debug.Log("[SAVE] Refresh single QUICK slot: " + i_slotNum + " - file: " + locFilename);
 				Metadata lpMetaData = new Metadata();
 				lpMetaData.LoadFromFile(locFilename);
-				s_quickSaveSlots[i_slotNum] = lpMetaData;
+				ReplaceSlot(s_quickSaveSlots, i_slotNum, lpMetaData);
 			}
 
 			if (i_slotType == LoadSaveSlot.SlotType.Normal)
@@ -492,7 +498,7 @@ public static class UnitySaveData
 				Debug.Log("[SAVE] Refresh single NORMAL slot: " + i_slotNum + " - file: " + locFilename);
 				Metadata lpMetaData = new Metadata();
 				lpMetaData.LoadFromFile(locFilename);
-				s_normalSaveSlots[i_slotNum] = lpMetaData;
+				ReplaceSlot(s_normalSaveSlots, i_slotNum, lpMetaData);
 			}
 
 			if (i_slotType == LoadSaveSlot.SlotType.Latest)
