@@ -234,7 +234,7 @@ public class UnitySerializer {
 		if (m_type == Type.WriteString) {
 			MemoryStream memoryStream = (m_stream as MemoryStream);
 			if(memoryStream != null) {
-				return(Convert.ToBase64String(memoryStream.GetBuffer()));
+				return(Convert.ToBase64String(memoryStream.ToArray()));
 			}
 		}
 		return null;
@@ -248,7 +248,7 @@ public class UnitySerializer {
 		if ((m_type == Type.WriteByteBuffer) || (m_type == Type.WriteCompressedFile)) {
 			MemoryStream memoryStream = (m_stream as MemoryStream);
 			if (memoryStream != null) {
-				return memoryStream.GetBuffer();
+				return memoryStream.ToArray();
 			}
 		}
 		return null;
