@@ -173,7 +173,7 @@ public static class UnityToGame
                             continue;
                         }
                         distAlto = GlobalMembers.DistVector(ropeInfo.PuntoAlto, aSrcObject.m_DescPos.Posicion);
-                        distBajo = GlobalMembers.DistVector(ropeInfo.PuntoAlto, aSrcObject.m_DescPos.Posicion);
+                        distBajo = GlobalMembers.DistVector(ropeInfo.PuntoBajo, aSrcObject.m_DescPos.Posicion);
                     }
 
                     if (ladderInfo != null)
