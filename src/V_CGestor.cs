@@ -442,6 +442,10 @@ public class V_CGestor
 				Globals.g_pGestorAplicacion.Windows_ReleaseCapture();
 			}
 		}
+		if (m_pVentanaCapturaTeclado != null && m_pVentanaCapturaTeclado == pv)
+		{
+			m_pVentanaCapturaTeclado = null;
+		}
 		if (m_pVentanaPoneElToolTip == pv)
 		{
 			m_pVentanaPoneElToolTip = null;
