@@ -540,14 +540,15 @@ public class V_CVentana
         
         // No se recalcula inmediatamente porque estamos iterando y
         // alteraríamos todo, hay que hacerlo al finalizar la iteración.
-        m_TRect_Iter.Set(ListaNueva, true);
-        while (!m_TRect_Iter.IsAtEnd)
+        CLinkedListIterator<TRect> ListaNueva_Iter = new CLinkedListIterator<TRect>();
+        ListaNueva_Iter.Set(ListaNueva, true);
+        while (!ListaNueva_Iter.IsAtEnd)
         {
-            TRect pRect = (TRect)m_TRect_Iter;
+            TRect pRect = (TRect)ListaNueva_Iter;
             InsertaRectanguloQueTeOculta(pRect);
-            m_TRect_Iter++;
+            ListaNueva_Iter++;
         }
-        m_TRect_Iter.End();
+        ListaNueva_Iter.End();
     }
     public void ReCalculaSiTeOcultaAlgunaVentana()
     {
@@ -686,10 +687,11 @@ public class V_CVentana
     public void ParaLasVentanasConPesoMenorLLamaA_ReCalculaSiTeOcultaAlgunaVentana(V_CVentana pVentanaQueOculta)
     {
         bool fin = false;
-        m_V_CVentana_Iter.Set(m_ListaHijas, true);
-        while (!fin && !m_V_CVentana_Iter.IsAtEnd)
+        CLinkedListPtrIterator<V_CVentana> Hijas_Iter = new CLinkedListPtrIterator<V_CVentana>();
+        Hijas_Iter.Set(m_ListaHijas, true);
+        while (!fin && !Hijas_Iter.IsAtEnd)
         {
-            V_CVentana pVentana = (V_CVentana)m_V_CVentana_Iter;
+            V_CVentana pVentana = (V_CVentana)Hijas_Iter;
 
             if (pVentana.GetPeso() > pVentanaQueOculta.GetPeso())
                 fin = true;
@@ -702,9 +704,9 @@ public class V_CVentana
                     pVentana.ReCalculaSiTeOcultaAlgunaVentana();
             }
 
-            m_V_CVentana_Iter++;
+            Hijas_Iter++;
         }
-        m_V_CVentana_Iter.End();
+        Hijas_Iter.End();
     }
     /// <summary>
     /// Merges with at most one stored rect sharing a whole edge, e.g. (0,0,10,5) and (10,0,6,5)
