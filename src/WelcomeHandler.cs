@@ -15,6 +15,12 @@ public class WelcomeHandler : MonoBehaviour
         // Only the STEAM release can show the panel; other builds hide it.
         if (OriginalGame.releaseType == OriginalGame.ReleaseType.STEAM)
         {
+            if (PlayerPrefs.GetInt("WelcomeReviewDone", 0) == 1)
+            {
+                Close();
+                return;
+            }
+
             if (!PlayerPrefs.HasKey("WelcomeReviewClosed"))
             {
                 PlayerPrefs.SetInt("WelcomeReviewClosed", 0);
