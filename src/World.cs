@@ -86,9 +86,8 @@ public class World : MonoBehaviour
     {
         float angle = 0.0f;
         Vector3 origin = Vector3.zero;
-        // This runs before the null check on g_pJuego below, so that check cannot stop a null
-        // dereference here.
-        CVisorMundo worldVisor = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetVisorMundo();
+        // The game may not exist yet, so the visor is looked up only when it does.
+        CVisorMundo worldVisor = Globals.g_pJuego != null ? Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetVisorMundo() : null;
         if (MapManager.Instance().Is3D())
         {
             if (Globals.g_pJuego != null)
@@ -128,7 +127,10 @@ public class World : MonoBehaviour
 
         gameObject.transform.rotation = s_worldRotation;
         gameObject.transform.position = origin;
-        worldVisor.CalcPerFrameValues();
+        if (worldVisor != null)
+        {
+            worldVisor.CalcPerFrameValues();
+        }
     }
 
     /// <summary>
