@@ -418,7 +418,7 @@ public class CComporBoteHumo : CCompor
 		// Se ha podido mover al destino, nuestro sector ha cambiado
 
 		// Ahora vamos a comprobar donde debería de estar el bote para estar correctamente situado
-		float fAltura = m_pSector.GetAltura(posFinal.x, posFinal.y);
+		float fAltura = pDestSector.GetAltura(posFinal.x, posFinal.y);
 		float fAlturaMenosPos = Math.Abs(fAltura - m_Posicion.z);
 
 		// Si estoy en la misma línea que mi posición final, paso a estar parado
@@ -543,6 +543,7 @@ public class CComporBoteHumo : CCompor
 			// A1) No se ha podido mover, el bote tiene que terminar de bajar y apagarse
 			else
 			{
+				m_uFlags = F_NULO;
 				m_fAcel = 5.5f;
 				SetEstado( E_INACTIVA );
 			}
