@@ -155,10 +155,10 @@ public partial class CMotorRailes
     // Reinicializa el nuevo estado con el estado antiguo guardado
     void AnulaEstaticoDinamico()
     {
-        // Only the rail state is rolled back here; the character itself was never updated this
-        // tick, so it stays where it was.
+        // The rail and dynamic states are rolled back here; the character itself was never updated
+        // this tick, so it stays where it was.
         m_EstadoRailes.CopyFrom(m_AntiguoEstadoRailes);
-        m_AntiguoEstEstDin.CopyFrom(m_EstadoEstaticoDinamico);
+        m_EstadoEstaticoDinamico.CopyFrom(m_AntiguoEstEstDin);
         // A blocked move fails in every state, dying included.
         switch(m_uEstado)
         {
