@@ -94,7 +94,8 @@ public class CCursorGranadaSimple
 			else if( EsSensibleABicho(pDescPosCursor.pBichoBajoCursor,
 				pBichoManejable) &&
 				pDescPosCursor.pBichoBajoCursor.GetTipoBicho() ==
-				TipoBicho.TPB_TRAMPACABLE )
+				TipoBicho.TPB_TRAMPACABLE && pBichoManejable != null &&
+				pBichoManejable.GetContenedor().CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_GRANADA) )
 			{
 				eGfx = CursorGrafico.Val.BOMBATRAMPA;
 			}
