@@ -88,6 +88,9 @@ int  iNumPosicion=-1;
       // direction is invalid, so the unit heads back the way it came.
       if  (! m_pAristaActual.SentidoValido(1 - m_uSentidoActual)) {
         m_pAristaPotencial = m_pAristaActual;  m_uSentidoPotencial = 1 - m_uSentidoActual;
+      } else {
+        // Otherwise the unit stays on the current edge and direction.
+        m_pAristaPotencial = m_pAristaActual;  m_uSentidoPotencial = m_uSentidoActual;
       }
     }
   }
