@@ -23,7 +23,10 @@ public class CLanzadorGranadas : ISavRWSerialise
 	public void End()
 	{
 		if (m_bOk)
+		{
 			LiberaVars();
+			BorraVars();
+		}
 	}
 
 	public void Run()
