@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine;
@@ -113,7 +114,7 @@ public class myGameController
                     parse_value = false;
                     // Both parses run on every tag, and a failed parse gives 0. For example,
                     // <BUTTONS=5> yields 5 in both, while <NAME=Pad> yields 0.
-                    float.TryParse(value, out float_value);
+                    float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float_value);
                     Int32.TryParse(value, out buttons);
                     // Labels match case-insensitively, and names are stored upper-case.
                     label = label.ToUpper();
