@@ -447,7 +447,7 @@ public static class vista_comp
             for (s_TARGET_Iter.Set(_pNG.ListaTargets, true); !s_TARGET_Iter.IsAtEnd && (pRes == null); s_TARGET_Iter++)
             {
                 TARGET pT = (TARGET)s_TARGET_Iter;
-                // Targets are matched by reference, not by what they hold.
+                // Targets are matched by what they hold: CTargetVisto's == compares the bicho or dummy.
                 if ((pT != null) && (pT.TV == _pTV))
                     pRes = pT;
             }
