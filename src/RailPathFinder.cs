@@ -11,7 +11,7 @@ public class RailPathFinder
     public static int RAILPF_Init(uint nMaximoNumeroDeTramosDeRail)
     {
         RAILPF_End();
-        int result = (int)TBool.TB_FALSE;
+        int result = 1;
         // The pool size caps how many search nodes one search can hold; once it is full, further
         // expansions are dropped silently.
         if (RailPathFinder.s_poolOfSearchNodes.Init(nMaximoNumeroDeTramosDeRail) == (int)TBool.TB_FALSE)
