@@ -190,11 +190,11 @@ public static class PathManager
     }
 
     /// <summary>
-    /// Only the array is dropped, and the count stays as it was. BorraVars in PM_Init is what
-    /// resets it.
+    /// The array is dropped and the count reset with it.
     /// </summary>
     static void LiberaVars()
     {
+        s_nNumberOfPathTools = 0;
         s_papPathToolList = null;
     }
 }
