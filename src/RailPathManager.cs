@@ -120,6 +120,7 @@ public static class RailPathManager
 
   private static void LiberaVars()
   {
+    s_nNumberOfRailPathTools = 0;
     s_papRailPathToolList = null;
   }
 }
