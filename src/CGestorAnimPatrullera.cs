@@ -375,8 +375,8 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		m_aVelAlfaMamboleo.SetGrados(pMsb.FindKeyedFloat("VEL_MAMBOLEO_ALFA"));
 		m_aVelBetaMamboleo.SetGrados(pMsb.FindKeyedFloat("VEL_MAMBOLEO_BETA"));
 		m_aVelVerticalMamboleo.SetGrados(pMsb.FindKeyedFloat("VEL_MAMBOLEO_VERTICAL"));
-		m_fLongMamboleoAlfa = pMsb.FindKeyedFloat("LONG_MAMBOLEO_ALFA");
-		m_fLongMamboleoBeta = pMsb.FindKeyedFloat("LONG_MAMBOLEO_BETA");
+		m_fLongMamboleoAlfa = pMsb.FindKeyedFloat("LONG_MAMBOLEO_ALFA", LONG_MAMBOLEO_DEFECTO_ALFA);
+		m_fLongMamboleoBeta = pMsb.FindKeyedFloat("LONG_MAMBOLEO_BETA", LONG_MAMBOLEO_DEFECTO_BETA);
 		m_bOk = true;
 		int result = 0;
 		PrimSonidos.PreloadSonido(Base.STR2FLI('E', 'X', 'B', '2'));
