@@ -735,6 +735,7 @@ public class CGestorDestrozosLogicos : ISavRWSerialise
     {
         if (_pRW.IsReading())
         {
+            LiberaVars();
             BorraVars();
         }
         m_bOk = _pRW.savType(m_bOk);
