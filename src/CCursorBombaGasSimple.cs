@@ -83,7 +83,7 @@ public class CCursorBombaGasSimple : CCursorLogicoSimple
 
 		if(pDescPosCursor.pBichoBajoCursor!=null)
 		{
-			if(pDescPosCursor.pBichoBajoCursor.GetTipoBicho()==TipoBicho.TPB_TRAMPACABLE && EsSensibleABicho(pDescPosCursor.pBichoBajoCursor,pBichoManejable))
+			if(pDescPosCursor.pBichoBajoCursor.GetTipoBicho()==TipoBicho.TPB_TRAMPACABLE && EsSensibleABicho(pDescPosCursor.pBichoBajoCursor,pBichoManejable) && pBichoManejable!=null && pBichoManejable.GetContenedor().CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_BOMBA_GAS))
 			{
 				nCursor=CursorGrafico.Val.BOMBATRAMPA;
 			}
