@@ -308,6 +308,10 @@ IPointerExitHandler
     public void OnPointerExit(PointerEventData eventData)
     {
         hover = false;
+        if (toolTipOn)
+        {
+            HudComponents.Instance().ToogleTooltip(false, "");
+        }
         toolTipOn = false;
         currentHoverTime = 1.5f;
         m_highlight = false;
