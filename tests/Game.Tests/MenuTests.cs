@@ -115,6 +115,17 @@ public class MenuTests
 		Assert.Contains("Panel hidden", Run(persistent, panel));
 	}
 
+	// Review on the welcome panel (the store's review page) is for good: after a restart the panel
+	// stays hidden.
+	[Fact]
+	public void TheWelcomePanelReviewedStaysClosedAfterARestart()
+	{
+		string persistent = HostRun.NewPersistentFolder();
+		string panel = "show FEManager/MainMenu/Welcome/Panel";
+		Assert.Contains("Panel hidden", Run(persistent, "click FEManager/MainMenu/Welcome/Panel/Review", panel));
+		Assert.Contains("Panel hidden", Run(persistent, panel));
+	}
+
 	// Closed by the keys, the welcome panel hands the selection back to the main menu for the arrows.
 	[Fact]
 	public void TheWelcomePanelClosedByTheKeysLeavesTheArrowsOnTheMainMenu()
