@@ -10,27 +10,27 @@ public partial class CMotorPeaton : CMotor
 	private void Run_TorsionAnimal_Morsa()
 	{
 		// Signed turn speed in radians. Its sign decides which way every twisted slot bends.
-		float num = m_VelAngActual.GetRadianes();
-		bool flag = m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_NADANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_BUCEANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ANDANDO;
-		if (flag)
+		float fVelGiro = m_VelAngActual.GetRadianes();
+		bool bNadandoOAndando = m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_NADANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_BUCEANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ANDANDO;
+		if (bNadandoOAndando)
 		{
-			for (uint num2 = 0u; num2 < 7; num2++)
+			for (uint uHueso = 0u; uHueso < 7; uHueso++)
 			{
 				// Slot 0 gets no target here, because CalculaInclinacionAnimal sets it from the
 				// height of the destination. This loop only eases slot 0 toward that value.
-				if (num2 != 0)
+				if (uHueso != 0)
 				{
 					// Above the per-slot speed threshold the twist saturates at plus or minus the
 					// slot's maximum.
-					if (MathF.Abs(num) > m_afMaxVelAngTorsionMorsa[num2])
+					if (MathF.Abs(fVelGiro) > m_afMaxVelAngTorsionMorsa[uHueso])
 					{
-						if (num > 0f)
+						if (fVelGiro > 0f)
 						{
-							m_afDestTorsionMorsa[num2] = m_afMaxTorsionMorsa[num2];
+							m_afDestTorsionMorsa[uHueso] = m_afMaxTorsionMorsa[uHueso];
 						}
 						else
 						{
-							m_afDestTorsionMorsa[num2] = 0f - m_afMaxTorsionMorsa[num2];
+							m_afDestTorsionMorsa[uHueso] = 0f - m_afMaxTorsionMorsa[uHueso];
 						}
 					}
 					else
@@ -38,44 +38,44 @@ public partial class CMotorPeaton : CMotor
 						// Below the threshold the twist is linear in turn speed. For example, with
 						// a max twist of 0.5, a threshold of 0.2 and a turn speed of 0.1, the
 						// target is 0.25.
-						m_afDestTorsionMorsa[num2] = m_afMaxTorsionMorsa[num2] * num / m_afMaxVelAngTorsionMorsa[num2];
+						m_afDestTorsionMorsa[uHueso] = m_afMaxTorsionMorsa[uHueso] * fVelGiro / m_afMaxVelAngTorsionMorsa[uHueso];
 					}
 					// Slots 1 and 2 bend against the turn, while slots 3 to 6 bend with it.
-					if (num2 == 1 || num2 == 2)
+					if (uHueso == 1 || uHueso == 2)
 					{
-						m_afDestTorsionMorsa[num2] = 0f - m_afDestTorsionMorsa[num2];
+						m_afDestTorsionMorsa[uHueso] = 0f - m_afDestTorsionMorsa[uHueso];
 					}
 				}
-				float num3 = m_afDestTorsionMorsa[num2] - m_afCurrTorsionMorsa[num2];
+				float fDiferencia = m_afDestTorsionMorsa[uHueso] - m_afCurrTorsionMorsa[uHueso];
 				// Moves by at most the slot's acceleration per tick, then in steps of one degree
 				// (0.017453292 rad), then snaps when the gap is under a degree. The pose can
 				// therefore never overshoot its target. If a slot's acceleration is below one
 				// degree, though, mid-range gaps still close a full degree per tick.
-				if (MathF.Abs(num3) > m_afAceleracionTorsionMorsa[num2])
+				if (MathF.Abs(fDiferencia) > m_afAceleracionTorsionMorsa[uHueso])
 				{
-					if (num3 > 0f)
+					if (fDiferencia > 0f)
 					{
-						m_afCurrTorsionMorsa[num2] += m_afAceleracionTorsionMorsa[num2];
+						m_afCurrTorsionMorsa[uHueso] += m_afAceleracionTorsionMorsa[uHueso];
 					}
 					else
 					{
-						m_afCurrTorsionMorsa[num2] -= m_afAceleracionTorsionMorsa[num2];
+						m_afCurrTorsionMorsa[uHueso] -= m_afAceleracionTorsionMorsa[uHueso];
 					}
 				}
-				else if (MathF.Abs(num3) > 0.017453292f)
+				else if (MathF.Abs(fDiferencia) > 0.017453292f)
 				{
-					if (num3 > 0f)
+					if (fDiferencia > 0f)
 					{
-						m_afCurrTorsionMorsa[num2] += 0.017453292f;
+						m_afCurrTorsionMorsa[uHueso] += 0.017453292f;
 					}
 					else
 					{
-						m_afCurrTorsionMorsa[num2] -= 0.017453292f;
+						m_afCurrTorsionMorsa[uHueso] -= 0.017453292f;
 					}
 				}
 				else
 				{
-					m_afCurrTorsionMorsa[num2] = m_afDestTorsionMorsa[num2];
+					m_afCurrTorsionMorsa[uHueso] = m_afDestTorsionMorsa[uHueso];
 				}
 			}
 			// Tilt and twists are sent every tick, even when they already match their targets.
@@ -91,61 +91,61 @@ public partial class CMotorPeaton : CMotor
 	/// </summary>
 	private void Run_TorsionAnimal_Cocodrilo()
 	{
-		float num = m_VelAngActual.GetRadianes();
-		bool flag = m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_NADANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_BUCEANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ANDANDO;
-		if (flag)
+		float fVelGiro = m_VelAngActual.GetRadianes();
+		bool bNadandoOAndando = m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_NADANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_BUCEANDO || m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ANDANDO;
+		if (bNadandoOAndando)
 		{
-			for (uint num2 = 0u; num2 < 7; num2++)
+			for (uint uHueso = 0u; uHueso < 7; uHueso++)
 			{
-				if (num2 != 0)
+				if (uHueso != 0)
 				{
-					if (MathF.Abs(num) > m_afMaxVelAngTorsionCocodrilo[num2])
+					if (MathF.Abs(fVelGiro) > m_afMaxVelAngTorsionCocodrilo[uHueso])
 					{
-						if (num > 0f)
+						if (fVelGiro > 0f)
 						{
-							m_afDestTorsionCocodrilo[num2] = m_afMaxTorsionCocodrilo[num2];
+							m_afDestTorsionCocodrilo[uHueso] = m_afMaxTorsionCocodrilo[uHueso];
 						}
 						else
 						{
-							m_afDestTorsionCocodrilo[num2] = 0f - m_afMaxTorsionCocodrilo[num2];
+							m_afDestTorsionCocodrilo[uHueso] = 0f - m_afMaxTorsionCocodrilo[uHueso];
 						}
 					}
 					else
 					{
-						m_afDestTorsionCocodrilo[num2] = m_afMaxTorsionCocodrilo[num2] * num / m_afMaxVelAngTorsionCocodrilo[num2];
+						m_afDestTorsionCocodrilo[uHueso] = m_afMaxTorsionCocodrilo[uHueso] * fVelGiro / m_afMaxVelAngTorsionCocodrilo[uHueso];
 					}
 					// Slots 1 and 2 bend against the turn, as for the walrus.
-					if (num2 == 1 || num2 == 2)
+					if (uHueso == 1 || uHueso == 2)
 					{
-						m_afDestTorsionCocodrilo[num2] = 0f - m_afDestTorsionCocodrilo[num2];
+						m_afDestTorsionCocodrilo[uHueso] = 0f - m_afDestTorsionCocodrilo[uHueso];
 					}
 				}
-				float num3 = m_afDestTorsionCocodrilo[num2] - m_afCurrTorsionCocodrilo[num2];
-				if (MathF.Abs(num3) > m_afAceleracionTorsionCocodrilo[num2])
+				float fDiferencia = m_afDestTorsionCocodrilo[uHueso] - m_afCurrTorsionCocodrilo[uHueso];
+				if (MathF.Abs(fDiferencia) > m_afAceleracionTorsionCocodrilo[uHueso])
 				{
-					if (num3 > 0f)
+					if (fDiferencia > 0f)
 					{
-						m_afCurrTorsionCocodrilo[num2] += m_afAceleracionTorsionCocodrilo[num2];
+						m_afCurrTorsionCocodrilo[uHueso] += m_afAceleracionTorsionCocodrilo[uHueso];
 					}
 					else
 					{
-						m_afCurrTorsionCocodrilo[num2] -= m_afAceleracionTorsionCocodrilo[num2];
+						m_afCurrTorsionCocodrilo[uHueso] -= m_afAceleracionTorsionCocodrilo[uHueso];
 					}
 				}
-				else if (MathF.Abs(num3) > 0.017453292f)
+				else if (MathF.Abs(fDiferencia) > 0.017453292f)
 				{
-					if (num3 > 0f)
+					if (fDiferencia > 0f)
 					{
-						m_afCurrTorsionCocodrilo[num2] += 0.017453292f;
+						m_afCurrTorsionCocodrilo[uHueso] += 0.017453292f;
 					}
 					else
 					{
-						m_afCurrTorsionCocodrilo[num2] -= 0.017453292f;
+						m_afCurrTorsionCocodrilo[uHueso] -= 0.017453292f;
 					}
 				}
 				else
 				{
-					m_afCurrTorsionCocodrilo[num2] = m_afDestTorsionCocodrilo[num2];
+					m_afCurrTorsionCocodrilo[uHueso] = m_afDestTorsionCocodrilo[uHueso];
 				}
 			}
 			m_pBicho.Anim_SetInclinacionAnimal(m_afCurrTorsionCocodrilo[0]);
@@ -160,7 +160,7 @@ public partial class CMotorPeaton : CMotor
 	/// </summary>
 	private void GestionaCambioDeModoDeAvance_AnimalTorsionable()
 	{
-		if (m_enmTipoAnimalTorsionable != 0)
+		if (m_enmTipoAnimalTorsionable != CMotorPeaton.TTipoAnimalTorsionable.TAT_NINGUNO)
 		{
 			CBicho.TEstadoFisico tEstadoFisico = m_pBicho.GetEstadoFisico();
 			if (tEstadoFisico == CBicho.TEstadoFisico.FST_NADANDO)
@@ -198,17 +198,17 @@ public partial class CMotorPeaton : CMotor
 	/// </summary>
 	private void CalculaInclinacionAnimal(TVector3 pDestino)
 	{
-		if (m_enmTipoAnimalTorsionable != 0)
+		if (m_enmTipoAnimalTorsionable != CMotorPeaton.TTipoAnimalTorsionable.TAT_NINGUNO)
 		{
-			float num = pDestino.z - m_pBicho.m_DescPos.Posicion.z;
-			float num2 = GlobalMembers.DistVectorXY(m_pBicho.m_DescPos.Posicion, pDestino);
+			float fDesnivel = pDestino.z - m_pBicho.m_DescPos.Posicion.z;
+			float fDistHorizontal = GlobalMembers.DistVectorXY(m_pBicho.m_DescPos.Posicion, pDestino);
 			switch (m_enmTipoAnimalTorsionable)
 			{
 			case CMotorPeaton.TTipoAnimalTorsionable.TAT_MORSA:
-				m_afDestTorsionMorsa[0] = MathF.Atan(num / num2);
+				m_afDestTorsionMorsa[0] = MathF.Atan(fDesnivel / fDistHorizontal);
 				break;
 			case CMotorPeaton.TTipoAnimalTorsionable.TAT_COCODRILO:
-				m_afDestTorsionCocodrilo[0] = MathF.Atan(num / num2);
+				m_afDestTorsionCocodrilo[0] = MathF.Atan(fDesnivel / fDistHorizontal);
 				break;
 			}
 		}
@@ -399,9 +399,9 @@ public partial class CMotorPeaton : CMotor
 	/// </summary>
 	private void FinalizaEncaramamientoEscalar()
 	{
-		TVector2 vector = default(TVector2);
+		TVector2 vDireccion = default(TVector2);
 		TPared pPared = null;
-		float num = 0f;
+		float fLambdaSalida = 0f;
 		TInfoEscala tInfoEscala = ((m_pEscala != null) ? ((TInfoEscala)m_pEscala.GetInfoEspecial()) : null);
 		if (tInfoEscala != null && tInfoEscala.EstaDesplegadaSobreValla())
 		{
@@ -412,20 +412,20 @@ public partial class CMotorPeaton : CMotor
 			GlobalMembers.SubVector(ref vFinal, tInfoEscala.GetParedBajada().GetCoordFinal(), tInfoEscala.GetParedBajada().GetCoordInicial());
 			// Rotating the wall direction (x, y) by 90 degrees to (-y, x) gives the facing
 			// direction on the high side.
-			vector = new TVector2(0f - vFinal.y, vFinal.x);
-			num = tInfoEscala.GetSectorAlto().GetMapa().GetLambdaSalidaSector(tInfoEscala.GetSectorAlto(), vPuntoB, vector, ref pPared);
+			vDireccion = new TVector2(0f - vFinal.y, vFinal.x);
+			fLambdaSalida = tInfoEscala.GetSectorAlto().GetMapa().GetLambdaSalidaSector(tInfoEscala.GetSectorAlto(), vPuntoB, vDireccion, ref pPared);
 			// Without a twin wall at the exit point the method returns with no state change, and
 			// the climb stays unfinished.
 			if (pPared == null || pPared.GetGemela() == null)
 			{
 				return;
 			}
-			GlobalMembers.ScaleVector(ref vector, vector, num);
-			GlobalMembers.AddVector(ref pPuntoA, vPuntoB, vector);
+			GlobalMembers.ScaleVector(ref vDireccion, vDireccion, fLambdaSalida);
+			GlobalMembers.AddVector(ref pPuntoA, vPuntoB, vDireccion);
 			DefsMotores.SeparaParedSinSalirseDelSector(pPared.GetGemela(), pPuntoA, MathF.Abs(-22.14f), ref m_EstadoEstaticoDinamico.Posicion);
 			m_EstadoEstaticoDinamico.Posicion = tInfoEscala.GetPuntoAlto();
 			m_EstadoEstaticoDinamico.pSector = tInfoEscala.GetSectorAlto();
-			m_EstadoEstaticoDinamico.Ang.SetFromVector(vector.x, vector.y);
+			m_EstadoEstaticoDinamico.Ang.SetFromVector(vDireccion.x, vDireccion.y);
 			m_pBicho.Anim_QuitaFijarVisualDinamico_Ref();
 			m_pBicho.Anim_QuitaFuerzaPosOrdenacion();
 			ConfirmaEstaticoDinamicoLineal();
@@ -458,18 +458,18 @@ public partial class CMotorPeaton : CMotor
 			// With no ladder, the landing side is the twin of the wall being climbed.
 			tPared = m_pPared.GetGemela();
 		}
-		MapaDefs.HallaNormal(ref vector, tPared.VecPared);
-		GlobalMembers.NormalizeVector(ref vector);
-		GlobalMembers.ScaleVector(ref vector, vector, 22f);
-		m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + vector.x;
-		m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + vector.y;
+		MapaDefs.HallaNormal(ref vDireccion, tPared.VecPared);
+		GlobalMembers.NormalizeVector(ref vDireccion);
+		GlobalMembers.ScaleVector(ref vDireccion, vDireccion, 22f);
+		m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + vDireccion.x;
+		m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + vDireccion.y;
 		// If 22 units along the normal leaves the sector, the point is clipped to where the ray
 		// exits and then pulled toward the centroid so that it stays inside.
 		if (!tPared.GetSector().PuntoEnSector(m_EstadoEstaticoDinamico.Posicion))
 		{
-			num = tPared.GetSector().GetMapa().GetLambdaSalidaSector(tPared.GetSector(), m_pBicho.m_DescPos.Posicion, vector, ref pPared);
-			m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + num * vector.x;
-			m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + num * vector.y;
+			fLambdaSalida = tPared.GetSector().GetMapa().GetLambdaSalidaSector(tPared.GetSector(), m_pBicho.m_DescPos.Posicion, vDireccion, ref pPared);
+			m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + fLambdaSalida * vDireccion.x;
+			m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + fLambdaSalida * vDireccion.y;
 			DefsMotores.TiraHaciaCentroide(ref m_EstadoEstaticoDinamico.Posicion, tPared.GetSector());
 		}
 		// Height always comes from the landing sector's floor at the final xy.
@@ -501,9 +501,9 @@ public partial class CMotorPeaton : CMotor
 	/// </summary>
 	private void FinalizaEncaramamientoEscalarGancho()
 	{
-		TVector2 vector = default(TVector2);
+		TVector2 vDireccion = default(TVector2);
 		TPared pPared = null;
-		float num = 0f;
+		float fLambdaSalida = 0f;
 		TInfoGancho tInfoGancho = ((m_pGancho != null) ? ((TInfoGancho)m_pGancho.GetInfoEspecial()) : null);
 		if (tInfoGancho != null && tInfoGancho.EstaColgadoAValla())
 		{
@@ -512,18 +512,18 @@ public partial class CMotorPeaton : CMotor
 			TVector2 vPuntoB = default(TVector2);
 			UtilGeometry.GEOM_CalcProyeccionPuntoSobreSegmento(m_pBicho.m_DescPos.Posicion, tInfoGancho.GetParedBajada().GetCoordFinal(), tInfoGancho.GetParedBajada().GetCoordInicial(), ref vPuntoB, 0f);
 			GlobalMembers.SubVector(ref vFinal, tInfoGancho.GetParedBajada().GetCoordFinal(), tInfoGancho.GetParedBajada().GetCoordInicial());
-			vector = new TVector2(0f - vFinal.y, vFinal.x);
-			num = tInfoGancho.GetSectorAlto().GetMapa().GetLambdaSalidaSector(tInfoGancho.GetSectorAlto(), vPuntoB, vector, ref pPared);
+			vDireccion = new TVector2(0f - vFinal.y, vFinal.x);
+			fLambdaSalida = tInfoGancho.GetSectorAlto().GetMapa().GetLambdaSalidaSector(tInfoGancho.GetSectorAlto(), vPuntoB, vDireccion, ref pPared);
 			if (pPared == null || pPared.GetGemela() == null)
 			{
 				return;
 			}
-			GlobalMembers.ScaleVector(ref vector, vector, num);
-			GlobalMembers.AddVector(ref pPuntoA, vPuntoB, vector);
+			GlobalMembers.ScaleVector(ref vDireccion, vDireccion, fLambdaSalida);
+			GlobalMembers.AddVector(ref pPuntoA, vPuntoB, vDireccion);
 			DefsMotores.SeparaParedSinSalirseDelSector(pPared.GetGemela(), pPuntoA, MathF.Abs(-22.14f), ref m_EstadoEstaticoDinamico.Posicion);
 			m_EstadoEstaticoDinamico.Posicion = tInfoGancho.GetPuntoAlto();
 			m_EstadoEstaticoDinamico.pSector = tInfoGancho.GetSectorAlto();
-			m_EstadoEstaticoDinamico.Ang.SetFromVector(vector.x, vector.y);
+			m_EstadoEstaticoDinamico.Ang.SetFromVector(vDireccion.x, vDireccion.y);
 			m_pBicho.Anim_QuitaFijarVisualDinamico_Ref();
 			m_pBicho.Anim_QuitaFuerzaPosOrdenacion();
 			ConfirmaEstaticoDinamicoLineal();
@@ -542,16 +542,16 @@ public partial class CMotorPeaton : CMotor
 		{
 			tPared = m_pPared.GetGemela();
 		}
-		MapaDefs.HallaNormal(ref vector, tPared.VecPared);
-		GlobalMembers.NormalizeVector(ref vector);
-		GlobalMembers.ScaleVector(ref vector, vector, 22f);
-		m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + vector.x;
-		m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + vector.y;
+		MapaDefs.HallaNormal(ref vDireccion, tPared.VecPared);
+		GlobalMembers.NormalizeVector(ref vDireccion);
+		GlobalMembers.ScaleVector(ref vDireccion, vDireccion, 22f);
+		m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + vDireccion.x;
+		m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + vDireccion.y;
 		if (!tPared.GetSector().PuntoEnSector(m_EstadoEstaticoDinamico.Posicion))
 		{
-			num = tPared.GetSector().GetMapa().GetLambdaSalidaSector(tPared.GetSector(), m_pBicho.m_DescPos.Posicion, vector, ref pPared);
-			m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + num * vector.x;
-			m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + num * vector.y;
+			fLambdaSalida = tPared.GetSector().GetMapa().GetLambdaSalidaSector(tPared.GetSector(), m_pBicho.m_DescPos.Posicion, vDireccion, ref pPared);
+			m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + fLambdaSalida * vDireccion.x;
+			m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + fLambdaSalida * vDireccion.y;
 			DefsMotores.TiraHaciaCentroide(ref m_EstadoEstaticoDinamico.Posicion, tPared.GetSector());
 		}
 		m_EstadoEstaticoDinamico.Posicion.z = tPared.GetSector().GetAltura(m_EstadoEstaticoDinamico.Posicion);
@@ -662,8 +662,8 @@ public partial class CMotorPeaton : CMotor
 			m_ucTimeAutotransferReciente--;
 			if (m_ucTimeAutotransferReciente == 0)
 			{
-				uint num = 254u;
-				m_ucAccionesRecientes &= (byte)num;
+				uint uMascara = 254u;
+				m_ucAccionesRecientes &= (byte)uMascara;
 				m_pSectorAutotransfer = null;
 			}
 		}
@@ -683,14 +683,14 @@ public partial class CMotorPeaton : CMotor
 		m_bTransferirAlEmerger = bSalirANadar;
 		m_v3PosFinalEmerger = Pos;
 		m_pSectorFinalEmerger = ModoNadarValido(ref m_v3PosFinalEmerger, iEscenarioFinal);
-		int num = m_pBicho.GetSector().GetIndiceEscenario();
+		int iEscenarioActual = m_pBicho.GetSector().GetIndiceEscenario();
 		if (m_pSectorFinalEmerger != null)
 		{
 			m_v3PosFinalEmerger.z = m_pSectorFinalEmerger.GetAltura(m_v3PosFinalEmerger);
 			m_Destino = m_pBicho.m_DescPos.Posicion;
 			// The surface height is taken from the figure's current scenery, while the sector
 			// comes from the final position.
-			m_Destino.z = Globals.g_pMundo.GetDescEscenario(num).GetZSuperficie(m_pSectorFinalEmerger, m_v3PosFinalEmerger);
+			m_Destino.z = Globals.g_pMundo.GetDescEscenario(iEscenarioActual).GetZSuperficie(m_pSectorFinalEmerger, m_v3PosFinalEmerger);
 			if (CMotorPeaton.RegistroEstados[m_uEstado].SecuenciaLibre())
 			{
 				QuitaSecuenciaLibre();
