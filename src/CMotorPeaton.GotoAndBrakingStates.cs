@@ -29,22 +29,22 @@ public partial class CMotorPeaton : CMotor
         if (this.PosicionEnMapaEsLegal(this.m_EstadoEstaticoDinamico) && !this.OtrosBichosImpidenMoverme(this.m_EstadoEstaticoDinamico))
         {
             this.AjustaPosicionDentroSectorAnterior();
-            float num1 = GlobalMembers.Dist2VectorXY(this.m_Destino, this.m_EstadoEstaticoDinamico.Posicion);
-            float num2 = GlobalMembers.Dist2VectorXY(this.m_Destino, this.m_pBicho.m_DescPos.Posicion);
+            float dist2Siguiente = GlobalMembers.Dist2VectorXY(this.m_Destino, this.m_EstadoEstaticoDinamico.Posicion);
+            float dist2Actual = GlobalMembers.Dist2VectorXY(this.m_Destino, this.m_pBicho.m_DescPos.Posicion);
             // Overshoot is tested only when this tick changes the squared distance to the
             // destination by more than 0.1. When the step barely moves relative to the target,
-            // DestinoRebasado is skipped and flag stays false.
-            bool flag = (double)math.abs(num2 - num1) > 0.100000001490116 ? DefsMotores.DestinoRebasado(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino, this.m_pBicho.m_DescPos.Posicion) : false;
+            // DestinoRebasado is skipped and destinoRebasado stays false.
+            bool destinoRebasado = (double)math.abs(dist2Actual - dist2Siguiente) > 0.100000001490116 ? DefsMotores.DestinoRebasado(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino, this.m_pBicho.m_DescPos.Posicion) : false;
             if (!this.m_bDerribandoPuerta && this.PuedoFrenar(this.m_EstadoEstaticoDinamico) && this.m_SubDestinosEsquivarPeatones.Cuenta() == 1U)
             {
-                float num3 = this.CalcDistanciaFrenada();
-                double num4 = (double)num3;
-                // num3 * num3: CalcDistanciaFrenada is squared so it can be compared with num1,
+                float distFrenada = this.CalcDistanciaFrenada();
+                double distFrenadaDoble = (double)distFrenada;
+                // distFrenada * distFrenada: CalcDistanciaFrenada is squared so it can be compared with dist2Siguiente,
                 // which is a squared XY distance like every Dist2VectorXY value here. A braking
                 // distance of 3 gives 9, so braking starts once the next position is within 3
                 // units of the destination.
-                float num5 = num3 * (float)num4;
-                this.m_bAnimFrenando = (double)num1 < (double)num5;
+                float dist2Frenada = distFrenada * (float)distFrenadaDoble;
+                this.m_bAnimFrenando = (double)dist2Siguiente < (double)dist2Frenada;
             }
             CBicho pBicho = null;
             CBicho.TUsoTransfer uUsoTransfer = CBicho.TUsoTransfer.UTR_NULO;
@@ -56,7 +56,7 @@ public partial class CMotorPeaton : CMotor
                 // If the next position is farther from the destination than the current one, or it
                 // has passed it, braking starts from the current position so the pedestrian never
                 // ends up beyond the target.
-                if ((double)num1 > (double)num2 | flag)
+                if ((double)dist2Siguiente > (double)dist2Actual | destinoRebasado)
                     this.m_EstadoEstaticoDinamico.Posicion = this.m_pBicho.m_DescPos.Posicion;
                 this.m_DescPosFinalOrden.Posicion = this.m_EstadoEstaticoDinamico.Posicion;
                 this.m_DescPosFinalOrden.pSector = this.m_EstadoEstaticoDinamico.pSector;
@@ -67,13 +67,13 @@ public partial class CMotorPeaton : CMotor
             {
                 // The transfer query is repeated with reset outputs so the door test reads fresh
                 // values whatever the braking branch left behind.
-                pBicho = (CBicho)null;
+                pBicho = null;
                 uUsoTransfer = CBicho.TUsoTransfer.UTR_NULO;
                 this.m_pBicho.GetQueTransferUsare(ref pBicho, ref uUsoTransfer);
                 // The door is broken once the pedestrian is within 2 units (squared distance 4) or
                 // has passed the destination. The door gets DESAPARECE and the pedestrian is
                 // transferred to the door's destination position, sector and angle.
-                if (this.m_bDerribandoPuerta && pBicho != null && uUsoTransfer == CBicho.TUsoTransfer.UTR_DERRIBAR && (double)num1 < 4.0 | flag)
+                if (this.m_bDerribandoPuerta && pBicho != null && uUsoTransfer == CBicho.TUsoTransfer.UTR_DERRIBAR && (double)dist2Siguiente < 4.0 | destinoRebasado)
                 {
                     // GetInfoEspecial is cast to TInfoPuerta on the assumption that any transfer
                     // used for UTR_DERRIBAR carries door information.
@@ -108,7 +108,7 @@ public partial class CMotorPeaton : CMotor
                     this.m_EstadoEstaticoDinamico.VecVel = this.m_VecVelocidad;
                     this.SetEstadoSTIN_FRENANDO_TRAS_DERRIBAR_PUERTA();
                 }
-                else if ((double)num1 < 4.0 | flag)
+                else if ((double)dist2Siguiente < 4.0 | destinoRebasado)
                 {
                     // With more than one avoidance sub-destination left, reaching this one moves
                     // on to the next. If the next one needs a turn of more than 60 degrees, the
@@ -128,7 +128,7 @@ public partial class CMotorPeaton : CMotor
                     }
                     else
                     {
-                        if (flag)
+                        if (destinoRebasado)
                             this.PonEnPosicionProyectadaTrasRebasar();
                         else
                         {
@@ -210,10 +210,10 @@ public partial class CMotorPeaton : CMotor
         this.CalculaGiro();
         this.ConfirmaEstaticoDinamicoAngular();
         this.CalculaGotoBuscador(false);
-        bool flag = this.OtrosBichosImpidenMoverme(this.m_EstadoEstaticoDinamico);
+        bool bichosImpiden = this.OtrosBichosImpidenMoverme(this.m_EstadoEstaticoDinamico);
         // A move blocked by another character is still accepted when it crosses into a different
         // sector.
-        if (this.PosicionEnMapaEsLegal(this.m_EstadoEstaticoDinamico) && (!flag || flag && this.m_EstadoEstaticoDinamico.pSector != this.m_pBicho.GetSector()))
+        if (this.PosicionEnMapaEsLegal(this.m_EstadoEstaticoDinamico) && (!bichosImpiden || bichosImpiden && this.m_EstadoEstaticoDinamico.pSector != this.m_pBicho.GetSector()))
         {
             if (this.m_EstadoEstaticoDinamico.pSector != this.m_pBicho.GetSector())
             {
@@ -228,10 +228,10 @@ public partial class CMotorPeaton : CMotor
                 }
                 else
                 {
-                    float num = GlobalMembers.Dist2VectorXY(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino);
+                    float dist2Destino = GlobalMembers.Dist2VectorXY(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino);
                     // The sub-destination advances only when within 2 units (squared 4) of it
                     // after crossing sectors.
-                    if (this.m_SubDestinosEsquivarPeatones.Cuenta() > 1U && (double)num < 4.0)
+                    if (this.m_SubDestinosEsquivarPeatones.Cuenta() > 1U && (double)dist2Destino < 4.0)
                         this.SiguienteSubDestinoEsquivarPeatones(this.m_EstadoEstaticoDinamico.pSector, this.m_EstadoEstaticoDinamico.Posicion);
                     this.m_bInercias = false;
                     this.m_AngDeseado.SetAtan2(this.m_Destino.y - this.m_pBicho.m_DescPos.Posicion.y, this.m_Destino.x - this.m_pBicho.m_DescPos.Posicion.x);
@@ -246,11 +246,11 @@ public partial class CMotorPeaton : CMotor
             }
             else
             {
-                float num1 = GlobalMembers.Dist2VectorXY(this.m_Destino, this.m_EstadoEstaticoDinamico.Posicion);
-                bool flag1 = (double)math.abs(GlobalMembers.Dist2VectorXY(this.m_Destino, this.m_pBicho.m_DescPos.Posicion) - num1) > 0.100000001490116 ? DefsMotores.DestinoRebasado(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino, this.m_pBicho.m_DescPos.Posicion) : false;
+                float dist2Siguiente = GlobalMembers.Dist2VectorXY(this.m_Destino, this.m_EstadoEstaticoDinamico.Posicion);
+                bool destinoRebasado = (double)math.abs(GlobalMembers.Dist2VectorXY(this.m_Destino, this.m_pBicho.m_DescPos.Posicion) - dist2Siguiente) > 0.100000001490116 ? DefsMotores.DestinoRebasado(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino, this.m_pBicho.m_DescPos.Posicion) : false;
                 if (this.m_SubDestinosEsquivarPeatones.Cuenta() > 1U)
                 {
-                    if ((double)num1 < 4.0 | flag1)
+                    if ((double)dist2Siguiente < 4.0 | destinoRebasado)
                     {
                         this.SiguienteSubDestinoEsquivarPeatones(this.m_EstadoEstaticoDinamico.pSector, this.m_EstadoEstaticoDinamico.Posicion);
                         this.m_bInercias = true;
@@ -266,12 +266,12 @@ public partial class CMotorPeaton : CMotor
                 }
                 else
                 {
-                    float lnum = 0.0f;
+                    float lambda = 0.0f;
                     // On the last sub-destination, the search ends only when a wall is about to be
                     // passed. The projected position must still be legal, or the order fails.
-                    if (this.EstamosMuyCercaDeRebasarParedPorLambda(ref lnum))
+                    if (this.EstamosMuyCercaDeRebasarParedPorLambda(ref lambda))
                     {
-                        this.RebasaPared(lnum);
+                        this.RebasaPared(lambda);
                         if (this.PosicionEnMapaEsLegal(this.m_EstadoEstaticoDinamico))
                         {
                             this.m_EstadoEstaticoDinamico.VecVel = this.m_VecVelocidad;
@@ -324,7 +324,7 @@ public partial class CMotorPeaton : CMotor
             this.m_EstadoEstaticoDinamico.VecVel.y = this.m_VecVelocidad.y + this.m_PasoPrecalculado.y * -0.16f;
             // pSector is cleared before the lookup so that a failed FindSectorCercano leaves it
             // null, which the branches below treat as 'stay where you are'.
-            this.m_EstadoEstaticoDinamico.pSector = (TSector)null;
+            this.m_EstadoEstaticoDinamico.pSector = null;
             this.m_EstadoEstaticoDinamico.pSector = this.m_pBicho.GetSector().GetMapa().FindSectorCercano(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector());
             if (this.m_EstadoEstaticoDinamico.pSector != null)
                 this.m_EstadoEstaticoDinamico.Posicion.z = this.m_EstadoEstaticoDinamico.pSector.GetAltura(this.m_EstadoEstaticoDinamico.Posicion);
@@ -393,7 +393,7 @@ public partial class CMotorPeaton : CMotor
         this.m_AngDeseado.SetAtan2(this.m_EstadoEstaticoDinamico.VecVel.y, this.m_EstadoEstaticoDinamico.VecVel.x);
         this.CalculaGiro();
         this.ConfirmaEstaticoDinamicoAngular();
-        this.m_EstadoEstaticoDinamico.pSector = (TSector)null;
+        this.m_EstadoEstaticoDinamico.pSector = null;
         if (this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
         {
             // A step that would leave the current sector is cancelled. Braking never changes
@@ -413,9 +413,9 @@ public partial class CMotorPeaton : CMotor
         }
         if (this.PosicionEnMapaEsLegal(this.m_EstadoEstaticoDinamico) && !this.OtrosBichosImpidenMoverme(this.m_EstadoEstaticoDinamico))
         {
-            float num1 = GlobalMembers.Dist2VectorXY(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino);
+            float dist2Destino = GlobalMembers.Dist2VectorXY(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino);
             if (!this.m_bGotoVelAcercandose)
-                this.m_bGotoVelAcercandose = (double)num1 < (double)GlobalMembers.Dist2VectorXY(this.m_pBicho.m_DescPos.Posicion, this.m_Destino);
+                this.m_bGotoVelAcercandose = (double)dist2Destino < (double)GlobalMembers.Dist2VectorXY(this.m_pBicho.m_DescPos.Posicion, this.m_Destino);
             this.m_pBicho.GetAngulo().SinCos(out float pSin, out float pCos);
             // A negative dot product of the facing direction and the vector to the destination
             // means the destination is now behind the pedestrian.
@@ -424,8 +424,8 @@ public partial class CMotorPeaton : CMotor
             // single axis ends braking on the first tick.
             bool mismoSentidoX = this.m_VecVelocidad.x > 0f && this.m_EstadoEstaticoDinamico.VecVel.x > 0f || this.m_VecVelocidad.x < 0f && this.m_EstadoEstaticoDinamico.VecVel.x < 0f;
             bool mismoSentidoY = this.m_VecVelocidad.y > 0f && this.m_EstadoEstaticoDinamico.VecVel.y > 0f || this.m_VecVelocidad.y < 0f && this.m_EstadoEstaticoDinamico.VecVel.y < 0f;
-            bool flag = this.m_uTimerFrenando == 0U || num1 < 4f || this.m_bGotoVelAcercandose && num1 > GlobalMembers.Dist2VectorXY(this.m_pBicho.m_DescPos.Posicion, this.m_Destino) || rebasado || !mismoSentidoX || !mismoSentidoY;
-            if (flag)
+            bool terminaFrenada = this.m_uTimerFrenando == 0U || dist2Destino < 4f || this.m_bGotoVelAcercandose && dist2Destino > GlobalMembers.Dist2VectorXY(this.m_pBicho.m_DescPos.Posicion, this.m_Destino) || rebasado || !mismoSentidoX || !mismoSentidoY;
+            if (terminaFrenada)
             {
                 if (rebasado)
                     this.m_EstadoEstaticoDinamico.Posicion = this.m_pBicho.m_DescPos.Posicion;
@@ -466,7 +466,7 @@ public partial class CMotorPeaton : CMotor
         this.m_AngDeseado.SetAtan2(this.m_EstadoEstaticoDinamico.VecVel.y, this.m_EstadoEstaticoDinamico.VecVel.x);
         this.CalculaGiro();
         this.ConfirmaEstaticoDinamicoAngular();
-        this.m_EstadoEstaticoDinamico.pSector = (TSector)null;
+        this.m_EstadoEstaticoDinamico.pSector = null;
         if (this.m_pBicho.GetSector().GetMapa().TraceLineMoveConEsquivablesCriteria(this.m_pBicho.m_DescPos.Posicion, this.m_EstadoEstaticoDinamico.Posicion, this.m_pBicho.GetSector(), 10f, 10f, new FN_SECTOR_CRITERIA(Criteria_SectorTransitable), ref this.m_EstadoEstaticoDinamico.pSector, ref this.m_EstadoEstaticoDinamico.Posicion))
         {
             if (this.m_EstadoEstaticoDinamico.pSector != this.m_pBicho.GetSector())
@@ -490,15 +490,15 @@ public partial class CMotorPeaton : CMotor
         }
         if (this.PosicionEnMapaEsLegal(this.m_EstadoEstaticoDinamico) && !this.OtrosBichosImpidenMoverme(this.m_EstadoEstaticoDinamico))
         {
-            float num2 = GlobalMembers.Dist2VectorXY(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino);
+            float dist2Destino = GlobalMembers.Dist2VectorXY(this.m_EstadoEstaticoDinamico.Posicion, this.m_Destino);
             if (!this.m_bGotoVelAcercandose)
-                this.m_bGotoVelAcercandose = (double)num2 < (double)GlobalMembers.Dist2VectorXY(this.m_pBicho.m_DescPos.Posicion, this.m_Destino);
+                this.m_bGotoVelAcercandose = (double)dist2Destino < (double)GlobalMembers.Dist2VectorXY(this.m_pBicho.m_DescPos.Posicion, this.m_Destino);
             this.m_pBicho.GetAngulo().SinCos(out float pSin, out float pCos);
             bool rebasado = pCos * (this.m_Destino.x - this.m_EstadoEstaticoDinamico.Posicion.x) + pSin * (this.m_Destino.y - this.m_EstadoEstaticoDinamico.Posicion.y) < 0f;
             bool mismoSentidoX = this.m_VecVelocidad.x > 0f && this.m_EstadoEstaticoDinamico.VecVel.x > 0f || this.m_VecVelocidad.x < 0f && this.m_EstadoEstaticoDinamico.VecVel.x < 0f;
             bool mismoSentidoY = this.m_VecVelocidad.y > 0f && this.m_EstadoEstaticoDinamico.VecVel.y > 0f || this.m_VecVelocidad.y < 0f && this.m_EstadoEstaticoDinamico.VecVel.y < 0f;
-            bool flag = this.m_uTimerFrenando == 0U || num2 < 4f || this.m_bGotoVelAcercandose && num2 > GlobalMembers.Dist2VectorXY(this.m_pBicho.m_DescPos.Posicion, this.m_Destino) || rebasado || !mismoSentidoX || !mismoSentidoY;
-            if (flag)
+            bool terminaFrenada = this.m_uTimerFrenando == 0U || dist2Destino < 4f || this.m_bGotoVelAcercandose && dist2Destino > GlobalMembers.Dist2VectorXY(this.m_pBicho.m_DescPos.Posicion, this.m_Destino) || rebasado || !mismoSentidoX || !mismoSentidoY;
+            if (terminaFrenada)
             {
                 this.SubRunSTIN_PUNTOALCANZADO();
                 this.DaOrdenPorCumplida();
