@@ -56,12 +56,12 @@ public partial class CMotorPeaton : CMotor
 		{
 			// Forward distance from the facade edge to the landing point on top. For example,
 			// facing along +x from x=100 the target x is 125.18.
-			float num = 25.18f;
+			float fAvance = 25.18f;
 			m_EstadoEstaticoDinamico.Posicion = m_DestinoParcialFachada;
 			ConfirmaEstaticoDinamicoLineal();
 			m_pBicho.GetAngulo().SinCos(out var pfSin, out var pfCos);
-			m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + pfCos * num;
-			m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + pfSin * num;
+			m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + pfCos * fAvance;
+			m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + pfSin * fAvance;
 			// The target is lifted 11 units above the current height before the sector search,
 			// which adds 15 more on top.
 			m_EstadoEstaticoDinamico.Posicion.z = m_pBicho.m_DescPos.Posicion.z + 9f + 2f;
@@ -116,12 +116,12 @@ public partial class CMotorPeaton : CMotor
 		{
 			// Longer forward step than the facade exit (39.68 against 25.18), so the character
 			// clears the fence top.
-			float num = 39.68f;
+			float fAvance = 39.68f;
 			m_EstadoEstaticoDinamico.Posicion = m_DestinoParcialFachada;
 			ConfirmaEstaticoDinamicoLineal();
 			m_pBicho.GetAngulo().SinCos(out var pfSin, out var pfCos);
-			m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + pfCos * num;
-			m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + pfSin * num;
+			m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + pfCos * fAvance;
+			m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + pfSin * fAvance;
 			m_EstadoEstaticoDinamico.Posicion.z = m_pBicho.m_DescPos.Posicion.z + 9f + 2f;
 			TVector3 Posicion2 = m_EstadoEstaticoDinamico.Posicion;
 			Posicion2.z += 15f;
@@ -160,18 +160,18 @@ public partial class CMotorPeaton : CMotor
 	{
 		// A null ladder, or one with no ladder info, is treated as climbing a bare wall (the final
 		// else branch).
-		TInfoEscala t = (TInfoEscala)m_pEscala?.GetInfoEspecial();
+		TInfoEscala tInfoEscala = (TInfoEscala)m_pEscala?.GetInfoEspecial();
 		// Activity type 3 is set before the branches, so it holds even when climbing a wall.
 		m_uTipoActividad = 3u;
 		QuitaSecuenciaLibre();
-		if (t != null)
+		if (tInfoEscala != null)
 		{
 			// Without automatic ascent the character stops on the ladder and the order is closed
 			// here; with it the order stays open while the climb goes on.
 			if (!m_bSubidaAutomatica)
 			{
 				m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
-				if (t.EsSabana())
+				if (tInfoEscala.EsSabana())
 				{
 					m_UsaAnim.SetModoQuieto(TModoQuieto.MQ_ESCALANDO_GANCHO);
 				}
@@ -189,7 +189,7 @@ public partial class CMotorPeaton : CMotor
 				// animation is used.
 				if (m_FlagsAnims.IsSet(256u))
 				{
-					if (t.EsSabana())
+					if (tInfoEscala.EsSabana())
 					{
 						m_UsaAnim.SetModoAvance(TModoAvance.MA_ESCALANDO_GANCHO_SUBIR);
 					}
@@ -221,9 +221,9 @@ public partial class CMotorPeaton : CMotor
 
 	private void AcabaDeIncorporarteAEscalarGancho(bool bEsParaInterrumpir = true)
 	{
-		TInfoGancho t = (TInfoGancho)m_pGancho?.GetInfoEspecial();
+		TInfoGancho tInfoGancho = (TInfoGancho)m_pGancho?.GetInfoEspecial();
 		// Without hook info nothing is changed, not even the free sequence.
-		if (t == null)
+		if (tInfoGancho == null)
 		{
 			return;
 		}
@@ -239,8 +239,8 @@ public partial class CMotorPeaton : CMotor
 			// stopped count so the hook totals stay balanced.
 			if (m_bSubidaAutomatica)
 			{
-				t.DecNumBichosSubiendo();
-				t.IncNumBichosParados();
+				tInfoGancho.DecNumBichosSubiendo();
+				tInfoGancho.IncNumBichosParados();
 			}
 		}
 		else if (!m_bSubidaAutomatica)
@@ -297,7 +297,7 @@ public partial class CMotorPeaton : CMotor
 
 	private void AcabaDeDesincorporarteDeEscalarGancho(bool bEsParaInterrumpir = true)
 	{
-		TInfoGancho obj = (TInfoGancho)m_pGancho?.GetInfoEspecial();
+		TInfoGancho tInfoGancho = (TInfoGancho)m_pGancho?.GetInfoEspecial();
 		SetEstadoSTIN_PUNTOALCANZADO();
 		FinalizaActividadEscaladaGancho();
 		m_uTipoActividad = 0u;
@@ -305,20 +305,20 @@ public partial class CMotorPeaton : CMotor
 		SetAnimModoHorizontalParado();
 		QuitaSecuenciaLibre();
 		// The descending count is lowered last and only when hook info exists.
-		obj?.DecNumBichosBajando();
+		tInfoGancho?.DecNumBichosBajando();
 	}
 
 	private void AcabaDeEncaramarteEscalarGancho(bool bEsParaInterrumpir = true)
 	{
-		TInfoGancho obj = (TInfoGancho)m_pGancho?.GetInfoEspecial();
+		TInfoGancho tInfoGancho = (TInfoGancho)m_pGancho?.GetInfoEspecial();
 		QuitaSecuenciaLibre();
 		FinalizaEncaramamientoEscalarGancho();
-		obj?.DecNumBichosSubiendo();
+		tInfoGancho?.DecNumBichosSubiendo();
 	}
 
 	private void AcabaDeDesencaramarteEscalarGancho(bool bEsParaInterrumpir = true)
 	{
-		TInfoGancho t = (TInfoGancho)m_pGancho?.GetInfoEspecial();
+		TInfoGancho tInfoGancho = (TInfoGancho)m_pGancho?.GetInfoEspecial();
 		m_pBicho.Anim_QuitaFijarVisualDinamico_Ref();
 		m_pBicho.Anim_QuitaFuerzaPosOrdenacion();
 		QuitaSecuenciaLibre();
@@ -328,10 +328,10 @@ public partial class CMotorPeaton : CMotor
 			m_UsaAnim.SetModoQuieto(TModoQuieto.MQ_ESCALANDO_GANCHO);
 			m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ESCALANDO_GANCHO);
 			// Counts change only when hook info exists; the stopped state is set either way.
-			if (t != null)
+			if (tInfoGancho != null)
 			{
-				t.DecNumBichosBajando();
-				t.IncNumBichosParados();
+				tInfoGancho.DecNumBichosBajando();
+				tInfoGancho.IncNumBichosParados();
 			}
 			SetEstadoSTIN_ESCALANDO_GANCHO_DETENIDO();
 		}
@@ -345,16 +345,16 @@ public partial class CMotorPeaton : CMotor
 
 	private void AcabaDeEncaramarteEscalarGanchoValla(bool bEsParaInterrumpir = true)
 	{
-		TInfoGancho obj = (TInfoGancho)m_pGancho?.GetInfoEspecial();
+		TInfoGancho tInfoGancho = (TInfoGancho)m_pGancho?.GetInfoEspecial();
 		// The hook info is used here without a null check.
-		m_EstadoEstaticoDinamico.Posicion = obj.GetPuntoAlto();
-		m_EstadoEstaticoDinamico.pSector = obj.GetSectorAlto();
+		m_EstadoEstaticoDinamico.Posicion = tInfoGancho.GetPuntoAlto();
+		m_EstadoEstaticoDinamico.pSector = tInfoGancho.GetSectorAlto();
 		if (m_EstadoEstaticoDinamico.pSector != null)
 		{
 			m_EstadoEstaticoDinamico.Posicion.z = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
 			ConfirmaEstaticoDinamicoLineal();
 		}
-		obj?.DecNumBichosSubiendo();
+		tInfoGancho?.DecNumBichosSubiendo();
 		QuitaSecuenciaLibre();
 		RecalculaEstadoFisico();
 		SetAnimModoHorizontalParado();
@@ -366,9 +366,9 @@ public partial class CMotorPeaton : CMotor
 
 	private void AcabaDeDesencaramarteEscalarGanchoValla(bool bEsParaInterrumpir = true)
 	{
-		TInfoGancho t = (TInfoGancho)m_pGancho?.GetInfoEspecial();
+		TInfoGancho tInfoGancho = (TInfoGancho)m_pGancho?.GetInfoEspecial();
 		m_EstadoEstaticoDinamico.Posicion = m_Destino;
-		m_EstadoEstaticoDinamico.pSector = t.GetSectorBajo();
+		m_EstadoEstaticoDinamico.pSector = tInfoGancho.GetSectorBajo();
 		m_EstadoEstaticoDinamico.Ang.CopyFrom(m_AngDeseado);
 		m_pBicho.SetPos(m_EstadoEstaticoDinamico.Posicion);
 		m_pBicho.SetSector(m_EstadoEstaticoDinamico.pSector);
@@ -383,8 +383,8 @@ public partial class CMotorPeaton : CMotor
 			m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
 			m_UsaAnim.SetModoQuieto(TModoQuieto.MQ_ESCALANDO_GANCHO);
 			m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ESCALANDO_GANCHO);
-			t.DecNumBichosBajando();
-			t.IncNumBichosParados();
+			tInfoGancho.DecNumBichosBajando();
+			tInfoGancho.IncNumBichosParados();
 			SetEstadoSTIN_ESCALANDO_GANCHO_DETENIDO();
 		}
 		else
@@ -404,20 +404,20 @@ public partial class CMotorPeaton : CMotor
 		{
 			// The info is dereferenced below without a null check, so a ladder is expected to
 			// carry ladder info here.
-			TInfoEscala t = (TInfoEscala)m_pEscala?.GetInfoEspecial();
+			TInfoEscala tInfoEscala = (TInfoEscala)m_pEscala?.GetInfoEspecial();
 			m_EstadoEstaticoDinamico.Posicion = m_pBicho.m_DescPos.Posicion;
 			// The start height below the top point depends on whether the ladder is set over a
 			// fence: 37.82 units down if so, 54.1 otherwise.
-			if (t != null && t.EstaDesplegadaSobreValla())
+			if (tInfoEscala != null && tInfoEscala.EstaDesplegadaSobreValla())
 			{
-				m_EstadoEstaticoDinamico.Posicion.z = t.GetPuntoAlto().z - 37.82f;
+				m_EstadoEstaticoDinamico.Posicion.z = tInfoEscala.GetPuntoAlto().z - 37.82f;
 			}
 			else
 			{
-				m_EstadoEstaticoDinamico.Posicion.z = t.GetPuntoAlto().z - 54.1f;
+				m_EstadoEstaticoDinamico.Posicion.z = tInfoEscala.GetPuntoAlto().z - 54.1f;
 			}
 			// The lower sector is asked for with true, as in the fence-to-ladder descent below.
-			m_EstadoEstaticoDinamico.pSector = t.GetSectorBajo(true);
+			m_EstadoEstaticoDinamico.pSector = tInfoEscala.GetSectorBajo(true);
 			m_EstadoEstaticoDinamico.Ang.CopyFrom(m_pBicho.GetAngulo());
 			m_pBicho.SetPos(m_EstadoEstaticoDinamico.Posicion);
 			m_pBicho.SetSector(m_EstadoEstaticoDinamico.pSector);
@@ -425,7 +425,7 @@ public partial class CMotorPeaton : CMotor
 			m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ESCALANDO);
 			if (m_FlagsAnims.IsSet(256u))
 			{
-				if (t != null && t.EsSabana())
+				if (tInfoEscala != null && tInfoEscala.EsSabana())
 				{
 					m_UsaAnim.SetModoAvance(TModoAvance.MA_ESCALANDO_GANCHO_BAJAR);
 				}
@@ -453,15 +453,15 @@ public partial class CMotorPeaton : CMotor
 
 	private void AcabaDeEncaramarteEscalarValla()
 	{
-		TInfoEscala t = (TInfoEscala)m_pEscala?.GetInfoEspecial();
-		m_EstadoEstaticoDinamico.Posicion = t.GetPuntoAlto();
-		m_EstadoEstaticoDinamico.pSector = t.GetSectorAlto();
+		TInfoEscala tInfoEscala = (TInfoEscala)m_pEscala?.GetInfoEspecial();
+		m_EstadoEstaticoDinamico.Posicion = tInfoEscala.GetPuntoAlto();
+		m_EstadoEstaticoDinamico.pSector = tInfoEscala.GetSectorAlto();
 		if (m_EstadoEstaticoDinamico.pSector != null)
 		{
 			m_EstadoEstaticoDinamico.Posicion.z = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
 			ConfirmaEstaticoDinamicoLineal();
 		}
-		t?.DecNumBichosSubiendo();
+		tInfoEscala?.DecNumBichosSubiendo();
 		QuitaSecuenciaLibre();
 		RecalculaEstadoFisico();
 		SetAnimModoHorizontalParado();
@@ -474,15 +474,15 @@ public partial class CMotorPeaton : CMotor
 
 	private void AcabaDeDesencaramarteEscalarValla()
 	{
-		TInfoEscala t = (TInfoEscala)m_pEscala?.GetInfoEspecial();
+		TInfoEscala tInfoEscala = (TInfoEscala)m_pEscala?.GetInfoEspecial();
 		m_EstadoEstaticoDinamico.Posicion = m_Destino;
-		m_EstadoEstaticoDinamico.pSector = t.GetSectorBajo(true);
+		m_EstadoEstaticoDinamico.pSector = tInfoEscala.GetSectorBajo(true);
 		m_EstadoEstaticoDinamico.Ang.CopyFrom(m_AngDeseado);
 		// Start height is the destination height plus the ladder height minus 67.82; automatic
 		// ladders start another 35.99 lower. For example, a ladder of height 100 from z=0 starts
 		// at 32.18, or at -3.81 if automatic.
-		m_EstadoEstaticoDinamico.Posicion.z += t.GetAltura() + -67.82f;
-		if (t.EsAutomatica())
+		m_EstadoEstaticoDinamico.Posicion.z += tInfoEscala.GetAltura() + -67.82f;
+		if (tInfoEscala.EsAutomatica())
 		{
 			m_EstadoEstaticoDinamico.Posicion.z -= 35.99f;
 		}
@@ -493,7 +493,7 @@ public partial class CMotorPeaton : CMotor
 		QuitaSecuenciaLibre();
 		if (m_FlagsAnims.IsSet(256u))
 		{
-			if (t.EsSabana())
+			if (tInfoEscala.EsSabana())
 			{
 				m_UsaAnim.SetModoAvance(TModoAvance.MA_ESCALANDO_GANCHO_BAJAR);
 			}
@@ -509,9 +509,9 @@ public partial class CMotorPeaton : CMotor
 		m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ESCALANDO);
 		// Sheet and submarine ladders end at their own fixed height instead of the floor of the
 		// lower sector.
-		if (t != null && (t.EsSabana() || t.EsDeSubmarino()))
+		if (tInfoEscala != null && (tInfoEscala.EsSabana() || tInfoEscala.EsDeSubmarino()))
 		{
-			m_Destino.z = t.fAlturaSabana;
+			m_Destino.z = tInfoEscala.fAlturaSabana;
 		}
 		else
 		{
@@ -536,15 +536,15 @@ public partial class CMotorPeaton : CMotor
 		FinalizaActividadEscalada();
 		if (m_pEscala != null)
 		{
-			TInfoEscala t = (TInfoEscala)m_pEscala.GetInfoEspecial();
+			TInfoEscala tInfoEscala = (TInfoEscala)m_pEscala.GetInfoEspecial();
 			// The count lowered depends on the direction of the climb.
 			if (m_bSubiendo)
 			{
-				t.DecNumBichosSubiendo();
+				tInfoEscala.DecNumBichosSubiendo();
 			}
 			else
 			{
-				t.DecNumBichosBajando();
+				tInfoEscala.DecNumBichosBajando();
 			}
 		}
 	}
