@@ -15,10 +15,9 @@ public partial class CMotorPeaton : CMotor
 		// Captured before the switch because almost every case changes m_uEstado; the
 		// free-sequence check at the end must test the state that was interrupted, not the new
 		// one.
-		uint num = this.m_uEstado;
+		uint uEstadoInicial = this.m_uEstado;
 		CMotorPeaton.TipoActividad tipoActividad = (CMotorPeaton.TipoActividad)this.m_uTipoActividad;
-		CMotorPeaton.TipoActividad tipoActividad2 = tipoActividad;
-		switch (tipoActividad2)
+		switch (tipoActividad)
 		{
 		case CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL:
 			this.SetVel(0f);
@@ -398,10 +397,10 @@ public partial class CMotorPeaton : CMotor
 		}
 		if (result)
 		{
-			// num holds the state captured on entry, so the free sequence is dropped when the
+			// uEstadoInicial holds the state captured on entry, so the free sequence is dropped when the
 			// state being left used one, even though the cases above have already switched to a
 			// new state.
-			if (CMotorPeaton.RegistroEstados[(int)num].SecuenciaLibre())
+			if (CMotorPeaton.RegistroEstados[(int)uEstadoInicial].SecuenciaLibre())
 			{
 				this.QuitaSecuenciaLibre();
 			}
@@ -589,33 +588,33 @@ public partial class CMotorPeaton : CMotor
 	/// </summary>
 	protected virtual bool VolumenEnSectoresValidos()
 	{
-		bool flag = true;
+		bool bValido = true;
 		CMotorPeaton.TipoActividad tipoActividad = (CMotorPeaton.TipoActividad)this.m_uTipoActividad;
 		switch (tipoActividad)
 		{
 		case CMotorPeaton.TipoActividad.ACTIVIDAD_HORIZONTAL:
-			flag = this.m_pFCriterioSectorValido.Invoke(this.m_EstadoEstaticoDinamico.pSector);
+			bValido = this.m_pFCriterioSectorValido.Invoke(this.m_EstadoEstaticoDinamico.pSector);
 			break;
 		case CMotorPeaton.TipoActividad.ACTIVIDAD_ININTERRUMPIBLE:
 			// While falling only, the sector merely needs to be walkable, not to pass the motor's
 			// own criterion.
 			if (this.m_ModoIninterrumpibleMotor == CMotorPeaton.ModoIninterrumpibleMotor.MODO_ININTERRUMPIBLE_MOTOR_CAYENDO)
 			{
-				flag = this.m_EstadoEstaticoDinamico.pSector.EsTransitable();
+				bValido = this.m_EstadoEstaticoDinamico.pSector.EsTransitable();
 			}
 			break;
 		case CMotorPeaton.TipoActividad.ACTIVIDAD_ARRASTRANDO_CABLE_GARFIO:
-			flag = this.m_pFCriterioSectorValido.Invoke(this.m_EstadoEstaticoDinamico.pSector);
+			bValido = this.m_pFCriterioSectorValido.Invoke(this.m_EstadoEstaticoDinamico.pSector);
 			break;
 		case CMotorPeaton.TipoActividad.ACTIVIDAD_3DFREE:
-			flag = this.m_pFCriterioSectorValido.Invoke(this.m_EstadoEstaticoDinamico.pSector);
+			bValido = this.m_pFCriterioSectorValido.Invoke(this.m_EstadoEstaticoDinamico.pSector);
 			break;
 		}
-		if (flag)
+		if (bValido)
 		{
-			flag = this.VolumenEnSectoresValidosSegunCanijez(this.m_EstadoEstaticoDinamico.pSector);
+			bValido = this.VolumenEnSectoresValidosSegunCanijez(this.m_EstadoEstaticoDinamico.pSector);
 		}
-		return flag;
+		return bValido;
 	}
 
 	/// <summary>
@@ -624,11 +623,11 @@ public partial class CMotorPeaton : CMotor
 	/// </summary>
 	private bool AcumulaImpulsosForzosos()
 	{
-		bool flag = false;
+		bool bImpactoMortal = false;
 		this.m_uNumImpulsos = 0u;
 		GlobalMembers.SetVector(ref this.m_Impulso, 0f, 0f);
-		this.GestionaAtropellos(ref flag);
-		this.GestionaExplosiones(ref flag);
+		this.GestionaAtropellos(ref bImpactoMortal);
+		this.GestionaExplosiones(ref bImpactoMortal);
 		if (this.m_uNumImpulsos > 0u)
 		{
 			GlobalMembers.ScaleVector(ref this.m_Impulso, this.m_Impulso, 1f / (float)this.m_uNumImpulsos);
@@ -636,11 +635,11 @@ public partial class CMotorPeaton : CMotor
 		// The character is launched into the air only when a hit is flagged, it isn't already
 		// dying, and it isn't invulnerable. Side 0 is protected while the game is invulnerable.
 		// When a flying window is set, the window variant of the launch is used.
-		if (this.m_pVentanaVolando == null && !this.m_bPalmando && flag && (this.m_pBicho.GetTipoBandoInicial() != 0u || !Globals.g_pJuego.IsInvulnerable()) && !this.EsInmortalIniciativaPropia())
+		if (this.m_pVentanaVolando == null && !this.m_bPalmando && bImpactoMortal && (this.m_pBicho.GetTipoBandoInicial() != 0u || !Globals.g_pJuego.IsInvulnerable()) && !this.EsInmortalIniciativaPropia())
 		{
 			this.SetEstadoSTIN_VOLANDO_POR_LOS_AIRES();
 		}
-		else if (this.m_pVentanaVolando != null && !this.m_bPalmando && flag && (this.m_pBicho.GetTipoBandoInicial() != 0u || !Globals.g_pJuego.IsInvulnerable()) && !this.EsInmortalIniciativaPropia())
+		else if (this.m_pVentanaVolando != null && !this.m_bPalmando && bImpactoMortal && (this.m_pBicho.GetTipoBandoInicial() != 0u || !Globals.g_pJuego.IsInvulnerable()) && !this.EsInmortalIniciativaPropia())
 		{
 			this.SetEstadoSTIN_VOLANDO_POR_LOS_AIRES_POR_VENTANA_F1();
 		}
