@@ -153,7 +153,7 @@ public partial class CMotorPeaton : CMotor {
         TVector2 b2 = default(TVector2);
         TVector3 f2Mundo = default(TVector3);
         TVector3 h2Mundo = default(TVector3);
-        TVector2 dummy = default(TVector2);
+        TVector2 puntoProyectado = default(TVector2);
         TVector3 f1Mundo = default(TVector3);
         TVector3 resultadoMundo = default(TVector3);
         float segmentalfa = 0f;
@@ -168,8 +168,8 @@ public partial class CMotorPeaton : CMotor {
             // with the projection fraction so the projected point gets the base height at that
             // spot along the segment.
             pFachada.GetBaseFachada(ref f2Mundo, ref h2Mundo);
-            UtilGeometry.GEOM_CalcProyeccionPuntoSobreSegmento(new TVector2(m_pBicho.m_DescPos.Posicion.x, m_pBicho.m_DescPos.Posicion.y), b1, b2, ref dummy, 0f, ref segmentalfa);
-            f1Mundo = new TVector3(dummy.x, dummy.y, f2Mundo.z + segmentalfa * (h2Mundo.z - f2Mundo.z));
+            UtilGeometry.GEOM_CalcProyeccionPuntoSobreSegmento(new TVector2(m_pBicho.m_DescPos.Posicion.x, m_pBicho.m_DescPos.Posicion.y), b1, b2, ref puntoProyectado, 0f, ref segmentalfa);
+            f1Mundo = new TVector3(puntoProyectado.x, puntoProyectado.y, f2Mundo.z + segmentalfa * (h2Mundo.z - f2Mundo.z));
             pFachada.CorrigePosBase(f1Mundo, ref resultadoMundo, true);
             // The point is lifted 15 units before the 3D sector search so that a point lying on
             // the floor still falls inside a sector. The height is then snapped back to that
@@ -208,7 +208,7 @@ public partial class CMotorPeaton : CMotor {
         TVector2 b2 = default(TVector2);
         TVector3 f2Mundo = default(TVector3);
         TVector3 h2Mundo = default(TVector3);
-        TVector2 dummy = default(TVector2);
+        TVector2 puntoProyectado = default(TVector2);
         TVector3 resultadoMundo = default(TVector3);
         float segmentalfa = 0f;
         if (m_bPalmando) {
@@ -219,8 +219,8 @@ public partial class CMotorPeaton : CMotor {
             m_pFachadaDestino = pFachada;
             pFachada.GetBaseFachada(ref b1, ref b2);
             pFachada.GetBaseFachada(ref f2Mundo, ref h2Mundo);
-            UtilGeometry.GEOM_CalcProyeccionPuntoSobreSegmento(new TVector2(m_pBicho.m_DescPos.Posicion.x, m_pBicho.m_DescPos.Posicion.y), b1, b2, ref dummy, 0f, ref segmentalfa);
-            TVector3 f1Mundo = new TVector3(dummy.x, dummy.y, f2Mundo.z + segmentalfa * (h2Mundo.z - f2Mundo.z));
+            UtilGeometry.GEOM_CalcProyeccionPuntoSobreSegmento(new TVector2(m_pBicho.m_DescPos.Posicion.x, m_pBicho.m_DescPos.Posicion.y), b1, b2, ref puntoProyectado, 0f, ref segmentalfa);
+            TVector3 f1Mundo = new TVector3(puntoProyectado.x, puntoProyectado.y, f2Mundo.z + segmentalfa * (h2Mundo.z - f2Mundo.z));
             pFachada.CorrigePosBase(f1Mundo, ref resultadoMundo, true);
             resultadoMundo.z += 15f;
             TSector pResult = m_pBicho.GetSector().GetMapa().FindSector3D(resultadoMundo);
@@ -392,9 +392,9 @@ public partial class CMotorPeaton : CMotor {
                 }
                 else {
                     AnularOrdenPreviaFachada_Despegar();
-                    TVector3 vec2 = m_pBicho.m_DescPos.Posicion;
-                    vec2.z += 15f;
-                    TSector pResult = pMapa.FindSector3D(vec2);
+                    TVector3 posElevada = m_pBicho.m_DescPos.Posicion;
+                    posElevada.z += 15f;
+                    TSector pResult = pMapa.FindSector3D(posElevada);
                     // A plain drop needs a walkable sector 15 units above that is not deep water,
                     // not wire fence and not crouch-only.
                     if (pResult != null && pResult.EsTransitable() && !pResult.EsTerrenoAguaProfunda() && !pResult.EsAlambrada() && !pResult.EsSoloAgachado()) {
