@@ -74,10 +74,10 @@ public partial class CMotorPeaton : CMotor
                         // Aún podemos realizar el movimiento
                         bool bRebasado;
 
-                        float d = GlobalMembers.Dist2VectorXY(m_EstadoEstaticoDinamico.Posicion, m_PosCableGarfio.Posicion);
+                        float dist2Garfio = GlobalMembers.Dist2VectorXY(m_EstadoEstaticoDinamico.Posicion, m_PosCableGarfio.Posicion);
                         bRebasado = DefsMotores.DestinoRebasado(m_EstadoEstaticoDinamico.Posicion, m_PosCableGarfio.Posicion, m_pBicho.m_DescPos.Posicion);
 
-                        if ((d < 4.0f) || bRebasado)
+                        if ((dist2Garfio < 4.0f) || bRebasado)
                         {
                             if (bRebasado)
                             {
@@ -198,12 +198,12 @@ public partial class CMotorPeaton : CMotor
         NPOrigen = m_pBicho.m_DescPos.Posicion;
         NPFinal = m_pBicho.m_DescPos.Posicion;
 
-        TAngulo p = new TAngulo();
+        TAngulo angOpuesto = new TAngulo();
 
-        p.SetSuma(m_pBicho.GetAngulo(), TAngulo.c_180_Ang);
+        angOpuesto.SetSuma(m_pBicho.GetAngulo(), TAngulo.c_180_Ang);
         float sp, cp;
 
-        p.SinCos(out sp, out cp);
+        angOpuesto.SinCos(out sp, out cp);
         NPFinal.x += cp * MAX_VEL_Z_AL_SUMERGIRSE;
         NPFinal.y += sp * MAX_VEL_Z_AL_SUMERGIRSE;
 
