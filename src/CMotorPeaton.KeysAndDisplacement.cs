@@ -673,9 +673,9 @@ public partial class CMotorPeaton : CMotor
         }
         else
         {
-            float z = m_pBicho.GetSector().GetAltura(m_EstadoEstaticoDinamico.Posicion);
-            if (z > m_EstadoEstaticoDinamico.Posicion.z)
-                m_EstadoEstaticoDinamico.Posicion.z = z;
+            float zSuelo = m_pBicho.GetSector().GetAltura(m_EstadoEstaticoDinamico.Posicion);
+            if (zSuelo > m_EstadoEstaticoDinamico.Posicion.z)
+                m_EstadoEstaticoDinamico.Posicion.z = zSuelo;
         }
 
         GlobalMembers.SetVector(ref m_EstadoEstaticoDinamico.VecVel, vecVel.x, vecVel.y);
@@ -709,8 +709,8 @@ public partial class CMotorPeaton : CMotor
             {
                 float zSuperficie = escenario.GetZSuperficie(modoNadarValido, m_Destino);
                 float zSuelo = pSector.GetAlturaUnsafe(m_Destino.x, m_Destino.y);
-                float z = (zSuperficie - zSuelo) / 2f;
-                m_Destino.z = zSuelo + z;
+                float alturaSobreSuelo = (zSuperficie - zSuelo) / 2f;
+                m_Destino.z = zSuelo + alturaSobreSuelo;
             }
             else
             {
@@ -729,8 +729,8 @@ public partial class CMotorPeaton : CMotor
                 float zSuelo = pSector2.GetAlturaUnsafe(m_Destino.x, m_Destino.y);
                 // A nonzero offset divides the water depth by it. For example, a depth of 20 with
                 // an offset of 4 puts the target 5 above the ground.
-                float z = (zSuperficie - zSuelo) / floorSwimmingOffset;
-                m_Destino.z = zSuelo + z;
+                float alturaSobreSuelo = (zSuperficie - zSuelo) / floorSwimmingOffset;
+                m_Destino.z = zSuelo + alturaSobreSuelo;
             }
         }
         CalculaDesplazamiento3D();
