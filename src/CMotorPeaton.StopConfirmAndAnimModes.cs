@@ -428,10 +428,10 @@ public partial class CMotorPeaton : CMotor
 
 	private void UpdatePosSombra()
 	{
-		TVector3 v = default(TVector3);
-		v.x = this.m_pBicho.m_DescPos.Posicion.x;
-		v.y = this.m_pBicho.m_DescPos.Posicion.y;
-		v.z = this.m_pBicho.GetSector().GetAltura(v);
+		TVector3 posSombra = default(TVector3);
+		posSombra.x = this.m_pBicho.m_DescPos.Posicion.x;
+		posSombra.y = this.m_pBicho.m_DescPos.Posicion.y;
+		posSombra.z = this.m_pBicho.GetSector().GetAltura(posSombra);
 	}
 
 	/// <summary>
@@ -516,7 +516,7 @@ public partial class CMotorPeaton : CMotor
 	/// </summary>
 	private void ConfirmaSTIN_ENCARANDO_GOTOBUSCADOR()
 	{
-		TAngulo b;
+		TAngulo angulo;
 		if (this.m_EstadoEstaticoDinamico.pSector != this.m_pBicho.GetSector())
 		{
 			// After a wall has been passed, a position that did not end in the sector beyond that
@@ -534,9 +534,9 @@ public partial class CMotorPeaton : CMotor
 			this.SiguienteSubDestinoEsquivarPeatones(this.m_EstadoEstaticoDinamico.pSector, this.m_EstadoEstaticoDinamico.Posicion);
 			this.m_bInercias = false;
 			this.m_AngDeseado.SetAtan2(this.m_Destino.y - this.m_pBicho.m_DescPos.Posicion.y, this.m_Destino.x - this.m_pBicho.m_DescPos.Posicion.x);
-			b = this.m_pBicho.GetAngulo();
-			b = b.GetDistancia(this.m_AngDeseado);
-			if (b.EsMenorQue(TAngulo.MakeAnguloGrados(15f)))
+			angulo = this.m_pBicho.GetAngulo();
+			angulo = angulo.GetDistancia(this.m_AngDeseado);
+			if (angulo.EsMenorQue(TAngulo.MakeAnguloGrados(15f)))
 			{
 				this.SetEstadoSTIN_GOTOBUSCADOR();
 				this.SetAnimModoHorizontal();
@@ -556,9 +556,9 @@ public partial class CMotorPeaton : CMotor
 					this.m_bInercias = true;
 				}
 				this.m_AngDeseado.SetAtan2(this.m_Destino.y - this.m_pBicho.m_DescPos.Posicion.y, this.m_Destino.x - this.m_pBicho.m_DescPos.Posicion.x);
-				b = this.m_pBicho.GetAngulo();
-				b = b.GetDistancia(this.m_AngDeseado);
-				if (b.EsMenorQue(TAngulo.MakeAnguloGrados(15f)))
+				angulo = this.m_pBicho.GetAngulo();
+				angulo = angulo.GetDistancia(this.m_AngDeseado);
+				if (angulo.EsMenorQue(TAngulo.MakeAnguloGrados(15f)))
 				{
 					this.SetEstadoSTIN_GOTOBUSCADOR();
 					this.SetAnimModoHorizontal();
@@ -568,9 +568,9 @@ public partial class CMotorPeaton : CMotor
 			else
 			{
 				this.m_AngDeseado.SetAtan2(this.m_Destino.y - this.m_pBicho.m_DescPos.Posicion.y, this.m_Destino.x - this.m_pBicho.m_DescPos.Posicion.x);
-				b = this.m_pBicho.GetAngulo();
-				b = b.GetDistancia(this.m_AngDeseado);
-				if (b.EsMenorQue(TAngulo.MakeAnguloGrados(15f)))
+				angulo = this.m_pBicho.GetAngulo();
+				angulo = angulo.GetDistancia(this.m_AngDeseado);
+				if (angulo.EsMenorQue(TAngulo.MakeAnguloGrados(15f)))
 				{
 					this.SetEstadoSTIN_GOTOBUSCADOR();
 					this.SetAnimModoHorizontal();
