@@ -155,23 +155,23 @@ public partial class CMotorPeaton : CMotor
         {
             // The offset is zero in both axes, so the position checked below is the window
             // destination itself.
-            TVectorCyl v2;
-            v2 = new TVectorCyl();
-            v2.Dist = 0.00f;
-            v2.Altura = 0.00f;
-            m_EstadoEstaticoDinamico.Posicion.x += m_EstadoEstaticoDinamico.Ang.Cos() * v2.Dist;
-            m_EstadoEstaticoDinamico.Posicion.y += m_EstadoEstaticoDinamico.Ang.Sin() * v2.Dist;
-            m_EstadoEstaticoDinamico.Posicion.z += v2.Altura;
+            TVectorCyl vDesplazamiento;
+            vDesplazamiento = new TVectorCyl();
+            vDesplazamiento.Dist = 0.00f;
+            vDesplazamiento.Altura = 0.00f;
+            m_EstadoEstaticoDinamico.Posicion.x += m_EstadoEstaticoDinamico.Ang.Cos() * vDesplazamiento.Dist;
+            m_EstadoEstaticoDinamico.Posicion.y += m_EstadoEstaticoDinamico.Ang.Sin() * vDesplazamiento.Dist;
+            m_EstadoEstaticoDinamico.Posicion.z += vDesplazamiento.Altura;
             if (PosicionEnMapaEsLegal(m_EstadoEstaticoDinamico) && !OtrosBichosImpidenMoverme(m_EstadoEstaticoDinamico))
             {
                 m_bInercias = false;
                 GlobalMembers.SetVector(ref m_VecVelocidad, 0.00f, 0.00f);
                 GlobalMembers.SetVector(ref m_EstadoEstaticoDinamico.VecVel, 0.00f, 0.00f);
-                float z1;
-                z1 = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
+                float zSuelo;
+                zSuelo = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
                 // Same 3-unit rule: ending clearly above the floor turns the slip into a fall,
                 // otherwise the character is put on the floor and the order is complete.
-                if (m_EstadoEstaticoDinamico.Posicion.z > z1 + 3.00f)
+                if (m_EstadoEstaticoDinamico.Posicion.z > zSuelo + 3.00f)
                 {
                     m_fVelZ = - 1.00f;
                     PonSecuenciaLibre(581, 0);
@@ -183,7 +183,7 @@ public partial class CMotorPeaton : CMotor
                     m_uTipoActividad = 0;
                     QuitaSecuenciaLibre();
                     m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ANDANDO);
-                    m_EstadoEstaticoDinamico.Posicion.z = z1;
+                    m_EstadoEstaticoDinamico.Posicion.z = zSuelo;
                     SetEstadoSTIN_PUNTOALCANZADO();
                     SetAnimModoHorizontalParado();
                     DaOrdenPorCumplida();
@@ -270,15 +270,15 @@ public partial class CMotorPeaton : CMotor
             m_UsaAnim.SetModoQuieto(TModoQuieto.MQ_ESCALANDO);
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ESCALANDO);
         PonSecuenciaLibre(233, - 1);
-        TVectorCyl v;
-        v = new TVectorCyl();
+        TVectorCyl posRelSecuencia;
+        posRelSecuencia = new TVectorCyl();
         // The visual is fixed at the current position raised by the sequence's relative height, so
         // the climb animation plays from the right height; the fix is removed when climbing
         // starts.
-        m_pBicho.Anim_GetPosRelGenSecuencia(233, ref v);
+        m_pBicho.Anim_GetPosRelGenSecuencia(233, ref posRelSecuencia);
         TVector3 Posicion;
         Posicion = m_pBicho.m_DescPos.Posicion;
-        Posicion.z += v.Altura;
+        Posicion.z += posRelSecuencia.Altura;
         m_pBicho.Anim_FijarVisualDinamico_Ref(Posicion);
     }
 
@@ -338,8 +338,8 @@ public partial class CMotorPeaton : CMotor
         m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + m_pBicho.GetAngulo().Sin() * m_fVelSaltandoImpulsadoPrimerTick;
         m_EstadoEstaticoDinamico.pSector = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.m_DescPos.Posicion, m_EstadoEstaticoDinamico.Posicion, m_pBicho.GetSector());
         m_EstadoEstaticoDinamico.Posicion.z = m_pBicho.m_DescPos.Posicion.z + m_fVelZ;
-        float z1;
-        z1 = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
+        float zSuelo;
+        zSuelo = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
         // The descent is floored 5 units below the push destination height, so the falling arc
         // never sinks further than that before landing.
         if (m_EstadoEstaticoDinamico.Posicion.z < pInfo.GetPosDestinoImpulsado().z + - 5.00f)
@@ -357,10 +357,10 @@ public partial class CMotorPeaton : CMotor
             m_bInercias = false;
             GlobalMembers.SetVector(ref m_VecVelocidad, 0.00f, 0.00f);
             GlobalMembers.SetVector(ref m_EstadoEstaticoDinamico.VecVel, 0.00f, 0.00f);
-            z1 = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
+            zSuelo = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
             // Landing more than 3 units above the floor means there is still a drop, so the
             // character falls and submerges instead of standing.
-            if (m_EstadoEstaticoDinamico.Posicion.z > z1 + 3.00f)
+            if (m_EstadoEstaticoDinamico.Posicion.z > zSuelo + 3.00f)
             {
                 PonSecuenciaLibre(581, 0);
                 SetSumergirse(true);
@@ -371,7 +371,7 @@ public partial class CMotorPeaton : CMotor
                 m_uTipoActividad = 0;
                 PonSecuenciaLibre(582, 0);
                 m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ANDANDO);
-                m_EstadoEstaticoDinamico.Posicion.z = z1;
+                m_EstadoEstaticoDinamico.Posicion.z = zSuelo;
                 SetEstadoSTIN_PUNTOALCANZADO();
                 DaOrdenPorCumplida();
             }
@@ -416,13 +416,13 @@ public partial class CMotorPeaton : CMotor
         }
          else
         {
-            float z1;
-            z1 = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
+            float zSuelo;
+            zSuelo = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
             // The jump ends early when the floor rises above the character in a walkable sector,
             // and the character is put on that floor.
-            if (z1 > m_EstadoEstaticoDinamico.Posicion.z && m_EstadoEstaticoDinamico.pSector.EsTransitable())
+            if (zSuelo > m_EstadoEstaticoDinamico.Posicion.z && m_EstadoEstaticoDinamico.pSector.EsTransitable())
             {
-                m_EstadoEstaticoDinamico.Posicion.z = z1;
+                m_EstadoEstaticoDinamico.Posicion.z = zSuelo;
                 SetSumergirse(false);
                 SetEstadoSTIN_CAYENDO_AGUA();
             }
@@ -489,10 +489,10 @@ public partial class CMotorPeaton : CMotor
                     // the surface so the character draws as if under the water.
                     if (m_uTimerAnim <= m_uTickMarcaTiempo)
                     {
-                        TVector3 v;
-                        v = m_EstadoEstaticoDinamico.Posicion;
-                        v.z += - 50.00f;
-                        m_pBicho.Anim_FuerzaPosOrdenacion(v);
+                        TVector3 posOrdenacion;
+                        posOrdenacion = m_EstadoEstaticoDinamico.Posicion;
+                        posOrdenacion.z += - 50.00f;
+                        m_pBicho.Anim_FuerzaPosOrdenacion(posOrdenacion);
                     }
                     ConfirmaEstaticoDinamicoLineal();
                 }
@@ -601,10 +601,10 @@ public partial class CMotorPeaton : CMotor
                     m_EstadoEstaticoDinamico.Posicion.z = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
                     if (m_uTimerAnim <= m_uTickMarcaTiempo)
                     {
-                        TVector3 v;
-                        v = m_EstadoEstaticoDinamico.Posicion;
-                        v.z += - 50.00f;
-                        m_pBicho.Anim_FuerzaPosOrdenacion(v);
+                        TVector3 posOrdenacion;
+                        posOrdenacion = m_EstadoEstaticoDinamico.Posicion;
+                        posOrdenacion.z += - 50.00f;
+                        m_pBicho.Anim_FuerzaPosOrdenacion(posOrdenacion);
                     }
                     ConfirmaEstaticoDinamicoLineal();
                 }
