@@ -806,14 +806,14 @@ public partial class CMotorPeaton : CMotor  {
 				Ang.SetAtan2(m_pBicho.m_DescPos.Posicion.y - m_pBichoImpideMoverme.m_DescPos.Posicion.y, 
 							m_pBicho.m_DescPos.Posicion.x - m_pBichoImpideMoverme.m_DescPos.Posicion.x);
 
-				TAngulo vec;
-				vec = new TAngulo();
+				TAngulo angAlejamiento;
+				angAlejamiento = new TAngulo();
 				// Calculamos el vector
-				vec.SetFromVector(m_pBicho.m_DescPos.Posicion.x - m_pBichoImpideMoverme.m_DescPos.Posicion.x, 
+				angAlejamiento.SetFromVector(m_pBicho.m_DescPos.Posicion.x - m_pBichoImpideMoverme.m_DescPos.Posicion.x, 
 							m_pBicho.m_DescPos.Posicion.y - m_pBichoImpideMoverme.m_DescPos.Posicion.y);
 
 				if (SoltadorObjetos.CalcPosicionSoltarObjeto(m_pBichoImpideMoverme, m_pBicho, ref vecDestino, ref pSectorDestino,
-					TiposSuelta.SUELTA_EN_CAMINABLE, null, false, vec))
+					TiposSuelta.SUELTA_EN_CAMINABLE, null, false, angAlejamiento))
 				{
 					// The first confirm places the character in the new sector. The height is read
 					// there, and a second confirm sets it on the ground.
