@@ -373,11 +373,11 @@ public partial class CMotorPeaton : CMotor {
                     // character is snapped to its floor height.
                     pSec = pMapa.FindSector3DPorEncima(m_pBicho.m_DescPos.Posicion);
                     if (pSec != null) {
-                        TVector3 vec = m_pBicho.m_DescPos.Posicion;
-                        vec.z = pSec.GetAltura(m_pBicho.m_DescPos.Posicion);
-                        m_EstadoEstaticoDinamico.Posicion = vec;
+                        TVector3 posSuelo = m_pBicho.m_DescPos.Posicion;
+                        posSuelo.z = pSec.GetAltura(m_pBicho.m_DescPos.Posicion);
+                        m_EstadoEstaticoDinamico.Posicion = posSuelo;
                         m_EstadoEstaticoDinamico.pSector = pSec;
-                        m_pBicho.SetPos(vec);
+                        m_pBicho.SetPos(posSuelo);
                         m_pBicho.SetSector(pSec);
                     }
                     else {
