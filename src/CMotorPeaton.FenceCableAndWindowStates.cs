@@ -328,7 +328,7 @@ public partial class CMotorPeaton : CMotor
         if (!OtrosBichosImpidenMoverme(m_EstadoEstaticoDinamico))
         {
             TVector3 Extremo = m_bPasaCableReverse ? m_pCable.GetPosIni() : m_pCable.GetPosFin();
-            float fDist = (float)GlobalMembers.Dist2VectorXY(Extremo, m_EstadoEstaticoDinamico.Posicion);
+            float fDist = GlobalMembers.Dist2VectorXY(Extremo, m_EstadoEstaticoDinamico.Posicion);
             // Arrival is accepted within 4 units of the far end, or when this step would move
             // further from it than the current position is, which catches overshooting.
             if ((fDist <= 4) || (fDist > GlobalMembers.Dist2VectorXY(Extremo, m_pBicho.m_DescPos.Posicion)))
@@ -361,7 +361,7 @@ public partial class CMotorPeaton : CMotor
         CalculaDesplazamientoPasandoCable();
         if (!OtrosBichosImpidenMoverme(m_EstadoEstaticoDinamico))
         {
-            float fDist = (float)GlobalMembers.Dist2VectorXY(m_Destino, m_EstadoEstaticoDinamico.Posicion);
+            float fDist = GlobalMembers.Dist2VectorXY(m_Destino, m_EstadoEstaticoDinamico.Posicion);
             // This uses the same arrival rule as the cable end: within 4 units, or when the step
             // moves away from the target.
             if ((fDist <= 4.0f) || (fDist > GlobalMembers.Dist2VectorXY(m_Destino, m_pBicho.m_DescPos.Posicion)))
