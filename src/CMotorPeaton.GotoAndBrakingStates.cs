@@ -122,8 +122,8 @@ public partial class CMotorPeaton : CMotor
                         this.m_bInercias = true;
                         this.m_AngDeseado.SetAtan2(this.m_Destino.y - this.m_pBicho.m_DescPos.Posicion.y, this.m_Destino.x - this.m_pBicho.m_DescPos.Posicion.x);
                         TAngulo angulo = this.m_pBicho.GetAngulo();
-                        TAngulo anguloGrados = angulo.GetDistancia(this.m_AngDeseado);
-                        if (anguloGrados.EsMayorQue(TAngulo.c_60_Ang))
+                        TAngulo distanciaAngular = angulo.GetDistancia(this.m_AngDeseado);
+                        if (distanciaAngular.EsMayorQue(TAngulo.c_60_Ang))
                             this.SetEstadoSTIN_ENCARANDO_GOTOVEL();
                     }
                     else
@@ -157,8 +157,8 @@ public partial class CMotorPeaton : CMotor
             {
                 this.m_bInercias = false;
                 TAngulo angulo = this.m_pBicho.GetAngulo();
-                TAngulo anguloGrados = angulo.GetDistancia(this.m_AngDeseado);
-                if (anguloGrados.EsMayorQue(TAngulo.c_60_Ang))
+                TAngulo distanciaAngular = angulo.GetDistancia(this.m_AngDeseado);
+                if (distanciaAngular.EsMayorQue(TAngulo.c_60_Ang))
                     this.SetEstadoSTIN_ENCARANDO_GOTOVEL();
             }
             else
@@ -236,8 +236,8 @@ public partial class CMotorPeaton : CMotor
                     this.m_bInercias = false;
                     this.m_AngDeseado.SetAtan2(this.m_Destino.y - this.m_pBicho.m_DescPos.Posicion.y, this.m_Destino.x - this.m_pBicho.m_DescPos.Posicion.x);
                     TAngulo angulo = this.m_pBicho.GetAngulo();
-                    TAngulo anguloGrados = angulo.GetDistancia(this.m_AngDeseado);
-                    if (anguloGrados.EsMayorQue(TAngulo.MakeAnguloGrados(15.0f)))
+                    TAngulo distanciaAngular = angulo.GetDistancia(this.m_AngDeseado);
+                    if (distanciaAngular.EsMayorQue(TAngulo.MakeAnguloGrados(15.0f)))
                     {
                         this.m_bPreGirandoGotoBuscador = false;
                         this.SetEstadoSTIN_ENCARANDO_GOTOBUSCADOR();
@@ -256,8 +256,8 @@ public partial class CMotorPeaton : CMotor
                         this.m_bInercias = true;
                         this.m_AngDeseado.SetAtan2(this.m_Destino.y - this.m_pBicho.m_DescPos.Posicion.y, this.m_Destino.x - this.m_pBicho.m_DescPos.Posicion.x);
                         TAngulo angulo = this.m_pBicho.GetAngulo();
-                        TAngulo anguloGrados = angulo.GetDistancia(this.m_AngDeseado);
-                        if (anguloGrados.EsMayorQue(TAngulo.c_60_Ang))
+                        TAngulo distanciaAngular = angulo.GetDistancia(this.m_AngDeseado);
+                        if (distanciaAngular.EsMayorQue(TAngulo.c_60_Ang))
                         {
                             this.m_bPreGirandoGotoBuscador = false;
                             this.SetEstadoSTIN_ENCARANDO_GOTOBUSCADOR();
@@ -290,8 +290,8 @@ public partial class CMotorPeaton : CMotor
         {
             this.m_bInercias = false;
             TAngulo angulo = this.m_pBicho.GetAngulo();
-            TAngulo anguloGrados = angulo.GetDistancia(this.m_AngDeseado);
-            if (anguloGrados.EsMayorQue(TAngulo.MakeAnguloGrados(15.0f)))
+            TAngulo distanciaAngular = angulo.GetDistancia(this.m_AngDeseado);
+            if (distanciaAngular.EsMayorQue(TAngulo.MakeAnguloGrados(15.0f)))
                 this.SetEstadoSTIN_ENCARANDO_GOTOBUSCADOR();
         }
         else
