@@ -561,8 +561,8 @@ public partial class CMotorPeaton : CMotor
 			uint uSizeVehi = _pRW.savType(0u);
 			for (uint ui = 0; ui < uSizeVehi; ++ui)
 			{
-				TVector3 v3 = _pRW.savType(TVector3.Zero);
-				m_SubDestinosEsquivarVehiculos.Inserta(v3);
+				TVector3 subDestino = _pRW.savType(TVector3.Zero);
+				m_SubDestinosEsquivarVehiculos.Inserta(subDestino);
 			}
 
             VaciaSubDestinosEsquivarPeatones();
@@ -571,8 +571,8 @@ public partial class CMotorPeaton : CMotor
 			uSizeVehi = _pRW.savType((uint)0);
             for (uint ui = 0; ui < uSizeVehi; ++ui)
 			{
-				TVector3 v3 = _pRW.savType(TVector3.Zero);
-				m_SubDestinosEsquivarPeatones.Inserta(v3);
+				TVector3 subDestino = _pRW.savType(TVector3.Zero);
+				m_SubDestinosEsquivarPeatones.Inserta(subDestino);
 			}
         }
 
