@@ -68,7 +68,7 @@ public partial class CMotorPeaton : CMotor
 			           this.m_fRunningRadius=fRadioSonido;
 			           if(this.m_fRunningRadius>0.0f) 
 			           {
-			              this.m_pRunningSound=PrimSonidos.PlaySonidoLogicoBuclado(uFLIRunningSound,this.m_pBicho.GetPos(),this.m_pBicho.GetSector(),(CBicho)this.m_pBicho);
+			              this.m_pRunningSound=PrimSonidos.PlaySonidoLogicoBuclado(uFLIRunningSound,this.m_pBicho.GetPos(),this.m_pBicho.GetSector(),this.m_pBicho);
 			           }
 			        }
 			        if(this.m_pRunningSound!=null)
@@ -121,12 +121,12 @@ public partial class CMotorPeaton : CMotor
 		   if(this.m_EstadoEstaticoDinamico.pSector.EsTerrenoOrilla())
 		   {
 			   PrimSonidos.Play_SonidoFisicoPos(STR2FLI('N','D','R','4'),this.m_EstadoEstaticoDinamico.Posicion,this.m_EstadoEstaticoDinamico.pSector.GetIndiceEscenario(),uFliCaida,null,0.75f);
-			   PrimSonidos.PlaySonidoLogico(STR2FLI('C','A','A','G'),this.m_EstadoEstaticoDinamico.Posicion,this.m_EstadoEstaticoDinamico.pSector,(CBicho)this.m_pBicho);
+			   PrimSonidos.PlaySonidoLogico(STR2FLI('C','A','A','G'),this.m_EstadoEstaticoDinamico.Posicion,this.m_EstadoEstaticoDinamico.pSector,this.m_pBicho);
 		   }
 		   else
 		   {
 			   PrimSonidos.Play_SonidoFisicoPos(STR2FLI('S','A','H','I'),this.m_EstadoEstaticoDinamico.Posicion,this.m_EstadoEstaticoDinamico.pSector.GetIndiceEscenario(),uFliCaida,null,0.75f);
-		       PrimSonidos.PlaySonidoLogico(STR2FLI('C','A','A','L'),this.m_EstadoEstaticoDinamico.Posicion,this.m_EstadoEstaticoDinamico.pSector,(CBicho)this.m_pBicho);
+		       PrimSonidos.PlaySonidoLogico(STR2FLI('C','A','A','L'),this.m_EstadoEstaticoDinamico.Posicion,this.m_EstadoEstaticoDinamico.pSector,this.m_pBicho);
 		   }
 		}
 		// The dead check comes first, so a dead or dying character is never hit again by the fall.
