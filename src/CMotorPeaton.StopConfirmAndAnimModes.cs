@@ -59,10 +59,9 @@ public partial class CMotorPeaton : CMotor
 			break;
 		case CMotorPeaton.TipoActividad.ACTIVIDAD_ESCALANDO:
 		{
-			EstadosMotorPeaton estadosMotorPeaton = (EstadosMotorPeaton)this.m_uEstado;
-			EstadosMotorPeaton estadosMotorPeaton2 = estadosMotorPeaton;
+			EstadosMotorPeaton estadoActual = (EstadosMotorPeaton)this.m_uEstado;
 			TInfoEscala tInfoEscala;
-			switch (estadosMotorPeaton2)
+			switch (estadoActual)
 			{
 			case EstadosMotorPeaton.STIN_ENCARAMANDOSE_ESCALAR_VALLA:
 				break;
@@ -139,10 +138,10 @@ public partial class CMotorPeaton : CMotor
 				// the half-finished mount or dismount is completed where the character already is.
 				if (this.m_pEscala != null && ((TInfoEscala)this.m_pEscala.GetInfoEspecial()).SubeAOtroEscenario())
 				{
-					TInfoEscala tInfoEscala2 = (TInfoEscala)this.m_pEscala.GetInfoEspecial();
-					this.m_EstadoEstaticoDinamico.Posicion = tInfoEscala2.GetPuntoSubida();
-					this.m_EstadoEstaticoDinamico.pSector = tInfoEscala2.GetSectorSubidaOtroEscenario();
-					this.m_EstadoEstaticoDinamico.Ang.CopyFrom(tInfoEscala2.GetAnguloSubida());
+					TInfoEscala infoEscalaSubida = (TInfoEscala)this.m_pEscala.GetInfoEspecial();
+					this.m_EstadoEstaticoDinamico.Posicion = infoEscalaSubida.GetPuntoSubida();
+					this.m_EstadoEstaticoDinamico.pSector = infoEscalaSubida.GetSectorSubidaOtroEscenario();
+					this.m_EstadoEstaticoDinamico.Ang.CopyFrom(infoEscalaSubida.GetAnguloSubida());
 					// Transfer gets the posicion, sector and angle from the ladder's climb point,
 					// so the confirmed state and the body agree before the climb activity is
 					// closed.
@@ -150,14 +149,14 @@ public partial class CMotorPeaton : CMotor
 					this.FinalizaActividadEscalada();
 					if (this.m_pEscala != null)
 					{
-						TInfoEscala tInfoEscala3 = (TInfoEscala)this.m_pEscala.GetInfoEspecial();
+						TInfoEscala infoEscala = (TInfoEscala)this.m_pEscala.GetInfoEspecial();
 						if (this.m_bSubiendo)
 						{
-							tInfoEscala3.DecNumBichosSubiendo();
+							infoEscala.DecNumBichosSubiendo();
 						}
 						else
 						{
-							tInfoEscala3.DecNumBichosBajando();
+							infoEscala.DecNumBichosBajando();
 						}
 					}
 					this.m_pBicho.Anim_QuitaFijarVisualDinamico_Ref();
@@ -181,14 +180,14 @@ public partial class CMotorPeaton : CMotor
 				this.FinalizaActividadEscalada();
 				if (this.m_pEscala != null)
 				{
-					TInfoEscala tInfoEscala4 = (TInfoEscala)this.m_pEscala.GetInfoEspecial();
+					TInfoEscala infoEscala = (TInfoEscala)this.m_pEscala.GetInfoEspecial();
 					if (this.m_bSubiendo)
 					{
-						tInfoEscala4.DecNumBichosSubiendo();
+						infoEscala.DecNumBichosSubiendo();
 					}
 					else
 					{
-						tInfoEscala4.DecNumBichosBajando();
+						infoEscala.DecNumBichosBajando();
 					}
 				}
 				this.m_pBicho.Anim_QuitaFijarVisualDinamico_Ref();
@@ -203,16 +202,16 @@ public partial class CMotorPeaton : CMotor
 				this.FinalizaActividadEscalada();
 				if (this.m_pEscala != null)
 				{
-					TInfoEscala tInfoEscala5 = (TInfoEscala)this.m_pEscala.GetInfoEspecial();
+					TInfoEscala infoEscala = (TInfoEscala)this.m_pEscala.GetInfoEspecial();
 					// An automatic climb was counted as climbing up, a manual one as stopped, so
 					// the matching counter has to be decremented here.
 					if (this.m_bSubidaAutomatica)
 					{
-						tInfoEscala5.DecNumBichosSubiendo();
+						infoEscala.DecNumBichosSubiendo();
 					}
 					else
 					{
-						tInfoEscala5.DecNumBichosParados();
+						infoEscala.DecNumBichosParados();
 					}
 				}
 				this.m_uTipoActividad = 0u;
@@ -268,9 +267,8 @@ public partial class CMotorPeaton : CMotor
 		}
 		case CMotorPeaton.TipoActividad.ACTIVIDAD_ESCALANDO_GANCHO:
 		{
-			EstadosMotorPeaton estadosMotorPeaton2 = (EstadosMotorPeaton)this.m_uEstado;
-			EstadosMotorPeaton estadosMotorPeaton3 = estadosMotorPeaton2;
-			switch (estadosMotorPeaton3)
+			EstadosMotorPeaton estadoActual = (EstadosMotorPeaton)this.m_uEstado;
+			switch (estadoActual)
 			{
 			case EstadosMotorPeaton.STIN_SALTANDO_VENTANA_PRE_GANCHO:
 				break;
@@ -316,14 +314,14 @@ public partial class CMotorPeaton : CMotor
 			case EstadosMotorPeaton.STIN_INCORPORANDOSE_ESCALAR_GANCHO:
 				if (this.m_pGancho != null)
 				{
-					TInfoGancho tInfoGancho2 = (TInfoGancho)this.m_pGancho.GetInfoEspecial();
+					TInfoGancho tInfoGancho = (TInfoGancho)this.m_pGancho.GetInfoEspecial();
 					if (this.m_bSubidaAutomatica)
 					{
-						tInfoGancho2.DecNumBichosSubiendo();
+						tInfoGancho.DecNumBichosSubiendo();
 					}
 					else
 					{
-						tInfoGancho2.DecNumBichosParados();
+						tInfoGancho.DecNumBichosParados();
 					}
 				}
 				this.FinalizaActividadEscaladaGancho();
@@ -655,8 +653,7 @@ public partial class CMotorPeaton : CMotor
 		this.DesactivaModoGiro();
 		this.m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
 		CMotorPeaton.ModoHorizontalMotor modoHorizontalMotor = this.m_ModoHorizontalMotor;
-		CMotorPeaton.ModoHorizontalMotor modoHorizontalMotor2 = modoHorizontalMotor;
-		switch (modoHorizontalMotor2)
+		switch (modoHorizontalMotor)
 		{
 		case CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO:
 			this.PonModoQuietoDePie();
@@ -692,8 +689,7 @@ public partial class CMotorPeaton : CMotor
 		this.DesactivaModoGiro();
 		this.m_UsaAnim.SetModoQuieto(TModoQuieto.MQ_NINGUNO);
 		CMotorPeaton.ModoHorizontalMotor modoHorizontalMotor = this.m_ModoHorizontalMotor;
-		CMotorPeaton.ModoHorizontalMotor modoHorizontalMotor2 = modoHorizontalMotor;
-		switch (modoHorizontalMotor2)
+		switch (modoHorizontalMotor)
 		{
 		case CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO:
 			if (this.m_bCorriendo)
@@ -711,10 +707,9 @@ public partial class CMotorPeaton : CMotor
 			if (this.m_enmTipoAnimalTorsionable != CMotorPeaton.TTipoAnimalTorsionable.TAT_NINGUNO)
 			{
 				CMotorPeaton.TTipoAnimalTorsionable enmTipoAnimalTorsionable = this.m_enmTipoAnimalTorsionable;
-				CMotorPeaton.TTipoAnimalTorsionable tTipoAnimalTorsionable = enmTipoAnimalTorsionable;
-				if (tTipoAnimalTorsionable != CMotorPeaton.TTipoAnimalTorsionable.TAT_MORSA)
+				if (enmTipoAnimalTorsionable != CMotorPeaton.TTipoAnimalTorsionable.TAT_MORSA)
 				{
-					if (tTipoAnimalTorsionable == CMotorPeaton.TTipoAnimalTorsionable.TAT_COCODRILO)
+					if (enmTipoAnimalTorsionable == CMotorPeaton.TTipoAnimalTorsionable.TAT_COCODRILO)
 					{
 						this.m_UsaAnim.SetModoAvance(TModoAvance.MA_NADANDO_COCODRILO);
 					}
@@ -780,8 +775,7 @@ public partial class CMotorPeaton : CMotor
 		this.DesactivaModoGiro();
 		this.m_UsaAnim.SetModoAvance(TModoAvance.MA_NINGUNO);
 		CMotorPeaton.ModoEstaticoMotor modoEstaticoMotor = this.m_ModoEstaticoMotor;
-		CMotorPeaton.ModoEstaticoMotor modoEstaticoMotor2 = modoEstaticoMotor;
-		switch (modoEstaticoMotor2)
+		switch (modoEstaticoMotor)
 		{
 		case CMotorPeaton.ModoEstaticoMotor.MODO_ESTATICO_MOTOR_ARRODILLADO:
 			this.m_UsaAnim.SetModoQuieto(TModoQuieto.MQ_ARRODILLADO);
