@@ -73,8 +73,8 @@ public partial class CMotorPeaton : CMotor
                     {
                         AngDeseado.SetAtan2(-m_pPared.VecPared.x, -(0f - m_pPared.VecPared.y));
                     }
-                    TAngulo Dif2 = m_pBicho.GetAngulo().GetDistancia(AngDeseado);
-                    bSinEncararse = !Dif2.EsMayorQue(TAngulo.MakeAnguloGrados(1f));
+                    TAngulo Dif = m_pBicho.GetAngulo().GetDistancia(AngDeseado);
+                    bSinEncararse = !Dif.EsMayorQue(TAngulo.MakeAnguloGrados(1f));
                     // When already facing a manual ladder, the character is placed at the start
                     // point right away. Otherwise a fence ladder sets its own top or start point
                     // below.
@@ -259,7 +259,7 @@ public partial class CMotorPeaton : CMotor
                     case EstadosMotorPeaton.STIN_ESCALANDO_PARA_ASOMARSE:
                         {
                             SetEstadoPublico(CMotor.TEstado.ST_EJECUTANDO);
-                            TInfoEscala infoEscala0 = (TInfoEscala)m_pEscala.GetInfoEspecial();
+                            TInfoEscala infoEscala = (TInfoEscala)m_pEscala.GetInfoEspecial();
                             m_Destino.z = m_fTopEscalada;
                             break;
                         }
@@ -269,14 +269,14 @@ public partial class CMotorPeaton : CMotor
                         {
                             if (!m_bSubiendo)
                             {
-                                TInfoEscala infoEscala1 = null;
+                                TInfoEscala infoEscala = null;
                                 if (m_pEscala != null)
                                 {
-                                    infoEscala1 = (TInfoEscala)m_pEscala.GetInfoEspecial();
+                                    infoEscala = (TInfoEscala)m_pEscala.GetInfoEspecial();
                                 }
                                 if (m_FlagsAnims.IsSet(256u))
                                 {
-                                    if (infoEscala1.EsSabana())
+                                    if (infoEscala.EsSabana())
                                     {
                                         m_UsaAnim.SetModoAvance(TModoAvance.MA_ESCALANDO_GANCHO_SUBIR);
                                     }
@@ -287,9 +287,9 @@ public partial class CMotorPeaton : CMotor
                                 }
                                 // Automatic and submarine ladders recompute the top from the high
                                 // point minus 67.82.
-                                if (infoEscala1.EsAutomatica() || infoEscala1.EsDeSubmarino())
+                                if (infoEscala.EsAutomatica() || infoEscala.EsDeSubmarino())
                                 {
-                                    m_fTopEscalada = infoEscala1.GetPuntoAlto().z + -67.82f;
+                                    m_fTopEscalada = infoEscala.GetPuntoAlto().z + -67.82f;
                                 }
                                 m_Destino.z = m_fTopEscalada;
                                 m_bSubiendo = true;
@@ -297,8 +297,8 @@ public partial class CMotorPeaton : CMotor
                                 {
                                     // Moves this character from the down count to the up count.
                                     // The two moves must stay paired so the totals match.
-                                    infoEscala1.DecNumBichosBajando();
-                                    infoEscala1.IncNumBichosSubiendo();
+                                    infoEscala.DecNumBichosBajando();
+                                    infoEscala.IncNumBichosSubiendo();
                                 }
                             }
                             break;
@@ -441,12 +441,12 @@ public partial class CMotorPeaton : CMotor
                     case EstadosMotorPeaton.STIN_ESCALANDO_DETENIDO:
                     case EstadosMotorPeaton.STIN_FALLADO:
                         {
-                            TInfoEscala infoEscala2 = null;
-                            infoEscala2 = ((m_pEscala == null) ? null : ((TInfoEscala)m_pEscala.GetInfoEspecial()));
+                            TInfoEscala infoEscalaDetenida = null;
+                            infoEscalaDetenida = ((m_pEscala == null) ? null : ((TInfoEscala)m_pEscala.GetInfoEspecial()));
                             m_bSubiendo = false;
                             if (m_FlagsAnims.IsSet(256u))
                             {
-                                if (infoEscala2 != null && infoEscala2.EsSabana())
+                                if (infoEscalaDetenida != null && infoEscalaDetenida.EsSabana())
                                 {
                                     m_UsaAnim.SetModoAvance(TModoAvance.MA_ESCALANDO_GANCHO_BAJAR);
                                 }
@@ -460,15 +460,15 @@ public partial class CMotorPeaton : CMotor
                                 m_UsaAnim.SetModoAvance(TModoAvance.MA_ESCALANDO_ANTIGUO);
                             }
                             SetEstadoSTIN_ESCALANDO();
-                            if (infoEscala2 != null)
+                            if (infoEscalaDetenida != null)
                             {
-                                infoEscala2.DecNumBichosParados();
-                                infoEscala2.IncNumBichosBajando();
+                                infoEscalaDetenida.DecNumBichosParados();
+                                infoEscalaDetenida.IncNumBichosBajando();
                             }
                             SetEstadoPublico(CMotor.TEstado.ST_EJECUTANDO);
-                            if (infoEscala2 != null && (infoEscala2.EsSabana() || infoEscala2.EsDeSubmarino()))
+                            if (infoEscalaDetenida != null && (infoEscalaDetenida.EsSabana() || infoEscalaDetenida.EsDeSubmarino()))
                             {
-                                m_Destino.z = infoEscala2.fAlturaSabana;
+                                m_Destino.z = infoEscalaDetenida.fAlturaSabana;
                             }
                             else
                             {
@@ -716,8 +716,8 @@ public partial class CMotorPeaton : CMotor
                     {
                         AngDeseado.SetAtan2(-m_pPared.VecPared.x, -(0f - m_pPared.VecPared.y));
                     }
-                    TAngulo Dif2 = m_pBicho.GetAngulo().GetDistancia(AngDeseado);
-                    _ = Dif2.EsMayorQue(TAngulo.MakeAnguloGrados(1f));
+                    TAngulo Dif = m_pBicho.GetAngulo().GetDistancia(AngDeseado);
+                    _ = Dif.EsMayorQue(TAngulo.MakeAnguloGrados(1f));
                 }
                 GlobalMembers.SetVector(ref m_EstadoEstaticoDinamico.VecVel, 0f, 0f);
                 SetVelGiro(m_VelAngMax);
@@ -785,9 +785,9 @@ public partial class CMotorPeaton : CMotor
                         SetEstadoSTIN_ESCALANDO_GANCHO();
                         if (m_pGancho != null)
                         {
-                            TInfoGancho infoGancho2 = (TInfoGancho)m_pGancho.GetInfoEspecial();
-                            infoGancho2.DecNumBichosParados();
-                            infoGancho2.IncNumBichosSubiendo();
+                            TInfoGancho infoGancho = (TInfoGancho)m_pGancho.GetInfoEspecial();
+                            infoGancho.DecNumBichosParados();
+                            infoGancho.IncNumBichosSubiendo();
                         }
                         SetEstadoPublico(CMotor.TEstado.ST_EJECUTANDO);
                         m_Destino.z = m_fTopEscalada;
