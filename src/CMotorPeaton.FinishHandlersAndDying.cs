@@ -65,9 +65,9 @@ public partial class CMotorPeaton : CMotor
 			// The target is lifted 11 units above the current height before the sector search,
 			// which adds 15 more on top.
 			m_EstadoEstaticoDinamico.Posicion.z = m_pBicho.m_DescPos.Posicion.z + 9f + 2f;
-			TVector3 Posicion2 = m_EstadoEstaticoDinamico.Posicion;
-			Posicion2.z += 15f;
-			m_EstadoEstaticoDinamico.pSector = m_pBicho.GetSector().GetMapa().FindSector3D(Posicion2);
+			TVector3 posBusqueda = m_EstadoEstaticoDinamico.Posicion;
+			posBusqueda.z += 15f;
+			m_EstadoEstaticoDinamico.pSector = m_pBicho.GetSector().GetMapa().FindSector3D(posBusqueda);
 			TPared pPared = null;
 			// Steps forward along the facing until a walkable sector is reached; each pass moves
 			// to the exit point of the current sector and into the sector beyond the wall crossed.
@@ -123,9 +123,9 @@ public partial class CMotorPeaton : CMotor
 			m_EstadoEstaticoDinamico.Posicion.x = m_pBicho.m_DescPos.Posicion.x + pfCos * fAvance;
 			m_EstadoEstaticoDinamico.Posicion.y = m_pBicho.m_DescPos.Posicion.y + pfSin * fAvance;
 			m_EstadoEstaticoDinamico.Posicion.z = m_pBicho.m_DescPos.Posicion.z + 9f + 2f;
-			TVector3 Posicion2 = m_EstadoEstaticoDinamico.Posicion;
-			Posicion2.z += 15f;
-			m_EstadoEstaticoDinamico.pSector = m_pBicho.GetSector().GetMapa().FindSector3D(Posicion2);
+			TVector3 posBusqueda = m_EstadoEstaticoDinamico.Posicion;
+			posBusqueda.z += 15f;
+			m_EstadoEstaticoDinamico.pSector = m_pBicho.GetSector().GetMapa().FindSector3D(posBusqueda);
 			TPared pPared = null;
 			while (m_EstadoEstaticoDinamico.pSector != null && !m_EstadoEstaticoDinamico.pSector.EsTransitable())
 			{
@@ -647,17 +647,17 @@ public partial class CMotorPeaton : CMotor
 		}
 		else if (m_pBichoImpideMoverme != null)
 		{
-			TVector3 pv = default(TVector3);
-			TSector ps = null;
+			TVector3 posSuelta = default(TVector3);
+			TSector pSectorSuelta = null;
 			TAngulo Angulo = default(TAngulo);
 			Angulo.SetAtan2(m_pBicho.m_DescPos.Posicion.y - m_pBichoImpideMoverme.m_DescPos.Posicion.y, m_pBicho.m_DescPos.Posicion.x - m_pBichoImpideMoverme.m_DescPos.Posicion.x);
 			TAngulo AnguloOrigen = default(TAngulo);
 			AnguloOrigen.SetFromVector(m_pBicho.m_DescPos.Posicion.x - m_pBichoImpideMoverme.m_DescPos.Posicion.x, m_pBicho.m_DescPos.Posicion.y - m_pBichoImpideMoverme.m_DescPos.Posicion.y);
-			if (SoltadorObjetos.CalcPosicionSoltarObjeto(m_pBichoImpideMoverme, m_pBicho, ref pv, ref ps, TiposSuelta.SUELTA_EN_CAMINABLE, null, bSinAngulo: false, AnguloOrigen))
+			if (SoltadorObjetos.CalcPosicionSoltarObjeto(m_pBichoImpideMoverme, m_pBicho, ref posSuelta, ref pSectorSuelta, TiposSuelta.SUELTA_EN_CAMINABLE, null, bSinAngulo: false, AnguloOrigen))
 			{
 				// The found point gets the floor height of its sector before it is confirmed.
-				pv.z = ps.GetAltura(pv);
-				ConfirmaEstadoEstaticoLineal(pv, ps);
+				posSuelta.z = pSectorSuelta.GetAltura(posSuelta);
+				ConfirmaEstadoEstaticoLineal(posSuelta, pSectorSuelta);
 				QuitaSecuenciaLibre();
 				SetEstadoSTIN_FALLADO();
 				DaOrdenPorCumplida();
