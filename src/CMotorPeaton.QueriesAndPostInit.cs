@@ -540,16 +540,16 @@ public partial class CMotorPeaton : CMotor
 			CLinkedListIterator<TVector3> itDestVehiculo = new CLinkedListIterator<TVector3>(m_SubDestinosEsquivarVehiculos, true);
 			for (; false == itDestVehiculo.IsAtEnd; itDestVehiculo++)
 			{
-                TVector3 _v3 = (TVector3)itDestVehiculo;
-                _pRW.savType(_v3);
+                TVector3 subDestino = (TVector3)itDestVehiculo;
+                _pRW.savType(subDestino);
 			}
 
 			_pRW.savType(m_SubDestinosEsquivarPeatones.Cuenta());
 			CLinkedListIterator<TVector3> itDestPersona = new CLinkedListIterator<TVector3>(m_SubDestinosEsquivarPeatones, true);
 			for (; false == itDestPersona.IsAtEnd; itDestPersona++)
 			{
-                TVector3 _v3 = (TVector3)itDestPersona;
-                _pRW.savType(_v3);
+                TVector3 subDestino = (TVector3)itDestPersona;
+                _pRW.savType(subDestino);
 			}
 		}
         else
