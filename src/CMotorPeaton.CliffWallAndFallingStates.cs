@@ -282,9 +282,9 @@ public partial class CMotorPeaton : CMotor
                                                                ref IntersectionPoint, ref UA, ref UB);
 
                 // Paso la información de acantilado a TVector3 para que me halle la distancia
-                TVector3 v1 = new TVector3(m_pParedSaltoAcantilado.GetCoordInicial().x, m_pParedSaltoAcantilado.GetCoordInicial().y, 0);
-                TVector3 v2 = new TVector3(m_pParedSaltoAcantilado.GetCoordFinal().x, m_pParedSaltoAcantilado.GetCoordFinal().y, 0);
-                float DistAcantilado = GlobalMembers.DistVectorXY(v1, v2);
+                TVector3 vInicioAcantilado = new TVector3(m_pParedSaltoAcantilado.GetCoordInicial().x, m_pParedSaltoAcantilado.GetCoordInicial().y, 0);
+                TVector3 vFinAcantilado = new TVector3(m_pParedSaltoAcantilado.GetCoordFinal().x, m_pParedSaltoAcantilado.GetCoordFinal().y, 0);
+                float DistAcantilado = GlobalMembers.DistVectorXY(vInicioAcantilado, vFinAcantilado);
 
                 /*
                  * Criterio en caso de UA != 0
