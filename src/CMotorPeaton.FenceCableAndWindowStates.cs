@@ -206,11 +206,11 @@ public partial class CMotorPeaton : CMotor
         {
             if (m_EstadoEstaticoDinamico.Posicion.z > m_Destino.z)
             {
-                TVectorCyl vc = new TVectorCyl();
-                m_pBicho.GetAnimador().GetPosRelGenSecuencia(261, ref vc);
+                TVectorCyl posRelSecuencia = new TVectorCyl();
+                m_pBicho.GetAnimador().GetPosRelGenSecuencia(261, ref posRelSecuencia);
                 // The character is placed below the cable by the height offset of the hop sequence
                 // 261, so that playing the hop ends on the cable.
-                m_EstadoEstaticoDinamico.Posicion.z = m_Destino.z - vc.Altura;
+                m_EstadoEstaticoDinamico.Posicion.z = m_Destino.z - posRelSecuencia.Altura;
                 // Each climb flips the crossing direction. The desired angle then points from the
                 // end the character will leave toward the end it will reach.
                 m_bPasaCableReverse = !m_bPasaCableReverse;
