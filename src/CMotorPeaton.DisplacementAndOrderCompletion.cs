@@ -365,15 +365,15 @@ public partial class CMotorPeaton : CMotor
 
         if (m_pBicho.GetSector() != null)
         {
-            TSector pDummySector = null;
+            TSector pSectorAlcanzado = null;
             TPared pParedChocada = null;
             TVector3 vPosDummy = new TVector3();
             // If the move is blocked by a wall, the target is projected onto the wall line, pulled
             // toward the centroid of the wall's sector, and traced again. Any failure drops the
             // character into the idle state.
-            if (m_pBicho.GetSector().GetMapa().TraceLineMoveCriteria(m_pBicho.m_DescPos.Posicion, m_EstadoEstaticoDinamico.Posicion, m_pBicho.GetSector(), 10f, 10f, m_pFCriterioSectorValido, ref pDummySector, ref vPosDummy, ref pParedChocada))
+            if (m_pBicho.GetSector().GetMapa().TraceLineMoveCriteria(m_pBicho.m_DescPos.Posicion, m_EstadoEstaticoDinamico.Posicion, m_pBicho.GetSector(), 10f, 10f, m_pFCriterioSectorValido, ref pSectorAlcanzado, ref vPosDummy, ref pParedChocada))
             {
-                m_EstadoEstaticoDinamico.pSector = pDummySector;
+                m_EstadoEstaticoDinamico.pSector = pSectorAlcanzado;
                 m_EstadoEstaticoDinamico.Posicion.z = m_EstadoEstaticoDinamico.pSector.GetAltura(m_EstadoEstaticoDinamico.Posicion);
             }
             else if (pParedChocada != null)
