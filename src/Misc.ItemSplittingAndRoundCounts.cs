@@ -613,7 +613,7 @@ public partial class Misc
   	TDISP_NORMAL = 1, 
   	TDISP_A_OTRO_ESCENARIO = 2,
     TDISP_A_DISTANCIA = 3,
-    // Through a window transfer: looking through the window, or not (Misc.6 lists them so).
+    // Through a window transfer: looking through the window, or not (Misc.ShotValidityAndTransferInfo.cs lists them so).
     TDISP_POR_VENTANA = 4,
     TDISP_VENTANA = 5
   }

@@ -1,5 +1,5 @@
 /// <summary>
-/// The kind of a creature or object. Values 0 to 127 follow CBicho.s_aTablaStringsTPB (CBicho.8.cs)
+/// The kind of a creature or object. Values 0 to 127 follow CBicho.s_aTablaStringsTPB (CBicho.StaticTables.cs)
 /// row by row; params_ch's TablaShoot and CComporBomba use those numbers directly.
 /// </summary>
 public enum TipoBicho
