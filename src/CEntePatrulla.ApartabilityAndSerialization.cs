@@ -16,10 +16,10 @@ public partial class CEntePatrulla : CEnte
                     // Walks the members from last to first. The test runs before the decrement, so
                     // a count of 3 visits indices 2, 1 and 0. A count of 0 never enters the loop.
                     // The decrement then wraps the uint around, but that value is never used.
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho = GetBicho(num);
+                        CBicho bicho = GetBicho(uBicho);
                         // Empty slots in the member list are skipped, so a count that includes
                         // missing members is tolerated.
                         if (bicho != null)
@@ -31,91 +31,91 @@ public partial class CEntePatrulla : CEnte
                 }
             case TEstado.ST_EnCasa:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho2 = GetBicho(num);
-                        if (bicho2 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho2.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_Fantasma:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho3 = GetBicho(num);
-                        if (bicho3 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho3.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_Muerta:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho4 = GetBicho(num);
-                        if (bicho4 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho4.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ConflictoApuntando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho5 = GetBicho(num);
-                        if (bicho5 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho5.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ConflictoDisparando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho6 = GetBicho(num);
-                        if (bicho6 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho6.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ConflictoDeteniendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho7 = GetBicho(num);
-                        if (bicho7 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho7.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_MirandoAliado:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho8 = GetBicho(num);
-                        if (bicho8 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho8.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -124,26 +124,26 @@ public partial class CEntePatrulla : CEnte
             // pulled away.
             case TEstado.ST_Reagrupando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho9 = GetBicho(num);
-                        if (bicho9 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho9.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ReagrupandoEnfundando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho10 = GetBicho(num);
-                        if (bicho10 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho10.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -151,13 +151,13 @@ public partial class CEntePatrulla : CEnte
             // A distracted patrol cannot have members pulled aside.
             case TEstado.ST_Distraido:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho11 = GetBicho(num);
-                        if (bicho11 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho11.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -167,195 +167,195 @@ public partial class CEntePatrulla : CEnte
             // ("Encarando"), picking up ("Cogiendo") or acting on the spot do not allow it.
             case TEstado.ST_AtendiendoCadaverYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho12 = GetBicho(num);
-                        if (bicho12 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho12.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoCadaverEmparrados:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho13 = GetBicho(num);
-                        if (bicho13 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho13.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoCadaverAtendiendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho14 = GetBicho(num);
-                        if (bicho14 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho14.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoPisadas:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho15 = GetBicho(num);
-                        if (bicho15 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho15.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoPisadasMirandoAlrededor:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho16 = GetBicho(num);
-                        if (bicho16 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho16.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoSonidoEncarando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho17 = GetBicho(num);
-                        if (bicho17 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho17.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoSonidoEmparrados:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho18 = GetBicho(num);
-                        if (bicho18 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho18.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoSonidoYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho19 = GetBicho(num);
-                        if (bicho19 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho19.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoSonidoMirandoAlrededor:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho20 = GetBicho(num);
-                        if (bicho20 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho20.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoGolpeEncarando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho21 = GetBicho(num);
-                        if (bicho21 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho21.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoGolpeEmparrados:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho22 = GetBicho(num);
-                        if (bicho22 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho22.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoGolpeYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho23 = GetBicho(num);
-                        if (bicho23 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho23.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoGolpeMirandoAlrededor:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho24 = GetBicho(num);
-                        if (bicho24 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho24.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoPasosYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho25 = GetBicho(num);
-                        if (bicho25 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho25.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoPasosMirandoAlrededor:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho26 = GetBicho(num);
-                        if (bicho26 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho26.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -364,208 +364,208 @@ public partial class CEntePatrulla : CEnte
             // members aside, while facing a sound or a hit does not.
             case TEstado.ST_AtendiendoMovimientoEncarando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho27 = GetBicho(num);
-                        if (bicho27 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho27.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoMovimientoEmparrados:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho28 = GetBicho(num);
-                        if (bicho28 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho28.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoSenueloYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho29 = GetBicho(num);
-                        if (bicho29 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho29.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoSenueloEmparrados:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho30 = GetBicho(num);
-                        if (bicho30 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho30.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoSenueloBuscando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho31 = GetBicho(num);
-                        if (bicho31 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho31.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoSenueloPateando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho32 = GetBicho(num);
-                        if (bicho32 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho32.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoCivilYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho33 = GetBicho(num);
-                        if (bicho33 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho33.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoCivilEchandoBulla:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho34 = GetBicho(num);
-                        if (bicho34 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho34.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoAtontadoYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho35 = GetBicho(num);
-                        if (bicho35 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho35.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoAtontadoEsperando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho36 = GetBicho(num);
-                        if (bicho36 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho36.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoTabacoYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho37 = GetBicho(num);
-                        if (bicho37 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho37.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoTabacoEmparrados:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho38 = GetBicho(num);
-                        if (bicho38 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho38.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoTabacoCogiendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho39 = GetBicho(num);
-                        if (bicho39 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho39.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoBotellaYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho40 = GetBicho(num);
-                        if (bicho40 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho40.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoBotellaEmparrados:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho41 = GetBicho(num);
-                        if (bicho41 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho41.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoBotellaCogiendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho42 = GetBicho(num);
-                        if (bicho42 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho42.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -575,130 +575,130 @@ public partial class CEntePatrulla : CEnte
             // and standing up do not.
             case TEstado.ST_PatrullandoYendoAPunto:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho43 = GetBicho(num);
-                        if (bicho43 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho43.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_PatrullandoEsperando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho44 = GetBicho(num);
-                        if (bicho44 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho44.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_PatrullandoEncarando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho45 = GetBicho(num);
-                        if (bicho45 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho45.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_PatrullandoTirandoseAlSuelo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho46 = GetBicho(num);
-                        if (bicho46 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho46.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_PatrullandoArrodillandose:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho47 = GetBicho(num);
-                        if (bicho47 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho47.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_PatrullandoLevantandose:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho48 = GetBicho(num);
-                        if (bicho48 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho48.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_PatrullandoPasandoPorTransfer:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho49 = GetBicho(num);
-                        if (bicho49 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho49.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_PatrullandoLanzandoTrigger:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho50 = GetBicho(num);
-                        if (bicho50 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho50.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_PatrullandoEnlazandoConRuta:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho51 = GetBicho(num);
-                        if (bicho51 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho51.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_PatrullandoEnlazandoConRutaFinal:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho52 = GetBicho(num);
-                        if (bicho52 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho52.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -707,78 +707,78 @@ public partial class CEntePatrulla : CEnte
             // waiting.
             case TEstado.ST_EncarcelandoYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho53 = GetBicho(num);
-                        if (bicho53 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho53.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_EncarcelandoEsperando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho54 = GetBicho(num);
-                        if (bicho54 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho54.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_InvasionDejandoDeSerFantasma:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho55 = GetBicho(num);
-                        if (bicho55 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho55.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_InvasionYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho56 = GetBicho(num);
-                        if (bicho56 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho56.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_InvasionYendoPorTransfer:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho57 = GetBicho(num);
-                        if (bicho57 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho57.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_InvasionYendoPorTransferResto:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho58 = GetBicho(num);
-                        if (bicho58 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho58.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -787,260 +787,260 @@ public partial class CEntePatrulla : CEnte
             // aside, and waiting or poses do not.
             case TEstado.ST_ScriptYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho59 = GetBicho(num);
-                        if (bicho59 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho59.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptEsperando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho60 = GetBicho(num);
-                        if (bicho60 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho60.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptEsperandoInfinito:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho61 = GetBicho(num);
-                        if (bicho61 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho61.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptDisparandoPos:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho62 = GetBicho(num);
-                        if (bicho62 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho62.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptIgnorando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho63 = GetBicho(num);
-                        if (bicho63 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho63.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptFantasma:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho64 = GetBicho(num);
-                        if (bicho64 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho64.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptDejandoDeSerFantasma:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho65 = GetBicho(num);
-                        if (bicho65 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho65.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptInvasion:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho66 = GetBicho(num);
-                        if (bicho66 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho66.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptCambiandoVisibilidad:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho67 = GetBicho(num);
-                        if (bicho67 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho67.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaYendoAPunto:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho68 = GetBicho(num);
-                        if (bicho68 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho68.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaEsperando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho69 = GetBicho(num);
-                        if (bicho69 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho69.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaEncarando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho70 = GetBicho(num);
-                        if (bicho70 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho70.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaTirandoseAlSuelo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho71 = GetBicho(num);
-                        if (bicho71 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho71.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaLevantandose:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho72 = GetBicho(num);
-                        if (bicho72 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho72.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaArrodillandose:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho73 = GetBicho(num);
-                        if (bicho73 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho73.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaPasandoPorTransfer:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho74 = GetBicho(num);
-                        if (bicho74 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho74.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaLanzandoTrigger:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho75 = GetBicho(num);
-                        if (bicho75 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho75.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaEnlazandoConRuta:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho76 = GetBicho(num);
-                        if (bicho76 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho76.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaYendoPoseCostumbrista:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho77 = GetBicho(num);
-                        if (bicho77 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho77.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_ScriptRutaPoseCostumbrista:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho78 = GetBicho(num);
-                        if (bicho78 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho78.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
@@ -1049,117 +1049,117 @@ public partial class CEntePatrulla : CEnte
             // aside. Regrouping and waiting indefinitely do not.
             case TEstado.ST_SinPatrullajeYendoAPosReposo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho79 = GetBicho(num);
-                        if (bicho79 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho79.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_SinPatrullajeReagrupando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho80 = GetBicho(num);
-                        if (bicho80 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho80.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_SinPatrullajeEsperandoInfinito:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho81 = GetBicho(num);
-                        if (bicho81 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho81.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoAtadoYAmordazadoYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho82 = GetBicho(num);
-                        if (bicho82 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho82.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoAtadoYAmordazadoEsperando:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho83 = GetBicho(num);
-                        if (bicho83 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho83.SetApartable(bApart: false);
+                            bicho.SetApartable(bApart: false);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoTioEnPelotasYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho84 = GetBicho(num);
-                        if (bicho84 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho84.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoCable:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho85 = GetBicho(num);
-                        if (bicho85 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho85.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoFosoYendo:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho86 = GetBicho(num);
-                        if (bicho86 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho86.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
                 }
             case TEstado.ST_AtendiendoFosoMirandoAlrededor:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho87 = GetBicho(num);
-                        if (bicho87 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho87.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;
@@ -1168,13 +1168,13 @@ public partial class CEntePatrulla : CEnte
             // is written, so it keeps the members' existing flags.
             case TEstado.ST_AtendiendoMolotov:
                 {
-                    uint num = GetCantBichos();
-                    while (num-- > 0)
+                    uint uBicho = GetCantBichos();
+                    while (uBicho-- > 0)
                     {
-                        CBicho bicho88 = GetBicho(num);
-                        if (bicho88 != null)
+                        CBicho bicho = GetBicho(uBicho);
+                        if (bicho != null)
                         {
-                            bicho88.SetApartable(bApart: true);
+                            bicho.SetApartable(bApart: true);
                         }
                     }
                     break;

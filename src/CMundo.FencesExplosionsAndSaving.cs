@@ -329,24 +329,24 @@ public partial class CMundo
 			// A low obstacle therefore does not shield a target that a higher ray can reach.
 			pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 0.5f);
 			tVector = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
-			bool flag = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
-			if (!flag)
+			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+			if (!bLineaLibre)
 			{
 				pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 25f);
-				flag = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
 			}
-			if (flag)
+			if (bLineaLibre)
 			{
-				bool flag2 = false;
+				bool bYaAvisado = false;
 				// BichosAvisados makes each target receive at most one IMPACTO message per
 				// explosion over its whole life. The physics push through RecibeExplosion is still
 				// applied on every update in which the target is reached.
 				CBicho[] m_paElementos = pExplosion.BichosAvisados.m_paElementos;
-				for (int num = pExplosion.BichosAvisados.Cuenta(), i = 0; i < num && !flag2; i++)
+				for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !bYaAvisado; i++)
 				{
-					flag2 = ReferenceEquals(m_paElementos[i], pBicho);
+					bYaAvisado = ReferenceEquals(m_paElementos[i], pBicho);
 				}
-				if (!flag2)
+				if (!bYaAvisado)
 				{
 					TMsgImpacto cMensaje = new TMsgImpacto();
 					CImpacto cImpacto = new CImpacto();
@@ -373,8 +373,8 @@ public partial class CMundo
 		TDatosExplosion datosExplosion = pExplosion.GetDatosExplosion();
 		// Motor type 0 is cast to CMotorPeaton. Pedestrians inside a vehicle cabin are skipped
 		// here entirely.
-		bool flag = pBicho.GetMotor() != null && pBicho.GetMotor().GetTipoMotor() == 0;
-		if (flag && ((CMotorPeaton)pBicho.GetMotor()).EstaEnHabitaculo())
+		bool bEsPeaton = pBicho.GetMotor() != null && pBicho.GetMotor().GetTipoMotor() == 0;
+		if (bEsPeaton && ((CMotorPeaton)pBicho.GetMotor()).EstaEnHabitaculo())
 		{
 			return;
 		}
@@ -384,27 +384,27 @@ public partial class CMundo
 			TestVisibilidad.CalcPosCabeza(ref pvPosFinal, pBicho, 0f);
 			pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 0.5f);
 			tVector = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
-			bool flag2 = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
-			if (!flag2)
+			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+			if (!bLineaLibre)
 			{
 				pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 25f);
-				flag2 = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
 			}
-			if (flag2)
+			if (bLineaLibre)
 			{
-				bool flag3 = false;
+				bool bYaAvisado = false;
 				CBicho[] m_paElementos = pExplosion.BichosAvisados.m_paElementos;
-				for (int num = pExplosion.BichosAvisados.Cuenta(), i = 0; i < num && !flag3; i++)
+				for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !bYaAvisado; i++)
 				{
-					flag3 = ReferenceEquals(m_paElementos[i], pBicho);
+					bYaAvisado = ReferenceEquals(m_paElementos[i], pBicho);
 				}
 				// A pedestrian in reach is asked to be thrown out of a window on every update it
 				// is hit, not only the first time.
-				if (flag)
+				if (bEsPeaton)
 				{
 					pBicho.GetMotor().IntentaExpulsarPorVentana();
 				}
-				if (!flag3)
+				if (!bYaAvisado)
 				{
 					TMsgImpacto cMensaje = new TMsgImpacto();
 					CImpacto cImpacto = new CImpacto();
@@ -433,39 +433,39 @@ public partial class CMundo
 		}
 		CVolColision volColision = pBicho.GetDummy().GetVolColision();
 		TDatosExplosion datosExplosion = pExplosion.GetDatosExplosion();
-		bool flag = false;
+		bool bAlcanzado = false;
 		TVector3 pos = pBicho.GetDummy().GetPos();
 		if (volColision != null)
 		{
-			flag = CVolColision.SiIntersecaCilindroConVolumen(datosExplosion.Posicion, datosExplosion.fRadio, volColision, pBicho.GetDummy().GetPos(), pBicho.GetDummy().GetAngulo());
+			bAlcanzado = CVolColision.SiIntersecaCilindroConVolumen(datosExplosion.Posicion, datosExplosion.fRadio, volColision, pBicho.GetDummy().GetPos(), pBicho.GetDummy().GetAngulo());
 			pos.z += volColision.GetAltura();
 		}
 		else
 		{
 			// A dummy with no collision volume uses a flat XY circle of radius fRadio, with no
 			// height test, and its head point stays at ground level.
-			float num = datosExplosion.fRadio * datosExplosion.fRadio;
-			flag = GlobalMembers.Dist2VectorXY(datosExplosion.Posicion, pBicho.GetDummy().GetPos()) <= num;
+			float fRadio2 = datosExplosion.fRadio * datosExplosion.fRadio;
+			bAlcanzado = GlobalMembers.Dist2VectorXY(datosExplosion.Posicion, pBicho.GetDummy().GetPos()) <= fRadio2;
 		}
-		if (flag)
+		if (bAlcanzado)
 		{
 			pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 0.5f);
 			tVector = new TVector3(pos.x, pos.y, pos.z + 0.5f);
-			bool flag2 = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
-			if (!flag2)
+			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+			if (!bLineaLibre)
 			{
 				pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 25f);
-				flag2 = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
 			}
-			if (flag2)
+			if (bLineaLibre)
 			{
-				bool flag3 = false;
+				bool bYaAvisado = false;
 				CBicho[] m_paElementos = pExplosion.BichosAvisados.m_paElementos;
-				for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !flag3; i++)
+				for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !bYaAvisado; i++)
 				{
-					flag3 = ReferenceEquals(m_paElementos[i], pBicho);
+					bYaAvisado = ReferenceEquals(m_paElementos[i], pBicho);
 				}
-				if (!flag3)
+				if (!bYaAvisado)
 				{
 					TMsgImpacto cMensaje = new TMsgImpacto();
 					CImpacto cImpacto = new CImpacto();
@@ -543,13 +543,13 @@ public partial class CMundo
 					// line-of-sight trace and no physics push, only the one impact message.
 					if (datosExplosion.Posicion.z + datosExplosion.fAltura > cBicho.m_DescPos.Posicion.z && datosExplosion.Posicion.z - datosExplosion.fAltura < cBicho.m_DescPos.Posicion.z && GlobalMembers.Dist2VectorXY(datosExplosion.Posicion, cBicho.m_DescPos.Posicion) < datosExplosion.fRadio * datosExplosion.fRadio)
 					{
-						bool flag = false;
+						bool bYaAvisado = false;
 						CBicho[] m_paElementos = pExplosion.BichosAvisados.m_paElementos;
-						for (int num = pExplosion.BichosAvisados.Cuenta(), i = 0; i < num && !flag; i++)
+						for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !bYaAvisado; i++)
 						{
-							flag = ReferenceEquals(m_paElementos[i], cBicho);
+							bYaAvisado = ReferenceEquals(m_paElementos[i], cBicho);
 						}
-						if (!flag)
+						if (!bYaAvisado)
 						{
 							TMsgImpacto cMensaje = new TMsgImpacto();
 							CImpacto cImpacto = new CImpacto();
@@ -612,19 +612,19 @@ public partial class CMundo
 		if (_pRW.IsReading())
 		{
 			// Only the map file names are stored. On load each file is reloaded in its stored
-			// order, so map indices match the saved ones, and the progress bar shows i*100/num.
-			int num = _pRW.savType(0);
+			// order, so map indices match the saved ones, and the progress bar shows i*100/iNumMapas.
+			int iNumMapas = _pRW.savType(0);
 			CCargadorMundoSectores cCargadorMundoSectores = new CCargadorMundoSectores();
-			cCargadorMundoSectores.Init((uint)num);
-			for (int i = 0; i < num; i++)
+			cCargadorMundoSectores.Init((uint)iNumMapas);
+			for (int i = 0; i < iNumMapas; i++)
 			{
 				string fileName = _pRW.savStandardSerialise("");
 				cCargadorMundoSectores.CargaMundoSectoresBin(fileName, (uint)i);
-				Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CP, CBarraProgreso.InternalEnum.GP, i * 100 / num);
+				Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CP, CBarraProgreso.InternalEnum.GP, i * 100 / iNumMapas);
 			}
 			m_pMundoSectores = cCargadorMundoSectores.GetMundoSectores();
 			cCargadorMundoSectores.CalculaFlagsCubiertos();
-			m_pabEscenariosVisibles = new bool[num];
+			m_pabEscenariosVisibles = new bool[iNumMapas];
 		}
 		else
 		{
@@ -663,9 +663,9 @@ public partial class CMundo
 				m_pGestorGruposScript = new CGestorGruposScript();
 				CMsb pInfoCMsb = null;
 				CInfoCMsb pInfoCargaMsb = null;
-				bool flag = MsbFile.GetCMsb_o_CargaMsbFile(m_pmsbCargaPartida, "GRUPOS_SCRIPT", "FILE_GRUPOS_SCRIPT", m_acDirectorioMision, ref pInfoCMsb, ref pInfoCargaMsb);
+				bool bCargadoDeFichero = MsbFile.GetCMsb_o_CargaMsbFile(m_pmsbCargaPartida, "GRUPOS_SCRIPT", "FILE_GRUPOS_SCRIPT", m_acDirectorioMision, ref pInfoCMsb, ref pInfoCargaMsb);
 				m_pGestorGruposScript.CargaDesdeMsb(pInfoCMsb, true);
-				if (flag)
+				if (bCargadoDeFichero)
 				{
 					Globals.g_pGestorCMsb.UnLoadMsb(pInfoCargaMsb);
 				}
@@ -683,13 +683,13 @@ public partial class CMundo
 		}
 		_pRW.SavSerialiseList(m_ListaCables);
 		_pRW.SavSerialiseList(m_ListaParedesGolpeables);
-		for (int l = (int)m_pMundoSectores.GetNumMapas(), m = 0; m < l; m++)
+		for (int iNumMapas = (int)m_pMundoSectores.GetNumMapas(), iMapa = 0; iMapa < iNumMapas; iMapa++)
 		{
-			CMapa mapa = m_pMundoSectores.GetMapa((uint)m);
-			for (int n = (int)mapa.GetNumSectores(), num2 = 0; num2 < n; num2++)
+			CMapa mapa = m_pMundoSectores.GetMapa((uint)iMapa);
+			for (int iNumSectores = (int)mapa.GetNumSectores(), iSector = 0; iSector < iNumSectores; iSector++)
 			{
-				TSector sector = mapa.GetSector((uint)num2);
-				for (int num3 = sector.GetNumParedes(), num4 = 0; num4 < num3; num4++)
+				TSector sector = mapa.GetSector((uint)iSector);
+				for (int iNumParedes = sector.GetNumParedes(), iPared = 0; iPared < iNumParedes; iPared++)
 				{
 				}
 			}
@@ -721,25 +721,25 @@ public partial class CMundo
 		}
 		if (m_pMundoRailes != null)
 		{
-			for (uint num5 = 0u; num5 < m_pMundoRailes.GetNumSistemasDeRailes(); num5++)
+			for (uint uSistema = 0u; uSistema < m_pMundoRailes.GetNumSistemasDeRailes(); uSistema++)
 			{
-				CSistemaRailes sistemaRailes = m_pMundoRailes.GetSistemaRailes(num5);
+				CSistemaRailes sistemaRailes = m_pMundoRailes.GetSistemaRailes(uSistema);
 				// For each rail system the count of inactive edges is stored, then their ids. On
 				// load each id is deactivated again, so rail systems must be rebuilt in the same
 				// order as when saving.
-				uint num6 = _pRW.savType(sistemaRailes.GetpListaAristasNoActivas().Cuenta());
+				uint uNumAristasNoActivas = _pRW.savType(sistemaRailes.GetpListaAristasNoActivas().Cuenta());
 				if (_pRW.IsWriting())
 				{
 					CLinkedListIterator<uint> cLinkedListIterator = new CLinkedListIterator<uint>(sistemaRailes.GetpListaAristasNoActivas(), true);
 					while (!cLinkedListIterator.IsAtEnd)
 					{
-						uint num7 = (uint)cLinkedListIterator;
-						_pRW.savType(num7);
+						uint uIdArista = (uint)cLinkedListIterator;
+						_pRW.savType(uIdArista);
 						cLinkedListIterator++;
 					}
 					continue;
 				}
-				for (uint num8 = 0u; num8 < num6; num8++)
+				for (uint uArista = 0u; uArista < uNumAristasNoActivas; uArista++)
 				{
 					uint uiIdArista = _pRW.savType(0u);
 					sistemaRailes.DesactivaArista(uiIdArista);
@@ -759,7 +759,7 @@ public partial class CMundo
 		// Only tokens, and for entities also their class names, are stored here; the objects are
 		// created empty on load. Their state must be read in a later pass that follows the same
 		// order.
-		uint num = _pRW.savType(m_Bichos.Cuenta());
+		uint uCantidad = _pRW.savType(m_Bichos.Cuenta());
 		if (_pRW.IsWriting())
 		{
 			foreach (CBicho item in m_Bichos.realList)
@@ -769,13 +769,13 @@ public partial class CMundo
 		}
 		else
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < uCantidad; i++)
 			{
 				string csToken = _pRW.savStandardSerialise("");
 				m_pSavBichos.CreaBicho(csToken);
 			}
 		}
-		num = _pRW.savType(m_Entes.Cuenta());
+		uCantidad = _pRW.savType(m_Entes.Cuenta());
 		if (_pRW.IsWriting())
 		{
 			m_Entes_Iter.Set(m_Entes, true);
@@ -790,7 +790,7 @@ public partial class CMundo
 		}
 		else
 		{
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < uCantidad; j++)
 			{
 				string csToken2 = _pRW.savStandardSerialise("");
 				string csClase = _pRW.savStandardSerialise("");
@@ -802,7 +802,7 @@ public partial class CMundo
 
 	private int MiSavDummys(ISavRW _pRW)
 	{
-		uint num = _pRW.savType(m_ListaDummys.Cuenta());
+		uint uNumDummys = _pRW.savType(m_ListaDummys.Cuenta());
 		if (_pRW.IsWriting())
 		{
 			foreach (CDummy item in m_ListaDummys.realList)
@@ -814,7 +814,7 @@ public partial class CMundo
 		{
 			// Dummies are fully deserialised here. Active ones are also added to the active list,
 			// and both lists are refreshed once, after every dummy has been inserted.
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < uNumDummys; i++)
 			{
 				CDummy cDummy = new CDummy();
 				cDummy.Serialise(_pRW);

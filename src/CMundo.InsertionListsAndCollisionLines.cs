@@ -136,13 +136,13 @@ public partial class CMundo
                     return cBicho;
                 }
                 cBicho.PonCompor(cComporBoteHumo);
-                int num = 1;
+                int iOk = 1;
                 if (cComporBoteHumo.m_Anim.Init(cBicho.m_nEscenario, 5f, 5f, "BOMBAHUMO.AN2") != 1)
                 {
                     cComporBoteHumo.m_Anim.SetPosicion(cBicho.m_DescPos.Posicion, -1);
                     cComporBoteHumo.m_Anim.SetAngulo(cBicho.GetAngulo());
                 }
-                if (num != 0)
+                if (iOk != 0)
                 {
                     // PostInit runs before the character is put into the world. Insertion into the
                     // lists needs EstaEnMundo to be true, so MeteBichoEnMundo has to come before
@@ -176,38 +176,38 @@ public partial class CMundo
     /// </summary>
     public int MeteBichoEnMundo(CBicho pElBicho)
     {
-        int num;
+        int result;
         if (pElBicho != null && !pElBicho.EstaEnMundo())
         {
-            num = MeteBichoEnLista(pElBicho, m_Bichos);
+            result = MeteBichoEnLista(pElBicho, m_Bichos);
             // The in-world flag is set even when the list insertion reports an error. The
             // per-scenario manager, however, is only told when the insertion succeeded.
             pElBicho.GetEstadoEnMundo().ActivaFlagsMundo(1);
-            if (num == 0)
+            if (result == 0)
             {
                 m_pGestorBichosPorEsc.MeteBichoEnListaMundo(pElBicho);
             }
         }
         else
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     public int MeteEnteEnMundo(CEnte pElEnte)
     {
-        int num;
+        int result;
         if (pElEnte != null && !pElEnte.EstaEnMundo())
         {
-            num = MeteEnteEnLista(pElEnte, m_Entes);
+            result = MeteEnteEnLista(pElEnte, m_Entes);
             pElEnte.GetEstadoEnMundo().ActivaFlagsMundo(1);
         }
         else
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -253,7 +253,7 @@ public partial class CMundo
     /// </summary>
     public int MeteBichoEnListas(CBicho pElBicho, uint uListas, bool bComunicaErrorSoloEnProcesoDeCarga = true)
     {
-        int num = 1;
+        int result = 1;
         if (pElBicho != null && pElBicho.EstaEnMundo())
         {
             uint flagsListas = pElBicho.GetFlagsListas();
@@ -263,31 +263,31 @@ public partial class CMundo
             {
                 MeteBichoEnLista(pElBicho, m_BichosChocables);
                 pElBicho.GetEstadoListas().MeteEnListas(8);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 0x10) != 0 && (flagsListas & 0x10) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosOclusores);
                 pElBicho.GetEstadoListas().MeteEnListas(16);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 4) != 0 && (flagsListas & 4) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosVisibles);
                 pElBicho.GetEstadoListas().MeteEnListas(4);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 1) != 0 && (flagsListas & 1) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosSeleccionables);
                 pElBicho.GetEstadoListas().MeteEnListas(1);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 2) != 0 && (flagsListas & 2) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosSelecPref);
                 pElBicho.GetEstadoListas().MeteEnListas(2);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 0x20) != 0 && (flagsListas & 0x20) == 0)
             {
@@ -296,13 +296,13 @@ public partial class CMundo
                 // The wall segment creator is notified after the list insertion, so it sees the
                 // character already counted as avoidable.
                 m_pCreadorTramosPared.NotificaNuevoEsquivable(pElBicho);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 0x40) != 0 && (flagsListas & 0x40) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosEjecutables);
                 pElBicho.GetEstadoListas().MeteEnListas(64);
-                num = 0;
+                result = 0;
             }
             // The two flashable lists, world objects (0x80) and enemies (0x100), are mutually
             // exclusive. A character already in one is never added to the other, even if both bits
@@ -312,23 +312,23 @@ public partial class CMundo
                 MeteBichoEnLista(pElBicho, m_BichosFlasheables_ObjetosMundo);
                 pElBicho.GetEstadoListas().MeteEnListas(128);
                 pElBicho.Anim_SetUsaSilueta(bUsarZonaSeleccion: false);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 0x100) != 0 && (flagsListas & 0x100) == 0 && (flagsListas & 0x80) == 0)
             {
                 MeteBichoEnLista(pElBicho, m_BichosFlasheables_Enemigos);
                 pElBicho.GetEstadoListas().MeteEnListas(256);
                 pElBicho.Anim_SetUsaSilueta(bUsarZonaSeleccion: false);
-                num = 0;
+                result = 0;
             }
             // The per-scenario manager receives the full requested mask, not just the bits that
             // were actually added.
-            if (num == 0)
+            if (result == 0)
             {
                 m_pGestorBichosPorEsc.MeteBichoEnListas(pElBicho, uListas);
             }
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -337,7 +337,7 @@ public partial class CMundo
     /// </summary>
     public int SacaBichoDeListas(CBicho pElBicho, uint uListas, bool bComunicaErrorSoloEnProcesoDeCarga = true)
     {
-        int num = 1;
+        int result = 1;
         if (pElBicho != null && pElBicho.EstaEnMundo())
         {
             uint flagsListas = pElBicho.GetFlagsListas();
@@ -345,44 +345,44 @@ public partial class CMundo
             {
                 SacaBichoDeLista(pElBicho, m_BichosChocables);
                 pElBicho.GetEstadoListas().SacaDeListas(8);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 0x10) != 0 && (flagsListas & 0x10) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosOclusores);
                 pElBicho.GetEstadoListas().SacaDeListas(16);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 4) != 0 && (flagsListas & 4) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosVisibles);
                 pElBicho.GetEstadoListas().SacaDeListas(4);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 1) != 0 && (flagsListas & 1) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosSeleccionables);
                 pElBicho.GetEstadoListas().SacaDeListas(1);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 2) != 0 && (flagsListas & 2) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosSelecPref);
                 pElBicho.GetEstadoListas().SacaDeListas(2);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 0x20) != 0 && (flagsListas & 0x20) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosEsquivables);
                 pElBicho.GetEstadoListas().SacaDeListas(32);
                 m_pCreadorTramosPared.NotificaEliminacionEsquivable(pElBicho);
-                num = 0;
+                result = 0;
             }
             if ((uListas & 0x40) != 0 && (flagsListas & 0x40) != 0)
             {
                 SacaBichoDeLista(pElBicho, m_BichosEjecutables);
                 pElBicho.GetEstadoListas().SacaDeListas(64);
-                num = 0;
+                result = 0;
             }
             // On leaving either flashable list, the silhouette is switched off instantly and
             // applied right away with RunSilueta.
@@ -392,7 +392,7 @@ public partial class CMundo
                 pElBicho.GetEstadoListas().SacaDeListas(128);
                 pElBicho.Anim_ActivaSilueta(TipoSiluetaAnimador.SILUETA_NINGUNA_INSTANTANEA);
                 pElBicho.RunSilueta();
-                num = 0;
+                result = 0;
             }
             if ((uListas & 0x100) != 0 && (flagsListas & 0x100) != 0)
             {
@@ -400,20 +400,20 @@ public partial class CMundo
                 pElBicho.GetEstadoListas().SacaDeListas(256);
                 pElBicho.Anim_ActivaSilueta(TipoSiluetaAnimador.SILUETA_NINGUNA_INSTANTANEA);
                 pElBicho.RunSilueta();
-                num = 0;
+                result = 0;
             }
             // A character that belongs to no list counts as success even though nothing was
             // removed. The per-scenario manager is then still called with the requested mask.
             if (flagsListas == 0)
             {
-                num = 0;
+                result = 0;
             }
-            if (num == 0)
+            if (result == 0)
             {
                 m_pGestorBichosPorEsc.SacaBichoDeListas(pElBicho, uListas);
             }
         }
-        return num;
+        return result;
     }
 
     public int MeteBichoEnListaBandoAliado(CBicho pElBicho)
@@ -484,17 +484,17 @@ public partial class CMundo
     /// </summary>
     public int SentenciaBicho(CBicho pBicho)
     {
-        int num;
+        int result;
         if (pBicho != null && pBicho.EstaEnMundo())
         {
-            num = MeteBichoEnLista(pBicho, m_BichosSentenciados);
+            result = MeteBichoEnLista(pBicho, m_BichosSentenciados);
             pBicho.GetEstadoEnMundo().ActivaFlagsMundo(4);
         }
         else
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -502,16 +502,16 @@ public partial class CMundo
     /// </summary>
     public int SentenciaEnte(CEnte pEnte)
     {
-        int num;
+        int result;
         if (pEnte != null && pEnte.EstaEnMundo())
         {
-            num = MeteEnteEnLista(pEnte, m_EntesSentenciados);
+            result = MeteEnteEnLista(pEnte, m_EntesSentenciados);
         }
         else
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     public CLinkedListPtrPlus<CBicho> GetListaBichos()
@@ -625,15 +625,15 @@ public partial class CMundo
     public int SacaBichoDeListaFlasheableAdicional(CBicho pBicho)
     {
         int result = 0;
-        uint num = 0u;
+        uint occurrences = 0u;
         for (LinkedListNode<CBicho> linkedListNode = m_BichosFlasheables_Adicionales.realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
         {
             if (pBicho == linkedListNode.Value)
             {
-                num++;
+                occurrences++;
             }
         }
-        for (uint num2 = 0u; num2 < num; num2++)
+        for (uint i = 0u; i < occurrences; i++)
         {
             m_BichosFlasheables_Adicionales.Saca(pBicho);
         }
@@ -666,21 +666,21 @@ public partial class CMundo
         CLineaColision cLineaColision = null;
         CDynamicSet<CLineaColision> lineasColision = GetLineasColision();
         CLineaColision[] paElementos = lineasColision.m_paElementos;
-        int num = lineasColision.Cuenta();
-        int num2 = 0;
-        while (num2 < num && cLineaColision == null)
+        int count = lineasColision.Cuenta();
+        int index = 0;
+        while (index < count && cLineaColision == null)
         {
-            CLineaColision cLineaColision2 = paElementos[num2];
+            CLineaColision cLineaColision2 = paElementos[index];
             if (cLineaColision2 != null && cLineaColision2.GetId() == uID)
             {
                 // End is called on the line before it leaves the set.
                 cLineaColision2.End();
-                lineasColision.RemoveIndex(num2, false);
-                num--;
+                lineasColision.RemoveIndex(index, false);
+                count--;
             }
             else
             {
-                num2++;
+                index++;
             }
         }
         return 0;
@@ -695,18 +695,18 @@ public partial class CMundo
     public uint InsertarLineaColisionEnMundo()
     {
         CLineaColision[] paElementos = GetLineasColision().m_paElementos;
-        int num = GetLineasColision().Cuenta();
-        uint num2 = 0u;
-        for (int i = 0; i < num; i++)
+        int count = GetLineasColision().Cuenta();
+        uint newId = 0u;
+        for (int i = 0; i < count; i++)
         {
             CLineaColision cLineaColision = paElementos[i];
-            if (cLineaColision != null && cLineaColision.GetId() >= num2)
+            if (cLineaColision != null && cLineaColision.GetId() >= newId)
             {
-                num2 = cLineaColision.GetId() + 1;
+                newId = cLineaColision.GetId() + 1;
             }
         }
         CLineaColision cLineaColision2 = new CLineaColision();
-        cLineaColision2.Init(num2);
+        cLineaColision2.Init(newId);
         GetLineasColision().Inserta(cLineaColision2);
         return cLineaColision2.GetId();
     }
@@ -714,18 +714,18 @@ public partial class CMundo
     public CLineaColision InsertarLineaColisionEnMundoYDevolver()
     {
         CLineaColision[] paElementos = GetLineasColision().m_paElementos;
-        int num = GetLineasColision().Cuenta();
-        uint num2 = 0u;
-        for (int i = 0; i < num; i++)
+        int count = GetLineasColision().Cuenta();
+        uint newId = 0u;
+        for (int i = 0; i < count; i++)
         {
             CLineaColision cLineaColision = paElementos[i];
-            if (cLineaColision != null && cLineaColision.GetId() >= num2)
+            if (cLineaColision != null && cLineaColision.GetId() >= newId)
             {
-                num2 = cLineaColision.GetId() + 1;
+                newId = cLineaColision.GetId() + 1;
             }
         }
         CLineaColision cLineaColision2 = new CLineaColision();
-        cLineaColision2.Init(num2);
+        cLineaColision2.Init(newId);
         GetLineasColision().Inserta(cLineaColision2);
         return cLineaColision2;
     }
@@ -736,9 +736,9 @@ public partial class CMundo
     public CLineaColision BuscaLineaColisionDeMundo(uint uID)
     {
         CLineaColision[] paElementos = GetLineasColision().m_paElementos;
-        int num = GetLineasColision().Cuenta();
+        int count = GetLineasColision().Cuenta();
         CLineaColision result = null;
-        for (int i = 0; i < num && result == null; i++)
+        for (int i = 0; i < count && result == null; i++)
         {
             CLineaColision cLineaColision = paElementos[i];
             if (cLineaColision != null && cLineaColision.GetId() == uID)
@@ -868,7 +868,7 @@ public partial class CMundo
     /// </summary>
     public void GetBichosInteresantesCercanos(FastList<CBicho> outputList, CBicho pBichoSel, float _fMaxDist, CFlags FlagsCursor, CFlags FlagsUsar, CFlags FlagsCoger)
     {
-        float num = _fMaxDist * _fMaxDist;
+        float fMaxDist2 = _fMaxDist * _fMaxDist;
         TVector2 Pc = default(TVector2);
         TVector2 Pe = default(TVector2);
         TVector2 Pd = default(TVector2);
@@ -879,7 +879,7 @@ public partial class CMundo
         for (LinkedListNode<CBicho> linkedListNode = GetListaBichosSelecPref().realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
         {
             CBicho value = linkedListNode.Value;
-            if (value != null && value.m_nEscenario == pBichoSel.m_nEscenario && (value.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion) < num && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value)))
+            if (value != null && value.m_nEscenario == pBichoSel.m_nEscenario && (value.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value)))
             {
                 outputList.Add(value);
             }
@@ -887,7 +887,7 @@ public partial class CMundo
         for (LinkedListNode<CBicho> linkedListNode2 = GetListaBichosSeleccionables().realList.First; linkedListNode2 != null; linkedListNode2 = linkedListNode2.Next)
         {
             CBicho value2 = linkedListNode2.Value;
-            if (value2 != null && value2.m_nEscenario == pBichoSel.m_nEscenario && (value2.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value2.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value2.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion) < num && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value2)))
+            if (value2 != null && value2.m_nEscenario == pBichoSel.m_nEscenario && (value2.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value2.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value2.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value2)))
             {
                 outputList.Add(value2);
             }
@@ -896,7 +896,7 @@ public partial class CMundo
 
     public void GetBichosInteresantesCercanos(CLinkedListPtr<CBicho> pLBCI, CBicho pBichoSel, float _fMaxDist, CFlags FlagsCursor, CFlags FlagsUsar, CFlags FlagsCoger)
     {
-        float num = _fMaxDist * _fMaxDist;
+        float fMaxDist2 = _fMaxDist * _fMaxDist;
         TVector2 Pc = default(TVector2);
         TVector2 Pe = default(TVector2);
         TVector2 Pd = default(TVector2);
@@ -907,7 +907,7 @@ public partial class CMundo
         for (LinkedListNode<CBicho> linkedListNode = GetListaBichosSelecPref().realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
         {
             CBicho value = linkedListNode.Value;
-            if (value != null && value.m_nEscenario == pBichoSel.m_nEscenario && (value.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion) < num && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value)))
+            if (value != null && value.m_nEscenario == pBichoSel.m_nEscenario && (value.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value)))
             {
                 pLBCI.Inserta(value);
             }
@@ -915,7 +915,7 @@ public partial class CMundo
         for (LinkedListNode<CBicho> linkedListNode2 = GetListaBichosSeleccionables().realList.First; linkedListNode2 != null; linkedListNode2 = linkedListNode2.Next)
         {
             CBicho value2 = linkedListNode2.Value;
-            if (value2 != null && value2.m_nEscenario == pBichoSel.m_nEscenario && (value2.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value2.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value2.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion) < num && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value2)))
+            if (value2 != null && value2.m_nEscenario == pBichoSel.m_nEscenario && (value2.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value2.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value2.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value2)))
             {
                 pLBCI.Inserta(value2);
             }
