@@ -159,9 +159,9 @@ public partial class CAliadoScript : CCompor
 	{
 		// Bit 2 of m_uFlagsChusma is the armed bit; SetArma in RunTesteosVarios keeps it in step
 		// with the weapon. Some cases widen m_uFlagsAQuienVeo with it.
-		bool flag = (this.m_uFlagsChusma & 2U) != 0U;
+		bool bArmado = (this.m_uFlagsChusma & 2U) != 0U;
 		// Every type except TCH_ALEMAN may get cursor bit 128 in the check after the switch.
-		bool flag2 = true;
+		bool bAnadirFlagCursor = true;
 		switch ((CAliadoScript.ETIPO_CHUSMA)_iTipo)
 		{
 		case CAliadoScript.ETIPO_CHUSMA.TCH_ALEMAN:
@@ -177,12 +177,12 @@ public partial class CAliadoScript : CCompor
 			{
 				this.m_uFlagsCursor |= 64U;
 			}
-			flag2 = false;
+			bAnadirFlagCursor = false;
 			break;
 		case CAliadoScript.ETIPO_CHUSMA.TCH_ALIADO_NORMAL:
 			this.m_uFlagsAQuienVeo.ClearAll();
 			this.m_nFlagsVisibilidad.ClearAll();
-			if (flag)
+			if (bArmado)
 			{
 				this.m_uFlagsAQuienVeo.Set(0);
 				this.m_uFlagsAQuienVeo.Set(3);
@@ -250,7 +250,7 @@ public partial class CAliadoScript : CCompor
 			this.m_uFlagsChusma |= 64U;
 			break;
 		case CAliadoScript.ETIPO_CHUSMA.TCH_ALIADO_PRISIONERO_LIBERADO:
-			if (flag)
+			if (bArmado)
 			{
 				this.m_uFlagsAQuienVeo.ClearAll();
 				this.m_uFlagsAQuienVeo.Set(0);
@@ -275,7 +275,7 @@ public partial class CAliadoScript : CCompor
 			break;
 		case CAliadoScript.ETIPO_CHUSMA.TCH_RYAN:
 			this.m_pBicho.GetFlagsEspecialMision().Set(1U);
-			if (flag)
+			if (bArmado)
 			{
 				this.m_uFlagsAQuienVeo.ClearAll();
 				this.m_uFlagsAQuienVeo.Set(0);
@@ -332,7 +332,7 @@ public partial class CAliadoScript : CCompor
 		}
 		// Bit 128 is added on top of whatever the switch left, and only when bits 16384 and 16 of
 		// m_uFlagsChusma are both clear.
-		if (flag2 && (this.m_uFlagsChusma & 16384U) == 0U && (this.m_uFlagsChusma & 16U) == 0U)
+		if (bAnadirFlagCursor && (this.m_uFlagsChusma & 16384U) == 0U && (this.m_uFlagsChusma & 16U) == 0U)
 		{
 			this.m_uFlagsCursor |= 128U;
 		}
@@ -391,18 +391,18 @@ public partial class CAliadoScript : CCompor
 			// 4294959103 is ~8192. Bits 16384 (~ mask 4294950911) and 32768 (~ mask 4294934527)
 			// are cleared below, and the flags are rebuilt only if one of them was set.
 			this.m_uFlagsChusma &= 4294959103U;
-			bool flag = false;
+			bool bReconstruirFlags = false;
 			if ((this.m_uFlagsChusma & 16384U) != 0U)
 			{
 				this.m_uFlagsChusma &= 4294950911U;
-				flag = true;
+				bReconstruirFlags = true;
 			}
 			if ((this.m_uFlagsChusma & 32768U) != 0U)
 			{
 				this.m_uFlagsChusma &= 4294934527U;
-				flag = true;
+				bReconstruirFlags = true;
 			}
-			if (flag)
+			if (bReconstruirFlags)
 			{
 				this.SetFlagsSegunTipoChusma(this.m_iTipoChusma);
 				this.PonFlagsEnBicho();
@@ -412,17 +412,17 @@ public partial class CAliadoScript : CCompor
 		{
 			// The character counts as armed only if the shooter says so and the character also has
 			// a weapon valid for this kind of character.
-			bool flag2 = (this.m_pDisparador != null) ? this.m_pDisparador.EstaArmado() : false;
-			if (flag2)
+			bool bArmado = (this.m_pDisparador != null) ? this.m_pDisparador.EstaArmado() : false;
+			if (bArmado)
 			{
-				flag2 = this.m_pBicho.CompruebaHayArmaValidaParaChusma();
+				bArmado = this.m_pBicho.CompruebaHayArmaValidaParaChusma();
 			}
 			// Acts only when the stored armed bit 2 disagrees with the real armed state, so
 			// repeated requests with no change cost nothing.
-			if ((this.m_uFlagsChusma & 2U) != 0U != flag2)
+			if ((this.m_uFlagsChusma & 2U) != 0U != bArmado)
 			{
-				this.SetArma(flag2);
-				if (flag2 && this.m_pDisparador != null)
+				this.SetArma(bArmado);
+				if (bArmado && this.m_pDisparador != null)
 				{
 					this.m_pDisparador.SeleccionaArmaOptima();
 				}
@@ -700,22 +700,22 @@ public partial class CAliadoScript : CCompor
 	/// </summary>
 	private int LigaAccionesScript(CBicho pBicho)
 	{
-		int num = 0;
+		int iResult = 0;
 		LinkedListNode<CAcScript> linkedListNode = this.m_ListaAcScript.realList.First;
-		while (linkedListNode != null && num == 0)
+		while (linkedListNode != null && iResult == 0)
 		{
 			CAcScript value = linkedListNode.Value;
 			if (value != null)
 			{
-				num = value.Attach(pBicho);
+				iResult = value.Attach(pBicho);
 			}
 			else
 			{
-				num = 1;
+				iResult = 1;
 			}
 			linkedListNode = linkedListNode.Next;
 		}
-		return num;
+		return iResult;
 	}
 
 	private void SetEstadoSc(CAliadoScript.TEstadoScript EstadoScriptNuevo)
@@ -802,7 +802,7 @@ public partial class CAliadoScript : CCompor
 
 	private void Run_MOD_SCRIPT()
 	{
-		bool flag = false;
+		bool bEventoAtendido = false;
 		if (this.m_pSentidosCh != null && this.m_pSentidosCh.TestHayEventoInteres())
 		{
 			CSentidosChusma.TSensacion eventoInteres = this.m_pSentidosCh.GetEventoInteres();
@@ -816,7 +816,7 @@ public partial class CAliadoScript : CCompor
 				{
 				case CSentidosChusma.TEvento.EV_VER_ENEMIGO:
 					this.PonEnEstado_STI_HUYENDO_DESPUES_DE_VER_MUERTO();
-					flag = true;
+					bEventoAtendido = true;
 					break;
 				}
 				break;
@@ -832,14 +832,14 @@ public partial class CAliadoScript : CCompor
 					{
 						this.SeleccionaArmaSegunTipoBicho(eventoInteres.TargetVisto.GetBichoAunqueSeaDummy());
 						this.PonEnEstado_STI_DISPARANDO(eventoInteres.TargetVisto);
-						flag = true;
+						bEventoAtendido = true;
 					}
 					break;
 				}
 				break;
 			}
 		}
-		if (!flag)
+		if (!bEventoAtendido)
 		{
 			switch (this.m_EstadoScript)
 			{

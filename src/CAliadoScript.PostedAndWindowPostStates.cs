@@ -106,10 +106,10 @@ public partial class CAliadoScript : CCompor
 	}
 	private void SubRun_SSTI_APO_ESPERA()
 	{
-		uint num = this.TestEventos_APO(268435476U);
-		if (num != 1U)
+		uint uEvento = this.TestEventos_APO(268435476U);
+		if (uEvento != 1U)
 		{
-			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)num;
+			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)uEvento;
 			switch (ev_DISPARA_SONIDO)
 			{
 				case CAliadoScript.EV_DISPARA_SONIDO.EV_TARGET_VISTO:
@@ -128,17 +128,17 @@ public partial class CAliadoScript : CCompor
 	}
 	private void SubRun_SSTI_APO_GIRA_POS_INICIAL()
 	{
-		bool flag = true;
+		bool bSinEvento = true;
 		// Before the soldier is posted, only the 268435456 bit can interrupt the turn. Once
 		// posted, targets (4) and sounds (16) also interrupt it.
-		uint num = this.TestEventos_APO(this.m_pBicho.EstaApostado() ? 268435476U : 268435456U);
-		if (num != 1U)
+		uint uEvento = this.TestEventos_APO(this.m_pBicho.EstaApostado() ? 268435476U : 268435456U);
+		if (uEvento != 1U)
 		{
-			flag = false;
+			bSinEvento = false;
 			// Any event cancels the turn in progress, so the next sub-state starts from where the
 			// soldier stands.
 			this.m_pGMov.Para();
-			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)num;
+			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)uEvento;
 			switch (ev_DISPARA_SONIDO)
 			{
 				case CAliadoScript.EV_DISPARA_SONIDO.EV_TARGET_VISTO:
@@ -154,7 +154,7 @@ public partial class CAliadoScript : CCompor
 					break;
 			}
 		}
-		if (flag)
+		if (bSinEvento)
 		{
 			switch (this.m_pGMov.GetEstado())
 			{
@@ -181,22 +181,22 @@ public partial class CAliadoScript : CCompor
 	}
 	private void SubRun_SSTI_APO_DISPARA_DESENFUNDA()
 	{
-		bool flag = true;
+		bool bSinEvento = true;
 		// This is false while the draw animation is still running or there is no disparador. A
 		// seen target then neither shoots nor falls through to the pause state until the draw
 		// ends.
-		bool flag2 = this.m_pDisparador != null && this.m_pDisparador.GetEstado() != CGestorDisparador.TEstado.ST_EJEC_DESENFUNDA;
-		uint num = this.TestEventos_APO(268435476U);
-		if (num != 1U)
+		bool bDesenfundado = this.m_pDisparador != null && this.m_pDisparador.GetEstado() != CGestorDisparador.TEstado.ST_EJEC_DESENFUNDA;
+		uint uEvento = this.TestEventos_APO(268435476U);
+		if (uEvento != 1U)
 		{
-			flag = false;
-			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)num;
+			bSinEvento = false;
+			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)uEvento;
 			switch (ev_DISPARA_SONIDO)
 			{
 				case CAliadoScript.EV_DISPARA_SONIDO.EV_TARGET_VISTO:
 					// The draw has not finished, so the sub-state stays put and tries again next
 					// tick.
-					if (!flag2)
+					if (!bDesenfundado)
 					{
 						break;
 					}
@@ -217,7 +217,7 @@ public partial class CAliadoScript : CCompor
 					break;
 			}
 		}
-		if (flag && flag2)
+		if (bSinEvento && bDesenfundado)
 		{
 			this.PasaEstadoAPO(CAliadoScript.TSubEstadoIndep.SSTI_APO_PAUSA_DESPUES_DISPARO_GIRO);
 		}
@@ -237,21 +237,21 @@ public partial class CAliadoScript : CCompor
 	}
 	private void SubRun_SSTI_APO_DISPARA_ESPERA_ENFUNDADO()
 	{
-		bool flag = true;
+		bool bSinEvento = true;
 		// While the holster animation runs, a seen target cannot restart drawing. This keeps draw
 		// and holster from overlapping.
-		bool flag2 = this.m_pDisparador != null && this.m_pDisparador.GetEstado() != CGestorDisparador.TEstado.ST_EJEC_ENFUNDA;
-		uint num = this.TestEventos_APO(268435476U);
-		if (num != 1U)
+		bool bEnfundado = this.m_pDisparador != null && this.m_pDisparador.GetEstado() != CGestorDisparador.TEstado.ST_EJEC_ENFUNDA;
+		uint uEvento = this.TestEventos_APO(268435476U);
+		if (uEvento != 1U)
 		{
-			flag = false;
-			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)num;
+			bSinEvento = false;
+			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)uEvento;
 			switch (ev_DISPARA_SONIDO)
 			{
 				case CAliadoScript.EV_DISPARA_SONIDO.EV_TARGET_VISTO:
 					if (this.m_pVigilador != null)
 						this.m_pVigilador.FijaVistaEnTarget(this.m_TargetVisto_STI_APOSTADO, 146U);
-					if (this.m_uTimerAPO == 0U && flag2)
+					if (this.m_uTimerAPO == 0U && bEnfundado)
 						this.PasaEstadoAPO(CAliadoScript.TSubEstadoIndep.SSTI_APO_DISPARA_DESENFUNDA);
 					break;
 				case CAliadoScript.EV_DISPARA_SONIDO.EV_SONIDO_OIDO:
@@ -264,22 +264,22 @@ public partial class CAliadoScript : CCompor
 		}
 		// The timeout only applies when no event arrived this tick. Any event takes the switch
 		// path above.
-		if (flag && this.m_uTimerAPO == 0U && flag2)
+		if (bSinEvento && this.m_uTimerAPO == 0U && bEnfundado)
 		{
 			this.PasaEstadoAPO(CAliadoScript.TSubEstadoIndep.SSTI_APO_PAUSA_DESPUES_DISPARO_GIRO);
 		}
 	}
 	private void SubRun_SSTI_APO_GIRA_HACIA_POS()
 	{
-		bool flag = true;
+		bool bSinEvento = true;
 		// This mask is 268435456 + 4 and leaves out 16, so a new sound heard while turning toward
 		// a sound does not restart the turn.
-		uint num = this.TestEventos_APO(268435460U);
-		if (num != 1U)
+		uint uEvento = this.TestEventos_APO(268435460U);
+		if (uEvento != 1U)
 		{
-			flag = false;
+			bSinEvento = false;
 			this.m_pGMov.Para();
-			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)num;
+			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)uEvento;
 			if (ev_DISPARA_SONIDO != CAliadoScript.EV_DISPARA_SONIDO.EV_TARGET_VISTO)
 			{
 				if (ev_DISPARA_SONIDO == CAliadoScript.EV_DISPARA_SONIDO.EV_CAMBIO_A_MODO_NO_AGRESIVO)
@@ -297,7 +297,7 @@ public partial class CAliadoScript : CCompor
 					this.PasaEstadoAPO(CAliadoScript.TSubEstadoIndep.SSTI_APO_DISPARA_DESENFUNDA);
 			}
 		}
-		if (flag)
+		if (bSinEvento)
 		{
 			switch (this.m_pGMov.GetEstado())
 			{
@@ -310,18 +310,18 @@ public partial class CAliadoScript : CCompor
 	}
 	private void SubRun_SSTI_APO_PAUSA_DESPUES_DISPARO_GIRO()
 	{
-		bool flag = true;
+		bool bSinEvento = true;
 		// The post-shot pause counts down once per tick, stopping at 0, and ends by turning back
 		// to the starting direction.
 		if (this.m_uTiempoEsperaTrasDisparoGiro_APO != 0U)
 		{
 			this.m_uTiempoEsperaTrasDisparoGiro_APO -= 1U;
 		}
-		uint num = this.TestEventos_APO(268435476U);
-		if (num != 1U)
+		uint uEvento = this.TestEventos_APO(268435476U);
+		if (uEvento != 1U)
 		{
-			flag = false;
-			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)num;
+			bSinEvento = false;
+			CAliadoScript.EV_DISPARA_SONIDO ev_DISPARA_SONIDO = (CAliadoScript.EV_DISPARA_SONIDO)uEvento;
 			switch (ev_DISPARA_SONIDO)
 			{
 				case CAliadoScript.EV_DISPARA_SONIDO.EV_TARGET_VISTO:
@@ -337,7 +337,7 @@ public partial class CAliadoScript : CCompor
 					break;
 			}
 		}
-		if (flag && this.m_uTiempoEsperaTrasDisparoGiro_APO == 0U)
+		if (bSinEvento && this.m_uTiempoEsperaTrasDisparoGiro_APO == 0U)
 		{
 			this.PasaEstadoAPO(CAliadoScript.TSubEstadoIndep.SSTI_APO_GIRA_POS_INICIAL);
 		}
@@ -350,26 +350,26 @@ public partial class CAliadoScript : CCompor
 	/// </summary>
 	private uint TestEventos_APO(uint _uEvATestear)
 	{
-		uint num = 1U;
+		uint uEvento = 1U;
 		// m_uEventosAPO holds only one of 1, 4 or 16 per tick, so the result here is exactly one
 		// of those values or 0.
-		uint num2 = this.m_uEventosAPO & _uEvATestear;
-		if (num2 != 1U)
+		uint uEventos = this.m_uEventosAPO & _uEvATestear;
+		if (uEventos != 1U)
 		{
-			if ((num2 & 268435456U) != 0U)
+			if ((uEventos & 268435456U) != 0U)
 			{
-				num = 268435456U;
+				uEvento = 268435456U;
 			}
-			else if ((num2 & 4U) != 0U)
+			else if ((uEventos & 4U) != 0U)
 			{
-				num = 4U;
+				uEvento = 4U;
 			}
-			else if ((num2 & 16U) != 0U)
+			else if ((uEventos & 16U) != 0U)
 			{
-				num = 16U;
+				uEvento = 16U;
 			}
 		}
-		return num;
+		return uEvento;
 	}
 	private void PonEnEstado_STI_APOSTADO_VENTANA(CBicho pBichoVentana, bool bCorriendo)
 	{
@@ -573,7 +573,7 @@ public partial class CAliadoScript : CCompor
 	}
 	private void SubRun_SSTI_APV_YENDO_A_VENTANA()
 	{
-		bool flag = true;
+		bool bVentanaLibre = true;
 		if (this.m_pBichoVentana_STI_APOSTADO_VENTANA != null)
 		{
 			TInfoVentana tInfoVentana = (TInfoVentana)this.m_pBichoVentana_STI_APOSTADO_VENTANA.GetInfoEspecial();
@@ -581,10 +581,10 @@ public partial class CAliadoScript : CCompor
 			// up into the do-nothing state.
 			if (tInfoVentana != null && tInfoVentana.EstaBloqueado())
 			{
-				flag = false;
+				bVentanaLibre = false;
 			}
 		}
-		if (flag)
+		if (bVentanaLibre)
 		{
 			switch (this.m_pGMov.GetEstado())
 			{
@@ -594,7 +594,7 @@ public partial class CAliadoScript : CCompor
 					break;
 			}
 		}
-		if (!flag)
+		if (!bVentanaLibre)
 		{
 			this.m_pGMov.Para();
 			this.PonEnEstado_STI_HACIENDO_NADA();

@@ -86,7 +86,7 @@ public partial class CAliadoScript : CCompor
 
 	private void PonEnSubEstado_SSTI_DIS_DISPARANDO()
 	{
-		bool flag = false;
+		bool bSinDisparo = false;
 		if (m_TargetVisto_STI_DISPARANDO.Asignado())
 		{
 			SetSubEstadoIn(TSubEstadoIndep.SSTI_DIS_DISPARANDO);
@@ -103,15 +103,15 @@ public partial class CAliadoScript : CCompor
 				}
 				else
 				{
-					flag = true;
+					bSinDisparo = true;
 				}
 			}
 		}
 		else
 		{
-			flag = true;
+			bSinDisparo = true;
 		}
-		if (flag)
+		if (bSinDisparo)
 		{
 			PonEnSubEstado_SSTI_DIS_ESPERANDO_DESENFUNDADO();
 		}
@@ -150,7 +150,7 @@ public partial class CAliadoScript : CCompor
 				m_pSentidosCh.SetBichoAlQueEstoyAtacando(null);
 			}
 		}
-		bool flag = true;
+		bool bEjecutaSubEstado = true;
 		if (m_pSentidosCh != null && m_pSentidosCh.TestHayEventoInteres())
 		{
 			CSentidosChusma.TSensacion eventoInteres = m_pSentidosCh.GetEventoInteres();
@@ -189,7 +189,7 @@ public partial class CAliadoScript : CCompor
 					PonEnEstado_STI_GIRA_HACIA_SONIDO(eventoInteres.DescPos);
 					// The state has just changed to turning towards the sound, so the shooting
 					// substate must not run this tick.
-					flag = false;
+					bEjecutaSubEstado = false;
 				}
 				break;
 			// A seen prisoner leaves the state as it is. Any other event of interest ends it.
@@ -200,7 +200,7 @@ public partial class CAliadoScript : CCompor
 				break;
 			}
 		}
-		if (flag)
+		if (bEjecutaSubEstado)
 		{
 			switch (m_SubEstadoIndep)
 			{
@@ -588,11 +588,11 @@ public partial class CAliadoScript : CCompor
 
 	private void SubRun_SSTI_GHS_ESPERA_FIN_GIRO()
 	{
-		bool flag = true;
+		bool bSinEvento = true;
 		uint evento = TestEventos_GHS(0x10000004u);
 		if (evento != 1)
 		{
-			flag = false;
+			bSinEvento = false;
 			switch ((EV_DISPARA_SONIDO)evento)
 			{
 			case EV_DISPARA_SONIDO.EV_CAMBIO_A_MODO_NO_AGRESIVO:
@@ -605,7 +605,7 @@ public partial class CAliadoScript : CCompor
 		}
 		// The search starts once movement is no longer executing, whether the turn finished or
 		// failed.
-		if (flag && m_pGMov.GetEstado() != CGestorMovimiento.TEstadoEjec.STE_EJECUTANDO)
+		if (bSinEvento && m_pGMov.GetEstado() != CGestorMovimiento.TEstadoEjec.STE_EJECUTANDO)
 		{
 			PasaEstadoGHS(TSubEstadoIndep.SSTI_GHS_BUSCA);
 		}
@@ -613,11 +613,11 @@ public partial class CAliadoScript : CCompor
 
 	private void SubRun_SSTI_GHS_BUSCA()
 	{
-		bool flag = true;
+		bool bSinEvento = true;
 		uint evento = TestEventos_GHS(0x10000004u);
 		if (evento != 1)
 		{
-			flag = false;
+			bSinEvento = false;
 			switch ((EV_DISPARA_SONIDO)evento)
 			{
 			case EV_DISPARA_SONIDO.EV_CAMBIO_A_MODO_NO_AGRESIVO:
@@ -628,7 +628,7 @@ public partial class CAliadoScript : CCompor
 				break;
 			}
 		}
-		if (flag && m_uTimerGHS == 0)
+		if (bSinEvento && m_uTimerGHS == 0)
 		{
 			PasaEstadoGHS(TSubEstadoIndep.SSTI_GHS_FIN);
 		}
@@ -636,11 +636,11 @@ public partial class CAliadoScript : CCompor
 
 	private void SubRun_SSTI_GHS_FIN()
 	{
-		bool flag = true;
+		bool bSinEvento = true;
 		uint evento = TestEventos_GHS(0x14u);
 		if (evento != 1)
 		{
-			flag = false;
+			bSinEvento = false;
 			switch ((EV_DISPARA_SONIDO)evento)
 			{
 			case EV_DISPARA_SONIDO.EV_TARGET_VISTO:
@@ -653,7 +653,7 @@ public partial class CAliadoScript : CCompor
 		}
 		// The state ends only after the weapon has stopped holstering. With no shooter it stays in
 		// SSTI_GHS_FIN until an event moves it on.
-		if (flag && m_pDisparador != null && !m_pDisparador.EstaEnfundando())
+		if (bSinEvento && m_pDisparador != null && !m_pDisparador.EstaEnfundando())
 		{
 			FinDeEstado();
 		}
@@ -669,18 +669,18 @@ public partial class CAliadoScript : CCompor
 	private uint TestEventos_GHS(uint _uEvATestear)
 	{
 		uint result = 1u;
-		uint num = m_uEventosGHS & _uEvATestear;
-		if (num != 1)
+		uint uEventos = m_uEventosGHS & _uEvATestear;
+		if (uEventos != 1)
 		{
-			if ((num & 0x10000000u) != 0)
+			if ((uEventos & 0x10000000u) != 0)
 			{
 				result = 268435456u;
 			}
-			else if ((num & 4u) != 0)
+			else if ((uEventos & 4u) != 0)
 			{
 				result = 4u;
 			}
-			else if ((num & 0x10u) != 0)
+			else if ((uEventos & 0x10u) != 0)
 			{
 				result = 16u;
 			}
@@ -702,13 +702,13 @@ public partial class CAliadoScript : CCompor
 		m_pBicho.GetMotor().SetVariacionModoAndar(5u);
 		// The first escape point that has a sector and accepts a walking route is used. The loop
 		// stops at the first CE_OK.
-		int num = ((Globals.g_pMundo.GetGestorPuntosHuidaDisimulo() != null) ? ((int)Globals.g_pMundo.GetGestorPuntosHuidaDisimulo().GetNumPuntosHuida()) : 0);
-		bool flag = false;
-		if (num != 0 && Globals.g_pMundo.GetGestorPuntosHuidaDisimulo() != null)
+		int iNumPuntosHuida = ((Globals.g_pMundo.GetGestorPuntosHuidaDisimulo() != null) ? ((int)Globals.g_pMundo.GetGestorPuntosHuidaDisimulo().GetNumPuntosHuida()) : 0);
+		bool bPuntoHuidaValido = false;
+		if (iNumPuntosHuida != 0 && Globals.g_pMundo.GetGestorPuntosHuidaDisimulo() != null)
 		{
 			for (LinkedListNode<TDescriptorPosicion> linkedListNode = Globals.g_pMundo.GetGestorPuntosHuidaDisimulo().GetPuntosHuida().realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
 			{
-				if (flag)
+				if (bPuntoHuidaValido)
 				{
 					break;
 				}
@@ -717,13 +717,13 @@ public partial class CAliadoScript : CCompor
 				PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector = value.pSector;
 				if (PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector != null && m_pGMov.VeAPunto(PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos, GetVel(bCorriendo: false, bSLOW: false), bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bFluido: false, TTipoMovilidad.TMOV_ALEMAN, 203u) == Base.RET_OK)
 				{
-					flag = true;
+					bPuntoHuidaValido = true;
 				}
 			}
 		}
 		// With no usable escape point, the ally walks to its own position. Movement then ends at
 		// once, and Run_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE removes it from the world.
-		if (!flag)
+		if (!bPuntoHuidaValido)
 		{
 			m_pGMov.VeAPunto(m_pBicho.GetpDescPos(), GetVel(bCorriendo: false, bSLOW: false), bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bFluido: false, TTipoMovilidad.TMOV_ALEMAN, 75u);
 		}

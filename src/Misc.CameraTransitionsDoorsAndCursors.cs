@@ -16,28 +16,28 @@ public partial class Misc
 				{
 					// A character counts if it is looking through a window, door, ladder or ladder
 					// access, and that opening leads into iEscenario.
-					bool flag = punteroAliadoPorId.CompruebaEstaMirandoPorVentana() && punteroAliadoPorId.GetEscenarioAlQueMiroPorVentana() == iEscenario;
-					flag = (flag || (punteroAliadoPorId.CompruebaEstaMirandoPorPuerta() && punteroAliadoPorId.GetEscenarioAlQueMiroPorPuerta() == iEscenario));
-					flag = (flag || (punteroAliadoPorId.CompruebaEstaMirandoPorEscala() && punteroAliadoPorId.GetEscenarioAlQueMiroPorEscala() == iEscenario));
-					flag = (flag || (punteroAliadoPorId.CompruebaEstaMirandoPorAccesoEscala() && punteroAliadoPorId.GetEscenarioAlQueMiroPorAccesoEscala() == iEscenario));
-					result = flag;
+					bool bAsomado = punteroAliadoPorId.CompruebaEstaMirandoPorVentana() && punteroAliadoPorId.GetEscenarioAlQueMiroPorVentana() == iEscenario;
+					bAsomado = (bAsomado || (punteroAliadoPorId.CompruebaEstaMirandoPorPuerta() && punteroAliadoPorId.GetEscenarioAlQueMiroPorPuerta() == iEscenario));
+					bAsomado = (bAsomado || (punteroAliadoPorId.CompruebaEstaMirandoPorEscala() && punteroAliadoPorId.GetEscenarioAlQueMiroPorEscala() == iEscenario));
+					bAsomado = (bAsomado || (punteroAliadoPorId.CompruebaEstaMirandoPorAccesoEscala() && punteroAliadoPorId.GetEscenarioAlQueMiroPorAccesoEscala() == iEscenario));
+					result = bAsomado;
 				}
 			}
 		}
-		CBicho[] array = Globals.g_pMundo.GetListaChusmas().m_paElementos;
-		int num = Globals.g_pMundo.GetListaChusmas().Cuenta();
-		for (int j = 0; j < num && !result; j++)
+		CBicho[] pListaChusmas = Globals.g_pMundo.GetListaChusmas().m_paElementos;
+		int iNumChusmas = Globals.g_pMundo.GetListaChusmas().Cuenta();
+		for (int j = 0; j < iNumChusmas && !result; j++)
 		{
-			CBicho cBicho = array[j];
+			CBicho cBicho = pListaChusmas[j];
 			// Crowd characters count only when cursor flag 128 is set; others are ignored even if
 			// they are peeking into the scene.
 			if (cBicho != null && cBicho.GetFlagsCursor().IsSet(128u))
 			{
-				bool flag2 = cBicho.CompruebaEstaMirandoPorVentana() && cBicho.GetEscenarioAlQueMiroPorVentana() == iEscenario;
-				flag2 = (flag2 || (cBicho.CompruebaEstaMirandoPorPuerta() && cBicho.GetEscenarioAlQueMiroPorPuerta() == iEscenario));
-				flag2 = (flag2 || (cBicho.CompruebaEstaMirandoPorEscala() && cBicho.GetEscenarioAlQueMiroPorEscala() == iEscenario));
-				flag2 = (flag2 || (cBicho.CompruebaEstaMirandoPorAccesoEscala() && cBicho.GetEscenarioAlQueMiroPorAccesoEscala() == iEscenario));
-				result = flag2;
+				bool bAsomado = cBicho.CompruebaEstaMirandoPorVentana() && cBicho.GetEscenarioAlQueMiroPorVentana() == iEscenario;
+				bAsomado = (bAsomado || (cBicho.CompruebaEstaMirandoPorPuerta() && cBicho.GetEscenarioAlQueMiroPorPuerta() == iEscenario));
+				bAsomado = (bAsomado || (cBicho.CompruebaEstaMirandoPorEscala() && cBicho.GetEscenarioAlQueMiroPorEscala() == iEscenario));
+				bAsomado = (bAsomado || (cBicho.CompruebaEstaMirandoPorAccesoEscala() && cBicho.GetEscenarioAlQueMiroPorAccesoEscala() == iEscenario));
+				result = bAsomado;
 			}
 		}
 		return result;
@@ -135,14 +135,14 @@ public partial class Misc
 		if (tInfoPuerta != null)
 		{
 			TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();
-			bool flag = pBichoSeleccionado.GetEstadoFisico() == CBicho.TEstadoFisico.FST_LLEVANDO_ALGO;
+			bool bLlevandoAlgo = pBichoSeleccionado.GetEstadoFisico() == CBicho.TEstadoFisico.FST_LLEVANDO_ALGO;
 			switch (tInfoPuerta.GetModoAlEntrar())
 			{
 			case 2:
-				result = (!flag && infoAliado.FlagsPuedo.IsSet(32u));
+				result = (!bLlevandoAlgo && infoAliado.FlagsPuedo.IsSet(32u));
 				break;
 			case 4:
-				result = (!flag && infoAliado.FlagsPuedo.IsSet(4u));
+				result = (!bLlevandoAlgo && infoAliado.FlagsPuedo.IsSet(4u));
 				break;
 			}
 		}
@@ -298,56 +298,56 @@ public partial class Misc
 	public static int GetAspectoFacialPorBicho(CBicho pBicho)
 	{
 		TInfoAliado infoAliado = pBicho.GetInfoAliado();
-		int num = 0;
+		int iAspecto = 0;
 		if (infoAliado != null)
 		{
 			if (!pBicho.EstaMuertoOMuriendo() || Dificultad.GetNivelDificultadActual() == 0u || IdAliado.GetIdAliadoPorBicho(pBicho) == IdAliado.Val.ID_WHISKY)
 			{
 				if (infoAliado.nOxigeno <= 0f)
 				{
-					num = 1;
+					iAspecto = 1;
 				}
 				else if (infoAliado.nResistenciaFrio <= 0f)
 				{
-					num = 2;
+					iAspecto = 2;
 				}
 				else if (pBicho.GetVidaActual() < pBicho.GetVidaInicial() * 2 / 3)
 				{
 					if (pBicho.GetVidaActual() < pBicho.GetVidaInicial() / 3)
 					{
-						num = 4;
+						iAspecto = 4;
 					}
 					else
 					{
-						num = 3;
+						iAspecto = 3;
 					}
 				}
 				else
 				{
-					num = 0;
+					iAspecto = 0;
 				}
 			}
 			else
 			{
-				num = 0;
+				iAspecto = 0;
 			}
 		}
-		return num;
+		return iAspecto;
 	}
 
 	public static int GetEscenarioAPartirDeSectorYCogePadreSiLoTiene(TSector pSector)
 	{
-		int num = -1;
+		int iEscenario = -1;
 		if (pSector != null)
 		{
-			num = pSector.GetIndiceEscenario();
-			CDescEscenario descEscenario = Globals.g_pMundo.GetDescEscenario(num);
+			iEscenario = pSector.GetIndiceEscenario();
+			CDescEscenario descEscenario = Globals.g_pMundo.GetDescEscenario(iEscenario);
 			if (descEscenario != null && descEscenario.GetTieneEscenarioPadre())
 			{
-				num = (int)descEscenario.GetIndiceEscenarioPadre();
+				iEscenario = (int)descEscenario.GetIndiceEscenarioPadre();
 			}
 		}
-		return num;
+		return iEscenario;
 	}
 
 	/// <summary>
@@ -410,7 +410,7 @@ public partial class Misc
 			// numTramos is unsigned, so a cable reporting zero segments makes numTramos - 1 wrap
 			// to the maximum value and the loop would not stop at the real end; IsOk() is the only
 			// guard before it.
-			for (uint num = 0u; num < numTramos - 1u; num++)
+			for (uint uTramo = 0u; uTramo < numTramos - 1u; uTramo++)
 			{
 				if (result)
 				{
@@ -419,11 +419,11 @@ public partial class Misc
 				TVector2 tVector = default(TVector2);
 				TVector2 tVector2 = default(TVector2);
 				TVector3 posNodo;
-				posNodo = _pCable.GetPosNodo(num);
-				posNodo.z = _pCable.GetTopNodo(num);
+				posNodo = _pCable.GetPosNodo(uTramo);
+				posNodo.z = _pCable.GetTopNodo(uTramo);
 				TVector3 posNodo2;
-				posNodo2 = _pCable.GetPosNodo(num + 1u);
-				posNodo2.z = _pCable.GetTopNodo(num + 1u);
+				posNodo2 = _pCable.GetPosNodo(uTramo + 1u);
+				posNodo2.z = _pCable.GetTopNodo(uTramo + 1u);
 				_pTrans.MundoAMapa(ref tVector, posNodo);
 				_pTrans.MundoAMapa(ref tVector2, posNodo2);
 				TVector2 pB = default(TVector2);
@@ -457,8 +457,8 @@ public partial class Misc
 		case CBicho.TEstadoFisico.FST_AGACHADO:
 		case CBicho.TEstadoFisico.FST_PEGADO_PARED:
 		{
-			bool flag = pBicho.EstaAtontado();
-			if (flag)
+			bool bAtontado = pBicho.EstaAtontado();
+			if (bAtontado)
 			{
 				// A stunned target reacts only if the character has ability 262144, and never if
 				// the target is a crowd member of side 1.
