@@ -46,7 +46,7 @@ public partial class CAliadoScript : CCompor
 
 	private void Run_STS_VIGILANDO_ZONA()
 	{
-		bool flag = true;
+		bool bSigueEnEstado = true;
 		// -1 means the guard has no time limit; other values count down one per call until they
 		// reach 0.
 		if (this.m_nTiempo_STS_VIGILANDO_ZONA != -1)
@@ -61,7 +61,7 @@ public partial class CAliadoScript : CCompor
 					this.FinDeEstado();
 					// Stops the sub-state dispatch below from running after FinDeEstado has
 					// already left this state.
-					flag = false;
+					bSigueEnEstado = false;
 				}
 			}
 			else
@@ -71,7 +71,7 @@ public partial class CAliadoScript : CCompor
 		}
 		// Bit 2 of m_uFlagsChusma gates all guard behaviour; with it clear, the timer still counts
 		// down but no sub-state runs.
-		if ((this.m_uFlagsChusma & 2u) != 0u && flag)
+		if ((this.m_uFlagsChusma & 2u) != 0u && bSigueEnEstado)
 		{
 			switch (this.m_SubEstadoScript)
 			{
@@ -476,7 +476,7 @@ public partial class CAliadoScript : CCompor
 		// issued.
 		if (this.m_bCivilConHuidaLocal)
 		{
-			bool flag = false;
+			bool bHuidaIniciada = false;
 			// An empty m_szPosHuida skips the named lookup and goes straight to the list scan.
 			if (this.m_szPosHuida.Length > 0)
 			{
@@ -484,21 +484,21 @@ public partial class CAliadoScript : CCompor
 				// A result of 0 from VeYEnganchaAPosicion counts as success and ends the search.
 				if (posicion != null && this.m_pGMov.VeYEnganchaAPosicion(posicion, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, this.GetTipoMovilidad(), 75u) == 0U)
 				{
-					flag = true;
+					bHuidaIniciada = true;
 				}
 			}
-			if (!flag && Globals.g_pMundo.GetGestorPuntosHuidaDentroDelMapa() != null)
+			if (!bHuidaIniciada && Globals.g_pMundo.GetGestorPuntosHuidaDentroDelMapa() != null)
 			{
-				for (LinkedListNode<CPosicion> linkedListNode = Globals.g_pMundo.GetGestorPuntosHuidaDentroDelMapa().GetPosiciones().realList.First; linkedListNode != null && !flag; linkedListNode = linkedListNode.Next)
+				for (LinkedListNode<CPosicion> linkedListNode = Globals.g_pMundo.GetGestorPuntosHuidaDentroDelMapa().GetPosiciones().realList.First; linkedListNode != null && !bHuidaIniciada; linkedListNode = linkedListNode.Next)
 				{
 					CPosicion value = linkedListNode.Value;
 					if (this.m_pGMov.VeYEnganchaAPosicion(value, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, this.GetTipoMovilidad(), 75u) == 0U)
 					{
-						flag = true;
+						bHuidaIniciada = true;
 					}
 				}
 			}
-			if (!flag)
+			if (!bHuidaIniciada)
 			{
 				TDescriptorPosicion descriptorPosicion = this.m_pBicho.GetpDescPos();
 				this.m_pGMov.VeAPunto(descriptorPosicion, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN, 75u);
@@ -508,22 +508,22 @@ public partial class CAliadoScript : CCompor
 		{
 			uint cantExitPoints = Globals.g_pMundo.GetCantExitPoints();
 			TDescriptorPosicion[] tablaExitPoints = Globals.g_pMundo.GetTablaExitPoints();
-			bool flag2 = false;
+			bool bHuidaIniciada = false;
 			// Takes the first exit point that VeAPunto accepts, returning 0. If none does, the
 			// character is sent to its own position.
-			for (uint num = 0u; num < cantExitPoints; num += 1u)
+			for (uint uPunto = 0u; uPunto < cantExitPoints; uPunto += 1u)
 			{
-				if (flag2)
+				if (bHuidaIniciada)
 				{
 					break;
 				}
-				this.PonEnEstado_STI_HUYENDO_DESPUES_DE_VER_MUERTO_DescPos.CopyFrom(tablaExitPoints[(int)num]);
+				this.PonEnEstado_STI_HUYENDO_DESPUES_DE_VER_MUERTO_DescPos.CopyFrom(tablaExitPoints[(int)uPunto]);
 				if (this.m_pGMov.VeAPunto(this.PonEnEstado_STI_HUYENDO_DESPUES_DE_VER_MUERTO_DescPos, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, this.GetTipoMovilidad(), 203u) == 0U)
 				{
-					flag2 = true;
+					bHuidaIniciada = true;
 				}
 			}
-			if (!flag2)
+			if (!bHuidaIniciada)
 			{
 				this.PonEnEstado_STI_HUYENDO_DESPUES_DE_VER_MUERTO_DescPos.CopyFrom(this.m_pBicho.GetpDescPos());
 				this.m_pGMov.VeAPunto(this.PonEnEstado_STI_HUYENDO_DESPUES_DE_VER_MUERTO_DescPos, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN, 75u);

@@ -264,8 +264,8 @@ public partial class CBicho : CReceptorMensajes
     public bool CompruebaHayArmaValidaParaChusma()
     {
         bool result = false;
-        int num = 0;
-        int num2 = 0;
+        int iX = 0;
+        int iY = 0;
         if (GetTipoBicho() == TipoBicho.TPB_CHUSMA && m_pCuadricula != null)
         {
             TInfoCuadricula infoCuadricula = m_pCuadricula.GetInfoCuadricula();
@@ -278,13 +278,13 @@ public partial class CBicho : CReceptorMensajes
                 {
                     if (s_aTipoArmaChusmaEnCoordenadas[i].tipo == infoCuadricula.TipoCuadricula)
                     {
-                        num = s_aTipoArmaChusmaEnCoordenadas[i].x;
-                        num2 = s_aTipoArmaChusmaEnCoordenadas[i].y;
+                        iX = s_aTipoArmaChusmaEnCoordenadas[i].x;
+                        iY = s_aTipoArmaChusmaEnCoordenadas[i].y;
                         i = s_aTipoArmaChusmaEnCoordenadas.Length;
                     }
                 }
 
-                TInfoObjeto objetoEnCoordenadasCuadricula = m_pCuadricula.GetObjetoEnCoordenadasCuadricula(num, num2);
+                TInfoObjeto objetoEnCoordenadasCuadricula = m_pCuadricula.GetObjetoEnCoordenadasCuadricula(iX, iY);
                 switch (infoCuadricula.TipoCuadricula)
                 {
                     case TipoCuadricula.Val.CUADRICULA_PISTOLERO:
@@ -402,9 +402,9 @@ public partial class CBicho : CReceptorMensajes
     {
         // The tooltip is read with forceEnglish, so these matches stay the same whatever language
         // the player has chosen.
-        bool flag = GetToolTip(true) == "MODEL" || GetToolTip(true) == "LIGHT AIRCRAFT" || GetToolTip(true) == "BALLOON" || GetToolTip(true) == "RADIO" || GetToolTip(true) == "PRISON CAGE" || GetToken() == "CARCEL_COLGANTE";
-        bool flag2 = GetTipoBicho() == TipoBicho.TPB_VEHICULO || (GetTipoBicho() == TipoBicho.TPB_ANIMAL && GetFlagsConducible().IsSet(32768u)) || GetTipoBicho() == TipoBicho.TPB_ASCENSOR_INTERESCENARIOS || GetTipoBicho() == TipoBicho.TPB_ASCENSOR;
-        if (flag || flag2)
+        bool bPorNombre = GetToolTip(true) == "MODEL" || GetToolTip(true) == "LIGHT AIRCRAFT" || GetToolTip(true) == "BALLOON" || GetToolTip(true) == "RADIO" || GetToolTip(true) == "PRISON CAGE" || GetToken() == "CARCEL_COLGANTE";
+        bool bEsTransporte = GetTipoBicho() == TipoBicho.TPB_VEHICULO || (GetTipoBicho() == TipoBicho.TPB_ANIMAL && GetFlagsConducible().IsSet(32768u)) || GetTipoBicho() == TipoBicho.TPB_ASCENSOR_INTERESCENARIOS || GetTipoBicho() == TipoBicho.TPB_ASCENSOR;
+        if (bPorNombre || bEsTransporte)
         {
             FlagsYippee_Set(1u);
             if (!UnityToGame.exceptionalObjects.Contains(this))
@@ -487,7 +487,7 @@ public partial class CBicho : CReceptorMensajes
         m_pVolColision = CVolColision.sav_registro(_pRW, m_pVolColision);
         // The action count is written first. On reading, the returned count tells the loop how
         // many actions to rebuild.
-        uint num = _pRW.savType(m_ListaAcciones.Cuenta());
+        uint uNumAcciones = _pRW.savType(m_ListaAcciones.Cuenta());
         if (_pRW.IsWriting())
         {
             LinkedListNode<CAccion> linkedListNode = m_ListaAcciones.realList.First;
@@ -502,7 +502,7 @@ public partial class CBicho : CReceptorMensajes
         {
             // Restored actions are appended to the list as it is at the time of loading. If the
             // list is not empty then, saved and live actions mix.
-            for (uint num2 = 0u; num2 < num; num2++)
+            for (uint uAccion = 0u; uAccion < uNumAcciones; uAccion++)
             {
                 CAccion pObj = null;
                 pObj = CAccion.sav_registro(_pRW, pObj);
@@ -953,25 +953,25 @@ public partial class CBicho : CReceptorMensajes
     /// </summary>
     public string GetAnimConArmaChusma(string szAnimInicial)
     {
-        int num = 0;
+        int iFila = 0;
         string result = null;
-        bool flag = false;
-        bool flag2 = false;
-        while (!flag && !flag2)
+        bool bFinTabla = false;
+        bool bEncontrado = false;
+        while (!bFinTabla && !bEncontrado)
         {
-            if (Base.stricmp(s_TablaRelacionAniTamanoCuadricula[num].pszNombreAni, szAnimInicial) == 0)
+            if (Base.stricmp(s_TablaRelacionAniTamanoCuadricula[iFila].pszNombreAni, szAnimInicial) == 0)
             {
-                result = s_TablaRelacionAniTamanoCuadricula[num].pszAniConArma;
-                flag2 = true;
+                result = s_TablaRelacionAniTamanoCuadricula[iFila].pszAniConArma;
+                bEncontrado = true;
             }
 
-            if (num < s_TablaRelacionAniTamanoCuadricula.Length - 1)
+            if (iFila < s_TablaRelacionAniTamanoCuadricula.Length - 1)
             {
-                num++;
+                iFila++;
             }
             else
             {
-                flag = true;
+                bFinTabla = true;
             }
         }
 

@@ -684,10 +684,10 @@ public partial class CBicho : CReceptorMensajes
 	/// </summary>
 	public bool Teleport(TVector3 pPos, TAngulo pAngulo, uint nEscenario, TSector pSector = null, bool bCheckeaFisica = true)
 	{
-		bool flag = true;
+		bool bExito = true;
 		TVector3 pos = pPos;
 		TAngulo angle = pAngulo;
-		uint num = nEscenario;
+		uint uEscenario = nEscenario;
 		TSector sector = pSector;
 		if (this.m_pMotor != null)
 		{
@@ -695,15 +695,15 @@ public partial class CBicho : CReceptorMensajes
 			{
 				// The motor may correct the requested placement, so the final pose and scenario
 				// are read back from the unit after the call instead of using the arguments.
-				flag = this.m_pMotor.Teleport(sector, pos, angle, bCheckeaFisica);
+				bExito = this.m_pMotor.Teleport(sector, pos, angle, bCheckeaFisica);
 				pos = this.m_DescPos.Posicion;
 				angle = this.GetAngulo();
-				num = (uint)this.m_nEscenario;
+				uEscenario = (uint)this.m_nEscenario;
 				sector = this.m_DescPos.pSector;
 			}
 			else
 			{
-				flag = false;
+				bExito = false;
 			}
 		}
 		else
@@ -714,7 +714,7 @@ public partial class CBicho : CReceptorMensajes
 				this.SetSector(sector);
 			}
 		}
-		if (flag)
+		if (bExito)
 		{
 			// A unit attached through a dummy to a window, door, ladder or ladder access is
 			// detached before the new angle and scenario take effect.
@@ -738,15 +738,15 @@ public partial class CBicho : CReceptorMensajes
 				}
 			}
 			this.SetAngulo(angle);
-			if (this.m_nEscenario != (int)num)
+			if (this.m_nEscenario != (int)uEscenario)
 			{
-				Globals.g_pMundo.NotificaBichoCambiaEscenario(this, (int)num);
-				this.m_nEscenario = (int)num;
+				Globals.g_pMundo.NotificaBichoCambiaEscenario(this, (int)uEscenario);
+				this.m_nEscenario = (int)uEscenario;
 				// Only the 3D animator is moved here; 2D and silhouette animators are not updated
 				// on this path.
 				if (this.m_pAnimador != null)
 				{
-					this.m_pAnimador.Transfer((int)num, sector);
+					this.m_pAnimador.Transfer((int)uEscenario, sector);
 				}
 			}
 			if (this.m_pCompor != null)
@@ -754,7 +754,7 @@ public partial class CBicho : CReceptorMensajes
 				this.m_pCompor.HasSidoTeletransportado();
 			}
 		}
-		return flag;
+		return bExito;
 	}
 
 	/// <summary>
@@ -763,7 +763,7 @@ public partial class CBicho : CReceptorMensajes
 	/// </summary>
 	public bool LogicTransfer(CBicho pBichoTransfer)
 	{
-		bool flag = false;
+		bool bExito = false;
 		this.SetUltimaPuertaOVentanaPasada(pBichoTransfer);
 		TSector tsector = null;
 		TVector3 tvector = default(TVector3);
@@ -794,19 +794,19 @@ public partial class CBicho : CReceptorMensajes
 			this.m_pMotor.Transfer(tsector2, tvector2, tangulo, true, CBicho.TEstadoFisico.FST_NINGUNO);
 			// Success is the motor reaching ST_CUMPLIDO straight after Transfer, so a motor that
 			// finishes later reports false here.
-			flag = (this.m_pMotor.GetEstado() == CMotor.TEstado.ST_CUMPLIDO);
+			bExito = (this.m_pMotor.GetEstado() == CMotor.TEstado.ST_CUMPLIDO);
 		}
 		else
 		{
 			this.Transfer(tvector2, tsector2, tangulo);
-			flag = true;
+			bExito = true;
 		}
 		// Only bando 0 units tell the transfer it has been taken.
-		if (flag && this.GetTipoBando() == 0U)
+		if (bExito && this.GetTipoBando() == 0U)
 		{
 			pBichoTransfer.RecibeMensaje(TMensaje.MSG_TRANSFER_SE_HA_TOMADO, this);
 		}
-		return flag;
+		return bExito;
 	}
 
 	/// <summary>
@@ -879,15 +879,15 @@ public partial class CBicho : CReceptorMensajes
 		{
 			return true;
 		}
-		int num = 0;
-		int num2 = 0;
-		bool flag = false;
+		int iCoordX = 0;
+		int iCoordY = 0;
+		bool bRotado = false;
 		CBicho bichoEnInventarioFusionableConBicho = this.GetBichoEnInventarioFusionableConBicho(pBicho);
 		// Breadcrumbs always fit. Otherwise the item fits only when there is a grid and either an
 		// item already held can take it by merging, or, with no merge candidate, the grid has a
 		// free slot. A merge candidate that Misc.BichoEsFusionableConBicho rejects makes the
 		// answer false; the grid is not tried as a fallback.
-		return this.m_pCuadricula != null && ((bichoEnInventarioFusionableConBicho != null && Misc.BichoEsFusionableConBicho(pBicho, bichoEnInventarioFusionableConBicho)) || (bichoEnInventarioFusionableConBicho == null && this.m_pCuadricula.CompruebaSiCabe(pBicho, ref num, ref num2, ref flag)));
+		return this.m_pCuadricula != null && ((bichoEnInventarioFusionableConBicho != null && Misc.BichoEsFusionableConBicho(pBicho, bichoEnInventarioFusionableConBicho)) || (bichoEnInventarioFusionableConBicho == null && this.m_pCuadricula.CompruebaSiCabe(pBicho, ref iCoordX, ref iCoordY, ref bRotado)));
 	}
 
 	/// <summary>

@@ -430,24 +430,24 @@ public partial class CMundo
 
     public bool ActivaAccesoEscala(TSector pSec, CBicho pAccesoEscala)
     {
-        bool flag = false;
+        bool bActivado = false;
         if (IsOk() && pSec != null && pAccesoEscala != null)
         {
-            flag = m_pGestorAccesosEscalas.Activa(pSec, pAccesoEscala);
+            bActivado = m_pGestorAccesosEscalas.Activa(pSec, pAccesoEscala);
         }
 
-        return flag;
+        return bActivado;
     }
 
     public bool DesactivaAccesoEscala(TSector pSec, CBicho pAccesoEscala)
     {
-        bool flag = false;
+        bool bDesactivado = false;
         if (IsOk() && pSec != null && pAccesoEscala != null)
         {
-            flag = m_pGestorAccesosEscalas.Desactiva(pSec, pAccesoEscala);
+            bDesactivado = m_pGestorAccesosEscalas.Desactiva(pSec, pAccesoEscala);
         }
 
-        return flag;
+        return bDesactivado;
     }
 
     public CLinkedListPtr<CBicho> GetListaAccesosEscalaSector(TSector pSec)
@@ -686,8 +686,8 @@ public partial class CMundo
         if (pSec != null && m_pGestorEscenarios != null)
         {
             int iEscenarioActual = pSec.GetIndiceEscenario();
-            int num = m_pGestorEscenarios.ZB_GetNum(iEscenarioActual);
-            for (int i = 0; i < num; i++)
+            int iNumZonasBuceo = m_pGestorEscenarios.ZB_GetNum(iEscenarioActual);
+            for (int i = 0; i < iNumZonasBuceo; i++)
             {
                 // Each matching origin zone overwrites the result, so the last match wins; with no
                 // match the scene's default dive target is used.
@@ -973,7 +973,7 @@ public partial class CMundo
 
     public bool EstaIluminadoElPunto(TVector3 vPos, int iEscenario, ref CFocoLogico ppFoco)
     {
-        bool flag = true;
+        bool bIluminado = true;
         // ppFoco is cleared first, so it is null whenever the point is not lit by a focus.
         ppFoco = null;
         // Starts as lit, so mode 0 and any value without a case report the point as lit; modes 2
@@ -985,15 +985,15 @@ public partial class CMundo
                 // point; the first one found is returned through ppFoco.
                 if (m_pGestorEscenarios.GetDescEscenario(iEscenario).EsNocturno())
                 {
-                    flag = false;
+                    bIluminado = false;
                     m_Focos_Iter.Set(m_Focos, true);
-                    while (!m_Focos_Iter.IsAtEnd && !flag)
+                    while (!m_Focos_Iter.IsAtEnd && !bIluminado)
                     {
                         CFocoLogico pFoco = (CFocoLogico)m_Focos_Iter;
                         if (iEscenario == pFoco.GetNumEscenario())
                         {
-                            flag = pFoco.EstaIluminandoElPunto(vPos);
-                            if (flag)
+                            bIluminado = pFoco.EstaIluminandoElPunto(vPos);
+                            if (bIluminado)
                             {
                                 ppFoco = pFoco;
                             }
@@ -1007,14 +1007,14 @@ public partial class CMundo
 
                 break;
             case 2:
-                flag = false;
+                bIluminado = false;
                 break;
             case 3:
-                flag = false;
+                bIluminado = false;
                 break;
         }
 
-        return flag;
+        return bIluminado;
     }
     /// <summary>
     /// Method <c>EstaIluminadoElPunto</c> Checks whether a point in space

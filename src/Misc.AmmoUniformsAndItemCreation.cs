@@ -44,12 +44,12 @@ public partial class Misc
 			TipoBicho tipoBicho = ArmaDestino.GetTipoBicho();
 			if (tipoBicho == TipoBicho.TPB_PISTOLA || tipoBicho == TipoBicho.TPB_RIFLE || tipoBicho == TipoBicho.TPB_RIFLEFRANCO || tipoBicho == TipoBicho.TPB_BAZOOKA || tipoBicho == TipoBicho.TPB_METRALLETA || tipoBicho == TipoBicho.TPB_ARPON)
 			{
-				TInfoArma obj = (TInfoArma)ArmaDestino.GetInfoEspecial();
+				TInfoArma tInfoArmaDestino = (TInfoArma)ArmaDestino.GetInfoEspecial();
 				TInfoArma tInfoArma = (TInfoArma)ArmaOrigen.GetInfoEspecial();
 				// Bullets and units from the source are added to the target but never cleared on
 				// the source; the caller owns removing or resetting it.
-				obj.uNumBalas += tInfoArma.uNumBalas;
-				obj.uNumUnidades += tInfoArma.uNumUnidades;
+				tInfoArmaDestino.uNumBalas += tInfoArma.uNumBalas;
+				tInfoArmaDestino.uNumUnidades += tInfoArma.uNumUnidades;
 			}
 		}
 	}
@@ -249,11 +249,11 @@ public partial class Misc
 			{
 				// Two guns of the same type merge when both units and bullets stay within the
 				// per-type limits.
-				bool flag = EsArmaConMunicionLimitadaDelMismoTipo(pBicho2, pBicho1) && NumUnidades(pBicho1) + NumUnidades(pBicho2) <= TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(pBicho1.GetTipoBicho()) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho1.GetTipoBicho());
+				bool bArmasFusionables = EsArmaConMunicionLimitadaDelMismoTipo(pBicho2, pBicho1) && NumUnidades(pBicho1) + NumUnidades(pBicho2) <= TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(pBicho1.GetTipoBicho()) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho1.GetTipoBicho());
 				// Otherwise the second item may be a matching clip whose bullets are poured into
 				// this gun, within the ammo limit.
-				bool flag2 = EsCargadorDeTipoAdecuado(pBicho2, pBicho1) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho1.GetTipoBicho());
-				result = (flag || flag2);
+				bool bCargadorEnArma = EsCargadorDeTipoAdecuado(pBicho2, pBicho1) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho1.GetTipoBicho());
+				result = (bArmasFusionables || bCargadorEnArma);
 				break;
 			}
 			case TipoBicho.TPB_CARGADOR:
@@ -261,10 +261,10 @@ public partial class Misc
 				_ = (TInfoCargador)pBicho1.GetInfoEspecial();
 				// A clip-onto-clip merge is capped by the target clip's own bullet capacity, not
 				// by the per-type ammo limit.
-				bool flag = SonCargadoresFusionables(pBicho1, pBicho2) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumBalasCargador(pBicho2);
+				bool bCargadoresFusionables = SonCargadoresFusionables(pBicho1, pBicho2) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumBalasCargador(pBicho2);
 				// A clip dropped on a gun uses the gun's per-type ammo limit instead.
-				bool flag3 = EsCargadorDeTipoAdecuado(pBicho1, pBicho2) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho2.GetTipoBicho());
-				result = (flag || flag3);
+				bool bCargadorEnArma = EsCargadorDeTipoAdecuado(pBicho1, pBicho2) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho2.GetTipoBicho());
+				result = (bCargadoresFusionables || bCargadorEnArma);
 				break;
 			}
 			case TipoBicho.TPB_TRAPOS:
@@ -315,10 +315,10 @@ public partial class Misc
 			TInfoCargador tInfoCargador = (TInfoCargador)pBichoCargador.GetInfoEspecial();
 			if (tInfoCargador.TipoCargador == TiposArmas.GetTipoArmaPorTipoBicho(pBichoArma.GetTipoBicho()))
 			{
-				TInfoArma obj = (TInfoArma)pBichoArma.GetInfoEspecial();
+				TInfoArma tInfoArma = (TInfoArma)pBichoArma.GetInfoEspecial();
 				// Only the gun gains bullets here; the clip's count is left as it was, and units
 				// are not added.
-				obj.uNumBalas += tInfoCargador.uNumBalas;
+				tInfoArma.uNumBalas += tInfoCargador.uNumBalas;
 			}
 		}
 	}
@@ -604,34 +604,34 @@ public partial class Misc
 			null,
 			tok.GetString()
 		};
-		string text;
+		string szMacroCargador;
 		switch (TipoArma)
 		{
 		case TTipoArma.ARMA_BAZOOKA:
-			text = "CARGADORBAZOOKA";
+			szMacroCargador = "CARGADORBAZOOKA";
 			break;
 		case TTipoArma.ARMA_ARPON:
-			text = "CARGADORARPON";
+			szMacroCargador = "CARGADORARPON";
 			break;
 		case TTipoArma.ARMA_METRALLETA:
-			text = "CARGADORZETA";
+			szMacroCargador = "CARGADORZETA";
 			break;
 		case TTipoArma.ARMA_RIFLECORTO:
-			text = "CARGADORRIFLECORTO";
+			szMacroCargador = "CARGADORRIFLECORTO";
 			break;
 		case TTipoArma.ARMA_RIFLE:
-			text = "CARGADORRIFLE";
+			szMacroCargador = "CARGADORRIFLE";
 			break;
 		case TTipoArma.ARMA_PISTOLA:
-			text = "CARGADORPISTOLA";
+			szMacroCargador = "CARGADORPISTOLA";
 			break;
 		// An unlisted weapon kind leaves the macro name empty and the script text still gets
 		// loaded.
 		default:
-			text = "";
+			szMacroCargador = "";
 			break;
 		}
-		args[0] = text;
+		args[0] = szMacroCargador;
 		mission_source = string.Format(invariantCulture, " MACRO {0}  Token {1}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO ", args);
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
@@ -683,23 +683,23 @@ public partial class Misc
 				tok.GetString(),
 				null
 			};
-			object obj;
+			object rango;
 			switch (RangoTraje)
 			{
 			case 3u:
-				obj = "RANGO_OFICIAL";
+				rango = "RANGO_OFICIAL";
 				break;
 			case 2u:
-				obj = "RANGO_CABO";
+				rango = "RANGO_CABO";
 				break;
 			case 1u:
-				obj = "RANGO_SOLDADO";
+				rango = "RANGO_SOLDADO";
 				break;
 			default:
-				obj = "RANGO_NINGUNO";
+				rango = "RANGO_NINGUNO";
 				break;
 			}
-			args[1] = obj;
+			args[1] = rango;
 			mission_source = string.Format(invariantCulture, " MACRO TRAPO  Token {0}  Rango {1}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO", args);
 			CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 			pMsb = infoCMsb.GetMsb();
