@@ -652,12 +652,12 @@ public partial class CBicho : CReceptorMensajes
                     break;
                 case TipoBicho.TPB_TRAPOS:
                     {
-                        TInfoTraje tInfoTraje2 = (TInfoTraje)pBicho.GetInfoEspecial();
-                        if (tInfoTraje2 != null)
+                        TInfoTraje tInfoTraje = (TInfoTraje)pBicho.GetInfoEspecial();
+                        if (tInfoTraje != null)
                         {
                             // Rags match a uniform of the same rank. The exclusion argument is
                             // null because rags can never be uniforms themselves.
-                            result = GetContenedor().GetUniformeDeRango(tInfoTraje2.RangoTraje, null);
+                            result = GetContenedor().GetUniformeDeRango(tInfoTraje.RangoTraje, null);
                         }
 
                         break;
@@ -707,50 +707,50 @@ public partial class CBicho : CReceptorMensajes
                     case TipoBicho.TPB_MINACONTRACARRO:
                         {
                             TBombaInfo tBombaInfo = (TBombaInfo)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TBombaInfo tBombaInfo3 = (TBombaInfo)pBicho.GetInfoEspecial();
-                            tBombaInfo.SetNumUnidades(tBombaInfo.GetNumUnidades() + tBombaInfo3.GetNumUnidades());
+                            TBombaInfo tBombaInfoAFusionar = (TBombaInfo)pBicho.GetInfoEspecial();
+                            tBombaInfo.SetNumUnidades(tBombaInfo.GetNumUnidades() + tBombaInfoAFusionar.GetNumUnidades());
                             result = pBicho;
                             break;
                         }
                     case TipoBicho.TPB_GRANADA:
                         {
                             TInfoGranada tInfoGranada = (TInfoGranada)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoGranada tInfoGranada3 = (TInfoGranada)pBicho.GetInfoEspecial();
-                            tInfoGranada.uNumeroGranadas += tInfoGranada3.uNumeroGranadas;
+                            TInfoGranada tInfoGranadaAFusionar = (TInfoGranada)pBicho.GetInfoEspecial();
+                            tInfoGranada.uNumeroGranadas += tInfoGranadaAFusionar.uNumeroGranadas;
                             result = pBicho;
                             break;
                         }
                     case TipoBicho.TPB_BOMBA_GAS:
                         {
                             TInfoBombaGas tInfoBombaGas = (TInfoBombaGas)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoBombaGas tInfoBombaGas3 = (TInfoBombaGas)pBicho.GetInfoEspecial();
-                            tInfoBombaGas.uNumeroGranadas += tInfoBombaGas3.uNumeroGranadas;
+                            TInfoBombaGas tInfoBombaGasAFusionar = (TInfoBombaGas)pBicho.GetInfoEspecial();
+                            tInfoBombaGas.uNumeroGranadas += tInfoBombaGasAFusionar.uNumeroGranadas;
                             result = pBicho;
                             break;
                         }
                     case TipoBicho.TPB_BOMBA_HUMO:
                         {
                             TInfoBombaHumo tInfoBombaHumo = (TInfoBombaHumo)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoBombaHumo tInfoBombaHumo3 = (TInfoBombaHumo)pBicho.GetInfoEspecial();
-                            tInfoBombaHumo.uNumeroGranadas += tInfoBombaHumo3.uNumeroGranadas;
+                            TInfoBombaHumo tInfoBombaHumoAFusionar = (TInfoBombaHumo)pBicho.GetInfoEspecial();
+                            tInfoBombaHumo.uNumeroGranadas += tInfoBombaHumoAFusionar.uNumeroGranadas;
                             result = pBicho;
                             break;
                         }
                     case TipoBicho.TPB_MOLOTOV:
                         {
                             TInfoMolotov tInfoMolotov = (TInfoMolotov)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoMolotov tInfoMolotov3 = (TInfoMolotov)pBicho.GetInfoEspecial();
-                            tInfoMolotov.uNumeroGranadas += tInfoMolotov3.uNumeroGranadas;
+                            TInfoMolotov tInfoMolotovAFusionar = (TInfoMolotov)pBicho.GetInfoEspecial();
+                            tInfoMolotov.uNumeroGranadas += tInfoMolotovAFusionar.uNumeroGranadas;
                             result = pBicho;
                             break;
                         }
                     case TipoBicho.TPB_DOCS_COLDITZ:
                         {
                             TInfoDocsColditz tInfoDocsColditz = (TInfoDocsColditz)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoDocsColditz tInfoDocsColditz3 = (TInfoDocsColditz)pBicho.GetInfoEspecial();
+                            TInfoDocsColditz tInfoDocsColditzAFusionar = (TInfoDocsColditz)pBicho.GetInfoEspecial();
                             // Documents merge as a bit set, so merging the same piece twice adds
                             // nothing. With pieces 1 and 2 already held, merging piece 4 gives 7.
-                            tInfoDocsColditz.iDocs |= tInfoDocsColditz3.iDocs;
+                            tInfoDocsColditz.iDocs |= tInfoDocsColditzAFusionar.iDocs;
                             result = pBicho;
                             // 7 means bits 1, 2 and 4 are all set, so the set is complete. The
                             // completion event fires only if one is configured, and the tooltip of
@@ -770,33 +770,33 @@ public partial class CBicho : CReceptorMensajes
                     case TipoBicho.TPB_TABACO:
                         {
                             TInfoTabaco tInfoTabaco = (TInfoTabaco)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoTabaco tInfoTabaco2 = (TInfoTabaco)pBicho.GetInfoEspecial();
-                            tInfoTabaco.uNumUnidades += tInfoTabaco2.uNumUnidades;
-                            tInfoTabaco.iNumCigarros += tInfoTabaco2.iNumCigarros;
+                            TInfoTabaco tInfoTabacoAFusionar = (TInfoTabaco)pBicho.GetInfoEspecial();
+                            tInfoTabaco.uNumUnidades += tInfoTabacoAFusionar.uNumUnidades;
+                            tInfoTabaco.iNumCigarros += tInfoTabacoAFusionar.iNumCigarros;
                             result = pBicho;
                             break;
                         }
                     case TipoBicho.TPB_ESCALA_SABANA:
                         {
                             TInfoEscala tInfoEscala = (TInfoEscala)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoEscala tInfoEscala2 = (TInfoEscala)pBicho.GetInfoEspecial();
-                            tInfoEscala.SetNumSabanas(tInfoEscala.GetNumSabanas() + tInfoEscala2.GetNumSabanas());
+                            TInfoEscala tInfoEscalaAFusionar = (TInfoEscala)pBicho.GetInfoEspecial();
+                            tInfoEscala.SetNumSabanas(tInfoEscala.GetNumSabanas() + tInfoEscalaAFusionar.GetNumSabanas());
                             result = pBicho;
                             break;
                         }
                     case TipoBicho.TPB_BOTIQUIN:
                         {
                             TInfoBotiquin tInfoBotiquin = (TInfoBotiquin)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoBotiquin tInfoBotiquin2 = (TInfoBotiquin)pBicho.GetInfoEspecial();
-                            tInfoBotiquin.iCantDeDosis += tInfoBotiquin2.iCantDeDosis;
+                            TInfoBotiquin tInfoBotiquinAFusionar = (TInfoBotiquin)pBicho.GetInfoEspecial();
+                            tInfoBotiquin.iCantDeDosis += tInfoBotiquinAFusionar.iCantDeDosis;
                             result = pBicho;
                             break;
                         }
                     case TipoBicho.TPB_LATA_COMIDA:
                         {
                             TInfoLataComida tInfoLataComida = (TInfoLataComida)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoLataComida tInfoLataComida2 = (TInfoLataComida)pBicho.GetInfoEspecial();
-                            tInfoLataComida.uNumUnidades += tInfoLataComida2.uNumUnidades;
+                            TInfoLataComida tInfoLataComidaAFusionar = (TInfoLataComida)pBicho.GetInfoEspecial();
+                            tInfoLataComida.uNumUnidades += tInfoLataComidaAFusionar.uNumUnidades;
                             result = pBicho;
                             break;
                         }
@@ -819,17 +819,17 @@ public partial class CBicho : CReceptorMensajes
                         // tried before a syringe.
                         if (bichoEnInventarioFusionableConBicho.GetTipoBicho() == TipoBicho.TPB_AMPOLLA)
                         {
-                            TInfoAmpolla tInfoAmpolla3 = (TInfoAmpolla)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoAmpolla tInfoAmpolla5 = (TInfoAmpolla)pBicho.GetInfoEspecial();
-                            tInfoAmpolla3.uNumDosis += tInfoAmpolla5.uNumDosis;
-                            tInfoAmpolla3.uNumAmpollas += tInfoAmpolla5.uNumAmpollas;
+                            TInfoAmpolla tInfoAmpollaEnInventario = (TInfoAmpolla)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
+                            TInfoAmpolla tInfoAmpollaAFusionar = (TInfoAmpolla)pBicho.GetInfoEspecial();
+                            tInfoAmpollaEnInventario.uNumDosis += tInfoAmpollaAFusionar.uNumDosis;
+                            tInfoAmpollaEnInventario.uNumAmpollas += tInfoAmpollaAFusionar.uNumAmpollas;
                             result = pBicho;
                         }
                         else if (bichoEnInventarioFusionableConBicho.GetTipoBicho() == TipoBicho.TPB_JERINGUILLA)
                         {
-                            TInfoJeringuilla tInfoJeringuilla2 = (TInfoJeringuilla)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            TInfoAmpolla tInfoAmpolla4 = (TInfoAmpolla)pBicho.GetInfoEspecial();
-                            tInfoJeringuilla2.iNumDosis += tInfoAmpolla4.uNumDosis;
+                            TInfoJeringuilla tInfoJeringuillaEnInventario = (TInfoJeringuilla)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
+                            TInfoAmpolla tInfoAmpollaAFusionar = (TInfoAmpolla)pBicho.GetInfoEspecial();
+                            tInfoJeringuillaEnInventario.iNumDosis += tInfoAmpollaAFusionar.uNumDosis;
                             result = pBicho;
                         }
 
@@ -874,10 +874,10 @@ public partial class CBicho : CReceptorMensajes
                             // Rags only add their patch count to the held uniform. If either info
                             // object is missing, the result stays null and nothing merges.
                             TInfoTrapos tInfoTrapos = (TInfoTrapos)pBicho.GetInfoEspecial();
-                            TInfoTraje tInfoTraje2 = (TInfoTraje)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            if (tInfoTrapos != null && tInfoTraje2 != null)
+                            TInfoTraje tInfoTrajeEnInventario = (TInfoTraje)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
+                            if (tInfoTrapos != null && tInfoTrajeEnInventario != null)
                             {
-                                tInfoTraje2.iNumRetales += tInfoTrapos.iNumRetales;
+                                tInfoTrajeEnInventario.iNumRetales += tInfoTrapos.iNumRetales;
                                 result = pBicho;
                             }
 
@@ -886,11 +886,11 @@ public partial class CBicho : CReceptorMensajes
                     case TipoBicho.TPB_TRAJEGENERICO:
                         {
                             TInfoTraje tInfoTraje = (TInfoTraje)pBicho.GetInfoEspecial();
-                            TInfoTraje tInfoTraje3 = (TInfoTraje)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
-                            if (tInfoTraje != null && tInfoTraje3 != null)
+                            TInfoTraje tInfoTrajeEnInventario = (TInfoTraje)bichoEnInventarioFusionableConBicho.GetInfoEspecial();
+                            if (tInfoTraje != null && tInfoTrajeEnInventario != null)
                             {
-                                tInfoTraje3.iNumRetales += tInfoTraje.iNumRetales;
-                                tInfoTraje3.PasaUniformes(tInfoTraje);
+                                tInfoTrajeEnInventario.iNumRetales += tInfoTraje.iNumRetales;
+                                tInfoTrajeEnInventario.PasaUniformes(tInfoTraje);
                                 result = pBicho;
                             }
 

@@ -243,15 +243,15 @@ public class CMsbValue : CMsbText
     }
     public override float GetFloat()
     {
-        string val = m_pacValor;
-        if (val.Length > 0)
+        string szValor = m_pacValor;
+        if (szValor.Length > 0)
         {
             // A trailing 'f' or 'F' is stripped, so "1.5f" parses as 1.5. Parsing uses the
             // invariant culture so that '.' is the decimal point on every locale.
-            if (val[val.Length - 1] == 'f' || val[val.Length - 1] == 'F')
-                val = val.Substring(0, val.Length - 1);
+            if (szValor[szValor.Length - 1] == 'f' || szValor[szValor.Length - 1] == 'F')
+                szValor = szValor.Substring(0, szValor.Length - 1);
         }
-        return (float)Convert.ToDouble(val, System.Globalization.CultureInfo.InvariantCulture);
+        return (float)Convert.ToDouble(szValor, System.Globalization.CultureInfo.InvariantCulture);
     }
     public override int GetInt()
     {

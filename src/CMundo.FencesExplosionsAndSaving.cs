@@ -32,30 +32,30 @@ public partial class CMundo
 			TInfoValla tInfoValla = (TInfoValla)pBicho.GetInfoEspecial();
 			if (tInfoValla.bHaciaDerecha)
 			{
-				TConectividadValla tConectividadValla = new TConectividadValla();
-				if (CalcFinalSaltoVallaBuscador(pBicho, ref tConectividadValla.PosIni, ref pSector, ref tConectividadValla.PosFin, ref tConectividadValla.pSectorFin, bHaciaDerecha: true, ref tConectividadValla.uTicksCayendo) && pSector != null)
+				TConectividadValla tConectividadDerecha = new TConectividadValla();
+				if (CalcFinalSaltoVallaBuscador(pBicho, ref tConectividadDerecha.PosIni, ref pSector, ref tConectividadDerecha.PosFin, ref tConectividadDerecha.pSectorFin, bHaciaDerecha: true, ref tConectividadDerecha.uTicksCayendo) && pSector != null)
 				{
-					tConectividadValla.pValla = pBicho;
-					tConectividadValla.uNumVisita = pSector.GetMapa().GetNumVisita();
+					tConectividadDerecha.pValla = pBicho;
+					tConectividadDerecha.uNumVisita = pSector.GetMapa().GetNumVisita();
 					if (pSector.m_pConectividadesPorValla == null)
 					{
 						pSector.m_pConectividadesPorValla = new CDynamicSet<TConectividadValla>(8);
 					}
-					pSector.m_pConectividadesPorValla.Inserta(tConectividadValla);
+					pSector.m_pConectividadesPorValla.Inserta(tConectividadDerecha);
 				}
 			}
 			if (tInfoValla.bHaciaIzquierda)
 			{
-				TConectividadValla tConectividadValla2 = new TConectividadValla();
-				if (CalcFinalSaltoVallaBuscador(pBicho, ref tConectividadValla2.PosIni, ref pSector, ref tConectividadValla2.PosFin, ref tConectividadValla2.pSectorFin, bHaciaDerecha: false, ref tConectividadValla2.uTicksCayendo) && pSector != null)
+				TConectividadValla tConectividadIzquierda = new TConectividadValla();
+				if (CalcFinalSaltoVallaBuscador(pBicho, ref tConectividadIzquierda.PosIni, ref pSector, ref tConectividadIzquierda.PosFin, ref tConectividadIzquierda.pSectorFin, bHaciaDerecha: false, ref tConectividadIzquierda.uTicksCayendo) && pSector != null)
 				{
-					tConectividadValla2.pValla = pBicho;
-					tConectividadValla2.uNumVisita = pSector.GetMapa().GetNumVisita();
+					tConectividadIzquierda.pValla = pBicho;
+					tConectividadIzquierda.uNumVisita = pSector.GetMapa().GetNumVisita();
 					if (pSector.m_pConectividadesPorValla == null)
 					{
 						pSector.m_pConectividadesPorValla = new CDynamicSet<TConectividadValla>(8);
 					}
-					pSector.m_pConectividadesPorValla.Inserta(tConectividadValla2);
+					pSector.m_pConectividadesPorValla.Inserta(tConectividadIzquierda);
 				}
 			}
 		}
@@ -78,11 +78,11 @@ public partial class CMundo
 			puTicksCayendo = 0u;
 			if (tInfoValla != null)
 			{
-				TVector2 tVector = default(TVector2);
-				tVector.x = tInfoValla.PosFin.x - tInfoValla.PosIni.x;
-				tVector.y = tInfoValla.PosFin.y - tInfoValla.PosIni.y;
+				TVector2 vValla = default(TVector2);
+				vValla.x = tInfoValla.PosFin.x - tInfoValla.PosIni.x;
+				vValla.y = tInfoValla.PosFin.y - tInfoValla.PosIni.y;
 				TVector2 pSalida = default(TVector2);
-				MapaDefs.HallaNormal(ref pSalida, tVector);
+				MapaDefs.HallaNormal(ref pSalida, vValla);
 				GlobalMembers.NormalizeVector(ref pSalida);
 				TVector3 pPosIni = default(TVector3);
 				pPosIni.x = (tInfoValla.PosFin.x + tInfoValla.PosIni.x) / 2f;
@@ -94,81 +94,81 @@ public partial class CMundo
 					pSalida.x = 0f - pSalida.x;
 					pSalida.y = 0f - pSalida.y;
 				}
-				TVector3 tVector2 = default(TVector3);
+				TVector3 vPosDespegue = default(TVector3);
 				// The take-off point is the fence midpoint moved 22.14 units along -pSalida, onto
 				// the side the jump starts from. Example: midpoint (0,0) and pSalida (1,0) give a
 				// take-off point at (-22.14,0).
-				tVector2.x = pPosIni.x + pSalida.x * -22.14f;
-				tVector2.y = pPosIni.y + pSalida.y * -22.14f;
-				tVector2.z = pValla.m_DescPos.Posicion.z;
+				vPosDespegue.x = pPosIni.x + pSalida.x * -22.14f;
+				vPosDespegue.y = pPosIni.y + pSalida.y * -22.14f;
+				vPosDespegue.z = pValla.m_DescPos.Posicion.z;
 				TVector2 pvScaled = default(TVector2);
 				// 42.7 is the horizontal distance from take-off to the apex start point; it is
 				// also used as the search length if no landing is found.
 				GlobalMembers.ScaleVector(ref pvScaled, pSalida, 42.7f);
-				TSector tSector = pValla.GetSector().GetMapa().FindSectorCercano(pValla.m_DescPos.Posicion, tVector2, pValla.GetSector());
-				if (tSector != null)
+				TSector pSectorDespegue = pValla.GetSector().GetMapa().FindSectorCercano(pValla.m_DescPos.Posicion, vPosDespegue, pValla.GetSector());
+				if (pSectorDespegue != null)
 				{
 					// If the take-off point falls in a non-walkable sector, a trace back toward
 					// the fence midpoint finds the first wall into a walkable sector. The point is
 					// moved to that hit and pulled toward the centroid so it does not sit on the
 					// wall edge.
-					if (!tSector.EsTransitable())
+					if (!pSectorDespegue.EsTransitable())
 					{
 						TPared ppParedEntrada = null;
 						float pfMinAlphaTotal = 0f;
-						if (!pValla.GetSector().GetMapa().TraceLineMoveBuscaParedDeschoque(new TVector2(tVector2.x, tVector2.y), new TVector2(pPosIni.x, pPosIni.y), tSector, 100000000f, 100000000f, ref ppParedEntrada, ref pfMinAlphaTotal))
+						if (!pValla.GetSector().GetMapa().TraceLineMoveBuscaParedDeschoque(new TVector2(vPosDespegue.x, vPosDespegue.y), new TVector2(pPosIni.x, pPosIni.y), pSectorDespegue, 100000000f, 100000000f, ref ppParedEntrada, ref pfMinAlphaTotal))
 						{
 							if (ppParedEntrada != null)
 							{
-								tSector = ppParedEntrada.pOtroSector;
-								tVector2.x += (pPosIni.x - tVector2.x) * pfMinAlphaTotal;
-								tVector2.y += (pPosIni.y - tVector2.y) * pfMinAlphaTotal;
-								DefsMotores.TiraHaciaCentroide(ref tVector2, tSector);
+								pSectorDespegue = ppParedEntrada.pOtroSector;
+								vPosDespegue.x += (pPosIni.x - vPosDespegue.x) * pfMinAlphaTotal;
+								vPosDespegue.y += (pPosIni.y - vPosDespegue.y) * pfMinAlphaTotal;
+								DefsMotores.TiraHaciaCentroide(ref vPosDespegue, pSectorDespegue);
 							}
 							else
 							{
-								tSector = null;
+								pSectorDespegue = null;
 							}
 						}
 						else
 						{
-							tSector = null;
+							pSectorDespegue = null;
 						}
 					}
-					if (tSector != null)
+					if (pSectorDespegue != null)
 					{
-						TVector3 tVector3 = default(TVector3);
-						tVector3.x = tVector2.x + pvScaled.x;
-						tVector3.y = tVector2.y + pvScaled.y;
-						tVector3.z = pValla.m_DescPos.Posicion.z;
-						TSector tSector2 = pValla.GetSector().GetMapa().FindSectorCercano(pValla.m_DescPos.Posicion, tVector3, pValla.GetSector());
-						if (tSector2 != null)
+						TVector3 vPosSalto = default(TVector3);
+						vPosSalto.x = vPosDespegue.x + pvScaled.x;
+						vPosSalto.y = vPosDespegue.y + pvScaled.y;
+						vPosSalto.z = pValla.m_DescPos.Posicion.z;
+						TSector pSectorSalto = pValla.GetSector().GetMapa().FindSectorCercano(pValla.m_DescPos.Posicion, vPosSalto, pValla.GetSector());
+						if (pSectorSalto != null)
 						{
-							tVector2.z = tSector.GetAltura(tVector2);
+							vPosDespegue.z = pSectorDespegue.GetAltura(vPosDespegue);
 							// The jump's start height is the ground at take-off, minus 24, minus
 							// another 14.3671 (one step of the initial fall speed). It is raised
 							// to just above the floor, because the fall loop only runs while the
 							// point is above the ground.
-							tVector3.z = tVector2.z + -24f + -14.3671f;
+							vPosSalto.z = vPosDespegue.z + -24f + -14.3671f;
 							TEstadoEstaticoDinamico tEstadoEstaticoDinamico = new TEstadoEstaticoDinamico();
-							float altura = tSector2.GetAltura(tVector3);
-							if (tVector3.z < altura)
+							float altura = pSectorSalto.GetAltura(vPosSalto);
+							if (vPosSalto.z < altura)
 							{
-								tVector3.z = altura + 0.01f;
+								vPosSalto.z = altura + 0.01f;
 							}
-							TVector3 tVector4 = tVector3;
+							TVector3 vUltimaPosTransitable = vPosSalto;
 							ppSectorFinal = null;
 							TVector3 pvVelocidad = default(TVector3);
 							pvVelocidad.x = pSalida.x * 2.0333f;
 							pvVelocidad.y = pSalida.y * 2.0333f;
 							pvVelocidad.z = -14.3671f;
 							result = true;
-							tEstadoEstaticoDinamico.Posicion = tVector3;
-							tEstadoEstaticoDinamico.pSector = tSector2;
+							tEstadoEstaticoDinamico.Posicion = vPosSalto;
+							tEstadoEstaticoDinamico.pSector = pSectorSalto;
 							// Fixed-step fall: each tick keeps 80% of the horizontal speed and
 							// adds -3 to the vertical speed. The tick count becomes
 							// puTicksCayendo. The last position in a walkable sector is kept in
-							// tVector4 and ppSectorFinal. A step that leaves the map, or that
+							// vUltimaPosTransitable and ppSectorFinal. A step that leaves the map, or that
 							// enters a non-walkable sector after a landing was already seen, keeps
 							// only its vertical motion.
 							while (tEstadoEstaticoDinamico.Posicion.z > tEstadoEstaticoDinamico.pSector.GetAltura(tEstadoEstaticoDinamico.Posicion))
@@ -176,33 +176,33 @@ public partial class CMundo
 								puTicksCayendo++;
 								tEstadoEstaticoDinamico.VecVel.x = pvVelocidad.x * 0.8f;
 								tEstadoEstaticoDinamico.VecVel.y = pvVelocidad.y * 0.8f;
-								tEstadoEstaticoDinamico.Posicion.x = tVector4.x + tEstadoEstaticoDinamico.VecVel.x;
-								tEstadoEstaticoDinamico.Posicion.y = tVector4.y + tEstadoEstaticoDinamico.VecVel.y;
-								tEstadoEstaticoDinamico.Posicion.z = tVector4.z + pvVelocidad.z;
-								tEstadoEstaticoDinamico.pSector = tSector2.GetMapa().FindSectorCercano(tVector3, tEstadoEstaticoDinamico.Posicion, tSector2);
+								tEstadoEstaticoDinamico.Posicion.x = vUltimaPosTransitable.x + tEstadoEstaticoDinamico.VecVel.x;
+								tEstadoEstaticoDinamico.Posicion.y = vUltimaPosTransitable.y + tEstadoEstaticoDinamico.VecVel.y;
+								tEstadoEstaticoDinamico.Posicion.z = vUltimaPosTransitable.z + pvVelocidad.z;
+								tEstadoEstaticoDinamico.pSector = pSectorSalto.GetMapa().FindSectorCercano(vPosSalto, tEstadoEstaticoDinamico.Posicion, pSectorSalto);
 								// Once a walkable sector has been reached, horizontal motion into
 								// a non-walkable one is blocked. Before that, the fall may cross
 								// non-walkable sectors freely.
 								if (tEstadoEstaticoDinamico.pSector == null || (ppSectorFinal != null && !tEstadoEstaticoDinamico.pSector.EsTransitable()))
 								{
-									tEstadoEstaticoDinamico.Posicion.x = tVector4.x;
-									tEstadoEstaticoDinamico.Posicion.y = tVector4.y;
+									tEstadoEstaticoDinamico.Posicion.x = vUltimaPosTransitable.x;
+									tEstadoEstaticoDinamico.Posicion.y = vUltimaPosTransitable.y;
 									if (tEstadoEstaticoDinamico.pSector == null)
 									{
-										tEstadoEstaticoDinamico.pSector = ppSectorFinal ?? tSector2;
+										tEstadoEstaticoDinamico.pSector = ppSectorFinal ?? pSectorSalto;
 									}
 								}
 								pvVelocidad.z += -3f;
 								if (tEstadoEstaticoDinamico.pSector != null && tEstadoEstaticoDinamico.pSector.EsTransitable())
 								{
-									float altura2 = tEstadoEstaticoDinamico.pSector.GetAltura(tEstadoEstaticoDinamico.Posicion);
-									if (altura2 > tEstadoEstaticoDinamico.Posicion.z)
+									float fAlturaSuelo = tEstadoEstaticoDinamico.pSector.GetAltura(tEstadoEstaticoDinamico.Posicion);
+									if (fAlturaSuelo > tEstadoEstaticoDinamico.Posicion.z)
 									{
 										// The point is clamped to the floor, so the loop ends on
 										// the next check when the fall reaches walkable ground.
-										tEstadoEstaticoDinamico.Posicion.z = altura2;
+										tEstadoEstaticoDinamico.Posicion.z = fAlturaSuelo;
 									}
-									tVector4 = tEstadoEstaticoDinamico.Posicion;
+									vUltimaPosTransitable = tEstadoEstaticoDinamico.Posicion;
 									ppSectorFinal = tEstadoEstaticoDinamico.pSector;
 									pvVelocidad.x = tEstadoEstaticoDinamico.VecVel.x;
 									pvVelocidad.y = tEstadoEstaticoDinamico.VecVel.y;
@@ -210,11 +210,11 @@ public partial class CMundo
 							}
 							if (ppSectorFinal != null)
 							{
-								pPosInicio = tVector2;
-								ppSectorInicio = tSector;
-								pPosInicio.z = tSector.GetAltura(pPosInicio);
-								pPosFinal = tVector4;
-								ppSectorFinal.GetAltura(tVector4);
+								pPosInicio = vPosDespegue;
+								ppSectorInicio = pSectorDespegue;
+								pPosInicio.z = pSectorDespegue.GetAltura(pPosInicio);
+								pPosFinal = vUltimaPosTransitable;
+								ppSectorFinal.GetAltura(vUltimaPosTransitable);
 							}
 							else
 							{
@@ -222,21 +222,21 @@ public partial class CMundo
 								// forward then looks for a wall leading into one; if none is
 								// found, all outputs stay unset even though the method returns
 								// true.
-								TPared ppParedEntrada2 = null;
-								float pfMinAlphaTotal2 = -10000f;
-								TVector3 tVector5 = default(TVector3);
-								tVector5.x = tEstadoEstaticoDinamico.Posicion.x + pSalida.x * 42.7f;
-								tVector5.y = tEstadoEstaticoDinamico.Posicion.y + pSalida.y * 42.7f;
-								if (!tSector2.GetMapa().TraceLineMoveBuscaParedDeschoque(new TVector2(tEstadoEstaticoDinamico.Posicion.x, tEstadoEstaticoDinamico.Posicion.y), new TVector2(tVector5.x, tVector5.y), tEstadoEstaticoDinamico.pSector, 5f, 100000000f, ref ppParedEntrada2, ref pfMinAlphaTotal2) && ppParedEntrada2 != null)
+								TPared ppParedEntrada = null;
+								float pfMinAlphaTotal = -10000f;
+								TVector3 vPosBusqueda = default(TVector3);
+								vPosBusqueda.x = tEstadoEstaticoDinamico.Posicion.x + pSalida.x * 42.7f;
+								vPosBusqueda.y = tEstadoEstaticoDinamico.Posicion.y + pSalida.y * 42.7f;
+								if (!pSectorSalto.GetMapa().TraceLineMoveBuscaParedDeschoque(new TVector2(tEstadoEstaticoDinamico.Posicion.x, tEstadoEstaticoDinamico.Posicion.y), new TVector2(vPosBusqueda.x, vPosBusqueda.y), tEstadoEstaticoDinamico.pSector, 5f, 100000000f, ref ppParedEntrada, ref pfMinAlphaTotal) && ppParedEntrada != null)
 								{
-									ppSectorFinal = ppParedEntrada2.pOtroSector;
-									pPosFinal.x = tEstadoEstaticoDinamico.Posicion.x + (tVector5.x - tEstadoEstaticoDinamico.Posicion.x) * pfMinAlphaTotal2;
-									pPosFinal.y = tEstadoEstaticoDinamico.Posicion.y + (tVector5.y - tEstadoEstaticoDinamico.Posicion.y) * pfMinAlphaTotal2;
+									ppSectorFinal = ppParedEntrada.pOtroSector;
+									pPosFinal.x = tEstadoEstaticoDinamico.Posicion.x + (vPosBusqueda.x - tEstadoEstaticoDinamico.Posicion.x) * pfMinAlphaTotal;
+									pPosFinal.y = tEstadoEstaticoDinamico.Posicion.y + (vPosBusqueda.y - tEstadoEstaticoDinamico.Posicion.y) * pfMinAlphaTotal;
 									ppSectorFinal.TiraHaciaCentroide(ref pPosFinal);
 									pPosFinal.z = ppSectorFinal.GetAltura(pPosFinal);
-									pPosInicio = tVector2;
-									ppSectorInicio = tSector;
-									pPosInicio.z = tSector.GetAltura(pPosInicio);
+									pPosInicio = vPosDespegue;
+									ppSectorInicio = pSectorDespegue;
+									pPosInicio.z = pSectorDespegue.GetAltura(pPosInicio);
 								}
 							}
 						}
@@ -281,8 +281,8 @@ public partial class CMundo
 		m_NodeExplosion_Iter.Set(m_ExplosionesTemporales, true);
 		while (!m_NodeExplosion_Iter.IsAtEnd)
 		{
-			CExplosionLogica cExplosionLogica2 = (CExplosionLogica)m_NodeExplosion_Iter;
-			m_Explosiones.Inserta(cExplosionLogica2);
+			CExplosionLogica cExplosionTemporal = (CExplosionLogica)m_NodeExplosion_Iter;
+			m_Explosiones.Inserta(cExplosionTemporal);
 			m_NodeExplosion_Iter.BorraAct();
 		}
 		m_NodeExplosion_Iter.End();
@@ -675,10 +675,10 @@ public partial class CMundo
 		if (_pRW.IsReading())
 		{
 			m_pGestorParticulasIndependientes = new CGestorParticulasIndependientes();
-			CMsb cMsb2 = m_pmsbCargaPartida.FindKey("PARTICULAS");
-			if (cMsb2 != null)
+			CMsb cMsbParticulas = m_pmsbCargaPartida.FindKey("PARTICULAS");
+			if (cMsbParticulas != null)
 			{
-				m_pGestorParticulasIndependientes.Init(cMsb2);
+				m_pGestorParticulasIndependientes.Init(cMsbParticulas);
 			}
 		}
 		_pRW.SavSerialiseList(m_ListaCables);
@@ -792,9 +792,9 @@ public partial class CMundo
 		{
 			for (int j = 0; j < uCantidad; j++)
 			{
-				string csToken2 = _pRW.savStandardSerialise("");
+				string csToken = _pRW.savStandardSerialise("");
 				string csClase = _pRW.savStandardSerialise("");
-				m_pSavEntes.CreaEnte(csToken2, csClase);
+				m_pSavEntes.CreaEnte(csToken, csClase);
 			}
 		}
 		return 0;

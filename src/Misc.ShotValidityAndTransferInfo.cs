@@ -10,8 +10,8 @@ public partial class Misc
 	/// </summary>
 	private static bool PosicionPotencialmenteVisible(TDescriptorPosicion DescPos, TAngulo Angulo, TAngulo AngGiro)
 	{
-		bool flag = GetDescEscenarioSiEsMirarEnSubjetiva(DescPos.pSector.GetIndiceEscenario()) != null;
-		if (!flag)
+		bool bVisible = GetDescEscenarioSiEsMirarEnSubjetiva(DescPos.pSector.GetIndiceEscenario()) != null;
+		if (!bVisible)
 		{
 			TAngulo tAngulo = default(TAngulo);
 			TAngulo a = default(TAngulo);
@@ -19,9 +19,9 @@ public partial class Misc
 			// the same way and normalised by SetSuma.
 			tAngulo.SetSuma(AngGiro, TAngulo.c_ZeroAng);
 			a.SetSuma(AngGiro, TAngulo.c_180_Ang);
-			flag = Angulo.EstaEntreDosAngulos(a, tAngulo);
+			bVisible = Angulo.EstaEntreDosAngulos(a, tAngulo);
 		}
-		return flag;
+		return bVisible;
 	}
 
 	/// <summary>
@@ -160,16 +160,15 @@ public partial class Misc
 	private static bool DisparoPistolaValido(CBicho pBicho, CBicho pManejable)
 	{
 		CBicho pVictima = pBicho;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pBicho, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaPistolaBicho(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaBicho(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaPistolaBichoDeOtroEscenario(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaBichoDeOtroEscenario(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -179,16 +178,15 @@ public partial class Misc
 	private static bool DisparoBazookaValido(CBicho pBicho, CBicho pManejable)
 	{
 		CBicho pVictima = pBicho;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pBicho, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaBazookaBicho(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaBazookaBicho(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaBazookaBichoDeOtroEscenario(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaBazookaBichoDeOtroEscenario(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -202,16 +200,15 @@ public partial class Misc
 	private static bool DisparoTirachinasValido(CBicho pBicho, CBicho pManejable)
 	{
 		CBicho pVictima = pBicho;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pBicho, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaPistolaBicho(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaBicho(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaPistolaBichoDeOtroEscenario(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaBichoDeOtroEscenario(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -221,16 +218,15 @@ public partial class Misc
 	private static bool DisparoMetralletaValido(CBicho pBicho, CBicho pManejable)
 	{
 		CBicho pVictima = pBicho;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pBicho, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaMetralletaBicho(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaMetralletaBicho(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaMetralletaBichoDeOtroEscenario(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaMetralletaBichoDeOtroEscenario(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -244,18 +240,17 @@ public partial class Misc
 	private static bool DisparoRifleValido(CBicho pBicho, CBicho pManejable)
 	{
 		CBicho pVictima = pBicho;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pBicho, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaRifleMirillaBicho(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleMirillaBicho(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaRifleMirillaBichoDeOtroEscenario(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleMirillaBichoDeOtroEscenario(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_A_DISTANCIA:
-			return SHOOT.Aliado_TestDisparaRifleMirillaBichoDeOtroEscenarioADistancia(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleMirillaBichoDeOtroEscenarioADistancia(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -270,18 +265,17 @@ public partial class Misc
 	private static bool DisparoRifleCortoValido(CBicho pBicho, CBicho pManejable)
 	{
 		CBicho pVictima = pBicho;
-		CBicho pManejable2 = pManejable;
 		bool result = false;
 		switch (GetTipoDisparo(pBicho, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			result = SHOOT.Aliado_TestDisparaRifleBicho(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			result = SHOOT.Aliado_TestDisparaRifleBicho(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 			break;
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			result = SHOOT.Aliado_TestDisparaRifleBichoDeOtroEscenario(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			result = SHOOT.Aliado_TestDisparaRifleBichoDeOtroEscenario(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 			break;
 		default:
 			result = false;
@@ -297,12 +291,11 @@ public partial class Misc
 	private static bool DisparoTanqueValido(CBicho pBicho, CBicho pManejable)
 	{
 		CBicho pVictima = pBicho;
-		CBicho pManejable2 = pManejable;
 		Misc.TTipoDisparo tipoDisparo = GetTipoDisparo(pBicho, pManejable);
 		bool result;
 		if (tipoDisparo == Misc.TTipoDisparo.TDISP_NORMAL)
 		{
-			result = SHOOT.Aliado_TestDisparaTanqueBicho(pManejable2, pVictima, 0f, 0f, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			result = SHOOT.Aliado_TestDisparaTanqueBicho(pManejable, pVictima, 0f, 0f, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		}
 		else
 		{
@@ -314,16 +307,15 @@ public partial class Misc
 	private static bool DisparoArponValido(CBicho pBicho, CBicho pManejable)
 	{
 		CBicho pVictima = pBicho;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pBicho, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaArponBicho(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaArponBicho(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaArponBichoDeOtroEscenario(pManejable2, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaArponBichoDeOtroEscenario(pManejable, pVictima, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -336,17 +328,15 @@ public partial class Misc
 	/// </summary>
 	private static bool DisparoPistolaValido(CDummy pDummy, CBicho pManejable)
 	{
-		CDummy pDummy2 = pDummy;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pDummy, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaPistolaDummy(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaDummy(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaPistolaDummyDeOtroEscenario(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaDummyDeOtroEscenario(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -355,17 +345,15 @@ public partial class Misc
 
 	private static bool DisparoBazookaValido(CDummy pDummy, CBicho pManejable)
 	{
-		CDummy pDummy2 = pDummy;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pDummy, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaBazookaDummy(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaBazookaDummy(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaBazookaDummyDeOtroEscenario(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaBazookaDummyDeOtroEscenario(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -374,17 +362,15 @@ public partial class Misc
 
 	private static bool DisparoTirachinasValido(CDummy pDummy, CBicho pManejable)
 	{
-		CDummy pDummy2 = pDummy;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pDummy, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaPistolaDummy(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaDummy(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaPistolaDummyDeOtroEscenario(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaDummyDeOtroEscenario(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -393,17 +379,15 @@ public partial class Misc
 
 	private static bool DisparoMetralletaValido(CDummy pDummy, CBicho pManejable)
 	{
-		CDummy pDummy2 = pDummy;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pDummy, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaMetralletaDummy(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaMetralletaDummy(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaMetralletaDummyDeOtroEscenario(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaMetralletaDummyDeOtroEscenario(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -412,19 +396,17 @@ public partial class Misc
 
 	private static bool DisparoRifleValido(CDummy pDummy, CBicho pManejable)
 	{
-		CDummy pDummy2 = pDummy;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pDummy, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaRifleMirillaDummy(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleMirillaDummy(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaRifleMirillaDummyDeOtroEscenario(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleMirillaDummyDeOtroEscenario(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_A_DISTANCIA:
-			return SHOOT.Aliado_TestDisparaRifleMirillaDummyDeOtroEscenarioADistancia(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleMirillaDummyDeOtroEscenarioADistancia(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -433,17 +415,15 @@ public partial class Misc
 
 	private static bool DisparoRifleCortoValido(CDummy pDummy, CBicho pManejable)
 	{
-		CDummy pDummy2 = pDummy;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pDummy, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaRifleDummy(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleDummy(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaRifleDummyDeOtroEscenario(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleDummyDeOtroEscenario(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -452,13 +432,11 @@ public partial class Misc
 
 	private static bool DisparoTanqueValido(CDummy pDummy, CBicho pManejable)
 	{
-		CDummy pDummy2 = pDummy;
-		CBicho pManejable2 = pManejable;
 		Misc.TTipoDisparo tipoDisparo = GetTipoDisparo(pDummy, pManejable);
 		bool result;
 		if (tipoDisparo == Misc.TTipoDisparo.TDISP_NORMAL)
 		{
-			result = SHOOT.Aliado_TestDisparaTanqueDummy(pManejable2, pDummy2, 0f, 0f, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			result = SHOOT.Aliado_TestDisparaTanqueDummy(pManejable, pDummy, 0f, 0f, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		}
 		else
 		{
@@ -469,17 +447,15 @@ public partial class Misc
 
 	private static bool DisparoArponValido(CDummy pDummy, CBicho pManejable)
 	{
-		CDummy pDummy2 = pDummy;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(pDummy, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaArponDummy(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaArponDummy(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaArponDummyDeOtroEscenario(pManejable2, pDummy2, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaArponDummyDeOtroEscenario(pManejable, pDummy, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -492,17 +468,15 @@ public partial class Misc
 	/// </summary>
 	private static bool DisparoPistolaValido(TDescriptorPosicion DescPos, CBicho pManejable)
 	{
-		TDescriptorPosicion DescPos2 = DescPos;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(DescPos, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaPistolaPos(pManejable2, DescPos2.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaPos(pManejable, DescPos.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaPistolaPosDeOtroEscenario(pManejable2, DescPos2.Posicion, DescPos2.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaPosDeOtroEscenario(pManejable, DescPos.Posicion, DescPos.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -511,17 +485,15 @@ public partial class Misc
 
 	private static bool DisparoBazookaValido(TDescriptorPosicion DescPos, CBicho pManejable)
 	{
-		TDescriptorPosicion DescPos2 = DescPos;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(DescPos, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaBazookaPos(pManejable2, DescPos2.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaBazookaPos(pManejable, DescPos.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaBazookaPosDeOtroEscenario(pManejable2, DescPos2.Posicion, DescPos2.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaBazookaPosDeOtroEscenario(pManejable, DescPos.Posicion, DescPos.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -530,17 +502,15 @@ public partial class Misc
 
 	private static bool DisparoTirachinasValido(TDescriptorPosicion DescPos, CBicho pManejable)
 	{
-		TDescriptorPosicion DescPos2 = DescPos;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(DescPos, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaPistolaPos(pManejable2, DescPos2.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaPos(pManejable, DescPos.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaPistolaPosDeOtroEscenario(pManejable2, DescPos2.Posicion, DescPos2.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaPistolaPosDeOtroEscenario(pManejable, DescPos.Posicion, DescPos.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -549,17 +519,15 @@ public partial class Misc
 
 	private static bool DisparoMetralletaValido(TDescriptorPosicion DescPos, CBicho pManejable)
 	{
-		TDescriptorPosicion DescPos2 = DescPos;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(DescPos, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaMetralletaPos(pManejable2, DescPos2.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaMetralletaPos(pManejable, DescPos.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaMetralletaPosDeOtroEscenario(pManejable2, DescPos2.Posicion, DescPos2.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaMetralletaPosDeOtroEscenario(pManejable, DescPos.Posicion, DescPos.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -568,12 +536,10 @@ public partial class Misc
 
 	private static bool DisparoRifleValido(TDescriptorPosicion DescPos, CBicho pManejable)
 	{
-		TDescriptorPosicion DescPos2 = DescPos;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(DescPos, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaRifleMirillaPos(pManejable2, DescPos2.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleMirillaPos(pManejable, DescPos.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
@@ -581,10 +547,10 @@ public partial class Misc
 			// Unlike most position tests, the scoped and short rifle tests for another scene
 			// receive the sector identifier cast to int, not the scene index. Keep that in mind if
 			// the two values ever differ.
-			return SHOOT.Aliado_TestDisparaRifleMirillaPosDeOtroEscenario(pManejable2, DescPos2.Posicion, (int)DescPos2.pSector.GetIdentificador(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleMirillaPosDeOtroEscenario(pManejable, DescPos.Posicion, (int)DescPos.pSector.GetIdentificador(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_A_DISTANCIA:
 			// The long-range test receives the scene index like the other weapons do.
-			return SHOOT.Aliado_TestDisparaRifleMirillaPosDeOtroEscenarioADistancia(pManejable2, DescPos2.Posicion, DescPos2.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRifleMirillaPosDeOtroEscenarioADistancia(pManejable, DescPos.Posicion, DescPos.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -593,17 +559,15 @@ public partial class Misc
 
 	private static bool DisparoRifleCortoValido(TDescriptorPosicion DescPos, CBicho pManejable)
 	{
-		TDescriptorPosicion DescPos2 = DescPos;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(DescPos, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaRiflePos(pManejable2, DescPos2.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRiflePos(pManejable, DescPos.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaRiflePosDeOtroEscenario(pManejable2, DescPos2.Posicion, (int)DescPos2.pSector.GetIdentificador(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaRiflePosDeOtroEscenario(pManejable, DescPos.Posicion, (int)DescPos.pSector.GetIdentificador(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
@@ -612,13 +576,11 @@ public partial class Misc
 
 	private static bool DisparoTanqueValido(TDescriptorPosicion DescPos, CBicho pManejable)
 	{
-		TDescriptorPosicion DescPos2 = DescPos;
-		CBicho pManejable2 = pManejable;
 		Misc.TTipoDisparo tipoDisparo = GetTipoDisparo(DescPos, pManejable);
 		bool result;
 		if (tipoDisparo == Misc.TTipoDisparo.TDISP_NORMAL)
 		{
-			result = SHOOT.Aliado_TestDisparaTanquePos(pManejable2, DescPos2.Posicion, 0f, 0f, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			result = SHOOT.Aliado_TestDisparaTanquePos(pManejable, DescPos.Posicion, 0f, 0f, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		}
 		else
 		{
@@ -629,17 +591,15 @@ public partial class Misc
 
 	private static bool DisparoArponValido(TDescriptorPosicion DescPos, CBicho pManejable)
 	{
-		TDescriptorPosicion DescPos2 = DescPos;
-		CBicho pManejable2 = pManejable;
 		switch (GetTipoDisparo(DescPos, pManejable))
 		{
 		case Misc.TTipoDisparo.TDISP_NORMAL:
-			return SHOOT.Aliado_TestDisparaArponPos(pManejable2, DescPos2.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaArponPos(pManejable, DescPos.Posicion, AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		case Misc.TTipoDisparo.TDISP_VENTANA:
 		case Misc.TTipoDisparo.TDISP_POR_VENTANA:
 			break;
 		case Misc.TTipoDisparo.TDISP_A_OTRO_ESCENARIO:
-			return SHOOT.Aliado_TestDisparaArponPosDeOtroEscenario(pManejable2, DescPos2.Posicion, DescPos2.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
+			return SHOOT.Aliado_TestDisparaArponPosDeOtroEscenario(pManejable, DescPos.Posicion, DescPos.pSector.GetIndiceEscenario(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(pManejable)), 0u, 1f);
 		default:
 			return false;
 		}
