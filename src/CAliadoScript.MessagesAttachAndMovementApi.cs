@@ -286,13 +286,13 @@ public partial class CAliadoScript: CCompor
                 ArmaInsertadaOSacadaDelInventario(pBicho, false);
                 break;
             case TMensaje.MSG_TE_PONGO_BICHO:
-                CBicho pBicho2 = (CBicho)objParam;
-                if(pBicho2 == null)
+                CBicho pBichoPuesto = (CBicho)objParam;
+                if(pBichoPuesto == null)
                 {
                     break;
                 }
 
-                eTipoBicho = pBicho2.GetTipoBicho();
+                eTipoBicho = pBichoPuesto.GetTipoBicho();
                 if(eTipoBicho == TipoBicho.TPB_TRAJEGENERICO)
                 {
                     if ((m_uFlagsChusma & 0x800000) == 0)
@@ -310,13 +310,13 @@ public partial class CAliadoScript: CCompor
                     break;
                 }
 
-                if (!pBicho2.GetFlagsCogible().IsSet(0x10))
+                if (!pBichoPuesto.GetFlagsCogible().IsSet(0x10))
                 {
                     break;
                 }
 
                 m_pDisparador.RecibeMensaje(iMensaje, objParam); // -- Se lo retransmito
-                ArmaInsertadaOSacadaDelInventario(pBicho2, true);
+                ArmaInsertadaOSacadaDelInventario(pBichoPuesto, true);
                 break;
             // Moving a weapon inside the inventory is handled as an insertion.
             case TMensaje.MSG_TE_MUEVO_BICHO:
@@ -326,19 +326,19 @@ public partial class CAliadoScript: CCompor
                     break;
                 }
 
-                CBicho pBicho3 = (CBicho)objParam;
-                if (pBicho3 == null)
+                CBicho pBichoMovido = (CBicho)objParam;
+                if (pBichoMovido == null)
                 {
                     break;
                 }
 
-                if (!pBicho3.GetFlagsCogible().IsSet(0x10))
+                if (!pBichoMovido.GetFlagsCogible().IsSet(0x10))
                 {
                     break;
                 }
 
                 m_pDisparador.RecibeMensaje(iMensaje, objParam); // -- Se lo retransmito
-                ArmaInsertadaOSacadaDelInventario(pBicho3, true);
+                ArmaInsertadaOSacadaDelInventario(pBichoMovido, true);
                 break;
             case TMensaje.MSG_DAME_TU_STRUCT_ESTADO_SCRIPT:
                 ((CListaMiembrosGrupoScript.TDatMiembro)objParam).pStScript = m_StScript;

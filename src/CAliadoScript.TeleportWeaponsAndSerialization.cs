@@ -575,10 +575,10 @@ public partial class CAliadoScript : CCompor
 			}
 			if (_pRW.savType(false))
 			{
-				IdAS.Val id2 = (IdAS.Val)_pRW.savType((byte)0);
-				if (id2 != IdAS.Val.ID_AS_NULO)
+				IdAS.Val idASActiva = (IdAS.Val)_pRW.savType((byte)0);
+				if (idASActiva != IdAS.Val.ID_AS_NULO)
 				{
-					m_pASActiva = Ut_BuscaASPorId(id2);
+					m_pASActiva = Ut_BuscaASPorId(idASActiva);
 				}
 			}
 			// These pointers on the creature are reapplied after loading.

@@ -787,18 +787,16 @@ public partial class CBicho : CReceptorMensajes
 			break;
 		}
 		}
-		TSector tsector2 = tsector;
-		TVector3 tvector2 = tvector;
 		if (this.m_pMotor != null)
 		{
-			this.m_pMotor.Transfer(tsector2, tvector2, tangulo, true, CBicho.TEstadoFisico.FST_NINGUNO);
+			this.m_pMotor.Transfer(tsector, tvector, tangulo, true, CBicho.TEstadoFisico.FST_NINGUNO);
 			// Success is the motor reaching ST_CUMPLIDO straight after Transfer, so a motor that
 			// finishes later reports false here.
 			bExito = (this.m_pMotor.GetEstado() == CMotor.TEstado.ST_CUMPLIDO);
 		}
 		else
 		{
-			this.Transfer(tvector2, tsector2, tangulo);
+			this.Transfer(tvector, tsector, tangulo);
 			bExito = true;
 		}
 		// Only bando 0 units tell the transfer it has been taken.

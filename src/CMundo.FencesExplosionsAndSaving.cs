@@ -318,7 +318,7 @@ public partial class CMundo
 	private void ChequeaExplosionContraPuerta(CExplosionLogica pExplosion, CBicho pBicho)
 	{
 		TVector3 pPos = default(TVector3);
-		TVector3 tVector = default(TVector3);
+		TVector3 vPosObjetivo = default(TVector3);
 		CVolColision volColision = pBicho.GetVolColision();
 		TDatosExplosion datosExplosion = pExplosion.GetDatosExplosion();
 		if (volColision != null && CVolColision.SiIntersecaCilindroConVolumen(datosExplosion.Posicion, datosExplosion.fRadio, volColision, pBicho.m_DescPos.Posicion, pBicho.GetAngulo()))
@@ -328,12 +328,12 @@ public partial class CMundo
 			// Line of sight is tried first from 0.5 above the blast centre, then from 25 above it.
 			// A low obstacle therefore does not shield a target that a higher ray can reach.
 			pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 0.5f);
-			tVector = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
-			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+			vPosObjetivo = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
+			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
 			if (!bLineaLibre)
 			{
 				pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 25f);
-				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
 			}
 			if (bLineaLibre)
 			{
@@ -368,7 +368,7 @@ public partial class CMundo
 	private void ChequeaExplosionContraBicho(CExplosionLogica pExplosion, CBicho pBicho)
 	{
 		TVector3 pPos = default(TVector3);
-		TVector3 tVector = default(TVector3);
+		TVector3 vPosObjetivo = default(TVector3);
 		CVolColision volColision = pBicho.GetVolColision();
 		TDatosExplosion datosExplosion = pExplosion.GetDatosExplosion();
 		// Motor type 0 is cast to CMotorPeaton. Pedestrians inside a vehicle cabin are skipped
@@ -383,12 +383,12 @@ public partial class CMundo
 			TVector3 pvPosFinal = default(TVector3);
 			TestVisibilidad.CalcPosCabeza(ref pvPosFinal, pBicho, 0f);
 			pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 0.5f);
-			tVector = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
-			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+			vPosObjetivo = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
+			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
 			if (!bLineaLibre)
 			{
 				pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 25f);
-				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
 			}
 			if (bLineaLibre)
 			{
@@ -426,7 +426,7 @@ public partial class CMundo
 	private void ChequeaExplosionContraDummy(CExplosionLogica pExplosion, CBicho pBicho)
 	{
 		TVector3 pPos = default(TVector3);
-		TVector3 tVector = default(TVector3);
+		TVector3 vPosObjetivo = default(TVector3);
 		if (!(pBicho.GetDummy() != null))
 		{
 			return;
@@ -450,12 +450,12 @@ public partial class CMundo
 		if (bAlcanzado)
 		{
 			pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 0.5f);
-			tVector = new TVector3(pos.x, pos.y, pos.z + 0.5f);
-			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+			vPosObjetivo = new TVector3(pos.x, pos.y, pos.z + 0.5f);
+			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
 			if (!bLineaLibre)
 			{
 				pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 25f);
-				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
 			}
 			if (bLineaLibre)
 			{

@@ -670,11 +670,11 @@ public partial class CMundo
         int index = 0;
         while (index < count && cLineaColision == null)
         {
-            CLineaColision cLineaColision2 = paElementos[index];
-            if (cLineaColision2 != null && cLineaColision2.GetId() == uID)
+            CLineaColision cLinea = paElementos[index];
+            if (cLinea != null && cLinea.GetId() == uID)
             {
                 // End is called on the line before it leaves the set.
-                cLineaColision2.End();
+                cLinea.End();
                 lineasColision.RemoveIndex(index, false);
                 count--;
             }
@@ -705,10 +705,10 @@ public partial class CMundo
                 newId = cLineaColision.GetId() + 1;
             }
         }
-        CLineaColision cLineaColision2 = new CLineaColision();
-        cLineaColision2.Init(newId);
-        GetLineasColision().Inserta(cLineaColision2);
-        return cLineaColision2.GetId();
+        CLineaColision cLineaNueva = new CLineaColision();
+        cLineaNueva.Init(newId);
+        GetLineasColision().Inserta(cLineaNueva);
+        return cLineaNueva.GetId();
     }
 
     public CLineaColision InsertarLineaColisionEnMundoYDevolver()
@@ -724,10 +724,10 @@ public partial class CMundo
                 newId = cLineaColision.GetId() + 1;
             }
         }
-        CLineaColision cLineaColision2 = new CLineaColision();
-        cLineaColision2.Init(newId);
-        GetLineasColision().Inserta(cLineaColision2);
-        return cLineaColision2;
+        CLineaColision cLineaNueva = new CLineaColision();
+        cLineaNueva.Init(newId);
+        GetLineasColision().Inserta(cLineaNueva);
+        return cLineaNueva;
     }
 
     /// <summary>

@@ -416,22 +416,22 @@ public partial class Misc
 				{
 					break;
 				}
-				TVector2 tVector = default(TVector2);
-				TVector2 tVector2 = default(TVector2);
+				TVector2 vNodoMapa = default(TVector2);
+				TVector2 vNodoSiguienteMapa = default(TVector2);
 				TVector3 posNodo;
 				posNodo = _pCable.GetPosNodo(uTramo);
 				posNodo.z = _pCable.GetTopNodo(uTramo);
-				TVector3 posNodo2;
-				posNodo2 = _pCable.GetPosNodo(uTramo + 1u);
-				posNodo2.z = _pCable.GetTopNodo(uTramo + 1u);
-				_pTrans.MundoAMapa(ref tVector, posNodo);
-				_pTrans.MundoAMapa(ref tVector2, posNodo2);
+				TVector3 posNodoSiguiente;
+				posNodoSiguiente = _pCable.GetPosNodo(uTramo + 1u);
+				posNodoSiguiente.z = _pCable.GetTopNodo(uTramo + 1u);
+				_pTrans.MundoAMapa(ref vNodoMapa, posNodo);
+				_pTrans.MundoAMapa(ref vNodoSiguienteMapa, posNodoSiguiente);
 				TVector2 pB = default(TVector2);
-				GlobalMembers.SubVector(ref pB, tVector2, tVector);
+				GlobalMembers.SubVector(ref pB, vNodoSiguienteMapa, vNodoMapa);
 				// A hit is a cursor within 3.5 map units of any segment between consecutive nodes,
 				// after both nodes are projected with their top height as z. The segment is passed
 				// as start point plus offset (end minus start), not as two end points.
-				result = (global::System.Math.Abs(Geometry.geom2d_signed_dist_point_to_segment(_vPosCursor.x, _vPosCursor.y, tVector.x, tVector.y, pB.x, pB.y)) < 3.5f);
+				result = (global::System.Math.Abs(Geometry.geom2d_signed_dist_point_to_segment(_vPosCursor.x, _vPosCursor.y, vNodoMapa.x, vNodoMapa.y, pB.x, pB.y)) < 3.5f);
 			}
 		}
 		return result;
