@@ -704,10 +704,10 @@ public partial class CAliadoScript : CCompor
 		LinkedListNode<CAcScript> linkedListNode = this.m_ListaAcScript.realList.First;
 		while (linkedListNode != null && iResult == 0)
 		{
-			CAcScript value = linkedListNode.Value;
-			if (value != null)
+			CAcScript pAcScript = linkedListNode.Value;
+			if (pAcScript != null)
 			{
-				iResult = value.Attach(pBicho);
+				iResult = pAcScript.Attach(pBicho);
 			}
 			else
 			{

@@ -712,9 +712,9 @@ public partial class CAliadoScript : CCompor
 				{
 					break;
 				}
-				TDescriptorPosicion value = linkedListNode.Value;
-				PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.Posicion = value.Posicion;
-				PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector = value.pSector;
+				TDescriptorPosicion DescPosHuida = linkedListNode.Value;
+				PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.Posicion = DescPosHuida.Posicion;
+				PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector = DescPosHuida.pSector;
 				if (PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos.pSector != null && m_pGMov.VeAPunto(PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE_DescPos, GetVel(bCorriendo: false, bSLOW: false), bCorriendo: false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bFluido: false, TTipoMovilidad.TMOV_ALEMAN, 203u) == Base.RET_OK)
 				{
 					bPuntoHuidaValido = true;

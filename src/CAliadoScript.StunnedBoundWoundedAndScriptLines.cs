@@ -569,10 +569,10 @@ public partial class CAliadoScript : CCompor
                     break;
 
                 case CScript.TTipoLinea.TL_DISPARA_POS:
-                    TDescriptorPosicion lUnnamed = this.m_pSigueScript.LineaAct_GetDPos_DisparaPos();
-                    if (lUnnamed != null)
+                    TDescriptorPosicion DescPosDisparo = this.m_pSigueScript.LineaAct_GetDPos_DisparaPos();
+                    if (DescPosDisparo != null)
                     {
-                        this.PonEnEstado_STS_DISPARANDO(lUnnamed);
+                        this.PonEnEstado_STS_DISPARANDO(DescPosDisparo);
                     }
                     else
                     {
@@ -634,18 +634,18 @@ public partial class CAliadoScript : CCompor
                     break;
 
                 case CScript.TTipoLinea.TL_SET_ANGULO:
-                    TAngulo lUnnamed2 = this.m_pSigueScript.LineaAct_GetAngulo_SetAngulo();
-                    this.PonEnEstado_STS_ANGULANDOSE(lUnnamed2);
+                    TAngulo AnguloLinea = this.m_pSigueScript.LineaAct_GetAngulo_SetAngulo();
+                    this.PonEnEstado_STS_ANGULANDOSE(AnguloLinea);
                     break;
 
                 case CScript.TTipoLinea.TL_SET_EL_VENTANA_LATERAL:
-                    CBicho pPredef1 = this.m_pSigueScript.LineaAct_GetTransfer_SetEL();
-                    this.PonEnEstado_STS_APOSTANDOSE(pPredef1, CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_LATERAL);
+                    CBicho pVentanaLateral = this.m_pSigueScript.LineaAct_GetTransfer_SetEL();
+                    this.PonEnEstado_STS_APOSTANDOSE(pVentanaLateral, CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_LATERAL);
                     break;
 
                 case CScript.TTipoLinea.TL_SET_EL_VENTANA_ABAJO:
-                    CBicho pPredef2 = this.m_pSigueScript.LineaAct_GetTransfer_SetEL();
-                    this.PonEnEstado_STS_APOSTANDOSE(pPredef2, CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_ABAJO);
+                    CBicho pVentanaAbajo = this.m_pSigueScript.LineaAct_GetTransfer_SetEL();
+                    this.PonEnEstado_STS_APOSTANDOSE(pVentanaAbajo, CGestorEstadosLogicos.TEstadoLogico.EL_VENTANA_ABAJO);
                     break;
 
                 case CScript.TTipoLinea.TL_PARAPETARSE_ABAJO:
@@ -657,8 +657,8 @@ public partial class CAliadoScript : CCompor
                     break;
 
                 case CScript.TTipoLinea.TL_VIGILA_ZONAPOSACT:
-                    int lUnnamed3 = this.m_pSigueScript.LineaAct_GetTiempo_VigilaZonaPosAct();
-                    this.PonEnEstado_STS_VIGILANDO_ZONA(lUnnamed3);
+                    int nTiempoVigilarZona = this.m_pSigueScript.LineaAct_GetTiempo_VigilaZonaPosAct();
+                    this.PonEnEstado_STS_VIGILANDO_ZONA(nTiempoVigilarZona);
                     break;
 
                 case CScript.TTipoLinea.TL_SET_INVISIBLE:

@@ -538,9 +538,9 @@ public partial class CAliadoScript : CCompor
 			_pRW.savType(m_ListaAcScript.Cuenta());
 			for (LinkedListNode<CAcScript> linkedListNode = m_ListaAcScript.realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
 			{
-				CAcScript value = linkedListNode.Value;
-				_pRW.savType((byte)value.GetId());
-				value.SavEx(_pRW, this);
+				CAcScript pAcScript = linkedListNode.Value;
+				_pRW.savType((byte)pAcScript.GetId());
+				pAcScript.SavEx(_pRW, this);
 			}
 			// The active action is stored only by its id. On load it is looked up in the rebuilt
 			// list, so an id with no matching entry leaves m_pASActiva null.

@@ -491,8 +491,8 @@ public partial class CAliadoScript : CCompor
 			{
 				for (LinkedListNode<CPosicion> linkedListNode = Globals.g_pMundo.GetGestorPuntosHuidaDentroDelMapa().GetPosiciones().realList.First; linkedListNode != null && !bHuidaIniciada; linkedListNode = linkedListNode.Next)
 				{
-					CPosicion value = linkedListNode.Value;
-					if (this.m_pGMov.VeYEnganchaAPosicion(value, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, this.GetTipoMovilidad(), 75u) == 0U)
+					CPosicion pPosicion = linkedListNode.Value;
+					if (this.m_pGMov.VeYEnganchaAPosicion(pPosicion, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, this.GetTipoMovilidad(), 75u) == 0U)
 					{
 						bHuidaIniciada = true;
 					}

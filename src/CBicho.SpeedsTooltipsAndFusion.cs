@@ -493,8 +493,8 @@ public partial class CBicho : CReceptorMensajes
             LinkedListNode<CAccion> linkedListNode = m_ListaAcciones.realList.First;
             while (linkedListNode != null)
             {
-                CAccion value = linkedListNode.Value;
-                CAccion.sav_registro(_pRW, value);
+                CAccion pAccion = linkedListNode.Value;
+                CAccion.sav_registro(_pRW, pAccion);
                 linkedListNode = linkedListNode.Next;
             }
         }
@@ -504,9 +504,9 @@ public partial class CBicho : CReceptorMensajes
             // list is not empty then, saved and live actions mix.
             for (uint uAccion = 0u; uAccion < uNumAcciones; uAccion++)
             {
-                CAccion pObj = null;
-                pObj = CAccion.sav_registro(_pRW, pObj);
-                m_ListaAcciones.Inserta(pObj);
+                CAccion pAccion = null;
+                pAccion = CAccion.sav_registro(_pRW, pAccion);
+                m_ListaAcciones.Inserta(pAccion);
             }
         }
 

@@ -773,12 +773,12 @@ public partial class CMundo
         ElementosInteresantes.EI_PrecalculaDatosObelisco(PosicionBicho.Posicion, Angulo, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2);
         for (LinkedListNode<CBicho> linkedListNode = Misc.GetListaVallasEscenario(indiceEscenario).realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
         {
-            CBicho value = linkedListNode.Value;
-            if (value != null && ElementosInteresantes.EI_VallaAccesibleDesdeMiAltura(PosicionBicho.Posicion, value) && ElementosInteresantes.EI_EstaVallaDentroObelisto(PosicionBicho.Posicion, value, fDistMaxima, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2))
+            CBicho pValla = linkedListNode.Value;
+            if (pValla != null && ElementosInteresantes.EI_VallaAccesibleDesdeMiAltura(PosicionBicho.Posicion, pValla) && ElementosInteresantes.EI_EstaVallaDentroObelisto(PosicionBicho.Posicion, pValla, fDistMaxima, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2))
             {
                 TVallaInteresante tVallaInteresante = new TVallaInteresante();
-                tVallaInteresante.pValla = value;
-                ElementosInteresantes.EI_CalculaPuntoAccesoValla(PosicionBicho.Posicion, PosicionBicho.pSector, 12f, value, tVallaInteresante);
+                tVallaInteresante.pValla = pValla;
+                ElementosInteresantes.EI_CalculaPuntoAccesoValla(PosicionBicho.Posicion, PosicionBicho.pSector, 12f, pValla, tVallaInteresante);
                 pListaVallasInteresantes.Add(tVallaInteresante);
             }
         }
@@ -796,12 +796,12 @@ public partial class CMundo
         ElementosInteresantes.EI_PrecalculaDatosObelisco(PosicionBicho.Posicion, Angulo, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2);
         for (LinkedListNode<CBicho> linkedListNode = Misc.GetListaVallasEscenario(indiceEscenario).realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
         {
-            CBicho value = linkedListNode.Value;
-            if (value != null && ElementosInteresantes.EI_VallaAccesibleDesdeMiAltura(PosicionBicho.Posicion, value) && ElementosInteresantes.EI_EstaVallaDentroObelisto(PosicionBicho.Posicion, value, fDistMaxima, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2))
+            CBicho pValla = linkedListNode.Value;
+            if (pValla != null && ElementosInteresantes.EI_VallaAccesibleDesdeMiAltura(PosicionBicho.Posicion, pValla) && ElementosInteresantes.EI_EstaVallaDentroObelisto(PosicionBicho.Posicion, pValla, fDistMaxima, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2))
             {
                 TVallaInteresante tVallaInteresante = new TVallaInteresante();
-                tVallaInteresante.pValla = value;
-                ElementosInteresantes.EI_CalculaPuntoAccesoValla(PosicionBicho.Posicion, PosicionBicho.pSector, 12f, value, tVallaInteresante);
+                tVallaInteresante.pValla = pValla;
+                ElementosInteresantes.EI_CalculaPuntoAccesoValla(PosicionBicho.Posicion, PosicionBicho.pSector, 12f, pValla, tVallaInteresante);
                 pListaVallasInteresantes.Inserta(tVallaInteresante);
             }
         }
@@ -824,12 +824,12 @@ public partial class CMundo
         ElementosInteresantes.EI_PrecalculaDatosObelisco(PosicionBicho.Posicion, Angulo, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2);
         for (LinkedListNode<CFachada> linkedListNode = m_ListaFachadas.realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
         {
-            CFachada value = linkedListNode.Value;
-            if (value != null && value.GetEscenario() == indiceEscenario && ElementosInteresantes.EI_EstaFachadaDentroObelisto(PosicionBicho.Posicion, value, fDistMaxima, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2))
+            CFachada pFachada = linkedListNode.Value;
+            if (pFachada != null && pFachada.GetEscenario() == indiceEscenario && ElementosInteresantes.EI_EstaFachadaDentroObelisto(PosicionBicho.Posicion, pFachada, fDistMaxima, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2))
             {
                 TFachadaInteresante tFachadaInteresante = new TFachadaInteresante();
-                tFachadaInteresante.pFachada = value;
-                ElementosInteresantes.EI_CalculaPuntoAccesoFachada(PosicionBicho.Posicion, PosicionBicho.pSector, 12f, 12f, value, tFachadaInteresante);
+                tFachadaInteresante.pFachada = pFachada;
+                ElementosInteresantes.EI_CalculaPuntoAccesoFachada(PosicionBicho.Posicion, PosicionBicho.pSector, 12f, 12f, pFachada, tFachadaInteresante);
                 pListaFachadasInteresantes.Add(tFachadaInteresante);
             }
         }
@@ -847,12 +847,12 @@ public partial class CMundo
         ElementosInteresantes.EI_PrecalculaDatosObelisco(PosicionBicho.Posicion, Angulo, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2);
         for (LinkedListNode<CFachada> linkedListNode = m_ListaFachadas.realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
         {
-            CFachada value = linkedListNode.Value;
-            if (value != null && value.GetEscenario() == indiceEscenario && ElementosInteresantes.EI_EstaFachadaDentroObelisto(PosicionBicho.Posicion, value, fDistMaxima, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2))
+            CFachada pFachada = linkedListNode.Value;
+            if (pFachada != null && pFachada.GetEscenario() == indiceEscenario && ElementosInteresantes.EI_EstaFachadaDentroObelisto(PosicionBicho.Posicion, pFachada, fDistMaxima, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2))
             {
                 TFachadaInteresante tFachadaInteresante = new TFachadaInteresante();
-                tFachadaInteresante.pFachada = value;
-                ElementosInteresantes.EI_CalculaPuntoAccesoFachada(PosicionBicho.Posicion, PosicionBicho.pSector, 12f, 12f, value, tFachadaInteresante);
+                tFachadaInteresante.pFachada = pFachada;
+                ElementosInteresantes.EI_CalculaPuntoAccesoFachada(PosicionBicho.Posicion, PosicionBicho.pSector, 12f, 12f, pFachada, tFachadaInteresante);
                 pListaFachadasInteresantes.Inserta(tFachadaInteresante);
             }
         }
@@ -878,18 +878,18 @@ public partial class CMundo
         ElementosInteresantes.EI_PrecalculaDatosObelisco(pBichoSel.m_DescPos.Posicion, pBichoSel.GetAngulo(), ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2);
         for (LinkedListNode<CBicho> linkedListNode = GetListaBichosSelecPref().realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
         {
-            CBicho value = linkedListNode.Value;
-            if (value != null && value.m_nEscenario == pBichoSel.m_nEscenario && (value.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value)))
+            CBicho pBicho = linkedListNode.Value;
+            if (pBicho != null && pBicho.m_nEscenario == pBichoSel.m_nEscenario && (pBicho.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || pBicho.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || pBicho.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, pBicho.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, pBicho.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(pBicho)))
             {
-                outputList.Add(value);
+                outputList.Add(pBicho);
             }
         }
         for (LinkedListNode<CBicho> linkedListNode2 = GetListaBichosSeleccionables().realList.First; linkedListNode2 != null; linkedListNode2 = linkedListNode2.Next)
         {
-            CBicho value2 = linkedListNode2.Value;
-            if (value2 != null && value2.m_nEscenario == pBichoSel.m_nEscenario && (value2.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value2.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value2.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value2)))
+            CBicho pBicho = linkedListNode2.Value;
+            if (pBicho != null && pBicho.m_nEscenario == pBichoSel.m_nEscenario && (pBicho.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || pBicho.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || pBicho.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, pBicho.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, pBicho.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(pBicho)))
             {
-                outputList.Add(value2);
+                outputList.Add(pBicho);
             }
         }
     }
@@ -906,18 +906,18 @@ public partial class CMundo
         ElementosInteresantes.EI_PrecalculaDatosObelisco(pBichoSel.m_DescPos.Posicion, pBichoSel.GetAngulo(), ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2);
         for (LinkedListNode<CBicho> linkedListNode = GetListaBichosSelecPref().realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
         {
-            CBicho value = linkedListNode.Value;
-            if (value != null && value.m_nEscenario == pBichoSel.m_nEscenario && (value.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value)))
+            CBicho pBicho = linkedListNode.Value;
+            if (pBicho != null && pBicho.m_nEscenario == pBichoSel.m_nEscenario && (pBicho.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || pBicho.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || pBicho.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, pBicho.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, pBicho.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(pBicho)))
             {
-                pLBCI.Inserta(value);
+                pLBCI.Inserta(pBicho);
             }
         }
         for (LinkedListNode<CBicho> linkedListNode2 = GetListaBichosSeleccionables().realList.First; linkedListNode2 != null; linkedListNode2 = linkedListNode2.Next)
         {
-            CBicho value2 = linkedListNode2.Value;
-            if (value2 != null && value2.m_nEscenario == pBichoSel.m_nEscenario && (value2.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || value2.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || value2.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, value2.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(value2)))
+            CBicho pBicho = linkedListNode2.Value;
+            if (pBicho != null && pBicho.m_nEscenario == pBichoSel.m_nEscenario && (pBicho.GetFlagsCursor().IsAnySet(FlagsCursor.GetVal()) || pBicho.GetFlagsUsable().IsAnySet(FlagsUsar.GetVal()) || pBicho.GetFlagsCogible().IsAnySet(FlagsCoger.GetVal())) && GlobalMembers.Dist2Vector(pBichoSel.m_DescPos.Posicion, pBicho.m_DescPos.Posicion) < fMaxDist2 && (ElementosInteresantes.EI_EstaBichoDentroObelisto(pBichoSel.m_DescPos.Posicion, pBicho.m_DescPos.Posicion, ref Pc, ref Pe, ref Pd, ref d, ref CosPe2xCosPd2, ref SenPe2xSenPd2) || pBichoSel.EstaEnAreaDeManejo(pBicho)))
             {
-                pLBCI.Inserta(value2);
+                pLBCI.Inserta(pBicho);
             }
         }
     }
