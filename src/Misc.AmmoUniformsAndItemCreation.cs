@@ -402,20 +402,20 @@ public partial class Misc
 		// the item is built from it and then the block is unloaded.
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
+		CBicho pGranada = new CBicho();
 		// Init reads the parsed script block, so it must run before UnLoadMsb releases it further
 		// down.
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
+		pGranada.Init(pMsb, null);
+		pGranada.PostInit();
+		pGranada.SetPintable(bSetPintable);
+		Globals.g_pMundo.MeteBichoEnMundo(pGranada);
 		// The list mask differs per creator: 197 here, 13 for mines, 5 for uniforms, 129 for
 		// vials, 193 for clips, 69 for rags.
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		Globals.g_pMundo.MeteBichoEnListas(pGranada, 197u);
 		// Unloading comes only after Init, PostInit and insertion into the world, so the item
 		// never reads a released block.
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pGranada;
 	}
 
 	public static CBicho CreaBombaGas(bool bSetPintable = true)
@@ -427,14 +427,14 @@ public partial class Misc
 		mission_source = $" MACRO BOMBAGAS  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pBombaGas = new CBicho();
+		pBombaGas.Init(pMsb, null);
+		pBombaGas.PostInit();
+		pBombaGas.SetPintable(bSetPintable);
+		Globals.g_pMundo.MeteBichoEnMundo(pBombaGas);
+		Globals.g_pMundo.MeteBichoEnListas(pBombaGas, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pBombaGas;
 	}
 
 	public static CBicho CreaTabaco()
@@ -448,13 +448,13 @@ public partial class Misc
 		mission_source = $" MACRO TABACO  Token {tok.GetString()}  NumCigarros 20  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pTabaco = new CBicho();
+		pTabaco.Init(pMsb, null);
+		pTabaco.PostInit();
+		Globals.g_pMundo.MeteBichoEnMundo(pTabaco);
+		Globals.g_pMundo.MeteBichoEnListas(pTabaco, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pTabaco;
 	}
 
 	public static CBicho CreaMolotov(bool bSetPintable = true)
@@ -466,14 +466,14 @@ public partial class Misc
 		mission_source = $" MACRO MOLOTOV  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pMolotov = new CBicho();
+		pMolotov.Init(pMsb, null);
+		pMolotov.PostInit();
+		pMolotov.SetPintable(bSetPintable);
+		Globals.g_pMundo.MeteBichoEnMundo(pMolotov);
+		Globals.g_pMundo.MeteBichoEnListas(pMolotov, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pMolotov;
 	}
 
 	public static CBicho CreaMina(TDescriptorPosicion DescPos, bool bContraCarro)
@@ -488,17 +488,17 @@ public partial class Misc
 		mission_source = string.Format(CultureInfo.InvariantCulture, " MACRO {0}  Token {1}  PosMundo [ .XYZ ( {2:f} {3:f} {4:f} ) .ESC {5} ]  ENDMACRO ", bContraCarro ? "MINACONTRACARRO" : "MINA", tok.GetString(), DescPos.Posicion.x, DescPos.Posicion.y, DescPos.Posicion.z, Globals.g_pMundo.GetDescEscenario(DescPos.pSector.GetIndiceEscenario()).GetNombre());
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 13u);
-		cBicho.SetPintable(bPintable: true);
+		CBicho pMina = new CBicho();
+		pMina.Init(pMsb, null);
+		pMina.PostInit();
+		Globals.g_pMundo.MeteBichoEnMundo(pMina);
+		Globals.g_pMundo.MeteBichoEnListas(pMina, 13u);
+		pMina.SetPintable(bPintable: true);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
 		// Same message that CreaCargador sends after unloading the script block; it is sent only
 		// once the mine is in the world and in its lists.
-		cBicho.RecibeMensaje(125, null);
-		return cBicho;
+		pMina.RecibeMensaje(125, null);
+		return pMina;
 	}
 
 	public static CBicho CreaUniforme(TTiposUniforme IdTipoUniforme)
@@ -515,13 +515,13 @@ public partial class Misc
 			mission_source = $" MACRO {nombreMacroPorIdTipoUniforme}  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 			CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 			pMsb = infoCMsb.GetMsb();
-			CBicho cBicho = new CBicho();
-			cBicho.Init(pMsb, null);
-			cBicho.PostInit();
-			Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-			Globals.g_pMundo.MeteBichoEnListas(cBicho, 5u);
+			CBicho pUniforme = new CBicho();
+			pUniforme.Init(pMsb, null);
+			pUniforme.PostInit();
+			Globals.g_pMundo.MeteBichoEnMundo(pUniforme);
+			Globals.g_pMundo.MeteBichoEnListas(pUniforme, 5u);
 			Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-			result = cBicho;
+			result = pUniforme;
 		}
 		return result;
 	}
@@ -535,14 +535,14 @@ public partial class Misc
 		mission_source = $" MACRO BOMBAHUMO  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pBombaHumo = new CBicho();
+		pBombaHumo.Init(pMsb, null);
+		pBombaHumo.PostInit();
+		pBombaHumo.SetPintable(bSetPintable);
+		Globals.g_pMundo.MeteBichoEnMundo(pBombaHumo);
+		Globals.g_pMundo.MeteBichoEnListas(pBombaHumo, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pBombaHumo;
 	}
 
 	public static CBicho CreaAmpolla()
@@ -554,14 +554,14 @@ public partial class Misc
 		mission_source = $" MACRO AMPOLLAVENENO  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO ";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bPintable: true);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 129u);
+		CBicho pAmpolla = new CBicho();
+		pAmpolla.Init(pMsb, null);
+		pAmpolla.PostInit();
+		pAmpolla.SetPintable(bPintable: true);
+		Globals.g_pMundo.MeteBichoEnMundo(pAmpolla);
+		Globals.g_pMundo.MeteBichoEnListas(pAmpolla, 129u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pAmpolla;
 	}
 
 	public static CBicho CreaDocColditz(string szTipoDoc)
@@ -573,14 +573,14 @@ public partial class Misc
 		mission_source = $" MACRO {szTipoDoc}  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO ";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bPintable: true);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pDocColditz = new CBicho();
+		pDocColditz.Init(pMsb, null);
+		pDocColditz.PostInit();
+		pDocColditz.SetPintable(bPintable: true);
+		Globals.g_pMundo.MeteBichoEnMundo(pDocColditz);
+		Globals.g_pMundo.MeteBichoEnListas(pDocColditz, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pDocColditz;
 	}
 
 	public static CBicho CreaCargador(TTipoArma TipoArma, int uNumBalas = 0, uint uNumUnidades = 0u, bool bEsSoloLocal = false)
@@ -635,13 +635,13 @@ public partial class Misc
 		mission_source = string.Format(invariantCulture, " MACRO {0}  Token {1}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO ", args);
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 193u);
-		cBicho.SetPintable(bPintable: true);
-		TInfoCargador tInfoCargador = (TInfoCargador)cBicho.GetInfoEspecial();
+		CBicho pCargador = new CBicho();
+		pCargador.Init(pMsb, null);
+		pCargador.PostInit();
+		Globals.g_pMundo.MeteBichoEnMundo(pCargador);
+		Globals.g_pMundo.MeteBichoEnListas(pCargador, 193u);
+		pCargador.SetPintable(bPintable: true);
+		TInfoCargador tInfoCargador = (TInfoCargador)pCargador.GetInfoEspecial();
 		// Zero means "keep the amount the macro gave", so a caller cannot force a clip to zero
 		// bullets or units through these parameters.
 		if (uNumBalas != 0)
@@ -655,8 +655,8 @@ public partial class Misc
 			tInfoCargador.uNumUnidades = uNumUnidades;
 		}
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		cBicho.RecibeMensaje(125, null);
-		return cBicho;
+		pCargador.RecibeMensaje(125, null);
+		return pCargador;
 	}
 
 	public static CBicho CreaTrapo(uint RangoTraje, bool bEsSoloLocal = false)
@@ -664,7 +664,7 @@ public partial class Misc
 		CMsb pMsb = null;
 		string mission_source = "";
 		CToken tok = new CToken();
-		CBicho cBicho = null;
+		CBicho pTrapo = null;
 		// Rank 0 returns null without creating anything; any rank other than 1, 2 or 3 still
 		// spawns rags with RANGO_NINGUNO.
 		if (RangoTraje != 0)
@@ -703,13 +703,13 @@ public partial class Misc
 			mission_source = string.Format(invariantCulture, " MACRO TRAPO  Token {0}  Rango {1}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO", args);
 			CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 			pMsb = infoCMsb.GetMsb();
-			cBicho = new CBicho();
-			cBicho.Init(pMsb, null);
-			cBicho.PostInit();
-			Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-			Globals.g_pMundo.MeteBichoEnListas(cBicho, 69u);
+			pTrapo = new CBicho();
+			pTrapo.Init(pMsb, null);
+			pTrapo.PostInit();
+			Globals.g_pMundo.MeteBichoEnMundo(pTrapo);
+			Globals.g_pMundo.MeteBichoEnListas(pTrapo, 69u);
 			Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
 		}
-		return cBicho;
+		return pTrapo;
 	}
 }

@@ -13,13 +13,13 @@ public partial class Misc
 		bool bVisible = GetDescEscenarioSiEsMirarEnSubjetiva(DescPos.pSector.GetIndiceEscenario()) != null;
 		if (!bVisible)
 		{
-			TAngulo tAngulo = default(TAngulo);
-			TAngulo a = default(TAngulo);
+			TAngulo AngFin = default(TAngulo);
+			TAngulo AngInicio = default(TAngulo);
 			// Adding the zero angle copies AngGiro into a TAngulo, which keeps both bounds built
 			// the same way and normalised by SetSuma.
-			tAngulo.SetSuma(AngGiro, TAngulo.c_ZeroAng);
-			a.SetSuma(AngGiro, TAngulo.c_180_Ang);
-			bVisible = Angulo.EstaEntreDosAngulos(a, tAngulo);
+			AngFin.SetSuma(AngGiro, TAngulo.c_ZeroAng);
+			AngInicio.SetSuma(AngGiro, TAngulo.c_180_Ang);
+			bVisible = Angulo.EstaEntreDosAngulos(AngInicio, AngFin);
 		}
 		return bVisible;
 	}
@@ -49,16 +49,16 @@ public partial class Misc
 		// This call's result is discarded. Each later access fetches the ally info again, and a
 		// null ally info would throw here.
 		pManejable.GetInfoAliado();
-		CBicho cBicho = pManejable.GetInfoAliado().pTransferPorElQueApuntoADistancia;
+		CBicho pTransfer = pManejable.GetInfoAliado().pTransferPorElQueApuntoADistancia;
 		Misc.TTipoDisparo result;
-		if (cBicho != null)
+		if (pTransfer != null)
 		{
 			result = Misc.TTipoDisparo.TDISP_A_DISTANCIA;
 		}
 		else
 		{
-			cBicho = pManejable.GetInfoAliado().pTransferPorElQueApunto;
-			if (cBicho != null)
+			pTransfer = pManejable.GetInfoAliado().pTransferPorElQueApunto;
+			if (pTransfer != null)
 			{
 				// With a window transfer, looking through the window gives TDISP_POR_VENTANA and
 				// not looking gives TDISP_VENTANA. Every weapon check shown rejects both kinds.
@@ -73,10 +73,10 @@ public partial class Misc
 				result = Misc.TTipoDisparo.TDISP_NORMAL;
 				// Clearing cBicho skips the sibling-scene check below, because a normal shot has
 				// no window to validate.
-				cBicho = null;
+				pTransfer = null;
 			}
 		}
-		if (cBicho != null && !CompruebaBichoEnEscenarioDeBicho(GetVentanaHermana(cBicho), pBicho))
+		if (pTransfer != null && !CompruebaBichoEnEscenarioDeBicho(GetVentanaHermana(pTransfer), pBicho))
 		{
 			result = Misc.TTipoDisparo.TDISP_NULO;
 		}
@@ -91,9 +91,9 @@ public partial class Misc
 	private static Misc.TTipoDisparo GetTipoDisparo(CDummy pDummy, CBicho pManejable)
 	{
 		pManejable.GetInfoAliado();
-		CBicho cBicho = pManejable.GetInfoAliado().pTransferPorElQueApunto;
+		CBicho pTransfer = pManejable.GetInfoAliado().pTransferPorElQueApunto;
 		Misc.TTipoDisparo result;
-		if (cBicho != null)
+		if (pTransfer != null)
 		{
 			result = (pManejable.CompruebaEstaMirandoPorVentana() ? Misc.TTipoDisparo.TDISP_POR_VENTANA : Misc.TTipoDisparo.TDISP_VENTANA);
 		}
@@ -104,11 +104,11 @@ public partial class Misc
 		else
 		{
 			result = Misc.TTipoDisparo.TDISP_NORMAL;
-			cBicho = null;
+			pTransfer = null;
 		}
 		// The argument order is the reverse of the creature version: the object comes first and
 		// the sibling window second.
-		if (cBicho != null && !CompruebaBichoEnEscenarioDeDummy(pDummy, GetVentanaHermana(cBicho)))
+		if (pTransfer != null && !CompruebaBichoEnEscenarioDeDummy(pDummy, GetVentanaHermana(pTransfer)))
 		{
 			result = Misc.TTipoDisparo.TDISP_NULO;
 		}
@@ -122,16 +122,16 @@ public partial class Misc
 	private static Misc.TTipoDisparo GetTipoDisparo(TDescriptorPosicion DescPos, CBicho pManejable)
 	{
 		pManejable.GetInfoAliado();
-		CBicho cBicho = pManejable.GetInfoAliado().pTransferPorElQueApuntoADistancia;
+		CBicho pTransfer = pManejable.GetInfoAliado().pTransferPorElQueApuntoADistancia;
 		Misc.TTipoDisparo result;
-		if (cBicho != null)
+		if (pTransfer != null)
 		{
 			result = Misc.TTipoDisparo.TDISP_A_DISTANCIA;
 		}
 		else
 		{
-			cBicho = pManejable.GetInfoAliado().pTransferPorElQueApunto;
-			if (cBicho != null)
+			pTransfer = pManejable.GetInfoAliado().pTransferPorElQueApunto;
+			if (pTransfer != null)
 			{
 				result = (pManejable.CompruebaEstaMirandoPorVentana() ? Misc.TTipoDisparo.TDISP_POR_VENTANA : Misc.TTipoDisparo.TDISP_VENTANA);
 			}
@@ -142,10 +142,10 @@ public partial class Misc
 			else
 			{
 				result = Misc.TTipoDisparo.TDISP_NORMAL;
-				cBicho = null;
+				pTransfer = null;
 			}
 		}
-		if (cBicho != null && !CompruebaPosicionEnEscenarioDeBicho(GetVentanaHermana(cBicho), DescPos))
+		if (pTransfer != null && !CompruebaPosicionEnEscenarioDeBicho(GetVentanaHermana(pTransfer), DescPos))
 		{
 			result = Misc.TTipoDisparo.TDISP_NULO;
 		}
