@@ -417,11 +417,11 @@ public partial class CAliadoScript : CCompor
 	private void PonEnSubEstado_SSTI_APV_GIRANDO_HACIA_VENTANA()
 	{
 		this.SetSubEstadoIn(CAliadoScript.TSubEstadoIndep.SSTI_APV_GIRANDO_HACIA_VENTANA);
-		TAngulo tAngulo = new TAngulo();
+		TAngulo AngHaciaFuera = new TAngulo();
 		// The window's angle is flipped 180 degrees so the soldier faces outward through the
 		// opening.
-		tAngulo.SetSuma(this.m_pBichoVentana_STI_APOSTADO_VENTANA.GetAngulo(), TAngulo.c_180_Ang);
-		this.m_pGMov.GiraSobreMundo(tAngulo, TipoGiro.TIPO_GIRO_RAPIDO);
+		AngHaciaFuera.SetSuma(this.m_pBichoVentana_STI_APOSTADO_VENTANA.GetAngulo(), TAngulo.c_180_Ang);
+		this.m_pGMov.GiraSobreMundo(AngHaciaFuera, TipoGiro.TIPO_GIRO_RAPIDO);
 	}
 	private void PonEnSubEstado_SSTI_APV_CAMBIANDO_A_VENTANA_ABAJO()
 	{

@@ -79,7 +79,7 @@ public partial class CAliadoScript : CCompor
 		SetSubEstadoSc(TSubEstadoScript.SSTS_YAP_YENDO);
 		// A nonzero return means the movement could not be started, so control goes back to the
 		// script instead of waiting on a movement that will never report.
-		if(m_pGMov.VeAPunto(pDescPos, GetVel(bCorriendo,bSLOW), bCorriendo, EstadoLogico, false, GetTipoMovilidad(), GetFlagsMovimiento()) != 0)
+		if(m_pGMov.VeAPunto(pDescPos, GetVel(bCorriendo,bSLOW), bCorriendo, EstadoLogico, false, GetTipoMovilidad(), GetFlagsMovimiento()) != Base.RET_OK)
 		{
 			PonEnEstado_STI_ESPERANDO_VOLVER_SCRIPT();
 		}
@@ -425,7 +425,7 @@ public partial class CAliadoScript : CCompor
 
 			bool bCorriendo = true;
 			
-			if(m_pGMov.VeAPunto(PonEnSubEstado_SSTS_APO_YENDO_A_VENTANA_PosicionTransfer, GetVel(bCorriendo, false), bCorriendo, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN, 75u) != 0)
+			if(m_pGMov.VeAPunto(PonEnSubEstado_SSTS_APO_YENDO_A_VENTANA_PosicionTransfer, GetVel(bCorriendo, false), bCorriendo, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, TTipoMovilidad.TMOV_ALEMAN, 75u) != Base.RET_OK)
 			{
 				// A failed start aborts entering the state altogether rather than letting it
 				// report an ordinary end.
@@ -524,7 +524,7 @@ public partial class CAliadoScript : CCompor
 		SetEstadoSc(TEstadoScript.STS_ENGANCHANDOSE_A_POSICION);
 		Pri_ActivaCache(false);
 		// A nonzero return means the latch could not start, so entering the state is aborted.
-		if(m_pGMov.EnganchaAPosicion(pPosicion) != 0)
+		if(m_pGMov.EnganchaAPosicion(pPosicion) != Base.RET_OK)
 		{
 			AbortaPonEnEstado();
 		}
@@ -555,7 +555,7 @@ public partial class CAliadoScript : CCompor
 		SetEstadoSc(TEstadoScript.STS_YENDO_ENGANCHANDOSE_A_POSICION);
 		Pri_ActivaCache(false);
 		bCorriendo = bCorriendo && (EstadoLogico == CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
-		if(m_pGMov.VeYEnganchaAPosicion(pPosicion, GetVel(bCorriendo,bSLOW), bCorriendo, EstadoLogico, GetTipoMovilidad(), GetFlagsMovimiento()) != 0)
+		if(m_pGMov.VeYEnganchaAPosicion(pPosicion, GetVel(bCorriendo,bSLOW), bCorriendo, EstadoLogico, GetTipoMovilidad(), GetFlagsMovimiento()) != Base.RET_OK)
 		{
 			AbortaPonEnEstado();
 		}

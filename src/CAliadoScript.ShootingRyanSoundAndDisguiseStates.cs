@@ -764,12 +764,12 @@ public partial class CAliadoScript : CCompor
 		{
 			if (m_iContadorTicksAntesDeHuirDisfrazado == 0)
 			{
-				CBicho cBicho = m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_TRAJEGENERICO);
+				CBicho pTraje = m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_TRAJEGENERICO);
 				// If no generic suit is in the inventory, the counter stays at zero and the lookup
 				// is retried every unseen tick.
-				if (cBicho != null)
+				if (pTraje != null)
 				{
-					PonDisfraz(cBicho);
+					PonDisfraz(pTraje);
 					PonEnEstado_STI_HUYENDO_DISFRAZADO_DISIMULADAMENTE();
 					return;
 				}

@@ -482,7 +482,7 @@ public partial class CAliadoScript : CCompor
 			{
 				CPosicion posicion = Globals.g_pMundo.GetGestorPuntosHuidaDentroDelMapa().GetPosicion(this.m_szPosHuida);
 				// A result of 0 from VeYEnganchaAPosicion counts as success and ends the search.
-				if (posicion != null && this.m_pGMov.VeYEnganchaAPosicion(posicion, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, this.GetTipoMovilidad(), 75u) == 0U)
+				if (posicion != null && this.m_pGMov.VeYEnganchaAPosicion(posicion, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, this.GetTipoMovilidad(), 75u) == Base.RET_OK)
 				{
 					bHuidaIniciada = true;
 				}
@@ -492,7 +492,7 @@ public partial class CAliadoScript : CCompor
 				for (LinkedListNode<CPosicion> linkedListNode = Globals.g_pMundo.GetGestorPuntosHuidaDentroDelMapa().GetPosiciones().realList.First; linkedListNode != null && !bHuidaIniciada; linkedListNode = linkedListNode.Next)
 				{
 					CPosicion pPosicion = linkedListNode.Value;
-					if (this.m_pGMov.VeYEnganchaAPosicion(pPosicion, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, this.GetTipoMovilidad(), 75u) == 0U)
+					if (this.m_pGMov.VeYEnganchaAPosicion(pPosicion, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, this.GetTipoMovilidad(), 75u) == Base.RET_OK)
 					{
 						bHuidaIniciada = true;
 					}
@@ -518,7 +518,7 @@ public partial class CAliadoScript : CCompor
 					break;
 				}
 				this.PonEnEstado_STI_HUYENDO_DESPUES_DE_VER_MUERTO_DescPos.CopyFrom(tablaExitPoints[(int)uPunto]);
-				if (this.m_pGMov.VeAPunto(this.PonEnEstado_STI_HUYENDO_DESPUES_DE_VER_MUERTO_DescPos, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, this.GetTipoMovilidad(), 203u) == 0U)
+				if (this.m_pGMov.VeAPunto(this.PonEnEstado_STI_HUYENDO_DESPUES_DE_VER_MUERTO_DescPos, this.GetVel(true, false), true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, false, this.GetTipoMovilidad(), 203u) == Base.RET_OK)
 				{
 					bHuidaIniciada = true;
 				}

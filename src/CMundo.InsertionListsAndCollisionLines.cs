@@ -107,24 +107,24 @@ public partial class CMundo
     /// </summary>
     public CBicho CreaBichoBoteHumo(TVector3 vPos, TSector pSec, TAngulo Angulo)
     {
-        CBicho cBicho = new CBicho();
-        if (cBicho != null)
+        CBicho pBoteHumo = new CBicho();
+        if (pBoteHumo != null)
         {
             CToken cToken = new CToken();
             // The automatic name creator is asked for a name based on "BOTE_DE_HUMO", which gives
             // each canister its own name.
             GetCreadorNombresAutomatico().GetName(cToken, "BOTE_DE_HUMO");
-            if (cBicho.Init(cToken.GetString(), "NEUTRAL", null, null) != 0)
+            if (pBoteHumo.Init(cToken.GetString(), "NEUTRAL", null, null) != 0)
             {
-                cBicho = null;
-                return cBicho;
+                pBoteHumo = null;
+                return pBoteHumo;
             }
             // The scenario index is taken from the sector, so the canister always belongs to the
             // same scenario as pSec.
-            cBicho.SetEscenario(pSec.GetIndiceEscenario());
-            cBicho.SetPos(vPos);
-            cBicho.SetSector(pSec);
-            cBicho.SetAngulo(Angulo);
+            pBoteHumo.SetEscenario(pSec.GetIndiceEscenario());
+            pBoteHumo.SetPos(vPos);
+            pBoteHumo.SetSector(pSec);
+            pBoteHumo.SetAngulo(Angulo);
             CComporBoteHumo cComporBoteHumo = new CComporBoteHumo();
             if (cComporBoteHumo != null)
             {
@@ -133,36 +133,36 @@ public partial class CMundo
                 if (cComporBoteHumo.Init() != 0)
                 {
                     cComporBoteHumo = null;
-                    return cBicho;
+                    return pBoteHumo;
                 }
-                cBicho.PonCompor(cComporBoteHumo);
+                pBoteHumo.PonCompor(cComporBoteHumo);
                 int iOk = 1;
-                if (cComporBoteHumo.m_Anim.Init(cBicho.m_nEscenario, 5f, 5f, "BOMBAHUMO.AN2") != 1)
+                if (cComporBoteHumo.m_Anim.Init(pBoteHumo.m_nEscenario, 5f, 5f, "BOMBAHUMO.AN2") != 1)
                 {
-                    cComporBoteHumo.m_Anim.SetPosicion(cBicho.m_DescPos.Posicion, -1);
-                    cComporBoteHumo.m_Anim.SetAngulo(cBicho.GetAngulo());
+                    cComporBoteHumo.m_Anim.SetPosicion(pBoteHumo.m_DescPos.Posicion, -1);
+                    cComporBoteHumo.m_Anim.SetAngulo(pBoteHumo.GetAngulo());
                 }
                 if (iOk != 0)
                 {
                     // PostInit runs before the character is put into the world. Insertion into the
                     // lists needs EstaEnMundo to be true, so MeteBichoEnMundo has to come before
                     // MeteBichoEnListas.
-                    cBicho.PostInit();
-                    Globals.g_pMundo.MeteBichoEnMundo(cBicho);
+                    pBoteHumo.PostInit();
+                    Globals.g_pMundo.MeteBichoEnMundo(pBoteHumo);
                     // Mask 64 (0x40) places the canister only in the executable list.
-                    Globals.g_pMundo.MeteBichoEnListas(cBicho, 64u);
+                    Globals.g_pMundo.MeteBichoEnListas(pBoteHumo, 64u);
                     // The launch data copies the angle and position the character has just been
                     // given. Message 258 is sent last, once the canister is fully registered in
                     // the world.
                     TInfoBoteHumo cInfo = new TInfoBoteHumo();
-                    cInfo.AnguloLanzamiento.CopyFrom(cBicho.GetAngulo());
-                    cInfo.PosicionI = cBicho.m_DescPos.Posicion;
-                    cInfo.pSectorI = cBicho.GetSector();
-                    cBicho.RecibeMensaje(258, cInfo);
+                    cInfo.AnguloLanzamiento.CopyFrom(pBoteHumo.GetAngulo());
+                    cInfo.PosicionI = pBoteHumo.m_DescPos.Posicion;
+                    cInfo.pSectorI = pBoteHumo.GetSector();
+                    pBoteHumo.RecibeMensaje(258, cInfo);
                 }
             }
         }
-        return cBicho;
+        return pBoteHumo;
     }
 
     public void EnviaMensajeDiferido(CReceptorMensajes pReceptor, int iCodigo, object objParam)
