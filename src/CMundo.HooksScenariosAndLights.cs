@@ -25,7 +25,7 @@ public partial class CMundo
         int errCalcPuntoAccesoParaColgarGancho = 1;
         TVector2 v2PuntoAux = default(TVector2);
         TVector2 v2DirPared = default(TVector2);
-        TPared pPared2 = ((pPared == null) ? null : pPared.GetGemela());
+        TPared pParedGemela = ((pPared == null) ? null : pPared.GetGemela());
         float fdisplcmentvertex;
         bool lessThan2InitialVertex = false;
         bool lessThan2FinalVertex = false;
@@ -33,7 +33,7 @@ public partial class CMundo
         TVector2 auxVec2 = default(TVector2);
         // Requires the twin wall, since hanging is done from the twin side, and requires the wall
         // to accept a hook at this position.
-        if (IsOk() && pPared2 != null && pPared.PuedeColgarGancho(pPosPared, true))
+        if (IsOk() && pParedGemela != null && pPared.PuedeColgarGancho(pPosPared, true))
         {
             TVector2 Pos = new TVector2(pPosPared.x, pPosPared.y);
             TVector2 VecPerpPared = new TVector2(-pPared.VecPared.y, pPared.VecPared.x);
@@ -119,7 +119,7 @@ public partial class CMundo
         int errCalcPuntoAccesoParaDescolgarGancho = 1;
         TVector2 v2PuntoAux = default(TVector2);
         TVector2 v2Aux = default(TVector2);
-        TPared pPared2 = ((pPared == null) ? null : pPared.GetGemela());
+        TPared pParedGemela = ((pPared == null) ? null : pPared.GetGemela());
         float fdisplcmentvertex;
         bool lessThan2InitialVertex = false;
         bool lessThan2FinalVertex = false;
@@ -127,7 +127,7 @@ public partial class CMundo
         TVector2 auxVec2 = default(TVector2);
         // Unlike hanging, this does not ask the wall whether it accepts a hook at the position;
         // only the twin wall is required.
-        if (IsOk() && pPared2 != null)
+        if (IsOk() && pParedGemela != null)
         {
             UtilGeometry.GEOM_CalcProyeccionPuntoSobreSegmento(new TVector2(pPosPared.x, pPosPared.y), pPared.GetCoordInicial(), pPared.GetCoordFinal(), ref v2PuntoAux, 0f);
             // The same 6-unit nearness test as for hanging, but the point moves only 0.1 units off
@@ -240,14 +240,14 @@ public partial class CMundo
     {
         TReposicionadoGancho repGancho = new TReposicionadoGancho();
         int error = 1;
-        TPared pPared2 = ((pPared == null) ? null : pPared.GetGemela());
-        if (pPared != null && pBicho != null && pGancho != null && pPared2 != null &&
+        TPared pParedGemela = ((pPared == null) ? null : pPared.GetGemela());
+        if (pPared != null && pBicho != null && pGancho != null && pParedGemela != null &&
             pPared.PuedeColgarGancho(PosDescolgar, true) && pGancho.GetTipoBicho() == TipoBicho.TPB_GANCHO)
         {
             // The hook is placed on the twin wall, not on the wall passed in; message 68
             // repositions it before message 71 hands it to the character, and this order must
             // stay.
-            repGancho.pPared = pPared2;
+            repGancho.pPared = pParedGemela;
             repGancho.v3PosEnPared = PosDescolgar;
             pGancho.RecibeMensaje(68, repGancho);
             pGancho.RecibeMensaje(71, pBicho);
@@ -270,12 +270,12 @@ public partial class CMundo
     {
         TReposicionadoGancho repGancho = new TReposicionadoGancho();
         int error = 1;
-        TPared pPared2 = ((pPared == null) ? null : pPared.GetGemela());
-        if (pPared != null && pBicho != null && pGancho != null && pPared2 != null && pPared.PuedeColgarGancho(PosDescolgar, true) && pGancho.GetTipoBicho() == TipoBicho.TPB_GANCHO)
+        TPared pParedGemela = ((pPared == null) ? null : pPared.GetGemela());
+        if (pPared != null && pBicho != null && pGancho != null && pParedGemela != null && pPared.PuedeColgarGancho(PosDescolgar, true) && pGancho.GetTipoBicho() == TipoBicho.TPB_GANCHO)
         {
             // Same placement as hanging, but message 72 follows instead of 71; the repositioning
             // must still come first.
-            repGancho.pPared = pPared2;
+            repGancho.pPared = pParedGemela;
             repGancho.v3PosEnPared = PosDescolgar;
             pGancho.RecibeMensaje(68, repGancho);
             pGancho.RecibeMensaje(72, pBicho);
@@ -775,23 +775,23 @@ public partial class CMundo
     public void ConsideraSectorConAliados(TSector pSector)
     {
         TMapaZonas pLista = pSector.GetMapa().GetpZonasConAliados();
-        TMapaZonas pSector2 = pSector.GetpZonas();
+        TMapaZonas pZonasSector = pSector.GetpZonas();
         // The sector's four zone blocks are OR-ed into the map-wide ally zone set, so zones are
         // only ever added here, never cleared.
-        pLista.Bloque[0] |= pSector2.Bloque[0];
-        pLista.Bloque[1] |= pSector2.Bloque[1];
-        pLista.Bloque[2] |= pSector2.Bloque[2];
-        pLista.Bloque[3] |= pSector2.Bloque[3];
+        pLista.Bloque[0] |= pZonasSector.Bloque[0];
+        pLista.Bloque[1] |= pZonasSector.Bloque[1];
+        pLista.Bloque[2] |= pZonasSector.Bloque[2];
+        pLista.Bloque[3] |= pZonasSector.Bloque[3];
     }
 
     public void ConsideraSectorConAlemanes(TSector pSector)
     {
         TMapaZonas pLista = pSector.GetMapa().GetpZonasConAlemanes();
-        TMapaZonas pSector2 = pSector.GetpZonas();
-        pLista.Bloque[0] |= pSector2.Bloque[0];
-        pLista.Bloque[1] |= pSector2.Bloque[1];
-        pLista.Bloque[2] |= pSector2.Bloque[2];
-        pLista.Bloque[3] |= pSector2.Bloque[3];
+        TMapaZonas pZonasSector = pSector.GetpZonas();
+        pLista.Bloque[0] |= pZonasSector.Bloque[0];
+        pLista.Bloque[1] |= pZonasSector.Bloque[1];
+        pLista.Bloque[2] |= pZonasSector.Bloque[2];
+        pLista.Bloque[3] |= pZonasSector.Bloque[3];
     }
 
     public CGestorReaccionAlemanes GetGestorReaccionAlemanes()

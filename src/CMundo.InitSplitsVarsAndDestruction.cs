@@ -50,22 +50,22 @@ public partial class CMundo
        }
  
        if(RetVal == 0){
-          CMsb pMsbGuay = this.m_pMsb_Mis.FindKey("COLORVISTAALEMANCERCA");
-          if(pMsbGuay != null)
+          CMsb pMsbColorAlemanCerca = this.m_pMsb_Mis.FindKey("COLORVISTAALEMANCERCA");
+          if(pMsbColorAlemanCerca != null)
           {
              // Each colour entry holds three integers as red, green and blue. Each is cast to a
              // byte, so values outside 0 to 255 wrap.
-             this.m_uiColorVistaAlemanCerca = GlobalMembers.GE_MakeColor((byte)(pMsbGuay.GetByIndex(0).GetInt()), (byte)(pMsbGuay.GetByIndex(1).GetInt()), (byte)(pMsbGuay.GetByIndex(2).GetInt()));
+             this.m_uiColorVistaAlemanCerca = GlobalMembers.GE_MakeColor((byte)(pMsbColorAlemanCerca.GetByIndex(0).GetInt()), (byte)(pMsbColorAlemanCerca.GetByIndex(1).GetInt()), (byte)(pMsbColorAlemanCerca.GetByIndex(2).GetInt()));
           }
-          CMsb pMsbGuay2 = this.m_pMsb_Mis.FindKey("COLORVISTAALEMANLEJOS");
-          if(pMsbGuay2 != null)
+          CMsb pMsbColorAlemanLejos = this.m_pMsb_Mis.FindKey("COLORVISTAALEMANLEJOS");
+          if(pMsbColorAlemanLejos != null)
           {
-             this.m_uiColorVistaAlemanLejos = GlobalMembers.GE_MakeColor((byte)(pMsbGuay2.GetByIndex(0).GetInt()), (byte)(pMsbGuay2.GetByIndex(1).GetInt()), (byte)(pMsbGuay2.GetByIndex(2).GetInt()));
+             this.m_uiColorVistaAlemanLejos = GlobalMembers.GE_MakeColor((byte)(pMsbColorAlemanLejos.GetByIndex(0).GetInt()), (byte)(pMsbColorAlemanLejos.GetByIndex(1).GetInt()), (byte)(pMsbColorAlemanLejos.GetByIndex(2).GetInt()));
           }
-          CMsb pMsbGuay3 = this.m_pMsb_Mis.FindKey("COLORVISTAALEMANRANGOFOCO");
-          if(pMsbGuay3 != null)
+          CMsb pMsbColorAlemanRangoFoco = this.m_pMsb_Mis.FindKey("COLORVISTAALEMANRANGOFOCO");
+          if(pMsbColorAlemanRangoFoco != null)
           {
-             this.m_uiColorVistaAlemanRangoFoco = GlobalMembers.GE_MakeColor((byte)(pMsbGuay3.GetByIndex(0).GetInt()), (byte)(pMsbGuay3.GetByIndex(1).GetInt()), (byte)(pMsbGuay3.GetByIndex(2).GetInt()));
+             this.m_uiColorVistaAlemanRangoFoco = GlobalMembers.GE_MakeColor((byte)(pMsbColorAlemanRangoFoco.GetByIndex(0).GetInt()), (byte)(pMsbColorAlemanRangoFoco.GetByIndex(1).GetInt()), (byte)(pMsbColorAlemanRangoFoco.GetByIndex(2).GetInt()));
           }
           else
           {
@@ -73,20 +73,20 @@ public partial class CMundo
              this.m_uiColorVistaAlemanRangoFoco = GlobalMembers.GE_MakeColor(255, 0, 255);
              RetVal = this.Init_GestorPuntosHuidaDentroDelMapa(  this.m_pMsb_Mis);
           }
-          CMsb pMsbGuay4 = this.m_pMsb_Mis.FindKey("COLORVISTAALIADOCERCA");
-          if(pMsbGuay4 != null)
+          CMsb pMsbColorAliadoCerca = this.m_pMsb_Mis.FindKey("COLORVISTAALIADOCERCA");
+          if(pMsbColorAliadoCerca != null)
           {
-             this.m_uiColorVistaAliadoCerca = GlobalMembers.GE_MakeColor((byte)(pMsbGuay4.GetByIndex(0).GetInt()), (byte)(pMsbGuay4.GetByIndex(1).GetInt()), (byte)(pMsbGuay4.GetByIndex(2).GetInt()));
+             this.m_uiColorVistaAliadoCerca = GlobalMembers.GE_MakeColor((byte)(pMsbColorAliadoCerca.GetByIndex(0).GetInt()), (byte)(pMsbColorAliadoCerca.GetByIndex(1).GetInt()), (byte)(pMsbColorAliadoCerca.GetByIndex(2).GetInt()));
           }
-          CMsb pMsbGuay5 = this.m_pMsb_Mis.FindKey("COLORVISTAALIADOLEJOS");
-          if(pMsbGuay5 != null)
+          CMsb pMsbColorAliadoLejos = this.m_pMsb_Mis.FindKey("COLORVISTAALIADOLEJOS");
+          if(pMsbColorAliadoLejos != null)
           {
-             this.m_uiColorVistaAliadoLejos = GlobalMembers.GE_MakeColor((byte)(pMsbGuay5.GetByIndex(0).GetInt()), (byte)(pMsbGuay5.GetByIndex(1).GetInt()), (byte)(pMsbGuay5.GetByIndex(2).GetInt()));
+             this.m_uiColorVistaAliadoLejos = GlobalMembers.GE_MakeColor((byte)(pMsbColorAliadoLejos.GetByIndex(0).GetInt()), (byte)(pMsbColorAliadoLejos.GetByIndex(1).GetInt()), (byte)(pMsbColorAliadoLejos.GetByIndex(2).GetInt()));
           }
-          CMsb pMsbGuay6 = this.m_pMsb_Mis.FindKey("COLORVISTAALIADORANGOFOCO");
-          if(pMsbGuay6 != null)
+          CMsb pMsbColorAliadoRangoFoco = this.m_pMsb_Mis.FindKey("COLORVISTAALIADORANGOFOCO");
+          if(pMsbColorAliadoRangoFoco != null)
           {
-             this.m_uiColorVistaAliadoRangoFoco = GlobalMembers.GE_MakeColor((byte)(pMsbGuay6.GetByIndex(0).GetInt()), (byte)(pMsbGuay6.GetByIndex(1).GetInt()), (byte)(pMsbGuay6.GetByIndex(2).GetInt()));
+             this.m_uiColorVistaAliadoRangoFoco = GlobalMembers.GE_MakeColor((byte)(pMsbColorAliadoRangoFoco.GetByIndex(0).GetInt()), (byte)(pMsbColorAliadoRangoFoco.GetByIndex(1).GetInt()), (byte)(pMsbColorAliadoRangoFoco.GetByIndex(2).GetInt()));
           }
           else
           {
