@@ -71,13 +71,13 @@ public partial class Misc
 	{
 		if (SonCargadoresFusionables(pCargadorDestino, pCargadorOrigen))
 		{
-			TInfoCargador tInfoCargador = (TInfoCargador)pCargadorDestino.GetInfoEspecial();
-			TInfoCargador tInfoCargador2 = (TInfoCargador)pCargadorOrigen.GetInfoEspecial();
-			tInfoCargador.uNumBalas += tInfoCargador2.uNumBalas;
-			tInfoCargador.uNumUnidades += tInfoCargador2.uNumUnidades;
+			TInfoCargador tInfoDestino = (TInfoCargador)pCargadorDestino.GetInfoEspecial();
+			TInfoCargador tInfoOrigen = (TInfoCargador)pCargadorOrigen.GetInfoEspecial();
+			tInfoDestino.uNumBalas += tInfoOrigen.uNumBalas;
+			tInfoDestino.uNumUnidades += tInfoOrigen.uNumUnidades;
 			// The source clip is emptied so that its ammo is moved rather than duplicated.
-			tInfoCargador2.uNumBalas = 0u;
-			tInfoCargador2.uNumUnidades = 0u;
+			tInfoOrigen.uNumBalas = 0u;
+			tInfoOrigen.uNumUnidades = 0u;
 		}
 	}
 
@@ -284,18 +284,18 @@ public partial class Misc
 			case TipoBicho.TPB_TRAJEGENERICO:
 				if (EsUniforme(pBicho1))
 				{
-					TInfoTraje tInfoTraje2 = (TInfoTraje)pBicho1.GetInfoEspecial();
+					TInfoTraje tInfoTrajeBicho1 = (TInfoTraje)pBicho1.GetInfoEspecial();
 					if (EsUniforme(pBicho2))
 					{
-						TInfoTraje tInfoTraje3 = (TInfoTraje)pBicho2.GetInfoEspecial();
-						if (tInfoTraje2.RangoTraje == tInfoTraje3.RangoTraje)
+						TInfoTraje tInfoTrajeBicho2 = (TInfoTraje)pBicho2.GetInfoEspecial();
+						if (tInfoTrajeBicho1.RangoTraje == tInfoTrajeBicho2.RangoTraje)
 						{
-							result = (tInfoTraje2.uNumUnidades + tInfoTraje3.uNumUnidades <= TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(TipoBicho.TPB_TRAJEGENERICO));
+							result = (tInfoTrajeBicho1.uNumUnidades + tInfoTrajeBicho2.uNumUnidades <= TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(TipoBicho.TPB_TRAJEGENERICO));
 						}
 					}
 					else if (pBicho2.GetTipoBicho() == TipoBicho.TPB_TRAPOS && SonTraposYUniformeDeMismoRango(pBicho2, pBicho1))
 					{
-						result = (((TInfoTrapos)pBicho2.GetInfoEspecial()).iNumRetales + tInfoTraje2.iNumRetales <= tInfoTraje2.uNumUnidades * TablaCantidadesFusion.GetMaxRetales());
+						result = (((TInfoTrapos)pBicho2.GetInfoEspecial()).iNumRetales + tInfoTrajeBicho1.iNumRetales <= tInfoTrajeBicho1.uNumUnidades * TablaCantidadesFusion.GetMaxRetales());
 					}
 				}
 				break;
