@@ -86,7 +86,7 @@ public partial class CAliadoScript : CCompor
 
 	private void PonEnSubEstado_SSTI_DIS_DISPARANDO()
 	{
-		bool bSinDisparo = false;
+		bool bEsperarDesenfundado = false;
 		if (m_TargetVisto_STI_DISPARANDO.Asignado())
 		{
 			SetSubEstadoIn(TSubEstadoIndep.SSTI_DIS_DISPARANDO);
@@ -103,15 +103,15 @@ public partial class CAliadoScript : CCompor
 				}
 				else
 				{
-					bSinDisparo = true;
+					bEsperarDesenfundado = true;
 				}
 			}
 		}
 		else
 		{
-			bSinDisparo = true;
+			bEsperarDesenfundado = true;
 		}
-		if (bSinDisparo)
+		if (bEsperarDesenfundado)
 		{
 			PonEnSubEstado_SSTI_DIS_ESPERANDO_DESENFUNDADO();
 		}
