@@ -44,12 +44,12 @@ public partial class Misc
 			TipoBicho tipoBicho = ArmaDestino.GetTipoBicho();
 			if (tipoBicho == TipoBicho.TPB_PISTOLA || tipoBicho == TipoBicho.TPB_RIFLE || tipoBicho == TipoBicho.TPB_RIFLEFRANCO || tipoBicho == TipoBicho.TPB_BAZOOKA || tipoBicho == TipoBicho.TPB_METRALLETA || tipoBicho == TipoBicho.TPB_ARPON)
 			{
-				TInfoArma obj = (TInfoArma)ArmaDestino.GetInfoEspecial();
+				TInfoArma tInfoArmaDestino = (TInfoArma)ArmaDestino.GetInfoEspecial();
 				TInfoArma tInfoArma = (TInfoArma)ArmaOrigen.GetInfoEspecial();
 				// Bullets and units from the source are added to the target but never cleared on
 				// the source; the caller owns removing or resetting it.
-				obj.uNumBalas += tInfoArma.uNumBalas;
-				obj.uNumUnidades += tInfoArma.uNumUnidades;
+				tInfoArmaDestino.uNumBalas += tInfoArma.uNumBalas;
+				tInfoArmaDestino.uNumUnidades += tInfoArma.uNumUnidades;
 			}
 		}
 	}
@@ -71,13 +71,13 @@ public partial class Misc
 	{
 		if (SonCargadoresFusionables(pCargadorDestino, pCargadorOrigen))
 		{
-			TInfoCargador tInfoCargador = (TInfoCargador)pCargadorDestino.GetInfoEspecial();
-			TInfoCargador tInfoCargador2 = (TInfoCargador)pCargadorOrigen.GetInfoEspecial();
-			tInfoCargador.uNumBalas += tInfoCargador2.uNumBalas;
-			tInfoCargador.uNumUnidades += tInfoCargador2.uNumUnidades;
+			TInfoCargador tInfoDestino = (TInfoCargador)pCargadorDestino.GetInfoEspecial();
+			TInfoCargador tInfoOrigen = (TInfoCargador)pCargadorOrigen.GetInfoEspecial();
+			tInfoDestino.uNumBalas += tInfoOrigen.uNumBalas;
+			tInfoDestino.uNumUnidades += tInfoOrigen.uNumUnidades;
 			// The source clip is emptied so that its ammo is moved rather than duplicated.
-			tInfoCargador2.uNumBalas = 0u;
-			tInfoCargador2.uNumUnidades = 0u;
+			tInfoOrigen.uNumBalas = 0u;
+			tInfoOrigen.uNumUnidades = 0u;
 		}
 	}
 
@@ -249,11 +249,11 @@ public partial class Misc
 			{
 				// Two guns of the same type merge when both units and bullets stay within the
 				// per-type limits.
-				bool flag = EsArmaConMunicionLimitadaDelMismoTipo(pBicho2, pBicho1) && NumUnidades(pBicho1) + NumUnidades(pBicho2) <= TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(pBicho1.GetTipoBicho()) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho1.GetTipoBicho());
+				bool bArmasFusionables = EsArmaConMunicionLimitadaDelMismoTipo(pBicho2, pBicho1) && NumUnidades(pBicho1) + NumUnidades(pBicho2) <= TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(pBicho1.GetTipoBicho()) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho1.GetTipoBicho());
 				// Otherwise the second item may be a matching clip whose bullets are poured into
 				// this gun, within the ammo limit.
-				bool flag2 = EsCargadorDeTipoAdecuado(pBicho2, pBicho1) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho1.GetTipoBicho());
-				result = (flag || flag2);
+				bool bCargadorEnArma = EsCargadorDeTipoAdecuado(pBicho2, pBicho1) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho1.GetTipoBicho());
+				result = (bArmasFusionables || bCargadorEnArma);
 				break;
 			}
 			case TipoBicho.TPB_CARGADOR:
@@ -261,10 +261,10 @@ public partial class Misc
 				_ = (TInfoCargador)pBicho1.GetInfoEspecial();
 				// A clip-onto-clip merge is capped by the target clip's own bullet capacity, not
 				// by the per-type ammo limit.
-				bool flag = SonCargadoresFusionables(pBicho1, pBicho2) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumBalasCargador(pBicho2);
+				bool bCargadoresFusionables = SonCargadoresFusionables(pBicho1, pBicho2) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumBalasCargador(pBicho2);
 				// A clip dropped on a gun uses the gun's per-type ammo limit instead.
-				bool flag3 = EsCargadorDeTipoAdecuado(pBicho1, pBicho2) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho2.GetTipoBicho());
-				result = (flag || flag3);
+				bool bCargadorEnArma = EsCargadorDeTipoAdecuado(pBicho1, pBicho2) && NumBalas(pBicho1) + NumBalas(pBicho2) <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(pBicho2.GetTipoBicho());
+				result = (bCargadoresFusionables || bCargadorEnArma);
 				break;
 			}
 			case TipoBicho.TPB_TRAPOS:
@@ -284,18 +284,18 @@ public partial class Misc
 			case TipoBicho.TPB_TRAJEGENERICO:
 				if (EsUniforme(pBicho1))
 				{
-					TInfoTraje tInfoTraje2 = (TInfoTraje)pBicho1.GetInfoEspecial();
+					TInfoTraje tInfoTrajeBicho1 = (TInfoTraje)pBicho1.GetInfoEspecial();
 					if (EsUniforme(pBicho2))
 					{
-						TInfoTraje tInfoTraje3 = (TInfoTraje)pBicho2.GetInfoEspecial();
-						if (tInfoTraje2.RangoTraje == tInfoTraje3.RangoTraje)
+						TInfoTraje tInfoTrajeBicho2 = (TInfoTraje)pBicho2.GetInfoEspecial();
+						if (tInfoTrajeBicho1.RangoTraje == tInfoTrajeBicho2.RangoTraje)
 						{
-							result = (tInfoTraje2.uNumUnidades + tInfoTraje3.uNumUnidades <= TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(TipoBicho.TPB_TRAJEGENERICO));
+							result = (tInfoTrajeBicho1.uNumUnidades + tInfoTrajeBicho2.uNumUnidades <= TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(TipoBicho.TPB_TRAJEGENERICO));
 						}
 					}
 					else if (pBicho2.GetTipoBicho() == TipoBicho.TPB_TRAPOS && SonTraposYUniformeDeMismoRango(pBicho2, pBicho1))
 					{
-						result = (((TInfoTrapos)pBicho2.GetInfoEspecial()).iNumRetales + tInfoTraje2.iNumRetales <= tInfoTraje2.uNumUnidades * TablaCantidadesFusion.GetMaxRetales());
+						result = (((TInfoTrapos)pBicho2.GetInfoEspecial()).iNumRetales + tInfoTrajeBicho1.iNumRetales <= tInfoTrajeBicho1.uNumUnidades * TablaCantidadesFusion.GetMaxRetales());
 					}
 				}
 				break;
@@ -315,10 +315,10 @@ public partial class Misc
 			TInfoCargador tInfoCargador = (TInfoCargador)pBichoCargador.GetInfoEspecial();
 			if (tInfoCargador.TipoCargador == TiposArmas.GetTipoArmaPorTipoBicho(pBichoArma.GetTipoBicho()))
 			{
-				TInfoArma obj = (TInfoArma)pBichoArma.GetInfoEspecial();
+				TInfoArma tInfoArma = (TInfoArma)pBichoArma.GetInfoEspecial();
 				// Only the gun gains bullets here; the clip's count is left as it was, and units
 				// are not added.
-				obj.uNumBalas += tInfoCargador.uNumBalas;
+				tInfoArma.uNumBalas += tInfoCargador.uNumBalas;
 			}
 		}
 	}
@@ -402,20 +402,20 @@ public partial class Misc
 		// the item is built from it and then the block is unloaded.
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
+		CBicho pGranada = new CBicho();
 		// Init reads the parsed script block, so it must run before UnLoadMsb releases it further
 		// down.
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
+		pGranada.Init(pMsb, null);
+		pGranada.PostInit();
+		pGranada.SetPintable(bSetPintable);
+		Globals.g_pMundo.MeteBichoEnMundo(pGranada);
 		// The list mask differs per creator: 197 here, 13 for mines, 5 for uniforms, 129 for
 		// vials, 193 for clips, 69 for rags.
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		Globals.g_pMundo.MeteBichoEnListas(pGranada, 197u);
 		// Unloading comes only after Init, PostInit and insertion into the world, so the item
 		// never reads a released block.
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pGranada;
 	}
 
 	public static CBicho CreaBombaGas(bool bSetPintable = true)
@@ -427,14 +427,14 @@ public partial class Misc
 		mission_source = $" MACRO BOMBAGAS  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pBombaGas = new CBicho();
+		pBombaGas.Init(pMsb, null);
+		pBombaGas.PostInit();
+		pBombaGas.SetPintable(bSetPintable);
+		Globals.g_pMundo.MeteBichoEnMundo(pBombaGas);
+		Globals.g_pMundo.MeteBichoEnListas(pBombaGas, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pBombaGas;
 	}
 
 	public static CBicho CreaTabaco()
@@ -448,13 +448,13 @@ public partial class Misc
 		mission_source = $" MACRO TABACO  Token {tok.GetString()}  NumCigarros 20  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pTabaco = new CBicho();
+		pTabaco.Init(pMsb, null);
+		pTabaco.PostInit();
+		Globals.g_pMundo.MeteBichoEnMundo(pTabaco);
+		Globals.g_pMundo.MeteBichoEnListas(pTabaco, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pTabaco;
 	}
 
 	public static CBicho CreaMolotov(bool bSetPintable = true)
@@ -466,14 +466,14 @@ public partial class Misc
 		mission_source = $" MACRO MOLOTOV  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pMolotov = new CBicho();
+		pMolotov.Init(pMsb, null);
+		pMolotov.PostInit();
+		pMolotov.SetPintable(bSetPintable);
+		Globals.g_pMundo.MeteBichoEnMundo(pMolotov);
+		Globals.g_pMundo.MeteBichoEnListas(pMolotov, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pMolotov;
 	}
 
 	public static CBicho CreaMina(TDescriptorPosicion DescPos, bool bContraCarro)
@@ -488,17 +488,17 @@ public partial class Misc
 		mission_source = string.Format(CultureInfo.InvariantCulture, " MACRO {0}  Token {1}  PosMundo [ .XYZ ( {2:f} {3:f} {4:f} ) .ESC {5} ]  ENDMACRO ", bContraCarro ? "MINACONTRACARRO" : "MINA", tok.GetString(), DescPos.Posicion.x, DescPos.Posicion.y, DescPos.Posicion.z, Globals.g_pMundo.GetDescEscenario(DescPos.pSector.GetIndiceEscenario()).GetNombre());
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 13u);
-		cBicho.SetPintable(bPintable: true);
+		CBicho pMina = new CBicho();
+		pMina.Init(pMsb, null);
+		pMina.PostInit();
+		Globals.g_pMundo.MeteBichoEnMundo(pMina);
+		Globals.g_pMundo.MeteBichoEnListas(pMina, 13u);
+		pMina.SetPintable(bPintable: true);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
 		// Same message that CreaCargador sends after unloading the script block; it is sent only
 		// once the mine is in the world and in its lists.
-		cBicho.RecibeMensaje(125, null);
-		return cBicho;
+		pMina.RecibeMensaje(125, null);
+		return pMina;
 	}
 
 	public static CBicho CreaUniforme(TTiposUniforme IdTipoUniforme)
@@ -515,13 +515,13 @@ public partial class Misc
 			mission_source = $" MACRO {nombreMacroPorIdTipoUniforme}  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 			CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 			pMsb = infoCMsb.GetMsb();
-			CBicho cBicho = new CBicho();
-			cBicho.Init(pMsb, null);
-			cBicho.PostInit();
-			Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-			Globals.g_pMundo.MeteBichoEnListas(cBicho, 5u);
+			CBicho pUniforme = new CBicho();
+			pUniforme.Init(pMsb, null);
+			pUniforme.PostInit();
+			Globals.g_pMundo.MeteBichoEnMundo(pUniforme);
+			Globals.g_pMundo.MeteBichoEnListas(pUniforme, 5u);
 			Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-			result = cBicho;
+			result = pUniforme;
 		}
 		return result;
 	}
@@ -535,14 +535,14 @@ public partial class Misc
 		mission_source = $" MACRO BOMBAHUMO  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bSetPintable);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pBombaHumo = new CBicho();
+		pBombaHumo.Init(pMsb, null);
+		pBombaHumo.PostInit();
+		pBombaHumo.SetPintable(bSetPintable);
+		Globals.g_pMundo.MeteBichoEnMundo(pBombaHumo);
+		Globals.g_pMundo.MeteBichoEnListas(pBombaHumo, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pBombaHumo;
 	}
 
 	public static CBicho CreaAmpolla()
@@ -554,14 +554,14 @@ public partial class Misc
 		mission_source = $" MACRO AMPOLLAVENENO  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO ";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bPintable: true);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 129u);
+		CBicho pAmpolla = new CBicho();
+		pAmpolla.Init(pMsb, null);
+		pAmpolla.PostInit();
+		pAmpolla.SetPintable(bPintable: true);
+		Globals.g_pMundo.MeteBichoEnMundo(pAmpolla);
+		Globals.g_pMundo.MeteBichoEnListas(pAmpolla, 129u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pAmpolla;
 	}
 
 	public static CBicho CreaDocColditz(string szTipoDoc)
@@ -573,14 +573,14 @@ public partial class Misc
 		mission_source = $" MACRO {szTipoDoc}  Token {tok.GetString()}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO ";
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		cBicho.SetPintable(bPintable: true);
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 197u);
+		CBicho pDocColditz = new CBicho();
+		pDocColditz.Init(pMsb, null);
+		pDocColditz.PostInit();
+		pDocColditz.SetPintable(bPintable: true);
+		Globals.g_pMundo.MeteBichoEnMundo(pDocColditz);
+		Globals.g_pMundo.MeteBichoEnListas(pDocColditz, 197u);
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		return cBicho;
+		return pDocColditz;
 	}
 
 	public static CBicho CreaCargador(TTipoArma TipoArma, int uNumBalas = 0, uint uNumUnidades = 0u, bool bEsSoloLocal = false)
@@ -604,44 +604,44 @@ public partial class Misc
 			null,
 			tok.GetString()
 		};
-		string text;
+		string szMacroCargador;
 		switch (TipoArma)
 		{
 		case TTipoArma.ARMA_BAZOOKA:
-			text = "CARGADORBAZOOKA";
+			szMacroCargador = "CARGADORBAZOOKA";
 			break;
 		case TTipoArma.ARMA_ARPON:
-			text = "CARGADORARPON";
+			szMacroCargador = "CARGADORARPON";
 			break;
 		case TTipoArma.ARMA_METRALLETA:
-			text = "CARGADORZETA";
+			szMacroCargador = "CARGADORZETA";
 			break;
 		case TTipoArma.ARMA_RIFLECORTO:
-			text = "CARGADORRIFLECORTO";
+			szMacroCargador = "CARGADORRIFLECORTO";
 			break;
 		case TTipoArma.ARMA_RIFLE:
-			text = "CARGADORRIFLE";
+			szMacroCargador = "CARGADORRIFLE";
 			break;
 		case TTipoArma.ARMA_PISTOLA:
-			text = "CARGADORPISTOLA";
+			szMacroCargador = "CARGADORPISTOLA";
 			break;
 		// An unlisted weapon kind leaves the macro name empty and the script text still gets
 		// loaded.
 		default:
-			text = "";
+			szMacroCargador = "";
 			break;
 		}
-		args[0] = text;
+		args[0] = szMacroCargador;
 		mission_source = string.Format(invariantCulture, " MACRO {0}  Token {1}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO ", args);
 		CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 		pMsb = infoCMsb.GetMsb();
-		CBicho cBicho = new CBicho();
-		cBicho.Init(pMsb, null);
-		cBicho.PostInit();
-		Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-		Globals.g_pMundo.MeteBichoEnListas(cBicho, 193u);
-		cBicho.SetPintable(bPintable: true);
-		TInfoCargador tInfoCargador = (TInfoCargador)cBicho.GetInfoEspecial();
+		CBicho pCargador = new CBicho();
+		pCargador.Init(pMsb, null);
+		pCargador.PostInit();
+		Globals.g_pMundo.MeteBichoEnMundo(pCargador);
+		Globals.g_pMundo.MeteBichoEnListas(pCargador, 193u);
+		pCargador.SetPintable(bPintable: true);
+		TInfoCargador tInfoCargador = (TInfoCargador)pCargador.GetInfoEspecial();
 		// Zero means "keep the amount the macro gave", so a caller cannot force a clip to zero
 		// bullets or units through these parameters.
 		if (uNumBalas != 0)
@@ -655,8 +655,8 @@ public partial class Misc
 			tInfoCargador.uNumUnidades = uNumUnidades;
 		}
 		Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
-		cBicho.RecibeMensaje(125, null);
-		return cBicho;
+		pCargador.RecibeMensaje(125, null);
+		return pCargador;
 	}
 
 	public static CBicho CreaTrapo(uint RangoTraje, bool bEsSoloLocal = false)
@@ -664,7 +664,7 @@ public partial class Misc
 		CMsb pMsb = null;
 		string mission_source = "";
 		CToken tok = new CToken();
-		CBicho cBicho = null;
+		CBicho pTrapo = null;
 		// Rank 0 returns null without creating anything; any rank other than 1, 2 or 3 still
 		// spawns rags with RANGO_NINGUNO.
 		if (RangoTraje != 0)
@@ -683,33 +683,33 @@ public partial class Misc
 				tok.GetString(),
 				null
 			};
-			object obj;
+			object rango;
 			switch (RangoTraje)
 			{
 			case 3u:
-				obj = "RANGO_OFICIAL";
+				rango = "RANGO_OFICIAL";
 				break;
 			case 2u:
-				obj = "RANGO_CABO";
+				rango = "RANGO_CABO";
 				break;
 			case 1u:
-				obj = "RANGO_SOLDADO";
+				rango = "RANGO_SOLDADO";
 				break;
 			default:
-				obj = "RANGO_NINGUNO";
+				rango = "RANGO_NINGUNO";
 				break;
 			}
-			args[1] = obj;
+			args[1] = rango;
 			mission_source = string.Format(invariantCulture, " MACRO TRAPO  Token {0}  Rango {1}  PosMundo [ .XYZ ( 0 0 0 ) .ESC EXTERIOR ]  ENDMACRO", args);
 			CInfoCMsb infoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(mission_source), (Globals.g_pJuego != null) ? Globals.g_pJuego.GetGestorMacrosCargaMission() : null);
 			pMsb = infoCMsb.GetMsb();
-			cBicho = new CBicho();
-			cBicho.Init(pMsb, null);
-			cBicho.PostInit();
-			Globals.g_pMundo.MeteBichoEnMundo(cBicho);
-			Globals.g_pMundo.MeteBichoEnListas(cBicho, 69u);
+			pTrapo = new CBicho();
+			pTrapo.Init(pMsb, null);
+			pTrapo.PostInit();
+			Globals.g_pMundo.MeteBichoEnMundo(pTrapo);
+			Globals.g_pMundo.MeteBichoEnListas(pTrapo, 69u);
 			Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
 		}
-		return cBicho;
+		return pTrapo;
 	}
 }

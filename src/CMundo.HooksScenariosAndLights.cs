@@ -25,7 +25,7 @@ public partial class CMundo
         int errCalcPuntoAccesoParaColgarGancho = 1;
         TVector2 v2PuntoAux = default(TVector2);
         TVector2 v2DirPared = default(TVector2);
-        TPared pPared2 = ((pPared == null) ? null : pPared.GetGemela());
+        TPared pParedGemela = ((pPared == null) ? null : pPared.GetGemela());
         float fdisplcmentvertex;
         bool lessThan2InitialVertex = false;
         bool lessThan2FinalVertex = false;
@@ -33,7 +33,7 @@ public partial class CMundo
         TVector2 auxVec2 = default(TVector2);
         // Requires the twin wall, since hanging is done from the twin side, and requires the wall
         // to accept a hook at this position.
-        if (IsOk() && pPared2 != null && pPared.PuedeColgarGancho(pPosPared, true))
+        if (IsOk() && pParedGemela != null && pPared.PuedeColgarGancho(pPosPared, true))
         {
             TVector2 Pos = new TVector2(pPosPared.x, pPosPared.y);
             TVector2 VecPerpPared = new TVector2(-pPared.VecPared.y, pPared.VecPared.x);
@@ -119,7 +119,7 @@ public partial class CMundo
         int errCalcPuntoAccesoParaDescolgarGancho = 1;
         TVector2 v2PuntoAux = default(TVector2);
         TVector2 v2Aux = default(TVector2);
-        TPared pPared2 = ((pPared == null) ? null : pPared.GetGemela());
+        TPared pParedGemela = ((pPared == null) ? null : pPared.GetGemela());
         float fdisplcmentvertex;
         bool lessThan2InitialVertex = false;
         bool lessThan2FinalVertex = false;
@@ -127,7 +127,7 @@ public partial class CMundo
         TVector2 auxVec2 = default(TVector2);
         // Unlike hanging, this does not ask the wall whether it accepts a hook at the position;
         // only the twin wall is required.
-        if (IsOk() && pPared2 != null)
+        if (IsOk() && pParedGemela != null)
         {
             UtilGeometry.GEOM_CalcProyeccionPuntoSobreSegmento(new TVector2(pPosPared.x, pPosPared.y), pPared.GetCoordInicial(), pPared.GetCoordFinal(), ref v2PuntoAux, 0f);
             // The same 6-unit nearness test as for hanging, but the point moves only 0.1 units off
@@ -240,14 +240,14 @@ public partial class CMundo
     {
         TReposicionadoGancho repGancho = new TReposicionadoGancho();
         int error = 1;
-        TPared pPared2 = ((pPared == null) ? null : pPared.GetGemela());
-        if (pPared != null && pBicho != null && pGancho != null && pPared2 != null &&
+        TPared pParedGemela = ((pPared == null) ? null : pPared.GetGemela());
+        if (pPared != null && pBicho != null && pGancho != null && pParedGemela != null &&
             pPared.PuedeColgarGancho(PosDescolgar, true) && pGancho.GetTipoBicho() == TipoBicho.TPB_GANCHO)
         {
             // The hook is placed on the twin wall, not on the wall passed in; message 68
             // repositions it before message 71 hands it to the character, and this order must
             // stay.
-            repGancho.pPared = pPared2;
+            repGancho.pPared = pParedGemela;
             repGancho.v3PosEnPared = PosDescolgar;
             pGancho.RecibeMensaje(68, repGancho);
             pGancho.RecibeMensaje(71, pBicho);
@@ -270,12 +270,12 @@ public partial class CMundo
     {
         TReposicionadoGancho repGancho = new TReposicionadoGancho();
         int error = 1;
-        TPared pPared2 = ((pPared == null) ? null : pPared.GetGemela());
-        if (pPared != null && pBicho != null && pGancho != null && pPared2 != null && pPared.PuedeColgarGancho(PosDescolgar, true) && pGancho.GetTipoBicho() == TipoBicho.TPB_GANCHO)
+        TPared pParedGemela = ((pPared == null) ? null : pPared.GetGemela());
+        if (pPared != null && pBicho != null && pGancho != null && pParedGemela != null && pPared.PuedeColgarGancho(PosDescolgar, true) && pGancho.GetTipoBicho() == TipoBicho.TPB_GANCHO)
         {
             // Same placement as hanging, but message 72 follows instead of 71; the repositioning
             // must still come first.
-            repGancho.pPared = pPared2;
+            repGancho.pPared = pParedGemela;
             repGancho.v3PosEnPared = PosDescolgar;
             pGancho.RecibeMensaje(68, repGancho);
             pGancho.RecibeMensaje(72, pBicho);
@@ -430,24 +430,24 @@ public partial class CMundo
 
     public bool ActivaAccesoEscala(TSector pSec, CBicho pAccesoEscala)
     {
-        bool flag = false;
+        bool bActivado = false;
         if (IsOk() && pSec != null && pAccesoEscala != null)
         {
-            flag = m_pGestorAccesosEscalas.Activa(pSec, pAccesoEscala);
+            bActivado = m_pGestorAccesosEscalas.Activa(pSec, pAccesoEscala);
         }
 
-        return flag;
+        return bActivado;
     }
 
     public bool DesactivaAccesoEscala(TSector pSec, CBicho pAccesoEscala)
     {
-        bool flag = false;
+        bool bDesactivado = false;
         if (IsOk() && pSec != null && pAccesoEscala != null)
         {
-            flag = m_pGestorAccesosEscalas.Desactiva(pSec, pAccesoEscala);
+            bDesactivado = m_pGestorAccesosEscalas.Desactiva(pSec, pAccesoEscala);
         }
 
-        return flag;
+        return bDesactivado;
     }
 
     public CLinkedListPtr<CBicho> GetListaAccesosEscalaSector(TSector pSec)
@@ -686,8 +686,8 @@ public partial class CMundo
         if (pSec != null && m_pGestorEscenarios != null)
         {
             int iEscenarioActual = pSec.GetIndiceEscenario();
-            int num = m_pGestorEscenarios.ZB_GetNum(iEscenarioActual);
-            for (int i = 0; i < num; i++)
+            int iNumZonasBuceo = m_pGestorEscenarios.ZB_GetNum(iEscenarioActual);
+            for (int i = 0; i < iNumZonasBuceo; i++)
             {
                 // Each matching origin zone overwrites the result, so the last match wins; with no
                 // match the scene's default dive target is used.
@@ -775,23 +775,23 @@ public partial class CMundo
     public void ConsideraSectorConAliados(TSector pSector)
     {
         TMapaZonas pLista = pSector.GetMapa().GetpZonasConAliados();
-        TMapaZonas pSector2 = pSector.GetpZonas();
+        TMapaZonas pZonasSector = pSector.GetpZonas();
         // The sector's four zone blocks are OR-ed into the map-wide ally zone set, so zones are
         // only ever added here, never cleared.
-        pLista.Bloque[0] |= pSector2.Bloque[0];
-        pLista.Bloque[1] |= pSector2.Bloque[1];
-        pLista.Bloque[2] |= pSector2.Bloque[2];
-        pLista.Bloque[3] |= pSector2.Bloque[3];
+        pLista.Bloque[0] |= pZonasSector.Bloque[0];
+        pLista.Bloque[1] |= pZonasSector.Bloque[1];
+        pLista.Bloque[2] |= pZonasSector.Bloque[2];
+        pLista.Bloque[3] |= pZonasSector.Bloque[3];
     }
 
     public void ConsideraSectorConAlemanes(TSector pSector)
     {
         TMapaZonas pLista = pSector.GetMapa().GetpZonasConAlemanes();
-        TMapaZonas pSector2 = pSector.GetpZonas();
-        pLista.Bloque[0] |= pSector2.Bloque[0];
-        pLista.Bloque[1] |= pSector2.Bloque[1];
-        pLista.Bloque[2] |= pSector2.Bloque[2];
-        pLista.Bloque[3] |= pSector2.Bloque[3];
+        TMapaZonas pZonasSector = pSector.GetpZonas();
+        pLista.Bloque[0] |= pZonasSector.Bloque[0];
+        pLista.Bloque[1] |= pZonasSector.Bloque[1];
+        pLista.Bloque[2] |= pZonasSector.Bloque[2];
+        pLista.Bloque[3] |= pZonasSector.Bloque[3];
     }
 
     public CGestorReaccionAlemanes GetGestorReaccionAlemanes()
@@ -973,7 +973,7 @@ public partial class CMundo
 
     public bool EstaIluminadoElPunto(TVector3 vPos, int iEscenario, ref CFocoLogico ppFoco)
     {
-        bool flag = true;
+        bool bIluminado = true;
         // ppFoco is cleared first, so it is null whenever the point is not lit by a focus.
         ppFoco = null;
         // Starts as lit, so mode 0 and any value without a case report the point as lit; modes 2
@@ -985,15 +985,15 @@ public partial class CMundo
                 // point; the first one found is returned through ppFoco.
                 if (m_pGestorEscenarios.GetDescEscenario(iEscenario).EsNocturno())
                 {
-                    flag = false;
+                    bIluminado = false;
                     m_Focos_Iter.Set(m_Focos, true);
-                    while (!m_Focos_Iter.IsAtEnd && !flag)
+                    while (!m_Focos_Iter.IsAtEnd && !bIluminado)
                     {
                         CFocoLogico pFoco = (CFocoLogico)m_Focos_Iter;
                         if (iEscenario == pFoco.GetNumEscenario())
                         {
-                            flag = pFoco.EstaIluminandoElPunto(vPos);
-                            if (flag)
+                            bIluminado = pFoco.EstaIluminandoElPunto(vPos);
+                            if (bIluminado)
                             {
                                 ppFoco = pFoco;
                             }
@@ -1007,14 +1007,14 @@ public partial class CMundo
 
                 break;
             case 2:
-                flag = false;
+                bIluminado = false;
                 break;
             case 3:
-                flag = false;
+                bIluminado = false;
                 break;
         }
 
-        return flag;
+        return bIluminado;
     }
     /// <summary>
     /// Method <c>EstaIluminadoElPunto</c> Checks whether a point in space

@@ -32,30 +32,30 @@ public partial class CMundo
 			TInfoValla tInfoValla = (TInfoValla)pBicho.GetInfoEspecial();
 			if (tInfoValla.bHaciaDerecha)
 			{
-				TConectividadValla tConectividadValla = new TConectividadValla();
-				if (CalcFinalSaltoVallaBuscador(pBicho, ref tConectividadValla.PosIni, ref pSector, ref tConectividadValla.PosFin, ref tConectividadValla.pSectorFin, bHaciaDerecha: true, ref tConectividadValla.uTicksCayendo) && pSector != null)
+				TConectividadValla tConectividadDerecha = new TConectividadValla();
+				if (CalcFinalSaltoVallaBuscador(pBicho, ref tConectividadDerecha.PosIni, ref pSector, ref tConectividadDerecha.PosFin, ref tConectividadDerecha.pSectorFin, bHaciaDerecha: true, ref tConectividadDerecha.uTicksCayendo) && pSector != null)
 				{
-					tConectividadValla.pValla = pBicho;
-					tConectividadValla.uNumVisita = pSector.GetMapa().GetNumVisita();
+					tConectividadDerecha.pValla = pBicho;
+					tConectividadDerecha.uNumVisita = pSector.GetMapa().GetNumVisita();
 					if (pSector.m_pConectividadesPorValla == null)
 					{
 						pSector.m_pConectividadesPorValla = new CDynamicSet<TConectividadValla>(8);
 					}
-					pSector.m_pConectividadesPorValla.Inserta(tConectividadValla);
+					pSector.m_pConectividadesPorValla.Inserta(tConectividadDerecha);
 				}
 			}
 			if (tInfoValla.bHaciaIzquierda)
 			{
-				TConectividadValla tConectividadValla2 = new TConectividadValla();
-				if (CalcFinalSaltoVallaBuscador(pBicho, ref tConectividadValla2.PosIni, ref pSector, ref tConectividadValla2.PosFin, ref tConectividadValla2.pSectorFin, bHaciaDerecha: false, ref tConectividadValla2.uTicksCayendo) && pSector != null)
+				TConectividadValla tConectividadIzquierda = new TConectividadValla();
+				if (CalcFinalSaltoVallaBuscador(pBicho, ref tConectividadIzquierda.PosIni, ref pSector, ref tConectividadIzquierda.PosFin, ref tConectividadIzquierda.pSectorFin, bHaciaDerecha: false, ref tConectividadIzquierda.uTicksCayendo) && pSector != null)
 				{
-					tConectividadValla2.pValla = pBicho;
-					tConectividadValla2.uNumVisita = pSector.GetMapa().GetNumVisita();
+					tConectividadIzquierda.pValla = pBicho;
+					tConectividadIzquierda.uNumVisita = pSector.GetMapa().GetNumVisita();
 					if (pSector.m_pConectividadesPorValla == null)
 					{
 						pSector.m_pConectividadesPorValla = new CDynamicSet<TConectividadValla>(8);
 					}
-					pSector.m_pConectividadesPorValla.Inserta(tConectividadValla2);
+					pSector.m_pConectividadesPorValla.Inserta(tConectividadIzquierda);
 				}
 			}
 		}
@@ -78,11 +78,11 @@ public partial class CMundo
 			puTicksCayendo = 0u;
 			if (tInfoValla != null)
 			{
-				TVector2 tVector = default(TVector2);
-				tVector.x = tInfoValla.PosFin.x - tInfoValla.PosIni.x;
-				tVector.y = tInfoValla.PosFin.y - tInfoValla.PosIni.y;
+				TVector2 vValla = default(TVector2);
+				vValla.x = tInfoValla.PosFin.x - tInfoValla.PosIni.x;
+				vValla.y = tInfoValla.PosFin.y - tInfoValla.PosIni.y;
 				TVector2 pSalida = default(TVector2);
-				MapaDefs.HallaNormal(ref pSalida, tVector);
+				MapaDefs.HallaNormal(ref pSalida, vValla);
 				GlobalMembers.NormalizeVector(ref pSalida);
 				TVector3 pPosIni = default(TVector3);
 				pPosIni.x = (tInfoValla.PosFin.x + tInfoValla.PosIni.x) / 2f;
@@ -94,81 +94,81 @@ public partial class CMundo
 					pSalida.x = 0f - pSalida.x;
 					pSalida.y = 0f - pSalida.y;
 				}
-				TVector3 tVector2 = default(TVector3);
+				TVector3 vPosDespegue = default(TVector3);
 				// The take-off point is the fence midpoint moved 22.14 units along -pSalida, onto
 				// the side the jump starts from. Example: midpoint (0,0) and pSalida (1,0) give a
 				// take-off point at (-22.14,0).
-				tVector2.x = pPosIni.x + pSalida.x * -22.14f;
-				tVector2.y = pPosIni.y + pSalida.y * -22.14f;
-				tVector2.z = pValla.m_DescPos.Posicion.z;
+				vPosDespegue.x = pPosIni.x + pSalida.x * -22.14f;
+				vPosDespegue.y = pPosIni.y + pSalida.y * -22.14f;
+				vPosDespegue.z = pValla.m_DescPos.Posicion.z;
 				TVector2 pvScaled = default(TVector2);
 				// 42.7 is the horizontal distance from take-off to the apex start point; it is
 				// also used as the search length if no landing is found.
 				GlobalMembers.ScaleVector(ref pvScaled, pSalida, 42.7f);
-				TSector tSector = pValla.GetSector().GetMapa().FindSectorCercano(pValla.m_DescPos.Posicion, tVector2, pValla.GetSector());
-				if (tSector != null)
+				TSector pSectorDespegue = pValla.GetSector().GetMapa().FindSectorCercano(pValla.m_DescPos.Posicion, vPosDespegue, pValla.GetSector());
+				if (pSectorDespegue != null)
 				{
 					// If the take-off point falls in a non-walkable sector, a trace back toward
 					// the fence midpoint finds the first wall into a walkable sector. The point is
 					// moved to that hit and pulled toward the centroid so it does not sit on the
 					// wall edge.
-					if (!tSector.EsTransitable())
+					if (!pSectorDespegue.EsTransitable())
 					{
 						TPared ppParedEntrada = null;
 						float pfMinAlphaTotal = 0f;
-						if (!pValla.GetSector().GetMapa().TraceLineMoveBuscaParedDeschoque(new TVector2(tVector2.x, tVector2.y), new TVector2(pPosIni.x, pPosIni.y), tSector, 100000000f, 100000000f, ref ppParedEntrada, ref pfMinAlphaTotal))
+						if (!pValla.GetSector().GetMapa().TraceLineMoveBuscaParedDeschoque(new TVector2(vPosDespegue.x, vPosDespegue.y), new TVector2(pPosIni.x, pPosIni.y), pSectorDespegue, 100000000f, 100000000f, ref ppParedEntrada, ref pfMinAlphaTotal))
 						{
 							if (ppParedEntrada != null)
 							{
-								tSector = ppParedEntrada.pOtroSector;
-								tVector2.x += (pPosIni.x - tVector2.x) * pfMinAlphaTotal;
-								tVector2.y += (pPosIni.y - tVector2.y) * pfMinAlphaTotal;
-								DefsMotores.TiraHaciaCentroide(ref tVector2, tSector);
+								pSectorDespegue = ppParedEntrada.pOtroSector;
+								vPosDespegue.x += (pPosIni.x - vPosDespegue.x) * pfMinAlphaTotal;
+								vPosDespegue.y += (pPosIni.y - vPosDespegue.y) * pfMinAlphaTotal;
+								DefsMotores.TiraHaciaCentroide(ref vPosDespegue, pSectorDespegue);
 							}
 							else
 							{
-								tSector = null;
+								pSectorDespegue = null;
 							}
 						}
 						else
 						{
-							tSector = null;
+							pSectorDespegue = null;
 						}
 					}
-					if (tSector != null)
+					if (pSectorDespegue != null)
 					{
-						TVector3 tVector3 = default(TVector3);
-						tVector3.x = tVector2.x + pvScaled.x;
-						tVector3.y = tVector2.y + pvScaled.y;
-						tVector3.z = pValla.m_DescPos.Posicion.z;
-						TSector tSector2 = pValla.GetSector().GetMapa().FindSectorCercano(pValla.m_DescPos.Posicion, tVector3, pValla.GetSector());
-						if (tSector2 != null)
+						TVector3 vPosSalto = default(TVector3);
+						vPosSalto.x = vPosDespegue.x + pvScaled.x;
+						vPosSalto.y = vPosDespegue.y + pvScaled.y;
+						vPosSalto.z = pValla.m_DescPos.Posicion.z;
+						TSector pSectorSalto = pValla.GetSector().GetMapa().FindSectorCercano(pValla.m_DescPos.Posicion, vPosSalto, pValla.GetSector());
+						if (pSectorSalto != null)
 						{
-							tVector2.z = tSector.GetAltura(tVector2);
+							vPosDespegue.z = pSectorDespegue.GetAltura(vPosDespegue);
 							// The jump's start height is the ground at take-off, minus 24, minus
 							// another 14.3671 (one step of the initial fall speed). It is raised
 							// to just above the floor, because the fall loop only runs while the
 							// point is above the ground.
-							tVector3.z = tVector2.z + -24f + -14.3671f;
+							vPosSalto.z = vPosDespegue.z + -24f + -14.3671f;
 							TEstadoEstaticoDinamico tEstadoEstaticoDinamico = new TEstadoEstaticoDinamico();
-							float altura = tSector2.GetAltura(tVector3);
-							if (tVector3.z < altura)
+							float altura = pSectorSalto.GetAltura(vPosSalto);
+							if (vPosSalto.z < altura)
 							{
-								tVector3.z = altura + 0.01f;
+								vPosSalto.z = altura + 0.01f;
 							}
-							TVector3 tVector4 = tVector3;
+							TVector3 vUltimaPosTransitable = vPosSalto;
 							ppSectorFinal = null;
 							TVector3 pvVelocidad = default(TVector3);
 							pvVelocidad.x = pSalida.x * 2.0333f;
 							pvVelocidad.y = pSalida.y * 2.0333f;
 							pvVelocidad.z = -14.3671f;
 							result = true;
-							tEstadoEstaticoDinamico.Posicion = tVector3;
-							tEstadoEstaticoDinamico.pSector = tSector2;
+							tEstadoEstaticoDinamico.Posicion = vPosSalto;
+							tEstadoEstaticoDinamico.pSector = pSectorSalto;
 							// Fixed-step fall: each tick keeps 80% of the horizontal speed and
 							// adds -3 to the vertical speed. The tick count becomes
 							// puTicksCayendo. The last position in a walkable sector is kept in
-							// tVector4 and ppSectorFinal. A step that leaves the map, or that
+							// vUltimaPosTransitable and ppSectorFinal. A step that leaves the map, or that
 							// enters a non-walkable sector after a landing was already seen, keeps
 							// only its vertical motion.
 							while (tEstadoEstaticoDinamico.Posicion.z > tEstadoEstaticoDinamico.pSector.GetAltura(tEstadoEstaticoDinamico.Posicion))
@@ -176,33 +176,33 @@ public partial class CMundo
 								puTicksCayendo++;
 								tEstadoEstaticoDinamico.VecVel.x = pvVelocidad.x * 0.8f;
 								tEstadoEstaticoDinamico.VecVel.y = pvVelocidad.y * 0.8f;
-								tEstadoEstaticoDinamico.Posicion.x = tVector4.x + tEstadoEstaticoDinamico.VecVel.x;
-								tEstadoEstaticoDinamico.Posicion.y = tVector4.y + tEstadoEstaticoDinamico.VecVel.y;
-								tEstadoEstaticoDinamico.Posicion.z = tVector4.z + pvVelocidad.z;
-								tEstadoEstaticoDinamico.pSector = tSector2.GetMapa().FindSectorCercano(tVector3, tEstadoEstaticoDinamico.Posicion, tSector2);
+								tEstadoEstaticoDinamico.Posicion.x = vUltimaPosTransitable.x + tEstadoEstaticoDinamico.VecVel.x;
+								tEstadoEstaticoDinamico.Posicion.y = vUltimaPosTransitable.y + tEstadoEstaticoDinamico.VecVel.y;
+								tEstadoEstaticoDinamico.Posicion.z = vUltimaPosTransitable.z + pvVelocidad.z;
+								tEstadoEstaticoDinamico.pSector = pSectorSalto.GetMapa().FindSectorCercano(vPosSalto, tEstadoEstaticoDinamico.Posicion, pSectorSalto);
 								// Once a walkable sector has been reached, horizontal motion into
 								// a non-walkable one is blocked. Before that, the fall may cross
 								// non-walkable sectors freely.
 								if (tEstadoEstaticoDinamico.pSector == null || (ppSectorFinal != null && !tEstadoEstaticoDinamico.pSector.EsTransitable()))
 								{
-									tEstadoEstaticoDinamico.Posicion.x = tVector4.x;
-									tEstadoEstaticoDinamico.Posicion.y = tVector4.y;
+									tEstadoEstaticoDinamico.Posicion.x = vUltimaPosTransitable.x;
+									tEstadoEstaticoDinamico.Posicion.y = vUltimaPosTransitable.y;
 									if (tEstadoEstaticoDinamico.pSector == null)
 									{
-										tEstadoEstaticoDinamico.pSector = ppSectorFinal ?? tSector2;
+										tEstadoEstaticoDinamico.pSector = ppSectorFinal ?? pSectorSalto;
 									}
 								}
 								pvVelocidad.z += -3f;
 								if (tEstadoEstaticoDinamico.pSector != null && tEstadoEstaticoDinamico.pSector.EsTransitable())
 								{
-									float altura2 = tEstadoEstaticoDinamico.pSector.GetAltura(tEstadoEstaticoDinamico.Posicion);
-									if (altura2 > tEstadoEstaticoDinamico.Posicion.z)
+									float fAlturaSuelo = tEstadoEstaticoDinamico.pSector.GetAltura(tEstadoEstaticoDinamico.Posicion);
+									if (fAlturaSuelo > tEstadoEstaticoDinamico.Posicion.z)
 									{
 										// The point is clamped to the floor, so the loop ends on
 										// the next check when the fall reaches walkable ground.
-										tEstadoEstaticoDinamico.Posicion.z = altura2;
+										tEstadoEstaticoDinamico.Posicion.z = fAlturaSuelo;
 									}
-									tVector4 = tEstadoEstaticoDinamico.Posicion;
+									vUltimaPosTransitable = tEstadoEstaticoDinamico.Posicion;
 									ppSectorFinal = tEstadoEstaticoDinamico.pSector;
 									pvVelocidad.x = tEstadoEstaticoDinamico.VecVel.x;
 									pvVelocidad.y = tEstadoEstaticoDinamico.VecVel.y;
@@ -210,11 +210,11 @@ public partial class CMundo
 							}
 							if (ppSectorFinal != null)
 							{
-								pPosInicio = tVector2;
-								ppSectorInicio = tSector;
-								pPosInicio.z = tSector.GetAltura(pPosInicio);
-								pPosFinal = tVector4;
-								ppSectorFinal.GetAltura(tVector4);
+								pPosInicio = vPosDespegue;
+								ppSectorInicio = pSectorDespegue;
+								pPosInicio.z = pSectorDespegue.GetAltura(pPosInicio);
+								pPosFinal = vUltimaPosTransitable;
+								ppSectorFinal.GetAltura(vUltimaPosTransitable);
 							}
 							else
 							{
@@ -222,21 +222,21 @@ public partial class CMundo
 								// forward then looks for a wall leading into one; if none is
 								// found, all outputs stay unset even though the method returns
 								// true.
-								TPared ppParedEntrada2 = null;
-								float pfMinAlphaTotal2 = -10000f;
-								TVector3 tVector5 = default(TVector3);
-								tVector5.x = tEstadoEstaticoDinamico.Posicion.x + pSalida.x * 42.7f;
-								tVector5.y = tEstadoEstaticoDinamico.Posicion.y + pSalida.y * 42.7f;
-								if (!tSector2.GetMapa().TraceLineMoveBuscaParedDeschoque(new TVector2(tEstadoEstaticoDinamico.Posicion.x, tEstadoEstaticoDinamico.Posicion.y), new TVector2(tVector5.x, tVector5.y), tEstadoEstaticoDinamico.pSector, 5f, 100000000f, ref ppParedEntrada2, ref pfMinAlphaTotal2) && ppParedEntrada2 != null)
+								TPared ppParedEntrada = null;
+								float pfMinAlphaTotal = -10000f;
+								TVector3 vPosBusqueda = default(TVector3);
+								vPosBusqueda.x = tEstadoEstaticoDinamico.Posicion.x + pSalida.x * 42.7f;
+								vPosBusqueda.y = tEstadoEstaticoDinamico.Posicion.y + pSalida.y * 42.7f;
+								if (!pSectorSalto.GetMapa().TraceLineMoveBuscaParedDeschoque(new TVector2(tEstadoEstaticoDinamico.Posicion.x, tEstadoEstaticoDinamico.Posicion.y), new TVector2(vPosBusqueda.x, vPosBusqueda.y), tEstadoEstaticoDinamico.pSector, 5f, 100000000f, ref ppParedEntrada, ref pfMinAlphaTotal) && ppParedEntrada != null)
 								{
-									ppSectorFinal = ppParedEntrada2.pOtroSector;
-									pPosFinal.x = tEstadoEstaticoDinamico.Posicion.x + (tVector5.x - tEstadoEstaticoDinamico.Posicion.x) * pfMinAlphaTotal2;
-									pPosFinal.y = tEstadoEstaticoDinamico.Posicion.y + (tVector5.y - tEstadoEstaticoDinamico.Posicion.y) * pfMinAlphaTotal2;
+									ppSectorFinal = ppParedEntrada.pOtroSector;
+									pPosFinal.x = tEstadoEstaticoDinamico.Posicion.x + (vPosBusqueda.x - tEstadoEstaticoDinamico.Posicion.x) * pfMinAlphaTotal;
+									pPosFinal.y = tEstadoEstaticoDinamico.Posicion.y + (vPosBusqueda.y - tEstadoEstaticoDinamico.Posicion.y) * pfMinAlphaTotal;
 									ppSectorFinal.TiraHaciaCentroide(ref pPosFinal);
 									pPosFinal.z = ppSectorFinal.GetAltura(pPosFinal);
-									pPosInicio = tVector2;
-									ppSectorInicio = tSector;
-									pPosInicio.z = tSector.GetAltura(pPosInicio);
+									pPosInicio = vPosDespegue;
+									ppSectorInicio = pSectorDespegue;
+									pPosInicio.z = pSectorDespegue.GetAltura(pPosInicio);
 								}
 							}
 						}
@@ -281,8 +281,8 @@ public partial class CMundo
 		m_NodeExplosion_Iter.Set(m_ExplosionesTemporales, true);
 		while (!m_NodeExplosion_Iter.IsAtEnd)
 		{
-			CExplosionLogica cExplosionLogica2 = (CExplosionLogica)m_NodeExplosion_Iter;
-			m_Explosiones.Inserta(cExplosionLogica2);
+			CExplosionLogica cExplosionTemporal = (CExplosionLogica)m_NodeExplosion_Iter;
+			m_Explosiones.Inserta(cExplosionTemporal);
 			m_NodeExplosion_Iter.BorraAct();
 		}
 		m_NodeExplosion_Iter.End();
@@ -318,7 +318,7 @@ public partial class CMundo
 	private void ChequeaExplosionContraPuerta(CExplosionLogica pExplosion, CBicho pBicho)
 	{
 		TVector3 pPos = default(TVector3);
-		TVector3 tVector = default(TVector3);
+		TVector3 vPosObjetivo = default(TVector3);
 		CVolColision volColision = pBicho.GetVolColision();
 		TDatosExplosion datosExplosion = pExplosion.GetDatosExplosion();
 		if (volColision != null && CVolColision.SiIntersecaCilindroConVolumen(datosExplosion.Posicion, datosExplosion.fRadio, volColision, pBicho.m_DescPos.Posicion, pBicho.GetAngulo()))
@@ -328,25 +328,25 @@ public partial class CMundo
 			// Line of sight is tried first from 0.5 above the blast centre, then from 25 above it.
 			// A low obstacle therefore does not shield a target that a higher ray can reach.
 			pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 0.5f);
-			tVector = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
-			bool flag = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
-			if (!flag)
+			vPosObjetivo = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
+			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
+			if (!bLineaLibre)
 			{
 				pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 25f);
-				flag = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
 			}
-			if (flag)
+			if (bLineaLibre)
 			{
-				bool flag2 = false;
+				bool bYaAvisado = false;
 				// BichosAvisados makes each target receive at most one IMPACTO message per
 				// explosion over its whole life. The physics push through RecibeExplosion is still
 				// applied on every update in which the target is reached.
 				CBicho[] m_paElementos = pExplosion.BichosAvisados.m_paElementos;
-				for (int num = pExplosion.BichosAvisados.Cuenta(), i = 0; i < num && !flag2; i++)
+				for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !bYaAvisado; i++)
 				{
-					flag2 = ReferenceEquals(m_paElementos[i], pBicho);
+					bYaAvisado = ReferenceEquals(m_paElementos[i], pBicho);
 				}
-				if (!flag2)
+				if (!bYaAvisado)
 				{
 					TMsgImpacto cMensaje = new TMsgImpacto();
 					CImpacto cImpacto = new CImpacto();
@@ -368,13 +368,13 @@ public partial class CMundo
 	private void ChequeaExplosionContraBicho(CExplosionLogica pExplosion, CBicho pBicho)
 	{
 		TVector3 pPos = default(TVector3);
-		TVector3 tVector = default(TVector3);
+		TVector3 vPosObjetivo = default(TVector3);
 		CVolColision volColision = pBicho.GetVolColision();
 		TDatosExplosion datosExplosion = pExplosion.GetDatosExplosion();
 		// Motor type 0 is cast to CMotorPeaton. Pedestrians inside a vehicle cabin are skipped
 		// here entirely.
-		bool flag = pBicho.GetMotor() != null && pBicho.GetMotor().GetTipoMotor() == 0;
-		if (flag && ((CMotorPeaton)pBicho.GetMotor()).EstaEnHabitaculo())
+		bool bEsPeaton = pBicho.GetMotor() != null && pBicho.GetMotor().GetTipoMotor() == 0;
+		if (bEsPeaton && ((CMotorPeaton)pBicho.GetMotor()).EstaEnHabitaculo())
 		{
 			return;
 		}
@@ -383,28 +383,28 @@ public partial class CMundo
 			TVector3 pvPosFinal = default(TVector3);
 			TestVisibilidad.CalcPosCabeza(ref pvPosFinal, pBicho, 0f);
 			pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 0.5f);
-			tVector = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
-			bool flag2 = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
-			if (!flag2)
+			vPosObjetivo = new TVector3(pvPosFinal.x, pvPosFinal.y, pvPosFinal.z + 0.5f);
+			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
+			if (!bLineaLibre)
 			{
 				pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 25f);
-				flag2 = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
 			}
-			if (flag2)
+			if (bLineaLibre)
 			{
-				bool flag3 = false;
+				bool bYaAvisado = false;
 				CBicho[] m_paElementos = pExplosion.BichosAvisados.m_paElementos;
-				for (int num = pExplosion.BichosAvisados.Cuenta(), i = 0; i < num && !flag3; i++)
+				for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !bYaAvisado; i++)
 				{
-					flag3 = ReferenceEquals(m_paElementos[i], pBicho);
+					bYaAvisado = ReferenceEquals(m_paElementos[i], pBicho);
 				}
 				// A pedestrian in reach is asked to be thrown out of a window on every update it
 				// is hit, not only the first time.
-				if (flag)
+				if (bEsPeaton)
 				{
 					pBicho.GetMotor().IntentaExpulsarPorVentana();
 				}
-				if (!flag3)
+				if (!bYaAvisado)
 				{
 					TMsgImpacto cMensaje = new TMsgImpacto();
 					CImpacto cImpacto = new CImpacto();
@@ -426,46 +426,46 @@ public partial class CMundo
 	private void ChequeaExplosionContraDummy(CExplosionLogica pExplosion, CBicho pBicho)
 	{
 		TVector3 pPos = default(TVector3);
-		TVector3 tVector = default(TVector3);
+		TVector3 vPosObjetivo = default(TVector3);
 		if (!(pBicho.GetDummy() != null))
 		{
 			return;
 		}
 		CVolColision volColision = pBicho.GetDummy().GetVolColision();
 		TDatosExplosion datosExplosion = pExplosion.GetDatosExplosion();
-		bool flag = false;
+		bool bAlcanzado = false;
 		TVector3 pos = pBicho.GetDummy().GetPos();
 		if (volColision != null)
 		{
-			flag = CVolColision.SiIntersecaCilindroConVolumen(datosExplosion.Posicion, datosExplosion.fRadio, volColision, pBicho.GetDummy().GetPos(), pBicho.GetDummy().GetAngulo());
+			bAlcanzado = CVolColision.SiIntersecaCilindroConVolumen(datosExplosion.Posicion, datosExplosion.fRadio, volColision, pBicho.GetDummy().GetPos(), pBicho.GetDummy().GetAngulo());
 			pos.z += volColision.GetAltura();
 		}
 		else
 		{
 			// A dummy with no collision volume uses a flat XY circle of radius fRadio, with no
 			// height test, and its head point stays at ground level.
-			float num = datosExplosion.fRadio * datosExplosion.fRadio;
-			flag = GlobalMembers.Dist2VectorXY(datosExplosion.Posicion, pBicho.GetDummy().GetPos()) <= num;
+			float fRadio2 = datosExplosion.fRadio * datosExplosion.fRadio;
+			bAlcanzado = GlobalMembers.Dist2VectorXY(datosExplosion.Posicion, pBicho.GetDummy().GetPos()) <= fRadio2;
 		}
-		if (flag)
+		if (bAlcanzado)
 		{
 			pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 0.5f);
-			tVector = new TVector3(pos.x, pos.y, pos.z + 0.5f);
-			bool flag2 = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
-			if (!flag2)
+			vPosObjetivo = new TVector3(pos.x, pos.y, pos.z + 0.5f);
+			bool bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
+			if (!bLineaLibre)
 			{
 				pPos = new TVector3(datosExplosion.Posicion.x, datosExplosion.Posicion.y, datosExplosion.Posicion.z + 25f);
-				flag2 = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, tVector, datosExplosion.pSector);
+				bLineaLibre = datosExplosion.pSector.GetMapa().TraceLinePermiteExplosion(pPos, vPosObjetivo, datosExplosion.pSector);
 			}
-			if (flag2)
+			if (bLineaLibre)
 			{
-				bool flag3 = false;
+				bool bYaAvisado = false;
 				CBicho[] m_paElementos = pExplosion.BichosAvisados.m_paElementos;
-				for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !flag3; i++)
+				for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !bYaAvisado; i++)
 				{
-					flag3 = ReferenceEquals(m_paElementos[i], pBicho);
+					bYaAvisado = ReferenceEquals(m_paElementos[i], pBicho);
 				}
-				if (!flag3)
+				if (!bYaAvisado)
 				{
 					TMsgImpacto cMensaje = new TMsgImpacto();
 					CImpacto cImpacto = new CImpacto();
@@ -543,13 +543,13 @@ public partial class CMundo
 					// line-of-sight trace and no physics push, only the one impact message.
 					if (datosExplosion.Posicion.z + datosExplosion.fAltura > cBicho.m_DescPos.Posicion.z && datosExplosion.Posicion.z - datosExplosion.fAltura < cBicho.m_DescPos.Posicion.z && GlobalMembers.Dist2VectorXY(datosExplosion.Posicion, cBicho.m_DescPos.Posicion) < datosExplosion.fRadio * datosExplosion.fRadio)
 					{
-						bool flag = false;
+						bool bYaAvisado = false;
 						CBicho[] m_paElementos = pExplosion.BichosAvisados.m_paElementos;
-						for (int num = pExplosion.BichosAvisados.Cuenta(), i = 0; i < num && !flag; i++)
+						for (int cuenta = pExplosion.BichosAvisados.Cuenta(), i = 0; i < cuenta && !bYaAvisado; i++)
 						{
-							flag = ReferenceEquals(m_paElementos[i], cBicho);
+							bYaAvisado = ReferenceEquals(m_paElementos[i], cBicho);
 						}
-						if (!flag)
+						if (!bYaAvisado)
 						{
 							TMsgImpacto cMensaje = new TMsgImpacto();
 							CImpacto cImpacto = new CImpacto();
@@ -612,19 +612,19 @@ public partial class CMundo
 		if (_pRW.IsReading())
 		{
 			// Only the map file names are stored. On load each file is reloaded in its stored
-			// order, so map indices match the saved ones, and the progress bar shows i*100/num.
-			int num = _pRW.savType(0);
+			// order, so map indices match the saved ones, and the progress bar shows i*100/iNumMapas.
+			int iNumMapas = _pRW.savType(0);
 			CCargadorMundoSectores cCargadorMundoSectores = new CCargadorMundoSectores();
-			cCargadorMundoSectores.Init((uint)num);
-			for (int i = 0; i < num; i++)
+			cCargadorMundoSectores.Init((uint)iNumMapas);
+			for (int i = 0; i < iNumMapas; i++)
 			{
 				string fileName = _pRW.savStandardSerialise("");
 				cCargadorMundoSectores.CargaMundoSectoresBin(fileName, (uint)i);
-				Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CP, CBarraProgreso.InternalEnum.GP, i * 100 / num);
+				Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CP, CBarraProgreso.InternalEnum.GP, i * 100 / iNumMapas);
 			}
 			m_pMundoSectores = cCargadorMundoSectores.GetMundoSectores();
 			cCargadorMundoSectores.CalculaFlagsCubiertos();
-			m_pabEscenariosVisibles = new bool[num];
+			m_pabEscenariosVisibles = new bool[iNumMapas];
 		}
 		else
 		{
@@ -663,9 +663,9 @@ public partial class CMundo
 				m_pGestorGruposScript = new CGestorGruposScript();
 				CMsb pInfoCMsb = null;
 				CInfoCMsb pInfoCargaMsb = null;
-				bool flag = MsbFile.GetCMsb_o_CargaMsbFile(m_pmsbCargaPartida, "GRUPOS_SCRIPT", "FILE_GRUPOS_SCRIPT", m_acDirectorioMision, ref pInfoCMsb, ref pInfoCargaMsb);
+				bool bCargadoDeFichero = MsbFile.GetCMsb_o_CargaMsbFile(m_pmsbCargaPartida, "GRUPOS_SCRIPT", "FILE_GRUPOS_SCRIPT", m_acDirectorioMision, ref pInfoCMsb, ref pInfoCargaMsb);
 				m_pGestorGruposScript.CargaDesdeMsb(pInfoCMsb, true);
-				if (flag)
+				if (bCargadoDeFichero)
 				{
 					Globals.g_pGestorCMsb.UnLoadMsb(pInfoCargaMsb);
 				}
@@ -675,21 +675,21 @@ public partial class CMundo
 		if (_pRW.IsReading())
 		{
 			m_pGestorParticulasIndependientes = new CGestorParticulasIndependientes();
-			CMsb cMsb2 = m_pmsbCargaPartida.FindKey("PARTICULAS");
-			if (cMsb2 != null)
+			CMsb cMsbParticulas = m_pmsbCargaPartida.FindKey("PARTICULAS");
+			if (cMsbParticulas != null)
 			{
-				m_pGestorParticulasIndependientes.Init(cMsb2);
+				m_pGestorParticulasIndependientes.Init(cMsbParticulas);
 			}
 		}
 		_pRW.SavSerialiseList(m_ListaCables);
 		_pRW.SavSerialiseList(m_ListaParedesGolpeables);
-		for (int l = (int)m_pMundoSectores.GetNumMapas(), m = 0; m < l; m++)
+		for (int iNumMapas = (int)m_pMundoSectores.GetNumMapas(), iMapa = 0; iMapa < iNumMapas; iMapa++)
 		{
-			CMapa mapa = m_pMundoSectores.GetMapa((uint)m);
-			for (int n = (int)mapa.GetNumSectores(), num2 = 0; num2 < n; num2++)
+			CMapa mapa = m_pMundoSectores.GetMapa((uint)iMapa);
+			for (int iNumSectores = (int)mapa.GetNumSectores(), iSector = 0; iSector < iNumSectores; iSector++)
 			{
-				TSector sector = mapa.GetSector((uint)num2);
-				for (int num3 = sector.GetNumParedes(), num4 = 0; num4 < num3; num4++)
+				TSector sector = mapa.GetSector((uint)iSector);
+				for (int iNumParedes = sector.GetNumParedes(), iPared = 0; iPared < iNumParedes; iPared++)
 				{
 				}
 			}
@@ -721,25 +721,25 @@ public partial class CMundo
 		}
 		if (m_pMundoRailes != null)
 		{
-			for (uint num5 = 0u; num5 < m_pMundoRailes.GetNumSistemasDeRailes(); num5++)
+			for (uint uSistema = 0u; uSistema < m_pMundoRailes.GetNumSistemasDeRailes(); uSistema++)
 			{
-				CSistemaRailes sistemaRailes = m_pMundoRailes.GetSistemaRailes(num5);
+				CSistemaRailes sistemaRailes = m_pMundoRailes.GetSistemaRailes(uSistema);
 				// For each rail system the count of inactive edges is stored, then their ids. On
 				// load each id is deactivated again, so rail systems must be rebuilt in the same
 				// order as when saving.
-				uint num6 = _pRW.savType(sistemaRailes.GetpListaAristasNoActivas().Cuenta());
+				uint uNumAristasNoActivas = _pRW.savType(sistemaRailes.GetpListaAristasNoActivas().Cuenta());
 				if (_pRW.IsWriting())
 				{
 					CLinkedListIterator<uint> cLinkedListIterator = new CLinkedListIterator<uint>(sistemaRailes.GetpListaAristasNoActivas(), true);
 					while (!cLinkedListIterator.IsAtEnd)
 					{
-						uint num7 = (uint)cLinkedListIterator;
-						_pRW.savType(num7);
+						uint uIdArista = (uint)cLinkedListIterator;
+						_pRW.savType(uIdArista);
 						cLinkedListIterator++;
 					}
 					continue;
 				}
-				for (uint num8 = 0u; num8 < num6; num8++)
+				for (uint uArista = 0u; uArista < uNumAristasNoActivas; uArista++)
 				{
 					uint uiIdArista = _pRW.savType(0u);
 					sistemaRailes.DesactivaArista(uiIdArista);
@@ -759,7 +759,7 @@ public partial class CMundo
 		// Only tokens, and for entities also their class names, are stored here; the objects are
 		// created empty on load. Their state must be read in a later pass that follows the same
 		// order.
-		uint num = _pRW.savType(m_Bichos.Cuenta());
+		uint uCantidad = _pRW.savType(m_Bichos.Cuenta());
 		if (_pRW.IsWriting())
 		{
 			foreach (CBicho item in m_Bichos.realList)
@@ -769,13 +769,13 @@ public partial class CMundo
 		}
 		else
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < uCantidad; i++)
 			{
 				string csToken = _pRW.savStandardSerialise("");
 				m_pSavBichos.CreaBicho(csToken);
 			}
 		}
-		num = _pRW.savType(m_Entes.Cuenta());
+		uCantidad = _pRW.savType(m_Entes.Cuenta());
 		if (_pRW.IsWriting())
 		{
 			m_Entes_Iter.Set(m_Entes, true);
@@ -790,11 +790,11 @@ public partial class CMundo
 		}
 		else
 		{
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < uCantidad; j++)
 			{
-				string csToken2 = _pRW.savStandardSerialise("");
+				string csToken = _pRW.savStandardSerialise("");
 				string csClase = _pRW.savStandardSerialise("");
-				m_pSavEntes.CreaEnte(csToken2, csClase);
+				m_pSavEntes.CreaEnte(csToken, csClase);
 			}
 		}
 		return 0;
@@ -802,7 +802,7 @@ public partial class CMundo
 
 	private int MiSavDummys(ISavRW _pRW)
 	{
-		uint num = _pRW.savType(m_ListaDummys.Cuenta());
+		uint uNumDummys = _pRW.savType(m_ListaDummys.Cuenta());
 		if (_pRW.IsWriting())
 		{
 			foreach (CDummy item in m_ListaDummys.realList)
@@ -814,7 +814,7 @@ public partial class CMundo
 		{
 			// Dummies are fully deserialised here. Active ones are also added to the active list,
 			// and both lists are refreshed once, after every dummy has been inserted.
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < uNumDummys; i++)
 			{
 				CDummy cDummy = new CDummy();
 				cDummy.Serialise(_pRW);
