@@ -63,7 +63,7 @@ public class CPathTool : ISavRWSerialise
 
 	/// <summary>
 	/// Search flags (nFlags) for PathFinder. PF_DEFAULT is the set the scripts' ordinary walks pass:
-	/// 0x01 (transfers), 0x02 (ladders), 0x08 and 0x40, as CAlemanScript.29 builds it.
+	/// 0x01 (transfers), 0x02 (ladders), 0x08 and 0x40, as CAlemanScript.StateSettersAndMovement.cs builds it.
 	/// </summary>
 	public enum TFlags : uint
 	{
