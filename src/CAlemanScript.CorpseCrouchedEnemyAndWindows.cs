@@ -133,13 +133,13 @@ public partial class CAlemanScript : CCompor
 
 	private void SubRun_In_AtendiendoCadaver_YendoHastaAsesino()
 	{
-		bool flag = true;
+		bool checkMovement = true;
 		// While the killer's position has not been handled and the timer is running, the timer
 		// counts up and movement checks are skipped. After more than 5 ticks the soldier heads for
 		// the spot where the body was seen, and the timer is cleared.
 		if (!this.m_bPosAsesinoAtendida && this.m_uTimerATC != 0u)
 		{
-			flag = false;
+			checkMovement = false;
 			this.m_uTimerATC += 1u;
 			if (this.m_uTimerATC > 5u)
 			{
@@ -148,7 +148,7 @@ public partial class CAlemanScript : CCompor
 				this.m_uTimerATC = 0u;
 			}
 		}
-		if (flag)
+		if (checkMovement)
 		{
 			CGestorMovimiento.TEstadoEjec estado = this.m_pGMov.GetEstado();
 			// A paused move counts as still moving, so nothing happens. Only a finished or failed
@@ -172,7 +172,7 @@ public partial class CAlemanScript : CCompor
 			}
 			else
 			{
-				bool flag2 = true;
+				bool keepWalking = true;
 				// Only once per approach: if a target standing at the killer's spot (or at the
 				// window the shot came from) would be seen just by turning, stop, lock the gaze
 				// there, face it, and start the timer above.
@@ -181,8 +181,8 @@ public partial class CAlemanScript : CCompor
 					TDescriptorPosicion tDescriptorPosicion = new TDescriptorPosicion();
 					if (this.DamedescPosDelAsesinoOSuVentana(tDescriptorPosicion))
 					{
-						bool flag3 = this.m_pBicho.GetVista().SiHubieseUnBichoAhiYMeGiraseLoVeria(tDescriptorPosicion);
-						if (flag3)
+						bool wouldSee = this.m_pBicho.GetVista().SiHubieseUnBichoAhiYMeGiraseLoVeria(tDescriptorPosicion);
+						if (wouldSee)
 						{
 							TVector3 v = default(TVector3);
 							GlobalMembers.SubVector(ref v, tDescriptorPosicion.Posicion, this.m_pBicho.GetPos());
@@ -192,11 +192,11 @@ public partial class CAlemanScript : CCompor
 							this.m_pVigilador.FijaVistaEnPunto(tDescriptorPosicion, 73u);
 							this.m_pBicho.SetAngulo(angulo);
 							this.m_uTimerATC += 1u;
-							flag2 = false;
+							keepWalking = false;
 						}
 					}
 				}
-				if (flag2)
+				if (keepWalking)
 				{
 					// m_bAproxVistaATC toggles the gaze: plain scanning while in a different
 					// scenario from the one the shot came from, and aiming the gaze at the
@@ -288,8 +288,8 @@ public partial class CAlemanScript : CCompor
 					// otherwise toward where the body was seen. The scenario is chosen the same
 					// way.
 					TDescriptorPosicion tDescriptorPosicion = ((_pBichoAsesino == null) ? _BichoCadaver.DescPosVisto : _pBichoAsesino.GetpDescPos());
-					int num = ((_pBichoAsesino == null) ? _BichoCadaver.GetBicho().m_nEscenario : _pBichoAsesino.m_nEscenario);
-					CBicho cBicho = BuscaFrancotiradorCercano(tDescriptorPosicion, num);
+					int escenario = ((_pBichoAsesino == null) ? _BichoCadaver.GetBicho().m_nEscenario : _pBichoAsesino.m_nEscenario);
+					CBicho cBicho = BuscaFrancotiradorCercano(tDescriptorPosicion, escenario);
 					if (cBicho != null)
 					{
 						cBicho.RecibeMensaje(207, tDescriptorPosicion);
@@ -440,7 +440,7 @@ public partial class CAlemanScript : CCompor
 		else
 		{
 			this.m_pGMov.Para();
-			bool flag = true;
+			bool backToScript = true;
 			// Only a soldier who can leave his post and has ammunition for the sniper rifle takes
 			// up sniper mode. Otherwise he goes back to the script.
 			if (this.TestPuedeSalirDelSitio() && this.m_pDisparador.CheckArmaConBalas(IdArma.Val.ARMA_ALEMAN_RIFLEFRANCO))
@@ -452,9 +452,9 @@ public partial class CAlemanScript : CCompor
 				this.m_DDescPosDestinoFGP.CopyFrom(DDescPos);
 				this.PonPegote(23, 50);
 				this.PasaEstado_FGP(CAlemanScript.TSubEstadoIndep.SSTI_FGP_YENDO);
-				flag = false;
+				backToScript = false;
 			}
-			if (flag)
+			if (backToScript)
 			{
 				this.VuelveAlScriptSiHay();
 			}
@@ -477,8 +477,8 @@ public partial class CAlemanScript : CCompor
 			// A return of 1 from VeAPuntoParaCuandoLoPuedasVer leads to a move to the second point
 			// DP2 when it has a sector, or else back to the script. In every case the gaze is then
 			// aimed at DP1.
-			int num = this.VeAPuntoParaCuandoLoPuedasVer(this.m_DDescPosDestinoFGP.DP1, 3f, false, CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO);
-			if (num == 1)
+			int moveResult = this.VeAPuntoParaCuandoLoPuedasVer(this.m_DDescPosDestinoFGP.DP1, 3f, false, CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO);
+			if (moveResult == 1)
 			{
 				if (this.m_DDescPosDestinoFGP.DP2.pSector != null)
 				{
@@ -559,8 +559,8 @@ public partial class CAlemanScript : CCompor
 		CBicho result = null;
 		if (_DescPos.pSector != null)
 		{
-			bool flag = true;
-			float num = 0f;
+			bool isFirst = true;
+			float minDist = 0f;
 			// Picks the nearest live soldier with flag bit 16777216 set. The first match is always
 			// taken, so the starting 0 distance never wins.
 			LinkedListNode<CBicho> linkedListNode = Globals.g_pMundo.GetListaBichosChocables().realList.First;
@@ -569,12 +569,12 @@ public partial class CAlemanScript : CCompor
 				CBicho value = linkedListNode.Value;
 				if (value != null && !value.EstaMuertoOMuriendo() && value.GetFlags().IsSet(16777216u))
 				{
-					float num2 = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
-					if (flag || num2 < num)
+					float dist = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
+					if (isFirst || dist < minDist)
 					{
-						flag = false;
+						isFirst = false;
 						result = value;
-						num = num2;
+						minDist = dist;
 					}
 				}
 				linkedListNode = linkedListNode.Next;
@@ -610,7 +610,7 @@ public partial class CAlemanScript : CCompor
 	private CBicho BuscaVentanaInteriorMasCercana(TDescriptorPosicion _DescPos)
 	{
 		CBicho result = null;
-		float num = 0f;
+		float minDist = 0f;
 		if (_DescPos.pSector != null)
 		{
 			int indiceEscenario = _DescPos.pSector.GetIndiceEscenario();
@@ -625,11 +625,11 @@ public partial class CAlemanScript : CCompor
 					// them and they lie within 200 units. The nearest of these wins.
 					if (_DescPos.pSector.GetMapa().TraceLinePermiteExplosion(_DescPos.Posicion, value.GetPos(), _DescPos.pSector, ref pTSector_Out))
 					{
-						float num2 = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
-						if (num2 < 200f && (result == null || num2 < num))
+						float dist = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
+						if (dist < 200f && (result == null || dist < minDist))
 						{
 							result = value;
-							num = num2;
+							minDist = dist;
 						}
 					}
 				}
@@ -656,7 +656,7 @@ public partial class CAlemanScript : CCompor
 	private CBicho BuscaVentanaConTracelineDirectoALaAlturaDelSuelo(TDescriptorPosicion _DescPos)
 	{
 		CBicho result = null;
-		float num = 0f;
+		float minDist = 0f;
 		if (_DescPos.pSector != null)
 		{
 			int indiceEscenario = _DescPos.pSector.GetIndiceEscenario();
@@ -675,11 +675,11 @@ public partial class CAlemanScript : CCompor
 					// 200 units and in clear line of sight. The nearest such window wins.
 					if (tInfoVentana.EsInterior() && !tInfoVentana2.EsInterior() && tInfoVentana2.TieneSuelo())
 					{
-						float num2 = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
-						if (num2 < 200f && (result == null || num2 < num) && _DescPos.pSector.GetMapa().TraceLineVisible(_DescPos.Posicion, value.GetPos(), _DescPos.pSector))
+						float dist = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
+						if (dist < 200f && (result == null || dist < minDist) && _DescPos.pSector.GetMapa().TraceLineVisible(_DescPos.Posicion, value.GetPos(), _DescPos.pSector))
 						{
 							result = value;
-							num = num2;
+							minDist = dist;
 						}
 					}
 				}
@@ -739,31 +739,31 @@ public partial class CAlemanScript : CCompor
 
 	private CBicho TestQuedaAlgunaVentanaMarcadaEnElEscenarioGemelaDeEsta(CBicho _pVentanaExterior)
 	{
-		CBicho cBicho = null;
+		CBicho nearestTwin = null;
 		if (_pVentanaExterior != null)
 		{
-			CBicho cBicho2 = this.DameVentanaGemela(_pVentanaExterior);
-			if (cBicho2 != null)
+			CBicho twin = this.DameVentanaGemela(_pVentanaExterior);
+			if (twin != null)
 			{
-				float num = 0f;
-				TSector sector = cBicho2.GetSector();
-				int m_nEscenario = cBicho2.m_nEscenario;
-				LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasMismoEscenario(cBicho2).realList.First;
+				float minDist2 = 0f;
+				TSector sector = twin.GetSector();
+				int m_nEscenario = twin.m_nEscenario;
+				LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasMismoEscenario(twin).realList.First;
 				while (linkedListNode != null)
 				{
 					CBicho value = linkedListNode.Value;
 					if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA && value.m_nEscenario == m_nEscenario)
 					{
-						CBicho cBicho3 = this.DameVentanaGemela(value);
+						CBicho candidateTwin = this.DameVentanaGemela(value);
 						// Looks for the nearest twin, in the same scenario, that still has
 						// visibility bits 36 set. Returns null when none is left.
-						if (cBicho3 != null && cBicho3.GetFlagsVisibilidad().IsSet(36))
+						if (candidateTwin != null && candidateTwin.GetFlagsVisibilidad().IsSet(36))
 						{
-							float num2 = Misc.Dist2Bichos(this.m_pBicho, cBicho3);
-							if (cBicho == null || num2 < num)
+							float dist2 = Misc.Dist2Bichos(this.m_pBicho, candidateTwin);
+							if (nearestTwin == null || dist2 < minDist2)
 							{
-								num = num2;
-								cBicho = cBicho3;
+								minDist2 = dist2;
+								nearestTwin = candidateTwin;
 							}
 						}
 					}
@@ -771,7 +771,7 @@ public partial class CAlemanScript : CCompor
 				}
 			}
 		}
-		return cBicho;
+		return nearestTwin;
 	}
 
 	/// <summary>
