@@ -167,11 +167,11 @@ public partial class CAlemanScript : CCompor
 
 	private void SetDatosDesnudo(TDescriptorPosicion _descPos)
 	{
-        CFlags _GetFlags = this.m_pBicho.GetFlags();
+        CFlags bichoFlags = this.m_pBicho.GetFlags();
 		// Records where the uniform was taken and restarts the tally of soldiers heading there,
 		// but only when creature flag 131072u is set.
-		bool flag = _GetFlags.IsSet(131072u);
-        if (flag)
+		bool tracksUniform = bichoFlags.IsSet(131072u);
+        if (tracksUniform)
         {
             this.m_descPosDondeMeQuitaronElUniforme.CopyFrom(_descPos);
             this.m_ListaAlemanesEnCaminoATP.Init();
@@ -682,7 +682,7 @@ public partial class CAlemanScript : CCompor
 
 	private void PonEnModo_Patrullando()
 	{
-		bool flag = true;
+		bool patrols = true;
 		this.AlSalirDelModo(TFlagAlSaModo.FLASM_NULO);
 		this.m_pBicho.SetSubTipoTrazaBicho(TSubTipoTrazaBicho.TRAZA_TT_SUBTIPO_4);
 		// Resumes the calm countdown if the soldier is nervous and no countdown is running.
@@ -696,26 +696,26 @@ public partial class CAlemanScript : CCompor
 		{
 		case TModoEspecial.ME_CONDUCTOR_ARMA_ESTATICA:
 			this.PonEnModo_Independiente(TEstadoIndep.STI_CONDUCTOR_ARMA_ESTATICA);
-			flag = false;
+			patrols = false;
 			break;
 		case TModoEspecial.ME_ARTILLERO:
 			if (this.TestArtilleroNecesitaVolverAlCanon())
 			{
 				this.PonEnModo_Independiente(TEstadoIndep.STI_ARTILLERO_VOLVIENDO_A_CANON);
-				flag = false;
+				patrols = false;
 			}
 			else
 			{
 				this.PonEnModo_Independiente(TEstadoIndep.STI_ARTILLERO_ESTANDO_EN_CANON);
-				flag = false;
+				patrols = false;
 			}
 			break;
 		case TModoEspecial.ME_DORMILON:
 			this.PonEnModo_Independiente(TEstadoIndep.STI_ALEMAN_DORMILON_DURMIENDO);
-			flag = false;
+			patrols = false;
 			break;
 		}
-		if (flag)
+		if (patrols)
 		{
 			// With m_uFlags bit 8, the soldier follows its own route if it has one and otherwise
 			// returns to its origin. Without it, the soldier stays put.

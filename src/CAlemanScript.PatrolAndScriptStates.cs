@@ -616,27 +616,27 @@ public partial class CAlemanScript : CCompor
 
 	private void PonEnEstado_In_DisparandoTarget(CTargetVisto TargetVisto)
 	{
-		// The checks run in priority order. The first branch that takes the target clears flag, so
+		// The checks run in priority order. The first branch that takes the target clears targetPending, so
 		// later branches are skipped.
-		bool flag = true;
-		if (flag && m_ModoEspecialQueSoy == TModoEspecial.ME_FRANCOTIRADOR && m_bModoFrancotiradorActivado)
+		bool targetPending = true;
+		if (targetPending && m_ModoEspecialQueSoy == TModoEspecial.ME_FRANCOTIRADOR && m_bModoFrancotiradorActivado)
 		{
 			PonEnEstado_In_DisparandoFrancotirador(TargetVisto);
-			flag = false;
+			targetPending = false;
 		}
 		// Dist2Vector is a squared distance, so 160000 means the target is more than 400 units
 		// away. A normal soldier hands such targets to the lookout-shooting mode instead of
 		// engaging directly.
-		if (flag && m_ModoEspecialQueSoy == TModoEspecial.ME_NORMAL && GlobalMembers.Dist2Vector(m_pBicho.m_DescPos.Posicion, TargetVisto.GetBicho().m_DescPos.Posicion) > 160000f)
+		if (targetPending && m_ModoEspecialQueSoy == TModoEspecial.ME_NORMAL && GlobalMembers.Dist2Vector(m_pBicho.m_DescPos.Posicion, TargetVisto.GetBicho().m_DescPos.Posicion) > 160000f)
 		{
 			PonEnModo_Independiente(TEstadoIndep.STI_DISPARANDO_VIGIA, TargetVisto);
-			flag = false;
+			targetPending = false;
 		}
-		if (flag && m_ModoEspecialQueSoy == TModoEspecial.ME_NORMAL)
+		if (targetPending && m_ModoEspecialQueSoy == TModoEspecial.ME_NORMAL)
 		{
 			SetTipoVista(TTipoVistaAlemanScript.VISTA_INICIAL);
 		}
-		if (flag)
+		if (targetPending)
 		{
 			if (TestPuedeSalirDelSitio())
 			{
@@ -704,12 +704,12 @@ public partial class CAlemanScript : CCompor
 		// This must be computed before SetEstadoIn. It records whether the soldier was already
 		// shooting, so the marker and the alarm fire only on a fresh entry into shooting, not when
 		// the target is swapped mid-fight.
-		bool flag = m_EstadoGl == TEstadoGlobal.STG_INDEPENDIENTE && (m_EstadoIn == TEstadoIndep.STI_DISPARANDO || m_EstadoIn == TEstadoIndep.STI_DISPARANDO_QUIETO);
+		bool wasShooting = m_EstadoGl == TEstadoGlobal.STG_INDEPENDIENTE && (m_EstadoIn == TEstadoIndep.STI_DISPARANDO || m_EstadoIn == TEstadoIndep.STI_DISPARANDO_QUIETO);
 		m_TargetVistoDisparadoInDIS.CopyFrom(TargetVisto);
 		// The not-seen counter restarts so a target that was just assigned is not dropped at once.
 		ResetTickSinVerTargetInDIS();
 		SetEstadoIn(TEstadoIndep.STI_DISPARANDO, TSubEstadoIndep.SSTI_NULO);
-		if (!flag)
+		if (!wasShooting)
 		{
 			PonPegote(21, 15);
 			if (EstoyNervioso())
@@ -717,13 +717,13 @@ public partial class CAlemanScript : CCompor
 				LanzaAlarma(_bConsultarIntendencia: true);
 			}
 		}
-		bool flag2 = m_pBicho.CompruebaEstaMirandoPorVentana();
+		bool lookingOutWindow = m_pBicho.CompruebaEstaMirandoPorVentana();
 		m_pBicho.GetGEL().CompruebaEstaEnVentana();
 		m_TargetVistoDisparadoInDIS.EsDummy();
 		// When looking out of a window, the target's scenario is compared with the soldier's dummy
 		// scenario instead of its own. A dead target returns control to the script instead of
 		// searching.
-		if (flag2)
+		if (lookingOutWindow)
 		{
 			if (TargetVisto.GetBichoAunqueSeaDummy().m_nEscenario == m_pBicho.GetDummy().GetEscenario())
 			{

@@ -6,7 +6,7 @@ public partial class CAlemanScript : CCompor
 	/// </summary>
 	private void PasaEstado_CET(TSubEstadoIndep _tSiguienteSubEstado, bool _bLlamaASalirDelEstado = true)
 	{
-		bool flag = true;
+		bool handled = true;
 		if (_bLlamaASalirDelEstado)
 		{
 			SalDelSubEstado_CET(_tSiguienteSubEstado);
@@ -56,10 +56,10 @@ public partial class CAlemanScript : CCompor
 			m_uTimerCET = 1000u;
 			break;
 		default:
-			flag = false;
+			handled = false;
 			break;
 		}
-		if (!flag)
+		if (!handled)
 		{
 			VuelveAlScriptSiHay();
 		}
@@ -122,7 +122,7 @@ public partial class CAlemanScript : CCompor
 
 	private void SubRun_In_ContestarElTelefono_Yendo()
 	{
-		bool flag = true;
+		bool stillGoing = true;
 		// This flag must stay set for the walk to go on; if it is cleared, or movement ends any
 		// way but success, the guard returns to his script.
 		if ((m_uFlags & 0x100000) != 0)
@@ -133,7 +133,7 @@ public partial class CAlemanScript : CCompor
 				PasaEstado_CET(TSubEstadoIndep.SSTI_CET_ENCARANDO);
 				break;
 			default:
-				flag = false;
+				stillGoing = false;
 				break;
 			case CGestorMovimiento.TEstadoEjec.STE_EJECUTANDO:
 				break;
@@ -141,9 +141,9 @@ public partial class CAlemanScript : CCompor
 		}
 		else
 		{
-			flag = false;
+			stillGoing = false;
 		}
-		if (!flag)
+		if (!stillGoing)
 		{
 			VuelveAlScriptSiHay();
 		}
@@ -307,22 +307,22 @@ public partial class CAlemanScript : CCompor
 			m_pGMov.Para();
 			// Posture picks the drinking animation; a posture not listed leaves the maximum value
 			// as the sequence id.
-			uint num = uint.MaxValue;
+			uint secuencia = uint.MaxValue;
 			switch (m_pBicho.GetGEL().GetEstadoLogico())
 			{
 			case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
-				num = 468u;
+				secuencia = 468u;
 				break;
 			case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO:
 			case CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO:
-				num = 470u;
+				secuencia = 470u;
 				break;
 			case CGestorEstadosLogicos.TEstadoLogico.EL_ARRODILLADO:
-				num = 469u;
+				secuencia = 469u;
 				break;
 			}
-			PonSecuenciaAle(num);
-			m_uTimerCBT = (uint)m_pGestorAnimPeaton.GetNumFramesSecuencia(num);
+			PonSecuenciaAle(secuencia);
+			m_uTimerCBT = (uint)m_pGestorAnimPeaton.GetNumFramesSecuencia(secuencia);
 			break;
 		}
 		}
@@ -477,11 +477,11 @@ public partial class CAlemanScript : CCompor
 		{
 			return;
 		}
-		bool flag = true;
+		bool backToScript = true;
 		CBicho bichoAunqueSeaDummy = m_TargetVistoCBT.GetBichoAunqueSeaDummy();
 		if (bichoAunqueSeaDummy != null)
 		{
-			flag = false;
+			backToScript = false;
 			// A drugged bottle stuns the guard and sets a flag; any other bottle makes him drunk,
 			// both for 150 ticks.
 			if (bichoAunqueSeaDummy.GetTipoBicho() == TipoBicho.TPB_BOTELLA_NARCOTIZADA)
@@ -498,7 +498,7 @@ public partial class CAlemanScript : CCompor
 			bichoAunqueSeaDummy.GetBichoContenedorEnElQueEsta().SacaDeInventarioSinInsertarEnMundo(bichoAunqueSeaDummy);
 			Globals.g_pMundo.SentenciaBicho(bichoAunqueSeaDummy);
 		}
-		if (flag)
+		if (backToScript)
 		{
 			VuelveAlScriptSiHay();
 		}
@@ -566,8 +566,8 @@ public partial class CAlemanScript : CCompor
 			// means raising the alarm.
 			if (VeAPunto(m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida(), 5.5f, bCorriendo: true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, bUsaTransfers: true, bUsaEscalas: true) == 0)
 			{
-				float num = Misc.Dist2DescPos(m_pBicho.GetpDescPos(), m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida());
-				if (!(num < 1E+08f) || !(m_pGMov.GetLongitudRutaActual() > 600f) || !(m_pGMov.GetLongitudRutaActual() > 4f * num))
+				float dist2ToTarget = Misc.Dist2DescPos(m_pBicho.GetpDescPos(), m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida());
+				if (!(dist2ToTarget < 1E+08f) || !(m_pGMov.GetLongitudRutaActual() > MIN_LONGITUD_PERMITIDA) || !(m_pGMov.GetLongitudRutaActual() > MULTIPLICADOR_DIST * dist2ToTarget))
 				{
 					break;
 				}
@@ -607,8 +607,8 @@ public partial class CAlemanScript : CCompor
 				break;
 			}
 			{
-				float num2 = Misc.Dist2DescPos(m_pBicho.GetpDescPos(), m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida());
-				if (num2 < 1E+08f && m_pGMov.GetLongitudRutaActual() > 600f && m_pGMov.GetLongitudRutaActual() > 4f * num2)
+				float dist2ToTarget = Misc.Dist2DescPos(m_pBicho.GetpDescPos(), m_TargetVistoInAAL_PosIntuida.GetDescPosIntuida());
+				if (dist2ToTarget < 1E+08f && m_pGMov.GetLongitudRutaActual() > MIN_LONGITUD_PERMITIDA && m_pGMov.GetLongitudRutaActual() > MULTIPLICADOR_DIST * dist2ToTarget)
 				{
 					PasaEstado_AAL(TSubEstadoIndep.SSTI_AAL_MIRANDO_ALREDEDOR);
 				}

@@ -48,7 +48,7 @@ public partial class CAlemanScript : CCompor
                 {
                     // A missing fence, a fence without fence info, or a fence that is already cut
                     // all skip the line rather than stalling the script.
-                    bool flag = false;
+                    bool cutting = false;
                     CBicho alambrada_CortaAlambrada = m_pSigueScript.LineaAct_GetAlambrada_CortaAlambrada();
                     if (alambrada_CortaAlambrada != null)
                     {
@@ -56,10 +56,10 @@ public partial class CAlemanScript : CCompor
                         if (tInfoAlambrada != null && !tInfoAlambrada.Cortada())
                         {
                             PonEnEstado_Sc_CortandoAlambrada(alambrada_CortaAlambrada);
-                            flag = true;
+                            cutting = true;
                         }
                     }
-                    if (!flag)
+                    if (!cutting)
                     {
                         EjecutaSiguienteLineaScript();
                     }
@@ -88,16 +88,16 @@ public partial class CAlemanScript : CCompor
                     // Speed table: running 5.5, slow walk 1.5, normal walk 3. The running flag
                     // wins over slow, so a line with both set runs at 5.5.
                     // PonEnEstado_Sc_YendoAPosicion treats any speed above 3 as running.
-                    float num = (!tDatosLineaIrAPos.bCorriendo) ? (tDatosLineaIrAPos.bSlow ? 1.5f : 3f) : 5.5f;
+                    float speed = (!tDatosLineaIrAPos.bCorriendo) ? (tDatosLineaIrAPos.bSlow ? 1.5f : 3f) : 5.5f;
                     // A line that names a concrete position latches onto it. Otherwise the soldier
                     // walks to a bare position descriptor.
                     if (tDatosLineaIrAPos.pPosicion != null)
                     {
-                        PonEnEstado_Sc_EnganchandoAPosicion(tDatosLineaIrAPos.pPosicion, true, tDatosLineaIrAPos.EstadoLogico, num);
+                        PonEnEstado_Sc_EnganchandoAPosicion(tDatosLineaIrAPos.pPosicion, true, tDatosLineaIrAPos.EstadoLogico, speed);
                     }
                     else
                     {
-                        PonEnEstado_Sc_YendoAPosicion(tDatosLineaIrAPos.pDPos, tDatosLineaIrAPos.EstadoLogico, num);
+                        PonEnEstado_Sc_YendoAPosicion(tDatosLineaIrAPos.pDPos, tDatosLineaIrAPos.EstadoLogico, speed);
                     }
                     break;
                 }
@@ -523,10 +523,10 @@ public partial class CAlemanScript : CCompor
             return;
         }
         SetEstadoSc(TEstadoScript.STS_YENDO_A_POSICION, TSubEstadoScript.SSTS_NULO);
-        int num = m_pGMov.VeAPunto(DescPos, _fVel, bCorriendo: _fVel > 3f, EstadoLogico, TTipoMovilidad.TMOV_ALEMAN, 203u);
+        int moveResult = m_pGMov.VeAPunto(DescPos, _fVel, bCorriendo: _fVel > 3f, EstadoLogico, TTipoMovilidad.TMOV_ALEMAN, 203u);
         // A result of 1 from VeAPunto is taken to mean no travel is needed, so the soldier goes
         // straight to looking around.
-        if (num == 1)
+        if (moveResult == 1)
         {
             PonEnEstado_Sc_EsperandoParaContinuar();
         }
@@ -605,13 +605,13 @@ public partial class CAlemanScript : CCompor
     /// </summary>
     private void PonEnEstado_Sc_CortandoAlambrada(CBicho pBichoAlambrada)
     {
-        bool flag = false;
+        bool cutting = false;
         if (pBichoAlambrada != null)
         {
             TInfoAlambrada tInfoAlambrada = (TInfoAlambrada)pBichoAlambrada.GetInfoEspecial();
             if (tInfoAlambrada != null && !tInfoAlambrada.Cortada())
             {
-                flag = true;
+                cutting = true;
                 TAlSaRet tAlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
                 if (tAlSaRet != 0)
                 {
@@ -631,7 +631,7 @@ public partial class CAlemanScript : CCompor
                 }
             }
         }
-        if (!flag)
+        if (!cutting)
         {
             EjecutaSiguienteLineaScript();
         }
@@ -701,11 +701,11 @@ public partial class CAlemanScript : CCompor
             }
             return;
         }
-        bool flag = false;
+        bool atCutMark = false;
         // The cut is signalled with message 46 on the frames where the animation reaches its
         // CORTA_ALAMBRADA mark.
-        flag = ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO || m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO) ? m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(667u, "CORTA_ALAMBRADA") : m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(666u, "CORTA_ALAMBRADA"));
-        if (flag)
+        atCutMark = ((m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO || m_pBicho.GetGEL().GetEstadoLogico() == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO) ? m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(667u, "CORTA_ALAMBRADA") : m_pGestorAnimPeaton.CompruebaSecuenciaEstaEnMarcaDeTiempo(666u, "CORTA_ALAMBRADA"));
+        if (atCutMark)
         {
             TInfoAlambrada tInfoAlambrada = (TInfoAlambrada)m_pBichoAlambrada.GetInfoEspecial();
             m_pBichoAlambrada.RecibeMensaje(46, null);

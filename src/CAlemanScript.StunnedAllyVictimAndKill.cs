@@ -210,13 +210,13 @@ public partial class CAlemanScript : CCompor
     }
     private void PonEnEstado_In_AtendiendoAlemanAtontado(TBichoVisto BichoVisto)
     {
-        TAlSaRet val = AlSalirDelEstado();
+        TAlSaRet tAlSaRet = AlSalirDelEstado();
         // A nonzero result means the current state still has to finish leaving. The request is
         // stored in the Res fields and replayed after that intermediate step, so the target is
         // copied there instead of being applied now.
-        if ((int)val != 0)
+        if ((int)tAlSaRet != 0)
         {
-            AplazaEstado_In_AtendiendoAlemanAtontado(val, BichoVisto);
+            AplazaEstado_In_AtendiendoAlemanAtontado(tAlSaRet, BichoVisto);
             return;
         }
         SetEstadoIn(TEstadoIndep.STI_ATENDIENDO_ALEMAN_ATONTADO, TSubEstadoIndep.SSTI_NULO);
@@ -389,10 +389,10 @@ public partial class CAlemanScript : CCompor
     }
     private void PonEnEstado_In_AtendiendoVictima(TBichoVisto BichoTarget)
     {
-        TAlSaRet val = AlSalirDelEstado();
-        if ((int)val != 0)
+        TAlSaRet tAlSaRet = AlSalirDelEstado();
+        if ((int)tAlSaRet != 0)
         {
-            AplazaEstado_In_AtendiendoVictima(val, BichoTarget);
+            AplazaEstado_In_AtendiendoVictima(tAlSaRet, BichoTarget);
             return;
         }
         SetEstadoIn(TEstadoIndep.STI_ATENDIENDO_VICTIMA, TSubEstadoIndep.SSTI_NULO);
@@ -526,10 +526,10 @@ public partial class CAlemanScript : CCompor
     {
         // The guard leaves the previous state without holstering, so a weapon that is already
         // drawn can fire straight away.
-        TAlSaRet val = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
-        if ((int)val != 0)
+        TAlSaRet tAlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
+        if ((int)tAlSaRet != 0)
         {
-            AplazaEstado_In_DisparandoMata(val, pBicho, bContinuaConScript);
+            AplazaEstado_In_DisparandoMata(tAlSaRet, pBicho, bContinuaConScript);
             return;
         }
         SetEstadoIn(TEstadoIndep.STI_DISPARANDO_MATA, TSubEstadoIndep.SSTI_NULO);
