@@ -178,18 +178,18 @@ public partial class CAlemanScript : CCompor
 				// there, face it, and start the timer above.
 				if (this.m_bParaSiLoVeriasATC && !this.m_bPosAsesinoAtendida && this.m_uTimerATC == 0u)
 				{
-					TDescriptorPosicion tDescriptorPosicion = new TDescriptorPosicion();
-					if (this.DamedescPosDelAsesinoOSuVentana(tDescriptorPosicion))
+					TDescriptorPosicion killerPos = new TDescriptorPosicion();
+					if (this.DamedescPosDelAsesinoOSuVentana(killerPos))
 					{
-						bool wouldSee = this.m_pBicho.GetVista().SiHubieseUnBichoAhiYMeGiraseLoVeria(tDescriptorPosicion);
+						bool wouldSee = this.m_pBicho.GetVista().SiHubieseUnBichoAhiYMeGiraseLoVeria(killerPos);
 						if (wouldSee)
 						{
 							TVector3 v = default(TVector3);
-							GlobalMembers.SubVector(ref v, tDescriptorPosicion.Posicion, this.m_pBicho.GetPos());
+							GlobalMembers.SubVector(ref v, killerPos.Posicion, this.m_pBicho.GetPos());
 							TAngulo angulo = default(TAngulo);
 							angulo.SetFromVector(v.x, v.y);
 							this.m_pGMov.Para();
-							this.m_pVigilador.FijaVistaEnPunto(tDescriptorPosicion, 73u);
+							this.m_pVigilador.FijaVistaEnPunto(killerPos, 73u);
 							this.m_pBicho.SetAngulo(angulo);
 							this.m_uTimerATC += 1u;
 							keepWalking = false;
@@ -209,10 +209,10 @@ public partial class CAlemanScript : CCompor
 					}
 					else if (!this.m_bAproxVistaATC && this.m_pBicho.m_nEscenario == this.m_BichoCadaverInATC.pBicho.GetEscenarioDesdeElQueMeMataron())
 					{
-						TDescriptorPosicion tDescriptorPosicion2 = new TDescriptorPosicion();
-						if (this.DamedescPosDelAsesinoOSuVentana(tDescriptorPosicion2))
+						TDescriptorPosicion killerPos = new TDescriptorPosicion();
+						if (this.DamedescPosDelAsesinoOSuVentana(killerPos))
 						{
-							this.m_pVigilador.AproxVistaAPuntoSiempre(tDescriptorPosicion2, 73u);
+							this.m_pVigilador.AproxVistaAPuntoSiempre(killerPos, 73u);
 						}
 						this.m_bAproxVistaATC = true;
 					}
@@ -231,17 +231,17 @@ public partial class CAlemanScript : CCompor
 		bool result = false;
 		if (_pDescPos != null)
 		{
-			TDescriptorPosicion tDescriptorPosicion = new TDescriptorPosicion();
-			TDescriptorPosicion tDescriptorPosicion2 = new TDescriptorPosicion();
-			this.m_BichoCadaverInATC.GetBicho().GetPosDesdeLaQueMeMataron(tDescriptorPosicion, tDescriptorPosicion2);
-			if (tDescriptorPosicion.pSector != null)
+			TDescriptorPosicion shotFromPos = new TDescriptorPosicion();
+			TDescriptorPosicion windowPos = new TDescriptorPosicion();
+			this.m_BichoCadaverInATC.GetBicho().GetPosDesdeLaQueMeMataron(shotFromPos, windowPos);
+			if (shotFromPos.pSector != null)
 			{
-				_pDescPos.CopyFrom(tDescriptorPosicion);
+				_pDescPos.CopyFrom(shotFromPos);
 				result = true;
 			}
-			else if (tDescriptorPosicion2.pSector != null)
+			else if (windowPos.pSector != null)
 			{
-				_pDescPos.CopyFrom(tDescriptorPosicion2);
+				_pDescPos.CopyFrom(windowPos);
 				result = true;
 			}
 		}
@@ -670,10 +670,10 @@ public partial class CAlemanScript : CCompor
 				if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA)
 				{
 					TInfoVentana tInfoVentana = (TInfoVentana)value.GetInfoEspecial();
-					TInfoVentana tInfoVentana2 = (TInfoVentana)this.DameVentanaGemela(value).GetInfoEspecial();
+					TInfoVentana twinInfo = (TInfoVentana)this.DameVentanaGemela(value).GetInfoEspecial();
 					// Wanted: an interior window whose twin faces outside and has floor, within
 					// 200 units and in clear line of sight. The nearest such window wins.
-					if (tInfoVentana.EsInterior() && !tInfoVentana2.EsInterior() && tInfoVentana2.TieneSuelo())
+					if (tInfoVentana.EsInterior() && !twinInfo.EsInterior() && twinInfo.TieneSuelo())
 					{
 						float dist = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
 						if (dist < 200f && (result == null || dist < minDist) && _DescPos.pSector.GetMapa().TraceLineVisible(_DescPos.Posicion, value.GetPos(), _DescPos.pSector))
@@ -694,7 +694,7 @@ public partial class CAlemanScript : CCompor
 		bool result = false;
 		if (_pVentana != null)
 		{
-			CBicho cBicho = this.DameVentanaGemela(_pVentana);
+			CBicho twin = this.DameVentanaGemela(_pVentana);
 			TVector3 pos = _pVentana.GetPos();
 			TSector sector = _pVentana.GetSector();
 			TSector pTSector_Out = null;
@@ -706,14 +706,14 @@ public partial class CAlemanScript : CCompor
 				CBicho value = linkedListNode.Value;
 				if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA && sector.GetMapa().TraceLinePermiteExplosion(pos, value.GetPos(), sector, ref pTSector_Out))
 				{
-					CBicho cBicho2 = this.DameVentanaGemela(value);
-					cBicho2.RecibeMensaje(231, null);
+					CBicho nearbyTwin = this.DameVentanaGemela(value);
+					nearbyTwin.RecibeMensaje(231, null);
 				}
 				linkedListNode = linkedListNode.Next;
 			}
-			if (cBicho != null)
+			if (twin != null)
 			{
-				cBicho.RecibeMensaje(231, null);
+				twin.RecibeMensaje(231, null);
 			}
 		}
 		return result;
@@ -723,15 +723,15 @@ public partial class CAlemanScript : CCompor
 	{
 		if (_pVentanaExterior != null)
 		{
-			CBicho cBicho = this.DameVentanaGemela(_pVentanaExterior);
-			if (cBicho != null)
+			CBicho twin = this.DameVentanaGemela(_pVentanaExterior);
+			if (twin != null)
 			{
 				CLanzadorGranadas lanzadorGranadas = Globals.g_pMundo.GetLanzadorGranadas();
 				if (lanzadorGranadas != null)
 				{
 					// The grenade is placed at the inner twin of the outside window. 10u is passed
 					// through as is.
-					lanzadorGranadas.InsertaGranada(cBicho.GetpDescPos(), 10u, _fRadioExplosionInterior, this.m_pBicho);
+					lanzadorGranadas.InsertaGranada(twin.GetpDescPos(), 10u, _fRadioExplosionInterior, this.m_pBicho);
 				}
 			}
 		}
@@ -782,18 +782,18 @@ public partial class CAlemanScript : CCompor
 	{
 		if (_pVentana != null)
 		{
-			CBicho cBicho = this.DameVentanaGemela(_pVentana);
-			TVector3 pos = cBicho.GetPos();
-			TSector sector = cBicho.GetSector();
+			CBicho twin = this.DameVentanaGemela(_pVentana);
+			TVector3 pos = twin.GetPos();
+			TSector sector = twin.GetSector();
 			TSector pTSector_Out = null;
-			LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasMismoEscenario(cBicho).realList.First;
+			LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasMismoEscenario(twin).realList.First;
 			while (linkedListNode != null)
 			{
 				CBicho value = linkedListNode.Value;
 				if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA && sector.GetMapa().TraceLinePermiteExplosion(pos, value.GetPos(), sector, ref pTSector_Out))
 				{
-					CBicho cBicho2 = this.DameVentanaGemela(value);
-					cBicho2.RecibeMensaje(232, null);
+					CBicho nearbyTwin = this.DameVentanaGemela(value);
+					nearbyTwin.RecibeMensaje(232, null);
 				}
 				linkedListNode = linkedListNode.Next;
 			}
@@ -805,19 +805,19 @@ public partial class CAlemanScript : CCompor
 	{
 		if (_pVentana != null)
 		{
-			TVector2 zero = TVector2.Zero;
+			TVector2 windowDir = TVector2.Zero;
 			TSector sector = _pVentana.GetSector();
 			TVector3 p_vDest_Const = TVector3.Zero;
-			TSector tsector = null;
+			TSector destSector = null;
 			TVector2 p_v2Punto = new TVector2(_pVentana.GetPos().x, _pVentana.GetPos().y);
-			zero = GlobalMembers.MakeVector2FromTAngulo(_pVentana.GetAngulo());
+			windowDir = GlobalMembers.MakeVector2FromTAngulo(_pVentana.GetAngulo());
 			// The destination is the first walkable sector in the direction the window faces. If
 			// none is found, the window's own position is used.
-			tsector = _pVentana.GetSector().GetMapa().FindSectorTransitableDirec(p_v2Punto, zero, sector, ref p_vDest_Const);
-			if (tsector != null)
+			destSector = _pVentana.GetSector().GetMapa().FindSectorTransitableDirec(p_v2Punto, windowDir, sector, ref p_vDest_Const);
+			if (destSector != null)
 			{
 				_descPosDestino.Posicion = p_vDest_Const;
-				_descPosDestino.pSector = tsector;
+				_descPosDestino.pSector = destSector;
 			}
 			else
 			{

@@ -102,19 +102,19 @@ public partial class CAlemanScript : CCompor {
         // The counter-attack is only arranged when the hit was lethal, the scenario is 3D, an
         // enemy group did the killing and the soldier had already entered invasion behaviour.
         if (data == 0 && Globals.g_pMundo.GetDescEscenario(this.m_pBicho.m_nEscenario).Is3D() && this.m_pBicho.TestMeMatoUnGrupoEnemigo() && this.m_bYaHeEntradoEnComportamientoInvasion) {
-            CBicho cbicho = this.BuscaVentanaConTracelineDirectoALaAlturaDelSuelo(this.m_pBicho.GetPosDesdeLaQueMeMataron());
-            if (cbicho != null) {
+            CBicho window = this.BuscaVentanaConTracelineDirectoALaAlturaDelSuelo(this.m_pBicho.GetPosDesdeLaQueMeMataron());
+            if (window != null) {
                 // The grenadier is sent to the twin of the window that has a direct line to the
                 // killer's position, not to the window itself.
-                TDescriptorPosicion descPos_INSTANCE = this.DameVentanaGemela(cbicho).GetDescPos_INSTANCE();
-                CBicho cbicho2 = this.BuscaGranaderoCercano(descPos_INSTANCE);
+                TDescriptorPosicion descPos_INSTANCE = this.DameVentanaGemela(window).GetDescPos_INSTANCE();
+                CBicho grenadier = this.BuscaGranaderoCercano(descPos_INSTANCE);
                 TDobleDescPos udata = new TDobleDescPos();
                 udata.DP1 = descPos_INSTANCE;
                 udata.DP2 = this.m_pBicho.GetPosDesdeLaQueMeMataron();
-                if (cbicho2 != null) {
+                if (grenadier != null) {
                     // Message 210 carries two positions: DP1 is the twin window and DP2 is where
                     // the killing shot came from. Nothing is sent if no grenadier is near.
-                    cbicho2.RecibeMensaje(210, udata);
+                    grenadier.RecibeMensaje(210, udata);
                 }
             }
         }
@@ -495,11 +495,11 @@ public partial class CAlemanScript : CCompor {
         case CAlemanScript.TEstadoIndep.STI_CONDUCTOR_ARMA_ESTATICA:
             this.m_DescPos_Orientar_In_CAE.DP_NULL();
             if (this.m_bHayQueOrientarseAlSalirDeHabitaculo) {
-                TAngulo angulo2 = default(TAngulo);
-                float x2 = this.m_DescposOrientarseAlSalirDeHabitaculo.Posicion.x - this.m_pBicho.m_DescPos.Posicion.x;
-                float y2 = this.m_DescposOrientarseAlSalirDeHabitaculo.Posicion.y - this.m_pBicho.m_DescPos.Posicion.y;
-                angulo2.SetFromVector(x2, y2);
-                this.ConductorArmaEstaticaSalDelArma(this.m_bHayQueOrientarseAlSalirDeHabitaculo, angulo2);
+                TAngulo angulo = default(TAngulo);
+                float x = this.m_DescposOrientarseAlSalirDeHabitaculo.Posicion.x - this.m_pBicho.m_DescPos.Posicion.x;
+                float y = this.m_DescposOrientarseAlSalirDeHabitaculo.Posicion.y - this.m_pBicho.m_DescPos.Posicion.y;
+                angulo.SetFromVector(x, y);
+                this.ConductorArmaEstaticaSalDelArma(this.m_bHayQueOrientarseAlSalirDeHabitaculo, angulo);
             } else {
                 this.ConductorArmaEstaticaSalDelArma(false);
             }

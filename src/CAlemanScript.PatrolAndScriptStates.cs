@@ -233,18 +233,18 @@ public partial class CAlemanScript : CCompor
 		}
 		// The nearest inner window is looked up from the death spot, and its twin window's
 		// position is passed on to a nearby grenadier.
-		CBicho cBicho = BuscaVentanaInteriorMasCercana(m_pBicho.GetDescPos_INSTANCE());
-		if (cBicho != null)
+		CBicho innerWindow = BuscaVentanaInteriorMasCercana(m_pBicho.GetDescPos_INSTANCE());
+		if (innerWindow != null)
 		{
-			MarcaVentanasCercanas(cBicho);
-			CBicho cBicho2 = DameVentanaGemela(cBicho);
-			if (cBicho2 != null)
+			MarcaVentanasCercanas(innerWindow);
+			CBicho twinWindow = DameVentanaGemela(innerWindow);
+			if (twinWindow != null)
 			{
-				TDescriptorPosicion dPosCache = cBicho2.GetDescPos_INSTANCE();
-				CBicho cBicho3 = BuscaGranaderoCercano(dPosCache);
-				if (cBicho3 != null)
+				TDescriptorPosicion dPosCache = twinWindow.GetDescPos_INSTANCE();
+				CBicho grenadier = BuscaGranaderoCercano(dPosCache);
+				if (grenadier != null)
 				{
-					cBicho3.RecibeMensaje(208, dPosCache);
+					grenadier.RecibeMensaje(208, dPosCache);
 				}
 			}
 		}

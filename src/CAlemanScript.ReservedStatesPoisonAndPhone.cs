@@ -10,17 +10,17 @@ public partial class CAlemanScript : CCompor
 	private bool TestSucedeAlgoEnVigilancia_Distraido(bool _bNotifica = false)
 	{
 		m_pDisparador.EstaEjecutando();
-		bool flag = false;
-		bool flag2 = false;
+		bool somethingHappens = false;
+		bool perceptionOff = false;
 		switch (m_pBicho.GetEstadoFisico())
 		{
 		case CBicho.TEstadoFisico.FST_ESCALANDO:
 		case CBicho.TEstadoFisico.FST_PASANDO_CABLE:
 		case CBicho.TEstadoFisico.FST_ENHABITACULO:
-			flag2 = true;
+			perceptionOff = true;
 			break;
 		}
-		if (!flag2 && m_pSentidos.TestHayEventoInteres())
+		if (!perceptionOff && m_pSentidos.TestHayEventoInteres())
 		{
 			// true consumes the event, so it is handled once even when it turns out to be ignored.
 			CASSentidos.TEvento evento = m_pSentidos.GetEventoInteres(true).Evento;
@@ -37,17 +37,17 @@ public partial class CAlemanScript : CCompor
 			case CASSentidos.TEvento.EV_VEB_ALEMAN_DISP:
 			case CASSentidos.TEvento.EV_VEB_ALEMAN_HERIDO:
 			case CASSentidos.TEvento.EV_VEB_ALEMAN_APUN:
-				flag = this.TestSucedeAlgoEnVigilancia_Script(_bNotifica);
+				somethingHappens = this.TestSucedeAlgoEnVigilancia_Script(_bNotifica);
 				break;
 			}
 			// Quartermaster notification happens only when asked for and something was actually
 			// detected.
-			if (_bNotifica && flag)
+			if (_bNotifica && somethingHappens)
 			{
 				this.NotificaAIntendenciaSiAliadoVisto();
 			}
 		}
-		return flag;
+		return somethingHappens;
 	}
 
 	/// <summary>
@@ -202,9 +202,9 @@ public partial class CAlemanScript : CCompor
 		{
 			if (this.m_BichoVistoGAV.Asignado())
 			{
-				CTargetVisto target2 = new CTargetVisto();
-				target2.Asigna(this.m_BichoVistoGAV);
-				this.PonEnEstado_In_GranaderoAtacaVentana(target2);
+				CTargetVisto target = new CTargetVisto();
+				target.Asigna(this.m_BichoVistoGAV);
+				this.PonEnEstado_In_GranaderoAtacaVentana(target);
 			}
 			else
 			{
@@ -221,9 +221,9 @@ public partial class CAlemanScript : CCompor
 			break;
 		case CAlemanScript.TEstadoIndep.STI_ATENDIENDO_ENEMIGO_FACIL:
 		{
-			CTargetVisto target2 = new CTargetVisto();
-			target2.Asigna(this.m_TargetVistoAEF);
-			this.PonEnEstado_In_AtendiendoEnemigo_Facil(target2);
+			CTargetVisto target = new CTargetVisto();
+			target.Asigna(this.m_TargetVistoAEF);
+			this.PonEnEstado_In_AtendiendoEnemigo_Facil(target);
 			break;
 		}
 		case CAlemanScript.TEstadoIndep.STI_ATENDIENDO_EXPLOSION:

@@ -317,11 +317,11 @@ public partial class CAlemanScript : CCompor
                             {
                                 // The voice clip follows the guard's language flag; a guard with
                                 // neither flag set plays no clip.
-                                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('A', 'L', '0', '3'), m_pBicho.GetPos(), m_pBicho.m_nEscenario, (string)"AL02", VOLUMEN_SONIDO);
+                                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('A', 'L', '0', '3'), m_pBicho.GetPos(), m_pBicho.m_nEscenario, "AL02", VOLUMEN_SONIDO);
                             }
                             else if (m_pBicho.GetHabloEnJapones())
                             {
-                                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('J', 'P', '0', '3'), m_pBicho.GetPos(), m_pBicho.m_nEscenario, (string)"JP02", VOLUMEN_SONIDO);
+                                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('J', 'P', '0', '3'), m_pBicho.GetPos(), m_pBicho.m_nEscenario, "JP02", VOLUMEN_SONIDO);
                             }
                         }
                         ReponArma(m_uArmaAntesDeAtontado);
@@ -678,12 +678,12 @@ public partial class CAlemanScript : CCompor
                         {
                             if (m_pBicho.GetHabloEnAleman())
                             {
-                                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('A', 'L', '0', '9'),m_pBicho.GetPos(), m_pBicho.m_nEscenario, (string)"AL09",
+                                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('A', 'L', '0', '9'),m_pBicho.GetPos(), m_pBicho.m_nEscenario, "AL09",
                                 0.75f);
                             }
                             else if (m_pBicho.GetHabloEnJapones())
                             {
-                                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('J', 'P', '0', '9'),m_pBicho.GetPos(), m_pBicho.m_nEscenario, (string)"JP09",
+                                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('J', 'P', '0', '9'),m_pBicho.GetPos(), m_pBicho.m_nEscenario, "JP09",
                                 0.75f);
 
                             }
