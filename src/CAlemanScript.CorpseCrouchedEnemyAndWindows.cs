@@ -184,10 +184,10 @@ public partial class CAlemanScript : CCompor
 						bool wouldSee = this.m_pBicho.GetVista().SiHubieseUnBichoAhiYMeGiraseLoVeria(killerPos);
 						if (wouldSee)
 						{
-							TVector3 v = default(TVector3);
-							GlobalMembers.SubVector(ref v, killerPos.Posicion, this.m_pBicho.GetPos());
+							TVector3 toKiller = default(TVector3);
+							GlobalMembers.SubVector(ref toKiller, killerPos.Posicion, this.m_pBicho.GetPos());
 							TAngulo angulo = default(TAngulo);
-							angulo.SetFromVector(v.x, v.y);
+							angulo.SetFromVector(toKiller.x, toKiller.y);
 							this.m_pGMov.Para();
 							this.m_pVigilador.FijaVistaEnPunto(killerPos, 73u);
 							this.m_pBicho.SetAngulo(angulo);
@@ -287,12 +287,12 @@ public partial class CAlemanScript : CCompor
 					// A sniper is sent toward the killer's position when the killer is known,
 					// otherwise toward where the body was seen. The scenario is chosen the same
 					// way.
-					TDescriptorPosicion tDescriptorPosicion = ((_pBichoAsesino == null) ? _BichoCadaver.DescPosVisto : _pBichoAsesino.GetpDescPos());
+					TDescriptorPosicion sniperTarget = ((_pBichoAsesino == null) ? _BichoCadaver.DescPosVisto : _pBichoAsesino.GetpDescPos());
 					int escenario = ((_pBichoAsesino == null) ? _BichoCadaver.GetBicho().m_nEscenario : _pBichoAsesino.m_nEscenario);
-					CBicho cBicho = BuscaFrancotiradorCercano(tDescriptorPosicion, escenario);
-					if (cBicho != null)
+					CBicho nearSniper = BuscaFrancotiradorCercano(sniperTarget, escenario);
+					if (nearSniper != null)
 					{
-						cBicho.RecibeMensaje(207, tDescriptorPosicion);
+						nearSniper.RecibeMensaje(207, sniperTarget);
 					}
 				}
 				this.SetEstadoIn(CAlemanScript.TEstadoIndep.STI_ATENDIENDO_ENEMIGO_AGACHADO, CAlemanScript.TSubEstadoIndep.SSTI_NULO);
@@ -566,14 +566,14 @@ public partial class CAlemanScript : CCompor
 			LinkedListNode<CBicho> linkedListNode = Globals.g_pMundo.GetListaBichosChocables().realList.First;
 			while (linkedListNode != null)
 			{
-				CBicho value = linkedListNode.Value;
-				if (value != null && !value.EstaMuertoOMuriendo() && value.GetFlags().IsSet(16777216u))
+				CBicho bicho = linkedListNode.Value;
+				if (bicho != null && !bicho.EstaMuertoOMuriendo() && bicho.GetFlags().IsSet(16777216u))
 				{
-					float dist = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
+					float dist = GlobalMembers.DistVector(bicho.GetPos(), _DescPos.Posicion);
 					if (isFirst || dist < minDist)
 					{
 						isFirst = false;
-						result = value;
+						result = bicho;
 						minDist = dist;
 					}
 				}
@@ -591,14 +591,14 @@ public partial class CAlemanScript : CCompor
 			LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasEscenario(indiceEscenario).realList.First;
 			while (linkedListNode != null)
 			{
-				CBicho value = linkedListNode.Value;
+				CBicho window = linkedListNode.Value;
 				// Returns the first outside window within 2 units, not the nearest one.
-				if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA && GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion) < 2f)
+				if (window != null && window.GetTipoBicho() == TipoBicho.TPB_VENTANA && GlobalMembers.DistVector(window.GetPos(), _DescPos.Posicion) < 2f)
 				{
-					TInfoVentana tInfoVentana = (TInfoVentana)value.GetInfoEspecial();
+					TInfoVentana tInfoVentana = (TInfoVentana)window.GetInfoEspecial();
 					if (tInfoVentana != null && !tInfoVentana.EsInterior())
 					{
-						return value;
+						return window;
 					}
 				}
 				linkedListNode = linkedListNode.Next;
@@ -617,18 +617,18 @@ public partial class CAlemanScript : CCompor
 			LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasEscenario(indiceEscenario).realList.First;
 			while (linkedListNode != null)
 			{
-				CBicho value = linkedListNode.Value;
-				if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA && ((TInfoVentana)value.GetInfoEspecial()).EsInterior())
+				CBicho window = linkedListNode.Value;
+				if (window != null && window.GetTipoBicho() == TipoBicho.TPB_VENTANA && ((TInfoVentana)window.GetInfoEspecial()).EsInterior())
 				{
 					TSector pTSector_Out = null;
 					// Interior windows count only if an explosion could pass from the point to
 					// them and they lie within 200 units. The nearest of these wins.
-					if (_DescPos.pSector.GetMapa().TraceLinePermiteExplosion(_DescPos.Posicion, value.GetPos(), _DescPos.pSector, ref pTSector_Out))
+					if (_DescPos.pSector.GetMapa().TraceLinePermiteExplosion(_DescPos.Posicion, window.GetPos(), _DescPos.pSector, ref pTSector_Out))
 					{
-						float dist = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
+						float dist = GlobalMembers.DistVector(window.GetPos(), _DescPos.Posicion);
 						if (dist < 200f && (result == null || dist < minDist))
 						{
-							result = value;
+							result = window;
 							minDist = dist;
 						}
 					}
@@ -663,22 +663,22 @@ public partial class CAlemanScript : CCompor
 			LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasEscenario(indiceEscenario).realList.First;
 			while (linkedListNode != null)
 			{
-				CBicho value = linkedListNode.Value;
+				CBicho window = linkedListNode.Value;
 				// This result is thrown away. The twin is fetched again below and is assumed to
 				// exist along with its info.
-				this.DameVentanaGemela(value);
-				if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA)
+				this.DameVentanaGemela(window);
+				if (window != null && window.GetTipoBicho() == TipoBicho.TPB_VENTANA)
 				{
-					TInfoVentana tInfoVentana = (TInfoVentana)value.GetInfoEspecial();
-					TInfoVentana twinInfo = (TInfoVentana)this.DameVentanaGemela(value).GetInfoEspecial();
+					TInfoVentana tInfoVentana = (TInfoVentana)window.GetInfoEspecial();
+					TInfoVentana twinInfo = (TInfoVentana)this.DameVentanaGemela(window).GetInfoEspecial();
 					// Wanted: an interior window whose twin faces outside and has floor, within
 					// 200 units and in clear line of sight. The nearest such window wins.
 					if (tInfoVentana.EsInterior() && !twinInfo.EsInterior() && twinInfo.TieneSuelo())
 					{
-						float dist = GlobalMembers.DistVector(value.GetPos(), _DescPos.Posicion);
-						if (dist < 200f && (result == null || dist < minDist) && _DescPos.pSector.GetMapa().TraceLineVisible(_DescPos.Posicion, value.GetPos(), _DescPos.pSector))
+						float dist = GlobalMembers.DistVector(window.GetPos(), _DescPos.Posicion);
+						if (dist < 200f && (result == null || dist < minDist) && _DescPos.pSector.GetMapa().TraceLineVisible(_DescPos.Posicion, window.GetPos(), _DescPos.pSector))
 						{
-							result = value;
+							result = window;
 							minDist = dist;
 						}
 					}
@@ -703,10 +703,10 @@ public partial class CAlemanScript : CCompor
 			LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasMismoEscenario(_pVentana).realList.First;
 			while (linkedListNode != null)
 			{
-				CBicho value = linkedListNode.Value;
-				if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA && sector.GetMapa().TraceLinePermiteExplosion(pos, value.GetPos(), sector, ref pTSector_Out))
+				CBicho window = linkedListNode.Value;
+				if (window != null && window.GetTipoBicho() == TipoBicho.TPB_VENTANA && sector.GetMapa().TraceLinePermiteExplosion(pos, window.GetPos(), sector, ref pTSector_Out))
 				{
-					CBicho nearbyTwin = this.DameVentanaGemela(value);
+					CBicho nearbyTwin = this.DameVentanaGemela(window);
 					nearbyTwin.RecibeMensaje(231, null);
 				}
 				linkedListNode = linkedListNode.Next;
@@ -747,14 +747,14 @@ public partial class CAlemanScript : CCompor
 			{
 				float minDist2 = 0f;
 				TSector sector = twin.GetSector();
-				int m_nEscenario = twin.m_nEscenario;
+				int twinEscenario = twin.m_nEscenario;
 				LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasMismoEscenario(twin).realList.First;
 				while (linkedListNode != null)
 				{
-					CBicho value = linkedListNode.Value;
-					if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA && value.m_nEscenario == m_nEscenario)
+					CBicho window = linkedListNode.Value;
+					if (window != null && window.GetTipoBicho() == TipoBicho.TPB_VENTANA && window.m_nEscenario == twinEscenario)
 					{
-						CBicho candidateTwin = this.DameVentanaGemela(value);
+						CBicho candidateTwin = this.DameVentanaGemela(window);
 						// Looks for the nearest twin, in the same scenario, that still has
 						// visibility bits 36 set. Returns null when none is left.
 						if (candidateTwin != null && candidateTwin.GetFlagsVisibilidad().IsSet(36))
@@ -789,10 +789,10 @@ public partial class CAlemanScript : CCompor
 			LinkedListNode<CBicho> linkedListNode = Misc.GetListaVentanasMismoEscenario(twin).realList.First;
 			while (linkedListNode != null)
 			{
-				CBicho value = linkedListNode.Value;
-				if (value != null && value.GetTipoBicho() == TipoBicho.TPB_VENTANA && sector.GetMapa().TraceLinePermiteExplosion(pos, value.GetPos(), sector, ref pTSector_Out))
+				CBicho window = linkedListNode.Value;
+				if (window != null && window.GetTipoBicho() == TipoBicho.TPB_VENTANA && sector.GetMapa().TraceLinePermiteExplosion(pos, window.GetPos(), sector, ref pTSector_Out))
 				{
-					CBicho nearbyTwin = this.DameVentanaGemela(value);
+					CBicho nearbyTwin = this.DameVentanaGemela(window);
 					nearbyTwin.RecibeMensaje(232, null);
 				}
 				linkedListNode = linkedListNode.Next;

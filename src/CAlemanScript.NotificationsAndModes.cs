@@ -45,13 +45,13 @@ public partial class CAlemanScript : CCompor
 		{
 			if (this.m_pDisparador.EstaArmado() && this.m_pDisparador.CheckArmaConBalas(this.m_uIdArmaNormal))
 			{
-                CFlags _GetFlags = this.m_pBicho.GetFlags();
-				_GetFlags.Clear(262144u);
+                CFlags bichoFlags = this.m_pBicho.GetFlags();
+				bichoFlags.Clear(262144u);
 			}
 			else if ((this.m_uFlags & 134217728u) == 0)
 			{
-                CFlags _GetFlags = this.m_pBicho.GetFlags();
-                _GetFlags.Set(262144u);
+                CFlags bichoFlags = this.m_pBicho.GetFlags();
+                bichoFlags.Set(262144u);
 			}
 			// Reset even when neither branch changed the flag, so the weapon check runs once per
 			// inventory change, not every tick.
@@ -61,7 +61,7 @@ public partial class CAlemanScript : CCompor
 		// SetEnCalma is called elsewhere. Zero means no countdown is running. The countdown is
 		// paused while EnEstadoNervioso() holds, so calm returns only after that many ticks
 		// outside that state.
-		if (this.m_TicksParaRecuperarLaCalma != 0 && !this.EnEstadoNervioso() && this.m_TicksParaRecuperarLaCalma != 4294967295u)
+		if (this.m_TicksParaRecuperarLaCalma != 0 && !this.EnEstadoNervioso() && this.m_TicksParaRecuperarLaCalma != uint.MaxValue)
 		{
 			this.m_TicksParaRecuperarLaCalma--;
 			if (this.m_TicksParaRecuperarLaCalma == 0)
@@ -70,13 +70,12 @@ public partial class CAlemanScript : CCompor
 			}
 		}
         {
-            CFlags _GetFlags = this.m_pBicho.GetFlags();
+            CFlags bichoFlags = this.m_pBicho.GetFlags();
             // Bit 134217728u on the creature is dropped once none of the bits in mask 4294400u
             // remain set in m_uFlags.
-            if (_GetFlags.IsSet(134217728u) && (this.m_uFlags & 4294400u) == 0)
+            if (bichoFlags.IsSet(134217728u) && (this.m_uFlags & 4294400u) == 0)
             {
-                CFlags _GetFlags2 = this.m_pBicho.GetFlags();
-                _GetFlags2.Clear(134217728u);
+                this.m_pBicho.GetFlags().Clear(134217728u);
             }
         }
         // The flashlight is switched off before the world destroys the light source, and the
@@ -101,7 +100,7 @@ public partial class CAlemanScript : CCompor
 				// Rearms the shared item timer with a random value before acting on it. An expiry
 				// that finds no bottle or tobacco therefore still waits a full period before
 				// trying again.
-				this.m_uTimerPendiente = this.m_pRandom.GetRandUnsigned(1700u, 1300u);
+				this.m_uTimerPendiente = this.m_pRandom.GetRandUnsigned(MAX_TICKS_COMPROBACION_PENDIENTES, MIN_TICKS_COMPROBACION_PENDIENTES);
 				if ((this.m_uFlags & 16777216u) != 0)
 				{
 					// 4278190079u is the complement of 16777216u. It clears the bit just tested,
@@ -109,17 +108,17 @@ public partial class CAlemanScript : CCompor
 					this.m_uFlags &= 4278190079u;
 					// A drugged bottle is looked for before a plain one, so if the container holds
 					// both, the drugged one is put down first.
-					CBicho cBicho = this.m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOTELLA_NARCOTIZADA, null);
-					if (cBicho != null)
+					CBicho botella = this.m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOTELLA_NARCOTIZADA, null);
+					if (botella != null)
 					{
-						this.m_pBicho.RecibeMensaje(TMensaje.MSG_TOMA_UN_TRAGUITO, cBicho);
+						this.m_pBicho.RecibeMensaje(TMensaje.MSG_TOMA_UN_TRAGUITO, botella);
 					}
 					else
 					{
-						cBicho = this.m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOTELLA, null);
-						if (cBicho != null)
+						botella = this.m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOTELLA, null);
+						if (botella != null)
 						{
-							this.m_pBicho.RecibeMensaje(TMensaje.MSG_TOMA_UN_TRAGUITO, cBicho);
+							this.m_pBicho.RecibeMensaje(TMensaje.MSG_TOMA_UN_TRAGUITO, botella);
 						}
 					}
 				}
@@ -221,15 +220,15 @@ public partial class CAlemanScript : CCompor
 					CLinkedList<TPasajero> listaPasajeros = habitaculo.GetListaPasajeros();
 					if (listaPasajeros != null)
 					{
-						LinkedListNode<TPasajero> first = listaPasajeros.realList.First;
-						while (first != null)
+						LinkedListNode<TPasajero> nodo = listaPasajeros.realList.First;
+						while (nodo != null)
 						{
-							TPasajero value = first.Value;
-							if (value != null && value.pBicho != null && value.pBicho != _pBichoOriginal)
+							TPasajero pasajero = nodo.Value;
+							if (pasajero != null && pasajero.pBicho != null && pasajero.pBicho != _pBichoOriginal)
 							{
-								value.pBicho.RecibeMensaje(TMensaje.MSG_PONTE_EN_MODO_NARCOTIZADO, null);
+								pasajero.pBicho.RecibeMensaje(TMensaje.MSG_PONTE_EN_MODO_NARCOTIZADO, null);
 							}
-							first = first.Next;
+							nodo = nodo.Next;
 						}
 					}
 				}
@@ -239,15 +238,15 @@ public partial class CAlemanScript : CCompor
 
 	private void FijaVista(TDescriptorPosicion _pDescPos)
 	{
-		TAngulo tAngulo = new TAngulo();
-		TAngulo angulo = this.m_pBicho.GetAngulo();
+		TAngulo angTarget = new TAngulo();
+		TAngulo angBody = this.m_pBicho.GetAngulo();
 		TAngulo angRel = new TAngulo();
 		// The head angle is the world bearing to the target minus the body angle, so it is
 		// relative to the body. For example, a target due east with the body facing 90° gives an
 		// angle of -90°, assuming TAngulo uses degrees.
 		TVector2 tVector = new TVector2(_pDescPos.Posicion.x - this.m_pBicho.m_DescPos.Posicion.x, _pDescPos.Posicion.y - this.m_pBicho.m_DescPos.Posicion.y);
-		tAngulo.SetFromVector(tVector.x, tVector.y);
-		angRel.SetResta(tAngulo, angulo);
+		angTarget.SetFromVector(tVector.x, tVector.y);
+		angRel.SetResta(angTarget, angBody);
 		this.m_pBicho.GetVista().SetAngCabeza(angRel);
 	}
 
@@ -299,8 +298,8 @@ public partial class CAlemanScript : CCompor
 		{
 			this.m_pSentidos.SetNervioso(true);
 		}
-        CFlags _GetFlags2 = this.m_pBicho.GetFlags2();
-        _GetFlags2.Set(4u);
+        CFlags bichoFlags2 = this.m_pBicho.GetFlags2();
+        bichoFlags2.Set(4u);
 	}
 
 	private void SetEnCalma()
@@ -311,8 +310,8 @@ public partial class CAlemanScript : CCompor
 		{
 			this.m_pSentidos.SetNervioso(false);
 		}
-        CFlags _GetFlags2 = this.m_pBicho.GetFlags2();
-        _GetFlags2.Clear(4u);
+        CFlags bichoFlags2 = this.m_pBicho.GetFlags2();
+        bichoFlags2.Clear(4u);
 	}
 
 	private bool EstoyNervioso()
@@ -339,10 +338,10 @@ public partial class CAlemanScript : CCompor
 		{
 			this.m_pSigueScript.RecontinuaScript();
 			CPosicion posPredefParaRecontinuarConScript = this.m_pSigueScript.GetPosPredefParaRecontinuarConScript();
-            CFlags _GetFlags2 = this.m_pBicho.GetFlags2();
+            CFlags bichoFlags2 = this.m_pBicho.GetFlags2();
             // Creature flag2 bit 16, which invasion mode sets, makes the soldier return to its
             // script position at 5.5 instead of 3.
-            float vel = (_GetFlags2.IsSet(16u)) ? 5.5f : 3f;
+            float vel = (bichoFlags2.IsSet(16u)) ? 5.5f : 3f;
 			if (posPredefParaRecontinuarConScript != null)
 			{
 				this.PonEnEstado_Sc_EnganchandoAPosicion(posPredefParaRecontinuarConScript, true, this.GetEstadoLogicoMasConvenienteParaMoverme(), vel, false);
@@ -386,8 +385,8 @@ public partial class CAlemanScript : CCompor
 			Globals.g_pMundo.SacaBichoDeListas(this.m_pBicho, this.m_uFlagsListas, true);
 			this.m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_INDEFINIDO);
             {
-                CFlags _GetFlags = this.m_pBicho.GetFlags();
-                _GetFlags.Set(67108864u);
+                CFlags bichoFlags = this.m_pBicho.GetFlags();
+                bichoFlags.Set(67108864u);
             }
             this.m_pBicho.GetVista().PermiteVista(false);
 			this.m_pBicho.GetOido().PermiteOido(false);
@@ -416,8 +415,8 @@ public partial class CAlemanScript : CCompor
 		this.m_pBicho.GetOido().PermiteOido(false);
 		this.m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_INDEFINIDO);
         {
-            CFlags _GetFlags = this.m_pBicho.GetFlags();
-            _GetFlags.Set(67108864u);
+            CFlags bichoFlags = this.m_pBicho.GetFlags();
+            bichoFlags.Set(67108864u);
         }
         this.m_pBicho.GetVista().PermiteVista(false);
 		this.m_uFlags |= 2u;
