@@ -22,7 +22,7 @@ public partial class CAlemanScript : CCompor
 				else
 				{
 					this.m_bEnPxInATC = true;
-					this.m_iTimerInATC = 25;
+					this.m_iTimerInATC = TIEMPO_MIRANDO_EN_PX;
 					this.m_pVigilador.MirarLados(2);
 				}
 			}
@@ -296,7 +296,7 @@ public partial class CAlemanScript : CCompor
 					}
 				}
 				this.SetEstadoIn(CAlemanScript.TEstadoIndep.STI_ATENDIENDO_ENEMIGO_AGACHADO, CAlemanScript.TSubEstadoIndep.SSTI_NULO);
-				this.PonPegote(23, 50);
+				this.PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_AEA);
 				this.PasaEstado_AEA(CAlemanScript.TSubEstadoIndep.SSTI_AEA_YENDO);
 			}
 			else
@@ -324,7 +324,7 @@ public partial class CAlemanScript : CCompor
 			if (_tSubEstado == CAlemanScript.TSubEstadoIndep.SSTI_AEA_MIRANDO_ALREDEDOR)
 			{
 				this.m_pVigilador.MirarLados(2);
-				this.m_uTimerAEA = 200u;
+				this.m_uTimerAEA = TICKS_ESPERA_MIRANDO_AEA;
 			}
 		}
 		else
@@ -450,7 +450,7 @@ public partial class CAlemanScript : CCompor
 				this.SetTipoVista(CAlemanScript.TTipoVistaAlemanScript.VISTA_FRANCOTIRADOR_MIRA);
 				this.SetEstadoIn(CAlemanScript.TEstadoIndep.STI_FRANCOTIRADOR_GOTO_POS, CAlemanScript.TSubEstadoIndep.SSTI_NULO);
 				this.m_DDescPosDestinoFGP.CopyFrom(DDescPos);
-				this.PonPegote(23, 50);
+				this.PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_FGP);
 				this.PasaEstado_FGP(CAlemanScript.TSubEstadoIndep.SSTI_FGP_YENDO);
 				backToScript = false;
 			}
@@ -469,7 +469,7 @@ public partial class CAlemanScript : CCompor
 			if (_tSubEstado == CAlemanScript.TSubEstadoIndep.SSTI_FGP_MIRANDO_ALREDEDOR)
 			{
 				this.m_pVigilador.MirarLados(2);
-				this.m_uTimerFGP = 200u;
+				this.m_uTimerFGP = TICKS_ESPERA_MIRANDO_FGP;
 			}
 		}
 		else

@@ -488,7 +488,7 @@ public partial class CAlemanScript : CCompor
         SetEstadoIn(TEstadoIndep.STI_ATENDIENDO_CADAVER, TSubEstadoIndep.SSTI_NULO);
         m_pGMov.Para();
         m_BichoCadaverInATC.CopyFrom(BichoCadaver);
-        PonPegote(23, 15);
+        PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_ATC2);
 
         // Exclamación al ver a un compañero muerto que nadie ha atendido
         if (pCadaver.GetTipoBando() == m_pBicho.GetTipoBando() && pCadaver.GetPorQuienHasSidoAtendido() == null)
@@ -514,7 +514,7 @@ public partial class CAlemanScript : CCompor
         }
 
         // No puede salir de su sitio: se encoge de hombros e ignora los cadáveres durante un tiempo
-        PonTrazaNaranja(m_BichoCadaverInATC.pBicho, 25);
+        PonTrazaNaranja(m_BichoCadaverInATC.pBicho, TICKS_TRAZA_NARANJA_DESVANECIENTE);
         // All four body events are ignored for the same number of ticks, so neither fresh nor old
         // bodies pull the guard back at once after the shrug.
         m_pSentidos.SetTiempoIgnorarEvento(CASSentidos.TEvento.EV_VEB_CADAVER_RECIENTE, NUM_TICKS_IGNORANDO_TRAS_ENCOGER_HOMBROS);

@@ -172,7 +172,7 @@ public partial class CAlemanScript : CCompor
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ATE_YENDO_HASTA_EXPLOSION);
 
         // PEGOTE.
-        PonPegote(23, 25);
+        PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_ATE);
         
         // En jefe final, la velocidad es 3, lo cual falla metafísicamente.
         VeAPuntoParaCuandoLoPuedasVer(m_DescPosDestinoATE, VEL_SIGUE_RAPIDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
@@ -360,7 +360,7 @@ public partial class CAlemanScript : CCompor
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ATD_YENDO_HASTA_SONIDO_DISPARO);
 
         // PEGOTE.
-        PonPegote(23, 25);
+        PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_ATD);
 
         // En jefe final, la velocidad es 3, lo cual falla metafísicamente.
         VeAPuntoParaCuandoLoPuedasVer(m_DescPosInATD, VEL_SIGUE_RAPIDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);

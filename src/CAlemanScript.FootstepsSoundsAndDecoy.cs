@@ -73,7 +73,7 @@ public partial class CAlemanScript : CCompor
 		m_SensaPisadaInATP.CopyFrom(SensaPisada);
 
 		m_pSentidos.m_Pisadas.SetPropietarioQueSigo(SensaPisada.PisadaInfo.pBicho);
-		PonPegote(23, 15);
+		PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_ATP);
 
 		PonEnSubEstado_In_AtendiendoPisadas_YendoHastaPisada();
 	}
@@ -811,7 +811,7 @@ public partial class CAlemanScript : CCompor
 		{
 			m_bNuncaMasAtenderSenuelo = true;
 		}
-		PonPegote(23, 15);
+		PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_ASE);
 
 		PonEnSubEstado_In_AtendiendoSenuelo_Encarando();
 	}
@@ -857,7 +857,7 @@ public partial class CAlemanScript : CCompor
 		}
 		else
 		{
-			PonTrazaNaranja(m_SonLogInASE.pBicho, 0x19);
+			PonTrazaNaranja(m_SonLogInASE.pBicho, TICKS_TRAZA_NARANJA_DESVANECIENTE);
 			// After a shrug the decoy sound is ignored for a while, so the soldier does not
 			// immediately re-enter this state for the same decoy and shrug again in a loop.
 			m_pSentidos.SetTiempoIgnorarEvento(CASSentidos.TEvento.EV_OIR_SENUELO, NUM_TICKS_IGNORANDO_TRAS_ENCOGER_HOMBROS);

@@ -216,7 +216,7 @@ public partial class CAlemanScript : CCompor
         SetEstadoIn(TEstadoIndep.STI_ATENDIENDO_HAB);
         // The pegote is placed before the sub-state starts. The searching sub-state replaces it
         // and removes it again when it exits.
-        PonPegote(23, 15);
+        PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_ATH);
         m_BichoHabInATH.CopyFrom(BichoHab);
         PonEnSubEstado_In_AtendiendoHab_Encarando();
     }

@@ -281,7 +281,7 @@ public partial class CAlemanScript : CCompor
 
 		SetSubEstadoIn(TSubEstadoIndep.SSTI_ATG_MIRANDO_ALREDEDOR);
 		m_pVigilador.MirarAlrededor();
-		PonPegote(23, 15);
+		PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_ATG);
 	}
 	private void Run_In_AtendiendoGarfio() //CAlemanScript
 	{
@@ -378,7 +378,7 @@ public partial class CAlemanScript : CCompor
 
 			m_DescposMolotovInATM.CopyFrom(DescPos);
 
-			PonPegote(23, 15);
+			PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_ATM);
 
 			PonEnSubEstado_In_AtendiendoMolotov_DandoAlarma();
 		}
@@ -682,7 +682,7 @@ public partial class CAlemanScript : CCompor
 		}
 		else
 		{
-			PonTrazaNaranja(m_pBicho_Foso_in_ATF, 25);
+			PonTrazaNaranja(m_pBicho_Foso_in_ATF, TICKS_TRAZA_NARANJA_DESVANECIENTE);
 			// Se pone durante un tiempo a cero hemos de evitar leer el mismo cartel varias veces en poco tiempo.
 			m_pSentidos.SetTiempoIgnorarEvento(CASSentidos.TEvento.EV_MIRA_LA_TRAMPA_FOSO, NUM_TICKS_IGNORANDO_TRAS_ENCOGER_HOMBROS);
 			PonEnModo_Independiente(TEstadoIndep.STI_ENCOGIENDO_HOMBROS);
@@ -701,7 +701,7 @@ public partial class CAlemanScript : CCompor
 
 		SetSubEstadoIn(TSubEstadoIndep.SSTI_ATF_MIRANDO_ALREDEDOR);
 		m_pVigilador.MirarAlrededor();
-		PonPegote(23, 15);
+		PonPegote(ID_PEGOTE_ANIM_MIRAR_SORPRENDIDO, TIEMPO_SORPRESA_ATF);
 	}
 	private void PonEnSubEstado_In_AtendiendoFoso_Agachandose()
 	{

@@ -37,7 +37,7 @@ public partial class CAlemanScript : CCompor
 			// The phone is told who answered it, and not to send that guard to a point.
 			m_pBichoTelefonoCET.RecibeMensaje((int)TMensaje.MSG_TE_DESCUELGO, tMsgDescolgar);
 			m_pVigilador.SetCabezaLibre();
-			m_uTimerCET = 50u;
+			m_uTimerCET = TIEMPO_ESPERA_JUNTO_TELEFONO;
 			break;
 		}
 		case TSubEstadoIndep.SSTI_CET_COLGANDO:
@@ -291,7 +291,7 @@ public partial class CAlemanScript : CCompor
 		}
 		case TSubEstadoIndep.SSTI_CBT_ESPERA_JUNTO_BOTELLA:
 			m_pVigilador.SetCabezaLibre();
-			m_uTimerCBT = 50u;
+			m_uTimerCBT = FRAMES_ESPERANDO_JUNTO_BOTELLA;
 			break;
 		case TSubEstadoIndep.SSTI_CBT_COGIENDO:
 			PonSecuenciaAle(330u, _bPermiteSecHerido: false);
@@ -629,7 +629,7 @@ public partial class CAlemanScript : CCompor
 		case TSubEstadoIndep.SSTI_AAL_MIRANDO_ALREDEDOR:
 			PonPegote(22, -1);
 			m_pVigilador.SetCabezaLibre();
-			m_uTimerAAL = 85u;
+			m_uTimerAAL = TICK_MIRANDO_ALREDEDOR;
 			m_pVigilador.MirarAlrededor();
 			break;
 		case TSubEstadoIndep.SSTI_AAL_MIRANDO_FIJO:

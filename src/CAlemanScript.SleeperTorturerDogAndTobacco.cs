@@ -821,7 +821,7 @@ public partial class CAlemanScript : CCompor
             }
             else
             {
-                PonTrazaNaranja(m_pBichoTabaco, 25);
+                PonTrazaNaranja(m_pBichoTabaco, TICKS_TRAZA_NARANJA_DESVANECIENTE);
                 // A guard who cannot leave his post shrugs and ignores decoy sounds for a while,
                 // so the same cigarette does not retrigger him right away.
                 m_pSentidos.SetTiempoIgnorarEvento(CASSentidos.TEvento.EV_OIR_SENUELO, NUM_TICKS_IGNORANDO_TRAS_ENCOGER_HOMBROS);

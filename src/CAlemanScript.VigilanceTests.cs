@@ -479,7 +479,7 @@ public partial class CAlemanScript : CCompor
 						}
 						else
 						{
-							PonTrazaNaranja(eventoTop.TargetVisto.GetBichoAunqueSeaDummy(), 25);
+							PonTrazaNaranja(eventoTop.TargetVisto.GetBichoAunqueSeaDummy(), TICKS_TRAZA_NARANJA_DESVANECIENTE);
 							// When the guard cannot leave his post or pick up the item, he shrugs
 							// and mutes this event for NUM_TICKS_IGNORANDO_TRAS_ENCOGER_HOMBROS,
 							// so the same bait does not make him shrug every tick.
@@ -507,7 +507,7 @@ public partial class CAlemanScript : CCompor
 						}
 						else
 						{
-							PonTrazaNaranja(eventoTop.TargetVisto.GetBichoAunqueSeaDummy(), 25);
+							PonTrazaNaranja(eventoTop.TargetVisto.GetBichoAunqueSeaDummy(), TICKS_TRAZA_NARANJA_DESVANECIENTE);
 							m_pSentidos.SetTiempoIgnorarEvento(CASSentidos.TEvento.EV_VEB_TINTORRO, NUM_TICKS_IGNORANDO_TRAS_ENCOGER_HOMBROS);
 
 							PonEnModo_Independiente(TEstadoIndep.STI_ENCOGIENDO_HOMBROS);
@@ -531,7 +531,7 @@ public partial class CAlemanScript : CCompor
 					}
 					else
 					{
-						PonTrazaNaranja(eventoTop.TargetVisto.GetBichoAunqueSeaDummy(), 25);
+						PonTrazaNaranja(eventoTop.TargetVisto.GetBichoAunqueSeaDummy(), TICKS_TRAZA_NARANJA_DESVANECIENTE);
 						m_pSentidos.SetTiempoIgnorarEvento(CASSentidos.TEvento.EV_VEB_ALEMAN_ATONTADO_O_ATADO_Y_AMORDAZADO, NUM_TICKS_IGNORANDO_TRAS_ENCOGER_HOMBROS);
 
 						PonEnModo_Independiente(TEstadoIndep.STI_ENCOGIENDO_HOMBROS);
