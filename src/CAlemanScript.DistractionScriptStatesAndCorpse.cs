@@ -155,7 +155,7 @@ public partial class CAlemanScript : CCompor
             return;
         }
         SetEstadoSc(TEstadoScript.STS_FANTASMEANDO, TSubEstadoScript.SSTS_NULO);
-        m_iTimerScFAN = 1;
+        m_iTimerScFAN = TIEMPO_FANTASMEANDO;
     }
 
     void AplazaEstado_Sc_Fantasmeando(TAlSaRet AlSaRet)

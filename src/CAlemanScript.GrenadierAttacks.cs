@@ -593,7 +593,7 @@ public partial class CAlemanScript : CCompor
                 break;
             case CAlemanScript.TSubEstadoIndep.SSTI_GAG_ESPERA_TRAS_LANZAR:
                 // A short fixed pause of 15 ticks between group throws.
-                m_uTimerGAG = 15u;
+                m_uTimerGAG = TICKS_ESPERA_TRAS_LANZAR;
                 return;
             case CAlemanScript.TSubEstadoIndep.SSTI_GAG_MIRANDO_ALREDEDOR:
                 m_pVigilador.MirarAlrededor();

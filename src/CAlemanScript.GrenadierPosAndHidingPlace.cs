@@ -73,7 +73,7 @@ public partial class CAlemanScript : CCompor
                 break;
             case TSubEstadoIndep.SSTI_GAPDP_ESPERA_TRAS_LANZAR:
                 // This is a fixed pause in ticks between consecutive grenades.
-                m_uTimerGAPDP = 15;
+                m_uTimerGAPDP = TICKS_ESPERA_TRAS_LANZAR;
                 break;
             default:
                 bSigueEnEstado = false;

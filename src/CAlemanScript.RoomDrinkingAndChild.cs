@@ -825,7 +825,7 @@ public partial class CAlemanScript : CCompor
         AlSalirDelSubEstadoActual_In_AtendiendoNino(CAlemanScript.TSubEstadoIndep.SSTI_ANI_ESCUCHANDO_CHIVATAZO_DE_NINO);
         SetSubEstadoIn(CAlemanScript.TSubEstadoIndep.SSTI_ANI_ESCUCHANDO_CHIVATAZO_DE_NINO);
         // The guard listens for 15 runs.
-        m_iTimerEscuchandoInANI = 15;
+        m_iTimerEscuchandoInANI = ANI_TIEMPO_ESCUCHANDO_CHIVATAZO_DE_NINO;
     }
 
     private void Run_In_AtendiendoNino()

@@ -370,7 +370,7 @@ public partial class CAlemanScript : CCompor {
                 // paramos de desenfundar
                 m_bDesenfundandoArma = false;
                 //ponemos el timer
-                m_iTimerInDIS = 100;
+                m_iTimerInDIS = TIEMPO_ENCARANDO_FALLADOBUSCANDO_DIS;
                 break;
             }
         }
@@ -396,7 +396,7 @@ public partial class CAlemanScript : CCompor {
 
                 // paramos de arrodillarnos
                 m_bArrodillandoseInDIS = false;
-                m_iTimerInDIS = 100;
+                m_iTimerInDIS = TIEMPO_ENCARANDO_FALLADOBUSCANDO_DIS;
                 break;
             }
         }
@@ -922,7 +922,7 @@ public partial class CAlemanScript : CCompor {
         AlSalirDelSubEstadoActual_In_DisparandoQuieto(TSubEstadoIndep.SSTI_DIQ_MIRANDO_ALREDEDOR);
 
         SetSubEstadoIn(TSubEstadoIndep.SSTI_DIQ_MIRANDO_ALREDEDOR);
-        m_iTimerInDIQ = 40;
+        m_iTimerInDIQ = TIEMPO_MIRANDO_ALREDEDOR;
     }
     
     void ProcesaEventos_In_DisparandoQuieto(ref bool pbContinuaNormal, ref bool pbQuedaEventoPorProcesar)

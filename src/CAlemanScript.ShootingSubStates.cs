@@ -378,7 +378,7 @@ public partial class CAlemanScript : CCompor {
         // Ponemos Subestado
         SetSubEstadoIn(TSubEstadoIndep.SSTI_DIS_BUSCANDOFALLADO_ENCARANDO);
         // Caso especial mal
-        m_iTimerInDIS = 100;
+        m_iTimerInDIS = TIEMPO_ENCARANDO_FALLADOBUSCANDO_DIS;
         m_bArrodillandoseInDIS = false;
         m_bDesenfundandoArma = false;
         //-----------------------------

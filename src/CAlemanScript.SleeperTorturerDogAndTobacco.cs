@@ -692,7 +692,7 @@ public partial class CAlemanScript : CCompor
 
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ATD_FIJANDO_VISTA_EN_PERRO);
 
-        m_iTimer_InAPD = 125;
+        m_iTimer_InAPD = TIEMPO_MIRANDO_AL_PERRO;
         m_pVigilador.FijaVistaEnTarget(m_TargetVistoPerro_InATD, 146);
     }
 
@@ -740,7 +740,7 @@ public partial class CAlemanScript : CCompor
         {
             if (VeoTargetAhora(m_TargetVistoPerro_InATD))
             {
-                m_iTimer_InAPD = 50;
+                m_iTimer_InAPD = TIEMPO_PRORROGA_MIRANDO_AL_PERRO;
             }
             else
             {

@@ -616,7 +616,7 @@ public partial class CAlemanScript : CCompor
             m_pBichoArtilleroDeVigia.RecibeMensaje(24, m_TargetVistoInDIV.GetDescPos().Posicion);
         }
 
-        m_nTiempoParaSiguienteOrdenDisparoDIV = 100;
+        m_nTiempoParaSiguienteOrdenDisparoDIV = TIEMPO_ENTRE_ORDENES_DE_DISPARO_VIGIA;
     }
 
     /// <summary>

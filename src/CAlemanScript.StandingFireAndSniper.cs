@@ -514,7 +514,7 @@ private void PonEnSubEstado_In_DisparandoFrancotirador_Disparando()
 
 	// 125 runs of aiming before the first shot; the same value is used as the divisor for the aim
 	// blend and buffer offset.
-	m_nCuentaAtras_Disparo_SoyFrancotirador = 125;
+	m_nCuentaAtras_Disparo_SoyFrancotirador = TIEMPO_DE_ESPERA_PARA_DISPARO_SOY_FRANCOTIRADOR;
 	if( ! m_pDisparador.TestEstaDesenfundandoODesenfundado() )		{ PriDesenfundaArma(); }
 
 	m_pGMov.GiraHaciaPos(m_TargetVistoInDIQ.GetDescPos(), TipoGiro.TIPO_GIRO_RAPIDO);
@@ -820,7 +820,7 @@ private void SubRun_In_DisparandoFrancotirador_Disparando()
 						if( ! m_bFrancotiradorSegundoDisparo )
 						{
 							m_bFrancotiradorSegundoDisparo = true;
-							m_nCuentaAtras_Disparo_SoyFrancotirador = 125;
+							m_nCuentaAtras_Disparo_SoyFrancotirador = TIEMPO_DE_ESPERA_PARA_DISPARO_SOY_FRANCOTIRADOR;
 							BPulsaloPorPantalla = true;
 							// Being in a vehicle takes priority over running, so a target in a
 							// vehicle always takes the real shot.

@@ -219,7 +219,7 @@ public partial class CAlemanScript : CCompor {
         SetSubEstadoIn(TSubEstadoIndep.SSTI_CAE_ESPERANDO_TRAS_DISPARO);
         // Countdown in ticks before the next aim-and-fire cycle; it is decremented once per run
         // while nonzero.
-        m_nTimer_In_ConductorArmaEstatica = 40;
+        m_nTimer_In_ConductorArmaEstatica = TIEMPO_ESPERANDO_TRAS_DISPARO;
     }
 
     void PonEnSubEstado_In_ConductorArmaEstatica_BuscandoEnemigo() {
@@ -228,7 +228,7 @@ public partial class CAlemanScript : CCompor {
 
         SetSubEstadoIn(TSubEstadoIndep.SSTI_CAE_BUSCANDO_ENEMIGO);
         
-        m_nTimer_In_ConductorArmaEstatica = 50;
+        m_nTimer_In_ConductorArmaEstatica = TIEMPO_BUSCANDO_ENEMIGO;
     }
 
     void PonEnSubEstado_In_ConductorArmaEstatica_GirandoHaciaAnguloInicial() {
@@ -257,10 +257,10 @@ public partial class CAlemanScript : CCompor {
         // The turn message is sent only when the gun is more than 5 degrees off the sound, so
         // small offsets leave the gun still; the 50-tick timer below is armed either way, so the
         // sub-state still times out into searching.
-        if (angDif.EsMayorQue(TAngulo.MakeAnguloGrados(5.0f))) { // 5 grados de margen de error.
+        if (angDif.EsMayorQue(TAngulo.MakeAnguloGrados(ANGULO_MARGEN_ENCARAR_ARMA_ESTATICA_DEG))) { // 5 grados de margen de error.
             m_pBichoCanonDeArtillero.RecibeMensaje((int)TMensaje.MSG_COPILOTO_GIRA_CANION, msg);
         }
-        m_nTimer_In_ConductorArmaEstatica = 50;
+        m_nTimer_In_ConductorArmaEstatica = TIEMPO_GIRANDO_HACIA_SONIDO;
     }
 
     bool TestSucedeAlgoEnVigilancia_In_ConductorArmaEstatica() {
@@ -495,7 +495,7 @@ public partial class CAlemanScript : CCompor {
         // manned soldier's facing tracking the gun; within 5 degrees the gun counts as already
         // aimed and no turn is sent.
         TAngulo angDif = msg.angAngulo.GetDistancia(m_pBicho.GetAngulo());
-        if (angDif.EsMayorQue(TAngulo.MakeAnguloGrados(5.0f))) { // 5 grados de margen de error.
+        if (angDif.EsMayorQue(TAngulo.MakeAnguloGrados(ANGULO_MARGEN_ENCARAR_ARMA_ESTATICA_DEG))) { // 5 grados de margen de error.
             m_pBichoCanonDeArtillero.RecibeMensaje((int)TMensaje.MSG_COPILOTO_GIRA_CANION, msg);
             m_bConductorArmaEstatica_EstaEncaradaATarget = false;
         } else {

@@ -486,7 +486,7 @@ public partial class CAlemanScript : CCompor
                         m_pBicho.GetMotor().SetVolColisionYZonaSel(CGestorCambioModo.TIndicePostura.POSTURA_TUMBADO);
                         // Clearing bit 2 keeps this fixed 200-tick lying time instead of the
                         // loop's frame count. The loop is still played, because bit 1 stays set.
-                        m_uTimerCTC = 200;
+                        m_uTimerCTC = TIEMPO_EN_MODO_CAE_TRAMPA_CABLE;
 
                         m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_CAIDO_EN_TRAMPA_CABLE);
                         m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_ATONTADO);
