@@ -61,13 +61,13 @@ public partial class CAlemanScript : CCompor {
             }
         }
         CMuerte.TModoMuerte modoMuerte = CMuerte.TModoMuerte.M_NORMAL;
-        int data = 0;
-        // GetDatosImpacto fills both data and modoMuerte from the message. A data value of 0 is
+        int iVidaTrasImpacto = 0;
+        // GetDatosImpacto fills both iVidaTrasImpacto and modoMuerte from the message. A value of 0 is
         // what the code below treats as the lethal case.
-        this.m_pMuerte.GetDatosImpacto(pMsgImpacto, ref data, ref modoMuerte);
+        this.m_pMuerte.GetDatosImpacto(pMsgImpacto, ref iVidaTrasImpacto, ref modoMuerte);
         // On the lethal path, weapon and movement are stopped for good. Otherwise the weapon is
         // only paused so it can resume after the wound.
-        if (data == 0) {
+        if (iVidaTrasImpacto == 0) {
             this.m_pDisparador.Para();
             this.m_pGMov.Para();
             // A grenadier killed mid-throw still releases his grenade at his own position. Without
@@ -98,23 +98,23 @@ public partial class CAlemanScript : CCompor {
         }
         // This runs after the optional grenade drop and the fire handling, so those still see the
         // soldier as alive.
-        this.m_pMuerte.RecibeImpacto(pMsgImpacto, data, modoMuerte);
+        this.m_pMuerte.RecibeImpacto(pMsgImpacto, iVidaTrasImpacto, modoMuerte);
         // The counter-attack is only arranged when the hit was lethal, the scenario is 3D, an
         // enemy group did the killing and the soldier had already entered invasion behaviour.
-        if (data == 0 && Globals.g_pMundo.GetDescEscenario(this.m_pBicho.m_nEscenario).Is3D() && this.m_pBicho.TestMeMatoUnGrupoEnemigo() && this.m_bYaHeEntradoEnComportamientoInvasion) {
+        if (iVidaTrasImpacto == 0 && Globals.g_pMundo.GetDescEscenario(this.m_pBicho.m_nEscenario).Is3D() && this.m_pBicho.TestMeMatoUnGrupoEnemigo() && this.m_bYaHeEntradoEnComportamientoInvasion) {
             CBicho window = this.BuscaVentanaConTracelineDirectoALaAlturaDelSuelo(this.m_pBicho.GetPosDesdeLaQueMeMataron());
             if (window != null) {
                 // The grenadier is sent to the twin of the window that has a direct line to the
                 // killer's position, not to the window itself.
-                TDescriptorPosicion descPos_INSTANCE = this.DameVentanaGemela(window).GetDescPos_INSTANCE();
-                CBicho grenadier = this.BuscaGranaderoCercano(descPos_INSTANCE);
-                TDobleDescPos udata = new TDobleDescPos();
-                udata.DP1 = descPos_INSTANCE;
-                udata.DP2 = this.m_pBicho.GetPosDesdeLaQueMeMataron();
+                TDescriptorPosicion twinWindowPos = this.DameVentanaGemela(window).GetDescPos_INSTANCE();
+                CBicho grenadier = this.BuscaGranaderoCercano(twinWindowPos);
+                TDobleDescPos windowAndShotPos = new TDobleDescPos();
+                windowAndShotPos.DP1 = twinWindowPos;
+                windowAndShotPos.DP2 = this.m_pBicho.GetPosDesdeLaQueMeMataron();
                 if (grenadier != null) {
                     // Message 210 carries two positions: DP1 is the twin window and DP2 is where
                     // the killing shot came from. Nothing is sent if no grenadier is near.
-                    grenadier.RecibeMensaje(210, udata);
+                    grenadier.RecibeMensaje(210, windowAndShotPos);
                 }
             }
         }

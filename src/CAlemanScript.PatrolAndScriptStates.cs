@@ -711,7 +711,7 @@ public partial class CAlemanScript : CCompor
 		SetEstadoIn(TEstadoIndep.STI_DISPARANDO, TSubEstadoIndep.SSTI_NULO);
 		if (!wasShooting)
 		{
-			PonPegote(21, 15);
+			PonPegote(21, TIEMPO_ADMIRACION_DIS);
 			if (EstoyNervioso())
 			{
 				LanzaAlarma(_bConsultarIntendencia: true);

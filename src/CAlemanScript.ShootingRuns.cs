@@ -715,7 +715,7 @@ public partial class CAlemanScript : CCompor {
 
         if (!bReinicia)
         {
-            PonPegote(21, 15);
+            PonPegote(21, TIEMPO_ADMIRACION_DIQ);
         }
 
         // si está en la ventana, salimos

@@ -394,7 +394,7 @@ private void PonEnEstado_In_DisparandoFrancotirador(CTargetVisto TargetVisto)
 	bool BNormalAntes = (m_EstadoGl==TEstadoGlobal.STG_INDEPENDIENTE && (m_EstadoIn==TEstadoIndep.STI_DISPARANDO || m_EstadoIn==TEstadoIndep.STI_DISPARANDO_QUIETO || m_EstadoIn==TEstadoIndep.STI_DISPARANDO_FRANCOTIRADOR));
 	SetEstadoIn( TEstadoIndep.STI_DISPARANDO_FRANCOTIRADOR, TSubEstadoIndep.SSTI_NULO );
 	m_TargetVistoInDIQ.CopyFrom( TargetVisto );
-	if( ! BNormalAntes )		{ PonPegote(21,15);  m_pBicho.FlagsFlash_Set( (int)EFlagsFlashBicho.FLAG_PERMITEFLASH_NALEMAN );	}
+	if( ! BNormalAntes )		{ PonPegote(21,TIEMPO_ADMIRACION_DIF);  m_pBicho.FlagsFlash_Set( (int)EFlagsFlashBicho.FLAG_PERMITEFLASH_NALEMAN );	}
 
 	//
 	if( ! m_pBicho.CompruebaEstaMirandoPorVentana() )									{ PonEnSubEstado_In_DisparandoFrancotirador_Encarando(); }
