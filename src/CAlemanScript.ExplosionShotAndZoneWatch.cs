@@ -225,7 +225,7 @@ public partial class CAlemanScript : CCompor
 
             // Este valor es totalmente empírico. Es el tiempo que hemos probado 
             // que un alemán mira hacia la ventana tras oir la explosión.
-            m_iTimerInATE = 150;
+            m_iTimerInATE = TIEMPO_MIRANDO_FIJO_ATE;
 
             // El pegote sigue, pero ahora será vigilación normal si no pasa nada.
             // El barril visible (por lo menos en jefe final) explotará, claro,
@@ -430,7 +430,7 @@ public partial class CAlemanScript : CCompor
 
             // Este valor es totalmente empírico. Es el tiempo que hemos probado 
             // que un alemán mira hacia la ventana tras oir el disparo.
-            m_iTimerInATD = 150;
+            m_iTimerInATD = TIEMPO_MIRANDO_FIJO_ATD;
 
             // El pegote sigue, pero ahora será vigilación normal si no pasa nada.
             PonPegote(22, -1);

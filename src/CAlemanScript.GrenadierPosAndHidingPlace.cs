@@ -555,7 +555,7 @@ public partial class CAlemanScript : CCompor
                 m_EstadoMAHInAHV = TEstadoMAH.STMAH_YENDO_A_DEST;
                 m_iVertActInAHV = iVerticeMasCercano;
                 // This is the number of vertices to look from, counting the first one.
-                m_iCantVertMirarInAHV = 2;
+                m_iCantVertMirarInAHV = CANT_VERTICES_A_MIRAR;
                 VeAPunto(DescPosMasCercano, VEL_SIGUE_RAPIDO, true/*tipoAnim*/, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
             }
             else
@@ -687,7 +687,7 @@ public partial class CAlemanScript : CCompor
                         m_EstadoMAHInAHV = TEstadoMAH.STMAH_ESPERANDO;
                         // This is the pause, in ticks, spent facing outward at each vertex before
                         // moving on.
-                        m_iTimerInAHV = 40;
+                        m_iTimerInAHV = TIEMPO_MIRANDO_EN_VERTICE;
                         break;
                 }
                 break;
