@@ -334,7 +334,7 @@ public partial class CAlemanScript : CCompor
 				TDescriptorPosicion pointWithAngle = new TDescriptorPosicion();
 				// The soldier walks crouching to a point 40 units past the body, measured from his
 				// own position, so he ends up beyond it.
-				pointWithAngle.CopyFrom(Misc.CalcPosRespectoMasAllaDePunto(this.m_pBicho.GetDescPos_INSTANCE(), this.m_BichoCadaverInAEA.DescPosVisto, 40f));
+				pointWithAngle.CopyFrom(Misc.CalcPosRespectoMasAllaDePunto(this.m_pBicho.GetDescPos_INSTANCE(), this.m_BichoCadaverInAEA.DescPosVisto, DIST_MAS_ALLA_CADAVER));
 				this.VeAPunto(pointWithAngle, 3f, false, CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO, true, true);
 				// The gaze is fixed on the shooting position only when it is valid; otherwise the
 				// head is freed and the soldier scans.

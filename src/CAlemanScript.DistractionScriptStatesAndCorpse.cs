@@ -543,7 +543,7 @@ public partial class CAlemanScript : CCompor
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ATC_YENDO_HASTA_CADAVER);
         TDescriptorPosicion DescPosCadaver = new TDescriptorPosicion();
         // A negative distance puts the target 10 units short of the body, on the guard's side.
-        DescPosCadaver.CopyFrom(Misc.CalcPosRespectoMasAllaDePunto(m_pBicho.GetDescPos_INSTANCE(), m_BichoCadaverInATC.DescPosVisto, -10f));
+        DescPosCadaver.CopyFrom(Misc.CalcPosRespectoMasAllaDePunto(m_pBicho.GetDescPos_INSTANCE(), m_BichoCadaverInATC.DescPosVisto, -DIST_PARA_MIRAR_CADAVER));
         VeAPunto(DescPosCadaver, VEL_SIGUE_RAPIDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, true, true);
     }
 

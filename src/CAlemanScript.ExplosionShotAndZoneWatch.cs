@@ -34,7 +34,7 @@ public partial class CAlemanScript : CCompor
                 QuitaPegote();
                 // Only after the decoy has been broken several times (count of 3 or more) does the
                 // guard go on to smash it; otherwise he simply goes back to the script.
-                if( m_nCuentaRomperSenuelo >= 3 )
+                if( m_nCuentaRomperSenuelo >= NUMERO_DE_VEZ_EN_LA_QUE_ROMPER_EL_SENUELO )
                 {
                     PonEnSubEstado_In_AtendiendoSenuelo_RompiendoSenuelo();
                 }
@@ -669,12 +669,12 @@ public partial class CAlemanScript : CCompor
             // PERO NO NOS OBLIGA A ACABAR LA VIGILANCIA. SI NO HE RECUERDO MAL [ACUALIZADO A 14/09/2010]
             // ACABAREMOS SIENDO COMO UN CASO MÁS DE DisparadorEntreDisp.
             // [ACTUALIZADO A JUNIO 2011. TEST]
-            m_iTimerEsperaScVIZ = m_pRandom.GetRandSigned( 5, 1 );
+            m_iTimerEsperaScVIZ = m_pRandom.GetRandSigned( MAX_RAND_CORTO, MIN_RAND_CORTO );
         }
         else if( TiempoEspera == TTiempoVIZ.TIEMPO_VIZ_NORMAL )
         {
             // Waits between bursts are longer than the entry wait.
-            m_iTimerEsperaScVIZ = m_pRandom.GetRandSigned( 15, 5 );
+            m_iTimerEsperaScVIZ = m_pRandom.GetRandSigned( MAX_RAND_NORMAL, MIN_RAND_NORMAL );
         }
     }
     private void PonEnSubEstado_Sc_VigilandoZona_Desenfundando()
@@ -701,7 +701,7 @@ public partial class CAlemanScript : CCompor
         }
         else
         {
-            m_iDispQuedanScVIZ = m_pRandom.GetRandSigned( 3, 1 );
+            m_iDispQuedanScVIZ = m_pRandom.GetRandSigned( MAX_CANT_DISPAROS, MIN_CANT_DISPAROS );
         }
         
         // A blank shot: a warning that makes noise without hitting anyone.

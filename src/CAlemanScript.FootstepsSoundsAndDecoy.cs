@@ -92,9 +92,9 @@ public partial class CAlemanScript : CCompor
 		// The destination lies 10 units from the footprint in the direction of its angle. For
 		// example, at 90 degrees the offset is (0, 10).
 		VectorSector.x = TAngulo.MakeAnguloGrados(m_SensaPisadaInATP.PisadaInfo.fAng).Cos()
-						* 10f;
+						* DIST_DE_PISADA;
 		VectorSector.y = TAngulo.MakeAnguloGrados(m_SensaPisadaInATP.PisadaInfo.fAng).Sin()
-						* 10f;
+						* DIST_DE_PISADA;
 
 		PtoDestino.Posicion.x = m_SensaPisadaInATP.DescPos.Posicion.x + VectorSector.x;
 		PtoDestino.Posicion.y = m_SensaPisadaInATP.DescPos.Posicion.y + VectorSector.y;
@@ -807,7 +807,7 @@ public partial class CAlemanScript : CCompor
 		// attend decoys again. The spoken line only plays on the very first reaction, when the
 		// count is still zero.
 		m_nCuentaRomperSenuelo++;
-		if(m_nCuentaRomperSenuelo >= 3)
+		if(m_nCuentaRomperSenuelo >= NUMERO_DE_VEZ_EN_LA_QUE_ROMPER_EL_SENUELO)
 		{
 			m_bNuncaMasAtenderSenuelo = true;
 		}
@@ -850,7 +850,7 @@ public partial class CAlemanScript : CCompor
 			// The target is placed 20 units beyond the decoy along the line from the soldier, so
 			// he walks past it rather than stopping short of it.
 			TDescriptorPosicion VectorMovido = m_SonLogInASE.pBicho.GetDescPos_INSTANCE();
-			VectorMovido.CopyFrom(Misc.CalcPosRespectoMasAllaDePunto(m_pBicho.GetDescPos_INSTANCE(), VectorMovido, 20f));
+			VectorMovido.CopyFrom(Misc.CalcPosRespectoMasAllaDePunto(m_pBicho.GetDescPos_INSTANCE(), VectorMovido, DIST_MAS_ALLA_DE_SENUELO));
 
 			VeAPunto(VectorMovido, 3.0f, false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, true, true);
 
@@ -888,7 +888,7 @@ public partial class CAlemanScript : CCompor
 	{
 		// Dist2Vector compares squared distance, so 100 means the soldier must be within 10 units
 		// of the decoy to break it; farther away he gives up and returns to his script.
-		if(GlobalMembers.Dist2Vector(m_pBicho.GetPos(), m_SonLogInASE.pBicho.GetPos()) <= 100f)
+		if(GlobalMembers.Dist2Vector(m_pBicho.GetPos(), m_SonLogInASE.pBicho.GetPos()) <= DIST2_MAX_ROMPE_SENUELO)
 		{
 			AlSalirDelSubEstadoActual_In_AtendiendoSenuelo(TSubEstadoIndep.SSTI_ASE_ROMPIENDO_SENUELO);
 

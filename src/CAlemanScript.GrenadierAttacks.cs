@@ -335,7 +335,7 @@ public partial class CAlemanScript : CCompor
                     // Nearby windows are unmarked before the grenade goes in, so later searches
                     // for marked windows skip this one.
                     DesmarcaVentanasCercanas(m_BichoVistoGAV.GetBicho());
-                    MeteGranadaPorLaVentana(m_pBicho, m_BichoVistoGAV.GetBicho(), 200f);
+                    MeteGranadaPorLaVentana(m_pBicho, m_BichoVistoGAV.GetBicho(), RADIO_EXPLOSION_INTERIOR);
                     m_uNumGranadas -= 1u;
                     // The count is decremented before it is tested. When it reaches zero, control
                     // returns to the script instead of waiting for another throw.
@@ -732,7 +732,7 @@ public partial class CAlemanScript : CCompor
                 // With no launcher in the world, no grenade is spawned, but one is still used up.
                 if (lanzadorGranadas != null)
                 {
-                    lanzadorGranadas.InsertaGranada(descriptorPosicion, CAlemanScript.TICKS_HASTA_EXPLOSION, 100f, m_pBicho);
+                    lanzadorGranadas.InsertaGranada(descriptorPosicion, CAlemanScript.TICKS_HASTA_EXPLOSION, RADIO_EXPLOSION_EXTERIOR, m_pBicho);
                 }
                 m_uNumGranadas -= 1u;
                 if (m_uNumGranadas == 0u)
@@ -767,7 +767,7 @@ public partial class CAlemanScript : CCompor
             CLanzadorGranadas lanzadorGranadas = Globals.g_pMundo.GetLanzadorGranadas();
             if (lanzadorGranadas != null)
             {
-                lanzadorGranadas.InsertaGranada(descriptorPosicion, CAlemanScript.TICKS_HASTA_EXPLOSION, 100f, m_pBicho);
+                lanzadorGranadas.InsertaGranada(descriptorPosicion, CAlemanScript.TICKS_HASTA_EXPLOSION, RADIO_EXPLOSION_EXTERIOR, m_pBicho);
             }
             m_uNumGranadas -= 1u;
             if (m_uNumGranadas == 0u)

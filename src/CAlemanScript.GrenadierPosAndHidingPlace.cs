@@ -146,7 +146,7 @@ public partial class CAlemanScript : CCompor
             CLanzadorGranadas LansaGran = g_pMundo.GetLanzadorGranadas();
             if(LansaGran != null)
             {
-                LansaGran.InsertaGranada(DescPos, TICKS_HASTA_EXPLOSION,100.0f,m_pBicho);
+                LansaGran.InsertaGranada(DescPos, TICKS_HASTA_EXPLOSION,RADIO_EXPLOSION_EXTERIOR,m_pBicho);
             }
             // One grenade is spent per throw, whether or not a grenade launcher exists. The test
             // below is for exactly zero, so entering with zero grenades would wrap the unsigned

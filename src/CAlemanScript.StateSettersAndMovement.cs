@@ -388,7 +388,7 @@ public partial class CAlemanScript : CCompor
 		// Goes back to the start point when it lies in another scene or more than 10 units away;
 		// the squared distance is compared with 10*10 = 100 to avoid a square root. Otherwise it
 		// only turns, and only when the facing differs by more than 5 degrees.
-		if ((m_DescPosInicial.pSector.GetIndiceEscenario() != m_pBicho.m_nEscenario) || (GlobalMembers.Dist2Vector(m_DescPosInicial.Posicion, m_pBicho.GetPos()) > (10.0f * 10.0f)))
+		if ((m_DescPosInicial.pSector.GetIndiceEscenario() != m_pBicho.m_nEscenario) || (GlobalMembers.Dist2Vector(m_DescPosInicial.Posicion, m_pBicho.GetPos()) > DIST2_ERROR_POS_INCIAL))
 		{
 			VeAPunto(m_DescPosInicial, 3.0f, false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
 		}
