@@ -184,7 +184,7 @@ public partial class CAlemanScript : CCompor
         if (m_ModoEspecialQueSoy == TModoEspecial.ME_INDEFINIDO || m_ModoEspecialQueSoy == TModoEspecial.ME_FRANCOTIRADOR || m_bSoyBuzo)
         {
             m_pParametrosVistaEspecial = new CVigilador.TParametrosVista();
-            m_pParametrosVistaEspecial.AngAmplNormal.SetGrados(pMsb.FindKeyedInt("VISTA_ESPECIAL_ANG_DEG", 15));
+            m_pParametrosVistaEspecial.AngAmplNormal.SetGrados(pMsb.FindKeyedInt("VISTA_ESPECIAL_ANG_DEG", DEFAULT_VISTA_ESPECIAL_ANG_DEG));
             m_pParametrosVistaEspecial.AngAmplAmpliada.Set(m_pParametrosVistaEspecial.AngAmplNormal);
             m_pParametrosVistaEspecial.AngAmplReducida.Set(m_pParametrosVistaEspecial.AngAmplNormal);
             // One distance fills all three ranges and one angle fills all three widths, so the

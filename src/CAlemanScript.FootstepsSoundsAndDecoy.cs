@@ -347,7 +347,7 @@ public partial class CAlemanScript : CCompor
 		SetSubEstadoIn(TSubEstadoIndep.SSTI_AYS_ENCARANDO);
 
 		PonPegote(21, -1);
-		m_iTimerInAPA = 5;
+		m_iTimerInAPA = TIEMPO_ENCARANDO_AYS;
 		m_bYaEncaradoInAPA = false;
 
 		// A soldier who is down at a window must first kneel; FijaVistaEnPunto is delayed until
