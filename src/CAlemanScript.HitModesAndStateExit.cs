@@ -88,7 +88,7 @@ public partial class CAlemanScript : CCompor {
             // Only soldiers who are not fire-resistant play the burning sound on a flamethrower
             // hit.
             if (this.m_bSoyIgnifugo == false && info.TipoImpacto == CImpacto.TTipoImpacto.LANZALLAMAS) {
-                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('A', 'L', '1', '4'), this.m_pBicho.m_DescPos.Posicion, this.m_pBicho.m_nEscenario, "AL14", 0.8f);
+                PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('A', 'L', '1', '4'), this.m_pBicho.m_DescPos.Posicion, this.m_pBicho.m_nEscenario, "AL14", VOLUMEN_SONIDO);
             }
             if (this.m_bSoyIgnifugo && info.TipoImpacto == CImpacto.TTipoImpacto.LANZALLAMAS) {
                 // 2147483647 is the complement of 2147483648, so this undoes the bit set at the
@@ -178,21 +178,21 @@ public partial class CAlemanScript : CCompor {
         // If the logical posture matches none of the cases below, the soldier keeps the default
         // sequence value TIEMPO_INFINITO_BEBIENDO. The patrolling exit treats that value specially
         // when it removes sequences.
-        uint d = CAlemanScript.TIEMPO_INFINITO_BEBIENDO;
+        uint secuencia = CAlemanScript.TIEMPO_INFINITO_BEBIENDO;
         switch (this.m_pBicho.GetGEL().GetEstadoLogico()) {
         case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
-            d = 761;
+            secuencia = 761;
             break;
         // Crouched and lying postures share one drunk sequence. Kneeling has its own.
         case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO:
         case CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO:
-            d = 763;
+            secuencia = 763;
             break;
         case CGestorEstadosLogicos.TEstadoLogico.EL_ARRODILLADO:
-            d = 762;
+            secuencia = 762;
             break;
         }
-        this.PonSecuenciaAle(d, true);
+        this.PonSecuenciaAle(secuencia, true);
         this.m_iTicksEnEmborrachado = _iNumTicks;
     }
 

@@ -238,11 +238,11 @@ public partial class CAlemanScript : CCompor
         {
             // Busca en los puntos interesantes del escenario en el que está
             CDescEscenario pDescripcion = Globals.g_pMundo.GetDescEscenario(_pBicho.GetSector().GetIndiceEscenario());
-            CDynamicSet<TDescriptorPosicion> cset = pDescripcion.GetPuntosInteresantes();
+            CDynamicSet<TDescriptorPosicion> puntosInteresantes = pDescripcion.GetPuntosInteresantes();
 
-            for (int i = 0; i < cset.Cuenta(); i++)
+            for (int i = 0; i < puntosInteresantes.Cuenta(); i++)
             {
-                TDescriptorPosicion pDPI = cset.GetElem(i);
+                TDescriptorPosicion pDPI = puntosInteresantes.GetElem(i);
                 bool es3D = pDescripcion.Is3D();
                 // In 3D scenes every point of interest is taken; otherwise only those within 400
                 // units, since 160000 is the squared distance, 400 × 400.

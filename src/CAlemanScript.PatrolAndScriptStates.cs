@@ -481,11 +481,11 @@ public partial class CAlemanScript : CCompor
 			{
 				CImpacto cImpacto = new CImpacto();
 				cImpacto.Set(CImpacto.TTipoImpacto.IMPACTO_SALVAJE);
-				TMsgImpacto mSG = new TMsgImpacto();
-				mSG.pBicho = m_pBicho;
-				mSG.pImpacto = cImpacto;
-				mSG.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
-				m_pBichoTargetScDIP.RecibeMensaje(5, mSG);
+				TMsgImpacto msgImpacto = new TMsgImpacto();
+				msgImpacto.pBicho = m_pBicho;
+				msgImpacto.pImpacto = cImpacto;
+				msgImpacto.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
+				m_pBichoTargetScDIP.RecibeMensaje(5, msgImpacto);
 			}
 			break;
 		}

@@ -32,7 +32,7 @@ public partial class CAlemanScript : CCompor
         // Re-entry is a full restart when not yet stunned, or when the stun has already reached
         // the getting-up stages; otherwise the stun is only refreshed back into the looping
         // animation.
-        bool q =
+        bool fullRestart =
             m_EstadoGl != TEstadoGlobal.STG_ATONTADO ||
             (m_EstadoGl == TEstadoGlobal.STG_ATONTADO &&
                 (m_NextAtontadoStage == TAtontadoStage.ATN_LEVANTANDOSE ||
@@ -42,7 +42,7 @@ public partial class CAlemanScript : CCompor
 
         // If this branch is skipped, an early stun stage keeps its stage and only the loop
         // animation and timer are reset.
-        if (q)
+        if (fullRestart)
         {
             // The shooter is stopped before leaving the previous mode so no shot stays in progress
             // while the guard is stunned.
