@@ -322,24 +322,24 @@ public partial class CAlemanScript : CCompor
                     break;
                 case CScript.TTipoLinea.TL_PON_ANIM_COSTUMBRISTA:
                 {
-                    ANIM_COSTUMBRISTA aNIM_COSTUMBRISTA = new ANIM_COSTUMBRISTA();
+                    ANIM_COSTUMBRISTA animCostumbrista = new ANIM_COSTUMBRISTA();
                     // Always true right after new, so the animation is always applied. The counts
                     // are cast from int to uint.
-                    if (aNIM_COSTUMBRISTA != null)
+                    if (animCostumbrista != null)
                     {
-                        aNIM_COSTUMBRISTA.iTiempoTotal = m_pSigueScript.LineaAct_GetTiempoTotal_Costumbrista();
-                        aNIM_COSTUMBRISTA.uAnim1 = CInfoAnim.ENUMSEC_FindByName(m_pSigueScript.LineaAct_GetAni1_Costumbrista());
-                        aNIM_COSTUMBRISTA.uMinVecesAnim1 = (uint)m_pSigueScript.LineaAct_GetTime1Ani1_Costumbrista();
-                        aNIM_COSTUMBRISTA.uMaxVecesAnim1 = (uint)m_pSigueScript.LineaAct_GetTime2Ani1_Costumbrista();
-                        aNIM_COSTUMBRISTA.bHayAnim2 = m_pSigueScript.LineaAct_HayAni2_Costumbrista();
-                        aNIM_COSTUMBRISTA.uAnim2 = CInfoAnim.ENUMSEC_FindByName(m_pSigueScript.LineaAct_GetAni2_Costumbrista());
-                        aNIM_COSTUMBRISTA.uMinVecesAnim2 = (uint)m_pSigueScript.LineaAct_GetTime1Ani2_Costumbrista();
-                        aNIM_COSTUMBRISTA.uMaxVecesAnim2 = (uint)m_pSigueScript.LineaAct_GetTime2Ani2_Costumbrista();
-                        aNIM_COSTUMBRISTA.bHayAnimInicio = m_pSigueScript.LineaAct_HayTransicion1_Costumbrista();
-                        aNIM_COSTUMBRISTA.uAnimInicio = CInfoAnim.ENUMSEC_FindByName(m_pSigueScript.LineaAct_GetTransicion1_Costumbrista());
-                        aNIM_COSTUMBRISTA.bHayAnimFinal = m_pSigueScript.LineaAct_HayTransicion2_Costumbrista();
-                        aNIM_COSTUMBRISTA.uAnimFinal = CInfoAnim.ENUMSEC_FindByName(m_pSigueScript.LineaAct_GetTransicion2_Costumbrista());
-                        PonEnEstado_Sc_PonAnimCostumbrista(aNIM_COSTUMBRISTA);
+                        animCostumbrista.iTiempoTotal = m_pSigueScript.LineaAct_GetTiempoTotal_Costumbrista();
+                        animCostumbrista.uAnim1 = CInfoAnim.ENUMSEC_FindByName(m_pSigueScript.LineaAct_GetAni1_Costumbrista());
+                        animCostumbrista.uMinVecesAnim1 = (uint)m_pSigueScript.LineaAct_GetTime1Ani1_Costumbrista();
+                        animCostumbrista.uMaxVecesAnim1 = (uint)m_pSigueScript.LineaAct_GetTime2Ani1_Costumbrista();
+                        animCostumbrista.bHayAnim2 = m_pSigueScript.LineaAct_HayAni2_Costumbrista();
+                        animCostumbrista.uAnim2 = CInfoAnim.ENUMSEC_FindByName(m_pSigueScript.LineaAct_GetAni2_Costumbrista());
+                        animCostumbrista.uMinVecesAnim2 = (uint)m_pSigueScript.LineaAct_GetTime1Ani2_Costumbrista();
+                        animCostumbrista.uMaxVecesAnim2 = (uint)m_pSigueScript.LineaAct_GetTime2Ani2_Costumbrista();
+                        animCostumbrista.bHayAnimInicio = m_pSigueScript.LineaAct_HayTransicion1_Costumbrista();
+                        animCostumbrista.uAnimInicio = CInfoAnim.ENUMSEC_FindByName(m_pSigueScript.LineaAct_GetTransicion1_Costumbrista());
+                        animCostumbrista.bHayAnimFinal = m_pSigueScript.LineaAct_HayTransicion2_Costumbrista();
+                        animCostumbrista.uAnimFinal = CInfoAnim.ENUMSEC_FindByName(m_pSigueScript.LineaAct_GetTransicion2_Costumbrista());
+                        PonEnEstado_Sc_PonAnimCostumbrista(animCostumbrista);
                     }
                     break;
                 }
