@@ -246,7 +246,7 @@ public partial class CAlemanScript : CCompor
 		// Leaving the current state may have to run an intermediate state first; a non-zero result
 		// stores this state and target as pending instead of entering now.
 		TAlSaRet tAlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-		if (tAlSaRet != 0)
+		if (tAlSaRet != TAlSaRet.ASR_NORMAL)
 		{
 			AplazaEstado_In_CogerBotellaTintorro(tAlSaRet, _TargetVisto);
 			return;
@@ -520,7 +520,7 @@ public partial class CAlemanScript : CCompor
 	private void PonEnEstado_In_AtacarALeches(CTargetVisto _TargetVisto)
 	{
 		TAlSaRet tAlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-		if (tAlSaRet != 0)
+		if (tAlSaRet != TAlSaRet.ASR_NORMAL)
 		{
 			AplazaEstado_In_AtacarALeches(tAlSaRet, _TargetVisto);
 			return;

@@ -335,7 +335,7 @@ public partial class CAlemanScript : CCompor
         // A non-zero result means the current state must first run a transition, so the request is
         // stored in the deferred fields and replayed after it.
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-        if (alSaRet != 0)
+        if (alSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_Sc_EntrarEnHabitaculo(alSaRet, _pHabitaculo);
             return;
@@ -467,7 +467,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_Sc_PonAnimCostumbrista(ANIM_COSTUMBRISTA _pAnimCostumbrista)
     {
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-        if (alSaRet != 0)
+        if (alSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_Sc_PonAnimCostumbrista(alSaRet, _pAnimCostumbrista);
             return;
@@ -778,7 +778,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_AtendiendoNino(CBicho pNino, TBichoVisto BichoVisto)
     {
         CAlemanScript.TAlSaRet alSaRet = AlSalirDelEstado(CAlemanScript.TFlagAlSalir.FL_ALS_NULO);
-        if (alSaRet != 0)
+        if (alSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_In_AtendiendoNino(alSaRet, pNino, BichoVisto);
             return;

@@ -517,7 +517,7 @@ public partial class CAlemanScript : CCompor
         TAlSaRet tAlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
         // A nonzero result means an exit transition must run first. The arguments are stored and
         // the state is entered later.
-        if (tAlSaRet != 0)
+        if (tAlSaRet != TAlSaRet.ASR_NORMAL)
         {
             AplazaEstado_Sc_YendoAPosicion(tAlSaRet, DescPos, EstadoLogico, _fVel);
             return;
@@ -613,7 +613,7 @@ public partial class CAlemanScript : CCompor
             {
                 cutting = true;
                 TAlSaRet tAlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-                if (tAlSaRet != 0)
+                if (tAlSaRet != TAlSaRet.ASR_NORMAL)
                 {
                     AplazaEstado_Sc_CortandoAlambrada(tAlSaRet, pBichoAlambrada);
                     return;

@@ -418,7 +418,7 @@ public partial class CAlemanScript : CCompor
         TDescriptorPosicion cDescPto = new TDescriptorPosicion();
         // The walk target is measured from the guard toward the point where the victim was seen,
         // with an offset of -10 along that line.
-        cDescPto.CopyFrom(Misc.CalcPosRespectoMasAllaDePunto(m_pBicho.GetDescPos_INSTANCE(), m_BichoVictimaInATV.DescPosVisto, -10.0f));
+        cDescPto.CopyFrom(Misc.CalcPosRespectoMasAllaDePunto(m_pBicho.GetDescPos_INSTANCE(), m_BichoVictimaInATV.DescPosVisto, -DIST_PARA_MIRAR_CADAVER));
         VeAPunto(cDescPto, VEL_SIGUE_RAPIDO, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL);
     }
     private void PonEnSubEstado_In_AtendiendoVictima_MirandoMuerto()
