@@ -261,20 +261,20 @@ public class CQuesitosVista
 							GlobalMembers.SubVector(ref vecPunto, vecDirSH, vecO);
 							vecO.z -= 50f;
 							CreaPlanoCorte(this.TQuesitoPlanoCorte_CalculaQuesitos, b, vecPunto, vecO);
-							for (int j = 0, num = this.m_ListaCachos.Cuenta(); j != num; j++)
+							for (int j = 0, numCachos = this.m_ListaCachos.Cuenta(); j != numCachos; j++)
 							{
 								TQuesito TmpQuesito = this.m_ListaCachos.GetpElem(j);
-								bool flag2 = false;
-								bool flag3 = false;
-								this.ClipSector(this.QuesitoTmp_CalculaQuesitos, TmpQuesito, this.TQuesitoPlanoCorte_CalculaQuesitos, out flag2, out flag3, false);
+								bool totIn = false;
+								bool totOut = false;
+								this.ClipSector(this.QuesitoTmp_CalculaQuesitos, TmpQuesito, this.TQuesitoPlanoCorte_CalculaQuesitos, out totIn, out totOut, false);
 								// A piece wholly below the plane is emptied in place. A partial
 								// piece is replaced by its part above the plane. A piece wholly
 								// above is left untouched.
-								if (flag3)
+								if (totOut)
 								{
 									this.CreaSectorNulo(TmpQuesito, TmpQuesito);
 								}
-								else if (!flag2)
+								else if (!totIn)
 								{
 									TmpQuesito = this.m_ListaCachos.GetpElem(j);
 									this.CopyQuesito(TmpQuesito, this.QuesitoTmp_CalculaQuesitos);
@@ -474,7 +474,7 @@ public class CQuesitosVista
 		// This puts the chord's midpoint exactly at the horizontal range. Example: range 1000 and
 		// half amplitude 30 degrees give fDistMax of about 1154.7, with the far edge crossing the
 		// view axis at 1000.
-		pDescQuesito.fDistMax = (float)(m_pVista.GetRangoHorizontal() / Unity.Mathematics.math.cos(pDescQuesito.fAmpli));
+		pDescQuesito.fDistMax = m_pVista.GetRangoHorizontal() / Unity.Mathematics.math.cos(pDescQuesito.fAmpli);
 		if (m_pVista.GetSubtipoTriangular() == 1U)
 		{
 			pDescQuesito.fDistMax += m_Obelisco.fDistOrigenTriangulo;
@@ -507,53 +507,53 @@ public class CQuesitosVista
 	private void CreaQuesitoLimites(TDescQuesitoLimites pQuesitoLimites, uint uSegmentos, TDescQuesito pDescQuesito, CVistaTriangular pVista)
 	{
 		pQuesitoLimites.uSegmentos = uSegmentos;
-		float num = 0.0f;
+		float distObelisco = 0.0f;
 		if (m_pVista.GetSubtipoTriangular() == 1U)
 		{
-			num = m_Obelisco.fDistOrigenTriangulo;
+			distObelisco = m_Obelisco.fDistOrigenTriangulo;
 		}
 		if (pVista.VisionNocturna())
 		{
-			pQuesitoLimites.fDistLimites[0] = (float)pVista.GetRangoHorizontal();
-			pQuesitoLimites.fDistLimites[1] = (float)(pVista.GetRangoHorizontalParaFocos() + num);
-			pQuesitoLimites.fDistLimites[2] = (float)(pVista.GetRangoHorizontalAgachado() + num);
+			pQuesitoLimites.fDistLimites[0] = pVista.GetRangoHorizontal();
+			pQuesitoLimites.fDistLimites[1] = pVista.GetRangoHorizontalParaFocos() + distObelisco;
+			pQuesitoLimites.fDistLimites[2] = pVista.GetRangoHorizontalAgachado() + distObelisco;
 		}
 		else
 		{
 			pQuesitoLimites.fDistLimites[0] = 0.0f;
-			pQuesitoLimites.fDistLimites[1] = (float)(pVista.GetRangoHorizontal() + num);
-			pQuesitoLimites.fDistLimites[2] = (float)(pVista.GetRangoHorizontalAgachado() + num);
+			pQuesitoLimites.fDistLimites[1] = pVista.GetRangoHorizontal() + distObelisco;
+			pQuesitoLimites.fDistLimites[2] = pVista.GetRangoHorizontalAgachado() + distObelisco;
 		}
-		uint num2 = 3U;
-		uint num3 = 0U;
+		uint numLimites = 3U;
+		uint primerLimite = 0U;
 		if (!pVista.VisionNocturna())
 		{
-			num3 += 1U;
+			primerLimite += 1U;
 		}
 		if (pVista.VeAgachadosEnTodoRango())
 		{
-			num2 -= 1U;
+			numLimites -= 1U;
 		}
-		for (uint i = num3; i != num2; i += 1U)
+		for (uint i = primerLimite; i != numLimites; i += 1U)
 		{
 			// Each arc is sampled from fOri + fAmpli down to fOri - fAmpli, giving uSegmentos + 1
 			// points. Example: 4 segments over a 30 degree half amplitude gives a 15 degree step.
 			// Running clockwise puts the inside of the ring on the in side of every edge.
-			float num4 = pDescQuesito.fOri + pDescQuesito.fAmpli;
-			float num5 = pDescQuesito.fAmpli * 2f / uSegmentos;
+			float angArco = pDescQuesito.fOri + pDescQuesito.fAmpli;
+			float pasoAng = pDescQuesito.fAmpli * 2f / uSegmentos;
 			for (uint j = 0U; j != uSegmentos + 1U; j += 1U)
 			{
 				float y;
 				float x;
-				Unity.Mathematics.math.sincos(num4, out y, out x);
-				float num6 = pDescQuesito.vecTri.x + x * pQuesitoLimites.fDistLimites[(int)i];
-				float num7 = pDescQuesito.vecTri.y + y * pQuesitoLimites.fDistLimites[(int)i];
-				pQuesitoLimites.avecVerticesTroceoCircular[(int)i][(int)j].x = num6;
-				pQuesitoLimites.avecVerticesTroceoCircular[(int)i][(int)j].y = num7;
-				num4 -= num5;
+				Unity.Mathematics.math.sincos(angArco, out y, out x);
+				float vx = pDescQuesito.vecTri.x + x * pQuesitoLimites.fDistLimites[(int)i];
+				float vy = pDescQuesito.vecTri.y + y * pQuesitoLimites.fDistLimites[(int)i];
+				pQuesitoLimites.avecVerticesTroceoCircular[(int)i][(int)j].x = vx;
+				pQuesitoLimites.avecVerticesTroceoCircular[(int)i][(int)j].y = vy;
+				angArco -= pasoAng;
 			}
 		}
-		for (uint i = 0U; i != num2; i += 1U)
+		for (uint i = 0U; i != numLimites; i += 1U)
 		{
 			for (uint j = 0U; j != uSegmentos; j += 1U)
 			{
@@ -623,15 +623,15 @@ public class CQuesitosVista
 			float altura2 = tsector.GetAltura(pared.pV1.Coords);
 			float altura3 = tsector2.GetAltura(pared.pV0.Coords);
 			float altura4 = tsector2.GetAltura(pared.pV1.Coords);
-			float num = (altura >= altura2) ? altura2 : altura;
-			float num2 = (altura <= altura2) ? altura2 : altura;
-			float num3 = (altura3 >= altura4) ? altura4 : altura3;
-			float b = (altura3 <= altura4) ? altura4 : altura3;
-			float a = Math.Abs(b - num);
-			float num4 = Math.Abs(num3 - num2);
+			float minAlturaO = (altura >= altura2) ? altura2 : altura;
+			float maxAlturaO = (altura <= altura2) ? altura2 : altura;
+			float minAlturaD = (altura3 >= altura4) ? altura4 : altura3;
+			float maxAlturaD = (altura3 <= altura4) ? altura4 : altura3;
+			float desnivel = Math.Abs(maxAlturaD - minAlturaO);
+			float desnivelInverso = Math.Abs(minAlturaD - maxAlturaO);
 			// A wall counts as a height step only when one side's top rises more than 25 above the
 			// other side's bottom, in either direction.
-			if (a > 25.0f || num4 > 25.0f)
+			if (desnivel > 25.0f || desnivelInverso > 25.0f)
 			{
 				TDescParedOclusora desc = this.getCached_TDescParedOclusora();
 				TVector2 tvector;
@@ -646,10 +646,10 @@ public class CQuesitosVista
 				float altura8 = tsector2.GetAltura(tvector);
 				// The wall end heights used for the shadow are the higher of the two sectors at
 				// each end.
-				float num5 = (altura8 <= altura6) ? altura6 : altura8;
-				float num6 = (altura7 <= altura5) ? altura5 : altura7;
-				desc.vecParedVertSAH = new TVector3(tvector2.x, tvector2.y, num6);
-				desc.vecParedVertSH = new TVector3(tvector.x, tvector.y, num5);
+				float alturaSH = (altura8 <= altura6) ? altura6 : altura8;
+				float alturaSAH = (altura7 <= altura5) ? altura5 : altura7;
+				desc.vecParedVertSAH = new TVector3(tvector2.x, tvector2.y, alturaSAH);
+				desc.vecParedVertSH = new TVector3(tvector.x, tvector.y, alturaSH);
 				desc.pSectorOrigen = tsector;
 				desc.pSectorDestino = tsector2;
 				desc.pParedOclusora = pared;
@@ -714,14 +714,14 @@ public class CQuesitosVista
 			for (int j = 0; j != this.m_ListaSectores.Cuenta(); j++)
 			{
 				TSector pSector = this.m_ListaSectores.GetpElem(j).pSector;
-				bool flag = false;
+				bool visible = false;
 				if (pSector.EstaVisitadoExtra())
 				{
-					flag = pSector.GetVisible();
+					visible = pSector.GetVisible();
 				}
 				else
 				{
-					flag = this.SectorVisible(pStartSector, pSector, pDescQuesitoPadre.vecObs);
+					visible = this.SectorVisible(pStartSector, pSector, pDescQuesitoPadre.vecObs);
 				}
 				for (uint i = 0U; i < pSector.GetNumParedes(); i += 1U)
 				{
@@ -729,7 +729,7 @@ public class CQuesitosVista
 					TSector pOtroSector = pared.pOtroSector;
 					if (!this.DescartaSegmentoConQuesito(pDescQuesitoPadre, pared.pV0.Coords, pared.pV1.Coords))
 					{
-						if ((flag) && (pOtroSector == null))
+						if ((visible) && (pOtroSector == null))
 						{
 							// Walls with no neighbour, in sectors with flag 8 or 1048576, also
 							// pull in sectors that touch the wall, found by sampling just beside
@@ -761,18 +761,18 @@ public class CQuesitosVista
 									this.ApuntaASectoresSeleccionados(pOtroSector, pbNoPintar = !this.SectorVisible(pStartSector, pOtroSector, pDescQuesitoPadre.vecObs));
 									pOtroSector.SetVisible(!pbNoPintar);
 								}
-								bool flag2 = false;
+								bool juntaGemela = false;
 								// Twin walls whose start and end heights match within 25 are
 								// treated as a seamless join and never become wall occluders.
 								if (pared.GetGemela() != null && Math.Abs(pared.GetZInicial() - pared.GetGemela().GetZFinal()) <= 25.0 && Math.Abs(pared.GetZFinal() - pared.GetGemela().GetZInicial()) <= 25.0)
 								{
-									flag2 = true;
+									juntaGemela = true;
 								}
-								if (!flag2 & flag && !this.CheckBackFacing(pDescQuesitoPadre.vecObs, pared.pV0.Coords, pared.pV1.Coords))
+								if (!juntaGemela & visible && !this.CheckBackFacing(pDescQuesitoPadre.vecObs, pared.pV0.Coords, pared.pV1.Coords))
 								{
 									this.ApuntaParedDeOclusion(pDescQuesitoPadre.vecObs, pDescQuesitoPadre.vecOri, pSector, i, null);
 								}
-								else if (!flag2 & flag && pared.GetGemela() != null && pared.GetGemela().GetGemela() != pared)
+								else if (!juntaGemela & visible && pared.GetGemela() != null && pared.GetGemela().GetGemela() != pared)
 								{
 									this.ApuntaParedDeOclusion(pDescQuesitoPadre.vecObs, pDescQuesitoPadre.vecOri, pSector, i, null);
 								}
@@ -809,16 +809,16 @@ public class CQuesitosVista
 		TVector3 b2 = new TVector3(tpared.pV1.Coords.x + tvector.x * 0.1f, tpared.pV1.Coords.y + tvector.y * 0.1f, pSector.GetAltura(tpared.pV1.Coords.x, tpared.pV1.Coords.y));
 		GlobalMembers.SubVector(ref a, b2, b);
 		TSector tsector = null;
-		bool flag = true;
+		bool primero = true;
 		TSector tsector2 = null;
-		for (float num = 0f; num <= 1f; num += 0.01f)
+		for (float lambda = 0f; lambda <= 1f; lambda += 0.01f)
 		{
-			GlobalMembers.ScaleVector(ref c, a, num);
+			GlobalMembers.ScaleVector(ref c, a, lambda);
 			GlobalMembers.AddVector(ref a2, b, c);
-			if (flag || tsector2 == null)
+			if (primero || tsector2 == null)
 			{
 				tsector2 = pSector.GetMapa().FindSector3D(a2);
-				flag = false;
+				primero = false;
 			}
 			else
 			{
@@ -826,27 +826,27 @@ public class CQuesitosVista
 				// After the first hit, the step jumps straight to where the ray leaves the current
 				// sector and crosses through the twin wall. With no twin, it moves 0.01 further
 				// and probes again, which avoids getting stuck at the exit point.
-				num = tsector2.GetMapa().GetLambdaSalidaSector(tsector2, b, new TVector2(a.x, a.y), ref tpared2);
+				lambda = tsector2.GetMapa().GetLambdaSalidaSector(tsector2, b, new TVector2(a.x, a.y), ref tpared2);
 				if (tpared2 != null && tpared2.GetGemela() != null)
 				{
 					tsector2 = tpared2.GetGemela().pSector;
 				}
 				else
 				{
-					num += 0.01f;
-					GlobalMembers.ScaleVector(ref c, a, num);
+					lambda += 0.01f;
+					GlobalMembers.ScaleVector(ref c, a, lambda);
 					GlobalMembers.AddVector(ref a2, b, c);
 					tsector2 = pSector.GetMapa().FindSector3D(a2);
 				}
 			}
 			if (tsector2 != null && tsector != tsector2)
 			{
-				bool flag2 = true;
+				bool noPintar = true;
 				if (!tsector2.EstaVisitadoExtra())
 				{
-					this.ApuntaASectoresSeleccionados(tsector2, flag2 = !this.SectorVisible(pStartSector, tsector2, pDescQuesito.vecObs));
+					this.ApuntaASectoresSeleccionados(tsector2, noPintar = !this.SectorVisible(pStartSector, tsector2, pDescQuesito.vecObs));
 					tsector2.SetVisitadoExtra();
-					tsector2.SetVisible(!flag2);
+					tsector2.SetVisible(!noPintar);
 				}
 				if (tsector != tsector2 && !this.CheckBackFacing(pDescQuesito.vecObs, tpared.pV0.Coords, tpared.pV1.Coords) && vOri.z >= a2.z)
 				{
@@ -893,14 +893,14 @@ public class CQuesitosVista
 			TSectorProc tsectorProc = this.m_ListaSectores.GetpElem(i);
 			if (!tsectorProc.bNoPintar)
 			{
-				bool flag = false;
-				bool flag2 = false;
+				bool totIn = false;
+				bool totOut = false;
 				TQuesito tQuesito = this.getCached_TQuesito();
 				this.SectorToQuesito(tQuesito, tsectorProc.pSector);
 				// Both flags start false and are only ANDed, so they stay false. Every listed
 				// sector's clipped piece is therefore inserted, empty ones included.
-				this.ClipSector(tQuesito, tQuesito, pDescQuesito, ref flag, ref flag2);
-				if (!flag2)
+				this.ClipSector(tQuesito, tQuesito, pDescQuesito, ref totIn, ref totOut);
+				if (!totOut)
 				{
 					this.InsertaComoCachoNoCopy(tQuesito);
 				}
@@ -923,17 +923,17 @@ public class CQuesitosVista
 			for (uint k = 0U; k != uSegmentos; k += 1U)
 			{
 				int i = 0;
-				int num = this.m_ListaCachos.Cuenta();
-				while (i != num)
+				int numCachos = this.m_ListaCachos.Cuenta();
+				while (i != numCachos)
 				{
 					TQuesito pElem = this.m_ListaCachos.GetpElem(i);
 					if (pElem.uProf == iProfCortables || pElem.uProf == iProf)
 					{
 						TQuesito tQuesito = this.getCached_TQuesito();
-						bool flag = false;
-						bool flag2 = false;
-						this.ClipSector(this.QuesitoTmp_ClipCircularDeCachos, pElem, pDescQuesitoLimites.aLadosDeTroceoCircular[iLimite][(int)k], out flag, out flag2, false);
-						if (flag2)
+						bool totIn = false;
+						bool totOut = false;
+						this.ClipSector(this.QuesitoTmp_ClipCircularDeCachos, pElem, pDescQuesitoLimites.aLadosDeTroceoCircular[iLimite][(int)k], out totIn, out totOut, false);
+						if (totOut)
 						{
 							if (iProfResto != -1)
 							{
@@ -944,7 +944,7 @@ public class CQuesitosVista
 								this.CreaSectorNulo(pElem, pElem);
 							}
 						}
-						else if (flag)
+						else if (totIn)
 						{
 							pElem.uProf = (uint)iProf;
 						}
@@ -955,7 +955,7 @@ public class CQuesitosVista
 								// The same piece is clipped a second time with the side inverted,
 								// to get the outside part as a separate piece. This must happen
 								// before the in-place copy below overwrites pElem.
-								this.ClipSector(tQuesito, pElem, pDescQuesitoLimites.aLadosDeTroceoCircular[iLimite][(int)k], out flag, out flag2, true);
+								this.ClipSector(tQuesito, pElem, pDescQuesitoLimites.aLadosDeTroceoCircular[iLimite][(int)k], out totIn, out totOut, true);
 								tQuesito.uProf = (uint)iProfResto;
 								this.InsertaComoCacho(tQuesito);
 							}
@@ -972,13 +972,13 @@ public class CQuesitosVista
 
 	private void ClipOclusorDeCachos()
 	{
-		int 	num = this.m_ListaOclusores.Cuenta();
-		for (int i = 0; i < num; i++)
+		int 	numOclusores = this.m_ListaOclusores.Cuenta();
+		for (int i = 0; i < numOclusores; i++)
 		{
 			TDescOclusor pElem = this.m_ListaOclusores.GetpElem(i);
 			int j = 0;
-			int num2 = this.m_ListaCachos.Cuenta();
-			while (j < num2)
+			int numCachos = this.m_ListaCachos.Cuenta();
+			while (j < numCachos)
 			{
 				TQuesito pElem2 = this.m_ListaCachos.GetpElem(j);
 				bool pbTotIn = false;
@@ -995,13 +995,13 @@ public class CQuesitosVista
 
 	private void ClipOclusorParedesDeCachos(TVector2 pvecOri)
 	{
-		int num = this.m_ListaPared.Cuenta();
-		for (int i = 0; i < num; i++)
+		int numParedes = this.m_ListaPared.Cuenta();
+		for (int i = 0; i < numParedes; i++)
 		{
 			TDescParedOclusora pElem = this.m_ListaPared.GetpElem(i);
 			int j = 0;
-			int num2 = this.m_ListaCachos.Cuenta();
-			while (j < num2)
+			int numCachos = this.m_ListaCachos.Cuenta();
+			while (j < numCachos)
 			{
 				TQuesito pElem2 = this.m_ListaCachos.GetpElem(j);
 				bool pbTotIn = false;
@@ -1040,22 +1040,22 @@ public class CQuesitosVista
 	/// </summary>
 	private uint ClipeaSegmentoContraQuesito(TDescQuesito pDescQuesito, ref TVector2 pvecVertexA, ref TVector2 pvecVertexB, bool bSemiRecta = false)
 	{
-		int num = 0;
-		bool flag = this.ClipeaSegmentoConQuesitoLado(pDescQuesito.Lado[0], ref pvecVertexA, ref pvecVertexB, false);
-		int num2 = num | (flag ? 4 : 0);
-		flag = this.ClipeaSegmentoConQuesitoLado(pDescQuesito.Lado[1], ref pvecVertexA, ref pvecVertexB, bSemiRecta);
-		int num3 = num2 | (flag ? 1 : 0);
-		flag = this.ClipeaSegmentoConQuesitoLado(pDescQuesito.Lado[2], ref pvecVertexA, ref pvecVertexB, bSemiRecta);
-		return (uint)(num3 | (flag ? 2 : 0));
+		int mascara = 0;
+		bool cortado = this.ClipeaSegmentoConQuesitoLado(pDescQuesito.Lado[0], ref pvecVertexA, ref pvecVertexB, false);
+		int mascaraLado0 = mascara | (cortado ? 4 : 0);
+		cortado = this.ClipeaSegmentoConQuesitoLado(pDescQuesito.Lado[1], ref pvecVertexA, ref pvecVertexB, bSemiRecta);
+		int mascaraLados01 = mascaraLado0 | (cortado ? 1 : 0);
+		cortado = this.ClipeaSegmentoConQuesitoLado(pDescQuesito.Lado[2], ref pvecVertexA, ref pvecVertexB, bSemiRecta);
+		return (uint)(mascaraLados01 | (cortado ? 2 : 0));
 	}
 
 	private bool ClipeaSegmentoConQuesitoLado(TQuesitoLado pLadoQuesito, ref TVector2 pvecVertexA, ref TVector2 pvecVertexB, bool bSemiRecta = false)
 	{
-		bool flag = false;
-		bool flag2 = false;
-		this.DescartaSegmentoConQuesitoLado(pLadoQuesito, pvecVertexA, pvecVertexB, out flag, out flag2);
-		bool flag3 = flag != flag2;
-		if (flag3)
+		bool aOut = false;
+		bool bOut = false;
+		this.DescartaSegmentoConQuesitoLado(pLadoQuesito, pvecVertexA, pvecVertexB, out aOut, out bOut);
+		bool cortado = aOut != bOut;
+		if (cortado)
 		{
 			TVector2 a = default(TVector2);
 			GlobalMembers.SubVector(ref a, pvecVertexA, pvecVertexB);
@@ -1063,9 +1063,9 @@ public class CQuesitosVista
 			CQuesitosVista.LineIntersection(pvecVertexA, a, pLadoQuesito.vecV0, pLadoQuesito.vecDirOrientada, out vecRes);
 			if (bSemiRecta)
 			{
-				flag3 &= !this.CheckBackSide(pLadoQuesito.vecV0, pLadoQuesito.vecDirOrientada, vecRes);
+				cortado &= !this.CheckBackSide(pLadoQuesito.vecV0, pLadoQuesito.vecDirOrientada, vecRes);
 			}
-			if (flag)
+			if (aOut)
 			{
 				pvecVertexA = vecRes;
 			}
@@ -1074,7 +1074,7 @@ public class CQuesitosVista
 				pvecVertexB = vecRes;
 			}
 		}
-		return flag3;
+		return cortado;
 	}
 
 	/// <summary>
@@ -1084,22 +1084,22 @@ public class CQuesitosVista
 	/// </summary>
 	private bool DescartaSegmentoConQuesito(TDescQuesito pDescQuesito, TVector2 pvecVertexA, TVector2 pvecVertexB)
 	{
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
-		if (!flag)
+		bool descartado = false;
+		bool aOut = false;
+		bool bOut = false;
+		if (!descartado)
 		{
-			flag = this.DescartaSegmentoConQuesitoLado(pDescQuesito.Lado[1], pvecVertexA, pvecVertexB, out flag2, out flag3);
+			descartado = this.DescartaSegmentoConQuesitoLado(pDescQuesito.Lado[1], pvecVertexA, pvecVertexB, out aOut, out bOut);
 		}
-		if (!flag)
+		if (!descartado)
 		{
-			flag = this.DescartaSegmentoConQuesitoLado(pDescQuesito.Lado[2], pvecVertexA, pvecVertexB, out flag2, out flag3);
+			descartado = this.DescartaSegmentoConQuesitoLado(pDescQuesito.Lado[2], pvecVertexA, pvecVertexB, out aOut, out bOut);
 		}
-		if (!flag)
+		if (!descartado)
 		{
-			flag = this.DescartaSegmentoConQuesitoLado(pDescQuesito.Lado[0], pvecVertexA, pvecVertexB, out flag2, out flag3);
+			descartado = this.DescartaSegmentoConQuesitoLado(pDescQuesito.Lado[0], pvecVertexA, pvecVertexB, out aOut, out bOut);
 		}
-		return flag;
+		return descartado;
 	}
 
 	/// <summary>
@@ -1108,10 +1108,10 @@ public class CQuesitosVista
 	/// </summary>
 	private bool DescartaSegmentoConQuesitoLado(TQuesitoLado pLadoQuesito, TVector2 pvecVertexA, TVector2 pvecVertexB, out bool pbAOut, out bool pbBOut)
 	{
-		float num = pLadoQuesito.vecNormOrientada.x * (pvecVertexA.x - pLadoQuesito.vecV0.x) + pLadoQuesito.vecNormOrientada.y * (pvecVertexA.y - pLadoQuesito.vecV0.y);
-		pbAOut = ((num > 0.0 ? 1 : 0) != 0);
-		num = pLadoQuesito.vecNormOrientada.x * (pvecVertexB.x - pLadoQuesito.vecV0.x) + pLadoQuesito.vecNormOrientada.y * (pvecVertexB.y - pLadoQuesito.vecV0.y);
-		pbBOut = ((num > 0.0 ? 1 : 0) != 0);
+		float dist = pLadoQuesito.vecNormOrientada.x * (pvecVertexA.x - pLadoQuesito.vecV0.x) + pLadoQuesito.vecNormOrientada.y * (pvecVertexA.y - pLadoQuesito.vecV0.y);
+		pbAOut = ((dist > 0.0 ? 1 : 0) != 0);
+		dist = pLadoQuesito.vecNormOrientada.x * (pvecVertexB.x - pLadoQuesito.vecV0.x) + pLadoQuesito.vecNormOrientada.y * (pvecVertexB.y - pLadoQuesito.vecV0.y);
+		pbBOut = ((dist > 0.0 ? 1 : 0) != 0);
 		return pbAOut && pbBOut;
 	}
 
@@ -1166,8 +1166,8 @@ public class CQuesitosVista
 
 	private bool CheckBackFacing(TVector2 pvecC, TVector2 pvecA, TVector2 pvecB)
 	{
-		float num = -(pvecB.y - pvecA.y) * (pvecA.x - pvecC.x) + (pvecB.x - pvecA.x) * (pvecA.y - pvecC.y);
-		return num > 0.0;
+		float cruz = -(pvecB.y - pvecA.y) * (pvecA.x - pvecC.x) + (pvecB.x - pvecA.x) * (pvecA.y - pvecC.y);
+		return cruz > 0.0;
 	}
 
 	private bool CheckBackSide(TVector3 pvecC, TVector2 pvecDir, TVector3 pVertex)
@@ -1189,8 +1189,8 @@ public class CQuesitosVista
 	/// </summary>
 	private bool CheckBackSide(TVector2 pvecC, TVector2 pvecDir, TVector2 pVertex)
 	{
-		float num = (pVertex.x - pvecC.x) * pvecDir.x + (pVertex.y - pvecC.y) * pvecDir.y;
-		return num < 0.0;
+		float proyeccion = (pVertex.x - pvecC.x) * pvecDir.x + (pVertex.y - pvecC.y) * pvecDir.y;
+		return proyeccion < 0.0;
 	}
 
 	/// <summary>
@@ -1200,7 +1200,7 @@ public class CQuesitosVista
 	/// </summary>
 	private bool CheckPoligonoDespreciable(TQuesito pQuesito)
 	{
-		int num = 0;
+		int aristasLargas = 0;
 		TVector3 tvector;
 		TVector3 tvector2;
 		TVector3 tvector3;
@@ -1219,11 +1219,11 @@ public class CQuesitosVista
 			tvector = pQuesito.aVertices[i];
 			if (Math.Abs(tvector.x - tvector2.x) > 1.5 || Math.Abs(tvector.y - tvector2.y) > 1.5)
 			{
-				num++;
+				aristasLargas++;
 			}
 			tvector2 = tvector;
 		}
-		return num < 3;
+		return aristasLargas < 3;
 	}
 
 	/// <summary>
@@ -1267,25 +1267,25 @@ public class CQuesitosVista
 
 	private void ClipSectorConTabla(TQuesito pQuesitoDst, TQuesito pQuesito, bool[] pbInOutTable, TQuesitoPlanoCorte pQuesitoPlano, ref TVector3 pvecClipA, ref TVector3 pvecClipB, bool bTotIn, bool bTotOut)
 	{
-		bool flag = false;
+		bool vaciar = false;
 		// Fewer than 3 vertices is already degenerate, so it is treated like fully outside and
 		// emptied.
 		if (pQuesito.iVertex < 3)
 		{
-			flag = true;
+			vaciar = true;
 		}
 		else if (!bTotOut)
 		{
 			if (bTotIn)
 			{
-				flag = false;
+				vaciar = false;
 				this.CopyQuesito(pQuesitoDst, pQuesito);
 			}
 			else
 			{
-				flag = false;
-				int num = pQuesito.iVertex - 1;
-				int num2 = 0;
+				vaciar = false;
+				int iPrevVertex = pQuesito.iVertex - 1;
+				int iCurVertex = 0;
 				pQuesitoDst.iVertex = 0;
 				pQuesitoDst.uProf = pQuesito.uProf;
 				pQuesitoDst.pSector = pQuesito.pSector;
@@ -1296,23 +1296,23 @@ public class CQuesitosVista
 				// re-entered. This gives one in-run plus two cut points, so it assumes the
 				// boundary cuts the polygon in one contiguous stretch, as it does for a convex
 				// polygon.
-				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, false, false);
-				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, true, false);
-				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, false, true);
-				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, num2, num, pQuesitoPlano);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref iCurVertex, ref iPrevVertex, false, false);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref iCurVertex, ref iPrevVertex, true, false);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref iCurVertex, ref iPrevVertex, false, true);
+				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, iCurVertex, iPrevVertex, pQuesitoPlano);
 				// pvecClipA and pvecClipB receive the two cut points just written, so the caller
 				// can see where the plane crossed the polygon.
 				pvecClipA = pQuesitoDst.aVertices[pQuesitoDst.iVertex - 1];
-				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, true, false);
-				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, num2, num, pQuesitoPlano);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref iCurVertex, ref iPrevVertex, true, false);
+				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, iCurVertex, iPrevVertex, pQuesitoPlano);
 				pvecClipB = pQuesitoDst.aVertices[pQuesitoDst.iVertex - 1];
 			}
 		}
 		else
 		{
-			flag = true;
+			vaciar = true;
 		}
-		if (flag)
+		if (vaciar)
 		{
 			this.CreaSectorNulo(pQuesitoDst, pQuesito);
 		}
@@ -1320,41 +1320,41 @@ public class CQuesitosVista
 
 	private void ClipSectorConTabla(TQuesito pQuesitoDst, TQuesito pQuesito, bool[] pbInOutTable, TQuesitoLado pLadoQuesito, bool bTotIn, bool bTotOut)
 	{
-		bool flag = false;
+		bool vaciar = false;
 		if (pQuesito.iVertex < 3)
 		{
-			flag = true;
+			vaciar = true;
 		}
 		else if (!bTotOut)
 		{
 			if (bTotIn)
 			{
-				flag = false;
+				vaciar = false;
 				this.CopyQuesito(pQuesitoDst, pQuesito);
 			}
 			else
 			{
-				flag = false;
+				vaciar = false;
 				// Starting with prev as the last vertex and cur as 0 makes the first edge examined
 				// the closing edge (last to first).
-				int num = pQuesito.iVertex - 1;
-				int num2 = 0;
+				int iPrevVertex = pQuesito.iVertex - 1;
+				int iCurVertex = 0;
 				pQuesitoDst.iVertex = 0;
 				pQuesitoDst.uProf = pQuesito.uProf;
 				pQuesitoDst.pSector = pQuesito.pSector;
-				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, false, false);
-				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, true, false);
-				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, false, true);
-				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, num2, num, pLadoQuesito);
-				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref num2, ref num, true, false);
-				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, num2, num, pLadoQuesito);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref iCurVertex, ref iPrevVertex, false, false);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref iCurVertex, ref iPrevVertex, true, false);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref iCurVertex, ref iPrevVertex, false, true);
+				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, iCurVertex, iPrevVertex, pLadoQuesito);
+				this.RecorreSectorBuscando(pQuesitoDst, pQuesito, pbInOutTable, ref iCurVertex, ref iPrevVertex, true, false);
+				this.GeneraVerticeDeInterseccion(pQuesitoDst, pQuesito, iCurVertex, iPrevVertex, pLadoQuesito);
 			}
 		}
 		else
 		{
-			flag = true;
+			vaciar = true;
 		}
-		if (flag)
+		if (vaciar)
 		{
 			this.CreaSectorNulo(pQuesitoDst, pQuesito);
 		}
@@ -1367,17 +1367,17 @@ public class CQuesitosVista
 	/// </summary>
 	private void ClipSector(TQuesito pQuesitoDst, TQuesito pQuesito, TDescQuesito pDescQuesito, ref bool pbTotIn, ref bool pbTotOut)
 	{
-		bool flag = true;
-		bool flag2 = true;
-		this.ClipSector(this.QuesitoTmp_ClipSectorB, pQuesito, pDescQuesito.Lado[1], out flag, out flag2, false);
-		pbTotIn = (pbTotIn && flag);
-		pbTotOut = (pbTotOut && flag2);
-		this.ClipSector(this.QuesitoTmp2_ClipSectorB, this.QuesitoTmp_ClipSectorB, pDescQuesito.Lado[2], out flag, out flag2, false);
-		pbTotIn = (pbTotIn && flag);
-		pbTotOut = (pbTotOut && flag2);
-		this.ClipSector(pQuesitoDst, this.QuesitoTmp2_ClipSectorB, pDescQuesito.Lado[0], out flag, out flag2, false);
-		pbTotIn = (pbTotIn && flag);
-		pbTotOut = (pbTotOut && flag2);
+		bool totIn = true;
+		bool totOut = true;
+		this.ClipSector(this.QuesitoTmp_ClipSectorB, pQuesito, pDescQuesito.Lado[1], out totIn, out totOut, false);
+		pbTotIn = (pbTotIn && totIn);
+		pbTotOut = (pbTotOut && totOut);
+		this.ClipSector(this.QuesitoTmp2_ClipSectorB, this.QuesitoTmp_ClipSectorB, pDescQuesito.Lado[2], out totIn, out totOut, false);
+		pbTotIn = (pbTotIn && totIn);
+		pbTotOut = (pbTotOut && totOut);
+		this.ClipSector(pQuesitoDst, this.QuesitoTmp2_ClipSectorB, pDescQuesito.Lado[0], out totIn, out totOut, false);
+		pbTotIn = (pbTotIn && totIn);
+		pbTotOut = (pbTotOut && totOut);
 	}
 
 	/// <summary>
@@ -1388,51 +1388,51 @@ public class CQuesitosVista
 	/// </summary>
 	private void ClipSector(TQuesito[] aQuesitoDst, bool[] abUsed, TQuesito pQuesito, TDescOclusor pDescOclusor, out bool pbTotIn, out bool pbTotOut)
 	{
-		bool flag = true;
-		bool flag2 = true;
+		bool totIn = true;
+		bool totOut = true;
 		pbTotIn = (pbTotOut = false);
 		// The used flags are cleared on every call because the caller reuses the same four-slot
 		// arrays for every piece.
 		abUsed[1] = abUsed[0] = abUsed[3] = abUsed[2] = false;
-		this.GeneraListaInOut(pQuesito, pDescOclusor.Lado[0], out flag, out flag2, this.abIn_ClipSector, false);
-		pbTotIn = flag2;
+		this.GeneraListaInOut(pQuesito, pDescOclusor.Lado[0], out totIn, out totOut, this.abIn_ClipSector, false);
+		pbTotIn = totOut;
 		if (!pbTotIn)
 		{
-			this.ClipSectorConTabla(this.TmpQuesitoA_ClipSector, pQuesito, this.abIn_ClipSector, pDescOclusor.Lado[0], flag, flag2);
+			this.ClipSectorConTabla(this.TmpQuesitoA_ClipSector, pQuesito, this.abIn_ClipSector, pDescOclusor.Lado[0], totIn, totOut);
 			TQuesito tsrc = this.TmpQuesitoA_ClipSector;
 			if (!pDescOclusor.bIgnoraLadoLejano)
 			{
-				this.GeneraListaInOut(this.TmpQuesitoA_ClipSector, pDescOclusor.Lado[1], out flag, out flag2, this.abIn_ClipSector, false);
-				pbTotIn = flag2;
+				this.GeneraListaInOut(this.TmpQuesitoA_ClipSector, pDescOclusor.Lado[1], out totIn, out totOut, this.abIn_ClipSector, false);
+				pbTotIn = totOut;
 				if (!pbTotIn)
 				{
-					this.ClipSectorConTabla(this.TmpQuesitoB_ClipSector, this.TmpQuesitoA_ClipSector, this.abIn_ClipSector, pDescOclusor.Lado[1], flag, flag2);
+					this.ClipSectorConTabla(this.TmpQuesitoB_ClipSector, this.TmpQuesitoA_ClipSector, this.abIn_ClipSector, pDescOclusor.Lado[1], totIn, totOut);
 				}
 				tsrc = this.TmpQuesitoB_ClipSector;
 			}
 			if (!pbTotIn)
 			{
-				this.ClipSector(aQuesitoDst[0], pQuesito, pDescOclusor.Lado[0], out flag, out flag2, true);
-				abUsed[0] = !flag2;
+				this.ClipSector(aQuesitoDst[0], pQuesito, pDescOclusor.Lado[0], out totIn, out totOut, true);
+				abUsed[0] = !totOut;
 				if (!pDescOclusor.bIgnoraLadoLejano)
 				{
-					this.ClipSector(this.TmpQuesitoC_ClipSector, pQuesito, pDescOclusor.Lado[1], out flag, out flag2, true);
-					this.ClipSector(aQuesitoDst[1], this.TmpQuesitoC_ClipSector, pDescOclusor.Lado[0], out flag, out flag2, false);
-					abUsed[1] = !flag2;
+					this.ClipSector(this.TmpQuesitoC_ClipSector, pQuesito, pDescOclusor.Lado[1], out totIn, out totOut, true);
+					this.ClipSector(aQuesitoDst[1], this.TmpQuesitoC_ClipSector, pDescOclusor.Lado[0], out totIn, out totOut, false);
+					abUsed[1] = !totOut;
 				}
-				this.GeneraListaInOut(tsrc, pDescOclusor.Lado[3], out flag, out flag2, this.abIn_ClipSector, false);
-				pbTotIn = flag;
+				this.GeneraListaInOut(tsrc, pDescOclusor.Lado[3], out totIn, out totOut, this.abIn_ClipSector, false);
+				pbTotIn = totIn;
 				if (!pbTotIn)
 				{
-					this.ClipSectorConTabla(aQuesitoDst[3], tsrc, this.abIn_ClipSector, pDescOclusor.Lado[3], flag, flag2);
-					abUsed[3] = !flag2;
-					this.GeneraListaInOut(tsrc, pDescOclusor.Lado[2], out flag, out flag2, this.abIn_ClipSector, false);
+					this.ClipSectorConTabla(aQuesitoDst[3], tsrc, this.abIn_ClipSector, pDescOclusor.Lado[3], totIn, totOut);
+					abUsed[3] = !totOut;
+					this.GeneraListaInOut(tsrc, pDescOclusor.Lado[2], out totIn, out totOut, this.abIn_ClipSector, false);
 					if (!pbTotIn)
 					{
-						this.ClipSectorConTabla(aQuesitoDst[2], tsrc, this.abIn_ClipSector, pDescOclusor.Lado[2], flag, flag2);
+						this.ClipSectorConTabla(aQuesitoDst[2], tsrc, this.abIn_ClipSector, pDescOclusor.Lado[2], totIn, totOut);
 					}
-					abUsed[2] = !flag2;
-					pbTotIn = flag;
+					abUsed[2] = !totOut;
+					pbTotIn = totIn;
 				}
 			}
 		}
@@ -1469,11 +1469,11 @@ public class CQuesitosVista
 
 	private void ClipSector(TQuesito pQuesitoDst, TQuesito pQuesito, TDescQuesitoLimites pQuesitoLimites, int iLimite, int iSegmento, ref bool pbTotIn, ref bool pbTotOut)
 	{
-		bool flag = true;
-		bool flag2 = true;
-		this.ClipSector(this.QuesitoTmp_ClipSector, pQuesito, pQuesitoLimites.aLadosDeTroceoCircular[iLimite][iSegmento], out flag, out flag2, false);
-		pbTotIn = (pbTotIn && flag);
-		pbTotOut = (pbTotOut && flag2);
+		bool totIn = true;
+		bool totOut = true;
+		this.ClipSector(this.QuesitoTmp_ClipSector, pQuesito, pQuesitoLimites.aLadosDeTroceoCircular[iLimite][iSegmento], out totIn, out totOut, false);
+		pbTotIn = (pbTotIn && totIn);
+		pbTotOut = (pbTotOut && totOut);
 		this.CopyQuesito(pQuesitoDst, this.QuesitoTmp_ClipSector);
 	}
 
@@ -1485,47 +1485,47 @@ public class CQuesitosVista
 	/// </summary>
 	private void ClipSector(TQuesito[] aQuesitoDst, bool[] abUsed, TQuesito pQuesito, TDescOclusorParedGeometria pDescOclusorParedGeo, out bool pbTotIn, out bool pbTotOut)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool totIn = false;
+		bool totOut = false;
 		pbTotIn = (pbTotOut = false);
 		abUsed[1] = abUsed[0] = abUsed[3] = abUsed[2] = false;
-		this.GeneraListaInOut(pQuesito, pDescOclusorParedGeo.LadoOclusor, out flag, out flag2, this.m_abResInOutTable, true);
-		pbTotIn = flag;
-		if (!flag)
+		this.GeneraListaInOut(pQuesito, pDescOclusorParedGeo.LadoOclusor, out totIn, out totOut, this.m_abResInOutTable, true);
+		pbTotIn = totIn;
+		if (!totIn)
 		{
-			this.ClipSectorConTabla(aQuesitoDst[0], pQuesito, this.m_abResInOutTable, pDescOclusorParedGeo.LadoOclusor, flag, flag2);
+			this.ClipSectorConTabla(aQuesitoDst[0], pQuesito, this.m_abResInOutTable, pDescOclusorParedGeo.LadoOclusor, totIn, totOut);
 			abUsed[0] = true;
-			this.GeneraListaInOut(pQuesito, pDescOclusorParedGeo.LadoOclusor, out flag, out flag2, this.m_abResInOutTable, false);
-			this.ClipSectorConTabla(this.QuesitoOcluido_ClipSector, pQuesito, this.m_abResInOutTable, pDescOclusorParedGeo.LadoOclusor, flag, flag2);
-			this.GeneraListaInOut(this.QuesitoOcluido_ClipSector, pDescOclusorParedGeo.PlanoCorte, out flag, out flag2, this.m_abResInOutTable, false);
-			pbTotIn = flag;
-			if (!flag)
+			this.GeneraListaInOut(pQuesito, pDescOclusorParedGeo.LadoOclusor, out totIn, out totOut, this.m_abResInOutTable, false);
+			this.ClipSectorConTabla(this.QuesitoOcluido_ClipSector, pQuesito, this.m_abResInOutTable, pDescOclusorParedGeo.LadoOclusor, totIn, totOut);
+			this.GeneraListaInOut(this.QuesitoOcluido_ClipSector, pDescOclusorParedGeo.PlanoCorte, out totIn, out totOut, this.m_abResInOutTable, false);
+			pbTotIn = totIn;
+			if (!totIn)
 			{
 				TVector3 a = default(TVector3);
-				this.ClipSectorConTabla(aQuesitoDst[1], this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref a, ref a, flag, flag2);
+				this.ClipSectorConTabla(aQuesitoDst[1], this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref a, ref a, totIn, totOut);
 				abUsed[1] = true;
-				this.GeneraListaInOut(this.QuesitoOcluido_ClipSector, pDescOclusorParedGeo.PlanoCorte, out flag, out flag2, this.m_abResInOutTable, true);
-				this.ClipSectorConTabla(this.QuesitoResto_ClipSector, this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref a, ref a, flag, flag2);
-				// flag is forced false so both side-ray tests run on the remainder, whatever the
+				this.GeneraListaInOut(this.QuesitoOcluido_ClipSector, pDescOclusorParedGeo.PlanoCorte, out totIn, out totOut, this.m_abResInOutTable, true);
+				this.ClipSectorConTabla(this.QuesitoResto_ClipSector, this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref a, ref a, totIn, totOut);
+				// totIn is forced false so both side-ray tests run on the remainder, whatever the
 				// last plane test left in it.
-				flag = false;
-				if (pDescOclusorParedGeo.bLadoSHvalido && !flag)
+				totIn = false;
+				if (pDescOclusorParedGeo.bLadoSHvalido && !totIn)
 				{
-					this.GeneraListaInOut(this.QuesitoResto_ClipSector, pDescOclusorParedGeo.LadoSH, out flag, out flag2, this.m_abResInOutTable, true);
-					pbTotIn = flag;
-					if (!flag)
+					this.GeneraListaInOut(this.QuesitoResto_ClipSector, pDescOclusorParedGeo.LadoSH, out totIn, out totOut, this.m_abResInOutTable, true);
+					pbTotIn = totIn;
+					if (!totIn)
 					{
-						this.ClipSectorConTabla(aQuesitoDst[3], this.QuesitoResto_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.LadoSH, flag, flag2);
+						this.ClipSectorConTabla(aQuesitoDst[3], this.QuesitoResto_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.LadoSH, totIn, totOut);
 						abUsed[3] = true;
 					}
 				}
-				if (pDescOclusorParedGeo.bLadoSAHvalido && !flag)
+				if (pDescOclusorParedGeo.bLadoSAHvalido && !totIn)
 				{
-					this.GeneraListaInOut(this.QuesitoResto_ClipSector, pDescOclusorParedGeo.LadoSAH, out flag, out flag2, this.m_abResInOutTable, true);
-					pbTotIn = flag;
-					if (!flag)
+					this.GeneraListaInOut(this.QuesitoResto_ClipSector, pDescOclusorParedGeo.LadoSAH, out totIn, out totOut, this.m_abResInOutTable, true);
+					pbTotIn = totIn;
+					if (!totIn)
 					{
-						this.ClipSectorConTabla(aQuesitoDst[2], this.QuesitoResto_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.LadoSAH, flag, flag2);
+						this.ClipSectorConTabla(aQuesitoDst[2], this.QuesitoResto_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.LadoSAH, totIn, totOut);
 						abUsed[2] = true;
 					}
 				}
@@ -1550,35 +1550,35 @@ public class CQuesitosVista
 		TVector3 tvector2 = pQuesito.aVertices[iCurVertex];
 		TVector3 a = default(TVector3);
 		GlobalMembers.SubVector(ref a, tvector2, tvector);
-		float num = pQuesitoPlano.fPendienteX;
-		float num2 = pQuesitoPlano.fPendienteY;
+		float fPendienteX = pQuesitoPlano.fPendienteX;
+		float fPendienteY = pQuesitoPlano.fPendienteY;
 		float fOffSetZ = pQuesitoPlano.fOffSetZ;
 		// Solves for t along prev->cur where the vertex height meets the plane: t = (plane(prev) -
 		// prev.z) / (dz - px*dx - py*dy). Example: prev.z = 0, cur.z = 10, flat plane at z = 4
 		// gives t = 4/10 = 0.4. t is clamped to [0,1] so the new vertex stays on the edge.
-		float num3 = num * tvector.x + num2 * tvector.y + fOffSetZ - tvector.z;
-		float num4 = a.z - num * a.x - num2 * a.y;
+		float numerador = fPendienteX * tvector.x + fPendienteY * tvector.y + fOffSetZ - tvector.z;
+		float denominador = a.z - fPendienteX * a.x - fPendienteY * a.y;
 		// When the edge runs almost parallel to the plane (denominator under 0.001), no vertex is
 		// appended and true is returned. The output polygon then has one vertex fewer than
 		// planned.
-		bool flag = Math.Abs(num4) < 0.001f;
-		if (!flag)
+		bool paralelo = Math.Abs(denominador) < 0.001f;
+		if (!paralelo)
 		{
-			float num5 = num3 / num4;
-			if (num5 > 1f)
+			float t = numerador / denominador;
+			if (t > 1f)
 			{
-				num5 = 1f;
+				t = 1f;
 			}
-			if (num5 < 0f)
+			if (t < 0f)
 			{
-				num5 = 0f;
+				t = 0f;
 			}
-			pQuesitoDst.aVertices[pQuesitoDst.iVertex].x = tvector.x + a.x * num5;
-			pQuesitoDst.aVertices[pQuesitoDst.iVertex].y = tvector.y + a.y * num5;
-			pQuesitoDst.aVertices[pQuesitoDst.iVertex].z = tvector.z + a.z * num5;
+			pQuesitoDst.aVertices[pQuesitoDst.iVertex].x = tvector.x + a.x * t;
+			pQuesitoDst.aVertices[pQuesitoDst.iVertex].y = tvector.y + a.y * t;
+			pQuesitoDst.aVertices[pQuesitoDst.iVertex].z = tvector.z + a.z * t;
 			pQuesitoDst.iVertex++;
 		}
-		return flag;
+		return paralelo;
 	}
 
 	/// <summary>
@@ -1628,11 +1628,11 @@ public class CQuesitosVista
 		for (int i = 0; i != pQuesito.iVertex; i++)
 		{
 			TVector3 tvector = pQuesito.aVertices[i];
-			bool flag = (tvector.x - pLadoQuesito.vecV0.x) * pLadoQuesito.vecNormOrientada.x + (tvector.y - pLadoQuesito.vecV0.y) * pLadoQuesito.vecNormOrientada.y <= 0f;
-			flag = (flag ^ bInverso);
-			pbIn[i] = flag;
-			pbTotalIn &= flag;
-			pbTotalOut &= !flag;
+			bool dentro = (tvector.x - pLadoQuesito.vecV0.x) * pLadoQuesito.vecNormOrientada.x + (tvector.y - pLadoQuesito.vecV0.y) * pLadoQuesito.vecNormOrientada.y <= 0f;
+			dentro = (dentro ^ bInverso);
+			pbIn[i] = dentro;
+			pbTotalIn &= dentro;
+			pbTotalOut &= !dentro;
 		}
 	}
 
@@ -1645,11 +1645,11 @@ public class CQuesitosVista
 		pbTotalIn = (pbTotalOut = true);
 		for (int i = 0; i != pQuesito.iVertex; i++)
 		{
-			bool flag = pQuesitoPlano.fOffSetZ + pQuesitoPlano.fPendienteX * pQuesito.aVertices[i].x + pQuesitoPlano.fPendienteY * pQuesito.aVertices[i].y <= pQuesito.aVertices[i].z;
-			flag = (flag ^ bInverso);
-			pbIn[i] = flag;
-			pbTotalIn &= flag;
-			pbTotalOut &= !flag;
+			bool dentro = pQuesitoPlano.fOffSetZ + pQuesitoPlano.fPendienteX * pQuesito.aVertices[i].x + pQuesitoPlano.fPendienteY * pQuesito.aVertices[i].y <= pQuesito.aVertices[i].z;
+			dentro = (dentro ^ bInverso);
+			pbIn[i] = dentro;
+			pbTotalIn &= dentro;
+			pbTotalOut &= !dentro;
 		}
 	}
 
@@ -1661,8 +1661,8 @@ public class CQuesitosVista
 
 	private void TestIn(TVector3 pvecToTest, TQuesitoPlanoCorte pQuesitoPlano, out bool pbIn, bool bInverso)
 	{
-		float num = pQuesitoPlano.fOffSetZ + pQuesitoPlano.fPendienteX * pvecToTest.x + pQuesitoPlano.fPendienteY * pvecToTest.y;
-		pbIn = (num <= pvecToTest.z);
+		float alturaPlano = pQuesitoPlano.fOffSetZ + pQuesitoPlano.fPendienteX * pvecToTest.x + pQuesitoPlano.fPendienteY * pvecToTest.y;
+		pbIn = (alturaPlano <= pvecToTest.z);
 		pbIn ^= bInverso;
 	}
 
@@ -1686,12 +1686,12 @@ public class CQuesitosVista
 		int result = -1;
 		for (int i = 0; i != iParedes; i++)
 		{
-			int num = i - 1;
-			if (num == -1)
+			int anterior = i - 1;
+			if (anterior == -1)
 			{
-				num = iParedes - 1;
+				anterior = iParedes - 1;
 			}
-			if (pbTablaBackFacing[i] == bBuscaCambioFlag && pbTablaBackFacing[num] == !bBuscaCambioFlag)
+			if (pbTablaBackFacing[i] == bBuscaCambioFlag && pbTablaBackFacing[anterior] == !bBuscaCambioFlag)
 			{
 				result = i;
 				break;
@@ -1733,15 +1733,15 @@ public class CQuesitosVista
 	/// </summary>
 	private void ApuntaNuevosQuesitos(TQuesito[] pQuesitos, bool[] pbQuesitoUsado, int iMaxQuesitos, TQuesito pQuesitoOriginal)
 	{
-		bool flag = true;
+		bool primero = true;
 		for (int i = 0; i != iMaxQuesitos; i++)
 		{
 			if (pbQuesitoUsado[i] && !this.CheckPoligonoDespreciable(pQuesitos[i]))
 			{
-				if (flag)
+				if (primero)
 				{
 					this.CopyQuesito(pQuesitoOriginal, pQuesitos[i]);
-					flag = false;
+					primero = false;
 				}
 				else
 				{
@@ -1749,7 +1749,7 @@ public class CQuesitosVista
 				}
 			}
 		}
-		if (flag)
+		if (primero)
 		{
 			this.CreaSectorNulo(pQuesitoOriginal, pQuesitoOriginal);
 		}
@@ -1782,21 +1782,21 @@ public class CQuesitosVista
 		// Intersects the ray from pvecObs with the sector plane z = e0*x + e1*y + e2. pvecRay
 		// becomes the hit point and pdU the ray parameter. When the ray runs nearly parallel to
 		// the plane, it returns true and leaves both unchanged.
-		float num = pSector.EcuacionPlano[0];
-		float num2 = pSector.EcuacionPlano[1];
-		float num3 = pSector.EcuacionPlano[2];
-		double num4 = (double)(num * pvecObs.x + num2 * pvecObs.y + num3 - pvecObs.z);
-		double num5 = (double)(pvecRay.z - num * pvecRay.x - num2 * pvecRay.y);
-		bool flag = Math.Abs(num5) < 0.0010000000474974513;
-		if (!flag)
+		float e0 = pSector.EcuacionPlano[0];
+		float e1 = pSector.EcuacionPlano[1];
+		float e2 = pSector.EcuacionPlano[2];
+		double numerador = (double)(e0 * pvecObs.x + e1 * pvecObs.y + e2 - pvecObs.z);
+		double denominador = (double)(pvecRay.z - e0 * pvecRay.x - e1 * pvecRay.y);
+		bool paralelo = Math.Abs(denominador) < 0.0010000000474974513;
+		if (!paralelo)
 		{
-			double num6 = num4 / num5;
-			pdU = num6;
-			pvecRay.x = pvecObs.x + (float)((double)pvecRay.x * num6);
-			pvecRay.y = pvecObs.y + (float)((double)pvecRay.y * num6);
-			pvecRay.z = pvecObs.z + (float)((double)pvecRay.z * num6);
+			double u = numerador / denominador;
+			pdU = u;
+			pvecRay.x = pvecObs.x + (float)((double)pvecRay.x * u);
+			pvecRay.y = pvecObs.y + (float)((double)pvecRay.y * u);
+			pvecRay.z = pvecObs.z + (float)((double)pvecRay.z * u);
 		}
-		return flag;
+		return paralelo;
 	}
 
 	private void CreaPlanoCorte(TQuesitoPlanoCorte pPlanoCorte, TVector3 pvecDirSH, TVector3 pvecDirSAH, TVector3 pvecO)
@@ -1871,15 +1871,15 @@ public class CQuesitosVista
 	private bool TestFuerteVisibilidadSector(TSector pSector0, TSector pSector1, TVector3 pObs)
 	{
 		bool result = false;
-		float num = pSector1.GetCentroide().x;
-		float num2 = pSector1.GetCentroide().y;
-		for (uint num3 = 0; num3 < pSector1.GetNumParedes(); num3 += 2U)
+		float ultimoX = pSector1.GetCentroide().x;
+		float ultimoY = pSector1.GetCentroide().y;
+		for (uint uPared = 0; uPared < pSector1.GetNumParedes(); uPared += 2U)
 		{
-			TVector3 target = new TVector3(pSector1.GetPared(num3).pV0.Coords.x, pSector1.GetPared(num3).pV0.Coords.y, pSector1.GetPared(num3).Z0);
-			if (Math.Abs(target.x - num) > 15f || Math.Abs(target.y - num2) > 15f)
+			TVector3 target = new TVector3(pSector1.GetPared(uPared).pV0.Coords.x, pSector1.GetPared(uPared).pV0.Coords.y, pSector1.GetPared(uPared).Z0);
+			if (Math.Abs(target.x - ultimoX) > 15f || Math.Abs(target.y - ultimoY) > 15f)
 			{
-				num = target.x;
-				num2 = target.y;
+				ultimoX = target.x;
+				ultimoY = target.y;
 				target.z += 50f;
 				pSector1.TiraHaciaCentroide(ref target);
 				result = pSector0.GetMapa().TraceLineVisible(pObs, target, pSector0);
@@ -1889,13 +1889,13 @@ public class CQuesitosVista
 				return result;
 			}
 		}
-		for (uint num4 = 1U; num4 < pSector1.GetNumParedes(); num4 += 2U)
+		for (uint uPared = 1U; uPared < pSector1.GetNumParedes(); uPared += 2U)
 		{
-			TVector3 target2 = new TVector3(pSector1.GetPared(num4).pV0.Coords.x, pSector1.GetPared(num4).pV0.Coords.y, pSector1.GetPared(num4).Z0);
-			if (Math.Abs(target2.x - num) > 15f || Math.Abs(target2.y - num2) > 15f)
+			TVector3 target2 = new TVector3(pSector1.GetPared(uPared).pV0.Coords.x, pSector1.GetPared(uPared).pV0.Coords.y, pSector1.GetPared(uPared).Z0);
+			if (Math.Abs(target2.x - ultimoX) > 15f || Math.Abs(target2.y - ultimoY) > 15f)
 			{
-				num = target2.x;
-				num2 = target2.y;
+				ultimoX = target2.x;
+				ultimoY = target2.y;
 				target2.z += 50f;
 				pSector1.TiraHaciaCentroide(ref target2);
 				result = pSector0.GetMapa().TraceLineVisible(pObs, target2, pSector0);
@@ -1913,12 +1913,12 @@ public class CQuesitosVista
 	/// </summary>
 	private bool TestSectorEnQuesito(TSector pSector, TDescQuesito pDescQuesito)
 	{
-		bool flag = false;
-		for (uint num = 0; !flag && num < pSector.GetNumParedes(); num++)
+		bool enQuesito = false;
+		for (uint uPared = 0; !enQuesito && uPared < pSector.GetNumParedes(); uPared++)
 		{
-			flag = !this.DescartaSegmentoConQuesito(pDescQuesito, pSector.GetPared(num).pV0.Coords, pSector.GetPared(num).pV1.Coords);
+			enQuesito = !this.DescartaSegmentoConQuesito(pDescQuesito, pSector.GetPared(uPared).pV0.Coords, pSector.GetPared(uPared).pV1.Coords);
 		}
-		return flag;
+		return enQuesito;
 	}
 
 	private void CalculaObelisco()
@@ -1928,14 +1928,14 @@ public class CQuesitosVista
 		{
 			TAngulo angCabeza = m_pVista.GetAngCabeza();
 			TAngulo amplitud = m_pVista.GetAmplitud();
-			float num = (float)(m_pVista.CalcRangoHorizontal() / m_pVista.GetFactorVista());
+			float rango = m_pVista.CalcRangoHorizontal() / m_pVista.GetFactorVista();
 			TAngulo angulo = new TAngulo();
 			angulo.SetSuma(angCabeza, OrigenVista_CalculaObelisco.AngVidente);
 			TAngulo angulo2 = amplitud;
 			angulo2.SetShiftR(1);
 			TAngulo angulo3 = amplitud;
 			angulo3.SetShiftR(2);
-			float num2 = m_pVista.CalcRangoObelisco();
+			float rangoObelisco = m_pVista.CalcRangoObelisco();
 			TAngulo angAmpPico = m_pVista.GetAmplitudPicoObelisco();
 			angAmpPico.SetShiftR(1);
 			TVector3 a = default(TVector3);
@@ -1956,39 +1956,39 @@ public class CQuesitosVista
 			// left corner. It takes the first root when positive, otherwise the second. With no
 			// solution the extreme stays at zero.
 			float a3 = 2f * ((a.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang.Cos() + (a.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang.Sin());
-			float c = num2 * num2 - num * num;
+			float c = rangoObelisco * rangoObelisco - rango * rango;
 			float a4 = 0f, b = 0f;
 			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, ref a4, ref b) != 0)
 			{
-				float num3 = ((!(a4 > 0.0)) ? b : a4);
-				a2.x = a.x + ang.Cos() * num3;
-				a2.y = a.y + ang.Sin() * num3;
+				float t = ((!(a4 > 0.0)) ? b : a4);
+				a2.x = a.x + ang.Cos() * t;
+				a2.y = a.y + ang.Sin() * t;
 				a2.z = a.z;
 				GlobalMembers.DistVector(a2, OrigenVista_CalculaObelisco.DescPos.Posicion);
 			}
 			a3 = 2f * ((vector.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang2.Cos() + (vector.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang2.Sin());
 			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, ref a4, ref b) != 0)
 			{
-				float num4 = ((!(a4 > 0.0)) ? b : a4);
-				vector2.x = vector.x + ang2.Cos() * num4;
-				vector2.y = vector.y + ang2.Sin() * num4;
+				float t = ((!(a4 > 0.0)) ? b : a4);
+				vector2.x = vector.x + ang2.Cos() * t;
+				vector2.y = vector.y + ang2.Sin() * t;
 				vector2.z = vector.z;
 			}
 			TAngulo ang3 = new TAngulo();
 			ang3.SetSuma(angulo, angulo3);
 			TVector3 vector3 = default(TVector3);
-			vector3.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang3.Cos() * num;
-			vector3.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang3.Sin() * num;
+			vector3.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang3.Cos() * rango;
+			vector3.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang3.Sin() * rango;
 			vector3.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
 			TAngulo ang4 = new TAngulo();
 			ang4.SetResta(angulo, angulo3);
 			TVector3 vector4 = default(TVector3);
-			vector4.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang4.Cos() * num;
-			vector4.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang4.Sin() * num;
+			vector4.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang4.Cos() * rango;
+			vector4.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang4.Sin() * rango;
 			vector4.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
 			TVector3 vector5 = OrigenVista_CalculaObelisco.DescPos.Posicion;
-			vector5.x += angulo.Cos() * num;
-			vector5.y += angulo.Sin() * num;
+			vector5.x += angulo.Cos() * rango;
+			vector5.y += angulo.Sin() * rango;
 			TVector3 v = vector5;
 			m_Obelisco.v3Origen = OrigenVista_CalculaObelisco.DescPos.Posicion;
 			m_Obelisco.v3PosExtremoHorizontal = v;
@@ -2026,21 +2026,21 @@ public class CQuesitosVista
 		this.CreaQuesitoObelisco(this.QuesitoObelisco_ClipFormaObelisco, this.m_pVista, this.OrigenVista_ClipFormaObelisco);		
 		// Only the three wedge sides are applied. Pieces wholly outside a side are emptied and
 		// partial ones replaced in place, so the list indices do not change.
-		for (uint num = 0; num < 3; num += 1U)
+		for (uint uLado = 0; uLado < 3; uLado += 1U)
 		{
 			int i = 0;
-			int num2 = this.m_ListaCachos.Cuenta();
-			while (i != num2)
+			int numCachos = this.m_ListaCachos.Cuenta();
+			while (i != numCachos)
 			{
 				TQuesito pElem = this.m_ListaCachos.GetpElem(i);
-				bool flag = false;
-				bool flag2 = false;
-				this.ClipSector(this.QuesitoTmp_ClipFormaObelisco, pElem, this.QuesitoObelisco_ClipFormaObelisco.Lado[(int)num], out flag, out flag2, false);
-				if (flag2)
+				bool totIn = false;
+				bool totOut = false;
+				this.ClipSector(this.QuesitoTmp_ClipFormaObelisco, pElem, this.QuesitoObelisco_ClipFormaObelisco.Lado[(int)uLado], out totIn, out totOut, false);
+				if (totOut)
 				{
 					this.CreaSectorNulo(pElem, pElem);
 				}
-				else if (!flag)
+				else if (!totIn)
 				{
 					pElem = this.m_ListaCachos.GetpElem(i);
 					this.CopyQuesito(pElem, this.QuesitoTmp_ClipFormaObelisco);
@@ -2065,7 +2065,7 @@ public class CQuesitosVista
 		TAngulo possAng = m_pVista.GetAmplitudPicoObelisco();
 		possAng.SetShiftR(1);
 		pDescQuesito.fAmpli = possAng.GetRadianes();
-		pDescQuesito.fDistMax = (float)(m_pVista.GetRangoHorizontal() / Unity.Mathematics.math.cos(pDescQuesito.fAmpli));
+		pDescQuesito.fDistMax = m_pVista.GetRangoHorizontal() / Unity.Mathematics.math.cos(pDescQuesito.fAmpli);
 		float y;
 		float x;
 		Unity.Mathematics.math.sincos(pDescQuesito.fOri, out y, out x);
@@ -2086,12 +2086,12 @@ public class CQuesitosVista
 		GlobalMembers.AddVector(ref midPoint, m_Obelisco.v3EsquinaIzquierdaObelisco, m_Obelisco.v3EsquinaDerechaObelisco);
 		GlobalMembers.ScaleVector(ref midPoint, midPoint, 0.5f);
 		float distCenterToMidPoint = GlobalMembers.DistVector(midPoint, center);
-		float num = pDescQuesito.fDistMax / distCenterToMidPoint;
-		GlobalMembers.ScaleVector(ref TV0, TV0, num);
+		float escala = pDescQuesito.fDistMax / distCenterToMidPoint;
+		GlobalMembers.ScaleVector(ref TV0, TV0, escala);
 		GlobalMembers.AddVector(ref TV0, TV0, center);
 		TVector3 TV1 = m_Obelisco.v3EsquinaDerechaObelisco;
 		GlobalMembers.SubVector(ref TV1, TV1, center);
-		GlobalMembers.ScaleVector(ref TV1, TV1, num);
+		GlobalMembers.ScaleVector(ref TV1, TV1, escala);
 		GlobalMembers.AddVector(ref TV1, TV1, center);
 		vec_antiH.x = TV0.x;
 		vec_antiH.y = TV0.y;
@@ -2108,17 +2108,17 @@ public class CQuesitosVista
 		float altura2 = tsector.GetAltura(pPared.pV1.Coords);
 		float altura3 = tsector2.GetAltura(pPared.pV0.Coords);
 		float altura4 = tsector2.GetAltura(pPared.pV1.Coords);
-		float num = (altura >= altura2) ? altura2 : altura;
-		float num2 = (altura <= altura2) ? altura2 : altura;
-		float num3 = (altura3 >= altura4) ? altura4 : altura3;
-		float num4 = (altura3 <= altura4) ? altura4 : altura3;
-		float a = Math.Abs(num4 - num);
-		float num5 = Math.Abs(num3 - num2);
+		float minAlturaO = (altura >= altura2) ? altura2 : altura;
+		float maxAlturaO = (altura <= altura2) ? altura2 : altura;
+		float minAlturaD = (altura3 >= altura4) ? altura4 : altura3;
+		float maxAlturaD = (altura3 <= altura4) ? altura4 : altura3;
+		float desnivel = Math.Abs(maxAlturaD - minAlturaO);
+		float desnivelInverso = Math.Abs(minAlturaD - maxAlturaO);
 		// A height occluder is added only when the eye is above both sectors' highest points or
 		// below both. An eye between the two levels adds nothing.
-		if (pvecObs.z > num2 && pvecObs.z > num4 || pvecObs.z < num2 && pvecObs.z < num4)
+		if (pvecObs.z > maxAlturaO && pvecObs.z > maxAlturaD || pvecObs.z < maxAlturaO && pvecObs.z < maxAlturaD)
 		{
-			if (a > 25.0f || num5 > 25.0f)
+			if (desnivel > 25.0f || desnivelInverso > 25.0f)
 			{
 				TDescParedOclusora desc = this.getCached_TDescParedOclusora();
 				TVector2 tvector;
@@ -2131,10 +2131,10 @@ public class CQuesitosVista
 				float altura6 = tsector.GetAltura(tvector);
 				float altura7 = tsector2.GetAltura(tvector2);
 				float altura8 = tsector2.GetAltura(tvector);
-				float num6 = (altura8 <= altura6) ? altura6 : altura8;
-				float num7 = (altura7 <= altura5) ? altura5 : altura7;
-				desc.vecParedVertSAH = new TVector3(tvector2.x, tvector2.y, num7);
-				desc.vecParedVertSH = new TVector3(tvector.x, tvector.y, num6);
+				float alturaSH = (altura8 <= altura6) ? altura6 : altura8;
+				float alturaSAH = (altura7 <= altura5) ? altura5 : altura7;
+				desc.vecParedVertSAH = new TVector3(tvector2.x, tvector2.y, alturaSAH);
+				desc.vecParedVertSH = new TVector3(tvector.x, tvector.y, alturaSH);
 				desc.pSectorOrigen = tsector;
 				desc.pSectorDestino = tsector2;
 				desc.pParedOclusora = pPared;
@@ -2158,8 +2158,8 @@ public class CQuesitosVista
 	private void UltimaLimpieza(TVector3 pvecObs, TSector pSector)
 	{
 		int i = 0;
-		int num = this.m_ListaCachos.Cuenta();
-		while (i < num)
+		int numCachos = this.m_ListaCachos.Cuenta();
+		while (i < numCachos)
 		{
 			TQuesito pElem = this.m_ListaCachos.GetpElem(i);
 			TVector3 vector = TVector3.Zero;
