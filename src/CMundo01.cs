@@ -141,7 +141,7 @@ public partial class CMundo {
 	/// </summary>
 	private void AcribillaBichos( CBala pBala ) {
 		// Top of the bullet: destination z plus its height, e.g. z 2 with height 1.5 gives 3.5.
-		float num = pBala.GetPosDestino().z + pBala.GetAltura();
+		float alturaBala = pBala.GetPosDestino().z + pBala.GetAltura();
 		// GetVolColision is called before the null check on cbicho, so a null entry in this list
 		// would throw here.
 		foreach( CBicho cbicho in Globals.g_pMundo.GetListaBichosChocables().realList ) {
@@ -149,10 +149,10 @@ public partial class CMundo {
 			if( cbicho != null && pVolumenChoqueBicho != null && pBala != null && pBala.EsSensible( cbicho ) && cbicho.GetSector() != null && ( cbicho.GetSector().GetMapa() == pBala.GetSectorDestino().GetMapa() ) && CVolColision.SiIntersecaCilindroConVolumen( pBala.GetPosDestino(), pBala.GetRadio(),
 				pVolumenChoqueBicho, cbicho.m_DescPos.Posicion, cbicho.GetAngulo() ) ) {
 				// Top of the character: its z plus its volume height.
-				float num2 = cbicho.m_DescPos.Posicion.z + pVolumenChoqueBicho.GetAltura();
+				float alturaBicho = cbicho.m_DescPos.Posicion.z + pVolumenChoqueBicho.GetAltura();
 				// The vertical ranges overlap unless the character starts above the bullet's top
 				// or the bullet starts above the character's top; touching ends count as a hit.
-				if( !( cbicho.m_DescPos.Posicion.z > num ) && !( pBala.GetPosDestino().z > num2 ) ) {
+				if( !( cbicho.m_DescPos.Posicion.z > alturaBala ) && !( pBala.GetPosDestino().z > alturaBicho ) ) {
 					pBala.NotificaChocaCon( cbicho );
 				}
 			}
@@ -264,27 +264,27 @@ public partial class CMundo {
 	/// values.
 	/// </summary>
 	private int Init_DatosLuzAmbiente( CMsb pMsb ) {
-		int num = 0;
-		bool flag = false;
-		if( num == 0 ) {
+		int result = 0;
+		bool nocturna = false;
+		if( result == 0 ) {
 			CMsb cmsb = pMsb.FindKey( "NOCTURNA" );
 			if( cmsb != null ) {
-				flag = cmsb.GetBool();
+				nocturna = cmsb.GetBool();
 			} else {
-				flag = false;
+				nocturna = false;
 			}
 		}
-		m_DatosLuzAmbiente.iLuzAmbiente = (flag ? 1 : 0);
-		bool flag2 = false;
-		if( num == 0 ) {
+		m_DatosLuzAmbiente.iLuzAmbiente = (nocturna ? 1 : 0);
+		bool viradoSepia = false;
+		if( result == 0 ) {
 			CMsb cmsb2 = pMsb.FindKey( "VIRADO_SEPIA" );
 			if( cmsb2 != null ) {
-				flag2 = cmsb2.GetBool();
+				viradoSepia = cmsb2.GetBool();
 			} else {
-				flag2 = false;
+				viradoSepia = false;
 			}
 		}
-		m_DatosLuzAmbiente.iLuzAmbiente = ( flag2 ? 2 : m_DatosLuzAmbiente.iLuzAmbiente );
+		m_DatosLuzAmbiente.iLuzAmbiente = ( viradoSepia ? 2 : m_DatosLuzAmbiente.iLuzAmbiente );
 		CMsb cmsb3 = pMsb.FindKey( "COLORIZE" );
 		if( cmsb3 != null && cmsb3.GetNumIndexed() == 3 ) {
 			m_DatosLuzAmbiente.iLuzAmbiente = 3;
@@ -293,7 +293,7 @@ public partial class CMundo {
 			m_DatosLuzAmbiente.Color.g = (byte)( cmsb3.GetByIndex( 1 ).GetInt() );
 			m_DatosLuzAmbiente.Color.b = (byte)( cmsb3.GetByIndex( 2 ).GetInt() );
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -302,8 +302,8 @@ public partial class CMundo {
 	/// </summary>
 	private int Init_Entes( CMsb pMsbListaEntes ) {
 		int i = 0;
-		int num = pMsbListaEntes.GetNumIndexed();
-		for( int j = 0; j < num && i == 0; ++j ) {
+		int numEntes = pMsbListaEntes.GetNumIndexed();
+		for( int j = 0; j < numEntes && i == 0; ++j ) {
 			CMsb cmsb = pMsbListaEntes.GetByIndex( j );
 			if( cmsb != null ) {
 				CMsb.INIT_INDEX_STR_OBLIGATORIO( cmsb, 0, out string text, "Desconocido" );
@@ -312,11 +312,11 @@ public partial class CMundo {
 					if( cente != null ) {
 						if( i == 0 ) {
 							CMsb cmsb2 = cmsb.GetByIndex( 1 );
-							int num2 = 1;
+							int resultInit = 1;
 							if( cmsb2 != null ) {
-								num2 = cente.Init( cmsb2 );
+								resultInit = cente.Init( cmsb2 );
 							}
-							if( cmsb2 != null && num2 != 0 ) {
+							if( cmsb2 != null && resultInit != 0 ) {
 								i = 1;
 							}
 							if( cmsb2 == null ) {
@@ -335,9 +335,9 @@ public partial class CMundo {
 					}
 				}
 			}
-			// Progress is j*100/num taken before the entry counts, so it reaches (num-1)*100/num
+			// Progress is j*100/numEntes taken before the entry counts, so it reaches (numEntes-1)*100/numEntes
 			// and never 100 inside this loop.
-			Globals.g_pBarraProgreso.Set( CBarraProgreso.InternalEnum.CM, CBarraProgreso.InternalEnum.CM_ENTES, j * 100 / num );
+			Globals.g_pBarraProgreso.Set( CBarraProgreso.InternalEnum.CM, CBarraProgreso.InternalEnum.CM_ENTES, j * 100 / numEntes );
 		}
 		return i;
 	}
@@ -365,28 +365,28 @@ public partial class CMundo {
 		int i = 0;
 		CMsb cmsb = pMsbBicho.FindKey( "LISTAS" );
 		if( cmsb != null ) {
-			int num = cmsb.GetNumIndexed();
-			for( int j = 0; j < num && i == 0; ++j ) {
+			int numListas = cmsb.GetNumIndexed();
+			for( int j = 0; j < numListas && i == 0; ++j ) {
 				CMsb.INIT_INDEX_STR_OBLIGATORIO( cmsb, j, out string text, "Desconocido" );
 				if( i == 0 ) {
-					int num2 = Globals.StringHash( text );
-					if( num2 == m_CHOC ) {
+					int hashLista = Globals.StringHash( text );
+					if( hashLista == m_CHOC ) {
 						MeteBichoEnListas( pb, 8u, true );
-					} else if( num2 == m_OCLU ) {
+					} else if( hashLista == m_OCLU ) {
 						MeteBichoEnListas( pb, 16u, true );
-					} else if( num2 == m_VISI ) {
+					} else if( hashLista == m_VISI ) {
 						MeteBichoEnListas( pb, 4u, true );
-					} else if( num2 == m_SELE ) {
+					} else if( hashLista == m_SELE ) {
 						MeteBichoEnListas( pb, 1u, true );
-					} else if( num2 == m_SELP ) {
+					} else if( hashLista == m_SELP ) {
 						MeteBichoEnListas( pb, 2u, true );
-					} else if( num2 == m_ESQU ) {
+					} else if( hashLista == m_ESQU ) {
 						MeteBichoEnListas( pb, 32u, true );
-					} else if( num2 == m_EJEC ) {
+					} else if( hashLista == m_EJEC ) {
 						MeteBichoEnListas( pb, 64u, true );
-					} else if( num2 == m_FLAS ) {
+					} else if( hashLista == m_FLAS ) {
 						MeteBichoEnListas( pb, 128u, true );
-					} else if( num2 == m_FLAE ) {
+					} else if( hashLista == m_FLAE ) {
 						MeteBichoEnListas( pb, 256u, true );
 					}
 				}
@@ -429,25 +429,25 @@ public partial class CMundo {
 	/// </summary>
 	private int Init_Escenarios_SoloSectores( CMsb pMsbListaEscenarios_Mis, CMsb pMsbListaEscenarios_Bas, string pszDirectorio, CMsb _pEspecialEscenarios ) {
 		int result = 0;
-		int num = 0;
+		int numEntradas = 0;
 		if( pMsbListaEscenarios_Mis != null ) {
-			num += pMsbListaEscenarios_Mis.GetNumIndexed();
+			numEntradas += pMsbListaEscenarios_Mis.GetNumIndexed();
 		}
 
 		if( pMsbListaEscenarios_Bas != null ) {
-			num += pMsbListaEscenarios_Bas.GetNumIndexed();
+			numEntradas += pMsbListaEscenarios_Bas.GetNumIndexed();
 		}
 
-		if( num != 0 ) {
+		if( numEntradas != 0 ) {
 			CCargadorMundoSectores cargadorMundoSectores = new CCargadorMundoSectores();
-			result = cargadorMundoSectores.Init( (uint)num );
-			int num2 = 0;
+			result = cargadorMundoSectores.Init( (uint)numEntradas );
+			int iIndice = 0;
 			if( result == 0 && pMsbListaEscenarios_Mis != null ) {
-				result = Init_Escenarios_SoloSectores_UnaSolaLista( cargadorMundoSectores, pMsbListaEscenarios_Mis, ref num2, pszDirectorio, _pEspecialEscenarios );
+				result = Init_Escenarios_SoloSectores_UnaSolaLista( cargadorMundoSectores, pMsbListaEscenarios_Mis, ref iIndice, pszDirectorio, _pEspecialEscenarios );
 			}
 
 			if( result == 0 && pMsbListaEscenarios_Bas != null ) {
-				result = Init_Escenarios_SoloSectores_UnaSolaLista( cargadorMundoSectores, pMsbListaEscenarios_Bas, ref num2, pszDirectorio, _pEspecialEscenarios );
+				result = Init_Escenarios_SoloSectores_UnaSolaLista( cargadorMundoSectores, pMsbListaEscenarios_Bas, ref iIndice, pszDirectorio, _pEspecialEscenarios );
 			}
 
 			if( result == 0 ) {
@@ -470,9 +470,9 @@ public partial class CMundo {
 	/// short of entry positions.
 	/// </summary>
 	private int Init_Escenarios_SoloSectores_UnaSolaLista( CCargadorMundoSectores pCargadorMundoSectores, CMsb pMsb, ref int piIndice, string pszDirectorio, CMsb _pEspecialEscenarios ) {
-		int num = 0;
-		int num2 = pMsb.GetNumIndexed();
-		for( int i = 0; i < num2 && num == 0; i++ ) {
+		int result = 0;
+		int numEntradas = pMsb.GetNumIndexed();
+		for( int i = 0; i < numEntradas && result == 0; i++ ) {
 			CMsb cmsb = pMsb.GetByIndex( i );
 			if( cmsb != null ) {
 				bool pbNocturno = false;
@@ -480,17 +480,17 @@ public partial class CMundo {
 				// special list needs a NOMBRE.
 				string key = cmsb.FindKey( "NOMBRE" ).GetStr();
 				if( _pEspecialEscenarios != null ) {
-					bool flag = false;
-					uint num3 = (uint)_pEspecialEscenarios.GetNumIndexed();
-					uint num4 = 0u;
-					while( !flag && num4 < num3 ) {
-						CMsb cmsb2 = _pEspecialEscenarios.GetByIndex( (int)num4 );
+					bool especialEncontrado = false;
+					uint numEspeciales = (uint)_pEspecialEscenarios.GetNumIndexed();
+					uint iEspecial = 0u;
+					while( !especialEncontrado && iEspecial < numEspeciales ) {
+						CMsb cmsb2 = _pEspecialEscenarios.GetByIndex( (int)iEspecial );
 						if( Base.strcmp( key, cmsb2.FindKey( "NOMBRE" ).GetStr() ) == 0 ) {
 							pbNocturno = cmsb2.FindKeyedBool( "NOCTURNO", false );
-							flag = true;
+							especialEncontrado = true;
 						}
 
-						num4 += 1u;
+						iEspecial += 1u;
 					}
 				}
 
@@ -514,7 +514,7 @@ public partial class CMundo {
 				}
 			}
 		}
-		return num;
+		return result;
 	}
 
 	private int Init_Intendencia( CMsb _pdata ) {
@@ -549,47 +549,47 @@ public partial class CMundo {
 	/// failure returns 1.
 	/// </summary>
 	private int Init_Railes( CMsb pMsbListaRailes ) {
-		int num = 1;
+		int result = 1;
 		if( pMsbListaRailes.GetNumIndexed() != 0 ) {
 			m_pMundoRailes = new CMundoRailes();
 			if( m_pMundoRailes != null && m_pMundoRailes.Init() == 0 ) {
 				CCargadorMundoRailes cargadorMundoRailes = new CCargadorMundoRailes();
 				if( cargadorMundoRailes.Init( m_pMundoRailes ) == 0 && cargadorMundoRailes.Carga( pMsbListaRailes ) == 0 ) {
-					num = 0;
+					result = 0;
 				}
 			}
 
-			if( num == 0 ) {
+			if( result == 0 ) {
 				m_pMundoRailes.CreaGruposAristasManiobrables();
 			}
 		} else {
-			num = 0;
+			result = 0;
 		}
 
-		return num;
+		return result;
 	}
 
 	private int Init_Cables( CMsb pMsbListaCables ) {
-		int num = 0;
-		uint num2 = (uint)pMsbListaCables.GetNumIndexed();
-		if( num2 > 0u ) {
-			for( uint num3 = 0u; num3 < num2 && num == 0; num3 += 1u ) {
-				CMsb cmsb = pMsbListaCables.GetByIndex( (int)num3 );
+		int result = 0;
+		uint numCables = (uint)pMsbListaCables.GetNumIndexed();
+		if( numCables > 0u ) {
+			for( uint iCable = 0u; iCable < numCables && result == 0; iCable += 1u ) {
+				CMsb cmsb = pMsbListaCables.GetByIndex( (int)iCable );
 				if( cmsb != null ) {
 					CCable cCable = new CCable();
 					if( cCable != null ) {
 						m_ListaCables.Inserta( cCable );
 						cCable.Init( cmsb );
 					} else {
-						num = 1;
+						result = 1;
 					}
 				} else {
-					num = 1;
+					result = 1;
 				}
 			}
 		}
 
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -597,18 +597,18 @@ public partial class CMundo {
 	/// failing to create its area is not an error.
 	/// </summary>
 	private int Init_Fachadas( CMsb pMsbListaFachadas_Mis ) {
-		int num = 1;
+		int result = 1;
 		if( pMsbListaFachadas_Mis != null ) {
-			uint num2 = (uint)pMsbListaFachadas_Mis.GetNumIndexed();
-			if( num2 > 0u ) {
-				num = 0;
-				for( uint num3 = 0u; num == 0 && num3 < num2; num3 += 1u ) {
-					CMsb cmsb = pMsbListaFachadas_Mis.GetByIndex( (int)num3 );
+			uint numFachadas = (uint)pMsbListaFachadas_Mis.GetNumIndexed();
+			if( numFachadas > 0u ) {
+				result = 0;
+				for( uint iFachada = 0u; result == 0 && iFachada < numFachadas; iFachada += 1u ) {
+					CMsb cmsb = pMsbListaFachadas_Mis.GetByIndex( (int)iFachada );
 					if( cmsb != null ) {
 						CFachada cfachada = new CFachada();
 						if( cfachada == null || cfachada.Init( cmsb ) == 1 || !m_ListaFachadas.Inserta( cfachada ) ) {
 							cfachada = null;
-							num = 1;
+							result = 1;
 						} else {
 							CArea cArea = RegistroArea.CreaArea( "Fachada" );
 							if( cArea != null && ( (CAreaFachada)cArea ).Init( cfachada ) == 0 ) {
@@ -621,32 +621,32 @@ public partial class CMundo {
 							}
 						}
 					} else {
-						num = 1;
+						result = 1;
 					}
 				}
 			} else {
-				num = 0;
+				result = 0;
 			}
 		}
-		return num;
+		return result;
 	}
 
 	private int Init_ParedesGolpeables( CMsb pMsbListaParedesGolpeables_Mis ) {
-		int num = 1;
+		int result = 1;
 		CToken pToken = new CToken();
 		if( pMsbListaParedesGolpeables_Mis != null ) {
-			uint num2 = (uint)pMsbListaParedesGolpeables_Mis.GetNumIndexed();
-			if( num2 > 0u ) {
-				num = 0;
-				for( uint num3 = 0u; num == 0 && num3 < num2; num3 += 1u ) {
-					CMsb cmsb = pMsbListaParedesGolpeables_Mis.GetByIndex( (int)num3 );
+			uint numParedesGolpeables = (uint)pMsbListaParedesGolpeables_Mis.GetNumIndexed();
+			if( numParedesGolpeables > 0u ) {
+				result = 0;
+				for( uint iPared = 0u; result == 0 && iPared < numParedesGolpeables; iPared += 1u ) {
+					CMsb cmsb = pMsbListaParedesGolpeables_Mis.GetByIndex( (int)iPared );
 					if( cmsb != null ) {
 						CParedGolpeable cparedGolpeable = new CParedGolpeable();
 						// Here the wall is inserted before Init, so a wall whose Init fails is
 						// already in m_ListaParedesGolpeables.
 						if( cparedGolpeable == null || !m_ListaParedesGolpeables.Inserta( cparedGolpeable ) || cparedGolpeable.Init( cmsb ) == 1 ) {
 							cparedGolpeable = null;
-							num = 1;
+							result = 1;
 						} else {
 							CArea area = RegistroArea.CreaArea( "ParedGolpeable" );
 							if( area != null && ( (CAreaParedGolpeable)area ).Init( cparedGolpeable ) == 0 ) {
@@ -657,14 +657,14 @@ public partial class CMundo {
 							}
 						}
 					} else {
-						num = 1;
+						result = 1;
 					}
 				}
 			} else {
-				num = 0;
+				result = 0;
 			}
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -674,9 +674,9 @@ public partial class CMundo {
 	private int Init_DetectoresExplosion( CMsb _pData ) {
 		int i = 0;
 		if( _pData != null ) {
-			int num = _pData.GetNumIndexed();
+			int numDetectores = _pData.GetNumIndexed();
 			int j = 0;
-			while( i != 1 && j < num ) {
+			while( i != 1 && j < numDetectores ) {
 				CDetectorExpl cdetectorExpl = new CDetectorExpl();
 				i = cdetectorExpl.Init( _pData.GetByIndex( j ) );
 				if( i == 0 ) {
@@ -694,9 +694,9 @@ public partial class CMundo {
 	private int Init_Farolas( CMsb _pData ) {
 		int i = 0;
 		if( _pData != null ) {
-			int num = _pData.GetNumIndexed();
+			int numFarolas = _pData.GetNumIndexed();
 			int j = 0;
-			while( i != 1 && j < num ) {
+			while( i != 1 && j < numFarolas ) {
 				CFarola cfarola = new CFarola();
 				i = cfarola.Init( _pData.GetByIndex( j ) );
 				if( i == 0 ) {
@@ -714,9 +714,9 @@ public partial class CMundo {
 	private int Init_Chuminadas( CMsb _pChuminadas ) {
 		int i = 0;
 		if( _pChuminadas != null ) {
-			int num = _pChuminadas.GetNumIndexed();
+			int numChuminadas = _pChuminadas.GetNumIndexed();
 			int j = 0;
-			while( i != 1 && j < num ) {
+			while( i != 1 && j < numChuminadas ) {
 				CMsb _pData = _pChuminadas.GetByIndex( j );
 				i = CreaChuminada_FromScript( _pData );
 				j++;
@@ -752,41 +752,41 @@ public partial class CMundo {
 	/// Each step runs only if the one before returned 0.
 	/// </summary>
 	private int Init_ZonasFlotantes( CMsb pMsb ) {
-		int num = 0;
-		TDatInitZonaFlotante[] array = null;
-		uint num2 = (uint)pMsb.GetNumIndexed();
-		if( num2 > 0u ) {
-			array = Arrays.NewArray<TDatInitZonaFlotante>( num2 );
+		int result = 0;
+		TDatInitZonaFlotante[] datosZonas = null;
+		uint numZonas = (uint)pMsb.GetNumIndexed();
+		if( numZonas > 0u ) {
+			datosZonas = Arrays.NewArray<TDatInitZonaFlotante>( numZonas );
 		}
 
-		num = Init_ZonasFlotantes_LeerDatosCabecera( pMsb, array, num2 );
-		if( num == 0 ) {
-			num = Init_ZonasFlotantes_InsertarEnEscenarios( pMsb, array, num2 );
+		result = Init_ZonasFlotantes_LeerDatosCabecera( pMsb, datosZonas, numZonas );
+		if( result == 0 ) {
+			result = Init_ZonasFlotantes_InsertarEnEscenarios( pMsb, datosZonas, numZonas );
 		}
 
-		if( num == 0 ) {
-			num = Init_ZonasFlotantes_MarcarSectores( pMsb, array, num2 );
+		if( result == 0 ) {
+			result = Init_ZonasFlotantes_MarcarSectores( pMsb, datosZonas, numZonas );
 		}
 
-		array = null;
-		return num;
+		datosZonas = null;
+		return result;
 	}
 
 	private int Init_ZonasFlotantes_LeerDatosCabecera( CMsb pMsb, TDatInitZonaFlotante[] paZonas, uint uCantZonas ) {
 		int result = 0;
-		uint num = 0u;
-		while( num < uCantZonas ) {
+		uint iZona = 0u;
+		while( iZona < uCantZonas ) {
 			// This reads an array slot; changes only reach paZonas if TDatInitZonaFlotante is a
 			// reference type.
-			TDatInitZonaFlotante tDatInitZonaFlotante = paZonas[(int)num];
-			int num2 = 0;
-			CMsb byIndex = pMsb.GetByIndex( (int)num );
-			tDatInitZonaFlotante.szZona = byIndex.FindKeyedStr_OBL( "NOMBRE", ref num2 );
-			if( num2 == 1 && result == 0 ) {
+			TDatInitZonaFlotante tDatInitZonaFlotante = paZonas[(int)iZona];
+			int errorClave = 0;
+			CMsb byIndex = pMsb.GetByIndex( (int)iZona );
+			tDatInitZonaFlotante.szZona = byIndex.FindKeyedStr_OBL( "NOMBRE", ref errorClave );
+			if( errorClave == 1 && result == 0 ) {
 				result = 1;
 			}
-			string szNomEscenario = byIndex.FindKeyedStr_OBL( "ESCENARIO", ref num2 );
-			if( num2 == 1 && result == 0 ) {
+			string szNomEscenario = byIndex.FindKeyedStr_OBL( "ESCENARIO", ref errorClave );
+			if( errorClave == 1 && result == 0 ) {
 				result = 1;
 			}
 			tDatInitZonaFlotante.bTodoElEscenario = byIndex.FindKeyedBool( "TODO_EL_ESCENARIO", false );
@@ -798,7 +798,7 @@ public partial class CMundo {
 					result = 1;
 				}
 			}
-			num += 1u;
+			iZona += 1u;
 		}
 		return result;
 	}
@@ -810,74 +810,74 @@ public partial class CMundo {
 	private int Init_ZonasFlotantes_InsertarEnEscenarios( CMsb pMsb, TDatInitZonaFlotante[] paZonas, uint uCantZonas ) {
 		int result = 0;
 		int numEscenariosMundoVisual = Globals.g_pMundo.GetGestorEscenarios().GetNumEscenariosMundoVisual();
-		uint[] array = new uint[numEscenariosMundoVisual];
-		int num = 0;
-		while( num < numEscenariosMundoVisual ) {
-			array[num] = 0u;
-			num++;
+		uint[] zonasNuevasPorEscenario = new uint[numEscenariosMundoVisual];
+		int iMapa = 0;
+		while( iMapa < numEscenariosMundoVisual ) {
+			zonasNuevasPorEscenario[iMapa] = 0u;
+			iMapa++;
 		}
-		uint num2 = 0u;
-		while( num2 < uCantZonas ) {
-			TDatInitZonaFlotante tDatInitZonaFlotante = paZonas[(int)num2];
+		uint iZona = 0u;
+		while( iZona < uCantZonas ) {
+			TDatInitZonaFlotante tDatInitZonaFlotante = paZonas[(int)iZona];
 			// A duplicate zone name inside the list is counted twice here but created only once
 			// below.
 			if( Globals.g_pMundo.GetMundoSectores().GetMapa( tDatInitZonaFlotante.iEsc ).GetZona( tDatInitZonaFlotante.szZona ) == null ) {
-				array[tDatInitZonaFlotante.iEsc] += 1u;
+				zonasNuevasPorEscenario[tDatInitZonaFlotante.iEsc] += 1u;
 			}
-			num2 += 1u;
+			iZona += 1u;
 		}
-		num = 0;
-		while( num < numEscenariosMundoVisual ) {
-			if( array[num] > 0u ) {
-				Globals.g_pMundo.GetMundoSectores().GetMapa( num ).IncrementaCantZonas( array[num] );
+		iMapa = 0;
+		while( iMapa < numEscenariosMundoVisual ) {
+			if( zonasNuevasPorEscenario[iMapa] > 0u ) {
+				Globals.g_pMundo.GetMundoSectores().GetMapa( iMapa ).IncrementaCantZonas( zonasNuevasPorEscenario[iMapa] );
 			}
-			num++;
+			iMapa++;
 		}
-		num2 = 0u;
-		while( num2 < uCantZonas ) {
-			TDatInitZonaFlotante tDatInitZonaFlotante2 = paZonas[(int)num2];
+		iZona = 0u;
+		while( iZona < uCantZonas ) {
+			TDatInitZonaFlotante tDatInitZonaFlotante2 = paZonas[(int)iZona];
 			if( Globals.g_pMundo.GetMundoSectores().GetMapa( tDatInitZonaFlotante2.iEsc ).GetZona( tDatInitZonaFlotante2.szZona ) == null ) {
 				Globals.g_pMundo.GetMundoSectores().GetMapa( tDatInitZonaFlotante2.iEsc ).InitNuevaZona( tDatInitZonaFlotante2.szZona );
 			}
-			num2 += 1u;
+			iZona += 1u;
 		}
-		num = 0;
-		while( num < numEscenariosMundoVisual ) {
-			if( !Globals.g_pMundo.GetMundoSectores().GetMapa( num ).EstanTodasLasZonasInicializadas() ) {
+		iMapa = 0;
+		while( iMapa < numEscenariosMundoVisual ) {
+			if( !Globals.g_pMundo.GetMundoSectores().GetMapa( iMapa ).EstanTodasLasZonasInicializadas() ) {
 				result = 1;
 			}
-			num++;
+			iMapa++;
 		}
-		array = null;
+		zonasNuevasPorEscenario = null;
 		return result;
 	}
 
 	private int Init_ZonasFlotantes_MarcarSectores( CMsb pMsb, TDatInitZonaFlotante[] paZonas, uint uCantZonas ) {
 		int result = 0;
-		for( uint num = 0u; num < uCantZonas; num += 1u ) {
-			TDatInitZonaFlotante tDatInitZonaFlotante = paZonas[(int)num];
-			int num2 = 0;
+		for( uint iZona = 0u; iZona < uCantZonas; iZona += 1u ) {
+			TDatInitZonaFlotante tDatInitZonaFlotante = paZonas[(int)iZona];
+			int sinPoligonos = 0;
 			if( !tDatInitZonaFlotante.bTodoElEscenario ) {
-				CMsb cmsb = pMsb.GetByIndex( (int)num ).FindKey( "LISTA_POLYS" );
+				CMsb cmsb = pMsb.GetByIndex( (int)iZona ).FindKey( "LISTA_POLYS" );
 				// A zone not covering the whole scenario needs at least one polygon; if it has
 				// none, the load returns 1 and goes on with the other zones.
 				if( cmsb == null || cmsb.GetNumIndexed() < 1 ) {
 					result = 1;
-					num2 = 1;
+					sinPoligonos = 1;
 				}
 
-				if( num2 == 0 ) {
-					uint num3 = (uint)cmsb.GetNumIndexed();
-					for( uint num4 = 0u; num4 < num3; num4 += 1u ) {
-						CMsb cmsb2 = cmsb.GetByIndex( (int)num4 );
-						uint num5 = (uint)cmsb2.GetNumIndexed();
+				if( sinPoligonos == 0 ) {
+					uint numPolys = (uint)cmsb.GetNumIndexed();
+					for( uint iPoly = 0u; iPoly < numPolys; iPoly += 1u ) {
+						CMsb cmsb2 = cmsb.GetByIndex( (int)iPoly );
+						uint numVertices = (uint)cmsb2.GetNumIndexed();
 						CPolygonRegion2 cpolygonRegion = new CPolygonRegion2();
-						cpolygonRegion.Init( num5 );
-						for( uint num6 = 0u; num6 < num5; num6 += 1u ) {
+						cpolygonRegion.Init( numVertices );
+						for( uint iVertice = 0u; iVertice < numVertices; iVertice += 1u ) {
 							// Each vertex is a pair: index 0 is x and index 1 is y.
-							float x = cmsb2.GetByIndex( (int)num6 ).GetByIndex( 0 ).GetFloat();
-							float y = cmsb2.GetByIndex( (int)num6 ).GetByIndex( 1 ).GetFloat();
-							cpolygonRegion.SetVertex( num6, new TVector2( x, y ) );
+							float x = cmsb2.GetByIndex( (int)iVertice ).GetByIndex( 0 ).GetFloat();
+							float y = cmsb2.GetByIndex( (int)iVertice ).GetByIndex( 1 ).GetFloat();
+							cpolygonRegion.SetVertex( iVertice, new TVector2( x, y ) );
 						}
 						cpolygonRegion.CalcNormals();
 						Globals.g_pMundo.GetMundoSectores().GetMapa( tDatInitZonaFlotante.iEsc ).SetSectoresEnZonaSiEstanEnPoly( tDatInitZonaFlotante.szZona, cpolygonRegion );
@@ -897,8 +897,8 @@ public partial class CMundo {
 		if( pMsb != null && pMsb.GetNumIndexed() > 0 ) {
 			m_uCantExitPoints = (uint)pMsb.GetNumIndexed();
 			m_paExitPoints = Arrays.NewArray<TDescriptorPosicion>( m_uCantExitPoints );
-			for( uint num = 0u; num < m_uCantExitPoints; num += 1u ) {
-				TDescriptorPosicion.Init_DPos( pMsb.GetByIndex( (int)num ), m_paExitPoints[(int)num], true, " EXIT POINTS ", true );
+			for( uint iExitPoint = 0u; iExitPoint < m_uCantExitPoints; iExitPoint += 1u ) {
+				TDescriptorPosicion.Init_DPos( pMsb.GetByIndex( (int)iExitPoint ), m_paExitPoints[(int)iExitPoint], true, " EXIT POINTS ", true );
 			}
 		}
 		return result;
@@ -909,17 +909,17 @@ public partial class CMundo {
 	/// if the key is missing or empty, the character is kept.
 	/// </summary>
 	private bool Init_HayQueIgnorarBichoPorDificultad( CMsb _pMsb ) {
-		bool flag = false;
+		bool ignorar = false;
 		CMsb cmsb = _pMsb.FindKey( "SOLOENDIFICULTAD" );
 		if( cmsb != null ) {
-			flag = cmsb.GetNumIndexed() > 0;
-			for( int i = 0; ( i < cmsb.GetNumIndexed() ) & flag; i++ ) {
+			ignorar = cmsb.GetNumIndexed() > 0;
+			for( int i = 0; ( i < cmsb.GetNumIndexed() ) & ignorar; i++ ) {
 				if( Dificultad.GetNivelDificultadPorNombre( cmsb.GetByIndex( i ).GetStr() ) == Dificultad.GetNivelDificultadActual() ) {
-					flag = false;
+					ignorar = false;
 				}
 			}
 		}
-		return flag;
+		return ignorar;
 	}
 
 	private int Init_GestorCarceles( CMsb pMsb ) {
@@ -965,26 +965,26 @@ public partial class CMundo {
 	}
 
 	private int CalculaAreasMuros() {
-		int num = 0;
+		int result = 0;
 		if( m_pMundoSectores != null ) {
-			for( uint num2 = 0u; num2 < m_pMundoSectores.GetNumMapas(); num2 += 1u ) {
-				CMapa mapa = m_pMundoSectores.GetMapa( num2 );
+			for( uint iMapa = 0u; iMapa < m_pMundoSectores.GetNumMapas(); iMapa += 1u ) {
+				CMapa mapa = m_pMundoSectores.GetMapa( iMapa );
 				if( mapa != null ) {
 					TSector[] sectores = mapa.GetSectores();
 					uint numSectores = mapa.GetNumSectores();
 					if( sectores != null ) {
-						for( uint num3 = 0u; num3 < numSectores; num3 += 1u ) {
-							TSector tsector = sectores[(int)num3];
+						for( uint iSector = 0u; iSector < numSectores; iSector += 1u ) {
+							TSector tsector = sectores[(int)iSector];
 							uint numParedes = tsector.GetNumParedes();
-							uint num4 = 0u;
-							while( num4 < numParedes ) {
-								TPared pared = tsector.GetPared( num4 );
+							uint iPared = 0u;
+							while( iPared < numParedes ) {
+								TPared pared = tsector.GetPared( iPared );
 								// Each climbable wall is seen from both of its sectors; only the
 								// side with the larger sector id makes the area, so there is one
 								// area per wall.
 								if( pared != null && pared.EsEscalable() && pared.pSector.GetIdentificador() > pared.GetOtroSector().GetIdentificador() ) {
 									CArea cArea = RegistroArea.CreaArea( "MuroEscalable" );
-									if( cArea != null && ( (CAreaMuroEscalable)cArea ).Init( (int)num2, pared ) == 0 ) {
+									if( cArea != null && ( (CAreaMuroEscalable)cArea ).Init( (int)iMapa, pared ) == 0 ) {
 										CToken cToken = new CToken();
 										m_pCreadorNombresAutomatico.GetName( cToken, "MUROESCALABLE" );
 										cArea.SetNombre( cToken.GetString() );
@@ -993,31 +993,31 @@ public partial class CMundo {
 										cArea = null;
 									}
 								}
-								num4 += 1u;
+								iPared += 1u;
 							}
 						}
 					}
 				}
 			}
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
 	/// Stops at the first failing character but always returns 0, so callers never see the failure.
 	/// </summary>
 	private int ProcesaVallas() {
-		int num = 0;
+		int result = 0;
 		CGestorEscenarios gestorEscenarios = Globals.g_pMundo.GetGestorEscenarios();
 		if( gestorEscenarios != null ) {
-			for( int num2 = 0; num2 < gestorEscenarios.GetNumEscenariosMundoVisual() && num == 0; num2++ ) {
-				CDescEscenario descEscenario = gestorEscenarios.GetDescEscenario( num2 );
+			for( int iEscenario = 0; iEscenario < gestorEscenarios.GetNumEscenariosMundoVisual() && result == 0; iEscenario++ ) {
+				CDescEscenario descEscenario = gestorEscenarios.GetDescEscenario( iEscenario );
 				if( descEscenario != null ) {
 					m_bicho_Iter.Set( descEscenario.GetListaBichosValla(), true );
-					while( !m_bicho_Iter.IsAtEnd && num == 0 ) {
+					while( !m_bicho_Iter.IsAtEnd && result == 0 ) {
 						CBicho cbicho = (CBicho)m_bicho_Iter;
-						if( num == 0 ) {
-							num = CreaConectividadesSaltoValla( cbicho );
+						if( result == 0 ) {
+							result = CreaConectividadesSaltoValla( cbicho );
 						}
 						m_bicho_Iter++;
 					}
