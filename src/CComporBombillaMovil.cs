@@ -78,7 +78,7 @@ public class CComporBombillaMovil : CCompor {
                 this.m_fRadioLuz = cMsb.GetFloat();
             }
             else {
-                this.m_fRadioLuz = 64f;
+                this.m_fRadioLuz = RADIO_LUZ_DEFECTO;
             }
         }
         if (result == 0) {
@@ -169,29 +169,29 @@ public class CComporBombillaMovil : CCompor {
             // present, and NUM_TICKS_FRENADA is positive. Otherwise the arrays stay null and Init
             // can still return 0.
             if (idEscenarioMundoVisualByName != -1 && cMsb10 != null && cMsb6 != null && this.m_uTicksFrenada > 0U) {
-                uint num = (uint)cMsb10.GetNumIndexed();
-                uint num2 = (uint)cMsb6.GetNumIndexed();
-                if (num2 != 0U && num != 0U) {
-                    this.m_aNodos = Arrays.NewArray<TFocoNodo>(num);
-                    this.m_aSegmentosRuta = Arrays.NewArray<TFocoSegmentoRuta>(num2);
+                uint numNodos = (uint)cMsb10.GetNumIndexed();
+                uint numSegmentos = (uint)cMsb6.GetNumIndexed();
+                if (numSegmentos != 0U && numNodos != 0U) {
+                    this.m_aNodos = Arrays.NewArray<TFocoNodo>(numNodos);
+                    this.m_aSegmentosRuta = Arrays.NewArray<TFocoSegmentoRuta>(numSegmentos);
                     this.m_pCurvaHermite = new CCurvaHermite();
                     this.m_pNextCurvaHermite = new CCurvaHermite();
                 }
                 if (this.m_aNodos != null && this.m_aSegmentosRuta != null && this.m_pCurvaHermite != null && this.m_pNextCurvaHermite != null) {
-                    this.m_uNumNodos = num;
-                    this.m_uNumSegmentosRuta = num2;
-                    for (uint num3 = 0U; num3 < this.m_uNumNodos; num3 += 1U) {
-                        cMsb10.GetByIndex((int)num3).FindKeyedVector3("POS", ref this.m_aNodos[(int)num3].v3Pos);
-                        this.m_aNodos[(int)num3].uId = (uint)cMsb10.GetByIndex((int)num3).FindKeyedInt("ID", 0);
+                    this.m_uNumNodos = numNodos;
+                    this.m_uNumSegmentosRuta = numSegmentos;
+                    for (uint i = 0U; i < this.m_uNumNodos; i += 1U) {
+                        cMsb10.GetByIndex((int)i).FindKeyedVector3("POS", ref this.m_aNodos[(int)i].v3Pos);
+                        this.m_aNodos[(int)i].uId = (uint)cMsb10.GetByIndex((int)i).FindKeyedInt("ID", 0);
                     }
-                    for (uint num3 = 0U; result == 0 && num3 < this.m_uNumSegmentosRuta; num3 += 1U) {
+                    for (uint i = 0U; result == 0 && i < this.m_uNumSegmentosRuta; i += 1U) {
                         TFocoSegmentoRuta tFocoSegmentoRuta = new TFocoSegmentoRuta();
                         if (tFocoSegmentoRuta != null) {
-                            tFocoSegmentoRuta.uId1 = (uint)cMsb6.GetByIndex((int)num3).FindKeyedInt("NODO0", 0);
-                            tFocoSegmentoRuta.uId4 = (uint)cMsb6.GetByIndex((int)num3).FindKeyedInt("NODO1", 0);
-                            cMsb6.GetByIndex((int)num3).FindKeyedVector2("R1", ref tFocoSegmentoRuta.r1);
-                            cMsb6.GetByIndex((int)num3).FindKeyedVector2("R4", ref tFocoSegmentoRuta.r4);
-                            tFocoSegmentoRuta.uId = (uint)cMsb6.GetByIndex((int)num3).FindKeyedInt("ID", 0);
+                            tFocoSegmentoRuta.uId1 = (uint)cMsb6.GetByIndex((int)i).FindKeyedInt("NODO0", 0);
+                            tFocoSegmentoRuta.uId4 = (uint)cMsb6.GetByIndex((int)i).FindKeyedInt("NODO1", 0);
+                            cMsb6.GetByIndex((int)i).FindKeyedVector2("R1", ref tFocoSegmentoRuta.r1);
+                            cMsb6.GetByIndex((int)i).FindKeyedVector2("R4", ref tFocoSegmentoRuta.r4);
+                            tFocoSegmentoRuta.uId = (uint)cMsb6.GetByIndex((int)i).FindKeyedInt("ID", 0);
                             tFocoSegmentoRuta.n1 = this.FindNodoPathById(tFocoSegmentoRuta.uId1);
                             tFocoSegmentoRuta.n4 = this.FindNodoPathById(tFocoSegmentoRuta.uId4);
                             // An edge that names a node id not in NODOS fails Init. Edges are
@@ -255,23 +255,23 @@ public class CComporBombillaMovil : CCompor {
             this.m_uTimer -= 1U;
         }
         switch (this.m_uEstado) {
-            case 1U: {
+            case E_SIGUIENDO_RUTA: {
                 this.RunSigueRuta();
                 break;
             }
-            case 2U: {
+            case E_IR_HACIA_TARGET_VISTO_POR_VISTA: {
                 this.RunIrHaciaTargetVistoPorVista();
                 break;
             }
-            case 3U: {
+            case E_SIGUIENDO_TARGET: {
                 this.RunSigueTarget();
                 break;
             }
-            case 4U: {
+            case E_PARADO_TRAS_PERDER_TARGET: {
                 this.RunParadoTrasPerderTarget();
                 break;
             }
-            case 5U: {
+            case E_VOLVIENDO_A_RUTA: {
                 this.RunVuelveRuta();
                 break;
             }
@@ -342,26 +342,26 @@ public class CComporBombillaMovil : CCompor {
         }
     }
     public override int Attach(CBicho pBicho) {
-        int num = 0;
-        if (num == 0) {
-            num = base.Attach(pBicho);
+        int result = 0;
+        if (result == 0) {
+            result = base.Attach(pBicho);
         }
-        if (num == 0) {
+        if (result == 0) {
             // The focus is created only when the base Attach succeeds. Shadow casting is switched
             // off whatever the result.
             this.m_pFoco = Globals.g_pMundo.CrearFoco(this.m_pBicho.GetToken(), true);
-            num = ((this.m_pFoco != null) ? 0 : 1);
+            result = ((this.m_pFoco != null) ? 0 : 1);
         }
         if (pBicho != null && pBicho.GetAbiInstance() != null) {
             pBicho.GetAbiInstance().SetDisableShadowCasting(true, false);
         }
-        return num;
+        return result;
     }
     public override void Detach() {
         this.m_pBicho = null;
     }
     public void BorraVars() {
-        this.m_uEstado = 0U;
+        this.m_uEstado = E_NULO;
         this.m_uTipoMovimiento = 1U;
         this.m_uTimer = 0U;
         this.m_posRetorno = TVector3.Zero;
@@ -409,9 +409,9 @@ public class CComporBombillaMovil : CCompor {
         TVector3 tVector = default(TVector3);
         TVector2 v = default(TVector2);
         this.m_uCurrSegmento = uint.MaxValue;
-        for (uint num = 0U; this.m_uCurrSegmento == uint.MaxValue && num < this.m_uNumSegmentosRuta; num += 1U) {
-            if (this.m_aSegmentosRuta[(int)num].uId == this.m_uAristaInicial) {
-                this.m_uCurrSegmento = num;
+        for (uint i = 0U; this.m_uCurrSegmento == uint.MaxValue && i < this.m_uNumSegmentosRuta; i += 1U) {
+            if (this.m_aSegmentosRuta[(int)i].uId == this.m_uAristaInicial) {
+                this.m_uCurrSegmento = i;
             }
         }
         // When ARISTA_INICIAL is not found, the light starts at the beginning of segment 0, moving
@@ -441,7 +441,7 @@ public class CComporBombillaMovil : CCompor {
             this.m_pBicho.GetFlagsCursor().Set(2U);
             // The route state is entered only when a curve exists. Otherwise the state stays at 0
             // and Run does nothing but the graphic update.
-            this.m_uEstado = 1U;
+            this.m_uEstado = E_SIGUIENDO_RUTA;
         }
         // Acceleration spreads the full speed over the braking ticks: speed 8 and 4 ticks give 2
         // per tick. Init fails when NUM_TICKS_FRENADA is missing and builds the route only when it
@@ -474,9 +474,9 @@ public class CComporBombillaMovil : CCompor {
     /// Node references are rebuilt after loading because the saved data carries only node ids.
     /// </summary>
     public override void PostCarga() {
-        for (uint num = 0U; num < this.m_uNumSegmentosRuta; num += 1U) {
-            this.m_aSegmentosRuta[(int)num].n1 = this.FindNodoPathById(this.m_aSegmentosRuta[(int)num].uId1);
-            this.m_aSegmentosRuta[(int)num].n4 = this.FindNodoPathById(this.m_aSegmentosRuta[(int)num].uId4);
+        for (uint i = 0U; i < this.m_uNumSegmentosRuta; i += 1U) {
+            this.m_aSegmentosRuta[(int)i].n1 = this.FindNodoPathById(this.m_aSegmentosRuta[(int)i].uId1);
+            this.m_aSegmentosRuta[(int)i].n4 = this.FindNodoPathById(this.m_aSegmentosRuta[(int)i].uId4);
         }
     }
     private void RunSigueRuta() {
@@ -487,14 +487,14 @@ public class CComporBombillaMovil : CCompor {
         if (tSector != null) {
             vector = new TVector3(v.x, v.y, tSector.GetAltura(v));
             this.m_fDestZ = vector.z;
-            float num = this.m_fDestZ - this.m_pFoco.GetPosTarget().z;
+            float difZ = this.m_fDestZ - this.m_pFoco.GetPosTarget().z;
             // Height changes by at most VELOCIDADZ per tick, so the beam does not jump at steps in
             // sector height. Within one step it snaps to the exact height.
-            if (Math.Abs(num) <= this.m_fVelocidadZ) {
+            if (Math.Abs(difZ) <= this.m_fVelocidadZ) {
                 this.m_fCurrZ = this.m_fDestZ;
             }
             else {
-                this.m_fCurrZ += ((num >= 0f) ? this.m_fVelocidadZ : (-this.m_fVelocidadZ));
+                this.m_fCurrZ += ((difZ >= 0f) ? this.m_fVelocidadZ : (-this.m_fVelocidadZ));
             }
             vector.z = this.m_fCurrZ;
             this.m_pFoco.SetPosTarget(vector);
@@ -505,10 +505,10 @@ public class CComporBombillaMovil : CCompor {
         this.GestionaCurva();
         if (this.m_TargetVisto.Asignado() && (this.m_pBicho.GetTipoBando() == 0U || !Globals.g_pJuego.IsInvisiblePorAlemanes())) {
             if (this.m_pFoco.TestVeoTarget(this.m_TargetVisto)) {
-                this.m_uEstado = 3U;
+                this.m_uEstado = E_SIGUIENDO_TARGET;
                 return;
             }
-            this.m_uEstado = 2U;
+            this.m_uEstado = E_IR_HACIA_TARGET_VISTO_POR_VISTA;
         }
     }
     private void RunIrHaciaTargetVistoPorVista() {
@@ -516,23 +516,23 @@ public class CComporBombillaMovil : CCompor {
         TVector3 vector = default(TVector3);
         TVector3 tVector2 = default(TVector3);
         if (this.m_TargetVisto.Asignado() && (this.m_pBicho.GetTipoBando() == 0U || !Globals.g_pJuego.IsInvisiblePorAlemanes())) {
-            float num = 0f;
-            this.CalculaDatos(ref tVector, ref vector, ref tVector2, ref num);
+            float dist = 0f;
+            this.CalculaDatos(ref tVector, ref vector, ref tVector2, ref dist);
             // The focus moves at most the set step toward the target. Within one step it does not
             // move here.
-            if (num > this.m_fAvanceFocoIrAPorTargetVistoPorVista) {
+            if (dist > this.m_fAvanceFocoIrAPorTargetVistoPorVista) {
                 GlobalMembers.NormalizeVector(ref tVector2);
                 GlobalMembers.ScaleVector(ref tVector2, tVector2, this.m_fAvanceFocoIrAPorTargetVistoPorVista);
-                this.AvanzaFoco(num, tVector, vector, tVector2, this.m_fAvanceFocoIrAPorTargetVistoPorVista);
+                this.AvanzaFoco(dist, tVector, vector, tVector2, this.m_fAvanceFocoIrAPorTargetVistoPorVista);
             }
             if (this.m_pFoco.TestVeoTarget(this.m_TargetVisto)) {
-                this.m_uEstado = 3U;
+                this.m_uEstado = E_SIGUIENDO_TARGET;
                 return;
             }
         }
         else {
-            this.m_uTimer = 50U;
-            this.m_uEstado = 4U;
+            this.m_uTimer = TIEMPO_ESPERA_TRAS_PERDER_TARGET;
+            this.m_uEstado = E_PARADO_TRAS_PERDER_TARGET;
         }
     }
     private void RunSigueTarget() {
@@ -540,65 +540,65 @@ public class CComporBombillaMovil : CCompor {
             TVector3 tVector = default(TVector3);
             TVector3 vector = default(TVector3);
             TVector3 tVector2 = default(TVector3);
-            float num = 0f;
-            this.CalculaDatos(ref tVector, ref vector, ref tVector2, ref num);
-            if (num > this.m_fAvanceFocoSiguiendoTarget) {
+            float dist = 0f;
+            this.CalculaDatos(ref tVector, ref vector, ref tVector2, ref dist);
+            if (dist > this.m_fAvanceFocoSiguiendoTarget) {
                 GlobalMembers.NormalizeVector(ref tVector2);
                 GlobalMembers.ScaleVector(ref tVector2, tVector2, this.m_fAvanceFocoSiguiendoTarget);
-                this.AvanzaFoco(num, tVector, vector, tVector2, this.m_fAvanceFocoSiguiendoTarget);
+                this.AvanzaFoco(dist, tVector, vector, tVector2, this.m_fAvanceFocoSiguiendoTarget);
                 // Once the target is more than the default light radius (64) away, the chase is
                 // dropped. Next tick the state goes to the 50-tick pause.
-                if (num > 64f) {
+                if (dist > RADIO_LUZ_DEFECTO) {
                     this.m_TargetVisto.Clear();
                     return;
                 }
             }
         }
         else {
-            this.m_uTimer = 50U;
-            this.m_uEstado = 4U;
+            this.m_uTimer = TIEMPO_ESPERA_TRAS_PERDER_TARGET;
+            this.m_uEstado = E_PARADO_TRAS_PERDER_TARGET;
         }
     }
     private void RunParadoTrasPerderTarget() {
         if (this.m_TargetVisto.Asignado() && (this.m_pBicho.GetTipoBando() == 0U || !Globals.g_pJuego.IsInvisiblePorAlemanes())) {
             if (this.m_pFoco.TestVeoTarget(this.m_TargetVisto)) {
-                this.m_uEstado = 3U;
+                this.m_uEstado = E_SIGUIENDO_TARGET;
             }
             else {
-                this.m_uEstado = 2U;
+                this.m_uEstado = E_IR_HACIA_TARGET_VISTO_POR_VISTA;
             }
         }
         // The timer check runs after the sighting check, so an expired timer sends the light back
         // to its route even if a target was seen this tick.
         if (this.m_uTimer == 0U) {
-            this.m_uEstado = 5U;
+            this.m_uEstado = E_VOLVIENDO_A_RUTA;
         }
     }
     private void RunVuelveRuta() {
         if (this.m_TargetVisto.Asignado() && (this.m_pBicho.GetTipoBando() == 0U || !Globals.g_pJuego.IsInvisiblePorAlemanes())) {
             if (this.m_pFoco.TestVeoTarget(this.m_TargetVisto)) {
-                this.m_uEstado = 3U;
+                this.m_uEstado = E_SIGUIENDO_TARGET;
                 return;
             }
-            this.m_uEstado = 2U;
+            this.m_uEstado = E_IR_HACIA_TARGET_VISTO_POR_VISTA;
             return;
         }
         else {
-            bool flag = true;
+            bool llegado = true;
             TVector3 tVector = default(TVector3);
             TVector3 vector = default(TVector3);
             TVector3 tVector2 = default(TVector3);
-            float num = 0f;
-            this.CalculaDatosRetorno(ref tVector, ref vector, ref tVector2, ref num);
+            float dist = 0f;
+            this.CalculaDatosRetorno(ref tVector, ref vector, ref tVector2, ref dist);
             // Arrival is reported by AvanzaFoco when the remaining distance fits in one step. At
             // zero distance flag stays true and the route resumes at once.
-            if (num > 0f) {
+            if (dist > 0f) {
                 GlobalMembers.NormalizeVector(ref tVector2);
                 GlobalMembers.ScaleVector(ref tVector2, tVector2, this.m_fAvanceFocoVolviendoARuta);
-                flag = this.AvanzaFoco(num, tVector, vector, tVector2, this.m_fAvanceFocoVolviendoARuta);
+                llegado = this.AvanzaFoco(dist, tVector, vector, tVector2, this.m_fAvanceFocoVolviendoARuta);
             }
-            if (flag) {
-                this.m_uEstado = 1U;
+            if (llegado) {
+                this.m_uEstado = E_SIGUIENDO_RUTA;
                 return;
             }
             return;
@@ -610,20 +610,20 @@ public class CComporBombillaMovil : CCompor {
             // The beam's pivot sits ALTURA_FOCO above the owner. Pan comes from the horizontal
             // direction and tilt from height over horizontal distance. The pan is offset by 90
             // degrees for the model's rest orientation.
-            pos.z += 61.12f;
+            pos.z += ALTURA_FOCO;
             TVector3 posTarget = this.m_pFoco.GetPosTarget();
             posTarget.z -= this.m_pFoco.GetRadio();
             TVector3 tVector = default(TVector3);
             GlobalMembers.SubVector(ref tVector, posTarget, pos);
             AbiInstance abiInstance = this.m_pBicho.GetAbiInstance();
             if (abiInstance != null) {
-                float num = math.atan2(tVector.x, tVector.y) * 57.29578f;
+                float giro = math.atan2(tVector.x, tVector.y) * 57.29578f;
                 // When the target is straight below the pivot, the horizontal distance is zero and
                 // the division gives infinity. atan of that is 90 degrees, so the tilt points
                 // straight down.
-                float num2 = math.atan(61.12f / GlobalMembers.ModVectorXY(tVector)) * 57.29578f;
-                Quaternion quaternion = Quaternion.Euler(0f, 0f, num - 90f);
-                Quaternion b = Quaternion.Euler(0f, -num2, 0f);
+                float inclinacion = math.atan(ALTURA_FOCO / GlobalMembers.ModVectorXY(tVector)) * 57.29578f;
+                Quaternion quaternion = Quaternion.Euler(0f, 0f, giro - 90f);
+                Quaternion b = Quaternion.Euler(0f, -inclinacion, 0f);
                 abiInstance.SetLocalNodeRotation(2, quaternion * b);
             }
             this.m_pFoco.SetPosGlow(pos);
@@ -745,7 +745,7 @@ public class CComporBombillaMovil : CCompor {
     /// forward terms. Returns 0 when a point was found.
     /// </summary>
     private int FillAristaCambioTipoMovimiento(float fDist, bool bSentidoDefectoCurvaGlobal, TAristaCambioTipoMovimiento pDest) {
-        float num = 0f;
+        float longAcumulada = 0f;
         CCurvaHermite curvaHermite = new CCurvaHermite();
         TVector2 tVector = default(TVector2);
         TVector2 tVector2 = default(TVector2);
@@ -753,84 +753,84 @@ public class CComporBombillaMovil : CCompor {
         TVector2 r2 = default(TVector2);
         int result = 1;
         if (pDest != null && curvaHermite.Init(1f) == 0) {
-            uint num2 = bSentidoDefectoCurvaGlobal ? 0U : (this.m_uNumSegmentosRuta - 1U);
+            uint iSegmento = bSentidoDefectoCurvaGlobal ? 0U : (this.m_uNumSegmentosRuta - 1U);
             // On the backward pass the loop stops when the index reaches 0, so segment 0 is never
             // measured from that side.
-            while ((bSentidoDefectoCurvaGlobal ? (num2 < this.m_uNumSegmentosRuta) : (num2 != 0U)) && result == 1) {
-                if (this.m_aSegmentosRuta[(int)num2].n1 != null && this.m_aSegmentosRuta[(int)num2].n4 != null) {
+            while ((bSentidoDefectoCurvaGlobal ? (iSegmento < this.m_uNumSegmentosRuta) : (iSegmento != 0U)) && result == 1) {
+                if (this.m_aSegmentosRuta[(int)iSegmento].n1 != null && this.m_aSegmentosRuta[(int)iSegmento].n4 != null) {
                     if (bSentidoDefectoCurvaGlobal) {
-                        tVector = new TVector2(this.m_aSegmentosRuta[(int)num2].n1.v3Pos.x, this.m_aSegmentosRuta[(int)num2].n1.v3Pos.y);
-                        tVector2 = new TVector2(this.m_aSegmentosRuta[(int)num2].n4.v3Pos.x, this.m_aSegmentosRuta[(int)num2].n4.v3Pos.y);
-                        r = this.m_aSegmentosRuta[(int)num2].r1;
-                        r2 = this.m_aSegmentosRuta[(int)num2].r4;
+                        tVector = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.y);
+                        tVector2 = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.y);
+                        r = this.m_aSegmentosRuta[(int)iSegmento].r1;
+                        r2 = this.m_aSegmentosRuta[(int)iSegmento].r4;
                     }
                     else {
-                        tVector = new TVector2(this.m_aSegmentosRuta[(int)num2].n4.v3Pos.x, this.m_aSegmentosRuta[(int)num2].n4.v3Pos.y);
-                        tVector2 = new TVector2(this.m_aSegmentosRuta[(int)num2].n1.v3Pos.x, this.m_aSegmentosRuta[(int)num2].n1.v3Pos.y);
-                        r = new TVector2(-this.m_aSegmentosRuta[(int)num2].r4.x, -this.m_aSegmentosRuta[(int)num2].r4.y);
-                        r2 = new TVector2(-this.m_aSegmentosRuta[(int)num2].r1.x, -this.m_aSegmentosRuta[(int)num2].r1.y);
+                        tVector = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.y);
+                        tVector2 = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.y);
+                        r = new TVector2(-this.m_aSegmentosRuta[(int)iSegmento].r4.x, -this.m_aSegmentosRuta[(int)iSegmento].r4.y);
+                        r2 = new TVector2(-this.m_aSegmentosRuta[(int)iSegmento].r1.x, -this.m_aSegmentosRuta[(int)iSegmento].r1.y);
                     }
                     curvaHermite.DefineCurve(tVector, tVector2, r, r2);
-                    float num3 = curvaHermite.CalcLenCurva(0.001f);
+                    float longCurva = curvaHermite.CalcLenCurva(0.001f);
                     // Accumulated length stays below fDist until the segment that holds the switch
                     // point is reached.
-                    if (num + num3 > fDist) {
-                        float num4 = fDist - num;
-                        if (num4 < 0f) {
-                            num4 = -num4;
+                    if (longAcumulada + longCurva > fDist) {
+                        float distRestante = fDist - longAcumulada;
+                        if (distRestante < 0f) {
+                            distRestante = -distRestante;
                         }
-                        float num5 = curvaHermite.CalcParamByDist(num4, 0.001f);
+                        float param = curvaHermite.CalcParamByDist(distRestante, 0.001f);
                         // A parameter of exactly 0 is replaced by 0.5, so a switch point never
                         // lands on the very start of a segment.
-                        if (num5 == 0f) {
-                            num5 = 0.5f;
+                        if (param == 0f) {
+                            param = 0.5f;
                         }
-                        pDest.uArista = this.m_aSegmentosRuta[(int)num2].uId;
-                        pDest.fLambda = (bSentidoDefectoCurvaGlobal ? num5 : (1f - num5));
+                        pDest.uArista = this.m_aSegmentosRuta[(int)iSegmento].uId;
+                        pDest.fLambda = (bSentidoDefectoCurvaGlobal ? param : (1f - param));
                         result = 0;
                     }
                     else {
-                        num += num3;
+                        longAcumulada += longCurva;
                     }
                 }
-                num2 = (uint)(bSentidoDefectoCurvaGlobal ? (num2 + 1U) : (num2 - 1U));
+                iSegmento = (uint)(bSentidoDefectoCurvaGlobal ? (iSegmento + 1U) : (iSegmento - 1U));
             }
         }
         return result;
     }
     private float CalculaSumaTotalLongCurvas() {
-        float num = 0f;
+        float longTotal = 0f;
         CCurvaHermite curvaHermite = new CCurvaHermite();
         TVector2 tVector = default(TVector2);
         TVector2 tVector2 = default(TVector2);
         if (curvaHermite.Init(1f) == 0) {
-            for (uint num2 = 0U; num2 < this.m_uNumSegmentosRuta; num2 += 1U) {
-                if (this.m_aSegmentosRuta[(int)num2].n1 != null && this.m_aSegmentosRuta[(int)num2].n4 != null) {
-                    tVector = new TVector2(this.m_aSegmentosRuta[(int)num2].n1.v3Pos.x, this.m_aSegmentosRuta[(int)num2].n1.v3Pos.y);
-                    tVector2 = new TVector2(this.m_aSegmentosRuta[(int)num2].n4.v3Pos.x, this.m_aSegmentosRuta[(int)num2].n4.v3Pos.y);
-                    curvaHermite.DefineCurve(tVector, tVector2, this.m_aSegmentosRuta[(int)num2].r1, this.m_aSegmentosRuta[(int)num2].r4);
+            for (uint iSegmento = 0U; iSegmento < this.m_uNumSegmentosRuta; iSegmento += 1U) {
+                if (this.m_aSegmentosRuta[(int)iSegmento].n1 != null && this.m_aSegmentosRuta[(int)iSegmento].n4 != null) {
+                    tVector = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.y);
+                    tVector2 = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.y);
+                    curvaHermite.DefineCurve(tVector, tVector2, this.m_aSegmentosRuta[(int)iSegmento].r1, this.m_aSegmentosRuta[(int)iSegmento].r4);
                     // This uses a coarser length step (0.025) than the switch-point search
                     // (0.001), so the total is an approximation.
-                    num += curvaHermite.CalcLenCurva(0.025f);
+                    longTotal += curvaHermite.CalcLenCurva(0.025f);
                 }
             }
         }
-        return num;
+        return longTotal;
     }
     private void GestionaCurva() {
-        bool flag = false;
-        bool flag2 = false;
+        bool cambiaDeCurva = false;
+        bool finCurva = false;
         if (this.m_bHaySiguienteCurva) {
-            this.m_fCurrParam = this.m_pCurvaHermite.CalcNewParam(this.m_fCurrParam, this.m_fVelocidadActual, this.m_pNextCurvaHermite, ref flag, ref flag2);
-            if (flag) {
+            this.m_fCurrParam = this.m_pCurvaHermite.CalcNewParam(this.m_fCurrParam, this.m_fVelocidadActual, this.m_pNextCurvaHermite, ref cambiaDeCurva, ref finCurva);
+            if (cambiaDeCurva) {
                 this.CalculaNuevaCurva(true);
             }
         }
         else {
             // With no next curve, the parameter is reset to 0 when the end is reached. On a
             // ping-pong reversal the same segment is then run again the other way.
-            this.m_fCurrParam = this.m_pCurvaHermite.CalcNewParam(this.m_fCurrParam, this.m_fVelocidadActual, ref flag2);
-            if (flag2) {
+            this.m_fCurrParam = this.m_pCurvaHermite.CalcNewParam(this.m_fCurrParam, this.m_fVelocidadActual, ref finCurva);
+            if (finCurva) {
                 this.m_fCurrParam = 0f;
                 this.CalculaNuevaCurva(true);
             }
@@ -863,37 +863,37 @@ public class CComporBombillaMovil : CCompor {
         }
         // VEL_MINIMA_FOCO floor: the light always moves at least one unit per tick, whatever the
         // mode.
-        if (this.m_fVelocidadActual < 1f) {
-            this.m_fVelocidadActual = 1f;
+        if (this.m_fVelocidadActual < VEL_MINIMA_FOCO) {
+            this.m_fVelocidadActual = VEL_MINIMA_FOCO;
         }
-        bool flag3 = false;
+        bool cambioAlcanzado = false;
         // Each switch point fires only once per segment pass. CalculaNuevaCurva clears bUsado
         // whenever the segment changes.
         if (!this.m_aAristasCambioTipoMovimiento[0].bUsado && this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].uId == this.m_aAristasCambioTipoMovimiento[0].uArista) {
             if (this.m_bIncremento) {
-                flag3 = (this.m_fCurrParam >= this.m_aAristasCambioTipoMovimiento[0].fLambda);
+                cambioAlcanzado = (this.m_fCurrParam >= this.m_aAristasCambioTipoMovimiento[0].fLambda);
             }
             else {
                 // Going backwards the parameter runs from 1 toward 0, while fLambda is stored in
                 // forward terms. Comparing 1 - param keeps the check in travel order.
-                flag3 = (1f - this.m_fCurrParam <= this.m_aAristasCambioTipoMovimiento[0].fLambda);
+                cambioAlcanzado = (1f - this.m_fCurrParam <= this.m_aAristasCambioTipoMovimiento[0].fLambda);
             }
-            this.m_aAristasCambioTipoMovimiento[0].bUsado = flag3;
+            this.m_aAristasCambioTipoMovimiento[0].bUsado = cambioAlcanzado;
         }
         // At most one switch point fires per tick, so one tick can never step the mode through two
         // stages.
-        if (!flag3 && !this.m_aAristasCambioTipoMovimiento[1].bUsado && this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].uId == this.m_aAristasCambioTipoMovimiento[1].uArista) {
+        if (!cambioAlcanzado && !this.m_aAristasCambioTipoMovimiento[1].bUsado && this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].uId == this.m_aAristasCambioTipoMovimiento[1].uArista) {
             if (this.m_bIncremento) {
-                flag3 = (this.m_fCurrParam >= this.m_aAristasCambioTipoMovimiento[1].fLambda);
+                cambioAlcanzado = (this.m_fCurrParam >= this.m_aAristasCambioTipoMovimiento[1].fLambda);
             }
             else {
-                flag3 = (1f - this.m_fCurrParam <= this.m_aAristasCambioTipoMovimiento[1].fLambda);
+                cambioAlcanzado = (1f - this.m_fCurrParam <= this.m_aAristasCambioTipoMovimiento[1].fLambda);
             }
-            this.m_aAristasCambioTipoMovimiento[1].bUsado = flag3;
+            this.m_aAristasCambioTipoMovimiento[1].bUsado = cambioAlcanzado;
         }
         // The mode only moves forward: MU goes to MUD (braking), MUA goes to MU (cruise), and MUD
         // holds. Only reaching a route end resets it to MUA.
-        if (flag3) {
+        if (cambioAlcanzado) {
             switch ((TTipoMovimiento)this.m_uTipoMovimiento) {
                 case TTipoMovimiento.TM_MU: {
                     this.m_uTipoMovimiento = 2U;
@@ -917,15 +917,15 @@ public class CComporBombillaMovil : CCompor {
     /// from.
     /// </summary>
     private int OrdenaListaAristasFoco() {
-        int num = 0;
+        int result = 0;
         this.ResetVisitaNodos();
         this.CalculaNumVisitasPorNodo();
         uint id = uint.MaxValue;
         // When no node has exactly one edge, for example a closed loop, id stays uint.MaxValue.
         // Then no start edge is found, GetAristaById returns null and the sort fails.
-        for (uint num2 = 0U; id == uint.MaxValue && num2 < this.m_uNumNodos; num2 += 1U) {
-            if (this.m_aNodos[(int)num2].uVisita == 1U) {
-                id = this.m_aNodos[(int)num2].uId;
+        for (uint iNodo = 0U; id == uint.MaxValue && iNodo < this.m_uNumNodos; iNodo += 1U) {
+            if (this.m_aNodos[(int)iNodo].uVisita == 1U) {
+                id = this.m_aNodos[(int)iNodo].uId;
             }
         }
         uint id2 = uint.MaxValue;
@@ -938,36 +938,36 @@ public class CComporBombillaMovil : CCompor {
             this.m_TFocoSegmentoRuta_Iter++;
         }
         this.m_TFocoSegmentoRuta_Iter.End();
-        uint num3 = 0U;
+        uint iSegmento = 0U;
         TFocoSegmentoRuta tFocoSegmentoRuta2 = this.GetAristaById(id2);
         if (tFocoSegmentoRuta2 == null) {
             return 1;
         }
         for (;;) {
-            if (num3 < this.m_uNumSegmentosRuta) {
+            if (iSegmento < this.m_uNumSegmentosRuta) {
                 // When the starting edge has to be flipped, the initial direction and lambda are
                 // mirrored too, so PostInit still places the light at the same spot.
                 if (id2 == this.m_uAristaInicial) {
                     if (tFocoSegmentoRuta2.uId1 == id) {
-                        this.CopiaArista(this.m_aSegmentosRuta[(int)num3], tFocoSegmentoRuta2, false);
+                        this.CopiaArista(this.m_aSegmentosRuta[(int)iSegmento], tFocoSegmentoRuta2, false);
                     }
                     else {
-                        this.CopiaArista(this.m_aSegmentosRuta[(int)num3], tFocoSegmentoRuta2, true);
+                        this.CopiaArista(this.m_aSegmentosRuta[(int)iSegmento], tFocoSegmentoRuta2, true);
                         this.m_bDireccionInicialDefecto = !this.m_bDireccionInicialDefecto;
                         this.m_fLambdaInicial = 1f - this.m_fLambdaInicial;
                     }
                 }
                 else if (tFocoSegmentoRuta2.uId1 == id) {
-                    this.CopiaArista(this.m_aSegmentosRuta[(int)num3], tFocoSegmentoRuta2, false);
+                    this.CopiaArista(this.m_aSegmentosRuta[(int)iSegmento], tFocoSegmentoRuta2, false);
                 }
                 else {
-                    this.CopiaArista(this.m_aSegmentosRuta[(int)num3], tFocoSegmentoRuta2, true);
+                    this.CopiaArista(this.m_aSegmentosRuta[(int)iSegmento], tFocoSegmentoRuta2, true);
                 }
             }
             else {
                 // More chained edges than array slots means the edge data does not form one simple
                 // path, so the sort fails.
-                num = 1;
+                result = 1;
             }
             id = ((tFocoSegmentoRuta2.uId1 != id) ? tFocoSegmentoRuta2.uId1 : tFocoSegmentoRuta2.uId4);
             // The edge just used is left out of the search, so the walk moves on along the chain
@@ -976,16 +976,16 @@ public class CComporBombillaMovil : CCompor {
             if (tFocoSegmentoRuta2 != null) {
                 id2 = tFocoSegmentoRuta2.uId;
             }
-            num3 += 1U;
-            if (num != 0 || tFocoSegmentoRuta2 == null) {
+            iSegmento += 1U;
+            if (result != 0 || tFocoSegmentoRuta2 == null) {
                 break;
             }
         }
-        return num;
+        return result;
     }
     private void ResetVisitaNodos() {
-        for (uint num = 0U; num < this.m_uNumNodos; num += 1U) {
-            this.m_aNodos[(int)num].uVisita = 0U;
+        for (uint iNodo = 0U; iNodo < this.m_uNumNodos; iNodo += 1U) {
+            this.m_aNodos[(int)iNodo].uVisita = 0U;
         }
     }
     /// <summary>
@@ -1064,9 +1064,9 @@ public class CComporBombillaMovil : CCompor {
     }
     private TFocoNodo FindNodoPathById(uint uId) {
         TFocoNodo result = null;
-        for (uint num = 0U; result == null && num < this.m_uNumNodos; num += 1U) {
-            if (this.m_aNodos[(int)num].uId == uId) {
-                result = this.m_aNodos[(int)num];
+        for (uint iNodo = 0U; result == null && iNodo < this.m_uNumNodos; iNodo += 1U) {
+            if (this.m_aNodos[(int)iNodo].uId == uId) {
+                result = this.m_aNodos[(int)iNodo];
             }
         }
         return result;
