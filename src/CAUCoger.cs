@@ -473,10 +473,10 @@ public class CAUCoger : CAcUsuario
                 this.m_bSecuenciaLanzada = false;
             }
             this.m_pComporUsuario.ActivaIniciativaPropia(true);
-            bool flag = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
+            bool correr = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
             if (pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE)
             {
-                flag = true;
+                correr = true;
             }
             this.m_pBichoACoger = pOrdenUsuario.u.pBicho;
             // The check runs after m_pBichoACoger is assigned, because PuedoTerminarOperacion
@@ -496,7 +496,7 @@ public class CAUCoger : CAcUsuario
                             if (tipoBicho == TipoBicho.TPB_GANCHO)
                             {
                                 TInfoGancho tInfoGancho = (TInfoGancho)this.m_pBichoACoger.GetInfoEspecial();
-                                bool flag2 = true;
+                                bool desactivarGancho = true;
                                 if (tInfoGancho != null && !tInfoGancho.HayAlguienEnElGancho() && tInfoGancho.EstaColgadoAVentana())
                                 {
                                     TInfoVentana tInfoVentana = (TInfoVentana)this.m_pBicho.GetBichoVentanaAsomado().GetInfoEspecial();
@@ -509,11 +509,11 @@ public class CAUCoger : CAcUsuario
                                         if (hermano != null && Globals.g_pMundo.DescuelgaGanchoDeVentana(this.m_pBicho, hermano, this.m_pBichoACoger) == 0)
                                         {
                                             this.m_uEstado = CAUCoger.TEstado.ESPERANDO_MENSAJE;
-                                            flag2 = false;
+                                            desactivarGancho = false;
                                         }
                                     }
                                 }
-                                if (flag2)
+                                if (desactivarGancho)
                                 {
                                     this.IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
                                     return;
@@ -523,13 +523,13 @@ public class CAUCoger : CAcUsuario
                             return;
                         }
                         TInfoEscala tInfoEscala = (TInfoEscala)this.m_pBichoACoger.GetInfoEspecial();
-                        bool flag3 = true;
+                        bool desactivar = true;
                         if (tInfoEscala != null && !tInfoEscala.HayAlguienEnLaEscala() && tInfoEscala.EstaDesplegada() && Globals.g_pMundo.EnrollarEscalaDeVentana(this.m_pBicho, this.m_pBicho.GetBichoVentanaAsomado(), this.m_pBichoACoger) == 0)
                         {
                             this.m_uEstado = CAUCoger.TEstado.ESPERANDO_MENSAJE;
-                            flag3 = false;
+                            desactivar = false;
                         }
-                        if (flag3)
+                        if (desactivar)
                         {
                             this.IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
                         }
@@ -537,13 +537,13 @@ public class CAUCoger : CAcUsuario
                     else
                     {
                         TInfoEscala tInfoEscala2 = (TInfoEscala)this.m_pBichoACoger.GetInfoEspecial();
-                        bool flag3 = true;
+                        bool desactivar = true;
                         if (tInfoEscala2 != null && !tInfoEscala2.HayAlguienEnLaEscala() && tInfoEscala2.EstaDesplegada() && Globals.g_pMundo.EnrollarEscalaDeVentana(this.m_pBicho, this.m_pBicho.GetBichoVentanaAsomado(), this.m_pBichoACoger) == 0)
                         {
                             this.m_uEstado = CAUCoger.TEstado.ESPERANDO_MENSAJE;
-                            flag3 = false;
+                            desactivar = false;
                         }
-                        if (flag3)
+                        if (desactivar)
                         {
                             this.IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
                         }
@@ -554,7 +554,7 @@ public class CAUCoger : CAcUsuario
                     CGestorEstadosLogicos.TEstadoLogico estadoLogicoMasAdecuadoParaMoverse = this.m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
                     // A return value of 0 from VeteABicho means a path was found. Any other result
                     // ends the order and plays the negation sound.
-                    if (this.m_pComporUsuario.VeteABicho(this.m_pBichoACoger, flag, estadoLogicoMasAdecuadoParaMoverse, TTipoUso.USO_COGER) == 0)
+                    if (this.m_pComporUsuario.VeteABicho(this.m_pBichoACoger, correr, estadoLogicoMasAdecuadoParaMoverse, TTipoUso.USO_COGER) == 0)
                     {
                         this.m_uEstado = CAUCoger.TEstado.YENDO_A_COGER;
                         base.PonerEfectoAfirmacion(this.m_pBicho, TTiposSonidos.TS_EMPEZAR);
@@ -593,30 +593,30 @@ public class CAUCoger : CAcUsuario
             // Default length of 1 frame. It stays 1 when no sequence applies to the unit's
             // posture, and that value means the item is taken instantly below.
             this.m_iNumFramesCoger = 1;
-            bool flag = this.m_pBichoACoger.GetFlagsCogible().IsSet(8u);
+            bool bEsAgachableObjeto = this.m_pBichoACoger.GetFlagsCogible().IsSet(8u);
             // 4294967295 (uint.MaxValue) marks "no sequence". An example: a crouching unit picking
             // up an item with cogible flag 8 gets no animation.
-            uint num = 4294967295u;
+            uint numSec = 4294967295u;
             if (this.m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_BUCEANDO)
             {
-                num = 333u;
+                numSec = 333u;
             }
             else
             {
                 switch (this.m_pBicho.GetGEL().GetEstadoLogico())
                 {
                     case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
-                        num = ((!flag) ? 330u : 332u);
+                        numSec = ((!bEsAgachableObjeto) ? 330u : 332u);
                         break;
                     case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO:
-                        num = ((!flag) ? 331u : 4294967295u);
+                        numSec = ((!bEsAgachableObjeto) ? 331u : 4294967295u);
                         break;
                 }
             }
-            if (num != 4294967295u)
+            if (numSec != 4294967295u)
             {
-                this.m_iNumFramesCoger = this.m_pComporUsuario.GetNumFramesSecuencia(num);
-                this.m_pComporUsuario.PonSecuencia(num);
+                this.m_iNumFramesCoger = this.m_pComporUsuario.GetNumFramesSecuencia(numSec);
+                this.m_pComporUsuario.PonSecuencia(numSec);
             }
             // If the sequence itself lasts exactly 1 frame, the instant path is taken as well.
             // Breadcrumb items are marked taken but never placed in the inventory.
@@ -690,10 +690,10 @@ public class CAUCoger : CAcUsuario
                         this.m_pBichoACoger.RecibeMensaje(125, null);
                     }
                 }
-                bool flag = false;
-                bool flag2 = false;
-                // flag means insert as a new item. flag2 means merge into the matching stack. When
-                // the match fails the fusable check, neither is set and nothing happens.
+                bool insertarNuevo = false;
+                bool fusionar = false;
+                // insertarNuevo means insert as a new item. fusionar means merge into the matching
+                // stack. When the match fails the fusable check, neither is set and nothing happens.
                 if (Misc.EsDeTipoFusionable(this.m_pBichoACoger))
                 {
                     CBicho bichoEnInventarioFusionableConBicho = this.m_pBicho.GetBichoEnInventarioFusionableConBicho(this.m_pBichoACoger);
@@ -701,19 +701,19 @@ public class CAUCoger : CAcUsuario
                     {
                         if (Misc.BichoEsFusionableConBicho(bichoEnInventarioFusionableConBicho, this.m_pBichoACoger))
                         {
-                            flag2 = true;
+                            fusionar = true;
                         }
                     }
                     else
                     {
-                        flag = true;
+                        insertarNuevo = true;
                     }
                 }
                 else
                 {
-                    flag = true;
+                    insertarNuevo = true;
                 }
-                if (flag)
+                if (insertarNuevo)
                 {
                     switch (this.m_pBichoACoger.GetTipoBicho())
                     {
@@ -767,7 +767,7 @@ public class CAUCoger : CAcUsuario
                 }
                 else
                 {
-                    if (flag2)
+                    if (fusionar)
                     {
                         this.m_pComporUsuario.ActualizaAntesDeInsertar(this.m_pBichoACoger);
                         // FusionaEnInventario returns the item that merged away. If that is the
@@ -825,7 +825,7 @@ public class CAUCoger : CAcUsuario
     {
         // Must match the selection in Pri_CogeBicho. Otherwise Run_Cogiendo waits on a time mark
         // in a different sequence than the one that is playing.
-        bool flag = this.m_pBichoACoger.GetFlagsCogible().IsSet(8u);
+        bool bEsAgachableObjeto = this.m_pBichoACoger.GetFlagsCogible().IsSet(8u);
         uint result = 4294967295u;
         if (this.m_pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_BUCEANDO)
         {
@@ -836,10 +836,10 @@ public class CAUCoger : CAcUsuario
             switch (this.m_pBicho.GetGEL().GetEstadoLogico())
             {
                 case CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL:
-                    result = ((!flag) ? 330u : 332u);
+                    result = ((!bEsAgachableObjeto) ? 330u : 332u);
                     break;
                 case CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO:
-                    result = ((!flag) ? 331u : 4294967295u);
+                    result = ((!bEsAgachableObjeto) ? 331u : 4294967295u);
                     break;
             }
         }
@@ -868,37 +868,37 @@ public class CAUCoger : CAcUsuario
     /// </summary>
     private bool PuedoTerminarOperacion()
     {
-        bool flag = false;
+        bool puedoTerminar = false;
         if (this.m_bCogido)
         {
-            flag = true;
+            puedoTerminar = true;
         }
         else if (this.m_pBichoACoger != null && this.m_pBichoACoger.GetTipoBicho() == TipoBicho.TPB_CHICHINABO)
         {
-            flag = true;
+            puedoTerminar = true;
         }
         else if (this.m_pBichoACoger != null)
         {
             // A backpack passes even if it is dead or inside a container.
-            flag = (this.m_pBichoACoger.GetTipoBicho() == TipoBicho.TPB_MOCHILA || this.m_pBichoACoger.GetBichoContenedorEnElQueEsta() == this.m_pBicho);
-            if (!flag)
+            puedoTerminar = (this.m_pBichoACoger.GetTipoBicho() == TipoBicho.TPB_MOCHILA || this.m_pBichoACoger.GetBichoContenedorEnElQueEsta() == this.m_pBicho);
+            if (!puedoTerminar)
             {
-                flag = (!this.m_pBichoACoger.EstaMuertoOMuriendo() && this.m_pBichoACoger.GetBichoContenedorEnElQueEsta() == null);
-                if (flag)
+                puedoTerminar = (!this.m_pBichoACoger.EstaMuertoOMuriendo() && this.m_pBichoACoger.GetBichoContenedorEnElQueEsta() == null);
+                if (puedoTerminar)
                 {
                     if (this.CompruebaEsTrajeDeHieloYNoLoLlevoPuesto(this.m_pBichoACoger))
                     {
-                        flag = true;
+                        puedoTerminar = true;
                     }
                     else
                     {
                         CBicho bichoEnInventarioFusionableConBicho = this.m_pBicho.GetBichoEnInventarioFusionableConBicho(this.m_pBichoACoger);
-                        flag = (this.m_pBicho.CompruebaSiCabeEnInventario(this.m_pBichoACoger) || (bichoEnInventarioFusionableConBicho != null && Misc.BichoEsFusionableConBicho(this.m_pBichoACoger, bichoEnInventarioFusionableConBicho)));
+                        puedoTerminar = (this.m_pBicho.CompruebaSiCabeEnInventario(this.m_pBichoACoger) || (bichoEnInventarioFusionableConBicho != null && Misc.BichoEsFusionableConBicho(this.m_pBichoACoger, bichoEnInventarioFusionableConBicho)));
                     }
                 }
             }
         }
-        return flag;
+        return puedoTerminar;
     }
 
     private bool CompruebaEsTrajeDeHieloYNoLoLlevoPuesto(CBicho pBichoACoger)

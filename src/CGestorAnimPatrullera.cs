@@ -480,27 +480,27 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		GlobalMembers.SubVector(ref vec3VectorInpacto, m_pBicho.GetPos(), pPos);
 		aAnguloImpacto.SetFromVector(vec3VectorInpacto.x, vec3VectorInpacto.y);
 		aAnguloImpacto.SetResta(aAnguloImpacto, m_pBicho.GetAngulo());
-		float num = GlobalMembers.DistVector(m_pBicho.GetPos(), pPos);
-		float num2;
+		float distancia = GlobalMembers.DistVector(m_pBicho.GetPos(), pPos);
+		float factorDistancia;
 		// Falloff by distance: full strength up to 100 units, linear down to zero at 300, none
 		// beyond. Example: 200 units gives 1 - 100/200 = 0.5.
-		if (num <= 100f)
+		if (distancia <= 100f)
 		{
-			num2 = 1f;
+			factorDistancia = 1f;
 		}
-		else if (num <= 300f)
+		else if (distancia <= 300f)
 		{
-			num2 = 1f - (num - 100f) / 200f;
+			factorDistancia = 1f - (distancia - 100f) / 200f;
 		}
 		else
 		{
-			num2 = 0f;
+			factorDistancia = 0f;
 		}
 		aAnguloImpacto.SinCos(out var fSenoRes, out var fCosenoRes);
 		// The impact angle is relative to the hull heading; the cosine drives pitch (negated so a
 		// hit from ahead tips the other way) and the sine drives roll, both scaled by distance.
-		m_fMultiplicadorLongitudinal = (0f - fCosenoRes) * num2;
-		m_fMultiplicadorTransversal = fSenoRes * num2;
+		m_fMultiplicadorLongitudinal = (0f - fCosenoRes) * factorDistancia;
+		m_fMultiplicadorTransversal = fSenoRes * factorDistancia;
 		m_fAnguloLongitudinalDisparo = 0f;
 		m_fAnguloTransversalDisparo = 0f;
 		m_bRecibiendoImpacto = true;
@@ -524,23 +524,23 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		GlobalMembers.SubVector(ref vec3VectorInpacto, m_pBicho.GetPos(), pPos);
 		aAnguloImpacto.SetFromVector(vec3VectorInpacto.x, vec3VectorInpacto.y);
 		aAnguloImpacto.SetResta(aAnguloImpacto, m_pBicho.GetAngulo());
-		float num = GlobalMembers.DistVector(m_pBicho.GetPos(), pPos);
-		float num2;
-		if (num <= 100f)
+		float distancia = GlobalMembers.DistVector(m_pBicho.GetPos(), pPos);
+		float factorDistancia;
+		if (distancia <= 100f)
 		{
-			num2 = 1f;
+			factorDistancia = 1f;
 		}
-		else if (num <= 300f)
+		else if (distancia <= 300f)
 		{
-			num2 = 1f - (num - 100f) / 200f;
+			factorDistancia = 1f - (distancia - 100f) / 200f;
 		}
 		else
 		{
-			num2 = 0f;
+			factorDistancia = 0f;
 		}
 		aAnguloImpacto.SinCos(out var fSenoRes, out var fCosenoRes);
-		m_fMultiplicadorLongitudinal = (0f - fCosenoRes) * num2;
-		m_fMultiplicadorTransversal = fSenoRes * num2;
+		m_fMultiplicadorLongitudinal = (0f - fCosenoRes) * factorDistancia;
+		m_fMultiplicadorTransversal = fSenoRes * factorDistancia;
 		m_fAnguloLongitudinalDisparo = 0f;
 		m_fAnguloTransversalDisparo = 0f;
 		m_bRecibiendoImpacto = true;
@@ -951,27 +951,27 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		// Targets are clamped to ±max angle; if the step to the target exceeds the per-tick
 		// acceleration, the angle moves toward it by one step per tick and stops exactly on it,
 		// otherwise it snaps to the target.
-		float num = m_fUltimaAceleracionTangencial * m_fFactorLongitudinal;
-		float num2 = m_fUltimaAceleracionNormal * (0f - m_fFactorTransversal);
-		if (num > m_fMaxAnguloLongitudinal)
+		float anguloLongitudinal = m_fUltimaAceleracionTangencial * m_fFactorLongitudinal;
+		float anguloTransversal = m_fUltimaAceleracionNormal * (0f - m_fFactorTransversal);
+		if (anguloLongitudinal > m_fMaxAnguloLongitudinal)
 		{
-			num = m_fMaxAnguloLongitudinal;
+			anguloLongitudinal = m_fMaxAnguloLongitudinal;
 		}
-		if (num < 0f - m_fMaxAnguloLongitudinal)
+		if (anguloLongitudinal < 0f - m_fMaxAnguloLongitudinal)
 		{
-			num = 0f - m_fMaxAnguloLongitudinal;
+			anguloLongitudinal = 0f - m_fMaxAnguloLongitudinal;
 		}
-		if (num2 > m_fMaxAnguloTransversal)
+		if (anguloTransversal > m_fMaxAnguloTransversal)
 		{
-			num2 = m_fMaxAnguloTransversal;
+			anguloTransversal = m_fMaxAnguloTransversal;
 		}
-		if (num2 < 0f - m_fMaxAnguloTransversal)
+		if (anguloTransversal < 0f - m_fMaxAnguloTransversal)
 		{
-			num2 = 0f - m_fMaxAnguloTransversal;
+			anguloTransversal = 0f - m_fMaxAnguloTransversal;
 		}
-		if (Math.Abs(num) > m_fAceleracionLongitudinal)
+		if (Math.Abs(anguloLongitudinal) > m_fAceleracionLongitudinal)
 		{
-			if (num > 0f)
+			if (anguloLongitudinal > 0f)
 			{
 				m_fIncAnimTransmisionLongitudinal = m_fAceleracionLongitudinal;
 			}
@@ -979,16 +979,16 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 			{
 				m_fIncAnimTransmisionLongitudinal = 0f - m_fAceleracionLongitudinal;
 			}
-			m_fAnguloFinalLongitudinal = num;
+			m_fAnguloFinalLongitudinal = anguloLongitudinal;
 			m_bInterpolacionLongitudinal = true;
 		}
 		else
 		{
 			m_bInterpolacionLongitudinal = false;
 		}
-		if (Math.Abs(num2) > m_fAceleracionTransversal)
+		if (Math.Abs(anguloTransversal) > m_fAceleracionTransversal)
 		{
-			if (num2 > 0f)
+			if (anguloTransversal > 0f)
 			{
 				m_fIncAnimTransmisionTransversal = m_fAceleracionTransversal;
 			}
@@ -996,7 +996,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 			{
 				m_fIncAnimTransmisionTransversal = 0f - m_fAceleracionTransversal;
 			}
-			m_fAnguloFinalTransversal = num2;
+			m_fAnguloFinalTransversal = anguloTransversal;
 			m_bInterpolacionTransversal = true;
 		}
 		else
@@ -1019,7 +1019,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		}
 		else
 		{
-			m_fCurrAnguloLongitudinal = num;
+			m_fCurrAnguloLongitudinal = anguloLongitudinal;
 		}
 		if (m_bInterpolacionTransversal)
 		{
@@ -1037,15 +1037,14 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		}
 		else
 		{
-			m_fCurrAnguloTransversal = num2;
+			m_fCurrAnguloTransversal = anguloTransversal;
 		}
 		m_fAlfa = Base.RAD_2_DEG(alfaDestino);
 		m_fBeta = Base.RAD_2_DEG(0f - betaDestino);
 		float z = m_pBicho.GetPos().z;
 		// With P and Q zero this reduces to minus the default chassis height, since z is added and
 		// then subtracted.
-		float num3 = m_pBicho.GetPos().x * pfP + m_pBicho.GetPos().y * pfQ + xD - z - m_fAlturaChasisDefecto;
-		m_fCurrAlturaChasis = num3;
+		m_fCurrAlturaChasis = m_pBicho.GetPos().x * pfP + m_pBicho.GetPos().y * pfQ + xD - z - m_fAlturaChasisDefecto;
 	}
 
 	private void RunLibre_Extras()
@@ -1223,13 +1222,13 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		vec3PosTorreta = new TVector3(tInfoVehiculo.GetPosTorreta().x * m_pBicho.GetAngulo().Cos(), tInfoVehiculo.GetPosTorreta().y * m_pBicho.GetAngulo().Sin(), tInfoVehiculo.GetPosTorreta().z);
 		GlobalMembers.AddVector(ref vec3InicioTiro, vec3PosTorreta, m_pBicho.GetPos());
 		GlobalMembers.SubVector(ref vec, m_vec3PosDestinoDisparo, vec3InicioTiro);
-		float num = GlobalMembers.ModVector(vec);
+		float distancia = GlobalMembers.ModVector(vec);
 		// Chord-to-angle: a base length L seen from distance d spans 2·atan(L/(2d)). Example: L =
 		// 100, d = 500 gives 2·atan(0.1) ≈ 11.4°. A target at the turret position makes d zero.
-		m_aAnguloArcoRafagaAmetralladora.SetRadianes(2f * math.atan(m_fLongBaseArcoRafagaMetralleta / (2f * num)));
+		m_aAnguloArcoRafagaAmetralladora.SetRadianes(2f * math.atan(m_fLongBaseArcoRafagaMetralleta / (2f * distancia)));
 		// Bullet spacing scales with 266/d, so far targets fire faster and near ones slower.
 		// Example: d = 532 and 5 ticks between bullets gives 5·0.5 = 2 ticks to wait.
-		float num2 = 266f / num;
+		float factorCadencia = 266f / distancia;
 		aAngMitadArco.Set(m_aAnguloArcoRafagaAmetralladora);
 		aAngMitadArco.SetDiv(2u);
 		aAngMitadArco.SinCos(out var fSenoRes, out var fCosenoRes);
@@ -1242,7 +1241,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		// Starts the counter far above any wait so the first bullet fires on the first firing
 		// tick.
 		m_uTicksTrasLaUltimaBala = 1000u;
-		m_uNumTicksActualAEsperar = (uint)((float)m_uNumTicksEntreBalaYBala * num2);
+		m_uNumTicksActualAEsperar = (uint)((float)m_uNumTicksEntreBalaYBala * factorCadencia);
 	}
 
 	private void SubRuns_Quieto()
@@ -1390,30 +1389,30 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 
 	private float GetFuncionLongitudinal(uint t, TTipoEfecto efecto)
 	{
-		float num;
-		float num2 = t;
+		float angulo;
+		float tiempo = t;
 		if (t < m_uT0)
 		{
-			float b = num2;
+			float b = tiempo;
 			// Phase 0 rises as max·(1 - base^-t) toward the peak; phase 1 mirrors it using T1 - t,
 			// so it falls back symmetrically; phase 2 is a sine oscillation whose amplitude goes
 			// linearly from the initial to the final value over T2 - T1 ticks.
-			float num3 = m_fAnguloLongitudinalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase0Longitudinal, b));
-			num = m_fMultiplicadorLongitudinal * num3;
+			float anguloBase = m_fAnguloLongitudinalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase0Longitudinal, b));
+			angulo = m_fMultiplicadorLongitudinal * anguloBase;
 		}
 		else if (t < m_uT1)
 		{
-			float b = (float)m_uT1 - num2;
-			float num3 = m_fAnguloLongitudinalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Longitudinal, b));
-			num = m_fMultiplicadorLongitudinal * num3;
+			float b = (float)m_uT1 - tiempo;
+			float anguloBase = m_fAnguloLongitudinalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Longitudinal, b));
+			angulo = m_fMultiplicadorLongitudinal * anguloBase;
 		}
 		else if (t < m_uT2)
 		{
-			float num4 = num2 - (float)m_uT1;
-			// num4 counts ticks since T1; m_fT2Angulo is the angle step per tick in radians for
+			float tiempoFase2 = tiempo - (float)m_uT1;
+			// tiempoFase2 counts ticks since T1; m_fT2Angulo is the angle step per tick in radians for
 			// math.sin.
-			float num3 = (float)(0.0 - (double)math.sin(num4 * m_fT2Angulo)) * (num4 * (m_fAmplitudFinalLongitudinal - m_fAmplitudInicialLongitudinal) / (float)(m_uT2 - m_uT1) + m_fAmplitudInicialLongitudinal);
-			num = m_fMultiplicadorLongitudinal * num3;
+			float anguloBase = (float)(0.0 - (double)math.sin(tiempoFase2 * m_fT2Angulo)) * (tiempoFase2 * (m_fAmplitudFinalLongitudinal - m_fAmplitudInicialLongitudinal) / (float)(m_uT2 - m_uT1) + m_fAmplitudInicialLongitudinal);
+			angulo = m_fMultiplicadorLongitudinal * anguloBase;
 		}
 		else
 		{
@@ -1429,32 +1428,32 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 				m_bRecibiendoImpacto = false;
 				break;
 			}
-			num = 0f;
+			angulo = 0f;
 		}
-		return num;
+		return angulo;
 	}
 
 	private float GetFuncionTransversal(uint t, TTipoEfecto efecto)
 	{
-		float num;
-		float num2 = t;
+		float angulo;
+		float tiempo = t;
 		if (t < m_uT0)
 		{
-			float b = num2;
-			float num3 = m_fAnguloTransversalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase0Transversal, b));
-			num = m_fMultiplicadorTransversal * num3;
+			float b = tiempo;
+			float anguloBase = m_fAnguloTransversalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase0Transversal, b));
+			angulo = m_fMultiplicadorTransversal * anguloBase;
 		}
 		else if (t < m_uT1)
 		{
-			float b = (float)m_uT1 - num2;
-			float num3 = m_fAnguloTransversalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Transversal, b));
-			num = m_fMultiplicadorTransversal * num3;
+			float b = (float)m_uT1 - tiempo;
+			float anguloBase = m_fAnguloTransversalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Transversal, b));
+			angulo = m_fMultiplicadorTransversal * anguloBase;
 		}
 		else if (t < m_uT2)
 		{
-			float num4 = num2 - (float)m_uT1;
-			float num3 = (float)(0.0 - (double)math.sin(num4 * m_fT2Angulo)) * (num4 * (m_fAmplitudFinalTransversal - m_fAmplitudInicialTransversal) / (float)(m_uT2 - m_uT1) + m_fAmplitudInicialTransversal);
-			num = m_fMultiplicadorTransversal * num3;
+			float tiempoFase2 = tiempo - (float)m_uT1;
+			float anguloBase = (float)(0.0 - (double)math.sin(tiempoFase2 * m_fT2Angulo)) * (tiempoFase2 * (m_fAmplitudFinalTransversal - m_fAmplitudInicialTransversal) / (float)(m_uT2 - m_uT1) + m_fAmplitudInicialTransversal);
+			angulo = m_fMultiplicadorTransversal * anguloBase;
 		}
 		else
 		{
@@ -1467,9 +1466,9 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 				m_bRecibiendoImpacto = false;
 				break;
 			}
-			num = 0f;
+			angulo = 0f;
 		}
-		return num;
+		return angulo;
 	}
 
 	private void IncContadorEfecto(TTipoEfecto efecto)
@@ -1535,9 +1534,9 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 				CEscenarioMundoVisual emv = Globals.g_pMundo.GetDescEscenario(m_pBicho.m_nEscenario).GetEmv();
 				TVector3 vec3PosMundo = default(TVector3);
 				TAngulo angAnguloMundo = default(TAngulo);
-				for (uint num = 0u; num < 5; num++)
+				for (uint iExplosion = 0u; iExplosion < 5; iExplosion++)
 				{
-					UtilVehiculos.UTV_Local2Mundo(POS_EXPL[num], angAnguloMundo, m_pBicho.GetpPos(), m_pBicho.GetSector(), m_pBicho.GetAngulo(), ref vec3PosMundo, ref angAnguloMundo);
+					UtilVehiculos.UTV_Local2Mundo(POS_EXPL[iExplosion], angAnguloMundo, m_pBicho.GetpPos(), m_pBicho.GetSector(), m_pBicho.GetAngulo(), ref vec3PosMundo, ref angAnguloMundo);
 					CVPSExplosionTerreno cVPSExplosionTerreno = new CVPSExplosionTerreno();
 					if (cVPSExplosionTerreno != null && (cVPSExplosionTerreno.Init(emv, vec3PosMundo, "JumpSplash", 30f, 5u) != 0 || Globals.g_pMundo.MeteParticulaEnMundo(cVPSExplosionTerreno) != 0))
 					{
@@ -1600,10 +1599,10 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 			// Rocking turns a height swing at the end of a lever into a tilt angle:
 			// atan(h·sin(phase)/length). Example: h = 3.05, length 134, sin = 1 gives about 0.0228
 			// rad ≈ 1.3°.
-			float num = m_fAlturaMaximaMamboleoLongitudinal * math.sin(m_aAlfaFuncionMamboleo.GetRadianes());
-			pfAlfa = math.atan(num / m_fLongMamboleoAlfa);
-			num = m_fAlturaMaximaMamboleoTransversal * math.sin(m_aBetaFuncionMamboleo.GetRadianes());
-			pfBeta = math.atan(num / m_fLongMamboleoBeta);
+			float alturaMamboleo = m_fAlturaMaximaMamboleoLongitudinal * math.sin(m_aAlfaFuncionMamboleo.GetRadianes());
+			pfAlfa = math.atan(alturaMamboleo / m_fLongMamboleoAlfa);
+			alturaMamboleo = m_fAlturaMaximaMamboleoTransversal * math.sin(m_aBetaFuncionMamboleo.GetRadianes());
+			pfBeta = math.atan(alturaMamboleo / m_fLongMamboleoBeta);
 			pfAltura = m_fAlturaMaximaPlataformaMamboleo * math.sin(m_aAlturaFuncionMamboleo.GetRadianes());
 		}
 	}

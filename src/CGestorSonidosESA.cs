@@ -63,9 +63,9 @@ public class CGestorSonidosESA
     {
         BorraVars();
         CInfoCMsb iNFOMsb;
-        string text = "DATA\\SONIDOS\\ESA\\";
-        text += "ESA.MSB";
-        iNFOMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(text, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, (CGestorMacrosMsb)null);
+        string ruta = "DATA\\SONIDOS\\ESA\\";
+        ruta += "ESA.MSB";
+        iNFOMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(ruta, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, (CGestorMacrosMsb)null);
         if (iNFOMsb != null)
         {
             CMsb msb = iNFOMsb.GetMsb();
@@ -111,42 +111,42 @@ public class CGestorSonidosESA
     /// </summary>
     public void PlaySonido(CBicho pBicho, TTiposSonidos TS, bool Precavido, bool Multiple, bool Largo)
     {
-        int num = 0;
-        int num2 = 0;
-        int num3 = 0;
-        int num4 = 0;
-        string text = new string(new char[256]);
+        int modo = 0;
+        int forma = 0;
+        int longitud = 0;
+        int posTabla = 0;
+        string fichero = new string(new char[256]);
         // -1 means the character has no voice slot; values of 17 or more would overflow the
         // tables.
-        num4 = pBicho.GetPosTablaSonidosESA();
-        if (num4 != -1 && num4 < 17)
+        posTabla = pBicho.GetPosTablaSonidosESA();
+        if (posTabla != -1 && posTabla < 17)
         {
             // Picks mood 0 or 1 at random. The Precavido flag does not choose the mood; it only
             // forces mood 0 when the chosen group is empty.
-            num = (int)m_Random.GetRandUnsigned(1u, 0u);
+            modo = (int)m_Random.GetRandUnsigned(1u, 0u);
             if (Multiple)
             {
-                num2 = 1;
+                forma = 1;
             }
             if (Largo)
             {
-                num3 = 1;
+                longitud = 1;
             }
             // The fallbacks run in this order, each one testing the group already chosen by the
             // earlier ones. Changing the order changes which group is used.
-            if (Largo && m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].Longitud[num3] == null)
+            if (Largo && m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].Longitud[longitud] == null)
             {
-                num3 = 0;
+                longitud = 0;
             }
-            if (Multiple && m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].Longitud[num3] == null)
+            if (Multiple && m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].Longitud[longitud] == null)
             {
-                num2 = 0;
+                forma = 0;
             }
-            if (Precavido && m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].Longitud[num3] == null)
+            if (Precavido && m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].Longitud[longitud] == null)
             {
-                num = 0;
+                modo = 0;
             }
-            if (!m_bAliadosConESA[num4])
+            if (!m_bAliadosConESA[posTabla])
             {
                 return;
             }
@@ -158,24 +158,24 @@ public class CGestorSonidosESA
             }
             // Nothing plays during briefing, or while the event or application managers are
             // missing.
-            if (m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].Longitud[num3] != null && Globals.g_pGestorEventos != null && Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetTipoModoActivo() != CGestorAplicacion.TModo.MODO_BRIEFING)
+            if (m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].Longitud[longitud] != null && Globals.g_pGestorEventos != null && Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetTipoModoActivo() != CGestorAplicacion.TModo.MODO_BRIEFING)
             {
                 // Only one ally line plays at a time; the earlier stream is cut off first.
                 Globals.g_pMundo.GetpSonidosFisicos().StopStreamNoBuclado(m_uFicheroSonando);
-                int num5 = m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].SiguienteSonidoASonar[num3];
-                text = m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].Longitud[num3][num5].Fichero;
-                m_uFicheroSonando = Globals.g_pMundo.GetpSonidosFisicos().PlayStream(text, OriginalGame.VolumeType.AlliedSoldier, 1f);
+                int siguiente = m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].SiguienteSonidoASonar[longitud];
+                fichero = m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].Longitud[longitud][siguiente].Fichero;
+                m_uFicheroSonando = Globals.g_pMundo.GetpSonidosFisicos().PlayStream(fichero, OriginalGame.VolumeType.AlliedSoldier, 1f);
                 m_TipoSonidoAnterior = TS;
                 m_pBichoAnterior = pBicho;
-                m_FormaAnterior = num2;
-                m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].SiguienteSonidoASonar[num3]++;
+                m_FormaAnterior = forma;
+                m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].SiguienteSonidoASonar[longitud]++;
                 // Wraps the rotation, e.g. with 3 lines the index goes 0,1,2,0.
-                if (m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].SiguienteSonidoASonar[num3] >= m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].NumSonidos[num3])
+                if (m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].SiguienteSonidoASonar[longitud] >= m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].NumSonidos[longitud])
                 {
-                    m_SonidosESAAliados[num4].TipoSonido[(int)TS].ModoSonido[num].FormaSonido[num2].SiguienteSonidoASonar[num3] = 0;
+                    m_SonidosESAAliados[posTabla].TipoSonido[(int)TS].ModoSonido[modo].FormaSonido[forma].SiguienteSonidoASonar[longitud] = 0;
                 }
                 // Same value as TIEMPO_TOTAL_CONTADOR.
-                m_iContador = 200;
+                m_iContador = TIEMPO_TOTAL_CONTADOR;
             }
         }
     }
@@ -189,16 +189,15 @@ public class CGestorSonidosESA
     {
         if (pBicho != null)
         {
-            int num = 0;
-            num = m_SonidosESAEspeciales[(int)TS].SiguienteSonidoASonar;
+            int siguiente = m_SonidosESAEspeciales[(int)TS].SiguienteSonidoASonar;
             int posEspecialPorTipo = GetPosEspecialPorTipo(TS);
-            PrimSonidos.PlaySonidoFisicoPos(m_SonidosESAEspeciales[posEspecialPorTipo].Sonidos[num], pBicho.GetPos(), pBicho.m_nEscenario, null, 0.75f);
-            num++;
-            if (num >= m_SonidosESAEspeciales[(int)TS].NumSonidos)
+            PrimSonidos.PlaySonidoFisicoPos(m_SonidosESAEspeciales[posEspecialPorTipo].Sonidos[siguiente], pBicho.GetPos(), pBicho.m_nEscenario, null, 0.75f);
+            siguiente++;
+            if (siguiente >= m_SonidosESAEspeciales[(int)TS].NumSonidos)
             {
-                num = 0;
+                siguiente = 0;
             }
-            m_SonidosESAEspeciales[(int)TS].SiguienteSonidoASonar = num;
+            m_SonidosESAEspeciales[(int)TS].SiguienteSonidoASonar = siguiente;
         }
     }
 
@@ -317,8 +316,8 @@ public class CGestorSonidosESA
         if (pMsb != null)
         {
             CMsb cMsb = pMsb.FindKey(Token);
-            int num;
-            int num2;
+            int numFicheros;
+            int tipoSonido;
             if (cMsb != null)
             {
                 for (int i = 0; i < 10; i++)
@@ -349,20 +348,20 @@ public class CGestorSonidosESA
                                 CMsb byIndex = cMsb4.GetByIndex(l);
                                 if (byIndex != null)
                                 {
-                                    num = byIndex.GetNumIndexed();
-                                    num2 = GetTipoSonidoPorNombre(NombresTiposSonido[i]);
-                                    if (num > 0 && num2 != -1)
+                                    numFicheros = byIndex.GetNumIndexed();
+                                    tipoSonido = GetTipoSonidoPorNombre(NombresTiposSonido[i]);
+                                    if (numFicheros > 0 && tipoSonido != -1)
                                     {
                                         // The array is sized to the group's file count, and
                                         // NumSonidos must match it for the rotation in PlaySonido.
-                                        m_SonidosESAAliados[(int)Posicion].TipoSonido[num2].ModoSonido[j].FormaSonido[k].Longitud[l] = Arrays.NewArray<TWAVFile>(num);
-                                        m_SonidosESAAliados[(int)Posicion].TipoSonido[num2].ModoSonido[j].FormaSonido[k].NumSonidos[l] = num;
-                                        for (int m = 0; m < num; m++)
+                                        m_SonidosESAAliados[(int)Posicion].TipoSonido[tipoSonido].ModoSonido[j].FormaSonido[k].Longitud[l] = Arrays.NewArray<TWAVFile>(numFicheros);
+                                        m_SonidosESAAliados[(int)Posicion].TipoSonido[tipoSonido].ModoSonido[j].FormaSonido[k].NumSonidos[l] = numFicheros;
+                                        for (int m = 0; m < numFicheros; m++)
                                         {
                                             CMsb byIndex2 = byIndex.GetByIndex(m);
                                             // File paths are stored relative to the ESA folder.
-                                            m_SonidosESAAliados[(int)Posicion].TipoSonido[num2].ModoSonido[j].FormaSonido[k].Longitud[l][m].Fichero = "ESA\\";
-                                            m_SonidosESAAliados[(int)Posicion].TipoSonido[num2].ModoSonido[j].FormaSonido[k].Longitud[l][m].Fichero += byIndex2.GetStr();
+                                            m_SonidosESAAliados[(int)Posicion].TipoSonido[tipoSonido].ModoSonido[j].FormaSonido[k].Longitud[l][m].Fichero = "ESA\\";
+                                            m_SonidosESAAliados[(int)Posicion].TipoSonido[tipoSonido].ModoSonido[j].FormaSonido[k].Longitud[l][m].Fichero += byIndex2.GetStr();
                                         }
                                         m_bAliadosConESA[(int)Posicion] = true;
                                         result = true;
@@ -427,14 +426,14 @@ public class CGestorSonidosESA
     private int GetPosEspecialPorTipo(TTiposSonidosEspeciales TS)
     {
         int result = -1;
-        int num = m_SonidosESAEspeciales.Length;
-        for (int i = 0; i < num; i++)
+        int numEspeciales = m_SonidosESAEspeciales.Length;
+        for (int i = 0; i < numEspeciales; i++)
         {
             if (m_SonidosESAEspeciales[i].Tipo == TS)
             {
                 result = i;
                 // Ends the loop at the first match.
-                i = num;
+                i = numEspeciales;
             }
         }
         return result;
@@ -447,10 +446,8 @@ public class CGestorSonidosESA
         FormaSonidos = new string[2] { "SIMPLE", "MULTIPLE" };
         // Each row holds up to 5 clip ids; NumSonidos gives how many are valid, and the rotation
         // never reaches the zero entries.
-        TTablaSonidosESAEspeciales[] array = new TTablaSonidosESAEspeciales[12];
-        TTablaSonidosESAEspeciales[] array2 = array;
-        int num = 0;
-        TTablaSonidosESAEspeciales obj = new TTablaSonidosESAEspeciales
+        TTablaSonidosESAEspeciales[] tabla = new TTablaSonidosESAEspeciales[12];
+        TTablaSonidosESAEspeciales fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_TORTURA,
             NumSonidos = 3,
@@ -464,10 +461,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array2[num] = obj;
-        TTablaSonidosESAEspeciales[] array3 = array;
-        int num2 = 1;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[0] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_SMITH_TOSE,
             NumSonidos = 1,
@@ -481,10 +476,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array3[num2] = obj;
-        TTablaSonidosESAEspeciales[] array4 = array;
-        int num3 = 2;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[1] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_SMITH_AGRADECE_CURA,
             NumSonidos = 1,
@@ -498,10 +491,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array4[num3] = obj;
-        TTablaSonidosESAEspeciales[] array5 = array;
-        int num4 = 3;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[2] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_ESPIA_DISTRAE,
             NumSonidos = 3,
@@ -515,10 +506,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array5[num4] = obj;
-        TTablaSonidosESAEspeciales[] array6 = array;
-        int num5 = 4;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[3] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_ESPIA_MANDA_MIRAR,
             NumSonidos = 1,
@@ -532,10 +521,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array6[num5] = obj;
-        TTablaSonidosESAEspeciales[] array7 = array;
-        int num6 = 5;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[4] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_ESPIA_MANDA_IR,
             NumSonidos = 1,
@@ -549,10 +536,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array7[num6] = obj;
-        TTablaSonidosESAEspeciales[] array8 = array;
-        int num7 = 6;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[5] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_NATACHA_DISTRAE,
             NumSonidos = 3,
@@ -566,10 +551,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array8[num7] = obj;
-        TTablaSonidosESAEspeciales[] array9 = array;
-        int num8 = 7;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[6] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_LAMA_REZA,
             NumSonidos = 1,
@@ -583,10 +566,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array9[num8] = obj;
-        TTablaSonidosESAEspeciales[] array10 = array;
-        int num9 = 8;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[7] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_PRESO_USA_COLDITZ,
             NumSonidos = 2,
@@ -600,10 +581,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array10[num9] = obj;
-        TTablaSonidosESAEspeciales[] array11 = array;
-        int num10 = 9;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[8] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_PRESO_FRA_COLDITZ,
             NumSonidos = 5,
@@ -617,10 +596,8 @@ public class CGestorSonidosESA
                 Base.STR2FLI('P', 'F', 'C', '5')
             }
         };
-        array11[num10] = obj;
-        TTablaSonidosESAEspeciales[] array12 = array;
-        int num11 = 10;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[9] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_PRESO_ENG_COLDITZ,
             NumSonidos = 3,
@@ -634,10 +611,8 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array12[num11] = obj;
-        TTablaSonidosESAEspeciales[] array13 = array;
-        int num12 = 11;
-        obj = new TTablaSonidosESAEspeciales
+        tabla[10] = fila;
+        fila = new TTablaSonidosESAEspeciales
         {
             Tipo = TTiposSonidosEspeciales.TS_PRESO_HOL_COLDITZ,
             NumSonidos = 3,
@@ -651,8 +626,7 @@ public class CGestorSonidosESA
                 0u
             }
         };
-        array13[num12] = obj;
-        TTablaSonidosESAEspeciales[] sonidosESAEspeciales = array;
-        m_SonidosESAEspeciales = sonidosESAEspeciales;
+        tabla[11] = fila;
+        m_SonidosESAEspeciales = tabla;
     }
 }

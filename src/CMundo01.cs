@@ -335,8 +335,8 @@ public partial class CMundo {
 					}
 				}
 			}
-			// Progress is j*100/numEntes taken before the entry counts, so it reaches (numEntes-1)*100/numEntes
-			// and never 100 inside this loop.
+			// Progress is j*100/numEntes taken before the entry counts, so it reaches
+			// (numEntes-1)*100/numEntes and never 100 inside this loop.
 			Globals.g_pBarraProgreso.Set( CBarraProgreso.InternalEnum.CM, CBarraProgreso.InternalEnum.CM_ENTES, j * 100 / numEntes );
 		}
 		return i;
