@@ -101,9 +101,9 @@ public class CComporInterruptor : CCompor
 
 	public override int Init(CMsb _pMsb)
 	{
-		int num = 0;
+		int result = 0;
 		BorraVars();
-		if (num == 0)
+		if (result == 0)
 		{
 			CMsb cMsb = _pMsb.FindKey("ENCENDIDO");
 			if (cMsb != null)
@@ -115,7 +115,7 @@ public class CComporInterruptor : CCompor
 				m_tInfoInterruptor.bEncendido = false;
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			CMsb cMsb2 = _pMsb.FindKey("TIEMPOVISUALIZACIONLARGO");
 			if (cMsb2 != null)
@@ -195,20 +195,20 @@ public class CComporInterruptor : CCompor
 			{
 				cMsb6.GetAngulo(ref m_tInfoInterruptor.InfoVentanaDramatica.AngIncl);
 			}
-			string text = _pMsb.FindKeyedStr("EVENTO_AL_ACTIVARSE", "");
-			if (text.Length > 0)
+			string nombreEvento = _pMsb.FindKeyedStr("EVENTO_AL_ACTIVARSE", "");
+			if (nombreEvento.Length > 0)
 			{
-				m_uEventoAlActivar = Base.Str2Fli(text);
+				m_uEventoAlActivar = Base.Str2Fli(nombreEvento);
 			}
-			text = _pMsb.FindKeyedStr("EVENTO_AL_DESACTIVARSE", "");
-			if (text.Length > 0)
+			nombreEvento = _pMsb.FindKeyedStr("EVENTO_AL_DESACTIVARSE", "");
+			if (nombreEvento.Length > 0)
 			{
-				m_uEventoAlDesactivar = Base.Str2Fli(text);
+				m_uEventoAlDesactivar = Base.Str2Fli(nombreEvento);
 			}
 			m_uNumEventosActivadores = registra_eventos(_pMsb.FindKey("EVENTOS_ACTIVADORES"), ref m_apEventosActivadores);
 			m_uNumEventosDesactivadores = registra_eventos(_pMsb.FindKey("EVENTOS_DESACTIVADORES"), ref m_apEventosDesactivadores);
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -271,12 +271,12 @@ public class CComporInterruptor : CCompor
 		{
 			// Clears only bit 1 so a pending sibling activate or deactivate request survives.
 			m_uFlags &= 4294967294u;
-			uint num = MandarMsgABichosElectrificados();
-			uint num2 = MandarMsgABichosActivables();
-			uint num3 = ActivarCables();
+			uint numElectrificados = MandarMsgABichosElectrificados();
+			uint numActivables = MandarMsgABichosActivables();
+			uint numCables = ActivarCables();
 			// The switch flips only if at least one target exists or a linked object answered; a
 			// switch with nothing linked stays as it is.
-			if (num + num2 + num3 != 0)
+			if (numElectrificados + numActivables + numCables != 0)
 			{
 				CambiarEstadoActivacionInterruptor();
 				// Siblings are told again after the flip; those already in the same state get no
@@ -323,10 +323,10 @@ public class CComporInterruptor : CCompor
 			{
 				continue;
 			}
-			CToken item2 = null;
-			if (m_ListaNombresCables.SacaPrimero(ref item2))
+			CToken nombreCable = null;
+			if (m_ListaNombresCables.SacaPrimero(ref nombreCable))
 			{
-				CCable cCable = Globals.g_pMundo.FindCablePorToken(item2.GetString());
+				CCable cCable = Globals.g_pMundo.FindCablePorToken(nombreCable.GetString());
 				if (cCable != null)
 				{
 					m_ListaCablesAActivar.InsPrimero(cCable);
@@ -335,13 +335,13 @@ public class CComporInterruptor : CCompor
 		}
 		// Trigger events are registered here rather than in Init so the owning object is attached
 		// by then.
-		for (uint num = 0u; num < m_uNumEventosActivadores; num++)
+		for (uint i = 0u; i < m_uNumEventosActivadores; i++)
 		{
-			Globals.g_pMundo.GetIntendencia().Registra(m_apEventosActivadores[num], m_pBicho);
+			Globals.g_pMundo.GetIntendencia().Registra(m_apEventosActivadores[i], m_pBicho);
 		}
-		for (uint num2 = 0u; num2 < m_uNumEventosDesactivadores; num2++)
+		for (uint i = 0u; i < m_uNumEventosDesactivadores; i++)
 		{
-			Globals.g_pMundo.GetIntendencia().Registra(m_apEventosDesactivadores[num2], m_pBicho);
+			Globals.g_pMundo.GetIntendencia().Registra(m_apEventosDesactivadores[i], m_pBicho);
 		}
 	}
 
@@ -392,28 +392,28 @@ public class CComporInterruptor : CCompor
 	/// </summary>
 	private uint registra_eventos(CMsb _pBlockList, ref uint[] _apLista)
 	{
-		uint num = 0u;
+		uint numEventos = 0u;
 		if (_pBlockList != null)
 		{
-			num = (uint)_pBlockList.GetNumIndexed();
-			if (num != 0)
+			numEventos = (uint)_pBlockList.GetNumIndexed();
+			if (numEventos != 0)
 			{
-				_apLista = new uint[num];
-				for (uint num2 = 0u; num2 < num; num2++)
+				_apLista = new uint[numEventos];
+				for (uint i = 0u; i < numEventos; i++)
 				{
-					_apLista[num2] = Base.Str2Fli(_pBlockList.GetByIndex((int)num2).GetStr());
+					_apLista[i] = Base.Str2Fli(_pBlockList.GetByIndex((int)i).GetStr());
 				}
 			}
 		}
-		return num;
+		return numEventos;
 	}
 
 	private void on_trigger_msg(uint _uEv)
 	{
 		// Which list is checked depends on the current state: activating events when off,
 		// deactivating events when on.
-		bool num = ((!m_tInfoInterruptor.bEncendido) ? evento_esta_en_lista(_uEv, m_uNumEventosActivadores, m_apEventosActivadores) : evento_esta_en_lista(_uEv, m_uNumEventosDesactivadores, m_apEventosDesactivadores));
-		if (num)
+		bool esEventoDisparador = ((!m_tInfoInterruptor.bEncendido) ? evento_esta_en_lista(_uEv, m_uNumEventosActivadores, m_apEventosActivadores) : evento_esta_en_lista(_uEv, m_uNumEventosDesactivadores, m_apEventosDesactivadores));
+		if (esEventoDisparador)
 		{
 			m_uFlags |= 1u;
 		}
@@ -423,9 +423,9 @@ public class CComporInterruptor : CCompor
 	{
 		bool result = false;
 		// Stops at the first match; a count of zero or a null list with zero count returns false.
-		for (uint num = 0u; !result && num < _uNumEvs; num++)
+		for (uint i = 0u; !result && i < _uNumEvs; i++)
 		{
-			result = _pLista[num] == _uEv;
+			result = _pLista[i] == _uEv;
 		}
 		return result;
 	}
@@ -471,7 +471,7 @@ public class CComporInterruptor : CCompor
 
 	private void AvisarInterruptoresHermanos(bool bActivar)
 	{
-		int num = (bActivar ? 255 : 256);
+		int mensaje = (bActivar ? 255 : 256);
 		m_CBicho_Iter.Set(m_ListaHermanos);
 		while (!m_CBicho_Iter.IsAtEnd)
 		{
@@ -480,7 +480,7 @@ public class CComporInterruptor : CCompor
 			// bouncing messages back and forth.
 			if (((TINFOINTERRUPTOR)cBicho.GetInfoEspecial()).bEncendido != m_tInfoInterruptor.bEncendido)
 			{
-				cBicho.RecibeMensaje(num);
+				cBicho.RecibeMensaje(mensaje);
 			}
 			m_CBicho_Iter++;
 		}
@@ -527,11 +527,10 @@ public class CComporInterruptor : CCompor
 
 	private void EstablecerSecuenciaInicial()
 	{
-		uint num = 0u;
-		num = ((!m_tInfoInterruptor.bEncendido) ? 769u : 768u);
+		uint secuencia = ((!m_tInfoInterruptor.bEncendido) ? 769u : 768u);
 		// Starts at the length of sequence 768 so the animation shows its final pose rather than
 		// playing from the start.
-		m_pBicho.Anim_SetSecLibre(num, m_pBicho.Anim_GetLongitudSecuencia(768u));
+		m_pBicho.Anim_SetSecLibre(secuencia, m_pBicho.Anim_GetLongitudSecuencia(768u));
 	}
 
 	private void RellenarListaHermanos()
@@ -554,21 +553,21 @@ public class CComporInterruptor : CCompor
 	{
 		TInfoPosDramatica tInfoPosDramatica = new TInfoPosDramatica();
 		TINFOINTERRUPTOR tINFOINTERRUPTOR = null;
-		bool flag = false;
+		bool encontrado = false;
 		// Runs only if no camera position of its own is set; it takes the first sibling whose view
 		// has a resolved sector.
 		if ((m_uFlags & 2u) == 0)
 		{
 			m_CBicho_Iter.Set(m_ListaHermanos);
-			while (!m_CBicho_Iter.IsAtEnd && !flag)
+			while (!m_CBicho_Iter.IsAtEnd && !encontrado)
 			{
 				tINFOINTERRUPTOR = (TINFOINTERRUPTOR)((CBicho)m_CBicho_Iter).GetInfoEspecial();
 				tINFOINTERRUPTOR.GetDatosPosVentanaDramatica(tInfoPosDramatica);
-				flag = tInfoPosDramatica.Pos.pSector != null;
+				encontrado = tInfoPosDramatica.Pos.pSector != null;
 				m_CBicho_Iter++;
 			}
 			m_CBicho_Iter.End();
-			if (flag)
+			if (encontrado)
 			{
 				m_uFlags |= 2u;
 				m_pBicho.GetFlagsCursor().Set(32u);
@@ -598,7 +597,7 @@ public class CComporInterruptor : CCompor
 
 	private uint MandarMsgABichosActivables()
 	{
-		uint num = 0u;
+		uint numRespuestas = 0u;
 		MsgTypeContainer msgTypeContainer = new MsgTypeContainer();
 		m_CBicho_Iter.Set(m_ListaBichosAActivar);
 		while (!m_CBicho_Iter.IsAtEnd)
@@ -617,11 +616,11 @@ public class CComporInterruptor : CCompor
 			// reported true.
 			if (msgTypeContainer.m_bool)
 			{
-				num++;
+				numRespuestas++;
 			}
 		}
 		m_CBicho_Iter.End();
-		return num;
+		return numRespuestas;
 	}
 
 	private uint MandarMsgABichosElectrificados()
@@ -699,13 +698,13 @@ public class CComporInterruptor : CCompor
 	{
 		// Lookup ignores case; an unmatched name returns 0, the same value as NULO.
 		uint result = 0u;
-		bool flag = false;
-		for (int i = 0; i < GetTipoInterruptorPorNombre_pTabla.Length && !flag; i++)
+		bool encontrado = false;
+		for (int i = 0; i < GetTipoInterruptorPorNombre_pTabla.Length && !encontrado; i++)
 		{
 			if (Base.stricmp(GetTipoInterruptorPorNombre_pTabla[i].pszNombre, _pszNombre) == 0)
 			{
 				result = GetTipoInterruptorPorNombre_pTabla[i].uTipo;
-				flag = true;
+				encontrado = true;
 			}
 		}
 		return result;

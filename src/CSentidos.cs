@@ -20,11 +20,11 @@ public class CSentidos
 		this.getNewCached_Evento();
 		if (pBichosVistos != null)
 		{
-			int num = pBichosVistos.Cuenta();
-			while (num-- != 0)
+			int iBicho = pBichosVistos.Cuenta();
+			while (iBicho-- != 0)
 			{
-				CBicho pBicho = pBichosVistos.GetpElem(num).pBicho;
-				TDescriptorPosicion descPos = pBichosVistos.GetpElem(num).DescPos;
+				CBicho pBicho = pBichosVistos.GetpElem(iBicho).pBicho;
+				TDescriptorPosicion descPos = pBichosVistos.GetpElem(iBicho).DescPos;
 				if (pBicho != null)
 				{
 					this.VeoBicho(pBicho, descPos);
@@ -33,11 +33,11 @@ public class CSentidos
 		}
 		if (pDummiesVistos != null)
 		{
-			int num2 = pDummiesVistos.Cuenta();
-			while (num2-- != 0)
+			int iDummy = pDummiesVistos.Cuenta();
+			while (iDummy-- != 0)
 			{
-				TDescriptorPosicion descPos2 = pDummiesVistos.GetpElem(num2).DescPos;
-				this.VeoDummy(pDummiesVistos.GetpElem(num2).pDummy, descPos2);
+				TDescriptorPosicion descPos2 = pDummiesVistos.GetpElem(iDummy).DescPos;
+				this.VeoDummy(pDummiesVistos.GetpElem(iDummy).pDummy, descPos2);
 			}
 		}
 		if (pCjtoSonLogOidos != null)
@@ -94,8 +94,8 @@ public class CSentidos
 		// The ignored priority is capped at OIGO_NO_IGNORABLE's priority. Ignoro only skips types
 		// with a strictly lower priority, so that type and any higher one are never skipped by
 		// priority alone.
-		uint num = CSentidos.Ev2Pri(CEvento.TTipoEvento.OIGO_NO_IGNORABLE);
-		this.m_uPrioridadIgnorada = ((uPri < num) ? uPri : num);
+		uint priNoIgnorable = CSentidos.Ev2Pri(CEvento.TTipoEvento.OIGO_NO_IGNORABLE);
+		this.m_uPrioridadIgnorada = ((uPri < priNoIgnorable) ? uPri : priNoIgnorable);
 	}
 
 	public uint GetPrioridadIgnorada()
@@ -202,16 +202,16 @@ public class CSentidos
 	/// </summary>
 	public bool CumpleCadaverAlemanDesconocido(CBicho pBicho)
 	{
-		bool flag = false;
+		bool desconocido = false;
 		if (this.CumpleAleman(pBicho))
 		{
-			flag = !this.CumpleCadaverConocido(pBicho);
-			if (flag)
+			desconocido = !this.CumpleCadaverConocido(pBicho);
+			if (desconocido)
 			{
 				this.m_llCadaveresVistos.Inserta(pBicho);
 			}
 		}
-		return flag;
+		return desconocido;
 	}
 
 	/// <summary>
@@ -220,34 +220,34 @@ public class CSentidos
 	/// </summary>
 	public bool CumpleCadaverAliadoDesconocido(CBicho pBicho)
 	{
-		bool flag = false;
+		bool desconocido = false;
 		if (this.CumpleAliado(pBicho))
 		{
-			flag = !this.CumpleCadaverConocido(pBicho);
-			if (flag)
+			desconocido = !this.CumpleCadaverConocido(pBicho);
+			if (desconocido)
 			{
 				this.m_llCadaveresVistos.Inserta(pBicho);
 			}
 		}
-		return flag;
+		return desconocido;
 	}
 
 	public bool CumpleMorsaHostil(CBicho pBicho)
 	{
-		uint num = 0U;
+		uint iPatrullero = 0U;
 		uint cantPatrulleros = this.m_pEntePatrulla.GetCantPatrulleros();
 		bool result = false;
 		if (!pBicho.EstaMuertoOMuriendo() && pBicho.GetFlagsVisibilidad().IsSet(29))
 		{
 			// This stops at the first patrol member whose last walrus to bite it is this
 			// character.
-			while (num < cantPatrulleros && !result)
+			while (iPatrullero < cantPatrulleros && !result)
 			{
-				if (object.ReferenceEquals(pBicho, this.m_pEntePatrulla.GetPatru(num).GetUltimaMorsaQueMeMordio()))
+				if (object.ReferenceEquals(pBicho, this.m_pEntePatrulla.GetPatru(iPatrullero).GetUltimaMorsaQueMeMordio()))
 				{
 					result = true;
 				}
-				num += 1U;
+				iPatrullero += 1U;
 			}
 		}
 		return result;
@@ -260,19 +260,19 @@ public class CSentidos
 
 	public bool CumpleDescubroEspiaYChica(CBicho pBicho)
 	{
-		uint num = this.m_pEntePatrulla.GetCantBichos();
+		uint iBicho = this.m_pEntePatrulla.GetCantBichos();
 		bool result = false;
-		// The loop counts down so num - 1 stays in range, and it stops on the first match. SS
+		// The loop counts down so iBicho - 1 stays in range, and it stops on the first match. SS
 		// members match on any sighting, and rank-3 members only on a short-range one.
-		for (; num != 0U && !result; num -= 1U)
+		for (; iBicho != 0U && !result; iBicho -= 1U)
 		{
-			CBicho bicho = this.m_pEntePatrulla.GetBicho(num - 1U);
+			CBicho bicho = this.m_pEntePatrulla.GetBicho(iBicho - 1U);
 			if (bicho.EsAlemanSS())
 			{
 				CDynamicSet<TBichoViendose> conjuntoBichosViendose = bicho.GetVista().GetConjuntoBichosViendose();
-				for (int num2 = conjuntoBichosViendose.Cuenta(); num2 != 0 && !result; num2--)
+				for (int iVisto = conjuntoBichosViendose.Cuenta(); iVisto != 0 && !result; iVisto--)
 				{
-					if (object.ReferenceEquals(conjuntoBichosViendose.GetpElem(num2 - 1).pBicho, pBicho))
+					if (object.ReferenceEquals(conjuntoBichosViendose.GetpElem(iVisto - 1).pBicho, pBicho))
 					{
 						result = true;
 					}
@@ -281,9 +281,9 @@ public class CSentidos
 			else if (bicho.GetRango() == 3)
 			{
 				CDynamicSet<TBichoViendose> conjuntoBichosViendose2 = bicho.GetVista().GetConjuntoBichosViendose();
-				for (int num3 = conjuntoBichosViendose2.Cuenta(); num3 != 0 && !result; num3--)
+				for (int iVisto = conjuntoBichosViendose2.Cuenta(); iVisto != 0 && !result; iVisto--)
 				{
-					TBichoViendose tbichoViendose = conjuntoBichosViendose2.GetpElem(num3 - 1);
+					TBichoViendose tbichoViendose = conjuntoBichosViendose2.GetpElem(iVisto - 1);
 					if (object.ReferenceEquals(tbichoViendose.pBicho, pBicho) && tbichoViendose.bRangoCorto)
 					{
 						result = true;
@@ -345,7 +345,7 @@ public class CSentidos
 		// wound target becomes a seen target of its own.
 		if (this.CumpleAlemanInteresante(pBicho) && !this.m_pEntePatrulla.EsDeLaPatrulla(pBicho))
 		{
-			bool flag = true;
+			bool hayTarget = true;
 			CTargetVisto pObj = new CTargetVisto();
 			TMsgDimeLoQueHaces tmsgDimeLoQueHaces = new TMsgDimeLoQueHaces();
 			pBicho.RecibeMensaje(81, tmsgDimeLoQueHaces);
@@ -362,10 +362,10 @@ public class CSentidos
 				pObj.Asigna(tmsgDimeLoQueHaces.BichoVisto);
 				break;
 			default:
-				flag = false;
+				hayTarget = false;
 				break;
 			}
-			if (flag)
+			if (hayTarget)
 			{
 				this.VeoTarget(pObj);
 			}
@@ -425,43 +425,43 @@ public class CSentidos
 
 	public int Init()
 	{
-		int num = 0;
+		int result = 0;
 		// End runs first, so re-initialising an object that is already OK frees its lists before
 		// BorraVars resets the flags.
 		this.End();
 		this.BorraVars();
 		// The first non-zero code from a list Init skips the later ones and leaves m_bOk false.
 		// The lists are cleared only on success.
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.m_llEventos.Init();
+			result = this.m_llEventos.Init();
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.m_llTargets.Init();
+			result = this.m_llTargets.Init();
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.m_llEventosIgnorados.Init();
+			result = this.m_llEventosIgnorados.Init();
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.m_llBichosIgnorados.Init();
+			result = this.m_llBichosIgnorados.Init();
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.m_llCadaveresVistos.Init();
+			result = this.m_llCadaveresVistos.Init();
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			this.m_GestorPisadasVistas.Init();
 		}
-		this.m_bOk = (num == 0);
+		this.m_bOk = (result == 0);
 		if (this.m_bOk)
 		{
 			this.VaciaListas();
 		}
-		return num;
+		return result;
 	}
 
 	public void End()
@@ -580,7 +580,7 @@ public class CSentidos
 		}
 		while (!this.m_llEventos_Iter.IsAtEnd)
 		{
-			bool flag = false;
+			bool ignorado = false;
 			CEvento cevento = this.m_llEventos_Iter;
 			if (this.m_IterIgnorados == null)
 			{
@@ -590,7 +590,7 @@ public class CSentidos
 			{
 				this.m_IterIgnorados.Set(this.m_llEventosIgnorados, true);
 			}
-			while (!this.m_IterIgnorados.IsAtEnd && !flag)
+			while (!this.m_IterIgnorados.IsAtEnd && !ignorado)
 			{
 				CEvento cevento2 = this.m_IterIgnorados;
 				// An event is only dropped when type, character and dummy all match an ignored one
@@ -598,12 +598,12 @@ public class CSentidos
 				// kept.
 				if (cevento.GetTipo() == cevento2.GetTipo() && object.ReferenceEquals(cevento.GetBicho(), cevento2.GetBicho()) && object.ReferenceEquals(cevento.GetDummy(), cevento2.GetDummy()) && !cevento.GetpDescPos().Equals((object)cevento2.GetpDescPos()))
 				{
-					flag = true;
+					ignorado = true;
 				}
 				this.m_IterIgnorados++;
 			}
 			this.m_IterIgnorados.End();
-			if (flag)
+			if (ignorado)
 			{
 				// BorraAct removes the current node and moves the iterator forward, so the
 				// iterator is advanced only in the else branch.
@@ -710,11 +710,11 @@ public class CSentidos
 
 	private bool EnRangoTrazaRoja(CBicho pBicho)
 	{
-		uint num = this.m_pEntePatrulla.GetCantBichos();
+		uint iBicho = this.m_pEntePatrulla.GetCantBichos();
 		bool result = false;
-		for (; num != 0U && !result; num -= 1U)
+		for (; iBicho != 0U && !result; iBicho -= 1U)
 		{
-			CBicho bicho = this.m_pEntePatrulla.GetBicho(num - 1U);
+			CBicho bicho = this.m_pEntePatrulla.GetBicho(iBicho - 1U);
 			if (bicho != null)
 			{
 				// The distance is taken from the character, or from its dummy when only the dummy

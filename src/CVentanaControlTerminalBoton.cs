@@ -42,14 +42,14 @@ public class CVentanaControlTerminalBoton : CVentanaControlTerminal
     private TVectorI2 GetDrawPos()
     {
         TRect rect = V_GetRect();
-        int num = rect.x;
-        int num2 = rect.y;
+        int posX = rect.x;
+        int posY = rect.y;
         if (m_Flags.IsSet(1u))
         {
-            num += rect.w >> 1;
-            num2 += rect.h >> 1;
+            posX += rect.w >> 1;
+            posY += rect.h >> 1;
         }
-        return new TVectorI2(num, num2);
+        return new TVectorI2(posX, posY);
     }
 
     /// <summary>
@@ -80,14 +80,14 @@ public class CVentanaControlTerminalBoton : CVentanaControlTerminal
     private TVectorI2 GetDrawPosTecla(string pszNum, bool bConDesplazamiento)
     {
         TRect rect = V_GetRect();
-        int num = rect.x + m_iXLetra;
-        int num2 = rect.y + m_iYLetra;
+        int posX = rect.x + m_iXLetra;
+        int posY = rect.y + m_iYLetra;
         if (bConDesplazamiento)
         {
-            num++;
-            num2 += 2;
+            posX++;
+            posY += 2;
         }
-        return new TVectorI2(num, num2);
+        return new TVectorI2(posX, posY);
     }
 
     /// <summary>
@@ -97,14 +97,14 @@ public class CVentanaControlTerminalBoton : CVentanaControlTerminal
     private TVectorI2 GetDrawPosTeclaGrupoGlobal(string pszNum, bool bConDesplazamiento)
     {
         TRect rect = V_GetRect();
-        int num = rect.x + m_iXLetra;
-        int num2 = rect.y + m_iYLetra;
+        int posX = rect.x + m_iXLetra;
+        int posY = rect.y + m_iYLetra;
         if (bConDesplazamiento)
         {
-            num += 2;
-            num2 += 2;
+            posX += 2;
+            posY += 2;
         }
-        return new TVectorI2(num, num2);
+        return new TVectorI2(posX, posY);
     }
 
     public CVentanaControlTerminalBoton()
@@ -127,7 +127,7 @@ public class CVentanaControlTerminalBoton : CVentanaControlTerminal
         End();
         BorraVars();
         m_bMulti = bMulti;
-        int num = 0;
+        int result = 0;
         if (pInfoBmps != null)
         {
             InsertaGRL(pInfoBmps.pszLibreria);
@@ -146,14 +146,14 @@ public class CVentanaControlTerminalBoton : CVentanaControlTerminal
                 _ = m_Info.pTablaSecuencias[i].pBNormal;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             // The key-label position is optional: with no "TLE" entry, or no matching entry in the
             // terminal, the offset stays (0,0).
-            string text = pMsbLayout.FindKeyedStr("TLE", "");
-            if (text.Length > 0)
+            string nombreLetra = pMsbLayout.FindKeyedStr("TLE", "");
+            if (nombreLetra.Length > 0)
             {
-                CMsb cMsb = pControlTerminal.GetTerminal().FindMsbOfPosLetra(text);
+                CMsb cMsb = pControlTerminal.GetTerminal().FindMsbOfPosLetra(nombreLetra);
                 if (cMsb != null)
                 {
                     CMsb cMsb2 = cMsb.GetByIndex(0);
@@ -169,16 +169,16 @@ public class CVentanaControlTerminalBoton : CVentanaControlTerminal
                 }
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
-            num = base.Init(pControlTerminal, pMsbLayout);
+            result = base.Init(pControlTerminal, pMsbLayout);
         }
-        if (num != 0)
+        if (result != 0)
         {
             LiberaVars();
             base.End();
         }
-        return num;
+        return result;
     }
 
     public override void End()
@@ -255,23 +255,23 @@ public class CVentanaControlTerminalBoton : CVentanaControlTerminal
     {
         // The sequence table is reused only when the counts match; otherwise a new array is
         // allocated, or null when the count is zero.
-        TInfoSecuenciaVentanaControlTerminal[] array = null;
+        TInfoSecuenciaVentanaControlTerminal[] tablaSecuencias = null;
         if (m_Info.iNumSecuencias != pInfo.iNumSecuencias)
         {
             m_Info.pTablaSecuencias = null;
             if (pInfo.iNumSecuencias != 0)
             {
-                array = Arrays.NewArray<TInfoSecuenciaVentanaControlTerminal>(pInfo.iNumSecuencias);
+                tablaSecuencias = Arrays.NewArray<TInfoSecuenciaVentanaControlTerminal>(pInfo.iNumSecuencias);
             }
         }
         else
         {
-            array = m_Info.pTablaSecuencias;
+            tablaSecuencias = m_Info.pTablaSecuencias;
         }
         // CopyFrom also overwrites pTablaSecuencias, so the chosen array is put back right after
         // and then filled element by element.
         m_Info.CopyFrom(pInfo);
-        m_Info.pTablaSecuencias = array;
+        m_Info.pTablaSecuencias = tablaSecuencias;
         if (m_Info.pTablaSecuencias != null && m_Info.iNumSecuencias != 0)
         {
             for (int i = 0; i < m_Info.iNumSecuencias; i++)
@@ -313,22 +313,22 @@ public class CVentanaControlTerminalBoton : CVentanaControlTerminal
     protected override uint GetWidth()
     {
         uint width = 0u;
-        uint num = (uint)m_Info.iNumSecuencias;
+        uint iSecuencia = (uint)m_Info.iNumSecuencias;
         // Post-decrement walks from count-1 down to 0 and stops without underflowing the unsigned
         // counter.
-        while (num-- != 0)
+        while (iSecuencia-- != 0)
         {
-            if (m_Info.pTablaSecuencias[num].pBNormal != null)
+            if (m_Info.pTablaSecuencias[iSecuencia].pBNormal != null)
             {
-                width = Math.Max(width, m_Info.pTablaSecuencias[num].pBNormal.GetWidth());
+                width = Math.Max(width, m_Info.pTablaSecuencias[iSecuencia].pBNormal.GetWidth());
             }
-            if (m_Info.pTablaSecuencias[num].pBMascara != null)
+            if (m_Info.pTablaSecuencias[iSecuencia].pBMascara != null)
             {
-                width = Math.Max(width, m_Info.pTablaSecuencias[num].pBMascara.GetWidth());
+                width = Math.Max(width, m_Info.pTablaSecuencias[iSecuencia].pBMascara.GetWidth());
             }
-            if (m_Info.pTablaSecuencias[num].pBSelec != null)
+            if (m_Info.pTablaSecuencias[iSecuencia].pBSelec != null)
             {
-                width = Math.Max(width, m_Info.pTablaSecuencias[num].pBSelec.GetWidth());
+                width = Math.Max(width, m_Info.pTablaSecuencias[iSecuencia].pBSelec.GetWidth());
             }
         }
         return width;
@@ -337,20 +337,20 @@ public class CVentanaControlTerminalBoton : CVentanaControlTerminal
     protected override uint GetHeight()
     {
         uint height = 0u;
-        uint num = (uint)m_Info.iNumSecuencias;
-        while (num-- != 0)
+        uint iSecuencia = (uint)m_Info.iNumSecuencias;
+        while (iSecuencia-- != 0)
         {
-            if (m_Info.pTablaSecuencias[num].pBNormal != null)
+            if (m_Info.pTablaSecuencias[iSecuencia].pBNormal != null)
             {
-                height = Math.Max(height, m_Info.pTablaSecuencias[num].pBNormal.GetHeight());
+                height = Math.Max(height, m_Info.pTablaSecuencias[iSecuencia].pBNormal.GetHeight());
             }
-            if (m_Info.pTablaSecuencias[num].pBMascara != null)
+            if (m_Info.pTablaSecuencias[iSecuencia].pBMascara != null)
             {
-                height = Math.Max(height, m_Info.pTablaSecuencias[num].pBMascara.GetHeight());
+                height = Math.Max(height, m_Info.pTablaSecuencias[iSecuencia].pBMascara.GetHeight());
             }
-            if (m_Info.pTablaSecuencias[num].pBSelec != null)
+            if (m_Info.pTablaSecuencias[iSecuencia].pBSelec != null)
             {
-                height = Math.Max(height, m_Info.pTablaSecuencias[num].pBSelec.GetHeight());
+                height = Math.Max(height, m_Info.pTablaSecuencias[iSecuencia].pBSelec.GetHeight());
             }
         }
         return height;

@@ -1636,11 +1636,11 @@ public class HUD_Inventory : MonoBehaviour
 
 	private void EnableInput(bool aSetting)
 	{
-		CanvasGroup component = base.gameObject.GetComponent<CanvasGroup>();
-		if (component != null)
+		CanvasGroup canvasGroup = base.gameObject.GetComponent<CanvasGroup>();
+		if (canvasGroup != null)
 		{
-			component.interactable = aSetting;
-			component.blocksRaycasts = aSetting;
+			canvasGroup.interactable = aSetting;
+			canvasGroup.blocksRaycasts = aSetting;
 		}
 	}
 
