@@ -11,7 +11,7 @@ public class CAreaMuro : CArea
 	/// </summary>
 	public virtual int Init(int iEscenario, TPared pPared)
 	{
-		int num = 0;
+		int result = 0;
 		End();
 		BorraVars();
 		if (base.Init(iEscenario) == 0)
@@ -19,19 +19,19 @@ public class CAreaMuro : CArea
 			CZonaSeleccion cZonaSeleccion = RegistroZonaSeleccion.CreaZonaSeleccion("Pared");
 			if (cZonaSeleccion != null)
 			{
-				num = ((CZonaSeleccionPared)cZonaSeleccion).Init(pPared);
-				if (num == 0)
+				result = ((CZonaSeleccionPared)cZonaSeleccion).Init(pPared);
+				if (result == 0)
 				{
 					m_pZonaSeleccion = cZonaSeleccion;
 				}
 			}
 			// A zone that failed to initialise is dropped rather than stored.
-			if (cZonaSeleccion == null || num == 1)
+			if (cZonaSeleccion == null || result == 1)
 			{
 				cZonaSeleccion = null;
 			}
 		}
-		if (num != 0)
+		if (result != 0)
 		{
 			LiberaVars();
 			base.End();
@@ -78,26 +78,26 @@ public class CAreaMuro : CArea
 		// ray-plane intersection against the sloped wall.
 		if (vSrc.y < 0f)
 		{
-			float num2 = tVector2.y * pPared.VecPared.x - tVector2.x * pPared.VecPared.y;
-			float num3 = pPared.GetCoordInicial().x - pNewPos.x;
-			float num4 = pPared.GetCoordInicial().y - pNewPos.y;
-			float num5 = tVector2.x * num4 - tVector2.y * num3;
-			float num6;
+			float denominador = tVector2.y * pPared.VecPared.x - tVector2.x * pPared.VecPared.y;
+			float dx = pPared.GetCoordInicial().x - pNewPos.x;
+			float dy = pPared.GetCoordInicial().y - pNewPos.y;
+			float numerador = tVector2.x * dy - tVector2.y * dx;
+			float lambda;
 			// Avoids overflow or a divide by zero when the ray is parallel to the wall; the
 			// midpoint 0.5 is used instead.
-			if (Math.Abs(num5) < 3.402823E+38 * Math.Abs(num2))
+			if (Math.Abs(numerador) < 3.402823E+38 * Math.Abs(denominador))
 			{
-				num6 = num5 / num2;
+				lambda = numerador / denominador;
 			}
 			else
 			{
-				num6 = 0.5f;
+				lambda = 0.5f;
 			}
-			if (num6 >= 0f && num6 <= 1f)
+			if (lambda >= 0f && lambda <= 1f)
 			{
-				GlobalMembers.AddScaledVector(ref point, pPared.GetCoordInicial(), pPared.VecPared, num6);
+				GlobalMembers.AddScaledVector(ref point, pPared.GetCoordInicial(), pPared.VecPared, lambda);
 			}
-			else if (num6 < 0f)
+			else if (lambda < 0f)
 			{
 				point = pPared.GetCoordInicial();
 			}
@@ -127,35 +127,35 @@ public class CAreaMuro : CArea
 			TVector3 point2 = default(TVector3);
 			float x = pDest2.x;
 			float y = pDest2.y;
-			float num8 = pDest2.x * pPared.GetCoordInicial().x + pDest2.y * pPared.GetCoordInicial().y + pDest2.z * pPared.GetGemela().Z0;
-			float num9 = x * pNewPos.x + y * pNewPos.y + num8 - pNewPos.z;
-			float num10 = pNewPos2.z - pNewPos.z - x * tVector2.x - y * tVector2.y;
+			float dPlano = pDest2.x * pPared.GetCoordInicial().x + pDest2.y * pPared.GetCoordInicial().y + pDest2.z * pPared.GetGemela().Z0;
+			float numerador = x * pNewPos.x + y * pNewPos.y + dPlano - pNewPos.z;
+			float denominador = pNewPos2.z - pNewPos.z - x * tVector2.x - y * tVector2.y;
 			// With a zero denominator point2 stays at the origin before being projected onto the
 			// wall.
-			if (Math.Abs(num10) > 0f)
+			if (Math.Abs(denominador) > 0f)
 			{
-				point2.x = pNewPos.x + tVector2.x * num9 / num10;
-				point2.y = pNewPos.y + tVector2.y * num9 / num10;
+				point2.x = pNewPos.x + tVector2.x * numerador / denominador;
+				point2.y = pNewPos.y + tVector2.y * numerador / denominador;
 			}
-			float num11 = 0f;
-			float num12 = 0f;
-			Geometry.geom2d_project_point_on_line(point2.x, point2.y, pPared.GetCoordInicial().x, pPared.GetCoordInicial().y, pPared.VecPared.x, pPared.VecPared.y, ref num12, ref num11);
+			float distLinea = 0f;
+			float lambda = 0f;
+			Geometry.geom2d_project_point_on_line(point2.x, point2.y, pPared.GetCoordInicial().x, pPared.GetCoordInicial().y, pPared.VecPared.x, pPared.VecPared.y, ref lambda, ref distLinea);
 			// Clamping keeps the projected point on the wall segment.
-			if (num12 > 1f)
+			if (lambda > 1f)
 			{
-				num12 = 1f;
+				lambda = 1f;
 			}
-			else if (num12 < 0f)
+			else if (lambda < 0f)
 			{
-				num12 = 0f;
+				lambda = 0f;
 			}
-			GlobalMembers.AddScaledVector(ref point, pPared.GetCoordInicial(), pPared.VecPared, num12);
+			GlobalMembers.AddScaledVector(ref point, pPared.GetCoordInicial(), pPared.VecPared, lambda);
 			pDest.x = point.x;
 			pDest.y = point.y;
 			pDest.z = pPared.GetSector().GetAltura(point);
 		}
 		GlobalMembers.NormalizeVector(ref tVector);
-		float num13 = 0f;
+		float lambdaSalida = 0f;
 		TPared pParedSalida = null;
 		TVector3 pSrc3 = pDest;
 		// Search origins are pulled toward the sector centroid so they do not lie exactly on the
@@ -172,9 +172,9 @@ public class CAreaMuro : CArea
 		if (ppSectorInferior != pPared.pSector)
 		{
 			ppSectorInferior = pPared.pSector;
-			num13 = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, pSrc3, tVector, ref pParedSalida);
-			pPosInferior.x = pSrc3.x + num13 * tVector.x;
-			pPosInferior.y = pSrc3.y + num13 * tVector.y;
+			lambdaSalida = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, pSrc3, tVector, ref pParedSalida);
+			pPosInferior.x = pSrc3.x + lambdaSalida * tVector.x;
+			pPosInferior.y = pSrc3.y + lambdaSalida * tVector.y;
 			pPared.pSector.TiraHaciaCentroide(ref pPosInferior);
 		}
 		pPosInferior.z = ppSectorInferior.GetAltura(pPosInferior);
@@ -191,9 +191,9 @@ public class CAreaMuro : CArea
 		if (ppSectorSuperior != pPared.pSector)
 		{
 			ppSectorSuperior = pPared.pSector;
-			num13 = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, pSrc3, tVector, ref pParedSalida);
-			pPosSuperior.x = pSrc3.x + num13 * tVector.x;
-			pPosSuperior.y = pSrc3.y + num13 * tVector.y;
+			lambdaSalida = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, pSrc3, tVector, ref pParedSalida);
+			pPosSuperior.x = pSrc3.x + lambdaSalida * tVector.x;
+			pPosSuperior.y = pSrc3.y + lambdaSalida * tVector.y;
 			pPared.pSector.TiraHaciaCentroide(ref pPosSuperior);
 		}
 		pPosSuperior.z = ppSectorSuperior.GetAltura(pPosSuperior);

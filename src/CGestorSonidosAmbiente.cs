@@ -49,7 +49,7 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 	public int Init(CMsb Par)
 	{
 		End();
-		int num = 0;
+		int result = 0;
 		m_uCantListasSon = 0u;
 		m_paTablaListasSon = null;
 		// uint.MaxValue marks that no map has been heard yet, so the first Run skips stopping
@@ -58,50 +58,50 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 		uint numMapas = Globals.g_pMundo.GetMundoSectores().GetNumMapas();
 		m_uCantListasSon = numMapas;
 		m_paTablaListasSon = Arrays.NewArray<TListaSonidosAmbiente>(numMapas);
-		uint[] array = new uint[numMapas];
-		uint num2 = 0u;
-		while (num2 < numMapas)
+		uint[] sonidosPorMapa = new uint[numMapas];
+		uint i = 0u;
+		while (i < numMapas)
 		{
-			array[num2] = 0u;
-			num2++;
+			sonidosPorMapa[i] = 0u;
+			i++;
 		}
 		m_bSonidosDesactivados = false;
 		if (Par != null && Par.GetNumIndexed() > 0)
 		{
-			uint num3 = (uint)Par.GetNumIndexed();
-			for (num2 = 0u; num2 < num3; num2++)
+			uint numEntradas = (uint)Par.GetNumIndexed();
+			for (i = 0u; i < numEntradas; i++)
 			{
-				string keyedStr = Par.GetByIndex((int)num2).FindKeyedStr("ESC");
+				string keyedStr = Par.GetByIndex((int)i).FindKeyedStr("ESC");
 				uint idEscenarioMundoVisualByName = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(keyedStr);
 				// Each entry's "ESC" name is resolved to a map id that indexes this array, so it
 				// must fall below GetNumMapas().
-				array[idEscenarioMundoVisualByName]++;
+				sonidosPorMapa[idEscenarioMundoVisualByName]++;
 			}
-			num2 = 0u;
-			while (num2 < numMapas)
+			i = 0u;
+			while (i < numMapas)
 			{
-				uint num4 = array[num2];
-				if (num4 > 0)
+				uint cantSonidos = sonidosPorMapa[i];
+				if (cantSonidos > 0)
 				{
-					m_paTablaListasSon[num2].pArray = Arrays.NewArray<CSonidoAmbiente>(num4);
+					m_paTablaListasSon[i].pArray = Arrays.NewArray<CSonidoAmbiente>(cantSonidos);
 				}
-				num2++;
+				i++;
 			}
-			for (num2 = 0u; num2 < num3 && num == 0; num2++)
+			for (i = 0u; i < numEntradas && result == 0; i++)
 			{
-				CMsb byIndex = Par.GetByIndex((int)num2);
+				CMsb byIndex = Par.GetByIndex((int)i);
 				string keyedStr2 = byIndex.FindKeyedStr("ESC");
 				uint idEscenarioMundoVisualByName2 = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(keyedStr2);
 				// uCant doubles as the fill cursor here; after the loop it equals the count from
 				// the first pass for every map.
-				num = m_paTablaListasSon[idEscenarioMundoVisualByName2].pArray[m_paTablaListasSon[idEscenarioMundoVisualByName2].uCant].Init(byIndex);
+				result = m_paTablaListasSon[idEscenarioMundoVisualByName2].pArray[m_paTablaListasSon[idEscenarioMundoVisualByName2].uCant].Init(byIndex);
 				TListaSonidosAmbiente tListaSonidosAmbiente = m_paTablaListasSon[idEscenarioMundoVisualByName2];
 				tListaSonidosAmbiente.uCant++;
 			}
 		}
-		array = null;
-		m_bOk = num == 0;
-		return num;
+		sonidosPorMapa = null;
+		m_bOk = result == 0;
+		return result;
 	}
 
 	public void End()
@@ -110,11 +110,11 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 		{
 			if (m_paTablaListasSon != null)
 			{
-				for (uint num = 0u; num < m_uCantListasSon; num++)
+				for (uint iMapa = 0u; iMapa < m_uCantListasSon; iMapa++)
 				{
-					if (m_paTablaListasSon[num].pArray != null)
+					if (m_paTablaListasSon[iMapa].pArray != null)
 					{
-						m_paTablaListasSon[num].pArray = null;
+						m_paTablaListasSon[iMapa].pArray = null;
 					}
 				}
 				m_paTablaListasSon = null;
@@ -132,7 +132,7 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 	{
 		uint escenario = (uint)Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado()
 			.GetEscenario();
-		bool flag = false;
+		bool cambioEscenario = false;
 		// On a map change the old map's loops stop first, then the new map's looping sounds are
 		// restarted below.
 		if (m_uUltEscenarioSonado != escenario)
@@ -141,23 +141,23 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 			{
 				DesactivarSonidosLoop(m_uUltEscenarioSonado);
 			}
-			flag = true;
+			cambioEscenario = true;
 		}
 		if (!m_bSonidosDesactivados)
 		{
 			// While muted, sounds are not run and loops are not restarted; a map change while muted
 			// is not recorded as heard, so its loops restart once unmuted.
-			for (uint num = 0u; num < m_paTablaListasSon[escenario].uCant; num++)
+			for (uint i = 0u; i < m_paTablaListasSon[escenario].uCant; i++)
 			{
-				CSonidoAmbiente cSonidoAmbiente = m_paTablaListasSon[escenario].pArray[num];
+				CSonidoAmbiente cSonidoAmbiente = m_paTablaListasSon[escenario].pArray[i];
 				cSonidoAmbiente.Run();
-				if (flag)
+				if (cambioEscenario)
 				{
 					cSonidoAmbiente.PlaySiContinuo();
 				}
 			}
 		}
-		m_uUltEscenarioSonado = (m_bSonidosDesactivados && flag) ? uint.MaxValue : escenario;
+		m_uUltEscenarioSonado = (m_bSonidosDesactivados && cambioEscenario) ? uint.MaxValue : escenario;
 	}
 
 	public void DesactivaSonidos()
@@ -188,9 +188,9 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 
 	private void DesactivarSonidosLoop(uint uEsc)
 	{
-		for (uint num = 0u; num < m_paTablaListasSon[uEsc].uCant; num++)
+		for (uint i = 0u; i < m_paTablaListasSon[uEsc].uCant; i++)
 		{
-			m_paTablaListasSon[uEsc].pArray[num].DesactivarSiContinuo();
+			m_paTablaListasSon[uEsc].pArray[i].DesactivarSiContinuo();
 		}
 	}
 
@@ -202,16 +202,16 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 		{
 			return;
 		}
-		for (uint num = 0u; num < m_uCantListasSon; num++)
+		for (uint iMapa = 0u; iMapa < m_uCantListasSon; iMapa++)
 		{
-			TListaSonidosAmbiente tListaSonidosAmbiente = m_paTablaListasSon[num];
+			TListaSonidosAmbiente tListaSonidosAmbiente = m_paTablaListasSon[iMapa];
 			if (tListaSonidosAmbiente == null)
 			{
 				continue;
 			}
-			for (uint num2 = 0u; num2 < tListaSonidosAmbiente.uCant; num2++)
+			for (uint i = 0u; i < tListaSonidosAmbiente.uCant; i++)
 			{
-				CSonidoAmbiente cSonidoAmbiente = tListaSonidosAmbiente.pArray[num2];
+				CSonidoAmbiente cSonidoAmbiente = tListaSonidosAmbiente.pArray[i];
 				if (cSonidoAmbiente != null)
 				{
 					cSonidoAmbiente.Desactivar(_bDesactivar);

@@ -86,19 +86,19 @@ public class CListasBichos : ISavRWSerialise {
 
     public uint GetIdLista(string pszNombre) {
         uint result = uint.MaxValue;
-        bool flag = false;
-        uint num = 0u;
+        bool encontrado = false;
+        uint iLista = 0u;
         if (IsOk() && pszNombre != null) {
-            while (!flag && num < m_uNumListas) {
+            while (!encontrado && iLista < m_uNumListas) {
                 // The first slot whose name matches exactly (case-sensitive) wins.
-                if (ExisteLista(num) && Base.strcmp(pszNombre, m_paListas[num].sNombre) == 0) {
-                    flag = true;
+                if (ExisteLista(iLista) && Base.strcmp(pszNombre, m_paListas[iLista].sNombre) == 0) {
+                    encontrado = true;
                 }
-                num++;
+                iLista++;
             }
-            if (flag) {
-                // num has already moved past the match, so one is subtracted to get its index.
-                result = num - 1;
+            if (encontrado) {
+                // iLista has already moved past the match, so one is subtracted to get its index.
+                result = iLista - 1;
             }
         }
         return result;
@@ -114,9 +114,9 @@ public class CListasBichos : ISavRWSerialise {
 
     public void NotificaBichoDestruido(CBicho pBicho) {
         if (IsOk()) {
-            for (uint num = 0u; num < m_uNumListas; num++) {
-                if (ExisteLista(num)) {
-                    GetLista(num).NotificaBichoDestruido(pBicho);
+            for (uint iLista = 0u; iLista < m_uNumListas; iLista++) {
+                if (ExisteLista(iLista)) {
+                    GetLista(iLista).NotificaBichoDestruido(pBicho);
                 }
             }
         }
@@ -124,9 +124,9 @@ public class CListasBichos : ISavRWSerialise {
 
     public void AntesPrimerRun() {
         if (IsOk()) {
-            for (uint num = 0u; num < m_uNumListas; num++) {
-                if (ExisteLista(num)) {
-                    GetLista(num).AntesPrimerRun();
+            for (uint iLista = 0u; iLista < m_uNumListas; iLista++) {
+                if (ExisteLista(iLista)) {
+                    GetLista(iLista).AntesPrimerRun();
                 }
             }
         }
@@ -134,9 +134,9 @@ public class CListasBichos : ISavRWSerialise {
 
     public void PostCargaBichos() {
         if (IsOk()) {
-            for (uint num = 0u; num < m_uNumListas; num++) {
-                if (ExisteLista(num)) {
-                    GetLista(num).PostCargaBichos();
+            for (uint iLista = 0u; iLista < m_uNumListas; iLista++) {
+                if (ExisteLista(iLista)) {
+                    GetLista(iLista).PostCargaBichos();
                 }
             }
         }
@@ -159,9 +159,9 @@ public class CListasBichos : ISavRWSerialise {
     /// Assumes m_paListas holds m_uNumListas entries. BorraVars sets both to zero or null together.
     /// </summary>
     private void LiberaVars() {
-        for (uint num = 0u; num < m_uNumListas; num++) {
-            m_paListas[num].Lista.End();
-            m_paListas[num].sNombre = "";
+        for (uint iLista = 0u; iLista < m_uNumListas; iLista++) {
+            m_paListas[iLista].Lista.End();
+            m_paListas[iLista].sNombre = "";
         }
         m_paListas = null;
     }
@@ -177,39 +177,39 @@ public class CListasBichos : ISavRWSerialise {
             // Entries are used right away without null checks, so this call is assumed to fill
             // every slot.
             m_paListas = Arrays.NewArray<TListaBichos>(m_uNumListas);
-            for (uint num = 0u; num < m_uNumListas; num++) {
-                m_paListas[num].sNombre = "";
-                LeerUnaListaDelMsb(pMsb.GetByIndex((int)num), (int)num);
+            for (uint iLista = 0u; iLista < m_uNumListas; iLista++) {
+                m_paListas[iLista].sNombre = "";
+                LeerUnaListaDelMsb(pMsb.GetByIndex((int)iLista), (int)iLista);
             }
         }
         return result;
     }
 
     private void LeerUnaListaDelMsb(CMsb pMsb, int iIndice) {
-        int num = 1;
+        int resultLectura = 1;
         if (pMsb == null) {
             return;
         }
-        string text = pMsb.FindKeyedStr("NOMBRE");
+        string nombre = pMsb.FindKeyedStr("NOMBRE");
         // A list with no NOMBRE is left unnamed, which makes it invisible to ExisteLista.
-        if (text.Length == 0) {
+        if (nombre.Length == 0) {
             m_paListas[iIndice].sNombre = "";
             return;
         }
-        m_paListas[iIndice].sNombre = text;
+        m_paListas[iIndice].sNombre = nombre;
         CMsb cMsb = pMsb.FindKey("BICHOS");
         if (cMsb != null) {
-            // "BICHOS" takes priority over "ESPECIAL". If neither key is present, num stays 1 and
-            // the list is discarded.
-            num = LeerUnaListaNormalDelMsb(cMsb, iIndice);
+            // "BICHOS" takes priority over "ESPECIAL". If neither key is present, resultLectura
+            // stays 1 and the list is discarded.
+            resultLectura = LeerUnaListaNormalDelMsb(cMsb, iIndice);
         } else {
             cMsb = pMsb.FindKey("ESPECIAL");
             if (cMsb != null) {
-                num = LeerUnaListaEspecialDelMsb(cMsb, iIndice);
+                resultLectura = LeerUnaListaEspecialDelMsb(cMsb, iIndice);
             }
         }
         // On any read error the list is emptied and unnamed, so its slot no longer counts.
-        if (m_paListas[iIndice].sNombre.Length == 0 || num != 0) {
+        if (m_paListas[iIndice].sNombre.Length == 0 || resultLectura != 0) {
             m_paListas[iIndice].sNombre = "";
             m_paListas[iIndice].Lista.End();
         }

@@ -495,10 +495,10 @@ public class CSigueScript : ISavRWSerialise
 	/// </summary>
 	private void InterpretarLineasNoValidasParaCompor()
 	{
-		bool flag;
+		bool pararEnCompor;
 		do
 		{
-			flag = false;
+			pararEnCompor = false;
 			switch (this.m_pScript.GetDescLinea(this.m_nLineaActual).QuienEjecuta)
 			{
 			case CScript.TQuienEjecuta.QEJE_SIGUESCRIPT:
@@ -509,7 +509,7 @@ public class CSigueScript : ISavRWSerialise
 			// line and position are recorded first.
 			case CScript.TQuienEjecuta.QEJE_COMPOR:
 				this.AccionesSobreLineasValidasParaCompor();
-				flag = true;
+				pararEnCompor = true;
 				break;
 			// Lines with any other executor are skipped by jumping to the next executable line.
 			default:
@@ -517,7 +517,7 @@ public class CSigueScript : ISavRWSerialise
 				break;
 			}
 		}
-		while (!flag && !this.m_pScript.EsLineaFinal(this.m_nLineaActual));
+		while (!pararEnCompor && !this.m_pScript.EsLineaFinal(this.m_nLineaActual));
 	}
 	private void InterpretarLineaNoValidaParaCompor()
 	{
@@ -576,14 +576,14 @@ public class CSigueScript : ISavRWSerialise
 		}
 		case CScript.TTipoLinea.TL_ACTIVA_FLAGS:
 		{
-			uint val = DataSimpleScript.DSConv_FlagsReact(this.m_pScript.Linea_GetDato(this.m_nLineaActual, 0u, this.m_pCjtoVarScript)).GetFlags().GetVal();
-			this.m_FlagsReactividad.Set(val);
+			uint flagsReact = DataSimpleScript.DSConv_FlagsReact(this.m_pScript.Linea_GetDato(this.m_nLineaActual, 0u, this.m_pCjtoVarScript)).GetFlags().GetVal();
+			this.m_FlagsReactividad.Set(flagsReact);
 			return;
 		}
 		case CScript.TTipoLinea.TL_DESACTIVA_FLAGS:
 		{
-			uint val2 = DataSimpleScript.DSConv_FlagsReact(this.m_pScript.Linea_GetDato(this.m_nLineaActual, 0u, this.m_pCjtoVarScript)).GetFlags().GetVal();
-			this.m_FlagsReactividad.Clear(val2);
+			uint flagsReact = DataSimpleScript.DSConv_FlagsReact(this.m_pScript.Linea_GetDato(this.m_nLineaActual, 0u, this.m_pCjtoVarScript)).GetFlags().GetVal();
+			this.m_FlagsReactividad.Clear(flagsReact);
 			return;
 		}
 		case CScript.TTipoLinea.TL_ACTIVA_FLAGS_GRUPO:
@@ -643,10 +643,10 @@ public class CSigueScript : ISavRWSerialise
 			string cadenaString5 = DataSimpleScript.DSConv_Cadena(this.m_pScript.Linea_GetDato(this.m_nLineaActual, 2u, this.m_pCjtoVarScript)).GetCadenaString();
 			// The stream path is the directory for the named speaker followed by the file name; an
 			// unknown speaker gives an empty prefix.
-			string text = this.GetDirEspBriefing(cadenaString5);
-			text += cadenaString3;
+			string fichero = this.GetDirEspBriefing(cadenaString5);
+			fichero += cadenaString3;
 			OriginalGame.VolumeType tipoPreferencia = CPreferencias.GetVolumeType(cadenaString4);
-			Globals.g_pMundo.GetpSonidosFisicos().PlayStream(text, tipoPreferencia, 1f);
+			Globals.g_pMundo.GetpSonidosFisicos().PlayStream(fichero, tipoPreferencia, 1f);
 			return;
 		}
 		case CScript.TTipoLinea.TL_LANZA_WAV:
@@ -742,16 +742,16 @@ public class CSigueScript : ISavRWSerialise
 	/// </summary>
 	private void MeterScriptActualEnPila()
 	{
-		bool flag = false;
-		if (this.m_uCantScriptsEnPila >= 10u)
+		bool noApilar = false;
+		if (this.m_uCantScriptsEnPila >= TAM_PILA_SCRIPTS)
 		{
-			flag = true;
+			noApilar = true;
 		}
 		if (this.m_pScript.GetDescLinea(this.m_nLineaActual).QuienEjecuta != CScript.TQuienEjecuta.QEJE_COMPOR)
 		{
-			flag = true;
+			noApilar = true;
 		}
-		if (!flag)
+		if (!noApilar)
 		{
 			CSigueScript.TDatosScriptEnPila tDatosScriptEnPila = this.m_aPilaScripts[(int)this.m_uCantScriptsEnPila];
 			tDatosScriptEnPila.pCjtoVarScript = this.m_pCjtoVarScript;
@@ -793,9 +793,9 @@ public class CSigueScript : ISavRWSerialise
 	/// </summary>
 	private void LimpiarPilaScripts()
 	{
-		for (uint num = 0u; num < this.m_uCantScriptsEnPila; num += 1u)
+		for (uint i = 0u; i < this.m_uCantScriptsEnPila; i += 1u)
 		{
-			this.m_aPilaScripts[(int)num].pCjtoVarScript = null;
+			this.m_aPilaScripts[(int)i].pCjtoVarScript = null;
 		}
 		this.m_uCantScriptsEnPila = 0u;
 	}
@@ -910,26 +910,26 @@ public class CSigueScript : ISavRWSerialise
 		CDatoScript cDatoScript = new CDatoScript();
 		cDatoScript.Init(TTipoDatoScript.TDS_MIEMBRO);
 		DataSimpleScript.DSConv_Miembro(cDatoScript).SetMiembroGS(this.m_pMiembro);
-		uint num = this.m_pCjtoVarScript.FindVar("Yo", 0u);
-		this.m_pCjtoVarScript.SetDatoAVar(num, cDatoScript, 0u);
+		uint numVar = this.m_pCjtoVarScript.FindVar("Yo", 0u);
+		this.m_pCjtoVarScript.SetDatoAVar(numVar, cDatoScript, 0u);
 		// The same data object is reinitialised for each variable, which relies on SetDatoAVar
 		// taking the value rather than keeping this object.
 		cDatoScript.Init(TTipoDatoScript.TDS_NUMERO);
 		DataSimpleScript.DSConv_Numero(cDatoScript).SetNumero((int)this.m_pScript.GetNumeroScript());
-		num = this.m_pCjtoVarScript.FindVar("EsteScript", 0u);
-		this.m_pCjtoVarScript.SetDatoAVar(num, cDatoScript, 0u);
+		numVar = this.m_pCjtoVarScript.FindVar("EsteScript", 0u);
+		this.m_pCjtoVarScript.SetDatoAVar(numVar, cDatoScript, 0u);
 		cDatoScript.Init(TTipoDatoScript.TDS_NUMERO);
 		DataSimpleScript.DSConv_Numero(cDatoScript).SetNumero((int)this.m_pScript.GetGrupo().GetNumeroGrupo());
-		num = this.m_pCjtoVarScript.FindVar("MiGrupo", 0u);
-		this.m_pCjtoVarScript.SetDatoAVar(num, cDatoScript, 0u);
+		numVar = this.m_pCjtoVarScript.FindVar("MiGrupo", 0u);
+		this.m_pCjtoVarScript.SetDatoAVar(numVar, cDatoScript, 0u);
 		cDatoScript.Init(TTipoDatoScript.TDS_POSPREDEF);
-		num = this.m_pCjtoVarScript.FindVar("PosRecontinuar", 0u);
-		this.m_pCjtoVarScript.SetDatoAVar(num, cDatoScript, 0u);
-		this.m_uNumVarPosRecontinuarScript = num;
+		numVar = this.m_pCjtoVarScript.FindVar("PosRecontinuar", 0u);
+		this.m_pCjtoVarScript.SetDatoAVar(numVar, cDatoScript, 0u);
+		this.m_uNumVarPosRecontinuarScript = numVar;
 		cDatoScript.Init(TTipoDatoScript.TDS_ETIQUETA);
-		num = this.m_pCjtoVarScript.FindVar("EtiqRecontinuar", 0u);
-		this.m_pCjtoVarScript.SetDatoAVar(num, cDatoScript, 0u);
-		this.m_uNumVarLinRecontinuarScript = num;
+		numVar = this.m_pCjtoVarScript.FindVar("EtiqRecontinuar", 0u);
+		this.m_pCjtoVarScript.SetDatoAVar(numVar, cDatoScript, 0u);
+		this.m_uNumVarLinRecontinuarScript = numVar;
 	}
 	/// <summary>
 	/// Parameters fill variables by index from 0; extras beyond the script's parameter count are
@@ -948,12 +948,12 @@ public class CSigueScript : ISavRWSerialise
 			uint cantParametros = this.m_pScript.GetCantParametros();
 			this.m_CDatoScript_Iter.Set(cDatoListaScript.GetLista(), true);
 			// Example: 3 values passed to a script with 2 parameters fills variables 0 and 1 only.
-			for (uint num = 0u; num < cantElementos && num < cantParametros; num += 1u)
+			for (uint i = 0u; i < cantElementos && i < cantParametros; i += 1u)
 			{
 				CDatoScript cDatoScript = (CDatoScript)this.m_CDatoScript_Iter;
-				if (cDatoScript.GetTipo() == this.m_pCjtoVarScript.GetDatoVar(num, 0u).GetTipo())
+				if (cDatoScript.GetTipo() == this.m_pCjtoVarScript.GetDatoVar(i, 0u).GetTipo())
 				{
-					this.m_pCjtoVarScript.SetDatoAVar(num, cDatoScript, 0u);
+					this.m_pCjtoVarScript.SetDatoAVar(i, cDatoScript, 0u);
 				}
 			}
 			this.m_CDatoScript_Iter.End();
@@ -1129,13 +1129,13 @@ public class CSigueScript : ISavRWSerialise
 	private string GetDirEspBriefing(string pszEsp)
 	{
 		string result = "";
-		bool flag = false;
-		for (uint num = 0u; num < (uint)CSigueScript.st_DatEsp.Length; num += 1u)
+		bool encontrado = false;
+		for (uint i = 0u; i < (uint)CSigueScript.st_DatEsp.Length; i += 1u)
 		{
-			if (!flag && Base.EqualStringNoCase(CSigueScript.st_DatEsp[(int)num].pszEsp, pszEsp))
+			if (!encontrado && Base.EqualStringNoCase(CSigueScript.st_DatEsp[(int)i].pszEsp, pszEsp))
 			{
-				flag = true;
-				result = CSigueScript.st_DatEsp[(int)num].pszDir;
+				encontrado = true;
+				result = CSigueScript.st_DatEsp[(int)i].pszDir;
 			}
 		}
 		return result;

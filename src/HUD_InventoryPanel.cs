@@ -229,10 +229,10 @@ public class HUD_InventoryPanel : MonoBehaviour
 		inventoryItemData2.SetBicho(itemBicho);
 		inventoryItemData2.SetInfo(itemInfo);
 		inventoryItemData2.SetID(itemID);
-		string text = "";
+		string spriteName = "";
 		// The sprite name is read to choose the alternate item sprite.
-		itemBicho.GetCompor().GetGfxBichoEnCuadricula(ref text);
-		if (text != null && text.Contains("Narcotizada"))
+		itemBicho.GetCompor().GetGfxBichoEnCuadricula(ref spriteName);
+		if (spriteName != null && spriteName.Contains("Narcotizada"))
 		{
 			inventoryItemData2.setAltSprite();
 		}
@@ -326,10 +326,10 @@ public class HUD_InventoryPanel : MonoBehaviour
 			}));
 			return null;
 		}
-		int num = -1;
+		int itemIndex = -1;
 		try
 		{
-			num = m_grid[aGridRef.x, aGridRef.y];
+			itemIndex = m_grid[aGridRef.x, aGridRef.y];
 		}
 		catch (Exception ex)
 		{
@@ -348,12 +348,12 @@ public class HUD_InventoryPanel : MonoBehaviour
 			}));
 			return null;
 		}
-		if (num == -1)
+		if (itemIndex == -1)
 		{
 			return null;
 		}
 		// Valid only while cell values match list positions, which the reassign loops above keep.
-		return m_inventoryList[num];
+		return m_inventoryList[itemIndex];
 	}
 
 	/// <summary>
@@ -371,7 +371,7 @@ public class HUD_InventoryPanel : MonoBehaviour
 			// The shared iterator is reset to the list head here; findItemBicho uses the same
 			// field, so the two must not interleave.
 			this.m_TInfoObjeto_Iter.Set(listaObjetos, true);
-			int num = 0;
+			int itemID = 0;
 			while (!this.m_TInfoObjeto_Iter.IsAtEnd)
 			{
 				TInfoObjeto tinfoObjeto = this.m_TInfoObjeto_Iter;
@@ -382,13 +382,13 @@ public class HUD_InventoryPanel : MonoBehaviour
 					TInfoBichoEnCuadricula infoBichoEnCuadricula = pBicho.GetInfoBichoEnCuadricula();
 					Vector2Int aItemGridSize = new Vector2Int(infoBichoEnCuadricula.iDimCX, infoBichoEnCuadricula.iDimCY);
 					IdGfxEnCuad.Val idGfxEnCuad = infoBichoEnCuadricula.IdGfxEnCuad;
-					InventoryItemData inventoryItemData = CreateInventoryInstance(idGfxEnCuad, aGridPos, aItemGridSize, pBicho, tinfoObjeto, num);
+					InventoryItemData inventoryItemData = CreateInventoryInstance(idGfxEnCuad, aGridPos, aItemGridSize, pBicho, tinfoObjeto, itemID);
 					if (inventoryItemData)
 					{
 						AddInventoryItem(inventoryItemData);
 						assignItemToGridIndex(inventoryItemData, aGridPos);
 					}
-					num++;
+					itemID++;
 				}
 				this.m_TInfoObjeto_Iter++;
 			}
@@ -525,17 +525,17 @@ public class HUD_InventoryPanel : MonoBehaviour
 		{
 			for (int j = 0; j < m_gridSizeX; j++)
 			{
-				int num = i * m_gridSizeX + j;
-				if (m_gridObjectParent.transform.childCount > num)
+				int tileIndex = i * m_gridSizeX + j;
+				if (m_gridObjectParent.transform.childCount > tileIndex)
 				{
 					TInfoObjeto objetoEnCoordenadasCuadricula = cuadricula.GetObjetoEnCoordenadasCuadricula(j, i);
 					if (objetoEnCoordenadasCuadricula != null && !objetoEnCoordenadasCuadricula.pBicho.EsMovible())
 					{
-						m_gridObjectParent.transform.GetChild(num).GetComponent<InventoryTile>().SetTileLocked();
+						m_gridObjectParent.transform.GetChild(tileIndex).GetComponent<InventoryTile>().SetTileLocked();
 					}
 					else
 					{
-						m_gridObjectParent.transform.GetChild(num).GetComponent<InventoryTile>().SetTileOff();
+						m_gridObjectParent.transform.GetChild(tileIndex).GetComponent<InventoryTile>().SetTileOff();
 					}
 				}
 			}
@@ -611,12 +611,12 @@ public class HUD_InventoryPanel : MonoBehaviour
 		{
 			return IdGfxEnCuad.Val.INV_NULO;
 		}
-		int num = m_grid[aGridRef.x, aGridRef.y];
-		if (num == -1)
+		int itemIndex = m_grid[aGridRef.x, aGridRef.y];
+		if (itemIndex == -1)
 		{
 			return IdGfxEnCuad.Val.INV_NULO;
 		}
-		return m_inventoryList[num].m_IdVal;
+		return m_inventoryList[itemIndex].m_IdVal;
 	}
 
 	public enum PanelID
