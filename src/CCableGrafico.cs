@@ -237,15 +237,15 @@ public class CCableGrafico : ISavRWSerialise
 				cVisualDinamico.SetPos(a);
 				cVisualDinamico.SetAngle(angle);
 				CGraphicVolume volume = cVisualDinamico.GetVolume();
-				float num = GlobalMembers.ModVectorXY(left);
+				float longitud = GlobalMembers.ModVectorXY(left);
 				// The hit volume is a rectangle 6 units wide, lying along the segment's XY length
 				// from its start. Its height is the rise plus 3, so a segment 10 long rising 4
 				// gets a box 10 by 6 with cap 7.
 				volume.InitPolygon(4u);
 				volume.SetVertex(3u, new TVector2(0f, -3f));
 				volume.SetVertex(2u, new TVector2(0f, 3f));
-				volume.SetVertex(1u, new TVector2(num, 3f));
-				volume.SetVertex(0u, new TVector2(num, -3f));
+				volume.SetVertex(1u, new TVector2(longitud, 3f));
+				volume.SetVertex(0u, new TVector2(longitud, -3f));
 				volume.SetHorizontalCap(b.z - a.z + 3f);
 			}
 			result = cVisualDinamico;
@@ -264,22 +264,22 @@ public class CCableGrafico : ISavRWSerialise
 		this.m_TSector_Iter.Set(pListaSectores, true);
 		nVisualDinamicos = pListaVertices.Cuenta() - 1u;
 		apVisualDinamicos = new CVisualDinamico[(int)nVisualDinamicos];
-		for (uint num = 0u; num < nVisualDinamicos; num += 1u)
+		for (uint i = 0u; i < nVisualDinamicos; i += 1u)
 		{
-			apVisualDinamicos[(int)num] = null;
+			apVisualDinamicos[(int)i] = null;
 		}
 		TVector3 pA = (TVector3)cLinkedListIterator;
 		cLinkedListIterator++;
-		int num2 = 0;
+		int iSegmento = 0;
 		while (!cLinkedListIterator.IsAtEnd)
 		{
 			TSector tSector = (TSector)this.m_TSector_Iter;
 			TVector3 vB = (TVector3)cLinkedListIterator;
-			apVisualDinamicos[num2] = this.CreaVisualDinamico(pA, vB, tSector != null && tSector.EsSectorSombra(), bSombra, bIsCable);
+			apVisualDinamicos[iSegmento] = this.CreaVisualDinamico(pA, vB, tSector != null && tSector.EsSectorSombra(), bSombra, bIsCable);
 			pA = vB;
 			cLinkedListIterator++;
 			this.m_TSector_Iter++;
-			num2++;
+			iSegmento++;
 		}
 		this.m_TSector_Iter.End();
 	}
@@ -304,27 +304,27 @@ public class CCableGrafico : ISavRWSerialise
 		TVector3 firstPoint = vPosA;
 		TVector3 tVector = default(TVector3);
 		GlobalMembers.SubVector(ref tVector, vPosB, vPosA);
-		float num = GlobalMembers.ModVectorXY(tVector);
+		float longitud = GlobalMembers.ModVectorXY(tVector);
 		CTraceline cTraceline = new CTraceline();
 		cTraceline.Init(vPosA, vPosB, pSecOrigen);
 		ListaVertices.Inserta(vPosA);
 		ListaSectores.Inserta(pSecOrigen);
-		float num2 = 0f;
+		float ultimaLambda = 0f;
 		while (cTraceline.NoChoqueYDestinoNoAlcanzadoPeroPermiteCambioASectorInferior())
 		{
 			// The trace is made to stop at a missing sector or an occluding one.
-			bool flag = cTraceline.GetSectorActual() == null || cTraceline.GetSectorActual().EsOclusor();
+			bool chocar = cTraceline.GetSectorActual() == null || cTraceline.GetSectorActual().EsOclusor();
 			float lambdaPared = cTraceline.GetLambdaPared();
 			TVector3 item = default(TVector3);
-			GlobalMembers.AddScaledVector(ref item, firstPoint, tVector, lambdaPared - num2);
-			if ((lambdaPared - num2) * num > 2f)
+			GlobalMembers.AddScaledVector(ref item, firstPoint, tVector, lambdaPared - ultimaLambda);
+			if ((lambdaPared - ultimaLambda) * longitud > 2f)
 			{
 				ListaVertices.Inserta(item);
 				ListaSectores.Inserta(cTraceline.GetSectorActual());
 				firstPoint = item;
-				num2 = lambdaPared;
+				ultimaLambda = lambdaPared;
 			}
-			cTraceline.ChocaSi(flag);
+			cTraceline.ChocaSi(chocar);
 		}
 		ListaVertices.Inserta(vPosB);
 	}
@@ -353,18 +353,18 @@ public class CCableGrafico : ISavRWSerialise
 			CDescEscenario descEscenario = Globals.g_pMundo.GetDescEscenario(this.m_iEscenario);
 			if (this.m_apVisualDinamicos != null && descEscenario != null && descEscenario.GetEmv() != null)
 			{
-				for (uint num = 0u; num < this.m_nVisualDinamicos; num += 1u)
+				for (uint i = 0u; i < this.m_nVisualDinamicos; i += 1u)
 				{
-					if (this.m_apVisualDinamicos != null && this.m_apVisualDinamicos[(int)num] != null)
+					if (this.m_apVisualDinamicos != null && this.m_apVisualDinamicos[(int)i] != null)
 					{
-						descEscenario.GetEmv().BorrarVisualDinamico(this.m_apVisualDinamicos[(int)num]);
+						descEscenario.GetEmv().BorrarVisualDinamico(this.m_apVisualDinamicos[(int)i]);
 					}
 				}
-				for (uint num = 0u; num < this.m_nVisualDinamicosSombra; num += 1u)
+				for (uint i = 0u; i < this.m_nVisualDinamicosSombra; i += 1u)
 				{
-					if (this.m_apVisualDinamicosSombra != null && this.m_apVisualDinamicosSombra[(int)num] != null)
+					if (this.m_apVisualDinamicosSombra != null && this.m_apVisualDinamicosSombra[(int)i] != null)
 					{
-						descEscenario.GetEmv().BorrarVisualDinamico(this.m_apVisualDinamicosSombra[(int)num]);
+						descEscenario.GetEmv().BorrarVisualDinamico(this.m_apVisualDinamicosSombra[(int)i]);
 					}
 				}
 			}

@@ -48,12 +48,12 @@ public class CIntZonas : ISavRWSerialise
 			if (_pRW.IsReading())
 			{
 				papZonas = new CZona[uCantZonas];
-				for (uint num = 0u; num < uCantZonas; num++)
+				for (uint i = 0u; i < uCantZonas; i++)
 				{
 					// On load the zone objects are not read from the save but looked up again from
 					// the map by scene and zone index, so the maps must already be loaded when
 					// this runs.
-					papZonas[num] = Globals.g_pMundo.GetMundoSectores().GetMapa(paiNumEsc[num]).GetZona((uint)paiNumZonas[num]);
+					papZonas[i] = Globals.g_pMundo.GetMundoSectores().GetMapa(paiNumEsc[i]).GetZona((uint)paiNumZonas[i]);
 				}
 			}
 			return 0;
@@ -78,28 +78,28 @@ public class CIntZonas : ISavRWSerialise
 
 	public int Init(CMsb pMsb)
 	{
-		int num = 0;
+		int result = 0;
 		End();
 		BorraVars();
 		if (pMsb != null && pMsb.GetNumIndexed() > 0)
 		{
 			m_uCantZonas = (uint)pMsb.GetNumIndexed();
 			m_paZonas = Arrays.NewArray<TDatZona>(m_uCantZonas);
-			for (uint num2 = 0u; num2 < m_uCantZonas; num2++)
+			for (uint iZona = 0u; iZona < m_uCantZonas; iZona++)
 			{
 				// Every zone is still initialised after a failure, but only the first nonzero
 				// error code is kept and returned.
-				int num3 = Init_Zona(pMsb.GetByIndex((int)num2), num2);
-				if (num == 0)
+				int resultZona = Init_Zona(pMsb.GetByIndex((int)iZona), iZona);
+				if (result == 0)
 				{
-					num = num3;
+					result = resultZona;
 				}
 			}
 		}
 		// The object is usable only if every zone loaded without error; an empty or null config
 		// still counts as success with zero zones.
-		m_bOk = num == 0;
-		return num;
+		m_bOk = result == 0;
+		return result;
 	}
 
 	public void End()
@@ -144,10 +144,10 @@ public class CIntZonas : ISavRWSerialise
 		if (nZonaInt < m_uCantZonas && pBicho != null && pBicho.GetSector() != null)
 		{
 			TDatZona tDatZona = m_paZonas[nZonaInt];
-			for (uint num = 0u; num < tDatZona.uCantZonas && !result; num++)
+			for (uint i = 0u; i < tDatZona.uCantZonas && !result; i++)
 			{
 				// A unit counts as inside if its sector lies in any one of the zone's map zones.
-				result = pBicho.GetSector().GetEstaEnZona((uint)tDatZona.paiNumZonas[num], tDatZona.paiNumEsc[num]);
+				result = pBicho.GetSector().GetEstaEnZona((uint)tDatZona.paiNumZonas[i], tDatZona.paiNumEsc[i]);
 			}
 		}
 		return result;
@@ -159,9 +159,9 @@ public class CIntZonas : ISavRWSerialise
 		if (pSector != null && nZonaInt < m_uCantZonas)
 		{
 			TDatZona tDatZona = m_paZonas[nZonaInt];
-			for (uint num = 0u; num < tDatZona.uCantZonas && !result; num++)
+			for (uint i = 0u; i < tDatZona.uCantZonas && !result; i++)
 			{
-				result = pSector.GetEstaEnZona((uint)tDatZona.paiNumZonas[num], tDatZona.paiNumEsc[num]);
+				result = pSector.GetEstaEnZona((uint)tDatZona.paiNumZonas[i], tDatZona.paiNumEsc[i]);
 			}
 		}
 		return result;
@@ -173,11 +173,11 @@ public class CIntZonas : ISavRWSerialise
 		if (nZonaInt < m_uCantZonas)
 		{
 			TDatZona tDatZona = m_paZonas[nZonaInt];
-			for (uint num = 0u; num < tDatZona.uCantZonas && !result; num++)
+			for (uint i = 0u; i < tDatZona.uCantZonas && !result; i++)
 			{
 				// Relies on papZonas being filled; a zone with no map list has a zero count and
 				// reports false.
-				result = tDatZona.papZonas[num].TieneAlemanes();
+				result = tDatZona.papZonas[i].TieneAlemanes();
 			}
 		}
 		return result;
@@ -189,9 +189,9 @@ public class CIntZonas : ISavRWSerialise
 		if (nZonaInt < m_uCantZonas)
 		{
 			TDatZona tDatZona = m_paZonas[nZonaInt];
-			for (uint num = 0u; num < tDatZona.uCantZonas && !result; num++)
+			for (uint i = 0u; i < tDatZona.uCantZonas && !result; i++)
 			{
-				result = tDatZona.papZonas[num].TieneAliados();
+				result = tDatZona.papZonas[i].TieneAliados();
 			}
 		}
 		return result;
@@ -211,14 +211,14 @@ public class CIntZonas : ISavRWSerialise
 
 	public int GetZonaDelSector(TSector pSec, uint nVecesBuscar = 1u)
 	{
-		uint num = 0u;
+		uint coincidencias = 0u;
 		int result = -1;
 		// Zones may overlap; nVecesBuscar picks the n-th matching zone in index order, e.g. 2
 		// returns the second zone holding the sector. A value of 0 never matches, since the
 		// counter is incremented before the comparison.
 		for (int i = 0; i < m_uCantZonas && result == -1; i++)
 		{
-			if (EstaSectorEnZona(pSec, (uint)i) && ++num == nVecesBuscar)
+			if (EstaSectorEnZona(pSec, (uint)i) && ++coincidencias == nVecesBuscar)
 			{
 				result = i;
 			}
@@ -332,19 +332,19 @@ public class CIntZonas : ISavRWSerialise
 			tDatZona.paiNumEsc = new int[tDatZona.uCantZonas];
 			tDatZona.paiNumZonas = new int[tDatZona.uCantZonas];
 			tDatZona.papZonas = new CZona[tDatZona.uCantZonas];
-			for (uint num = 0u; num < tDatZona.uCantZonas && result == 0; num++)
+			for (uint i = 0u; i < tDatZona.uCantZonas && result == 0; i++)
 			{
-				CMsb.INIT_STR_OBLIGATORIO_FMT(cMsb.GetByIndex((int)num), "ESC", out var pszDat, "", null);
-				tDatZona.paiNumEsc[num] = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(pszDat);
-				CMsb.INIT_STR_OBLIGATORIO_FMT(cMsb.GetByIndex((int)num), "ZON", out var pszDat2, "", null);
-				CMapa mapa = Globals.g_pMundo.GetMundoSectores().GetMapa(tDatZona.paiNumEsc[num]);
+				CMsb.INIT_STR_OBLIGATORIO_FMT(cMsb.GetByIndex((int)i), "ESC", out var pszDat, "", null);
+				tDatZona.paiNumEsc[i] = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(pszDat);
+				CMsb.INIT_STR_OBLIGATORIO_FMT(cMsb.GetByIndex((int)i), "ZON", out var pszDat2, "", null);
+				CMapa mapa = Globals.g_pMundo.GetMundoSectores().GetMapa(tDatZona.paiNumEsc[i]);
 				if (mapa != null)
 				{
-					tDatZona.paiNumZonas[num] = mapa.GetIndiceZona(pszDat2);
-					tDatZona.papZonas[num] = mapa.GetZona(pszDat2);
+					tDatZona.paiNumZonas[i] = mapa.GetIndiceZona(pszDat2);
+					tDatZona.papZonas[i] = mapa.GetZona(pszDat2);
 					// A missing zone name in a found map gives a negative index and ends this
 					// zone's loading with error 1.
-					if (tDatZona.paiNumZonas[num] < 0)
+					if (tDatZona.paiNumZonas[i] < 0)
 					{
 						result = 1;
 					}

@@ -305,27 +305,27 @@ public class CVisualDinamico {
 	/// is 2.
 	/// </summary>
 	public bool GetRect(ref TRect pRect, uint nCamara) {
-		uint num = 0u;
+		uint numRects = 0u;
 		if (m_maxVisualesGraficos > 0) {
-			uint num2 = 0u;
-			while (num2 < m_maxVisualesGraficos) {
-				if (m_papVisualesGraficos[num2] != null &&
-				    m_papVisualesGraficos[num2].GetVisualExtents(ref pRect, nCamara)) {
-					num++;
-					num2++;
+			uint i = 0u;
+			while (i < m_maxVisualesGraficos) {
+				if (m_papVisualesGraficos[i] != null &&
+				    m_papVisualesGraficos[i].GetVisualExtents(ref pRect, nCamara)) {
+					numRects++;
+					i++;
 					break;
 				}
 
-				num2++;
+				i++;
 			}
 
-			if (num2 < m_maxVisualesGraficos) {
-				for (; num2 < m_maxVisualesGraficos; num2++) {
+			if (i < m_maxVisualesGraficos) {
+				for (; i < m_maxVisualesGraficos; i++) {
 					TRect pgfxRect = new TRect();
-					if (m_papVisualesGraficos[num2] != null
-					    && m_papVisualesGraficos[num2].GetVisualExtents(ref pgfxRect, nCamara)) {
+					if (m_papVisualesGraficos[i] != null
+					    && m_papVisualesGraficos[i].GetVisualExtents(ref pgfxRect, nCamara)) {
 						GlobalMembers.AddRect(ref pRect, pRect, pgfxRect);
-						num++;
+						numRects++;
 					}
 				}
 			}
@@ -333,34 +333,34 @@ public class CVisualDinamico {
 			pRect = TRect.Min;
 		}
 
-		return num != 0;
+		return numRects != 0;
 	}
 
 	/// <summary>
 	/// Same logic as GetRect; nothing is scaled here.
 	/// </summary>
 	public bool GetScaledRect(ref TRect pRect, uint nCamara) {
-		uint num = 0u;
+		uint numRects = 0u;
 		if (m_maxVisualesGraficos > 0) {
-			uint num2 = 0u;
-			while (num2 < m_maxVisualesGraficos) {
-				if (m_papVisualesGraficos[num2] != null &&
-				    m_papVisualesGraficos[num2].GetVisualExtents(ref pRect, nCamara)) {
-					num++;
-					num2++;
+			uint i = 0u;
+			while (i < m_maxVisualesGraficos) {
+				if (m_papVisualesGraficos[i] != null &&
+				    m_papVisualesGraficos[i].GetVisualExtents(ref pRect, nCamara)) {
+					numRects++;
+					i++;
 					break;
 				}
 
-				num2++;
+				i++;
 			}
 
-			if (num2 < m_maxVisualesGraficos) {
-				for (; num2 < m_maxVisualesGraficos; num2++) {
+			if (i < m_maxVisualesGraficos) {
+				for (; i < m_maxVisualesGraficos; i++) {
 					TRect pgfxRect = new TRect();
-					if (m_papVisualesGraficos[num2] != null
-					    && m_papVisualesGraficos[num2].GetVisualExtents(ref pgfxRect, nCamara)) {
+					if (m_papVisualesGraficos[i] != null
+					    && m_papVisualesGraficos[i].GetVisualExtents(ref pgfxRect, nCamara)) {
 						GlobalMembers.AddRect(ref pRect, pRect, pgfxRect);
-						num++;
+						numRects++;
 					}
 				}
 			}
@@ -368,7 +368,7 @@ public class CVisualDinamico {
 			pRect = TRect.Min;
 		}
 
-		return num != 0;
+		return numRects != 0;
 	}
 
 	public void GetDescPosMundo(TDescriptorPosicion pDescPos) {

@@ -52,9 +52,9 @@ public class CZonaSelMampara : CZonaSeleccion
         
         GlobalMembers.ScaleVector(ref v, v, 0.5f);
         
-        int num = (int)GlobalMembers.DistVector(v, _BaseIzquierda);
+        int iRadio = (int)GlobalMembers.DistVector(v, _BaseIzquierda);
         
-        int result = this.Init(num);
+        int result = this.Init(iRadio);
         
         // SetPos runs after the base Init, which can reset state.
         this.SetPos(v, 0f);
@@ -104,11 +104,11 @@ public class CZonaSelMampara : CZonaSeleccion
         
         this.GetPoly2dMapa(pTrans, CZonaSeleccion.s_Poly_Temp1);
         
-        bool flag = !this.m_bReversible && CZonaSeleccion.s_Poly_Temp1.GetVertex(0u).x > CZonaSeleccion.s_Poly_Temp1.GetVertex(1u).x;
+        bool vistaDeEspaldas = !this.m_bReversible && CZonaSeleccion.s_Poly_Temp1.GetVertex(0u).x > CZonaSeleccion.s_Poly_Temp1.GetVertex(1u).x;
         
         TVector2 u = new TVector2((float)_PosMapaPunto.x, (float)_PosMapaPunto.y);
         
-        bool result = !flag && CZonaSeleccion.s_Poly_Temp1.IsInside(u);
+        bool result = !vistaDeEspaldas && CZonaSeleccion.s_Poly_Temp1.IsInside(u);
         
         CZonaSeleccion.s_Poly_Temp1.End();
         
@@ -121,11 +121,11 @@ public class CZonaSelMampara : CZonaSeleccion
         
         this.GetPoly2dMapa(pTrans, CZonaSeleccion.s_Poly_Temp1);
         
-        bool flag = Intersecciones.IntersecaBoxPoly(RectSeleccion, CZonaSeleccion.s_Poly_Temp1);
+        bool interseca = Intersecciones.IntersecaBoxPoly(RectSeleccion, CZonaSeleccion.s_Poly_Temp1);
         
         CZonaSeleccion.s_Poly_Temp1.End();
         
-        return flag;
+        return interseca;
     }
     
     
@@ -169,35 +169,35 @@ public class CZonaSelMampara : CZonaSeleccion
         
         pPoly.Init(4u);
         
-        TVector3[] array = new TVector3[4];
+        TVector3[] esquinas = new TVector3[4];
         
         TVector2 u = default(TVector2);
         
-        array[0].x = this.m_vecBaseIzquierda.x;
+        esquinas[0].x = this.m_vecBaseIzquierda.x;
         
-        array[0].y = this.m_vecBaseIzquierda.y;
+        esquinas[0].y = this.m_vecBaseIzquierda.y;
         
-        array[0].z = this.m_vecBaseIzquierda.z;
+        esquinas[0].z = this.m_vecBaseIzquierda.z;
         
-        array[1].x = this.m_vecBaseDerecha.x;
+        esquinas[1].x = this.m_vecBaseDerecha.x;
         
-        array[1].y = this.m_vecBaseDerecha.y;
+        esquinas[1].y = this.m_vecBaseDerecha.y;
         
-        array[1].z = this.m_vecBaseDerecha.z;
+        esquinas[1].z = this.m_vecBaseDerecha.z;
         
-        array[2] = array[1];
+        esquinas[2] = esquinas[1];
         
-        array[2].z += this.m_fAltura;
+        esquinas[2].z += this.m_fAltura;
         
-        array[3] = array[0];
+        esquinas[3] = esquinas[0];
         
-        array[3].z += this.m_fAltura;
+        esquinas[3].z += this.m_fAltura;
         
-        for (uint num = 0u; num < 4u; num += 1u)
+        for (uint i = 0u; i < 4u; i += 1u)
         {
-            this.PuntoDelanteNearPlane(pTrans, array[(int)num], ref u);
+            this.PuntoDelanteNearPlane(pTrans, esquinas[(int)i], ref u);
             
-            pPoly.SetVertex(num, u);
+            pPoly.SetVertex(i, u);
         }
         return true;
     }

@@ -25,13 +25,13 @@ public class CZonaPerdida
     {
         End();
         BorraVars();
-        int num = 0;
-        string pDefecto = pMsb.FindKeyedStr("ZONA", "");
-        string pDefecto2 = pMsb.FindKeyedStr("ESC", "");
+        int result = 0;
+        string nombreZona = pMsb.FindKeyedStr("ZONA", "");
+        string nombreEscenario = pMsb.FindKeyedStr("ESC", "");
         // Name lookups run before PUNTOS is read; an unknown scene name reaches GetMapa unchecked.
-        m_nIndiceEscenario = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(pDefecto2);
+        m_nIndiceEscenario = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(nombreEscenario);
         CMapa pMapa = Globals.g_pMundo.GetMundoSectores().GetMapa(m_nIndiceEscenario);
-        m_nIndiceZona = pMapa.GetIndiceZona(pDefecto);
+        m_nIndiceZona = pMapa.GetIndiceZona(nombreZona);
         CMsb cMsb = pMsb.FindKey("PUNTOS");
         if (cMsb != null)
         {
@@ -39,10 +39,10 @@ public class CZonaPerdida
             m_pv3Puntos = new TVector3[m_nCantidadDePuntos];
             if (m_pv3Puntos == null)
             {
-                num = 1;
+                result = 1;
             }
 
-            if (num == 0)
+            if (result == 0)
             {
                 for (int i = 0; i < m_nCantidadDePuntos; i++)
                 {
@@ -51,8 +51,8 @@ public class CZonaPerdida
             }
         }
 
-        m_bOk = num == 0;
-        return num;
+        m_bOk = result == 0;
+        return result;
     }
 
     public void BorraVars()
@@ -121,7 +121,7 @@ public class CZonasPerdidas
 
     public int Init(CMsb pMsb)
     {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
         if (pMsb != null && pMsb.GetNumIndexed() > 0)
@@ -130,16 +130,16 @@ public class CZonasPerdidas
             m_pZonaPerdida = Arrays.NewArray<CZonaPerdida>(m_nCantZonasPerdida);
             if (m_pZonaPerdida == null)
             {
-                num = 1;
+                result = 1;
             }
 
-            if (num == 0)
+            if (result == 0)
             {
                 for (int i = 0; i < m_nCantZonasPerdida; i++)
                 {
-                    if (num == 0)
+                    if (result == 0)
                     {
-                        num = m_pZonaPerdida[i].Init(pMsb.GetByIndex(i));
+                        result = m_pZonaPerdida[i].Init(pMsb.GetByIndex(i));
                         // The ID is the zone's place in the input list, and GetZonaPerdida indexes
                         // by that same value.
                         m_pZonaPerdida[i].m_nZonaPerdidaID = i;
@@ -153,7 +153,7 @@ public class CZonasPerdidas
         m_nNumEscenarios = Globals.g_pMundo.GetNumEscenariosMundoVisual();
         m_pppZonaPerdidaOrdenada = new CZonaPerdida[m_nNumEscenarios][];
         m_pnCuentaZonasEnEscenario = new int[m_nNumEscenarios];
-        if (num == 0)
+        if (result == 0)
         {
             for (int j = 0; j < m_nNumEscenarios; j++)
             {
@@ -167,7 +167,7 @@ public class CZonasPerdidas
             }
         }
 
-        if (num == 0)
+        if (result == 0)
         {
             for (int l = 0; l < m_nNumEscenarios; l++)
             {
@@ -177,25 +177,25 @@ public class CZonasPerdidas
                 }
 
                 m_pppZonaPerdidaOrdenada[l] = new CZonaPerdida[m_pnCuentaZonasEnEscenario[l]];
-                int num2 = 0;
-                int num3 = 0;
-                while (num3 < m_pnCuentaZonasEnEscenario[l])
+                int iZona = 0;
+                int iOrdenada = 0;
+                while (iOrdenada < m_pnCuentaZonasEnEscenario[l])
                 {
                     // Scans forward through the zones in input order; the counts taken beforehand
-                    // make sure a match exists, so num2 stays in range.
-                    while (m_pZonaPerdida[num2].m_nIndiceEscenario != l)
+                    // make sure a match exists, so iZona stays in range.
+                    while (m_pZonaPerdida[iZona].m_nIndiceEscenario != l)
                     {
-                        num2++;
+                        iZona++;
                     }
 
-                    m_pppZonaPerdidaOrdenada[l][num3] = m_pZonaPerdida[num2];
-                    num2++;
-                    num3++;
+                    m_pppZonaPerdidaOrdenada[l][iOrdenada] = m_pZonaPerdida[iZona];
+                    iZona++;
+                    iOrdenada++;
                 }
             }
         }
 
-        m_bOk = num == 0;
+        m_bOk = result == 0;
         if (!m_bOk)
         {
             return 1;
