@@ -92,15 +92,15 @@ public class CAUDetectarExplosivos : CAcUsuario
 
 	public override bool RecibeOrdenUsuario(TOrdenUsuario pOrdenUsuario)
 	{
-		bool flag = true;
+		bool aceptada = true;
 		if (!this.PuedoGestionarOrden())
 		{
-			flag = false;
+			aceptada = false;
 		}
 		else
 		{
-			TOrdenUsuario.Verbo.Val val = pOrdenUsuario.m_Verbo;
-			switch (val)
+			TOrdenUsuario.Verbo.Val verbo = pOrdenUsuario.m_Verbo;
+			switch (verbo)
 			{
 				case TOrdenUsuario.Verbo.Val.V_VETE_A_PUNTO_DETECTANDO:
 					{
@@ -119,14 +119,14 @@ public class CAUDetectarExplosivos : CAcUsuario
 					}
 				default:
 					{
-						if (val == TOrdenUsuario.Verbo.Val.V_GUARDA_DETECTOR)
+						if (verbo == TOrdenUsuario.Verbo.Val.V_GUARDA_DETECTOR)
 						{
 							this.GestionaOrdenGuardaDetector(pOrdenUsuario);
 							break;
 						}
-						else if (val != TOrdenUsuario.Verbo.Val.V_AVANZA_SEGUN_PAD)
+						else if (verbo != TOrdenUsuario.Verbo.Val.V_AVANZA_SEGUN_PAD)
 						{
-							flag = false;
+							aceptada = false;
 							break;
 						}
 						else
@@ -145,7 +145,7 @@ public class CAUDetectarExplosivos : CAcUsuario
 					}
 			}
 		}
-		return flag;
+		return aceptada;
 	}
 
 	public override void IniciaActivacionPorOrdenUsuario(TOrdenUsuario pOrdenUsuario)
@@ -158,20 +158,20 @@ public class CAUDetectarExplosivos : CAcUsuario
 		// Unless another action takes over, deactivation is split into two steps. The first call
 		// starts the put-away sequence and returns, and RunGuardandoDetector calls back once it
 		// completes. A call made while that animation still runs is ignored.
-		bool flag = true;
+		bool desactivar = true;
 		if (Motivo != TMotivoDesactivacion.ACTIVACION_DE_OTRA_ACCION)
 		{
 			if (this.m_uEstado != CAUDetectarExplosivos.TEstado.GUARDANDO_DETECTOR)
 			{
 				this.Pri_GuardaDetector();
-				flag = false;
+				desactivar = false;
 			}
 			else if (this.m_pComporUsuario.GetEstadoAnim() == CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO)
 			{
-				flag = false;
+				desactivar = false;
 			}
 		}
-		if (flag)
+		if (desactivar)
 		{
 			this.m_pComporUsuario.Para();
 			this.m_uEstado = CAUDetectarExplosivos.TEstado.INACTIVA;
@@ -293,8 +293,8 @@ public class CAUDetectarExplosivos : CAcUsuario
 			this.m_pBicho.GetMotor().SetModoAndar();
 		}
 		this.m_pComporUsuario.ActivaIniciativaPropia(true);
-		float num = Misc.CompruebaVelocidadBuscadorSegunBicho(this.m_pBicho, false);
-		this.m_pBicho.GetMotor().AvanzaControlPad(pOrdenUsuario.u.Angulo, num, false);
+		float velocidad = Misc.CompruebaVelocidadBuscadorSegunBicho(this.m_pBicho, false);
+		this.m_pBicho.GetMotor().AvanzaControlPad(pOrdenUsuario.u.Angulo, velocidad, false);
 		// This flag must be refreshed by a pad order on every frame. RunAvanzandoPorPad clears it,
 		// and the member stops on the first frame without a new pad order.
 		this.m_bAvanzandoPorPad = true;
@@ -363,7 +363,7 @@ public class CAUDetectarExplosivos : CAcUsuario
 
 	private void GestionaVerboVeAPunto(TOrdenUsuario pOrdenUsuario)
 	{
-		bool flag = true;
+		bool confirmar = true;
 		CBicho cBicho = this.m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_DETECTOR);
 		switch (this.m_uEstado)
 		{
@@ -372,7 +372,7 @@ public class CAUDetectarExplosivos : CAcUsuario
 			// nothing happens.
 			case CAUDetectarExplosivos.TEstado.INACTIVA:
 				{
-					flag = false;
+					confirmar = false;
 					if (cBicho != null)
 					{
 						TInfoDetector infoEspecial = (TInfoDetector)cBicho.GetInfoEspecial();
@@ -397,11 +397,11 @@ public class CAUDetectarExplosivos : CAcUsuario
 			case CAUDetectarExplosivos.TEstado.LEVANTANDOSE_PARA_DETECTAR:
 			case CAUDetectarExplosivos.TEstado.GUARDANDO_DETECTOR:
 				{
-					flag = false;
+					confirmar = false;
 					break;
 				}
 		}
-		if (flag)
+		if (confirmar)
 		{
 			this.PonerEfectoAfirmacion(this.m_pBicho, TTiposSonidos.TS_EMPEZAR);
 			this.m_pComporUsuario.ActivaIniciativaPropia(true);

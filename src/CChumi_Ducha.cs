@@ -15,8 +15,8 @@ public class CChumi_Ducha : CChuminada
 	{
 		// Base Init returning 1 means failure; the effect is only built when it returns something
 		// else.
-		bool flag = base.Init() == 1;
-		if (!flag)
+		bool falloBase = base.Init() == 1;
+		if (!falloBase)
 		{
 			pMsb.FindKeyedVector3("POS", ref this.m_vPos);
 			this.m_iEscenario = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(pMsb.FindKey("ESC").GetStr());
@@ -42,8 +42,8 @@ public class CChumi_Ducha : CChuminada
 
 	public virtual int Init(int iEscenario, TVector3 vPos)
 	{
-		bool flag = base.Init() == 1;
-		if (!flag)
+		bool falloBase = base.Init() == 1;
+		if (!falloBase)
 		{
 			this.m_iEscenario = iEscenario;
 			this.m_vPos = vPos;
@@ -68,8 +68,7 @@ public class CChumi_Ducha : CChuminada
 
 	public override void End()
 	{
-		bool flag = this.IsOk();
-		if (flag)
+		if (this.IsOk())
 		{
 			this.LiberaVars();
 			this.m_bOk = false;
@@ -78,13 +77,11 @@ public class CChumi_Ducha : CChuminada
 
 	public override void Run()
 	{
-		bool flag = this.m_pParticulas != null;
-		if (flag)
+		if (this.m_pParticulas != null)
 		{
 			// Particles are paused rather than destroyed while the scenario is hidden, so the
 			// shower resumes in place when it becomes visible again.
-			bool flag2 = Globals.g_pMundo.EsVisibleEscenario(this.m_iEscenario);
-			if (flag2)
+			if (Globals.g_pMundo.EsVisibleEscenario(this.m_iEscenario))
 			{
 				this.m_pParticulas.Run();
 				this.m_pParticulas.ActivaParticulas();
@@ -116,15 +113,13 @@ public class CChumi_Ducha : CChuminada
 		bool result = false;
 		this.m_pParticulas = null;
 		this.m_pParticulas = new CGestorParticulas();
-		bool flag = this.m_pParticulas != null;
-		if (flag)
+		if (this.m_pParticulas != null)
 		{
 			TVector3 pos = this.m_vPos;
 			// The emitter sits 50 units below the configured position, while the particle itself
 			// is placed at the unshifted position.
 			pos.z -= 50f;
-			bool flag2 = this.m_pParticulas.Init((uint)this.m_iEscenario, pos, TAngulo.c_ZeroAng, 1u, 20f, 50f, false) == 0;
-			if (flag2)
+			if (this.m_pParticulas.Init((uint)this.m_iEscenario, pos, TAngulo.c_ZeroAng, 1u, 20f, 50f, false) == 0)
 			{
 				this.m_pParticulas.SetParticula(0, 4, this.m_vPos, new TVector3(0f, 0f, 0.3f), 0, -1);
 				result = true;
@@ -135,21 +130,18 @@ public class CChumi_Ducha : CChuminada
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		base.Serialise(_pRW);
 		// State is only saved or loaded when the base reports the effect as live, so a dead shower
 		// stores nothing beyond the base data.
-		bool flag2 = this.IsOk();
-		if (flag2)
+		if (this.IsOk())
 		{
 			this.m_iEscenario = _pRW.savType(this.m_iEscenario);
 			this.m_vPos = _pRW.savType(this.m_vPos);
-			bool flag3 = _pRW.IsReading();
-			if (flag3)
+			if (_pRW.IsReading())
 			{
 				// The particle manager is not saved; it is rebuilt from the restored scenario and
 				// position.

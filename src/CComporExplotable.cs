@@ -32,7 +32,7 @@ public class CComporExplotable : CCompor
         this.End();
         // Returns 1 unless the base init succeeds; a null data block still counts as success with
         // all defaults.
-        int num = 1;
+        int result = 1;
         if (base.Init(pMsb) == 0)
         {
             if (pMsb != null)
@@ -40,35 +40,35 @@ public class CComporExplotable : CCompor
                 CMsb cMsb = pMsb.FindKey("INTENSIDAD_DETECCION");
                 if (cMsb != null)
                 {
-                    string text = cMsb.GetStr();
+                    string intensidad = cMsb.GetStr();
                     // Unknown detection strings leave the grade at 0, the lowest, so any explosion
                     // qualifies.
-                    if (Base.strcmp(text, "EXPLOSION_MENOR") == 0)
+                    if (Base.strcmp(intensidad, "EXPLOSION_MENOR") == 0)
                     {
                         this.m_uGradoDeteccion = 0u;
                     }
-                    else if (Base.strcmp(text, "EXPLOSION_MEDIANA") == 0)
+                    else if (Base.strcmp(intensidad, "EXPLOSION_MEDIANA") == 0)
                     {
                         this.m_uGradoDeteccion = 1u;
                     }
-                    else if (Base.strcmp(text, "EXPLOSION_MAYOR") == 0)
+                    else if (Base.strcmp(intensidad, "EXPLOSION_MAYOR") == 0)
                     {
                         this.m_uGradoDeteccion = 2u;
                     }
                 }
-                string text2 = pMsb.FindKeyedStr("EVENTO", "");
+                string nombreFli = pMsb.FindKeyedStr("EVENTO", "");
                 // Absent keys give 0, which skips that reaction when the object explodes.
-                this.m_uEvento = ((text2.Length != 0) ? Base.Str2Fli(text2) : 0u);
-                text2 = pMsb.FindKeyedStr("DESTROZOOGRAFICO", "");
-                this.m_uFliDestrozoGrafico = ((text2.Length != 0) ? Base.Str2Fli(text2) : 0u);
-                text2 = pMsb.FindKeyedStr("SCRIPTEVENTOS", "");
-                this.m_uFliScriptEventos = ((text2.Length != 0) ? Base.Str2Fli(text2) : 0u);
+                this.m_uEvento = ((nombreFli.Length != 0) ? Base.Str2Fli(nombreFli) : 0u);
+                nombreFli = pMsb.FindKeyedStr("DESTROZOOGRAFICO", "");
+                this.m_uFliDestrozoGrafico = ((nombreFli.Length != 0) ? Base.Str2Fli(nombreFli) : 0u);
+                nombreFli = pMsb.FindKeyedStr("SCRIPTEVENTOS", "");
+                this.m_uFliScriptEventos = ((nombreFli.Length != 0) ? Base.Str2Fli(nombreFli) : 0u);
                 this.m_szAniDespuesExplosion = pMsb.FindKeyedStr("ANIEXPLOSION", "");
                 this.m_bHayQueActivarCache = pMsb.FindKeyedBool("CACHE", false);
             }
-            num = 0;
+            result = 0;
         }
-        return num;
+        return result;
     }
 
     public override void End()
@@ -122,12 +122,12 @@ public class CComporExplotable : CCompor
 
     public override int Attach(CBicho pBicho)
     {
-        int num = base.Attach(pBicho);
-        if (num == 0)
+        int result = base.Attach(pBicho);
+        if (result == 0)
         {
             this.m_pBicho.SetTipoBicho(TipoBicho.TPB_EXPLOTABLE, null);
         }
-        return num;
+        return result;
     }
 
     public override void Detach()

@@ -32,12 +32,12 @@ public class CCursorRifleCortoSimple : CCursorLogicoSimple {
 		CursorGrafico.Val result = CursorGrafico.Val.NPUNTOMIRAGEN;
 		if (pDescPosCursor != null)
 		{
-			bool flag = Misc.CompruebaPuedeDispararABicho(pDescPosCursor.pBichoBajoCursor, pBichoManejable, TTipoArma.ARMA_RIFLECORTO, true);
-			bool flag2 = Misc.CompruebaPuedeDispararADummy(pDescPosCursor.pDummyBajoCursor, pBichoManejable, TTipoArma.ARMA_RIFLECORTO, true);
-			bool flag3 = Misc.CompruebaPuedeDispararAPosicion(pDescPosCursor.PosMundo, pDescPosCursor.pSector, pBichoManejable, TTipoArma.ARMA_RIFLECORTO, true);
+			bool puedeBicho = Misc.CompruebaPuedeDispararABicho(pDescPosCursor.pBichoBajoCursor, pBichoManejable, TTipoArma.ARMA_RIFLECORTO, true);
+			bool puedeDummy = Misc.CompruebaPuedeDispararADummy(pDescPosCursor.pDummyBajoCursor, pBichoManejable, TTipoArma.ARMA_RIFLECORTO, true);
+			bool puedePosicion = Misc.CompruebaPuedeDispararAPosicion(pDescPosCursor.PosMundo, pDescPosCursor.pSector, pBichoManejable, TTipoArma.ARMA_RIFLECORTO, true);
 			// A bare position only counts when no creature or dummy is under the cursor, so a
 			// target that cannot be shot is not hidden by a valid ground spot behind it.
-			if (flag || flag2 || (pDescPosCursor.pBichoBajoCursor == null && pDescPosCursor.pDummyBajoCursor == null && flag3))
+			if (puedeBicho || puedeDummy || (pDescPosCursor.pBichoBajoCursor == null && pDescPosCursor.pDummyBajoCursor == null && puedePosicion))
 			{
 				result = CursorGrafico.Val.PUNTOMIRAGEN;
 			}
@@ -47,10 +47,10 @@ public class CCursorRifleCortoSimple : CCursorLogicoSimple {
 
 	public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CBicho pBichoSeleccionado)
 	{
-		// Cast assumes the active subinterface is the backpack one; flag is true while its batch
-		// state is not stable, and then the position check below is called with its last argument
-		// false.
-		bool flag = ((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO;
+		// Cast assumes the active subinterface is the backpack one; batchActivo is true while its
+		// batch state is not stable, and then the position check below is called with its last
+		// argument false.
+		bool batchActivo = ((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO;
 		if (pInfoPulsacion != null && pBichoSeleccionado != null)
 		{
 			TOrdenUsuario torden = new TOrdenUsuario();
@@ -67,7 +67,7 @@ public class CCursorRifleCortoSimple : CCursorLogicoSimple {
 						pDescPosCursor = pInfoPulsacion.pDescPosCursor;
 						if (pDescPosCursor.pSector != null)
 						{
-							bool flag2 = false;
+							bool apostable = false;
 							// Selected units of type TPB_CHUSMA can always post to watch; other
 							// types need PuedeApostarse to approve their last weapon and ammo.
 							if (pBichoSeleccionado.GetTipoBicho() != TipoBicho.TPB_CHUSMA)
@@ -75,14 +75,14 @@ public class CCursorRifleCortoSimple : CCursorLogicoSimple {
 								TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();
 								if (infoAliado != null)
 								{
-									flag2 = this.PuedeApostarse(infoAliado);
+									apostable = this.PuedeApostarse(infoAliado);
 								}
 							}
 							else
 							{
-								flag2 = true;
+								apostable = true;
 							}
-							if (flag2)
+							if (apostable)
 							{
 								// When looking through a window, the target sector must be in the
 								// scenario of the unit's dummy; otherwise it must be in the unit's
@@ -125,7 +125,7 @@ public class CCursorRifleCortoSimple : CCursorLogicoSimple {
 					torden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DISPARA_RIFLECORTO_A_DUMMY;
 					torden.u.pDummy = pDescPosCursor.pDummyBajoCursor;
 				}
-				else if (pDescPosCursor.pBichoBajoCursor == null && pDescPosCursor.pDummyBajoCursor == null && Misc.CompruebaPuedeDispararAPosicion(pDescPosCursor.PosMundo, pDescPosCursor.pSector, pBichoSeleccionado, TTipoArma.ARMA_RIFLECORTO, !flag))
+				else if (pDescPosCursor.pBichoBajoCursor == null && pDescPosCursor.pDummyBajoCursor == null && Misc.CompruebaPuedeDispararAPosicion(pDescPosCursor.PosMundo, pDescPosCursor.pSector, pBichoSeleccionado, TTipoArma.ARMA_RIFLECORTO, !batchActivo))
 				{
 					torden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DISPARA_RIFLECORTO_A_POSICION;
 					torden.u.Pos.Posicion = pInfoPulsacion.pDescPosCursor.PosMundo;
@@ -138,14 +138,14 @@ public class CCursorRifleCortoSimple : CCursorLogicoSimple {
 
 	public override void EvVisor_MouseMove(TInfoEventoRaton pInfoRaton, CBicho pBichoSeleccionado)
 	{
-		bool flag = false;
+		bool cursorConObjetivo = false;
 		if (pBichoSeleccionado != null && pInfoRaton != null && pInfoRaton.pDescPosCursor != null && pInfoRaton.pDescPosCursor.pSector != null)
 		{
 			// Aim-following orders are sent only while the cursor shows a valid target and general
 			// flag 131072 is set.
-			flag = (this.GetCursorGrafico(pInfoRaton.pDescPosCursor, pBichoSeleccionado) != CursorGrafico.Val.NPUNTOMIRAGEN);
+			cursorConObjetivo = (this.GetCursorGrafico(pInfoRaton.pDescPosCursor, pBichoSeleccionado) != CursorGrafico.Val.NPUNTOMIRAGEN);
 		}
-		if (flag)
+		if (cursorConObjetivo)
 		{
 			TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();
 			if (infoAliado != null && infoAliado.FlagsGenerales.IsSet(131072U))
@@ -168,13 +168,11 @@ public class CCursorRifleCortoSimple : CCursorLogicoSimple {
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int num = 0;
 		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
-		num = base.Serialise(_pRW);
-		return num;
+		return base.Serialise(_pRW);
 	}
 
 	private void BorraVars()

@@ -88,15 +88,15 @@ public class TestVisibilidad
 	/// </summary>
 	public static bool TestVisibilidadBicho(CBicho pBichoVidente, CBicho pBichoDestino)
 	{
-		bool flag = true;
+		bool visible = true;
 		TVector3 P = default(TVector3);
 		TSector pSector = null;
 		CalcPosCabeza(ref P, ref pSector, pBichoVidente);
 		TVector3 P2 = default(TVector3);
 		TSector pSector2 = null;
 		CalcPosCabeza(ref P2, ref pSector2, pBichoDestino);
-		flag = pSector.GetMapa().TraceLineVisible(P, P2, pSector);
-		if (flag)
+		visible = pSector.GetMapa().TraceLineVisible(P, P2, pSector);
+		if (visible)
 		{
 			CMapa mapa = pBichoVidente.GetSector().GetMapa();
 			foreach (CBicho pOclusor in Globals.g_pMundo.GetListaBichosOclusores().realList)
@@ -106,17 +106,17 @@ public class TestVisibilidad
 					CVolColision volColision = pOclusor.GetVolColision();
 					if (volColision != null)
 					{
-						flag = !CVolColision.IntersecaSegmentoConVolumen(P, P2, volColision, pOclusor.m_DescPos.Posicion, pOclusor.GetAngulo());
-						if (!flag)
+						visible = !CVolColision.IntersecaSegmentoConVolumen(P, P2, volColision, pOclusor.m_DescPos.Posicion, pOclusor.GetAngulo());
+						if (!visible)
 						{
 							break;
 						}
 					}
 				}
 			}
-			if (flag)
+			if (visible)
 			{
-				for (CLinkedListIterator<TVolColEspecial> cLinkedListIterator = new CLinkedListIterator<TVolColEspecial>(Globals.g_pMundo.GetListaVolColisionEspecial(), _bFF: true); flag && !cLinkedListIterator.IsAtEnd; cLinkedListIterator++)
+				for (CLinkedListIterator<TVolColEspecial> cLinkedListIterator = new CLinkedListIterator<TVolColEspecial>(Globals.g_pMundo.GetListaVolColisionEspecial(), _bFF: true); visible && !cLinkedListIterator.IsAtEnd; cLinkedListIterator++)
 				{
 					TVolColEspecial tVolColEspecial = (TVolColEspecial)cLinkedListIterator;
 					// A special volume counts only if it occludes and either of its sectors lies
@@ -125,11 +125,11 @@ public class TestVisibilidad
 					{
 						continue;
 					}
-					flag = !CVolColision.IntersecaSegmentoConVolumen(P, P2, tVolColEspecial.pVolCol, tVolColEspecial.vPos, tVolColEspecial.tAng);
+					visible = !CVolColision.IntersecaSegmentoConVolumen(P, P2, tVolColEspecial.pVolCol, tVolColEspecial.vPos, tVolColEspecial.tAng);
 				}
 			}
 		}
-		return flag;
+		return visible;
 	}
 
 	/// <summary>
@@ -138,8 +138,8 @@ public class TestVisibilidad
 	/// </summary>
 	public static bool TestVisibilidadPosicion(TDescriptorPosicion OrigenDescPos, TVector3 PosDestino, CBicho pOclusorIgnorable1 = null, CBicho pOclusorIgnorable2 = null)
 	{
-		bool flag = OrigenDescPos.pSector.GetMapa().TraceLineVisible(OrigenDescPos.Posicion, PosDestino, OrigenDescPos.pSector);
-		if (flag)
+		bool visible = OrigenDescPos.pSector.GetMapa().TraceLineVisible(OrigenDescPos.Posicion, PosDestino, OrigenDescPos.pSector);
+		if (visible)
 		{
 			CMapa mapa = OrigenDescPos.pSector.GetMapa();
 			foreach (CBicho pOclusor in Globals.g_pMundo.GetListaBichosOclusores().realList)
@@ -151,30 +151,30 @@ public class TestVisibilidad
 				CVolColision volColision = pOclusor.GetVolColision();
 				if (volColision != null)
 				{
-					flag = !CVolColision.IntersecaSegmentoConVolumen(OrigenDescPos.Posicion, PosDestino, volColision, pOclusor.m_DescPos.Posicion, pOclusor.GetAngulo());
-					if (!flag)
+					visible = !CVolColision.IntersecaSegmentoConVolumen(OrigenDescPos.Posicion, PosDestino, volColision, pOclusor.m_DescPos.Posicion, pOclusor.GetAngulo());
+					if (!visible)
 					{
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (visible)
 			{
 				// Uses the shared static iterator, so this method is not reentrant.
 				s_TVolColEspecial_iter.Set(Globals.g_pMundo.GetListaVolColisionEspecial(), true);
-				for (CLinkedListIterator<TVolColEspecial> cLinkedListIterator = s_TVolColEspecial_iter; flag && !cLinkedListIterator.IsAtEnd; cLinkedListIterator++)
+				for (CLinkedListIterator<TVolColEspecial> cLinkedListIterator = s_TVolColEspecial_iter; visible && !cLinkedListIterator.IsAtEnd; cLinkedListIterator++)
 				{
 					TVolColEspecial tVolColEspecial = (TVolColEspecial)cLinkedListIterator;
 					if (!tVolColEspecial.EsOclusor() || ((tVolColEspecial.pSector == null || (object)tVolColEspecial.pSector.GetMapa() != (object)mapa) && (tVolColEspecial.pSectorSecundario == null || (object)tVolColEspecial.pSectorSecundario.GetMapa() != (object)mapa)))
 					{
 						continue;
 					}
-					flag = !CVolColision.IntersecaSegmentoConVolumen(OrigenDescPos.Posicion, PosDestino, tVolColEspecial.pVolCol, tVolColEspecial.vPos, tVolColEspecial.tAng);
+					visible = !CVolColision.IntersecaSegmentoConVolumen(OrigenDescPos.Posicion, PosDestino, tVolColEspecial.pVolCol, tVolColEspecial.vPos, tVolColEspecial.tAng);
 				}
 				s_TVolColEspecial_iter.End();
 			}
 		}
-		return flag;
+		return visible;
 	}
 
 	public static bool TestVisibilidadPosicion(TDescriptorPosicion OrigenDescPos, TDescriptorPosicion DestinoDescPos, CBicho pOclusorIgnorable1, CBicho pOclusorIgnorable2)
