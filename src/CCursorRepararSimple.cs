@@ -39,15 +39,15 @@ public class CCursorRepararSimple : CCursorLogicoSimple {
 
 	public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado)
 	{
-		bool flag = false;
+		bool sensible = false;
 		// Only a creature with a compartment whose bit 1 is set counts; a creature with no
 		// compartment is never a target.
 		CHabitaculo habitaculo = pBicho.GetHabitaculo();
 		if (habitaculo != null && (habitaculo.GetnFlags() & 1U) != 0U)
 		{
-			flag = true;
+			sensible = true;
 		}
-		return flag;
+		return sensible;
 	}
 
 	public override bool EsSensibleAArea(CArea pAreaBajoCursor, CBicho pBichoSeleccionado)
@@ -57,13 +57,13 @@ public class CCursorRepararSimple : CCursorLogicoSimple {
 
 	public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoSeleccionado)
 	{
-		CursorGrafico.Val val = this.m_nCursor;
+		CursorGrafico.Val cursor = this.m_nCursor;
 		CBicho pBichoBajoCursor = pDescPosCursor.pBichoBajoCursor;
 		if (pBichoBajoCursor != null && this.EsSensibleABicho(pBichoBajoCursor, pBichoSeleccionado))
 		{
-			val = this.m_nCursorActivo;
+			cursor = this.m_nCursorActivo;
 		}
-		return val;
+		return cursor;
 	}
 
 	public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CBicho pBichoSeleccionado)
@@ -86,13 +86,13 @@ public class CCursorRepararSimple : CCursorLogicoSimple {
 					}
 					// Bit 1 (FL_BICHO_SENSIBLE_DEBAJO) marks a sensitive creature under the
 					// cursor; 0 means nothing usable is there.
-					uint num = 0U;
+					uint nFlagsAux = 0U;
 					if (pDescPosCursor.pBichoBajoCursor != null && this.EsSensibleABicho(pDescPosCursor.pBichoBajoCursor, pBichoSeleccionado))
 					{
-						num |= 1U;
+						nFlagsAux |= 1U;
 						torden.u.pBicho = pDescPosCursor.pBichoBajoCursor;
 					}
-					if (num == 0U)
+					if (nFlagsAux == 0U)
 					{
 						// With no default verb set, a click on empty ground leaves the order at
 						// its defaults and sends it anyway.
@@ -130,15 +130,15 @@ public class CCursorRepararSimple : CCursorLogicoSimple {
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int num = 0;
+		int result = 0;
 		if (_pRW.IsReading())
 		{
 			// Reading clears the fields first, so a failed base read leaves defaults instead of
 			// stale values.
 			this.BorraVars();
 		}
-		num = base.Serialise(_pRW);
-		if (this.IsOk() && num == 0)
+		result = base.Serialise(_pRW);
+		if (this.IsOk() && result == 0)
 		{
 			// Field order and widths (two bytes, then three shorts) define the save layout;
 			// writing and reading must match exactly.
@@ -148,7 +148,7 @@ public class CCursorRepararSimple : CCursorLogicoSimple {
 			this.m_VerboObjeto = (TOrdenUsuario.Verbo.Val)_pRW.savType((short)this.m_VerboObjeto);
 			this.m_VerboBotonDerecho = (TOrdenUsuario.Verbo.Val)_pRW.savType((short)this.m_VerboBotonDerecho);
 		}
-		return num;
+		return result;
 	}
 
 	private void BorraVars()

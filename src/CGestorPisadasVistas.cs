@@ -66,15 +66,14 @@ public class CGestorPisadasVistas
 	public void VeoPisada(CBicho pBichoPisada)
 	{
 		TPisadaInfo tpisadaInfo = (TPisadaInfo)pBichoPisada.GetInfoEspecial();
-		bool flag = this.m_pPropietarioQueSigue == null;
-		if (flag || (!flag && (object)tpisadaInfo.pBicho == (object)this.m_pPropietarioQueSigue))
+		bool sinPropietario = this.m_pPropietarioQueSigue == null;
+		if (sinPropietario || (!sinPropietario && (object)tpisadaInfo.pBicho == (object)this.m_pPropietarioQueSigue))
 		{
 			// While a footprint is held, only a strictly higher sequence replaces it, so an equal
 			// or older one never overwrites the current.
 			if (this.m_bHayPisadaReciente)
 			{
-				bool flag2 = tpisadaInfo.uSecuencia > this.m_PisadaInfoReciente.uSecuencia;
-				if (flag2)
+				if (tpisadaInfo.uSecuencia > this.m_PisadaInfoReciente.uSecuencia)
 				{
 					this.GuardarComoMasReciente(pBichoPisada);
 				}
@@ -83,8 +82,7 @@ public class CGestorPisadasVistas
 			{
 				// After IgnorarActual, the ignored sequence stays as the floor so the same
 				// footprint is not picked up again; sequence zero is still accepted.
-				bool flag2 = tpisadaInfo.uSecuencia > this.m_uPisadaMasReciente || tpisadaInfo.uSecuencia == 0u;
-				if (flag2)
+				if (tpisadaInfo.uSecuencia > this.m_uPisadaMasReciente || tpisadaInfo.uSecuencia == 0u)
 				{
 					this.GuardarComoMasReciente(pBichoPisada);
 				}
@@ -148,9 +146,7 @@ public class CGestorPisadasVistas
 	/// </summary>
 	public int Serialise(ISavRW _pRW)
 	{
-		int num = 0;
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
@@ -165,6 +161,6 @@ public class CGestorPisadasVistas
 			this.m_bHaCambiado = _pRW.savType(this.m_bHaCambiado);
 			this.m_uPisadaMasReciente = _pRW.savType(this.m_uPisadaMasReciente);
 		}
-		return num;
+		return 0;
 	}
 }

@@ -83,18 +83,18 @@ public class CIntAlarma : ISavRWSerialise
 			{
 				m_uCantLuces = (uint)cMsb.GetNumIndexed();
 				m_paLuces = Arrays.NewArray<TBichoToken>(m_uCantLuces);
-				for (uint num = 0u; num < m_uCantLuces; num++)
+				for (uint i = 0u; i < m_uCantLuces; i++)
 				{
-					string str = cMsb.GetByIndex((int)num).GetStr();
-					m_paLuces[num].SetToken(str);
+					string str = cMsb.GetByIndex((int)i).GetStr();
+					m_paLuces[i].SetToken(str);
 				}
 			}
 			// If TIEMPO is missing, the default of 500 ticks is used.
 			m_iTiempoDefecto = pMsb.FindKeyedInt("TIEMPO", 500);
-			string text = pMsb.FindKeyedStr_OBL("NOMBRE", ref piErr);
+			string nombre = pMsb.FindKeyedStr_OBL("NOMBRE", ref piErr);
 			if (piErr == 0)
 			{
-				m_sNombre = text;
+				m_sNombre = nombre;
 			}
 		}
 		m_bOk = piErr == 0;
@@ -147,9 +147,9 @@ public class CIntAlarma : ISavRWSerialise
 					// The counter is reset here so that the fall is timed from zero.
 					m_uTiempoTranscurrido = 0u;
 					m_bVolumenEstaBajando = true;
-					float num = 1f;
-					m_fVolumenFinal = 0.4f * num;
-					m_fDiferencialVolumen = (num - m_fVolumenFinal) / 75f;
+					float volumenInicial = 1f;
+					m_fVolumenFinal = 0.4f * volumenInicial;
+					m_fDiferencialVolumen = (volumenInicial - m_fVolumenFinal) / 75f;
 				}
 			}
 			// Timed alarms count down only while on; when the count reaches zero they start the
@@ -314,11 +314,11 @@ public class CIntAlarma : ISavRWSerialise
 			m_bVolumenBajadoYa = false;
 			m_bVolumenEstaBajando = false;
 			m_bSonidoActivado = true;
-			for (uint num = 0u; num < m_uCantLuces; num++)
+			for (uint i = 0u; i < m_uCantLuces; i++)
 			{
-				if (m_paLuces[num].pBicho != null)
+				if (m_paLuces[i].pBicho != null)
 				{
-					m_paLuces[num].pBicho.RecibeMensaje(227, null);
+					m_paLuces[i].pBicho.RecibeMensaje(227, null);
 				}
 			}
 			m_fVolumenActual = 1f;
@@ -331,11 +331,11 @@ public class CIntAlarma : ISavRWSerialise
 	{
 		m_uEstado = 0u;
 		m_bConTiempo = false;
-		for (uint num = 0u; num < m_uCantLuces; num++)
+		for (uint i = 0u; i < m_uCantLuces; i++)
 		{
-			if (m_paLuces[num].pBicho != null)
+			if (m_paLuces[i].pBicho != null)
 			{
-				m_paLuces[num].pBicho.RecibeMensaje(226, null);
+				m_paLuces[i].pBicho.RecibeMensaje(226, null);
 			}
 		}
 		PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
@@ -347,9 +347,9 @@ public class CIntAlarma : ISavRWSerialise
 	/// </summary>
 	private void BuscaPunterosBichos()
 	{
-		for (uint num = 0u; num < m_uCantLuces; num++)
+		for (uint i = 0u; i < m_uCantLuces; i++)
 		{
-			m_paLuces[num].BuscaPuntero(true);
+			m_paLuces[i].BuscaPuntero(true);
 		}
 	}
 

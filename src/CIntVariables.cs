@@ -109,10 +109,10 @@ public class CIntVariables : ISavRWSerialise
         {
             m_uCantVars = (uint)pMsb.GetNumIndexed();
             m_paVars = Arrays.NewArray<TVar>(m_uCantVars);
-            for (uint num = 0u; num < m_uCantVars; num++)
+            for (uint i = 0u; i < m_uCantVars; i++)
             {
-                CMsb byIndex = pMsb.GetByIndex((int)num);
-                TVar tVar = m_paVars[(int)num];
+                CMsb byIndex = pMsb.GetByIndex((int)i);
+                TVar tVar = m_paVars[(int)i];
                 tVar.sNombre = byIndex.FindKeyedStr_OBL("VAR");
                 // An unknown type name gives TD_DESCONOCIDO and the variable keeps default values.
                 string pszLitTipo = byIndex.FindKeyedStr_OBL("TIPO");
@@ -158,15 +158,15 @@ public class CIntVariables : ISavRWSerialise
     /// </summary>
     public uint GetIndice(string pszNombre, bool bAvisarDeError = true)
     {
-        uint num = uint.MaxValue;
-        for (uint num2 = 0u; num2 < m_uCantVars && num == uint.MaxValue; num2++)
+        uint indice = uint.MaxValue;
+        for (uint i = 0u; i < m_uCantVars && indice == uint.MaxValue; i++)
         {
-            if (Base.stricmp(pszNombre, m_paVars[num2].sNombre) == 0)
+            if (Base.stricmp(pszNombre, m_paVars[i].sNombre) == 0)
             {
-                num = num2;
+                indice = i;
             }
         }
-        return num;
+        return indice;
     }
 
     public TTipoDato GetTipo(uint uInd)
@@ -185,13 +185,13 @@ public class CIntVariables : ISavRWSerialise
     /// </summary>
     public int GetInt(uint uInd)
     {
-        uint num = 0u;
+        uint valor = 0u;
         TVar var = GetVar(uInd);
         if (var != null)
         {
-            num = (uint)var.iValor;
+            valor = (uint)var.iValor;
         }
-        return (int)num;
+        return (int)valor;
     }
 
     public float GetFloat(uint uInd)
@@ -311,11 +311,11 @@ public class CIntVariables : ISavRWSerialise
     private TTipoDato GetTipoDato(string pszLitTipo, bool bAvisarDeError = true)
     {
         TTipoDato result = TTipoDato.TD_DESCONOCIDO;
-        for (uint num = 0u; num < 4 && result == TTipoDato.TD_DESCONOCIDO; num++)
+        for (uint i = 0u; i < 4 && result == TTipoDato.TD_DESCONOCIDO; i++)
         {
-            if (Base.EqualStringNoCase(st_apszTiposDato[num], pszLitTipo))
+            if (Base.EqualStringNoCase(st_apszTiposDato[i], pszLitTipo))
             {
-                result = (TTipoDato)num;
+                result = (TTipoDato)i;
             }
         }
         return result;
