@@ -33,14 +33,14 @@ public class CAUActuarSobre : CAcUsuario
     public override int Init(CMsb pMsb)
     {
         this.BorraVars();
-        int num = base.Init(pMsb);
-        if (num == 0)
+        int result = base.Init(pMsb);
+        if (result == 0)
         {
             // Only names are stored here. Objects are looked up in PostInit, once the world
             // exists.
             this.InicializarListaTokensActuables(pMsb);
         }
-        return num;
+        return result;
     }
     public override int Attach(CBicho pBicho, CComporUsuario pComporUsuario)
     {
@@ -162,9 +162,9 @@ public class CAUActuarSobre : CAcUsuario
         if (cMsb != null)
         {
             int numIndexed = cMsb.GetNumIndexed();
-            for (int num = 0; num < numIndexed; num++)
+            for (int i = 0; i < numIndexed; i++)
             {
-                string str = cMsb.GetByIndex(num).GetStr();
+                string str = cMsb.GetByIndex(i).GetStr();
                 CToken token = new CToken();
                 token.SetString(str);
                 this.tIni.m_ListaNombresBichosActuables.InsPrimero(token);
@@ -192,7 +192,7 @@ public class CAUActuarSobre : CAcUsuario
     }
     private void ProcesaOrdenActuarSobre(TOrdenUsuario _pOrdenUsuario)
     {
-        bool flag = false;
+        bool ordenAceptada = false;
         CBicho pBicho = _pOrdenUsuario.u.pBicho;
         if (pBicho != null)
         {
@@ -203,7 +203,7 @@ public class CAUActuarSobre : CAcUsuario
             if (this.m_pBicho.EstaEnAreaDeManejo(pBicho))
             {
                 this.OrientateHaciaActuable(this.m_pBichoActuable);
-                flag = true;
+                ordenAceptada = true;
             }
             else if (this.m_pComporUsuario.VeteABicho(pBicho, bCorre, tEstadoLogico, TTipoUso.USO_APROXIMAR) == 0)
             {
@@ -214,12 +214,12 @@ public class CAUActuarSobre : CAcUsuario
                 }
                 this.m_pComporUsuario.ActivaIniciativaPropia(true);
                 this.m_uEstado = CAUActuarSobre.TEstado.E_GOTO_ACTUABLE;
-                flag = true;
+                ordenAceptada = true;
             }
         }
         // Covers a null target and a path that cannot be found. Both refuse audibly and end the
         // action.
-        if (!flag)
+        if (!ordenAceptada)
         {
             if (this.m_pBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_BUCEANDO)
             {

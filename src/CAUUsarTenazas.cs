@@ -32,10 +32,10 @@ public class CAUUsarTenazas : CAcUsuario
     {
         BorraVars();
 
-        int num = 0;
-        num |= base.Init(pMsb);
+        int result = 0;
+        result |= base.Init(pMsb);
 
-        if (num != 0)
+        if (result != 0)
         {
             return 1;
         }
@@ -45,10 +45,10 @@ public class CAUUsarTenazas : CAcUsuario
 
     public override int Attach(CBicho pBicho, CComporUsuario pComporUsuario)
     {
-        int num = 0;
-        num |= base.Attach(pBicho, pComporUsuario);
+        int result = 0;
+        result |= base.Attach(pBicho, pComporUsuario);
 
-        if (num != 0)
+        if (result != 0)
         {
             return 1;
         }
@@ -236,7 +236,7 @@ public class CAUUsarTenazas : CAcUsuario
 
             bool abCorre = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
             m_pAlambrada = pOrdenUsuario.u.pBicho;
-            TDescriptorPosicion[] array = null;
+            TDescriptorPosicion[] posicionesCortar = null;
             uint piNumPosiciones = 0u;
             TipoBicho tBicho = m_pAlambrada.GetTipoBicho();
             TipoBicho tipoBicho = tBicho;
@@ -245,7 +245,7 @@ public class CAUUsarTenazas : CAcUsuario
                 TInfoAlambrada tInfoAlambrada = (TInfoAlambrada)m_pAlambrada.GetInfoEspecial();
                 if (tInfoAlambrada != null)
                 {
-                    array = tInfoAlambrada.GetPosicionesCortar();
+                    posicionesCortar = tInfoAlambrada.GetPosicionesCortar();
                     piNumPosiciones = tInfoAlambrada.GetNumPosicionesCortar();
                 }
             }
@@ -254,7 +254,7 @@ public class CAUUsarTenazas : CAcUsuario
                 TInfoVallaElectrificable tInfoVallaElectrificable = (TInfoVallaElectrificable)m_pAlambrada.GetInfoEspecial();
                 if (tInfoVallaElectrificable != null)
                 {
-                    array = tInfoVallaElectrificable.GetPosicionesCortar();
+                    posicionesCortar = tInfoVallaElectrificable.GetPosicionesCortar();
                     piNumPosiciones = tInfoVallaElectrificable.GetNumPosicionesCortar();
                 }
             }
@@ -270,7 +270,7 @@ public class CAUUsarTenazas : CAcUsuario
             uint piPosCOO = 0u;
             // The shortest path to any of the fence's cutting spots is chosen; a fence with no
             // spots, or no reachable one, falls through to the cases below.
-            if (piNumPosiciones > 0 && m_pComporUsuario.EligeCaminoMasCorto(array, (int)piNumPosiciones, abCorre, ref piPosCOO, m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse()) == 0)
+            if (piNumPosiciones > 0 && m_pComporUsuario.EligeCaminoMasCorto(posicionesCortar, (int)piNumPosiciones, abCorre, ref piPosCOO, m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse()) == 0)
             {
                 PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
                 m_uEstado = TEstado.YENDO_A_PUNTO;

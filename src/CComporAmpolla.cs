@@ -17,13 +17,13 @@ public class CComporAmpolla : CCompor
 	{
 		this.End();
 		this.BorraVars();
-		int num = base.Init(pMsb);
-		if (num == 0)
+		int result = base.Init(pMsb);
+		if (result == 0)
 		{
 			this.m_InfoAmpolla.uNumAmpollas = (uint)pMsb.FindKeyedInt("NUMUNIDADES", 1);
 			this.m_InfoAmpolla.uNumDosis = this.m_InfoAmpolla.uNumAmpollas * 3u;
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -59,15 +59,15 @@ public class CComporAmpolla : CCompor
 
 	public override int Attach(CBicho pBicho)
 	{
-		int num = base.Attach (pBicho);
-		if (num == 0)
+		int result = base.Attach (pBicho);
+		if (result == 0)
 		{
 			// Registers the vial data with its owner and marks it pickable through flag 262144
 			// (0x40000).
 			this.m_pBicho.SetTipoBicho(TipoBicho.TPB_AMPOLLA, this.m_InfoAmpolla);
 			this.m_pBicho.GetFlagsCogible().Set(262144u);
 		}
-		return num;
+		return result;
 	}
 
 	public override void Detach()

@@ -10,10 +10,10 @@ public class CIntendencia_Versus : CIntendenciaLocal {
     private CLinkedListPtrPlusIterator_ReadOnly<CBicho> m_CBicho_Plus_Iter = new CLinkedListPtrPlusIterator_ReadOnly<CBicho>();
 
     public override int Init(CMsb pMsb) {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
-        if (num == 0) {
+        if (result == 0) {
             Init();
         }
         // The lists are created after Init() because BorraVars, called above, sets them to null.
@@ -21,7 +21,7 @@ public class CIntendencia_Versus : CIntendenciaLocal {
         m_pListaAlemanes.Init();
         m_pListaAliados = new CListaBichos();
         m_pListaAliados.Init();
-        return num;
+        return result;
     }
 
     public override void End() {
@@ -45,21 +45,21 @@ public class CIntendencia_Versus : CIntendenciaLocal {
     public override void Run() {
         Globals.g_pMundo.GetIntendencia().GetFlags();
         base.Run();
-        bool flag = false;
+        bool finPartida = false;
         EMsgFM eMsgFM = EMsgFM.MFM_HUIDA_PERO_OBJETIVOS_NO_CONSEGUIDOS;
         // If both sides are empty in the same frame, the German check below runs last and decides
         // the result.
         if (m_pListaAliados.GetCantBichosVivos_Fast() == 0) {
-            flag = true;
+            finPartida = true;
             // A controllable side other than 0 means the player is not Allied, so losing all
             // Allies counts as victory for them.
             eMsgFM = ((Globals.g_pInfoJuegoParticular.GetBandoBichosPuedoControlar() == 0) ? EMsgFM.MFM_DERROTA : EMsgFM.MFM_VICTORIA);
         }
         if (m_pListaAlemanes.GetCantBichosVivos_Fast() == 0) {
-            flag = true;
+            finPartida = true;
             eMsgFM = ((Globals.g_pInfoJuegoParticular.GetBandoBichosPuedoControlar() == 1) ? EMsgFM.MFM_DERROTA : EMsgFM.MFM_VICTORIA);
         }
-        if (flag) {
+        if (finPartida) {
             Globals.g_pMundo.GetIntendencia().GetFinalMision().SetMensajeDesdeFuera(eMsgFM);
         }
     }

@@ -491,8 +491,8 @@ public class CShootMetralleta : CShoot
 		// The shot is snapped onto the creature only when its centre lies within the cylinder
 		// radius of the shot line and no farther away than the shot's own endpoint.
 		bool bDentroRadio = fDistLinea < cVolColisionCilindro.GetRadio();
-		bool flag = fDistBicho <= fDistDisparo;
-		if (bDentroRadio && flag)
+		bool bDentroDistancia = fDistBicho <= fDistDisparo;
+		if (bDentroRadio && bDentroDistancia)
 		{
 			result = vecBicho;
 		}
@@ -518,8 +518,8 @@ public class CShootMetralleta : CShoot
 		float fDistDisparo = GlobalMembers.Dist2Vector(pvec2Origen, pvec2Destino);
 		// If no edge is crossed, the distance stays at float.MaxValue and the computed point is
 		// used.
-		bool flag = pfCorteDist < fDistDisparo;
-		if (bCorte && flag)
+		bool bCorteAntes = pfCorteDist < fDistDisparo;
+		if (bCorte && bCorteAntes)
 		{
 			result = vecBicho;
 		}
@@ -556,9 +556,9 @@ public class CShootMetralleta : CShoot
 			if (UtilGeometry.GEOM_CalculateSegmentLineIntersection(vec2Origen2, vec2Destino2, pvec2Origen, right, ref vec2Corte))
 			{
 				float fDist = GlobalMembers.DistVector(vec2Corte, pvec2Origen);
-				bool flag = fDist < pfCorteDist;
+				bool bMasCercano = fDist < pfCorteDist;
 				// The nearest crossing along the shot line wins.
-				if (!result || flag)
+				if (!result || bMasCercano)
 				{
 					pvecCorte = vec2Corte;
 					pfCorteDist = fDist;

@@ -180,8 +180,8 @@ public class CVisorMundo
                 tvectorI = default(TVectorI2);
                 if (this.m_pVisorYUV != null && this.m_pVisorYUV.GetSizeVista(ref tvectorI, this.m_pMundo.GetEscenario(), (uint)this.m_pMundo.GetCamaraIndex(this.m_pCamara), 1f))
                 {
-                    float num = 1f;
-                    GlobalMembers.SetRect(ref pRectVisor, 0, 0, (int)((float)tvectorI.x * num), (int)((float)tvectorI.y * num));
+                    float escala = 1f;
+                    GlobalMembers.SetRect(ref pRectVisor, 0, 0, (int)((float)tvectorI.x * escala), (int)((float)tvectorI.y * escala));
                     return;
                 }
                 GlobalMembers.SetRect(ref pRectVisor, 0, 0, 0, 0);
@@ -914,12 +914,12 @@ public class CVisorMundo
             // Grows to the current count plus 20 and copies the existing entries before storing
             // the new one.
             this.m_nMaxMascaras = this.m_nMascaras + 20U;
-            CMascarasVolumenCamara[] array = new CMascarasVolumenCamara[(int)this.m_nMaxMascaras];
-            for (uint num = 0U; num < this.m_nMascaras; num += 1U)
+            CMascarasVolumenCamara[] nuevasMascaras = new CMascarasVolumenCamara[(int)this.m_nMaxMascaras];
+            for (uint i = 0U; i < this.m_nMascaras; i += 1U)
             {
-                array[(int)num] = this.m_pMascaras[(int)num];
+                nuevasMascaras[(int)i] = this.m_pMascaras[(int)i];
             }
-            this.m_pMascaras = array;
+            this.m_pMascaras = nuevasMascaras;
             this.m_pMascaras[(int)this.m_nMascaras] = pMask;
         }
 

@@ -214,20 +214,20 @@ public class CVisorYUV
 			int iPosCargaY = (int)(fYPos * m_fZoomVista - m_fYPos);
 			m_fXPos = fXPos * m_fZoomVista;
 			m_fYPos = fYPos * m_fZoomVista;
-			int value = (int)Mathf.Floor(m_fXPos);
-			int value2 = (int)Mathf.Floor(m_fYPos);
-			int num = (int)Math.Ceiling(m_fXPos + (float)GetAncho() * m_fInvRatioZoom);
-			int num2 = (int)Math.Ceiling(m_fYPos + (float)GetAlto() * m_fInvRatioZoom);
-			m_iBloque64Xi = value >> 6;
-			m_iBloque64Yi = value2 >> 6;
-			m_iBloque64Xf = num >> 6;
-			m_iBloque64Yf = num2 >> 6;
-			int num3 = (int)m_InformacionVistaActiva.uAnchoBloques64 - 1;
-			int num4 = (int)m_InformacionVistaActiva.uAltoBloques64 - 1;
-			m_iBloque64Xi = ((m_iBloque64Xi < 0) ? 0 : ((m_iBloque64Xi > num3) ? num3 : m_iBloque64Xi));
-			m_iBloque64Xf = ((m_iBloque64Xf < 0) ? 0 : ((m_iBloque64Xf > num3) ? num3 : m_iBloque64Xf));
-			m_iBloque64Yi = ((m_iBloque64Yi < 0) ? 0 : ((m_iBloque64Yi > num4) ? num4 : m_iBloque64Yi));
-			m_iBloque64Yf = ((m_iBloque64Yf < 0) ? 0 : ((m_iBloque64Yf > num4) ? num4 : m_iBloque64Yf));
+			int xIni = (int)Mathf.Floor(m_fXPos);
+			int yIni = (int)Mathf.Floor(m_fYPos);
+			int xFin = (int)Math.Ceiling(m_fXPos + (float)GetAncho() * m_fInvRatioZoom);
+			int yFin = (int)Math.Ceiling(m_fYPos + (float)GetAlto() * m_fInvRatioZoom);
+			m_iBloque64Xi = xIni >> 6;
+			m_iBloque64Yi = yIni >> 6;
+			m_iBloque64Xf = xFin >> 6;
+			m_iBloque64Yf = yFin >> 6;
+			int maxBloqueX = (int)m_InformacionVistaActiva.uAnchoBloques64 - 1;
+			int maxBloqueY = (int)m_InformacionVistaActiva.uAltoBloques64 - 1;
+			m_iBloque64Xi = ((m_iBloque64Xi < 0) ? 0 : ((m_iBloque64Xi > maxBloqueX) ? maxBloqueX : m_iBloque64Xi));
+			m_iBloque64Xf = ((m_iBloque64Xf < 0) ? 0 : ((m_iBloque64Xf > maxBloqueX) ? maxBloqueX : m_iBloque64Xf));
+			m_iBloque64Yi = ((m_iBloque64Yi < 0) ? 0 : ((m_iBloque64Yi > maxBloqueY) ? maxBloqueY : m_iBloque64Yi));
+			m_iBloque64Yf = ((m_iBloque64Yf < 0) ? 0 : ((m_iBloque64Yf > maxBloqueY) ? maxBloqueY : m_iBloque64Yf));
 			if (UsarCache())
 			{
 				int iBloque64Xi = m_iBloque64Xi;
