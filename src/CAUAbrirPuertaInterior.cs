@@ -251,14 +251,14 @@ public class CAUAbrirPuertaInterior : CAcUsuario
                 CGestorEstadosLogicos.TEstadoLogico tEstadoLogico = this.m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
                 // Two candidate stand points, one on each side of the door. The mover picks the
                 // shorter route from the character to either of them.
-                TDescriptorPosicion[] array = new TDescriptorPosicion[]
+                TDescriptorPosicion[] posiciones = new TDescriptorPosicion[]
 				{
 					new TDescriptorPosicion(tInfoPuertaSector.CalcP0(this.m_pBicho)),
 					new TDescriptorPosicion(tInfoPuertaSector.CalcP1(this.m_pBicho))
 				};
-                int num = 2;
-                uint num2 = 0u;
-                if (this.m_pComporUsuario.EligeCaminoMasCorto(array, num, bCorre, ref num2, tEstadoLogico) == 0)
+                int numPosiciones = 2;
+                uint iPosicionElegida = 0u;
+                if (this.m_pComporUsuario.EligeCaminoMasCorto(posiciones, numPosiciones, bCorre, ref iPosicionElegida, tEstadoLogico) == 0)
                 {
                     this.m_pComporUsuario.ActivaIniciativaPropia(true);
                     // The key is reserved only when opening a locked door without invulnerability.

@@ -58,11 +58,11 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 
 	public override bool RecibeOrdenUsuario(TOrdenUsuario pOrdenUsuario)
 	{
-		bool flag = true;
+		bool aceptada = true;
 		if (pOrdenUsuario != null)
 		{
-			TOrdenUsuario.Verbo.Val val = pOrdenUsuario.m_Verbo;
-			switch (val)
+			TOrdenUsuario.Verbo.Val verbo = pOrdenUsuario.m_Verbo;
+			switch (verbo)
 			{
 				case TOrdenUsuario.Verbo.Val.V_BUCEA_SEGUN_TECLADO:
 					{
@@ -76,9 +76,9 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 					}
 				default:
 					{
-						if (val != TOrdenUsuario.Verbo.Val.V_DESACTIVA_MINA_MARINA)
+						if (verbo != TOrdenUsuario.Verbo.Val.V_DESACTIVA_MINA_MARINA)
 						{
-							flag = false;
+							aceptada = false;
 							break;
 						}
 						else
@@ -89,7 +89,7 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 					}
 			}
 		}
-		return flag;
+		return aceptada;
 	}
 
 	public override void IniciaActivacionPorOrdenUsuario(TOrdenUsuario pOrdenUsuario)
@@ -244,7 +244,7 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 
 	private void ordenDesactivaMinaMarina(TOrdenUsuario pOrdenUsuario)
 	{
-		bool flag = false;
+		bool mismaMina = false;
 		// The previous target is kept so that a repeated order on the mine being defused leaves
 		// the sequence running.
 		CBicho pBicho = this.m_pMina;
@@ -262,7 +262,7 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 				{
 					if (pBicho == this.m_pMina)
 					{
-						flag = true;
+						mismaMina = true;
 					}
 					else
 					{
@@ -272,7 +272,7 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 					}
 				}
 			}
-			if (!flag)
+			if (!mismaMina)
 			{
 				// A previously handled mine is told it is no longer handled before the new one is claimed.
 				if (pBicho != null && pBicho != this.m_pMina)
@@ -288,9 +288,9 @@ public class CAUDesactivarMinaMarina : CAcUsuario
 					this.m_bDesactivando = false;
 					this.m_uEstado = CAUDesactivarMinaMarina.eEstado.E_INACTIVO;
 				}
-				bool flag1 = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
+				bool correr = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
 				CGestorEstadosLogicos.TEstadoLogico estadoLogicoMasAdecuadoParaMoverse = this.m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
-				if (this.m_pComporUsuario.VeteABicho(this.m_pMina, flag1, estadoLogicoMasAdecuadoParaMoverse, TTipoUso.USO_APROXIMAR) == 0)
+				if (this.m_pComporUsuario.VeteABicho(this.m_pMina, correr, estadoLogicoMasAdecuadoParaMoverse, TTipoUso.USO_APROXIMAR) == 0)
 				{
 					// Message 126 is sent and m_bDesactivando is set only once the path is
 					// accepted. This way the end message 127 goes only to a mine that was actually

@@ -154,13 +154,13 @@ public class CCambiaSectores : ISavRWSerialise
 		else
 		{
 			CLinkedList<TCambiosNumMinas> cLinkedList = new CLinkedList<TCambiosNumMinas>();
-			for (uint num = 0u; num < uNumSectores; num += 1u)
+			for (uint i = 0u; i < uNumSectores; i += 1u)
 			{
-				if (pSectores[(int)num].GetNumMinas() > 0)
+				if (pSectores[(int)i].GetNumMinas() > 0)
 				{
 					TCambiosNumMinas tCambiosNumMinas = new TCambiosNumMinas();
-					tCambiosNumMinas.pSec = pSectores[(int)num];
-					tCambiosNumMinas.uNumMinas = pSectores[(int)num].GetNumMinas();
+					tCambiosNumMinas.pSec = pSectores[(int)i];
+					tCambiosNumMinas.uNumMinas = pSectores[(int)i].GetNumMinas();
 					cLinkedList.Inserta(tCambiosNumMinas);
 				}
 			}

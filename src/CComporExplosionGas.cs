@@ -36,8 +36,8 @@ public class CComporExplosionGas : CCompor
 
     public override int Attach(CBicho pBicho)
     {
-        int num = base.Attach(pBicho);
-        if (num == 0)
+        int result = base.Attach(pBicho);
+        if (result == 0)
         {
             this.m_pBicho.SetTipoBicho(TipoBicho.TPB_EXPLOSION_GAS, null);
             this.m_pBicho.GetFlagsCogible().Set(16u);
@@ -46,7 +46,7 @@ public class CComporExplosionGas : CCompor
             cChuminada.Init(this.m_pBicho.m_nEscenario, this.m_pBicho.GetPos(), 30u, false, 25u, 25u);
             Globals.g_pMundo.Inserta_Chuminada(cChuminada);
         }
-        return num;
+        return result;
     }
 
     public override void Detach()

@@ -133,7 +133,7 @@ public class CComporFogata : CCompor
         CDescEscenario descEscenario = Globals.g_pMundo.GetDescEscenario(this.m_pBicho.m_nEscenario);
         if (descEscenario != null && descEscenario.GetEmv() != null)
         {
-            CBitmap[] array = new CBitmap[1]
+            CBitmap[] bitmapsFuego = new CBitmap[1]
             {
                 Globals.g_RecursosEfectosEspeciales.GetBitmapByName("Lanzallamas01")
             };
@@ -143,7 +143,7 @@ public class CComporFogata : CCompor
             this.m_pVisualDinamico.GetVolume().InitCylinder(20f, 30f);
             this.m_pVisualDinamico.SetEsVolEspecial(true);
             this.m_pFuego = new CPSystemLanzaLLamas[1];
-            TVector3[] array2 = new TVector3[1]
+            TVector3[] offsetsFuego = new TVector3[1]
             {
                 new TVector3
                 {
@@ -161,7 +161,7 @@ public class CComporFogata : CCompor
                 if (cVisualParticulas3D.Init(this.m_pFuego[i]) != 1)
                 {
                     TVector3 tVector = default(TVector3);
-                    GlobalMembers.AddVector(ref tVector, this.m_vPosicion, array2[i]);
+                    GlobalMembers.AddVector(ref tVector, this.m_vPosicion, offsetsFuego[i]);
                     this.m_pVisualDinamico.SetVisualGrafico(cVisualParticulas3D, (uint)i);
                     this.m_pFuego[i].Init(GameToUnity.ParticleSystem.FireCamp, tVector, TVector3.Zero, this.m_pBicho.m_nEscenario);
                     this.m_pFuego[i].ActivarSistema(false);

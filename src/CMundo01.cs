@@ -306,9 +306,9 @@ public partial class CMundo {
 		for( int j = 0; j < numEntes && i == 0; ++j ) {
 			CMsb cmsb = pMsbListaEntes.GetByIndex( j );
 			if( cmsb != null ) {
-				CMsb.INIT_INDEX_STR_OBLIGATORIO( cmsb, 0, out string text, "Desconocido" );
+				CMsb.INIT_INDEX_STR_OBLIGATORIO( cmsb, 0, out string tipoEnte, "Desconocido" );
 				if( i == 0 ) {
-					CEnte cente = RegistroEntes.CreaEnte( text );
+					CEnte cente = RegistroEntes.CreaEnte( tipoEnte );
 					if( cente != null ) {
 						if( i == 0 ) {
 							CMsb cmsb2 = cmsb.GetByIndex( 1 );
@@ -367,9 +367,9 @@ public partial class CMundo {
 		if( cmsb != null ) {
 			int numListas = cmsb.GetNumIndexed();
 			for( int j = 0; j < numListas && i == 0; ++j ) {
-				CMsb.INIT_INDEX_STR_OBLIGATORIO( cmsb, j, out string text, "Desconocido" );
+				CMsb.INIT_INDEX_STR_OBLIGATORIO( cmsb, j, out string nombreLista, "Desconocido" );
 				if( i == 0 ) {
-					int hashLista = Globals.StringHash( text );
+					int hashLista = Globals.StringHash( nombreLista );
 					if( hashLista == m_CHOC ) {
 						MeteBichoEnListas( pb, 8u, true );
 					} else if( hashLista == m_OCLU ) {
@@ -731,15 +731,15 @@ public partial class CMundo {
 	private int Init_Huellas( CMsb _pHuellas ) {
 		if( _pHuellas != null ) {
 			m_iTonoHuellas = 0;
-			string text = _pHuellas.FindKeyedStr( "TONO_HUELLAS", "" );
-			if( text.Length > 0 ) {
-				if( Base.strcmp( text, "TONO_NEGRO" ) == 0 ) {
+			string tono = _pHuellas.FindKeyedStr( "TONO_HUELLAS", "" );
+			if( tono.Length > 0 ) {
+				if( Base.strcmp( tono, "TONO_NEGRO" ) == 0 ) {
 					m_iTonoHuellas = 1;
-				} else if( Base.strcmp( text, "TONO_GRIS" ) == 0 ) {
+				} else if( Base.strcmp( tono, "TONO_GRIS" ) == 0 ) {
 					m_iTonoHuellas = 2;
-				} else if( Base.strcmp( text, "TONO_AZUL" ) == 0 ) {
+				} else if( Base.strcmp( tono, "TONO_AZUL" ) == 0 ) {
 					m_iTonoHuellas = 3;
-				} else if( Base.strcmp( text, "TONO_AZULADO" ) == 0 ) {
+				} else if( Base.strcmp( tono, "TONO_AZULADO" ) == 0 ) {
 					m_iTonoHuellas = 4;
 				}
 			}
