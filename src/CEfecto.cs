@@ -29,16 +29,16 @@ public abstract class CEfecto
     {
         End();
         BorraVars();
-        int num = 1;
+        int result = 1;
         if (pBicho != null && pSector != null)
         {
             m_pBicho = pBicho;
             m_vec3Pos = pPos;
             m_pSector = pSector;
             m_bOk = true;
-            num = 0;
+            result = 0;
         }
-        return num;
+        return result;
     }
 
     public virtual void End()

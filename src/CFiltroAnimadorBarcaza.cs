@@ -24,7 +24,7 @@ public class CFiltroAnimadorBarcaza : CFiltroAnimador
 
     public override int Init(CInfoAnim pInfoAnim)
     {
-        int num = 0;
+        int result = 0;
         // Ends any earlier setup and clears the stored state before the base Init, so a second
         // Init starts from a clean state.
         End();
@@ -34,7 +34,7 @@ public class CFiltroAnimadorBarcaza : CFiltroAnimador
             m_pFiltroBarcaza = new CFiltroBarcaza();
             GetJointsID(pInfoAnim);
             UpdateFiltroJointsID();
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 base.End();

@@ -11,17 +11,17 @@ public class CGestorEfectosTableados
 
 	public int Init()
 	{
-		// Nothing in Init can fail, so num stays 0 and Init always returns 0 with m_bOk set to
+		// Nothing in Init can fail, so result stays 0 and Init always returns 0 with m_bOk set to
 		// true.
-		int num = 0;
+		int result = 0;
 		// Calling End first lets Init be repeated; any bitmaps from an earlier successful Init are
 		// dropped before new ones are made.
 		this.End();
 		this.BorraVars();
 		this.m_pLupaFrancotirador = new CBitmap();
 		this.m_pPrismaticos = new CBitmap();
-		this.m_bOk = (num == 0);
-		return num;
+		this.m_bOk = (result == 0);
+		return result;
 	}
 
 	public void End()

@@ -18,18 +18,18 @@ public class CGestorGraficosJuegoPermanentes
 	{
 		// End runs first so a second Init drops any earlier library before loading again.
 		this.End();
-		int num = 0;
+		int result = 0;
 		this.BorraVars();
-		if (num == 0)
+		if (result == 0)
 		{
 			this.m_pLibIntendencia = new CGraphicsResourceLibrary();
 			// The library's own Init result becomes this method's result; 0 means loaded.
-			num = this.m_pLibIntendencia.Init("DATA\\INTENDENCIA\\Intendencia.grl");
+			result = this.m_pLibIntendencia.Init("DATA\\INTENDENCIA\\Intendencia.grl");
 		}
 		// On a nonzero result m_bOk stays false, but m_pLibIntendencia still refers to the library
 		// object created above.
-		this.m_bOk = (num == 0);
-		return num;
+		this.m_bOk = (result == 0);
+		return result;
 	}
 
 	public void End()

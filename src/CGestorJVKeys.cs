@@ -250,13 +250,13 @@ public class CGestorJVKeys
 		TJVKey tjvkey = TJVKey.JVK_NINGUNA;
 		// This is a linear scan of all 208 slots that stops at the first match. If two entries
 		// ever shared a name, the one with the lower enum value would win.
-		for (uint num = 0U; num < 208U && tjvkey == TJVKey.JVK_NINGUNA; num += 1U)
+		for (uint i = 0U; i < 208U && tjvkey == TJVKey.JVK_NINGUNA; i += 1U)
 		{
-			if (Base.EqualStringNoCase(CGestorJVKeys.m_aInfoJVKeys[(int)num].pszNombre, pszNombre))
+			if (Base.EqualStringNoCase(CGestorJVKeys.m_aInfoJVKeys[(int)i].pszNombre, pszNombre))
 			{
 				// The slot index is the enum value, since InitElemento stores each action at
 				// (int)JVKey.
-				tjvkey = (TJVKey)num;
+				tjvkey = (TJVKey)i;
 			}
 		}
 		return tjvkey;

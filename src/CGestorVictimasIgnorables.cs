@@ -89,16 +89,16 @@ public class CGestorVictimasIgnorables
 	public bool BichoEsVictimaAIgnorar(CBicho pBicho)
 	{
 		CLinkedListIterator<TVictimaIgnorable> cLinkedListIterator = new CLinkedListIterator<TVictimaIgnorable>(m_VictimasAIgnorar, true);
-		bool flag = false;
-		while (!cLinkedListIterator.IsAtEnd && !flag)
+		bool esVictima = false;
+		while (!cLinkedListIterator.IsAtEnd && !esVictima)
 		{
 			if (((TVictimaIgnorable)cLinkedListIterator).BichoEsVictima(pBicho))
 			{
-				flag = true;
+				esVictima = true;
 			}
 			cLinkedListIterator++;
 		}
-		return flag;
+		return esVictima;
 	}
 
 	/// <summary>
