@@ -149,9 +149,9 @@ public class ByteBufferParser : System.IDisposable
     {
         if (m_cursor <= m_buffer.m_bufferSize - 4)
         {
-            float val = BitConverter.ToSingle(m_buffer.GetAddr(), m_cursor);
+            float valor = BitConverter.ToSingle(m_buffer.GetAddr(), m_cursor);
             m_cursor += 4;
-            return val;
+            return valor;
         }
         else
         {

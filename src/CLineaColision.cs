@@ -153,18 +153,18 @@ public class CLineaColision : ISavRWSerialise
 				TVector2 tVector9 = default(TVector2);
 				bool bInVisible = false;
                 TVector2 p = new TVector2(cbicho.GetPos().x, cbicho.GetPos().y);
-				float num = UtilGeometry.GEOM_CalcDistanciaSegmentoPunto(tVector, tVector2, p, ref tVector9, ref bInVisible);
+				float distancia = UtilGeometry.GEOM_CalcDistanciaSegmentoPunto(tVector, tVector2, p, ref tVector9, ref bInVisible);
 				// Crouching characters pass under the line and are ignored.
-				if (!bInVisible && num < 12f && !cbicho.EstaAgachado())
+				if (!bInVisible && distancia < 12f && !cbicho.EstaAgachado())
 				{
 					// Fraction of the way along the line at the nearest point, e.g. 30 units into
 					// a 120-unit line gives 0.25; it is used to interpolate the line's height
 					// there.
-					float num2 = GlobalMembers.DistVector(tVector, tVector9) / GlobalMembers.DistVector(tVector, tVector2);
+					float fraccion = GlobalMembers.DistVector(tVector, tVector9) / GlobalMembers.DistVector(tVector, tVector2);
 					TVector3 tVector10 = default(TVector3);
 					TVector3 v3 = default(TVector3);
 					GlobalMembers.SubVector(ref v3, this.m_PosF, this.m_PosI);
-					GlobalMembers.AddScaledVector(ref tVector10, this.m_PosI, v3, num2);
+					GlobalMembers.AddScaledVector(ref tVector10, this.m_PosI, v3, fraccion);
 					// The line counts as hit only if its height at that point lies between the
 					// character's feet and the top of its collision volume, plus 0.1 of slack.
 					if (tVector10.z >= cbicho.GetPos().z && tVector10.z <= cbicho.GetPos().z + cbicho.GetVolColision().GetAltura() + 0.1f)

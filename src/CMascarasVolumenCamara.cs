@@ -104,9 +104,9 @@ public class CMascarasVolumenCamara
 			{
 				m_rectMapa.CopyFrom(m_papMascaras[0].GetRegEnMapa());
 			}
-			for (uint num = 1u; num < m_nMascaras; num++)
+			for (uint i = 1u; i < m_nMascaras; i++)
 			{
-				TRect regEnMapa = m_papMascaras[num].GetRegEnMapa();
+				TRect regEnMapa = m_papMascaras[i].GetRegEnMapa();
 				GlobalMembers.AddRect(ref m_rectMapa, m_rectMapa, regEnMapa);
 			}
 		}

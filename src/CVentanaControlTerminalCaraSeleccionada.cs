@@ -40,22 +40,22 @@ public class CVentanaControlTerminalCaraSeleccionada : CVentanaControlTerminal
     {
         End();
         BorraVars();
-        int num = base.Init(pControlTerminal, pMsb);
-        if (num == 0)
+        int result = base.Init(pControlTerminal, pMsb);
+        if (result == 0)
         {
             m_pVisorSecuencias = new CVisorSecuencias3D();
             m_pVisorSecuencias.Init(GetCoords().x, GetCoords().y);
             // Flag bit 2 is set for this window; no other flags are changed here.
             m_Flags.Set(2u);
         }
-        if (num != 0)
+        if (result != 0)
         {
             LiberaVars();
             base.End();
-            return num;
+            return result;
         }
         m_bOk = true;
-        return num;
+        return result;
     }
 
     public override void Run()

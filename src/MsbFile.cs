@@ -8,7 +8,7 @@ public class MsbFile
     /// </summary>
     public static bool GetCMsb_o_CargaMsbFile(CMsb pMsb_Mis, string pszBuscadoToken, string pszTokenFichero, string pszDirectoryName, ref CMsb pMsbDestino, ref CInfoCMsb pInfoMsbDestino)
     {
-        bool flag = false;
+        bool cargado = false;
         CMsb cMsb = pMsb_Mis.FindKey(pszBuscadoToken);
         CMsb cMsb2 = pMsb_Mis.FindKey(pszTokenFichero);
         if (cMsb2 != null)
@@ -21,7 +21,7 @@ public class MsbFile
                 CMsb msb = cInfoCMsb.GetMsb();
                 pInfoMsbDestino = cInfoCMsb;
                 pMsbDestino = msb;
-                flag = true;
+                cargado = true;
             }
             else
             {
@@ -32,7 +32,7 @@ public class MsbFile
         {
             pMsbDestino = cMsb;
         }
-        return flag;
+        return cargado;
     }
 
     /// <summary>

@@ -132,8 +132,8 @@ public class TRegistroTiposExplosionGrafica
         uint nParticulasHumo = tiposExplosionGrafica.nParticulasHumo;
         // A scorch mark is only placed when the table asks for one and the sector is neither deep
         // water nor underwater.
-        bool flag1 = !pSector.EsTerrenoAguaProfunda() && !pSector.EsTerrenoSubmarino() && tiposExplosionGrafica.bHuella;
-        bool flag2 = tiposExplosionGrafica.bFuego;
+        bool ponerHuella = !pSector.EsTerrenoAguaProfunda() && !pSector.EsTerrenoSubmarino() && tiposExplosionGrafica.bHuella;
+        bool ponerFuego = tiposExplosionGrafica.bFuego;
 
         CEscenarioMundoVisual escenarioVisual = Globals.g_pMundo.GetDescEscenario((int)indiceEscenario).GetEmv();
 
@@ -239,7 +239,7 @@ public class TRegistroTiposExplosionGrafica
         }
 
 
-        if (flag1)
+        if (ponerHuella)
         {
             CGestorHuellas gestorHuellas = Globals.g_pMundo.GetDescEscenario((int)indiceEscenario).GetEmv().GetGestorHuellas();
             gestorHuellas.CrearHuellaBitmap(Pos, Globals.g_RecursosEfectosEspeciales.GetBitmapByName("GrndDark72"), 500);
@@ -255,7 +255,7 @@ public class TRegistroTiposExplosionGrafica
 
 
         CChumi_Fuego fuego;
-        if (flag2)
+        if (ponerFuego)
         {
 
             // Eleven fixed xy offsets, durations and speeds spread the fires around the impact

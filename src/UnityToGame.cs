@@ -358,8 +358,8 @@ public static class UnityToGame
         if (Globals.g_pGlobalInfo.GetUserPerfil() != null)
         {
             CCampaign camp = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = camp.GetNumMisiones();
-            for (int i = 0; i < num; i++)
+            int numMisiones = camp.GetNumMisiones();
+            for (int i = 0; i < numMisiones; i++)
             {
                 CCampaign.TInfoMision infoMision = camp.GetInfoMision(i);
                 if (!IsLevelLocked(infoMision.m_sDirectorio, infoMision.m_sMision, aDifficultyLevel))
