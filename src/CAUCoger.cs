@@ -254,7 +254,7 @@ public class CAUCoger : CAcUsuario
                             this.m_pBicho.SetApartable(false);
                             // Facing must be within the MARGEN_ERROR tolerance of 2. If not, the
                             // unit turns first and the same checks repeat in Run_EncarandoABicho.
-                            if (Misc.CompruebaEstaEncaradoABicho(this.m_pBicho, this.m_pBichoACoger, 2f))
+                            if (Misc.CompruebaEstaEncaradoABicho(this.m_pBicho, this.m_pBichoACoger, MARGEN_ERROR))
                             {
                                 if (this.m_pBichoACoger.GetTipoBicho() == TipoBicho.TPB_ESCALA_ENROLLABLE || this.m_pBichoACoger.GetTipoBicho() == TipoBicho.TPB_ESCALA_SABANA)
                                 {

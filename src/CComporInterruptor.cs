@@ -173,7 +173,7 @@ public class CComporInterruptor : CCompor
 			{
 				// A camera position of its own marks the switch as examinable and blocks copying a
 				// sibling's view in PostInit.
-				m_uFlags |= 2u;
+				m_uFlags |= F_EXAMINABLE;
 				string pszValue2 = cMsb5.FindKeyedStr("ESC", "Desconocido");
 				// The scene id is left at 0 when ESC is missing; the sector lookup then uses that
 				// scene's map.
@@ -227,7 +227,7 @@ public class CComporInterruptor : CCompor
 		{
 			SetTipoBicho();
 			m_pBicho.GetFlagsUsable().Set(67108864u);
-			if ((m_uFlags & 2u) != 0)
+			if ((m_uFlags & F_EXAMINABLE) != 0)
 			{
 				m_pBicho.GetFlagsCursor().Set(32u);
 			}
@@ -250,13 +250,13 @@ public class CComporInterruptor : CCompor
 			on_trigger_msg(msgTypeContainer.m_uint);
 			break;
 		case TMensaje.MSG_ACTUASOBRE:
-			m_uFlags |= 1u;
+			m_uFlags |= F_MSJ_ACTUASOBRE_RECIBIDO;
 			break;
 		case TMensaje.MSG_ACTIVATE:
-			m_uFlags |= 4u;
+			m_uFlags |= F_MSJ_HERMANO_ACTIVAR;
 			break;
 		case TMensaje.MSG_DESACTIVATE:
-			m_uFlags |= 8u;
+			m_uFlags |= F_MSJ_HERMANO_DESACTIVAR;
 			break;
 		}
 	}
@@ -267,7 +267,7 @@ public class CComporInterruptor : CCompor
 		{
 			return;
 		}
-		if ((m_uFlags & 1u) != 0)
+		if ((m_uFlags & F_MSJ_ACTUASOBRE_RECIBIDO) != 0)
 		{
 			// Clears only bit 1 so a pending sibling activate or deactivate request survives.
 			m_uFlags &= 4294967294u;
@@ -362,7 +362,7 @@ public class CComporInterruptor : CCompor
 
 	private void BorraVars()
 	{
-		m_uFlags = 0u;
+		m_uFlags = F_NULO;
 		m_tInfoInterruptor.bEncendido = false;
 		m_tInfoInterruptor.uTipoInterruptor = 0u;
 		m_tInfoInterruptor.bTiempoVisualizacionLargo = false;
@@ -415,7 +415,7 @@ public class CComporInterruptor : CCompor
 		bool esEventoDisparador = ((!m_tInfoInterruptor.bEncendido) ? evento_esta_en_lista(_uEv, m_uNumEventosActivadores, m_apEventosActivadores) : evento_esta_en_lista(_uEv, m_uNumEventosDesactivadores, m_apEventosDesactivadores));
 		if (esEventoDisparador)
 		{
-			m_uFlags |= 1u;
+			m_uFlags |= F_MSJ_ACTUASOBRE_RECIBIDO;
 		}
 	}
 
@@ -505,7 +505,7 @@ public class CComporInterruptor : CCompor
 
 	private void GestionarSincronizacionHermano()
 	{
-		if ((m_uFlags & 4u) != 0)
+		if ((m_uFlags & F_MSJ_HERMANO_ACTIVAR) != 0)
 		{
 			// Activate wins if both sibling requests are pending; the deactivate bit then stays
 			// set for a later frame.
@@ -515,7 +515,7 @@ public class CComporInterruptor : CCompor
 				CambiarEstadoActivacionInterruptor();
 			}
 		}
-		else if ((m_uFlags & 8u) != 0)
+		else if ((m_uFlags & F_MSJ_HERMANO_DESACTIVAR) != 0)
 		{
 			m_uFlags &= 4294967287u;
 			if (m_tInfoInterruptor.bEncendido)
@@ -556,7 +556,7 @@ public class CComporInterruptor : CCompor
 		bool encontrado = false;
 		// Runs only if no camera position of its own is set; it takes the first sibling whose view
 		// has a resolved sector.
-		if ((m_uFlags & 2u) == 0)
+		if ((m_uFlags & F_EXAMINABLE) == 0)
 		{
 			m_CBicho_Iter.Set(m_ListaHermanos);
 			while (!m_CBicho_Iter.IsAtEnd && !encontrado)
@@ -569,7 +569,7 @@ public class CComporInterruptor : CCompor
 			m_CBicho_Iter.End();
 			if (encontrado)
 			{
-				m_uFlags |= 2u;
+				m_uFlags |= F_EXAMINABLE;
 				m_pBicho.GetFlagsCursor().Set(32u);
 				// tINFOINTERRUPTOR is the sibling whose view matched, since the loop stops as soon
 				// as the flag is set.

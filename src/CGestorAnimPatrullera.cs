@@ -61,7 +61,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 
 	private const float VOL_SONIDO = 0.75f;
 
-	private static TVector3[] POS_EXPL = new TVector3[5]
+	private static TVector3[] POS_EXPL = new TVector3[NUM_EXPL_AGUA]
 	{
 		new TVector3
 		{
@@ -848,15 +848,15 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		m_uTicksTrasLaUltimaBala = 0u;
 		m_v3VectorDisparoInicial = TVector3.Zero;
 		m_iContadorAnimDisparo = 0;
-		m_iAlturaAgua = 0;
-		m_fAlturaMaximaMamboleoLongitudinal = 3.05f;
-		m_fAlturaMaximaMamboleoTransversal = 2.28f;
-		m_fAlturaMaximaPlataformaMamboleo = 2.28f;
-		m_aVelAlfaMamboleo.SetGrados(5.525f);
-		m_aVelBetaMamboleo.SetGrados(4.295f);
-		m_aVelVerticalMamboleo.SetGrados(5.74f);
-		m_fLongMamboleoAlfa = 134f;
-		m_fLongMamboleoBeta = 45f;
+		m_iAlturaAgua = ALTURA_AGUA_DEFECTO;
+		m_fAlturaMaximaMamboleoLongitudinal = ALTURA_MAXIMA_DEFECTO_BAMBOLEO_ALFA;
+		m_fAlturaMaximaMamboleoTransversal = ALTURA_MAXIMA_DEFECTO_BAMBOLEO_BETA;
+		m_fAlturaMaximaPlataformaMamboleo = ALTURA_MAXIMA_DEFECTO_PLATAFORMA;
+		m_aVelAlfaMamboleo.SetGrados(VEL_MAMBOLEO_DEFECTO_ALFA);
+		m_aVelBetaMamboleo.SetGrados(VEL_MAMBOLEO_DEFECTO_BETA);
+		m_aVelVerticalMamboleo.SetGrados(VEL_MAMBOLEO_DEFECTO_VERTICAL);
+		m_fLongMamboleoAlfa = LONG_MAMBOLEO_DEFECTO_ALFA;
+		m_fLongMamboleoBeta = LONG_MAMBOLEO_DEFECTO_BETA;
 		m_bIncAlfaFuncionMamboleo = (m_bIncBetaFuncionMamboleo = (m_bIncAlturaFuncionMamboleo = true));
 		m_bDecrementarAlfaTransicion = (m_bDecrementarBetaTransicion = (m_bDecrementarAlturaTransicion = true));
 		m_bBloqueoAlfaTransicion = (m_bBloqueoBetaTransicion = (m_bBloqueoAlturaTransicion = false));
@@ -1162,7 +1162,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 					vec3InicialBala.z = tSector.GetAltura(vec3InicialBala);
 					// Bullets are spawned only when the water height at the origin lies within 15
 					// units of the target height, which stops shots across large height gaps.
-					if (Math.Abs(m_vec3PosDestinoDisparo.z - vec3InicialBala.z) < 15f)
+					if (Math.Abs(m_vec3PosDestinoDisparo.z - vec3InicialBala.z) < MAX_SALTO_Z_DE_BALA)
 					{
 						switch (m_pBicho.GetTipoBando())
 						{
@@ -1514,7 +1514,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 			vec = m_pBicho.GetPos();
 			vec.z += m_pBicho.GetVolColision().GetAltura() / 2f;
 			TRegistroTiposExplosionGrafica.InsertaExplosionGraficaEnMundo(vec, m_pBicho.GetSector(), TTipoExplosionGrafica.EXPLO_GRA_EXPLOSION_TANQUE, UtilVehiculos.UTV_PuntoDentroDeAlgunVehiculo(vec, m_pBicho.GetSector()));
-			PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('E', 'X', 'B', '2'), m_pBicho.GetPos(), m_pBicho.m_nEscenario, m_pBicho.GetToken(), 0.75f);
+			PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('E', 'X', 'B', '2'), m_pBicho.GetPos(), m_pBicho.m_nEscenario, m_pBicho.GetToken(), VOL_SONIDO);
 		}
 	}
 
@@ -1534,7 +1534,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 				CEscenarioMundoVisual emv = Globals.g_pMundo.GetDescEscenario(m_pBicho.m_nEscenario).GetEmv();
 				TVector3 vec3PosMundo = default(TVector3);
 				TAngulo angAnguloMundo = default(TAngulo);
-				for (uint iExplosion = 0u; iExplosion < 5; iExplosion++)
+				for (uint iExplosion = 0u; iExplosion < NUM_EXPL_AGUA; iExplosion++)
 				{
 					UtilVehiculos.UTV_Local2Mundo(POS_EXPL[iExplosion], angAnguloMundo, m_pBicho.GetpPos(), m_pBicho.GetSector(), m_pBicho.GetAngulo(), ref vec3PosMundo, ref angAnguloMundo);
 					CVPSExplosionTerreno cVPSExplosionTerreno = new CVPSExplosionTerreno();
@@ -1543,7 +1543,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 						cVPSExplosionTerreno = null;
 					}
 				}
-				m_iAlturaAgua = -10;
+				m_iAlturaAgua = ALTURA_AGUA_AL_EXPLOTAR;
 			}
 			m_uCntrExplosionLlamas++;
 		}

@@ -231,7 +231,7 @@ public class CGestorSonidosESA
     public bool PuedeReproducirSonidoCorto(CBicho pBichoQueQuiereHablar, TTiposSonidos TS, bool bMultiSeleccion)
     {
         bool result = false;
-        if (m_iContador > 0 && m_iContador < 100)
+        if (m_iContador > 0 && m_iContador < TIEMPO_LANZAR_SONIDO)
         {
             result = true;
         }

@@ -90,7 +90,7 @@ public class CIntAlarma : ISavRWSerialise
 				}
 			}
 			// If TIEMPO is missing, the default of 500 ticks is used.
-			m_iTiempoDefecto = pMsb.FindKeyedInt("TIEMPO", 500);
+			m_iTiempoDefecto = pMsb.FindKeyedInt("TIEMPO", TIEMPO_DEFECTO);
 			string nombre = pMsb.FindKeyedStr_OBL("NOMBRE", ref piErr);
 			if (piErr == 0)
 			{
@@ -118,7 +118,7 @@ public class CIntAlarma : ISavRWSerialise
 	{
 		switch (m_uEstado)
 		{
-		case 1u:
+		case EST_ENCENDIDA:
 		{
 			// Volume schedule while on: full volume for 125 ticks, then a linear fall to 40% over
 			// 75 ticks, then it stays at 40%. With a start of 1.0, the step is (1 - 0.4) / 75 =
@@ -128,7 +128,7 @@ public class CIntAlarma : ISavRWSerialise
 			{
 				if (m_bVolumenEstaBajando)
 				{
-					if (m_uTiempoTranscurrido >= 75)
+					if (m_uTiempoTranscurrido >= TIEMPO_BAJANDO_VOLUMEN)
 					{
 						SetVolumen(m_fVolumenFinal);
 						m_bVolumenEstaBajando = false;
@@ -138,11 +138,11 @@ public class CIntAlarma : ISavRWSerialise
 					{
 						// The volume counts down toward m_fVolumenFinal. For example, at tick 25
 						// of the fall it is 50 * 0.008 + 0.4 = 0.8.
-						float fVolumen2 = (float)(75 - m_uTiempoTranscurrido) * m_fDiferencialVolumen + m_fVolumenFinal;
+						float fVolumen2 = (float)(TIEMPO_BAJANDO_VOLUMEN - m_uTiempoTranscurrido) * m_fDiferencialVolumen + m_fVolumenFinal;
 						SetVolumen(fVolumen2);
 					}
 				}
-				else if (m_uTiempoTranscurrido > 125)
+				else if (m_uTiempoTranscurrido > TIEMPO_DE_ESPERA_PARA_BAJAR_VOLUMEN)
 				{
 					// The counter is reset here so that the fall is timed from zero.
 					m_uTiempoTranscurrido = 0u;
@@ -164,7 +164,7 @@ public class CIntAlarma : ISavRWSerialise
 			}
 			break;
 		}
-		case 2u:
+		case EST_APAGANDO:
 		{
 			m_iTiempo--;
 			// The fade runs linearly from m_fVolumenFinal to 0 over 50 ticks. If the volume had
@@ -208,8 +208,8 @@ public class CIntAlarma : ISavRWSerialise
 	/// </summary>
 	public void Desactivar()
 	{
-		m_uEstado = 2u;
-		m_iTiempo = 50;
+		m_uEstado = EST_APAGANDO;
+		m_iTiempo = TIEMPO_FADEOUT_SONIDO;
 	}
 
 	public bool EstaActivada()
@@ -282,10 +282,10 @@ public class CIntAlarma : ISavRWSerialise
 	{
 		m_bConTiempo = false;
 		m_iTiempo = 0;
-		m_iTiempoDefecto = 500;
+		m_iTiempoDefecto = TIEMPO_DEFECTO;
 		m_uIdSonido = 0u;
 		m_uCantLuces = 0u;
-		m_uEstado = 0u;
+		m_uEstado = EST_APAGADA;
 		m_paLuces = null;
 		m_sNombre = "";
 		m_uTiempoTranscurrido = 0u;
@@ -307,9 +307,9 @@ public class CIntAlarma : ISavRWSerialise
 		}
 		// Activating an alarm that is already on does nothing; a timed Activar still resets the
 		// remaining time.
-		if (m_uEstado != 1)
+		if (m_uEstado != EST_ENCENDIDA)
 		{
-			m_uEstado = 1u;
+			m_uEstado = EST_ENCENDIDA;
 			m_uTiempoTranscurrido = 0u;
 			m_bVolumenBajadoYa = false;
 			m_bVolumenEstaBajando = false;
@@ -329,7 +329,7 @@ public class CIntAlarma : ISavRWSerialise
 
 	private void DesactivarDeVerdad()
 	{
-		m_uEstado = 0u;
+		m_uEstado = EST_APAGADA;
 		m_bConTiempo = false;
 		for (uint i = 0u; i < m_uCantLuces; i++)
 		{

@@ -77,7 +77,7 @@ public class CListasBichos : ISavRWSerialise {
         CListaBichos result = null;
         if (IsOk()) {
             uint idLista = GetIdLista(pszNombre);
-            if (idLista != 4294967295u) {
+            if (idLista != ID_INVALIDO) {
                 result = GetLista(idLista);
             }
         }
