@@ -436,7 +436,7 @@ public class CComporBancoPeces : CCompor
                     m_pMultiPez[i].m_v3PosB_Lin = TVector3.Zero;
                     m_pMultiPez[i].m_nTiempoParaCambiar_VelB_Lin = 0;
                     // Half the fish update their angle on alternate ticks.
-                    m_pMultiPez[i].m_nTiempoParaActualizarAngulo = i % 2;
+                    m_pMultiPez[i].m_nTiempoParaActualizarAngulo = i % FRECUENCIA_DE_ACTUALIZACION_DEL_ANGULO;
                     // Swirl radius is between 0.4 and 1 school units. The angular speed in degrees
                     // is the radius times 3 to 6, so wider circles turn faster, and it has a
                     // random sign.
@@ -992,7 +992,7 @@ public class CComporBancoPeces : CCompor
         v3DirNormDistBicho.x = v3DirDistBicho.x / fDistBicho;
         v3DirNormDistBicho.y = v3DirDistBicho.y / fDistBicho;
         v3DirNormDistBicho.z = v3DirDistBicho.z / fDistBicho;
-        float fPorcenCuerdaEnganchada = fDistBicho / 50f;
+        float fPorcenCuerdaEnganchada = fDistBicho / LONGITUD_CUERDA_ENGANCHADA_A_POSICION_DESEADA;
         if (fPorcenCuerdaEnganchada > 1f)
         {
             fPorcenCuerdaEnganchada = 1f;
@@ -1047,7 +1047,7 @@ public class CComporBancoPeces : CCompor
                 v3DirNormDistBicho.x = v3DirDistBicho.x / fDistBicho;
                 v3DirNormDistBicho.y = v3DirDistBicho.y / fDistBicho;
                 v3DirNormDistBicho.z = v3DirDistBicho.z / fDistBicho;
-                float fPorcenCuerdaEnganchada = fDistBicho / 50f;
+                float fPorcenCuerdaEnganchada = fDistBicho / LONGITUD_CUERDA_ENGANCHADA_A_POSICION_DESEADA;
                 if (fPorcenCuerdaEnganchada > 1f)
                 {
                     fPorcenCuerdaEnganchada = 1f;
@@ -1207,7 +1207,7 @@ public class CComporBancoPeces : CCompor
             // Same hooked-rope rule as the school, but at VEL_NOMINAL_MULTIPEZ_ARREMOLINADO (3).
             // The final lerp weights the follow-the-rope destination by the entry/exit factors, so
             // at factor 0 the fish sits exactly on its blended target.
-            float fPorcenCuerdaEnganchada = fModuloLinea / 50f;
+            float fPorcenCuerdaEnganchada = fModuloLinea / LONGITUD_CUERDA_ENGANCHADA_A_POSICION_DESEADA;
             if (fPorcenCuerdaEnganchada > 1f)
             {
             fPorcenCuerdaEnganchada = 1f;

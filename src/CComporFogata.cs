@@ -140,7 +140,7 @@ public class CComporFogata : CCompor
             this.m_pVisualDinamico = descEscenario.GetEmv().CrearVisualDinamico(ETipoVisualDinamico.TVD_NORMAL);
             this.m_pVisualDinamico.SetNumVisualesGraficos(1u);
             this.m_pVisualDinamico.SetPos(this.m_vPosicion);
-            this.m_pVisualDinamico.GetVolume().InitCylinder(20f, 30f);
+            this.m_pVisualDinamico.GetVolume().InitCylinder(RADIO_FOGATA, ALTURA_FOGATA);
             this.m_pVisualDinamico.SetEsVolEspecial(true);
             this.m_pFuego = new CPSystemLanzaLLamas[1];
             TVector3[] offsetsFuego = new TVector3[1]

@@ -71,16 +71,16 @@ public class CFiltroTanke97 : CFiltroInfoRotacional {
   /// <summary>
   /// Twelve wheel heights: left side in 0..5, right side in 6..11.
   /// </summary>
-  private float[] m_afSuspensionRuedas = new float[12];
+  private float[] m_afSuspensionRuedas = new float[N_RUEDAS];
 
   /// <summary>
   /// Two hatch joints that open with the same value in mirrored directions.
   /// </summary>
   private uint[] m_anJointTapa = new uint[2];
 
-  private uint[] m_anJointTractoras = new uint[4];
+  private uint[] m_anJointTractoras = new uint[N_TRACTORAS];
 
-  private uint[] m_anJointRuedas = new uint[12];
+  private uint[] m_anJointRuedas = new uint[N_RUEDAS];
 
   public CFiltroTanke97() {
     m_fArbitrarioX = 0f;
@@ -98,10 +98,10 @@ public class CFiltroTanke97 : CFiltroInfoRotacional {
     m_nJointCarroceria = 13u;
     m_nJointTorreta = 14u;
     m_nJointCanon = 15u;
-    m_anJointTractoras[0] = 19u;
-    m_anJointTractoras[1] = 20u;
-    m_anJointTractoras[2] = 21u;
-    m_anJointTractoras[3] = 22u;
+    m_anJointTractoras[T_FL] = 19u;
+    m_anJointTractoras[T_FR] = 20u;
+    m_anJointTractoras[T_RL] = 21u;
+    m_anJointTractoras[T_RR] = 22u;
     m_anJointRuedas[0] = 1u;
     m_anJointRuedas[1] = 6u;
     m_anJointRuedas[2] = 7u;
@@ -152,23 +152,23 @@ public class CFiltroTanke97 : CFiltroInfoRotacional {
 
   public void SetJointRuedaR(uint nRueda, uint nJoint) {
     // Right wheels are stored from index 6; nRueda above 5 throws IndexOutOfRangeException.
-    m_anJointRuedas[6 + (int)nRueda] = nJoint;
+    m_anJointRuedas[R_R + (int)nRueda] = nJoint;
   }
 
   public void SetJointTractoraFL(uint nJoint) {
-    m_anJointTractoras[0] = nJoint;
+    m_anJointTractoras[T_FL] = nJoint;
   }
 
   public void SetJointTractoraFR(uint nJoint) {
-    m_anJointTractoras[1] = nJoint;
+    m_anJointTractoras[T_FR] = nJoint;
   }
 
   public void SetJointTractoraRL(uint nJoint) {
-    m_anJointTractoras[2] = nJoint;
+    m_anJointTractoras[T_RL] = nJoint;
   }
 
   public void SetJointTractoraRR(uint nJoint) {
-    m_anJointTractoras[3] = nJoint;
+    m_anJointTractoras[T_RR] = nJoint;
   }
 
   public void SetMaterialCadenaL(uint nMatCadenaL) {
@@ -196,15 +196,15 @@ public class CFiltroTanke97 : CFiltroInfoRotacional {
     if (uJoint == m_anJointTapa[0] || uJoint == m_anJointTapa[1]) {
       return m_fAperturaTapa != 0f;
     }
-    if (uJoint == m_anJointTractoras[0] || uJoint == m_anJointTractoras[2]) {
+    if (uJoint == m_anJointTractoras[T_FL] || uJoint == m_anJointTractoras[T_RL]) {
       return m_fAvanceCadenaL != 0f;
     }
-    if (uJoint == m_anJointTractoras[1] || uJoint == m_anJointTractoras[3]) {
+    if (uJoint == m_anJointTractoras[T_FR] || uJoint == m_anJointTractoras[T_RR]) {
       return m_fAvanceCadenaR != 0f;
     }
     // 1000 means the joint is not a wheel; any index 0..11 is a hit.
     uint nRueda = 1000u;
-    for (uint i = 0u; i < 12; i++) {
+    for (uint i = 0u; i < N_RUEDAS; i++) {
       if (m_anJointRuedas[i] == uJoint) {
         nRueda = i;
         break;
@@ -238,9 +238,9 @@ public class CFiltroTanke97 : CFiltroInfoRotacional {
     // HayFiltroMaterial before calling.
     if (uMat == m_nMatCadenaL) {
       // Example: an advance of 2 scrolls the texture by 2 * 0.043 * 4096 = 352.256 units on Y.
-      pfDeltaY = m_fAvanceCadenaL * 0.043f * 4096f;
+      pfDeltaY = m_fAvanceCadenaL * FACTOR_AVANCE_TEXTURA_CADENA * 4096f;
     } else {
-      pfDeltaY = m_fAvanceCadenaR * 0.043f * 4096f;
+      pfDeltaY = m_fAvanceCadenaR * FACTOR_AVANCE_TEXTURA_CADENA * 4096f;
     }
   }
 
@@ -275,7 +275,7 @@ public class CFiltroTanke97 : CFiltroInfoRotacional {
   }
 
   public void SetSuspensionRuedaR(uint nRueda, float fAltura) {
-    m_afSuspensionRuedas[6 + (int)nRueda] = fAltura;
+    m_afSuspensionRuedas[R_R + (int)nRueda] = fAltura;
   }
 
   public void SetSuspension(float inc, float torcida) {
@@ -304,11 +304,11 @@ public class CFiltroTanke97 : CFiltroInfoRotacional {
       aRotation = Quaternion.Euler((0f - m_fAperturaTapa) * 3.1415927f * 57.29578f, 0f, 0f);
     } else if (aJoint == m_anJointTapa[1]) {
       aRotation = Quaternion.Euler(m_fAperturaTapa * 3.1415927f * 57.29578f, 0f, 0f);
-    } else if (aJoint == m_anJointTractoras[0] || aJoint == m_anJointTractoras[2]) {
+    } else if (aJoint == m_anJointTractoras[T_FL] || aJoint == m_anJointTractoras[T_RL]) {
       // Both left sprockets turn by the negated left advance times 0.080275655 rad.
-      aRotation = Quaternion.Euler(0f, (0f - m_fAvanceCadenaL) * 0.080275655f * 57.29578f, 0f);
-    } else if (aJoint == m_anJointTractoras[1] || aJoint == m_anJointTractoras[3]) {
-      aRotation = Quaternion.Euler(0f, (0f - m_fAvanceCadenaR) * 0.080275655f * 57.29578f, 0f);
+      aRotation = Quaternion.Euler(0f, (0f - m_fAvanceCadenaL) * FACTOR_AVANCE_TRACTORA * 57.29578f, 0f);
+    } else if (aJoint == m_anJointTractoras[T_FR] || aJoint == m_anJointTractoras[T_RR]) {
+      aRotation = Quaternion.Euler(0f, (0f - m_fAvanceCadenaR) * FACTOR_AVANCE_TRACTORA * 57.29578f, 0f);
     } else {
       for (int i = 0; i < N_RUEDAS; i++) {
         if (m_anJointRuedas[i] == aJoint) {

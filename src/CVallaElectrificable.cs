@@ -662,7 +662,7 @@ public class CVallaElectrificable : CCompor
                                                     vFinalPos,
                                                     directaDir,
                                                     0,
-                                                    (int)m_Randomizer.GetRandUnsigned(7, 3));
+                                                    (int)m_Randomizer.GetRandUnsigned(TIEMPO_VIDA_CHISPAZO_MAYOR, TIEMPO_VIDA_CHISPAZO_MENOR));
 
                     // Each burst particle is one-shot and starts hidden. run_chispas_chispazo
                     // reveals it once its delay has elapsed.

@@ -913,7 +913,7 @@ public class CVisorMundo
         {
             // Grows to the current count plus 20 and copies the existing entries before storing
             // the new one.
-            this.m_nMaxMascaras = this.m_nMascaras + 20U;
+            this.m_nMaxMascaras = this.m_nMascaras + HEAP_GROW;
             CMascarasVolumenCamara[] nuevasMascaras = new CMascarasVolumenCamara[(int)this.m_nMaxMascaras];
             for (uint i = 0U; i < this.m_nMascaras; i += 1U)
             {
