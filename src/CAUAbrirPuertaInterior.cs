@@ -132,7 +132,7 @@ public class CAUAbrirPuertaInterior : CAcUsuario
     /// </summary>
     public override bool CompruebaPuedesSerDesactivada()
     {
-        return (int)m_uEstado != 3 && (int)m_uEstado != 4;
+        return m_uEstado != 3 && m_uEstado != 4;
     }
     public override void RellenaInfoAliado(TInfoAliado pInfoAliado)
     {

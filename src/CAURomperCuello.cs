@@ -224,7 +224,7 @@ public class CAURomperCuello : CAcUsuario
         if (IsOk())
         {
             //estado
-            m_uEstado = _pRW.savType((int) m_uEstado);
+            m_uEstado = _pRW.savType(m_uEstado);
             
             //puntero al bicho a quien vamos a rompercuellear
             m_pEnemigo = _pRW.savPtr(m_pEnemigo);

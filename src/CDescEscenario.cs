@@ -59,7 +59,7 @@ public class CDescEscenario : ISavRWSerialise
                 // polygon of that size.
                 uint32 uiCantidadVertex = _pRW.savType(pContorno.GetNVertices());
                 for (uint32 i = 0; i < uiCantidadVertex; i++)
-                    _pRW.savType(pContorno.GetVertex((uint)i));
+                    _pRW.savType(pContorno.GetVertex(i));
             }
             else
             {
@@ -67,7 +67,7 @@ public class CDescEscenario : ISavRWSerialise
                 pContorno = new CPolygon2Concavo();
                 pContorno.Init(uiCantidadVertex);
                 for (uint32 i = 0; i < uiCantidadVertex; i++)
-                    pContorno.SetVertex((uint)i, _pRW.savType(TVector2.Zero));
+                    pContorno.SetVertex(i, _pRW.savType(TVector2.Zero));
             }
             return 0;
         }

@@ -326,7 +326,7 @@ public class CEscenarioVisualLoader
                         // En POG la cámara cenital es la del final, por eso
                 // cambio el indice
 				//-------------------------------------------------
-                int     nCam=(int)i1;
+                int     nCam=i1;
                 
                 if(!pVersionInfo.bBoolZenital)
                     nCam=(i1==0)?((int)m_EscenarioHeader.nCamaras-1):(i1-1);
@@ -476,7 +476,7 @@ public class CEscenarioVisualLoader
                 return 0;
             
             // The cast is safe here because the condition above requires m_iIdVersion >= 0.
-            TVersionEscenarioVisualLoader   pVersionInfo=s_aVersionesSoportadas[(int)m_iIdVersion];
+            TVersionEscenarioVisualLoader   pVersionInfo=s_aVersionesSoportadas[m_iIdVersion];
 
             Ok=0;
 

@@ -271,7 +271,7 @@ public class CGZonasReact: ISavRWSerialise {
 		TTipoReact TipoReaccion=TTipoReact.TR_DESCONOCIDO;
 		
 		// Buscar en la tabla el indice asociado a la cadena recibida
-		for(uint i=0;(uint)i<(uint)TTipoReact.TR_CANT_TIPOS && TipoReaccion == TTipoReact.TR_DESCONOCIDO;i++) {
+		for(uint i=0;i<(uint)TTipoReact.TR_CANT_TIPOS && TipoReaccion == TTipoReact.TR_DESCONOCIDO;i++) {
 			// The match ignores case and stops at the first hit. Text not in the table gives
 			// TR_DESCONOCIDO.
 			if(Base.EqualStringNoCase(pszLitTipo,m_stapszLitTipos[i])) {

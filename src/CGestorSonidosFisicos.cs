@@ -318,7 +318,7 @@ public class CGestorSonidosFisicos : ISavRWSerialise
 		// Only view slots 0 and 1 are written, matching MAXVENTANASCONSONIDOS. Turning a view off
 		// keeps its last rectangle, transform and zoom, but it stops being found by
 		// GetInfoVisorSonidos.
-		if (iNumVisor < 2)
+		if (iNumVisor < MAXVENTANASCONSONIDOS)
 		{
 			m_TablaVisores[iNumVisor].m_Activa = bActiva;
 			if (bActiva)
@@ -1104,7 +1104,7 @@ public class CGestorSonidosFisicos : ISavRWSerialise
 			}
 			else
 			{
-				pfVol *= (1.0f - ((float)fModulo / 800f));
+				pfVol *= (1.0f - (fModulo / 800f));
 			}
 
 			// Pan grows with zoom and with the horizontal offset only. Vertical distance affects

@@ -869,7 +869,7 @@ public class CSubInterfazMultiple : CSubInterfaz
                 {
                     // Loaded units are appended to the current list, which relies on the list
                     // being empty before loading.
-                    Int32 nBichos = _pRW.savType((int)0);
+                    Int32 nBichos = _pRW.savType(0);
                     for (Int32 i = 0; i < nBichos && iRetError == 0; ++i)
                     {
                         CBicho pBicho = _pRW.savPtr((CBicho)null);
@@ -905,17 +905,17 @@ public class CSubInterfazMultiple : CSubInterfaz
             }
             
             m_bGestionarCambioDeCamara = _pRW.savType(m_bGestionarCambioDeCamara);
-            m_iEscenarioSumergirse = (int)_pRW.savType((int)m_iEscenarioSumergirse);
+            m_iEscenarioSumergirse = _pRW.savType(m_iEscenarioSumergirse);
             m_pBichoQueMandaEnCambioDeCamara = (CBicho)_pRW.savPtr(m_pBichoQueMandaEnCambioDeCamara);
             // MiSav stores the items and the active item between the camera leader and the driver
             // fields, so it must stay in this position.
             MiSav(_pRW);
 
             m_pBichoConductor = (CBicho)_pRW.savPtr(m_pBichoConductor);
-            m_iEscenarioDelQueMandaEnCambioCamara = (int)_pRW.savType((int)m_iEscenarioDelQueMandaEnCambioCamara);
+            m_iEscenarioDelQueMandaEnCambioCamara = _pRW.savType(m_iEscenarioDelQueMandaEnCambioCamara);
 
             m_pBichoEscogidoPorVolutadPropiaParaCamara = (CBicho)_pRW.savPtr(m_pBichoEscogidoPorVolutadPropiaParaCamara);
-            m_iEscenarioEscogidoPorVolutadPropiaParaCamara = (int)_pRW.savType((int)m_iEscenarioEscogidoPorVolutadPropiaParaCamara);
+            m_iEscenarioEscogidoPorVolutadPropiaParaCamara = _pRW.savType(m_iEscenarioEscogidoPorVolutadPropiaParaCamara);
             if (iRetError != 0)
             {
                 LiberaVars();
@@ -2130,7 +2130,7 @@ public class CSubInterfazMultiple : CSubInterfaz
             pBichoSel = (CBicho)_pRW.savPtr(pBichoSel);
             bRecienSumergido = _pRW.savType(bRecienSumergido);
             bRecienEmergido = _pRW.savType(bRecienEmergido);
-            iEscenario = (int)_pRW.savType((int)iEscenario);
+            iEscenario = _pRW.savType(iEscenario);
 
             return iRetError;
         }
