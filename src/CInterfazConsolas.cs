@@ -53,8 +53,8 @@ public class CInterfazConsolas
     }
 
 	/// <summary>
-	/// Several of these constants repeat as literals further down (100, 16, 1.05, 20, 55, 10000,
-	/// 5000). Changing a constant here does not change those uses.
+	/// Several of these constants repeat as literals further down (100, 20, 5000). Changing a
+	/// constant here does not change those uses.
 	/// </summary>
 	private const float MINIMO_DESPLAZAMIENTO_PARA_MOVER_VISOR = 100f;
 	private const float SCROLL_CONSOLA = 16f;
@@ -1533,12 +1533,12 @@ public class CInterfazConsolas
 				// A zoom frame returns early, so the view does not also rotate in that frame.
 				if (pDJOY.bBotones[(int)JOYIC.BOTON_CURSOR_U] && pVV.Is3D())
 				{
-					pGVV.SetZoomIn(1.05f);
+					pGVV.SetZoomIn(ZOOM_CONSOLA_SIN_TABLA);
 					return;
 				}
 				if (pDJOY.bBotones[(int)JOYIC.BOTON_CURSOR_D])
 				{
-					pGVV.SetZoomOut(1.05f);
+					pGVV.SetZoomOut(ZOOM_CONSOLA_SIN_TABLA);
 					return;
 				}
 				TVector2 pCoordsJoy = default(TVector2);
@@ -1639,36 +1639,36 @@ public class CInterfazConsolas
 			}
 			TVector2 pVectorJoystick = default(TVector2);
 			Pri_GetVectorJoystick(ref pVectorJoystick);
-			if (pVectorJoystick.x > 100f)
+			if (pVectorJoystick.x > MIN_DESPLAZAMIENTO_MOVER_DRAMATICA)
 			{
-				m_AnguloDeltaGiro.SetResta(m_AnguloDeltaGiro, TAngulo.MakeAnguloGrados(3f));
-				if (m_AnguloDeltaGiro.EsMenorQue(TAngulo.MakeAnguloGrados(-45f)) && m_AnguloDeltaGiro.EsMayorQue(TAngulo.MakeAnguloGrados(45f)))
+				m_AnguloDeltaGiro.SetResta(m_AnguloDeltaGiro, TAngulo.MakeAnguloGrados(ANG_INCREMENTO_GIRO_DRAMATICA));
+				if (m_AnguloDeltaGiro.EsMenorQue(TAngulo.MakeAnguloGrados(-MAX_DIF_ANGULO_GIRO)) && m_AnguloDeltaGiro.EsMayorQue(TAngulo.MakeAnguloGrados(MAX_DIF_ANGULO_GIRO)))
 				{
-					m_AnguloDeltaGiro.SetGrados(-45f);
+					m_AnguloDeltaGiro.SetGrados(-MAX_DIF_ANGULO_GIRO);
 				}
 			}
-			else if (pVectorJoystick.x < -100f)
+			else if (pVectorJoystick.x < -MIN_DESPLAZAMIENTO_MOVER_DRAMATICA)
 			{
-				m_AnguloDeltaGiro.SetSuma(m_AnguloDeltaGiro, TAngulo.MakeAnguloGrados(3f));
-				if (m_AnguloDeltaGiro.EsMayorQue(TAngulo.MakeAnguloGrados(45f)) && m_AnguloDeltaGiro.EsMenorQue(TAngulo.MakeAnguloGrados(-45f)))
+				m_AnguloDeltaGiro.SetSuma(m_AnguloDeltaGiro, TAngulo.MakeAnguloGrados(ANG_INCREMENTO_GIRO_DRAMATICA));
+				if (m_AnguloDeltaGiro.EsMayorQue(TAngulo.MakeAnguloGrados(MAX_DIF_ANGULO_GIRO)) && m_AnguloDeltaGiro.EsMenorQue(TAngulo.MakeAnguloGrados(-MAX_DIF_ANGULO_GIRO)))
 				{
-					m_AnguloDeltaGiro.SetGrados(45f);
+					m_AnguloDeltaGiro.SetGrados(MAX_DIF_ANGULO_GIRO);
 				}
 			}
-			if (pVectorJoystick.y > 100f)
+			if (pVectorJoystick.y > MIN_DESPLAZAMIENTO_MOVER_DRAMATICA)
 			{
-				m_AnguloDeltaIncl.SetSuma(m_AnguloDeltaIncl, TAngulo.MakeAnguloGrados(3f));
-				if (m_AnguloDeltaIncl.EsMayorQue(TAngulo.MakeAnguloGrados(8f)) && m_AnguloDeltaIncl.EsMenorQue(TAngulo.MakeAnguloGrados(-16f)))
+				m_AnguloDeltaIncl.SetSuma(m_AnguloDeltaIncl, TAngulo.MakeAnguloGrados(ANG_INCREMENTO_INCL_DRAMATICA));
+				if (m_AnguloDeltaIncl.EsMayorQue(TAngulo.MakeAnguloGrados(MAX_DIF_ANGULO_INCLINACION_SUP)) && m_AnguloDeltaIncl.EsMenorQue(TAngulo.MakeAnguloGrados(MAX_DIF_ANGULO_INCLINACION_INF)))
 				{
-					m_AnguloDeltaIncl.SetGrados(8f);
+					m_AnguloDeltaIncl.SetGrados(MAX_DIF_ANGULO_INCLINACION_SUP);
 				}
 			}
-			else if (pVectorJoystick.y < -100f)
+			else if (pVectorJoystick.y < -MIN_DESPLAZAMIENTO_MOVER_DRAMATICA)
 			{
-				m_AnguloDeltaIncl.SetResta(m_AnguloDeltaIncl, TAngulo.MakeAnguloGrados(3f));
-				if (m_AnguloDeltaIncl.EsMenorQue(TAngulo.MakeAnguloGrados(-16f)) && m_AnguloDeltaIncl.EsMayorQue(TAngulo.MakeAnguloGrados(8f)))
+				m_AnguloDeltaIncl.SetResta(m_AnguloDeltaIncl, TAngulo.MakeAnguloGrados(ANG_INCREMENTO_INCL_DRAMATICA));
+				if (m_AnguloDeltaIncl.EsMenorQue(TAngulo.MakeAnguloGrados(MAX_DIF_ANGULO_INCLINACION_INF)) && m_AnguloDeltaIncl.EsMayorQue(TAngulo.MakeAnguloGrados(MAX_DIF_ANGULO_INCLINACION_SUP)))
 				{
-					m_AnguloDeltaIncl.SetGrados(-16f);
+					m_AnguloDeltaIncl.SetGrados(MAX_DIF_ANGULO_INCLINACION_INF);
 				}
 			}
 		}
@@ -1741,7 +1741,7 @@ public class CInterfazConsolas
 			}
 			m_TInfoBichoInteresante_Set_Iter.End();
 			TVector3 v3PosBichoSel = Pri_GetBichoSeleccionado().GetPos();
-			v3PosBichoSel.z += Pri_GetBichoSeleccionado().GetVolColision().GetAltura() + 55f;
+			v3PosBichoSel.z += Pri_GetBichoSeleccionado().GetVolColision().GetAltura() + ALTURA_CUSORES;
 			CTransformacionMundo pTransfVGV = Pri_GetVentanaVisorMundo().GetTransformacionMundo();
 			if (pTransfVGV != null)
 			{
@@ -2371,19 +2371,19 @@ public class CInterfazConsolas
 				TDatosJoyIC pDJOY = new TDatosJoyIC();
 				if (pDJOY.bBotones[(int)JOYIC.BOTON_CURSOR_U])
 				{
-					pVV.ScrollUp(16f);
+					pVV.ScrollUp(SCROLL_CONSOLA);
 				}
 				if (pDJOY.bBotones[(int)JOYIC.BOTON_CURSOR_D])
 				{
-					pVV.ScrollDown(16f);
+					pVV.ScrollDown(SCROLL_CONSOLA);
 				}
 				if (pDJOY.bBotones[(int)JOYIC.BOTON_CURSOR_L])
 				{
-					pVV.ScrollLeft(16f);
+					pVV.ScrollLeft(SCROLL_CONSOLA);
 				}
 				if (pDJOY.bBotones[(int)JOYIC.BOTON_CURSOR_R])
 				{
-					pVV.ScrollRight(16f);
+					pVV.ScrollRight(SCROLL_CONSOLA);
 				}
 			}
 		}
@@ -2890,7 +2890,7 @@ public class CInterfazConsolas
 	private static bool BichoInteresanteEnEstadoNormal(CBicho pBichoSel, CBicho pBichoInteresante)
 	{
 		bool bInteresa = false;
-		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < 10000f)
+		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < MAX_DISTANCIA_DETECTAR_BICHO_INTERESANTE_2)
 		{
 			bInteresa = BichoInteresanteSegunCursorSensible(pBichoSel, pBichoInteresante);
 			if (!bInteresa)
@@ -2912,7 +2912,7 @@ public class CInterfazConsolas
 	{
 		bool bInteresa = false;
 		// Poles pass regardless of distance, but only the poles of the current cable count.
-		if (pBichoSel != null && pBichoInteresante != null && (GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < 10000f || pBichoInteresante.GetTipoBicho() == TipoBicho.TPB_POSTE))
+		if (pBichoSel != null && pBichoInteresante != null && (GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < MAX_DISTANCIA_DETECTAR_BICHO_INTERESANTE_2 || pBichoInteresante.GetTipoBicho() == TipoBicho.TPB_POSTE))
 		{
 			TInfoAliado pInfoSelAli = pBichoSel.GetInfoAliado();
 			switch (pBichoInteresante.GetTipoBicho())
@@ -2958,7 +2958,7 @@ public class CInterfazConsolas
 	private static bool BichoInteresanteNadando(CBicho pBichoSel, CBicho pBichoInteresante)
 	{
 		bool bInteresa = false;
-		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < 10000f)
+		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < MAX_DISTANCIA_DETECTAR_BICHO_INTERESANTE_2)
 		{
 			bInteresa = Misc.CursorSensibleNadandoEsSensibleABicho(pBichoInteresante, pBichoSel);
 		}
@@ -2968,7 +2968,7 @@ public class CInterfazConsolas
 	private static bool BichoInteresanteBuceando(CBicho pBichoSel, CBicho pBichoInteresante)
 	{
 		bool bInteresa = false;
-		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < 10000f)
+		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < MAX_DISTANCIA_DETECTAR_BICHO_INTERESANTE_2)
 		{
 			bInteresa = Misc.CursorSensibleBuceandoEsSensibleABicho(pBichoInteresante, pBichoSel);
 		}
@@ -2978,7 +2978,7 @@ public class CInterfazConsolas
 	private static bool BichoInteresanteLlevandoAlgo(CBicho pBichoSel, CBicho pBichoInteresante)
 	{
 		bool bInteresa = false;
-		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < 10000f)
+		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < MAX_DISTANCIA_DETECTAR_BICHO_INTERESANTE_2)
 		{
 			bInteresa = Misc.CursorSensibleLlevandoAlgoEsSensibleABicho(pBichoInteresante, pBichoSel);
 		}
@@ -2988,7 +2988,7 @@ public class CInterfazConsolas
 	private static bool BichoInteresanteAsomado(CBicho pBichoSel, CBicho pBichoInteresante)
 	{
 		bool bInteresa = false;
-		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < 10000f)
+		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < MAX_DISTANCIA_DETECTAR_BICHO_INTERESANTE_2)
 		{
 			bInteresa = Misc.CursorSensibleAsomadoEsSensibleABicho(pBichoInteresante, pBichoSel);
 		}
@@ -2999,7 +2999,7 @@ public class CInterfazConsolas
 	{
 		bool bInteresa = false;
 		// Only the ladder currently being climbed is of interest.
-		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < 10000f && pBichoInteresante == pBichoSel.GetMotor().GetEscala())
+		if (pBichoSel != null && pBichoInteresante != null && GlobalMembers.Dist2Vector(pBichoSel.GetPos(), pBichoInteresante.GetPos()) < MAX_DISTANCIA_DETECTAR_BICHO_INTERESANTE_2 && pBichoInteresante == pBichoSel.GetMotor().GetEscala())
 		{
 			bInteresa = true;
 		}
