@@ -286,8 +286,7 @@ public class CComporBancoPeces : CCompor
         End();
         BorraVars();
 
-        int iResultado = 0;
-        iResultado = base.Init(pMsb);
+        int iResultado = base.Init(pMsb);
         if (iResultado == 0)
         {
             m_nCantidadMultiPeces = pMsb.FindKeyedInt("CANTIDAD_MULTIPECES", 1);

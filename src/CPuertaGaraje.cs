@@ -323,8 +323,7 @@ public class CComporPuertaGaraje : CCompor
     }
     public override int Attach(CBicho pBicho)
     {
-        int iRetVal = base.Attach(pBicho);
-        return iRetVal;
+        return base.Attach(pBicho);
     }
     public override void Detach()
     {

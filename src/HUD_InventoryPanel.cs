@@ -282,7 +282,7 @@ public class HUD_InventoryPanel : MonoBehaviour
 
 	public InventoryItemData FindInventoryItemInstance(IdGfxEnCuad.Val aVal)
 	{
-		InventoryItemData item = m_inventoryList.Find((InventoryItemData obj) => obj.m_IdVal == aVal);
+		InventoryItemData item = m_inventoryList.Find((InventoryItemData itemData) => itemData.m_IdVal == aVal);
 		return item;
 	}
 
