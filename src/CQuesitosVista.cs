@@ -488,14 +488,14 @@ public class CQuesitosVista
 		TVector2 vec_H = default(TVector2);
 		vecO.x = pDescQuesito.vecTri.x;
 		vecO.y = pDescQuesito.vecTri.y;
-		float y2, x2;
-		Unity.Mathematics.math.sincos(pDescQuesito.fOri + pDescQuesito.fAmpli, out y2, out x2);
-		float y3, x3;
-		Unity.Mathematics.math.sincos(pDescQuesito.fOri - pDescQuesito.fAmpli, out y3, out x3);
-		vec_antiH.x = pDescQuesito.vecTri.x + x2 * pDescQuesito.fDistMax;
-		vec_antiH.y = pDescQuesito.vecTri.y + y2 * pDescQuesito.fDistMax;
-		vec_H.x = pDescQuesito.vecTri.x + x3 * pDescQuesito.fDistMax;
-		vec_H.y = pDescQuesito.vecTri.y + y3 * pDescQuesito.fDistMax;
+		float sinAntiH, cosAntiH;
+		Unity.Mathematics.math.sincos(pDescQuesito.fOri + pDescQuesito.fAmpli, out sinAntiH, out cosAntiH);
+		float sinH, cosH;
+		Unity.Mathematics.math.sincos(pDescQuesito.fOri - pDescQuesito.fAmpli, out sinH, out cosH);
+		vec_antiH.x = pDescQuesito.vecTri.x + cosAntiH * pDescQuesito.fDistMax;
+		vec_antiH.y = pDescQuesito.vecTri.y + sinAntiH * pDescQuesito.fDistMax;
+		vec_H.x = pDescQuesito.vecTri.x + cosH * pDescQuesito.fDistMax;
+		vec_H.y = pDescQuesito.vecTri.y + sinH * pDescQuesito.fDistMax;
 		this.CreaQuesito(pDescQuesito, vecO, vec_antiH, vec_H);
 	}
 
@@ -611,18 +611,18 @@ public class CQuesitosVista
 		TPared pared = pSector.GetPared(uPared);
 		if (!pared.pSector.EsOclusor() && !pared.pOtroSector.EsOclusor())
 		{
-			TSector tsector = null;
-			TSector tsector2 = null;
+			TSector sectorOrigen = null;
+			TSector sectorDestino = null;
 			if (pSectorReal != null)
 			{
-				tsector2 = pSectorReal;
-				tsector = pared.GetSector();
+				sectorDestino = pSectorReal;
+				sectorOrigen = pared.GetSector();
 			}
-			this.OrdenaSectoresRespectoObservador(pvecObs, pared, ref tsector, ref tsector2);
-			float altura = tsector.GetAltura(pared.pV0.Coords);
-			float altura2 = tsector.GetAltura(pared.pV1.Coords);
-			float altura3 = tsector2.GetAltura(pared.pV0.Coords);
-			float altura4 = tsector2.GetAltura(pared.pV1.Coords);
+			this.OrdenaSectoresRespectoObservador(pvecObs, pared, ref sectorOrigen, ref sectorDestino);
+			float altura = sectorOrigen.GetAltura(pared.pV0.Coords);
+			float altura2 = sectorOrigen.GetAltura(pared.pV1.Coords);
+			float altura3 = sectorDestino.GetAltura(pared.pV0.Coords);
+			float altura4 = sectorDestino.GetAltura(pared.pV1.Coords);
 			float minAlturaO = (altura >= altura2) ? altura2 : altura;
 			float maxAlturaO = (altura <= altura2) ? altura2 : altura;
 			float minAlturaD = (altura3 >= altura4) ? altura4 : altura3;
@@ -634,24 +634,24 @@ public class CQuesitosVista
 			if (desnivel > 25.0f || desnivelInverso > 25.0f)
 			{
 				TDescParedOclusora desc = this.getCached_TDescParedOclusora();
-				TVector2 tvector;
-				TVector2 tvector2;
-				tvector = default(TVector2);
-				tvector2 = default(TVector2);
+				TVector2 vertSH;
+				TVector2 vertSAH;
+				vertSH = default(TVector2);
+				vertSAH = default(TVector2);
 				TVector2 vecObs = new TVector2(pvecObs.x, pvecObs.y);
-				this.OrdenaVertices(vecObs, pared.pV0.Coords, pared.pV1.Coords, out tvector, out tvector2);
-				float altura5 = tsector.GetAltura(tvector2);
-				float altura6 = tsector.GetAltura(tvector);
-				float altura7 = tsector2.GetAltura(tvector2);
-				float altura8 = tsector2.GetAltura(tvector);
+				this.OrdenaVertices(vecObs, pared.pV0.Coords, pared.pV1.Coords, out vertSH, out vertSAH);
+				float altura5 = sectorOrigen.GetAltura(vertSAH);
+				float altura6 = sectorOrigen.GetAltura(vertSH);
+				float altura7 = sectorDestino.GetAltura(vertSAH);
+				float altura8 = sectorDestino.GetAltura(vertSH);
 				// The wall end heights used for the shadow are the higher of the two sectors at
 				// each end.
 				float alturaSH = (altura8 <= altura6) ? altura6 : altura8;
 				float alturaSAH = (altura7 <= altura5) ? altura5 : altura7;
-				desc.vecParedVertSAH = new TVector3(tvector2.x, tvector2.y, alturaSAH);
-				desc.vecParedVertSH = new TVector3(tvector.x, tvector.y, alturaSH);
-				desc.pSectorOrigen = tsector;
-				desc.pSectorDestino = tsector2;
+				desc.vecParedVertSAH = new TVector3(vertSAH.x, vertSAH.y, alturaSAH);
+				desc.vecParedVertSH = new TVector3(vertSH.x, vertSH.y, alturaSH);
+				desc.pSectorOrigen = sectorOrigen;
+				desc.pSectorDestino = sectorDestino;
 				desc.pParedOclusora = pared;
 				desc.vecOrigen = pvecObs;
 				GlobalMembers.SubVector(ref desc.vecRayoOrigenVertSAH, desc.vecParedVertSAH, pvecObs);
@@ -686,17 +686,17 @@ public class CQuesitosVista
 			// stops when no sector is found or the same one comes back.
 			TVector3 ray = new TVector3(pDescQuesitoPadre.vecObs.x, pDescQuesitoPadre.vecObs.y, 100000000f);
 			TVector2 origen = new TVector2(ray.x, ray.y);
-			TSector tsector = pStartSector.GetMapa().FindSector3D(ray);
-			TSector tsector2 = null;
-			while (tsector != null && tsector2 != tsector)
+			TSector sectorActual = pStartSector.GetMapa().FindSector3D(ray);
+			TSector sectorAnterior = null;
+			while (sectorActual != null && sectorAnterior != sectorActual)
 			{
 				bool noPintar = false;
-				this.ApuntaASectoresSeleccionados(tsector, noPintar = !this.SectorVisible(pStartSector, tsector, pDescQuesitoPadre.vecObs));
-				tsector.SetVisitadoExtra();
-				tsector.SetVisible(!noPintar);
-				ray.z = tsector.GetAltura(origen) - 1f;
-				tsector2 = tsector;
-				tsector = tsector2.GetMapa().FindSector3D(ray);
+				this.ApuntaASectoresSeleccionados(sectorActual, noPintar = !this.SectorVisible(pStartSector, sectorActual, pDescQuesitoPadre.vecObs));
+				sectorActual.SetVisitadoExtra();
+				sectorActual.SetVisible(!noPintar);
+				ray.z = sectorActual.GetAltura(origen) - 1f;
+				sectorAnterior = sectorActual;
+				sectorActual = sectorAnterior.GetMapa().FindSector3D(ray);
 			}
 			for (uint i = 0U; i < pStartSector.GetMapa().GetNumSuperpuestos(); i += 1U)
 			{
@@ -800,59 +800,59 @@ public class CQuesitosVista
 	private void ApuntaPegadosAParedASectoresSeleccionados(TVector3 vOri, TSector pSector, int iPared, TSector pStartSector, TDescQuesito pDescQuesito)
 	{
 		TPared tpared = pSector.GetPared((uint)iPared);
-		TVector3 a = default(TVector3);
-		TVector3 c = default(TVector3);
-		TVector3 a2 = default(TVector3);
-		TVector2 tvector = new TVector2(tpared.VecPared.y, -tpared.VecPared.x);
-		GlobalMembers.NormalizeVector(ref tvector);
-		TVector3 b = new TVector3(tpared.pV0.Coords.x + tvector.x * 0.1f, tpared.pV0.Coords.y + tvector.y * 0.1f, pSector.GetAltura(tpared.pV0.Coords.x, tpared.pV0.Coords.y));
-		TVector3 b2 = new TVector3(tpared.pV1.Coords.x + tvector.x * 0.1f, tpared.pV1.Coords.y + tvector.y * 0.1f, pSector.GetAltura(tpared.pV1.Coords.x, tpared.pV1.Coords.y));
-		GlobalMembers.SubVector(ref a, b2, b);
-		TSector tsector = null;
+		TVector3 recorrido = default(TVector3);
+		TVector3 desplazamiento = default(TVector3);
+		TVector3 muestra = default(TVector3);
+		TVector2 normalPared = new TVector2(tpared.VecPared.y, -tpared.VecPared.x);
+		GlobalMembers.NormalizeVector(ref normalPared);
+		TVector3 inicio = new TVector3(tpared.pV0.Coords.x + normalPared.x * 0.1f, tpared.pV0.Coords.y + normalPared.y * 0.1f, pSector.GetAltura(tpared.pV0.Coords.x, tpared.pV0.Coords.y));
+		TVector3 fin = new TVector3(tpared.pV1.Coords.x + normalPared.x * 0.1f, tpared.pV1.Coords.y + normalPared.y * 0.1f, pSector.GetAltura(tpared.pV1.Coords.x, tpared.pV1.Coords.y));
+		GlobalMembers.SubVector(ref recorrido, fin, inicio);
+		TSector sectorAnterior = null;
 		bool primero = true;
-		TSector tsector2 = null;
+		TSector sectorActual = null;
 		for (float lambda = 0f; lambda <= 1f; lambda += 0.01f)
 		{
-			GlobalMembers.ScaleVector(ref c, a, lambda);
-			GlobalMembers.AddVector(ref a2, b, c);
-			if (primero || tsector2 == null)
+			GlobalMembers.ScaleVector(ref desplazamiento, recorrido, lambda);
+			GlobalMembers.AddVector(ref muestra, inicio, desplazamiento);
+			if (primero || sectorActual == null)
 			{
-				tsector2 = pSector.GetMapa().FindSector3D(a2);
+				sectorActual = pSector.GetMapa().FindSector3D(muestra);
 				primero = false;
 			}
 			else
 			{
-				TPared tpared2 = null;
+				TPared paredSalida = null;
 				// After the first hit, the step jumps straight to where the ray leaves the current
 				// sector and crosses through the twin wall. With no twin, it moves 0.01 further
 				// and probes again, which avoids getting stuck at the exit point.
-				lambda = tsector2.GetMapa().GetLambdaSalidaSector(tsector2, b, new TVector2(a.x, a.y), ref tpared2);
-				if (tpared2 != null && tpared2.GetGemela() != null)
+				lambda = sectorActual.GetMapa().GetLambdaSalidaSector(sectorActual, inicio, new TVector2(recorrido.x, recorrido.y), ref paredSalida);
+				if (paredSalida != null && paredSalida.GetGemela() != null)
 				{
-					tsector2 = tpared2.GetGemela().pSector;
+					sectorActual = paredSalida.GetGemela().pSector;
 				}
 				else
 				{
 					lambda += 0.01f;
-					GlobalMembers.ScaleVector(ref c, a, lambda);
-					GlobalMembers.AddVector(ref a2, b, c);
-					tsector2 = pSector.GetMapa().FindSector3D(a2);
+					GlobalMembers.ScaleVector(ref desplazamiento, recorrido, lambda);
+					GlobalMembers.AddVector(ref muestra, inicio, desplazamiento);
+					sectorActual = pSector.GetMapa().FindSector3D(muestra);
 				}
 			}
-			if (tsector2 != null && tsector != tsector2)
+			if (sectorActual != null && sectorAnterior != sectorActual)
 			{
 				bool noPintar = true;
-				if (!tsector2.EstaVisitadoExtra())
+				if (!sectorActual.EstaVisitadoExtra())
 				{
-					this.ApuntaASectoresSeleccionados(tsector2, noPintar = !this.SectorVisible(pStartSector, tsector2, pDescQuesito.vecObs));
-					tsector2.SetVisitadoExtra();
-					tsector2.SetVisible(!noPintar);
+					this.ApuntaASectoresSeleccionados(sectorActual, noPintar = !this.SectorVisible(pStartSector, sectorActual, pDescQuesito.vecObs));
+					sectorActual.SetVisitadoExtra();
+					sectorActual.SetVisible(!noPintar);
 				}
-				if (tsector != tsector2 && !this.CheckBackFacing(pDescQuesito.vecObs, tpared.pV0.Coords, tpared.pV1.Coords) && vOri.z >= a2.z)
+				if (sectorAnterior != sectorActual && !this.CheckBackFacing(pDescQuesito.vecObs, tpared.pV0.Coords, tpared.pV1.Coords) && vOri.z >= muestra.z)
 				{
-					this.ApuntaAlturaDeOclusion(pDescQuesito.vecObs, pDescQuesito.vecOri, pSector, tsector2, tpared);
+					this.ApuntaAlturaDeOclusion(pDescQuesito.vecObs, pDescQuesito.vecOri, pSector, sectorActual, tpared);
 				}
-				tsector = tsector2;
+				sectorAnterior = sectorActual;
 			}
 		}
 	}
@@ -1057,10 +1057,10 @@ public class CQuesitosVista
 		bool cortado = aOut != bOut;
 		if (cortado)
 		{
-			TVector2 a = default(TVector2);
-			GlobalMembers.SubVector(ref a, pvecVertexA, pvecVertexB);
+			TVector2 direccion = default(TVector2);
+			GlobalMembers.SubVector(ref direccion, pvecVertexA, pvecVertexB);
 			TVector2 vecRes = default(TVector2);
-			CQuesitosVista.LineIntersection(pvecVertexA, a, pLadoQuesito.vecV0, pLadoQuesito.vecDirOrientada, out vecRes);
+			CQuesitosVista.LineIntersection(pvecVertexA, direccion, pLadoQuesito.vecV0, pLadoQuesito.vecDirOrientada, out vecRes);
 			if (bSemiRecta)
 			{
 				cortado &= !this.CheckBackSide(pLadoQuesito.vecV0, pLadoQuesito.vecDirOrientada, vecRes);
@@ -1201,27 +1201,27 @@ public class CQuesitosVista
 	private bool CheckPoligonoDespreciable(TQuesito pQuesito)
 	{
 		int aristasLargas = 0;
-		TVector3 tvector;
-		TVector3 tvector2;
-		TVector3 tvector3;
+		TVector3 vertice;
+		TVector3 verticeAnterior;
+		TVector3 ultimoVertice;
 		if (pQuesito.iVertex <= 0)
 		{
-			tvector = default(TVector3);
-			tvector3 = tvector;
+			vertice = default(TVector3);
+			ultimoVertice = vertice;
 		}
 		else
 		{
-			tvector3 = pQuesito.aVertices[pQuesito.iVertex - 1];
+			ultimoVertice = pQuesito.aVertices[pQuesito.iVertex - 1];
 		}
-		tvector2 = tvector3;
+		verticeAnterior = ultimoVertice;
 		for (int i = 0; i != pQuesito.iVertex; i++)
 		{
-			tvector = pQuesito.aVertices[i];
-			if (Math.Abs(tvector.x - tvector2.x) > 1.5 || Math.Abs(tvector.y - tvector2.y) > 1.5)
+			vertice = pQuesito.aVertices[i];
+			if (Math.Abs(vertice.x - verticeAnterior.x) > 1.5 || Math.Abs(vertice.y - verticeAnterior.y) > 1.5)
 			{
 				aristasLargas++;
 			}
-			tvector2 = tvector;
+			verticeAnterior = vertice;
 		}
 		return aristasLargas < 3;
 	}
@@ -1461,10 +1461,10 @@ public class CQuesitosVista
 			return;
 		}
 		this.GeneraListaInOut(pQuesito, pQuesitoPlano, out pbTotIn, out pbTotOut, this.abIn_ClipSector3, bInverso);
-		TVector3 a;
-		TVector3 b;
-		a = (b = default(TVector3));
-		this.ClipSectorConTabla(pQuesitoDst, pQuesito, this.abIn_ClipSector3, pQuesitoPlano, ref a, ref b, pbTotIn, pbTotOut);
+		TVector3 clipA;
+		TVector3 clipB;
+		clipA = (clipB = default(TVector3));
+		this.ClipSectorConTabla(pQuesitoDst, pQuesito, this.abIn_ClipSector3, pQuesitoPlano, ref clipA, ref clipB, pbTotIn, pbTotOut);
 	}
 
 	private void ClipSector(TQuesito pQuesitoDst, TQuesito pQuesito, TDescQuesitoLimites pQuesitoLimites, int iLimite, int iSegmento, ref bool pbTotIn, ref bool pbTotOut)
@@ -1501,11 +1501,11 @@ public class CQuesitosVista
 			pbTotIn = totIn;
 			if (!totIn)
 			{
-				TVector3 a = default(TVector3);
-				this.ClipSectorConTabla(aQuesitoDst[1], this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref a, ref a, totIn, totOut);
+				TVector3 puntoCorte = default(TVector3);
+				this.ClipSectorConTabla(aQuesitoDst[1], this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref puntoCorte, ref puntoCorte, totIn, totOut);
 				abUsed[1] = true;
 				this.GeneraListaInOut(this.QuesitoOcluido_ClipSector, pDescOclusorParedGeo.PlanoCorte, out totIn, out totOut, this.m_abResInOutTable, true);
-				this.ClipSectorConTabla(this.QuesitoResto_ClipSector, this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref a, ref a, totIn, totOut);
+				this.ClipSectorConTabla(this.QuesitoResto_ClipSector, this.QuesitoOcluido_ClipSector, this.m_abResInOutTable, pDescOclusorParedGeo.PlanoCorte, ref puntoCorte, ref puntoCorte, totIn, totOut);
 				// totIn is forced false so both side-ray tests run on the remainder, whatever the
 				// last plane test left in it.
 				totIn = false;
@@ -1537,27 +1537,27 @@ public class CQuesitosVista
 	{
 		TVector2 vecV = pLadoQuesito.vecV0;
 		TVector2 vecDirOrientada = pLadoQuesito.vecDirOrientada;
-		TVector3 a = pQuesito.aVertices[iPrevVertex];
-		TVector3 b = pQuesito.aVertices[iCurVertex];
-		TVector3 pvecB = default(TVector3);
-		GlobalMembers.SubVector(ref pvecB, b, a);
-		CQuesitosVista.LineIntersectionExt(vecV, vecDirOrientada, a, pvecB, out pQuesitoDst.aVertices[pQuesitoDst.iVertex++]);
+		TVector3 verticePrev = pQuesito.aVertices[iPrevVertex];
+		TVector3 verticeCur = pQuesito.aVertices[iCurVertex];
+		TVector3 arista = default(TVector3);
+		GlobalMembers.SubVector(ref arista, verticeCur, verticePrev);
+		CQuesitosVista.LineIntersectionExt(vecV, vecDirOrientada, verticePrev, arista, out pQuesitoDst.aVertices[pQuesitoDst.iVertex++]);
 	}
 
 	private bool GeneraVerticeDeInterseccion(TQuesito pQuesitoDst, TQuesito pQuesito, int iCurVertex, int iPrevVertex, TQuesitoPlanoCorte pQuesitoPlano)
 	{
-		TVector3 tvector = pQuesito.aVertices[iPrevVertex];
-		TVector3 tvector2 = pQuesito.aVertices[iCurVertex];
-		TVector3 a = default(TVector3);
-		GlobalMembers.SubVector(ref a, tvector2, tvector);
+		TVector3 verticePrev = pQuesito.aVertices[iPrevVertex];
+		TVector3 verticeCur = pQuesito.aVertices[iCurVertex];
+		TVector3 arista = default(TVector3);
+		GlobalMembers.SubVector(ref arista, verticeCur, verticePrev);
 		float fPendienteX = pQuesitoPlano.fPendienteX;
 		float fPendienteY = pQuesitoPlano.fPendienteY;
 		float fOffSetZ = pQuesitoPlano.fOffSetZ;
 		// Solves for t along prev->cur where the vertex height meets the plane: t = (plane(prev) -
 		// prev.z) / (dz - px*dx - py*dy). Example: prev.z = 0, cur.z = 10, flat plane at z = 4
 		// gives t = 4/10 = 0.4. t is clamped to [0,1] so the new vertex stays on the edge.
-		float numerador = fPendienteX * tvector.x + fPendienteY * tvector.y + fOffSetZ - tvector.z;
-		float denominador = a.z - fPendienteX * a.x - fPendienteY * a.y;
+		float numerador = fPendienteX * verticePrev.x + fPendienteY * verticePrev.y + fOffSetZ - verticePrev.z;
+		float denominador = arista.z - fPendienteX * arista.x - fPendienteY * arista.y;
 		// When the edge runs almost parallel to the plane (denominator under 0.001), no vertex is
 		// appended and true is returned. The output polygon then has one vertex fewer than
 		// planned.
@@ -1573,9 +1573,9 @@ public class CQuesitosVista
 			{
 				t = 0f;
 			}
-			pQuesitoDst.aVertices[pQuesitoDst.iVertex].x = tvector.x + a.x * t;
-			pQuesitoDst.aVertices[pQuesitoDst.iVertex].y = tvector.y + a.y * t;
-			pQuesitoDst.aVertices[pQuesitoDst.iVertex].z = tvector.z + a.z * t;
+			pQuesitoDst.aVertices[pQuesitoDst.iVertex].x = verticePrev.x + arista.x * t;
+			pQuesitoDst.aVertices[pQuesitoDst.iVertex].y = verticePrev.y + arista.y * t;
+			pQuesitoDst.aVertices[pQuesitoDst.iVertex].z = verticePrev.z + arista.z * t;
 			pQuesitoDst.iVertex++;
 		}
 		return paralelo;
@@ -1627,8 +1627,8 @@ public class CQuesitosVista
 		pbTotalIn = (pbTotalOut = true);
 		for (int i = 0; i != pQuesito.iVertex; i++)
 		{
-			TVector3 tvector = pQuesito.aVertices[i];
-			bool dentro = (tvector.x - pLadoQuesito.vecV0.x) * pLadoQuesito.vecNormOrientada.x + (tvector.y - pLadoQuesito.vecV0.y) * pLadoQuesito.vecNormOrientada.y <= 0f;
+			TVector3 vertice = pQuesito.aVertices[i];
+			bool dentro = (vertice.x - pLadoQuesito.vecV0.x) * pLadoQuesito.vecNormOrientada.x + (vertice.y - pLadoQuesito.vecV0.y) * pLadoQuesito.vecNormOrientada.y <= 0f;
 			dentro = (dentro ^ bInverso);
 			pbIn[i] = dentro;
 			pbTotalIn &= dentro;
@@ -1801,15 +1801,15 @@ public class CQuesitosVista
 
 	private void CreaPlanoCorte(TQuesitoPlanoCorte pPlanoCorte, TVector3 pvecDirSH, TVector3 pvecDirSAH, TVector3 pvecO)
 	{
-		TVector3 a = default(TVector3);
+		TVector3 normalPlano = default(TVector3);
 		// The plane contains both direction vectors and passes through pvecO. With normal n =
 		// dirSH x dirSAH, n·(p - O) = 0 rearranges to z = offset + px*x + py*y, where px = -nx/nz,
 		// py = -ny/nz and offset = n·O/nz. This needs n.z != 0, meaning the plane must not be
 		// vertical.
-		GlobalMembers.CrossProdVector(ref a, pvecDirSH, pvecDirSAH);
-		pPlanoCorte.fPendienteX = -a.x / a.z;
-		pPlanoCorte.fPendienteY = -a.y / a.z;
-		pPlanoCorte.fOffSetZ = (a.x * pvecO.x + a.y * pvecO.y + a.z * pvecO.z) / a.z;
+		GlobalMembers.CrossProdVector(ref normalPlano, pvecDirSH, pvecDirSAH);
+		pPlanoCorte.fPendienteX = -normalPlano.x / normalPlano.z;
+		pPlanoCorte.fPendienteY = -normalPlano.y / normalPlano.z;
+		pPlanoCorte.fOffSetZ = (normalPlano.x * pvecO.x + normalPlano.y * pvecO.y + normalPlano.z * pvecO.z) / normalPlano.z;
 	}
 
 	/// <summary>
@@ -1938,67 +1938,66 @@ public class CQuesitosVista
 			float rangoObelisco = m_pVista.CalcRangoObelisco();
 			TAngulo angAmpPico = m_pVista.GetAmplitudPicoObelisco();
 			angAmpPico.SetShiftR(1);
-			TVector3 a = default(TVector3);
-			a.x = m_pVista.GetEsquinaIzquierdaObelisco().x;
-			a.y = m_pVista.GetEsquinaIzquierdaObelisco().y;
-			a.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
-			TVector3 vector = default(TVector3);
-			vector.x = m_pVista.GetEsquinaDerechaObelisco().x;
-			vector.y = m_pVista.GetEsquinaDerechaObelisco().y;
-			vector.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
+			TVector3 esquinaIzq = default(TVector3);
+			esquinaIzq.x = m_pVista.GetEsquinaIzquierdaObelisco().x;
+			esquinaIzq.y = m_pVista.GetEsquinaIzquierdaObelisco().y;
+			esquinaIzq.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
+			TVector3 esquinaDer = default(TVector3);
+			esquinaDer.x = m_pVista.GetEsquinaDerechaObelisco().x;
+			esquinaDer.y = m_pVista.GetEsquinaDerechaObelisco().y;
+			esquinaDer.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
 			TAngulo ang = new TAngulo();
 			ang.SetSuma(angulo, angulo2);
 			TAngulo ang2 = new TAngulo();
 			ang2.SetResta(angulo, angulo2);
-			TVector3 a2 = default(TVector3);
-			TVector3 vector2 = default(TVector3);
-			// Solves t^2 + a3*t + c = 0 for the distance along the wedge's edge direction from the
-			// left corner. It takes the first root when positive, otherwise the second. With no
-			// solution the extreme stays at zero.
-			float a3 = 2f * ((a.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang.Cos() + (a.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang.Sin());
-			float c = rangoObelisco * rangoObelisco - rango * rango;
-			float a4 = 0f, b = 0f;
-			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, ref a4, ref b) != 0)
+			TVector3 extremoIzq = default(TVector3);
+			TVector3 extremoDer = default(TVector3);
+			// Solves t^2 + coefLineal*t + coefIndep = 0 for the distance along the wedge's edge
+			// direction from the left corner. It takes the first root when positive, otherwise the
+			// second. With no solution the extreme stays at zero.
+			float coefLineal = 2f * ((esquinaIzq.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang.Cos() + (esquinaIzq.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang.Sin());
+			float coefIndep = rangoObelisco * rangoObelisco - rango * rango;
+			float raiz1 = 0f, raiz2 = 0f;
+			if (Geometry.math_solve_quadratic_equation_safely(1f, coefLineal, coefIndep, ref raiz1, ref raiz2) != 0)
 			{
-				float t = ((!(a4 > 0.0)) ? b : a4);
-				a2.x = a.x + ang.Cos() * t;
-				a2.y = a.y + ang.Sin() * t;
-				a2.z = a.z;
-				GlobalMembers.DistVector(a2, OrigenVista_CalculaObelisco.DescPos.Posicion);
+				float t = ((!(raiz1 > 0.0)) ? raiz2 : raiz1);
+				extremoIzq.x = esquinaIzq.x + ang.Cos() * t;
+				extremoIzq.y = esquinaIzq.y + ang.Sin() * t;
+				extremoIzq.z = esquinaIzq.z;
+				GlobalMembers.DistVector(extremoIzq, OrigenVista_CalculaObelisco.DescPos.Posicion);
 			}
-			a3 = 2f * ((vector.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang2.Cos() + (vector.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang2.Sin());
-			if (Geometry.math_solve_quadratic_equation_safely(1f, a3, c, ref a4, ref b) != 0)
+			coefLineal = 2f * ((esquinaDer.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang2.Cos() + (esquinaDer.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang2.Sin());
+			if (Geometry.math_solve_quadratic_equation_safely(1f, coefLineal, coefIndep, ref raiz1, ref raiz2) != 0)
 			{
-				float t = ((!(a4 > 0.0)) ? b : a4);
-				vector2.x = vector.x + ang2.Cos() * t;
-				vector2.y = vector.y + ang2.Sin() * t;
-				vector2.z = vector.z;
+				float t = ((!(raiz1 > 0.0)) ? raiz2 : raiz1);
+				extremoDer.x = esquinaDer.x + ang2.Cos() * t;
+				extremoDer.y = esquinaDer.y + ang2.Sin() * t;
+				extremoDer.z = esquinaDer.z;
 			}
 			TAngulo ang3 = new TAngulo();
 			ang3.SetSuma(angulo, angulo3);
-			TVector3 vector3 = default(TVector3);
-			vector3.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang3.Cos() * rango;
-			vector3.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang3.Sin() * rango;
-			vector3.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
+			TVector3 extremoIntermedioIzq = default(TVector3);
+			extremoIntermedioIzq.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang3.Cos() * rango;
+			extremoIntermedioIzq.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang3.Sin() * rango;
+			extremoIntermedioIzq.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
 			TAngulo ang4 = new TAngulo();
 			ang4.SetResta(angulo, angulo3);
-			TVector3 vector4 = default(TVector3);
-			vector4.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang4.Cos() * rango;
-			vector4.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang4.Sin() * rango;
-			vector4.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
-			TVector3 vector5 = OrigenVista_CalculaObelisco.DescPos.Posicion;
-			vector5.x += angulo.Cos() * rango;
-			vector5.y += angulo.Sin() * rango;
-			TVector3 v = vector5;
+			TVector3 extremoIntermedioDer = default(TVector3);
+			extremoIntermedioDer.x = OrigenVista_CalculaObelisco.DescPos.Posicion.x + ang4.Cos() * rango;
+			extremoIntermedioDer.y = OrigenVista_CalculaObelisco.DescPos.Posicion.y + ang4.Sin() * rango;
+			extremoIntermedioDer.z = OrigenVista_CalculaObelisco.DescPos.Posicion.z;
+			TVector3 extremoHorizontal = OrigenVista_CalculaObelisco.DescPos.Posicion;
+			extremoHorizontal.x += angulo.Cos() * rango;
+			extremoHorizontal.y += angulo.Sin() * rango;
 			m_Obelisco.v3Origen = OrigenVista_CalculaObelisco.DescPos.Posicion;
-			m_Obelisco.v3PosExtremoHorizontal = v;
-			m_Obelisco.v3ExtremoIzquierdoObelisco = a2;
-			m_Obelisco.v3ExtremoDerechoObelisco = vector2;
-			m_Obelisco.v3EsquinaIzquierdaObelisco = a;
-			m_Obelisco.v3EsquinaDerechaObelisco = vector;
-			m_Obelisco.v3ExtremoIntermedioIzquierdo = vector3;
-			m_Obelisco.v3ExtremoIntermedioDerecho = vector4;
-			m_Obelisco.v3ExtremoIntermedioDerecho = vector4;
+			m_Obelisco.v3PosExtremoHorizontal = extremoHorizontal;
+			m_Obelisco.v3ExtremoIzquierdoObelisco = extremoIzq;
+			m_Obelisco.v3ExtremoDerechoObelisco = extremoDer;
+			m_Obelisco.v3EsquinaIzquierdaObelisco = esquinaIzq;
+			m_Obelisco.v3EsquinaDerechaObelisco = esquinaDer;
+			m_Obelisco.v3ExtremoIntermedioIzquierdo = extremoIntermedioIzq;
+			m_Obelisco.v3ExtremoIntermedioDerecho = extremoIntermedioDer;
+			m_Obelisco.v3ExtremoIntermedioDerecho = extremoIntermedioDer;
 			float fDistExtremos = GlobalMembers.DistVector(m_Obelisco.v3ExtremoDerechoObelisco, m_Obelisco.v3ExtremoIzquierdoObelisco);
 			float fDistEsquinas = GlobalMembers.DistVector(m_Obelisco.v3EsquinaDerechaObelisco, m_Obelisco.v3EsquinaIzquierdaObelisco);
 			TVector3 midExtremos = default(TVector3);
@@ -2102,12 +2101,12 @@ public class CQuesitosVista
 
 	private void ApuntaAlturaDeOclusion(TVector3 pvecObs, TVector2 pvecVistaDir, TSector pSectorO, TSector pSectorD, TPared pPared)
 	{
-		TSector tsector = pSectorO;
-		TSector tsector2 = pSectorD;
-		float altura = tsector.GetAltura(pPared.pV0.Coords);
-		float altura2 = tsector.GetAltura(pPared.pV1.Coords);
-		float altura3 = tsector2.GetAltura(pPared.pV0.Coords);
-		float altura4 = tsector2.GetAltura(pPared.pV1.Coords);
+		TSector sectorOrigen = pSectorO;
+		TSector sectorDestino = pSectorD;
+		float altura = sectorOrigen.GetAltura(pPared.pV0.Coords);
+		float altura2 = sectorOrigen.GetAltura(pPared.pV1.Coords);
+		float altura3 = sectorDestino.GetAltura(pPared.pV0.Coords);
+		float altura4 = sectorDestino.GetAltura(pPared.pV1.Coords);
 		float minAlturaO = (altura >= altura2) ? altura2 : altura;
 		float maxAlturaO = (altura <= altura2) ? altura2 : altura;
 		float minAlturaD = (altura3 >= altura4) ? altura4 : altura3;
@@ -2121,22 +2120,22 @@ public class CQuesitosVista
 			if (desnivel > 25.0f || desnivelInverso > 25.0f)
 			{
 				TDescParedOclusora desc = this.getCached_TDescParedOclusora();
-				TVector2 tvector;
-				TVector2 tvector2;
-				tvector = default(TVector2);
-				tvector2 = default(TVector2);
+				TVector2 vertSH;
+				TVector2 vertSAH;
+				vertSH = default(TVector2);
+				vertSAH = default(TVector2);
 				TVector2 vecObs = new TVector2(pvecObs.x, pvecObs.y);
-				this.OrdenaVertices(vecObs, pPared.pV0.Coords, pPared.pV1.Coords, out tvector, out tvector2);
-				float altura5 = tsector.GetAltura(tvector2);
-				float altura6 = tsector.GetAltura(tvector);
-				float altura7 = tsector2.GetAltura(tvector2);
-				float altura8 = tsector2.GetAltura(tvector);
+				this.OrdenaVertices(vecObs, pPared.pV0.Coords, pPared.pV1.Coords, out vertSH, out vertSAH);
+				float altura5 = sectorOrigen.GetAltura(vertSAH);
+				float altura6 = sectorOrigen.GetAltura(vertSH);
+				float altura7 = sectorDestino.GetAltura(vertSAH);
+				float altura8 = sectorDestino.GetAltura(vertSH);
 				float alturaSH = (altura8 <= altura6) ? altura6 : altura8;
 				float alturaSAH = (altura7 <= altura5) ? altura5 : altura7;
-				desc.vecParedVertSAH = new TVector3(tvector2.x, tvector2.y, alturaSAH);
-				desc.vecParedVertSH = new TVector3(tvector.x, tvector.y, alturaSH);
-				desc.pSectorOrigen = tsector;
-				desc.pSectorDestino = tsector2;
+				desc.vecParedVertSAH = new TVector3(vertSAH.x, vertSAH.y, alturaSAH);
+				desc.vecParedVertSH = new TVector3(vertSH.x, vertSH.y, alturaSH);
+				desc.pSectorOrigen = sectorOrigen;
+				desc.pSectorDestino = sectorDestino;
 				desc.pParedOclusora = pPared;
 				desc.vecOrigen = pvecObs;
 				GlobalMembers.SubVector(ref desc.vecRayoOrigenVertSAH, desc.vecParedVertSAH, pvecObs);
@@ -2181,42 +2180,42 @@ public class CQuesitosVista
 	// globales
 	private static void LineIntersection(TVector2 pvecA, TVector2 pvecADir, TVector2 pvecB, TVector2 pvecBDir, out TVector2 pvecRes)
 	{
-		float a = 0.0f;
-		float b = 0.0f;
-		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, ref a, ref b);
-		// b is the parameter along the second line. Clamping it to [0,1] keeps the result on the
-		// segment pvecB..pvecB+pvecBDir even when the lines meet outside it or are nearly
+		float lambdaA = 0.0f;
+		float lambdaB = 0.0f;
+		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, ref lambdaA, ref lambdaB);
+		// lambdaB is the parameter along the second line. Clamping it to [0,1] keeps the result on
+		// the segment pvecB..pvecB+pvecBDir even when the lines meet outside it or are nearly
 		// parallel.
-		if(b > 1.0)
+		if(lambdaB > 1.0)
 		{
-			b = 1f;
+			lambdaB = 1f;
 		}
-		if(b < 0.0)
+		if(lambdaB < 0.0)
 		{
-			b = 0.0f;
+			lambdaB = 0.0f;
 		}
-		pvecRes.x = pvecB.x + pvecBDir.x * b;
-		pvecRes.y = pvecB.y + pvecBDir.y * b;
+		pvecRes.x = pvecB.x + pvecBDir.x * lambdaB;
+		pvecRes.y = pvecB.y + pvecBDir.y * lambdaB;
 	}
 
 	private static void LineIntersectionExt(TVector2 pvecA, TVector2 pvecADir, TVector3 pvecB, TVector3 pvecBDir, out TVector3 pvecRes)
 	{
-		float a = 0.0f;
-		float b = 0.0f;
-		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, ref a, ref b);
+		float lambdaA = 0.0f;
+		float lambdaB = 0.0f;
+		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, ref lambdaA, ref lambdaB);
 		// Same clamp as LineIntersection, but the second line carries z, so the new vertex's
 		// height is interpolated along the polygon edge.
-		if (b > 1.0)
+		if (lambdaB > 1.0)
 		{
-			b = 1f;
+			lambdaB = 1f;
 		}
-		if (b < 0.0)
+		if (lambdaB < 0.0)
 		{
-			b = 0.0f;
+			lambdaB = 0.0f;
 		}
-		pvecRes.x = pvecB.x + pvecBDir.x * b;
-		pvecRes.y = pvecB.y + pvecBDir.y * b;
-		pvecRes.z = pvecB.z + pvecBDir.z * b;
+		pvecRes.x = pvecB.x + pvecBDir.x * lambdaB;
+		pvecRes.y = pvecB.y + pvecBDir.y * lambdaB;
+		pvecRes.z = pvecB.z + pvecBDir.z * lambdaB;
 	}
 
 	// variables
