@@ -406,8 +406,8 @@ public class CComporBombillaMovil : CCompor {
         this.BorraListaTemporalAristas();
     }
     public override void PostInit() {
-        TVector3 tVector = default(TVector3);
-        TVector2 v = default(TVector2);
+        TVector3 posInicial = default(TVector3);
+        TVector2 puntoCurva = default(TVector2);
         this.m_uCurrSegmento = uint.MaxValue;
         for (uint i = 0U; this.m_uCurrSegmento == uint.MaxValue && i < this.m_uNumSegmentosRuta; i += 1U) {
             if (this.m_aSegmentosRuta[(int)i].uId == this.m_uAristaInicial) {
@@ -429,14 +429,14 @@ public class CComporBombillaMovil : CCompor {
         }
         this.CalculaNuevaCurva(false);
         if (this.m_pCurvaHermite != null) {
-            this.m_pCurvaHermite.CalcPointByParam(this.m_fCurrParam, ref v);
-            TSector tSector = this.m_pBicho.GetSector().GetMapa().FindSector(v);
+            this.m_pCurvaHermite.CalcPointByParam(this.m_fCurrParam, ref puntoCurva);
+            TSector tSector = this.m_pBicho.GetSector().GetMapa().FindSector(puntoCurva);
             if (tSector != null) {
-                tVector = new TVector3(v.x, v.y, tSector.GetAltura(v));
+                posInicial = new TVector3(puntoCurva.x, puntoCurva.y, tSector.GetAltura(puntoCurva));
             }
-            this.m_posRetorno = tVector;
+            this.m_posRetorno = posInicial;
             this.m_pFoco.SetDuenio(this.m_pBicho);
-            this.m_pFoco.SetDatos(this.m_pBicho.m_nEscenario, this.m_pBicho.GetPos(), tVector, this.m_fRadioLuz);
+            this.m_pFoco.SetDatos(this.m_pBicho.m_nEscenario, this.m_pBicho.GetPos(), posInicial, this.m_fRadioLuz);
             this.m_pFoco.SetIluminando(true);
             this.m_pBicho.GetFlagsCursor().Set(2U);
             // The route state is entered only when a curve exists. Otherwise the state stays at 0
@@ -480,13 +480,13 @@ public class CComporBombillaMovil : CCompor {
         }
     }
     private void RunSigueRuta() {
-        TVector3 vector = default(TVector3);
-        TVector2 v = default(TVector2);
-        this.m_pCurvaHermite.CalcPointByParam(this.m_fCurrParam, ref v);
-        TSector tSector = this.m_pBicho.GetSector().GetMapa().FindSector(v);
+        TVector3 posRuta = default(TVector3);
+        TVector2 puntoCurva = default(TVector2);
+        this.m_pCurvaHermite.CalcPointByParam(this.m_fCurrParam, ref puntoCurva);
+        TSector tSector = this.m_pBicho.GetSector().GetMapa().FindSector(puntoCurva);
         if (tSector != null) {
-            vector = new TVector3(v.x, v.y, tSector.GetAltura(v));
-            this.m_fDestZ = vector.z;
+            posRuta = new TVector3(puntoCurva.x, puntoCurva.y, tSector.GetAltura(puntoCurva));
+            this.m_fDestZ = posRuta.z;
             float difZ = this.m_fDestZ - this.m_pFoco.GetPosTarget().z;
             // Height changes by at most VELOCIDADZ per tick, so the beam does not jump at steps in
             // sector height. Within one step it snaps to the exact height.
@@ -496,12 +496,12 @@ public class CComporBombillaMovil : CCompor {
             else {
                 this.m_fCurrZ += ((difZ >= 0f) ? this.m_fVelocidadZ : (-this.m_fVelocidadZ));
             }
-            vector.z = this.m_fCurrZ;
-            this.m_pFoco.SetPosTarget(vector);
+            posRuta.z = this.m_fCurrZ;
+            this.m_pFoco.SetPosTarget(posRuta);
         }
         // The last route point is saved as the place to return to after a chase. When no sector is
         // found there, it becomes a zero vector.
-        this.m_posRetorno = vector;
+        this.m_posRetorno = posRuta;
         this.GestionaCurva();
         if (this.m_TargetVisto.Asignado() && (this.m_pBicho.GetTipoBando() == 0U || !Globals.g_pJuego.IsInvisiblePorAlemanes())) {
             if (this.m_pFoco.TestVeoTarget(this.m_TargetVisto)) {
@@ -512,18 +512,18 @@ public class CComporBombillaMovil : CCompor {
         }
     }
     private void RunIrHaciaTargetVistoPorVista() {
-        TVector3 tVector = default(TVector3);
-        TVector3 vector = default(TVector3);
-        TVector3 tVector2 = default(TVector3);
+        TVector3 posFoco = default(TVector3);
+        TVector3 posDest = default(TVector3);
+        TVector3 distYDir = default(TVector3);
         if (this.m_TargetVisto.Asignado() && (this.m_pBicho.GetTipoBando() == 0U || !Globals.g_pJuego.IsInvisiblePorAlemanes())) {
             float dist = 0f;
-            this.CalculaDatos(ref tVector, ref vector, ref tVector2, ref dist);
+            this.CalculaDatos(ref posFoco, ref posDest, ref distYDir, ref dist);
             // The focus moves at most the set step toward the target. Within one step it does not
             // move here.
             if (dist > this.m_fAvanceFocoIrAPorTargetVistoPorVista) {
-                GlobalMembers.NormalizeVector(ref tVector2);
-                GlobalMembers.ScaleVector(ref tVector2, tVector2, this.m_fAvanceFocoIrAPorTargetVistoPorVista);
-                this.AvanzaFoco(dist, tVector, vector, tVector2, this.m_fAvanceFocoIrAPorTargetVistoPorVista);
+                GlobalMembers.NormalizeVector(ref distYDir);
+                GlobalMembers.ScaleVector(ref distYDir, distYDir, this.m_fAvanceFocoIrAPorTargetVistoPorVista);
+                this.AvanzaFoco(dist, posFoco, posDest, distYDir, this.m_fAvanceFocoIrAPorTargetVistoPorVista);
             }
             if (this.m_pFoco.TestVeoTarget(this.m_TargetVisto)) {
                 this.m_uEstado = E_SIGUIENDO_TARGET;
@@ -537,15 +537,15 @@ public class CComporBombillaMovil : CCompor {
     }
     private void RunSigueTarget() {
         if (this.m_TargetVisto.Asignado() && (this.m_pBicho.GetTipoBando() == 0U || !Globals.g_pJuego.IsInvisiblePorAlemanes())) {
-            TVector3 tVector = default(TVector3);
-            TVector3 vector = default(TVector3);
-            TVector3 tVector2 = default(TVector3);
+            TVector3 posFoco = default(TVector3);
+            TVector3 posDest = default(TVector3);
+            TVector3 distYDir = default(TVector3);
             float dist = 0f;
-            this.CalculaDatos(ref tVector, ref vector, ref tVector2, ref dist);
+            this.CalculaDatos(ref posFoco, ref posDest, ref distYDir, ref dist);
             if (dist > this.m_fAvanceFocoSiguiendoTarget) {
-                GlobalMembers.NormalizeVector(ref tVector2);
-                GlobalMembers.ScaleVector(ref tVector2, tVector2, this.m_fAvanceFocoSiguiendoTarget);
-                this.AvanzaFoco(dist, tVector, vector, tVector2, this.m_fAvanceFocoSiguiendoTarget);
+                GlobalMembers.NormalizeVector(ref distYDir);
+                GlobalMembers.ScaleVector(ref distYDir, distYDir, this.m_fAvanceFocoSiguiendoTarget);
+                this.AvanzaFoco(dist, posFoco, posDest, distYDir, this.m_fAvanceFocoSiguiendoTarget);
                 // Once the target is more than the default light radius (64) away, the chase is
                 // dropped. Next tick the state goes to the 50-tick pause.
                 if (dist > RADIO_LUZ_DEFECTO) {
@@ -585,17 +585,17 @@ public class CComporBombillaMovil : CCompor {
         }
         else {
             bool llegado = true;
-            TVector3 tVector = default(TVector3);
-            TVector3 vector = default(TVector3);
-            TVector3 tVector2 = default(TVector3);
+            TVector3 posFoco = default(TVector3);
+            TVector3 posDest = default(TVector3);
+            TVector3 distYDir = default(TVector3);
             float dist = 0f;
-            this.CalculaDatosRetorno(ref tVector, ref vector, ref tVector2, ref dist);
+            this.CalculaDatosRetorno(ref posFoco, ref posDest, ref distYDir, ref dist);
             // Arrival is reported by AvanzaFoco when the remaining distance fits in one step. At
             // zero distance flag stays true and the route resumes at once.
             if (dist > 0f) {
-                GlobalMembers.NormalizeVector(ref tVector2);
-                GlobalMembers.ScaleVector(ref tVector2, tVector2, this.m_fAvanceFocoVolviendoARuta);
-                llegado = this.AvanzaFoco(dist, tVector, vector, tVector2, this.m_fAvanceFocoVolviendoARuta);
+                GlobalMembers.NormalizeVector(ref distYDir);
+                GlobalMembers.ScaleVector(ref distYDir, distYDir, this.m_fAvanceFocoVolviendoARuta);
+                llegado = this.AvanzaFoco(dist, posFoco, posDest, distYDir, this.m_fAvanceFocoVolviendoARuta);
             }
             if (llegado) {
                 this.m_uEstado = E_SIGUIENDO_RUTA;
@@ -613,18 +613,18 @@ public class CComporBombillaMovil : CCompor {
             pos.z += ALTURA_FOCO;
             TVector3 posTarget = this.m_pFoco.GetPosTarget();
             posTarget.z -= this.m_pFoco.GetRadio();
-            TVector3 tVector = default(TVector3);
-            GlobalMembers.SubVector(ref tVector, posTarget, pos);
+            TVector3 dirFoco = default(TVector3);
+            GlobalMembers.SubVector(ref dirFoco, posTarget, pos);
             AbiInstance abiInstance = this.m_pBicho.GetAbiInstance();
             if (abiInstance != null) {
-                float giro = math.atan2(tVector.x, tVector.y) * 57.29578f;
+                float giro = math.atan2(dirFoco.x, dirFoco.y) * 57.29578f;
                 // When the target is straight below the pivot, the horizontal distance is zero and
                 // the division gives infinity. atan of that is 90 degrees, so the tilt points
                 // straight down.
-                float inclinacion = math.atan(ALTURA_FOCO / GlobalMembers.ModVectorXY(tVector)) * 57.29578f;
-                Quaternion quaternion = Quaternion.Euler(0f, 0f, giro - 90f);
-                Quaternion b = Quaternion.Euler(0f, -inclinacion, 0f);
-                abiInstance.SetLocalNodeRotation(2, quaternion * b);
+                float inclinacion = math.atan(ALTURA_FOCO / GlobalMembers.ModVectorXY(dirFoco)) * 57.29578f;
+                Quaternion rotGiro = Quaternion.Euler(0f, 0f, giro - 90f);
+                Quaternion rotInclinacion = Quaternion.Euler(0f, -inclinacion, 0f);
+                abiInstance.SetLocalNodeRotation(2, rotGiro * rotInclinacion);
             }
             this.m_pFoco.SetPosGlow(pos);
         }
@@ -644,22 +644,22 @@ public class CComporBombillaMovil : CCompor {
     private bool AvanzaFoco(float _fDist, TVector3 _posFoco, TVector3 _posDest, TVector3 _vInc, float _fMaxAvance) {
         bool result = false;
         if (this.m_pFoco != null) {
-            TVector3 v = default(TVector3);
-            GlobalMembers.AddVector(ref v, _posFoco, _vInc);
+            TVector3 nuevaPos = default(TVector3);
+            GlobalMembers.AddVector(ref nuevaPos, _posFoco, _vInc);
             // When the destination is within one step, it is reached exactly rather than overshot.
             if (_fDist <= _fMaxAvance) {
-                v = _posDest;
+                nuevaPos = _posDest;
                 result = true;
             }
-            this.m_pFoco.SetPosTarget(v);
+            this.m_pFoco.SetPosTarget(nuevaPos);
         }
         return result;
     }
     private void CalculaNuevaCurva(bool bCambiaSegActual = true) {
-        TVector3 v = default(TVector3);
-        TVector3 v2 = default(TVector3);
-        TVector2 tVector = default(TVector2);
-        TVector2 tVector2 = default(TVector2);
+        TVector3 nodoIni = default(TVector3);
+        TVector3 nodoFin = default(TVector3);
+        TVector2 tangenteIni = default(TVector2);
+        TVector2 tangenteFin = default(TVector2);
         if (bCambiaSegActual) {
             this.m_aAristasCambioTipoMovimiento[0].bUsado = false;
             this.m_aAristasCambioTipoMovimiento[1].bUsado = false;
@@ -708,35 +708,35 @@ public class CComporBombillaMovil : CCompor {
         }
         if (this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n1 != null && this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n4 != null) {
             if (this.m_bIncremento) {
-                v = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n1.v3Pos;
-                v2 = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n4.v3Pos;
-                tVector = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r1;
-                tVector2 = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r4;
+                nodoIni = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n1.v3Pos;
+                nodoFin = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n4.v3Pos;
+                tangenteIni = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r1;
+                tangenteFin = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r4;
             }
             else {
                 // Going backwards swaps the end nodes and negates and swaps the tangents, so it
                 // traces the same curve in the other direction.
-                v = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n4.v3Pos;
-                v2 = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n1.v3Pos;
-                tVector = new TVector2(-this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r4.x, -this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r4.y);
-                tVector2 = new TVector2(-this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r1.x, -this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r1.y);
+                nodoIni = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n4.v3Pos;
+                nodoFin = this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n1.v3Pos;
+                tangenteIni = new TVector2(-this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r4.x, -this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r4.y);
+                tangenteFin = new TVector2(-this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r1.x, -this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].r1.y);
             }
-            this.m_pCurvaHermite.DefineCurve(v, v2, tVector, tVector2);
+            this.m_pCurvaHermite.DefineCurve(nodoIni, nodoFin, tangenteIni, tangenteFin);
         }
         if (this.m_bHaySiguienteCurva && this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n1 != null && this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n4 != null) {
             if (this.m_bIncremento) {
-                v = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n1.v3Pos;
-                v2 = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n4.v3Pos;
-                tVector = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r1;
-                tVector2 = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r4;
+                nodoIni = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n1.v3Pos;
+                nodoFin = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n4.v3Pos;
+                tangenteIni = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r1;
+                tangenteFin = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r4;
             }
             else {
-                v = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n4.v3Pos;
-                v2 = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n1.v3Pos;
-                tVector = new TVector2(-this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r4.x, -this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r4.y);
-                tVector2 = new TVector2(-this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r1.x, -this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r1.y);
+                nodoIni = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n4.v3Pos;
+                nodoFin = this.m_aSegmentosRuta[(int)this.m_uNextSegmento].n1.v3Pos;
+                tangenteIni = new TVector2(-this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r4.x, -this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r4.y);
+                tangenteFin = new TVector2(-this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r1.x, -this.m_aSegmentosRuta[(int)this.m_uNextSegmento].r1.y);
             }
-            this.m_pNextCurvaHermite.DefineCurve(v, v2, tVector, tVector2);
+            this.m_pNextCurvaHermite.DefineCurve(nodoIni, nodoFin, tangenteIni, tangenteFin);
         }
     }
     /// <summary>
@@ -747,10 +747,10 @@ public class CComporBombillaMovil : CCompor {
     private int FillAristaCambioTipoMovimiento(float fDist, bool bSentidoDefectoCurvaGlobal, TAristaCambioTipoMovimiento pDest) {
         float longAcumulada = 0f;
         CCurvaHermite curvaHermite = new CCurvaHermite();
-        TVector2 tVector = default(TVector2);
-        TVector2 tVector2 = default(TVector2);
-        TVector2 r = default(TVector2);
-        TVector2 r2 = default(TVector2);
+        TVector2 nodoIni = default(TVector2);
+        TVector2 nodoFin = default(TVector2);
+        TVector2 tangenteIni = default(TVector2);
+        TVector2 tangenteFin = default(TVector2);
         int result = 1;
         if (pDest != null && curvaHermite.Init(1f) == 0) {
             uint iSegmento = bSentidoDefectoCurvaGlobal ? 0U : (this.m_uNumSegmentosRuta - 1U);
@@ -759,18 +759,18 @@ public class CComporBombillaMovil : CCompor {
             while ((bSentidoDefectoCurvaGlobal ? (iSegmento < this.m_uNumSegmentosRuta) : (iSegmento != 0U)) && result == 1) {
                 if (this.m_aSegmentosRuta[(int)iSegmento].n1 != null && this.m_aSegmentosRuta[(int)iSegmento].n4 != null) {
                     if (bSentidoDefectoCurvaGlobal) {
-                        tVector = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.y);
-                        tVector2 = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.y);
-                        r = this.m_aSegmentosRuta[(int)iSegmento].r1;
-                        r2 = this.m_aSegmentosRuta[(int)iSegmento].r4;
+                        nodoIni = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.y);
+                        nodoFin = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.y);
+                        tangenteIni = this.m_aSegmentosRuta[(int)iSegmento].r1;
+                        tangenteFin = this.m_aSegmentosRuta[(int)iSegmento].r4;
                     }
                     else {
-                        tVector = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.y);
-                        tVector2 = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.y);
-                        r = new TVector2(-this.m_aSegmentosRuta[(int)iSegmento].r4.x, -this.m_aSegmentosRuta[(int)iSegmento].r4.y);
-                        r2 = new TVector2(-this.m_aSegmentosRuta[(int)iSegmento].r1.x, -this.m_aSegmentosRuta[(int)iSegmento].r1.y);
+                        nodoIni = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.y);
+                        nodoFin = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.y);
+                        tangenteIni = new TVector2(-this.m_aSegmentosRuta[(int)iSegmento].r4.x, -this.m_aSegmentosRuta[(int)iSegmento].r4.y);
+                        tangenteFin = new TVector2(-this.m_aSegmentosRuta[(int)iSegmento].r1.x, -this.m_aSegmentosRuta[(int)iSegmento].r1.y);
                     }
-                    curvaHermite.DefineCurve(tVector, tVector2, r, r2);
+                    curvaHermite.DefineCurve(nodoIni, nodoFin, tangenteIni, tangenteFin);
                     float longCurva = curvaHermite.CalcLenCurva(0.001f);
                     // Accumulated length stays below fDist until the segment that holds the switch
                     // point is reached.
@@ -801,14 +801,14 @@ public class CComporBombillaMovil : CCompor {
     private float CalculaSumaTotalLongCurvas() {
         float longTotal = 0f;
         CCurvaHermite curvaHermite = new CCurvaHermite();
-        TVector2 tVector = default(TVector2);
-        TVector2 tVector2 = default(TVector2);
+        TVector2 nodoIni = default(TVector2);
+        TVector2 nodoFin = default(TVector2);
         if (curvaHermite.Init(1f) == 0) {
             for (uint iSegmento = 0U; iSegmento < this.m_uNumSegmentosRuta; iSegmento += 1U) {
                 if (this.m_aSegmentosRuta[(int)iSegmento].n1 != null && this.m_aSegmentosRuta[(int)iSegmento].n4 != null) {
-                    tVector = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.y);
-                    tVector2 = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.y);
-                    curvaHermite.DefineCurve(tVector, tVector2, this.m_aSegmentosRuta[(int)iSegmento].r1, this.m_aSegmentosRuta[(int)iSegmento].r4);
+                    nodoIni = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n1.v3Pos.y);
+                    nodoFin = new TVector2(this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.x, this.m_aSegmentosRuta[(int)iSegmento].n4.v3Pos.y);
+                    curvaHermite.DefineCurve(nodoIni, nodoFin, this.m_aSegmentosRuta[(int)iSegmento].r1, this.m_aSegmentosRuta[(int)iSegmento].r4);
                     // This uses a coarser length step (0.025) than the switch-point search
                     // (0.001), so the total is an approximation.
                     longTotal += curvaHermite.CalcLenCurva(0.025f);
