@@ -61,27 +61,27 @@ public class CAreaMuro : CArea
 		{
 			pPared = pPared.GetGemela();
 		}
-		TVector3 pNewPos = default(TVector3);
-		TVector3 pNewPos2 = default(TVector3);
-		Transform.MapaAMundo(ref pNewPos, vPosMapa, 100f);
-		Transform.MapaAMundo(ref pNewPos2, vPosMapa, -100f);
-		TVector2 tVector = default(TVector2);
-		MapaDefs.HallaNormal(ref tVector, pPared.VecPared);
-		TVector2 vSrc = default(TVector2);
-		Transform.GirarEnMundo(ref vSrc, tVector);
-		TVector2 tVector2 = default(TVector2);
-		tVector2.x = pNewPos2.x - pNewPos.x;
-		tVector2.y = pNewPos2.y - pNewPos.y;
+		TVector3 posAlta = default(TVector3);
+		TVector3 posBaja = default(TVector3);
+		Transform.MapaAMundo(ref posAlta, vPosMapa, 100f);
+		Transform.MapaAMundo(ref posBaja, vPosMapa, -100f);
+		TVector2 normalPared = default(TVector2);
+		MapaDefs.HallaNormal(ref normalPared, pPared.VecPared);
+		TVector2 normalGirada = default(TVector2);
+		Transform.GirarEnMundo(ref normalGirada, normalPared);
+		TVector2 rayo = default(TVector2);
+		rayo.x = posBaja.x - posAlta.x;
+		rayo.y = posBaja.y - posAlta.y;
 		TVector2 point = default(TVector2);
-		TVector3 pDest = default(TVector3);
+		TVector3 puntoPared = default(TVector3);
 		// The rotated normal's sign picks the method: a direct 2D ray-segment intersection, or a
 		// ray-plane intersection against the sloped wall.
-		if (vSrc.y < 0f)
+		if (normalGirada.y < 0f)
 		{
-			float denominador = tVector2.y * pPared.VecPared.x - tVector2.x * pPared.VecPared.y;
-			float dx = pPared.GetCoordInicial().x - pNewPos.x;
-			float dy = pPared.GetCoordInicial().y - pNewPos.y;
-			float numerador = tVector2.x * dy - tVector2.y * dx;
+			float denominador = rayo.y * pPared.VecPared.x - rayo.x * pPared.VecPared.y;
+			float dx = pPared.GetCoordInicial().x - posAlta.x;
+			float dy = pPared.GetCoordInicial().y - posAlta.y;
+			float numerador = rayo.x * dy - rayo.y * dx;
 			float lambda;
 			// Avoids overflow or a divide by zero when the ray is parallel to the wall; the
 			// midpoint 0.5 is used instead.
@@ -105,41 +105,41 @@ public class CAreaMuro : CArea
 			{
 				point = pPared.GetCoordFinal();
 			}
-			pDest.x = point.x;
-			pDest.y = point.y;
-			pDest.z = pPared.GetSector().GetAltura(point);
+			puntoPared.x = point.x;
+			puntoPared.y = point.y;
+			puntoPared.z = pPared.GetSector().GetAltura(point);
 		}
 		else
 		{
-			TVector3 pSrc = default(TVector3);
-			TVector3 pSrc2 = default(TVector3);
-			TVector3 pDest2 = default(TVector3);
-			pSrc.x = pPared.GetCoordFinal().x - pPared.GetCoordInicial().x;
-			pSrc.y = pPared.GetCoordFinal().y - pPared.GetCoordInicial().y;
-			pSrc.z = pPared.GetGemela().Z1 - pPared.GetGemela().Z0;
-			pSrc2.x = pPared.GetCoordFinal().x + tVector.x - pPared.GetCoordInicial().x;
-			pSrc2.y = pPared.GetCoordFinal().y + tVector.y - pPared.GetCoordInicial().y;
-			pSrc2.z = pPared.GetGemela().Z1 - pPared.GetGemela().Z0;
+			TVector3 dirPared = default(TVector3);
+			TVector3 dirParedDesplazada = default(TVector3);
+			TVector3 normalPlano = default(TVector3);
+			dirPared.x = pPared.GetCoordFinal().x - pPared.GetCoordInicial().x;
+			dirPared.y = pPared.GetCoordFinal().y - pPared.GetCoordInicial().y;
+			dirPared.z = pPared.GetGemela().Z1 - pPared.GetGemela().Z0;
+			dirParedDesplazada.x = pPared.GetCoordFinal().x + normalPared.x - pPared.GetCoordInicial().x;
+			dirParedDesplazada.y = pPared.GetCoordFinal().y + normalPared.y - pPared.GetCoordInicial().y;
+			dirParedDesplazada.z = pPared.GetGemela().Z1 - pPared.GetGemela().Z0;
 			// The plane normal is the cross product of the wall direction and the same direction
 			// shifted by the normal, both with the twin's height change.
-			GlobalMembers.CrossProdVector(ref pDest2, pSrc, pSrc2);
-			GlobalMembers.NormalizeVector(ref pDest2);
-			TVector3 point2 = default(TVector3);
-			float x = pDest2.x;
-			float y = pDest2.y;
-			float dPlano = pDest2.x * pPared.GetCoordInicial().x + pDest2.y * pPared.GetCoordInicial().y + pDest2.z * pPared.GetGemela().Z0;
-			float numerador = x * pNewPos.x + y * pNewPos.y + dPlano - pNewPos.z;
-			float denominador = pNewPos2.z - pNewPos.z - x * tVector2.x - y * tVector2.y;
-			// With a zero denominator point2 stays at the origin before being projected onto the
+			GlobalMembers.CrossProdVector(ref normalPlano, dirPared, dirParedDesplazada);
+			GlobalMembers.NormalizeVector(ref normalPlano);
+			TVector3 puntoPlano = default(TVector3);
+			float x = normalPlano.x;
+			float y = normalPlano.y;
+			float dPlano = normalPlano.x * pPared.GetCoordInicial().x + normalPlano.y * pPared.GetCoordInicial().y + normalPlano.z * pPared.GetGemela().Z0;
+			float numerador = x * posAlta.x + y * posAlta.y + dPlano - posAlta.z;
+			float denominador = posBaja.z - posAlta.z - x * rayo.x - y * rayo.y;
+			// With a zero denominator puntoPlano stays at the origin before being projected onto the
 			// wall.
 			if (Math.Abs(denominador) > 0f)
 			{
-				point2.x = pNewPos.x + tVector2.x * numerador / denominador;
-				point2.y = pNewPos.y + tVector2.y * numerador / denominador;
+				puntoPlano.x = posAlta.x + rayo.x * numerador / denominador;
+				puntoPlano.y = posAlta.y + rayo.y * numerador / denominador;
 			}
 			float distLinea = 0f;
 			float lambda = 0f;
-			Geometry.geom2d_project_point_on_line(point2.x, point2.y, pPared.GetCoordInicial().x, pPared.GetCoordInicial().y, pPared.VecPared.x, pPared.VecPared.y, ref lambda, ref distLinea);
+			Geometry.geom2d_project_point_on_line(puntoPlano.x, puntoPlano.y, pPared.GetCoordInicial().x, pPared.GetCoordInicial().y, pPared.VecPared.x, pPared.VecPared.y, ref lambda, ref distLinea);
 			// Clamping keeps the projected point on the wall segment.
 			if (lambda > 1f)
 			{
@@ -150,50 +150,50 @@ public class CAreaMuro : CArea
 				lambda = 0f;
 			}
 			GlobalMembers.AddScaledVector(ref point, pPared.GetCoordInicial(), pPared.VecPared, lambda);
-			pDest.x = point.x;
-			pDest.y = point.y;
-			pDest.z = pPared.GetSector().GetAltura(point);
+			puntoPared.x = point.x;
+			puntoPared.y = point.y;
+			puntoPared.z = pPared.GetSector().GetAltura(point);
 		}
-		GlobalMembers.NormalizeVector(ref tVector);
+		GlobalMembers.NormalizeVector(ref normalPared);
 		float lambdaSalida = 0f;
 		TPared pParedSalida = null;
-		TVector3 pSrc3 = pDest;
+		TVector3 origenBusqueda = puntoPared;
 		// Search origins are pulled toward the sector centroid so they do not lie exactly on the
 		// wall edge.
-		pPared.pSector.TiraHaciaCentroide(ref pSrc3);
+		pPared.pSector.TiraHaciaCentroide(ref origenBusqueda);
 		// The lower stand point is 12 units out along the normal; the upper one uses 10 units on
 		// the opposite side.
-		pPosInferior.x = pDest.x + tVector.x * 12f;
-		pPosInferior.y = pDest.y + tVector.y * 12f;
-		pPosInferior.z = pDest.z;
-		ppSectorInferior = pPared.pSector.GetMapa().FindSectorCercano(pSrc3, pPosInferior, pPared.pSector);
+		pPosInferior.x = puntoPared.x + normalPared.x * 12f;
+		pPosInferior.y = puntoPared.y + normalPared.y * 12f;
+		pPosInferior.z = puntoPared.z;
+		ppSectorInferior = pPared.pSector.GetMapa().FindSectorCercano(origenBusqueda, pPosInferior, pPared.pSector);
 		// If the offset point leaves the wall's own sector, it is pulled back to that sector's
 		// exit along the normal and kept inside.
 		if (ppSectorInferior != pPared.pSector)
 		{
 			ppSectorInferior = pPared.pSector;
-			lambdaSalida = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, pSrc3, tVector, ref pParedSalida);
-			pPosInferior.x = pSrc3.x + lambdaSalida * tVector.x;
-			pPosInferior.y = pSrc3.y + lambdaSalida * tVector.y;
+			lambdaSalida = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, origenBusqueda, normalPared, ref pParedSalida);
+			pPosInferior.x = origenBusqueda.x + lambdaSalida * normalPared.x;
+			pPosInferior.y = origenBusqueda.y + lambdaSalida * normalPared.y;
 			pPared.pSector.TiraHaciaCentroide(ref pPosInferior);
 		}
 		pPosInferior.z = ppSectorInferior.GetAltura(pPosInferior);
 		// Reversing the normal and switching to the twin wall gives the other side of the wall.
-		tVector.x = 0f - tVector.x;
-		tVector.y = 0f - tVector.y;
+		normalPared.x = 0f - normalPared.x;
+		normalPared.y = 0f - normalPared.y;
 		pPared = pPared.GetGemela();
-		pSrc3 = pDest;
-		pPared.pSector.TiraHaciaCentroide(ref pSrc3);
-		pPosSuperior.x = pDest.x + tVector.x * 10f;
-		pPosSuperior.y = pDest.y + tVector.y * 10f;
-		pPosSuperior.z = pDest.z;
-		ppSectorSuperior = pPared.pSector.GetMapa().FindSectorCercano(pSrc3, pPosSuperior, pPared.pSector);
+		origenBusqueda = puntoPared;
+		pPared.pSector.TiraHaciaCentroide(ref origenBusqueda);
+		pPosSuperior.x = puntoPared.x + normalPared.x * 10f;
+		pPosSuperior.y = puntoPared.y + normalPared.y * 10f;
+		pPosSuperior.z = puntoPared.z;
+		ppSectorSuperior = pPared.pSector.GetMapa().FindSectorCercano(origenBusqueda, pPosSuperior, pPared.pSector);
 		if (ppSectorSuperior != pPared.pSector)
 		{
 			ppSectorSuperior = pPared.pSector;
-			lambdaSalida = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, pSrc3, tVector, ref pParedSalida);
-			pPosSuperior.x = pSrc3.x + lambdaSalida * tVector.x;
-			pPosSuperior.y = pSrc3.y + lambdaSalida * tVector.y;
+			lambdaSalida = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, origenBusqueda, normalPared, ref pParedSalida);
+			pPosSuperior.x = origenBusqueda.x + lambdaSalida * normalPared.x;
+			pPosSuperior.y = origenBusqueda.y + lambdaSalida * normalPared.y;
 			pPared.pSector.TiraHaciaCentroide(ref pPosSuperior);
 		}
 		pPosSuperior.z = ppSectorSuperior.GetAltura(pPosSuperior);

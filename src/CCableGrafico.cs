@@ -195,20 +195,20 @@ public class CCableGrafico : ISavRWSerialise
 			if (descEscenario != null && descEscenario.GetEmv() != null)
 			{
 				CGestorEscenarios gestorEscenarios = Globals.g_pMundo.GetGestorEscenarios();
-				TVector3 a = vPosA;
-				TVector3 b = vPosB;
-				// The endpoints are ordered so that a is always the lower one. The position, the
-				// angle and the height cap below all assume this.
-				if (b.z < a.z)
+				TVector3 extremoBajo = vPosA;
+				TVector3 extremoAlto = vPosB;
+				// The endpoints are ordered so that extremoBajo is always the lower one. The
+				// position, the angle and the height cap below all assume this.
+				if (extremoAlto.z < extremoBajo.z)
 				{
-					TVector3 tVector = b;
-					b = a;
-					a = tVector;
+					TVector3 intercambio = extremoAlto;
+					extremoAlto = extremoBajo;
+					extremoBajo = intercambio;
 				}
-				TVector3 left = default(TVector3);
-				GlobalMembers.SubVector(ref left, b, a);
+				TVector3 segmento = default(TVector3);
+				GlobalMembers.SubVector(ref segmento, extremoAlto, extremoBajo);
 				TAngulo angle = default(TAngulo);
-				angle.SetAtan2(left.y, left.x);
+				angle.SetAtan2(segmento.y, segmento.x);
 				if (bSombra)
 				{
 					cVisualDinamico = descEscenario.GetEmv().CrearVisualDinamico(ETipoVisualDinamico.TVD_PREFERENTE);
@@ -218,26 +218,26 @@ public class CCableGrafico : ISavRWSerialise
 					cVisualDinamico = descEscenario.GetEmv().CrearVisualDinamico(ETipoVisualDinamico.TVD_NORMAL);
 				}
 				cVisualDinamico.SetNumVisualesGraficos(1u);
-				byte r = this.m_uR;
-				byte g = this.m_uG;
-				byte b2 = this.m_uB;
+				byte rojo = this.m_uR;
+				byte verde = this.m_uG;
+				byte azul = this.m_uB;
 				uint uIndice = 1u;
 				// Both the shadow colour and index 0 are used for any cable. The caller's RGB and
 				// index 1 are used only for non-cable lines.
 				if (bSombra | bIsCable)
 				{
-					r = descEscenario.GetSombraColorR();
-					g = descEscenario.GetSombraColorG();
-					b2 = descEscenario.GetSombraColorB();
+					rojo = descEscenario.GetSombraColorR();
+					verde = descEscenario.GetSombraColorG();
+					azul = descEscenario.GetSombraColorB();
 					uIndice = 0u;
 				}
 				CVisualGraficoCable visual = new CVisualGraficoCable();
-				visual.Init(a, b, uIndice, r, g, b2, bSombra);
+				visual.Init(extremoBajo, extremoAlto, uIndice, rojo, verde, azul, bSombra);
 				cVisualDinamico.SetVisualGrafico(visual, 0u);
-				cVisualDinamico.SetPos(a);
+				cVisualDinamico.SetPos(extremoBajo);
 				cVisualDinamico.SetAngle(angle);
 				CGraphicVolume volume = cVisualDinamico.GetVolume();
-				float longitud = GlobalMembers.ModVectorXY(left);
+				float longitud = GlobalMembers.ModVectorXY(segmento);
 				// The hit volume is a rectangle 6 units wide, lying along the segment's XY length
 				// from its start. Its height is the rise plus 3, so a segment 10 long rising 4
 				// gets a box 10 by 6 with cap 7.
@@ -246,7 +246,7 @@ public class CCableGrafico : ISavRWSerialise
 				volume.SetVertex(2u, new TVector2(0f, 3f));
 				volume.SetVertex(1u, new TVector2(longitud, 3f));
 				volume.SetVertex(0u, new TVector2(longitud, -3f));
-				volume.SetHorizontalCap(b.z - a.z + 3f);
+				volume.SetHorizontalCap(extremoAlto.z - extremoBajo.z + 3f);
 			}
 			result = cVisualDinamico;
 		}
