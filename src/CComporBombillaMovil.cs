@@ -591,7 +591,7 @@ public class CComporBombillaMovil : CCompor {
             float dist = 0f;
             this.CalculaDatosRetorno(ref posFoco, ref posDest, ref distYDir, ref dist);
             // Arrival is reported by AvanzaFoco when the remaining distance fits in one step. At
-            // zero distance flag stays true and the route resumes at once.
+            // zero distance llegado stays true and the route resumes at once.
             if (dist > 0f) {
                 GlobalMembers.NormalizeVector(ref distYDir);
                 GlobalMembers.ScaleVector(ref distYDir, distYDir, this.m_fAvanceFocoVolviendoARuta);

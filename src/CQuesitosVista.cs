@@ -255,12 +255,12 @@ public class CQuesitosVista
 							ang.SetSuma(this.m_pVista.GetAngCabeza(), this.OrigenVista_CalculaQuesitos.AngVidente);
 							ang.SetSuma(ang, TAngulo.c_90_Ang);
 							GlobalMembers.AddVector(ref vecDirSH, new TVector3(ang.Cos(), ang.Sin(), 0.0f), vecDirSAH);
-							TVector3 b = default(TVector3);
-							TVector3 vecPunto = default(TVector3);
-							GlobalMembers.SubVector(ref b, vecDirSAH, vecO);
-							GlobalMembers.SubVector(ref vecPunto, vecDirSH, vecO);
+							TVector3 dirAdelante = default(TVector3);
+							TVector3 dirLateral = default(TVector3);
+							GlobalMembers.SubVector(ref dirAdelante, vecDirSAH, vecO);
+							GlobalMembers.SubVector(ref dirLateral, vecDirSH, vecO);
 							vecO.z -= 50f;
-							CreaPlanoCorte(this.TQuesitoPlanoCorte_CalculaQuesitos, b, vecPunto, vecO);
+							CreaPlanoCorte(this.TQuesitoPlanoCorte_CalculaQuesitos, dirAdelante, dirLateral, vecO);
 							for (int j = 0, numCachos = this.m_ListaCachos.Cuenta(); j != numCachos; j++)
 							{
 								TQuesito TmpQuesito = this.m_ListaCachos.GetpElem(j);
