@@ -552,7 +552,7 @@ public class CComporInterruptor : CCompor
 	private void EstableceVentanaDramaticaInicial()
 	{
 		TInfoPosDramatica tInfoPosDramatica = new TInfoPosDramatica();
-		TINFOINTERRUPTOR tINFOINTERRUPTOR = null;
+		TINFOINTERRUPTOR infoHermano = null;
 		bool encontrado = false;
 		// Runs only if no camera position of its own is set; it takes the first sibling whose view
 		// has a resolved sector.
@@ -561,8 +561,8 @@ public class CComporInterruptor : CCompor
 			m_CBicho_Iter.Set(m_ListaHermanos);
 			while (!m_CBicho_Iter.IsAtEnd && !encontrado)
 			{
-				tINFOINTERRUPTOR = (TINFOINTERRUPTOR)((CBicho)m_CBicho_Iter).GetInfoEspecial();
-				tINFOINTERRUPTOR.GetDatosPosVentanaDramatica(tInfoPosDramatica);
+				infoHermano = (TINFOINTERRUPTOR)((CBicho)m_CBicho_Iter).GetInfoEspecial();
+				infoHermano.GetDatosPosVentanaDramatica(tInfoPosDramatica);
 				encontrado = tInfoPosDramatica.Pos.pSector != null;
 				m_CBicho_Iter++;
 			}
@@ -571,10 +571,10 @@ public class CComporInterruptor : CCompor
 			{
 				m_uFlags |= F_EXAMINABLE;
 				m_pBicho.GetFlagsCursor().Set(32u);
-				// tINFOINTERRUPTOR is the sibling whose view matched, since the loop stops as soon
-				// as the flag is set.
-				tINFOINTERRUPTOR.GetDatosPosVentanaDramatica(m_tInfoInterruptor.InfoVentanaDramatica);
-				m_tInfoInterruptor.bTiempoVisualizacionLargo = tINFOINTERRUPTOR.bTiempoVisualizacionLargo;
+				// infoHermano is the sibling whose view matched, since the loop stops as soon
+				// as encontrado is set.
+				infoHermano.GetDatosPosVentanaDramatica(m_tInfoInterruptor.InfoVentanaDramatica);
+				m_tInfoInterruptor.bTiempoVisualizacionLargo = infoHermano.bTiempoVisualizacionLargo;
 			}
 		}
 	}

@@ -62,29 +62,29 @@ public class CGestorSonidosESA
     public void Init()
     {
         BorraVars();
-        CInfoCMsb iNFOMsb;
+        CInfoCMsb infoMsb;
         string ruta = "DATA\\SONIDOS\\ESA\\";
         ruta += "ESA.MSB";
-        iNFOMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(ruta, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, (CGestorMacrosMsb)null);
-        if (iNFOMsb != null)
+        infoMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(ruta, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, (CGestorMacrosMsb)null);
+        if (infoMsb != null)
         {
-            CMsb msb = iNFOMsb.GetMsb();
+            CMsb msb = infoMsb.GetMsb();
             int tamanoTablaAni = TablaRelacionSonidosESA.GetTamanoTablaAni();
-            string a = "";
+            string identificadorAnterior = "";
             // Rows that share an identifier sit next to each other, so comparing with the previous
             // row loads each group once. This only works while such rows stay adjacent in the
             // table.
             for (int i = 0; i < tamanoTablaAni; i++)
             {
                 string identificadorPorIndex = TablaRelacionSonidosESA.GetIdentificadorPorIndex(i);
-                if (Base.stricmp(identificadorPorIndex, a) != 0)
+                if (Base.stricmp(identificadorPorIndex, identificadorAnterior) != 0)
                 {
                     CargaSonidosPorToken(msb, identificadorPorIndex, (uint)TablaRelacionSonidosESA.GetPosPorIndex(i));
                 }
-                a = identificadorPorIndex;
+                identificadorAnterior = identificadorPorIndex;
             }
         }
-        Globals.g_pGestorCMsb.UnLoadMsb(iNFOMsb);
+        Globals.g_pGestorCMsb.UnLoadMsb(infoMsb);
     }
 
     public void End()
@@ -411,11 +411,11 @@ public class CGestorSonidosESA
     private bool ExisteFichero(string NombreFichero)
     {
         bool result = false;
-        SYSFILE sYSFILE = new SYSFILE("C:\\COMM2\\DATA\\SONIDOS\\" + NombreFichero, 1);
-        if (sYSFILE.IsOpen())
+        SYSFILE archivo = new SYSFILE("C:\\COMM2\\DATA\\SONIDOS\\" + NombreFichero, 1);
+        if (archivo.IsOpen())
         {
             result = true;
-            sYSFILE.Close();
+            archivo.Close();
         }
         return result;
     }
