@@ -138,34 +138,34 @@ public class CComporInterruptor : CCompor
 			m_tInfoInterruptor.uTipoInterruptor = 4u;
 			if (_pMsb.FindKey("TIPO_INTERRUPTOR") != null)
 			{
-				string pszValue = _pMsb.FindKeyedStr("TIPO_INTERRUPTOR", "");
-				m_tInfoInterruptor.uTipoInterruptor = GetTipoInterruptorPorNombre(pszValue);
+				string nombreTipo = _pMsb.FindKeyedStr("TIPO_INTERRUPTOR", "");
+				m_tInfoInterruptor.uTipoInterruptor = GetTipoInterruptorPorNombre(nombreTipo);
 			}
 			CMsb cMsb3 = _pMsb.FindKey("TBICHOSACTIVABLES");
 			if (cMsb3 != null)
 			{
-				int numIndexed = cMsb3.GetNumIndexed();
-				for (int i = 0; i < numIndexed; i++)
+				int numBichos = cMsb3.GetNumIndexed();
+				for (int i = 0; i < numBichos; i++)
 				{
-					string str = cMsb3.GetByIndex(i).GetStr();
-					CToken cToken = new CToken();
-					cToken.SetString(str);
+					string nombreBicho = cMsb3.GetByIndex(i).GetStr();
+					CToken tokenBicho = new CToken();
+					tokenBicho.SetString(nombreBicho);
 					// InsPrimero prepends, so the resolved list ends up in reverse order of the
 					// entries.
-					m_ListaNombresBichos.InsPrimero(cToken);
+					m_ListaNombresBichos.InsPrimero(tokenBicho);
 				}
 			}
 			CMsb cMsb4 = _pMsb.FindKey("TCABLESACTIVABLES");
 			if (cMsb4 != null)
 			{
-				int numIndexed2 = cMsb4.GetNumIndexed();
-				for (int j = 0; j < numIndexed2; j++)
+				int numCables = cMsb4.GetNumIndexed();
+				for (int j = 0; j < numCables; j++)
 				{
-					CMsb byIndex = cMsb4.GetByIndex(j);
-					CToken cToken2 = new CToken();
-					string str2 = byIndex.GetStr();
-					cToken2.SetString(str2);
-					m_ListaNombresCables.InsPrimero(cToken2);
+					CMsb entradaCable = cMsb4.GetByIndex(j);
+					CToken tokenCable = new CToken();
+					string nombreCableMsb = entradaCable.GetStr();
+					tokenCable.SetString(nombreCableMsb);
+					m_ListaNombresCables.InsPrimero(tokenCable);
 				}
 			}
 			CMsb cMsb5 = _pMsb.FindKey("POSCAMARA");
@@ -174,12 +174,12 @@ public class CComporInterruptor : CCompor
 				// A camera position of its own marks the switch as examinable and blocks copying a
 				// sibling's view in PostInit.
 				m_uFlags |= F_EXAMINABLE;
-				string pszValue2 = cMsb5.FindKeyedStr("ESC", "Desconocido");
+				string nombreEscenario = cMsb5.FindKeyedStr("ESC", "Desconocido");
 				// The scene id is left at 0 when ESC is missing; the sector lookup then uses that
 				// scene's map.
-				if (Base.stricmp(pszValue2, "Desconocido") != 0)
+				if (Base.stricmp(nombreEscenario, "Desconocido") != 0)
 				{
-					m_tInfoInterruptor.InfoVentanaDramatica.uEscenario = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(pszValue2);
+					m_tInfoInterruptor.InfoVentanaDramatica.uEscenario = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(nombreEscenario);
 				}
 				cMsb5.FindKeyedVector3("XYZ", ref m_tInfoInterruptor.InfoVentanaDramatica.Pos.Posicion, TVector3.Zero);
 				m_tInfoInterruptor.InfoVentanaDramatica.Pos.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(m_tInfoInterruptor.InfoVentanaDramatica.uEscenario).FindSector3D(m_tInfoInterruptor.InfoVentanaDramatica.Pos.Posicion);

@@ -71,11 +71,11 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 			uint numEntradas = (uint)Par.GetNumIndexed();
 			for (i = 0u; i < numEntradas; i++)
 			{
-				string keyedStr = Par.GetByIndex((int)i).FindKeyedStr("ESC");
-				uint idEscenarioMundoVisualByName = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(keyedStr);
+				string nombreEscenario = Par.GetByIndex((int)i).FindKeyedStr("ESC");
+				uint iMapa = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(nombreEscenario);
 				// Each entry's "ESC" name is resolved to a map id that indexes this array, so it
 				// must fall below GetNumMapas().
-				sonidosPorMapa[idEscenarioMundoVisualByName]++;
+				sonidosPorMapa[iMapa]++;
 			}
 			i = 0u;
 			while (i < numMapas)
@@ -89,13 +89,13 @@ public class CGestorSonidosAmbiente : ISavRWSerialise
 			}
 			for (i = 0u; i < numEntradas && result == 0; i++)
 			{
-				CMsb byIndex = Par.GetByIndex((int)i);
-				string keyedStr2 = byIndex.FindKeyedStr("ESC");
-				uint idEscenarioMundoVisualByName2 = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(keyedStr2);
+				CMsb entrada = Par.GetByIndex((int)i);
+				string nombreEscenario = entrada.FindKeyedStr("ESC");
+				uint iMapa = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(nombreEscenario);
 				// uCant doubles as the fill cursor here; after the loop it equals the count from
 				// the first pass for every map.
-				result = m_paTablaListasSon[idEscenarioMundoVisualByName2].pArray[m_paTablaListasSon[idEscenarioMundoVisualByName2].uCant].Init(byIndex);
-				TListaSonidosAmbiente tListaSonidosAmbiente = m_paTablaListasSon[idEscenarioMundoVisualByName2];
+				result = m_paTablaListasSon[iMapa].pArray[m_paTablaListasSon[iMapa].uCant].Init(entrada);
+				TListaSonidosAmbiente tListaSonidosAmbiente = m_paTablaListasSon[iMapa];
 				tListaSonidosAmbiente.uCant++;
 			}
 		}

@@ -345,10 +345,10 @@ public class CGestorSonidosESA
                             // exist, so a third child would go out of range.
                             for (int l = 0; l < cMsb4.GetNumIndexed(); l++)
                             {
-                                CMsb byIndex = cMsb4.GetByIndex(l);
-                                if (byIndex != null)
+                                CMsb msbLongitud = cMsb4.GetByIndex(l);
+                                if (msbLongitud != null)
                                 {
-                                    numFicheros = byIndex.GetNumIndexed();
+                                    numFicheros = msbLongitud.GetNumIndexed();
                                     tipoSonido = GetTipoSonidoPorNombre(NombresTiposSonido[i]);
                                     if (numFicheros > 0 && tipoSonido != -1)
                                     {
@@ -358,10 +358,10 @@ public class CGestorSonidosESA
                                         m_SonidosESAAliados[(int)Posicion].TipoSonido[tipoSonido].ModoSonido[j].FormaSonido[k].NumSonidos[l] = numFicheros;
                                         for (int m = 0; m < numFicheros; m++)
                                         {
-                                            CMsb byIndex2 = byIndex.GetByIndex(m);
+                                            CMsb msbFichero = msbLongitud.GetByIndex(m);
                                             // File paths are stored relative to the ESA folder.
                                             m_SonidosESAAliados[(int)Posicion].TipoSonido[tipoSonido].ModoSonido[j].FormaSonido[k].Longitud[l][m].Fichero = "ESA\\";
-                                            m_SonidosESAAliados[(int)Posicion].TipoSonido[tipoSonido].ModoSonido[j].FormaSonido[k].Longitud[l][m].Fichero += byIndex2.GetStr();
+                                            m_SonidosESAAliados[(int)Posicion].TipoSonido[tipoSonido].ModoSonido[j].FormaSonido[k].Longitud[l][m].Fichero += msbFichero.GetStr();
                                         }
                                         m_bAliadosConESA[(int)Posicion] = true;
                                         result = true;

@@ -111,25 +111,25 @@ public class CIntVariables : ISavRWSerialise
             m_paVars = Arrays.NewArray<TVar>(m_uCantVars);
             for (uint i = 0u; i < m_uCantVars; i++)
             {
-                CMsb byIndex = pMsb.GetByIndex((int)i);
+                CMsb msbVar = pMsb.GetByIndex((int)i);
                 TVar tVar = m_paVars[(int)i];
-                tVar.sNombre = byIndex.FindKeyedStr_OBL("VAR");
+                tVar.sNombre = msbVar.FindKeyedStr_OBL("VAR");
                 // An unknown type name gives TD_DESCONOCIDO and the variable keeps default values.
-                string pszLitTipo = byIndex.FindKeyedStr_OBL("TIPO");
+                string pszLitTipo = msbVar.FindKeyedStr_OBL("TIPO");
                 tVar.Tipo = GetTipoDato(pszLitTipo);
                 switch (tVar.Tipo)
                 {
                     case TTipoDato.TD_INT:
-                        tVar.iValor = byIndex.FindKeyedInt("VALOR");
+                        tVar.iValor = msbVar.FindKeyedInt("VALOR");
                         break;
                     case TTipoDato.TD_FLOAT:
-                        tVar.fValor = byIndex.FindKeyedFloat("VALOR");
+                        tVar.fValor = msbVar.FindKeyedFloat("VALOR");
                         break;
                     case TTipoDato.TD_BOOL:
-                        tVar.bValor = byIndex.FindKeyedBool("VALOR");
+                        tVar.bValor = msbVar.FindKeyedBool("VALOR");
                         break;
                     case TTipoDato.TD_STR:
-                        tVar.sValor = byIndex.FindKeyedStr("VALOR");
+                        tVar.sValor = msbVar.FindKeyedStr("VALOR");
                         break;
                 }
             }

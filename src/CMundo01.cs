@@ -780,16 +780,16 @@ public partial class CMundo {
 			// reference type.
 			TDatInitZonaFlotante tDatInitZonaFlotante = paZonas[(int)iZona];
 			int errorClave = 0;
-			CMsb byIndex = pMsb.GetByIndex( (int)iZona );
-			tDatInitZonaFlotante.szZona = byIndex.FindKeyedStr_OBL( "NOMBRE", ref errorClave );
+			CMsb msbZona = pMsb.GetByIndex( (int)iZona );
+			tDatInitZonaFlotante.szZona = msbZona.FindKeyedStr_OBL( "NOMBRE", ref errorClave );
 			if( errorClave == 1 && result == 0 ) {
 				result = 1;
 			}
-			string szNomEscenario = byIndex.FindKeyedStr_OBL( "ESCENARIO", ref errorClave );
+			string szNomEscenario = msbZona.FindKeyedStr_OBL( "ESCENARIO", ref errorClave );
 			if( errorClave == 1 && result == 0 ) {
 				result = 1;
 			}
-			tDatInitZonaFlotante.bTodoElEscenario = byIndex.FindKeyedBool( "TODO_EL_ESCENARIO", false );
+			tDatInitZonaFlotante.bTodoElEscenario = msbZona.FindKeyedBool( "TODO_EL_ESCENARIO", false );
 			if( result == 0 ) {
 				// Any entry that failed earlier skips this lookup, so iEsc stays unresolved for it
 				// and for later entries too.
