@@ -161,12 +161,12 @@ public class CAUActuarSobre : CAcUsuario
         CMsb cMsb = _pMsb.FindKey("TOKENSACTUASOBRE");
         if (cMsb != null)
         {
-            int numIndexed = cMsb.GetNumIndexed();
-            for (int i = 0; i < numIndexed; i++)
+            int numTokens = cMsb.GetNumIndexed();
+            for (int i = 0; i < numTokens; i++)
             {
-                string str = cMsb.GetByIndex(i).GetStr();
+                string nombreBicho = cMsb.GetByIndex(i).GetStr();
                 CToken token = new CToken();
-                token.SetString(str);
+                token.SetString(nombreBicho);
                 this.tIni.m_ListaNombresBichosActuables.InsPrimero(token);
             }
         }
@@ -179,10 +179,10 @@ public class CAUActuarSobre : CAcUsuario
     {
         while (this.tIni.m_ListaNombresBichosActuables.Cuenta() != 0u)
         {
-            CToken p = new CToken();
-            if (this.tIni.m_ListaNombresBichosActuables.SacaPrimero(ref p))
+            CToken tokenNombre = new CToken();
+            if (this.tIni.m_ListaNombresBichosActuables.SacaPrimero(ref tokenNombre))
             {
-                CBicho bichoPorToken = Globals.g_pMundo.GetBichoPorToken(p.GetString(), true);
+                CBicho bichoPorToken = Globals.g_pMundo.GetBichoPorToken(tokenNombre.GetString(), true);
                 if (bichoPorToken != null)
                 {
                     this.m_ListaBichosActuables.InsPrimero(bichoPorToken);

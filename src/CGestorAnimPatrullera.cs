@@ -1142,9 +1142,9 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 			{
 				// The turret offset is scaled per axis by cos and sin of the heading instead of
 				// being rotated; the bullet origin follows this same formula in pre-fire.
-				TVector3 a = new TVector3(tInfoVehiculo.GetPosTorreta().x * m_pBicho.GetAngulo().Cos(), tInfoVehiculo.GetPosTorreta().y * m_pBicho.GetAngulo().Sin(), tInfoVehiculo.GetPosTorreta().z);
+				TVector3 offsetTorreta = new TVector3(tInfoVehiculo.GetPosTorreta().x * m_pBicho.GetAngulo().Cos(), tInfoVehiculo.GetPosTorreta().y * m_pBicho.GetAngulo().Sin(), tInfoVehiculo.GetPosTorreta().z);
 				TVector3 vec3PosTorreta2 = default(TVector3);
-				GlobalMembers.AddVector(ref vec3PosTorreta2, a, m_pBicho.GetPos());
+				GlobalMembers.AddVector(ref vec3PosTorreta2, offsetTorreta, m_pBicho.GetPos());
 				TAngulo aAnguloRot = default(TAngulo);
 				aAnguloRot.CopyFrom(m_aAnguloGirado);
 				// The swept angle is negated before rotating, which turns the shot back from the
@@ -1393,17 +1393,17 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		float tiempo = t;
 		if (t < m_uT0)
 		{
-			float b = tiempo;
+			float exponente = tiempo;
 			// Phase 0 rises as max·(1 - base^-t) toward the peak; phase 1 mirrors it using T1 - t,
 			// so it falls back symmetrically; phase 2 is a sine oscillation whose amplitude goes
 			// linearly from the initial to the final value over T2 - T1 ticks.
-			float anguloBase = m_fAnguloLongitudinalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase0Longitudinal, b));
+			float anguloBase = m_fAnguloLongitudinalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase0Longitudinal, exponente));
 			angulo = m_fMultiplicadorLongitudinal * anguloBase;
 		}
 		else if (t < m_uT1)
 		{
-			float b = (float)m_uT1 - tiempo;
-			float anguloBase = m_fAnguloLongitudinalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Longitudinal, b));
+			float exponente = (float)m_uT1 - tiempo;
+			float anguloBase = m_fAnguloLongitudinalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Longitudinal, exponente));
 			angulo = m_fMultiplicadorLongitudinal * anguloBase;
 		}
 		else if (t < m_uT2)
@@ -1439,14 +1439,14 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		float tiempo = t;
 		if (t < m_uT0)
 		{
-			float b = tiempo;
-			float anguloBase = m_fAnguloTransversalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase0Transversal, b));
+			float exponente = tiempo;
+			float anguloBase = m_fAnguloTransversalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase0Transversal, exponente));
 			angulo = m_fMultiplicadorTransversal * anguloBase;
 		}
 		else if (t < m_uT1)
 		{
-			float b = (float)m_uT1 - tiempo;
-			float anguloBase = m_fAnguloTransversalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Transversal, b));
+			float exponente = (float)m_uT1 - tiempo;
+			float anguloBase = m_fAnguloTransversalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Transversal, exponente));
 			angulo = m_fMultiplicadorTransversal * anguloBase;
 		}
 		else if (t < m_uT2)
