@@ -244,13 +244,13 @@ public class CCursorSensibleSimple : CCursorLogicoSimple
             pAliado = pBichoSeleccionado.GetInfoAliado();
             pBichoEscondite = pAliado.pBichoEscondite;
             TVector3 Pos = pBichoEscondite.GetPos();
-            TVector3 r = default(TVector3);
+            TVector3 dirSalida = default(TVector3);
             // The angle is taken from the vector between the hiding spot and the clicked point,
             // using x and y only. For example, a spot at (0,0) and a click at (3,4) give the
             // direction of (3,4).
-            GlobalMembers.SubVector(ref r, pDescPosCursor.PosMundo, Pos);
+            GlobalMembers.SubVector(ref dirSalida, pDescPosCursor.PosMundo, Pos);
             TAngulo pAngulo = default(TAngulo);
-            pAngulo.SetFromVector(r.x, r.y);
+            pAngulo.SetFromVector(dirSalida.x, dirSalida.y);
             tOrdenUsuario.u.Angulo.CopyFrom(pAngulo);
             tOrdenUsuario.m_Verbo = TOrdenUsuario.Verbo.Val.V_SAL_DEL_ESCONDITE_CON_ANGULO;
           }

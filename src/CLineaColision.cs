@@ -115,59 +115,59 @@ public class CLineaColision : ISavRWSerialise
 		{
             // The cross test is done in the XY plane; height is checked separately against each
             // character's collision volume.
-            TVector2 tVector = new TVector2(this.m_PosI.x, this.m_PosI.y);
-            TVector2 tVector2 = new TVector2(this.m_PosF.x, this.m_PosF.y);
-			TVector3 tVector3 = default(TVector3);
-			TVector3 tVector4 = default(TVector3);
-			TVector3 tVector5 = default(TVector3);
-			TVector3 tVector6 = default(TVector3);
-			TVector3 tVector7 = default(TVector3);
+            TVector2 ini2D = new TVector2(this.m_PosI.x, this.m_PosI.y);
+            TVector2 fin2D = new TVector2(this.m_PosF.x, this.m_PosF.y);
+			TVector3 esquinaIniA = default(TVector3);
+			TVector3 esquinaIniB = default(TVector3);
+			TVector3 esquinaFinA = default(TVector3);
+			TVector3 esquinaFinB = default(TVector3);
+			TVector3 dirLinea = default(TVector3);
 			// Z is cleared before normalising so the normal below lies flat even when the ends
 			// differ in height.
-			GlobalMembers.SubVector(ref tVector7, this.m_PosF, this.m_PosI);
-			tVector7.z = 0f;
-			GlobalMembers.NormalizeVector(ref tVector7);
-            TVector2 v = new TVector2(tVector7.x, tVector7.y);
-			TVector2 tVector8 = default(TVector2);
-			MapaDefs.HallaNormal(ref tVector8, v);
-			TVector3 v2 = new TVector3(tVector8.x, tVector8.y, 0f);
+			GlobalMembers.SubVector(ref dirLinea, this.m_PosF, this.m_PosI);
+			dirLinea.z = 0f;
+			GlobalMembers.NormalizeVector(ref dirLinea);
+            TVector2 dir2D = new TVector2(dirLinea.x, dirLinea.y);
+			TVector2 normal2D = default(TVector2);
+			MapaDefs.HallaNormal(ref normal2D, dir2D);
+			TVector3 normalLinea = new TVector3(normal2D.x, normal2D.y, 0f);
 			// The four corners form a 12-unit-wide band on each side of the line, matching the
 			// distance threshold used below.
-			GlobalMembers.AddScaledVector(ref tVector3, this.m_PosI, v2, 12f);
-			GlobalMembers.AddScaledVector(ref tVector4, this.m_PosI, v2, -12f);
-			GlobalMembers.AddScaledVector(ref tVector5, this.m_PosF, v2, 12f);
-			GlobalMembers.AddScaledVector(ref tVector6, this.m_PosF, v2, -12f);
+			GlobalMembers.AddScaledVector(ref esquinaIniA, this.m_PosI, normalLinea, 12f);
+			GlobalMembers.AddScaledVector(ref esquinaIniB, this.m_PosI, normalLinea, -12f);
+			GlobalMembers.AddScaledVector(ref esquinaFinA, this.m_PosF, normalLinea, 12f);
+			GlobalMembers.AddScaledVector(ref esquinaFinB, this.m_PosF, normalLinea, -12f);
 			// Resets per-character visit marks so the four overlapping queries below do not add
 			// the same character twice.
 			Globals.g_pMundo.ResetVisitaBichos();
 			CLinkedListPtr<CBicho> plista = new CLinkedListPtr<CBicho>();
 			// Querying all four edges of the band gathers every character near it into one list.
-			Globals.g_pMundo.GetListaBichosCercaDeLinea(tVector3, tVector4, (uint)this.m_iEscenario, plista);
-			Globals.g_pMundo.GetListaBichosCercaDeLinea(tVector3, tVector5, (uint)this.m_iEscenario, plista);
-			Globals.g_pMundo.GetListaBichosCercaDeLinea(tVector6, tVector4, (uint)this.m_iEscenario, plista);
-			Globals.g_pMundo.GetListaBichosCercaDeLinea(tVector6, tVector5, (uint)this.m_iEscenario, plista);
+			Globals.g_pMundo.GetListaBichosCercaDeLinea(esquinaIniA, esquinaIniB, (uint)this.m_iEscenario, plista);
+			Globals.g_pMundo.GetListaBichosCercaDeLinea(esquinaIniA, esquinaFinA, (uint)this.m_iEscenario, plista);
+			Globals.g_pMundo.GetListaBichosCercaDeLinea(esquinaFinB, esquinaIniB, (uint)this.m_iEscenario, plista);
+			Globals.g_pMundo.GetListaBichosCercaDeLinea(esquinaFinB, esquinaFinA, (uint)this.m_iEscenario, plista);
 			this.m_CBicho_Iter.Set(plista, true);
 			while (!this.m_CBicho_Iter.IsAtEnd)
 			{
 				CBicho cbicho = (CBicho)this.m_CBicho_Iter;
-				TVector2 tVector9 = default(TVector2);
+				TVector2 puntoCercano = default(TVector2);
 				bool bInVisible = false;
-                TVector2 p = new TVector2(cbicho.GetPos().x, cbicho.GetPos().y);
-				float distancia = UtilGeometry.GEOM_CalcDistanciaSegmentoPunto(tVector, tVector2, p, ref tVector9, ref bInVisible);
+                TVector2 posBicho = new TVector2(cbicho.GetPos().x, cbicho.GetPos().y);
+				float distancia = UtilGeometry.GEOM_CalcDistanciaSegmentoPunto(ini2D, fin2D, posBicho, ref puntoCercano, ref bInVisible);
 				// Crouching characters pass under the line and are ignored.
 				if (!bInVisible && distancia < 12f && !cbicho.EstaAgachado())
 				{
 					// Fraction of the way along the line at the nearest point, e.g. 30 units into
 					// a 120-unit line gives 0.25; it is used to interpolate the line's height
 					// there.
-					float fraccion = GlobalMembers.DistVector(tVector, tVector9) / GlobalMembers.DistVector(tVector, tVector2);
-					TVector3 tVector10 = default(TVector3);
-					TVector3 v3 = default(TVector3);
-					GlobalMembers.SubVector(ref v3, this.m_PosF, this.m_PosI);
-					GlobalMembers.AddScaledVector(ref tVector10, this.m_PosI, v3, fraccion);
+					float fraccion = GlobalMembers.DistVector(ini2D, puntoCercano) / GlobalMembers.DistVector(ini2D, fin2D);
+					TVector3 puntoEnLinea = default(TVector3);
+					TVector3 linea = default(TVector3);
+					GlobalMembers.SubVector(ref linea, this.m_PosF, this.m_PosI);
+					GlobalMembers.AddScaledVector(ref puntoEnLinea, this.m_PosI, linea, fraccion);
 					// The line counts as hit only if its height at that point lies between the
 					// character's feet and the top of its collision volume, plus 0.1 of slack.
-					if (tVector10.z >= cbicho.GetPos().z && tVector10.z <= cbicho.GetPos().z + cbicho.GetVolColision().GetAltura() + 0.1f)
+					if (puntoEnLinea.z >= cbicho.GetPos().z && puntoEnLinea.z <= cbicho.GetPos().z + cbicho.GetVolColision().GetAltura() + 0.1f)
 					{
 						result = true;
 						// The caught character gets message 253, and the watcher gets 254 with the
