@@ -11,7 +11,7 @@ public class CAreaMuro : CArea
 	/// </summary>
 	public virtual int Init(int iEscenario, TPared pPared)
 	{
-		int num = 0;
+		int result = 0;
 		End();
 		BorraVars();
 		if (base.Init(iEscenario) == 0)
@@ -19,19 +19,19 @@ public class CAreaMuro : CArea
 			CZonaSeleccion cZonaSeleccion = RegistroZonaSeleccion.CreaZonaSeleccion("Pared");
 			if (cZonaSeleccion != null)
 			{
-				num = ((CZonaSeleccionPared)cZonaSeleccion).Init(pPared);
-				if (num == 0)
+				result = ((CZonaSeleccionPared)cZonaSeleccion).Init(pPared);
+				if (result == 0)
 				{
 					m_pZonaSeleccion = cZonaSeleccion;
 				}
 			}
 			// A zone that failed to initialise is dropped rather than stored.
-			if (cZonaSeleccion == null || num == 1)
+			if (cZonaSeleccion == null || result == 1)
 			{
 				cZonaSeleccion = null;
 			}
 		}
-		if (num != 0)
+		if (result != 0)
 		{
 			LiberaVars();
 			base.End();
@@ -61,43 +61,43 @@ public class CAreaMuro : CArea
 		{
 			pPared = pPared.GetGemela();
 		}
-		TVector3 pNewPos = default(TVector3);
-		TVector3 pNewPos2 = default(TVector3);
-		Transform.MapaAMundo(ref pNewPos, vPosMapa, 100f);
-		Transform.MapaAMundo(ref pNewPos2, vPosMapa, -100f);
-		TVector2 tVector = default(TVector2);
-		MapaDefs.HallaNormal(ref tVector, pPared.VecPared);
-		TVector2 vSrc = default(TVector2);
-		Transform.GirarEnMundo(ref vSrc, tVector);
-		TVector2 tVector2 = default(TVector2);
-		tVector2.x = pNewPos2.x - pNewPos.x;
-		tVector2.y = pNewPos2.y - pNewPos.y;
+		TVector3 posAlta = default(TVector3);
+		TVector3 posBaja = default(TVector3);
+		Transform.MapaAMundo(ref posAlta, vPosMapa, 100f);
+		Transform.MapaAMundo(ref posBaja, vPosMapa, -100f);
+		TVector2 normalPared = default(TVector2);
+		MapaDefs.HallaNormal(ref normalPared, pPared.VecPared);
+		TVector2 normalGirada = default(TVector2);
+		Transform.GirarEnMundo(ref normalGirada, normalPared);
+		TVector2 rayo = default(TVector2);
+		rayo.x = posBaja.x - posAlta.x;
+		rayo.y = posBaja.y - posAlta.y;
 		TVector2 point = default(TVector2);
-		TVector3 pDest = default(TVector3);
+		TVector3 puntoPared = default(TVector3);
 		// The rotated normal's sign picks the method: a direct 2D ray-segment intersection, or a
 		// ray-plane intersection against the sloped wall.
-		if (vSrc.y < 0f)
+		if (normalGirada.y < 0f)
 		{
-			float num2 = tVector2.y * pPared.VecPared.x - tVector2.x * pPared.VecPared.y;
-			float num3 = pPared.GetCoordInicial().x - pNewPos.x;
-			float num4 = pPared.GetCoordInicial().y - pNewPos.y;
-			float num5 = tVector2.x * num4 - tVector2.y * num3;
-			float num6;
+			float denominador = rayo.y * pPared.VecPared.x - rayo.x * pPared.VecPared.y;
+			float dx = pPared.GetCoordInicial().x - posAlta.x;
+			float dy = pPared.GetCoordInicial().y - posAlta.y;
+			float numerador = rayo.x * dy - rayo.y * dx;
+			float lambda;
 			// Avoids overflow or a divide by zero when the ray is parallel to the wall; the
 			// midpoint 0.5 is used instead.
-			if (Math.Abs(num5) < 3.402823E+38 * Math.Abs(num2))
+			if (Math.Abs(numerador) < 3.402823E+38 * Math.Abs(denominador))
 			{
-				num6 = num5 / num2;
+				lambda = numerador / denominador;
 			}
 			else
 			{
-				num6 = 0.5f;
+				lambda = 0.5f;
 			}
-			if (num6 >= 0f && num6 <= 1f)
+			if (lambda >= 0f && lambda <= 1f)
 			{
-				GlobalMembers.AddScaledVector(ref point, pPared.GetCoordInicial(), pPared.VecPared, num6);
+				GlobalMembers.AddScaledVector(ref point, pPared.GetCoordInicial(), pPared.VecPared, lambda);
 			}
-			else if (num6 < 0f)
+			else if (lambda < 0f)
 			{
 				point = pPared.GetCoordInicial();
 			}
@@ -105,95 +105,95 @@ public class CAreaMuro : CArea
 			{
 				point = pPared.GetCoordFinal();
 			}
-			pDest.x = point.x;
-			pDest.y = point.y;
-			pDest.z = pPared.GetSector().GetAltura(point);
+			puntoPared.x = point.x;
+			puntoPared.y = point.y;
+			puntoPared.z = pPared.GetSector().GetAltura(point);
 		}
 		else
 		{
-			TVector3 pSrc = default(TVector3);
-			TVector3 pSrc2 = default(TVector3);
-			TVector3 pDest2 = default(TVector3);
-			pSrc.x = pPared.GetCoordFinal().x - pPared.GetCoordInicial().x;
-			pSrc.y = pPared.GetCoordFinal().y - pPared.GetCoordInicial().y;
-			pSrc.z = pPared.GetGemela().Z1 - pPared.GetGemela().Z0;
-			pSrc2.x = pPared.GetCoordFinal().x + tVector.x - pPared.GetCoordInicial().x;
-			pSrc2.y = pPared.GetCoordFinal().y + tVector.y - pPared.GetCoordInicial().y;
-			pSrc2.z = pPared.GetGemela().Z1 - pPared.GetGemela().Z0;
+			TVector3 dirPared = default(TVector3);
+			TVector3 dirParedDesplazada = default(TVector3);
+			TVector3 normalPlano = default(TVector3);
+			dirPared.x = pPared.GetCoordFinal().x - pPared.GetCoordInicial().x;
+			dirPared.y = pPared.GetCoordFinal().y - pPared.GetCoordInicial().y;
+			dirPared.z = pPared.GetGemela().Z1 - pPared.GetGemela().Z0;
+			dirParedDesplazada.x = pPared.GetCoordFinal().x + normalPared.x - pPared.GetCoordInicial().x;
+			dirParedDesplazada.y = pPared.GetCoordFinal().y + normalPared.y - pPared.GetCoordInicial().y;
+			dirParedDesplazada.z = pPared.GetGemela().Z1 - pPared.GetGemela().Z0;
 			// The plane normal is the cross product of the wall direction and the same direction
 			// shifted by the normal, both with the twin's height change.
-			GlobalMembers.CrossProdVector(ref pDest2, pSrc, pSrc2);
-			GlobalMembers.NormalizeVector(ref pDest2);
-			TVector3 point2 = default(TVector3);
-			float x = pDest2.x;
-			float y = pDest2.y;
-			float num8 = pDest2.x * pPared.GetCoordInicial().x + pDest2.y * pPared.GetCoordInicial().y + pDest2.z * pPared.GetGemela().Z0;
-			float num9 = x * pNewPos.x + y * pNewPos.y + num8 - pNewPos.z;
-			float num10 = pNewPos2.z - pNewPos.z - x * tVector2.x - y * tVector2.y;
-			// With a zero denominator point2 stays at the origin before being projected onto the
+			GlobalMembers.CrossProdVector(ref normalPlano, dirPared, dirParedDesplazada);
+			GlobalMembers.NormalizeVector(ref normalPlano);
+			TVector3 puntoPlano = default(TVector3);
+			float x = normalPlano.x;
+			float y = normalPlano.y;
+			float dPlano = normalPlano.x * pPared.GetCoordInicial().x + normalPlano.y * pPared.GetCoordInicial().y + normalPlano.z * pPared.GetGemela().Z0;
+			float numerador = x * posAlta.x + y * posAlta.y + dPlano - posAlta.z;
+			float denominador = posBaja.z - posAlta.z - x * rayo.x - y * rayo.y;
+			// With a zero denominator puntoPlano stays at the origin before being projected onto the
 			// wall.
-			if (Math.Abs(num10) > 0f)
+			if (Math.Abs(denominador) > 0f)
 			{
-				point2.x = pNewPos.x + tVector2.x * num9 / num10;
-				point2.y = pNewPos.y + tVector2.y * num9 / num10;
+				puntoPlano.x = posAlta.x + rayo.x * numerador / denominador;
+				puntoPlano.y = posAlta.y + rayo.y * numerador / denominador;
 			}
-			float num11 = 0f;
-			float num12 = 0f;
-			Geometry.geom2d_project_point_on_line(point2.x, point2.y, pPared.GetCoordInicial().x, pPared.GetCoordInicial().y, pPared.VecPared.x, pPared.VecPared.y, ref num12, ref num11);
+			float distLinea = 0f;
+			float lambda = 0f;
+			Geometry.geom2d_project_point_on_line(puntoPlano.x, puntoPlano.y, pPared.GetCoordInicial().x, pPared.GetCoordInicial().y, pPared.VecPared.x, pPared.VecPared.y, ref lambda, ref distLinea);
 			// Clamping keeps the projected point on the wall segment.
-			if (num12 > 1f)
+			if (lambda > 1f)
 			{
-				num12 = 1f;
+				lambda = 1f;
 			}
-			else if (num12 < 0f)
+			else if (lambda < 0f)
 			{
-				num12 = 0f;
+				lambda = 0f;
 			}
-			GlobalMembers.AddScaledVector(ref point, pPared.GetCoordInicial(), pPared.VecPared, num12);
-			pDest.x = point.x;
-			pDest.y = point.y;
-			pDest.z = pPared.GetSector().GetAltura(point);
+			GlobalMembers.AddScaledVector(ref point, pPared.GetCoordInicial(), pPared.VecPared, lambda);
+			puntoPared.x = point.x;
+			puntoPared.y = point.y;
+			puntoPared.z = pPared.GetSector().GetAltura(point);
 		}
-		GlobalMembers.NormalizeVector(ref tVector);
-		float num13 = 0f;
+		GlobalMembers.NormalizeVector(ref normalPared);
+		float lambdaSalida = 0f;
 		TPared pParedSalida = null;
-		TVector3 pSrc3 = pDest;
+		TVector3 origenBusqueda = puntoPared;
 		// Search origins are pulled toward the sector centroid so they do not lie exactly on the
 		// wall edge.
-		pPared.pSector.TiraHaciaCentroide(ref pSrc3);
+		pPared.pSector.TiraHaciaCentroide(ref origenBusqueda);
 		// The lower stand point is 12 units out along the normal; the upper one uses 10 units on
 		// the opposite side.
-		pPosInferior.x = pDest.x + tVector.x * 12f;
-		pPosInferior.y = pDest.y + tVector.y * 12f;
-		pPosInferior.z = pDest.z;
-		ppSectorInferior = pPared.pSector.GetMapa().FindSectorCercano(pSrc3, pPosInferior, pPared.pSector);
+		pPosInferior.x = puntoPared.x + normalPared.x * 12f;
+		pPosInferior.y = puntoPared.y + normalPared.y * 12f;
+		pPosInferior.z = puntoPared.z;
+		ppSectorInferior = pPared.pSector.GetMapa().FindSectorCercano(origenBusqueda, pPosInferior, pPared.pSector);
 		// If the offset point leaves the wall's own sector, it is pulled back to that sector's
 		// exit along the normal and kept inside.
 		if (ppSectorInferior != pPared.pSector)
 		{
 			ppSectorInferior = pPared.pSector;
-			num13 = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, pSrc3, tVector, ref pParedSalida);
-			pPosInferior.x = pSrc3.x + num13 * tVector.x;
-			pPosInferior.y = pSrc3.y + num13 * tVector.y;
+			lambdaSalida = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, origenBusqueda, normalPared, ref pParedSalida);
+			pPosInferior.x = origenBusqueda.x + lambdaSalida * normalPared.x;
+			pPosInferior.y = origenBusqueda.y + lambdaSalida * normalPared.y;
 			pPared.pSector.TiraHaciaCentroide(ref pPosInferior);
 		}
 		pPosInferior.z = ppSectorInferior.GetAltura(pPosInferior);
 		// Reversing the normal and switching to the twin wall gives the other side of the wall.
-		tVector.x = 0f - tVector.x;
-		tVector.y = 0f - tVector.y;
+		normalPared.x = 0f - normalPared.x;
+		normalPared.y = 0f - normalPared.y;
 		pPared = pPared.GetGemela();
-		pSrc3 = pDest;
-		pPared.pSector.TiraHaciaCentroide(ref pSrc3);
-		pPosSuperior.x = pDest.x + tVector.x * 10f;
-		pPosSuperior.y = pDest.y + tVector.y * 10f;
-		pPosSuperior.z = pDest.z;
-		ppSectorSuperior = pPared.pSector.GetMapa().FindSectorCercano(pSrc3, pPosSuperior, pPared.pSector);
+		origenBusqueda = puntoPared;
+		pPared.pSector.TiraHaciaCentroide(ref origenBusqueda);
+		pPosSuperior.x = puntoPared.x + normalPared.x * 10f;
+		pPosSuperior.y = puntoPared.y + normalPared.y * 10f;
+		pPosSuperior.z = puntoPared.z;
+		ppSectorSuperior = pPared.pSector.GetMapa().FindSectorCercano(origenBusqueda, pPosSuperior, pPared.pSector);
 		if (ppSectorSuperior != pPared.pSector)
 		{
 			ppSectorSuperior = pPared.pSector;
-			num13 = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, pSrc3, tVector, ref pParedSalida);
-			pPosSuperior.x = pSrc3.x + num13 * tVector.x;
-			pPosSuperior.y = pSrc3.y + num13 * tVector.y;
+			lambdaSalida = pPared.pSector.GetMapa().GetLambdaSalidaSector(pPared.pSector, origenBusqueda, normalPared, ref pParedSalida);
+			pPosSuperior.x = origenBusqueda.x + lambdaSalida * normalPared.x;
+			pPosSuperior.y = origenBusqueda.y + lambdaSalida * normalPared.y;
 			pPared.pSector.TiraHaciaCentroide(ref pPosSuperior);
 		}
 		pPosSuperior.z = ppSectorSuperior.GetAltura(pPosSuperior);

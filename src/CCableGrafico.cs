@@ -195,20 +195,20 @@ public class CCableGrafico : ISavRWSerialise
 			if (descEscenario != null && descEscenario.GetEmv() != null)
 			{
 				CGestorEscenarios gestorEscenarios = Globals.g_pMundo.GetGestorEscenarios();
-				TVector3 a = vPosA;
-				TVector3 b = vPosB;
-				// The endpoints are ordered so that a is always the lower one. The position, the
-				// angle and the height cap below all assume this.
-				if (b.z < a.z)
+				TVector3 extremoBajo = vPosA;
+				TVector3 extremoAlto = vPosB;
+				// The endpoints are ordered so that extremoBajo is always the lower one. The
+				// position, the angle and the height cap below all assume this.
+				if (extremoAlto.z < extremoBajo.z)
 				{
-					TVector3 tVector = b;
-					b = a;
-					a = tVector;
+					TVector3 intercambio = extremoAlto;
+					extremoAlto = extremoBajo;
+					extremoBajo = intercambio;
 				}
-				TVector3 left = default(TVector3);
-				GlobalMembers.SubVector(ref left, b, a);
+				TVector3 segmento = default(TVector3);
+				GlobalMembers.SubVector(ref segmento, extremoAlto, extremoBajo);
 				TAngulo angle = default(TAngulo);
-				angle.SetAtan2(left.y, left.x);
+				angle.SetAtan2(segmento.y, segmento.x);
 				if (bSombra)
 				{
 					cVisualDinamico = descEscenario.GetEmv().CrearVisualDinamico(ETipoVisualDinamico.TVD_PREFERENTE);
@@ -218,35 +218,35 @@ public class CCableGrafico : ISavRWSerialise
 					cVisualDinamico = descEscenario.GetEmv().CrearVisualDinamico(ETipoVisualDinamico.TVD_NORMAL);
 				}
 				cVisualDinamico.SetNumVisualesGraficos(1u);
-				byte r = this.m_uR;
-				byte g = this.m_uG;
-				byte b2 = this.m_uB;
+				byte rojo = this.m_uR;
+				byte verde = this.m_uG;
+				byte azul = this.m_uB;
 				uint uIndice = 1u;
 				// Both the shadow colour and index 0 are used for any cable. The caller's RGB and
 				// index 1 are used only for non-cable lines.
 				if (bSombra | bIsCable)
 				{
-					r = descEscenario.GetSombraColorR();
-					g = descEscenario.GetSombraColorG();
-					b2 = descEscenario.GetSombraColorB();
+					rojo = descEscenario.GetSombraColorR();
+					verde = descEscenario.GetSombraColorG();
+					azul = descEscenario.GetSombraColorB();
 					uIndice = 0u;
 				}
 				CVisualGraficoCable visual = new CVisualGraficoCable();
-				visual.Init(a, b, uIndice, r, g, b2, bSombra);
+				visual.Init(extremoBajo, extremoAlto, uIndice, rojo, verde, azul, bSombra);
 				cVisualDinamico.SetVisualGrafico(visual, 0u);
-				cVisualDinamico.SetPos(a);
+				cVisualDinamico.SetPos(extremoBajo);
 				cVisualDinamico.SetAngle(angle);
 				CGraphicVolume volume = cVisualDinamico.GetVolume();
-				float num = GlobalMembers.ModVectorXY(left);
+				float longitud = GlobalMembers.ModVectorXY(segmento);
 				// The hit volume is a rectangle 6 units wide, lying along the segment's XY length
 				// from its start. Its height is the rise plus 3, so a segment 10 long rising 4
 				// gets a box 10 by 6 with cap 7.
 				volume.InitPolygon(4u);
 				volume.SetVertex(3u, new TVector2(0f, -3f));
 				volume.SetVertex(2u, new TVector2(0f, 3f));
-				volume.SetVertex(1u, new TVector2(num, 3f));
-				volume.SetVertex(0u, new TVector2(num, -3f));
-				volume.SetHorizontalCap(b.z - a.z + 3f);
+				volume.SetVertex(1u, new TVector2(longitud, 3f));
+				volume.SetVertex(0u, new TVector2(longitud, -3f));
+				volume.SetHorizontalCap(extremoAlto.z - extremoBajo.z + 3f);
 			}
 			result = cVisualDinamico;
 		}
@@ -264,22 +264,22 @@ public class CCableGrafico : ISavRWSerialise
 		this.m_TSector_Iter.Set(pListaSectores, true);
 		nVisualDinamicos = pListaVertices.Cuenta() - 1u;
 		apVisualDinamicos = new CVisualDinamico[(int)nVisualDinamicos];
-		for (uint num = 0u; num < nVisualDinamicos; num += 1u)
+		for (uint i = 0u; i < nVisualDinamicos; i += 1u)
 		{
-			apVisualDinamicos[(int)num] = null;
+			apVisualDinamicos[(int)i] = null;
 		}
 		TVector3 pA = (TVector3)cLinkedListIterator;
 		cLinkedListIterator++;
-		int num2 = 0;
+		int iSegmento = 0;
 		while (!cLinkedListIterator.IsAtEnd)
 		{
 			TSector tSector = (TSector)this.m_TSector_Iter;
 			TVector3 vB = (TVector3)cLinkedListIterator;
-			apVisualDinamicos[num2] = this.CreaVisualDinamico(pA, vB, tSector != null && tSector.EsSectorSombra(), bSombra, bIsCable);
+			apVisualDinamicos[iSegmento] = this.CreaVisualDinamico(pA, vB, tSector != null && tSector.EsSectorSombra(), bSombra, bIsCable);
 			pA = vB;
 			cLinkedListIterator++;
 			this.m_TSector_Iter++;
-			num2++;
+			iSegmento++;
 		}
 		this.m_TSector_Iter.End();
 	}
@@ -304,27 +304,27 @@ public class CCableGrafico : ISavRWSerialise
 		TVector3 firstPoint = vPosA;
 		TVector3 tVector = default(TVector3);
 		GlobalMembers.SubVector(ref tVector, vPosB, vPosA);
-		float num = GlobalMembers.ModVectorXY(tVector);
+		float longitud = GlobalMembers.ModVectorXY(tVector);
 		CTraceline cTraceline = new CTraceline();
 		cTraceline.Init(vPosA, vPosB, pSecOrigen);
 		ListaVertices.Inserta(vPosA);
 		ListaSectores.Inserta(pSecOrigen);
-		float num2 = 0f;
+		float ultimaLambda = 0f;
 		while (cTraceline.NoChoqueYDestinoNoAlcanzadoPeroPermiteCambioASectorInferior())
 		{
 			// The trace is made to stop at a missing sector or an occluding one.
-			bool flag = cTraceline.GetSectorActual() == null || cTraceline.GetSectorActual().EsOclusor();
+			bool chocar = cTraceline.GetSectorActual() == null || cTraceline.GetSectorActual().EsOclusor();
 			float lambdaPared = cTraceline.GetLambdaPared();
 			TVector3 item = default(TVector3);
-			GlobalMembers.AddScaledVector(ref item, firstPoint, tVector, lambdaPared - num2);
-			if ((lambdaPared - num2) * num > 2f)
+			GlobalMembers.AddScaledVector(ref item, firstPoint, tVector, lambdaPared - ultimaLambda);
+			if ((lambdaPared - ultimaLambda) * longitud > 2f)
 			{
 				ListaVertices.Inserta(item);
 				ListaSectores.Inserta(cTraceline.GetSectorActual());
 				firstPoint = item;
-				num2 = lambdaPared;
+				ultimaLambda = lambdaPared;
 			}
-			cTraceline.ChocaSi(flag);
+			cTraceline.ChocaSi(chocar);
 		}
 		ListaVertices.Inserta(vPosB);
 	}
@@ -353,18 +353,18 @@ public class CCableGrafico : ISavRWSerialise
 			CDescEscenario descEscenario = Globals.g_pMundo.GetDescEscenario(this.m_iEscenario);
 			if (this.m_apVisualDinamicos != null && descEscenario != null && descEscenario.GetEmv() != null)
 			{
-				for (uint num = 0u; num < this.m_nVisualDinamicos; num += 1u)
+				for (uint i = 0u; i < this.m_nVisualDinamicos; i += 1u)
 				{
-					if (this.m_apVisualDinamicos != null && this.m_apVisualDinamicos[(int)num] != null)
+					if (this.m_apVisualDinamicos != null && this.m_apVisualDinamicos[(int)i] != null)
 					{
-						descEscenario.GetEmv().BorrarVisualDinamico(this.m_apVisualDinamicos[(int)num]);
+						descEscenario.GetEmv().BorrarVisualDinamico(this.m_apVisualDinamicos[(int)i]);
 					}
 				}
-				for (uint num = 0u; num < this.m_nVisualDinamicosSombra; num += 1u)
+				for (uint i = 0u; i < this.m_nVisualDinamicosSombra; i += 1u)
 				{
-					if (this.m_apVisualDinamicosSombra != null && this.m_apVisualDinamicosSombra[(int)num] != null)
+					if (this.m_apVisualDinamicosSombra != null && this.m_apVisualDinamicosSombra[(int)i] != null)
 					{
-						descEscenario.GetEmv().BorrarVisualDinamico(this.m_apVisualDinamicosSombra[(int)num]);
+						descEscenario.GetEmv().BorrarVisualDinamico(this.m_apVisualDinamicosSombra[(int)i]);
 					}
 				}
 			}

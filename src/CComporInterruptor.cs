@@ -101,9 +101,9 @@ public class CComporInterruptor : CCompor
 
 	public override int Init(CMsb _pMsb)
 	{
-		int num = 0;
+		int result = 0;
 		BorraVars();
-		if (num == 0)
+		if (result == 0)
 		{
 			CMsb cMsb = _pMsb.FindKey("ENCENDIDO");
 			if (cMsb != null)
@@ -115,7 +115,7 @@ public class CComporInterruptor : CCompor
 				m_tInfoInterruptor.bEncendido = false;
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			CMsb cMsb2 = _pMsb.FindKey("TIEMPOVISUALIZACIONLARGO");
 			if (cMsb2 != null)
@@ -138,34 +138,34 @@ public class CComporInterruptor : CCompor
 			m_tInfoInterruptor.uTipoInterruptor = 4u;
 			if (_pMsb.FindKey("TIPO_INTERRUPTOR") != null)
 			{
-				string pszValue = _pMsb.FindKeyedStr("TIPO_INTERRUPTOR", "");
-				m_tInfoInterruptor.uTipoInterruptor = GetTipoInterruptorPorNombre(pszValue);
+				string nombreTipo = _pMsb.FindKeyedStr("TIPO_INTERRUPTOR", "");
+				m_tInfoInterruptor.uTipoInterruptor = GetTipoInterruptorPorNombre(nombreTipo);
 			}
 			CMsb cMsb3 = _pMsb.FindKey("TBICHOSACTIVABLES");
 			if (cMsb3 != null)
 			{
-				int numIndexed = cMsb3.GetNumIndexed();
-				for (int i = 0; i < numIndexed; i++)
+				int numBichos = cMsb3.GetNumIndexed();
+				for (int i = 0; i < numBichos; i++)
 				{
-					string str = cMsb3.GetByIndex(i).GetStr();
-					CToken cToken = new CToken();
-					cToken.SetString(str);
+					string nombreBicho = cMsb3.GetByIndex(i).GetStr();
+					CToken tokenBicho = new CToken();
+					tokenBicho.SetString(nombreBicho);
 					// InsPrimero prepends, so the resolved list ends up in reverse order of the
 					// entries.
-					m_ListaNombresBichos.InsPrimero(cToken);
+					m_ListaNombresBichos.InsPrimero(tokenBicho);
 				}
 			}
 			CMsb cMsb4 = _pMsb.FindKey("TCABLESACTIVABLES");
 			if (cMsb4 != null)
 			{
-				int numIndexed2 = cMsb4.GetNumIndexed();
-				for (int j = 0; j < numIndexed2; j++)
+				int numCables = cMsb4.GetNumIndexed();
+				for (int j = 0; j < numCables; j++)
 				{
-					CMsb byIndex = cMsb4.GetByIndex(j);
-					CToken cToken2 = new CToken();
-					string str2 = byIndex.GetStr();
-					cToken2.SetString(str2);
-					m_ListaNombresCables.InsPrimero(cToken2);
+					CMsb entradaCable = cMsb4.GetByIndex(j);
+					CToken tokenCable = new CToken();
+					string nombreCableMsb = entradaCable.GetStr();
+					tokenCable.SetString(nombreCableMsb);
+					m_ListaNombresCables.InsPrimero(tokenCable);
 				}
 			}
 			CMsb cMsb5 = _pMsb.FindKey("POSCAMARA");
@@ -173,13 +173,13 @@ public class CComporInterruptor : CCompor
 			{
 				// A camera position of its own marks the switch as examinable and blocks copying a
 				// sibling's view in PostInit.
-				m_uFlags |= 2u;
-				string pszValue2 = cMsb5.FindKeyedStr("ESC", "Desconocido");
+				m_uFlags |= F_EXAMINABLE;
+				string nombreEscenario = cMsb5.FindKeyedStr("ESC", "Desconocido");
 				// The scene id is left at 0 when ESC is missing; the sector lookup then uses that
 				// scene's map.
-				if (Base.stricmp(pszValue2, "Desconocido") != 0)
+				if (Base.stricmp(nombreEscenario, "Desconocido") != 0)
 				{
-					m_tInfoInterruptor.InfoVentanaDramatica.uEscenario = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(pszValue2);
+					m_tInfoInterruptor.InfoVentanaDramatica.uEscenario = (uint)Globals.g_pMundo.GetIdEscenarioMundoVisualByName(nombreEscenario);
 				}
 				cMsb5.FindKeyedVector3("XYZ", ref m_tInfoInterruptor.InfoVentanaDramatica.Pos.Posicion, TVector3.Zero);
 				m_tInfoInterruptor.InfoVentanaDramatica.Pos.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(m_tInfoInterruptor.InfoVentanaDramatica.uEscenario).FindSector3D(m_tInfoInterruptor.InfoVentanaDramatica.Pos.Posicion);
@@ -195,20 +195,20 @@ public class CComporInterruptor : CCompor
 			{
 				cMsb6.GetAngulo(ref m_tInfoInterruptor.InfoVentanaDramatica.AngIncl);
 			}
-			string text = _pMsb.FindKeyedStr("EVENTO_AL_ACTIVARSE", "");
-			if (text.Length > 0)
+			string nombreEvento = _pMsb.FindKeyedStr("EVENTO_AL_ACTIVARSE", "");
+			if (nombreEvento.Length > 0)
 			{
-				m_uEventoAlActivar = Base.Str2Fli(text);
+				m_uEventoAlActivar = Base.Str2Fli(nombreEvento);
 			}
-			text = _pMsb.FindKeyedStr("EVENTO_AL_DESACTIVARSE", "");
-			if (text.Length > 0)
+			nombreEvento = _pMsb.FindKeyedStr("EVENTO_AL_DESACTIVARSE", "");
+			if (nombreEvento.Length > 0)
 			{
-				m_uEventoAlDesactivar = Base.Str2Fli(text);
+				m_uEventoAlDesactivar = Base.Str2Fli(nombreEvento);
 			}
 			m_uNumEventosActivadores = registra_eventos(_pMsb.FindKey("EVENTOS_ACTIVADORES"), ref m_apEventosActivadores);
 			m_uNumEventosDesactivadores = registra_eventos(_pMsb.FindKey("EVENTOS_DESACTIVADORES"), ref m_apEventosDesactivadores);
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -227,7 +227,7 @@ public class CComporInterruptor : CCompor
 		{
 			SetTipoBicho();
 			m_pBicho.GetFlagsUsable().Set(67108864u);
-			if ((m_uFlags & 2u) != 0)
+			if ((m_uFlags & F_EXAMINABLE) != 0)
 			{
 				m_pBicho.GetFlagsCursor().Set(32u);
 			}
@@ -250,13 +250,13 @@ public class CComporInterruptor : CCompor
 			on_trigger_msg(msgTypeContainer.m_uint);
 			break;
 		case TMensaje.MSG_ACTUASOBRE:
-			m_uFlags |= 1u;
+			m_uFlags |= F_MSJ_ACTUASOBRE_RECIBIDO;
 			break;
 		case TMensaje.MSG_ACTIVATE:
-			m_uFlags |= 4u;
+			m_uFlags |= F_MSJ_HERMANO_ACTIVAR;
 			break;
 		case TMensaje.MSG_DESACTIVATE:
-			m_uFlags |= 8u;
+			m_uFlags |= F_MSJ_HERMANO_DESACTIVAR;
 			break;
 		}
 	}
@@ -267,16 +267,16 @@ public class CComporInterruptor : CCompor
 		{
 			return;
 		}
-		if ((m_uFlags & 1u) != 0)
+		if ((m_uFlags & F_MSJ_ACTUASOBRE_RECIBIDO) != 0)
 		{
 			// Clears only bit 1 so a pending sibling activate or deactivate request survives.
 			m_uFlags &= 4294967294u;
-			uint num = MandarMsgABichosElectrificados();
-			uint num2 = MandarMsgABichosActivables();
-			uint num3 = ActivarCables();
+			uint numElectrificados = MandarMsgABichosElectrificados();
+			uint numActivables = MandarMsgABichosActivables();
+			uint numCables = ActivarCables();
 			// The switch flips only if at least one target exists or a linked object answered; a
 			// switch with nothing linked stays as it is.
-			if (num + num2 + num3 != 0)
+			if (numElectrificados + numActivables + numCables != 0)
 			{
 				CambiarEstadoActivacionInterruptor();
 				// Siblings are told again after the flip; those already in the same state get no
@@ -323,10 +323,10 @@ public class CComporInterruptor : CCompor
 			{
 				continue;
 			}
-			CToken item2 = null;
-			if (m_ListaNombresCables.SacaPrimero(ref item2))
+			CToken nombreCable = null;
+			if (m_ListaNombresCables.SacaPrimero(ref nombreCable))
 			{
-				CCable cCable = Globals.g_pMundo.FindCablePorToken(item2.GetString());
+				CCable cCable = Globals.g_pMundo.FindCablePorToken(nombreCable.GetString());
 				if (cCable != null)
 				{
 					m_ListaCablesAActivar.InsPrimero(cCable);
@@ -335,13 +335,13 @@ public class CComporInterruptor : CCompor
 		}
 		// Trigger events are registered here rather than in Init so the owning object is attached
 		// by then.
-		for (uint num = 0u; num < m_uNumEventosActivadores; num++)
+		for (uint i = 0u; i < m_uNumEventosActivadores; i++)
 		{
-			Globals.g_pMundo.GetIntendencia().Registra(m_apEventosActivadores[num], m_pBicho);
+			Globals.g_pMundo.GetIntendencia().Registra(m_apEventosActivadores[i], m_pBicho);
 		}
-		for (uint num2 = 0u; num2 < m_uNumEventosDesactivadores; num2++)
+		for (uint i = 0u; i < m_uNumEventosDesactivadores; i++)
 		{
-			Globals.g_pMundo.GetIntendencia().Registra(m_apEventosDesactivadores[num2], m_pBicho);
+			Globals.g_pMundo.GetIntendencia().Registra(m_apEventosDesactivadores[i], m_pBicho);
 		}
 	}
 
@@ -362,7 +362,7 @@ public class CComporInterruptor : CCompor
 
 	private void BorraVars()
 	{
-		m_uFlags = 0u;
+		m_uFlags = F_NULO;
 		m_tInfoInterruptor.bEncendido = false;
 		m_tInfoInterruptor.uTipoInterruptor = 0u;
 		m_tInfoInterruptor.bTiempoVisualizacionLargo = false;
@@ -392,30 +392,30 @@ public class CComporInterruptor : CCompor
 	/// </summary>
 	private uint registra_eventos(CMsb _pBlockList, ref uint[] _apLista)
 	{
-		uint num = 0u;
+		uint numEventos = 0u;
 		if (_pBlockList != null)
 		{
-			num = (uint)_pBlockList.GetNumIndexed();
-			if (num != 0)
+			numEventos = (uint)_pBlockList.GetNumIndexed();
+			if (numEventos != 0)
 			{
-				_apLista = new uint[num];
-				for (uint num2 = 0u; num2 < num; num2++)
+				_apLista = new uint[numEventos];
+				for (uint i = 0u; i < numEventos; i++)
 				{
-					_apLista[num2] = Base.Str2Fli(_pBlockList.GetByIndex((int)num2).GetStr());
+					_apLista[i] = Base.Str2Fli(_pBlockList.GetByIndex((int)i).GetStr());
 				}
 			}
 		}
-		return num;
+		return numEventos;
 	}
 
 	private void on_trigger_msg(uint _uEv)
 	{
 		// Which list is checked depends on the current state: activating events when off,
 		// deactivating events when on.
-		bool num = ((!m_tInfoInterruptor.bEncendido) ? evento_esta_en_lista(_uEv, m_uNumEventosActivadores, m_apEventosActivadores) : evento_esta_en_lista(_uEv, m_uNumEventosDesactivadores, m_apEventosDesactivadores));
-		if (num)
+		bool esEventoDisparador = ((!m_tInfoInterruptor.bEncendido) ? evento_esta_en_lista(_uEv, m_uNumEventosActivadores, m_apEventosActivadores) : evento_esta_en_lista(_uEv, m_uNumEventosDesactivadores, m_apEventosDesactivadores));
+		if (esEventoDisparador)
 		{
-			m_uFlags |= 1u;
+			m_uFlags |= F_MSJ_ACTUASOBRE_RECIBIDO;
 		}
 	}
 
@@ -423,9 +423,9 @@ public class CComporInterruptor : CCompor
 	{
 		bool result = false;
 		// Stops at the first match; a count of zero or a null list with zero count returns false.
-		for (uint num = 0u; !result && num < _uNumEvs; num++)
+		for (uint i = 0u; !result && i < _uNumEvs; i++)
 		{
-			result = _pLista[num] == _uEv;
+			result = _pLista[i] == _uEv;
 		}
 		return result;
 	}
@@ -471,7 +471,7 @@ public class CComporInterruptor : CCompor
 
 	private void AvisarInterruptoresHermanos(bool bActivar)
 	{
-		int num = (bActivar ? 255 : 256);
+		int mensaje = (bActivar ? 255 : 256);
 		m_CBicho_Iter.Set(m_ListaHermanos);
 		while (!m_CBicho_Iter.IsAtEnd)
 		{
@@ -480,7 +480,7 @@ public class CComporInterruptor : CCompor
 			// bouncing messages back and forth.
 			if (((TINFOINTERRUPTOR)cBicho.GetInfoEspecial()).bEncendido != m_tInfoInterruptor.bEncendido)
 			{
-				cBicho.RecibeMensaje(num);
+				cBicho.RecibeMensaje(mensaje);
 			}
 			m_CBicho_Iter++;
 		}
@@ -505,7 +505,7 @@ public class CComporInterruptor : CCompor
 
 	private void GestionarSincronizacionHermano()
 	{
-		if ((m_uFlags & 4u) != 0)
+		if ((m_uFlags & F_MSJ_HERMANO_ACTIVAR) != 0)
 		{
 			// Activate wins if both sibling requests are pending; the deactivate bit then stays
 			// set for a later frame.
@@ -515,7 +515,7 @@ public class CComporInterruptor : CCompor
 				CambiarEstadoActivacionInterruptor();
 			}
 		}
-		else if ((m_uFlags & 8u) != 0)
+		else if ((m_uFlags & F_MSJ_HERMANO_DESACTIVAR) != 0)
 		{
 			m_uFlags &= 4294967287u;
 			if (m_tInfoInterruptor.bEncendido)
@@ -527,11 +527,10 @@ public class CComporInterruptor : CCompor
 
 	private void EstablecerSecuenciaInicial()
 	{
-		uint num = 0u;
-		num = ((!m_tInfoInterruptor.bEncendido) ? 769u : 768u);
+		uint secuencia = ((!m_tInfoInterruptor.bEncendido) ? 769u : 768u);
 		// Starts at the length of sequence 768 so the animation shows its final pose rather than
 		// playing from the start.
-		m_pBicho.Anim_SetSecLibre(num, m_pBicho.Anim_GetLongitudSecuencia(768u));
+		m_pBicho.Anim_SetSecLibre(secuencia, m_pBicho.Anim_GetLongitudSecuencia(768u));
 	}
 
 	private void RellenarListaHermanos()
@@ -553,29 +552,29 @@ public class CComporInterruptor : CCompor
 	private void EstableceVentanaDramaticaInicial()
 	{
 		TInfoPosDramatica tInfoPosDramatica = new TInfoPosDramatica();
-		TINFOINTERRUPTOR tINFOINTERRUPTOR = null;
-		bool flag = false;
+		TINFOINTERRUPTOR infoHermano = null;
+		bool encontrado = false;
 		// Runs only if no camera position of its own is set; it takes the first sibling whose view
 		// has a resolved sector.
-		if ((m_uFlags & 2u) == 0)
+		if ((m_uFlags & F_EXAMINABLE) == 0)
 		{
 			m_CBicho_Iter.Set(m_ListaHermanos);
-			while (!m_CBicho_Iter.IsAtEnd && !flag)
+			while (!m_CBicho_Iter.IsAtEnd && !encontrado)
 			{
-				tINFOINTERRUPTOR = (TINFOINTERRUPTOR)((CBicho)m_CBicho_Iter).GetInfoEspecial();
-				tINFOINTERRUPTOR.GetDatosPosVentanaDramatica(tInfoPosDramatica);
-				flag = tInfoPosDramatica.Pos.pSector != null;
+				infoHermano = (TINFOINTERRUPTOR)((CBicho)m_CBicho_Iter).GetInfoEspecial();
+				infoHermano.GetDatosPosVentanaDramatica(tInfoPosDramatica);
+				encontrado = tInfoPosDramatica.Pos.pSector != null;
 				m_CBicho_Iter++;
 			}
 			m_CBicho_Iter.End();
-			if (flag)
+			if (encontrado)
 			{
-				m_uFlags |= 2u;
+				m_uFlags |= F_EXAMINABLE;
 				m_pBicho.GetFlagsCursor().Set(32u);
-				// tINFOINTERRUPTOR is the sibling whose view matched, since the loop stops as soon
-				// as the flag is set.
-				tINFOINTERRUPTOR.GetDatosPosVentanaDramatica(m_tInfoInterruptor.InfoVentanaDramatica);
-				m_tInfoInterruptor.bTiempoVisualizacionLargo = tINFOINTERRUPTOR.bTiempoVisualizacionLargo;
+				// infoHermano is the sibling whose view matched, since the loop stops as soon
+				// as encontrado is set.
+				infoHermano.GetDatosPosVentanaDramatica(m_tInfoInterruptor.InfoVentanaDramatica);
+				m_tInfoInterruptor.bTiempoVisualizacionLargo = infoHermano.bTiempoVisualizacionLargo;
 			}
 		}
 	}
@@ -598,7 +597,7 @@ public class CComporInterruptor : CCompor
 
 	private uint MandarMsgABichosActivables()
 	{
-		uint num = 0u;
+		uint numRespuestas = 0u;
 		MsgTypeContainer msgTypeContainer = new MsgTypeContainer();
 		m_CBicho_Iter.Set(m_ListaBichosAActivar);
 		while (!m_CBicho_Iter.IsAtEnd)
@@ -617,11 +616,11 @@ public class CComporInterruptor : CCompor
 			// reported true.
 			if (msgTypeContainer.m_bool)
 			{
-				num++;
+				numRespuestas++;
 			}
 		}
 		m_CBicho_Iter.End();
-		return num;
+		return numRespuestas;
 	}
 
 	private uint MandarMsgABichosElectrificados()
@@ -699,13 +698,13 @@ public class CComporInterruptor : CCompor
 	{
 		// Lookup ignores case; an unmatched name returns 0, the same value as NULO.
 		uint result = 0u;
-		bool flag = false;
-		for (int i = 0; i < GetTipoInterruptorPorNombre_pTabla.Length && !flag; i++)
+		bool encontrado = false;
+		for (int i = 0; i < GetTipoInterruptorPorNombre_pTabla.Length && !encontrado; i++)
 		{
 			if (Base.stricmp(GetTipoInterruptorPorNombre_pTabla[i].pszNombre, _pszNombre) == 0)
 			{
 				result = GetTipoInterruptorPorNombre_pTabla[i].uTipo;
-				flag = true;
+				encontrado = true;
 			}
 		}
 		return result;
