@@ -310,13 +310,13 @@ public class CAnimadorHumano : CAnimador
 	/// </summary>
 	public override int Serialise(ISavRW _pRW)
 	{
-		int num = 0;
+		int result = 0;
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
-		num = base.Serialise(_pRW);
-		if (IsOk() && num == 0)
+		result = base.Serialise(_pRW);
+		if (IsOk() && result == 0)
 		{
 			// Order and widths here define the save format: enums go as one byte each. Reordering,
 			// adding or removing fields breaks existing saves.
@@ -339,14 +339,14 @@ public class CAnimadorHumano : CAnimador
 			m_UltimoModoAvanceLanzado = (TModoAvance)_pRW.savType((byte)m_UltimoModoAvanceLanzado);
 			m_UltimoModoQuietoLanzado = (TModoQuieto)_pRW.savType((byte)m_UltimoModoQuietoLanzado);
 			miSav(_pRW);
-			// num is not updated after base.Serialise, so this branch is never taken.
-			if (num != 0)
+			// result is not updated after base.Serialise, so this branch is never taken.
+			if (result != 0)
 			{
 				LiberaVars();
 				base.End();
 			}
 		}
-		return num;
+		return result;
 	}
 
 	public override void Anim_SetSecHerido(uint nSecHerido)
@@ -779,7 +779,7 @@ public class CAnimadorHumano : CAnimador
 		int nTicksQuitarAntesDePoner = 0;
 		float longitudSecuencia = 0f;
 		bool bHayInfoTransPorTabla = false;
-		bool flag = true;
+		bool bLanzaLibre = true;
 		switch (m_Estado)
 		{
 		case TEstado.ANMST_HERIDO:
@@ -787,7 +787,7 @@ public class CAnimadorHumano : CAnimador
 			// of from fSecLibreFrame.
 			if (GetPonerFinalTrasHerido(nSecLibre))
 			{
-				flag = false;
+				bLanzaLibre = false;
 				longitudSecuencia = GetLongitudSecuencia(nSecLibre);
 				LanzaLibre(nSecLibre, longitudSecuencia, bHayInfoTransPorTabla: false, bConTransicion: false);
 			}
@@ -802,7 +802,7 @@ public class CAnimadorHumano : CAnimador
 			bHayInfoTransPorTabla = Infotransiciones.CompruebaTransicion(ref bHayQuitarAntesDePoner, ref nTicksQuitarAntesDePoner, ref bPonerFinalTrasHacerQuitar, (uint)m_UltimoModoQuietoLanzado, nSecLibre, TransicionesPorDefecto.TablaQuietoLibre);
 			break;
 		}
-		if (flag)
+		if (bLanzaLibre)
 		{
 			LanzaLibre(nSecLibre, fSecLibreFrame, bHayInfoTransPorTabla, bHayQuitarAntesDePoner, nTicksQuitarAntesDePoner, bPonerFinalTrasHacerQuitar);
 		}
@@ -1030,237 +1030,237 @@ public class CAnimadorHumano : CAnimador
 			tAngulo.SetResta(TAngulo.c_ZeroAng, GiroRealDeseado);
 		}
 		// Turn modes not listed launch nothing and keep uint.MaxValue.
-		uint num = uint.MaxValue;
+		uint nSecuencia = uint.MaxValue;
 		switch (mg)
 		{
 		case TModoGiro.MG_PARADO_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 12u;
+				nSecuencia = 12u;
 			}
 			else
 			{
-				num = 11u;
+				nSecuencia = 11u;
 			}
 			break;
 		case TModoGiro.MG_PARADO_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 10u;
+				nSecuencia = 10u;
 			}
 			else
 			{
-				num = 9u;
+				nSecuencia = 9u;
 			}
 			break;
 		case TModoGiro.MG_ANDANDO_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 28u;
+				nSecuencia = 28u;
 			}
 			else
 			{
-				num = 27u;
+				nSecuencia = 27u;
 			}
 			break;
 		case TModoGiro.MG_ANDANDO_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 26u;
+				nSecuencia = 26u;
 			}
 			else
 			{
-				num = 25u;
+				nSecuencia = 25u;
 			}
 			break;
 		case TModoGiro.MG_CON_DETECTOR_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 651u;
+				nSecuencia = 651u;
 			}
 			else
 			{
-				num = 650u;
+				nSecuencia = 650u;
 			}
 			break;
 		case TModoGiro.MG_CON_DETECTOR_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 653u;
+				nSecuencia = 653u;
 			}
 			else
 			{
-				num = 652u;
+				nSecuencia = 652u;
 			}
 			break;
 		case TModoGiro.MG_AMENAZANTE_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 41u;
+				nSecuencia = 41u;
 			}
 			else
 			{
-				num = 41u;
+				nSecuencia = 41u;
 			}
 			break;
 		case TModoGiro.MG_AMENAZANTE_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 41u;
+				nSecuencia = 41u;
 			}
 			else
 			{
-				num = 41u;
+				nSecuencia = 41u;
 			}
 			break;
 		case TModoGiro.MG_ARRASTRANDOSE_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 23u;
+				nSecuencia = 23u;
 			}
 			else
 			{
-				num = 22u;
+				nSecuencia = 22u;
 			}
 			break;
 		case TModoGiro.MG_ARRASTRANDOSE_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 21u;
+				nSecuencia = 21u;
 			}
 			else
 			{
-				num = 20u;
+				nSecuencia = 20u;
 			}
 			break;
 		case TModoGiro.MG_BARRA_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
-			num = 257u;
+			nSecuencia = 257u;
 			break;
 		case TModoGiro.MG_CON_CADAVER_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 516u;
+				nSecuencia = 516u;
 			}
 			else
 			{
-				num = 515u;
+				nSecuencia = 515u;
 			}
 			break;
 		case TModoGiro.MG_CON_CADAVER_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 518u;
+				nSecuencia = 518u;
 			}
 			else
 			{
-				num = 517u;
+				nSecuencia = 517u;
 			}
 			break;
 		case TModoGiro.MG_ARRASTRANDO_CADAVER_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 523u;
+				nSecuencia = 523u;
 			}
 			else
 			{
-				num = 522u;
+				nSecuencia = 522u;
 			}
 			break;
 		case TModoGiro.MG_ARRASTRANDO_CADAVER_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 525u;
+				nSecuencia = 525u;
 			}
 			else
 			{
-				num = 524u;
+				nSecuencia = 524u;
 			}
 			break;
 		case TModoGiro.MG_CON_CAJA_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 529u;
+				nSecuencia = 529u;
 			}
 			else
 			{
-				num = 528u;
+				nSecuencia = 528u;
 			}
 			break;
 		case TModoGiro.MG_CON_CAJA_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 531u;
+				nSecuencia = 531u;
 			}
 			else
 			{
-				num = 530u;
+				nSecuencia = 530u;
 			}
 			break;
 		case TModoGiro.MG_CON_BIDON_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 535u;
+				nSecuencia = 535u;
 			}
 			else
 			{
-				num = 534u;
+				nSecuencia = 534u;
 			}
 			break;
 		case TModoGiro.MG_CON_BIDON_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 537u;
+				nSecuencia = 537u;
 			}
 			else
 			{
-				num = 536u;
+				nSecuencia = 536u;
 			}
 			break;
 		case TModoGiro.MG_MARCIAL_90:
 			m_AnguloSecuenciaGiro = TAngulo.c_90_Ang;
 			if (!bDer)
 			{
-				num = 804u;
+				nSecuencia = 804u;
 			}
 			else
 			{
-				num = 803u;
+				nSecuencia = 803u;
 			}
 			break;
 		case TModoGiro.MG_MARCIAL_180:
 			m_AnguloSecuenciaGiro = TAngulo.c_180_Ang;
 			if (!bDer)
 			{
-				num = 802u;
+				nSecuencia = 802u;
 			}
 			else
 			{
-				num = 801u;
+				nSecuencia = 801u;
 			}
 			break;
 		}
-		if (num != uint.MaxValue && m_bLanzaSecuencias)
+		if (nSecuencia != uint.MaxValue && m_bLanzaSecuencias)
 		{
-			LanzaNumSecMirarTransicion(num, bHayInfoTransPorTabla, bConTransicion, (uint)nTicks, bSincronizada);
+			LanzaNumSecMirarTransicion(nSecuencia, bHayInfoTransPorTabla, bConTransicion, (uint)nTicks, bSincronizada);
 		}
 		return tAngulo;
 	}
@@ -1273,119 +1273,119 @@ public class CAnimadorHumano : CAnimador
 		// -1 launches from the default frame; only the last-frame cable pose sets an explicit
 		// frame.
 		float longitudSecuencia = -1f;
-		uint num = uint.MaxValue;
+		uint nSecuencia = uint.MaxValue;
 		switch (mq)
 		{
 		case TModoQuieto.MQ_DE_PIE:
-			num = 6u;
+			nSecuencia = 6u;
 			break;
 		case TModoQuieto.MQ_PEGADO_PARED:
-			num = 59u;
+			nSecuencia = 59u;
 			break;
 		case TModoQuieto.MQ_DE_PIE_CON_LINTERNA:
-			num = 663u;
+			nSecuencia = 663u;
 			break;
 		case TModoQuieto.MQ_DE_PIE_DETECTOR:
-			num = 649u;
+			nSecuencia = 649u;
 			break;
 		case TModoQuieto.MQ_DE_PIE_AMENAZANTE:
-			num = 41u;
+			nSecuencia = 41u;
 			break;
 		case TModoQuieto.MQ_ENCORVADO:
-			num = 199u;
+			nSecuencia = 199u;
 			break;
 		case TModoQuieto.MQ_SIGILOSO:
-			num = 6u;
+			nSecuencia = 6u;
 			break;
 		case TModoQuieto.MQ_CUERPO_A_TIERRA:
-			num = 180u;
+			nSecuencia = 180u;
 			break;
 		case TModoQuieto.MQ_MEDIA_ALTURA:
-			num = 199u;
+			nSecuencia = 199u;
 			break;
 		case TModoQuieto.MQ_NADANDO:
-			num = 562u;
+			nSecuencia = 562u;
 			break;
 		case TModoQuieto.MQ_BUCEANDO:
-			num = 322u;
+			nSecuencia = 322u;
 			break;
 		case TModoQuieto.MQ_ESCALANDO:
-			num = 217u;
+			nSecuencia = 217u;
 			break;
 		case TModoQuieto.MQ_ESCALANDO_GANCHO:
-			num = 242u;
+			nSecuencia = 242u;
 			break;
 		case TModoQuieto.MQ_ESCALANDO_MURO:
-			num = 277u;
+			nSecuencia = 277u;
 			break;
 		case TModoQuieto.MQ_ARRODILLADO:
-			num = 175u;
+			nSecuencia = 175u;
 			break;
 		case TModoQuieto.MQ_TUMBADO:
-			num = 181u;
+			nSecuencia = 181u;
 			break;
 		case TModoQuieto.MQ_VENTANA_LATERAL:
-			num = 135u;
+			nSecuencia = 135u;
 			break;
 		case TModoQuieto.MQ_VENTANA_ABAJO:
-			num = 162u;
+			nSecuencia = 162u;
 			break;
 		case TModoQuieto.MQ_VIGILANDO_VENTANA:
-			num = 122u;
+			nSecuencia = 122u;
 			break;
 		case TModoQuieto.MQ_PARAPETADO_LATERAL:
-			num = 135u;
+			nSecuencia = 135u;
 			break;
 		case TModoQuieto.MQ_PARAPETADO_ABAJO:
-			num = 200u;
+			nSecuencia = 200u;
 			break;
 		case TModoQuieto.MQ_PARAPETADO_ALTO:
-			num = 121u;
+			nSecuencia = 121u;
 			break;
 		case TModoQuieto.MQ_CON_CADAVER:
-			num = 512u;
+			nSecuencia = 512u;
 			break;
 		case TModoQuieto.MQ_ARRASTRANDO_CADAVER:
-			num = 521u;
+			nSecuencia = 521u;
 			break;
 		case TModoQuieto.MQ_CON_CAJA:
-			num = 527u;
+			nSecuencia = 527u;
 			break;
 		case TModoQuieto.MQ_CON_BIDON:
-			num = 533u;
+			nSecuencia = 533u;
 			break;
 		case TModoQuieto.MQ_PASANDO_CABLE:
-			num = 260u;
+			nSecuencia = 260u;
 			break;
 		case TModoQuieto.MQ_FACHADA:
-			num = 678u;
+			nSecuencia = 678u;
 			break;
 		case TModoQuieto.MQ_POSTE:
-			num = 253u;
+			nSecuencia = 253u;
 			break;
 		case TModoQuieto.MQ_QUIETO_CABLE_GARFIO:
-			num = 250u;
+			nSecuencia = 250u;
 			break;
 		case TModoQuieto.MQ_ESPECIAL:
-			num = m_uSecuenciaEspecial;
+			nSecuencia = m_uSecuenciaEspecial;
 			break;
 		case TModoQuieto.MQ_DE_PIE_CON_CAJA_PUERTO:
-			num = 527u;
+			nSecuencia = 527u;
 			break;
 		case TModoQuieto.MQ_PRESO:
-			num = 799u;
+			nSecuencia = 799u;
 			break;
 		case TModoQuieto.MQ_COLGADO_CABLE_ULTIMO_FRAME:
-			num = 260u;
+			nSecuencia = 260u;
 			// Starts on the last frame: a sequence 30 frames long starts at frame 29.
-			longitudSecuencia = GetLongitudSecuencia(num) - 1f;
+			longitudSecuencia = GetLongitudSecuencia(nSecuencia) - 1f;
 			break;
 		case TModoQuieto.MQ_NINGUNO:
 			break;
 		}
-		if (num != uint.MaxValue && m_bLanzaSecuencias)
+		if (nSecuencia != uint.MaxValue && m_bLanzaSecuencias)
 		{
-			LanzaNumSecMirarTransicion(num, bHayInfoTransPorTabla, bConTransicion, (uint)nTicks, bSincronizada, longitudSecuencia);
+			LanzaNumSecMirarTransicion(nSecuencia, bHayInfoTransPorTabla, bConTransicion, (uint)nTicks, bSincronizada, longitudSecuencia);
 		}
 	}
 
@@ -1394,227 +1394,227 @@ public class CAnimadorHumano : CAnimador
 	/// </summary>
 	private void LanzaAvance(TModoAvance ma, bool bHayInfoTransPorTabla, bool bConTransicion, int nTicks = 0, bool bSincronizada = false, float _fFrame = -1f)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool bInterpolaManual = false;
+		bool bConservaFrame = false;
 		m_Estado = TEstado.ANMST_AVANCE;
 		m_bEstadoActualIndefinido = false;
 		m_UltimoModoAvanceLanzado = ma;
-		uint num = uint.MaxValue;
-		uint num2 = uint.MaxValue;
+		uint nSecuencia = uint.MaxValue;
+		uint nSecRecta = uint.MaxValue;
 		float fFrame = _fFrame;
 		switch (ma)
 		{
 		case TModoAvance.MA_ANDANDO:
-			num = 13u;
+			nSecuencia = 13u;
 			break;
 		case TModoAvance.MA_ANDANDO_SUBIR_ESCALON:
-			num = 17u;
+			nSecuencia = 17u;
 			break;
 		case TModoAvance.MA_ANDANDO_LINTERNA:
-			num = 664u;
+			nSecuencia = 664u;
 			break;
 		case TModoAvance.MA_ANDANDO_DETECTOR:
-			num = 648u;
+			nSecuencia = 648u;
 			break;
 		case TModoAvance.MA_ANDANDO_AMENAZANTE:
-			num = 41u;
+			nSecuencia = 41u;
 			break;
 		case TModoAvance.MA_ANDANDO_IZQ:
-			num = 15u;
+			nSecuencia = 15u;
 			break;
 		case TModoAvance.MA_ANDANDO_DER:
-			num = 14u;
+			nSecuencia = 14u;
 			break;
 		case TModoAvance.MA_ANDANDO_LADO_IZQ:
-			num = 15u;
+			nSecuencia = 15u;
 			break;
 		case TModoAvance.MA_ANDANDO_LADO_DER:
-			num = 14u;
+			nSecuencia = 14u;
 			break;
 		case TModoAvance.MA_PEGADO_PARED_DRH:
-			num = 55u;
+			nSecuencia = 55u;
 			break;
 		case TModoAvance.MA_PEGADO_PARED_IZQ:
-			num = 56u;
+			nSecuencia = 56u;
 			break;
 		case TModoAvance.MA_ANDANDO_BAJAR_ESCALERAS:
-			num = 24u;
+			nSecuencia = 24u;
 			break;
 		case TModoAvance.MA_ANDANDO_SUBIR_ESCALERAS:
-			num = 40u;
+			nSecuencia = 40u;
 			break;
 		case TModoAvance.MA_ANDANDO_CON_CADAVER:
-			num = 510u;
+			nSecuencia = 510u;
 			break;
 		case TModoAvance.MA_ANDANDO_ARRASTRANDO_CADAVER:
-			num = 519u;
+			nSecuencia = 519u;
 			break;
 		case TModoAvance.MA_ANDANDO_CON_CAJA:
-			num = 526u;
+			nSecuencia = 526u;
 			break;
 		case TModoAvance.MA_ANDANDO_CON_BIDON:
-			num = 532u;
+			nSecuencia = 532u;
 			break;
 		case TModoAvance.MA_ANDANDO_AGUA:
-			num = 18u;
+			nSecuencia = 18u;
 			break;
 		case TModoAvance.MA_ANDANDO_SIGILOSO:
-			num = 16u;
+			nSecuencia = 16u;
 			break;
 		case TModoAvance.MA_ENCORVADO:
-			num = 194u;
+			nSecuencia = 194u;
 			break;
 		case TModoAvance.MA_ENCORVADO_CORRIENDO:
-			num = 195u;
+			nSecuencia = 195u;
 			break;
 		case TModoAvance.MA_CORRIENDO:
-			num = 29u;
+			nSecuencia = 29u;
 			break;
 		case TModoAvance.MA_CORRIENDO_LINTERNA:
-			num = 665u;
+			nSecuencia = 665u;
 			break;
 		case TModoAvance.MA_CORRIENDO_DETECTOR:
-			num = 29u;
+			nSecuencia = 29u;
 			break;
 		case TModoAvance.MA_CORRIENDO_AMENAZANTE:
-			num = 41u;
+			nSecuencia = 41u;
 			break;
 		case TModoAvance.MA_CORRIENDO_AGUA:
-			num = 30u;
+			nSecuencia = 30u;
 			break;
 		case TModoAvance.MA_CORRIENDO_BAJAR_ESCALERAS:
-			num = 31u;
+			nSecuencia = 31u;
 			break;
 		case TModoAvance.MA_CORRIENDO_SUBIR_ESCALERAS:
-			num = 36u;
+			nSecuencia = 36u;
 			break;
 		case TModoAvance.MA_ARRASTRANDO:
-			num = 19u;
+			nSecuencia = 19u;
 			break;
 		case TModoAvance.MA_ESCALANDO_SUBIR:
-			num = 220u;
+			nSecuencia = 220u;
 			break;
 		case TModoAvance.MA_ESCALANDO_SUBIR_MURO:
-			num = 281u;
+			nSecuencia = 281u;
 			break;
 		case TModoAvance.MA_ESCALANDO_BAJAR:
-			num = 214u;
+			nSecuencia = 214u;
 			break;
 		case TModoAvance.MA_ESCALANDO_BAJAR_MURO:
-			num = 274u;
+			nSecuencia = 274u;
 			break;
 		case TModoAvance.MA_ESCALANDO_GANCHO_SUBIR:
-			num = 245u;
+			nSecuencia = 245u;
 			break;
 		case TModoAvance.MA_ESCALANDO_GANCHO_BAJAR:
-			num = 239u;
+			nSecuencia = 239u;
 			break;
 		case TModoAvance.MA_ESCALANDO_ANTIGUO:
-			num = 282u;
+			nSecuencia = 282u;
 			break;
 		case TModoAvance.MA_PASANDO_CABLE:
-			num = 258u;
+			nSecuencia = 258u;
 			break;
 		case TModoAvance.MA_SUBIR_PALO:
-			num = 262u;
+			nSecuencia = 262u;
 			break;
 		case TModoAvance.MA_BAJAR_PALO:
-			num = 252u;
+			nSecuencia = 252u;
 			break;
 		case TModoAvance.MA_NADANDO:
-			num = 558u;
+			nSecuencia = 558u;
 			break;
 		case TModoAvance.MA_NADANDO_RAPIDO:
-			num = 557u;
+			nSecuencia = 557u;
 			break;
 		case TModoAvance.MA_BUCEANDO:
-			num = 319u;
+			nSecuencia = 319u;
 			break;
 		case TModoAvance.MA_BUCEANDO_RAPIDO:
-			num = 319u;
+			nSecuencia = 319u;
 			break;
 		case TModoAvance.MA_BUCEANDO_TIBURON:
-			num = 319u;
+			nSecuencia = 319u;
 			break;
 		case TModoAvance.MA_BUCEANDO_COCODRILO:
-			num = 319u;
+			nSecuencia = 319u;
 			break;
 		case TModoAvance.MA_BUCEANDO_MORSA:
-			num = 319u;
+			nSecuencia = 319u;
 			break;
 		case TModoAvance.MA_NADANDO_MORSA:
-			num = 558u;
+			nSecuencia = 558u;
 			break;
 		case TModoAvance.MA_NADANDO_COCODRILO:
-			num = 558u;
+			nSecuencia = 558u;
 			break;
 		case TModoAvance.MA_FACHADA_MOV_ARRIBA:
-			num = 675u;
+			nSecuencia = 675u;
 			break;
 		case TModoAvance.MA_FACHADA_MOV_ABAJO:
-			num = 676u;
+			nSecuencia = 676u;
 			break;
 		case TModoAvance.MA_FACHADA_MOV_DERECHA:
-			num = 673u;
+			nSecuencia = 673u;
 			break;
 		case TModoAvance.MA_FACHADA_MOV_IZQUIERDA:
-			num = 674u;
+			nSecuencia = 674u;
 			break;
 		case TModoAvance.MA_DERRIBANDO_PUERTA:
-			num = 34u;
+			nSecuencia = 34u;
 			break;
 		case TModoAvance.MA_AVANZAR_CABLE_GARFIO:
-			num = 249u;
+			nSecuencia = 249u;
 			break;
 		case TModoAvance.MA_RETROCEDER_CABLE_GARFIO:
-			num = 249u;
+			nSecuencia = 249u;
 			break;
 		case TModoAvance.MA_ANDANDO_CON_CAJA_PUERTO:
-			num = 526u;
+			nSecuencia = 526u;
 			break;
 		case TModoAvance.MA_AMETRALLADORA_STRAFE_IZ:
-			num = 441u;
+			nSecuencia = 441u;
 			break;
 		case TModoAvance.MA_AMETRALLADORA_STRAFE_DER:
-			num = 442u;
+			nSecuencia = 442u;
 			break;
 		case TModoAvance.MA_ANDANDO_MARCIAL:
-			num = 800u;
+			nSecuencia = 800u;
 			break;
 		case TModoAvance.MA_ANDANDO_PRESO:
-			num = 798u;
+			nSecuencia = 798u;
 			break;
 		// Running while turning blends the straight run (29) into the side run (33 or 34) by
 		// manual interpolation instead of launching. The frame is kept if one of the two is
 		// already playing, so the stride does not restart.
 		case TModoAvance.MA_CORRIENDO_IZQ:
-			num2 = 29u;
-			num = 34u;
-			flag2 = (GetNumSecActual() == num || GetNumSecActual() == num2);
-			flag = true;
+			nSecRecta = 29u;
+			nSecuencia = 34u;
+			bConservaFrame = (GetNumSecActual() == nSecuencia || GetNumSecActual() == nSecRecta);
+			bInterpolaManual = true;
 			break;
 		case TModoAvance.MA_CORRIENDO_DER:
-			num2 = 29u;
-			num = 33u;
-			flag2 = (GetNumSecActual() == num || GetNumSecActual() == num2);
-			flag = true;
+			nSecRecta = 29u;
+			nSecuencia = 33u;
+			bConservaFrame = (GetNumSecActual() == nSecuencia || GetNumSecActual() == nSecRecta);
+			bInterpolaManual = true;
 			break;
 		}
-		if (num != uint.MaxValue)
+		if (nSecuencia != uint.MaxValue)
 		{
-			if (flag)
+			if (bInterpolaManual)
 			{
-				fFrame = (flag2 ? GetFotogramaActual() : 0f);
+				fFrame = (bConservaFrame ? GetFotogramaActual() : 0f);
 				// A kept frame beyond the straight run's length wraps to 0.
-				if (fFrame >= GetLongitudSecuencia(num2))
+				if (fFrame >= GetLongitudSecuencia(nSecRecta))
 				{
 					fFrame = 0f;
 				}
-				Anim_SetInterpolacionManual(num2, num, 1f, fFrame);
+				Anim_SetInterpolacionManual(nSecRecta, nSecuencia, 1f, fFrame);
 			}
 			else if (m_bLanzaSecuencias)
 			{
-				LanzaNumSecMirarTransicion(num, bHayInfoTransPorTabla, bConTransicion, (uint)nTicks, bSincronizada, fFrame);
+				LanzaNumSecMirarTransicion(nSecuencia, bHayInfoTransPorTabla, bConTransicion, (uint)nTicks, bSincronizada, fFrame);
 			}
 		}
 	}
@@ -1626,9 +1626,9 @@ public class CAnimadorHumano : CAnimador
 	/// </summary>
 	private void EjecutaAnimAvance()
 	{
-		float num = 0f;
-		float num2 = 0f;
-		bool flag = true;
+		float distancia = 0f;
+		float pasoCiclo = 0f;
+		bool bCalculaPaso = true;
 		float fFrameStep = 1f;
 		switch (m_ModoAvance)
 		{
@@ -1647,96 +1647,96 @@ public class CAnimadorHumano : CAnimador
 		case TModoAvance.MA_ANDANDO_CON_CAJA_PUERTO:
 		case TModoAvance.MA_ANDANDO_MARCIAL:
 		case TModoAvance.MA_ANDANDO_PRESO:
-			num2 = GetPasoAnimAvanceSecActual();
+			pasoCiclo = GetPasoAnimAvanceSecActual();
 			// -1 from GetPasoAnimAvanceSecActual means the sequence has no stride of its own, so
 			// the mode's default is used.
-			if (num2 == -1f)
+			if (pasoCiclo == -1f)
 			{
-				num2 = 52f;
+				pasoCiclo = 52f;
 			}
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			// Turning adds virtual distance so the legs keep moving while turning on the spot: 180
 			// degrees adds 25 units when walking and 55 when running.
-			num += m_AnguloAct.GetDistancia(m_UltAngulo).GetGrados() * 25f / 180f;
+			distancia += m_AnguloAct.GetDistancia(m_UltAngulo).GetGrados() * 25f / 180f;
 			break;
 		case TModoAvance.MA_AMETRALLADORA_STRAFE_IZ:
 		case TModoAvance.MA_AMETRALLADORA_STRAFE_DER:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 52f;
+				pasoCiclo = 52f;
 			}
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_NADANDO_MORSA:
-			num2 = 52f;
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_NADANDO_COCODRILO:
-			num2 = 52f;
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_BUCEANDO_COCODRILO:
-			num2 = 52f;
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_BUCEANDO_TIBURON:
-			num2 = 52f;
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_BUCEANDO_MORSA:
-			num2 = 52f;
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_ANDANDO_LADO_IZQ:
 		case TModoAvance.MA_ANDANDO_LADO_DER:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 52f;
+				pasoCiclo = 52f;
 			}
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_PEGADO_PARED_DRH:
 		case TModoAvance.MA_PEGADO_PARED_IZQ:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 25f;
+				pasoCiclo = 25f;
 			}
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_ANDANDO_BAJAR_ESCALERAS:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 20.5f;
+				pasoCiclo = 20.5f;
 			}
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_ANDANDO_SUBIR_ESCALERAS:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 36.2f;
+				pasoCiclo = 36.2f;
 			}
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_CORRIENDO_BAJAR_ESCALERAS:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 52f;
+				pasoCiclo = 52f;
 			}
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_CORRIENDO_SUBIR_ESCALERAS:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 52f;
+				pasoCiclo = 52f;
 			}
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_CORRIENDO:
 		case TModoAvance.MA_CORRIENDO_LINTERNA:
@@ -1747,128 +1747,128 @@ public class CAnimadorHumano : CAnimador
 		case TModoAvance.MA_CORRIENDO_AGUA:
 		case TModoAvance.MA_ENCORVADO_CORRIENDO:
 		case TModoAvance.MA_DERRIBANDO_PUERTA:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 120f;
+				pasoCiclo = 120f;
 			}
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
-			num += m_AnguloAct.GetDistancia(m_UltAngulo).GetGrados() * 55f / 180f;
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			distancia += m_AnguloAct.GetDistancia(m_UltAngulo).GetGrados() * 55f / 180f;
 			break;
 		case TModoAvance.MA_NADANDO:
 		case TModoAvance.MA_NADANDO_RAPIDO:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 65f;
+				pasoCiclo = 65f;
 			}
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_ARRASTRANDO:
-			num2 = 50f;
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 50f;
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_ESCALANDO_SUBIR:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 52f;
+				pasoCiclo = 52f;
 			}
 			// Climbing modes measure only vertical movement.
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_ESCALANDO_SUBIR_MURO:
-			num2 = 52f;
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			pasoCiclo = 52f;
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_ESCALANDO_BAJAR:
-			num2 = GetPasoAnimAvanceSecActual();
-			if (num2 == -1f)
+			pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num2 = 52f;
+				pasoCiclo = 52f;
 			}
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_ESCALANDO_BAJAR_MURO:
-			num2 = 52f;
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			pasoCiclo = 52f;
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_ESCALANDO_ANTIGUO:
-			num2 = 52f;
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			pasoCiclo = 52f;
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_ESCALANDO_GANCHO_SUBIR:
-			num2 = 52f;
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			pasoCiclo = 52f;
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_ESCALANDO_GANCHO_BAJAR:
-			num2 = 52f;
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			pasoCiclo = 52f;
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_SUBIR_PALO:
-			num2 = 52f;
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			pasoCiclo = 52f;
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_BAJAR_PALO:
-			num2 = 52f;
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			pasoCiclo = 52f;
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_PASANDO_CABLE:
-			num2 = 52f;
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_BUCEANDO:
-			num2 = 52f;
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_BUCEANDO_RAPIDO:
-			num2 = 80f;
-			num = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 80f;
+			distancia = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_ANDANDO_CON_CADAVER:
-			num2 = 52f;
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_ANDANDO_ARRASTRANDO_CADAVER:
-			num2 = 52f;
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_ANDANDO_CON_CAJA:
-			num2 = 52f;
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_ANDANDO_CON_BIDON:
-			num2 = 52f;
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 52f;
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_FACHADA_MOV_ARRIBA:
-			num2 = 28f;
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			pasoCiclo = 28f;
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_FACHADA_MOV_ABAJO:
-			num2 = 25.46f;
-			num = math.abs(m_vecUltPos.z - m_VecPosAct.z);
+			pasoCiclo = 25.46f;
+			distancia = math.abs(m_vecUltPos.z - m_VecPosAct.z);
 			break;
 		case TModoAvance.MA_FACHADA_MOV_DERECHA:
-			num2 = 16.75f;
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 16.75f;
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		case TModoAvance.MA_FACHADA_MOV_IZQUIERDA:
-			num2 = 16.75f;
-			num = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			pasoCiclo = 16.75f;
+			distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			break;
 		}
-		if (flag)
+		if (bCalculaPaso)
 		{
-			float num3 = num / num2;
-			fFrameStep = (num2 != 0f) ? m_fLongSecActual * num3 : 0f;
+			float fraccionCiclo = distancia / pasoCiclo;
+			fFrameStep = (pasoCiclo != 0f) ? m_fLongSecActual * fraccionCiclo : 0f;
 		}
 		AvanzaAnimacion(fFrameStep);
 	}
 
 	private void EjecutaAnimGiro()
 	{
-		float num = 0f;
+		float fFrameStep = 0f;
 		CompensaGiroVolumen(m_AnguloSecuenciaGiro, m_GiroRealDeseado);
 		switch (m_ModoGiro)
 		{
@@ -1895,7 +1895,7 @@ public class CAnimadorHumano : CAnimador
 			// Frames per degree: sequence length ÷ requested turn. For example 30 frames for 90
 			// degrees gives 1/3 frame per degree, so a 15-degree turn this tick plays 5 frames. A
 			// requested turn of 0 divides by zero.
-			float num2 = math.abs(m_fLongSecActual / m_GiroRealDeseado.GetGrados());
+			float framesPorGrado = math.abs(m_fLongSecActual / m_GiroRealDeseado.GetGrados());
 			TAngulo defOp = default(TAngulo);
 			defOp.SetResta(m_AnguloAct, m_UltAngulo);
 			if (defOp.EsNegativo())
@@ -1903,11 +1903,11 @@ public class CAnimadorHumano : CAnimador
 				defOp.SetResta(TAngulo.c_ZeroAng, defOp);
 			}
 			float grados = defOp.GetGrados();
-			num = num2 * grados;
+			fFrameStep = framesPorGrado * grados;
 			break;
 		}
 		}
-		AvanzaAnimacion(num);
+		AvanzaAnimacion(fFrameStep);
 	}
 
 	/// <summary>
@@ -1937,15 +1937,15 @@ public class CAnimadorHumano : CAnimador
 			break;
 		case TModoHerido.MH_ANDANDO:
 		{
-			float num3 = GetPasoAnimAvanceSecActual();
-			if (num3 == -1f)
+			float pasoCiclo = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo == -1f)
 			{
-				num3 = 52f;
+				pasoCiclo = 52f;
 			}
-			float num4 = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
+			float distancia = GlobalMembers.DistVectorXY(m_vecUltPos, m_VecPosAct);
 			float grados2 = m_AnguloAct.GetDistancia(m_UltAngulo).GetGrados();
-			float num5 = (num4 + grados2 * 25f / 180f) / num3;
-			float fFrameStep2 = m_fLongSecActual * num5;
+			float fraccionCiclo = (distancia + grados2 * 25f / 180f) / pasoCiclo;
+			float fFrameStep2 = m_fLongSecActual * fraccionCiclo;
 			if (fFrameStep2 < 0.5f)
 			{
 				fFrameStep2 = 1f;
@@ -1955,16 +1955,16 @@ public class CAnimadorHumano : CAnimador
 		}
 		case TModoHerido.MH_CORRIENDO:
 		{
-			float num = GetPasoAnimAvanceSecActual();
-			if (num == -1f)
+			float pasoCiclo2 = GetPasoAnimAvanceSecActual();
+			if (pasoCiclo2 == -1f)
 			{
-				num = 120f;
+				pasoCiclo2 = 120f;
 			}
-			float num2 = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
+			float distancia2 = GlobalMembers.DistVector(m_vecUltPos, m_VecPosAct);
 			float grados = m_AnguloAct.GetDistancia(m_UltAngulo).GetGrados();
 			// Running wound turns weigh 40 units per 180 degrees, unlike 55 for normal running.
-			float num6 = (num2 + grados * 40f / 180f) / num;
-			float fFrameStep = m_fLongSecActual * num6;
+			float fraccionCiclo2 = (distancia2 + grados * 40f / 180f) / pasoCiclo2;
+			float fFrameStep = m_fLongSecActual * fraccionCiclo2;
 			if (fFrameStep < 0.5f)
 			{
 				fFrameStep = 1f;
@@ -2065,9 +2065,9 @@ public class CAnimadorHumano : CAnimador
 		bool result = false;
 		if (EsAlgunModoDeBuceo(maA) && EsAlgunModoDeBuceo(maB))
 		{
-			bool num = maA == TModoAvance.MA_BUCEANDO || maA == TModoAvance.MA_BUCEANDO_RAPIDO || maA == TModoAvance.MA_BUCEANDO_TIBURON || maA == TModoAvance.MA_BUCEANDO_MORSA || maA == TModoAvance.MA_BUCEANDO_COCODRILO;
-			bool flag = maB == TModoAvance.MA_BUCEANDO || maB == TModoAvance.MA_BUCEANDO_RAPIDO || maB == TModoAvance.MA_BUCEANDO_TIBURON || maB == TModoAvance.MA_BUCEANDO_MORSA || maB == TModoAvance.MA_BUCEANDO_COCODRILO;
-			result = ((num && flag) || (!num && !flag));
+			bool bAComparte = maA == TModoAvance.MA_BUCEANDO || maA == TModoAvance.MA_BUCEANDO_RAPIDO || maA == TModoAvance.MA_BUCEANDO_TIBURON || maA == TModoAvance.MA_BUCEANDO_MORSA || maA == TModoAvance.MA_BUCEANDO_COCODRILO;
+			bool bBComparte = maB == TModoAvance.MA_BUCEANDO || maB == TModoAvance.MA_BUCEANDO_RAPIDO || maB == TModoAvance.MA_BUCEANDO_TIBURON || maB == TModoAvance.MA_BUCEANDO_MORSA || maB == TModoAvance.MA_BUCEANDO_COCODRILO;
+			result = ((bAComparte && bBComparte) || (!bAComparte && !bBComparte));
 		}
 		return result;
 	}
