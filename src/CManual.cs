@@ -139,18 +139,18 @@ public class CManual
 		{
 			// Expects at least six space-separated fields: keyword, link, bitmap, library, x, y;
 			// fewer throws, and x or y must parse as integers.
-			string[] array = _pszLine.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			string text = array[0];
-			string text2 = array[1];
-			string pszNomBmp = array[2];
-			string pszNomLibreria = array[3];
-			int x = int.Parse(array[4]);
-			int y = int.Parse(array[5]);
+			string[] campos = _pszLine.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			string palabraClave = campos[0];
+			string campoLink = campos[1];
+			string pszNomBmp = campos[2];
+			string pszNomLibreria = campos[3];
+			int x = int.Parse(campos[4]);
+			int y = int.Parse(campos[5]);
 			string pszLink = null;
 			// A link starting with "----" means no link.
-			if (Base.strncmp(text2, "----", 4) != 0)
+			if (Base.strncmp(campoLink, "----", 4) != 0)
 			{
-				pszLink = text2;
+				pszLink = campoLink;
 			}
 			Init(pszLink, pszNomBmp, pszNomLibreria, x, y);
 		}
@@ -184,8 +184,8 @@ public class CManual
 			{
 				if (pszNombreLibreria != null)
 				{
-					string text = string.Format("{0}{1}", "DATA\\INTERFAZ\\", pszNombreLibreria);
-					Globals.g_pManual.m_pResourceLibraryTemporal.InsertaGraphicsResourceLibrary(text);
+					string rutaLibreria = string.Format("{0}{1}", "DATA\\INTERFAZ\\", pszNombreLibreria);
+					Globals.g_pManual.m_pResourceLibraryTemporal.InsertaGraphicsResourceLibrary(rutaLibreria);
 				}
 				pBitmap = Globals.g_pManual.m_pResourceLibraryTemporal.GetBitmapByName(pszNombreBmp);
 				if (pBitmap == null)
@@ -234,45 +234,45 @@ public class CManual
 		{
 			// Header fields: keyword, link, starting line, centred flag (non-zero means centred).
 			// The text follows on later lines up to ENDTEXTFMT.
-			string[] array = _pszLine.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			_ = array[0];
-			string text = array[1];
-			int iLin = int.Parse(array[2]);
-			int num = int.Parse(array[3]);
+			string[] campos = _pszLine.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			_ = campos[0];
+			string campoLink = campos[1];
+			int iLin = int.Parse(campos[2]);
+			int iCentrado = int.Parse(campos[3]);
 			string pszLink = null;
-			if (Base.strncmp(text, "----", 4) != 0)
+			if (Base.strncmp(campoLink, "----", 4) != 0)
 			{
-				pszLink = text;
+				pszLink = campoLink;
 			}
 			string pBuffer_AInsertar = "";
 			string pBuffer_TextoToken = "";
-			bool flag = false;
-			bool flag2 = false;
-			while (!pFile.Eof() && !flag)
+			bool bFin = false;
+			bool bEntreComillas = false;
+			while (!pFile.Eof() && !bFin)
 			{
-				string text2;
-				for (text2 = ""; !pFile.Eof() && text2.Length == 0; text2 = pFile.ReadLn())
+				string lineaFichero;
+				for (lineaFichero = ""; !pFile.Eof() && lineaFichero.Length == 0; lineaFichero = pFile.ReadLn())
 				{
 				}
-				if (Base.strncmp(text2, "ENDTEXTFMT", 10) == 0)
+				if (Base.strncmp(lineaFichero, "ENDTEXTFMT", 10) == 0)
 				{
-					flag = true;
+					bFin = true;
 					continue;
 				}
 				int i = 0;
 				// Inside quotes, a new file line is joined to the previous one with a space unless
 				// it starts with a closing quote.
-				if (flag2 && text2[i] != '"')
+				if (bEntreComillas && lineaFichero[i] != '"')
 				{
 					pBuffer_AInsertar += " ";
 				}
-				for (; i < text2.Length; i++)
+				for (; i < lineaFichero.Length; i++)
 				{
 					// Text inside quotes is copied; text outside is collected and, on the next
 					// quote, expanded as a "#key" reference before the quoted text resumes.
-					if (text2[i] == '"')
+					if (lineaFichero[i] == '"')
 					{
-						if (flag2)
+						if (bEntreComillas)
 						{
 							pBuffer_AInsertar += " ";
 							pBuffer_TextoToken = "";
@@ -283,19 +283,19 @@ public class CManual
 							ProcesaTokenEntreComillas(pBuffer_TextoToken, ref pBuffer_AInsertar2);
 							pBuffer_AInsertar += pBuffer_AInsertar2;
 						}
-						flag2 = !flag2;
+						bEntreComillas = !bEntreComillas;
 					}
-					else if (flag2)
+					else if (bEntreComillas)
 					{
-						pBuffer_AInsertar += text2[i].ToString();
+						pBuffer_AInsertar += lineaFichero[i].ToString();
 					}
 					else
 					{
-						pBuffer_TextoToken += text2[i].ToString();
+						pBuffer_TextoToken += lineaFichero[i].ToString();
 					}
 				}
 			}
-			Init(pszLink, pBuffer_AInsertar.TrimEnd(' '), iLin, (num != 0) ? true : false);
+			Init(pszLink, pBuffer_AInsertar.TrimEnd(' '), iLin, (iCentrado != 0) ? true : false);
 		}
 
 		/// <summary>
@@ -334,14 +334,14 @@ public class CManual
 		public void ProcesaTokenEntreComillas(string pBuffer_TextoToken, ref string pBuffer_AInsertar)
 		{
 			pBuffer_AInsertar = "";
-			string[] array = pBuffer_TextoToken.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (array.Length != 2)
+			string[] campos = pBuffer_TextoToken.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (campos.Length != 2)
 			{
 				return;
 			}
-			string text = array[0];
-			string p_pszJVKey = array[1];
-			if (Base.strcmp("#key", text) != 0)
+			string palabraClave = campos[0];
+			string p_pszJVKey = campos[1];
+			if (Base.strcmp("#key", palabraClave) != 0)
 			{
 				return;
 			}
@@ -371,11 +371,10 @@ public class CManual
 		public override string CompruebaClick(int _iLinea)
 		{
 			string result = null;
-			int num = _iLinea;
 			int numLineasTextoFormateado = Globals.g_pManual.GetNumLineasTextoFormateado(pszTexto, bCentrado, iSangria, iLinea);
 			// The click hits when the line is within the text's span starting at iLinea, and only
 			// linked text returns a result.
-			if (num >= iLinea && num < iLinea + numLineasTextoFormateado && pszLink != null)
+			if (_iLinea >= iLinea && _iLinea < iLinea + numLineasTextoFormateado && pszLink != null)
 			{
 				result = pszLink;
 			}
@@ -430,11 +429,10 @@ public class CManual
 		public override string CompruebaClick(int _iLinea)
 		{
 			string result = null;
-			int num = _iLinea;
 			int numLineasTextoFormateado = Globals.g_pManual.GetNumLineasTextoFormateado(pszTexto, bCentrado, iSangria, iLinea);
 			// Before returning the link, the objective's viewer positions, target, map position
 			// and extra link are copied into the manual, where the notebook page reads them.
-			if (num >= iLinea && num < iLinea + numLineasTextoFormateado && pszLink != null)
+			if (_iLinea >= iLinea && _iLinea < iLinea + numLineasTextoFormateado && pszLink != null)
 			{
 				Globals.g_pManual.SetPosVisorPrincipal(PosVisorPrincipal);
 				Globals.g_pManual.SetPosVisorSecundario(PosVisorSecundario);
@@ -533,20 +531,20 @@ public class CManual
 
 		public virtual void NotificaEventoInput(TEvInput pEvInput)
 		{
-			int num = Globals.g_pManual.GetCamaraVisorExterior();
+			int iCamara = Globals.g_pManual.GetCamaraVisorExterior();
 			// Modifier bit 4 together with Left or Right cycles cameras through 0..3 in opposite
 			// directions; plain arrows are handled by the caller as page changes.
 			if (pEvInput.Tipo == TEvInput.TTipo.KEYDOWN && pEvInput.Keyboard.nKeyCode == Base.KEY.KEY_LEFT && (pEvInput.ModifKeyState & 4) != 0)
 			{
-				num = (num + 1) % 4;
+				iCamara = (iCamara + 1) % 4;
 			}
 			else if (pEvInput.Tipo == TEvInput.TTipo.KEYDOWN && pEvInput.Keyboard.nKeyCode == Base.KEY.KEY_RIGHT && (pEvInput.ModifKeyState & 4) != 0)
 			{
-				num = ((num == 0) ? 3 : (num - 1));
+				iCamara = ((iCamara == 0) ? 3 : (iCamara - 1));
 			}
-			if (num >= 0)
+			if (iCamara >= 0)
 			{
-				Globals.g_pManual.CambiarCamaraVisorExterior(num);
+				Globals.g_pManual.CambiarCamaraVisorExterior(iCamara);
 			}
 		}
 
@@ -557,23 +555,23 @@ public class CManual
 		public TInfoTokenTextoFormateado GetInfoTexto(int iNumTablaOffsetLineas)
 		{
 			TInfoTokenTextoFormateado result = null;
-			int num = 0;
-			for (CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken); !cLinkedListIterator.IsAtEnd && num < iNumTablaOffsetLineas; cLinkedListIterator++)
+			int iLineaFin = 0;
+			for (CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(m_ListaToken); !cLinkedListIterator.IsAtEnd && iLineaFin < iNumTablaOffsetLineas; cLinkedListIterator++)
 			{
 				TInfoToken current = ((TInfoToken)cLinkedListIterator);
 				if (current.TipoToken == TTipoToken.TOKEN_TEXTO_FORMATEADO || current.TipoToken == TTipoToken.TOKEN_TEXTO_FORMATEADO_OBJETIVO)
 				{
 					TInfoTokenTextoFormateado tInfoTokenTextoFormateado = (TInfoTokenTextoFormateado)current;
-					if (((TInfoTokenTextoFormateado)current).iLinea < num)
+					if (((TInfoTokenTextoFormateado)current).iLinea < iLineaFin)
 					{
-						((TInfoTokenTextoFormateado)current).iLinea = num;
+						((TInfoTokenTextoFormateado)current).iLinea = iLineaFin;
 					}
 					else
 					{
-						num = ((TInfoTokenTextoFormateado)current).iLinea;
+						iLineaFin = ((TInfoTokenTextoFormateado)current).iLinea;
 					}
-					num += Globals.g_pManual.GetNumLineasTextoFormateado(tInfoTokenTextoFormateado.pszTexto, tInfoTokenTextoFormateado.bCentrado, tInfoTokenTextoFormateado.iSangria, tInfoTokenTextoFormateado.iLinea);
-					if (num >= iNumTablaOffsetLineas)
+					iLineaFin += Globals.g_pManual.GetNumLineasTextoFormateado(tInfoTokenTextoFormateado.pszTexto, tInfoTokenTextoFormateado.bCentrado, tInfoTokenTextoFormateado.iSangria, tInfoTokenTextoFormateado.iLinea);
+					if (iLineaFin >= iNumTablaOffsetLineas)
 					{
 						result = (TInfoTokenTextoFormateado)current;
 					}
@@ -630,18 +628,18 @@ public class CManual
 
 		public override void NotificaEventoInput(TEvInput pEvInput)
 		{
-			int num = -1;
+			int iCamaraNueva = -1;
 			if (pEvInput.Tipo == TEvInput.TTipo.KEYDOWN && pEvInput.Keyboard.nKeyCode == Base.KEY.KEY_LEFT && (pEvInput.ModifKeyState & 4) != 0)
 			{
 				// The camera index wraps 3 to 0 going up and 0 to 3 going down, and the display
 				// angle is set to camera times 90.
-				num = (m_iCamara = (m_iCamara + 1) % 4);
+				iCamaraNueva = (m_iCamara = (m_iCamara + 1) % 4);
 			}
 			else if (pEvInput.Tipo == TEvInput.TTipo.KEYDOWN && pEvInput.Keyboard.nKeyCode == Base.KEY.KEY_RIGHT && (pEvInput.ModifKeyState & 4) != 0)
 			{
-				num = (m_iCamara = ((m_iCamara == 0) ? 3 : (m_iCamara - 1)));
+				iCamaraNueva = (m_iCamara = ((m_iCamara == 0) ? 3 : (m_iCamara - 1)));
 			}
-			switch (num)
+			switch (iCamaraNueva)
 			{
 			case -1:
 				return;
@@ -1147,7 +1145,7 @@ public class CManual
 	{
 		End();
 		BorraVars();
-		int num = 0;
+		int iError = 0;
 		m_pGestorVentanas = new V_CGestor();
 		m_pGestorVentanas.Init();
 		m_pRaiz = new V_CVentana_Raiz_Manual();
@@ -1172,9 +1170,9 @@ public class CManual
 		// new never yields null, so this branch is not reached in practice.
 		if (m_pResourceLibraryStatic == null)
 		{
-			num = 1;
+			iError = 1;
 		}
-		if (num == 0)
+		if (iError == 0)
 		{
 			m_pResourceLibraryTemporal.Init();
 			m_pResourceLibraryStatic.Init();
@@ -1200,7 +1198,7 @@ public class CManual
 			Globals.g_pSistemaFicheros.Close(cFichero);
 		}
 		m_pInfoManualLibreta = tInfoManual_Libreta;
-		if (num == 0)
+		if (iError == 0)
 		{
 			IniInfoEspecificaMisiones();
 			m_bOk = true;
@@ -1352,33 +1350,33 @@ public class CManual
 		// Resets the map position to the float.MaxValue marker so a previous visit's pointer is
 		// not reused.
 		m_PosMundoLibretaObjetivos = new TVector3(float.MaxValue, float.MaxValue, float.MaxValue);
-		int num = 0;
-		int num2 = 0;
+		int iAngulo = 0;
+		int iCamara = 0;
 		if (gestorVentanasVisor != null)
 		{
 			CVentanaVisorMundo visorMundoSeleccionado = gestorVentanasVisor.GetVisorMundoSeleccionado();
 			if (visorMundoSeleccionado != null)
 			{
-				num2 = visorMundoSeleccionado.GetCamara();
+				iCamara = visorMundoSeleccionado.GetCamara();
 			}
 		}
-		switch (num2)
+		switch (iCamara)
 		{
 		case 0:
-			num = 0;
+			iAngulo = 0;
 			break;
 		case 1:
-			num = 90;
+			iAngulo = 90;
 			break;
 		case 2:
-			num = 180;
+			iAngulo = 180;
 			break;
 		case 3:
-			num = 270;
+			iAngulo = 270;
 			break;
 		}
-		m_InfoCamaraActual.iAngulo = num;
-		m_InfoCamaraActual.iCamara = num2;
+		m_InfoCamaraActual.iAngulo = iAngulo;
+		m_InfoCamaraActual.iCamara = iCamara;
 		m_InfoCamaraActual.fFactorX = 0.1f;
 		m_InfoCamaraActual.fFactorY = 0.1f;
 		m_InfoCamaraActual.OffsetX = 0;
@@ -1433,25 +1431,25 @@ public class CManual
 	{
 		m_modeOrigin = anOrigin;
 		m_modeName = pszToken;
-		bool flag = false;
+		bool bEncontrado = false;
 		int p_iActual = 0;
 		if (pszToken != null)
 		{
 			m_TInfoManual_Set_Iter.Set(m_ListaInfoManual);
-			while (!m_TInfoManual_Set_Iter.IsAtEnd && !flag)
+			while (!m_TInfoManual_Set_Iter.IsAtEnd && !bEncontrado)
 			{
 				TInfoManual current = m_TInfoManual_Set_Iter.GetRefElemento();
 				if (Base.strcmp(current.pszToken, pszToken) == 0)
 				{
 					CambiaElActual(p_iActual);
-					flag = true;
+					bEncontrado = true;
 				}
 				m_TInfoManual_Set_Iter++;
 				p_iActual++;
 			}
 			m_TInfoManual_Set_Iter.End();
 		}
-		if (!flag)
+		if (!bEncontrado)
 		{
 			CambiaElActual(-1);
 		}
@@ -1490,19 +1488,19 @@ public class CManual
 	{
 		if (m_ListaInfoManual.Cuenta() != 0)
 		{
-			int num = m_iActual;
+			int iActualPrevio = m_iActual;
 			m_iActual--;
 			if (m_iActual < 0)
 			{
 				m_iActual = 0;
 			}
-			if (ElementosSonDelMismoGrupo(m_ListaInfoManual.GetElem(m_iActual), m_ListaInfoManual.GetElem(num)))
+			if (ElementosSonDelMismoGrupo(m_ListaInfoManual.GetElem(m_iActual), m_ListaInfoManual.GetElem(iActualPrevio)))
 			{
 				CambiaElActual(m_iActual);
 			}
 			else
 			{
-				m_iActual = num;
+				m_iActual = iActualPrevio;
 			}
 		}
 	}
@@ -1514,32 +1512,32 @@ public class CManual
 	{
 		if (m_ListaInfoManual.Cuenta() != 0)
 		{
-			int num = m_iActual;
+			int iActualPrevio = m_iActual;
 			m_iActual++;
 			if (m_iActual >= (int)m_ListaInfoManual.Cuenta())
 			{
 				m_iActual = m_ListaInfoManual.Cuenta() - 1;
 			}
-			if (ElementosSonDelMismoGrupo(m_ListaInfoManual.GetElem(num), m_ListaInfoManual.GetElem(m_iActual)))
+			if (ElementosSonDelMismoGrupo(m_ListaInfoManual.GetElem(iActualPrevio), m_ListaInfoManual.GetElem(m_iActual)))
 			{
 				CambiaElActual(m_iActual);
 			}
 			else
 			{
-				m_iActual = num;
+				m_iActual = iActualPrevio;
 			}
 		}
 	}
 
 	public void CompruebaClick(int x, int y)
 	{
-		int num = CalculateLineaContieneCursor(x, y);
-		if (num != -1 && m_pActual != null)
+		int iLineaCursor = CalculateLineaContieneCursor(x, y);
+		if (iLineaCursor != -1 && m_pActual != null)
 		{
-			string text = m_pActual.CompruebaClick(num);
-			if (text != null)
+			string pszLinkClic = m_pActual.CompruebaClick(iLineaCursor);
+			if (pszLinkClic != null)
 			{
-				SetModo(Origin.Manual, text);
+				SetModo(Origin.Manual, pszLinkClic);
 			}
 		}
 	}
@@ -1589,24 +1587,24 @@ public class CManual
 		// Loads the per-mission notebook description; returns early with nothing inserted when the
 		// world, the global info or the file is missing, so the objectives page then holds no
 		// tokens.
-		string text = $"{"DATA\\MISIONES\\"}{Globals.g_pGlobalInfo.GetDirectorio()}\\{Globals.g_pJuego.GetFileManualLibreta()}";
-		CInfoCMsb cInfoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(text, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE);
+		string rutaFichero = $"{"DATA\\MISIONES\\"}{Globals.g_pGlobalInfo.GetDirectorio()}\\{Globals.g_pJuego.GetFileManualLibreta()}";
+		CInfoCMsb cInfoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(rutaFichero, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE);
 		if (cInfoCMsb == null)
 		{
 			return;
 		}
 		CMsb msb = cInfoCMsb.GetMsb();
 		m_szNombreMision = msb.FindKeyedStr("NOMBRE_MISION");
-		CMsb cMsb = msb.FindKey("LIBRETA");
-		CMsb cMsb2 = msb.FindKey("BRIEFING");
-		if (cMsb != null)
+		CMsb msbLibreta = msb.FindKey("LIBRETA");
+		CMsb msbBriefing = msb.FindKey("BRIEFING");
+		if (msbLibreta != null)
 		{
 			// Only the first four LIBRETA entries are read, one per camera index 0..3, matching
 			// the four slots of m_InfoTransformacionesPorCamara; a missing entry leaves that slot
 			// at its previous values.
 			for (int i = 0; i < 4; i++)
 			{
-				CMsb byIndex = cMsb.GetByIndex(i);
+				CMsb byIndex = msbLibreta.GetByIndex(i);
 				if (byIndex != null)
 				{
 					if (byIndex.FindKey("FACTOR") != null)
@@ -1635,17 +1633,17 @@ public class CManual
 		// Sections are stacked in order: type 1 under OBJE, then type 2 under SOBJ starting where
 		// the first ended, then type 0 under OPIS; each call returns the next free line so titles
 		// never overlap.
-		if (cMsb2 != null)
+		if (msbBriefing != null)
 		{
 			uint p_uTipo = 1u;
 			uint p_uFliTitulo = Base.STR2FLI('O', 'B', 'J', 'E');
-			int num = InsertaInfosIntendenciaTipo(cMsb2, p_uTipo, pInfoIntendencia, p_uFliTitulo);
+			int iLineaTrasObje = InsertaInfosIntendenciaTipo(msbBriefing, p_uTipo, pInfoIntendencia, p_uFliTitulo);
 			p_uTipo = 2u;
 			p_uFliTitulo = Base.STR2FLI('S', 'O', 'B', 'J');
-			int num2 = InsertaInfosIntendenciaTipo(cMsb2, p_uTipo, pInfoIntendencia, p_uFliTitulo, num);
+			int iLineaTrasSobj = InsertaInfosIntendenciaTipo(msbBriefing, p_uTipo, pInfoIntendencia, p_uFliTitulo, iLineaTrasObje);
 			p_uTipo = 0u;
 			p_uFliTitulo = Base.STR2FLI('O', 'P', 'I', 'S');
-			int iLineaIni = InsertaInfosIntendenciaTipo(cMsb2, p_uTipo, pInfoIntendencia, p_uFliTitulo, num2);
+			int iLineaIni = InsertaInfosIntendenciaTipo(msbBriefing, p_uTipo, pInfoIntendencia, p_uFliTitulo, iLineaTrasSobj);
 		}
 		Globals.g_pGestorCMsb.UnLoadMsb(cInfoCMsb);
 	}
@@ -1664,7 +1662,7 @@ public class CManual
 					TInfoTokenBMP tInfoTokenBMP = null;
 					// float.MaxValue in x is the marker for "no world position"; only with a real
 					// position are the map and pointer tokens created.
-					if (GetPosMundoLibretaObjetivos().x != 3.40282347E+38f)
+					if (GetPosMundoLibretaObjetivos().x != float.MaxValue)
 					{
 						tInfoTokenBMP = new TInfoTokenBMP();
 						TInfoTokenBMP tInfoTokenBMP2 = new TInfoTokenBMP();
@@ -1872,17 +1870,17 @@ public class CManual
 		{
 			return;
 		}
-		string text = new string('\0', 260);
-		string text2 = new string('\0', 260);
+		string nombreLibreria = new string('\0', 260);
+		string nombreBmp = new string('\0', 260);
 		pLibreta.m_iCamara = iCamara;
 		pLibreta.m_iAngulo = iGrados;
 		// The map library name uses the mission name when one was read, otherwise the mission
 		// directory; m_szNombreMision must be non-null here.
-		string text3 = ((m_szNombreMision.Length <= 0) ? Globals.g_pGlobalInfo.GetDirectorio() : m_szNombreMision);
+		string nombreMapa = ((m_szNombreMision.Length <= 0) ? Globals.g_pGlobalInfo.GetDirectorio() : m_szNombreMision);
 		// D3 pads the angle to three digits, e.g. 90 gives "Manual_Libreta_090".
-		text2 = string.Format("Manual_Libreta_{0:D3}", iGrados);
-		text = string.Format("Manual_libreta_{0:D3}_{1}.GRL", iGrados, text3);
-		pInfoBMP.Init(null, text2, text, 41, 22);
+		nombreBmp = string.Format("Manual_Libreta_{0:D3}", iGrados);
+		nombreLibreria = string.Format("Manual_libreta_{0:D3}_{1}.GRL", iGrados, nombreMapa);
+		pInfoBMP.Init(null, nombreBmp, nombreLibreria, 41, 22);
 		pInfoBMP.CargaDatos();
 		int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName("EXTERIOR");
 		if (idEscenarioMundoVisualByName < 0)
@@ -1912,7 +1910,7 @@ public class CManual
 		int iOffsetY = m_InfoTransformacionesPorCamara[iCamara].iOffsetY;
 		TVector2 mapa = default(TVector2);
 		TVector3 posMundoLibretaObjetivos = GetPosMundoLibretaObjetivos();
-		if (posMundoLibretaObjetivos.x != 3.40282347E+38f)
+		if (posMundoLibretaObjetivos.x != float.MaxValue)
 		{
 			// World position is projected to map space, scaled by the camera's factors and shifted
 			// by its offsets; the extra -41 on Y is applied before the Y offset. With factor 0.1,
@@ -2001,12 +1999,12 @@ public class CManual
 		{
 			return;
 		}
-		string text = "DATA\\MISIONES\\";
-		text += pszDirectorioMision;
-		text += "\\";
-		text += pszMissionName;
-		text += "_Objetivos.txt";
-		CFichero cFichero = Globals.g_pSistemaFicheros.Open(text, CSistemaFicheros.TTipoOpen.READ, true);
+		string rutaFichero = "DATA\\MISIONES\\";
+		rutaFichero += pszDirectorioMision;
+		rutaFichero += "\\";
+		rutaFichero += pszMissionName;
+		rutaFichero += "_Objetivos.txt";
+		CFichero cFichero = Globals.g_pSistemaFicheros.Open(rutaFichero, CSistemaFicheros.TTipoOpen.READ, true);
 		if (cFichero != null)
 		{
 			CargarTokensDesdeFichero(cFichero);
@@ -2065,11 +2063,11 @@ public class CManual
 	{
 		int numIndexed = pMsb.GetNumIndexed();
 		CIntInfoJug infoJug = Globals.g_pMundo.GetIntendencia().GetInfoJug();
-		string text = Globals.g_pGestorStrGlobal.FindString(uFliTitulo);
+		string titulo = Globals.g_pGestorStrGlobal.FindString(uFliTitulo);
 		TInfoTokenTextoFormateado referenciaInfo = new TInfoTokenTextoFormateado();
-		referenciaInfo.Init(null, text, iLineaIni, true);
+		referenciaInfo.Init(null, titulo, iLineaIni, true);
 		pInfoIntendencia.Inserta(referenciaInfo);
-		int num = iLineaIni + 1;
+		int iLineaSig = iLineaIni + 1;
 		for (int i = 0; i < numIndexed; i++)
 		{
 			CMsb byIndex = pMsb.GetByIndex(i);
@@ -2087,13 +2085,13 @@ public class CManual
 			{
 				pszTexto = Globals.g_pGestorStrMision.FindString(pszKey2);
 			}
-			bool flag = infoJug.IsInfoConseguida(indInfo);
+			bool bConseguida = infoJug.IsInfoConseguida(indInfo);
 			int iSangria = 20;
 			int iLinea = 0;
-			int numLineasTextoFormateado = GetNumLineasTextoFormateado(pszTexto, bCentrado: false, iSangria, num);
-			iLinea = num;
-			num += numLineasTextoFormateado;
-			if (flag)
+			int numLineasTextoFormateado = GetNumLineasTextoFormateado(pszTexto, bCentrado: false, iSangria, iLineaSig);
+			iLinea = iLineaSig;
+			iLineaSig += numLineasTextoFormateado;
+			if (bConseguida)
 			{
 				TInfoTokenBMP tInfoTokenBMP = new TInfoTokenBMP();
 				// The completion mark is placed from the line table of the current layout, so
@@ -2149,7 +2147,7 @@ public class CManual
 			// treats as "no map pointer".
 			byIndex.FindKeyedVector3("POSMAPA", ref tInfoTokenTextoFormateado_Objetivo.PosMundoLibretaObjetivos, new TVector3(float.MaxValue, float.MaxValue, float.MaxValue));
 		}
-		return num;
+		return iLineaSig;
 	}
 
 	/// <summary>
@@ -2402,9 +2400,9 @@ public class CManual
 			}
 			TInfoManual tInfoManual = new TInfoManual();
 			tInfoManual.Init(pszLine);
-			int num = 2;
-			bool flag = false;
-			while (!pFile.Eof() && !flag)
+			int iLineaSig = 2;
+			bool bFinToken = false;
+			while (!pFile.Eof() && !bFinToken)
 			{
 				pszLine = "";
 				while (!pFile.Eof() && pszLine.Length == 0)
@@ -2426,7 +2424,7 @@ public class CManual
 					// on the current table.
 					EstablecerTablaOffsetLineasApropiada(tInfoManual);
 					TInfoTokenTextoFormateado tInfoTokenTextoFormateado = new TInfoTokenTextoFormateado();
-					num = tInfoTokenTextoFormateado.InitWithLinea(this, pFile, pszLine, num);
+					iLineaSig = tInfoTokenTextoFormateado.InitWithLinea(this, pFile, pszLine, iLineaSig);
 					tInfoManual.Inserta(tInfoTokenTextoFormateado);
 				}
 				else if (Base.strncmp(pszLine, "BLOQUEA", 7) == 0)
@@ -2435,7 +2433,7 @@ public class CManual
 				}
 				else if (Base.strncmp(pszLine, "ENDTOKEN", 8) == 0)
 				{
-					flag = true;
+					bFinToken = true;
 				}
 			}
 			m_ListaInfoManual.Inserta(tInfoManual);
@@ -2452,19 +2450,19 @@ public class CManual
 	private int BuscaInfoManualPorToken(string pszToken)
 	{
 		int result = -1;
-		int num = 0;
-		bool flag = false;
+		int indice = 0;
+		bool bEncontrado = false;
 		m_TInfoManual_Set_Iter.Set(m_ListaInfoManual);
-		while (!flag && !m_TInfoManual_Set_Iter.IsAtEnd)
+		while (!bEncontrado && !m_TInfoManual_Set_Iter.IsAtEnd)
 		{
 			TInfoManual current = m_TInfoManual_Set_Iter.GetRefElemento();
 			if (Base.strcmp(pszToken, current.pszToken) == 0)
 			{
-				flag = true;
-				result = num;
+				bEncontrado = true;
+				result = indice;
 			}
 			m_TInfoManual_Set_Iter++;
-			num++;
+			indice++;
 		}
 		m_TInfoManual_Set_Iter.End();
 		return result;
@@ -2488,7 +2486,7 @@ public class CManual
 	/// </summary>
 	private int CalcularNumeroPrisionerosCZ()
 	{
-		int num = 0;
+		int numPrisioneros = 0;
 		if (Globals.g_pMundo != null && Globals.g_pMundo.GetListaChusmas() != null)
 		{
 			CDynamicSet<CBicho> listaChusmas = Globals.g_pMundo.GetListaChusmas();
@@ -2497,28 +2495,28 @@ public class CManual
 			{
 				if (m_CBicho_Set_Iter.GetRefElemento().GetFlagsVisibilidad().IsSet(42))
 				{
-					num++;
+					numPrisioneros++;
 				}
 				m_CBicho_Set_Iter++;
 			}
 			m_CBicho_Set_Iter.End();
 		}
-		return num;
+		return numPrisioneros;
 	}
 
 	private void RealizarTratamientoEspecificoMisionSiNecesario(TInfoTokenTextoFormateado pInfoToken, string pszClave)
 	{
 		if (Base.strcmp(pszClave, "REPARTE_UNIFORMES") == 0 && Globals.g_pMundo != null && Globals.g_pMundo.GetIntendencia() != null && Globals.g_pMundo.GetIntendencia().GetVariables() != null && pInfoToken.pszLink != null)
 		{
-			int @int = Globals.g_pMundo.GetIntendencia().GetVariables().GetInt("PRIS_LIBERADOS");
+			int prisionerosLiberados = Globals.g_pMundo.GetIntendencia().GetVariables().GetInt("PRIS_LIBERADOS");
 			// Shows the number of prisoners still to free, e.g. 7 counted minus 4 freed gives
 			// "(3)"; nothing is appended when the result is zero or negative.
-			int num = m_InfoEspecificaMisiones.CZ_NumPrisioneros - @int;
-			string text = "";
-			if (num > 0)
+			int prisionerosRestantes = m_InfoEspecificaMisiones.CZ_NumPrisioneros - prisionerosLiberados;
+			string textoConCuenta = "";
+			if (prisionerosRestantes > 0)
 			{
-				text = $"{pInfoToken.pszTexto} ({num:D})";
-				pInfoToken.pszTexto = text;
+				textoConCuenta = $"{pInfoToken.pszTexto} ({prisionerosRestantes:D})";
+				pInfoToken.pszTexto = textoConCuenta;
 			}
 		}
 	}
@@ -2550,40 +2548,40 @@ public class CManual
 	/// </summary>
 	private void PasarTokensTextoSobrantes(TInfoManual pInfoOrigen, TInfoManual pInfoDestino, TInfoTokenTextoFormateado pInfoTextoMarcador, TInfoTokenTextoFormateado pInfoTextoNuevo, bool bPasarReferenciasTokensGraficos)
 	{
-		bool flag = false;
+		bool bTrasMarcador = false;
 		CLinkedListIterator<TInfoToken> cLinkedListIterator = new CLinkedListIterator<TInfoToken>(pInfoOrigen.m_ListaToken);
-		TInfoTokenTextoFormateado pszLink = pInfoTextoNuevo;
+		TInfoTokenTextoFormateado pInfoTextoAnterior = pInfoTextoNuevo;
 		while (!cLinkedListIterator.IsAtEnd)
 		{
-			bool flag2 = true;
+			bool bAvanzar = true;
 			TInfoToken current = ((TInfoToken)cLinkedListIterator);
 			switch (current.TipoToken)
 			{
 			case TTipoToken.TOKEN_BITMAP:
-				if (bPasarReferenciasTokensGraficos & flag)
+				if (bPasarReferenciasTokensGraficos & bTrasMarcador)
 				{
 					pInfoDestino.Inserta(current);
-					flag2 = false;
+					bAvanzar = false;
 					cLinkedListIterator.BorraAct();
 				}
 				break;
 			case TTipoToken.TOKEN_TEXTO_FORMATEADO:
 			case TTipoToken.TOKEN_TEXTO_FORMATEADO_OBJETIVO:
-				if (flag)
+				if (bTrasMarcador)
 				{
-					((TInfoTokenTextoFormateado)current).iLinea = pszLink.iLinea + GetNumLineasTextoFormateado(pszLink.pszTexto, pszLink.bCentrado, pszLink.iSangria, pszLink.iLinea);
-					pszLink = (TInfoTokenTextoFormateado)current;
+					((TInfoTokenTextoFormateado)current).iLinea = pInfoTextoAnterior.iLinea + GetNumLineasTextoFormateado(pInfoTextoAnterior.pszTexto, pInfoTextoAnterior.bCentrado, pInfoTextoAnterior.iSangria, pInfoTextoAnterior.iLinea);
+					pInfoTextoAnterior = (TInfoTokenTextoFormateado)current;
 					pInfoDestino.Inserta(current);
 					cLinkedListIterator.BorraAct();
-					flag2 = false;
+					bAvanzar = false;
 				}
 				else if ((TInfoTokenTextoFormateado)current == pInfoTextoMarcador)
 				{
-					flag = true;
+					bTrasMarcador = true;
 				}
 				break;
 			}
-			if (flag2)
+			if (bAvanzar)
 			{
 				cLinkedListIterator++;
 			}
@@ -2667,27 +2665,27 @@ public class CManual
 		if (m_pInfoManualObjetivos != null)
 		{
 			m_pInfoManualObjetivos.DesCargaDatos();
-			bool flag = false;
-			bool flag2 = false;
+			bool bEncontrado = false;
+			bool bFin = false;
 			m_TInfoManual_Set_Iter.Set(m_ListaInfoManual);
-			while (!m_TInfoManual_Set_Iter.IsAtEnd && !flag2)
+			while (!m_TInfoManual_Set_Iter.IsAtEnd && !bFin)
 			{
 				TInfoManual tInfoManual = m_TInfoManual_Set_Iter.GetRefElemento();
 				if (tInfoManual == m_pInfoManualObjetivos)
 				{
-					flag2 = tInfoManual.bUltimaParte;
+					bFin = tInfoManual.bUltimaParte;
 					if (m_pActual == tInfoManual)
 					{
 						m_pActual = null;
 					}
-					flag = true;
+					bEncontrado = true;
 					m_TInfoManual_Set_Iter.BorraAct();
 				}
-				else if (flag)
+				else if (bEncontrado)
 				{
 					if (tInfoManual.iParteActual > 0)
 					{
-						flag2 = tInfoManual.bUltimaParte;
+						bFin = tInfoManual.bUltimaParte;
 						tInfoManual.DesCargaDatos();
 						if (m_pActual == tInfoManual)
 						{
@@ -2697,7 +2695,7 @@ public class CManual
 					}
 					else
 					{
-						flag2 = true;
+						bFin = true;
 					}
 				}
 				else
@@ -2721,10 +2719,10 @@ public class CManual
 		{
 			return;
 		}
-		string text = pMsbVisor.FindKeyedStr("ESCENARIO", "");
-		if (text.Length > 0)
+		string nombreEscenario = pMsbVisor.FindKeyedStr("ESCENARIO", "");
+		if (nombreEscenario.Length > 0)
 		{
-			PosVisor.nEscenario = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(text);
+			PosVisor.nEscenario = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(nombreEscenario);
 			pMsbVisor.FindKeyedVector3("POS", ref PosVisor.vCenter);
 			PosVisor.iCamara = pMsbVisor.FindKeyedInt("CAMARA", -1);
 			PosVisor.fInclinacion = pMsbVisor.FindKeyedFloat("INCLINACION", 40f);
@@ -2741,10 +2739,10 @@ public class CManual
 		{
 			return;
 		}
-		string text = pMsbTarget.FindKeyedStr("ESCENARIO", "");
-		if (text.Length > 0)
+		string nombreEscenario = pMsbTarget.FindKeyedStr("ESCENARIO", "");
+		if (nombreEscenario.Length > 0)
 		{
-			pTarget.nEscenario = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(text);
+			pTarget.nEscenario = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(nombreEscenario);
 			pMsbTarget.FindKeyedVector3("POS", ref pTarget.vCenter);
 			pTarget.bInicializado = true;
 		}
