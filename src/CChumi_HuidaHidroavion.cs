@@ -18,12 +18,11 @@ public class CChumi_HuidaHidroavion : CChuminada
 		this.m_uTicksRetroceder = _uTicksRetroceder;
 		this.m_uTicksAvanzar = _uTicksAvanzar;
 		// Tick counts are stored before base Init so a failed start still keeps them.
-		bool flag = base.Init() == 1;
-		if (!flag)
+		bool bFalloBase = base.Init() == 1;
+		if (!bFalloBase)
 		{
 			this.m_bOk = this.init();
-			bool flag2 = !this.m_bOk;
-			if (flag2)
+			if (!this.m_bOk)
 			{
 				base.End();
 			}
@@ -43,8 +42,7 @@ public class CChumi_HuidaHidroavion : CChuminada
 
 	public override void End()
 	{
-		bool flag = this.IsOk();
-		if (flag)
+		if (this.IsOk())
 		{
 			this.LiberaVars();
 			base.End();
@@ -78,16 +76,13 @@ public class CChumi_HuidaHidroavion : CChuminada
 
 	public override void Draw(CRenderContext _pRC)
 	{
-		bool flag = this.m_uEstado == 3u;
-		if (flag)
+		if (this.m_uEstado == 3u)
 		{
 			CVentanaVisorMundo visorMundoSeleccionado = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado();
-			bool flag2 = visorMundoSeleccionado != null;
-			if (flag2)
+			if (visorMundoSeleccionado != null)
 			{
 				CRenderContext crenderContext = new CRenderContext();
-				bool flag3 = crenderContext.Init(_pRC, visorMundoSeleccionado.GetRectVisorMundo()) != 1;
-				if (flag3)
+				if (crenderContext.Init(_pRC, visorMundoSeleccionado.GetRectVisorMundo()) != 1)
 				{
 					this.draw_hidroavion_a_pelo(crenderContext);
 				}
@@ -99,24 +94,23 @@ public class CChumi_HuidaHidroavion : CChuminada
 	{
 		// Every call in state 4 fires the CHAC event again, so callers should stop polling once it
 		// returns true.
-		bool flag = this.m_uEstado == 4u;
-		if (flag)
+		bool bTerminado = this.m_uEstado == 4u;
+		if (bTerminado)
 		{
 			CIntendencia intendencia = Globals.g_pMundo.GetIntendencia();
-			bool flag2 = intendencia != null;
-			if (flag2)
+			if (intendencia != null)
 			{
 				intendencia.LanzarEvento(Base.STR2FLI('C', 'H', 'A', 'C'));
 			}
 		}
-		return flag;
+		return bTerminado;
 	}
 
 	public void LiberaVars()
 	{
-		for (uint num = 0u; num < 4u; num += 1u)
+		for (uint uHelice = 0u; uHelice < 4u; uHelice += 1u)
 		{
-			this.m_aHelices[(int)((UIntPtr)num)].pAnim = null;
+			this.m_aHelices[(int)((UIntPtr)uHelice)].pAnim = null;
 		}
 		this.m_pAnimHidroavion = null;
 		this.m_pAnimAlaHidroavion = null;
@@ -139,14 +133,14 @@ public class CChumi_HuidaHidroavion : CChuminada
 		this.m_vVel = TVector3.Zero;
 		this.m_vPosActual2D = TVector2.Zero;
 		this.m_vVel2D = TVector2.Zero;
-		for (uint num = 0u; num < 4u; num += 1u)
+		for (uint uHelice = 0u; uHelice < 4u; uHelice += 1u)
 		{
-			this.m_aHelices[(int)((UIntPtr)num)].fVelGiro = 0f;
-			this.m_aHelices[(int)((UIntPtr)num)].pAnim = null;
-			this.m_aHelices[(int)((UIntPtr)num)].uTicksEncendido = 0u;
-			this.m_aHelices[(int)((UIntPtr)num)].bEncendido = false;
-			this.m_aHelices[(int)((UIntPtr)num)].vPos = TVector3.Zero;
-			this.m_aHelices[(int)((UIntPtr)num)].vPos2D = TVector2.Zero;
+			this.m_aHelices[(int)((UIntPtr)uHelice)].fVelGiro = 0f;
+			this.m_aHelices[(int)((UIntPtr)uHelice)].pAnim = null;
+			this.m_aHelices[(int)((UIntPtr)uHelice)].uTicksEncendido = 0u;
+			this.m_aHelices[(int)((UIntPtr)uHelice)].bEncendido = false;
+			this.m_aHelices[(int)((UIntPtr)uHelice)].vPos = TVector3.Zero;
+			this.m_aHelices[(int)((UIntPtr)uHelice)].vPos2D = TVector2.Zero;
 		}
 	}
 
@@ -179,27 +173,26 @@ public class CChumi_HuidaHidroavion : CChuminada
 		GlobalMembers.NormalizeVector(ref this.m_vVel2D);
 		GlobalMembers.ScaleVector(ref this.m_vVel2D, this.m_vVel2D, 20f);
 		// Any sound that fails to preload makes init fail and releases the animations.
-		bool flag = PrimSonidos.PreloadSonido(Base.STR2FLI('A', 'R', 'R', 'H')) != 0 || PrimSonidos.PreloadSonido(Base.STR2FLI('L', 'M', 'P', 'D')) != 0 || PrimSonidos.PreloadSonido(Base.STR2FLI('L', 'M', 'M', 'O')) != 0 || PrimSonidos.PreloadSonido(Base.STR2FLI('L', 'M', 'M', 'O')) != 0;
-		bool flag2;
-		if (flag)
+		bool bFalloSonido = PrimSonidos.PreloadSonido(Base.STR2FLI('A', 'R', 'R', 'H')) != 0 || PrimSonidos.PreloadSonido(Base.STR2FLI('L', 'M', 'P', 'D')) != 0 || PrimSonidos.PreloadSonido(Base.STR2FLI('L', 'M', 'M', 'O')) != 0 || PrimSonidos.PreloadSonido(Base.STR2FLI('L', 'M', 'M', 'O')) != 0;
+		bool bOk;
+		if (bFalloSonido)
 		{
-			flag2 = false;
+			bOk = false;
 		}
 		else
 		{
-			flag2 = true;
+			bOk = true;
 		}
-		bool flag3 = !flag2;
-		if (flag3)
+		if (!bOk)
 		{
 			this.LiberaVars();
 		}
-		return flag2;
+		return bOk;
 	}
 
 	private bool init_hidroavion()
 	{
-		bool flag = false;
+		bool bOk = false;
 		TVector3 tvector = default(TVector3);
 		GlobalMembers.SubVector(ref tvector, new TVector3(534f, 1952f, 0f), new TVector3(742f, 2200f, 0f));
 		TAngulo angulo = default(TAngulo);
@@ -208,8 +201,7 @@ public class CChumi_HuidaHidroavion : CChuminada
 		this.m_pAnimHidroavion = new CAnm2D();
 		// Each piece is only created when the previous one succeeded; the first failure leaves the
 		// rest null and returns false.
-		bool flag2 = this.m_pAnimHidroavion.Init(this.m_iEscenario, 4u, CChumi_HuidaHidroavion.avVolRenderAvion, 100f, "HIDROAVION_AGUA.AN2") != 1;
-		if (flag2)
+		if (this.m_pAnimHidroavion.Init(this.m_iEscenario, 4u, CChumi_HuidaHidroavion.avVolRenderAvion, 100f, "HIDROAVION_AGUA.AN2") != 1)
 		{
 			this.m_pAnimHidroavion.SetAngulo(angulo);
 			this.m_pAnimHidroavion.SetPosicion(this.m_vPosActual, -1);
@@ -218,13 +210,11 @@ public class CChumi_HuidaHidroavion : CChuminada
 		{
 			this.m_pAnimHidroavion = null;
 		}
-		flag = (this.m_pAnimHidroavion != null);
-		bool flag3 = flag;
-		if (flag3)
+		bOk = (this.m_pAnimHidroavion != null);
+		if (bOk)
 		{
 			this.m_pAnimAlaHidroavion = new CAnm2D();
-			bool flag4 = this.m_pAnimAlaHidroavion.Init(this.m_iEscenario, 4u, CChumi_HuidaHidroavion.avVolRenderAla, 100f, "HIDROAVION_AGUA_ALA.AN2") != 1;
-			if (flag4)
+			if (this.m_pAnimAlaHidroavion.Init(this.m_iEscenario, 4u, CChumi_HuidaHidroavion.avVolRenderAla, 100f, "HIDROAVION_AGUA_ALA.AN2") != 1)
 			{
 				this.m_pAnimAlaHidroavion.SetAngulo(angulo);
 				this.m_pAnimAlaHidroavion.SetPosicion(this.m_vPosActual, -1);
@@ -233,17 +223,14 @@ public class CChumi_HuidaHidroavion : CChuminada
 			{
 				this.m_pAnimAlaHidroavion = null;
 			}
-			flag = (this.m_pAnimAlaHidroavion != null);
+			bOk = (this.m_pAnimAlaHidroavion != null);
 		}
-		bool flag5 = flag;
-		if (flag5)
+		if (bOk)
 		{
 			this.m_pAnimSombraHidroavion = new CAnm2D();
-			bool flag6 = this.m_pAnimSombraHidroavion != null;
-			if (flag6)
+			if (this.m_pAnimSombraHidroavion != null)
 			{
-				bool flag7 = this.m_pAnimSombraHidroavion.Init(this.m_iEscenario, 4u, CChumi_HuidaHidroavion.avVolRenderAvion, 1f, "HIDROAVION_SOMBRA_AGUA.AN2") != 1;
-				if (flag7)
+				if (this.m_pAnimSombraHidroavion.Init(this.m_iEscenario, 4u, CChumi_HuidaHidroavion.avVolRenderAvion, 1f, "HIDROAVION_SOMBRA_AGUA.AN2") != 1)
 				{
 					TVector3 pos = this.m_vPosActual;
 					// The shadow is drawn one unit below the hull so it does not fight with it in
@@ -258,40 +245,38 @@ public class CChumi_HuidaHidroavion : CChuminada
 					this.m_pAnimSombraHidroavion = null;
 				}
 			}
-			flag = (this.m_pAnimSombraHidroavion != null);
+			bOk = (this.m_pAnimSombraHidroavion != null);
 		}
-		return flag;
+		return bOk;
 	}
 
 	private bool init_helices()
 	{
-		bool flag = true;
+		bool bOk = true;
 		CRandom crandom = new CRandom();
 		// Fixed seed, so propeller start delays are the same on every run.
 		crandom.Init("HUIDA_EN_HIDROAVION");
-		uint num = 0u;
+		uint uHelice = 0u;
 		// Stops at the first propeller whose animation fails to load, returning false and leaving
 		// later slots unset.
-		while (flag && num < 4u)
+		while (bOk && uHelice < 4u)
 		{
-			flag = false;
-			CChumi_HuidaHidroavion.THelice thelice = this.m_aHelices[(int)((UIntPtr)num)];
+			bOk = false;
+			CChumi_HuidaHidroavion.THelice thelice = this.m_aHelices[(int)((UIntPtr)uHelice)];
 			CAnm2D canm2D = new CAnm2D();
-			bool flag2 = canm2D != null;
-			if (flag2)
+			if (canm2D != null)
 			{
-				bool flag3 = canm2D.Init(this.m_iEscenario, 4u, CChumi_HuidaHidroavion.avVolRenderHelice, 125f, "HIDROAVION_HELICE.AN2") != 1;
-				if (flag3)
+				if (canm2D.Init(this.m_iEscenario, 4u, CChumi_HuidaHidroavion.avVolRenderHelice, 125f, "HIDROAVION_HELICE.AN2") != 1)
 				{
 					thelice.pAnim = canm2D;
 					// Each propeller waits a random number of ticks before starting, so the
 					// engines fire one after another rather than together.
 					thelice.uTicksEncendido = crandom.GetRandUnsigned(150u, 10u);
-					thelice.vPos = CChumi_HuidaHidroavion.avPosicionesHelices[(int)((UIntPtr)num)];
-					thelice.vPos2D = CChumi_HuidaHidroavion.avHotSpotHelices2D[(int)((UIntPtr)num)];
+					thelice.vPos = CChumi_HuidaHidroavion.avPosicionesHelices[(int)((UIntPtr)uHelice)];
+					thelice.vPos2D = CChumi_HuidaHidroavion.avHotSpotHelices2D[(int)((UIntPtr)uHelice)];
 					// Screen position is the hotspot's offset from (639,378) taken away from the
 					// seaplane's screen origin (1000,-400).
-					GlobalMembers.SubVector(ref thelice.vPos2D, new TVector2(639f, 378f), CChumi_HuidaHidroavion.avHotSpotHelices2D[(int)((UIntPtr)num)]);
+					GlobalMembers.SubVector(ref thelice.vPos2D, new TVector2(639f, 378f), CChumi_HuidaHidroavion.avHotSpotHelices2D[(int)((UIntPtr)uHelice)]);
 					GlobalMembers.SubVector(ref thelice.vPos2D, new TVector2(1000f, -400f), thelice.vPos2D);
 					TVector3 tvector = default(TVector3);
 					GlobalMembers.SubVector(ref tvector, new TVector3(534f, 1952f, 0f), new TVector3(742f, 2200f, 0f));
@@ -300,16 +285,16 @@ public class CChumi_HuidaHidroavion : CChuminada
 					canm2D.SetAngulo(angle);
 					canm2D.SetPosicion(thelice.vPos, -1);
 					canm2D.GetSpriteInstance().SetDepthTesting(false);
-					flag = true;
+					bOk = true;
 				}
 				else
 				{
 					canm2D = null;
 				}
 			}
-			num += 1u;
+			uHelice += 1u;
 		}
-		return flag;
+		return bOk;
 	}
 
 	private bool init_particulas()
@@ -319,39 +304,35 @@ public class CChumi_HuidaHidroavion : CChuminada
 
 	private void run_encendiendo_motores()
 	{
-		uint num = 0u;
-		for (uint num2 = 0u; num2 < 4u; num2 += 1u)
+		uint uAPlenaVelocidad = 0u;
+		for (uint uHelice = 0u; uHelice < 4u; uHelice += 1u)
 		{
-			CChumi_HuidaHidroavion.THelice thelice = this.m_aHelices[(int)((UIntPtr)num2)];
-			bool flag = !thelice.bEncendido;
-			if (flag)
+			CChumi_HuidaHidroavion.THelice thelice = this.m_aHelices[(int)((UIntPtr)uHelice)];
+			if (!thelice.bEncendido)
 			{
 				// A propeller counts its delay down, then plays the start sound and is marked
 				// running.
-				bool flag2 = thelice.uTicksEncendido != 0u;
-				if (flag2)
+				if (thelice.uTicksEncendido != 0u)
 				{
 					thelice.uTicksEncendido -= 1u;
 				}
 				else
 				{
-					uint num3 = PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('A', 'R', 'R', 'H'), thelice.vPos, this.m_iEscenario, null, 1f);
+					uint uSonido = PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('A', 'R', 'R', 'H'), thelice.vPos, this.m_iEscenario, null, 1f);
 					// Only the first start sound's handle is kept; its end cues the looping engine
 					// sound in run_sonidos.
-					bool flag3 = this.m_uPrimerSonidoArranque == 0u;
-					if (flag3)
+					if (this.m_uPrimerSonidoArranque == 0u)
 					{
-						this.m_uPrimerSonidoArranque = num3;
+						this.m_uPrimerSonidoArranque = uSonido;
 					}
 					thelice.bEncendido = true;
 				}
 			}
 			else
 			{
-				bool flag4 = thelice.fVelGiro >= 4f;
-				if (flag4)
+				if (thelice.fVelGiro >= 4f)
 				{
-					num += 1u;
+					uAPlenaVelocidad += 1u;
 				}
 				else
 				{
@@ -362,8 +343,7 @@ public class CChumi_HuidaHidroavion : CChuminada
 			}
 		}
 		// Manoeuvring starts only once all four propellers are at full speed.
-		bool flag5 = num == 4u;
-		if (flag5)
+		if (uAPlenaVelocidad == 4u)
 		{
 			this.m_uEstado = 2u;
 		}
@@ -373,8 +353,7 @@ public class CChumi_HuidaHidroavion : CChuminada
 	{
 		// Animations are only built once the escape is ordered; if building fails the state stays
 		// 0 and the next tick tries again.
-		bool flag = this.m_bEmpezarHuida && this.init_hidroavion() && this.init_helices();
-		if (flag)
+		if (this.m_bEmpezarHuida && this.init_hidroavion() && this.init_helices())
 		{
 			// The manoeuvre lasts m_uTicksRetroceder ticks, 250 by default.
 			this.m_uNumTicksMovimiento = this.m_uTicksRetroceder;
@@ -385,8 +364,7 @@ public class CChumi_HuidaHidroavion : CChuminada
 	private void run_maniobrando()
 	{
 		// Acceleration ramps by 0.01 per tick up to 1, about 100 ticks to full manoeuvring speed.
-		bool flag = this.m_fAceleracion > 1f;
-		if (flag)
+		if (this.m_fAceleracion > 1f)
 		{
 			this.m_fAceleracion = 1f;
 		}
@@ -394,8 +372,7 @@ public class CChumi_HuidaHidroavion : CChuminada
 		{
 			this.m_fAceleracion += 0.01f;
 		}
-		bool flag2 = this.ve_a_destino();
-		if (flag2)
+		if (this.ve_a_destino())
 		{
 			// After manoeuvring the sequence takes off and goes to the flying state.
 			this.set_estado_volando();
@@ -404,12 +381,10 @@ public class CChumi_HuidaHidroavion : CChuminada
 
 	private void run_volando()
 	{
-		bool flag = this.m_uNumTicksMovimiento != 0u;
-		if (flag)
+		if (this.m_uNumTicksMovimiento != 0u)
 		{
 			this.m_uNumTicksMovimiento -= 1u;
-			bool flag2 = this.m_uNumTicksMovimiento == 0u;
-			if (flag2)
+			if (this.m_uNumTicksMovimiento == 0u)
 			{
 				// The engine loop is stopped on the last flight tick, just before finishing.
 				PrimSonidos.StopSonidoFisicoBuclado(this.m_uSonidoMarcha);
@@ -418,9 +393,9 @@ public class CChumi_HuidaHidroavion : CChuminada
 			else
 			{
 				GlobalMembers.AddVector(ref this.m_vPosActual2D, this.m_vPosActual2D, this.m_vVel2D);
-				for (uint num = 0u; num < 4u; num += 1u)
+				for (uint uHelice = 0u; uHelice < 4u; uHelice += 1u)
 				{
-					GlobalMembers.AddVector(ref this.m_aHelices[(int)((UIntPtr)num)].vPos2D, this.m_aHelices[(int)((UIntPtr)num)].vPos2D, this.m_vVel2D);
+					GlobalMembers.AddVector(ref this.m_aHelices[(int)((UIntPtr)uHelice)].vPos2D, this.m_aHelices[(int)((UIntPtr)uHelice)].vPos2D, this.m_vVel2D);
 				}
 			}
 		}
@@ -428,19 +403,17 @@ public class CChumi_HuidaHidroavion : CChuminada
 
 	private void run_animadores()
 	{
-		bool flag = this.m_pAnimHidroavion != null;
-		if (flag)
+		if (this.m_pAnimHidroavion != null)
 		{
 			// Hull and wing advance with speed 0; propellers advance at their own spin speed and
 			// only once started.
 			this.m_pAnimHidroavion.Avanza(0f);
 			this.m_pAnimAlaHidroavion.Avanza(0f);
-			for (uint num = 0u; num < 4u; num += 1u)
+			for (uint uHelice = 0u; uHelice < 4u; uHelice += 1u)
 			{
-				bool bEncendido = this.m_aHelices[(int)((UIntPtr)num)].bEncendido;
-				if (bEncendido)
+				if (this.m_aHelices[(int)((UIntPtr)uHelice)].bEncendido)
 				{
-					this.m_aHelices[(int)((UIntPtr)num)].pAnim.Avanza(this.m_aHelices[(int)((UIntPtr)num)].fVelGiro);
+					this.m_aHelices[(int)((UIntPtr)uHelice)].pAnim.Avanza(this.m_aHelices[(int)((UIntPtr)uHelice)].fVelGiro);
 				}
 			}
 		}
@@ -448,13 +421,11 @@ public class CChumi_HuidaHidroavion : CChuminada
 
 	private void run_sonidos()
 	{
-		bool flag = this.m_uSonidoMarcha == 0u;
-		if (flag)
+		if (this.m_uSonidoMarcha == 0u)
 		{
 			// The looping engine sound waits for the first start sound to end; after that it
 			// follows the seaplane each tick.
-			bool flag2 = this.m_uPrimerSonidoArranque != 0u && !PrimSonidos.EstaSonandoSonidoFisico(this.m_uPrimerSonidoArranque);
-			if (flag2)
+			if (this.m_uPrimerSonidoArranque != 0u && !PrimSonidos.EstaSonandoSonidoFisico(this.m_uPrimerSonidoArranque))
 			{
 				this.m_uSonidoMarcha = PrimSonidos.PlaySonidoFisicoBucladoPos(Base.STR2FLI('L', 'M', 'P', 'D'), this.m_vPosActual, this.m_iEscenario, 1f);
 			}
@@ -468,9 +439,9 @@ public class CChumi_HuidaHidroavion : CChuminada
 	private void set_estado_volando()
 	{
 		this.m_pAnimSombraHidroavion = null;
-		for (uint num = 0u; num < 4u; num += 1u)
+		for (uint uHelice = 0u; uHelice < 4u; uHelice += 1u)
 		{
-			this.m_aHelices[(int)((UIntPtr)num)].pAnim.SetPintable(false);
+			this.m_aHelices[(int)((UIntPtr)uHelice)].pAnim.SetPintable(false);
 		}
 		this.m_pAnimHidroavion.Init(this.m_iEscenario, 10f, 10f, "HIDROAVION_AIRE.AN2");
 		this.m_pAnimHidroavion.SetPintable(false);
@@ -487,25 +458,24 @@ public class CChumi_HuidaHidroavion : CChuminada
 		GlobalMembers.AddVector(ref this.m_vPosActual, this.m_vPosActual, v);
 		this.m_pAnimHidroavion.SetPosicion(this.m_vPosActual, -1);
 		this.m_pAnimAlaHidroavion.SetPosicion(this.m_vPosActual, -1);
-		bool flag = this.m_pAnimSombraHidroavion != null;
-		if (flag)
+		if (this.m_pAnimSombraHidroavion != null)
 		{
 			TVector3 pos = this.m_vPosActual;
 			pos.z -= 1f;
 			this.m_pAnimSombraHidroavion.SetPosicion(pos, -1);
 		}
-		for (uint num = 0u; num < 4u; num += 1u)
+		for (uint uHelice = 0u; uHelice < 4u; uHelice += 1u)
 		{
-			CChumi_HuidaHidroavion.THelice thelice = this.m_aHelices[(int)((UIntPtr)num)];
+			CChumi_HuidaHidroavion.THelice thelice = this.m_aHelices[(int)((UIntPtr)uHelice)];
 			GlobalMembers.AddVector(ref thelice.vPos, thelice.vPos, v);
 			thelice.pAnim.SetPosicion(thelice.vPos, -1);
 		}
 		// Unsigned counter: if this were entered with zero ticks left it would wrap instead of
 		// ending.
 		this.m_uNumTicksMovimiento -= 1u;
-		bool flag2 = this.m_uNumTicksMovimiento != 0u;
+		bool bQuedanTicks = this.m_uNumTicksMovimiento != 0u;
 		bool result;
-		if (flag2)
+		if (bQuedanTicks)
 		{
 			result = false;
 		}
@@ -522,14 +492,12 @@ public class CChumi_HuidaHidroavion : CChuminada
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		base.Serialise(_pRW);
-		bool flag2 = this.IsOk();
-		if (flag2)
+		if (this.IsOk())
 		{
 			this.m_iEscenario = _pRW.savType(this.m_iEscenario);
 			this.m_bEmpezarHuida = _pRW.savType(this.m_bEmpezarHuida);
@@ -574,8 +542,7 @@ public class CChumi_HuidaHidroavion : CChuminada
 		}
 		// The token's creature, if present, is told to wallow.
 		CBicho bichoPorToken = Globals.g_pMundo.GetBichoPorToken("TIBURON_AVION", true);
-		bool flag = bichoPorToken != null;
-		if (flag)
+		if (bichoPorToken != null)
 		{
 			bichoPorToken.RecibeMensaje((int)TMensaje.EST_Wallow_Bk, null);
 		}
