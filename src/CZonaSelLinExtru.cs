@@ -40,15 +40,15 @@ public class CZonaSelLinExtru : CZonaSeleccion
     public override int Init(CMsb pMsb)
     {
         
-        int num = 0;
+        int result = 0;
         
         this.End();
         
         this.BorraVars();
         
-        float num2 = 0f;
+        float fAnchura = 0f;
         
-        if (num == 0)
+        if (result == 0)
         {
             CMsb cMsb = pMsb.FindKey("ALTURA");
             
@@ -62,10 +62,10 @@ public class CZonaSelLinExtru : CZonaSeleccion
             }
             if (cMsb == null)
             {
-                num = 1;
+                result = 1;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             CMsb cMsb2 = pMsb.FindKey("ANCHDER");
             
@@ -78,7 +78,7 @@ public class CZonaSelLinExtru : CZonaSeleccion
                 this.m_fAnchDer = 0f;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             CMsb cMsb3 = pMsb.FindKey("ANCHIZQ");
             
@@ -91,20 +91,20 @@ public class CZonaSelLinExtru : CZonaSeleccion
                 this.m_fAnchIzq = 0f;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             CMsb cMsb4 = pMsb.FindKey("ANCHURA");
             
             if (cMsb4 != null)
             {
-                num2 = cMsb4.GetFloat();
+                fAnchura = cMsb4.GetFloat();
             }
             else
             {
-                num2 = 0f;
+                fAnchura = 0f;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             CMsb cMsb5 = pMsb.FindKey("DESP_Z");
             
@@ -117,7 +117,7 @@ public class CZonaSelLinExtru : CZonaSeleccion
                 this.m_fDespZ = 0f;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             CMsb cMsb6 = pMsb.FindKey("DESP_ATRAS");
             
@@ -130,7 +130,7 @@ public class CZonaSelLinExtru : CZonaSeleccion
                 this.m_fDespAtras = 0f;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             CMsb cMsb7 = pMsb.FindKey("OCULTAR_INVERTIDO");
             
@@ -145,20 +145,20 @@ public class CZonaSelLinExtru : CZonaSeleccion
         }
         if (this.m_fAnchDer == 0f && this.m_fAnchIzq == 0f)
         {
-            if (num2 == 0f)
+            if (fAnchura == 0f)
             {
-                num = 1;
+                result = 1;
             }
             else
             {
-                this.m_fAnchDer = this.m_fAnchIzq = num2;
+                this.m_fAnchDer = this.m_fAnchIzq = fAnchura;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
-            num = this.Init(this.CalcularRadio());
+            result = this.Init(this.CalcularRadio());
         }
-        return num;
+        return result;
     }
     
     
@@ -273,13 +273,13 @@ public class CZonaSelLinExtru : CZonaSeleccion
     protected override bool ContieneAlPunto(CTransformacionMundo pTrans, TVectorI2 _PosMapaPunto, TVectorI2 PosMapaSel)
     {
         
-        bool flag = this.GetPoly2dMapa(pTrans, CZonaSeleccion.s_Poly_Temp1);
+        bool bPolyOk = this.GetPoly2dMapa(pTrans, CZonaSeleccion.s_Poly_Temp1);
         
-        bool flag2 = this.m_bOcultarCuandoInvertido && CZonaSeleccion.s_Poly_Temp1.GetVertex(0u).x > CZonaSeleccion.s_Poly_Temp1.GetVertex(2u).x;
+        bool bInvertido = this.m_bOcultarCuandoInvertido && CZonaSeleccion.s_Poly_Temp1.GetVertex(0u).x > CZonaSeleccion.s_Poly_Temp1.GetVertex(2u).x;
         
         TVector2 u = new TVector2((float)_PosMapaPunto.x, (float)_PosMapaPunto.y);
         
-        bool result = !flag2 & flag && CZonaSeleccion.s_Poly_Temp1.IsInside(u);
+        bool result = !bInvertido & bPolyOk && CZonaSeleccion.s_Poly_Temp1.IsInside(u);
         
         CZonaSeleccion.s_Poly_Temp1.End();
         
@@ -319,7 +319,7 @@ public class CZonaSelLinExtru : CZonaSeleccion
         
         pPoly.Init(4u);
         
-        TVector3[] array = new TVector3[4];
+        TVector3[] puntosMundo = new TVector3[4];
         
         TVector2 u = default(TVector2);
         
@@ -327,53 +327,53 @@ public class CZonaSelLinExtru : CZonaSeleccion
         
         TVector3 tVector = default(TVector3);
         
-        float num;
+        float fSin;
         
-        float num2;
+        float fCos;
         
-        this.m_Angulo.SinCos(out num, out num2);
+        this.m_Angulo.SinCos(out fSin, out fCos);
         
-        GlobalMembers.SubVector(ref tVector, this.m_Pos, new TVector3(num2 * this.m_fDespAtras, num * this.m_fDespAtras, 0f));
+        GlobalMembers.SubVector(ref tVector, this.m_Pos, new TVector3(fCos * this.m_fDespAtras, fSin * this.m_fDespAtras, 0f));
         
         // Subtracting 90 degrees gives the right side perpendicular and adding 90 gives the left,
         // both measured from the set-back base point.
         tAngulo.SetResta(this.m_Angulo, TAngulo.c_90_Ang);
         
-        tAngulo.SinCos(out num, out num2);
+        tAngulo.SinCos(out fSin, out fCos);
         
-        array[0].x = num2 * this.m_fAnchDer + tVector.x;
+        puntosMundo[0].x = fCos * this.m_fAnchDer + tVector.x;
         
-        array[0].y = num * this.m_fAnchDer + tVector.y;
+        puntosMundo[0].y = fSin * this.m_fAnchDer + tVector.y;
         
-        array[0].z = tVector.z + this.m_fDespZ;
+        puntosMundo[0].z = tVector.z + this.m_fDespZ;
         
-        array[1].x = array[0].x;
+        puntosMundo[1].x = puntosMundo[0].x;
         
-        array[1].y = array[0].y;
+        puntosMundo[1].y = puntosMundo[0].y;
         
-        array[1].z = array[0].z + this.m_fAltura;
+        puntosMundo[1].z = puntosMundo[0].z + this.m_fAltura;
         
         tAngulo.SetSuma(this.m_Angulo, TAngulo.c_90_Ang);
         
-        tAngulo.SinCos(out num, out num2);
+        tAngulo.SinCos(out fSin, out fCos);
         
-        array[3].x = num2 * this.m_fAnchIzq + tVector.x;
+        puntosMundo[3].x = fCos * this.m_fAnchIzq + tVector.x;
         
-        array[3].y = num * this.m_fAnchIzq + tVector.y;
+        puntosMundo[3].y = fSin * this.m_fAnchIzq + tVector.y;
         
-        array[3].z = array[0].z;
+        puntosMundo[3].z = puntosMundo[0].z;
         
-        array[2].x = array[3].x;
+        puntosMundo[2].x = puntosMundo[3].x;
         
-        array[2].y = array[3].y;
+        puntosMundo[2].y = puntosMundo[3].y;
         
-        array[2].z = array[1].z;
+        puntosMundo[2].z = puntosMundo[1].z;
         
-        for (uint num3 = 0u; num3 < 4u; num3 += 1u)
+        for (uint uVertice = 0u; uVertice < 4u; uVertice += 1u)
         {
-            this.PuntoDelanteNearPlane(pTrans, array[(int)num3], ref u);
+            this.PuntoDelanteNearPlane(pTrans, puntosMundo[(int)uVertice], ref u);
             
-            pPoly.SetVertex(num3, u);
+            pPoly.SetVertex(uVertice, u);
         }
         return true;
     }
@@ -398,9 +398,9 @@ public class CZonaSelLinExtru : CZonaSeleccion
         
         TAngulo tAngulo = default(TAngulo);
         
-        float num;
+        float fSin;
         
-        float num2;
+        float fCos;
         
         TVector3 tVector = default(TVector3);
         
@@ -408,11 +408,11 @@ public class CZonaSelLinExtru : CZonaSeleccion
         
         tAngulo.SetResta(this.m_Angulo, TAngulo.c_90_Ang);
         
-        tAngulo.SinCos(out num, out num2);
+        tAngulo.SinCos(out fSin, out fCos);
         
-        pTabla[0].x = tVector.x + num2 * this.m_fAnchDer;
+        pTabla[0].x = tVector.x + fCos * this.m_fAnchDer;
         
-        pTabla[0].y = tVector.y + num * this.m_fAnchDer;
+        pTabla[0].y = tVector.y + fSin * this.m_fAnchDer;
         
         pTabla[0].z = tVector.z + this.m_fDespZ;
         
@@ -424,17 +424,17 @@ public class CZonaSelLinExtru : CZonaSeleccion
         
         tAngulo.SetSuma(this.m_Angulo, TAngulo.c_90_Ang);
         
-        tAngulo.SinCos(out num, out num2);
+        tAngulo.SinCos(out fSin, out fCos);
         
-        pTabla[2].x = tVector.x + num2 * this.m_fAnchIzq;
+        pTabla[2].x = tVector.x + fCos * this.m_fAnchIzq;
         
-        pTabla[2].y = tVector.y + num * this.m_fAnchIzq;
+        pTabla[2].y = tVector.y + fSin * this.m_fAnchIzq;
         
         pTabla[2].z = tVector.z + this.m_fDespZ;
         
-        pTabla[3].x = tVector.x + num2 * this.m_fAnchIzq;
+        pTabla[3].x = tVector.x + fCos * this.m_fAnchIzq;
         
-        pTabla[3].y = tVector.y + num * this.m_fAnchIzq;
+        pTabla[3].y = tVector.y + fSin * this.m_fAnchIzq;
         
         pTabla[3].z = pTabla[2].z + this.m_fAltura;
         
@@ -544,38 +544,38 @@ public class CZonaSelLinExtru : CZonaSeleccion
     /// </summary>
     public override void GenerateOutline(ZoneOutlineInstance anOutline)
     {
-        TVector3[] array = new TVector3[4];
+        TVector3[] puntosMundo = new TVector3[4];
         TAngulo tAngulo = default(TAngulo);
         TVector3 tVector = default(TVector3);
-        float num;
-        float num2;
-        this.m_Angulo.SinCos(out num, out num2);
-        GlobalMembers.SubVector(ref tVector, TVector3.Zero, new TVector3(num2 * this.m_fDespAtras, num * this.m_fDespAtras, 0f));
+        float fSin;
+        float fCos;
+        this.m_Angulo.SinCos(out fSin, out fCos);
+        GlobalMembers.SubVector(ref tVector, TVector3.Zero, new TVector3(fCos * this.m_fDespAtras, fSin * this.m_fDespAtras, 0f));
         tAngulo.SetResta(this.m_Angulo, TAngulo.c_90_Ang);
-        tAngulo.SinCos(out num, out num2);
-        array[0].x = num2 * this.m_fAnchDer + tVector.x;
-        array[0].y = num * this.m_fAnchDer + tVector.y;
-        array[0].z = tVector.z + this.m_fDespZ;
-        array[1].x = array[0].x;
-        array[1].y = array[0].y;
-        array[1].z = array[0].z + this.m_fAltura;
+        tAngulo.SinCos(out fSin, out fCos);
+        puntosMundo[0].x = fCos * this.m_fAnchDer + tVector.x;
+        puntosMundo[0].y = fSin * this.m_fAnchDer + tVector.y;
+        puntosMundo[0].z = tVector.z + this.m_fDespZ;
+        puntosMundo[1].x = puntosMundo[0].x;
+        puntosMundo[1].y = puntosMundo[0].y;
+        puntosMundo[1].z = puntosMundo[0].z + this.m_fAltura;
         tAngulo.SetSuma(this.m_Angulo, TAngulo.c_90_Ang);
-        tAngulo.SinCos(out num, out num2);
-        array[3].x = num2 * this.m_fAnchIzq + tVector.x;
-        array[3].y = num * this.m_fAnchIzq + tVector.y;
-        array[3].z = array[0].z;
-        array[2].x = array[3].x;
-        array[2].y = array[3].y;
-        array[2].z = array[1].z;
-        UnityEngine.Vector3[] array2 = new UnityEngine.Vector3[4];
+        tAngulo.SinCos(out fSin, out fCos);
+        puntosMundo[3].x = fCos * this.m_fAnchIzq + tVector.x;
+        puntosMundo[3].y = fSin * this.m_fAnchIzq + tVector.y;
+        puntosMundo[3].z = puntosMundo[0].z;
+        puntosMundo[2].x = puntosMundo[3].x;
+        puntosMundo[2].y = puntosMundo[3].y;
+        puntosMundo[2].z = puntosMundo[1].z;
+        UnityEngine.Vector3[] puntosOutline = new UnityEngine.Vector3[4];
         float worldScale = OriginalGame.Instance().m_worldScale;
         float outlineScale = OriginalGame.Instance().m_outlineScale;
         for (int i = 0; i < 4; i++)
         {
-            array2[i].Set(array[i].x, array[i].z, array[i].y);
-            array2[i] *= worldScale * outlineScale;
+            puntosOutline[i].Set(puntosMundo[i].x, puntosMundo[i].z, puntosMundo[i].y);
+            puntosOutline[i] *= worldScale * outlineScale;
         }
         UnityEngine.Vector3 btmCenterPos = new UnityEngine.Vector3(this.m_Pos.x, this.m_Pos.z, this.m_Pos.y) * worldScale;
-        anOutline.Init(btmCenterPos, array2, 0.75f);
+        anOutline.Init(btmCenterPos, puntosOutline, 0.75f);
     }
 }

@@ -20,45 +20,45 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 	/// </summary>
 	public override int Init(CMsb pMsb)
 	{
-		int num = 0;
+		int result = 0;
 		this.End();
 		this.BorraVars();
-		if (num == 0)
+		if (result == 0)
 		{
-			CMsb cMsb = pMsb.FindKey("SEMI_ANCHURA");
-			if (cMsb != null)
+			CMsb msbSemiAnchura = pMsb.FindKey("SEMI_ANCHURA");
+			if (msbSemiAnchura != null)
 			{
-				this.m_fSemiAnchura = cMsb.GetFloat();
+				this.m_fSemiAnchura = msbSemiAnchura.GetFloat();
 			}
 			else
 			{
 				this.m_fSemiAnchura = 0f;
 			}
 			// Assigning 0 first keeps the field defined even on the failure path.
-			if (cMsb == null)
+			if (msbSemiAnchura == null)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			CMsb cMsb2 = pMsb.FindKey("IGUAL_CUANDO_INVERTIDA");
-			if (cMsb2 != null)
+			CMsb msbIgualInvertida = pMsb.FindKey("IGUAL_CUANDO_INVERTIDA");
+			if (msbIgualInvertida != null)
 			{
-				this.m_bIgualCuandoInvertida = cMsb2.GetBool();
+				this.m_bIgualCuandoInvertida = msbIgualInvertida.GetBool();
 			}
 			else
 			{
 				this.m_bIgualCuandoInvertida = false;
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			// The base Init gets the radius truncated to an int. For example, half-width 3 and
 			// height 8 give |(3, 4)| = 5.
-			num = this.Init((int)this.CalcularRadio());
+			result = this.Init((int)this.CalcularRadio());
 		}
-		return num;
+		return result;
 	}
 	public override void End()
 	{
@@ -192,32 +192,32 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 				}
 				else
 				{
-					float num = float.MaxValue;
-					float num2 = float.MinValue;
-					for (uint num3 = 0U; num3 < CZonaSeleccion.s_Poly_Temp1.GetNVertices(); num3 += 1U)
+					float yMin = float.MaxValue;
+					float yMax = float.MinValue;
+					for (uint uVertice = 0U; uVertice < CZonaSeleccion.s_Poly_Temp1.GetNVertices(); uVertice += 1U)
 					{
-						TVector2 vertex = CZonaSeleccion.s_Poly_Temp1.GetVertex(num3);
-						if (vertex.y > num2)
+						TVector2 vertex = CZonaSeleccion.s_Poly_Temp1.GetVertex(uVertice);
+						if (vertex.y > yMax)
 						{
-							num2 = vertex.y;
+							yMax = vertex.y;
 						}
-						if (vertex.y < num)
+						if (vertex.y < yMin)
 						{
-							num = vertex.y;
+							yMin = vertex.y;
 						}
 					}
-					float num4;
-					if (num2 - num > 25f)
+					float yLimite;
+					if (yMax - yMin > 25f)
 					{
-						num4 = num + 25f;
+						yLimite = yMin + 25f;
 					}
 					else
 					{
-						num4 = (num + num2) * 0.5f;
+						yLimite = (yMin + yMax) * 0.5f;
 					}
 					// Being at or below the bound is required, so the lower half in map
 					// coordinates counts. This assumes map y grows downwards on screen.
-					result = (tVector.y <= num4);
+					result = (tVector.y <= yLimite);
 				}
 			}
 			// Releases the scratch polygon on both the hit and the miss path.
@@ -277,28 +277,28 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 	private TRect GetRect(CTransformacionMundo pTrans)
 	{
 		TRect result = default(TRect);
-		TVector2[] array = new TVector2[4];
-		TVector3[] array2 = new TVector3[4];
-		array2[0].x = this.m_Pos.x + pTrans.GetCosGiro() * this.m_fRadio_ModoNoColgado;
-		array2[0].y = this.m_Pos.y + pTrans.GetSinGiro() * this.m_fRadio_ModoNoColgado;
-		array2[0].z = this.m_Pos.z - this.m_fRadio_ModoNoColgado;
-		array2[1].x = this.m_Pos.x + pTrans.GetCosGiro() * this.m_fRadio_ModoNoColgado;
-		array2[1].y = this.m_Pos.y + pTrans.GetSinGiro() * this.m_fRadio_ModoNoColgado;
-		array2[1].z = this.m_Pos.z + this.m_fRadio_ModoNoColgado + this.m_fAltura_ModoNoColgado;
-		array2[2].x = this.m_Pos.x + -pTrans.GetCosGiro() * this.m_fRadio_ModoNoColgado;
-		array2[2].y = this.m_Pos.y + -pTrans.GetSinGiro() * this.m_fRadio_ModoNoColgado;
-		array2[2].z = this.m_Pos.z - this.m_fRadio_ModoNoColgado;
-		array2[3].x = this.m_Pos.x + -pTrans.GetCosGiro() * this.m_fRadio_ModoNoColgado;
-		array2[3].y = this.m_Pos.y + -pTrans.GetSinGiro() * this.m_fRadio_ModoNoColgado;
-		array2[3].z = this.m_Pos.z + this.m_fRadio_ModoNoColgado + this.m_fAltura_ModoNoColgado;
+		TVector2[] puntosMapa = new TVector2[4];
+		TVector3[] puntosMundo = new TVector3[4];
+		puntosMundo[0].x = this.m_Pos.x + pTrans.GetCosGiro() * this.m_fRadio_ModoNoColgado;
+		puntosMundo[0].y = this.m_Pos.y + pTrans.GetSinGiro() * this.m_fRadio_ModoNoColgado;
+		puntosMundo[0].z = this.m_Pos.z - this.m_fRadio_ModoNoColgado;
+		puntosMundo[1].x = this.m_Pos.x + pTrans.GetCosGiro() * this.m_fRadio_ModoNoColgado;
+		puntosMundo[1].y = this.m_Pos.y + pTrans.GetSinGiro() * this.m_fRadio_ModoNoColgado;
+		puntosMundo[1].z = this.m_Pos.z + this.m_fRadio_ModoNoColgado + this.m_fAltura_ModoNoColgado;
+		puntosMundo[2].x = this.m_Pos.x + -pTrans.GetCosGiro() * this.m_fRadio_ModoNoColgado;
+		puntosMundo[2].y = this.m_Pos.y + -pTrans.GetSinGiro() * this.m_fRadio_ModoNoColgado;
+		puntosMundo[2].z = this.m_Pos.z - this.m_fRadio_ModoNoColgado;
+		puntosMundo[3].x = this.m_Pos.x + -pTrans.GetCosGiro() * this.m_fRadio_ModoNoColgado;
+		puntosMundo[3].y = this.m_Pos.y + -pTrans.GetSinGiro() * this.m_fRadio_ModoNoColgado;
+		puntosMundo[3].z = this.m_Pos.z + this.m_fRadio_ModoNoColgado + this.m_fAltura_ModoNoColgado;
 		for (byte b = 0; b < 4; b += 1)
 		{
-			pTrans.MundoAMapa(ref array[(int)b], array2[(int)b]);
+			pTrans.MundoAMapa(ref puntosMapa[(int)b], puntosMundo[(int)b]);
 		}
-		result.x = (int)math.floor(array[3].x);
-		result.y = (int)math.floor(array[3].y);
-		result.w = (int)math.ceil(array[0].x) - result.x;
-		result.h = (int)math.ceil(array[0].y) - result.y;
+		result.x = (int)math.floor(puntosMapa[3].x);
+		result.y = (int)math.floor(puntosMapa[3].y);
+		result.w = (int)math.ceil(puntosMapa[0].x) - result.x;
+		result.h = (int)math.ceil(puntosMapa[0].y) - result.y;
 		return result;
 	}
 	/// <summary>
@@ -386,31 +386,31 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 	private bool GetPoly2dMapaDeFrente(CTransformacionMundo pTrans, CPolygon2_Static pPoly)
 	{
 		pPoly.Init(4U);
-		TVector3[] array = new TVector3[4];
+		TVector3[] puntosMundo = new TVector3[4];
 		TVector2 v = default(TVector2);
 		TAngulo tAngulo = default(TAngulo);
 		tAngulo.SetResta(this.m_Angulo, TAngulo.c_90_Ang);
-		float num;
-		float num2;
-		tAngulo.SinCos(out num, out num2);
-		array[0].x = num2 * this.m_fSemiAnchura + this.m_Pos.x;
-		array[0].y = num * this.m_fSemiAnchura + this.m_Pos.y;
-		array[0].z = this.m_Pos.z;
-		array[1].x = array[0].x;
-		array[1].y = array[0].y;
-		array[1].z = array[0].z + this.m_fAltura;
+		float fSin;
+		float fCos;
+		tAngulo.SinCos(out fSin, out fCos);
+		puntosMundo[0].x = fCos * this.m_fSemiAnchura + this.m_Pos.x;
+		puntosMundo[0].y = fSin * this.m_fSemiAnchura + this.m_Pos.y;
+		puntosMundo[0].z = this.m_Pos.z;
+		puntosMundo[1].x = puntosMundo[0].x;
+		puntosMundo[1].y = puntosMundo[0].y;
+		puntosMundo[1].z = puntosMundo[0].z + this.m_fAltura;
 		tAngulo.SetSuma(this.m_Angulo, TAngulo.c_90_Ang);
-		tAngulo.SinCos(out num, out num2);
-		array[3].x = num2 * this.m_fSemiAnchura + this.m_Pos.x;
-		array[3].y = num * this.m_fSemiAnchura + this.m_Pos.y;
-		array[3].z = array[0].z;
-		array[2].x = array[3].x;
-		array[2].y = array[3].y;
-		array[2].z = array[1].z;
-		for (uint num3 = 0U; num3 < 4U; num3 += 1U)
+		tAngulo.SinCos(out fSin, out fCos);
+		puntosMundo[3].x = fCos * this.m_fSemiAnchura + this.m_Pos.x;
+		puntosMundo[3].y = fSin * this.m_fSemiAnchura + this.m_Pos.y;
+		puntosMundo[3].z = puntosMundo[0].z;
+		puntosMundo[2].x = puntosMundo[3].x;
+		puntosMundo[2].y = puntosMundo[3].y;
+		puntosMundo[2].z = puntosMundo[1].z;
+		for (uint uVertice = 0U; uVertice < 4U; uVertice += 1U)
 		{
-			this.PuntoDelanteNearPlane(pTrans, array[(int)num3], ref v);
-			pPoly.SetVertex(num3, v);
+			this.PuntoDelanteNearPlane(pTrans, puntosMundo[(int)uVertice], ref v);
+			pPoly.SetVertex(uVertice, v);
 		}
 		return true;
 	}
@@ -421,41 +421,41 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 	private bool GetPoly2dMapaDetras(CTransformacionMundo pTrans, CPolygon2_Static pPoly)
 	{
 		pPoly.Init(4U);
-		TVector3[] array = new TVector3[4];
+		TVector3[] puntosMundo = new TVector3[4];
 		TVector2 v = default(TVector2);
 		TAngulo tAngulo = default(TAngulo);
 		TVector3 tVector = default(TVector3);
-		float num;
-		float num2;
-		float num3;
-		float num4;
-		float num5;
-		float num6;
-		this.m_Angulo.SinCos(out num5, out num6);
-		num2 = num6 * 20f * 0.5f;
-		num3 = num5 * 20f * 0.5f;
-		GlobalMembers.SubVector(ref tVector, this.m_Pos, new TVector3(num2, num3, -this.m_fAltura));
+		float fLadoX;
+		float fRetrocesoX;
+		float fRetrocesoY;
+		float fLadoY;
+		float fSin;
+		float fCos;
+		this.m_Angulo.SinCos(out fSin, out fCos);
+		fRetrocesoX = fCos * 20f * 0.5f;
+		fRetrocesoY = fSin * 20f * 0.5f;
+		GlobalMembers.SubVector(ref tVector, this.m_Pos, new TVector3(fRetrocesoX, fRetrocesoY, -this.m_fAltura));
 		tAngulo.SetResta(this.m_Angulo, TAngulo.c_90_Ang);
-		tAngulo.SinCos(out num5, out num6);
-		num = num6 * this.m_fSemiAnchura;
-		num4 = num5 * this.m_fSemiAnchura;
-		array[0].x = num + tVector.x;
-		array[0].y = num4 + tVector.y;
-		array[0].z = tVector.z;
-		array[3].x = tVector.x - num;
-		array[3].y = tVector.y - num4;
-		array[3].z = tVector.z;
+		tAngulo.SinCos(out fSin, out fCos);
+		fLadoX = fCos * this.m_fSemiAnchura;
+		fLadoY = fSin * this.m_fSemiAnchura;
+		puntosMundo[0].x = fLadoX + tVector.x;
+		puntosMundo[0].y = fLadoY + tVector.y;
+		puntosMundo[0].z = tVector.z;
+		puntosMundo[3].x = tVector.x - fLadoX;
+		puntosMundo[3].y = tVector.y - fLadoY;
+		puntosMundo[3].z = tVector.z;
 		GlobalMembers.AddVector(ref tVector, tVector, new TVector3(0f, 0f, this.m_fAltura));
-		array[1].x = num + tVector.x;
-		array[1].y = num4 + tVector.y;
-		array[1].z = tVector.z;
-		array[2].x = tVector.x - num;
-		array[2].y = tVector.y - num4;
-		array[2].z = tVector.z;
-		for (uint num7 = 0U; num7 < 4U; num7 += 1U)
+		puntosMundo[1].x = fLadoX + tVector.x;
+		puntosMundo[1].y = fLadoY + tVector.y;
+		puntosMundo[1].z = tVector.z;
+		puntosMundo[2].x = tVector.x - fLadoX;
+		puntosMundo[2].y = tVector.y - fLadoY;
+		puntosMundo[2].z = tVector.z;
+		for (uint uVertice = 0U; uVertice < 4U; uVertice += 1U)
 		{
-			this.PuntoDelanteNearPlane(pTrans, array[(int)num7], ref v);
-			pPoly.SetVertex(num7, v);
+			this.PuntoDelanteNearPlane(pTrans, puntosMundo[(int)uVertice], ref v);
+			pPoly.SetVertex(uVertice, v);
 		}
 		return true;
 	}
@@ -466,17 +466,17 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 	private void GetPoly3dMundo(CPolygon3_Static pPoly)
 	{
 		pPoly.Init(4U);
-		float num;
-		float num2;
+		float fSin;
+		float fCos;
 		TAngulo tAngulo = default(TAngulo);
 		tAngulo.SetResta(this.m_Angulo, TAngulo.c_90_Ang);
-		tAngulo.SinCos(out num, out num2);
-		pPoly.SetVertex(0U, new TVector3(this.m_Pos.x + num2 * this.m_fSemiAnchura, this.m_Pos.y + num * this.m_fSemiAnchura, this.m_Pos.z));
-		pPoly.SetVertex(1U, new TVector3(this.m_Pos.x + num2 * this.m_fSemiAnchura, this.m_Pos.y + num * this.m_fSemiAnchura, this.m_Pos.z + this.m_fAltura));
+		tAngulo.SinCos(out fSin, out fCos);
+		pPoly.SetVertex(0U, new TVector3(this.m_Pos.x + fCos * this.m_fSemiAnchura, this.m_Pos.y + fSin * this.m_fSemiAnchura, this.m_Pos.z));
+		pPoly.SetVertex(1U, new TVector3(this.m_Pos.x + fCos * this.m_fSemiAnchura, this.m_Pos.y + fSin * this.m_fSemiAnchura, this.m_Pos.z + this.m_fAltura));
 		tAngulo.SetSuma(this.m_Angulo, TAngulo.c_90_Ang);
-		tAngulo.SinCos(out num, out num2);
-		pPoly.SetVertex(2U, new TVector3(this.m_Pos.x + num2 * this.m_fSemiAnchura, this.m_Pos.y + num * this.m_fSemiAnchura, this.m_Pos.z));
-		pPoly.SetVertex(3U, new TVector3(this.m_Pos.x + num2 * this.m_fSemiAnchura, this.m_Pos.y + num * this.m_fSemiAnchura, this.m_Pos.z + this.m_fAltura));
+		tAngulo.SinCos(out fSin, out fCos);
+		pPoly.SetVertex(2U, new TVector3(this.m_Pos.x + fCos * this.m_fSemiAnchura, this.m_Pos.y + fSin * this.m_fSemiAnchura, this.m_Pos.z));
+		pPoly.SetVertex(3U, new TVector3(this.m_Pos.x + fCos * this.m_fSemiAnchura, this.m_Pos.y + fSin * this.m_fSemiAnchura, this.m_Pos.z + this.m_fAltura));
 	}
 	/// <summary>
 	/// Must match the test in GetPoly2dMapa, so the quad picked there and this back-face check
