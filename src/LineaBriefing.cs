@@ -115,19 +115,19 @@ public class CLineaBriefing_STARTSIGUEBICHO : CLineaBriefing_STARTGENERICOOPERAS
 
         if (base.Init(pBriefing, pmsbLinea, TipoStart, iVisor) == 0)
         {
-            string str = pmsbLinea.FindKeyedStr("BICHO", "");
-            m_pBicho = Globals.g_pMundo.GetBichoPorToken(str, true);
+            string tokenBicho = pmsbLinea.FindKeyedStr("BICHO", "");
+            m_pBicho = Globals.g_pMundo.GetBichoPorToken(tokenBicho, true);
 
-            string a = pmsbLinea.FindKeyedStr("VELOCIDAD", "");
-            if (a.Length > 0)
+            string velocidad = pmsbLinea.FindKeyedStr("VELOCIDAD", "");
+            if (velocidad.Length > 0)
             {
-                if (Base.stricmp(a, "RAPIDO") == 0)
+                if (Base.stricmp(velocidad, "RAPIDO") == 0)
                 {
                     // RAPIDO and LENTO set the acceleration limit; any other text keeps the
                     // default of 40 set in BorraVars.
                     m_fAccMax = 80f;
                 }
-                if (Base.stricmp(a, "LENTO") == 0)
+                if (Base.stricmp(velocidad, "LENTO") == 0)
                 {
                     m_fAccMax = 20f;
                 }
@@ -214,12 +214,12 @@ public class CLineaBriefing_SETFORMATOESCRITORIO : CLineaBriefing
 
     public int Init(CBriefing pBriefing, CMsb pMsbLinea, int iFormatoEscritorio)
     {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
-        num = base.Init(pBriefing, pMsbLinea);
+        result = base.Init(pBriefing, pMsbLinea);
 
-        if (num == 0)
+        if (result == 0)
         {
             m_iFormatoEscritorio = iFormatoEscritorio;
             // Only layout 10 needs an explicit window rectangle; it must have exactly 4 values or
@@ -247,18 +247,18 @@ public class CLineaBriefing_SETFORMATOESCRITORIO : CLineaBriefing
                 }
                 else
                 {
-                    num = 1;
+                    result = 1;
                 }
             }
 
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 base.End();
             }
         }
 
-        return num;
+        return result;
     }
     public override void End()//virtual
     {
@@ -306,39 +306,39 @@ public class CLineaBriefing_STARTINTERLUDIO : CLineaBriefing_STARTGENERICO
 
     public override int Init(CBriefing pBriefing, CMsb pMsbLinea)//virtual
     {
-        int num = 0;
+        int result = 0;
 
         End();
         BorraVars();
 
         CBriefing.TTipoStart tipoStart = CBriefing.TTipoStart.INTERLUDIO;
-        num = base.Init(pBriefing, pMsbLinea, tipoStart);
+        result = base.Init(pBriefing, pMsbLinea, tipoStart);
 
-        if (num == 0)
+        if (result == 0)
         {
             m_pInterludio = new CInterludio();
-            // FILE and POSVENTANA are required; each later read is skipped once num is nonzero so
+            // FILE and POSVENTANA are required; each later read is skipped once result is nonzero so
             // the first error is kept.
-            string strFile = pMsbLinea.FindKeyedStr_OBL("FILE", ref num);
+            string strFile = pMsbLinea.FindKeyedStr_OBL("FILE", ref result);
             m_pszFile = strFile;
         }
 
-        if (num == 0)
+        if (result == 0)
         {
-            pMsbLinea.FindKeyedVectorI2_OBL("POSVENTANA", ref m_PosVentana, ref num);
+            pMsbLinea.FindKeyedVectorI2_OBL("POSVENTANA", ref m_PosVentana, ref result);
         }
 
-        if (num == 0)
+        if (result == 0)
         {
             m_bFillFondo = pMsbLinea.FindKeyedBool("FILLFONDO", false);
         }
 
-        if (num != 0)
+        if (result != 0)
         {
             LiberaVars();
             base.End();
         }
-        return num;
+        return result;
     }
     public override void End()//virtual
     {
@@ -394,22 +394,22 @@ public class CLineaBriefing_WAITMENSAJETEXTO : CLineaBriefing
 
     public override int Init(CBriefing pBriefing, CMsb pMsbLinea)//virtual
     {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
 
-        num = base.Init(pBriefing, pMsbLinea);
-        if (num == 0)
+        result = base.Init(pBriefing, pMsbLinea);
+        if (result == 0)
         {
-            m_pszMensaje = pMsbLinea.FindKeyedStr_OBL("MENSAJE", ref num);
+            m_pszMensaje = pMsbLinea.FindKeyedStr_OBL("MENSAJE", ref result);
         }
 
-        if (num != 0)
+        if (result != 0)
         {
             LiberaVars();
             base.End();
         }
-        return num;
+        return result;
 
 
     }
@@ -459,26 +459,26 @@ public class CLineaBriefing_WAITEVENTO : CLineaBriefing
 
     public override int Init(CBriefing pBriefing, CMsb pMsbLinea)//virtual
     {
-        int num = 0;
+        int result = 0;
 
         End();
         BorraVars();
-        num = base.Init(pBriefing, pMsbLinea);
+        result = base.Init(pBriefing, pMsbLinea);
 
-        if (num == 0)
+        if (result == 0)
         {
-            String strEvento = pMsbLinea.FindKeyedStr_OBL("EVENTO", ref num);
+            String strEvento = pMsbLinea.FindKeyedStr_OBL("EVENTO", ref result);
 
             // Events are compared as numbers made from the name by Str2Fli, not as strings.
             m_uEvento = Base.Str2Fli(strEvento);
         }
 
-        if (num != 0)
+        if (result != 0)
         {
             LiberaVars();
             base.End();
         }
-        return num;
+        return result;
     }
     public override void End()//virtual
     {
@@ -524,26 +524,26 @@ public class CLineaBriefing_LANZAEVENTOINTENDENCIA : CLineaBriefing
 
     public override int Init(CBriefing pBriefing, CMsb pMsbLinea)//virtual
     {
-        int num = 0;
+        int result = 0;
 
         End();
         BorraVars();
-        num = base.Init(pBriefing, pMsbLinea);
+        result = base.Init(pBriefing, pMsbLinea);
 
-        if (num == 0)
+        if (result == 0)
         {
-            string strEvento = pMsbLinea.FindKeyedStr_OBL("EVENTO", ref num);
+            string strEvento = pMsbLinea.FindKeyedStr_OBL("EVENTO", ref result);
 
             m_uEvento = Base.Str2Fli(strEvento);
 
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 base.End();
             }
         }
 
-        return num;
+        return result;
     }
     public override void End()//virtual
     {
@@ -584,38 +584,38 @@ public class CLineaBriefing_IF_GOTO : CLineaBriefing
 
     public override int Init(CBriefing pBriefing, CMsb pMsbLinea)//virtual
     {
-        int num = 0;
+        int result = 0;
 
         End();
         BorraVars();
-        num = base.Init(pBriefing, pMsbLinea);
-        if (num == 0)
+        result = base.Init(pBriefing, pMsbLinea);
+        if (result == 0)
         {
-            string strVar = pMsbLinea.FindKeyedStr_OBL("VAR", ref num);
+            string strVar = pMsbLinea.FindKeyedStr_OBL("VAR", ref result);
 
             // The flag name is turned into an id here, so the world must already exist when the
             // briefing is loaded.
             m_uVar = Globals.g_pMundo.GetIntendencia().GetFlags().GetIdByNombre(strVar);
             
-            if (num == 0)
+            if (result == 0)
             {
-                string strEtiq = pMsbLinea.FindKeyedStr_OBL("GOTO_TRUE", ref num);
+                string strEtiq = pMsbLinea.FindKeyedStr_OBL("GOTO_TRUE", ref result);
                 m_iLinea = pBriefing.GetNumLineaEtiqueta(strEtiq);
             }
-            if (num == 0)
+            if (result == 0)
             {
                 string strEtiq = pMsbLinea.FindKeyedStr("GOTO_FALSE", "");
                 m_iLineaElse = pBriefing.GetNumLineaEtiqueta(strEtiq);
             }
 
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 base.End();
             }
         }
 
-        return num;
+        return result;
     }
     public override void End()//virtual
     {
@@ -657,27 +657,27 @@ public class CLineaBriefing_GOTO : CLineaBriefing
 
     public override int Init(CBriefing pBriefing, CMsb pMsbLinea)//virtual
     {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
-        num = base.Init(pBriefing, pMsbLinea);
+        result = base.Init(pBriefing, pMsbLinea);
 
-        if (num == 0)
+        if (result == 0)
         {
-            if (num == 0)
+            if (result == 0)
             {
-                string strEtiq = pMsbLinea.FindKeyedStr_OBL("ETIQ", ref num);
+                string strEtiq = pMsbLinea.FindKeyedStr_OBL("ETIQ", ref result);
                 m_iLinea = pBriefing.GetNumLineaEtiqueta(strEtiq);
             }
 
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 base.End();
             }
         }
 
-        return num;
+        return result;
     }
     public override void End()//virtual
     {
@@ -710,42 +710,42 @@ public class CLineaBriefing_ON_ESC_GOTO : CLineaBriefing
 
     public override int Init(CBriefing pBriefing, CMsb pMsbLinea)//virtual
     {
-        int num = 0;
+        int result = 0;
 
         End();
         BorraVars();
-        num = base.Init(pBriefing, pMsbLinea);
+        result = base.Init(pBriefing, pMsbLinea);
 
 
-        if (num == 0)
+        if (result == 0)
         {
-            CMsb cMsb = pMsbLinea.FindKey("ETIQ");
-            CMsb cMsb2 = pMsbLinea.FindKey("END");
+            CMsb msbEtiq = pMsbLinea.FindKey("ETIQ");
+            CMsb msbEnd = pMsbLinea.FindKey("END");
             // ETIQ and END are mutually exclusive; giving both fails Init.
-            bool bAmbasKeys = cMsb != null && cMsb2 != null;
+            bool bAmbasKeys = msbEtiq != null && msbEnd != null;
             
             if (bAmbasKeys == true)
             {
-                num = Base.RET_FAIL_TRAP();
+                result = Base.RET_FAIL_TRAP();
             }
-            if (num == 0 && cMsb != null)
+            if (result == 0 && msbEtiq != null)
             {
-                string pszNombre = cMsb.GetStr();
+                string pszNombre = msbEtiq.GetStr();
                 m_iLinea = pBriefing.GetNumLineaEtiqueta(pszNombre);
             }
-            if (num == 0 && cMsb2 != null)
+            if (result == 0 && msbEnd != null)
             {
                 // END must be true; it stores -1 as the break target. END false is an error.
-                if (cMsb2.GetBool() == true)
+                if (msbEnd.GetBool() == true)
                 {
                     m_iLinea = -1;
                 }
                 else
                 {
-                    num = 1;
+                    result = 1;
                 }
             }
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 base.End();
@@ -753,7 +753,7 @@ public class CLineaBriefing_ON_ESC_GOTO : CLineaBriefing
 
         }
 
-        return num;
+        return result;
     }
     public override void End()//virtual
     {
