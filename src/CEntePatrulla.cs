@@ -165,7 +165,7 @@ public partial class CEntePatrulla : CEnte
 	}
 
 	/// <summary>
-	/// Each step runs only while num is still 0, so the first failure skips every later Init call
+	/// Each step runs only while result is still 0, so the first failure skips every later Init call
 	/// and its code is returned. BorraVars followed by End resets any previous state before the new
 	/// setup is read.
 	/// </summary>
@@ -173,14 +173,14 @@ public partial class CEntePatrulla : CEnte
 	{
 		BorraVars();
 		End();
-		int num = 0;
-		if (num == 0)
+		int result = 0;
+		if (result == 0)
 		{
-			num = base.Init(pMsb);
+			result = base.Init(pMsb);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = m_Random.Init(GetToken());
+			result = m_Random.Init(GetToken());
 		}
 		// The easy-mode wait before firing is halved on difficulty 1 and quartered on difficulty
 		// 2. For example, a wait of 40 ticks becomes 20 or 10, with integer division dropping
@@ -208,16 +208,16 @@ public partial class CEntePatrulla : CEnte
 			break;
 		}
 		// Any unrecognised EMPIEZA value falls back to ST_Fantasma, the same as "FANTASMA".
-		string text = pMsb.FindKeyedStr("EMPIEZA", "PATRULLANDO");
-		if (Base.strcmp(text, "PATRULLANDO") == 0)
+		string pszEmpieza = pMsb.FindKeyedStr("EMPIEZA", "PATRULLANDO");
+		if (Base.strcmp(pszEmpieza, "PATRULLANDO") == 0)
 		{
 			m_EstadoInicial = CEntePatrulla.TEstado.ST_Reagrupando;
 		}
-		else if (Base.strcmp(text, "EN_CASA") == 0)
+		else if (Base.strcmp(pszEmpieza, "EN_CASA") == 0)
 		{
 			m_EstadoInicial = CEntePatrulla.TEstado.ST_EnCasa;
 		}
-		else if (Base.strcmp(text, "FANTASMA") == 0)
+		else if (Base.strcmp(pszEmpieza, "FANTASMA") == 0)
 		{
 			m_EstadoInicial = CEntePatrulla.TEstado.ST_Fantasma;
 		}
@@ -225,52 +225,52 @@ public partial class CEntePatrulla : CEnte
 		{
 			m_EstadoInicial = CEntePatrulla.TEstado.ST_Fantasma;
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = m_Sentidos.Init();
+			result = m_Sentidos.Init();
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = m_Sentidos.LigaEntePatrulla(this);
+			result = m_Sentidos.LigaEntePatrulla(this);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = m_EventoInteresante.Init();
+			result = m_EventoInteresante.Init();
 		}
 		InitEventos(pMsb.FindKey("EVENTOSRUTA"), ref m_pauEventosCambioRuta, ref m_uCantEventosCambioRuta);
 		uint uCols = (uint)pMsb.FindKeyedInt("NSOLDADOSCOLUMNA", 1);
-		uint num2 = (uint)pMsb.FindKeyedInt("NCOLUMNAS", 1);
-		if (num == 0)
+		uint uNumColumnas = (uint)pMsb.FindKeyedInt("NCOLUMNAS", 1);
+		if (result == 0)
 		{
-			num = InitMiembros(uCols, num2);
+			result = InitMiembros(uCols, uNumColumnas);
 		}
 		TVector3 pVec = default(TVector3);
 		pMsb.FindKeyedVector3("XYZ", ref pVec, TVector3.Zero);
-		float num3 = pMsb.FindKeyedFloat("ANGULO", 0f);
+		float fAngulo = pMsb.FindKeyedFloat("ANGULO", 0f);
 		// The director is created first so that it takes index 0, which GetBichoDirector and
 		// GetNombreAnim treat as the director. Its path is the level TOKEN with "_S" appended.
-		string text2 = pMsb.FindKeyedStr("ESC", "EXTERIOR");
-		int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(text2);
-		string text3 = pMsb.FindKeyedStr("TOKEN", "");
+		string pszEscenario = pMsb.FindKeyedStr("ESC", "EXTERIOR");
+		int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(pszEscenario);
+		string pszToken = pMsb.FindKeyedStr("TOKEN", "");
 		m_szAnimDirector = pMsb.FindKeyedStr("ANIMSARGENTO", "ALECABO.ANI");
 		string tPath = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}_S", new object[]
 		{
-			text3
+			pszToken
 		});
-		if (num == 0)
+		if (result == 0)
 		{
-			num = ((CreaPatrullero(tPath, idEscenarioMundoVisualByName, pVec, num3, m_szAnimDirector) != null) ? 0 : 1);
+			result = ((CreaPatrullero(tPath, idEscenarioMundoVisualByName, pVec, fAngulo, m_szAnimDirector) != null) ? 0 : 1);
 		}
 		m_szAnimSoldado = pMsb.FindKeyedStr("ANIMSOLDADO", "ALEMET.ANI");
-		if (num == 0)
+		if (result == 0)
 		{
-			num = (int)CreaPatrullerosEnFormacionColumna(uCols, num2, text3, idEscenarioMundoVisualByName, num3, m_szAnimSoldado);
+			result = (int)CreaPatrullerosEnFormacionColumna(uCols, uNumColumnas, pszToken, idEscenarioMundoVisualByName, fAngulo, m_szAnimSoldado);
 		}
 		m_tokenNodoInvasion = pMsb.FindKeyedStr("NODOINVASION", "NO_ESPECIFICADO");
-		if (num == 0)
+		if (result == 0)
 		{
 			m_pInvasion = new CInvasion();
-			num = ((m_pInvasion != null) ? 0 : 1);
+			result = ((m_pInvasion != null) ? 0 : 1);
 		}
 		// The jail is looked up only for squads that arrest. Otherwise m_iIndiceCarcel keeps
 		// whatever BorraVars left.
@@ -280,25 +280,25 @@ public partial class CEntePatrulla : CEnte
 			string carcelByToken = pMsb.FindKeyedStr("CARCEL", "");
 			m_iIndiceCarcel = Globals.g_pMundo.GetGestorCarceles().GetIndiceCarcelPorToken(carcelByToken);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			m_pSigueScript = new CSigueScript();
-			num = ((m_pSigueScript != null) ? 0 : 1);
+			result = ((m_pSigueScript != null) ? 0 : 1);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = m_pSigueScript.Init();
+			result = m_pSigueScript.Init();
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = m_pSigueScript.Attach(this);
+			result = m_pSigueScript.Attach(this);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			m_pStScript = new TStScript();
-			num = ((m_pStScript != null) ? 0 : 1);
+			result = ((m_pStScript != null) ? 0 : 1);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			m_pStScript.bDisponibleParaScript = true;
 			m_bScriptInterrumpido = false;
@@ -311,27 +311,27 @@ public partial class CEntePatrulla : CEnte
 		// start as a ghost, whatever EMPIEZA said.
 		if (pMsb2 != null)
 		{
-			if (num == 0)
+			if (result == 0)
 			{
-				num = m_RecPatrulla.Init(pMsb2.FindKey("RECPATRULLA"), m_EstadoRec);
+				result = m_RecPatrulla.Init(pMsb2.FindKey("RECPATRULLA"), m_EstadoRec);
 			}
 		}
 		else
 		{
-			if (num == 0)
+			if (result == 0)
 			{
-				num = m_RecPatrulla.Init(null, m_EstadoRec);
+				result = m_RecPatrulla.Init(null, m_EstadoRec);
 			}
 			m_EstadoInicial = CEntePatrulla.TEstado.ST_Fantasma;
 		}
 		m_szTokenZonaLlamada = pMsb.FindKeyedStr("ZONADELLAMADA", "");
 		// This check comes last so that any setup failure overrides every earlier choice of
 		// starting state with ST_Muerta.
-		if (num != 0)
+		if (result != 0)
 		{
 			m_EstadoInicial = CEntePatrulla.TEstado.ST_Muerta;
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -982,18 +982,18 @@ public partial class CEntePatrulla : CEnte
 	/// </summary>
 	public uint GetIndiceBicho(CBicho pBicho)
 	{
-		uint num = GetCantBichos();
+		uint uIndice = GetCantBichos();
 		while (true)
 		{
-			uint cantBichos = num;
-			num = cantBichos - 1;
-			if (cantBichos != 0 && GetBicho(num) != pBicho)
+			uint cantBichos = uIndice;
+			uIndice = cantBichos - 1;
+			if (cantBichos != 0 && GetBicho(uIndice) != pBicho)
 			{
 				continue;
 			}
 			break;
 		}
-		return num;
+		return uIndice;
 	}
 
 	/// <summary>
@@ -1002,12 +1002,12 @@ public partial class CEntePatrulla : CEnte
 	/// </summary>
 	public int GetIndiceBichoFuera(CBicho pBicho)
 	{
-		uint num = 0u;
-		while (num < m_uCantBichosFuera && m_papBichosFuera[num] != pBicho)
+		uint uIndice = 0u;
+		while (uIndice < m_uCantBichosFuera && m_papBichosFuera[uIndice] != pBicho)
 		{
-			num++;
+			uIndice++;
 		}
-		return (int)num;
+		return (int)uIndice;
 	}
 
 	public string GetNombreAnim(CBicho pBicho)
@@ -1024,10 +1024,10 @@ public partial class CEntePatrulla : CEnte
 	/// </summary>
 	public void SetRGBTrazaLaserPatrulleros(byte R, byte G, byte B)
 	{
-		uint num = GetCantBichos();
-		for (uint num2 = 0u; num2 < num; num2++)
+		uint uCant = GetCantBichos();
+		for (uint uBicho = 0u; uBicho < uCant; uBicho++)
 		{
-			CBicho cBicho = GetBicho(num2);
+			CBicho cBicho = GetBicho(uBicho);
 			if (cBicho != null)
 			{
 				cBicho.GetVista().SetRGBTrazaLaser(R, G, B);
