@@ -562,7 +562,7 @@ public class CVentanaVisorMundo : V_CVentana
 					break;
 				case TEvInput.TTipo.RIGHTUNCLICK:
 				{
-					bool flag = false;
+					bool bRecuadroValido = false;
 					TRect RectSeleccion = default(TRect);
 					if (!m_bVentanaDramatica)
 					{
@@ -574,7 +574,7 @@ public class CVentanaVisorMundo : V_CVentana
 							// anything smaller is treated as an ordinary click and forwarded.
 							if (RectSeleccion.w >= 4 || RectSeleccion.h >= 4)
 							{
-								flag = true;
+								bRecuadroValido = true;
 							}
 						}
 						if (m_bSeleccionRecuadroMultiAsesinaBichos && (pEvInput.ModifKeyState & 1) != 0 && (pEvInput.ModifKeyState & 4) != 0)
@@ -583,11 +583,11 @@ public class CVentanaVisorMundo : V_CVentana
 							GetRectSeleccion(ref RectSeleccion, m_PosInicioSeleccionRecuadro, m_PosFinalSeleccionRecuadro);
 							if (RectSeleccion.w >= 4 || RectSeleccion.h >= 4)
 							{
-								flag = true;
+								bRecuadroValido = true;
 							}
 						}
 					}
-					if (flag)
+					if (bRecuadroValido)
 					{
 						if (m_bSeleccionRecuadroMultiSeleccion)
 						{
@@ -732,20 +732,20 @@ public class CVentanaVisorMundo : V_CVentana
 			// additional scenario overlaid on the current one.
 			int escenarioRealDelPunto = GetEscenarioRealDelPunto(vMapPos);
 			CBicho pBicho = null;
-			for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null && pBicho == null; item = item.Next)
+			for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null && pBicho == null; nodoPref = nodoPref.Next)
 			{
-				CBicho value = item.Value;
-				if (value != null && value.m_nEscenario == escenarioRealDelPunto && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+				CBicho bichoPref = nodoPref.Value;
+				if (bichoPref != null && bichoPref.m_nEscenario == escenarioRealDelPunto && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 				{
-					pBicho = value;
+					pBicho = bichoPref;
 				}
 			}
-			for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null && pBicho == null; item2 = item2.Next)
+			for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null && pBicho == null; nodoSel = nodoSel.Next)
 			{
-				CBicho value2 = item2.Value;
-				if (value2 != null && value2.m_nEscenario == escenarioRealDelPunto && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+				CBicho bichoSel = nodoSel.Value;
+				if (bichoSel != null && bichoSel.m_nEscenario == escenarioRealDelPunto && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 				{
-					pBicho = value2;
+					pBicho = bichoSel;
 				}
 			}
 			if (pBicho != null)
@@ -755,14 +755,14 @@ public class CVentanaVisorMundo : V_CVentana
 			else
 			{
 				CDummy pDummy = null;
-				for (LinkedListNode<CDummy> item3 = Globals.g_pMundo.GetListaDummysSeleccionables().realList.First; item3 != null && pDummy == null; item3 = item3.Next)
+				for (LinkedListNode<CDummy> nodoDummy = Globals.g_pMundo.GetListaDummysSeleccionables().realList.First; nodoDummy != null && pDummy == null; nodoDummy = nodoDummy.Next)
 				{
-					CDummy value3 = item3.Value;
+					CDummy dummy = nodoDummy.Value;
 					// Dummies are filtered by the displayed scenario, not by the additional
 					// scenario under the point.
-					if (value3 != null && value3.GetBicho() != null && value3.GetSector() != null && value3.GetSector().GetIndiceEscenario() == GetEscenario() && value3.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+					if (dummy != null && dummy.GetBicho() != null && dummy.GetSector() != null && dummy.GetSector().GetIndiceEscenario() == GetEscenario() && dummy.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 					{
-						pDummy = value3;
+						pDummy = dummy;
 					}
 				}
 				if (pDummy != null)
@@ -771,12 +771,12 @@ public class CVentanaVisorMundo : V_CVentana
 				}
 				else
 				{
-					for (LinkedListNode<CArea> item4 = Globals.g_pMundo.GetListaAreas().realList.First; item4 != null; item4 = item4.Next)
+					for (LinkedListNode<CArea> nodoArea = Globals.g_pMundo.GetListaAreas().realList.First; nodoArea != null; nodoArea = nodoArea.Next)
 					{
-						CArea value4 = item4.Value;
-						if (value4 != null && value4.GetEscenario() == GetEscenario() && value4.ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+						CArea area = nodoArea.Value;
+						if (area != null && area.GetEscenario() == GetEscenario() && area.ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 						{
-							somethingInteresantToDisplay = value4.GetToolTip();
+							somethingInteresantToDisplay = area.GetToolTip();
 						}
 					}
 				}
@@ -819,20 +819,20 @@ public class CVentanaVisorMundo : V_CVentana
 		v2Position.y = (int)vMapPos.y;
 		int escenarioRealDelPunto = GetEscenarioRealDelPunto(vMapPos);
 		CBicho pBicho = null;
-		for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null && pBicho == null; item = item.Next)
+		for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null && pBicho == null; nodoPref = nodoPref.Next)
 		{
-			CBicho value = item.Value;
-			if (value != null && value.m_nEscenario == escenarioRealDelPunto && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CBicho bichoPref = nodoPref.Value;
+			if (bichoPref != null && bichoPref.m_nEscenario == escenarioRealDelPunto && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				pBicho = value;
+				pBicho = bichoPref;
 			}
 		}
-		for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null && pBicho == null; item2 = item2.Next)
+		for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null && pBicho == null; nodoSel = nodoSel.Next)
 		{
-			CBicho value2 = item2.Value;
-			if (value2 != null && value2.m_nEscenario == escenarioRealDelPunto && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CBicho bichoSel = nodoSel.Value;
+			if (bichoSel != null && bichoSel.m_nEscenario == escenarioRealDelPunto && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				pBicho = value2;
+				pBicho = bichoSel;
 			}
 		}
 		if (pBicho != null)
@@ -840,12 +840,12 @@ public class CVentanaVisorMundo : V_CVentana
 			result.pBicho = pBicho;
 		}
 		CArea cArea = null;
-		for (LinkedListNode<CArea> item3 = Globals.g_pMundo.GetListaAreas().realList.First; item3 != null && cArea == null; item3 = item3.Next)
+		for (LinkedListNode<CArea> nodoArea = Globals.g_pMundo.GetListaAreas().realList.First; nodoArea != null && cArea == null; nodoArea = nodoArea.Next)
 		{
-			CArea value3 = item3.Value;
-			if (value3 != null && value3.GetEscenario() == GetEscenario() && value3.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CArea area = nodoArea.Value;
+			if (area != null && area.GetEscenario() == GetEscenario() && area.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				cArea = value3;
+				cArea = area;
 			}
 		}
 		if (cArea != null)
@@ -1168,16 +1168,16 @@ public class CVentanaVisorMundo : V_CVentana
 	/// </summary>
 	public void UserZoom(float fZoomParam)
 	{
-		bool flag = true;
+		bool bZoomPermitido = true;
 		if ((m_BloqueoVisor.TipoBloqueo & 0xF) != 0 && fZoomParam < m_BloqueoVisor.fZoomMinPorScroll)
 		{
-			flag = false;
+			bZoomPermitido = false;
 		}
 		if ((m_BloqueoVisor.TipoBloqueo & 0x30) != 0 && (fZoomParam < m_BloqueoVisor.fZoomMin || fZoomParam > m_BloqueoVisor.fZoomMax))
 		{
-			flag = false;
+			bZoomPermitido = false;
 		}
-		if (flag)
+		if (bZoomPermitido)
 		{
 			float fZoomAct = GetZoom();
 			TVector2 v2PivotePantallaYMapa = default(TVector2);
@@ -2318,20 +2318,20 @@ public class CVentanaVisorMundo : V_CVentana
 		v2Position.x = (int)vMapaBajoCursor.x;
 		v2Position.y = (int)vMapaBajoCursor.y;
 		int escenarioRealDelPunto = GetEscenarioRealDelPunto(vMapaBajoCursor);
-		for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null && pBicho == null; item = item.Next)
+		for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null && pBicho == null; nodoPref = nodoPref.Next)
 		{
-			CBicho value = item.Value;
-			if (value != null && value.m_nEscenario == escenarioRealDelPunto && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CBicho bichoPref = nodoPref.Value;
+			if (bichoPref != null && bichoPref.m_nEscenario == escenarioRealDelPunto && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				pBicho = value;
+				pBicho = bichoPref;
 			}
 		}
-		for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null && pBicho == null; item2 = item2.Next)
+		for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null && pBicho == null; nodoSel = nodoSel.Next)
 		{
-			CBicho value2 = item2.Value;
-			if (value2 != null && value2.m_nEscenario == escenarioRealDelPunto && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CBicho bichoSel = nodoSel.Value;
+			if (bichoSel != null && bichoSel.m_nEscenario == escenarioRealDelPunto && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				pBicho = value2;
+				pBicho = bichoSel;
 			}
 		}
 		return pBicho;
@@ -2732,20 +2732,20 @@ public class CVentanaVisorMundo : V_CVentana
 	{
 		CSupraInterfaz SupraInter = Globals.g_pJuego.GetSupraInterfaz();
 		CLinkedListPtr<CBicho> ListaBichosSeleccionados = new CLinkedListPtr<CBicho>();
-		for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null; item = item.Next)
+		for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null; nodoPref = nodoPref.Next)
 		{
-			CBicho value = item.Value;
-			if (value != null && value.m_nEscenario == GetEscenario() && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+			CBicho bichoPref = nodoPref.Value;
+			if (bichoPref != null && bichoPref.m_nEscenario == GetEscenario() && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 			{
-				ListaBichosSeleccionados.Inserta(value);
+				ListaBichosSeleccionados.Inserta(bichoPref);
 			}
 		}
-		for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null; item2 = item2.Next)
+		for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null; nodoSel = nodoSel.Next)
 		{
-			CBicho value2 = item2.Value;
-			if (value2 != null && value2.m_nEscenario == GetEscenario() && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+			CBicho bichoSel = nodoSel.Value;
+			if (bichoSel != null && bichoSel.m_nEscenario == GetEscenario() && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 			{
-				ListaBichosSeleccionados.Inserta(value2);
+				ListaBichosSeleccionados.Inserta(bichoSel);
 			}
 		}
 		new CLinkedListPtr<CDummy>();
@@ -3502,31 +3502,31 @@ public class CVentanaVisorMundo : V_CVentana
 	{
 		CSupraInterfaz SupraInter = Globals.g_pJuego.GetSupraInterfaz();
 		CLinkedListPtr<CBicho> ListaBichosSeleccionados = new CLinkedListPtr<CBicho>();
-		for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null; item = item.Next)
+		for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null; nodoPref = nodoPref.Next)
 		{
 			CBicho pBichoSinaptico = null;
-			CBicho value = item.Value;
-			// The additional-scenario lookup runs before the null check on value.
-			CPolygon2 pAdicional = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, value.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
-			if (value == null || (value.m_nEscenario != GetEscenario() && pAdicional == null))
+			CBicho bichoPref = nodoPref.Value;
+			// The additional-scenario lookup runs before the null check on bichoPref.
+			CPolygon2 pAdicional = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, bichoPref.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
+			if (bichoPref == null || (bichoPref.m_nEscenario != GetEscenario() && pAdicional == null))
 			{
 				continue;
 			}
 			bool bAliadoScriptSeleccionable = false;
-			if (value.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(value))
+			if (bichoPref.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(bichoPref))
 			{
 				bAliadoScriptSeleccionable = true;
 			}
-			if (bAliadoScriptSeleccionable || value.GetFlagsCursor().IsSet(1u))
+			if (bAliadoScriptSeleccionable || bichoPref.GetFlagsCursor().IsSet(1u))
 			{
-				if (value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+				if (bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 				{
-					pBichoSinaptico = value;
+					pBichoSinaptico = bichoPref;
 				}
 			}
-			else if (value.GetTipoBicho() == TipoBicho.TPB_VEHICULO && value.GetHabitaculo() != null && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+			else if (bichoPref.GetTipoBicho() == TipoBicho.TPB_VEHICULO && bichoPref.GetHabitaculo() != null && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 			{
-				TPasajero tPasajero = value.GetHabitaculo().GetpConductor();
+				TPasajero tPasajero = bichoPref.GetHabitaculo().GetpConductor();
 				if (tPasajero != null)
 				{
 					CBicho auxiConductor = tPasajero.pBicho;
@@ -3537,7 +3537,7 @@ public class CVentanaVisorMundo : V_CVentana
 				}
 				else
 				{
-					CBicho pAux = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(value);
+					CBicho pAux = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(bichoPref);
 					if (pAux != null)
 					{
 						pBichoSinaptico = pAux;
@@ -3556,39 +3556,39 @@ public class CVentanaVisorMundo : V_CVentana
 				}
 			}
 		}
-		for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null; item2 = item2.Next)
+		for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null; nodoSel = nodoSel.Next)
 		{
 			CBicho pBichoSinaptico2 = null;
-			CBicho value2 = item2.Value;
-			CPolygon2 pAdicional2 = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, value2.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
-			if (value2 == null)
+			CBicho bichoSel = nodoSel.Value;
+			CPolygon2 pAdicional2 = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, bichoSel.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
+			if (bichoSel == null)
 			{
 				continue;
 			}
-			if (value2.m_nEscenario != GetEscenario() && pAdicional2 == null)
+			if (bichoSel.m_nEscenario != GetEscenario() && pAdicional2 == null)
 			{
-				if (value2.GetDummy() != null && EsSeleccionableBichoPorDummy(value2, RectSeleccion))
+				if (bichoSel.GetDummy() != null && EsSeleccionableBichoPorDummy(bichoSel, RectSeleccion))
 				{
-					pBichoSinaptico2 = value2;
+					pBichoSinaptico2 = bichoSel;
 				}
 			}
 			else
 			{
 				bool bAliadoScriptSeleccionable2 = false;
-				if (value2.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(value2))
+				if (bichoSel.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(bichoSel))
 				{
 					bAliadoScriptSeleccionable2 = true;
 				}
-				if (bAliadoScriptSeleccionable2 || value2.GetFlagsCursor().IsSet(1u))
+				if (bAliadoScriptSeleccionable2 || bichoSel.GetFlagsCursor().IsSet(1u))
 				{
-					if (value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+					if (bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 					{
-						pBichoSinaptico2 = value2;
+						pBichoSinaptico2 = bichoSel;
 					}
 				}
-				else if (value2.GetTipoBicho() == TipoBicho.TPB_VEHICULO && value2.GetHabitaculo() != null && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+				else if (bichoSel.GetTipoBicho() == TipoBicho.TPB_VEHICULO && bichoSel.GetHabitaculo() != null && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 				{
-					TPasajero tPasajero2 = value2.GetHabitaculo().GetpConductor();
+					TPasajero tPasajero2 = bichoSel.GetHabitaculo().GetpConductor();
 					if (tPasajero2 != null)
 					{
 						CBicho auxiConductor2 = tPasajero2.pBicho;
@@ -3599,7 +3599,7 @@ public class CVentanaVisorMundo : V_CVentana
 					}
 					else
 					{
-						CBicho pAux2 = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(value2);
+						CBicho pAux2 = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(bichoSel);
 						if (pAux2 != null)
 						{
 							pBichoSinaptico2 = pAux2;
@@ -3981,13 +3981,13 @@ public class CVentanaVisorMundo : V_CVentana
 			if (SupraInter != null && SupraInter.IsOk())
 			{
 				TVector3 vMenorZAux = TVector3.Zero;
-				for (LinkedListNode<CArea> item = Globals.g_pMundo.GetListaAreas().realList.First; item != null; item = item.Next)
+				for (LinkedListNode<CArea> nodoArea = Globals.g_pMundo.GetListaAreas().realList.First; nodoArea != null; nodoArea = nodoArea.Next)
 				{
-					CArea value = item.Value;
-					if (value != null && value.GetEscenario() == iEscenarioReal && value.ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter != null && SupraInter.CompruebaCursorEsSensibleAArea(value))
+					CArea area = nodoArea.Value;
+					if (area != null && area.GetEscenario() == iEscenarioReal && area.ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter != null && SupraInter.CompruebaCursorEsSensibleAArea(area))
 					{
 						TVector3 vAux5 = default(TVector3);
-						bool bGood = value.CalcPoint3D(pDescripcionPosicionCursor.PosMapa, TransMundo, ref vAux5);
+						bool bGood = area.CalcPoint3D(pDescripcionPosicionCursor.PosMapa, TransMundo, ref vAux5);
 						TVector3 vAux = default(TVector3);
 						TransMundo.MundoAMapa3D(ref vAux, vAux5);
 						// Among overlapping areas, the one with the smallest projected depth wins.
@@ -3995,13 +3995,13 @@ public class CVentanaVisorMundo : V_CVentana
 						{
 							if (bGood && vMenorZAux.z > vAux.z)
 							{
-								pDescripcionPosicionCursor.pAreaBajoCursor = value;
+								pDescripcionPosicionCursor.pAreaBajoCursor = area;
 								vMenorZAux = vAux;
 							}
 						}
 						else
 						{
-							pDescripcionPosicionCursor.pAreaBajoCursor = value;
+							pDescripcionPosicionCursor.pAreaBajoCursor = area;
 							vMenorZAux = vAux;
 						}
 					}
@@ -4013,48 +4013,48 @@ public class CVentanaVisorMundo : V_CVentana
 		pDescripcionPosicionCursor.pBichoBajoCursor = null;
 		if (SupraInter != null)
 		{
-			for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item2 != null; item2 = item2.Next)
+			for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null; nodoPref = nodoPref.Next)
 			{
-				CBicho value2 = item2.Value;
-				if (value2 != null && value2.m_nEscenario == iEscenarioReal && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(value2))
+				CBicho bichoPref = nodoPref.Value;
+				if (bichoPref != null && bichoPref.m_nEscenario == iEscenarioReal && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(bichoPref))
 				{
 					TVector3 vPos2 = default(TVector3);
-					TransMundo.MundoAMapa3D(ref vPos2, value2.GetPos());
+					TransMundo.MundoAMapa3D(ref vPos2, bichoPref.GetPos());
 					if (pDescripcionPosicionCursor.pBichoBajoCursor != null)
 					{
 						if (vMenorZ.z > vPos2.z)
 						{
-							pDescripcionPosicionCursor.pBichoBajoCursor = value2;
+							pDescripcionPosicionCursor.pBichoBajoCursor = bichoPref;
 							vMenorZ = vPos2;
 						}
 					}
 					else
 					{
-						pDescripcionPosicionCursor.pBichoBajoCursor = value2;
+						pDescripcionPosicionCursor.pBichoBajoCursor = bichoPref;
 						vMenorZ = vPos2;
 					}
 				}
 			}
 			if (pDescripcionPosicionCursor.pBichoBajoCursor == null)
 			{
-				for (LinkedListNode<CBicho> item3 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item3 != null; item3 = item3.Next)
+				for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null; nodoSel = nodoSel.Next)
 				{
-					CBicho value3 = item3.Value;
-					if (value3 != null && value3.m_nEscenario == iEscenarioReal && value3.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(value3))
+					CBicho bichoSel = nodoSel.Value;
+					if (bichoSel != null && bichoSel.m_nEscenario == iEscenarioReal && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(bichoSel))
 					{
 						TVector3 vPos3 = default(TVector3);
-						TransMundo.MundoAMapa3D(ref vPos3, value3.GetPos());
+						TransMundo.MundoAMapa3D(ref vPos3, bichoSel.GetPos());
 						if (pDescripcionPosicionCursor.pBichoBajoCursor != null)
 						{
 							if (vMenorZ.z > vPos3.z)
 							{
-								pDescripcionPosicionCursor.pBichoBajoCursor = value3;
+								pDescripcionPosicionCursor.pBichoBajoCursor = bichoSel;
 								vMenorZ = vPos3;
 							}
 						}
 						else
 						{
-							pDescripcionPosicionCursor.pBichoBajoCursor = value3;
+							pDescripcionPosicionCursor.pBichoBajoCursor = bichoSel;
 							vMenorZ = vPos3;
 						}
 					}
@@ -4062,24 +4062,24 @@ public class CVentanaVisorMundo : V_CVentana
 			}
 			TVector3 vPosAux = TVector3.Zero;
 			pDescripcionPosicionCursor.pDummyBajoCursor = null;
-			for (LinkedListNode<CDummy> item4 = Globals.g_pMundo.GetListaDummysSeleccionables().realList.First; item4 != null && pDescripcionPosicionCursor.pDummyBajoCursor == null; item4 = item4.Next)
+			for (LinkedListNode<CDummy> nodoDummy = Globals.g_pMundo.GetListaDummysSeleccionables().realList.First; nodoDummy != null && pDescripcionPosicionCursor.pDummyBajoCursor == null; nodoDummy = nodoDummy.Next)
 			{
-				CDummy value4 = item4.Value;
-				if (value4 != null && value4.GetBicho() != null && value4.GetSector() != null && value4.GetSector().GetIndiceEscenario() == m_nEscenario && value4.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(value4.GetBicho()))
+				CDummy dummy = nodoDummy.Value;
+				if (dummy != null && dummy.GetBicho() != null && dummy.GetSector() != null && dummy.GetSector().GetIndiceEscenario() == m_nEscenario && dummy.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(dummy.GetBicho()))
 				{
 					TVector3 vPos4 = default(TVector3);
-					TransMundo.MundoAMapa3D(ref vPos4, value4.GetPos());
+					TransMundo.MundoAMapa3D(ref vPos4, dummy.GetPos());
 					if (pDescripcionPosicionCursor.pDummyBajoCursor != null)
 					{
 						if (vPosAux.z > vPos4.z)
 						{
-							pDescripcionPosicionCursor.pDummyBajoCursor = value4;
+							pDescripcionPosicionCursor.pDummyBajoCursor = dummy;
 							vPosAux = vPos4;
 						}
 					}
 					else
 					{
-						pDescripcionPosicionCursor.pDummyBajoCursor = value4;
+						pDescripcionPosicionCursor.pDummyBajoCursor = dummy;
 						vPosAux = vPos4;
 					}
 				}
