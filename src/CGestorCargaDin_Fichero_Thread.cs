@@ -29,21 +29,21 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 		Init();
 		if (IsOk())
 		{
-			bool flag = true;
+			bool bOk = true;
 			m_uMaximosEnCola = uMaximosEnCola;
 			m_paColaDeCarga = Arrays.NewArray<TEntradaDeCarga>(m_uMaximosEnCola);
 			if (m_paColaDeCarga != null)
 			{
-				for (uint num = 0u; num < m_uMaximosEnCola; num++)
+				for (uint uEntrada = 0u; uEntrada < m_uMaximosEnCola; uEntrada++)
 				{
-					m_paColaDeCarga[num].pDestCarga = null;
+					m_paColaDeCarga[uEntrada].pDestCarga = null;
 				}
 			}
 			else
 			{
-				flag = false;
+				bOk = false;
 			}
-			if (!flag)
+			if (!bOk)
 			{
 				End();
 			}
@@ -94,16 +94,16 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 
 	public override bool RegistraVisor(CVisorYUV pVisor)
 	{
-		bool flag = true;
+		bool result = true;
 		if (pVisor != null && IsOk())
 		{
-			flag = m_ListaVisores.InsUltimo(pVisor);
+			result = m_ListaVisores.InsUltimo(pVisor);
 		}
 		else
 		{
-			flag = false;
+			result = false;
 		}
-		return flag;
+		return result;
 	}
 
 	public override bool InvalidaCargasVisor(CVisorYUV pVisor)
@@ -117,16 +117,16 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 	/// </summary>
 	public override bool EjecutaCargaVisores(uint uLimite = 0)
 	{
-		bool flag = true;
+		bool result = true;
 		if (IsOk())
 		{
 			m_ListaVisores.Init();
 		}
 		else
 		{
-			flag = false;
+			result = false;
 		}
-		return flag;
+		return result;
 	}
 
 	public override CVirtualEscenario GetEscenario(uint uEscenario)
@@ -185,7 +185,7 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 	/// </summary>
 	private bool InitEscenarioCargaDin(uint uEscenario, string pszFichero, TEscenarioCargaDin pECD)
 	{
-		bool flag = true;
+		bool bOk = true;
 		pECD.uEscenario = uEscenario;
 		pECD.fFichero = Globals.g_pSistemaFicheros.Open(pszFichero, CSistemaFicheros.TTipoOpen.READ, true);
 		if (pECD.fFichero == null)
@@ -195,84 +195,84 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 		pECD.m_baseOffset = pECD.fFichero.Tell();
 		THeader_Y64 tHeader_Y = new THeader_Y64();
 		tHeader_Y.LoadFrom(pECD.fFichero);
-		if (flag)
+		if (bOk)
 		{
 			if (tHeader_Y.uIdFichero != Base.STR2FLI('E', 'D', 'C', 'F'))
 			{
-				flag = false;
+				bOk = false;
 			}
 			else if (tHeader_Y.uVersion != 65536 && tHeader_Y.uVersion != 131072)
 			{
-				flag = false;
+				bOk = false;
 			}
 			else if (tHeader_Y.uNumEscenarios != 1)
 			{
 				pECD.pEscenario = null;
-				flag = false;
+				bOk = false;
 			}
 			else
 			{
 				pECD.pEscenario = new CVirtualEscenario();
 			}
 		}
-		if (flag)
+		if (bOk)
 		{
 			pECD.RefEscenario.LoadFrom(pECD.fFichero);
 		}
-		if (flag)
+		if (bOk)
 		{
 			// Palettes are read only to advance the file position past them.
 			TPaletasDescompresionYUV_Y64 tPaletasDescompresionYUV_Y = new TPaletasDescompresionYUV_Y64();
 			tPaletasDescompresionYUV_Y.LoadFrom(pECD.fFichero);
 		}
-		if (flag && pECD.pEscenario != null)
+		if (bOk && pECD.pEscenario != null)
 		{
-			uint num = 0u;
-			uint num2 = 0u;
+			uint uNumVistas = 0u;
+			uint uNumZooms = 0u;
 			pECD.fFichero.Seek(pECD.m_baseOffset + (int)pECD.RefEscenario.uPosicionEnFichero, CFichero.TTipoSeek.SET);
-			num = pECD.fFichero.ReadUint();
-			num2 = pECD.fFichero.ReadUint();
+			uNumVistas = pECD.fFichero.ReadUint();
+			uNumZooms = pECD.fFichero.ReadUint();
 			// The table holds views × zoom-entries offsets; views and zooms must both be nonzero.
 			// The offset array is fixed at 10×10, so larger counts would overflow it.
-			if (num != 0 && num2 != 0 && pECD.pEscenario.Init(num, num2))
+			if (uNumVistas != 0 && uNumZooms != 0 && pECD.pEscenario.Init(uNumVistas, uNumZooms))
 			{
-				uint[][] array = Arrays.NewArray<uint>(10, 10);
-				for (uint num3 = 0u; num3 < num & flag; num3++)
+				uint[][] offsetsBitmaps = Arrays.NewArray<uint>(10, 10);
+				for (uint uVistaFichero = 0u; uVistaFichero < uNumVistas & bOk; uVistaFichero++)
 				{
-					uint num4;
+					uint uVista;
 					// With exactly 5 views the file stores the last view first: file view 0 goes
 					// to slot 4 and file views 1..4 go to slots 0..3.
-					if (num == 5)
+					if (uNumVistas == 5)
 					{
-						num4 = ((num3 != 0) ? (num3 - 1) : 4);
+						uVista = ((uVistaFichero != 0) ? (uVistaFichero - 1) : 4);
 					}
 					else
 					{
-						num4 = num3;
+						uVista = uVistaFichero;
 					}
-					for (uint num5 = 0u; num5 < num2 && flag; num5++)
+					for (uint uZoom = 0u; uZoom < uNumZooms && bOk; uZoom++)
 					{
-						array[num4][num5] = pECD.fFichero.ReadUint();
+						offsetsBitmaps[uVista][uZoom] = pECD.fFichero.ReadUint();
 					}
 				}
 				// Second pass: each bitmap is read at its own offset, so the full offset table has
 				// to be loaded first.
-				for (uint num3 = 0u; num3 < num && flag; num3++)
+				for (uint uVistaFichero = 0u; uVistaFichero < uNumVistas && bOk; uVistaFichero++)
 				{
-					uint num4;
-					if (num == 5)
+					uint uVista;
+					if (uNumVistas == 5)
 					{
-						num4 = ((num3 != 0) ? (num3 - 1) : 4);
+						uVista = ((uVistaFichero != 0) ? (uVistaFichero - 1) : 4);
 					}
 					else
 					{
-						num4 = num3;
+						uVista = uVistaFichero;
 					}
-					for (uint num5 = 0u; num5 < num2 && flag; num5++)
+					for (uint uZoom = 0u; uZoom < uNumZooms && bOk; uZoom++)
 					{
 						THeaderBitmapYUV_Y64_VER_2_0 tHeaderBitmapYUV_Y64_VER_2_ = new THeaderBitmapYUV_Y64_VER_2_0();
 						tHeaderBitmapYUV_Y64_VER_2_.uNumBloquesCambio = 0u;
-						pECD.fFichero.Seek(pECD.m_baseOffset + (int)array[num4][num5], CFichero.TTipoSeek.SET);
+						pECD.fFichero.Seek(pECD.m_baseOffset + (int)offsetsBitmaps[uVista][uZoom], CFichero.TTipoSeek.SET);
 						tHeaderBitmapYUV_Y64_VER_2_.LoadFrom1(pECD.fFichero);
 						// Version 65536 headers have no second part, so their change count stays
 						// at the 0 set above.
@@ -280,26 +280,26 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 						{
 							tHeaderBitmapYUV_Y64_VER_2_.LoadFrom2(pECD.fFichero);
 						}
-						CVirtualEscenario.TLinkVirtualBitmapYUV linkVBitmap = pECD.pEscenario.GetLinkVBitmap(num4, num5);
+						CVirtualEscenario.TLinkVirtualBitmapYUV linkVBitmap = pECD.pEscenario.GetLinkVBitmap(uVista, uZoom);
 						CVirtualBitmapYUV pBitmapYUV = linkVBitmap.pBitmapYUV;
 						linkVBitmap.uNivelZoom = tHeaderBitmapYUV_Y64_VER_2_.uNivelZoom;
 						linkVBitmap.uNumBloques = tHeaderBitmapYUV_Y64_VER_2_.uNumBloques;
 						if (pBitmapYUV != null && pBitmapYUV.Init(tHeaderBitmapYUV_Y64_VER_2_.uAnchoPixels, tHeaderBitmapYUV_Y64_VER_2_.uAltoPixels, tHeaderBitmapYUV_Y64_VER_2_.uNumBloquesCambio))
 						{
 							// Block indices are stored row by row, one ushort per 64-pixel block.
-							for (uint num6 = 0u; num6 < pBitmapYUV.GetAltoBloques() && flag; num6++)
+							for (uint uFila = 0u; uFila < pBitmapYUV.GetAltoBloques() && bOk; uFila++)
 							{
-								for (uint num7 = 0u; num7 < pBitmapYUV.GetAnchoBloques() && flag; num7++)
+								for (uint uColumna = 0u; uColumna < pBitmapYUV.GetAnchoBloques() && bOk; uColumna++)
 								{
 									ushort uIdx = pECD.fFichero.ReadUshort();
-									pBitmapYUV.SetBlockIndex(num7, num6, uIdx);
+									pBitmapYUV.SetBlockIndex(uColumna, uFila, uIdx);
 								}
 							}
-							for (uint num8 = 0u; num8 < tHeaderBitmapYUV_Y64_VER_2_.uNumBloquesCambio; num8++)
+							for (uint uCambio = 0u; uCambio < tHeaderBitmapYUV_Y64_VER_2_.uNumBloquesCambio; uCambio++)
 							{
 								TInfoCambioBloqueYUV tInfoCambioBloqueYUV = new TInfoCambioBloqueYUV();
 								tInfoCambioBloqueYUV.LoadFrom(pECD.fFichero);
-								pBitmapYUV.SetBlockIndexCambios(num8, tInfoCambioBloqueYUV.idCambio, tInfoCambioBloqueYUV.uX, tInfoCambioBloqueYUV.uY, tInfoCambioBloqueYUV.uIdx);
+								pBitmapYUV.SetBlockIndexCambios(uCambio, tInfoCambioBloqueYUV.idCambio, tInfoCambioBloqueYUV.uX, tInfoCambioBloqueYUV.uY, tInfoCambioBloqueYUV.uIdx);
 							}
 							// Records the end of this bitmap's data, relative to the base offset.
 							linkVBitmap.uIdentificadorBloques = (uint)((int)pECD.fFichero.Tell() - pECD.m_baseOffset);
@@ -309,9 +309,9 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 			}
 			else
 			{
-				flag = false;
+				bOk = false;
 			}
 		}
-		return flag;
+		return bOk;
 	}
 }
