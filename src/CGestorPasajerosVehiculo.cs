@@ -62,47 +62,47 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 	{
 		this.End();
 		this.BorraVars();
-		int num = 1;
+		int result = 1;
 		if (pMsb != null)
 		{
-			string text = pMsb.FindKeyedStr("TIPO", "xxx");
-			if (global::Base.strcmp(text, "WILLIS") == 0)
+			string pszTipo = pMsb.FindKeyedStr("TIPO", "xxx");
+			if (global::Base.strcmp(pszTipo, "WILLIS") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_WILLIS;
 			}
-			else if (global::Base.strcmp(text, "KUBEL") == 0)
+			else if (global::Base.strcmp(pszTipo, "KUBEL") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_KUBEL;
 			}
-			else if (global::Base.strcmp(text, "SCOUT") == 0)
+			else if (global::Base.strcmp(pszTipo, "SCOUT") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_SCOUT;
 			}
-			else if (global::Base.strcmp(text, "TANQUE") == 0)
+			else if (global::Base.strcmp(pszTipo, "TANQUE") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_TANQUE;
 			}
-			else if (global::Base.strcmp(text, "CAMION") == 0)
+			else if (global::Base.strcmp(pszTipo, "CAMION") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_CAMION;
 			}
-			else if (global::Base.strcmp(text, "ZODIAC") == 0)
+			else if (global::Base.strcmp(pszTipo, "ZODIAC") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_ZODIAC;
 			}
-			else if (global::Base.strcmp(text, "LANCHA_MOTORA") == 0)
+			else if (global::Base.strcmp(pszTipo, "LANCHA_MOTORA") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_LANCHA_MOTORA;
 			}
-			else if (global::Base.strcmp(text, "CANION_ESTATICO") == 0)
+			else if (global::Base.strcmp(pszTipo, "CANION_ESTATICO") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_CANION_ESTATICO;
 			}
-			else if (global::Base.strcmp(text, "PATRULLERA") == 0)
+			else if (global::Base.strcmp(pszTipo, "PATRULLERA") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_PATRULLERA;
 			}
-			else if (global::Base.strcmp(text, "BARCAZA") == 0)
+			else if (global::Base.strcmp(pszTipo, "BARCAZA") == 0)
 			{
 				this.m_enmTipoVehiculo = TTipoVehiculo.TV_BARCAZA;
 			}
@@ -110,13 +110,13 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 			// positions.
 			this.m_bPasajerosEnElCentro = pMsb.FindKeyedBool("PASAJEROS_EN_EL_CENTRO", false);
 			this.m_bOk = true;
-			num = this.Init_Especifico();
+			result = this.Init_Especifico();
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			PrimSonidos.PreloadSonido(global::Base.STR2FLI('Z', 'A', 'M', 'B'));
 		}
-		return num;
+		return result;
 	}
 
 	public void End()
@@ -436,8 +436,8 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 	private void Run_Entrando()
 	{
 		this.m_TPasajeroEntrando_Iter.Set(this.m_ListaPasajerosEntrando, true);
-		float num = 0f;
-		float num2 = 0f;
+		float fAnguloTransversal = 0f;
+		float fAnguloLongitudinal = 0f;
 		CFlags cFlags = new CFlags();
 		while (!this.m_TPasajeroEntrando_Iter.IsAtEnd)
 		{
@@ -452,8 +452,8 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 			this.Run_Entrando_SinEncarar(asiento, iterator, habitaculo, pPasajero, this.m_TPasajeroEntrando_Iter);
 			if (this.m_pGestorAnimVehiculo != null)
 			{
-				this.m_pGestorAnimVehiculo.GetAngulosTransversalYLongitudinal(ref num, ref num2);
-				pPasajero.pBicho.Anim_SetInclinacionHumanoEnVehiculo(num, num2);
+				this.m_pGestorAnimVehiculo.GetAngulosTransversalYLongitudinal(ref fAnguloTransversal, ref fAnguloLongitudinal);
+				pPasajero.pBicho.Anim_SetInclinacionHumanoEnVehiculo(fAnguloTransversal, fAnguloLongitudinal);
 			}
 			// The passenger is moved again after Run_Entrando_SinEncarar, so it tracks the vehicle
 			// even on the tick its boarding ends.
@@ -475,8 +475,8 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 	private void Run_Saliendo()
 	{
 		this.m_TPasajeroSaliendo_Iter.Set(this.m_ListaPasajerosSaliendo, true);
-		float num = 0f;
-		float num2 = 0f;
+		float fAnguloTransversal = 0f;
+		float fAnguloLongitudinal = 0f;
 		while (!this.m_TPasajeroSaliendo_Iter.IsAtEnd)
 		{
 			TPasajeroSaliendo tPasajeroSaliendo = (TPasajeroSaliendo)this.m_TPasajeroSaliendo_Iter;
@@ -520,8 +520,8 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 				this.m_TPasajeroSaliendo_Iter++;
 				if (this.m_pGestorAnimVehiculo != null)
 				{
-					this.m_pGestorAnimVehiculo.GetAngulosTransversalYLongitudinal(ref num, ref num2);
-					tPasajeroSaliendo.pBicho.Anim_SetInclinacionHumanoEnVehiculo(num, num2);
+					this.m_pGestorAnimVehiculo.GetAngulosTransversalYLongitudinal(ref fAnguloTransversal, ref fAnguloLongitudinal);
+					tPasajeroSaliendo.pBicho.Anim_SetInclinacionHumanoEnVehiculo(fAnguloTransversal, fAnguloLongitudinal);
 				}
 				// While exiting, the passenger follows the vehicle's position every tick. Teleport
 				// is used only when the two are in different scenarios. The sector is cleared in
@@ -581,10 +581,10 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 					this.m_pBicho.RecibeMensaje(20, pPasajero.pBicho);
 				}
 				pPasajeroEntrando.pBichoHuesped.SetPintable(pAsiento.bPintable);
-				bool flag = this.DeboPonerLaAnimacionDeConducir(pPasajero);
+				bool bAnimConducir = this.DeboPonerLaAnimacionDeConducir(pPasajero);
 				if (pAsiento.bPintable)
 				{
-					if (flag)
+					if (bAnimConducir)
 					{
 						pPasajero.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
 					}
@@ -791,12 +791,12 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 	/// </summary>
 	private int GestionPasajeroSaliendo_SiEntrando(TInfoPasajeroRecienSalido pPasajeroSalido)
 	{
-		bool flag = false;
+		bool bEncontrado = false;
 		CLinkedListPtrIterator<TPasajeroEntrando> cLinkedListPtrIterator = new CLinkedListPtrIterator<TPasajeroEntrando>(this.m_ListaPasajerosEntrando, true);
-		while (!flag && !cLinkedListPtrIterator.IsAtEnd)
+		while (!bEncontrado && !cLinkedListPtrIterator.IsAtEnd)
 		{
-			flag = ((object)((TPasajeroEntrando)cLinkedListPtrIterator).pBichoHuesped == (object)pPasajeroSalido.pBicho);
-			if (flag)
+			bEncontrado = ((object)((TPasajeroEntrando)cLinkedListPtrIterator).pBichoHuesped == (object)pPasajeroSalido.pBicho);
+			if (bEncontrado)
 			{
 				pPasajeroSalido.pBicho.GetUsaHab().AvisaFinSaliendo();
 				this.m_pBicho.GetHabitaculo().AvisaEntradaCancelada(pPasajeroSalido.pBicho, pPasajeroSalido.uAsientoQueOcupaba);
@@ -807,7 +807,7 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 				cLinkedListPtrIterator++;
 			}
 		}
-		if (!flag)
+		if (!bEncontrado)
 		{
 			return 1;
 		}
@@ -848,15 +848,15 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 		if (pPasajeroSaliendo.uNumTicksPasados == CGestorPasajerosVehiculo.s_uMarcaTiempoChapuzon && this.m_pBicho.GetSector() != null)
 		{
 			CEfectoVPSimple cEfectoVPSimple = new CEfectoVPSimple();
-			float num;
-			float num2;
-			this.m_pBicho.GetAngulo().SinCos(out num, out num2);
+			float fSin;
+			float fCos;
+			this.m_pBicho.GetAngulo().SinCos(out fSin, out fCos);
 			TVector3 vMundo = default(TVector3);
 			// This rotates the local offset (POS_REL_CHAPUZON_X, POS_REL_CHAPUZON_Y) by the boat's
 			// angle and adds the boat's position. With sin 0 and cos 1 the splash lands at (-23,
 			// -50) from the boat. With sin 1 and cos 0 it lands at (50, -23).
-			vMundo.x = -23f * num2 - -50f * num + this.m_pBicho.GetPos().x;
-			vMundo.y = -23f * num + -50f * num2 + this.m_pBicho.GetPos().y;
+			vMundo.x = -23f * fCos - -50f * fSin + this.m_pBicho.GetPos().x;
+			vMundo.y = -23f * fSin + -50f * fCos + this.m_pBicho.GetPos().y;
 			// The splash keeps the boat's height. Only x and y are rotated.
 			vMundo.z = this.m_pBicho.GetPos().z;
 			TSector tSector = this.m_pBicho.GetSector().GetMapa().FindSectorCercano(this.m_pBicho.GetPos(), vMundo, this.m_pBicho.GetSector());
@@ -899,28 +899,28 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 		int result = 1;
 		if (pPasajeroAEntrar != null)
 		{
-			bool flag = this.DeboPonerLaAnimacionDeConducir(pPasajeroAEntrar.pPasajero);
+			bool bAnimConducir = this.DeboPonerLaAnimacionDeConducir(pPasajeroAEntrar.pPasajero);
 			this.m_pBicho.GetHabitaculo().AvisaFinEntrando(pPasajeroAEntrar.pPasajero);
 			pPasajeroAEntrar.pPasajero.pBicho.GetUsaHab().AvisaFinEntrando(bPostCarga);
 			if (this.m_pGestorAnimVehiculo != null)
 			{
-				this.m_pGestorAnimVehiculo.AvisaPasajeroEntrando(flag, false);
+				this.m_pGestorAnimVehiculo.AvisaPasajeroEntrando(bAnimConducir, false);
 			}
 			if (this.m_pGestorAnimTanque != null)
 			{
-				this.m_pGestorAnimTanque.AvisaPasajeroEntrando(pPasajeroAEntrar.pPasajero, flag, false);
+				this.m_pGestorAnimTanque.AvisaPasajeroEntrando(pPasajeroAEntrar.pPasajero, bAnimConducir, false);
 			}
 			if (this.m_pGestorAnimPatrullera != null)
 			{
-				this.m_pGestorAnimPatrullera.AvisaPasajeroEntrando(flag, false);
+				this.m_pGestorAnimPatrullera.AvisaPasajeroEntrando(bAnimConducir, false);
 			}
 			if (this.m_pGestorAnimBarcaza != null)
 			{
-				this.m_pGestorAnimBarcaza.AvisaPasajeroEntrando(flag, false);
+				this.m_pGestorAnimBarcaza.AvisaPasajeroEntrando(bAnimConducir, false);
 			}
 			if (this.m_pGestorAnimCanionEstatico != null)
 			{
-				this.m_pGestorAnimCanionEstatico.AvisaPasajeroEntrando(flag, false);
+				this.m_pGestorAnimCanionEstatico.AvisaPasajeroEntrando(bAnimConducir, false);
 			}
 			if (this.m_pGestorAnimVehiculo != null)
 			{
@@ -949,7 +949,7 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 			pPasajeroAEntrar.pPasajero.pBicho.SetPintable(pPasajeroAEntrar.pPasajero.pAsiento.bPintable);
 			if (pPasajeroAEntrar.pPasajero.pAsiento.bPintable)
 			{
-				if (flag)
+				if (bAnimConducir)
 				{
 					pPasajeroAEntrar.pPasajero.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
 				}
@@ -983,9 +983,9 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 			// state has no sequence, the passenger is seated without animation.
 			if (pPasajeroAEntrar.pPasajero.pAsiento.arraySecEntrar[(int)pPasajeroAEntrar.EstadoFisicoEntrada].bSec)
 			{
-				int num = (int)pPasajeroAEntrar.pPasajero.pAsiento.arraySecEntrar[(int)pPasajeroAEntrar.EstadoFisicoEntrada].uNumSec;
-				uint num2 = (uint)pPasajeroAEntrar.pPasajero.pBicho.Anim_GetLongitudSecuencia((uint)num);
-				TAngulo angGenSecuencia = pPasajeroAEntrar.pPasajero.pBicho.GetAnimador().GetAngGenSecuencia((uint)num);
+				int nSecEntrar = (int)pPasajeroAEntrar.pPasajero.pAsiento.arraySecEntrar[(int)pPasajeroAEntrar.EstadoFisicoEntrada].uNumSec;
+				uint uTicksSecuencia = (uint)pPasajeroAEntrar.pPasajero.pBicho.Anim_GetLongitudSecuencia((uint)nSecEntrar);
+				TAngulo angGenSecuencia = pPasajeroAEntrar.pPasajero.pBicho.GetAnimador().GetAngGenSecuencia((uint)nSecEntrar);
 				TAngulo angulo = this.m_pBicho.GetAngulo();
 				TAngulo angAnguloMundo = default(TAngulo);
 				angAnguloMundo.SetSuma(angGenSecuencia, angulo);
@@ -996,7 +996,7 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 					tPasajeroEntrando.pBichoAnfitrion = this.m_pBicho;
 					tPasajeroEntrando.uAsientoPasajero = pPasajeroAEntrar.pPasajero.nIndice;
 					// The boarding countdown equals the length of the chosen sequence in ticks.
-					tPasajeroEntrando.uNumTicksRestante = num2;
+					tPasajeroEntrando.uNumTicksRestante = uTicksSecuencia;
 					tPasajeroEntrando.uNumTicksPasados = 0u;
 					tPasajeroEntrando.EstadoFisicoEntrada = pPasajeroAEntrar.EstadoFisicoEntrada;
 					// bEntrando is set only after a successful insert, so a failed insert leaves
