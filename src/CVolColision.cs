@@ -137,10 +137,10 @@ public class CVolColision
 
 	public static CVolColision sav_registro(ISavRW _pRW, CVolColision aThis)
 	{
-		string text = _pRW.savStandardSerialise((aThis != null) ? RegistroName(aThis) : "");
+		string nombreRegistro = _pRW.savStandardSerialise((aThis != null) ? RegistroName(aThis) : "");
 		if (_pRW.IsReading())
 		{
-			aThis = ((text.Length > 0) ? RegistroCreate(text) : null);
+			aThis = ((nombreRegistro.Length > 0) ? RegistroCreate(nombreRegistro) : null);
 		}
 		if (aThis != null)
 		{
@@ -588,24 +588,24 @@ public class CVolColision
 	/// </summary>
 	public static bool SiIntersecaCilindroConSector(TSector pSector, TVector3 PosCentroCil, float fRadioCil)
 	{
-		bool flag = false;
+		bool bInterseca = false;
 		uint numParedes = pSector.GetNumParedes();
 		TPared[] paredes = pSector.GetParedes();
 		int idxPared = 0;
-		while (!flag && numParedes-- != 0)
+		while (!bInterseca && numParedes-- != 0)
 		{
-			flag = (Geometry.geom2d_if_intersect_segment_circle(paredes[idxPared].GetCoordInicial().x, paredes[idxPared].GetCoordInicial().y, paredes[idxPared].VecPared.x, paredes[idxPared].VecPared.y, PosCentroCil.x, PosCentroCil.y, fRadioCil) != 0);
-			if (!flag)
+			bInterseca = (Geometry.geom2d_if_intersect_segment_circle(paredes[idxPared].GetCoordInicial().x, paredes[idxPared].GetCoordInicial().y, paredes[idxPared].VecPared.x, paredes[idxPared].VecPared.y, PosCentroCil.x, PosCentroCil.y, fRadioCil) != 0);
+			if (!bInterseca)
 			{
-				flag = (GlobalMembers.Dist2Vector(new TVector2(PosCentroCil.x, PosCentroCil.y), paredes[idxPared].GetCoordInicial()) <= fRadioCil * fRadioCil);
+				bInterseca = (GlobalMembers.Dist2Vector(new TVector2(PosCentroCil.x, PosCentroCil.y), paredes[idxPared].GetCoordInicial()) <= fRadioCil * fRadioCil);
 			}
 			idxPared++;
 		}
-		if (!flag)
+		if (!bInterseca)
 		{
-			flag = pSector.PuntoEnSector(new TVector2(PosCentroCil.x + fRadioCil, PosCentroCil.y));
+			bInterseca = pSector.PuntoEnSector(new TVector2(PosCentroCil.x + fRadioCil, PosCentroCil.y));
 		}
-		return flag;
+		return bInterseca;
 	}
 
 	/// <summary>
@@ -616,21 +616,21 @@ public class CVolColision
 	/// </summary>
 	public static bool SiIntersecaPoligonoConSector(TSector pSector, CPolygonRegion2 PolyMundo)
 	{
-		bool flag = false;
+		bool bInterseca = false;
 		ulong numAristas = PolyMundo.GetNEdges();
 		TPolygonEdge2[] edges = PolyMundo.GetEdges();
 		int idxArista = 0;
-		for (uint i = 0u; i < numAristas && !flag; i++)
+		for (uint i = 0u; i < numAristas && !bInterseca; i++)
 		{
-			flag = pSector.PuntoEnSector(edges[idxArista].vPos);
+			bInterseca = pSector.PuntoEnSector(edges[idxArista].vPos);
 			idxArista++;
 		}
 		ulong numParedes = pSector.GetNumParedes();
 		TPared[] paredes = pSector.GetParedes();
 		int idxPared = 0;
-		for (uint i = 0u; i < numParedes && !flag; i++)
+		for (uint i = 0u; i < numParedes && !bInterseca; i++)
 		{
-			flag = PolyMundo.IsInside(paredes[idxPared].GetCoordInicial());
+			bInterseca = PolyMundo.IsInside(paredes[idxPared].GetCoordInicial());
 			idxPared++;
 		}
 		// These reads assume at least one polygon edge and one sector wall; an empty polygon or
@@ -639,17 +639,17 @@ public class CVolColision
 		float yAnterior = PolyMundo.GetVertex(PolyMundo.GetNEdges() - 1u).y;
 		float xParedAnterior = pSector.GetPared(pSector.GetNumParedes() - 1u).GetCoordInicial().x;
 		float yParedAnterior = pSector.GetPared(pSector.GetNumParedes() - 1u).GetCoordInicial().y;
-		for (uint i = 0u; i < numAristas && !flag; i++)
+		for (uint i = 0u; i < numAristas && !bInterseca; i++)
 		{
 			float xVertice = PolyMundo.GetVertex(i).x;
 			float yVertice = PolyMundo.GetVertex(i).y;
 			paredes = pSector.GetParedes();
 			idxPared = 0;
-			for (uint j = 0u; j < numParedes && !flag; j++)
+			for (uint j = 0u; j < numParedes && !bInterseca; j++)
 			{
 				float xPared = paredes[idxPared].GetCoordInicial().x;
 				float yPared = paredes[idxPared].GetCoordInicial().y;
-				flag = (Geometry.geom2d_if_intersect_segment_segment(xAnterior, yAnterior, xVertice - xAnterior, yVertice - yAnterior, xParedAnterior, yParedAnterior, xPared - xParedAnterior, yPared - yParedAnterior) != 0);
+				bInterseca = (Geometry.geom2d_if_intersect_segment_segment(xAnterior, yAnterior, xVertice - xAnterior, yVertice - yAnterior, xParedAnterior, yParedAnterior, xPared - xParedAnterior, yPared - yParedAnterior) != 0);
 				xParedAnterior = xPared;
 				yParedAnterior = yPared;
 				idxPared++;
@@ -657,7 +657,7 @@ public class CVolColision
 			xAnterior = xVertice;
 			yAnterior = yVertice;
 		}
-		return flag;
+		return bInterseca;
 	}
 
 	/// <summary>
@@ -886,7 +886,7 @@ public class CVolColision
 	/// </summary>
 	public static bool CalcSectoresBajoVolumenSinSalto(CVolColision Vol, TVector3 Pos, TSector pSector, TAngulo Ang, CDynamicSet<TSector> pConjunto)
 	{
-		bool flag = false;
+		bool bParedInvalida = false;
 		if (pSector != null)
 		{
 			switch (Vol.GetFormaVolumen())
@@ -901,14 +901,14 @@ public class CVolColision
 					{
 						pConjunto.Inserta(pSector);
 					}
-					flag = !pbParedesValidas;
+					bParedInvalida = !pbParedesValidas;
 				}
 				pSector.GetMapa().ResetVisitaSectores();
 				int idxConjunto = 0;
 				pSector.SetVisitado();
 				// The cylinder case checks the flag only per sector. The polygon case below also
 				// stops between walls.
-				while (idxConjunto < pConjunto.Cuenta() && !flag)
+				while (idxConjunto < pConjunto.Cuenta() && !bParedInvalida)
 				{
 					TSector elem = pConjunto.GetElem(idxConjunto++);
 					TPared[] paredes = elem.GetParedes();
@@ -926,7 +926,7 @@ public class CVolColision
 								{
 									pConjunto.Inserta(sectorVecino);
 								}
-								flag = !pbParedesValidas;
+								bParedInvalida = !pbParedesValidas;
 							}
 						}
 						idxPared++;
@@ -944,18 +944,18 @@ public class CVolColision
 					{
 						pConjunto.Inserta(pSector);
 					}
-					flag = !pbParedesValidas2;
+					bParedInvalida = !pbParedesValidas2;
 				}
 				pSector.GetMapa().ResetVisitaSectores();
 				int idxConjunto = 0;
 				pSector.SetVisitado();
-				while (idxConjunto < pConjunto.Cuenta() && !flag)
+				while (idxConjunto < pConjunto.Cuenta() && !bParedInvalida)
 				{
 					TSector elem2 = pConjunto.GetElem(idxConjunto++);
 					TPared[] paredes2 = elem2.GetParedes();
 					int idxPared = 0;
 					TSector sectorVecino;
-					for (uint numParedes2 = elem2.GetNumParedes(); numParedes2 > 0 && !flag; numParedes2--)
+					for (uint numParedes2 = elem2.GetNumParedes(); numParedes2 > 0 && !bParedInvalida; numParedes2--)
 					{
 						sectorVecino = paredes2[idxPared].GetOtroSector();
 						if (sectorVecino != null && !sectorVecino.EstaVisitado())
@@ -967,7 +967,7 @@ public class CVolColision
 								{
 									pConjunto.Inserta(sectorVecino);
 								}
-								flag = !pbParedesValidas2;
+								bParedInvalida = !pbParedesValidas2;
 							}
 						}
 						idxPared++;
@@ -977,11 +977,11 @@ public class CVolColision
 			}
 			}
 		}
-		if (flag)
+		if (bParedInvalida)
 		{
 			pConjunto.Vacia();
 		}
-		return !flag;
+		return !bParedInvalida;
 	}
 
 	/// <summary>
@@ -1194,7 +1194,7 @@ public class CVolColision
 	/// </summary>
 	public static float GetLambdaSalidaArista(TVector2 Inicio, TVector2 Final, TVector2 VecDireccion)
 	{
-		float val = 0f;
+		float lambda = 0f;
 		TVector2 normal = default(TVector2);
 		TVector2 origenRel = default(TVector2);
 		TVector2 arista = default(TVector2);
@@ -1209,15 +1209,15 @@ public class CVolColision
 			float numerador = VecDireccion.y * origenRel.x - VecDireccion.x * origenRel.y;
 			if ((denominador > 0f && numerador >= 0f && numerador <= denominador) || (denominador < 0f && numerador <= 0f && numerador >= denominador))
 			{
-				val = (arista.y * origenRel.x - arista.x * origenRel.y) / denominador;
+				lambda = (arista.y * origenRel.x - arista.x * origenRel.y) / denominador;
 			}
 			else if (denominador != 0f && Math.Abs(numerador / denominador) < 0.01f)
 			{
-				val = (arista.y * origenRel.x - arista.x * origenRel.y) / denominador;
+				lambda = (arista.y * origenRel.x - arista.x * origenRel.y) / denominador;
 			}
 			else
 			{
-				val = -10000f;
+				lambda = -10000f;
 			}
 		}
 		else if (Math.Abs(producto) < 0.001f)
@@ -1226,14 +1226,14 @@ public class CVolColision
 			GlobalMembers.AddScaledVector(ref desplazado, origenRel, VecDireccion, -0.02f);
 			if (GlobalMembers.DotProdVector(normal, desplazado) > 0f)
 			{
-				val = 0f;
+				lambda = 0f;
 			}
 		}
 		else
 		{
-			val = -10000f;
+			lambda = -10000f;
 		}
-		return val;
+		return lambda;
 	}
 
 	/// <summary>
@@ -1747,7 +1747,7 @@ public class CVolColision
 	/// </summary>
 	public static bool FindDestinoBordeoPoligonal(TSector pSector, CVolColisionPoligonal pVolPoly, TVector3 PosBicho, TAngulo AngBicho, TVector2 PosInicio, TVector2 VecDirec, ref TVector3 pDestino, TParamFindDestinoBordeoPoligonal pParam)
 	{
-		bool flag = true;
+		bool result = true;
 		CPolygonRegion2 polyMundo = pVolPoly.GetPolyMundo(PosBicho, AngBicho);
 		int idxArista = pParam.iEdgeIni;
 		bool sentidoHorario = true;
@@ -1772,8 +1772,8 @@ public class CVolColision
 				idxArista = (int)(polyMundo.GetNEdges() - 1);
 			}
 		}
-		flag = (sentidoHorario || sentidoAntihorario);
-		if (flag)
+		result = (sentidoHorario || sentidoAntihorario);
+		if (result)
 		{
 			TVector2 centro = TVector2.Zero;
 			for (uint i = 0u; i < polyMundo.GetNEdges(); i++)
@@ -1849,7 +1849,7 @@ public class CVolColision
 				}
 			}
 		}
-		return flag;
+		return result;
 	}
 
 	/// <summary>
