@@ -55,18 +55,18 @@ public class CFachadaMap : ISavRWSerialise {
 		int iRes = -1;
 
 		// Caso normal
-		TObstaculo obj = new TObstaculo();
-		if (obj != null) {
+		TObstaculo pObstaculo = new TObstaculo();
+		if (pObstaculo != null) {
 			// Ids come from a per-map counter and start at 0 after Init. The int result is -1 on
 			// failure.
-			obj.uId = m_uNextIdLocal++;
-			obj.Tipo = TTipoObstaculo.TO_RECTANGULO;
-			Mundo3D2Local2D(pLeftUp, ref obj.LeftUp);
-			Mundo3D2Local2D(pRightDown, ref obj.RightDown);
+			pObstaculo.uId = m_uNextIdLocal++;
+			pObstaculo.Tipo = TTipoObstaculo.TO_RECTANGULO;
+			Mundo3D2Local2D(pLeftUp, ref pObstaculo.LeftUp);
+			Mundo3D2Local2D(pRightDown, ref pObstaculo.RightDown);
 
-			if (m_ListaTempObstaculos.Inserta(obj))
-				iRes = (int) obj.uId;
-			else obj = null;
+			if (m_ListaTempObstaculos.Inserta(pObstaculo))
+				iRes = (int) pObstaculo.uId;
+			else pObstaculo = null;
         }
 
         return iRes;
@@ -77,19 +77,19 @@ public class CFachadaMap : ISavRWSerialise {
 		int iRes = -1;
 
 		// Caso normal
-		TObstaculo obj = new TObstaculo();
-		if (obj != null) {
-			obj.uId = m_uNextIdLocal++;
-			obj.Tipo = TTipoObstaculo.TO_RECTANGULO_BAJO;
-			Mundo3D2Local2D(pLeftUp, ref obj.LeftUp);
-			Mundo3D2Local2D(pRightDown, ref obj.RightDown);
+		TObstaculo pObstaculo = new TObstaculo();
+		if (pObstaculo != null) {
+			pObstaculo.uId = m_uNextIdLocal++;
+			pObstaculo.Tipo = TTipoObstaculo.TO_RECTANGULO_BAJO;
+			Mundo3D2Local2D(pLeftUp, ref pObstaculo.LeftUp);
+			Mundo3D2Local2D(pRightDown, ref pObstaculo.RightDown);
 
 			// A low rectangle also needs a free base span, since its x range is registered as one.
-			if ((m_ListaTempObstaculos.Inserta(obj)) 
-				&& (InsertaEnLosTramosDeBase(obj) == 0)) {
+			if ((m_ListaTempObstaculos.Inserta(pObstaculo)) 
+				&& (InsertaEnLosTramosDeBase(pObstaculo) == 0)) {
 				// RESULTADO
-				iRes = (int)obj.uId;
-			} else obj = null;
+				iRes = (int)pObstaculo.uId;
+			} else pObstaculo = null;
 		}
 
 		return iRes;
@@ -100,18 +100,18 @@ public class CFachadaMap : ISavRWSerialise {
 		int iRes = -1;
 
 		// Caso normal
-		TObstaculo obj = new TObstaculo();
-		if (obj != null) {
-			obj.uId = m_uNextIdLocal++;
-			obj.Tipo = TTipoObstaculo.TO_RECTANGULO_HASTA_SUELO;
-			Mundo3D2Local2D(pLeftUp, ref obj.LeftUp);
-			Mundo3D2Local2D(pRightDown, ref obj.RightDown);
+		TObstaculo pObstaculo = new TObstaculo();
+		if (pObstaculo != null) {
+			pObstaculo.uId = m_uNextIdLocal++;
+			pObstaculo.Tipo = TTipoObstaculo.TO_RECTANGULO_HASTA_SUELO;
+			Mundo3D2Local2D(pLeftUp, ref pObstaculo.LeftUp);
+			Mundo3D2Local2D(pRightDown, ref pObstaculo.RightDown);
 
-			if ((m_ListaTempObstaculos.Inserta(obj))
-				&& (InsertaEnLosTramosDeBase(obj) == 0)) {
+			if ((m_ListaTempObstaculos.Inserta(pObstaculo))
+				&& (InsertaEnLosTramosDeBase(pObstaculo) == 0)) {
 				// RESULTADO
-				iRes = (int)obj.uId;
-			} else obj = null;
+				iRes = (int)pObstaculo.uId;
+			} else pObstaculo = null;
 		}
 
 		return iRes;
@@ -122,9 +122,9 @@ public class CFachadaMap : ISavRWSerialise {
 		bool bRes = false;
 
 		if ((pBicho != null) && (!m_bEstructuraEstaticaCreada)) {
-			TObstaculo obj = GetObstaculoById(uIdRec);
-			if (obj != null) {
-				bRes = obj.ListaBichosQuePoseo.Inserta(pBicho);
+			TObstaculo pObstaculo = GetObstaculoById(uIdRec);
+			if (pObstaculo != null) {
+				bRes = pObstaculo.ListaBichosQuePoseo.Inserta(pBicho);
 			}
 		}
 
@@ -136,19 +136,19 @@ public class CFachadaMap : ISavRWSerialise {
 		bool bRes = false;
 
 		if ((pListaBichos != null) && (pListaBichos.IsOk()) && (!m_bEstructuraEstaticaCreada)) {
-			TObstaculo obj = GetObstaculoById(uIdRec);
-			if (obj != null) {
+			TObstaculo pObstaculo = GetObstaculoById(uIdRec);
+			if (pObstaculo != null) {
 				bRes = true;
 				// If any insert fails, the obstacle's whole bicho list is ended, not only the new
 				// entries.
 				m_CBicho_Iter.Init(pListaBichos, true);
 				while (bRes && (!m_CBicho_Iter.IsAtEnd)) {
-					bRes = obj.ListaBichosQuePoseo.Inserta((CBicho)m_CBicho_Iter);
+					bRes = pObstaculo.ListaBichosQuePoseo.Inserta((CBicho)m_CBicho_Iter);
 					m_CBicho_Iter++;
 				}
 				m_CBicho_Iter.End();
 
-				if (!bRes) obj.ListaBichosQuePoseo.End();
+				if (!bRes) pObstaculo.ListaBichosQuePoseo.End();
             }
 		}
 
@@ -290,7 +290,7 @@ public class CFachadaMap : ISavRWSerialise {
 	private void LiberaListaTemporalObstaculos() {
 		m_TObstaculo_Iter.Set(m_ListaTempObstaculos, true);
 		while (!m_TObstaculo_Iter.IsAtEnd) {
-			TObstaculo obj = (TObstaculo)m_TObstaculo_Iter;
+			TObstaculo pObstaculo = (TObstaculo)m_TObstaculo_Iter;
 			m_TObstaculo_Iter.BorraAct();
 		}
 		m_TObstaculo_Iter.End();
@@ -299,7 +299,7 @@ public class CFachadaMap : ISavRWSerialise {
 	private void LiberaListaTemporalTramosBase() {
 		m_TTramoBase_Iter.Set(m_ListaTempTramosBase, true);
 		while (!m_TTramoBase_Iter.IsAtEnd) {
-			TTramoBase obj = (TTramoBase)m_TTramoBase_Iter;
+			TTramoBase pTramo = (TTramoBase)m_TTramoBase_Iter;
 			m_TTramoBase_Iter.BorraAct();
 		}
 		m_TTramoBase_Iter.End();
