@@ -27,11 +27,11 @@ public static class AyudaBichos
 	/// </summary>
 	public static string ObtenerAyudaBicho(CBicho pBicho)
 	{
-		uint num = 0U;
-		int num2 = (int)pBicho.GetTipoBicho();
-		bool flag = false;
+		uint uIndice = 0U;
+		int idTipoBicho = (int)pBicho.GetTipoBicho();
+		bool bResuelto = false;
 		string result = null;
-		switch ((TipoBicho)num2)
+		switch ((TipoBicho)idTipoBicho)
 		{
 		case TipoBicho.TPB_TRAJEGENERICO:
 		{
@@ -49,22 +49,22 @@ public static class AyudaBichos
 							// cold, 2 diving. Reordering that array changes which suit gets which
 							// text.
 							result = AyudaBichos.TTablaTrajesEspeciales[2];
-							flag = true;
+							bResuelto = true;
 						}
 					}
 					else
 					{
 						result = AyudaBichos.TTablaTrajesEspeciales[1];
-						flag = true;
+						bResuelto = true;
 					}
 				}
 				else
 				{
 					result = AyudaBichos.TTablaTrajesEspeciales[0];
-					flag = true;
+					bResuelto = true;
 				}
 			}
-			// A suit with no info or an unlisted suit type leaves flag false and falls through to
+			// A suit with no info or an unlisted suit type leaves bResuelto false and falls through to
 			// the generic lookup by creature type.
 			break;
 		}
@@ -73,81 +73,81 @@ public static class AyudaBichos
 			TInfoCargador tinfoCargador = (TInfoCargador)pBicho.GetInfoEspecial();
 			if (tinfoCargador != null)
 			{
-				int num3 = 0;
+				int idArmaAyuda = 0;
 				switch (tinfoCargador.TipoCargador)
 				{
 				case TTipoArma.ARMA_PISTOLA:
 					// A magazine reuses the help text of its weapon: each weapon type maps to that
 					// weapon's id in TABLA_AYUDA_BICHOS, for example a pistol magazine to 11 and
 					// PISTOLA.
-					num3 = 11;
+					idArmaAyuda = 11;
 					break;
 				case TTipoArma.ARMA_RIFLECORTO:
-					num3 = 12;
+					idArmaAyuda = 12;
 					break;
 				case TTipoArma.ARMA_RIFLE:
-					num3 = 13;
+					idArmaAyuda = 13;
 					break;
 				case TTipoArma.ARMA_METRALLETA:
-					num3 = 56;
+					idArmaAyuda = 56;
 					break;
 				case TTipoArma.ARMA_BAZOOKA:
-					num3 = 36;
+					idArmaAyuda = 36;
 					break;
 				case TTipoArma.ARMA_ARPON:
-					num3 = 61;
+					idArmaAyuda = 61;
 					break;
 				}
-				// An unlisted weapon leaves num3 at 0 and result null. flag is still set, so no
+				// An unlisted weapon leaves idArmaAyuda at 0 and result null. bResuelto is still set, so no
 				// generic lookup happens and the magazine gets no help.
-				if (num3 != 0)
+				if (idArmaAyuda != 0)
 				{
 					// Linear scan stops at the -1 sentinel, whose text is null, so an id missing
 					// from the table yields null instead of running past the end.
-					while (AyudaBichos.TABLA_AYUDA_BICHOS[(int)num].idBicho != -1 && AyudaBichos.TABLA_AYUDA_BICHOS[(int)num].idBicho != num3)
+					while (AyudaBichos.TABLA_AYUDA_BICHOS[(int)uIndice].idBicho != -1 && AyudaBichos.TABLA_AYUDA_BICHOS[(int)uIndice].idBicho != idArmaAyuda)
 					{
-						num += 1U;
+						uIndice += 1U;
 					}
-					result = AyudaBichos.TABLA_AYUDA_BICHOS[(int)num].szTextoAyuda;
+					result = AyudaBichos.TABLA_AYUDA_BICHOS[(int)uIndice].szTextoAyuda;
 				}
-				flag = true;
+				bResuelto = true;
 			}
 			break;
 		}
 		}
-		if (!flag)
+		if (!bResuelto)
 		{
 			// Generic lookup uses the same sentinel rule as the magazine case.
-			while (AyudaBichos.TABLA_AYUDA_BICHOS[(int)num].idBicho != -1 && AyudaBichos.TABLA_AYUDA_BICHOS[(int)num].idBicho != num2)
+			while (AyudaBichos.TABLA_AYUDA_BICHOS[(int)uIndice].idBicho != -1 && AyudaBichos.TABLA_AYUDA_BICHOS[(int)uIndice].idBicho != idTipoBicho)
 			{
-				num += 1U;
+				uIndice += 1U;
 			}
-			result = AyudaBichos.TABLA_AYUDA_BICHOS[(int)num].szTextoAyuda;
+			result = AyudaBichos.TABLA_AYUDA_BICHOS[(int)uIndice].szTextoAyuda;
 		}
 		return result;
 	}
 
 	public static string ObtenerAyudaElem(IdElem.Val idElem)
 	{
-		uint num = 0U;
+		uint uIndice = 0U;
 		// Sentinel-terminated scan; an unlisted element returns null.
-		while (AyudaBichos.TABLA_AYUDA_ELEM[(int)num].idElem != -1 && AyudaBichos.TABLA_AYUDA_ELEM[(int)num].idElem != (int)idElem)
+		while (AyudaBichos.TABLA_AYUDA_ELEM[(int)uIndice].idElem != -1 && AyudaBichos.TABLA_AYUDA_ELEM[(int)uIndice].idElem != (int)idElem)
 		{
-			num += 1U;
+			uIndice += 1U;
 		}
-		return AyudaBichos.TABLA_AYUDA_ELEM[(int)num].szTextoAyuda;
+		return AyudaBichos.TABLA_AYUDA_ELEM[(int)uIndice].szTextoAyuda;
 	}
 
 	public static string ObtenerAyudaArea(TipoArea idArea)
 	{
-		uint num = 0U;
+		uint uIndice = 0U;
 		// Sentinel-terminated scan; most areas map to null, so only one area type currently has
 		// help.
-		while (AyudaBichos.TABLA_AYUDA_AREA[(int)num].idArea != -1 && AyudaBichos.TABLA_AYUDA_AREA[(int)num].idArea != (int)idArea)
+		while (AyudaBichos.TABLA_AYUDA_AREA[(int)uIndice].idArea != -1 && AyudaBichos.TABLA_AYUDA_AREA[(int)uIndice].idArea != (int)idArea)
 		{
-			num += 1U;
+			uIndice += 1U;
 		}
-		return AyudaBichos.TABLA_AYUDA_AREA[(int)num].szTextoAyuda;
+		return AyudaBichos.TABLA_AYUDA_AREA[(int)uIndice].szTextoAyuda;
 	}
 
 	/// <summary>
