@@ -9,33 +9,33 @@ public class CZonaSelCharco : CZonaSeleccion
 	private const uint NUM_PUNTOS_OCLUIBLES_POR_SECTOR_CHARCO = 5U;
 	public override int Init(CMsb pMsb)
 	{
-		int num = 0;
+		int result = 0;
 		this.End();
 		this.BorraVars();
-		if (num == 0)
+		if (result == 0)
 		{
-			CMsb cMsb = pMsb.FindKey("RADIO");
-			if (cMsb != null)
+			CMsb msbRadio = pMsb.FindKey("RADIO");
+			if (msbRadio != null)
 			{
-				this.m_iRadioSeleccion = cMsb.GetInt();
+				this.m_iRadioSeleccion = msbRadio.GetInt();
 			}
 			else
 			{
 				this.m_iRadioSeleccion = 0;
 			}
-			if (cMsb == null)
+			if (msbRadio == null)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
 		// Runs even when RADIO is missing, so the failure code 1 is overwritten by the base result
 		// with radius 0.
-		num = this.Init(this.m_iRadioSeleccion);
-		if (num == 0)
+		result = this.Init(this.m_iRadioSeleccion);
+		if (result == 0)
 		{
-			num = this.Init_PosFija(pMsb);
+			result = this.Init_PosFija(pMsb);
 		}
-		return num;
+		return result;
 	}
 	public int Init_SinMsb(int iRadio)
 	{
@@ -99,10 +99,10 @@ public class CZonaSelCharco : CZonaSeleccion
 		for (int i = 0; i < 4; i++)
 		{
 			tAngulo.SetGrados(90f * (float)i);
-			float num;
-			float num2;
-			tAngulo.SinCos(out num, out num2);
-			TVector3 tVector = new TVector3(num2 * (float)this.m_iRadioSeleccion, num * (float)this.m_iRadioSeleccion, 0f);
+			float fSin;
+			float fCos;
+			tAngulo.SinCos(out fSin, out fCos);
+			TVector3 tVector = new TVector3(fCos * (float)this.m_iRadioSeleccion, fSin * (float)this.m_iRadioSeleccion, 0f);
 			GlobalMembers.AddVector(ref tVector, tVector, this.m_Pos);
 			pTabla[i] = tVector;
 		}
@@ -148,11 +148,11 @@ public class CZonaSelCharco : CZonaSeleccion
 			TAngulo tAngulo = default(TAngulo);
 			tAngulo.SetGrados(18f * (float)i);
 			TVector3 tVector = default(TVector3);
-			float num;
-			float num2;
-			tAngulo.SinCos(out num, out num2);
-			tVector.x = num2 * (float)this.m_iRadioSeleccion;
-			tVector.y = num * (float)this.m_iRadioSeleccion;
+			float fSin;
+			float fCos;
+			tAngulo.SinCos(out fSin, out fCos);
+			tVector.x = fCos * (float)this.m_iRadioSeleccion;
+			tVector.y = fSin * (float)this.m_iRadioSeleccion;
 			tVector.z = 0f;
 			GlobalMembers.AddVector(ref tVector, tVector, this.m_Pos);
 			this.PuntoDelanteNearPlane(pTrans, tVector, ref pPuntoMapa);
@@ -167,25 +167,25 @@ public class CZonaSelCharco : CZonaSeleccion
 	/// </summary>
 	public override void GenerateOutline(ZoneOutlineInstance anOutline)
 	{
-		int num = 20;
-		float num2 = OriginalGame.Instance().m_worldScale;
-		float num3 = OriginalGame.Instance().m_outlineScale;
-		UnityEngine.Vector3[] array = new UnityEngine.Vector3[num];
+		int numVertices = 20;
+		float worldScale = OriginalGame.Instance().m_worldScale;
+		float outlineScale = OriginalGame.Instance().m_outlineScale;
+		UnityEngine.Vector3[] puntosOutline = new UnityEngine.Vector3[numVertices];
 		TVector3 tVector = default(TVector3);
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < numVertices; i++)
 		{
 			TAngulo tAngulo = default(TAngulo);
-			tAngulo.SetGrados(360f / (float)num * (float)i);
-			float num4;
-			float num5;
-			tAngulo.SinCos(out num4, out num5);
-			tVector.x = num5 * (float)this.m_iRadioSeleccion;
-			tVector.y = num4 * (float)this.m_iRadioSeleccion;
+			tAngulo.SetGrados(360f / (float)numVertices * (float)i);
+			float fSin;
+			float fCos;
+			tAngulo.SinCos(out fSin, out fCos);
+			tVector.x = fCos * (float)this.m_iRadioSeleccion;
+			tVector.y = fSin * (float)this.m_iRadioSeleccion;
 			tVector.z = 0f;
-			array[i].Set(tVector.x, tVector.z, tVector.y);
-			array[i] *= (num2 * num3);
+			puntosOutline[i].Set(tVector.x, tVector.z, tVector.y);
+			puntosOutline[i] *= (worldScale * outlineScale);
 		}
-		UnityEngine.Vector3 vPos = new UnityEngine.Vector3(this.m_Pos.x, this.m_Pos.z, this.m_Pos.y) * num2;
-		anOutline.Init(vPos, array, 0.75f);
+		UnityEngine.Vector3 vPos = new UnityEngine.Vector3(this.m_Pos.x, this.m_Pos.z, this.m_Pos.y) * worldScale;
+		anOutline.Init(vPos, puntosOutline, 0.75f);
 	}
 }

@@ -74,68 +74,68 @@ public static class TablaCantidadesFusion
     /// </summary>
     public static uint GetMaxNumFusionesTipoBicho( TipoBicho TpBicho )
     {
-        uint num = 0;
+        uint uMaximo = 0;
         switch(TpBicho)
         {
             case TipoBicho.TPB_PISTOLA:
-            num = uMaxPistola;
+            uMaximo = uMaxPistola;
             break;
             case TipoBicho.TPB_RIFLEFRANCO:
-            num = uMaxRifleFranco;
+            uMaximo = uMaxRifleFranco;
             break;
             case TipoBicho.TPB_RIFLE:
-            num = uMaxRifle;
+            uMaximo = uMaxRifle;
             break;
             case TipoBicho.TPB_METRALLETA:
-            num = uMaxMetralleta;
+            uMaximo = uMaxMetralleta;
             break;
             case TipoBicho.TPB_ARPON:
-            num = uMaxArpon;
+            uMaximo = uMaxArpon;
             break;
             case TipoBicho.TPB_BAZOOKA:
-            num = uMaxBazooka;
+            uMaximo = uMaxBazooka;
             break;
             case TipoBicho.TPB_MINA:
-            num = uMaxMina;
+            uMaximo = uMaxMina;
             break;
             case TipoBicho.TPB_MINACONTRACARRO:
-            num = uMaxMinaContraCarro;
+            uMaximo = uMaxMinaContraCarro;
             break;
             case TipoBicho.TPB_GRANADA:
-            num = uMaxGranada;
+            uMaximo = uMaxGranada;
             break;
             case TipoBicho.TPB_BOMBA_GAS:
-            num = uMaxBombaGas;
+            uMaximo = uMaxBombaGas;
             break;
             case TipoBicho.TPB_MOLOTOV:
-            num = uMaxMolotov;
+            uMaximo = uMaxMolotov;
             break;
             case TipoBicho.TPB_BOMBA_HUMO:
-            num = uMaxBombaHumo;
+            uMaximo = uMaxBombaHumo;
             break;
             case TipoBicho.TPB_TABACO:
-            num = uMaxTabaco;
+            uMaximo = uMaxTabaco;
             break;
             case TipoBicho.TPB_TRAJEGENERICO:
-            num = uMaxUniformes;
+            uMaximo = uMaxUniformes;
             break;
             case TipoBicho.TPB_ESCALA_SABANA:
-            num = uMaxSabanas;
+            uMaximo = uMaxSabanas;
             break;
             case TipoBicho.TPB_AMPOLLA:
-            num = uMaxAmpollas;
+            uMaximo = uMaxAmpollas;
             break;
             case TipoBicho.TPB_JERINGUILLA:
-            num = uMaxJeringuillas;
+            uMaximo = uMaxJeringuillas;
             break;
             case TipoBicho.TPB_LATA_COMIDA:
-            num = uMaxLatasComida;
+            uMaximo = uMaxLatasComida;
             break;
             case TipoBicho.TPB_BOTIQUIN:
-            num = uMaxBotiquines;
+            uMaximo = uMaxBotiquines;
             break;
         }
-        return num;
+        return uMaximo;
     }
 
     /// <summary>
@@ -143,29 +143,29 @@ public static class TablaCantidadesFusion
     /// </summary>
     public static uint GetMaxNumMunicionTipoBicho( TipoBicho TpBicho )
     {
-        uint num = 0;
+        uint uMaximo = 0;
         switch(TpBicho)
         {
             case TipoBicho.TPB_PISTOLA:
-            num = uMaxMunicionPistola;
+            uMaximo = uMaxMunicionPistola;
             break;
             case TipoBicho.TPB_RIFLEFRANCO:
-            num = uMaxMunicionRifleFranco;
+            uMaximo = uMaxMunicionRifleFranco;
             break;
             case TipoBicho.TPB_RIFLE:
-            num = uMaxMunicionRifle;
+            uMaximo = uMaxMunicionRifle;
             break;
             case TipoBicho.TPB_METRALLETA:
-            num = uMaxMunicionMetralleta;
+            uMaximo = uMaxMunicionMetralleta;
             break;
             case TipoBicho.TPB_ARPON:
-            num = uMaxMunicionArpon;
+            uMaximo = uMaxMunicionArpon;
             break;
             case TipoBicho.TPB_BAZOOKA:
-            num = uMaxMunicionBazooka;
+            uMaximo = uMaxMunicionBazooka;
             break;
         }
-        return num;
+        return uMaximo;
     }
 
     /// <summary>
