@@ -532,12 +532,12 @@ public class CGestorDisparadorAliado : ISavRWSerialise
   /// </summary>
   public int Aposta()
   {
-    int num = this.PonUltimaArma();
-    if (num == 0) {
+    int result = this.PonUltimaArma();
+    if (result == 0) {
       this.m_bApostado = true;
       this.m_bPendienteDeEnfundar = false;
     }
-    return num;
+    return result;
   }
 
   public uint GetEstado()
@@ -1026,7 +1026,7 @@ public class CGestorDisparadorAliado : ISavRWSerialise
   private void DanaBicho()
   {
     if (this.PuedeDispararABicho(this.m_pBichoADisparar)) {
-      bool flag = false;
+      bool bDispara = false;
       if (this.m_ArmaActual == TTipoArma.ARMA_METRALLETA) {
         this.IniciaEfectoRafaga(this.m_pBichoADisparar.GetPos());
       }
@@ -1036,9 +1036,9 @@ public class CGestorDisparadorAliado : ISavRWSerialise
           this.m_pBichoADisparar.RecibeMensaje(223, this.m_pBicho);
         }
         else if (this.GastaBala()) {
-          flag = true;
+          bDispara = true;
         }
-        if (flag) {
+        if (bDispara) {
           if (this.m_pBicho.CompruebaEstaMirandoPorVentana()) {
             switch (this.m_ArmaActual) {
               case TTipoArma.ARMA_PISTOLA:
@@ -1079,19 +1079,19 @@ public class CGestorDisparadorAliado : ISavRWSerialise
   private void DanaDummy()
   {
     if (this.PuedeDispararADummy(this.m_pDummyADisparar)) {
-      bool flag = false;
+      bool bDispara = false;
       // The machine gun at a dummy fires a single shot through SHOOT without spending a bullet
       // here. The shooter and dummy arguments are always 1u, whatever the posted state.
       if (this.m_ArmaActual == TTipoArma.ARMA_METRALLETA) {
-        flag = true;
+        bDispara = true;
       }
       else if (this.m_ArmaActual == TTipoArma.ARMA_TIRACHINAS) {
         this.m_pDummyADisparar.GetBicho().RecibeMensaje(223, this.m_pBicho);
       }
       else if (this.GastaBala()) {
-        flag = true;
+        bDispara = true;
       }
-      if (flag) {
+      if (bDispara) {
         if (this.m_pBicho.CompruebaEstaMirandoPorVentana()) {
           switch (this.m_ArmaActual) {
             case TTipoArma.ARMA_PISTOLA:
@@ -1137,16 +1137,16 @@ public class CGestorDisparadorAliado : ISavRWSerialise
   private void DanaPos()
   {
     if (this.PuedeDispararAPos(this.m_PosicionADisparar)) {
-      bool flag = false;
+      bool bDispara = false;
       // The machine gun skips GastaBala here because its burst spends one bullet per round.
       // TIRACHINAS has no case below, so it neither spends nor fires at a position.
       if (this.m_ArmaActual == TTipoArma.ARMA_METRALLETA) {
-        flag = true;
+        bDispara = true;
       }
       else if (this.GastaBala()) {
-        flag = true;
+        bDispara = true;
       }
-      if (flag) {
+      if (bDispara) {
         if (this.m_pBicho.CompruebaEstaMirandoPorVentana()) {
           switch (this.m_ArmaActual) {
             case TTipoArma.ARMA_PISTOLA:
@@ -1400,13 +1400,13 @@ public class CGestorDisparadorAliado : ISavRWSerialise
     this.m_AnguloGiro.SetGrados(3f);
     // This is the chord between two neighbouring hits at radius D. The two branches below replace
     // the 3 degree step when that chord falls outside 20 to 30.
-    float num = math.abs(2f * this.m_fDistanciaDisparoMetralleta * this.m_AnguloGiro.Sin());
-    if (num < 20f) {
+    float fCuerda = math.abs(2f * this.m_fDistanciaDisparoMetralleta * this.m_AnguloGiro.Sin());
+    if (fCuerda < 20f) {
       // The angle is built from the vector (sqrt(D² − 10), 10). For D near zero the sqrt argument
       // can go negative.
       this.m_AnguloGiro.SetFromVector(math.sqrt(this.m_fDistanciaDisparoMetralleta * this.m_fDistanciaDisparoMetralleta - 10f), 10f);
     }
-    else if (num > 30f) {
+    else if (fCuerda > 30f) {
       this.m_AnguloGiro.SetFromVector(math.sqrt(this.m_fDistanciaDisparoMetralleta * this.m_fDistanciaDisparoMetralleta - 15f), 15f);
     }
     TAngulo ZERO3 = default(TAngulo);
@@ -1449,7 +1449,7 @@ public class CGestorDisparadorAliado : ISavRWSerialise
       CBicho cBicho = null;
       CLinkedListPtr<TInfoBichoContenido> listaBichosContenidos = this.m_pBicho.GetContenedor().GetListaBichosContenidos();
       this.m_Iterator.Set(listaBichosContenidos, true);
-      uint num = 0u;
+      uint uBalasElegido = 0u;
       while (!this.m_Iterator.IsAtEnd)
       {
         TInfoBichoContenido tInfoBichoContenido = (TInfoBichoContenido) this.m_Iterator;
@@ -1458,14 +1458,14 @@ public class CGestorDisparadorAliado : ISavRWSerialise
           // Once an item is chosen, only a 32000 item may replace it, so unlimited ammunition is
           // always preferred over a finite stack.
           if (cBicho != null) {
-            if (uNumBalas == 32000u) {
+            if (uNumBalas == TInfoArma.BALASINFINITAS) {
               cBicho = tInfoBichoContenido.pBicho;
-              num = uNumBalas;
+              uBalasElegido = uNumBalas;
             }
           }
           else if (uNumBalas != 0u) {
             cBicho = tInfoBichoContenido.pBicho;
-            num = uNumBalas;
+            uBalasElegido = uNumBalas;
           }
         }
         this.m_Iterator++;
@@ -1473,10 +1473,10 @@ public class CGestorDisparadorAliado : ISavRWSerialise
       this.m_Iterator.End();
       if (cBicho != null) {
         result = true;
-        if (num == 0u) {
+        if (uBalasElegido == 0u) {
           result = false;
         }
-        else if (num != 32000u && !Globals.g_pJuego.IsInvulnerable() && !Globals.g_pJuego.IsInvulnerableProtas()) {
+        else if (uBalasElegido != TInfoArma.BALASINFINITAS && !Globals.g_pJuego.IsInvulnerable() && !Globals.g_pJuego.IsInvulnerableProtas()) {
           ((TInfoArma) cBicho.GetInfoEspecial()).uNumBalas -= 1u;
         }
       }
