@@ -47,15 +47,15 @@ public class CGestorRutasRailes : ISavRWSerialise
 	{
 		// Releases anything a previous Init built, so Init can be called more than once.
 		End();
-		int num = 1;
+		int result = 1;
 		BorraVars();
 		RailPathManager.RPM_CreateRailPathTool(ref m_pRailPathTool);
 		if (m_pRailPathTool != null && m_pRailPathTool.Init() == 0)
 		{
 			m_bOk = true;
-			num = 0;
-			CMsb cMsb = pMsb.FindKey("RUTAS");
-			uint numIndexed = ((cMsb != null) ? ((uint)cMsb.GetNumIndexed()) : 0u);
+			result = 0;
+			CMsb msbRutas = pMsb.FindKey("RUTAS");
+			uint numIndexed = ((msbRutas != null) ? ((uint)msbRutas.GetNumIndexed()) : 0u);
 			if (numIndexed > 0)
 			{
 				m_pListaRegistroRutas = Arrays.NewArray<TRegRuta>(numIndexed);
@@ -64,13 +64,13 @@ public class CGestorRutasRailes : ISavRWSerialise
 					m_uNumRutas = numIndexed;
 					// The loop stops at the first route whose node list fails, leaving later
 					// routes with empty defaults.
-					for (uint num2 = 0u; num == 0 && num2 < numIndexed; num2++)
+					for (uint uRuta = 0u; result == 0 && uRuta < numIndexed; uRuta++)
 					{
 						// tRegRuta is the same object held in the array, so fields set through it
 						// are stored in the route list.
-						TRegRuta tRegRuta = m_pListaRegistroRutas[num2];
-						CMsb byIndex = cMsb.GetByIndex((int)num2);
-						m_pListaRegistroRutas[num2].szName = byIndex.FindKeyedStr("NOMBRE", "");
+						TRegRuta tRegRuta = m_pListaRegistroRutas[uRuta];
+						CMsb byIndex = msbRutas.GetByIndex((int)uRuta);
+						m_pListaRegistroRutas[uRuta].szName = byIndex.FindKeyedStr("NOMBRE", "");
 						tRegRuta.bSentidoInicialDefecto = byIndex.FindKeyedBool("ES_SENTIDO_INICIAL_DEFECTO", false);
 						string pCadena = byIndex.FindKeyedStr("ESCENARIO", "");
 						int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(pCadena);
@@ -80,37 +80,37 @@ public class CGestorRutasRailes : ISavRWSerialise
 						{
 							Globals.g_pMundo.GetMundoRailes().GetSistemaRailesByEscenario(idEscenarioMundoVisualByName);
 							tRegRuta.uSistemaRailes = (uint)idEscenarioMundoVisualByName;
-							CMsb cMsb2 = byIndex.FindKey("NODOS_RECORRIDO");
-							tRegRuta.uNumNodosRuta = ((cMsb2 != null) ? ((uint)cMsb2.GetNumIndexed()) : 0u);
+							CMsb msbNodos = byIndex.FindKey("NODOS_RECORRIDO");
+							tRegRuta.uNumNodosRuta = ((msbNodos != null) ? ((uint)msbNodos.GetNumIndexed()) : 0u);
 							if (tRegRuta.uNumNodosRuta != 0)
 							{
 								tRegRuta.pListaNodos = Arrays.NewArray<TNodoRutaPredefinida>(tRegRuta.uNumNodosRuta);
 								if (tRegRuta.pListaNodos != null)
 								{
-									for (uint num3 = 0u; num3 < tRegRuta.uNumNodosRuta; num3++)
+									for (uint uNodo = 0u; uNodo < tRegRuta.uNumNodosRuta; uNodo++)
 									{
-										tRegRuta.pListaNodos[num3].uIdArista = (uint)cMsb2.GetByIndex((int)num3).FindKeyedInt("ID_ARISTA", 0);
-										tRegRuta.pListaNodos[num3].fLambda = cMsb2.GetByIndex((int)num3).FindKeyedFloat("T", 0f);
+										tRegRuta.pListaNodos[uNodo].uIdArista = (uint)msbNodos.GetByIndex((int)uNodo).FindKeyedInt("ID_ARISTA", 0);
+										tRegRuta.pListaNodos[uNodo].fLambda = msbNodos.GetByIndex((int)uNodo).FindKeyedFloat("T", 0f);
 									}
-									num = 0;
+									result = 0;
 								}
 								else
 								{
-									num = 1;
+									result = 1;
 								}
 							}
 							else
 							{
 								// An empty "NODOS_RECORRIDO" key is accepted, but a missing one
 								// fails Init.
-								num = ((cMsb2 == null) ? 1 : 0);
+								result = ((msbNodos == null) ? 1 : 0);
 							}
 						}
 					}
 				}
 			}
 		}
-		return num;
+		return result;
 	}
 
 	public void End()
@@ -234,20 +234,20 @@ public class CGestorRutasRailes : ISavRWSerialise
 	/// </summary>
 	public int VeteAPunto(TVector3 pPos, TSector pSector)
 	{
-		int num = 1;
+		int result = 1;
 		TMsgPilotoInforma tMsgPilotoInforma = new TMsgPilotoInforma();
 		if (pSector != null && m_pRailPathTool != null)
 		{
 			StopFollowing();
-			num = m_pRailPathTool.Mueve(pSector, pPos, 5f, 1u);
-			if (num == 0)
+			result = m_pRailPathTool.Mueve(pSector, pPos, 5f, 1u);
+			if (result == 0)
 			{
 				m_bRutaNormal = true;
 				tMsgPilotoInforma.uAccionPiloto = TEnmAccionPiloto.AP_MOVIMIENTO;
 				m_pBicho.RecibeMensaje(19, tMsgPilotoInforma);
 			}
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -305,9 +305,9 @@ public class CGestorRutasRailes : ISavRWSerialise
 	{
 		RailPathManager.RPM_DestroyRailPathTool(ref m_pRailPathTool);
 		// Clears each route's node list before dropping the array that holds them.
-		for (uint num = 0u; num < m_uNumRutas; num++)
+		for (uint uRuta = 0u; uRuta < m_uNumRutas; uRuta++)
 		{
-			m_pListaRegistroRutas[num].pListaNodos = null;
+			m_pListaRegistroRutas[uRuta].pListaNodos = null;
 		}
 		m_pListaRegistroRutas = null;
 	}
@@ -318,17 +318,17 @@ public class CGestorRutasRailes : ISavRWSerialise
 	/// </summary>
 	private int SelectRutaByName(string pNombreRuta)
 	{
-		bool flag = false;
-		for (uint num = 0u; !flag && num < m_uNumRutas; num++)
+		bool bEncontrada = false;
+		for (uint uRuta = 0u; !bEncontrada && uRuta < m_uNumRutas; uRuta++)
 		{
-			flag = Base.strcmp(pNombreRuta, m_pListaRegistroRutas[num].szName) == 0;
-			if (flag)
+			bEncontrada = Base.strcmp(pNombreRuta, m_pListaRegistroRutas[uRuta].szName) == 0;
+			if (bEncontrada)
 			{
-				m_uCurrRuta = num;
+				m_uCurrRuta = uRuta;
 				m_bRutaSeleccionada = true;
 			}
 		}
-		if (!flag)
+		if (!bEncontrada)
 		{
 			return 1;
 		}
