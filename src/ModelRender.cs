@@ -170,7 +170,7 @@ public class ModelRender : MonoBehaviour, OutlineRenderObject
 			return;
 		}
 		Shader maskShader = World.Instance().m_maskShader;
-		bool flag = false;
+		bool changed = false;
 		Material[] sharedMaterials = m_renderer.sharedMaterials;
 		for (int i = 0; i < sharedMaterials.Length; i++)
 		{
@@ -178,11 +178,11 @@ public class ModelRender : MonoBehaviour, OutlineRenderObject
 			// sharedMaterials is written back only when one changed.
 			if (!(sharedMaterials[i] == null) && !sharedMaterials[i].shader.name.StartsWith("Custom/ModelMaskRenderTexture"))
 			{
-				flag = true;
+				changed = true;
 				sharedMaterials[i].shader = maskShader;
 			}
 		}
-		if (flag)
+		if (changed)
 		{
 			m_renderer.sharedMaterials = sharedMaterials;
 		}
@@ -206,18 +206,18 @@ public class ModelRender : MonoBehaviour, OutlineRenderObject
 		// interior outline shader.
 		Shader shader = ((!m_cameraIs3D) ? ((!m_outLineFlag) ? (m_alphaBlendFlag ? World.Instance().m_maskAlphaBlendShader : World.Instance().m_maskShader) : (m_useFlagOutlineShader ? World.Instance().m_maskOutlineFlatShader : World.Instance().m_maskOutlineShader)) : ((!m_outLineFlag) ? (m_alphaBlendFlag ? World.Instance().m_maskAlphaBlendShader : World.Instance().m_maskShader) : (m_useFlagOutlineShader ? World.Instance().m_maskOutlineFlatShader : World.Instance().m_maskOutlineInteriorShader)));
 		Shader maskAlphaBlendNoZShader = World.Instance().m_maskAlphaBlendNoZShader;
-		bool flag = false;
+		bool changed = false;
 		Material[] materials = m_renderer.materials;
 		for (int i = 0; i < materials.Length; i++)
 		{
 			// Materials on the no-Z alpha-blend shader keep it; they are never overridden here.
 			if (!(materials[i] == null) && !(materials[i].shader == shader) && !(materials[i].shader == maskAlphaBlendNoZShader))
 			{
-				flag = true;
+				changed = true;
 				materials[i].shader = shader;
 			}
 		}
-		if (flag)
+		if (changed)
 		{
 			m_renderer.materials = materials;
 			// A shader swap makes the uploaded mask data stale, so the list is cleared to force a
@@ -306,7 +306,7 @@ public class ModelRender : MonoBehaviour, OutlineRenderObject
 		// Instances refresh on one frame in eight, chosen by the low three bits; instance 10 runs
 		// when the loop index ends in 2, 10, 18 and so on. An invalidated view forces a refresh
 		// for everyone.
-		bool flag = (OriginalGame.s_mainLoopUpdateIndex & 7) == (m_myInstanceIndex & 7) || OriginalGame.HasViewBeenInvalidated();
+		bool refreshThisFrame = (OriginalGame.s_mainLoopUpdateIndex & 7) == (m_myInstanceIndex & 7) || OriginalGame.HasViewBeenInvalidated();
 		// A 3D camera uses no screen masks, so any leftover list is emptied once and pushed.
 		if (m_cameraIs3D)
 		{
@@ -316,13 +316,13 @@ public class ModelRender : MonoBehaviour, OutlineRenderObject
 				m_propertiesDirty = true;
 			}
 		}
-		else if (flag && Globals.g_pJuego != null)
+		else if (refreshThisFrame && Globals.g_pJuego != null)
 		{
 			RefreshMaskList(Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetVisorMundo());
 		}
 		// Off-cycle frames stop here, so shader changes and property uploads wait for this
 		// instance's slot.
-		if (!flag)
+		if (!refreshThisFrame)
 		{
 			return;
 		}
@@ -363,9 +363,9 @@ public class ModelRender : MonoBehaviour, OutlineRenderObject
 		// it.
 		if (m_outlineTimer >= 0f)
 		{
-			float num = 2f;
+			float lerpSpeed = 2f;
 			// The lerp wraps within 0 to 1 twice a second.
-			m_outlineTimer += Time.deltaTime * num;
+			m_outlineTimer += Time.deltaTime * lerpSpeed;
 			if (m_outlineTimer >= 1f)
 			{
 				m_outlineTimer -= 1f;
@@ -488,19 +488,19 @@ public class ModelRender : MonoBehaviour, OutlineRenderObject
 		m_propertiesDirty = true;
 		// Height over 64 gives the scale: 32 gives 0.5 and 64 up to 121 clamps to 1. From 122 the
 		// value drops back, reaching 0 at 128 and above; 125 gives (2 - 1.953) * 10, about 0.47.
-		float num = (float)aHeight / 64f;
-		if (num > 1.9f)
+		float scale = (float)aHeight / 64f;
+		if (scale > 1.9f)
 		{
-			num = (2f - Mathf.Min(num, 2f)) * 10f;
+			scale = (2f - Mathf.Min(scale, 2f)) * 10f;
 		}
-		else if (num > 1f)
+		else if (scale > 1f)
 		{
-			num = 1f;
+			scale = 1f;
 		}
-		m_properties.SetFloat("_OutlineScale", 0.015f * num);
-		num *= OriginalGameOptions.OutlineAlpha;
-		m_properties.SetColor("_OutlineColor1", new Color(1f, 1f, 0f, num));
-		m_properties.SetColor("_OutlineColor2", new Color(1f, 0.5f, 0f, num));
+		m_properties.SetFloat("_OutlineScale", 0.015f * scale);
+		scale *= OriginalGameOptions.OutlineAlpha;
+		m_properties.SetColor("_OutlineColor1", new Color(1f, 1f, 0f, scale));
+		m_properties.SetColor("_OutlineColor2", new Color(1f, 0.5f, 0f, scale));
 	}
 
 	public void SetOutlineStrength(float aStrength)
@@ -547,18 +547,18 @@ public class ModelRender : MonoBehaviour, OutlineRenderObject
 			MaskList maskList = m_overrideMaskListInstance.GetMaskList();
 			// A change in count alone is enough to force an upload, even when every shared entry
 			// matches.
-			bool flag = maskList.m_count != m_maskList.m_count;
+			bool changed = maskList.m_count != m_maskList.m_count;
 			for (int i = 0; i < maskList.m_count; i++)
 			{
 				if (m_maskList.m_masks[i] != maskList.m_masks[i])
 				{
-					flag = true;
+					changed = true;
 					m_maskList.m_masks[i] = maskList.m_masks[i];
 				}
 			}
 			m_maskList.m_count = maskList.m_count;
 			m_maskList.m_view = maskList.m_view;
-			if (flag || OriginalGame.HasViewBeenInvalidated())
+			if (changed || OriginalGame.HasViewBeenInvalidated())
 			{
 				UpdateMaskListProperties();
 			}
