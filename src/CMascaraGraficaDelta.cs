@@ -55,47 +55,47 @@ public class CMascaraGraficaDelta : CMascaraGrafica
 	/// </summary>
 	private int RellenaTramosLinea(byte[] pData, uint uAncho, TTramoDelta[] aTramosLinea)
 	{
-		int num = 0;
-		uint num2 = 0u;
-		while (num < uAncho && num2 < 7)
+		int iX = 0;
+		uint uTramo = 0u;
+		while (iX < uAncho && uTramo < MAX_TRAMOSLINEA)
 		{
-			aTramosLinea[num2].Reset();
-			while (num < uAncho && pData[num] == 0)
+			aTramosLinea[uTramo].Reset();
+			while (iX < uAncho && pData[iX] == 0)
 			{
-				num++;
+				iX++;
 			}
-			if (num == uAncho)
+			if (iX == uAncho)
 			{
 				break;
 			}
-			aTramosLinea[num2].iX0 = num;
-			if (num < uAncho && pData[num] == 1)
+			aTramosLinea[uTramo].iX0 = iX;
+			if (iX < uAncho && pData[iX] == 1)
 			{
-				aTramosLinea[num2].bAlfa0 = true;
-				if (num < uAncho)
+				aTramosLinea[uTramo].bAlfa0 = true;
+				if (iX < uAncho)
 				{
-					num++;
+					iX++;
 				}
 			}
-			if (num < uAncho && pData[num] == 2)
+			if (iX < uAncho && pData[iX] == 2)
 			{
-				while (num < uAncho && pData[num] == 2)
+				while (iX < uAncho && pData[iX] == 2)
 				{
-					num++;
+					iX++;
 				}
 			}
-			if (num < uAncho && pData[num] == 1)
+			if (iX < uAncho && pData[iX] == 1)
 			{
-				aTramosLinea[num2].bAlfa1 = true;
-				if (num < uAncho)
+				aTramosLinea[uTramo].bAlfa1 = true;
+				if (iX < uAncho)
 				{
-					num++;
+					iX++;
 				}
 			}
-			aTramosLinea[num2].iX1 = num;
-			num2++;
+			aTramosLinea[uTramo].iX1 = iX;
+			uTramo++;
 		}
-		return (int)num2;
+		return (int)uTramo;
 	}
 
 	public CMascaraGraficaDelta()
