@@ -155,11 +155,11 @@ public class CBarraProgreso
 	/// </summary>
 	public int Init()
 	{
-		int num = 0;
+		int iError = 0;
 		End();
 		BorraVars();
 		m_pResourceLibrary = new CGraphicsResourceLibrary();
-		if (num == 0)
+		if (iError == 0)
 		{
 			m_bOk = true;
 		}
@@ -224,7 +224,7 @@ public class CBarraProgreso
 	/// </summary>
 	public void Inicio(InternalEnum iTipo, string pszDirMision, string pszMissionName)
 	{
-		string text = "";
+		string pszFichCarga = "";
 		m_bTipoMosaico = false;
 		m_pszDirMision = pszDirMision;
 		m_pszMissionName = pszMissionName;
@@ -233,14 +233,14 @@ public class CBarraProgreso
 			CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
 			if (campaign != null)
 			{
-				int num = campaign.FindMision(pszMissionName, pszDirMision);
-				if (num != -1)
+				int iMision = campaign.FindMision(pszMissionName, pszDirMision);
+				if (iMision != -1)
 				{
-					CCampaign.TInfoMision infoMision = campaign.GetInfoMision(num);
+					CCampaign.TInfoMision infoMision = campaign.GetInfoMision(iMision);
 					if (infoMision.m_sFichProgresoCarga.Length > 0)
 					{
-						text = $"{"DATA\\MISIONES\\"}{pszDirMision}\\{infoMision.m_sFichProgresoCarga}";
-						m_bTipoMosaico = CargarMosaico(ref pszDirMision, ref text);
+						pszFichCarga = $"{"DATA\\MISIONES\\"}{pszDirMision}\\{infoMision.m_sFichProgresoCarga}";
+						m_bTipoMosaico = CargarMosaico(ref pszDirMision, ref pszFichCarga);
 					}
 				}
 			}
@@ -320,12 +320,12 @@ public class CBarraProgreso
 			// Integer division truncates, so 5*33/100 gives 1.
 			m_iTotalLastIndice = m_pTablaActual[m_iLastIndice].m_iPorciento * iPorcentaje / 100;
 		}
-		int num = m_iTotalAcumulado + m_iTotalLastIndice;
-		GameUIManager.SetLoadingBar(num / 100f);
+		int iTotal = m_iTotalAcumulado + m_iTotalLastIndice;
+		GameUIManager.SetLoadingBar(iTotal / 100f);
 		// The stored mark only moves after a rise of more than 2 points.
-		if (m_bRefrescarRed && num - m_iPorcRefrescoRed_Ant > 2)
+		if (m_bRefrescarRed && iTotal - m_iPorcRefrescoRed_Ant > 2)
 		{
-			m_iPorcRefrescoRed_Ant = num;
+			m_iPorcRefrescoRed_Ant = iTotal;
 		}
 	}
 
@@ -388,18 +388,18 @@ public class CBarraProgreso
 		m_pBarra = null;
 		if (cInfoCMsb != null)
 		{
-			CMsb cMsb2 = cInfoCMsb.GetMsb();
-			if (cMsb2 != null)
+			CMsb msbCarga = cInfoCMsb.GetMsb();
+			if (msbCarga != null)
 			{
-				string text = null;
-				cMsb = cMsb2.FindKey("FICHERO_GRAFICOS");
+				string nombreGraficos = null;
+				cMsb = msbCarga.FindKey("FICHERO_GRAFICOS");
 				if (cMsb != null)
 				{
-					text = cMsb.GetStr();
+					nombreGraficos = cMsb.GetStr();
 				}
-				if (text != null)
+				if (nombreGraficos != null)
 				{
-					string pszFichGraficos = string.Format("{0}{1}\\{2}", "DATA\\MISIONES\\", pszDirMision, text);
+					string pszFichGraficos = string.Format("{0}{1}\\{2}", "DATA\\MISIONES\\", pszDirMision, nombreGraficos);
 					m_pResourceLibraryMosaico = null;
 					m_pResourceLibraryMosaico = new CGraphicsResourceLibrary();
 					m_pResourceLibraryMosaico.Init(pszFichGraficos);
@@ -413,16 +413,16 @@ public class CBarraProgreso
 					}
 					if (m_pResourceLibraryMosaico != null && m_pResourceLibraryMosaico.IsOk())
 					{
-						string text2 = null;
-						cMsb = cMsb2.FindKey("FONDO");
+						string nombreFondo = null;
+						cMsb = msbCarga.FindKey("FONDO");
 						if (cMsb != null)
 						{
-							text2 = cMsb.GetStr();
+							nombreFondo = cMsb.GetStr();
 						}
-						if (text2 != null)
+						if (nombreFondo != null)
 						{
 							m_pFondo = m_pResourceLibraryMosaico.GetBitmapByName("FONDO");
-							result = CargarBitmaps(cMsb2.FindKey("GRAFICOS"));
+							result = CargarBitmaps(msbCarga.FindKey("GRAFICOS"));
 						}
 					}
 				}

@@ -37,7 +37,7 @@ public class CRecPatrulla : ISavRWSerialise
             this.m_bOk = true;
             return 1;
         }
-        string str = pMsb.FindKeyedStr("RUTA_POR_DEFECTO", "");
+        string pszRutaDefecto = pMsb.FindKeyedStr("RUTA_POR_DEFECTO", "");
         CMsb cMsb = pMsb.FindKey("RUTAS");
         if (cMsb == null || cMsb.GetNumIndexed() == 0)
         {
@@ -47,24 +47,24 @@ public class CRecPatrulla : ISavRWSerialise
         {
             this.m_iCantRutas = cMsb.GetNumIndexed();
             this.m_paRutas = Arrays.NewArray<CRuta>(this.m_iCantRutas);
-            bool flag = false;
+            bool bFallo = false;
             for (int i = 0; i < this.m_iCantRutas; i++)
             {
                 CMsb pMsb2 = cMsb.GetByIndex(i);
                 // The flag is overwritten on each route, so the loop breaks at the first route
                 // whose Init fails and drops all routes.
-                flag = (this.m_paRutas[i].Init(pMsb2) != 0);
+                bFallo = (this.m_paRutas[i].Init(pMsb2) != 0);
                 // Only the first route whose name matches, ignoring case, becomes the default.
-                if (this.m_pRutaDefecto == null && Base.stricmp(str, this.m_paRutas[i].GetNombreString()) == 0)
+                if (this.m_pRutaDefecto == null && Base.stricmp(pszRutaDefecto, this.m_paRutas[i].GetNombreString()) == 0)
                 {
                     this.m_pRutaDefecto = this.m_paRutas[i];
                 }
-                if (flag)
+                if (bFallo)
                 {
                     break;
                 }
             }
-            if (flag)
+            if (bFallo)
             {
                 this.m_paRutas = null;
                 this.m_iCantRutas = 0;
@@ -134,19 +134,19 @@ public class CRecPatrulla : ISavRWSerialise
     {
         int result = 0;
         int i = 0;
-        bool flag = false;
-        while (!flag && i < this.m_iCantRutas)
+        bool bEncontrada = false;
+        while (!bEncontrada && i < this.m_iCantRutas)
         {
             if (Base.strcmp(this.m_paRutas[i].GetNombreString(), pszNombreRuta) == 0)
             {
-                flag = true;
+                bEncontrada = true;
             }
             else
             {
                 i++;
             }
         }
-        if (!flag)
+        if (!bEncontrada)
         {
             result = 1;
         }
@@ -180,19 +180,19 @@ public class CRecPatrulla : ISavRWSerialise
     /// </summary>
     public int CambiaARutaPorEvento(uint iEvento, CRecPatrulla.TEstadoRec pEstadoRec)
     {
-        bool flag = false;
+        bool bCambiada = false;
         for (int i = 0; i < this.m_iCantRutas; i++)
         {
             if (this.m_paRutas[i].EsDeEvento())
             {
                 if (this.m_paRutas[i].GetEvento() == iEvento)
                 {
-                    flag = this.CambiaALaRuta(i, pEstadoRec);
+                    bCambiada = this.CambiaALaRuta(i, pEstadoRec);
                     break;
                 }
             }
         }
-        if (!flag)
+        if (!bCambiada)
         {
             return 1;
         }
@@ -250,13 +250,13 @@ public class CRecPatrulla : ISavRWSerialise
     public int SavEstadoRec(ISavRW _pRW, CRecPatrulla.TEstadoRec pEstadoRec)
     {
         // When reading, the value passed in is ignored and the loaded string replaces it.
-        string text = (pEstadoRec.pRutaActual == null || !_pRW.IsWriting()) ? "" : pEstadoRec.pRutaActual.GetNombreString();
-        text = _pRW.savStandardSerialise(text);
+        string pszNombreRuta = (pEstadoRec.pRutaActual == null || !_pRW.IsWriting()) ? "" : pEstadoRec.pRutaActual.GetNombreString();
+        pszNombreRuta = _pRW.savStandardSerialise(pszNombreRuta);
         if (this.m_bEnRutaExterna)
         {
             if (_pRW.IsReading())
             {
-                pEstadoRec.pRutaActual = Globals.g_pMundo.GetIntendencia().GetRuta(text);
+                pEstadoRec.pRutaActual = Globals.g_pMundo.GetIntendencia().GetRuta(pszNombreRuta);
             }
         }
         else if (_pRW.IsReading())
@@ -264,7 +264,7 @@ public class CRecPatrulla : ISavRWSerialise
             pEstadoRec.pRutaActual = null;
             for (int i = 0; i < this.m_iCantRutas; i++)
             {
-                if (Base.stricmp(this.m_paRutas[i].GetNombreString(), text) == 0)
+                if (Base.stricmp(this.m_paRutas[i].GetNombreString(), pszNombreRuta) == 0)
                 {
                     pEstadoRec.pRutaActual = this.m_paRutas[i];
                 }
@@ -296,14 +296,14 @@ public class CRecPatrulla : ISavRWSerialise
     /// </summary>
     private int miSav(ISavRW _pRW)
     {
-        string text = (this.m_pRutaDefecto != null && _pRW.IsWriting()) ? this.m_pRutaDefecto.GetNombreString() : "";
-        text = _pRW.savStandardSerialise(text);
+        string pszNombreRuta = (this.m_pRutaDefecto != null && _pRW.IsWriting()) ? this.m_pRutaDefecto.GetNombreString() : "";
+        pszNombreRuta = _pRW.savStandardSerialise(pszNombreRuta);
         if (_pRW.IsReading())
         {
             this.m_pRutaDefecto = null;
             for (int i = 0; i < this.m_iCantRutas; i++)
             {
-                if (Base.stricmp(this.m_paRutas[i].GetNombreString(), text) == 0)
+                if (Base.stricmp(this.m_paRutas[i].GetNombreString(), pszNombreRuta) == 0)
                 {
                     this.m_pRutaDefecto = this.m_paRutas[i];
                 }
