@@ -47,12 +47,12 @@ public class CCondicion
 		BorraVars();
 		// SOLOHASTAPRIMERTRUE stops checking once the condition is true. SIEMPRE or an empty value
 		// keeps checking. Any other value keeps the default, which is not locked.
-		string text = _data.FindKeyedStr("CUANDOCOMPROBAR", "");
-		if (Base.EqualString(text, "SOLOHASTAPRIMERTRUE"))
+		string pszCuandoComprobar = _data.FindKeyedStr("CUANDOCOMPROBAR", "");
+		if (Base.EqualString(pszCuandoComprobar, "SOLOHASTAPRIMERTRUE"))
 		{
 			m_bBloqueaTrue = true;
 		}
-		else if (Base.EqualString(text, "SIEMPRE") || text.Length == 0)
+		else if (Base.EqualString(pszCuandoComprobar, "SIEMPRE") || pszCuandoComprobar.Length == 0)
 		{
 			m_bBloqueaTrue = false;
 		}
@@ -66,12 +66,12 @@ public class CCondicion
 			m_bCompCadaNTicks = true;
 			m_iContCadaNTicks = m_iCadaNTicks;
 		}
-		int num = InitDerivada(_data);
-		if (num == 0)
+		int result = InitDerivada(_data);
+		if (result == 0)
 		{
 			m_bOk = true;
 		}
-		return num;
+		return result;
 	}
 
 	public bool IsOk()
@@ -81,12 +81,12 @@ public class CCondicion
 
 	public void RecibeEvento(uint _ev, uint objParam)
 	{
-		bool flag = HayQueComprobarEventos();
+		bool bComprueba = HayQueComprobarEventos();
 		if (m_bIsTrue && m_bBloqueaTrue)
 		{
-			flag = false;
+			bComprueba = false;
 		}
-		if (flag)
+		if (bComprueba)
 		{
 			RecibeEventoDerivada(_ev, objParam);
 		}
@@ -106,22 +106,22 @@ public class CCondicion
 
 	public void Run()
 	{
-		bool flag = true;
+		bool bComprueba = true;
 		if (m_bIsTrue && m_bBloqueaTrue)
 		{
-			flag = false;
+			bComprueba = false;
 		}
 		else if (m_bCompCadaNTicks)
 		{
-			flag = false;
+			bComprueba = false;
 			m_iContCadaNTicks--;
 			if (m_iContCadaNTicks <= 0)
 			{
-				flag = true;
+				bComprueba = true;
 				m_iContCadaNTicks = m_iCadaNTicks;
 			}
 		}
-		if (flag)
+		if (bComprueba)
 		{
 			// Cleared before each check, so a derived class that does not set it reads as not
 			// holding.
@@ -227,23 +227,23 @@ public class CCondicion
 
 	private void ActualizarTrueONoTrue()
 	{
-		bool flag;
+		bool bCumple;
 		if (m_bEsNegada)
 		{
-			flag = !m_bCumpliendoseSegunDerivada;
+			bCumple = !m_bCumpliendoseSegunDerivada;
 		}
 		else
 		{
-			flag = m_bCumpliendoseSegunDerivada;
+			bCumple = m_bCumpliendoseSegunDerivada;
 		}
 		// Holding ticks are counted in total, since the counter is never reset when the condition
 		// fails. TICKSPARATRUE is therefore a running total of holding ticks, not a run of
 		// consecutive ones.
-		if (!flag)
+		if (!bCumple)
 		{
 			m_bIsTrue = false;
 		}
-		if (flag)
+		if (bCumple)
 		{
 			m_iContTicksParaTrue++;
 			if (m_iContTicksParaTrue >= m_iTicksParaTrue)
