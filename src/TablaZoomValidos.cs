@@ -27,12 +27,12 @@ public class TablaZoomValidos
     public static int FindIndiceFromTablaZoomValido(float fZoom)
     {
         int result = -1;
-        bool flag = false;
-        for (int i = 0; i < TablaZoomValidos.s_iNumMaxZoom && !flag; i++)
+        bool bEncontrado = false;
+        for (int i = 0; i < TablaZoomValidos.s_iNumMaxZoom && !bEncontrado; i++)
         {
             if (TablaZoomValidos.s_TablaZoom[i] == fZoom)
             {
-                flag = true;
+                bEncontrado = true;
                 result = i;
             }
         }
@@ -44,17 +44,16 @@ public class TablaZoomValidos
     /// </summary>
     public static int GetIndiceZoomOutMenorQue(float fZoom)
     {
-        int num = 0;
-        num = 0;
-        while (num < TablaZoomValidos.s_iNumMaxZoom && fZoom <= TablaZoomValidos.s_TablaZoom[num])
+        int indice = 0;
+        while (indice < TablaZoomValidos.s_iNumMaxZoom && fZoom <= TablaZoomValidos.s_TablaZoom[indice])
         {
-            num++;
+            indice++;
         }
-        if (num >= TablaZoomValidos.s_iNumMaxZoom)
+        if (indice >= TablaZoomValidos.s_iNumMaxZoom)
         {
             return -1;
         }
-        return num;
+        return indice;
     }
     /// <summary>
     /// Index of the last step strictly above fZoom, or -1 if there is none. For example, 1.2 gives
@@ -62,17 +61,16 @@ public class TablaZoomValidos
     /// </summary>
     public static int GetIndiceZoomInMayorQue(float fZoom)
     {
-        int num = 0;
-        num = TablaZoomValidos.s_iNumMaxZoom - 1;
-        while (num >= 0 && fZoom >= TablaZoomValidos.s_TablaZoom[num])
+        int indice = TablaZoomValidos.s_iNumMaxZoom - 1;
+        while (indice >= 0 && fZoom >= TablaZoomValidos.s_TablaZoom[indice])
         {
-            num--;
+            indice--;
         }
-        if (num < 0)
+        if (indice < 0)
         {
             return -1;
         }
-        return num;
+        return indice;
     }
     /// <summary>
     /// Level is the index minus 4, so factor 1 is level 0, larger factors are negative levels (4 is
@@ -94,10 +92,10 @@ public class TablaZoomValidos
     public static int GetNivelZoom(float fZoom)
     {
         int result = -1;
-        int num = TablaZoomValidos.FindIndiceFromTablaZoomValido(fZoom);
-        if (num >= 0)
+        int indice = TablaZoomValidos.FindIndiceFromTablaZoomValido(fZoom);
+        if (indice >= 0)
         {
-            result = TablaZoomValidos.GetNivelZoom(num);
+            result = TablaZoomValidos.GetNivelZoom(indice);
         }
         return result;
     }
