@@ -95,7 +95,7 @@ public class CInterludio
 
 	private bool init_all(string _pszfilename, TVectorI2 _vwndpos, bool bFillFondo = false)
 	{
-		bool flag = false;
+		bool ok = false;
 		this.m_vwndpos = _vwndpos;
 		this.m_bFillFondo = bFillFondo;
 		// Interlude files are looked up under DATA\INTERLUDIOS\, so _pszfilename is a name
@@ -108,12 +108,12 @@ public class CInterludio
 			// The sections load in this order because the window's BITMAP_FONDO is looked up in
 			// the library that GRL_LIB loads. The && stops at the first section that fails, and
 			// the whole interlude then fails.
-			flag = (this.init_grl_lib(msb.FindKey("GRL_LIB")) && this.init_window(msb.FindKey("VENTANA")) && this.init_elements(msb.FindKey("ELEMENTOS")) && this.init_script(msb.FindKey("SCRIPT")));
+			ok = (this.init_grl_lib(msb.FindKey("GRL_LIB")) && this.init_window(msb.FindKey("VENTANA")) && this.init_elements(msb.FindKey("ELEMENTOS")) && this.init_script(msb.FindKey("SCRIPT")));
 			// The description is unloaded whenever it loaded, whether parsing succeeded or not.
 			// Nothing read from it may be kept as a reference after this point.
 			Globals.g_pGestorCMsb.UnLoadMsb(infoCMsb);
 		}
-		return flag;
+		return ok;
 	}
 
 	private bool init_grl_lib(CMsb _pmsbgrllib)
@@ -139,23 +139,23 @@ public class CInterludio
 	/// </summary>
 	private bool init_window(CMsb _pmsbwindow)
 	{
-		bool flag = false;
+		bool ok = false;
 		if (_pmsbwindow != null)
 		{
 			this.m_uwndwidth = (uint)_pmsbwindow.FindKeyedInt("ANCHO", 0);
 			this.m_uwndheight = (uint)_pmsbwindow.FindKeyedInt("ALTO", 0);
 			if (this.m_uwndwidth != 0U && this.m_uwndheight != 0U)
 			{
-				flag = true;
+				ok = true;
 				CMsb msbBackground = _pmsbwindow.FindKey("BITMAP_FONDO");
 				if (msbBackground != null)
 				{
 					this.m_pbackground = this.m_presourcelib.GetBitmapByName(msbBackground.GetStr());
-					flag = (this.m_pbackground != null);
+					ok = (this.m_pbackground != null);
 				}
 			}
 		}
-		return flag;
+		return ok;
 	}
 
 	private bool init_elements(CMsb _pmsbelements)
@@ -373,13 +373,13 @@ public class CInterludioScript
 
 	private bool init_commands(CInterludio _pinterludio, CMsb _pcommands)
 	{
-		bool flag = true;
+		bool ok = true;
 		uint numIndexed = (uint)_pcommands.GetNumIndexed();
-		for (uint index = 0U; flag && index < numIndexed; index++)
+		for (uint index = 0U; ok && index < numIndexed; index++)
 		{
-			flag = this.init_command(_pinterludio, _pcommands.GetByIndex((int)index));
+			ok = this.init_command(_pinterludio, _pcommands.GetByIndex((int)index));
 		}
-		return flag;
+		return ok;
 	}
 
 	/// <summary>
@@ -389,10 +389,10 @@ public class CInterludioScript
 	private bool init_command(CInterludio _pinterludio, CMsb _pcommand)
 	{
 		CScriptCommand command = null;
-		uint intValue = (uint)_pcommand.GetByIndex(0).GetInt();
-		string str = _pcommand.GetByIndex(1).GetStr();
+		uint initTick = (uint)_pcommand.GetByIndex(0).GetInt();
+		string typeName = _pcommand.GetByIndex(1).GetStr();
 		CMsb commandData = _pcommand.GetByIndex(2);
-		CInterludioScript.TCommandType type = CInterludioScript.get_comm_type_by_str(str);
+		CInterludioScript.TCommandType type = CInterludioScript.get_comm_type_by_str(typeName);
 		if (type != CInterludioScript.TCommandType.CT_LANZASECUENCIA)
 		{
 			return false;
@@ -403,7 +403,7 @@ public class CInterludioScript
 			if (command.Init(_pinterludio, commandData) != 1)
 			{
 				// The start tick is set after Init, because Init resets it to uint.MaxValue.
-				command.SetInitTick(intValue);
+				command.SetInitTick(initTick);
 				this.m_commands.InsUltimo(command);
 			}
 			else
@@ -430,9 +430,9 @@ public class CInterludioScript
 	/// </summary>
 	private void setup_running_commands()
 	{
-		bool flag = true;
+		bool matching = true;
 		CLinkedListIterator<CScriptCommand> iterator = new CLinkedListIterator<CScriptCommand>(this.m_commands, true);
-		while (flag && !iterator.IsAtEnd)
+		while (matching && !iterator.IsAtEnd)
 		{
 			CScriptCommand command = (CScriptCommand)iterator;
 			if (this.m_ucurrenttick == command.GetTick())
@@ -442,7 +442,7 @@ public class CInterludioScript
 			}
 			else
 			{
-				flag = false;
+				matching = false;
 			}
 		}
 	}

@@ -217,18 +217,18 @@ public class HudComponents : MonoBehaviour
 		{
 			clockUI.SetActive(value: true);
 		}
-		float num;
+		float gradientPos;
 		if (Globals.g_pGestorAplicacion.GetTipoModoActivo() == CGestorAplicacion.TModo.MODO_JUEGO)
 		{
 			((CControlTerminalGestorCaras)Globals.g_pJuego.GetSupraInterfaz().GetTerminal().FindControl(0, IdElem.Val.ELEM_GESTORCARAS)).GetCurrentValidHeads();
 			float x = canvasRect.sizeDelta.x / 2f;
 			// Pushes the clock right just far enough to clear the character select bar, measured
 			// from the canvas centre, never below 0.
-			float num2 = Mathf.Max(0f, characterSelectRect.sizeDelta.x + clockUIRect.sizeDelta.x / 2f - x);
-			if (clockX != num2)
+			float newClockX = Mathf.Max(0f, characterSelectRect.sizeDelta.x + clockUIRect.sizeDelta.x / 2f - x);
+			if (clockX != newClockX)
 			{
-				clockUIRect.anchoredPosition = new Vector2(num2, clockUIRect.anchoredPosition.y);
-				clockX = num2;
+				clockUIRect.anchoredPosition = new Vector2(newClockX, clockUIRect.anchoredPosition.y);
+				clockX = newClockX;
 			}
 		}
 		// Stops at 3599 s, so minutes stay at or below 59.
@@ -251,11 +251,11 @@ public class HudComponents : MonoBehaviour
 		if (seconds != prevSec)
 		{
 			prevSec = seconds;
-			string text = ((hours < 1) ? NumberStringCache.getNumberD2(minutes) : NumberStringCache.getNumberD2(hours));
-			string text2 = ((hours < 1) ? NumberStringCache.getNumberD2(seconds) : NumberStringCache.getNumberD2(minutes));
+			string firstField = ((hours < 1) ? NumberStringCache.getNumberD2(minutes) : NumberStringCache.getNumberD2(hours));
+			string secondField = ((hours < 1) ? NumberStringCache.getNumberD2(seconds) : NumberStringCache.getNumberD2(minutes));
 			if (timer < 3599f)
 			{
-				timerText.text = string.Format("{0}:{1}", text, text2);
+				timerText.text = string.Format("{0}:{1}", firstField, secondField);
 			}
 			else
 			{
@@ -282,8 +282,8 @@ public class HudComponents : MonoBehaviour
 		}
 		// Equal to timer / 300, so the gradient runs over five minutes; at 150 s it is 0.5, and
 		// beyond 300 s Gradient.Evaluate uses the end colour.
-		num = timer * 100f / 300f / 100f;
-		clockUI.GetComponent<Image>().color = Color.Lerp(Color.white, gradientColor.Evaluate(num), Mathf.PingPong(Time.time, 1f));
+		gradientPos = timer * 100f / 300f / 100f;
+		clockUI.GetComponent<Image>().color = Color.Lerp(Color.white, gradientColor.Evaluate(gradientPos), Mathf.PingPong(Time.time, 1f));
 	}
 
 	/// <summary>
