@@ -626,17 +626,17 @@ public partial class CAlemanScript : CCompor
 		}
 		case TMensaje.MSG_NO_TE_MUEVAS_QUE_TE_VOY_A_ACHUCHILLAR:
 		{
-			bool flag = true;
+			bool bParar = true;
 			CBicho.TEstadoFisico estadoFisico = m_pBicho.GetEstadoFisico();
 			if (estadoFisico == CBicho.TEstadoFisico.FST_ESCALANDO || estadoFisico == CBicho.TEstadoFisico.FST_COGIENDO_ESCALA || estadoFisico == CBicho.TEstadoFisico.FST_SOLTANDO_ESCALA)
 			{
-				flag = false;
+				bParar = false;
 			}
 			else if (m_EstadoGl == TEstadoGlobal.STG_INDEPENDIENTE && m_EstadoIn == TEstadoIndep.STI_DISPARANDO && (m_SubEstadoIn == TSubEstadoIndep.SSTI_DIS_ENCARANDO || m_SubEstadoIn == TSubEstadoIndep.SSTI_DIS_MIRANDO_ALREDEDOR || m_SubEstadoIn == TSubEstadoIndep.SSTI_DIS_DISPARANDO || m_SubEstadoIn == TSubEstadoIndep.SSTI_DIS_APUNTANDO_FIJO))
 			{
-				flag = false;
+				bParar = false;
 			}
-			if (flag)
+			if (bParar)
 			{
 				m_pGMov.Para();
 			}
@@ -699,7 +699,7 @@ public partial class CAlemanScript : CCompor
 		case TMensaje.MSG_TE_INYECTO_UNA_DOSIS:
 			if ((m_uFlags & 4294400u) != 0)
 			{
-				bool flag2 = false;
+				bool bTerceraDosis = false;
 				int nEjeX = 0;
 				// The first and second doses extend the current incapacitation by their configured
 				// tick counts. A third dose while incapacitated sends this soldier a savage impact
@@ -713,10 +713,10 @@ public partial class CAlemanScript : CCompor
 					nEjeX = Globals.g_pParametrosGlobales.GetPorIndice_Int_TICKS_DURACION_SEGUNDA_DOSIS_VENENO;
 					break;
 				default:
-					flag2 = true;
+					bTerceraDosis = true;
 					break;
 				}
-				if (flag2)
+				if (bTerceraDosis)
 				{
 					CImpacto cImpacto = new CImpacto();
 					cImpacto.Set(CImpacto.TTipoImpacto.IMPACTO_SALVAJE);

@@ -29,11 +29,11 @@ public class CCondBichosEnBichos : CCondicion
 		BorraVars();
 		if (result == 0)
 		{
-			string text = Par.FindKeyedStr("BICHOS", "");
-			if (text.Length != 0)
+			string pszListaBichos = Par.FindKeyedStr("BICHOS", "");
+			if (pszListaBichos.Length != 0)
 			{
 				m_bHayListaBichos = true;
-				m_uIdListaBichos = Globals.g_pMundo.GetIntendencia().GetListasBichos().GetIdLista(text);
+				m_uIdListaBichos = Globals.g_pMundo.GetIntendencia().GetListasBichos().GetIdLista(pszListaBichos);
 				if (m_uIdListaBichos == uint.MaxValue)
 				{
 					// An unknown list name fails Init, which leaves the condition not Ok.
@@ -48,11 +48,11 @@ public class CCondBichosEnBichos : CCondicion
 		}
 		if (result == 0)
 		{
-			string text2 = Par.FindKeyedStr("BICHOS_CONTENEDORES", "");
-			if (text2.Length != 0)
+			string pszListaContenedores = Par.FindKeyedStr("BICHOS_CONTENEDORES", "");
+			if (pszListaContenedores.Length != 0)
 			{
 				m_bHayListaContenedores = true;
-				m_uIdListaContenedores = Globals.g_pMundo.GetIntendencia().GetListasBichos().GetIdLista(text2);
+				m_uIdListaContenedores = Globals.g_pMundo.GetIntendencia().GetListasBichos().GetIdLista(pszListaContenedores);
 				if (m_uIdListaContenedores == uint.MaxValue)
 				{
 					result = 1;
@@ -120,16 +120,16 @@ public class CCondBichosEnBichos : CCondicion
 	protected override void RunDerivada()
 	{
 		// If the needed objects are not found, the result stays false.
-		bool flag = false;
+		bool bCumple = false;
 		if (!m_bHayListaBichos && !m_bHayListaContenedores && m_pBicho != null && m_pContenedor != null)
 		{
 			if (m_pBicho.GetBichoContenedorEnElQueEsta() == m_pContenedor || m_pBicho.GetBichoHabitaculoEnElQueEsta() == m_pContenedor || m_pBicho.GetBichoEsconditeEnElQueEsta() == m_pContenedor)
 			{
-				flag = true;
+				bCumple = true;
 			}
 			else
 			{
-				flag = false;
+				bCumple = false;
 			}
 		}
 		if (!m_bHayListaBichos && m_bHayListaContenedores && m_pBicho != null && m_uIdListaContenedores != uint.MaxValue)
@@ -137,11 +137,11 @@ public class CCondBichosEnBichos : CCondicion
 			if (Globals.g_pMundo.GetIntendencia().GetListasBichos().GetLista(m_uIdListaContenedores)
 				.EstaContenidoEnAlguno(m_pBicho))
 			{
-				flag = true;
+				bCumple = true;
 			}
 			else
 			{
-				flag = false;
+				bCumple = false;
 			}
 		}
 		if (m_bHayListaBichos && !m_bHayListaContenedores && m_uIdListaBichos != uint.MaxValue && m_pContenedor != null)
@@ -149,11 +149,11 @@ public class CCondBichosEnBichos : CCondicion
 			if (Globals.g_pMundo.GetIntendencia().GetListasBichos().GetLista(m_uIdListaBichos)
 				.EstanContenidosEnBicho(m_pContenedor, m_bNecesarioTodos))
 			{
-				flag = true;
+				bCumple = true;
 			}
 			else
 			{
-				flag = false;
+				bCumple = false;
 			}
 		}
 		// With lists on both sides, NECESARIO_TODOS chooses between all of the objects and any one
@@ -163,15 +163,15 @@ public class CCondBichosEnBichos : CCondicion
 			if (m_uIdListaBichos != uint.MaxValue && m_uIdListaContenedores != uint.MaxValue)
 			{
 				CListaBichos cListaBichos = Globals.g_pMundo.GetIntendencia().GetListasBichos().GetLista(m_uIdListaBichos);
-				flag = Globals.g_pMundo.GetIntendencia().GetListasBichos().GetLista(m_uIdListaContenedores)
+				bCumple = Globals.g_pMundo.GetIntendencia().GetListasBichos().GetLista(m_uIdListaContenedores)
 					.ContienenAlgunoOTodos(cListaBichos, m_bNecesarioTodos);
 			}
 			else
 			{
-				flag = false;
+				bCumple = false;
 			}
 		}
-		SetCumpliendoseSegunDerivada(flag);
+		SetCumpliendoseSegunDerivada(bCumple);
 	}
 
 	private void BorraVars()
