@@ -23,19 +23,19 @@ public class CAutoTransfers
 			for (int i = 0; i < numIndexed; i++)
 			{
 				CMsb byIndex = _pdata.GetByIndex(i);
-				bool flag = false;
+				bool binsertado = false;
 				CAutoTransfers.TATInfo tatinfo = new CAutoTransfers.TATInfo();
-				bool flag2 = false;
+				bool besid = false;
 				CMsb cmsb = byIndex.FindKey("ESC");
 				if (cmsb != null)
 				{
 					// An ESC value of at most two characters is taken as a numeric map id, and
 					// anything longer as a map name. For example "7" is read as id 7 and "Puerto"
 					// as a name. The same choice decides how ESCDEST is read.
-					flag2 = (cmsb.GetStr().Length <= 2);
+					besid = (cmsb.GetStr().Length <= 2);
 				}
 				CMapa cmapa;
-				if (flag2)
+				if (besid)
 				{
 					cmapa = Globals.g_pMundo.GetMapaSectoresById(byIndex.FindKeyedInt("ESC", 0));
 				}
@@ -58,8 +58,8 @@ public class CAutoTransfers
 					if (tatinfo.psecorig != null)
 					{
 						CMsb cmsbdest = byIndex.FindKey("ESCDEST");
-						string str = (!flag2 && cmsbdest != null) ? cmsbdest.GetStr() : null;
-						tatinfo.iescdest = (flag2 ? byIndex.FindKeyedInt("ESCDEST", 0) : (str != null ? Globals.g_pMundo.GetIdEscenarioMundoVisualByName(str) : -1));
+						string szescdest = (!besid && cmsbdest != null) ? cmsbdest.GetStr() : null;
+						tatinfo.iescdest = (besid ? byIndex.FindKeyedInt("ESCDEST", 0) : (szescdest != null ? Globals.g_pMundo.GetIdEscenarioMundoVisualByName(szescdest) : -1));
 						cmapa = Globals.g_pMundo.GetMapaSectoresById(tatinfo.iescdest);
 						if (cmapa != null)
 						{
@@ -81,7 +81,7 @@ public class CAutoTransfers
 								tatinfo.uflags = (byIndex.FindKeyedBool("AUTOTRANSFER_PEATONES", true) ? 1U : 0U);
 								tatinfo.uflags |= (byIndex.FindKeyedBool("AUTOTRANSFER_VEHICULOS", false) ? 2U : 0U);
 								this.m_atinfo.InsUltimo(tatinfo);
-								flag = true;
+								binsertado = true;
 							}
 						}
 						// Origin sector flags are switched on even when the destination failed and
@@ -98,7 +98,7 @@ public class CAutoTransfers
 						}
 					}
 				}
-				if (!flag)
+				if (!binsertado)
 				{
 					tatinfo = null;
 				}
@@ -158,8 +158,8 @@ public class CAutoTransfers
 			{
 				// On write the count goes first and then each entry. Read mirrors this order, so
 				// the two branches must stay symmetric.
-				int value = (int)this.m_atinfo.Cuenta();
-				_pRW.savType(value);
+				int cantidad = (int)this.m_atinfo.Cuenta();
+				_pRW.savType(cantidad);
 				this.m_TATInfo_Iter.Set(this.m_atinfo, true);
 				while (!this.m_TATInfo_Iter.IsAtEnd && result == 0)
 				{
@@ -170,8 +170,8 @@ public class CAutoTransfers
 			}
 			else
 			{
-				int num = _pRW.savType(0);
-				for (int i = 0; i < num && result == 0; i++)
+				int cantidad = _pRW.savType(0);
+				for (int i = 0; i < cantidad && result == 0; i++)
 				{
 					CAutoTransfers.TATInfo tinfo = new CAutoTransfers.TATInfo();
 					tinfo.Serialise(_pRW);

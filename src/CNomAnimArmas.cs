@@ -572,11 +572,11 @@ public class CNomAnimArmas {
     /// id" by the value alone. Entry 0 is never read here because ArmaValida rejects it.
     /// </summary>
     public static int GetTiempoMinimoDisparoPorId(IdArma.Val IdArma) {
-        int num = -1;
+        int result = -1;
         if (CNomAnimArmas.ArmaValida(IdArma)) {
-            num = ms_aInfoArmas[(int)IdArma].iMinTiempoDisp;
+            result = ms_aInfoArmas[(int)IdArma].iMinTiempoDisp;
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -611,14 +611,14 @@ public class CNomAnimArmas {
     /// </summary>
     public static IdArma.Val GetIdArmaPorNombre(string pszNombreArma) {
         IdArma.Val result = IdArma.Val.ARMA_NULO;
-        bool flag = false;
+        bool bEncontrado = false;
         // The flag stops the loop at the first match, so if two names compared equal ignoring
         // case, the lower index would be returned.
-        for (int i = 0; i < ms_pszNombreArmas.Length && !flag; i++) {
+        for (int i = 0; i < ms_pszNombreArmas.Length && !bEncontrado; i++) {
             // A match on entry 0 still returns ARMA_NULO, because index 0 casts to that value.
             if (Base.stricmp(pszNombreArma, ms_pszNombreArmas[i]) == 0) {
                 result = (IdArma.Val)i;
-                flag = true;
+                bEncontrado = true;
             }
         }
         return result;

@@ -217,23 +217,23 @@ public class V_CVentanaEsperaRespuestaPeticion : V_CVentana
 		// Attach must run before insertion, because the faces depend on both characters.
 		m_pBitmapCaraDerecha = m_pResLibCaras.GetBitmapByName(Misc.GetNombreCaraComandoPorBicho(m_pAliadoOrigen));
 		m_pBitmapCaraIzquierda = m_pResLibCaras.GetBitmapByName(Misc.GetNombreCaraComandoPorBicho(m_pAliadoDestino));
-		int num = (int)(m_pBitmapFondo.GetWidth() / 2u);
-		int num2 = (int)(m_pBitmapFondo.GetHeight() / 2u);
-		int num3 = (int)(m_pBitmapCaraDerecha.GetHeight() / 2u);
-		int num4 = (int)(m_pBitmapCaraIzquierda.GetHeight() / 2u);
+		int iMitadAnchoFondo = (int)(m_pBitmapFondo.GetWidth() / 2u);
+		int iMitadAltoFondo = (int)(m_pBitmapFondo.GetHeight() / 2u);
+		int iMitadAltoCaraDer = (int)(m_pBitmapCaraDerecha.GetHeight() / 2u);
+		int iMitadAltoCaraIzq = (int)(m_pBitmapCaraIzquierda.GetHeight() / 2u);
 		// Centres the background; on 800x600 with a 400x200 background it is at (200, 200).
-		m_iPosX_BitmapFondo = (int)(Globals.g_pPreferencias.GetSizeXModoVideoJuego() / 2u - num);
-		m_iPosY_BitmapFondo = (int)(Globals.g_pPreferencias.GetSizeYModoVideoJuego() / 2u - num2);
-		int num5 = (int)(m_iPosY_BitmapFondo + (long)((ulong)m_pBitmapFondo.GetHeight()));
-		m_iPosX_BitmapCancelar = (int)(m_iPosX_BitmapFondo + num - (long)((ulong)(m_pBitmapCancelar.GetWidth() / 2u)));
+		m_iPosX_BitmapFondo = (int)(Globals.g_pPreferencias.GetSizeXModoVideoJuego() / 2u - iMitadAnchoFondo);
+		m_iPosY_BitmapFondo = (int)(Globals.g_pPreferencias.GetSizeYModoVideoJuego() / 2u - iMitadAltoFondo);
+		int iYBordeInferiorFondo = (int)(m_iPosY_BitmapFondo + (long)((ulong)m_pBitmapFondo.GetHeight()));
+		m_iPosX_BitmapCancelar = (int)(m_iPosX_BitmapFondo + iMitadAnchoFondo - (long)((ulong)(m_pBitmapCancelar.GetWidth() / 2u)));
 		// The cancel button sits centred 15 pixels above the background's bottom edge.
-		m_iPosY_BitmapCancelar = (int)(num5 - 15 - (long)((ulong)m_pBitmapCancelar.GetHeight()));
+		m_iPosY_BitmapCancelar = (int)(iYBordeInferiorFondo - 15 - (long)((ulong)m_pBitmapCancelar.GetHeight()));
 		m_iPosX_BitmapCaraDerecha = m_iPosX_BitmapFondo + 20;
-		m_iPosY_BitmapCaraDerecha = m_iPosY_BitmapFondo + num2 - num3;
+		m_iPosY_BitmapCaraDerecha = m_iPosY_BitmapFondo + iMitadAltoFondo - iMitadAltoCaraDer;
 		// The left-side face is placed using the right face's width, so both faces are assumed the
 		// same width.
 		m_iPosX_BitmapCaraIzquierda = (int)(m_iPosX_BitmapFondo + (long)((ulong)m_pBitmapFondo.GetWidth()) - 20L - (long)((ulong)m_pBitmapCaraDerecha.GetWidth()));
-		m_iPosY_BitmapCaraIzquierda = m_iPosY_BitmapFondo + num2 - num4;
+		m_iPosY_BitmapCaraIzquierda = m_iPosY_BitmapFondo + iMitadAltoFondo - iMitadAltoCaraIzq;
 	}
 
 	private void CalculaPulsacion(TEvInput pEv)
