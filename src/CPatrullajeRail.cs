@@ -517,10 +517,10 @@ public class CPatrullajeRail : ISavRWSerialise
 
 	private int SigueArista(TRailArista pRailArista, float fLambda, CTipoVel.TTipo TipoVel, float fVel)
 	{
-		int num = m_pPathToolRail.Mueve(pRailArista, fLambda, fVel, m_uFlagsRailPathTool);
+		int result = m_pPathToolRail.Mueve(pRailArista, fLambda, fVel, m_uFlagsRailPathTool);
 		// Every return other than 1 sends the pilot a speed action that matches the speed type;
 		// unknown types map to slow.
-		if (num != 1)
+		if (result != 1)
 		{
 			TMsgPilotoInforma tMsgPilotoInforma = new TMsgPilotoInforma();
 			tMsgPilotoInforma.uAccionPiloto = TipoVel switch
@@ -532,7 +532,7 @@ public class CPatrullajeRail : ISavRWSerialise
 			};
 			m_pBicho.RecibeMensaje(19, tMsgPilotoInforma);
 		}
-		return num;
+		return result;
 	}
 
 	private void EncaraTorreta(TAngulo AngDest, TVector3 VectDest, CEscalaRail.TTipoEncTorreta TipoEncTorreta)
@@ -565,12 +565,12 @@ public class CPatrullajeRail : ISavRWSerialise
 	private void BuscaRegistraEventos()
 	{
 		uint cantRutas = (uint)m_pRecPatrulla.GetCantRutas();
-		for (uint num = 0u; num < cantRutas; num++)
+		for (uint uRuta = 0u; uRuta < cantRutas; uRuta++)
 		{
-			uint cantEscalas = (uint)m_pRecPatrulla.GetRuta(num).GetCantEscalas();
-			for (uint num2 = 0u; num2 < cantEscalas; num2++)
+			uint cantEscalas = (uint)m_pRecPatrulla.GetRuta(uRuta).GetCantEscalas();
+			for (uint uEscala = 0u; uEscala < cantEscalas; uEscala++)
 			{
-				CEscalaRail escala = m_pRecPatrulla.GetRuta(num).GetEscala((int)num2);
+				CEscalaRail escala = m_pRecPatrulla.GetRuta(uRuta).GetEscala((int)uEscala);
 				var verbo = escala.m_Verbo;
 				if (verbo == CEscalaRail.TVerbo.V_ESPERA_EVENTO)
 				{

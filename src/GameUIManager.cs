@@ -407,9 +407,9 @@ public class GameUIManager : MonoBehaviour
         }
         // Spark scale and spin are randomised only every other frame.
         if (s_instance.spark != null && Time.frameCount % 2 == 0) {
-            float val = Random.Range(0.55f, 0.85f);
+            float sparkScale = Random.Range(0.55f, 0.85f);
             float r = Random.Range(0, 360);
-            s_instance.spark.localScale = new Vector3(val, val, val);
+            s_instance.spark.localScale = new Vector3(sparkScale, sparkScale, sparkScale);
             s_instance.spark.localEulerAngles = new Vector3(0, 0, r);
         }
 		// Fill only ever shrinks, so the bar cannot move backwards while loading.

@@ -63,10 +63,10 @@ public class CNotificador : ISavRWSerialise
                 {
                     CMsb pItem = seccion.GetByIndex((int)ui);
                     TInfoEspecial pEv = m_paInfoEvEspeciales[ui];
-                    string str = pItem.FindKeyedStr_OBL("EVENTO", ref err);
+                    string pszEvento = pItem.FindKeyedStr_OBL("EVENTO", ref err);
                     if (err == 0)
                     {
-                        pEv.uEv = Base.Str2Fli(str);
+                        pEv.uEv = Base.Str2Fli(pszEvento);
                         // With REPETIR left out, the event may repeat. With TIEMPO_NO_REPETIR left
                         // out, there is no cooldown.
                         pEv.bRepetir = pItem.FindKeyedBool("REPETIR", true);
