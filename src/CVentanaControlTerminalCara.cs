@@ -62,10 +62,9 @@ public class CVentanaControlTerminalCara : CVentanaControlTerminal
     {
         End();
         BorraVars();
-        int num = 0;
-        num = base.Init(pControlTerminal, pMsb);
+        int result = base.Init(pControlTerminal, pMsb);
         m_bCaras3D = Globals.g_pPreferencias.GetConCaras3D();
-        if (num == 0)
+        if (result == 0)
         {
             if (m_bCaras3D)
             {
@@ -89,18 +88,18 @@ public class CVentanaControlTerminalCara : CVentanaControlTerminal
                 // "MUERTO" is required; when it is missing, the error message is produced and
                 // "Desconocido" is used instead.
                 CMsb.INIT_STR_OBLIGATORIO_FMT(pMsb, "MUERTO", out var dest3, "Desconocido", "ERR: No he encontrado el MUERTO\n");
-                if (num == 0)
+                if (result == 0)
                 {
                     m_pAnimacion = new CAnimacionObjectoCaras3d();
-                    num = ((m_pAnimacion != null) ? 0 : 1);
+                    result = ((m_pAnimacion != null) ? 0 : 1);
                 }
-                if (num == 0)
+                if (result == 0)
                 {
-                    num = m_pAnimacion.Init(tInfoSecuenciaBoton.pszBmpNormal, tInfoSecuenciaBoton.pszBmpMascara, tInfoSecuenciaBoton.pszBmpSeleccionado, dest3, dest2);
+                    result = m_pAnimacion.Init(tInfoSecuenciaBoton.pszBmpNormal, tInfoSecuenciaBoton.pszBmpMascara, tInfoSecuenciaBoton.pszBmpSeleccionado, dest3, dest2);
                 }
             }
         }
-        if (num != 0)
+        if (result != 0)
         {
             LiberaVars();
             base.End();
@@ -111,7 +110,7 @@ public class CVentanaControlTerminalCara : CVentanaControlTerminal
             // initialised completely.
             m_bOk = true;
         }
-        return num;
+        return result;
     }
 
     public override void End()

@@ -19,7 +19,7 @@ public class CVentanaControlTerminalStatic : CVentanaControlTerminal
     {
         BorraVars();
         End();
-        int num = 0;
+        int result = 0;
         // "LIBRERIA" and "BMP" are required; a bitmap missing from the library makes Init fail
         // with 1.
         CMsb.INIT_STR_OBLIGATORIO_FMT(pMsb, "LIBRERIA", out var dest, "Desconocida",
@@ -27,24 +27,24 @@ public class CVentanaControlTerminalStatic : CVentanaControlTerminal
         InsertaGRL(dest);
         CMsb.INIT_STR_OBLIGATORIO_FMT(pMsb, "BMP", out dest, "Desconocido",
             "ERR: VentanaControlTerminalStatic: No he encontrado el BMP\n");
-        if (num == 0)
+        if (result == 0)
         {
             m_pBNormal = FindBitmap(dest);
-            num = ((m_pBNormal != null) ? 0 : 1);
+            result = ((m_pBNormal != null) ? 0 : 1);
         }
 
-        if (num == 0)
+        if (result == 0)
         {
-            num = base.Init(pControlTerminal, pMsb);
+            result = base.Init(pControlTerminal, pMsb);
         }
 
-        if (num != 0)
+        if (result != 0)
         {
             LiberaVars();
             base.End();
         }
 
-        return num;
+        return result;
     }
 
     public override void End()
