@@ -160,13 +160,13 @@ public class CAUApuntarPorTransfer : CAcUsuario
 	/// </summary>
 	public override void IniciaDesactivacion(TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION)
 	{
-		bool flag = false;
+		bool bDesactivaYa = false;
 		switch (m_uEstado)
 		{
 		case TEstado.APUNTANDO_POR_TRANSFER:
 			if (Motivo == TMotivoDesactivacion.FIN_ACCION)
 			{
-				flag = true;
+				bDesactivaYa = true;
 			}
 			else
 			{
@@ -177,14 +177,14 @@ public class CAUApuntarPorTransfer : CAcUsuario
 		case TEstado.EN_ANIMACION_APUNTANDO_DENTRO:
 		case TEstado.ENFUNDANDO_FUERA:
 		case TEstado.ENFUNDANDO_DENTRO:
-			flag = true;
+			bDesactivaYa = true;
 			break;
 		case TEstado.EN_ANIMACION_APUNTANDO_FUERA:
 		case TEstado.APUNTANDO_POR_OTRA_VENTANA:
 		case TEstado.DISPARANDO:
 			if (Motivo == TMotivoDesactivacion.FIN_ACCION)
 			{
-				flag = true;
+				bDesactivaYa = true;
 			}
 			else
 			{
@@ -196,7 +196,7 @@ public class CAUApuntarPorTransfer : CAcUsuario
 		// Teardown releases the rifle for transfer, makes the character pushable again and clears
 		// both window pointers and the pending flag before returning to INACTIVA. The current
 		// sequence is removed only when the reason is not FIN_ACCION.
-		if (flag)
+		if (bDesactivaYa)
 		{
 			m_pComporUsuario.Para();
 			m_pComporUsuario.ActivaIniciativaPropia(false);

@@ -999,12 +999,12 @@ public partial class CAliadoScript : CCompor
         if (pMsb.FindKeyedInt("INTERACTUABLE", 0) != 0)
         {
             m_bInteractuable = true;
-            string text = pMsb.FindKeyedStr("EVENTO_AL_INTERACTUAR", "");
+            string pszEventoInteractuar = pMsb.FindKeyedStr("EVENTO_AL_INTERACTUAR", "");
             // An empty event name leaves m_uEventoAlInteractuar unchanged rather than converting
             // it.
-            if (text.Length != 0)
+            if (pszEventoInteractuar.Length != 0)
             {
-                m_uEventoAlInteractuar = Base.Str2Fli(text);
+                m_uEventoAlInteractuar = Base.Str2Fli(pszEventoInteractuar);
             }
         }
 
@@ -1080,13 +1080,13 @@ public partial class CAliadoScript : CCompor
                 m_uFlagsChusma |= 65536u;
                 if (pMsb.FindKeyedInt("VISTA_GLOBAL", 0) != 0)
                 {
-                    uint num = (uint)pMsb.FindKeyedInt("GRUPO_VISTA_GLOBAL", 0);
+                    uint uGrupoVista = (uint)pMsb.FindKeyedInt("GRUPO_VISTA_GLOBAL", 0);
                     // A group of 0 is treated as no group, so bit 0x20000 (global view) is set
                     // only for a nonzero group. End and Run rely on that bit to decide whether to
                     // leave the group and update shared data.
-                    if (num != 0)
+                    if (uGrupoVista != 0)
                     {
-                        m_uGrupoVistaGlobal = num;
+                        m_uGrupoVistaGlobal = uGrupoVista;
                         m_uFlagsChusma |= 131072u;
                     }
                 }

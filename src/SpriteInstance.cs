@@ -457,17 +457,17 @@ public class SpriteInstance : OutlineRenderObject
 	/// </summary>
 	public void SetOutlineGradient(int aHeight)
 	{
-		float num = (float)aHeight / 64f;
-		if (num > 1.9f)
+		float scale = (float)aHeight / 64f;
+		if (scale > 1.9f)
 		{
-			num = (2f - Mathf.Min(num, 2f)) * 10f;
+			scale = (2f - Mathf.Min(scale, 2f)) * 10f;
 		}
-		else if (num > 1f)
+		else if (scale > 1f)
 		{
-			num = 1f;
+			scale = 1f;
 		}
-		m_outlineScale = 0.015f * num;
-		m_outlineColor = new Color(1f, 1f, 0f, num * OriginalGameOptions.OutlineAlpha);
+		m_outlineScale = 0.015f * scale;
+		m_outlineColor = new Color(1f, 1f, 0f, scale * OriginalGameOptions.OutlineAlpha);
 		ApplyOutlineProperties();
 	}
 
