@@ -84,12 +84,12 @@ public class BonusBook : MonoBehaviour
 
 
         int childCount = m_bonusBookInstance.transform.childCount;
-        CGestorChichinabos obj = Globals.g_pMundo.GetIntendencia().GetGestorChichinabos();
+        CGestorChichinabos gestorChichinabos = Globals.g_pMundo.GetIntendencia().GetGestorChichinabos();
         // Child i of the book is shown only if collectible i is obtained, so child order must
         // match collectible ids.
         for (int i = 0; i < childCount; i++)
         {
-            bool active = obj.EstaChichinaboConseguido(i) ? true : false;
+            bool active = gestorChichinabos.EstaChichinaboConseguido(i) ? true : false;
             m_bonusBookInstance.transform.GetChild(i).gameObject.SetActive(active);
         }
     }

@@ -438,8 +438,8 @@ public class CGeva : IAppWindowEventHandler
     /// </summary>
     public void UpdateKeyBoardStatusFromWindows()
     {
-        int num = m_pKeyBoardStatus.GetNumKeyCodes();
-        for (int i = 0; i < num; i++)
+        int numKeyCodes = m_pKeyBoardStatus.GetNumKeyCodes();
+        for (int i = 0; i < numKeyCodes; i++)
         {
             int keycode = m_pKeyBoardStatus.GetKeyCode(i);
             bool bPulsada = UnityKeyIsDown(keycode);

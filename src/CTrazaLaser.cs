@@ -69,10 +69,10 @@ public class CTrazaLaser
         // Reads a copy of the underlying list; num is taken once, so the list may change while
         // traces are created.
         List<CBicho> blist = new List<CBicho>(Globals.g_pMundo.GetListaBichosBandoAleman().realList);
-        int num = blist.Count;
+        int numBichos = blist.Count;
 
         // Por cada Bicho
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < numBichos; i++)
         {
             CBicho pBicho = blist[i];
             if (pBicho != null && pBicho.EstaMuerto() == false && pBicho.GetTipoBandoInicial() == 1)

@@ -91,10 +91,10 @@ public class Int_RegistroOperaciones {
     /// </summary>
     public static void InicializaTablaRegistroOperacion() {
         for (UInt32 i = 0; i < TablaRegistroCOperacion.Length; i++) {
-            COperacion obj = TablaRegistroCOperacion[i].ctorFuncion();
+            COperacion operacion = TablaRegistroCOperacion[i].ctorFuncion();
 
 
-            TablaRegistroCOperacion[i].VMT = obj.GetType();         
+            TablaRegistroCOperacion[i].VMT = operacion.GetType();         
         }
     }
 

@@ -42,11 +42,11 @@ public class SceneLoad : MonoBehaviour
         LoadingScreenFade[] items = Resources.FindObjectsOfTypeAll<LoadingScreenFade>();
         if (items.Length > 0)
         {
-            var obj = items[0].gameObject;
-            if (obj)
+            var loadingScreen = items[0].gameObject;
+            if (loadingScreen)
             {
-                UnityEngine.Debug.Log("[SCENELOAD] Enable loading screen --> " + obj.name);
-                obj.SetActive(true);
+                UnityEngine.Debug.Log("[SCENELOAD] Enable loading screen --> " + loadingScreen.name);
+                loadingScreen.SetActive(true);
             }
         }
 

@@ -296,8 +296,8 @@ public static class TablaRelacionSonidosESA
     public static int GetPosTablaPorIdAliado(IdAliado.Val IdAliado)
     {
         int result = -1;
-        int num = s_TablaIdsESA.Length;
-        for (int i = 0; i < num; i++)
+        int numIds = s_TablaIdsESA.Length;
+        for (int i = 0; i < numIds; i++)
         {
             if (IdAliado == s_TablaIdsESA[i].Id)
             {
