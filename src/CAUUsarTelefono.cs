@@ -101,7 +101,7 @@ public class CAUUsarTelefono : CAcUsuario
 
     public override bool RecibeMensaje(int iMensaje, object objParam)
     {
-        bool flag = true;
+        bool bTratado = true;
         if ((TMensaje)iMensaje == TMensaje.MSG_TELEFONO_COLGADO)
         {
             // A hang-up from outside ends the action only when it is active. Otherwise the message
@@ -113,10 +113,10 @@ public class CAUUsarTelefono : CAcUsuario
         }
         else
         {
-            flag = false;
+            bTratado = false;
         }
         // Messages not handled here go on to the base class.
-        return flag || base.RecibeMensaje(iMensaje, objParam);
+        return bTratado || base.RecibeMensaje(iMensaje, objParam);
     }
 
     public override void IniciaActivacionPorOrdenUsuario(TOrdenUsuario pOrdenUsuario)

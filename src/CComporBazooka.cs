@@ -15,8 +15,8 @@ public class CComporBazooka : CCompor
   {
     End();
     BorraVars();
-    int num = base.Init(pMsb);
-    if (num == 0)
+    int result = base.Init(pMsb);
+    if (result == 0)
     {
       pMsb.FindKeyedBool("ALEMANA", false);
       if (pMsb.FindKey("NUMBALAS") != null)
@@ -30,7 +30,7 @@ public class CComporBazooka : CCompor
       }
       m_Info.uNumUnidades = (uint) pMsb.FindKeyedInt("NUMUNIDADES", 1);
     }
-    return num;
+    return result;
   }
 
   public override void PostInit()

@@ -15,10 +15,10 @@ public class CComporCodigosRadio : CCompor
 		this.End();
 		this.BorraVars();
 		// With no EVENTO_CODIGOS key, the event id stays at its default.
-		string text = pMsb.FindKeyedStr("EVENTO_CODIGOS", "");
-		if (text.Length != 0)
+		string pszEventoCodigos = pMsb.FindKeyedStr("EVENTO_CODIGOS", "");
+		if (pszEventoCodigos.Length != 0)
 		{
-			this.m_uEventoCodigos = Base.Str2Fli(text);
+			this.m_uEventoCodigos = Base.Str2Fli(pszEventoCodigos);
 		}
 		return base.Init(pMsb);
 	}
@@ -49,13 +49,13 @@ public class CComporCodigosRadio : CCompor
 
 	public override int Attach(CBicho pBicho)
 	{
-		int num = base.Attach(pBicho);
-		if (num == 0)
+		int result = base.Attach(pBicho);
+		if (result == 0)
 		{
 			this.m_pBicho.SetTipoBicho(TipoBicho.TPB_CODIGOSRADIO, null);
 			this.m_pBicho.GetFlagsCogible().Set(262144U);
 		}
-		return num;
+		return result;
 	}
 
 	public override void Detach()

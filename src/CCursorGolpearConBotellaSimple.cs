@@ -113,19 +113,19 @@ public class CCursorGolpearConBotellaSimple : CCursorLogicoSimple
 
     public override int Serialise(ISavRW _pRW)
     {
-        int num = 0;
+        int result = 0;
         if (_pRW.IsReading())
         {
             this.BorraVars();
         }
-        num = base.Serialise(_pRW);
+        result = base.Serialise(_pRW);
         // This condition can never be true, so the block never runs.
-        if (this.IsOk() && num == 0 && num != 0)
+        if (this.IsOk() && result == 0 && result != 0)
         {
             this.LiberaVars();
             base.End();
         }
-        return num;
+        return result;
     }
 
     private void BorraVars()

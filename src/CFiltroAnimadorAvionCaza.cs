@@ -24,7 +24,7 @@ public class CFiltroAnimadorAvionCaza : CFiltroAnimador
 
     public override int Init(CInfoAnim pInfoAnim)
     {
-        int num = 0;
+        int result = 0;
         // Init may run on an object that is already set up. End releases the old filter first, and
         // BorraVars resets the joint and the stored values before the base class starts again.
         End();
@@ -34,7 +34,7 @@ public class CFiltroAnimadorAvionCaza : CFiltroAnimador
             m_pFiltroAvionCaza = new CFiltroAvionCaza();
             GetJointsID(pInfoAnim);
             UpdateFiltroJointsID();
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 base.End();

@@ -50,15 +50,15 @@ public class CVentanaCuadriculaInv : V_CVentana
 	}
 
 	/// <summary>
-	/// Returns 0 when the window ended up initialised and 1 otherwise; the result follows IsOk, not
-	/// num.
+	/// Returns 0 when the window ended up initialised and 1 otherwise; the return value follows IsOk, not
+	/// result.
 	/// </summary>
 	public int Init(int _iPeso, CCuadriculaInv _pCuadricula, CInterfazInventario _pInterfazInv, int x, int y)
 	{
-		int num = 0;
+		int result = 0;
 		BorraVars();
-		num = base.Init(_iPeso);
-		if (num == 0)
+		result = base.Init(_iPeso);
+		if (result == 0)
 		{
 			m_pCuadricula = _pCuadricula;
 			m_pInterfazInv = _pInterfazInv;
@@ -88,7 +88,7 @@ public class CVentanaCuadriculaInv : V_CVentana
 			// check on the object itself.
 			m_pObjetoAjeno = new TInfoObjeto();
 		}
-		if (num != 0)
+		if (result != 0)
 		{
 			LiberaVars();
 			base.End();
