@@ -855,12 +855,12 @@ public class CIntendencia : ISavRWSerialise
 
                         if (iRes == 0)
                         {
-                            string str = pMsbPutoSector.GetByIndex(1).GetStr();
+                            string pszAccion = pMsbPutoSector.GetByIndex(1).GetStr();
 
                             // The action is compared without regard to case. Anything other than
                             // DESACTIVAR or ACTIVAR changes nothing.
-                            if (Base.EqualStringNoCase(str, "DESACTIVAR")) Globals.g_pMundo.GetCambiaSectores().DesactivaFlags(pSector, uFlag);
-                            if (Base.EqualStringNoCase(str, "ACTIVAR")) Globals.g_pMundo.GetCambiaSectores().ActivaFlags(pSector, uFlag);
+                            if (Base.EqualStringNoCase(pszAccion, "DESACTIVAR")) Globals.g_pMundo.GetCambiaSectores().DesactivaFlags(pSector, uFlag);
+                            if (Base.EqualStringNoCase(pszAccion, "ACTIVAR")) Globals.g_pMundo.GetCambiaSectores().ActivaFlags(pSector, uFlag);
                         }
                     }
                 }

@@ -47,10 +47,10 @@ public class CComporJaulaBambuAcuatica : CCompor
 		BorraVars();
 		int result = base.Init(_pdata);
 		_pdata.FindKeyedVector3("POSSALIDA", ref m_Info.PosicionSalida);
-		string text = _pdata.FindKeyedStr("FLI_PRISIONERO_LIBERADO", "NADITA");
-		if (Base.strcmp(text, "NADITA") != 0 && Base.strcmp(text, "") != 0)
+		string pszFliPrisionero = _pdata.FindKeyedStr("FLI_PRISIONERO_LIBERADO", "NADITA");
+		if (Base.strcmp(pszFliPrisionero, "NADITA") != 0 && Base.strcmp(pszFliPrisionero, "") != 0)
 		{
-			m_uEvento_PRISIONERO_LIBERADO = Base.Str2Fli(text);
+			m_uEvento_PRISIONERO_LIBERADO = Base.Str2Fli(pszFliPrisionero);
 		}
 		return result;
 	}

@@ -147,10 +147,10 @@ public class CMsbValorCadBin : CMsbBin
 			}
 			catch ( System.Exception e )
 			{
-				string num = pInfoCMsb.GetCadNumber(m_uValor);
+				string cadNumero = pInfoCMsb.GetCadNumber(m_uValor);
 				string cad = pInfoCMsb.GetCad(m_uValor);
 				Debug.Log( "EXCEPTION: " + e );
-				Debug.Log( "float = " + num );
+				Debug.Log( "float = " + cadNumero );
 				Debug.Log( "string = " + cad );
 			}
 		}
@@ -172,10 +172,10 @@ public class CMsbValorCadBin : CMsbBin
 			}
 			catch ( System.Exception e )
 			{
-				string num = pInfoCMsb.GetCadNumber(m_uValor);
+				string cadNumero = pInfoCMsb.GetCadNumber(m_uValor);
 				string cad = pInfoCMsb.GetCad(m_uValor);
 				Debug.Log( "EXCEPTION: " + e );
-				Debug.Log( "int = " + num );
+				Debug.Log( "int = " + cadNumero );
 				Debug.Log( "string = " + cad );
 			}
 		}

@@ -132,10 +132,10 @@ public class CVAR
 						string[] dummyStrings = szBuffer.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
 
 						pszVarName = dummyStrings[1];
-						int val = int.Parse(dummyStrings[2]);
+						int iValor = int.Parse(dummyStrings[2]);
 						int rangomin = int.Parse(dummyStrings[3]);
 						int rangomax = int.Parse(dummyStrings[4]);
-						CVAR.TVariable voVariable = new CVAR.TVariable(pszVarName, val, rangomin, rangomax);
+						CVAR.TVariable voVariable = new CVAR.TVariable(pszVarName, iValor, rangomin, rangomax);
 						m_TablaVariables[m_iNumVariables] = voVariable;
 						m_iNumVariables++;
 					}
@@ -146,10 +146,10 @@ public class CVAR
 						pszVarName = dummyStrings[1];
 						// Invariant culture, so a '.' decimal point parses the same whatever the
 						// device locale.
-						float val = (float)double.Parse(dummyStrings[2], CultureInfo.InvariantCulture);
+						float fValor = (float)double.Parse(dummyStrings[2], CultureInfo.InvariantCulture);
 						float rangomin = (float)double.Parse(dummyStrings[3], CultureInfo.InvariantCulture);
 						float rangomax = (float)double.Parse(dummyStrings[4], CultureInfo.InvariantCulture);
-						CVAR.TVariable voVariable = new CVAR.TVariable(pszVarName, val, rangomin, rangomax);
+						CVAR.TVariable voVariable = new CVAR.TVariable(pszVarName, fValor, rangomin, rangomax);
 						m_TablaVariables[m_iNumVariables] = voVariable;
 						m_iNumVariables++;
 					}

@@ -45,24 +45,24 @@ public class Infotransiciones
 	/// </summary>
 	public static bool CompruebaTransicion(ref bool bTransicion, ref int iTicks, ref bool bSincronizada, uint Origen, uint Destino, TTablaTransiciones[] pTablaTransiciones)
 	{
-		bool flag = false;
+		bool bEncontrada = false;
 		for (int i = 0; i < pTablaTransiciones.Length; i++)
 		{
-			if (!flag && pTablaTransiciones[i].Origen == Origen && pTablaTransiciones[i].Destino == Destino)
+			if (!bEncontrada && pTablaTransiciones[i].Origen == Origen && pTablaTransiciones[i].Destino == Destino)
 			{
 				iTicks = pTablaTransiciones[i].iTicks;
 				// A matching row with zero ticks counts as found but as no transition.
 				bTransicion = pTablaTransiciones[i].iTicks != 0;
 				bSincronizada = pTablaTransiciones[i].bSincronizada;
-				flag = true;
+				bEncontrada = true;
 			}
 		}
-		if (!flag)
+		if (!bEncontrada)
 		{
 			iTicks = 0;
 			bTransicion = false;
 			bSincronizada = false;
 		}
-		return flag;
+		return bEncontrada;
 	}
 }
