@@ -536,9 +536,9 @@ public class CDetectorColisiones {
         // below has a motor to read.
         CVolColision pVol = pBicho.GetVolColision();
 
-        System.Collections.Generic.LinkedListNode<CFarola> item = Globals.g_pMundo.GetListaFarolas().realList.First;
-        while (item != null) {
-            CFarola pFarola = item.Value;
+        System.Collections.Generic.LinkedListNode<CFarola> nodoFarola = Globals.g_pMundo.GetListaFarolas().realList.First;
+        while (nodoFarola != null) {
+            CFarola pFarola = nodoFarola.Value;
 
             // Broken streetlights and streetlights in another scene are ignored.
             if (pFarola != null && !pFarola.EstaRota() && pBicho.m_nEscenario == pFarola.GetEscenario()) {
@@ -558,7 +558,7 @@ public class CDetectorColisiones {
                     pFarola.NotificaImpacto(InfoImpacto, Angulo, pBicho.GetMotor().GetVel());
                 }
             }
-            item = item.Next;
+            nodoFarola = nodoFarola.Next;
         }
     }
 
@@ -569,9 +569,9 @@ public class CDetectorColisiones {
         TMsgImpactoAngular MsgImpato = new TMsgImpactoAngular();
         TAngulo vAux = new TAngulo();
 
-        System.Collections.Generic.LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosChocables().realList.First;
-        while (item != null) {
-            CBicho pOtroBicho = item.Value;
+        System.Collections.Generic.LinkedListNode<CBicho> nodoBicho = Globals.g_pMundo.GetListaBichosChocables().realList.First;
+        while (nodoBicho != null) {
+            CBicho pOtroBicho = nodoBicho.Value;
             if (pOtroBicho != null && pOtroBicho.GetTipoBicho() == TipoBicho.TPB_VALLA
                 && pOtroBicho.m_nEscenario == pBicho.m_nEscenario
                 && !((TInfoValla)pBicho.GetInfoEspecial()).bTirada
@@ -584,7 +584,7 @@ public class CDetectorColisiones {
 
                 pOtroBicho.RecibeMensaje((int)TMensaje.MSG_IMPACTO_ANGULAR, MsgImpato);
             }
-            item = item.Next;
+            nodoBicho = nodoBicho.Next;
         }
     }
 
@@ -793,10 +793,10 @@ public class CDetectorColisiones {
         if (pTransferHabil != null && Uso != CBicho.TUsoTransfer.UTR_NULO) {
             CVolColision pVol = pBicho.GetVolColision();
 
-            System.Collections.Generic.LinkedListNode<CZonaPuerta> item = Globals.g_pMundo.GetListaZonasPuerta().realList.First;
-            while (item != null) {
+            System.Collections.Generic.LinkedListNode<CZonaPuerta> nodoZonaPuerta = Globals.g_pMundo.GetListaZonasPuerta().realList.First;
+            while (nodoZonaPuerta != null) {
 
-                CZonaPuerta pZonaPuerta = item.Value;
+                CZonaPuerta pZonaPuerta = nodoZonaPuerta.Value;
                 if (pZonaPuerta != null && pBicho.m_nEscenario == pZonaPuerta.GetEscenario()) {
                     CVolColision pOtroVol = pZonaPuerta.GetVolColision();
                     if (pOtroVol != null) {
@@ -829,7 +829,7 @@ public class CDetectorColisiones {
                             pCilindroZona.SetRadio(fRadioAntes);/* Vuelta a la normalidad */
                     }
                 }
-                item = item.Next;
+                nodoZonaPuerta = nodoZonaPuerta.Next;
             }
         }
     }
@@ -921,9 +921,9 @@ public class CDetectorColisiones {
         m_BichosNoPeatonesParaliticos.Vacia();
         m_BichosNoPeatonesParaliticos_SoloColisionanConAliados.Vacia();
 
-        System.Collections.Generic.LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosChocables().realList.First;
-        while (item != null) {
-            CBicho pBicho = item.Value;
+        System.Collections.Generic.LinkedListNode<CBicho> nodoBicho = Globals.g_pMundo.GetListaBichosChocables().realList.First;
+        while (nodoBicho != null) {
+            CBicho pBicho = nodoBicho.Value;
             // A bicho needs a volume, a sector and a scene number of at least 0. Otherwise it
             // takes no part in any bicho test this frame.
             if (pBicho != null && pBicho.m_pVolColision != null && pBicho.m_DescPos.pSector != null && pBicho.m_nEscenario >= 0)
@@ -960,7 +960,7 @@ public class CDetectorColisiones {
                     m_BichosNoPeatonesParaliticos.Inserta(pBicho);
                 }
             }
-            item = item.Next;
+            nodoBicho = nodoBicho.Next;
         }
 
         /* Cambiamos flags de sectores que contienen bichos */
@@ -970,15 +970,15 @@ public class CDetectorColisiones {
         m_DummysChocables.Vacia();
 
         /* DUMMYS: Necesitamos una lista con los Dummys que están en el juego. */
-        System.Collections.Generic.LinkedListNode<CDummy> item2 = Globals.g_pMundo.GetListaDummysActivos().realList.First;
-        while (item2 != null) {
-            CDummy pDummy = item2.Value;
+        System.Collections.Generic.LinkedListNode<CDummy> nodoDummy = Globals.g_pMundo.GetListaDummysActivos().realList.First;
+        while (nodoDummy != null) {
+            CDummy pDummy = nodoDummy.Value;
             // Dummies need a sector, a volume and a scene number of at least 0 to be tested.
             if (pDummy != null && pDummy.GetSector() != null && pDummy.GetVolColision() != null && pDummy.GetEscenario() >= 0)
             {
                 m_DummysChocables.Inserta(pDummy);
             }
-            item2 = item2.Next;
+            nodoDummy = nodoDummy.Next;
         }
     }
 
@@ -1155,9 +1155,9 @@ public class CDetectorColisiones {
     void DetectaVolsEspecialesContraPeatones() {
         // Sweeps each collidable special volume against the bichos in the cells its box covers. A
         // hit is passed to the bicho's motor.
-        System.Collections.Generic.LinkedListNode<TVolColEspecial> item = Globals.g_pMundo.GetListaVolColisionEspecial().realList.First;
-        while (item != null) {
-            TVolColEspecial p_vol_esp = item.Value;
+        System.Collections.Generic.LinkedListNode<TVolColEspecial> nodoVolEspecial = Globals.g_pMundo.GetListaVolColisionEspecial().realList.First;
+        while (nodoVolEspecial != null) {
+            TVolColEspecial p_vol_esp = nodoVolEspecial.Value;
             if (p_vol_esp.EsChocable() && p_vol_esp.pVolCol != null) {
                 /* Testeamos bichos IA con ese volumen */
 
@@ -1195,7 +1195,7 @@ public class CDetectorColisiones {
                     }
                 }
             }
-            item = item.Next;
+            nodoVolEspecial = nodoVolEspecial.Next;
         }
     }
 
@@ -1268,23 +1268,23 @@ public class CDetectorColisiones {
     /// </summary>
     void DetectaColisionesZonasPeligrosas() {
         if (m_pabEscInteres == null) {
-            System.Collections.Generic.LinkedListNode<TZonaPeligrosa> item = Globals.g_pMundo.GetListaZonasPeligrosas().realList.First;
-            while (item != null) {
-                TZonaPeligrosa p_zona = item.Value;
+            System.Collections.Generic.LinkedListNode<TZonaPeligrosa> nodoZona = Globals.g_pMundo.GetListaZonasPeligrosas().realList.First;
+            while (nodoZona != null) {
+                TZonaPeligrosa p_zona = nodoZona.Value;
 
                 ColisionaZonaPeligrosa(p_zona);
-                item = item.Next;
+                nodoZona = nodoZona.Next;
             }
         }
         else {
-            System.Collections.Generic.LinkedListNode<TZonaPeligrosa> item = Globals.g_pMundo.GetListaZonasPeligrosas().realList.First;
-            while (item != null) {
-                TZonaPeligrosa p_zona = item.Value;
+            System.Collections.Generic.LinkedListNode<TZonaPeligrosa> nodoZona = Globals.g_pMundo.GetListaZonasPeligrosas().realList.First;
+            while (nodoZona != null) {
+                TZonaPeligrosa p_zona = nodoZona.Value;
 
                 if (m_pabEscInteres[p_zona.iEscenario]) {
                     ColisionaZonaPeligrosa(p_zona);
                 }
-                item = item.Next;
+                nodoZona = nodoZona.Next;
             }
         }
     }

@@ -8,9 +8,9 @@ public partial class CMotorPeaton : CMotor
     private void SubRunSTIN_ESCALANDO_GANCHO()
     {
         TInfoGancho tInfoGancho = ((m_pGancho == null) ? null : (TInfoGancho)m_pGancho.GetInfoEspecial());
-        TVector3 vector = default(TVector3);
+        TVector3 vRefVisualValla = default(TVector3);
         TVectorCyl vectorCyl = default(TVectorCyl);
-        TVector3 vector2 = default(TVector3);
+        TVector3 vRefVisualArriba = default(TVector3);
         CalculaEscalada();
         if (PosicionEnMapaEsLegal(m_EstadoEstaticoDinamico) && !OtrosBichosImpidenMoverme(m_EstadoEstaticoDinamico))
         {
@@ -37,10 +37,10 @@ public partial class CMotorPeaton : CMotor
                 {
                     if (tInfoGancho != null && tInfoGancho.EstaColgadoAValla())
                     {
-                        vector = m_pBicho.m_DescPos.Posicion;
-                        vector.z = tInfoGancho.GetPuntoAlto().z;
+                        vRefVisualValla = m_pBicho.m_DescPos.Posicion;
+                        vRefVisualValla.z = tInfoGancho.GetPuntoAlto().z;
                         m_pBicho.Anim_SetRadioVolRender(8f);
-                        m_pBicho.Anim_FijarVisualDinamico_Ref(vector);
+                        m_pBicho.Anim_FijarVisualDinamico_Ref(vRefVisualValla);
                         SetEstadoSTIN_ENCARAMANDOSE_ESCALAR_GANCHO_VALLA();
                     }
                     else
@@ -53,12 +53,12 @@ public partial class CMotorPeaton : CMotor
                             m_pBicho.Anim_GetPosRelGenSecuencia(244u, ref vectorCyl);
                         }
                         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ANDANDO);
-                        vector2.x = m_EstadoEstaticoDinamico.Posicion.x;
-                        vector2.y = m_EstadoEstaticoDinamico.Posicion.y;
+                        vRefVisualArriba.x = m_EstadoEstaticoDinamico.Posicion.x;
+                        vRefVisualArriba.y = m_EstadoEstaticoDinamico.Posicion.y;
                         // The visual reference is set at the final height, the destination plus
                         // the sequence offset, so the render does not jump when the climb-up ends.
-                        vector2.z = m_Destino.z + vectorCyl.Altura;
-                        m_pBicho.Anim_FijarVisualDinamico_Ref(vector2);
+                        vRefVisualArriba.z = m_Destino.z + vectorCyl.Altura;
+                        m_pBicho.Anim_FijarVisualDinamico_Ref(vRefVisualArriba);
                         SetEstadoSTIN_ENCARAMANDOSE_ESCALAR_GANCHO();
                         // Spreads the sequence's vertical offset evenly over the climb-up ticks;
                         // for example an offset of 30 over 15 ticks gives 2 per tick, applied by
@@ -253,13 +253,13 @@ public partial class CMotorPeaton : CMotor
         m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_ESCALANDO_GANCHO);
         PonSecuenciaLibre(233u, -1);
         TVectorCyl vectorCyl = default(TVectorCyl);
-        TVector3 vector = default(TVector3);
+        TVector3 vRefVisual = default(TVector3);
         m_pBicho.Anim_GetPosRelGenSecuencia(233u, ref vectorCyl);
-        vector = m_pBicho.m_DescPos.Posicion;
+        vRefVisual = m_pBicho.m_DescPos.Posicion;
         // Raises the visual reference by the sequence's own height so the jump animation lines up
         // with the hook.
-        vector.z += vectorCyl.Altura;
-        m_pBicho.Anim_FijarVisualDinamico_Ref(vector);
+        vRefVisual.z += vectorCyl.Altura;
+        m_pBicho.Anim_FijarVisualDinamico_Ref(vRefVisual);
     }
 
     private void SubRunSTIN_COLANDOSE_VENTANA_DESDE_GANCHO()
@@ -384,10 +384,10 @@ public partial class CMotorPeaton : CMotor
         // The mark is counted down from the timer: with a timer of 40 and the marked frame at 25,
         // the mark is 15, leaving 25 ticks of rise before the snap to the high point.
         m_uTickMarcaTiempo = (uint)((int)m_uTimerAnim - m_pBicho.Anim_GetFrameMarcaTiempo(247u, null));
-        float num = Math.Abs(-67.82f);
+        float fSubida = Math.Abs(-67.82f);
         // The fixed rise of 67.82 is spread over the ticks before the mark, so with 25 such ticks
         // each tick adds about 2.71 to z; a mark equal to the timer would divide by zero.
-        m_fVelZ = num / (float)(m_uTimerAnim - m_uTickMarcaTiempo);
+        m_fVelZ = fSubida / (float)(m_uTimerAnim - m_uTickMarcaTiempo);
     }
 
     private void SubRunSTIN_ENCARAMANDOSE_ESCALAR_GANCHO()
@@ -543,11 +543,11 @@ public partial class CMotorPeaton : CMotor
                     }
                     else
                     {
-                        float num = GlobalMembers.Dist2Vector(m_pBicho.m_DescPos.Posicion, m_pCable.GetPosIni());
-                        float num2 = GlobalMembers.Dist2Vector(m_pBicho.m_DescPos.Posicion, m_pCable.GetPosFin());
+                        float fDist2Ini = GlobalMembers.Dist2Vector(m_pBicho.m_DescPos.Posicion, m_pCable.GetPosIni());
+                        float fDist2Fin = GlobalMembers.Dist2Vector(m_pBicho.m_DescPos.Posicion, m_pCable.GetPosFin());
                         // The cable is crossed starting from whichever end is nearer, and the
                         // facing angle points from that end toward the other.
-                        m_bPasaCableReverse = num < num2;
+                        m_bPasaCableReverse = fDist2Ini < fDist2Fin;
                         if (m_bPasaCableReverse)
                         {
                             m_AngDeseado.SetAtan2(m_pCable.GetPosIni().y - m_pCable.GetPosFin().y, m_pCable.GetPosIni().x - m_pCable.GetPosFin().x);
