@@ -2298,12 +2298,12 @@ public class CVentanaVisorMundo : V_CVentana
 			}
 		}
 		bool bEncontrado = false;
-		for (LinkedListNode<TUltimaPosicionEnEscenario> item = m_ListaUltimasPosicionEnEscenario.realList.First; item != null && !bEncontrado; item = item.Next)
+		for (LinkedListNode<TUltimaPosicionEnEscenario> nodoPos = m_ListaUltimasPosicionEnEscenario.realList.First; nodoPos != null && !bEncontrado; nodoPos = nodoPos.Next)
 		{
-			TUltimaPosicionEnEscenario value = item.Value;
-			if (value.iEscenario == nEscenario)
+			TUltimaPosicionEnEscenario ultimaPos = nodoPos.Value;
+			if (ultimaPos.iEscenario == nEscenario)
 			{
-				Info.CopyFrom(value);
+				Info.CopyFrom(ultimaPos);
 				bEncontrado = true;
 			}
 		}
@@ -3859,16 +3859,16 @@ public class CVentanaVisorMundo : V_CVentana
 	public void ApuntaUltimaPosicionEnEscenario(int nEscenario, TVector3 vCenter, int iCamara, float fInclinacion, float fAngulo, float fZoom)
 	{
 		bool bEncontrado = false;
-		for (LinkedListNode<TUltimaPosicionEnEscenario> item = m_ListaUltimasPosicionEnEscenario.realList.First; item != null && !bEncontrado; item = item.Next)
+		for (LinkedListNode<TUltimaPosicionEnEscenario> nodoPos = m_ListaUltimasPosicionEnEscenario.realList.First; nodoPos != null && !bEncontrado; nodoPos = nodoPos.Next)
 		{
-			TUltimaPosicionEnEscenario value = item.Value;
-			if (value.iEscenario == nEscenario)
+			TUltimaPosicionEnEscenario ultimaPos = nodoPos.Value;
+			if (ultimaPos.iEscenario == nEscenario)
 			{
-				value.Pos = vCenter;
-				value.iCamara = iCamara;
-				value.fInclinacion = fInclinacion;
-				value.fAngulo = fAngulo;
-				value.fZoom = fZoom;
+				ultimaPos.Pos = vCenter;
+				ultimaPos.iCamara = iCamara;
+				ultimaPos.fInclinacion = fInclinacion;
+				ultimaPos.fAngulo = fAngulo;
+				ultimaPos.fZoom = fZoom;
 				bEncontrado = true;
 			}
 		}
