@@ -1659,19 +1659,19 @@ public class CManual
 			{
 				if (!m_InfoCamaraActual.bVioleta || (m_InfoCamaraActual.bVioleta && !Globals.g_pPreferencias.GetNoVioletas()))
 				{
-					TInfoTokenBMP tInfoTokenBMP = null;
+					TInfoTokenBMP pInfoApuntador = null;
 					// float.MaxValue in x is the marker for "no world position"; only with a real
 					// position are the map and pointer tokens created.
 					if (GetPosMundoLibretaObjetivos().x != float.MaxValue)
 					{
-						tInfoTokenBMP = new TInfoTokenBMP();
-						TInfoTokenBMP tInfoTokenBMP2 = new TInfoTokenBMP();
+						pInfoApuntador = new TInfoTokenBMP();
+						TInfoTokenBMP pInfoMapa = new TInfoTokenBMP();
 						// The map bitmap is inserted before the pointer, and
 						// TInfoManual_Libreta.NotificaEventoInput relies on that order when it
 						// reads the first two tokens back.
-						pLibreta.Inserta(tInfoTokenBMP2);
-						pLibreta.Inserta(tInfoTokenBMP);
-						CreaMapaLibreta(pLibreta, CalcularCamaraPresentacionMapa(), CalcularAnguloPresentacionMapa(), tInfoTokenBMP2, tInfoTokenBMP);
+						pLibreta.Inserta(pInfoMapa);
+						pLibreta.Inserta(pInfoApuntador);
+						CreaMapaLibreta(pLibreta, CalcularCamaraPresentacionMapa(), CalcularAnguloPresentacionMapa(), pInfoMapa, pInfoApuntador);
 					}
 				}
 			}
@@ -1697,28 +1697,28 @@ public class CManual
 					{
 						gestorVentanasVisor.SetFormatoEscritorio(CGestorVentanasVisor.FORMATO_UNO_0);
 					}
-					CVentanaVisorMundo cVentanaVisorMundo;
-					CVentanaVisorMundo cVentanaVisorMundo2;
+					CVentanaVisorMundo visorSecundario;
+					CVentanaVisorMundo visorPrincipal;
 					// With two viewers the secondary position goes to viewer 1 and the principal
 					// to viewer 2; with one large viewer the principal uses viewer 0 and no
 					// secondary is set.
 					if (posVisorSecundario.bInicializado)
 					{
-						cVentanaVisorMundo = gestorVentanasVisor.GetVentanaVisorMundo(1);
-						cVentanaVisorMundo2 = gestorVentanasVisor.GetVentanaVisorMundo(2);
+						visorSecundario = gestorVentanasVisor.GetVentanaVisorMundo(1);
+						visorPrincipal = gestorVentanasVisor.GetVentanaVisorMundo(2);
 					}
 					else
 					{
-						cVentanaVisorMundo = null;
-						cVentanaVisorMundo2 = gestorVentanasVisor.GetVentanaVisorMundo(0);
+						visorSecundario = null;
+						visorPrincipal = gestorVentanasVisor.GetVentanaVisorMundo(0);
 					}
 					if (posVisorPrincipal.bInicializado)
 					{
-						cVentanaVisorMundo2.SetEscenario(posVisorPrincipal.nEscenario, posVisorPrincipal.vCenter, posVisorPrincipal.iCamara, posVisorPrincipal.fInclinacion, posVisorPrincipal.fAngulo, posVisorPrincipal.fZoom);
+						visorPrincipal.SetEscenario(posVisorPrincipal.nEscenario, posVisorPrincipal.vCenter, posVisorPrincipal.iCamara, posVisorPrincipal.fInclinacion, posVisorPrincipal.fAngulo, posVisorPrincipal.fZoom);
 					}
 					if (posVisorSecundario.bInicializado)
 					{
-						cVentanaVisorMundo.SetEscenario(posVisorSecundario.nEscenario, posVisorSecundario.vCenter, posVisorSecundario.iCamara, posVisorSecundario.fInclinacion, posVisorSecundario.fAngulo, posVisorSecundario.fZoom);
+						visorSecundario.SetEscenario(posVisorSecundario.nEscenario, posVisorSecundario.vCenter, posVisorSecundario.iCamara, posVisorSecundario.fInclinacion, posVisorSecundario.fAngulo, posVisorSecundario.fZoom);
 					}
 				}
 			}
@@ -2079,11 +2079,11 @@ public class CManual
 			{
 				continue;
 			}
-			string pszKey2 = byIndex.FindKeyedStr("FLITXT");
+			string pszFliTxt = byIndex.FindKeyedStr("FLITXT");
 			string pszTexto = "";
 			if (Globals.g_pGestorStrMision != null)
 			{
-				pszTexto = Globals.g_pGestorStrMision.FindString(pszKey2);
+				pszTexto = Globals.g_pGestorStrMision.FindString(pszFliTxt);
 			}
 			bool bConseguida = infoJug.IsInfoConseguida(indInfo);
 			int iSangria = 20;
@@ -2101,38 +2101,38 @@ public class CManual
 				tInfoTokenBMP.CargaDatos();
 				pInfoIntendencia.Inserta(tInfoTokenBMP);
 			}
-			CMsb cMsb = byIndex.FindKey("TEXTO_EXPLICATIVO");
+			CMsb msbTextoExplicativo = byIndex.FindKey("TEXTO_EXPLICATIVO");
 			TInfoTokenTextoFormateado_Objetivo tInfoTokenTextoFormateado_Objetivo = new TInfoTokenTextoFormateado_Objetivo();
-			if (cMsb != null)
+			if (msbTextoExplicativo != null)
 			{
-				tInfoTokenTextoFormateado_Objetivo.Init(cMsb.GetStr(), pszTexto, iLinea, iSangria);
+				tInfoTokenTextoFormateado_Objetivo.Init(msbTextoExplicativo.GetStr(), pszTexto, iLinea, iSangria);
 			}
 			else
 			{
 				tInfoTokenTextoFormateado_Objetivo.Init(pszTexto, iLinea, iSangria);
 			}
-			CMsb pMsb2 = byIndex.FindKey("INFOVISORPRINCIPAL");
-			if (pMsb2 != null)
+			CMsb msbVisorPrincipal = byIndex.FindKey("INFOVISORPRINCIPAL");
+			if (msbVisorPrincipal != null)
 			{
-				LoadMsbPosVisor(pMsb2, tInfoTokenTextoFormateado_Objetivo.PosVisorPrincipal);
+				LoadMsbPosVisor(msbVisorPrincipal, tInfoTokenTextoFormateado_Objetivo.PosVisorPrincipal);
 			}
 			else
 			{
 				tInfoTokenTextoFormateado_Objetivo.PosVisorPrincipal.bInicializado = false;
 			}
-			CMsb pMsb3 = byIndex.FindKey("INFOVISORSECUNDARIO");
-			if (pMsb3 != null)
+			CMsb msbVisorSecundario = byIndex.FindKey("INFOVISORSECUNDARIO");
+			if (msbVisorSecundario != null)
 			{
-				LoadMsbPosVisor(pMsb3, tInfoTokenTextoFormateado_Objetivo.PosVisorSecundario);
+				LoadMsbPosVisor(msbVisorSecundario, tInfoTokenTextoFormateado_Objetivo.PosVisorSecundario);
 			}
 			else
 			{
 				tInfoTokenTextoFormateado_Objetivo.PosVisorSecundario.bInicializado = false;
 			}
-			CMsb cMsb2 = byIndex.FindKey("TARGET");
-			if (cMsb2 != null)
+			CMsb msbTarget = byIndex.FindKey("TARGET");
+			if (msbTarget != null)
 			{
-				LoadMsbTarget(cMsb2, tInfoTokenTextoFormateado_Objetivo.Target);
+				LoadMsbTarget(msbTarget, tInfoTokenTextoFormateado_Objetivo.Target);
 				tInfoTokenTextoFormateado_Objetivo.Target.pszToolTip = pszTexto;
 			}
 			else
@@ -2437,12 +2437,12 @@ public class CManual
 				}
 			}
 			m_ListaInfoManual.Inserta(tInfoManual);
-			TInfoManual tInfoManual2 = tInfoManual;
-			tInfoManual2 = DivideEnDosInfoManualSiNecesario(tInfoManual2);
-			while (tInfoManual2 != null)
+			TInfoManual tInfoManualParte = tInfoManual;
+			tInfoManualParte = DivideEnDosInfoManualSiNecesario(tInfoManualParte);
+			while (tInfoManualParte != null)
 			{
-				m_ListaInfoManual.Inserta(tInfoManual2);
-				tInfoManual2 = DivideEnDosInfoManualSiNecesario(tInfoManual2);
+				m_ListaInfoManual.Inserta(tInfoManualParte);
+				tInfoManualParte = DivideEnDosInfoManualSiNecesario(tInfoManualParte);
 			}
 		}
 	}
