@@ -167,10 +167,10 @@ public partial class CAlemanScript : CCompor
 			{
 				break;
 			}
-			TDescriptorPosicion tDescriptorPosicion2 = (TDescriptorPosicion)objParam;
-			if (tDescriptorPosicion2 != null)
+			TDescriptorPosicion descPosDistraccion = (TDescriptorPosicion)objParam;
+			if (descPosDistraccion != null)
 			{
-				m_DescPosDestinoIDO.CopyFrom(tDescriptorPosicion2);
+				m_DescPosDestinoIDO.CopyFrom(descPosDistraccion);
 				// m_uEventosIDO tells the distracted state what to do with m_DescPosDestinoIDO: 1
 				// means look toward it, 2 means walk to it (see MSG_TE_MANDO_A_PUNTO).
 				m_uEventosIDO = 1u;
@@ -283,9 +283,9 @@ public partial class CAlemanScript : CCompor
 			m_bLlevadoGlMUE = false;
 			m_pBichoQueMeLlevaGlMUE = null;
 			{
-				TDescriptorPosicion tDescriptorPosicion4 = new TDescriptorPosicion();
-				tDescriptorPosicion4.DP_NULL();
-				m_pBicho.SetPosicionDesdeLaQueMeMataron(tDescriptorPosicion4, tDescriptorPosicion4, -1);
+				TDescriptorPosicion descPosNula = new TDescriptorPosicion();
+				descPosNula.DP_NULL();
+				m_pBicho.SetPosicionDesdeLaQueMeMataron(descPosNula, descPosNula, -1);
 				m_pBicho.SetTipoAsesinato(0u);
 				m_pBicho.SetPorQuienHasSidoAtendido(null);
 				SetDatosDesnudo(m_pBicho.GetpDescPos());
@@ -323,9 +323,9 @@ public partial class CAlemanScript : CCompor
 				}
 				m_bLlevadoGlMUE = false;
 				m_pBichoQueMeLlevaGlMUE = null;
-				TDescriptorPosicion tDescriptorPosicion5 = new TDescriptorPosicion();
-				tDescriptorPosicion5.DP_NULL();
-				m_pBicho.SetPosicionDesdeLaQueMeMataron(tDescriptorPosicion5, tDescriptorPosicion5, -1);
+				TDescriptorPosicion descPosNula = new TDescriptorPosicion();
+				descPosNula.DP_NULL();
+				m_pBicho.SetPosicionDesdeLaQueMeMataron(descPosNula, descPosNula, -1);
 				m_pBicho.SetTipoAsesinato(0u);
 				m_pBicho.SetPorQuienHasSidoAtendido(null);
 				SetDatosDesnudo(m_pBicho.GetpDescPos());
@@ -417,21 +417,21 @@ public partial class CAlemanScript : CCompor
 			// has stopped, so it does not keep reacting to a removed soldier.
 			if (m_pBicho_Notificado_TeEstoyApuntando != null)
 			{
-				CTargetVisto cTargetVisto2 = new CTargetVisto();
-				cTargetVisto2.Asigna(m_pBicho_Notificado_TeEstoyApuntando);
-				Notifica_TeDejoDeApuntar(cTargetVisto2);
+				CTargetVisto targetApuntado = new CTargetVisto();
+				targetApuntado.Asigna(m_pBicho_Notificado_TeEstoyApuntando);
+				Notifica_TeDejoDeApuntar(targetApuntado);
 			}
 			if (m_pBicho_Notificado_TeTomoDeTarget != null)
 			{
-				CTargetVisto cTargetVisto3 = new CTargetVisto();
-				cTargetVisto3.Asigna(m_pBicho_Notificado_TeTomoDeTarget);
-				Notifica_TeDejoDeTarget(cTargetVisto3);
+				CTargetVisto targetTomado = new CTargetVisto();
+				targetTomado.Asigna(m_pBicho_Notificado_TeTomoDeTarget);
+				Notifica_TeDejoDeTarget(targetTomado);
 			}
 			if (m_pBicho_Notificado_TeEstoyDisparando != null)
 			{
-				CTargetVisto cTargetVisto4 = new CTargetVisto();
-				cTargetVisto4.Asigna(m_pBicho_Notificado_TeEstoyDisparando);
-				Notifica_TeDejoDeDisparar(cTargetVisto4);
+				CTargetVisto targetDisparado = new CTargetVisto();
+				targetDisparado.Asigna(m_pBicho_Notificado_TeEstoyDisparando);
+				Notifica_TeDejoDeDisparar(targetDisparado);
 			}
 			break;
 		}
@@ -447,11 +447,11 @@ public partial class CAlemanScript : CCompor
 			{
 				break;
 			}
-			CBicho cBicho2 = (CBicho)objParam;
+			CBicho pBichoChocado = (CBicho)objParam;
 			// A collision reaches the senses when the other creature is the one told it was
 			// targeted and is not the stealthy stalker, or when it stands in front of this
 			// soldier. A stalker touching from behind goes unnoticed.
-			if (cBicho2 != null && !((cBicho2 == m_pBichoAcechandoSigiloso || cBicho2 != m_pBicho_Notificado_TeTomoDeTarget) && !Misc.BichoEstaDelanteDeBicho(cBicho2, m_pBicho)))
+			if (pBichoChocado != null && !((pBichoChocado == m_pBichoAcechandoSigiloso || pBichoChocado != m_pBicho_Notificado_TeTomoDeTarget) && !Misc.BichoEstaDelanteDeBicho(pBichoChocado, m_pBicho)))
 			{
 				m_pSentidos.RecibeMensaje(iMensaje, objParam);
 			}
@@ -513,12 +513,12 @@ public partial class CAlemanScript : CCompor
 			break;
 		case TMensaje.MSG_TE_QUITO_BICHO:
 		{
-			CBicho cBicho3 = (CBicho)objParam;
-			if (cBicho3 == null)
+			CBicho pBichoQuitado = (CBicho)objParam;
+			if (pBichoQuitado == null)
 			{
 				break;
 			}
-			if (cBicho3.GetTipoBicho() == TipoBicho.TPB_TRAJEGENERICO)
+			if (pBichoQuitado.GetTipoBicho() == TipoBicho.TPB_TRAJEGENERICO)
 			{
 				if (!m_pMuerte.GetMostrarCadaveres() && m_pBicho.EstaMuerto())
 				{
@@ -537,11 +537,11 @@ public partial class CAlemanScript : CCompor
 				SetDatosDesnudo(m_pBicho.GetpDescPos());
 				m_pBicho.GetFlagsVisibilidad().Set(37);
 			}
-			else if (cBicho3.GetFlagsCogible().IsSet(16u))
+			else if (pBichoQuitado.GetFlagsCogible().IsSet(16u))
 			{
 				// Main-type weapons also have their visible node removed or added, in addition to
 				// the inventory change.
-				if (EsArmaTipoPrincipal(cBicho3.GetTipoBicho()))
+				if (EsArmaTipoPrincipal(pBichoQuitado.GetTipoBicho()))
 				{
 					m_pBicho.QuitaNodoArma();
 				}
@@ -569,10 +569,10 @@ public partial class CAlemanScript : CCompor
 			// MSG_DIME_DONDE_TE_DESPELOTARON uses, so they are not counted twice.
 			if ((m_uFlags & 4294400u) != 0)
 			{
-				CBicho cBicho4 = (CBicho)objParam;
-				if (cBicho4 != null)
+				CBicho pBichoReanimador = (CBicho)objParam;
+				if (pBichoReanimador != null)
 				{
-					m_ListaAlemanesEnCaminoATP.InsUltimo(cBicho4);
+					m_ListaAlemanesEnCaminoATP.InsUltimo(pBichoReanimador);
 				}
 				switch (m_EstadoGl)
 				{
@@ -720,11 +720,11 @@ public partial class CAlemanScript : CCompor
 				{
 					CImpacto cImpacto = new CImpacto();
 					cImpacto.Set(CImpacto.TTipoImpacto.IMPACTO_SALVAJE);
-					TMsgImpacto tMsgImpacto2 = new TMsgImpacto();
-					tMsgImpacto2.pBicho = m_pBicho;
-					tMsgImpacto2.pImpacto = cImpacto;
-					tMsgImpacto2.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
-					m_pBicho.RecibeMensaje(5, tMsgImpacto2);
+					TMsgImpacto msgImpactoVeneno = new TMsgImpacto();
+					msgImpactoVeneno.pBicho = m_pBicho;
+					msgImpactoVeneno.pImpacto = cImpacto;
+					msgImpactoVeneno.DescPosOrigen.CopyFrom(m_pBicho.GetpDescPos());
+					m_pBicho.RecibeMensaje(5, msgImpactoVeneno);
 				}
 				else
 				{
