@@ -613,12 +613,12 @@ public class CVentanaControlTerminalBarrita : CVentanaControlTerminal
 
     public override int Init(CControlTerminal pControlTerminal, CMsb pMsb)
     {
-        int iRes = (int)0;
+        int iRes = 0;
 
         End();
         BorraVars();
 
-        if (iRes == (int)0)
+        if (iRes == 0)
         {
             // OFFSET is read before the null-layout check in the base Init. A missing OFFSET
             // defaults to zero.
@@ -640,26 +640,26 @@ public class CVentanaControlTerminalBarrita : CVentanaControlTerminal
         InsertaGRL(pszTmp);
 
         CMsb.INIT_STR(pMsb, "NOMBRECHAPA", out pszTmp, "");
-        if (iRes == (int)0)
+        if (iRes == 0)
         {
             m_pBitmapChapa = FindBitmap(pszTmp);
             iRes = m_pBitmapChapa != null ? 0 : 1;
         }
 
         CMsb.INIT_STR(pMsb, "NOMBREBARRA", out pszTmp, "");
-        if (iRes == (int)0)
+        if (iRes == 0)
         {
             m_pBitmapBarrita = FindBitmap(pszTmp);
             iRes = m_pBitmapBarrita != null ? 0 : 1;
         }
 
-        if (iRes == (int)0)
+        if (iRes == 0)
         {
             // The base result is returned, so a layout with bad position data fails here too.
             iRes = base.Init(pControlTerminal, pMsb);
         }
 
-        if (iRes != (int)0)
+        if (iRes != 0)
         {
             LiberaVars();
             base.End();
