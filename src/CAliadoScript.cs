@@ -799,15 +799,15 @@ public partial class CAliadoScript : CCompor
         i = base.Init(pMsb);
         if (i == 0)
         {
-            CMsb cMsb = pMsb.FindKey("ACCIONES");
-            if (cMsb != null)
+            CMsb msbAcciones = pMsb.FindKey("ACCIONES");
+            if (msbAcciones != null)
             {
-                int numIndexed = cMsb.GetNumIndexed();
+                int numIndexed = msbAcciones.GetNumIndexed();
                 // Loading stops at the first action that fails to create or initialise; any
                 // failure makes Init return nonzero.
                 for (int j = 0; j < numIndexed && i == 0; j++)
                 {
-                    CMsb byIndex = cMsb.GetByIndex(j);
+                    CMsb byIndex = msbAcciones.GetByIndex(j);
                     // Each indexed entry holds the action type name at index 0 and its parameters
                     // at index 1.
                     CAcScript cAcScript = RegistroAcScript.CreaAcScript(byIndex.GetByIndex(0).GetStr());
@@ -872,15 +872,15 @@ public partial class CAliadoScript : CCompor
 
         if (i == 0 && (m_uFlagsChusma & 0x4000000) == 0)
         {
-            CMsb cMsb2 = pMsb.FindKey("DISPARADOR");
+            CMsb msbDisparador = pMsb.FindKey("DISPARADOR");
             // The shooter exists only when a DISPARADOR block is present, so m_pDisparador may be
             // null and is checked before use.
-            if (cMsb2 != null)
+            if (msbDisparador != null)
             {
                 m_pDisparador = new CGestorDisparador();
                 if (m_pDisparador != null)
                 {
-                    i = m_pDisparador.Init(cMsb2);
+                    i = m_pDisparador.Init(msbDisparador);
                 }
                 else
                 {
@@ -907,8 +907,8 @@ public partial class CAliadoScript : CCompor
             m_pVigilador = new CVigilador();
             if (m_pVigilador != null)
             {
-                CMsb cMsb3 = pMsb.FindKey("VIGILADOR");
-                i = m_pVigilador.Init(cMsb3);
+                CMsb msbVigilador = pMsb.FindKey("VIGILADOR");
+                i = m_pVigilador.Init(msbVigilador);
             }
             else
             {
@@ -921,10 +921,10 @@ public partial class CAliadoScript : CCompor
             m_pGMov = new CGestorMovimiento();
             if (m_pGMov != null)
             {
-                CMsb cMsb4 = pMsb.FindKey("GESTOR_MOVIMIENTO");
+                CMsb msbGestorMovimiento = pMsb.FindKey("GESTOR_MOVIMIENTO");
                 // The movement manager's Init result is not checked, so a failure here does not
                 // change the return code.
-                m_pGMov.Init(cMsb4);
+                m_pGMov.Init(msbGestorMovimiento);
             }
             else
             {
@@ -950,18 +950,18 @@ public partial class CAliadoScript : CCompor
         // character whose Init returns nonzero.
         m_bAcuchillable = pMsb.FindKeyedBool("ACUCHILLABLE", bValorDefecto: false);
         m_szAniInicial = pMsb.FindKeyedStr("ANIMINICIAL", "");
-        CMsb cMsb5 = pMsb.FindKey("EVENTO_CURACION");
-        if (cMsb5 != null)
+        CMsb msbEventoCuracion = pMsb.FindKey("EVENTO_CURACION");
+        if (msbEventoCuracion != null)
         {
-            string fliStr = cMsb5.GetStr();
+            string fliStr = msbEventoCuracion.GetStr();
             m_uEventoCuracion = Base.Str2Fli(fliStr);
         }
 
-        CMsb cMsb6 = pMsb.FindKey("EVENTO_AL_SER_LIBERADO");
-        if (cMsb6 != null)
+        CMsb msbEventoLiberado = pMsb.FindKey("EVENTO_AL_SER_LIBERADO");
+        if (msbEventoLiberado != null)
         {
-            string fliStr2 = cMsb6.GetStr();
-            m_uEventoQueLanzaAlSerLiberado = Base.Str2Fli(fliStr2);
+            string fliStrLiberado = msbEventoLiberado.GetStr();
+            m_uEventoQueLanzaAlSerLiberado = Base.Str2Fli(fliStrLiberado);
         }
 
         if (pMsb.FindKeyedInt("EMPIEZA_ATADO", 0) != 0)

@@ -458,24 +458,24 @@ public class CBarraProgreso
 				{
 					m_aTablaBitmapsMosaico[i].pBitmap = null;
 					m_aTablaBitmapsMosaico[i].x = (m_aTablaBitmapsMosaico[i].y = 0);
-					CMsb byIndex = pMsb.GetByIndex(i);
-					CMsb byIndex2 = byIndex.GetByIndex(0);
-					if (byIndex2 != null && byIndex2.GetStr().Length > 0)
+					CMsb msbBitmap = pMsb.GetByIndex(i);
+					CMsb msbNombre = msbBitmap.GetByIndex(0);
+					if (msbNombre != null && msbNombre.GetStr().Length > 0)
 					{
-						m_aTablaBitmapsMosaico[i].pBitmap = m_pResourceLibraryMosaico.GetBitmapByName(byIndex2.GetStr());
+						m_aTablaBitmapsMosaico[i].pBitmap = m_pResourceLibraryMosaico.GetBitmapByName(msbNombre.GetStr());
 					}
-					CMsb byIndex3 = byIndex.GetByIndex(1);
-					if (byIndex3 != null)
+					CMsb msbPos = msbBitmap.GetByIndex(1);
+					if (msbPos != null)
 					{
-						CMsb byIndex4 = byIndex3.GetByIndex(0);
-						if (byIndex4 != null)
+						CMsb msbX = msbPos.GetByIndex(0);
+						if (msbX != null)
 						{
-							m_aTablaBitmapsMosaico[i].x = byIndex4.GetInt();
+							m_aTablaBitmapsMosaico[i].x = msbX.GetInt();
 						}
-						CMsb byIndex5 = byIndex3.GetByIndex(1);
-						if (byIndex5 != null)
+						CMsb msbY = msbPos.GetByIndex(1);
+						if (msbY != null)
 						{
-							m_aTablaBitmapsMosaico[i].y = byIndex5.GetInt();
+							m_aTablaBitmapsMosaico[i].y = msbY.GetInt();
 						}
 					}
 				}

@@ -355,11 +355,11 @@ public class CBriefing
 		m_CLineaBriefing_STARTGENERICO_Iter.Set( m_ListaProcesosBackGround , true );
 		while( !m_CLineaBriefing_STARTGENERICO_Iter.IsAtEnd && !bEncontrado )
 		{
-			CLineaBriefing_STARTGENERICO pLinea2 = ( CLineaBriefing_STARTGENERICO )m_CLineaBriefing_STARTGENERICO_Iter;
-			if( pLinea2.GetTipoStart() == pLinea.GetTipoStart()  )
+			CLineaBriefing_STARTGENERICO pLineaFondo = ( CLineaBriefing_STARTGENERICO )m_CLineaBriefing_STARTGENERICO_Iter;
+			if( pLineaFondo.GetTipoStart() == pLinea.GetTipoStart()  )
 			{
 				// BorraAct advances the iterator, which is why only the else branch increments it.
-				pLinea2.NotificaUltimoRunBackGroung();
+				pLineaFondo.NotificaUltimoRunBackGroung();
 				bEncontrado = true;
 				m_CLineaBriefing_STARTGENERICO_Iter.BorraAct();
 			}
@@ -384,8 +384,8 @@ public class CBriefing
 		m_CLineaBriefing_STARTGENERICO_Iter.Set( m_ListaProcesosBackGround , true );
 		while( !m_CLineaBriefing_STARTGENERICO_Iter.IsAtEnd && !bEjecutando )
 		{
-			CLineaBriefing_STARTGENERICO pLinea2 = ( CLineaBriefing_STARTGENERICO )m_CLineaBriefing_STARTGENERICO_Iter;
-			if( pLinea2.GetTipoStart() == TipoStart  )
+			CLineaBriefing_STARTGENERICO pLineaFondo = ( CLineaBriefing_STARTGENERICO )m_CLineaBriefing_STARTGENERICO_Iter;
+			if( pLineaFondo.GetTipoStart() == TipoStart  )
 			{
 				bEjecutando = true;
 			}
@@ -404,10 +404,10 @@ public class CBriefing
 		m_CLineaBriefing_STARTGENERICO_Iter.Set( m_ListaProcesosBackGround , true );
 		while( !m_CLineaBriefing_STARTGENERICO_Iter.IsAtEnd && !bStopped )
 		{
-			CLineaBriefing_STARTGENERICO pLinea2 = ( CLineaBriefing_STARTGENERICO )m_CLineaBriefing_STARTGENERICO_Iter;
-			if( pLinea2.GetTipoStart() == TipoStart  )
+			CLineaBriefing_STARTGENERICO pLineaFondo = ( CLineaBriefing_STARTGENERICO )m_CLineaBriefing_STARTGENERICO_Iter;
+			if( pLineaFondo.GetTipoStart() == TipoStart  )
 			{
-				pLinea2.NotificaUltimoRunBackGroung();
+				pLineaFondo.NotificaUltimoRunBackGroung();
 				bStopped = true;
 				m_CLineaBriefing_STARTGENERICO_Iter.BorraAct();
 			}
@@ -428,8 +428,8 @@ public class CBriefing
 		m_CLineaBriefing_STARTGENERICO_Iter.Set( m_ListaProcesosBackGround , true );
 		while( !m_CLineaBriefing_STARTGENERICO_Iter.IsAtEnd )
 		{
-			CLineaBriefing_STARTGENERICO pLinea2 = ( CLineaBriefing_STARTGENERICO )m_CLineaBriefing_STARTGENERICO_Iter;
-			pLinea2.NotificaUltimoRunBackGroung();
+			CLineaBriefing_STARTGENERICO pLineaFondo = ( CLineaBriefing_STARTGENERICO )m_CLineaBriefing_STARTGENERICO_Iter;
+			pLineaFondo.NotificaUltimoRunBackGroung();
 			m_CLineaBriefing_STARTGENERICO_Iter.BorraAct();
 		}
 		m_CLineaBriefing_STARTGENERICO_Iter.End();

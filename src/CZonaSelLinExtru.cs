@@ -50,28 +50,28 @@ public class CZonaSelLinExtru : CZonaSeleccion
         
         if (result == 0)
         {
-            CMsb cMsb = pMsb.FindKey("ALTURA");
+            CMsb msbAltura = pMsb.FindKey("ALTURA");
             
-            if (cMsb != null)
+            if (msbAltura != null)
             {
-                this.m_fAltura = cMsb.GetFloat();
+                this.m_fAltura = msbAltura.GetFloat();
             }
             else
             {
                 this.m_fAltura = 0f;
             }
-            if (cMsb == null)
+            if (msbAltura == null)
             {
                 result = 1;
             }
         }
         if (result == 0)
         {
-            CMsb cMsb2 = pMsb.FindKey("ANCHDER");
+            CMsb msbAnchDer = pMsb.FindKey("ANCHDER");
             
-            if (cMsb2 != null)
+            if (msbAnchDer != null)
             {
-                this.m_fAnchDer = cMsb2.GetFloat();
+                this.m_fAnchDer = msbAnchDer.GetFloat();
             }
             else
             {
@@ -80,11 +80,11 @@ public class CZonaSelLinExtru : CZonaSeleccion
         }
         if (result == 0)
         {
-            CMsb cMsb3 = pMsb.FindKey("ANCHIZQ");
+            CMsb msbAnchIzq = pMsb.FindKey("ANCHIZQ");
             
-            if (cMsb3 != null)
+            if (msbAnchIzq != null)
             {
-                this.m_fAnchIzq = cMsb3.GetFloat();
+                this.m_fAnchIzq = msbAnchIzq.GetFloat();
             }
             else
             {
@@ -93,11 +93,11 @@ public class CZonaSelLinExtru : CZonaSeleccion
         }
         if (result == 0)
         {
-            CMsb cMsb4 = pMsb.FindKey("ANCHURA");
+            CMsb msbAnchura = pMsb.FindKey("ANCHURA");
             
-            if (cMsb4 != null)
+            if (msbAnchura != null)
             {
-                fAnchura = cMsb4.GetFloat();
+                fAnchura = msbAnchura.GetFloat();
             }
             else
             {
@@ -106,11 +106,11 @@ public class CZonaSelLinExtru : CZonaSeleccion
         }
         if (result == 0)
         {
-            CMsb cMsb5 = pMsb.FindKey("DESP_Z");
+            CMsb msbDespZ = pMsb.FindKey("DESP_Z");
             
-            if (cMsb5 != null)
+            if (msbDespZ != null)
             {
-                this.m_fDespZ = cMsb5.GetFloat();
+                this.m_fDespZ = msbDespZ.GetFloat();
             }
             else
             {
@@ -119,11 +119,11 @@ public class CZonaSelLinExtru : CZonaSeleccion
         }
         if (result == 0)
         {
-            CMsb cMsb6 = pMsb.FindKey("DESP_ATRAS");
+            CMsb msbDespAtras = pMsb.FindKey("DESP_ATRAS");
             
-            if (cMsb6 != null)
+            if (msbDespAtras != null)
             {
-                this.m_fDespAtras = cMsb6.GetFloat();
+                this.m_fDespAtras = msbDespAtras.GetFloat();
             }
             else
             {
@@ -132,11 +132,11 @@ public class CZonaSelLinExtru : CZonaSeleccion
         }
         if (result == 0)
         {
-            CMsb cMsb7 = pMsb.FindKey("OCULTAR_INVERTIDO");
+            CMsb msbOcultarInvertido = pMsb.FindKey("OCULTAR_INVERTIDO");
             
-            if (cMsb7 != null)
+            if (msbOcultarInvertido != null)
             {
-                this.m_bOcultarCuandoInvertido = cMsb7.GetBool();
+                this.m_bOcultarCuandoInvertido = msbOcultarInvertido.GetBool();
             }
             else
             {
