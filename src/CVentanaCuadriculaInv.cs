@@ -125,29 +125,27 @@ public class CVentanaCuadriculaInv : V_CVentana
 			// item is drawn at the mouse minus the grab offset.
 			if (m_pObjetoArrastrandose != null)
 			{
-				TVectorI2 pos2 = default(TVectorI2);
-				pos2 = new TVectorI2(pEvInput.Mouse.x, pEvInput.Mouse.y);
-				GlobalMembers.SubVector(ref m_PosObjetoArrastrandose, pos2, m_OffsetObjeto);
-				m_pInterfazInv.Cuadricula_NotificaMouseMove(this, pos2.x, pos2.y);
+				TVectorI2 pos = new TVectorI2(pEvInput.Mouse.x, pEvInput.Mouse.y);
+				GlobalMembers.SubVector(ref m_PosObjetoArrastrandose, pos, m_OffsetObjeto);
+				m_pInterfazInv.Cuadricula_NotificaMouseMove(this, pos.x, pos.y);
 			}
 			else
 			{
-				TVectorI2 pos3 = default(TVectorI2);
-				pos3 = new TVectorI2(pEvInput.Mouse.x, pEvInput.Mouse.y);
-				TVectorI2 pCoordVentana2 = PantallaAVentana(pos3);
-				TVectorI2 pCoordCuadricula2 = VentanaACuadricula(pCoordVentana2);
-				TVectorI2 pCoordGrid2 = CuadriculaAGrid(pCoordCuadricula2);
-				m_pInterfazInv.Cuadricula_NotificaMouseMove(this, pCoordGrid2.x, pCoordGrid2.y);
+				TVectorI2 pos = new TVectorI2(pEvInput.Mouse.x, pEvInput.Mouse.y);
+				TVectorI2 pCoordVentana = PantallaAVentana(pos);
+				TVectorI2 pCoordCuadricula = VentanaACuadricula(pCoordVentana);
+				TVectorI2 pCoordGrid = CuadriculaAGrid(pCoordCuadricula);
+				m_pInterfazInv.Cuadricula_NotificaMouseMove(this, pCoordGrid.x, pCoordGrid.y);
 			}
 			break;
 		case TEvInput.TTipo.RIGHTCLICK:
 		case TEvInput.TTipo.RIGHTDOUBLECLICK:
 		{
-			TVectorI2 pos4 = new TVectorI2(pEvInput.Mouse.x, pEvInput.Mouse.y);
-			TVectorI2 pCoordVentana3 = PantallaAVentana(pos4);
-			TVectorI2 pCoordCuadricula3 = VentanaACuadricula(pCoordVentana3);
-			TVectorI2 pCoordGrid3 = CuadriculaAGrid(pCoordCuadricula3);
-			m_pInterfazInv.Cuadricula_NotificaRightClick(this, pEvInput, pCoordGrid3.x, pCoordGrid3.y);
+			TVectorI2 pos = new TVectorI2(pEvInput.Mouse.x, pEvInput.Mouse.y);
+			TVectorI2 pCoordVentana = PantallaAVentana(pos);
+			TVectorI2 pCoordCuadricula = VentanaACuadricula(pCoordVentana);
+			TVectorI2 pCoordGrid = CuadriculaAGrid(pCoordCuadricula);
+			m_pInterfazInv.Cuadricula_NotificaRightClick(this, pEvInput, pCoordGrid.x, pCoordGrid.y);
 			break;
 		}
 		}
@@ -304,12 +302,12 @@ public class CVentanaCuadriculaInv : V_CVentana
 	private TRect GetRectCuadricula()
 	{
 		TInfoCuadricula infoCuadricula = m_pCuadricula.GetInfoCuadricula();
-		TVectorI2 result = default(TVectorI2);
-		GlobalMembers.AddVector(ref result, GetOrigenVentana(), GetOffsetCuadricula());
-		TRect result2 = default(TRect);
+		TVectorI2 vOrigen = default(TVectorI2);
+		GlobalMembers.AddVector(ref vOrigen, GetOrigenVentana(), GetOffsetCuadricula());
+		TRect result = default(TRect);
 		// Rectangle size is cells times 50, for example a 4 by 3 grid is 200 by 150 pixels.
-		GlobalMembers.SetRect(ref result2, result.x, result.y, infoCuadricula.iAncho * 50, infoCuadricula.iAlto * 50);
-		return result2;
+		GlobalMembers.SetRect(ref result, vOrigen.x, vOrigen.y, infoCuadricula.iAncho * 50, infoCuadricula.iAlto * 50);
+		return result;
 	}
 
 	private TVectorI2 CuadriculaAGrid(TVectorI2 v2CoordCuadricula)

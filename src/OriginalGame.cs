@@ -1713,9 +1713,9 @@ public class OriginalGame : MonoBehaviour {
 
 	public static Rect GetScreenRect (Vector2 screenPosition1, Vector2 screenPosition2)
 	{
-		Vector2 vector1 = Vector2.Min(screenPosition1, screenPosition2);
-		Vector2 vector2 = Vector2.Max(screenPosition1, screenPosition2);
-		return Rect.MinMaxRect(vector1.x, (float) Screen.height - vector1.y, vector2.x, (float) Screen.height - vector2.y);
+		Vector2 minCorner = Vector2.Min(screenPosition1, screenPosition2);
+		Vector2 maxCorner = Vector2.Max(screenPosition1, screenPosition2);
+		return Rect.MinMaxRect(minCorner.x, (float) Screen.height - minCorner.y, maxCorner.x, (float) Screen.height - maxCorner.y);
 	}
 
     public static GameDefaultPrefs DefaultPrefs()
