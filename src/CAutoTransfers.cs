@@ -132,10 +132,10 @@ public class CAutoTransfers
 		this.m_TATInfo_Iter.Set(this.m_atinfo, true);
 		while (tatinfo == null && !this.m_TATInfo_Iter.IsAtEnd)
 		{
-			CAutoTransfers.TATInfo tatinfo2 = (CAutoTransfers.TATInfo)this.m_TATInfo_Iter;
-			if (object.ReferenceEquals(_psec, tatinfo2.psecorig))
+			CAutoTransfers.TATInfo tatinfoactual = (CAutoTransfers.TATInfo)this.m_TATInfo_Iter;
+			if (object.ReferenceEquals(_psec, tatinfoactual.psecorig))
 			{
-				tatinfo = tatinfo2;
+				tatinfo = tatinfoactual;
 			}
 			this.m_TATInfo_Iter++;
 		}

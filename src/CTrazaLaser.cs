@@ -100,9 +100,9 @@ public class CTrazaLaser
                             // some viewer; an area hidden from every viewer gets none.
                             if (emv != null && (emv.TeEstaVisualizandoAlgunVisor() || (emv.GetEMVPadre() != null && emv.GetEMVPadre().TeEstaVisualizandoAlgunVisor() == true)))
                             {
-                                byte b = 0;
-                                byte b2 = 0;
-                                byte b3 = 0;
+                                byte uRojo = 0;
+                                byte uVerde = 0;
+                                byte uAzul = 0;
                                 TAngulo aSource = pVista.GetAngCabeza();
                                 TAngulo tAngulo = default(TAngulo);
                                 // The head angle plus the viewer's angle gives the direction the
@@ -110,15 +110,15 @@ public class CTrazaLaser
                                 tAngulo.SetSuma(aSource, pOrigenVista.AngVidente);
                                 for (int j = 0; j < cuenta; j++)
                                 {
-                                    CBicho cBicho2 = conjuntoBichosViendose.GetpElem(j).pBicho;
+                                    CBicho pBichoVisto = conjuntoBichosViendose.GetpElem(j).pBicho;
                                     // A colour of all zeros means no trace for this target, and
                                     // the colour is checked before the target for null.
-                                    pVista.GetRGBTrazaLaser(cBicho2, ref b, ref b2, ref b3);
+                                    pVista.GetRGBTrazaLaser(pBichoVisto, ref uRojo, ref uVerde, ref uAzul);
                                     // Only units that started on side 0 or are on side 0 now get a
                                     // trace.
-                                    if ((b | b2 | b3) != 0 && cBicho2 != null && (cBicho2.GetTipoBandoInicial() == 0 || cBicho2.GetTipoBando() == 0))
+                                    if ((uRojo | uVerde | uAzul) != 0 && pBichoVisto != null && (pBichoVisto.GetTipoBandoInicial() == 0 || pBichoVisto.GetTipoBando() == 0))
                                     {
-                                        Globals.g_pMundo.GetGestorTrazasLaser().CreateTrazaLaser(cBicho2, pOrigenVista.DescPos, b, b2, b3);
+                                        Globals.g_pMundo.GetGestorTrazasLaser().CreateTrazaLaser(pBichoVisto, pOrigenVista.DescPos, uRojo, uVerde, uAzul);
                                     }
                                 }
                                 int k;
@@ -129,10 +129,10 @@ public class CTrazaLaser
                                     {
                                         // The dummy's own unit picks the colour, but the trace is
                                         // tied to the dummy itself.
-                                        pVista.GetRGBTrazaLaser(pDummy.GetBicho(), ref b, ref b2, ref b3);
-                                        if ((b | b2 | b3) != 0)
+                                        pVista.GetRGBTrazaLaser(pDummy.GetBicho(), ref uRojo, ref uVerde, ref uAzul);
+                                        if ((uRojo | uVerde | uAzul) != 0)
                                         {
-                                            Globals.g_pMundo.GetGestorTrazasLaser().CreateTrazaLaser(pDummy, pOrigenVista.DescPos, b, b2, b3);
+                                            Globals.g_pMundo.GetGestorTrazasLaser().CreateTrazaLaser(pDummy, pOrigenVista.DescPos, uRojo, uVerde, uAzul);
                                         }
                                     }
                                 }

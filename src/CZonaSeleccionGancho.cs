@@ -353,23 +353,23 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 	}
 	private bool GetPoly2dMapa(CTransformacionMundo pTrans, CPolygon2_Static pPoly)
 	{
-		TVector2 tVector = default(TVector2);
-		TVector2 tVector2 = default(TVector2);
+		TVector2 vNormal = default(TVector2);
+		TVector2 vNormalCamara = default(TVector2);
 		TInfoGancho tInfoGancho = (TInfoGancho)this.m_pGancho.GetInfoEspecial();
 		bool result = true;
 		if (!tInfoGancho.EstaColgadoAVentana())
 		{
-			tInfoGancho.GetParedBajada().CalcNormal(ref tVector);
+			tInfoGancho.GetParedBajada().CalcNormal(ref vNormal);
 		}
 		else
 		{
-			tVector.x = -this.m_pGancho.GetAngulo().Cos();
-			tVector.y = -this.m_pGancho.GetAngulo().Sin();
+			vNormal.x = -this.m_pGancho.GetAngulo().Cos();
+			vNormal.y = -this.m_pGancho.GetAngulo().Sin();
 		}
 		// Turns the facing normal into camera space. A positive y chooses the front layout.
 		// IGUAL_CUANDO_INVERTIDA forces the front layout from every view.
-		pTrans.GirarEnMundo(ref tVector2, tVector);
-		if (tVector2.y > 0f || this.m_bIgualCuandoInvertida)
+		pTrans.GirarEnMundo(ref vNormalCamara, vNormal);
+		if (vNormalCamara.y > 0f || this.m_bIgualCuandoInvertida)
 		{
 			result = this.GetPoly2dMapaDeFrente(pTrans, pPoly);
 		}
@@ -484,20 +484,20 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 	/// </summary>
 	private bool EstaPorDetras(CTransformacionMundo pTrans, CPolygon2_Static pPoly)
 	{
-		TVector2 tVector = default(TVector2);
-		TVector2 tVector2 = default(TVector2);
+		TVector2 vNormal = default(TVector2);
+		TVector2 vNormalCamara = default(TVector2);
 		TInfoGancho tInfoGancho = (TInfoGancho)this.m_pGancho.GetInfoEspecial();
 		if (!tInfoGancho.EstaColgadoAVentana())
 		{
-			tInfoGancho.GetParedBajada().CalcNormal(ref tVector);
+			tInfoGancho.GetParedBajada().CalcNormal(ref vNormal);
 		}
 		else
 		{
-			tVector.x = -this.m_pGancho.GetAngulo().Cos();
-			tVector.y = -this.m_pGancho.GetAngulo().Sin();
+			vNormal.x = -this.m_pGancho.GetAngulo().Cos();
+			vNormal.y = -this.m_pGancho.GetAngulo().Sin();
 		}
-		pTrans.GirarEnMundo(ref tVector2, tVector);
-		return !(tVector2.y > 0f) && !this.m_bIgualCuandoInvertida;
+		pTrans.GirarEnMundo(ref vNormalCamara, vNormal);
+		return !(vNormalCamara.y > 0f) && !this.m_bIgualCuandoInvertida;
 	}
 
 	public override void GenerateOutline(ZoneOutlineInstance anOutline)
