@@ -306,14 +306,14 @@ public partial class CEntePatrulla : CEnte
 		// Run always begins in ST_Inicio. m_EstadoInicial only records where the squad should go
 		// from there.
 		m_Estado = CEntePatrulla.TEstado.ST_Inicio;
-		CMsb pMsb2 = pMsb.FindKey("PATRULLAJE");
+		CMsb msbPatrullaje = pMsb.FindKey("PATRULLAJE");
 		// Without a PATRULLAJE block the route is initialised empty and the squad is forced to
 		// start as a ghost, whatever EMPIEZA said.
-		if (pMsb2 != null)
+		if (msbPatrullaje != null)
 		{
 			if (result == 0)
 			{
-				result = m_RecPatrulla.Init(pMsb2.FindKey("RECPATRULLA"), m_EstadoRec);
+				result = m_RecPatrulla.Init(msbPatrullaje.FindKey("RECPATRULLA"), m_EstadoRec);
 			}
 		}
 		else

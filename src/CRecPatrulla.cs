@@ -38,22 +38,22 @@ public class CRecPatrulla : ISavRWSerialise
             return 1;
         }
         string pszRutaDefecto = pMsb.FindKeyedStr("RUTA_POR_DEFECTO", "");
-        CMsb cMsb = pMsb.FindKey("RUTAS");
-        if (cMsb == null || cMsb.GetNumIndexed() == 0)
+        CMsb msbRutas = pMsb.FindKey("RUTAS");
+        if (msbRutas == null || msbRutas.GetNumIndexed() == 0)
         {
             result = 1;
         }
         else
         {
-            this.m_iCantRutas = cMsb.GetNumIndexed();
+            this.m_iCantRutas = msbRutas.GetNumIndexed();
             this.m_paRutas = Arrays.NewArray<CRuta>(this.m_iCantRutas);
             bool bFallo = false;
             for (int i = 0; i < this.m_iCantRutas; i++)
             {
-                CMsb pMsb2 = cMsb.GetByIndex(i);
+                CMsb msbRuta = msbRutas.GetByIndex(i);
                 // The flag is overwritten on each route, so the loop breaks at the first route
                 // whose Init fails and drops all routes.
-                bFallo = (this.m_paRutas[i].Init(pMsb2) != 0);
+                bFallo = (this.m_paRutas[i].Init(msbRuta) != 0);
                 // Only the first route whose name matches, ignoring case, becomes the default.
                 if (this.m_pRutaDefecto == null && Base.stricmp(pszRutaDefecto, this.m_paRutas[i].GetNombreString()) == 0)
                 {
