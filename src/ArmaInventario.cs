@@ -399,8 +399,8 @@ public static class ArmaInventario
     /// </summary>
     public static bool CreaArmaEnInventario(CBicho pBicho, IdArma.Val _IdArmam, bool bEsJapo = false)
     {
-        CBicho pBicho2 = null;
-        return CreaArmaEnInventario(pBicho, _IdArmam, bEsJapo, ref pBicho2);
+        CBicho pBichoCreado = null;
+        return CreaArmaEnInventario(pBicho, _IdArmam, bEsJapo, ref pBichoCreado);
     }
     // Metodos Privados ---
     private static uint pBicho_2_Tipo(CBicho _pBicho, bool _bEsJapo, bool _bParametrico)

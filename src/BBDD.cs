@@ -1232,10 +1232,10 @@ public class CLineaBriefing_DRAWJUEGO : CLineaBriefing
 			}
 			if (Globals.g_pMundo != null)
 			{
-				CGestorSonidosAmbiente gestorSonidos2 = Globals.g_pMundo.GetGestorSonidosAmbiente();
-				if (gestorSonidos2 != null)
+				CGestorSonidosAmbiente gestorSonidosAmbiente = Globals.g_pMundo.GetGestorSonidosAmbiente();
+				if (gestorSonidosAmbiente != null)
 				{
-					gestorSonidos2.DesactivaSonidos();
+					gestorSonidosAmbiente.DesactivaSonidos();
 				}
 			}
 		}

@@ -377,10 +377,10 @@ public class CAUUsarTelefono : CAcUsuario
             TInfoTelefono tInfoTelefono = (TInfoTelefono)m_pTelefono.GetInfoEspecial();
             // The view window comes from the paired phone, which is assumed to exist. A window is
             // claimed only when that position has a sector, otherwise the index stays -1.
-            TInfoTelefono tInfoTelefono2 = (TInfoTelefono)tInfoTelefono.pTelefonoHermano.GetInfoEspecial();
+            TInfoTelefono tInfoTelefonoHermano = (TInfoTelefono)tInfoTelefono.pTelefonoHermano.GetInfoEspecial();
             TInfoPosDramatica tInfoPosDramatica = new TInfoPosDramatica();
             tInfoPosDramatica.BorraVars();
-            tInfoTelefono2.GetDatosPosVentanaDramatica(tInfoPosDramatica);
+            tInfoTelefonoHermano.GetDatosPosVentanaDramatica(tInfoPosDramatica);
             if (tInfoPosDramatica.Pos.pSector != null)
             {
                 m_iNumVentanaDramatica = Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().QuieroUtilizarLaVentanaDramatica(m_pBicho, tInfoPosDramatica, CGestorVentanaDramatica.TUsoVD.UVD_MIRAR_PUNTO);

@@ -175,12 +175,12 @@ public partial class CMotorPeaton : CMotor
             TInfoVentana tInfoVentana = (TInfoVentana)m_pVentana.GetInfoEspecial();
             // The sibling window is the one on the far side; when passing to a hook, the landing
             // position comes from it.
-            TInfoVentana tInfoVentana2 = ((tInfoVentana == null) ? null : (TInfoVentana)tInfoVentana.GetHermano().GetInfoEspecial());
+            TInfoVentana tInfoVentanaHermana = ((tInfoVentana == null) ? null : (TInfoVentana)tInfoVentana.GetHermano().GetInfoEspecial());
             if (m_bPasoPorVentanaAGancho)
             {
-                m_EstadoEstaticoDinamico.Ang.CopyFrom(tInfoVentana2.GetAnguloDestinoEnGancho());
-                m_EstadoEstaticoDinamico.Posicion = tInfoVentana2.GetDescPosDestinoEnGancho().Posicion;
-                m_EstadoEstaticoDinamico.pSector = tInfoVentana2.GetDescPosDestinoEnGancho().pSector;
+                m_EstadoEstaticoDinamico.Ang.CopyFrom(tInfoVentanaHermana.GetAnguloDestinoEnGancho());
+                m_EstadoEstaticoDinamico.Posicion = tInfoVentanaHermana.GetDescPosDestinoEnGancho().Posicion;
+                m_EstadoEstaticoDinamico.pSector = tInfoVentanaHermana.GetDescPosDestinoEnGancho().pSector;
             }
             else
             {
@@ -223,8 +223,8 @@ public partial class CMotorPeaton : CMotor
     private void SubRunSTIN_SALTANDO_VENTANA_GANCHO()
     {
         TInfoVentana tInfoVentana = (TInfoVentana)m_pVentana.GetInfoEspecial();
-        TInfoVentana tInfoVentana2 = ((tInfoVentana == null) ? null : (TInfoVentana)tInfoVentana.GetHermano().GetInfoEspecial());
-        if (tInfoVentana2 != null)
+        TInfoVentana tInfoVentanaHermana = ((tInfoVentana == null) ? null : (TInfoVentana)tInfoVentana.GetHermano().GetInfoEspecial());
+        if (tInfoVentanaHermana != null)
         {
             if (--m_uTimerAnim == 0)
             {
