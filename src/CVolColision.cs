@@ -264,13 +264,13 @@ public class CVolColision
 				case FormaVolumen.FORMAVOL_POLIGONAL:
 				{
 					float radioMaximo2DVolumen = UnVol.GetRadioMaximo2DVolumen();
-					float radioMaximo2DVolumen2 = OtroVol.GetRadioMaximo2DVolumen();
-					float suma = radioMaximo2DVolumen + radioMaximo2DVolumen2;
+					float radioMaximo2DVolumenOtro = OtroVol.GetRadioMaximo2DVolumen();
+					float suma = radioMaximo2DVolumen + radioMaximo2DVolumenOtro;
 					float suma2 = suma * suma;
 					if (GlobalMembers.Dist2VectorXY(PosUno, PosOtro) <= suma2)
 					{
-						CPolygonRegion2 polyMundo2 = ((CVolColisionPoligonal)OtroVol).GetPolyMundo(PosOtro, AngOtro);
-						result = polyMundo.Intersects(polyMundo2);
+						CPolygonRegion2 polyMundoOtro = ((CVolColisionPoligonal)OtroVol).GetPolyMundo(PosOtro, AngOtro);
+						result = polyMundo.Intersects(polyMundoOtro);
 					}
 					break;
 				}
@@ -937,37 +937,37 @@ public class CVolColision
 			case FormaVolumen.FORMAVOL_POLIGONAL:
 			{
 				CPolygonRegion2 polyMundo = ((CVolColisionPoligonal)Vol).GetPolyMundo(Pos, Ang);
-				bool pbParedesValidas2 = false;
-				if (IntersecaPoligonoSectorParedesValidas(pSector, polyMundo, 0.2f, ref pbParedesValidas2, false))
+				bool pbParedesValidas = false;
+				if (IntersecaPoligonoSectorParedesValidas(pSector, polyMundo, 0.2f, ref pbParedesValidas, false))
 				{
-					if (pbParedesValidas2)
+					if (pbParedesValidas)
 					{
 						pConjunto.Inserta(pSector);
 					}
-					bParedInvalida = !pbParedesValidas2;
+					bParedInvalida = !pbParedesValidas;
 				}
 				pSector.GetMapa().ResetVisitaSectores();
 				int idxConjunto = 0;
 				pSector.SetVisitado();
 				while (idxConjunto < pConjunto.Cuenta() && !bParedInvalida)
 				{
-					TSector elem2 = pConjunto.GetElem(idxConjunto++);
-					TPared[] paredes2 = elem2.GetParedes();
+					TSector elem = pConjunto.GetElem(idxConjunto++);
+					TPared[] paredes = elem.GetParedes();
 					int idxPared = 0;
 					TSector sectorVecino;
-					for (uint numParedes2 = elem2.GetNumParedes(); numParedes2 > 0 && !bParedInvalida; numParedes2--)
+					for (uint numParedes = elem.GetNumParedes(); numParedes > 0 && !bParedInvalida; numParedes--)
 					{
-						sectorVecino = paredes2[idxPared].GetOtroSector();
+						sectorVecino = paredes[idxPared].GetOtroSector();
 						if (sectorVecino != null && !sectorVecino.EstaVisitado())
 						{
 							sectorVecino.SetVisitado();
-							if (IntersecaPoligonoSectorParedesValidas(sectorVecino, polyMundo, 0.2f, ref pbParedesValidas2, false))
+							if (IntersecaPoligonoSectorParedesValidas(sectorVecino, polyMundo, 0.2f, ref pbParedesValidas, false))
 							{
-								if (pbParedesValidas2)
+								if (pbParedesValidas)
 								{
 									pConjunto.Inserta(sectorVecino);
 								}
-								bParedInvalida = !pbParedesValidas2;
+								bParedInvalida = !pbParedesValidas;
 							}
 						}
 						idxPared++;
@@ -1175,13 +1175,13 @@ public class CVolColision
 		int idxPunto = 0;
 		for (uint i = 0u; i < VolPol.GetNumPuntos(); i++)
 		{
-			TVector3 rVector = default(TVector3);
-			rVector.x = puntos[idxPunto].x * Cos - puntos[idxPunto].y * Sin + PosMundo.x;
-			rVector.y = puntos[idxPunto].x * Sin + puntos[idxPunto].y * Cos + PosMundo.y;
-			rVector.z = PosMundo.z;
-			TVector2 rVector2 = default(TVector2);
-			TransMundo.MundoAMapa(ref rVector2, rVector);
-			pPoly.SetVertex(i, rVector2);
+			TVector3 vMundo = default(TVector3);
+			vMundo.x = puntos[idxPunto].x * Cos - puntos[idxPunto].y * Sin + PosMundo.x;
+			vMundo.y = puntos[idxPunto].x * Sin + puntos[idxPunto].y * Cos + PosMundo.y;
+			vMundo.z = PosMundo.z;
+			TVector2 vMapa = default(TVector2);
+			TransMundo.MundoAMapa(ref vMapa, vMundo);
+			pPoly.SetVertex(i, vMapa);
 			idxPunto++;
 		}
 	}
