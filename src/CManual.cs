@@ -1940,22 +1940,22 @@ public class CManual
 			if (descEscenario != null && descEscenario.GetEmv() != null)
 			{
 				TPosVisorLibreta posVisorPrincipal = GetPosVisorPrincipal();
-				TPosVisorLibreta tPosVisorLibreta = new TPosVisorLibreta();
-				tPosVisorLibreta.CopyFrom(posVisorPrincipal);
+				TPosVisorLibreta posPrincipalNueva = new TPosVisorLibreta();
+				posPrincipalNueva.CopyFrom(posVisorPrincipal);
 				if (posVisorPrincipal.nEscenario == idEscenarioMundoVisualByName)
 				{
-					tPosVisorLibreta.iCamara = iCamaraNueva;
-					SetPosVisorPrincipal(tPosVisorLibreta);
+					posPrincipalNueva.iCamara = iCamaraNueva;
+					SetPosVisorPrincipal(posPrincipalNueva);
 					ActualizaVisorPrimario();
 					return;
 				}
 				TPosVisorLibreta posVisorSecundario = GetPosVisorSecundario();
-				TPosVisorLibreta tPosVisorLibreta2 = new TPosVisorLibreta();
-				tPosVisorLibreta2.CopyFrom(posVisorSecundario);
+				TPosVisorLibreta posSecundariaNueva = new TPosVisorLibreta();
+				posSecundariaNueva.CopyFrom(posVisorSecundario);
 				if (posVisorSecundario.nEscenario == idEscenarioMundoVisualByName)
 				{
-					tPosVisorLibreta2.iCamara = iCamaraNueva;
-					SetPosVisorSecundario(tPosVisorLibreta2);
+					posSecundariaNueva.iCamara = iCamaraNueva;
+					SetPosVisorSecundario(posSecundariaNueva);
 					ActualizaVisorSecundario();
 				}
 			}

@@ -1617,10 +1617,10 @@ public class CVentanaVisorMundo : V_CVentana
 		}
 		if (m_pDesEmv.GetTipo() == CDescEscenario.TTipo.TIPO3D)
 		{
-			CCamaraFondo3d camera2 = m_pDesEmv.GetEmv().GetCamara3d((uint)iCamara);
-			if (camera2 != null && m_pVisorMundo != null)
+			CCamaraFondo3d camera3d = m_pDesEmv.GetEmv().GetCamara3d((uint)iCamara);
+			if (camera3d != null && m_pVisorMundo != null)
 			{
-				m_pVisorMundo.SetCamara3d(camera2);
+				m_pVisorMundo.SetCamara3d(camera3d);
 			}
 		}
 		m_uiCamaraEscenarioVisualActual = (uint)iCamara;
@@ -2514,7 +2514,7 @@ public class CVentanaVisorMundo : V_CVentana
 		}
 		bool bHayCamara = false;
 		TAngulo vAngulo = default(TAngulo);
-		TAngulo vAngulo2 = default(TAngulo);
+		TAngulo vInclinacion = default(TAngulo);
 		TVector2 v2Pivote = default(TVector2);
 		uint uiFlags = 0u;
 		TVector2 v2Offset = default(TVector2);
@@ -2523,21 +2523,21 @@ public class CVentanaVisorMundo : V_CVentana
 		{
 			bHayCamara = m_pVisorMundo.GetCamara() != null || m_pVisorMundo.GetCamara3d() != null;
 			vAngulo = m_pVisorMundo.GetGiro();
-			vAngulo2 = m_pVisorMundo.GetInclinacion();
+			vInclinacion = m_pVisorMundo.GetInclinacion();
 			v2Pivote = m_pVisorMundo.GetPivote();
 			uiFlags = m_pVisorMundo.GetRenderFlags();
 			m_pVisorMundo.GetOffset(ref v2Offset);
 		}
 		bHayCamara = _pRW.savType(bHayCamara);
 		vAngulo = _pRW.savType(vAngulo);
-		vAngulo2 = _pRW.savType(vAngulo2);
+		vInclinacion = _pRW.savType(vInclinacion);
 		v2Pivote = _pRW.savType(v2Pivote);
 		uiFlags = _pRW.savType(uiFlags);
 		v2Offset = _pRW.savType(v2Offset);
 		if (_pRW.IsReading() && m_pVisorMundo != null)
 		{
 			m_pVisorMundo.SetOffset(v2Offset);
-			m_pVisorMundo.SetTransformacionMundo(vAngulo, vAngulo2, v2Pivote);
+			m_pVisorMundo.SetTransformacionMundo(vAngulo, vInclinacion, v2Pivote);
 			if (bHayCamara)
 			{
 				SetCamara((int)m_uiCamaraEscenarioVisualActual);
@@ -3117,10 +3117,10 @@ public class CVentanaVisorMundo : V_CVentana
 			m_pBotonDramaticaClose.V_SetRect(rectBoton);
 			if (m_pBotonDramaticaPasarActiva != null)
 			{
-				TRect rectBoton2 = m_pBotonDramaticaPasarActiva.V_GetRect();
-				rectBoton2.x = rectBoton.x + rectBoton.w;
-				rectBoton2.y = rectVisor.y + rectVisor.h - rectBoton2.h;
-				m_pBotonDramaticaPasarActiva.V_SetRect(rectBoton2);
+				TRect rectBotonPasar = m_pBotonDramaticaPasarActiva.V_GetRect();
+				rectBotonPasar.x = rectBoton.x + rectBoton.w;
+				rectBotonPasar.y = rectVisor.y + rectVisor.h - rectBotonPasar.h;
+				m_pBotonDramaticaPasarActiva.V_SetRect(rectBotonPasar);
 			}
 		}
 		V_CVentana pVentanaRaizAux = Globals.g_pJuego.GetGestorVentanas().GetVentanaRaiz();
@@ -3558,64 +3558,64 @@ public class CVentanaVisorMundo : V_CVentana
 		}
 		for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null; nodoSel = nodoSel.Next)
 		{
-			CBicho pBichoSinaptico2 = null;
+			CBicho pBichoSinaptico = null;
 			CBicho bichoSel = nodoSel.Value;
-			CPolygon2 pAdicional2 = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, bichoSel.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
+			CPolygon2 pAdicional = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, bichoSel.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
 			if (bichoSel == null)
 			{
 				continue;
 			}
-			if (bichoSel.m_nEscenario != GetEscenario() && pAdicional2 == null)
+			if (bichoSel.m_nEscenario != GetEscenario() && pAdicional == null)
 			{
 				if (bichoSel.GetDummy() != null && EsSeleccionableBichoPorDummy(bichoSel, RectSeleccion))
 				{
-					pBichoSinaptico2 = bichoSel;
+					pBichoSinaptico = bichoSel;
 				}
 			}
 			else
 			{
-				bool bAliadoScriptSeleccionable2 = false;
+				bool bAliadoScriptSeleccionable = false;
 				if (bichoSel.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(bichoSel))
 				{
-					bAliadoScriptSeleccionable2 = true;
+					bAliadoScriptSeleccionable = true;
 				}
-				if (bAliadoScriptSeleccionable2 || bichoSel.GetFlagsCursor().IsSet(1u))
+				if (bAliadoScriptSeleccionable || bichoSel.GetFlagsCursor().IsSet(1u))
 				{
 					if (bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 					{
-						pBichoSinaptico2 = bichoSel;
+						pBichoSinaptico = bichoSel;
 					}
 				}
 				else if (bichoSel.GetTipoBicho() == TipoBicho.TPB_VEHICULO && bichoSel.GetHabitaculo() != null && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 				{
-					TPasajero tPasajero2 = bichoSel.GetHabitaculo().GetpConductor();
-					if (tPasajero2 != null)
+					TPasajero tPasajero = bichoSel.GetHabitaculo().GetpConductor();
+					if (tPasajero != null)
 					{
-						CBicho auxiConductor2 = tPasajero2.pBicho;
-						if (auxiConductor2 != null && Globals.g_pInfoJuegoParticular.PuedoControlarAli(auxiConductor2.GetToken()) && auxiConductor2.GetFlagsCursor().IsSet(1u))
+						CBicho auxiConductor = tPasajero.pBicho;
+						if (auxiConductor != null && Globals.g_pInfoJuegoParticular.PuedoControlarAli(auxiConductor.GetToken()) && auxiConductor.GetFlagsCursor().IsSet(1u))
 						{
-							pBichoSinaptico2 = auxiConductor2;
+							pBichoSinaptico = auxiConductor;
 						}
 					}
 					else
 					{
-						CBicho pAux2 = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(bichoSel);
-						if (pAux2 != null)
+						CBicho pAux = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(bichoSel);
+						if (pAux != null)
 						{
-							pBichoSinaptico2 = pAux2;
+							pBichoSinaptico = pAux;
 						}
 					}
 				}
 			}
-			if (pBichoSinaptico2 != null)
+			if (pBichoSinaptico != null)
 			{
-				if (pAdicional2 == null)
+				if (pAdicional == null)
 				{
-					ListaBichosSeleccionados.Inserta(pBichoSinaptico2);
+					ListaBichosSeleccionados.Inserta(pBichoSinaptico);
 				}
-				else if (pBichoSinaptico2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion, pAdicional2))
+				else if (pBichoSinaptico.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion, pAdicional))
 				{
-					ListaBichosSeleccionados.Inserta(pBichoSinaptico2);
+					ListaBichosSeleccionados.Inserta(pBichoSinaptico);
 				}
 			}
 		}
@@ -3986,10 +3986,10 @@ public class CVentanaVisorMundo : V_CVentana
 					CArea area = nodoArea.Value;
 					if (area != null && area.GetEscenario() == iEscenarioReal && area.ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter != null && SupraInter.CompruebaCursorEsSensibleAArea(area))
 					{
-						TVector3 vAux5 = default(TVector3);
-						bool bGood = area.CalcPoint3D(pDescripcionPosicionCursor.PosMapa, TransMundo, ref vAux5);
+						TVector3 vPunto3D = default(TVector3);
+						bool bGood = area.CalcPoint3D(pDescripcionPosicionCursor.PosMapa, TransMundo, ref vPunto3D);
 						TVector3 vAux = default(TVector3);
-						TransMundo.MundoAMapa3D(ref vAux, vAux5);
+						TransMundo.MundoAMapa3D(ref vAux, vPunto3D);
 						// Among overlapping areas, the one with the smallest projected depth wins.
 						if (pDescripcionPosicionCursor.pAreaBajoCursor != null)
 						{
@@ -4018,20 +4018,20 @@ public class CVentanaVisorMundo : V_CVentana
 				CBicho bichoPref = nodoPref.Value;
 				if (bichoPref != null && bichoPref.m_nEscenario == iEscenarioReal && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(bichoPref))
 				{
-					TVector3 vPos2 = default(TVector3);
-					TransMundo.MundoAMapa3D(ref vPos2, bichoPref.GetPos());
+					TVector3 vPosMapa = default(TVector3);
+					TransMundo.MundoAMapa3D(ref vPosMapa, bichoPref.GetPos());
 					if (pDescripcionPosicionCursor.pBichoBajoCursor != null)
 					{
-						if (vMenorZ.z > vPos2.z)
+						if (vMenorZ.z > vPosMapa.z)
 						{
 							pDescripcionPosicionCursor.pBichoBajoCursor = bichoPref;
-							vMenorZ = vPos2;
+							vMenorZ = vPosMapa;
 						}
 					}
 					else
 					{
 						pDescripcionPosicionCursor.pBichoBajoCursor = bichoPref;
-						vMenorZ = vPos2;
+						vMenorZ = vPosMapa;
 					}
 				}
 			}
@@ -4042,20 +4042,20 @@ public class CVentanaVisorMundo : V_CVentana
 					CBicho bichoSel = nodoSel.Value;
 					if (bichoSel != null && bichoSel.m_nEscenario == iEscenarioReal && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(bichoSel))
 					{
-						TVector3 vPos3 = default(TVector3);
-						TransMundo.MundoAMapa3D(ref vPos3, bichoSel.GetPos());
+						TVector3 vPosMapa = default(TVector3);
+						TransMundo.MundoAMapa3D(ref vPosMapa, bichoSel.GetPos());
 						if (pDescripcionPosicionCursor.pBichoBajoCursor != null)
 						{
-							if (vMenorZ.z > vPos3.z)
+							if (vMenorZ.z > vPosMapa.z)
 							{
 								pDescripcionPosicionCursor.pBichoBajoCursor = bichoSel;
-								vMenorZ = vPos3;
+								vMenorZ = vPosMapa;
 							}
 						}
 						else
 						{
 							pDescripcionPosicionCursor.pBichoBajoCursor = bichoSel;
-							vMenorZ = vPos3;
+							vMenorZ = vPosMapa;
 						}
 					}
 				}
@@ -4067,20 +4067,20 @@ public class CVentanaVisorMundo : V_CVentana
 				CDummy dummy = nodoDummy.Value;
 				if (dummy != null && dummy.GetBicho() != null && dummy.GetSector() != null && dummy.GetSector().GetIndiceEscenario() == m_nEscenario && dummy.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(dummy.GetBicho()))
 				{
-					TVector3 vPos4 = default(TVector3);
-					TransMundo.MundoAMapa3D(ref vPos4, dummy.GetPos());
+					TVector3 vPosMapa = default(TVector3);
+					TransMundo.MundoAMapa3D(ref vPosMapa, dummy.GetPos());
 					if (pDescripcionPosicionCursor.pDummyBajoCursor != null)
 					{
-						if (vPosAux.z > vPos4.z)
+						if (vPosAux.z > vPosMapa.z)
 						{
 							pDescripcionPosicionCursor.pDummyBajoCursor = dummy;
-							vPosAux = vPos4;
+							vPosAux = vPosMapa;
 						}
 					}
 					else
 					{
 						pDescripcionPosicionCursor.pDummyBajoCursor = dummy;
-						vPosAux = vPos4;
+						vPosAux = vPosMapa;
 					}
 				}
 			}
