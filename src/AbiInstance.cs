@@ -710,19 +710,19 @@ public class AbiInstance : MonoBehaviour, PipRenderTargetSupport, IDisposable
             m_nodeList = new Transform[nodeCount];
             for (int i = 0; i < nodeCount; ++i)
             {
-                string name = m_entry.GetNodeName(i);
+                string nodeName = m_entry.GetNodeName(i);
                 // Each slot is filled by a depth-first, case-insensitive search under the first
                 // child. An unmatched name leaves null, so every user of m_nodeList[i] must allow
                 // for a hole.
-                m_nodeList[i] = FindChild(transform.GetChild(0), name);
+                m_nodeList[i] = FindChild(transform.GetChild(0), nodeName);
                 if (m_nodeList[i] == null)
                 {
                     // try with underscore removed,
-                    m_nodeList[i] = FindChild(transform.GetChild(0), name.Replace('_', ' '));
+                    m_nodeList[i] = FindChild(transform.GetChild(0), nodeName.Replace('_', ' '));
                     if (m_nodeList[i] == null)
                     {
                         // maybe we need to replace spaces with underscore.
-                        m_nodeList[i] = FindChild(transform.GetChild(0), name.Replace(' ', '_'));
+                        m_nodeList[i] = FindChild(transform.GetChild(0), nodeName.Replace(' ', '_'));
                     }
                 }
             }

@@ -176,16 +176,16 @@ public class CGestorHuellas
     {
         // Grows the array by 10 slots at a time and copies the old entries; the first call copies
         // nothing because the old size is 0.
-        CHuellaParticulas[] papHuellas2 = m_papHuellas;
-        int iCantHuellasReservadas2 = m_iCantHuellasReservadas;
+        CHuellaParticulas[] papHuellasAnteriores = m_papHuellas;
+        int iCantHuellasAnteriores = m_iCantHuellasReservadas;
         //reserva mas espacio para las huellas
         m_iCantHuellasReservadas += INC_RESERVA_HUELLAS;
         m_papHuellas = new CHuellaParticulas[m_iCantHuellasReservadas];
         //volcado de huellas de partículas a nuevo array
         int i;
-        for (i = 0; i < iCantHuellasReservadas2; i++)
+        for (i = 0; i < iCantHuellasAnteriores; i++)
         {
-            m_papHuellas[i] = papHuellas2[i];
+            m_papHuellas[i] = papHuellasAnteriores[i];
         }
     }//AmpliarTablaHuellasParticulas
 }//CGestorHuellas

@@ -293,10 +293,10 @@ public class HudComponents : MonoBehaviour
 	{
 		ClockUIReset();
 		UnityToGame.SendVirtualKeyPress(TJVKey.JVK_QUICK_SAVE);
-		GameObject gameObject = new GameObject();
-		gameObject.name = "LoadSaveConfirmation";
-		UnityEngine.Object.DontDestroyOnLoad(gameObject);
-		gameObject.AddComponent<LoadSaveConfirmation>().Init(isLoad: false);
+		GameObject confirmationObject = new GameObject();
+		confirmationObject.name = "LoadSaveConfirmation";
+		UnityEngine.Object.DontDestroyOnLoad(confirmationObject);
+		confirmationObject.AddComponent<LoadSaveConfirmation>().Init(isLoad: false);
 	}
 
 	public void ClockUIReset()
