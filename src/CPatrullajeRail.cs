@@ -78,16 +78,16 @@ public class CPatrullajeRail : ISavRWSerialise
 		BorraVars();
 		if (pMsb != null)
 		{
-			CMsb cMsb = pMsb.FindKey("RECPATRULLA_RAIL");
+			CMsb msbRecPatrullaRail = pMsb.FindKey("RECPATRULLA_RAIL");
 			// Bit 1 of the path-tool flags is set by default and cleared by NO_MARCHA_ATRAS;
 			// 4294967294 is every bit but bit 1.
 			m_uFlagsRailPathTool = 1u;
-			if (cMsb.FindKeyedBool("NO_MARCHA_ATRAS", false))
+			if (msbRecPatrullaRail.FindKeyedBool("NO_MARCHA_ATRAS", false))
 			{
 				m_uFlagsRailPathTool &= 4294967294u;
 			}
 			m_pRecPatrulla = new CRecPatrullaRail();
-			if (m_pRecPatrulla != null && m_pRecPatrulla.Init(cMsb) == 0)
+			if (m_pRecPatrulla != null && m_pRecPatrulla.Init(msbRecPatrullaRail) == 0)
 			{
 				// A valid record starts stopped and paused, so the first DesPausa goes through
 				// ArrancaMotor before any step runs.

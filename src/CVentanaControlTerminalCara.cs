@@ -70,13 +70,13 @@ public class CVentanaControlTerminalCara : CVentanaControlTerminal
             {
                 m_pVisorSecuencias = new CVisorSecuencias3D();
                 m_pVisorSecuencias.Init(GetCoords().x, GetCoords().y);
-                CMsb cMsb = pMsb.FindKey("DESPLAZAMIENTO");
-                if (cMsb != null)
+                CMsb msbDesplazamiento = pMsb.FindKey("DESPLAZAMIENTO");
+                if (msbDesplazamiento != null)
                 {
                     // "DESPLAZAMIENTO" must provide both indices 0 and 1 when present, because the
                     // result of GetByIndex is not checked for null here.
-                    m_DesX = cMsb.GetByIndex(0).GetInt();
-                    m_DesY = cMsb.GetByIndex(1).GetInt();
+                    m_DesX = msbDesplazamiento.GetByIndex(0).GetInt();
+                    m_DesY = msbDesplazamiento.GetByIndex(1).GetInt();
                 }
             }
             else

@@ -226,14 +226,14 @@ public class CLineaBriefing_SETFORMATOESCRITORIO : CLineaBriefing
             // Init fails.
             if (m_iFormatoEscritorio == 10)
             {
-                CMsb cMsb = pMsbLinea.FindKey("RECTVENTANA");
+                CMsb msbRectVentana = pMsbLinea.FindKey("RECTVENTANA");
 
-                if (cMsb != null && (cMsb.GetNumIndexed() == 4))
+                if (msbRectVentana != null && (msbRectVentana.GetNumIndexed() == 4))
                 {
-                    m_RectVentana.x = cMsb.GetByIndex(0).GetInt();
-                    m_RectVentana.y = cMsb.GetByIndex(1).GetInt();
-                    m_RectVentana.w = cMsb.GetByIndex(2).GetInt();
-                    m_RectVentana.h = cMsb.GetByIndex(3).GetInt();
+                    m_RectVentana.x = msbRectVentana.GetByIndex(0).GetInt();
+                    m_RectVentana.y = msbRectVentana.GetByIndex(1).GetInt();
+                    m_RectVentana.w = msbRectVentana.GetByIndex(2).GetInt();
+                    m_RectVentana.h = msbRectVentana.GetByIndex(3).GetInt();
 
                     // RECTVENTANA is written for a 640x480 screen and scaled to the game
                     // resolution; at 1280x960 a rect of 10,20,100,50 becomes 20,40,200,100.
