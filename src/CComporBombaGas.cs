@@ -220,8 +220,7 @@ public class CComporBombaGas : CCompor
         pMsbCargada = pInfoMsb.GetMsb();
 
         // Ya esta cargado, saco la nueva granada
-        CBicho pBichoGranada = null;
-        pBichoGranada = new CBicho();
+        CBicho pBichoGranada = new CBicho();
         // The template is unloaded only after Init and PostInit have consumed it.
         pBichoGranada.Init(pMsbCargada, null);
         pBichoGranada.PostInit();

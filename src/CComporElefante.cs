@@ -1071,8 +1071,7 @@ public class CComporEnigma : CCompor
         BorraVars();
 
         // inicializamos
-        int iOk = 1;
-        iOk = base.Init(pMsb);
+        int iOk = base.Init(pMsb);
 
         return iOk;
     }

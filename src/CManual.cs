@@ -345,8 +345,7 @@ public class CManual
 			{
 				return;
 			}
-			TJVKey p_eJVKey = TJVKey.JVK_NINGUNA;
-			p_eJVKey = CGestorJVKeys.GetEnumJVKey(p_pszJVKey);
+			TJVKey p_eJVKey = CGestorJVKeys.GetEnumJVKey(p_pszJVKey);
 			if (p_eJVKey == TJVKey.JVK_NINGUNA)
 			{
 				pBuffer_AInsertar = p_pszJVKey;
@@ -2593,8 +2592,7 @@ public class CManual
 		bool result = false;
 		if (Globals.g_pMundo != null && Globals.g_pGlobalInfo != null)
 		{
-			string p_pszPath = new string('\0', 260);
-			p_pszPath = $"{"DATA\\MISIONES\\"}{Globals.g_pGlobalInfo.GetDirectorio()}\\{Globals.g_pJuego.GetFileManualLibreta()}";
+			string p_pszPath = $"{"DATA\\MISIONES\\"}{Globals.g_pGlobalInfo.GetDirectorio()}\\{Globals.g_pJuego.GetFileManualLibreta()}";
 			CInfoCMsb cInfoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(p_pszPath, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE);
 			if (cInfoCMsb != null)
 			{

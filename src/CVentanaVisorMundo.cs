@@ -1658,8 +1658,7 @@ public class CVentanaVisorMundo : V_CVentana
 	{
 		if (m_pDesEmv != null && m_pDesEmv.GetEmv() != null)
 		{
-			uint uCamaraSeleccionada = 0u;
-			uCamaraSeleccionada = ((!m_pDesEmv.GetEmv().GetIncluyeVistaZenital()) ? ((m_uiCamaraEscenarioVisualActual < m_pDesEmv.GetEmv().GetNumCamaras() - 1) ? (m_uiCamaraEscenarioVisualActual + 1) : 0u) : ((m_uiCamaraEscenarioVisualActual < m_pDesEmv.GetEmv().GetNumCamaras() - 2) ? (m_uiCamaraEscenarioVisualActual + 1) : 0u));
+			uint uCamaraSeleccionada = ((!m_pDesEmv.GetEmv().GetIncluyeVistaZenital()) ? ((m_uiCamaraEscenarioVisualActual < m_pDesEmv.GetEmv().GetNumCamaras() - 1) ? (m_uiCamaraEscenarioVisualActual + 1) : 0u) : ((m_uiCamaraEscenarioVisualActual < m_pDesEmv.GetEmv().GetNumCamaras() - 2) ? (m_uiCamaraEscenarioVisualActual + 1) : 0u));
 			if (m_pDesEmv.GetTipo() == CDescEscenario.TTipo.TIPO2D && SePuedeGirarACamaraSegunBloqueo(uCamaraSeleccionada))
 			{
 				SetCamara((int)uCamaraSeleccionada);
