@@ -269,7 +269,7 @@ public class CMapeadorInput
     /// </summary>
     public int Init()
     {
-        int nRes = (int)(Base.RET_OK);
+        int nRes = Base.RET_OK;
 
         End();
         BorraVars();
@@ -282,23 +282,23 @@ public class CMapeadorInput
         Init_InicializarTablaInfoEventosInput();
 
         m_pKeyboardStatus = new CStatusKeyboard();
-        if (nRes == (int)(Base.RET_OK)) { nRes = m_pKeyboardStatus.Init(); }
+        if (nRes == Base.RET_OK) { nRes = m_pKeyboardStatus.Init(); }
         m_pStatusMouseBotones = new CStatusMouseBotones();
-        if (nRes == (int)(Base.RET_OK)) { nRes = m_pStatusMouseBotones.Init(); }
+        if (nRes == Base.RET_OK) { nRes = m_pStatusMouseBotones.Init(); }
 
-        if (nRes == (int)(Base.RET_OK)) { nRes = LeerFicheroConfiguracion(NOMBRE_FICHERO_CONFIGURACION); }
+        if (nRes == Base.RET_OK) { nRes = LeerFicheroConfiguracion(NOMBRE_FICHERO_CONFIGURACION); }
 
         // Consistencia de datos
-        if (nRes == (int)(Base.RET_OK)) { nRes = Init_ComprobarTablaJVKeys(); }
+        if (nRes == Base.RET_OK) { nRes = Init_ComprobarTablaJVKeys(); }
 
         // Iniciamos la tabla temporal de jvkeys.
-        if (nRes == (int)(Base.RET_OK))
+        if (nRes == Base.RET_OK)
         {
             m_uTamActTablaTVP = TAM_INICIAL_TABLA_TEMPORAL_JVKEYS_VUELTA_PROGRAMA;
             m_paTVP = Arrays.NewArray<TSetJVKeys>(m_uTamActTablaTVP);
         }
 
-        m_bOk = (nRes == (int)(Base.RET_OK));
+        m_bOk = (nRes == Base.RET_OK);
 
         return nRes;
     }
@@ -600,7 +600,7 @@ public class CMapeadorInput
     // Comprueba consistencia básica en la tabla de mapeo
     private int Init_ComprobarTablaJVKeys()
     {
-        int nRes = (int)(Base.RET_OK);
+        int nRes = Base.RET_OK;
 
         for (uint x = 0; x < (uint)(TJVKey.CANT_JVKEYS); x++)
         {
@@ -762,7 +762,7 @@ public class CMapeadorInput
     //------------------------------------------------------
     private int LeerFicheroConfiguracion(string pszNombreFile)
     {
-        int nRes = (int)(Base.RET_OK);
+        int nRes = Base.RET_OK;
 
         CInfoCMsb infoMsb = null;
         CMsb msbRaiz = null;
@@ -787,32 +787,32 @@ public class CMapeadorInput
         }
 
         // Obtenemos el MSB del infoMsb
-        if (nRes == (int)(Base.RET_OK))
+        if (nRes == Base.RET_OK)
         {
             msbRaiz = infoMsb.GetMsb();
         }
 
-        if (nRes == (int)(Base.RET_OK))
+        if (nRes == Base.RET_OK)
         {
             msbBuscado = msbRaiz.FindKey(MSBKEY_MAPEADO_JVKEYS);
         }
 
         // Conteo
-        if (nRes == (int)(Base.RET_OK))
+        if (nRes == Base.RET_OK)
         {
             for (int i = 0; i < msbBuscado.GetNumIndexed(); i++)
             {
                 // Entry layout: index 0 is the JVKey name and index 1 is the list of event names.
                 // A name that can't be resolved sets nRes and stops the later steps.
                 uint uIndJVKey = CGestorJVKeys.GetIndJVKey_Err(msbBuscado.GetByIndex(i).GetByIndex(0).GetStr(), "Leyendo fichero de configuracion de mapeado de input en MapeadorInput.cpp. (A)", ref nRes);
-                if (nRes == (int)(Base.RET_OK))
+                if (nRes == Base.RET_OK)
                 {
                     m_aaCombEvParaJVKey[uIndJVKey].uCant++;
                 }
             }
         }
 
-        if (nRes == (int)(Base.RET_OK))
+        if (nRes == Base.RET_OK)
         {
             for (uint i = 0U; i < ((uint)(TJVKey.CANT_JVKEYS)); i++)
             {
@@ -829,7 +829,7 @@ public class CMapeadorInput
         }
 
         // Asignacion
-        if (nRes == (int)(Base.RET_OK))
+        if (nRes == Base.RET_OK)
         {
             uint[] auIndComb = new uint[((uint)(TJVKey.CANT_JVKEYS))]; // Tengo algún problema al hacer el rellenado de aIndConv como clase CArrayEstatico por eso lo hago así.
 
@@ -837,14 +837,14 @@ public class CMapeadorInput
             {
                 auIndComb[j] = 0;
             }
-            for (int k = 0; k < msbBuscado.GetNumIndexed() && nRes == (int)(Base.RET_OK); k++)
+            for (int k = 0; k < msbBuscado.GetNumIndexed() && nRes == Base.RET_OK; k++)
             {
                 CMsb msbConfigTecla = msbBuscado.GetByIndex(k);
-                if (nRes == (int)(Base.RET_OK))
+                if (nRes == Base.RET_OK)
                 {
                     // TECLA
                     uint uIndJVKey = CGestorJVKeys.GetIndJVKey_Err(msbConfigTecla.GetByIndex(0).GetStr(), "Reading configuration file of input mapping in MapeadorInput.cpp", ref nRes);
-                    if (nRes == (int)(Base.RET_OK))
+                    if (nRes == Base.RET_OK)
                     {
                         TCombinacionEventos pCombTecla = m_aaCombEvParaJVKey[uIndJVKey].paCombinaciones[auIndComb[uIndJVKey]];
                         auIndComb[uIndJVKey]++;
@@ -856,21 +856,21 @@ public class CMapeadorInput
                         // need a type prefix such as KEY_ or MOU_.
                         uint uCantEvComb = (uint)(msbCombinacion.GetNumIndexed());
                         pCombTecla.uCantEventos = uCantEvComb;
-                        if (nRes == (int)(Base.RET_OK))
+                        if (nRes == Base.RET_OK)
                         {
-                            for (uint m = 0U; m < uCantEvComb && nRes == (int)(Base.RET_OK); m++)
+                            for (uint m = 0U; m < uCantEvComb && nRes == Base.RET_OK; m++)
                             {
                                 string pszEvComb = msbCombinacion.GetByIndex((int)m).GetStr();
 
                                 uint uIndEv = uint.MaxValue;
-                                if (nRes == (int)(Base.RET_OK))
+                                if (nRes == Base.RET_OK)
                                 {
                                     uIndEv = GetIndiceEventoConPrefijo(pszEvComb);
                                 }
                                 pCombTecla.auIndEv[m] = uIndEv;
                                 TInfoEventoInput pInfoEv = GetInfoEv(uIndEv);
 
-                                if (nRes == (int)(Base.RET_OK))
+                                if (nRes == Base.RET_OK)
                                 {
                                     // Éste evento estará contenido en los eventos que traduce a JVKeys
                                     pInfoEv.SetJVKeys.AddSiNoYa(uIndJVKey); // Podría estar repetido...
@@ -883,7 +883,7 @@ public class CMapeadorInput
             }
         }
 
-        if (nRes == (int)(Base.RET_OK))
+        if (nRes == Base.RET_OK)
         {
             // Negations can only be worked out after every combination is known, because they
             // compare each combination with all the others.
