@@ -166,8 +166,8 @@ public class CAUPonerCepo : CAcUsuario
 			// The save order is state as a byte, trap pointer, dropped flag, then drop position.
 			// Loading must read in that same order.
 			m_uEstado = (TEstado)_pRW.savType((byte)m_uEstado);
-			m_pCepo = (CBicho)_pRW.savPtr(m_pCepo);
-			m_bSoltado = (bool)_pRW.savType(m_bSoltado);
+			m_pCepo = _pRW.savPtr(m_pCepo);
+			m_bSoltado = _pRW.savType(m_bSoltado);
 			m_PosDondeSoltar.Serialise(_pRW);
 		}
 

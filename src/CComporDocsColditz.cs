@@ -8,7 +8,7 @@ public class TInfoDocsColditz
     public int Serialise(ISavRW _pRW)
     {
         // Reads and writes share this order; changing field order breaks existing saves.
-        iDocs = (int)_pRW.savType(iDocs);
+        iDocs = _pRW.savType(iDocs);
         uEventoALanzar = _pRW.savType(uEventoALanzar);
         return (0);
     }

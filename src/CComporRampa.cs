@@ -669,13 +669,13 @@ public class CComporRampa : CCompor  // : public CCompor
             m_PosEscape = _pRW.savType(m_PosEscape);
             m_fSaltoOriginal = _pRW.savType(m_fSaltoOriginal);
 
-            m_fIncrementoUp = (float[])(_pRW.savStandardSerialise(m_fIncrementoUp));
-            m_fIncrementoDn = (float[])(_pRW.savStandardSerialise(m_fIncrementoDn));
-            m_fAltura = (float[])(_pRW.savStandardSerialise(m_fAltura));
-            m_fAlturaMin = (float[])(_pRW.savStandardSerialise(m_fAlturaMin));
-            m_fAlturaMax = (float[])(_pRW.savStandardSerialise(m_fAlturaMax));
+            m_fIncrementoUp = _pRW.savStandardSerialise(m_fIncrementoUp);
+            m_fIncrementoDn = _pRW.savStandardSerialise(m_fIncrementoDn);
+            m_fAltura = _pRW.savStandardSerialise(m_fAltura);
+            m_fAlturaMin = _pRW.savStandardSerialise(m_fAlturaMin);
+            m_fAlturaMax = _pRW.savStandardSerialise(m_fAlturaMax);
 
-            m_aTapa = (TVector3[])(_pRW.savStandardSerialise(m_aTapa));
+            m_aTapa = _pRW.savStandardSerialise(m_aTapa);
             m_uIndicePared = _pRW.savType(m_uIndicePared);
             m_uIndiceParedAnt = _pRW.savType(m_uIndiceParedAnt);
             m_uIndiceParedPos = _pRW.savType(m_uIndiceParedPos);

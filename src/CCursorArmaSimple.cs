@@ -198,7 +198,7 @@ public class CCursorArmaSimple : CCursorLogicoSimple {
             m_nCursorFueraRango = (CursorGrafico.Val)_pRW.savType((byte)m_nCursorFueraRango);
             m_nCursorActivo = (CursorGrafico.Val)_pRW.savType((byte)m_nCursorActivo);
 
-            m_FlagsSensibilidad = (uint)_pRW.savType(m_FlagsSensibilidad);
+            m_FlagsSensibilidad = _pRW.savType(m_FlagsSensibilidad);
             m_TipoArma = (TTipoArma)_pRW.savType((byte)m_TipoArma);
             m_VerboDefecto = (TOrdenUsuario.Verbo.Val)_pRW.savType((short)m_VerboDefecto);
         }

@@ -398,15 +398,15 @@ public class CFiltroAnimadorT18 : CFiltroAnimador
             m_FlagsModificadoresFiltro.Serialise(_pRW);
             // Castings conocidos
             // Valores numericos
-            m_GiraSuspensionLongitudinal = (TAngulo)_pRW.savType(m_GiraSuspensionLongitudinal);
-            m_GiraSuspensionTransversal = (TAngulo)_pRW.savType(m_GiraSuspensionTransversal);
-            m_fElevaSuspension = (float)_pRW.savType(m_fElevaSuspension);
-            m_fAvanceCadenaL = (float)_pRW.savType(m_fAvanceCadenaL);
-            m_fAvanceCadenaR = (float)_pRW.savType(m_fAvanceCadenaR);
-            m_fInclinacionCanon = (float)_pRW.savType(m_fInclinacionCanon);
-            m_fGiroTorreta = (float)_pRW.savType(m_fGiroTorreta);
-            m_fRetrocesoTubo = (float)_pRW.savType(m_fRetrocesoTubo);
-            m_fAperturaTapa = (float)_pRW.savType(m_fAperturaTapa);
+            m_GiraSuspensionLongitudinal = _pRW.savType(m_GiraSuspensionLongitudinal);
+            m_GiraSuspensionTransversal = _pRW.savType(m_GiraSuspensionTransversal);
+            m_fElevaSuspension = _pRW.savType(m_fElevaSuspension);
+            m_fAvanceCadenaL = _pRW.savType(m_fAvanceCadenaL);
+            m_fAvanceCadenaR = _pRW.savType(m_fAvanceCadenaR);
+            m_fInclinacionCanon = _pRW.savType(m_fInclinacionCanon);
+            m_fGiroTorreta = _pRW.savType(m_fGiroTorreta);
+            m_fRetrocesoTubo = _pRW.savType(m_fRetrocesoTubo);
+            m_fAperturaTapa = _pRW.savType(m_fAperturaTapa);
 
             // . Suspension individual
             m_afSuspensionRuedaL = _pRW.savStandardSerialise(m_afSuspensionRuedaL);

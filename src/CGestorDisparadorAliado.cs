@@ -611,9 +611,9 @@ public class CGestorDisparadorAliado : ISavRWSerialise
     this.m_bApostado = _pRW.savType(this.m_bApostado);
     this.m_bPendienteDeEnfundar = _pRW.savType(this.m_bPendienteDeEnfundar);
     this.m_uSecuencia = _pRW.savType(this.m_uSecuencia);
-    this.m_pBicho = (CBicho) _pRW.savPtr(this.m_pBicho);
-    this.m_pBichoADisparar = (CBicho) _pRW.savPtr(this.m_pBichoADisparar);
-    this.m_pDummyADisparar = (CDummy) _pRW.savPtr(this.m_pDummyADisparar);
+    this.m_pBicho = _pRW.savPtr(this.m_pBicho);
+    this.m_pBichoADisparar = _pRW.savPtr(this.m_pBichoADisparar);
+    this.m_pDummyADisparar = _pRW.savPtr(this.m_pDummyADisparar);
     this.m_uTRecargaPistola = _pRW.savType(this.m_uTRecargaPistola);
     this.m_uTRecargaArpon = _pRW.savType(this.m_uTRecargaArpon);
     this.m_uTRecargaMetralleta = _pRW.savType(this.m_uTRecargaMetralleta);

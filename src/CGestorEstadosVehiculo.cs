@@ -491,7 +491,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
             m_eTipoVehiculo = (TTipoVehiculo)_pRW.savType((byte)m_eTipoVehiculo);
             // Object references go through savPtr so the save system can rebuild links to the
             // vehicle and the logical sound.
-            m_pBicho = (CBicho)_pRW.savPtr(m_pBicho);
+            m_pBicho = _pRW.savPtr(m_pBicho);
             m_bSonidoPrimBuclado = _pRW.savType(m_bSonidoPrimBuclado);
             m_bSonidoActivoMotor = _pRW.savType(m_bSonidoActivoMotor);
             m_bSonidoActivoTorreta = _pRW.savType(m_bSonidoActivoTorreta);
@@ -502,7 +502,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
             m_uIdFliTorreta = _pRW.savType(m_uIdFliTorreta);
             m_uIdFliDerrapando = _pRW.savType(m_uIdFliDerrapando);
             m_uIdFliCanion = _pRW.savType(m_uIdFliCanion);
-            m_pSonLog = (TSonLog)_pRW.savPtr(m_pSonLog);
+            m_pSonLog = _pRW.savPtr(m_pSonLog);
             m_uFliArrancar = _pRW.savType(m_uFliArrancar);
             m_uFliRalenti = _pRW.savType(m_uFliRalenti);
             m_uFliMoviendose = _pRW.savType(m_uFliMoviendose);
@@ -681,7 +681,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
 
             // The pitch is written on every frame of the blend, including the frame where the swap
             // happens.
-            PrimSonidos.SetFrecuenciaSonidoFisico((uint)m_uIdFliMotorPrim, m_fFreqActual);
+            PrimSonidos.SetFrecuenciaSonidoFisico(m_uIdFliMotorPrim, m_fFreqActual);
         }
     }
     private void Run_Moviendose()
@@ -696,7 +696,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
 
                 m_fFreqActual = m_fFreqMov;
             }
-            PrimSonidos.SetFrecuenciaSonidoFisico((uint)m_uIdFliMotorPrim, m_fFreqActual);
+            PrimSonidos.SetFrecuenciaSonidoFisico(m_uIdFliMotorPrim, m_fFreqActual);
         }
         else if (m_bControlDinamicoFrecuencia)
         {
@@ -725,7 +725,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
             {
                 m_fFreqDinamicaActual = m_fFreqActual * VOL_SONIDOS;
             }
-            PrimSonidos.SetFrecuenciaSonidoFisico((uint)m_uIdFliMotorPrim, m_fFreqDinamicaActual);
+            PrimSonidos.SetFrecuenciaSonidoFisico(m_uIdFliMotorPrim, m_fFreqDinamicaActual);
         }
     }
     private void Run_MoviendoseRapido()
@@ -740,7 +740,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
 
                 m_fFreqActual = m_fFreqMovRap;
             }
-            PrimSonidos.SetFrecuenciaSonidoFisico((uint)m_uIdFliMotorPrim, m_fFreqActual);
+            PrimSonidos.SetFrecuenciaSonidoFisico(m_uIdFliMotorPrim, m_fFreqActual);
         }
         else if(m_bControlDinamicoFrecuencia)
         {
@@ -758,7 +758,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
             {
                 m_fFreqDinamicaActual = m_fFreqActual * VOL_SONIDOS;
             }
-            PrimSonidos.SetFrecuenciaSonidoFisico((uint)m_uIdFliMotorPrim, m_fFreqDinamicaActual);
+            PrimSonidos.SetFrecuenciaSonidoFisico(m_uIdFliMotorPrim, m_fFreqDinamicaActual);
             
         }
     }
@@ -774,7 +774,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
 
                 m_fFreqActual = m_fFreqMovSRap;
             }
-            PrimSonidos.SetFrecuenciaSonidoFisico((uint)m_uIdFliMotorPrim, m_fFreqActual);
+            PrimSonidos.SetFrecuenciaSonidoFisico(m_uIdFliMotorPrim, m_fFreqActual);
         }
         else if (m_bControlDinamicoFrecuencia)
         {
@@ -792,7 +792,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
             {
                 m_fFreqDinamicaActual = m_fFreqActual * VOL_SONIDOS;
             }
-            PrimSonidos.SetFrecuenciaSonidoFisico((uint)m_uIdFliMotorPrim, m_fFreqDinamicaActual);
+            PrimSonidos.SetFrecuenciaSonidoFisico(m_uIdFliMotorPrim, m_fFreqDinamicaActual);
             
         }
     }
@@ -810,7 +810,7 @@ public class CGestorEstadosVehiculo : ISavRWSerialise
 
                 m_fFreqActual = 1.0f;
             }
-            PrimSonidos.SetFrecuenciaSonidoFisico((uint)m_uIdFliMotorPrim, m_fFreqActual);
+            PrimSonidos.SetFrecuenciaSonidoFisico(m_uIdFliMotorPrim, m_fFreqActual);
         }
         else
         {

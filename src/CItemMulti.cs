@@ -97,8 +97,8 @@ public class CItemMulti
 
         if (m_bOk)
         {
-            m_bActivo = (bool)_pRW.savType(m_bActivo);
-            m_sToken = (string)_pRW.savStandardSerialise(m_sToken);
+            m_bActivo = _pRW.savType(m_bActivo);
+            m_sToken = _pRW.savStandardSerialise(m_sToken);
             // Ids are stored as bytes, so their values must fit 0 to 255.
             m_IdItem = (IdItemMulti.Val)_pRW.savType((byte)m_IdItem);
             m_IdElem = (IdElem.Val)_pRW.savType((byte)m_IdElem);

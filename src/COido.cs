@@ -175,7 +175,7 @@ public class COido : ISavRWSerialise
         if (m_bOk)
         {
             // Variables miembro
-            m_pBicho = (CBicho)_pRW.savPtr(m_pBicho);
+            m_pBicho = _pRW.savPtr(m_pBicho);
             m_Flags.Serialise(_pRW);
             m_bDesactivandoOido = _pRW.savType(m_bDesactivandoOido);
 

@@ -21,13 +21,13 @@ public class TSecuenciaRepresentativa
     /// </summary>
     public int Serialise(ISavRW _pRW)
     {
-        bActiva = (b8)_pRW.savType(bActiva);
-        iSecActual = (s32)_pRW.savType(iSecActual);
-        fFrameActual = (FLOAT)_pRW.savType(fFrameActual);
+        bActiva = _pRW.savType(bActiva);
+        iSecActual = _pRW.savType(iSecActual);
+        fFrameActual = _pRW.savType(fFrameActual);
         // Both visible-node masks are stored; the array must keep exactly two entries.
-        uNodosVisibles[0] = (u32)_pRW.savType(uNodosVisibles[0]);
-        uNodosVisibles[1] = (u32)_pRW.savType(uNodosVisibles[1]);
-        uDuracion = (u32)_pRW.savType(uDuracion);
+        uNodosVisibles[0] = _pRW.savType(uNodosVisibles[0]);
+        uNodosVisibles[1] = _pRW.savType(uNodosVisibles[1]);
+        uDuracion = _pRW.savType(uDuracion);
         return 0;
     }
 
