@@ -48,7 +48,7 @@ public class ByteBuffer : System.IDisposable
 
     public ByteBuffer(System.Collections.BitArray arr)
     {
-        Allocate((int)arr.Length);
+        Allocate(arr.Length);
         for (int i = 0; i < arr.Length; ++i)
         {
             byte _value = (byte)(arr[i] ? 1 : 0);

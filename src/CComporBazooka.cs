@@ -98,7 +98,7 @@ public class CComporBazooka : CCompor
       {
         (object) m_Info.uNumUnidades,
         (object) TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(m_pBicho.GetTipoBicho()),
-        (object) (string) (m_Info.uNumBalas == 0U ? "" : ""),
+        (object) (m_Info.uNumBalas == 0U ? "" : ""),
         (object) m_Info.uNumBalas,
         (object) TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho())
       });

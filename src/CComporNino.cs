@@ -1122,7 +1122,7 @@ public class CComporNino : CCompor {
 		else {
 			// Roughly uniform over 0..4: 0 stands still (unless forced to move), 1–2 run around
 			// the centre, 3–4 circle it.
-			uint un = (uint)m_Random.GetRandUnsigned(4, 0);
+			uint un = m_Random.GetRandUnsigned(4, 0);
 			switch (un) {
 				case 0:
 					if (bForzarJuegoNoParado) {

@@ -182,7 +182,7 @@ public class CComporPajaro : CCompor
                 m_fVelocidadPajaroHuyendo = VELOCIDAD_RAPIDA;
             }
 
-            if (m_fVelocidadPajaroNormal > (float)m_fVelocidadPajaroHuyendo)
+            if (m_fVelocidadPajaroNormal > m_fVelocidadPajaroHuyendo)
             {
                 float	temp = m_fVelocidadPajaroNormal;
                 m_fVelocidadPajaroNormal = m_fVelocidadPajaroHuyendo;
@@ -222,7 +222,7 @@ public class CComporPajaro : CCompor
             aszSonido=pMsb.FindKeyedStr("FLI_MURIENDO","");
             m_TTipoSonidoPajaro.FLISonidoMuriendo = Base.Str2Fli(aszSonido);
             PrimSonidos.PreloadSonido(m_TTipoSonidoPajaro.FLISonidoNormal);
-            PrimSonidos.PreloadSonido((uint)m_TTipoSonidoPajaro.FLISonidoAsustado);
+            PrimSonidos.PreloadSonido(m_TTipoSonidoPajaro.FLISonidoAsustado);
             PrimSonidos.PreloadSonido(m_TTipoSonidoPajaro.FLISonidoMuriendo);
 
 
@@ -668,7 +668,7 @@ public class CComporPajaro : CCompor
             PajaroEsquivaSector();	// El pajarito no debería pasar por encima de los sectores
 
             CalculaVelocidadAvance(m_EscalaActual.DescPosicion.Posicion, m_EscalaDestino.DescPosicion.Posicion,
-            FactorVelocidadPanico() * (float)m_fVelocidadPajaroNormal);
+            FactorVelocidadPanico() * m_fVelocidadPajaroNormal);
 
             if (m_TTipoSonidoPajaro.bPajaroAsustado)
                 m_TTipoSonidoPajaro.bPajaroAsustado = false;
@@ -1714,7 +1714,7 @@ public class CComporPajaro : CCompor
 
         // Aumentar la velocidad con factores de panico	[21/12/2004]
         CalculaVelocidadAvance(m_EscalaActual.DescPosicion.Posicion, m_EscalaDestino.DescPosicion.Posicion,
-        FactorVelocidadPanico() * (float)m_fVelocidadPajaroHuyendo);
+        FactorVelocidadPanico() * m_fVelocidadPajaroHuyendo);
     }
 
     #endregion Helpers

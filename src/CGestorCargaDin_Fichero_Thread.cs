@@ -302,7 +302,7 @@ public class CGestorCargaDin_Fichero_Thread : CGestorCargaDin
 								pBitmapYUV.SetBlockIndexCambios(uCambio, tInfoCambioBloqueYUV.idCambio, tInfoCambioBloqueYUV.uX, tInfoCambioBloqueYUV.uY, tInfoCambioBloqueYUV.uIdx);
 							}
 							// Records the end of this bitmap's data, relative to the base offset.
-							linkVBitmap.uIdentificadorBloques = (uint)((int)pECD.fFichero.Tell() - pECD.m_baseOffset);
+							linkVBitmap.uIdentificadorBloques = (uint)(pECD.fFichero.Tell() - pECD.m_baseOffset);
 						}
 					}
 				}

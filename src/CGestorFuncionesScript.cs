@@ -699,7 +699,7 @@ public class CGestorFuncionesScript
         bEstaEnZona = pMiembroGS.EstaEnZonaInt((uint)nNumZona);
 
         TDatoSimpleScript_Bool pDato_Retorno = DataSimpleScript.DSConv_Bool(m_DatoRetFuncion[(int)TTipoDatoScript.TDS_BOOL]);
-        pDato_Retorno.SetBool((bool)bEstaEnZona);
+        pDato_Retorno.SetBool(bEstaEnZona);
     }
     public static void GetLongLista(TGrupoParScript pGrupoPar, CCjtoVarScript pCjtoVarScript) // static
     {

@@ -1513,7 +1513,7 @@ public class CManual
 		{
 			int iActualPrevio = m_iActual;
 			m_iActual++;
-			if (m_iActual >= (int)m_ListaInfoManual.Cuenta())
+			if (m_iActual >= m_ListaInfoManual.Cuenta())
 			{
 				m_iActual = m_ListaInfoManual.Cuenta() - 1;
 			}

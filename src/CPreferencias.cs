@@ -1331,7 +1331,7 @@ public class CPreferencias
 				m_iMegaCache=0;
 			}
 			int iModoVideo;
-			iModoVideo = (int)pMsb.FindKeyedInt("MODOVIDEO",m_iModoVideo);
+			iModoVideo = pMsb.FindKeyedInt("MODOVIDEO",m_iModoVideo);
 			m_iModoVideo = iModoVideo;
 			// The same clamp as SetModoVideoJuego, to 0..MAXMODOVIDEO-1. For example, 7 becomes 3
 			// and -2 becomes 0.

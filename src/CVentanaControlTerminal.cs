@@ -171,7 +171,7 @@ public class CVentanaControlTerminal : V_CVentana
 
             if (pMsbLayout.FindKeyedInt("MINICARA", 0)==1 && Globals.g_pPreferencias.GetConCaras3D())
             {
-                iH += (int)CVentanaControlTerminal.INC_ALTURA_POR_CARA_3D;
+                iH += CVentanaControlTerminal.INC_ALTURA_POR_CARA_3D;
                 iW += CVentanaControlTerminal.INC_ANCHURA_POR_CARA_3D;
             }    
             
@@ -539,8 +539,8 @@ public class CVentanaControlTerminal : V_CVentana
     public void SetCoords(TVectorI2 vi2Coords)
     {
         TRect Rect = V_GetRect();
-        Rect.x = (int)(vi2Coords.x);
-        Rect.y = (int)(vi2Coords.y);
+        Rect.x = vi2Coords.x;
+        Rect.y = vi2Coords.y;
         V_SetRect(Rect);
     }
 

@@ -56,7 +56,7 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 		{
 			// The base Init gets the radius truncated to an int. For example, half-width 3 and
 			// height 8 give |(3, 4)| = 5.
-			result = this.Init((int)this.CalcularRadio());
+			result = this.Init(this.CalcularRadio());
 		}
 		return result;
 	}

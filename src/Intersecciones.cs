@@ -38,7 +38,7 @@ public class Intersecciones
 				bColisionada = (GlobalMembers.Dist2Vector(PosCentroCil, Edges[IndiceB].vPos) <= fRadioCil * fRadioCil);
 			}			
 
-			IndiceAnt = (int)IndiceB;
+			IndiceAnt = IndiceB;
 			IndiceB++;
 		}
 
