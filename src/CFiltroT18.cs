@@ -322,7 +322,7 @@ public class CFiltroT18 : CFiltroInfoRotacional {
     } else if (aJoint == m_nJointTapa) {
       // The hatch value is scaled by pi, so 1 means a half turn (180 degrees) and 0.5 means 90
       // degrees.
-      aRotation = Quaternion.Euler(m_fAperturaTapa * 3.1415927f * 57.29578f, 0f, 0f);
+      aRotation = Quaternion.Euler(m_fAperturaTapa * Mathf.PI * 57.29578f, 0f, 0f);
     } else if (aJoint == m_anJointTractoras[0] || aJoint == m_anJointTractoras[2]) {
       // Sprocket spin is the track advance times 0.080275655 rad; an advance of 10 turns it about
       // 0.80 rad, or 46 degrees, negated.
