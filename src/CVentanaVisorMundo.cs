@@ -562,7 +562,7 @@ public class CVentanaVisorMundo : V_CVentana
 					break;
 				case TEvInput.TTipo.RIGHTUNCLICK:
 				{
-					bool flag = false;
+					bool bRecuadroValido = false;
 					TRect RectSeleccion = default(TRect);
 					if (!m_bVentanaDramatica)
 					{
@@ -574,7 +574,7 @@ public class CVentanaVisorMundo : V_CVentana
 							// anything smaller is treated as an ordinary click and forwarded.
 							if (RectSeleccion.w >= 4 || RectSeleccion.h >= 4)
 							{
-								flag = true;
+								bRecuadroValido = true;
 							}
 						}
 						if (m_bSeleccionRecuadroMultiAsesinaBichos && (pEvInput.ModifKeyState & 1) != 0 && (pEvInput.ModifKeyState & 4) != 0)
@@ -583,11 +583,11 @@ public class CVentanaVisorMundo : V_CVentana
 							GetRectSeleccion(ref RectSeleccion, m_PosInicioSeleccionRecuadro, m_PosFinalSeleccionRecuadro);
 							if (RectSeleccion.w >= 4 || RectSeleccion.h >= 4)
 							{
-								flag = true;
+								bRecuadroValido = true;
 							}
 						}
 					}
-					if (flag)
+					if (bRecuadroValido)
 					{
 						if (m_bSeleccionRecuadroMultiSeleccion)
 						{
@@ -732,20 +732,20 @@ public class CVentanaVisorMundo : V_CVentana
 			// additional scenario overlaid on the current one.
 			int escenarioRealDelPunto = GetEscenarioRealDelPunto(vMapPos);
 			CBicho pBicho = null;
-			for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null && pBicho == null; item = item.Next)
+			for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null && pBicho == null; nodoPref = nodoPref.Next)
 			{
-				CBicho value = item.Value;
-				if (value != null && value.m_nEscenario == escenarioRealDelPunto && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+				CBicho bichoPref = nodoPref.Value;
+				if (bichoPref != null && bichoPref.m_nEscenario == escenarioRealDelPunto && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 				{
-					pBicho = value;
+					pBicho = bichoPref;
 				}
 			}
-			for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null && pBicho == null; item2 = item2.Next)
+			for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null && pBicho == null; nodoSel = nodoSel.Next)
 			{
-				CBicho value2 = item2.Value;
-				if (value2 != null && value2.m_nEscenario == escenarioRealDelPunto && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+				CBicho bichoSel = nodoSel.Value;
+				if (bichoSel != null && bichoSel.m_nEscenario == escenarioRealDelPunto && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 				{
-					pBicho = value2;
+					pBicho = bichoSel;
 				}
 			}
 			if (pBicho != null)
@@ -755,14 +755,14 @@ public class CVentanaVisorMundo : V_CVentana
 			else
 			{
 				CDummy pDummy = null;
-				for (LinkedListNode<CDummy> item3 = Globals.g_pMundo.GetListaDummysSeleccionables().realList.First; item3 != null && pDummy == null; item3 = item3.Next)
+				for (LinkedListNode<CDummy> nodoDummy = Globals.g_pMundo.GetListaDummysSeleccionables().realList.First; nodoDummy != null && pDummy == null; nodoDummy = nodoDummy.Next)
 				{
-					CDummy value3 = item3.Value;
+					CDummy dummy = nodoDummy.Value;
 					// Dummies are filtered by the displayed scenario, not by the additional
 					// scenario under the point.
-					if (value3 != null && value3.GetBicho() != null && value3.GetSector() != null && value3.GetSector().GetIndiceEscenario() == GetEscenario() && value3.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+					if (dummy != null && dummy.GetBicho() != null && dummy.GetSector() != null && dummy.GetSector().GetIndiceEscenario() == GetEscenario() && dummy.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 					{
-						pDummy = value3;
+						pDummy = dummy;
 					}
 				}
 				if (pDummy != null)
@@ -771,12 +771,12 @@ public class CVentanaVisorMundo : V_CVentana
 				}
 				else
 				{
-					for (LinkedListNode<CArea> item4 = Globals.g_pMundo.GetListaAreas().realList.First; item4 != null; item4 = item4.Next)
+					for (LinkedListNode<CArea> nodoArea = Globals.g_pMundo.GetListaAreas().realList.First; nodoArea != null; nodoArea = nodoArea.Next)
 					{
-						CArea value4 = item4.Value;
-						if (value4 != null && value4.GetEscenario() == GetEscenario() && value4.ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+						CArea area = nodoArea.Value;
+						if (area != null && area.GetEscenario() == GetEscenario() && area.ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 						{
-							somethingInteresantToDisplay = value4.GetToolTip();
+							somethingInteresantToDisplay = area.GetToolTip();
 						}
 					}
 				}
@@ -819,20 +819,20 @@ public class CVentanaVisorMundo : V_CVentana
 		v2Position.y = (int)vMapPos.y;
 		int escenarioRealDelPunto = GetEscenarioRealDelPunto(vMapPos);
 		CBicho pBicho = null;
-		for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null && pBicho == null; item = item.Next)
+		for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null && pBicho == null; nodoPref = nodoPref.Next)
 		{
-			CBicho value = item.Value;
-			if (value != null && value.m_nEscenario == escenarioRealDelPunto && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CBicho bichoPref = nodoPref.Value;
+			if (bichoPref != null && bichoPref.m_nEscenario == escenarioRealDelPunto && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				pBicho = value;
+				pBicho = bichoPref;
 			}
 		}
-		for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null && pBicho == null; item2 = item2.Next)
+		for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null && pBicho == null; nodoSel = nodoSel.Next)
 		{
-			CBicho value2 = item2.Value;
-			if (value2 != null && value2.m_nEscenario == escenarioRealDelPunto && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CBicho bichoSel = nodoSel.Value;
+			if (bichoSel != null && bichoSel.m_nEscenario == escenarioRealDelPunto && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				pBicho = value2;
+				pBicho = bichoSel;
 			}
 		}
 		if (pBicho != null)
@@ -840,12 +840,12 @@ public class CVentanaVisorMundo : V_CVentana
 			result.pBicho = pBicho;
 		}
 		CArea cArea = null;
-		for (LinkedListNode<CArea> item3 = Globals.g_pMundo.GetListaAreas().realList.First; item3 != null && cArea == null; item3 = item3.Next)
+		for (LinkedListNode<CArea> nodoArea = Globals.g_pMundo.GetListaAreas().realList.First; nodoArea != null && cArea == null; nodoArea = nodoArea.Next)
 		{
-			CArea value3 = item3.Value;
-			if (value3 != null && value3.GetEscenario() == GetEscenario() && value3.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CArea area = nodoArea.Value;
+			if (area != null && area.GetEscenario() == GetEscenario() && area.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				cArea = value3;
+				cArea = area;
 			}
 		}
 		if (cArea != null)
@@ -1168,16 +1168,16 @@ public class CVentanaVisorMundo : V_CVentana
 	/// </summary>
 	public void UserZoom(float fZoomParam)
 	{
-		bool flag = true;
+		bool bZoomPermitido = true;
 		if ((m_BloqueoVisor.TipoBloqueo & 0xF) != 0 && fZoomParam < m_BloqueoVisor.fZoomMinPorScroll)
 		{
-			flag = false;
+			bZoomPermitido = false;
 		}
 		if ((m_BloqueoVisor.TipoBloqueo & 0x30) != 0 && (fZoomParam < m_BloqueoVisor.fZoomMin || fZoomParam > m_BloqueoVisor.fZoomMax))
 		{
-			flag = false;
+			bZoomPermitido = false;
 		}
-		if (flag)
+		if (bZoomPermitido)
 		{
 			float fZoomAct = GetZoom();
 			TVector2 v2PivotePantallaYMapa = default(TVector2);
@@ -1617,10 +1617,10 @@ public class CVentanaVisorMundo : V_CVentana
 		}
 		if (m_pDesEmv.GetTipo() == CDescEscenario.TTipo.TIPO3D)
 		{
-			CCamaraFondo3d camera2 = m_pDesEmv.GetEmv().GetCamara3d((uint)iCamara);
-			if (camera2 != null && m_pVisorMundo != null)
+			CCamaraFondo3d camera3d = m_pDesEmv.GetEmv().GetCamara3d((uint)iCamara);
+			if (camera3d != null && m_pVisorMundo != null)
 			{
-				m_pVisorMundo.SetCamara3d(camera2);
+				m_pVisorMundo.SetCamara3d(camera3d);
 			}
 		}
 		m_uiCamaraEscenarioVisualActual = (uint)iCamara;
@@ -1658,8 +1658,7 @@ public class CVentanaVisorMundo : V_CVentana
 	{
 		if (m_pDesEmv != null && m_pDesEmv.GetEmv() != null)
 		{
-			uint uCamaraSeleccionada = 0u;
-			uCamaraSeleccionada = ((!m_pDesEmv.GetEmv().GetIncluyeVistaZenital()) ? ((m_uiCamaraEscenarioVisualActual < m_pDesEmv.GetEmv().GetNumCamaras() - 1) ? (m_uiCamaraEscenarioVisualActual + 1) : 0u) : ((m_uiCamaraEscenarioVisualActual < m_pDesEmv.GetEmv().GetNumCamaras() - 2) ? (m_uiCamaraEscenarioVisualActual + 1) : 0u));
+			uint uCamaraSeleccionada = ((!m_pDesEmv.GetEmv().GetIncluyeVistaZenital()) ? ((m_uiCamaraEscenarioVisualActual < m_pDesEmv.GetEmv().GetNumCamaras() - 1) ? (m_uiCamaraEscenarioVisualActual + 1) : 0u) : ((m_uiCamaraEscenarioVisualActual < m_pDesEmv.GetEmv().GetNumCamaras() - 2) ? (m_uiCamaraEscenarioVisualActual + 1) : 0u));
 			if (m_pDesEmv.GetTipo() == CDescEscenario.TTipo.TIPO2D && SePuedeGirarACamaraSegunBloqueo(uCamaraSeleccionada))
 			{
 				SetCamara((int)uCamaraSeleccionada);
@@ -2298,12 +2297,12 @@ public class CVentanaVisorMundo : V_CVentana
 			}
 		}
 		bool bEncontrado = false;
-		for (LinkedListNode<TUltimaPosicionEnEscenario> item = m_ListaUltimasPosicionEnEscenario.realList.First; item != null && !bEncontrado; item = item.Next)
+		for (LinkedListNode<TUltimaPosicionEnEscenario> nodoPos = m_ListaUltimasPosicionEnEscenario.realList.First; nodoPos != null && !bEncontrado; nodoPos = nodoPos.Next)
 		{
-			TUltimaPosicionEnEscenario value = item.Value;
-			if (value.iEscenario == nEscenario)
+			TUltimaPosicionEnEscenario ultimaPos = nodoPos.Value;
+			if (ultimaPos.iEscenario == nEscenario)
 			{
-				Info.CopyFrom(value);
+				Info.CopyFrom(ultimaPos);
 				bEncontrado = true;
 			}
 		}
@@ -2318,20 +2317,20 @@ public class CVentanaVisorMundo : V_CVentana
 		v2Position.x = (int)vMapaBajoCursor.x;
 		v2Position.y = (int)vMapaBajoCursor.y;
 		int escenarioRealDelPunto = GetEscenarioRealDelPunto(vMapaBajoCursor);
-		for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null && pBicho == null; item = item.Next)
+		for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null && pBicho == null; nodoPref = nodoPref.Next)
 		{
-			CBicho value = item.Value;
-			if (value != null && value.m_nEscenario == escenarioRealDelPunto && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CBicho bichoPref = nodoPref.Value;
+			if (bichoPref != null && bichoPref.m_nEscenario == escenarioRealDelPunto && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				pBicho = value;
+				pBicho = bichoPref;
 			}
 		}
-		for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null && pBicho == null; item2 = item2.Next)
+		for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null && pBicho == null; nodoSel = nodoSel.Next)
 		{
-			CBicho value2 = item2.Value;
-			if (value2 != null && value2.m_nEscenario == escenarioRealDelPunto && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
+			CBicho bichoSel = nodoSel.Value;
+			if (bichoSel != null && bichoSel.m_nEscenario == escenarioRealDelPunto && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position))
 			{
-				pBicho = value2;
+				pBicho = bichoSel;
 			}
 		}
 		return pBicho;
@@ -2514,7 +2513,7 @@ public class CVentanaVisorMundo : V_CVentana
 		}
 		bool bHayCamara = false;
 		TAngulo vAngulo = default(TAngulo);
-		TAngulo vAngulo2 = default(TAngulo);
+		TAngulo vInclinacion = default(TAngulo);
 		TVector2 v2Pivote = default(TVector2);
 		uint uiFlags = 0u;
 		TVector2 v2Offset = default(TVector2);
@@ -2523,21 +2522,21 @@ public class CVentanaVisorMundo : V_CVentana
 		{
 			bHayCamara = m_pVisorMundo.GetCamara() != null || m_pVisorMundo.GetCamara3d() != null;
 			vAngulo = m_pVisorMundo.GetGiro();
-			vAngulo2 = m_pVisorMundo.GetInclinacion();
+			vInclinacion = m_pVisorMundo.GetInclinacion();
 			v2Pivote = m_pVisorMundo.GetPivote();
 			uiFlags = m_pVisorMundo.GetRenderFlags();
 			m_pVisorMundo.GetOffset(ref v2Offset);
 		}
 		bHayCamara = _pRW.savType(bHayCamara);
 		vAngulo = _pRW.savType(vAngulo);
-		vAngulo2 = _pRW.savType(vAngulo2);
+		vInclinacion = _pRW.savType(vInclinacion);
 		v2Pivote = _pRW.savType(v2Pivote);
 		uiFlags = _pRW.savType(uiFlags);
 		v2Offset = _pRW.savType(v2Offset);
 		if (_pRW.IsReading() && m_pVisorMundo != null)
 		{
 			m_pVisorMundo.SetOffset(v2Offset);
-			m_pVisorMundo.SetTransformacionMundo(vAngulo, vAngulo2, v2Pivote);
+			m_pVisorMundo.SetTransformacionMundo(vAngulo, vInclinacion, v2Pivote);
 			if (bHayCamara)
 			{
 				SetCamara((int)m_uiCamaraEscenarioVisualActual);
@@ -2732,20 +2731,20 @@ public class CVentanaVisorMundo : V_CVentana
 	{
 		CSupraInterfaz SupraInter = Globals.g_pJuego.GetSupraInterfaz();
 		CLinkedListPtr<CBicho> ListaBichosSeleccionados = new CLinkedListPtr<CBicho>();
-		for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null; item = item.Next)
+		for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null; nodoPref = nodoPref.Next)
 		{
-			CBicho value = item.Value;
-			if (value != null && value.m_nEscenario == GetEscenario() && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+			CBicho bichoPref = nodoPref.Value;
+			if (bichoPref != null && bichoPref.m_nEscenario == GetEscenario() && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 			{
-				ListaBichosSeleccionados.Inserta(value);
+				ListaBichosSeleccionados.Inserta(bichoPref);
 			}
 		}
-		for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null; item2 = item2.Next)
+		for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null; nodoSel = nodoSel.Next)
 		{
-			CBicho value2 = item2.Value;
-			if (value2 != null && value2.m_nEscenario == GetEscenario() && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+			CBicho bichoSel = nodoSel.Value;
+			if (bichoSel != null && bichoSel.m_nEscenario == GetEscenario() && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 			{
-				ListaBichosSeleccionados.Inserta(value2);
+				ListaBichosSeleccionados.Inserta(bichoSel);
 			}
 		}
 		new CLinkedListPtr<CDummy>();
@@ -3117,10 +3116,10 @@ public class CVentanaVisorMundo : V_CVentana
 			m_pBotonDramaticaClose.V_SetRect(rectBoton);
 			if (m_pBotonDramaticaPasarActiva != null)
 			{
-				TRect rectBoton2 = m_pBotonDramaticaPasarActiva.V_GetRect();
-				rectBoton2.x = rectBoton.x + rectBoton.w;
-				rectBoton2.y = rectVisor.y + rectVisor.h - rectBoton2.h;
-				m_pBotonDramaticaPasarActiva.V_SetRect(rectBoton2);
+				TRect rectBotonPasar = m_pBotonDramaticaPasarActiva.V_GetRect();
+				rectBotonPasar.x = rectBoton.x + rectBoton.w;
+				rectBotonPasar.y = rectVisor.y + rectVisor.h - rectBotonPasar.h;
+				m_pBotonDramaticaPasarActiva.V_SetRect(rectBotonPasar);
 			}
 		}
 		V_CVentana pVentanaRaizAux = Globals.g_pJuego.GetGestorVentanas().GetVentanaRaiz();
@@ -3502,31 +3501,31 @@ public class CVentanaVisorMundo : V_CVentana
 	{
 		CSupraInterfaz SupraInter = Globals.g_pJuego.GetSupraInterfaz();
 		CLinkedListPtr<CBicho> ListaBichosSeleccionados = new CLinkedListPtr<CBicho>();
-		for (LinkedListNode<CBicho> item = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item != null; item = item.Next)
+		for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null; nodoPref = nodoPref.Next)
 		{
 			CBicho pBichoSinaptico = null;
-			CBicho value = item.Value;
-			// The additional-scenario lookup runs before the null check on value.
-			CPolygon2 pAdicional = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, value.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
-			if (value == null || (value.m_nEscenario != GetEscenario() && pAdicional == null))
+			CBicho bichoPref = nodoPref.Value;
+			// The additional-scenario lookup runs before the null check on bichoPref.
+			CPolygon2 pAdicional = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, bichoPref.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
+			if (bichoPref == null || (bichoPref.m_nEscenario != GetEscenario() && pAdicional == null))
 			{
 				continue;
 			}
 			bool bAliadoScriptSeleccionable = false;
-			if (value.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(value))
+			if (bichoPref.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(bichoPref))
 			{
 				bAliadoScriptSeleccionable = true;
 			}
-			if (bAliadoScriptSeleccionable || value.GetFlagsCursor().IsSet(1u))
+			if (bAliadoScriptSeleccionable || bichoPref.GetFlagsCursor().IsSet(1u))
 			{
-				if (value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+				if (bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 				{
-					pBichoSinaptico = value;
+					pBichoSinaptico = bichoPref;
 				}
 			}
-			else if (value.GetTipoBicho() == TipoBicho.TPB_VEHICULO && value.GetHabitaculo() != null && value.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+			else if (bichoPref.GetTipoBicho() == TipoBicho.TPB_VEHICULO && bichoPref.GetHabitaculo() != null && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 			{
-				TPasajero tPasajero = value.GetHabitaculo().GetpConductor();
+				TPasajero tPasajero = bichoPref.GetHabitaculo().GetpConductor();
 				if (tPasajero != null)
 				{
 					CBicho auxiConductor = tPasajero.pBicho;
@@ -3537,7 +3536,7 @@ public class CVentanaVisorMundo : V_CVentana
 				}
 				else
 				{
-					CBicho pAux = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(value);
+					CBicho pAux = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(bichoPref);
 					if (pAux != null)
 					{
 						pBichoSinaptico = pAux;
@@ -3556,66 +3555,66 @@ public class CVentanaVisorMundo : V_CVentana
 				}
 			}
 		}
-		for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item2 != null; item2 = item2.Next)
+		for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null; nodoSel = nodoSel.Next)
 		{
-			CBicho pBichoSinaptico2 = null;
-			CBicho value2 = item2.Value;
-			CPolygon2 pAdicional2 = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, value2.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
-			if (value2 == null)
+			CBicho pBichoSinaptico = null;
+			CBicho bichoSel = nodoSel.Value;
+			CPolygon2 pAdicional = PerteneceAAlgunEscenarioAdicional(m_pDesEmv, bichoSel.m_nEscenario, (int)m_uiCamaraEscenarioVisualActual);
+			if (bichoSel == null)
 			{
 				continue;
 			}
-			if (value2.m_nEscenario != GetEscenario() && pAdicional2 == null)
+			if (bichoSel.m_nEscenario != GetEscenario() && pAdicional == null)
 			{
-				if (value2.GetDummy() != null && EsSeleccionableBichoPorDummy(value2, RectSeleccion))
+				if (bichoSel.GetDummy() != null && EsSeleccionableBichoPorDummy(bichoSel, RectSeleccion))
 				{
-					pBichoSinaptico2 = value2;
+					pBichoSinaptico = bichoSel;
 				}
 			}
 			else
 			{
-				bool bAliadoScriptSeleccionable2 = false;
-				if (value2.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(value2))
+				bool bAliadoScriptSeleccionable = false;
+				if (bichoSel.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(bichoSel))
 				{
-					bAliadoScriptSeleccionable2 = true;
+					bAliadoScriptSeleccionable = true;
 				}
-				if (bAliadoScriptSeleccionable2 || value2.GetFlagsCursor().IsSet(1u))
+				if (bAliadoScriptSeleccionable || bichoSel.GetFlagsCursor().IsSet(1u))
 				{
-					if (value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+					if (bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 					{
-						pBichoSinaptico2 = value2;
+						pBichoSinaptico = bichoSel;
 					}
 				}
-				else if (value2.GetTipoBicho() == TipoBicho.TPB_VEHICULO && value2.GetHabitaculo() != null && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
+				else if (bichoSel.GetTipoBicho() == TipoBicho.TPB_VEHICULO && bichoSel.GetHabitaculo() != null && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion))
 				{
-					TPasajero tPasajero2 = value2.GetHabitaculo().GetpConductor();
-					if (tPasajero2 != null)
+					TPasajero tPasajero = bichoSel.GetHabitaculo().GetpConductor();
+					if (tPasajero != null)
 					{
-						CBicho auxiConductor2 = tPasajero2.pBicho;
-						if (auxiConductor2 != null && Globals.g_pInfoJuegoParticular.PuedoControlarAli(auxiConductor2.GetToken()) && auxiConductor2.GetFlagsCursor().IsSet(1u))
+						CBicho auxiConductor = tPasajero.pBicho;
+						if (auxiConductor != null && Globals.g_pInfoJuegoParticular.PuedoControlarAli(auxiConductor.GetToken()) && auxiConductor.GetFlagsCursor().IsSet(1u))
 						{
-							pBichoSinaptico2 = auxiConductor2;
+							pBichoSinaptico = auxiConductor;
 						}
 					}
 					else
 					{
-						CBicho pAux2 = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(value2);
-						if (pAux2 != null)
+						CBicho pAux = Globals.g_pJuego.GetSupraInterfaz().GetSiguientePasajeroVehiculo(bichoSel);
+						if (pAux != null)
 						{
-							pBichoSinaptico2 = pAux2;
+							pBichoSinaptico = pAux;
 						}
 					}
 				}
 			}
-			if (pBichoSinaptico2 != null)
+			if (pBichoSinaptico != null)
 			{
-				if (pAdicional2 == null)
+				if (pAdicional == null)
 				{
-					ListaBichosSeleccionados.Inserta(pBichoSinaptico2);
+					ListaBichosSeleccionados.Inserta(pBichoSinaptico);
 				}
-				else if (pBichoSinaptico2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion, pAdicional2))
+				else if (pBichoSinaptico.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), RectSeleccion, pAdicional))
 				{
-					ListaBichosSeleccionados.Inserta(pBichoSinaptico2);
+					ListaBichosSeleccionados.Inserta(pBichoSinaptico);
 				}
 			}
 		}
@@ -3859,16 +3858,16 @@ public class CVentanaVisorMundo : V_CVentana
 	public void ApuntaUltimaPosicionEnEscenario(int nEscenario, TVector3 vCenter, int iCamara, float fInclinacion, float fAngulo, float fZoom)
 	{
 		bool bEncontrado = false;
-		for (LinkedListNode<TUltimaPosicionEnEscenario> item = m_ListaUltimasPosicionEnEscenario.realList.First; item != null && !bEncontrado; item = item.Next)
+		for (LinkedListNode<TUltimaPosicionEnEscenario> nodoPos = m_ListaUltimasPosicionEnEscenario.realList.First; nodoPos != null && !bEncontrado; nodoPos = nodoPos.Next)
 		{
-			TUltimaPosicionEnEscenario value = item.Value;
-			if (value.iEscenario == nEscenario)
+			TUltimaPosicionEnEscenario ultimaPos = nodoPos.Value;
+			if (ultimaPos.iEscenario == nEscenario)
 			{
-				value.Pos = vCenter;
-				value.iCamara = iCamara;
-				value.fInclinacion = fInclinacion;
-				value.fAngulo = fAngulo;
-				value.fZoom = fZoom;
+				ultimaPos.Pos = vCenter;
+				ultimaPos.iCamara = iCamara;
+				ultimaPos.fInclinacion = fInclinacion;
+				ultimaPos.fAngulo = fAngulo;
+				ultimaPos.fZoom = fZoom;
 				bEncontrado = true;
 			}
 		}
@@ -3981,27 +3980,27 @@ public class CVentanaVisorMundo : V_CVentana
 			if (SupraInter != null && SupraInter.IsOk())
 			{
 				TVector3 vMenorZAux = TVector3.Zero;
-				for (LinkedListNode<CArea> item = Globals.g_pMundo.GetListaAreas().realList.First; item != null; item = item.Next)
+				for (LinkedListNode<CArea> nodoArea = Globals.g_pMundo.GetListaAreas().realList.First; nodoArea != null; nodoArea = nodoArea.Next)
 				{
-					CArea value = item.Value;
-					if (value != null && value.GetEscenario() == iEscenarioReal && value.ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter != null && SupraInter.CompruebaCursorEsSensibleAArea(value))
+					CArea area = nodoArea.Value;
+					if (area != null && area.GetEscenario() == iEscenarioReal && area.ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter != null && SupraInter.CompruebaCursorEsSensibleAArea(area))
 					{
-						TVector3 vAux5 = default(TVector3);
-						bool bGood = value.CalcPoint3D(pDescripcionPosicionCursor.PosMapa, TransMundo, ref vAux5);
+						TVector3 vPunto3D = default(TVector3);
+						bool bGood = area.CalcPoint3D(pDescripcionPosicionCursor.PosMapa, TransMundo, ref vPunto3D);
 						TVector3 vAux = default(TVector3);
-						TransMundo.MundoAMapa3D(ref vAux, vAux5);
+						TransMundo.MundoAMapa3D(ref vAux, vPunto3D);
 						// Among overlapping areas, the one with the smallest projected depth wins.
 						if (pDescripcionPosicionCursor.pAreaBajoCursor != null)
 						{
 							if (bGood && vMenorZAux.z > vAux.z)
 							{
-								pDescripcionPosicionCursor.pAreaBajoCursor = value;
+								pDescripcionPosicionCursor.pAreaBajoCursor = area;
 								vMenorZAux = vAux;
 							}
 						}
 						else
 						{
-							pDescripcionPosicionCursor.pAreaBajoCursor = value;
+							pDescripcionPosicionCursor.pAreaBajoCursor = area;
 							vMenorZAux = vAux;
 						}
 					}
@@ -4013,74 +4012,74 @@ public class CVentanaVisorMundo : V_CVentana
 		pDescripcionPosicionCursor.pBichoBajoCursor = null;
 		if (SupraInter != null)
 		{
-			for (LinkedListNode<CBicho> item2 = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; item2 != null; item2 = item2.Next)
+			for (LinkedListNode<CBicho> nodoPref = Globals.g_pMundo.GetListaBichosSelecPref().realList.First; nodoPref != null; nodoPref = nodoPref.Next)
 			{
-				CBicho value2 = item2.Value;
-				if (value2 != null && value2.m_nEscenario == iEscenarioReal && value2.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(value2))
+				CBicho bichoPref = nodoPref.Value;
+				if (bichoPref != null && bichoPref.m_nEscenario == iEscenarioReal && bichoPref.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(bichoPref))
 				{
-					TVector3 vPos2 = default(TVector3);
-					TransMundo.MundoAMapa3D(ref vPos2, value2.GetPos());
+					TVector3 vPosMapa = default(TVector3);
+					TransMundo.MundoAMapa3D(ref vPosMapa, bichoPref.GetPos());
 					if (pDescripcionPosicionCursor.pBichoBajoCursor != null)
 					{
-						if (vMenorZ.z > vPos2.z)
+						if (vMenorZ.z > vPosMapa.z)
 						{
-							pDescripcionPosicionCursor.pBichoBajoCursor = value2;
-							vMenorZ = vPos2;
+							pDescripcionPosicionCursor.pBichoBajoCursor = bichoPref;
+							vMenorZ = vPosMapa;
 						}
 					}
 					else
 					{
-						pDescripcionPosicionCursor.pBichoBajoCursor = value2;
-						vMenorZ = vPos2;
+						pDescripcionPosicionCursor.pBichoBajoCursor = bichoPref;
+						vMenorZ = vPosMapa;
 					}
 				}
 			}
 			if (pDescripcionPosicionCursor.pBichoBajoCursor == null)
 			{
-				for (LinkedListNode<CBicho> item3 = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; item3 != null; item3 = item3.Next)
+				for (LinkedListNode<CBicho> nodoSel = Globals.g_pMundo.GetListaBichosSeleccionables().realList.First; nodoSel != null; nodoSel = nodoSel.Next)
 				{
-					CBicho value3 = item3.Value;
-					if (value3 != null && value3.m_nEscenario == iEscenarioReal && value3.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(value3))
+					CBicho bichoSel = nodoSel.Value;
+					if (bichoSel != null && bichoSel.m_nEscenario == iEscenarioReal && bichoSel.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(bichoSel))
 					{
-						TVector3 vPos3 = default(TVector3);
-						TransMundo.MundoAMapa3D(ref vPos3, value3.GetPos());
+						TVector3 vPosMapa = default(TVector3);
+						TransMundo.MundoAMapa3D(ref vPosMapa, bichoSel.GetPos());
 						if (pDescripcionPosicionCursor.pBichoBajoCursor != null)
 						{
-							if (vMenorZ.z > vPos3.z)
+							if (vMenorZ.z > vPosMapa.z)
 							{
-								pDescripcionPosicionCursor.pBichoBajoCursor = value3;
-								vMenorZ = vPos3;
+								pDescripcionPosicionCursor.pBichoBajoCursor = bichoSel;
+								vMenorZ = vPosMapa;
 							}
 						}
 						else
 						{
-							pDescripcionPosicionCursor.pBichoBajoCursor = value3;
-							vMenorZ = vPos3;
+							pDescripcionPosicionCursor.pBichoBajoCursor = bichoSel;
+							vMenorZ = vPosMapa;
 						}
 					}
 				}
 			}
 			TVector3 vPosAux = TVector3.Zero;
 			pDescripcionPosicionCursor.pDummyBajoCursor = null;
-			for (LinkedListNode<CDummy> item4 = Globals.g_pMundo.GetListaDummysSeleccionables().realList.First; item4 != null && pDescripcionPosicionCursor.pDummyBajoCursor == null; item4 = item4.Next)
+			for (LinkedListNode<CDummy> nodoDummy = Globals.g_pMundo.GetListaDummysSeleccionables().realList.First; nodoDummy != null && pDescripcionPosicionCursor.pDummyBajoCursor == null; nodoDummy = nodoDummy.Next)
 			{
-				CDummy value4 = item4.Value;
-				if (value4 != null && value4.GetBicho() != null && value4.GetSector() != null && value4.GetSector().GetIndiceEscenario() == m_nEscenario && value4.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(value4.GetBicho()))
+				CDummy dummy = nodoDummy.Value;
+				if (dummy != null && dummy.GetBicho() != null && dummy.GetSector() != null && dummy.GetSector().GetIndiceEscenario() == m_nEscenario && dummy.GetZonaSeleccion().ContieneAlPunto(m_pVisorMundo.GetTransformacionMundo(), v2Position) && SupraInter.CompruebaCursorEsSensibleABicho(dummy.GetBicho()))
 				{
-					TVector3 vPos4 = default(TVector3);
-					TransMundo.MundoAMapa3D(ref vPos4, value4.GetPos());
+					TVector3 vPosMapa = default(TVector3);
+					TransMundo.MundoAMapa3D(ref vPosMapa, dummy.GetPos());
 					if (pDescripcionPosicionCursor.pDummyBajoCursor != null)
 					{
-						if (vPosAux.z > vPos4.z)
+						if (vPosAux.z > vPosMapa.z)
 						{
-							pDescripcionPosicionCursor.pDummyBajoCursor = value4;
-							vPosAux = vPos4;
+							pDescripcionPosicionCursor.pDummyBajoCursor = dummy;
+							vPosAux = vPosMapa;
 						}
 					}
 					else
 					{
-						pDescripcionPosicionCursor.pDummyBajoCursor = value4;
-						vPosAux = vPos4;
+						pDescripcionPosicionCursor.pDummyBajoCursor = dummy;
+						vPosAux = vPosMapa;
 					}
 				}
 			}
