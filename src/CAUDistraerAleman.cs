@@ -286,7 +286,7 @@ public class CAUDistraerAleman : CAcUsuario
       m_uEstado          = (TEstado)_pRW.savType ( (Byte)m_uEstado );
       m_uHacerAAleman    = (THacer)_pRW.savType ( (Byte)m_uHacerAAleman );
 		  
-		  m_pBichoADistraer  = _pRW.savPtr ( m_pBichoADistraer ) as CBicho;
+		  m_pBichoADistraer  = _pRW.savPtr ( m_pBichoADistraer );
 
       m_bSePusoSecuencia = _pRW.savType ( m_bSePusoSecuencia );
       m_PosAOrdenar.Serialise ( _pRW );

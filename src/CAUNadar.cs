@@ -129,17 +129,17 @@ public class CAUNadar : CAcUsuario {
             // The state is stored as a single byte, so every TEstado value must stay within 0..255
             // for a save and load round trip to restore it.
             m_uEstado            = (TEstado)          _pRW.savType((byte)m_uEstado);
-            m_PosAcuatica        = (TVector3)         _pRW.savType(m_PosAcuatica);
-            m_PosTerrestre       = (TVector3)         _pRW.savType(m_PosTerrestre);
-            m_PosZambullirse     = (TVector3)         _pRW.savType(m_PosZambullirse);
+            m_PosAcuatica        = _pRW.savType(m_PosAcuatica);
+            m_PosTerrestre       = _pRW.savType(m_PosTerrestre);
+            m_PosZambullirse     = _pRW.savType(m_PosZambullirse);
             // Sectors and the transfer target are saved as pointers, so they are restored as
             // references to objects rebuilt by the same save, not as copies.
-            m_pSectorAcuatico    = (TSector)        _pRW.savPtr(m_pSectorAcuatico);
-            m_pSectorTerrestre   = (TSector)        _pRW.savPtr(m_pSectorTerrestre);
-            m_pSectorZambullirse = (TSector)        _pRW.savPtr(m_pSectorZambullirse);
-            m_AnguloZambullirse  = (TAngulo)         _pRW.savType(m_AnguloZambullirse);
-            m_bSoloDeBuzo        = (bool)             _pRW.savType(m_bSoloDeBuzo);
-            m_pTransfer          = (CBicho)            _pRW.savPtr(m_pTransfer);
+            m_pSectorAcuatico    = _pRW.savPtr(m_pSectorAcuatico);
+            m_pSectorTerrestre   = _pRW.savPtr(m_pSectorTerrestre);
+            m_pSectorZambullirse = _pRW.savPtr(m_pSectorZambullirse);
+            m_AnguloZambullirse  = _pRW.savType(m_AnguloZambullirse);
+            m_bSoloDeBuzo        = _pRW.savType(m_bSoloDeBuzo);
+            m_pTransfer          = _pRW.savPtr(m_pTransfer);
         }
 
 	    return 0;

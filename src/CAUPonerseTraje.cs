@@ -288,7 +288,7 @@ public class CAUPonerseTraje : CAcUsuario
 		{			
 			// Only the state and the suit pointer are saved. State is stored as a byte.
 			m_uEstado = (TEstado)_pRW.savType((byte)m_uEstado);
-			m_pTrajeAPonerse = (CBicho)_pRW.savPtr(m_pTrajeAPonerse);
+			m_pTrajeAPonerse = _pRW.savPtr(m_pTrajeAPonerse);
 		}
 
 		return 0;

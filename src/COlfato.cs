@@ -148,7 +148,7 @@ public class COlfato : ISavRWSerialise
       m_Flags.Serialise(_pRW);
       m_fRadioOlfato = _pRW.savType(m_fRadioOlfato);
       m_fRadioOlfato2 = _pRW.savType(m_fRadioOlfato2);
-      m_pBicho = (CBicho)_pRW.savPtr(m_pBicho);
+      m_pBicho = _pRW.savPtr(m_pBicho);
     }
 
     return 0;
