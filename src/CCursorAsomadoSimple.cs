@@ -81,7 +81,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
   {
     bool esSensible = false;
 
-    TInfoAliado pInfoAliado = (TInfoAliado)pBichoSeleccionado.GetInfoAliado();
+    TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
 
     // The unit must have bits 256 and 2 set and bit 1 clear in FlagsGenerales; any of these
     // failing, or a null target, gives false.
@@ -110,7 +110,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
   {
     bool esSensible = false;
 
-    TInfoAliado pInfoAliado = (TInfoAliado)pBichoSeleccionado.GetInfoAliado();
+    TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
 
     // Same flag gate as EsSensibleABicho: bits 256 and 2 set, bit 1 clear, and a non-null area.
     if ((pInfoAliado != null) &&
@@ -143,7 +143,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
       {
         // Releasing the right button stops leaning out; the verb depends on whether the unit hangs
         // from a facade, a cable or neither.
-        case ((TEvInput.TTipo)TEvInput.TTipo.RIGHTUNCLICK):
+        case (TEvInput.TTipo.RIGHTUNCLICK):
           if (pBichoSeleccionado.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ENFACHADA)
           {
             nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE_A_TRANSFER_EN_PARED;
@@ -157,8 +157,8 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
             nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE;
           }
           break;
-        case ((TEvInput.TTipo)TEvInput.TTipo.LEFTCLICK):
-        case ((TEvInput.TTipo)TEvInput.TTipo.LEFTDOUBLECLICK):
+        case (TEvInput.TTipo.LEFTCLICK):
+        case (TEvInput.TTipo.LEFTDOUBLECLICK):
           TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();
           // Left clicks only produce a verb while leaning through a transfer; otherwise the order
           // is sent with its default values.

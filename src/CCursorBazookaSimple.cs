@@ -186,7 +186,7 @@ using UnityEngine;
 
     public override bool CompruebaBotonDerechoDesactiva(CBicho pBichoManejable)
     {
-      TInfoAliado infoAliado = (TInfoAliado)pBichoManejable.GetInfoAliado();
+      TInfoAliado infoAliado = pBichoManejable.GetInfoAliado();
       // Right button cancels the bazooka cursor unless bit 32768 is set; no ally info always
       // cancels.
       bool bEsDesactiva = ((infoAliado == null) || !infoAliado.FlagsGenerales.IsSet(32768u));

@@ -76,7 +76,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 					// null.
 					if( pInfoAliado != null )
 					{
-						if (pInfoAliado.FlagsPuedo.IsSet((uint)TInfoAliado.FL_PUEDO_NADAR) && pBichoSeleccionado.GetEstadoFisico() != CBicho.TEstadoFisico.FST_LLEVANDO_ALGO) 
+						if (pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_NADAR) && pBichoSeleccionado.GetEstadoFisico() != CBicho.TEstadoFisico.FST_LLEVANDO_ALGO) 
 						{
 							eCursorGrafico = CursorGrafico.Val.NADAR;
 						}
@@ -183,7 +183,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 						{
 							if (pDescPosCursor.pSector.EsTerrenoAguaProfunda() || pDescPosCursor.pSector.EsTerrenoSubmarino())
 							{
-								if (pInfoAliado != null && pInfoAliado.FlagsPuedo.IsSet((uint) TInfoAliado.FL_PUEDO_NADAR) && pBichoSeleccionado.GetEstadoFisico() != CBicho.TEstadoFisico.FST_LLEVANDO_ALGO) 
+								if (pInfoAliado != null && pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_NADAR) && pBichoSeleccionado.GetEstadoFisico() != CBicho.TEstadoFisico.FST_LLEVANDO_ALGO) 
 								{
 									soyAnfibioConCapacidadParaNadaryClickEnAguaProfunda = true;
 								}

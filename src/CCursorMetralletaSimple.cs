@@ -223,19 +223,19 @@ public class CCursorMetralletaSimple : CCursorLogicoSimple
             switch (pInfoAliado.UltimaArmaUsadaGD)
             {
                 case TTipoArma.ARMA_PISTOLA:
-                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TInfoAliado.FL_LLEVA_PISTOLA) && pInfoAliado.uNumBalasPistola > 0;
+                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_PISTOLA) && pInfoAliado.uNumBalasPistola > 0;
                     break;
 
                 case TTipoArma.ARMA_RIFLECORTO:
-                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TInfoAliado.FL_LLEVA_RIFLECORTO) && pInfoAliado.uNumBalasRifleCorto > 0;
+                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_RIFLECORTO) && pInfoAliado.uNumBalasRifleCorto > 0;
                     break;
 
                 case TTipoArma.ARMA_METRALLETA:
-                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TInfoAliado.FL_LLEVA_METRALLETA) && pInfoAliado.uNumBalasMetralleta > 0;
+                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_METRALLETA) && pInfoAliado.uNumBalasMetralleta > 0;
                     break;
 
                 case TTipoArma.ARMA_BAZOOKA:
-                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum((int)TInfoAliado.FL_LLEVA_BAZOOKA) && pInfoAliado.uNumBalasBazooka > 0;
+                    bPuedeApostarse = pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_BAZOOKA) && pInfoAliado.uNumBalasBazooka > 0;
                     break;
             }
 

@@ -57,7 +57,7 @@ public class CCursorQuedateSimple : CCursorLogicoSimple
 			{
 				case TEvInput.TTipo.RIGHTUNCLICK:
 					{
-						if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet((uint)TInfoAliado.FL_EN_MOVIMIENTO))
+						if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 						{
 							orden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 						}
@@ -95,7 +95,7 @@ public class CCursorQuedateSimple : CCursorLogicoSimple
 	{
 		TInfoAliado pInfoAliado = pBichoManejable.GetInfoAliado();
 		// No ally info disables the right button, unlike the explosive cursor, which keeps it.
-		return pInfoAliado != null && (!pInfoAliado.FlagsGenerales.IsSet((uint)TInfoAliado.FL_EN_MOVIMIENTO));
+		return pInfoAliado != null && (!pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO));
 	}
 
 	public override int Serialise(ISavRW _pRW)

@@ -160,11 +160,11 @@ namespace SectionZero
 				// Está lo bastante cerca como para que de un feedback en pantalla principal.
 				if (pInfoDecoy.bEncendido)
 				{
-					pInfoAliado.FlagsGenerales.Set((uint)TInfoAliado.FL_SENUELO_ON);
+					pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_SENUELO_ON);
 				}
 				else
 				{
-					pInfoAliado.FlagsGenerales.Set((uint)TInfoAliado.FL_SENUELO_OFF);
+					pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_SENUELO_OFF);
 				}
 		  	}
 		  	else
@@ -173,11 +173,11 @@ namespace SectionZero
 				// recibir un feedback directo.
 				if (pInfoDecoy.bEncendido)
 				{
-					pInfoAliado.FlagsGenerales2.Set((uint)TInfoAliado.FL_SENUELO_ON_FUERA_RANGO);
+					pInfoAliado.FlagsGenerales2.Set(TInfoAliado.FL_SENUELO_ON_FUERA_RANGO);
 				}
 				else
 				{
-					pInfoAliado.FlagsGenerales2.Set((uint)TInfoAliado.FL_SENUELO_OFF_FUERA_RANGO);
+					pInfoAliado.FlagsGenerales2.Set(TInfoAliado.FL_SENUELO_OFF_FUERA_RANGO);
 		  		}
 			}
 		}
