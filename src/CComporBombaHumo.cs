@@ -63,7 +63,7 @@ public class CComporBombaHumo : CCompor
         int iResultado = base.Attach(pBicho);
         if (iResultado == Base.RET_OK) {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_BOMBA_HUMO, m_Info);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_BOMBA); // Me puedo meter en una tramp
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_BOMBA); // Me puedo meter en una tramp
         }
         return iResultado;
     }

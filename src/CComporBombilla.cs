@@ -124,7 +124,7 @@ public class CComporBombilla : CCompor
             // circle of radius m_fRadioGiro around the configured target, in the XY plane.
             if (m_bGiratoria) {
                 TAngulo pAngle = new TAngulo();
-                pAngle.SetGrados((int)(m_iVelGiro));
+                pAngle.SetGrados(m_iVelGiro);
 
                 m_AngGiro.SetSuma(m_AngGiro, pAngle);
 
@@ -336,7 +336,7 @@ public class CComporBombilla : CCompor
         m_iTimerParpadear = ST_aiTiemposParpadear[m_iIndValParpadear];
         m_iIndValParpadear++;
         // Wraps to the start, for example after the eighth entry (1) the next is 20 again.
-        if (m_iIndValParpadear >= (int)ST_aiTiemposParpadear.Length) {
+        if (m_iIndValParpadear >= ST_aiTiemposParpadear.Length) {
             m_iIndValParpadear = 0;
         }
     }

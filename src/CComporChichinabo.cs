@@ -61,7 +61,7 @@ public class CComporChichinabo : CCompor
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CHICHINABO, m_InfoChichinabo);
             // Uses the same pick-up flag as the bear trap.
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_GENERICO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
         }
         return iResult;
     }

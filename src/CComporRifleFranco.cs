@@ -73,7 +73,7 @@ public class CComporRifleFranco : CCompor
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RIFLEFRANCO, m_Info);
 
             // Uses the same pickup flag as the other rifle.
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_ARMA);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_ARMA);
         }
         return iError;
     }
@@ -102,9 +102,9 @@ public class CComporRifleFranco : CCompor
         {
             pszNum = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1:D}/{2:D}        {3:D}/{4:D}",
                 (m_Info.uNumBalas == 0) ? "" : "", (m_Info.uNumBalas),
-                (uint)(TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho())),
+                (TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho())),
                 (m_Info.uNumUnidades),
-                (uint)(TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(m_pBicho.GetTipoBicho())));
+                (TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(m_pBicho.GetTipoBicho())));
 
             bPorCulo = true;
         }

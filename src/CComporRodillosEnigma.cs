@@ -34,7 +34,7 @@ public class CComporRodillosEnigma : CCompor
         if ((iError = base.Attach(pBicho)) == 0)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RODILLOS_ENIGMA, null);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_GENERICO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
         }
         return iError;
     }

@@ -117,7 +117,7 @@ public class CGestorBichosPorEsc : ISavRWSerialise
 		TInfoEsc pInfoEsc = GetInfoEsc( pBicho.m_nEscenario );
 
 		// Ojo!!! Solo metemos en listas de ejecucion: si quieres estar en la lista de todo el mundo, lo siento.
-		if (pInfoEsc != null && (uListas & (uint)eUL_BICHOS_EJECUTABLES) != 0) 
+		if (pInfoEsc != null && (uListas & eUL_BICHOS_EJECUTABLES) != 0) 
 			pInfoEsc.BichosEjecutables.Inserta( pBicho );
 	}
 
@@ -132,7 +132,7 @@ public class CGestorBichosPorEsc : ISavRWSerialise
 		{
 			pBicho.GetFlagsListas();
 
-			if ((uListas & (uint)eUL_BICHOS_EJECUTABLES) != 0)
+			if ((uListas & eUL_BICHOS_EJECUTABLES) != 0)
 				pInfoEsc.BichosEjecutables.Saca(pBicho);
 		}
 	}
@@ -347,11 +347,11 @@ public class CGestorBichosPorEsc : ISavRWSerialise
 		// m_nEscenario is not changed here.
 		if ( pInfoEscOrig != null && pInfoEscDest != null ) {
 			pInfoEscOrig.Bichos.Saca( pBicho );
-			if ( ( pBicho.GetFlagsListas() & (uint)eUL_BICHOS_EJECUTABLES) != 0 ) {
+			if ( ( pBicho.GetFlagsListas() & eUL_BICHOS_EJECUTABLES) != 0 ) {
 				pInfoEscOrig.BichosEjecutables.Saca( pBicho );
 			}
 			pInfoEscDest.Bichos.Inserta( pBicho );
-			if ( ( pBicho.GetFlagsListas() & (uint)eUL_BICHOS_EJECUTABLES) != 0 ) {
+			if ( ( pBicho.GetFlagsListas() & eUL_BICHOS_EJECUTABLES) != 0 ) {
 				pInfoEscDest.BichosEjecutables.Inserta( pBicho );
 			}
 		}
@@ -392,7 +392,7 @@ public class CGestorBichosPorEsc : ISavRWSerialise
 		
 		m_uCantEsc						= _pRW.savType( m_uCantEsc );
 
-		m_pabEscInteres					= (bool[])_pRW.savStandardSerialise( m_pabEscInteres );
+		m_pabEscInteres					= _pRW.savStandardSerialise( m_pabEscInteres );
 
 		// Read and write share this order: flag, map count, interest table, per-map lists, then
 		// the interesting units. Changing the order breaks saved games.

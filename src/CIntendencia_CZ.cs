@@ -134,7 +134,7 @@ public class CIntendencia_CZ
         string szTokenBicho = pBicho.GetToken();
         
         // The loop stops at the first match; the token compare ignores case.
-        for (iNumDocu = 0, bEncontrado = false; iNumDocu < (int)NUM_DOCUMENTOS && bEncontrado == false; iNumDocu ++)
+        for (iNumDocu = 0, bEncontrado = false; iNumDocu < NUM_DOCUMENTOS && bEncontrado == false; iNumDocu ++)
         {
             if (Base.EqualStringNoCase(szTokenBicho, m_aInfoDocumentos[iNumDocu].szToken) == true)
             {

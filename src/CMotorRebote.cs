@@ -15,10 +15,10 @@ public class CMotorRebote : CMotor
 
 	    TParamsInitMotor   pParams = new TParamsInitMotor(_pbicho);
 
-	    if (base.Init(pParams)==(int)Base.RET_OK) 
+	    if (base.Init(pParams)==Base.RET_OK) 
 	    {
 		    BorraVars();
-            uRdo = (int)Base.RET_OK;
+            uRdo = Base.RET_OK;
             SetEstadoPublico(TEstado.ST_EJECUTANDO);
 	    }
 	    else
@@ -186,6 +186,6 @@ public class CMotorRebote : CMotor
             m_vecdirector = _pRW.savType(m_vecdirector);
         }
 
-	    return (int)Base.RET_OK;
+	    return Base.RET_OK;
     }
 };
