@@ -20,7 +20,7 @@ public class CAreaFachada : CArea
                 if (iRes == 0)
                 {
                     // 262144 is bit 18 of the usable flags.
-                    m_FlagsUsable.Set(262144u);
+                    m_FlagsUsable.Set(CBicho.TFlagsUsar.FU_FACHADA);
                     m_iEscenario = (int)pFachada.GetEscenario();
                     m_TipoArea = TipoArea.TIPOAREA_FACHADA;
                     m_pZonaSeleccion = cZonaSeleccion;

@@ -101,7 +101,7 @@ public class CComporCaja : CCompor
                 // Forcing unlocks the crate and sets the same cursor flag that Attach sets for
                 // crates that start unlocked.
                 m_InfoCaja.bEstaCerradaConLlaves = false;
-                m_pBicho.GetFlagsCursor().Set(16u);
+                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_EXAMINABLE);
                 break;
 
 
@@ -145,12 +145,12 @@ public class CComporCaja : CCompor
             
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CAJA, m_InfoCaja);
 
-            m_pBicho.GetFlagsCogible().Set(65536u);
-            m_pBicho.GetFlagsUsable().Set(134217728u);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_TRANSPORTABLE);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_CAJA);
 
             if (!m_InfoCaja.bEstaCerradaConLlaves)
             {
-                m_pBicho.GetFlagsCursor().Set(16u);
+                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_EXAMINABLE);
             }
 
 

@@ -46,7 +46,7 @@ public class CComporComidaPeces : CCompor
 		if (result == 0)
 		{
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PECES, (object)m_InfoComidaPeces);
-			m_pBicho.GetFlagsCogible().Set(262144u);
+			m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
 		}
 		return result;
 	}

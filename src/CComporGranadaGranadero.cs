@@ -75,7 +75,7 @@ public class CComporGranadaGranadero : CCompor
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_GRANADA_GRANADERO, m_Info);
             // Same pick-up flag as the other guns.
-            m_pBicho.GetFlagsCogible().Set(16u);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_ARMA);
         }
 
         return iRes;

@@ -27,7 +27,7 @@ public class CComporPrismaticos : CCompor
 		{
 			// Binoculars carry no extra info object, only the type and pick-up flag 16384.
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_PRISMATICOS, null);
-			m_pBicho.GetFlagsCogible().Set(16384u);
+			m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_PRISMATICOS);
 		}
 		return iRes;
 	}

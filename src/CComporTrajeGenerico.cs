@@ -102,7 +102,7 @@ public class CComporTrajeGenerico : CCompor
 		if (iRes == 0)
 		{
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_TRAJEGENERICO, m_Info);
-			m_pBicho.GetFlagsCogible().Set(262144);
+			m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
 			m_Info.m_pBicho = pBicho;
 		}
 

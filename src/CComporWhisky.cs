@@ -236,7 +236,7 @@ public class CComporWhisky : CCompor
                     iResultado = m_Random.Init(m_pBicho.GetToken());
                 }
                 //------------------------------------//
-                m_pBicho.GetFlagsCursor().Set(16u);
+                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_EXAMINABLE);
                 m_pBicho.GetMotor().MuerePorIniciativaPropia(false);
                 m_pBicho.GetFlagsVisibilidad().Set(22);
                 //------------------------------------//
