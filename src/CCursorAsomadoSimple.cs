@@ -62,7 +62,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
           break;
       }
     }
-    else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pDescPosCursor)) && (pInfoAliado != null) && (pInfoAliado.FlagsGenerales2.IsSet(2u)))
+    else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pDescPosCursor)) && (pInfoAliado != null) && (pInfoAliado.FlagsGenerales2.IsSet(TInfoAliado.FL_SALTO_A_CABLE)))
     {
       nCursorGrafico = CursorGrafico.Val.PASAR_CABLE;
     }
@@ -86,9 +86,9 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
     // The unit must have bits 256 and 2 set and bit 1 clear in FlagsGenerales; any of these
     // failing, or a null target, gives false.
     if ((pInfoAliado != null) &&
-         (pInfoAliado.FlagsGenerales.IsSet(256u)) &&
-         (pInfoAliado.FlagsGenerales.IsSet(2u)) &&
-         (!pInfoAliado.FlagsGenerales.IsSet(1u)) &&
+         (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMADO_A_VENTANA)) &&
+         (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_MIRO_A_ESCENARIO_2D)) &&
+         (!pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMANDO)) &&
          (pBicho != null))
     {
       switch (pBicho.GetTipoBicho())
@@ -114,9 +114,9 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
 
     // Same flag gate as EsSensibleABicho: bits 256 and 2 set, bit 1 clear, and a non-null area.
     if ((pInfoAliado != null) &&
-        (pInfoAliado.FlagsGenerales.IsSet(256u)) &&
-        (pInfoAliado.FlagsGenerales.IsSet(2u)) &&
-        (!pInfoAliado.FlagsGenerales.IsSet(1u)) &&
+        (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMADO_A_VENTANA)) &&
+        (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_MIRO_A_ESCENARIO_2D)) &&
+        (!pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMANDO)) &&
         (pAreaBajoCursor != null))
     {
       // Either a climbable facade or a climbable wall is enough.
@@ -170,7 +170,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
             {
               nuevaorden.m_Verbo = GetVerboEstandoElBichoAsomadoAlMundo2D(pInfoPulsacion.pDescPosCursor.pBichoBajoCursor, pBichoSeleccionado);
             }
-            else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pInfoPulsacion.pDescPosCursor)) && (infoAliado.FlagsGenerales2.IsSet(2u)))
+            else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pInfoPulsacion.pDescPosCursor)) && (infoAliado.FlagsGenerales2.IsSet(TInfoAliado.FL_SALTO_A_CABLE)))
             {
               nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_SAL_DE_VENTANA_A_CABLE;
             }
@@ -197,7 +197,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
             {
               nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_CUELATE_POR_TRANSFER_ASOMADO;
             }
-            else if (infoAliado != null && infoAliado.FlagsGenerales2.IsSet(32u)
+            else if (infoAliado != null && infoAliado.FlagsGenerales2.IsSet(TInfoAliado.FL_SALTO_CON_IMPULSO)
               && pInfoPulsacion.pDescPosCursor.pSector != null
               && pInfoPulsacion.pDescPosCursor.iEsc == pBichoSeleccionado.GetDummy().GetEscenario())
             {

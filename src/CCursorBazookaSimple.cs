@@ -33,7 +33,7 @@ using UnityEngine;
     public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado)
     {
       // Reacts only to bit 2 of the target's cursor flags; pBicho must not be null.
-      return pBicho.GetFlagsCursor().IsSet(2u);
+      return pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_DISPARABLE);
     }
 
     ///////////////////////////////////////////////////////////////////////////////////////////////////////
@@ -168,7 +168,7 @@ using UnityEngine;
       {
         TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();
         // Bit 131072 gates the aim order, which is resent on every mouse move while it holds.
-        if ((infoAliado != null) && (infoAliado.FlagsGenerales.IsSet(131072u)))
+        if ((infoAliado != null) && (infoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_PREPARADO_PARA_DISPARAR)))
         {
           TOrdenUsuario nuevaorden = new TOrdenUsuario();
           nuevaorden.RellenaValoresPorDefecto();
@@ -189,7 +189,7 @@ using UnityEngine;
       TInfoAliado infoAliado = pBichoManejable.GetInfoAliado();
       // Right button cancels the bazooka cursor unless bit 32768 is set; no ally info always
       // cancels.
-      bool bEsDesactiva = ((infoAliado == null) || !infoAliado.FlagsGenerales.IsSet(32768u));
+      bool bEsDesactiva = ((infoAliado == null) || !infoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ESTA_DESENFUNDANDO));
 
       return bEsDesactiva;
     }
@@ -223,21 +223,21 @@ using UnityEngine;
       bool bPuedeVigilar = false;
       // Bit 16384 of FlagsPuedo is required; then the last used weapon must be carried, by flag
       // number, and have ammo above 0. Other weapons give false.
-      if (pInfoAliado.FlagsPuedo.IsSet(16384u))
+      if (pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_APOSTARME))
       {
         switch (pInfoAliado.UltimaArmaUsadaGD)
         {
           case TTipoArma.ARMA_PISTOLA:
-            bPuedeVigilar = ((pInfoAliado.FlagsLleva.IsSetFlagNum(6u))&&(pInfoAliado.uNumBalasPistola > 0));
+            bPuedeVigilar = ((pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_PISTOLA))&&(pInfoAliado.uNumBalasPistola > 0));
             break;
           case TTipoArma.ARMA_RIFLECORTO:
-            bPuedeVigilar = ((pInfoAliado.FlagsLleva.IsSetFlagNum(42u)) && (pInfoAliado.uNumBalasRifleCorto > 0));
+            bPuedeVigilar = ((pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_RIFLECORTO)) && (pInfoAliado.uNumBalasRifleCorto > 0));
             break;
           case TTipoArma.ARMA_METRALLETA:
-            bPuedeVigilar = ((pInfoAliado.FlagsLleva.IsSetFlagNum(41u)) && (pInfoAliado.uNumBalasMetralleta > 0));
+            bPuedeVigilar = ((pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_METRALLETA)) && (pInfoAliado.uNumBalasMetralleta > 0));
             break;
           case TTipoArma.ARMA_BAZOOKA:
-            bPuedeVigilar = ((pInfoAliado.FlagsLleva.IsSetFlagNum(24u)) && (pInfoAliado.uNumBalasBazooka > 0));
+            bPuedeVigilar = ((pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_BAZOOKA)) && (pInfoAliado.uNumBalasBazooka > 0));
             break;
         }
       }

@@ -94,7 +94,7 @@ public class CCursorEscalaDeSabanasSimple : CCursorLogicoSimple
                     TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();
                     // The stop order is only sent when the selected ally has flag 128 set in its
                     // general flags; otherwise the order keeps its default verb.
-                    if (infoAliado != null && infoAliado.FlagsGenerales.IsSet(128u)) {
+                    if (infoAliado != null && infoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) {
                         ou.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 						// The wall position is created on demand so the null sector can be written
 						// without a null dereference.

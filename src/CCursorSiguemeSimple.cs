@@ -75,7 +75,7 @@ public class CCursorSiguemeSimple : CCursorLogicoSimple
 				{
 					// Comprueba que es un aliado
 					TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
-					if(pInfoAliado.FlagsGenerales.IsSet(128u))
+					if(pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 					{
 						orden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}
@@ -116,7 +116,7 @@ public class CCursorSiguemeSimple : CCursorLogicoSimple
 		TInfoAliado pInfoAliado = pBichoManejable.GetInfoAliado();
 		// Inverse of the flag test used on right click: with flag 128 set the right button sends a
 		// stop order instead of deactivating.
-		return pInfoAliado != null && !pInfoAliado.FlagsGenerales.IsSet(128u);
+		return pInfoAliado != null && !pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO);
 	}
 
 	public override int Serialise(ISavRW _pRW)

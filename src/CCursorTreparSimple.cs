@@ -150,7 +150,7 @@ public class CCursorTreparSimple : CCursorLogicoSimple
 		
 		TInfoAliado pIA = pBichoSeleccionado.GetInfoAliado();
 		
-		if ( (pIA != null) && !(pIA.FlagsGenerales.IsSet(128u)) ) 
+		if ( (pIA != null) && !(pIA.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) ) 
 		{
 			bDesactiva = true;
 		}

@@ -68,7 +68,7 @@ public class CCursorUsarComidaPecesSimple : CCursorLogicoSimple
 				{
 					// Assumes ally info is present; stopping is ordered only while flag 128 is
 					// set.
-					if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(128u))
+					if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 					{
 						pOrdenSal.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}
@@ -125,7 +125,7 @@ public class CCursorUsarComidaPecesSimple : CCursorLogicoSimple
 		
 		TInfoAliado pIA = pBichoManejable.GetInfoAliado();
 		
-		if ( (pIA != null) && (pIA.FlagsGenerales.IsSet(128u)) )
+		if ( (pIA != null) && (pIA.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) )
 		{
 			bDesactiva = false;
 		}
