@@ -133,7 +133,7 @@ public class CASUsarRadio : CAcScript
     {
         // This flag is reported whatever the state, unlike the ladder behaviour, which reports its
         // flags only when not climbing.
-        pInfoAliado.FlagsPuedeUsar.Set(8388608u);
+        pInfoAliado.FlagsPuedeUsar.Set(TObjFlgs.PUEDE_USAR_RADIO);
 
     }
 

@@ -401,8 +401,8 @@ public class CAUUsarEscala : CAcUsuario
         {
             // Outside active climbing, the ally info advertises these usable flags. While peeking,
             // it also exposes the ladder being peeked through.
-            pInfoAliado.FlagsPuedeUsar.Set(64u);
-            pInfoAliado.FlagsPuedeUsar.Set(2097152u);
+            pInfoAliado.FlagsPuedeUsar.Set(CBicho.TFlagsUsar.FU_ESCALA);
+            pInfoAliado.FlagsPuedeUsar.Set(CBicho.TFlagsUsar.FU_ACCESO_A_ESCALA);
         }
         if (m_uEstado == CAUUsarEscala.TEstado.MIRANDO_POR_ESCALA)
         {

@@ -103,7 +103,7 @@ public class CAcUsuario
         m_bEstoySiendoHerido = true;
 
         // Bit 64 stays set until Run_Herido sees the death sequence reach ST_MUERTE_CUMPLIDO.
-        m_pBicho.GetInfoAliado().FlagsGenerales2.Set(64);
+        m_pBicho.GetInfoAliado().FlagsGenerales2.Set(TInfoAliado.FL_ESTOY_SIENDO_HERIDO);
 
       }
     else    bContestado = false;
@@ -265,7 +265,7 @@ public class CAcUsuario
       {
       m_bEstoySiendoHerido = false;
 
-      m_pBicho.GetInfoAliado().FlagsGenerales2.Clear(64);
+      m_pBicho.GetInfoAliado().FlagsGenerales2.Clear(TInfoAliado.FL_ESTOY_SIENDO_HERIDO);
       }
     }
 
