@@ -224,17 +224,13 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
   
   public override int Serialise(ISavRW _pRW)
   {
-    int iRes = 0;
-
     if (_pRW.IsReading())
     {
       // Clearing before a read makes loaded state start from known values.
       BorraVars();
     }
 
-    iRes = base.Serialise(_pRW);
-
-    return iRes;
+    return base.Serialise(_pRW);
   }
 
   ///////////////////////////////////////////////////////////////////////////////////////////////////////

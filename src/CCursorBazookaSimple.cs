@@ -198,16 +198,12 @@ using UnityEngine;
 
     public override int Serialise(ISavRW _pRW)
     {
-      int iRes = 0;
-
       if (_pRW.IsReading())
       {
         BorraVars();
       }
 
-      iRes = base.Serialise(_pRW);
-
-      return iRes;
+      return base.Serialise(_pRW);
     }
 
     private void BorraVars()

@@ -153,17 +153,13 @@ public class CCursorEscalaDeSabanasSimple : CCursorLogicoSimple
     //
     public override int Serialise(ISavRW _pRW)
     {
-        int resultado = 0;
-
         if (_pRW.IsReading() == true)
         {
             // On load the vars are cleared before the base reads its own state.
             BorraVars();
         }
 
-        resultado = base.Serialise(_pRW);
-
-        return resultado;
+        return base.Serialise(_pRW);
     }
 
     private void BorraVars()

@@ -175,16 +175,12 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int iEstado = Base.RET_OK;
-
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
 
-		iEstado = base.Serialise(_pRW);
-
-		return iEstado;
+		return base.Serialise(_pRW);
 	}
 
 #region privadas

@@ -100,13 +100,9 @@ public class CCursorQuedateSimple : CCursorLogicoSimple
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int result = 0;
-
 		if (_pRW.IsReading()) BorraVars();
 
-		result = base.Serialise(_pRW);
-
-		return result;
+		return base.Serialise(_pRW);
 	}
 
 	void BorraVars()

@@ -160,16 +160,12 @@ public class CCursorTreparSimple : CCursorLogicoSimple
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int iRes = 0;
-
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
 
-		iRes = base.Serialise(_pRW);
-
-		return iRes;
+		return base.Serialise(_pRW);
 	}
 
 	void BorraVars()

@@ -135,16 +135,12 @@ public class CCursorUsarComidaPecesSimple : CCursorLogicoSimple
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int iRes = 0;
-
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
 
-		iRes = base.Serialise(_pRW);
-
-		return iRes;
+		return base.Serialise(_pRW);
 	}
 
 	void BorraVars()

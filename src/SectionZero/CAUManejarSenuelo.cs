@@ -186,16 +186,13 @@ namespace SectionZero
 
     public override int Serialise(ISavRW _pRW)
 	{
-      int iResultado = 0;
 	  if (_pRW.IsReading())
       {
         BorraVars();
       }
 
       // Serializa lo de su clase base
-      iResultado = base.Serialise(_pRW);
-
-      return iResultado;
+      return base.Serialise(_pRW);
 	}
 
     void BorraVars()
