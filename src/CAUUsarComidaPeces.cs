@@ -108,11 +108,7 @@ public class CAUUsarComidaPeces : CAcUsuario
 
 	public override bool CompruebaEstasActiva()
 	{
-		bool bRes = false;
-
-		bRes = m_uEstado != (int)Estados.INACTIVO;
-
-		return (bRes);
+		return (m_uEstado != (int)Estados.INACTIVO);
 	}
 
 	public override bool CompruebaPuedesSerDesactivada()

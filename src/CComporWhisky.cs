@@ -215,20 +215,19 @@ public class CComporWhisky : CCompor
         //-------------------------------------------------------------------//
     public override int Attach(CBicho pBicho)
         {
-            int iResultado = 0;
-            iResultado = base.Attach(pBicho);
+            int iResultado = base.Attach(pBicho);
             if(iResultado == Base.RET_OK)
             {
                 // The path tool is created, initialised and attached in that order. Each step runs
                 // only if the one before returned 0.
                 iResultado = PathManager.PM_CreatePathTool(ref m_pPathTool);
-                if(m_pPathTool != null && iResultado == 0)
+                if(m_pPathTool != null && iResultado == Base.RET_OK)
                 {
                     iResultado = m_pPathTool.Init();
-                    if(iResultado == 0)
+                    if(iResultado == Base.RET_OK)
                     {
                         iResultado = m_pPathTool.Attach(pBicho);
-                    }//fin -if(iResultado == 0)-
+                    }//fin -if(iResultado == Base.RET_OK)-
                 }//fin -if(m_pPathTool != null)-
                 if(iResultado == Base.RET_OK)
                 {
