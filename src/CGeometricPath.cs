@@ -217,7 +217,7 @@ public class CGeometricPath : ISavRWSerialise
     public uint GetNumNodosTransfer()
     {
         uint i;
-        uint n = 0;
+        uint uNumTransfers = 0;
 
         // Comprobando paranoicamente
         if (IsOk() == true)
@@ -228,12 +228,12 @@ public class CGeometricPath : ISavRWSerialise
 
                 if (pNode != null && pNode.IsTransfer() == true)
                 {
-                    n++;
+                    uNumTransfers++;
                 }
             }
         }
 
-        return n;
+        return uNumTransfers;
     }
 
     /// <summary>
@@ -243,13 +243,13 @@ public class CGeometricPath : ISavRWSerialise
     public uint GetOrdenTransfer(uint uNumeroDeTransfer)
     {
         uint i;
-        uint n = 0;
-        uint z = 0;
-        uint u = GetNumNodosTransfer();
+        uint uTransfersVistos = 0;
+        uint uOrdenNodo = 0;
+        uint uNumTransfers = GetNumNodosTransfer();
         bool fin = false;
 
         // Comprobando paranoicamente
-        if ((IsOk() == true) && (u > 0) && (uNumeroDeTransfer < u))
+        if ((IsOk() == true) && (uNumTransfers > 0) && (uNumeroDeTransfer < uNumTransfers))
         {
             for (i = 0; (fin == false) && (i < GetnNodes()); i++)
             {
@@ -259,16 +259,16 @@ public class CGeometricPath : ISavRWSerialise
                 {
                     // The post-increment compares the count of transfers seen before this node, so
                     // the first transfer matches 0.
-                    if (n++ == uNumeroDeTransfer)
+                    if (uTransfersVistos++ == uNumeroDeTransfer)
                     {
-                        z = i;
+                        uOrdenNodo = i;
                         fin = true;
                     }
                 }
             }
         }
 
-        return z;
+        return uOrdenNodo;
     }
 
     public void SetFlagParada(bool bHayQuePararAntesDeMoverse)

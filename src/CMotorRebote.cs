@@ -57,8 +57,8 @@ public class CMotorRebote : CMotor
 		    CMapa   pmap = psec.GetMapa();
             TPared ppared = null;
 		    TVector3 vchoque = new TVector3();
-		    bool   osal = false;
-		    while (!osal && choca_con_algo(pmap,vpos,vposdest,psec,ref vchoque,ref psecdest,ref ppared))
+		    bool   salir = false;
+		    while (!salir && choca_con_algo(pmap,vpos,vposdest,psec,ref vchoque,ref psecdest,ref ppared))
 		    {
 			    if (ppared!=null) // ha chocado con una pared que es frontera entre sectores
 			    {
@@ -74,7 +74,7 @@ public class CMotorRebote : CMotor
 				    else // ha chocado con una pared de cierre del mapa
 				    {
 					    SetEstadoPublico(TEstado.ST_FALLADO);
-					    osal = true;
+					    salir = true;
 				    }
 			    }
 			    else // ha impactado contra el suelo
@@ -83,12 +83,12 @@ public class CMotorRebote : CMotor
 				    // target is under the floor.
 				    choca_con_suelo(ref vposdest,vchoque.z-vposdest.z);
 				    psecdest = pmap.FindSectorCercano(vchoque,vposdest,psecdest); 
-				    osal = (GetEstado()==TEstado.ST_CUMPLIDO);
+				    salir = (GetEstado()==TEstado.ST_CUMPLIDO);
 			    }
 		    }
 
 		    // On failure or completion the body keeps its previous position and sector.
-		    if (!osal) 
+		    if (!salir) 
 		    {
 			    m_pBicho.SetPos(vposdest);
 			    m_pBicho.SetSector(psecdest);
@@ -135,7 +135,7 @@ public class CMotorRebote : CMotor
 	    TVector2         vfp=_ppared.GetCoordFinal();
 	    float         incx=vfp.x-vip.x;
 	    float         incy=vfp.y-vip.y;
-        float         ddd= Geometry.geom2d_signed_dist_point_to_segment(_vposdest.x,_vposdest.y,vip.x,vip.y,incx,incy);
+        float         distpared= Geometry.geom2d_signed_dist_point_to_segment(_vposdest.x,_vposdest.y,vip.x,vip.y,incx,incy);
 	    // Se calcula el director con respecto a la recta de la pared
 
 	    TVector2 vdirsubi;
@@ -149,7 +149,7 @@ public class CMotorRebote : CMotor
 	    GlobalMembers.NormalizeVector(ref vdirector);
 	    // Shifting by minus twice the signed distance along the unit normal mirrors the target
 	    // across the wall line.
-	    GlobalMembers.ScaleVector(ref vdirector,vdirector,2.0f*-ddd);
+	    GlobalMembers.ScaleVector(ref vdirector,vdirector,2.0f*-distpared);
 	    _vposdest.x+=vdirector.x;
 	    _vposdest.y+=vdirector.y;
 

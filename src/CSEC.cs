@@ -425,9 +425,9 @@ public class CSEC
 				// Si no se ha calculado con el raytrace, probablemente sea más complicado el tema, y calculemos la ruta desde donde pueda andar el orbo a la posición de agua
 				CAbstractPath pPath = new CAbstractPath();
 				pPath.Init();
-				var epr = RutasAAgua.RI_CalculaRutaAAgua(_pLanzador, _pLanzador.m_DescPos.Posicion, _pLanzador.GetSector(), _vPosAgua, _pSecAgua, pPath);
+				var resultadoRuta = RutasAAgua.RI_CalculaRutaAAgua(_pLanzador, _pLanzador.m_DescPos.Posicion, _pLanzador.GetSector(), _vPosAgua, _pSecAgua, pPath);
 
-				if (epr != RutasAAgua.EPathResult.eRA_Imposible)
+				if (resultadoRuta != RutasAAgua.EPathResult.eRA_Imposible)
 				{
 					b8 bEncontrado = false;
 
@@ -677,7 +677,7 @@ public class CSEC
 		float gx = _p1.x - _p0.x;
 		float gy = _p1.y - _p0.y;
 
-		for (uint32 j = 0, n2 = _pDestSec.GetNumParedes(); auxnumtangentes < 2 && j < n2; j++)
+		for (uint32 j = 0, numParedes = _pDestSec.GetNumParedes(); auxnumtangentes < 2 && j < numParedes; j++)
 		{
 			TPared pPared = _pDestSec.GetPared(j);
 			TVector2 coordInicial = pPared.GetCoordInicial();
