@@ -451,17 +451,17 @@ public class CAUUsarEscala : CAcUsuario
                 m_pComporUsuario.ActivaIniciativaPropia(true);
                 var corre = (pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE);
                 m_pEscala = pOrdenUsuario.u.pBicho;
-                var ue = (TInfoEscala)m_pEscala.GetInfoEspecial();
+                var infoEscala = (TInfoEscala)m_pEscala.GetInfoEspecial();
                 var descEscBajo = new TDescriptorPosicion();
                 var descEscAlto = new TDescriptorPosicion();
-                descEscBajo.Posicion = ue.GetPuntoBajo();
-                descEscBajo.pSector = ue.GetSectorBajo(false);
-                descEscAlto.Posicion = ue.GetPuntoAlto();
-                descEscAlto.pSector = ue.GetSectorAlto();
+                descEscBajo.Posicion = infoEscala.GetPuntoBajo();
+                descEscBajo.pSector = infoEscala.GetSectorBajo(false);
+                descEscAlto.Posicion = infoEscala.GetPuntoAlto();
+                descEscAlto.pSector = infoEscala.GetSectorAlto();
                 var uEstadoLogicoMovActual = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
                 // A ladder deployed from a window can only be reached from its low point, and that
                 // point needs a sector. Otherwise the shorter path to either end is chosen.
-                if (ue.EstaDesplegadaDesdeVentana())
+                if (infoEscala.EstaDesplegadaDesdeVentana())
                 {
                     if (descEscBajo.pSector != null)
                     {
@@ -553,13 +553,13 @@ public class CAUUsarEscala : CAcUsuario
     }
 
     /// <summary>
-    /// This assumes the motor currently holds a ladder. ue is read but not used.
+    /// This assumes the motor currently holds a ladder. infoEscala is read but not used.
     /// </summary>
     private void GestionaOrdenMirarPorVentanaDesdeEscala()
     {
         m_bOrdenMirar = true;
         m_pEscala = m_pBicho.GetMotor().GetEscala();
-        var ue = (TInfoEscala)m_pEscala.GetInfoEspecial();
+        var infoEscala = (TInfoEscala)m_pEscala.GetInfoEspecial();
         m_pBicho.GetMotor().SubeParaAsomarte();
         m_uEstado = CAUUsarEscala.TEstado.SUBIENDO_PARA_MIRAR;
     }

@@ -84,8 +84,8 @@ public class CCursorEscalaDeSabanasSimple : CCursorLogicoSimple
     {
         if (pInfoPulsacion != null && pBichoSeleccionado != null)
         {
-            TOrdenUsuario ou = new TOrdenUsuario();
-            ou.RellenaValoresPorDefecto();
+            TOrdenUsuario nuevaorden = new TOrdenUsuario();
+            nuevaorden.RellenaValoresPorDefecto();
             TDescPosicionCursor pDescPosCursor = pInfoPulsacion.pDescPosCursor;
             switch (pInfoPulsacion.pEvInput.Tipo) {
                 //-------
@@ -95,13 +95,13 @@ public class CCursorEscalaDeSabanasSimple : CCursorLogicoSimple
                     // The stop order is only sent when the selected ally has flag 128 set in its
                     // general flags; otherwise the order keeps its default verb.
                     if (infoAliado != null && infoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) {
-                        ou.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
+                        nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 						// The wall position is created on demand so the null sector can be written
 						// without a null dereference.
-						if (ou.u.InfoPared.Pos == null) {
-							ou.u.InfoPared.Pos = new TDescriptorPosicion();
+						if (nuevaorden.u.InfoPared.Pos == null) {
+							nuevaorden.u.InfoPared.Pos = new TDescriptorPosicion();
 						}
-                        ou.u.InfoPared.Pos.pSector = null;
+                        nuevaorden.u.InfoPared.Pos.pSector = null;
                     }
                     break;
                 //-------
@@ -110,29 +110,29 @@ public class CCursorEscalaDeSabanasSimple : CCursorLogicoSimple
                 case TEvInput.TTipo.LEFTDOUBLECLICK:
                     // Doble clicks o clicks.
                     if (pInfoPulsacion.pEvInput.Tipo == TEvInput.TTipo.LEFTDOUBLECLICK) {
-                        ou.m_Modo = TOrdenUsuario.Modo.Val.CORRE;
+                        nuevaorden.m_Modo = TOrdenUsuario.Modo.Val.CORRE;
                     }
 
                     if (pDescPosCursor != null) {
                         // A window under the cursor takes priority over the wall behind it.
                         if (pDescPosCursor.pBichoBajoCursor != null && EsSensibleABicho(pDescPosCursor.pBichoBajoCursor, pBichoSeleccionado)) {
-                            ou.m_Verbo = TOrdenUsuario.Verbo.Val.V_SACA_ESCALA_SABANA_POR_VENTANA;
-                            ou.u.pBicho = pDescPosCursor.pBichoBajoCursor;
+                            nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_SACA_ESCALA_SABANA_POR_VENTANA;
+                            nuevaorden.u.pBicho = pDescPosCursor.pBichoBajoCursor;
                         } else if (pDescPosCursor.pPared != null && pDescPosCursor.pPared.PuedeDesplegarEscala(pInfoPulsacion.pDescPosCursor.PosMundo, true)) {
-                            ou.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_ESCALA_SABANA;
-                            if (ou.u.InfoPared.Pos == null) {
-                                ou.u.InfoPared.Pos = new TDescriptorPosicion();
+                            nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_ESCALA_SABANA;
+                            if (nuevaorden.u.InfoPared.Pos == null) {
+                                nuevaorden.u.InfoPared.Pos = new TDescriptorPosicion();
                             }
-                            ou.u.InfoPared.Pos.Posicion = pInfoPulsacion.pDescPosCursor.PosMundo;
-                            ou.u.InfoPared.Pos.pSector = pInfoPulsacion.pDescPosCursor.pSector;
-                            ou.u.InfoPared.pPared = pInfoPulsacion.pDescPosCursor.pPared;
+                            nuevaorden.u.InfoPared.Pos.Posicion = pInfoPulsacion.pDescPosCursor.PosMundo;
+                            nuevaorden.u.InfoPared.Pos.pSector = pInfoPulsacion.pDescPosCursor.pSector;
+                            nuevaorden.u.InfoPared.pPared = pInfoPulsacion.pDescPosCursor.pPared;
                         }
                     }
                     break;
             }
             // The order is sent even when no case set a verb, so clicks that hit nothing still
             // dispatch the defaults from RellenaValoresPorDefecto.
-            MandaOrden(ou, false);
+            MandaOrden(nuevaorden, false);
         }
     }
 

@@ -36,14 +36,14 @@ public class CGestorEscalas : ISavRWSerialise
 
         if (pEscala != null)
         {
-            TInfoEscala ie = (TInfoEscala)pEscala.GetInfoEspecial();
+            TInfoEscala infoEscala = (TInfoEscala)pEscala.GetInfoEspecial();
 
             // A ladder is listed and linked only when neither wall already has a usable ladder;
             // otherwise it is not added and false is returned.
-            if (!ie.GetParedSubida().TieneEscalaUsable() && !ie.GetParedBajada().TieneEscalaUsable())
+            if (!infoEscala.GetParedSubida().TieneEscalaUsable() && !infoEscala.GetParedBajada().TieneEscalaUsable())
             {
                 m_Escalas.Inserta(pEscala);
-                bRetorno = ie.GetParedSubida().AsociaEscala(pEscala);
+                bRetorno = infoEscala.GetParedSubida().AsociaEscala(pEscala);
             }
         }
 
@@ -62,22 +62,22 @@ public class CGestorEscalas : ISavRWSerialise
 
                 if (ReferenceEquals(escala, pEscala))
                 {
-                    TInfoEscala ie = (TInfoEscala)(escala.GetInfoEspecial());
+                    TInfoEscala infoEscala = (TInfoEscala)(escala.GetInfoEspecial());
 
-                    ie.GetParedSubida().TieneEscalaUsable();
-                    ie.GetParedBajada().TieneEscalaUsable();
+                    infoEscala.GetParedSubida().TieneEscalaUsable();
+                    infoEscala.GetParedBajada().TieneEscalaUsable();
 
-                    if (ie.GetParedSubida().TieneEscalaUsable() && ie.GetParedBajada().TieneEscalaUsable())
+                    if (infoEscala.GetParedSubida().TieneEscalaUsable() && infoEscala.GetParedBajada().TieneEscalaUsable())
                     {
                         // Automatic ladders need both walls unlinked to succeed; others unlink
                         // only the upper wall.
-                        if (ie.EsAutomatica())
+                        if (infoEscala.EsAutomatica())
                         {
-                            bRetorno = ie.GetParedSubida().DesAsociaEscala() && ie.GetParedBajada().DesAsociaEscala();
+                            bRetorno = infoEscala.GetParedSubida().DesAsociaEscala() && infoEscala.GetParedBajada().DesAsociaEscala();
                         }
                         else
                         {
-                            bRetorno = ie.GetParedSubida().DesAsociaEscala();
+                            bRetorno = infoEscala.GetParedSubida().DesAsociaEscala();
                         }
 
                         PathManager.PM_ProcessChange_EscalaOff(pEscala);
