@@ -126,11 +126,11 @@ public class IdAliado
 
   public static CBicho GetPunteroAliadoPorId(IdAliado.Val Id)
   {
-    int n = (int)Id;
+    int indice = (int)Id;
     // ID_NULO, ID_CANTIDAD (12) and ID_SKULL (13) all yield null here.
-    if( n<=0 || n>=NUM_ALIADOS ) return null;
+    if( indice<=0 || indice>=NUM_ALIADOS ) return null;
 
-    return s_Aliados[n].pBicho;
+    return s_Aliados[indice].pBicho;
   }
 
   public static IdAliado.Val GetIdAliadoPorToken(string pszToken)

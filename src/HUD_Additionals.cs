@@ -18,11 +18,11 @@ public class HUD_Additionals : MonoBehaviour{
     public void enableAdditional(IdElem.Val aUiElementId, bool aSetting){
 
         for(int i = 0; i < transform.childCount; i++){
-            HUD_additionalItem temp = transform.GetChild(i).GetComponent<HUD_additionalItem>();
+            HUD_additionalItem additionalItem = transform.GetChild(i).GetComponent<HUD_additionalItem>();
 
-            if(temp && temp.isElementID(aUiElementId)){
+            if(additionalItem && additionalItem.isElementID(aUiElementId)){
 
-                temp.gameObject.SetActive(aSetting);                
+                additionalItem.gameObject.SetActive(aSetting);                
 
             }
         }
@@ -33,10 +33,10 @@ public class HUD_Additionals : MonoBehaviour{
      public void lockAdditional(IdElem.Val aUiElementId, bool aSetting){
 
         for(int i = 0; i < transform.childCount; i++){
-            HUD_additionalItem temp = transform.GetChild(i).GetComponent<HUD_additionalItem>();
+            HUD_additionalItem additionalItem = transform.GetChild(i).GetComponent<HUD_additionalItem>();
 
-            if(temp && temp.isElementID(aUiElementId)){
-                Button thisButton = temp.gameObject.GetComponent<Button>();
+            if(additionalItem && additionalItem.isElementID(aUiElementId)){
+                Button thisButton = additionalItem.gameObject.GetComponent<Button>();
 
                 if (thisButton != null) {
                     thisButton.interactable = !aSetting;
