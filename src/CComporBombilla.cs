@@ -46,7 +46,7 @@ public class CComporBombilla : CCompor
             // A missing POS_TARGET_LUZ makes Init fail: every step after this one is skipped,
             // including the base Init.
             if (pSub == null) {
-                iResultado = 1;
+                iResultado = Base.RET_FAIL;
             }
         }
 

@@ -405,7 +405,7 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 				if (!CSEC.SectorEsValido(ppSectorValido, pBicho, TTipoMovilidad.TMOV_ALIADO_ANFIBIO)
 					&& pBicho.GetSector() != null && CSEC.PuntoValidoMasCercano(PosObjetivo, ppSectorValido, pBicho, ref ppSectorValido, ref PosValida, TTipoMovilidad.TMOV_ALIADO) == false)
 				{
-					eRes = 1;
+					eRes = Base.RET_FAIL;
 				}
 			
 				// Siguiente bicho.

@@ -35,7 +35,7 @@ public class CMotorMina : CMotor
 
     public override int Init(CMsb pMsb, CBicho pBicho)
     {
-        int iRes = 1;
+        int iRes = Base.RET_FAIL;
         End();
         if (base.Init(pMsb, pBicho) == Base.RET_OK)
         {

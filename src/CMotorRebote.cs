@@ -8,7 +8,7 @@ public class CMotorRebote : CMotor
     public  int Init(CBicho _pbicho)
     {
 
-	    int uRdo=1;
+	    int uRdo=Base.RET_FAIL;
 
 	    // Any earlier state is released before initialising again.
 	    End();

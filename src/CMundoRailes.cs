@@ -115,11 +115,11 @@ public class CMundoRailes
 			{
 				m_uNumDeSistemasDeRailes = uNumSys;
 
-				iRET = 0;
+				iRET = Base.RET_OK;
 			}
 		}
 		else
-			iRET = 0;
+			iRET = Base.RET_OK;
 
 		return iRET;
 	}
