@@ -681,26 +681,26 @@ public class CEscala : ISavRWSerialise
                 // skipped, and the key lookup is repeated for every iteration.
                 for (i = 0; i < pMsb.FindKey("POSES").GetNumIndexed(); i++)
                 {
-                    var pAux = pMsb.FindKey("POSES").GetByIndex(i);
-                    if (pAux != null)
+                    var pMsbPose = pMsb.FindKey("POSES").GetByIndex(i);
+                    if (pMsbPose != null)
                     {
                         var pPose = new TPoseCostumbrista();
                         pPose.Borravars();
                         // The entry's own string is read and ignored; only its keyed values are
                         // used.
-                        pAux.GetStr();
-                        pAux.FindKeyedVector3("XYZ", ref pPose.DescPos.Posicion);
-                        sEsc = pAux.FindKeyedStr("ESC");
+                        pMsbPose.GetStr();
+                        pMsbPose.FindKeyedVector3("XYZ", ref pPose.DescPos.Posicion);
+                        sEsc = pMsbPose.FindKeyedStr("ESC");
                         iEsc = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(sEsc);
                         pPose.DescPos.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)iEsc).FindSector3D(pPose.DescPos.Posicion);
-                        pPose.Angulo = TAngulo.MakeAnguloGrados(pAux.FindKeyedFloat("ANGULO"));
-                        string sAnim = pAux.FindKeyedStr("ANIMACION1");
+                        pPose.Angulo = TAngulo.MakeAnguloGrados(pMsbPose.FindKeyedFloat("ANGULO"));
+                        string sAnim = pMsbPose.FindKeyedStr("ANIMACION1");
                         pPose.Anim1 = CInfoAnim.ENUMSEC_FindByName(sAnim);
-                        sAnim = pAux.FindKeyedStr("ANIMACION2");
+                        sAnim = pMsbPose.FindKeyedStr("ANIMACION2");
                         pPose.Anim2 = CInfoAnim.ENUMSEC_FindByName(sAnim);
                         // Fraction for mixing the second animation into the first, read as given
                         // with no clamping.
-                        pPose.fPorcentajeAnim2 = pAux.FindKeyedFloat("PORCENTAJEANIM2");
+                        pPose.fPorcentajeAnim2 = pMsbPose.FindKeyedFloat("PORCENTAJEANIM2");
 
                         pAcc.PosesCostumbristas.Inserta(pPose);
                     }

@@ -33,9 +33,9 @@ public class CVisualGraficoBitmapSonido : CVisualGrafico {
 		this.m_pBitmap = null;
 
 		if (Init() == 0) {
-			GameObject blahObject = GameToUnity.GetSonicBitmapPrefab();
-			if (blahObject != null) {
-				this.m_sonicBitmapInstance = GameToUnity.InstantiatePrefabInWorld(blahObject, "POLY")
+			GameObject sonicBitmapPrefab = GameToUnity.GetSonicBitmapPrefab();
+			if (sonicBitmapPrefab != null) {
+				this.m_sonicBitmapInstance = GameToUnity.InstantiatePrefabInWorld(sonicBitmapPrefab, "POLY")
 					.GetComponentInChildren<SonicBitmapInstance>();
 				if (this.m_sonicBitmapInstance != null) {
 					this.m_sonicBitmapInstance.name = "Distortion";

@@ -121,20 +121,20 @@ public class MainMenu : MonoBehaviour
         GameCursor.HideCursor(aSetting);
 
         // Disable 3D Elements
-        Camera cmr = Camera.main;
+        Camera mainCamera = Camera.main;
         // Camera.main must exist here; there is no null check.
-        cmr.clearFlags = aSetting ? CameraClearFlags.SolidColor : CameraClearFlags.Skybox;
+        mainCamera.clearFlags = aSetting ? CameraClearFlags.SolidColor : CameraClearFlags.Skybox;
 
-        PostProcessLayer ppl = cmr.GetComponent<PostProcessLayer>();
-        if (ppl)
+        PostProcessLayer postProcessLayer = mainCamera.GetComponent<PostProcessLayer>();
+        if (postProcessLayer)
         {
-            ppl.enabled = !aSetting;
+            postProcessLayer.enabled = !aSetting;
         }
 
-        PostProcessVolume ppv = cmr.GetComponent<PostProcessVolume>();
-        if (ppv)
+        PostProcessVolume postProcessVolume = mainCamera.GetComponent<PostProcessVolume>();
+        if (postProcessVolume)
         {
-            ppv.enabled = !aSetting;
+            postProcessVolume.enabled = !aSetting;
         }
 
         AudioUI audio = FEManager.Instance().GetComponent<AudioUI>();
