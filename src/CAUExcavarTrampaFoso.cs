@@ -150,7 +150,7 @@ public class CAUExcavarTrampaFoso : CAcUsuario
 			if (pContenedor.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_PALA))
 			{
 				// Flag 45 marks a shovel carried in the character's container for the ally info.
-				pInfoAliado.FlagsLleva.SetFlagNum(45);
+				pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_PALA);
 			}
 		}
 	}

@@ -206,27 +206,27 @@ public class CAUPonerseTraje : CAcUsuario
 						switch(((TInfoTraje)InfoBicho.pBicho.GetInfoEspecial()).TipoTraje)
 						{
 							case TTipoTraje.TRAJENIEVE:								
-								pInfoAliado.FlagsLleva.SetFlagNum(47u);
+								pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_TRAJE_NIEVE);
 								break;
 							case TTipoTraje.TRAJEBUZO:								
-								pInfoAliado.FlagsLleva.SetFlagNum(32u);
+								pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_EQUIPO_BUCEO);
 								break;															
 							case TTipoTraje.TRAJEPRESO:			
 														
-								pInfoAliado.FlagsLleva.SetFlagNum(49u);
+								pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_TRAJE_PRESO);
 								break;
 							case TTipoTraje.VESTIDONATACHA:
 								if(((TInfoTraje)InfoBicho.pBicho.GetInfoEspecial()).Aspecto==TipoAspecto.ASPECTO_CHINA)
 								{
-									pInfoAliado.FlagsLleva.SetFlagNum(40u);
+									pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_VESTIDONATACHA_JAPO);
 								}
 								else
 								{
-									pInfoAliado.FlagsLleva.SetFlagNum(39u);
+									pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_VESTIDONATACHA);
 								}
 								break;
 							case TTipoTraje.TRAJENIEVEALIADO:
-								pInfoAliado.FlagsLleva.SetFlagNum(59u);
+								pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_TRAJE_NIEVE_ALIADO);
 								break;
 							case TTipoTraje.UNIFORME:
 								// Japanese uniforms set a flag only at rank 1. Other ranks set
@@ -235,7 +235,7 @@ public class CAUPonerseTraje : CAcUsuario
 								{
 									if(((TInfoTraje)InfoBicho.pBicho.GetInfoEspecial()).RangoTraje == 1)
 									{
-										pInfoAliado.FlagsLleva.SetFlagNum(63u);
+										pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_DISFRAZ_SOLDADO_JAPONES);
 									}
 								}
 								else
@@ -243,13 +243,13 @@ public class CAUPonerseTraje : CAcUsuario
 									switch(((TInfoTraje)InfoBicho.pBicho.GetInfoEspecial()).RangoTraje)
 									{
 										case 1:
-											pInfoAliado.FlagsLleva.SetFlagNum(15u);
+											pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_DISFRAZ_SOLDADO);
 											break;
 										case 2:
-											pInfoAliado.FlagsLleva.SetFlagNum(17u);
+											pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_DISFRAZ_CABO);
 											break;
 										case 3:
-											pInfoAliado.FlagsLleva.SetFlagNum(18u);
+											pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_DISFRAZ_OFICIAL);
 											break;
 									}
 								}							

@@ -217,7 +217,7 @@ public class CAUPrismaticos : CAcUsuario
 		{
 			if (BuscaPrismaticos() != null)
 			{
-				pInfoAliado.FlagsLleva.SetFlagNum(25u);
+				pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_PRISMATICOS);
 			}
 
 			// Only a window target is reported as the transfer being looked through, and only
