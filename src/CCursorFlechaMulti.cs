@@ -32,16 +32,12 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 	
 	public override bool EsSensibleABicho(CBicho pBicho, CLinkedListPtr<CBicho> pListaBichosManejables)
 	{
-		bool bSensible = false;
-		
-		return bSensible;
+		return false;
 	}
 	
 	public override bool EsSensibleAArea(CArea pAreaBajoCursor, CLinkedListPtr<CBicho> pListaBichosManejables)
 	{
-		bool bSensible = false;
-		
-		return bSensible;
+		return false;
 	}
 
 	public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CLinkedListPtr<CBicho> pListaBichosManejables)
@@ -66,9 +62,7 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 	
 	public override bool CompruebaBotonDerechoDesactiva()
 	{
-		bool bBotonValido = false;
-		
-		return bBotonValido;
+		return false;
 	}
 
 	public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CLinkedListPtr<CBicho> pListaBichosManejables)

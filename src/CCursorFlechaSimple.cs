@@ -31,16 +31,12 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 	
 	public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado)
 	{
-		bool bSensible = false;
-
-		return bSensible;
+		return false;
 	}
 
 	public override bool EsSensibleAArea(CArea pAreaBajoCursor, CBicho pBichoSeleccionado)
 	{
-		bool bSensible = false;
-
-		return bSensible;
+		return false;
 	}
 		
 	public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoSeleccionado)
@@ -90,9 +86,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 
 	public override bool CompruebaBotonDerechoDesactiva(CBicho pBichoSeleccionado)
 	{
-		bool bBotonValido = false;
-		
-		return bBotonValido;
+		return false;
 	}
 
 	public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CBicho pBichoSeleccionado)
