@@ -71,8 +71,8 @@ public class RegistroVistas {
     /// </summary>
     public static void InicializaTablaRegistroVista() {
         for (int i = 0; (i < TablaRegistroCVista.Length); i++) {
-            CVista l_Obj = TablaRegistroCVista[i].ctorFuncion();
-            TablaRegistroCVista[i].VMT = l_Obj.GetType();
+            CVista l_Vista = TablaRegistroCVista[i].ctorFuncion();
+            TablaRegistroCVista[i].VMT = l_Vista.GetType();
         }
     }
 
