@@ -180,10 +180,10 @@ public class CGestorParedesRotas : ISavRWSerialise
 		m_TParedRota_Iter.Set(m_ParedesRotas, true);
 		while (!m_TParedRota_Iter.IsAtEnd)
 		{
-			TParedRota _ = (TParedRota)m_TParedRota_Iter;			
+			TParedRota pParedRota = (TParedRota)m_TParedRota_Iter;			
 			// Every piece in the list comes from CreaParedRota or a load, and both give it an
 			// animator.
-			_.pAnimador.Run(_.pSector, _.aAngulo, _.vPosicion, false);
+			pParedRota.pAnimador.Run(pParedRota.pSector, pParedRota.aAngulo, pParedRota.vPosicion, false);
 			m_TParedRota_Iter++;
 		}	
 		m_TParedRota_Iter.End();
@@ -194,10 +194,10 @@ public class CGestorParedesRotas : ISavRWSerialise
 		m_TParedRota_Iter.Set(m_ParedesRotas, true);
 		while (!m_TParedRota_Iter.IsAtEnd)
 		{
-			TParedRota _ = (TParedRota)m_TParedRota_Iter;			
-			m_BeforeDraw_DescPos.Posicion = _.vPosicion;
-			m_BeforeDraw_DescPos.pSector = _.pSector;
-			_.pAnimador.BeforeDraw(_.aAngulo, m_BeforeDraw_DescPos, (uint)_.iEscenario);
+			TParedRota pParedRota = (TParedRota)m_TParedRota_Iter;			
+			m_BeforeDraw_DescPos.Posicion = pParedRota.vPosicion;
+			m_BeforeDraw_DescPos.pSector = pParedRota.pSector;
+			pParedRota.pAnimador.BeforeDraw(pParedRota.aAngulo, m_BeforeDraw_DescPos, (uint)pParedRota.iEscenario);
 			m_TParedRota_Iter++;
 		}	
 		m_TParedRota_Iter.End();
