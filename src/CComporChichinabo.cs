@@ -31,7 +31,7 @@ public class CComporChichinabo : CCompor
         End();
         BorraVars();
         int iResult = base.Init(pMsb);
-        if (iResult == 0)
+        if (iResult == Base.RET_OK)
         {
             m_InfoChichinabo.iNumChichinabo = pMsb.FindKeyedInt("ID_CHICHINABO", 0);
         }
@@ -57,7 +57,7 @@ public class CComporChichinabo : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iResult = base.Attach(pBicho);
-        if (iResult == 0)
+        if (iResult == Base.RET_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CHICHINABO, m_InfoChichinabo);
             // Uses the same pick-up flag as the bear trap.

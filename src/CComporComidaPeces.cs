@@ -43,7 +43,7 @@ public class CComporComidaPeces : CCompor
 	public override int Attach(CBicho pBicho)
 	{
 		int result = base.Attach(pBicho);
-		if (result == 0)
+		if (result == Base.RET_OK)
 		{
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PECES, (object)m_InfoComidaPeces);
 			m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);

@@ -20,7 +20,7 @@ public class CComporGranadaGranadero : CCompor
         BorraVars();
         int iRes = base.Init(pMsb);
 
-        if (iRes == 0)
+        if (iRes == Base.RET_OK)
         {
             // Without NUMBALAS the launcher fires without limit: the grenadier's own grenade count
             // (NUM_GRANADAS in its script) is what runs out.
@@ -71,7 +71,7 @@ public class CComporGranadaGranadero : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iRes = base.Attach(pBicho);
-        if (iRes == 0)
+        if (iRes == Base.RET_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_GRANADA_GRANADERO, m_Info);
             // Same pick-up flag as the other guns.

@@ -125,7 +125,7 @@ public class CComporMolotov : CCompor
     public override int  Attach ( CBicho pBicho  )
     { 
 	    int iResult = base.Attach( pBicho );
-	    if ( iResult == 0) 
+	    if ( iResult == Base.RET_OK) 
 	    { 
 		    m_pBicho.SetTipoBicho( TipoBicho.TPB_MOLOTOV, m_Info );
 

@@ -43,7 +43,7 @@ public class CComporMoribundo : CCompor
 	    End();
 
 	    int iResult = base.Init( pMsb );
-        if ( iResult == 0 ) 
+        if ( iResult == Base.RET_OK ) 
 	    { 
 		    //Esto resulta confuso pero los simboles aparecen relamente con el nombre inverso
 		    string psz;

@@ -16,7 +16,7 @@ public class CComporRifleFranco : CCompor
         End();
         BorraVars();
         int iError = base.Init(pMsb);
-        if (iError == 0)
+        if (iError == Base.RET_OK)
         {
             {
                 if (pMsb.FindKey("NUMBALAS") != null)
@@ -68,7 +68,7 @@ public class CComporRifleFranco : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iError = base.Attach(pBicho);
-        if (iError == 0)
+        if (iError == Base.RET_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RIFLEFRANCO, m_Info);
 

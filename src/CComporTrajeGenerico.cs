@@ -21,7 +21,7 @@ public class CComporTrajeGenerico : CCompor
 
 		int iRes = base.Init(pMsb);
 
-		if (iRes == 0)
+		if (iRes == Base.RET_OK)
 		{
 			String InfoTipoTraje = pMsb.FindKeyedStr("TIPOTRAJE", "TRAJENINGUNO");
 			String InfoRango = pMsb.FindKeyedStr("RANGO", "RANGO_NINGUNO");
@@ -99,7 +99,7 @@ public class CComporTrajeGenerico : CCompor
 	{
 		int iRes = base.Attach(pBicho);
 
-		if (iRes == 0)
+		if (iRes == Base.RET_OK)
 		{
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_TRAJEGENERICO, m_Info);
 			m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
