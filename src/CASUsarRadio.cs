@@ -26,7 +26,7 @@ public class CASUsarRadio : CAcScript
 
         int iRes = 1;
 
-        if (base.Init(pMsb) == 0)
+        if (base.Init(pMsb) == Base.RET_OK)
         {
             iRes = 0;
         }

@@ -81,7 +81,7 @@ public class CAUDistraerAleman : CAcUsuario
     Int32 Res = base.Init ( pMsb );
 		
 			// The sounds are preloaded only when the base init succeeded (result 0).
-			if (Res == 0){
+			if (Res == Base.RET_OK){
 				PrimSonidos.PreloadSonido(Base.STR2FLI('E','S','E','1'));
 				PrimSonidos.PreloadSonido(Base.STR2FLI('E','S','E','2'));
 				PrimSonidos.PreloadSonido(Base.STR2FLI('E','S','E','3'));

@@ -23,7 +23,7 @@ public class CAUNadar : CAcUsuario {
     public override int Init(CMsb pMsb) {
         BorraVars();
 
-        if (base.Init(pMsb) == 0) {
+        if (base.Init(pMsb) == Base.RET_OK) {
 	        m_bSoloDeBuzo = pMsb.FindKeyedBool("SOLO_DE_BUZO", false);
         }
         // Init reports success from IsOk, so a base Init failure still returns 1 even though the

@@ -49,7 +49,7 @@ public class CAUPonerseTraje : CAcUsuario
 	{
 		int nRes = 1;
 
-		if( base.Attach( pBicho, pComporUsuario ) == 0 )
+		if( base.Attach( pBicho, pComporUsuario ) == Base.RET_OK )
 		{
 			nRes = 0;
 		}

@@ -35,7 +35,7 @@ public class CAUUsarEscala : CAcUsuario
         var left = default(int);
         BorraVars();
         left = 1;
-        if (base.Init(pMsb) == 0)
+        if (base.Init(pMsb) == Base.RET_OK)
         {
             left = 0;
         }

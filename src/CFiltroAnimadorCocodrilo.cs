@@ -47,7 +47,7 @@ public class CFiltroAnimadorCocodrilo : CFiltroAnimador
         int iLimpiaVars = 0;
         End();
         BorraVars();
-	    if (base.Init(pInfoAnim) == 0)
+	    if (base.Init(pInfoAnim) == Base.RET_OK)
 	    {
             m_pFiltroCocodrilo = new CFiltroCocodrilo();
             GetJointsID(pInfoAnim);

@@ -39,7 +39,7 @@ public class CFiltroAnimadorMorsa : CFiltroAnimador
 		// 0.
 		End();
 		BorraVars();
-		if (base.Init(pInfoAnim)==0)		
+		if (base.Init(pInfoAnim)==Base.RET_OK)		
 		{
 			m_pFiltroMorsa = new CFiltroMorsa();
 			GetJointsID(pInfoAnim);

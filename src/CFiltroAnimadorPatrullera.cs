@@ -63,7 +63,7 @@ public class CFiltroAnimadorPatrullera : CFiltroAnimador
         End();
         BorraVars();
 
-        if (base.Init(pInfoAnim) == 0)
+        if (base.Init(pInfoAnim) == Base.RET_OK)
         {
             m_pFiltroPatrullera = new CFiltroPatrullera();
             GetJointsID(pInfoAnim);
