@@ -418,8 +418,7 @@ public class CAUExcavarTrampaFoso : CAcUsuario
 			sTrampaFosoTxt = FormattableString.Invariant($"   [    .TOKEN {sTrampaToken}    .COLORPUNTOLIBRETA OBJETO    .POS [ .XYZ ( {m_PosDondePonerHoyo.Posicion.x:f} {m_PosDondePonerHoyo.Posicion.y:f} {m_PosDondePonerHoyo.Posicion.z:f} ) .ESC {Globals.g_pMundo.GetGestorEscenarios().GetDescEscenario(m_pBicho.m_nEscenario).GetNombre()} ]    .HTIP TPFS    .VOLCOLISION ( Cilindro [ .RADIO {RADIO_TRAMPA} .ALTURA 0 ] )   .ZONASELECCION ( Charco [ .RADIO {RADIO_TRAMPA} ] )   .LISTAS ( SELE CHOC EJEC VISI )   .COMPORTAMIENTO ( ComporTrampaFoso [ ] )    .ANIMADOR   (     Animador2d     [       .VOL ( Cilindro [ .RADIO {RADIO_TRAMPA} .ALTURA 10 ] )       .ANI HOYO.AN2     ]   ) ] ");
 			CInfoCMsb pInfoMsbTrampa = Globals.g_pGestorCMsb.LoadMsbDesdeCadena( new ByteBuffer(sTrampaFosoTxt), null );
 			pMsbTrampa = pInfoMsbTrampa.GetMsb();
-			CBicho pTrampaFoso = null;
-			pTrampaFoso = new CBicho();
+			CBicho pTrampaFoso = new CBicho();
 			// Only a pit that initialises with 0 is placed in the world and added to the scene,
 			// creature and activatable lists.
 			if (pTrampaFoso != null && pTrampaFoso.Init(pMsbTrampa, null) == 0)

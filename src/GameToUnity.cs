@@ -350,9 +350,7 @@ public static class GameToUnity
 		}
 
 		public static ParticleFunctionality UpdateParticleSystemPos(ParticleFunctionality aSystem, TVector3 aPos, TVector3 aDir) {
-			GameObject gameObject = null;
-
-			gameObject = aSystem.gameObject;
+			GameObject gameObject = aSystem.gameObject;
 			if(gameObject != null) {
 				GameObject worldRoot = World.Instance().gameObject;
 				gameObject.transform.localScale = OriginalGame.Instance().m_objectScale;
