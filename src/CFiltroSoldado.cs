@@ -264,13 +264,13 @@ public class CFiltroSoldado : CFiltroInfoRotacional
 	/// </summary>
 	public void MiraAPunto(TVector3 PosicionBicho, TAngulo AnguloBicho, TVector3 Posicion)
 	{
-		TVector3 left = default(TVector3);
-		TAngulo tAngulo = default(TAngulo);
-		GlobalMembers.SubVector(ref left, PosicionBicho, Posicion);
-		tAngulo.SetAtan2(left.y, left.x);
-		tAngulo.SetResta(tAngulo, AnguloBicho);
+		TVector3 vDiferencia = default(TVector3);
+		TAngulo tAnguloRelativo = default(TAngulo);
+		GlobalMembers.SubVector(ref vDiferencia, PosicionBicho, Posicion);
+		tAnguloRelativo.SetAtan2(vDiferencia.y, vDiferencia.x);
+		tAnguloRelativo.SetResta(tAnguloRelativo, AnguloBicho);
 		this.m_aInfoJoints[(int)this.GetIndice(this.m_nJointCabeza)].fAngulo_Eje_Y = 0f;
-		this.m_aInfoJoints[(int)this.GetIndice(this.m_nJointCabeza)].fAngulo_Eje_Z = 3f * tAngulo.GetRadianes();
+		this.m_aInfoJoints[(int)this.GetIndice(this.m_nJointCabeza)].fAngulo_Eje_Z = 3f * tAnguloRelativo.GetRadianes();
 	}
 	public void MiraAAngulo(TAngulo AnguloVision)
 	{
@@ -316,17 +316,17 @@ public class CFiltroSoldado : CFiltroInfoRotacional
 	}
 	public void ApuntaAPunto(TVector3 PosicionBicho, TAngulo AnguloBicho, TVector3 Posicion)
 	{
-		TVector3 left = default(TVector3);
-		TAngulo tAngulo = default(TAngulo);
-		TAngulo tAngulo2 = default(TAngulo);
-		GlobalMembers.SubVector(ref left, Posicion, PosicionBicho);
-		tAngulo.SetAtan2(left.y, left.x);
-		tAngulo2.SetAtan2(left.z, math.sqrt(left.y * left.y + left.x * left.x));
-		tAngulo2.SetSuma(tAngulo2, TAngulo.MakeAnguloGrados(60f));
+		TVector3 vDiferencia = default(TVector3);
+		TAngulo tRumbo = default(TAngulo);
+		TAngulo tElevacion = default(TAngulo);
+		GlobalMembers.SubVector(ref vDiferencia, Posicion, PosicionBicho);
+		tRumbo.SetAtan2(vDiferencia.y, vDiferencia.x);
+		tElevacion.SetAtan2(vDiferencia.z, math.sqrt(vDiferencia.y * vDiferencia.y + vDiferencia.x * vDiferencia.x));
+		tElevacion.SetSuma(tElevacion, TAngulo.MakeAnguloGrados(60f));
 		// Holds the shoulder at a fixed 90° on Y, so that only the Z turn follows the target's
 		// bearing.
 		this.m_aInfoJoints[(int)this.GetIndice(this.m_nJointHombroDe)].fAngulo_Eje_Y = Base.RadDeGrados(90f);
-		this.m_aInfoJoints[(int)this.GetIndice(this.m_nJointHombroDe)].fAngulo_Eje_Z = tAngulo.GetRadianes();
+		this.m_aInfoJoints[(int)this.GetIndice(this.m_nJointHombroDe)].fAngulo_Eje_Z = tRumbo.GetRadianes();
 	}
 	public void EnganchaModeloObjeto3D(CModelo_Objetos3d pModelo3D)
 	{
@@ -409,24 +409,24 @@ public class CFiltroSoldado : CFiltroInfoRotacional
 		if ((pInfo.uFlags & 64u) != 0u && (pInfo.uFlags & 1u) != 0u)
 		{
 			pInfo.fAngulo_Eje_X = this.AcotaAngulos(pInfo.fMinX, pInfo.fMaxX, pInfo.fAngulo_Eje_X);
-			float fAngulo;
+			float fFactorX;
 			if (pInfo.fAngulo_Eje_X >= 0f)
 			{
 				// This divides by the range limit, so a maximum or minimum of 0 on the principal
 				// axis gives a non-finite factor.
-				fAngulo = pInfo.fAngulo_Eje_X / pInfo.fMaxX;
+				fFactorX = pInfo.fAngulo_Eje_X / pInfo.fMaxX;
 			}
 			else
 			{
-				fAngulo = pInfo.fAngulo_Eje_X / pInfo.fMinX;
+				fFactorX = pInfo.fAngulo_Eje_X / pInfo.fMinX;
 			}
 			if ((pInfo.uFlags & 2u) != 0u)
 			{
-				pInfo.fAngulo_Eje_Y = this.AcotaAnguloConFactor(pInfo.fMinY, pInfo.fMaxY, pInfo.fAngulo_Eje_Y, fAngulo);
+				pInfo.fAngulo_Eje_Y = this.AcotaAnguloConFactor(pInfo.fMinY, pInfo.fMaxY, pInfo.fAngulo_Eje_Y, fFactorX);
 			}
 			if ((pInfo.uFlags & 4u) != 0u)
 			{
-				pInfo.fAngulo_Eje_Z = this.AcotaAnguloConFactor(pInfo.fMinZ, pInfo.fMaxZ, pInfo.fAngulo_Eje_Z, fAngulo);
+				pInfo.fAngulo_Eje_Z = this.AcotaAnguloConFactor(pInfo.fMinZ, pInfo.fMaxZ, pInfo.fAngulo_Eje_Z, fFactorX);
 				// The early returns only skip the end of the method. No further work follows them.
 				return;
 			}
@@ -434,44 +434,44 @@ public class CFiltroSoldado : CFiltroInfoRotacional
 		else if ((pInfo.uFlags & 128u) != 0u && (pInfo.uFlags & 2u) != 0u)
 		{
 			pInfo.fAngulo_Eje_Y = this.AcotaAngulos(pInfo.fMinY, pInfo.fMaxY, pInfo.fAngulo_Eje_Y);
-			float fAngulo2;
+			float fFactorY;
 			if (pInfo.fAngulo_Eje_Y >= 0f)
 			{
-				fAngulo2 = pInfo.fAngulo_Eje_Y / pInfo.fMaxY;
+				fFactorY = pInfo.fAngulo_Eje_Y / pInfo.fMaxY;
 			}
 			else
 			{
-				fAngulo2 = pInfo.fAngulo_Eje_Y / pInfo.fMinY;
+				fFactorY = pInfo.fAngulo_Eje_Y / pInfo.fMinY;
 			}
 			if ((pInfo.uFlags & 1u) != 0u)
 			{
-				pInfo.fAngulo_Eje_X = this.AcotaAnguloConFactor(pInfo.fMinX, pInfo.fMaxX, pInfo.fAngulo_Eje_X, fAngulo2);
+				pInfo.fAngulo_Eje_X = this.AcotaAnguloConFactor(pInfo.fMinX, pInfo.fMaxX, pInfo.fAngulo_Eje_X, fFactorY);
 			}
 			if ((pInfo.uFlags & 4u) != 0u)
 			{
-				pInfo.fAngulo_Eje_Z = this.AcotaAnguloConFactor(pInfo.fMinZ, pInfo.fMaxZ, pInfo.fAngulo_Eje_Z, fAngulo2);
+				pInfo.fAngulo_Eje_Z = this.AcotaAnguloConFactor(pInfo.fMinZ, pInfo.fMaxZ, pInfo.fAngulo_Eje_Z, fFactorY);
 				return;
 			}
 		}
 		else if ((pInfo.uFlags & 256u) != 0u && (pInfo.uFlags & 4u) != 0u)
 		{
 			pInfo.fAngulo_Eje_Z = this.AcotaAngulos(pInfo.fMinZ, pInfo.fMaxZ, pInfo.fAngulo_Eje_Z);
-			float fAngulo3;
+			float fFactorZ;
 			if (pInfo.fAngulo_Eje_Z >= 0f)
 			{
-				fAngulo3 = pInfo.fAngulo_Eje_Z / pInfo.fMaxZ;
+				fFactorZ = pInfo.fAngulo_Eje_Z / pInfo.fMaxZ;
 			}
 			else
 			{
-				fAngulo3 = pInfo.fAngulo_Eje_Z / pInfo.fMinZ;
+				fFactorZ = pInfo.fAngulo_Eje_Z / pInfo.fMinZ;
 			}
 			if ((pInfo.uFlags & 2u) != 0u)
 			{
-				pInfo.fAngulo_Eje_Y = this.AcotaAnguloConFactor(pInfo.fMinY, pInfo.fMaxY, pInfo.fAngulo_Eje_Y, fAngulo3);
+				pInfo.fAngulo_Eje_Y = this.AcotaAnguloConFactor(pInfo.fMinY, pInfo.fMaxY, pInfo.fAngulo_Eje_Y, fFactorZ);
 			}
 			if ((pInfo.uFlags & 1u) != 0u)
 			{
-				pInfo.fAngulo_Eje_X = this.AcotaAnguloConFactor(pInfo.fMinX, pInfo.fMaxX, pInfo.fAngulo_Eje_X, fAngulo3);
+				pInfo.fAngulo_Eje_X = this.AcotaAnguloConFactor(pInfo.fMinX, pInfo.fMaxX, pInfo.fAngulo_Eje_X, fFactorZ);
 				return;
 			}
 		}
