@@ -32,14 +32,14 @@ public class CAUUsarEscala : CAcUsuario
 
     public override int Init(CMsb pMsb)
     {
-        var left = default(int);
+        var iRes = default(int);
         BorraVars();
-        left = 1;
+        iRes = Base.RET_FAIL;
         if (base.Init(pMsb) == Base.RET_OK)
         {
-            left = 0;
+            iRes = Base.RET_OK;
         }
-        return left;
+        return iRes;
     }
 
     public override int Attach(CBicho pBicho, CComporUsuario pComporUsuario)
