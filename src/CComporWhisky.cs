@@ -1101,17 +1101,17 @@ public class CComporWhisky : CCompor
                 pSectorDestino = pDuenoHabitaculo.GetSector();
             }
             //--------------//
-            TVector3 Vector = new TVector3();
+            TVector3 DireccionAlDueno = new TVector3();
             TVector3 FinalEnVacio = new TVector3();
             TSector pSectorFinal = m_pBicho.GetSector();
             //-------------//
-            GlobalMembers.SubVector(ref Vector, PosicionDestino, m_pBicho.GetPos());
-            GlobalMembers.NormalizeVector(ref Vector);
+            GlobalMembers.SubVector(ref DireccionAlDueno, PosicionDestino, m_pBicho.GetPos());
+            GlobalMembers.NormalizeVector(ref DireccionAlDueno);
             //-------------//
             TVector3 Escalado = new TVector3();
             // Target a point 15 units from the dog toward the owner. Walking that short step turns
             // the dog to face the owner.
-            GlobalMembers.ScaleVector(ref Escalado, Vector, DISTANCIA_PARA_ENCARASE);
+            GlobalMembers.ScaleVector(ref Escalado, DireccionAlDueno, DISTANCIA_PARA_ENCARASE);
             GlobalMembers.AddVector(ref FinalEnVacio, m_pBicho.GetPos(), Escalado);
             //-------------//
             pSectorFinal = pSectorDestino.GetMapa().FindSectorCercano(

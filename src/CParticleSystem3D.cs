@@ -70,9 +70,9 @@ public class CParticleSystem3D
 
     public virtual void SetRot(TInfoParticula tIP, CBicho bichoR)
     {
-        Vector3 tmp_euler = UnityToGame.GetUnityEulerRot(bichoR.GetAngulo());
+        Vector3 unityEuler = UnityToGame.GetUnityEulerRot(bichoR.GetAngulo());
         // Rotates the particle object of the particula inside tIP, not this system's object.
-        tIP.pParticula.m_particleObject.transform.localEulerAngles = tmp_euler;
+        tIP.pParticula.m_particleObject.transform.localEulerAngles = unityEuler;
     }
 
     public void SetDireccion(TVector3 vDireccion)
