@@ -81,7 +81,7 @@ public class CAUDistraerAleman : CAcUsuario
     Int32 Res = base.Init ( pMsb );
 		
 			// The sounds are preloaded only when the base init succeeded (result 0).
-			if (Res == 0){
+			if (Res == Base.RET_OK){
 				PrimSonidos.PreloadSonido(Base.STR2FLI('E','S','E','1'));
 				PrimSonidos.PreloadSonido(Base.STR2FLI('E','S','E','2'));
 				PrimSonidos.PreloadSonido(Base.STR2FLI('E','S','E','3'));
@@ -286,7 +286,7 @@ public class CAUDistraerAleman : CAcUsuario
       m_uEstado          = (TEstado)_pRW.savType ( (Byte)m_uEstado );
       m_uHacerAAleman    = (THacer)_pRW.savType ( (Byte)m_uHacerAAleman );
 		  
-		  m_pBichoADistraer  = _pRW.savPtr ( m_pBichoADistraer ) as CBicho;
+		  m_pBichoADistraer  = _pRW.savPtr ( m_pBichoADistraer );
 
       m_bSePusoSecuencia = _pRW.savType ( m_bSePusoSecuencia );
       m_PosAOrdenar.Serialise ( _pRW );

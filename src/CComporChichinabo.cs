@@ -31,7 +31,7 @@ public class CComporChichinabo : CCompor
         End();
         BorraVars();
         int iResult = base.Init(pMsb);
-        if (iResult == 0)
+        if (iResult == Base.RET_OK)
         {
             m_InfoChichinabo.iNumChichinabo = pMsb.FindKeyedInt("ID_CHICHINABO", 0);
         }
@@ -57,11 +57,11 @@ public class CComporChichinabo : CCompor
     public override int Attach(CBicho pBicho)
     {
         int iResult = base.Attach(pBicho);
-        if (iResult == 0)
+        if (iResult == Base.RET_OK)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CHICHINABO, m_InfoChichinabo);
             // Uses the same pick-up flag as the bear trap.
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_GENERICO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
         }
         return iResult;
     }

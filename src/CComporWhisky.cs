@@ -215,20 +215,19 @@ public class CComporWhisky : CCompor
         //-------------------------------------------------------------------//
     public override int Attach(CBicho pBicho)
         {
-            int iResultado = 0;
-            iResultado = base.Attach(pBicho);
+            int iResultado = base.Attach(pBicho);
             if(iResultado == Base.RET_OK)
             {
                 // The path tool is created, initialised and attached in that order. Each step runs
                 // only if the one before returned 0.
                 iResultado = PathManager.PM_CreatePathTool(ref m_pPathTool);
-                if(m_pPathTool != null && iResultado == 0)
+                if(m_pPathTool != null && iResultado == Base.RET_OK)
                 {
                     iResultado = m_pPathTool.Init();
-                    if(iResultado == 0)
+                    if(iResultado == Base.RET_OK)
                     {
                         iResultado = m_pPathTool.Attach(pBicho);
-                    }//fin -if(iResultado == 0)-
+                    }//fin -if(iResultado == Base.RET_OK)-
                 }//fin -if(m_pPathTool != null)-
                 if(iResultado == Base.RET_OK)
                 {
@@ -236,7 +235,7 @@ public class CComporWhisky : CCompor
                     iResultado = m_Random.Init(m_pBicho.GetToken());
                 }
                 //------------------------------------//
-                m_pBicho.GetFlagsCursor().Set(16u);
+                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_EXAMINABLE);
                 m_pBicho.GetMotor().MuerePorIniciativaPropia(false);
                 m_pBicho.GetFlagsVisibilidad().Set(22);
                 //------------------------------------//
@@ -1102,17 +1101,17 @@ public class CComporWhisky : CCompor
                 pSectorDestino = pDuenoHabitaculo.GetSector();
             }
             //--------------//
-            TVector3 Vector = new TVector3();
+            TVector3 DireccionAlDueno = new TVector3();
             TVector3 FinalEnVacio = new TVector3();
             TSector pSectorFinal = m_pBicho.GetSector();
             //-------------//
-            GlobalMembers.SubVector(ref Vector, PosicionDestino, m_pBicho.GetPos());
-            GlobalMembers.NormalizeVector(ref Vector);
+            GlobalMembers.SubVector(ref DireccionAlDueno, PosicionDestino, m_pBicho.GetPos());
+            GlobalMembers.NormalizeVector(ref DireccionAlDueno);
             //-------------//
             TVector3 Escalado = new TVector3();
             // Target a point 15 units from the dog toward the owner. Walking that short step turns
             // the dog to face the owner.
-            GlobalMembers.ScaleVector(ref Escalado, Vector, DISTANCIA_PARA_ENCARASE);
+            GlobalMembers.ScaleVector(ref Escalado, DireccionAlDueno, DISTANCIA_PARA_ENCARASE);
             GlobalMembers.AddVector(ref FinalEnVacio, m_pBicho.GetPos(), Escalado);
             //-------------//
             pSectorFinal = pSectorDestino.GetMapa().FindSectorCercano(

@@ -62,7 +62,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
           break;
       }
     }
-    else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pDescPosCursor)) && (pInfoAliado != null) && (pInfoAliado.FlagsGenerales2.IsSet(2u)))
+    else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pDescPosCursor)) && (pInfoAliado != null) && (pInfoAliado.FlagsGenerales2.IsSet(TInfoAliado.FL_SALTO_A_CABLE)))
     {
       nCursorGrafico = CursorGrafico.Val.PASAR_CABLE;
     }
@@ -81,14 +81,14 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
   {
     bool esSensible = false;
 
-    TInfoAliado pInfoAliado = (TInfoAliado)pBichoSeleccionado.GetInfoAliado();
+    TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
 
     // The unit must have bits 256 and 2 set and bit 1 clear in FlagsGenerales; any of these
     // failing, or a null target, gives false.
     if ((pInfoAliado != null) &&
-         (pInfoAliado.FlagsGenerales.IsSet(256u)) &&
-         (pInfoAliado.FlagsGenerales.IsSet(2u)) &&
-         (!pInfoAliado.FlagsGenerales.IsSet(1u)) &&
+         (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMADO_A_VENTANA)) &&
+         (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_MIRO_A_ESCENARIO_2D)) &&
+         (!pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMANDO)) &&
          (pBicho != null))
     {
       switch (pBicho.GetTipoBicho())
@@ -110,13 +110,13 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
   {
     bool esSensible = false;
 
-    TInfoAliado pInfoAliado = (TInfoAliado)pBichoSeleccionado.GetInfoAliado();
+    TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
 
     // Same flag gate as EsSensibleABicho: bits 256 and 2 set, bit 1 clear, and a non-null area.
     if ((pInfoAliado != null) &&
-        (pInfoAliado.FlagsGenerales.IsSet(256u)) &&
-        (pInfoAliado.FlagsGenerales.IsSet(2u)) &&
-        (!pInfoAliado.FlagsGenerales.IsSet(1u)) &&
+        (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMADO_A_VENTANA)) &&
+        (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_MIRO_A_ESCENARIO_2D)) &&
+        (!pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_ASOMANDO)) &&
         (pAreaBajoCursor != null))
     {
       // Either a climbable facade or a climbable wall is enough.
@@ -143,7 +143,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
       {
         // Releasing the right button stops leaning out; the verb depends on whether the unit hangs
         // from a facade, a cable or neither.
-        case ((TEvInput.TTipo)TEvInput.TTipo.RIGHTUNCLICK):
+        case (TEvInput.TTipo.RIGHTUNCLICK):
           if (pBichoSeleccionado.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ENFACHADA)
           {
             nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE_A_TRANSFER_EN_PARED;
@@ -157,8 +157,8 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
             nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_ASOMARTE;
           }
           break;
-        case ((TEvInput.TTipo)TEvInput.TTipo.LEFTCLICK):
-        case ((TEvInput.TTipo)TEvInput.TTipo.LEFTDOUBLECLICK):
+        case (TEvInput.TTipo.LEFTCLICK):
+        case (TEvInput.TTipo.LEFTDOUBLECLICK):
           TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();
           // Left clicks only produce a verb while leaning through a transfer; otherwise the order
           // is sent with its default values.
@@ -170,7 +170,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
             {
               nuevaorden.m_Verbo = GetVerboEstandoElBichoAsomadoAlMundo2D(pInfoPulsacion.pDescPosCursor.pBichoBajoCursor, pBichoSeleccionado);
             }
-            else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pInfoPulsacion.pDescPosCursor)) && (infoAliado.FlagsGenerales2.IsSet(2u)))
+            else if ((CursorSobreCable(pBichoSeleccionado.GetBichoVentanaAsomado(), pInfoPulsacion.pDescPosCursor)) && (infoAliado.FlagsGenerales2.IsSet(TInfoAliado.FL_SALTO_A_CABLE)))
             {
               nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_SAL_DE_VENTANA_A_CABLE;
             }
@@ -197,7 +197,7 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
             {
               nuevaorden.m_Verbo = TOrdenUsuario.Verbo.Val.V_CUELATE_POR_TRANSFER_ASOMADO;
             }
-            else if (infoAliado != null && infoAliado.FlagsGenerales2.IsSet(32u)
+            else if (infoAliado != null && infoAliado.FlagsGenerales2.IsSet(TInfoAliado.FL_SALTO_CON_IMPULSO)
               && pInfoPulsacion.pDescPosCursor.pSector != null
               && pInfoPulsacion.pDescPosCursor.iEsc == pBichoSeleccionado.GetDummy().GetEscenario())
             {
@@ -224,17 +224,13 @@ public class CCursorAsomadoSimple : CCursorLogicoSimple
   
   public override int Serialise(ISavRW _pRW)
   {
-    int iRes = 0;
-
     if (_pRW.IsReading())
     {
       // Clearing before a read makes loaded state start from known values.
       BorraVars();
     }
 
-    iRes = base.Serialise(_pRW);
-
-    return iRes;
+    return base.Serialise(_pRW);
   }
 
   ///////////////////////////////////////////////////////////////////////////////////////////////////////

@@ -32,16 +32,12 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 	
 	public override bool EsSensibleABicho(CBicho pBicho, CLinkedListPtr<CBicho> pListaBichosManejables)
 	{
-		bool bSensible = false;
-		
-		return bSensible;
+		return false;
 	}
 	
 	public override bool EsSensibleAArea(CArea pAreaBajoCursor, CLinkedListPtr<CBicho> pListaBichosManejables)
 	{
-		bool bSensible = false;
-		
-		return bSensible;
+		return false;
 	}
 
 	public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CLinkedListPtr<CBicho> pListaBichosManejables)
@@ -66,9 +62,7 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 	
 	public override bool CompruebaBotonDerechoDesactiva()
 	{
-		bool bBotonValido = false;
-		
-		return bBotonValido;
+		return false;
 	}
 
 	public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CLinkedListPtr<CBicho> pListaBichosManejables)
@@ -175,16 +169,12 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int iEstado = Base.RET_OK;
-
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
 
-		iEstado = base.Serialise(_pRW);
-
-		return iEstado;
+		return base.Serialise(_pRW);
 	}
 
 #region privadas
@@ -409,7 +399,7 @@ public class CCursorFlechaMulti : CCursorLogicoMulti
 				if (!CSEC.SectorEsValido(ppSectorValido, pBicho, TTipoMovilidad.TMOV_ALIADO_ANFIBIO)
 					&& pBicho.GetSector() != null && CSEC.PuntoValidoMasCercano(PosObjetivo, ppSectorValido, pBicho, ref ppSectorValido, ref PosValida, TTipoMovilidad.TMOV_ALIADO) == false)
 				{
-					eRes = 1;
+					eRes = Base.RET_FAIL;
 				}
 			
 				// Siguiente bicho.

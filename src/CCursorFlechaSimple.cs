@@ -31,16 +31,12 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 	
 	public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado)
 	{
-		bool bSensible = false;
-
-		return bSensible;
+		return false;
 	}
 
 	public override bool EsSensibleAArea(CArea pAreaBajoCursor, CBicho pBichoSeleccionado)
 	{
-		bool bSensible = false;
-
-		return bSensible;
+		return false;
 	}
 		
 	public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoSeleccionado)
@@ -76,7 +72,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 					// null.
 					if( pInfoAliado != null )
 					{
-						if (pInfoAliado.FlagsPuedo.IsSet((uint)TInfoAliado.FL_PUEDO_NADAR) && pBichoSeleccionado.GetEstadoFisico() != CBicho.TEstadoFisico.FST_LLEVANDO_ALGO) 
+						if (pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_NADAR) && pBichoSeleccionado.GetEstadoFisico() != CBicho.TEstadoFisico.FST_LLEVANDO_ALGO) 
 						{
 							eCursorGrafico = CursorGrafico.Val.NADAR;
 						}
@@ -90,9 +86,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 
 	public override bool CompruebaBotonDerechoDesactiva(CBicho pBichoSeleccionado)
 	{
-		bool bBotonValido = false;
-		
-		return bBotonValido;
+		return false;
 	}
 
 	public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CBicho pBichoSeleccionado)
@@ -183,7 +177,7 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 						{
 							if (pDescPosCursor.pSector.EsTerrenoAguaProfunda() || pDescPosCursor.pSector.EsTerrenoSubmarino())
 							{
-								if (pInfoAliado != null && pInfoAliado.FlagsPuedo.IsSet((uint) TInfoAliado.FL_PUEDO_NADAR) && pBichoSeleccionado.GetEstadoFisico() != CBicho.TEstadoFisico.FST_LLEVANDO_ALGO) 
+								if (pInfoAliado != null && pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_NADAR) && pBichoSeleccionado.GetEstadoFisico() != CBicho.TEstadoFisico.FST_LLEVANDO_ALGO) 
 								{
 									soyAnfibioConCapacidadParaNadaryClickEnAguaProfunda = true;
 								}
@@ -224,15 +218,11 @@ public class CCursorFlechaSimple : CCursorLogicoSimple
 	
 	public override int Serialise(ISavRW _pRW)
 	{
-		int iEstado = Base.RET_OK;
-
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
-		iEstado = base.Serialise(_pRW);
-
-		return iEstado;
+		return base.Serialise(_pRW);
 	}
 
 #region privadas

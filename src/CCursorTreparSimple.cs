@@ -150,7 +150,7 @@ public class CCursorTreparSimple : CCursorLogicoSimple
 		
 		TInfoAliado pIA = pBichoSeleccionado.GetInfoAliado();
 		
-		if ( (pIA != null) && !(pIA.FlagsGenerales.IsSet(128u)) ) 
+		if ( (pIA != null) && !(pIA.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO)) ) 
 		{
 			bDesactiva = true;
 		}
@@ -160,16 +160,12 @@ public class CCursorTreparSimple : CCursorLogicoSimple
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int iRes = 0;
-
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
 
-		iRes = base.Serialise(_pRW);
-
-		return iRes;
+		return base.Serialise(_pRW);
 	}
 
 	void BorraVars()
