@@ -288,7 +288,7 @@ public class CSupraInterfaz
     }
 
     /// <summary>
-    /// Builds the whole interface from the mission description. Every step runs only while num is
+    /// Builds the whole interface from the mission description. Every step runs only while result is
     /// still 0, so the first failure skips the rest and LiberaVars undoes the partial state.
     /// Returns 0 on success, nonzero otherwise.
     /// </summary>
@@ -299,82 +299,82 @@ public class CSupraInterfaz
         End();
         BorraVars();
         m_pTerminal = new CTerminal();
-        int num = m_pTerminal.Init(this);
+        int result = m_pTerminal.Init(this);
         Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CM, CBarraProgreso.InternalEnum.CM_SUPRAINTERFAZ, 30);
-        if (num == 0)
+        if (result == 0)
         {
             m_Modo = TModo.M_PC;
         }
-        if (num == 0 && m_Modo == TModo.M_PC)
+        if (result == 0 && m_Modo == TModo.M_PC)
         {
             m_pCursorInterrogacion = new COmniCursorInterrogacion();
-            num = ((m_pCursorInterrogacion != null) ? 0 : 1);
+            result = ((m_pCursorInterrogacion != null) ? 0 : 1);
         }
-        if (num == 0 && m_Modo == TModo.M_PC)
+        if (result == 0 && m_Modo == TModo.M_PC)
         {
-            num = m_pCursorInterrogacion.Init();
+            result = m_pCursorInterrogacion.Init();
         }
-        if (num == 0 && m_Modo == TModo.M_PC)
+        if (result == 0 && m_Modo == TModo.M_PC)
         {
             m_pCursorEspecial = CTablaCLS.FindCursorLogicoSimple(CLS.Val.CUR_ESPECIAL_S);
-            num = ((m_pCursorEspecial != null) ? 0 : 1);
+            result = ((m_pCursorEspecial != null) ? 0 : 1);
         }
-        if (num == 0)
+        if (result == 0)
         {
             // Extra widgets are loaded before the sub-interfaces, so their controls are created
             // first in the terminal.
             CargaElementosAdicionales(pMsb);
         }
         CMsb cMsb = null;
-        if (num == 0)
+        if (result == 0)
         {
             cMsb = pMsb.FindKey("SUBINTERFACES");
-            num = ((cMsb != null) ? 0 : 1);
+            result = ((cMsb != null) ? 0 : 1);
         }
-        // Owner ids start at 1. Owner 0 is reserved for the supra controls themselves, so num2
+        // Owner ids start at 1. Owner 0 is reserved for the supra controls themselves, so ownerId
         // doubles as the owner id of each sub-interface.
-        int num2 = 1;
-        if (num == 0)
+        int ownerId = 1;
+        if (result == 0)
         {
-            int num3 = cMsb.GetNumIndexed();
+            int remaining = cMsb.GetNumIndexed();
             // Post-decrement: the body runs exactly GetNumIndexed times. By the time the progress
-            // is computed, num3 already holds the count of entries remaining.
-            while (num3-- > 0 && num == 0)
+            // is computed, remaining already holds the count of entries remaining.
+            while (remaining-- > 0 && result == 0)
             {
-                num = CreaSubInterfaz(num2, cMsb.GetByIndex(num2 - 1));
+                result = CreaSubInterfaz(ownerId, cMsb.GetByIndex(ownerId - 1));
                 // The progress bar moves within the 30..85 band reserved for this stage. The
                 // multi-select step later jumps it to 85.
-                Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CM, CBarraProgreso.InternalEnum.CM_SUPRAINTERFAZ, (int)(30f + (float)(num2 * 45) / (float)num3));
-                num2++;
+                Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CM, CBarraProgreso.InternalEnum.CM_SUPRAINTERFAZ, (int)(30f + (float)(ownerId * 45) / (float)remaining));
+                ownerId++;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
-            num = m_pTerminal.CreaControl(0, ElementTable.TABLA_SUPRA, IdElem.Val.ELEM_CARASELECCIONADA);
+            result = m_pTerminal.CreaControl(0, ElementTable.TABLA_SUPRA, IdElem.Val.ELEM_CARASELECCIONADA);
         }
-        if (num == 0)
+        if (result == 0)
         {
             // The portraits must be created after all sub-interfaces exist, because CreaCaras
             // sorts and walks that list.
-            num = CreaCaras();
+            result = CreaCaras();
         }
-        if (num == 0)
+        if (result == 0)
         {
             // The multi-select sub-interface takes the next owner id after the last per-character
             // one. For example, with 4 characters it gets owner 5.
-            num = CreaSubInterfazMultiple(num2++, pMsb);
+            result = CreaSubInterfazMultiple(ownerId++, pMsb);
             Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CM, CBarraProgreso.InternalEnum.CM_SUPRAINTERFAZ, 85);
         }
-        if (num == 0)
+        if (result == 0)
         {
             m_pGestorGruposAliados = new CGestorGruposAliados();
             if (m_pGestorGruposAliados != null)
             {
-                num = m_pGestorGruposAliados.Init();
+                result = m_pGestorGruposAliados.Init();
             }
             else
             {
-                num = 1;
+                result = 1;
             }
         }
         // Cursor graphics are set even on failure. On success they replace the DEFECTO values left
@@ -385,11 +385,11 @@ public class CSupraInterfaz
         m_nCursorGraficoCamara = CursorGrafico.Val.CAMARA;
         m_nCursorGraficoOjo = CursorGrafico.Val.OJO;
         m_nCursorGraficoEnganche = CursorGrafico.Val.ENGANCHE;
-        if (num == 0)
+        if (result == 0)
         {
             TablaAnimsCarasInterfaz.RellenaTablaCaras3D();
         }
-        if (num != 0)
+        if (result != 0)
         {
             LiberaVars();
         }
@@ -423,7 +423,7 @@ public class CSupraInterfaz
         // A fixed seed makes the face-animation timing repeat identically after each Init.
         // Serialise stores the generator state so that a loaded game continues the same sequence.
         m_pRandom.Init("POR_EJEMPLO");
-        return num;
+        return result;
     }
 
     public void End()
@@ -923,38 +923,38 @@ public class CSupraInterfaz
         }
         if (iDueno == 0)
         {
-            IdAliado.Val val = IdAliado.Val.ID_NULO;
+            IdAliado.Val idAliado = IdAliado.Val.ID_NULO;
             switch (idElem)
             {
                 case IdElem.Val.ELEM_CARACOMANDO:
-                    val = IdAliado.Val.ID_COMANDO;
+                    idAliado = IdAliado.Val.ID_COMANDO;
                     break;
                 case IdElem.Val.ELEM_CARAARTIFICIERO:
-                    val = IdAliado.Val.ID_ARTIFICIERO;
+                    idAliado = IdAliado.Val.ID_ARTIFICIERO;
                     break;
                 case IdElem.Val.ELEM_CARAFRANCOTIRADOR:
-                    val = IdAliado.Val.ID_FRANCOTIRADOR;
+                    idAliado = IdAliado.Val.ID_FRANCOTIRADOR;
                     break;
                 case IdElem.Val.ELEM_CARACONDUCTOR:
-                    val = IdAliado.Val.ID_CONDUCTOR;
+                    idAliado = IdAliado.Val.ID_CONDUCTOR;
                     break;
                 case IdElem.Val.ELEM_CARALANCHERO:
-                    val = IdAliado.Val.ID_LANCHERO;
+                    idAliado = IdAliado.Val.ID_LANCHERO;
                     break;
                 case IdElem.Val.ELEM_CARAESPIA:
-                    val = IdAliado.Val.ID_ESPIA;
+                    idAliado = IdAliado.Val.ID_ESPIA;
                     break;
                 case IdElem.Val.ELEM_CARANATACHA:
-                    val = IdAliado.Val.ID_NATACHA;
+                    idAliado = IdAliado.Val.ID_NATACHA;
                     break;
                 case IdElem.Val.ELEM_CARARATERO:
-                    val = IdAliado.Val.ID_RATERO;
+                    idAliado = IdAliado.Val.ID_RATERO;
                     break;
                 case IdElem.Val.ELEM_CARAWHISKY:
-                    val = IdAliado.Val.ID_WHISKY;
+                    idAliado = IdAliado.Val.ID_WHISKY;
                     break;
                 case IdElem.Val.ELEM_CARAWILSON:
-                    val = IdAliado.Val.ID_WILSON;
+                    idAliado = IdAliado.Val.ID_WILSON;
                     break;
                 case IdElem.Val.ELEM_CAMARA:
                     if (!m_bIniciadoControlPorTeclas)
@@ -1048,9 +1048,9 @@ public class CSupraInterfaz
             }
             // A portrait click selects that character. Any other unmapped element is tried as an
             // extra widget.
-            if (val != IdAliado.Val.ID_NULO)
+            if (idAliado != IdAliado.Val.ID_NULO)
             {
-                GestionaPulsacionEnCara(val);
+                GestionaPulsacionEnCara(idAliado);
             }
             else
             {
@@ -1078,38 +1078,38 @@ public class CSupraInterfaz
     {
         if (iDueno == 0)
         {
-            IdAliado.Val val = IdAliado.Val.ID_NULO;
+            IdAliado.Val idAliado = IdAliado.Val.ID_NULO;
             switch (idElem)
             {
                 case IdElem.Val.ELEM_CARACOMANDO:
-                    val = IdAliado.Val.ID_COMANDO;
+                    idAliado = IdAliado.Val.ID_COMANDO;
                     break;
                 case IdElem.Val.ELEM_CARAARTIFICIERO:
-                    val = IdAliado.Val.ID_ARTIFICIERO;
+                    idAliado = IdAliado.Val.ID_ARTIFICIERO;
                     break;
                 case IdElem.Val.ELEM_CARAFRANCOTIRADOR:
-                    val = IdAliado.Val.ID_FRANCOTIRADOR;
+                    idAliado = IdAliado.Val.ID_FRANCOTIRADOR;
                     break;
                 case IdElem.Val.ELEM_CARACONDUCTOR:
-                    val = IdAliado.Val.ID_CONDUCTOR;
+                    idAliado = IdAliado.Val.ID_CONDUCTOR;
                     break;
                 case IdElem.Val.ELEM_CARALANCHERO:
-                    val = IdAliado.Val.ID_LANCHERO;
+                    idAliado = IdAliado.Val.ID_LANCHERO;
                     break;
                 case IdElem.Val.ELEM_CARAESPIA:
-                    val = IdAliado.Val.ID_ESPIA;
+                    idAliado = IdAliado.Val.ID_ESPIA;
                     break;
                 case IdElem.Val.ELEM_CARANATACHA:
-                    val = IdAliado.Val.ID_NATACHA;
+                    idAliado = IdAliado.Val.ID_NATACHA;
                     break;
                 case IdElem.Val.ELEM_CARARATERO:
-                    val = IdAliado.Val.ID_RATERO;
+                    idAliado = IdAliado.Val.ID_RATERO;
                     break;
                 case IdElem.Val.ELEM_CARAWHISKY:
-                    val = IdAliado.Val.ID_WHISKY;
+                    idAliado = IdAliado.Val.ID_WHISKY;
                     break;
                 case IdElem.Val.ELEM_CARAWILSON:
-                    val = IdAliado.Val.ID_WILSON;
+                    idAliado = IdAliado.Val.ID_WILSON;
                     break;
                 case IdElem.Val.ELEM_OJO:
                     m_EstadoAnterior = m_Estado;
@@ -1136,7 +1136,7 @@ public class CSupraInterfaz
                 case IdElem.Val.ELEM_CARASELECCIONADA:
                     if (m_pSubInterfazActivo != null && m_pSubInterfazActivo != m_pSubInterfazMultiple)
                     {
-                        val = IdAliado.GetIdAliadoPorBicho(m_pSubInterfazActivo.GetBicho());
+                        idAliado = IdAliado.GetIdAliadoPorBicho(m_pSubInterfazActivo.GetBicho());
                     }
                     break;
                 case IdElem.Val.ELEM_CAMINO:
@@ -1147,9 +1147,9 @@ public class CSupraInterfaz
                     m_Estado = TEstado.NEUTRO;
                     break;
             }
-            if (val != IdAliado.Val.ID_NULO)
+            if (idAliado != IdAliado.Val.ID_NULO)
             {
-                CBicho punteroAliadoPorId = IdAliado.GetPunteroAliadoPorId(val);
+                CBicho punteroAliadoPorId = IdAliado.GetPunteroAliadoPorId(idAliado);
                 // The inventory stays shut while the character is trading, has no inventory, is
                 // not ours, or is dead or dying above difficulty 0.
                 if (!BichoPuedeHacerQueSurgaInventario(punteroAliadoPorId) || !punteroAliadoPorId.TengoInventario() || !Globals.g_pInfoJuegoParticular.PuedoControlarAli(punteroAliadoPorId.GetToken()) || (punteroAliadoPorId.EstaMuertoOMuriendo() && Dificultad.GetNivelDificultadActual() != 0))
@@ -1217,7 +1217,7 @@ public class CSupraInterfaz
         {
             bool isSet = pBichoBajoCursor.GetFlagsCursor().IsSet(1u);
             bool isSet2 = pBichoBajoCursor.GetFlagsCursor().IsSet(64u);
-            bool num = EsVehiculoSensible(pBichoBajoCursor);
+            bool esVehiculoSensible = EsVehiculoSensible(pBichoBajoCursor);
             switch (m_Estado)
             {
                 case TEstado.INTERROGACION_ACTIVA:
@@ -1246,7 +1246,7 @@ public class CSupraInterfaz
                                 result = m_pSubInterfazActivo.CompruebaCursorEsSensibleABicho(pBichoBajoCursor);
                             }
                         }
-                        else if (num)
+                        else if (esVehiculoSensible)
                         {
                             TPasajero conductor = pBichoBajoCursor.GetHabitaculo().GetpConductor();
                             if (conductor != null && Globals.g_pInfoJuegoParticular.PuedoControlarAli(conductor.pBicho.GetToken()))
@@ -1333,33 +1333,33 @@ public class CSupraInterfaz
     /// </summary>
     public void MultiSeleccionaListaBichos(CLinkedListPtr<CBicho> pListaBichos)
     {
-        int num = (int)pListaBichos.Cuenta();
-        if (num != 0)
+        int numBichos = (int)pListaBichos.Cuenta();
+        if (numBichos != 0)
         {
             m_CBicho_Iter.Set(pListaBichos);
-            int num2 = 0;
-            bool flag = true;
-            // Only the first 10 entries are filtered. Entries past 10 keep their place, but num
+            int revisados = 0;
+            bool avanzar = true;
+            // Only the first 10 entries are filtered. Entries past 10 keep their place, but numBichos
             // still counts them.
-            while (!m_CBicho_Iter.IsAtEnd && num2 < 10)
+            while (!m_CBicho_Iter.IsAtEnd && revisados < MAX_NUM_SELECCIONADOS)
             {
-                flag = true;
+                avanzar = true;
                 CBicho cBicho = (CBicho)m_CBicho_Iter;
                 if (!Globals.g_pInfoJuegoParticular.PuedoControlarAli(cBicho.GetToken()))
                 {
                     m_CBicho_Iter.BorraAct();
-                    num--;
-                    flag = false;
+                    numBichos--;
+                    avanzar = false;
                 }
-                if (flag)
+                if (avanzar)
                 {
                     m_CBicho_Iter++;
-                    num2++;
+                    revisados++;
                 }
             }
             m_CBicho_Iter.End();
         }
-        if (num == 0)
+        if (numBichos == 0)
         {
             return;
         }
@@ -1367,7 +1367,7 @@ public class CSupraInterfaz
         CBicho cBicho2 = (CBicho)m_CBicho_Iter;
         // A single character selects its own sub-interface, or the crowd one, rather than the
         // multi-select.
-        if (num == 1)
+        if (numBichos == 1)
         {
             m_CBicho_Iter.End();
             DesactivaSubInterfaz();
@@ -1391,7 +1391,7 @@ public class CSupraInterfaz
         else
         {
             DesactivaSubInterfaz();
-            for (int i = 0; !m_CBicho_Iter.IsAtEnd && i < 10; i++)
+            for (int i = 0; !m_CBicho_Iter.IsAtEnd && i < MAX_NUM_SELECCIONADOS; i++)
             {
                 cBicho2 = (CBicho)m_CBicho_Iter;
                 m_pSubInterfazMultiple.InsertaBicho(cBicho2);
@@ -1411,17 +1411,17 @@ public class CSupraInterfaz
         if (m_pSubInterfazActivo != null && m_pSubInterfazActivo == m_pSubInterfazMultiple)
         {
             CompruebaBichosSeleccionados();
-            uint num = pListaBichos.Cuenta();
-            int num2 = (int)m_pSubInterfazMultiple.GetListaBichosSeleccionados().Cuenta();
-            if (num != 0)
+            uint numNuevos = pListaBichos.Cuenta();
+            int numSeleccionados = (int)m_pSubInterfazMultiple.GetListaBichosSeleccionados().Cuenta();
+            if (numNuevos != 0)
             {
                 m_CBicho_Iter.Set(pListaBichos);
-                while (!m_CBicho_Iter.IsAtEnd && num2 < 10)
+                while (!m_CBicho_Iter.IsAtEnd && numSeleccionados < MAX_NUM_SELECCIONADOS)
                 {
                     CBicho cBicho = (CBicho)m_CBicho_Iter;
                     m_pSubInterfazMultiple.InsertaBicho(cBicho);
                     m_CBicho_Iter++;
-                    num2++;
+                    numSeleccionados++;
                 }
                 m_CBicho_Iter.End();
             }
@@ -1594,7 +1594,7 @@ public class CSupraInterfaz
                                         m_pSubInterfazMultiple.SacaBicho(bicho);
                                     }
                                 }
-                                else if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() < 10)
+                                else if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() < MAX_NUM_SELECCIONADOS)
                                 {
                                     m_pSubInterfazMultiple.InsertaBicho(bicho);
                                     PlaySonidoESASeleccion(bicho);
@@ -1652,10 +1652,10 @@ public class CSupraInterfaz
     /// </summary>
     public void HiereAliadoPorNumero(int iNumero)
     {
-        IdAliado.Val val = TInfoTeclado.BuscaIdAliadoPorTecla(iNumero);
-        if (Globals.g_pGestorAplicacion.IsDeveloper() && val != IdAliado.Val.ID_NULO)
+        IdAliado.Val idAliado = TInfoTeclado.BuscaIdAliadoPorTecla(iNumero);
+        if (Globals.g_pGestorAplicacion.IsDeveloper() && idAliado != IdAliado.Val.ID_NULO)
         {
-            CSubInterfaz cSubInterfaz = BuscaSubInterfazPorId(val);
+            CSubInterfaz cSubInterfaz = BuscaSubInterfazPorId(idAliado);
             if (cSubInterfaz != null)
             {
                 CImpacto cImpacto = new CImpacto();
@@ -1906,22 +1906,22 @@ public class CSupraInterfaz
         bool bPrioritario = false;
         bool bMenajeBien = false;
         bool reproducirSonidoLargo = false;
-        bool flag = false;
+        bool puedeReproducir = false;
         CSubInterfazMultiple subInterfazMultiple = GetSubInterfazMultiple();
         CLinkedListPtr<CBicho> listaBichosSeleccionados = subInterfazMultiple.GetListaBichosSeleccionados();
         m_CBicho_Iter.Set(listaBichosSeleccionados);
         pComienzoLista.Set(listaBichosSeleccionados);
         CBicho cBicho = null;
-        int num = 0;
-        bool flag2 = false;
-        bool flag3 = false;
-        bool flag4 = false;
-        bool flag5 = false;
+        int indice = 0;
+        bool saltadoAlguno = false;
+        bool heridoConEnemigo = false;
+        bool encontrado = false;
+        bool esSeleccionMultiple = false;
         // Characters with mission flags 4 or 32 never speak here. Their request only consumes one
         // pending skip.
         if (!pBicho.GetFlagsEspecialMision().IsSet(4u) && !pBicho.GetFlagsEspecialMision().IsSet(32u))
         {
-            bool flag6 = false;
+            bool visibleEnVisor = false;
             if (pBicho.TengoUnAlemanCercaYALaVista())
             {
                 // With an enemy in sight, lines become priority, except wound and death lines,
@@ -1932,17 +1932,17 @@ public class CSupraInterfaz
                 }
                 else
                 {
-                    flag3 = true;
+                    heridoConEnemigo = true;
                 }
             }
             if (m_PeticionesAIgnorar <= 0)
             {
-                flag5 = GetSubInterfazActivo() == GetSubInterfazMultiple();
+                esSeleccionMultiple = GetSubInterfazActivo() == GetSubInterfazMultiple();
                 // Unsigned wrap: this is true only for sound types 5, 6 and 7. Lower values wrap
                 // to large numbers.
                 if ((uint)(TS - 5) <= 2u)
                 {
-                    flag = true;
+                    puedeReproducir = true;
                     reproducirSonidoLargo = false;
                     if (!CompruebaSiEsBichoControladoPorMi(pBicho))
                     {
@@ -1954,61 +1954,61 @@ public class CSupraInterfaz
                             // for the on-screen test.
                             descPos_INSTANCE.CopyFrom(pBicho.GetBichoHabitaculoEnElQueEsta().GetpDescPos());
                         }
-                        flag6 = Misc.TestPosicionEnMismoEscenarioQueVisorSel(descPos_INSTANCE) && gestorVentanasVisor.Contains(descPos_INSTANCE.Posicion);
+                        visibleEnVisor = Misc.TestPosicionEnMismoEscenarioQueVisorSel(descPos_INSTANCE) && gestorVentanasVisor.Contains(descPos_INSTANCE.Posicion);
                     }
                 }
             }
-            if (!flag)
+            if (!puedeReproducir)
             {
-                flag5 = GetSubInterfazActivo() == GetSubInterfazMultiple();
+                esSeleccionMultiple = GetSubInterfazActivo() == GetSubInterfazMultiple();
                 if (m_pGestorSonidosESA.PuedeReproducirSonidoLargo())
                 {
-                    flag = true;
+                    puedeReproducir = true;
                     reproducirSonidoLargo = true;
                 }
-                else if (m_pGestorSonidosESA.PuedeReproducirSonidoCorto(pBicho, TS, flag5))
+                else if (m_pGestorSonidosESA.PuedeReproducirSonidoCorto(pBicho, TS, esSeleccionMultiple))
                 {
-                    flag = true;
+                    puedeReproducir = true;
                     reproducirSonidoLargo = false;
                 }
                 else
                 {
-                    flag = false;
+                    puedeReproducir = false;
                 }
             }
-            if (flag)
+            if (puedeReproducir)
             {
-                if (flag5)
+                if (esSeleccionMultiple)
                 {
-                    if (!flag3)
+                    if (!heridoConEnemigo)
                     {
                         bMenajeBien = true;
                     }
-                    int num2 = m_iIndiceSeleccionAliadoHaHablar;
+                    int indiceInicial = m_iIndiceSeleccionAliadoHaHablar;
                     // Tries at most 10 members, skipping dead or dying ones and this particular
                     // ally.
-                    while (!flag4 && m_iIndiceSeleccionAliadoHaHablar - num2 < 10)
+                    while (!encontrado && m_iIndiceSeleccionAliadoHaHablar - indiceInicial < 10)
                     {
                         int numBichosSeleccionados = subInterfazMultiple.GetNumBichosSeleccionados();
                         // The index picks the speaker. For example, with 3 selected and the index
                         // at 7, 7 % 3 = 1 gives the second member.
-                        int num3 = m_iIndiceSeleccionAliadoHaHablar % numBichosSeleccionados;
+                        int posicionHablante = m_iIndiceSeleccionAliadoHaHablar % numBichosSeleccionados;
                         m_iIndiceSeleccionAliadoHaHablar++;
-                        num = 0;
+                        indice = 0;
                         m_CBicho_Iter.CopyFrom(pComienzoLista);
-                        while (num <= num3)
+                        while (indice <= posicionHablante)
                         {
                             cBicho = (CBicho)m_CBicho_Iter;
                             m_CBicho_Iter++;
-                            num++;
+                            indice++;
                         }
                         if (IdAliado.GetIdAliadoPorBicho(cBicho) != IdAliado.Val.ID_WHISKY && !cBicho.EstaMuertoOMuriendo())
                         {
-                            flag4 = true;
+                            encontrado = true;
                         }
                         else
                         {
-                            flag2 = true;
+                            saltadoAlguno = true;
                         }
                     }
                     if (TS == TTiposSonidos.TS_SELECCION)
@@ -2022,7 +2022,7 @@ public class CSupraInterfaz
                         m_PeticionesAIgnorar = subInterfazMultiple.GetNumBichosSeleccionados() - 1;
                     }
                     // One skip less if a member was passed over while searching.
-                    if (flag2)
+                    if (saltadoAlguno)
                     {
                         m_PeticionesAIgnorar--;
                     }
@@ -2031,7 +2031,7 @@ public class CSupraInterfaz
                 {
                     cBicho = pBicho;
                 }
-                if (cBicho != null && (cBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_BUCEANDO || TS == TTiposSonidos.TS_MUERTO_BUCEANDO) && (CompruebaSiEsBichoControladoPorMi(pBicho) || flag6) && IdAliado.GetIdAliadoPorBicho(pBicho) != IdAliado.Val.ID_WHISKY)
+                if (cBicho != null && (cBicho.GetEstadoFisico() != CBicho.TEstadoFisico.FST_BUCEANDO || TS == TTiposSonidos.TS_MUERTO_BUCEANDO) && (CompruebaSiEsBichoControladoPorMi(pBicho) || visibleEnVisor) && IdAliado.GetIdAliadoPorBicho(pBicho) != IdAliado.Val.ID_WHISKY)
                 {
                     m_pGestorSonidosESA.PlaySonido(cBicho, TS, bPrioritario, bMenajeBien, reproducirSonidoLargo);
                 }
@@ -2121,70 +2121,70 @@ public class CSupraInterfaz
                     m_pTerminal.CreaControl(0, ElementTable.TABLA_SUPRA, tElemAdicionalSupra.IdElem);
                     Logging.Hud("Adding " + text);
                 }
-                string text2 = byIndex.FindKeyedStr("EVENTO_INICIALIZA", "");
-                if (text2.Length != 0)
+                string eventoInicializa = byIndex.FindKeyedStr("EVENTO_INICIALIZA", "");
+                if (eventoInicializa.Length != 0)
                 {
-                    tElemAdicionalSupra.EventoQueLoInicia = Base.Str2Fli(text2);
-                    Logging.Hud("   - initial event        = " + text2);
+                    tElemAdicionalSupra.EventoQueLoInicia = Base.Str2Fli(eventoInicializa);
+                    Logging.Hud("   - initial event        = " + eventoInicializa);
                 }
-                string text3 = byIndex.FindKeyedStr("EVENTO_FINALIZA", "");
-                if (text3.Length != 0)
+                string eventoFinaliza = byIndex.FindKeyedStr("EVENTO_FINALIZA", "");
+                if (eventoFinaliza.Length != 0)
                 {
-                    tElemAdicionalSupra.EventoQueLoFinaliza = Base.Str2Fli(text3);
-                    Logging.Hud("   - final event          = " + text3);
+                    tElemAdicionalSupra.EventoQueLoFinaliza = Base.Str2Fli(eventoFinaliza);
+                    Logging.Hud("   - final event          = " + eventoFinaliza);
                 }
-                string text4 = byIndex.FindKeyedStr("EVENTO_LANZA", "");
-                if (text4.Length != 0)
+                string eventoLanza = byIndex.FindKeyedStr("EVENTO_LANZA", "");
+                if (eventoLanza.Length != 0)
                 {
-                    tElemAdicionalSupra.EventoQueLanza = Base.Str2Fli(text4);
-                    Logging.Hud("   - cursor event         = " + text4);
+                    tElemAdicionalSupra.EventoQueLanza = Base.Str2Fli(eventoLanza);
+                    Logging.Hud("   - cursor event         = " + eventoLanza);
                 }
-                string text5 = byIndex.FindKeyedStr("CONDICION_DESBLOQUEO", "");
-                if (text5.Length != 0)
+                string condicionDesbloqueo = byIndex.FindKeyedStr("CONDICION_DESBLOQUEO", "");
+                if (condicionDesbloqueo.Length != 0)
                 {
                     tElemAdicionalSupra.bBloqueado = true;
-                    tElemAdicionalSupra.IdCondicionDesbloquea = Globals.g_pMundo.GetIntendencia().GetIdCondicion(text5);
-                    Logging.Hud("   - condition            = " + text5);
+                    tElemAdicionalSupra.IdCondicionDesbloquea = Globals.g_pMundo.GetIntendencia().GetIdCondicion(condicionDesbloqueo);
+                    Logging.Hud("   - condition            = " + condicionDesbloqueo);
                 }
                 // A per-difficulty time takes precedence. 0 or a missing key falls back to TIEMPO,
                 // in seconds.
-                int num = 0;
+                int segundos = 0;
                 uint nivelDificultadActual = Dificultad.GetNivelDificultadActual();
                 switch (nivelDificultadActual)
                 {
                     case 0u:
-                        num = byIndex.FindKeyedInt("TIEMPO_NIVEL_FACIL", 0);
+                        segundos = byIndex.FindKeyedInt("TIEMPO_NIVEL_FACIL", 0);
                         break;
                     case 1u:
-                        num = byIndex.FindKeyedInt("TIEMPO_NIVEL_NORMAL", 0);
+                        segundos = byIndex.FindKeyedInt("TIEMPO_NIVEL_NORMAL", 0);
                         break;
                     case 2u:
-                        num = byIndex.FindKeyedInt("TIEMPO_NIVEL_DIFICIL", 0);
+                        segundos = byIndex.FindKeyedInt("TIEMPO_NIVEL_DIFICIL", 0);
                         break;
                 }
-                if (num == 0)
+                if (segundos == 0)
                 {
-                    num = byIndex.FindKeyedInt("TIEMPO", 0);
-                    Logging.Hud("   - time (in seconds)    = " + num);
+                    segundos = byIndex.FindKeyedInt("TIEMPO", 0);
+                    Logging.Hud("   - time (in seconds)    = " + segundos);
                 }
                 // Splits seconds into minutes and seconds. For example, 135 s gives 2 min 15 s;
                 // minutes are shown only from 60 s up.
-                tElemAdicionalSupra.iContador_Mins = num / 60;
-                tElemAdicionalSupra.iContador_Segs = num - tElemAdicionalSupra.iContador_Mins * 60;
+                tElemAdicionalSupra.iContador_Mins = segundos / 60;
+                tElemAdicionalSupra.iContador_Segs = segundos - tElemAdicionalSupra.iContador_Mins * 60;
                 if (tElemAdicionalSupra.iContador_Mins > 0)
                 {
                     tElemAdicionalSupra.bMuestraMins = true;
                 }
                 tElemAdicionalSupra.PosicionReferencia.DP_NULL();
                 byIndex.FindKeyedVector3("XYZ", ref tElemAdicionalSupra.PosicionReferencia.Posicion);
-                string text6 = byIndex.FindKeyedStr("ESC", "");
+                string nombreEscenario = byIndex.FindKeyedStr("ESC", "");
                 // The reference position gets a sector only when a scenario name is given. Without
                 // one, clicking the widget does not move the camera.
-                if (!string.IsNullOrEmpty(text6))
+                if (!string.IsNullOrEmpty(nombreEscenario))
                 {
-                    int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(text6);
+                    int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(nombreEscenario);
                     tElemAdicionalSupra.PosicionReferencia.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(idEscenarioMundoVisualByName).FindSector3D(tElemAdicionalSupra.PosicionReferencia.Posicion);
-                    Logging.Hud("   - scenario             = " + text6);
+                    Logging.Hud("   - scenario             = " + nombreEscenario);
                     Logging.Hud("   - pos                  = " + tElemAdicionalSupra.PosicionReferencia.Posicion.x + "," + tElemAdicionalSupra.PosicionReferencia.Posicion.y + "," + tElemAdicionalSupra.PosicionReferencia.Posicion.z);
                 }
                 m_ListaElemsAdicionales.Inserta(tElemAdicionalSupra);
@@ -2341,31 +2341,31 @@ public class CSupraInterfaz
             {
                 CLinkedList<TPasajero> listaPasajeros = habitaculo.GetListaPasajeros();
                 TPasajero tPasajero = null;
-                bool flag = false;
-                bool flag2 = false;
-                uint num = 1u;
+                bool encontrado = false;
+                bool sinMasAsientos = false;
+                uint indiceAsiento = 1u;
                 CLinkedListIterator<TPasajero> cLinkedListIterator = new CLinkedListIterator<TPasajero>(listaPasajeros);
                 CLinkedListIterator<TPasajero> cLinkedListIterator2 = new CLinkedListIterator<TPasajero>(listaPasajeros);
-                while (!flag && !flag2)
+                while (!encontrado && !sinMasAsientos)
                 {
                     cLinkedListIterator.CopyFrom(cLinkedListIterator2);
-                    while (!cLinkedListIterator.IsAtEnd && !flag)
+                    while (!cLinkedListIterator.IsAtEnd && !encontrado)
                     {
                         tPasajero = (TPasajero)cLinkedListIterator;
-                        if (tPasajero.nIndice == num && tPasajero.pBicho.GetFlagsCursor().IsSet(1u))
+                        if (tPasajero.nIndice == indiceAsiento && tPasajero.pBicho.GetFlagsCursor().IsSet(1u))
                         {
-                            flag = true;
+                            encontrado = true;
                             result = tPasajero.pBicho;
                         }
 
                         cLinkedListIterator++;
                     }
-                    num++;
+                    indiceAsiento++;
                     // Stops once the index reaches the maximum passenger count, so seats 1..Max-1
                     // are tried.
-                    if (num >= habitaculo.GetMaxPasajeros())
+                    if (indiceAsiento >= habitaculo.GetMaxPasajeros())
                     {
-                        flag2 = true;
+                        sinMasAsientos = true;
                     }
                 }
             }
@@ -2418,14 +2418,14 @@ public class CSupraInterfaz
     public void ComienzoSaltoParacaidas()
     {
         m_ListaElemsAdicionales_Iter.Set(m_ListaElemsAdicionales);
-        bool flag = false;
-        while (!m_ListaElemsAdicionales_Iter.IsAtEnd && !flag)
+        bool encontrado = false;
+        while (!m_ListaElemsAdicionales_Iter.IsAtEnd && !encontrado)
         {
             TElemAdicionalSupra tElemAdicionalSupra = (TElemAdicionalSupra)m_ListaElemsAdicionales_Iter;
             if (tElemAdicionalSupra.IdElem == IdElem.Val.ELEM_RADIO_PARACAIDAS)
             {
                 tElemAdicionalSupra.bActivo = false;
-                flag = true;
+                encontrado = true;
                 GameToUnity.EnableHudExtension(tElemAdicionalSupra.IdElem, tElemAdicionalSupra.bActivo);
             }
             m_ListaElemsAdicionales_Iter++;
@@ -2439,7 +2439,7 @@ public class CSupraInterfaz
     /// </summary>
     public int Serialise(ISavRW _pRW)
     {
-        int num = 0;
+        int result = 0;
         if (_pRW.IsReading())
         {
             BorraVars();
@@ -2473,7 +2473,7 @@ public class CSupraInterfaz
             m_bQuieroQuitarVistas = _pRW.savType(m_bQuieroQuitarVistas);
             // A presence flag precedes each optional object. The reader allocates the object
             // before filling it.
-            if (num == 0 && _pRW.savType(m_pRandom != null))
+            if (result == 0 && _pRW.savType(m_pRandom != null))
             {
                 if (_pRW.IsReading())
                 {
@@ -2481,14 +2481,14 @@ public class CSupraInterfaz
                 }
                 m_pRandom.Serialise(_pRW);
             }
-            if (num == 0)
+            if (result == 0)
             {
                 if (_pRW.IsWriting())
                 {
-                    int num2 = (int)m_ListaElemsAdicionales.Cuenta();
-                    _pRW.savType(num2);
+                    int numElems = (int)m_ListaElemsAdicionales.Cuenta();
+                    _pRW.savType(numElems);
                     m_ListaElemsAdicionales_Iter.Set(m_ListaElemsAdicionales);
-                    while (!m_ListaElemsAdicionales_Iter.IsAtEnd && num == 0)
+                    while (!m_ListaElemsAdicionales_Iter.IsAtEnd && result == 0)
                     {
                         TElemAdicionalSupra tElemAdicionalSupra = (TElemAdicionalSupra)m_ListaElemsAdicionales_Iter;
                         tElemAdicionalSupra.Serialise(_pRW);
@@ -2500,8 +2500,8 @@ public class CSupraInterfaz
                 {
                     // Loaded widgets are re-registered with the HUD here. Their terminal controls
                     // are created in MiSav once the terminal exists.
-                    int num3 = _pRW.savType(0);
-                    for (int i = 0; i < num3 && num == 0; i++)
+                    int numElems = _pRW.savType(0);
+                    for (int i = 0; i < numElems && result == 0; i++)
                     {
                         TElemAdicionalSupra tElemAdicionalSupra2 = new TElemAdicionalSupra();
                         tElemAdicionalSupra2.Serialise(_pRW);
@@ -2528,7 +2528,7 @@ public class CSupraInterfaz
             m_pBichoSobreElQueEstaLaCamara = _pRW.savPtr(m_pBichoSobreElQueEstaLaCamara);
             m_iContadorCambioSecuencia = _pRW.savType(m_iContadorCambioSecuencia);
             m_iChusmaActivo = _pRW.savType(m_iChusmaActivo);
-            if (num == 0 && _pRW.savType(m_pGestorGruposAliados != null))
+            if (result == 0 && _pRW.savType(m_pGestorGruposAliados != null))
             {
                 if (_pRW.IsReading())
                 {
@@ -2539,13 +2539,13 @@ public class CSupraInterfaz
             m_pBichoIzq = _pRW.savPtr(m_pBichoIzq);
             m_pBichoDer = _pRW.savPtr(m_pBichoDer);
             m_pPasajeroAscensor = _pRW.savPtr(m_pPasajeroAscensor);
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 m_bOk = false;
             }
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -2586,14 +2586,14 @@ public class CSupraInterfaz
     {
         CompruebaBichosSeleccionados();
         CLinkedListPtr<CBicho> listaBichosSeleccionados = m_pSubInterfazMultiple.GetListaBichosSeleccionados();
-        int num = (int)listaBichosSeleccionados.Cuenta();
-        if (num == 0)
+        int numSeleccionados = (int)listaBichosSeleccionados.Cuenta();
+        if (numSeleccionados == 0)
         {
             DesactivaSubInterfaz();
             return;
         }
         CSubInterfaz pSubInterfazMochila;
-        if (num == 1)
+        if (numSeleccionados == 1)
         {
             m_CBicho_Iter.Set(listaBichosSeleccionados);
             CBicho bicho = (CBicho)m_CBicho_Iter;
@@ -2625,8 +2625,8 @@ public class CSupraInterfaz
     /// </summary>
     private void Run_SecuenciaCaraSeleccionada()
     {
-        bool flag = false;
-        bool flag2 = false;
+        bool lanzarPuntual = false;
+        bool lanzarBase = false;
         if (m_pSubInterfazActivo != null && m_pSubInterfazActivo != m_pSubInterfazChusma && m_pSubInterfazActivo != m_pSubInterfazMultiple)
         {
             m_pSubInterfazActivo.GetSecuenciaCara(m_tCaraSolicitada);
@@ -2643,12 +2643,12 @@ public class CSupraInterfaz
                     {
                         if (m_tCaraSolicitada.IdAniBase != -1)
                         {
-                            flag2 = true;
+                            lanzarBase = true;
                         }
                     }
                     else if (m_tCaraSolicitada.IdAniPuntual != -1)
                     {
-                        flag = true;
+                        lanzarPuntual = true;
                     }
                 }
                 else if (m_tCaraSolicitada.ForzarPuntual || m_iContadorCambioSecuencia == 0)
@@ -2657,27 +2657,27 @@ public class CSupraInterfaz
                     {
                         if (m_tCaraSolicitada.IdAniBase != -1)
                         {
-                            flag2 = true;
+                            lanzarBase = true;
                         }
                     }
                     else if (m_tCaraSolicitada.IdAniPuntual != -1)
                     {
-                        flag = true;
+                        lanzarPuntual = true;
                     }
                 }
             }
             else if (m_iContadorCambioSecuencia == 0 && m_tCaraSolicitada.IdAniPuntual != -1)
             {
-                flag = true;
+                lanzarPuntual = true;
             }
             m_iContadorCambioSecuencia--;
-            if (flag2)
+            if (lanzarBase)
             {
                 // The next base refresh is random, drawn with 400 and the base length as bounds.
                 m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniBase, _bCacheable: true, 0, m_tCaraSolicitada.ForzarBase, uint.MaxValue, _bCacheable2: false, 0);
                 m_iContadorCambioSecuencia = m_pRandom.GetRandSigned(400, m_tCaraSolicitada.iNumFramesBase);
             }
-            else if (flag)
+            else if (lanzarPuntual)
             {
                 m_Run_SecuenciaCaraSeleccionada_TPeticionSecuenciaCaraSeleccionada.RellenaPeticion((uint)m_tCaraSolicitada.Ids, (uint)m_tCaraSolicitada.IdAniPuntual, _bCacheable: false, 0, m_tCaraSolicitada.ForzarPuntual, (uint)m_tCaraSolicitada.IdAniBase, _bCacheable2: true, 0);
                 if (m_tCaraSolicitada.ForzarPuntual)
@@ -2690,7 +2690,7 @@ public class CSupraInterfaz
                     m_iContadorCambioSecuencia = m_pRandom.GetRandSigned(400, m_tCaraSolicitada.iNumFramesBase);
                 }
             }
-            if (flag2 || flag)
+            if (lanzarBase || lanzarPuntual)
             {
                 // The previous request is recorded only when something was actually sent, so an
                 // unsent change is retried on the next frame.
@@ -2851,9 +2851,9 @@ public class CSupraInterfaz
         }
         if (cBicho != null && (!cBicho.EstaMuertoOMuriendo() || Dificultad.GetNivelDificultadActual() == 0) && cBicho.GetFlagsCursor().IsSet(1u))
         {
-            bool num = Globals.g_pInfoJuegoParticular.PuedoControlarAli(cBicho.GetToken());
-            bool flag = m_Estado == TEstado.NEUTRO || m_Estado == TEstado.LIBRETA_ACTIVA;
-            if (flag && num && m_pSubInterfazActivo != null)
+            bool puedoControlar = Globals.g_pInfoJuegoParticular.PuedoControlarAli(cBicho.GetToken());
+            bool estadoNeutro = m_Estado == TEstado.NEUTRO || m_Estado == TEstado.LIBRETA_ACTIVA;
+            if (estadoNeutro && puedoControlar && m_pSubInterfazActivo != null)
             {
                 if (m_pSubInterfazActivo == m_pSubInterfazMultiple)
                 {
@@ -2864,7 +2864,7 @@ public class CSupraInterfaz
                     result = true;
                 }
             }
-            else if (flag && num)
+            else if (estadoNeutro && puedoControlar)
             {
                 result = true;
             }
@@ -2878,7 +2878,7 @@ public class CSupraInterfaz
     /// </summary>
     private bool GestionaClickEnMundoConCursorSeleccionAliado(CBicho pBichoAliado)
     {
-        bool flag = false;
+        bool seleccionarSolo = false;
         bool result = false;
         if (!m_bSHIFTPulsado)
         {
@@ -2887,7 +2887,7 @@ public class CSupraInterfaz
                 switch (m_EstadoSeleccion)
                 {
                     case TEstadoSeleccion.SIN_SELECCION:
-                        flag = true;
+                        seleccionarSolo = true;
                         result = true;
                         break;
                     case TEstadoSeleccion.ALIADO_SEL:
@@ -2921,7 +2921,7 @@ public class CSupraInterfaz
                                 }
                             }
                         }
-                        else if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() < 10)
+                        else if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() < MAX_NUM_SELECCIONADOS)
                         {
                             m_pSubInterfazMultiple.InsertaBicho(pBichoAliado);
                             result = true;
@@ -2932,10 +2932,10 @@ public class CSupraInterfaz
             else
             {
                 result = true;
-                flag = true;
+                seleccionarSolo = true;
             }
         }
-        if (flag)
+        if (seleccionarSolo)
         {
             CSubInterfaz cSubInterfaz = BuscaSubInterfazPorBicho(pBichoAliado);
             if (cSubInterfaz != null)
@@ -2949,7 +2949,7 @@ public class CSupraInterfaz
 
     private bool GestionaClickEnMundoConCursorSeleccionChusma(CBicho pBichoChusma)
     {
-        bool flag = false;
+        bool seleccionarSolo = false;
         bool result = false;
         if (!m_bSHIFTPulsado && m_pSubInterfazChusma != null && Misc.CompruebaAliadoScriptEsSeleccionable(pBichoChusma))
         {
@@ -2958,7 +2958,7 @@ public class CSupraInterfaz
                 switch (m_EstadoSeleccion)
                 {
                     case TEstadoSeleccion.SIN_SELECCION:
-                        flag = true;
+                        seleccionarSolo = true;
                         result = true;
                         break;
                     case TEstadoSeleccion.ALIADO_SEL:
@@ -2990,7 +2990,7 @@ public class CSupraInterfaz
                                 }
                             }
                         }
-                        else if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() < 10)
+                        else if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() < MAX_NUM_SELECCIONADOS)
                         {
                             m_pSubInterfazMultiple.InsertaBicho(pBichoChusma);
                             result = true;
@@ -3008,10 +3008,10 @@ public class CSupraInterfaz
             else
             {
                 result = true;
-                flag = true;
+                seleccionarSolo = true;
             }
         }
-        if (flag)
+        if (seleccionarSolo)
         {
             m_pSubInterfazChusma.SetBicho(pBichoChusma);
             CompruebaCambiaSubInterfazActivo(m_pSubInterfazChusma, bCentrarVisor: false);
@@ -3022,7 +3022,7 @@ public class CSupraInterfaz
 
     private bool GestionaClickEnMundoConCursorSeleccionAliadoEnVehiculo(CBicho pBicho)
     {
-        bool flag = false;
+        bool seleccionarSolo = false;
         bool result = false;
         CBicho cBicho = null;
         TPasajero tPasajero = null;
@@ -3040,7 +3040,7 @@ public class CSupraInterfaz
                     switch (m_EstadoSeleccion)
                     {
                         case TEstadoSeleccion.SIN_SELECCION:
-                            flag = true;
+                            seleccionarSolo = true;
                             result = true;
                             break;
                         case TEstadoSeleccion.ALIADO_SEL:
@@ -3072,7 +3072,7 @@ public class CSupraInterfaz
                                     }
                                 }
                             }
-                            else if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() < 10)
+                            else if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() < MAX_NUM_SELECCIONADOS)
                             {
                                 m_pSubInterfazMultiple.InsertaBicho(cBicho);
                                 result = true;
@@ -3083,11 +3083,11 @@ public class CSupraInterfaz
                 else
                 {
                     result = true;
-                    flag = true;
+                    seleccionarSolo = true;
                 }
             }
         }
-        if (flag)
+        if (seleccionarSolo)
         {
             CSubInterfaz cSubInterfaz = BuscaSubInterfazPorBicho(cBicho);
             if (cSubInterfaz != null)
@@ -3442,48 +3442,48 @@ public class CSupraInterfaz
         // change is then consumed at line 3135.
         if (m_EstadoAnterior != m_Estado)
         {
-            IdElem.Val val = IdElem.Val.ELEM_NULO;
+            IdElem.Val idElemModo = IdElem.Val.ELEM_NULO;
             switch (m_EstadoAnterior)
             {
                 case TEstado.LIBRETA_ACTIVA:
-                    val = IdElem.Val.ELEM_MAPA;
+                    idElemModo = IdElem.Val.ELEM_MAPA;
                     break;
                 case TEstado.CAMARA_ACTIVA:
                     if (!m_bIniciadoControlPorTeclas)
                     {
-                        val = IdElem.Val.ELEM_CAMARA;
+                        idElemModo = IdElem.Val.ELEM_CAMARA;
                     }
                     break;
                 case TEstado.OJO_ACTIVO:
-                    val = IdElem.Val.ELEM_OJO;
+                    idElemModo = IdElem.Val.ELEM_OJO;
                     break;
                 case TEstado.INTERROGACION_ACTIVA:
-                    val = IdElem.Val.ELEM_INTERROGACION;
+                    idElemModo = IdElem.Val.ELEM_INTERROGACION;
                     break;
             }
-            if (val != IdElem.Val.ELEM_NULO)
+            if (idElemModo != IdElem.Val.ELEM_NULO)
             {
-                aControles[puIndex++].SetItem(val, _bDisponible: true, _bIluminado: false, _bBloqueado: false, -1, -1, _bNumRojo: false);
+                aControles[puIndex++].SetItem(idElemModo, _bDisponible: true, _bIluminado: false, _bBloqueado: false, -1, -1, _bNumRojo: false);
             }
-            val = IdElem.Val.ELEM_NULO;
+            idElemModo = IdElem.Val.ELEM_NULO;
             switch (m_Estado)
             {
                 case TEstado.LIBRETA_ACTIVA:
-                    val = IdElem.Val.ELEM_MAPA;
+                    idElemModo = IdElem.Val.ELEM_MAPA;
                     break;
                 case TEstado.CAMARA_ACTIVA:
-                    val = IdElem.Val.ELEM_CAMARA;
+                    idElemModo = IdElem.Val.ELEM_CAMARA;
                     break;
                 case TEstado.OJO_ACTIVO:
-                    val = IdElem.Val.ELEM_OJO;
+                    idElemModo = IdElem.Val.ELEM_OJO;
                     break;
                 case TEstado.INTERROGACION_ACTIVA:
-                    val = IdElem.Val.ELEM_INTERROGACION;
+                    idElemModo = IdElem.Val.ELEM_INTERROGACION;
                     break;
             }
-            if (val != IdElem.Val.ELEM_NULO)
+            if (idElemModo != IdElem.Val.ELEM_NULO)
             {
-                aControles[puIndex++].SetItem(val, _bDisponible: true, _bIluminado: true, _bBloqueado: false, -1, -1, _bNumRojo: false);
+                aControles[puIndex++].SetItem(idElemModo, _bDisponible: true, _bIluminado: true, _bBloqueado: false, -1, -1, _bNumRojo: false);
             }
         }
         aControles[puIndex++].SetItem(IdElem.Val.ELEM_LIBRETA, m_Estado == TEstado.LIBRETA_ACTIVA, _bIluminado: false, _bBloqueado: false, -1, -1, _bNumRojo: false);
@@ -3502,9 +3502,9 @@ public class CSupraInterfaz
                 int pIDecs = 0;
                 // The counter is shown only while the game timer runs and the widget is active. A
                 // counter that stopped after being started is finalised.
-                bool flag = Globals.g_pJuego.GetValoresContadorSupra(ref pIDecs, ref pISegs, ref pIMins) && tElemAdicionalSupra.bActivo;
-                aControles[puIndex++].SetContador(IdElem.Val.ELEM_CONTADOR, flag, pIDecs, pISegs, pIMins, tElemAdicionalSupra.bMuestraMins);
-                if (!flag && tElemAdicionalSupra.bElemYaActivado)
+                bool contadorVisible = Globals.g_pJuego.GetValoresContadorSupra(ref pIDecs, ref pISegs, ref pIMins) && tElemAdicionalSupra.bActivo;
+                aControles[puIndex++].SetContador(IdElem.Val.ELEM_CONTADOR, contadorVisible, pIDecs, pISegs, pIMins, tElemAdicionalSupra.bMuestraMins);
+                if (!contadorVisible && tElemAdicionalSupra.bElemYaActivado)
                 {
                     Globals.g_pJuego.FinalizaContadorSupra();
                 }
@@ -3526,43 +3526,43 @@ public class CSupraInterfaz
     private void ActualizaVisualizacionCaras(ref uint puIndex, TEstadoControl[] aControles)
     {
         CLinkedListPtr<CBicho> cLinkedListPtr = ((m_pSubInterfazActivo == m_pSubInterfazMultiple) ? m_pSubInterfazMultiple.GetListaBichosSeleccionados() : null);
-        IdElem.Val val = IdElem.Val.ELEM_NULO;
+        IdElem.Val idCaraSeleccionada = IdElem.Val.ELEM_NULO;
         m_ListaSubInterfaces_Iter.Set(m_ListaSubInterfaces);
         while (!m_ListaSubInterfaces_Iter.IsAtEnd)
         {
             CSubInterfaz cSubInterfaz = (CSubInterfaz)m_ListaSubInterfaces_Iter;
-            IdElem.Val val2 = IdElem.Val.ELEM_NULO;
+            IdElem.Val idCara = IdElem.Val.ELEM_NULO;
             switch (cSubInterfaz.GetId())
             {
                 case IdAliado.Val.ID_COMANDO:
-                    val2 = IdElem.Val.ELEM_CARACOMANDO;
+                    idCara = IdElem.Val.ELEM_CARACOMANDO;
                     break;
                 case IdAliado.Val.ID_ARTIFICIERO:
-                    val2 = IdElem.Val.ELEM_CARAARTIFICIERO;
+                    idCara = IdElem.Val.ELEM_CARAARTIFICIERO;
                     break;
                 case IdAliado.Val.ID_FRANCOTIRADOR:
-                    val2 = IdElem.Val.ELEM_CARAFRANCOTIRADOR;
+                    idCara = IdElem.Val.ELEM_CARAFRANCOTIRADOR;
                     break;
                 case IdAliado.Val.ID_CONDUCTOR:
-                    val2 = IdElem.Val.ELEM_CARACONDUCTOR;
+                    idCara = IdElem.Val.ELEM_CARACONDUCTOR;
                     break;
                 case IdAliado.Val.ID_LANCHERO:
-                    val2 = IdElem.Val.ELEM_CARALANCHERO;
+                    idCara = IdElem.Val.ELEM_CARALANCHERO;
                     break;
                 case IdAliado.Val.ID_ESPIA:
-                    val2 = IdElem.Val.ELEM_CARAESPIA;
+                    idCara = IdElem.Val.ELEM_CARAESPIA;
                     break;
                 case IdAliado.Val.ID_NATACHA:
-                    val2 = IdElem.Val.ELEM_CARANATACHA;
+                    idCara = IdElem.Val.ELEM_CARANATACHA;
                     break;
                 case IdAliado.Val.ID_RATERO:
-                    val2 = IdElem.Val.ELEM_CARARATERO;
+                    idCara = IdElem.Val.ELEM_CARARATERO;
                     break;
                 case IdAliado.Val.ID_WHISKY:
-                    val2 = IdElem.Val.ELEM_CARAWHISKY;
+                    idCara = IdElem.Val.ELEM_CARAWHISKY;
                     break;
                 case IdAliado.Val.ID_WILSON:
-                    val2 = IdElem.Val.ELEM_CARAWILSON;
+                    idCara = IdElem.Val.ELEM_CARAWILSON;
                     break;
             }
             bool bMarcado = false;
@@ -3582,22 +3582,22 @@ public class CSupraInterfaz
                 else if (cSubInterfaz == m_pSubInterfazActivo)
                 {
                     bMarcado = true;
-                    val = val2;
+                    idCaraSeleccionada = idCara;
                 }
             }
             if (bicho.GetFlagsCursor().IsSet(1u) || bicho.EstaMuertoOMuriendo())
             {
-                aControles[puIndex++].SetCara(val2, _bDisponible: true, bMarcado, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
+                aControles[puIndex++].SetCara(idCara, _bDisponible: true, bMarcado, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
             }
             else
             {
-                aControles[puIndex++].SetCara(val2, _bDisponible: false, _bIluminado: false, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
+                aControles[puIndex++].SetCara(idCara, _bDisponible: false, _bIluminado: false, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
             }
             m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
         // The selected-face slot lights up only for a single selected character.
-        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CARASELECCIONADA, (val != IdElem.Val.ELEM_NULO) ? true : false, _bIluminado: false, _bBloqueado: false, -1, -1, _bNumRojo: false);
+        aControles[puIndex++].SetItem(IdElem.Val.ELEM_CARASELECCIONADA, (idCaraSeleccionada != IdElem.Val.ELEM_NULO) ? true : false, _bIluminado: false, _bBloqueado: false, -1, -1, _bNumRojo: false);
     }
 
     private int AddSubInterfaz(CSubInterfaz pSubInterfaz)
@@ -3823,14 +3823,14 @@ public class CSupraInterfaz
     }
 
     /// <summary>
-    /// Switches the selection. flag decides whether to centre; flag2 is set when the new character
-    /// lies outside the view; flag3 clears the group history.
+    /// Switches the selection. centrar decides whether to centre; fueraDeVista is set when the new character
+    /// lies outside the view; borrarHistorial clears the group history.
     /// </summary>
     private void CompruebaCambiaSubInterfazActivo(CSubInterfaz pSubInterfazSel, bool bCentrarVisor = false, bool bSeleccionPorNumero = false)
     {
-        bool flag = true;
-        bool flag2 = false;
-        bool flag3 = false;
+        bool centrar = true;
+        bool fueraDeVista = false;
+        bool borrarHistorial = false;
         if (pSubInterfazSel != null)
         {
             if (m_pSubInterfazActivo != null)
@@ -3839,12 +3839,12 @@ public class CSupraInterfaz
                 {
                     DesactivaSubInterfaz();
                     ActivaSubInterfaz(pSubInterfazSel);
-                    flag = false;
-                    flag3 = true;
+                    centrar = false;
+                    borrarHistorial = true;
                     m_bIniciadoControlPorTeclas = false;
                     if (!bSeleccionPorNumero && !Globals.g_pGestorAplicacion.UsaInterfazConsolas())
                     {
-                        flag2 = CompruebaCambioDeCamaraPorSeleccionAliadoEnDramatica(pSubInterfazSel);
+                        fueraDeVista = CompruebaCambioDeCamaraPorSeleccionAliadoEnDramatica(pSubInterfazSel);
                     }
                 }
                 else if (m_pSubInterfazActivo == m_pSubInterfazChusma)
@@ -3853,51 +3853,51 @@ public class CSupraInterfaz
                 }
                 else if (m_pSubInterfazActivo.CompruebaEstaControladoPorTeclado())
                 {
-                    flag = false;
-                    flag3 = true;
+                    centrar = false;
+                    borrarHistorial = true;
                 }
             }
             else
             {
                 ActivaSubInterfaz(pSubInterfazSel);
-                flag = m_pSubInterfazActivo.CompruebaEstaControladoPorTeclado();
-                flag3 = true;
+                centrar = m_pSubInterfazActivo.CompruebaEstaControladoPorTeclado();
+                borrarHistorial = true;
                 if (!bSeleccionPorNumero && !Globals.g_pGestorAplicacion.UsaInterfazConsolas())
                 {
-                    flag2 = CompruebaCambioDeCamaraPorSeleccionAliadoEnDramatica(pSubInterfazSel);
+                    fueraDeVista = CompruebaCambioDeCamaraPorSeleccionAliadoEnDramatica(pSubInterfazSel);
                 }
             }
         }
-        int num = -1;
+        int escenarioCamara = -1;
         // The camera's scenario comes from the previous character: its vehicle, the other scenario
         // it is watching through a transfer, or its own sector.
-        if ((flag || flag2) && GetBichoSubInterfazAnterior() != null)
+        if ((centrar || fueraDeVista) && GetBichoSubInterfazAnterior() != null)
         {
             CBicho bichoHabitaculoEnElQueEsta = GetBichoSubInterfazAnterior().GetBichoHabitaculoEnElQueEsta();
             if (bichoHabitaculoEnElQueEsta != null)
             {
-                num = bichoHabitaculoEnElQueEsta.GetpDescPos().pSector.GetIndiceEscenario();
+                escenarioCamara = bichoHabitaculoEnElQueEsta.GetpDescPos().pSector.GetIndiceEscenario();
             }
             else if (GetBichoSubInterfazAnterior().GetTransferPorElQueMiro() != null && Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().GetEscenario() != GetBichoSubInterfazAnterior().m_nEscenario)
             {
-                num = GetBichoSubInterfazAnterior().GetDummy().GetEscenario();
+                escenarioCamara = GetBichoSubInterfazAnterior().GetDummy().GetEscenario();
             }
             else
             {
-                num = GetBichoSubInterfazAnterior().GetpDescPos().pSector.GetIndiceEscenario();
+                escenarioCamara = GetBichoSubInterfazAnterior().GetpDescPos().pSector.GetIndiceEscenario();
             }
         }
         if (m_pSubInterfazActivo != null)
         {
             m_pSubInterfazActivo.Flashea();
             ActualizaTargetCursor();
-            if (m_pSubInterfazActivo != m_pSubInterfazMultiple && (bCentrarVisor || flag2))
+            if (m_pSubInterfazActivo != m_pSubInterfazMultiple && (bCentrarVisor || fueraDeVista))
             {
                 CBicho bicho = m_pSubInterfazActivo.GetBicho();
-                if (bicho != null && (flag || flag2))
+                if (bicho != null && (centrar || fueraDeVista))
                 {
                     m_pBichoSobreElQueEstaLaCamara = m_pSubInterfazActivo.GetBicho();
-                    Misc.CentraCamaraEnBicho(bicho, num);
+                    Misc.CentraCamaraEnBicho(bicho, escenarioCamara);
                     // The camera call may switch character. Only then is the sub-interface
                     // reactivated.
                     if (m_pBichoSobreElQueEstaLaCamara != m_pSubInterfazActivo.GetBicho())
@@ -3907,7 +3907,7 @@ public class CSupraInterfaz
                 }
             }
         }
-        if (flag3)
+        if (borrarHistorial)
         {
             m_pGestorGruposAliados.BorraHistorial();
         }
@@ -4041,12 +4041,12 @@ public class CSupraInterfaz
     /// </summary>
     private void ActualizaTargetCursor()
     {
-        bool flag = false;
+        bool flashear = false;
         if (ObtenerDescPosCursor(m_TDescPosicionCursor_temp) == 0 && m_TDescPosicionCursor_temp.pBichoBajoCursor != null)
         {
-            flag = (m_pSubInterfazActivo == null) || ((m_pSubInterfazActivo != m_pSubInterfazMultiple) ? ((m_pSubInterfazActivo.GetBicho() != m_TDescPosicionCursor_temp.pBichoBajoCursor) ? true : false) : (!m_pSubInterfazMultiple.CompruebaEstaSeleccionado(m_TDescPosicionCursor_temp.pBichoBajoCursor)));
+            flashear = (m_pSubInterfazActivo == null) || ((m_pSubInterfazActivo != m_pSubInterfazMultiple) ? ((m_pSubInterfazActivo.GetBicho() != m_TDescPosicionCursor_temp.pBichoBajoCursor) ? true : false) : (!m_pSubInterfazMultiple.CompruebaEstaSeleccionado(m_TDescPosicionCursor_temp.pBichoBajoCursor)));
         }
-        if (!flag)
+        if (!flashear)
         {
             EliminaBichoTargetCursor();
         }
@@ -4085,8 +4085,8 @@ public class CSupraInterfaz
     /// </summary>
     private int CargaSubInterfaces(ISavRW _pRW)
     {
-        int num = _pRW.savType(0);
-        while (num-- != 0)
+        int pendientes = _pRW.savType(0);
+        while (pendientes-- != 0)
         {
             CSubInterfazMochila cSubInterfazMochila = null;
             cSubInterfazMochila = new CSubInterfazMochila();
@@ -4157,7 +4157,6 @@ public class CSupraInterfaz
 
     private int GrabaSubInterfaces(ISavRW _pRW)
     {
-        int num = 0;
         int pValue = (int)m_ListaSubInterfaces.Cuenta();
         _pRW.savType(pValue);
         m_ListaSubInterfaces_Iter.Set(m_ListaSubInterfaces);
@@ -4183,13 +4182,13 @@ public class CSupraInterfaz
             string pValue2 = m_pSubInterfazActivo.GetTokenString();
             _pRW.savStandardSerialise(pValue2);
         }
-        return num;
+        return 0;
     }
 
     private int CargaBatchs(ISavRW _pRW)
     {
-        int num = _pRW.savType(0);
-        while (num-- != 0)
+        int pendientes = _pRW.savType(0);
+        while (pendientes-- != 0)
         {
             CBatchUsuario cBatchUsuario = new CBatchUsuario();
             cBatchUsuario.Serialise(_pRW);
@@ -4223,75 +4222,75 @@ public class CSupraInterfaz
     /// </summary>
     private int MiSav(ISavRW _pRW)
     {
-        int num = 0;
+        int result = 0;
         if (_pRW.IsWriting())
         {
-            if (num == 0)
+            if (result == 0)
             {
-                num = m_pTerminal.SavEx(_pRW, null);
+                result = m_pTerminal.SavEx(_pRW, null);
             }
-            if (num == 0)
+            if (result == 0)
             {
-                num = GrabaSubInterfaces(_pRW);
+                result = GrabaSubInterfaces(_pRW);
             }
-            if (num == 0)
+            if (result == 0)
             {
-                num = GrabaBatchs(_pRW);
+                result = GrabaBatchs(_pRW);
             }
         }
         else
         {
             m_pTerminal = new CTerminal();
-            num = m_pTerminal.SavEx(_pRW, this);
-            if (num == 0)
+            result = m_pTerminal.SavEx(_pRW, this);
+            if (result == 0)
             {
-                num = CargaSubInterfaces(_pRW);
+                result = CargaSubInterfaces(_pRW);
             }
-            if (num == 0)
+            if (result == 0)
             {
-                num = m_pTerminal.CreaControl(0, ElementTable.TABLA_SUPRA, IdElem.Val.ELEM_CARASELECCIONADA);
+                result = m_pTerminal.CreaControl(0, ElementTable.TABLA_SUPRA, IdElem.Val.ELEM_CARASELECCIONADA);
             }
-            if (num == 0)
+            if (result == 0)
             {
-                num = CargaBatchs(_pRW);
+                result = CargaBatchs(_pRW);
             }
-            if (num == 0 && m_Modo == TModo.M_PC)
+            if (result == 0 && m_Modo == TModo.M_PC)
             {
                 m_pCursorInterrogacion = new COmniCursorInterrogacion();
-                num = ((m_pCursorInterrogacion != null) ? 0 : 1);
+                result = ((m_pCursorInterrogacion != null) ? 0 : 1);
             }
-            if (num == 0 && m_Modo == TModo.M_PC)
+            if (result == 0 && m_Modo == TModo.M_PC)
             {
-                num = m_pCursorInterrogacion.Init();
+                result = m_pCursorInterrogacion.Init();
             }
-            if (num == 0 && m_Modo == TModo.M_PC)
+            if (result == 0 && m_Modo == TModo.M_PC)
             {
                 m_pCursorEspecial = CTablaCLS.FindCursorLogicoSimple(CLS.Val.CUR_ESPECIAL_S);
-                num = ((m_pCursorEspecial != null) ? 0 : 1);
+                result = ((m_pCursorEspecial != null) ? 0 : 1);
             }
-            if (num == 0)
+            if (result == 0)
             {
                 m_ListaElemsAdicionales_Iter.Set(m_ListaElemsAdicionales);
-                while (!m_ListaElemsAdicionales_Iter.IsAtEnd && num == 0)
+                while (!m_ListaElemsAdicionales_Iter.IsAtEnd && result == 0)
                 {
                     TElemAdicionalSupra tElemAdicionalSupra = (TElemAdicionalSupra)m_ListaElemsAdicionales_Iter;
                     if (tElemAdicionalSupra != null)
                     {
-                        num = m_pTerminal.CreaControl(0, ElementTable.TABLA_SUPRA, tElemAdicionalSupra.IdElem);
+                        result = m_pTerminal.CreaControl(0, ElementTable.TABLA_SUPRA, tElemAdicionalSupra.IdElem);
                     }
                     m_ListaElemsAdicionales_Iter++;
                 }
                 m_ListaElemsAdicionales_Iter.End();
             }
-            if (num == 0 && m_pTerminal != null)
+            if (result == 0 && m_pTerminal != null)
             {
                 m_pTerminal.NotificaFinCarga();
             }
-            if (num == 0 && m_pSubInterfazActivo != null)
+            if (result == 0 && m_pSubInterfazActivo != null)
             {
                 m_pTerminal.ActivaDesactivaDueno(m_pSubInterfazActivo.GetDueno(), bActiva: true);
             }
-            if (num == 0 && m_pSubInterfazActivo != null)
+            if (result == 0 && m_pSubInterfazActivo != null)
             {
                 if (m_pSubInterfazActivo == m_pSubInterfazMultiple)
                 {
@@ -4306,14 +4305,14 @@ public class CSupraInterfaz
                     m_EstadoSeleccion = TEstadoSeleccion.ALIADO_SEL;
                 }
             }
-            if (num == 0)
+            if (result == 0)
             {
                 // Two toggles reapply every group's visibility from the loaded flags without
                 // changing m_bGrupoPrincipalMostrado.
                 ToggleGrupoPrincipal();
                 ToggleGrupoPrincipal();
             }
-            if (num == 0)
+            if (result == 0)
             {
                 m_pGestorSonidosESA = new CGestorSonidosESA();
                 if (m_pGestorSonidosESA != null)
@@ -4322,19 +4321,19 @@ public class CSupraInterfaz
                 }
                 else
                 {
-                    num = 1;
+                    result = 1;
                 }
             }
-            if (num == 0)
+            if (result == 0)
             {
                 TablaAnimsCarasInterfaz.RellenaTablaCaras3D();
             }
-            if (num == 0 && m_bHayCursorElementoAdicional)
+            if (result == 0 && m_bHayCursorElementoAdicional)
             {
                 m_pCursorElementoAdicional = CTablaCLS.FindCursorLogicoSimple(GetIdCursorDeIdElem(m_IdElemAdicionalActivo));
             }
         }
-        if (num == 0 && _pRW.savType(m_pFlechaDir != null))
+        if (result == 0 && _pRW.savType(m_pFlechaDir != null))
         {
             if (_pRW.IsReading())
             {
@@ -4342,7 +4341,7 @@ public class CSupraInterfaz
             }
             m_pFlechaDir.Serialise(_pRW);
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -4351,18 +4350,18 @@ public class CSupraInterfaz
     /// </summary>
     private int CreaCaras()
     {
-        int num = 0;
+        int result = 0;
         m_ListaSubInterfaces.BubbleSort(CompruebaSubInterfazVaAntesQue);
         m_ListaSubInterfaces_Iter.Set(m_ListaSubInterfaces);
-        while (!m_ListaSubInterfaces_Iter.IsAtEnd && num == 0)
+        while (!m_ListaSubInterfaces_Iter.IsAtEnd && result == 0)
         {
             CSubInterfaz cSubInterfaz = (CSubInterfaz)m_ListaSubInterfaces_Iter;
             IdElem.Val idElem = ElemsInterfaz.BuscaIdElemPorCadena("CARA" + cSubInterfaz.GetTokenString());
-            num = CreaControl(0, ElementTable.TABLA_SUPRA, idElem);
+            result = CreaControl(0, ElementTable.TABLA_SUPRA, idElem);
             m_ListaSubInterfaces_Iter++;
         }
         m_ListaSubInterfaces_Iter.End();
-        return num;
+        return result;
     }
 
     private static bool CompruebaSubInterfazVaAntesQue(CSubInterfaz pSubInterfazMochila1, CSubInterfaz pSubInterfazMochila2)
@@ -4432,13 +4431,13 @@ public class CSupraInterfaz
             return;
         }
         m_ListaElemsAdicionales_IterTopLevel.Set(m_ListaElemsAdicionales);
-        bool flag = false;
-        while (!m_ListaElemsAdicionales_IterTopLevel.IsAtEnd && !flag)
+        bool encontrado = false;
+        while (!m_ListaElemsAdicionales_IterTopLevel.IsAtEnd && !encontrado)
         {
             TElemAdicionalSupra tElemAdicionalSupra = (TElemAdicionalSupra)m_ListaElemsAdicionales_IterTopLevel;
             if (tElemAdicionalSupra.IdElem == idElem)
             {
-                flag = true;
+                encontrado = true;
                 if (tElemAdicionalSupra.EventoQueLanza != 0)
                 {
                     CSubInterfaz primero = m_ListaSubInterfaces.GetPrimero();
@@ -4656,54 +4655,54 @@ public class CSupraInterfaz
         TDescriptorPosicion tDescriptorPosicion = new TDescriptorPosicion();
         tDescriptorPosicion.pSector = null;
         tDescriptorPosicion.Posicion.z = (tDescriptorPosicion.Posicion.y = (tDescriptorPosicion.Posicion.x = 0f));
-        int num = 0;
+        int indiceNodo = 0;
         pAngulo.SetGrados(0f);
-        // The body may jump num forward, and the for increment still adds one after it.
-        for (; tDescriptorPosicion.pSector == null && num < (int)pAbstractPath.GetnNodes(); num++)
+        // The body may jump indiceNodo forward, and the for increment still adds one after it.
+        for (; tDescriptorPosicion.pSector == null && indiceNodo < (int)pAbstractPath.GetnNodes(); indiceNodo++)
         {
-            num = BuscarUltimaAparicionDeSectorEnCamino(pAbstractPath, num);
-            switch (pAbstractPath.GetpNode((uint)num).enmType)
+            indiceNodo = BuscarUltimaAparicionDeSectorEnCamino(pAbstractPath, indiceNodo);
+            switch (pAbstractPath.GetpNode((uint)indiceNodo).enmType)
             {
                 case TPathNode.TTipoNodo.NODO_ESCALA:
-                    if (EsEscalaInterEscenario(pAbstractPath.GetpNode((uint)num).pOwnerSector.GetPared(pAbstractPath.GetpNode((uint)num).nParam).GetEscala()))
+                    if (EsEscalaInterEscenario(pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector.GetPared(pAbstractPath.GetpNode((uint)indiceNodo).nParam).GetEscala()))
                     {
                         // Arrows face back along the ladder or transfer, 180 degrees from its
                         // facing.
-                        pAngulo.SetGrados(180f + pAbstractPath.GetpNode((uint)num).pOwnerSector.GetPared(pAbstractPath.GetpNode((uint)num).nParam).GetEscala().GetAngulo().GetGrados());
-                        tDescriptorPosicion.CopyFrom(CalcularDescPosFlechaDirFromBicho(pAbstractPath.GetpNode((uint)num).pOwnerSector.GetPared(pAbstractPath.GetpNode((uint)num).nParam).GetEscala(), ref pAngulo));
+                        pAngulo.SetGrados(180f + pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector.GetPared(pAbstractPath.GetpNode((uint)indiceNodo).nParam).GetEscala().GetAngulo().GetGrados());
+                        tDescriptorPosicion.CopyFrom(CalcularDescPosFlechaDirFromBicho(pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector.GetPared(pAbstractPath.GetpNode((uint)indiceNodo).nParam).GetEscala(), ref pAngulo));
                     }
                     break;
                 case TPathNode.TTipoNodo.NODO_ACCESO_ESCALA:
                     {
-                        CBicho accesoEscalaDeSector = GetAccesoEscalaDeSector(pAbstractPath.GetpNode((uint)num).pOwnerSector, pAbstractPath.GetpNode((uint)num).nParam);
+                        CBicho accesoEscalaDeSector = GetAccesoEscalaDeSector(pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector, pAbstractPath.GetpNode((uint)indiceNodo).nParam);
                         pAngulo.SetGrados(180f + accesoEscalaDeSector.GetAngulo().GetGrados());
                         tDescriptorPosicion.CopyFrom(CalcularDescPosFlechaDirFromBicho(accesoEscalaDeSector, ref pAngulo));
                         break;
                     }
                 case TPathNode.TTipoNodo.NODO_TRANSFER:
-                    pAngulo.SetGrados(180f + pAbstractPath.GetpNode((uint)num).pOwnerSector.GetpTransfer().GetAngulo().GetGrados());
-                    tDescriptorPosicion.CopyFrom(CalcularDescPosFlechaDirFromBicho(pAbstractPath.GetpNode((uint)num).pOwnerSector.GetpTransfer(), ref pAngulo));
+                    pAngulo.SetGrados(180f + pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector.GetpTransfer().GetAngulo().GetGrados());
+                    tDescriptorPosicion.CopyFrom(CalcularDescPosFlechaDirFromBicho(pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector.GetpTransfer(), ref pAngulo));
                     break;
                 case TPathNode.TTipoNodo.NODO_SECTOR_AUTOTRANSFERIDO:
-                    if (num > 0)
+                    if (indiceNodo > 0)
                     {
-                        num--;
-                        if (num > 0)
+                        indiceNodo--;
+                        if (indiceNodo > 0)
                         {
                             TVector3 tVector = default(TVector3);
-                            GlobalMembers.SubVector(ref tVector, pAbstractPath.GetpNode((uint)num).pOwnerSector.GetCentroide(), pAbstractPath.GetpNode((uint)(num - 1)).pOwnerSector.GetCentroide());
+                            GlobalMembers.SubVector(ref tVector, pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector.GetCentroide(), pAbstractPath.GetpNode((uint)(indiceNodo - 1)).pOwnerSector.GetCentroide());
                             pAngulo.SetFromVector(tVector.x, tVector.y);
-                            tDescriptorPosicion.CopyFrom(CalcularDescPosFlechaDirFromPos(pAbstractPath.GetpNode((uint)num).pOwnerSector, pAbstractPath.GetpNode((uint)num).pOwnerSector.GetCentroide(), ref pAngulo));
+                            tDescriptorPosicion.CopyFrom(CalcularDescPosFlechaDirFromPos(pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector, pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector.GetCentroide(), ref pAngulo));
                         }
                         else
                         {
-                            CAutoTransfers.TATInfo tATInfo = Globals.g_pMundo.GetAutoTransferInfo(pAbstractPath.GetpNode((uint)num).pOwnerSector);
+                            CAutoTransfers.TATInfo tATInfo = Globals.g_pMundo.GetAutoTransferInfo(pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector);
                             if (tATInfo != null)
                             {
                                 pAngulo.CopyFrom(tATInfo.GetAnguloOrigen());
                             }
-                            tDescriptorPosicion.pSector = pAbstractPath.GetpNode((uint)num).pOwnerSector;
-                            tDescriptorPosicion.Posicion = pAbstractPath.GetpNode((uint)num).pOwnerSector.GetCentroide();
+                            tDescriptorPosicion.pSector = pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector;
+                            tDescriptorPosicion.Posicion = pAbstractPath.GetpNode((uint)indiceNodo).pOwnerSector.GetCentroide();
                         }
                     }
                     break;
@@ -4732,17 +4731,17 @@ public class CSupraInterfaz
             if (listaAccesosEscalaSector != null)
             {
                 cLinkedListPtrIterator.Init(listaAccesosEscalaSector);
-                uint num = 0u;
+                uint indice = 0u;
                 while (result == null && !cLinkedListPtrIterator.IsAtEnd)
                 {
-                    if (num == param)
+                    if (indice == param)
                     {
                         result = (CBicho)cLinkedListPtrIterator;
                     }
                     else
                     {
                         cLinkedListPtrIterator++;
-                        num++;
+                        indice++;
                     }
                 }
             }
@@ -4768,7 +4767,7 @@ public class CSupraInterfaz
         TAngulo angulo = visorMundoSeleccionado.GetGiro();
         TAngulo angulo2 = visorMundoSeleccionado.GetInclinacion();
         CVentanaVisorMundo ventanaVisorMundo = gestorVentanasVisor.GetVentanaVisorMundo(0);
-        bool flag = false;
+        bool moverVisor = false;
         if (Globals.g_pMundo.GetGestorEscenarios().GetDescEscenario(DescPos.pSector.GetIndiceEscenario()).Is2D())
         {
             if (!Misc.CentraVisorEnPosicionYendo(DescPos, giro, inclinacion))
@@ -4776,16 +4775,16 @@ public class CSupraInterfaz
                 if (!Misc.CentraVisorEnPosicion(DescPos, DescPos, giro, inclinacion, false, false))
                 {
                     BuscarGiroEInclinacion2D(DescPos, ref angulo, ref angulo2, Angulo);
-                    flag = true;
+                    moverVisor = true;
                 }
             }
         }
         else if (!Misc.CentraVisorEnPosicion(DescPos, DescPos, giro, inclinacion, false, false))
         {
             Misc.SeleccionaGiroEInclinacionDesdeDondeSeVeLaPosicionEnEscenario3D(DescPos, giro, inclinacion, ref angulo, ref angulo2);
-            flag = true;
+            moverVisor = true;
         }
-        if (flag)
+        if (moverVisor)
         {
             int pIIndiceSector = Globals.g_pMundo.GetDescEscenario(DescPos.pSector.GetIndiceEscenario()).GetCamaraMasCercana(angulo.GetGrados());
             ventanaVisorMundo.SetEscenario(DescPos.pSector.GetIndiceEscenario(), DescPos.Posicion, pIIndiceSector, angulo2.GetGrados(), angulo.GetGrados(), -1f);
@@ -4883,7 +4882,7 @@ public class CSupraInterfaz
         tDescriptorPosicion.Posicion = Pos;
         TDescriptorPosicion tDescriptorPosicion2 = new TDescriptorPosicion(tDescriptorPosicion);
         TVector2 v = new TVector2(tDescriptorPosicion.Posicion.x, tDescriptorPosicion.Posicion.y);
-        float num = 0f;
+        float incrementoGiro = 0f;
         do
         {
             TVector2 v2 = new TVector2(Angulo.Cos(), Angulo.Sin());
@@ -4894,11 +4893,11 @@ public class CSupraInterfaz
             tDescriptorPosicion2.pSector = Globals.g_pMundo.GetMapaSectoresById(pSector.GetIndiceEscenario()).FindSector3D(tDescriptorPosicion2.Posicion);
             if (tDescriptorPosicion2.pSector == null)
             {
-                num += 45f;
-                Angulo.SetGrados(Angulo.GetGrados() + num);
+                incrementoGiro += 45f;
+                Angulo.SetGrados(Angulo.GetGrados() + incrementoGiro);
             }
         }
-        while (tDescriptorPosicion2.pSector == null && num < 360f);
+        while (tDescriptorPosicion2.pSector == null && incrementoGiro < 360f);
         if (tDescriptorPosicion2.pSector != null)
         {
             return tDescriptorPosicion2;
@@ -4912,8 +4911,8 @@ public class CSupraInterfaz
     /// </summary>
     private void BuscarGiroEInclinacion2D(TDescriptorPosicion DescPos, ref TAngulo GiroFin, ref TAngulo InclinacionFin, TAngulo Angulo)
     {
-        float num = 1f;
-        bool flag = false;
+        float factor = 1f;
+        bool camaraCambiada = false;
         TDescriptorPosicion tDescriptorPosicion = new TDescriptorPosicion(DescPos);
         TAngulo angulo = GiroFin;
         TAngulo b = InclinacionFin;
@@ -4922,17 +4921,17 @@ public class CSupraInterfaz
         do
         {
             Misc.SeleccionaGiroEInclinacionDesdeDondeSeVeLaPosicionEnEscenario2D(tDescriptorPosicion, ref GiroFin, ref InclinacionFin);
-            flag = !GiroFin.EsIgual(angulo) || !InclinacionFin.EsIgual(b);
-            if (!flag)
+            camaraCambiada = !GiroFin.EsIgual(angulo) || !InclinacionFin.EsIgual(b);
+            if (!camaraCambiada)
             {
-                num += 0.1f;
-                GlobalMembers.ScaleVector(ref v, v, num);
+                factor += 0.1f;
+                GlobalMembers.ScaleVector(ref v, v, factor);
                 GlobalMembers.SubVector(ref tDescriptorPosicion.Posicion, DescPos.Posicion, new TVector3(v.x, v.y, 0f));
                 tDescriptorPosicion.pSector = Globals.g_pMundo.GetMapaSectoresById(indiceEscenario).FindSector3D(tDescriptorPosicion.Posicion);
             }
         }
-        while (!flag && num <= 10f && tDescriptorPosicion.pSector != null);
-        if (flag)
+        while (!camaraCambiada && factor <= 10f && tDescriptorPosicion.pSector != null);
+        if (camaraCambiada)
         {
             DescPos.CopyFrom(tDescriptorPosicion);
         }
@@ -4948,11 +4947,11 @@ public class CSupraInterfaz
         string pszToolTip2 = Globals.g_pManual.GetTarget().pszToolTip;
         if (pszToolTip2.Length > 64)
         {
-            int num;
-            for (num = 61; num > 0 && pszToolTip2[num] != ' '; num--)
+            int corte;
+            for (corte = 61; corte > 0 && pszToolTip2[corte] != ' '; corte--)
             {
             }
-            pszToolTip = pszToolTip2.Substring(0, num);
+            pszToolTip = pszToolTip2.Substring(0, corte);
             pszToolTip += " ...";
         }
         else
@@ -5003,7 +5002,7 @@ public class CSupraInterfaz
     private void SeleccionaSiguienteChusma()
     {
         CDynamicSet<CBicho> listaChusmas = Globals.g_pMundo.GetListaChusmas();
-        bool flag = false;
+        bool elegido = false;
         CBicho cBicho = null;
         if (listaChusmas == null || listaChusmas.Cuenta() <= 1)
         {
@@ -5015,16 +5014,16 @@ public class CSupraInterfaz
             if (elem != null && CompruebaCursorSeleccionChusma(elem))
             {
                 cBicho = elem;
-                flag = true;
+                elegido = true;
             }
         }
-        if (!flag)
+        if (!elegido)
         {
-            bool flag2 = false;
-            int num = m_iChusmaActivo - 1;
-            if (num < 2)
+            bool encontrado = false;
+            int indiceParada = m_iChusmaActivo - 1;
+            if (indiceParada < 2)
             {
-                num = listaChusmas.Cuenta();
+                indiceParada = listaChusmas.Cuenta();
             }
             do
             {
@@ -5037,10 +5036,10 @@ public class CSupraInterfaz
                 if (CompruebaCursorSeleccionChusma(elem2))
                 {
                     cBicho = elem2;
-                    flag2 = true;
+                    encontrado = true;
                 }
             }
-            while (!flag2 && m_iChusmaActivo != num);
+            while (!encontrado && m_iChusmaActivo != indiceParada);
         }
         if (cBicho != null)
         {
@@ -5066,7 +5065,7 @@ public class CSupraInterfaz
     private void SeleccionaAnteriorChusma()
     {
         CDynamicSet<CBicho> listaChusmas = Globals.g_pMundo.GetListaChusmas();
-        bool flag = false;
+        bool elegido = false;
         CBicho cBicho = null;
         if (listaChusmas == null || listaChusmas.Cuenta() <= 1)
         {
@@ -5078,16 +5077,16 @@ public class CSupraInterfaz
             if (elem != null && CompruebaCursorSeleccionChusma(elem))
             {
                 cBicho = elem;
-                flag = true;
+                elegido = true;
             }
         }
-        if (!flag)
+        if (!elegido)
         {
-            bool flag2 = false;
-            int num = m_iChusmaActivo + 1;
-            if (num > listaChusmas.Cuenta())
+            bool encontrado = false;
+            int indiceParada = m_iChusmaActivo + 1;
+            if (indiceParada > listaChusmas.Cuenta())
             {
-                num = 2;
+                indiceParada = 2;
             }
             do
             {
@@ -5100,10 +5099,10 @@ public class CSupraInterfaz
                 if (CompruebaCursorSeleccionChusma(elem2))
                 {
                     cBicho = elem2;
-                    flag2 = true;
+                    encontrado = true;
                 }
             }
-            while (!flag2 && m_iChusmaActivo != num);
+            while (!encontrado && m_iChusmaActivo != indiceParada);
         }
         if (cBicho != null)
         {
@@ -5129,91 +5128,91 @@ public class CSupraInterfaz
     /// </summary>
     private void GestionGruposAliados(TEvInput pEv)
     {
-        int num = -1;
-        int num2 = -1;
+        int grupoACrear = -1;
+        int grupoASeleccionar = -1;
         CSubInterfaz myResultSubInt = null;
-        int num3 = 0;
+        int tipoSeleccion = 0;
         if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_CREAR_GRUPO_1))
         {
-            num = 0;
+            grupoACrear = 0;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_CREAR_GRUPO_2))
         {
-            num = 1;
+            grupoACrear = 1;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_CREAR_GRUPO_3))
         {
-            num = 2;
+            grupoACrear = 2;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_CREAR_GRUPO_4))
         {
-            num = 3;
+            grupoACrear = 3;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_CREAR_GRUPO_5))
         {
-            num = 4;
+            grupoACrear = 4;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_CREAR_GRUPO_6))
         {
-            num = 5;
+            grupoACrear = 5;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_CREAR_GRUPO_7))
         {
-            num = 6;
+            grupoACrear = 6;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_CREAR_GRUPO_8))
         {
-            num = 7;
+            grupoACrear = 7;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_CREAR_GRUPO_9))
         {
-            num = 8;
+            grupoACrear = 8;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_SELECCIONAR_GRUPO_1))
         {
-            num2 = 0;
+            grupoASeleccionar = 0;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_SELECCIONAR_GRUPO_2))
         {
-            num2 = 1;
+            grupoASeleccionar = 1;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_SELECCIONAR_GRUPO_3))
         {
-            num2 = 2;
+            grupoASeleccionar = 2;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_SELECCIONAR_GRUPO_4))
         {
-            num2 = 3;
+            grupoASeleccionar = 3;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_SELECCIONAR_GRUPO_5))
         {
-            num2 = 4;
+            grupoASeleccionar = 4;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_SELECCIONAR_GRUPO_6))
         {
-            num2 = 5;
+            grupoASeleccionar = 5;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_SELECCIONAR_GRUPO_7))
         {
-            num2 = 6;
+            grupoASeleccionar = 6;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_SELECCIONAR_GRUPO_8))
         {
-            num2 = 7;
+            grupoASeleccionar = 7;
         }
         else if (CMapeadorInput.EvInputEsJVKey(pEv, TJVKey.JVK_SELECCIONAR_GRUPO_9))
         {
-            num2 = 8;
+            grupoASeleccionar = 8;
         }
-        if (num != -1)
+        if (grupoACrear != -1)
         {
             if (m_pSubInterfazActivo == null)
             {
                 return;
             }
-            if (m_pGestorGruposAliados.GetNumMembers(num) > 0)
+            if (m_pGestorGruposAliados.GetNumMembers(grupoACrear) > 0)
             {
-                m_pGestorGruposAliados.VaciaGrupo(num);
+                m_pGestorGruposAliados.VaciaGrupo(grupoACrear);
             }
             if (m_pSubInterfazActivo == m_pSubInterfazMultiple)
             {
@@ -5223,7 +5222,7 @@ public class CSupraInterfaz
                     CBicho cBicho = (CBicho)m_CBicho_Iter;
                     if (cBicho != null)
                     {
-                        m_pGestorGruposAliados.AddMember(cBicho, num);
+                        m_pGestorGruposAliados.AddMember(cBicho, grupoACrear);
                     }
                     m_CBicho_Iter++;
                 }
@@ -5234,40 +5233,40 @@ public class CSupraInterfaz
                 CBicho bicho = m_pSubInterfazActivo.GetBicho();
                 if (bicho != null)
                 {
-                    m_pGestorGruposAliados.AddMember(bicho, num);
+                    m_pGestorGruposAliados.AddMember(bicho, grupoACrear);
                 }
             }
             return;
         }
-        if (num2 == -1)
+        if (grupoASeleccionar == -1)
         {
             return;
         }
-        int numMembers = m_pGestorGruposAliados.GetNumMembers(num2);
+        int numMembers = m_pGestorGruposAliados.GetNumMembers(grupoASeleccionar);
         if (numMembers == 0)
         {
             return;
         }
         if (numMembers == 1)
         {
-            CBicho member = m_pGestorGruposAliados.GetMember(num2);
+            CBicho member = m_pGestorGruposAliados.GetMember(grupoASeleccionar);
             if (member != null)
             {
                 if (member.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
                 {
                     m_pSubInterfazChusma.SetBicho(member);
-                    num3 = 2;
+                    tipoSeleccion = 2;
                 }
                 else
                 {
                     myResultSubInt = BuscaSubInterfazPorBicho(member);
-                    num3 = 3;
+                    tipoSeleccion = 3;
                 }
             }
         }
         else if (numMembers > 1)
         {
-            m_CBicho_Iter.Set(m_pGestorGruposAliados.GetMembers(num2));
+            m_CBicho_Iter.Set(m_pGestorGruposAliados.GetMembers(grupoASeleccionar));
             m_pSubInterfazMultiple.VaciaListaBichos();
             while (!m_CBicho_Iter.IsAtEnd)
             {
@@ -5279,9 +5278,9 @@ public class CSupraInterfaz
                 m_CBicho_Iter++;
             }
             m_CBicho_Iter.End();
-            num3 = 1;
+            tipoSeleccion = 1;
         }
-        switch (num3)
+        switch (tipoSeleccion)
         {
             case 1:
                 if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() != 0)
@@ -5299,11 +5298,11 @@ public class CSupraInterfaz
                 PlaySonidoESASeleccion(myResultSubInt.GetBicho());
                 break;
         }
-        if (!m_pGestorGruposAliados.DeboCentrarCamara(num2))
+        if (!m_pGestorGruposAliados.DeboCentrarCamara(grupoASeleccionar))
         {
             return;
         }
-        CBicho miembroParaCamara = m_pGestorGruposAliados.GetMiembroParaCamara(num2);
+        CBicho miembroParaCamara = m_pGestorGruposAliados.GetMiembroParaCamara(grupoASeleccionar);
         if (miembroParaCamara.GetBichoHabitaculoEnElQueEsta() != null)
         {
             miembroParaCamara.GetBichoHabitaculoEnElQueEsta().GetSector().GetIndiceEscenario();
@@ -5323,7 +5322,7 @@ public class CSupraInterfaz
     /// </summary>
     private bool CompruebaCambioDeCamaraPorSeleccionAliadoEnDramatica(CSubInterfaz pSubInterfazAActivar)
     {
-        bool flag = true;
+        bool fuera = true;
         if (pSubInterfazAActivar != null)
         {
             CBicho bicho = pSubInterfazAActivar.GetBicho();
@@ -5337,11 +5336,11 @@ public class CSupraInterfaz
                 visorMundoSeleccionado.CalcRectVisor(ref visorrect);
                 if (pfMundo.x > visorrect.x && pfMundo.x < visorrect.x + visorrect.w && pfMundo.y > visorrect.y && pfMundo.y < visorrect.y + visorrect.h)
                 {
-                    flag = false;
+                    fuera = false;
                 }
             }
         }
-        return flag;
+        return fuera;
     }
 
     private CBicho GetPrimerBichoSubInterfazMultiple()
@@ -5362,20 +5361,20 @@ public class CSupraInterfaz
     /// </summary>
     private int BuscarUltimaAparicionDeSectorEnCamino(CAbstractPath pAbstractPath, int iIndAct)
     {
-        int num = iIndAct;
-        bool flag = false;
-        for (uint num2 = (uint)(iIndAct + 1); num2 < pAbstractPath.GetnNodes(); num2++)
+        int indiceResultado = iIndAct;
+        bool salioDelEscenario = false;
+        for (uint nodo = (uint)(iIndAct + 1); nodo < pAbstractPath.GetnNodes(); nodo++)
         {
-            if (pAbstractPath.GetpNode(num2).pOwnerSector.GetIndiceEscenario() != pAbstractPath.GetpNode((uint)iIndAct).pOwnerSector.GetIndiceEscenario())
+            if (pAbstractPath.GetpNode(nodo).pOwnerSector.GetIndiceEscenario() != pAbstractPath.GetpNode((uint)iIndAct).pOwnerSector.GetIndiceEscenario())
             {
-                flag = true;
+                salioDelEscenario = true;
             }
-            else if (flag)
+            else if (salioDelEscenario)
             {
-                num = (int)num2;
+                indiceResultado = (int)nodo;
             }
         }
-        return num;
+        return indiceResultado;
     }
 
     private TDescriptorPosicion BuscaPosicionDestino(ref TAngulo pAngulo, TVector3 pPosDest, TSector pSectDest)
