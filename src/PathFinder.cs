@@ -10,16 +10,16 @@ public class PathFinder
 	public static int PF_Init(uint nMaximoNumeroDeSectores)
 	{
 		PF_End();
-		int num = 1;
+		int result = 1;
 		if (s_poolOfNodes.Init(nMaximoNumeroDeSectores) == 0 && s_poolOfNodesAndG.Init(nMaximoNumeroDeSectores) == 0)
 		{
 			s_bPFInitialized = true;
 			InitSentinel();
 			InitSentinelOfNodesAndG();
 			PF_AnulaCache();
-			num = 0;
+			result = 0;
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -31,11 +31,11 @@ public class PathFinder
 	/// </summary>
 	public static int PF_FindPath(CBicho pBicho, TSector pInitSector, TVector3 pInitPoint, TSector pEndSector, TVector3 pEndPoint, CAbstractPath pDestPath, TTipoMovilidad TipoMovilidad, uint nFlags, CFlagYVal pFlagAndVal, bool bSoyManejable, bool bTenerEnCuentaBicho = true, float fLimiteG = -1f)
 	{
-		int num = 1;
-		bool flag = pBicho != null && (!bTenerEnCuentaBicho || EsEstadoFisicoValidoParaRealizarBusqueda(pBicho.GetEstadoFisico()));
-		bool flag2 = pInitSector != null && pEndSector != null && pDestPath != null && pEndSector.EsTransitable() && flag;
-		bool flag3 = flag2 && IsPFCacheHit(pBicho, pInitSector, pInitPoint, pEndSector, pEndPoint, TipoMovilidad, nFlags, pFlagAndVal);
-		if (flag2 && !flag3)
+		int result = 1;
+		bool bichoValido = pBicho != null && (!bTenerEnCuentaBicho || EsEstadoFisicoValidoParaRealizarBusqueda(pBicho.GetEstadoFisico()));
+		bool peticionValida = pInitSector != null && pEndSector != null && pDestPath != null && pEndSector.EsTransitable() && bichoValido;
+		bool enCache = peticionValida && IsPFCacheHit(pBicho, pInitSector, pInitPoint, pEndSector, pEndPoint, TipoMovilidad, nFlags, pFlagAndVal);
+		if (peticionValida && !enCache)
 		{
 			s_InfoBuscador.v3InitPoint = pInitPoint;
 			s_InfoBuscador.pInitSector = pInitSector;
@@ -56,27 +56,27 @@ public class PathFinder
 			s_InfoBuscador.fLimiteG = fLimiteG;
 			TDescriptorMovilidad descriptorMovilidad = TDescriptorMovilidad.GetDescriptorMovilidad(s_InfoBuscador.TipoMovilidad);
 			pDestPath.Init();
-			bool flag4 = false;
+			bool caminoDirecto = false;
 			CMapa mapa = pInitSector.GetMapa();
 			// The straight line is tried only from a sector node inside the same scenario. A
 			// character on a ladder, or a target in another scenario, always goes to A*.
 			if (s_InfoBuscador.TipoNodoInicial == TPathNode.TTipoNodo.NODO_SECTOR && pEndSector.GetIndiceEscenario() == pInitSector.GetIndiceEscenario())
 			{
-				bool flag5;
+				bool lineaLibre;
 				TVector3 pIntersectionPoint2 = default(TVector3);
 				TVector3 pIntersectionPoint = default(TVector3);
 				TPared pOutObstaclePared = null;
 				if (s_InfoBuscador.bPermitidosSectoresFueraDeMapa)
 				{
 					TSector pTraceSector2 = null;
-					flag5 = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, s_InfoBuscador.v3EndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorConSectoresFueraMapa, ref pTraceSector2, ref pIntersectionPoint2, ref pIntersectionPoint, s_InfoBuscador.pSectorFlagAndVal, ref pOutObstaclePared, null, s_InfoBuscador.bPermitidosSectoresFueraDeMapa, false);
+					lineaLibre = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, s_InfoBuscador.v3EndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorConSectoresFueraMapa, ref pTraceSector2, ref pIntersectionPoint2, ref pIntersectionPoint, s_InfoBuscador.pSectorFlagAndVal, ref pOutObstaclePared, null, s_InfoBuscador.bPermitidosSectoresFueraDeMapa, false);
 				}
 				else
 				{
 					TSector pTraceSector3 = null;
-					flag5 = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, s_InfoBuscador.v3EndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorSinSectoresFueraMapa, ref pTraceSector3, ref pIntersectionPoint2, ref pIntersectionPoint, s_InfoBuscador.pSectorFlagAndVal, ref pOutObstaclePared, null, s_InfoBuscador.bPermitidosSectoresFueraDeMapa, false);
+					lineaLibre = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, s_InfoBuscador.v3EndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorSinSectoresFueraMapa, ref pTraceSector3, ref pIntersectionPoint2, ref pIntersectionPoint, s_InfoBuscador.pSectorFlagAndVal, ref pOutObstaclePared, null, s_InfoBuscador.bPermitidosSectoresFueraDeMapa, false);
 				}
-				if (!flag5)
+				if (!lineaLibre)
 				{
 					// When the line is blocked by a jumpable wall into an auto-transfer sector
 					// that leads to the same destination as the target's auto-transfer sector,
@@ -91,30 +91,30 @@ public class PathFinder
 							s_InfoBuscador.pEndSector = pOutObstaclePared.pOtroSector;
 							s_InfoBuscador.v3EndPoint = pIntersectionPoint;
 							pOutObstaclePared.pOtroSector.TiraHaciaCentroide(ref s_InfoBuscador.v3EndPoint);
-							flag4 = true;
+							caminoDirecto = true;
 						}
 					}
 				}
 				else
 				{
-					flag4 = true;
+					caminoDirecto = true;
 				}
 			}
 			// With flag 0x2000 the direct line is kept only when every wall crossed is lower than
 			// 35.
-			if (flag4 && (nFlags & 0x2000) != 0)
+			if (caminoDirecto && (nFlags & 0x2000) != 0)
 			{
-				flag4 = mapa.TraceLineTestParedesAlturaMenorQueK(s_InfoBuscador.v3InitPoint, s_InfoBuscador.v3EndPoint, s_InfoBuscador.pInitSector, 35f);
+				caminoDirecto = mapa.TraceLineTestParedesAlturaMenorQueK(s_InfoBuscador.v3InitPoint, s_InfoBuscador.v3EndPoint, s_InfoBuscador.pInitSector, fAlturaMaximaParedesParaNoHacerBusqueda);
 			}
 			// For diving mobility, a direct line that crosses between land or shore and deep water
 			// is rejected, so A* can cost that crossing.
-			if (flag4 && descriptorMovilidad != null && descriptorMovilidad.EsMovilidadDeInmersion())
+			if (caminoDirecto && descriptorMovilidad != null && descriptorMovilidad.EsMovilidadDeInmersion())
 			{
-				flag4 = !HayPasosDirectosADesdeAgua(s_InfoBuscador.v3InitPoint, s_InfoBuscador.pInitSector, s_InfoBuscador.v3EndPoint, s_InfoBuscador.pEndSector);
+				caminoDirecto = !HayPasosDirectosADesdeAgua(s_InfoBuscador.v3InitPoint, s_InfoBuscador.pInitSector, s_InfoBuscador.v3EndPoint, s_InfoBuscador.pEndSector);
 			}
 			// A direct path also requires that the trace crosses no non-walkable or
 			// search-ignorable sector. If this fails, the search falls through to A*.
-			if (flag4 && !HaySectorIgnorableBusqueda(s_InfoBuscador.v3InitPoint, s_InfoBuscador.pInitSector, s_InfoBuscador.v3EndPoint, s_InfoBuscador.pEndSector))
+			if (caminoDirecto && !HaySectorIgnorableBusqueda(s_InfoBuscador.v3InitPoint, s_InfoBuscador.pInitSector, s_InfoBuscador.v3EndPoint, s_InfoBuscador.pEndSector))
 			{
 				pDestPath.SetDirectPath(bFlag: true);
 				pDestPath.SetInitPoint(s_InfoBuscador.v3InitPoint);
@@ -124,26 +124,26 @@ public class PathFinder
 				pDestPath.SetEndSector(s_InfoBuscador.pEndSector);
 				pDestPath.SetBicho(s_InfoBuscador.pBicho);
 				pDestPath.SetFlagParada(bHayQuePararAntesDeMoverse: false);
-				num = 0;
+				result = 0;
 			}
 			else
 			{
-				num = BusquedaAStar(s_InfoBuscador);
+				result = BusquedaAStar(s_InfoBuscador);
 			}
 		}
 		// Errors are reported only for requests that were actually evaluated, not for rejected or
 		// cached ones.
-		if (flag && num != 0 && flag2 && !flag3)
+		if (bichoValido && result != 0 && peticionValida && !enCache)
 		{
 			PonError(s_InfoBuscador.pBicho, s_InfoBuscador.v3InitPoint, s_InfoBuscador.pInitSector, s_InfoBuscador.v3EndPoint, s_InfoBuscador.pEndSector);
 		}
 		// Failures are cached only for unlimited searches. A failure under fLimiteG depends on the
 		// limit, so caching it would block later searches that use a larger limit.
-		if (num == 1 && flag2 && !flag3 && fLimiteG < 0f)
+		if (result == 1 && peticionValida && !enCache && fLimiteG < 0f)
 		{
 			AddPFCacheEntry(pBicho, pInitSector, pInitPoint, pEndSector, pEndPoint, TipoMovilidad, nFlags, pFlagAndVal);
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -158,33 +158,33 @@ public class PathFinder
 		TPared pOutObstaclePared = null;
 		CMapa mapa = (pInitSector != null) ? pInitSector.GetMapa() : null;
 		int result = 1;
-		bool flag = false;
-		bool flag2 = (nFlags & 0x80) != 0 || (pInitSector != null && pInitSector.EstaFueraDelMapa());
-		bool flag3 = pInitSector != null && pEndSector != null && pDestPath != null && pEndSector.EsTransitable();
-		bool flag4 = flag3 && IsPFCacheHit(pBicho, pInitSector, pInitPoint, pEndSector, pEndPoint, TipoMovilidad, nFlags, pFlagAndVal);
-		if (flag3 && !flag4)
+		bool caminoDirecto = false;
+		bool fueraDeMapaPermitido = (nFlags & 0x80) != 0 || (pInitSector != null && pInitSector.EstaFueraDelMapa());
+		bool peticionValida = pInitSector != null && pEndSector != null && pDestPath != null && pEndSector.EsTransitable();
+		bool enCache = peticionValida && IsPFCacheHit(pBicho, pInitSector, pInitPoint, pEndSector, pEndPoint, TipoMovilidad, nFlags, pFlagAndVal);
+		if (peticionValida && !enCache)
 		{
 			// Uses the character-based overload. A character on a ladder yields a ladder node, so
 			// the line is not tried.
-			flag = CalculaTipoNodoInicial(pBicho) == TPathNode.TTipoNodo.NODO_SECTOR && pEndSector.GetIndiceEscenario() == pInitSector.GetIndiceEscenario();
-			if (flag)
+			caminoDirecto = CalculaTipoNodoInicial(pBicho) == TPathNode.TTipoNodo.NODO_SECTOR && pEndSector.GetIndiceEscenario() == pInitSector.GetIndiceEscenario();
+			if (caminoDirecto)
 			{
-				if (flag2)
+				if (fueraDeMapaPermitido)
 				{
 					TSector pTraceSector = null;
-					flag = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, pEndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorConSectoresFueraMapa, ref pTraceSector, ref pIntersectionPoint2, ref pIntersectionPoint, pFlagAndVal, ref pOutObstaclePared, null, flag2, false);
+					caminoDirecto = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, pEndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorConSectoresFueraMapa, ref pTraceSector, ref pIntersectionPoint2, ref pIntersectionPoint, pFlagAndVal, ref pOutObstaclePared, null, fueraDeMapaPermitido, false);
 				}
 				else
 				{
 					TSector pTraceSector2 = null;
-					flag = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, pEndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorSinSectoresFueraMapa, ref pTraceSector2, ref pIntersectionPoint2, ref pIntersectionPoint, pFlagAndVal, ref pOutObstaclePared, null, false, false);
+					caminoDirecto = mapa.TraceLineMoveConMovilidadYEsquivablesCriteria(pInitPoint, pEndPoint, pInitSector, TipoMovilidad, Criteria_TraceLineBuscadorSinSectoresFueraMapa, ref pTraceSector2, ref pIntersectionPoint2, ref pIntersectionPoint, pFlagAndVal, ref pOutObstaclePared, null, false, false);
 				}
 			}
-			if (flag && (nFlags & 0x2000) != 0)
+			if (caminoDirecto && (nFlags & 0x2000) != 0)
 			{
-				flag = mapa.TraceLineTestParedesAlturaMenorQueK(pInitPoint, pEndPoint, pInitSector, 35f);
+				caminoDirecto = mapa.TraceLineTestParedesAlturaMenorQueK(pInitPoint, pEndPoint, pInitSector, fAlturaMaximaParedesParaNoHacerBusqueda);
 			}
-			if (flag && !HaySectorIgnorableBusqueda(pInitPoint, pInitSector, pEndPoint, pEndSector))
+			if (caminoDirecto && !HaySectorIgnorableBusqueda(pInitPoint, pInitSector, pEndPoint, pEndSector))
 			{
 				pDestPath.Init();
 				pDestPath.SetDirectPath(bFlag: true);
@@ -202,11 +202,11 @@ public class PathFinder
 				result = 1;
 			}
 		}
-		if (result != 0 && bAvisaError && flag3 && !flag4)
+		if (result != 0 && bAvisaError && peticionValida && !enCache)
 		{
 			PonError(pBicho, pInitPoint, pInitSector, pEndPoint, pEndSector);
 		}
-		if (result == 1 && !flag4)
+		if (result == 1 && !enCache)
 		{
 			AddPFCacheEntry(pBicho, pInitSector, pInitPoint, pEndSector, pEndPoint, TipoMovilidad, nFlags, pFlagAndVal);
 		}
@@ -249,7 +249,7 @@ public class PathFinder
 			// s_uIndiceActual points at the next free slot, so the newest entry sits one slot
 			// behind it, wrapping to 49.
 			uint uIndice = (s_uIndiceActual > 0u) ? (s_uIndiceActual - 1u) : 49u;
-			for (uint num = 0u; num < i; num++)
+			for (uint paso = 0u; paso < i; paso++)
 			{
 				uIndice = (uIndice > 0u) ? (uIndice - 1u) : 49u;
 			}
@@ -329,7 +329,7 @@ public class PathFinder
 			int idGrupoFin = pEndSector.GetIdGrupo(pEndPoint);
 			// Walks s_uNumElementosCache entries starting from the oldest slot, wrapping at 49,
 			// and stops at the first match.
-			for (uint num = 0u; !result && num < s_uNumElementosCache; num++)
+			for (uint revisadas = 0u; !result && revisadas < s_uNumElementosCache; revisadas++)
 			{
 				TEntradaCache tEntradaCache = s_aCacheFallos[uIndice];
 				if (tEntradaCache.pDestSector == pEndSector && tEntradaCache.iDestGrupoTramos == idGrupoFin && tEntradaCache.uFlags == nFlags && tEntradaCache.enmMovilidad == TipoMovilidad && tEntradaCache.pSrcSector == pInitSector && tEntradaCache.iSrcGrupoTramos == idGrupoInicio && tEntradaCache.FlagsEspeciales.IsEqualTo(pFlagAndVal))
@@ -502,7 +502,7 @@ public class PathFinder
 	{
 		TPathNode tPathNode = new TPathNode();
 		CMapa mapa = pInfoBuscador.pInitSector.GetMapa();
-		int num = 1;
+		int result = 1;
 		tPathNode.enmType = TPathNode.TTipoNodo.NODO_SECTOR;
 		tPathNode.pOwnerSector = pInfoBuscador.pEndSector;
 		tPathNode.nParam = 0u;
@@ -537,8 +537,8 @@ public class PathFinder
 		{
 			if (pInfoBuscador.fLimiteG < 0f || pInfoBuscador.fLimiteG >= s_sentinelOfNodesAndG.GetpNext().GetG())
 			{
-				num = CreaCamino(pInfoBuscador, tHeuristicNode);
-				if (num == 0)
+				result = CreaCamino(pInfoBuscador, tHeuristicNode);
+				if (result == 0)
 				{
 					// Set only on success. It tells the follower to stop first when the search
 					// began while grabbing or releasing a ladder.
@@ -546,7 +546,7 @@ public class PathFinder
 				}
 			}
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -632,7 +632,7 @@ public class PathFinder
 	/// </summary>
 	private static THeuristicNode TreatNodeSector_Troceado(THeuristicNode pCurrHNode, TPathNode pEndNode, TInfoBuscador pInfoBuscador)
 	{
-		uint num = 0u;
+		uint indice = 0u;
 		int iGrupoActual = pCurrHNode.GetGrupoTramos();
 		TSector pOwnerSector = pCurrHNode.GetpNode().pOwnerSector;
 		// A group of -1 means no group was resolved, so the whole sector is marked instead.
@@ -648,24 +648,24 @@ public class PathFinder
 		// Auto-transfer sectors expand only through their transfer, never through walls.
 		if (!pOwnerSector.EsAutoTransferPeatones())
 		{
-			for (num = 0u; num < pOwnerSector.GetNumParedes(); num++)
+			for (indice = 0u; indice < pOwnerSector.GetNumParedes(); indice++)
 			{
-				TPared pPared = pOwnerSector.GetPared(num);
+				TPared pPared = pOwnerSector.GetPared(indice);
 				if (pPared == null)
 				{
 					continue;
 				}
 				if (CondicionesExpansionEscala(pInfoBuscador, pPared, iGrupoActual))
 				{
-					ExpandePorEscala(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+					ExpandePorEscala(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 				}
 				if (CondicionesExpansionEncaramamiento(pInfoBuscador, pPared, iGrupoActual))
 				{
-					ExpandePorEncaramamiento(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+					ExpandePorEncaramamiento(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 				}
 				if (CondicionesExpansionAcantilado(pInfoBuscador, pPared, iGrupoActual))
 				{
-					ExpandePorAcantilado(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+					ExpandePorAcantilado(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 				}
 				if (!CondicionesExpansionPared(pInfoBuscador, pPared))
 				{
@@ -677,7 +677,7 @@ public class PathFinder
 				{
 					if ((!pPared.pSector.EsTransitable() && pPared.pSector.EsSectorPuertaInterior()) || iGrupoActual == pPared.pConjuntoTramosPasables.GetElem(0).uIdGrupo)
 					{
-						ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, num, -1, pPared);
+						ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, indice, -1, pPared);
 					}
 					continue;
 				}
@@ -699,32 +699,32 @@ public class PathFinder
 					{
 						continue;
 					}
-					ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, num, -1, pPared);
+					ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, indice, -1, pPared);
 				}
 				else
 				{
 					// Split wall: each passable segment becomes its own edge. Door walls ignore
 					// group and size. Other segments must belong to the current group and be at
 					// least 0.3 long.
-					int num2 = 0;
-					while (num2 < pPared.pConjuntoTramosPasables.Cuenta())
+					int indiceTramo = 0;
+					while (indiceTramo < pPared.pConjuntoTramosPasables.Cuenta())
 					{
 						if (!pPared.pOtroSector.EsTransitable() && pPared.pOtroSector.EsSectorPuertaInterior() || (!pPared.pSector.EsTransitable() && pPared.pSector.EsSectorPuertaInterior()))
 						{
-							ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, num, num2, pPared);
+							ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, indice, indiceTramo, pPared);
 						}
-						else if (iGrupoActual == pPared.pConjuntoTramosPasables.GetElem(num2).uIdGrupo && EsTramoLoSuficientementeGrande(pPared.pConjuntoTramosPasables.GetpElem(num2)))
+						else if (iGrupoActual == pPared.pConjuntoTramosPasables.GetElem(indiceTramo).uIdGrupo && EsTramoLoSuficientementeGrande(pPared.pConjuntoTramosPasables.GetpElem(indiceTramo)))
 						{
-							ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, num, num2, pPared);
+							ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, indice, indiceTramo, pPared);
 						}
-						num2++;
+						indiceTramo++;
 					}
 				}
 			}
 		}
 		if (CondicionesExpansionAutoTransfer(pInfoBuscador, pCurrHNode, iGrupoActual))
 		{
-			ExpandePorSectorAutoTransfer(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+			ExpandePorSectorAutoTransfer(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 		}
 		if (CondicionesExpansionTransfer(pInfoBuscador, pCurrHNode, pInfoBuscador.bBusquedaDeManejable, iGrupoActual))
 		{
@@ -732,12 +732,12 @@ public class PathFinder
 		}
 		if (!pOwnerSector.EsAutoTransferPeatones() && pOwnerSector.m_pConectividadesPorValla != null)
 		{
-			for (num = 0u; num < pOwnerSector.m_pConectividadesPorValla.Cuenta(); num++)
+			for (indice = 0u; indice < pOwnerSector.m_pConectividadesPorValla.Cuenta(); indice++)
 			{
-				TConectividadValla pCurrValla = pOwnerSector.m_pConectividadesPorValla.GetpElem((int)num);
+				TConectividadValla pCurrValla = pOwnerSector.m_pConectividadesPorValla.GetpElem((int)indice);
 				if (pCurrValla != null && CondicionesExpansionValla(pInfoBuscador, pCurrValla))
 				{
-					ExpandePorValla(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+					ExpandePorValla(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 				}
 			}
 		}
@@ -750,34 +750,34 @@ public class PathFinder
 	/// </summary>
 	private static THeuristicNode TreatNodeSector_NoTroceado(THeuristicNode pCurrHNode, TPathNode pEndNode, TInfoBuscador pInfoBuscador)
 	{
-		uint num = 0u;
+		uint indice = 0u;
 		TSector pOwnerSector = pCurrHNode.GetpNode().pOwnerSector;
 		pOwnerSector.SetVisitado();
 		DeleteNode(pCurrHNode);
 		if (!pOwnerSector.EsAutoTransferPeatones())
 		{
-			for (num = 0u; num < pOwnerSector.GetNumParedes(); num++)
+			for (indice = 0u; indice < pOwnerSector.GetNumParedes(); indice++)
 			{
-				TPared pPared = pOwnerSector.GetPared(num);
+				TPared pPared = pOwnerSector.GetPared(indice);
 				if (pPared == null)
 				{
 					continue;
 				}
 				if (CondicionesExpansionEscala(pInfoBuscador, pPared))
 				{
-					ExpandePorEscala(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+					ExpandePorEscala(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 				}
 				if (CondicionesExpansionEncaramamiento(pInfoBuscador, pPared))
 				{
-					ExpandePorEncaramamiento(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+					ExpandePorEncaramamiento(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 				}
 				if (CondicionesExpansionAcantilado(pInfoBuscador, pPared))
 				{
-					ExpandePorAcantilado(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+					ExpandePorAcantilado(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 				}
 				if (CondicionesExpansionPared(pInfoBuscador, pPared))
 				{
-					ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, num, -1, pPared);
+					ExpandePorPared(pCurrHNode, pEndNode, pInfoBuscador, indice, -1, pPared);
 				}
 			}
 		}
@@ -788,7 +788,7 @@ public class PathFinder
 		}
 		if (CondicionesExpansionAutoTransfer(pInfoBuscador, pCurrHNode))
 		{
-			ExpandePorSectorAutoTransfer(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+			ExpandePorSectorAutoTransfer(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 		}
 		if (CondicionesExpansionTransfer(pInfoBuscador, pCurrHNode, pInfoBuscador.bBusquedaDeManejable))
 		{
@@ -796,12 +796,12 @@ public class PathFinder
 		}
 		if (!pOwnerSector.EsAutoTransferPeatones() && pOwnerSector.m_pConectividadesPorValla != null)
 		{
-			for (num = 0u; num < pOwnerSector.m_pConectividadesPorValla.Cuenta(); num++)
+			for (indice = 0u; indice < pOwnerSector.m_pConectividadesPorValla.Cuenta(); indice++)
 			{
-				TConectividadValla pCurrValla = pOwnerSector.m_pConectividadesPorValla.GetpElem((int)num);
+				TConectividadValla pCurrValla = pOwnerSector.m_pConectividadesPorValla.GetpElem((int)indice);
 				if (pCurrValla != null && CondicionesExpansionValla(pInfoBuscador, pCurrValla))
 				{
-					ExpandePorValla(pCurrHNode, pEndNode, pInfoBuscador, num, -1);
+					ExpandePorValla(pCurrHNode, pEndNode, pInfoBuscador, indice, -1);
 				}
 			}
 		}
@@ -815,61 +815,61 @@ public class PathFinder
 	/// </summary>
 	private static THeuristicNode TreatNodeEscala(THeuristicNode pCurrHNode, TPathNode pEndNode, TInfoBuscador pInfoBuscador)
 	{
-		TSector[] array = new TSector[2];
-		int[] array2 = new int[2];
+		TSector[] sectoresExtremo = new TSector[2];
+		int[] gruposExtremo = new int[2];
 		THeuristicNode tHeuristicNode = new THeuristicNode();
 		TPathNode tPathNode = new TPathNode();
 		TInfoEscala tInfoEscala = (TInfoEscala)pCurrHNode.GetpNode().pOwnerSector.GetPared(pCurrHNode.GetpNode().nParam).GetEscala().GetInfoEspecial();
-		bool flag = tInfoEscala.SubeAOtroEscenario();
-		bool flag2 = tInfoEscala.BajaAOtroEscenario();
-		if (flag && flag2)
+		bool subeAOtroEscenario = tInfoEscala.SubeAOtroEscenario();
+		bool bajaAOtroEscenario = tInfoEscala.BajaAOtroEscenario();
+		if (subeAOtroEscenario && bajaAOtroEscenario)
 		{
 			return s_sentinel.GetpNext();
 		}
-		if (!flag && !flag2)
+		if (!subeAOtroEscenario && !bajaAOtroEscenario)
 		{
-			array[0] = tInfoEscala.GetSectorAlto();
+			sectoresExtremo[0] = tInfoEscala.GetSectorAlto();
 			// The group at each end is taken from the opposite ladder wall, read as a twin wall.
-			array2[0] = GetIdGrupoParedGemela(tInfoEscala.GetParedSubida(), 0, tInfoEscala.GetParedBajada());
-			array[1] = tInfoEscala.GetSectorBajo(true);
-			array2[1] = GetIdGrupoParedGemela(tInfoEscala.GetParedBajada(), 0, tInfoEscala.GetParedSubida());
+			gruposExtremo[0] = GetIdGrupoParedGemela(tInfoEscala.GetParedSubida(), 0, tInfoEscala.GetParedBajada());
+			sectoresExtremo[1] = tInfoEscala.GetSectorBajo(true);
+			gruposExtremo[1] = GetIdGrupoParedGemela(tInfoEscala.GetParedBajada(), 0, tInfoEscala.GetParedSubida());
 		}
-		else if (flag)
+		else if (subeAOtroEscenario)
 		{
-			array[0] = tInfoEscala.GetSectorSubidaOtroEscenario();
-			array2[0] = array[0].GetIdGrupo(tInfoEscala.GetPuntoSubida());
-			array[1] = tInfoEscala.GetSectorBajo(true);
-			array2[1] = GetIdGrupoParedGemela(tInfoEscala.GetParedBajada(), 0, tInfoEscala.GetParedSubida());
+			sectoresExtremo[0] = tInfoEscala.GetSectorSubidaOtroEscenario();
+			gruposExtremo[0] = sectoresExtremo[0].GetIdGrupo(tInfoEscala.GetPuntoSubida());
+			sectoresExtremo[1] = tInfoEscala.GetSectorBajo(true);
+			gruposExtremo[1] = GetIdGrupoParedGemela(tInfoEscala.GetParedBajada(), 0, tInfoEscala.GetParedSubida());
 		}
 		else
 		{
-			array[0] = tInfoEscala.GetSectorBajadaOtroEscenario();
-			array2[0] = array[0].GetIdGrupo(tInfoEscala.GetPuntoBajada());
-			array[1] = tInfoEscala.GetSectorAlto();
-			array2[1] = GetIdGrupoParedGemela(tInfoEscala.GetParedSubida(), 0, tInfoEscala.GetParedBajada());
+			sectoresExtremo[0] = tInfoEscala.GetSectorBajadaOtroEscenario();
+			gruposExtremo[0] = sectoresExtremo[0].GetIdGrupo(tInfoEscala.GetPuntoBajada());
+			sectoresExtremo[1] = tInfoEscala.GetSectorAlto();
+			gruposExtremo[1] = GetIdGrupoParedGemela(tInfoEscala.GetParedSubida(), 0, tInfoEscala.GetParedBajada());
 		}
-		for (uint num = 0u; num < 2; num++)
+		for (uint extremo = 0u; extremo < 2; extremo++)
 		{
-			if (((array2[num] != -1) ? (!array[num].EstaVisitadoGrupo(array2[num])) : (!array[num].EstaVisitado())))
+			if (((gruposExtremo[extremo] != -1) ? (!sectoresExtremo[extremo].EstaVisitadoGrupo(gruposExtremo[extremo])) : (!sectoresExtremo[extremo].EstaVisitado())))
 			{
 				tPathNode.enmType = TPathNode.TTipoNodo.NODO_SECTOR;
-				tPathNode.pOwnerSector = array[num];
-				bool flag3 = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
-				tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, flag3, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
+				tPathNode.pOwnerSector = sectoresExtremo[extremo];
+				bool esDestino = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
+				tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, esDestino, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
 				tHeuristicNode.SetH(GetEstimation(pInfoBuscador, tPathNode, pEndNode, pInfoBuscador.v3InitPoint, pInfoBuscador.v3EndPoint));
 				tHeuristicNode.SetNode(tPathNode);
 				tHeuristicNode.SetFatherParam(pCurrHNode.GetpNode().nParam);
 				tHeuristicNode.SetFatherSubParam(-1);
-				tHeuristicNode.SetGrupoTramos(array2[num]);
+				tHeuristicNode.SetGrupoTramos(gruposExtremo[extremo]);
 				tHeuristicNode.SetFather(pCurrHNode);
 				tHeuristicNode.SetDepth(pCurrHNode.GetDepth() + 1);
-				if (array2[num] != -1)
+				if (gruposExtremo[extremo] != -1)
 				{
-					array[num].SetVisitadoGrupo(array2[num]);
+					sectoresExtremo[extremo].SetVisitadoGrupo(gruposExtremo[extremo]);
 				}
 				else
 				{
-					array[num].SetVisitado();
+					sectoresExtremo[extremo].SetVisitado();
 				}
 				InsertSort(tHeuristicNode, pInfoBuscador.fLimiteG >= 0f);
 			}
@@ -925,21 +925,21 @@ public class PathFinder
 			}
 			tPathNode.enmType = TPathNode.TTipoNodo.NODO_SECTOR;
 			tPathNode.pOwnerSector = tSector;
-			int num = tSector.GetIdGrupo(ptoDestino);
-			bool flag = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
-			tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, flag, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
+			int grupoDestino = tSector.GetIdGrupo(ptoDestino);
+			bool esDestino = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
+			tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, esDestino, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
 			tHeuristicNode.SetH(GetEstimation(pInfoBuscador, tPathNode, pEndNode, pInfoBuscador.v3InitPoint, pInfoBuscador.v3EndPoint));
 			tHeuristicNode.SetNode(tPathNode);
 			tHeuristicNode.SetFatherParam(pCurrHNode.GetpNode().nParam);
 			tHeuristicNode.SetFatherSubParam(-1);
-			tHeuristicNode.SetGrupoTramos(num);
+			tHeuristicNode.SetGrupoTramos(grupoDestino);
 			tHeuristicNode.SetFather(pCurrHNode);
 			tHeuristicNode.SetDepth(pCurrHNode.GetDepth() + 1);
 			DeleteNode(pCurrHNode);
 			InsertSort(tHeuristicNode, pInfoBuscador.fLimiteG >= 0f);
-			if (tSector.TieneBichosEsquivables() && num != -1)
+			if (tSector.TieneBichosEsquivables() && grupoDestino != -1)
 			{
-				tSector.SetVisitadoGrupo(num);
+				tSector.SetVisitadoGrupo(grupoDestino);
 			}
 			else
 			{
@@ -958,8 +958,8 @@ public class PathFinder
 		int idGrupo = pSectorFin.GetIdGrupo(tConectividadValla.PosFin);
 		tPathNode.enmType = TPathNode.TTipoNodo.NODO_SECTOR;
 		tPathNode.pOwnerSector = pSectorFin;
-		bool flag = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
-		tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, flag, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
+		bool esDestino = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
+		tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, esDestino, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
 		tHeuristicNode.SetH(GetEstimation(pInfoBuscador, tPathNode, pEndNode, pInfoBuscador.v3InitPoint, pInfoBuscador.v3EndPoint));
 		tHeuristicNode.SetNode(tPathNode);
 		tHeuristicNode.SetFatherParam(pCurrHNode.GetpNode().nParam);
@@ -1010,8 +1010,8 @@ public class PathFinder
 		int idGrupo = sector.GetIdGrupo(pos);
 		tPathNode.enmType = TPathNode.TTipoNodo.NODO_SECTOR;
 		tPathNode.pOwnerSector = sector;
-		bool flag = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
-		tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, flag, pInfoBuscador.v3EndPoint, 0u, -1, -1, -1, pInfoBuscador.v3InitPoint));
+		bool esDestino = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
+		tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, esDestino, pInfoBuscador.v3EndPoint, 0u, -1, -1, -1, pInfoBuscador.v3InitPoint));
 		tHeuristicNode.SetH(GetEstimation(pInfoBuscador, tPathNode, pEndNode, pInfoBuscador.v3InitPoint, pInfoBuscador.v3EndPoint));
 		tHeuristicNode.SetNode(tPathNode);
 		tHeuristicNode.SetFatherParam(0u);
@@ -1045,8 +1045,8 @@ public class PathFinder
 		int idGrupoParedGemela = GetIdGrupoParedGemela(pPared, 0);
 		tPathNode.enmType = TPathNode.TTipoNodo.NODO_SECTOR;
 		tPathNode.pOwnerSector = pOtroSector;
-		bool flag = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
-		tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, flag, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
+		bool esDestino = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
+		tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, esDestino, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
 		tHeuristicNode.SetH(GetEstimation(pInfoBuscador, tPathNode, pEndNode, pInfoBuscador.v3InitPoint, pInfoBuscador.v3EndPoint));
 		tHeuristicNode.SetNode(tPathNode);
 		tHeuristicNode.SetFatherParam(pCurrHNode.GetpNode().nParam);
@@ -1076,8 +1076,8 @@ public class PathFinder
 		int idGrupoParedGemela = GetIdGrupoParedGemela(pPared, 0);
 		tPathNode.enmType = TPathNode.TTipoNodo.NODO_SECTOR;
 		tPathNode.pOwnerSector = pOtroSector;
-		bool flag = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
-		tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, flag, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
+		bool esDestino = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
+		tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, esDestino, pInfoBuscador.v3EndPoint, pCurrHNode.GetpNode().nParam, -1, -1, -1, pInfoBuscador.v3InitPoint));
 		tHeuristicNode.SetH(GetEstimation(pInfoBuscador, tPathNode, pEndNode, pInfoBuscador.v3InitPoint, pInfoBuscador.v3EndPoint));
 		tHeuristicNode.SetNode(tPathNode);
 		tHeuristicNode.SetFatherParam(pCurrHNode.GetpNode().nParam);
@@ -1205,9 +1205,9 @@ public class PathFinder
 	/// </summary>
 	private static float GetCost_Sector(TInfoBuscador pInfoBuscador, TPathNode pReferenceNode, TPathNode pOtherNode, bool bDestEqEnd, TVector3 pEndPoint, bool bOrdenPorDefecto, uint uParam, int subParam, int fromParam, int fromSubParam, TVector3 pSrcNodePoint)
 	{
-		float num = 1f;
-		float num2 = 0f;
-		float num4;
+		float factorAnchura = 1f;
+		float longitudEntrada = 0f;
+		float costeSalto;
 		TPared tPared;
 		TVector2 tVector = default(TVector2);
 		TVector2 tVector2 = default(TVector2);
@@ -1235,7 +1235,7 @@ public class PathFinder
 			GlobalMembers.AddVector(ref tVector2, pVIni4, pVFin3);
 			GlobalMembers.ScaleVector(ref tVector2, tVector2, 0.5f);
 			GlobalMembers.SubVector(ref tVector, pVFin3, pVIni4);
-			num2 = GlobalMembers.ModVector(tVector);
+			longitudEntrada = GlobalMembers.ModVector(tVector);
 		}
 		tPared = pReferenceNode.pOwnerSector.GetPared(uParam);
 		TVector2 pVIni2;
@@ -1254,20 +1254,20 @@ public class PathFinder
 		GlobalMembers.AddVector(ref tVector3, pVIni2, pVFin);
 		GlobalMembers.ScaleVector(ref tVector3, tVector3, 0.5f);
 		GlobalMembers.SubVector(ref tVector, pVFin, pVIni2);
-		float num3 = GlobalMembers.ModVector(tVector);
-		float num5 = (num2 + num3) / 2f;
-		num = ((num5 <= 125f) ? 1f : (125f / num5));
+		float longitudSalida = GlobalMembers.ModVector(tVector);
+		float longitudMedia = (longitudEntrada + longitudSalida) / 2f;
+		factorAnchura = ((longitudMedia <= 125f) ? 1f : (125f / longitudMedia));
 		// With flag 0x2000 each wall adds five times its jump height. For example, a jump of 20
 		// adds 100.
 		if ((pInfoBuscador.nFlags & 0x2000) != 0)
 		{
-			num4 = 5f * tPared.fSaltoMaximo;
+			costeSalto = 5f * tPared.fSaltoMaximo;
 		}
 		else
 		{
-			num4 = 0f;
+			costeSalto = 0f;
 		}
-		float v3 = GlobalMembers.DistVector(tVector2, tVector3) * num + num4;
+		float v3 = GlobalMembers.DistVector(tVector2, tVector3) * factorAnchura + costeSalto;
 		// Stepping from shore into deep water costs ten times as much, so routes stay on land when
 		// they can.
 		if (pReferenceNode.pOwnerSector.EsTerrenoOrilla() && pOtherNode.pOwnerSector.EsTerrenoAguaProfunda())
@@ -1352,33 +1352,33 @@ public class PathFinder
 		}
 		TInfoEscala tInfoEscala = (TInfoEscala)tEscala.GetInfoEspecial();
 		ptoAcceso = pReferenceNode.pOwnerSector.GetCentroide();
-		bool flag = tInfoEscala.SubeAOtroEscenario();
-		bool flag2 = tInfoEscala.BajaAOtroEscenario();
-		if (flag && flag2)
+		bool subeAOtroEscenario = tInfoEscala.SubeAOtroEscenario();
+		bool bajaAOtroEscenario = tInfoEscala.BajaAOtroEscenario();
+		if (subeAOtroEscenario && bajaAOtroEscenario)
 		{
 			return result;
 		}
 		if (bOrdenPorDefecto)
 		{
-			if (!flag && !flag2)
+			if (!subeAOtroEscenario && !bajaAOtroEscenario)
 			{
 				ptoAux = ((pReferenceNode.pOwnerSector == tInfoEscala.GetSectorBajo(true)) ? tInfoEscala.GetPuntoBajo() : tInfoEscala.GetPuntoAlto());
 				result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(ptoAcceso, ptoAux);
 			}
 			else
 			{
-				ptoAux = (flag ? tInfoEscala.GetPuntoBajo() : tInfoEscala.GetPuntoAlto());
+				ptoAux = (subeAOtroEscenario ? tInfoEscala.GetPuntoBajo() : tInfoEscala.GetPuntoAlto());
 				result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(ptoAcceso, ptoAux);
 			}
 		}
-		else if (!flag && !flag2)
+		else if (!subeAOtroEscenario && !bajaAOtroEscenario)
 		{
 			ptoAux = ((pReferenceNode.pOwnerSector == tInfoEscala.GetSectorAlto()) ? tInfoEscala.GetPuntoAlto() : tInfoEscala.GetPuntoBajo());
 			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(ptoAcceso, ptoAux);
 		}
 		else
 		{
-			ptoAux = (flag ? tInfoEscala.GetPuntoSubida() : tInfoEscala.GetPuntoBajada());
+			ptoAux = (subeAOtroEscenario ? tInfoEscala.GetPuntoSubida() : tInfoEscala.GetPuntoBajada());
 			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(ptoAcceso, ptoAux);
 		}
 		return result;
@@ -1430,9 +1430,9 @@ public class PathFinder
 	private static float GetCost_Valla(TInfoBuscador pInfoBuscador, TPathNode pReferenceNode, TPathNode pOtherNode, bool bDestEqEnd, TVector3 pEndPoint, bool bOrdenPorDefecto, uint uParam, int subParam, int fromParam, int fromSubParam, TVector3 pSrcNodePoint)
 	{
 		TConectividadValla tConectividadValla = null;
-		float num = 1f;
+		float factor = 1f;
 		TVector2 tVector = default(TVector2);
-		float num2 = float.MaxValue;
+		float result = float.MaxValue;
 		tVector.x = pReferenceNode.pOwnerSector.GetCentroide().x;
 		tVector.y = pReferenceNode.pOwnerSector.GetCentroide().y;
 		if (bOrdenPorDefecto)
@@ -1455,10 +1455,10 @@ public class PathFinder
 				v = new TVector2(tConectividadValla.PosFin.x, tConectividadValla.PosFin.y);
 			}
 			TVector2 v2 = new TVector2(pEndPoint.x, pEndPoint.y);
-			num2 = ((!bDestEqEnd) ? (GlobalMembers.DistVector(tVector, v) * num) : (GlobalMembers.DistVector(v2, v) * num));
-			num2 += 299f;
+			result = ((!bDestEqEnd) ? (GlobalMembers.DistVector(tVector, v) * factor) : (GlobalMembers.DistVector(v2, v) * factor));
+			result += 299f;
 		}
-		return num2;
+		return result;
 	}
 
 	/// <summary>
@@ -1493,34 +1493,34 @@ public class PathFinder
 	/// </summary>
 	private static float GetEstimation(TInfoBuscador pInfoBuscador, TPathNode pSrcNode, TPathNode pDestNode, TVector3 pSrcNodePoint, TVector3 pDestNodePoint, int fromParam = -1, int fromSubParam = -1)
 	{
-		float num = 0f;
+		float result = 0f;
 		switch (pSrcNode.enmType)
 		{
 		case TPathNode.TTipoNodo.NODO_SECTOR:
 		case TPathNode.TTipoNodo.NODO_SECTOR_AUTOTRANSFERIDO:
 		case TPathNode.TTipoNodo.NODO_PUERTA_SECTOR:
-			num = GetEstimation_Sector(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
+			result = GetEstimation_Sector(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
 			break;
 		case TPathNode.TTipoNodo.NODO_TRANSFER:
-			num = GetEstimation_Transfer(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
+			result = GetEstimation_Transfer(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
 			break;
 		case TPathNode.TTipoNodo.NODO_ESCALA:
-			num = GetEstimation_Escala(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
+			result = GetEstimation_Escala(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
 			break;
 		case TPathNode.TTipoNodo.NODO_ACCESO_ESCALA:
-			num = GetEstimation_AccesoEscala(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
+			result = GetEstimation_AccesoEscala(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
 			break;
 		case TPathNode.TTipoNodo.NODO_ENCARAMARSE:
-			num = GetEstimation_Encaramarse(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
+			result = GetEstimation_Encaramarse(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
 			break;
 		case TPathNode.TTipoNodo.NODO_ACANTILADO:
-			num = GetEstimation_Acantilado(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
+			result = GetEstimation_Acantilado(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
 			break;
 		case TPathNode.TTipoNodo.NODO_VALLA:
-			num = GetEstimation_Valla(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
+			result = GetEstimation_Valla(pInfoBuscador, pSrcNode, pDestNode, pSrcNodePoint, pDestNodePoint, fromParam, fromSubParam);
 			break;
 		}
-		return num + 0f;
+		return result + 0f;
 	}
 
 	/// <summary>
@@ -1534,11 +1534,11 @@ public class PathFinder
 		TVector2 pPoint = default(TVector2);
 		TVector2 tVector = new TVector2(pDestNodePoint.x, pDestNodePoint.y);
 		TVector2 tVector2 = new TVector2(pSrcNode.pOwnerSector.GetCentroide().x, pSrcNode.pOwnerSector.GetCentroide().y);
-		bool flag = false;
+		bool desdePared = false;
 		if (fromParam != -1)
 		{
 			TPared pPared = pSrcNode.pOwnerSector.GetPared((uint)fromParam);
-			flag = true;
+			desdePared = true;
 			if (fromSubParam != -1)
 			{
 				TTramoPared pTramoPared = pPared.pConjuntoTramosPasables.GetpElem(fromSubParam);
@@ -1551,7 +1551,7 @@ public class PathFinder
 				GlobalMembers.ScaleVector(ref pPoint, pPoint, 0.5f);
 			}
 		}
-		if (flag)
+		if (desdePared)
 		{
 			if (pSrcNode.pOwnerSector == pDestNode.pOwnerSector)
 			{
@@ -1599,18 +1599,18 @@ public class PathFinder
 	{
 		float result = float.MaxValue;
 		TInfoEscala tInfoEscala = (TInfoEscala)pSrcNode.pOwnerSector.GetPared(pSrcNode.nParam).GetEscala().GetInfoEspecial();
-		bool flag = tInfoEscala.SubeAOtroEscenario();
-		bool flag2 = tInfoEscala.BajaAOtroEscenario();
-		if (flag && flag2)
+		bool subeAOtroEscenario = tInfoEscala.SubeAOtroEscenario();
+		bool bajaAOtroEscenario = tInfoEscala.BajaAOtroEscenario();
+		if (subeAOtroEscenario && bajaAOtroEscenario)
 		{
 			return result;
 		}
-		if (!flag && !flag2)
+		if (!subeAOtroEscenario && !bajaAOtroEscenario)
 		{
-			bool flag3 = pSrcNode.pOwnerSector == tInfoEscala.GetSectorBajo(true);
-			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector((flag3 ? tInfoEscala.GetPuntoAlto() : tInfoEscala.GetPuntoBajo()), pDestNode.pOwnerSector.GetCentroide());
+			bool desdeAbajo = pSrcNode.pOwnerSector == tInfoEscala.GetSectorBajo(true);
+			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector((desdeAbajo ? tInfoEscala.GetPuntoAlto() : tInfoEscala.GetPuntoBajo()), pDestNode.pOwnerSector.GetCentroide());
 		}
-		else if (flag)
+		else if (subeAOtroEscenario)
 		{
 			result = tInfoEscala.GetAltura() / 2f + GlobalMembers.DistVector(tInfoEscala.GetPuntoSubida(), pDestNode.pOwnerSector.GetCentroide());
 		}
@@ -1656,20 +1656,20 @@ public class PathFinder
 	private static float GetEstimation_Valla(TInfoBuscador pInfoBuscador, TPathNode pSrcNode, TPathNode pDestNode, TVector3 pSrcNodePoint, TVector3 pDestNodePoint, int fromParam, int fromSubParam)
 	{
 		float result = float.MaxValue;
-		float num = 1f;
+		float factor = 1f;
 		TConectividadValla tConectividadValla = pSrcNode.pOwnerSector.m_pConectividadesPorValla.GetpElem((int)pSrcNode.nParam);
 		if (tConectividadValla != null)
 		{
 			TVector3 tVector = default(TVector3);
 			GlobalMembers.SubVector(ref tVector, tConectividadValla.PosIni, tConectividadValla.PosFin);
-			float num2 = GlobalMembers.ModVector(tVector);
+			float longitudValla = GlobalMembers.ModVector(tVector);
 			if (pDestNode.pOwnerSector == tConectividadValla.pSectorFin)
 			{
-				result = (num2 + GlobalMembers.DistVector(tConectividadValla.PosFin, pDestNodePoint)) * num;
+				result = (longitudValla + GlobalMembers.DistVector(tConectividadValla.PosFin, pDestNodePoint)) * factor;
 			}
 			else
 			{
-				result = (num2 + GlobalMembers.DistVector(tConectividadValla.PosFin, pDestNode.pOwnerSector.GetCentroide())) * num;
+				result = (longitudValla + GlobalMembers.DistVector(tConectividadValla.PosFin, pDestNode.pOwnerSector.GetCentroide())) * factor;
 			}
 		}
 		return result;
@@ -1731,7 +1731,7 @@ public class PathFinder
 			CLinkedListPtr<CBicho> listaAccesosEscalaSector = Globals.g_pMundo.GetListaAccesosEscalaSector(pCurrHNode.GetpNode().pOwnerSector);
 			if (listaAccesosEscalaSector != null)
 			{
-				uint num = 0u;
+				uint indiceAcceso = 0u;
 				foreach (CBicho current in listaAccesosEscalaSector.realList)
 				{
 					CBicho cBicho = ((current != null) ? ((TInfoAccesoEscala)current.GetInfoEspecial()).GetEscala() : null);
@@ -1746,19 +1746,19 @@ public class PathFinder
 						{
 							tPathNode.enmType = TPathNode.TTipoNodo.NODO_ACCESO_ESCALA;
 							tPathNode.pOwnerSector = pCurrHNode.GetpNode().pOwnerSector;
-							tPathNode.nParam = num;
-							bool flag = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
-							tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, flag, pInfoBuscador.v3EndPoint, num, -1, -1, -1, pInfoBuscador.v3InitPoint));
+							tPathNode.nParam = indiceAcceso;
+							bool esDestino = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
+							tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, esDestino, pInfoBuscador.v3EndPoint, indiceAcceso, -1, -1, -1, pInfoBuscador.v3InitPoint));
 							tHeuristicNode.SetH(GetEstimation(pInfoBuscador, tPathNode, pEndNode, pInfoBuscador.v3InitPoint, pInfoBuscador.v3EndPoint));
 							tHeuristicNode.SetNode(tPathNode);
-							tHeuristicNode.SetFatherParam(num);
+							tHeuristicNode.SetFatherParam(indiceAcceso);
 							tHeuristicNode.SetFatherSubParam(-1);
 							tHeuristicNode.SetFather(pCurrHNode);
 							tHeuristicNode.SetDepth(pCurrHNode.GetDepth() + 1);
 							InsertSort(tHeuristicNode, pInfoBuscador.fLimiteG >= 0f);
 						}
 					}
-					num += 1u;
+					indiceAcceso += 1u;
 				}
 			}
 		}
@@ -1879,14 +1879,14 @@ public class PathFinder
 		// candidate wall for the test and restored afterwards. Otherwise later candidates would
 		// see this one.
 		uint nLinkParam = pCurrHNode.GetpNode().nLinkParam;
-		uint num = (uint)pCurrHNode.GetpNode().nLinkSubParam;
+		uint nLinkSubParam = (uint)pCurrHNode.GetpNode().nLinkSubParam;
 		pCurrHNode.GetpNode().nLinkParam = param;
 		pCurrHNode.GetpNode().nLinkSubParam = subParam;
 		// Diving mobility may cross from deep water to land even when the general test refuses.
-		bool flag = PathTests.TEST_TestTransicion(pInfoBuscador.TipoMovilidad, pTransicion, pInfoBuscador.pSectorFlagAndVal, puertaSector != null, pInfoBuscador.bPermitidosSectoresFueraDeMapa, false) || (PathTests.TEST_TransicionAguaProfundaTierra(pTransicion) && descriptorMovilidad.EsMovilidadDeInmersion());
+		bool transicionValida = PathTests.TEST_TestTransicion(pInfoBuscador.TipoMovilidad, pTransicion, pInfoBuscador.pSectorFlagAndVal, puertaSector != null, pInfoBuscador.bPermitidosSectoresFueraDeMapa, false) || (PathTests.TEST_TransicionAguaProfundaTierra(pTransicion) && descriptorMovilidad.EsMovilidadDeInmersion());
 		pCurrHNode.GetpNode().nLinkParam = nLinkParam;
-		pCurrHNode.GetpNode().nLinkSubParam = (int)num;
-		if (!flag)
+		pCurrHNode.GetpNode().nLinkSubParam = (int)nLinkSubParam;
+		if (!transicionValida)
 		{
 			return;
 		}
@@ -1923,8 +1923,8 @@ public class PathFinder
 		tPathNode.pOwnerSector = pPared.pOtroSector;
 		// The arrival group normally comes from the matching twin segment. When the source sector
 		// is an interior door, it comes from the door's contact position instead.
-		int num = ((!pPared.pSector.EsSectorPuertaInterior()) ? GetIdGrupoParedGemela(pPared, subParam) : GetGrupoPuntoContacto(pPared.pOtroSector, pPared.pSector));
-		bool flag = false;
+		int grupo = ((!pPared.pSector.EsSectorPuertaInterior()) ? GetIdGrupoParedGemela(pPared, subParam) : GetGrupoPuntoContacto(pPared.pOtroSector, pPared.pSector));
+		bool desdePuerta = false;
 		if (pCurrHNode.GetpFather() != null)
 		{
 			CalcFromParams(pCurrHNode, pCurrHNode.GetpFather(), out fromParam, out fromSubParam);
@@ -1936,7 +1936,7 @@ public class PathFinder
 				if (tPuerta != null && tPuerta.GetInfoEspecial() != null)
 				{
 					TInfoPuerta tInfoPuerta = (TInfoPuerta)tPuerta.GetInfoEspecial();
-					flag = true;
+					desdePuerta = true;
 					pTeleportPoint = tInfoPuerta.GetPosDestino();
 				}
 			}
@@ -1944,11 +1944,11 @@ public class PathFinder
 		tHeuristicNode.SetNode(tPathNode);
 		tHeuristicNode.SetFatherParam(param);
 		tHeuristicNode.SetFatherSubParam(subParam);
-		tHeuristicNode.SetGrupoTramos(num);
+		tHeuristicNode.SetGrupoTramos(grupo);
 		tHeuristicNode.SetFather(pCurrHNode);
 		tHeuristicNode.SetDepth(pCurrHNode.GetDepth() + 1);
 		bool bDestEqEnd = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
-		if (!flag)
+		if (!desdePuerta)
 		{
 			tHeuristicNode.SetG(pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, bDestEqEnd, pInfoBuscador.v3EndPoint, param, subParam, fromParam, fromSubParam, pInfoBuscador.v3InitPoint));
 		}
@@ -1963,9 +1963,9 @@ public class PathFinder
 		InsertSort(tHeuristicNode, pInfoBuscador.fLimiteG >= 0f);
 		// Marked visited on insertion, so later expansions of the same sector and group go through
 		// the relaxation path instead of adding duplicates.
-		if (pPared.pOtroSector.TieneBichosEsquivables() && num != -1)
+		if (pPared.pOtroSector.TieneBichosEsquivables() && grupo != -1)
 		{
-			pPared.pOtroSector.SetVisitadoGrupo(num);
+			pPared.pOtroSector.SetVisitadoGrupo(grupo);
 		}
 		else
 		{
@@ -2006,8 +2006,8 @@ public class PathFinder
 			CalcFromParams(pCurrHNode, pCurrHNode.GetpFather(), out fromParam, out fromSubParam);
 		}
 		bool bDestEqEnd = (tPathNode.IsSector() || tPathNode.IsPuertaSector()) && tPathNode.pOwnerSector == pInfoBuscador.pEndSector;
-		float num = pHNodeRepetido.GetF();
-		float num2 = pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, bDestEqEnd, pInfoBuscador.v3EndPoint, param, subParam, fromParam, fromSubParam, pInfoBuscador.v3InitPoint);
+		float fAnterior = pHNodeRepetido.GetF();
+		float gNueva = pCurrHNode.GetG() + GetCost(pInfoBuscador, pCurrHNode.GetpNode(), tPathNode, bDestEqEnd, pInfoBuscador.v3EndPoint, param, subParam, fromParam, fromSubParam, pInfoBuscador.v3InitPoint);
 		tHeuristicNode.SetNode(tPathNode);
 		tHeuristicNode.SetFatherParam(param);
 		tHeuristicNode.SetFatherSubParam(subParam);
@@ -2015,11 +2015,11 @@ public class PathFinder
 		tHeuristicNode.SetFather(pCurrHNode);
 		tHeuristicNode.SetDepth(pCurrHNode.GetDepth() + 1);
 		CalcFromParams(tHeuristicNode, pCurrHNode, out fromParam, out fromSubParam);
-		float num3 = GetEstimation(pInfoBuscador, tPathNode, pEndNode, pInfoBuscador.v3InitPoint, pInfoBuscador.v3EndPoint, fromParam, fromSubParam);
-		if (num2 + num3 < num)
+		float hNueva = GetEstimation(pInfoBuscador, tPathNode, pEndNode, pInfoBuscador.v3InitPoint, pInfoBuscador.v3EndPoint, fromParam, fromSubParam);
+		if (gNueva + hNueva < fAnterior)
 		{
-			pHNodeRepetido.SetG(num2);
-			pHNodeRepetido.SetH(num3);
+			pHNodeRepetido.SetG(gNueva);
+			pHNodeRepetido.SetH(hNueva);
 			pHNodeRepetido.SetNode(tPathNode);
 			pHNodeRepetido.SetFatherParam(param);
 			pHNodeRepetido.SetFatherSubParam(subParam);
@@ -2061,8 +2061,8 @@ public class PathFinder
 	private static bool CondicionesExpansionEscala(TInfoBuscador pInfoBuscador, TPared pPared, int iGrupoActual = -1)
 	{
 		bool result = false;
-		bool flag = false;
-		bool flag2 = false;
+		bool subeAOtroEscenario = false;
+		bool bajaAOtroEscenario = false;
 		int iGrupoTramos;
 		CBicho pEscala = pPared.GetEscala();
 		TInfoEscala tInfoEscala = ((pEscala != null) ? ((TInfoEscala)pEscala.GetInfoEspecial()) : null);
@@ -2074,13 +2074,13 @@ public class PathFinder
 			tPared = ((pPared == tInfoEscala.GetParedSubida()) ? tInfoEscala.GetParedBajada() : tInfoEscala.GetParedSubida());
 			tSector = ((pPared.pSector == tInfoEscala.GetSectorBajo(true)) ? tInfoEscala.GetSectorAlto() : tInfoEscala.GetSectorBajo(true));
 			pPoint = ((pPared.pSector == tInfoEscala.GetSectorBajo(true)) ? tInfoEscala.GetPuntoAlto() : tInfoEscala.GetPuntoBajo());
-			flag = tInfoEscala.SubeAOtroEscenario();
-			flag2 = tInfoEscala.BajaAOtroEscenario();
+			subeAOtroEscenario = tInfoEscala.SubeAOtroEscenario();
+			bajaAOtroEscenario = tInfoEscala.BajaAOtroEscenario();
 		}
-		result = (tInfoEscala != null && (!flag || !flag2) && ((pInfoBuscador.nFlags & 2) != 0 && !tInfoEscala.EsDesplegable() && pPared.GetEscala() != null && tPared != null) && tSector != null);
+		result = (tInfoEscala != null && (!subeAOtroEscenario || !bajaAOtroEscenario) && ((pInfoBuscador.nFlags & 2) != 0 && !tInfoEscala.EsDesplegable() && pPared.GetEscala() != null && tPared != null) && tSector != null);
 		if (result)
 		{
-			if (!flag && !flag2)
+			if (!subeAOtroEscenario && !bajaAOtroEscenario)
 			{
 				if (tSector.TieneBichosEsquivables())
 				{
@@ -2094,7 +2094,7 @@ public class PathFinder
 			}
 			else
 			{
-				if (flag)
+				if (subeAOtroEscenario)
 				{
 					TSector sectorSubidaOtroEscenario = tInfoEscala.GetSectorSubidaOtroEscenario();
 					if (sectorSubidaOtroEscenario.TieneBichosEsquivables())
@@ -2259,37 +2259,37 @@ public class PathFinder
 	private static bool CondicionesExpansionEncaramamiento(TInfoBuscador pInfoBuscador, TPared pPared, int iGrupoActual = -1)
 	{
 		int iGrupoTramos;
-		bool flag = (pInfoBuscador.nFlags & 8) != 0 && pPared.pOtroSector != null && pPared.pOtroSector.EsTransitable() && pPared.EsEncaramable();
-		if (flag)
+		bool result = (pInfoBuscador.nFlags & 8) != 0 && pPared.pOtroSector != null && pPared.pOtroSector.EsTransitable() && pPared.EsEncaramable();
+		if (result)
 		{
 			if (pPared.pOtroSector.TieneBichosEsquivables())
 			{
 				if (pPared.pParedGemela.pConjuntoTramosPasables != null && pPared.pParedGemela.pConjuntoTramosPasables.Cuenta() > 0)
 				{
 					iGrupoTramos = (int)pPared.pParedGemela.pConjuntoTramosPasables.GetpElem(0).uIdGrupo;
-					flag = (!pPared.pOtroSector.EstaVisitadoGrupo(iGrupoTramos) && !pPared.pOtroSector.EsIgnorableBusqueda());
+					result = (!pPared.pOtroSector.EstaVisitadoGrupo(iGrupoTramos) && !pPared.pOtroSector.EsIgnorableBusqueda());
 				}
 				else
 				{
-					flag = false;
+					result = false;
 				}
 			}
 			else
 			{
-				flag = (!pPared.pOtroSector.EstaVisitado() && !pPared.pOtroSector.EsIgnorableBusqueda());
+				result = (!pPared.pOtroSector.EstaVisitado() && !pPared.pOtroSector.EsIgnorableBusqueda());
 			}
 		}
-		if (flag && iGrupoActual != -1)
+		if (result && iGrupoActual != -1)
 		{
-			flag = (iGrupoActual == pPared.pConjuntoTramosPasables.GetElem(0).uIdGrupo);
+			result = (iGrupoActual == pPared.pConjuntoTramosPasables.GetElem(0).uIdGrupo);
 		}
-		return flag;
+		return result;
 	}
 
 	private static bool CondicionesExpansionAcantilado(TInfoBuscador pInfoBuscador, TPared pPared, int iGrupoActual = -1)
 	{
 		int iGrupoTramos;
-		bool flag = false;
+		bool result = false;
 		// Flag 0x400 allows entering deep water from non-water across a downward or nearly flat
 		// wall (|jump| ≤ 0.1). Flag 0x200 allows dropping at least 50 onto non-deep ground. Walls
 		// with flag 0x40 and interior-door sectors never qualify.
@@ -2299,38 +2299,38 @@ public class PathFinder
 			{
 				if ((pInfoBuscador.nFlags & 0x400) != 0 && (pPared.EsParedBajada() || Mathf.Abs(pPared.fSaltoMaximo) <= 0.1f) && !pPared.pSector.EsTerrenoAcuatico() && pPared.pOtroSector.EsTerrenoAguaProfunda() && pPared.fSaltoMaximo >= 0f)
 				{
-					flag = true;
+					result = true;
 				}
 				else
 				{
-					flag = (pInfoBuscador.nFlags & 0x200) != 0 && pPared.EsParedBajada() && !pPared.pSector.EsTerrenoAcuatico() && !pPared.pOtroSector.EsTerrenoAguaProfunda() && pPared.fSaltoMaximo >= 50f;
+					result = (pInfoBuscador.nFlags & 0x200) != 0 && pPared.EsParedBajada() && !pPared.pSector.EsTerrenoAcuatico() && !pPared.pOtroSector.EsTerrenoAguaProfunda() && pPared.fSaltoMaximo >= 50f;
 				}
 			}
 		}
-		if (flag)
+		if (result)
 		{
 			if (pPared.pOtroSector.TieneBichosEsquivables())
 			{
 				if (pPared.pParedGemela.pConjuntoTramosPasables != null && pPared.pParedGemela.pConjuntoTramosPasables.Cuenta() > 0)
 				{
 					iGrupoTramos = (int)pPared.pParedGemela.pConjuntoTramosPasables.GetpElem(0).uIdGrupo;
-					flag = (!pPared.pOtroSector.EstaVisitadoGrupo(iGrupoTramos) && !pPared.pOtroSector.EsIgnorableBusqueda());
+					result = (!pPared.pOtroSector.EstaVisitadoGrupo(iGrupoTramos) && !pPared.pOtroSector.EsIgnorableBusqueda());
 				}
 				else
 				{
-					flag = false;
+					result = false;
 				}
 			}
 			else
 			{
-				flag = (!pPared.pOtroSector.EstaVisitado() && !pPared.pOtroSector.EsIgnorableBusqueda());
+				result = (!pPared.pOtroSector.EstaVisitado() && !pPared.pOtroSector.EsIgnorableBusqueda());
 			}
 		}
-		if (flag && iGrupoActual != -1)
+		if (result && iGrupoActual != -1)
 		{
-			flag = (iGrupoActual == pPared.pConjuntoTramosPasables.GetElem(0).uIdGrupo);
+			result = (iGrupoActual == pPared.pConjuntoTramosPasables.GetElem(0).uIdGrupo);
 		}
-		return flag;
+		return result;
 	}
 
 	/// <summary>
@@ -2378,15 +2378,15 @@ public class PathFinder
 			CLinkedListPtr<CBicho> listaAccesosEscalaSector = Globals.g_pMundo.GetListaAccesosEscalaSector(pSector);
 			if (listaAccesosEscalaSector != null)
 			{
-				uint num = 0u;
+				uint indice = 0u;
 				foreach (CBicho current in listaAccesosEscalaSector.realList)
 				{
-					if (num == param)
+					if (indice == param)
 					{
 						ppAccesoEscala = current;
 						break;
 					}
-					num += 1u;
+					indice += 1u;
 				}
 				ppEscala = (ppAccesoEscala != null ? ((TInfoAccesoEscala)ppAccesoEscala.GetInfoEspecial()).GetEscala() : null);
 			}
@@ -2471,40 +2471,40 @@ public class PathFinder
 	/// </summary>
 	private static void CalcFromParams(THeuristicNode pNode, THeuristicNode pFather, out int piParam, out int piSubParam)
 	{
-		int num = -1;
-		int num2 = -1;
+		int iParam = -1;
+		int iSubParam = -1;
 		if (pNode != null && pFather != null && pNode.GetpNode() != null && pFather.GetpNode() != null && pNode.GetpNode().IsSectorSimple() && pFather.GetpNode().IsSectorSimple())
 		{
 			TSector pOwnerSector = pNode.GetpNode().pOwnerSector;
 			TPared tparedGemela = pNode.GetpFather().GetpNode().pOwnerSector.GetPared(pNode.GetFatherParam()).pParedGemela;
 			int fatherSubParam = pNode.GetFatherSubParam();
-			bool flag = false;
-			for (uint num3 = 0U; !flag && num3 < pOwnerSector.GetNumParedes(); num3 += 1U)
+			bool encontrada = false;
+			for (uint indicePared = 0U; !encontrada && indicePared < pOwnerSector.GetNumParedes(); indicePared += 1U)
 			{
-				TPared pared = pOwnerSector.GetPared(num3);
-				flag = (pared == tparedGemela);
-				if (flag)
+				TPared pared = pOwnerSector.GetPared(indicePared);
+				encontrada = (pared == tparedGemela);
+				if (encontrada)
 				{
 					if (fatherSubParam != -1)
 					{
 						if (pared.pConjuntoTramosPasables != null)
 						{
-							num = (int)num3;
-							num2 = pared.pConjuntoTramosPasables.Cuenta() - 1 - fatherSubParam;
+							iParam = (int)indicePared;
+							iSubParam = pared.pConjuntoTramosPasables.Cuenta() - 1 - fatherSubParam;
 						}
 					}
 					else
 					{
-						num = (int)num3;
+						iParam = (int)indicePared;
 					}
 				}
 			}
-			piParam = num;
-			piSubParam = num2;
+			piParam = iParam;
+			piSubParam = iSubParam;
 			return;
 		}
-		piParam = num;
-		piSubParam = num2;
+		piParam = iParam;
+		piSubParam = iSubParam;
 	}
 
 	private static void PonError(CBicho pBicho, TVector3 pInitPoint, TSector pInitSector, TVector3 pEndPoint, TSector pEndSector)
@@ -2518,20 +2518,20 @@ public class PathFinder
 	/// </summary>
 	private static int GetIdGrupoParedGemela(TPared pPared, int subParam, TPared pParedPseudoGemela = null)
 	{
-		int num;
+		int indiceTramo;
 		int result = -1;
 		if (pParedPseudoGemela == null)
 		{
 			if (pPared != null && pPared.pParedGemela != null && pPared.pParedGemela.pConjuntoTramosPasables != null && pPared.pParedGemela.pConjuntoTramosPasables.Cuenta() != 0)
 			{
-				num = ((subParam == -1) ? 0 : (pPared.pParedGemela.pConjuntoTramosPasables.Cuenta() - 1 - subParam));
-				result = (int)pPared.pParedGemela.pConjuntoTramosPasables.GetElem(num).uIdGrupo;
+				indiceTramo = ((subParam == -1) ? 0 : (pPared.pParedGemela.pConjuntoTramosPasables.Cuenta() - 1 - subParam));
+				result = (int)pPared.pParedGemela.pConjuntoTramosPasables.GetElem(indiceTramo).uIdGrupo;
 			}
 		}
 		else if (pPared != null && pParedPseudoGemela != null && pParedPseudoGemela.pConjuntoTramosPasables != null && pParedPseudoGemela.pConjuntoTramosPasables.Cuenta() != 0)
 		{
-			num = ((subParam == -1) ? 0 : (pParedPseudoGemela.pConjuntoTramosPasables.Cuenta() - 1 - subParam));
-			result = (int)pParedPseudoGemela.pConjuntoTramosPasables.GetElem(num).uIdGrupo;
+			indiceTramo = ((subParam == -1) ? 0 : (pParedPseudoGemela.pConjuntoTramosPasables.Cuenta() - 1 - subParam));
+			result = (int)pParedPseudoGemela.pConjuntoTramosPasables.GetElem(indiceTramo).uIdGrupo;
 		}
 		return result;
 	}
@@ -2546,41 +2546,41 @@ public class PathFinder
 		ppDestNode = null;
 		if (pPared != null)
 		{
-			bool flag2;
-			int num;
+			bool sinTramos;
+			int grupo;
 			if (pPared.pSector.EsSectorPuertaInterior() || pPared.pOtroSector.EsSectorPuertaInterior())
 			{
 				// For door walls without segments, the group is -1 on the walkable side and the
 				// door contact group when leaving the door sector.
-				flag2 = (pPared.pConjuntoTramosPasables == null || pPared.pConjuntoTramosPasables.Cuenta() == 0);
+				sinTramos = (pPared.pConjuntoTramosPasables == null || pPared.pConjuntoTramosPasables.Cuenta() == 0);
 				if (!pPared.pSector.EsSectorPuertaInterior())
 				{
-					if (flag2)
+					if (sinTramos)
 					{
-						num = -1;
+						grupo = -1;
 					}
 					else
 					{
-						num = GetIdGrupoParedGemela(pPared, tramo);
+						grupo = GetIdGrupoParedGemela(pPared, tramo);
 					}
 				}
-				else if (flag2)
+				else if (sinTramos)
 				{
-					num = GetGrupoPuntoContacto(pPared.pOtroSector, pPared.pSector);
+					grupo = GetGrupoPuntoContacto(pPared.pOtroSector, pPared.pSector);
 				}
 				else
 				{
-					num = GetIdGrupoParedGemela(pPared, tramo);
+					grupo = GetIdGrupoParedGemela(pPared, tramo);
 				}
 			}
 			else
 			{
-				num = GetIdGrupoParedGemela(pPared, tramo);
+				grupo = GetIdGrupoParedGemela(pPared, tramo);
 			}
-			bVisitado = ((num != -1) ? pPared.pOtroSector.EstaVisitadoGrupo(num) : pPared.pOtroSector.EstaVisitado());
+			bVisitado = ((grupo != -1) ? pPared.pOtroSector.EstaVisitadoGrupo(grupo) : pPared.pOtroSector.EstaVisitado());
 			if (bVisitado)
 			{
-				ppDestNode = GetSectorNodeByGrupo(pPared.pOtroSector, num);
+				ppDestNode = GetSectorNodeByGrupo(pPared.pOtroSector, grupo);
 			}
 		}
 		return bVisitado;
@@ -2593,34 +2593,34 @@ public class PathFinder
 	/// </summary>
 	private static int CreaCamino(TInfoBuscador pInfoBuscador, THeuristicNode pCurrHNode)
 	{
-		uint num = 1u;
-		uint num2 = 0u;
-		uint num3 = 0u;
-		float val = 0f;
+		uint result = 1u;
+		uint linkParam = 0u;
+		uint linkSubParam = 0u;
+		float gTotal = 0f;
 		if (pInfoBuscador.pDestPath.SetUp(pCurrHNode.GetDepth()) == 0)
 		{
 			uint depth = pCurrHNode.GetDepth();
-			val = pCurrHNode.GetG();
-			uint num5 = depth - 1u;
+			gTotal = pCurrHNode.GetG();
+			uint indiceNodo = depth - 1u;
 			while (pCurrHNode != null)
 			{
 				// The goal node has no successor, so its link fields are left as they were.
-				if (num5 == depth - 1U)
+				if (indiceNodo == depth - 1U)
 				{
-					num2 = pCurrHNode.GetFatherParam();
-					num3 = (uint)pCurrHNode.GetFatherSubParam();
+					linkParam = pCurrHNode.GetFatherParam();
+					linkSubParam = (uint)pCurrHNode.GetFatherSubParam();
 				}
 				else
 				{
-					pCurrHNode.GetpNode().nLinkParam = num2;
-					pCurrHNode.GetpNode().nLinkSubParam = (int)num3;
-					num2 = pCurrHNode.GetFatherParam();
-					num3 = (uint)pCurrHNode.GetFatherSubParam();
+					pCurrHNode.GetpNode().nLinkParam = linkParam;
+					pCurrHNode.GetpNode().nLinkSubParam = (int)linkSubParam;
+					linkParam = pCurrHNode.GetFatherParam();
+					linkSubParam = (uint)pCurrHNode.GetFatherSubParam();
 				}
-				pCurrHNode.GetpNode().uIndex = num5;
-				pInfoBuscador.pDestPath.SetNode(num5, pCurrHNode.GetpNode());
+				pCurrHNode.GetpNode().uIndex = indiceNodo;
+				pInfoBuscador.pDestPath.SetNode(indiceNodo, pCurrHNode.GetpNode());
 				pCurrHNode = pCurrHNode.GetpFather();
-				num5--;
+				indiceNodo--;
 			}
 			pInfoBuscador.pDestPath.SetInitSector(pInfoBuscador.pInitSector);
 			pInfoBuscador.pDestPath.SetInitPoint(pInfoBuscador.v3InitPoint);
@@ -2628,16 +2628,16 @@ public class PathFinder
 			pInfoBuscador.pDestPath.SetEndPoint(pInfoBuscador.v3EndPoint);
 			pInfoBuscador.pDestPath.SetEndSector(pInfoBuscador.pEndSector);
 			pInfoBuscador.pDestPath.SetBicho(pInfoBuscador.pBicho);
-			pInfoBuscador.pDestPath.SetG(val);
-			num = 0u;
+			pInfoBuscador.pDestPath.SetG(gTotal);
+			result = 0u;
 		}
-		return (int)num;
+		return (int)result;
 	}
 
 	private static TPathNode.TTipoNodo CalculaTipoNodoInicial(TInfoBuscador pInfoBuscador)
 	{
-		bool flag = false;
-		return CalculaTipoNodoInicial(pInfoBuscador, ref flag);
+		bool hayQuePararAntesDeMoverse = false;
+		return CalculaTipoNodoInicial(pInfoBuscador, ref hayQuePararAntesDeMoverse);
 	}
 
 	/// <summary>
@@ -2670,8 +2670,8 @@ public class PathFinder
 
 	private static TPathNode.TTipoNodo CalculaTipoNodoInicial(CBicho pBicho)
 	{
-		bool flag = false;
-		return CalculaTipoNodoInicial(pBicho, ref flag);
+		bool hayQuePararAntesDeMoverse = false;
+		return CalculaTipoNodoInicial(pBicho, ref hayQuePararAntesDeMoverse);
 	}
 
 	private static TPathNode.TTipoNodo CalculaTipoNodoInicial(CBicho pBicho, ref bool pbHayQuePararAntesDeMoverse)
@@ -2715,11 +2715,11 @@ public class PathFinder
 		int result = -1;
 		if (pSector != null && pPared != null)
 		{
-			for (uint num = 0u; result == -1 && num < pSector.GetNumParedes(); num += 1u)
+			for (uint indice = 0u; result == -1 && indice < pSector.GetNumParedes(); indice += 1u)
 			{
-				if (pPared == pSector.GetPared(num))
+				if (pPared == pSector.GetPared(indice))
 				{
-					result = (int)num;
+					result = (int)indice;
 				}
 			}
 		}
