@@ -169,8 +169,8 @@ public class CScore : ISavRWSerialise
     {
         // The side a creature started on decides where its death is booked, not the side it is on
         // now. Side values other than 0, 1 or 2 are ignored.
-        uint num = pBicho.GetTipoBandoInicial();
-        switch (num)
+        uint bandoInicial = pBicho.GetTipoBandoInicial();
+        switch (bandoInicial)
         {
             default:
                 return;
@@ -244,11 +244,11 @@ public class CScore : ISavRWSerialise
         // The elapsed ticks are converted to seconds at 25 ticks per second, the same rate used
         // when time thresholds are loaded. For example, 92,525 ticks is 3,701 seconds, which is 1
         // h 1 min 41 s.
-        uint num = m_uTicksTranscurridos / 25;
-        puHoras = num / 3600;
-        num -= puHoras * 3600;
-        puMin = num / 60;
-        puSeg = num - puMin * 60;
+        uint segundos = m_uTicksTranscurridos / 25;
+        puHoras = segundos / 3600;
+        segundos -= puHoras * 3600;
+        puMin = segundos / 60;
+        puSeg = segundos - puMin * 60;
     }
 
     public int GetNumBichosDestruidos(TTipoEstadistica TipoEstadistica)
@@ -385,39 +385,39 @@ public class CScore : ISavRWSerialise
 
     public byte GetMediaEscenariosVisitados()
     {
-        int num = 0;
+        int medallas = 0;
         if (PuntuaEscenariosVisitados() && m_iNumEscenarios > 0)
         {
-            int num2 = 0;
+            int visitados = 0;
             for (int i = 0; i < m_iNumEscenarios; i++)
             {
                 if (m_aEscenarios[i] == 'S')
                 {
-                    num2++;
+                    visitados++;
                 }
             }
             // The divisor is one less than the number of areas, so visiting all but one area
             // already gives five medals. The result is then capped at 5. For example, with 5 areas
             // and 3 visited, 5 * 3 / 4 = 3 medals. With a single area the divisor is forced to 1
             // to avoid dividing by zero.
-            int num3 = m_iNumEscenarios - 1;
-            if (num3 == 0)
+            int divisor = m_iNumEscenarios - 1;
+            if (divisor == 0)
             {
-                num3 = 1;
+                divisor = 1;
             }
-            num = 5 * num2 / num3;
+            medallas = 5 * visitados / divisor;
             // When this concept is rated, the result is never below one medal, even if no area was
             // visited.
-            if (num == 0)
+            if (medallas == 0)
             {
-                num = 1;
+                medallas = 1;
             }
-            if (num > 5)
+            if (medallas > 5)
             {
-                num = 5;
+                medallas = 5;
             }
         }
-        return (byte)num;
+        return (byte)medallas;
     }
 
     public byte GetMediaMerito()
@@ -433,13 +433,13 @@ public class CScore : ISavRWSerialise
         // then divided by the total weight of the concepts this mission rates, giving a weighted
         // average on the same one-to-five scale. Concepts the mission does not rate return 0 and
         // add nothing to the sum.
-        int num = (Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_DANO_RECIBIDO * GetMediaDanoRecibido() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS * GetMediaEnemigosNeutralizados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS_SIN_DISPARAR * GetMediaEnemigosSinDisparar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_VECES_VISTO * GetMediaVecesVisto() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_ENEMIGOS_AMORDAZADOS * GetMediaEnemigosSinMatar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_TIEMPO_EMPLEADO * GetMediaTiempoEmpleado() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_ESCENARIOS_VISITADOS * GetMediaEscenariosVisitados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_OBJETIVOS_SECUNDARIOS_CONSEGUIDOS * GetMediaObjetivosSecundariosConseguidos());
-        b = (byte)num;
+        int sumaPonderada = (Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_DANO_RECIBIDO * GetMediaDanoRecibido() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS * GetMediaEnemigosNeutralizados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS_SIN_DISPARAR * GetMediaEnemigosSinDisparar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_VECES_VISTO * GetMediaVecesVisto() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_ENEMIGOS_AMORDAZADOS * GetMediaEnemigosSinMatar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_TIEMPO_EMPLEADO * GetMediaTiempoEmpleado() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_ESCENARIOS_VISITADOS * GetMediaEscenariosVisitados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_OBJETIVOS_SECUNDARIOS_CONSEGUIDOS * GetMediaObjetivosSecundariosConseguidos());
+        b = (byte)sumaPonderada;
         // A mission that rates no concepts has a total weight of zero. The division is skipped in
         // that case, so the unweighted sum is returned unchanged.
         if (CalculaPonderacionSumaConceptosPuntuan() != 0)
         {
-            b = (byte)(num / CalculaPonderacionSumaConceptosPuntuan());
+            b = (byte)(sumaPonderada / CalculaPonderacionSumaConceptosPuntuan());
         }
         return b;
     }
@@ -450,11 +450,11 @@ public class CScore : ISavRWSerialise
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
             // A decoration is offered only if it has not already been won at this difficulty and
             // the mission qualifies, either through the campaign's own test or through the
             // all-collected check in EsMisionConPuntuacionYCondecoracion.
-            if (num >= 0 && !m_bCondecoracionYaConseguida && (campaign.EsMisionTipoChichiNabo(num) || EsMisionConPuntuacionYCondecoracion()))
+            if (indiceMision >= 0 && !m_bCondecoracionYaConseguida && (campaign.EsMisionTipoChichiNabo(indiceMision) || EsMisionConPuntuacionYCondecoracion()))
             {
                 b = 1;
             }
@@ -539,7 +539,7 @@ public class CScore : ISavRWSerialise
     {
         CLinkedListPtr<CUserPerfil.CInfoMision> listaMisiones = Globals.g_pGlobalInfo.GetUserPerfil().GetListaMisiones();
         uint nivelDificultadActual = Dificultad.GetNivelDificultadActual();
-        int num = 0;
+        int puntos = 0;
         m_CUserPerfil_CInfoMision_Iter.Set(listaMisiones, true);
         while (!m_CUserPerfil_CInfoMision_Iter.IsAtEnd)
         {
@@ -548,12 +548,12 @@ public class CScore : ISavRWSerialise
             // points at the current difficulty, not only the mission being played now.
             if (cInfoMision != null && Globals.g_pGlobalInfo.GetUserPerfil().MisionDaPuntos(cInfoMision))
             {
-                num += cInfoMision.GetPuntos(nivelDificultadActual);
+                puntos += cInfoMision.GetPuntos(nivelDificultadActual);
             }
             m_CUserPerfil_CInfoMision_Iter++;
         }
         m_CUserPerfil_CInfoMision_Iter.End();
-        return (uint)Rangos.CogeIdRangoPorMedallas((uint)num);
+        return (uint)Rangos.CogeIdRangoPorMedallas((uint)puntos);
     }
 
     /// <summary>
@@ -748,12 +748,12 @@ public class CScore : ISavRWSerialise
         for (int i = 0; i < 2; i++)
         {
             CMsb byIndex = cMsb.GetByIndex(i);
-            int num = byIndex.FindKeyedInt("HORAS", -1);
-            int num2 = byIndex.FindKeyedInt("MINUTOS", -1);
-            int num3 = byIndex.FindKeyedInt("SEGUNDOS", -1);
+            int horas = byIndex.FindKeyedInt("HORAS", -1);
+            int minutos = byIndex.FindKeyedInt("MINUTOS", -1);
+            int segundos = byIndex.FindKeyedInt("SEGUNDOS", -1);
             // If one threshold entry lacks an hour, minute or second value, the whole rating set
             // is marked bad. The other entry is still read.
-            if (num == -1 || num2 == -1 || num3 == -1)
+            if (horas == -1 || minutos == -1 || segundos == -1)
             {
                 m_bHayAlgunBaremoMal = true;
                 continue;
@@ -761,7 +761,7 @@ public class CScore : ISavRWSerialise
             // Time thresholds are stored in ticks at 25 per second so they can be compared
             // directly with m_uTicksTranscurridos. For example, 0 h 10 min 0 s becomes 15,000
             // ticks.
-            aBaremo[i] = (uint)((num * 3600 + num2 * 60 + num3) * 25);
+            aBaremo[i] = (uint)((horas * 3600 + minutos * 60 + segundos) * 25);
         }
     }
 
@@ -785,26 +785,26 @@ public class CScore : ISavRWSerialise
 
     private int CalcularNumConceptosPuntuan()
     {
-        int num = 0;
+        int numConceptos = 0;
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num2 = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
-            if (num2 >= 0)
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            if (indiceMision >= 0)
             {
-                uint num3 = campaign.GetConceptosPuntua(num2);
-                int num4 = 1;
+                uint conceptos = campaign.GetConceptosPuntua(indiceMision);
+                int mascara = 1;
                 for (int i = 0; i < 16; i++)
                 {
-                    if (num4 != 0 && num3 != 0)
+                    if (mascara != 0 && conceptos != 0)
                     {
-                        num++;
+                        numConceptos++;
                     }
-                    num4 >>= 1;
+                    mascara >>= 1;
                 }
             }
         }
-        return num;
+        return numConceptos;
     }
 
     /// <summary>
@@ -813,40 +813,40 @@ public class CScore : ISavRWSerialise
     /// </summary>
     private int CalculaPonderacionSumaConceptosPuntuan()
     {
-        int num = 0;
+        int sumaPesos = 0;
         if (PuntuaMediaTiempoEmpleado())
         {
-            num += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_TIEMPO_EMPLEADO;
+            sumaPesos += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_TIEMPO_EMPLEADO;
         }
         if (PuntuaObjetivosSecundariosConseguidos())
         {
-            num += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_OBJETIVOS_SECUNDARIOS_CONSEGUIDOS;
+            sumaPesos += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_OBJETIVOS_SECUNDARIOS_CONSEGUIDOS;
         }
         if (PuntuaEnemigosNeutralizados())
         {
-            num += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS;
+            sumaPesos += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS;
         }
         if (PuntuaEnemigosSinDisparar())
         {
-            num += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS_SIN_DISPARAR;
+            sumaPesos += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS_SIN_DISPARAR;
         }
         if (PuntuaEnemigosSinMatar())
         {
-            num += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_ENEMIGOS_AMORDAZADOS;
+            sumaPesos += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_ENEMIGOS_AMORDAZADOS;
         }
         if (PuntuaVecesVisto())
         {
-            num += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_VECES_VISTO;
+            sumaPesos += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_VECES_VISTO;
         }
         if (PuntuaEscenariosVisitados())
         {
-            num += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_ESCENARIOS_VISITADOS;
+            sumaPesos += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_ESCENARIOS_VISITADOS;
         }
         if (PuntuaDanoRecibido())
         {
-            num += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_DANO_RECIBIDO;
+            sumaPesos += Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_DANO_RECIBIDO;
         }
-        return num;
+        return sumaPesos;
     }
 
     /// <summary>
@@ -860,10 +860,10 @@ public class CScore : ISavRWSerialise
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
-            if (num >= 0)
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            if (indiceMision >= 0)
             {
-                result = (campaign.GetConceptosPuntua(num) & 1) != 0;
+                result = (campaign.GetConceptosPuntua(indiceMision) & 1) != 0;
             }
         }
         return result;
@@ -879,8 +879,8 @@ public class CScore : ISavRWSerialise
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
-            if (num >= 0 && (campaign.GetConceptosPuntua(num) & 2) != 0 && Globals.g_pMundo != null && Globals.g_pMundo.GetIntendencia() != null && Globals.g_pMundo.GetIntendencia().GetInfoJug() != null && Globals.g_pMundo.GetIntendencia().GetInfoJug().GetNumObjetivosSecundarios() > 0)
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            if (indiceMision >= 0 && (campaign.GetConceptosPuntua(indiceMision) & 2) != 0 && Globals.g_pMundo != null && Globals.g_pMundo.GetIntendencia() != null && Globals.g_pMundo.GetIntendencia().GetInfoJug() != null && Globals.g_pMundo.GetIntendencia().GetInfoJug().GetNumObjetivosSecundarios() > 0)
             {
                 result = true;
             }
@@ -894,11 +894,11 @@ public class CScore : ISavRWSerialise
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
-            if (num >= 0)
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            if (indiceMision >= 0)
             {
-                uint num2 = ((campaign.GetConceptosPuntua(num) & 4) != 0) ? 1u : 0u;
-                result = (byte)num2 != 0;
+                uint puntua = ((campaign.GetConceptosPuntua(indiceMision) & 4) != 0) ? 1u : 0u;
+                result = (byte)puntua != 0;
             }
         }
         return result;
@@ -910,11 +910,11 @@ public class CScore : ISavRWSerialise
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
-            if (num >= 0)
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            if (indiceMision >= 0)
             {
-                uint num2 = ((campaign.GetConceptosPuntua(num) & 8) != 0) ? 1u : 0u;
-                result = (byte)num2 != 0;
+                uint puntua = ((campaign.GetConceptosPuntua(indiceMision) & 8) != 0) ? 1u : 0u;
+                result = (byte)puntua != 0;
             }
         }
         return result;
@@ -926,11 +926,11 @@ public class CScore : ISavRWSerialise
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
-            if (num >= 0)
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            if (indiceMision >= 0)
             {
-                uint num2 = ((campaign.GetConceptosPuntua(num) & 0x10) != 0) ? 1u : 0u;
-                result = (byte)num2 != 0;
+                uint puntua = ((campaign.GetConceptosPuntua(indiceMision) & 0x10) != 0) ? 1u : 0u;
+                result = (byte)puntua != 0;
             }
         }
         return result;
@@ -942,11 +942,11 @@ public class CScore : ISavRWSerialise
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
-            if (num >= 0)
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            if (indiceMision >= 0)
             {
-                uint num2 = ((campaign.GetConceptosPuntua(num) & 0x40) != 0) ? 1u : 0u;
-                result = (byte)num2 != 0;
+                uint puntua = ((campaign.GetConceptosPuntua(indiceMision) & 0x40) != 0) ? 1u : 0u;
+                result = (byte)puntua != 0;
             }
         }
         return result;
@@ -958,11 +958,11 @@ public class CScore : ISavRWSerialise
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
-            if (num >= 0)
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            if (indiceMision >= 0)
             {
-                uint num2 = ((campaign.GetConceptosPuntua(num) & 0x80) != 0) ? 1u : 0u;
-                result = (byte)num2 != 0;
+                uint puntua = ((campaign.GetConceptosPuntua(indiceMision) & 0x80) != 0) ? 1u : 0u;
+                result = (byte)puntua != 0;
             }
         }
         return result;
@@ -974,11 +974,11 @@ public class CScore : ISavRWSerialise
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
-            int num = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
-            if (num >= 0)
+            int indiceMision = campaign.FindMision(Globals.g_pJuego.GetNomMisionActualString(), Globals.g_pJuego.GetDirMisionActualString());
+            if (indiceMision >= 0)
             {
-                uint num2 = ((campaign.GetConceptosPuntua(num) & 0x20) != 0) ? 1u : 0u;
-                result = (byte)num2 != 0;
+                uint puntua = ((campaign.GetConceptosPuntua(indiceMision) & 0x20) != 0) ? 1u : 0u;
+                result = (byte)puntua != 0;
             }
         }
         return result;
@@ -996,41 +996,41 @@ public class CScore : ISavRWSerialise
         byte result = byte.MaxValue;
         if (m_auBaremo[1] > m_auBaremo[0])
         {
-            float num = (float)(m_auBaremo[1] - m_auBaremo[0]) / 5f;
-            if (num > 0f)
+            float paso = (float)(m_auBaremo[1] - m_auBaremo[0]) / 5f;
+            if (paso > 0f)
             {
                 // Both operands are widened to long before subtracting so that a count below the
                 // lower threshold gives a negative quotient instead of wrapping around as
                 // unsigned; the clamp below then lifts it to 1.
-                int num2 = (int)((float)((long)(ulong)uSacado - (long)(ulong)m_auBaremo[0]) / num);
+                int medallas = (int)((float)((long)(ulong)uSacado - (long)(ulong)m_auBaremo[0]) / paso);
                 // Float division can land just under 5 (for example 4.999) when the count equals
                 // the five-medal threshold exactly. Results within DIFERENCIA_CONFIANZA of 5 are
                 // rounded up so that case still earns the full five.
-                if (Math.Abs(5f - (float)((long)(ulong)uSacado - (long)(ulong)m_auBaremo[0]) / num) < 0.01f)
+                if (Math.Abs(5f - (float)((long)(ulong)uSacado - (long)(ulong)m_auBaremo[0]) / paso) < DIFERENCIA_CONFIANZA)
                 {
-                    num2 = 5;
+                    medallas = 5;
                 }
                 // The result is clamped to the range 1 to 5, so any rated concept earns at least
                 // one medal and exceeding the best threshold never gives more than five.
-                num2 = ((1 > num2) ? 1 : num2);
-                result = (byte)((5 >= num2) ? ((uint)num2) : 5);
+                medallas = ((1 > medallas) ? 1 : medallas);
+                result = (byte)((5 >= medallas) ? ((uint)medallas) : 5);
             }
         }
         else if (m_auBaremo[1] < m_auBaremo[0])
         {
-            float num3 = (float)(m_auBaremo[0] - m_auBaremo[1]) / 5f;
-            if (num3 > 0f)
+            float paso = (float)(m_auBaremo[0] - m_auBaremo[1]) / 5f;
+            if (paso > 0f)
             {
                 // This is the mirror of the branch above for thresholds where fewer is better,
                 // such as damage taken or times seen. The distance is measured down from the
                 // one-medal value.
-                int num4 = (int)((float)((long)(ulong)m_auBaremo[0] - (long)(ulong)uSacado) / num3);
-                if (Math.Abs(5f - (float)((long)(ulong)m_auBaremo[0] - (long)(ulong)uSacado) / num3) < 0.01f)
+                int medallas = (int)((float)((long)(ulong)m_auBaremo[0] - (long)(ulong)uSacado) / paso);
+                if (Math.Abs(5f - (float)((long)(ulong)m_auBaremo[0] - (long)(ulong)uSacado) / paso) < DIFERENCIA_CONFIANZA)
                 {
-                    num4 = 5;
+                    medallas = 5;
                 }
-                num4 = ((1 > num4) ? 1 : num4);
-                result = (byte)((5 >= num4) ? ((uint)num4) : 5);
+                medallas = ((1 > medallas) ? 1 : medallas);
+                result = (byte)((5 >= medallas) ? ((uint)medallas) : 5);
             }
         }
         return result;
@@ -1053,16 +1053,16 @@ public class CScore : ISavRWSerialise
     private bool EsMisionConPuntuacionYCondecoracion()
     {
         bool result = false;
-        bool flag = false;
+        bool esMisionRayan = false;
         if (Globals.g_pJuego != null)
         {
             // Only the mission named MISION_RAYAN qualifies through this path, and only once the
             // intendencia's collection manager reports that every item has been collected.
-            if (Base.strcmp(Globals.g_pJuego.GetNomMisionActualString(), "RY") == 0)
+            if (Base.strcmp(Globals.g_pJuego.GetNomMisionActualString(), MISION_RAYAN) == 0)
             {
-                flag = true;
+                esMisionRayan = true;
             }
-            if (flag && Globals.g_pMundo != null && Globals.g_pMundo.GetIntendencia() != null && Globals.g_pMundo.GetIntendencia().GetGestorChichinabos() != null && Globals.g_pMundo.GetIntendencia().GetGestorChichinabos().EstanTodosConseguidos())
+            if (esMisionRayan && Globals.g_pMundo != null && Globals.g_pMundo.GetIntendencia() != null && Globals.g_pMundo.GetIntendencia().GetGestorChichinabos() != null && Globals.g_pMundo.GetIntendencia().GetGestorChichinabos().EstanTodosConseguidos())
             {
                 result = true;
             }

@@ -35,7 +35,7 @@ public class CZonaSelPoly3d : CZonaSeleccion
         
         this.m_fAltura = pMsb.FindKeyedFloat("ALTURA", 50f);
         
-        int num = 0;
+        int result = 0;
         
         CMsb cMsb = pMsb.FindKey("RECT");
         
@@ -43,29 +43,29 @@ public class CZonaSelPoly3d : CZonaSeleccion
         {
             // ANCHURA and LONGITUD are full sizes, so they are halved. For example, ANCHURA 10 and
             // LONGITUD 20 give corners at (±10, ±5).
-            float num2 = cMsb.FindKeyedFloat("ANCHURA", 0f) * 0.5f;
+            float mitadAnchura = cMsb.FindKeyedFloat("ANCHURA", 0f) * 0.5f;
             
-            float num3 = cMsb.FindKeyedFloat("LONGITUD", 0f) * 0.5f;
+            float mitadLongitud = cMsb.FindKeyedFloat("LONGITUD", 0f) * 0.5f;
             
             // A missing or non-positive dimension falls back to a 2x2 square, so the polygon never
             // degenerates.
-            if (num2 <= 0f || num3 <= 0f)
+            if (mitadAnchura <= 0f || mitadLongitud <= 0f)
             {
-                num2 = 1f;
+                mitadAnchura = 1f;
                 
-                num3 = 1f;
+                mitadLongitud = 1f;
             }
             this.m_Poligono.Init(4u);
             
             // The corners go counter-clockwise, matching the winding that ForceConvexoAntiHorario
             // enforces on loaded polygons.
-            this.m_Poligono.SetVertex(0u, new TVector2(-num3, -num2));
+            this.m_Poligono.SetVertex(0u, new TVector2(-mitadLongitud, -mitadAnchura));
             
-            this.m_Poligono.SetVertex(1u, new TVector2(num3, -num2));
+            this.m_Poligono.SetVertex(1u, new TVector2(mitadLongitud, -mitadAnchura));
             
-            this.m_Poligono.SetVertex(2u, new TVector2(num3, num2));
+            this.m_Poligono.SetVertex(2u, new TVector2(mitadLongitud, mitadAnchura));
             
-            this.m_Poligono.SetVertex(3u, new TVector2(-num3, num2));
+            this.m_Poligono.SetVertex(3u, new TVector2(-mitadLongitud, mitadAnchura));
         }
         if (cMsb == null)
         {
@@ -75,22 +75,22 @@ public class CZonaSelPoly3d : CZonaSeleccion
             // screen outline code relies on convexity.
             if (!CPolygon2.ForceConvexoAntiHorario(this.m_Poligono))
             {
-                num = 1;
+                result = 1;
             }
         }
-        if (num != 1)
+        if (result != 1)
         {
             // The base Init gets the radius of a volume that encloses the whole prism. A fixed
             // position is read only if that succeeds.
-            num = this.Init(CZonaSeleccion.CalcRadioEnglobaPoly3D(this.m_Poligono, this.m_fAltura));
+            result = this.Init(CZonaSeleccion.CalcRadioEnglobaPoly3D(this.m_Poligono, this.m_fAltura));
             
-            if (num == 0)
+            if (result == 0)
             {
-                num = this.Init_PosFija(pMsb);
+                result = this.Init_PosFija(pMsb);
             }
         }
         
-        return num;
+        return result;
     }
     
     
@@ -117,9 +117,9 @@ public class CZonaSelPoly3d : CZonaSeleccion
             
             this.m_Poligono.Init(nVertices);
             
-            for (uint num = 0u; num < nVertices; num += 1u)
+            for (uint i = 0u; i < nVertices; i += 1u)
             {
-                this.m_Poligono.SetVertex(num, _pPoly.GetVertex(num));
+                this.m_Poligono.SetVertex(i, _pPoly.GetVertex(i));
             }
             result = this.Init(CZonaSeleccion.CalcRadioEnglobaPoly3D(this.m_Poligono, this.m_fAltura));
         }
@@ -154,11 +154,11 @@ public class CZonaSelPoly3d : CZonaSeleccion
     protected override bool ContieneAlPunto(CTransformacionMundo pTrans, TVectorI2 _PosMapaPunto, TVectorI2 PosMapaSel)
     {
         
-        bool flag = this.GetPoly2dContorno(pTrans, CZonaSeleccion.s_Poly_Temp1);
+        bool hayContorno = this.GetPoly2dContorno(pTrans, CZonaSeleccion.s_Poly_Temp1);
         
         TVector2 u = new TVector2((float)_PosMapaPunto.x, (float)_PosMapaPunto.y);
         
-        bool result = flag && CZonaSeleccion.s_Poly_Temp1.IsInside(u);
+        bool result = hayContorno && CZonaSeleccion.s_Poly_Temp1.IsInside(u);
         
         CZonaSeleccion.s_Poly_Temp1.End();
         
@@ -213,26 +213,26 @@ public class CZonaSelPoly3d : CZonaSeleccion
     /// </summary>
     public bool GetPoly2dMapa(CTransformacionMundo pTrans, CPolygon2_Static pPoly, float fAlturaZ)
     {
-        int num = (int)this.m_Poligono.GetNVertices();
+        int nVertices = (int)this.m_Poligono.GetNVertices();
         
-        pPoly.Init((uint)num);
+        pPoly.Init((uint)nVertices);
         
-        float num2;
+        float seno;
         
-        float num3;
+        float coseno;
         
-        this.m_Angulo.SinCos(out num2, out num3);
+        this.m_Angulo.SinCos(out seno, out coseno);
         
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < nVertices; i++)
         {
             TVector2 vertex = this.m_Poligono.GetVertex((uint)i);
             
             TVector3 tVector = default(TVector3);
             // This is a standard 2D rotation by the zone angle followed by translation to world
             // position.
-            tVector.x = vertex.x * num3 - vertex.y * num2 + this.m_Pos.x;
+            tVector.x = vertex.x * coseno - vertex.y * seno + this.m_Pos.x;
             
-            tVector.y = vertex.x * num2 + vertex.y * num3 + this.m_Pos.y;
+            tVector.y = vertex.x * seno + vertex.y * coseno + this.m_Pos.y;
             
             tVector.z = this.m_Pos.z + fAlturaZ;
             
@@ -261,19 +261,19 @@ public class CZonaSelPoly3d : CZonaSeleccion
         {
             result = true;
             
-            int num = (int)CZonaSeleccion.s_Poly_Contorno_Temp1.GetNVertices();
+            int nVertices = (int)CZonaSeleccion.s_Poly_Contorno_Temp1.GetNVertices();
             
-            if (num != 0)
+            if (nVertices != 0)
             {
                 TVector2 vertex = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
                 
                 TVector2 vertex2 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
                 
-                int num2 = 0;
+                int indiceDerecho = 0;
                 
-                int num3 = 0;
+                int indiceIzquierdo = 0;
                 
-                for (int i = 1; i < num; i++)
+                for (int i = 1; i < nVertices; i++)
                 {
                     TVector2 vertex3 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)i);
                     
@@ -281,87 +281,87 @@ public class CZonaSelPoly3d : CZonaSeleccion
                     {
                         vertex = vertex3;
                         
-                        num2 = i;
+                        indiceDerecho = i;
                     }
                     
                     if ((vertex3.x == vertex2.x && vertex3.y > vertex2.y) || vertex3.x < vertex2.x)
                     {
                         vertex2 = vertex3;
                         
-                        num3 = i;
+                        indiceIzquierdo = i;
                     }
                 }
                 // Each half-walk includes both endpoints, so they appear twice. Example: with 4
                 // vertices, rightmost at 1 and leftmost at 3, the bottom walk 3,0,1 has 3 points
                 // and the top walk 1,2,3 has 3 points, giving 6 in total.
-                int num4 = 0;
+                int nPuntos = 0;
                 
-                if (num2 < num3)
+                if (indiceDerecho < indiceIzquierdo)
                 {
-                    num4 += num3 - num2 + 1;
+                    nPuntos += indiceIzquierdo - indiceDerecho + 1;
                 }
                 else
                 {
-                    num4 += num - num2 + num3 + 1;
+                    nPuntos += nVertices - indiceDerecho + indiceIzquierdo + 1;
                 }
-                if (num3 < num2)
+                if (indiceIzquierdo < indiceDerecho)
                 {
-                    num4 += num2 - num3 + 1;
+                    nPuntos += indiceDerecho - indiceIzquierdo + 1;
                 }
                 else
                 {
-                    num4 += num - num3 + (num2 + 1);
+                    nPuntos += nVertices - indiceIzquierdo + (indiceDerecho + 1);
                 }
-                pPoly.Init((uint)num4);
+                pPoly.Init((uint)nPuntos);
                 
-                int num5 = 0;
+                int indicePunto = 0;
                 
-                if (num3 < num2)
+                if (indiceIzquierdo < indiceDerecho)
                 {
-                    for (int j = num3; j <= num2; j++)
+                    for (int j = indiceIzquierdo; j <= indiceDerecho; j++)
                     {
                         TVector2 vertex4 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)j);
                         
-                        pPoly.SetVertex((uint)(num5++), vertex4);
+                        pPoly.SetVertex((uint)(indicePunto++), vertex4);
                     }
                 }
                 else
                 {
-                    for (int k = num3; k < num; k++)
+                    for (int k = indiceIzquierdo; k < nVertices; k++)
                     {
                         TVector2 vertex5 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)k);
                         
-                        pPoly.SetVertex((uint)(num5++), vertex5);
+                        pPoly.SetVertex((uint)(indicePunto++), vertex5);
                     }
-                    for (int l = 0; l <= num2; l++)
+                    for (int l = 0; l <= indiceDerecho; l++)
                     {
                         TVector2 vertex6 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)l);
                         
-                        pPoly.SetVertex((uint)(num5++), vertex6);
+                        pPoly.SetVertex((uint)(indicePunto++), vertex6);
                     }
                 }
-                if (num2 < num3)
+                if (indiceDerecho < indiceIzquierdo)
                 {
-                    for (int m = num2; m <= num3; m++)
+                    for (int m = indiceDerecho; m <= indiceIzquierdo; m++)
                     {
                         TVector2 vertex7 = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)m);
                         
-                        pPoly.SetVertex((uint)(num5++), vertex7);
+                        pPoly.SetVertex((uint)(indicePunto++), vertex7);
                     }
                 }
                 else
                 {
-                    for (int n = num2; n < num; n++)
+                    for (int n = indiceDerecho; n < nVertices; n++)
                     {
                         TVector2 vertex8 = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)n);
                         
-                        pPoly.SetVertex((uint)(num5++), vertex8);
+                        pPoly.SetVertex((uint)(indicePunto++), vertex8);
                     }
-                    for (int num6 = 0; num6 <= num3; num6++)
+                    for (int j = 0; j <= indiceIzquierdo; j++)
                     {
-                        TVector2 vertex9 = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)num6);
+                        TVector2 vertex9 = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)j);
                         
-                        pPoly.SetVertex((uint)(num5++), vertex9);
+                        pPoly.SetVertex((uint)(indicePunto++), vertex9);
                     }
                 }
             }
@@ -392,37 +392,37 @@ public class CZonaSelPoly3d : CZonaSeleccion
     /// </summary>
     protected void RellenaListaPuntosOcluiblesPorSectores(TVector3[] pTabla, CTransformacionMundo pTrans)
     {
-        int num = (int)this.m_Poligono.GetNVertices();
+        int nVertices = (int)this.m_Poligono.GetNVertices();
         
-        float num2;
+        float seno;
         
-        float num3;
+        float coseno;
         
         TVector3 tVector = default(TVector3);
         
         TVector2 vertex = default(TVector2);
         
-        this.m_Angulo.SinCos(out num2, out num3);
+        this.m_Angulo.SinCos(out seno, out coseno);
         
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < nVertices; i++)
         {
             vertex = this.m_Poligono.GetVertex((uint)i);
             
-            tVector.x = vertex.x * num3 - vertex.y * num2 + this.m_Pos.x;
+            tVector.x = vertex.x * coseno - vertex.y * seno + this.m_Pos.x;
             
-            tVector.y = vertex.x * num2 + vertex.y * num3 + this.m_Pos.y;
+            tVector.y = vertex.x * seno + vertex.y * coseno + this.m_Pos.y;
             
             tVector.z = this.m_Pos.z;
             
             pTabla[i] = tVector;
             
-            pTabla[i + num] = new TVector3(tVector.x, tVector.y, tVector.z + this.m_fAltura);
+            pTabla[i + nVertices] = new TVector3(tVector.x, tVector.y, tVector.z + this.m_fAltura);
         }
-        pTabla[2 * num].x = this.m_Pos.x;
+        pTabla[2 * nVertices].x = this.m_Pos.x;
         
-        pTabla[2 * num].y = this.m_Pos.y;
+        pTabla[2 * nVertices].y = this.m_Pos.y;
         
-        pTabla[2 * num].z = this.m_Pos.z + this.m_fAltura;
+        pTabla[2 * nVertices].z = this.m_Pos.z + this.m_fAltura;
     }
     
     
@@ -475,131 +475,131 @@ public class CZonaSelPoly3d : CZonaSeleccion
 
         if (this.GetPoly2dMapa(transformacionMundo, CZonaSeleccion.s_Poly_Contorno_Temp1, 0f) && this.GetPoly2dMapa(transformacionMundo, CZonaSeleccion.s_Poly_Contorno_Temp2, this.m_fAltura))
         {
-            int num = (int)CZonaSeleccion.s_Poly_Contorno_Temp1.GetNVertices();
-            if (num != 0)
+            int nVertices = (int)CZonaSeleccion.s_Poly_Contorno_Temp1.GetNVertices();
+            if (nVertices != 0)
             {
                 TVector2 vertex = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
                 TVector2 vertex2 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
-                int num2 = 0;
-                int num3 = 0;
-                for (int i = 1; i < num; i++)
+                int indiceDerecho = 0;
+                int indiceIzquierdo = 0;
+                for (int i = 1; i < nVertices; i++)
                 {
                     TVector2 vertex3 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)i);
                     if ((vertex3.x == vertex.x && vertex3.y > vertex.y) || vertex3.x > vertex.x)
                     {
                         vertex = vertex3;
-                        num2 = i;
+                        indiceDerecho = i;
                     }
                     if ((vertex3.x == vertex2.x && vertex3.y > vertex2.y) || vertex3.x < vertex2.x)
                     {
                         vertex2 = vertex3;
-                        num3 = i;
+                        indiceIzquierdo = i;
                     }
                 }
-                int num4 = 0;
-                if (num2 < num3)
+                int nPuntos = 0;
+                if (indiceDerecho < indiceIzquierdo)
                 {
-                    num4 += num3 - num2 + 1;
+                    nPuntos += indiceIzquierdo - indiceDerecho + 1;
                 }
                 else
                 {
-                    num4 += num - num2 + num3 + 1;
+                    nPuntos += nVertices - indiceDerecho + indiceIzquierdo + 1;
                 }
-                if (num3 < num2)
+                if (indiceIzquierdo < indiceDerecho)
                 {
-                    num4 += num2 - num3 + 1;
+                    nPuntos += indiceDerecho - indiceIzquierdo + 1;
                 }
                 else
                 {
-                    num4 += num - num3 + (num2 + 1);
+                    nPuntos += nVertices - indiceIzquierdo + (indiceDerecho + 1);
                 }
                 // The array size must equal the number of points written by the walks below, with
                 // shared endpoints duplicated.
-                UnityEngine.Vector3[] array = new UnityEngine.Vector3[num4];
-                int num5 = 0;
-                float num6;
-                float num7;
-                this.m_Angulo.SinCos(out num6, out num7);
+                UnityEngine.Vector3[] puntos = new UnityEngine.Vector3[nPuntos];
+                int indicePunto = 0;
+                float seno;
+                float coseno;
+                this.m_Angulo.SinCos(out seno, out coseno);
                 TVector2 vertex4;
                 TVector3 tVector = default(TVector3);
                 float worldScale = OriginalGame.Instance().m_worldScale;
                 float outlineScale = OriginalGame.Instance().m_outlineScale;
-                if (num3 < num2)
+                if (indiceIzquierdo < indiceDerecho)
                 {
-                    for (int j = num3; j <= num2; j++)
+                    for (int j = indiceIzquierdo; j <= indiceDerecho; j++)
                     {
                         vertex4 = this.m_Poligono.GetVertex((uint)j);
-                        tVector.x = vertex4.x * num7 - vertex4.y * num6;
-                        tVector.y = vertex4.x * num6 + vertex4.y * num7;
+                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
+                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
                         tVector.z = 0f;
-                        array[num5].Set(tVector.x, tVector.z, tVector.y);
-                        array[num5] *= worldScale * outlineScale;
-                        num5++;
+                        puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
+                        puntos[indicePunto] *= worldScale * outlineScale;
+                        indicePunto++;
                     }
                 }
                 else
                 {
-                    for (int k = num3; k < num; k++)
+                    for (int k = indiceIzquierdo; k < nVertices; k++)
                     {
                         vertex4 = this.m_Poligono.GetVertex((uint)k);
-                        tVector.x = vertex4.x * num7 - vertex4.y * num6;
-                        tVector.y = vertex4.x * num6 + vertex4.y * num7;
+                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
+                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
                         tVector.z = 0f;
-                        array[num5].Set(tVector.x, tVector.z, tVector.y);
-                        array[num5] *= worldScale * outlineScale;
-                        num5++;
+                        puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
+                        puntos[indicePunto] *= worldScale * outlineScale;
+                        indicePunto++;
                     }
-                    for (int l = 0; l <= num2; l++)
+                    for (int l = 0; l <= indiceDerecho; l++)
                     {
                         vertex4 = this.m_Poligono.GetVertex((uint)l);
-                        tVector.x = vertex4.x * num7 - vertex4.y * num6;
-                        tVector.y = vertex4.x * num6 + vertex4.y * num7;
+                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
+                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
                         tVector.z = 0f;
-                        array[num5].Set(tVector.x, tVector.z, tVector.y);
-                        array[num5] *= worldScale * outlineScale;
-                        num5++;
+                        puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
+                        puntos[indicePunto] *= worldScale * outlineScale;
+                        indicePunto++;
                     }
                 }
-                if (num2 < num3)
+                if (indiceDerecho < indiceIzquierdo)
                 {
-                    for (int m = num2; m <= num3; m++)
+                    for (int m = indiceDerecho; m <= indiceIzquierdo; m++)
                     {
                         vertex4 = this.m_Poligono.GetVertex((uint)m);
-                        tVector.x = vertex4.x * num7 - vertex4.y * num6;
-                        tVector.y = vertex4.x * num6 + vertex4.y * num7;
+                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
+                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
                         tVector.z = this.m_fAltura;
-                        array[num5].Set(tVector.x, tVector.z, tVector.y);
-                        array[num5] *= worldScale * outlineScale;
-                        num5++;
+                        puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
+                        puntos[indicePunto] *= worldScale * outlineScale;
+                        indicePunto++;
                     }
                 }
                 else
                 {
-                    for (int n = num2; n < num; n++)
+                    for (int n = indiceDerecho; n < nVertices; n++)
                     {
                         vertex4 = this.m_Poligono.GetVertex((uint)n);
-                        tVector.x = vertex4.x * num7 - vertex4.y * num6;
-                        tVector.y = vertex4.x * num6 + vertex4.y * num7;
+                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
+                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
                         tVector.z = this.m_fAltura;
-                        array[num5].Set(tVector.x, tVector.z, tVector.y);
-                        array[num5] *= worldScale * outlineScale;
-                        num5++;
+                        puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
+                        puntos[indicePunto] *= worldScale * outlineScale;
+                        indicePunto++;
                     }
-                    for (int num8 = 0; num8 <= num3; num8++)
+                    for (int j = 0; j <= indiceIzquierdo; j++)
                     {
-                        vertex4 = this.m_Poligono.GetVertex((uint)num8);
-                        tVector.x = vertex4.x * num7 - vertex4.y * num6;
-                        tVector.y = vertex4.x * num6 + vertex4.y * num7;
+                        vertex4 = this.m_Poligono.GetVertex((uint)j);
+                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
+                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
                         tVector.z = this.m_fAltura;
-                        array[num5].Set(tVector.x, tVector.z, tVector.y);
-                        array[num5] *= worldScale * outlineScale;
-                        num5++;
+                        puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
+                        puntos[indicePunto] *= worldScale * outlineScale;
+                        indicePunto++;
                     }
                 }
                 // The base center is given in world units only; outlineScale applies just to the
                 // offsets.
                 UnityEngine.Vector3 btmCenterPos = new UnityEngine.Vector3(this.m_Pos.x, this.m_Pos.z, this.m_Pos.y) * worldScale;
-                anOutline.Init(btmCenterPos, array, 0.75f);
+                anOutline.Init(btmCenterPos, puntos, 0.75f);
             }
         }
         CZonaSeleccion.s_Poly_Contorno_Temp1.End();
