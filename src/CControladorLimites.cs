@@ -298,42 +298,42 @@ public class CControladorLimites
 		{
 			return;
 		}
-		bool flag = false;
+		bool cajaLimiteIniciada = false;
 		if (descEscenario.GetTieneCajaLimite3dInicializada())
 		{
 			TVector3[] arrayVertexCajaLimite3d = descEscenario.GetArrayVertexCajaLimite3d();
 			m_pCajaLimite.Init(arrayVertexCajaLimite3d, CControladorCaja3d.TTipoInit.TINIT_CAJA_3D);
-			flag = true;
+			cajaLimiteIniciada = true;
 		}
-		if (!flag)
+		if (!cajaLimiteIniciada)
 		{
 			CMapa mapaSectoresById = Globals.g_pMundo.GetMapaSectoresById(iEscenario);
 			if (mapaSectoresById != null)
 			{
-				TVector3[] array = new TVector3[8];
-				Ut_CreaCajaAPartirDeMapa(array, mapaSectoresById);
+				TVector3[] verticesCaja = new TVector3[8];
+				Ut_CreaCajaAPartirDeMapa(verticesCaja, mapaSectoresById);
 				// A standard configuration or the polyline mode uses the plain map box. Other
 				// scenes use the house variant.
-				m_pCajaLimite.Init(array, (descEscenario.GetUsaCfgControladorLimitesStandard() || m_pVVM.m_pDesEmv.GetTipoPivotado3d() == CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_POLILINEA) ? CControladorCaja3d.TTipoInit.TINIT_CAJA_SECTORES : CControladorCaja3d.TTipoInit.TINIT_CAJA_LIMITE);
-				flag = true;
+				m_pCajaLimite.Init(verticesCaja, (descEscenario.GetUsaCfgControladorLimitesStandard() || m_pVVM.m_pDesEmv.GetTipoPivotado3d() == CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_POLILINEA) ? CControladorCaja3d.TTipoInit.TINIT_CAJA_SECTORES : CControladorCaja3d.TTipoInit.TINIT_CAJA_LIMITE);
+				cajaLimiteIniciada = true;
 			}
 		}
-		if (!flag)
+		if (!cajaLimiteIniciada)
 		{
 			m_pCajaLimite.End();
 		}
-		bool flag2 = false;
+		bool cajaZoomIniciada = false;
 		if (descEscenario.GetTieneCajaZoomMaximo3dInicializada())
 		{
 			TVector3[] arrayVertexCajaZoomMaximo3d = descEscenario.GetArrayVertexCajaZoomMaximo3d();
 			m_pCajaMaxZoom.Init(arrayVertexCajaZoomMaximo3d, CControladorCaja3d.TTipoInit.TINIT_CAJA_3D);
-			flag2 = true;
+			cajaZoomIniciada = true;
 		}
-		if (!flag2 && m_pCajaLimite != null && m_pCajaLimite.IsOk() && m_pCajaMaxZoom.Init(m_pCajaLimite.GetArrayVertices(), CControladorCaja3d.TTipoInit.TINIT_CAJA_3D) == 0)
+		if (!cajaZoomIniciada && m_pCajaLimite != null && m_pCajaLimite.IsOk() && m_pCajaMaxZoom.Init(m_pCajaLimite.GetArrayVertices(), CControladorCaja3d.TTipoInit.TINIT_CAJA_3D) == 0)
 		{
-			flag2 = true;
+			cajaZoomIniciada = true;
 		}
-		if (!flag2)
+		if (!cajaZoomIniciada)
 		{
 			m_pCajaMaxZoom.End();
 		}
@@ -489,7 +489,7 @@ public class CControladorLimites
 		m_pCajaLimite = null;
 		m_pCajaMaxZoom = null;
 		// 25 matches TIMERSINMODIFICAR; GotoLowLevel resets the count to 0.
-		m_iTimerSinModificar = 25;
+		m_iTimerSinModificar = TIMERSINMODIFICAR;
 	}
 
 	private void LiberaVars()
@@ -645,8 +645,8 @@ public class CControladorLimites
 		infoPosVisor.vPos = m_vOffset;
 		infoPosVisor.fZoom = m_fZoom;
 		TVector2 vector = TVector2.Zero;
-		bool flag = m_pVVM.m_pDesEmv.TienePosicionFija();
-		if (flag)
+		bool tienePosicionFija = m_pVVM.m_pDesEmv.TienePosicionFija();
+		if (tienePosicionFija)
 		{
 			m_pVVM.m_pVisorMundo.GetTransformacionMundo().MundoAMapa(ref vector, m_pVVM.m_pDesEmv.GetPosGiro());
 		}
@@ -665,15 +665,15 @@ public class CControladorLimites
 				{
 					uint cantPuntosPivotado3D_Polilinea = m_pVVM.GetDescEscenario().GetCantPuntosPivotado3D_Polilinea();
 					TVector3[] puntosPivotado3D_Polilinea = m_pVVM.GetDescEscenario().GetPuntosPivotado3D_Polilinea();
-					TVector2[] array = new TVector2[cantPuntosPivotado3D_Polilinea];
-					if (array != null && puntosPivotado3D_Polilinea != null)
+					TVector2[] puntosMapa = new TVector2[cantPuntosPivotado3D_Polilinea];
+					if (puntosMapa != null && puntosPivotado3D_Polilinea != null)
 					{
-						for (uint num = 0u; num < cantPuntosPivotado3D_Polilinea; num++)
+						for (uint indicePunto = 0u; indicePunto < cantPuntosPivotado3D_Polilinea; indicePunto++)
 						{
-							m_pVVM.GetTransformacionMundo().MundoAMapa(ref array[(int)num], puntosPivotado3D_Polilinea[num]);
+							m_pVVM.GetTransformacionMundo().MundoAMapa(ref puntosMapa[(int)indicePunto], puntosPivotado3D_Polilinea[indicePunto]);
 						}
-						infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_UserScroll_Polilinea(m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, vector2, array, cantPuntosPivotado3D_Polilinea);
-						array = null;
+						infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_UserScroll_Polilinea(m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, vector2, puntosMapa, cantPuntosPivotado3D_Polilinea);
+						puntosMapa = null;
 					}
 					break;
 				}
@@ -682,14 +682,14 @@ public class CControladorLimites
 					// position stays as it is.
 					if (m_fZoom > m_pVVM.m_pDesEmv.GetZoomNoScrollPivotado3D_TiendeAPosGiro())
 					{
-						infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_UserScroll(m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, vector2, flag, vector);
+						infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_UserScroll(m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, vector2, tienePosicionFija, vector);
 					}
 					break;
 				case CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_LIMITE_CIRCULAR:
-					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_UserScroll_LimiteCircular(m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, vector2, flag, vector, m_pVVM.m_pDesEmv.GetRadioPivotado3d_LimiteCircular());
+					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_UserScroll_LimiteCircular(m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, vector2, tienePosicionFija, vector, m_pVVM.m_pDesEmv.GetRadioPivotado3d_LimiteCircular());
 					break;
 				case CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_NULO:
-					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_UserScroll(m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, vector2, flag, vector);
+					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_UserScroll(m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, vector2, tienePosicionFija, vector);
 					break;
 				}
 				break;
@@ -771,8 +771,8 @@ public class CControladorLimites
 			case TTipoLimite.CASA_3D:
 			{
 				TVector2 vector = TVector2.Zero;
-				bool flag = m_pVVM.m_pDesEmv.TienePosicionFija();
-				if (flag)
+				bool tienePosicionFija = m_pVVM.m_pDesEmv.TienePosicionFija();
+				if (tienePosicionFija)
 				{
 					m_pVVM.m_pVisorMundo.GetTransformacionMundo().MundoAMapa(ref vector, m_pVVM.m_pDesEmv.GetPosGiro());
 				}
@@ -782,24 +782,24 @@ public class CControladorLimites
 				{
 					uint cantPuntosPivotado3D_Polilinea = m_pVVM.GetDescEscenario().GetCantPuntosPivotado3D_Polilinea();
 					TVector3[] puntosPivotado3D_Polilinea = m_pVVM.GetDescEscenario().GetPuntosPivotado3D_Polilinea();
-					TVector2[] array = new TVector2[cantPuntosPivotado3D_Polilinea];
-					if (array != null && puntosPivotado3D_Polilinea != null)
+					TVector2[] puntosMapa = new TVector2[cantPuntosPivotado3D_Polilinea];
+					if (puntosMapa != null && puntosPivotado3D_Polilinea != null)
 					{
-						for (uint num = 0u; num < cantPuntosPivotado3D_Polilinea; num++)
+						for (uint indicePunto = 0u; indicePunto < cantPuntosPivotado3D_Polilinea; indicePunto++)
 						{
-							m_pVVM.GetTransformacionMundo().MundoAMapa(ref array[num], puntosPivotado3D_Polilinea[num]);
+							m_pVVM.GetTransformacionMundo().MundoAMapa(ref puntosMapa[indicePunto], puntosPivotado3D_Polilinea[indicePunto]);
 						}
-						infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Goto_Polilinea(m_vSizeVisorPixel, m_LimiteCasa3d, vPosCenterDeseada, fZoomDeseado, array, cantPuntosPivotado3D_Polilinea);
-						array = null;
+						infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Goto_Polilinea(m_vSizeVisorPixel, m_LimiteCasa3d, vPosCenterDeseada, fZoomDeseado, puntosMapa, cantPuntosPivotado3D_Polilinea);
+						puntosMapa = null;
 					}
 					break;
 				}
 				case CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_TIENDE_A_POSGIRO:
-					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Goto_TiendeAPosGiro(m_vSizeVisorPixel, m_LimiteCasa3d, vPosCenterDeseada, fZoomDeseado, flag, vector, m_pVVM.m_pDesEmv.GetZoomNoScrollPivotado3D_TiendeAPosGiro());
+					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Goto_TiendeAPosGiro(m_vSizeVisorPixel, m_LimiteCasa3d, vPosCenterDeseada, fZoomDeseado, tienePosicionFija, vector, m_pVVM.m_pDesEmv.GetZoomNoScrollPivotado3D_TiendeAPosGiro());
 					break;
 				case CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_NULO:
 				case CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_LIMITE_CIRCULAR:
-					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Goto(m_vSizeVisorPixel, m_LimiteCasa3d, vPosCenterDeseada, fZoomDeseado, flag, vector);
+					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Goto(m_vSizeVisorPixel, m_LimiteCasa3d, vPosCenterDeseada, fZoomDeseado, tienePosicionFija, vector);
 					break;
 				}
 				break;
@@ -820,7 +820,7 @@ public class CControladorLimites
 		infoPosVisor.fZoom = m_fZoom;
 		if (m_pVVM.SetTransformacionMundo_O_Camara(Giro, Inclinacion, m_pVVM.GetPivote()))
 		{
-			UtWin32.Sleep(50);
+			UtWin32.Sleep(TIEMPOESPERAPOSICIONAMIENTOCAMARA);
 		}
 		TVector2 vector = default(TVector2);
 		m_pVVM.m_pVisorMundo.GetTransformacionMundo().MundoAMapa(ref vector, vPosCenterDeseada3d);
@@ -865,7 +865,7 @@ public class CControladorLimites
 		}
 		if (m_pVVM.SetTransformacionMundo_O_Camara(Giro, Inclinacion, m_pVVM.GetPivote()))
 		{
-			UtWin32.Sleep(50);
+			UtWin32.Sleep(TIEMPOESPERAPOSICIONAMIENTOCAMARA);
 		}
 		// The limits are refreshed here so that the CASA_3D rectangle used below matches the new
 		// transform rather than the previous one.
@@ -894,15 +894,15 @@ public class CControladorLimites
 				{
 					m_LastTipoGiro = ControladorLimitesCasa3d.ELCASA3D_GetTipoGiro(m_LastTipoGiro, m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, Gira3D_vPosCenterDeseada, fZoomDeseado, tienePosicionFija, Gira3D_vCentroPosFijaAntesCambioTranformacion);
 				}
-				// num holds the distance from the rotation point to the requested centre. It stays
+				// distanciaAPosGiro holds the distance from the rotation point to the requested centre. It stays
 				// 0 when the scene has no fixed position.
-				float num = 0f;
+				float distanciaAPosGiro = 0f;
 				TVector3 vector;
 				if (tienePosicionFija)
 				{
 					vector = default(TVector3);
 					GlobalMembers.SubVector(ref vector, m_pVVM.m_pDesEmv.GetPosGiro(), vPosCenterDeseada3d);
-					num = GlobalMembers.ModVector(vector);
+					distanciaAPosGiro = GlobalMembers.ModVector(vector);
 				}
 				switch (m_pVVM.m_pDesEmv.GetTipoPivotado3d())
 				{
@@ -910,15 +910,15 @@ public class CControladorLimites
 				{
 					uint cantPuntosPivotado3D_Polilinea = m_pVVM.GetDescEscenario().GetCantPuntosPivotado3D_Polilinea();
 					TVector3[] puntosPivotado3D_Polilinea = m_pVVM.GetDescEscenario().GetPuntosPivotado3D_Polilinea();
-					TVector2[] array = new TVector2[cantPuntosPivotado3D_Polilinea];
-					if (array != null && puntosPivotado3D_Polilinea != null)
+					TVector2[] puntosMapa = new TVector2[cantPuntosPivotado3D_Polilinea];
+					if (puntosMapa != null && puntosPivotado3D_Polilinea != null)
 					{
-						for (uint num2 = 0u; num2 < cantPuntosPivotado3D_Polilinea; num2++)
+						for (uint indicePunto = 0u; indicePunto < cantPuntosPivotado3D_Polilinea; indicePunto++)
 						{
-							m_pVVM.GetTransformacionMundo().MundoAMapa(ref array[num2], puntosPivotado3D_Polilinea[num2]);
+							m_pVVM.GetTransformacionMundo().MundoAMapa(ref puntosMapa[indicePunto], puntosPivotado3D_Polilinea[indicePunto]);
 						}
-						infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Gira_Polilinea(Gira3D_vPosCenterDeseada, m_LastTipoGiro, m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, fZoomDeseado, array, cantPuntosPivotado3D_Polilinea);
-						array = null;
+						infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Gira_Polilinea(Gira3D_vPosCenterDeseada, m_LastTipoGiro, m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, fZoomDeseado, puntosMapa, cantPuntosPivotado3D_Polilinea);
+						puntosMapa = null;
 					}
 					break;
 				}
@@ -929,13 +929,13 @@ public class CControladorLimites
 					{
 						m_LastTipoGiro = CControladorLimites.TTipoGiro.PREFIJADO;
 					}
-					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Gira(Gira3D_vPosCenterDeseada, Gira3D_vCentroPosFija, m_LastTipoGiro, m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, fZoomDeseado, tienePosicionFija, num);
+					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Gira(Gira3D_vPosCenterDeseada, Gira3D_vCentroPosFija, m_LastTipoGiro, m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, fZoomDeseado, tienePosicionFija, distanciaAPosGiro);
 					break;
 				case CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_LIMITE_CIRCULAR:
-					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Gira_LimiteCircular(Gira3D_vPosCenterDeseada, Gira3D_vCentroPosFija, m_LastTipoGiro, m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, fZoomDeseado, tienePosicionFija, num, m_pVVM.m_pDesEmv.GetRadioPivotado3d_LimiteCircular());
+					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Gira_LimiteCircular(Gira3D_vPosCenterDeseada, Gira3D_vCentroPosFija, m_LastTipoGiro, m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, fZoomDeseado, tienePosicionFija, distanciaAPosGiro, m_pVVM.m_pDesEmv.GetRadioPivotado3d_LimiteCircular());
 					break;
 				case CDescEscenario.TPivotado3d.TTipoPivotado3d.TPV3D_NULO:
-					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Gira(Gira3D_vPosCenterDeseada, Gira3D_vCentroPosFija, m_LastTipoGiro, m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, fZoomDeseado, tienePosicionFija, num);
+					infoPosVisor = ControladorLimitesCasa3d.ELCASA3D_Gira(Gira3D_vPosCenterDeseada, Gira3D_vCentroPosFija, m_LastTipoGiro, m_vOffset, m_fZoom, m_vSizeVisorPixel, m_LimiteCasa3d, fZoomDeseado, tienePosicionFija, distanciaAPosGiro);
 					break;
 				}
 				break;
@@ -1049,30 +1049,30 @@ public class CControladorLimites
 		{
 			uint cantPuntosPivotado3D_Polilinea = pDescEsc.GetCantPuntosPivotado3D_Polilinea();
 			TVector3[] puntosPivotado3D_Polilinea = pDescEsc.GetPuntosPivotado3D_Polilinea();
-			TVector2[] array = new TVector2[cantPuntosPivotado3D_Polilinea];
-			if (array != null && puntosPivotado3D_Polilinea != null)
+			TVector2[] puntosMapa = new TVector2[cantPuntosPivotado3D_Polilinea];
+			if (puntosMapa != null && puntosPivotado3D_Polilinea != null)
 			{
-				for (uint num = 0u; num < cantPuntosPivotado3D_Polilinea; num++)
+				for (uint indicePunto = 0u; indicePunto < cantPuntosPivotado3D_Polilinea; indicePunto++)
 				{
-					TransfMundo.MundoAMapa(ref array[num], puntosPivotado3D_Polilinea[num]);
+					TransfMundo.MundoAMapa(ref puntosMapa[indicePunto], puntosPivotado3D_Polilinea[indicePunto]);
 				}
 				TVector2 pvResult = default(TVector2);
 				TransfVisor.VisorAMapa(ref pvResult, vCentroVisor);
-				int num2 = Ut_GetPos_MasCercana_A_Polilinea(ref pvResult, pvResult, array, cantPuntosPivotado3D_Polilinea);
+				int indiceSegmento = Ut_GetPos_MasCercana_A_Polilinea(ref pvResult, pvResult, puntosMapa, cantPuntosPivotado3D_Polilinea);
 				float z = 0f;
 				// Equal heights are used as they are. Otherwise the pivot takes the mean of the
 				// segment's two end heights, not the height at the projected point, e.g. z 2 and 6
 				// give 4 wherever along the segment the pivot lies.
-				if (puntosPivotado3D_Polilinea[num2].z == puntosPivotado3D_Polilinea[num2 + 1].z)
+				if (puntosPivotado3D_Polilinea[indiceSegmento].z == puntosPivotado3D_Polilinea[indiceSegmento + 1].z)
 				{
-					z = puntosPivotado3D_Polilinea[num2].z;
+					z = puntosPivotado3D_Polilinea[indiceSegmento].z;
 				}
 				else
 				{
-					z = (puntosPivotado3D_Polilinea[num2].z + puntosPivotado3D_Polilinea[num2 + 1].z) / 2f;
+					z = (puntosPivotado3D_Polilinea[indiceSegmento].z + puntosPivotado3D_Polilinea[indiceSegmento + 1].z) / 2f;
 				}
 				TransfMundo.MapaAMundo(ref pvCentro, pvResult, z);
-				array = null;
+				puntosMapa = null;
 			}
 		}
 		else
@@ -1108,9 +1108,9 @@ public class CControladorLimites
 	/// </summary>
 	public static void Ut_GetSizeVisorCoordMapa(ref TVector2 vSizeVisorResul, float fZoomActual, TVectorI2 vSizeVisorPixel)
 	{
-		float num = 1f / fZoomActual;
-		vSizeVisorResul.x = (float)vSizeVisorPixel.x * num;
-		vSizeVisorResul.y = (float)vSizeVisorPixel.y * num;
+		float inversaZoom = 1f / fZoomActual;
+		vSizeVisorResul.x = (float)vSizeVisorPixel.x * inversaZoom;
+		vSizeVisorResul.y = (float)vSizeVisorPixel.y * inversaZoom;
 	}
 
 	/// <summary>
@@ -1119,16 +1119,16 @@ public class CControladorLimites
 	/// </summary>
 	public static void Ut_GetPos_From_Center_to_LeftUp(ref TVector2 Result, TVector2 vPosCenter, float fZoom, TVectorI2 vSizeVisorPixel)
 	{
-		float num = 1f / fZoom;
-		Result.x = vPosCenter.x - (float)vSizeVisorPixel.x * num / 2f;
-		Result.y = vPosCenter.y - (float)vSizeVisorPixel.y * num / 2f;
+		float inversaZoom = 1f / fZoom;
+		Result.x = vPosCenter.x - (float)vSizeVisorPixel.x * inversaZoom / 2f;
+		Result.y = vPosCenter.y - (float)vSizeVisorPixel.y * inversaZoom / 2f;
 	}
 
 	public static void Ut_GetPos_Inverse_From_Center_to_LeftUp(ref TVector2 Result, TVector2 vPosLeftUp, float fZoom, TVectorI2 vSizeVisorPixel)
 	{
-		float num = 1f / fZoom;
-		Result.x = vPosLeftUp.x + (float)vSizeVisorPixel.x * num / 2f;
-		Result.y = vPosLeftUp.y + (float)vSizeVisorPixel.y * num / 2f;
+		float inversaZoom = 1f / fZoom;
+		Result.x = vPosLeftUp.x + (float)vSizeVisorPixel.x * inversaZoom / 2f;
+		Result.y = vPosLeftUp.y + (float)vSizeVisorPixel.y * inversaZoom / 2f;
 	}
 
 	/// <summary>
@@ -1137,30 +1137,30 @@ public class CControladorLimites
 	/// </summary>
 	public static float Ut_GetZoomMinMax2d(float fZoomDeseado)
 	{
-		float num = fZoomDeseado;
-		if (num > 4f)
+		float zoom = fZoomDeseado;
+		if (zoom > ZOOMLIMITEDMAXIMOVISOR2D)
 		{
-			num = 4f;
+			zoom = ZOOMLIMITEDMAXIMOVISOR2D;
 		}
-		if (num < 0.001f)
+		if (zoom < ZOOMLIMITEDMINIMOVISOR2D)
 		{
-			num = 0.001f;
+			zoom = ZOOMLIMITEDMINIMOVISOR2D;
 		}
-		return num;
+		return zoom;
 	}
 
 	public static float Ut_GetZoomMinMax3d(float fZoomDeseado)
 	{
-		float num = fZoomDeseado;
-		if (num > 4f)
+		float zoom = fZoomDeseado;
+		if (zoom > ZOOMLIMITEDMAXIMOVISOR3D)
 		{
-			num = 4f;
+			zoom = ZOOMLIMITEDMAXIMOVISOR3D;
 		}
-		if (num < 0.001f)
+		if (zoom < ZOOMLIMITEDMINIMOVISOR3D)
 		{
-			num = 0.001f;
+			zoom = ZOOMLIMITEDMINIMOVISOR3D;
 		}
-		return num;
+		return zoom;
 	}
 
 	/// <summary>
@@ -1207,7 +1207,7 @@ public class CControladorLimites
 	/// <summary>
 	/// Finds the point on the polyline nearest to vPuntoCheck and writes it to pvResult. The return
 	/// value is the index of the start of the chosen segment, so callers read points [ret] and [ret
-	/// + 1]. It needs at least two points: with fewer the loop never runs, num3 stays -1 and the
+	/// + 1]. It needs at least two points: with fewer the loop never runs, indiceMasCercano stays -1 and the
 	/// indexing after the loop fails.
 	/// </summary>
 	public static int Ut_GetPos_MasCercana_A_Polilinea(ref TVector2 pvResult, TVector2 vPuntoCheck, TVector2[] paPuntos, uint uCantPuntos)
@@ -1215,8 +1215,8 @@ public class CControladorLimites
 		TVector2 vector = default(TVector2);
 		TVector2 vector2 = default(TVector2);
 		float distancia = 0f;
-		float num2 = float.MaxValue;
-		int num3 = -1;
+		float distanciaMinima = float.MaxValue;
+		int indiceMasCercano = -1;
 		float t = 0f;
 		for (int i = 1; i < uCantPuntos; i++)
 		{
@@ -1226,33 +1226,33 @@ public class CControladorLimites
 			vector.x = paPuntos[i - 1].x - paPuntos[i].x;
 			vector.y = paPuntos[i - 1].y - paPuntos[i].y;
 			distancia = Math.Abs(Geometry.geom2d_signed_dist_point_to_segment(vPuntoCheck.x, vPuntoCheck.y, paPuntos[i].x, paPuntos[i].y, vector.x, vector.y));
-			if (distancia < num2)
+			if (distancia < distanciaMinima)
 			{
-				num2 = distancia;
-				num3 = i;
+				distanciaMinima = distancia;
+				indiceMasCercano = i;
 				vector2 = vector;
 			}
 		}
-		Geometry.geom2d_project_point_on_line(vPuntoCheck.x, vPuntoCheck.y, paPuntos[num3].x, paPuntos[num3].y, vector2.x, vector2.y, ref t, ref distancia);
+		Geometry.geom2d_project_point_on_line(vPuntoCheck.x, vPuntoCheck.y, paPuntos[indiceMasCercano].x, paPuntos[indiceMasCercano].y, vector2.x, vector2.y, ref t, ref distancia);
 		// Past the far end of the direction (t > 1) the result clamps to point i - 1. Before the
 		// origin (t < 0) it clamps to point i. In between it interpolates, e.g. t = 0.25 on a
 		// direction of (8, 0) gives the origin plus (2, 0).
 		if (t > 1f)
 		{
-			pvResult = paPuntos[num3 - 1];
+			pvResult = paPuntos[indiceMasCercano - 1];
 		}
 		else if (t < 0f)
 		{
-			pvResult = paPuntos[num3];
+			pvResult = paPuntos[indiceMasCercano];
 		}
 		else
 		{
-			pvResult.x = paPuntos[num3].x + vector2.x * t;
-			pvResult.y = paPuntos[num3].y + vector2.y * t;
+			pvResult.x = paPuntos[indiceMasCercano].x + vector2.x * t;
+			pvResult.y = paPuntos[indiceMasCercano].y + vector2.y * t;
 		}
 		// The method stores i, the end index of the best segment, and returns i - 1, its start
 		// index.
-		return num3 - 1;
+		return indiceMasCercano - 1;
 	}
 
 	/// <summary>
@@ -1268,16 +1268,16 @@ public class CControladorLimites
 		}
 		else if (D.x == 0f)
 		{
-			float num = (vP1.y - vP0.y) / D.y;
-			result = vP0.z + num * D.z;
+			float s = (vP1.y - vP0.y) / D.y;
+			result = vP0.z + s * D.z;
 		}
 		else
 		{
-			// num2 is the perpendicular parameter and num3 the parameter along D. num3 is
+			// paramPerpendicular is the perpendicular parameter and s the parameter along D. s is
 			// recovered from the x equation, which is why the D.x = 0 case has its own branch.
-			float num2 = (D.x * (vP0.y - vP1.y) + D.y * (vP1.x - vP0.x)) / (D.x * D.x + D.y * D.y);
-			float num3 = (vP1.x - vP0.x - num2 * D.y) / D.x;
-			result = vP0.z + num3 * D.z;
+			float paramPerpendicular = (D.x * (vP0.y - vP1.y) + D.y * (vP1.x - vP0.x)) / (D.x * D.x + D.y * D.y);
+			float s = (vP1.x - vP0.x - paramPerpendicular * D.y) / D.x;
+			result = vP0.z + s * D.z;
 		}
 		return result;
 	}
