@@ -130,16 +130,13 @@ public class CPizarra : ISavRWSerialise
 	/// </summary>
 	public void Run()
 	{
-		bool flag = this.m_nCantidadAlemanesRegistrados != 0u;
-		if (flag)
+		if (this.m_nCantidadAlemanesRegistrados != 0u)
 		{
-			bool flag2 = this.m_nCantidadDeAlemanesQueAtiendenEvento >= this.m_nCantidadAlemanesRegistrados;
-			if (flag2)
+			if (this.m_nCantidadDeAlemanesQueAtiendenEvento >= this.m_nCantidadAlemanesRegistrados)
 			{
 				for (int i = 0; i < this.m_ConjDinRegistroEv.Cuenta(); i++)
 				{
-					bool flag3 = this.m_ConjDinRegistroEv.GetpElem(i).pBicho != null;
-					if (flag3)
+					if (this.m_ConjDinRegistroEv.GetpElem(i).pBicho != null)
 					{
 						this.m_ConjDinRegistroEv.GetpElem(i).eAccionEv = EAccionEv.AEV_ATENDER;
 					}
@@ -147,17 +144,16 @@ public class CPizarra : ISavRWSerialise
 			}
 			else
 			{
-				uint num = 0u;
+				uint indice = 0u;
 				// Sized by the live count, which must equal the non-null entries filled below.
-				CPizarra.TBichoDist2[] array = Arrays.NewArray<CPizarra.TBichoDist2>(this.m_nCantidadAlemanesRegistrados);
+				CPizarra.TBichoDist2[] distancias = Arrays.NewArray<CPizarra.TBichoDist2>(this.m_nCantidadAlemanesRegistrados);
 				for (int j = 0; j < this.m_ConjDinRegistroEv.Cuenta(); j++)
 				{
-					bool flag4 = this.m_ConjDinRegistroEv.GetpElem(j).pBicho != null;
-					if (flag4)
+					if (this.m_ConjDinRegistroEv.GetpElem(j).pBicho != null)
 					{
-						array[(int)num].nRegID = j;
-						array[(int)num].fDist2 = Misc.Dist2DescPos(this.m_ConjDinRegistroEv.GetpElem(j).pBicho.GetpDescPos(), this.m_DescEvento.m_DescPos);
-						num += 1u;
+						distancias[(int)indice].nRegID = j;
+						distancias[(int)indice].fDist2 = Misc.Dist2DescPos(this.m_ConjDinRegistroEv.GetpElem(j).pBicho.GetpDescPos(), this.m_DescEvento.m_DescPos);
+						indice += 1u;
 					}
 				}
 				// Selection sort on squared distance, ascending, so the closest come first.
@@ -167,25 +163,24 @@ public class CPizarra : ISavRWSerialise
 				{
 					for (int l = k + 1; l < (int)this.m_nCantidadAlemanesRegistrados; l++)
 					{
-						bool flag5 = array[l].fDist2 < array[k].fDist2;
-						if (flag5)
+						if (distancias[l].fDist2 < distancias[k].fDist2)
 						{
 							CPizarra.TBichoDist2 tbichoDist = new CPizarra.TBichoDist2();
-							tbichoDist.CopyFrom(array[k]);
-							array[k] = array[l];
-							array[l] = tbichoDist;
+							tbichoDist.CopyFrom(distancias[k]);
+							distancias[k] = distancias[l];
+							distancias[l] = tbichoDist;
 						}
 					}
 				}
-				for (uint num2 = 0u; num2 < this.m_nCantidadDeAlemanesQueAtiendenEvento; num2 += 1u)
+				for (uint i = 0u; i < this.m_nCantidadDeAlemanesQueAtiendenEvento; i += 1u)
 				{
-					this.m_ConjDinRegistroEv.GetpElem(array[(int)num2].nRegID).eAccionEv = EAccionEv.AEV_ATENDER;
+					this.m_ConjDinRegistroEv.GetpElem(distancias[(int)i].nRegID).eAccionEv = EAccionEv.AEV_ATENDER;
 				}
-				for (uint num3 = this.m_nCantidadDeAlemanesQueAtiendenEvento; num3 < this.m_nCantidadAlemanesRegistrados; num3 += 1u)
+				for (uint i = this.m_nCantidadDeAlemanesQueAtiendenEvento; i < this.m_nCantidadAlemanesRegistrados; i += 1u)
 				{
-					this.m_ConjDinRegistroEv.GetpElem(array[(int)num3].nRegID).eAccionEv = EAccionEv.AEV_IGNORAR;
+					this.m_ConjDinRegistroEv.GetpElem(distancias[(int)i].nRegID).eAccionEv = EAccionEv.AEV_IGNORAR;
 				}
-				array = null;
+				distancias = null;
 			}
 		}
 	}
@@ -195,20 +190,20 @@ public class CPizarra : ISavRWSerialise
 	/// </summary>
 	public bool TestComparaEventos(TDescriptorEvento DescEvento)
 	{
-		bool flag = DescEvento.m_nTick == this.m_DescEvento.m_nTick && DescEvento.m_TipoEv == this.m_DescEvento.m_TipoEv;
+		bool coinciden = DescEvento.m_nTick == this.m_DescEvento.m_nTick && DescEvento.m_TipoEv == this.m_DescEvento.m_TipoEv;
 		bool result;
-		if (flag)
+		if (coinciden)
 		{
 			TDescriptorEvento.ETipoEv tipoEv = DescEvento.m_TipoEv;
 			if (tipoEv == TDescriptorEvento.ETipoEv.DE_OIR_DISPARO || tipoEv == TDescriptorEvento.ETipoEv.DE_OIR_GOLPE_PARED)
 			{
-				flag = (DescEvento.m_uSonLogID == this.m_DescEvento.m_uSonLogID);
+				coinciden = (DescEvento.m_uSonLogID == this.m_DescEvento.m_uSonLogID);
 			}
-			result = flag;
+			result = coinciden;
 		}
 		else
 		{
-			result = flag;
+			result = coinciden;
 		}
 		return result;
 	}
@@ -219,24 +214,22 @@ public class CPizarra : ISavRWSerialise
 	/// </summary>
 	public int Registra(CBicho pBichoQuien, bool bPuedeSalir, TDescriptorEvento DescriptorEvento)
 	{
-		int num = this.BuscaLibre();
-		bool flag = num == -1;
-		if (flag)
+		int idRegistro = this.BuscaLibre();
+		if (idRegistro == -1)
 		{
 			this.m_ConjDinRegistroEv.Inserta(new TRegistroEv());
-			num = this.m_ConjDinRegistroEv.Cuenta() - 1;
+			idRegistro = this.m_ConjDinRegistroEv.Cuenta() - 1;
 		}
-		bool flag2 = this.m_ConjDinRegistroEv.GetpElem(num) == null;
-		if (flag2)
+		if (this.m_ConjDinRegistroEv.GetpElem(idRegistro) == null)
 		{
-			this.m_ConjDinRegistroEv.SetElem(num, new TRegistroEv());
+			this.m_ConjDinRegistroEv.SetElem(idRegistro, new TRegistroEv());
 		}
-		this.m_ConjDinRegistroEv.GetpElem(num).pBicho = pBichoQuien;
-		this.m_ConjDinRegistroEv.GetpElem(num).bPuedeSalir = bPuedeSalir;
+		this.m_ConjDinRegistroEv.GetpElem(idRegistro).pBicho = pBichoQuien;
+		this.m_ConjDinRegistroEv.GetpElem(idRegistro).bPuedeSalir = bPuedeSalir;
 		// Stays unevaluated until the next Run assigns attend or ignore.
-		this.m_ConjDinRegistroEv.GetpElem(num).eAccionEv = EAccionEv.AEV_SIN_EVALUAR;
+		this.m_ConjDinRegistroEv.GetpElem(idRegistro).eAccionEv = EAccionEv.AEV_SIN_EVALUAR;
 		this.m_nCantidadAlemanesRegistrados += 1u;
-		return num;
+		return idRegistro;
 	}
 
 	/// <summary>
@@ -251,18 +244,17 @@ public class CPizarra : ISavRWSerialise
 
 	private int BuscaLibre()
 	{
-		int num = -1;
+		int result = -1;
 		int i = 0;
-		while (i < this.m_ConjDinRegistroEv.Cuenta() && num == -1)
+		while (i < this.m_ConjDinRegistroEv.Cuenta() && result == -1)
 		{
-			bool flag = this.m_ConjDinRegistroEv.GetpElem(i).pBicho == null;
-			if (flag)
+			if (this.m_ConjDinRegistroEv.GetpElem(i).pBicho == null)
 			{
-				num = i;
+				result = i;
 			}
 			i++;
 		}
-		return num;
+		return result;
 	}
 
 	public int Serialise(ISavRW _pRW)
@@ -354,8 +346,7 @@ public class CGestorReaccionAlemanes : ISavRWSerialise
 	{
 		for (int i = 0; i < this.m_ConjDin_pPizarra.Cuenta(); i++)
 		{
-			bool flag = this.m_ConjDin_pPizarra.GetElem(i) != null;
-			if (flag)
+			if (this.m_ConjDin_pPizarra.GetElem(i) != null)
 			{
 				this.m_ConjDin_pPizarra.GetElem(i).Run();
 			}
@@ -371,24 +362,21 @@ public class CGestorReaccionAlemanes : ISavRWSerialise
 		CGestorReaccionAlemanes.TRegID tregID = new CGestorReaccionAlemanes.TRegID();
 		tregID.nPizarraID = -1;
 		tregID.nRegistroID = -1;
-		int i = -1;
+		int indiceLibre = -1;
 		for (int j = 0; j < this.m_ConjDin_pPizarra.Cuenta(); j++)
 		{
 			CPizarra cpizarra = this.m_ConjDin_pPizarra.GetElem(j);
-			bool flag = cpizarra != null;
-			if (flag)
+			if (cpizarra != null)
 			{
 				// An empty blackboard is only remembered, not taken, since a matching active one
 				// later in the set is preferred.
-				bool flag2 = cpizarra.m_nCantidadAlemanesRegistrados == 0u;
-				if (flag2)
+				if (cpizarra.m_nCantidadAlemanesRegistrados == 0u)
 				{
-					i = j;
+					indiceLibre = j;
 				}
 				else
 				{
-					bool flag3 = this.m_ConjDin_pPizarra.GetElem(j).TestComparaEventos(DescriptorEvento);
-					if (flag3)
+					if (this.m_ConjDin_pPizarra.GetElem(j).TestComparaEventos(DescriptorEvento))
 					{
 						tregID.nPizarraID = j;
 						break;
@@ -396,13 +384,11 @@ public class CGestorReaccionAlemanes : ISavRWSerialise
 				}
 			}
 		}
-		bool flag4 = tregID.nPizarraID == -1;
-		if (flag4)
+		if (tregID.nPizarraID == -1)
 		{
-			bool flag5 = i != -1;
-			if (flag5)
+			if (indiceLibre != -1)
 			{
-				tregID.nPizarraID = i;
+				tregID.nPizarraID = indiceLibre;
 			}
 			else
 			{
@@ -428,15 +414,12 @@ public class CGestorReaccionAlemanes : ISavRWSerialise
 
 	public void DesRegistra(CGestorReaccionAlemanes.TRegID RegID)
 	{
-		bool flag = this.m_ConjDin_pPizarra.Cuenta() != 0;
-		if (flag)
+		if (this.m_ConjDin_pPizarra.Cuenta() != 0)
 		{
 			CPizarra cpizarra = this.m_ConjDin_pPizarra.GetElem(RegID.nPizarraID);
-			bool flag2 = cpizarra != null;
-			if (flag2)
+			if (cpizarra != null)
 			{
-				bool flag3 = cpizarra.DesRegistra(RegID.nRegistroID);
-				if (flag3)
+				if (cpizarra.DesRegistra(RegID.nRegistroID))
 				{
 					// Clearing the emptied blackboard lets Registra reuse its slot for another
 					// event.
@@ -448,14 +431,12 @@ public class CGestorReaccionAlemanes : ISavRWSerialise
 
 	public int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		this.m_bOk = _pRW.savType(this.m_bOk);
-		bool bOk = this.m_bOk;
-		if (bOk)
+		if (this.m_bOk)
 		{
 			this.m_ConjDin_pPizarra = _pRW.savSerialiseSet<CPizarra>(this.m_ConjDin_pPizarra);
 		}
