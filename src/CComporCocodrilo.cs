@@ -103,28 +103,28 @@ public class CComporCocodrilo : CCompor
 		this.BorraVars();
 		// Each manager is created only if every earlier step returned 0. The first nonzero code is
 		// the one returned, and later managers stay null.
-		int num = base.Init(pMsb);
-		if (num == 0)
+		int result = base.Init(pMsb);
+		if (result == 0)
 		{
 			this.m_pGMov = new CGestorMovimiento();
 			CMsb msb = pMsb.FindKey("GESTOR_MOVIMIENTO");
-			num = ((this.m_pGMov == null) ? 1 : this.m_pGMov.Init(msb));
+			result = ((this.m_pGMov == null) ? 1 : this.m_pGMov.Init(msb));
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			this.m_pGAnim = new CGestorAnimPeaton();
-			num = ((this.m_pGAnim == null) ? 1 : this.m_pGAnim.Init());
+			result = ((this.m_pGAnim == null) ? 1 : this.m_pGAnim.Init());
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			this.m_pVigilador = new CVigilador();
 			CMsb msb2 = pMsb.FindKey("VIGILADOR");
-			num = ((this.m_pVigilador == null) ? 1 : this.m_pVigilador.Init(msb2));
+			result = ((this.m_pVigilador == null) ? 1 : this.m_pVigilador.Init(msb2));
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			this.m_pMuerte = new CMuerte();
-			num = ((this.m_pMuerte == null) ? 1 : this.m_pMuerte.Init(pMsb, false));
+			result = ((this.m_pMuerte == null) ? 1 : this.m_pMuerte.Init(pMsb, false));
 		}
 		// This sets state 0 where BorraVars sets 1, so the first Run passes through Run_Inicio,
 		// and PonEstado_SiguiendoRuta really starts the route because the state is not yet 1.
@@ -133,7 +133,7 @@ public class CComporCocodrilo : CCompor
 		this.m_Victima.Clear();
 		this.m_pAgresor = null;
 		this.m_GVI.Init();
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -141,26 +141,26 @@ public class CComporCocodrilo : CCompor
 	/// </summary>
 	public override int Attach(CBicho pBicho)
 	{
-		int num = base.Attach(pBicho);
-		if (num == 0)
+		int result = base.Attach(pBicho);
+		if (result == 0)
 		{
-			num = this.m_pGMov.Attach(pBicho);
-			if (num == 0)
+			result = this.m_pGMov.Attach(pBicho);
+			if (result == 0)
 			{
 				this.m_pGMov.SetFlagsYMovilidadPatrullaje(0U, TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.m_pGAnim.Attach(pBicho);
+			result = this.m_pGAnim.Attach(pBicho);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.m_pVigilador.Attach(pBicho);
+			result = this.m_pVigilador.Attach(pBicho);
 			// Linking the movement manager happens even if the watcher's Attach failed.
 			this.m_pVigilador.LigaGestorMovimiento(this.m_pGMov);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			this.m_pMuerte.Attach(pBicho);
 			this.m_pMuerte.LigaGestorMovimiento(this.m_pGMov);
@@ -181,7 +181,7 @@ public class CComporCocodrilo : CCompor
 		this.m_pBicho.SetTipoBicho(TipoBicho.TPB_COCODRILO, null);
 		this.m_pBicho.GetFlags().Set(268435456U);
 		this.m_pBicho.GetFlags2().Set(8U);
-		return num;
+		return result;
 	}
 
 	public override void Detach()
@@ -282,7 +282,7 @@ public class CComporCocodrilo : CCompor
 	private void Run_Eventos()
 	{
 		CDynamicSet<TBichoViendose> conjuntoBichosViendose = this.m_pVigilador.GetConjuntoBichosViendose();
-		bool flag = false;
+		bool victimaVista = false;
 		CBicho cbicho = null;
 		TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
 		for (int i = 0; i < conjuntoBichosViendose.Cuenta(); i++)
@@ -296,13 +296,13 @@ public class CComporCocodrilo : CCompor
 					{
 						this.m_Victima.Asigna(bicho);
 						this.m_DescPosVictima = conjuntoBichosViendose.GetpElem(i).DescPos;
-						// flag means the current victim is still in view this tick. When it goes
+						// victimaVista means the current victim is still in view this tick. When it goes
 						// unseen, the victim is cleared.
-						flag = true;
+						victimaVista = true;
 					}
 					else if (this.m_Victima.GetBichoAunqueSeaDummy() == bicho)
 					{
-						flag = true;
+						victimaVista = true;
 					}
 				}
 				else if (IdAliado.GetIdAliadoPorBicho(bicho) != 0 && bicho.GetSector() != null)
@@ -311,11 +311,11 @@ public class CComporCocodrilo : CCompor
 					{
 						this.m_Victima.Asigna(bicho);
 						this.m_DescPosVictima = conjuntoBichosViendose.GetpElem(i).DescPos;
-						flag = true;
+						victimaVista = true;
 					}
 					else if (this.m_Victima.GetBichoAunqueSeaDummy() == bicho)
 					{
-						flag = true;
+						victimaVista = true;
 					}
 				}
 				else if (bicho.GetTipoBicho() == TipoBicho.TPB_ANIMAL)
@@ -325,7 +325,7 @@ public class CComporCocodrilo : CCompor
 				}
 			}
 		}
-		if (!flag)
+		if (!victimaVista)
 		{
 			this.m_Victima.Clear();
 		}
@@ -341,7 +341,7 @@ public class CComporCocodrilo : CCompor
 			{
 				this.GestionaVictimaLocalizada();
 			}
-			else if (!flag)
+			else if (!victimaVista)
 			{
 				if (this.m_uEstado == 2U || this.m_uEstado == 3U)
 				{
@@ -353,7 +353,7 @@ public class CComporCocodrilo : CCompor
 				}
 			}
 		}
-		if (flag)
+		if (victimaVista)
 		{
 			// The last sighting is updated only while the victim is seen. This is the point used
 			// by state 9.
@@ -495,17 +495,17 @@ public class CComporCocodrilo : CCompor
 	/// </summary>
 	private void PonEstado_Acechando()
 	{
-		bool flag = true;
+		bool volverARuta = true;
 		if (this.m_Victima.Asignado())
 		{
 			this.m_pGMov.Para();
 			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 			// Mobility flag 8192 is used only on underwater terrain.
-			uint num = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
+			uint flagsMovilidad = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
 			this.m_uEstado = 2U;
 			this.m_iTiempoEsperando = -1;
 			this.m_pAgresor = null;
-			if (this.m_pGMov.VeABicho(this.m_Victima.GetBichoAunqueSeaDummy(), 6f, false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, num, TTipoUso.USO_APROXIMAR) == 1)
+			if (this.m_pGMov.VeABicho(this.m_Victima.GetBichoAunqueSeaDummy(), 6f, false, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, flagsMovilidad, TTipoUso.USO_APROXIMAR) == 1)
 			{
 				if (!this.m_pBicho.GetSector().EsTerrenoSubmarino())
 				{
@@ -521,10 +521,10 @@ public class CComporCocodrilo : CCompor
 			}
 			else
 			{
-				flag = false;
+				volverARuta = false;
 			}
 		}
-		if (flag)
+		if (volverARuta)
 		{
 			this.PonEstado_SiguiendoRuta();
 		}
@@ -535,7 +535,7 @@ public class CComporCocodrilo : CCompor
 	/// </summary>
 	private void PonEstado_Atacando()
 	{
-		bool flag = true;
+		bool volverARuta = true;
 		if (this.m_Victima.Asignado())
 		{
 			this.m_uEstado = 3U;
@@ -543,8 +543,8 @@ public class CComporCocodrilo : CCompor
 			this.m_pAgresor = null;
 			this.m_pGMov.Para();
 			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
-			uint num = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
-			if (this.m_pGMov.VeABicho(this.m_Victima.GetBichoAunqueSeaDummy(), 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, num, TTipoUso.USO_APROXIMAR) == 1)
+			uint flagsMovilidad = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
+			if (this.m_pGMov.VeABicho(this.m_Victima.GetBichoAunqueSeaDummy(), 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, flagsMovilidad, TTipoUso.USO_APROXIMAR) == 1)
 			{
 				if (!this.m_pBicho.GetSector().EsTerrenoSubmarino())
 				{
@@ -560,10 +560,10 @@ public class CComporCocodrilo : CCompor
 			}
 			else
 			{
-				flag = false;
+				volverARuta = false;
 			}
 		}
-		if (flag)
+		if (volverARuta)
 		{
 			this.PonEstado_SiguiendoRuta();
 		}
@@ -614,40 +614,40 @@ public class CComporCocodrilo : CCompor
 		TVector3 vector = default(TVector3);
 		GlobalMembers.SubVector(ref vector, this.m_pBicho.GetPos(), this.m_DescPosAgresor.Posicion);
 		tangulo.SetFromVector(vector.x, vector.y);
-		int num = 0;
-		int num2 = 0;
-		int num3 = -1;
-		bool flag = false;
-		while (!flag && (long)num < 18L)
+		int intentos = 0;
+		int paso = 0;
+		int signo = -1;
+		bool lineaLibre = false;
+		while (!lineaLibre && (long)intentos < 18L)
 		{
 			TVector3 vector2 = default(TVector3);
 			TAngulo tangulo2 = default(TAngulo);
 			// The offsets are cumulative. The heading moves 0, +10, −20, +30 and so on, giving net
 			// angles 0, +10, −10, +20, −20.
-			tangulo2.SetGrados(10f * (float)(num2 * num3));
-			num3 *= -1;
-			num2++;
+			tangulo2.SetGrados(10f * (float)(paso * signo));
+			signo *= -1;
+			paso++;
 			tangulo.SetSuma(tangulo, tangulo2);
-			float num7;
-			float num8;
-			tangulo.SinCos(out num7, out num8);
-			vector2.x = num8;
-			vector2.y = num7;
+			float seno;
+			float coseno;
+			tangulo.SinCos(out seno, out coseno);
+			vector2.x = coseno;
+			vector2.y = seno;
 			vector2.z = 0f;
 			GlobalMembers.ScaleVector(ref vector2, vector2, 250f);
 			GlobalMembers.AddVector(ref tdescriptorPosicion.Posicion, this.m_pBicho.GetPos(), vector2);
 			TSector tsector = null;
 			TTipoMovilidad movilidad = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
-			flag = this.m_pBicho.GetSector().GetMapa().TraceLineMoveConMovilidadYEsquivables(this.m_pBicho.GetPos(), tdescriptorPosicion.Posicion, this.m_pBicho.GetSector(), movilidad, ref tsector);
+			lineaLibre = this.m_pBicho.GetSector().GetMapa().TraceLineMoveConMovilidadYEsquivables(this.m_pBicho.GetPos(), tdescriptorPosicion.Posicion, this.m_pBicho.GetSector(), movilidad, ref tsector);
 			tdescriptorPosicion.pSector = tsector;
-			num++;
+			intentos++;
 		}
-		if (flag)
+		if (lineaLibre)
 		{
 			this.m_pGMov.Para();
 			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
-			uint num5 = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
-			this.m_pGMov.VeAPunto(tdescriptorPosicion, 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, num5);
+			uint flagsMovilidad = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
+			this.m_pGMov.VeAPunto(tdescriptorPosicion, 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, flagsMovilidad);
 			this.m_uEstado = 5U;
 			this.m_iTiempoEsperando = -1;
 			this.m_Victima.Clear();
@@ -685,13 +685,13 @@ public class CComporCocodrilo : CCompor
 	{
 		this.m_pVigilador.SetCabezaLibre();
 		TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
-		uint num = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
+		uint flagsMovilidad = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
 		this.m_pGMov.Para();
 		// Without a recorded sector no move is issued. The state is still 9 and reverts to the
 		// route once movement is not executing.
 		if (this.m_UltimoPuntoVictima.pSector != null)
 		{
-			this.m_pGMov.VeAPunto(this.m_UltimoPuntoVictima, 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, num);
+			this.m_pGMov.VeAPunto(this.m_UltimoPuntoVictima, 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, flagsMovilidad);
 		}
 		this.m_uEstado = 9U;
 	}

@@ -48,7 +48,7 @@ public class CComporWillis : CCompor
 	{
 		End();
 		BorraVars();
-		int num = 1;
+		int result = 1;
 		if (base.Init(pMsb) == 0)
 		{
 			string valor = pMsb.FindKeyedStr("TIPO_EXACTO", "");
@@ -97,25 +97,25 @@ public class CComporWillis : CCompor
 					if (this.m_pGestorImpactos.Init(pMsb2) == 0)
 					{
 						this.m_TipoGestor = this.m_pGestorImpactos.GetTipoGestor();
-						num = 0;
+						result = 0;
 					}
 				}
-				if (num == 0)
+				if (result == 0)
 				{
 					CMsb pMsb3 = pMsb.FindKey("GESTOR_ESTADOS");
-					num = this.m_GestorEstados.Init(pMsb3);
+					result = this.m_GestorEstados.Init(pMsb3);
 				}
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.InitGestorAnimaciones(pMsb);
+			result = this.InitGestorAnimaciones(pMsb);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.InitGestorPasajeros(pMsb);
+			result = this.InitGestorPasajeros(pMsb);
 		}
-		if (num != 0)
+		if (result != 0)
 		{
 			base.End();
 		}
@@ -123,7 +123,7 @@ public class CComporWillis : CCompor
 		{
 			this.m_bActivo = true;
 		}
-		return num;
+		return result;
 	}
 	/// <summary>
 	/// Runs only after a successful Init, so calling it twice, or before any Init, does nothing.
@@ -165,8 +165,8 @@ public class CComporWillis : CCompor
 			// very next Run.
 			if (this.m_bEstoyEsperandoEstadoEspecial)
 			{
-				int num = --this.m_iCounter;
-				if (num <= 0)
+				int ticksRestantes = --this.m_iCounter;
+				if (ticksRestantes <= 0)
 				{
 					if (this.m_bEstadoEspecialMoviendose)
 					{
@@ -348,7 +348,7 @@ public class CComporWillis : CCompor
 	/// </summary>
 	public override int Attach(CBicho pBicho)
 	{
-		int num = 1;
+		int result = 1;
 		if (base.Attach(pBicho) == 0)
 		{
 			pBicho.SetTipoBicho(TipoBicho.TPB_VEHICULO, this.m_Info);
@@ -357,10 +357,10 @@ public class CComporWillis : CCompor
 			this.m_Info.SetPadre(pBicho);
 			if (this.m_pGestorImpactos.Attach(this.m_pBicho) == 0 && this.m_pGestorAnimVehiculo.LigaConGestorEstados(this.m_pBicho, this.m_GestorEstados) == 0 && this.m_GestorEstados.Attach(pBicho) == 0 && this.m_pGestorPasajerosVehiculo.LigaConGestorAnimVehiculo(this.m_pBicho, this.m_pGestorAnimVehiculo, this.m_GestorEstados) == 0)
 			{
-				num = 0;
+				result = 0;
 			}
 		}
-		return num;
+		return result;
 	}
 	public override void Detach()
 	{
@@ -517,27 +517,27 @@ public class CComporWillis : CCompor
 	/// </summary>
 	private void OnInfoControl(TMsgPilotoInfoControl pControl)
 	{
-		uint num = 0u;
+		uint teclas = 0u;
 		// Captures the pending-request flag from before this input, so repeated key ticks do not
 		// restart a countdown that is already running.
-		bool flag = this.m_bEstoyEsperandoEstadoEspecial;
+		bool yaEsperando = this.m_bEstoyEsperandoEstadoEspecial;
 		if (pControl.bLeftKey)
 		{
-			num |= 4u;
+			teclas |= 4u;
 		}
 		if (pControl.bRightKey)
 		{
-			num |= 8u;
+			teclas |= 8u;
 		}
 		if (pControl.bUpKey)
 		{
-			num |= 1u;
+			teclas |= 1u;
 		}
 		if (pControl.bDownKey)
 		{
-			num |= 2u;
+			teclas |= 2u;
 		}
-		if (num != 0u && !this.m_pGestorPasajerosVehiculo.HayPasajerosEntrandoOSaliendo() && this.m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_APAGANDO)
+		if (teclas != 0u && !this.m_pGestorPasajerosVehiculo.HayPasajerosEntrandoOSaliendo() && this.m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_APAGANDO)
 		{
 			if (pControl.bTurbo)
 			{
@@ -553,15 +553,15 @@ public class CComporWillis : CCompor
 			}
 			// The XOR means the movement state changes only when exactly one of up and down is
 			// held. Both held, or only steering, leaves the state alone.
-			if ((num & 1u) != 0u ^ (num & 2u) != 0u)
+			if ((teclas & 1u) != 0u ^ (teclas & 2u) != 0u)
 			{
 				if (!this.m_GestorEstados.EstoyMoviendome())
 				{
-					if ((num & 1u) != 0u)
+					if ((teclas & 1u) != 0u)
 					{
 						this.m_bUltimaDireccionRetroceso = true;
 					}
-					else if ((num & 2u) != 0u)
+					else if ((teclas & 2u) != 0u)
 					{
 						this.m_bUltimaDireccionRetroceso = false;
 					}
@@ -569,7 +569,7 @@ public class CComporWillis : CCompor
 				// Dropping out of fast movement without turbo delays the state change by the
 				// configured number of ticks. Run finishes the change once the counter reaches 0.
 				// Any other case cancels the delay at once.
-				if (!flag)
+				if (!yaEsperando)
 				{
 					this.m_bEstoyEsperandoEstadoEspecial = true;
 					this.m_iCounter = this.m_iNumTicksPeticionCambioMarchaLargaACorta;
@@ -609,13 +609,13 @@ public class CComporWillis : CCompor
 			switch (this.m_TipoVel)
 			{
 			case TTipoVelVeh.VEL_TURBO:
-				num |= 64u;
+				teclas |= 64u;
 				break;
 			case TTipoVelVeh.VEL_SUPER_TURBO:
-				num |= 128u;
+				teclas |= 128u;
 				break;
 			}
-			this.m_pBicho.GetMotor().RecibeEstadoTeclas(num);
+			this.m_pBicho.GetMotor().RecibeEstadoTeclas(teclas);
 		}
 	}
 	private void OnEndControl()
@@ -646,18 +646,18 @@ public class CComporWillis : CCompor
 				this.m_pBicho.GetMotor().Muerete();
 				this.m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_INDEFINIDO);
 				this.m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_INACTIVO);
-				uint num;
+				uint flagsListas;
 				// A vehicle that must vanish is removed from more lists than one that leaves a
 				// wreck.
 				if (this.m_bDebeDesaparecerAlMorir)
 				{
-					num = 447u;
+					flagsListas = 447u;
 				}
 				else
 				{
-					num = 5u;
+					flagsListas = 5u;
 				}
-				Globals.g_pMundo.SacaBichoDeListas(this.m_pBicho, num, true);
+				Globals.g_pMundo.SacaBichoDeListas(this.m_pBicho, flagsListas, true);
 				this.m_pBicho.SetTipoBando(2u);
 			}
 		}
@@ -730,28 +730,28 @@ public class CComporWillis : CCompor
 	/// </summary>
 	private int InitGestorAnimaciones(CMsb pMsb)
 	{
-		int num = 1;
+		int result = 1;
 		CMsb pMsb2 = pMsb.FindKey("GESTOR_ANIMACIONES");
 		this.m_pGestorAnimVehiculo = new CGestorAnimVehiculo();
 		if (this.m_pGestorAnimVehiculo != null)
 		{
-			num = this.m_pGestorAnimVehiculo.Init(pMsb2);
+			result = this.m_pGestorAnimVehiculo.Init(pMsb2);
 		}
-		return num;
+		return result;
 	}
 	/// <summary>
 	/// Fails unless the GESTOR_PASAJEROS block initialises.
 	/// </summary>
 	private int InitGestorPasajeros(CMsb pMsb)
 	{
-		int num = 1;
+		int result = 1;
 		CMsb pMsb2 = pMsb.FindKey("GESTOR_PASAJEROS");
 		this.m_pGestorPasajerosVehiculo = new CGestorPasajerosVehiculo();
 		if (this.m_pGestorPasajerosVehiculo != null)
 		{
-			num = this.m_pGestorPasajerosVehiculo.Init(pMsb2);
+			result = this.m_pGestorPasajerosVehiculo.Init(pMsb2);
 		}
-		return num;
+		return result;
 	}
 	private void ReadVarsGestorAnims()
 	{
@@ -770,19 +770,19 @@ public class CComporWillis : CCompor
 	/// </summary>
 	private void ActualizaInfoCache()
 	{
-		bool flag = false;
+		bool quieto = false;
 		// Position and angle are compared for exact equality, so any change at all, however small,
 		// counts as movement.
 		if (this.m_vec3UltimaPos.x == this.m_pBicho.GetPos().x && this.m_vec3UltimaPos.y == this.m_pBicho.GetPos().y && this.m_vec3UltimaPos.z == this.m_pBicho.GetPos().z && this.m_angUltimoAngulo.EsIgual(this.m_pBicho.GetAngulo()))
 		{
-			flag = true;
+			quieto = true;
 		}
 		// The pose is stored every tick, whether or not it matched, so the next tick compares
 		// against this one.
 		this.m_vec3UltimaPos = this.m_pBicho.GetPos();
 		this.m_angUltimoAngulo.Set(this.m_pBicho.GetAngulo());
-		flag = (flag && this.m_pGestorAnimVehiculo.Quieto() && this.m_pGestorPasajerosVehiculo.Quieto() && this.m_GestorEstados.Quieto());
-		this.PonQuieto(flag);
+		quieto = (quieto && this.m_pGestorAnimVehiculo.Quieto() && this.m_pGestorPasajerosVehiculo.Quieto() && this.m_GestorEstados.Quieto());
+		this.PonQuieto(quieto);
 	}
 	/// <summary>
 	/// Debounces stillness. The first still tick arms a countdown of 6 and reports not still. Ticks
@@ -791,32 +791,32 @@ public class CComporWillis : CCompor
 	/// </summary>
 	private void PonQuieto(bool bQuieto)
 	{
-		bool flag = bQuieto;
+		bool quieto = bQuieto;
 		if (this.m_bEsperandoActivacionCache)
 		{
-			if (!flag)
+			if (!quieto)
 			{
 				this.m_bEsperandoActivacionCache = false;
 			}
 			else if (this.m_uCacheTicksRetardoActivacion-- > 0u)
 			{
-				flag = false;
+				quieto = false;
 			}
 			else
 			{
 				this.m_bEsperandoActivacionCache = false;
 			}
 		}
-		else if (flag && !this.m_bUltimoEstadoCache)
+		else if (quieto && !this.m_bUltimoEstadoCache)
 		{
 			this.m_bEsperandoActivacionCache = true;
 			this.m_uCacheTicksRetardoActivacion = 6u;
-			flag = false;
+			quieto = false;
 		}
-		this.m_pBicho.Anim_Quieto(flag);
+		this.m_pBicho.Anim_Quieto(quieto);
 		// Stores the reported value, not the raw one, so the transition test above sees what the
 		// animation system was last told.
-		this.m_bUltimoEstadoCache = flag;
+		this.m_bUltimoEstadoCache = quieto;
 	}
 	/// <summary>
 	/// Under rail handling, movement state is left to other code.
@@ -849,12 +849,12 @@ public class CComporWillis : CCompor
 		{
 			if (this.m_GestorEstados.EstoyMoviendome())
 			{
-				bool flag = this.Retrocediendo();
-				if (this.m_bUltimaDireccionRetroceso != flag)
+				bool retrocediendo = this.Retrocediendo();
+				if (this.m_bUltimaDireccionRetroceso != retrocediendo)
 				{
 					if (pConductor != null && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
-						if (flag)
+						if (retrocediendo)
 						{
 							pConductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras(), -1f, 1f);
 						}
@@ -863,20 +863,20 @@ public class CComporWillis : CCompor
 							pConductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
 						}
 					}
-					this.m_bUltimaDireccionRetroceso = flag;
+					this.m_bUltimaDireccionRetroceso = retrocediendo;
 					return;
 				}
 			}
 			else if (pConductor != null)
 			{
-				bool flag = this.Retrocediendo();
-				if (this.m_bUltimaDireccionRetroceso != flag)
+				bool retrocediendo = this.Retrocediendo();
+				if (this.m_bUltimaDireccionRetroceso != retrocediendo)
 				{
-					if (flag && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
+					if (retrocediendo && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
 						pConductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras(), -1f, 1f);
 					}
-					this.m_bUltimaDireccionRetroceso = flag;
+					this.m_bUltimaDireccionRetroceso = retrocediendo;
 				}
 			}
 		}
