@@ -56,53 +56,53 @@ public class CInterpolador
 	public void Avanza(float fActual)
 	{
 		m_fActual = fActual;
-		float num = m_fTarget - fActual;
+		float diferencia = m_fTarget - fActual;
 		if (m_bGrados)
 		{
-			CInterpolador.AngNormalize(ref num);
+			CInterpolador.AngNormalize(ref diferencia);
 		}
-		float num2 = Math.Abs(num);
-		float num4 = 0f;
+		float distancia = Math.Abs(diferencia);
+		float velMaxima = 0f;
 		// Speed limits are fixed on the first tick after SetTarget and kept for the rest of the
 		// move. Distance 90 over 30 ticks gives max speed 3, threshold 0.9 and slow-down zone 15.
 		if (m_nTicks == 0)
 		{
-			m_fMaxVel = num2 / (float)m_nTicksTotales;
+			m_fMaxVel = distancia / (float)m_nTicksTotales;
 			if (m_fMaxVel < m_fMinMaxVel)
 			{
 				m_fMaxVel = m_fMinMaxVel;
 			}
 			// The acceleration cap covers the largest speed change this move may need, including
 			// braking from a carried-over velocity, so a reversal still fits in about three ticks.
-			float num3 = Math.Max(Math.Abs(m_fVel - m_fMaxVel), Math.Abs(m_fVel));
-			num3 = Math.Max(Math.Abs(m_fMaxVel), num3);
-			m_fMaxAcc = num3 / 3f;
-			m_fUmbral = num2 / 100f;
-			m_fCerca = num2 / 6f;
+			float maxCambioVel = Math.Max(Math.Abs(m_fVel - m_fMaxVel), Math.Abs(m_fVel));
+			maxCambioVel = Math.Max(Math.Abs(m_fMaxVel), maxCambioVel);
+			m_fMaxAcc = maxCambioVel / 3f;
+			m_fUmbral = distancia / 100f;
+			m_fCerca = distancia / 6f;
 		}
-		CInterpolador.CalcParamsInercia(ref num4, num2, m_fMaxVel, m_fCerca);
+		CInterpolador.CalcParamsInercia(ref velMaxima, distancia, m_fMaxVel, m_fCerca);
 		// Finished once within 1% of the starting distance. A leftover gap smaller than the
 		// current step snaps straight to the target instead.
-		if (num2 <= m_fUmbral)
+		if (distancia <= m_fUmbral)
 		{
 			m_bTerminado = true;
 		}
-		else if (num2 < num4)
+		else if (distancia < velMaxima)
 		{
 			m_fActual = m_fTarget;
 		}
 		else
 		{
-			num = CInterpolador.Bound(num, -num4, num4);
-			if (Math.Abs(num - m_fVel) > m_fMaxAcc)
+			diferencia = CInterpolador.Bound(diferencia, -velMaxima, velMaxima);
+			if (Math.Abs(diferencia - m_fVel) > m_fMaxAcc)
 			{
-				float num5 = num - m_fVel;
-				num5 = CInterpolador.Bound(num5, -m_fMaxAcc, m_fMaxAcc);
-				m_fVel += num5;
+				float cambioVel = diferencia - m_fVel;
+				cambioVel = CInterpolador.Bound(cambioVel, -m_fMaxAcc, m_fMaxAcc);
+				m_fVel += cambioVel;
 			}
 			else
 			{
-				m_fVel = num;
+				m_fVel = diferencia;
 			}
 			m_fActual += m_fVel;
 			if (m_bGrados)
@@ -149,10 +149,10 @@ public class CInterpolador
 			pfMaxVel = fMaxVel;
 			return;
 		}
-		float num = 0.1f;
+		float factor = 0.1f;
 		float t = fDist / fCercano;
-		num += 0.9f * t;
-		pfMaxVel = fMaxVel * num;
+		factor += 0.9f * t;
+		pfMaxVel = fMaxVel * factor;
 	}
 
 	public static float Bound(float fVal, float fDown, float fUp)
@@ -170,10 +170,10 @@ public class CInterpolador
 
 	public static TVector2 Bound(TVector2 v2Val, float fUp)
 	{
-		float num = GlobalMembers.Mod2Vector(v2Val);
-		if (num > fUp * fUp)
+		float mod2 = GlobalMembers.Mod2Vector(v2Val);
+		if (mod2 > fUp * fUp)
 		{
-			float c = (float)Math.Sqrt((double)num);
+			float c = (float)Math.Sqrt((double)mod2);
 			GlobalMembers.ScaleVector(ref v2Val, v2Val, fUp / c);
 		}
 		return v2Val;
@@ -257,30 +257,30 @@ public class CInterpoladorPosCentradoVisor
 		TransformacionMundo.MundoAMapa(ref tvector, m_v3Target);
 		TVector2 b = default(TVector2);
 		GlobalMembers.SubVector(ref b, tvector, m_v2Actual);
-		float num = GlobalMembers.ModVector(b);
-		float num3 = 0f;
+		float distancia = GlobalMembers.ModVector(b);
+		float velMaxima = 0f;
 		// Unlike the scalar interpolator, limits are recomputed every tick from the remaining
 		// ticks. The bound to 1..1000 keeps the divisor positive after the planned ticks run out.
-		float num2 = (float)(m_nTicksTotales - m_nTicks);
-		num2 = CInterpolador.Bound(num2, 1f, 1000f);
-		num2 = 1f / num2;
-		m_fMaxVel = num * num2;
+		float inversaTicks = (float)(m_nTicksTotales - m_nTicks);
+		inversaTicks = CInterpolador.Bound(inversaTicks, 1f, 1000f);
+		inversaTicks = 1f / inversaTicks;
+		m_fMaxVel = distancia * inversaTicks;
 		m_fMaxAcc = m_fMaxVel / 3f;
 		// The stop threshold is half a step's speed, so it shrinks as the view nears the target.
 		m_fUmbral = 0.5f * m_fMaxVel;
-		m_fCerca = num * num2 / 6f;
-		CInterpolador.CalcParamsInercia(ref num3, num, m_fMaxVel, m_fCerca);
-		if (num < m_fUmbral)
+		m_fCerca = distancia * inversaTicks / 6f;
+		CInterpolador.CalcParamsInercia(ref velMaxima, distancia, m_fMaxVel, m_fCerca);
+		if (distancia < m_fUmbral)
 		{
 			m_bTerminado = true;
 		}
-		else if (num < num3)
+		else if (distancia < velMaxima)
 		{
 			m_v2Actual = tvector;
 		}
 		else
 		{
-			b = CInterpolador.Bound(b, num3);
+			b = CInterpolador.Bound(b, velMaxima);
 			TVector2 a = default(TVector2);
 			GlobalMembers.SubVector(ref a, b, m_v2Vel);
 			if ((float)GlobalMembers.Mod2Vector(a) > m_fMaxAcc * m_fMaxAcc)
@@ -373,26 +373,26 @@ public class CCamaraAutomatica
 		}
 		int indiceEscenario = descpos.pSector.GetIndiceEscenario();
 		CDescEscenario descEscenario = Globals.g_pMundo.GetDescEscenario(indiceEscenario);
-		int num = 0;
-		float num2 = 0f;
-		float num3 = 0f;
-		float num4 = 0f;
-		float num5 = 0f;
+		int zona = 0;
+		float zoom = 0f;
+		float giro = 0f;
+		float inclinacion = 0f;
+		float escalaAngulo = 0f;
 		CDescEscenario.TInfoCamaraAutomatica.TTipo tTipo = CDescEscenario.TInfoCamaraAutomatica.TTipo.FIJA;
 		TVector3 tvector = default(TVector3);
-		if (descEscenario == null || !descEscenario.CalcInfoCamaraAutomatica(descpos.pSector, ref num, ref tTipo, ref num3, ref num4, ref num2, ref tvector, ref num5))
+		if (descEscenario == null || !descEscenario.CalcInfoCamaraAutomatica(descpos.pSector, ref zona, ref tTipo, ref giro, ref inclinacion, ref zoom, ref tvector, ref escalaAngulo))
 		{
 			this.m_bDeseaMover = false;
 			return;
 		}
 		// A repeated zone is ignored unless it is a travelling zone, which keeps retargeting on
 		// the player's position.
-		if (indiceEscenario == this.m_iUltimoEscenario && num == this.m_iUltimaZona && tTipo != CDescEscenario.TInfoCamaraAutomatica.TTipo.TRAVELLING)
+		if (indiceEscenario == this.m_iUltimoEscenario && zona == this.m_iUltimaZona && tTipo != CDescEscenario.TInfoCamaraAutomatica.TTipo.TRAVELLING)
 		{
 			return;
 		}
 		this.m_iUltimoEscenario = indiceEscenario;
-		this.m_iUltimaZona = num;
+		this.m_iUltimaZona = zona;
 		// Velocities are cleared only when starting from rest. A move already in progress keeps
 		// its speed so the new target blends smoothly.
 		if (!this.m_bDeseaMover)
@@ -403,15 +403,15 @@ public class CCamaraAutomatica
 			this.m_intPos.ResetDin();
 		}
 		this.m_bDeseaMover = true;
-		float num6 = num3 - fGiroActual;
-		CInterpolador.AngNormalize(ref num6);
+		float diferenciaGiro = giro - fGiroActual;
+		CInterpolador.AngNormalize(ref diferenciaGiro);
 		// Ticks scale with the size of the turn, 5 degrees per tick, then clamp to 10..30. A 120 degree
 		// turn gives 24 ticks. Any turn under 50 degrees either way gives 10.
-		int nTicksTotales = (int)(Math.Abs(num6) / 5f);
+		int nTicksTotales = (int)(Math.Abs(diferenciaGiro) / 5f);
 		nTicksTotales = Mathf.Clamp(nTicksTotales, 10, 30);
-		this.m_intGiro.SetTarget(num3, nTicksTotales);
-		this.m_intInc.SetTarget(num4, nTicksTotales);
-		this.m_intZoom.SetTarget(num2, nTicksTotales);
+		this.m_intGiro.SetTarget(giro, nTicksTotales);
+		this.m_intInc.SetTarget(inclinacion, nTicksTotales);
+		this.m_intZoom.SetTarget(zoom, nTicksTotales);
 		if (tTipo == CDescEscenario.TInfoCamaraAutomatica.TTipo.TRAVELLING)
 		{
 			this.m_intPos.SetTarget(descpos.Posicion, nTicksTotales);

@@ -14,7 +14,7 @@ public class CComporGloboAerostatico : CCompor
         // Re-initialising first releases anything a previous Init built.
         this.End();
         this.BorraVars();
-        int num = 1;
+        int result = 1;
         if (base.Init(pMsb) == 0)
         {
             this.m_bEstropeado = pMsb.FindKeyedBool("ESTROPEADO", false);
@@ -24,7 +24,7 @@ public class CComporGloboAerostatico : CCompor
             // block is missing or when the impact type is neither ENERGIA nor EXACTO.
             if (this.m_NombreAn2Globo.Length == 0)
             {
-                num = 1;
+                result = 1;
             }
             else
             {
@@ -56,19 +56,19 @@ public class CComporGloboAerostatico : CCompor
                         if (this.m_pGestorImpactos.Init(pMsb2) == 0)
                         {
                             this.m_TipoGestor = this.m_pGestorImpactos.GetTipoGestor();
-                            num = 0;
+                            result = 0;
                         }
                     }
                 }
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
-            num = this.InitGestorPasajeros(pMsb);
+            result = this.InitGestorPasajeros(pMsb);
         }
         // On failure only the base is ended, and m_bActivo stays false, so Run and RecibeMensaje
         // do nothing.
-        if (num != 0)
+        if (result != 0)
         {
             base.End();
         }
@@ -76,7 +76,7 @@ public class CComporGloboAerostatico : CCompor
         {
             this.m_bActivo = true;
         }
-        return num;
+        return result;
     }
 
     public override void End()
@@ -95,7 +95,7 @@ public class CComporGloboAerostatico : CCompor
             TVector3 pos = this.m_pBicho.m_DescPos.Posicion;
             TVector3 vector = default(TVector3);
             TSector sector = this.m_pBicho.GetSector();
-            bool flag = false;
+            bool actualizarPosicion = false;
             TEstadoInternoGloboAerostatico tanteo_uEstado = this.m_uEstado;
             switch (tanteo_uEstado)
             {
@@ -143,7 +143,7 @@ public class CComporGloboAerostatico : CCompor
                         this.m_pAnimador.SetTipoVisualDinamicos(ETipoVisualDinamico.TVD_ULTIMO);
                         this.m_pBicho.GetAnimador().Anim_SetVisualComoUltimo(true);
                     }
-                    flag = true;
+                    actualizarPosicion = true;
                     break;
                 }
                 case TEstadoInternoGloboAerostatico.E_GA_BAJANDO:
@@ -176,15 +176,15 @@ public class CComporGloboAerostatico : CCompor
                                     CDynamicSet<CBicho> bichosCelda = hashBichos.GetBichosCelda(new TVectorI2(i, j));
                                     if (bichosCelda != null && !bichosCelda.IsVacio())
                                     {
-                                        CBicho[] array = bichosCelda.m_paElementos;
+                                        CBicho[] elementos = bichosCelda.m_paElementos;
                                         // The count is read once before the loop. Bodies added to
                                         // the cell by the impact handlers during this pass are not
                                         // visited.
-                                        int num = bichosCelda.Cuenta();
+                                        int cuenta = bichosCelda.Cuenta();
                                         int k = 0;
-                                        while (k < num)
+                                        while (k < cuenta)
                                         {
-                                            CBicho cbicho = array[k];
+                                            CBicho cbicho = elementos[k];
                                             if (cbicho != null)
                                             {
                                                 CVolColision volColision = (cbicho != null) ? cbicho.GetVolColision() : null;
@@ -239,7 +239,7 @@ public class CComporGloboAerostatico : CCompor
                         pos.z = altura;
                         this.m_uEstadoPublico = TEstadoPublicoGloboAerostatico.E_CUMPLIDO;
                         this.m_uEstado = TEstadoInternoGloboAerostatico.E_GA_INACTIVO;
-                        flag = true;
+                        actualizarPosicion = true;
                         Globals.g_pMundo.MeteBichoEnListas(this.m_pBicho, 32U, true);
                     }
                     else if (!this.EsPosibleBajar(this.m_Destino, this.m_pBicho.GetSector().GetMapa().FindSector3D(this.m_Destino)))
@@ -250,7 +250,7 @@ public class CComporGloboAerostatico : CCompor
                     }
                     else
                     {
-                        flag = true;
+                        actualizarPosicion = true;
                     }
                     break;
                 }
@@ -261,7 +261,7 @@ public class CComporGloboAerostatico : CCompor
                     // by roughly ±0.7/sin(5°)/2 around where floating began.
                     this.m_AngContador.SetSuma(TAngulo.c_10_Ang, this.m_AngContador);
                     pos.z += this.m_AngContador.Sin() * 0.7f;
-                    flag = true;
+                    actualizarPosicion = true;
                     this.m_bFrenando = false;
                     break;
                 }
@@ -272,7 +272,7 @@ public class CComporGloboAerostatico : CCompor
                     // happens at the current height.
                     GlobalMembers.SubVector(ref vector, this.m_Destino, pos);
                     vector.z = 0f;
-                    float num2 = GlobalMembers.DistVector(vector, TVector3.Zero);
+                    float distancia = GlobalMembers.DistVector(vector, TVector3.Zero);
                     // While braking into a new turn, the balloon keeps moving along the old
                     // heading stored in m_DestinoAnterior. Once the brake factor reaches its
                     // target, the target becomes 1 and the balloon steers for the new destination.
@@ -281,7 +281,7 @@ public class CComporGloboAerostatico : CCompor
                         vector = this.m_DestinoAnterior;
                         vector.z = 0f;
                     }
-                    if (num2 * 10f > 180f * this.m_fVelocidad)
+                    if (distancia * 10f > 180f * this.m_fVelocidad)
                     {
                         this.m_fVelocidad += 0.25f;
                     }
@@ -328,7 +328,7 @@ public class CComporGloboAerostatico : CCompor
                     // Arrival happens once the remaining distance fits within one step plus 1
                     // unit. The balloon then snaps to the target's x and y and starts floating,
                     // which avoids oscillating around the point.
-                    if (num2 <= this.m_fVelocidad + 1f)
+                    if (distancia <= this.m_fVelocidad + 1f)
                     {
                         pos.x = this.m_Destino.x;
                         pos.y = this.m_Destino.y;
@@ -346,11 +346,11 @@ public class CComporGloboAerostatico : CCompor
                     // The sector is looked up again at the new position; the validity check below
                     // uses this value.
                     sector = this.m_pBicho.GetSector().GetMapa().FindSector3D(pos);
-                    flag = true;
+                    actualizarPosicion = true;
                     break;
                 }
             }
-            if (flag)
+            if (actualizarPosicion)
             {
                 if (sector != null)
                 {
@@ -397,13 +397,13 @@ public class CComporGloboAerostatico : CCompor
             if (this.m_pSombra != null && this.m_pBicho.GetSector() != null)
             {
                 CDescEscenario descEscenario = Globals.g_pMundo.GetGestorEscenarios().GetDescEscenario(this.m_pBicho.m_nEscenario);
-                float num3 = this.m_pBicho.GetSector().GetAltura(this.m_pBicho.m_DescPos.Posicion);
+                float alturaSuelo = this.m_pBicho.GetSector().GetAltura(this.m_pBicho.m_DescPos.Posicion);
                 // The shadow shrinks linearly with height above ground: zoom = 1 - h/600, clamped
                 // to at least 0.05. At the float height of 500 over flat ground this gives about
                 // 0.167.
-                float num4 = 1f - (this.m_pBicho.m_DescPos.Posicion.z - num3) * 0.0016666667f;
-                a.z = num3;
-                this.m_pSombra.SetZoom((num4 < 0.05f) ? 0.05f : num4);
+                float zoomSombra = 1f - (this.m_pBicho.m_DescPos.Posicion.z - alturaSuelo) * 0.0016666667f;
+                a.z = alturaSuelo;
+                this.m_pSombra.SetZoom((zoomSombra < 0.05f) ? 0.05f : zoomSombra);
                 this.m_pSombra.SetPosicion(a, -1);
                 this.m_pSombra.SetSecuencia(this.m_pBicho.GetSector().EsSectorDeSombraAlternativa(descEscenario) ? this.m_pszSecSombraAlt : this.m_pszSecSombra, 0f);
                 this.m_pSombra.Run(0f);
@@ -636,30 +636,30 @@ public class CComporGloboAerostatico : CCompor
     /// This checks the footprint of a standard-size cylinder, 115 by 265, placed at Pos. Every
     /// sector under it must be walkable, uncovered, not deep water, open to vehicles and not about
     /// to close. No other body may block the spot. A null sector, or a footprint that leaves known
-    /// sectors (flag2), gives false.
+    /// sectors (fueraDeSectores), gives false.
     /// </summary>
     public bool EsPosibleBajar(TVector3 Pos, TSector pSec)
     {
-        bool flag = true;
+        bool result = true;
         if (pSec != null)
         {
             CDynamicSet<TSector> cdynamicSet = new CDynamicSet<TSector>(8);
             cdynamicSet.Init(10);
-            bool flag2 = false;
+            bool fueraDeSectores = false;
             CVolColisionCilindro volumen = new CVolColisionCilindro();
             volumen.Init(ALTURA_GloboAerostatico, RADIO_GloboAerostatico);
-            CVolColision.CalcSectoresBajoVolumen(volumen, Pos, pSec, this.m_pBicho.GetAngulo(), cdynamicSet, ref flag2);
-            if (!flag2)
+            CVolColision.CalcSectoresBajoVolumen(volumen, Pos, pSec, this.m_pBicho.GetAngulo(), cdynamicSet, ref fueraDeSectores);
+            if (!fueraDeSectores)
             {
                 // This shared iterator is a member, so the method must not run reentrantly. End()
                 // releases it before the next call.
                 this.m_TSector_Set_Iter.Set(cdynamicSet, false);
-                while (!this.m_TSector_Set_Iter.IsAtEnd && flag)
+                while (!this.m_TSector_Set_Iter.IsAtEnd && result)
                 {
                     TSector tsector = (TSector)this.m_TSector_Set_Iter;
                     if (!tsector.EsTransitable() || tsector.EstaCubierto() || tsector.EsTerrenoAguaProfunda() || !tsector.EsTransitable() || tsector.EsIntransitableVehiculos() || tsector.EsProximamenteIntransitable())
                     {
-                        flag = false;
+                        result = false;
                     }
                     this.m_TSector_Set_Iter++;
                 }
@@ -667,22 +667,22 @@ public class CComporGloboAerostatico : CCompor
             }
             else
             {
-                flag = false;
+                result = false;
             }
-            if (flag)
+            if (result)
             {
                 TEstadoEstaticoDinamico estadoEstaticoDinamico = new TEstadoEstaticoDinamico();
                 estadoEstaticoDinamico.Ang.CopyFrom(this.m_pBicho.GetAngulo());
                 estadoEstaticoDinamico.Posicion = Pos;
                 estadoEstaticoDinamico.pSector = pSec;
-                flag = !this.m_pBicho.GetMotor().OtrosBichosImpidenMoverme(estadoEstaticoDinamico);
+                result = !this.m_pBicho.GetMotor().OtrosBichosImpidenMoverme(estadoEstaticoDinamico);
             }
         }
         else
         {
-            flag = false;
+            result = false;
         }
-        return flag;
+        return result;
     }
 
     private void BorraVars()
@@ -897,30 +897,30 @@ public class CComporGloboAerostatico : CCompor
     /// </summary>
     private void PonQuieto(bool bQuieto)
     {
-        bool flag = bQuieto;
+        bool quieto = bQuieto;
         if (this.m_bEsperandoActivacionCache)
         {
-            if (!flag)
+            if (!quieto)
             {
                 this.m_bEsperandoActivacionCache = false;
             }
             else if (this.m_uCacheTicksRetardoActivacion-- > 0U)
             {
-                flag = false;
+                quieto = false;
             }
             else
             {
                 this.m_bEsperandoActivacionCache = false;
             }
         }
-        else if (flag && !this.m_bUltimoEstadoCache)
+        else if (quieto && !this.m_bUltimoEstadoCache)
         {
             this.m_bEsperandoActivacionCache = true;
             this.m_uCacheTicksRetardoActivacion = 6U;
-            flag = false;
+            quieto = false;
         }
-        this.m_pBicho.Anim_Quieto(flag);
-        this.m_bUltimoEstadoCache = flag;
+        this.m_pBicho.Anim_Quieto(quieto);
+        this.m_bUltimoEstadoCache = quieto;
     }
 
     private int MiSav(ISavRW _pRW)

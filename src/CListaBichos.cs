@@ -63,10 +63,10 @@ public class CListaBichos : ISavRWSerialise
     /// </summary>
     public int InitMsb(CMsb pMsb)
     {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
-        if (num == 0)
+        if (result == 0)
         {
             int numIndexed = pMsb.GetNumIndexed();
             for (int i = 0; i < numIndexed; i++)
@@ -77,8 +77,8 @@ public class CListaBichos : ISavRWSerialise
                 Inserta(tBichoToken);
             }
         }
-        m_bOk = num == 0;
-        return num;
+        m_bOk = result == 0;
+        return result;
     }
 
     public bool IsOk()
@@ -121,13 +121,13 @@ public class CListaBichos : ISavRWSerialise
     public void NotificaBichoDestruido(CBicho _pBicho)
     {
         m_TBichoToken_Iter.Set(m_Lista);
-        bool flag = false;
-        while (!m_TBichoToken_Iter.IsAtEnd && !flag)
+        bool encontrado = false;
+        while (!m_TBichoToken_Iter.IsAtEnd && !encontrado)
         {
             if (((TBichoToken)m_TBichoToken_Iter).pBicho == _pBicho)
             {
                 m_uCantBichosVivos--;
-                flag = true;
+                encontrado = true;
             }
             m_TBichoToken_Iter++;
         }
@@ -170,20 +170,20 @@ public class CListaBichos : ISavRWSerialise
     /// </summary>
     public uint GetCantBichosVivos(bool bIncapacitadosSonMuertos = false)
     {
-        uint num = 0u;
+        uint vivos = 0u;
         m_TBichoToken_Iter.Set(m_Lista);
         while (!m_TBichoToken_Iter.IsAtEnd)
         {
             TBichoToken tBichoToken = m_TBichoToken_Iter;
-            bool flag = ((tBichoToken.pBicho != null) ? (tBichoToken.pBicho.EstaIncapacitado() || tBichoToken.pBicho.EstaAmordazado()) : false);
-            if (tBichoToken.pBicho != null && !tBichoToken.pBicho.EstaMuertoOMuriendo() && !(bIncapacitadosSonMuertos && flag))
+            bool incapacitado = ((tBichoToken.pBicho != null) ? (tBichoToken.pBicho.EstaIncapacitado() || tBichoToken.pBicho.EstaAmordazado()) : false);
+            if (tBichoToken.pBicho != null && !tBichoToken.pBicho.EstaMuertoOMuriendo() && !(bIncapacitadosSonMuertos && incapacitado))
             {
-                num++;
+                vivos++;
             }
             m_TBichoToken_Iter++;
         }
         m_TBichoToken_Iter.End();
-        return num;
+        return vivos;
     }
 
     public uint GetCantBichosVivos_Fast()
@@ -212,18 +212,18 @@ public class CListaBichos : ISavRWSerialise
     public bool EstanTodosLosVivosEnLaZona(int iEsc, int iZona)
     {
         m_TBichoToken_Iter.Set(m_Lista);
-        bool flag = true;
-        while (!m_TBichoToken_Iter.IsAtEnd && flag)
+        bool result = true;
+        while (!m_TBichoToken_Iter.IsAtEnd && result)
         {
             TBichoToken tBichoToken = m_TBichoToken_Iter;
             if (tBichoToken.pBicho != null && !tBichoToken.pBicho.EstaMuertoOMuriendo() && (tBichoToken.pBicho.GetSector().GetIndiceEscenario() != iEsc || !tBichoToken.pBicho.GetSector().GetEstaEnZona((uint)iZona)))
             {
-                flag = false;
+                result = false;
             }
             m_TBichoToken_Iter++;
         }
         m_TBichoToken_Iter.End();
-        return flag;
+        return result;
     }
 
     public bool EstanTodosLosVivosEnLaZonaInt(uint uZona)
@@ -243,8 +243,8 @@ public class CListaBichos : ISavRWSerialise
         while (!m_TBichoToken_Iter.IsAtEnd && !result)
         {
             TBichoToken tBichoToken = m_TBichoToken_Iter;
-            bool flag = !tBichoToken.pBicho.EstaMuertoOMuriendo();
-            if (tBichoToken.pBicho.EstaEnZonaInt(uZona) && ((bSoloVivos && flag) || !bSoloVivos))
+            bool vivo = !tBichoToken.pBicho.EstaMuertoOMuriendo();
+            if (tBichoToken.pBicho.EstaEnZonaInt(uZona) && ((bSoloVivos && vivo) || !bSoloVivos))
             {
                 result = true;
             }
@@ -281,16 +281,16 @@ public class CListaBichos : ISavRWSerialise
     /// </summary>
     public bool TodosEnBichosDispDeLaOtraLista(CListaBichos pLaOtra)
     {
-        bool flag = true;
+        bool result = true;
         m_TBichoToken_Iter.Set(m_Lista);
-        while (!m_TBichoToken_Iter.IsAtEnd && flag)
+        while (!m_TBichoToken_Iter.IsAtEnd && result)
         {
             CBicho bichoContenedorEnElQueEsta = ((TBichoToken)m_TBichoToken_Iter).pBicho.GetBichoContenedorEnElQueEsta();
-            flag = bichoContenedorEnElQueEsta != null && pLaOtra.EstaElBicho(bichoContenedorEnElQueEsta) && !bichoContenedorEnElQueEsta.EstaIncapacitado() && !bichoContenedorEnElQueEsta.EstaMuertoOMuriendo();
+            result = bichoContenedorEnElQueEsta != null && pLaOtra.EstaElBicho(bichoContenedorEnElQueEsta) && !bichoContenedorEnElQueEsta.EstaIncapacitado() && !bichoContenedorEnElQueEsta.EstaMuertoOMuriendo();
             m_TBichoToken_Iter++;
         }
         m_TBichoToken_Iter.End();
-        return flag;
+        return result;
     }
 
     /// <summary>
@@ -329,25 +329,25 @@ public class CListaBichos : ISavRWSerialise
         CLinkedListPtr<TBichoToken> listaBichos = pListaBichosAComprobar.GetListaBichos();
         m_TBichoToken_Outer_Iter.Set(listaBichos);
         bool result = false;
-        bool flag = true;
-        while (!m_TBichoToken_Outer_Iter.IsAtEnd && flag)
+        bool seguir = true;
+        while (!m_TBichoToken_Outer_Iter.IsAtEnd && seguir)
         {
             CBicho pBicho = ((TBichoToken)m_TBichoToken_Outer_Iter).pBicho;
-            bool flag2 = EstaContenidoEnAlguno(pBicho);
-            if (!bTodos && flag2)
+            bool contenido = EstaContenidoEnAlguno(pBicho);
+            if (!bTodos && contenido)
             {
                 result = true;
-                flag = false;
+                seguir = false;
             }
-            if (bTodos && !flag2)
+            if (bTodos && !contenido)
             {
                 result = false;
-                flag = false;
+                seguir = false;
             }
             m_TBichoToken_Outer_Iter++;
         }
         // Reached only when no unit failed, so every one of them is contained.
-        if (bTodos && m_TBichoToken_Outer_Iter.IsAtEnd && flag)
+        if (bTodos && m_TBichoToken_Outer_Iter.IsAtEnd && seguir)
         {
             result = true;
         }
@@ -362,25 +362,25 @@ public class CListaBichos : ISavRWSerialise
     {
         m_TBichoToken_Iter.Set(m_Lista);
         bool result = false;
-        bool flag = true;
-        bool flag2 = false;
-        while (!m_TBichoToken_Iter.IsAtEnd && flag)
+        bool seguir = true;
+        bool hayDeTipo = false;
+        while (!m_TBichoToken_Iter.IsAtEnd && seguir)
         {
-            flag2 = ((TBichoToken)m_TBichoToken_Iter).pBicho.CompruebaHayAlgunBichoDeTipo(Tipo);
-            if (!bTodos && flag2)
+            hayDeTipo = ((TBichoToken)m_TBichoToken_Iter).pBicho.CompruebaHayAlgunBichoDeTipo(Tipo);
+            if (!bTodos && hayDeTipo)
             {
                 result = true;
-                flag = false;
+                seguir = false;
             }
-            if (bTodos && !flag2)
+            if (bTodos && !hayDeTipo)
             {
                 result = false;
-                flag = false;
+                seguir = false;
             }
             m_TBichoToken_Iter++;
         }
         m_TBichoToken_Iter.End();
-        if (bTodos && flag)
+        if (bTodos && seguir)
         {
             result = true;
         }
@@ -395,8 +395,8 @@ public class CListaBichos : ISavRWSerialise
     {
         m_TBichoToken_Iter.Set(m_Lista);
         bool result = false;
-        bool flag = true;
-        while (!m_TBichoToken_Iter.IsAtEnd && flag)
+        bool seguir = true;
+        while (!m_TBichoToken_Iter.IsAtEnd && seguir)
         {
             CBicho pBicho2 = ((TBichoToken)m_TBichoToken_Iter).pBicho;
             CBicho bichoContenedorEnElQueEsta = pBicho2.GetBichoContenedorEnElQueEsta();
@@ -405,17 +405,17 @@ public class CListaBichos : ISavRWSerialise
             if (!bTodos && (pBicho == bichoContenedorEnElQueEsta || pBicho == bichoHabitaculoEnElQueEsta || pBicho == bichoEsconditeEnElQueEsta))
             {
                 result = true;
-                flag = false;
+                seguir = false;
             }
             if (bTodos && pBicho != bichoContenedorEnElQueEsta && pBicho != bichoHabitaculoEnElQueEsta && pBicho != bichoEsconditeEnElQueEsta)
             {
                 result = false;
-                flag = false;
+                seguir = false;
             }
             m_TBichoToken_Iter++;
         }
         m_TBichoToken_Iter.End();
-        if (bTodos && flag)
+        if (bTodos && seguir)
         {
             result = true;
         }
@@ -491,8 +491,8 @@ public class CListaBichos : ISavRWSerialise
     private void BuscaPunterosAPartirDeTokens()
     {
         m_TBichoToken_Iter.Set(m_Lista);
-        bool flag = false;
-        while (!m_TBichoToken_Iter.IsAtEnd && !flag)
+        bool terminado = false;
+        while (!m_TBichoToken_Iter.IsAtEnd && !terminado)
         {
             ((TBichoToken)m_TBichoToken_Iter).BuscaPuntero();
             m_TBichoToken_Iter++;
@@ -507,18 +507,18 @@ public class CListaBichos : ISavRWSerialise
     private bool EstanTodosOSoloVivosEnLaZonaInt(uint uZona, bool bSoloVivos)
     {
         m_TBichoToken_Iter.Set(m_Lista);
-        bool flag = true;
-        while (!m_TBichoToken_Iter.IsAtEnd && flag)
+        bool result = true;
+        while (!m_TBichoToken_Iter.IsAtEnd && result)
         {
             TBichoToken tBichoToken = m_TBichoToken_Iter;
-            bool flag2 = !tBichoToken.pBicho.EstaMuertoOMuriendo();
-            if (!tBichoToken.pBicho.EstaEnZonaInt(uZona) && ((bSoloVivos && flag2) || !bSoloVivos))
+            bool vivo = !tBichoToken.pBicho.EstaMuertoOMuriendo();
+            if (!tBichoToken.pBicho.EstaEnZonaInt(uZona) && ((bSoloVivos && vivo) || !bSoloVivos))
             {
-                flag = false;
+                result = false;
             }
             m_TBichoToken_Iter++;
         }
         m_TBichoToken_Iter.End();
-        return flag;
+        return result;
     }
 }
