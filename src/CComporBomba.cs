@@ -35,10 +35,10 @@ public class CComporBomba : CCompor
     // Here the vars are cleared before End, unlike the barrel's order.
     this.BorraVars();
     this.End();
-    int num1 = 0;
-    if (num1 == 0)
-      num1 = base.Init(pMsb);
-    if (num1 == 0)
+    int result = 0;
+    if (result == 0)
+      result = base.Init(pMsb);
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("RADIOINI");
       if (cmsb != null)
@@ -48,22 +48,22 @@ public class CComporBomba : CCompor
       // A missing required key sets the result to 1 and skips every later read. RETARDO,
       // TIPO_EFECTO and TROZOS are optional.
       if (cmsb == null)
-        num1 = 1;
+        result = 1;
     }
-    float num2 = 0.0f;
-    if (num1 == 0)
+    float radioFin = 0.0f;
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("RADIOFIN");
       if (cmsb != null)
-        num2 = cmsb.GetFloat();
+        radioFin = cmsb.GetFloat();
       else
-        num2 = 0.0f;
+        radioFin = 0.0f;
       if (cmsb == null)
-        num1 = 1;
+        result = 1;
     }
     // The radius is stored even on failure. In that case it is 0.
-    this.m_Info.SetRadio(num2);
-    if (num1 == 0)
+    this.m_Info.SetRadio(radioFin);
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("ALTURA");
       if (cmsb != null)
@@ -71,9 +71,9 @@ public class CComporBomba : CCompor
       else
         this.m_fAltura = 0.0f;
       if (cmsb == null)
-        num1 = 1;
+        result = 1;
     }
-    if (num1 == 0)
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("VELEXPANSION");
       if (cmsb != null)
@@ -81,9 +81,9 @@ public class CComporBomba : CCompor
       else
         this.m_fVelExpansion = 0.0f;
       if (cmsb == null)
-        num1 = 1;
+        result = 1;
     }
-    if (num1 == 0)
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("DURACION");
       if (cmsb != null)
@@ -91,9 +91,9 @@ public class CComporBomba : CCompor
       else
         this.m_uDuracion = 0U;
       if (cmsb == null)
-        num1 = 1;
+        result = 1;
     }
-    if (num1 == 0)
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("NUM_BRAZOS");
       if (cmsb != null)
@@ -101,9 +101,9 @@ public class CComporBomba : CCompor
       else
         this.m_uNumBrazos = 0U;
       if (cmsb == null)
-        num1 = 1;
+        result = 1;
     }
-    if (num1 == 0)
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("NUM_TROZOS");
       if (cmsb != null)
@@ -111,9 +111,9 @@ public class CComporBomba : CCompor
       else
         this.m_uNumTrozos = 0U;
       if (cmsb == null)
-        num1 = 1;
+        result = 1;
     }
-    if (num1 == 0)
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("RETARDO");
       if (cmsb != null)
@@ -122,12 +122,12 @@ public class CComporBomba : CCompor
         this.m_uTotalTimer = 0U;
     }
     string str = "";
-    if (num1 == 0)
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("TIPO_EFECTO");
       str = cmsb == null ? "" : cmsb.GetStr();
     }
-    if (num1 == 0)
+    if (result == 0)
     {
       CMsb cmsb = pMsb.FindKey("TROZOS");
       this.m_szTrozos = cmsb == null ? "" : cmsb.GetStr();
@@ -144,9 +144,9 @@ public class CComporBomba : CCompor
     PrimSonidos.PreloadSonido(Base.STR2FLI('T', 'C', 'T', 'C'));
     // The integer division happens before the float cast. A delay of 45 gives 45/20 = 2.0.
     this.m_fFactorPegote = (float) (this.m_uTotalTimer / MAX_CONTADOR);
-    if (num1 != 0)
+    if (result != 0)
       this.LiberaVars();
-    return num1;
+    return result;
   }
 
   public override void End()
@@ -207,11 +207,11 @@ public class CComporBomba : CCompor
       case TMensaje.MSG_ACTIVA_EXPLOSIVO:
         // Outside a container the bomb always activates. Inside one, it activates only when the
         // container's bando is non-zero.
-        bool flag = true;
+        bool activar = true;
         CBicho enElQueEsta = m_pBicho.GetBichoContenedorEnElQueEsta();
         if (enElQueEsta != null)
-          flag = (int) enElQueEsta.GetTipoBando() != 0;
-        if (!flag)
+          activar = (int) enElQueEsta.GetTipoBando() != 0;
+        if (!activar)
           break;
         this.ActivaBomba();
         if (this.m_Info.GetBichoTrampa() == null)
@@ -350,10 +350,10 @@ public class CComporBomba : CCompor
   {
     // Example: with a factor of 2 and a timer of 9, 9/2 = 4.5 becomes 4, plus 1 gives 5. The
     // result is capped at 20.
-    int num = (int) ((float) this.m_uTimer / this.m_fFactorPegote) + 1;
-    if (num > (int) MAX_CONTADOR)
-      num = (int) MAX_CONTADOR;
-    m_pBicho.Anim_SetPegoteExpresion(num);
+    int expresion = (int) ((float) this.m_uTimer / this.m_fFactorPegote) + 1;
+    if (expresion > (int) MAX_CONTADOR)
+      expresion = (int) MAX_CONTADOR;
+    m_pBicho.Anim_SetPegoteExpresion(expresion);
   }
 
   public override int Serialise(ISavRW _pRW)

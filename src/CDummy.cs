@@ -76,13 +76,13 @@ public class CDummy
     {
         End();
         BorraVars();
-        int num = 0;
+        int result = 0;
         m_bOk = true;
         m_pBichoCorrespondiente = _pBicho;
         // A null bicho fails the init, but pMsb is still searched and the dummy still made
         // invisible before returning 1.
-        num = ((m_pBichoCorrespondiente != null) ? 0 : 1);
-        if (num == 0)
+        result = ((m_pBichoCorrespondiente != null) ? 0 : 1);
+        if (result == 0)
         {
             m_DescPos = GetBicho().GetDescPos_INSTANCE();
             m_AnguloBase = GetBicho().GetAngulo();
@@ -91,31 +91,31 @@ public class CDummy
         CMsb cMsb = pMsb.FindKey("ANIMADOR");
         // A missing ANIMADOR key is not an error here: the dummy is then left with no animator and
         // every Anim_ call does nothing.
-        if (num == 0 && cMsb != null)
+        if (result == 0 && cMsb != null)
         {
-            num = Init_Animador(cMsb);
+            result = Init_Animador(cMsb);
         }
         // Every dummy starts hidden; it only becomes drawable through a later SetVisible or
         // reposition.
         SetInvisible();
-        if (num == 0)
+        if (result == 0)
         {
             CMsb cMsb2 = pMsb.FindKey("VOLCOLISION");
-            int num2 = 1;
+            int resultVolColision = 1;
             if (cMsb2 != null)
             {
-                num2 = Init_VolColision(cMsb2);
+                resultVolColision = Init_VolColision(cMsb2);
             }
             // A missing VOLCOLISION key is allowed; only a key that is present but fails to init
             // makes the whole Init fail.
-            if (cMsb2 != null && num2 != 0)
+            if (cMsb2 != null && resultVolColision != 0)
             {
-                num = 1;
+                result = 1;
             }
         }
         // m_bOk is set true early so End can release partial state; this line gives its final
         // value.
-        m_bOk = ((num == 0) ? true : false);
+        m_bOk = ((result == 0) ? true : false);
         if (!IsOk())
         {
             return 1;
@@ -306,7 +306,7 @@ public class CDummy
         UpdateScenario();
         CVolColisionCilindro cVolColisionCilindro = (CVolColisionCilindro)GetVolColision();
         float volCilindricoRadio = cVolColisionCilindro.GetRadio();
-        float num = cVolColisionCilindro.GetAltura();
+        float volCilindricoAltura = cVolColisionCilindro.GetAltura();
         // Transfer to the new scenario when the new sector exists and there was no old sector or
         // their scenario indices differ.
         if (GetSector() != null)
@@ -318,7 +318,7 @@ public class CDummy
                 if (m_pAnimador != null)
                 {
                     m_pAnimador.Transfer(escenario, GetSector());
-                    m_pAnimador.SetVolumenCilindrico(volCilindricoRadio, num);
+                    m_pAnimador.SetVolumenCilindrico(volCilindricoRadio, volCilindricoAltura);
                 }
                 else if (m_pAnimador2d != null)
                 {
@@ -333,10 +333,10 @@ public class CDummy
         {
             SetZonaSeleccion(TZonaSeleccion.ZONASELECCIONACTIVA_CILINDRO);
         }
-        CZonaSelCilindro obj = (CZonaSelCilindro)GetZonaSeleccion();
-        obj.Init(volCilindricoRadio, num);
-        obj.SetPos(GetPos(), num);
-        obj.SetEscenario(GetEscenario());
+        CZonaSelCilindro zonaCilindro = (CZonaSelCilindro)GetZonaSeleccion();
+        zonaCilindro.Init(volCilindricoRadio, volCilindricoAltura);
+        zonaCilindro.SetPos(GetPos(), volCilindricoAltura);
+        zonaCilindro.SetEscenario(GetEscenario());
         m_Flags.Clear(64u);
     }
 
@@ -812,14 +812,14 @@ public class CDummy
     /// </summary>
     private int Init_Animador(CMsb pMsbAnim)
     {
-        int num = 0;
+        int result = 0;
         if (pMsbAnim != null)
         {
             string strTypereg = pMsbAnim.GetByIndex(0).GetStr();
             if (Base.strcmp(strTypereg, "Animador2d") == 0)
             {
                 m_pAnimador2d = new CAnm2D();
-                num = m_pAnimador2d.Init(GetBicho().m_nEscenario, pMsbAnim.GetByIndex(1));
+                result = m_pAnimador2d.Init(GetBicho().m_nEscenario, pMsbAnim.GetByIndex(1));
             }
             else
             {
@@ -828,7 +828,7 @@ public class CDummy
                 {
                     if (m_pAnimador.Init(GetBicho().GetToken(), pMsbAnim.GetByIndex(1), GetBicho().m_nEscenario, bConSombra: true) != 0)
                     {
-                        num = 1;
+                        result = 1;
                     }
                     else
                     {
@@ -839,14 +839,14 @@ public class CDummy
         }
         else
         {
-            num = 1;
+            result = 1;
         }
         // Fails when no animator could be built, including an unknown type name.
         if (m_pAnimador == null && m_pAnimador2d == null)
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -855,41 +855,41 @@ public class CDummy
     /// </summary>
     private int Init_VolColision(CMsb pMsb)
     {
-        int num = 0;
+        int result = 0;
         CVolColision cVolColision = null;
         string strTypereg = "";
-        if (num == 0)
+        if (result == 0)
         {
             CMsb byIndex = pMsb.GetByIndex(0);
             strTypereg = ((byIndex != null) ? byIndex.GetStr() : "Desconocido");
             if (byIndex == null)
             {
-                num = 1;
+                result = 1;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             cVolColision = RegistroVolColision.CreaVolColision(strTypereg);
-            num = ((cVolColision != null) ? 0 : 1);
+            result = ((cVolColision != null) ? 0 : 1);
         }
-        if (num == 0 && num == 0)
+        if (result == 0 && result == 0)
         {
             CMsb byIndex2 = pMsb.GetByIndex(1);
-            int num2 = 1;
+            int resultInit = 1;
             if (byIndex2 != null)
             {
-                num2 = cVolColision.Init(byIndex2);
+                resultInit = cVolColision.Init(byIndex2);
             }
-            if (byIndex2 != null && num2 != 0)
+            if (byIndex2 != null && resultInit != 0)
             {
-                num = 1;
+                result = 1;
             }
             if (byIndex2 == null)
             {
-                num = 1;
+                result = 1;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             PonVolColision(cVolColision);
         }
@@ -897,7 +897,7 @@ public class CDummy
         {
             cVolColision = null;
         }
-        return num;
+        return result;
     }
 
     private int MiSav(ISavRW _pRW)

@@ -23,7 +23,7 @@ public class CZonaSeleccionFachada : CZonaSeleccion
     {
         End();
         BorraVars();
-        int num = 1;
+        int result = 1;
         TVector3 pCentro = default(TVector3);
         float pRadio = 0f;
         if (pFachada != null && pFachada.IsOk())
@@ -35,8 +35,8 @@ public class CZonaSeleccionFachada : CZonaSeleccion
             GetCentroYRadio(m_pFachada, ref pCentro, ref pRadio);
             // The zone radius is the distance from the centroid to the farthest point, truncated
             // to int.
-            num = Init((int)pRadio);
-            if (num != 0)
+            result = Init((int)pRadio);
+            if (result != 0)
             {
                 LiberaVars();
                 // On failure the zone is torn down here, because End only frees it while IsOk is
@@ -49,7 +49,7 @@ public class CZonaSeleccionFachada : CZonaSeleccion
             }
         }
 
-        return num;
+        return result;
     }
 
     public override void End()
@@ -69,7 +69,7 @@ public class CZonaSeleccionFachada : CZonaSeleccion
     protected override bool ContieneAlPunto(CTransformacionMundo pTrans, TVectorI2 _PosMapaPunto,
         TVectorI2 PosMapaSel)
     {
-        bool flag = false;
+        bool result = false;
         if (pTrans != null)
         {
             // The return value is ignored at first; it is combined into the final result after the
@@ -80,8 +80,8 @@ public class CZonaSeleccionFachada : CZonaSeleccion
                 TVector2 pnt = default(TVector2);
                 pnt.x = _PosMapaPunto.x;
                 pnt.y = _PosMapaPunto.y;
-                flag = s_Poly_Temp1.IsInside(pnt);
-                if (flag)
+                result = s_Poly_Temp1.IsInside(pnt);
+                if (result)
                 {
                     TVector3 fst = default(TVector3);
                     TVector3 snd = default(TVector3);
@@ -100,17 +100,17 @@ public class CZonaSeleccionFachada : CZonaSeleccion
                     TVector3 v4 = default(TVector3);
                     TVector3 v5 = default(TVector3);
                     GetFachada().GetBaseFachada(ref v4, ref v5);
-                    float num = 0f;
-                    float num2 = 0f;
-                    UtilGeometry.GEOM_CalculateSegmentLineIntersection(v, v2, Org, Dir, ref v3, ref num, ref num2);
+                    float tBase = 0f;
+                    float tRayo = 0f;
+                    UtilGeometry.GEOM_CalculateSegmentLineIntersection(v, v2, Org, Dir, ref v3, ref tBase, ref tRayo);
                     TVector3 v6 = default(TVector3);
                     // The intersection parameter along the base is clamped: below 0 the first base
                     // end is used, above 1 the second.
-                    if (num < 0f)
+                    if (tBase < 0f)
                     {
                         v6 = v4;
                     }
-                    else if (num > 1f)
+                    else if (tBase > 1f)
                     {
                         v6 = v5;
                     }
@@ -118,38 +118,38 @@ public class CZonaSeleccionFachada : CZonaSeleccion
                     {
                         v6.x = v3.x;
                         v6.y = v3.y;
-                        // num2 is the parameter along a ray 200 units tall, so the z drops from
-                        // fst.z by num2 * 200.
-                        v6.z = fst.z - num2 * 200f;
+                        // tRayo is the parameter along a ray 200 units tall, so the z drops from
+                        // fst.z by tRayo * 200.
+                        v6.z = fst.z - tRayo * 200f;
                     }
 
                     // Being inside the projected polygon is not enough; the facade also has to
                     // accept the world point found on its base.
-                    flag = poly2dMapa && GetFachada().EstaPuntoEnZonaValida(v6);
+                    result = poly2dMapa && GetFachada().EstaPuntoEnZonaValida(v6);
                 }
             }
 
             s_Poly_Temp1.End();
         }
 
-        return flag;
+        return result;
     }
 
     protected override bool ContieneAlPunto(CTransformacionMundo pTrans, TRect RectSeleccion, TVectorI2 PosMapaSel)
     {
-        bool flag = false;
+        bool result = false;
         if (pTrans != null)
         {
             bool poly2dMapa = GetPoly2dMapa(pTrans, s_Poly_Temp1);
             if (EsVisiblePoly(s_Poly_Temp1))
             {
-                flag = poly2dMapa && Intersecciones.IntersecaBoxPoly(RectSeleccion, s_Poly_Temp1);
+                result = poly2dMapa && Intersecciones.IntersecaBoxPoly(RectSeleccion, s_Poly_Temp1);
             }
 
             s_Poly_Temp1.End();
         }
 
-        return flag;
+        return result;
     }
 
     public override bool GetTraza(CTransformacionMundo pTrans, CPolygon2_Static pPoly)
@@ -220,18 +220,18 @@ public class CZonaSeleccionFachada : CZonaSeleccion
         TVector2 pntMapa = default(TVector2);
         uint numPuntos = m_pFachada.GetNumPuntos();
         pPoly.Init(numPuntos);
-        for (uint num = 0u; num < numPuntos; num++)
+        for (uint i = 0u; i < numPuntos; i++)
         {
-            TVector3 vector = m_pFachada.GetPunto(num);
+            TVector3 vector = m_pFachada.GetPunto(i);
             // When the facade asks for it, every vertex from index 2 on is raised by 100 units,
             // making the selectable area taller.
-            if (num > 1 && m_pFachada.AmpliarAlturaZonaSel())
+            if (i > 1 && m_pFachada.AmpliarAlturaZonaSel())
             {
                 vector.z += 100f;
             }
 
             PuntoDelanteNearPlane(pTrans, vector, ref pntMapa);
-            pPoly.SetVertex(num, pntMapa);
+            pPoly.SetVertex(i, pntMapa);
         }
 
         return true;
@@ -259,22 +259,22 @@ public class CZonaSeleccionFachada : CZonaSeleccion
             TVector3 v = default(TVector3);
             TVector3 v2 = default(TVector3);
             uint numPuntos = pFachada.GetNumPuntos();
-            for (uint num = 0u; num < numPuntos; num++)
+            for (uint i0 = 0u; i0 < numPuntos; i0++)
             {
                 // Indexes wrap to 0 at the end, so the last edges pair with the first point.
-                uint num2 = ((num < numPuntos - 1) ? (num + 1) : 0u);
-                uint num3 = ((num2 < numPuntos - 1) ? (num2 + 1) : 0u);
-                GlobalMembers.SubVector(ref v, pFachada.GetPunto(num2), pFachada.GetPunto(num));
+                uint i1 = ((i0 < numPuntos - 1) ? (i0 + 1) : 0u);
+                uint i2 = ((i1 < numPuntos - 1) ? (i1 + 1) : 0u);
+                GlobalMembers.SubVector(ref v, pFachada.GetPunto(i1), pFachada.GetPunto(i0));
                 GlobalMembers.NormalizeVector(ref v);
-                GlobalMembers.SubVector(ref v2, pFachada.GetPunto(num3), pFachada.GetPunto(num2));
+                GlobalMembers.SubVector(ref v2, pFachada.GetPunto(i2), pFachada.GetPunto(i1));
                 GlobalMembers.NormalizeVector(ref v2);
                 // The first turn that differs from 0 radians wins; the defaults 0, 1, 2 stay when
                 // every point lies on one line.
                 if (math.acos(v.x * v2.x + v.y * v2.y + v.z * v2.z) != 0f)
                 {
-                    m_i0 = num;
-                    m_i1 = num2;
-                    m_i2 = num3;
+                    m_i0 = i0;
+                    m_i1 = i1;
+                    m_i2 = i2;
                     break;
                 }
             }
@@ -289,27 +289,27 @@ public class CZonaSeleccionFachada : CZonaSeleccion
         }
 
         TVector3 v = default(TVector3);
-        float num = -1f;
+        float maxDist2 = -1f;
         pCentro = TVector3.Zero;
         uint numPuntos = pFachada.GetNumPuntos();
-        for (uint num2 = 0u; num2 < numPuntos; num2++)
+        for (uint i = 0u; i < numPuntos; i++)
         {
-            GlobalMembers.AddVector(ref pCentro, pCentro, pFachada.GetPunto(num2));
+            GlobalMembers.AddVector(ref pCentro, pCentro, pFachada.GetPunto(i));
         }
 
         GlobalMembers.ScaleVector(ref pCentro, pCentro, 1f / (float)numPuntos);
-        for (uint num3 = 0u; num3 < numPuntos; num3++)
+        for (uint i = 0u; i < numPuntos; i++)
         {
-            GlobalMembers.SubVector(ref v, pFachada.GetPunto(num3), pCentro);
+            GlobalMembers.SubVector(ref v, pFachada.GetPunto(i), pCentro);
             // Squared lengths are compared, and one square root is taken at the end.
-            float num4 = GlobalMembers.Mod2Vector(v);
-            if (num4 > num)
+            float dist2 = GlobalMembers.Mod2Vector(v);
+            if (dist2 > maxDist2)
             {
-                num = num4;
+                maxDist2 = dist2;
             }
         }
 
-        pRadio = math.sqrt(num);
+        pRadio = math.sqrt(maxDist2);
     }
 
     public override void GenerateOutline(ZoneOutlineInstance anOutline)

@@ -58,14 +58,14 @@ public class RailPathFinder
                 if (trailHeuristicNode != RailPathFinder.s_sentinel && pDestRailPath.InitAristas(trailHeuristicNode.GetDepth()) == (int)TBool.TB_FALSE && pDestRailPath.InitNodos(trailHeuristicNode.GetDepth() + 1u) == (int)TBool.TB_FALSE)
                 {
                     // Walks from the goal back through the fathers and fills the ids from the last
-                    // slot down. num wraps past zero only after the start node, whose father is
+                    // slot down. indiceArista wraps past zero only after the start node, whose father is
                     // null, ends the loop.
-                    uint num = trailHeuristicNode.GetDepth() - 1u;
+                    uint indiceArista = trailHeuristicNode.GetDepth() - 1u;
                     while (trailHeuristicNode != null)
                     {
-                        pDestRailPath.GetDirPosicionIdxArista(num).anIndex = trailHeuristicNode.GetpArista().uId;
+                        pDestRailPath.GetDirPosicionIdxArista(indiceArista).anIndex = trailHeuristicNode.GetpArista().uId;
                         trailHeuristicNode = trailHeuristicNode.GetpFather();
-                        num -= 1u;
+                        indiceArista -= 1u;
                     }
                     result = pDestRailPath.CreaNodosAPartirDeAristas();
                 }
@@ -155,33 +155,33 @@ public class RailPathFinder
       TVector3 pPosFinal,
       float fTFinal)
     {
-        TRailNodo[] array = Arrays.NewArray<TRailNodo>(2);
+        TRailNodo[] nodos = Arrays.NewArray<TRailNodo>(2);
         TRailArista pArista = pCurrHNode.GetpArista();
         // Removes the node from the open list before expanding it; the pool keeps it alive, so it
         // can still serve as a father.
         RailPathFinder.DeleteNode(pCurrHNode);
-        array[0] = pArista.pNodo0;
-        array[1] = pArista.pNodo1;
-        for (uint num = 0u; num < 2u; num += 1u)
+        nodos[0] = pArista.pNodo0;
+        nodos[1] = pArista.pNodo1;
+        for (uint indiceNodo = 0u; indiceNodo < 2u; indiceNodo += 1u)
         {
-            for (uint num2 = 0u; num2 < array[(int)num].uNumAristasSalientes; num2 += 1u)
+            for (uint indiceSaliente = 0u; indiceSaliente < nodos[(int)indiceNodo].uNumAristasSalientes; indiceSaliente += 1u)
             {
-                TRailArista trailArista = array[(int)num].ppAristasSalientes[(int)num2];
+                TRailArista trailArista = nodos[(int)indiceNodo].ppAristasSalientes[(int)indiceSaliente];
                 bool bAristaInicial = RailPathFinder.EsSentidoHipoteticoAristaDestinoDefecto(pArista, trailArista);
                 // Gives the end the current segment was entered from. SonAristasUnibles uses it to
                 // forbid leaving through the same end.
                 uint nParam = (pCurrHNode.GetpFather() != null) ? pCurrHNode.GetFatherParam() : RailPathFinder.s_uNodoEntrada;
-                if (trailArista != null && RailPathFinder.SonAristasUnibles(pArista, trailArista, array[(int)num], nParam, nFlags))
+                if (trailArista != null && RailPathFinder.SonAristasUnibles(pArista, trailArista, nodos[(int)indiceNodo], nParam, nFlags))
                 {
                     // Inactive segments or segments already visited in this direction only go to
                     // the revisit branch. That branch accepts only a segment that is both the
                     // start and the target, which lets a loop return to its own segment.
                     if (!trailArista.EstaVisitada(bAristaInicial) && trailArista.bActiva)
                     {
-                        RailPathFinder.ExpandeArista_NoVisitada(pSentinel, pCurrHNode, trailArista, pEndArista, pPosInicial, pSrcSector, pPosFinal, array[(int)num], num);
+                        RailPathFinder.ExpandeArista_NoVisitada(pSentinel, pCurrHNode, trailArista, pEndArista, pPosInicial, pSrcSector, pPosFinal, nodos[(int)indiceNodo], indiceNodo);
                     } else
                     {
-                        RailPathFinder.ExpandeArista_Visitada(pSentinel, pCurrHNode, trailArista, pInitArista, pEndArista, pPosInicial, pSrcSector, pPosFinal, fTFinal, array[(int)num], num);
+                        RailPathFinder.ExpandeArista_Visitada(pSentinel, pCurrHNode, trailArista, pInitArista, pEndArista, pPosInicial, pSrcSector, pPosFinal, fTFinal, nodos[(int)indiceNodo], indiceNodo);
                     }
                 }
             }
@@ -352,38 +352,38 @@ public class RailPathFinder
     }
     private static bool ExisteContinuidad(TRailArista pSrc, TRailArista pDest)
     {
-        int num = -1;
-        int num2 = -1;
+        int extremoSrc = -1;
+        int extremoDest = -1;
         bool result = false;
         if (pSrc != null && pDest != null && pSrc.pNodo0 != null && pSrc.pNodo1 != null && pDest.pNodo0 != null && pDest.pNodo1 != null)
         {
             if (pSrc.pNodo0 == pDest.pNodo0)
             {
-                num = 0;
-                num2 = 0;
+                extremoSrc = 0;
+                extremoDest = 0;
             }
             else if (pSrc.pNodo0 == pDest.pNodo1)
             {
-                num = 0;
-                num2 = 1;
+                extremoSrc = 0;
+                extremoDest = 1;
             }
             else if (pSrc.pNodo1 == pDest.pNodo0)
             {
-                num = 1;
-                num2 = 0;
+                extremoSrc = 1;
+                extremoDest = 0;
             }
             else if (pSrc.pNodo1 == pDest.pNodo1)
             {
-                num = 1;
-                num2 = 1;
+                extremoSrc = 1;
+                extremoDest = 1;
             }
-            if (num != -1 && num2 != -1)
+            if (extremoSrc != -1 && extremoDest != -1)
             {
                 TVector2 a;
                 // Tangents are turned to point away from the shared junction on the source side
                 // and onward on the destination side. The join is smooth only if the two point the
                 // same way.
-                if (num == 0)
+                if (extremoSrc == 0)
                 {
                     a = new TVector2(-pSrc.vec2VecControlR1.x, -pSrc.vec2VecControlR1.y);
                 }
@@ -392,7 +392,7 @@ public class RailPathFinder
                     a = new TVector2(pSrc.vec2VecControlR4.x, pSrc.vec2VecControlR4.y);
                 }
                 TVector2 a2;
-                if (num2 == 0)
+                if (extremoDest == 0)
                 {
                     a2 = new TVector2(pDest.vec2VecControlR1.x, pDest.vec2VecControlR1.y);
                 }
@@ -463,14 +463,14 @@ public class RailPathFinder
             {
                 esSentidoDef = (uNumNodoExpandiendose == 1u);
             }
-            float num = RailPathFinder.GetCost(pArista, pDestArista, pCurrHNode.GetpFather() == null, pPosInicial, pPosFinal, pSrcSector);
+            float coste = RailPathFinder.GetCost(pArista, pDestArista, pCurrHNode.GetpFather() == null, pPosInicial, pPosFinal, pSrcSector);
             // Travelling in the default direction doubles the step cost, so reverse running is
             // favoured when the other costs are equal.
             if (esSentidoDef)
             {
-                num *= 2f;
+                coste *= 2f;
             }
-            trailHeuristicNode.SetG(pCurrHNode.GetG() + num);
+            trailHeuristicNode.SetG(pCurrHNode.GetG() + coste);
             trailHeuristicNode.SetH(RailPathFinder.GetEstimation(pDestArista, pEndArista, false, pPosInicial, pPosFinal, pSrcSector));
             trailHeuristicNode.SetRailArista(pDestArista);
             trailHeuristicNode.SetFatherParam((uint)((pDestArista.pNodo0 == pNodoExpandiendose) ? 0 : 1));
@@ -501,8 +501,7 @@ public class RailPathFinder
         RailPathFinder.TRailHeuristicNode trailHeuristicNode = new RailPathFinder.TRailHeuristicNode();
         if (pSentinel != null && pCurrHNode != null && pDestArista != null && pInitArista != null && pEndArista != null && pSrcSector != null && pNodoExpandiendose != null && pDestArista == pInitArista && pDestArista == pEndArista)
         {
-            float num = pCurrHNode.GetG();
-            trailHeuristicNode.SetG(num);
+            trailHeuristicNode.SetG(pCurrHNode.GetG());
             // Zero estimate and the target parameter mean the re-entered start segment is treated
             // as the goal for arrival checks.
             trailHeuristicNode.SetH(0f);
@@ -528,9 +527,9 @@ public class RailPathFinder
     {
         if (pDestPath != null)
         {
-            for (uint num = 0u; num < pDestPath.GetNumNodos(); num += 1u)
+            for (uint i = 0u; i < pDestPath.GetNumNodos(); i += 1u)
             {
-                pDestPath.GetNodo(num);
+                pDestPath.GetNodo(i);
             }
         }
     }
