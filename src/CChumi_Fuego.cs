@@ -17,8 +17,8 @@ public class CChumi_Fuego : CChuminada
 		// the effect.
 		this.End();
 		this.BorraVars();
-		bool flag = base.Init() == 1;
-		if (!flag)
+		bool fallo = base.Init() == 1;
+		if (!fallo)
 		{
 			this.m_iEscenario = iEscenario;
 			this.m_uDuracion = uDuracion;
@@ -47,8 +47,7 @@ public class CChumi_Fuego : CChuminada
 
 	public override void End()
 	{
-		bool flag = this.IsOk();
-		if (flag)
+		if (this.IsOk())
 		{
 			this.LiberaVars();
 			this.m_bOk = false;
@@ -59,13 +58,11 @@ public class CChumi_Fuego : CChuminada
 	{
 		// Duration stops at zero instead of wrapping the unsigned counter; from then on the system
 		// is switched off every tick.
-		bool flag = this.m_uDuracion > 0u;
-		if (flag)
+		if (this.m_uDuracion > 0u)
 		{
 			this.m_uDuracion -= 1u;
 		}
-		bool flag2 = this.m_uDuracion == 0u;
-		if (flag2)
+		if (this.m_uDuracion == 0u)
 		{
 			this.m_pSystem.DesactivarSistema();
 		}
@@ -83,8 +80,7 @@ public class CChumi_Fuego : CChuminada
 		// The dynamic visual is removed from the scenario's visual manager; if the scenario or its
 		// manager is gone, that step is skipped.
 		CDescEscenario descEscenario = Globals.g_pMundo.GetDescEscenario(this.m_iEscenario);
-		bool flag = descEscenario != null && descEscenario.GetEmv() != null;
-		if (flag)
+		if (descEscenario != null && descEscenario.GetEmv() != null)
 		{
 			descEscenario.GetEmv().BorrarVisualDinamico(this.m_pVisualDinamico);
 		}
@@ -100,8 +96,7 @@ public class CChumi_Fuego : CChuminada
 
 	public int MiSav(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			// On load the particle system and visual are rebuilt from the restored fields, so this
 			// must run after all of them have been read.
@@ -118,8 +113,7 @@ public class CChumi_Fuego : CChuminada
 		};
 		// Always true because the array was just created, so CreaFuego reports success even when
 		// the named bitmap is missing.
-		bool flag = panimaciones != null;
-		if (flag)
+		if (panimaciones != null)
 		{
 			this.m_pSystem = new CPSystemLanzaLLamas();
 			this.m_pSystem.Init(GameToUnity.ParticleSystem.Fire, this.m_Posicion, this.m_Direccion, this.m_iEscenario);
@@ -142,14 +136,12 @@ public class CChumi_Fuego : CChuminada
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		base.Serialise(_pRW);
-		bool flag2 = this.IsOk();
-		if (flag2)
+		if (this.IsOk())
 		{
 			this.m_iEscenario = _pRW.savType(this.m_iEscenario);
 			this.m_uRadio = _pRW.savType(this.m_uRadio);

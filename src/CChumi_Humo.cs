@@ -11,8 +11,8 @@ public class CChumi_Humo : CChuminada
 
 	public virtual int Init(int _iEscenario, TVector3 _tPos, uint _uNumParticulas, uint _uEsperaCreacion, bool _bDark, uint _uDuracion, TVector3 _pVel)
 	{
-		bool flag = base.Init() == 1;
-		if (!flag)
+		bool fallo = base.Init() == 1;
+		if (!fallo)
 		{
 			this.m_iEscenario = _iEscenario;
 			this.m_uDuracion = _uDuracion;
@@ -21,8 +21,7 @@ public class CChumi_Humo : CChuminada
 			this.m_uEsperaCreacion = _uEsperaCreacion;
 			this.m_bDark = _bDark;
 			// A velocity is used only when valid; otherwise the column stays still.
-			bool flag2 = _pVel.IsValid();
-			if (flag2)
+			if (_pVel.IsValid())
 			{
 				this.m_vVel = _pVel;
 				this.m_bHayVel = true;
@@ -48,8 +47,7 @@ public class CChumi_Humo : CChuminada
 
 	public override void End()
 	{
-		bool flag = this.IsOk();
-		if (flag)
+		if (this.IsOk())
 		{
 			this.LiberaVars();
 			this.m_bOk = false;
@@ -58,13 +56,11 @@ public class CChumi_Humo : CChuminada
 
 	public override void Run()
 	{
-		bool flag = !this.m_bAcabado;
-		if (flag)
+		if (!this.m_bAcabado)
 		{
 			// Duration counts down to zero, then the system is switched off once and marked
 			// finished so it is not switched off again.
-			bool flag2 = this.m_uDuracion != 0u;
-			if (flag2)
+			if (this.m_uDuracion != 0u)
 			{
 				this.m_uDuracion -= 1u;
 			}
@@ -74,8 +70,7 @@ public class CChumi_Humo : CChuminada
 				this.m_bAcabado = true;
 			}
 		}
-		bool hayVel = this.m_bHayVel;
-		if (hayVel)
+		if (this.m_bHayVel)
 		{
 			// With a velocity the column rises one unit per tick and its velocity decays to 88
 			// percent each tick, for example 10, 8.8, 7.744.
@@ -97,8 +92,7 @@ public class CChumi_Humo : CChuminada
 
 	public void LiberaVars()
 	{
-		bool flag = this.m_pSmokeSystem != null;
-		if (flag)
+		if (this.m_pSmokeSystem != null)
 		{
 			this.m_pSmokeSystem.End();
 		}
@@ -119,8 +113,7 @@ public class CChumi_Humo : CChuminada
 
 	public int Sav(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			// The smoke system is rebuilt on load; a finished column is rebuilt already switched
 			// off.
@@ -129,15 +122,13 @@ public class CChumi_Humo : CChuminada
 		CChumi_Humo.TParticula tparticula = null;
 		// Loops over the saved logical particle count, reusing one temporary particle for every
 		// entry.
-		for (uint num = 0u; num < this.m_uNumParticulasLogicas; num += 1u)
+		for (uint i = 0u; i < this.m_uNumParticulasLogicas; i += 1u)
 		{
-			bool flag2 = tparticula == null;
-			if (flag2)
+			if (tparticula == null)
 			{
 				tparticula = new CChumi_Humo.TParticula();
 			}
-			bool flag3 = _pRW.IsReading();
-			if (flag3)
+			if (_pRW.IsReading())
 			{
 				tparticula.pParticula.Init(null);
 			}
@@ -151,13 +142,11 @@ public class CChumi_Humo : CChuminada
 		bool result = false;
 		this.m_pSmokeSystem = new CPSystemSmoke();
 		// Init returning 1 means failure; 150 is passed as a fixed fourth argument.
-		bool flag = this.m_pSmokeSystem.Init(this.m_uNumParticulas, this.m_uEsperaCreacion, null, 150u) != 1;
-		if (flag)
+		if (this.m_pSmokeSystem.Init(this.m_uNumParticulas, this.m_uEsperaCreacion, null, 150u) != 1)
 		{
 			this.m_pSmokeSystem.SetPos(this.m_Posicion);
 			this.m_pSmokeSystem.SetDark(this.m_bDark);
-			bool flag2 = !this.m_bAcabado;
-			if (flag2)
+			if (!this.m_bAcabado)
 			{
 				this.m_pSmokeSystem.ActivarSistema(false);
 			}
@@ -177,14 +166,12 @@ public class CChumi_Humo : CChuminada
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		base.Serialise(_pRW);
-		bool flag2 = this.IsOk();
-		if (flag2)
+		if (this.IsOk())
 		{
 			this.m_iEscenario = _pRW.savType(this.m_iEscenario);
 			// The finished flag is read before Sav rebuilds the system, so crea_particulas knows

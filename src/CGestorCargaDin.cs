@@ -91,15 +91,15 @@ public abstract class CGestorCargaDin
 			CVirtualEscenario escenario = GetEscenario(uEscenario);
 			if (escenario != null)
 			{
-				float num = 0f;
-				for (uint num2 = 0u; num2 < escenario.GetNumZooms(); num2++)
+				float mejorZoomBase = 0f;
+				for (uint i = 0u; i < escenario.GetNumZooms(); i++)
 				{
-					float zoomBase = GetZoomBase(uEscenario, uVista, num2);
-					// Requiring zoomBase > num also rules out the -1 returned for invalid entries.
-					if (zoomBase <= fZoomMundo && zoomBase > num)
+					float zoomBase = GetZoomBase(uEscenario, uVista, i);
+					// Requiring zoomBase > mejorZoomBase also rules out the -1 returned for invalid entries.
+					if (zoomBase <= fZoomMundo && zoomBase > mejorZoomBase)
 					{
-						result = num2;
-						num = zoomBase;
+						result = i;
+						mejorZoomBase = zoomBase;
 					}
 				}
 			}
@@ -112,22 +112,22 @@ public abstract class CGestorCargaDin
 	/// </summary>
 	public bool IsZoomPresent(uint uEscenario, uint uVista, uint uNivelZoom)
 	{
-		bool flag = false;
+		bool result = false;
 		if (IsOk())
 		{
 			CVirtualEscenario escenario = GetEscenario(uEscenario);
 			if (escenario != null)
 			{
-				for (uint num = 0u; num < escenario.GetNumZooms() && !flag; num++)
+				for (uint i = 0u; i < escenario.GetNumZooms() && !result; i++)
 				{
-					if (escenario.GetLinkVBitmap(uVista, num).uNivelZoom == uNivelZoom)
+					if (escenario.GetLinkVBitmap(uVista, i).uNivelZoom == uNivelZoom)
 					{
-						flag = true;
+						result = true;
 					}
 				}
 			}
 		}
-		return flag;
+		return result;
 	}
 
 	public uint GetSeekTime()
@@ -188,9 +188,9 @@ public class CVirtualBitmapYUV
 		if (IsOk())
 		{
 			m_TablaCambiosYUV = null;
-			for (uint num = 0u; num < GetAltoBloques(); num++)
+			for (uint i = 0u; i < GetAltoBloques(); i++)
 			{
-				m_papausIndiceBloques[num] = null;
+				m_papausIndiceBloques[i] = null;
 			}
 			m_papausIndiceBloques = null;
 		}
@@ -253,9 +253,9 @@ public class CVirtualBitmapYUV
 			m_papausIndiceBloques = new ushort[(int)GetAltoBloques()][];
 			if (m_papausIndiceBloques != null)
 			{
-				for (uint num = 0u; num < GetAltoBloques(); num++)
+				for (uint i = 0u; i < GetAltoBloques(); i++)
 				{
-					m_papausIndiceBloques[num] = new ushort[(int)GetAnchoBloques()];
+					m_papausIndiceBloques[i] = new ushort[(int)GetAnchoBloques()];
 				}
 			}
 		}
@@ -295,11 +295,11 @@ public class CVirtualBitmapYUV
 		{
 			cDescEscenario.GetEmv();
 		}
-		for (uint num = 0u; num < m_uNumCambiosBloquesYUV; num++)
+		for (uint i = 0u; i < m_uNumCambiosBloquesYUV; i++)
 		{
-			if (m_TablaCambiosYUV[num].idCambio == idCambio)
+			if (m_TablaCambiosYUV[i].idCambio == idCambio)
 			{
-				SetBlockIndex(m_TablaCambiosYUV[num].uX, m_TablaCambiosYUV[num].uY, m_TablaCambiosYUV[num].uIdx);
+				SetBlockIndex(m_TablaCambiosYUV[i].uX, m_TablaCambiosYUV[i].uY, m_TablaCambiosYUV[i].uIdx);
 			}
 		}
 	}
@@ -335,15 +335,15 @@ public class CVirtualEscenario
 	{
 		if (IsOk())
 		{
-			for (uint num = 0u; num < GetNumVistas(); num++)
+			for (uint i = 0u; i < GetNumVistas(); i++)
 			{
-				if (m_papaLinksVBitmapsYUV[num] != null)
+				if (m_papaLinksVBitmapsYUV[i] != null)
 				{
-					for (uint num2 = 0u; num2 < GetNumZooms(); num2++)
+					for (uint j = 0u; j < GetNumZooms(); j++)
 					{
-						m_papaLinksVBitmapsYUV[num][num2].pBitmapYUV = null;
+						m_papaLinksVBitmapsYUV[i][j].pBitmapYUV = null;
 					}
-					m_papaLinksVBitmapsYUV[num] = null;
+					m_papaLinksVBitmapsYUV[i] = null;
 				}
 			}
 			m_papaLinksVBitmapsYUV = null;
@@ -388,14 +388,14 @@ public class CVirtualEscenario
 			m_papaLinksVBitmapsYUV = new TLinkVirtualBitmapYUV[(int)GetNumVistas()][];
 			if (m_papaLinksVBitmapsYUV != null)
 			{
-				for (uint num = 0u; num < GetNumVistas(); num++)
+				for (uint i = 0u; i < GetNumVistas(); i++)
 				{
-					m_papaLinksVBitmapsYUV[num] = Arrays.NewArray<TLinkVirtualBitmapYUV>(GetNumZooms());
-					for (uint num2 = 0u; num2 < GetNumZooms(); num2++)
+					m_papaLinksVBitmapsYUV[i] = Arrays.NewArray<TLinkVirtualBitmapYUV>(GetNumZooms());
+					for (uint j = 0u; j < GetNumZooms(); j++)
 					{
-						m_papaLinksVBitmapsYUV[num][num2].uNivelZoom = 0u;
-						m_papaLinksVBitmapsYUV[num][num2].uIdentificadorBloques = 0u;
-						m_papaLinksVBitmapsYUV[num][num2].pBitmapYUV = new CVirtualBitmapYUV();
+						m_papaLinksVBitmapsYUV[i][j].uNivelZoom = 0u;
+						m_papaLinksVBitmapsYUV[i][j].uIdentificadorBloques = 0u;
+						m_papaLinksVBitmapsYUV[i][j].pBitmapYUV = new CVirtualBitmapYUV();
 					}
 				}
 			}

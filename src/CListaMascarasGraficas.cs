@@ -100,12 +100,12 @@ public class CListaMascarasGraficas : CContenedorMascarasGraficas
 	/// </summary>
 	public override int InicioRaster(TRect rRect)
 	{
-		int num = 0;
-		for (uint num2 = 0u; num2 < m_uFinal && num == 0; num2++)
+		int result = 0;
+		for (uint i = 0u; i < m_uFinal && result == 0; i++)
 		{
-			num = m_papMascaras[num2].InicioRaster(num2, rRect);
+			result = m_papMascaras[i].InicioRaster(i, rRect);
 		}
-		return num;
+		return result;
 	}
 
 	public override int GetMascara(int iLinea, int iSkip, int iAncho, byte[] _pBuffer, int iDetailG = 0)
@@ -155,7 +155,7 @@ public class CListaMascarasGraficas : CContenedorMascarasGraficas
 	/// </summary>
 	public override CContenedorMascarasGraficas CrearSubConjuntoMascaras(TRect rect, uint uZ = 0u)
 	{
-		int num = 0;
+		int result = 0;
 		CListaMascarasGraficas cListaMascarasGraficas;
 		if (s_bUsandoListaEstatica)
 		{
@@ -166,11 +166,11 @@ public class CListaMascarasGraficas : CContenedorMascarasGraficas
 			cListaMascarasGraficas = s_ListaStatic;
 		}
 		cListaMascarasGraficas.Init(m_uFinal, bEsSubConjunto: true);
-		for (uint num2 = 0u; num2 < m_uFinal && num == 0; num2++)
+		for (uint i = 0u; i < m_uFinal && result == 0; i++)
 		{
-			if (GlobalMembers.Intersect(m_papMascaras[num2].GetRegEnMapa(), rect))
+			if (GlobalMembers.Intersect(m_papMascaras[i].GetRegEnMapa(), rect))
 			{
-				cListaMascarasGraficas.AddMascara(m_papMascaras[num2]);
+				cListaMascarasGraficas.AddMascara(m_papMascaras[i]);
 			}
 		}
 		cListaMascarasGraficas.m_iDetalleBase = m_iDetalleBase;
@@ -200,13 +200,13 @@ public class CListaMascarasGraficas : CContenedorMascarasGraficas
 	/// </summary>
 	public void ClipeaListaMascaras(CListaMascarasGraficas pListaMascaras, TRect Rect, uint uZ = 0u)
 	{
-		int num = 0;
+		int result = 0;
 		pListaMascaras.Clear();
-		for (uint num2 = 0u; num2 < m_uFinal && num == 0; num2++)
+		for (uint i = 0u; i < m_uFinal && result == 0; i++)
 		{
-			if (GlobalMembers.Intersect(m_papMascaras[num2].GetRegEnMapa(), Rect))
+			if (GlobalMembers.Intersect(m_papMascaras[i].GetRegEnMapa(), Rect))
 			{
-				pListaMascaras.AddMascara(m_papMascaras[num2]);
+				pListaMascaras.AddMascara(m_papMascaras[i]);
 			}
 		}
 		pListaMascaras.m_iDetalleBase = m_iDetalleBase;

@@ -27,11 +27,11 @@ public class CListaReglas : ISavRWSerialise {
             if (m_uCantReglas > 0) {
                 m_papReglas = new CRegla[m_uCantReglas];
             }
-            for (uint num = 0u; num < m_uCantReglas; num++) {
-                CMsb byIndex = _data.GetByIndex((int)num);
+            for (uint i = 0u; i < m_uCantReglas; i++) {
+                CMsb byIndex = _data.GetByIndex((int)i);
                 CRegla cRegla = new CRegla();
                 cRegla.Init(byIndex);
-                m_papReglas[num] = cRegla;
+                m_papReglas[i] = cRegla;
             }
         }
         if (!m_bOk) {
@@ -43,9 +43,9 @@ public class CListaReglas : ISavRWSerialise {
     public void End() {
         if (m_bOk) {
             if (m_papReglas != null) {
-                for (uint num = 0u; num < m_uCantReglas; num++) {
-                    if (m_papReglas[num] != null) {
-                        m_papReglas[num] = null;
+                for (uint i = 0u; i < m_uCantReglas; i++) {
+                    if (m_papReglas[i] != null) {
+                        m_papReglas[i] = null;
                     }
                 }
                 m_papReglas = null;
@@ -59,44 +59,44 @@ public class CListaReglas : ISavRWSerialise {
     /// zero the array is null and the loops never index it.
     /// </summary>
     public void RecibeEvento(uint _ev) {
-        for (uint num = 0u; num < m_uCantReglas; num++) {
-            m_papReglas[num].RecibeEvento(_ev, 0u);
+        for (uint i = 0u; i < m_uCantReglas; i++) {
+            m_papReglas[i].RecibeEvento(_ev, 0u);
         }
     }
 
     public void NotificaBichoDestruido(CBicho pBicho) {
-        for (uint num = 0u; num < m_uCantReglas; num++) {
-            m_papReglas[num].NotificaBichoDestruido(pBicho);
+        for (uint i = 0u; i < m_uCantReglas; i++) {
+            m_papReglas[i].NotificaBichoDestruido(pBicho);
         }
     }
 
     public void NotificaBichoCogido(CBicho pBichoContenido, CBicho pBichoContenedor) {
-        for (uint num = 0u; num < m_uCantReglas; num++) {
-            m_papReglas[num].NotificaBichoCogido(pBichoContenido, pBichoContenedor);
+        for (uint i = 0u; i < m_uCantReglas; i++) {
+            m_papReglas[i].NotificaBichoCogido(pBichoContenido, pBichoContenedor);
         }
     }
 
     public void NotificaBichoSoltado(CBicho pBichoDesContenido, CBicho pBichoContenedor) {
-        for (uint num = 0u; num < m_uCantReglas; num++) {
-            m_papReglas[num].NotificaBichoSoltado(pBichoDesContenido, pBichoContenedor);
+        for (uint i = 0u; i < m_uCantReglas; i++) {
+            m_papReglas[i].NotificaBichoSoltado(pBichoDesContenido, pBichoContenedor);
         }
     }
 
     public void PostCargaBichos() {
-        for (uint num = 0u; num < m_uCantReglas; num++) {
-            m_papReglas[num].PostCargaBichos();
+        for (uint i = 0u; i < m_uCantReglas; i++) {
+            m_papReglas[i].PostCargaBichos();
         }
     }
 
     public void Run() {
-        for (uint num = 0u; num < m_uCantReglas; num++) {
-            m_papReglas[num].Run();
+        for (uint i = 0u; i < m_uCantReglas; i++) {
+            m_papReglas[i].Run();
         }
     }
 
     public void AntesPrimerRun() {
-        for (uint num = 0u; num < m_uCantReglas; num++) {
-            m_papReglas[num].AntesPrimerRun();
+        for (uint i = 0u; i < m_uCantReglas; i++) {
+            m_papReglas[i].AntesPrimerRun();
         }
     }
 

@@ -153,7 +153,7 @@ public abstract class ISavRW
 
 	public void SavSerialiseDictionary<T>(Dictionary<string, T> aDictionary) where T : ISavRWSerialise, new()
 	{
-		int num = this.savType(aDictionary != null ? aDictionary.Count : 0);
+		int count = this.savType(aDictionary != null ? aDictionary.Count : 0);
 		if (this.IsWriting())
 		{
 			foreach (KeyValuePair<string, T> keyValuePair in aDictionary)
@@ -164,7 +164,7 @@ public abstract class ISavRW
 		}
 		else
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				string anObject = this.savType((string)null);
 				T t = Activator.CreateInstance<T>();
@@ -508,8 +508,8 @@ public abstract class ISavRW
 		if (this.IsWriting())
 		{
 			CArea[] elementos = aList.m_paElementos;
-			int num = aList.Cuenta();
-			for (int i = 0; i < num; i++)
+			int numElementos = aList.Cuenta();
+			for (int i = 0; i < numElementos; i++)
 			{
 				CArea cArea = elementos[i];
 				this.savType(CArea.RegistroName(cArea));
@@ -580,12 +580,12 @@ public abstract class ISavRW
 
 	public CBicho[] savPtrArray(CBicho[] anArray)
 	{
-		int num = this.savType((anArray != null) ? anArray.Length : 0);
-		if (this.IsReading() && num > 0)
+		int count = this.savType((anArray != null) ? anArray.Length : 0);
+		if (this.IsReading() && count > 0)
 		{
-			anArray = new CBicho[num];
+			anArray = new CBicho[count];
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < count; i++)
 		{
 			anArray[i] = this.savPtr(anArray[i]);
 		}
@@ -594,12 +594,12 @@ public abstract class ISavRW
 
 	public TRailNodo[] savPtrArray(TRailNodo[] anArray)
 	{
-		int num = this.savType((anArray != null) ? anArray.Length : 0);
-		if (this.IsReading() && num > 0)
+		int count = this.savType((anArray != null) ? anArray.Length : 0);
+		if (this.IsReading() && count > 0)
 		{
-			anArray = new TRailNodo[num];
+			anArray = new TRailNodo[count];
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < count; i++)
 		{
 			anArray[i] = this.savPtr(anArray[i]);
 		}
@@ -745,13 +745,13 @@ public abstract class ISavRW
 	{
 		if (this.m_serializer.IsReading())
 		{
-			int num = this.savType(0);
-			if (num >= 0)
+			int longitud = this.savType(0);
+			if (longitud >= 0)
 			{
-				if (num > 0)
+				if (longitud > 0)
 				{
 					this.m_stringBuilder.Clear();
-					int remaining = num;
+					int remaining = longitud;
 					while (remaining > 0)
 					{
 						int read = this.m_serializer.m_stream.Read(this.m_tempBuffer, 0, Math.Min(remaining, this.m_tempBuffer.Length));
@@ -906,18 +906,18 @@ public abstract class ISavRW
 
 	public byte[] savStandardSerialise(byte[] anArray)
 	{
-		int num = this.savType((anArray != null) ? anArray.Length : -1);
+		int longitud = this.savType((anArray != null) ? anArray.Length : -1);
 		if (this.m_serializer.IsReading())
 		{
-			anArray = ((num >= 0) ? new byte[num] : null);
+			anArray = ((longitud >= 0) ? new byte[longitud] : null);
 			if (anArray != null)
 			{
-				this.m_serializer.m_stream.Read(anArray, 0, num);
+				this.m_serializer.m_stream.Read(anArray, 0, longitud);
 			}
 		}
 		else if (anArray != null)
 		{
-			this.m_serializer.m_stream.Write(anArray, 0, num);
+			this.m_serializer.m_stream.Write(anArray, 0, longitud);
 		}
 		return anArray;
 	}

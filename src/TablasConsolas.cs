@@ -727,14 +727,14 @@ public static class TablasConsolas
 		// The situation mask is computed once per call. An item is offered only if its combination
 		// flags overlap that mask and the soldier carries its FlagLleva item, unless FlagLleva is
 		// 0.
-		uint num = (uint)Misc.SeleccionaCombinacionDeItemsDisponibles(pBicho);
+		uint mascaraSituacion = (uint)Misc.SeleccionaCombinacionDeItemsDisponibles(pBicho);
 		TInfoAliado infoAliado = pBicho.GetInfoAliado();
 		TInfoItemDisponible result = null;
 		for (int i = 0; i < s_aTInfoItemsDisponibles.Length && result == null; i++)
 		{
 			// The first entry that satisfies all three conditions is returned. If there is none,
 			// the result is null, and callers must handle that case.
-			if (s_aTInfoItemsDisponibles[i].IdElem == IdElem && (s_aTInfoItemsDisponibles[i].uCombinacionesDisponible & num) != 0 && (s_aTInfoItemsDisponibles[i].FlagLleva == 0 || infoAliado.FlagsLleva.IsSetFlagNum(s_aTInfoItemsDisponibles[i].FlagLleva)))
+			if (s_aTInfoItemsDisponibles[i].IdElem == IdElem && (s_aTInfoItemsDisponibles[i].uCombinacionesDisponible & mascaraSituacion) != 0 && (s_aTInfoItemsDisponibles[i].FlagLleva == 0 || infoAliado.FlagsLleva.IsSetFlagNum(s_aTInfoItemsDisponibles[i].FlagLleva)))
 			{
 				result = s_aTInfoItemsDisponibles[i];
 			}
@@ -832,12 +832,12 @@ public static class TablasConsolas
 			return false;
 		}
 		TInfoAliado infoAliado = pBicho.GetInfoAliado();
-		bool flag = false;
+		bool puedeVigilarVentana = false;
 		if (infoAliado != null)
 		{
-			flag = infoAliado.FlagsGenerales.IsSet(1048576u);
+			puedeVigilarVentana = infoAliado.FlagsGenerales.IsSet(1048576u);
 		}
-		if (!flag)
+		if (!puedeVigilarVentana)
 		{
 			return false;
 		}
