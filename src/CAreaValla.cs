@@ -7,7 +7,7 @@ public class CAreaValla : CArea
 
 	public int Init(int iEscenario, CBicho pValla)
 	{
-		int num = 0;
+		int result = 0;
 		End();
 		BorraVars();
 		if (base.Init(iEscenario) == 0)
@@ -15,18 +15,18 @@ public class CAreaValla : CArea
 			CZonaSeleccion cZonaSeleccion = RegistroZonaSeleccion.CreaZonaSeleccion("Valla");
 			if (cZonaSeleccion != null)
 			{
-				num = ((CZonaSeleccionValla)cZonaSeleccion).Init(pValla);
-				if (num == 0)
+				result = ((CZonaSeleccionValla)cZonaSeleccion).Init(pValla);
+				if (result == 0)
 				{
 					m_pZonaSeleccion = cZonaSeleccion;
 				}
 			}
-			if (cZonaSeleccion == null || num == 1)
+			if (cZonaSeleccion == null || result == 1)
 			{
 				cZonaSeleccion = null;
 			}
 		}
-		if (num != 0)
+		if (result != 0)
 		{
 			LiberaVars();
 			base.End();
@@ -67,19 +67,19 @@ public class CAreaValla : CArea
 		TVector3 tVector3 = default(TVector3);
 		// Standard ray-segment intersection; the parameter is kept only when it falls strictly
 		// inside the segment.
-		float num = tVector.y * tVector2.x - tVector.x * tVector2.y;
-		float num2 = infoValla.PosIni.x - pNewPos.x;
-		float num3 = infoValla.PosIni.y - pNewPos.y;
-		float num4 = tVector.x * num3 - tVector.y * num2;
+		float denominador = tVector.y * tVector2.x - tVector.x * tVector2.y;
+		float dx = infoValla.PosIni.x - pNewPos.x;
+		float dy = infoValla.PosIni.y - pNewPos.y;
+		float numerador = tVector.x * dy - tVector.y * dx;
 		// Outside the segment, or when the ray is parallel, the fence midpoint (0.5) is used
 		// rather than an endpoint.
-		float num5 = ((((num > 0f && num4 >= 0f && num4 < num) || (num < 0f && num4 <= 0f && num4 > num)) ? (num4 / num) : 0.5f));
-		if (num5 >= 0f && num5 <= 1f)
+		float t = ((((denominador > 0f && numerador >= 0f && numerador < denominador) || (denominador < 0f && numerador <= 0f && numerador > denominador)) ? (numerador / denominador) : 0.5f));
+		if (t >= 0f && t <= 1f)
 		{
-			tVector3.x = infoValla.PosIni.x + tVector2.x * num5;
-			tVector3.y = infoValla.PosIni.y + tVector2.y * num5;
+			tVector3.x = infoValla.PosIni.x + tVector2.x * t;
+			tVector3.y = infoValla.PosIni.y + tVector2.y * t;
 		}
-		else if (num5 < 0f)
+		else if (t < 0f)
 		{
 			tVector3.x = infoValla.PosIni.x;
 			tVector3.y = infoValla.PosIni.y;

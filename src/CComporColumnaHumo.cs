@@ -14,9 +14,9 @@ public class CComporColumnaHumo : CCompor
 	{
 		this.End();
 		// BorraVars runs after base.Init here, unlike the other components.
-		int num = base.Init(pMsb);
+		int result = base.Init(pMsb);
 		this.BorraVars();
-		if (num == 0)
+		if (result == 0)
 		{
 			pMsb.FindKeyedVector3("POSICION", ref this.m_vPosicion, TVector3.Zero);
 			this.m_nCantidad = (uint)pMsb.FindKeyedInt("CANTIDAD", 0);
@@ -32,7 +32,7 @@ public class CComporColumnaHumo : CCompor
 			}
 			this.m_uTamano -= 1U;
 		}
-		return num;
+		return result;
 	}
 
 	public override void PostInit()
@@ -148,29 +148,29 @@ public class CComporColumnaHumo : CCompor
 					// default duration is 40, but a zero DURACION would divide by zero.
 					this.m_fParticulasPorFrame = (float)this.m_nCantidad / (float)this.m_nDuracion;
 					this.m_fCounter = this.m_fParticulasPorFrame;
-					bool flag = false;
-					bool flag2 = false;
+					bool esFuego = false;
+					bool esVapor = false;
 					// Fixed (quantity, duration, radius) triples choose a special effect. (3,10,5)
 					// gives fire, (1,100,1) or (10,9,20) give steam, and anything else gives
 					// chimney smoke chosen by OSCURO.
 					if ((this.m_nCantidad == 1U && this.m_nDuracion == 100U && this.m_uRadio == 1U) || (this.m_nCantidad == 10U && this.m_nDuracion == 9U && this.m_uRadio == 20U))
 					{
-						flag2 = true;
+						esVapor = true;
 					}
 					if (this.m_nCantidad == 3U && this.m_nDuracion == 10U && this.m_uRadio == 5U)
 					{
-						flag = true;
+						esFuego = true;
 					}
 					GameToUnity.ParticleSystem particleSystem = GameToUnity.ParticleSystem.SmokeChimneyLight;
-					if (!flag && !flag2)
+					if (!esFuego && !esVapor)
 					{
 						particleSystem = (this.m_bOscuro ? GameToUnity.ParticleSystem.SmokeChimneyDark : GameToUnity.ParticleSystem.SmokeChimneyLight);
 					}
-					else if (flag)
+					else if (esFuego)
 					{
 						particleSystem = GameToUnity.ParticleSystem.FireBBQ;
 					}
-					else if (flag2)
+					else if (esVapor)
 					{
 						particleSystem = GameToUnity.ParticleSystem.SteamConstant;
 					}

@@ -400,19 +400,19 @@ public class CEvento : ISavRWSerialise
 	/// </summary>
 	public int Init(int iMensaje, object objectParam, CSentidos pSentidos)
 	{
-		// obj is null when objectParam is not a MsgTypeContainer. The branches that read
-		// obj.m_uint depend on the sender passing one for those message numbers.
-		MsgTypeContainer obj = objectParam as MsgTypeContainer;
+		// contenedor is null when objectParam is not a MsgTypeContainer. The branches that read
+		// contenedor.m_uint depend on the sender passing one for those message numbers.
+		MsgTypeContainer contenedor = objectParam as MsgTypeContainer;
 		BorraVars();
-		if (iMensaje == 50 && Base.STR2FLI('C', 'D', 'E', 'S') == obj.m_uint)
+		if (iMensaje == 50 && Base.STR2FLI('C', 'D', 'E', 'S') == contenedor.m_uint)
 		{
 			m_Tipo = TTipoEvento.MSG_CAMION_EN_DESTINO;
-			m_uParam = obj.m_uint;
+			m_uParam = contenedor.m_uint;
 		}
-		else if (iMensaje == 50 && Base.STR2FLI('S', 'A', 'L', 'C') == obj.m_uint)
+		else if (iMensaje == 50 && Base.STR2FLI('S', 'A', 'L', 'C') == contenedor.m_uint)
 		{
 			m_Tipo = TTipoEvento.MSG_SAL_DE_CASA;
-			m_uParam = obj.m_uint;
+			m_uParam = contenedor.m_uint;
 		}
 		else if (iMensaje == 38)
 		{
@@ -424,12 +424,12 @@ public class CEvento : ISavRWSerialise
 		else if (iMensaje == 3)
 		{
 			m_Tipo = TTipoEvento.MSG_FINALIZA_SCRIPT;
-			m_uParam = obj.m_uint;
+			m_uParam = contenedor.m_uint;
 		}
 		else if (iMensaje == 50)
 		{
 			m_Tipo = TTipoEvento.MSG_CAMBIA_RUTA;
-			m_uParam = obj.m_uint;
+			m_uParam = contenedor.m_uint;
 		}
 		else if (iMensaje == 5)
 		{
@@ -445,7 +445,7 @@ public class CEvento : ISavRWSerialise
 		else if (iMensaje == 186)
 		{
 			m_Tipo = TTipoEvento.MSG_TROPEZADO_CON_CABLE;
-			m_uParam = obj.m_uint;
+			m_uParam = contenedor.m_uint;
 		}
 		else if (iMensaje == 85)
 		{

@@ -456,13 +456,13 @@ public class CGestorPasajerosEstandar : ISavRWSerialise
 
 	private int GestionPasajeroSaliendo_SiEntrando(TInfoPasajeroRecienSalido pPasajeroSalido)
 	{
-		bool flag = false;
+		bool encontrado = false;
 		m_TPasajeroEntrando_Iter.Set(m_ListaPasajerosEntrando, _bFF: true);
 		// Stops at the first entry whose guest is this passenger; returns 1 if none is found.
-		while (!flag && !m_TPasajeroEntrando_Iter.IsAtEnd)
+		while (!encontrado && !m_TPasajeroEntrando_Iter.IsAtEnd)
 		{
-			flag = ReferenceEquals(((TPasajeroEntrando)m_TPasajeroEntrando_Iter).pBichoHuesped, pPasajeroSalido.pBicho);
-			if (flag)
+			encontrado = ReferenceEquals(((TPasajeroEntrando)m_TPasajeroEntrando_Iter).pBichoHuesped, pPasajeroSalido.pBicho);
+			if (encontrado)
 			{
 				if (m_bPasajerosOrdenadosPorArriba)
 				{
@@ -479,7 +479,7 @@ public class CGestorPasajerosEstandar : ISavRWSerialise
 			}
 		}
 		m_TPasajeroEntrando_Iter.End();
-		if (!flag)
+		if (!encontrado)
 		{
 			return 1;
 		}
@@ -533,10 +533,10 @@ public class CGestorPasajerosEstandar : ISavRWSerialise
 			// that state the passenger is seated at once.
 			if (pPasajeroAEntrar.pPasajero.pAsiento.arraySecEntrar[(int)pPasajeroAEntrar.EstadoFisicoEntrada].bSec)
 			{
-				int num = (int)pPasajeroAEntrar.pPasajero.pAsiento.arraySecEntrar[(int)pPasajeroAEntrar.EstadoFisicoEntrada].uNumSec;
+				int numSecuencia = (int)pPasajeroAEntrar.pPasajero.pAsiento.arraySecEntrar[(int)pPasajeroAEntrar.EstadoFisicoEntrada].uNumSec;
 				// The entry lasts as many ticks as the chosen sequence is long.
-				uint uNumTicksRestante = (uint)pPasajeroAEntrar.pPasajero.pBicho.Anim_GetLongitudSecuencia((uint)num);
-				angulo.SetSuma(pPasajeroAEntrar.pPasajero.pBicho.GetAnimador().GetAngGenSecuencia((uint)num), m_pBicho.GetAngulo());
+				uint uNumTicksRestante = (uint)pPasajeroAEntrar.pPasajero.pBicho.Anim_GetLongitudSecuencia((uint)numSecuencia);
+				angulo.SetSuma(pPasajeroAEntrar.pPasajero.pBicho.GetAnimador().GetAngGenSecuencia((uint)numSecuencia), m_pBicho.GetAngulo());
 				tPasajeroEntrando = new TPasajeroEntrando();
 				if (tPasajeroEntrando != null)
 				{

@@ -14,13 +14,13 @@ public class CIntendencia_SBnoc : CIntendenciaLocal {
     private TEstadoMision m_EstadoMision;
 
     public override int Init(CMsb pMsb) {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
-        if (num == 0) {
+        if (result == 0) {
             Init();
         }
-        return num;
+        return result;
     }
 
     public override void End() {
@@ -98,21 +98,21 @@ public class CIntendencia_SBnoc : CIntendenciaLocal {
     /// </summary>
     private int miSav(ISavRW _pRW) {
         if (_pRW.IsWriting()) {
-            int num = (int)m_EstadoMision;
+            int empaquetado = (int)m_EstadoMision;
             if (m_bYaEventoRALA) {
-                num |= 4;
+                empaquetado |= 4;
             }
             if (m_bYaEventoRANA) {
-                num |= 8;
+                empaquetado |= 8;
             }
-            _pRW.savType(num);
+            _pRW.savType(empaquetado);
         } else {
-            int num2 = _pRW.savType(0);
-            m_bYaEventoRALA = (num2 & 4) != 0;
-            m_bYaEventoRANA = (num2 & 8) != 0;
+            int empaquetado = _pRW.savType(0);
+            m_bYaEventoRALA = (empaquetado & 4) != 0;
+            m_bYaEventoRANA = (empaquetado & 8) != 0;
             // Masks off the flag bits so that only the 2-bit state value is left.
-            num2 &= 3;
-            m_EstadoMision = (TEstadoMision)num2;
+            empaquetado &= 3;
+            m_EstadoMision = (TEstadoMision)empaquetado;
         }
         return 0;
     }

@@ -4,7 +4,7 @@ public class CMotorObjeto : CMotor
 {
 	public override int Init(CMsb pMsb, CBicho pBicho)
 	{
-		int num = 1;
+		int result = 1;
 		// Releases any previous setup first so Init can be called again on a live motor.
 		End();
 		this.BorraVars();
@@ -34,14 +34,14 @@ public class CMotorObjeto : CMotor
 			this.SetEstado(CMotorObjeto.TEstadoInterno.STIN_SIN_HACER_NADA);
 			// 4 identifies this motor kind to the base class and other code reading m_uTipoMotor.
 			this.m_uTipoMotor = 4u;
-			num = 0;
+			result = 0;
 		}
 		else
 		{
 			this.LiberaVars();
 			base.End();
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -353,17 +353,17 @@ public class CMotorObjeto : CMotor
 		CVolColision volColision = pOtroBicho.GetVolColision();
 		// Only objects in the same map, with a collision volume and a lower collision type than
 		// this one, can block; the footprint test is a point inside the other's volume.
-		bool flag = volColision != null && pOtroBicho.GetSector() != null && this.m_pBicho.GetSector() != null && object.ReferenceEquals(pOtroBicho.GetSector().GetMapa(), this.m_pBicho.GetSector().GetMapa()) && pOtroBicho.GetTipoColision() < this.m_pBicho.GetTipoColision() && CVolColision.SiIntersecaPuntualConVolumen(EstEstDin.Posicion, volColision, PosicionOtro, AnguloOtro);
-		if (flag)
+		bool colisiona = volColision != null && pOtroBicho.GetSector() != null && this.m_pBicho.GetSector() != null && object.ReferenceEquals(pOtroBicho.GetSector().GetMapa(), this.m_pBicho.GetSector().GetMapa()) && pOtroBicho.GetTipoColision() < this.m_pBicho.GetTipoColision() && CVolColision.SiIntersecaPuntualConVolumen(EstEstDin.Posicion, volColision, PosicionOtro, AnguloOtro);
+		if (colisiona)
 		{
-			float num = EstEstDin.Posicion.z + this.m_pBicho.GetVolColision().GetAltura();
-			float num2 = PosicionOtro.z + volColision.GetAltura();
+			float techo = EstEstDin.Posicion.z + this.m_pBicho.GetVolColision().GetAltura();
+			float techoOtro = PosicionOtro.z + volColision.GetAltura();
 			// Vertical check: the two height ranges must overlap. Example: this at z 0 with height
 			// 2, the other at z 3, gives no collision.
-			bool flag2 = EstEstDin.Posicion.z > num2 || PosicionOtro.z > num;
-			flag = !flag2;
+			bool sinSolape = EstEstDin.Posicion.z > techoOtro || PosicionOtro.z > techo;
+			colisiona = !sinSolape;
 		}
-		return flag;
+		return colisiona;
 	}
 
 	protected override bool PosicionEnMapaEsLegal(TEstadoEstaticoDinamico EstEstDin)

@@ -50,12 +50,12 @@ public class CVentanaControlTerminalTriBarras : CVentanaControlTerminal
 	/// </summary>
 	public override int Init(CControlTerminal pControlTerminal, CMsb pMsb)
 	{
-		int num = 0;
+		int result = 0;
 		// End runs before BorraVars so a second Init releases the previous state before the fields
 		// are reset.
 		End();
 		BorraVars();
-		if (num == 0)
+		if (result == 0)
 		{
 			CMsb cMsb = pMsb.FindKey("OFFSET");
 			if (cMsb != null)
@@ -75,47 +75,47 @@ public class CVentanaControlTerminalTriBarras : CVentanaControlTerminal
 		// it.
 		InsertaGRL(ms_szLibreria);
 		CMsb.INIT_STR(pMsb, "NOMBRECHAPA", out ms_szLibreria, "");
-		if (num == 0)
+		if (result == 0)
 		{
 			m_pBitmapChapa = FindBitmap(ms_szLibreria);
-			num = ((m_pBitmapChapa != null) ? 0 : 1);
+			result = ((m_pBitmapChapa != null) ? 0 : 1);
 		}
 		CMsb.INIT_STR(pMsb, "NOMBREBARRAOXIGENO", out ms_szLibreria, "");
-		if (num == 0)
+		if (result == 0)
 		{
 			m_pBitmapBarraOxigeno = FindBitmap(ms_szLibreria);
-			num = ((m_pBitmapBarraOxigeno != null) ? 0 : 1);
+			result = ((m_pBitmapBarraOxigeno != null) ? 0 : 1);
 		}
 		CMsb.INIT_STR(pMsb, "NOMBREBARRAESFUERZO", out ms_szLibreria, "");
-		if (num == 0)
+		if (result == 0)
 		{
 			m_pBitmapBarraEsfuerzo = FindBitmap(ms_szLibreria);
-			num = ((m_pBitmapBarraEsfuerzo != null) ? 0 : 1);
+			result = ((m_pBitmapBarraEsfuerzo != null) ? 0 : 1);
 		}
 		CMsb.INIT_STR(pMsb, "NOMBREBARRARESISTENCIA", out ms_szLibreria, "");
-		if (num == 0)
+		if (result == 0)
 		{
 			m_pBitmapBarraResistencia = FindBitmap(ms_szLibreria);
-			num = ((m_pBitmapBarraResistencia != null) ? 0 : 1);
+			result = ((m_pBitmapBarraResistencia != null) ? 0 : 1);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			// The glass bitmap has a fixed name and is required like the configured ones.
 			m_pBitmapCristal = FindBitmap("CRISTAL");
-			num = ((m_pBitmapCristal != null) ? 0 : 1);
+			result = ((m_pBitmapCristal != null) ? 0 : 1);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = base.Init(pControlTerminal, pMsb);
+			result = base.Init(pControlTerminal, pMsb);
 		}
 		// On failure the window is torn down here, so callers must not call End again expecting
 		// cleanup.
-		if (num != 0)
+		if (result != 0)
 		{
 			LiberaVars();
 			base.End();
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()

@@ -662,17 +662,17 @@ public class CGestorSonidosLogicos : ISavRWSerialise
 	/// </summary>
 	public int FindIndiceSonidoLogico(TSonLog pSonLog)
 	{
-		bool flag = false;
+		bool encontrado = false;
 		m_TSonLog_Iter.Set(m_SonidosActivos);
 		int result = -1;
-		while (!m_TSonLog_Iter.IsAtEnd && !flag)
+		while (!m_TSonLog_Iter.IsAtEnd && !encontrado)
 		{
-			flag = (TSonLog)m_TSonLog_Iter == pSonLog;
+			encontrado = (TSonLog)m_TSonLog_Iter == pSonLog;
 			result++;
 			m_TSonLog_Iter++;
 		}
 		m_TSonLog_Iter.End();
-		if (!flag)
+		if (!encontrado)
 		{
 			result = -1;
 		}
@@ -685,16 +685,16 @@ public class CGestorSonidosLogicos : ISavRWSerialise
 	/// </summary>
 	public TSonLog GetSonidoLogico(uint uIndex)
 	{
-		uint num = 0u;
+		uint recorridos = 0u;
 		m_TSonLog_Iter.Set(m_SonidosActivos);
-		while (!m_TSonLog_Iter.IsAtEnd && num < uIndex)
+		while (!m_TSonLog_Iter.IsAtEnd && recorridos < uIndex)
 		{
-			num++;
+			recorridos++;
 			m_TSonLog_Iter++;
 		}
 		m_TSonLog_Iter.End();
 		TSonLog result = null;
-		if (num == uIndex)
+		if (recorridos == uIndex)
 		{
 			result = m_TSonLog_Iter;
 		}
@@ -833,14 +833,14 @@ public class CGestorSonidosLogicos : ISavRWSerialise
 	/// </summary>
 	public bool EliminaSonidoLogicoBuclado(TSonLog pMiSonLog)
 	{
-		bool flag = false;
+		bool encontrado = false;
 		m_TSonLog_Iter.Set(m_SonidosActivos);
-		while (!m_TSonLog_Iter.IsAtEnd && !flag)
+		while (!m_TSonLog_Iter.IsAtEnd && !encontrado)
 		{
 			TSonLog tSonLog = m_TSonLog_Iter;
 			if (tSonLog == pMiSonLog)
 			{
-				flag = true;
+				encontrado = true;
 				tSonLog.bSentenciado = true;
 			}
 			else
@@ -849,15 +849,15 @@ public class CGestorSonidosLogicos : ISavRWSerialise
 			}
 		}
 		m_TSonLog_Iter.End();
-		if (!flag)
+		if (!encontrado)
 		{
 			m_TSonLog_Iter.Set(m_SonidosNuevos);
-			while (!m_TSonLog_Iter.IsAtEnd && !flag)
+			while (!m_TSonLog_Iter.IsAtEnd && !encontrado)
 			{
 				TSonLog tSonLog2 = m_TSonLog_Iter;
 				if (tSonLog2 == pMiSonLog)
 				{
-					flag = true;
+					encontrado = true;
 					tSonLog2.bSentenciado = true;
 				}
 				else
@@ -867,7 +867,7 @@ public class CGestorSonidosLogicos : ISavRWSerialise
 			}
 			m_TSonLog_Iter.End();
 		}
-		return flag;
+		return encontrado;
 	}
 
 	/// <summary>
@@ -1167,7 +1167,7 @@ public class CGestorSonidosLogicos : ISavRWSerialise
 		CDescEscenario descEscenario = Globals.g_pMundo.GetGestorEscenarios().GetDescEscenario(_pSonLog.pSector.GetIndiceEscenario());
 		if (descEscenario != null && descEscenario.TieneEscenariosResonantes())
 		{
-			bool flag = false;
+			bool resuena = false;
 			// Only shots, explosions and the two alarm kinds reach echoing scenarios.
 			switch ((TipoSonidoLogico)_pSonLog.uTipoSonido)
 			{
@@ -1175,10 +1175,10 @@ public class CGestorSonidosLogicos : ISavRWSerialise
 			case TipoSonidoLogico.TSL_EXPLOSION:
 			case TipoSonidoLogico.TSL_CHILLIDO_ALARMA:
 			case TipoSonidoLogico.TSL_VOZ_ALARMA:
-				flag = true;
+				resuena = true;
 				break;
 			}
-			if (flag)
+			if (resuena)
 			{
 				descEscenario.NotificaSonidoLogico(_pSonLog);
 			}

@@ -24,11 +24,11 @@ public class TGrupoParScript {
     }
 
     public int PostCargaBichos() {
-        int num = 0;
-        for (uint num2 = 0U; num2 < this.pDesc.uCantParametros && num == 0; num2 += 1U) {
-            num = this.papParametros[(int)num2].PostCargaBichos();
+        int result = 0;
+        for (uint i = 0U; i < this.pDesc.uCantParametros && result == 0; i += 1U) {
+            result = this.papParametros[(int)i].PostCargaBichos();
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ public class TGrupoParScript {
     /// </summary>
     public static int LeerGrupoParDesdeMsb(CMsb pMsb, uint uPrimPar, uint _uCantPar, ref TGrupoParScript ppGrupoPar, TDescGrupoPar DescGrupoPar, CCjtoVarScript pCjtoVar, string pszScript, string pszGrupo, uint nLinea) {
         TGrupoParScript tgrupoParScript = null;
-        int num = 0;
+        int result = 0;
         if (pMsb != null && pMsb.GetNumIndexed() >= (int)(uPrimPar + _uCantPar)) {
             tgrupoParScript = new TGrupoParScript();
             uint uCantParametros = DescGrupoPar.uCantParametros;
@@ -47,39 +47,39 @@ public class TGrupoParScript {
                 tgrupoParScript.papParametros = new TParScript[uCantParametros];
             }
             if (_uCantPar > uCantParametros) {
-                num = 1;
+                result = 1;
             }
             if (_uCantPar < uCantParametros - DescGrupoPar.uCantParametrosOpc) {
-                num = 1;
+                result = 1;
             }
             CMsb cMsb = null;
             CInfoCMsb cinfoCMsb = null;
             // Defaults are parsed only when some optional parameters are absent.
-            if (num == 0 && _uCantPar < uCantParametros && DescGrupoPar.uCantParametrosOpc > 0U) {
+            if (result == 0 && _uCantPar < uCantParametros && DescGrupoPar.uCantParametrosOpc > 0U) {
                 cinfoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeCadena(new ByteBuffer(DescGrupoPar.pszValDefecto), null);
                 cMsb = cinfoCMsb.GetMsb();
             }
-            for (uint num2 = 0U; num2 < uCantParametros && num == 0; num2 += 1U) {
-                uint num3 = uCantParametros - DescGrupoPar.uCantParametrosOpc;
+            for (uint i = 0U; i < uCantParametros && result == 0; i += 1U) {
+                uint cantObligatorios = uCantParametros - DescGrupoPar.uCantParametrosOpc;
                 CMsb byIndex;
-                if (_uCantPar > num2) {
-                    byIndex = pMsb.GetByIndex((int)(uPrimPar + num2));
+                if (_uCantPar > i) {
+                    byIndex = pMsb.GetByIndex((int)(uPrimPar + i));
                 } else {
-                    byIndex = cMsb.GetByIndex((int)(num2 - num3));
+                    byIndex = cMsb.GetByIndex((int)(i - cantObligatorios));
                 }
-                num = TParScript.LeerParScriptDesdeMsb(byIndex, ref tgrupoParScript.papParametros[(int)num2], DescGrupoPar.aTiposParametros[(int)num2], pCjtoVar, pszScript, pszGrupo, nLinea, DescGrupoPar.ValSimbolBool[(int)num2]);
+                result = TParScript.LeerParScriptDesdeMsb(byIndex, ref tgrupoParScript.papParametros[(int)i], DescGrupoPar.aTiposParametros[(int)i], pCjtoVar, pszScript, pszGrupo, nLinea, DescGrupoPar.ValSimbolBool[(int)i]);
             }
             // Runs even when no defaults were loaded, releasing the default-value structure
             // whenever one was created.
             Globals.g_pGestorCMsb.UnLoadMsb(cinfoCMsb);
         }
-        if (num == 0) {
+        if (result == 0) {
             if (tgrupoParScript != null) {
                 tgrupoParScript.pDesc = DescGrupoPar;
             }
             ppGrupoPar = tgrupoParScript;
         }
-        return num;
+        return result;
     }
 
     public TParScript[] papParametros;
