@@ -81,8 +81,8 @@ public class CComporBarril : CCompor
 
   public override int Attach(CBicho pBicho)
   {
-    int num = base.Attach(pBicho);
-    if (num == 0)
+    int result = base.Attach(pBicho);
+    if (result == 0)
     {
       m_pBicho.SetTipoBicho(TipoBicho.TPB_BARRIL, (object) null);
       m_pBicho.GetFlagsCogible().Set(65536U);
@@ -90,7 +90,7 @@ public class CComporBarril : CCompor
       m_pBicho.Anim_Quieto(true);
       this.InsertaEnRejillaHash();
     }
-    return num;
+    return result;
   }
 
   public override void Detach() => base.Detach();
@@ -131,7 +131,7 @@ public class CComporBarril : CCompor
   {
     TMsgImpacto tmsgImpacto = (TMsgImpacto) uParam;
     // Impact types not listed leave the barrel untouched.
-    bool flag = false;
+    bool afecta = false;
     switch (tmsgImpacto.pImpacto.GetInfo().TipoImpacto)
     {
       case CImpacto.TTipoImpacto.PISTOLA:
@@ -141,10 +141,10 @@ public class CComporBarril : CCompor
       case CImpacto.TTipoImpacto.CANION:
       case CImpacto.TTipoImpacto.EXPLOSION:
       case CImpacto.TTipoImpacto.LANZALLAMAS:
-        flag = true;
+        afecta = true;
         break;
     }
-    return flag;
+    return afecta;
   }
 
   private void InsertaEnRejillaHash()

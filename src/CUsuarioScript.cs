@@ -166,13 +166,13 @@ public class CUsuarioScript : ISavRWSerialise
 
     public virtual int Attach(CBicho pBicho, CComporUsuario Comportamiento)
     {
-        int num = m_pSigueScript.Attach(pBicho);
-        if (num == 0)
+        int result = m_pSigueScript.Attach(pBicho);
+        if (result == 0)
         {
             m_pComporUsuario = Comportamiento;
             m_pBicho = pBicho;
         }
-        return num;
+        return result;
     }
 
     public virtual void Detach()
@@ -278,8 +278,7 @@ public class CUsuarioScript : ISavRWSerialise
                             m_pPosicionEnganchar = m_pSigueScript.LineaAct_GetPosicion_Engancha();
                             // PonScript returns 1 when the order could not be started, so the
                             // script ends here instead of waiting on a movement that never began.
-                            bool flag = PonScript(TEstadoScript.ENGANCHAPOSICION) == 1;
-                            if (flag)
+                            if (PonScript(TEstadoScript.ENGANCHAPOSICION) == 1)
                             {
                                 FinalizaScript();
                             }
@@ -289,8 +288,7 @@ public class CUsuarioScript : ISavRWSerialise
                         {
                             string pszNombre = m_pSigueScript.LineaAct_GetNombreRuta_UsaRuta();
                             m_pRuta = Globals.g_pMundo.GetIntendencia().GetRuta(pszNombre);
-                            bool flag = PonScript(TEstadoScript.USANDORUTA) == 1;
-                            if (flag)
+                            if (PonScript(TEstadoScript.USANDORUTA) == 1)
                             {
                                 FinalizaScript();
                             }

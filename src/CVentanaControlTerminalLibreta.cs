@@ -165,26 +165,26 @@ public class CVentanaControlTerminalLibreta : CVentanaControlTerminal
     {
         End();
         BorraVars();
-        int num = 0;
+        int result = 0;
         // For example, pacBmp "Foo" gives "FooMapa"; the invariant culture keeps the formatting
         // independent of locale.
         m_mapName = string.Format(CultureInfo.InvariantCulture, "{0}Mapa", pacBmp);
         m_iEscenario = Globals.g_pMundo.GetIdEscenarioMundoVisualByName("EXTERIOR");
-        if (num == 0)
+        if (result == 0)
         {
             // GetWidth and GetHeight return 0 here, so the window is created with zero size at
             // (0,80).
-            num = base.Init(pControlTerminal, pMsb.FindKeyedInt("PESO", 0), -(int)GetWidth(), 80, (int)GetWidth(),
+            result = base.Init(pControlTerminal, pMsb.FindKeyedInt("PESO", 0), -(int)GetWidth(), 80, (int)GetWidth(),
                 (int)GetHeight(), bPintarCentrado: false, bAreaRectangular: false, bDobleClickComoClick: true);
         }
 
-        if (num != 0)
+        if (result != 0)
         {
             LiberaVars();
             base.End();
         }
 
-        return num;
+        return result;
     }
 
     public override void End()
@@ -331,8 +331,8 @@ public class CVentanaControlTerminalLibreta : CVentanaControlTerminal
                         {
                             // The grey level pulses with the counter advanced in
                             // InitBichoEntryParsing, and only while flash flag 2 is on.
-                            float num = (float)m_ColorObjetosInteresantes / 255f;
-                            m_bichoEntry.m_color = new Color(num, num, num);
+                            float gris = (float)m_ColorObjetosInteresantes / 255f;
+                            m_bichoEntry.m_color = new Color(gris, gris, gris);
                         }
                         else
                         {

@@ -44,11 +44,11 @@ public class CZonasVisParaPlayer : ISavRWSerialise
 
 	public int Init()
 	{
-		int num = 0;
+		int result = 0;
 		End();
 		BorraVars();
-		m_bOk = num == 0;
-		return num;
+		m_bOk = result == 0;
+		return result;
 	}
 
 	public void End()
@@ -118,14 +118,14 @@ public class CZonasVisParaPlayer : ISavRWSerialise
 	public void Desactivar(uint uZona)
 	{
 		m_TInfoZona_Iter.Set(m_ListaZonasActivas, true);
-		bool flag = false;
+		bool encontrado = false;
 		// Only the first matching entry is removed; repeated activations of one zone need one call
 		// each.
-		while (!m_TInfoZona_Iter.IsAtEnd && !flag)
+		while (!m_TInfoZona_Iter.IsAtEnd && !encontrado)
 		{
 			if (((TInfoZona)m_TInfoZona_Iter).uZona == uZona)
 			{
-				flag = true;
+				encontrado = true;
 				m_TInfoZona_Iter.BorraAct();
 			}
 			m_TInfoZona_Iter++;
@@ -138,11 +138,11 @@ public class CZonasVisParaPlayer : ISavRWSerialise
 		uint result = uint.MaxValue;
 		// The bound 1 matches CANT_TIPOS_ZONAS and the length of st_pszNombreTipo; all three must
 		// grow together.
-		for (uint num = 0u; num < 1 && result == uint.MaxValue; num++)
+		for (uint i = 0u; i < CANT_TIPOS_ZONAS && result == uint.MaxValue; i++)
 		{
-			if (Base.EqualStringNoCase(st_pszNombreTipo[num], pszNombreTipo))
+			if (Base.EqualStringNoCase(st_pszNombreTipo[i], pszNombreTipo))
 			{
-				result = num;
+				result = i;
 			}
 		}
 		if (result == uint.MaxValue)

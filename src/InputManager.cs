@@ -826,10 +826,10 @@ public class InputManager : MonoBehaviour
 		// inverted.
 		if(aActionName == InputAction.RightStickY) 
 		{
-			float val = Input.GetAxis("XBOX_RS_Horizontal");
-			if(val != 0f)
+			float eje = Input.GetAxis("XBOX_RS_Horizontal");
+			if(eje != 0f)
 			{
-				return -val;
+				return -eje;
 			}
 			else
 			{

@@ -42,13 +42,13 @@ public class RegistroAcScript
 
 	public static TipoRegistroCAcScript GetRegistro_CAcScript(string pszNombre)
 	{
-		for (uint num = 0u; num < TablaRegistroCAcScript.Length; num++)
+		for (uint i = 0u; i < TablaRegistroCAcScript.Length; i++)
 		{
 			// Base.strcmp decides equality; the first matching entry wins, so a duplicate name
 			// later in the table is never reached.
-			if (Base.strcmp(TablaRegistroCAcScript[num].Nombre, pszNombre) == 0)
+			if (Base.strcmp(TablaRegistroCAcScript[i].Nombre, pszNombre) == 0)
 			{
-				return TablaRegistroCAcScript[num];
+				return TablaRegistroCAcScript[i];
 			}
 		}
 		// An unknown name gives null, and CreaAcScript then returns null instead of throwing.
@@ -76,11 +76,11 @@ public class RegistroAcScript
 		// Throws if pObj is null. Matching is by exact runtime type, so an instance of a subclass
 		// of a registered script yields null.
 		System.Type recibidoTipo = pObj.GetType();
-		for (uint num = 0u; num < TablaRegistroCAcScript.Length; num++)
+		for (uint i = 0u; i < TablaRegistroCAcScript.Length; i++)
 		{
-			if (TablaRegistroCAcScript[num].VMT == recibidoTipo)
+			if (TablaRegistroCAcScript[i].VMT == recibidoTipo)
 			{
-				return TablaRegistroCAcScript[num].Nombre;
+				return TablaRegistroCAcScript[i].Nombre;
 			}
 		}
 		return null;
@@ -206,10 +206,10 @@ public class RegistroAcScript
 	/// </summary>
 	public static void InicializaTablaRegistroAcScript()
 	{
-		for (uint num = 0u; num < TablaRegistroCAcScript.Length; num++)
+		for (uint i = 0u; i < TablaRegistroCAcScript.Length; i++)
 		{
-			CAcScript cAcScript = TablaRegistroCAcScript[num].ctorFuncion();
-			TablaRegistroCAcScript[num].VMT = cAcScript.GetType();
+			CAcScript cAcScript = TablaRegistroCAcScript[i].ctorFuncion();
+			TablaRegistroCAcScript[i].VMT = cAcScript.GetType();
 		}
 	}
 }
