@@ -144,10 +144,10 @@ public class CAULanzarCuchillo : CAcUsuario
     {
         base.RellenaInfoAliado(pInfoAliado);
 
-        int num = (int)m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_CUCHILLO);
+        int numCuchillos = (int)m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_CUCHILLO);
         // The count is reported even when zero; the flag is set only for at least one knife.
-        pInfoAliado.uNumCuchillos = (uint)num;
-        if (num > 0)
+        pInfoAliado.uNumCuchillos = (uint)numCuchillos;
+        if (numCuchillos > 0)
         {
             pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_CUCHILLO);
         }

@@ -341,8 +341,8 @@ public class CAUUsarArmaEstatica : CAcUsuario
 			if ( pOrdenUsuario.u.pBicho != null && CompruebaPuedoDispararArma( pOrdenUsuario.u.pBicho.GetPos() ) )
 			{
 				PonerEfectoAfirmacion(m_pBicho, TTiposSonidos.TS_EMPEZAR);
-				System.Object obj = pOrdenUsuario.u.pBicho.GetPos();
-				m_pArmaEstatica.RecibeMensaje( 24, obj );
+				System.Object posicion = pOrdenUsuario.u.pBicho.GetPos();
+				m_pArmaEstatica.RecibeMensaje( 24, posicion );
 				// Set after the fire message so a stop order waits for MSG_DISPARO_TERMINADO.
 				m_bEsperandoFinDisparo = true;
 			}
@@ -363,8 +363,8 @@ public class CAUUsarArmaEstatica : CAcUsuario
 	{
 		if ( m_pArmaEstatica != null && CompruebaPuedoDispararArma( pOrdenUsuario.u.Pos.Posicion ) )
 		{
-			System.Object obj = pOrdenUsuario.u.Pos.Posicion;
-			m_pArmaEstatica.RecibeMensaje( 24, obj );
+			System.Object posicion = pOrdenUsuario.u.Pos.Posicion;
+			m_pArmaEstatica.RecibeMensaje( 24, posicion );
 		}
 		else
 		{

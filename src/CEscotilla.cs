@@ -178,10 +178,10 @@ public class CEscotilla : CCompor
         this.m_pBichoQueSale = pBichoQueSale;
         this.m_Estado = TEstado.ST_SALIENDO;
         TVector3 otro = this.m_pVehiculo.GetPuntoManejo().GetPunto(0u);
-        float num;
-        float num2;
-        this.m_pVehiculo.GetAngulo().SinCos(out num, out num2);
-        GlobalMembers.RotateVectorZ(ref eV, otro, num2, num);
+        float seno;
+        float coseno;
+        this.m_pVehiculo.GetAngulo().SinCos(out seno, out coseno);
+        GlobalMembers.RotateVectorZ(ref eV, otro, coseno, seno);
         GlobalMembers.AddVector(ref eV, eV, this.m_pVehiculo.GetPos());
         // Faces the character from the exit point toward the vehicle's centre.
         tAngulo.SetFromVector(this.m_pVehiculo.GetPos().x - eV.x, this.m_pVehiculo.GetPos().y - eV.y);

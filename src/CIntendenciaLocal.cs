@@ -148,9 +148,9 @@ public class CIntendenciaLocal {
     /// </summary>
     public static uint GetIdIntendenciaLocalPorNombre(string pszLit) {
         uint result = uint.MaxValue;
-        for (uint num = 0u; num < 17 && result == uint.MaxValue; num++) {
-            if (Base.EqualStringNoCase(pszLit, st_aInfoIntLocal[num].pszLit)) {
-                result = st_aInfoIntLocal[num].uId;
+        for (uint i = 0u; i < 17 && result == uint.MaxValue; i++) {
+            if (Base.EqualStringNoCase(pszLit, st_aInfoIntLocal[i].pszLit)) {
+                result = st_aInfoIntLocal[i].uId;
             }
         }
         return result;

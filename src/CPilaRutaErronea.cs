@@ -76,12 +76,12 @@ public class CPilaRutaErronea
     /// </summary>
     public void DesapilaHasta(TSector pSector)
     {
-        bool flag = false;
-        while (!EstaVacia() && !flag)
+        bool encontrado = false;
+        while (!EstaVacia() && !encontrado)
         {
             if (pSector == GetCima())
             {
-                flag = true;
+                encontrado = true;
             }
             DesapilaCima();
         }

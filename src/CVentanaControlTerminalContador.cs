@@ -30,13 +30,13 @@ public class CVentanaControlTerminalContador : CVentanaControlTerminal
         // so the order has no effect.
         BorraVars();
         End();
-        int num = base.Init(pControlTerminal, pMsb);
-        if (num != 0)
+        int result = base.Init(pControlTerminal, pMsb);
+        if (result != 0)
         {
             LiberaVars();
             base.End();
         }
-        return num;
+        return result;
     }
 
     public override void End()

@@ -22,7 +22,7 @@ public class CZonaSelCircularVertical : CZonaSeleccion
         int result = 0;
         End();
         BorraVars();
-        float num = 0f;
+        float gradosZona = 0f;
         // Each key lookup runs only while result is still 0, so the first missing key stops the
         // rest and leaves its field at 0.
         if (result == 0)
@@ -48,11 +48,11 @@ public class CZonaSelCircularVertical : CZonaSeleccion
             CMsb cMsb2 = pMsb.FindKey("ANGULO");
             if (cMsb2 != null)
             {
-                num = cMsb2.GetFloat();
+                gradosZona = cMsb2.GetFloat();
             }
             else
             {
-                num = 0f;
+                gradosZona = 0f;
             }
 
             if (cMsb2 == null)
@@ -63,7 +63,7 @@ public class CZonaSelCircularVertical : CZonaSeleccion
 
         // Runs even when a key was missing; the base Init below then resets result, so a missing
         // RADIO or ANGULO does not by itself make this method fail.
-        m_angAnguloZona = TAngulo.MakeAnguloGrados(num);
+        m_angAnguloZona = TAngulo.MakeAnguloGrados(gradosZona);
         result = Init(m_iRadioZona);
         if (result == 0)
         {

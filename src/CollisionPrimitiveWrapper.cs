@@ -15,22 +15,22 @@ public class CollisionPrimitiveWrapper : MonoBehaviour
     /// </summary>
     public static CollisionPrimitiveWrapper Init(CMascarasVolumenCamara aMasks, int aCameraIndex)
     {
-        GameObject obj = GameToUnity.InstantiatePrefabInWorld(OriginalGame.Instance().m_collisionVolumePrefab, "COLLISION");
-        if (obj == null)
+        GameObject collisionObject = GameToUnity.InstantiatePrefabInWorld(OriginalGame.Instance().m_collisionVolumePrefab, "COLLISION");
+        if (collisionObject == null)
         {
             return null;
         }
-        CollisionPrimitiveWrapper wrapper = obj.GetComponent<CollisionPrimitiveWrapper>();
+        CollisionPrimitiveWrapper wrapper = collisionObject.GetComponent<CollisionPrimitiveWrapper>();
         if (wrapper == null)
         {
-            wrapper = obj.AddComponent<CollisionPrimitiveWrapper>();
+            wrapper = collisionObject.AddComponent<CollisionPrimitiveWrapper>();
         }
         wrapper.m_masks = aMasks;
         wrapper.m_cameraIndex = aCameraIndex;
         int[] layers = MapCamera.Instance().m_collisionPrimitvesLayers;
         if (layers != null && aCameraIndex >= 0 && aCameraIndex < layers.Length)
         {
-            GameToUnity.SetLayer(obj, layers[aCameraIndex]);
+            GameToUnity.SetLayer(collisionObject, layers[aCameraIndex]);
         }
         if (CollisionPrimitives.instance != null)
         {

@@ -29,8 +29,8 @@ public class HUD_GameTimer : MonoBehaviour
 	{
 		// Packs the time into tenths so a single int compares all three parts; 2 min 5 s 3 tenths
 		// gives 3 + 50 + 1200 = 1253.
-		int num = aTenthsValue + aSecsValue * 10 + aMinsValue * 60 * 10;
-		if (num != m_currentTime)
+		int totalTenths = aTenthsValue + aSecsValue * 10 + aMinsValue * 60 * 10;
+		if (totalTenths != m_currentTime)
 		{
 			string text = string.Format("{0}:{1:D2}:{2}", aMinsValue, aSecsValue, aTenthsValue);
 			m_text.text = text;

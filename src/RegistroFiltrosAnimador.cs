@@ -11,10 +11,10 @@ public class RegistroFiltrosAnimador
     /// </summary>
     public static RegistroFiltrosAnimador.TipoRegistroCFiltroAnimador GetRegistro_CFiltroAnimador(string pszNombre)
     {
-        for (uint num = 0U; (ulong)num < (ulong)((long)RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length); ++num)
+        for (uint i = 0U; (ulong)i < (ulong)((long)RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length); ++i)
         {
-            if (Base.strcmp(RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)num].Nombre, pszNombre) == 0)
-                return RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)num];
+            if (Base.strcmp(RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)i].Nombre, pszNombre) == 0)
+                return RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)i];
         }
         return (RegistroFiltrosAnimador.TipoRegistroCFiltroAnimador)null;
     }
