@@ -46,16 +46,16 @@ public class CAUDeslumbrar : CAcUsuario
 
 	public override bool RecibeOrdenUsuario(TOrdenUsuario pOrdenUsuario)
 	{
-		bool flag = true;
+		bool result = true;
 		if (pOrdenUsuario.m_Verbo == TOrdenUsuario.Verbo.Val.V_DESLUMBRA_BICHO)
 		{
 			this.GestionaOrdenDeslumbraBicho(pOrdenUsuario);
 		}
 		else
 		{
-			flag = false;
+			result = false;
 		}
-		return flag;
+		return result;
 	}
 
 	public override void IniciaActivacionPorOrdenUsuario(TOrdenUsuario pOrdenUsuario)

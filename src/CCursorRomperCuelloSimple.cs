@@ -92,13 +92,11 @@ public class CCursorRomperCuelloSimple : CCursorLogicoSimple {
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int num = 0;
 		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
-		num = base.Serialise(_pRW);
-		return num;
+		return base.Serialise(_pRW);
 	}
 
 	private void BorraVars()

@@ -1085,8 +1085,7 @@ public class CGestorAplicacion {
         // check guards the case of a mission with no primary objectives.
         if (Globals.g_pGlobalInfo.GetMision() == "SB")
         {
-            bool bPrapGetted = GameObjectives.GetNumObjectives(GameObjectives.Group.PRIMARY) != 0 && GameObjectives.IsComplete(GameObjectives.Group.PRIMARY, 3);
-            if (bPrapGetted)
+            if (GameObjectives.GetNumObjectives(GameObjectives.Group.PRIMARY) != 0 && GameObjectives.IsComplete(GameObjectives.Group.PRIMARY, 3))
             {
                 if (HUD_GameToUnity.Instance())
                 {

@@ -105,10 +105,10 @@ public class Int_RegistroCondiciones {
     /// </summary>
     public static void InicializaTablaRegistroCondicion() {
         for (UInt32 i = 0; i < TablaRegistroCCondicion.Length; i++) {
-            CCondicion obj = TablaRegistroCCondicion[i].ctorFuncion();
+            CCondicion condicion = TablaRegistroCCondicion[i].ctorFuncion();
 
 
-            TablaRegistroCCondicion[i].VMT = obj.GetType();         
+            TablaRegistroCCondicion[i].VMT = condicion.GetType();         
         }
     }
 

@@ -67,8 +67,8 @@ public class RegistroCompor
 	{
 		for(uint n = 0; n < TablaRegistroCCompor.Length; n++)
 		{
-			CCompor obj = TablaRegistroCCompor[n].ctorFuncion();
-			TablaRegistroCCompor[n].VMT = obj.GetType();
+			CCompor compor = TablaRegistroCCompor[n].ctorFuncion();
+			TablaRegistroCCompor[n].VMT = compor.GetType();
 		}
 	}
 
