@@ -510,11 +510,11 @@ public class CAULanzarCuchillo : CAcUsuario
         // was accepted only while the posture is unchanged.
         if (m_pBicho.EstaAgachado())
         {
-            uSec=(uint)TSecuencia.SEC_LANZAR_CUCHILLO_SUELO;
+            uSec=TSecuencia.SEC_LANZAR_CUCHILLO_SUELO;
         }
         else
         {
-            uSec=(uint)TSecuencia.SEC_LANZAR_CUCHILLO;
+            uSec=TSecuencia.SEC_LANZAR_CUCHILLO;
         }
         return uSec;
     }

@@ -762,7 +762,7 @@ public class CAUTreparCable : CAcUsuario
         m_pPoste = null;
         if( pOrdenUsuario.u.pBicho != null ) 
         {
-            m_pPoste = (CBicho)pOrdenUsuario.u.pBicho;
+            m_pPoste = pOrdenUsuario.u.pBicho;
             // When already on the cable, the order means climbing down at this pole: the character
             // moves along the cable to the point over it. Otherwise it walks to the foot of the
             // pole.
@@ -788,7 +788,7 @@ public class CAUTreparCable : CAcUsuario
             }
             else if( pOrdenUsuario.u.pBicho != null )
             {
-                m_pPoste = (CBicho)pOrdenUsuario.u.pBicho;
+                m_pPoste = pOrdenUsuario.u.pBicho;
                 TInfoPoste pInfoPoste = (TInfoPoste)m_pPoste.GetInfoEspecial();
                 CCable pCable = pInfoPoste.GetCable();
                 if( pCable != null )
@@ -897,7 +897,7 @@ public class CAUTreparCable : CAcUsuario
         m_pVentana = null;
         if( pOrdenUsuario.u.pBicho != null ) 
         {
-            m_pVentana = (CBicho)pOrdenUsuario.u.pBicho;
+            m_pVentana = pOrdenUsuario.u.pBicho;
             TInfoVentana pInfoVentana = (TInfoVentana)m_pVentana.GetInfoEspecial();
             // A window that is missing or already locked ends the action right away, as does being
             // off the cable.
@@ -978,7 +978,7 @@ public class CAUTreparCable : CAcUsuario
         m_pVentana = null;
         if( pOrdenUsuario.u.pBicho != null ) 
         {
-            m_pVentana = (CBicho)pOrdenUsuario.u.pBicho;
+            m_pVentana = pOrdenUsuario.u.pBicho;
             TInfoVentana pInfoVentana = (TInfoVentana)m_pVentana.GetInfoEspecial();
             if( pInfoVentana != null && ! pInfoVentana.EstaBloqueado())
             {

@@ -259,7 +259,7 @@ public class CAUUsarArmaEstatica : CAcUsuario
 	{
 		CGestorMovimiento.TEstadoEjec uEstado = m_pComporUsuario.GetEstadoMovimiento();
 
-		if (m_pArmaEstatica != null && !m_pArmaEstatica.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MUERTO))
+		if (m_pArmaEstatica != null && !m_pArmaEstatica.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_MUERTO))
 		{
 			switch (uEstado)
 			{

@@ -252,9 +252,9 @@ public class CAUUsarAsientoConductor : CAcUsuario {
 			// The state is stored as a byte. Field order, including the keyboard flag before the
 			// seated flag, must match between save and load.
 			m_Estado                = (TEstado)		_pRW.savType((byte)m_Estado);
-			m_pAsiento              = (CBicho)      _pRW.savPtr( m_pAsiento );
-			m_bControladoPorTeclado	= (bool)		_pRW.savType( m_bControladoPorTeclado );
-			m_bEstaSentado          = (bool)		_pRW.savType( m_bEstaSentado );
+			m_pAsiento              = _pRW.savPtr( m_pAsiento );
+			m_bControladoPorTeclado	= _pRW.savType( m_bControladoPorTeclado );
+			m_bEstaSentado          = _pRW.savType( m_bEstaSentado );
 		}
 
 		return 0;

@@ -421,7 +421,7 @@ public partial class CBicho : CReceptorMensajes
             // ***** Velocidades prefijadas *****
             if (pMsb.FindKeyedBool("VELOCIDADES_PREFIJADAS", false)) 
             {
-                GetFlags().Set((uint)TFlags.FL_VELOCIDADES_PREFIJADAS);
+                GetFlags().Set(TFlags.FL_VELOCIDADES_PREFIJADAS);
             }
 
 
@@ -540,7 +540,7 @@ public partial class CBicho : CReceptorMensajes
             // Flasheo
             if (pMsb.FindKeyedBool("NUNCA_FLASHEABLE", false)) 
             {
-                m_FlagsFlasheo.Set((uint)TFlagsFlasheo.FL_NUNCA_FLASHEABLE);
+                m_FlagsFlasheo.Set(TFlagsFlasheo.FL_NUNCA_FLASHEABLE);
             }
 
             // color flasheable
@@ -583,7 +583,7 @@ public partial class CBicho : CReceptorMensajes
 
         if (iRetWin == Base.RET_OK && pMsb.FindKeyedBool("NO_RECIBE_IMPACTOS_DE_BALA", false))
         {
-            m_Flags.Set((uint)TFlags.FL_NO_RECIBE_IMPACTOS_DE_BALA);
+            m_Flags.Set(TFlags.FL_NO_RECIBE_IMPACTOS_DE_BALA);
         }
 
         // Any failure releases everything allocated so far and leaves the entity invalid, so the
@@ -679,7 +679,7 @@ public partial class CBicho : CReceptorMensajes
     /// </summary>
     public void Run()
     {
-        if (!m_Flags2.IsSet((uint)TFlags2.BICHO_FLAG_NERVIO_DUMMY))
+        if (!m_Flags2.IsSet(TFlags2.BICHO_FLAG_NERVIO_DUMMY))
         {
             if (m_pMotor != null) m_pMotor.Run();
             if (m_pVista != null)
@@ -701,7 +701,7 @@ public partial class CBicho : CReceptorMensajes
 
         if (m_pCompor != null) m_pCompor.Run();
 
-        if (!m_Flags2.IsSet((uint)TFlags2.BICHO_FLAG_NERVIO_DUMMY))
+        if (!m_Flags2.IsSet(TFlags2.BICHO_FLAG_NERVIO_DUMMY))
         {
             ComprobacionesRespectoAFocos();
 
@@ -799,7 +799,7 @@ public partial class CBicho : CReceptorMensajes
     {
         bool bRet = false;
         bool bFlasheable = false;
-        if (!m_Flags2.IsSet((uint)TFlags2.BICHO_FLAG_NERVIO_DUMMY))
+        if (!m_Flags2.IsSet(TFlags2.BICHO_FLAG_NERVIO_DUMMY))
         {
             bFlasheable = ComprobacionesFlasheable();
 
@@ -853,9 +853,9 @@ public partial class CBicho : CReceptorMensajes
             bRet = bFlasheable || bRunSilDummy || bRunSilDummy2;
             if (!bRet)
             {
-                if (FlagsFlash_IsSet((uint)TFlagsFlasheo.FL_FLASHEABLE_SELECCION))
+                if (FlagsFlash_IsSet(TFlagsFlasheo.FL_FLASHEABLE_SELECCION))
                 {
-                    FlagsFlash_Clear((uint)TFlagsFlasheo.FL_FLASHEABLE_SELECCION);
+                    FlagsFlash_Clear(TFlagsFlasheo.FL_FLASHEABLE_SELECCION);
                     m_bPendienteLanzarFlasheadoPorSeleccion = false;
                 }
             }
@@ -907,7 +907,7 @@ public partial class CBicho : CReceptorMensajes
     }
 
     // Gestión del campo de la libreta donde saldra el bicho
-    public static int GetNColoresLibreta() { return (int)s_TablaInfoColoresLibreta.Length; }
+    public static int GetNColoresLibreta() { return s_TablaInfoColoresLibreta.Length; }
     public static string GetNombreColorLibreta(int i) { return s_TablaInfoColoresLibreta[i].pszNameColor; }
     public static TColorPuntoLibreta GetColorLibreta(int i) { return (s_TablaInfoColoresLibreta[i].Color); }
     /// <summary>

@@ -109,7 +109,7 @@ public class CComporBarril : CCompor
       this.BorraVars();
     base.Serialise(_pRW);
     if (IsOk())
-      m_pBichoQueMeLleva = (CBicho) _pRW.savPtr(m_pBichoQueMeLleva);
+      m_pBichoQueMeLleva = _pRW.savPtr(m_pBichoQueMeLleva);
     return 0;
   }
 

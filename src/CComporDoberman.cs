@@ -510,9 +510,9 @@ public partial class CComporDoberman : CCompor
 
             // Object references are saved as pointers, and savPtr resolves them back to the same
             // objects on read.
-            m_pBichoTarget = (CBicho)_pRW.savPtr(m_pBichoTarget);
-            m_pBichoComida = (CBicho)_pRW.savPtr(m_pBichoComida);
-            m_pDummyTarget = (CDummy)_pRW.savPtr(m_pDummyTarget);
+            m_pBichoTarget = _pRW.savPtr(m_pBichoTarget);
+            m_pBichoComida = _pRW.savPtr(m_pBichoComida);
+            m_pDummyTarget = _pRW.savPtr(m_pDummyTarget);
 
             m_UltimoPunto.Serialise(_pRW);
             m_PosSonidoAAtender.Serialise(_pRW);

@@ -53,7 +53,7 @@ public class CComporMinaContraCarro : CCompor
             CMsb pPar = pMsb.FindKey("RADIOINI");
             if (pPar != null)
             {
-                m_fRadioIni = (float)pPar.GetFloat();
+                m_fRadioIni = pPar.GetFloat();
             }
             else
             {
@@ -82,7 +82,7 @@ public class CComporMinaContraCarro : CCompor
             CMsb pPar = pMsb.FindKey("ALTURA");
             if (pPar != null)
             {
-                m_fAltura = (float)pPar.GetFloat();
+                m_fAltura = pPar.GetFloat();
             }
             else
             {
@@ -95,7 +95,7 @@ public class CComporMinaContraCarro : CCompor
             CMsb pPar = pMsb.FindKey("VELEXPANSION");
             if (pPar != null)
             {
-                m_fVelExpansion = (float)pPar.GetFloat();
+                m_fVelExpansion = pPar.GetFloat();
             }
             else
             {

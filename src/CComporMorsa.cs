@@ -625,7 +625,7 @@ public class CComporMorsa : CCompor
 			FijaVista (m_pTarget);
 
 			// Vamos a por el objeto
-			TTipoMovilidad t_movi = (TTipoMovilidad)(m_pBicho.GetSector().EsTerrenoSubmarino() ? 
+			TTipoMovilidad t_movi = (m_pBicho.GetSector().EsTerrenoSubmarino() ? 
 			 TTipoMovilidad.TMOV_ALEMAN_ANFIBIO : TTipoMovilidad.TMOV_ALEMAN);
 			uint ap = (uint)(m_pBicho.GetSector().EsTerrenoSubmarino() ? AlgoritmoRuta.ALG_BICHO_CALADO_PROFUNDO : 
 			 AlgoritmoRuta.ALG_NULO);
@@ -683,7 +683,7 @@ public class CComporMorsa : CCompor
 			}
 			
 			// Sin miramientos
-			TTipoMovilidad _dbg_t_movi = (TTipoMovilidad)(m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_ANFIBIO : TTipoMovilidad.TMOV_ALEMAN);
+			TTipoMovilidad _dbg_t_movi = (m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_ANFIBIO : TTipoMovilidad.TMOV_ALEMAN);
 			uint _dbg_u_alg = (uint)(m_pBicho.GetSector().EsTerrenoSubmarino() ? AlgoritmoRuta.ALG_BICHO_CALADO_PROFUNDO : AlgoritmoRuta.ALG_NULO);
 			// When the way home fails, the walrus stays where it is and sits or follows its route
 			// instead.
@@ -940,18 +940,18 @@ public class CComporMorsa : CCompor
 		base.Serialise (_pRW);
 		if (IsOk ()) {
 			// Primitivos
-			m_uEstado = (uint)_pRW.savType (m_uEstado);
-			m_uFlags = (uint)_pRW.savType (m_uFlags);
-			m_uTimer = (uint)_pRW.savType (m_uTimer);
+			m_uEstado = _pRW.savType (m_uEstado);
+			m_uFlags = _pRW.savType (m_uFlags);
+			m_uTimer = _pRW.savType (m_uTimer);
 
 			// Serialisables y que serializan
 			m_tDescPos.Serialise (_pRW);
 			m_tPosAtacante.Serialise (_pRW);
 			m_tPosInicial.Serialise (_pRW);
 
-			m_tAngInicial = (TAngulo)_pRW.savType (m_tAngInicial);
+			m_tAngInicial = _pRW.savType (m_tAngInicial);
 
-			m_pTarget = (CBicho)_pRW.savPtr (m_pTarget);
+			m_pTarget = _pRW.savPtr (m_pTarget);
 
 			m_GVI.Serialise (_pRW);
 

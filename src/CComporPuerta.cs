@@ -1579,7 +1579,7 @@ public class CComporPuerta : CCompor
             _pRW.SavSerialiseList(m_Historial);
             _pRW.SavSerialisePtrList(m_ListaQuierenPasar);
 
-            m_pSonLogAlarma = (TSonLog)_pRW.savPtr(m_pSonLogAlarma);
+            m_pSonLogAlarma = _pRW.savPtr(m_pSonLogAlarma);
             m_uCantRef = _pRW.savType(m_uCantRef);
             //Pero estos sirven para la animacion (Que no se hace en el serialise)
             if (m_szAbiFile.Length > 0)
@@ -1643,7 +1643,7 @@ public class CComporPuerta : CCompor
         public int Serialise(ISavRW _pRW)
         {
             iHaceCuanto = _pRW.savType(iHaceCuanto);
-            pBicho = (CBicho)_pRW.savPtr(pBicho);
+            pBicho = _pRW.savPtr(pBicho);
             return 0;
         }
     }

@@ -1104,7 +1104,7 @@ public class CComporZeroMovil : CCompor
         base.Serialise(_pRW);
         if (IsOk())
         {
-            m_uEstado = (UInt32)_pRW.savType(m_uEstado);
+            m_uEstado = _pRW.savType(m_uEstado);
 
             m_EstMovActual.Serialise(_pRW);
 
@@ -1112,44 +1112,44 @@ public class CComporZeroMovil : CCompor
             // order.
             m_AngXZ = _pRW.savType(m_AngXZ);
             m_AngYZ = _pRW.savType(m_AngYZ);
-            m_iIndMovActual = (Int32)_pRW.savType(m_iIndMovActual);
+            m_iIndMovActual = _pRW.savType(m_iIndMovActual);
 
-            m_fRozAce = (Single)_pRW.savType(m_fRozAce);
-            m_fRozGiro = (Single)_pRW.savType(m_fRozGiro);
-            m_fRozAlabeo = (Single)_pRW.savType(m_fRozAlabeo);
-            m_fRozCabeceo = (Single)_pRW.savType(m_fRozCabeceo);
-            m_fRozTrepada = (Single)_pRW.savType(m_fRozTrepada);
+            m_fRozAce = _pRW.savType(m_fRozAce);
+            m_fRozGiro = _pRW.savType(m_fRozGiro);
+            m_fRozAlabeo = _pRW.savType(m_fRozAlabeo);
+            m_fRozCabeceo = _pRW.savType(m_fRozCabeceo);
+            m_fRozTrepada = _pRW.savType(m_fRozTrepada);
 
-            m_uNumMovs = (UInt32)_pRW.savType(m_uNumMovs);
+            m_uNumMovs = _pRW.savType(m_uNumMovs);
             
-            m_fVelIni = (Single)_pRW.savType(m_fVelIni);
+            m_fVelIni = _pRW.savType(m_fVelIni);
 
-            m_vPosIni = (TVector3)_pRW.savType(m_vPosIni);
-            m_uEventoActivador = (UInt32)_pRW.savType(m_uEventoActivador);
-            m_uEventoDesactivador = (UInt32)_pRW.savType(m_uEventoDesactivador);
-            m_bExisteMovimientoActual = (Boolean)_pRW.savType(m_bExisteMovimientoActual);
+            m_vPosIni = _pRW.savType(m_vPosIni);
+            m_uEventoActivador = _pRW.savType(m_uEventoActivador);
+            m_uEventoDesactivador = _pRW.savType(m_uEventoDesactivador);
+            m_bExisteMovimientoActual = _pRW.savType(m_bExisteMovimientoActual);
 
-            m_iTranAcelTras = (Int32)_pRW.savType(m_iTranAcelTras);
-            m_iTranAcelGiroXY = (Int32)_pRW.savType(m_iTranAcelGiroXY);
-            m_iTranAcelGiroXZ = (Int32)_pRW.savType(m_iTranAcelGiroXZ);
-            m_iTranAcelGiroYZ = (Int32)_pRW.savType(m_iTranAcelGiroYZ);
-            m_iTranAcelAltura = (Int32)_pRW.savType(m_iTranAcelAltura);
+            m_iTranAcelTras = _pRW.savType(m_iTranAcelTras);
+            m_iTranAcelGiroXY = _pRW.savType(m_iTranAcelGiroXY);
+            m_iTranAcelGiroXZ = _pRW.savType(m_iTranAcelGiroXZ);
+            m_iTranAcelGiroYZ = _pRW.savType(m_iTranAcelGiroYZ);
+            m_iTranAcelAltura = _pRW.savType(m_iTranAcelAltura);
             
-            m_uTicksDesdeActivacion = (UInt32)_pRW.savType(m_uTicksDesdeActivacion);
+            m_uTicksDesdeActivacion = _pRW.savType(m_uTicksDesdeActivacion);
 
-            m_bArrancarMotor = (Boolean)_pRW.savType(m_bArrancarMotor);
+            m_bArrancarMotor = _pRW.savType(m_bArrancarMotor);
 
-            m_uIdSonidoMotor = (UInt32)_pRW.savType(m_uIdSonidoMotor);
-            m_fFreqOrig = (Single) _pRW.savType(m_fFreqOrig);
-            m_fFreqDest = (Single) _pRW.savType(m_fFreqDest);
-            m_uTicksCambioFreq = (UInt32) _pRW.savType(m_uTicksCambioFreq);
-            m_uTicksRestantesCambioFreq = (UInt32) _pRW.savType(m_uTicksRestantesCambioFreq);
-            m_uTicksEsperaArranque = (UInt32) _pRW.savType(m_uTicksEsperaArranque);
+            m_uIdSonidoMotor = _pRW.savType(m_uIdSonidoMotor);
+            m_fFreqOrig = _pRW.savType(m_fFreqOrig);
+            m_fFreqDest = _pRW.savType(m_fFreqDest);
+            m_uTicksCambioFreq = _pRW.savType(m_uTicksCambioFreq);
+            m_uTicksRestantesCambioFreq = _pRW.savType(m_uTicksRestantesCambioFreq);
+            m_uTicksEsperaArranque = _pRW.savType(m_uTicksEsperaArranque);
 
-            m_iMomentoTeletransporte = (Int32)_pRW.savType(m_iMomentoTeletransporte);
-            m_vLugarTeletransporte = (TVector3)_pRW.savType(m_vLugarTeletransporte);
-            m_fAnguloTeletransporte = (Single)_pRW.savType(m_fAnguloTeletransporte);
-            m_fVelocidadAlTeletransportar = (Single)_pRW.savType(m_fVelocidadAlTeletransportar);
+            m_iMomentoTeletransporte = _pRW.savType(m_iMomentoTeletransporte);
+            m_vLugarTeletransporte = _pRW.savType(m_vLugarTeletransporte);
+            m_fAnguloTeletransporte = _pRW.savType(m_fAnguloTeletransporte);
+            m_fVelocidadAlTeletransportar = _pRW.savType(m_fVelocidadAlTeletransportar);
 
             
             // The saved move array includes the extra last slot, so it is reloaded without

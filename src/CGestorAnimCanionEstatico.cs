@@ -484,7 +484,7 @@ public class CGestorAnimCanionEstatico : ISavRWSerialise
         m_bOk = _pRW.savType(m_bOk);
         if (m_bOk) 
     	{
-            m_pBicho = (CBicho)_pRW.savPtr(m_pBicho);
+            m_pBicho = _pRW.savPtr(m_pBicho);
             m_Estado = (TEstado) _pRW.savType((int) m_Estado);
             m_bSeHaMovidoTorreta = _pRW.savType(m_bSeHaMovidoTorreta);
             m_uTDisparo = _pRW.savType(m_uTDisparo);
@@ -506,17 +506,17 @@ public class CGestorAnimCanionEstatico : ISavRWSerialise
             m_bElevarPosOrdenacion = _pRW.savType(m_bElevarPosOrdenacion);
             m_vec3PosDestinoBala = _pRW.savType(m_vec3PosDestinoBala);
             m_angUltimoAngulo = _pRW.savType(m_angUltimoAngulo);
-            m_pSectorDestBala = (TSector) _pRW.savPtr(m_pSectorDestBala);
+            m_pSectorDestBala = _pRW.savPtr(m_pSectorDestBala);
             m_vec3PivoteGiro = _pRW.savType(m_vec3PivoteGiro);
             m_iSecCanionero = _pRW.savType(m_iSecCanionero);   //secuencia de disparo del señor artillero
             m_iSecCanion = _pRW.savType(m_iSecCanion);     //secuencia de animacion del cañon (si la tiene)
             m_TipoDisparo = (TTipoDisparoCanion) _pRW.savType((int) m_TipoDisparo);
             m_fLongBaseArcoRafagaMetralleta = _pRW.savType(m_fLongBaseArcoRafagaMetralleta);      //Recibida por parametros
-            m_aVelGiroRafaga = (TAngulo) _pRW.savType(m_aVelGiroRafaga);
+            m_aVelGiroRafaga = _pRW.savType(m_aVelGiroRafaga);
             m_uNumTicksEntreBalaYBala = _pRW.savType(m_uNumTicksEntreBalaYBala);     //Esto es para las metralletas
             m_uNumTicksActualAEsperar = _pRW.savType(m_uNumTicksActualAEsperar);
-            m_aAnguloArcoRafagaAmetralladora = (TAngulo) _pRW.savType(m_aAnguloArcoRafagaAmetralladora);
-            m_aAnguloGirado = (TAngulo) _pRW.savType(m_aAnguloGirado);
+            m_aAnguloArcoRafagaAmetralladora = _pRW.savType(m_aAnguloArcoRafagaAmetralladora);
+            m_aAnguloGirado = _pRW.savType(m_aAnguloGirado);
             m_uTicksTrasLaUltimaBala = _pRW.savType(m_uTicksTrasLaUltimaBala);
             m_v3VectorDisparoInicial = _pRW.savType(m_v3VectorDisparoInicial);
             m_bExplotando = _pRW.savType(m_bExplotando);

@@ -826,15 +826,15 @@ public class CGrupoScript
 
         m_bPostCarga = _pRW.savType(m_bPostCarga);
 
-        m_nLineaActual = (uint)_pRW.savType(m_nLineaActual);
+        m_nLineaActual = _pRW.savType(m_nLineaActual);
 
-        m_uCantScripts = (uint)_pRW.savType(m_uCantScripts);
+        m_uCantScripts = _pRW.savType(m_uCantScripts);
 
-        m_uCantOCP = (uint)_pRW.savType(m_uCantOCP);
+        m_uCantOCP = _pRW.savType(m_uCantOCP);
 
-        m_uCantFlagsConfigurados = (uint)_pRW.savType(m_uCantFlagsConfigurados);
+        m_uCantFlagsConfigurados = _pRW.savType(m_uCantFlagsConfigurados);
 
-        m_nNumGrupo = (uint)_pRW.savType(m_nNumGrupo);
+        m_nNumGrupo = _pRW.savType(m_nNumGrupo);
 
         m_iTimer = _pRW.savType(m_iTimer);
 

@@ -456,21 +456,21 @@ public class CInfoAnim
             // geometry for that appearance.
             for (i = 0; i < (int)TipoAspecto.ASPECTO_NASPECTOS; i++)
             {
-                m_pTablaAspectos.aOffTraducciones[i] = (int)-1;
+                m_pTablaAspectos.aOffTraducciones[i] = -1;
             }
             for (i = 0; i < (int)TipoAspecto.ASPECTO_NASPECTOS; i++)
             {
-                m_pTablaAspectos.aGeometrias[i] = (int)-1;
+                m_pTablaAspectos.aGeometrias[i] = -1;
             }
 
             if (hayOficinista)
             {
-                m_pTablaAspectos.aTraduccionMateriales = new uint[numAspectos + (int)1][];
-                for (int k = 0; k < numAspectos + (int)1; k++)
+                m_pTablaAspectos.aTraduccionMateriales = new uint[numAspectos + 1][];
+                for (int k = 0; k < numAspectos + 1; k++)
                 {
                     m_pTablaAspectos.aTraduccionMateriales[k] = new uint[((int)numMat)];
                 }
-                m_pTablaAspectos.iNumAspectos = numAspectos + (int)1;
+                m_pTablaAspectos.iNumAspectos = numAspectos + 1;
             }
             else
             {

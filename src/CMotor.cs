@@ -2382,7 +2382,7 @@ public class CMotor
 
         if (m_bOk == true)
         {
-            m_pBicho = (CBicho)_pRW.savPtr(m_pBicho);
+            m_pBicho = _pRW.savPtr(m_pBicho);
 
             // The state is written as a byte, so TEstado values must fit in a byte to survive save
             // and load.
@@ -2979,7 +2979,7 @@ public class CMotor
 				Expl.DatosExplosion.fRadio = _pRW.savType(Expl.DatosExplosion.fRadio);
                 Expl.DatosExplosion.fAltura = _pRW.savType(Expl.DatosExplosion.fAltura);
                 Expl.DatosExplosion.Posicion = _pRW.savType(Expl.DatosExplosion.Posicion);
-                Expl.DatosExplosion.pSector = (TSector)_pRW.savPtr(Expl.DatosExplosion.pSector);
+                Expl.DatosExplosion.pSector = _pRW.savPtr(Expl.DatosExplosion.pSector);
 
                 m_Explosiones.Inserta(Expl);
             }

@@ -747,15 +747,15 @@ public class CUsuarioScript : ISavRWSerialise
         m_bCorriendo = _pRW.savType(m_bCorriendo);
         m_EstadoLogico = (TEstadoLogico)_pRW.savType((uint)m_EstadoLogico);
         m_PosDestino.Serialise(_pRW);
-        m_pPosicionEnganchar = (CPosicion)_pRW.savPtr(m_pPosicionEnganchar);
+        m_pPosicionEnganchar = _pRW.savPtr(m_pPosicionEnganchar);
         m_AnguloObjetivo = _pRW.savType(m_AnguloObjetivo);
         m_EstadoScript.Serialise(_pRW);
         m_uSecuencia = _pRW.savType(m_uSecuencia);
         m_bRepetirAnimacion = _pRW.savType(m_bRepetirAnimacion);
         m_iTiempoAnimacion = _pRW.savType(m_iTiempoAnimacion);
         m_bEsperarInfinito = _pRW.savType(m_bEsperarInfinito);
-        m_pRuta = (CRuta)_pRW.savPtr(m_pRuta);
-        m_pPoste = (CBicho)_pRW.savPtr(m_pPoste);
+        m_pRuta = _pRW.savPtr(m_pRuta);
+        m_pPoste = _pRW.savPtr(m_pPoste);
         m_bAvanzar = _pRW.savType(m_bAvanzar);
         m_bSinOrdenScript = _pRW.savType(m_bSinOrdenScript);
         m_bEstabaManejable = _pRW.savType(m_bEstabaManejable);

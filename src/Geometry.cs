@@ -754,13 +754,13 @@ public static class Geometry
         // Both ends beyond the same edge: the segment cannot reach the box.
         if( (start_code&end_code) != 0 )
         {
-            return (int)0;
+            return 0;
         }
 
         if( (start_code | end_code) == 0 )
         {
             // 7 = both ends contained and intersects.
-            return (int)7;
+            return 7;
         }
 
 
@@ -777,7 +777,7 @@ public static class Geometry
         )
         {
             // Literal 0 equals g2d_isc_no_contact.
-            return (int)0;
+            return 0;
         }
         else
         {
@@ -1725,7 +1725,7 @@ public static class Geometry
 
         if( m1 < 0f && m3 + m1 < 0f )
         {
-            return (int)0;
+            return 0;
         }
 
         if( m1 >= 0f && m3 + m1 >= 0f )
@@ -1733,13 +1733,13 @@ public static class Geometry
             // Whole segment on the removed side; only the direction is zeroed, the start stays.
             _Dx = _Dy = 0;
 
-            return (int)4;
+            return 4;
         }
 
         // Guards -m1/m3, including m3 zero, returning intact.
         if( abs(m1) >= max_flt*abs(m3) )
         {
-            return (int)0;
+            return 0;
         }
 
         // Fraction along the segment where it meets the border.
@@ -1757,14 +1757,14 @@ public static class Geometry
             _Dx = (float)(_Dx - dx2);
             _Dy = (float)(_Dy - dy2);
 
-            return (int)1;
+            return 1;
         }
 
         // End removed: keep the start, shorten to the crossing.
         _Dx = (float)(_Dx * _lambda);
         _Dy = (float)(_Dy * _lambda);
 
-        return (int)2;
+        return 2;
     }
 
     /*=========================================================================
