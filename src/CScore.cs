@@ -283,24 +283,24 @@ public class CScore : ISavRWSerialise
 
     public byte GetMediaTiempoEmpleado()
     {
-        byte b = 0;
+        byte medallas = 0;
         if (PuntuaMediaTiempoEmpleado())
         {
-            b = CalculaMedallas(m_auBaremo_Ticks, (int)m_uTicksTranscurridos);
+            medallas = CalculaMedallas(m_auBaremo_Ticks, (int)m_uTicksTranscurridos);
         }
-        return b;
+        return medallas;
     }
 
     public byte GetMediaObjetivosSecundariosConseguidos()
     {
-        byte b = 0;
+        byte medallas = 0;
         if (!PuntuaObjetivosSecundariosConseguidos())
         {
-            return b;
+            return medallas;
         }
         if (Globals.g_pMundo == null || Globals.g_pMundo.GetIntendencia() == null || Globals.g_pMundo.GetIntendencia().GetInfoJug() == null)
         {
-            return b;
+            return medallas;
         }
         CIntInfoJug infoJug = Globals.g_pMundo.GetIntendencia().GetInfoJug();
         uint numObjetivosSecundarios = infoJug.GetNumObjetivosSecundarios();
@@ -309,28 +309,28 @@ public class CScore : ISavRWSerialise
             // Medals are given in proportion to the secondary objectives completed, using integer
             // division with a floor of one. For example, 2 of 3 objectives gives 10 / 3 = 3
             // medals.
-            b = (byte)(5 * infoJug.GetNumObjetivosSecundariosConseguidos() / numObjetivosSecundarios);
-            if (b == 0)
+            medallas = (byte)(5 * infoJug.GetNumObjetivosSecundariosConseguidos() / numObjetivosSecundarios);
+            if (medallas == 0)
             {
-                b = 1;
+                medallas = 1;
             }
         }
-        return b;
+        return medallas;
     }
 
     public byte GetMediaDanoRecibido()
     {
-        byte b = 0;
+        byte medallas = 0;
         if (PuntuaDanoRecibido())
         {
-            b = CalculaMedallas(m_auBaremo_DanoRecibido, m_auDanosRec[0]);
+            medallas = CalculaMedallas(m_auBaremo_DanoRecibido, m_auDanosRec[0]);
         }
-        return b;
+        return medallas;
     }
 
     public byte GetMediaEnemigosNeutralizados()
     {
-        byte b = 0;
+        byte medallas = 0;
         if (PuntuaEnemigosNeutralizados())
         {
             if (m_iNumEnemigosAmordazados == -1)
@@ -339,14 +339,14 @@ public class CScore : ISavRWSerialise
             }
             // Gagged enemies count as neutralized together with enemies killed. Enemies killed are
             // taken from the destroyed total, which keeps counting after the kill counter stops.
-            b = CalculaMedallas(m_auBaremo_BajasEnemigas, m_auNumBichosDestruidos[2] + m_iNumEnemigosAmordazados);
+            medallas = CalculaMedallas(m_auBaremo_BajasEnemigas, m_auNumBichosDestruidos[2] + m_iNumEnemigosAmordazados);
         }
-        return b;
+        return medallas;
     }
 
     public byte GetMediaEnemigosSinDisparar()
     {
-        byte b = 0;
+        byte medallas = 0;
         if (PuntuaEnemigosSinDisparar())
         {
             if (m_iNumEnemigosAmordazados == -1)
@@ -354,33 +354,33 @@ public class CScore : ISavRWSerialise
                 CalculaNumEnemigosAmordazados();
             }
             // The shoot-free count combines knife kills with gagged enemies.
-            b = CalculaMedallas(m_auBaremo_BajasEnemigasSinDisparar, (int)m_uNumMuertesACuchillo + m_iNumEnemigosAmordazados);
+            medallas = CalculaMedallas(m_auBaremo_BajasEnemigasSinDisparar, (int)m_uNumMuertesACuchillo + m_iNumEnemigosAmordazados);
         }
-        return b;
+        return medallas;
     }
 
     public byte GetMediaEnemigosSinMatar()
     {
-        byte b = 0;
+        byte medallas = 0;
         if (PuntuaEnemigosSinMatar())
         {
             if (m_iNumEnemigosAmordazados == -1)
             {
                 CalculaNumEnemigosAmordazados();
             }
-            b = CalculaMedallas(m_auBaremo_EnemigosAmordazados, m_iNumEnemigosAmordazados);
+            medallas = CalculaMedallas(m_auBaremo_EnemigosAmordazados, m_iNumEnemigosAmordazados);
         }
-        return b;
+        return medallas;
     }
 
     public byte GetMediaVecesVisto()
     {
-        byte b = 0;
+        byte medallas = 0;
         if (PuntuaVecesVisto())
         {
-            b = CalculaMedallas(m_auBaremo_VecesDetectado, (int)m_uNumVecesVisto);
+            medallas = CalculaMedallas(m_auBaremo_VecesDetectado, (int)m_uNumVecesVisto);
         }
-        return b;
+        return medallas;
     }
 
     public byte GetMediaEscenariosVisitados()
@@ -422,7 +422,7 @@ public class CScore : ISavRWSerialise
 
     public byte GetMediaMerito()
     {
-        byte b = 0;
+        byte media = 0;
         // If any threshold failed to load from the difficulty data, no overall score is computed
         // and 255 is returned in its place.
         if (m_bHayAlgunBaremoMal)
@@ -434,19 +434,19 @@ public class CScore : ISavRWSerialise
         // average on the same one-to-five scale. Concepts the mission does not rate return 0 and
         // add nothing to the sum.
         int sumaPonderada = (Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_DANO_RECIBIDO * GetMediaDanoRecibido() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS * GetMediaEnemigosNeutralizados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_BAJAS_ENEMIGAS_SIN_DISPARAR * GetMediaEnemigosSinDisparar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_VECES_VISTO * GetMediaVecesVisto() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_ENEMIGOS_AMORDAZADOS * GetMediaEnemigosSinMatar() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_TIEMPO_EMPLEADO * GetMediaTiempoEmpleado() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_ESCENARIOS_VISITADOS * GetMediaEscenariosVisitados() + Globals.g_pParametrosGlobales.GetPorIndice_Int_PONDERACION_MEDIA_OBJETIVOS_SECUNDARIOS_CONSEGUIDOS * GetMediaObjetivosSecundariosConseguidos());
-        b = (byte)sumaPonderada;
+        media = (byte)sumaPonderada;
         // A mission that rates no concepts has a total weight of zero. The division is skipped in
         // that case, so the unweighted sum is returned unchanged.
         if (CalculaPonderacionSumaConceptosPuntuan() != 0)
         {
-            b = (byte)(sumaPonderada / CalculaPonderacionSumaConceptosPuntuan());
+            media = (byte)(sumaPonderada / CalculaPonderacionSumaConceptosPuntuan());
         }
-        return b;
+        return media;
     }
 
     public byte GetPuntuacionCondecoracioes()
     {
-        byte b = 0;
+        byte puntuacion = 0;
         if (Globals.g_pGestorAplicacion != null && Globals.g_pGestorAplicacion.GetCampaign() != null && Globals.g_pJuego != null)
         {
             CCampaign campaign = Globals.g_pGestorAplicacion.GetCampaign();
@@ -456,10 +456,10 @@ public class CScore : ISavRWSerialise
             // all-collected check in EsMisionConPuntuacionYCondecoracion.
             if (indiceMision >= 0 && !m_bCondecoracionYaConseguida && (campaign.EsMisionTipoChichiNabo(indiceMision) || EsMisionConPuntuacionYCondecoracion()))
             {
-                b = 1;
+                puntuacion = 1;
             }
         }
-        return b;
+        return puntuacion;
     }
 
     public int MiSav(ISavRW _pRW)

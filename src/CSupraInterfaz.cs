@@ -1546,12 +1546,12 @@ public class CSupraInterfaz
     public void SeleccionaAliadoPorNumero(int Numero, bool bSeleccionMultiple)
     {
         Globals.g_pJuego.GetGestorVentanas().SetOmniCursor(null);
-        string text = TInfoTeclado.BuscaComandoPorTecla(Numero);
-        if (text != null && Globals.g_pInfoJuegoParticular.PuedoControlarAli(text))
+        string token = TInfoTeclado.BuscaComandoPorTecla(Numero);
+        if (token != null && Globals.g_pInfoJuegoParticular.PuedoControlarAli(token))
         {
-            Debug.Log("Select --> " + text);
+            Debug.Log("Select --> " + token);
             CSubInterfaz cSubInterfaz = null;
-            cSubInterfaz = BuscaSubInterfazPorToken(text);
+            cSubInterfaz = BuscaSubInterfazPorToken(token);
             if (cSubInterfaz != null)
             {
                 CBicho bicho = cSubInterfaz.GetBicho();
@@ -1672,8 +1672,8 @@ public class CSupraInterfaz
     public void SeleccionaAliadoPorId(IdAliado.Val IdAliado)
     {
         Globals.g_pJuego.GetGestorVentanas().SetOmniCursor(null);
-        string text = TInfoTeclado.BuscaComandoPorIdAliado(IdAliado);
-        if (text != null && Globals.g_pInfoJuegoParticular.PuedoControlarAli(text))
+        string token = TInfoTeclado.BuscaComandoPorIdAliado(IdAliado);
+        if (token != null && Globals.g_pInfoJuegoParticular.PuedoControlarAli(token))
         {
             CSubInterfaz cSubInterfaz = null;
             cSubInterfaz = BuscaSubInterfazPorId(IdAliado);
@@ -2092,11 +2092,11 @@ public class CSupraInterfaz
         {
             return;
         }
-        CMsb cMsb2 = cMsb.FindKey("ELEMENTOS");
+        CMsb cMsbElementos = cMsb.FindKey("ELEMENTOS");
 
-        if (cMsb2 != null)
+        if (cMsbElementos != null)
         {
-            int numIndexed = cMsb2.GetNumIndexed();
+            int numIndexed = cMsbElementos.GetNumIndexed();
             for (int i = 0; i < numIndexed; i++)
             {
                 TElemAdicionalSupra tElemAdicionalSupra = new TElemAdicionalSupra();
@@ -2109,17 +2109,17 @@ public class CSupraInterfaz
                 tElemAdicionalSupra.iContador_Mins = 0;
                 tElemAdicionalSupra.EventoQueLoFinaliza = 0u;
                 tElemAdicionalSupra.IdElem = IdElem.Val.ELEM_NULO;
-                CMsb byIndex = cMsb2.GetByIndex(i);
+                CMsb byIndex = cMsbElementos.GetByIndex(i);
                 if (byIndex == null)
                 {
                     continue;
                 }
-                string text = byIndex.FindKeyedStr("ELEM", "");
-                if (text.Length != 0)
+                string nombreElem = byIndex.FindKeyedStr("ELEM", "");
+                if (nombreElem.Length != 0)
                 {
-                    tElemAdicionalSupra.IdElem = ElemsInterfaz.BuscaIdElemPorCadena(text);
+                    tElemAdicionalSupra.IdElem = ElemsInterfaz.BuscaIdElemPorCadena(nombreElem);
                     m_pTerminal.CreaControl(0, ElementTable.TABLA_SUPRA, tElemAdicionalSupra.IdElem);
-                    Logging.Hud("Adding " + text);
+                    Logging.Hud("Adding " + nombreElem);
                 }
                 string eventoInicializa = byIndex.FindKeyedStr("EVENTO_INICIALIZA", "");
                 if (eventoInicializa.Length != 0)
@@ -2909,15 +2909,15 @@ public class CSupraInterfaz
                             // sub-interface.
                             if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() == 1)
                             {
-                                CBicho bicho2 = GetPrimerBichoSubInterfazMultiple();
-                                if (bicho2.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
+                                CBicho bichoRestante = GetPrimerBichoSubInterfazMultiple();
+                                if (bichoRestante.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
                                 {
-                                    m_pSubInterfazChusma.SetBicho(bicho2);
+                                    m_pSubInterfazChusma.SetBicho(bichoRestante);
                                     CompruebaCambiaSubInterfazActivo(m_pSubInterfazChusma, bCentrarVisor: false);
                                 }
-                                else if (Misc.BichoEsAliado(bicho2))
+                                else if (Misc.BichoEsAliado(bichoRestante))
                                 {
-                                    CompruebaCambiaSubInterfazActivo(BuscaSubInterfazPorBicho(bicho2), bCentrarVisor: false);
+                                    CompruebaCambiaSubInterfazActivo(BuscaSubInterfazPorBicho(bichoRestante), bCentrarVisor: false);
                                 }
                             }
                         }
@@ -2978,15 +2978,15 @@ public class CSupraInterfaz
                             m_pSubInterfazMultiple.SacaBicho(pBichoChusma);
                             if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() == 1)
                             {
-                                CBicho bicho2 = GetPrimerBichoSubInterfazMultiple();
-                                if (bicho2.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
+                                CBicho bichoRestante = GetPrimerBichoSubInterfazMultiple();
+                                if (bichoRestante.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
                                 {
-                                    m_pSubInterfazChusma.SetBicho(bicho2);
+                                    m_pSubInterfazChusma.SetBicho(bichoRestante);
                                     CompruebaCambiaSubInterfazActivo(m_pSubInterfazChusma, bCentrarVisor: false);
                                 }
-                                else if (Misc.BichoEsAliado(bicho2))
+                                else if (Misc.BichoEsAliado(bichoRestante))
                                 {
-                                    CompruebaCambiaSubInterfazActivo(BuscaSubInterfazPorBicho(bicho2), bCentrarVisor: false);
+                                    CompruebaCambiaSubInterfazActivo(BuscaSubInterfazPorBicho(bichoRestante), bCentrarVisor: false);
                                 }
                             }
                         }
@@ -3060,15 +3060,15 @@ public class CSupraInterfaz
                                 m_pSubInterfazMultiple.SacaBicho(cBicho);
                                 if (m_pSubInterfazMultiple.GetNumBichosSeleccionados() == 1)
                                 {
-                                    CBicho bicho2 = GetPrimerBichoSubInterfazMultiple();
-                                    if (bicho2.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
+                                    CBicho bichoRestante = GetPrimerBichoSubInterfazMultiple();
+                                    if (bichoRestante.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
                                     {
-                                        m_pSubInterfazChusma.SetBicho(bicho2);
+                                        m_pSubInterfazChusma.SetBicho(bichoRestante);
                                         CompruebaCambiaSubInterfazActivo(m_pSubInterfazChusma, bCentrarVisor: false);
                                     }
-                                    else if (Misc.BichoEsAliado(bicho2))
+                                    else if (Misc.BichoEsAliado(bichoRestante))
                                     {
-                                        CompruebaCambiaSubInterfazActivo(BuscaSubInterfazPorBicho(bicho2), bCentrarVisor: false);
+                                        CompruebaCambiaSubInterfazActivo(BuscaSubInterfazPorBicho(bichoRestante), bCentrarVisor: false);
                                     }
                                 }
                             }
@@ -4880,7 +4880,7 @@ public class CSupraInterfaz
         TDescriptorPosicion tDescriptorPosicion = new TDescriptorPosicion();
         tDescriptorPosicion.pSector = pSector;
         tDescriptorPosicion.Posicion = Pos;
-        TDescriptorPosicion tDescriptorPosicion2 = new TDescriptorPosicion(tDescriptorPosicion);
+        TDescriptorPosicion posicionDesplazada = new TDescriptorPosicion(tDescriptorPosicion);
         TVector2 v = new TVector2(tDescriptorPosicion.Posicion.x, tDescriptorPosicion.Posicion.y);
         float incrementoGiro = 0f;
         do
@@ -4888,19 +4888,19 @@ public class CSupraInterfaz
             TVector2 v2 = new TVector2(Angulo.Cos(), Angulo.Sin());
             GlobalMembers.ScaleVector(ref v2, v2, 30f);
             GlobalMembers.SubVector(ref v2, v, v2);
-            tDescriptorPosicion2.Posicion.x = v2.x;
-            tDescriptorPosicion2.Posicion.y = v2.y;
-            tDescriptorPosicion2.pSector = Globals.g_pMundo.GetMapaSectoresById(pSector.GetIndiceEscenario()).FindSector3D(tDescriptorPosicion2.Posicion);
-            if (tDescriptorPosicion2.pSector == null)
+            posicionDesplazada.Posicion.x = v2.x;
+            posicionDesplazada.Posicion.y = v2.y;
+            posicionDesplazada.pSector = Globals.g_pMundo.GetMapaSectoresById(pSector.GetIndiceEscenario()).FindSector3D(posicionDesplazada.Posicion);
+            if (posicionDesplazada.pSector == null)
             {
                 incrementoGiro += 45f;
                 Angulo.SetGrados(Angulo.GetGrados() + incrementoGiro);
             }
         }
-        while (tDescriptorPosicion2.pSector == null && incrementoGiro < 360f);
-        if (tDescriptorPosicion2.pSector != null)
+        while (posicionDesplazada.pSector == null && incrementoGiro < 360f);
+        if (posicionDesplazada.pSector != null)
         {
-            return tDescriptorPosicion2;
+            return posicionDesplazada;
         }
         return tDescriptorPosicion;
     }
@@ -4944,19 +4944,19 @@ public class CSupraInterfaz
     private bool GetToolTipCamino(IdElem.Val IdElem, string pszTextoHTip, TJVKey JVKey, ref string pszToolTip, int iSizeToolTip)
     {
         pszToolTip = "";
-        string pszToolTip2 = Globals.g_pManual.GetTarget().pszToolTip;
-        if (pszToolTip2.Length > 64)
+        string toolTipCompleto = Globals.g_pManual.GetTarget().pszToolTip;
+        if (toolTipCompleto.Length > 64)
         {
             int corte;
-            for (corte = 61; corte > 0 && pszToolTip2[corte] != ' '; corte--)
+            for (corte = 61; corte > 0 && toolTipCompleto[corte] != ' '; corte--)
             {
             }
-            pszToolTip = pszToolTip2.Substring(0, corte);
+            pszToolTip = toolTipCompleto.Substring(0, corte);
             pszToolTip += " ...";
         }
         else
         {
-            pszToolTip = pszToolTip2;
+            pszToolTip = toolTipCompleto;
         }
         return true;
     }
@@ -5032,10 +5032,10 @@ public class CSupraInterfaz
                 {
                     m_iChusmaActivo = 2;
                 }
-                CBicho elem2 = listaChusmas.GetElem(m_iChusmaActivo);
-                if (CompruebaCursorSeleccionChusma(elem2))
+                CBicho candidato = listaChusmas.GetElem(m_iChusmaActivo);
+                if (CompruebaCursorSeleccionChusma(candidato))
                 {
-                    cBicho = elem2;
+                    cBicho = candidato;
                     encontrado = true;
                 }
             }
@@ -5095,10 +5095,10 @@ public class CSupraInterfaz
                 {
                     m_iChusmaActivo = listaChusmas.Cuenta() + 1;
                 }
-                CBicho elem2 = listaChusmas.GetElem(m_iChusmaActivo);
-                if (CompruebaCursorSeleccionChusma(elem2))
+                CBicho candidato = listaChusmas.GetElem(m_iChusmaActivo);
+                if (CompruebaCursorSeleccionChusma(candidato))
                 {
-                    cBicho = elem2;
+                    cBicho = candidato;
                     encontrado = true;
                 }
             }
