@@ -1209,52 +1209,52 @@ public class PathFinder
 		float longitudEntrada = 0f;
 		float costeSalto;
 		TPared tPared;
-		TVector2 tVector = default(TVector2);
-		TVector2 tVector2 = default(TVector2);
-		TVector2 tVector3 = default(TVector2);
+		TVector2 ladoPortal = default(TVector2);
+		TVector2 puntoEntrada = default(TVector2);
+		TVector2 puntoSalida = default(TVector2);
 		if (fromParam == -1)
 		{
-			tVector2 = new TVector2(pSrcNodePoint.x, pSrcNodePoint.y);
+			puntoEntrada = new TVector2(pSrcNodePoint.x, pSrcNodePoint.y);
 		}
 		else
 		{
 			tPared = pReferenceNode.pOwnerSector.GetPared((uint)fromParam);
-			TVector2 pVIni4;
-			TVector2 pVFin3;
+			TVector2 iniEntrada;
+			TVector2 finEntrada;
 			if (fromSubParam != -1)
 			{
-				TTramoPared elem = tPared.pConjuntoTramosPasables.GetElem(fromSubParam);
-				pVIni4 = elem.PosIni;
-				pVFin3 = elem.PosFin;
+				TTramoPared tramoEntrada = tPared.pConjuntoTramosPasables.GetElem(fromSubParam);
+				iniEntrada = tramoEntrada.PosIni;
+				finEntrada = tramoEntrada.PosFin;
 			}
 			else
 			{
-				pVIni4 = tPared.pV0.Coords;
-				pVFin3 = tPared.pV1.Coords;
+				iniEntrada = tPared.pV0.Coords;
+				finEntrada = tPared.pV1.Coords;
 			}
-			GlobalMembers.AddVector(ref tVector2, pVIni4, pVFin3);
-			GlobalMembers.ScaleVector(ref tVector2, tVector2, 0.5f);
-			GlobalMembers.SubVector(ref tVector, pVFin3, pVIni4);
-			longitudEntrada = GlobalMembers.ModVector(tVector);
+			GlobalMembers.AddVector(ref puntoEntrada, iniEntrada, finEntrada);
+			GlobalMembers.ScaleVector(ref puntoEntrada, puntoEntrada, 0.5f);
+			GlobalMembers.SubVector(ref ladoPortal, finEntrada, iniEntrada);
+			longitudEntrada = GlobalMembers.ModVector(ladoPortal);
 		}
 		tPared = pReferenceNode.pOwnerSector.GetPared(uParam);
-		TVector2 pVIni2;
-		TVector2 pVFin;
+		TVector2 iniSalida;
+		TVector2 finSalida;
 		if (subParam != -1)
 		{
-			TTramoPared elem2 = tPared.pConjuntoTramosPasables.GetElem(subParam);
-			pVIni2 = elem2.PosIni;
-			pVFin = elem2.PosFin;
+			TTramoPared tramoSalida = tPared.pConjuntoTramosPasables.GetElem(subParam);
+			iniSalida = tramoSalida.PosIni;
+			finSalida = tramoSalida.PosFin;
 		}
 		else
 		{
-			pVIni2 = tPared.pV0.Coords;
-			pVFin = tPared.pV1.Coords;
+			iniSalida = tPared.pV0.Coords;
+			finSalida = tPared.pV1.Coords;
 		}
-		GlobalMembers.AddVector(ref tVector3, pVIni2, pVFin);
-		GlobalMembers.ScaleVector(ref tVector3, tVector3, 0.5f);
-		GlobalMembers.SubVector(ref tVector, pVFin, pVIni2);
-		float longitudSalida = GlobalMembers.ModVector(tVector);
+		GlobalMembers.AddVector(ref puntoSalida, iniSalida, finSalida);
+		GlobalMembers.ScaleVector(ref puntoSalida, puntoSalida, 0.5f);
+		GlobalMembers.SubVector(ref ladoPortal, finSalida, iniSalida);
+		float longitudSalida = GlobalMembers.ModVector(ladoPortal);
 		float longitudMedia = (longitudEntrada + longitudSalida) / 2f;
 		factorAnchura = ((longitudMedia <= 125f) ? 1f : (125f / longitudMedia));
 		// With flag 0x2000 each wall adds five times its jump height. For example, a jump of 20
@@ -1267,14 +1267,14 @@ public class PathFinder
 		{
 			costeSalto = 0f;
 		}
-		float v3 = GlobalMembers.DistVector(tVector2, tVector3) * factorAnchura + costeSalto;
+		float coste = GlobalMembers.DistVector(puntoEntrada, puntoSalida) * factorAnchura + costeSalto;
 		// Stepping from shore into deep water costs ten times as much, so routes stay on land when
 		// they can.
 		if (pReferenceNode.pOwnerSector.EsTerrenoOrilla() && pOtherNode.pOwnerSector.EsTerrenoAguaProfunda())
 		{
-			v3 *= 10f;
+			coste *= 10f;
 		}
-		return v3;
+		return coste;
 	}
 
 	/// <summary>
@@ -1431,10 +1431,10 @@ public class PathFinder
 	{
 		TConectividadValla tConectividadValla = null;
 		float factor = 1f;
-		TVector2 tVector = default(TVector2);
+		TVector2 centroide = default(TVector2);
 		float result = float.MaxValue;
-		tVector.x = pReferenceNode.pOwnerSector.GetCentroide().x;
-		tVector.y = pReferenceNode.pOwnerSector.GetCentroide().y;
+		centroide.x = pReferenceNode.pOwnerSector.GetCentroide().x;
+		centroide.y = pReferenceNode.pOwnerSector.GetCentroide().y;
 		if (bOrdenPorDefecto)
 		{
 			tConectividadValla = pReferenceNode.pOwnerSector.m_pConectividadesPorValla.GetpElem((int)uParam);
@@ -1443,19 +1443,19 @@ public class PathFinder
 		{
 			tConectividadValla = pOtherNode.pOwnerSector.m_pConectividadesPorValla.GetpElem((int)uParam);
 		}
-		TVector2 v = default(TVector2);
+		TVector2 puntoValla = default(TVector2);
 		if (tConectividadValla != null)
 		{
 			if (bOrdenPorDefecto)
 			{
-				v = new TVector2(tConectividadValla.PosIni.x, tConectividadValla.PosIni.y);
+				puntoValla = new TVector2(tConectividadValla.PosIni.x, tConectividadValla.PosIni.y);
 			}
 			else
 			{
-				v = new TVector2(tConectividadValla.PosFin.x, tConectividadValla.PosFin.y);
+				puntoValla = new TVector2(tConectividadValla.PosFin.x, tConectividadValla.PosFin.y);
 			}
-			TVector2 v2 = new TVector2(pEndPoint.x, pEndPoint.y);
-			result = ((!bDestEqEnd) ? (GlobalMembers.DistVector(tVector, v) * factor) : (GlobalMembers.DistVector(v2, v) * factor));
+			TVector2 puntoFinal = new TVector2(pEndPoint.x, pEndPoint.y);
+			result = ((!bDestEqEnd) ? (GlobalMembers.DistVector(centroide, puntoValla) * factor) : (GlobalMembers.DistVector(puntoFinal, puntoValla) * factor));
 			result += 299f;
 		}
 		return result;
@@ -1467,24 +1467,24 @@ public class PathFinder
 	/// </summary>
 	private static float GetCost_Encaramarse(TInfoBuscador pInfoBuscador, TPathNode pReferenceNode, TPathNode pOtherNode, bool bDestEqEnd, TVector3 pEndPoint, bool bOrdenPorDefecto, uint uParam, int subParam, int fromParam, int fromSubParam, TVector3 pSrcNodePoint)
 	{
-		TVector2 tVector = default(TVector2);
-		tVector.x = pReferenceNode.pOwnerSector.GetCentroide().x;
-		tVector.y = pReferenceNode.pOwnerSector.GetCentroide().y;
+		TVector2 centroide = default(TVector2);
+		centroide.x = pReferenceNode.pOwnerSector.GetCentroide().x;
+		centroide.y = pReferenceNode.pOwnerSector.GetCentroide().y;
 		TPared tPared = ((!bOrdenPorDefecto) ? pOtherNode.pOwnerSector.GetPared(uParam) : pReferenceNode.pOwnerSector.GetPared(uParam));
-		TVector2 tVector2 = new TVector2(tPared.pV1.Coords.x + tPared.pV0.Coords.x, tPared.pV1.Coords.y + tPared.pV0.Coords.y);
-		GlobalMembers.ScaleVector(ref tVector2, tVector2, 0.5f);
-		return 5f * (tPared.fSaltoMaximo / 2f) + GlobalMembers.DistVector(tVector, tVector2);
+		TVector2 puntoMedioPared = new TVector2(tPared.pV1.Coords.x + tPared.pV0.Coords.x, tPared.pV1.Coords.y + tPared.pV0.Coords.y);
+		GlobalMembers.ScaleVector(ref puntoMedioPared, puntoMedioPared, 0.5f);
+		return 5f * (tPared.fSaltoMaximo / 2f) + GlobalMembers.DistVector(centroide, puntoMedioPared);
 	}
 
 	private static float GetCost_Acantilado(TInfoBuscador pInfoBuscador, TPathNode pReferenceNode, TPathNode pOtherNode, bool bDestEqEnd, TVector3 pEndPoint, bool bOrdenPorDefecto, uint uParam, int subParam, int fromParam, int fromSubParam, TVector3 pSrcNodePoint)
 	{
-		TVector2 tVector = default(TVector2);
-		tVector.x = pReferenceNode.pOwnerSector.GetCentroide().x;
-		tVector.y = pReferenceNode.pOwnerSector.GetCentroide().y;
+		TVector2 centroide = default(TVector2);
+		centroide.x = pReferenceNode.pOwnerSector.GetCentroide().x;
+		centroide.y = pReferenceNode.pOwnerSector.GetCentroide().y;
 		TPared tPared = ((!bOrdenPorDefecto) ? pOtherNode.pOwnerSector.GetPared(uParam) : pReferenceNode.pOwnerSector.GetPared(uParam));
-		TVector2 tVector2 = new TVector2(tPared.pV1.Coords.x + tPared.pV0.Coords.x, tPared.pV1.Coords.y + tPared.pV0.Coords.y);
-		GlobalMembers.ScaleVector(ref tVector2, tVector2, 0.5f);
-		return 5f * (tPared.fSaltoMaximo / 2f) + GlobalMembers.DistVector(tVector, tVector2);
+		TVector2 puntoMedioPared = new TVector2(tPared.pV1.Coords.x + tPared.pV0.Coords.x, tPared.pV1.Coords.y + tPared.pV0.Coords.y);
+		GlobalMembers.ScaleVector(ref puntoMedioPared, puntoMedioPared, 0.5f);
+		return 5f * (tPared.fSaltoMaximo / 2f) + GlobalMembers.DistVector(centroide, puntoMedioPared);
 	}
 
 	/// <summary>
@@ -1531,9 +1531,9 @@ public class PathFinder
 	private static float GetEstimation_Sector(TInfoBuscador pInfoBuscador, TPathNode pSrcNode, TPathNode pDestNode, TVector3 pSrcNodePoint, TVector3 pDestNodePoint, int fromParam, int fromSubParam)
 	{
 		float result = float.MaxValue;
-		TVector2 pPoint = default(TVector2);
-		TVector2 tVector = new TVector2(pDestNodePoint.x, pDestNodePoint.y);
-		TVector2 tVector2 = new TVector2(pSrcNode.pOwnerSector.GetCentroide().x, pSrcNode.pOwnerSector.GetCentroide().y);
+		TVector2 puntoMedioPared = default(TVector2);
+		TVector2 destino = new TVector2(pDestNodePoint.x, pDestNodePoint.y);
+		TVector2 centroide = new TVector2(pSrcNode.pOwnerSector.GetCentroide().x, pSrcNode.pOwnerSector.GetCentroide().y);
 		bool desdePared = false;
 		if (fromParam != -1)
 		{
@@ -1542,24 +1542,24 @@ public class PathFinder
 			if (fromSubParam != -1)
 			{
 				TTramoPared pTramoPared = pPared.pConjuntoTramosPasables.GetpElem(fromSubParam);
-				GlobalMembers.AddVector(ref pPoint, pTramoPared.PosFin, pTramoPared.PosIni);
-				GlobalMembers.ScaleVector(ref pPoint, pPoint, 0.5f);
+				GlobalMembers.AddVector(ref puntoMedioPared, pTramoPared.PosFin, pTramoPared.PosIni);
+				GlobalMembers.ScaleVector(ref puntoMedioPared, puntoMedioPared, 0.5f);
 			}
 			else
 			{
-				GlobalMembers.AddVector(ref pPoint, pPared.pV1.Coords, pPared.pV0.Coords);
-				GlobalMembers.ScaleVector(ref pPoint, pPoint, 0.5f);
+				GlobalMembers.AddVector(ref puntoMedioPared, pPared.pV1.Coords, pPared.pV0.Coords);
+				GlobalMembers.ScaleVector(ref puntoMedioPared, puntoMedioPared, 0.5f);
 			}
 		}
 		if (desdePared)
 		{
 			if (pSrcNode.pOwnerSector == pDestNode.pOwnerSector)
 			{
-				result = GlobalMembers.DistVector(pPoint, tVector);
+				result = GlobalMembers.DistVector(puntoMedioPared, destino);
 			}
 			else
 			{
-				result = GlobalMembers.DistVector(pPoint, tVector2) + GlobalMembers.DistVector(tVector2, tVector);
+				result = GlobalMembers.DistVector(puntoMedioPared, centroide) + GlobalMembers.DistVector(centroide, destino);
 			}
 		}
 		else
