@@ -265,9 +265,9 @@ public class CZonaSelPoly3d : CZonaSeleccion
             
             if (nVertices != 0)
             {
-                TVector2 vertex = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
+                TVector2 masDerecho = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
                 
-                TVector2 vertex2 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
+                TVector2 masIzquierdo = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
                 
                 int indiceDerecho = 0;
                 
@@ -275,18 +275,18 @@ public class CZonaSelPoly3d : CZonaSeleccion
                 
                 for (int i = 1; i < nVertices; i++)
                 {
-                    TVector2 vertex3 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)i);
+                    TVector2 candidato = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)i);
                     
-                    if ((vertex3.x == vertex.x && vertex3.y > vertex.y) || vertex3.x > vertex.x)
+                    if ((candidato.x == masDerecho.x && candidato.y > masDerecho.y) || candidato.x > masDerecho.x)
                     {
-                        vertex = vertex3;
+                        masDerecho = candidato;
                         
                         indiceDerecho = i;
                     }
                     
-                    if ((vertex3.x == vertex2.x && vertex3.y > vertex2.y) || vertex3.x < vertex2.x)
+                    if ((candidato.x == masIzquierdo.x && candidato.y > masIzquierdo.y) || candidato.x < masIzquierdo.x)
                     {
-                        vertex2 = vertex3;
+                        masIzquierdo = candidato;
                         
                         indiceIzquierdo = i;
                     }
@@ -320,48 +320,48 @@ public class CZonaSelPoly3d : CZonaSeleccion
                 {
                     for (int j = indiceIzquierdo; j <= indiceDerecho; j++)
                     {
-                        TVector2 vertex4 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)j);
+                        TVector2 vertice = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)j);
                         
-                        pPoly.SetVertex((uint)(indicePunto++), vertex4);
+                        pPoly.SetVertex((uint)(indicePunto++), vertice);
                     }
                 }
                 else
                 {
                     for (int k = indiceIzquierdo; k < nVertices; k++)
                     {
-                        TVector2 vertex5 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)k);
+                        TVector2 vertice = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)k);
                         
-                        pPoly.SetVertex((uint)(indicePunto++), vertex5);
+                        pPoly.SetVertex((uint)(indicePunto++), vertice);
                     }
                     for (int l = 0; l <= indiceDerecho; l++)
                     {
-                        TVector2 vertex6 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)l);
+                        TVector2 vertice = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)l);
                         
-                        pPoly.SetVertex((uint)(indicePunto++), vertex6);
+                        pPoly.SetVertex((uint)(indicePunto++), vertice);
                     }
                 }
                 if (indiceDerecho < indiceIzquierdo)
                 {
                     for (int m = indiceDerecho; m <= indiceIzquierdo; m++)
                     {
-                        TVector2 vertex7 = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)m);
+                        TVector2 vertice = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)m);
                         
-                        pPoly.SetVertex((uint)(indicePunto++), vertex7);
+                        pPoly.SetVertex((uint)(indicePunto++), vertice);
                     }
                 }
                 else
                 {
                     for (int n = indiceDerecho; n < nVertices; n++)
                     {
-                        TVector2 vertex8 = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)n);
+                        TVector2 vertice = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)n);
                         
-                        pPoly.SetVertex((uint)(indicePunto++), vertex8);
+                        pPoly.SetVertex((uint)(indicePunto++), vertice);
                     }
                     for (int j = 0; j <= indiceIzquierdo; j++)
                     {
-                        TVector2 vertex9 = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)j);
+                        TVector2 vertice = CZonaSeleccion.s_Poly_Contorno_Temp2.GetVertex((uint)j);
                         
-                        pPoly.SetVertex((uint)(indicePunto++), vertex9);
+                        pPoly.SetVertex((uint)(indicePunto++), vertice);
                     }
                 }
             }
@@ -478,21 +478,21 @@ public class CZonaSelPoly3d : CZonaSeleccion
             int nVertices = (int)CZonaSeleccion.s_Poly_Contorno_Temp1.GetNVertices();
             if (nVertices != 0)
             {
-                TVector2 vertex = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
-                TVector2 vertex2 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
+                TVector2 masDerecho = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
+                TVector2 masIzquierdo = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex(0u);
                 int indiceDerecho = 0;
                 int indiceIzquierdo = 0;
                 for (int i = 1; i < nVertices; i++)
                 {
-                    TVector2 vertex3 = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)i);
-                    if ((vertex3.x == vertex.x && vertex3.y > vertex.y) || vertex3.x > vertex.x)
+                    TVector2 candidato = CZonaSeleccion.s_Poly_Contorno_Temp1.GetVertex((uint)i);
+                    if ((candidato.x == masDerecho.x && candidato.y > masDerecho.y) || candidato.x > masDerecho.x)
                     {
-                        vertex = vertex3;
+                        masDerecho = candidato;
                         indiceDerecho = i;
                     }
-                    if ((vertex3.x == vertex2.x && vertex3.y > vertex2.y) || vertex3.x < vertex2.x)
+                    if ((candidato.x == masIzquierdo.x && candidato.y > masIzquierdo.y) || candidato.x < masIzquierdo.x)
                     {
-                        vertex2 = vertex3;
+                        masIzquierdo = candidato;
                         indiceIzquierdo = i;
                     }
                 }
@@ -520,7 +520,7 @@ public class CZonaSelPoly3d : CZonaSeleccion
                 float seno;
                 float coseno;
                 this.m_Angulo.SinCos(out seno, out coseno);
-                TVector2 vertex4;
+                TVector2 vertice;
                 TVector3 tVector = default(TVector3);
                 float worldScale = OriginalGame.Instance().m_worldScale;
                 float outlineScale = OriginalGame.Instance().m_outlineScale;
@@ -528,9 +528,9 @@ public class CZonaSelPoly3d : CZonaSeleccion
                 {
                     for (int j = indiceIzquierdo; j <= indiceDerecho; j++)
                     {
-                        vertex4 = this.m_Poligono.GetVertex((uint)j);
-                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
-                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
+                        vertice = this.m_Poligono.GetVertex((uint)j);
+                        tVector.x = vertice.x * coseno - vertice.y * seno;
+                        tVector.y = vertice.x * seno + vertice.y * coseno;
                         tVector.z = 0f;
                         puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
                         puntos[indicePunto] *= worldScale * outlineScale;
@@ -541,9 +541,9 @@ public class CZonaSelPoly3d : CZonaSeleccion
                 {
                     for (int k = indiceIzquierdo; k < nVertices; k++)
                     {
-                        vertex4 = this.m_Poligono.GetVertex((uint)k);
-                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
-                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
+                        vertice = this.m_Poligono.GetVertex((uint)k);
+                        tVector.x = vertice.x * coseno - vertice.y * seno;
+                        tVector.y = vertice.x * seno + vertice.y * coseno;
                         tVector.z = 0f;
                         puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
                         puntos[indicePunto] *= worldScale * outlineScale;
@@ -551,9 +551,9 @@ public class CZonaSelPoly3d : CZonaSeleccion
                     }
                     for (int l = 0; l <= indiceDerecho; l++)
                     {
-                        vertex4 = this.m_Poligono.GetVertex((uint)l);
-                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
-                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
+                        vertice = this.m_Poligono.GetVertex((uint)l);
+                        tVector.x = vertice.x * coseno - vertice.y * seno;
+                        tVector.y = vertice.x * seno + vertice.y * coseno;
                         tVector.z = 0f;
                         puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
                         puntos[indicePunto] *= worldScale * outlineScale;
@@ -564,9 +564,9 @@ public class CZonaSelPoly3d : CZonaSeleccion
                 {
                     for (int m = indiceDerecho; m <= indiceIzquierdo; m++)
                     {
-                        vertex4 = this.m_Poligono.GetVertex((uint)m);
-                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
-                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
+                        vertice = this.m_Poligono.GetVertex((uint)m);
+                        tVector.x = vertice.x * coseno - vertice.y * seno;
+                        tVector.y = vertice.x * seno + vertice.y * coseno;
                         tVector.z = this.m_fAltura;
                         puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
                         puntos[indicePunto] *= worldScale * outlineScale;
@@ -577,9 +577,9 @@ public class CZonaSelPoly3d : CZonaSeleccion
                 {
                     for (int n = indiceDerecho; n < nVertices; n++)
                     {
-                        vertex4 = this.m_Poligono.GetVertex((uint)n);
-                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
-                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
+                        vertice = this.m_Poligono.GetVertex((uint)n);
+                        tVector.x = vertice.x * coseno - vertice.y * seno;
+                        tVector.y = vertice.x * seno + vertice.y * coseno;
                         tVector.z = this.m_fAltura;
                         puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
                         puntos[indicePunto] *= worldScale * outlineScale;
@@ -587,9 +587,9 @@ public class CZonaSelPoly3d : CZonaSeleccion
                     }
                     for (int j = 0; j <= indiceIzquierdo; j++)
                     {
-                        vertex4 = this.m_Poligono.GetVertex((uint)j);
-                        tVector.x = vertex4.x * coseno - vertex4.y * seno;
-                        tVector.y = vertex4.x * seno + vertex4.y * coseno;
+                        vertice = this.m_Poligono.GetVertex((uint)j);
+                        tVector.x = vertice.x * coseno - vertice.y * seno;
+                        tVector.y = vertice.x * seno + vertice.y * coseno;
                         tVector.z = this.m_fAltura;
                         puntos[indicePunto].Set(tVector.x, tVector.z, tVector.y);
                         puntos[indicePunto] *= worldScale * outlineScale;
