@@ -46,7 +46,7 @@ public class CVentanaControlTerminalTriBarras : CVentanaControlTerminal
 
 	/// <summary>
 	/// Returns 0 on success, 1 if any required bitmap is missing, or the base Init's error; each
-	/// later step runs only while num is still 0, so the first failure stops the rest.
+	/// later step runs only while result is still 0, so the first failure stops the rest.
 	/// </summary>
 	public override int Init(CControlTerminal pControlTerminal, CMsb pMsb)
 	{
