@@ -108,8 +108,7 @@ public class RegistroAcScript
 
 	private static CAcScript ConstructorCasteado_CASGoto()
 	{
-		CASGoto cASGoto = new CASGoto();
-		return cASGoto;
+		return new CASGoto();
 	}
 
 	private static CASUsarEscala Constructor_CASUsarEscala()
@@ -119,8 +118,7 @@ public class RegistroAcScript
 
 	private static CAcScript ConstructorCasteado_CASUsarEscala()
 	{
-		CASUsarEscala cASUsarEscala = new CASUsarEscala();
-		return cASUsarEscala;
+		return new CASUsarEscala();
 	}
 
 	private static CASUsarTransfer Constructor_CASUsarTransfer()
@@ -130,8 +128,7 @@ public class RegistroAcScript
 
 	private static CAcScript ConstructorCasteado_CASUsarTransfer()
 	{
-		CASUsarTransfer cASUsarTransfer = new CASUsarTransfer();
-		return cASUsarTransfer;
+		return new CASUsarTransfer();
 	}
 
 	private static CASCambiarPostura Constructor_CASCambiarPostura()
@@ -141,8 +138,7 @@ public class RegistroAcScript
 
 	private static CAcScript ConstructorCasteado_CASCambiarPostura()
 	{
-		CASCambiarPostura cASCambiarPostura = new CASCambiarPostura();
-		return cASCambiarPostura;
+		return new CASCambiarPostura();
 	}
 
 	private static CASGuia Constructor_CASGuia()
@@ -152,8 +148,7 @@ public class RegistroAcScript
 
 	private static CAcScript ConstructorCasteado_CASGuia()
 	{
-		CASGuia cASGuia = new CASGuia();
-		return cASGuia;
+		return new CASGuia();
 	}
 
 	private static CASUsarRadio Constructor_CASUsarRadio()
@@ -163,8 +158,7 @@ public class RegistroAcScript
 
 	private static CAcScript ConstructorCasteado_CASUsarRadio()
 	{
-		CASUsarRadio cASUsarRadio = new CASUsarRadio();
-		return cASUsarRadio;
+		return new CASUsarRadio();
 	}
 
 	private static CASAbrirPuertaInterior Constructor_CASAbrirPuertaInterior()
@@ -174,8 +168,7 @@ public class RegistroAcScript
 
 	private static CAcScript ConstructorCasteado_CASAbrirPuertaInterior()
 	{
-		CASAbrirPuertaInterior cASAbrirPuertaInterior = new CASAbrirPuertaInterior();
-		return cASAbrirPuertaInterior;
+		return new CASAbrirPuertaInterior();
 	}
 
 	private static CASEntrarEnVehiculo Constructor_CASEntrarEnVehiculo()
@@ -185,8 +178,7 @@ public class RegistroAcScript
 
 	private static CAcScript ConstructorCasteado_CASEntrarEnVehiculo()
 	{
-		CASEntrarEnVehiculo cASEntrarEnVehiculo = new CASEntrarEnVehiculo();
-		return cASEntrarEnVehiculo;
+		return new CASEntrarEnVehiculo();
 	}
 
 	private static CASActuarSobre Constructor_CASActuarSobre()
@@ -196,8 +188,7 @@ public class RegistroAcScript
 
 	private static CAcScript ConstructorCasteado_CASActuarSobre()
 	{
-		CASActuarSobre cASActuarSobre = new CASActuarSobre();
-		return cASActuarSobre;
+		return new CASActuarSobre();
 	}
 
 	/// <summary>
