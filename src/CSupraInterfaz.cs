@@ -1364,42 +1364,42 @@ public class CSupraInterfaz
             return;
         }
         m_CBicho_Iter.Set(pListaBichos);
-        CBicho cBicho2 = (CBicho)m_CBicho_Iter;
+        CBicho bichoVoz = (CBicho)m_CBicho_Iter;
         // A single character selects its own sub-interface, or the crowd one, rather than the
         // multi-select.
         if (numBichos == 1)
         {
             m_CBicho_Iter.End();
             DesactivaSubInterfaz();
-            if (cBicho2.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
+            if (bichoVoz.GetTipoBicho() == TipoBicho.TPB_CHUSMA)
             {
-                m_pSubInterfazChusma.SetBicho(cBicho2);
+                m_pSubInterfazChusma.SetBicho(bichoVoz);
                 CompruebaCambiaSubInterfazActivo(m_pSubInterfazChusma, bCentrarVisor: false);
             }
             else
             {
-                CSubInterfaz cSubInterfaz = BuscaSubInterfazPorBicho(cBicho2);
+                CSubInterfaz cSubInterfaz = BuscaSubInterfazPorBicho(bichoVoz);
                 if (cSubInterfaz != null)
                 {
                     CompruebaCambiaSubInterfazActivo(cSubInterfaz, bCentrarVisor: false);
                 }
             }
-            // For a group, cBicho2 ends as the last one inserted, and that character gives the
+            // For a group, bichoVoz ends as the last one inserted, and that character gives the
             // voice line.
-            PlaySonidoESASeleccion(cBicho2);
+            PlaySonidoESASeleccion(bichoVoz);
         }
         else
         {
             DesactivaSubInterfaz();
             for (int i = 0; !m_CBicho_Iter.IsAtEnd && i < MAX_NUM_SELECCIONADOS; i++)
             {
-                cBicho2 = (CBicho)m_CBicho_Iter;
-                m_pSubInterfazMultiple.InsertaBicho(cBicho2);
+                bichoVoz = (CBicho)m_CBicho_Iter;
+                m_pSubInterfazMultiple.InsertaBicho(bichoVoz);
                 m_CBicho_Iter++;
             }
             m_CBicho_Iter.End();
             ActivaSubInterfaz(m_pSubInterfazMultiple);
-            PlaySonidoESASeleccion(cBicho2);
+            PlaySonidoESASeleccion(bichoVoz);
         }
     }
 
@@ -2345,10 +2345,10 @@ public class CSupraInterfaz
                 bool sinMasAsientos = false;
                 uint indiceAsiento = 1u;
                 CLinkedListIterator<TPasajero> cLinkedListIterator = new CLinkedListIterator<TPasajero>(listaPasajeros);
-                CLinkedListIterator<TPasajero> cLinkedListIterator2 = new CLinkedListIterator<TPasajero>(listaPasajeros);
+                CLinkedListIterator<TPasajero> inicioPasajeros = new CLinkedListIterator<TPasajero>(listaPasajeros);
                 while (!encontrado && !sinMasAsientos)
                 {
-                    cLinkedListIterator.CopyFrom(cLinkedListIterator2);
+                    cLinkedListIterator.CopyFrom(inicioPasajeros);
                     while (!cLinkedListIterator.IsAtEnd && !encontrado)
                     {
                         tPasajero = (TPasajero)cLinkedListIterator;
@@ -4764,8 +4764,8 @@ public class CSupraInterfaz
         CVentanaVisorMundo visorMundoSeleccionado = gestorVentanasVisor.GetVisorMundoSeleccionado();
         TAngulo giro = visorMundoSeleccionado.GetGiro();
         TAngulo inclinacion = visorMundoSeleccionado.GetInclinacion();
-        TAngulo angulo = visorMundoSeleccionado.GetGiro();
-        TAngulo angulo2 = visorMundoSeleccionado.GetInclinacion();
+        TAngulo giroNuevo = visorMundoSeleccionado.GetGiro();
+        TAngulo inclinacionNueva = visorMundoSeleccionado.GetInclinacion();
         CVentanaVisorMundo ventanaVisorMundo = gestorVentanasVisor.GetVentanaVisorMundo(0);
         bool moverVisor = false;
         if (Globals.g_pMundo.GetGestorEscenarios().GetDescEscenario(DescPos.pSector.GetIndiceEscenario()).Is2D())
@@ -4774,20 +4774,20 @@ public class CSupraInterfaz
             {
                 if (!Misc.CentraVisorEnPosicion(DescPos, DescPos, giro, inclinacion, false, false))
                 {
-                    BuscarGiroEInclinacion2D(DescPos, ref angulo, ref angulo2, Angulo);
+                    BuscarGiroEInclinacion2D(DescPos, ref giroNuevo, ref inclinacionNueva, Angulo);
                     moverVisor = true;
                 }
             }
         }
         else if (!Misc.CentraVisorEnPosicion(DescPos, DescPos, giro, inclinacion, false, false))
         {
-            Misc.SeleccionaGiroEInclinacionDesdeDondeSeVeLaPosicionEnEscenario3D(DescPos, giro, inclinacion, ref angulo, ref angulo2);
+            Misc.SeleccionaGiroEInclinacionDesdeDondeSeVeLaPosicionEnEscenario3D(DescPos, giro, inclinacion, ref giroNuevo, ref inclinacionNueva);
             moverVisor = true;
         }
         if (moverVisor)
         {
-            int pIIndiceSector = Globals.g_pMundo.GetDescEscenario(DescPos.pSector.GetIndiceEscenario()).GetCamaraMasCercana(angulo.GetGrados());
-            ventanaVisorMundo.SetEscenario(DescPos.pSector.GetIndiceEscenario(), DescPos.Posicion, pIIndiceSector, angulo2.GetGrados(), angulo.GetGrados(), -1f);
+            int pIIndiceSector = Globals.g_pMundo.GetDescEscenario(DescPos.pSector.GetIndiceEscenario()).GetCamaraMasCercana(giroNuevo.GetGrados());
+            ventanaVisorMundo.SetEscenario(DescPos.pSector.GetIndiceEscenario(), DescPos.Posicion, pIIndiceSector, inclinacionNueva.GetGrados(), giroNuevo.GetGrados(), -1f);
         }
     }
 
