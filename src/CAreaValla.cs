@@ -54,61 +54,61 @@ public class CAreaValla : CArea
 	public void CalcPoints(TVector2 vPosMapa, CTransformacionMundo Transform, ref TVector3 pPosIzquierda, ref TSector ppSectorIzquierda, ref TVector3 pPosDerecha, ref TSector ppSectorDerecha, float fDistanciaHorizontalValla = 24f)
 	{
 		TInfoValla infoValla = GetInfoValla();
-		TVector3 pNewPos = default(TVector3);
-		TVector3 pNewPos2 = default(TVector3);
-		Transform.MapaAMundo(ref pNewPos, vPosMapa, 100f);
-		Transform.MapaAMundo(ref pNewPos2, vPosMapa, -100f);
-		TVector2 tVector = default(TVector2);
-		tVector.x = pNewPos2.x - pNewPos.x;
-		tVector.y = pNewPos2.y - pNewPos.y;
-		TVector2 tVector2 = default(TVector2);
-		tVector2.x = infoValla.PosFin.x - infoValla.PosIni.x;
-		tVector2.y = infoValla.PosFin.y - infoValla.PosIni.y;
-		TVector3 tVector3 = default(TVector3);
+		TVector3 puntoAlto = default(TVector3);
+		TVector3 puntoBajo = default(TVector3);
+		Transform.MapaAMundo(ref puntoAlto, vPosMapa, 100f);
+		Transform.MapaAMundo(ref puntoBajo, vPosMapa, -100f);
+		TVector2 dirRayo = default(TVector2);
+		dirRayo.x = puntoBajo.x - puntoAlto.x;
+		dirRayo.y = puntoBajo.y - puntoAlto.y;
+		TVector2 dirValla = default(TVector2);
+		dirValla.x = infoValla.PosFin.x - infoValla.PosIni.x;
+		dirValla.y = infoValla.PosFin.y - infoValla.PosIni.y;
+		TVector3 puntoValla = default(TVector3);
 		// Standard ray-segment intersection; the parameter is kept only when it falls strictly
 		// inside the segment.
-		float denominador = tVector.y * tVector2.x - tVector.x * tVector2.y;
-		float dx = infoValla.PosIni.x - pNewPos.x;
-		float dy = infoValla.PosIni.y - pNewPos.y;
-		float numerador = tVector.x * dy - tVector.y * dx;
+		float denominador = dirRayo.y * dirValla.x - dirRayo.x * dirValla.y;
+		float dx = infoValla.PosIni.x - puntoAlto.x;
+		float dy = infoValla.PosIni.y - puntoAlto.y;
+		float numerador = dirRayo.x * dy - dirRayo.y * dx;
 		// Outside the segment, or when the ray is parallel, the fence midpoint (0.5) is used
 		// rather than an endpoint.
 		float t = ((((denominador > 0f && numerador >= 0f && numerador < denominador) || (denominador < 0f && numerador <= 0f && numerador > denominador)) ? (numerador / denominador) : 0.5f));
 		if (t >= 0f && t <= 1f)
 		{
-			tVector3.x = infoValla.PosIni.x + tVector2.x * t;
-			tVector3.y = infoValla.PosIni.y + tVector2.y * t;
+			puntoValla.x = infoValla.PosIni.x + dirValla.x * t;
+			puntoValla.y = infoValla.PosIni.y + dirValla.y * t;
 		}
 		else if (t < 0f)
 		{
-			tVector3.x = infoValla.PosIni.x;
-			tVector3.y = infoValla.PosIni.y;
+			puntoValla.x = infoValla.PosIni.x;
+			puntoValla.y = infoValla.PosIni.y;
 		}
 		else
 		{
-			tVector3.x = infoValla.PosFin.x;
-			tVector3.y = infoValla.PosFin.y;
+			puntoValla.x = infoValla.PosFin.x;
+			puntoValla.y = infoValla.PosFin.y;
 		}
-		TVector2 tVector4 = default(TVector2);
+		TVector2 normalValla = default(TVector2);
 		// Left-hand perpendicular of the fence direction; for a direction of (1,0) it gives (0,1).
-		tVector4.x = 0f - tVector2.y;
-		tVector4.y = tVector2.x;
-		GlobalMembers.NormalizeVector(ref tVector4);
+		normalValla.x = 0f - dirValla.y;
+		normalValla.y = dirValla.x;
+		GlobalMembers.NormalizeVector(ref normalValla);
 		// The sector of the snap point is found by walking from the fence start, so later searches
 		// start on the correct side.
-		TSector pSectorInicial = infoValla.pSectorIni.GetMapa().FindSectorDirec(infoValla.PosIni, tVector3, infoValla.pSectorIni);
+		TSector pSectorInicial = infoValla.pSectorIni.GetMapa().FindSectorDirec(infoValla.PosIni, puntoValla, infoValla.pSectorIni);
 		if (infoValla.bHaciaDerecha)
 		{
-			pPosIzquierda.x = tVector3.x + tVector4.x * fDistanciaHorizontalValla;
-			pPosIzquierda.y = tVector3.y + tVector4.y * fDistanciaHorizontalValla;
-			ppSectorIzquierda = infoValla.pSectorIni.GetMapa().FindSectorDirec(tVector3, pPosIzquierda, pSectorInicial);
+			pPosIzquierda.x = puntoValla.x + normalValla.x * fDistanciaHorizontalValla;
+			pPosIzquierda.y = puntoValla.y + normalValla.y * fDistanciaHorizontalValla;
+			ppSectorIzquierda = infoValla.pSectorIni.GetMapa().FindSectorDirec(puntoValla, pPosIzquierda, pSectorInicial);
 			pPosIzquierda.z = ppSectorIzquierda.GetAltura(pPosIzquierda);
 		}
 		if (infoValla.bHaciaIzquierda)
 		{
-			pPosDerecha.x = tVector3.x - tVector4.x * fDistanciaHorizontalValla;
-			pPosDerecha.y = tVector3.y - tVector4.y * fDistanciaHorizontalValla;
-			ppSectorDerecha = infoValla.pSectorIni.GetMapa().FindSectorDirec(tVector3, pPosDerecha, pSectorInicial);
+			pPosDerecha.x = puntoValla.x - normalValla.x * fDistanciaHorizontalValla;
+			pPosDerecha.y = puntoValla.y - normalValla.y * fDistanciaHorizontalValla;
+			ppSectorDerecha = infoValla.pSectorIni.GetMapa().FindSectorDirec(puntoValla, pPosDerecha, pSectorInicial);
 			pPosDerecha.z = ppSectorDerecha.GetAltura(pPosDerecha);
 		}
 	}

@@ -139,17 +139,17 @@ public class CComporWillis : CCompor
 	}
 	public override void Run()
 	{
-		TPasajero habitaculo = this.m_pBicho.GetHabitaculo().GetpConductor();
+		TPasajero conductor = this.m_pBicho.GetHabitaculo().GetpConductor();
 		if (this.m_bActivo)
 		{
 			this.ReadVarsGestorAnims();
 			if (this.m_pBicho.GetMotor().TengoIniciativaMovimiento())
 			{
-				this.MeQuieroMover(habitaculo);
+				this.MeQuieroMover(conductor);
 			}
 			else
 			{
-				this.NoMeQuieroMover(habitaculo);
+				this.NoMeQuieroMover(conductor);
 			}
 			if (this.m_pGestorPasajerosVehiculo != null)
 			{
@@ -677,41 +677,41 @@ public class CComporWillis : CCompor
 			return;
 		case TEnmAccionPiloto.AP_PARADA:
 		{
-			TPasajero habitaculo = this.m_pBicho.GetHabitaculo().GetpConductor();
+			TPasajero conductor = this.m_pBicho.GetHabitaculo().GetpConductor();
 			this.m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_RALENTI);
-			if (habitaculo != null && habitaculo.pAsiento != null && habitaculo.pAsiento.bPintable)
+			if (conductor != null && conductor.pAsiento != null && conductor.pAsiento.bPintable)
 			{
-				habitaculo.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
+				conductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
 			}
 			return;
 		}
 		case TEnmAccionPiloto.AP_PAUSA:
 		{
-			TPasajero habitaculo2 = this.m_pBicho.GetHabitaculo().GetpConductor();
+			TPasajero conductor = this.m_pBicho.GetHabitaculo().GetpConductor();
 			// Stores the state and reverse direction so that AP_DESPAUSA can restore both,
 			// including the backwards driving animation.
 			this.m_EstadoAlPausar = this.m_GestorEstados.GetEstadoMovimiento();
 			this.m_bOldMoviHaciaAtras = this.Retrocediendo();
 			this.m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_RALENTI);
-			if (habitaculo2 != null && habitaculo2.pAsiento != null && habitaculo2.pAsiento.bPintable)
+			if (conductor != null && conductor.pAsiento != null && conductor.pAsiento.bPintable)
 			{
-				habitaculo2.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
+				conductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
 			}
 			return;
 		}
 		case TEnmAccionPiloto.AP_DESPAUSA:
 		{
-			TPasajero habitaculo3 = this.m_pBicho.GetHabitaculo().GetpConductor();
+			TPasajero conductor = this.m_pBicho.GetHabitaculo().GetpConductor();
 			this.m_GestorEstados.SetEstadoMovimiento(this.m_EstadoAlPausar);
-			if (habitaculo3 != null && habitaculo3.pAsiento != null && habitaculo3.pAsiento.bPintable)
+			if (conductor != null && conductor.pAsiento != null && conductor.pAsiento.bPintable)
 			{
 				if (this.m_bOldMoviHaciaAtras)
 				{
-					habitaculo3.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras(), -1f, 1f);
+					conductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras(), -1f, 1f);
 				}
 				else
 				{
-					habitaculo3.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
+					conductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
 				}
 			}
 			return;
