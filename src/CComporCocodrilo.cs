@@ -609,37 +609,37 @@ public class CComporCocodrilo : CCompor
 	/// </summary>
 	private void PonEstado_Huyendo()
 	{
-		TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
-		TAngulo tangulo = default(TAngulo);
-		TVector3 vector = default(TVector3);
-		GlobalMembers.SubVector(ref vector, this.m_pBicho.GetPos(), this.m_DescPosAgresor.Posicion);
-		tangulo.SetFromVector(vector.x, vector.y);
+		TDescriptorPosicion destinoHuida = new TDescriptorPosicion();
+		TAngulo rumbo = default(TAngulo);
+		TVector3 alejamiento = default(TVector3);
+		GlobalMembers.SubVector(ref alejamiento, this.m_pBicho.GetPos(), this.m_DescPosAgresor.Posicion);
+		rumbo.SetFromVector(alejamiento.x, alejamiento.y);
 		int intentos = 0;
 		int paso = 0;
 		int signo = -1;
 		bool lineaLibre = false;
 		while (!lineaLibre && (long)intentos < 18L)
 		{
-			TVector3 vector2 = default(TVector3);
-			TAngulo tangulo2 = default(TAngulo);
+			TVector3 desplazamiento = default(TVector3);
+			TAngulo desvio = default(TAngulo);
 			// The offsets are cumulative. The heading moves 0, +10, −20, +30 and so on, giving net
 			// angles 0, +10, −10, +20, −20.
-			tangulo2.SetGrados(10f * (float)(paso * signo));
+			desvio.SetGrados(10f * (float)(paso * signo));
 			signo *= -1;
 			paso++;
-			tangulo.SetSuma(tangulo, tangulo2);
+			rumbo.SetSuma(rumbo, desvio);
 			float seno;
 			float coseno;
-			tangulo.SinCos(out seno, out coseno);
-			vector2.x = coseno;
-			vector2.y = seno;
-			vector2.z = 0f;
-			GlobalMembers.ScaleVector(ref vector2, vector2, 250f);
-			GlobalMembers.AddVector(ref tdescriptorPosicion.Posicion, this.m_pBicho.GetPos(), vector2);
+			rumbo.SinCos(out seno, out coseno);
+			desplazamiento.x = coseno;
+			desplazamiento.y = seno;
+			desplazamiento.z = 0f;
+			GlobalMembers.ScaleVector(ref desplazamiento, desplazamiento, 250f);
+			GlobalMembers.AddVector(ref destinoHuida.Posicion, this.m_pBicho.GetPos(), desplazamiento);
 			TSector tsector = null;
 			TTipoMovilidad movilidad = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
-			lineaLibre = this.m_pBicho.GetSector().GetMapa().TraceLineMoveConMovilidadYEsquivables(this.m_pBicho.GetPos(), tdescriptorPosicion.Posicion, this.m_pBicho.GetSector(), movilidad, ref tsector);
-			tdescriptorPosicion.pSector = tsector;
+			lineaLibre = this.m_pBicho.GetSector().GetMapa().TraceLineMoveConMovilidadYEsquivables(this.m_pBicho.GetPos(), destinoHuida.Posicion, this.m_pBicho.GetSector(), movilidad, ref tsector);
+			destinoHuida.pSector = tsector;
 			intentos++;
 		}
 		if (lineaLibre)
@@ -647,7 +647,7 @@ public class CComporCocodrilo : CCompor
 			this.m_pGMov.Para();
 			TTipoMovilidad tipoMov = (this.m_pBicho.GetSector().EsTerrenoSubmarino() ? TTipoMovilidad.TMOV_ALEMAN_BUCEANDO : TTipoMovilidad.TMOV_ALEMAN_ANFIBIO);
 			uint flagsMovilidad = (uint)((!this.m_pBicho.GetSector().EsTerrenoSubmarino()) ? 0 : 8192);
-			this.m_pGMov.VeAPunto(tdescriptorPosicion, 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, flagsMovilidad);
+			this.m_pGMov.VeAPunto(destinoHuida, 6f, true, CGestorEstadosLogicos.TEstadoLogico.EL_NORMAL, tipoMov, flagsMovilidad);
 			this.m_uEstado = 5U;
 			this.m_iTiempoEsperando = -1;
 			this.m_Victima.Clear();
