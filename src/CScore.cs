@@ -143,22 +143,22 @@ public class CScore : ISavRWSerialise
 
     public void NotificaImpacto(CBicho pBichoEnv, CBicho pBichoRec, CImpacto pImpacto)
     {
-        TTipoEstadistica tTipoEstadistica = GetTipoEstadistica(pBichoEnv);
-        TTipoEstadistica tTipoEstadistica2 = GetTipoEstadistica(pBichoRec);
+        TTipoEstadistica tipoEnvia = GetTipoEstadistica(pBichoEnv);
+        TTipoEstadistica tipoRecibe = GetTipoEstadistica(pBichoRec);
         // Hits between members of the same statistics group are ignored, so friendly fire within a
         // side never adds to the hit or damage totals.
-        if (tTipoEstadistica != tTipoEstadistica2)
+        if (tipoEnvia != tipoRecibe)
         {
             CImpacto.TInfoImpacto info = pImpacto.GetInfo();
-            m_auNumImpactosEnv[(int)tTipoEstadistica]++;
+            m_auNumImpactosEnv[(int)tipoEnvia]++;
             // Damage is always worked out from the receiver's starting life, so the damage dealt
             // and the damage received for one hit are the same amount.
-            m_auDanosEnv[(int)tTipoEstadistica] += GetDanoQueProduce(info, pBichoRec);
-            m_auNumImpactosRec[(int)tTipoEstadistica2]++;
-            m_auDanosRec[(int)tTipoEstadistica2] += GetDanoQueProduce(info, pBichoRec);
+            m_auDanosEnv[(int)tipoEnvia] += GetDanoQueProduce(info, pBichoRec);
+            m_auNumImpactosRec[(int)tipoRecibe]++;
+            m_auDanosRec[(int)tipoRecibe] += GetDanoQueProduce(info, pBichoRec);
             // Only a knife hit dealt by the player's side counts as a knife kill, and only while
             // enemy deaths are still being counted.
-            if (tTipoEstadistica == TTipoEstadistica.EST_ALIADO && (info.TipoImpacto == CImpacto.TTipoImpacto.CUCHILLO || info.TipoImpacto == CImpacto.TTipoImpacto.CUCHILLO_CUELLO))
+            if (tipoEnvia == TTipoEstadistica.EST_ALIADO && (info.TipoImpacto == CImpacto.TTipoImpacto.CUCHILLO || info.TipoImpacto == CImpacto.TTipoImpacto.CUCHILLO_CUELLO))
             {
                 NotificaMuerteACuchillo();
             }

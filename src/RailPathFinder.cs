@@ -379,28 +379,28 @@ public class RailPathFinder
             }
             if (extremoSrc != -1 && extremoDest != -1)
             {
-                TVector2 a;
+                TVector2 tangenteSrc;
                 // Tangents are turned to point away from the shared junction on the source side
                 // and onward on the destination side. The join is smooth only if the two point the
                 // same way.
                 if (extremoSrc == 0)
                 {
-                    a = new TVector2(-pSrc.vec2VecControlR1.x, -pSrc.vec2VecControlR1.y);
+                    tangenteSrc = new TVector2(-pSrc.vec2VecControlR1.x, -pSrc.vec2VecControlR1.y);
                 }
                 else
                 {
-                    a = new TVector2(pSrc.vec2VecControlR4.x, pSrc.vec2VecControlR4.y);
+                    tangenteSrc = new TVector2(pSrc.vec2VecControlR4.x, pSrc.vec2VecControlR4.y);
                 }
-                TVector2 a2;
+                TVector2 tangenteDest;
                 if (extremoDest == 0)
                 {
-                    a2 = new TVector2(pDest.vec2VecControlR1.x, pDest.vec2VecControlR1.y);
+                    tangenteDest = new TVector2(pDest.vec2VecControlR1.x, pDest.vec2VecControlR1.y);
                 }
                 else
                 {
-                    a2 = new TVector2(-pDest.vec2VecControlR4.x, -pDest.vec2VecControlR4.y);
+                    tangenteDest = new TVector2(-pDest.vec2VecControlR4.x, -pDest.vec2VecControlR4.y);
                 }
-                result = RailPathFinder.Forman0Grados(a, a2);
+                result = RailPathFinder.Forman0Grados(tangenteSrc, tangenteDest);
             }
         }
         return result;

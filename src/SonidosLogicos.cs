@@ -969,18 +969,18 @@ public class CGestorSonidosLogicos : ISavRWSerialise
 		m_TSonLog_Iter.Set(m_SonidosNuevos);
 		while (!m_TSonLog_Iter.IsAtEnd)
 		{
-			TSonLog tSonLog2 = m_TSonLog_Iter;
-			if (tSonLog2 != null)
+			TSonLog tSonLog = m_TSonLog_Iter;
+			if (tSonLog != null)
 			{
-				if (tSonLog2.bSentenciado)
+				if (tSonLog.bSentenciado)
 				{
-					m_SonidosADesaparecer.Inserta(tSonLog2);
+					m_SonidosADesaparecer.Inserta(tSonLog);
 				}
 				else
 				{
-					m_SonidosActivos.Inserta(tSonLog2);
+					m_SonidosActivos.Inserta(tSonLog);
 				}
-				tSonLog2.InitBitmapSonido();
+				tSonLog.InitBitmapSonido();
 			}
 			m_TSonLog_Iter.BorraAct();
 		}
@@ -988,19 +988,19 @@ public class CGestorSonidosLogicos : ISavRWSerialise
 		m_TSonLog_Iter.Set(m_SonidosActivos);
 		while (!m_TSonLog_Iter.IsAtEnd)
 		{
-			TSonLog tSonLog3 = m_TSonLog_Iter;
+			TSonLog tSonLog = m_TSonLog_Iter;
 			// Checks happen before the decrement, so a duration of 1 keeps the noise active for
 			// one pass and moves it out on the next.
-			if (tSonLog3.uTiempoRestante == 0 || tSonLog3.bSentenciado)
+			if (tSonLog.uTiempoRestante == 0 || tSonLog.bSentenciado)
 			{
-				m_SonidosADesaparecer.Inserta(tSonLog3);
+				m_SonidosADesaparecer.Inserta(tSonLog);
 				m_TSonLog_Iter.BorraAct();
 				continue;
 			}
-			tSonLog3.RunBitmapSonido();
-			if (tSonLog3.uTiempoRestante != uint.MaxValue)
+			tSonLog.RunBitmapSonido();
+			if (tSonLog.uTiempoRestante != uint.MaxValue)
 			{
-				tSonLog3.uTiempoRestante--;
+				tSonLog.uTiempoRestante--;
 			}
 			m_TSonLog_Iter++;
 		}
