@@ -118,8 +118,8 @@ public class CComporCocodrilo : CCompor
 		if (result == 0)
 		{
 			this.m_pVigilador = new CVigilador();
-			CMsb msb2 = pMsb.FindKey("VIGILADOR");
-			result = ((this.m_pVigilador == null) ? 1 : this.m_pVigilador.Init(msb2));
+			CMsb msbVigilador = pMsb.FindKey("VIGILADOR");
+			result = ((this.m_pVigilador == null) ? 1 : this.m_pVigilador.Init(msbVigilador));
 		}
 		if (result == 0)
 		{

@@ -52,8 +52,8 @@ public class CComporGloboAerostatico : CCompor
                     }
                     if (this.m_pGestorImpactos != null)
                     {
-                        CMsb pMsb2 = pMsb.FindKey("RECEPTOR_IMPACTOS");
-                        if (this.m_pGestorImpactos.Init(pMsb2) == 0)
+                        CMsb msbReceptorImpactos = pMsb.FindKey("RECEPTOR_IMPACTOS");
+                        if (this.m_pGestorImpactos.Init(msbReceptorImpactos) == 0)
                         {
                             this.m_TipoGestor = this.m_pGestorImpactos.GetTipoGestor();
                             result = 0;

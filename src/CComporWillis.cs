@@ -93,8 +93,8 @@ public class CComporWillis : CCompor
 				}
 				if (this.m_pGestorImpactos != null)
 				{
-					CMsb pMsb2 = pMsb.FindKey("RECEPTOR_IMPACTOS");
-					if (this.m_pGestorImpactos.Init(pMsb2) == 0)
+					CMsb msbReceptorImpactos = pMsb.FindKey("RECEPTOR_IMPACTOS");
+					if (this.m_pGestorImpactos.Init(msbReceptorImpactos) == 0)
 					{
 						this.m_TipoGestor = this.m_pGestorImpactos.GetTipoGestor();
 						result = 0;
@@ -102,8 +102,8 @@ public class CComporWillis : CCompor
 				}
 				if (result == 0)
 				{
-					CMsb pMsb3 = pMsb.FindKey("GESTOR_ESTADOS");
-					result = this.m_GestorEstados.Init(pMsb3);
+					CMsb msbGestorEstados = pMsb.FindKey("GESTOR_ESTADOS");
+					result = this.m_GestorEstados.Init(msbGestorEstados);
 				}
 			}
 		}
@@ -731,11 +731,11 @@ public class CComporWillis : CCompor
 	private int InitGestorAnimaciones(CMsb pMsb)
 	{
 		int result = 1;
-		CMsb pMsb2 = pMsb.FindKey("GESTOR_ANIMACIONES");
+		CMsb msbGestorAnimaciones = pMsb.FindKey("GESTOR_ANIMACIONES");
 		this.m_pGestorAnimVehiculo = new CGestorAnimVehiculo();
 		if (this.m_pGestorAnimVehiculo != null)
 		{
-			result = this.m_pGestorAnimVehiculo.Init(pMsb2);
+			result = this.m_pGestorAnimVehiculo.Init(msbGestorAnimaciones);
 		}
 		return result;
 	}
@@ -745,11 +745,11 @@ public class CComporWillis : CCompor
 	private int InitGestorPasajeros(CMsb pMsb)
 	{
 		int result = 1;
-		CMsb pMsb2 = pMsb.FindKey("GESTOR_PASAJEROS");
+		CMsb msbGestorPasajeros = pMsb.FindKey("GESTOR_PASAJEROS");
 		this.m_pGestorPasajerosVehiculo = new CGestorPasajerosVehiculo();
 		if (this.m_pGestorPasajerosVehiculo != null)
 		{
-			result = this.m_pGestorPasajerosVehiculo.Init(pMsb2);
+			result = this.m_pGestorPasajerosVehiculo.Init(msbGestorPasajeros);
 		}
 		return result;
 	}

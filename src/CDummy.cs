@@ -100,15 +100,15 @@ public class CDummy
         SetInvisible();
         if (result == 0)
         {
-            CMsb cMsb2 = pMsb.FindKey("VOLCOLISION");
+            CMsb msbVolColision = pMsb.FindKey("VOLCOLISION");
             int resultVolColision = 1;
-            if (cMsb2 != null)
+            if (msbVolColision != null)
             {
-                resultVolColision = Init_VolColision(cMsb2);
+                resultVolColision = Init_VolColision(msbVolColision);
             }
             // A missing VOLCOLISION key is allowed; only a key that is present but fails to init
             // makes the whole Init fail.
-            if (cMsb2 != null && resultVolColision != 0)
+            if (msbVolColision != null && resultVolColision != 0)
             {
                 result = 1;
             }
