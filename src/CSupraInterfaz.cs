@@ -677,10 +677,10 @@ public class CSupraInterfaz
                             {
                                 // Vehicles resolve to their driver, so the eye targets the person
                                 // rather than the vehicle.
-                                CBicho cBicho2 = ObtenerBichoInteresanteBajoCursor(tDescPosicionCursor3);
-                                if (cBicho2 != null && CompruebaCursorSupraEsSensibleABicho(cBicho2))
+                                CBicho bichoInteresante = ObtenerBichoInteresanteBajoCursor(tDescPosicionCursor3);
+                                if (bichoInteresante != null && CompruebaCursorSupraEsSensibleABicho(bichoInteresante))
                                 {
-                                    Globals.g_pMundo.ActivaChivato(cBicho2);
+                                    Globals.g_pMundo.ActivaChivato(bichoInteresante);
                                     Globals.g_pMundo.DesactivaTestigo();
                                 }
                                 else
@@ -1574,18 +1574,18 @@ public class CSupraInterfaz
                                         CBicho cBicho = null;
                                         while (cBicho == null && !m_CBicho_Iter.IsAtEnd)
                                         {
-                                            CBicho cBicho2 = (CBicho)m_CBicho_Iter;
-                                            if (cBicho2 != bicho)
+                                            CBicho miembro = (CBicho)m_CBicho_Iter;
+                                            if (miembro != bicho)
                                             {
-                                                cBicho = cBicho2;
+                                                cBicho = miembro;
                                             }
                                             m_CBicho_Iter++;
                                         }
                                         m_CBicho_Iter.End();
-                                        CSubInterfaz cSubInterfaz2 = BuscaSubInterfazPorBicho(cBicho);
-                                        if (cSubInterfaz2 != null)
+                                        CSubInterfaz subInterfazRestante = BuscaSubInterfazPorBicho(cBicho);
+                                        if (subInterfazRestante != null)
                                         {
-                                            CompruebaCambiaSubInterfazActivo(cSubInterfaz2, bCentrarVisor: false);
+                                            CompruebaCambiaSubInterfazActivo(subInterfazRestante, bCentrarVisor: false);
                                             PlaySonidoESASeleccion(cBicho);
                                         }
                                     }
@@ -1852,10 +1852,10 @@ public class CSupraInterfaz
                         m_CBicho_Iter.Set(m_pSubInterfazMultiple.GetListaBichosSeleccionados());
                         while (cBicho == null && !m_CBicho_Iter.IsAtEnd)
                         {
-                            CBicho cBicho2 = (CBicho)m_CBicho_Iter;
-                            if (cBicho2 != pBichoADeseleccionar)
+                            CBicho miembro = (CBicho)m_CBicho_Iter;
+                            if (miembro != pBichoADeseleccionar)
                             {
-                                cBicho = cBicho2;
+                                cBicho = miembro;
                             }
                             m_CBicho_Iter++;
                         }
@@ -3186,10 +3186,10 @@ public class CSupraInterfaz
                         CBicho cBicho = null;
                         while (cBicho == null && !m_CBicho_Iter.IsAtEnd)
                         {
-                            CBicho cBicho2 = (CBicho)m_CBicho_Iter;
-                            if (cBicho2 != punteroAliadoPorId)
+                            CBicho miembro = (CBicho)m_CBicho_Iter;
+                            if (miembro != punteroAliadoPorId)
                             {
-                                cBicho = cBicho2;
+                                cBicho = miembro;
                             }
                             m_CBicho_Iter++;
                         }
@@ -5270,10 +5270,10 @@ public class CSupraInterfaz
             m_pSubInterfazMultiple.VaciaListaBichos();
             while (!m_CBicho_Iter.IsAtEnd)
             {
-                CBicho cBicho2 = (CBicho)m_CBicho_Iter;
-                if (cBicho2 != null)
+                CBicho miembro = (CBicho)m_CBicho_Iter;
+                if (miembro != null)
                 {
-                    m_pSubInterfazMultiple.InsertaBicho(cBicho2);
+                    m_pSubInterfazMultiple.InsertaBicho(miembro);
                 }
                 m_CBicho_Iter++;
             }
