@@ -1212,8 +1212,8 @@ public class CControladorLimites
 	/// </summary>
 	public static int Ut_GetPos_MasCercana_A_Polilinea(ref TVector2 pvResult, TVector2 vPuntoCheck, TVector2[] paPuntos, uint uCantPuntos)
 	{
-		TVector2 vector = default(TVector2);
-		TVector2 vector2 = default(TVector2);
+		TVector2 direccion = default(TVector2);
+		TVector2 direccionMejor = default(TVector2);
 		float distancia = 0f;
 		float distanciaMinima = float.MaxValue;
 		int indiceMasCercano = -1;
@@ -1223,17 +1223,17 @@ public class CControladorLimites
 			// The segment is stored as an origin at paPuntos[i] and a direction pointing back
 			// toward paPuntos[i - 1]. So t = 0 is point i and t = 1 is point i - 1, which is why
 			// the clamps below look reversed.
-			vector.x = paPuntos[i - 1].x - paPuntos[i].x;
-			vector.y = paPuntos[i - 1].y - paPuntos[i].y;
-			distancia = Math.Abs(Geometry.geom2d_signed_dist_point_to_segment(vPuntoCheck.x, vPuntoCheck.y, paPuntos[i].x, paPuntos[i].y, vector.x, vector.y));
+			direccion.x = paPuntos[i - 1].x - paPuntos[i].x;
+			direccion.y = paPuntos[i - 1].y - paPuntos[i].y;
+			distancia = Math.Abs(Geometry.geom2d_signed_dist_point_to_segment(vPuntoCheck.x, vPuntoCheck.y, paPuntos[i].x, paPuntos[i].y, direccion.x, direccion.y));
 			if (distancia < distanciaMinima)
 			{
 				distanciaMinima = distancia;
 				indiceMasCercano = i;
-				vector2 = vector;
+				direccionMejor = direccion;
 			}
 		}
-		Geometry.geom2d_project_point_on_line(vPuntoCheck.x, vPuntoCheck.y, paPuntos[indiceMasCercano].x, paPuntos[indiceMasCercano].y, vector2.x, vector2.y, ref t, ref distancia);
+		Geometry.geom2d_project_point_on_line(vPuntoCheck.x, vPuntoCheck.y, paPuntos[indiceMasCercano].x, paPuntos[indiceMasCercano].y, direccionMejor.x, direccionMejor.y, ref t, ref distancia);
 		// Past the far end of the direction (t > 1) the result clamps to point i - 1. Before the
 		// origin (t < 0) it clamps to point i. In between it interpolates, e.g. t = 0.25 on a
 		// direction of (8, 0) gives the origin plus (2, 0).
@@ -1247,8 +1247,8 @@ public class CControladorLimites
 		}
 		else
 		{
-			pvResult.x = paPuntos[indiceMasCercano].x + vector2.x * t;
-			pvResult.y = paPuntos[indiceMasCercano].y + vector2.y * t;
+			pvResult.x = paPuntos[indiceMasCercano].x + direccionMejor.x * t;
+			pvResult.y = paPuntos[indiceMasCercano].y + direccionMejor.y * t;
 		}
 		// The method stores i, the end index of the best segment, and returns i - 1, its start
 		// index.
