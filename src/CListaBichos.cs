@@ -308,8 +308,8 @@ public class CListaBichos : ISavRWSerialise
             m_TBichoToken_Iter.Set(m_Lista);
             while (!m_TBichoToken_Iter.IsAtEnd && !result)
             {
-                CBicho pBicho2 = ((TBichoToken)m_TBichoToken_Iter).pBicho;
-                if (pBicho2 == bichoContenedorEnElQueEsta || pBicho2 == bichoHabitaculoEnElQueEsta || pBicho2 == bichoEsconditeEnElQueEsta)
+                CBicho miembro = ((TBichoToken)m_TBichoToken_Iter).pBicho;
+                if (miembro == bichoContenedorEnElQueEsta || miembro == bichoHabitaculoEnElQueEsta || miembro == bichoEsconditeEnElQueEsta)
                 {
                     result = true;
                 }
@@ -398,10 +398,10 @@ public class CListaBichos : ISavRWSerialise
         bool seguir = true;
         while (!m_TBichoToken_Iter.IsAtEnd && seguir)
         {
-            CBicho pBicho2 = ((TBichoToken)m_TBichoToken_Iter).pBicho;
-            CBicho bichoContenedorEnElQueEsta = pBicho2.GetBichoContenedorEnElQueEsta();
-            CBicho bichoHabitaculoEnElQueEsta = pBicho2.GetBichoHabitaculoEnElQueEsta();
-            CBicho bichoEsconditeEnElQueEsta = pBicho2.GetBichoEsconditeEnElQueEsta();
+            CBicho miembro = ((TBichoToken)m_TBichoToken_Iter).pBicho;
+            CBicho bichoContenedorEnElQueEsta = miembro.GetBichoContenedorEnElQueEsta();
+            CBicho bichoHabitaculoEnElQueEsta = miembro.GetBichoHabitaculoEnElQueEsta();
+            CBicho bichoEsconditeEnElQueEsta = miembro.GetBichoEsconditeEnElQueEsta();
             if (!bTodos && (pBicho == bichoContenedorEnElQueEsta || pBicho == bichoHabitaculoEnElQueEsta || pBicho == bichoEsconditeEnElQueEsta))
             {
                 result = true;

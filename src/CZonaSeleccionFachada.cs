@@ -93,39 +93,39 @@ public class CZonaSeleccionFachada : CZonaSeleccion
                     Dir.x = snd.x - fst.x;
                     Dir.y = snd.y - fst.y;
                     TVector2 Org = new TVector2(fst.x, fst.y);
-                    TVector2 v = default(TVector2);
-                    TVector2 v2 = default(TVector2);
-                    GetFachada().GetBaseFachada(ref v, ref v2);
-                    TVector2 v3 = default(TVector2);
-                    TVector3 v4 = default(TVector3);
-                    TVector3 v5 = default(TVector3);
-                    GetFachada().GetBaseFachada(ref v4, ref v5);
+                    TVector2 baseIni = default(TVector2);
+                    TVector2 baseFin = default(TVector2);
+                    GetFachada().GetBaseFachada(ref baseIni, ref baseFin);
+                    TVector2 corte = default(TVector2);
+                    TVector3 baseIni3D = default(TVector3);
+                    TVector3 baseFin3D = default(TVector3);
+                    GetFachada().GetBaseFachada(ref baseIni3D, ref baseFin3D);
                     float tBase = 0f;
                     float tRayo = 0f;
-                    UtilGeometry.GEOM_CalculateSegmentLineIntersection(v, v2, Org, Dir, ref v3, ref tBase, ref tRayo);
-                    TVector3 v6 = default(TVector3);
+                    UtilGeometry.GEOM_CalculateSegmentLineIntersection(baseIni, baseFin, Org, Dir, ref corte, ref tBase, ref tRayo);
+                    TVector3 puntoMundo = default(TVector3);
                     // The intersection parameter along the base is clamped: below 0 the first base
                     // end is used, above 1 the second.
                     if (tBase < 0f)
                     {
-                        v6 = v4;
+                        puntoMundo = baseIni3D;
                     }
                     else if (tBase > 1f)
                     {
-                        v6 = v5;
+                        puntoMundo = baseFin3D;
                     }
                     else
                     {
-                        v6.x = v3.x;
-                        v6.y = v3.y;
+                        puntoMundo.x = corte.x;
+                        puntoMundo.y = corte.y;
                         // tRayo is the parameter along a ray 200 units tall, so the z drops from
                         // fst.z by tRayo * 200.
-                        v6.z = fst.z - tRayo * 200f;
+                        puntoMundo.z = fst.z - tRayo * 200f;
                     }
 
                     // Being inside the projected polygon is not enough; the facade also has to
                     // accept the world point found on its base.
-                    result = poly2dMapa && GetFachada().EstaPuntoEnZonaValida(v6);
+                    result = poly2dMapa && GetFachada().EstaPuntoEnZonaValida(puntoMundo);
                 }
             }
 
@@ -256,21 +256,21 @@ public class CZonaSeleccionFachada : CZonaSeleccion
             m_i0 = 0u;
             m_i1 = 1u;
             m_i2 = 2u;
-            TVector3 v = default(TVector3);
-            TVector3 v2 = default(TVector3);
+            TVector3 arista1 = default(TVector3);
+            TVector3 arista2 = default(TVector3);
             uint numPuntos = pFachada.GetNumPuntos();
             for (uint i0 = 0u; i0 < numPuntos; i0++)
             {
                 // Indexes wrap to 0 at the end, so the last edges pair with the first point.
                 uint i1 = ((i0 < numPuntos - 1) ? (i0 + 1) : 0u);
                 uint i2 = ((i1 < numPuntos - 1) ? (i1 + 1) : 0u);
-                GlobalMembers.SubVector(ref v, pFachada.GetPunto(i1), pFachada.GetPunto(i0));
-                GlobalMembers.NormalizeVector(ref v);
-                GlobalMembers.SubVector(ref v2, pFachada.GetPunto(i2), pFachada.GetPunto(i1));
-                GlobalMembers.NormalizeVector(ref v2);
+                GlobalMembers.SubVector(ref arista1, pFachada.GetPunto(i1), pFachada.GetPunto(i0));
+                GlobalMembers.NormalizeVector(ref arista1);
+                GlobalMembers.SubVector(ref arista2, pFachada.GetPunto(i2), pFachada.GetPunto(i1));
+                GlobalMembers.NormalizeVector(ref arista2);
                 // The first turn that differs from 0 radians wins; the defaults 0, 1, 2 stay when
                 // every point lies on one line.
-                if (math.acos(v.x * v2.x + v.y * v2.y + v.z * v2.z) != 0f)
+                if (math.acos(arista1.x * arista2.x + arista1.y * arista2.y + arista1.z * arista2.z) != 0f)
                 {
                     m_i0 = i0;
                     m_i1 = i1;
