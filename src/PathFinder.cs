@@ -363,31 +363,31 @@ public class PathFinder
 	/// </summary>
 	private static THeuristicNode InsertSort(THeuristicNode pNode, bool bAniadeListaExtraNodosG)
 	{
-		THeuristicNode tHeuristicNode = s_sentinel;
-		THeuristicNode tHeuristicNode2 = s_poolOfNodes.Add(pNode);
-		if (tHeuristicNode2 != null)
+		THeuristicNode cursor = s_sentinel;
+		THeuristicNode nuevo = s_poolOfNodes.Add(pNode);
+		if (nuevo != null)
 		{
 			do
 			{
-				tHeuristicNode = tHeuristicNode.GetpNext();
+				cursor = cursor.GetpNext();
 			}
-			while (tHeuristicNode != s_sentinel && tHeuristicNode2.GetF() > tHeuristicNode.GetF());
-			tHeuristicNode = tHeuristicNode.GetpPrev();
-			tHeuristicNode2.SetNext(tHeuristicNode.GetpNext());
-			tHeuristicNode2.SetPrev(tHeuristicNode);
-			tHeuristicNode.GetpNext().SetPrev(tHeuristicNode2);
-			tHeuristicNode.SetNext(tHeuristicNode2);
+			while (cursor != s_sentinel && nuevo.GetF() > cursor.GetF());
+			cursor = cursor.GetpPrev();
+			nuevo.SetNext(cursor.GetpNext());
+			nuevo.SetPrev(cursor);
+			cursor.GetpNext().SetPrev(nuevo);
+			cursor.SetNext(nuevo);
 			// Used only when a G limit is active. It keeps a second list ordered by G so the
 			// search can check the largest G reached against fLimiteG.
 			if (bAniadeListaExtraNodosG)
 			{
 				TGNode tGNode = new TGNode();
-				tGNode.SetHeuristicNode(tHeuristicNode2);
-				tGNode.SetG(tHeuristicNode2.GetG());
+				tGNode.SetHeuristicNode(nuevo);
+				tGNode.SetG(nuevo.GetG());
 				InsertSortNodesAndG(tGNode);
 			}
 		}
-		return tHeuristicNode2;
+		return nuevo;
 	}
 
 	/// <summary>
@@ -396,20 +396,20 @@ public class PathFinder
 	/// </summary>
 	private static void InsertSortNodesAndG(TGNode pNode)
 	{
-		TGNode tGNode = s_sentinelOfNodesAndG;
-		TGNode tGNode2 = s_poolOfNodesAndG.Add(pNode);
-		if (tGNode2 != null)
+		TGNode cursor = s_sentinelOfNodesAndG;
+		TGNode nuevo = s_poolOfNodesAndG.Add(pNode);
+		if (nuevo != null)
 		{
 			do
 			{
-				tGNode = tGNode.GetpNext();
+				cursor = cursor.GetpNext();
 			}
-			while (tGNode != s_sentinelOfNodesAndG && tGNode2.GetG() < tGNode.GetG());
-			tGNode = tGNode.GetpPrev();
-			tGNode2.SetNext(tGNode.GetpNext());
-			tGNode2.SetPrev(tGNode);
-			tGNode.GetpNext().SetPrev(tGNode2);
-			tGNode.SetNext(tGNode2);
+			while (cursor != s_sentinelOfNodesAndG && nuevo.GetG() < cursor.GetG());
+			cursor = cursor.GetpPrev();
+			nuevo.SetNext(cursor.GetpNext());
+			nuevo.SetPrev(cursor);
+			cursor.GetpNext().SetPrev(nuevo);
+			cursor.SetNext(nuevo);
 		}
 	}
 
@@ -2788,20 +2788,20 @@ public class PathFinder
 	{
 		CBicho puertaSector = Globals.g_pMundo.GetPuertaSector(pPuertaSector);
 		TInfoPuertaSector tInfoPuertaSector = ((puertaSector != null) ? ((TInfoPuertaSector)puertaSector.GetInfoEspecial()) : null);
-		TDescriptorPosicion tDescriptorPosicion = new TDescriptorPosicion();
-		TDescriptorPosicion tDescriptorPosicion2 = new TDescriptorPosicion();
+		TDescriptorPosicion pos0 = new TDescriptorPosicion();
+		TDescriptorPosicion pos1 = new TDescriptorPosicion();
 		int result = -1;
 		if (pSector != null && pPuertaSector != null && tInfoPuertaSector != null)
 		{
-			tDescriptorPosicion.CopyFrom(tInfoPuertaSector.GetPos0Inicial());
-			tDescriptorPosicion2.CopyFrom(tInfoPuertaSector.GetPos1Inicial());
-			if (tDescriptorPosicion.pSector == pSector)
+			pos0.CopyFrom(tInfoPuertaSector.GetPos0Inicial());
+			pos1.CopyFrom(tInfoPuertaSector.GetPos1Inicial());
+			if (pos0.pSector == pSector)
 			{
-				result = tDescriptorPosicion.pSector.GetIdGrupo(tDescriptorPosicion.Posicion);
+				result = pos0.pSector.GetIdGrupo(pos0.Posicion);
 			}
-			else if (tDescriptorPosicion2.pSector == pSector)
+			else if (pos1.pSector == pSector)
 			{
-				result = tDescriptorPosicion2.pSector.GetIdGrupo(tDescriptorPosicion2.Posicion);
+				result = pos1.pSector.GetIdGrupo(pos1.Posicion);
 			}
 		}
 		return result;
