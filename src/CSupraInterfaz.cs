@@ -654,30 +654,30 @@ public class CSupraInterfaz
                 {
                     case TEstado.CAMARA_ACTIVA:
                         {
-                            TDescPosicionCursor tDescPosicionCursor2 = new TDescPosicionCursor();
+                            TDescPosicionCursor posCursor = new TDescPosicionCursor();
                             // Clicks inside the dramatic window are ignored, as is any click while
                             // keyboard control has the view.
-                            if (ObtenerDescPosCursor(tDescPosicionCursor2) == 0 && tDescPosicionCursor2.IdVVM != Globals.g_pJuego.GetGestorVentanasVisor().GetIdVentanaDramatica() && !m_bIniciadoControlPorTeclas)
+                            if (ObtenerDescPosCursor(posCursor) == 0 && posCursor.IdVVM != Globals.g_pJuego.GetGestorVentanasVisor().GetIdVentanaDramatica() && !m_bIniciadoControlPorTeclas)
                             {
-                                if (tDescPosicionCursor2.pBichoBajoCursor != null && CompruebaCursorSupraEsSensibleABicho(tDescPosicionCursor2.pBichoBajoCursor))
+                                if (posCursor.pBichoBajoCursor != null && CompruebaCursorSupraEsSensibleABicho(posCursor.pBichoBajoCursor))
                                 {
-                                    Globals.g_pJuego.GetGestorVentanasVisor().VisorSigueABicho(tDescPosicionCursor2.pBichoBajoCursor, bPintarDibujitoCamara: true);
+                                    Globals.g_pJuego.GetGestorVentanasVisor().VisorSigueABicho(posCursor.pBichoBajoCursor, bPintarDibujitoCamara: true);
                                 }
                                 else
                                 {
-                                    Globals.g_pJuego.GetGestorVentanasVisor().VisorVeAPunto(tDescPosicionCursor2.PosMapa);
+                                    Globals.g_pJuego.GetGestorVentanasVisor().VisorVeAPunto(posCursor.PosMapa);
                                 }
                             }
                             break;
                         }
                     case TEstado.OJO_ACTIVO:
                         {
-                            TDescPosicionCursor tDescPosicionCursor3 = new TDescPosicionCursor();
-                            if (ObtenerDescPosCursor(tDescPosicionCursor3) == 0)
+                            TDescPosicionCursor posCursor = new TDescPosicionCursor();
+                            if (ObtenerDescPosCursor(posCursor) == 0)
                             {
                                 // Vehicles resolve to their driver, so the eye targets the person
                                 // rather than the vehicle.
-                                CBicho bichoInteresante = ObtenerBichoInteresanteBajoCursor(tDescPosicionCursor3);
+                                CBicho bichoInteresante = ObtenerBichoInteresanteBajoCursor(posCursor);
                                 if (bichoInteresante != null && CompruebaCursorSupraEsSensibleABicho(bichoInteresante))
                                 {
                                     Globals.g_pMundo.ActivaChivato(bichoInteresante);
@@ -685,7 +685,7 @@ public class CSupraInterfaz
                                 }
                                 else
                                 {
-                                    Globals.g_pMundo.ActivaTestigo(tDescPosicionCursor3.PosMundo, tDescPosicionCursor3.pSector);
+                                    Globals.g_pMundo.ActivaTestigo(posCursor.PosMundo, posCursor.pSector);
                                 }
                             }
                             break;
