@@ -723,7 +723,7 @@ public class CSupraInterfaz
                         // Flag bit 1 or 64 marks a selectable character. Over one, the
                         // sub-interface only gets the move if it is acting on a manageable
                         // character or the character is its own.
-                        if (pDescPosCursor.pBichoBajoCursor != null && (pDescPosCursor.pBichoBajoCursor.GetFlagsCursor().IsSet(1u) || pDescPosCursor.pBichoBajoCursor.GetFlagsCursor().IsSet(64u)))
+                        if (pDescPosCursor.pBichoBajoCursor != null && (pDescPosCursor.pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE) || pDescPosCursor.pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ALIADO_CHUSMA)))
                         {
                             if (m_pSubInterfazActivo.CompruebaCursorActuaSobreManejable() || m_pSubInterfazActivo.GetBicho() == pDescPosCursor.pBichoBajoCursor)
                             {
@@ -1215,8 +1215,8 @@ public class CSupraInterfaz
         bool result = false;
         if (!m_bCursorDebugActivo)
         {
-            bool isSet = pBichoBajoCursor.GetFlagsCursor().IsSet(1u);
-            bool isSet2 = pBichoBajoCursor.GetFlagsCursor().IsSet(64u);
+            bool manejable = pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE);
+            bool aliadoChusma = pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ALIADO_CHUSMA);
             bool esVehiculoSensible = EsVehiculoSensible(pBichoBajoCursor);
             switch (m_Estado)
             {
@@ -1226,7 +1226,7 @@ public class CSupraInterfaz
                 case TEstado.LIBRETA_ACTIVA:
                     if (m_pSubInterfazActivo != null)
                     {
-                        if (isSet || isSet2)
+                        if (manejable || aliadoChusma)
                         {
                             // Without SHIFT, any selectable character other than the current one
                             // is a selection target. The current one defers to the sub-interface.
@@ -1555,7 +1555,7 @@ public class CSupraInterfaz
             if (cSubInterfaz != null)
             {
                 CBicho bicho = cSubInterfaz.GetBicho();
-                if (bicho.GetFlagsCursor().IsSet(1u))
+                if (bicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE))
                 {
                     if (bSeleccionMultiple && !bicho.EstaMuerto())
                     {
@@ -1822,7 +1822,7 @@ public class CSupraInterfaz
             {
                 if (punteroAliadoPorId.GetSector() != null && bicho.GetSector() != null)
                 {
-                    if (Misc.EstaCercaDe(punteroAliadoPorId, bicho, TTipoMovilidad.TMOV_ALIADO, 5000f) && bicho.GetFlagsCursor().IsSet(1u) && Globals.g_pInfoJuegoParticular.PuedoControlarAli(bicho.GetToken()))
+                    if (Misc.EstaCercaDe(punteroAliadoPorId, bicho, TTipoMovilidad.TMOV_ALIADO, 5000f) && bicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE) && Globals.g_pInfoJuegoParticular.PuedoControlarAli(bicho.GetToken()))
                     {
                         cLinkedList.Inserta(bicho);
                     }
@@ -2277,7 +2277,7 @@ public class CSupraInterfaz
         CBicho bichoHabitaculoEnElQueEsta = pBicho1.GetBichoHabitaculoEnElQueEsta();
         CBicho bichoHabitaculoEnElQueEsta2 = pBicho2.GetBichoHabitaculoEnElQueEsta();
         bool result = false;
-        if (bichoHabitaculoEnElQueEsta != null && bichoHabitaculoEnElQueEsta2 != null && bichoHabitaculoEnElQueEsta == bichoHabitaculoEnElQueEsta2 && pBicho1.GetFlagsCursor().IsSet(1u) && pBicho2.GetFlagsCursor().IsSet(1u))
+        if (bichoHabitaculoEnElQueEsta != null && bichoHabitaculoEnElQueEsta2 != null && bichoHabitaculoEnElQueEsta == bichoHabitaculoEnElQueEsta2 && pBicho1.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE) && pBicho2.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE))
         {
             result = true;
         }
@@ -2352,7 +2352,7 @@ public class CSupraInterfaz
                     while (!cLinkedListIterator.IsAtEnd && !encontrado)
                     {
                         tPasajero = (TPasajero)cLinkedListIterator;
-                        if (tPasajero.nIndice == indiceAsiento && tPasajero.pBicho.GetFlagsCursor().IsSet(1u))
+                        if (tPasajero.nIndice == indiceAsiento && tPasajero.pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE))
                         {
                             encontrado = true;
                             result = tPasajero.pBicho;
@@ -2753,7 +2753,7 @@ public class CSupraInterfaz
         {
             case TEstado.NEUTRO:
             case TEstado.LIBRETA_ACTIVA:
-                if (!m_bSHIFTPulsado && (pBichoBajoCursor.GetFlagsCursor().IsSet(1u) || pBichoBajoCursor.GetFlagsCursor().IsSet(64u) || EsVehiculoSensible(pBichoBajoCursor)))
+                if (!m_bSHIFTPulsado && (pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE) || pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ALIADO_CHUSMA) || EsVehiculoSensible(pBichoBajoCursor)))
                 {
                     result = true;
                 }
@@ -2793,7 +2793,7 @@ public class CSupraInterfaz
     private bool CompruebaCursorSeleccionAliado(CBicho pBichoBajoCursor)
     {
         bool result = false;
-        if (pBichoBajoCursor != null && !m_bSHIFTPulsado && Globals.g_pInfoJuegoParticular.PuedoControlarAli(pBichoBajoCursor.GetToken()) && (m_Estado == TEstado.NEUTRO || m_Estado == TEstado.LIBRETA_ACTIVA) && pBichoBajoCursor.GetFlagsCursor().IsSet(1u) && (!pBichoBajoCursor.EstaMuerto() || Dificultad.GetNivelDificultadActual() == 0 || IdAliado.GetIdAliadoPorBicho(pBichoBajoCursor) == IdAliado.Val.ID_WHISKY) && pBichoBajoCursor.GetTipoBicho() != TipoBicho.TPB_CHUSMA)
+        if (pBichoBajoCursor != null && !m_bSHIFTPulsado && Globals.g_pInfoJuegoParticular.PuedoControlarAli(pBichoBajoCursor.GetToken()) && (m_Estado == TEstado.NEUTRO || m_Estado == TEstado.LIBRETA_ACTIVA) && pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE) && (!pBichoBajoCursor.EstaMuerto() || Dificultad.GetNivelDificultadActual() == 0 || IdAliado.GetIdAliadoPorBicho(pBichoBajoCursor) == IdAliado.Val.ID_WHISKY) && pBichoBajoCursor.GetTipoBicho() != TipoBicho.TPB_CHUSMA)
         {
             if (m_pSubInterfazActivo != null)
             {
@@ -2824,12 +2824,12 @@ public class CSupraInterfaz
         {
             if (m_pSubInterfazActivo != null)
             {
-                if (!pBichoBajoCursor.EstaMuerto() && pBichoBajoCursor.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(pBichoBajoCursor) && !m_pSubInterfazActivo.CompruebaCursorActuaSobreManejable())
+                if (!pBichoBajoCursor.EstaMuerto() && pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ALIADO_CHUSMA) && Misc.CompruebaAliadoScriptEsSeleccionable(pBichoBajoCursor) && !m_pSubInterfazActivo.CompruebaCursorActuaSobreManejable())
                 {
                     result = true;
                 }
             }
-            else if (pBichoBajoCursor.GetFlagsCursor().IsSet(64u) && Misc.CompruebaAliadoScriptEsSeleccionable(pBichoBajoCursor))
+            else if (pBichoBajoCursor.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_ALIADO_CHUSMA) && Misc.CompruebaAliadoScriptEsSeleccionable(pBichoBajoCursor))
             {
                 result = true;
             }
@@ -2849,7 +2849,7 @@ public class CSupraInterfaz
             TPasajero conductor = pBichoBajoCursor.GetHabitaculo().GetpConductor();
             cBicho = (((conductor != null) && (conductor.pBicho != null)) ? conductor.pBicho : GetSiguientePasajeroVehiculo(pBichoBajoCursor));
         }
-        if (cBicho != null && (!cBicho.EstaMuertoOMuriendo() || Dificultad.GetNivelDificultadActual() == 0) && cBicho.GetFlagsCursor().IsSet(1u))
+        if (cBicho != null && (!cBicho.EstaMuertoOMuriendo() || Dificultad.GetNivelDificultadActual() == 0) && cBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE))
         {
             bool puedoControlar = Globals.g_pInfoJuegoParticular.PuedoControlarAli(cBicho.GetToken());
             bool estadoNeutro = m_Estado == TEstado.NEUTRO || m_Estado == TEstado.LIBRETA_ACTIVA;
@@ -3031,7 +3031,7 @@ public class CSupraInterfaz
             tPasajero = pBicho.GetHabitaculo().GetpConductor();
             cBicho = ((tPasajero != null) ? tPasajero.pBicho : GetSiguientePasajeroVehiculo(pBicho));
         }
-        if (cBicho != null && cBicho.GetFlagsCursor().IsSet(1u))
+        if (cBicho != null && cBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE))
         {
             if (!m_bSHIFTPulsado)
             {
@@ -3585,7 +3585,7 @@ public class CSupraInterfaz
                     idCaraSeleccionada = idCara;
                 }
             }
-            if (bicho.GetFlagsCursor().IsSet(1u) || bicho.EstaMuertoOMuriendo())
+            if (bicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE) || bicho.EstaMuertoOMuriendo())
             {
                 aControles[puIndex++].SetCara(idCara, _bDisponible: true, bMarcado, !bicho.EstaMuertoOMuriendo(), (int)bicho.GetPorcentajeVida(), cSubInterfaz.GetId(), Misc.GetAspectoFacialPorBicho(cSubInterfaz.GetBicho()));
             }
@@ -3937,7 +3937,7 @@ public class CSupraInterfaz
 
     private void CompruebaEliminaBicho(CBicho pBicho)
     {
-        if (Globals.g_pGestorAplicacion.IsDeveloper() && pBicho.GetTipoBando() == 1u && !pBicho.GetFlagsCursor().IsSet(1u))
+        if (Globals.g_pGestorAplicacion.IsDeveloper() && pBicho.GetTipoBando() == 1u && !pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE))
         {
             pBicho.RecibeMensaje(2, null);
             pBicho.GetFlags().Set(1u);

@@ -404,10 +404,10 @@ public class CUsuarioScript : ISavRWSerialise
                             // Cursor bit 1 is cleared only if it was set, and that is remembered,
                             // so TL_SET_CONTROLABLE restores control only to a character that had
                             // it before.
-                            if (m_pBicho.GetFlagsCursor().IsSet(1u))
+                            if (m_pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE))
                             {
                                 m_bEstabaManejable = true;
-                                m_pBicho.GetFlagsCursor().Clear(1u);
+                                m_pBicho.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_MANEJABLE);
                             }
                             m_iTiempoEspera = 0;
                             m_uEstadoScript = TEstadoScript.ESPERANDO;
@@ -418,7 +418,7 @@ public class CUsuarioScript : ISavRWSerialise
                         {
                             if (m_bEstabaManejable)
                             {
-                                m_pBicho.GetFlagsCursor().Set(1u);
+                                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_MANEJABLE);
                             }
                             m_iTiempoEspera = 0;
                             m_uEstadoScript = TEstadoScript.ESPERANDO;
