@@ -97,7 +97,7 @@ public class CAUPegarseABicho : CAcUsuario
                 if (m_pBichoObjetivo != null)
                 {
                     m_pBichoObjetivo.QuitaFlagEstanExaminandolo();
-                    if (m_pBicho.GetFlags().IsSet(33554432u))
+                    if (m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_ESTAN_EXAMINANDOLO))
                     {
                         m_pBicho.QuitaFlagEstanExaminandolo();
                     }
@@ -143,11 +143,11 @@ public class CAUPegarseABicho : CAcUsuario
         {
             m_pBicho.GetFlagsVisibilidad().Clear(25);
             m_pBichoObjetivo.RecibeMensaje((int)TMensaje.MSG_A_TI_PEGADO_SE_ME_HA_IDO_DE_ENCIMA, m_pBicho);
-            if (m_pBichoObjetivo.GetFlags().IsSet(33554432u))
+            if (m_pBichoObjetivo.GetFlags().IsSet(CBicho.TFlags.FL_ESTAN_EXAMINANDOLO))
             {
                 m_pBichoObjetivo.QuitaFlagEstanExaminandolo();
             }
-            if (m_pBicho.GetFlags().IsSet(33554432u))
+            if (m_pBicho.GetFlags().IsSet(CBicho.TFlags.FL_ESTAN_EXAMINANDOLO))
             {
                 m_pBicho.QuitaFlagEstanExaminandolo();
             }

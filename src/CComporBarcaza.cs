@@ -612,7 +612,7 @@ public class CComporBarcaza : CCompor
 
                     m_pBicho.GetHabitaculo().InformaExplosion();
                     m_pBicho.GetEncuesta().MeHeMuerto();
-                    m_pBicho.GetFlags().Set(1u);
+                    m_pBicho.GetFlags().Set(CBicho.TFlags.FL_BICHO_MUERTO);
 
                     m_pGestorAnimVehiculo.InformaExplosionado();
 

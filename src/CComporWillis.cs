@@ -641,7 +641,7 @@ public class CComporWillis : CCompor
 				this.m_bMuriendo = true;
 				this.m_pBicho.GetHabitaculo().InformaExplosion();
 				this.m_pBicho.GetEncuesta().MeHeMuerto();
-				this.m_pBicho.GetFlags().Set(1u);
+				this.m_pBicho.GetFlags().Set(CBicho.TFlags.FL_BICHO_MUERTO);
 				this.m_pGestorAnimVehiculo.InformaExplosionado();
 				this.m_pBicho.GetMotor().Muerete();
 				this.m_pBicho.SetColorPuntoLibreta(CBicho.TColorPuntoLibreta.COLORPUNTOLIBRETA_INDEFINIDO);

@@ -3,8 +3,7 @@ using System.Globalization;
 public class CDummy
 {
     /// <summary>
-    /// Bit values kept in m_Flags; the code tests the raw numbers (1u, 2u, 4u...) rather than these
-    /// names, so both must stay in step.
+    /// Bit values kept in m_Flags.
     /// </summary>
     public static class TFlags
     {
@@ -193,7 +192,7 @@ public class CDummy
         if (m_pAnimador != null)
         {
             m_pAnimador.PostCarga();
-            if (m_Flags.IsSet(4u))
+            if (m_Flags.IsSet(TFlags.FL_DUMMY_PINTABLE))
             {
                 InstantiatePrefabForDummy();
             }
@@ -225,12 +224,12 @@ public class CDummy
             if (pInfoVentana.HayMarcoVentana())
             {
                 m_pAnimador.Anim_SetRecorte(pInfoVentana.GetpMarcoVentana()[0], pInfoVentana.GetpMarcoVentana()[1], pInfoVentana.GetAltoMarcoVentana());
-                m_Flags.Set(64u);
+                m_Flags.Set(TFlags.FL_DUMMY_ASOMADO_CON_BIAS);
             }
             else
             {
                 m_pAnimador.Anim_QuitaRecorte();
-                m_Flags.Clear(64u);
+                m_Flags.Clear(TFlags.FL_DUMMY_ASOMADO_CON_BIAS);
             }
         }
         // Called both before and after the visibility change; the second call follows any Transfer
@@ -289,7 +288,7 @@ public class CDummy
         m_DescPos.Posicion = pInfoPuerta.GetPosDestino();
         m_AnguloBase = pInfoPuerta.GetAnguloDestino();
         m_AnguloRel = TAngulo.c_ZeroAng;
-        m_Flags.Clear(64u);
+        m_Flags.Clear(TFlags.FL_DUMMY_ASOMADO_CON_BIAS);
         UpdateScenario();
     }
 
@@ -337,7 +336,7 @@ public class CDummy
         zonaCilindro.Init(volCilindricoRadio, volCilindricoAltura);
         zonaCilindro.SetPos(GetPos(), volCilindricoAltura);
         zonaCilindro.SetEscenario(GetEscenario());
-        m_Flags.Clear(64u);
+        m_Flags.Clear(TFlags.FL_DUMMY_ASOMADO_CON_BIAS);
     }
 
     /// <summary>
@@ -355,7 +354,7 @@ public class CDummy
         {
             m_pAnimador2d.SetPintable(_bPintable: true);
         }
-        m_Flags.Set(4u);
+        m_Flags.Set(TFlags.FL_DUMMY_PINTABLE);
     }
 
     public void SetInvisible()
@@ -368,59 +367,59 @@ public class CDummy
         {
             m_pAnimador2d.SetPintable(_bPintable: false);
         }
-        m_Flags.Clear(4u);
+        m_Flags.Clear(TFlags.FL_DUMMY_PINTABLE);
     }
 
     public bool GetVisible()
     {
-        return m_Flags.IsSet(4u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_PINTABLE);
     }
 
     public void SetSeleccionable(bool bSel)
     {
         if (bSel)
         {
-            m_Flags.Set(32u);
+            m_Flags.Set(TFlags.FL_DUMMY_SELECCIONABLE);
         }
         else
         {
-            m_Flags.Clear(32u);
+            m_Flags.Clear(TFlags.FL_DUMMY_SELECCIONABLE);
         }
     }
 
     public bool GetSeleccionable()
     {
-        return m_Flags.IsSet(32u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_SELECCIONABLE);
     }
 
     public void SetVisibleParaVista()
     {
-        m_Flags.Set(8u);
+        m_Flags.Set(TFlags.FL_DUMMY_VISIBLE);
     }
 
     public void SetInvisibleParaVista()
     {
-        m_Flags.Clear(8u);
+        m_Flags.Clear(TFlags.FL_DUMMY_VISIBLE);
     }
 
     public bool GetVisibleParaVista()
     {
-        return m_Flags.IsSet(8u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_VISIBLE);
     }
 
     public void QuitaFlagIluminado()
     {
-        m_Flags.Clear(16u);
+        m_Flags.Clear(TFlags.FL_DUMMY_ILUMINADO);
     }
 
     public void PonFlagIluminado()
     {
-        m_Flags.Set(16u);
+        m_Flags.Set(TFlags.FL_DUMMY_ILUMINADO);
     }
 
     public bool EstaIluminado()
     {
-        return m_Flags.IsSet(16u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_ILUMINADO);
     }
 
     public CBicho GetBicho()
@@ -495,12 +494,12 @@ public class CDummy
 
     public bool EstaEnMundo()
     {
-        return m_Flags.IsSet(2u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_INSERTADO_MUNDO);
     }
 
     public bool EstaActivo()
     {
-        return m_Flags.IsSet(1u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_ACTIVO);
     }
 
     public CZonaSeleccion GetZonaSeleccion()
@@ -757,11 +756,11 @@ public class CDummy
     {
         if (bActivo)
         {
-            m_Flags.Set(1u);
+            m_Flags.Set(TFlags.FL_DUMMY_ACTIVO);
         }
         else
         {
-            m_Flags.Clear(1u);
+            m_Flags.Clear(TFlags.FL_DUMMY_ACTIVO);
         }
     }
 
@@ -769,11 +768,11 @@ public class CDummy
     {
         if (bEsta)
         {
-            m_Flags.Set(2u);
+            m_Flags.Set(TFlags.FL_DUMMY_INSERTADO_MUNDO);
         }
         else
         {
-            m_Flags.Clear(2u);
+            m_Flags.Clear(TFlags.FL_DUMMY_INSERTADO_MUNDO);
         }
     }
 
@@ -960,7 +959,7 @@ public class CDummy
 
     private void FlagsGeneralesAString(ref string String, int iMaxCaracteres)
     {
-        String = string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}{3}{4}{5}{6}", m_Flags.IsSet(1u) ? "FL_DUMMY_ACTIVO\n" : "", m_Flags.IsSet(2u) ? "FL_DUMMY_INSERTANDO_MUNDO\n" : "", m_Flags.IsSet(4u) ? "FL_DUMMY_PINTABLE\n" : "", m_Flags.IsSet(8u) ? "FL_DUMMY_VISIBLE\n" : "", m_Flags.IsSet(16u) ? "FL_DUMMY_ILUMINADO\n" : "", m_Flags.IsSet(32u) ? "FL_DUMMY_SELECCIONABLE\n" : "", m_Flags.IsSet(64u) ? "FL_DUMMY_ASOMADO_CON_BIAS\n" : "");
+        String = string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}{3}{4}{5}{6}", m_Flags.IsSet(TFlags.FL_DUMMY_ACTIVO) ? "FL_DUMMY_ACTIVO\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_INSERTADO_MUNDO) ? "FL_DUMMY_INSERTANDO_MUNDO\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_PINTABLE) ? "FL_DUMMY_PINTABLE\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_VISIBLE) ? "FL_DUMMY_VISIBLE\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_ILUMINADO) ? "FL_DUMMY_ILUMINADO\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_SELECCIONABLE) ? "FL_DUMMY_SELECCIONABLE\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_ASOMADO_CON_BIAS) ? "FL_DUMMY_ASOMADO_CON_BIAS\n" : "");
     }
 
     public AbiInstance GetAbiInstance()

@@ -4054,7 +4054,7 @@ public class CSupraInterfaz
         {
             EliminaBichoTargetCursor();
             m_pBichoTargetCursor = m_TDescPosicionCursor_temp.pBichoBajoCursor;
-            m_pBichoTargetCursor.FlagsFlash_Set(1u);
+            m_pBichoTargetCursor.FlagsFlash_Set(CBicho.TFlagsFlasheo.FL_FLASHEABLE_TARGET);
         }
     }
 
@@ -4062,7 +4062,7 @@ public class CSupraInterfaz
     {
         if (m_pBichoTargetCursor != null)
         {
-            m_pBichoTargetCursor.FlagsFlash_Clear(1u);
+            m_pBichoTargetCursor.FlagsFlash_Clear(CBicho.TFlagsFlasheo.FL_FLASHEABLE_TARGET);
             m_pBichoTargetCursor = null;
         }
     }
