@@ -173,7 +173,7 @@ public class CComporComidaPerro : CCompor
 		{
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO, (object)m_Info);
 			m_pBicho.GetFlagsVisibilidad().Set(23);
-			m_pBicho.GetFlagsCogible().Set(262144u);
+			m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
 			m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_NARCOTIZABLE);
 		}
 		// Tooltip keys are set even when the base attach fails.

@@ -343,7 +343,7 @@ public class CCursorSensibleCargandoCuerpoSimple : CCursorLogicoSimple
                         // dead or gagged and usable flag bit 33554432 is set.
                         CBicho pAleman = InfoPers.pAlemanAlQueTransporto;
                         bool descogerAleman = (pAleman != null)
-                            ? (pAleman.EstaMuerto() || pAleman.EstaAmordazado()) && pBichoBajoCursor.GetFlagsUsable().IsSet(33554432u)
+                            ? (pAleman.EstaMuerto() || pAleman.EstaAmordazado()) && pBichoBajoCursor.GetFlagsUsable().IsSet(CBicho.TFlagsUsar.FU_ESCONDITEFOSA)
                             : false;
                         if (descogerAleman)
                             GrafBase = CursorGrafico.Val.DESCOGER;

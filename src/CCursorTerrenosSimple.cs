@@ -75,7 +75,7 @@ public class CCursorTerrenosSimple : CCursorLogicoSimple
 		TSector pSector = pBicho.GetSector();
 		// Only objects with the grab flag 8 that stand in deep water, on a shore or underwater
 		// count, meaning water vehicles.
-		return pBicho.GetFlagsCogible().IsSet(8u)
+		return pBicho.GetFlagsCogible().IsSet(CBicho.TFlagsCoger.FC_ZODIAK)
 			&& (pSector.EsTerrenoAguaProfunda() || pSector.EsTerrenoOrilla() || pSector.EsTerrenoSubmarino());
 	}
 	
@@ -160,7 +160,7 @@ public class CCursorTerrenosSimple : CCursorLogicoSimple
 				if(pos.pBichoBajoCursor != null
 					&& EsSensibleABicho(pos.pBichoBajoCursor, pBichoSeleccionado))
 				{
-					if(pos.pBichoBajoCursor.GetFlagsCogible().IsSet(8u))
+					if(pos.pBichoBajoCursor.GetFlagsCogible().IsSet(CBicho.TFlagsCoger.FC_ZODIAK))
 					{
 						//Para los vahiculos de agua
 						orden.m_Verbo = TOrdenUsuario.Verbo.Val.V_MONTA_VEHICULO;

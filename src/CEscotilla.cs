@@ -120,7 +120,7 @@ public class CEscotilla : CCompor
     {
         int i = base.Attach(pBicho);
         this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ESCOTILLA, null);
-        this.m_pBicho.GetFlagsUsable().Set(32768u);
+        this.m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_ESCOTILLA);
         return i;
     }
 

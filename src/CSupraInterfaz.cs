@@ -1919,7 +1919,7 @@ public class CSupraInterfaz
         bool esSeleccionMultiple = false;
         // Characters with mission flags 4 or 32 never speak here. Their request only consumes one
         // pending skip.
-        if (!pBicho.GetFlagsEspecialMision().IsSet(4u) && !pBicho.GetFlagsEspecialMision().IsSet(32u))
+        if (!pBicho.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_TORTURADO) && !pBicho.GetFlagsEspecialMision().IsSet(CBicho.TFlagsEspecialesMision.FL_ESP_ATADO))
         {
             bool visibleEnVisor = false;
             if (pBicho.TengoUnAlemanCercaYALaVista())

@@ -153,7 +153,7 @@ public class CVistaTriangular : CVista
 						temp.DescPos.Posicion = temp.pBicho.m_DescPos.Posicion;
 						temp.DescPos.pSector = temp.pBicho.GetSector();
 						if (bAmigoDelTestigo)
-							temp.pBicho.GetFlags().Set(2u);
+							temp.pBicho.GetFlags().Set(CBicho.TFlags.FL_BICHO_VISTO_AUX);
 						i++;
 					}
 					else
@@ -179,7 +179,7 @@ public class CVistaTriangular : CVista
 						temp.DescPos.Posicion = temp.pDummy.GetPos();
 						temp.DescPos.pSector = temp.pDummy.GetSector();
 						if (bAmigoDelTestigo)
-							temp.pDummy.GetBicho().GetFlags().Set(2u);
+							temp.pDummy.GetBicho().GetFlags().Set(CBicho.TFlags.FL_BICHO_VISTO_AUX);
 						i++;
 					}
 					else
@@ -937,7 +937,7 @@ public class CVistaTriangular : CVista
 							// 3 is the value of TICKS_VISIBLE.
 							m_tempTDummyViendose.uContadorTicksViendose = 3;
 							if (bAmigoDelTestigo)
-								pDummy.GetBicho().GetFlags().Set(2u);
+								pDummy.GetBicho().GetFlags().Set(CBicho.TFlags.FL_BICHO_VISTO_AUX);
 
 							TDummyViendose DummyViendose = new TDummyViendose();
 							DummyViendose.CopyFrom(m_tempTDummyViendose);
@@ -1318,7 +1318,7 @@ public class CVistaTriangular : CVista
 					BichoViendose.DescPos.CopyFrom(pBicho.GetDescPos_INSTANCE());
 					BichoViendose.uContadorTicksViendose = 3;
 					if (bAmigoDelTestigo)
-						pBicho.GetFlags().Set(2u);
+						pBicho.GetFlags().Set(CBicho.TFlags.FL_BICHO_VISTO_AUX);
 					m_pConjuntoBichosQueVeo.Inserta(BichoViendose);
 				}
 				else
@@ -1367,7 +1367,7 @@ public class CVistaTriangular : CVista
 				// disguises.
 				bool bPuedorVerLejos = (	(pBicho.EstaAgachado()) 
 													|| (pBicho.EsCanijoParaVista()) 
-													|| (pBicho.GetFlags().IsSet(4194304u) && !VeoDisfrazados())
+													|| (pBicho.GetFlags().IsSet(CBicho.TFlags.FL_DISFRAZADO_PARA_VISTA) && !VeoDisfrazados())
 													|| ((pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_NADANDO) && (pBicho.GetMotor() != null) && (pBicho.GetMotor().GetTipoMotor() == 0u)) 
 													|| (pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_ENFACHADA) 
 													|| (pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_TUMBADO) 

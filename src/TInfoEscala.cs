@@ -383,7 +383,7 @@ public class TInfoEscala
 		uNumBichosSubiendo++;
 		if (pOwner != null && EsDesplegable() && !EsDeSubmarino() && !EsAutomatica())
 		{
-			pOwner.GetFlagsCogible().Clear(262144u);
+			pOwner.GetFlagsCogible().Clear(CBicho.TFlagsCoger.FC_GENERICO);
 		}
 	}
 
@@ -401,7 +401,7 @@ public class TInfoEscala
 		// leaving does not undo the clear made for another still on it.
 		if (!HayAlguienEnLaEscala() && pOwner != null && EsDesplegable() && !EsDeSubmarino() && !EsAutomatica())
 		{
-			pOwner.GetFlagsCogible().Set(262144u);
+			pOwner.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
 		}
 	}
 
@@ -410,7 +410,7 @@ public class TInfoEscala
 		uNumBichosBajando++;
 		if (pOwner != null && EsDesplegable() && !EsDeSubmarino() && !EsAutomatica())
 		{
-			pOwner.GetFlagsCogible().Clear(262144u);
+			pOwner.GetFlagsCogible().Clear(CBicho.TFlagsCoger.FC_GENERICO);
 		}
 	}
 
@@ -422,7 +422,7 @@ public class TInfoEscala
 		}
 		if (!HayAlguienEnLaEscala() && pOwner != null && EsDesplegable() && !EsDeSubmarino() && !EsAutomatica())
 		{
-			pOwner.GetFlagsCogible().Set(262144u);
+			pOwner.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
 		}
 	}
 
@@ -431,7 +431,7 @@ public class TInfoEscala
 		uNumBichosParados++;
 		if (pOwner != null && EsDesplegable() && !EsDeSubmarino() && !EsAutomatica())
 		{
-			pOwner.GetFlagsCogible().Clear(262144u);
+			pOwner.GetFlagsCogible().Clear(CBicho.TFlagsCoger.FC_GENERICO);
 		}
 	}
 
@@ -443,7 +443,7 @@ public class TInfoEscala
 		}
 		if (!HayAlguienEnLaEscala() && pOwner != null && EsDesplegable() && !EsDeSubmarino() && !EsAutomatica())
 		{
-			pOwner.GetFlagsCogible().Set(262144u);
+			pOwner.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
 		}
 	}
 }

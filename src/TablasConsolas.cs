@@ -867,7 +867,7 @@ public static class TablasConsolas
 		// slot. Every other target, including one with no hiding-spot info, is allowed.
 		if ((tInfoEscondite != null && tInfoEscondite.EsParaCanijos()) || (tInfoEsconditeFosa != null && tInfoEsconditeFosa.EsParaCanijos()))
 		{
-			result = pBicho.GetFlags().IsSet(1024u);
+			result = pBicho.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_CANIJO);
 			if (tInfoEscondite != null && tInfoEscondite.GetNumSitiosLibres() == 0)
 			{
 				result = false;
@@ -1279,7 +1279,7 @@ public static class TablasConsolas
 		bool result = false;
 		// This requires the item 26 detector, a defusable bomb, and a target that doesn't have
 		// cogible flag 4096.
-		if (pBicho.GetInfoAliado() != null && pBicho.GetInfoAliado().FlagsLleva.IsSetFlagNum(26u) && Misc.CompruebaPuedeDesactivarBomba(pTarget, pBicho) && !pTarget.GetFlagsCogible().IsSet(4096u))
+		if (pBicho.GetInfoAliado() != null && pBicho.GetInfoAliado().FlagsLleva.IsSetFlagNum(26u) && Misc.CompruebaPuedeDesactivarBomba(pTarget, pBicho) && !pTarget.GetFlagsCogible().IsSet(CBicho.TFlagsCoger.FC_MINA))
 		{
 			result = true;
 		}

@@ -199,7 +199,7 @@ namespace Petardas
                     m_pGStVehiculo = m_pInfoIntVeh.pGStVehiculo;
                     m_Estado = TEstado.ST_NULO;
                     // Flag 8192 marks the driver seat as usable; the gunner seat uses 16384.
-                    m_pBicho.GetFlagsUsable().Set(8192u);
+                    m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_ASIENTO_CONDUCTOR);
                     m_pBicho.SetTipoBicho(TipoBicho.TPB_ASIENTO_CONDUCTOR, null);
                 }
             }
@@ -336,7 +336,7 @@ namespace Petardas
             m_pVehiculo.GetMotor().Para();
             // Leaving moves the vehicle to ST_APAGANDO rather than idle.
             m_pGStVehiculo.SetEstadoMovimiento(TEstadoMovVehiculo.ST_APAGANDO);
-            m_pBicho.GetFlagsUsable().Set(8192u);
+            m_pBicho.GetFlagsUsable().Set(CBicho.TFlagsUsar.FU_ASIENTO_CONDUCTOR);
             m_pOcupante.SetAsientoConductorEnElQueEsta(null);
             m_pOcupante = null;
             m_Estado = TEstado.ST_NULO;
@@ -351,7 +351,7 @@ namespace Petardas
             pBicho.Teleport(m_pBicho.GetPos(), Ang, (uint)(m_pBicho.m_nEscenario),
                             m_pBicho.GetSector(), true);
             m_Estado = TEstado.ST_CONDUCIENDO;
-            m_pBicho.GetFlagsUsable().Clear(8192u);
+            m_pBicho.GetFlagsUsable().Clear(CBicho.TFlagsUsar.FU_ASIENTO_CONDUCTOR);
             m_pOcupante.SetAsientoConductorEnElQueEsta(m_pBicho);
             // Seating puts the vehicle into ST_ARRANCANDO.
             m_pGStVehiculo.SetEstadoMovimiento(TEstadoMovVehiculo.ST_ARRANCANDO);
