@@ -2192,7 +2192,7 @@ public class PathFinder
 			if (tipoBicho == TipoBicho.TPB_PUERTA)
 			{
 				TInfoPuerta tInfoPuerta = (TInfoPuerta)tTransfer.GetInfoEspecial();
-				result = ((pInfoBuscador.nFlags & 0x1) != 0 && !tInfoPuerta.BuscadorNoEncuentra() && !tInfoPuerta.EstaInutilizada() && ((pInfoBuscador.TipoMovilidad == TTipoMovilidad.TMOV_ALIADO_SIGUIENTE_OBJETIVO) || (((!bSoyAliado || !tInfoPuerta.EstaBloqueado()) && (bSoyAliado || !tInfoPuerta.EstaBloqueadoParaUnAleman())) && (!bSoyAliado || !tInfoPuerta.EstaCerradaConLLave()) && (!tInfoPuerta.SoloSePasaAgachado() || pInfoBuscador.pBicho.EstaAgachado()) && (!tInfoPuerta.SoloPasanCanijos() || pInfoBuscador.pBicho.GetFlags().IsSet(1024u)))));
+				result = ((pInfoBuscador.nFlags & 0x1) != 0 && !tInfoPuerta.BuscadorNoEncuentra() && !tInfoPuerta.EstaInutilizada() && ((pInfoBuscador.TipoMovilidad == TTipoMovilidad.TMOV_ALIADO_SIGUIENTE_OBJETIVO) || (((!bSoyAliado || !tInfoPuerta.EstaBloqueado()) && (bSoyAliado || !tInfoPuerta.EstaBloqueadoParaUnAleman())) && (!bSoyAliado || !tInfoPuerta.EstaCerradaConLLave()) && (!tInfoPuerta.SoloSePasaAgachado() || pInfoBuscador.pBicho.EstaAgachado()) && (!tInfoPuerta.SoloPasanCanijos() || pInfoBuscador.pBicho.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_CANIJO)))));
 				if (result)
 				{
 					if (!tInfoPuerta.GetSectorDestino().TieneBichosEsquivables())
