@@ -393,6 +393,6 @@ public class CGestorDestruccionesMapa
             else
                 Array[i] = System.BitConverter.ToUInt32(buffer, 0);
         }
-        return (int)iErr;
+        return iErr;
     }
 }

@@ -468,7 +468,7 @@ public class CInfoAnim
                 m_pTablaAspectos.aTraduccionMateriales = new uint[numAspectos + 1][];
                 for (int k = 0; k < numAspectos + 1; k++)
                 {
-                    m_pTablaAspectos.aTraduccionMateriales[k] = new uint[((int)numMat)];
+                    m_pTablaAspectos.aTraduccionMateriales[k] = new uint[numMat];
                 }
                 m_pTablaAspectos.iNumAspectos = numAspectos + 1;
             }
@@ -477,7 +477,7 @@ public class CInfoAnim
                 m_pTablaAspectos.aTraduccionMateriales = new uint[numAspectos][];
                 for (int k = 0; k < numAspectos; k++)
                 {
-                    m_pTablaAspectos.aTraduccionMateriales[k] = new uint[((int)numMat)];
+                    m_pTablaAspectos.aTraduccionMateriales[k] = new uint[numMat];
                 }
                 m_pTablaAspectos.iNumAspectos = numAspectos;
             }

@@ -342,7 +342,7 @@ public class CMapa {
 	}
 
 	//////////////////////////////////////////
-	public uint GetNumParedes() { return (uint)m_uNumParedes; }
+	public uint GetNumParedes() { return m_uNumParedes; }
 
 	//////////////////////////////////////////
 	public TPared[] GetParedes() {
@@ -1188,7 +1188,7 @@ public class CMapa {
 									TVector2 vTemp3 = new TVector2();
 									Peticion.Transform.MundoAMapa(ref vTemp3, vTemp5);
 									if ((vTemp3.y > Peticion.fZMasAltoCursor) && (vTemp3.y < Peticion.pVecCursor.y)) {
-										Peticion.fZMasAltoCursor = (float)vTemp3.y;
+										Peticion.fZMasAltoCursor = vTemp3.y;
 										Peticion.fLambdaEntradaSinOtroSector = fLambdaChoque1;
 										Peticion.pParedEntradaSinOtroSector = pPared1;
 									}
@@ -1270,7 +1270,7 @@ public class CMapa {
 										TVector2 vTemp3 = new TVector2();
 										Peticion.Transform.MundoAMapa(ref vTemp3, vTemp5);
 										if ((vTemp3.y < Peticion.fZMasBajoCursor) && (vTemp3.y > Peticion.pVecCursor.y)) {
-											Peticion.fZMasBajoCursor = (float)vTemp3.y;
+											Peticion.fZMasBajoCursor = vTemp3.y;
 											Peticion.fLambdaSalidaSinOtroSector = fLambdaChoque2;
 											Peticion.pParedSalidaSinOtroSector = pPared2;
 										}

@@ -63,7 +63,7 @@ public class CVistaTriangular : CVista
 				// Spreads the load of sight updates over two ticks. The token's character codes
 				// are weighted by their index and summed, and the parity picks the starting phase.
 				// For "ab", 'a'*0 + 'b'*1 = 98, which is even, so the flag starts true.
-				valAscii += tokenBicho[(int)i] * (uint)i;
+				valAscii += tokenBicho[(int)i] * i;
 			}
 			m_bTocaUpdatear = ((valAscii & 1) == 0);
 

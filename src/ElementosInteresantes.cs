@@ -735,7 +735,7 @@ public class CEnte : CReceptorMensajes
 
     public uint GetTipoEnte()
     {
-        return (uint)m_uTipoEnte; 
+        return m_uTipoEnte; 
     }
 
     public  bool       EstaEnMundo() { return m_EstadoEnMundo.EstaEnMundo();  }

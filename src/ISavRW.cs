@@ -1100,7 +1100,7 @@ public abstract class ISavRW
 
 	public TRailArista savPtr(TRailArista aPtr)
 	{
-		uint aValue = this.savType((aPtr != null) ? ((uint)aPtr.uId) : uint.MaxValue);
+		uint aValue = this.savType((aPtr != null) ? aPtr.uId : uint.MaxValue);
 		uint aValue2 = this.savType((uint)((aPtr != null && Globals.g_pMundo.GetMundoRailes() != null && aPtr.pNodo0 != null) ? (int)aPtr.pNodo0.uEscenario : -1));
 		if (this.IsReading())
 		{
@@ -1157,7 +1157,7 @@ public abstract class ISavRW
 	public TPared savPtr(TPared aPtr)
 	{
 		TSector tsector = this.savPtr((aPtr != null) ? aPtr.pSector : null);
-		int aValue = this.savType((tsector != null) ? ((int)tsector.GetNumPared(aPtr)) : -1);
+		int aValue = this.savType((tsector != null) ? tsector.GetNumPared(aPtr) : -1);
 		if (this.IsReading())
 		{
 			aPtr = ((tsector != null) ? tsector.GetPared((uint)aValue) : null);

@@ -61,7 +61,7 @@ public static class PathOptimizer
                     {
                         TTramoPared pTramo =
                             ppDestPared.pConjuntoTramosPasables.GetElem(
-                                (int)pSrcNode.nLinkSubParam);
+                                pSrcNode.nLinkSubParam);
                         pDestTramo.CopyFrom(pTramo);
                         pbHayTramo = true;
                     }
@@ -467,7 +467,7 @@ public static class PathOptimizer
                                                            || pCandidate.pConjuntoTramosPasables ==
                                                            null
                 ? null
-                : pCandidate.pConjuntoTramosPasables.GetpElem((int)pNode.nLinkSubParam);
+                : pCandidate.pConjuntoTramosPasables.GetpElem(pNode.nLinkSubParam);
 
             CalcIntersection(pCandidate, pSecVision.GetpCentro(),
                 pDireccion, ref vec2Intersection);

@@ -330,11 +330,11 @@ public class CVista
         int iEscSource = -1;
         if (m_pBicho.CompruebaEstaMirandoPorVentana())
         {
-            iEscSource = (int)m_pBicho.GetEscenarioAlQueMiroPorVentana();
+            iEscSource = m_pBicho.GetEscenarioAlQueMiroPorVentana();
         }
         else
         {
-            iEscSource = (int)m_pBicho.m_nEscenario;
+            iEscSource = m_pBicho.m_nEscenario;
         }
         return iEscSource;
     }
