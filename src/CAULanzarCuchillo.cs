@@ -144,10 +144,10 @@ public class CAULanzarCuchillo : CAcUsuario
     {
         base.RellenaInfoAliado(pInfoAliado);
 
-        int num = (int)m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_CUCHILLO);
+        int numCuchillos = (int)m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_CUCHILLO);
         // The count is reported even when zero; the flag is set only for at least one knife.
-        pInfoAliado.uNumCuchillos = (uint)num;
-        if (num > 0)
+        pInfoAliado.uNumCuchillos = (uint)numCuchillos;
+        if (numCuchillos > 0)
         {
             pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_CUCHILLO);
         }
@@ -510,11 +510,11 @@ public class CAULanzarCuchillo : CAcUsuario
         // was accepted only while the posture is unchanged.
         if (m_pBicho.EstaAgachado())
         {
-            uSec=(uint)TSecuencia.SEC_LANZAR_CUCHILLO_SUELO;
+            uSec=TSecuencia.SEC_LANZAR_CUCHILLO_SUELO;
         }
         else
         {
-            uSec=(uint)TSecuencia.SEC_LANZAR_CUCHILLO;
+            uSec=TSecuencia.SEC_LANZAR_CUCHILLO;
         }
         return uSec;
     }

@@ -3,8 +3,7 @@ using System.Globalization;
 public class CDummy
 {
     /// <summary>
-    /// Bit values kept in m_Flags; the code tests the raw numbers (1u, 2u, 4u...) rather than these
-    /// names, so both must stay in step.
+    /// Bit values kept in m_Flags.
     /// </summary>
     public static class TFlags
     {
@@ -76,13 +75,13 @@ public class CDummy
     {
         End();
         BorraVars();
-        int num = 0;
+        int result = 0;
         m_bOk = true;
         m_pBichoCorrespondiente = _pBicho;
         // A null bicho fails the init, but pMsb is still searched and the dummy still made
         // invisible before returning 1.
-        num = ((m_pBichoCorrespondiente != null) ? 0 : 1);
-        if (num == 0)
+        result = ((m_pBichoCorrespondiente != null) ? 0 : 1);
+        if (result == 0)
         {
             m_DescPos = GetBicho().GetDescPos_INSTANCE();
             m_AnguloBase = GetBicho().GetAngulo();
@@ -91,31 +90,31 @@ public class CDummy
         CMsb cMsb = pMsb.FindKey("ANIMADOR");
         // A missing ANIMADOR key is not an error here: the dummy is then left with no animator and
         // every Anim_ call does nothing.
-        if (num == 0 && cMsb != null)
+        if (result == 0 && cMsb != null)
         {
-            num = Init_Animador(cMsb);
+            result = Init_Animador(cMsb);
         }
         // Every dummy starts hidden; it only becomes drawable through a later SetVisible or
         // reposition.
         SetInvisible();
-        if (num == 0)
+        if (result == 0)
         {
-            CMsb cMsb2 = pMsb.FindKey("VOLCOLISION");
-            int num2 = 1;
-            if (cMsb2 != null)
+            CMsb msbVolColision = pMsb.FindKey("VOLCOLISION");
+            int resultVolColision = 1;
+            if (msbVolColision != null)
             {
-                num2 = Init_VolColision(cMsb2);
+                resultVolColision = Init_VolColision(msbVolColision);
             }
             // A missing VOLCOLISION key is allowed; only a key that is present but fails to init
             // makes the whole Init fail.
-            if (cMsb2 != null && num2 != 0)
+            if (msbVolColision != null && resultVolColision != 0)
             {
-                num = 1;
+                result = 1;
             }
         }
         // m_bOk is set true early so End can release partial state; this line gives its final
         // value.
-        m_bOk = ((num == 0) ? true : false);
+        m_bOk = ((result == 0) ? true : false);
         if (!IsOk())
         {
             return 1;
@@ -193,7 +192,7 @@ public class CDummy
         if (m_pAnimador != null)
         {
             m_pAnimador.PostCarga();
-            if (m_Flags.IsSet(4u))
+            if (m_Flags.IsSet(TFlags.FL_DUMMY_PINTABLE))
             {
                 InstantiatePrefabForDummy();
             }
@@ -225,12 +224,12 @@ public class CDummy
             if (pInfoVentana.HayMarcoVentana())
             {
                 m_pAnimador.Anim_SetRecorte(pInfoVentana.GetpMarcoVentana()[0], pInfoVentana.GetpMarcoVentana()[1], pInfoVentana.GetAltoMarcoVentana());
-                m_Flags.Set(64u);
+                m_Flags.Set(TFlags.FL_DUMMY_ASOMADO_CON_BIAS);
             }
             else
             {
                 m_pAnimador.Anim_QuitaRecorte();
-                m_Flags.Clear(64u);
+                m_Flags.Clear(TFlags.FL_DUMMY_ASOMADO_CON_BIAS);
             }
         }
         // Called both before and after the visibility change; the second call follows any Transfer
@@ -289,7 +288,7 @@ public class CDummy
         m_DescPos.Posicion = pInfoPuerta.GetPosDestino();
         m_AnguloBase = pInfoPuerta.GetAnguloDestino();
         m_AnguloRel = TAngulo.c_ZeroAng;
-        m_Flags.Clear(64u);
+        m_Flags.Clear(TFlags.FL_DUMMY_ASOMADO_CON_BIAS);
         UpdateScenario();
     }
 
@@ -306,7 +305,7 @@ public class CDummy
         UpdateScenario();
         CVolColisionCilindro cVolColisionCilindro = (CVolColisionCilindro)GetVolColision();
         float volCilindricoRadio = cVolColisionCilindro.GetRadio();
-        float num = cVolColisionCilindro.GetAltura();
+        float volCilindricoAltura = cVolColisionCilindro.GetAltura();
         // Transfer to the new scenario when the new sector exists and there was no old sector or
         // their scenario indices differ.
         if (GetSector() != null)
@@ -318,7 +317,7 @@ public class CDummy
                 if (m_pAnimador != null)
                 {
                     m_pAnimador.Transfer(escenario, GetSector());
-                    m_pAnimador.SetVolumenCilindrico(volCilindricoRadio, num);
+                    m_pAnimador.SetVolumenCilindrico(volCilindricoRadio, volCilindricoAltura);
                 }
                 else if (m_pAnimador2d != null)
                 {
@@ -333,11 +332,11 @@ public class CDummy
         {
             SetZonaSeleccion(TZonaSeleccion.ZONASELECCIONACTIVA_CILINDRO);
         }
-        CZonaSelCilindro obj = (CZonaSelCilindro)GetZonaSeleccion();
-        obj.Init(volCilindricoRadio, num);
-        obj.SetPos(GetPos(), num);
-        obj.SetEscenario(GetEscenario());
-        m_Flags.Clear(64u);
+        CZonaSelCilindro zonaCilindro = (CZonaSelCilindro)GetZonaSeleccion();
+        zonaCilindro.Init(volCilindricoRadio, volCilindricoAltura);
+        zonaCilindro.SetPos(GetPos(), volCilindricoAltura);
+        zonaCilindro.SetEscenario(GetEscenario());
+        m_Flags.Clear(TFlags.FL_DUMMY_ASOMADO_CON_BIAS);
     }
 
     /// <summary>
@@ -355,7 +354,7 @@ public class CDummy
         {
             m_pAnimador2d.SetPintable(_bPintable: true);
         }
-        m_Flags.Set(4u);
+        m_Flags.Set(TFlags.FL_DUMMY_PINTABLE);
     }
 
     public void SetInvisible()
@@ -368,59 +367,59 @@ public class CDummy
         {
             m_pAnimador2d.SetPintable(_bPintable: false);
         }
-        m_Flags.Clear(4u);
+        m_Flags.Clear(TFlags.FL_DUMMY_PINTABLE);
     }
 
     public bool GetVisible()
     {
-        return m_Flags.IsSet(4u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_PINTABLE);
     }
 
     public void SetSeleccionable(bool bSel)
     {
         if (bSel)
         {
-            m_Flags.Set(32u);
+            m_Flags.Set(TFlags.FL_DUMMY_SELECCIONABLE);
         }
         else
         {
-            m_Flags.Clear(32u);
+            m_Flags.Clear(TFlags.FL_DUMMY_SELECCIONABLE);
         }
     }
 
     public bool GetSeleccionable()
     {
-        return m_Flags.IsSet(32u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_SELECCIONABLE);
     }
 
     public void SetVisibleParaVista()
     {
-        m_Flags.Set(8u);
+        m_Flags.Set(TFlags.FL_DUMMY_VISIBLE);
     }
 
     public void SetInvisibleParaVista()
     {
-        m_Flags.Clear(8u);
+        m_Flags.Clear(TFlags.FL_DUMMY_VISIBLE);
     }
 
     public bool GetVisibleParaVista()
     {
-        return m_Flags.IsSet(8u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_VISIBLE);
     }
 
     public void QuitaFlagIluminado()
     {
-        m_Flags.Clear(16u);
+        m_Flags.Clear(TFlags.FL_DUMMY_ILUMINADO);
     }
 
     public void PonFlagIluminado()
     {
-        m_Flags.Set(16u);
+        m_Flags.Set(TFlags.FL_DUMMY_ILUMINADO);
     }
 
     public bool EstaIluminado()
     {
-        return m_Flags.IsSet(16u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_ILUMINADO);
     }
 
     public CBicho GetBicho()
@@ -495,12 +494,12 @@ public class CDummy
 
     public bool EstaEnMundo()
     {
-        return m_Flags.IsSet(2u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_INSERTADO_MUNDO);
     }
 
     public bool EstaActivo()
     {
-        return m_Flags.IsSet(1u);
+        return m_Flags.IsSet(TFlags.FL_DUMMY_ACTIVO);
     }
 
     public CZonaSeleccion GetZonaSeleccion()
@@ -757,11 +756,11 @@ public class CDummy
     {
         if (bActivo)
         {
-            m_Flags.Set(1u);
+            m_Flags.Set(TFlags.FL_DUMMY_ACTIVO);
         }
         else
         {
-            m_Flags.Clear(1u);
+            m_Flags.Clear(TFlags.FL_DUMMY_ACTIVO);
         }
     }
 
@@ -769,11 +768,11 @@ public class CDummy
     {
         if (bEsta)
         {
-            m_Flags.Set(2u);
+            m_Flags.Set(TFlags.FL_DUMMY_INSERTADO_MUNDO);
         }
         else
         {
-            m_Flags.Clear(2u);
+            m_Flags.Clear(TFlags.FL_DUMMY_INSERTADO_MUNDO);
         }
     }
 
@@ -812,14 +811,14 @@ public class CDummy
     /// </summary>
     private int Init_Animador(CMsb pMsbAnim)
     {
-        int num = 0;
+        int result = 0;
         if (pMsbAnim != null)
         {
             string strTypereg = pMsbAnim.GetByIndex(0).GetStr();
             if (Base.strcmp(strTypereg, "Animador2d") == 0)
             {
                 m_pAnimador2d = new CAnm2D();
-                num = m_pAnimador2d.Init(GetBicho().m_nEscenario, pMsbAnim.GetByIndex(1));
+                result = m_pAnimador2d.Init(GetBicho().m_nEscenario, pMsbAnim.GetByIndex(1));
             }
             else
             {
@@ -828,7 +827,7 @@ public class CDummy
                 {
                     if (m_pAnimador.Init(GetBicho().GetToken(), pMsbAnim.GetByIndex(1), GetBicho().m_nEscenario, bConSombra: true) != 0)
                     {
-                        num = 1;
+                        result = 1;
                     }
                     else
                     {
@@ -839,14 +838,14 @@ public class CDummy
         }
         else
         {
-            num = 1;
+            result = 1;
         }
         // Fails when no animator could be built, including an unknown type name.
         if (m_pAnimador == null && m_pAnimador2d == null)
         {
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     /// <summary>
@@ -855,41 +854,41 @@ public class CDummy
     /// </summary>
     private int Init_VolColision(CMsb pMsb)
     {
-        int num = 0;
+        int result = 0;
         CVolColision cVolColision = null;
         string strTypereg = "";
-        if (num == 0)
+        if (result == 0)
         {
             CMsb byIndex = pMsb.GetByIndex(0);
             strTypereg = ((byIndex != null) ? byIndex.GetStr() : "Desconocido");
             if (byIndex == null)
             {
-                num = 1;
+                result = 1;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             cVolColision = RegistroVolColision.CreaVolColision(strTypereg);
-            num = ((cVolColision != null) ? 0 : 1);
+            result = ((cVolColision != null) ? 0 : 1);
         }
-        if (num == 0 && num == 0)
+        if (result == 0 && result == 0)
         {
             CMsb byIndex2 = pMsb.GetByIndex(1);
-            int num2 = 1;
+            int resultInit = 1;
             if (byIndex2 != null)
             {
-                num2 = cVolColision.Init(byIndex2);
+                resultInit = cVolColision.Init(byIndex2);
             }
-            if (byIndex2 != null && num2 != 0)
+            if (byIndex2 != null && resultInit != 0)
             {
-                num = 1;
+                result = 1;
             }
             if (byIndex2 == null)
             {
-                num = 1;
+                result = 1;
             }
         }
-        if (num == 0)
+        if (result == 0)
         {
             PonVolColision(cVolColision);
         }
@@ -897,7 +896,7 @@ public class CDummy
         {
             cVolColision = null;
         }
-        return num;
+        return result;
     }
 
     private int MiSav(ISavRW _pRW)
@@ -960,7 +959,7 @@ public class CDummy
 
     private void FlagsGeneralesAString(ref string String, int iMaxCaracteres)
     {
-        String = string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}{3}{4}{5}{6}", m_Flags.IsSet(1u) ? "FL_DUMMY_ACTIVO\n" : "", m_Flags.IsSet(2u) ? "FL_DUMMY_INSERTANDO_MUNDO\n" : "", m_Flags.IsSet(4u) ? "FL_DUMMY_PINTABLE\n" : "", m_Flags.IsSet(8u) ? "FL_DUMMY_VISIBLE\n" : "", m_Flags.IsSet(16u) ? "FL_DUMMY_ILUMINADO\n" : "", m_Flags.IsSet(32u) ? "FL_DUMMY_SELECCIONABLE\n" : "", m_Flags.IsSet(64u) ? "FL_DUMMY_ASOMADO_CON_BIAS\n" : "");
+        String = string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}{3}{4}{5}{6}", m_Flags.IsSet(TFlags.FL_DUMMY_ACTIVO) ? "FL_DUMMY_ACTIVO\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_INSERTADO_MUNDO) ? "FL_DUMMY_INSERTANDO_MUNDO\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_PINTABLE) ? "FL_DUMMY_PINTABLE\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_VISIBLE) ? "FL_DUMMY_VISIBLE\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_ILUMINADO) ? "FL_DUMMY_ILUMINADO\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_SELECCIONABLE) ? "FL_DUMMY_SELECCIONABLE\n" : "", m_Flags.IsSet(TFlags.FL_DUMMY_ASOMADO_CON_BIAS) ? "FL_DUMMY_ASOMADO_CON_BIAS\n" : "");
     }
 
     public AbiInstance GetAbiInstance()

@@ -166,13 +166,13 @@ public class CUsuarioScript : ISavRWSerialise
 
     public virtual int Attach(CBicho pBicho, CComporUsuario Comportamiento)
     {
-        int num = m_pSigueScript.Attach(pBicho);
-        if (num == 0)
+        int result = m_pSigueScript.Attach(pBicho);
+        if (result == 0)
         {
             m_pComporUsuario = Comportamiento;
             m_pBicho = pBicho;
         }
-        return num;
+        return result;
     }
 
     public virtual void Detach()
@@ -278,8 +278,7 @@ public class CUsuarioScript : ISavRWSerialise
                             m_pPosicionEnganchar = m_pSigueScript.LineaAct_GetPosicion_Engancha();
                             // PonScript returns 1 when the order could not be started, so the
                             // script ends here instead of waiting on a movement that never began.
-                            bool flag = PonScript(TEstadoScript.ENGANCHAPOSICION) == 1;
-                            if (flag)
+                            if (PonScript(TEstadoScript.ENGANCHAPOSICION) == 1)
                             {
                                 FinalizaScript();
                             }
@@ -289,8 +288,7 @@ public class CUsuarioScript : ISavRWSerialise
                         {
                             string pszNombre = m_pSigueScript.LineaAct_GetNombreRuta_UsaRuta();
                             m_pRuta = Globals.g_pMundo.GetIntendencia().GetRuta(pszNombre);
-                            bool flag = PonScript(TEstadoScript.USANDORUTA) == 1;
-                            if (flag)
+                            if (PonScript(TEstadoScript.USANDORUTA) == 1)
                             {
                                 FinalizaScript();
                             }
@@ -406,10 +404,10 @@ public class CUsuarioScript : ISavRWSerialise
                             // Cursor bit 1 is cleared only if it was set, and that is remembered,
                             // so TL_SET_CONTROLABLE restores control only to a character that had
                             // it before.
-                            if (m_pBicho.GetFlagsCursor().IsSet(1u))
+                            if (m_pBicho.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_MANEJABLE))
                             {
                                 m_bEstabaManejable = true;
-                                m_pBicho.GetFlagsCursor().Clear(1u);
+                                m_pBicho.GetFlagsCursor().Clear(CBicho.TFlagsCursor.FL_CUR_MANEJABLE);
                             }
                             m_iTiempoEspera = 0;
                             m_uEstadoScript = TEstadoScript.ESPERANDO;
@@ -420,7 +418,7 @@ public class CUsuarioScript : ISavRWSerialise
                         {
                             if (m_bEstabaManejable)
                             {
-                                m_pBicho.GetFlagsCursor().Set(1u);
+                                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_MANEJABLE);
                             }
                             m_iTiempoEspera = 0;
                             m_uEstadoScript = TEstadoScript.ESPERANDO;
@@ -749,15 +747,15 @@ public class CUsuarioScript : ISavRWSerialise
         m_bCorriendo = _pRW.savType(m_bCorriendo);
         m_EstadoLogico = (TEstadoLogico)_pRW.savType((uint)m_EstadoLogico);
         m_PosDestino.Serialise(_pRW);
-        m_pPosicionEnganchar = (CPosicion)_pRW.savPtr(m_pPosicionEnganchar);
+        m_pPosicionEnganchar = _pRW.savPtr(m_pPosicionEnganchar);
         m_AnguloObjetivo = _pRW.savType(m_AnguloObjetivo);
         m_EstadoScript.Serialise(_pRW);
         m_uSecuencia = _pRW.savType(m_uSecuencia);
         m_bRepetirAnimacion = _pRW.savType(m_bRepetirAnimacion);
         m_iTiempoAnimacion = _pRW.savType(m_iTiempoAnimacion);
         m_bEsperarInfinito = _pRW.savType(m_bEsperarInfinito);
-        m_pRuta = (CRuta)_pRW.savPtr(m_pRuta);
-        m_pPoste = (CBicho)_pRW.savPtr(m_pPoste);
+        m_pRuta = _pRW.savPtr(m_pRuta);
+        m_pPoste = _pRW.savPtr(m_pPoste);
         m_bAvanzar = _pRW.savType(m_bAvanzar);
         m_bSinOrdenScript = _pRW.savType(m_bSinOrdenScript);
         m_bEstabaManejable = _pRW.savType(m_bEstabaManejable);
