@@ -1952,9 +1952,9 @@ public class CQuesitosVista
 			ang2.SetResta(angulo, angulo2);
 			TVector3 extremoIzq = default(TVector3);
 			TVector3 extremoDer = default(TVector3);
-			// Solves t^2 + coefLineal*t + coefIndep = 0 for the distance along the wedge's edge
-			// direction from the left corner. It takes the first root when positive, otherwise the
-			// second. With no solution the extreme stays at zero.
+			// Solves t^2 + coefLineal*t + coefIndep = 0 for the distance along the wedge's edge direction from the
+			// left corner. It takes the first root when positive, otherwise the second. With no
+			// solution the extreme stays at zero.
 			float coefLineal = 2f * ((esquinaIzq.x - OrigenVista_CalculaObelisco.DescPos.Posicion.x) * ang.Cos() + (esquinaIzq.y - OrigenVista_CalculaObelisco.DescPos.Posicion.y) * ang.Sin());
 			float coefIndep = rangoObelisco * rangoObelisco - rango * rango;
 			float raiz1 = 0f, raiz2 = 0f;
@@ -2183,8 +2183,8 @@ public class CQuesitosVista
 		float lambdaA = 0.0f;
 		float lambdaB = 0.0f;
 		Geometry.geom2d_point_intersect_line_line(pvecA.x, pvecA.y, pvecADir.x, pvecADir.y, pvecB.x, pvecB.y, pvecBDir.x, pvecBDir.y, ref lambdaA, ref lambdaB);
-		// lambdaB is the parameter along the second line. Clamping it to [0,1] keeps the result on
-		// the segment pvecB..pvecB+pvecBDir even when the lines meet outside it or are nearly
+		// lambdaB is the parameter along the second line. Clamping it to [0,1] keeps the result on the
+		// segment pvecB..pvecB+pvecBDir even when the lines meet outside it or are nearly
 		// parallel.
 		if(lambdaB > 1.0)
 		{
