@@ -227,7 +227,7 @@ public class CComporWhisky : CCompor
                     if(iResultado == Base.RET_OK)
                     {
                         iResultado = m_pPathTool.Attach(pBicho);
-                    }//fin -if(iResultado == Base.RET_OK)-
+                    }//fin -if(iResultado == 0)-
                 }//fin -if(m_pPathTool != null)-
                 if(iResultado == Base.RET_OK)
                 {
