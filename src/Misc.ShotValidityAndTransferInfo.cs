@@ -71,7 +71,7 @@ public partial class Misc
 			else
 			{
 				result = Misc.TTipoDisparo.TDISP_NORMAL;
-				// Clearing cBicho skips the sibling-scene check below, because a normal shot has
+				// Clearing pTransfer skips the sibling-scene check below, because a normal shot has
 				// no window to validate.
 				pTransfer = null;
 			}
