@@ -66,7 +66,7 @@ public class CTrazaLaser
 
     private void ProcesaVistasAlemanes()
     {
-        // Reads a copy of the underlying list; num is taken once, so the list may change while
+        // Reads a copy of the underlying list; numBichos is taken once, so the list may change while
         // traces are created.
         List<CBicho> blist = new List<CBicho>(Globals.g_pMundo.GetListaBichosBandoAleman().realList);
         int numBichos = blist.Count;
