@@ -47,9 +47,9 @@ public class CCursorRifleCortoSimple : CCursorLogicoSimple {
 
 	public override void EvVisor_ClickEnMundo(TInfoEventoRaton pInfoPulsacion, CBicho pBichoSeleccionado)
 	{
-		// Cast assumes the active subinterface is the backpack one; batchActivo is true while its
-		// batch state is not stable, and then the position check below is called with its last
-		// argument false.
+		// Cast assumes the active subinterface is the backpack one; batchActivo is true while its batch
+		// state is not stable, and then the position check below is called with its last argument
+		// false.
 		bool batchActivo = ((CSubInterfazMochila)Globals.g_pJuego.GetSupraInterfaz().GetSubInterfazActivo()).GetEstadoBatch() != CSubInterfazMochila.TEstadoBatch.INACTIVO;
 		if (pInfoPulsacion != null && pBichoSeleccionado != null)
 		{
