@@ -692,8 +692,8 @@ public class CAUCoger : CAcUsuario
                 }
                 bool insertarNuevo = false;
                 bool fusionar = false;
-                // insertarNuevo means insert as a new item. fusionar means merge into the matching
-                // stack. When the match fails the fusable check, neither is set and nothing happens.
+                // insertarNuevo means insert as a new item. fusionar means merge into the matching stack. When
+                // the match fails the fusable check, neither is set and nothing happens.
                 if (Misc.EsDeTipoFusionable(this.m_pBichoACoger))
                 {
                     CBicho bichoEnInventarioFusionableConBicho = this.m_pBicho.GetBichoEnInventarioFusionableConBicho(this.m_pBichoACoger);
