@@ -444,8 +444,8 @@ public class CGestorAnimVehiculo : ISavRWSerialise
 
         // The result depends only on the type-specific init. A TIPO that matches no case falls
         // through the switch and gives 1.
-        int num = InitEspecifico(pMsb);
-        if (num == 0)
+        int initResult = InitEspecifico(pMsb);
+        if (initResult == 0)
         {
             m_bOk = true;
             result = 0;
@@ -1037,8 +1037,8 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         // At fast speeds the range read from VOLANTE_ANGULO_A_VEL_MIN is used; otherwise the one
         // read from VOLANTE_ANGULO_A_VEL_MAX is used. The range must not be zero, because the
         // fraction below divides by twice its value.
-        float num = (EsVelRapida() ? m_fRangoAnguloAVelMinDelVolante : m_fRangoAnguloAVelMaxDelVolante);
-        float num2 = 180f - num;
+        float rango = (EsVelRapida() ? m_fRangoAnguloAVelMinDelVolante : m_fRangoAnguloAVelMaxDelVolante);
+        float limiteMarchaAtras = 180f - rango;
         TVector2 a = new TVector2(m_vec3GenericVecVel.x, m_vec3GenericVecVel.y);
         TAngulo angulo = m_pBicho.GetAngulo();
         float result;
@@ -1054,36 +1054,36 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             t.SetFromVector(a.x, a.y);
             TAngulo t_Resta = new TAngulo();
             t_Resta.SetResta(t, angulo);
-            float num3 = t_Resta.GetGrados();
+            float anguloRelativo = t_Resta.GetGrados();
             // The relative angle between the direction of travel and the heading is folded into
             // ±range. In quadrants 1 and 4 it is clamped to the range.
-            if (Base.PERTENECE_AL_CUADRANTE_1(num3))
+            if (Base.PERTENECE_AL_CUADRANTE_1(anguloRelativo))
             {
-                num3 = ((!(num3 > num)) ? num3 : num);
+                anguloRelativo = ((!(anguloRelativo > rango)) ? anguloRelativo : rango);
             }
-            else if (Base.PERTENECE_AL_CUADRANTE_4(num3))
+            else if (Base.PERTENECE_AL_CUADRANTE_4(anguloRelativo))
             {
-                num3 = ((!(num3 < 0f - num)) ? num3 : (0f - num));
+                anguloRelativo = ((!(anguloRelativo < 0f - rango)) ? anguloRelativo : (0f - rango));
             }
-            else if (Base.PERTENECE_AL_CUADRANTE_2(num3))
+            else if (Base.PERTENECE_AL_CUADRANTE_2(anguloRelativo))
             {
                 // Quadrant 2 means the vehicle is moving backwards while turned. An angle near
                 // 180° is mirrored to 180 − angle, so 170° becomes 10°. Anything further than 180
                 // − range from the back is clamped to +range.
-                num3 = ((!(num3 < num2)) ? (180f - num3) : num);
+                anguloRelativo = ((!(anguloRelativo < limiteMarchaAtras)) ? (180f - anguloRelativo) : rango);
             }
-            else if (Base.PERTENECE_AL_CUADRANTE_3(num3))
+            else if (Base.PERTENECE_AL_CUADRANTE_3(anguloRelativo))
             {
                 // This is the quadrant 3 mirror of the case above. For example, −170° becomes
                 // −10°. Beyond −(180 − range) the angle is clamped to −range.
-                num3 = ((!(num3 > 0f - num2)) ? (-180f - num3) : (0f - num));
+                anguloRelativo = ((!(anguloRelativo > 0f - limiteMarchaAtras)) ? (-180f - anguloRelativo) : (0f - rango));
             }
 
-            num3 += num;
+            anguloRelativo += rango;
             // Maps the clamped relative angle from [−range, +range] onto a 0..1 animation
             // fraction, where 0.5 means the wheel is centred. Example: with range 30° and a
             // relative angle of 15°, (15 + 30) / 60 = 0.75.
-            result = num3 / (num * 2.0f);
+            result = anguloRelativo / (rango * 2.0f);
         }
 
         return result;
@@ -1096,19 +1096,19 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private float CalcTantoPorUnoAnimVolante_GestionRailes()
     {
-        bool flag = m_angGenericVelAng.EsPositivo();
+        bool esPositiva = m_angGenericVelAng.EsPositivo();
         float value = Math.Abs(m_angGenericVelAng.GetGrados());
-        float num = Math.Min(value, m_fVelAngRefPorcentageGiroVolante);
+        float velAngLimitada = Math.Min(value, m_fVelAngRefPorcentageGiroVolante);
         float result;
-        if (flag)
+        if (esPositiva)
         {
             // A positive angular velocity moves the fraction below 0.5, and a negative one moves
             // it above. The reference value must not be zero.
-            result = 0.5f - num / (2f * m_fVelAngRefPorcentageGiroVolante);
+            result = 0.5f - velAngLimitada / (2f * m_fVelAngRefPorcentageGiroVolante);
         }
         else
         {
-            result = 0.5f + num / (2f * m_fVelAngRefPorcentageGiroVolante);
+            result = 0.5f + velAngLimitada / (2f * m_fVelAngRefPorcentageGiroVolante);
         }
 
         // When moving backwards, the fraction is mirrored around 0.5, so the wheel turns the
@@ -1128,21 +1128,21 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private float CalcAlturaDePuntoLocal(TVector2 pPos, out TVector3 pDestPos)
     {
-        float num = 0f;
-        float num2 = 0f;
-        float num3 = 0f;
+        float posX = 0f;
+        float posY = 0f;
+        float altura = 0f;
         m_pBicho.GetAngulo().SinCos(out var t_Sin, out var t_Cos);
-        num = pPos.x * t_Cos - pPos.y * t_Sin + m_pBicho.GetPos().x;
-        num2 = pPos.x * t_Sin + pPos.y * t_Cos + m_pBicho.GetPos().y;
-        TVector3 t_Hasta = new TVector3(num, num2, m_pBicho.GetPos().z);
+        posX = pPos.x * t_Cos - pPos.y * t_Sin + m_pBicho.GetPos().x;
+        posY = pPos.x * t_Sin + pPos.y * t_Cos + m_pBicho.GetPos().y;
+        TVector3 t_Hasta = new TVector3(posX, posY, m_pBicho.GetPos().z);
         TSector tSector = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), t_Hasta, m_pBicho.GetSector());
         if (tSector != null)
         {
-            num3 = tSector.GetAltura(num, num2);
+            altura = tSector.GetAltura(posX, posY);
         }
 
-        pDestPos = new TVector3(num, num2, num3);
-        return num3;
+        pDestPos = new TVector3(posX, posY, altura);
+        return altura;
     }
 
     private float CalcAlturaDePuntoLocal(TVector2 pPos)
@@ -1189,30 +1189,30 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void CalcPlanoAproximadoCamionJapo(TVector3[] aPosRuedas, ref float pA, ref float pB, ref float pC)
     {
-        float num = 0f;
-        float num2 = 0f;
-        float num3 = 0f;
-        float num4 = 0f;
-        float num5 = 0f;
-        float num6 = 0f;
-        float num7 = 0f;
-        float num8 = 0f;
-        float num9 = 0f;
-        float num10 = 0f;
-        float num11 = 0f;
-        float num12 = 0f;
-        float num13 = 0f;
-        float num14 = 0f;
-        float num15 = 0f;
-        float num16 = 0f;
-        float num17 = 0f;
-        float num18 = 0f;
-        float num19 = 0f;
-        float num20 = 0f;
-        float num21 = 0f;
-        float num22 = 0f;
-        float num23 = 0f;
-        float num24 = 0f;
+        float fA = 0f;
+        float fA2 = 0f;
+        float fA3 = 0f;
+        float fB = 0f;
+        float fB2 = 0f;
+        float fB3 = 0f;
+        float fC = 0f;
+        float fC2 = 0f;
+        float fC3 = 0f;
+        float fA4 = 0f;
+        float fB4 = 0f;
+        float fC4 = 0f;
+        float fA5 = 0f;
+        float fA6 = 0f;
+        float fA7 = 0f;
+        float fB5 = 0f;
+        float fB6 = 0f;
+        float fB7 = 0f;
+        float fC5 = 0f;
+        float fC6 = 0f;
+        float fC7 = 0f;
+        float fA8 = 0f;
+        float fB8 = 0f;
+        float fC8 = 0f;
         TVector3 p = default(TVector3);
         TVector3 p2 = default(TVector3);
         TVector3 p3 = default(TVector3);
@@ -1220,43 +1220,43 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         p = new TVector3(aPosRuedas[2].x, aPosRuedas[2].y, aPosRuedas[2].z);
         p2 = new TVector3(aPosRuedas[1].x, aPosRuedas[1].y, aPosRuedas[1].z);
         p3 = new TVector3(aPosRuedas[4].x, aPosRuedas[4].y, aPosRuedas[4].z);
-        UtilGeometry.GEOM_CalcPlano(position, p, p2, ref num, ref num4, ref num7);
-        UtilGeometry.GEOM_CalcPlano(position, p2, p3, ref num2, ref num5, ref num8);
-        UtilGeometry.GEOM_CalcPlano(position, p, p3, ref num3, ref num6, ref num9);
-        UtilGeometry.GEOM_CalcPlano(p, p3, p2, ref num10, ref num11, ref num12);
-        float num25 = (num + num2 + num3 + num10) / 4f;
-        float num26 = (num4 + num5 + num6 + num11) / 4f;
-        float num27 = (num7 + num8 + num9 + num12) / 4f;
+        UtilGeometry.GEOM_CalcPlano(position, p, p2, ref fA, ref fB, ref fC);
+        UtilGeometry.GEOM_CalcPlano(position, p2, p3, ref fA2, ref fB2, ref fC2);
+        UtilGeometry.GEOM_CalcPlano(position, p, p3, ref fA3, ref fB3, ref fC3);
+        UtilGeometry.GEOM_CalcPlano(p, p3, p2, ref fA4, ref fB4, ref fC4);
+        float fA_Quad1 = (fA + fA2 + fA3 + fA4) / 4f;
+        float fB_Quad1 = (fB + fB2 + fB3 + fB4) / 4f;
+        float fC_Quad1 = (fC + fC2 + fC3 + fC4) / 4f;
         position = new TVector3(aPosRuedas[4].x, aPosRuedas[4].y, aPosRuedas[4].z);
         p = new TVector3(aPosRuedas[1].x, aPosRuedas[1].y, aPosRuedas[1].z);
         p2 = new TVector3(aPosRuedas[0].x, aPosRuedas[0].y, aPosRuedas[0].z);
         p3 = new TVector3(aPosRuedas[3].x, aPosRuedas[3].y, aPosRuedas[3].z);
-        UtilGeometry.GEOM_CalcPlano(position, p, p2, ref num13, ref num16, ref num19);
-        UtilGeometry.GEOM_CalcPlano(position, p2, p3, ref num14, ref num17, ref num20);
-        UtilGeometry.GEOM_CalcPlano(position, p, p3, ref num15, ref num18, ref num21);
-        UtilGeometry.GEOM_CalcPlano(p, p3, p2, ref num22, ref num23, ref num24);
-        float num28 = (num13 + num14 + num15 + num22) / 4f;
-        float num29 = (num16 + num17 + num18 + num23) / 4f;
-        float num30 = (num19 + num20 + num21 + num24) / 4f;
+        UtilGeometry.GEOM_CalcPlano(position, p, p2, ref fA5, ref fB5, ref fC5);
+        UtilGeometry.GEOM_CalcPlano(position, p2, p3, ref fA6, ref fB6, ref fC6);
+        UtilGeometry.GEOM_CalcPlano(position, p, p3, ref fA7, ref fB7, ref fC7);
+        UtilGeometry.GEOM_CalcPlano(p, p3, p2, ref fA8, ref fB8, ref fC8);
+        float fA_Quad2 = (fA5 + fA6 + fA7 + fA8) / 4f;
+        float fB_Quad2 = (fB5 + fB6 + fB7 + fB8) / 4f;
+        float fC_Quad2 = (fC5 + fC6 + fC7 + fC8) / 4f;
         position = new TVector3(aPosRuedas[5].x, aPosRuedas[5].y, aPosRuedas[5].z);
         p = new TVector3(aPosRuedas[2].x, aPosRuedas[2].y, aPosRuedas[2].z);
         p2 = new TVector3(aPosRuedas[0].x, aPosRuedas[0].y, aPosRuedas[0].z);
         p3 = new TVector3(aPosRuedas[3].x, aPosRuedas[3].y, aPosRuedas[3].z);
-        UtilGeometry.GEOM_CalcPlano(position, p, p2, ref num, ref num4, ref num7);
-        UtilGeometry.GEOM_CalcPlano(position, p2, p3, ref num2, ref num5, ref num8);
-        UtilGeometry.GEOM_CalcPlano(position, p, p3, ref num3, ref num6, ref num9);
-        UtilGeometry.GEOM_CalcPlano(p, p3, p2, ref num10, ref num11, ref num12);
-        float num31 = (num + num2 + num3 + num10) / 4f;
-        float num32 = (num4 + num5 + num6 + num11) / 4f;
-        float num33 = (num7 + num8 + num9 + num12) / 4f;
+        UtilGeometry.GEOM_CalcPlano(position, p, p2, ref fA, ref fB, ref fC);
+        UtilGeometry.GEOM_CalcPlano(position, p2, p3, ref fA2, ref fB2, ref fC2);
+        UtilGeometry.GEOM_CalcPlano(position, p, p3, ref fA3, ref fB3, ref fC3);
+        UtilGeometry.GEOM_CalcPlano(p, p3, p2, ref fA4, ref fB4, ref fC4);
+        float fA_Quad3 = (fA + fA2 + fA3 + fA4) / 4f;
+        float fB_Quad3 = (fB + fB2 + fB3 + fB4) / 4f;
+        float fC_Quad3 = (fC + fC2 + fC3 + fC4) / 4f;
         // This is a weighted blend of the two sub-quads. Since (0.9 + 1.1) / 2 = 1, it stays a
         // weighted mean of the two planes.
-        float num34 = (num25 * 0.9f + num28 * 1.1f) / 2f;
-        float num35 = (num26 * 0.9f + num29 * 1.1f) / 2f;
-        float num36 = (num27 * 0.9f + num30 * 1.1f) / 2f;
-        pA = (num31 + num34) / 2f;
-        pB = (num32 + num35) / 2f;
-        pC = (num33 + num36) / 2f;
+        float fA_Mezcla = (fA_Quad1 * 0.9f + fA_Quad2 * 1.1f) / 2f;
+        float fB_Mezcla = (fB_Quad1 * 0.9f + fB_Quad2 * 1.1f) / 2f;
+        float fC_Mezcla = (fC_Quad1 * 0.9f + fC_Quad2 * 1.1f) / 2f;
+        pA = (fA_Quad3 + fA_Mezcla) / 2f;
+        pB = (fB_Quad3 + fB_Mezcla) / 2f;
+        pC = (fC_Quad3 + fC_Mezcla) / 2f;
     }
 
     private void CalculaParametrosMovimiento()
@@ -1502,43 +1502,43 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         // The steering fraction 0..1 becomes −1..1 and is multiplied by the negative maximum wheel
         // angle. Example: a fraction of 0.75 gives 0.5 × −max, so the wheels turn opposite to the
         // sign of the fraction.
-        float num = m_fUltimaPosVolante - 0.5f;
-        num *= 2f;
-        m_fGiroRuedas = num * ((!EsVelRapida()) ? (0f - m_fAnguloRuedasMaximoAVelMin) : (0f - m_fAnguloRuedasMaximoAVelMax));
+        float giroVolante = m_fUltimaPosVolante - 0.5f;
+        giroVolante *= 2f;
+        m_fGiroRuedas = giroVolante * ((!EsVelRapida()) ? (0f - m_fAnguloRuedasMaximoAVelMin) : (0f - m_fAnguloRuedasMaximoAVelMax));
         // The wheels spin forwards only when both the actual and the requested speed are
         // non-negative. If either is negative, the spin runs backwards.
-        bool flag = m_fGenericVel >= 0f && m_fGenericVelDeseada >= 0f;
-        float num2;
-        float num3;
-        float num4;
-        float num5;
+        bool haciaDelante = m_fGenericVel >= 0f && m_fGenericVelDeseada >= 0f;
+        float factorFR;
+        float factorFL;
+        float factorRR;
+        float factorRL;
         // f is how far off centre the wheel is, from 0 to 1. At full lock the spin is cut by 34%
         // at fast speeds and by 80% otherwise. Example: slow at full lock gives 1 − 0.8 = 0.2 of
         // the straight-line spin.
         float f = 2f * Math.Abs(m_fUltimaPosVolante - 0.5f);
         if (EsVelRapida())
         {
-            num2 = 1f - 0.34f * f;
-            num3 = 1f - 0.34f * f;
-            num4 = 1f - 0.34f * f;
-            num5 = 1f - 0.34f * f;
+            factorFR = 1f - 0.34f * f;
+            factorFL = 1f - 0.34f * f;
+            factorRR = 1f - 0.34f * f;
+            factorRL = 1f - 0.34f * f;
         }
         else
         {
-            num2 = 1f - 0.8f * f;
-            num3 = 1f - 0.8f * f;
-            num4 = 1f - 0.8f * f;
-            num5 = 1f - 0.8f * f;
+            factorFR = 1f - 0.8f * f;
+            factorFL = 1f - 0.8f * f;
+            factorRR = 1f - 0.8f * f;
+            factorRL = 1f - 0.8f * f;
         }
 
         // The spin per tick in radians is the distance covered divided by the wheel radius. A
         // radius of zero from the config would make this division blow up.
         f = Math.Abs(m_fGenericVel) / m_fRadioRuedas;
-        t.SetRadianes(num2 * f);
-        t2.SetRadianes(num3 * f);
-        t3.SetRadianes(num4 * f);
-        t4.SetRadianes(num5 * f);
-        if (flag)
+        t.SetRadianes(factorFR * f);
+        t2.SetRadianes(factorFL * f);
+        t3.SetRadianes(factorRR * f);
+        t4.SetRadianes(factorRL * f);
+        if (haciaDelante)
         {
             m_angUltimoAvRuedasFR.SetSuma(m_angUltimoAvRuedasFR, t);
             m_angUltimoAvRuedasFL.SetSuma(m_angUltimoAvRuedasFL, t2);
@@ -1560,24 +1560,24 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     private void RunGenerico_Ruedas_6Ruedas()
     {
         TAngulo t = default(TAngulo);
-        float num = m_fUltimaPosVolante - 0.5f;
-        num *= 2f;
-        m_fGiroRuedas = num * ((!EsVelRapida()) ? (0f - m_fAnguloRuedasMaximoAVelMin) : (0f - m_fAnguloRuedasMaximoAVelMax));
-        bool flag = m_fGenericVel >= 0f && m_fGenericVelDeseada >= 0f;
-        float num2;
-        float num3 = 2f * Math.Abs(m_fUltimaPosVolante - 0.5f);
+        float giroVolante = m_fUltimaPosVolante - 0.5f;
+        giroVolante *= 2f;
+        m_fGiroRuedas = giroVolante * ((!EsVelRapida()) ? (0f - m_fAnguloRuedasMaximoAVelMin) : (0f - m_fAnguloRuedasMaximoAVelMax));
+        bool haciaDelante = m_fGenericVel >= 0f && m_fGenericVelDeseada >= 0f;
+        float factorGiro;
+        float f = 2f * Math.Abs(m_fUltimaPosVolante - 0.5f);
         if (EsVelRapida())
         {
-            num2 = 1f - 0.34f * num3;
+            factorGiro = 1f - 0.34f * f;
         }
         else
         {
-            num2 = 1f - 0.8f * num3;
+            factorGiro = 1f - 0.8f * f;
         }
 
-        num3 = Math.Abs(m_fGenericVel) / m_fRadioRuedas;
-        t.SetRadianes(num2 * num3);
-        if (flag)
+        f = Math.Abs(m_fGenericVel) / m_fRadioRuedas;
+        t.SetRadianes(factorGiro * f);
+        if (haciaDelante)
         {
             m_angUltimoAvRuedas.SetSuma(m_angUltimoAvRuedas, t);
         }
@@ -1744,13 +1744,13 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     private void RunGenerico_Suspension_4Ruedas()
     {
         TVector2 t_Vector = default(TVector2);
-        float num = 0f;
-        float num2 = 0f;
-        float num3 = 0f;
-        float num4 = 0f;
-        float num5 = 0f;
-        float num6 = 0f;
-        float num7 = 0f;
+        float fA = 0f;
+        float fB = 0f;
+        float fC = 0f;
+        float fAlfaRad = 0f;
+        float fBetaRad = 0f;
+        float fAnguloLongitudinal = 0f;
+        float fAnguloTransversal = 0f;
         TVector3 t_RLerp = default(TVector3);
         TVector3 t_FLerp = default(TVector3);
         TVector3 t_FRerp = default(TVector3);
@@ -1772,40 +1772,40 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         m_fUltimaAceleracionNormal = t_Vector.x * s + t_Vector.y * c;
         // The points are passed in the order RL, RR, FR, FL, so the averaged triangles run around
         // the quad.
-        CalcPlanoAproximadoWillis(t_RLerp, t_RRerp, t_FRerp, t_FLerp, ref num, ref num2, ref num3);
-        UtilGeometry.GEOM_CalcPlanoAngulos(num, num2, ref num4, ref num5);
-        m_fAPlano = num;
-        m_fBPlano = num2;
-        m_fCPlano = num3;
+        CalcPlanoAproximadoWillis(t_RLerp, t_RRerp, t_FRerp, t_FLerp, ref fA, ref fB, ref fC);
+        UtilGeometry.GEOM_CalcPlanoAngulos(fA, fB, ref fAlfaRad, ref fBetaRad);
+        m_fAPlano = fA;
+        m_fBPlano = fB;
+        m_fCPlano = fC;
         // The lean is acceleration × factor, clamped to ±max. The transverse factor is negated, so
         // a lateral acceleration tilts the body outward.
-        num6 = m_fUltimaAceleracionTangencial * m_fFactorLongitudinal;
-        num7 = m_fUltimaAceleracionNormal * (0f - m_fFactorTransversal);
-        if (num6 > m_fMaxAnguloLongitudinal)
+        fAnguloLongitudinal = m_fUltimaAceleracionTangencial * m_fFactorLongitudinal;
+        fAnguloTransversal = m_fUltimaAceleracionNormal * (0f - m_fFactorTransversal);
+        if (fAnguloLongitudinal > m_fMaxAnguloLongitudinal)
         {
-            num6 = m_fMaxAnguloLongitudinal;
+            fAnguloLongitudinal = m_fMaxAnguloLongitudinal;
         }
 
-        if (num6 < 0f - m_fMaxAnguloLongitudinal)
+        if (fAnguloLongitudinal < 0f - m_fMaxAnguloLongitudinal)
         {
-            num6 = 0f - m_fMaxAnguloLongitudinal;
+            fAnguloLongitudinal = 0f - m_fMaxAnguloLongitudinal;
         }
 
-        if (num7 > m_fMaxAnguloTransversal)
+        if (fAnguloTransversal > m_fMaxAnguloTransversal)
         {
-            num7 = m_fMaxAnguloTransversal;
+            fAnguloTransversal = m_fMaxAnguloTransversal;
         }
 
-        if (num7 < 0f - m_fMaxAnguloTransversal)
+        if (fAnguloTransversal < 0f - m_fMaxAnguloTransversal)
         {
-            num7 = 0f - m_fMaxAnguloTransversal;
+            fAnguloTransversal = 0f - m_fMaxAnguloTransversal;
         }
 
         // A lean larger than one step is reached gradually, at m_fAceleracion per tick. A smaller
         // lean is applied at once in the branch further down.
-        if (Math.Abs(num6) > m_fAceleracionLongitudinal)
+        if (Math.Abs(fAnguloLongitudinal) > m_fAceleracionLongitudinal)
         {
-            if (num6 > 0f)
+            if (fAnguloLongitudinal > 0f)
             {
                 m_fIncAnimTransmisionLongitudinal = m_fAceleracionLongitudinal;
             }
@@ -1814,7 +1814,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                 m_fIncAnimTransmisionLongitudinal = 0f - m_fAceleracionLongitudinal;
             }
 
-            m_fAnguloFinalLongitudinal = num6;
+            m_fAnguloFinalLongitudinal = fAnguloLongitudinal;
             m_bInterpolacionLongitudinal = true;
         }
         else
@@ -1822,9 +1822,9 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             m_bInterpolacionLongitudinal = false;
         }
 
-        if (Math.Abs(num7) > m_fAceleracionTransversal)
+        if (Math.Abs(fAnguloTransversal) > m_fAceleracionTransversal)
         {
-            if (num7 > 0f)
+            if (fAnguloTransversal > 0f)
             {
                 m_fIncAnimTransmisionTransversal = m_fAceleracionTransversal;
             }
@@ -1833,7 +1833,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                 m_fIncAnimTransmisionTransversal = 0f - m_fAceleracionTransversal;
             }
 
-            m_fAnguloFinalTransversal = num7;
+            m_fAnguloFinalTransversal = fAnguloTransversal;
             m_bInterpolacionTransversal = true;
         }
         else
@@ -1861,7 +1861,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         {
             // When no ramp is running, the current angle takes the clamped lean directly. A small
             // lean therefore replaces a larger one immediately.
-            m_fCurrAnguloLongitudinal = num6;
+            m_fCurrAnguloLongitudinal = fAnguloLongitudinal;
         }
 
         if (m_bInterpolacionTransversal)
@@ -1880,13 +1880,13 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         }
         else
         {
-            m_fCurrAnguloTransversal = num7;
+            m_fCurrAnguloTransversal = fAnguloTransversal;
         }
 
         // The plane angles come in radians and are stored in degrees. Roll is negated to match the
         // sign used by the suspension animation.
-        m_fAlfa = Base.RAD_2_DEG(num4);
-        m_fBeta = Base.RAD_2_DEG(0f - num5);
+        m_fAlfa = Base.RAD_2_DEG(fAlfaRad);
+        m_fBeta = Base.RAD_2_DEG(0f - fBetaRad);
         float z = m_pBicho.GetPos().z;
         // Wheel heights are stored relative to the vehicle position, so AplicaParametros can apply
         // them as local offsets.
@@ -1896,7 +1896,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         m_fZRR = t_RRerp.z - z;
         // Chassis height is the plane z = A·x + B·y + C evaluated at the vehicle position, minus
         // its own z. It is positive when the fitted ground is above the vehicle origin.
-        m_fCurrAlturaChasis = m_pBicho.GetPos().x * num + m_pBicho.GetPos().y * num2 + num3 - z;
+        m_fCurrAlturaChasis = m_pBicho.GetPos().x * fA + m_pBicho.GetPos().y * fB + fC - z;
     }
 
     /// <summary>
@@ -1906,16 +1906,16 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     private void RunGenerico_Suspension_6Ruedas()
     {
         TVector2 t_Vector = default(TVector2);
-        float num = 0f;
-        float num2 = 0f;
-        float num3 = 0f;
-        float num4 = 0f;
-        float num5 = 0f;
-        float num6 = 0f;
-        float num7 = 0f;
-        TVector3[] array = new TVector3[6];
-        num6 = (num7 = 0f);
-        CalculaPosDefRuedasCamionJapo(array);
+        float fA = 0f;
+        float fB = 0f;
+        float fC = 0f;
+        float fAlfaRad = 0f;
+        float fBetaRad = 0f;
+        float fAnguloLongitudinal = 0f;
+        float fAnguloTransversal = 0f;
+        TVector3[] aPosRuedas = new TVector3[6];
+        fAnguloLongitudinal = (fAnguloTransversal = 0f);
+        CalculaPosDefRuedasCamionJapo(aPosRuedas);
         math.sincos(0f - m_pBicho.GetAngulo().GetRadianes(), out var s, out var c);
         TVector2 t_Velocidad = new TVector2(m_vec3GenericVecVel.x, m_vec3GenericVecVel.y);
         GlobalMembers.SubVector(ref t_Vector, t_Velocidad, m_vec2UltimoVectorVelocidad);
@@ -1924,36 +1924,36 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         m_fUltimaVelNormal = t_Velocidad.x * s + t_Velocidad.y * c;
         m_fUltimaAceleracionTangencial = t_Vector.x * c - t_Vector.y * s;
         m_fUltimaAceleracionNormal = t_Vector.x * s + t_Vector.y * c;
-        CalcPlanoAproximadoCamionJapo(array, ref num, ref num2, ref num3);
-        UtilGeometry.GEOM_CalcPlanoAngulos(num, num2, ref num4, ref num5);
-        m_fAPlano = num;
-        m_fBPlano = num2;
-        m_fCPlano = num3;
-        num6 = m_fUltimaAceleracionTangencial * m_fFactorLongitudinal;
-        num7 = m_fUltimaAceleracionNormal * (0f - m_fFactorTransversal);
-        if (num6 > m_fMaxAnguloLongitudinal)
+        CalcPlanoAproximadoCamionJapo(aPosRuedas, ref fA, ref fB, ref fC);
+        UtilGeometry.GEOM_CalcPlanoAngulos(fA, fB, ref fAlfaRad, ref fBetaRad);
+        m_fAPlano = fA;
+        m_fBPlano = fB;
+        m_fCPlano = fC;
+        fAnguloLongitudinal = m_fUltimaAceleracionTangencial * m_fFactorLongitudinal;
+        fAnguloTransversal = m_fUltimaAceleracionNormal * (0f - m_fFactorTransversal);
+        if (fAnguloLongitudinal > m_fMaxAnguloLongitudinal)
         {
-            num6 = m_fMaxAnguloLongitudinal;
+            fAnguloLongitudinal = m_fMaxAnguloLongitudinal;
         }
 
-        if (num6 < 0f - m_fMaxAnguloLongitudinal)
+        if (fAnguloLongitudinal < 0f - m_fMaxAnguloLongitudinal)
         {
-            num6 = 0f - m_fMaxAnguloLongitudinal;
+            fAnguloLongitudinal = 0f - m_fMaxAnguloLongitudinal;
         }
 
-        if (num7 > m_fMaxAnguloTransversal)
+        if (fAnguloTransversal > m_fMaxAnguloTransversal)
         {
-            num7 = m_fMaxAnguloTransversal;
+            fAnguloTransversal = m_fMaxAnguloTransversal;
         }
 
-        if (num7 < 0f - m_fMaxAnguloTransversal)
+        if (fAnguloTransversal < 0f - m_fMaxAnguloTransversal)
         {
-            num7 = 0f - m_fMaxAnguloTransversal;
+            fAnguloTransversal = 0f - m_fMaxAnguloTransversal;
         }
 
-        if (Math.Abs(num6) > m_fAceleracionLongitudinal)
+        if (Math.Abs(fAnguloLongitudinal) > m_fAceleracionLongitudinal)
         {
-            if (num6 > 0f)
+            if (fAnguloLongitudinal > 0f)
             {
                 m_fIncAnimTransmisionLongitudinal = m_fAceleracionLongitudinal;
             }
@@ -1962,7 +1962,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                 m_fIncAnimTransmisionLongitudinal = 0f - m_fAceleracionLongitudinal;
             }
 
-            m_fAnguloFinalLongitudinal = num6;
+            m_fAnguloFinalLongitudinal = fAnguloLongitudinal;
             m_bInterpolacionLongitudinal = true;
         }
         else
@@ -1970,9 +1970,9 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             m_bInterpolacionLongitudinal = false;
         }
 
-        if (Math.Abs(num7) > m_fAceleracionTransversal)
+        if (Math.Abs(fAnguloTransversal) > m_fAceleracionTransversal)
         {
-            if (num7 > 0f)
+            if (fAnguloTransversal > 0f)
             {
                 m_fIncAnimTransmisionTransversal = m_fAceleracionTransversal;
             }
@@ -1981,7 +1981,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                 m_fIncAnimTransmisionTransversal = 0f - m_fAceleracionTransversal;
             }
 
-            m_fAnguloFinalTransversal = num7;
+            m_fAnguloFinalTransversal = fAnguloTransversal;
             m_bInterpolacionTransversal = true;
         }
         else
@@ -2005,7 +2005,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         }
         else
         {
-            m_fCurrAnguloLongitudinal = num6;
+            m_fCurrAnguloLongitudinal = fAnguloLongitudinal;
         }
 
         if (m_bInterpolacionTransversal)
@@ -2024,18 +2024,18 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         }
         else
         {
-            m_fCurrAnguloTransversal = num7;
+            m_fCurrAnguloTransversal = fAnguloTransversal;
         }
 
-        m_fAlfa = Base.RAD_2_DEG(num4);
-        m_fBeta = Base.RAD_2_DEG(0f - num5);
+        m_fAlfa = Base.RAD_2_DEG(fAlfaRad);
+        m_fBeta = Base.RAD_2_DEG(0f - fBetaRad);
         float z = m_pBicho.GetPos().z;
-        for (uint num8 = 0u; num8 < 6; num8++)
+        for (uint i = 0u; i < 6; i++)
         {
-            m_fZRuedasGrupoDe6[num8] = array[num8].z - z;
+            m_fZRuedasGrupoDe6[i] = aPosRuedas[i].z - z;
         }
 
-        m_fCurrAlturaChasis = m_pBicho.GetPos().x * num + m_pBicho.GetPos().y * num2 + num3 - z;
+        m_fCurrAlturaChasis = m_pBicho.GetPos().x * fA + m_pBicho.GetPos().y * fB + fC - z;
     }
 
     /// <summary>
@@ -2045,8 +2045,8 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     private void RunGenerico_Suspension_Agua()
     {
         TVector2 tVector = default(TVector2);
-        float num = 0f;
-        float num2 = 0f;
+        float fAnguloLongitudinal = 0f;
+        float fAnguloTransversal = 0f;
         math.sincos(0f - m_pBicho.GetAngulo().GetRadianes(), out var s, out var c);
         TVector2 t_Velocidad = new TVector2(m_vec3GenericVecVel.x, m_vec3GenericVecVel.y);
         GlobalMembers.SubVector(ref tVector, t_Velocidad, m_vec2UltimoVectorVelocidad);
@@ -2055,31 +2055,31 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         m_fUltimaVelNormal = t_Velocidad.x * s + t_Velocidad.y * c;
         m_fUltimaAceleracionTangencial = tVector.x * c - tVector.y * s;
         m_fUltimaAceleracionNormal = tVector.x * s + tVector.y * c;
-        num = m_fUltimaAceleracionTangencial * m_fFactorLongitudinal;
-        num2 = m_fUltimaAceleracionNormal * (0f - m_fFactorTransversal);
-        if (num > m_fMaxAnguloLongitudinal)
+        fAnguloLongitudinal = m_fUltimaAceleracionTangencial * m_fFactorLongitudinal;
+        fAnguloTransversal = m_fUltimaAceleracionNormal * (0f - m_fFactorTransversal);
+        if (fAnguloLongitudinal > m_fMaxAnguloLongitudinal)
         {
-            num = m_fMaxAnguloLongitudinal;
+            fAnguloLongitudinal = m_fMaxAnguloLongitudinal;
         }
 
-        if (num < 0f - m_fMaxAnguloLongitudinal)
+        if (fAnguloLongitudinal < 0f - m_fMaxAnguloLongitudinal)
         {
-            num = 0f - m_fMaxAnguloLongitudinal;
+            fAnguloLongitudinal = 0f - m_fMaxAnguloLongitudinal;
         }
 
-        if (num2 > m_fMaxAnguloTransversal)
+        if (fAnguloTransversal > m_fMaxAnguloTransversal)
         {
-            num2 = m_fMaxAnguloTransversal;
+            fAnguloTransversal = m_fMaxAnguloTransversal;
         }
 
-        if (num2 < 0f - m_fMaxAnguloTransversal)
+        if (fAnguloTransversal < 0f - m_fMaxAnguloTransversal)
         {
-            num2 = 0f - m_fMaxAnguloTransversal;
+            fAnguloTransversal = 0f - m_fMaxAnguloTransversal;
         }
 
-        if (Math.Abs(num) > m_fAceleracionLongitudinal)
+        if (Math.Abs(fAnguloLongitudinal) > m_fAceleracionLongitudinal)
         {
-            if (num > 0f)
+            if (fAnguloLongitudinal > 0f)
             {
                 m_fIncAnimTransmisionLongitudinal = m_fAceleracionLongitudinal;
             }
@@ -2088,7 +2088,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                 m_fIncAnimTransmisionLongitudinal = 0f - m_fAceleracionLongitudinal;
             }
 
-            m_fAnguloFinalLongitudinal = num;
+            m_fAnguloFinalLongitudinal = fAnguloLongitudinal;
             m_bInterpolacionLongitudinal = true;
         }
         else
@@ -2096,9 +2096,9 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             m_bInterpolacionLongitudinal = false;
         }
 
-        if (Math.Abs(num2) > m_fAceleracionTransversal)
+        if (Math.Abs(fAnguloTransversal) > m_fAceleracionTransversal)
         {
-            if (num2 > 0f)
+            if (fAnguloTransversal > 0f)
             {
                 m_fIncAnimTransmisionTransversal = m_fAceleracionTransversal;
             }
@@ -2107,7 +2107,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                 m_fIncAnimTransmisionTransversal = 0f - m_fAceleracionTransversal;
             }
 
-            m_fAnguloFinalTransversal = num2;
+            m_fAnguloFinalTransversal = fAnguloTransversal;
             m_bInterpolacionTransversal = true;
         }
         else
@@ -2131,7 +2131,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         }
         else
         {
-            m_fCurrAnguloLongitudinal = num;
+            m_fCurrAnguloLongitudinal = fAnguloLongitudinal;
         }
 
         if (m_bInterpolacionTransversal)
@@ -2150,7 +2150,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         }
         else
         {
-            m_fCurrAnguloTransversal = num2;
+            m_fCurrAnguloTransversal = fAnguloTransversal;
         }
 
         m_fAlfa = 0f;
@@ -2272,28 +2272,28 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     private void RunLibre_Volante_Zodiac()
     {
         CBicho cBicho = null;
-        uint num = 0u;
+        uint uFrame = 0u;
         TVectorCyl pVector;
         TVector3 result = default(TVector3);
         CHabitaculo habitaculo = m_pBicho.GetHabitaculo();
-        bool flag = !(m_fGenericVelDeseada == 0f);
-        bool flag2 = m_fGenericVelDeseada > 0f;
-        if (habitaculo != null && habitaculo.GetpConductor() != null && flag)
+        bool hayVelDeseada = !(m_fGenericVelDeseada == 0f);
+        bool haciaDelante = m_fGenericVelDeseada > 0f;
+        if (habitaculo != null && habitaculo.GetpConductor() != null && hayVelDeseada)
         {
             cBicho = habitaculo.GetpConductor().pBicho;
-            uint animPilotaje = (uint)(flag2 ? habitaculo.GetAnimConducirHaciaAdelante() : habitaculo.GetAnimConducirHaciaAtras());
+            uint animPilotaje = (uint)(haciaDelante ? habitaculo.GetAnimConducirHaciaAdelante() : habitaculo.GetAnimConducirHaciaAtras());
             // The sound needs both the marked frame and a sector found at the splash point. If the
             // sector is missing, the sound is skipped.
             if (!m_bSonidoRemoLanzado)
             {
-                num = (flag2 ? m_uFrameSonidoRemoEnAgua_HaciaAdelante : m_uFrameSonidoRemoEnAgua_HaciaAtras);
-                pVector = ((!flag2) ? m_vecCylPosChapuzon_HaciaAtras : m_vecCylPosChapuzon_HaciaAdelante);
+                uFrame = (haciaDelante ? m_uFrameSonidoRemoEnAgua_HaciaAdelante : m_uFrameSonidoRemoEnAgua_HaciaAtras);
+                pVector = ((!haciaDelante) ? m_vecCylPosChapuzon_HaciaAtras : m_vecCylPosChapuzon_HaciaAdelante);
                 GlobalMembers.AddVector(ref result, cBicho.GetPos(), cBicho.GetAngulo(), pVector);
                 TSector tSector = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), result, m_pBicho.GetSector());
-                if (cBicho.GetAnimador() != null && cBicho.GetAnimador().EstaSecEnFrame(animPilotaje, num) && tSector != null)
+                if (cBicho.GetAnimador() != null && cBicho.GetAnimador().EstaSecEnFrame(animPilotaje, uFrame) && tSector != null)
                 {
                     m_bSonidoRemoLanzado = true;
-                    m_uFrameInicialSonidoRemo = num;
+                    m_uFrameInicialSonidoRemo = uFrame;
                     PrimSonidos.PlaySonidoLogico(Base.STR2FLI('C', 'H', 'P', '1'), result, tSector, cBicho);
                     PrimSonidos.Play_SonidoFisicoPos(Base.STR2FLI('R', 'E', 'M', 'R'), result, tSector.GetIndiceEscenario(), 1u, null, 0.75f);
                 }
@@ -2305,14 +2305,14 @@ public class CGestorAnimVehiculo : ISavRWSerialise
 
             if (!m_bChapuzonRemoLanzado)
             {
-                num = (flag2 ? m_uFrameChapuzonRemoEnAgua_HaciaAdelante : m_uFrameChapuzonRemoEnAgua_HaciaAtras);
-                pVector = ((!flag2) ? m_vecCylPosChapuzon_HaciaAtras : m_vecCylPosChapuzon_HaciaAdelante);
+                uFrame = (haciaDelante ? m_uFrameChapuzonRemoEnAgua_HaciaAdelante : m_uFrameChapuzonRemoEnAgua_HaciaAtras);
+                pVector = ((!haciaDelante) ? m_vecCylPosChapuzon_HaciaAtras : m_vecCylPosChapuzon_HaciaAdelante);
                 GlobalMembers.AddVector(ref result, cBicho.GetPos(), cBicho.GetAngulo(), pVector);
                 TSector tSector2 = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), result, m_pBicho.GetSector());
-                if (cBicho.GetAnimador() != null && cBicho.GetAnimador().EstaSecEnFrame(animPilotaje, num) && tSector2 != null)
+                if (cBicho.GetAnimador() != null && cBicho.GetAnimador().EstaSecEnFrame(animPilotaje, uFrame) && tSector2 != null)
                 {
                     m_bChapuzonRemoLanzado = true;
-                    m_uFrameInicialChapuzonRemo = num;
+                    m_uFrameInicialChapuzonRemo = uFrame;
                 }
             }
             else if (cBicho.GetAnimador() != null && m_uFrameInicialChapuzonRemo != (uint)cBicho.GetAnimador().GetFotogramaActual())
@@ -2405,16 +2405,16 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         // in progress only when the jump exceeds one step; smaller changes are applied directly.
         if (m_fGenericVelDeseada != 0f)
         {
-            float num = CalcTantoPorUnoAnimVolante();
-            if (Math.Abs(num - m_fUltimaPosVolante) > m_fAceleracionVolante)
+            float posVolante = CalcTantoPorUnoAnimVolante();
+            if (Math.Abs(posVolante - m_fUltimaPosVolante) > m_fAceleracionVolante)
             {
-                m_fIncAnimVolante = ((num > m_fUltimaPosVolante) ? m_fAceleracionVolante : (0f - m_fAceleracionVolante));
-                m_fDestAnimVolante = num;
+                m_fIncAnimVolante = ((posVolante > m_fUltimaPosVolante) ? m_fAceleracionVolante : (0f - m_fAceleracionVolante));
+                m_fDestAnimVolante = posVolante;
                 m_bInterpolaAnimVolante = true;
             }
             else
             {
-                m_fUltimaPosVolante = num;
+                m_fUltimaPosVolante = posVolante;
             }
         }
         else if (!m_bInterpolaAnimVolante)
@@ -2465,16 +2465,16 @@ public class CGestorAnimVehiculo : ISavRWSerialise
 
         if (m_fGenericVelDeseada != 0f)
         {
-            float num = CalcTantoPorUnoAnimVolante();
-            if (Math.Abs(num - m_fUltimaPosVolante) > m_fAceleracionVolante)
+            float posVolante = CalcTantoPorUnoAnimVolante();
+            if (Math.Abs(posVolante - m_fUltimaPosVolante) > m_fAceleracionVolante)
             {
-                m_fIncAnimVolante = ((num > m_fUltimaPosVolante) ? m_fAceleracionVolante : (0f - m_fAceleracionVolante));
-                m_fDestAnimVolante = num;
+                m_fIncAnimVolante = ((posVolante > m_fUltimaPosVolante) ? m_fAceleracionVolante : (0f - m_fAceleracionVolante));
+                m_fDestAnimVolante = posVolante;
                 m_bInterpolaAnimVolante = true;
             }
             else
             {
-                m_fUltimaPosVolante = num;
+                m_fUltimaPosVolante = posVolante;
             }
         }
         else if (!m_bInterpolaAnimVolante)
@@ -2789,9 +2789,9 @@ public class CGestorAnimVehiculo : ISavRWSerialise
 
         m_pBicho.Anim_SetGiraSuspension(t_Alfa, t_Beta);
         m_pBicho.Anim_SetElevaSuspension(m_fCurrAlturaChasis);
-        for (uint num = 0u; num < 6; num++)
+        for (uint i = 0u; i < 6; i++)
         {
-            m_pBicho.Anim_SetSuspensionRueda(num, m_fZRuedasGrupoDe6[num]);
+            m_pBicho.Anim_SetSuspensionRueda(i, m_fZRuedasGrupoDe6[i]);
         }
     }
 
@@ -2884,16 +2884,16 @@ public class CGestorAnimVehiculo : ISavRWSerialise
 
     private void CalcMatrixGiroEjeArb(float[][] fMatrix, float cosa, float sina, float ux, float uy, float uz)
     {
-        float num = 1f - cosa;
-        fMatrix[0][0] = num * ux * ux + cosa;
+        float unoMenosCos = 1f - cosa;
+        fMatrix[0][0] = unoMenosCos * ux * ux + cosa;
         fMatrix[0][1] = 0f - uz * sina;
-        fMatrix[0][2] = uz * uz * num;
+        fMatrix[0][2] = uz * uz * unoMenosCos;
         fMatrix[1][0] = uz * sina;
         fMatrix[1][1] = cosa;
         fMatrix[1][2] = (0f - ux) * sina;
-        fMatrix[2][0] = uz * ux * num;
+        fMatrix[2][0] = uz * ux * unoMenosCos;
         fMatrix[2][1] = ux * sina;
-        fMatrix[2][2] = num * uz * uz + cosa;
+        fMatrix[2][2] = unoMenosCos * uz * uz + cosa;
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -2949,36 +2949,36 @@ public class CGestorAnimVehiculo : ISavRWSerialise
 
     private void CalculaPosDefRuedasWillis(out TVector3 pRL, out TVector3 pFL, out TVector3 pFR, out TVector3 pRR)
     {
-        float num = 0f;
+        float altura = 0f;
         float pPosX = 0f;
         float pPosY = 0f;
-        float num2 = 0f;
+        float medioRadio = 0f;
         TVector2 pPos = default(TVector2);
         pPosX = m_pBicho.GetPos().x;
         pPosY = m_pBicho.GetPos().y;
         // Each wheel's ground height is the mean of two samples half a radius in front of and
         // behind its centre. A single bump therefore lifts the wheel by only half.
-        num2 = m_fRadioRuedas / 2f;
-        pPos = new TVector2(m_vec3RuedaRL.x - num2, m_vec3RuedaRL.y);
-        num = CalcAlturaDePuntoLocal(pPos);
-        pPos = new TVector2(m_vec3RuedaRL.x + num2, m_vec3RuedaRL.y);
-        num += CalcAlturaDePuntoLocal(pPos);
-        pRL = new TVector3(m_vec3RuedaRL.x + pPosX, m_vec3RuedaRL.y + pPosY, num / 2f);
-        pPos = new TVector2(m_vec3RuedaFL.x - num2, m_vec3RuedaFL.y);
-        num = CalcAlturaDePuntoLocal(pPos);
-        pPos = new TVector2(m_vec3RuedaFL.x + num2, m_vec3RuedaFL.y);
-        num += CalcAlturaDePuntoLocal(pPos);
-        pFL = new TVector3(m_vec3RuedaFL.x + pPosX, m_vec3RuedaFL.y + pPosY, num / 2f);
-        pPos = new TVector2(m_vec3RuedaRR.x - num2, m_vec3RuedaRR.y);
-        num = CalcAlturaDePuntoLocal(pPos);
-        pPos = new TVector2(m_vec3RuedaRR.x + num2, m_vec3RuedaRR.y);
-        num += CalcAlturaDePuntoLocal(pPos);
-        pRR = new TVector3(m_vec3RuedaRR.x + pPosX, m_vec3RuedaRR.y + pPosY, num / 2f);
-        pPos = new TVector2(m_vec3RuedaFR.x - num2, m_vec3RuedaFR.y);
-        num = CalcAlturaDePuntoLocal(pPos);
-        pPos = new TVector2(m_vec3RuedaFR.x + num2, m_vec3RuedaFR.y);
-        num += CalcAlturaDePuntoLocal(pPos);
-        pFR = new TVector3(m_vec3RuedaFR.x + pPosX, m_vec3RuedaFR.y + pPosY, num / 2f);
+        medioRadio = m_fRadioRuedas / 2f;
+        pPos = new TVector2(m_vec3RuedaRL.x - medioRadio, m_vec3RuedaRL.y);
+        altura = CalcAlturaDePuntoLocal(pPos);
+        pPos = new TVector2(m_vec3RuedaRL.x + medioRadio, m_vec3RuedaRL.y);
+        altura += CalcAlturaDePuntoLocal(pPos);
+        pRL = new TVector3(m_vec3RuedaRL.x + pPosX, m_vec3RuedaRL.y + pPosY, altura / 2f);
+        pPos = new TVector2(m_vec3RuedaFL.x - medioRadio, m_vec3RuedaFL.y);
+        altura = CalcAlturaDePuntoLocal(pPos);
+        pPos = new TVector2(m_vec3RuedaFL.x + medioRadio, m_vec3RuedaFL.y);
+        altura += CalcAlturaDePuntoLocal(pPos);
+        pFL = new TVector3(m_vec3RuedaFL.x + pPosX, m_vec3RuedaFL.y + pPosY, altura / 2f);
+        pPos = new TVector2(m_vec3RuedaRR.x - medioRadio, m_vec3RuedaRR.y);
+        altura = CalcAlturaDePuntoLocal(pPos);
+        pPos = new TVector2(m_vec3RuedaRR.x + medioRadio, m_vec3RuedaRR.y);
+        altura += CalcAlturaDePuntoLocal(pPos);
+        pRR = new TVector3(m_vec3RuedaRR.x + pPosX, m_vec3RuedaRR.y + pPosY, altura / 2f);
+        pPos = new TVector2(m_vec3RuedaFR.x - medioRadio, m_vec3RuedaFR.y);
+        altura = CalcAlturaDePuntoLocal(pPos);
+        pPos = new TVector2(m_vec3RuedaFR.x + medioRadio, m_vec3RuedaFR.y);
+        altura += CalcAlturaDePuntoLocal(pPos);
+        pFR = new TVector3(m_vec3RuedaFR.x + pPosX, m_vec3RuedaFR.y + pPosY, altura / 2f);
     }
 
     /// <summary>
@@ -2987,19 +2987,19 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void CalculaPosDefRuedasCamionJapo(TVector3[] pARuedas)
     {
-        float num = 0f;
-        float num2 = m_pBicho.GetPos().x;
-        float num3 = m_pBicho.GetPos().y;
-        float num4 = m_fRadioRuedas / 2f;
-        for (uint num5 = 0u; num5 < 6; num5++)
+        float altura = 0f;
+        float pPosX = m_pBicho.GetPos().x;
+        float pPosY = m_pBicho.GetPos().y;
+        float medioRadio = m_fRadioRuedas / 2f;
+        for (uint i = 0u; i < 6; i++)
         {
-            TVector2 pPos = new TVector2(m_vec3RuedasGrupoDe6[num5].x - num4, m_vec3RuedasGrupoDe6[num5].y);
-            num = CalcAlturaDePuntoLocal(pPos);
-            pPos = new TVector2(m_vec3RuedasGrupoDe6[num5].x + num4, m_vec3RuedasGrupoDe6[num5].y);
-            num += CalcAlturaDePuntoLocal(pPos);
-            pARuedas[num5].x = m_vec3RuedasGrupoDe6[num5].x + num2;
-            pARuedas[num5].y = m_vec3RuedasGrupoDe6[num5].y + num3;
-            pARuedas[num5].z = num / 2f;
+            TVector2 pPos = new TVector2(m_vec3RuedasGrupoDe6[i].x - medioRadio, m_vec3RuedasGrupoDe6[i].y);
+            altura = CalcAlturaDePuntoLocal(pPos);
+            pPos = new TVector2(m_vec3RuedasGrupoDe6[i].x + medioRadio, m_vec3RuedasGrupoDe6[i].y);
+            altura += CalcAlturaDePuntoLocal(pPos);
+            pARuedas[i].x = m_vec3RuedasGrupoDe6[i].x + pPosX;
+            pARuedas[i].y = m_vec3RuedasGrupoDe6[i].y + pPosY;
+            pARuedas[i].z = altura / 2f;
         }
     }
 
@@ -3225,25 +3225,25 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void Run_Derrape_STD_SIN_DERRAPAR()
     {
-        bool flag = false;
-        bool flag2 = false;
-        bool flag3 = false;
-        bool flag4 = false;
-        float num = 0.15f * m_fGenericVel;
-        bool flag5 = !(m_fGenericVel == 0f);
-        flag = !m_angGenericVelAng.EsZero();
-        if (flag5)
+        bool girando = false;
+        bool giroIzquierda = false;
+        bool avanzando = false;
+        bool esTurbo = false;
+        float pasoAngulo = 0.15f * m_fGenericVel;
+        bool enMovimiento = !(m_fGenericVel == 0f);
+        girando = !m_angGenericVelAng.EsZero();
+        if (enMovimiento)
         {
-            flag3 = m_fGenericVelDeseada > 0f;
+            avanzando = m_fGenericVelDeseada > 0f;
         }
 
-        if (flag)
+        if (girando)
         {
-            flag2 = !m_angGenericVelAng.EsPositivo();
+            giroIzquierda = !m_angGenericVelAng.EsPositivo();
         }
 
-        flag4 = m_TipoVel == TTipoVelVeh.VEL_TURBO;
-        if (flag5 && flag3 && flag && flag4)
+        esTurbo = m_TipoVel == TTipoVelVeh.VEL_TURBO;
+        if (enMovimiento && avanzando && girando && esTurbo)
         {
             // The skid starts once the counter reaches UMBRAL_TICKS_PREDERRAPE. The counter is
             // then reused as the grace period before the skid can end.
@@ -3252,12 +3252,12 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                 PonEstadoDerrape(TEstadoDerrape.STD_DERRAPANDO);
                 // A negative angular velocity means a skid to the left. Left skids use the left
                 // pivot axis and a negative angle.
-                m_bDerrapeALaIzquierda = flag2;
+                m_bDerrapeALaIzquierda = giroIzquierda;
                 m_uCounterDerrape = m_uNumTicksAEsperarParaPararDerrape;
                 m_uInitCounterDerrape = m_uNumTicksAEsperarParaPararDerrape;
                 // The first angle step is 0.15 × speed × VEL_DERRAPE. Example: at speed 20 with
                 // VEL_DERRAPE 2, the step is 6°, and −6° for the left.
-                m_fAnguloActualDerrape = (m_bDerrapeALaIzquierda ? (-num * m_fVelGiroDerrape) : (num * m_fVelGiroDerrape));
+                m_fAnguloActualDerrape = (m_bDerrapeALaIzquierda ? (-pasoAngulo * m_fVelGiroDerrape) : (pasoAngulo * m_fVelGiroDerrape));
                 if (m_bDerrapeALaIzquierda)
                 {
                     m_pBicho.GetAnimador().Anim_SetEjeGiroEnZ(m_v3EjeGiroIzquierda);
@@ -3286,26 +3286,26 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void Run_Derrape_STD_DERRAPANDO()
     {
-        bool flag = false;
-        bool flag2 = false;
-        bool flag3 = false;
-        bool flag4 = false;
-        bool flag5 = false;
-        float num = 0.15f * m_fGenericVel;
-        flag2 = !(m_fGenericVel == 0f);
-        flag = !m_angGenericVelAng.EsZero();
-        if (flag2)
+        bool girando = false;
+        bool enMovimiento = false;
+        bool giroIzquierda = false;
+        bool avanzando = false;
+        bool esTurbo = false;
+        float pasoAngulo = 0.15f * m_fGenericVel;
+        enMovimiento = !(m_fGenericVel == 0f);
+        girando = !m_angGenericVelAng.EsZero();
+        if (enMovimiento)
         {
-            flag4 = m_fGenericVelDeseada > 0f;
+            avanzando = m_fGenericVelDeseada > 0f;
         }
 
-        if (flag)
+        if (girando)
         {
-            flag3 = !m_angGenericVelAng.EsPositivo();
+            giroIzquierda = !m_angGenericVelAng.EsPositivo();
         }
 
-        flag5 = m_TipoVel == TTipoVelVeh.VEL_TURBO;
-        m_fAnguloActualDerrape += (m_bDerrapeALaIzquierda ? (-num * m_fVelGiroDerrape) : (num * m_fVelGiroDerrape));
+        esTurbo = m_TipoVel == TTipoVelVeh.VEL_TURBO;
+        m_fAnguloActualDerrape += (m_bDerrapeALaIzquierda ? (-pasoAngulo * m_fVelGiroDerrape) : (pasoAngulo * m_fVelGiroDerrape));
         if (Math.Abs(m_fAnguloActualDerrape) > m_fMaxAnguloGiroDerrape)
         {
             m_fAnguloActualDerrape = (m_bDerrapeALaIzquierda ? (0f - m_fMaxAnguloGiroDerrape) : m_fMaxAnguloGiroDerrape);
@@ -3328,7 +3328,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         m_pBicho.GetAnimador().Anim_SetAnguloEjeGiroEnZ(TAngulo.MakeAnguloGrados(0f - m_fAnguloActualDerrape));
         // Once the skid conditions stop holding, the counter runs down as a grace period. The next
         // state is chosen only after it runs out.
-        if (!(flag2 && flag4 && flag && flag5))
+        if (!(enMovimiento && avanzando && girando && esTurbo))
         {
             if (m_uCounterDerrape-- > 0)
             {
@@ -3338,13 +3338,13 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             // STD_INESTABILIDAD is chosen only when the vehicle is still moving forward at turbo
             // speed but has stopped turning. Every other loss of the conditions goes to correcting
             // the angle.
-            if (!flag2 || !flag4)
+            if (!enMovimiento || !avanzando)
             {
                 PonEstadoDerrape(TEstadoDerrape.STD_ESPERANDO_CORREGIR_ANGULO);
             }
-            else if (!flag)
+            else if (!girando)
             {
-                if (!flag5)
+                if (!esTurbo)
                 {
                     PonEstadoDerrape(TEstadoDerrape.STD_ESPERANDO_CORREGIR_ANGULO);
                 }
@@ -3369,10 +3369,10 @@ public class CGestorAnimVehiculo : ISavRWSerialise
 
             // Turning the other way keeps the skid going and changes its side. The angle gets one
             // step in the new direction instead of restarting.
-            if (m_bDerrapeALaIzquierda != flag3)
+            if (m_bDerrapeALaIzquierda != giroIzquierda)
             {
-                m_bDerrapeALaIzquierda = flag3;
-                m_fAnguloActualDerrape += (m_bDerrapeALaIzquierda ? (-num * m_fVelGiroDerrape) : (num * m_fVelGiroDerrape));
+                m_bDerrapeALaIzquierda = giroIzquierda;
+                m_fAnguloActualDerrape += (m_bDerrapeALaIzquierda ? (-pasoAngulo * m_fVelGiroDerrape) : (pasoAngulo * m_fVelGiroDerrape));
             }
         }
     }
@@ -3383,22 +3383,22 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void Run_Derrape_STD_ESPERANDO_CORREGIR_ANGULO()
     {
-        bool flag = false;
-        bool flag2 = false;
-        float num = 0f;
-        float num2 = 0.15f * m_fGenericVel;
-        bool flag4 = !(m_fGenericVel == 0f);
+        bool anguloPositivo = false;
+        bool nuevoAnguloPositivo = false;
+        float nuevoAngulo = 0f;
+        float pasoAngulo = 0.15f * m_fGenericVel;
+        bool enMovimiento = !(m_fGenericVel == 0f);
         // At zero speed nothing changes, so a stopped vehicle keeps its skid angle.
-        if (flag4)
+        if (enMovimiento)
         {
-            flag = m_fAnguloActualDerrape > 0f;
-            num = m_fAnguloActualDerrape;
-            num = ((!flag) ? (num + num2 * m_fFactorRelacionAvanceCorrecionAlfaAVelNormal * m_fVelGiroDerrape) : (num + num2 * m_fFactorRelacionAvanceCorrecionAlfaAVelNormal * -m_fVelGiroDerrape));
-            flag2 = num > 0f;
+            anguloPositivo = m_fAnguloActualDerrape > 0f;
+            nuevoAngulo = m_fAnguloActualDerrape;
+            nuevoAngulo = ((!anguloPositivo) ? (nuevoAngulo + pasoAngulo * m_fFactorRelacionAvanceCorrecionAlfaAVelNormal * m_fVelGiroDerrape) : (nuevoAngulo + pasoAngulo * m_fFactorRelacionAvanceCorrecionAlfaAVelNormal * -m_fVelGiroDerrape));
+            nuevoAnguloPositivo = nuevoAngulo > 0f;
             // The skid ends when a step would cross zero or the angle falls under 0.5°. The pivot
             // is then removed from the hull and the passengers, and the counter restarts from
             // zero.
-            if (flag != flag2 || Math.Abs(num) < 0.5f)
+            if (anguloPositivo != nuevoAnguloPositivo || Math.Abs(nuevoAngulo) < 0.5f)
             {
                 PonEstadoDerrape(TEstadoDerrape.STD_SIN_DERRAPAR);
                 m_fAnguloActualDerrape = 0f;
@@ -3408,7 +3408,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             }
             else
             {
-                m_fAnguloActualDerrape = num;
+                m_fAnguloActualDerrape = nuevoAngulo;
                 m_pBicho.GetAnimador().Anim_SetAnguloEjeGiroEnZ(TAngulo.MakeAnguloGrados(0f - m_fAnguloActualDerrape));
             }
         }
@@ -3420,18 +3420,18 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void Run_Derrape_STD_INESTABILIDAD()
     {
-        bool flag = false;
-        bool flag2 = false;
-        float num = 0f;
-        float num2 = 0.15f * m_fGenericVel;
-        bool flag4 = !(m_fGenericVel == 0f);
-        if (flag4)
+        bool anguloPositivo = false;
+        bool nuevoAnguloPositivo = false;
+        float nuevoAngulo = 0f;
+        float pasoAngulo = 0.15f * m_fGenericVel;
+        bool enMovimiento = !(m_fGenericVel == 0f);
+        if (enMovimiento)
         {
-            flag = m_fAnguloActualDerrape > 0f;
-            num = m_fAnguloActualDerrape;
-            num = ((!flag) ? (num + num2 * m_fFactorRelacionAvanceCorrecionAlfaAVelNormal * m_fVelGiroDerrape) : (num + num2 * m_fFactorRelacionAvanceCorrecionAlfaAVelNormal * -m_fVelGiroDerrape));
-            flag2 = num > 0f;
-            if (flag != flag2 || Math.Abs(num) < 0.5f)
+            anguloPositivo = m_fAnguloActualDerrape > 0f;
+            nuevoAngulo = m_fAnguloActualDerrape;
+            nuevoAngulo = ((!anguloPositivo) ? (nuevoAngulo + pasoAngulo * m_fFactorRelacionAvanceCorrecionAlfaAVelNormal * m_fVelGiroDerrape) : (nuevoAngulo + pasoAngulo * m_fFactorRelacionAvanceCorrecionAlfaAVelNormal * -m_fVelGiroDerrape));
+            nuevoAnguloPositivo = nuevoAngulo > 0f;
+            if (anguloPositivo != nuevoAnguloPositivo || Math.Abs(nuevoAngulo) < 0.5f)
             {
                 PonEstadoDerrape(TEstadoDerrape.STD_SIN_DERRAPAR);
                 m_fAnguloActualDerrape = 0f;
@@ -3441,7 +3441,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             }
             else
             {
-                m_fAnguloActualDerrape = num;
+                m_fAnguloActualDerrape = nuevoAngulo;
                 m_pBicho.GetAnimador().Anim_SetAnguloEjeGiroEnZ(TAngulo.MakeAnguloGrados(0f - m_fAnguloActualDerrape));
             }
         }

@@ -246,7 +246,7 @@ public class CSubInterfazMochila : CSubInterfaz
 
 	/// <summary>
 	/// Reads the setup block: the TOKEN key, then ITEMS_BASICOS and ITEMS. Returns 0 on success and
-	/// nonzero on failure. Each step after the base Init runs only while num is still 0, so the
+	/// nonzero on failure. Each step after the base Init runs only while result is still 0, so the
 	/// first failure skips the rest and the partly built items are freed.
 	/// </summary>
 	public int Init(int iDueno, CMsb pMsb)
@@ -255,7 +255,7 @@ public class CSubInterfazMochila : CSubInterfaz
 		// earlier use.
 		BorraVars();
 		m_Estado = CSubInterfaz.TEstado.NEUTRO;
-		int num = 0;
+		int result = 0;
 		string str = pMsb.FindKey("TOKEN").GetStr();
 		if (Init(iDueno, str) == 0)
 		{
@@ -277,25 +277,25 @@ public class CSubInterfazMochila : CSubInterfaz
 				Globals.g_pJuego.GetSupraInterfaz().CreaControl(m_iDueno, ElementTable.TABLA_SUBI, IdElem.Val.ELEM_BARRA_VIDA);
 			}
 			CreaControlesBatch();
-			if (num == 0)
+			if (result == 0)
 			{
 				// Basic items are created before ITEMS, and panel slots are filled in list order.
 				// A missing key is skipped and is not an error.
 				CMsb cMsb = pMsb.FindKey("ITEMS_BASICOS");
 				if (cMsb != null)
 				{
-					num = CreaItemsPorMsb(cMsb);
+					result = CreaItemsPorMsb(cMsb);
 				}
 			}
-			if (num == 0)
+			if (result == 0)
 			{
 				CMsb cMsb2 = pMsb.FindKey("ITEMS");
 				if (cMsb2 != null)
 				{
-					num = CreaItemsPorMsb(cMsb2);
+					result = CreaItemsPorMsb(cMsb2);
 				}
 			}
-			if (num == 0)
+			if (result == 0)
 			{
 				// Default CONTROL-cursor source is the pistol entry. -1 remains if the table ever
 				// loses it.
@@ -308,7 +308,7 @@ public class CSubInterfazMochila : CSubInterfaz
 					}
 				}
 			}
-			if (num == 0)
+			if (result == 0)
 			{
 				// The camera starts at the scene's default angles until ActualizaCamaraAsociada
 				// copies them from the viewer.
@@ -316,24 +316,24 @@ public class CSubInterfazMochila : CSubInterfaz
 				m_InfoCamaraAsociada.fGiro = descEscenario.GetAnguloCamaraDefecto();
 				m_InfoCamaraAsociada.fInclinacion = descEscenario.GetInclinacionDefecto();
 			}
-			if (num == 0)
+			if (result == 0)
 			{
 				// The starting scene, so GestionaCambioDeCamara does not treat the first tick as a
 				// scene change.
 				m_iEscenarioAnterior = m_pBichoManejable.m_nEscenario;
 			}
-			if (num != 0)
+			if (result != 0)
 			{
 				LiberaVars();
 				base.End();
 			}
 		}
-		// A base Init that failed returns 1 even though num is still 0.
+		// A base Init that failed returns 1 even though result is still 0.
 		if (!IsOk())
 		{
 			return 1;
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -432,9 +432,9 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				// The deactivate answer is taken before the click is passed on, because handling
 				// the click can change what the cursor reports.
-				bool num = m_pCursorLogico.CompruebaBotonDerechoDesactiva(m_pBichoManejable);
+				bool desactiva = m_pCursorLogico.CompruebaBotonDerechoDesactiva(m_pBichoManejable);
 				m_pCursorLogico.EvVisor_ClickEnMundo(pInfoPulsacion, m_pBichoManejable);
-				if (num)
+				if (desactiva)
 				{
 					DesactivaItemSubInterfaz();
 				}
@@ -462,22 +462,22 @@ public class CSubInterfazMochila : CSubInterfaz
 	public override void NotificaElementoPulsado(IdElem.Val idElem)
 	{
 		CompruebaPulsadoElementoBatch(idElem);
-		bool flag = false;
+		bool encontrado = false;
 		CItemSimple cItemSimple = null;
 		M_CItemSimple_Iterator.Set(m_ListaItemsSubInterfaz);
-		while (!M_CItemSimple_Iterator.IsAtEnd && !flag)
+		while (!M_CItemSimple_Iterator.IsAtEnd && !encontrado)
 		{
 			CItemSimple cItemSimple2 = M_CItemSimple_Iterator;
 			if (cItemSimple2.GetIdElem() == idElem)
 			{
 				cItemSimple = cItemSimple2;
-				flag = true;
+				encontrado = true;
 			}
 			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 		// Clicking the item that is already active does nothing. It is not switched off.
-		if (flag && cItemSimple != null && cItemSimple != m_pItemSubInterfazActivo)
+		if (encontrado && cItemSimple != null && cItemSimple != m_pItemSubInterfazActivo)
 		{
 			if (m_pItemSubInterfazActivo != null)
 			{
@@ -486,37 +486,37 @@ public class CSubInterfazMochila : CSubInterfaz
 			}
 			ActivaItemSubInterfaz(cItemSimple);
 		}
-		uint num = 0u;
-		bool flag2 = false;
+		uint numActivador = 0u;
+		bool esSenuelo = false;
 		switch (idElem)
 		{
 		case IdElem.Val.ELEM_SENUELOON:
 		case IdElem.Val.ELEM_SENUELOOFF:
-			flag2 = true;
+			esSenuelo = true;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_1:
-			num = 1u;
+			numActivador = 1u;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_2:
-			num = 2u;
+			numActivador = 2u;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_3:
-			num = 3u;
+			numActivador = 3u;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_4:
-			num = 4u;
+			numActivador = 4u;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_5:
-			num = 5u;
+			numActivador = 5u;
 			break;
 		}
-		if (num > 0)
+		if (numActivador > 0)
 		{
 			// Activators 1 to 5 open a close-up of the bomb at that position. Decoy buttons open
 			// one on the decoy.
-			ActivaVentanaDramaticaBombaAct((int)num, idElem);
+			ActivaVentanaDramaticaBombaAct((int)numActivador, idElem);
 		}
-		else if (flag2)
+		else if (esSenuelo)
 		{
 			ActivaVentanaDramaticaSenuelo();
 		}
@@ -528,36 +528,36 @@ public class CSubInterfazMochila : CSubInterfaz
 	/// </summary>
 	public override void NotificaElementoPulsadoRight(int iDueno, IdElem.Val idElem)
 	{
-		uint num = 0u;
-		bool flag = false;
+		uint numActivador = 0u;
+		bool esSenuelo = false;
 		switch (idElem)
 		{
 		case IdElem.Val.ELEM_SENUELOON:
 		case IdElem.Val.ELEM_SENUELOOFF:
-			flag = true;
+			esSenuelo = true;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_1:
-			num = 1u;
+			numActivador = 1u;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_2:
-			num = 2u;
+			numActivador = 2u;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_3:
-			num = 3u;
+			numActivador = 3u;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_4:
-			num = 4u;
+			numActivador = 4u;
 			break;
 		case IdElem.Val.ELEM_ACTIVADOR_5:
-			num = 5u;
+			numActivador = 5u;
 			break;
 		}
-		if (num > 0)
+		if (numActivador > 0)
 		{
 			// bSinComprobacionDeVisor forces the close-up even when the bomb is already on screen.
-			ActivaVentanaDramaticaBombaAct((int)num, idElem, bSinComprobacionDeVisor: true);
+			ActivaVentanaDramaticaBombaAct((int)numActivador, idElem, bSinComprobacionDeVisor: true);
 		}
-		else if (flag)
+		else if (esSenuelo)
 		{
 			ActivaVentanaDramaticaSenuelo(bSinComprobacionDeVisor: true);
 		}
@@ -656,37 +656,37 @@ public class CSubInterfazMochila : CSubInterfaz
 		}
 		// For each bar, this counts how many of the other two are strictly higher. Ties go to the
 		// other bar. Example: oxygen 30, effort 80, cold 50 gives oxygen 2, effort 0, cold 1.
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		int rangoOxigeno = 0;
+		int rangoEsfuerzo = 0;
+		int rangoFrio = 0;
 		if (infoAliado.nOxigeno < infoAliado.nEsfuerzo)
 		{
-			num++;
+			rangoOxigeno++;
 		}
 		else
 		{
-			num2++;
+			rangoEsfuerzo++;
 		}
 		if (infoAliado.nOxigeno < infoAliado.nResistenciaFrio)
 		{
-			num++;
+			rangoOxigeno++;
 		}
 		else
 		{
-			num3++;
+			rangoFrio++;
 		}
 		if (infoAliado.nEsfuerzo < infoAliado.nResistenciaFrio)
 		{
-			num2++;
+			rangoEsfuerzo++;
 		}
 		else
 		{
-			num3++;
+			rangoFrio++;
 		}
 		bool bOxigenoDebeVerse = CompruebaDebeVerseElOxigeno();
 		bool bEsfuerzoDebeVerse = CompruebaDebeVerseElEsfuerzo();
 		bool bResistenciaFrioDebeVerse = CompruebaDebeVerseLaResistenciaFrio();
-		aControles[puIndex++].SetTriBarras(IdElem.Val.ELEM_TRIBARRAS, _bDisponible: true, Globals.g_pJuego.GetSupraInterfaz().GrupoPrincipalInterfazMostrado(), bOxigenoDebeVerse, bEsfuerzoDebeVerse, bResistenciaFrioDebeVerse, (int)infoAliado.nOxigeno, (int)infoAliado.nEsfuerzo, (int)infoAliado.nResistenciaFrio, num, num2, num3);
+		aControles[puIndex++].SetTriBarras(IdElem.Val.ELEM_TRIBARRAS, _bDisponible: true, Globals.g_pJuego.GetSupraInterfaz().GrupoPrincipalInterfazMostrado(), bOxigenoDebeVerse, bEsfuerzoDebeVerse, bResistenciaFrioDebeVerse, (int)infoAliado.nOxigeno, (int)infoAliado.nEsfuerzo, (int)infoAliado.nResistenciaFrio, rangoOxigeno, rangoEsfuerzo, rangoFrio);
 		// Life as an integer percentage. Example: 37 * 100 / 50 = 74.
 		aControles[puIndex++].SetBarra(IdElem.Val.ELEM_BARRA_VIDA, _bDisponible: true, m_pBichoManejable.GetVidaActual() * 100 / m_pBichoManejable.GetVidaInicial());
 		RellenaVisualizacionBatch(ref puIndex, aControles);
@@ -988,23 +988,23 @@ public class CSubInterfazMochila : CSubInterfaz
 		TInfoAliado infoAliado = m_pBichoManejable.GetInfoAliado();
 		TEstadoFacial estadoFacialBase = infoAliado.EstadoFacialBase;
 		TEstadoFacial estadoFacialPuntual = infoAliado.EstadoFacialPuntual;
-		IdSecCara3d.Val val = BuscarIDSECPorEstFacialBase(estadoFacialBase);
+		IdSecCara3d.Val idSec = BuscarIDSECPorEstFacialBase(estadoFacialBase);
 		IdSecCara3d.Val iDSECPorEstFacialPuntual = BuscarIDSECPorEstFacialPuntual(estadoFacialPuntual);
-		if (TablaAnimsCarasInterfaz.GetAnim3DPorId(m_Id, val) == -1)
+		if (TablaAnimsCarasInterfaz.GetAnim3DPorId(m_Id, idSec) == -1)
 		{
-			val = IdSecCara3d.Val.IDSEC_QUIETO;
+			idSec = IdSecCara3d.Val.IDSEC_QUIETO;
 		}
 		if (TablaAnimsCarasInterfaz.GetAnim3DPorId(m_Id, iDSECPorEstFacialPuntual) == -1)
 		{
 			iDSECPorEstFacialPuntual = IdSecCara3d.Val.IDSEC_INQUIETO;
 		}
-		tCaraSolicitada.Ids = TablaAnimsCarasInterfaz.GetSecuenciaPorIDSEC(m_Id, val);
+		tCaraSolicitada.Ids = TablaAnimsCarasInterfaz.GetSecuenciaPorIDSEC(m_Id, idSec);
 		tCaraSolicitada.IdAniPuntual = TablaAnimsCarasInterfaz.GetAnim3DPorId(m_Id, iDSECPorEstFacialPuntual);
 		tCaraSolicitada.ForzarPuntual = CalcularSiForzarAnimacionCaraPuntual(iDSECPorEstFacialPuntual);
 		tCaraSolicitada.iNumFramesPuntual = TablaAnimsCarasInterfaz.GetNumFramesPorIDSEC(m_Id, iDSECPorEstFacialPuntual);
-		tCaraSolicitada.IdAniBase = TablaAnimsCarasInterfaz.GetAnim3DPorId(m_Id, val);
-		tCaraSolicitada.ForzarBase = CalcularSiForzarAnimacionCaraBase(val);
-		tCaraSolicitada.iNumFramesBase = TablaAnimsCarasInterfaz.GetNumFramesPorIDSEC(m_Id, val);
+		tCaraSolicitada.IdAniBase = TablaAnimsCarasInterfaz.GetAnim3DPorId(m_Id, idSec);
+		tCaraSolicitada.ForzarBase = CalcularSiForzarAnimacionCaraBase(idSec);
+		tCaraSolicitada.iNumFramesBase = TablaAnimsCarasInterfaz.GetNumFramesPorIDSEC(m_Id, idSec);
 		tCaraSolicitada.Aspecto = (int)infoAliado.AspectoFacial;
 	}
 
@@ -1015,13 +1015,13 @@ public class CSubInterfazMochila : CSubInterfaz
 	/// </summary>
 	public override int Serialise(ISavRW _pRW)
 	{
-		int num = 0;
+		int result = 0;
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
-		num = base.Serialise(_pRW);
-		if (IsOk() && num == 0)
+		result = base.Serialise(_pRW);
+		if (IsOk() && result == 0)
 		{
 			m_EstadoBatch = (CSubInterfazMochila.TEstadoBatch)_pRW.savType((byte)m_EstadoBatch);
 			m_pBichoManejable = _pRW.savPtr(m_pBichoManejable);
@@ -1050,7 +1050,7 @@ public class CSubInterfazMochila : CSubInterfaz
 			m_iTimerEsperandoParaSumergirCamara = _pRW.savType(m_iTimerEsperandoParaSumergirCamara);
 			m_iEscenarioSumergirse = _pRW.savType(m_iEscenarioSumergirse);
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -1061,7 +1061,7 @@ public class CSubInterfazMochila : CSubInterfaz
 	{
 		TOrdenUsuario pOrden = new TOrdenUsuario();
 		pOrden.RellenaValoresPorDefecto();
-		bool flag = false;
+		bool hayTecla = false;
 		pOrden.u.InfoControlTeclado.bIzquierda = GlobalMembers.GetJVKeyStatus(TJVKey.JVK_VEHICULO_LEFT);
 		pOrden.u.InfoControlTeclado.bDerecha = GlobalMembers.GetJVKeyStatus(TJVKey.JVK_VEHICULO_RIGHT);
 		pOrden.u.InfoControlTeclado.bArriba = GlobalMembers.GetJVKeyStatus(TJVKey.JVK_VEHICULO_UP);
@@ -1072,27 +1072,27 @@ public class CSubInterfazMochila : CSubInterfaz
 		pOrden.u.InfoControlTeclado.bSuperTurbo = GlobalMembers.GetJVKeyStatus(TJVKey.JVK_VEHICULO_SUPERTURBO);
 		if (pOrden.u.InfoControlTeclado.bAbajo || pOrden.u.InfoControlTeclado.bArriba || pOrden.u.InfoControlTeclado.bDerecha || pOrden.u.InfoControlTeclado.bIzquierda)
 		{
-			flag = true;
+			hayTecla = true;
 		}
 		if (m_bModoBuzo)
 		{
 			pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_BUCEA_SEGUN_TECLADO;
 			if (pOrden.u.InfoControlTeclado.bEmerge || pOrden.u.InfoControlTeclado.bSumerge)
 			{
-				flag = true;
+				hayTecla = true;
 			}
-			if (flag)
+			if (hayTecla)
 			{
 				// Steering a dive by keys switches off the active item.
 				DesactivaItemSubInterfaz();
 			}
 		}
-		else if (flag)
+		else if (hayTecla)
 		{
 			m_pBichoManejable.GetBichoHabitaculoEnElQueEsta();
 			pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_CONDUCE_SEGUN_TECLADO;
 		}
-		if (flag)
+		if (hayTecla)
 		{
 			MandaOrden(pOrden);
 		}
@@ -1159,16 +1159,16 @@ public class CSubInterfazMochila : CSubInterfaz
 	/// </summary>
 	private void SeleccionaCursorLogicoSinItemActivo()
 	{
-		CLS.Val val = BuscaCursorLogicoFlechaPorBicho(m_pBichoManejable);
+		CLS.Val cursorLogicoId = BuscaCursorLogicoFlechaPorBicho(m_pBichoManejable);
 		if (m_bSHIFTPulsado)
 		{
-			val = CLS.Val.CUR_SENSIBLE_S;
+			cursorLogicoId = CLS.Val.CUR_SENSIBLE_S;
 		}
 		CBicho bichoHabitaculoEnElQueEsta = m_pBichoManejable.GetBichoHabitaculoEnElQueEsta();
 		TInfoAliado infoAliado = m_pBichoManejable.GetInfoAliado();
 		if (m_Id == IdAliado.Val.ID_WHISKY)
 		{
-			val = CLS.Val.CUR_FLECHA_WHISKY_S;
+			cursorLogicoId = CLS.Val.CUR_FLECHA_WHISKY_S;
 		}
 		else if (bichoHabitaculoEnElQueEsta != null)
 		{
@@ -1177,11 +1177,11 @@ public class CSubInterfazMochila : CSubInterfaz
 			switch (tType)
 			{
 			case CHabitaculo.TType.ASCENSOR:
-				val = CLS.Val.CUR_ESCALAR_S;
+				cursorLogicoId = CLS.Val.CUR_ESCALAR_S;
 				break;
 			case CHabitaculo.TType.NIDO_AMETRALLADORAS:
 			case CHabitaculo.TType.CANION_ESTATICO:
-				val = CLS.Val.CUR_ARMA_ESTATICA_S;
+				cursorLogicoId = CLS.Val.CUR_ARMA_ESTATICA_S;
 				break;
 			case CHabitaculo.TType.TANQUE:
 			case CHabitaculo.TType.CAMION:
@@ -1193,11 +1193,11 @@ public class CSubInterfazMochila : CSubInterfaz
 				// inside who can shoot. Otherwise the driver gets the driving cursor.
 				if (m_bCONTROLPulsado && (cHabitaculo.GetnFlags() & 0x80) != 0 && Misc.CompruebaElVehiculoTieneAlguienDentroQuePuedaDisparar(cHabitaculo))
 				{
-					val = CLS.Val.CUR_VEHICULO_DISPARA_S;
+					cursorLogicoId = CLS.Val.CUR_VEHICULO_DISPARA_S;
 				}
 				else if (m_pBichoManejable.GetUsaHab().EstaConduciendo())
 				{
-					val = CLS.Val.CUR_CONDUCIR_S;
+					cursorLogicoId = CLS.Val.CUR_CONDUCIR_S;
 				}
 				break;
 			case CHabitaculo.TType.GLOBO:
@@ -1210,7 +1210,7 @@ public class CSubInterfazMochila : CSubInterfaz
 					// the default stays.
 					if (estadoInterno == TEstadoInternoGloboAerostatico.E_GA_SUBIENDO || estadoInterno == TEstadoInternoGloboAerostatico.E_GA_BAJANDO)
 					{
-						val = CLS.Val.CUR_CONDUCIR_S;
+						cursorLogicoId = CLS.Val.CUR_CONDUCIR_S;
 					}
 				}
 				break;
@@ -1221,43 +1221,43 @@ public class CSubInterfazMochila : CSubInterfaz
 		{
 			if (infoAliado.FlagsGenerales.IsSet(4096u))
 			{
-				val = CLS.Val.CUR_RIFLE_TRANSFER_S;
+				cursorLogicoId = CLS.Val.CUR_RIFLE_TRANSFER_S;
 			}
 			else if (infoAliado.FlagsGenerales.IsAnySet(2147487488u))
 			{
 				if (m_bSHIFTPulsado)
 				{
-					val = CLS.Val.CUR_SENSIBLE_VENTANA_S;
+					cursorLogicoId = CLS.Val.CUR_SENSIBLE_VENTANA_S;
 				}
 				else if (!m_bCONTROLPulsado)
 				{
-					val = CLS.Val.CUR_ASOMADO_S;
+					cursorLogicoId = CLS.Val.CUR_ASOMADO_S;
 				}
 				else
 				{
-					val = SeleccionaCursorLogicoConCONTROLPulsado();
+					cursorLogicoId = SeleccionaCursorLogicoConCONTROLPulsado();
 				}
 			}
 		}
 		else if (infoAliado.pTransferPorElQueCotilleo != null || infoAliado.FlagsGenerales.IsAnySet(2147487488u))
 		{
-			val = CLS.Val.CUR_ASOMADO_S;
+			cursorLogicoId = CLS.Val.CUR_ASOMADO_S;
 		}
 		else if (m_pBichoManejable.GetAsientoArtilleroEnElQueEsta() != null)
 		{
-			val = CLS.Val.CUR_VEHICULO_DISPARA_S;
+			cursorLogicoId = CLS.Val.CUR_VEHICULO_DISPARA_S;
 		}
 		else if (m_pBichoManejable.GetAsientoConductorEnElQueEsta() != null)
 		{
-			val = CLS.Val.CUR_CONDUCIR_S;
+			cursorLogicoId = CLS.Val.CUR_CONDUCIR_S;
 		}
 		else if (m_pBichoManejable.GetFlagsVisibilidad().IsSet(8) && infoAliado.pBichoDistraido != null)
 		{
-			val = CLS.Val.CUR_GORRA_S;
+			cursorLogicoId = CLS.Val.CUR_GORRA_S;
 		}
 		else if (infoAliado.FlagsGenerales.IsAnySet(786432u))
 		{
-			val = CLS.Val.CUR_FLECHA_S;
+			cursorLogicoId = CLS.Val.CUR_FLECHA_S;
 		}
 		else
 		{
@@ -1268,86 +1268,86 @@ public class CSubInterfazMochila : CSubInterfaz
 			case CBicho.TEstadoFisico.FST_PEGADO_PARED:
 				if (m_bCONTROLPulsado)
 				{
-					val = SeleccionaCursorLogicoConCONTROLPulsado();
+					cursorLogicoId = SeleccionaCursorLogicoConCONTROLPulsado();
 				}
 				break;
 			case CBicho.TEstadoFisico.FST_CAMBIANDO_DE_FACHADA:
 			case CBicho.TEstadoFisico.FST_ENFACHADA:
 				if (infoAliado.FlagsPuedo.IsSet(2048u))
 				{
-					val = CLS.Val.CUR_CRAMPEAR_FACHADA_S;
+					cursorLogicoId = CLS.Val.CUR_CRAMPEAR_FACHADA_S;
 				}
 				else if (infoAliado.FlagsPuedo.IsSet(4096u))
 				{
-					val = CLS.Val.CUR_TREPAR_FACHADA_S;
+					cursorLogicoId = CLS.Val.CUR_TREPAR_FACHADA_S;
 				}
 				break;
 			case CBicho.TEstadoFisico.FST_ESCALANDO:
 			case CBicho.TEstadoFisico.FST_COGIENDO_ESCALA:
 			case CBicho.TEstadoFisico.FST_SOLTANDO_ESCALA:
 			case CBicho.TEstadoFisico.FST_ESCALANDO_GANCHO:
-				val = CLS.Val.CUR_ESCALAR_S;
+				cursorLogicoId = CLS.Val.CUR_ESCALAR_S;
 				break;
 			case CBicho.TEstadoFisico.FST_TREPANDO:
 				if (m_bCONTROLPulsado)
 				{
-					val = SeleccionaCursorLogicoConCONTROLPulsado();
+					cursorLogicoId = SeleccionaCursorLogicoConCONTROLPulsado();
 					// While climbing, a CONTROL cursor that falls back to the arrow is replaced by
 					// the climbing cursor.
-					if (val == CLS.Val.CUR_FLECHA_S)
+					if (cursorLogicoId == CLS.Val.CUR_FLECHA_S)
 					{
-						val = CLS.Val.CUR_ESCALAR_S;
+						cursorLogicoId = CLS.Val.CUR_ESCALAR_S;
 					}
 				}
 				else
 				{
-					val = CLS.Val.CUR_ESCALAR_S;
+					cursorLogicoId = CLS.Val.CUR_ESCALAR_S;
 				}
 				break;
 			case CBicho.TEstadoFisico.FST_NADANDO:
 				if (m_bSHIFTPulsado)
 				{
-					val = CLS.Val.CUR_SENSIBLE_NADANDO_S;
+					cursorLogicoId = CLS.Val.CUR_SENSIBLE_NADANDO_S;
 				}
 				else
 				{
-					val = CLS.Val.CUR_NADAR_S;
+					cursorLogicoId = CLS.Val.CUR_NADAR_S;
 				}
 				break;
 			case CBicho.TEstadoFisico.FST_BUCEANDO:
 				if (m_bCONTROLPulsado)
 				{
-					val = SeleccionaCursorLogicoConCONTROLPulsado();
+					cursorLogicoId = SeleccionaCursorLogicoConCONTROLPulsado();
 				}
 				else if (m_bSHIFTPulsado)
 				{
-					val = CLS.Val.CUR_SENSIBLE_BUCEANDO_S;
+					cursorLogicoId = CLS.Val.CUR_SENSIBLE_BUCEANDO_S;
 				}
 				else
 				{
-					val = CLS.Val.CUR_BUCEAR_S;
+					cursorLogicoId = CLS.Val.CUR_BUCEAR_S;
 				}
 				break;
 			case CBicho.TEstadoFisico.FST_PASANDO_CABLE:
-				val = CLS.Val.CUR_CABLE_S;
+				cursorLogicoId = CLS.Val.CUR_CABLE_S;
 				break;
 			case CBicho.TEstadoFisico.FST_LLEVANDO_ALGO:
 				if (TransportoBichoArrojablePorTransfer(m_pBichoManejable) && m_bSHIFTPulsado)
 				{
-					val = CLS.Val.CUR_SENSIBLE_CARGAR_CUERPO;
+					cursorLogicoId = CLS.Val.CUR_SENSIBLE_CARGAR_CUERPO;
 				}
 				break;
 			}
 		}
 		// The old cursor is deactivated only when the id actually changes, so cursors that hold
 		// state are not reset on every tick.
-		if (val != m_nCursorLogicoId)
+		if (cursorLogicoId != m_nCursorLogicoId)
 		{
 			if (m_pCursorLogico != null)
 			{
 				m_pCursorLogico.DesactivaCursor();
 			}
-			m_nCursorLogicoId = val;
+			m_nCursorLogicoId = cursorLogicoId;
 			m_pCursorLogico = CTablaCLS.FindCursorLogicoSimple(m_nCursorLogicoId);
 		}
 	}
@@ -1436,27 +1436,27 @@ public class CSubInterfazMochila : CSubInterfaz
 	private bool SetUpNewGun(TInfoAliado pInfoAliado)
 	{
 		CComporUsuario cComporUsuario = (CComporUsuario)MiscConsolas.Pri_GetBichoSeleccionado().GetCompor();
-		bool flag = pInfoAliado.FlagsLleva.IsSetFlagNum(6u) && pInfoAliado.uNumBalasPistola != 0;
-		bool flag2 = pInfoAliado.FlagsLleva.IsSetFlagNum(42u) && pInfoAliado.uNumBalasRifleCorto != 0;
-		bool flag3 = pInfoAliado.FlagsLleva.IsSetFlagNum(41u) && pInfoAliado.uNumBalasMetralleta != 0;
-		bool flag4 = pInfoAliado.FlagsLleva.IsSetFlagNum(24u) && pInfoAliado.uNumBalasBazooka != 0;
-		if (flag)
+		bool tienePistola = pInfoAliado.FlagsLleva.IsSetFlagNum(6u) && pInfoAliado.uNumBalasPistola != 0;
+		bool tieneRifleCorto = pInfoAliado.FlagsLleva.IsSetFlagNum(42u) && pInfoAliado.uNumBalasRifleCorto != 0;
+		bool tieneMetralleta = pInfoAliado.FlagsLleva.IsSetFlagNum(41u) && pInfoAliado.uNumBalasMetralleta != 0;
+		bool tieneBazooka = pInfoAliado.FlagsLleva.IsSetFlagNum(24u) && pInfoAliado.uNumBalasBazooka != 0;
+		if (tienePistola)
 		{
 			cComporUsuario.GDisparoSetArma(TTipoArma.ARMA_PISTOLA);
 		}
-		if (flag2)
+		if (tieneRifleCorto)
 		{
 			cComporUsuario.GDisparoSetArma(TTipoArma.ARMA_RIFLECORTO);
 		}
-		if (flag3)
+		if (tieneMetralleta)
 		{
 			cComporUsuario.GDisparoSetArma(TTipoArma.ARMA_METRALLETA);
 		}
-		if (flag4)
+		if (tieneBazooka)
 		{
 			cComporUsuario.GDisparoSetArma(TTipoArma.ARMA_BAZOOKA);
 		}
-		return flag || flag2 || flag3 || flag4;
+		return tienePistola || tieneRifleCorto || tieneMetralleta || tieneBazooka;
 	}
 
 	/// <summary>
@@ -2172,29 +2172,29 @@ public class CSubInterfazMochila : CSubInterfaz
 					break;
 				case IdItemSimple.Val.IT_ACTIVADOR_2_S:
 				{
-					int num2 = (int)infoAliado.uNumActivadoresDisponibles;
-					_anIdElem = (num2 > 1 || (num2 > 0 && ActivadorSenueloActivo(idElem)));
+					int numActivadores = (int)infoAliado.uNumActivadoresDisponibles;
+					_anIdElem = (numActivadores > 1 || (numActivadores > 0 && ActivadorSenueloActivo(idElem)));
 					HUD_GameToUnity.Instance().m_bottomRightPanel.m_activators[1].gameObject.SetActive(_anIdElem);
 					break;
 				}
 				case IdItemSimple.Val.IT_ACTIVADOR_3_S:
 				{
-					int num = (int)infoAliado.uNumActivadoresDisponibles;
-					_anIdElem = (num > 2 || (num > 1 && ActivadorSenueloActivo(idElem)));
+					int numActivadores = (int)infoAliado.uNumActivadoresDisponibles;
+					_anIdElem = (numActivadores > 2 || (numActivadores > 1 && ActivadorSenueloActivo(idElem)));
 					HUD_GameToUnity.Instance().m_bottomRightPanel.m_activators[2].gameObject.SetActive(_anIdElem);
 					break;
 				}
 				case IdItemSimple.Val.IT_ACTIVADOR_4_S:
 				{
-					int num3 = (int)infoAliado.uNumActivadoresDisponibles;
-					_anIdElem = (num3 > 3 || (num3 > 2 && ActivadorSenueloActivo(idElem)));
+					int numActivadores = (int)infoAliado.uNumActivadoresDisponibles;
+					_anIdElem = (numActivadores > 3 || (numActivadores > 2 && ActivadorSenueloActivo(idElem)));
 					HUD_GameToUnity.Instance().m_bottomRightPanel.m_activators[3].gameObject.SetActive(_anIdElem);
 					break;
 				}
 				case IdItemSimple.Val.IT_ACTIVADOR_5_S:
 				{
-					int num4 = (int)infoAliado.uNumActivadoresDisponibles;
-					_anIdElem = (num4 > 4 || (num4 > 3 && ActivadorSenueloActivo(idElem)));
+					int numActivadores = (int)infoAliado.uNumActivadoresDisponibles;
+					_anIdElem = (numActivadores > 4 || (numActivadores > 3 && ActivadorSenueloActivo(idElem)));
 					HUD_GameToUnity.Instance().m_bottomRightPanel.m_activators[4].gameObject.SetActive(_anIdElem);
 					break;
 				}
@@ -2237,15 +2237,15 @@ public class CSubInterfazMochila : CSubInterfaz
 		{
 			CItemSimple cItemSimple = M_CItemSimple_Iterator;
 			IdElem.Val idElem = cItemSimple.GetIdElem();
-			bool flag = false;
+			bool disponible = false;
 			bool bBloqueado = false;
 			bool bIluminado = cItemSimple == m_pItemSubInterfazActivo;
 			switch (cItemSimple.GetIdItem())
 			{
 			case IdItemSimple.Val.IT_ESPIAMIRAR_S:
-				if ((flag = infoAliado.FlagsLleva.IsSetFlagNum(11u)))
+				if ((disponible = infoAliado.FlagsLleva.IsSetFlagNum(11u)))
 				{
-					flag = false;
+					disponible = false;
 					if (infoAliado.pBichoDistraido != null && infoAliado.pBichoDistraido.GetTipoBicho() != TipoBicho.TPB_PATRULLERO)
 					{
 						int rango = m_pBichoManejable.GetRango();
@@ -2254,19 +2254,19 @@ public class CSubInterfazMochila : CSubInterfaz
 						// must be higher: rank 3 can use this on ranks 0..2, rank 2 on ranks 0..1.
 						if (rango == 3)
 						{
-							flag = (rangoDelDistraido == 2 || rangoDelDistraido == 1 || rangoDelDistraido == 0);
+							disponible = (rangoDelDistraido == 2 || rangoDelDistraido == 1 || rangoDelDistraido == 0);
 						}
 						else if (rango == 2)
 						{
-							flag = (rangoDelDistraido == 1 || rangoDelDistraido == 0);
+							disponible = (rangoDelDistraido == 1 || rangoDelDistraido == 0);
 						}
 					}
 				}
 				break;
 			case IdItemSimple.Val.IT_ESPIAIRA_S:
-				if ((flag = infoAliado.FlagsLleva.IsSetFlagNum(11u)))
+				if ((disponible = infoAliado.FlagsLleva.IsSetFlagNum(11u)))
 				{
-					flag = false;
+					disponible = false;
 					if (infoAliado.pBichoDistraido != null && infoAliado.pBichoDistraido.GetTipoBicho() != TipoBicho.TPB_PATRULLERO)
 					{
 						int rango2 = m_pBichoManejable.GetRango();
@@ -2274,20 +2274,20 @@ public class CSubInterfazMochila : CSubInterfaz
 						if (rango2 == 3)
 						{
 							// This variant needs rank 3 and works only on targets of rank 0 or 1.
-							flag = (rangoDelDistraido2 == 1 || rangoDelDistraido2 == 0);
+							disponible = (rangoDelDistraido2 == 1 || rangoDelDistraido2 == 0);
 						}
 					}
 				}
 				break;
 			case IdItemSimple.Val.IT_PINTALABIOS_S:
-				flag = m_pBichoManejable.GetFlagsVisibilidad().IsSet(9);
+				disponible = m_pBichoManejable.GetFlagsVisibilidad().IsSet(9);
 				break;
 			default:
-				flag = false;
+				disponible = false;
 				break;
 			}
-			SetCurrentItem(ref puIndex, aControles, idElem, flag, bIluminado, bBloqueado);
-			if (!flag && cItemSimple == m_pItemSubInterfazActivo)
+			SetCurrentItem(ref puIndex, aControles, idElem, disponible, bIluminado, bBloqueado);
+			if (!disponible && cItemSimple == m_pItemSubInterfazActivo)
 			{
 				DesactivaItemSubInterfaz();
 			}
@@ -2302,10 +2302,10 @@ public class CSubInterfazMochila : CSubInterfaz
 		while (!M_CItemSimple_Iterator.IsAtEnd)
 		{
 			CItemSimple cItemSimple = M_CItemSimple_Iterator;
-			bool flag = cItemSimple.GetIdItem() == IdItemSimple.Val.IT_INT_EXT_VEHICULO_S;
+			bool disponible = cItemSimple.GetIdItem() == IdItemSimple.Val.IT_INT_EXT_VEHICULO_S;
 			bool bIluminado = false;
 			bool bBloqueado = false;
-			SetCurrentItem(ref puIndex, aControles, cItemSimple.GetIdElem(), flag, bIluminado, bBloqueado);
+			SetCurrentItem(ref puIndex, aControles, cItemSimple.GetIdElem(), disponible, bIluminado, bBloqueado);
 			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
@@ -2796,8 +2796,8 @@ public class CSubInterfazMochila : CSubInterfaz
 			return;
 		}
 		m_iIndiceItemCONTROLPistola = -1;
-		bool flag = false;
-		for (int i = 0; i < m_siNumItemsQueDejanCursorCONTROL && !flag; i++)
+		bool encontrado = false;
+		for (int i = 0; i < m_siNumItemsQueDejanCursorCONTROL && !encontrado; i++)
 		{
 			if (m_saItemsQueDejanCursorCONTROL[i].IdItemSimple == m_pItemSubInterfazActivo.GetIdItem())
 			{
@@ -2817,10 +2817,10 @@ public class CSubInterfazMochila : CSubInterfaz
 	/// </summary>
 	private CLS.Val SeleccionaCursorLogicoConCONTROLPulsado()
 	{
-		CLS.Val val = CLS.Val.CUR_FLECHA_S;
+		CLS.Val cursorLogicoId = CLS.Val.CUR_FLECHA_S;
 		if (m_pBichoManejable.GetEstadoFisico() == CBicho.TEstadoFisico.FST_BUCEANDO)
 		{
-			val = CLS.Val.CUR_BUCEAR_S;
+			cursorLogicoId = CLS.Val.CUR_BUCEAR_S;
 		}
 		if (m_iIndiceItemQueDejaCursorCONTROL != -1 || m_iIndiceItemCONTROLPistola != -1)
 		{
@@ -2829,38 +2829,38 @@ public class CSubInterfazMochila : CSubInterfaz
 			// is set, so that index must not be -1 here.
 			if (infoAliado.FlagsLleva.IsSetFlagNum(m_saItemsQueDejanCursorCONTROL[m_iIndiceItemQueDejaCursorCONTROL].FlagLleva))
 			{
-				bool flag = false;
+				bool itemSeleccionable = false;
 				if (TesteaItemCONTROLEsSeleccionable(m_iIndiceItemQueDejaCursorCONTROL))
 				{
-					val = m_saItemsQueDejanCursorCONTROL[m_iIndiceItemQueDejaCursorCONTROL].CursorLogicoSimple;
-					flag = true;
+					cursorLogicoId = m_saItemsQueDejanCursorCONTROL[m_iIndiceItemQueDejaCursorCONTROL].CursorLogicoSimple;
+					itemSeleccionable = true;
 				}
 				else if (TesteaItemCONTROLEsSeleccionable(m_iIndiceItemCONTROLPistola))
 				{
-					val = m_saItemsQueDejanCursorCONTROL[m_iIndiceItemCONTROLPistola].CursorLogicoSimple;
-					flag = true;
+					cursorLogicoId = m_saItemsQueDejanCursorCONTROL[m_iIndiceItemCONTROLPistola].CursorLogicoSimple;
+					itemSeleccionable = true;
 				}
-				if (flag)
+				if (itemSeleccionable)
 				{
 					switch (m_pBichoManejable.GetEstadoFisico())
 					{
 					case CBicho.TEstadoFisico.FST_BUCEANDO:
 						if (m_saItemsQueDejanCursorCONTROL[m_iIndiceItemQueDejaCursorCONTROL].IdItemSimple != IdItemSimple.Val.IT_DISPARAR_ARPON_S)
 						{
-							val = CLS.Val.CUR_BUCEAR_S;
+							cursorLogicoId = CLS.Val.CUR_BUCEAR_S;
 						}
 						break;
 					case CBicho.TEstadoFisico.FST_TREPANDO:
 						if (infoAliado.FlagsGenerales2.IsSet(128u) || m_saItemsQueDejanCursorCONTROL[m_iIndiceItemQueDejaCursorCONTROL].IdItemSimple != IdItemSimple.Val.IT_RIFLE_S)
 						{
-							val = CLS.Val.CUR_ESCALAR_S;
+							cursorLogicoId = CLS.Val.CUR_ESCALAR_S;
 						}
 						break;
 					}
 				}
 			}
 		}
-		return val;
+		return cursorLogicoId;
 	}
 
 	private int BuscaSecuenciaDeItemEmborrachar()
@@ -2983,42 +2983,42 @@ public class CSubInterfazMochila : CSubInterfaz
 	/// </summary>
 	private int CreaItemsPorMsb(CMsb pMsb)
 	{
-		int num = 0;
+		int result = 0;
 		if (pMsb != null)
 		{
 			uint numIndexed = (uint)pMsb.GetNumIndexed();
-			uint num2 = 0u;
-			while (num2 < numIndexed && num == 0)
+			uint i = 0u;
+			while (i < numIndexed && result == 0)
 			{
-				string @str = pMsb.GetByIndex((int)num2).GetStr();
+				string @str = pMsb.GetByIndex((int)i).GetStr();
 				CItemSimple cItemSimple = TablaItems.CreaeInicializaItemSimplePorToken(@str);
 				if (cItemSimple != null)
 				{
-					num = AddItemSubInterfaz(cItemSimple);
-					if (num == 0)
+					result = AddItemSubInterfaz(cItemSimple);
+					if (result == 0)
 					{
-						num = Globals.g_pJuego.GetSupraInterfaz().CreaControl(m_iDueno, ElementTable.TABLA_SUBI, cItemSimple.GetIdElem());
+						result = Globals.g_pJuego.GetSupraInterfaz().CreaControl(m_iDueno, ElementTable.TABLA_SUBI, cItemSimple.GetIdElem());
 					}
 				}
 				else
 				{
-					num = 1;
+					result = 1;
 					cItemSimple = null;
 				}
-				num2++;
+				i++;
 			}
 		}
-		return num;
+		return result;
 	}
 
 	private int CreaControlesBatch()
 	{
-		int num = 0;
-		for (int i = 0; i < m_siNumControlesBatch && num == 0; i++)
+		int result = 0;
+		for (int i = 0; i < m_siNumControlesBatch && result == 0; i++)
 		{
-			num = Globals.g_pJuego.GetSupraInterfaz().CreaControl(m_iDueno, ElementTable.TABLA_SUBI, m_saElemsBatch[i]);
+			result = Globals.g_pJuego.GetSupraInterfaz().CreaControl(m_iDueno, ElementTable.TABLA_SUBI, m_saElemsBatch[i]);
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -3168,7 +3168,7 @@ public class CSubInterfazMochila : CSubInterfaz
 	private void InitVentanaDramaticaInfoBomba(CBicho pBombaAct, bool bSinComprobacionDeVisor)
 	{
 		TInfoPosDramatica tInfoPosDramatica = new TInfoPosDramatica();
-		bool flag = true;
+		bool noVisible = true;
 		tInfoPosDramatica.BorraVars();
 		if (!BichoEsVisibleEnVisorActivo(pBombaAct) || bSinComprobacionDeVisor)
 		{
@@ -3180,9 +3180,9 @@ public class CSubInterfazMochila : CSubInterfaz
 			tInfoPosDramatica.fNivelZoom = 1f;
 			if (m_pBichoManejable.m_nEscenario == pBombaAct.m_nEscenario && Misc.PosicionVisibleDesdeObservador(tInfoPosDramatica.Pos, tInfoPosDramatica.AngGiro, tInfoPosDramatica.AngIncl))
 			{
-				flag = false;
+				noVisible = false;
 			}
-			if (flag)
+			if (noVisible)
 			{
 				if (Globals.g_pMundo.GetGestorEscenarios().GetDescEscenario(pBombaAct.m_nEscenario).Is2D())
 				{
@@ -3229,7 +3229,7 @@ public class CSubInterfazMochila : CSubInterfaz
 
 	public bool isDecoyValid()
 	{
-		IdElem.Val[] array = new IdElem.Val[3]
+		IdElem.Val[] aElems = new IdElem.Val[3]
 		{
 			IdElem.Val.ELEM_ACTIVADOR_1,
 			IdElem.Val.ELEM_SENUELOON,
@@ -3237,9 +3237,9 @@ public class CSubInterfazMochila : CSubInterfaz
 		};
 		bool result = false;
 		m_pBichoManejable.GetInfoAliado();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < aElems.Length; i++)
 		{
-			if (ActivadorSenueloActivo(array[i]))
+			if (ActivadorSenueloActivo(aElems[i]))
 			{
 				result = true;
 			}
@@ -3493,8 +3493,8 @@ public class CSubInterfazMochila : CSubInterfaz
 	private int GrabaItems(ISavRW _pRW)
 	{
 		int result = 0;
-		int val = (int)m_ListaItemsSubInterfaz.Cuenta();
-		_pRW.savType(val);
+		int numItems = (int)m_ListaItemsSubInterfaz.Cuenta();
+		_pRW.savType(numItems);
 		M_CItemSimple_Iterator.Set(m_ListaItemsSubInterfaz);
 		while (!M_CItemSimple_Iterator.IsAtEnd)
 		{
@@ -3511,17 +3511,17 @@ public class CSubInterfazMochila : CSubInterfaz
 	private int CargaItems(ISavRW _pRW)
 	{
 		int result = 0;
-		int num = 0;
-		num = _pRW.savType(num);
+		int numItems = 0;
+		numItems = _pRW.savType(numItems);
 		// Any failure stops the load. Items loaded before the failure stay in the list.
-		for (int i = 0; i < num && result == 0; i++)
+		for (int i = 0; i < numItems && result == 0; i++)
 		{
-			IdItemSimple.Val val = IdItemSimple.Val.IT_NULO_S;
-			val = (IdItemSimple.Val)_pRW.savType((byte)val);
+			IdItemSimple.Val idItem = IdItemSimple.Val.IT_NULO_S;
+			idItem = (IdItemSimple.Val)_pRW.savType((byte)idItem);
 			CItemSimple cItemSimple = null;
 			if (result == 0)
 			{
-				cItemSimple = TablaItems.CreaItemSimplePorId(val);
+				cItemSimple = TablaItems.CreaItemSimplePorId(idItem);
 				result = ((cItemSimple != null) ? 0 : 1);
 			}
 			if (result == 0)
@@ -3546,9 +3546,9 @@ public class CSubInterfazMochila : CSubInterfaz
 		if (_pRW.IsWriting())
 		{
 			GrabaItems(_pRW);
-			bool flag = m_pItemSubInterfazActivo != null;
-			_pRW.savType(flag);
-			if (flag)
+			bool hayItemActivo = m_pItemSubInterfazActivo != null;
+			_pRW.savType(hayItemActivo);
+			if (hayItemActivo)
 			{
 				IdItemSimple.Val value = m_pItemSubInterfazActivo.GetIdItem();
 				_pRW.savType((byte)value);
@@ -3571,17 +3571,17 @@ public class CSubInterfazMochila : CSubInterfaz
 			// matches, no item is active.
 			if (_pRW.savType(false))
 			{
-				IdItemSimple.Val val = IdItemSimple.Val.IT_NULO_S;
-				val = (IdItemSimple.Val)_pRW.savType((byte)val);
+				IdItemSimple.Val idItem = IdItemSimple.Val.IT_NULO_S;
+				idItem = (IdItemSimple.Val)_pRW.savType((byte)idItem);
 				M_CItemSimple_Iterator.Set(m_ListaItemsSubInterfaz);
-				bool flag = false;
-				while (!M_CItemSimple_Iterator.IsAtEnd && !flag)
+				bool encontrado = false;
+				while (!M_CItemSimple_Iterator.IsAtEnd && !encontrado)
 				{
 					CItemSimple cItemSimple = M_CItemSimple_Iterator;
-					if (cItemSimple.GetIdItem() == val)
+					if (cItemSimple.GetIdItem() == idItem)
 					{
 						m_pItemSubInterfazActivo = cItemSimple;
-						flag = true;
+						encontrado = true;
 					}
 					M_CItemSimple_Iterator++;
 				}
@@ -3730,21 +3730,21 @@ public class CSubInterfazMochila : CSubInterfaz
 	private void ActivaVentanaDramaticaBombaAct(int PosBomba, IdElem.Val idElem, bool bSinComprobacionDeVisor = false)
 	{
 		TInfoAliado infoAliado = m_pBichoManejable.GetInfoAliado();
-		bool flag = false;
-		uint num = 0u;
+		bool encontrado = false;
+		uint desplazamiento = 0u;
 		if (infoAliado != null)
 		{
 			M_CBicho_Iterator.Set(infoAliado.ListaBombasAct);
-			while (!M_CBicho_Iterator.IsAtEnd && !flag)
+			while (!M_CBicho_Iterator.IsAtEnd && !encontrado)
 			{
 				CBicho cBicho = M_CBicho_Iterator;
 				TBombaInfo tBombaInfo = (TBombaInfo)cBicho.GetInfoEspecial();
-				// num is always 0, so this matches the bomb whose position equals PosBomba.
+				// desplazamiento is always 0, so this matches the bomb whose position equals PosBomba.
 				// Exploded bombs are skipped, and the first match stops the search.
-				if (cBicho != null && tBombaInfo != null && !tBombaInfo.GetExplosionada() && tBombaInfo.GetPosicion() == PosBomba + num)
+				if (cBicho != null && tBombaInfo != null && !tBombaInfo.GetExplosionada() && tBombaInfo.GetPosicion() == PosBomba + desplazamiento)
 				{
 					InitVentanaDramaticaInfoBomba(cBicho, bSinComprobacionDeVisor);
-					flag = true;
+					encontrado = true;
 				}
 				M_CBicho_Iterator++;
 			}
@@ -3919,9 +3919,9 @@ public class CSubInterfazMochila : CSubInterfaz
 	/// </summary>
 	private bool SeleccionaCursorUltimaArmaConSHIFTPulsado(ref CLS.Val CursorSel)
 	{
-		CLS.Val val = SeleccionaCursorLogicoConCONTROLPulsado();
+		CLS.Val cursorLogicoId = SeleccionaCursorLogicoConCONTROLPulsado();
 		bool result = false;
-		if (val != CLS.Val.CUR_FLECHA_S)
+		if (cursorLogicoId != CLS.Val.CUR_FLECHA_S)
 		{
 			TDescPosicionCursor tDescPosicionCursor = new TDescPosicionCursor();
 			int outDist = 0;
@@ -3931,7 +3931,7 @@ public class CSubInterfazMochila : CSubInterfaz
 				CBicho pBichoBajoCursor = tDescPosicionCursor.pBichoBajoCursor;
 				if (pBichoBajoCursor != null && (pBichoBajoCursor.GetTipoBicho() == TipoBicho.TPB_SOLDADO || pBichoBajoCursor.GetTipoBicho() == TipoBicho.TPB_PATRULLERO) && !pBichoBajoCursor.EstaMuertoOMuriendo())
 				{
-					CursorSel = val;
+					CursorSel = cursorLogicoId;
 					result = true;
 				}
 			}
