@@ -169,25 +169,25 @@ public class CAreaLinea : CArea
 		newPos.x += pOut.x * 8f;
 		newPos.y += pOut.y * 8f;
 		poly.SetVertex(3u, new TVector2(newPos.x, newPos.y));
-		for (uint num = 0u; num < poly.GetNVertices(); num++)
+		for (uint i = 0u; i < poly.GetNVertices(); i++)
 		{
 			TVector2 destPointPos = default(TVector2);
 			// Vertices 0 and 1 were built from the start point and 2 and 3 from the end point, so
 			// each takes that end's height.
-			if (num < 2)
+			if (i < 2)
 			{
-				newPos.x = poly.GetVertex(num).x;
-				newPos.y = poly.GetVertex(num).y;
+				newPos.x = poly.GetVertex(i).x;
+				newPos.y = poly.GetVertex(i).y;
 				newPos.z = m_pLineaColision.GetPosI().z;
 			}
 			else
 			{
-				newPos.x = poly.GetVertex(num).x;
-				newPos.y = poly.GetVertex(num).y;
+				newPos.x = poly.GetVertex(i).x;
+				newPos.y = poly.GetVertex(i).y;
 				newPos.z = m_pLineaColision.GetPosF().z;
 			}
 			pTrans.MundoAMapa(ref destPointPos, newPos);
-			poly.SetVertex(num, destPointPos);
+			poly.SetVertex(i, destPointPos);
 		}
 	}
 

@@ -137,7 +137,7 @@ public class CCreadorTramosPared
 		ResetVisitaParedesMapas();
 		CBicho[] m_paElementos = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.m_paElementos;
 		int i = 0;
-		for (int num = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.Cuenta(); i < num; i++)
+		for (int count = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.Cuenta(); i < count; i++)
 		{
 			CBicho cBicho = m_paElementos[i];
 			// Flag bit 32 of the list state gates which creatures get new stretches; creatures
@@ -156,7 +156,7 @@ public class CCreadorTramosPared
 		}
 		TVolColEspecial[] m_paElementos2 = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.m_paElementos;
 		int j = 0;
-		for (int num2 = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.Cuenta(); j < num2; j++)
+		for (int count = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.Cuenta(); j < count; j++)
 		{
 			TVolColEspecial tVolColEspecial = m_paElementos2[j];
 			if (tVolColEspecial != null && tVolColEspecial.EsEsquivable())
@@ -179,14 +179,14 @@ public class CCreadorTramosPared
 		}
 		TParedAfectada[] m_paElementos3 = m_pParedesAfectadas.m_paElementos;
 		int k = 0;
-		for (int num3 = m_pParedesAfectadas.Cuenta(); k < num3; k++)
+		for (int count = m_pParedesAfectadas.Cuenta(); k < count; k++)
 		{
 			TParedAfectada pParedAfectada = m_paElementos3[k];
 			CalculaTramosPared(pParedAfectada);
 		}
 		TSector[] m_paElementos4 = m_SectoresARecalcularEsteTick.m_paElementos;
 		int l = 0;
-		for (int num4 = m_SectoresARecalcularEsteTick.Cuenta(); l < num4; l++)
+		for (int count = m_SectoresARecalcularEsteTick.Cuenta(); l < count; l++)
 		{
 			TSector tSector = m_paElementos4[l];
 			if (tSector != null)
@@ -288,7 +288,7 @@ public class CCreadorTramosPared
 		while (!(cDynamicSet2.Cuenta() <= 0 && cDynamicSet4.Cuenta() <= 0));
 		CBicho[] m_paElementos = pCjtoBichos.m_paElementos;
 		int i = 0;
-		for (int num = pCjtoBichos.Cuenta(); i < num; i++)
+		for (int count = pCjtoBichos.Cuenta(); i < count; i++)
 		{
 			// Their trameado sector lists are rebuilt from scratch while the lambdas are
 			// recalculated.
@@ -296,7 +296,7 @@ public class CCreadorTramosPared
 		}
 		TVolColEspecial[] m_paElementos2 = pCjtoVolEsp.m_paElementos;
 		int j = 0;
-		for (int num2 = pCjtoVolEsp.Cuenta(); j < num2; j++)
+		for (int count = pCjtoVolEsp.Cuenta(); j < count; j++)
 		{
 			m_paElementos2[j].SectoresTrameados.End();
 		}
@@ -305,12 +305,12 @@ public class CCreadorTramosPared
 			return;
 		}
 		TSector[] m_paElementos3 = m_pSectoresImplicados.m_paElementos;
-		int num3 = m_pSectoresImplicados.Cuenta();
+		int numSectores = m_pSectoresImplicados.Cuenta();
 		int k = 0;
 		// Visited sectors are destroyed and removed by index without advancing k, because
 		// RemoveIndex moves another element into slot k; unvisited sectors keep their stretches. A
 		// null entry is also removed.
-		while (k < num3)
+		while (k < numSectores)
 		{
 			TSector tSector = m_paElementos3[k];
 			if (tSector != null && !tSector.EstaVisitado())
@@ -320,7 +320,7 @@ public class CCreadorTramosPared
 			}
 			DestruyeTramosSector(tSector);
 			m_pSectoresImplicados.RemoveIndex(k, false);
-			num3--;
+			numSectores--;
 		}
 	}
 
@@ -328,7 +328,7 @@ public class CCreadorTramosPared
 	{
 		TSector[] m_paElementos = m_pSectoresImplicados.m_paElementos;
 		int i = 0;
-		for (int num = m_pSectoresImplicados.Cuenta(); i < num; i++)
+		for (int count = m_pSectoresImplicados.Cuenta(); i < count; i++)
 		{
 			TSector pSector = m_paElementos[i];
 			DestruyeTramosSector(pSector);
@@ -348,7 +348,7 @@ public class CCreadorTramosPared
 	{
 		CBicho[] m_paElementos = pBichosSource.m_paElementos;
 		int i = 0;
-		for (int num = pBichosSource.Cuenta(); i < num; i++)
+		for (int count = pBichosSource.Cuenta(); i < count; i++)
 		{
 			CBicho cBicho = m_paElementos[i];
 			pBichosDestination.Inserta(cBicho);
@@ -359,7 +359,7 @@ public class CCreadorTramosPared
 	{
 		TVolColEspecial[] m_paElementos = pVolEspSource.m_paElementos;
 		int i = 0;
-		for (int num = pVolEspSource.Cuenta(); i < num; i++)
+		for (int count = pVolEspSource.Cuenta(); i < count; i++)
 		{
 			TVolColEspecial pElem = m_paElementos[i];
 			pVolEspDestination.Inserta(pElem);
@@ -373,9 +373,9 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void DetectaSectoresTotalmenteEclipsados(TSector pSector, CPolygonRegion2 pPoly, CDynamicSet<TSector> pPresuntosEclipsados)
 	{
-		for (uint num = 0u; num < pSector.GetNumParedes(); num++)
+		for (uint i = 0u; i < pSector.GetNumParedes(); i++)
 		{
-			TPared tPared = pSector.GetPared(num);
+			TPared tPared = pSector.GetPared(i);
 			if (pPoly.IsInside(tPared.GetCoordInicial()) && pPoly.IsInside(tPared.GetCoordFinal()))
 			{
 				if (tPared.pConjuntoTramosPasables == null)
@@ -464,30 +464,30 @@ public class CCreadorTramosPared
 		TVector2 pPos2 = cPolygonRegion.GetEdge(cPolygonRegion.GetNEdges() - 1).vPos;
 		TVector3 posicionCercana = _tvol.GetPosicionCercana();
 		TSector tSector = cMapa.FindSectorDirec(posicionCercana, pPos2, sector);
-		bool flag = tSector != null;
+		bool haySectorPrevio = tSector != null;
 		if (m_EsquivableActual.GetBicho() != null && m_EsquivableActual.GetBicho().GetMotor() != null)
 		{
 			// Clears the autotransfer sector first; it is then set again for each autotransfer
 			// sector an edge passes through.
 			m_EsquivableActual.GetBicho().GetMotor().EstasEnSectorAutotransfer(null);
 		}
-		for (uint num = 0u; num < cPolygonRegion.GetNEdges(); num++)
+		for (uint j = 0u; j < cPolygonRegion.GetNEdges(); j++)
 		{
-			TVector2 pPos = cPolygonRegion.GetEdge(num).vPos;
+			TVector2 pPos = cPolygonRegion.GetEdge(j).vPos;
 			TVector2 outValue = default(TVector2);
 			GlobalMembers.SubVector(ref outValue, pPos, pPos2);
 			int iIndexArista;
-			if (num == 0)
+			if (j == 0)
 			{
 				iIndexArista = (int)cPolygonRegion.GetNEdges() - 1;
 			}
 			else
 			{
-				iIndexArista = (int)num - 1;
+				iIndexArista = (int)j - 1;
 			}
 			TSector tSector2 = cMapa.FindSectorDirec(posicionCercana, pPos, sector);
-			bool flag2 = tSector2 != null;
-			if (flag)
+			bool haySector = tSector2 != null;
+			if (haySectorPrevio)
 			{
 				if (tSector.EsAutoTransferVehiculos() && m_EsquivableActual.GetBicho() != null && m_EsquivableActual.GetBicho().GetMotor() != null)
 				{
@@ -517,7 +517,7 @@ public class CCreadorTramosPared
 					CortaAristaConPared(pPos2, outValue, (uint)iIndexArista, m_Tl_CalculaLambdasParedesVolumenPoligonal.GetPared(), bSalida: true);
 				}
 			}
-			else if (flag2)
+			else if (haySector)
 			{
 				if (tSector2.EsAutoTransferVehiculos() && m_EsquivableActual.GetBicho() != null && m_EsquivableActual.GetBicho().GetMotor() != null)
 				{
@@ -547,7 +547,7 @@ public class CCreadorTramosPared
 			}
 			tSector = tSector2;
 			pPos2 = pPos;
-			flag = flag2;
+			haySectorPrevio = haySector;
 		}
 		// The dodgeable's own sector is registered even when no edge lies in it, for example a
 		// polygon entirely inside one sector.
@@ -557,7 +557,7 @@ public class CCreadorTramosPared
 		}
 		TSector[] m_paElementos = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.m_paElementos;
 		int i = 0;
-		for (int num2 = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.Cuenta(); i < num2; i++)
+		for (int count = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.Cuenta(); i < count; i++)
 		{
 			TSector tSector3 = m_paElementos[i];
 			if (!tSector3.EstaVisitado())
@@ -581,26 +581,26 @@ public class CCreadorTramosPared
 		}
 		CDynamicSet<TSector> cDynamicSet = new CDynamicSet<TSector>(8);
 		float radio = cVolColisionCilindro.GetRadio();
-		float num = radio * radio;
-		TSector[] array = new TSector[20];
-		uint num2 = 0u;
-		uint num3 = 0u;
-		array[num2++] = _tVol.GetSector();
-		while (num3 < num2)
+		float radioCuadrado = radio * radio;
+		TSector[] aPendientes = new TSector[20];
+		uint numEncolados = 0u;
+		uint numVisitados = 0u;
+		aPendientes[numEncolados++] = _tVol.GetSector();
+		while (numVisitados < numEncolados)
 		{
-			TSector tSector = array[num3++];
+			TSector tSector = aPendientes[numVisitados++];
 			if (tSector.EstaVisitado())
 			{
 				continue;
 			}
 			tSector.SetVisitado();
 			ConsideraBichoEsquivableSobreSector(_tVol, tSector);
-			for (uint num4 = 0u; num4 < tSector.GetNumParedes(); num4++)
+			for (uint j = 0u; j < tSector.GetNumParedes(); j++)
 			{
-				TPared tPared = tSector.GetPared(num4);
+				TPared tPared = tSector.GetPared(j);
 				// Same coverage rule as the polygon case: a wall inside the circle gets an empty
 				// stretch set.
-				if (CVolColision.SiPuntoDentroDeCirculo(tPared.GetCoordInicial(), _tVol.GetPosicion(), num) && CVolColision.SiPuntoDentroDeCirculo(tPared.GetCoordFinal(), _tVol.GetPosicion(), num))
+				if (CVolColision.SiPuntoDentroDeCirculo(tPared.GetCoordInicial(), _tVol.GetPosicion(), radioCuadrado) && CVolColision.SiPuntoDentroDeCirculo(tPared.GetCoordFinal(), _tVol.GetPosicion(), radioCuadrado))
 				{
 					if (tPared.pConjuntoTramosPasables == null)
 					{
@@ -627,14 +627,14 @@ public class CCreadorTramosPared
 					{
 						AnadeLambdaVolumen(tPared, px2, bSalida: true);
 					}
-					array[num2++] = tPared.GetOtroSector();
+					aPendientes[numEncolados++] = tPared.GetOtroSector();
 				}
 			}
 		}
-		array = null;
+		aPendientes = null;
 		TSector[] m_paElementos = cDynamicSet.m_paElementos;
 		int i = 0;
-		for (int num5 = cDynamicSet.Cuenta(); i < num5; i++)
+		for (int count = cDynamicSet.Cuenta(); i < count; i++)
 		{
 			TSector tSector2 = m_paElementos[i];
 			if (!tSector2.EstaVisitado())
@@ -716,9 +716,9 @@ public class CCreadorTramosPared
 	private void AgrupaTramosConectables(TSector pSector)
 	{
 		uint pGrupoActual = 1u;
-		for (uint num = 0u; num < pSector.GetNumParedes(); num++)
+		for (uint i = 0u; i < pSector.GetNumParedes(); i++)
 		{
-			TPared tPared = pSector.GetPared(num);
+			TPared tPared = pSector.GetPared(i);
 			if (tPared.pConjuntoTramosPasables == null)
 			{
 				tPared.pConjuntoTramosPasables = new CDynamicSet<TTramoPared>(1);
@@ -749,15 +749,15 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void CalculaTramosPared(TParedAfectada ParedAfectada)
 	{
-		int num = 0;
+		int numTramos = 0;
 		TPared pPared = ParedAfectada.pPared;
 		CDynamicSet<TLambdaPared> cDynamicSet = ParedAfectada.pConjuntoLambdas;
 		// The walk below assumes ascending lambda order.
 		SortLambdas(cDynamicSet);
-		int num2 = 0;
+		int iLambda = 0;
 		TLambdaPared tLambdaPared;
-		int num3 = cDynamicSet.Cuenta();
-		if (!cDynamicSet.GetElem(num2).bLambdaComienzoTramo)
+		int numRestantes = cDynamicSet.Cuenta();
+		if (!cDynamicSet.GetElem(iLambda).bLambdaComienzoTramo)
 		{
 			LambdaInicialPared.bLambdaComienzoTramo = true;
 			LambdaInicialPared.fLambda = 0f;
@@ -765,25 +765,25 @@ public class CCreadorTramosPared
 		}
 		else
 		{
-			tLambdaPared = cDynamicSet.GetElem(num2);
-			num2++;
-			num3--;
+			tLambdaPared = cDynamicSet.GetElem(iLambda);
+			iLambda++;
+			numRestantes--;
 		}
-		while (num3 > 0)
+		while (numRestantes > 0)
 		{
 			if (tLambdaPared.bLambdaComienzoTramo)
 			{
 				TTramoPared tTramoPared2 = new TTramoPared();
 				GlobalMembers.AddScaledVector(ref tTramoPared2.PosIni, pPared.GetCoordInicial(), pPared.VecPared, tLambdaPared.fLambda);
-				GlobalMembers.AddScaledVector(ref tTramoPared2.PosFin, pPared.GetCoordInicial(), pPared.VecPared, cDynamicSet.GetElem(num2).fLambda);
+				GlobalMembers.AddScaledVector(ref tTramoPared2.PosFin, pPared.GetCoordInicial(), pPared.VecPared, cDynamicSet.GetElem(iLambda).fLambda);
 				tTramoPared2.ExtremoInicial.Init(tLambdaPared.EnteResponsable);
 				tTramoPared2.iIndexAristaPolyIni = tLambdaPared.iIndiceAristaPoly;
 				if (tTramoPared2.ExtremoInicial.IsOk() && tTramoPared2.iIndexAristaPolyIni != -1)
 				{
 					CalcPuntosArista(tTramoPared2.ExtremoInicial, tTramoPared2.iIndexAristaPolyIni, ref tTramoPared2.vec2PuntoInteriorInicio, ref tTramoPared2.vec2PuntoExteriorInicio);
 				}
-				tTramoPared2.ExtremoFinal.Init(cDynamicSet.GetElem(num2).EnteResponsable);
-				tTramoPared2.iIndexAristaPolyFin = cDynamicSet.GetElem(num2).iIndiceAristaPoly;
+				tTramoPared2.ExtremoFinal.Init(cDynamicSet.GetElem(iLambda).EnteResponsable);
+				tTramoPared2.iIndexAristaPolyFin = cDynamicSet.GetElem(iLambda).iIndiceAristaPoly;
 				if (tTramoPared2.ExtremoFinal.IsOk() && tTramoPared2.iIndexAristaPolyFin != -1)
 				{
 					// The outer and inner arguments are swapped compared with the start point,
@@ -791,11 +791,11 @@ public class CCreadorTramosPared
 					CalcPuntosArista(tTramoPared2.ExtremoFinal, tTramoPared2.iIndexAristaPolyFin, ref tTramoPared2.vec2PuntoExteriorFin, ref tTramoPared2.vec2PuntoInteriorFin);
 				}
 				tTramoPared2.uIdGrupo = 0u;
-				TablaTramosPared[num++] = tTramoPared2;
+				TablaTramosPared[numTramos++] = tTramoPared2;
 			}
-			tLambdaPared = cDynamicSet.GetElem(num2);
-			num2++;
-			num3--;
+			tLambdaPared = cDynamicSet.GetElem(iLambda);
+			iLambda++;
+			numRestantes--;
 		}
 		if (tLambdaPared.bLambdaComienzoTramo)
 		{
@@ -811,11 +811,11 @@ public class CCreadorTramosPared
 			tTramoPared4.ExtremoFinal.Init();
 			tTramoPared4.iIndexAristaPolyFin = -1;
 			tTramoPared4.uIdGrupo = 0u;
-			TablaTramosPared[num++] = tTramoPared4;
+			TablaTramosPared[numTramos++] = tTramoPared4;
 		}
-		CDynamicSet<TTramoPared> cDynamicSet2 = new CDynamicSet<TTramoPared>(num);
+		CDynamicSet<TTramoPared> cDynamicSet2 = new CDynamicSet<TTramoPared>(numTramos);
 		pPared.pConjuntoTramosPasables = cDynamicSet2;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < numTramos; i++)
 		{
 			cDynamicSet2.Inserta(TablaTramosPared[i]);
 		}
@@ -831,7 +831,7 @@ public class CCreadorTramosPared
 		int piIndiceTramoBusqueda = 0;
 		TPared pPared = pSector.GetParedes()[0];
 		TPared pPared2 = null;
-		for (uint num = 0u; num < pSector.GetNumParedes(); num++)
+		for (uint i = 0u; i < pSector.GetNumParedes(); i++)
 		{
 			if (pPared2 != null)
 			{
@@ -854,25 +854,25 @@ public class CCreadorTramosPared
 			return;
 		}
 		pPared = ppParedBusqueda;
-		int num2 = piIndiceTramoBusqueda;
+		int iTramo = piIndiceTramoBusqueda;
 		do
 		{
 			uint uIdGrupo = tTramoPared.uIdGrupo;
 			tTramoPared.uIdGrupo = puSiguienteGrupo;
-			ObtieneSiguienteParedYTramo(ref pPared, ref num2);
-			while ((pPared != ppParedBusqueda || piIndiceTramoBusqueda != num2) && !tTramoPared.ExtremoFinal.EsIgualQue(_tVolEsq))
+			ObtieneSiguienteParedYTramo(ref pPared, ref iTramo);
+			while ((pPared != ppParedBusqueda || piIndiceTramoBusqueda != iTramo) && !tTramoPared.ExtremoFinal.EsIgualQue(_tVolEsq))
 			{
-				tTramoPared = pPared.pConjuntoTramosPasables.GetpElem(num2);
+				tTramoPared = pPared.pConjuntoTramosPasables.GetpElem(iTramo);
 				if (tTramoPared.uIdGrupo == uIdGrupo)
 				{
 					tTramoPared.uIdGrupo = puSiguienteGrupo;
 				}
-				ObtieneSiguienteParedYTramo(ref pPared, ref num2);
+				ObtieneSiguienteParedYTramo(ref pPared, ref iTramo);
 			}
 			puSiguienteGrupo++;
-			tTramoPared = BuscaInicioGrupoBicho(ref pPared, ref num2, ppParedBusqueda, piIndiceTramoBusqueda, _tVolEsq);
+			tTramoPared = BuscaInicioGrupoBicho(ref pPared, ref iTramo, ppParedBusqueda, piIndiceTramoBusqueda, _tVolEsq);
 		}
-		while (tTramoPared != null && (pPared != ppParedBusqueda || piIndiceTramoBusqueda != num2));
+		while (tTramoPared != null && (pPared != ppParedBusqueda || piIndiceTramoBusqueda != iTramo));
 	}
 
 	/// <summary>
@@ -883,21 +883,21 @@ public class CCreadorTramosPared
 	private TTramoPared BuscaInicioGrupoBicho(ref TPared ppParedBusqueda, ref int piIndiceTramoBusqueda, TPared pPrimeraParedConTramo, int iIndicePrimerTramo, TAlgoEsquivable _tVolEsq)
 	{
 		TTramoPared tTramoPared = ppParedBusqueda.pConjuntoTramosPasables.GetpElem(piIndiceTramoBusqueda);
-		bool flag = tTramoPared.ExtremoInicial.EsIgualQue(_tVolEsq);
-		if (!flag)
+		bool encontrado = tTramoPared.ExtremoInicial.EsIgualQue(_tVolEsq);
+		if (!encontrado)
 		{
 			ObtieneSiguienteParedYTramo(ref ppParedBusqueda, ref piIndiceTramoBusqueda);
-			while (!flag && (piIndiceTramoBusqueda != iIndicePrimerTramo || pPrimeraParedConTramo != ppParedBusqueda))
+			while (!encontrado && (piIndiceTramoBusqueda != iIndicePrimerTramo || pPrimeraParedConTramo != ppParedBusqueda))
 			{
 				tTramoPared = ppParedBusqueda.pConjuntoTramosPasables.GetpElem(piIndiceTramoBusqueda);
-				flag = tTramoPared.ExtremoInicial.EsIgualQue(_tVolEsq);
-				if (!flag)
+				encontrado = tTramoPared.ExtremoInicial.EsIgualQue(_tVolEsq);
+				if (!encontrado)
 				{
 					ObtieneSiguienteParedYTramo(ref ppParedBusqueda, ref piIndiceTramoBusqueda);
 				}
 			}
 		}
-		if (!flag)
+		if (!encontrado)
 		{
 			return null;
 		}
@@ -910,11 +910,11 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void GeneraRestriccionesSector(TSector pSector)
 	{
-		uint[] array = new uint[10];
-		uint num = 0u;
-		for (uint num2 = 0u; num2 < pSector.GetNumParedes(); num2++)
+		uint[] aIdGrupos = new uint[10];
+		uint numGrupos = 0u;
+		for (uint j = 0u; j < pSector.GetNumParedes(); j++)
 		{
-			CDynamicSet<TTramoPared> pConjuntoTramosPasables = pSector.GetPared(num2).pConjuntoTramosPasables;
+			CDynamicSet<TTramoPared> pConjuntoTramosPasables = pSector.GetPared(j).pConjuntoTramosPasables;
 			if (pConjuntoTramosPasables == null)
 			{
 				continue;
@@ -922,21 +922,21 @@ public class CCreadorTramosPared
 			for (int i = 0; i < pConjuntoTramosPasables.Cuenta(); i++)
 			{
 				TTramoPared pElem = pConjuntoTramosPasables.GetpElem(i);
-				bool flag = false;
-				for (uint num3 = 0u; num3 < num && !flag; num3++)
+				bool yaEsta = false;
+				for (uint k = 0u; k < numGrupos && !yaEsta; k++)
 				{
-					flag = array[num3] == pElem.uIdGrupo;
+					yaEsta = aIdGrupos[k] == pElem.uIdGrupo;
 				}
-				if (!flag)
+				if (!yaEsta)
 				{
-					array[num++] = pElem.uIdGrupo;
+					aIdGrupos[numGrupos++] = pElem.uIdGrupo;
 				}
 			}
 		}
 		pSector.m_pGruposTramos = new CDynamicSet<TInfoGrupoTramos>(1);
-		for (uint num4 = 0u; num4 < num; num4++)
+		for (uint l = 0u; l < numGrupos; l++)
 		{
-			GeneraRestriccionesGrupo(pSector, array[num4]);
+			GeneraRestriccionesGrupo(pSector, aIdGrupos[l]);
 		}
 	}
 
@@ -947,32 +947,32 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void GeneraRestriccionesGrupo(TSector pSector, uint uIdGrupo)
 	{
-		bool flag = false;
+		bool encontrado = false;
 		TTramoPared tTramoPared = null;
-		uint num = 0u;
-		int num2 = 0;
-		uint num3 = 0u;
+		uint numRestricciones = 0u;
+		int iRestriccion = 0;
+		uint iPared = 0u;
 		TPared tPared = pSector.GetPared(0u);
 		int pElem = -1;
-		while (!flag && num3 < pSector.GetNumParedes())
+		while (!encontrado && iPared < pSector.GetNumParedes())
 		{
-			tPared = pSector.GetPared(num3);
+			tPared = pSector.GetPared(iPared);
 			CDynamicSet<TTramoPared> pConjuntoTramosPasables = tPared.pConjuntoTramosPasables;
 			if (pConjuntoTramosPasables != null)
 			{
-				for (int i = 0; i < pConjuntoTramosPasables.Cuenta() && !flag; i++)
+				for (int i = 0; i < pConjuntoTramosPasables.Cuenta() && !encontrado; i++)
 				{
 					tTramoPared = pConjuntoTramosPasables.GetpElem(i);
-					flag = tTramoPared.uIdGrupo == uIdGrupo;
-					if (flag)
+					encontrado = tTramoPared.uIdGrupo == uIdGrupo;
+					if (encontrado)
 					{
 						pElem = i;
 					}
 				}
 			}
-			if (!flag)
+			if (!encontrado)
 			{
-				num3++;
+				iPared++;
 			}
 		}
 		_ = tTramoPared.PosIni;
@@ -989,12 +989,12 @@ public class CCreadorTramosPared
 			}
 			if (posFin.x != pElem2.PosIni.x || posFin.y != pElem2.PosIni.y)
 			{
-				M_Restricciones_GeneraRestriccionesGrupo[num2].P0.x = posFin.x;
-				M_Restricciones_GeneraRestriccionesGrupo[num2].P0.y = posFin.y;
-				M_Restricciones_GeneraRestriccionesGrupo[num2].P1.x = pElem2.PosIni.x;
-				M_Restricciones_GeneraRestriccionesGrupo[num2].P1.y = pElem2.PosIni.y;
-				num2++;
-				num++;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P0.x = posFin.x;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P0.y = posFin.y;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P1.x = pElem2.PosIni.x;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P1.y = pElem2.PosIni.y;
+				iRestriccion++;
+				numRestricciones++;
 			}
 			posFin = pElem2.PosFin;
 		}
@@ -1003,14 +1003,14 @@ public class CCreadorTramosPared
 		tInfoGrupoTramos.uIdGrupo = uIdGrupo;
 		// The map's visit number is recorded with the group.
 		tInfoGrupoTramos.uNumVisita = pSector.GetMapa().GetNumVisita();
-		tInfoGrupoTramos.uNumRestricciones = num;
-		if (num > 0)
+		tInfoGrupoTramos.uNumRestricciones = numRestricciones;
+		if (numRestricciones > 0)
 		{
-			tInfoGrupoTramos.pRestricciones = Arrays.NewArray<TSegmento2>(num);
-			for (uint num4 = 0u; num4 < num; num4++)
+			tInfoGrupoTramos.pRestricciones = Arrays.NewArray<TSegmento2>(numRestricciones);
+			for (uint j = 0u; j < numRestricciones; j++)
 			{
-				tInfoGrupoTramos.pRestricciones[num4].P0 = M_Restricciones_GeneraRestriccionesGrupo[num4].P0;
-				tInfoGrupoTramos.pRestricciones[num4].P1 = M_Restricciones_GeneraRestriccionesGrupo[num4].P1;
+				tInfoGrupoTramos.pRestricciones[j].P0 = M_Restricciones_GeneraRestriccionesGrupo[j].P0;
+				tInfoGrupoTramos.pRestricciones[j].P1 = M_Restricciones_GeneraRestriccionesGrupo[j].P1;
 			}
 		}
 		else
@@ -1066,7 +1066,7 @@ public class CCreadorTramosPared
 				CVolColision.CalcSectoresBajoVolumen(cBicho.GetVolColision(), cBicho.GetPos(), cBicho.GetSector(), cBicho.GetAngulo(), m_tempSectorSet);
 				TSector[] m_paElementos = m_tempSectorSet.m_paElementos;
 				int i = 0;
-				for (int num = m_tempSectorSet.Cuenta(); i < num; i++)
+				for (int count = m_tempSectorSet.Cuenta(); i < count; i++)
 				{
 					TSector tSector = m_paElementos[i];
 					if (tSector.m_pEntesEsquivables != null)
@@ -1090,7 +1090,7 @@ public class CCreadorTramosPared
 				CVolColision.CalcSectoresBajoVolumen(cBicho2.GetVolColision(), cBicho2.GetPos(), cBicho2.GetSector(), cBicho2.GetAngulo(), m_tempSectorSet);
 				TSector[] m_paElementos2 = m_tempSectorSet.m_paElementos;
 				int j = 0;
-				for (int num2 = m_tempSectorSet.Cuenta(); j < num2; j++)
+				for (int count = m_tempSectorSet.Cuenta(); j < count; j++)
 				{
 					TSector tSector2 = m_paElementos2[j];
 					if (tSector2.m_pEntesEsquivables != null)
@@ -1120,9 +1120,9 @@ public class CCreadorTramosPared
 					CPolygonRegion2 cPolygonRegion = ((CVolColisionPoligonal)tVolColEspecial.pVolCol).GetPolyMundo(tVolColEspecial.vPos, tVolColEspecial.tAng);
 					TSector tSector3 = null;
 					CMapa cMapa = tVolColEspecial.pSectorSecundario.GetMapa();
-					for (uint num3 = 0u; num3 < cPolygonRegion.GetNEdges() && tSector3 == null; num3++)
+					for (uint n = 0u; n < cPolygonRegion.GetNEdges() && tSector3 == null; n++)
 					{
-						tSector3 = cMapa.FindSectorDirec(tVolColEspecial.vPosSecundaria, cPolygonRegion.GetVertex(num3), tVolColEspecial.pSectorSecundario);
+						tSector3 = cMapa.FindSectorDirec(tVolColEspecial.vPosSecundaria, cPolygonRegion.GetVertex(n), tVolColEspecial.pSectorSecundario);
 					}
 					if (tSector3 != null)
 					{
@@ -1130,8 +1130,8 @@ public class CCreadorTramosPared
 					}
 				}
 				TSector[] m_paElementos3 = m_tempSectorSet.m_paElementos;
-				int num4 = m_tempSectorSet.Cuenta();
-				for (int k = 0; k < num4; k++)
+				int numSectores = m_tempSectorSet.Cuenta();
+				for (int k = 0; k < numSectores; k++)
 				{
 					TSector tSector4 = m_paElementos3[k];
 					if (tSector4.m_pEntesEsquivables != null)
@@ -1155,7 +1155,7 @@ public class CCreadorTramosPared
 				CVolColision.CalcSectoresBajoVolumen(tVolColEspecial2.pVolCol, tVolColEspecial2.vPos, tVolColEspecial2.pSector, tVolColEspecial2.tAng, m_tempSectorSet);
 				TSector[] m_paElementos4 = m_tempSectorSet.m_paElementos;
 				int l = 0;
-				for (int num5 = m_tempSectorSet.Cuenta(); l < num5; l++)
+				for (int count = m_tempSectorSet.Cuenta(); l < count; l++)
 				{
 					TSector tSector5 = m_paElementos4[l];
 					if (tSector5.m_pEntesEsquivables != null)
@@ -1175,31 +1175,31 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void SortLambdas(CDynamicSet<TLambdaPared> pLambdasPared)
 	{
-		int num = pLambdasPared.Cuenta();
-		if (num <= 1)
+		int numLambdas = pLambdasPared.Cuenta();
+		if (numLambdas <= 1)
 		{
 			return;
 		}
-		for (int i = 0; i < num - 1; i++)
+		for (int i = 0; i < numLambdas - 1; i++)
 		{
-			float num2 = 1E+08f;
+			float fMinLambda = 1E+08f;
 			TLambdaPared pElem = pLambdasPared.GetpElem(i);
-			int num3 = i;
-			for (int j = i; j < num; j++)
+			int iMin = i;
+			for (int j = i; j < numLambdas; j++)
 			{
 				TLambdaPared pElem2 = pLambdasPared.GetpElem(j);
-				if (pElem2.fLambda < num2)
+				if (pElem2.fLambda < fMinLambda)
 				{
-					num2 = pElem2.fLambda;
-					num3 = j;
+					fMinLambda = pElem2.fLambda;
+					iMin = j;
 				}
 			}
-			if (num3 == i)
+			if (iMin == i)
 			{
 				continue;
 			}
-			TLambdaPared elem = pLambdasPared.GetElem(num3);
-			pLambdasPared.SetElem(num3, pElem);
+			TLambdaPared elem = pLambdasPared.GetElem(iMin);
+			pLambdasPared.SetElem(iMin, pElem);
 			pLambdasPared.SetElem(i, elem);
 		}
 	}
@@ -1244,7 +1244,7 @@ public class CCreadorTramosPared
 	{
 		CBicho[] m_paElementos = pBichosIn.m_paElementos;
 		int i = 0;
-		for (int num = pBichosIn.Cuenta(); i < num; i++)
+		for (int count = pBichosIn.Cuenta(); i < count; i++)
 		{
 			CBicho cBicho = m_paElementos[i];
 			m_TSector_Iter.Set(cBicho.GetpListaSectoresTrameados(), true);
@@ -1266,7 +1266,7 @@ public class CCreadorTramosPared
 	{
 		TVolColEspecial[] m_paElementos = pVolEspIn.m_paElementos;
 		int i = 0;
-		for (int num = pVolEspIn.Cuenta(); i < num; i++)
+		for (int count = pVolEspIn.Cuenta(); i < count; i++)
 		{
 			TVolColEspecial tVolColEspecial = m_paElementos[i];
 			m_TSector_Iter.Set(tVolColEspecial.SectoresTrameados, true);

@@ -89,8 +89,8 @@ public class CFiltroAnimadorCamionJapo : CFiltroAnimador
     {
         m_pFiltroCamionJapo.SetJointCarroceria((uint)m_jointCarroceria);
         // Sends all six wheel joint IDs to the filter, with the same indices as m_JointRuedas.
-        for (uint num = 0u; num < 6u; num++)
-            m_pFiltroCamionJapo.SetJointRueda(num, (uint)m_JointRuedas[(int)num]);
+        for (uint i = 0u; i < 6u; i++)
+            m_pFiltroCamionJapo.SetJointRueda(i, (uint)m_JointRuedas[(int)i]);
     }
 
     public override CFiltroInfoRotacional GetFiltro()
@@ -164,8 +164,8 @@ public class CFiltroAnimadorCamionJapo : CFiltroAnimador
     private void BorraVars()
     {
         m_jointCarroceria = 0;
-        for (uint num = 0u; num < 6u; num++)
-            m_JointRuedas[(int)num] = 1;
+        for (uint i = 0u; i < 6u; i++)
+            m_JointRuedas[(int)i] = 1;
         m_pFiltroCamionJapo = null;
         m_FlagsModificadoresFiltro.ClearAll();
         m_v3EjeZ = TVector3.Zero;
@@ -235,10 +235,10 @@ public class CFiltroAnimadorCamionJapo : CFiltroAnimador
             if (m_FlagsModificadoresFiltro.IsSet(8u))
                 m_pFiltroCamionJapo.SetPlataforma(m_fElevaSuspension);
             // Only wheels marked in m_abSuspensionRuedas get their height applied again.
-            for (uint num = 0u; num < 6u; num++)
+            for (uint i = 0u; i < 6u; i++)
             {
-                if (m_abSuspensionRuedas[(int)num])
-                    m_pFiltroCamionJapo.SetSuspensionRueda(num, m_afSuspensionRuedas[(int)num]);
+                if (m_abSuspensionRuedas[(int)i])
+                    m_pFiltroCamionJapo.SetSuspensionRueda(i, m_afSuspensionRuedas[(int)i]);
             }
         }
         return 0;

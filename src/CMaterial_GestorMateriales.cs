@@ -126,10 +126,10 @@ public class CMaterial_GestorMateriales
 	public void RecalculaCheckSum()
 	{
 		m_uCheckSum = 0u;
-		for (uint num = 0u; num < m_uAlto; num++)
+		for (uint i = 0u; i < m_uAlto; i++)
 		{
-			uint num2 = num << 8;
-			for (uint num3 = 0u; num3 < m_uAncho; num3++)
+			uint num2 = i << 8;
+			for (uint j = 0u; j < m_uAncho; j++)
 			{
 				m_uCheckSum += m_pDatos[num2];
 				num2++;

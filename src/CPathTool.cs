@@ -1455,9 +1455,9 @@ public class CPathTool : ISavRWSerialise
 		float result = -1f;
 		if (pVolPoligonal != null)
 		{
-			for (uint num = 0u; num < pVolPoligonal.GetNumPuntos(); num++)
+			for (uint i = 0u; i < pVolPoligonal.GetNumPuntos(); i++)
 			{
-				float num2 = Math.Abs(pVolPoligonal.GetPuntos()[(int)num].y);
+				float num2 = Math.Abs(pVolPoligonal.GetPuntos()[(int)i].y);
 				if (num2 > result)
 				{
 					result = num2;

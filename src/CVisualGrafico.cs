@@ -69,8 +69,8 @@ public abstract class CVisualGrafico {
 		m_flags                      = FLAG_INITIALIZED;
 		m_enmTipoVisualGrafico       = TTipoVisualGrafico.VG_UNDEFINED;
 		m_bClipped                   = false;
-		for (uint num = 0u; num < 8u; num++) {
-			m_gfxRect[num].w = 0;
+		for (uint i = 0u; i < 8u; i++) {
+			m_gfxRect[i].w = 0;
 		}
 		m_v3Org                      = TVector3.Zero;
 		return 0;

@@ -201,10 +201,10 @@ public class CZonaSelPuertas : CZonaSeleccion
         array[3].y = array[0].y;
         array[3].z = array[0].z + m_fAltura;
         pPoly.Init(4u);
-        for (uint num = 0u; num < 4; num++)
+        for (uint i = 0u; i < 4; i++)
         {
-            PuntoDelanteNearPlane(pTrans, array[num], ref pntMapa);
-            pPoly.SetVertex(num, pntMapa);
+            PuntoDelanteNearPlane(pTrans, array[i], ref pntMapa);
+            pPoly.SetVertex(i, pntMapa);
         }
 
         return true;
@@ -327,9 +327,9 @@ public class CZonaSelPuertas : CZonaSeleccion
         float num4 = -9999f;
         float num5 = 9999f;
         float num6 = -9999f;
-        for (uint num7 = 0u; num7 < 6; num7++)
+        for (uint i = 0u; i < 6; i++)
         {
-            TVector3 tVector = _ppoly[num7];
+            TVector3 tVector = _ppoly[i];
             if (tVector.x > num2)
             {
                 num2 = tVector.x;
