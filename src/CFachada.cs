@@ -69,15 +69,15 @@ public class CFachada : ISavRWSerialise
         if ((pMsb != null) && (m_ListaBichosQuePoseo.Init() == 0) && (m_ListaPostInit.Init() == 0))
         {
             m_uId = (uint)pMsb.FindKeyedInt("ID", 0);
-            int num2;
+            int idEscenario;
             string key = pMsb.FindKeyedStr("ESC", "");
             if (key.Length > 0)
             {
                 m_bOk = false;
-                num2 = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(key);
-                if (num2 >= 0)
+                idEscenario = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(key);
+                if (idEscenario >= 0)
                 {
-                    m_uEscenario = (uint)num2;
+                    m_uEscenario = (uint)idEscenario;
                     m_bOk = true;
                 }
             }
@@ -194,9 +194,9 @@ public class CFachada : ISavRWSerialise
         TVector2 tvector2;
         tvector = new TVector2();
         tvector2 = new TVector2();
-        int num = 0;
+        int iAristaTejado = 0;
         m_pFachadaMap.Mundo3D2Local2D(pBicho.m_DescPos.Posicion, ref tvector);
-        m_pFachadaMap.CalcPuntoSalidaVertical(tvector, true, ref tvector2, ref num);
+        m_pFachadaMap.CalcPuntoSalidaVertical(tvector, true, ref tvector2, ref iAristaTejado);
         m_pFachadaMap.Local2D2Mundo3D(tvector2, ref pDestPos);
     }
     public bool PuntoPorEncimaDeFachada(TVector2 vPosMapa, CTransformacionMundo Transform, ref TVector3 pDestPosMundo)
@@ -253,7 +253,7 @@ public class CFachada : ISavRWSerialise
         TVector2 p2Arista;
         float pfLambdaP1P2;
         TVector2 vInterseccion;
-        uint num;
+        uint uPunto;
         bool ok;
         TElementoTejado telemtejado = null;
         v3MundoMenosZ = new TVector3();
@@ -269,12 +269,12 @@ public class CFachada : ISavRWSerialise
             TVector2 vSegmentoRectaVertical = new TVector2((v3MundoMasZ.x - v3MundoMenosZ.x), (v3MundoMasZ.y - v3MundoMenosZ.y));
             TVector2 tvector = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
             ok = false;
-            // The loop only walks roof edges, from point 2 up to point n-1, so a hit on edge num
-            // maps to roof index num-2. It stops at the first edge the vertical line crosses.
-            for (num = 2; !ok && (num < (GetNumPuntos() - 1)); num++)
+            // The loop only walks roof edges, from point 2 up to point n-1, so a hit on edge uPunto
+            // maps to roof index uPunto-2. It stops at the first edge the vertical line crosses.
+            for (uPunto = 2; !ok && (uPunto < (GetNumPuntos() - 1)); uPunto++)
             {
-                v3MundoMenosZ = GetPunto(num);
-                v3MundoMasZ = GetPunto((num + 1));
+                v3MundoMenosZ = GetPunto(uPunto);
+                v3MundoMasZ = GetPunto((uPunto + 1));
                 p1Arista.x = v3MundoMenosZ.x;
                 p1Arista.y = v3MundoMenosZ.y;
                 p2Arista.x = v3MundoMasZ.x;
@@ -282,7 +282,7 @@ public class CFachada : ISavRWSerialise
                 if (UtilGeometry.GEOM_CalculateSegmentLineIntersection(p1Arista, p2Arista, tvector, vSegmentoRectaVertical, ref vInterseccion, ref pfLambdaP1P2))
                 {
                     ok = true;
-                    telemtejado = CalcElementoSobreFachadaByArista((num - 2));
+                    telemtejado = CalcElementoSobreFachadaByArista((uPunto - 2));
                     result = ((telemtejado != null) && (telemtejado.enmTipoElementoEnTejado == TTipoElementoEnTejado.ELEMENTO_VALLA));
                 }
             }
@@ -296,7 +296,7 @@ public class CFachada : ISavRWSerialise
         TVector3 v3MundoMasZ;
         float pfLambdaP1P2;
         TVector2 vInterseccion;
-        uint num;
+        uint uPunto;
         bool ok;
         TElementoTejado telemtejado = null;
         v3MundoMenosZ = new TVector3();
@@ -310,16 +310,16 @@ public class CFachada : ISavRWSerialise
             TVector2 vSegmentoRectaVertical = new TVector2((v3MundoMasZ.x - v3MundoMenosZ.x), (v3MundoMasZ.y - v3MundoMenosZ.y));
             TVector2 tvector = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
             ok = false;
-            for (num = 2; !ok && (num < (GetNumPuntos() - 1)); num++)
+            for (uPunto = 2; !ok && (uPunto < (GetNumPuntos() - 1)); uPunto++)
             {
-                v3MundoMenosZ = GetPunto(num);
-                v3MundoMasZ = GetPunto((num + 1));
+                v3MundoMenosZ = GetPunto(uPunto);
+                v3MundoMasZ = GetPunto((uPunto + 1));
                 TVector2 p1Arista = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
                 TVector2 p2Arista = new TVector2(v3MundoMasZ.x, v3MundoMasZ.y);
                 if (UtilGeometry.GEOM_CalculateSegmentLineIntersection(p1Arista, p2Arista, tvector, vSegmentoRectaVertical, ref vInterseccion, ref pfLambdaP1P2))
                 {
                     ok = true;
-                    telemtejado = CalcElementoSobreFachadaByArista(num - 2);
+                    telemtejado = CalcElementoSobreFachadaByArista(uPunto - 2);
                     result = ((telemtejado != null) && (telemtejado.enmTipoElementoEnTejado == TTipoElementoEnTejado.ELEMENTO_SALIDA));
                 }
             }
@@ -451,23 +451,23 @@ public class CFachada : ISavRWSerialise
         m_aListaParedesDer = _pRW.savSerialiseArray<TParedFachada>(m_aListaParedesDer);
         if (_pRW.IsWriting())
         {
-            for (uint num = 0; num < m_uNumElementosTejado; num += 1)
+            for (uint i = 0; i < m_uNumElementosTejado; i += 1)
             {
-                _pRW.savType(m_paElementosTejado[num].uAristaTejadoEnLaQueEsta);
-                _pRW.savType((byte)m_paElementosTejado[num].enmTipoElementoEnTejado);
-                TTipoElementoEnTejado tfachada = m_paElementosTejado[num].enmTipoElementoEnTejado;
+                _pRW.savType(m_paElementosTejado[i].uAristaTejadoEnLaQueEsta);
+                _pRW.savType((byte)m_paElementosTejado[i].enmTipoElementoEnTejado);
+                TTipoElementoEnTejado tfachada = m_paElementosTejado[i].enmTipoElementoEnTejado;
                 if (tfachada != TTipoElementoEnTejado.ELEMENTO_SALIDA)
                 {
                     if (tfachada == TTipoElementoEnTejado.ELEMENTO_VALLA)
                     {
-                        _pRW.savPtr((CBicho)m_paElementosTejado[num].pElementoDelTejado);
+                        _pRW.savPtr((CBicho)m_paElementosTejado[i].pElementoDelTejado);
                         continue;
                     }
                     if (tfachada != TTipoElementoEnTejado.ELEMENTO_CANALON)
                     {
                         continue;
                     }
-                    _pRW.savPtr((CCable)m_paElementosTejado[num].pElementoDelTejado);
+                    _pRW.savPtr((CCable)m_paElementosTejado[i].pElementoDelTejado);
                     continue;
                 }
             }
@@ -481,11 +481,11 @@ public class CFachada : ISavRWSerialise
                 m_paElementosTejado = Arrays.NewArray<CFachada.TElementoTejado>(m_uNumElementosTejado);
                 if (m_paElementosTejado != null)
                 {
-                    for (uint num2 = 0; num2 < m_uNumElementosTejado; num2 += 1)
+                    for (uint j = 0; j < m_uNumElementosTejado; j += 1)
                     {
-                        m_paElementosTejado[num2].uAristaTejadoEnLaQueEsta = _pRW.savType(0u);
-                        m_paElementosTejado[num2].enmTipoElementoEnTejado = (TTipoElementoEnTejado)_pRW.savType((byte)0);
-                        TTipoElementoEnTejado enmTipoElementoEnTejado = m_paElementosTejado[num2].enmTipoElementoEnTejado;
+                        m_paElementosTejado[j].uAristaTejadoEnLaQueEsta = _pRW.savType(0u);
+                        m_paElementosTejado[j].enmTipoElementoEnTejado = (TTipoElementoEnTejado)_pRW.savType((byte)0);
+                        TTipoElementoEnTejado enmTipoElementoEnTejado = m_paElementosTejado[j].enmTipoElementoEnTejado;
                         if (enmTipoElementoEnTejado != TTipoElementoEnTejado.ELEMENTO_SALIDA)
                         {
                             if (enmTipoElementoEnTejado != TTipoElementoEnTejado.ELEMENTO_VALLA)
@@ -495,19 +495,19 @@ public class CFachada : ISavRWSerialise
                                     continue;
                                 }
                                 CCable cCable = _pRW.savPtr((CCable)null);
-                                m_paElementosTejado[num2].pElementoDelTejado = cCable;
+                                m_paElementosTejado[j].pElementoDelTejado = cCable;
                                 continue;
                             }
                             else
                             {
                                 CBicho cBicho = _pRW.savPtr((CBicho)null);
-                                m_paElementosTejado[num2].pElementoDelTejado = cBicho;
+                                m_paElementosTejado[j].pElementoDelTejado = cBicho;
                                 continue;
                             }
                         }
                         else
                         {
-                            m_paElementosTejado[num2].pElementoDelTejado = null;
+                            m_paElementosTejado[j].pElementoDelTejado = null;
                         }
                     }
                 }
@@ -703,11 +703,11 @@ public class CFachada : ISavRWSerialise
 
         {
             CBicho bichoPorElemento;
-            for (uint num = 0; num < m_uNumElementosTejado; num += 1)
+            for (uint i = 0; i < m_uNumElementosTejado; i += 1)
             {
-                if (m_paElementosTejado[num].enmTipoElementoEnTejado == TTipoElementoEnTejado.ELEMENTO_VALLA)
+                if (m_paElementosTejado[i].enmTipoElementoEnTejado == TTipoElementoEnTejado.ELEMENTO_VALLA)
                 {
-                    bichoPorElemento = (CBicho)m_paElementosTejado[num].pElementoDelTejado;
+                    bichoPorElemento = (CBicho)m_paElementosTejado[i].pElementoDelTejado;
                     TInfoValla tinfovalla = ((bichoPorElemento != null) ? ((TInfoValla)bichoPorElemento.GetInfoEspecial()) : null);
                     if (tinfovalla != null)
                     {
@@ -725,13 +725,13 @@ public class CFachada : ISavRWSerialise
     /// </summary>
     public void PostCarga()
     {
-        for (uint num = 0; num < m_uNumParedesIzquierdas; num += 1)
+        for (uint i = 0; i < m_uNumParedesIzquierdas; i += 1)
         {
-            m_aListaParedesIz[num].pDestFachada = Globals.g_pMundo.FindFachadaPorId(m_aListaParedesIz[num].uIdDestFachada);
+            m_aListaParedesIz[i].pDestFachada = Globals.g_pMundo.FindFachadaPorId(m_aListaParedesIz[i].uIdDestFachada);
         }
-        for (uint num2 = 0; num2 < m_uNumParedesDerechas; num2 += 1)
+        for (uint j = 0; j < m_uNumParedesDerechas; j += 1)
         {
-            m_aListaParedesDer[num2].pDestFachada = Globals.g_pMundo.FindFachadaPorId(m_aListaParedesDer[num2].uIdDestFachada);
+            m_aListaParedesDer[j].pDestFachada = Globals.g_pMundo.FindFachadaPorId(m_aListaParedesDer[j].uIdDestFachada);
         }
     }
     public void SetNumVisita(uint uVal)
@@ -748,20 +748,20 @@ public class CFachada : ISavRWSerialise
         if (IsOk())
         {
             m_uIdGrupo = uId;
-            for (uint num = 0; num < m_uNumParedesIzquierdas; num += 1)
+            for (uint i = 0; i < m_uNumParedesIzquierdas; i += 1)
             {
-                if (!m_aListaParedesIz[num].pDestFachada.EstaVisitada())
+                if (!m_aListaParedesIz[i].pDestFachada.EstaVisitada())
                 {
-                    m_aListaParedesIz[num].pDestFachada.SetVisitada();
-                    m_aListaParedesIz[num].pDestFachada.AsociaIdGrupoAJerarquia(uId);
+                    m_aListaParedesIz[i].pDestFachada.SetVisitada();
+                    m_aListaParedesIz[i].pDestFachada.AsociaIdGrupoAJerarquia(uId);
                 }
             }
-            for (uint num2 = 0; num2 < m_uNumParedesDerechas; num2 += 1)
+            for (uint j = 0; j < m_uNumParedesDerechas; j += 1)
             {
-                if (!m_aListaParedesDer[num2].pDestFachada.EstaVisitada())
+                if (!m_aListaParedesDer[j].pDestFachada.EstaVisitada())
                 {
-                    m_aListaParedesDer[num2].pDestFachada.SetVisitada();
-                    m_aListaParedesDer[num2].pDestFachada.AsociaIdGrupoAJerarquia(uId);
+                    m_aListaParedesDer[j].pDestFachada.SetVisitada();
+                    m_aListaParedesDer[j].pDestFachada.AsociaIdGrupoAJerarquia(uId);
                 }
             }
         }
@@ -1055,13 +1055,13 @@ public class CFachada : ISavRWSerialise
                 numparedes = (bHaciaLaDerecha ? m_uNumParedesDerechas : m_uNumParedesIzquierdas);
                 cFachadaDest = null;
                 // intentamos ver si hay conexión entre fachadas
-                for (uint num2 = 0; (cFachadaDest == null) && (num2 < numparedes); num2 += 1)
+                for (uint i = 0; (cFachadaDest == null) && (i < numparedes); i += 1)
                 {
                     // The first linked wall whose height range holds the exit point's z is chosen.
                     // Walls with an unresolved facade are skipped.
-                    if (Base.BETWEENi(pv3DestNueva.z, paradesp[num2].p0.z, paradesp[num2].p1.z) && (paradesp[num2].pDestFachada != null))
+                    if (Base.BETWEENi(pv3DestNueva.z, paradesp[i].p0.z, paradesp[i].p1.z) && (paradesp[i].pDestFachada != null))
                     {
-                        cFachadaDest = paradesp[num2].pDestFachada;
+                        cFachadaDest = paradesp[i].pDestFachada;
                     }
                 }
                 // si existe conexión, completamos el proceso de cambio de fachada.
@@ -1375,8 +1375,8 @@ public class CFachada : ISavRWSerialise
         lup = new TVector3();
         rdown = new TVector3();
         CLinkedListPtr<CBicho> cListaTemp = new CLinkedListPtr<CBicho>();
-        var flag = false;
-        var flag2 = false;
+        var bajo = false;
+        var bichoAPostInicializar = false;
         var pidrectapi = -1;
 
         if ((pMsb != null) && ((cMsbRects = pMsb?.FindKey("RECTANGULOS")) != null))
@@ -1391,7 +1391,7 @@ public class CFachada : ISavRWSerialise
                     cMsbRect = cMsbRects.GetByIndex((int)r);
                     cMsbRect.FindKeyedVector3("SUPERIOR_IZQUIERDA", ref lup, TVector3.Zero);
                     cMsbRect.FindKeyedVector3("INFERIOR_DERECHA", ref rdown, TVector3.Zero);
-                    flag = cMsbRect.FindKeyedBool("BAJO", false);
+                    bajo = cMsbRect.FindKeyedBool("BAJO", false);
                     cMsbBichosAsociados = cMsbRect.FindKey("BICHOS_ASOCIADOS");
                     if ((cMsbBichosAsociados != null) && (cMsbBichosAsociados.GetNumIndexed() > 0))
                     {
@@ -1402,12 +1402,12 @@ public class CFachada : ISavRWSerialise
                         for (bb = 0; (resultado && (bb < numbichos)); bb += 1)
                         {
                             var token = cMsbBichosAsociados.GetByIndex((int)bb).GetStr();
-                            resultado = AsociaBichoARectangulo(token, ref flag2, cListaTemp, flag, lup, rdown);
+                            resultado = AsociaBichoARectangulo(token, ref bichoAPostInicializar, cListaTemp, bajo, lup, rdown);
                         }
                         // The shared rectangle is created only when no token was deferred. A
                         // deferred token has already had its own rectangle made by
                         // AsociaBichoARectangulo.
-                        if (resultado && !flag2)
+                        if (resultado && !bichoAPostInicializar)
                         {
                             // A rectangle holding any door is always created down to the ground,
                             // whatever BAJO says.
@@ -1417,7 +1417,7 @@ public class CFachada : ISavRWSerialise
                             }
                             else
                             {
-                                if (flag)
+                                if (bajo)
                                 {
                                     pidrectapi = (int)(m_pFachadaMap.CreaRectanguloBajo(lup, rdown));
                                 }
@@ -1430,7 +1430,7 @@ public class CFachada : ISavRWSerialise
                     }
                     else
                     {
-                        if (flag)
+                        if (bajo)
                         {
                             pidrectapi = (int)(m_pFachadaMap.CreaRectanguloBajo(lup, rdown));
                         }
@@ -1452,30 +1452,30 @@ public class CFachada : ISavRWSerialise
                     {
                         if (resultado)
                         {
-                            resultado = AsociaBichoARectangulo("C_VE_CZM06_04", ref flag2, cListaTemp, flag, lup, rdown);
+                            resultado = AsociaBichoARectangulo("C_VE_CZM06_04", ref bichoAPostInicializar, cListaTemp, bajo, lup, rdown);
                         }
                         if (resultado)
                         {
-                            resultado = AsociaBichoARectangulo("C_VE_CZM06_03", ref flag2, cListaTemp, flag, lup, rdown);
+                            resultado = AsociaBichoARectangulo("C_VE_CZM06_03", ref bichoAPostInicializar, cListaTemp, bajo, lup, rdown);
                         }
                         if (resultado)
                         {
-                            resultado = AsociaBichoARectangulo("C_VE_CZM05_02", ref flag2, cListaTemp, flag, lup, rdown);
+                            resultado = AsociaBichoARectangulo("C_VE_CZM05_02", ref bichoAPostInicializar, cListaTemp, bajo, lup, rdown);
                         }
                         if (resultado)
                         {
-                            resultado = AsociaBichoARectangulo("C_VE_CZM05_01", ref flag2, cListaTemp, flag, lup, rdown);
+                            resultado = AsociaBichoARectangulo("C_VE_CZM05_01", ref bichoAPostInicializar, cListaTemp, bajo, lup, rdown);
                         }
                     }
                     else if (GetId() == 10)
                     {
                         if (resultado)
                         {
-                            resultado = AsociaBichoARectangulo("C_VE_CZM00_01_1", ref flag2, cListaTemp, flag, lup, rdown);
+                            resultado = AsociaBichoARectangulo("C_VE_CZM00_01_1", ref bichoAPostInicializar, cListaTemp, bajo, lup, rdown);
                         }
                         if (resultado)
                         {
-                            resultado = AsociaBichoARectangulo("C_VE_CZM03_01", ref flag2, cListaTemp, flag, lup, rdown);
+                            resultado = AsociaBichoARectangulo("C_VE_CZM03_01", ref bichoAPostInicializar, cListaTemp, bajo, lup, rdown);
                         }
                     }
                 }
@@ -1789,7 +1789,7 @@ public class CFachada : ISavRWSerialise
     private void CalcElementoAristaTejado(uint i, ref TTipoElementoEnTejado pEnmTipoElementoEnTejado, ref object ppElementoEnTejado)
     {
         uint j;
-        var flag = false;
+        var encontrado = false;
         // Valid roof edge indices are 0 to n-4, one per edge between point 2 and point n-1. With 5
         // points only 0 and 1 pass. Outside that range the out parameters keep whatever the caller
         // put in them.
@@ -1797,13 +1797,13 @@ public class CFachada : ISavRWSerialise
         {
             // When several elements share an edge, the first one in the array wins here.
             // CalcElementoSobreFachadaByArista returns the last one instead.
-            for (j = 0; (!flag && (j < m_uNumElementosTejado)); j += 1)
+            for (j = 0; (!encontrado && (j < m_uNumElementosTejado)); j += 1)
             {
                 if (m_paElementosTejado[j].uAristaTejadoEnLaQueEsta == i)
                 {
                     pEnmTipoElementoEnTejado = m_paElementosTejado[j].enmTipoElementoEnTejado;
                     ppElementoEnTejado = m_paElementosTejado[j].pElementoDelTejado;
-                    flag = true;
+                    encontrado = true;
                 }
             }
         }
@@ -1847,18 +1847,18 @@ public class CFachada : ISavRWSerialise
         TParedFachada resultado = null;
         if (pSrcFachada != null && pDestFachada != null)
         {
-            for (uint num = 0; resultado == null && num < pSrcFachada.GetNumParedesDerechas(); num += 1)
+            for (uint i = 0; resultado == null && i < pSrcFachada.GetNumParedesDerechas(); i += 1)
             {
-                if (pSrcFachada.GetParedDer(num).pDestFachada.GetId() == pDestFachada.GetId())
+                if (pSrcFachada.GetParedDer(i).pDestFachada.GetId() == pDestFachada.GetId())
                 {
-                    resultado = pSrcFachada.GetParedDer(num);
+                    resultado = pSrcFachada.GetParedDer(i);
                 }
             }
-            for (uint num2 = 0; resultado == null && num2 < pSrcFachada.GetNumParedesIzquierdas(); num2 += 1)
+            for (uint j = 0; resultado == null && j < pSrcFachada.GetNumParedesIzquierdas(); j += 1)
             {
-                if (pSrcFachada.GetParedIz(num2).pDestFachada.GetId() == pDestFachada.GetId())
+                if (pSrcFachada.GetParedIz(j).pDestFachada.GetId() == pDestFachada.GetId())
                 {
-                    resultado = pSrcFachada.GetParedIz(num2);
+                    resultado = pSrcFachada.GetParedIz(j);
                 }
             }
         }

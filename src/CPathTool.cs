@@ -114,7 +114,7 @@ public class CPathTool : ISavRWSerialise
 		// field, so a failed Init leaves m_bOk false and the path objects null.
 		End();
 		BorraVars();
-		int num = 1;
+		int result = 1;
 		m_pAbstractPath = new CAbstractPath();
 		m_pGeometricPath = new CGeometricPath();
 		m_pPathFollower = new CPathFollow();
@@ -125,7 +125,7 @@ public class CPathTool : ISavRWSerialise
 			if (m_pAbstractPath.Init() == 0 && m_pGeometricPath.Init() == 0 && m_pAbstractPath_BiPath[0].Init() == 0 && m_pAbstractPath_BiPath[1].Init() == 0)
 			{
 				m_bOk = true;
-				num = 0;
+				result = 0;
 				// This matches the value BorraVars uses, so the first Run is not treated as the
 				// same game loop as a previous one.
 				m_uUltimoTickPrograma = 1000u;
@@ -133,14 +133,14 @@ public class CPathTool : ISavRWSerialise
 			else
 			{
 				LiberaVars();
-				num = 1;
+				result = 1;
 			}
 		}
 		else
 		{
 			LiberaVars();
 		}
-		return num;
+		return result;
 	}
 
 	public void End()
@@ -184,8 +184,8 @@ public class CPathTool : ISavRWSerialise
 
 	public int EligeMejorRuta(TTipoMovilidad TipoMovilidad, uint nFlags, TDescriptorPosicion[] paParejaPosiciones, ref uint puDestinoElegido)
 	{
-		TDescriptorPosicion[] array = Arrays.NewArray<TDescriptorPosicion>(2);
-		int num = 1;
+		TDescriptorPosicion[] aDestinos = Arrays.NewArray<TDescriptorPosicion>(2);
+		int result = 1;
 		// -1 is passed as fLimiteG for the first search, which is the same value
 		// CalcPath_BiPath_Interno uses as its default.
 		float fSeparacionExtra = -1f;
@@ -193,61 +193,61 @@ public class CPathTool : ISavRWSerialise
 		bool bHemosCambiadoElOrdenInicialDeDestinos = false;
 		if (paParejaPosiciones != null && paParejaPosiciones[0].pSector != null && paParejaPosiciones[1].pSector != null)
 		{
-			int num2 = -1;
-			OrdenaPuntosDestinoPorDistanciaEuclidea(GetBicho().GetpPos(), paParejaPosiciones, array, ref bHemosCambiadoElOrdenInicialDeDestinos);
-			num = CalcPath_EnLineaRecta(array[0].pSector, array[0].Posicion, TipoMovilidad, nFlags);
-			if (num == 1)
+			int iDestinoElegido = -1;
+			OrdenaPuntosDestinoPorDistanciaEuclidea(GetBicho().GetpPos(), paParejaPosiciones, aDestinos, ref bHemosCambiadoElOrdenInicialDeDestinos);
+			result = CalcPath_EnLineaRecta(aDestinos[0].pSector, aDestinos[0].Posicion, TipoMovilidad, nFlags);
+			if (result == 1)
 			{
-				num = CalcPath_EnLineaRecta(array[1].pSector, array[1].Posicion, TipoMovilidad, nFlags);
-				if (num == 0)
+				result = CalcPath_EnLineaRecta(aDestinos[1].pSector, aDestinos[1].Posicion, TipoMovilidad, nFlags);
+				if (result == 0)
 				{
-					num2 = 1;
+					iDestinoElegido = 1;
 				}
 			}
 			else
 			{
-				num2 = 0;
+				iDestinoElegido = 0;
 			}
 			// The full search runs only when neither straight-line attempt succeeded and neither
 			// destination lies inside an avoidable volume. CorrigeBichoSiDentroEsquiv may teleport
 			// the character out of one as a side effect, so it is kept last in the condition.
-			if (num != 0 && !PuntoDestinoDentroDeEsquivable(array[0].Posicion, array[0].pSector) && !PuntoDestinoDentroDeEsquivable(array[1].Posicion, array[1].pSector) && CorrigeBichoSiDentroEsquiv(TipoMovilidad))
+			if (result != 0 && !PuntoDestinoDentroDeEsquivable(aDestinos[0].Posicion, aDestinos[0].pSector) && !PuntoDestinoDentroDeEsquivable(aDestinos[1].Posicion, aDestinos[1].pSector) && CorrigeBichoSiDentroEsquiv(TipoMovilidad))
 			{
-				num = CalcPath_BiPath(array[0].pSector, array[0].Posicion, TipoMovilidad, nFlags, 0u, fSeparacionExtra);
-				if (num == 0)
+				result = CalcPath_BiPath(aDestinos[0].pSector, aDestinos[0].Posicion, TipoMovilidad, nFlags, 0u, fSeparacionExtra);
+				if (result == 0)
 				{
 					// The G cost of the first route becomes the limit for the second search, so
 					// the second route is accepted only if it is no more expensive. If that search
-					// fails, the first destination is kept and num is forced back to success.
+					// fails, the first destination is kept and result is forced back to success.
 					fSeparacionExtra = m_pAbstractPath_BiPath[0].GetG();
-					num = CalcPath_BiPath(array[1].pSector, array[1].Posicion, TipoMovilidad, nFlags, 1u, fSeparacionExtra);
-					if (num == 0)
+					result = CalcPath_BiPath(aDestinos[1].pSector, aDestinos[1].Posicion, TipoMovilidad, nFlags, 1u, fSeparacionExtra);
+					if (result == 0)
 					{
-						num2 = 1;
+						iDestinoElegido = 1;
 					}
 					else
 					{
-						num2 = 0;
-						num = 0;
+						iDestinoElegido = 0;
+						result = 0;
 					}
 				}
 				else
 				{
-					num = CalcPath_BiPath(array[1].pSector, array[1].Posicion, TipoMovilidad, nFlags, 1u, fSeparacionExtra);
-					if (num == 0)
+					result = CalcPath_BiPath(aDestinos[1].pSector, aDestinos[1].Posicion, TipoMovilidad, nFlags, 1u, fSeparacionExtra);
+					if (result == 0)
 					{
-						num2 = 1;
+						iDestinoElegido = 1;
 					}
 				}
 			}
-			// array holds the destinations sorted nearest first, so num2 indexes the sorted order.
+			// aDestinos holds the destinations sorted nearest first, so iDestinoElegido indexes the sorted order.
 			// When the sort swapped them, the index is flipped back so that puDestinoElegido
-			// refers to the caller's original pair. Example: num2 = 0 after a swap gives 1. If
-			// neither destination was reached, num2 stays -1 and is returned as 0xFFFFFFFF when no
+			// refers to the caller's original pair. Example: iDestinoElegido = 0 after a swap gives 1. If
+			// neither destination was reached, iDestinoElegido stays -1 and is returned as 0xFFFFFFFF when no
 			// swap happened, or 0 when one did.
-			puDestinoElegido = (uint)((!bHemosCambiadoElOrdenInicialDeDestinos) ? num2 : ((num2 != 0) ? 0 : 1));
+			puDestinoElegido = (uint)((!bHemosCambiadoElOrdenInicialDeDestinos) ? iDestinoElegido : ((iDestinoElegido != 0) ? 0 : 1));
 		}
-		return num;
+		return result;
 	}
 
 	public int BeginMultiPath(TTipoMovilidad TipoMovilidad, float fSpeed, bool bCorriendo, uint nFlags, float fSeparacion, bool bMovimientoFluido = false)
@@ -286,7 +286,7 @@ public class CPathTool : ISavRWSerialise
 
 	public int CalcPath(TSector pDestSector, TVector3 destPoint)
 	{
-		int num = 1;
+		int result = 1;
 		if ((IsOk() && m_bBichoLigado && m_bMultiPathOn) && m_ListOfGeometricPaths.IsOk() && pDestSector != null && !PuntoDestinoDentroDeEsquivable(destPoint, pDestSector))
 		{
 			// The destination counts as a point off the floor when it is more than 50 units above
@@ -318,26 +318,26 @@ public class CPathTool : ISavRWSerialise
 				bool isInsideTheMap = (m_nFlagsBusqueda & 0x80) != 0L || m_pPathFollower.m_pBicho.GetSector().EstaFueraDelMapa();
 				if (!magneticPoint && PathTests.TEST_EsLegal(m_TipoMovilidad, pDestSector, CalcPath_FlagsSec, false, isInsideTheMap) && PathFinder.PF_FindPath(m_pPathFollower.m_pBicho, ppFoundSector, destPos, pDestSector, destPoint, m_pAbstractPath, m_TipoMovilidad, m_nFlagsBusqueda, CalcPath_FlagsSec, GetBicho() != null && GetBicho().GetTipoBando() == 0) == 0 && PathOptimizer.POPT_Optimize(GetBicho(), cGeometricPath, m_pAbstractPath, separation, m_TipoMovilidad, (m_nFlagsBusqueda & 0x2000) != 0) == 0)
 				{
-					num = 0;
+					result = 0;
 				}
-				if (num == 0)
+				if (result == 0)
 				{
 					// The list stays one entry per CalcPath call, with null recorded for a failed
 					// search. This keeps positions aligned with the caller's destination order,
 					// and ChoosePath_Sortest reports that position as pDestIndex.
-					num = ((!m_ListOfGeometricPaths.Inserta(cGeometricPath)) ? 1 : 0);
+					result = ((!m_ListOfGeometricPaths.Inserta(cGeometricPath)) ? 1 : 0);
 				}
 				else
 				{
-					num = ((!m_ListOfGeometricPaths.Inserta(null)) ? 1 : 0);
+					result = ((!m_ListOfGeometricPaths.Inserta(null)) ? 1 : 0);
 				}
 			}
-			if (num != 0)
+			if (result != 0)
 			{
 				cGeometricPath = null;
 			}
 		}
-		return num;
+		return result;
 	}
 
 	public CGeometricPath ChoosePath(TPolSeleccion enmPolitica)
@@ -358,7 +358,7 @@ public class CPathTool : ISavRWSerialise
 
 	public void FollowPath(CGeometricPath pPath, float fSpeed = -1f)
 	{
-		bool flag = false;
+		bool encontrado = false;
 		uint nFlags;
 		TDescriptorMovilidad tDescriptorMovilidad = TDescriptorMovilidad.GetDescriptorMovilidad(m_TipoMovilidad);
 		if (fSpeed < 0f)
@@ -370,12 +370,12 @@ public class CPathTool : ISavRWSerialise
 			m_fSpeedFollow = fSpeed;
 		}
 		m_pGeometricPath = pPath;
-		flag = false;
+		encontrado = false;
 		LinkedListNode<CGeometricPath> linkedListNode2 = m_ListOfGeometricPaths.realList.First;
-		while (linkedListNode2 != null && !flag)
+		while (linkedListNode2 != null && !encontrado)
 		{
-			flag = linkedListNode2.Value == pPath;
-			if (flag)
+			encontrado = linkedListNode2.Value == pPath;
+			if (encontrado)
 			{
 				// The chosen path is removed from the candidate list so that ResetMultiPath's End
 				// on the list cannot release the path now being followed.
@@ -691,21 +691,21 @@ public class CPathTool : ISavRWSerialise
 	private TSituacion GetSituacionSector(TSector pTestSector, ref uint pDestIndex)
 	{
 		TSituacion result = TSituacion.NO_SECTOR;
-		bool flag = false;
+		bool encontrado = false;
 		uint nCurrentNode = m_pPathFollower.GetnCurrentNode();
-		for (uint num = 0u; !flag && num < m_pGeometricPath.GetnNodes(); num++)
+		for (uint i = 0u; !encontrado && i < m_pGeometricPath.GetnNodes(); i++)
 		{
 			// Only sector and sector-door nodes are matched, and the first match wins. Its
 			// position relative to the current node gives past, current or later.
-			flag = ((m_pGeometricPath.GetpNode(num).IsSector() || m_pGeometricPath.GetpNode(num).IsPuertaSector()) && (m_pGeometricPath.GetpNode(num).pOwnerSector == pTestSector));
-			if (flag)
+			encontrado = ((m_pGeometricPath.GetpNode(i).IsSector() || m_pGeometricPath.GetpNode(i).IsPuertaSector()) && (m_pGeometricPath.GetpNode(i).pOwnerSector == pTestSector));
+			if (encontrado)
 			{
-				pDestIndex = num;
-				if (num < nCurrentNode)
+				pDestIndex = i;
+				if (i < nCurrentNode)
 				{
 					result = TSituacion.SECTOR_PASADO;
 				}
-				else if (num == nCurrentNode)
+				else if (i == nCurrentNode)
 				{
 					result = TSituacion.SECTOR_ACTUAL;
 				}
@@ -727,19 +727,19 @@ public class CPathTool : ISavRWSerialise
 	private TSituacion GetSituacionTransfer(CBicho pTransfer, ref uint pDestIndex)
 	{
 		TSituacion result = TSituacion.NO_SECTOR;
-		bool flag = false;
+		bool encontrado = false;
 		uint nCurrentNode = m_pPathFollower.GetnCurrentNode();
-		for (uint num = 0u; !flag && num < m_pGeometricPath.GetnNodes(); num++)
+		for (uint i = 0u; !encontrado && i < m_pGeometricPath.GetnNodes(); i++)
 		{
-			flag = (m_pGeometricPath.GetpNode(num).IsTransfer() && (m_pGeometricPath.GetpNode(num).pOwnerSector.GetpTransfer() == pTransfer));
-			if (flag)
+			encontrado = (m_pGeometricPath.GetpNode(i).IsTransfer() && (m_pGeometricPath.GetpNode(i).pOwnerSector.GetpTransfer() == pTransfer));
+			if (encontrado)
 			{
-				pDestIndex = num;
-				if (num < nCurrentNode)
+				pDestIndex = i;
+				if (i < nCurrentNode)
 				{
 					result = TSituacion.SECTOR_PASADO;
 				}
-				else if (num == nCurrentNode)
+				else if (i == nCurrentNode)
 				{
 					result = TSituacion.SECTOR_ACTUAL;
 				}
@@ -761,26 +761,26 @@ public class CPathTool : ISavRWSerialise
 	private TSituacion GetSituacionEscala(CBicho pEscala, ref uint pDestIndex)
 	{
 		TSituacion result = TSituacion.NO_SECTOR;
-		bool flag = false;
+		bool encontrado = false;
 		uint nCurrentNode = m_pPathFollower.GetnCurrentNode();
 		uint indexPared;
-		for (uint num = 0u; !flag && num < m_pGeometricPath.GetnNodes(); num++)
+		for (uint i = 0u; !encontrado && i < m_pGeometricPath.GetnNodes(); i++)
 		{
-			if (!m_pGeometricPath.GetpNode(num).IsEscala())
+			if (!m_pGeometricPath.GetpNode(i).IsEscala())
 			{
 				continue;
 			}
-			indexPared = m_pGeometricPath.GetpNode(num).nParam;
-			CBicho pEscala2 = m_pGeometricPath.GetpNode(num).pOwnerSector.GetPared(indexPared).pEscala;
-			flag = (pEscala2 != null && pEscala2 == pEscala);
-			if (flag)
+			indexPared = m_pGeometricPath.GetpNode(i).nParam;
+			CBicho pEscala2 = m_pGeometricPath.GetpNode(i).pOwnerSector.GetPared(indexPared).pEscala;
+			encontrado = (pEscala2 != null && pEscala2 == pEscala);
+			if (encontrado)
 			{
-				pDestIndex = num;
-				if (num < nCurrentNode)
+				pDestIndex = i;
+				if (i < nCurrentNode)
 				{
 					result = TSituacion.SECTOR_PASADO;
 				}
-				else if (num == nCurrentNode)
+				else if (i == nCurrentNode)
 				{
 					result = TSituacion.SECTOR_ACTUAL;
 				}
@@ -825,7 +825,7 @@ public class CPathTool : ISavRWSerialise
 		TDescriptorMovilidad tDescriptorMovilidad = TDescriptorMovilidad.GetDescriptorMovilidad(TipoMovilidad);
 		// Bit 0x20 is passed to the follower only when 0x100 was requested, the extra search flags
 		// leave flag 32 undefined, and the character is not crouching.
-		bool flag = (((nFlags & 0x100) != 0) && pFlagsSec.GetFlagVal(32u) == TValFlag.VAL_UNDEFINED && !(GetBicho().GetEstadoFisico() == CBicho.TEstadoFisico.FST_AGACHADO));
+		bool activaFlag20 = (((nFlags & 0x100) != 0) && pFlagsSec.GetFlagVal(32u) == TValFlag.VAL_UNDEFINED && !(GetBicho().GetEstadoFisico() == CBicho.TEstadoFisico.FST_AGACHADO));
 		m_TipoMovilidad = TipoMovilidad;
 		m_nFlagsBusqueda = nFlags;
 		m_bCorriendo = bCorriendo;
@@ -839,7 +839,7 @@ public class CPathTool : ISavRWSerialise
 			m_pPathFollower.SetSpeed(fSpeed, m_bCorriendo);
 			m_pPathFollower.AssignPath(m_pGeometricPath);
 			nFlags2 = 0u;
-			if (flag)
+			if (activaFlag20)
 			{
 				nFlags2 |= 0x20u;
 			}
@@ -944,7 +944,7 @@ public class CPathTool : ISavRWSerialise
 				// also calls GetAltura on pDestSector before the null check below, so a
 				// null pDestSector reaching this line throws.
 				bool magneticPoint = (0x2000 & nFlags) == 0 && Math.Abs(pDestSector.GetAltura(destPoint) - destPoint.z) > 50f;
-				bool flag = (nFlags & 0x100) != 0 || ((nFlags & 0x1000) != 0 && ((nFlags & 1) == 0) && ((nFlags & 0x800) != 0));
+				bool reintentar = (nFlags & 0x100) != 0 || ((nFlags & 0x1000) != 0 && ((nFlags & 1) == 0) && ((nFlags & 0x800) != 0));
 				TDescriptorMovilidad tDescriptorMovilidad = TDescriptorMovilidad.GetDescriptorMovilidad(TipoMovilidad);
 				if (tDescriptorMovilidad != null && !tDescriptorMovilidad.EsMovilidadEspecialTest())
 				{
@@ -954,7 +954,7 @@ public class CPathTool : ISavRWSerialise
 				{
 					result = CalcPath_BiPath_Interno(pDestSector, destPoint, TipoMovilidad, nFlags, CalcPath_BiPath_FlagsSec, uIndxPath, fLimiteG);
 				}
-				if ((result == 1) && !magneticPoint && flag)
+				if ((result == 1) && !magneticPoint && reintentar)
 				{
 					if ((nFlags & 0x1000) != 0)
 					{
@@ -1202,7 +1202,7 @@ public class CPathTool : ISavRWSerialise
 	public void NoticeChangeSector(TSector pSector, uint nFlags)
 	{
 		TSituacion tSituacion;
-		bool flag = true;
+		bool mantenerRuta = true;
 		tSituacion = GetSituacionSector(pSector);
 		// GetSituacionSector reads m_pGeometricPath and m_pPathFollower before pSector is
 		// null-checked, so both must exist even when pSector is null. A null pSector matches
@@ -1212,23 +1212,23 @@ public class CPathTool : ISavRWSerialise
 			// With bit 0 of nFlags set, the route survives only when this is the door the follower
 			// is waiting on and the door has reached the state it was waiting for (passable while
 			// waiting for it to open, blocked while waiting for it to close). With bit 0 clear,
-			// flag stays true, so a relevant sector change alone never drops the route here.
+			// mantenerRuta stays true, so a relevant sector change alone never drops the route here.
 			if ((nFlags & 1) != 0)
 			{
 				if (pSector.EsTransitable() && m_pPathFollower.GetSectorPuertaQueNosHaceEsperar() == pSector && m_pPathFollower.EsperandoAQueSeAbraUnaPuerta())
 				{
-					flag = true;
+					mantenerRuta = true;
 				}
 				else if (!pSector.EsTransitable() && m_pPathFollower.GetSectorPuertaQueNosHaceEsperar() == pSector && m_pPathFollower.EsperandoAQueSeCierreUnaPuerta())
 				{
-					flag = true;
+					mantenerRuta = true;
 				}
 				else
 				{
-					flag = false;
+					mantenerRuta = false;
 				}
 			}
-			if (!flag)
+			if (!mantenerRuta)
 			{
 				// Para clears the paths and stops the follower. The state must be set to
 				// PFOL_RUTA_ALTERADA after it, because Stop would otherwise leave a different
@@ -1305,27 +1305,27 @@ public class CPathTool : ISavRWSerialise
 		// The shortest non-null candidate wins. On equal lengths the first one is kept, because
 		// the comparison is strict. pDestIndex counts null entries as well, and is left untouched
 		// when every entry is null.
-		float num = float.MaxValue;
-		uint num2 = 0u;
-		uint num3 = 0u;
+		float fMinLen = float.MaxValue;
+		uint iMin = 0u;
+		uint iActual = 0u;
 		for (LinkedListNode<CGeometricPath> linkedListNode = m_ListOfGeometricPaths.realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
 		{
 			CGeometricPath value = linkedListNode.Value;
 			if (value != null)
 			{
-				float num4 = value.CalcLen();
-				if (num4 < num)
+				float fLen = value.CalcLen();
+				if (fLen < fMinLen)
 				{
-					num = num4;
+					fMinLen = fLen;
 					result = value;
-					num2 = num3;
+					iMin = iActual;
 				}
 			}
-			num3++;
+			iActual++;
 		}
 		if (result != null)
 		{
-			pDestIndex = num2;
+			pDestIndex = iMin;
 		}
 		return result;
 	}
@@ -1387,20 +1387,20 @@ public class CPathTool : ISavRWSerialise
 	/// </summary>
 	private static float CalcSeparacion(CVolColision pVolColision, float fSeparacionExtra)
 	{
-		float num = fSeparacionExtra;
+		float separacion = fSeparacionExtra;
 		if (pVolColision != null)
 		{
 			switch (pVolColision.GetFormaVolumen())
 			{
 			case CVolColision.FormaVolumen.FORMAVOL_CILINDRICO:
-				num += ((CVolColisionCilindro)pVolColision).GetRadio();
+				separacion += ((CVolColisionCilindro)pVolColision).GetRadio();
 				break;
 			case CVolColision.FormaVolumen.FORMAVOL_POLIGONAL:
-				num += CalcAnchuraVolColisionPoligonal((CVolColisionPoligonal)pVolColision);
+				separacion += CalcAnchuraVolColisionPoligonal((CVolColisionPoligonal)pVolColision);
 				break;
 			}
 		}
-		return num;
+		return separacion;
 	}
 
 	/// <summary>
@@ -1433,11 +1433,11 @@ public class CPathTool : ISavRWSerialise
 
 	private static void OrdenaPuntosDestinoPorDistanciaEuclidea(TVector3 pSrc, TDescriptorPosicion[] paDestinos, TDescriptorPosicion[] paDestinosCorregidos, ref bool pbCambiadoOrden)
 	{
-		float num = GlobalMembers.Dist2Vector(pSrc, paDestinos[0].Posicion);
-		float num2 = GlobalMembers.Dist2Vector(pSrc, paDestinos[1].Posicion);
+		float dist0 = GlobalMembers.Dist2Vector(pSrc, paDestinos[0].Posicion);
+		float dist1 = GlobalMembers.Dist2Vector(pSrc, paDestinos[1].Posicion);
 		// Dist2Vector is compared directly. On a tie the destinations are swapped, so
 		// pbCambiadoOrden is true.
-		if (num < num2)
+		if (dist0 < dist1)
 		{
 			paDestinosCorregidos[0].CopyFrom(paDestinos[0]);
 			paDestinosCorregidos[1].CopyFrom(paDestinos[1]);
@@ -1457,10 +1457,10 @@ public class CPathTool : ISavRWSerialise
 		{
 			for (uint i = 0u; i < pVolPoligonal.GetNumPuntos(); i++)
 			{
-				float num2 = Math.Abs(pVolPoligonal.GetPuntos()[(int)i].y);
-				if (num2 > result)
+				float fAbsY = Math.Abs(pVolPoligonal.GetPuntos()[(int)i].y);
+				if (fAbsY > result)
 				{
-					result = num2;
+					result = fAbsY;
 				}
 			}
 		}
