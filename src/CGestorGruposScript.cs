@@ -17,15 +17,15 @@ public class CGestorGruposScript {
     /// </summary>
     public int Init(CMsb pMsb) {
         Operadores.AsegurarTablaDescOperadoresEsteOrdenada();
-        int num = CargaDesdeMsb(pMsb, false);
-        if (num == 0) {
+        int result = CargaDesdeMsb(pMsb, false);
+        if (result == 0) {
             PostCargaBichos();
             PostCargaIntendencia();
         }
-        if (num != 0) {
+        if (result != 0) {
             SetErrorDeCarga();
         }
-        return num;
+        return result;
     }
 
     public void End() {
@@ -45,59 +45,59 @@ public class CGestorGruposScript {
     /// fresh load, since on a saved-game load it arrives through Serialise.
     /// </summary>
     public int CargaDesdeMsb(CMsb pMsb, bool bEsGrabaCarga = true) {
-        int num = 0;
+        int result = 0;
         // Clears any previous state first, so reloading over a live manager never mixes old and
         // new groups.
         End();
         BorraVars();
         if (pMsb != null) {
             CMsb cMsb = pMsb.FindKey("LISTA_GRUPOS");
-            bool flag = false;
+            bool gruposDesactivados = false;
             m_pGestorFuncionesScript = new CGestorFuncionesScript();
             m_pGestorFuncionesScript.Init();
             // The mere presence of this key disables every group, whatever the group list holds.
             if (pMsb.FindKey("DESACTIVAR_GRUPOS") != null) {
-                flag = true;
+                gruposDesactivados = true;
             }
-            if (!flag && cMsb != null) {
+            if (!gruposDesactivados && cMsb != null) {
                 m_uCantGrupos = (uint)cMsb.GetNumIndexed();
                 m_papGrupos = new CGrupoScript[m_uCantGrupos];
                 m_pCjtoVarScript = new CCjtoVarScript();
-                num = m_pCjtoVarScript.Init(pMsb, false, null, false);
+                result = m_pCjtoVarScript.Init(pMsb, false, null, false);
                 // Both loops stop at the first nonzero result, leaving later slots null; the load
                 // then counts as failed and the group count is reset to zero.
-                for (uint num2 = 0U; num2 < m_uCantGrupos && num == 0; num2 += 1U) {
+                for (uint i = 0U; i < m_uCantGrupos && result == 0; i += 1U) {
                     CGrupoScript cGrupoScript = new CGrupoScript();
-                    num = cGrupoScript.Init_Parcial_Primero(cMsb.GetByIndex((int)num2), num2);
-                    m_papGrupos[(int)num2] = cGrupoScript;
+                    result = cGrupoScript.Init_Parcial_Primero(cMsb.GetByIndex((int)i), i);
+                    m_papGrupos[(int)i] = cGrupoScript;
                 }
-                for (uint num3 = 0U; num3 < m_uCantGrupos && num == 0; num3 += 1U) {
-                    num = m_papGrupos[(int)num3].Init_Parcial_Segundo(cMsb.GetByIndex((int)num3), bEsGrabaCarga);
+                for (uint j = 0U; j < m_uCantGrupos && result == 0; j += 1U) {
+                    result = m_papGrupos[(int)j].Init_Parcial_Segundo(cMsb.GetByIndex((int)j), bEsGrabaCarga);
                 }
             }
-            if (num == 0 && !bEsGrabaCarga && m_pCjtoVarScript != null) {
-                num = Init_VarEventos(pMsb.FindKey("VAR_EVENTOS"));
+            if (result == 0 && !bEsGrabaCarga && m_pCjtoVarScript != null) {
+                result = Init_VarEventos(pMsb.FindKey("VAR_EVENTOS"));
             }
         }
         // Duplicate names are a load error because lookups by name return only the first match,
         // ignoring case.
-        if (num == 0 && HayGruposConNombresRepetidos()) {
-            num = 1;
+        if (result == 0 && HayGruposConNombresRepetidos()) {
+            result = 1;
         }
-        if (num == 0) {
+        if (result == 0) {
             m_bOk = true;
         } else {
             SetErrorDeCarga();
         }
-        return num;
+        return result;
     }
 
     /// <summary>
     /// Groups whose own state is not OK are skipped, not removed.
     /// </summary>
     public void Run() {
-        for (uint num = 0U; num < m_uCantGrupos; num += 1U) {
-            CGrupoScript cGrupoScript = m_papGrupos[(int)num];
+        for (uint i = 0U; i < m_uCantGrupos; i += 1U) {
+            CGrupoScript cGrupoScript = m_papGrupos[(int)i];
             if (cGrupoScript.IsOk()) {
                 cGrupoScript.Run();
             }
@@ -105,8 +105,8 @@ public class CGestorGruposScript {
     }
 
     public CGrupoScript GetGrupoConBicho(CBicho pBicho) {
-        uint num = 0U;
-        return GetGrupoConBicho(pBicho, ref num);
+        uint uIndice = 0U;
+        return GetGrupoConBicho(pBicho, ref uIndice);
     }
 
     /// <summary>
@@ -116,41 +116,41 @@ public class CGestorGruposScript {
     public CGrupoScript GetGrupoConBicho(CBicho pBicho, ref uint pNumRet) {
         CGrupoScript cGrupoScript = null;
         pNumRet = 4294967295U;
-        uint num = 0U;
-        while (num < m_uCantGrupos && cGrupoScript == null) {
-            CGrupoScript cGrupoScript2 = m_papGrupos[(int)num];
+        uint i = 0U;
+        while (i < m_uCantGrupos && cGrupoScript == null) {
+            CGrupoScript cGrupoScript2 = m_papGrupos[(int)i];
             if (cGrupoScript2.EsTuyoElBicho(pBicho)) {
                 cGrupoScript = cGrupoScript2;
-                pNumRet = num;
+                pNumRet = i;
             }
-            num += 1U;
+            i += 1U;
         }
         return cGrupoScript;
     }
 
     public CGrupoScript GetGrupoConMiembro(TMiembroGS pMiembro) {
-        uint num = 0U;
-        return GetGrupoConMiembro(pMiembro, ref num);
+        uint uIndice = 0U;
+        return GetGrupoConMiembro(pMiembro, ref uIndice);
     }
 
     public CGrupoScript GetGrupoConMiembro(TMiembroGS pMiembro, ref uint pNumRet) {
         CGrupoScript cGrupoScript = null;
         pNumRet = 4294967295U;
-        uint num = 0U;
-        while (num < m_uCantGrupos && cGrupoScript == null) {
-            CGrupoScript cGrupoScript2 = m_papGrupos[(int)num];
+        uint i = 0U;
+        while (i < m_uCantGrupos && cGrupoScript == null) {
+            CGrupoScript cGrupoScript2 = m_papGrupos[(int)i];
             if (cGrupoScript2.EsTuyoElMiembro(pMiembro)) {
                 cGrupoScript = cGrupoScript2;
-                pNumRet = num;
+                pNumRet = i;
             }
-            num += 1U;
+            i += 1U;
         }
         return cGrupoScript;
     }
 
     public CGrupoScript GetGrupoByName(string pszNombre) {
-        uint num = 0U;
-        return GetGrupoByName(pszNombre, ref num);
+        uint uIndice = 0U;
+        return GetGrupoByName(pszNombre, ref uIndice);
     }
 
     /// <summary>
@@ -159,14 +159,14 @@ public class CGestorGruposScript {
     public CGrupoScript GetGrupoByName(string pszNombre, ref uint pNumRet) {
         CGrupoScript cGrupoScript = null;
         pNumRet = 4294967295U;
-        uint num = 0U;
-        while (num < m_uCantGrupos && cGrupoScript == null) {
-            CGrupoScript cGrupoScript2 = m_papGrupos[(int)num];
+        uint i = 0U;
+        while (i < m_uCantGrupos && cGrupoScript == null) {
+            CGrupoScript cGrupoScript2 = m_papGrupos[(int)i];
             if (Base.stricmp(cGrupoScript2.GetNombreString(), pszNombre) == 0) {
                 cGrupoScript = cGrupoScript2;
-                pNumRet = num;
+                pNumRet = i;
             }
-            num += 1U;
+            i += 1U;
         }
         return cGrupoScript;
     }
@@ -180,8 +180,8 @@ public class CGestorGruposScript {
     }
 
     public void PostCargaBichos() {
-        for (uint num = 0U; num < m_uCantGrupos; num += 1U) {
-            m_papGrupos[(int)num].PostCargaBichos();
+        for (uint i = 0U; i < m_uCantGrupos; i += 1U) {
+            m_papGrupos[(int)i].PostCargaBichos();
         }
         if (m_pCjtoVarScript != null) {
             m_pCjtoVarScript.PostCargaBichos();
@@ -189,8 +189,8 @@ public class CGestorGruposScript {
     }
 
     public void PostCargaIntendencia() {
-        for (uint num = 0U; num < m_uCantGrupos; num += 1U) {
-            m_papGrupos[(int)num].PostCargaIntendencia();
+        for (uint i = 0U; i < m_uCantGrupos; i += 1U) {
+            m_papGrupos[(int)i].PostCargaIntendencia();
         }
     }
 
@@ -249,9 +249,9 @@ public class CGestorGruposScript {
     /// Flags are only set here, never cleared.
     /// </summary>
     public void RecibeEvento(uint uEv) {
-        for (uint num = 0U; num < m_uCantVarEvento; num += 1U) {
-            if (m_paVarEvento[(int)num].uEv == uEv) {
-                DataSimpleScript.DSConv_Bool(m_pCjtoVarScript.GetDatoVar(m_paVarEvento[(int)num].nVar, 0U)).SetBool(true);
+        for (uint i = 0U; i < m_uCantVarEvento; i += 1U) {
+            if (m_paVarEvento[(int)i].uEv == uEv) {
+                DataSimpleScript.DSConv_Bool(m_pCjtoVarScript.GetDatoVar(m_paVarEvento[(int)i].nVar, 0U)).SetBool(true);
             }
         }
     }
@@ -275,8 +275,8 @@ public class CGestorGruposScript {
         if (m_uCantGrupos > 0U) {
             m_pCjtoVarScript.Serialise(_pRW);
         }
-        for (uint num = 0U; num < m_uCantGrupos; num += 1U) {
-            m_papGrupos[(int)num].Serialise(_pRW);
+        for (uint i = 0U; i < m_uCantGrupos; i += 1U) {
+            m_papGrupos[(int)i].Serialise(_pRW);
         }
         return 0;
     }
@@ -292,8 +292,8 @@ public class CGestorGruposScript {
 
     private void LiberaVars() {
         if (m_papGrupos != null) {
-            for (uint num = 0U; num < m_uCantGrupos; num += 1U) {
-                m_papGrupos[(int)num] = null;
+            for (uint i = 0U; i < m_uCantGrupos; i += 1U) {
+                m_papGrupos[(int)i] = null;
             }
             m_papGrupos = null;
         }
@@ -310,13 +310,13 @@ public class CGestorGruposScript {
         if (pMsb != null && pMsb.GetNumIndexed() > 0) {
             m_uCantVarEvento = (uint)pMsb.GetNumIndexed();
             m_paVarEvento = Arrays.NewArray<CGestorGruposScript.TVarEvento>(m_uCantVarEvento);
-            for (uint num = 0U; num < m_uCantVarEvento; num += 1U) {
-                CMsb byIndex = pMsb.GetByIndex((int)num);
+            for (uint i = 0U; i < m_uCantVarEvento; i += 1U) {
+                CMsb byIndex = pMsb.GetByIndex((int)i);
                 string str = byIndex.GetByIndex(0).GetStr();
-                m_paVarEvento[(int)num].uEv = Base.Str2Fli(str);
+                m_paVarEvento[(int)i].uEv = Base.Str2Fli(str);
                 str = byIndex.GetByIndex(1).GetStr();
-                m_paVarEvento[(int)num].nVar = m_pCjtoVarScript.FindVar(str, 0U);
-                DataSimpleScript.DSConv_Bool(m_pCjtoVarScript.GetDatoVar(m_paVarEvento[(int)num].nVar, 0U)).SetBool(false);
+                m_paVarEvento[(int)i].nVar = m_pCjtoVarScript.FindVar(str, 0U);
+                DataSimpleScript.DSConv_Bool(m_pCjtoVarScript.GetDatoVar(m_paVarEvento[(int)i].nVar, 0U)).SetBool(false);
             }
         }
         return 0;
@@ -324,9 +324,9 @@ public class CGestorGruposScript {
 
     private bool HayGruposConNombresRepetidos() {
         bool result = false;
-        for (uint num = 0U; num < m_uCantGrupos; num += 1U) {
-            for (uint num2 = num + 1U; num2 < m_uCantGrupos; num2 += 1U) {
-                if (Base.EqualStringNoCase(m_papGrupos[(int)num].GetNombreString(), m_papGrupos[(int)num2].GetNombreString())) {
+        for (uint i = 0U; i < m_uCantGrupos; i += 1U) {
+            for (uint j = i + 1U; j < m_uCantGrupos; j += 1U) {
+                if (Base.EqualStringNoCase(m_papGrupos[(int)i].GetNombreString(), m_papGrupos[(int)j].GetNombreString())) {
                     result = true;
                 }
             }

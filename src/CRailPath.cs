@@ -231,9 +231,9 @@ public class CRailPath : ISavRWSerialise
         {
             m_papListaNodos = new TRailNodo[(int)uNumNodos];
             m_uNumNodos = uNumNodos;
-            for (uint num = 0u; num < uNumNodos; num += 1u)
+            for (uint i = 0u; i < uNumNodos; i += 1u)
             {
-                m_papListaNodos[(int)num] = null;
+                m_papListaNodos[(int)i] = null;
             }
             result = (int)TBool.TB_FALSE;
         }
