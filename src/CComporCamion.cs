@@ -17,7 +17,7 @@ public class CComporCamion : CCompor
 		// configuration, so a repeated Init starts clean.
 		this.End();
 		this.BorraVars();
-		int num = 1;
+		int result = 1;
 		if (base.Init(pMsb) == 0)
 		{
 			if (pMsb.FindKeyedBool("ES_TIPO_JAPO", false))
@@ -63,27 +63,27 @@ public class CComporCamion : CCompor
 						// Kept so that loading a saved game can recreate the same impact-manager
 						// type in MiSav.
 						this.m_TipoGestor = this.m_pGestorImpactos.GetTipoGestor();
-						num = 0;
+						result = 0;
 					}
 				}
-				if (num == 0)
+				if (result == 0)
 				{
 					CMsb pMsb3 = pMsb.FindKey("GESTOR_ESTADOS");
-					num = this.m_GestorEstados.Init(pMsb3);
+					result = this.m_GestorEstados.Init(pMsb3);
 				}
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.InitGestorAnimaciones(pMsb);
+			result = this.InitGestorAnimaciones(pMsb);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = this.InitGestorPasajeros(pMsb);
+			result = this.InitGestorPasajeros(pMsb);
 		}
 		// On failure, only the base part is ended; this.End is not called, so the field values set
 		// here stay until the next BorraVars.
-		if (num != 0)
+		if (result != 0)
 		{
 			base.End();
 		}
@@ -91,7 +91,7 @@ public class CComporCamion : CCompor
 		{
 			this.m_bActivo = true;
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -135,8 +135,8 @@ public class CComporCamion : CCompor
 			// tick, because the pre-decrement gives -1.
 			if (this.m_bEstoyEsperandoEstadoEspecial)
 			{
-				int num = --this.m_iCounter;
-				if (num <= 0)
+				int contador = --this.m_iCounter;
+				if (contador <= 0)
 				{
 					// m_bEstadoEspecialMoviendose selects normal movement; otherwise the fallback
 					// is ST_MOVIENDOSE_RAPIDO.
@@ -464,29 +464,29 @@ public class CComporCamion : CCompor
 	{
 		// Key bits sent to the motor: 1 up, 2 down, 4 left, 8 right; 64 and 128 are added for
 		// turbo and super turbo.
-		uint num = 0u;
+		uint uTeclas = 0u;
 		// Copy of the pending flag taken before it is changed below, so the code can tell a new
 		// request from a repeated one.
 		bool bEstoyEsperandoEstadoEspecial = this.m_bEstoyEsperandoEstadoEspecial;
 		if (pControl.bLeftKey)
 		{
-			num |= 4u;
+			uTeclas |= 4u;
 		}
 		if (pControl.bRightKey)
 		{
-			num |= 8u;
+			uTeclas |= 8u;
 		}
 		if (pControl.bUpKey)
 		{
-			num |= 1u;
+			uTeclas |= 1u;
 		}
 		if (pControl.bDownKey)
 		{
-			num |= 2u;
+			uTeclas |= 2u;
 		}
 		// With no direction key, passengers getting in or out, or the engine shutting down, the
 		// motor gets no key state at all.
-		if (num != 0u && !this.m_pGestorPasajerosVehiculo.HayPasajerosEntrandoOSaliendo() && this.m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_APAGANDO)
+		if (uTeclas != 0u && !this.m_pGestorPasajerosVehiculo.HayPasajerosEntrandoOSaliendo() && this.m_GestorEstados.GetEstadoMovimiento() != TEstadoMovVehiculo.ST_APAGANDO)
 		{
 			// When both turbo flags are set, turbo wins.
 			if (pControl.bTurbo)
@@ -503,7 +503,7 @@ public class CComporCamion : CCompor
 			}
 			// Up XOR down: the special-state logic runs only when exactly one of the two keys is
 			// held; both or neither leave the pending request alone.
-			if (((num & 1u) != 0u) ^ ((num & 2u) != 0u))
+			if (((uTeclas & 1u) != 0u) ^ ((uTeclas & 2u) != 0u))
 			{
 				// Each such tick reloads the counter, so Run only applies the delayed state after
 				// TICKS_PETICION_LARGA_A_CORTA ticks without another request.
@@ -545,13 +545,13 @@ public class CComporCamion : CCompor
 			switch (this.m_TipoVel)
 			{
 			case TTipoVelVeh.VEL_TURBO:
-				num |= 64u;
+				uTeclas |= 64u;
 				break;
 			case TTipoVelVeh.VEL_SUPER_TURBO:
-				num |= 128u;
+				uTeclas |= 128u;
 				break;
 			}
-			this.m_pBicho.GetMotor().RecibeEstadoTeclas(num);
+			this.m_pBicho.GetMotor().RecibeEstadoTeclas(uTeclas);
 		}
 	}
 
@@ -705,15 +705,15 @@ public class CComporCamion : CCompor
 	/// </summary>
 	private void ActualizaInfoCache()
 	{
-		bool flag = false;
+		bool quieto = false;
 		if (this.m_vec3UltimaPos.x == this.m_pBicho.GetPos().x && this.m_vec3UltimaPos.y == this.m_pBicho.GetPos().y && this.m_vec3UltimaPos.z == this.m_pBicho.GetPos().z && this.m_angUltimoAngulo.EsIgual(this.m_pBicho.GetAngulo()))
 		{
-			flag = true;
+			quieto = true;
 		}
 		this.m_vec3UltimaPos = this.m_pBicho.GetPos();
 		this.m_angUltimoAngulo.Set(this.m_pBicho.GetAngulo());
-		flag = (flag && this.m_pGestorAnimVehiculo.Quieto() && this.m_pGestorPasajerosVehiculo.Quieto() && this.m_GestorEstados.Quieto());
-		this.PonQuieto(flag);
+		quieto = (quieto && this.m_pGestorAnimVehiculo.Quieto() && this.m_pGestorPasajerosVehiculo.Quieto() && this.m_GestorEstados.Quieto());
+		this.PonQuieto(quieto);
 	}
 
 	/// <summary>
@@ -723,32 +723,32 @@ public class CComporCamion : CCompor
 	/// </summary>
 	private void PonQuieto(bool bQuieto)
 	{
-		bool flag = bQuieto;
+		bool quietoEfectivo = bQuieto;
 		if (this.m_bEsperandoActivacionCache)
 		{
-			if (!flag)
+			if (!quietoEfectivo)
 			{
 				this.m_bEsperandoActivacionCache = false;
 			}
 			else if (this.m_uCacheTicksRetardoActivacion-- > 0u)
 			{
-				flag = false;
+				quietoEfectivo = false;
 			}
 			else
 			{
 				this.m_bEsperandoActivacionCache = false;
 			}
 		}
-		else if (flag && !this.m_bUltimoEstadoCache)
+		else if (quietoEfectivo && !this.m_bUltimoEstadoCache)
 		{
 			this.m_bEsperandoActivacionCache = true;
 			this.m_uCacheTicksRetardoActivacion = 6u;
-			flag = false;
+			quietoEfectivo = false;
 		}
 		// m_bUltimoEstadoCache holds what was actually sent to Anim_Quieto, not the raw input, so
 		// a new wait only starts after a non-still tick has been reported.
-		this.m_pBicho.Anim_Quieto(flag);
-		this.m_bUltimoEstadoCache = flag;
+		this.m_pBicho.Anim_Quieto(quietoEfectivo);
+		this.m_bUltimoEstadoCache = quietoEfectivo;
 	}
 
 	/// <summary>
@@ -782,12 +782,12 @@ public class CComporCamion : CCompor
 		{
 			if (this.m_GestorEstados.EstoyMoviendome())
 			{
-				bool flag = this.Retrocediendo();
-				if (this.m_bUltimaDireccionRetroceso != flag)
+				bool retrocediendo = this.Retrocediendo();
+				if (this.m_bUltimaDireccionRetroceso != retrocediendo)
 				{
 					if (pConductor != null && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
-						if (flag)
+						if (retrocediendo)
 						{
 							pConductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras(), -1f, 1f);
 						}
@@ -796,20 +796,20 @@ public class CComporCamion : CCompor
 							pConductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
 						}
 					}
-					this.m_bUltimaDireccionRetroceso = flag;
+					this.m_bUltimaDireccionRetroceso = retrocediendo;
 					return;
 				}
 			}
 			else if (pConductor != null)
 			{
-				bool flag2 = this.Retrocediendo();
-				if (this.m_bUltimaDireccionRetroceso != flag2)
+				bool retrocediendo = this.Retrocediendo();
+				if (this.m_bUltimaDireccionRetroceso != retrocediendo)
 				{
-					if (flag2 && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
+					if (retrocediendo && pConductor.pAsiento != null && pConductor.pAsiento.bPintable)
 					{
 						pConductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras(), -1f, 1f);
 					}
-					this.m_bUltimaDireccionRetroceso = flag2;
+					this.m_bUltimaDireccionRetroceso = retrocediendo;
 				}
 			}
 		}

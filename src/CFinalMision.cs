@@ -83,7 +83,7 @@ public class CFinalMision : ISavRWSerialise
     {
         this.End();
         this.BorraVars();
-        int num = 0;
+        int result = 0;
         this.m_bOk = true;
         if (Par != null)
         {
@@ -155,7 +155,7 @@ public class CFinalMision : ISavRWSerialise
                 paBichosVip.bTieneQueHuir = byIndex.FindKeyedInt("TIENEQUEHUIR", 0) == 1;
             }
         }
-        if (num != 0)
+        if (result != 0)
             this.m_EstadoGeneral = CFinalMision.TEstado.EST_NO_FUNCIONA;
         this.m_bOk = true;
         return 0;
@@ -227,20 +227,20 @@ public class CFinalMision : ISavRWSerialise
     /// </summary>
     public void AntesPrimerRun()
     {
-        int num = 0;
+        int result = 0;
         if (this.m_bHayVehiculoHuida)
-            num = this.m_VehiculoHuida.BuscarPBicho();
-        if (num == 0)
+            result = this.m_VehiculoHuida.BuscarPBicho();
+        if (result == 0)
         {
-            for (uint index = 0; index < this.m_uCantBichosVip && num == 0; ++index)
-                num = this.m_paBichosVip[(int)index].Bmt.BuscarPBicho();
+            for (uint index = 0; index < this.m_uCantBichosVip && result == 0; ++index)
+                result = this.m_paBichosVip[(int)index].Bmt.BuscarPBicho();
         }
-        if (num == 0)
+        if (result == 0)
         {
-            for (uint index = 0; index < this.m_uCantTargets && num == 0; ++index)
-                num = this.m_paTargets[(int)index].BuscarPBicho();
+            for (uint index = 0; index < this.m_uCantTargets && result == 0; ++index)
+                result = this.m_paTargets[(int)index].BuscarPBicho();
         }
-        if (num == 0)
+        if (result == 0)
             return;
         this.m_EstadoGeneral = CFinalMision.TEstado.EST_NO_FUNCIONA;
     }
@@ -331,35 +331,35 @@ public class CFinalMision : ISavRWSerialise
     /// </summary>
     private void ComprobarFinMisionSinModoDemo()
     {
-        bool flag = false;
+        bool msgElegido = false;
         if (this.m_bOBES_Abortados)
         {
             this.SetMsg(EMsgFM.MFM_OBJETIVOS_ESPECIALES_ABORTADOS);
-            flag = true;
+            msgElegido = true;
         }
         if (this.m_uCantBichosVip == 0U)
-            flag = true;
-        if (!flag && this.m_bTodosVipsMuertosOCapturados)
+            msgElegido = true;
+        if (!msgElegido && this.m_bTodosVipsMuertosOCapturados)
         {
             this.SetMsg(EMsgFM.MFM_TODOS_VIPS_MUERTOS);
-            flag = true;
+            msgElegido = true;
         }
-        if (!flag && this.m_bAlgunVipMuerto)
+        if (!msgElegido && this.m_bAlgunVipMuerto)
         {
             this.SetMsg(EMsgFM.MFM_UN_VIP_MUERTO);
-            flag = true;
+            msgElegido = true;
             this.m_bHeAvisadoYaDeVipMuerto = true;
         }
         // Destroying the escape vehicle is reported only when neither it nor a VIP death has
         // already been reported. Nothing in the shown code sets
         // m_bHeAvisadoYaDeVehiculoHuidaDestruido, so only the VIP death flag or the show-once rule
         // stops repeats.
-        if (!flag && this.m_bVehiculoHuidaDestruido && (!this.m_bHeAvisadoYaDeVehiculoHuidaDestruido && !this.m_bHeAvisadoYaDeVipMuerto))
+        if (!msgElegido && this.m_bVehiculoHuidaDestruido && (!this.m_bHeAvisadoYaDeVehiculoHuidaDestruido && !this.m_bHeAvisadoYaDeVipMuerto))
         {
             this.SetMsg(EMsgFM.MFM_VEHICULO_HUIDA_DESTRUIDO_CONTINUA);
-            flag = true;
+            msgElegido = true;
         }
-        if (!flag && this.m_bTodosVipsEnLugarHuida && this.m_bObjetivosCumplidos && this.m_bDespreocupadoDeOBES)
+        if (!msgElegido && this.m_bTodosVipsEnLugarHuida && this.m_bObjetivosCumplidos && this.m_bDespreocupadoDeOBES)
         {
             CModoDemo modoDemo = Globals.g_pMundo.GetIntendencia().GetModoDemo();
             // When a demo is configured, success starts the demo instead of showing the message.
@@ -368,24 +368,24 @@ public class CFinalMision : ISavRWSerialise
                 modoDemo.IniciarDemo();
             else
                 this.SetMsg(EMsgFM.MFM_MISION_CONSEGUIDA);
-            flag = true;
+            msgElegido = true;
         }
-        if (!flag && this.m_bTodosVipsEnLugarHuida && !this.m_bObjetivosCumplidos && this.m_bPuedoAvisarDeObjetivosOlvidados)
+        if (!msgElegido && this.m_bTodosVipsEnLugarHuida && !this.m_bObjetivosCumplidos && this.m_bPuedoAvisarDeObjetivosOlvidados)
         {
             this.SetMsg(EMsgFM.MFM_HUIDA_PERO_OBJETIVOS_NO_CONSEGUIDOS);
-            flag = true;
+            msgElegido = true;
             // This warning is disarmed until the VIPs leave the escape place again. The final
             // lines re-arm it on any tick in which not all VIPs are there.
             this.m_bPuedoAvisarDeObjetivosOlvidados = false;
         }
-        if (!flag && this.m_bTodosVipsEnZonaHuida && (this.m_bObjetivosCumplidos && this.m_bHayVehiculoHuida) && !this.m_bTodosVipsEnLugarHuida)
+        if (!msgElegido && this.m_bTodosVipsEnZonaHuida && (this.m_bObjetivosCumplidos && this.m_bHayVehiculoHuida) && !this.m_bTodosVipsEnLugarHuida)
         {
-            flag = true;
+            msgElegido = true;
             this.SetMsg(EMsgFM.MFM_TODO_CONSEGUIDO_PERO_VEHICULO_OLVIDADO);
         }
-        if (!flag && this.m_bAlgunVipEnLugarHuida && this.m_bObjetivosCumplidos && (!this.m_bTodosVipsEnLugarHuida && this.m_bDespreocupadoDeOBES))
+        if (!msgElegido && this.m_bAlgunVipEnLugarHuida && this.m_bObjetivosCumplidos && (!this.m_bTodosVipsEnLugarHuida && this.m_bDespreocupadoDeOBES))
         {
-            flag = true;
+            msgElegido = true;
             this.SetMsg(EMsgFM.MFM_TODO_CONSEGUIDO_PERO_VIPS_OLVIDADOS);
         }
         if (this.m_bTodosVipsEnLugarHuida)
@@ -402,11 +402,11 @@ public class CFinalMision : ISavRWSerialise
     private void SetMsg(EMsgFM eMsg)
     {
         uint eMsg1 = this.GetNMsgByEnum(eMsg);
-        bool flag = true;
+        bool mostrar = true;
         if (this.m_aMensajes[(int)eMsg1].bSoloUnaVez && this.m_aMensajes[(int)eMsg1].bYaVisualizado)
-            flag = false;
+            mostrar = false;
         this.m_aMensajes[(int)eMsg1].bYaVisualizado = true;
-        if (flag && this.m_bHayMsgRetardado)
+        if (mostrar && this.m_bHayMsgRetardado)
         {
             if ((int)this.m_aMensajes[(int)eMsg1].Prioridad > this.m_iPrioridadMsgRetardado)
             {
@@ -421,11 +421,11 @@ public class CFinalMision : ISavRWSerialise
             }
             else
             {
-                flag = false;
+                mostrar = false;
                 this.SugerirAcumularMsg(eMsg1);
             }
         }
-        if (!flag)
+        if (!mostrar)
             return;
         // A delay greater than zero makes this the single pending delayed message, and Run shows
         // it later. A delay of zero shows it immediately.
@@ -463,10 +463,10 @@ public class CFinalMision : ISavRWSerialise
     private void VisualizarMsg(uint nMsg)
     {
         this.m_uCantMsgAcumulados = 0U;
-        bool flag = false;
+        bool desmarcar = false;
         if (this.m_aMensajes[(int)nMsg].Msg == EMsgFM.MFM_TODOS_VIPS_MUERTOS && !this.m_bTodosVipsMuertosOCapturados)
-            flag = true;
-        if (flag)
+            desmarcar = true;
+        if (desmarcar)
         {
             this.m_aMensajes[(int)nMsg].bYaVisualizado = false;
         }
@@ -601,15 +601,15 @@ public class CFinalMision : ISavRWSerialise
     /// </summary>
     private void SugerirAcumularMsg(uint nMsg)
     {
-        bool flag = true;
+        bool acumular = true;
         if (!this.m_aMensajes[(int)nMsg].bImprescindible)
-            flag = false;
+            acumular = false;
         for (uint index = 0; index < this.m_uCantMsgAcumulados; ++index)
         {
             if ((int)this.m_paMsgAcumulados[(int)index] == (int)nMsg)
-                flag = false;
+                acumular = false;
         }
-        if (!flag)
+        if (!acumular)
             return;
         this.m_paMsgAcumulados[(int)this.m_uCantMsgAcumulados] = nMsg;
         ++this.m_uCantMsgAcumulados;

@@ -46,7 +46,7 @@ public class CRuta : ISavRWSerialise
 
     public int Init(CMsb pMsb)
     {
-        int num = 0;
+        int result = 0;
         this.BorraVars();
         this.m_sNombre = pMsb.FindKeyedStr("NOMBRE", "----RUTA SIN NOMBRE---");
         CMsb cMsb = pMsb.FindKey("BUCLE");
@@ -96,7 +96,7 @@ public class CRuta : ISavRWSerialise
         }
         if (this.m_iCantEscalas > 0)
         {
-            bool flag = false;
+            bool hayVerbo = false;
             // Arrays.NewArray is relied on to fill every slot, since Init is called on each
             // element without constructing it first.
             this.m_paEscalas = Arrays.NewArray<CEscala>(this.m_iCantEscalas);
@@ -107,111 +107,111 @@ public class CRuta : ISavRWSerialise
                 // going so every step is still checked.
                 if (1 == this.m_paEscalas[i].Init(pMsb2, this.m_fVel, false))
                 {
-                    num = 1;
+                    result = 1;
                 }
                 if (this.m_paEscalas[i].GetEscala(1, true).m_pAccion.Verbo != CEscala.TVerbo.V_NULO)
                 {
-                    flag = true;
+                    hayVerbo = true;
                 }
             }
             // The route is valid (0) only when no step failed and at least one step has a non-null
             // verb; a route made only of null steps is rejected.
-            num = ((!flag || num != 0) ? 1 : 0);
+            result = ((!hayVerbo || result != 0) ? 1 : 0);
         }
         else
         {
             // A route with no steps is always reported as a failure.
-            num = 1;
+            result = 1;
         }
         // Ping-pong is turned into a loop here: the steps between the first and last movement step
         // are appended again in reverse, built in their reversed form, and the type becomes
         // TR_LOOP. For steps 0..4 with movement at 1 and 4, the reversed runs are added after
         // index 4.
-        if (this.m_TipoRuta == CRuta.TTipoRuta.TR_PINGPONG && num == 0 && this.m_iCantEscalas > 0)
+        if (this.m_TipoRuta == CRuta.TTipoRuta.TR_PINGPONG && result == 0 && this.m_iCantEscalas > 0)
         {
-            CEscala[] array = null;
-            CRuta.TblIniFin[] array2 = Arrays.NewArray<CRuta.TblIniFin>(this.m_iCantEscalas);
-            int num2 = 0;
-            int num3 = 0;
-            bool flag2 = false;
+            CEscala[] aEscalasNuevas = null;
+            CRuta.TblIniFin[] aTramos = Arrays.NewArray<CRuta.TblIniFin>(this.m_iCantEscalas);
+            int numTramos = 0;
+            int numEscalasExtra = 0;
+            bool encontrado = false;
             int j = 0;
-            int num4 = 0;
+            int iPrimerMovimiento = 0;
             j = 0;
-            while (j < this.m_iCantEscalas && !flag2)
+            while (j < this.m_iCantEscalas && !encontrado)
             {
                 if (this.m_paEscalas[j].GetEscala(-1, true).m_pAccion.Verbo == CEscala.TVerbo.V_IR_A_PUNTO || this.m_paEscalas[j].GetEscala(-1, true).m_pAccion.Verbo == CEscala.TVerbo.V_IR_A_TRANSFER)
                 {
-                    flag2 = true;
-                    num4 = j;
+                    encontrado = true;
+                    iPrimerMovimiento = j;
                 }
                 j++;
             }
-            if (flag2)
+            if (encontrado)
             {
-                flag2 = false;
+                encontrado = false;
                 // Looks backward for the last movement step after the first one; when the loop
                 // stops, j holds the index just below it.
-                for (j = this.m_iCantEscalas - 1; j > num4 && !flag2; j--)
+                for (j = this.m_iCantEscalas - 1; j > iPrimerMovimiento && !encontrado; j--)
                 {
                     if (this.m_paEscalas[j].GetEscala(-1, true).m_pAccion.Verbo == CEscala.TVerbo.V_IR_A_PUNTO || this.m_paEscalas[j].GetEscala(-1, true).m_pAccion.Verbo == CEscala.TVerbo.V_IR_A_TRANSFER)
                     {
-                        flag2 = true;
+                        encontrado = true;
                     }
                 }
-                if (flag2 && j != num4)
+                if (encontrado && j != iPrimerMovimiento)
                 {
-                    int num5 = j;
+                    int iFinTramo = j;
                     // Walks backward collecting runs, each ending just before the previous
                     // movement step, so every run starts at a movement step and the runs come out
                     // in reverse order.
-                    while (j > num4)
+                    while (j > iPrimerMovimiento)
                     {
                         if (this.m_paEscalas[j].GetEscala(-1, true).m_pAccion.Verbo == CEscala.TVerbo.V_IR_A_PUNTO || this.m_paEscalas[j].GetEscala(-1, true).m_pAccion.Verbo == CEscala.TVerbo.V_IR_A_TRANSFER)
                         {
-                            array2[num2].iIni = j;
-                            array2[num2].iFin = num5;
-                            num3 += num5 - j + 1;
-                            num2++;
-                            num5 = j - 1;
+                            aTramos[numTramos].iIni = j;
+                            aTramos[numTramos].iFin = iFinTramo;
+                            numEscalasExtra += iFinTramo - j + 1;
+                            numTramos++;
+                            iFinTramo = j - 1;
                         }
                         j--;
                     }
-                    array = Arrays.NewArray<CEscala>(this.m_iCantEscalas + num3);
+                    aEscalasNuevas = Arrays.NewArray<CEscala>(this.m_iCantEscalas + numEscalasExtra);
                     // The original steps are parsed again from the data rather than copied, so the
                     // new array holds fresh objects.
                     for (j = 0; j < this.m_iCantEscalas; j++)
                     {
                         CMsb pMsb3 = cMsb2.GetByIndex(j);
-                        array[j].Init(pMsb3, this.m_fVel, false);
+                        aEscalasNuevas[j].Init(pMsb3, this.m_fVel, false);
                     }
-                    int num6 = this.m_iCantEscalas;
-                    for (int k = 0; k < num2; k++)
+                    int iDestino = this.m_iCantEscalas;
+                    for (int k = 0; k < numTramos; k++)
                     {
-                        for (j = array2[k].iIni; j <= array2[k].iFin; j++)
+                        for (j = aTramos[k].iIni; j <= aTramos[k].iFin; j++)
                         {
                             CMsb pMsb4 = cMsb2.GetByIndex(j);
-                            array[num6].Init(pMsb4, this.m_fVel, true);
-                            num6++;
+                            aEscalasNuevas[iDestino].Init(pMsb4, this.m_fVel, true);
+                            iDestino++;
                         }
                     }
                     this.m_paEscalas = null;
-                    this.m_paEscalas = array;
-                    this.m_iCantEscalas += num3;
+                    this.m_paEscalas = aEscalasNuevas;
+                    this.m_iCantEscalas += numEscalasExtra;
                 }
-                array2 = null;
+                aTramos = null;
             }
             // The switch to TR_LOOP happens even when fewer than two movement steps exist and
             // nothing is appended.
             this.m_TipoRuta = CRuta.TTipoRuta.TR_LOOP;
         }
-        this.m_bOk = (num == 0);
+        this.m_bOk = (result == 0);
         if (!this.m_bOk)
         {
             // On failure the steps are dropped so that a route that is not Ok holds no half-built
             // data.
             this.m_paEscalas = null;
         }
-        return num;
+        return result;
     }
 
     public void End()

@@ -11,11 +11,11 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 	private const uint NUM_PUNTOS_OCLUIBLES_POR_SECTOR_CHARCO_RECTANGULAR = 4U;
 	public override int Init(CMsb pMsb)
 	{
-		int num = 0;
+		int result = 0;
 		this.End();
 		this.BorraVars();
-		float num2 = 0f;
-		if (num == 0)
+		float fAngulo = 0f;
+		if (result == 0)
 		{
 			CMsb cMsb = pMsb.FindKey("ANCHO");
 			if (cMsb != null)
@@ -28,10 +28,10 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 			}
 			if (cMsb == null)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			CMsb cMsb2 = pMsb.FindKey("ALTO");
 			if (cMsb2 != null)
@@ -44,38 +44,38 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 			}
 			if (cMsb2 == null)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			CMsb cMsb3 = pMsb.FindKey("ANGULO");
 			if (cMsb3 != null)
 			{
-				num2 = cMsb3.GetFloat();
+				fAngulo = cMsb3.GetFloat();
 			}
 			else
 			{
-				num2 = 0f;
+				fAngulo = 0f;
 			}
 			if (cMsb3 == null)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
 		// The angle is applied even when a key is missing, using 0 degrees in that case.
-		this.m_angAnguloZona = TAngulo.MakeAnguloGrados(num2);
+		this.m_angAnguloZona = TAngulo.MakeAnguloGrados(fAngulo);
 		// The base radius is the larger side, not the half-diagonal, so corners can stand outside
 		// it. For example, 10 by 10 gives radius 10, while the corners are about 7.07 from the
 		// centre.
-		int num3 = (this.m_iAnchoZona > this.m_iAltoZona) ? this.m_iAnchoZona : this.m_iAltoZona;
-		// Always overwrites num, so a missing key does not stop the base Init.
-		num = this.Init(num3);
-		if (num == 0)
+		int radio = (this.m_iAnchoZona > this.m_iAltoZona) ? this.m_iAnchoZona : this.m_iAltoZona;
+		// Always overwrites result, so a missing key does not stop the base Init.
+		result = this.Init(radio);
+		if (result == 0)
 		{
-			num = this.Init_PosFija(pMsb);
+			result = this.Init_PosFija(pMsb);
 		}
-		return num;
+		return result;
 	}
 	public int Init(int _iAncho, int _iAlto, TAngulo _Angulo)
 	{
@@ -84,16 +84,16 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 		this.m_iAnchoZona = _iAncho;
 		this.m_iAltoZona = _iAlto;
 		this.m_angAnguloZona = _Angulo;
-		int num;
+		int radio;
 		if (this.m_iAnchoZona > this.m_iAltoZona)
 		{
-			num = this.m_iAnchoZona;
+			radio = this.m_iAnchoZona;
 		}
 		else
 		{
-			num = this.m_iAltoZona;
+			radio = this.m_iAltoZona;
 		}
-		return this.Init(num);
+		return this.Init(radio);
 	}
 	public override void End()
 	{
@@ -154,33 +154,33 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 	}
 	protected uint GetCantPuntosOcluiblesPorSectores()
 	{
-		return 4U;
+		return NUM_PUNTOS_OCLUIBLES_POR_SECTOR_CHARCO_RECTANGULAR;
 	}
 	protected override void RellenaListaPuntosOcluiblesPorSectores(TVector3[] pTabla, CTransformacionMundo pTrans)
 	{
-		TVector3[] array = new TVector3[4];
-		float num;
-		float num2;
-		this.m_angAnguloZona.SinCos(out num, out num2);
+		TVector3[] aEsquinas = new TVector3[4];
+		float fSin;
+		float fCos;
+		this.m_angAnguloZona.SinCos(out fSin, out fCos);
 		// The >>1 halves with integer rounding toward minus infinity, so odd sizes lose a unit.
 		// For example, a width of 7 gives half-widths of ±3, a span of 6.
-		array[0].x = -(float)(this.m_iAnchoZona >> 1);
-		array[0].y = (float)(this.m_iAltoZona >> 1);
-		array[0].z = 0f;
-		array[1].x = (float)(this.m_iAnchoZona >> 1);
-		array[1].y = (float)(this.m_iAltoZona >> 1);
-		array[1].z = 0f;
-		array[2].x = (float)(this.m_iAnchoZona >> 1);
-		array[2].y = -(float)(this.m_iAltoZona >> 1);
-		array[2].z = 0f;
-		array[3].x = -(float)(this.m_iAnchoZona >> 1);
-		array[3].y = -(float)(this.m_iAltoZona >> 1);
-		array[3].z = 0f;
+		aEsquinas[0].x = -(float)(this.m_iAnchoZona >> 1);
+		aEsquinas[0].y = (float)(this.m_iAltoZona >> 1);
+		aEsquinas[0].z = 0f;
+		aEsquinas[1].x = (float)(this.m_iAnchoZona >> 1);
+		aEsquinas[1].y = (float)(this.m_iAltoZona >> 1);
+		aEsquinas[1].z = 0f;
+		aEsquinas[2].x = (float)(this.m_iAnchoZona >> 1);
+		aEsquinas[2].y = -(float)(this.m_iAltoZona >> 1);
+		aEsquinas[2].z = 0f;
+		aEsquinas[3].x = -(float)(this.m_iAnchoZona >> 1);
+		aEsquinas[3].y = -(float)(this.m_iAltoZona >> 1);
+		aEsquinas[3].z = 0f;
 		for (int i = 0; i < 4; i++)
 		{
 			// A standard 2D turn: x' = x·cos − y·sin, y' = x·sin + y·cos.
-			pTabla[i].x = array[i].x * num2 - array[i].y * num;
-			pTabla[i].y = array[i].x * num + array[i].y * num2;
+			pTabla[i].x = aEsquinas[i].x * fCos - aEsquinas[i].y * fSin;
+			pTabla[i].y = aEsquinas[i].x * fSin + aEsquinas[i].y * fCos;
 			pTabla[i].z = 0f;
 			GlobalMembers.AddVector(ref pTabla[i], pTabla[i], this.m_Pos);
 		}
@@ -204,34 +204,34 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 	}
 	private bool GetPoly2dMapa(CTransformacionMundo pTrans, CPolygon2_Static pPoly)
 	{
-		float num;
-		float num2;
-		TVector3[] array = new TVector3[4];
+		float fSin;
+		float fCos;
+		TVector3[] aEsquinas = new TVector3[4];
 		TVector2 pPuntoMapa = default(TVector2);
-		this.m_angAnguloZona.SinCos(out num, out num2);
+		this.m_angAnguloZona.SinCos(out fSin, out fCos);
 		pPoly.Init(4U);
-		array[0].x = -(float)(this.m_iAnchoZona >> 1);
-		array[0].y = (float)(this.m_iAltoZona >> 1);
-		array[0].z = 0f;
-		array[1].x = (float)(this.m_iAnchoZona >> 1);
-		array[1].y = (float)(this.m_iAltoZona >> 1);
-		array[1].z = 0f;
-		array[2].x = (float)(this.m_iAnchoZona >> 1);
-		array[2].y = -(float)(this.m_iAltoZona >> 1);
-		array[2].z = 0f;
-		array[3].x = -(float)(this.m_iAnchoZona >> 1);
-		array[3].y = -(float)(this.m_iAltoZona >> 1);
-		array[3].z = 0f;
+		aEsquinas[0].x = -(float)(this.m_iAnchoZona >> 1);
+		aEsquinas[0].y = (float)(this.m_iAltoZona >> 1);
+		aEsquinas[0].z = 0f;
+		aEsquinas[1].x = (float)(this.m_iAnchoZona >> 1);
+		aEsquinas[1].y = (float)(this.m_iAltoZona >> 1);
+		aEsquinas[1].z = 0f;
+		aEsquinas[2].x = (float)(this.m_iAnchoZona >> 1);
+		aEsquinas[2].y = -(float)(this.m_iAltoZona >> 1);
+		aEsquinas[2].z = 0f;
+		aEsquinas[3].x = -(float)(this.m_iAnchoZona >> 1);
+		aEsquinas[3].y = -(float)(this.m_iAltoZona >> 1);
+		aEsquinas[3].z = 0f;
 		for (int i = 0; i < 4; i++)
 		{
 			// The original x is saved first, because the y formula needs it after x has been
 			// overwritten.
-			float x = array[i].x;
-			array[i].x = x * num2 - array[i].y * num;
-			array[i].y = x * num + array[i].y * num2;
-			array[i].z = 0f;
-			GlobalMembers.AddVector(ref array[i], array[i], this.m_Pos);
-			this.PuntoDelanteNearPlane(pTrans, array[i], ref pPuntoMapa);
+			float x = aEsquinas[i].x;
+			aEsquinas[i].x = x * fCos - aEsquinas[i].y * fSin;
+			aEsquinas[i].y = x * fSin + aEsquinas[i].y * fCos;
+			aEsquinas[i].z = 0f;
+			GlobalMembers.AddVector(ref aEsquinas[i], aEsquinas[i], this.m_Pos);
+			this.PuntoDelanteNearPlane(pTrans, aEsquinas[i], ref pPuntoMapa);
 			pPoly.SetVertex((uint)i, pPuntoMapa);
 		}
 		return true;

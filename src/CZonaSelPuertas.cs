@@ -185,25 +185,25 @@ public class CZonaSelPuertas : CZonaSeleccion
     /// </summary>
     public bool GetPoly2dMapa(CTransformacionMundo pTrans, CPolygon2_Static pPoly, TVector3 _vpos, TAngulo _ang)
     {
-        TVector3[] array = new TVector3[4];
+        TVector3[] aEsquinas = new TVector3[4];
         TVector2 pntMapa = default(TVector2);
-        array[0].x = _vpos.x;
-        array[0].y = _vpos.y;
-        array[0].z = _vpos.z;
+        aEsquinas[0].x = _vpos.x;
+        aEsquinas[0].y = _vpos.y;
+        aEsquinas[0].z = _vpos.z;
         _ang.SinCos(out var sen, out var cs);
-        array[1].x = _vpos.x + cs * m_fAncho;
-        array[1].y = _vpos.y + sen * m_fAncho;
-        array[1].z = _vpos.z;
-        array[2].x = array[1].x;
-        array[2].y = array[1].y;
-        array[2].z = array[1].z + m_fAltura;
-        array[3].x = array[0].x;
-        array[3].y = array[0].y;
-        array[3].z = array[0].z + m_fAltura;
+        aEsquinas[1].x = _vpos.x + cs * m_fAncho;
+        aEsquinas[1].y = _vpos.y + sen * m_fAncho;
+        aEsquinas[1].z = _vpos.z;
+        aEsquinas[2].x = aEsquinas[1].x;
+        aEsquinas[2].y = aEsquinas[1].y;
+        aEsquinas[2].z = aEsquinas[1].z + m_fAltura;
+        aEsquinas[3].x = aEsquinas[0].x;
+        aEsquinas[3].y = aEsquinas[0].y;
+        aEsquinas[3].z = aEsquinas[0].z + m_fAltura;
         pPoly.Init(4u);
         for (uint i = 0u; i < 4; i++)
         {
-            PuntoDelanteNearPlane(pTrans, array[i], ref pntMapa);
+            PuntoDelanteNearPlane(pTrans, aEsquinas[i], ref pntMapa);
             pPoly.SetVertex(i, pntMapa);
         }
 
@@ -296,10 +296,10 @@ public class CZonaSelPuertas : CZonaSeleccion
     /// </summary>
     private int CalcularRadio()
     {
-        TVector3[] array = new TVector3[6];
+        TVector3[] aVertices = new TVector3[6];
         TVector3 v = default(TVector3);
-        array[0] = m_Pos1;
-        array[1] = m_Pos2;
+        aVertices[0] = m_Pos1;
+        aVertices[1] = m_Pos2;
         GlobalMembers.SubVector(ref v, m_Pos2, m_Pos1);
         GlobalMembers.NormalizeVector(ref v);
         float x = v.x;
@@ -307,60 +307,60 @@ public class CZonaSelPuertas : CZonaSeleccion
         v.x = 0f - v.y;
         v.y = x;
         GlobalMembers.ScaleVector(ref v, v, m_fAncho);
-        GlobalMembers.AddVector(ref array[2], array[0], v);
-        array[3] = array[0];
-        array[3].z += m_fAltura;
-        array[4] = array[1];
-        array[4].z += m_fAltura;
-        array[5] = array[2];
-        array[5].z += m_fAltura;
-        m_PosCentro = CalcularCentro(array);
-        return (int)GlobalMembers.DistVector(m_PosCentro, array[0]);
+        GlobalMembers.AddVector(ref aVertices[2], aVertices[0], v);
+        aVertices[3] = aVertices[0];
+        aVertices[3].z += m_fAltura;
+        aVertices[4] = aVertices[1];
+        aVertices[4].z += m_fAltura;
+        aVertices[5] = aVertices[2];
+        aVertices[5].z += m_fAltura;
+        m_PosCentro = CalcularCentro(aVertices);
+        return (int)GlobalMembers.DistVector(m_PosCentro, aVertices[0]);
     }
 
     private TVector3 CalcularCentro(TVector3[] _ppoly)
     {
         // The box starts from ±9999, so coordinates beyond that range yield a wrong centre.
-        float num = 9999f;
-        float num2 = -9999f;
-        float num3 = 9999f;
-        float num4 = -9999f;
-        float num5 = 9999f;
-        float num6 = -9999f;
+        float minX = 9999f;
+        float maxX = -9999f;
+        float minY = 9999f;
+        float maxY = -9999f;
+        float minZ = 9999f;
+        float maxZ = -9999f;
         for (uint i = 0u; i < 6; i++)
         {
             TVector3 tVector = _ppoly[i];
-            if (tVector.x > num2)
+            if (tVector.x > maxX)
             {
-                num2 = tVector.x;
+                maxX = tVector.x;
             }
 
-            if (tVector.x < num)
+            if (tVector.x < minX)
             {
-                num = tVector.x;
+                minX = tVector.x;
             }
 
-            if (tVector.y > num4)
+            if (tVector.y > maxY)
             {
-                num4 = tVector.y;
+                maxY = tVector.y;
             }
 
-            if (tVector.y < num3)
+            if (tVector.y < minY)
             {
-                num3 = tVector.y;
+                minY = tVector.y;
             }
 
-            if (tVector.z > num6)
+            if (tVector.z > maxZ)
             {
-                num6 = tVector.z;
+                maxZ = tVector.z;
             }
 
-            if (tVector.z < num5)
+            if (tVector.z < minZ)
             {
-                num5 = tVector.z;
+                minZ = tVector.z;
             }
         }
 
-        return new TVector3((num2 + num) / 2f, (num4 + num3) / 2f, (num6 + num5) / 2f);
+        return new TVector3((maxX + minX) / 2f, (maxY + minY) / 2f, (maxZ + minZ) / 2f);
     }
 }

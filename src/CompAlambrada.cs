@@ -24,23 +24,23 @@ public class TInfoAlambrada
 	/// </summary>
 	public CPosicion GetPosicionEsperar()
 	{
-		uint num = this.uNumPosEsperar;
-		uint num2;
+		uint i = this.uNumPosEsperar;
+		uint iPrevio;
 		do
 		{
-			num2 = num;
-			num = num2 - 1U;
+			iPrevio = i;
+			i = iPrevio - 1U;
 		}
-		while (num2 != 0U && this.pvpPosEsperar[(int)((UIntPtr)num)].HayOcupante());
-		bool flag = num == 4294967295U;
+		while (iPrevio != 0U && this.pvpPosEsperar[(int)((UIntPtr)i)].HayOcupante());
+		bool todasOcupadas = i == 4294967295U;
 		CPosicion result;
-		if (flag)
+		if (todasOcupadas)
 		{
 			result = null;
 		}
 		else
 		{
-			result = this.pvpPosEsperar[(int)((UIntPtr)num)];
+			result = this.pvpPosEsperar[(int)((UIntPtr)i)];
 		}
 		return result;
 	}
@@ -90,26 +90,26 @@ public class CAlambrada : CCompor
 	{
 		this.BorraVars();
 		this.End();
-		int num = 0;
+		int result = 0;
 		TVector3 zero = new TVector3
 		{
 			x = 0f,
 			y = 0f,
 			z = 0f
 		};
-		bool flag = num == 0;
+		bool flag = result == 0;
 		if (flag)
 		{
-			num = base.Init(pMsb);
+			result = base.Init(pMsb);
 		}
 		int keyedInt = pMsb.FindKeyedInt("ESC", 0);
 		CMapa mapa = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)keyedInt);
-		bool flag2 = num == 0;
+		bool flag2 = result == 0;
 		if (flag2)
 		{
-			num = ((mapa != null) ? 0 : 1);
+			result = ((mapa != null) ? 0 : 1);
 		}
-		bool flag3 = num == 0;
+		bool flag3 = result == 0;
 		if (flag3)
 		{
 			CMsb key = pMsb.FindKey("POSA");
@@ -125,16 +125,16 @@ public class CAlambrada : CCompor
 			bool flag5 = key == null;
 			if (flag5)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
-		bool flag6 = num == 0;
+		bool flag6 = result == 0;
 		if (flag6)
 		{
 			this.m_Info.avDescPosCortar[0].pSector = mapa.FindSector(this.m_Info.avDescPosCortar[0].Posicion);
-			num = ((this.m_Info.avDescPosCortar[0].pSector != null) ? 0 : 1);
+			result = ((this.m_Info.avDescPosCortar[0].pSector != null) ? 0 : 1);
 		}
-		bool flag7 = num == 0;
+		bool flag7 = result == 0;
 		if (flag7)
 		{
 			CMsb key2 = pMsb.FindKey("POSB");
@@ -150,14 +150,14 @@ public class CAlambrada : CCompor
 			bool flag9 = key2 == null;
 			if (flag9)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
-		bool flag10 = num == 0;
+		bool flag10 = result == 0;
 		if (flag10)
 		{
 			this.m_Info.avDescPosCortar[1].pSector = mapa.FindSector(this.m_Info.avDescPosCortar[1].Posicion);
-			num = ((this.m_Info.avDescPosCortar[1].pSector != null) ? 0 : 1);
+			result = ((this.m_Info.avDescPosCortar[1].pSector != null) ? 0 : 1);
 		}
 		CMsb key3 = pMsb.FindKey("POSESPERA");
 		bool flag11 = key3 != null;
@@ -172,12 +172,12 @@ public class CAlambrada : CCompor
 				this.m_Info.pcPosEsperar = new string[(int)((UIntPtr)numIndexed)];
 				this.m_Info.pvpPosEsperar = new CPosicion[(int)((UIntPtr)numIndexed)];
 			}
-			for (uint num2 = 0U; num2 < numIndexed; num2 += 1U)
+			for (uint i = 0U; i < numIndexed; i += 1U)
 			{
-				this.m_Info.pcPosEsperar[(int)((UIntPtr)num2)] = key3.GetByIndex((int)num2).GetStr();
+				this.m_Info.pcPosEsperar[(int)((UIntPtr)i)] = key3.GetByIndex((int)i).GetStr();
 			}
 		}
-		return num;
+		return result;
 	}
 	public override void End()
 	{
@@ -204,10 +204,10 @@ public class CAlambrada : CCompor
 	{
 		this.m_pBicho.ActualizaPosicionZonaSeleccion();
 		// The waiting positions are resolved by name here, after Init has stored only the names.
-		uint num = this.m_Info.uNumPosEsperar;
-		while (num-- != 0U)
+		uint i = this.m_Info.uNumPosEsperar;
+		while (i-- != 0U)
 		{
-			this.m_Info.pvpPosEsperar[(int)((UIntPtr)num)] = Globals.g_pMundo.GetBancoPosiciones().GetPosicionByName(this.m_Info.pcPosEsperar[(int)((UIntPtr)num)]);
+			this.m_Info.pvpPosEsperar[(int)((UIntPtr)i)] = Globals.g_pMundo.GetBancoPosiciones().GetPosicionByName(this.m_Info.pcPosEsperar[(int)((UIntPtr)i)]);
 		}
 	}
 	public override void RecibeMensaje(int iMensaje, object objParam)
