@@ -40,23 +40,19 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 	{
 		int num = 0;
 		this.BorraVars();
-		bool flag = pMsbGestor != null;
-		if (flag)
+		if (pMsbGestor != null)
 		{
 			CMsb cMsb = pMsbGestor.FindKey("POSICIONES");
-			bool flag2 = cMsb != null;
-			if (flag2)
+			if (cMsb != null)
 			{
 				// Names that fail do not stop the loop, so later valid names are still queued.
 				for (int i = 0; i < cMsb.GetNumIndexed(); i++)
 				{
 					CMsb byIndex = cMsb.GetByIndex(i);
-					bool flag3 = byIndex != null;
-					if (flag3)
+					if (byIndex != null)
 					{
 						TPosicionHuida tposicionHuida = new TPosicionHuida();
-						bool flag4 = tposicionHuida != null;
-						if (flag4)
+						if (tposicionHuida != null)
 						{
 							tposicionHuida.Nombre = byIndex.GetStr();
 							this.m_ListaTokensPosiciones.Inserta(tposicionHuida);
@@ -81,8 +77,7 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 		{
 			num = 1;
 		}
-		bool flag5 = num == 0;
-		if (flag5)
+		if (num == 0)
 		{
 			this.m_bOk = true;
 		}
@@ -100,8 +95,7 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 		{
 			TPosicionHuida tposicionHuida = (TPosicionHuida)this.m_TPosicionHuida_Iter;
 			CPosicion posicionByName = Globals.g_pMundo.GetBancoPosiciones().GetPosicionByName(tposicionHuida.Nombre);
-			bool flag = posicionByName != null;
-			if (flag)
+			if (posicionByName != null)
 			{
 				this.m_ListaPosiciones.Inserta(posicionByName);
 			}
@@ -147,8 +141,7 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 		while (!this.m_CPosicion_Iter.IsAtEnd && !flag)
 		{
 			CPosicion cposicion = (CPosicion)this.m_CPosicion_Iter;
-			bool flag2 = cposicion != null && Base.stricmp(cposicion.GetNombre(), NombrePosicion) == 0;
-			if (flag2)
+			if (cposicion != null && Base.stricmp(cposicion.GetNombre(), NombrePosicion) == 0)
 			{
 				result = cposicion;
 				flag = true;
@@ -170,8 +163,7 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 	/// </summary>
 	public int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}

@@ -23,8 +23,7 @@ public class CGestorPuntosHuidaDisimulo
 	public int Init(CMsb pMsbListaPuntos)
 	{
 		int num = 0;
-		bool flag = pMsbListaPuntos != null;
-		if (flag)
+		if (pMsbListaPuntos != null)
 		{
 			this.m_bOk = true;
 			for (int i = 0; i < pMsbListaPuntos.GetNumIndexed(); i++)
@@ -33,15 +32,13 @@ public class CGestorPuntosHuidaDisimulo
 				TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
 				tdescriptorPosicion.Posicion = TVector3.Zero;
 				tdescriptorPosicion.pSector = null;
-				bool flag2 = byIndex != null;
-				if (flag2)
+				if (byIndex != null)
 				{
 					byIndex.FindKeyedVector3("XYZ", ref tdescriptorPosicion.Posicion);
 					// With no ESC scenario name the point keeps a null sector and only its XYZ
 					// position.
 					string text = byIndex.FindKeyedStr("ESC", "");
-					bool flag3 = text.Length > 0;
-					if (flag3)
+					if (text.Length > 0)
 					{
 						int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(text);
 						tdescriptorPosicion.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(idEscenarioMundoVisualByName).FindSector3D(tdescriptorPosicion.Posicion);
@@ -95,8 +92,7 @@ public class CGestorPuntosHuidaDisimulo
 	/// </summary>
 	public int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}

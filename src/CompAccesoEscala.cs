@@ -60,8 +60,7 @@ public class CComporAccesoEscala : CCompor
 		int num = base.Attach(_pbicho);
 		// Registration runs unless the base returns 1, so any other nonzero result still marks
 		// this bicho as a ladder access.
-		bool flag = num != 1;
-		if (flag)
+		if (num != 1)
 		{
 			this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ACCESOESCALA, this.m_info);
 			this.m_pBicho.GetFlagsUsable().Set(2097152U);
@@ -98,18 +97,15 @@ public class CComporAccesoEscala : CCompor
 	/// </summary>
 	public override int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		base.Serialise(_pRW);
-		bool flag2 = base.IsOk();
-		if (flag2)
+		if (base.IsOk())
 		{
 			this.m_info.Serialise(_pRW);
-			bool flag3 = _pRW.IsReading();
-			if (flag3)
+			if (_pRW.IsReading())
 			{
 				this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ACCESOESCALA, this.m_info);
 			}

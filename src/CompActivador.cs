@@ -19,13 +19,11 @@ public class CComporActivador : CCompor
 		int num = 0;
 		this.End();
 		this.BorraVars();
-		bool flag = base.Init(pMsb) == 0;
-		if (flag)
+		if (base.Init(pMsb) == 0)
 		{
 			// Defaults to the token "SENUELO" when the script has no TOKEN_SENUELO key.
 			this.m_szTokenSenuelo = "SENUELO";
-			bool flag2 = pMsb.FindKey("TOKEN_SENUELO") != null;
-			if (flag2)
+			if (pMsb.FindKey("TOKEN_SENUELO") != null)
 			{
 				this.m_szTokenSenuelo = pMsb.FindKeyedStr("TOKEN_SENUELO", "");
 			}
@@ -35,8 +33,7 @@ public class CComporActivador : CCompor
 
 	public override void End()
 	{
-		bool flag = base.IsOk();
-		if (flag)
+		if (base.IsOk())
 		{
 			this.LiberaVars();
 			base.End();
@@ -72,8 +69,7 @@ public class CComporActivador : CCompor
 	public override int Attach(CBicho pBicho)
 	{
 		int num = base.Attach(pBicho);
-		bool flag = 0 == num;
-		if (flag)
+		if (0 == num)
 		{
 			this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ACTIVADOR, this.m_InfoActivador);
 			this.m_pBicho.GetFlagsCogible().Set(262144U);
@@ -102,19 +98,16 @@ public class CComporActivador : CCompor
 	/// </summary>
 	public override int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		base.Serialise(_pRW);
-		bool flag2 = base.IsOk();
-		if (flag2)
+		if (base.IsOk())
 		{
 			this.m_InfoActivador.Serialise(_pRW);
 			this.m_szTokenSenuelo = _pRW.savStandardSerialise(this.m_szTokenSenuelo);
-			bool flag3 = _pRW.IsReading();
-			if (flag3)
+			if (_pRW.IsReading())
 			{
 				this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ACTIVADOR, this.m_InfoActivador);
 			}

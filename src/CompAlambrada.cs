@@ -97,24 +97,20 @@ public class CAlambrada : CCompor
 			y = 0f,
 			z = 0f
 		};
-		bool flag = result == 0;
-		if (flag)
+		if (result == 0)
 		{
 			result = base.Init(pMsb);
 		}
 		int keyedInt = pMsb.FindKeyedInt("ESC", 0);
 		CMapa mapa = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)keyedInt);
-		bool flag2 = result == 0;
-		if (flag2)
+		if (result == 0)
 		{
 			result = ((mapa != null) ? 0 : 1);
 		}
-		bool flag3 = result == 0;
-		if (flag3)
+		if (result == 0)
 		{
 			CMsb key = pMsb.FindKey("POSA");
-			bool flag4 = key != null;
-			if (flag4)
+			if (key != null)
 			{
 				key.GetVector3(ref this.m_Info.avDescPosCortar[0].Posicion);
 			}
@@ -122,24 +118,20 @@ public class CAlambrada : CCompor
 			{
 				this.m_Info.avDescPosCortar[0].Posicion = zero;
 			}
-			bool flag5 = key == null;
-			if (flag5)
+			if (key == null)
 			{
 				result = 1;
 			}
 		}
-		bool flag6 = result == 0;
-		if (flag6)
+		if (result == 0)
 		{
 			this.m_Info.avDescPosCortar[0].pSector = mapa.FindSector(this.m_Info.avDescPosCortar[0].Posicion);
 			result = ((this.m_Info.avDescPosCortar[0].pSector != null) ? 0 : 1);
 		}
-		bool flag7 = result == 0;
-		if (flag7)
+		if (result == 0)
 		{
 			CMsb key2 = pMsb.FindKey("POSB");
-			bool flag8 = key2 != null;
-			if (flag8)
+			if (key2 != null)
 			{
 				key2.GetVector3(ref this.m_Info.avDescPosCortar[1].Posicion);
 			}
@@ -147,27 +139,23 @@ public class CAlambrada : CCompor
 			{
 				this.m_Info.avDescPosCortar[1].Posicion = zero;
 			}
-			bool flag9 = key2 == null;
-			if (flag9)
+			if (key2 == null)
 			{
 				result = 1;
 			}
 		}
-		bool flag10 = result == 0;
-		if (flag10)
+		if (result == 0)
 		{
 			this.m_Info.avDescPosCortar[1].pSector = mapa.FindSector(this.m_Info.avDescPosCortar[1].Posicion);
 			result = ((this.m_Info.avDescPosCortar[1].pSector != null) ? 0 : 1);
 		}
 		CMsb key3 = pMsb.FindKey("POSESPERA");
-		bool flag11 = key3 != null;
-		if (flag11)
+		if (key3 != null)
 		{
 			uint numIndexed = (uint)key3.GetNumIndexed();
 			this.m_Info.uNumPosEsperar = numIndexed;
 			// When POSESPERA has no entries, both arrays stay null and the count is 0.
-			bool flag12 = numIndexed != 0U;
-			if (flag12)
+			if (numIndexed != 0U)
 			{
 				this.m_Info.pcPosEsperar = new string[(int)((UIntPtr)numIndexed)];
 				this.m_Info.pvpPosEsperar = new CPosicion[(int)((UIntPtr)numIndexed)];
@@ -181,8 +169,7 @@ public class CAlambrada : CCompor
 	}
 	public override void End()
 	{
-		bool flag = this.IsOk();
-		if (flag)
+		if (this.IsOk())
 		{
 			this.LiberaVars();
 			base.End();
@@ -261,13 +248,11 @@ public class CAlambrada : CCompor
 	{
 		// Idempotent: bCortada is set before the sector check, so later calls do nothing even if
 		// the sector is not a fence.
-		bool flag = !this.m_Info.bCortada;
-		if (flag)
+		if (!this.m_Info.bCortada)
 		{
 			this.m_Info.bCortada = true;
 			TSector sector = this.m_pBicho.GetSector();
-			bool flag2 = sector.EsAlambrada();
-			if (flag2)
+			if (sector.EsAlambrada())
 			{
 				Globals.g_pMundo.GetCambiaSectores().DesactivaFlags(sector, 2048U);
 				this.m_pBicho.GetAnimador2d().SetSecuencia("ROTA", 0f);
@@ -278,18 +263,15 @@ public class CAlambrada : CCompor
 	}
 	public override int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		base.Serialise(_pRW);
-		bool flag2 = base.IsOk();
-		if (flag2)
+		if (base.IsOk())
 		{
 			this.m_Info.Serialise(_pRW);
-			bool flag3 = _pRW.IsReading();
-			if (flag3)
+			if (_pRW.IsReading())
 			{
 				this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ALAMBRADA, this.m_Info);
 			}
