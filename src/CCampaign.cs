@@ -17,26 +17,26 @@ public class CCampaign
 	/// </summary>
 	public int Init()
 	{
-		int num = 0;
+		int resultadoCarga = 0;
 		this.End();
 		this.BorraVars();
 		if (Globals.g_pGestorAplicacion.EsVersionDemo())
 		{
-			num = this.MergeMisions("MISIONESDEMO.DAT");
+			resultadoCarga = this.MergeMisions("MISIONESDEMO.DAT");
 		}
 		else
 		{
-			num = this.MergeMisions("MISIONES.DAT");
+			resultadoCarga = this.MergeMisions("MISIONES.DAT");
 		}
 		if (Globals.g_pReg != null)
 		{
 			string extraMision = Globals.g_pReg.GetExtraMision();
 			if (!string.IsNullOrEmpty(extraMision))
 			{
-				num = this.MergeMisions(extraMision);
+				resultadoCarga = this.MergeMisions(extraMision);
 			}
 		}
-		if (num == 0)
+		if (resultadoCarga == 0)
 		{
 			this.m_bOk = true;
 		}
@@ -82,9 +82,9 @@ public class CCampaign
 	public CCampaign.TInfoMision GetInfoMision(int Indice)
 	{
 		CCampaign.TInfoMision[] paElementos = this.m_ListaMisiones.m_paElementos;
-		int num = this.m_ListaMisiones.Cuenta();
+		int numMisiones = this.m_ListaMisiones.Cuenta();
 		CCampaign.TInfoMision result;
-		if (Indice < 0 || Indice >= num)
+		if (Indice < 0 || Indice >= numMisiones)
 		{
 			result = null;
 		}
@@ -101,8 +101,8 @@ public class CCampaign
 	public int FindMisionPorClave(string pszClave)
 	{
 		CCampaign.TInfoMision[] paElementos = this.m_ListaMisiones.m_paElementos;
-		int num = this.m_ListaMisiones.Cuenta();
-		for (int i = 0; i < num; i++)
+		int numMisiones = this.m_ListaMisiones.Cuenta();
+		for (int i = 0; i < numMisiones; i++)
 		{
 			CCampaign.TInfoMision tInfoMision = paElementos[i];
 			if (Base.stricmp(tInfoMision.m_sClaveFacil, pszClave) == 0 || Base.stricmp(tInfoMision.m_sClaveNormal, pszClave) == 0 || Base.stricmp(tInfoMision.m_sClaveDificil, pszClave) == 0)
@@ -116,8 +116,8 @@ public class CCampaign
 	public int FindMision(string pszNombre, string pszDirectorio)
 	{
 		CCampaign.TInfoMision[] paElementos = this.m_ListaMisiones.m_paElementos;
-		int num = this.m_ListaMisiones.Cuenta();
-		for (int i = 0; i < num; i++)
+		int numMisiones = this.m_ListaMisiones.Cuenta();
+		for (int i = 0; i < numMisiones; i++)
 		{
 			CCampaign.TInfoMision tInfoMision = paElementos[i];
 			if (Base.stricmp(tInfoMision.m_sMision, pszNombre) == 0 && Base.stricmp(tInfoMision.m_sDirectorio, pszDirectorio) == 0)
@@ -158,8 +158,8 @@ public class CCampaign
 		if (iMision >= 0)
 		{
 			CCampaign.TInfoMision[] paElementos = this.m_ListaMisiones.m_paElementos;
-			int num = this.m_ListaMisiones.Cuenta();
-			for (int i = 0; i < num; i++)
+			int numMisiones = this.m_ListaMisiones.Cuenta();
+			for (int i = 0; i < numMisiones; i++)
 			{
 				CCampaign.TInfoMision tInfoMision = paElementos[i];
 				if (i > iMision && tInfoMision.m_sMisionDepende.Length == 0)
@@ -174,8 +174,8 @@ public class CCampaign
 	public int FindMision(string pszNombre)
 	{
 		CCampaign.TInfoMision[] paElementos = this.m_ListaMisiones.m_paElementos;
-		int num = this.m_ListaMisiones.Cuenta();
-		for (int i = 0; i < num; i++)
+		int numMisiones = this.m_ListaMisiones.Cuenta();
+		for (int i = 0; i < numMisiones; i++)
 		{
 			if (Base.stricmp(paElementos[i].m_sMision, pszNombre) == 0)
 			{
@@ -191,8 +191,8 @@ public class CCampaign
 		if (infoMision != null)
 		{
 			CCampaign.TInfoMision[] paElementos = this.m_ListaMisiones.m_paElementos;
-			int num = this.m_ListaMisiones.Cuenta();
-			for (int i = 0; i < num; i++)
+			int numMisiones = this.m_ListaMisiones.Cuenta();
+			for (int i = 0; i < numMisiones; i++)
 			{
 				CCampaign.TInfoMision tInfoMision = paElementos[i];
 				if (tInfoMision.m_sMisionDepende.Length > 0 && Base.stricmp(tInfoMision.m_sMisionDepende, infoMision.m_sMision) == 0)
@@ -212,9 +212,9 @@ public class CCampaign
 	public int MergeMisions(string pcFile)
 	{
 		int result = 0;
-		string text = "DATA\\MISIONES\\";
-		text += pcFile;
-		CInfoCMsb cInfoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(text, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, null);
+		string sRuta = "DATA\\MISIONES\\";
+		sRuta += pcFile;
+		CInfoCMsb cInfoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(sRuta, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, null);
 		if (cInfoCMsb != null)
 		{
 			CMsb msb = cInfoCMsb.GetMsb();
@@ -224,18 +224,18 @@ public class CCampaign
 				CMsb byIndex = msb.GetByIndex(i);
 				if (byIndex != null)
 				{
-					string text2 = byIndex.FindKeyedStr_OBL("MIS", ref result);
-					string text3 = byIndex.FindKeyedStr("DIR", "");
+					string sMision = byIndex.FindKeyedStr_OBL("MIS", ref result);
+					string sDirectorio = byIndex.FindKeyedStr("DIR", "");
 					string sFichProgresoCarga = byIndex.FindKeyedStr("FICHERO_PROGRESO", "");
-					if (text3.Length == 0)
+					if (sDirectorio.Length == 0)
 					{
 						// An empty directory falls back to the mission name.
-						text3 = text2;
+						sDirectorio = sMision;
 					}
-					string text4 = byIndex.FindKeyedStr("HTIT", "");
+					string sTitulo = byIndex.FindKeyedStr("HTIT", "");
 					CCampaign.TInfoMision tInfoMision = new CCampaign.TInfoMision();
-					tInfoMision.m_sMision = text2;
-					tInfoMision.m_sDirectorio = text3;
+					tInfoMision.m_sMision = sMision;
+					tInfoMision.m_sDirectorio = sDirectorio;
 					tInfoMision.m_sFichProgresoCarga = sFichProgresoCarga;
 					tInfoMision.m_sMisionDepende = "";
 					tInfoMision.m_sRolling = "";
@@ -244,8 +244,8 @@ public class CCampaign
 					{
 						tInfoMision.m_sRolling = cMsb.GetStr();
 					}
-					tInfoMision.m_hTip = Base.Str2Fli(text4);
-					tInfoMision.m_sTitulo = Globals.g_pGestorStrGlobal.FindString(text4, false);
+					tInfoMision.m_hTip = Base.Str2Fli(sTitulo);
+					tInfoMision.m_sTitulo = Globals.g_pGestorStrGlobal.FindString(sTitulo, false);
 					CMsb cMsb2 = byIndex.FindKey("ALIADOS");
 					if (result == 0)
 					{
@@ -264,10 +264,10 @@ public class CCampaign
 						tInfoMision.m_sClaveFacil = byIndex.FindKeyedStr("CLAVE_FACIL", "");
 						tInfoMision.m_sClaveNormal = byIndex.FindKeyedStr("CLAVE_NORMAL", "");
 						tInfoMision.m_sClaveDificil = byIndex.FindKeyedStr("CLAVE_DIFICIL", "");
-						string text5 = byIndex.FindKeyedStr("DEPENDE_DE", "");
-						if (text5.Length != 0)
+						string sDependeDe = byIndex.FindKeyedStr("DEPENDE_DE", "");
+						if (sDependeDe.Length != 0)
 						{
-							tInfoMision.m_sMisionDepende = text5;
+							tInfoMision.m_sMisionDepende = sDependeDe;
 						}
 						tInfoMision.m_uConceptosPuntua = (uint)byIndex.FindKeyedInt("CONCEPTOS_PUNTUA", 0);
 					}
@@ -409,10 +409,10 @@ public class CCampaign
 
 	public string GetLevelName(string aDirectory, string aName)
 	{
-		int num = this.FindMision(aName, aDirectory);
-		if (num >= 0)
+		int iMision = this.FindMision(aName, aDirectory);
+		if (iMision >= 0)
 		{
-			CCampaign.TInfoMision infoMision = this.GetInfoMision(num);
+			CCampaign.TInfoMision infoMision = this.GetInfoMision(iMision);
 			if (infoMision != null)
 			{
 				// The translation key is "GlobalText/GLOBAL_" followed by the title handle turned

@@ -40,10 +40,10 @@ public class CComporAsientoEscondite : CCompor
 	{
 		End();
 		BorraVars();
-		int num = base.Init(_pdata);
+		int result = base.Init(_pdata);
 		// A result of 1 from the base means failure, and the settings are skipped. From here on, 0
 		// means success.
-		if (num != 1)
+		if (result != 1)
 		{
 			m_Info.bsolocanijos = _pdata.FindKeyedBool("SOLO_CANIJOS", bValorDefecto: false);
 			m_Info.bhayqueagacharse = _pdata.FindKeyedBool("AGACHARSE", bValorDefecto: false);
@@ -51,15 +51,15 @@ public class CComporAsientoEscondite : CCompor
 			// large capacity.
 			m_Info.ucuantoscaben = (uint)_pdata.FindKeyedInt("CUANTOS_CABEN", 1);
 			m_Info.ucuantoshay = 0u;
-			if (num == 0)
+			if (result == 0)
 			{
-				num = InitGestorAnimAsiento(_pdata);
+				result = InitGestorAnimAsiento(_pdata);
 			}
-			if (num == 0)
+			if (result == 0)
 			{
-				num = InitGestorPasajeros(_pdata);
+				result = InitGestorPasajeros(_pdata);
 			}
-			if (num == 0)
+			if (result == 0)
 			{
 				m_bSoloUsableUnaVez = _pdata.FindKeyedBool("SOLO_USABLE_UNA_VEZ", bValorDefecto: false);
 			}
@@ -83,20 +83,20 @@ public class CComporAsientoEscondite : CCompor
 					CMsb pdata = _pdata.FindKey("RECEPTOR_IMPACTOS");
 					// The impact handler's type is kept only when it and every earlier sub-handler
 					// initialised successfully.
-					if (m_pGestorImpactos.Init(pdata) == 0 && num == 0)
+					if (m_pGestorImpactos.Init(pdata) == 0 && result == 0)
 					{
 						m_TipoGestor = m_pGestorImpactos.GetTipoGestor();
-						num = 0;
+						result = 0;
 					}
 				}
 			}
 		}
 		// Any non-zero result ends the base component.
-		if (num != 0)
+		if (result != 0)
 		{
 			base.End();
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -111,8 +111,8 @@ public class CComporAsientoEscondite : CCompor
 
 	public override void Run()
 	{
-		uint num = m_uestado;
-		if (num == 1)
+		uint estado = m_uestado;
+		if (estado == 1)
 		{
 			if (m_Info.BichosVisibles.Cuenta() != 0)
 			{
@@ -254,7 +254,7 @@ public class CComporAsientoEscondite : CCompor
 
 	public override int Attach(CBicho pBicho)
 	{
-		int num = 0;
+		int result = 0;
 		base.Attach(pBicho);
 		m_pBicho.SetTipoBicho(TipoBicho.TPB_ASIENTOESCONDITE, m_Info);
 		m_pBicho.GetFlagsUsable().Set(524288u);
@@ -264,10 +264,10 @@ public class CComporAsientoEscondite : CCompor
 		// All of them are dereferenced without null checks, so Init must have created them.
 		if (m_pGestorPasajeros.Attach(pBicho) == 1 || m_pGestorAnimAsiento.Attach(pBicho) == 1 || m_pGestorImpactos.Attach(pBicho) == 1)
 		{
-			num = 1;
+			result = 1;
 		}
 		pBicho.Anim_Quieto(true);
-		return num;
+		return result;
 	}
 
 	public override void Detach()
@@ -376,32 +376,32 @@ public class CComporAsientoEscondite : CCompor
 
 	private int InitGestorAnimAsiento(CMsb pMsb)
 	{
-		int num = 1;
+		int result = 1;
 		CMsb cMsb = pMsb.FindKey("GESTOR_ANIMACIONES");
 		if (cMsb != null)
 		{
 			m_pGestorAnimAsiento = new CGestorAnimAsiento();
 			if (m_pGestorAnimAsiento != null)
 			{
-				num = m_pGestorAnimAsiento.Init(cMsb);
+				result = m_pGestorAnimAsiento.Init(cMsb);
 			}
 		}
-		return num;
+		return result;
 	}
 
 	private int InitGestorPasajeros(CMsb pMsb)
 	{
-		int num = 1;
+		int result = 1;
 		CMsb cMsb = pMsb.FindKey("GESTOR_PASAJEROS");
 		if (cMsb != null)
 		{
 			m_pGestorPasajeros = new CGestorPasajerosEstandar();
 			if (m_pGestorPasajeros != null)
 			{
-				num = m_pGestorPasajeros.Init(cMsb);
+				result = m_pGestorPasajeros.Init(cMsb);
 			}
 		}
-		return num;
+		return result;
 	}
 
 	private void ActualizaInfoCache()
@@ -417,18 +417,18 @@ public class CComporAsientoEscondite : CCompor
 
 	private bool estan_todos_muertos()
 	{
-		bool flag = false;
+		bool hayVivo = false;
 		// Returns true when the hidden list is empty. The shared iterator is released before
 		// returning.
 		m_TInfoBichoEscondido_Iter.Set(m_escondite.GetListaBichosEscondidos(), true);
-		while (!flag && !m_TInfoBichoEscondido_Iter.IsAtEnd)
+		while (!hayVivo && !m_TInfoBichoEscondido_Iter.IsAtEnd)
 		{
 			TInfoBichoEscondido tInfoBichoEscondido = (TInfoBichoEscondido)m_TInfoBichoEscondido_Iter;
-			flag = !tInfoBichoEscondido.pBicho.EstaMuerto();
+			hayVivo = !tInfoBichoEscondido.pBicho.EstaMuerto();
 			m_TInfoBichoEscondido_Iter++;
 		}
 		m_TInfoBichoEscondido_Iter.End();
-		return !flag;
+		return !hayVivo;
 	}
 
 	private void calc_pos_salida(TAngulo _tAngDeseado, TDescriptorPosicion _tDescPosSalida, ref TAngulo _tAngSalida)
@@ -436,17 +436,17 @@ public class CComporAsientoEscondite : CCompor
 		CMapa mapa = m_pBicho.GetSector().GetMapa();
 		if (mapa != null)
 		{
-			bool flag = false;
+			bool sumarPaso = false;
 			TVector3 _vPosLocalSalida = default(TVector3);
 			TAngulo _tAngDeseado2 = _tAngDeseado;
 			TAngulo tAngulo = TAngulo.MakeAnguloGrados(10f);
 			TAngulo _tAngSalida2 = default(TAngulo);
 			_tDescPosSalida.pSector = null;
-			int num = 0;
+			int intentos = 0;
 			// The loop ends once a valid sector is found, or once every 10-degree direction
 			// around the collision volume has been tried; the search repeats two angles on its
 			// way, so that takes 38 tries.
-			while (_tDescPosSalida.pSector == null && num < 38)
+			while (_tDescPosSalida.pSector == null && intentos < 38)
 			{
 				CVolColision.CalcPuntoSalidaVolColision(m_pBicho.GetVolColision(), _tAngDeseado2, ref _vPosLocalSalida, ref _tAngSalida2, 0.1f);
 				GlobalMembers.AddVector(ref _vPosLocalSalida, _vPosLocalSalida, m_pBicho.GetPos());
@@ -463,7 +463,7 @@ public class CComporAsientoEscondite : CCompor
 				// then -20, +30, -40 degrees and so on, so the tried angles are 10, -10, 20, -20
 				// degrees from it.
 				_tAngDeseado2.SetSuma(_tAngDeseado2, tAngulo);
-				if (flag)
+				if (sumarPaso)
 				{
 					tAngulo.SetSuma(tAngulo, TAngulo.MakeAnguloGrados(10f));
 				}
@@ -474,8 +474,8 @@ public class CComporAsientoEscondite : CCompor
 				// Flips the sign of the step, so each next try lands on the other side of the
 				// wanted angle.
 				tAngulo.SetResta(TAngulo.c_ZeroAng, tAngulo);
-				flag = !flag;
-				num++;
+				sumarPaso = !sumarPaso;
+				intentos++;
 			}
 		}
 	}
@@ -487,15 +487,15 @@ public class CComporAsientoEscondite : CCompor
 		if (m_escondite.SacaBichoEnPos_Ret(pBichoASacar, DescPosSalida, AnguloSalida) != 1)
 		{
 			m_Info.ucuantoshay--;
-			bool flag = false;
+			bool borrado = false;
 			CLinkedListIterator<TInfoAsientoEscondite.TItemHistorial> cLinkedListIterator = new CLinkedListIterator<TInfoAsientoEscondite.TItemHistorial>(m_Info.BichosVisibles, true);
-			while (!flag && !cLinkedListIterator.IsAtEnd)
+			while (!borrado && !cLinkedListIterator.IsAtEnd)
 			{
 				// Compares by reference and removes only the first matching entry.
 				if ((object)((TInfoAsientoEscondite.TItemHistorial)cLinkedListIterator).pBicho == (object)pBichoASacar)
 				{
 					cLinkedListIterator.BorraAct();
-					flag = true;
+					borrado = true;
 				}
 				else
 				{

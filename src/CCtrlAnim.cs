@@ -53,7 +53,7 @@ public class CCtrlAnim
     /// </summary>
     public int Init(CInfoAnim pInfoAnim, string pszFiltro, bool bConSombra)
     {
-      int num = 0;
+      int result = 0;
       this.End();
       this.BorraVars();
       this.m_pControladorAnimacion3d = (CControladorAnimacion3d) null;
@@ -72,7 +72,7 @@ public class CCtrlAnim
           this.m_pFiltroAnimador.SetMatCadenaR(pInfoAnim.GetMatCadenaDer());
         }
       }
-      if (num == 0)
+      if (result == 0)
         this.m_bOk = true;
       else
         this.LiberaVars();
@@ -628,13 +628,13 @@ public class CCtrlAnim
       // 1.
       if (IdNodo < 32)
       {
-        uint num = 1U << IdNodo;
-        this.m_auNodosApagaObligatoriamente[0] |= num;
+        uint uMascara = 1U << IdNodo;
+        this.m_auNodosApagaObligatoriamente[0] |= uMascara;
       }
       else
       {
-        uint num = (uint) (1 << IdNodo - 32);
-        this.m_auNodosApagaObligatoriamente[1] |= num;
+        uint uMascara = (uint) (1 << IdNodo - 32);
+        this.m_auNodosApagaObligatoriamente[1] |= uMascara;
       }
     }
 
@@ -642,13 +642,13 @@ public class CCtrlAnim
     {
       if (IdNodo < 32)
       {
-        uint num = 1U << IdNodo;
-        this.m_auNodosApagaObligatoriamente[0] &= ~num;
+        uint uMascara = 1U << IdNodo;
+        this.m_auNodosApagaObligatoriamente[0] &= ~uMascara;
       }
       else
       {
-        uint num = (uint) (1 << IdNodo - 32);
-        this.m_auNodosApagaObligatoriamente[1] &= ~num;
+        uint uMascara = (uint) (1 << IdNodo - 32);
+        this.m_auNodosApagaObligatoriamente[1] &= ~uMascara;
       }
     }
 
@@ -661,13 +661,13 @@ public class CCtrlAnim
     {
       if (IdNodo < 32)
       {
-        uint num = 1U << IdNodo;
-        this.m_auNodosEnciendeObligatoriamente[0] |= num;
+        uint uMascara = 1U << IdNodo;
+        this.m_auNodosEnciendeObligatoriamente[0] |= uMascara;
       }
       else
       {
-        uint num = (uint) (1 << IdNodo - 32);
-        this.m_auNodosEnciendeObligatoriamente[1] |= num;
+        uint uMascara = (uint) (1 << IdNodo - 32);
+        this.m_auNodosEnciendeObligatoriamente[1] |= uMascara;
       }
     }
 
@@ -675,13 +675,13 @@ public class CCtrlAnim
     {
       if (IdNodo < 32)
       {
-        uint num = 1U << IdNodo;
-        this.m_auNodosEnciendeObligatoriamente[0] &= ~num;
+        uint uMascara = 1U << IdNodo;
+        this.m_auNodosEnciendeObligatoriamente[0] &= ~uMascara;
       }
       else
       {
-        uint num = (uint) (1 << IdNodo - 32);
-        this.m_auNodosEnciendeObligatoriamente[1] &= ~num;
+        uint uMascara = (uint) (1 << IdNodo - 32);
+        this.m_auNodosEnciendeObligatoriamente[1] &= ~uMascara;
       }
     }
 
@@ -834,10 +834,10 @@ public class CCtrlAnim
 
     public bool EnganchadoModeloObjeto3D()
     {
-      bool flag = false;
+      bool enganchado = false;
       if (this.m_pFiltroAnimador != null)
-        flag = this.m_pFiltroAnimador.EnganchadoModeloObjeto3D();
-      return flag;
+        enganchado = this.m_pFiltroAnimador.EnganchadoModeloObjeto3D();
+      return enganchado;
     }
 
     /// <summary>
@@ -919,7 +919,7 @@ public class CCtrlAnim
     /// </summary>
     public int Serialise(ISavRW _pRW)
     {
-      int num = 0;
+      int result = 0;
       if (_pRW.IsReading())
         this.BorraVars();
       this.m_bOk = _pRW.savType(this.m_bOk);
@@ -957,7 +957,7 @@ public class CCtrlAnim
         this.m_SecRep.Serialise(_pRW);
         this.miSav(_pRW);
       }
-      return num;
+      return result;
     }
 
     /// <summary>

@@ -63,13 +63,13 @@ public partial class Misc
 	{
 		TVector2 coordInicial = _pPared.GetCoordInicial();
 		TVector2 coordFinal = _pPared.GetCoordFinal();
-		float num = coordFinal.x - coordInicial.x;
-		float num2 = coordFinal.y - coordInicial.y;
+		float vParedX = coordFinal.x - coordInicial.x;
+		float vParedY = coordFinal.y - coordInicial.y;
 		float distm = 0f;
 		float distLinea = 0f;
 		// distm comes back as a fraction of the wall vector, not a length: 0 is the start corner
 		// and 1 the end corner.
-		Geometry.geom2d_project_point_on_line(_vOrig.x, _vOrig.y, coordInicial.x, coordInicial.y, num, num2, ref distm, ref distLinea);
+		Geometry.geom2d_project_point_on_line(_vOrig.x, _vOrig.y, coordInicial.x, coordInicial.y, vParedX, vParedY, ref distm, ref distLinea);
 		// Clamping to [0,1] keeps the foot of the perpendicular on the wall segment itself. For
 		// example, a point beyond the end corner projects to distm 1.4 and is pulled back to the
 		// end corner.
@@ -83,8 +83,8 @@ public partial class Misc
 		}
 		TVector3 tvector2;
 		tvector2 = default(TVector3);
-		tvector2.x = coordInicial.x + distm * num;
-		tvector2.y = coordInicial.y + distm * num2;
+		tvector2.x = coordInicial.x + distm * vParedX;
+		tvector2.y = coordInicial.y + distm * vParedY;
 		// The foot point is pulled toward the sector's centroid before the floor height is
 		// sampled, so the trace starts inside the sector rather than exactly on its border.
 		DefsMotores.TiraHaciaCentroide(ref tvector2, _pPared.pSector);
@@ -93,8 +93,8 @@ public partial class Misc
 		tvector3 = default(TVector2);
 		// (-dy, dx) is the wall direction turned 90 degrees left. Which side of the wall this
 		// points to depends on the winding of the wall's corners.
-		tvector3.x = -num2;
-		tvector3.y = num;
+		tvector3.x = -vParedY;
+		tvector3.y = vParedX;
 		GlobalMembers.NormalizeVector(ref tvector3);
 		// After normalising, the offset is exactly _fDist long, whatever the wall length. For
 		// example, a wall from (0,0) to (10,0) gives an offset of (0,_fDist).
@@ -111,17 +111,17 @@ public partial class Misc
 	public static TPared DameLaParedDelSectorQueLindaConElOtroSector(TSector pSectorQueContienePared, TSector pElOtroSector)
 	{
 		TPared result = null;
-		int num = pSectorQueContienePared.GetNumParedes();
+		int numRestantes = pSectorQueContienePared.GetNumParedes();
 		TPared[] paredes = pSectorQueContienePared.GetParedes();
-		int num2 = 0;
-		while (num > 0 && result == null)
+		int i = 0;
+		while (numRestantes > 0 && result == null)
 		{
-			if (paredes[num2].pOtroSector != null && paredes[num2].pOtroSector == pElOtroSector)
+			if (paredes[i].pOtroSector != null && paredes[i].pOtroSector == pElOtroSector)
 			{
-				result = paredes[num2];
+				result = paredes[i];
 			}
-			num2++;
-			num--;
+			i++;
+			numRestantes--;
 		}
 		return result;
 	}
@@ -301,19 +301,19 @@ public partial class Misc
 
 	public static int PonDummyEnVentana(CBicho pBicho, CBicho pBichoTransfer)
 	{
-		int num = 0;
+		int result = 0;
 		if (pBicho == null || pBicho.GetDummy() == null || pBichoTransfer == null)
 		{
-			num = 1;
+			result = 1;
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			TInfoVentana tinfoVentana = (TInfoVentana)pBichoTransfer.GetInfoEspecial();
 			if (tinfoVentana == null || !tinfoVentana.IsOk())
 			{
-				num = 1;
+				result = 1;
 			}
-			if (num == 0)
+			if (result == 0)
 			{
 				pBicho.GetDummy().ReposicionaEnVentana(tinfoVentana);
 				Globals.g_pMundo.ActivaDummy(pBicho.GetDummy());
@@ -324,7 +324,7 @@ public partial class Misc
 				pBicho.GetDummy().AddWindowMask(tinfoVentana);
 			}
 		}
-		return num;
+		return result;
 	}
 
 	public static void QuitaDummyDeVentana(CBicho pBicho)
@@ -347,19 +347,19 @@ public partial class Misc
 	/// </summary>
 	public static int PonDummyEnPuerta(CBicho pBicho, CBicho pBichoTransfer)
 	{
-		int num = 0;
+		int result = 0;
 		if (pBicho == null || pBicho.GetDummy() == null || pBichoTransfer == null)
 		{
-			num = 1;
+			result = 1;
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			TInfoPuerta tinfoPuerta = (TInfoPuerta)pBichoTransfer.GetInfoEspecial();
 			if (tinfoPuerta == null || !tinfoPuerta.IsOk())
 			{
-				num = 1;
+				result = 1;
 			}
-			if (num == 0)
+			if (result == 0)
 			{
 				pBicho.GetDummy().ReposicionaEnPuerta(tinfoPuerta);
 				Globals.g_pMundo.ActivaDummy(pBicho.GetDummy());
@@ -369,7 +369,7 @@ public partial class Misc
 				}
 			}
 		}
-		return num;
+		return result;
 	}
 
 	public static void QuitaDummyDePuerta(CBicho pBicho)
@@ -791,16 +791,16 @@ public partial class Misc
 				infoCamaraAsociada = subInterfaz.GetInfoCamaraAsociada();
 			}
 			int escenarioAPartirDeSectorYCogePadreSiLoTiene = Misc.GetEscenarioAPartirDeSectorYCogePadreSiLoTiene(tdescriptorPosicion.pSector);
-			bool flag = true;
-			if (flag && iAntSector != -1 && escenarioAPartirDeSectorYCogePadreSiLoTiene == iAntSector)
+			bool centrarEnBicho = true;
+			if (centrarEnBicho && iAntSector != -1 && escenarioAPartirDeSectorYCogePadreSiLoTiene == iAntSector)
 			{
-				flag = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, tangulo, tangulo2, false, false);
+				centrarEnBicho = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, tangulo, tangulo2, false, false);
 			}
-			if (flag && infoCamaraAsociada != null)
+			if (centrarEnBicho && infoCamaraAsociada != null)
 			{
-				flag = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, TAngulo.MakeAnguloGrados(infoCamaraAsociada.fGiro), TAngulo.MakeAnguloGrados(infoCamaraAsociada.fInclinacion), false, false);
+				centrarEnBicho = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, TAngulo.MakeAnguloGrados(infoCamaraAsociada.fGiro), TAngulo.MakeAnguloGrados(infoCamaraAsociada.fInclinacion), false, false);
 			}
-			if (flag)
+			if (centrarEnBicho)
 			{
 				if (Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(tdescriptorPosicion.pSector.GetIndiceEscenario()) != null)
 				{
