@@ -336,18 +336,18 @@ public class CAULlevarMuerto : CAcUsuario
 
 	private void GestionaOrdenCogerMuerto(TOrdenUsuario pOrdenUsuario)
 	{
-		bool flag = false;
+		bool reiniciarAproximacion = false;
 		// The approach is restarted only when idle or still approaching and the target or the walk
 		// or run mode has changed. A repeated identical order keeps the walk that is already under
 		// way.
 		if ((m_uEstado == TEstado.YENDO_A_COGER_MUERTO || m_uEstado == TEstado.INACTIVA || m_uEstado == TEstado.LEVANTANDOSE_PARA_COGER_MUERTO) && (m_pMuerto != pOrdenUsuario.u.pBicho || m_ModoAntiguo != pOrdenUsuario.m_Modo))
 		{
-			flag = true;
+			reiniciarAproximacion = true;
 		}
 		// The mode is stored before the check is used, so the next order compares against this
 		// one.
 		m_ModoAntiguo = pOrdenUsuario.m_Modo;
-		if (flag)
+		if (reiniciarAproximacion)
 		{
 			m_pMuerto = pOrdenUsuario.u.pBicho;
 			if (m_pMuerto != null)
@@ -437,7 +437,7 @@ public class CAULlevarMuerto : CAcUsuario
 	{
 		m_pComporUsuario.ActivaIniciativaPropia(true);
 		bool pCorriendo = false;
-		bool flag = false;
+		bool caminando = false;
 		TSector pNuevoSectorPunto = null;
 		TVector3 pPunto = pOrdenUsuario.u.Pos.Posicion;
 		if (pOrdenUsuario.u.Pos.pSector != null)
@@ -449,17 +449,17 @@ public class CAULlevarMuerto : CAcUsuario
 				// tried.
 				if (CSEC.PuntoValidoMasCercano(pOrdenUsuario.u.Pos.Posicion, pOrdenUsuario.u.Pos.pSector, m_pBicho, ref pNuevoSectorPunto, ref pPunto) && m_pComporUsuario.VeteAPunto(pPunto, pNuevoSectorPunto, pCorriendo, estadoLogico) == 0)
 				{
-					flag = true;
+					caminando = true;
 				}
 			}
 			else if (m_pComporUsuario.VeteAPunto(pOrdenUsuario.u.Pos.Posicion, pOrdenUsuario.u.Pos.pSector, pCorriendo, estadoLogico) == 0)
 			{
-				flag = true;
+				caminando = true;
 			}
 		}
 		// If the walk cannot be started, or the order has no sector, the character stays still
 		// while keeping the body.
-		if (flag)
+		if (caminando)
 		{
 			m_uEstado = TEstado.YENDO_CON_MUERTO;
 		}
@@ -555,9 +555,9 @@ public class CAULlevarMuerto : CAcUsuario
 			m_pComporUsuario.Para();
 		}
 		m_pComporUsuario.ActivaIniciativaPropia(true);
-		bool flag = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
-		float num = Misc.CompruebaVelocidadBuscadorSegunBicho(m_pBicho, flag);
-		m_pBicho.GetMotor().AvanzaControlPad(pOrdenUsuario.u.Angulo, num, flag);
+		bool corriendo = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
+		float fVelocidad = Misc.CompruebaVelocidadBuscadorSegunBicho(m_pBicho, corriendo);
+		m_pBicho.GetMotor().AvanzaControlPad(pOrdenUsuario.u.Angulo, fVelocidad, corriendo);
 		// This flag shows that an order arrived this frame. When a Run tick passes with no new
 		// order, the pad movement is treated as finished.
 		m_bAvanzandoPorPad = true;
@@ -580,14 +580,14 @@ public class CAULlevarMuerto : CAcUsuario
 			CGestorEstadosLogicos.TEstadoLogico estadoLogicoMasAdecuadoParaMoverse = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
 			// Both sides of the door are offered and the shorter path is chosen, so the character
 			// reaches whichever side is nearer.
-			TDescriptorPosicion[] array = new TDescriptorPosicion[2]
+			TDescriptorPosicion[] aPosPuerta = new TDescriptorPosicion[2]
 			{
 				new TDescriptorPosicion(infoPuertaSector.CalcP0(m_pBicho)),
 				new TDescriptorPosicion(infoPuertaSector.CalcP1(m_pBicho))
 			};
 			int nPuntos = 2;
 			uint pIndicePuntoEscogido = 0u;
-			if (m_pComporUsuario.EligeCaminoMasCorto(array, nPuntos, bCorriendo, ref pIndicePuntoEscogido, estadoLogicoMasAdecuadoParaMoverse) == 0)
+			if (m_pComporUsuario.EligeCaminoMasCorto(aPosPuerta, nPuntos, bCorriendo, ref pIndicePuntoEscogido, estadoLogicoMasAdecuadoParaMoverse) == 0)
 			{
 				m_pComporUsuario.ActivaIniciativaPropia(true);
 				m_uEstado = TEstado.YENDO_A_ABRIR_PUERTA;
@@ -999,7 +999,7 @@ public class CAULlevarMuerto : CAcUsuario
 		{
 			return;
 		}
-		bool flag = false;
+		bool ventanaFallida = false;
 		PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('C', 'A', 'C', 'U'), PosSoltar.Posicion, PosSoltar.pSector.GetIndiceEscenario(), null, 0.75f);
 		// A window that accepts the body gets it through the window motion. If that motion fails,
 		// the body stays towed and the action ends.
@@ -1012,14 +1012,14 @@ public class CAULlevarMuerto : CAcUsuario
 			}
 			else
 			{
-				flag = true;
+				ventanaFallida = true;
 			}
 		}
 		else
 		{
 			m_pBicho.GetRemolque().SacaBichoEnPos(m_pMuerto, PosSoltar.Posicion, PosSoltar.pSector, PosSoltar.pSector.GetIndiceEscenario());
 		}
-		if (!flag)
+		if (!ventanaFallida)
 		{
 			if (PosSoltar.pSector.EsTerrenoAcuatico())
 			{

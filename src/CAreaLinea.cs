@@ -15,12 +15,12 @@ public class CAreaLinea : CArea
 	}
 
 	/// <summary>
-	/// Returns 0 when the base area initialised, otherwise 1; num is never set, so the cleanup
+	/// Returns 0 when the base area initialised, otherwise 1; result is never set, so the cleanup
 	/// branch below does not run.
 	/// </summary>
 	public int Init(int iEscenario, CLineaColision pLinea)
 	{
-		int num = 0;
+		int result = 0;
 		// Ending first lets Init be called again on a live area without leaking the previous
 		// state.
 		End();
@@ -30,7 +30,7 @@ public class CAreaLinea : CArea
 			m_pLineaColision = pLinea;
 		}
 		m_TipoArea = TipoArea.TIPOAREA_LINEACOLISION;
-		if (num != 0)
+		if (result != 0)
 		{
 			LiberaVars();
 			base.End();
@@ -77,21 +77,21 @@ public class CAreaLinea : CArea
 		tVector3.y = pNewPos2.y - pNewPos.y;
 		TVector3 tVector4 = default(TVector3);
 		// Cross product of ray and line directions; zero means the ray runs parallel to the line.
-		float num = tVector3.y * tVector.x - tVector3.x * tVector.y;
-		float num2 = m_pLineaColision.GetPosI().x - pNewPos.x;
-		float num3 = m_pLineaColision.GetPosI().y - pNewPos.y;
-		float num4 = tVector3.x * num3 - tVector3.y * num2;
+		float denominador = tVector3.y * tVector.x - tVector3.x * tVector.y;
+		float distX = m_pLineaColision.GetPosI().x - pNewPos.x;
+		float distY = m_pLineaColision.GetPosI().y - pNewPos.y;
+		float numerador = tVector3.x * distY - tVector3.y * distX;
 		// Guarding the division avoids overflow or a divide by zero when the ray is near parallel;
 		// the midpoint 0.5 is used instead.
-		float num5 = ((Math.Abs(num4) < 3.402823E+38 * Math.Abs(num)) ? (num4 / num) : 0.5f);
+		float lambda = ((Math.Abs(numerador) < 3.402823E+38 * Math.Abs(denominador)) ? (numerador / denominador) : 0.5f);
 		TVector3 pDest = default(TVector3);
 		// Parameters outside 0..1 are clamped to the nearer endpoint, so the result always lies on
 		// the segment.
-		if (num5 >= 0f && num5 <= 1f)
+		if (lambda >= 0f && lambda <= 1f)
 		{
-			GlobalMembers.AddScaledVector(ref pDest, m_pLineaColision.GetPosI(), pSrc, num5);
+			GlobalMembers.AddScaledVector(ref pDest, m_pLineaColision.GetPosI(), pSrc, lambda);
 		}
-		else if (num5 < 0f)
+		else if (lambda < 0f)
 		{
 			pDest = m_pLineaColision.GetPosI();
 		}
@@ -103,7 +103,7 @@ public class CAreaLinea : CArea
 		tVector4.y = pDest.y;
 		// Height is interpolated with the unclamped parameter, so beyond an endpoint z can fall
 		// outside the endpoint heights.
-		tVector4.z = m_pLineaColision.GetPosI().z + (m_pLineaColision.GetPosF().z - m_pLineaColision.GetPosI().z) * num5;
+		tVector4.z = m_pLineaColision.GetPosI().z + (m_pLineaColision.GetPosF().z - m_pLineaColision.GetPosI().z) * lambda;
 		pPosSuperior = tVector4;
 		pPosInferior = tVector4;
 		ppSectorSuperior = Globals.g_pMundo.GetMundoSectores().GetMapa(m_iEscenario).FindSector3D(pPosSuperior);
@@ -220,21 +220,21 @@ public class CAreaLinea : CArea
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int num = 0;
+		int result = 0;
 		// Clearing before a read ensures that fields absent from the save do not keep stale
 		// values.
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
-		num = base.Serialise(_pRW);
+		result = base.Serialise(_pRW);
 		// Own fields are read or written only when the base area is valid and its serialisation
 		// succeeded, keeping the stream in step.
-		if (IsOk() && num == 0)
+		if (IsOk() && result == 0)
 		{
 			m_bSeleccionable = _pRW.savType(m_bSeleccionable);
 			m_pLineaColision = _pRW.savPtr(m_pLineaColision);
 		}
-		return num;
+		return result;
 	}
 }

@@ -59,7 +59,7 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
     /// </summary>
     public override CursorGrafico.Val GetCursorGrafico(TDescPosicionCursor pDescPosCursor, CBicho pBichoSeleccionado)
     {
-        CursorGrafico.Val val = CursorGrafico.Val.NFLECHA;
+        CursorGrafico.Val cursorGrafico = CursorGrafico.Val.NFLECHA;
         if (pBichoSeleccionado != null)
         {
             TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();
@@ -67,19 +67,19 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
             // return cursor, even while it is hidden.
             if (!Misc.WhiskyDentroRangoControl(pBichoSeleccionado))
             {
-                val = CursorGrafico.Val.VOLVER_CON_DUENO;
+                cursorGrafico = CursorGrafico.Val.VOLVER_CON_DUENO;
             }
             else if (infoAliado.FlagsGenerales.IsSet(262144U))
             {
-                val = CursorGrafico.Val.SALIR_ESCONDITE;
+                cursorGrafico = CursorGrafico.Val.SALIR_ESCONDITE;
             }
             else if (pDescPosCursor.pSector != null && pDescPosCursor.pSector.EsAutoTransferPeatones())
             {
-                val = CursorGrafico.Val.PASO;
+                cursorGrafico = CursorGrafico.Val.PASO;
             }
             else if (pDescPosCursor.pSector != null && Globals.g_pMundo.GetIntendencia().GetZonasVisParaPlayer().EstaSecEnZonaConTipo(pDescPosCursor.pSector, CZonasVisParaPlayer.TZVP_HUIDA))
             {
-                val = CursorGrafico.Val.ESCAPE;
+                cursorGrafico = CursorGrafico.Val.ESCAPE;
             }
             else if (pDescPosCursor.pSector != null && Misc.WhiskyDentroRangoControl(pBichoSeleccionado) && GlobalMembers.Dist2Vector(pDescPosCursor.PosMundo, infoAliado.pDuenoWhisky.GetPos()) <= 90000f)
             {
@@ -87,15 +87,15 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
                 // Otherwise the point is treated as normal ground.
                 if (pDescPosCursor.pSector.GetTipoTerreno() == 2U && infoAliado != null && infoAliado.FlagsPuedo.IsSet(4U))
                 {
-                    val = CursorGrafico.Val.NADAR;
+                    cursorGrafico = CursorGrafico.Val.NADAR;
                 }
                 else
                 {
-                    val = CursorGrafico.Val.DEFECTO;
+                    cursorGrafico = CursorGrafico.Val.DEFECTO;
                 }
             }
         }
-        return val;
+        return cursorGrafico;
     }
 
     public override bool CompruebaBotonDerechoDesactiva(CBicho pBichoSeleccionado)
@@ -212,19 +212,19 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
     /// </summary>
     public override int Serialise(ISavRW _pRW)
     {
-        int num = 0;
+        int result = 0;
         if (_pRW.IsReading())
         {
             this.BorraVars();
         }
-        num = base.Serialise(_pRW);
+        result = base.Serialise(_pRW);
         // This condition can never be true, so the block never runs.
-        if (this.IsOk() && num == 0 && num != 0)
+        if (this.IsOk() && result == 0 && result != 0)
         {
             this.LiberaVars();
             base.End();
         }
-        return num;
+        return result;
     }
 
     private void BorraVars()
@@ -271,7 +271,7 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
     /// </summary>
     private void SeleccionaVerboBotonDerecho(TOrdenUsuario pOrden, TInfoEventoRaton pInfoPulsacion, CBicho pBichoSeleccionado)
     {
-        bool flag = true;
+        bool puedeActuar = true;
         pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_NULO;
         switch (pBichoSeleccionado.GetEstadoFisico())
         {
@@ -285,10 +285,10 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
             case CBicho.TEstadoFisico.FST_SOLTANDO_MURO:
             case CBicho.TEstadoFisico.FST_ENTRANDO_HABITACULO:
             case CBicho.TEstadoFisico.FST_SALIENDO_HABITACULO:
-                flag = false;
+                puedeActuar = false;
                 break;
         }
-        if (flag)
+        if (puedeActuar)
         {
             pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
             TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();

@@ -41,17 +41,17 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
 
     public override bool EsSensibleABicho(CBicho pBicho, CBicho pBichoSeleccionado)
     {
-        bool flag = false;
-        bool flag2 = false;
+        bool puedeColgar = false;
+        bool puedeDescolgar = false;
         if (pBicho != null)
         {
             if (pBicho.GetTipoBicho() == TipoBicho.TPB_VENTANA)
             {
-                flag = this.PuedeColgarGarfioEnVentana(pBicho);
-                flag2 = this.PuedeDescolgarGarfioEnVentana(pBicho);
+                puedeColgar = this.PuedeColgarGarfioEnVentana(pBicho);
+                puedeDescolgar = this.PuedeDescolgarGarfioEnVentana(pBicho);
             }
         }
-        return flag || flag2;
+        return puedeColgar || puedeDescolgar;
     }
 
     /// <summary>
@@ -62,7 +62,7 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
     {
         CursorGrafico.Val result = CursorGrafico.Val.NGARFIO;
         TInfoAliado infoAliado = pBichoSeleccionado.GetInfoAliado();
-        float num = 0f;
+        float distZ = 0f;
         if (infoAliado != null)
         {
             if (pDescPosCursor.pPared != null)
@@ -70,13 +70,13 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
                 // Height of the cursor hit above the wall's starting Z. For example, a hit at Z
                 // 180 on a wall starting at 100 gives 80, which is above 50, so the hook can hang
                 // there.
-                num = math.abs(pDescPosCursor.fZChoquePared - pDescPosCursor.pPared.GetZInicial());
+                distZ = math.abs(pDescPosCursor.fZChoquePared - pDescPosCursor.pPared.GetZInicial());
             }
             if (pDescPosCursor.pBichoBajoCursor != null && this.EsSensibleABicho(pDescPosCursor.pBichoBajoCursor, pBichoSeleccionado) && !infoAliado.FlagsGenerales2.IsSet(2048U))
             {
                 result = CursorGrafico.Val.EGARFIO;
             }
-            else if (pDescPosCursor.pPared != null && pDescPosCursor.pPared.PuedeColgarGancho(pDescPosCursor.PosMundo, true) && num > 50f && !infoAliado.FlagsGenerales2.IsSet(2048U))
+            else if (pDescPosCursor.pPared != null && pDescPosCursor.pPared.PuedeColgarGancho(pDescPosCursor.PosMundo, true) && distZ > 50f && !infoAliado.FlagsGenerales2.IsSet(2048U))
             {
                 result = CursorGrafico.Val.EGARFIO;
             }
@@ -107,10 +107,10 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
             TOrdenUsuario tordenUsuario = new TOrdenUsuario();
             tordenUsuario.RellenaValoresPorDefecto();
             TDescPosicionCursor pDescPosCursor = pInfoPulsacion.pDescPosCursor;
-            float num = 0f;
+            float distZ = 0f;
             if (pDescPosCursor.pPared != null)
             {
-                num = math.abs(pDescPosCursor.fZChoquePared - pDescPosCursor.pPared.GetZInicial());
+                distZ = math.abs(pDescPosCursor.fZChoquePared - pDescPosCursor.pPared.GetZInicial());
             }
             TEvInput.TTipo tipo = pInfoPulsacion.pEvInput.Tipo;
             bool flag = pBichoSeleccionado.GetInfoAliado() != null && pBichoSeleccionado.GetInfoAliado().FlagsGenerales2.IsSet(2048U);
@@ -134,7 +134,7 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
                             tordenUsuario.m_Verbo = TOrdenUsuario.Verbo.Val.V_DESCUELGA_GARFIO_DE_VENTANA;
                         }
                     }
-                    else if (pDescPosCursor.pPared != null && pDescPosCursor.pPared.PuedeColgarGancho(pDescPosCursor.PosMundo, true) && num > 50f && !flag)
+                    else if (pDescPosCursor.pPared != null && pDescPosCursor.pPared.PuedeColgarGancho(pDescPosCursor.PosMundo, true) && distZ > 50f && !flag)
                     {
                         tordenUsuario.m_Verbo = TOrdenUsuario.Verbo.Val.V_CUELGA_GARFIO_DE_PARED;
                         if (tordenUsuario.u.InfoPared.Pos == null)
@@ -197,24 +197,24 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
 
     public override int Serialise(ISavRW _pRW)
     {
-        int num = 0;
+        int result = 0;
         if (_pRW.IsReading())
         {
             this.BorraVars();
         }
-        num = base.Serialise(_pRW);
-        if (this.IsOk() && num == 0)
+        result = base.Serialise(_pRW);
+        if (this.IsOk() && result == 0)
         {
-            // The position is saved only when the base serialised successfully. The num check
+            // The position is saved only when the base serialised successfully. The result check
             // inside can never be true.
             this.m_PosPunto1 = _pRW.savType(this.m_PosPunto1);
-            if (num != 0)
+            if (result != 0)
             {
                 this.LiberaVars();
                 base.End();
             }
         }
-        return num;
+        return result;
     }
 
     private bool PuedeColgarGarfioEnVentana(CBicho pVentana)

@@ -38,7 +38,7 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 	/// </summary>
 	public int Init(CMsb pMsbGestor)
 	{
-		int num = 0;
+		int result = 0;
 		this.BorraVars();
 		if (pMsbGestor != null)
 		{
@@ -59,29 +59,29 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 						}
 						else
 						{
-							num = 1;
+							result = 1;
 						}
 					}
 					else
 					{
-						num = 1;
+						result = 1;
 					}
 				}
 			}
 			else
 			{
-				num = 1;
+				result = 1;
 			}
 		}
 		else
 		{
-			num = 1;
+			result = 1;
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			this.m_bOk = true;
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -136,15 +136,15 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 	public CPosicion GetPosicion(string NombrePosicion)
 	{
 		this.m_CPosicion_Iter.Set(this.m_ListaPosiciones, true);
-		bool flag = false;
+		bool encontrado = false;
 		CPosicion result = null;
-		while (!this.m_CPosicion_Iter.IsAtEnd && !flag)
+		while (!this.m_CPosicion_Iter.IsAtEnd && !encontrado)
 		{
 			CPosicion cposicion = (CPosicion)this.m_CPosicion_Iter;
 			if (cposicion != null && Base.stricmp(cposicion.GetNombre(), NombrePosicion) == 0)
 			{
 				result = cposicion;
-				flag = true;
+				encontrado = true;
 			}
 			this.m_CPosicion_Iter++;
 		}

@@ -22,7 +22,7 @@ public class CGestorPuntosHuidaDisimulo
 	/// </summary>
 	public int Init(CMsb pMsbListaPuntos)
 	{
-		int num = 0;
+		int result = 0;
 		if (pMsbListaPuntos != null)
 		{
 			this.m_bOk = true;
@@ -49,9 +49,9 @@ public class CGestorPuntosHuidaDisimulo
 		}
 		else
 		{
-			num = 1;
+			result = 1;
 		}
-		return num;
+		return result;
 	}
 
 	public void End()
@@ -117,7 +117,7 @@ public class CGestorPuntosHuidaDisimulo
 	private void CiclaLista()
 	{
 		TDescriptorPosicion pPtr = null;
-		for (uint num = 1u; num < this.m_ListaPuntosHuida.Cuenta(); num += 1u)
+		for (uint i = 1u; i < this.m_ListaPuntosHuida.Cuenta(); i += 1u)
 		{
 			this.m_ListaPuntosHuida.SacaPrimero(ref pPtr);
 			this.m_ListaPuntosHuida.InsUltimo(pPtr);

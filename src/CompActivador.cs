@@ -16,7 +16,7 @@ public class CComporActivador : CCompor
 
 	public override int Init(CMsb pMsb)
 	{
-		int num = 0;
+		int result = 0;
 		this.End();
 		this.BorraVars();
 		if (base.Init(pMsb) == 0)
@@ -28,7 +28,7 @@ public class CComporActivador : CCompor
 				this.m_szTokenSenuelo = pMsb.FindKeyedStr("TOKEN_SENUELO", "");
 			}
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -68,13 +68,13 @@ public class CComporActivador : CCompor
 
 	public override int Attach(CBicho pBicho)
 	{
-		int num = base.Attach(pBicho);
-		if (0 == num)
+		int result = base.Attach(pBicho);
+		if (0 == result)
 		{
 			this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ACTIVADOR, this.m_InfoActivador);
 			this.m_pBicho.GetFlagsCogible().Set(262144U);
 		}
-		return num;
+		return result;
 	}
 
 	public override void Detach()

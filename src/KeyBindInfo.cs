@@ -193,10 +193,10 @@ public static partial class KeyBindInfo
 
 	public static bool CheckAvailableKeys(KeyCode keyCode)
 	{
-		AvailableKeyCodes[] array = (AvailableKeyCodes[])Enum.GetValues(typeof(AvailableKeyCodes));
-		for (int i = 0; i < array.Length; i++)
+		AvailableKeyCodes[] availableKeys = (AvailableKeyCodes[])Enum.GetValues(typeof(AvailableKeyCodes));
+		for (int i = 0; i < availableKeys.Length; i++)
 		{
-			if ((int)keyCode == (int)array[i])
+			if ((int)keyCode == (int)availableKeys[i])
 			{
 				return true;
 			}
