@@ -102,7 +102,7 @@ public class CAUTransportaObjeto : CAcUsuario
 
 	public override bool RecibeMensaje(int iMensaje, object objParam)
 	{
-		bool flag = true;
+		bool tratado = true;
 		switch ((TMensaje)iMensaje)
 		{
 		case TMensaje.MSG_ERES_IMPACTADO:
@@ -116,10 +116,10 @@ public class CAUTransportaObjeto : CAcUsuario
 			}
 			break;
 		default:
-			flag = false;
+			tratado = false;
 			break;
 		}
-		return flag || base.RecibeMensaje(iMensaje, objParam);
+		return tratado || base.RecibeMensaje(iMensaje, objParam);
 	}
 
 	public override void IniciaActivacionPorOrdenUsuario(TOrdenUsuario pOrdenUsuario)
@@ -266,9 +266,9 @@ public class CAUTransportaObjeto : CAcUsuario
 			m_pComporUsuario.Para();
 		}
 		m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
-		bool flag = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
-		float pfVelocidad = Misc.CompruebaVelocidadBuscadorSegunBicho(m_pBicho, flag);
-		m_pBicho.GetMotor().AvanzaControlPad(pOrdenUsuario.u.Angulo, pfVelocidad, flag);
+		bool corriendo = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
+		float pfVelocidad = Misc.CompruebaVelocidadBuscadorSegunBicho(m_pBicho, corriendo);
+		m_pBicho.GetMotor().AvanzaControlPad(pOrdenUsuario.u.Angulo, pfVelocidad, corriendo);
 		m_uEstado = TEstado.AVANZANDO_SEGUN_PAD;
 	}
 
@@ -277,7 +277,7 @@ public class CAUTransportaObjeto : CAcUsuario
 		m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
 		// Point orders never run while carrying.
 		bool pbPermiteCorrer = false;
-		bool flag = false;
+		bool caminando = false;
 		TSector outoSec = null;
 		TVector3 pvPos = pOrdenUsuario.u.Pos.Posicion;
 		// Reads the state only; this line has no effect.
@@ -292,15 +292,15 @@ public class CAUTransportaObjeto : CAcUsuario
 			{
 				if (CSEC.PuntoValidoMasCercano(pOrdenUsuario.u.Pos.Posicion, pOrdenUsuario.u.Pos.pSector, m_pBicho, ref outoSec, ref pvPos, TTipoMovilidad.TMOV_ALIADO) && m_pComporUsuario.VeteAPunto(pvPos, outoSec, pbPermiteCorrer, estadoLog) == 0)
 				{
-					flag = true;
+					caminando = true;
 				}
 			}
 			else if (m_pComporUsuario.VeteAPunto(pOrdenUsuario.u.Pos.Posicion, pOrdenUsuario.u.Pos.pSector, pbPermiteCorrer, estadoLog) == 0)
 			{
-				flag = true;
+				caminando = true;
 			}
 		}
-		if (flag)
+		if (caminando)
 		{
 			m_uEstado = TEstado.YENDO_CON_OBJETO;
 		}

@@ -146,7 +146,7 @@ public class CCursorGanzuaSimple : CCursorLogicoSimple
     {
         if (pInfoPulsacion != null && pBichoSeleccionado != null)
         {
-            bool flag = true;
+            bool mandarOrden = true;
             TOrdenUsuario tordenUsuario = new TOrdenUsuario();
             tordenUsuario.RellenaValoresPorDefecto();
             TDescPosicionCursor pDescPosCursor = pInfoPulsacion.pDescPosCursor;
@@ -179,7 +179,7 @@ public class CCursorGanzuaSimple : CCursorLogicoSimple
                                 }
                                 // Chest and safe clicks are only reached with the lock pick,
                                 // because EsSensibleABicho rejects them for the master key. The
-                                // flag=false paths simply guard against that.
+                                // mandarOrden=false paths simply guard against that.
                                 break;
                             case TipoBicho.TPB_CAJA:
                                 if (this.TipoCursor == TTipoCursorGanzua.CURGANZUA_GANZUA)
@@ -188,7 +188,7 @@ public class CCursorGanzuaSimple : CCursorLogicoSimple
                                 }
                                 else
                                 {
-                                    flag = false;
+                                    mandarOrden = false;
                                 }
                                 break;
                             case TipoBicho.TPB_CAJAFUERTE:
@@ -198,7 +198,7 @@ public class CCursorGanzuaSimple : CCursorLogicoSimple
                                 }
                                 else
                                 {
-                                    flag = false;
+                                    mandarOrden = false;
                                 }
                                 break;
                         }
@@ -217,7 +217,7 @@ public class CCursorGanzuaSimple : CCursorLogicoSimple
             {
                 tordenUsuario.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
             }
-            if (flag)
+            if (mandarOrden)
             {
                 this.MandaOrden(tordenUsuario, false);
             }
@@ -241,19 +241,19 @@ public class CCursorGanzuaSimple : CCursorLogicoSimple
 
     public override int Serialise(ISavRW _pRW)
     {
-        int num = 0;
+        int result = 0;
         if (_pRW.IsReading())
         {
             this.BorraVars();
         }
-        num = base.Serialise(_pRW);
+        result = base.Serialise(_pRW);
         // TipoCursor is written as one byte. Enum values above 255 would therefore not survive a
         // save and reload.
-        if (this.IsOk() && num == 0)
+        if (this.IsOk() && result == 0)
         {
             this.TipoCursor = (TTipoCursorGanzua)_pRW.savType((byte)this.TipoCursor);
         }
-        return num;
+        return result;
     }
 
     private void BorraVars()

@@ -46,7 +46,7 @@ public class CFiltroAnimadorCamionJapo : CFiltroAnimador
 
     public override int Init(CInfoAnim pInfoAnim)
     {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
         if (base.Init(pInfoAnim) == 0)
@@ -54,7 +54,7 @@ public class CFiltroAnimadorCamionJapo : CFiltroAnimador
             m_pFiltroCamionJapo = new CFiltroCamionJapo();
             GetJointsID(pInfoAnim);
             UpdateFiltroJointsID();
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 base.End();

@@ -83,12 +83,12 @@ public class CIntCondExternas : ISavRWSerialise
 	/// </summary>
 	public uint GetIdCondicion(string pszNombre)
 	{
-		uint num = BuscaIdPorNombre(pszNombre);
-		if (num == uint.MaxValue && pszNombre != null)
+		uint idCondicion = BuscaIdPorNombre(pszNombre);
+		if (idCondicion == uint.MaxValue && pszNombre != null)
 		{
-			num = CrearNuevaCondicion(pszNombre);
+			idCondicion = CrearNuevaCondicion(pszNombre);
 		}
-		return num;
+		return idCondicion;
 	}
 
 	public void SetValorCondicion(uint uId, bool bVal)
@@ -129,18 +129,18 @@ public class CIntCondExternas : ISavRWSerialise
 	/// </summary>
 	private void RecrearTablaCondiciones()
 	{
-		bool[] array = new bool[m_ListaCondiciones.Cuenta()];
-		uint num;
-		for (num = 0u; num < m_uCantCondTabla; num++)
+		bool[] abCondiciones = new bool[m_ListaCondiciones.Cuenta()];
+		uint i;
+		for (i = 0u; i < m_uCantCondTabla; i++)
 		{
-			array[num] = m_pabCondiciones[num];
+			abCondiciones[i] = m_pabCondiciones[i];
 		}
-		for (; num < m_ListaCondiciones.Cuenta(); num++)
+		for (; i < m_ListaCondiciones.Cuenta(); i++)
 		{
-			array[num] = false;
+			abCondiciones[i] = false;
 		}
 		m_uCantCondTabla = m_ListaCondiciones.Cuenta();
-		m_pabCondiciones = array;
+		m_pabCondiciones = abCondiciones;
 	}
 
 	private uint BuscaIdPorNombre(string pszNombre)

@@ -57,16 +57,16 @@ public class CComporAccesoEscala : CCompor
 
 	public override int Attach(CBicho _pbicho)
 	{
-		int num = base.Attach(_pbicho);
+		int result = base.Attach(_pbicho);
 		// Registration runs unless the base returns 1, so any other nonzero result still marks
 		// this bicho as a ladder access.
-		if (num != 1)
+		if (result != 1)
 		{
 			this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ACCESOESCALA, this.m_info);
 			this.m_pBicho.GetFlagsUsable().Set(2097152U);
 			Globals.g_pMundo.ActivaAccesoEscala(_pbicho.GetSector(), _pbicho);
 		}
-		return num;
+		return result;
 	}
 
 	public override void Detach()

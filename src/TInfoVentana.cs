@@ -581,13 +581,13 @@ public class TInfoVentana
 		tvector.x = 0f;
 		tvector.y = 0f;
 		GlobalMembers.SubVector(ref tvector, b, a);
-		float num = 0f;
-		float num2 = 0f;
+		float lambda = 0f;
+		float distancia = 0f;
 		// The point is projected onto the facade base line in 2D, keeping its height, and
 		// SeparaPuntoDeFachada then sets the final position from it.
-		Geometry.geom2d_project_point_on_line(v.x, v.y, a.x, a.y, tvector.x, tvector.y, ref num, ref num2);
-		v.x = a.x + num * tvector.x;
-		v.y = a.y + num * tvector.y;
+		Geometry.geom2d_project_point_on_line(v.x, v.y, a.x, a.y, tvector.x, tvector.y, ref lambda, ref distancia);
+		v.x = a.x + lambda * tvector.x;
+		v.y = a.y + lambda * tvector.y;
 		_pfachada.SeparaPuntoDeFachada(v, ref v2);
 		return v2;
 	}
@@ -618,11 +618,11 @@ public class TInfoVentana
 		tvector.x = 0f;
 		tvector.y = 0f;
 		GlobalMembers.SubVector(ref tvector, b, a);
-		float num = 0f;
-		float num2 = 0f;
-		Geometry.geom2d_project_point_on_line(v.x, v.y, a.x, a.y, tvector.x, tvector.y, ref num, ref num2);
-		v.x = a.x + num * tvector.x;
-		v.y = a.y + num * tvector.y;
+		float lambda = 0f;
+		float distancia = 0f;
+		Geometry.geom2d_project_point_on_line(v.x, v.y, a.x, a.y, tvector.x, tvector.y, ref lambda, ref distancia);
+		v.x = a.x + lambda * tvector.x;
+		v.y = a.y + lambda * tvector.y;
 		_pfachada.SeparaPuntoDeFachada(v, ref v2);
 		TSector tsector = this.pYo.GetSector().GetMapa().FindSector3D(v2);
 		if (tsector == null)
