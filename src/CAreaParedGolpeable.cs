@@ -18,7 +18,7 @@ public class CAreaParedGolpeable : CArea
 	{
 		End();
 		BorraVars();
-		int num = 1;
+		int result = 1;
 		TVector3 posBaseIni = default(TVector3);
 		TVector3 posBaseFin = default(TVector3);
 		if (pParedGolpeable != null && pParedGolpeable.IsOk() && base.Init((int)pParedGolpeable.GetEscenario()) == 0)
@@ -27,8 +27,8 @@ public class CAreaParedGolpeable : CArea
 			if (cZonaSeleccion != null)
 			{
 				pParedGolpeable.GetBase(ref posBaseIni, ref posBaseFin);
-				num = ((CZonaSelMampara)cZonaSeleccion).Init(posBaseIni, posBaseFin, pParedGolpeable.GetAltura(), false);
-				if (num == 0)
+				result = ((CZonaSelMampara)cZonaSeleccion).Init(posBaseIni, posBaseFin, pParedGolpeable.GetAltura(), false);
+				if (result == 0)
 				{
 					SetNombre(pParedGolpeable.GetName());
 					m_FlagsUsable.Set(1048576u);
@@ -50,12 +50,12 @@ public class CAreaParedGolpeable : CArea
 				}
 			}
 		}
-		if (num != 0)
+		if (result != 0)
 		{
 			LiberaVars();
 			base.End();
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -136,13 +136,13 @@ public class CAreaParedGolpeable : CArea
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int num = 0;
+		int result = 0;
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
-		num = base.Serialise(_pRW);
-		if (IsOk() && num == 0)
+		result = base.Serialise(_pRW);
+		if (IsOk() && result == 0)
 		{
 			// The wall itself is serialised in place. On reading the area is a new one, so its wall,
 			// loaded before with the world's list of walls, is found by the area's name, the wall's.
@@ -153,7 +153,7 @@ public class CAreaParedGolpeable : CArea
 			m_pParedGolpeable.Serialise(_pRW);
 			m_AnguloNormal = _pRW.savType(m_AnguloNormal);
 		}
-		return num;
+		return result;
 	}
 
 	private void BorraVars()

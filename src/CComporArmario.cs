@@ -18,12 +18,12 @@ public class CComporArmario : CCompor
 	{
 		this.End();
 		this.BorraVars();
-		int num = base.Init(pMsb);
-		if (num == 0)
+		int result = base.Init(pMsb);
+		if (result == 0)
 		{
 			this.m_szToolTip = pMsb.FindKeyedStr("TOOLTIP", "");
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()
@@ -58,14 +58,14 @@ public class CComporArmario : CCompor
 
 	public override int Attach(CBicho pBicho)
 	{
-		int num = base.Attach (pBicho);
-		if (num == 0)
+		int result = base.Attach (pBicho);
+		if (result == 0)
 		{
 			this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ARMARIO, this.m_InfoArmario);
 			// Cursor flag 16 (0x10) marks this object for the cursor.
 			this.m_pBicho.GetFlagsCursor().Set(16u);
 		}
-		return num;
+		return result;
 	}
 
 	public override void Detach()

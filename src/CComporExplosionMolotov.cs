@@ -32,8 +32,8 @@ public class CComporExplosionMolotov : CCompor
 
     public override int Attach(CBicho pBicho)
     {
-        int num = base.Attach(pBicho);
-        if (num == 0)
+        int result = base.Attach(pBicho);
+        if (result == 0)
         {
             this.m_pBicho.SetTipoBicho(TipoBicho.TPB_EXPLOSION_MOLOTOV, null);
             // The visibility flags are set only on a successful attach but the graphic blast is
@@ -41,7 +41,7 @@ public class CComporExplosionMolotov : CCompor
             this.m_pBicho.GetFlagsVisibilidad().Set(40);
         }
         Globals.g_pMundo.InsertaExplosionGrafica(this.m_pBicho.GetPos(), this.m_pBicho.GetSector(), TTipoExplosionGrafica.EXPLO_GRA_MOLOTOV);
-        return num;
+        return result;
     }
 
     public override void Detach()

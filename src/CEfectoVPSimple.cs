@@ -14,7 +14,7 @@ public class CEfectoVPSimple : CEfecto
     {
         End();
         BorraVars();
-        int num = 1;
+        int result = 1;
         if (Init(pBicho, pPos, pSector) == 0)
         {
             m_pVSG = new CVisualSimpleAnimation();
@@ -22,10 +22,10 @@ public class CEfectoVPSimple : CEfecto
             {
                 // The scenario comes from the bicho, not from pSector.
                 CEscenarioMundoVisual eMV = Globals.g_pMundo.GetDescEscenario(m_pBicho.m_nEscenario).GetEmv();
-                num = m_pVSG.Init(eMV, pPos, fRadio, pGrl, uPrimerFrame, uNumFrames, uFlags, fVel);
+                result = m_pVSG.Init(eMV, pPos, fRadio, pGrl, uPrimerFrame, uNumFrames, uFlags, fVel);
             }
         }
-        return num;
+        return result;
     }
 
     public override void End()

@@ -191,7 +191,7 @@ public class CEscalaRail : ISavRWSerialise
 
     private void Init_SigueArista(CMsb pMsbParam, int iEscenario, CTipoVel.TTipo VelDefecto)
     {
-        bool flag = false;
+        bool aristaValida = false;
         if (pMsbParam != null)
         {
             CMsb pMsb = pMsbParam.FindKey("ENCARA_TORRETA");
@@ -223,10 +223,10 @@ public class CEscalaRail : ISavRWSerialise
                 }
                 this.m_Verbo = CEscalaRail.TVerbo.V_SIGUE_ARISTA;
                 this.m_iEscenario = iEscenario;
-                flag = true;
+                aristaValida = true;
             }
         }
-        if (!flag)
+        if (!aristaValida)
         {
             this.Init_Nulo();
         }
@@ -333,13 +333,13 @@ public class CEscalaRail : ISavRWSerialise
     /// </summary>
     private int miSav(ISavRW _pRW)
     {
-        bool flag = _pRW.savType(this.m_pAristaDest != null);
+        bool hayAristaDest = _pRW.savType(this.m_pAristaDest != null);
         // When reading, or when there is no edge, a 0 is passed in, and when reading the stored id
         // replaces it.
-        uint uIdArista = _pRW.savType((!_pRW.IsWriting() || !flag) ? 0 : this.m_pAristaDest.uId);
+        uint uIdArista = _pRW.savType((!_pRW.IsWriting() || !hayAristaDest) ? 0 : this.m_pAristaDest.uId);
         if (_pRW.IsReading())
         {
-            this.m_pAristaDest = (flag ? Globals.g_pMundo.GetMundoRailes().GetSistemaRailesByEscenario(this.m_iEscenario).GetAristaById(uIdArista) : null);
+            this.m_pAristaDest = (hayAristaDest ? Globals.g_pMundo.GetMundoRailes().GetSistemaRailesByEscenario(this.m_iEscenario).GetAristaById(uIdArista) : null);
         }
         return 0;
     }

@@ -22,7 +22,7 @@ public class CFiltroAnimadorCaballo : CFiltroAnimador
 
     public override int Init(CInfoAnim pInfoAnim)
     {
-        int num = 0;
+        int result = 0;
         // Releases any earlier setup and clears the flags and values before the base Init.
         End();
         BorraVars();
@@ -31,7 +31,7 @@ public class CFiltroAnimadorCaballo : CFiltroAnimador
             m_pFiltroCaballo = new CFiltroCaballo();
             GetJointsID(pInfoAnim);
             UpdateFiltroJointsID();
-            if (num != 0)
+            if (result != 0)
             {
                 LiberaVars();
                 base.End();

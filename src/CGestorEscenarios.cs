@@ -277,10 +277,10 @@ public class CGestorEscenarios : ISavRWSerialise
 
     public int ZB_GetNum(int iEscenarioActual)
     {
-        int num = 0;
+        int result = 0;
         if (m_paTablaEMV != null && iEscenarioActual >= 0 && iEscenarioActual < m_iNumEMVs)
-            num = m_paTablaEMV[iEscenarioActual].ZB_GetNum();
-        return num;
+            result = m_paTablaEMV[iEscenarioActual].ZB_GetNum();
+        return result;
     }
 
     public int ZB_GetZonaOrigen(int iEscenarioActual, int i)

@@ -22,13 +22,13 @@ public class CIntendencia_SB : CIntendenciaLocal {
     private uint m_uIdListaMarineros;
 
     public override int Init(CMsb pMsb) {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
-        if (num == 0) {
+        if (result == 0) {
             Init();
         }
-        return num;
+        return result;
     }
 
     public override void End() {

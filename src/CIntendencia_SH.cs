@@ -16,13 +16,13 @@ public class CIntendencia_SH : CIntendenciaLocal {
     private CLinkedListPtrPlusIterator_ReadOnly<CBicho> m_CBicho_Plus_Iter = new CLinkedListPtrPlusIterator_ReadOnly<CBicho>();
 
     public override int Init(CMsb pMsb) {
-        int num = 0;
+        int result = 0;
         End();
         BorraVars();
-        if (num == 0) {
+        if (result == 0) {
             Init();
         }
-        return num;
+        return result;
     }
 
     public override void End() {
@@ -70,13 +70,13 @@ public class CIntendencia_SH : CIntendenciaLocal {
         int numZona = Globals.g_pMundo.GetIntendencia().GetZonas().GetNumZona("ZONA_ZERO0_IZQ");
         int numZona2 = Globals.g_pMundo.GetIntendencia().GetZonas().GetNumZona("ZONA_ZERO0_DER");
         while (!m_CBicho_Plus_Iter.IsAtEnd) {
-            CBicho obj = (CBicho)m_CBicho_Plus_Iter;
-            if (obj.GetTipoBicho() == TipoBicho.TPB_SOLDADO) {
-                if (obj.EstaEnZonaInt((uint)numZona)) {
-                    Globals.g_pMundo.GetGestorGruposScript().PasarBichoAlGrupo(obj, "GRUPO_JAPOS_IZQ_ZERO0");
+            CBicho cBicho = (CBicho)m_CBicho_Plus_Iter;
+            if (cBicho.GetTipoBicho() == TipoBicho.TPB_SOLDADO) {
+                if (cBicho.EstaEnZonaInt((uint)numZona)) {
+                    Globals.g_pMundo.GetGestorGruposScript().PasarBichoAlGrupo(cBicho, "GRUPO_JAPOS_IZQ_ZERO0");
                     m_iNumJaposQueQuedanPorSacar++;
-                } else if (obj.EstaEnZonaInt((uint)numZona2)) {
-                    Globals.g_pMundo.GetGestorGruposScript().PasarBichoAlGrupo(obj, "GRUPO_JAPOS_DER_ZERO0");
+                } else if (cBicho.EstaEnZonaInt((uint)numZona2)) {
+                    Globals.g_pMundo.GetGestorGruposScript().PasarBichoAlGrupo(cBicho, "GRUPO_JAPOS_DER_ZERO0");
                     m_iNumJaposQueQuedanPorSacar++;
                 }
             }

@@ -154,8 +154,8 @@ public class CLineaPuntos
 		{
 			// The mesh height is the height scaled by the cosine of 0.698 rad (40°), about 0.766,
 			// e.g. a height of 100 gives 76.6.
-			float num = this.m_fAltura * math.cos(0.69813174f);
-			this.m_pSprite.GetSpriteInstance().CreateHeightMesh(num, 32f);
+			float fAltura = this.m_fAltura * math.cos(0.69813174f);
+			this.m_pSprite.GetSpriteInstance().CreateHeightMesh(fAltura, 32f);
 		}
 	}
 }

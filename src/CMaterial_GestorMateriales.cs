@@ -128,11 +128,11 @@ public class CMaterial_GestorMateriales
 		m_uCheckSum = 0u;
 		for (uint i = 0u; i < m_uAlto; i++)
 		{
-			uint num2 = i << 8;
+			uint iDato = i << 8;
 			for (uint j = 0u; j < m_uAncho; j++)
 			{
-				m_uCheckSum += m_pDatos[num2];
-				num2++;
+				m_uCheckSum += m_pDatos[iDato];
+				iDato++;
 			}
 		}
 	}

@@ -148,12 +148,12 @@ public class CTestigo : ISavRWSerialise
 			return;
 		}
 		m_iTimerLastChange++;
-		int num = ((m_iNumPendientesDeActivarse != 0) ? (100 / m_iNumPendientesDeActivarse) : 100);
-		if (num < 25)
+		int iTicksMinimos = ((m_iNumPendientesDeActivarse != 0) ? (100 / m_iNumPendientesDeActivarse) : 100);
+		if (iTicksMinimos < 25)
 		{
-			num = 25;
+			iTicksMinimos = 25;
 		}
-		if (m_iTimerLastChange < num && m_pBichoQueTeHaVisto != null)
+		if (m_iTimerLastChange < iTicksMinimos && m_pBichoQueTeHaVisto != null)
 		{
 			return;
 		}
@@ -169,8 +169,8 @@ public class CTestigo : ISavRWSerialise
 		while (!m_TInfoVistos_Iter.IsAtEnd)
 		{
 			TInfoVistos tInfoVistos2 = (TInfoVistos)m_TInfoVistos_Iter;
-			bool flag = tInfoVistos2.m_pBicho.GetVistaParaJugador() != null;
-			if (flag && tInfoVistos == null && tInfoVistos2.m_bVistoUltimamente)
+			bool tieneVista = tInfoVistos2.m_pBicho.GetVistaParaJugador() != null;
+			if (tieneVista && tInfoVistos == null && tInfoVistos2.m_bVistoUltimamente)
 			{
 				tInfoVistos = tInfoVistos2;
 				// The chosen entry is unlinked here and reinserted at the front below, so the
@@ -182,7 +182,7 @@ public class CTestigo : ISavRWSerialise
 			{
 				tInfoVistos2.m_iTimerQueNoLoVe++;
 			}
-			if (!flag || tInfoVistos2.m_iTimerQueNoLoVe > 5)
+			if (!tieneVista || tInfoVistos2.m_iTimerQueNoLoVe > 5)
 			{
 				// Pruning a still-pending entry must lower the pending count, or the time slice
 				// would stay short; the count is clamped at zero.

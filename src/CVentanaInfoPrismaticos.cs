@@ -27,26 +27,26 @@ public class CVentanaInfoPrismaticos : V_CVentana
 	/// </summary>
 	public override int Init(int iPeso)
 	{
-		int num = 0;
+		int result = 0;
 		BorraVars();
-		num = base.Init(iPeso, "VENTANA INFO PRISMATICOS");
-		if (num == 0)
+		result = base.Init(iPeso, "VENTANA INFO PRISMATICOS");
+		if (result == 0)
 		{
 			m_pResourceLibrary = new CGraphicsResourceLibrary();
 			if (m_pResourceLibrary == null || m_pResourceLibrary.Init("DATA\\INTERFAZ\\InfoPrismaticos.grl") == 1)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CargaBitmapFondo();
+			result = CargaBitmapFondo();
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CargaBitmapBarraVida();
+			result = CargaBitmapBarraVida();
 		}
-		return num;
+		return result;
 	}
 
 	public override void End()

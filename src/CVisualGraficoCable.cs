@@ -25,9 +25,9 @@ public class CVisualGraficoCable : CVisualGrafico {
 	}
 
 	private void CreaCableInstance() {
-		GameObject obj = GameToUnity.GetCablePrefab();
-		if (obj != null) {
-			GameObject newCableObject = GameToUnity.InstantiatePrefabInWorld(obj, "SPRITE");
+		GameObject cablePrefab = GameToUnity.GetCablePrefab();
+		if (cablePrefab != null) {
+			GameObject newCableObject = GameToUnity.InstantiatePrefabInWorld(cablePrefab, "SPRITE");
 			if (newCableObject != null) {
 				newCableObject.transform.localScale = Vector3.one;
 				m_cableInstance = newCableObject.GetComponentInChildren<CableInstance>();

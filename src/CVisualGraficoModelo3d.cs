@@ -41,11 +41,11 @@ public class CVisualGraficoModelo3d : CVisualGrafico {
 			if (abiPrefab != null) {
 				UnityEngine.Transform[] nodeTransforms = abiPrefab.GetNodeTransforms();
 				if (nodeTransforms != null) {
-					int num = (int)pFrame.m_pAnimator.GetNumJoints();
-					if (num > nodeTransforms.Length) {
-						num = nodeTransforms.Length;
+					int numJoints = (int)pFrame.m_pAnimator.GetNumJoints();
+					if (numJoints > nodeTransforms.Length) {
+						numJoints = nodeTransforms.Length;
 					}
-					for (int i = 0; i < num; i++) {
+					for (int i = 0; i < numJoints; i++) {
 						if (pFiltroRotacional.HayFiltroJoint((uint)i)) {
 							UnityEngine.Transform transform = nodeTransforms[i];
 							if (transform != null) {

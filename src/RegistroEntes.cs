@@ -10,10 +10,10 @@ public class RegistroEntes
     {
         // Linear scan in table order, so with duplicate names the first row wins; returns null
         // when no name matches.
-        for (uint num = 0U; (ulong)num < (ulong)((long)RegistroEntes.TablaRegistroCEnte.Length); ++num)
+        for (uint i = 0U; (ulong)i < (ulong)((long)RegistroEntes.TablaRegistroCEnte.Length); ++i)
         {
-            if (Base.strcmp(RegistroEntes.TablaRegistroCEnte[(int)num].Nombre, pszNombre) == 0)
-                return RegistroEntes.TablaRegistroCEnte[(int)num];
+            if (Base.strcmp(RegistroEntes.TablaRegistroCEnte[(int)i].Nombre, pszNombre) == 0)
+                return RegistroEntes.TablaRegistroCEnte[(int)i];
         }
         return (RegistroEntes.TipoRegistroCEnte)null;
     }
