@@ -30,9 +30,9 @@ public class CGestorDestruccionesMapaLoader
     {
         int iErr = 0;
         if (iErr == 0 && pFile == null)
-            iErr = (int)ERR_FICHERO_NO_EXISTE;
+            iErr = ERR_FICHERO_NO_EXISTE;
         if (iErr == 0 && pGestorDestrucciones == null)
-            iErr = (int)ERR_GESTOR_NULO;
+            iErr = ERR_GESTOR_NULO;
 
         if (iErr == 0)
         {
@@ -73,7 +73,7 @@ public class CGestorDestruccionesMapaLoader
             TFicheroDES_Header_Base tCabeceraGenerica = TFicheroDES_Header_Base.Load(m_fEntrada);
             // Magic value that every file of this family must start with.
             if (tCabeceraGenerica.uMagic != 0x53454446)
-                iErr = (int)ERR_FICHERO_NOVALIDO;
+                iErr = ERR_FICHERO_NOVALIDO;
         }
 
         // Cabecera que contiene la información para esta versión concreta
@@ -101,7 +101,7 @@ public class CGestorDestruccionesMapaLoader
                 m_pGestorDestrucciones.m_adCamarasTraducidas[j] = false;
 
             if (m_fEntrada.Seek((int)tCabecera.uOffsetDestrucciones, CFichero.TTipoSeek.SET) != 0)
-                iErr = (int)ERR_EN_FICHERO;
+                iErr = ERR_EN_FICHERO;
 
             // Carga cada destruccion
             ByteBuffer buffer = new ByteBuffer();
@@ -131,7 +131,7 @@ public class CGestorDestruccionesMapaLoader
                         m_pGestorDestrucciones.m_adDestrucciones[i].m_szNombre = m_stringBuilder.ToString();
                     }
                     else
-                        iErr = (int)ERR_CARGANDO_DATOS;
+                        iErr = ERR_CARGANDO_DATOS;
                 }
 
                 // Carga la informacion de cada camara
@@ -139,10 +139,10 @@ public class CGestorDestruccionesMapaLoader
                 {
                     // Datos de los pegotes
                     if (iErr == 0 && CGestorDestruccionesMapa.CargaArrayDinamico(m_pGestorDestrucciones.m_adDestrucciones[i].m_adInformacion[j].Pegotes.aduApagados, m_fEntrada) != 0)
-                        iErr = (int)ERR_CARGANDO_DATOS_PEGOTES;
+                        iErr = ERR_CARGANDO_DATOS_PEGOTES;
                     // Datos de los pegotes
                     if (iErr == 0 && CGestorDestruccionesMapa.CargaArrayDinamico(m_pGestorDestrucciones.m_adDestrucciones[i].m_adInformacion[j].Pegotes.aduEncendidos, m_fEntrada) != 0)
-                        iErr = (int)ERR_CARGANDO_DATOS_PEGOTES;
+                        iErr = ERR_CARGANDO_DATOS_PEGOTES;
 
                     // Datos de las mascaras
                     if (iErr == 0 && CGestorDestruccionesMapa.CargaArrayDinamico(m_pGestorDestrucciones.m_adDestrucciones[i].m_adInformacion[j].Mascaras.aduApagadas, m_fEntrada) != 0)
@@ -156,7 +156,7 @@ public class CGestorDestruccionesMapaLoader
 
             // Cargamos las destrucciones encendidas
             if (m_fEntrada.Seek((int)tCabecera.uOffsetDestruccionesEncendidas, CFichero.TTipoSeek.SET) != 0)
-                iErr = (int)ERR_EN_FICHERO;
+                iErr = ERR_EN_FICHERO;
 
             // Num destrucciones encendidas
             uint uNumDestruccionesEncendidas = m_fEntrada.ReadUint();
@@ -172,7 +172,7 @@ public class CGestorDestruccionesMapaLoader
 
             // Cargamos las mascaras apagadas
             if (m_fEntrada.Seek((int)tCabecera.uOffsetMascarasApagadas, CFichero.TTipoSeek.SET) != 0)
-                iErr = (int)ERR_EN_FICHERO;
+                iErr = ERR_EN_FICHERO;
 
             for (uint i = 0; i < tCabecera.uNumCamaras && iErr == 0; i++)
             {

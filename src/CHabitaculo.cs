@@ -1916,7 +1916,7 @@ public class CHabitaculo : ISavRWSerialise
     {
         bool bRetorno = false;
         // EstadoFisico must be below FST_NUM_ESTADOS since it indexes the per-state exit array.
-        if (pPasajero != null && pPasajero.pBicho != null && (uint)EstadoFisico < (uint)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)
+        if (pPasajero != null && pPasajero.pBicho != null && EstadoFisico < (uint)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)
         {
             int iSec = (int)pPasajero.pAsiento.arraySecSalir[EstadoFisico].uNumSec;
             bRetorno = pPasajero.pAsiento.arraySecSalir[EstadoFisico].bSec
@@ -1932,7 +1932,7 @@ public class CHabitaculo : ISavRWSerialise
         TVector3 vDestPosMundo = new TVector3();
         TAngulo aDestAngMundo = new TAngulo();
 
-        if (pPasajero != null && (uint)EstadoFisico < (uint)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)
+        if (pPasajero != null && EstadoFisico < (uint)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)
         {
             // Ajusta los parámetros que se devuelven por defecto
             iSec = (int)pPasajero.pAsiento.arraySecSalir[EstadoFisico].uNumSec;
@@ -1962,7 +1962,7 @@ public class CHabitaculo : ISavRWSerialise
         int iSec;
         TVectorCyl vVecRelat = new TVectorCyl();
 
-        if (pPasajero != null && (uint)EstadoFisico < (uint)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)
+        if (pPasajero != null && EstadoFisico < (uint)CBicho.TEstadoFisico.NUM_ESTADOS_FISICOS)
         {
             // Ajusta los parámetros que se devuelven por defecto
             iSec = (int)pPasajero.pAsiento.arraySecSalir[EstadoFisico].uNumSec;
