@@ -865,8 +865,7 @@ public partial class CBicho : CReceptorMensajes
 
       if (pMsb != null)
       {
-         uint uNumIndexed = 0;
-         uNumIndexed = (uint)pMsb.GetNumIndexed();
+         uint uNumIndexed = (uint)pMsb.GetNumIndexed();
          for (uint i = 0; i < uNumIndexed; i++)
          {
             int iVehiculoConducido = Globals.StringHash(pMsb.GetByIndex((int)i).GetStr());

@@ -40,8 +40,7 @@ public class CComporPista : CCompor
 			m_info.punto_final.y = vPuntoFinal.y;
 
 			// Vamos a inspeccionar los puntos de delante.
-			CMsb Msb_Inspec_delante = null;
-			Msb_Inspec_delante = s_pdata.FindKey(("PUNTOS_DELANTE"));
+			CMsb Msb_Inspec_delante = s_pdata.FindKey(("PUNTOS_DELANTE"));
 			if (Msb_Inspec_delante != null)
 			{
 				// The array is sized for every listed point, but only the first unumpuntos_delante
