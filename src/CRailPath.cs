@@ -138,9 +138,9 @@ public class CRailPath : ISavRWSerialise
 		// Checks that no interior junction repeats its immediate neighbour. The first and last
 		// junctions are only compared from one side, and with fewer than three junctions the loop
 		// body never runs.
-		for (uint num = 1u; m_papListaNodos != null && result && num < m_uNumNodos - 1u; num += 1u)
+		for (uint i = 1u; m_papListaNodos != null && result && i < m_uNumNodos - 1u; i += 1u)
 		{
-			result = m_papListaNodos[(int)num] != m_papListaNodos[(int)num - 1] && m_papListaNodos[(int)num] != m_papListaNodos[(int)num + 1];
+			result = m_papListaNodos[(int)i] != m_papListaNodos[(int)i - 1] && m_papListaNodos[(int)i] != m_papListaNodos[(int)i + 1];
 		}
 		return result;
 	}
@@ -180,15 +180,15 @@ public class CRailPath : ISavRWSerialise
             if (GetArista(0u).EsDeManiobras())
             {
                 uint uIdGrupo = GetArista(0u).uIdGrupo;
-                uint num = 0u;
-                while (!result && num < numAristas)
+                uint i = 0u;
+                while (!result && i < numAristas)
                 {
-                    TRailArista arista = GetArista(num);
+                    TRailArista arista = GetArista(i);
                     if (arista != null)
                     {
                         result = (!arista.EsDeManiobras() || arista.uIdGrupo != uIdGrupo);
                     }
-                    num += 1u;
+                    i += 1u;
                 }
             }
         }
@@ -301,21 +301,21 @@ public class CRailPath : ISavRWSerialise
             else
             {
                 TRailArista pArista2 = (m_uNumAristas != 0u) ? sistemaRailesByEscenario.GetAristaById(m_pauListaIdArista[0].anIndex) : null;
-                uint num;
+                uint i;
                 // For segments A, B, C the result is [far end of A, A∩B, B∩C, far end of C]. The
                 // loop exits with num equal to the segment count, which is the last junction slot.
-                for (num = 1u; num < m_uNumAristas; num += 1u)
+                for (i = 1u; i < m_uNumAristas; i += 1u)
                 {
-                    pArista = sistemaRailesByEscenario.GetAristaById(m_pauListaIdArista[(int)num].anIndex);
+                    pArista = sistemaRailesByEscenario.GetAristaById(m_pauListaIdArista[(int)i].anIndex);
                     CalcNodoComun(pArista2, pArista, ref pNodoComun, ref pOtroDeArista, ref ppOtroDeAristaSiguiente);
-                    if (num == 1u)
+                    if (i == 1u)
                     {
                         m_papListaNodos[0] = pOtroDeArista;
                     }
-                    m_papListaNodos[(int)num] = pNodoComun;
+                    m_papListaNodos[(int)i] = pNodoComun;
                     pArista2 = pArista;
                 }
-                m_papListaNodos[(int)num] = ppOtroDeAristaSiguiente;
+                m_papListaNodos[(int)i] = ppOtroDeAristaSiguiente;
                 result = (int)TBool.TB_FALSE;
             }
         }
