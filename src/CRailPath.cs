@@ -303,7 +303,7 @@ public class CRailPath : ISavRWSerialise
                 TRailArista pArista2 = (m_uNumAristas != 0u) ? sistemaRailesByEscenario.GetAristaById(m_pauListaIdArista[0].anIndex) : null;
                 uint i;
                 // For segments A, B, C the result is [far end of A, A∩B, B∩C, far end of C]. The
-                // loop exits with num equal to the segment count, which is the last junction slot.
+                // loop exits with i equal to the segment count, which is the last junction slot.
                 for (i = 1u; i < m_uNumAristas; i += 1u)
                 {
                     pArista = sistemaRailesByEscenario.GetAristaById(m_pauListaIdArista[(int)i].anIndex);
