@@ -135,11 +135,11 @@ public class CCreadorTramosPared
 		// Wall visit marks say whether a wall already has a TParedAfectada entry this tick; they
 		// must be cleared before any lambda is added.
 		ResetVisitaParedesMapas();
-		CBicho[] m_paElementos = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.m_paElementos;
+		CBicho[] aBichos = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.m_paElementos;
 		int i = 0;
 		for (int count = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.Cuenta(); i < count; i++)
 		{
-			CBicho cBicho = m_paElementos[i];
+			CBicho cBicho = aBichos[i];
 			// Flag bit 32 of the list state gates which creatures get new stretches; creatures
 			// without it are still used to expand the affected set but cut no walls.
 			if (cBicho != null && (cBicho.GetEstadoListas().GetFlags() & 32u) != 0)
@@ -154,11 +154,11 @@ public class CCreadorTramosPared
 				cBicho.SetTramoUbicacion(cBicho.GetPos(), cBicho.GetAngulo());
 			}
 		}
-		TVolColEspecial[] m_paElementos2 = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.m_paElementos;
+		TVolColEspecial[] aVolEsp = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.m_paElementos;
 		int j = 0;
 		for (int count = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.Cuenta(); j < count; j++)
 		{
-			TVolColEspecial tVolColEspecial = m_paElementos2[j];
+			TVolColEspecial tVolColEspecial = aVolEsp[j];
 			if (tVolColEspecial != null && tVolColEspecial.EsEsquivable())
 			{
 				m_EsquivableActual.Init(tVolColEspecial);
@@ -177,18 +177,18 @@ public class CCreadorTramosPared
 				}
 			}
 		}
-		TParedAfectada[] m_paElementos3 = m_pParedesAfectadas.m_paElementos;
+		TParedAfectada[] aParedesAfectadas = m_pParedesAfectadas.m_paElementos;
 		int k = 0;
 		for (int count = m_pParedesAfectadas.Cuenta(); k < count; k++)
 		{
-			TParedAfectada pParedAfectada = m_paElementos3[k];
+			TParedAfectada pParedAfectada = aParedesAfectadas[k];
 			CalculaTramosPared(pParedAfectada);
 		}
-		TSector[] m_paElementos4 = m_SectoresARecalcularEsteTick.m_paElementos;
+		TSector[] aSectores = m_SectoresARecalcularEsteTick.m_paElementos;
 		int l = 0;
 		for (int count = m_SectoresARecalcularEsteTick.Cuenta(); l < count; l++)
 		{
-			TSector tSector = m_paElementos4[l];
+			TSector tSector = aSectores[l];
 			if (tSector != null)
 			{
 				AgrupaTramosConectables(tSector);
@@ -286,25 +286,25 @@ public class CCreadorTramosPared
 			cDynamicSet3.Vacia();
 		}
 		while (!(cDynamicSet2.Cuenta() <= 0 && cDynamicSet4.Cuenta() <= 0));
-		CBicho[] m_paElementos = pCjtoBichos.m_paElementos;
+		CBicho[] aBichos = pCjtoBichos.m_paElementos;
 		int i = 0;
 		for (int count = pCjtoBichos.Cuenta(); i < count; i++)
 		{
 			// Their trameado sector lists are rebuilt from scratch while the lambdas are
 			// recalculated.
-			m_paElementos[i].GetpListaSectoresTrameados().End();
+			aBichos[i].GetpListaSectoresTrameados().End();
 		}
-		TVolColEspecial[] m_paElementos2 = pCjtoVolEsp.m_paElementos;
+		TVolColEspecial[] aVolEsp = pCjtoVolEsp.m_paElementos;
 		int j = 0;
 		for (int count = pCjtoVolEsp.Cuenta(); j < count; j++)
 		{
-			m_paElementos2[j].SectoresTrameados.End();
+			aVolEsp[j].SectoresTrameados.End();
 		}
 		if (m_pSectoresImplicados.Cuenta() <= 0)
 		{
 			return;
 		}
-		TSector[] m_paElementos3 = m_pSectoresImplicados.m_paElementos;
+		TSector[] aSectores = m_pSectoresImplicados.m_paElementos;
 		int numSectores = m_pSectoresImplicados.Cuenta();
 		int k = 0;
 		// Visited sectors are destroyed and removed by index without advancing k, because
@@ -312,7 +312,7 @@ public class CCreadorTramosPared
 		// null entry is also removed.
 		while (k < numSectores)
 		{
-			TSector tSector = m_paElementos3[k];
+			TSector tSector = aSectores[k];
 			if (tSector != null && !tSector.EstaVisitado())
 			{
 				k++;
@@ -326,11 +326,11 @@ public class CCreadorTramosPared
 
 	private void DestruyeTramosActuales()
 	{
-		TSector[] m_paElementos = m_pSectoresImplicados.m_paElementos;
+		TSector[] aSectores = m_pSectoresImplicados.m_paElementos;
 		int i = 0;
 		for (int count = m_pSectoresImplicados.Cuenta(); i < count; i++)
 		{
-			TSector pSector = m_paElementos[i];
+			TSector pSector = aSectores[i];
 			DestruyeTramosSector(pSector);
 		}
 		m_pSectoresImplicados.Vacia();
@@ -346,22 +346,22 @@ public class CCreadorTramosPared
 
 	private void TrasvasaBichos(CDynamicSet<CBicho> pBichosDestination, CDynamicSet<CBicho> pBichosSource)
 	{
-		CBicho[] m_paElementos = pBichosSource.m_paElementos;
+		CBicho[] aBichos = pBichosSource.m_paElementos;
 		int i = 0;
 		for (int count = pBichosSource.Cuenta(); i < count; i++)
 		{
-			CBicho cBicho = m_paElementos[i];
+			CBicho cBicho = aBichos[i];
 			pBichosDestination.Inserta(cBicho);
 		}
 	}
 
 	private void TrasvasaVolEsp(CDynamicSet<TVolColEspecial> pVolEspDestination, CDynamicSet<TVolColEspecial> pVolEspSource)
 	{
-		TVolColEspecial[] m_paElementos = pVolEspSource.m_paElementos;
+		TVolColEspecial[] aVolEsp = pVolEspSource.m_paElementos;
 		int i = 0;
 		for (int count = pVolEspSource.Cuenta(); i < count; i++)
 		{
-			TVolColEspecial pElem = m_paElementos[i];
+			TVolColEspecial pElem = aVolEsp[i];
 			pVolEspDestination.Inserta(pElem);
 		}
 	}
@@ -555,11 +555,11 @@ public class CCreadorTramosPared
 		{
 			ConsideraBichoEsquivableSobreSector(_tvol, _tvol.GetSector());
 		}
-		TSector[] m_paElementos = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.m_paElementos;
+		TSector[] aSectores = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.m_paElementos;
 		int i = 0;
 		for (int count = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.Cuenta(); i < count; i++)
 		{
-			TSector tSector3 = m_paElementos[i];
+			TSector tSector3 = aSectores[i];
 			if (!tSector3.EstaVisitado())
 			{
 				ConsideraBichoEsquivableSobreSector(_tvol, tSector3);
@@ -632,11 +632,11 @@ public class CCreadorTramosPared
 			}
 		}
 		aPendientes = null;
-		TSector[] m_paElementos = cDynamicSet.m_paElementos;
+		TSector[] aSectores = cDynamicSet.m_paElementos;
 		int i = 0;
 		for (int count = cDynamicSet.Cuenta(); i < count; i++)
 		{
-			TSector tSector2 = m_paElementos[i];
+			TSector tSector2 = aSectores[i];
 			if (!tSector2.EstaVisitado())
 			{
 				ConsideraBichoEsquivableSobreSector(_tVol, tSector2);
@@ -1064,11 +1064,11 @@ public class CCreadorTramosPared
 				cBicho.SetVisitadoTramos(m_uNumVisita);
 				m_tempSectorSet.Vacia();
 				CVolColision.CalcSectoresBajoVolumen(cBicho.GetVolColision(), cBicho.GetPos(), cBicho.GetSector(), cBicho.GetAngulo(), m_tempSectorSet);
-				TSector[] m_paElementos = m_tempSectorSet.m_paElementos;
+				TSector[] aSectores = m_tempSectorSet.m_paElementos;
 				int i = 0;
 				for (int count = m_tempSectorSet.Cuenta(); i < count; i++)
 				{
-					TSector tSector = m_paElementos[i];
+					TSector tSector = aSectores[i];
 					if (tSector.m_pEntesEsquivables != null)
 					{
 						ObtieneEsquivablesEnSector(tSector, pBichosOut, pVolEspOut);
@@ -1088,11 +1088,11 @@ public class CCreadorTramosPared
 				cBicho2.SetVisitadoTramos(m_uNumVisita);
 				m_tempSectorSet.Vacia();
 				CVolColision.CalcSectoresBajoVolumen(cBicho2.GetVolColision(), cBicho2.GetPos(), cBicho2.GetSector(), cBicho2.GetAngulo(), m_tempSectorSet);
-				TSector[] m_paElementos2 = m_tempSectorSet.m_paElementos;
+				TSector[] aSectores2 = m_tempSectorSet.m_paElementos;
 				int j = 0;
 				for (int count = m_tempSectorSet.Cuenta(); j < count; j++)
 				{
-					TSector tSector2 = m_paElementos2[j];
+					TSector tSector2 = aSectores2[j];
 					if (tSector2.m_pEntesEsquivables != null)
 					{
 						ObtieneEsquivablesEnSector(tSector2, pBichosOut, pVolEspOut);
@@ -1129,11 +1129,11 @@ public class CCreadorTramosPared
 						CVolColision.CalcSectoresBajoPoligono(cPolygonRegion, tSector3, m_tempSectorSet);
 					}
 				}
-				TSector[] m_paElementos3 = m_tempSectorSet.m_paElementos;
+				TSector[] aSectores3 = m_tempSectorSet.m_paElementos;
 				int numSectores = m_tempSectorSet.Cuenta();
 				for (int k = 0; k < numSectores; k++)
 				{
-					TSector tSector4 = m_paElementos3[k];
+					TSector tSector4 = aSectores3[k];
 					if (tSector4.m_pEntesEsquivables != null)
 					{
 						ObtieneEsquivablesEnSector(tSector4, pBichosOut, pVolEspOut);
@@ -1153,11 +1153,11 @@ public class CCreadorTramosPared
 				tVolColEspecial2.SetVisitado(m_uNumVisita);
 				m_tempSectorSet.Vacia();
 				CVolColision.CalcSectoresBajoVolumen(tVolColEspecial2.pVolCol, tVolColEspecial2.vPos, tVolColEspecial2.pSector, tVolColEspecial2.tAng, m_tempSectorSet);
-				TSector[] m_paElementos4 = m_tempSectorSet.m_paElementos;
+				TSector[] aSectores4 = m_tempSectorSet.m_paElementos;
 				int l = 0;
 				for (int count = m_tempSectorSet.Cuenta(); l < count; l++)
 				{
-					TSector tSector5 = m_paElementos4[l];
+					TSector tSector5 = aSectores4[l];
 					if (tSector5.m_pEntesEsquivables != null)
 					{
 						ObtieneEsquivablesEnSector(tSector5, pBichosOut, pVolEspOut);
@@ -1242,11 +1242,11 @@ public class CCreadorTramosPared
 
 	private void ExpandeBichos(CDynamicSet<CBicho> pBichosIn, CDynamicSet<CBicho> pBichosOut, CDynamicSet<TVolColEspecial> pVolEspOut)
 	{
-		CBicho[] m_paElementos = pBichosIn.m_paElementos;
+		CBicho[] aBichos = pBichosIn.m_paElementos;
 		int i = 0;
 		for (int count = pBichosIn.Cuenta(); i < count; i++)
 		{
-			CBicho cBicho = m_paElementos[i];
+			CBicho cBicho = aBichos[i];
 			m_TSector_Iter.Set(cBicho.GetpListaSectoresTrameados(), true);
 			while (!m_TSector_Iter.IsAtEnd)
 			{
@@ -1264,11 +1264,11 @@ public class CCreadorTramosPared
 
 	private void ExpandeVolumenesEspeciales(CDynamicSet<TVolColEspecial> pVolEspIn, CDynamicSet<TVolColEspecial> pVolEspOut, CDynamicSet<CBicho> pBichosOut)
 	{
-		TVolColEspecial[] m_paElementos = pVolEspIn.m_paElementos;
+		TVolColEspecial[] aVolEsp = pVolEspIn.m_paElementos;
 		int i = 0;
 		for (int count = pVolEspIn.Cuenta(); i < count; i++)
 		{
-			TVolColEspecial tVolColEspecial = m_paElementos[i];
+			TVolColEspecial tVolColEspecial = aVolEsp[i];
 			m_TSector_Iter.Set(tVolColEspecial.SectoresTrameados, true);
 			while (!m_TSector_Iter.IsAtEnd)
 			{
