@@ -260,32 +260,32 @@ public class CCreadorTramosPared
 		// A new visit number lets creatures and volumes be marked once per call without clearing
 		// marks on each of them.
 		m_uNumVisita++;
-		CDynamicSet<CBicho> cDynamicSet = m_BichosImplicados1;
-		CDynamicSet<CBicho> cDynamicSet2 = m_BichosImplicados2;
-		CDynamicSet<TVolColEspecial> cDynamicSet3 = m_VolEspImplicados1;
-		CDynamicSet<TVolColEspecial> cDynamicSet4 = m_VolEspImplicados2;
-		ObtieneBichosInicialesARecalcular(cDynamicSet2, cDynamicSet4);
-		if (cDynamicSet2.Cuenta() <= 0 && cDynamicSet4.Cuenta() <= 0)
+		CDynamicSet<CBicho> bichosPrevios = m_BichosImplicados1;
+		CDynamicSet<CBicho> bichosNuevos = m_BichosImplicados2;
+		CDynamicSet<TVolColEspecial> volEspPrevios = m_VolEspImplicados1;
+		CDynamicSet<TVolColEspecial> volEspNuevos = m_VolEspImplicados2;
+		ObtieneBichosInicialesARecalcular(bichosNuevos, volEspNuevos);
+		if (bichosNuevos.Cuenta() <= 0 && volEspNuevos.Cuenta() <= 0)
 		{
 			return;
 		}
 		Globals.g_pMundo.GetMundoSectores().GetMapa(0).ResetVisitaSectores();
-		TrasvasaBichos(pCjtoBichos, cDynamicSet2);
-		TrasvasaVolEsp(pCjtoVolEsp, cDynamicSet4);
+		TrasvasaBichos(pCjtoBichos, bichosNuevos);
+		TrasvasaVolEsp(pCjtoVolEsp, volEspNuevos);
 		// Double buffering: after the swap the first set holds the dodgeables found last round and
 		// the second receives the new ones; the loop ends when a round finds none.
 		do
 		{
-			GlobalMembers.Swap(ref cDynamicSet, ref cDynamicSet2);
-			GlobalMembers.Swap(ref cDynamicSet3, ref cDynamicSet4);
-			ExpandeBichos(cDynamicSet, cDynamicSet2, cDynamicSet4);
-			ExpandeVolumenesEspeciales(cDynamicSet3, cDynamicSet4, cDynamicSet2);
-			TrasvasaBichos(pCjtoBichos, cDynamicSet2);
-			cDynamicSet.Vacia();
-			TrasvasaVolEsp(pCjtoVolEsp, cDynamicSet4);
-			cDynamicSet3.Vacia();
+			GlobalMembers.Swap(ref bichosPrevios, ref bichosNuevos);
+			GlobalMembers.Swap(ref volEspPrevios, ref volEspNuevos);
+			ExpandeBichos(bichosPrevios, bichosNuevos, volEspNuevos);
+			ExpandeVolumenesEspeciales(volEspPrevios, volEspNuevos, bichosNuevos);
+			TrasvasaBichos(pCjtoBichos, bichosNuevos);
+			bichosPrevios.Vacia();
+			TrasvasaVolEsp(pCjtoVolEsp, volEspNuevos);
+			volEspPrevios.Vacia();
 		}
-		while (!(cDynamicSet2.Cuenta() <= 0 && cDynamicSet4.Cuenta() <= 0));
+		while (!(bichosNuevos.Cuenta() <= 0 && volEspNuevos.Cuenta() <= 0));
 		CBicho[] aBichos = pCjtoBichos.m_paElementos;
 		int i = 0;
 		for (int count = pCjtoBichos.Cuenta(); i < count; i++)
@@ -773,25 +773,25 @@ public class CCreadorTramosPared
 		{
 			if (tLambdaPared.bLambdaComienzoTramo)
 			{
-				TTramoPared tTramoPared2 = new TTramoPared();
-				GlobalMembers.AddScaledVector(ref tTramoPared2.PosIni, pPared.GetCoordInicial(), pPared.VecPared, tLambdaPared.fLambda);
-				GlobalMembers.AddScaledVector(ref tTramoPared2.PosFin, pPared.GetCoordInicial(), pPared.VecPared, cDynamicSet.GetElem(iLambda).fLambda);
-				tTramoPared2.ExtremoInicial.Init(tLambdaPared.EnteResponsable);
-				tTramoPared2.iIndexAristaPolyIni = tLambdaPared.iIndiceAristaPoly;
-				if (tTramoPared2.ExtremoInicial.IsOk() && tTramoPared2.iIndexAristaPolyIni != -1)
+				TTramoPared tTramo = new TTramoPared();
+				GlobalMembers.AddScaledVector(ref tTramo.PosIni, pPared.GetCoordInicial(), pPared.VecPared, tLambdaPared.fLambda);
+				GlobalMembers.AddScaledVector(ref tTramo.PosFin, pPared.GetCoordInicial(), pPared.VecPared, cDynamicSet.GetElem(iLambda).fLambda);
+				tTramo.ExtremoInicial.Init(tLambdaPared.EnteResponsable);
+				tTramo.iIndexAristaPolyIni = tLambdaPared.iIndiceAristaPoly;
+				if (tTramo.ExtremoInicial.IsOk() && tTramo.iIndexAristaPolyIni != -1)
 				{
-					CalcPuntosArista(tTramoPared2.ExtremoInicial, tTramoPared2.iIndexAristaPolyIni, ref tTramoPared2.vec2PuntoInteriorInicio, ref tTramoPared2.vec2PuntoExteriorInicio);
+					CalcPuntosArista(tTramo.ExtremoInicial, tTramo.iIndexAristaPolyIni, ref tTramo.vec2PuntoInteriorInicio, ref tTramo.vec2PuntoExteriorInicio);
 				}
-				tTramoPared2.ExtremoFinal.Init(cDynamicSet.GetElem(iLambda).EnteResponsable);
-				tTramoPared2.iIndexAristaPolyFin = cDynamicSet.GetElem(iLambda).iIndiceAristaPoly;
-				if (tTramoPared2.ExtremoFinal.IsOk() && tTramoPared2.iIndexAristaPolyFin != -1)
+				tTramo.ExtremoFinal.Init(cDynamicSet.GetElem(iLambda).EnteResponsable);
+				tTramo.iIndexAristaPolyFin = cDynamicSet.GetElem(iLambda).iIndiceAristaPoly;
+				if (tTramo.ExtremoFinal.IsOk() && tTramo.iIndexAristaPolyFin != -1)
 				{
 					// The outer and inner arguments are swapped compared with the start point,
 					// because the edge is crossed in the opposite direction at a stretch's end.
-					CalcPuntosArista(tTramoPared2.ExtremoFinal, tTramoPared2.iIndexAristaPolyFin, ref tTramoPared2.vec2PuntoExteriorFin, ref tTramoPared2.vec2PuntoInteriorFin);
+					CalcPuntosArista(tTramo.ExtremoFinal, tTramo.iIndexAristaPolyFin, ref tTramo.vec2PuntoExteriorFin, ref tTramo.vec2PuntoInteriorFin);
 				}
-				tTramoPared2.uIdGrupo = 0u;
-				TablaTramosPared[numTramos++] = tTramoPared2;
+				tTramo.uIdGrupo = 0u;
+				TablaTramosPared[numTramos++] = tTramo;
 			}
 			tLambdaPared = cDynamicSet.GetElem(iLambda);
 			iLambda++;
@@ -799,25 +799,25 @@ public class CCreadorTramosPared
 		}
 		if (tLambdaPared.bLambdaComienzoTramo)
 		{
-			TTramoPared tTramoPared4 = new TTramoPared();
-			GlobalMembers.AddScaledVector(ref tTramoPared4.PosIni, pPared.GetCoordInicial(), pPared.VecPared, tLambdaPared.fLambda);
-			tTramoPared4.PosFin = pPared.GetCoordFinal();
-			tTramoPared4.ExtremoInicial.Init(tLambdaPared.EnteResponsable);
-			tTramoPared4.iIndexAristaPolyIni = tLambdaPared.iIndiceAristaPoly;
-			if (tTramoPared4.ExtremoInicial.IsOk() && tTramoPared4.iIndexAristaPolyIni != -1)
+			TTramoPared tTramoFinal = new TTramoPared();
+			GlobalMembers.AddScaledVector(ref tTramoFinal.PosIni, pPared.GetCoordInicial(), pPared.VecPared, tLambdaPared.fLambda);
+			tTramoFinal.PosFin = pPared.GetCoordFinal();
+			tTramoFinal.ExtremoInicial.Init(tLambdaPared.EnteResponsable);
+			tTramoFinal.iIndexAristaPolyIni = tLambdaPared.iIndiceAristaPoly;
+			if (tTramoFinal.ExtremoInicial.IsOk() && tTramoFinal.iIndexAristaPolyIni != -1)
 			{
-				CalcPuntosArista(tTramoPared4.ExtremoInicial, tTramoPared4.iIndexAristaPolyIni, ref tTramoPared4.vec2PuntoInteriorInicio, ref tTramoPared4.vec2PuntoExteriorInicio);
+				CalcPuntosArista(tTramoFinal.ExtremoInicial, tTramoFinal.iIndexAristaPolyIni, ref tTramoFinal.vec2PuntoInteriorInicio, ref tTramoFinal.vec2PuntoExteriorInicio);
 			}
-			tTramoPared4.ExtremoFinal.Init();
-			tTramoPared4.iIndexAristaPolyFin = -1;
-			tTramoPared4.uIdGrupo = 0u;
-			TablaTramosPared[numTramos++] = tTramoPared4;
+			tTramoFinal.ExtremoFinal.Init();
+			tTramoFinal.iIndexAristaPolyFin = -1;
+			tTramoFinal.uIdGrupo = 0u;
+			TablaTramosPared[numTramos++] = tTramoFinal;
 		}
-		CDynamicSet<TTramoPared> cDynamicSet2 = new CDynamicSet<TTramoPared>(numTramos);
-		pPared.pConjuntoTramosPasables = cDynamicSet2;
+		CDynamicSet<TTramoPared> cjtoTramos = new CDynamicSet<TTramoPared>(numTramos);
+		pPared.pConjuntoTramosPasables = cjtoTramos;
 		for (int i = 0; i < numTramos; i++)
 		{
-			cDynamicSet2.Inserta(TablaTramosPared[i]);
+			cjtoTramos.Inserta(TablaTramosPared[i]);
 		}
 	}
 

@@ -281,18 +281,18 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 				// Basic items are created before ITEMS, and panel slots are filled in list order.
 				// A missing key is skipped and is not an error.
-				CMsb cMsb = pMsb.FindKey("ITEMS_BASICOS");
-				if (cMsb != null)
+				CMsb cMsbItemsBasicos = pMsb.FindKey("ITEMS_BASICOS");
+				if (cMsbItemsBasicos != null)
 				{
-					result = CreaItemsPorMsb(cMsb);
+					result = CreaItemsPorMsb(cMsbItemsBasicos);
 				}
 			}
 			if (result == 0)
 			{
-				CMsb cMsb2 = pMsb.FindKey("ITEMS");
-				if (cMsb2 != null)
+				CMsb cMsbItems = pMsb.FindKey("ITEMS");
+				if (cMsbItems != null)
 				{
-					result = CreaItemsPorMsb(cMsb2);
+					result = CreaItemsPorMsb(cMsbItems);
 				}
 			}
 			if (result == 0)
@@ -463,28 +463,28 @@ public class CSubInterfazMochila : CSubInterfaz
 	{
 		CompruebaPulsadoElementoBatch(idElem);
 		bool encontrado = false;
-		CItemSimple cItemSimple = null;
+		CItemSimple cItemPulsado = null;
 		M_CItemSimple_Iterator.Set(m_ListaItemsSubInterfaz);
 		while (!M_CItemSimple_Iterator.IsAtEnd && !encontrado)
 		{
-			CItemSimple cItemSimple2 = M_CItemSimple_Iterator;
-			if (cItemSimple2.GetIdElem() == idElem)
+			CItemSimple cItemActual = M_CItemSimple_Iterator;
+			if (cItemActual.GetIdElem() == idElem)
 			{
-				cItemSimple = cItemSimple2;
+				cItemPulsado = cItemActual;
 				encontrado = true;
 			}
 			M_CItemSimple_Iterator++;
 		}
 		M_CItemSimple_Iterator.End();
 		// Clicking the item that is already active does nothing. It is not switched off.
-		if (encontrado && cItemSimple != null && cItemSimple != m_pItemSubInterfazActivo)
+		if (encontrado && cItemPulsado != null && cItemPulsado != m_pItemSubInterfazActivo)
 		{
 			if (m_pItemSubInterfazActivo != null)
 			{
 				DesactivaItemSubInterfaz();
 				m_Estado = CSubInterfaz.TEstado.NEUTRO;
 			}
-			ActivaItemSubInterfaz(cItemSimple);
+			ActivaItemSubInterfaz(cItemPulsado);
 		}
 		uint numActivador = 0u;
 		bool esSenuelo = false;
@@ -1677,11 +1677,11 @@ public class CSubInterfazMochila : CSubInterfaz
 				break;
 			case IdItemSimple.Val.IT_DESPEGAR_S:
 			{
-				CBicho bichoHabitaculoEnElQueEsta2 = m_pBichoManejable.GetBichoHabitaculoEnElQueEsta();
-				if (bichoHabitaculoEnElQueEsta2 != null && bichoHabitaculoEnElQueEsta2.GetTipoBicho() == TipoBicho.TPB_GLOBOAEROSTATICO)
+				CBicho bichoHabitaculo = m_pBichoManejable.GetBichoHabitaculoEnElQueEsta();
+				if (bichoHabitaculo != null && bichoHabitaculo.GetTipoBicho() == TipoBicho.TPB_GLOBOAEROSTATICO)
 				{
-					TInfoGloboAerostatico tInfoGloboAerostatico2 = (TInfoGloboAerostatico)bichoHabitaculoEnElQueEsta2.GetInfoEspecial();
-					if (tInfoGloboAerostatico2 != null && tInfoGloboAerostatico2.GetEstadoInterno() == TEstadoInternoGloboAerostatico.E_GA_INACTIVO)
+					TInfoGloboAerostatico tInfoGlobo = (TInfoGloboAerostatico)bichoHabitaculo.GetInfoEspecial();
+					if (tInfoGlobo != null && tInfoGlobo.GetEstadoInterno() == TEstadoInternoGloboAerostatico.E_GA_INACTIVO)
 					{
 						_anIdElem = true;
 					}
@@ -1690,20 +1690,20 @@ public class CSubInterfazMochila : CSubInterfaz
 			}
 			case IdItemSimple.Val.IT_ATERRIZAR_S:
 			{
-				CBicho bichoHabitaculoEnElQueEsta3 = m_pBichoManejable.GetBichoHabitaculoEnElQueEsta();
-				if (bichoHabitaculoEnElQueEsta3 != null && bichoHabitaculoEnElQueEsta3.GetTipoBicho() == TipoBicho.TPB_GLOBOAEROSTATICO)
+				CBicho bichoHabitaculo = m_pBichoManejable.GetBichoHabitaculoEnElQueEsta();
+				if (bichoHabitaculo != null && bichoHabitaculo.GetTipoBicho() == TipoBicho.TPB_GLOBOAEROSTATICO)
 				{
-					TInfoGloboAerostatico tInfoGloboAerostatico = (TInfoGloboAerostatico)bichoHabitaculoEnElQueEsta3.GetInfoEspecial();
-					if (tInfoGloboAerostatico != null)
+					TInfoGloboAerostatico tInfoGlobo = (TInfoGloboAerostatico)bichoHabitaculo.GetInfoEspecial();
+					if (tInfoGlobo != null)
 					{
-						TEstadoInternoGloboAerostatico estadoInterno = tInfoGloboAerostatico.GetEstadoInterno();
+						TEstadoInternoGloboAerostatico estadoInterno = tInfoGlobo.GetEstadoInterno();
 						if (estadoInterno == TEstadoInternoGloboAerostatico.E_GA_SUBIENDO || estadoInterno == TEstadoInternoGloboAerostatico.E_GA_BAJANDO)
 						{
 							_anIdElem = true;
 						}
 					}
-					CComporGloboAerostatico cComporGloboAerostatico = (CComporGloboAerostatico)bichoHabitaculoEnElQueEsta3.GetCompor();
-					if (cComporGloboAerostatico != null && !cComporGloboAerostatico.EsPosibleBajar(bichoHabitaculoEnElQueEsta3.GetPos(), bichoHabitaculoEnElQueEsta3.GetSector()))
+					CComporGloboAerostatico cComporGloboAerostatico = (CComporGloboAerostatico)bichoHabitaculo.GetCompor();
+					if (cComporGloboAerostatico != null && !cComporGloboAerostatico.EsPosibleBajar(bichoHabitaculo.GetPos(), bichoHabitaculo.GetSector()))
 					{
 						bBloqueado = true;
 					}
