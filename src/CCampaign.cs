@@ -239,22 +239,22 @@ public class CCampaign
 					tInfoMision.m_sFichProgresoCarga = sFichProgresoCarga;
 					tInfoMision.m_sMisionDepende = "";
 					tInfoMision.m_sRolling = "";
-					CMsb cMsb = byIndex.FindKey("ROLLING");
-					if (cMsb != null)
+					CMsb cMsbRolling = byIndex.FindKey("ROLLING");
+					if (cMsbRolling != null)
 					{
-						tInfoMision.m_sRolling = cMsb.GetStr();
+						tInfoMision.m_sRolling = cMsbRolling.GetStr();
 					}
 					tInfoMision.m_hTip = Base.Str2Fli(sTitulo);
 					tInfoMision.m_sTitulo = Globals.g_pGestorStrGlobal.FindString(sTitulo, false);
-					CMsb cMsb2 = byIndex.FindKey("ALIADOS");
+					CMsb cMsbAliados = byIndex.FindKey("ALIADOS");
 					if (result == 0)
 					{
 						// ALIADOS is read without a null check, so every valid entry must have it.
-						tInfoMision.m_iAliados = cMsb2.GetNumIndexed();
+						tInfoMision.m_iAliados = cMsbAliados.GetNumIndexed();
 						tInfoMision.m_pTablaAliados = Arrays.NewArray<CToken>(tInfoMision.m_iAliados);
 						for (int j = 0; j < tInfoMision.m_iAliados; j++)
 						{
-							CMsb byIndex2 = cMsb2.GetByIndex(j);
+							CMsb byIndex2 = cMsbAliados.GetByIndex(j);
 							string str = byIndex2.GetStr();
 							tInfoMision.m_pTablaAliados[j].SetString(str);
 						}

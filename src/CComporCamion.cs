@@ -57,8 +57,8 @@ public class CComporCamion : CCompor
 				}
 				if (this.m_pGestorImpactos != null)
 				{
-					CMsb pMsb2 = pMsb.FindKey("RECEPTOR_IMPACTOS");
-					if (this.m_pGestorImpactos.Init(pMsb2) == 0)
+					CMsb cMsbReceptorImpactos = pMsb.FindKey("RECEPTOR_IMPACTOS");
+					if (this.m_pGestorImpactos.Init(cMsbReceptorImpactos) == 0)
 					{
 						// Kept so that loading a saved game can recreate the same impact-manager
 						// type in MiSav.
@@ -68,8 +68,8 @@ public class CComporCamion : CCompor
 				}
 				if (result == 0)
 				{
-					CMsb pMsb3 = pMsb.FindKey("GESTOR_ESTADOS");
-					result = this.m_GestorEstados.Init(pMsb3);
+					CMsb cMsbGestorEstados = pMsb.FindKey("GESTOR_ESTADOS");
+					result = this.m_GestorEstados.Init(cMsbGestorEstados);
 				}
 			}
 		}
@@ -668,11 +668,11 @@ public class CComporCamion : CCompor
 	private int InitGestorAnimaciones(CMsb pMsb)
 	{
 		int result = 1;
-		CMsb pMsb2 = pMsb.FindKey("GESTOR_ANIMACIONES");
+		CMsb cMsbGestorAnimaciones = pMsb.FindKey("GESTOR_ANIMACIONES");
 		this.m_pGestorAnimVehiculo = new CGestorAnimVehiculo();
 		if (this.m_pGestorAnimVehiculo != null)
 		{
-			result = this.m_pGestorAnimVehiculo.Init(pMsb2);
+			result = this.m_pGestorAnimVehiculo.Init(cMsbGestorAnimaciones);
 		}
 		return result;
 	}
@@ -680,11 +680,11 @@ public class CComporCamion : CCompor
 	private int InitGestorPasajeros(CMsb pMsb)
 	{
 		int result = 1;
-		CMsb pMsb2 = pMsb.FindKey("GESTOR_PASAJEROS");
+		CMsb cMsbGestorPasajeros = pMsb.FindKey("GESTOR_PASAJEROS");
 		this.m_pGestorPasajerosVehiculo = new CGestorPasajerosVehiculo();
 		if (this.m_pGestorPasajerosVehiculo != null)
 		{
-			result = this.m_pGestorPasajerosVehiculo.Init(pMsb2);
+			result = this.m_pGestorPasajerosVehiculo.Init(cMsbGestorPasajeros);
 		}
 		return result;
 	}

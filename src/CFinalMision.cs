@@ -91,64 +91,64 @@ public class CFinalMision : ISavRWSerialise
             // When it is absent the state becomes EST_NORMAL, which overrides the EST_NO_FUNCIONA
             // set by BorraVars.
             this.m_EstadoGeneral = Par.FindKey("DESACTIVAR_FINMISION") == null ? CFinalMision.TEstado.EST_NORMAL : CFinalMision.TEstado.EST_NO_FUNCIONA;
-            CMsb key1 = Par.FindKey("VEHICULOHUIDA");
-            if (key1 != null)
+            CMsb cMsbVehiculoHuida = Par.FindKey("VEHICULOHUIDA");
+            if (cMsbVehiculoHuida != null)
             {
-                this.m_VehiculoHuida.szToken = key1.GetStr();
+                this.m_VehiculoHuida.szToken = cMsbVehiculoHuida.GetStr();
                 this.m_bHayVehiculoHuida = true;
             }
-            CMsb key2 = Par.FindKey("OBJETIVOS_ESPECIALES");
-            if (key2 != null)
+            CMsb cMsbObjetivosEspeciales = Par.FindKey("OBJETIVOS_ESPECIALES");
+            if (cMsbObjetivosEspeciales != null)
             {
-                CMsb key3 = key2.FindKey("FLAGS_ABORTADOS");
-                if (key3 != null && key3.GetNumIndexed() > 0)
+                CMsb cMsbFlagsAbortados = cMsbObjetivosEspeciales.FindKey("FLAGS_ABORTADOS");
+                if (cMsbFlagsAbortados != null && cMsbFlagsAbortados.GetNumIndexed() > 0)
                 {
                     // Entries come in pairs: a flag name, then a message string turned into a fli.
                     // An odd trailing entry is dropped by the halving. For example, 5 entries give
                     // 2 pairs.
-                    this.m_uCantFlagsOBES_Abortados = (uint)key3.GetNumIndexed();
+                    this.m_uCantFlagsOBES_Abortados = (uint)cMsbFlagsAbortados.GetNumIndexed();
                     this.m_uCantFlagsOBES_Abortados /= 2U;
                     for (uint index = 0; index < this.m_uCantFlagsOBES_Abortados; ++index)
                     {
-                        string str1 = key3.GetByIndex((int)(index * 2U)).GetStr();
+                        string str1 = cMsbFlagsAbortados.GetByIndex((int)(index * 2U)).GetStr();
                         this.m_auIdFlagOBES_Abortados[(int)index] = Globals.g_pMundo.GetIntendencia().GetFlags().GetIdByNombre(str1);
-                        string str2 = key3.GetByIndex((int)(index * 2U + 1U)).GetStr();
+                        string str2 = cMsbFlagsAbortados.GetByIndex((int)(index * 2U + 1U)).GetStr();
                         uint uFli = Base.Str2Fli(str2);
                         this.m_auMsgOBES_Abortados[(int)index] = uFli;
                     }
                 }
-                CMsb key4 = key2.FindKey("FLAG_CONSEGUIDO");
-                if (key4 != null)
+                CMsb cMsbFlagConseguido = cMsbObjetivosEspeciales.FindKey("FLAG_CONSEGUIDO");
+                if (cMsbFlagConseguido != null)
                 {
-                    string str = key4.GetStr();
+                    string str = cMsbFlagConseguido.GetStr();
                     this.m_uIdFlagOBES_Conseguidos = Globals.g_pMundo.GetIntendencia().GetFlags().GetIdByNombre(str);
                 }
             }
-            CMsb key5 = Par.FindKey("ZONA_HUIDA");
-            if (key5 != null)
+            CMsb cMsbZonaHuida = Par.FindKey("ZONA_HUIDA");
+            if (cMsbZonaHuida != null)
             {
-                string str = key5.GetStr();
+                string str = cMsbZonaHuida.GetStr();
                 // m_nZonaHuida stays -1 when ZONA_HUIDA is absent. HayZonaHuida uses that value to
                 // mean that any location counts as the escape place.
                 this.m_nZonaHuida = Globals.g_pMundo.GetIntendencia().GetZonas().GetNumZona(str, true);
             }
-            CMsb key6 = Par.FindKey("OBJETIVOS");
-            if (key6 != null && key6.GetNumIndexed() > 0)
+            CMsb cMsbObjetivos = Par.FindKey("OBJETIVOS");
+            if (cMsbObjetivos != null && cMsbObjetivos.GetNumIndexed() > 0)
             {
-                this.m_uCantTargets = (uint)key6.GetNumIndexed();
+                this.m_uCantTargets = (uint)cMsbObjetivos.GetNumIndexed();
                 this.m_paTargets = Arrays.NewArray<TBichoMasToken>(this.m_uCantTargets);
                 for (uint index = 0; index < this.m_uCantTargets; ++index)
-                    this.m_paTargets[(int)index].szToken = key6.GetByIndex((int)index).GetStr();
+                    this.m_paTargets[(int)index].szToken = cMsbObjetivos.GetByIndex((int)index).GetStr();
             }
-            CMsb key7 = Par.FindKey("BICHOSVIP");
+            CMsb cMsbBichosVip = Par.FindKey("BICHOSVIP");
             // Without BICHOSVIP the count is 0, so the loop below never touches the null array.
-            this.m_uCantBichosVip = key7 == null ? 0U : (uint)key7.GetNumIndexed();
+            this.m_uCantBichosVip = cMsbBichosVip == null ? 0U : (uint)cMsbBichosVip.GetNumIndexed();
             if (this.m_uCantBichosVip > 0U)
                 this.m_paBichosVip = Arrays.NewArray<CFinalMision.TBichoVip>(this.m_uCantBichosVip);
             for (uint index = 0; index < this.m_uCantBichosVip; ++index)
             {
                 CFinalMision.TBichoVip paBichosVip = this.m_paBichosVip[(int)index];
-                CMsb byIndex = key7.GetByIndex((int)index);
+                CMsb byIndex = cMsbBichosVip.GetByIndex((int)index);
                 paBichosVip.Bmt.szToken = byIndex.FindKeyedStr("BICHO", "");
                 // Only the exact value 1 marks a VIP as required to escape; any other value, or a
                 // missing key, means false.

@@ -848,13 +848,13 @@ public partial class CMundo
             bool oneFingerIneedable = m_pMsb_Mis.FindKeyedBool("ENCOMBATE", false);
             m_bEnCombate = oneFingerIneedable;
 
-            CMsb key = m_pMsb_Mis.FindKey("ESCENARIOS");
+            CMsb cMsbEscenariosMis = m_pMsb_Mis.FindKey("ESCENARIOS");
             // Base data may be absent. In that case only the mission scenarios are used.
-            CMsb key2 = m_pMsb_Bas != null ? m_pMsb_Bas.FindKey("ESCENARIOS") : null;
-            CMsb key3 = m_pMsb_Mis.FindKey("ESPECIAL_ESCENARIOS");
+            CMsb cMsbEscenariosBas = m_pMsb_Bas != null ? m_pMsb_Bas.FindKey("ESCENARIOS") : null;
+            CMsb cMsbEspecialEscenarios = m_pMsb_Mis.FindKey("ESPECIAL_ESCENARIOS");
             // Step 1 builds only the sectors of the scenarios. Step 2 loads the full scenarios
             // from the same keys.
-            RetVal = Init_Escenarios_SoloSectores(key, key2, m_pszDirectorio, key3);
+            RetVal = Init_Escenarios_SoloSectores(cMsbEscenariosMis, cMsbEscenariosBas, m_pszDirectorio, cMsbEspecialEscenarios);
             Globals.g_pBarraProgreso.Set(CBarraProgreso.InternalEnum.CM, CBarraProgreso.InternalEnum.GP, 100);
         }
         return RetVal;

@@ -49,11 +49,11 @@ public class CRuta : ISavRWSerialise
         int result = 0;
         this.BorraVars();
         this.m_sNombre = pMsb.FindKeyedStr("NOMBRE", "----RUTA SIN NOMBRE---");
-        CMsb cMsb = pMsb.FindKey("BUCLE");
-        if (cMsb != null)
+        CMsb cMsbBucle = pMsb.FindKey("BUCLE");
+        if (cMsbBucle != null)
         {
-            this.m_uNumIteraciones = (uint)cMsb.FindKeyedInt("ITERACIONES", 0);
-            this.m_sRutaFinalBucle = cMsb.FindKeyedStr("RUTA_AL_FINAL", "----RUTA SIN NOMBRE---");
+            this.m_uNumIteraciones = (uint)cMsbBucle.FindKeyedInt("ITERACIONES", 0);
+            this.m_sRutaFinalBucle = cMsbBucle.FindKeyedStr("RUTA_AL_FINAL", "----RUTA SIN NOMBRE---");
         }
         // A name of exactly four characters marks the route as event-triggered, and the name
         // itself is converted into the event code it answers to.
@@ -62,7 +62,7 @@ public class CRuta : ISavRWSerialise
         {
             this.m_iEvento = Base.Str2Fli(this.m_sNombre);
         }
-        CMsb cMsb2 = pMsb.FindKey("ESCALAS");
+        CMsb cMsbEscalas = pMsb.FindKey("ESCALAS");
         // A missing or unrecognised TIPO leaves the type as ping-pong, the value BorraVars set.
         string b = pMsb.FindKeyedStr("TIPO", "PINGPONG");
         if (Base.strcmp(b, "PINGPONG") == 0)
@@ -90,9 +90,9 @@ public class CRuta : ISavRWSerialise
             this.m_TipoRuta = CRuta.TTipoRuta.TR_TOTAL_STOPPED;
         }
         this.m_fVel = pMsb.FindKeyedFloat("VEL", 1.5f);
-        if (cMsb2 != null)
+        if (cMsbEscalas != null)
         {
-            this.m_iCantEscalas = cMsb2.GetNumIndexed();
+            this.m_iCantEscalas = cMsbEscalas.GetNumIndexed();
         }
         if (this.m_iCantEscalas > 0)
         {
@@ -102,7 +102,7 @@ public class CRuta : ISavRWSerialise
             this.m_paEscalas = Arrays.NewArray<CEscala>(this.m_iCantEscalas);
             for (int i = 0; i < this.m_iCantEscalas; i++)
             {
-                CMsb pMsb2 = cMsb2.GetByIndex(i);
+                CMsb pMsb2 = cMsbEscalas.GetByIndex(i);
                 // Any step failing its Init marks the whole route as failed, but the loop keeps
                 // going so every step is still checked.
                 if (1 == this.m_paEscalas[i].Init(pMsb2, this.m_fVel, false))
@@ -181,7 +181,7 @@ public class CRuta : ISavRWSerialise
                     // new array holds fresh objects.
                     for (j = 0; j < this.m_iCantEscalas; j++)
                     {
-                        CMsb pMsb3 = cMsb2.GetByIndex(j);
+                        CMsb pMsb3 = cMsbEscalas.GetByIndex(j);
                         aEscalasNuevas[j].Init(pMsb3, this.m_fVel, false);
                     }
                     int iDestino = this.m_iCantEscalas;
@@ -189,7 +189,7 @@ public class CRuta : ISavRWSerialise
                     {
                         for (j = aTramos[k].iIni; j <= aTramos[k].iFin; j++)
                         {
-                            CMsb pMsb4 = cMsb2.GetByIndex(j);
+                            CMsb pMsb4 = cMsbEscalas.GetByIndex(j);
                             aEscalasNuevas[iDestino].Init(pMsb4, this.m_fVel, true);
                             iDestino++;
                         }

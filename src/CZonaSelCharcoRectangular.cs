@@ -17,48 +17,48 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 		float fAngulo = 0f;
 		if (result == 0)
 		{
-			CMsb cMsb = pMsb.FindKey("ANCHO");
-			if (cMsb != null)
+			CMsb cMsbAncho = pMsb.FindKey("ANCHO");
+			if (cMsbAncho != null)
 			{
-				this.m_iAnchoZona = cMsb.GetInt();
+				this.m_iAnchoZona = cMsbAncho.GetInt();
 			}
 			else
 			{
 				this.m_iAnchoZona = 0;
 			}
-			if (cMsb == null)
+			if (cMsbAncho == null)
 			{
 				result = 1;
 			}
 		}
 		if (result == 0)
 		{
-			CMsb cMsb2 = pMsb.FindKey("ALTO");
-			if (cMsb2 != null)
+			CMsb cMsbAlto = pMsb.FindKey("ALTO");
+			if (cMsbAlto != null)
 			{
-				this.m_iAltoZona = cMsb2.GetInt();
+				this.m_iAltoZona = cMsbAlto.GetInt();
 			}
 			else
 			{
 				this.m_iAltoZona = 0;
 			}
-			if (cMsb2 == null)
+			if (cMsbAlto == null)
 			{
 				result = 1;
 			}
 		}
 		if (result == 0)
 		{
-			CMsb cMsb3 = pMsb.FindKey("ANGULO");
-			if (cMsb3 != null)
+			CMsb cMsbAngulo = pMsb.FindKey("ANGULO");
+			if (cMsbAngulo != null)
 			{
-				fAngulo = cMsb3.GetFloat();
+				fAngulo = cMsbAngulo.GetFloat();
 			}
 			else
 			{
 				fAngulo = 0f;
 			}
-			if (cMsb3 == null)
+			if (cMsbAngulo == null)
 			{
 				result = 1;
 			}

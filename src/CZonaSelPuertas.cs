@@ -36,17 +36,17 @@ public class CZonaSelPuertas : CZonaSeleccion
         // ALTURA, P1 and P2 are required; OCULTAR_INVERTIDO and DOBLE fall back to false.
         if (result == 0)
         {
-            CMsb cMsb = pMsb.FindKey("ALTURA");
-            if (cMsb != null)
+            CMsb cMsbAltura = pMsb.FindKey("ALTURA");
+            if (cMsbAltura != null)
             {
-                m_fAltura = cMsb.GetFloat();
+                m_fAltura = cMsbAltura.GetFloat();
             }
             else
             {
                 m_fAltura = 0f;
             }
 
-            if (cMsb == null)
+            if (cMsbAltura == null)
             {
                 result = 1;
             }
@@ -54,17 +54,17 @@ public class CZonaSelPuertas : CZonaSeleccion
 
         if (result == 0)
         {
-            CMsb cMsb2 = pMsb.FindKey("P1");
-            if (cMsb2 != null)
+            CMsb cMsbP1 = pMsb.FindKey("P1");
+            if (cMsbP1 != null)
             {
-                cMsb2.GetVector3(ref m_Pos1);
+                cMsbP1.GetVector3(ref m_Pos1);
             }
             else
             {
                 m_Pos1 = TVector3.Zero;
             }
 
-            if (cMsb2 == null)
+            if (cMsbP1 == null)
             {
                 result = 1;
             }
@@ -72,17 +72,17 @@ public class CZonaSelPuertas : CZonaSeleccion
 
         if (result == 0)
         {
-            CMsb cMsb3 = pMsb.FindKey("P2");
-            if (cMsb3 != null)
+            CMsb cMsbP2 = pMsb.FindKey("P2");
+            if (cMsbP2 != null)
             {
-                cMsb3.GetVector3(ref m_Pos2);
+                cMsbP2.GetVector3(ref m_Pos2);
             }
             else
             {
                 m_Pos2 = TVector3.Zero;
             }
 
-            if (cMsb3 == null)
+            if (cMsbP2 == null)
             {
                 result = 1;
             }
@@ -90,10 +90,10 @@ public class CZonaSelPuertas : CZonaSeleccion
 
         if (result == 0)
         {
-            CMsb cMsb4 = pMsb.FindKey("OCULTAR_INVERTIDO");
-            if (cMsb4 != null)
+            CMsb cMsbOcultarInvertido = pMsb.FindKey("OCULTAR_INVERTIDO");
+            if (cMsbOcultarInvertido != null)
             {
-                m_bOcultarCuandoInvertido = cMsb4.GetBool();
+                m_bOcultarCuandoInvertido = cMsbOcultarInvertido.GetBool();
             }
             else
             {
@@ -103,10 +103,10 @@ public class CZonaSelPuertas : CZonaSeleccion
 
         if (result == 0)
         {
-            CMsb cMsb5 = pMsb.FindKey("DOBLE");
-            if (cMsb5 != null)
+            CMsb cMsbDoble = pMsb.FindKey("DOBLE");
+            if (cMsbDoble != null)
             {
-                m_bDoble = cMsb5.GetBool();
+                m_bDoble = cMsbDoble.GetBool();
             }
             else
             {

@@ -109,16 +109,16 @@ public class CAlambrada : CCompor
 		}
 		if (result == 0)
 		{
-			CMsb key = pMsb.FindKey("POSA");
-			if (key != null)
+			CMsb cMsbPosA = pMsb.FindKey("POSA");
+			if (cMsbPosA != null)
 			{
-				key.GetVector3(ref this.m_Info.avDescPosCortar[0].Posicion);
+				cMsbPosA.GetVector3(ref this.m_Info.avDescPosCortar[0].Posicion);
 			}
 			else
 			{
 				this.m_Info.avDescPosCortar[0].Posicion = zero;
 			}
-			if (key == null)
+			if (cMsbPosA == null)
 			{
 				result = 1;
 			}
@@ -130,16 +130,16 @@ public class CAlambrada : CCompor
 		}
 		if (result == 0)
 		{
-			CMsb key2 = pMsb.FindKey("POSB");
-			if (key2 != null)
+			CMsb cMsbPosB = pMsb.FindKey("POSB");
+			if (cMsbPosB != null)
 			{
-				key2.GetVector3(ref this.m_Info.avDescPosCortar[1].Posicion);
+				cMsbPosB.GetVector3(ref this.m_Info.avDescPosCortar[1].Posicion);
 			}
 			else
 			{
 				this.m_Info.avDescPosCortar[1].Posicion = zero;
 			}
-			if (key2 == null)
+			if (cMsbPosB == null)
 			{
 				result = 1;
 			}
@@ -149,10 +149,10 @@ public class CAlambrada : CCompor
 			this.m_Info.avDescPosCortar[1].pSector = mapa.FindSector(this.m_Info.avDescPosCortar[1].Posicion);
 			result = ((this.m_Info.avDescPosCortar[1].pSector != null) ? 0 : 1);
 		}
-		CMsb key3 = pMsb.FindKey("POSESPERA");
-		if (key3 != null)
+		CMsb cMsbPosEspera = pMsb.FindKey("POSESPERA");
+		if (cMsbPosEspera != null)
 		{
-			uint numIndexed = (uint)key3.GetNumIndexed();
+			uint numIndexed = (uint)cMsbPosEspera.GetNumIndexed();
 			this.m_Info.uNumPosEsperar = numIndexed;
 			// When POSESPERA has no entries, both arrays stay null and the count is 0.
 			if (numIndexed != 0U)
@@ -162,7 +162,7 @@ public class CAlambrada : CCompor
 			}
 			for (uint i = 0U; i < numIndexed; i += 1U)
 			{
-				this.m_Info.pcPosEsperar[(int)((UIntPtr)i)] = key3.GetByIndex((int)i).GetStr();
+				this.m_Info.pcPosEsperar[(int)((UIntPtr)i)] = cMsbPosEspera.GetByIndex((int)i).GetStr();
 			}
 		}
 		return result;
