@@ -630,28 +630,28 @@ public class CComporCamion : CCompor
 		// the matching driver animation.
 		case TEnmAccionPiloto.AP_PAUSA:
 		{
-			TPasajero conductor2 = this.m_pBicho.GetHabitaculo().GetpConductor();
+			TPasajero conductor = this.m_pBicho.GetHabitaculo().GetpConductor();
 			this.m_EstadoAlPausar = this.m_GestorEstados.GetEstadoMovimiento();
 			this.m_bOldMoviHaciaAtras = this.Retrocediendo();
 			this.m_GestorEstados.SetEstadoMovimiento(TEstadoMovVehiculo.ST_RALENTI);
-			if (conductor2 != null && conductor2.pAsiento != null && conductor2.pAsiento.bPintable)
+			if (conductor != null && conductor.pAsiento != null && conductor.pAsiento.bPintable)
 			{
-				conductor2.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
+				conductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
 			}
 			return;
 		}
 		case TEnmAccionPiloto.AP_DESPAUSA:
 		{
-			TPasajero conductor3 = this.m_pBicho.GetHabitaculo().GetpConductor();
+			TPasajero conductor = this.m_pBicho.GetHabitaculo().GetpConductor();
 			this.m_GestorEstados.SetEstadoMovimiento(this.m_EstadoAlPausar);
-			if (conductor3 != null && conductor3.pAsiento != null && conductor3.pAsiento.bPintable)
+			if (conductor != null && conductor.pAsiento != null && conductor.pAsiento.bPintable)
 			{
 				if (this.m_bOldMoviHaciaAtras)
 				{
-					conductor3.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras(), -1f, 1f);
+					conductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras(), -1f, 1f);
 					return;
 				}
-				conductor3.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
+				conductor.pBicho.Anim_SetSecLibre((uint)this.m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante(), -1f, 1f);
 			}
 			break;
 		}

@@ -1495,10 +1495,10 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void RunGenerico_Ruedas_4Ruedas()
     {
-        TAngulo t = default(TAngulo);
-        TAngulo t2 = default(TAngulo);
-        TAngulo t3 = default(TAngulo);
-        TAngulo t4 = default(TAngulo);
+        TAngulo angAvanceFR = default(TAngulo);
+        TAngulo angAvanceFL = default(TAngulo);
+        TAngulo angAvanceRR = default(TAngulo);
+        TAngulo angAvanceRL = default(TAngulo);
         // The steering fraction 0..1 becomes −1..1 and is multiplied by the negative maximum wheel
         // angle. Example: a fraction of 0.75 gives 0.5 × −max, so the wheels turn opposite to the
         // sign of the fraction.
@@ -1534,23 +1534,23 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         // The spin per tick in radians is the distance covered divided by the wheel radius. A
         // radius of zero from the config would make this division blow up.
         f = Math.Abs(m_fGenericVel) / m_fRadioRuedas;
-        t.SetRadianes(factorFR * f);
-        t2.SetRadianes(factorFL * f);
-        t3.SetRadianes(factorRR * f);
-        t4.SetRadianes(factorRL * f);
+        angAvanceFR.SetRadianes(factorFR * f);
+        angAvanceFL.SetRadianes(factorFL * f);
+        angAvanceRR.SetRadianes(factorRR * f);
+        angAvanceRL.SetRadianes(factorRL * f);
         if (haciaDelante)
         {
-            m_angUltimoAvRuedasFR.SetSuma(m_angUltimoAvRuedasFR, t);
-            m_angUltimoAvRuedasFL.SetSuma(m_angUltimoAvRuedasFL, t2);
-            m_angUltimoAvRuedasRR.SetSuma(m_angUltimoAvRuedasRR, t3);
-            m_angUltimoAvRuedasRL.SetSuma(m_angUltimoAvRuedasRL, t4);
+            m_angUltimoAvRuedasFR.SetSuma(m_angUltimoAvRuedasFR, angAvanceFR);
+            m_angUltimoAvRuedasFL.SetSuma(m_angUltimoAvRuedasFL, angAvanceFL);
+            m_angUltimoAvRuedasRR.SetSuma(m_angUltimoAvRuedasRR, angAvanceRR);
+            m_angUltimoAvRuedasRL.SetSuma(m_angUltimoAvRuedasRL, angAvanceRL);
         }
         else
         {
-            m_angUltimoAvRuedasFR.SetResta(m_angUltimoAvRuedasFR, t);
-            m_angUltimoAvRuedasFL.SetResta(m_angUltimoAvRuedasFL, t2);
-            m_angUltimoAvRuedasRR.SetResta(m_angUltimoAvRuedasRR, t3);
-            m_angUltimoAvRuedasRL.SetResta(m_angUltimoAvRuedasRL, t4);
+            m_angUltimoAvRuedasFR.SetResta(m_angUltimoAvRuedasFR, angAvanceFR);
+            m_angUltimoAvRuedasFL.SetResta(m_angUltimoAvRuedasFL, angAvanceFL);
+            m_angUltimoAvRuedasRR.SetResta(m_angUltimoAvRuedasRR, angAvanceRR);
+            m_angUltimoAvRuedasRL.SetResta(m_angUltimoAvRuedasRL, angAvanceRL);
         }
     }
 
@@ -2308,8 +2308,8 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                 uFrame = (haciaDelante ? m_uFrameChapuzonRemoEnAgua_HaciaAdelante : m_uFrameChapuzonRemoEnAgua_HaciaAtras);
                 pVector = ((!haciaDelante) ? m_vecCylPosChapuzon_HaciaAtras : m_vecCylPosChapuzon_HaciaAdelante);
                 GlobalMembers.AddVector(ref result, cBicho.GetPos(), cBicho.GetAngulo(), pVector);
-                TSector tSector2 = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), result, m_pBicho.GetSector());
-                if (cBicho.GetAnimador() != null && cBicho.GetAnimador().EstaSecEnFrame(animPilotaje, uFrame) && tSector2 != null)
+                TSector tSectorChapuzon = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), result, m_pBicho.GetSector());
+                if (cBicho.GetAnimador() != null && cBicho.GetAnimador().EstaSecEnFrame(animPilotaje, uFrame) && tSectorChapuzon != null)
                 {
                     m_bChapuzonRemoLanzado = true;
                     m_uFrameInicialChapuzonRemo = uFrame;

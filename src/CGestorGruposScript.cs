@@ -118,9 +118,9 @@ public class CGestorGruposScript {
         pNumRet = 4294967295U;
         uint i = 0U;
         while (i < m_uCantGrupos && cGrupoScript == null) {
-            CGrupoScript cGrupoScript2 = m_papGrupos[(int)i];
-            if (cGrupoScript2.EsTuyoElBicho(pBicho)) {
-                cGrupoScript = cGrupoScript2;
+            CGrupoScript cGrupoActual = m_papGrupos[(int)i];
+            if (cGrupoActual.EsTuyoElBicho(pBicho)) {
+                cGrupoScript = cGrupoActual;
                 pNumRet = i;
             }
             i += 1U;
@@ -138,9 +138,9 @@ public class CGestorGruposScript {
         pNumRet = 4294967295U;
         uint i = 0U;
         while (i < m_uCantGrupos && cGrupoScript == null) {
-            CGrupoScript cGrupoScript2 = m_papGrupos[(int)i];
-            if (cGrupoScript2.EsTuyoElMiembro(pMiembro)) {
-                cGrupoScript = cGrupoScript2;
+            CGrupoScript cGrupoActual = m_papGrupos[(int)i];
+            if (cGrupoActual.EsTuyoElMiembro(pMiembro)) {
+                cGrupoScript = cGrupoActual;
                 pNumRet = i;
             }
             i += 1U;
@@ -161,9 +161,9 @@ public class CGestorGruposScript {
         pNumRet = 4294967295U;
         uint i = 0U;
         while (i < m_uCantGrupos && cGrupoScript == null) {
-            CGrupoScript cGrupoScript2 = m_papGrupos[(int)i];
-            if (Base.stricmp(cGrupoScript2.GetNombreString(), pszNombre) == 0) {
-                cGrupoScript = cGrupoScript2;
+            CGrupoScript cGrupoActual = m_papGrupos[(int)i];
+            if (Base.stricmp(cGrupoActual.GetNombreString(), pszNombre) == 0) {
+                cGrupoScript = cGrupoActual;
                 pNumRet = i;
             }
             i += 1U;
@@ -222,16 +222,16 @@ public class CGestorGruposScript {
     /// active members move; inactive ones stay in the source group.
     /// </summary>
     public void TraspasarTodosLosBichosVivosActivos(string pszGrupoDestino, string pszGrupoOrigen) {
-        CGrupoScript grupoByName = GetGrupoByName(pszGrupoOrigen);
-        CGrupoScript grupoByName2 = GetGrupoByName(pszGrupoDestino);
-        if (grupoByName != null && grupoByName2 != null) {
-            CListaMiembrosGrupoScript listaMiembros = grupoByName.GetListaMiembros();
-            CListaMiembrosGrupoScript listaMiembros2 = grupoByName2.GetListaMiembros();
-            for (int i = (int)(listaMiembros.GetCantMiembros() - 1U); i >= 0; i--) {
-                if (listaMiembros.GetMiembro((uint)i).EsActivo()) {
-                    CBicho bicho = listaMiembros.GetMiembro((uint)i).GetBicho();
-                    grupoByName.ExpulsarBicho(bicho);
-                    grupoByName2.AddBicho(bicho);
+        CGrupoScript grupoOrigen = GetGrupoByName(pszGrupoOrigen);
+        CGrupoScript grupoDestino = GetGrupoByName(pszGrupoDestino);
+        if (grupoOrigen != null && grupoDestino != null) {
+            CListaMiembrosGrupoScript miembrosOrigen = grupoOrigen.GetListaMiembros();
+            CListaMiembrosGrupoScript miembrosDestino = grupoDestino.GetListaMiembros();
+            for (int i = (int)(miembrosOrigen.GetCantMiembros() - 1U); i >= 0; i--) {
+                if (miembrosOrigen.GetMiembro((uint)i).EsActivo()) {
+                    CBicho bicho = miembrosOrigen.GetMiembro((uint)i).GetBicho();
+                    grupoOrigen.ExpulsarBicho(bicho);
+                    grupoDestino.AddBicho(bicho);
                 }
             }
         }

@@ -371,20 +371,20 @@ public class CPathTool : ISavRWSerialise
 		}
 		m_pGeometricPath = pPath;
 		encontrado = false;
-		LinkedListNode<CGeometricPath> linkedListNode2 = m_ListOfGeometricPaths.realList.First;
-		while (linkedListNode2 != null && !encontrado)
+		LinkedListNode<CGeometricPath> nodo = m_ListOfGeometricPaths.realList.First;
+		while (nodo != null && !encontrado)
 		{
-			encontrado = linkedListNode2.Value == pPath;
+			encontrado = nodo.Value == pPath;
 			if (encontrado)
 			{
 				// The chosen path is removed from the candidate list so that ResetMultiPath's End
 				// on the list cannot release the path now being followed.
-				m_ListOfGeometricPaths.realList.Remove(linkedListNode2);
-				linkedListNode2 = null;
+				m_ListOfGeometricPaths.realList.Remove(nodo);
+				nodo = null;
 			}
 			else
 			{
-				linkedListNode2 = linkedListNode2.Next;
+				nodo = nodo.Next;
 			}
 		}
 		m_pPathFollower.SetSpeed(m_fSpeedFollow, m_bCorriendo);
