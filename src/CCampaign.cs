@@ -254,8 +254,8 @@ public class CCampaign
 						tInfoMision.m_pTablaAliados = Arrays.NewArray<CToken>(tInfoMision.m_iAliados);
 						for (int j = 0; j < tInfoMision.m_iAliados; j++)
 						{
-							CMsb byIndex2 = cMsbAliados.GetByIndex(j);
-							string str = byIndex2.GetStr();
+							CMsb cMsbAliado = cMsbAliados.GetByIndex(j);
+							string str = cMsbAliado.GetStr();
 							tInfoMision.m_pTablaAliados[j].SetString(str);
 						}
 					}

@@ -162,31 +162,31 @@ public class CTestigo : ISavRWSerialise
 		{
 			return;
 		}
-		TInfoVistos tInfoVistos = null;
+		TInfoVistos tInfoElegido = null;
 		// One pass both picks the first pending entry that still has a player view and prunes
 		// entries whose view is gone or that went more than 5 passes unseen.
 		m_TInfoVistos_Iter.Set(m_ListaUltimosVistos, false);
 		while (!m_TInfoVistos_Iter.IsAtEnd)
 		{
-			TInfoVistos tInfoVistos2 = (TInfoVistos)m_TInfoVistos_Iter;
-			bool tieneVista = tInfoVistos2.m_pBicho.GetVistaParaJugador() != null;
-			if (tieneVista && tInfoVistos == null && tInfoVistos2.m_bVistoUltimamente)
+			TInfoVistos tInfoActual = (TInfoVistos)m_TInfoVistos_Iter;
+			bool tieneVista = tInfoActual.m_pBicho.GetVistaParaJugador() != null;
+			if (tieneVista && tInfoElegido == null && tInfoActual.m_bVistoUltimamente)
 			{
-				tInfoVistos = tInfoVistos2;
+				tInfoElegido = tInfoActual;
 				// The chosen entry is unlinked here and reinserted at the front below, so the
 				// iterator must not advance after removal.
 				m_TInfoVistos_Iter.BorraAct();
 				continue;
 			}
-			if (!tInfoVistos2.m_bVistoUltimamente)
+			if (!tInfoActual.m_bVistoUltimamente)
 			{
-				tInfoVistos2.m_iTimerQueNoLoVe++;
+				tInfoActual.m_iTimerQueNoLoVe++;
 			}
-			if (!tieneVista || tInfoVistos2.m_iTimerQueNoLoVe > 5)
+			if (!tieneVista || tInfoActual.m_iTimerQueNoLoVe > 5)
 			{
 				// Pruning a still-pending entry must lower the pending count, or the time slice
 				// would stay short; the count is clamped at zero.
-				if (tInfoVistos2.m_bVistoUltimamente)
+				if (tInfoActual.m_bVistoUltimamente)
 				{
 					m_iNumPendientesDeActivarse--;
 					if (m_iNumPendientesDeActivarse < 0)
@@ -194,7 +194,7 @@ public class CTestigo : ISavRWSerialise
 						m_iNumPendientesDeActivarse = 0;
 					}
 				}
-				tInfoVistos2 = null;
+				tInfoActual = null;
 				m_TInfoVistos_Iter.BorraAct();
 			}
 			else
@@ -203,14 +203,14 @@ public class CTestigo : ISavRWSerialise
 			}
 		}
 		m_TInfoVistos_Iter.End();
-		if (tInfoVistos != null)
+		if (tInfoElegido != null)
 		{
-			m_pBichoQueTeHaVisto = tInfoVistos.m_pBicho;
-			tInfoVistos.m_bVistoUltimamente = false;
-			tInfoVistos.m_iTimerQueNoLoVe = 0;
+			m_pBichoQueTeHaVisto = tInfoElegido.m_pBicho;
+			tInfoElegido.m_bVistoUltimamente = false;
+			tInfoElegido.m_iTimerQueNoLoVe = 0;
 			// The handed-out entry goes back to the front marked not pending, so it can be picked
 			// again only after a new TeHeVisto.
-			m_ListaUltimosVistos.InsPrimero(tInfoVistos);
+			m_ListaUltimosVistos.InsPrimero(tInfoElegido);
 			m_iNumPendientesDeActivarse--;
 			if (m_iNumPendientesDeActivarse < 0)
 			{
@@ -262,11 +262,11 @@ public class CTestigo : ISavRWSerialise
 			int indiceMapa = Globals.g_pMundo.GetMundoSectores().GetIndiceMapa(pSector.GetMapa());
 			if (m_iNumEscenarioActual != indiceMapa)
 			{
-				CDescEscenario descEscenario = Globals.g_pMundo.GetDescEscenario(m_iNumEscenarioActual);
-				CDescEscenario descEscenario2 = Globals.g_pMundo.GetDescEscenario(indiceMapa);
-				if (descEscenario != null && descEscenario.GetEmv() != null && descEscenario2 != null && descEscenario2.GetEmv() != null)
+				CDescEscenario descEscenarioActual = Globals.g_pMundo.GetDescEscenario(m_iNumEscenarioActual);
+				CDescEscenario descEscenarioNuevo = Globals.g_pMundo.GetDescEscenario(indiceMapa);
+				if (descEscenarioActual != null && descEscenarioActual.GetEmv() != null && descEscenarioNuevo != null && descEscenarioNuevo.GetEmv() != null)
 				{
-					descEscenario.GetEmv().MoverVisualDinamico(descEscenario2.GetEmv(), m_pVisualDinamico);
+					descEscenarioActual.GetEmv().MoverVisualDinamico(descEscenarioNuevo.GetEmv(), m_pVisualDinamico);
 					m_iNumEscenarioActual = indiceMapa;
 				}
 			}
