@@ -559,11 +559,11 @@ public class CCreadorTramosPared
 		int i = 0;
 		for (int count = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.Cuenta(); i < count; i++)
 		{
-			TSector tSector3 = aSectores[i];
-			if (!tSector3.EstaVisitado())
+			TSector tSectorEclipsado = aSectores[i];
+			if (!tSectorEclipsado.EstaVisitado())
 			{
-				ConsideraBichoEsquivableSobreSector(_tvol, tSector3);
-				tSector3.SetVisitado();
+				ConsideraBichoEsquivableSobreSector(_tvol, tSectorEclipsado);
+				tSectorEclipsado.SetVisitado();
 			}
 		}
 	}
@@ -636,11 +636,11 @@ public class CCreadorTramosPared
 		int i = 0;
 		for (int count = cDynamicSet.Cuenta(); i < count; i++)
 		{
-			TSector tSector2 = aSectores[i];
-			if (!tSector2.EstaVisitado())
+			TSector tSectorCubierto = aSectores[i];
+			if (!tSectorCubierto.EstaVisitado())
 			{
-				ConsideraBichoEsquivableSobreSector(_tVol, tSector2);
-				tSector2.SetVisitado();
+				ConsideraBichoEsquivableSobreSector(_tVol, tSectorCubierto);
+				tSectorCubierto.SetVisitado();
 			}
 		}
 	}
@@ -689,23 +689,23 @@ public class CCreadorTramosPared
 		}
 		if (!pPared.GetGemela().EstaVisitada())
 		{
-			TParedAfectada tParedAfectada2 = new TParedAfectada();
-			tParedAfectada2.pPared = pPared.GetGemela();
-			tParedAfectada2.pConjuntoLambdas = new CDynamicSet<TLambdaPared>(8);
-			m_pParedesAfectadas.Inserta(tParedAfectada2);
+			TParedAfectada tParedAfectadaGemela = new TParedAfectada();
+			tParedAfectadaGemela.pPared = pPared.GetGemela();
+			tParedAfectadaGemela.pConjuntoLambdas = new CDynamicSet<TLambdaPared>(8);
+			m_pParedesAfectadas.Inserta(tParedAfectadaGemela);
 			pPared.GetGemela().SetVisitada();
-			cDynamicSet = tParedAfectada2.pConjuntoLambdas;
+			cDynamicSet = tParedAfectadaGemela.pConjuntoLambdas;
 		}
 		else
 		{
 			cDynamicSet = BuscaTParedAfectada(pPared.GetGemela()).pConjuntoLambdas;
 		}
-		TLambdaPared pElem2 = new TLambdaPared();
-		pElem2.fLambda = 1f - fLambdaCorte;
-		pElem2.bLambdaComienzoTramo = !bSalida;
-		pElem2.EnteResponsable.Init(m_EsquivableActual);
-		pElem2.iIndiceAristaPoly = iAristaPoly;
-		cDynamicSet.Inserta(pElem2);
+		TLambdaPared pLambdaGemela = new TLambdaPared();
+		pLambdaGemela.fLambda = 1f - fLambdaCorte;
+		pLambdaGemela.bLambdaComienzoTramo = !bSalida;
+		pLambdaGemela.EnteResponsable.Init(m_EsquivableActual);
+		pLambdaGemela.iIndiceAristaPoly = iAristaPoly;
+		cDynamicSet.Inserta(pLambdaGemela);
 	}
 
 	/// <summary>
@@ -830,25 +830,25 @@ public class CCreadorTramosPared
 	{
 		int piIndiceTramoBusqueda = 0;
 		TPared pPared = pSector.GetParedes()[0];
-		TPared pPared2 = null;
+		TPared pPrimeraParedConTramos = null;
 		for (uint i = 0u; i < pSector.GetNumParedes(); i++)
 		{
-			if (pPared2 != null)
+			if (pPrimeraParedConTramos != null)
 			{
 				break;
 			}
 			if (pPared.pConjuntoTramosPasables != null && pPared.pConjuntoTramosPasables.Cuenta() > 0)
 			{
-				pPared2 = pPared;
+				pPrimeraParedConTramos = pPared;
 			}
 			pPared = pSector.GetSiguientePared(pPared);
 		}
-		if (pPared2 == null)
+		if (pPrimeraParedConTramos == null)
 		{
 			return;
 		}
-		TPared ppParedBusqueda = pPared2;
-		TTramoPared tTramoPared = BuscaInicioGrupoBicho(ref ppParedBusqueda, ref piIndiceTramoBusqueda, pPared2, piIndiceTramoBusqueda, _tVolEsq);
+		TPared ppParedBusqueda = pPrimeraParedConTramos;
+		TTramoPared tTramoPared = BuscaInicioGrupoBicho(ref ppParedBusqueda, ref piIndiceTramoBusqueda, pPrimeraParedConTramos, piIndiceTramoBusqueda, _tVolEsq);
 		if (tTramoPared == null)
 		{
 			return;
@@ -1081,21 +1081,21 @@ public class CCreadorTramosPared
 		m_Bicho_Iter.Set(m_BichosEliminables, true);
 		while (!m_Bicho_Iter.IsAtEnd)
 		{
-			CBicho cBicho2 = m_Bicho_Iter;
-			if (cBicho2 != null && !cBicho2.EstaVisitadoTramos(m_uNumVisita))
+			CBicho cBichoEliminable = m_Bicho_Iter;
+			if (cBichoEliminable != null && !cBichoEliminable.EstaVisitadoTramos(m_uNumVisita))
 			{
-				pBichosOut.Inserta(cBicho2);
-				cBicho2.SetVisitadoTramos(m_uNumVisita);
+				pBichosOut.Inserta(cBichoEliminable);
+				cBichoEliminable.SetVisitadoTramos(m_uNumVisita);
 				m_tempSectorSet.Vacia();
-				CVolColision.CalcSectoresBajoVolumen(cBicho2.GetVolColision(), cBicho2.GetPos(), cBicho2.GetSector(), cBicho2.GetAngulo(), m_tempSectorSet);
-				TSector[] aSectores2 = m_tempSectorSet.m_paElementos;
+				CVolColision.CalcSectoresBajoVolumen(cBichoEliminable.GetVolColision(), cBichoEliminable.GetPos(), cBichoEliminable.GetSector(), cBichoEliminable.GetAngulo(), m_tempSectorSet);
+				TSector[] aSectores = m_tempSectorSet.m_paElementos;
 				int j = 0;
 				for (int count = m_tempSectorSet.Cuenta(); j < count; j++)
 				{
-					TSector tSector2 = aSectores2[j];
-					if (tSector2.m_pEntesEsquivables != null)
+					TSector tSector = aSectores[j];
+					if (tSector.m_pEntesEsquivables != null)
 					{
-						ObtieneEsquivablesEnSector(tSector2, pBichosOut, pVolEspOut);
+						ObtieneEsquivablesEnSector(tSector, pBichosOut, pVolEspOut);
 					}
 				}
 			}
@@ -1118,25 +1118,25 @@ public class CCreadorTramosPared
 				else if (tVolColEspecial.pSectorSecundario != null)
 				{
 					CPolygonRegion2 cPolygonRegion = ((CVolColisionPoligonal)tVolColEspecial.pVolCol).GetPolyMundo(tVolColEspecial.vPos, tVolColEspecial.tAng);
-					TSector tSector3 = null;
+					TSector tSectorHallado = null;
 					CMapa cMapa = tVolColEspecial.pSectorSecundario.GetMapa();
-					for (uint n = 0u; n < cPolygonRegion.GetNEdges() && tSector3 == null; n++)
+					for (uint n = 0u; n < cPolygonRegion.GetNEdges() && tSectorHallado == null; n++)
 					{
-						tSector3 = cMapa.FindSectorDirec(tVolColEspecial.vPosSecundaria, cPolygonRegion.GetVertex(n), tVolColEspecial.pSectorSecundario);
+						tSectorHallado = cMapa.FindSectorDirec(tVolColEspecial.vPosSecundaria, cPolygonRegion.GetVertex(n), tVolColEspecial.pSectorSecundario);
 					}
-					if (tSector3 != null)
+					if (tSectorHallado != null)
 					{
-						CVolColision.CalcSectoresBajoPoligono(cPolygonRegion, tSector3, m_tempSectorSet);
+						CVolColision.CalcSectoresBajoPoligono(cPolygonRegion, tSectorHallado, m_tempSectorSet);
 					}
 				}
-				TSector[] aSectores3 = m_tempSectorSet.m_paElementos;
+				TSector[] aSectores = m_tempSectorSet.m_paElementos;
 				int numSectores = m_tempSectorSet.Cuenta();
 				for (int k = 0; k < numSectores; k++)
 				{
-					TSector tSector4 = aSectores3[k];
-					if (tSector4.m_pEntesEsquivables != null)
+					TSector tSector = aSectores[k];
+					if (tSector.m_pEntesEsquivables != null)
 					{
-						ObtieneEsquivablesEnSector(tSector4, pBichosOut, pVolEspOut);
+						ObtieneEsquivablesEnSector(tSector, pBichosOut, pVolEspOut);
 					}
 				}
 			}
@@ -1146,21 +1146,21 @@ public class CCreadorTramosPared
 		m_IterVolEspElim_Iter.Set(m_VolEspEliminables, true);
 		while (!m_IterVolEspElim_Iter.IsAtEnd)
 		{
-			TVolColEspecial tVolColEspecial2 = m_IterVolEspElim_Iter;
-			if (tVolColEspecial2 != null && !tVolColEspecial2.EstaVisitado(m_uNumVisita))
+			TVolColEspecial tVolEspEliminable = m_IterVolEspElim_Iter;
+			if (tVolEspEliminable != null && !tVolEspEliminable.EstaVisitado(m_uNumVisita))
 			{
-				pVolEspOut.Inserta(tVolColEspecial2);
-				tVolColEspecial2.SetVisitado(m_uNumVisita);
+				pVolEspOut.Inserta(tVolEspEliminable);
+				tVolEspEliminable.SetVisitado(m_uNumVisita);
 				m_tempSectorSet.Vacia();
-				CVolColision.CalcSectoresBajoVolumen(tVolColEspecial2.pVolCol, tVolColEspecial2.vPos, tVolColEspecial2.pSector, tVolColEspecial2.tAng, m_tempSectorSet);
-				TSector[] aSectores4 = m_tempSectorSet.m_paElementos;
+				CVolColision.CalcSectoresBajoVolumen(tVolEspEliminable.pVolCol, tVolEspEliminable.vPos, tVolEspEliminable.pSector, tVolEspEliminable.tAng, m_tempSectorSet);
+				TSector[] aSectores = m_tempSectorSet.m_paElementos;
 				int l = 0;
 				for (int count = m_tempSectorSet.Cuenta(); l < count; l++)
 				{
-					TSector tSector5 = aSectores4[l];
-					if (tSector5.m_pEntesEsquivables != null)
+					TSector tSector = aSectores[l];
+					if (tSector.m_pEntesEsquivables != null)
 					{
-						ObtieneEsquivablesEnSector(tSector5, pBichosOut, pVolEspOut);
+						ObtieneEsquivablesEnSector(tSector, pBichosOut, pVolEspOut);
 					}
 				}
 			}
