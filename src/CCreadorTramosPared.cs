@@ -953,7 +953,7 @@ public class CCreadorTramosPared
 		int iRestriccion = 0;
 		uint iPared = 0u;
 		TPared tPared = pSector.GetPared(0u);
-		int pElem = -1;
+		int iTramoInicial = -1;
 		while (!encontrado && iPared < pSector.GetNumParedes())
 		{
 			tPared = pSector.GetPared(iPared);
@@ -966,7 +966,7 @@ public class CCreadorTramosPared
 					encontrado = tTramoPared.uIdGrupo == uIdGrupo;
 					if (encontrado)
 					{
-						pElem = i;
+						iTramoInicial = i;
 					}
 				}
 			}
@@ -978,27 +978,27 @@ public class CCreadorTramosPared
 		_ = tTramoPared.PosIni;
 		TVector2 posFin = tTramoPared.PosFin;
 		TPared ppParedBusqueda = tPared;
-		int piIndiceTramoBusqueda = pElem;
+		int piIndiceTramoBusqueda = iTramoInicial;
 		do
 		{
 			ObtieneSiguienteParedYTramo(ref ppParedBusqueda, ref piIndiceTramoBusqueda);
-			TTramoPared pElem2 = ppParedBusqueda.pConjuntoTramosPasables.GetpElem(piIndiceTramoBusqueda);
-			if (pElem2.uIdGrupo != uIdGrupo)
+			TTramoPared tTramoSiguiente = ppParedBusqueda.pConjuntoTramosPasables.GetpElem(piIndiceTramoBusqueda);
+			if (tTramoSiguiente.uIdGrupo != uIdGrupo)
 			{
 				continue;
 			}
-			if (posFin.x != pElem2.PosIni.x || posFin.y != pElem2.PosIni.y)
+			if (posFin.x != tTramoSiguiente.PosIni.x || posFin.y != tTramoSiguiente.PosIni.y)
 			{
 				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P0.x = posFin.x;
 				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P0.y = posFin.y;
-				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P1.x = pElem2.PosIni.x;
-				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P1.y = pElem2.PosIni.y;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P1.x = tTramoSiguiente.PosIni.x;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P1.y = tTramoSiguiente.PosIni.y;
 				iRestriccion++;
 				numRestricciones++;
 			}
-			posFin = pElem2.PosFin;
+			posFin = tTramoSiguiente.PosFin;
 		}
-		while (ppParedBusqueda != tPared || piIndiceTramoBusqueda != pElem);
+		while (ppParedBusqueda != tPared || piIndiceTramoBusqueda != iTramoInicial);
 		TInfoGrupoTramos tInfoGrupoTramos = new TInfoGrupoTramos();
 		tInfoGrupoTramos.uIdGrupo = uIdGrupo;
 		// The map's visit number is recorded with the group.
@@ -1183,14 +1183,14 @@ public class CCreadorTramosPared
 		for (int i = 0; i < numLambdas - 1; i++)
 		{
 			float fMinLambda = 1E+08f;
-			TLambdaPared pElem = pLambdasPared.GetpElem(i);
+			TLambdaPared pLambdaI = pLambdasPared.GetpElem(i);
 			int iMin = i;
 			for (int j = i; j < numLambdas; j++)
 			{
-				TLambdaPared pElem2 = pLambdasPared.GetpElem(j);
-				if (pElem2.fLambda < fMinLambda)
+				TLambdaPared pLambdaJ = pLambdasPared.GetpElem(j);
+				if (pLambdaJ.fLambda < fMinLambda)
 				{
-					fMinLambda = pElem2.fLambda;
+					fMinLambda = pLambdaJ.fLambda;
 					iMin = j;
 				}
 			}
@@ -1199,7 +1199,7 @@ public class CCreadorTramosPared
 				continue;
 			}
 			TLambdaPared elem = pLambdasPared.GetElem(iMin);
-			pLambdasPared.SetElem(iMin, pElem);
+			pLambdasPared.SetElem(iMin, pLambdaI);
 			pLambdasPared.SetElem(i, elem);
 		}
 	}

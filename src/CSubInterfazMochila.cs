@@ -3144,10 +3144,10 @@ public class CSubInterfazMochila : CSubInterfaz
 			case IdElem.Val.ELEM_PALA:
 				if (infoAliado.FlagsLleva.IsSetFlagNum(45u))
 				{
-					CBicho cBicho2 = m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_PALA);
-					if (cBicho2 != null)
+					CBicho cPala = m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_PALA);
+					if (cPala != null)
 					{
-						TInfoPala tInfoPala = (TInfoPala)cBicho2.GetInfoEspecial();
+						TInfoPala tInfoPala = (TInfoPala)cPala.GetInfoEspecial();
 						if (tInfoPala != null)
 						{
 							cantidad = tInfoPala.iNumUsos;
@@ -3268,20 +3268,20 @@ public class CSubInterfazMochila : CSubInterfaz
 			{
 			case IdElem.Val.ELEM_SENUELOON:
 			{
-				CBicho cBicho3 = m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR);
-				TInfoActivador tInfoActivador3 = null;
-				TDecoyInfo tDecoyInfo3 = null;
-				if (cBicho3 != null)
+				CBicho cActivador = m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR);
+				TInfoActivador tInfoActivador = null;
+				TDecoyInfo tDecoyInfo = null;
+				if (cActivador != null)
 				{
-					tInfoActivador3 = (TInfoActivador)m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR).GetInfoEspecial();
-					if (tInfoActivador3 != null && tInfoActivador3.pSenuelo != null)
+					tInfoActivador = (TInfoActivador)m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR).GetInfoEspecial();
+					if (tInfoActivador != null && tInfoActivador.pSenuelo != null)
 					{
-						// With no pSenuelo, tDecoyInfo3 stays null.
-						tDecoyInfo3 = (TDecoyInfo)tInfoActivador3.pSenuelo.GetInfoEspecial();
+						// With no pSenuelo, tDecoyInfo stays null.
+						tDecoyInfo = (TDecoyInfo)tInfoActivador.pSenuelo.GetInfoEspecial();
 					}
 					if (infoAliado.FlagsLleva.IsSetFlagNum(51u))
 					{
-						if (infoAliado.FlagsGenerales.IsSet(4u) && tDecoyInfo3 != null && !tDecoyInfo3.bRoto)
+						if (infoAliado.FlagsGenerales.IsSet(4u) && tDecoyInfo != null && !tDecoyInfo.bRoto)
 						{
 							result = true;
 						}
@@ -3296,19 +3296,19 @@ public class CSubInterfazMochila : CSubInterfaz
 			}
 			case IdElem.Val.ELEM_SENUELOOFF:
 			{
-				CBicho cBicho2 = m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR);
-				TInfoActivador tInfoActivador2 = null;
-				TDecoyInfo tDecoyInfo2 = null;
-				if (cBicho2 != null)
+				CBicho cActivador = m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR);
+				TInfoActivador tInfoActivador = null;
+				TDecoyInfo tDecoyInfo = null;
+				if (cActivador != null)
 				{
-					tInfoActivador2 = (TInfoActivador)m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR).GetInfoEspecial();
-					if (tInfoActivador2 != null && tInfoActivador2.pSenuelo != null)
+					tInfoActivador = (TInfoActivador)m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR).GetInfoEspecial();
+					if (tInfoActivador != null && tInfoActivador.pSenuelo != null)
 					{
-						tDecoyInfo2 = (TDecoyInfo)tInfoActivador2.pSenuelo.GetInfoEspecial();
+						tDecoyInfo = (TDecoyInfo)tInfoActivador.pSenuelo.GetInfoEspecial();
 					}
 					if (infoAliado.FlagsLleva.IsSetFlagNum(51u))
 					{
-						if (infoAliado.FlagsGenerales.IsSet(8u) || (tDecoyInfo2 != null && tDecoyInfo2.bRoto))
+						if (infoAliado.FlagsGenerales.IsSet(8u) || (tDecoyInfo != null && tDecoyInfo.bRoto))
 						{
 							result = true;
 						}
@@ -3327,10 +3327,10 @@ public class CSubInterfazMochila : CSubInterfaz
 			case IdElem.Val.ELEM_ACTIVADOR_4:
 			case IdElem.Val.ELEM_ACTIVADOR_5:
 			{
-				CBicho cBicho = m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR);
+				CBicho cActivador = m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR);
 				TInfoActivador tInfoActivador = null;
 				TDecoyInfo tDecoyInfo = null;
-				if (cBicho != null)
+				if (cActivador != null)
 				{
 					tInfoActivador = (TInfoActivador)m_pBichoManejable.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR).GetInfoEspecial();
 					if (tInfoActivador != null && tInfoActivador.pSenuelo != null)
