@@ -239,8 +239,8 @@ public class CCursorGarfioSimple : CCursorLogicoSimple
         if (tinfoVentana != null)
         {
             CBicho hermano = tinfoVentana.GetHermano();
-            TInfoVentana tinfoVentana2 = (hermano != null) ? ((TInfoVentana)hermano.GetInfoEspecial()) : null;
-            if (tinfoVentana2 != null && tinfoVentana2.PuedeDescolgarGancho())
+            TInfoVentana tinfoVentanaHermana = (hermano != null) ? ((TInfoVentana)hermano.GetInfoEspecial()) : null;
+            if (tinfoVentanaHermana != null && tinfoVentanaHermana.PuedeDescolgarGancho())
             {
                 result = true;
             }

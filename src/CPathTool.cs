@@ -771,8 +771,8 @@ public class CPathTool : ISavRWSerialise
 				continue;
 			}
 			indexPared = m_pGeometricPath.GetpNode(i).nParam;
-			CBicho pEscala2 = m_pGeometricPath.GetpNode(i).pOwnerSector.GetPared(indexPared).pEscala;
-			encontrado = (pEscala2 != null && pEscala2 == pEscala);
+			CBicho pEscalaNodo = m_pGeometricPath.GetpNode(i).pOwnerSector.GetPared(indexPared).pEscala;
+			encontrado = (pEscalaNodo != null && pEscalaNodo == pEscala);
 			if (encontrado)
 			{
 				pDestIndex = i;

@@ -102,10 +102,10 @@ public class CRuta : ISavRWSerialise
             this.m_paEscalas = Arrays.NewArray<CEscala>(this.m_iCantEscalas);
             for (int i = 0; i < this.m_iCantEscalas; i++)
             {
-                CMsb pMsb2 = cMsbEscalas.GetByIndex(i);
+                CMsb cMsbEscala = cMsbEscalas.GetByIndex(i);
                 // Any step failing its Init marks the whole route as failed, but the loop keeps
                 // going so every step is still checked.
-                if (1 == this.m_paEscalas[i].Init(pMsb2, this.m_fVel, false))
+                if (1 == this.m_paEscalas[i].Init(cMsbEscala, this.m_fVel, false))
                 {
                     result = 1;
                 }
@@ -181,16 +181,16 @@ public class CRuta : ISavRWSerialise
                     // new array holds fresh objects.
                     for (j = 0; j < this.m_iCantEscalas; j++)
                     {
-                        CMsb pMsb3 = cMsbEscalas.GetByIndex(j);
-                        aEscalasNuevas[j].Init(pMsb3, this.m_fVel, false);
+                        CMsb cMsbEscala = cMsbEscalas.GetByIndex(j);
+                        aEscalasNuevas[j].Init(cMsbEscala, this.m_fVel, false);
                     }
                     int iDestino = this.m_iCantEscalas;
                     for (int k = 0; k < numTramos; k++)
                     {
                         for (j = aTramos[k].iIni; j <= aTramos[k].iFin; j++)
                         {
-                            CMsb pMsb4 = cMsbEscalas.GetByIndex(j);
-                            aEscalasNuevas[iDestino].Init(pMsb4, this.m_fVel, true);
+                            CMsb cMsbEscala = cMsbEscalas.GetByIndex(j);
+                            aEscalasNuevas[iDestino].Init(cMsbEscala, this.m_fVel, true);
                             iDestino++;
                         }
                     }

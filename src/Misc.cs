@@ -591,20 +591,20 @@ public partial class Misc
 	{
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			TAngulo tangulo = Misc.GetGiroVisorActual();
+			TAngulo angGiro = Misc.GetGiroVisorActual();
 			TElementoTransfer ultimoElementoTransferPasado = pBicho.GetUltimoElementoTransferPasado();
 			if (ultimoElementoTransferPasado != null && ultimoElementoTransferPasado.pSectorAutoTransfer != null)
 			{
 				CAutoTransfers.TATInfo autoTransferInfo = Globals.g_pMundo.GetAutoTransferInfo(ultimoElementoTransferPasado.pSectorAutoTransfer);
 				if (autoTransferInfo != null)
 				{
-					tangulo.CopyFrom(AngOrig);
-					TAngulo tangulo2 = autoTransferInfo.GetAnguloOrigen();
+					angGiro.CopyFrom(AngOrig);
+					TAngulo angOrigen = autoTransferInfo.GetAnguloOrigen();
 					// The origin angle is turned 180 degrees before the turn to the destination
 					// angle is computed. A passage whose origin and destination angles are
 					// opposite therefore adds no camera turn.
-					tangulo2.SetSuma(tangulo2, TAngulo.c_180_Ang);
-					tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(tangulo2, autoTransferInfo.GetAnguloDestino()));
+					angOrigen.SetSuma(angOrigen, TAngulo.c_180_Ang);
+					angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angOrigen, autoTransferInfo.GetAnguloDestino()));
 				}
 			}
 			TDescriptorPosicion pPosOrig = pBicho.GetpDescPos();
@@ -612,7 +612,7 @@ public partial class Misc
 			{
 				pPosOrig = pBicho.GetBichoHabitaculoEnElQueEsta().GetpDescPos();
 			}
-			Misc.TransicionCamara(DescPosOrig, pPosOrig, tangulo, pBicho.GetAngulo(), null, true, true, false);
+			Misc.TransicionCamara(DescPosOrig, pPosOrig, angGiro, pBicho.GetAngulo(), null, true, true, false);
 		}
 	}
 
@@ -776,13 +776,13 @@ public partial class Misc
 	{
 		TDescriptorPosicion tdescriptorPosicion = Misc.GetDescPosBichoParaCamara(pBicho);
 		CVentanaVisorMundo ventanaVisorMundoSeleccionado = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado();
-		TAngulo tangulo;
-		tangulo = default(TAngulo);
-		tangulo.Set(ventanaVisorMundoSeleccionado.GetGiro());
-		TAngulo tangulo2;
-		tangulo2 = default(TAngulo);
-		tangulo2.Set(ventanaVisorMundoSeleccionado.GetInclinacion());
-		if (!Misc.CentraVisorEnPosicionYendo(tdescriptorPosicion, tangulo, tangulo2))
+		TAngulo angGiro;
+		angGiro = default(TAngulo);
+		angGiro.Set(ventanaVisorMundoSeleccionado.GetGiro());
+		TAngulo angInclinacion;
+		angInclinacion = default(TAngulo);
+		angInclinacion.Set(ventanaVisorMundoSeleccionado.GetInclinacion());
+		if (!Misc.CentraVisorEnPosicionYendo(tdescriptorPosicion, angGiro, angInclinacion))
 		{
 			CSubInterfaz subInterfaz = Misc.GetSubInterfaz(pBicho);
 			TInfoCamaraAsociada infoCamaraAsociada = null;
@@ -794,7 +794,7 @@ public partial class Misc
 			bool centrarEnBicho = true;
 			if (centrarEnBicho && iAntSector != -1 && escenarioAPartirDeSectorYCogePadreSiLoTiene == iAntSector)
 			{
-				centrarEnBicho = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, tangulo, tangulo2, false, false);
+				centrarEnBicho = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, angGiro, angInclinacion, false, false);
 			}
 			if (centrarEnBicho && infoCamaraAsociada != null)
 			{
@@ -804,13 +804,13 @@ public partial class Misc
 			{
 				if (Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(tdescriptorPosicion.pSector.GetIndiceEscenario()) != null)
 				{
-					Misc.SeleccionaGiroEInclinacionDesdeDondeSeVeLaPosicionEnEscenario2D(tdescriptorPosicion, ref tangulo, ref tangulo2);
+					Misc.SeleccionaGiroEInclinacionDesdeDondeSeVeLaPosicionEnEscenario2D(tdescriptorPosicion, ref angGiro, ref angInclinacion);
 				}
 				else
 				{
-					Misc.SeleccionaGiroEInclinacionPredefinidosDesdeDondeSeVeLaPosicionEnEscenario3D(tdescriptorPosicion, ref tangulo, ref tangulo2);
+					Misc.SeleccionaGiroEInclinacionPredefinidosDesdeDondeSeVeLaPosicionEnEscenario3D(tdescriptorPosicion, ref angGiro, ref angInclinacion);
 				}
-				Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, tangulo, tangulo2, false, true);
+				Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, angGiro, angInclinacion, false, true);
 			}
 		}
 	}
