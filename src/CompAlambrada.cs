@@ -201,16 +201,15 @@ public class CAlambrada : CCompor
 	{
 		TMensaje tmensaje = (TMensaje)iMensaje;
 		MsgTypeContainer msgTypeContainer = objParam as MsgTypeContainer;
-		TMensaje tmensaje2 = tmensaje;
-		switch (tmensaje2)
+		switch (tmensaje)
 		{
 			case TMensaje.MSG_ACTUASOBRE:
 				this.CortaAlambrada();
 				break;
 			default:
-				if (tmensaje2 != TMensaje.MSG_VOY_A_CORTARTE)
+				if (tmensaje != TMensaje.MSG_VOY_A_CORTARTE)
 				{
-					if (tmensaje2 == TMensaje.MSG_COLISION_DINAMICA)
+					if (tmensaje == TMensaje.MSG_COLISION_DINAMICA)
 					{
 						// Only colliders whose collision type is 3 or below cut the fence.
 						bool b = ((CBicho)objParam).GetTipoColision() <= 3U;
