@@ -8,8 +8,8 @@ public class CComporCamion : CCompor
 
 	/// <summary>
 	/// Returns 0 on success and nonzero on failure. If the VEL block is missing, or
-	/// TIPO_RECEPCION_IMPACTO names neither ENERGIA nor EXACTO, num stays 1 and the whole init
-	/// fails, because later steps only run while num is 0.
+	/// TIPO_RECEPCION_IMPACTO names neither ENERGIA nor EXACTO, result stays 1 and the whole init
+	/// fails, because later steps only run while result is 0.
 	/// </summary>
 	public override int Init(CMsb pMsb)
 	{

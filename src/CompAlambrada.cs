@@ -82,7 +82,7 @@ public class CAlambrada : CCompor
 		this.m_bOk = false;
 	}
 	/// <summary>
-	/// Every step runs only while num is 0, so the first failure leaves the rest undone. Init fails
+	/// Every step runs only while result is 0, so the first failure leaves the rest undone. Init fails
 	/// (returns 1) when the ESC map is missing, when POSA or POSB is absent, or when either cut
 	/// position lies outside any sector of that map. POSESPERA is read whatever the result.
 	/// </summary>
