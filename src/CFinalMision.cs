@@ -227,20 +227,20 @@ public class CFinalMision : ISavRWSerialise
     /// </summary>
     public void AntesPrimerRun()
     {
-        int result = 0;
+        int resultBusqueda = 0;
         if (this.m_bHayVehiculoHuida)
-            result = this.m_VehiculoHuida.BuscarPBicho();
-        if (result == 0)
+            resultBusqueda = this.m_VehiculoHuida.BuscarPBicho();
+        if (resultBusqueda == 0)
         {
-            for (uint index = 0; index < this.m_uCantBichosVip && result == 0; ++index)
-                result = this.m_paBichosVip[(int)index].Bmt.BuscarPBicho();
+            for (uint index = 0; index < this.m_uCantBichosVip && resultBusqueda == 0; ++index)
+                resultBusqueda = this.m_paBichosVip[(int)index].Bmt.BuscarPBicho();
         }
-        if (result == 0)
+        if (resultBusqueda == 0)
         {
-            for (uint index = 0; index < this.m_uCantTargets && result == 0; ++index)
-                result = this.m_paTargets[(int)index].BuscarPBicho();
+            for (uint index = 0; index < this.m_uCantTargets && resultBusqueda == 0; ++index)
+                resultBusqueda = this.m_paTargets[(int)index].BuscarPBicho();
         }
-        if (result == 0)
+        if (resultBusqueda == 0)
             return;
         this.m_EstadoGeneral = CFinalMision.TEstado.EST_NO_FUNCIONA;
     }

@@ -671,7 +671,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     public void InformaExplosionado()
     {
-        TVector3 result = default(TVector3);
+        TVector3 posExplosion = default(TVector3);
         if (m_enmEstadoDerrape != TEstadoDerrape.STD_SIN_DERRAPAR)
         {
             PonEstadoDerrape(TEstadoDerrape.STD_SIN_DERRAPAR);
@@ -700,13 +700,13 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             }
         }
 
-        result = m_pBicho.GetPos();
+        posExplosion = m_pBicho.GetPos();
         // The explosion effect is placed at half the height of the collision volume above the
         // vehicle's base position.
-        result.z += m_pBicho.GetVolColision().GetAltura() / 2f;
-        TRegistroTiposExplosionGrafica.InsertaExplosionGraficaEnMundo(result, m_pBicho.GetSector(),
+        posExplosion.z += m_pBicho.GetVolColision().GetAltura() / 2f;
+        TRegistroTiposExplosionGrafica.InsertaExplosionGraficaEnMundo(posExplosion, m_pBicho.GetSector(),
             TTipoExplosionGrafica.EXPLO_GRA_EXPLOSION_TANQUE,
-            UtilVehiculos.UTV_PuntoDentroDeAlgunVehiculo(result, m_pBicho.GetSector()));
+            UtilVehiculos.UTV_PuntoDentroDeAlgunVehiculo(posExplosion, m_pBicho.GetSector()));
         PrimSonidos.PlaySonidoFisicoPos(Base.STR2FLI('E', 'X', 'V', 'E'), m_pBicho.GetPos(), m_pBicho.m_nEscenario,
             m_pBicho.GetToken(), 0.75f);
     }
@@ -2274,7 +2274,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         CBicho cBicho = null;
         uint uFrame = 0u;
         TVectorCyl pVector;
-        TVector3 result = default(TVector3);
+        TVector3 posChapuzon = default(TVector3);
         CHabitaculo habitaculo = m_pBicho.GetHabitaculo();
         bool hayVelDeseada = !(m_fGenericVelDeseada == 0f);
         bool haciaDelante = m_fGenericVelDeseada > 0f;
@@ -2288,14 +2288,14 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             {
                 uFrame = (haciaDelante ? m_uFrameSonidoRemoEnAgua_HaciaAdelante : m_uFrameSonidoRemoEnAgua_HaciaAtras);
                 pVector = ((!haciaDelante) ? m_vecCylPosChapuzon_HaciaAtras : m_vecCylPosChapuzon_HaciaAdelante);
-                GlobalMembers.AddVector(ref result, cBicho.GetPos(), cBicho.GetAngulo(), pVector);
-                TSector tSector = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), result, m_pBicho.GetSector());
+                GlobalMembers.AddVector(ref posChapuzon, cBicho.GetPos(), cBicho.GetAngulo(), pVector);
+                TSector tSector = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), posChapuzon, m_pBicho.GetSector());
                 if (cBicho.GetAnimador() != null && cBicho.GetAnimador().EstaSecEnFrame(animPilotaje, uFrame) && tSector != null)
                 {
                     m_bSonidoRemoLanzado = true;
                     m_uFrameInicialSonidoRemo = uFrame;
-                    PrimSonidos.PlaySonidoLogico(Base.STR2FLI('C', 'H', 'P', '1'), result, tSector, cBicho);
-                    PrimSonidos.Play_SonidoFisicoPos(Base.STR2FLI('R', 'E', 'M', 'R'), result, tSector.GetIndiceEscenario(), 1u, null, 0.75f);
+                    PrimSonidos.PlaySonidoLogico(Base.STR2FLI('C', 'H', 'P', '1'), posChapuzon, tSector, cBicho);
+                    PrimSonidos.Play_SonidoFisicoPos(Base.STR2FLI('R', 'E', 'M', 'R'), posChapuzon, tSector.GetIndiceEscenario(), 1u, null, 0.75f);
                 }
             }
             else if (cBicho.GetAnimador() != null && m_uFrameInicialSonidoRemo != (uint)cBicho.GetAnimador().GetFotogramaActual())
@@ -2307,8 +2307,8 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             {
                 uFrame = (haciaDelante ? m_uFrameChapuzonRemoEnAgua_HaciaAdelante : m_uFrameChapuzonRemoEnAgua_HaciaAtras);
                 pVector = ((!haciaDelante) ? m_vecCylPosChapuzon_HaciaAtras : m_vecCylPosChapuzon_HaciaAdelante);
-                GlobalMembers.AddVector(ref result, cBicho.GetPos(), cBicho.GetAngulo(), pVector);
-                TSector tSectorChapuzon = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), result, m_pBicho.GetSector());
+                GlobalMembers.AddVector(ref posChapuzon, cBicho.GetPos(), cBicho.GetAngulo(), pVector);
+                TSector tSectorChapuzon = m_pBicho.GetSector().GetMapa().FindSectorCercano(m_pBicho.GetPos(), posChapuzon, m_pBicho.GetSector());
                 if (cBicho.GetAnimador() != null && cBicho.GetAnimador().EstaSecEnFrame(animPilotaje, uFrame) && tSectorChapuzon != null)
                 {
                     m_bChapuzonRemoLanzado = true;
