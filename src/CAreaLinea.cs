@@ -63,24 +63,24 @@ public class CAreaLinea : CArea
 		// for the intersection.
 		Transform.MapaAMundo(ref pNewPos, vPosMapa, 100f);
 		Transform.MapaAMundo(ref pNewPos2, vPosMapa, -100f);
-		TVector2 tVector = new TVector2(m_pLineaColision.GetPosF().x - m_pLineaColision.GetPosI().x, m_pLineaColision.GetPosF().y - m_pLineaColision.GetPosI().y);
+		TVector2 vLinea = new TVector2(m_pLineaColision.GetPosF().x - m_pLineaColision.GetPosI().x, m_pLineaColision.GetPosF().y - m_pLineaColision.GetPosI().y);
 		TVector3 pSrc = default(TVector3);
 		pSrc.x = m_pLineaColision.GetPosF().x - m_pLineaColision.GetPosI().x;
 		pSrc.y = m_pLineaColision.GetPosF().y - m_pLineaColision.GetPosI().y;
 		pSrc.z = m_pLineaColision.GetPosF().z - m_pLineaColision.GetPosI().z;
-		TVector2 tVector2 = default(TVector2);
-		MapaDefs.HallaNormal(ref tVector2, tVector);
+		TVector2 vNormal = default(TVector2);
+		MapaDefs.HallaNormal(ref vNormal, vLinea);
 		TVector2 vSrc = default(TVector2);
-		Transform.GirarEnMundo(ref vSrc, tVector2);
-		TVector2 tVector3 = default(TVector2);
-		tVector3.x = pNewPos2.x - pNewPos.x;
-		tVector3.y = pNewPos2.y - pNewPos.y;
-		TVector3 tVector4 = default(TVector3);
+		Transform.GirarEnMundo(ref vSrc, vNormal);
+		TVector2 vRayo = default(TVector2);
+		vRayo.x = pNewPos2.x - pNewPos.x;
+		vRayo.y = pNewPos2.y - pNewPos.y;
+		TVector3 posPunto = default(TVector3);
 		// Cross product of ray and line directions; zero means the ray runs parallel to the line.
-		float denominador = tVector3.y * tVector.x - tVector3.x * tVector.y;
+		float denominador = vRayo.y * vLinea.x - vRayo.x * vLinea.y;
 		float distX = m_pLineaColision.GetPosI().x - pNewPos.x;
 		float distY = m_pLineaColision.GetPosI().y - pNewPos.y;
-		float numerador = tVector3.x * distY - tVector3.y * distX;
+		float numerador = vRayo.x * distY - vRayo.y * distX;
 		// Guarding the division avoids overflow or a divide by zero when the ray is near parallel;
 		// the midpoint 0.5 is used instead.
 		float lambda = ((Math.Abs(numerador) < 3.402823E+38 * Math.Abs(denominador)) ? (numerador / denominador) : 0.5f);
@@ -99,13 +99,13 @@ public class CAreaLinea : CArea
 		{
 			pDest = m_pLineaColision.GetPosF();
 		}
-		tVector4.x = pDest.x;
-		tVector4.y = pDest.y;
+		posPunto.x = pDest.x;
+		posPunto.y = pDest.y;
 		// Height is interpolated with the unclamped parameter, so beyond an endpoint z can fall
 		// outside the endpoint heights.
-		tVector4.z = m_pLineaColision.GetPosI().z + (m_pLineaColision.GetPosF().z - m_pLineaColision.GetPosI().z) * lambda;
-		pPosSuperior = tVector4;
-		pPosInferior = tVector4;
+		posPunto.z = m_pLineaColision.GetPosI().z + (m_pLineaColision.GetPosF().z - m_pLineaColision.GetPosI().z) * lambda;
+		pPosSuperior = posPunto;
+		pPosInferior = posPunto;
 		ppSectorSuperior = Globals.g_pMundo.GetMundoSectores().GetMapa(m_iEscenario).FindSector3D(pPosSuperior);
 		ppSectorInferior = Globals.g_pMundo.GetMundoSectores().GetMapa(m_iEscenario).FindSector3D(pPosInferior);
 	}

@@ -84,14 +84,14 @@ public class CAreaParedGolpeable : CArea
 		Transform.MapaAMundo(ref pNewPos, vPosMapa, 100f);
 		Transform.MapaAMundo(ref pNewPos2, vPosMapa, -100f);
 		TSector pSectorInicial;
-		TVector2 tVector = new TVector2(pNewPos2.x - pNewPos.x, pNewPos2.y - pNewPos.y);
-		TVector2 tVector2 = new TVector2(pNewPos.x, pNewPos.y);
+		TVector2 vRayo = new TVector2(pNewPos2.x - pNewPos.x, pNewPos2.y - pNewPos.y);
+		TVector2 vOrigenRayo = new TVector2(pNewPos.x, pNewPos.y);
 		m_pParedGolpeable.GetBase(ref vBaseIni, ref vBaseFin);
 		m_pParedGolpeable.GetBase(ref posBaseIni, ref posBaseFin);
-		TVector2 tVector3 = new TVector2(vBaseFin.y - vBaseIni.y, -(vBaseFin.x - vBaseIni.x));
-		GlobalMembers.NormalizeVector(ref tVector3);
-		GlobalMembers.ScaleVector(ref tVector3, tVector3, 12f);
-		UtilGeometry.GEOM_CalculateSegmentLineIntersection(vBaseIni, vBaseFin, tVector2, tVector, ref pOut, ref lambM);
+		TVector2 vDesplazamiento = new TVector2(vBaseFin.y - vBaseIni.y, -(vBaseFin.x - vBaseIni.x));
+		GlobalMembers.NormalizeVector(ref vDesplazamiento);
+		GlobalMembers.ScaleVector(ref vDesplazamiento, vDesplazamiento, 12f);
+		UtilGeometry.GEOM_CalculateSegmentLineIntersection(vBaseIni, vBaseFin, vOrigenRayo, vRayo, ref pOut, ref lambM);
 		// A lambda outside 0..1 snaps to the matching base end and keeps that end's own height.
 		if (lambM < 0f)
 		{
@@ -107,8 +107,8 @@ public class CAreaParedGolpeable : CArea
 			pDestPos.y = pOut.y;
 			pDestPos.z = Math.Max(posBaseIni.z, posBaseFin.z);
 		}
-		pDestPos.x += tVector3.x;
-		pDestPos.y += tVector3.y;
+		pDestPos.x += vDesplazamiento.x;
+		pDestPos.y += vDesplazamiento.y;
 		pSectorInicial = Globals.g_pMundo.GetMapaSectoresById((int)m_pParedGolpeable.GetEscenario()).FindSector3D(pDestPos);
 		// If no sector contains the point, ppDestSector is left unchanged and z keeps the base
 		// height.

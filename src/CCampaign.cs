@@ -221,32 +221,32 @@ public class CCampaign
 			int numIndexed = msb.GetNumIndexed();
 			for (int i = 0; i < numIndexed; i++)
 			{
-				CMsb byIndex = msb.GetByIndex(i);
-				if (byIndex != null)
+				CMsb cMsbMision = msb.GetByIndex(i);
+				if (cMsbMision != null)
 				{
-					string sMision = byIndex.FindKeyedStr_OBL("MIS", ref result);
-					string sDirectorio = byIndex.FindKeyedStr("DIR", "");
-					string sFichProgresoCarga = byIndex.FindKeyedStr("FICHERO_PROGRESO", "");
+					string sMision = cMsbMision.FindKeyedStr_OBL("MIS", ref result);
+					string sDirectorio = cMsbMision.FindKeyedStr("DIR", "");
+					string sFichProgresoCarga = cMsbMision.FindKeyedStr("FICHERO_PROGRESO", "");
 					if (sDirectorio.Length == 0)
 					{
 						// An empty directory falls back to the mission name.
 						sDirectorio = sMision;
 					}
-					string sTitulo = byIndex.FindKeyedStr("HTIT", "");
+					string sTitulo = cMsbMision.FindKeyedStr("HTIT", "");
 					CCampaign.TInfoMision tInfoMision = new CCampaign.TInfoMision();
 					tInfoMision.m_sMision = sMision;
 					tInfoMision.m_sDirectorio = sDirectorio;
 					tInfoMision.m_sFichProgresoCarga = sFichProgresoCarga;
 					tInfoMision.m_sMisionDepende = "";
 					tInfoMision.m_sRolling = "";
-					CMsb cMsbRolling = byIndex.FindKey("ROLLING");
+					CMsb cMsbRolling = cMsbMision.FindKey("ROLLING");
 					if (cMsbRolling != null)
 					{
 						tInfoMision.m_sRolling = cMsbRolling.GetStr();
 					}
 					tInfoMision.m_hTip = Base.Str2Fli(sTitulo);
 					tInfoMision.m_sTitulo = Globals.g_pGestorStrGlobal.FindString(sTitulo, false);
-					CMsb cMsbAliados = byIndex.FindKey("ALIADOS");
+					CMsb cMsbAliados = cMsbMision.FindKey("ALIADOS");
 					if (result == 0)
 					{
 						// ALIADOS is read without a null check, so every valid entry must have it.
@@ -261,21 +261,21 @@ public class CCampaign
 					}
 					if (result == 0)
 					{
-						tInfoMision.m_sClaveFacil = byIndex.FindKeyedStr("CLAVE_FACIL", "");
-						tInfoMision.m_sClaveNormal = byIndex.FindKeyedStr("CLAVE_NORMAL", "");
-						tInfoMision.m_sClaveDificil = byIndex.FindKeyedStr("CLAVE_DIFICIL", "");
-						string sDependeDe = byIndex.FindKeyedStr("DEPENDE_DE", "");
+						tInfoMision.m_sClaveFacil = cMsbMision.FindKeyedStr("CLAVE_FACIL", "");
+						tInfoMision.m_sClaveNormal = cMsbMision.FindKeyedStr("CLAVE_NORMAL", "");
+						tInfoMision.m_sClaveDificil = cMsbMision.FindKeyedStr("CLAVE_DIFICIL", "");
+						string sDependeDe = cMsbMision.FindKeyedStr("DEPENDE_DE", "");
 						if (sDependeDe.Length != 0)
 						{
 							tInfoMision.m_sMisionDepende = sDependeDe;
 						}
-						tInfoMision.m_uConceptosPuntua = (uint)byIndex.FindKeyedInt("CONCEPTOS_PUNTUA", 0);
+						tInfoMision.m_uConceptosPuntua = (uint)cMsbMision.FindKeyedInt("CONCEPTOS_PUNTUA", 0);
 					}
 					// The type defaults to main mission when TIPO_MISION is missing or unknown.
 					tInfoMision.uTipoMision = TTiposMisones.TIPO_MISION_PRINCIPAL;
 					if (result == 0)
 					{
-						this.CargarTipoMision(tInfoMision, byIndex.FindKey("TIPO_MISION"));
+						this.CargarTipoMision(tInfoMision, cMsbMision.FindKey("TIPO_MISION"));
 					}
 					if (result == 0)
 					{

@@ -148,11 +148,11 @@ public class CFinalMision : ISavRWSerialise
             for (uint index = 0; index < this.m_uCantBichosVip; ++index)
             {
                 CFinalMision.TBichoVip paBichosVip = this.m_paBichosVip[(int)index];
-                CMsb byIndex = cMsbBichosVip.GetByIndex((int)index);
-                paBichosVip.Bmt.szToken = byIndex.FindKeyedStr("BICHO", "");
+                CMsb cMsbVip = cMsbBichosVip.GetByIndex((int)index);
+                paBichosVip.Bmt.szToken = cMsbVip.FindKeyedStr("BICHO", "");
                 // Only the exact value 1 marks a VIP as required to escape; any other value, or a
                 // missing key, means false.
-                paBichosVip.bTieneQueHuir = byIndex.FindKeyedInt("TIENEQUEHUIR", 0) == 1;
+                paBichosVip.bTieneQueHuir = cMsbVip.FindKeyedInt("TIENEQUEHUIR", 0) == 1;
             }
         }
         if (result != 0)

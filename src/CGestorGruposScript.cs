@@ -311,10 +311,10 @@ public class CGestorGruposScript {
             m_uCantVarEvento = (uint)pMsb.GetNumIndexed();
             m_paVarEvento = Arrays.NewArray<CGestorGruposScript.TVarEvento>(m_uCantVarEvento);
             for (uint i = 0U; i < m_uCantVarEvento; i += 1U) {
-                CMsb byIndex = pMsb.GetByIndex((int)i);
-                string str = byIndex.GetByIndex(0).GetStr();
+                CMsb cMsbVarEvento = pMsb.GetByIndex((int)i);
+                string str = cMsbVarEvento.GetByIndex(0).GetStr();
                 m_paVarEvento[(int)i].uEv = Base.Str2Fli(str);
-                str = byIndex.GetByIndex(1).GetStr();
+                str = cMsbVarEvento.GetByIndex(1).GetStr();
                 m_paVarEvento[(int)i].nVar = m_pCjtoVarScript.FindVar(str, 0U);
                 DataSimpleScript.DSConv_Bool(m_pCjtoVarScript.GetDatoVar(m_paVarEvento[(int)i].nVar, 0U)).SetBool(false);
             }

@@ -48,13 +48,13 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 				// Names that fail do not stop the loop, so later valid names are still queued.
 				for (int i = 0; i < cMsb.GetNumIndexed(); i++)
 				{
-					CMsb byIndex = cMsb.GetByIndex(i);
-					if (byIndex != null)
+					CMsb cMsbPosicion = cMsb.GetByIndex(i);
+					if (cMsbPosicion != null)
 					{
 						TPosicionHuida tposicionHuida = new TPosicionHuida();
 						if (tposicionHuida != null)
 						{
-							tposicionHuida.Nombre = byIndex.GetStr();
+							tposicionHuida.Nombre = cMsbPosicion.GetStr();
 							this.m_ListaTokensPosiciones.Inserta(tposicionHuida);
 						}
 						else

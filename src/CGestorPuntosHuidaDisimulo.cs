@@ -28,16 +28,16 @@ public class CGestorPuntosHuidaDisimulo
 			this.m_bOk = true;
 			for (int i = 0; i < pMsbListaPuntos.GetNumIndexed(); i++)
 			{
-				CMsb byIndex = pMsbListaPuntos.GetByIndex(i);
+				CMsb cMsbPunto = pMsbListaPuntos.GetByIndex(i);
 				TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
 				tdescriptorPosicion.Posicion = TVector3.Zero;
 				tdescriptorPosicion.pSector = null;
-				if (byIndex != null)
+				if (cMsbPunto != null)
 				{
-					byIndex.FindKeyedVector3("XYZ", ref tdescriptorPosicion.Posicion);
+					cMsbPunto.FindKeyedVector3("XYZ", ref tdescriptorPosicion.Posicion);
 					// With no ESC scenario name the point keeps a null sector and only its XYZ
 					// position.
-					string text = byIndex.FindKeyedStr("ESC", "");
+					string text = cMsbPunto.FindKeyedStr("ESC", "");
 					if (text.Length > 0)
 					{
 						int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(text);
