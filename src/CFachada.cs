@@ -190,14 +190,14 @@ public class CFachada : ISavRWSerialise
     /// </summary>
     public void CalcPuntoSalidaSuperior(CBicho pBicho, ref TVector3 pDestPos)
     {
-        TVector2 tvector;
-        TVector2 tvector2;
-        tvector = new TVector2();
-        tvector2 = new TVector2();
+        TVector2 vPosLocal;
+        TVector2 vSalidaLocal;
+        vPosLocal = new TVector2();
+        vSalidaLocal = new TVector2();
         int iAristaTejado = 0;
-        m_pFachadaMap.Mundo3D2Local2D(pBicho.m_DescPos.Posicion, ref tvector);
-        m_pFachadaMap.CalcPuntoSalidaVertical(tvector, true, ref tvector2, ref iAristaTejado);
-        m_pFachadaMap.Local2D2Mundo3D(tvector2, ref pDestPos);
+        m_pFachadaMap.Mundo3D2Local2D(pBicho.m_DescPos.Posicion, ref vPosLocal);
+        m_pFachadaMap.CalcPuntoSalidaVertical(vPosLocal, true, ref vSalidaLocal, ref iAristaTejado);
+        m_pFachadaMap.Local2D2Mundo3D(vSalidaLocal, ref pDestPos);
     }
     public bool PuntoPorEncimaDeFachada(TVector2 vPosMapa, CTransformacionMundo Transform, ref TVector3 pDestPosMundo)
     {

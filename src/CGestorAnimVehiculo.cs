@@ -1039,7 +1039,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         // fraction below divides by twice its value.
         float rango = (EsVelRapida() ? m_fRangoAnguloAVelMinDelVolante : m_fRangoAnguloAVelMaxDelVolante);
         float limiteMarchaAtras = 180f - rango;
-        TVector2 a = new TVector2(m_vec3GenericVecVel.x, m_vec3GenericVecVel.y);
+        TVector2 vVelocidad = new TVector2(m_vec3GenericVecVel.x, m_vec3GenericVecVel.y);
         TAngulo angulo = m_pBicho.GetAngulo();
         float result;
         // Below a speed of 0.5, the velocity direction gives no usable angle. The wheel is
@@ -1050,10 +1050,10 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         }
         else
         {
-            TAngulo t = default(TAngulo);
-            t.SetFromVector(a.x, a.y);
+            TAngulo angDireccion = default(TAngulo);
+            angDireccion.SetFromVector(vVelocidad.x, vVelocidad.y);
             TAngulo t_Resta = new TAngulo();
-            t_Resta.SetResta(t, angulo);
+            t_Resta.SetResta(angDireccion, angulo);
             float anguloRelativo = t_Resta.GetGrados();
             // The relative angle between the direction of travel and the heading is folded into
             // ±range. In quadrants 1 and 4 it is clamped to the range.
@@ -1559,7 +1559,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void RunGenerico_Ruedas_6Ruedas()
     {
-        TAngulo t = default(TAngulo);
+        TAngulo angAvance = default(TAngulo);
         float giroVolante = m_fUltimaPosVolante - 0.5f;
         giroVolante *= 2f;
         m_fGiroRuedas = giroVolante * ((!EsVelRapida()) ? (0f - m_fAnguloRuedasMaximoAVelMin) : (0f - m_fAnguloRuedasMaximoAVelMax));
@@ -1576,14 +1576,14 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         }
 
         f = Math.Abs(m_fGenericVel) / m_fRadioRuedas;
-        t.SetRadianes(factorGiro * f);
+        angAvance.SetRadianes(factorGiro * f);
         if (haciaDelante)
         {
-            m_angUltimoAvRuedas.SetSuma(m_angUltimoAvRuedas, t);
+            m_angUltimoAvRuedas.SetSuma(m_angUltimoAvRuedas, angAvance);
         }
         else
         {
-            m_angUltimoAvRuedas.SetResta(m_angUltimoAvRuedas, t);
+            m_angUltimoAvRuedas.SetResta(m_angUltimoAvRuedas, angAvance);
         }
     }
 
