@@ -1015,8 +1015,8 @@ public class ConsoleInteractionHandler : MonoBehaviour
         // items already exist, so no third is added.
         if (actionOverlay.transform.childCount > 2)
         {
-            HUD_ActionOverlayElement uiElement2 = actionOverlay.transform.GetChild(2).GetComponent<HUD_ActionOverlayElement>();
-            if (uiElement2.overrideOrden != null && uiElement2.overrideOrden.m_Verbo == TOrdenUsuario.Verbo.Val.V_TIRA_MUERTO_A_POS)
+            HUD_ActionOverlayElement firstSpawnedElement = actionOverlay.transform.GetChild(2).GetComponent<HUD_ActionOverlayElement>();
+            if (firstSpawnedElement.overrideOrden != null && firstSpawnedElement.overrideOrden.m_Verbo == TOrdenUsuario.Verbo.Val.V_TIRA_MUERTO_A_POS)
                 return;
             if (actionOverlay.transform.childCount == 4)
                 return;
