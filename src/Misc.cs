@@ -81,30 +81,30 @@ public partial class Misc
 		{
 			distm = 1f;
 		}
-		TVector3 tvector2;
-		tvector2 = default(TVector3);
-		tvector2.x = coordInicial.x + distm * vParedX;
-		tvector2.y = coordInicial.y + distm * vParedY;
+		TVector3 posPie;
+		posPie = default(TVector3);
+		posPie.x = coordInicial.x + distm * vParedX;
+		posPie.y = coordInicial.y + distm * vParedY;
 		// The foot point is pulled toward the sector's centroid before the floor height is
 		// sampled, so the trace starts inside the sector rather than exactly on its border.
-		DefsMotores.TiraHaciaCentroide(ref tvector2, _pPared.pSector);
-		tvector2.z = _pPared.pSector.GetAltura(tvector2.x, tvector2.y);
-		TVector2 tvector3;
-		tvector3 = default(TVector2);
+		DefsMotores.TiraHaciaCentroide(ref posPie, _pPared.pSector);
+		posPie.z = _pPared.pSector.GetAltura(posPie.x, posPie.y);
+		TVector2 vDesplazamiento;
+		vDesplazamiento = default(TVector2);
 		// (-dy, dx) is the wall direction turned 90 degrees left. Which side of the wall this
 		// points to depends on the winding of the wall's corners.
-		tvector3.x = -vParedY;
-		tvector3.y = vParedX;
-		GlobalMembers.NormalizeVector(ref tvector3);
+		vDesplazamiento.x = -vParedY;
+		vDesplazamiento.y = vParedX;
+		GlobalMembers.NormalizeVector(ref vDesplazamiento);
 		// After normalising, the offset is exactly _fDist long, whatever the wall length. For
 		// example, a wall from (0,0) to (10,0) gives an offset of (0,_fDist).
-		GlobalMembers.ScaleVector(ref tvector3, tvector3, _fDist);
-		_vDestPos.x = tvector2.x + tvector3.x;
-		_vDestPos.y = tvector2.y + tvector3.y;
-		_vDestPos.z = tvector2.z;
+		GlobalMembers.ScaleVector(ref vDesplazamiento, vDesplazamiento, _fDist);
+		_vDestPos.x = posPie.x + vDesplazamiento.x;
+		_vDestPos.y = posPie.y + vDesplazamiento.y;
+		_vDestPos.z = posPie.z;
 		// The trace may shorten _vDestPos to where movement for this mobility type stops. The
 		// sector it ends in is written to _ppDestSec, and that sector decides the result.
-		_pPared.pSector.GetMapa().TraceLineMoveConMovilidadYEsquivables(tvector2, _vDestPos, _pPared.pSector, _TipoMovilidad, ref _ppDestSec, ref _vDestPos, _pFlagsExtraTest, null);
+		_pPared.pSector.GetMapa().TraceLineMoveConMovilidadYEsquivables(posPie, _vDestPos, _pPared.pSector, _TipoMovilidad, ref _ppDestSec, ref _vDestPos, _pFlagsExtraTest, null);
 		return _ppDestSec != null;
 	}
 
@@ -128,13 +128,13 @@ public partial class Misc
 
 	public static void EncaraHacia(CBicho pBichoAEncarar, CBicho pBichoHacia)
 	{
-		TVector3 vect;
-		vect = default(TVector3);
-		GlobalMembers.SubVector(ref vect, pBichoHacia.GetPos(), pBichoAEncarar.GetPos());
-		TAngulo tangulo;
-		tangulo = default(TAngulo);
-		tangulo.SetFromVector(vect.x, vect.y);
-		pBichoAEncarar.GetMotor().Gira(tangulo);
+		TVector3 vDireccion;
+		vDireccion = default(TVector3);
+		GlobalMembers.SubVector(ref vDireccion, pBichoHacia.GetPos(), pBichoAEncarar.GetPos());
+		TAngulo angDireccion;
+		angDireccion = default(TAngulo);
+		angDireccion.SetFromVector(vDireccion.x, vDireccion.y);
+		pBichoAEncarar.GetMotor().Gira(angDireccion);
 	}
 
 	public static bool SonPosicionesEquivalentes(TDescriptorPosicion DescPos1, TDescriptorPosicion DescPos2)
@@ -171,72 +171,72 @@ public partial class Misc
 
 	public static TDescriptorPosicion CalculaPosRespecto(TDescriptorPosicion DescPos, TAngulo Angulo, float fDistDest, TAngulo AngDest)
 	{
-		TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
-		TVector3 vect;
-		vect = default(TVector3);
+		TDescriptorPosicion descPosResultado = new TDescriptorPosicion();
+		TVector3 vRetroceso;
+		vRetroceso = default(TVector3);
 		// SetSuma changes AngDest, the caller's angle, into the absolute direction.
 		AngDest.SetSuma(AngDest, Angulo);
-		tdescriptorPosicion.Posicion = new TVector3(AngDest.Cos(), AngDest.Sin(), 0f);
-		GlobalMembers.AddScaledVector(ref tdescriptorPosicion.Posicion, DescPos.Posicion, tdescriptorPosicion.Posicion, fDistDest);
+		descPosResultado.Posicion = new TVector3(AngDest.Cos(), AngDest.Sin(), 0f);
+		GlobalMembers.AddScaledVector(ref descPosResultado.Posicion, DescPos.Posicion, descPosResultado.Posicion, fDistDest);
 		CMapa mapa = DescPos.pSector.GetMapa();
 		TSector pSectorRes = null;
 		// When the trace is blocked, the end point is stepped 1 unit back toward the origin so it
 		// does not sit on the obstacle. pSectorRes is still taken from the trace.
-		if (!mapa.TraceLineMove(DescPos.Posicion, tdescriptorPosicion.Posicion, DescPos.pSector, 10f, 10f, ref pSectorRes, ref tdescriptorPosicion.Posicion))
+		if (!mapa.TraceLineMove(DescPos.Posicion, descPosResultado.Posicion, DescPos.pSector, 10f, 10f, ref pSectorRes, ref descPosResultado.Posicion))
 		{
-			GlobalMembers.SubVector(ref vect, tdescriptorPosicion.Posicion, DescPos.Posicion);
-			GlobalMembers.NormalizeVector(ref vect);
-			GlobalMembers.ScaleVector(ref vect, vect, 1f);
-			GlobalMembers.SubVector(ref tdescriptorPosicion.Posicion, tdescriptorPosicion.Posicion, vect);
+			GlobalMembers.SubVector(ref vRetroceso, descPosResultado.Posicion, DescPos.Posicion);
+			GlobalMembers.NormalizeVector(ref vRetroceso);
+			GlobalMembers.ScaleVector(ref vRetroceso, vRetroceso, 1f);
+			GlobalMembers.SubVector(ref descPosResultado.Posicion, descPosResultado.Posicion, vRetroceso);
 		}
-		tdescriptorPosicion.pSector = pSectorRes;
-		return tdescriptorPosicion;
+		descPosResultado.pSector = pSectorRes;
+		return descPosResultado;
 	}
 
 	public static TDescriptorPosicion CalcPosRespectoMasAllaDePunto(TDescriptorPosicion DescPosOrig, TDescriptorPosicion DescPosDest, float fDistMasAlla)
 	{
-		TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
-		TVector3 vect;
-		vect = default(TVector3);
-		GlobalMembers.SubVector(ref vect, DescPosDest.Posicion, DescPosOrig.Posicion);
-		GlobalMembers.NormalizeVector(ref vect);
+		TDescriptorPosicion descPosResultado = new TDescriptorPosicion();
+		TVector3 vDireccion;
+		vDireccion = default(TVector3);
+		GlobalMembers.SubVector(ref vDireccion, DescPosDest.Posicion, DescPosOrig.Posicion);
+		GlobalMembers.NormalizeVector(ref vDireccion);
 		// The point lies fDistMasAlla past the destination, along the line from the origin through
 		// it. If the origin equals the destination, the direction cannot be normalised.
-		GlobalMembers.AddScaledVector(ref tdescriptorPosicion.Posicion, DescPosDest.Posicion, vect, fDistMasAlla);
+		GlobalMembers.AddScaledVector(ref descPosResultado.Posicion, DescPosDest.Posicion, vDireccion, fDistMasAlla);
 		CMapa mapa = DescPosDest.pSector.GetMapa();
 		// When no sector contains the point, the sector above it is tried. The height is snapped
 		// only if one of the two is found.
-		TSector tsector = mapa.FindSector3D(tdescriptorPosicion.Posicion);
-		if (tsector == null)
+		TSector tSectorPunto = mapa.FindSector3D(descPosResultado.Posicion);
+		if (tSectorPunto == null)
 		{
-			tsector = mapa.FindSector3DPorEncima(tdescriptorPosicion.Posicion);
+			tSectorPunto = mapa.FindSector3DPorEncima(descPosResultado.Posicion);
 		}
-		if (tsector != null)
+		if (tSectorPunto != null)
 		{
-			tdescriptorPosicion.Posicion.z = tsector.GetAltura(tdescriptorPosicion.Posicion);
+			descPosResultado.Posicion.z = tSectorPunto.GetAltura(descPosResultado.Posicion);
 		}
-		TSector tsector2 = null;
-		if (!mapa.TraceLineMove(DescPosDest.Posicion, tdescriptorPosicion.Posicion, DescPosDest.pSector, 10f, 10f, ref tsector2, ref tdescriptorPosicion.Posicion))
+		TSector tSectorFinal = null;
+		if (!mapa.TraceLineMove(DescPosDest.Posicion, descPosResultado.Posicion, DescPosDest.pSector, 10f, 10f, ref tSectorFinal, ref descPosResultado.Posicion))
 		{
-			TVector3 vect2;
-			vect2 = default(TVector3);
-			GlobalMembers.SubVector(ref vect2, DescPosDest.Posicion, tdescriptorPosicion.Posicion);
-			GlobalMembers.NormalizeVector(ref vect2);
+			TVector3 vRetroceso;
+			vRetroceso = default(TVector3);
+			GlobalMembers.SubVector(ref vRetroceso, DescPosDest.Posicion, descPosResultado.Posicion);
+			GlobalMembers.NormalizeVector(ref vRetroceso);
 			// The blocked end point is moved 1 unit back toward the destination, and its sector
 			// and height are then looked up again.
-			GlobalMembers.AddScaledVector(ref tdescriptorPosicion.Posicion, tdescriptorPosicion.Posicion, vect2, 1f);
-			tsector2 = mapa.FindSector3D(tdescriptorPosicion.Posicion);
-			if (tsector2 == null)
+			GlobalMembers.AddScaledVector(ref descPosResultado.Posicion, descPosResultado.Posicion, vRetroceso, 1f);
+			tSectorFinal = mapa.FindSector3D(descPosResultado.Posicion);
+			if (tSectorFinal == null)
 			{
-				tsector2 = mapa.FindSector3DPorEncima(tdescriptorPosicion.Posicion);
+				tSectorFinal = mapa.FindSector3DPorEncima(descPosResultado.Posicion);
 			}
-			if (tsector2 != null)
+			if (tSectorFinal != null)
 			{
-				tdescriptorPosicion.Posicion.z = tsector2.GetAltura(tdescriptorPosicion.Posicion);
+				descPosResultado.Posicion.z = tSectorFinal.GetAltura(descPosResultado.Posicion);
 			}
 		}
-		tdescriptorPosicion.pSector = tsector2;
-		return tdescriptorPosicion;
+		descPosResultado.pSector = tSectorFinal;
+		return descPosResultado;
 	}
 
 	/// <summary>
@@ -257,10 +257,10 @@ public partial class Misc
 			else
 			{
 				TSector pSectorRes = null;
-				TVector3 tvector = default(TVector3);
-				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref tvector, TTipoMovilidad.TMOV_ALIADO, 0U))
+				TVector3 posValida = default(TVector3);
+				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref posValida, TTipoMovilidad.TMOV_ALIADO, 0U))
 				{
-					DescPosCalc.Posicion = tvector;
+					DescPosCalc.Posicion = posValida;
 					DescPosCalc.pSector = pSectorRes;
 					result = true;
 				}
@@ -287,10 +287,10 @@ public partial class Misc
 			else
 			{
 				TSector pSectorRes = null;
-				TVector3 tvector = default(TVector3);
-				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref tvector, Movilidad, FlagsMovimiento))
+				TVector3 posValida = default(TVector3);
+				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref posValida, Movilidad, FlagsMovimiento))
 				{
-					DescPosCalc.Posicion = tvector;
+					DescPosCalc.Posicion = posValida;
 					DescPosCalc.pSector = pSectorRes;
 					result = true;
 				}
