@@ -526,7 +526,7 @@ public partial class Misc
 	public static void GestionaCamaraAlTransferir(CBicho pBicho, CBicho pTransfer, bool bDesdeAsomado = false)
 	{
 		TAngulo giroActual = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
+		TAngulo angGiro = Misc.GetGiroVisorActual();
 		TAngulo angulo = pBicho.GetAngulo();
 		bool forzaAnguloCamara = false;
 		TAngulo anguloForzado;
@@ -578,12 +578,12 @@ public partial class Misc
 		{
 			// The camera keeps its angle relative to the transfer: the turn from the transfer's
 			// angle to the new angle is added to the current viewer rotation.
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(giroActual, angulo));
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(giroActual, angulo));
 		}
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
 			bool moving_player_camera = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().Contains(descPosCam.Posicion);
-			Misc.TransicionCamara(descPosCam, pBicho.GetDescPos_INSTANCE(), tangulo, pBicho.GetAngulo(), pTransfer, moving_player_camera, false, forzaAnguloCamara, anguloForzado);
+			Misc.TransicionCamara(descPosCam, pBicho.GetDescPos_INSTANCE(), angGiro, pBicho.GetAngulo(), pTransfer, moving_player_camera, false, forzaAnguloCamara, anguloForzado);
 		}
 	}
 
@@ -618,10 +618,10 @@ public partial class Misc
 
 	public static void GestionaCamaraAlSumergir(CBicho pBicho, TDescriptorPosicion DescPosOrig, TAngulo AngOrig)
 	{
-		TAngulo tangulo = Misc.GetGiroVisorActual();
+		TAngulo angGiro = Misc.GetGiroVisorActual();
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(DescPosOrig, pBicho.GetDescPos_INSTANCE(), tangulo, pBicho.GetAngulo(), null, true, true, false);
+			Misc.TransicionCamara(DescPosOrig, pBicho.GetDescPos_INSTANCE(), angGiro, pBicho.GetAngulo(), null, true, true, false);
 		}
 	}
 
@@ -633,55 +633,55 @@ public partial class Misc
 	public static void GestionaCamaraAlAsomarAVentana(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorVentana()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorVentana()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorVentana(), tangulo, pBicho.GetAnguloMirandoPorVentana(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorVentana(), angGiro, pBicho.GetAnguloMirandoPorVentana(), pTransfer, false, true, false);
 		}
 	}
 
 	public static void GestionaCamaraAlAsomarAPuerta(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorPuerta()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorPuerta()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorPuerta(), tangulo, pBicho.GetAnguloMirandoPorPuerta(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorPuerta(), angGiro, pBicho.GetAnguloMirandoPorPuerta(), pTransfer, false, true, false);
 		}
 	}
 
 	public static void GestionaCamaraAlAsomarAEscala(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorEscala()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorEscala()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorEscala(), tangulo, pBicho.GetAnguloMirandoPorEscala(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorEscala(), angGiro, pBicho.GetAnguloMirandoPorEscala(), pTransfer, false, true, false);
 		}
 	}
 
 	public static void GestionaCamaraAlAsomarAAccesoEscala(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorAccesoEscala()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorAccesoEscala()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorAccesoEscala(), tangulo, pBicho.GetAnguloMirandoPorAccesoEscala(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorAccesoEscala(), angGiro, pBicho.GetAnguloMirandoPorAccesoEscala(), pTransfer, false, true, false);
 		}
 	}
 
 	public static void GestionaCamaraAlAsomarAGancho(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorGancho()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorGancho()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorGancho(), tangulo, pBicho.GetAnguloMirandoPorGancho(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorGancho(), angGiro, pBicho.GetAnguloMirandoPorGancho(), pTransfer, false, true, false);
 		}
 	}
 
@@ -697,9 +697,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo angulo = pBicho.GetAnguloMirandoPorVentana();
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorVentana(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorVentana(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
@@ -713,9 +713,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo anguloDeTransferHermanoDePuerta = Misc.GetAnguloDeTransferHermanoDePuerta(pTransfer);
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(anguloDeTransferHermanoDePuerta, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorPuerta(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(anguloDeTransferHermanoDePuerta, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorPuerta(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
@@ -729,9 +729,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo angulo = pBicho.GetAnguloMirandoPorEscala();
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorEscala(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorEscala(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
@@ -745,9 +745,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo angulo = pBicho.GetAnguloMirandoPorAccesoEscala();
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorAccesoEscala(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorAccesoEscala(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
@@ -761,9 +761,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo angulo = pBicho.GetAnguloMirandoPorGancho();
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorGancho(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorGancho(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
