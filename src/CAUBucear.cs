@@ -215,9 +215,9 @@ public class CAUBucear : CAcUsuario
                 m_iEscenarioABucear = Globals.g_pMundo.CalcEscenarioDestinoBuceo(m_pBicho.GetSector());
                 if (m_iEscenarioABucear != -1)
                 {
-                    TVector3 tVector = m_pBicho.GetPos();
-                    tVector.z = Globals.g_pMundo.GetDescEscenario(m_iEscenarioABucear).GetZSuperficie(m_pBicho.GetSector(), m_pBicho.GetPos());
-                    TSector tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoBucearValido(tVector, m_iEscenarioABucear);
+                    TVector3 posSuperficie = m_pBicho.GetPos();
+                    posSuperficie.z = Globals.g_pMundo.GetDescEscenario(m_iEscenarioABucear).GetZSuperficie(m_pBicho.GetSector(), m_pBicho.GetPos());
+                    TSector tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoBucearValido(posSuperficie, m_iEscenarioABucear);
                     if (tPuntoPenaltyBuceo != null)
                     {
                         pInfoAliado.FlagsPuedo.Set(128u);
@@ -230,8 +230,8 @@ public class CAUBucear : CAcUsuario
                 {
                     // ModoNadarValido takes the position by ref. A copy is passed so the
                     // character's own position is not altered.
-                    TVector3 tVector2 = new TVector3(m_pBicho.GetPos().x, m_pBicho.GetPos().y, m_pBicho.GetPos().z);
-                    TSector tPuntoPenaltyBuceo2 = m_pBicho.GetMotor().ModoNadarValido(ref tVector2, m_iEscenarioANadar);
+                    TVector3 posNadar = new TVector3(m_pBicho.GetPos().x, m_pBicho.GetPos().y, m_pBicho.GetPos().z);
+                    TSector tPuntoPenaltyBuceo2 = m_pBicho.GetMotor().ModoNadarValido(ref posNadar, m_iEscenarioANadar);
                     if (tPuntoPenaltyBuceo2 != null)
                     {
                         pInfoAliado.FlagsPuedo.Set(64u);
@@ -416,8 +416,8 @@ public class CAUBucear : CAcUsuario
         {
             bool bCorriendo = pOrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
             CGestorEstadosLogicos.TEstadoLogico estadoLogicoPasadoMovimiento = m_pComporUsuario.GetEstadoLogicoMasAdecuadoParaMoverse();
-            TVector3 tVector = pOrdenUsuario.u.Pos.Posicion;
-            tVector.z += INCREMENTO_Z;
+            TVector3 posDestino = pOrdenUsuario.u.Pos.Posicion;
+            posDestino.z += INCREMENTO_Z;
             TSector tSector = pOrdenUsuario.u.Pos.pSector;
             // A target in a different scenario than the current one is treated as an order to
             // surface instead.
@@ -430,12 +430,12 @@ public class CAUBucear : CAcUsuario
             // used. If none is found, the order is dropped.
             if (!CSEC.SectorEsValido(pOrdenUsuario.u.Pos.pSector, m_pBicho, TTipoMovilidad.TMOV_ALIADO_BUCEANDO, 0u))
             {
-                if (!CSEC.PuntoValidoMasCercano(tVector, pOrdenUsuario.u.Pos.pSector, m_pBicho, ref tSector, ref tVector, TTipoMovilidad.TMOV_ALIADO_BUCEANDO))
+                if (!CSEC.PuntoValidoMasCercano(posDestino, pOrdenUsuario.u.Pos.pSector, m_pBicho, ref tSector, ref posDestino, TTipoMovilidad.TMOV_ALIADO_BUCEANDO))
                 {
                     IniciaDesactivacion();
                     return;
                 }
-                if (m_pComporUsuario.VeteAPunto(tVector, tSector, bCorriendo, estadoLogicoPasadoMovimiento) == 0)
+                if (m_pComporUsuario.VeteAPunto(posDestino, tSector, bCorriendo, estadoLogicoPasadoMovimiento) == 0)
                 {
                     m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
                     m_uEstado = TEstado.BUCEANDO_A_PUNTO;
@@ -446,7 +446,7 @@ public class CAUBucear : CAcUsuario
                     IniciaDesactivacion();
                 }
             }
-            else if (m_pComporUsuario.VeteAPunto(tVector, pOrdenUsuario.u.Pos.pSector, bCorriendo, estadoLogicoPasadoMovimiento) == 0)
+            else if (m_pComporUsuario.VeteAPunto(posDestino, pOrdenUsuario.u.Pos.pSector, bCorriendo, estadoLogicoPasadoMovimiento) == 0)
             {
                 m_pComporUsuario.ActivaIniciativaPropia(bActiva: true);
                 m_uEstado = TEstado.BUCEANDO_A_PUNTO;
@@ -555,9 +555,9 @@ public class CAUBucear : CAcUsuario
         m_bAvanzandoPorPad = false;
         if (m_iEscenarioABucear != -1)
         {
-            TVector3 tVector = m_pBicho.GetPos();
-            tVector.z = Globals.g_pMundo.GetDescEscenario(m_iEscenarioABucear).GetZSuperficie(m_pBicho.GetSector(), m_pBicho.GetPos());
-            TSector tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoBucearValido(tVector, m_iEscenarioABucear);
+            TVector3 posSuperficie = m_pBicho.GetPos();
+            posSuperficie.z = Globals.g_pMundo.GetDescEscenario(m_iEscenarioABucear).GetZSuperficie(m_pBicho.GetSector(), m_pBicho.GetPos());
+            TSector tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoBucearValido(posSuperficie, m_iEscenarioABucear);
             if (tPuntoPenaltyBuceo != null)
             {
                 // The current scenario is remembered as the one to swim back to.
@@ -566,7 +566,7 @@ public class CAUBucear : CAcUsuario
                 // for the camera transition.
                 TAngulo angulo = m_pBicho.GetAngulo();
                 TDescriptorPosicion pDescPos_INSTANCE = m_pBicho.GetDescPos_INSTANCE();
-                m_pBicho.GetMotor().SetModoBucear(tVector, m_iEscenarioABucear, 0f);
+                m_pBicho.GetMotor().SetModoBucear(posSuperficie, m_iEscenarioABucear, 0f);
                 Misc.GestionaCamaraAlSumergir(m_pBicho, pDescPos_INSTANCE, angulo);
                 m_pComporUsuario.EmpiezaABucear();
                 // Return values are discarded.
@@ -586,8 +586,8 @@ public class CAUBucear : CAcUsuario
         if (m_iEscenarioANadar != -1)
         {
             // Copy passed by ref so ModoNadarValido cannot change the character's position.
-            TVector3 tVector = new TVector3(m_pBicho.GetPos().x, m_pBicho.GetPos().y, m_pBicho.GetPos().z);
-            TSector tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoNadarValido(ref tVector, m_iEscenarioANadar);
+            TVector3 posNadar = new TVector3(m_pBicho.GetPos().x, m_pBicho.GetPos().y, m_pBicho.GetPos().z);
+            TSector tPuntoPenaltyBuceo = m_pBicho.GetMotor().ModoNadarValido(ref posNadar, m_iEscenarioANadar);
             // If surfacing is not valid here, the state is left unchanged.
             if (tPuntoPenaltyBuceo != null)
             {

@@ -329,35 +329,35 @@ public class CZonaSelPuertas : CZonaSeleccion
         float maxZ = -9999f;
         for (uint i = 0u; i < 6; i++)
         {
-            TVector3 tVector = _ppoly[i];
-            if (tVector.x > maxX)
+            TVector3 vertice = _ppoly[i];
+            if (vertice.x > maxX)
             {
-                maxX = tVector.x;
+                maxX = vertice.x;
             }
 
-            if (tVector.x < minX)
+            if (vertice.x < minX)
             {
-                minX = tVector.x;
+                minX = vertice.x;
             }
 
-            if (tVector.y > maxY)
+            if (vertice.y > maxY)
             {
-                maxY = tVector.y;
+                maxY = vertice.y;
             }
 
-            if (tVector.y < minY)
+            if (vertice.y < minY)
             {
-                minY = tVector.y;
+                minY = vertice.y;
             }
 
-            if (tVector.z > maxZ)
+            if (vertice.z > maxZ)
             {
-                maxZ = tVector.z;
+                maxZ = vertice.z;
             }
 
-            if (tVector.z < minZ)
+            if (vertice.z < minZ)
             {
-                minZ = tVector.z;
+                minZ = vertice.z;
             }
         }
 

@@ -392,10 +392,10 @@ public class TInfoVentana
 		tvectorCyl.Dist = 0f;
 		tvectorCyl.Ang = TAngulo.c_ZeroAng;
 		tvectorCyl.Altura = 0f;
-		TVector3 tvector;
-		tvector.x = 0f;
-		tvector.y = 0f;
-		tvector.z = 0f;
+		TVector3 posTope;
+		posTope.x = 0f;
+		posTope.y = 0f;
+		posTope.z = 0f;
 		if (pElQueSalta == null)
 		{
 			return;
@@ -406,12 +406,12 @@ public class TInfoVentana
 		pDestAngulo.SetSuma(this.pYo.GetAngulo(), TAngulo.c_180_Ang);
 		pDestPos.x = this.PosEmpiezaSalto.x + pDestAngulo.Cos() * tvectorCyl.Dist;
 		pDestPos.y = this.PosEmpiezaSalto.y + pDestAngulo.Sin() * tvectorCyl.Dist;
-		TPared tpared = null;
+		TPared tParedTope = null;
 		// When the trace from the window to the target is stopped, the point where it stopped is
 		// used instead, so the start point never ends up past a wall.
-		if (!this.pYo.GetSector().GetMapa().TraceLineMove(this.pYo.GetPos(), pDestPos, this.pYo.GetSector(), 0f, 0f, ref pDestSector, ref tvector, ref tpared))
+		if (!this.pYo.GetSector().GetMapa().TraceLineMove(this.pYo.GetPos(), pDestPos, this.pYo.GetSector(), 0f, 0f, ref pDestSector, ref posTope, ref tParedTope))
 		{
-			pDestPos = tvector;
+			pDestPos = posTope;
 		}
 		// Height always comes from the floor of the sector where the trace ended.
 		pDestPos.z = pDestSector.GetAltura(pDestPos);
@@ -423,10 +423,10 @@ public class TInfoVentana
 		tvectorCyl.Dist = 0f;
 		tvectorCyl.Ang = TAngulo.c_ZeroAng;
 		tvectorCyl.Altura = 0f;
-		TVector3 tvector;
-		tvector.x = 0f;
-		tvector.y = 0f;
-		tvector.z = 0f;
+		TVector3 posTope;
+		posTope.x = 0f;
+		posTope.y = 0f;
+		posTope.z = 0f;
 		if (pElQueSalta == null)
 		{
 			return;
@@ -437,10 +437,10 @@ public class TInfoVentana
 		pDestAngulo.SetSuma(this.pYo.GetAngulo(), TAngulo.c_180_Ang);
 		pDestPos.x = this.PosEmpiezaSalto.x - pDestAngulo.Cos() * tvectorCyl.Dist;
 		pDestPos.y = this.PosEmpiezaSalto.y - pDestAngulo.Sin() * tvectorCyl.Dist;
-		TPared tpared = null;
-		if (!this.pYo.GetSector().GetMapa().TraceLineMove(this.pYo.GetPos(), pDestPos, this.pYo.GetSector(), 0f, 0f, ref pDestSector, ref tvector, ref tpared))
+		TPared tParedTope = null;
+		if (!this.pYo.GetSector().GetMapa().TraceLineMove(this.pYo.GetPos(), pDestPos, this.pYo.GetSector(), 0f, 0f, ref pDestSector, ref posTope, ref tParedTope))
 		{
-			pDestPos = tvector;
+			pDestPos = posTope;
 		}
 		pDestPos.z = pDestSector.GetAltura(pDestPos);
 	}
@@ -577,17 +577,17 @@ public class TInfoVentana
 		b.x = 0f;
 		b.y = 0f;
 		_pfachada.GetBaseFachada(ref a, ref b);
-		TVector2 tvector;
-		tvector.x = 0f;
-		tvector.y = 0f;
-		GlobalMembers.SubVector(ref tvector, b, a);
+		TVector2 vSegmento;
+		vSegmento.x = 0f;
+		vSegmento.y = 0f;
+		GlobalMembers.SubVector(ref vSegmento, b, a);
 		float lambda = 0f;
 		float distancia = 0f;
 		// The point is projected onto the facade base line in 2D, keeping its height, and
 		// SeparaPuntoDeFachada then sets the final position from it.
-		Geometry.geom2d_project_point_on_line(v.x, v.y, a.x, a.y, tvector.x, tvector.y, ref lambda, ref distancia);
-		v.x = a.x + lambda * tvector.x;
-		v.y = a.y + lambda * tvector.y;
+		Geometry.geom2d_project_point_on_line(v.x, v.y, a.x, a.y, vSegmento.x, vSegmento.y, ref lambda, ref distancia);
+		v.x = a.x + lambda * vSegmento.x;
+		v.y = a.y + lambda * vSegmento.y;
 		_pfachada.SeparaPuntoDeFachada(v, ref v2);
 		return v2;
 	}
@@ -614,25 +614,25 @@ public class TInfoVentana
 		b.x = 0f;
 		b.y = 0f;
 		_pfachada.GetBaseFachada(ref a, ref b);
-		TVector2 tvector;
-		tvector.x = 0f;
-		tvector.y = 0f;
-		GlobalMembers.SubVector(ref tvector, b, a);
+		TVector2 vSegmento;
+		vSegmento.x = 0f;
+		vSegmento.y = 0f;
+		GlobalMembers.SubVector(ref vSegmento, b, a);
 		float lambda = 0f;
 		float distancia = 0f;
-		Geometry.geom2d_project_point_on_line(v.x, v.y, a.x, a.y, tvector.x, tvector.y, ref lambda, ref distancia);
-		v.x = a.x + lambda * tvector.x;
-		v.y = a.y + lambda * tvector.y;
+		Geometry.geom2d_project_point_on_line(v.x, v.y, a.x, a.y, vSegmento.x, vSegmento.y, ref lambda, ref distancia);
+		v.x = a.x + lambda * vSegmento.x;
+		v.y = a.y + lambda * vSegmento.y;
 		_pfachada.SeparaPuntoDeFachada(v, ref v2);
-		TSector tsector = this.pYo.GetSector().GetMapa().FindSector3D(v2);
-		if (tsector == null)
+		TSector tSectorSalida = this.pYo.GetSector().GetMapa().FindSector3D(v2);
+		if (tSectorSalida == null)
 		{
 			// When no sector contains the point, the sector above it is used instead.
-			tsector = this.pYo.GetSector().GetMapa().FindSector3DPorEncima(v2);
+			tSectorSalida = this.pYo.GetSector().GetMapa().FindSector3DPorEncima(v2);
 		}
-		if (tsector != null)
+		if (tSectorSalida != null)
 		{
-			float altura = tsector.GetAltura(v2);
+			float altura = tSectorSalida.GetAltura(v2);
 			// The floor height is taken only if it lies between the lowered point and the height
 			// of the frame midpoint. For example, with the midpoint at z 100 the lowered z is
 			// 55.71, so a floor at 80 is used and a floor at 120 is ignored.
