@@ -148,9 +148,9 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
                             // the XY plane. For example, a cursor at (110,200) with the hiding
                             // spot at (100,200) gives the vector (10,0).
                             GlobalMembers.SubVector(ref pVector, pDescPosCursor.PosMundo, pos);
-                            TAngulo tangulo = default(TAngulo);
-                            tangulo.SetFromVector(pVector.x, pVector.y);
-                            tordenUsuario.u.Angulo.CopyFrom(tangulo);
+                            TAngulo angDireccion = default(TAngulo);
+                            angDireccion.SetFromVector(pVector.x, pVector.y);
+                            tordenUsuario.u.Angulo.CopyFrom(angDireccion);
                             tordenUsuario.m_Verbo = TOrdenUsuario.Verbo.Val.V_SAL_DEL_ESCONDITE_CON_ANGULO;
                         }
                         else
@@ -308,9 +308,9 @@ public class CCursorFlechaWhiskySimple : CCursorLogicoSimple
                         TVector3 pos = pBichoEscondite.GetPos();
                         TVector3 pVector = default(TVector3);
                         GlobalMembers.SubVector(ref pVector, pDescPosCursor.PosMundo, pos);
-                        TAngulo tangulo = default(TAngulo);
-                        tangulo.SetFromVector(pVector.x, pVector.y);
-                        pOrden.u.Angulo.CopyFrom(tangulo);
+                        TAngulo angDireccion = default(TAngulo);
+                        angDireccion.SetFromVector(pVector.x, pVector.y);
+                        pOrden.u.Angulo.CopyFrom(angDireccion);
                         pOrden.m_Verbo = TOrdenUsuario.Verbo.Val.V_SAL_DEL_ESCONDITE_CON_ANGULO;
                         return;
                     }

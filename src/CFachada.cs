@@ -224,9 +224,9 @@ public class CFachada : ISavRWSerialise
         Transform.MapaAMundo(ref v3MundoMenosZ, vPosMapa, 100f);
         Transform.MapaAMundo(ref v3MundoMasZ, vPosMapa, -100f);
         vSegmentoRectaVertical = new TVector2((v3MundoMasZ.x - v3MundoMenosZ.x), (v3MundoMasZ.y - v3MundoMenosZ.y));
-        TVector2 tvector = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
+        TVector2 vOrigenRecta = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
         GetBaseFachada(ref p1Fachada, ref p2Fachada);
-        UtilGeometry.GEOM_CalculateSegmentLineIntersection(p1Fachada, p2Fachada, tvector, vSegmentoRectaVertical, ref vInterseccion, ref pfLambdaP1P2, ref fLambdaRecta);
+        UtilGeometry.GEOM_CalculateSegmentLineIntersection(p1Fachada, p2Fachada, vOrigenRecta, vSegmentoRectaVertical, ref vInterseccion, ref pfLambdaP1P2, ref fLambdaRecta);
         // A lambda between 0 and 1 means the line crosses the base between its two end points.
         // Anything outside that is off this facade.
         if ((pfLambdaP1P2 >= 0) && (pfLambdaP1P2 <= 1))
@@ -267,7 +267,7 @@ public class CFachada : ISavRWSerialise
             Transform.MapaAMundo(ref v3MundoMenosZ, vPosMapa, 100f);
             Transform.MapaAMundo(ref v3MundoMasZ, vPosMapa, -100f);
             TVector2 vSegmentoRectaVertical = new TVector2((v3MundoMasZ.x - v3MundoMenosZ.x), (v3MundoMasZ.y - v3MundoMenosZ.y));
-            TVector2 tvector = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
+            TVector2 vOrigenRecta = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
             ok = false;
             // The loop only walks roof edges, from point 2 up to point n-1, so a hit on edge uPunto
             // maps to roof index uPunto-2. It stops at the first edge the vertical line crosses.
@@ -279,7 +279,7 @@ public class CFachada : ISavRWSerialise
                 p1Arista.y = v3MundoMenosZ.y;
                 p2Arista.x = v3MundoMasZ.x;
                 p2Arista.y = v3MundoMasZ.y;
-                if (UtilGeometry.GEOM_CalculateSegmentLineIntersection(p1Arista, p2Arista, tvector, vSegmentoRectaVertical, ref vInterseccion, ref pfLambdaP1P2))
+                if (UtilGeometry.GEOM_CalculateSegmentLineIntersection(p1Arista, p2Arista, vOrigenRecta, vSegmentoRectaVertical, ref vInterseccion, ref pfLambdaP1P2))
                 {
                     ok = true;
                     telemtejado = CalcElementoSobreFachadaByArista((uPunto - 2));
@@ -308,7 +308,7 @@ public class CFachada : ISavRWSerialise
             Transform.MapaAMundo(ref v3MundoMenosZ, vPosMapa, 100f);
             Transform.MapaAMundo(ref v3MundoMasZ, vPosMapa, -100f);
             TVector2 vSegmentoRectaVertical = new TVector2((v3MundoMasZ.x - v3MundoMenosZ.x), (v3MundoMasZ.y - v3MundoMenosZ.y));
-            TVector2 tvector = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
+            TVector2 vOrigenRecta = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
             ok = false;
             for (uPunto = 2; !ok && (uPunto < (GetNumPuntos() - 1)); uPunto++)
             {
@@ -316,7 +316,7 @@ public class CFachada : ISavRWSerialise
                 v3MundoMasZ = GetPunto((uPunto + 1));
                 TVector2 p1Arista = new TVector2(v3MundoMenosZ.x, v3MundoMenosZ.y);
                 TVector2 p2Arista = new TVector2(v3MundoMasZ.x, v3MundoMasZ.y);
-                if (UtilGeometry.GEOM_CalculateSegmentLineIntersection(p1Arista, p2Arista, tvector, vSegmentoRectaVertical, ref vInterseccion, ref pfLambdaP1P2))
+                if (UtilGeometry.GEOM_CalculateSegmentLineIntersection(p1Arista, p2Arista, vOrigenRecta, vSegmentoRectaVertical, ref vInterseccion, ref pfLambdaP1P2))
                 {
                     ok = true;
                     telemtejado = CalcElementoSobreFachadaByArista(uPunto - 2);

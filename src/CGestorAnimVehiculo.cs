@@ -1743,7 +1743,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void RunGenerico_Suspension_4Ruedas()
     {
-        TVector2 t_Vector = default(TVector2);
+        TVector2 vAceleracion = default(TVector2);
         float fA = 0f;
         float fB = 0f;
         float fC = 0f;
@@ -1764,12 +1764,12 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         TVector2 t_Velocidad = new TVector2(m_vec3GenericVecVel.x, m_vec3GenericVecVel.y);
         // Acceleration is the velocity change since the last tick. The previous value must be
         // stored right after, or the next tick would see the whole velocity as acceleration.
-        GlobalMembers.SubVector(ref t_Vector, t_Velocidad, m_vec2UltimoVectorVelocidad);
+        GlobalMembers.SubVector(ref vAceleracion, t_Velocidad, m_vec2UltimoVectorVelocidad);
         m_vec2UltimoVectorVelocidad = t_Velocidad;
         m_fUltimaVelTangencial = t_Velocidad.x * c - t_Velocidad.y * s;
         m_fUltimaVelNormal = t_Velocidad.x * s + t_Velocidad.y * c;
-        m_fUltimaAceleracionTangencial = t_Vector.x * c - t_Vector.y * s;
-        m_fUltimaAceleracionNormal = t_Vector.x * s + t_Vector.y * c;
+        m_fUltimaAceleracionTangencial = vAceleracion.x * c - vAceleracion.y * s;
+        m_fUltimaAceleracionNormal = vAceleracion.x * s + vAceleracion.y * c;
         // The points are passed in the order RL, RR, FR, FL, so the averaged triangles run around
         // the quad.
         CalcPlanoAproximadoWillis(t_RLerp, t_RRerp, t_FRerp, t_FLerp, ref fA, ref fB, ref fC);
@@ -1905,7 +1905,7 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void RunGenerico_Suspension_6Ruedas()
     {
-        TVector2 t_Vector = default(TVector2);
+        TVector2 vAceleracion = default(TVector2);
         float fA = 0f;
         float fB = 0f;
         float fC = 0f;
@@ -1918,12 +1918,12 @@ public class CGestorAnimVehiculo : ISavRWSerialise
         CalculaPosDefRuedasCamionJapo(aPosRuedas);
         math.sincos(0f - m_pBicho.GetAngulo().GetRadianes(), out var s, out var c);
         TVector2 t_Velocidad = new TVector2(m_vec3GenericVecVel.x, m_vec3GenericVecVel.y);
-        GlobalMembers.SubVector(ref t_Vector, t_Velocidad, m_vec2UltimoVectorVelocidad);
+        GlobalMembers.SubVector(ref vAceleracion, t_Velocidad, m_vec2UltimoVectorVelocidad);
         m_vec2UltimoVectorVelocidad = t_Velocidad;
         m_fUltimaVelTangencial = t_Velocidad.x * c - t_Velocidad.y * s;
         m_fUltimaVelNormal = t_Velocidad.x * s + t_Velocidad.y * c;
-        m_fUltimaAceleracionTangencial = t_Vector.x * c - t_Vector.y * s;
-        m_fUltimaAceleracionNormal = t_Vector.x * s + t_Vector.y * c;
+        m_fUltimaAceleracionTangencial = vAceleracion.x * c - vAceleracion.y * s;
+        m_fUltimaAceleracionNormal = vAceleracion.x * s + vAceleracion.y * c;
         CalcPlanoAproximadoCamionJapo(aPosRuedas, ref fA, ref fB, ref fC);
         UtilGeometry.GEOM_CalcPlanoAngulos(fA, fB, ref fAlfaRad, ref fBetaRad);
         m_fAPlano = fA;
@@ -2044,17 +2044,17 @@ public class CGestorAnimVehiculo : ISavRWSerialise
     /// </summary>
     private void RunGenerico_Suspension_Agua()
     {
-        TVector2 tVector = default(TVector2);
+        TVector2 vAceleracion = default(TVector2);
         float fAnguloLongitudinal = 0f;
         float fAnguloTransversal = 0f;
         math.sincos(0f - m_pBicho.GetAngulo().GetRadianes(), out var s, out var c);
         TVector2 t_Velocidad = new TVector2(m_vec3GenericVecVel.x, m_vec3GenericVecVel.y);
-        GlobalMembers.SubVector(ref tVector, t_Velocidad, m_vec2UltimoVectorVelocidad);
+        GlobalMembers.SubVector(ref vAceleracion, t_Velocidad, m_vec2UltimoVectorVelocidad);
         m_vec2UltimoVectorVelocidad = t_Velocidad;
         m_fUltimaVelTangencial = t_Velocidad.x * c - t_Velocidad.y * s;
         m_fUltimaVelNormal = t_Velocidad.x * s + t_Velocidad.y * c;
-        m_fUltimaAceleracionTangencial = tVector.x * c - tVector.y * s;
-        m_fUltimaAceleracionNormal = tVector.x * s + tVector.y * c;
+        m_fUltimaAceleracionTangencial = vAceleracion.x * c - vAceleracion.y * s;
+        m_fUltimaAceleracionNormal = vAceleracion.x * s + vAceleracion.y * c;
         fAnguloLongitudinal = m_fUltimaAceleracionTangencial * m_fFactorLongitudinal;
         fAnguloTransversal = m_fUltimaAceleracionNormal * (0f - m_fFactorTransversal);
         if (fAnguloLongitudinal > m_fMaxAnguloLongitudinal)
@@ -2652,11 +2652,11 @@ public class CGestorAnimVehiculo : ISavRWSerialise
             // Finally, the seat is rotated by the vehicle heading into world-aligned XY. The
             // chassis lift is added to Z.
             math.sincos(fAnguloBicho, out s, out c);
-            TVector3 tVector = TVector3.Zero;
-            tVector.x = fGiradoX * c - fGiradoY * s;
-            tVector.y = fGiradoX * s + fGiradoY * c;
-            tVector.z = fGiradoZ + m_fCurrAlturaChasis - m_fAlturaChasisDefecto;
-            tPasajero.pBicho.GetAbiInstance().SetLocalOffset(tVector);
+            TVector3 offsetLocal = TVector3.Zero;
+            offsetLocal.x = fGiradoX * c - fGiradoY * s;
+            offsetLocal.y = fGiradoX * s + fGiradoY * c;
+            offsetLocal.z = fGiradoZ + m_fCurrAlturaChasis - m_fAlturaChasisDefecto;
+            tPasajero.pBicho.GetAbiInstance().SetLocalOffset(offsetLocal);
             TAngulo pOut = new TAngulo();
             // The passenger faces the seat's angle relative to the cabin plus the vehicle heading.
             pOut.SetSuma(pPosAnguloEnHabitaculoIn, m_pBicho.GetAngulo());

@@ -29,21 +29,21 @@ public class CGestorPuntosHuidaDisimulo
 			for (int i = 0; i < pMsbListaPuntos.GetNumIndexed(); i++)
 			{
 				CMsb cMsbPunto = pMsbListaPuntos.GetByIndex(i);
-				TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
-				tdescriptorPosicion.Posicion = TVector3.Zero;
-				tdescriptorPosicion.pSector = null;
+				TDescriptorPosicion descPosPunto = new TDescriptorPosicion();
+				descPosPunto.Posicion = TVector3.Zero;
+				descPosPunto.pSector = null;
 				if (cMsbPunto != null)
 				{
-					cMsbPunto.FindKeyedVector3("XYZ", ref tdescriptorPosicion.Posicion);
+					cMsbPunto.FindKeyedVector3("XYZ", ref descPosPunto.Posicion);
 					// With no ESC scenario name the point keeps a null sector and only its XYZ
 					// position.
 					string text = cMsbPunto.FindKeyedStr("ESC", "");
 					if (text.Length > 0)
 					{
 						int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(text);
-						tdescriptorPosicion.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(idEscenarioMundoVisualByName).FindSector3D(tdescriptorPosicion.Posicion);
+						descPosPunto.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(idEscenarioMundoVisualByName).FindSector3D(descPosPunto.Posicion);
 					}
-					this.m_ListaPuntosHuida.Inserta(tdescriptorPosicion);
+					this.m_ListaPuntosHuida.Inserta(descPosPunto);
 				}
 			}
 		}
