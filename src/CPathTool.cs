@@ -1308,16 +1308,16 @@ public class CPathTool : ISavRWSerialise
 		float fMinLen = float.MaxValue;
 		uint iMin = 0u;
 		uint iActual = 0u;
-		for (LinkedListNode<CGeometricPath> linkedListNode = m_ListOfGeometricPaths.realList.First; linkedListNode != null; linkedListNode = linkedListNode.Next)
+		for (LinkedListNode<CGeometricPath> nodo = m_ListOfGeometricPaths.realList.First; nodo != null; nodo = nodo.Next)
 		{
-			CGeometricPath value = linkedListNode.Value;
-			if (value != null)
+			CGeometricPath camino = nodo.Value;
+			if (camino != null)
 			{
-				float fLen = value.CalcLen();
+				float fLen = camino.CalcLen();
 				if (fLen < fMinLen)
 				{
 					fMinLen = fLen;
-					result = value;
+					result = camino;
 					iMin = iActual;
 				}
 			}

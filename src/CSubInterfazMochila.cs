@@ -3499,8 +3499,8 @@ public class CSubInterfazMochila : CSubInterfaz
 		while (!M_CItemSimple_Iterator.IsAtEnd)
 		{
 			CItemSimple cItemSimple = M_CItemSimple_Iterator;
-			IdItemSimple.Val value = cItemSimple.GetIdItem();
-			_pRW.savType((byte)value);
+			IdItemSimple.Val idItem = cItemSimple.GetIdItem();
+			_pRW.savType((byte)idItem);
 			cItemSimple.Serialise(_pRW);
 			M_CItemSimple_Iterator++;
 		}
@@ -3550,8 +3550,8 @@ public class CSubInterfazMochila : CSubInterfaz
 			_pRW.savType(hayItemActivo);
 			if (hayItemActivo)
 			{
-				IdItemSimple.Val value = m_pItemSubInterfazActivo.GetIdItem();
-				_pRW.savType((byte)value);
+				IdItemSimple.Val idItem = m_pItemSubInterfazActivo.GetIdItem();
+				_pRW.savType((byte)idItem);
 			}
 		}
 		else
