@@ -15,12 +15,12 @@ public class CAreaLinea : CArea
 	}
 
 	/// <summary>
-	/// Returns 0 when the base area initialised, otherwise 1; num is never set, so the cleanup
+	/// Returns 0 when the base area initialised, otherwise 1; result is never set, so the cleanup
 	/// branch below does not run.
 	/// </summary>
 	public int Init(int iEscenario, CLineaColision pLinea)
 	{
-		int num = 0;
+		int result = 0;
 		// Ending first lets Init be called again on a live area without leaking the previous
 		// state.
 		End();
@@ -30,7 +30,7 @@ public class CAreaLinea : CArea
 			m_pLineaColision = pLinea;
 		}
 		m_TipoArea = TipoArea.TIPOAREA_LINEACOLISION;
-		if (num != 0)
+		if (result != 0)
 		{
 			LiberaVars();
 			base.End();
@@ -63,35 +63,35 @@ public class CAreaLinea : CArea
 		// for the intersection.
 		Transform.MapaAMundo(ref pNewPos, vPosMapa, 100f);
 		Transform.MapaAMundo(ref pNewPos2, vPosMapa, -100f);
-		TVector2 tVector = new TVector2(m_pLineaColision.GetPosF().x - m_pLineaColision.GetPosI().x, m_pLineaColision.GetPosF().y - m_pLineaColision.GetPosI().y);
+		TVector2 vLinea = new TVector2(m_pLineaColision.GetPosF().x - m_pLineaColision.GetPosI().x, m_pLineaColision.GetPosF().y - m_pLineaColision.GetPosI().y);
 		TVector3 pSrc = default(TVector3);
 		pSrc.x = m_pLineaColision.GetPosF().x - m_pLineaColision.GetPosI().x;
 		pSrc.y = m_pLineaColision.GetPosF().y - m_pLineaColision.GetPosI().y;
 		pSrc.z = m_pLineaColision.GetPosF().z - m_pLineaColision.GetPosI().z;
-		TVector2 tVector2 = default(TVector2);
-		MapaDefs.HallaNormal(ref tVector2, tVector);
+		TVector2 vNormal = default(TVector2);
+		MapaDefs.HallaNormal(ref vNormal, vLinea);
 		TVector2 vSrc = default(TVector2);
-		Transform.GirarEnMundo(ref vSrc, tVector2);
-		TVector2 tVector3 = default(TVector2);
-		tVector3.x = pNewPos2.x - pNewPos.x;
-		tVector3.y = pNewPos2.y - pNewPos.y;
-		TVector3 tVector4 = default(TVector3);
+		Transform.GirarEnMundo(ref vSrc, vNormal);
+		TVector2 vRayo = default(TVector2);
+		vRayo.x = pNewPos2.x - pNewPos.x;
+		vRayo.y = pNewPos2.y - pNewPos.y;
+		TVector3 posPunto = default(TVector3);
 		// Cross product of ray and line directions; zero means the ray runs parallel to the line.
-		float num = tVector3.y * tVector.x - tVector3.x * tVector.y;
-		float num2 = m_pLineaColision.GetPosI().x - pNewPos.x;
-		float num3 = m_pLineaColision.GetPosI().y - pNewPos.y;
-		float num4 = tVector3.x * num3 - tVector3.y * num2;
+		float denominador = vRayo.y * vLinea.x - vRayo.x * vLinea.y;
+		float distX = m_pLineaColision.GetPosI().x - pNewPos.x;
+		float distY = m_pLineaColision.GetPosI().y - pNewPos.y;
+		float numerador = vRayo.x * distY - vRayo.y * distX;
 		// Guarding the division avoids overflow or a divide by zero when the ray is near parallel;
 		// the midpoint 0.5 is used instead.
-		float num5 = ((Math.Abs(num4) < 3.402823E+38 * Math.Abs(num)) ? (num4 / num) : 0.5f);
+		float lambda = ((Math.Abs(numerador) < 3.402823E+38 * Math.Abs(denominador)) ? (numerador / denominador) : 0.5f);
 		TVector3 pDest = default(TVector3);
 		// Parameters outside 0..1 are clamped to the nearer endpoint, so the result always lies on
 		// the segment.
-		if (num5 >= 0f && num5 <= 1f)
+		if (lambda >= 0f && lambda <= 1f)
 		{
-			GlobalMembers.AddScaledVector(ref pDest, m_pLineaColision.GetPosI(), pSrc, num5);
+			GlobalMembers.AddScaledVector(ref pDest, m_pLineaColision.GetPosI(), pSrc, lambda);
 		}
-		else if (num5 < 0f)
+		else if (lambda < 0f)
 		{
 			pDest = m_pLineaColision.GetPosI();
 		}
@@ -99,13 +99,13 @@ public class CAreaLinea : CArea
 		{
 			pDest = m_pLineaColision.GetPosF();
 		}
-		tVector4.x = pDest.x;
-		tVector4.y = pDest.y;
+		posPunto.x = pDest.x;
+		posPunto.y = pDest.y;
 		// Height is interpolated with the unclamped parameter, so beyond an endpoint z can fall
 		// outside the endpoint heights.
-		tVector4.z = m_pLineaColision.GetPosI().z + (m_pLineaColision.GetPosF().z - m_pLineaColision.GetPosI().z) * num5;
-		pPosSuperior = tVector4;
-		pPosInferior = tVector4;
+		posPunto.z = m_pLineaColision.GetPosI().z + (m_pLineaColision.GetPosF().z - m_pLineaColision.GetPosI().z) * lambda;
+		pPosSuperior = posPunto;
+		pPosInferior = posPunto;
 		ppSectorSuperior = Globals.g_pMundo.GetMundoSectores().GetMapa(m_iEscenario).FindSector3D(pPosSuperior);
 		ppSectorInferior = Globals.g_pMundo.GetMundoSectores().GetMapa(m_iEscenario).FindSector3D(pPosInferior);
 	}
@@ -169,25 +169,25 @@ public class CAreaLinea : CArea
 		newPos.x += pOut.x * 8f;
 		newPos.y += pOut.y * 8f;
 		poly.SetVertex(3u, new TVector2(newPos.x, newPos.y));
-		for (uint num = 0u; num < poly.GetNVertices(); num++)
+		for (uint i = 0u; i < poly.GetNVertices(); i++)
 		{
 			TVector2 destPointPos = default(TVector2);
 			// Vertices 0 and 1 were built from the start point and 2 and 3 from the end point, so
 			// each takes that end's height.
-			if (num < 2)
+			if (i < 2)
 			{
-				newPos.x = poly.GetVertex(num).x;
-				newPos.y = poly.GetVertex(num).y;
+				newPos.x = poly.GetVertex(i).x;
+				newPos.y = poly.GetVertex(i).y;
 				newPos.z = m_pLineaColision.GetPosI().z;
 			}
 			else
 			{
-				newPos.x = poly.GetVertex(num).x;
-				newPos.y = poly.GetVertex(num).y;
+				newPos.x = poly.GetVertex(i).x;
+				newPos.y = poly.GetVertex(i).y;
 				newPos.z = m_pLineaColision.GetPosF().z;
 			}
 			pTrans.MundoAMapa(ref destPointPos, newPos);
-			poly.SetVertex(num, destPointPos);
+			poly.SetVertex(i, destPointPos);
 		}
 	}
 
@@ -220,21 +220,21 @@ public class CAreaLinea : CArea
 
 	public override int Serialise(ISavRW _pRW)
 	{
-		int num = 0;
+		int result = 0;
 		// Clearing before a read ensures that fields absent from the save do not keep stale
 		// values.
 		if (_pRW.IsReading())
 		{
 			BorraVars();
 		}
-		num = base.Serialise(_pRW);
+		result = base.Serialise(_pRW);
 		// Own fields are read or written only when the base area is valid and its serialisation
 		// succeeded, keeping the stream in step.
-		if (IsOk() && num == 0)
+		if (IsOk() && result == 0)
 		{
 			m_bSeleccionable = _pRW.savType(m_bSeleccionable);
 			m_pLineaColision = _pRW.savPtr(m_pLineaColision);
 		}
-		return num;
+		return result;
 	}
 }

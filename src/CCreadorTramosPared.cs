@@ -135,11 +135,11 @@ public class CCreadorTramosPared
 		// Wall visit marks say whether a wall already has a TParedAfectada entry this tick; they
 		// must be cleared before any lambda is added.
 		ResetVisitaParedesMapas();
-		CBicho[] m_paElementos = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.m_paElementos;
+		CBicho[] aBichos = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.m_paElementos;
 		int i = 0;
-		for (int num = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.Cuenta(); i < num; i++)
+		for (int count = m_CjtoBichos_TemporalEnFuncion_RecalculaTramos.Cuenta(); i < count; i++)
 		{
-			CBicho cBicho = m_paElementos[i];
+			CBicho cBicho = aBichos[i];
 			// Flag bit 32 of the list state gates which creatures get new stretches; creatures
 			// without it are still used to expand the affected set but cut no walls.
 			if (cBicho != null && (cBicho.GetEstadoListas().GetFlags() & 32u) != 0)
@@ -154,11 +154,11 @@ public class CCreadorTramosPared
 				cBicho.SetTramoUbicacion(cBicho.GetPos(), cBicho.GetAngulo());
 			}
 		}
-		TVolColEspecial[] m_paElementos2 = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.m_paElementos;
+		TVolColEspecial[] aVolEsp = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.m_paElementos;
 		int j = 0;
-		for (int num2 = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.Cuenta(); j < num2; j++)
+		for (int count = m_CjtoVolEsp_TemporalEnFuncion_RecalculaTramos.Cuenta(); j < count; j++)
 		{
-			TVolColEspecial tVolColEspecial = m_paElementos2[j];
+			TVolColEspecial tVolColEspecial = aVolEsp[j];
 			if (tVolColEspecial != null && tVolColEspecial.EsEsquivable())
 			{
 				m_EsquivableActual.Init(tVolColEspecial);
@@ -177,18 +177,18 @@ public class CCreadorTramosPared
 				}
 			}
 		}
-		TParedAfectada[] m_paElementos3 = m_pParedesAfectadas.m_paElementos;
+		TParedAfectada[] aParedesAfectadas = m_pParedesAfectadas.m_paElementos;
 		int k = 0;
-		for (int num3 = m_pParedesAfectadas.Cuenta(); k < num3; k++)
+		for (int count = m_pParedesAfectadas.Cuenta(); k < count; k++)
 		{
-			TParedAfectada pParedAfectada = m_paElementos3[k];
+			TParedAfectada pParedAfectada = aParedesAfectadas[k];
 			CalculaTramosPared(pParedAfectada);
 		}
-		TSector[] m_paElementos4 = m_SectoresARecalcularEsteTick.m_paElementos;
+		TSector[] aSectores = m_SectoresARecalcularEsteTick.m_paElementos;
 		int l = 0;
-		for (int num4 = m_SectoresARecalcularEsteTick.Cuenta(); l < num4; l++)
+		for (int count = m_SectoresARecalcularEsteTick.Cuenta(); l < count; l++)
 		{
-			TSector tSector = m_paElementos4[l];
+			TSector tSector = aSectores[l];
 			if (tSector != null)
 			{
 				AgrupaTramosConectables(tSector);
@@ -260,59 +260,59 @@ public class CCreadorTramosPared
 		// A new visit number lets creatures and volumes be marked once per call without clearing
 		// marks on each of them.
 		m_uNumVisita++;
-		CDynamicSet<CBicho> cDynamicSet = m_BichosImplicados1;
-		CDynamicSet<CBicho> cDynamicSet2 = m_BichosImplicados2;
-		CDynamicSet<TVolColEspecial> cDynamicSet3 = m_VolEspImplicados1;
-		CDynamicSet<TVolColEspecial> cDynamicSet4 = m_VolEspImplicados2;
-		ObtieneBichosInicialesARecalcular(cDynamicSet2, cDynamicSet4);
-		if (cDynamicSet2.Cuenta() <= 0 && cDynamicSet4.Cuenta() <= 0)
+		CDynamicSet<CBicho> bichosPrevios = m_BichosImplicados1;
+		CDynamicSet<CBicho> bichosNuevos = m_BichosImplicados2;
+		CDynamicSet<TVolColEspecial> volEspPrevios = m_VolEspImplicados1;
+		CDynamicSet<TVolColEspecial> volEspNuevos = m_VolEspImplicados2;
+		ObtieneBichosInicialesARecalcular(bichosNuevos, volEspNuevos);
+		if (bichosNuevos.Cuenta() <= 0 && volEspNuevos.Cuenta() <= 0)
 		{
 			return;
 		}
 		Globals.g_pMundo.GetMundoSectores().GetMapa(0).ResetVisitaSectores();
-		TrasvasaBichos(pCjtoBichos, cDynamicSet2);
-		TrasvasaVolEsp(pCjtoVolEsp, cDynamicSet4);
+		TrasvasaBichos(pCjtoBichos, bichosNuevos);
+		TrasvasaVolEsp(pCjtoVolEsp, volEspNuevos);
 		// Double buffering: after the swap the first set holds the dodgeables found last round and
 		// the second receives the new ones; the loop ends when a round finds none.
 		do
 		{
-			GlobalMembers.Swap(ref cDynamicSet, ref cDynamicSet2);
-			GlobalMembers.Swap(ref cDynamicSet3, ref cDynamicSet4);
-			ExpandeBichos(cDynamicSet, cDynamicSet2, cDynamicSet4);
-			ExpandeVolumenesEspeciales(cDynamicSet3, cDynamicSet4, cDynamicSet2);
-			TrasvasaBichos(pCjtoBichos, cDynamicSet2);
-			cDynamicSet.Vacia();
-			TrasvasaVolEsp(pCjtoVolEsp, cDynamicSet4);
-			cDynamicSet3.Vacia();
+			GlobalMembers.Swap(ref bichosPrevios, ref bichosNuevos);
+			GlobalMembers.Swap(ref volEspPrevios, ref volEspNuevos);
+			ExpandeBichos(bichosPrevios, bichosNuevos, volEspNuevos);
+			ExpandeVolumenesEspeciales(volEspPrevios, volEspNuevos, bichosNuevos);
+			TrasvasaBichos(pCjtoBichos, bichosNuevos);
+			bichosPrevios.Vacia();
+			TrasvasaVolEsp(pCjtoVolEsp, volEspNuevos);
+			volEspPrevios.Vacia();
 		}
-		while (!(cDynamicSet2.Cuenta() <= 0 && cDynamicSet4.Cuenta() <= 0));
-		CBicho[] m_paElementos = pCjtoBichos.m_paElementos;
+		while (!(bichosNuevos.Cuenta() <= 0 && volEspNuevos.Cuenta() <= 0));
+		CBicho[] aBichos = pCjtoBichos.m_paElementos;
 		int i = 0;
-		for (int num = pCjtoBichos.Cuenta(); i < num; i++)
+		for (int count = pCjtoBichos.Cuenta(); i < count; i++)
 		{
 			// Their trameado sector lists are rebuilt from scratch while the lambdas are
 			// recalculated.
-			m_paElementos[i].GetpListaSectoresTrameados().End();
+			aBichos[i].GetpListaSectoresTrameados().End();
 		}
-		TVolColEspecial[] m_paElementos2 = pCjtoVolEsp.m_paElementos;
+		TVolColEspecial[] aVolEsp = pCjtoVolEsp.m_paElementos;
 		int j = 0;
-		for (int num2 = pCjtoVolEsp.Cuenta(); j < num2; j++)
+		for (int count = pCjtoVolEsp.Cuenta(); j < count; j++)
 		{
-			m_paElementos2[j].SectoresTrameados.End();
+			aVolEsp[j].SectoresTrameados.End();
 		}
 		if (m_pSectoresImplicados.Cuenta() <= 0)
 		{
 			return;
 		}
-		TSector[] m_paElementos3 = m_pSectoresImplicados.m_paElementos;
-		int num3 = m_pSectoresImplicados.Cuenta();
+		TSector[] aSectores = m_pSectoresImplicados.m_paElementos;
+		int numSectores = m_pSectoresImplicados.Cuenta();
 		int k = 0;
 		// Visited sectors are destroyed and removed by index without advancing k, because
 		// RemoveIndex moves another element into slot k; unvisited sectors keep their stretches. A
 		// null entry is also removed.
-		while (k < num3)
+		while (k < numSectores)
 		{
-			TSector tSector = m_paElementos3[k];
+			TSector tSector = aSectores[k];
 			if (tSector != null && !tSector.EstaVisitado())
 			{
 				k++;
@@ -320,17 +320,17 @@ public class CCreadorTramosPared
 			}
 			DestruyeTramosSector(tSector);
 			m_pSectoresImplicados.RemoveIndex(k, false);
-			num3--;
+			numSectores--;
 		}
 	}
 
 	private void DestruyeTramosActuales()
 	{
-		TSector[] m_paElementos = m_pSectoresImplicados.m_paElementos;
+		TSector[] aSectores = m_pSectoresImplicados.m_paElementos;
 		int i = 0;
-		for (int num = m_pSectoresImplicados.Cuenta(); i < num; i++)
+		for (int count = m_pSectoresImplicados.Cuenta(); i < count; i++)
 		{
-			TSector pSector = m_paElementos[i];
+			TSector pSector = aSectores[i];
 			DestruyeTramosSector(pSector);
 		}
 		m_pSectoresImplicados.Vacia();
@@ -346,22 +346,22 @@ public class CCreadorTramosPared
 
 	private void TrasvasaBichos(CDynamicSet<CBicho> pBichosDestination, CDynamicSet<CBicho> pBichosSource)
 	{
-		CBicho[] m_paElementos = pBichosSource.m_paElementos;
+		CBicho[] aBichos = pBichosSource.m_paElementos;
 		int i = 0;
-		for (int num = pBichosSource.Cuenta(); i < num; i++)
+		for (int count = pBichosSource.Cuenta(); i < count; i++)
 		{
-			CBicho cBicho = m_paElementos[i];
+			CBicho cBicho = aBichos[i];
 			pBichosDestination.Inserta(cBicho);
 		}
 	}
 
 	private void TrasvasaVolEsp(CDynamicSet<TVolColEspecial> pVolEspDestination, CDynamicSet<TVolColEspecial> pVolEspSource)
 	{
-		TVolColEspecial[] m_paElementos = pVolEspSource.m_paElementos;
+		TVolColEspecial[] aVolEsp = pVolEspSource.m_paElementos;
 		int i = 0;
-		for (int num = pVolEspSource.Cuenta(); i < num; i++)
+		for (int count = pVolEspSource.Cuenta(); i < count; i++)
 		{
-			TVolColEspecial pElem = m_paElementos[i];
+			TVolColEspecial pElem = aVolEsp[i];
 			pVolEspDestination.Inserta(pElem);
 		}
 	}
@@ -373,9 +373,9 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void DetectaSectoresTotalmenteEclipsados(TSector pSector, CPolygonRegion2 pPoly, CDynamicSet<TSector> pPresuntosEclipsados)
 	{
-		for (uint num = 0u; num < pSector.GetNumParedes(); num++)
+		for (uint i = 0u; i < pSector.GetNumParedes(); i++)
 		{
-			TPared tPared = pSector.GetPared(num);
+			TPared tPared = pSector.GetPared(i);
 			if (pPoly.IsInside(tPared.GetCoordInicial()) && pPoly.IsInside(tPared.GetCoordFinal()))
 			{
 				if (tPared.pConjuntoTramosPasables == null)
@@ -464,30 +464,30 @@ public class CCreadorTramosPared
 		TVector2 pPos2 = cPolygonRegion.GetEdge(cPolygonRegion.GetNEdges() - 1).vPos;
 		TVector3 posicionCercana = _tvol.GetPosicionCercana();
 		TSector tSector = cMapa.FindSectorDirec(posicionCercana, pPos2, sector);
-		bool flag = tSector != null;
+		bool haySectorPrevio = tSector != null;
 		if (m_EsquivableActual.GetBicho() != null && m_EsquivableActual.GetBicho().GetMotor() != null)
 		{
 			// Clears the autotransfer sector first; it is then set again for each autotransfer
 			// sector an edge passes through.
 			m_EsquivableActual.GetBicho().GetMotor().EstasEnSectorAutotransfer(null);
 		}
-		for (uint num = 0u; num < cPolygonRegion.GetNEdges(); num++)
+		for (uint j = 0u; j < cPolygonRegion.GetNEdges(); j++)
 		{
-			TVector2 pPos = cPolygonRegion.GetEdge(num).vPos;
+			TVector2 pPos = cPolygonRegion.GetEdge(j).vPos;
 			TVector2 outValue = default(TVector2);
 			GlobalMembers.SubVector(ref outValue, pPos, pPos2);
 			int iIndexArista;
-			if (num == 0)
+			if (j == 0)
 			{
 				iIndexArista = (int)cPolygonRegion.GetNEdges() - 1;
 			}
 			else
 			{
-				iIndexArista = (int)num - 1;
+				iIndexArista = (int)j - 1;
 			}
 			TSector tSector2 = cMapa.FindSectorDirec(posicionCercana, pPos, sector);
-			bool flag2 = tSector2 != null;
-			if (flag)
+			bool haySector = tSector2 != null;
+			if (haySectorPrevio)
 			{
 				if (tSector.EsAutoTransferVehiculos() && m_EsquivableActual.GetBicho() != null && m_EsquivableActual.GetBicho().GetMotor() != null)
 				{
@@ -517,7 +517,7 @@ public class CCreadorTramosPared
 					CortaAristaConPared(pPos2, outValue, (uint)iIndexArista, m_Tl_CalculaLambdasParedesVolumenPoligonal.GetPared(), bSalida: true);
 				}
 			}
-			else if (flag2)
+			else if (haySector)
 			{
 				if (tSector2.EsAutoTransferVehiculos() && m_EsquivableActual.GetBicho() != null && m_EsquivableActual.GetBicho().GetMotor() != null)
 				{
@@ -547,7 +547,7 @@ public class CCreadorTramosPared
 			}
 			tSector = tSector2;
 			pPos2 = pPos;
-			flag = flag2;
+			haySectorPrevio = haySector;
 		}
 		// The dodgeable's own sector is registered even when no edge lies in it, for example a
 		// polygon entirely inside one sector.
@@ -555,15 +555,15 @@ public class CCreadorTramosPared
 		{
 			ConsideraBichoEsquivableSobreSector(_tvol, _tvol.GetSector());
 		}
-		TSector[] m_paElementos = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.m_paElementos;
+		TSector[] aSectores = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.m_paElementos;
 		int i = 0;
-		for (int num2 = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.Cuenta(); i < num2; i++)
+		for (int count = m_PresuntosEclipsados_CalculaLambdasParedesVolumenPoligonal.Cuenta(); i < count; i++)
 		{
-			TSector tSector3 = m_paElementos[i];
-			if (!tSector3.EstaVisitado())
+			TSector tSectorEclipsado = aSectores[i];
+			if (!tSectorEclipsado.EstaVisitado())
 			{
-				ConsideraBichoEsquivableSobreSector(_tvol, tSector3);
-				tSector3.SetVisitado();
+				ConsideraBichoEsquivableSobreSector(_tvol, tSectorEclipsado);
+				tSectorEclipsado.SetVisitado();
 			}
 		}
 	}
@@ -581,26 +581,26 @@ public class CCreadorTramosPared
 		}
 		CDynamicSet<TSector> cDynamicSet = new CDynamicSet<TSector>(8);
 		float radio = cVolColisionCilindro.GetRadio();
-		float num = radio * radio;
-		TSector[] array = new TSector[20];
-		uint num2 = 0u;
-		uint num3 = 0u;
-		array[num2++] = _tVol.GetSector();
-		while (num3 < num2)
+		float radioCuadrado = radio * radio;
+		TSector[] aPendientes = new TSector[20];
+		uint numEncolados = 0u;
+		uint numVisitados = 0u;
+		aPendientes[numEncolados++] = _tVol.GetSector();
+		while (numVisitados < numEncolados)
 		{
-			TSector tSector = array[num3++];
+			TSector tSector = aPendientes[numVisitados++];
 			if (tSector.EstaVisitado())
 			{
 				continue;
 			}
 			tSector.SetVisitado();
 			ConsideraBichoEsquivableSobreSector(_tVol, tSector);
-			for (uint num4 = 0u; num4 < tSector.GetNumParedes(); num4++)
+			for (uint j = 0u; j < tSector.GetNumParedes(); j++)
 			{
-				TPared tPared = tSector.GetPared(num4);
+				TPared tPared = tSector.GetPared(j);
 				// Same coverage rule as the polygon case: a wall inside the circle gets an empty
 				// stretch set.
-				if (CVolColision.SiPuntoDentroDeCirculo(tPared.GetCoordInicial(), _tVol.GetPosicion(), num) && CVolColision.SiPuntoDentroDeCirculo(tPared.GetCoordFinal(), _tVol.GetPosicion(), num))
+				if (CVolColision.SiPuntoDentroDeCirculo(tPared.GetCoordInicial(), _tVol.GetPosicion(), radioCuadrado) && CVolColision.SiPuntoDentroDeCirculo(tPared.GetCoordFinal(), _tVol.GetPosicion(), radioCuadrado))
 				{
 					if (tPared.pConjuntoTramosPasables == null)
 					{
@@ -627,20 +627,20 @@ public class CCreadorTramosPared
 					{
 						AnadeLambdaVolumen(tPared, px2, bSalida: true);
 					}
-					array[num2++] = tPared.GetOtroSector();
+					aPendientes[numEncolados++] = tPared.GetOtroSector();
 				}
 			}
 		}
-		array = null;
-		TSector[] m_paElementos = cDynamicSet.m_paElementos;
+		aPendientes = null;
+		TSector[] aSectores = cDynamicSet.m_paElementos;
 		int i = 0;
-		for (int num5 = cDynamicSet.Cuenta(); i < num5; i++)
+		for (int count = cDynamicSet.Cuenta(); i < count; i++)
 		{
-			TSector tSector2 = m_paElementos[i];
-			if (!tSector2.EstaVisitado())
+			TSector tSectorCubierto = aSectores[i];
+			if (!tSectorCubierto.EstaVisitado())
 			{
-				ConsideraBichoEsquivableSobreSector(_tVol, tSector2);
-				tSector2.SetVisitado();
+				ConsideraBichoEsquivableSobreSector(_tVol, tSectorCubierto);
+				tSectorCubierto.SetVisitado();
 			}
 		}
 	}
@@ -689,23 +689,23 @@ public class CCreadorTramosPared
 		}
 		if (!pPared.GetGemela().EstaVisitada())
 		{
-			TParedAfectada tParedAfectada2 = new TParedAfectada();
-			tParedAfectada2.pPared = pPared.GetGemela();
-			tParedAfectada2.pConjuntoLambdas = new CDynamicSet<TLambdaPared>(8);
-			m_pParedesAfectadas.Inserta(tParedAfectada2);
+			TParedAfectada tParedAfectadaGemela = new TParedAfectada();
+			tParedAfectadaGemela.pPared = pPared.GetGemela();
+			tParedAfectadaGemela.pConjuntoLambdas = new CDynamicSet<TLambdaPared>(8);
+			m_pParedesAfectadas.Inserta(tParedAfectadaGemela);
 			pPared.GetGemela().SetVisitada();
-			cDynamicSet = tParedAfectada2.pConjuntoLambdas;
+			cDynamicSet = tParedAfectadaGemela.pConjuntoLambdas;
 		}
 		else
 		{
 			cDynamicSet = BuscaTParedAfectada(pPared.GetGemela()).pConjuntoLambdas;
 		}
-		TLambdaPared pElem2 = new TLambdaPared();
-		pElem2.fLambda = 1f - fLambdaCorte;
-		pElem2.bLambdaComienzoTramo = !bSalida;
-		pElem2.EnteResponsable.Init(m_EsquivableActual);
-		pElem2.iIndiceAristaPoly = iAristaPoly;
-		cDynamicSet.Inserta(pElem2);
+		TLambdaPared pLambdaGemela = new TLambdaPared();
+		pLambdaGemela.fLambda = 1f - fLambdaCorte;
+		pLambdaGemela.bLambdaComienzoTramo = !bSalida;
+		pLambdaGemela.EnteResponsable.Init(m_EsquivableActual);
+		pLambdaGemela.iIndiceAristaPoly = iAristaPoly;
+		cDynamicSet.Inserta(pLambdaGemela);
 	}
 
 	/// <summary>
@@ -716,9 +716,9 @@ public class CCreadorTramosPared
 	private void AgrupaTramosConectables(TSector pSector)
 	{
 		uint pGrupoActual = 1u;
-		for (uint num = 0u; num < pSector.GetNumParedes(); num++)
+		for (uint i = 0u; i < pSector.GetNumParedes(); i++)
 		{
-			TPared tPared = pSector.GetPared(num);
+			TPared tPared = pSector.GetPared(i);
 			if (tPared.pConjuntoTramosPasables == null)
 			{
 				tPared.pConjuntoTramosPasables = new CDynamicSet<TTramoPared>(1);
@@ -749,15 +749,15 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void CalculaTramosPared(TParedAfectada ParedAfectada)
 	{
-		int num = 0;
+		int numTramos = 0;
 		TPared pPared = ParedAfectada.pPared;
 		CDynamicSet<TLambdaPared> cDynamicSet = ParedAfectada.pConjuntoLambdas;
 		// The walk below assumes ascending lambda order.
 		SortLambdas(cDynamicSet);
-		int num2 = 0;
+		int iLambda = 0;
 		TLambdaPared tLambdaPared;
-		int num3 = cDynamicSet.Cuenta();
-		if (!cDynamicSet.GetElem(num2).bLambdaComienzoTramo)
+		int numRestantes = cDynamicSet.Cuenta();
+		if (!cDynamicSet.GetElem(iLambda).bLambdaComienzoTramo)
 		{
 			LambdaInicialPared.bLambdaComienzoTramo = true;
 			LambdaInicialPared.fLambda = 0f;
@@ -765,59 +765,59 @@ public class CCreadorTramosPared
 		}
 		else
 		{
-			tLambdaPared = cDynamicSet.GetElem(num2);
-			num2++;
-			num3--;
+			tLambdaPared = cDynamicSet.GetElem(iLambda);
+			iLambda++;
+			numRestantes--;
 		}
-		while (num3 > 0)
+		while (numRestantes > 0)
 		{
 			if (tLambdaPared.bLambdaComienzoTramo)
 			{
-				TTramoPared tTramoPared2 = new TTramoPared();
-				GlobalMembers.AddScaledVector(ref tTramoPared2.PosIni, pPared.GetCoordInicial(), pPared.VecPared, tLambdaPared.fLambda);
-				GlobalMembers.AddScaledVector(ref tTramoPared2.PosFin, pPared.GetCoordInicial(), pPared.VecPared, cDynamicSet.GetElem(num2).fLambda);
-				tTramoPared2.ExtremoInicial.Init(tLambdaPared.EnteResponsable);
-				tTramoPared2.iIndexAristaPolyIni = tLambdaPared.iIndiceAristaPoly;
-				if (tTramoPared2.ExtremoInicial.IsOk() && tTramoPared2.iIndexAristaPolyIni != -1)
+				TTramoPared tTramo = new TTramoPared();
+				GlobalMembers.AddScaledVector(ref tTramo.PosIni, pPared.GetCoordInicial(), pPared.VecPared, tLambdaPared.fLambda);
+				GlobalMembers.AddScaledVector(ref tTramo.PosFin, pPared.GetCoordInicial(), pPared.VecPared, cDynamicSet.GetElem(iLambda).fLambda);
+				tTramo.ExtremoInicial.Init(tLambdaPared.EnteResponsable);
+				tTramo.iIndexAristaPolyIni = tLambdaPared.iIndiceAristaPoly;
+				if (tTramo.ExtremoInicial.IsOk() && tTramo.iIndexAristaPolyIni != -1)
 				{
-					CalcPuntosArista(tTramoPared2.ExtremoInicial, tTramoPared2.iIndexAristaPolyIni, ref tTramoPared2.vec2PuntoInteriorInicio, ref tTramoPared2.vec2PuntoExteriorInicio);
+					CalcPuntosArista(tTramo.ExtremoInicial, tTramo.iIndexAristaPolyIni, ref tTramo.vec2PuntoInteriorInicio, ref tTramo.vec2PuntoExteriorInicio);
 				}
-				tTramoPared2.ExtremoFinal.Init(cDynamicSet.GetElem(num2).EnteResponsable);
-				tTramoPared2.iIndexAristaPolyFin = cDynamicSet.GetElem(num2).iIndiceAristaPoly;
-				if (tTramoPared2.ExtremoFinal.IsOk() && tTramoPared2.iIndexAristaPolyFin != -1)
+				tTramo.ExtremoFinal.Init(cDynamicSet.GetElem(iLambda).EnteResponsable);
+				tTramo.iIndexAristaPolyFin = cDynamicSet.GetElem(iLambda).iIndiceAristaPoly;
+				if (tTramo.ExtremoFinal.IsOk() && tTramo.iIndexAristaPolyFin != -1)
 				{
 					// The outer and inner arguments are swapped compared with the start point,
 					// because the edge is crossed in the opposite direction at a stretch's end.
-					CalcPuntosArista(tTramoPared2.ExtremoFinal, tTramoPared2.iIndexAristaPolyFin, ref tTramoPared2.vec2PuntoExteriorFin, ref tTramoPared2.vec2PuntoInteriorFin);
+					CalcPuntosArista(tTramo.ExtremoFinal, tTramo.iIndexAristaPolyFin, ref tTramo.vec2PuntoExteriorFin, ref tTramo.vec2PuntoInteriorFin);
 				}
-				tTramoPared2.uIdGrupo = 0u;
-				TablaTramosPared[num++] = tTramoPared2;
+				tTramo.uIdGrupo = 0u;
+				TablaTramosPared[numTramos++] = tTramo;
 			}
-			tLambdaPared = cDynamicSet.GetElem(num2);
-			num2++;
-			num3--;
+			tLambdaPared = cDynamicSet.GetElem(iLambda);
+			iLambda++;
+			numRestantes--;
 		}
 		if (tLambdaPared.bLambdaComienzoTramo)
 		{
-			TTramoPared tTramoPared4 = new TTramoPared();
-			GlobalMembers.AddScaledVector(ref tTramoPared4.PosIni, pPared.GetCoordInicial(), pPared.VecPared, tLambdaPared.fLambda);
-			tTramoPared4.PosFin = pPared.GetCoordFinal();
-			tTramoPared4.ExtremoInicial.Init(tLambdaPared.EnteResponsable);
-			tTramoPared4.iIndexAristaPolyIni = tLambdaPared.iIndiceAristaPoly;
-			if (tTramoPared4.ExtremoInicial.IsOk() && tTramoPared4.iIndexAristaPolyIni != -1)
+			TTramoPared tTramoFinal = new TTramoPared();
+			GlobalMembers.AddScaledVector(ref tTramoFinal.PosIni, pPared.GetCoordInicial(), pPared.VecPared, tLambdaPared.fLambda);
+			tTramoFinal.PosFin = pPared.GetCoordFinal();
+			tTramoFinal.ExtremoInicial.Init(tLambdaPared.EnteResponsable);
+			tTramoFinal.iIndexAristaPolyIni = tLambdaPared.iIndiceAristaPoly;
+			if (tTramoFinal.ExtremoInicial.IsOk() && tTramoFinal.iIndexAristaPolyIni != -1)
 			{
-				CalcPuntosArista(tTramoPared4.ExtremoInicial, tTramoPared4.iIndexAristaPolyIni, ref tTramoPared4.vec2PuntoInteriorInicio, ref tTramoPared4.vec2PuntoExteriorInicio);
+				CalcPuntosArista(tTramoFinal.ExtremoInicial, tTramoFinal.iIndexAristaPolyIni, ref tTramoFinal.vec2PuntoInteriorInicio, ref tTramoFinal.vec2PuntoExteriorInicio);
 			}
-			tTramoPared4.ExtremoFinal.Init();
-			tTramoPared4.iIndexAristaPolyFin = -1;
-			tTramoPared4.uIdGrupo = 0u;
-			TablaTramosPared[num++] = tTramoPared4;
+			tTramoFinal.ExtremoFinal.Init();
+			tTramoFinal.iIndexAristaPolyFin = -1;
+			tTramoFinal.uIdGrupo = 0u;
+			TablaTramosPared[numTramos++] = tTramoFinal;
 		}
-		CDynamicSet<TTramoPared> cDynamicSet2 = new CDynamicSet<TTramoPared>(num);
-		pPared.pConjuntoTramosPasables = cDynamicSet2;
-		for (int i = 0; i < num; i++)
+		CDynamicSet<TTramoPared> cjtoTramos = new CDynamicSet<TTramoPared>(numTramos);
+		pPared.pConjuntoTramosPasables = cjtoTramos;
+		for (int i = 0; i < numTramos; i++)
 		{
-			cDynamicSet2.Inserta(TablaTramosPared[i]);
+			cjtoTramos.Inserta(TablaTramosPared[i]);
 		}
 	}
 
@@ -830,49 +830,49 @@ public class CCreadorTramosPared
 	{
 		int piIndiceTramoBusqueda = 0;
 		TPared pPared = pSector.GetParedes()[0];
-		TPared pPared2 = null;
-		for (uint num = 0u; num < pSector.GetNumParedes(); num++)
+		TPared pPrimeraParedConTramos = null;
+		for (uint i = 0u; i < pSector.GetNumParedes(); i++)
 		{
-			if (pPared2 != null)
+			if (pPrimeraParedConTramos != null)
 			{
 				break;
 			}
 			if (pPared.pConjuntoTramosPasables != null && pPared.pConjuntoTramosPasables.Cuenta() > 0)
 			{
-				pPared2 = pPared;
+				pPrimeraParedConTramos = pPared;
 			}
 			pPared = pSector.GetSiguientePared(pPared);
 		}
-		if (pPared2 == null)
+		if (pPrimeraParedConTramos == null)
 		{
 			return;
 		}
-		TPared ppParedBusqueda = pPared2;
-		TTramoPared tTramoPared = BuscaInicioGrupoBicho(ref ppParedBusqueda, ref piIndiceTramoBusqueda, pPared2, piIndiceTramoBusqueda, _tVolEsq);
+		TPared ppParedBusqueda = pPrimeraParedConTramos;
+		TTramoPared tTramoPared = BuscaInicioGrupoBicho(ref ppParedBusqueda, ref piIndiceTramoBusqueda, pPrimeraParedConTramos, piIndiceTramoBusqueda, _tVolEsq);
 		if (tTramoPared == null)
 		{
 			return;
 		}
 		pPared = ppParedBusqueda;
-		int num2 = piIndiceTramoBusqueda;
+		int iTramo = piIndiceTramoBusqueda;
 		do
 		{
 			uint uIdGrupo = tTramoPared.uIdGrupo;
 			tTramoPared.uIdGrupo = puSiguienteGrupo;
-			ObtieneSiguienteParedYTramo(ref pPared, ref num2);
-			while ((pPared != ppParedBusqueda || piIndiceTramoBusqueda != num2) && !tTramoPared.ExtremoFinal.EsIgualQue(_tVolEsq))
+			ObtieneSiguienteParedYTramo(ref pPared, ref iTramo);
+			while ((pPared != ppParedBusqueda || piIndiceTramoBusqueda != iTramo) && !tTramoPared.ExtremoFinal.EsIgualQue(_tVolEsq))
 			{
-				tTramoPared = pPared.pConjuntoTramosPasables.GetpElem(num2);
+				tTramoPared = pPared.pConjuntoTramosPasables.GetpElem(iTramo);
 				if (tTramoPared.uIdGrupo == uIdGrupo)
 				{
 					tTramoPared.uIdGrupo = puSiguienteGrupo;
 				}
-				ObtieneSiguienteParedYTramo(ref pPared, ref num2);
+				ObtieneSiguienteParedYTramo(ref pPared, ref iTramo);
 			}
 			puSiguienteGrupo++;
-			tTramoPared = BuscaInicioGrupoBicho(ref pPared, ref num2, ppParedBusqueda, piIndiceTramoBusqueda, _tVolEsq);
+			tTramoPared = BuscaInicioGrupoBicho(ref pPared, ref iTramo, ppParedBusqueda, piIndiceTramoBusqueda, _tVolEsq);
 		}
-		while (tTramoPared != null && (pPared != ppParedBusqueda || piIndiceTramoBusqueda != num2));
+		while (tTramoPared != null && (pPared != ppParedBusqueda || piIndiceTramoBusqueda != iTramo));
 	}
 
 	/// <summary>
@@ -883,21 +883,21 @@ public class CCreadorTramosPared
 	private TTramoPared BuscaInicioGrupoBicho(ref TPared ppParedBusqueda, ref int piIndiceTramoBusqueda, TPared pPrimeraParedConTramo, int iIndicePrimerTramo, TAlgoEsquivable _tVolEsq)
 	{
 		TTramoPared tTramoPared = ppParedBusqueda.pConjuntoTramosPasables.GetpElem(piIndiceTramoBusqueda);
-		bool flag = tTramoPared.ExtremoInicial.EsIgualQue(_tVolEsq);
-		if (!flag)
+		bool encontrado = tTramoPared.ExtremoInicial.EsIgualQue(_tVolEsq);
+		if (!encontrado)
 		{
 			ObtieneSiguienteParedYTramo(ref ppParedBusqueda, ref piIndiceTramoBusqueda);
-			while (!flag && (piIndiceTramoBusqueda != iIndicePrimerTramo || pPrimeraParedConTramo != ppParedBusqueda))
+			while (!encontrado && (piIndiceTramoBusqueda != iIndicePrimerTramo || pPrimeraParedConTramo != ppParedBusqueda))
 			{
 				tTramoPared = ppParedBusqueda.pConjuntoTramosPasables.GetpElem(piIndiceTramoBusqueda);
-				flag = tTramoPared.ExtremoInicial.EsIgualQue(_tVolEsq);
-				if (!flag)
+				encontrado = tTramoPared.ExtremoInicial.EsIgualQue(_tVolEsq);
+				if (!encontrado)
 				{
 					ObtieneSiguienteParedYTramo(ref ppParedBusqueda, ref piIndiceTramoBusqueda);
 				}
 			}
 		}
-		if (!flag)
+		if (!encontrado)
 		{
 			return null;
 		}
@@ -910,11 +910,11 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void GeneraRestriccionesSector(TSector pSector)
 	{
-		uint[] array = new uint[10];
-		uint num = 0u;
-		for (uint num2 = 0u; num2 < pSector.GetNumParedes(); num2++)
+		uint[] aIdGrupos = new uint[10];
+		uint numGrupos = 0u;
+		for (uint j = 0u; j < pSector.GetNumParedes(); j++)
 		{
-			CDynamicSet<TTramoPared> pConjuntoTramosPasables = pSector.GetPared(num2).pConjuntoTramosPasables;
+			CDynamicSet<TTramoPared> pConjuntoTramosPasables = pSector.GetPared(j).pConjuntoTramosPasables;
 			if (pConjuntoTramosPasables == null)
 			{
 				continue;
@@ -922,21 +922,21 @@ public class CCreadorTramosPared
 			for (int i = 0; i < pConjuntoTramosPasables.Cuenta(); i++)
 			{
 				TTramoPared pElem = pConjuntoTramosPasables.GetpElem(i);
-				bool flag = false;
-				for (uint num3 = 0u; num3 < num && !flag; num3++)
+				bool yaEsta = false;
+				for (uint k = 0u; k < numGrupos && !yaEsta; k++)
 				{
-					flag = array[num3] == pElem.uIdGrupo;
+					yaEsta = aIdGrupos[k] == pElem.uIdGrupo;
 				}
-				if (!flag)
+				if (!yaEsta)
 				{
-					array[num++] = pElem.uIdGrupo;
+					aIdGrupos[numGrupos++] = pElem.uIdGrupo;
 				}
 			}
 		}
 		pSector.m_pGruposTramos = new CDynamicSet<TInfoGrupoTramos>(1);
-		for (uint num4 = 0u; num4 < num; num4++)
+		for (uint l = 0u; l < numGrupos; l++)
 		{
-			GeneraRestriccionesGrupo(pSector, array[num4]);
+			GeneraRestriccionesGrupo(pSector, aIdGrupos[l]);
 		}
 	}
 
@@ -947,70 +947,70 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void GeneraRestriccionesGrupo(TSector pSector, uint uIdGrupo)
 	{
-		bool flag = false;
+		bool encontrado = false;
 		TTramoPared tTramoPared = null;
-		uint num = 0u;
-		int num2 = 0;
-		uint num3 = 0u;
+		uint numRestricciones = 0u;
+		int iRestriccion = 0;
+		uint iPared = 0u;
 		TPared tPared = pSector.GetPared(0u);
-		int pElem = -1;
-		while (!flag && num3 < pSector.GetNumParedes())
+		int iTramoInicial = -1;
+		while (!encontrado && iPared < pSector.GetNumParedes())
 		{
-			tPared = pSector.GetPared(num3);
+			tPared = pSector.GetPared(iPared);
 			CDynamicSet<TTramoPared> pConjuntoTramosPasables = tPared.pConjuntoTramosPasables;
 			if (pConjuntoTramosPasables != null)
 			{
-				for (int i = 0; i < pConjuntoTramosPasables.Cuenta() && !flag; i++)
+				for (int i = 0; i < pConjuntoTramosPasables.Cuenta() && !encontrado; i++)
 				{
 					tTramoPared = pConjuntoTramosPasables.GetpElem(i);
-					flag = tTramoPared.uIdGrupo == uIdGrupo;
-					if (flag)
+					encontrado = tTramoPared.uIdGrupo == uIdGrupo;
+					if (encontrado)
 					{
-						pElem = i;
+						iTramoInicial = i;
 					}
 				}
 			}
-			if (!flag)
+			if (!encontrado)
 			{
-				num3++;
+				iPared++;
 			}
 		}
 		_ = tTramoPared.PosIni;
 		TVector2 posFin = tTramoPared.PosFin;
 		TPared ppParedBusqueda = tPared;
-		int piIndiceTramoBusqueda = pElem;
+		int piIndiceTramoBusqueda = iTramoInicial;
 		do
 		{
 			ObtieneSiguienteParedYTramo(ref ppParedBusqueda, ref piIndiceTramoBusqueda);
-			TTramoPared pElem2 = ppParedBusqueda.pConjuntoTramosPasables.GetpElem(piIndiceTramoBusqueda);
-			if (pElem2.uIdGrupo != uIdGrupo)
+			TTramoPared tTramoSiguiente = ppParedBusqueda.pConjuntoTramosPasables.GetpElem(piIndiceTramoBusqueda);
+			if (tTramoSiguiente.uIdGrupo != uIdGrupo)
 			{
 				continue;
 			}
-			if (posFin.x != pElem2.PosIni.x || posFin.y != pElem2.PosIni.y)
+			if (posFin.x != tTramoSiguiente.PosIni.x || posFin.y != tTramoSiguiente.PosIni.y)
 			{
-				M_Restricciones_GeneraRestriccionesGrupo[num2].P0.x = posFin.x;
-				M_Restricciones_GeneraRestriccionesGrupo[num2].P0.y = posFin.y;
-				M_Restricciones_GeneraRestriccionesGrupo[num2].P1.x = pElem2.PosIni.x;
-				M_Restricciones_GeneraRestriccionesGrupo[num2].P1.y = pElem2.PosIni.y;
-				num2++;
-				num++;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P0.x = posFin.x;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P0.y = posFin.y;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P1.x = tTramoSiguiente.PosIni.x;
+				M_Restricciones_GeneraRestriccionesGrupo[iRestriccion].P1.y = tTramoSiguiente.PosIni.y;
+				iRestriccion++;
+				numRestricciones++;
 			}
-			posFin = pElem2.PosFin;
+			posFin = tTramoSiguiente.PosFin;
 		}
-		while (ppParedBusqueda != tPared || piIndiceTramoBusqueda != pElem);
+		while (ppParedBusqueda != tPared || piIndiceTramoBusqueda != iTramoInicial);
 		TInfoGrupoTramos tInfoGrupoTramos = new TInfoGrupoTramos();
 		tInfoGrupoTramos.uIdGrupo = uIdGrupo;
 		// The map's visit number is recorded with the group.
 		tInfoGrupoTramos.uNumVisita = pSector.GetMapa().GetNumVisita();
-		tInfoGrupoTramos.uNumRestricciones = num;
-		if (num > 0)
+		tInfoGrupoTramos.uNumRestricciones = numRestricciones;
+		if (numRestricciones > 0)
 		{
-			tInfoGrupoTramos.pRestricciones = Arrays.NewArray<TSegmento2>(num);
-			for (uint num4 = 0u; num4 < num; num4++)
+			tInfoGrupoTramos.pRestricciones = Arrays.NewArray<TSegmento2>(numRestricciones);
+			for (uint j = 0u; j < numRestricciones; j++)
 			{
-				tInfoGrupoTramos.pRestricciones[num4].P0 = M_Restricciones_GeneraRestriccionesGrupo[num4].P0;
-				tInfoGrupoTramos.pRestricciones[num4].P1 = M_Restricciones_GeneraRestriccionesGrupo[num4].P1;
+				tInfoGrupoTramos.pRestricciones[j].P0 = M_Restricciones_GeneraRestriccionesGrupo[j].P0;
+				tInfoGrupoTramos.pRestricciones[j].P1 = M_Restricciones_GeneraRestriccionesGrupo[j].P1;
 			}
 		}
 		else
@@ -1064,11 +1064,11 @@ public class CCreadorTramosPared
 				cBicho.SetVisitadoTramos(m_uNumVisita);
 				m_tempSectorSet.Vacia();
 				CVolColision.CalcSectoresBajoVolumen(cBicho.GetVolColision(), cBicho.GetPos(), cBicho.GetSector(), cBicho.GetAngulo(), m_tempSectorSet);
-				TSector[] m_paElementos = m_tempSectorSet.m_paElementos;
+				TSector[] aSectores = m_tempSectorSet.m_paElementos;
 				int i = 0;
-				for (int num = m_tempSectorSet.Cuenta(); i < num; i++)
+				for (int count = m_tempSectorSet.Cuenta(); i < count; i++)
 				{
-					TSector tSector = m_paElementos[i];
+					TSector tSector = aSectores[i];
 					if (tSector.m_pEntesEsquivables != null)
 					{
 						ObtieneEsquivablesEnSector(tSector, pBichosOut, pVolEspOut);
@@ -1081,21 +1081,21 @@ public class CCreadorTramosPared
 		m_Bicho_Iter.Set(m_BichosEliminables, true);
 		while (!m_Bicho_Iter.IsAtEnd)
 		{
-			CBicho cBicho2 = m_Bicho_Iter;
-			if (cBicho2 != null && !cBicho2.EstaVisitadoTramos(m_uNumVisita))
+			CBicho cBichoEliminable = m_Bicho_Iter;
+			if (cBichoEliminable != null && !cBichoEliminable.EstaVisitadoTramos(m_uNumVisita))
 			{
-				pBichosOut.Inserta(cBicho2);
-				cBicho2.SetVisitadoTramos(m_uNumVisita);
+				pBichosOut.Inserta(cBichoEliminable);
+				cBichoEliminable.SetVisitadoTramos(m_uNumVisita);
 				m_tempSectorSet.Vacia();
-				CVolColision.CalcSectoresBajoVolumen(cBicho2.GetVolColision(), cBicho2.GetPos(), cBicho2.GetSector(), cBicho2.GetAngulo(), m_tempSectorSet);
-				TSector[] m_paElementos2 = m_tempSectorSet.m_paElementos;
+				CVolColision.CalcSectoresBajoVolumen(cBichoEliminable.GetVolColision(), cBichoEliminable.GetPos(), cBichoEliminable.GetSector(), cBichoEliminable.GetAngulo(), m_tempSectorSet);
+				TSector[] aSectores = m_tempSectorSet.m_paElementos;
 				int j = 0;
-				for (int num2 = m_tempSectorSet.Cuenta(); j < num2; j++)
+				for (int count = m_tempSectorSet.Cuenta(); j < count; j++)
 				{
-					TSector tSector2 = m_paElementos2[j];
-					if (tSector2.m_pEntesEsquivables != null)
+					TSector tSector = aSectores[j];
+					if (tSector.m_pEntesEsquivables != null)
 					{
-						ObtieneEsquivablesEnSector(tSector2, pBichosOut, pVolEspOut);
+						ObtieneEsquivablesEnSector(tSector, pBichosOut, pVolEspOut);
 					}
 				}
 			}
@@ -1118,25 +1118,25 @@ public class CCreadorTramosPared
 				else if (tVolColEspecial.pSectorSecundario != null)
 				{
 					CPolygonRegion2 cPolygonRegion = ((CVolColisionPoligonal)tVolColEspecial.pVolCol).GetPolyMundo(tVolColEspecial.vPos, tVolColEspecial.tAng);
-					TSector tSector3 = null;
+					TSector tSectorHallado = null;
 					CMapa cMapa = tVolColEspecial.pSectorSecundario.GetMapa();
-					for (uint num3 = 0u; num3 < cPolygonRegion.GetNEdges() && tSector3 == null; num3++)
+					for (uint n = 0u; n < cPolygonRegion.GetNEdges() && tSectorHallado == null; n++)
 					{
-						tSector3 = cMapa.FindSectorDirec(tVolColEspecial.vPosSecundaria, cPolygonRegion.GetVertex(num3), tVolColEspecial.pSectorSecundario);
+						tSectorHallado = cMapa.FindSectorDirec(tVolColEspecial.vPosSecundaria, cPolygonRegion.GetVertex(n), tVolColEspecial.pSectorSecundario);
 					}
-					if (tSector3 != null)
+					if (tSectorHallado != null)
 					{
-						CVolColision.CalcSectoresBajoPoligono(cPolygonRegion, tSector3, m_tempSectorSet);
+						CVolColision.CalcSectoresBajoPoligono(cPolygonRegion, tSectorHallado, m_tempSectorSet);
 					}
 				}
-				TSector[] m_paElementos3 = m_tempSectorSet.m_paElementos;
-				int num4 = m_tempSectorSet.Cuenta();
-				for (int k = 0; k < num4; k++)
+				TSector[] aSectores = m_tempSectorSet.m_paElementos;
+				int numSectores = m_tempSectorSet.Cuenta();
+				for (int k = 0; k < numSectores; k++)
 				{
-					TSector tSector4 = m_paElementos3[k];
-					if (tSector4.m_pEntesEsquivables != null)
+					TSector tSector = aSectores[k];
+					if (tSector.m_pEntesEsquivables != null)
 					{
-						ObtieneEsquivablesEnSector(tSector4, pBichosOut, pVolEspOut);
+						ObtieneEsquivablesEnSector(tSector, pBichosOut, pVolEspOut);
 					}
 				}
 			}
@@ -1146,21 +1146,21 @@ public class CCreadorTramosPared
 		m_IterVolEspElim_Iter.Set(m_VolEspEliminables, true);
 		while (!m_IterVolEspElim_Iter.IsAtEnd)
 		{
-			TVolColEspecial tVolColEspecial2 = m_IterVolEspElim_Iter;
-			if (tVolColEspecial2 != null && !tVolColEspecial2.EstaVisitado(m_uNumVisita))
+			TVolColEspecial tVolEspEliminable = m_IterVolEspElim_Iter;
+			if (tVolEspEliminable != null && !tVolEspEliminable.EstaVisitado(m_uNumVisita))
 			{
-				pVolEspOut.Inserta(tVolColEspecial2);
-				tVolColEspecial2.SetVisitado(m_uNumVisita);
+				pVolEspOut.Inserta(tVolEspEliminable);
+				tVolEspEliminable.SetVisitado(m_uNumVisita);
 				m_tempSectorSet.Vacia();
-				CVolColision.CalcSectoresBajoVolumen(tVolColEspecial2.pVolCol, tVolColEspecial2.vPos, tVolColEspecial2.pSector, tVolColEspecial2.tAng, m_tempSectorSet);
-				TSector[] m_paElementos4 = m_tempSectorSet.m_paElementos;
+				CVolColision.CalcSectoresBajoVolumen(tVolEspEliminable.pVolCol, tVolEspEliminable.vPos, tVolEspEliminable.pSector, tVolEspEliminable.tAng, m_tempSectorSet);
+				TSector[] aSectores = m_tempSectorSet.m_paElementos;
 				int l = 0;
-				for (int num5 = m_tempSectorSet.Cuenta(); l < num5; l++)
+				for (int count = m_tempSectorSet.Cuenta(); l < count; l++)
 				{
-					TSector tSector5 = m_paElementos4[l];
-					if (tSector5.m_pEntesEsquivables != null)
+					TSector tSector = aSectores[l];
+					if (tSector.m_pEntesEsquivables != null)
 					{
-						ObtieneEsquivablesEnSector(tSector5, pBichosOut, pVolEspOut);
+						ObtieneEsquivablesEnSector(tSector, pBichosOut, pVolEspOut);
 					}
 				}
 			}
@@ -1175,31 +1175,31 @@ public class CCreadorTramosPared
 	/// </summary>
 	private void SortLambdas(CDynamicSet<TLambdaPared> pLambdasPared)
 	{
-		int num = pLambdasPared.Cuenta();
-		if (num <= 1)
+		int numLambdas = pLambdasPared.Cuenta();
+		if (numLambdas <= 1)
 		{
 			return;
 		}
-		for (int i = 0; i < num - 1; i++)
+		for (int i = 0; i < numLambdas - 1; i++)
 		{
-			float num2 = 1E+08f;
-			TLambdaPared pElem = pLambdasPared.GetpElem(i);
-			int num3 = i;
-			for (int j = i; j < num; j++)
+			float fMinLambda = 1E+08f;
+			TLambdaPared pLambdaI = pLambdasPared.GetpElem(i);
+			int iMin = i;
+			for (int j = i; j < numLambdas; j++)
 			{
-				TLambdaPared pElem2 = pLambdasPared.GetpElem(j);
-				if (pElem2.fLambda < num2)
+				TLambdaPared pLambdaJ = pLambdasPared.GetpElem(j);
+				if (pLambdaJ.fLambda < fMinLambda)
 				{
-					num2 = pElem2.fLambda;
-					num3 = j;
+					fMinLambda = pLambdaJ.fLambda;
+					iMin = j;
 				}
 			}
-			if (num3 == i)
+			if (iMin == i)
 			{
 				continue;
 			}
-			TLambdaPared elem = pLambdasPared.GetElem(num3);
-			pLambdasPared.SetElem(num3, pElem);
+			TLambdaPared elem = pLambdasPared.GetElem(iMin);
+			pLambdasPared.SetElem(iMin, pLambdaI);
 			pLambdasPared.SetElem(i, elem);
 		}
 	}
@@ -1242,11 +1242,11 @@ public class CCreadorTramosPared
 
 	private void ExpandeBichos(CDynamicSet<CBicho> pBichosIn, CDynamicSet<CBicho> pBichosOut, CDynamicSet<TVolColEspecial> pVolEspOut)
 	{
-		CBicho[] m_paElementos = pBichosIn.m_paElementos;
+		CBicho[] aBichos = pBichosIn.m_paElementos;
 		int i = 0;
-		for (int num = pBichosIn.Cuenta(); i < num; i++)
+		for (int count = pBichosIn.Cuenta(); i < count; i++)
 		{
-			CBicho cBicho = m_paElementos[i];
+			CBicho cBicho = aBichos[i];
 			m_TSector_Iter.Set(cBicho.GetpListaSectoresTrameados(), true);
 			while (!m_TSector_Iter.IsAtEnd)
 			{
@@ -1264,11 +1264,11 @@ public class CCreadorTramosPared
 
 	private void ExpandeVolumenesEspeciales(CDynamicSet<TVolColEspecial> pVolEspIn, CDynamicSet<TVolColEspecial> pVolEspOut, CDynamicSet<CBicho> pBichosOut)
 	{
-		TVolColEspecial[] m_paElementos = pVolEspIn.m_paElementos;
+		TVolColEspecial[] aVolEsp = pVolEspIn.m_paElementos;
 		int i = 0;
-		for (int num = pVolEspIn.Cuenta(); i < num; i++)
+		for (int count = pVolEspIn.Cuenta(); i < count; i++)
 		{
-			TVolColEspecial tVolColEspecial = m_paElementos[i];
+			TVolColEspecial tVolColEspecial = aVolEsp[i];
 			m_TSector_Iter.Set(tVolColEspecial.SectoresTrameados, true);
 			while (!m_TSector_Iter.IsAtEnd)
 			{

@@ -83,7 +83,7 @@ public class CFinalMision : ISavRWSerialise
     {
         this.End();
         this.BorraVars();
-        int num = 0;
+        int result = 0;
         this.m_bOk = true;
         if (Par != null)
         {
@@ -91,71 +91,71 @@ public class CFinalMision : ISavRWSerialise
             // When it is absent the state becomes EST_NORMAL, which overrides the EST_NO_FUNCIONA
             // set by BorraVars.
             this.m_EstadoGeneral = Par.FindKey("DESACTIVAR_FINMISION") == null ? CFinalMision.TEstado.EST_NORMAL : CFinalMision.TEstado.EST_NO_FUNCIONA;
-            CMsb key1 = Par.FindKey("VEHICULOHUIDA");
-            if (key1 != null)
+            CMsb cMsbVehiculoHuida = Par.FindKey("VEHICULOHUIDA");
+            if (cMsbVehiculoHuida != null)
             {
-                this.m_VehiculoHuida.szToken = key1.GetStr();
+                this.m_VehiculoHuida.szToken = cMsbVehiculoHuida.GetStr();
                 this.m_bHayVehiculoHuida = true;
             }
-            CMsb key2 = Par.FindKey("OBJETIVOS_ESPECIALES");
-            if (key2 != null)
+            CMsb cMsbObjetivosEspeciales = Par.FindKey("OBJETIVOS_ESPECIALES");
+            if (cMsbObjetivosEspeciales != null)
             {
-                CMsb key3 = key2.FindKey("FLAGS_ABORTADOS");
-                if (key3 != null && key3.GetNumIndexed() > 0)
+                CMsb cMsbFlagsAbortados = cMsbObjetivosEspeciales.FindKey("FLAGS_ABORTADOS");
+                if (cMsbFlagsAbortados != null && cMsbFlagsAbortados.GetNumIndexed() > 0)
                 {
                     // Entries come in pairs: a flag name, then a message string turned into a fli.
                     // An odd trailing entry is dropped by the halving. For example, 5 entries give
                     // 2 pairs.
-                    this.m_uCantFlagsOBES_Abortados = (uint)key3.GetNumIndexed();
+                    this.m_uCantFlagsOBES_Abortados = (uint)cMsbFlagsAbortados.GetNumIndexed();
                     this.m_uCantFlagsOBES_Abortados /= 2U;
                     for (uint index = 0; index < this.m_uCantFlagsOBES_Abortados; ++index)
                     {
-                        string str1 = key3.GetByIndex((int)(index * 2U)).GetStr();
+                        string str1 = cMsbFlagsAbortados.GetByIndex((int)(index * 2U)).GetStr();
                         this.m_auIdFlagOBES_Abortados[(int)index] = Globals.g_pMundo.GetIntendencia().GetFlags().GetIdByNombre(str1);
-                        string str2 = key3.GetByIndex((int)(index * 2U + 1U)).GetStr();
+                        string str2 = cMsbFlagsAbortados.GetByIndex((int)(index * 2U + 1U)).GetStr();
                         uint uFli = Base.Str2Fli(str2);
                         this.m_auMsgOBES_Abortados[(int)index] = uFli;
                     }
                 }
-                CMsb key4 = key2.FindKey("FLAG_CONSEGUIDO");
-                if (key4 != null)
+                CMsb cMsbFlagConseguido = cMsbObjetivosEspeciales.FindKey("FLAG_CONSEGUIDO");
+                if (cMsbFlagConseguido != null)
                 {
-                    string str = key4.GetStr();
+                    string str = cMsbFlagConseguido.GetStr();
                     this.m_uIdFlagOBES_Conseguidos = Globals.g_pMundo.GetIntendencia().GetFlags().GetIdByNombre(str);
                 }
             }
-            CMsb key5 = Par.FindKey("ZONA_HUIDA");
-            if (key5 != null)
+            CMsb cMsbZonaHuida = Par.FindKey("ZONA_HUIDA");
+            if (cMsbZonaHuida != null)
             {
-                string str = key5.GetStr();
+                string str = cMsbZonaHuida.GetStr();
                 // m_nZonaHuida stays -1 when ZONA_HUIDA is absent. HayZonaHuida uses that value to
                 // mean that any location counts as the escape place.
                 this.m_nZonaHuida = Globals.g_pMundo.GetIntendencia().GetZonas().GetNumZona(str, true);
             }
-            CMsb key6 = Par.FindKey("OBJETIVOS");
-            if (key6 != null && key6.GetNumIndexed() > 0)
+            CMsb cMsbObjetivos = Par.FindKey("OBJETIVOS");
+            if (cMsbObjetivos != null && cMsbObjetivos.GetNumIndexed() > 0)
             {
-                this.m_uCantTargets = (uint)key6.GetNumIndexed();
+                this.m_uCantTargets = (uint)cMsbObjetivos.GetNumIndexed();
                 this.m_paTargets = Arrays.NewArray<TBichoMasToken>(this.m_uCantTargets);
                 for (uint index = 0; index < this.m_uCantTargets; ++index)
-                    this.m_paTargets[(int)index].szToken = key6.GetByIndex((int)index).GetStr();
+                    this.m_paTargets[(int)index].szToken = cMsbObjetivos.GetByIndex((int)index).GetStr();
             }
-            CMsb key7 = Par.FindKey("BICHOSVIP");
+            CMsb cMsbBichosVip = Par.FindKey("BICHOSVIP");
             // Without BICHOSVIP the count is 0, so the loop below never touches the null array.
-            this.m_uCantBichosVip = key7 == null ? 0U : (uint)key7.GetNumIndexed();
+            this.m_uCantBichosVip = cMsbBichosVip == null ? 0U : (uint)cMsbBichosVip.GetNumIndexed();
             if (this.m_uCantBichosVip > 0U)
                 this.m_paBichosVip = Arrays.NewArray<CFinalMision.TBichoVip>(this.m_uCantBichosVip);
             for (uint index = 0; index < this.m_uCantBichosVip; ++index)
             {
                 CFinalMision.TBichoVip paBichosVip = this.m_paBichosVip[(int)index];
-                CMsb byIndex = key7.GetByIndex((int)index);
-                paBichosVip.Bmt.szToken = byIndex.FindKeyedStr("BICHO", "");
+                CMsb cMsbVip = cMsbBichosVip.GetByIndex((int)index);
+                paBichosVip.Bmt.szToken = cMsbVip.FindKeyedStr("BICHO", "");
                 // Only the exact value 1 marks a VIP as required to escape; any other value, or a
                 // missing key, means false.
-                paBichosVip.bTieneQueHuir = byIndex.FindKeyedInt("TIENEQUEHUIR", 0) == 1;
+                paBichosVip.bTieneQueHuir = cMsbVip.FindKeyedInt("TIENEQUEHUIR", 0) == 1;
             }
         }
-        if (num != 0)
+        if (result != 0)
             this.m_EstadoGeneral = CFinalMision.TEstado.EST_NO_FUNCIONA;
         this.m_bOk = true;
         return 0;
@@ -227,20 +227,20 @@ public class CFinalMision : ISavRWSerialise
     /// </summary>
     public void AntesPrimerRun()
     {
-        int num = 0;
+        int resultBusqueda = 0;
         if (this.m_bHayVehiculoHuida)
-            num = this.m_VehiculoHuida.BuscarPBicho();
-        if (num == 0)
+            resultBusqueda = this.m_VehiculoHuida.BuscarPBicho();
+        if (resultBusqueda == 0)
         {
-            for (uint index = 0; index < this.m_uCantBichosVip && num == 0; ++index)
-                num = this.m_paBichosVip[(int)index].Bmt.BuscarPBicho();
+            for (uint index = 0; index < this.m_uCantBichosVip && resultBusqueda == 0; ++index)
+                resultBusqueda = this.m_paBichosVip[(int)index].Bmt.BuscarPBicho();
         }
-        if (num == 0)
+        if (resultBusqueda == 0)
         {
-            for (uint index = 0; index < this.m_uCantTargets && num == 0; ++index)
-                num = this.m_paTargets[(int)index].BuscarPBicho();
+            for (uint index = 0; index < this.m_uCantTargets && resultBusqueda == 0; ++index)
+                resultBusqueda = this.m_paTargets[(int)index].BuscarPBicho();
         }
-        if (num == 0)
+        if (resultBusqueda == 0)
             return;
         this.m_EstadoGeneral = CFinalMision.TEstado.EST_NO_FUNCIONA;
     }
@@ -331,35 +331,35 @@ public class CFinalMision : ISavRWSerialise
     /// </summary>
     private void ComprobarFinMisionSinModoDemo()
     {
-        bool flag = false;
+        bool msgElegido = false;
         if (this.m_bOBES_Abortados)
         {
             this.SetMsg(EMsgFM.MFM_OBJETIVOS_ESPECIALES_ABORTADOS);
-            flag = true;
+            msgElegido = true;
         }
         if (this.m_uCantBichosVip == 0U)
-            flag = true;
-        if (!flag && this.m_bTodosVipsMuertosOCapturados)
+            msgElegido = true;
+        if (!msgElegido && this.m_bTodosVipsMuertosOCapturados)
         {
             this.SetMsg(EMsgFM.MFM_TODOS_VIPS_MUERTOS);
-            flag = true;
+            msgElegido = true;
         }
-        if (!flag && this.m_bAlgunVipMuerto)
+        if (!msgElegido && this.m_bAlgunVipMuerto)
         {
             this.SetMsg(EMsgFM.MFM_UN_VIP_MUERTO);
-            flag = true;
+            msgElegido = true;
             this.m_bHeAvisadoYaDeVipMuerto = true;
         }
         // Destroying the escape vehicle is reported only when neither it nor a VIP death has
         // already been reported. Nothing in the shown code sets
         // m_bHeAvisadoYaDeVehiculoHuidaDestruido, so only the VIP death flag or the show-once rule
         // stops repeats.
-        if (!flag && this.m_bVehiculoHuidaDestruido && (!this.m_bHeAvisadoYaDeVehiculoHuidaDestruido && !this.m_bHeAvisadoYaDeVipMuerto))
+        if (!msgElegido && this.m_bVehiculoHuidaDestruido && (!this.m_bHeAvisadoYaDeVehiculoHuidaDestruido && !this.m_bHeAvisadoYaDeVipMuerto))
         {
             this.SetMsg(EMsgFM.MFM_VEHICULO_HUIDA_DESTRUIDO_CONTINUA);
-            flag = true;
+            msgElegido = true;
         }
-        if (!flag && this.m_bTodosVipsEnLugarHuida && this.m_bObjetivosCumplidos && this.m_bDespreocupadoDeOBES)
+        if (!msgElegido && this.m_bTodosVipsEnLugarHuida && this.m_bObjetivosCumplidos && this.m_bDespreocupadoDeOBES)
         {
             CModoDemo modoDemo = Globals.g_pMundo.GetIntendencia().GetModoDemo();
             // When a demo is configured, success starts the demo instead of showing the message.
@@ -368,24 +368,24 @@ public class CFinalMision : ISavRWSerialise
                 modoDemo.IniciarDemo();
             else
                 this.SetMsg(EMsgFM.MFM_MISION_CONSEGUIDA);
-            flag = true;
+            msgElegido = true;
         }
-        if (!flag && this.m_bTodosVipsEnLugarHuida && !this.m_bObjetivosCumplidos && this.m_bPuedoAvisarDeObjetivosOlvidados)
+        if (!msgElegido && this.m_bTodosVipsEnLugarHuida && !this.m_bObjetivosCumplidos && this.m_bPuedoAvisarDeObjetivosOlvidados)
         {
             this.SetMsg(EMsgFM.MFM_HUIDA_PERO_OBJETIVOS_NO_CONSEGUIDOS);
-            flag = true;
+            msgElegido = true;
             // This warning is disarmed until the VIPs leave the escape place again. The final
             // lines re-arm it on any tick in which not all VIPs are there.
             this.m_bPuedoAvisarDeObjetivosOlvidados = false;
         }
-        if (!flag && this.m_bTodosVipsEnZonaHuida && (this.m_bObjetivosCumplidos && this.m_bHayVehiculoHuida) && !this.m_bTodosVipsEnLugarHuida)
+        if (!msgElegido && this.m_bTodosVipsEnZonaHuida && (this.m_bObjetivosCumplidos && this.m_bHayVehiculoHuida) && !this.m_bTodosVipsEnLugarHuida)
         {
-            flag = true;
+            msgElegido = true;
             this.SetMsg(EMsgFM.MFM_TODO_CONSEGUIDO_PERO_VEHICULO_OLVIDADO);
         }
-        if (!flag && this.m_bAlgunVipEnLugarHuida && this.m_bObjetivosCumplidos && (!this.m_bTodosVipsEnLugarHuida && this.m_bDespreocupadoDeOBES))
+        if (!msgElegido && this.m_bAlgunVipEnLugarHuida && this.m_bObjetivosCumplidos && (!this.m_bTodosVipsEnLugarHuida && this.m_bDespreocupadoDeOBES))
         {
-            flag = true;
+            msgElegido = true;
             this.SetMsg(EMsgFM.MFM_TODO_CONSEGUIDO_PERO_VIPS_OLVIDADOS);
         }
         if (this.m_bTodosVipsEnLugarHuida)
@@ -402,11 +402,11 @@ public class CFinalMision : ISavRWSerialise
     private void SetMsg(EMsgFM eMsg)
     {
         uint eMsg1 = this.GetNMsgByEnum(eMsg);
-        bool flag = true;
+        bool mostrar = true;
         if (this.m_aMensajes[(int)eMsg1].bSoloUnaVez && this.m_aMensajes[(int)eMsg1].bYaVisualizado)
-            flag = false;
+            mostrar = false;
         this.m_aMensajes[(int)eMsg1].bYaVisualizado = true;
-        if (flag && this.m_bHayMsgRetardado)
+        if (mostrar && this.m_bHayMsgRetardado)
         {
             if ((int)this.m_aMensajes[(int)eMsg1].Prioridad > this.m_iPrioridadMsgRetardado)
             {
@@ -421,11 +421,11 @@ public class CFinalMision : ISavRWSerialise
             }
             else
             {
-                flag = false;
+                mostrar = false;
                 this.SugerirAcumularMsg(eMsg1);
             }
         }
-        if (!flag)
+        if (!mostrar)
             return;
         // A delay greater than zero makes this the single pending delayed message, and Run shows
         // it later. A delay of zero shows it immediately.
@@ -463,10 +463,10 @@ public class CFinalMision : ISavRWSerialise
     private void VisualizarMsg(uint nMsg)
     {
         this.m_uCantMsgAcumulados = 0U;
-        bool flag = false;
+        bool desmarcar = false;
         if (this.m_aMensajes[(int)nMsg].Msg == EMsgFM.MFM_TODOS_VIPS_MUERTOS && !this.m_bTodosVipsMuertosOCapturados)
-            flag = true;
-        if (flag)
+            desmarcar = true;
+        if (desmarcar)
         {
             this.m_aMensajes[(int)nMsg].bYaVisualizado = false;
         }
@@ -601,15 +601,15 @@ public class CFinalMision : ISavRWSerialise
     /// </summary>
     private void SugerirAcumularMsg(uint nMsg)
     {
-        bool flag = true;
+        bool acumular = true;
         if (!this.m_aMensajes[(int)nMsg].bImprescindible)
-            flag = false;
+            acumular = false;
         for (uint index = 0; index < this.m_uCantMsgAcumulados; ++index)
         {
             if ((int)this.m_paMsgAcumulados[(int)index] == (int)nMsg)
-                flag = false;
+                acumular = false;
         }
-        if (!flag)
+        if (!acumular)
             return;
         this.m_paMsgAcumulados[(int)this.m_uCantMsgAcumulados] = nMsg;
         ++this.m_uCantMsgAcumulados;

@@ -38,55 +38,50 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 	/// </summary>
 	public int Init(CMsb pMsbGestor)
 	{
-		int num = 0;
+		int result = 0;
 		this.BorraVars();
-		bool flag = pMsbGestor != null;
-		if (flag)
+		if (pMsbGestor != null)
 		{
 			CMsb cMsb = pMsbGestor.FindKey("POSICIONES");
-			bool flag2 = cMsb != null;
-			if (flag2)
+			if (cMsb != null)
 			{
 				// Names that fail do not stop the loop, so later valid names are still queued.
 				for (int i = 0; i < cMsb.GetNumIndexed(); i++)
 				{
-					CMsb byIndex = cMsb.GetByIndex(i);
-					bool flag3 = byIndex != null;
-					if (flag3)
+					CMsb cMsbPosicion = cMsb.GetByIndex(i);
+					if (cMsbPosicion != null)
 					{
 						TPosicionHuida tposicionHuida = new TPosicionHuida();
-						bool flag4 = tposicionHuida != null;
-						if (flag4)
+						if (tposicionHuida != null)
 						{
-							tposicionHuida.Nombre = byIndex.GetStr();
+							tposicionHuida.Nombre = cMsbPosicion.GetStr();
 							this.m_ListaTokensPosiciones.Inserta(tposicionHuida);
 						}
 						else
 						{
-							num = 1;
+							result = 1;
 						}
 					}
 					else
 					{
-						num = 1;
+						result = 1;
 					}
 				}
 			}
 			else
 			{
-				num = 1;
+				result = 1;
 			}
 		}
 		else
 		{
-			num = 1;
+			result = 1;
 		}
-		bool flag5 = num == 0;
-		if (flag5)
+		if (result == 0)
 		{
 			this.m_bOk = true;
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -100,8 +95,7 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 		{
 			TPosicionHuida tposicionHuida = (TPosicionHuida)this.m_TPosicionHuida_Iter;
 			CPosicion posicionByName = Globals.g_pMundo.GetBancoPosiciones().GetPosicionByName(tposicionHuida.Nombre);
-			bool flag = posicionByName != null;
-			if (flag)
+			if (posicionByName != null)
 			{
 				this.m_ListaPosiciones.Inserta(posicionByName);
 			}
@@ -142,16 +136,15 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 	public CPosicion GetPosicion(string NombrePosicion)
 	{
 		this.m_CPosicion_Iter.Set(this.m_ListaPosiciones, true);
-		bool flag = false;
+		bool encontrado = false;
 		CPosicion result = null;
-		while (!this.m_CPosicion_Iter.IsAtEnd && !flag)
+		while (!this.m_CPosicion_Iter.IsAtEnd && !encontrado)
 		{
 			CPosicion cposicion = (CPosicion)this.m_CPosicion_Iter;
-			bool flag2 = cposicion != null && Base.stricmp(cposicion.GetNombre(), NombrePosicion) == 0;
-			if (flag2)
+			if (cposicion != null && Base.stricmp(cposicion.GetNombre(), NombrePosicion) == 0)
 			{
 				result = cposicion;
-				flag = true;
+				encontrado = true;
 			}
 			this.m_CPosicion_Iter++;
 		}
@@ -170,8 +163,7 @@ public class CGestorPuntosHuidaDentroDelMapa : ISavRWSerialise
 	/// </summary>
 	public int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}

@@ -22,39 +22,36 @@ public class CGestorPuntosHuidaDisimulo
 	/// </summary>
 	public int Init(CMsb pMsbListaPuntos)
 	{
-		int num = 0;
-		bool flag = pMsbListaPuntos != null;
-		if (flag)
+		int result = 0;
+		if (pMsbListaPuntos != null)
 		{
 			this.m_bOk = true;
 			for (int i = 0; i < pMsbListaPuntos.GetNumIndexed(); i++)
 			{
-				CMsb byIndex = pMsbListaPuntos.GetByIndex(i);
-				TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
-				tdescriptorPosicion.Posicion = TVector3.Zero;
-				tdescriptorPosicion.pSector = null;
-				bool flag2 = byIndex != null;
-				if (flag2)
+				CMsb cMsbPunto = pMsbListaPuntos.GetByIndex(i);
+				TDescriptorPosicion descPosPunto = new TDescriptorPosicion();
+				descPosPunto.Posicion = TVector3.Zero;
+				descPosPunto.pSector = null;
+				if (cMsbPunto != null)
 				{
-					byIndex.FindKeyedVector3("XYZ", ref tdescriptorPosicion.Posicion);
+					cMsbPunto.FindKeyedVector3("XYZ", ref descPosPunto.Posicion);
 					// With no ESC scenario name the point keeps a null sector and only its XYZ
 					// position.
-					string text = byIndex.FindKeyedStr("ESC", "");
-					bool flag3 = text.Length > 0;
-					if (flag3)
+					string text = cMsbPunto.FindKeyedStr("ESC", "");
+					if (text.Length > 0)
 					{
 						int idEscenarioMundoVisualByName = Globals.g_pMundo.GetIdEscenarioMundoVisualByName(text);
-						tdescriptorPosicion.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(idEscenarioMundoVisualByName).FindSector3D(tdescriptorPosicion.Posicion);
+						descPosPunto.pSector = Globals.g_pMundo.GetMundoSectores().GetMapa(idEscenarioMundoVisualByName).FindSector3D(descPosPunto.Posicion);
 					}
-					this.m_ListaPuntosHuida.Inserta(tdescriptorPosicion);
+					this.m_ListaPuntosHuida.Inserta(descPosPunto);
 				}
 			}
 		}
 		else
 		{
-			num = 1;
+			result = 1;
 		}
-		return num;
+		return result;
 	}
 
 	public void End()
@@ -95,8 +92,7 @@ public class CGestorPuntosHuidaDisimulo
 	/// </summary>
 	public int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
@@ -121,7 +117,7 @@ public class CGestorPuntosHuidaDisimulo
 	private void CiclaLista()
 	{
 		TDescriptorPosicion pPtr = null;
-		for (uint num = 1u; num < this.m_ListaPuntosHuida.Cuenta(); num += 1u)
+		for (uint i = 1u; i < this.m_ListaPuntosHuida.Cuenta(); i += 1u)
 		{
 			this.m_ListaPuntosHuida.SacaPrimero(ref pPtr);
 			this.m_ListaPuntosHuida.InsUltimo(pPtr);

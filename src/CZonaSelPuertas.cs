@@ -36,17 +36,17 @@ public class CZonaSelPuertas : CZonaSeleccion
         // ALTURA, P1 and P2 are required; OCULTAR_INVERTIDO and DOBLE fall back to false.
         if (result == 0)
         {
-            CMsb cMsb = pMsb.FindKey("ALTURA");
-            if (cMsb != null)
+            CMsb cMsbAltura = pMsb.FindKey("ALTURA");
+            if (cMsbAltura != null)
             {
-                m_fAltura = cMsb.GetFloat();
+                m_fAltura = cMsbAltura.GetFloat();
             }
             else
             {
                 m_fAltura = 0f;
             }
 
-            if (cMsb == null)
+            if (cMsbAltura == null)
             {
                 result = 1;
             }
@@ -54,17 +54,17 @@ public class CZonaSelPuertas : CZonaSeleccion
 
         if (result == 0)
         {
-            CMsb cMsb2 = pMsb.FindKey("P1");
-            if (cMsb2 != null)
+            CMsb cMsbP1 = pMsb.FindKey("P1");
+            if (cMsbP1 != null)
             {
-                cMsb2.GetVector3(ref m_Pos1);
+                cMsbP1.GetVector3(ref m_Pos1);
             }
             else
             {
                 m_Pos1 = TVector3.Zero;
             }
 
-            if (cMsb2 == null)
+            if (cMsbP1 == null)
             {
                 result = 1;
             }
@@ -72,17 +72,17 @@ public class CZonaSelPuertas : CZonaSeleccion
 
         if (result == 0)
         {
-            CMsb cMsb3 = pMsb.FindKey("P2");
-            if (cMsb3 != null)
+            CMsb cMsbP2 = pMsb.FindKey("P2");
+            if (cMsbP2 != null)
             {
-                cMsb3.GetVector3(ref m_Pos2);
+                cMsbP2.GetVector3(ref m_Pos2);
             }
             else
             {
                 m_Pos2 = TVector3.Zero;
             }
 
-            if (cMsb3 == null)
+            if (cMsbP2 == null)
             {
                 result = 1;
             }
@@ -90,10 +90,10 @@ public class CZonaSelPuertas : CZonaSeleccion
 
         if (result == 0)
         {
-            CMsb cMsb4 = pMsb.FindKey("OCULTAR_INVERTIDO");
-            if (cMsb4 != null)
+            CMsb cMsbOcultarInvertido = pMsb.FindKey("OCULTAR_INVERTIDO");
+            if (cMsbOcultarInvertido != null)
             {
-                m_bOcultarCuandoInvertido = cMsb4.GetBool();
+                m_bOcultarCuandoInvertido = cMsbOcultarInvertido.GetBool();
             }
             else
             {
@@ -103,10 +103,10 @@ public class CZonaSelPuertas : CZonaSeleccion
 
         if (result == 0)
         {
-            CMsb cMsb5 = pMsb.FindKey("DOBLE");
-            if (cMsb5 != null)
+            CMsb cMsbDoble = pMsb.FindKey("DOBLE");
+            if (cMsbDoble != null)
             {
-                m_bDoble = cMsb5.GetBool();
+                m_bDoble = cMsbDoble.GetBool();
             }
             else
             {
@@ -185,26 +185,26 @@ public class CZonaSelPuertas : CZonaSeleccion
     /// </summary>
     public bool GetPoly2dMapa(CTransformacionMundo pTrans, CPolygon2_Static pPoly, TVector3 _vpos, TAngulo _ang)
     {
-        TVector3[] array = new TVector3[4];
+        TVector3[] aEsquinas = new TVector3[4];
         TVector2 pntMapa = default(TVector2);
-        array[0].x = _vpos.x;
-        array[0].y = _vpos.y;
-        array[0].z = _vpos.z;
+        aEsquinas[0].x = _vpos.x;
+        aEsquinas[0].y = _vpos.y;
+        aEsquinas[0].z = _vpos.z;
         _ang.SinCos(out var sen, out var cs);
-        array[1].x = _vpos.x + cs * m_fAncho;
-        array[1].y = _vpos.y + sen * m_fAncho;
-        array[1].z = _vpos.z;
-        array[2].x = array[1].x;
-        array[2].y = array[1].y;
-        array[2].z = array[1].z + m_fAltura;
-        array[3].x = array[0].x;
-        array[3].y = array[0].y;
-        array[3].z = array[0].z + m_fAltura;
+        aEsquinas[1].x = _vpos.x + cs * m_fAncho;
+        aEsquinas[1].y = _vpos.y + sen * m_fAncho;
+        aEsquinas[1].z = _vpos.z;
+        aEsquinas[2].x = aEsquinas[1].x;
+        aEsquinas[2].y = aEsquinas[1].y;
+        aEsquinas[2].z = aEsquinas[1].z + m_fAltura;
+        aEsquinas[3].x = aEsquinas[0].x;
+        aEsquinas[3].y = aEsquinas[0].y;
+        aEsquinas[3].z = aEsquinas[0].z + m_fAltura;
         pPoly.Init(4u);
-        for (uint num = 0u; num < 4; num++)
+        for (uint i = 0u; i < 4; i++)
         {
-            PuntoDelanteNearPlane(pTrans, array[num], ref pntMapa);
-            pPoly.SetVertex(num, pntMapa);
+            PuntoDelanteNearPlane(pTrans, aEsquinas[i], ref pntMapa);
+            pPoly.SetVertex(i, pntMapa);
         }
 
         return true;
@@ -296,10 +296,10 @@ public class CZonaSelPuertas : CZonaSeleccion
     /// </summary>
     private int CalcularRadio()
     {
-        TVector3[] array = new TVector3[6];
+        TVector3[] aVertices = new TVector3[6];
         TVector3 v = default(TVector3);
-        array[0] = m_Pos1;
-        array[1] = m_Pos2;
+        aVertices[0] = m_Pos1;
+        aVertices[1] = m_Pos2;
         GlobalMembers.SubVector(ref v, m_Pos2, m_Pos1);
         GlobalMembers.NormalizeVector(ref v);
         float x = v.x;
@@ -307,60 +307,60 @@ public class CZonaSelPuertas : CZonaSeleccion
         v.x = 0f - v.y;
         v.y = x;
         GlobalMembers.ScaleVector(ref v, v, m_fAncho);
-        GlobalMembers.AddVector(ref array[2], array[0], v);
-        array[3] = array[0];
-        array[3].z += m_fAltura;
-        array[4] = array[1];
-        array[4].z += m_fAltura;
-        array[5] = array[2];
-        array[5].z += m_fAltura;
-        m_PosCentro = CalcularCentro(array);
-        return (int)GlobalMembers.DistVector(m_PosCentro, array[0]);
+        GlobalMembers.AddVector(ref aVertices[2], aVertices[0], v);
+        aVertices[3] = aVertices[0];
+        aVertices[3].z += m_fAltura;
+        aVertices[4] = aVertices[1];
+        aVertices[4].z += m_fAltura;
+        aVertices[5] = aVertices[2];
+        aVertices[5].z += m_fAltura;
+        m_PosCentro = CalcularCentro(aVertices);
+        return (int)GlobalMembers.DistVector(m_PosCentro, aVertices[0]);
     }
 
     private TVector3 CalcularCentro(TVector3[] _ppoly)
     {
         // The box starts from ±9999, so coordinates beyond that range yield a wrong centre.
-        float num = 9999f;
-        float num2 = -9999f;
-        float num3 = 9999f;
-        float num4 = -9999f;
-        float num5 = 9999f;
-        float num6 = -9999f;
-        for (uint num7 = 0u; num7 < 6; num7++)
+        float minX = 9999f;
+        float maxX = -9999f;
+        float minY = 9999f;
+        float maxY = -9999f;
+        float minZ = 9999f;
+        float maxZ = -9999f;
+        for (uint i = 0u; i < 6; i++)
         {
-            TVector3 tVector = _ppoly[num7];
-            if (tVector.x > num2)
+            TVector3 vertice = _ppoly[i];
+            if (vertice.x > maxX)
             {
-                num2 = tVector.x;
+                maxX = vertice.x;
             }
 
-            if (tVector.x < num)
+            if (vertice.x < minX)
             {
-                num = tVector.x;
+                minX = vertice.x;
             }
 
-            if (tVector.y > num4)
+            if (vertice.y > maxY)
             {
-                num4 = tVector.y;
+                maxY = vertice.y;
             }
 
-            if (tVector.y < num3)
+            if (vertice.y < minY)
             {
-                num3 = tVector.y;
+                minY = vertice.y;
             }
 
-            if (tVector.z > num6)
+            if (vertice.z > maxZ)
             {
-                num6 = tVector.z;
+                maxZ = vertice.z;
             }
 
-            if (tVector.z < num5)
+            if (vertice.z < minZ)
             {
-                num5 = tVector.z;
+                minZ = vertice.z;
             }
         }
 
-        return new TVector3((num2 + num) / 2f, (num4 + num3) / 2f, (num6 + num5) / 2f);
+        return new TVector3((maxX + minX) / 2f, (maxY + minY) / 2f, (maxZ + minZ) / 2f);
     }
 }

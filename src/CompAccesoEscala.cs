@@ -57,17 +57,16 @@ public class CComporAccesoEscala : CCompor
 
 	public override int Attach(CBicho _pbicho)
 	{
-		int num = base.Attach(_pbicho);
+		int result = base.Attach(_pbicho);
 		// Registration runs unless the base returns 1, so any other nonzero result still marks
 		// this bicho as a ladder access.
-		bool flag = num != 1;
-		if (flag)
+		if (result != 1)
 		{
 			this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ACCESOESCALA, this.m_info);
 			this.m_pBicho.GetFlagsUsable().Set(2097152U);
 			Globals.g_pMundo.ActivaAccesoEscala(_pbicho.GetSector(), _pbicho);
 		}
-		return num;
+		return result;
 	}
 
 	public override void Detach()
@@ -98,18 +97,15 @@ public class CComporAccesoEscala : CCompor
 	/// </summary>
 	public override int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		base.Serialise(_pRW);
-		bool flag2 = base.IsOk();
-		if (flag2)
+		if (base.IsOk())
 		{
 			this.m_info.Serialise(_pRW);
-			bool flag3 = _pRW.IsReading();
-			if (flag3)
+			if (_pRW.IsReading())
 			{
 				this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ACCESOESCALA, this.m_info);
 			}

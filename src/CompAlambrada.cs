@@ -24,23 +24,23 @@ public class TInfoAlambrada
 	/// </summary>
 	public CPosicion GetPosicionEsperar()
 	{
-		uint num = this.uNumPosEsperar;
-		uint num2;
+		uint i = this.uNumPosEsperar;
+		uint iPrevio;
 		do
 		{
-			num2 = num;
-			num = num2 - 1U;
+			iPrevio = i;
+			i = iPrevio - 1U;
 		}
-		while (num2 != 0U && this.pvpPosEsperar[(int)((UIntPtr)num)].HayOcupante());
-		bool flag = num == 4294967295U;
+		while (iPrevio != 0U && this.pvpPosEsperar[(int)((UIntPtr)i)].HayOcupante());
+		bool todasOcupadas = i == 4294967295U;
 		CPosicion result;
-		if (flag)
+		if (todasOcupadas)
 		{
 			result = null;
 		}
 		else
 		{
-			result = this.pvpPosEsperar[(int)((UIntPtr)num)];
+			result = this.pvpPosEsperar[(int)((UIntPtr)i)];
 		}
 		return result;
 	}
@@ -82,7 +82,7 @@ public class CAlambrada : CCompor
 		this.m_bOk = false;
 	}
 	/// <summary>
-	/// Every step runs only while num is 0, so the first failure leaves the rest undone. Init fails
+	/// Every step runs only while result is 0, so the first failure leaves the rest undone. Init fails
 	/// (returns 1) when the ESC map is missing, when POSA or POSB is absent, or when either cut
 	/// position lies outside any sector of that map. POSESPERA is read whatever the result.
 	/// </summary>
@@ -90,99 +90,86 @@ public class CAlambrada : CCompor
 	{
 		this.BorraVars();
 		this.End();
-		int num = 0;
+		int result = 0;
 		TVector3 zero = new TVector3
 		{
 			x = 0f,
 			y = 0f,
 			z = 0f
 		};
-		bool flag = num == 0;
-		if (flag)
+		if (result == 0)
 		{
-			num = base.Init(pMsb);
+			result = base.Init(pMsb);
 		}
 		int keyedInt = pMsb.FindKeyedInt("ESC", 0);
 		CMapa mapa = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)keyedInt);
-		bool flag2 = num == 0;
-		if (flag2)
+		if (result == 0)
 		{
-			num = ((mapa != null) ? 0 : 1);
+			result = ((mapa != null) ? 0 : 1);
 		}
-		bool flag3 = num == 0;
-		if (flag3)
+		if (result == 0)
 		{
-			CMsb key = pMsb.FindKey("POSA");
-			bool flag4 = key != null;
-			if (flag4)
+			CMsb cMsbPosA = pMsb.FindKey("POSA");
+			if (cMsbPosA != null)
 			{
-				key.GetVector3(ref this.m_Info.avDescPosCortar[0].Posicion);
+				cMsbPosA.GetVector3(ref this.m_Info.avDescPosCortar[0].Posicion);
 			}
 			else
 			{
 				this.m_Info.avDescPosCortar[0].Posicion = zero;
 			}
-			bool flag5 = key == null;
-			if (flag5)
+			if (cMsbPosA == null)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
-		bool flag6 = num == 0;
-		if (flag6)
+		if (result == 0)
 		{
 			this.m_Info.avDescPosCortar[0].pSector = mapa.FindSector(this.m_Info.avDescPosCortar[0].Posicion);
-			num = ((this.m_Info.avDescPosCortar[0].pSector != null) ? 0 : 1);
+			result = ((this.m_Info.avDescPosCortar[0].pSector != null) ? 0 : 1);
 		}
-		bool flag7 = num == 0;
-		if (flag7)
+		if (result == 0)
 		{
-			CMsb key2 = pMsb.FindKey("POSB");
-			bool flag8 = key2 != null;
-			if (flag8)
+			CMsb cMsbPosB = pMsb.FindKey("POSB");
+			if (cMsbPosB != null)
 			{
-				key2.GetVector3(ref this.m_Info.avDescPosCortar[1].Posicion);
+				cMsbPosB.GetVector3(ref this.m_Info.avDescPosCortar[1].Posicion);
 			}
 			else
 			{
 				this.m_Info.avDescPosCortar[1].Posicion = zero;
 			}
-			bool flag9 = key2 == null;
-			if (flag9)
+			if (cMsbPosB == null)
 			{
-				num = 1;
+				result = 1;
 			}
 		}
-		bool flag10 = num == 0;
-		if (flag10)
+		if (result == 0)
 		{
 			this.m_Info.avDescPosCortar[1].pSector = mapa.FindSector(this.m_Info.avDescPosCortar[1].Posicion);
-			num = ((this.m_Info.avDescPosCortar[1].pSector != null) ? 0 : 1);
+			result = ((this.m_Info.avDescPosCortar[1].pSector != null) ? 0 : 1);
 		}
-		CMsb key3 = pMsb.FindKey("POSESPERA");
-		bool flag11 = key3 != null;
-		if (flag11)
+		CMsb cMsbPosEspera = pMsb.FindKey("POSESPERA");
+		if (cMsbPosEspera != null)
 		{
-			uint numIndexed = (uint)key3.GetNumIndexed();
+			uint numIndexed = (uint)cMsbPosEspera.GetNumIndexed();
 			this.m_Info.uNumPosEsperar = numIndexed;
 			// When POSESPERA has no entries, both arrays stay null and the count is 0.
-			bool flag12 = numIndexed != 0U;
-			if (flag12)
+			if (numIndexed != 0U)
 			{
 				this.m_Info.pcPosEsperar = new string[(int)((UIntPtr)numIndexed)];
 				this.m_Info.pvpPosEsperar = new CPosicion[(int)((UIntPtr)numIndexed)];
 			}
-			for (uint num2 = 0U; num2 < numIndexed; num2 += 1U)
+			for (uint i = 0U; i < numIndexed; i += 1U)
 			{
-				this.m_Info.pcPosEsperar[(int)((UIntPtr)num2)] = key3.GetByIndex((int)num2).GetStr();
+				this.m_Info.pcPosEsperar[(int)((UIntPtr)i)] = cMsbPosEspera.GetByIndex((int)i).GetStr();
 			}
 		}
-		return num;
+		return result;
 	}
 	public override void End()
 	{
-		bool flag = this.IsOk();
-		if (flag)
+		if (this.IsOk())
 		{
 			this.LiberaVars();
 			base.End();
@@ -204,26 +191,25 @@ public class CAlambrada : CCompor
 	{
 		this.m_pBicho.ActualizaPosicionZonaSeleccion();
 		// The waiting positions are resolved by name here, after Init has stored only the names.
-		uint num = this.m_Info.uNumPosEsperar;
-		while (num-- != 0U)
+		uint i = this.m_Info.uNumPosEsperar;
+		while (i-- != 0U)
 		{
-			this.m_Info.pvpPosEsperar[(int)((UIntPtr)num)] = Globals.g_pMundo.GetBancoPosiciones().GetPosicionByName(this.m_Info.pcPosEsperar[(int)((UIntPtr)num)]);
+			this.m_Info.pvpPosEsperar[(int)((UIntPtr)i)] = Globals.g_pMundo.GetBancoPosiciones().GetPosicionByName(this.m_Info.pcPosEsperar[(int)((UIntPtr)i)]);
 		}
 	}
 	public override void RecibeMensaje(int iMensaje, object objParam)
 	{
 		TMensaje tmensaje = (TMensaje)iMensaje;
 		MsgTypeContainer msgTypeContainer = objParam as MsgTypeContainer;
-		TMensaje tmensaje2 = tmensaje;
-		switch (tmensaje2)
+		switch (tmensaje)
 		{
 			case TMensaje.MSG_ACTUASOBRE:
 				this.CortaAlambrada();
 				break;
 			default:
-				if (tmensaje2 != TMensaje.MSG_VOY_A_CORTARTE)
+				if (tmensaje != TMensaje.MSG_VOY_A_CORTARTE)
 				{
-					if (tmensaje2 == TMensaje.MSG_COLISION_DINAMICA)
+					if (tmensaje == TMensaje.MSG_COLISION_DINAMICA)
 					{
 						// Only colliders whose collision type is 3 or below cut the fence.
 						bool b = ((CBicho)objParam).GetTipoColision() <= 3U;
@@ -261,13 +247,11 @@ public class CAlambrada : CCompor
 	{
 		// Idempotent: bCortada is set before the sector check, so later calls do nothing even if
 		// the sector is not a fence.
-		bool flag = !this.m_Info.bCortada;
-		if (flag)
+		if (!this.m_Info.bCortada)
 		{
 			this.m_Info.bCortada = true;
 			TSector sector = this.m_pBicho.GetSector();
-			bool flag2 = sector.EsAlambrada();
-			if (flag2)
+			if (sector.EsAlambrada())
 			{
 				Globals.g_pMundo.GetCambiaSectores().DesactivaFlags(sector, 2048U);
 				this.m_pBicho.GetAnimador2d().SetSecuencia("ROTA", 0f);
@@ -278,18 +262,15 @@ public class CAlambrada : CCompor
 	}
 	public override int Serialise(ISavRW _pRW)
 	{
-		bool flag = _pRW.IsReading();
-		if (flag)
+		if (_pRW.IsReading())
 		{
 			this.BorraVars();
 		}
 		base.Serialise(_pRW);
-		bool flag2 = base.IsOk();
-		if (flag2)
+		if (base.IsOk())
 		{
 			this.m_Info.Serialise(_pRW);
-			bool flag3 = _pRW.IsReading();
-			if (flag3)
+			if (_pRW.IsReading())
 			{
 				this.m_pBicho.SetTipoBicho(TipoBicho.TPB_ALAMBRADA, this.m_Info);
 			}

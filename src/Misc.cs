@@ -63,13 +63,13 @@ public partial class Misc
 	{
 		TVector2 coordInicial = _pPared.GetCoordInicial();
 		TVector2 coordFinal = _pPared.GetCoordFinal();
-		float num = coordFinal.x - coordInicial.x;
-		float num2 = coordFinal.y - coordInicial.y;
+		float vParedX = coordFinal.x - coordInicial.x;
+		float vParedY = coordFinal.y - coordInicial.y;
 		float distm = 0f;
 		float distLinea = 0f;
 		// distm comes back as a fraction of the wall vector, not a length: 0 is the start corner
 		// and 1 the end corner.
-		Geometry.geom2d_project_point_on_line(_vOrig.x, _vOrig.y, coordInicial.x, coordInicial.y, num, num2, ref distm, ref distLinea);
+		Geometry.geom2d_project_point_on_line(_vOrig.x, _vOrig.y, coordInicial.x, coordInicial.y, vParedX, vParedY, ref distm, ref distLinea);
 		// Clamping to [0,1] keeps the foot of the perpendicular on the wall segment itself. For
 		// example, a point beyond the end corner projects to distm 1.4 and is pulled back to the
 		// end corner.
@@ -81,60 +81,60 @@ public partial class Misc
 		{
 			distm = 1f;
 		}
-		TVector3 tvector2;
-		tvector2 = default(TVector3);
-		tvector2.x = coordInicial.x + distm * num;
-		tvector2.y = coordInicial.y + distm * num2;
+		TVector3 posPie;
+		posPie = default(TVector3);
+		posPie.x = coordInicial.x + distm * vParedX;
+		posPie.y = coordInicial.y + distm * vParedY;
 		// The foot point is pulled toward the sector's centroid before the floor height is
 		// sampled, so the trace starts inside the sector rather than exactly on its border.
-		DefsMotores.TiraHaciaCentroide(ref tvector2, _pPared.pSector);
-		tvector2.z = _pPared.pSector.GetAltura(tvector2.x, tvector2.y);
-		TVector2 tvector3;
-		tvector3 = default(TVector2);
+		DefsMotores.TiraHaciaCentroide(ref posPie, _pPared.pSector);
+		posPie.z = _pPared.pSector.GetAltura(posPie.x, posPie.y);
+		TVector2 vDesplazamiento;
+		vDesplazamiento = default(TVector2);
 		// (-dy, dx) is the wall direction turned 90 degrees left. Which side of the wall this
 		// points to depends on the winding of the wall's corners.
-		tvector3.x = -num2;
-		tvector3.y = num;
-		GlobalMembers.NormalizeVector(ref tvector3);
+		vDesplazamiento.x = -vParedY;
+		vDesplazamiento.y = vParedX;
+		GlobalMembers.NormalizeVector(ref vDesplazamiento);
 		// After normalising, the offset is exactly _fDist long, whatever the wall length. For
 		// example, a wall from (0,0) to (10,0) gives an offset of (0,_fDist).
-		GlobalMembers.ScaleVector(ref tvector3, tvector3, _fDist);
-		_vDestPos.x = tvector2.x + tvector3.x;
-		_vDestPos.y = tvector2.y + tvector3.y;
-		_vDestPos.z = tvector2.z;
+		GlobalMembers.ScaleVector(ref vDesplazamiento, vDesplazamiento, _fDist);
+		_vDestPos.x = posPie.x + vDesplazamiento.x;
+		_vDestPos.y = posPie.y + vDesplazamiento.y;
+		_vDestPos.z = posPie.z;
 		// The trace may shorten _vDestPos to where movement for this mobility type stops. The
 		// sector it ends in is written to _ppDestSec, and that sector decides the result.
-		_pPared.pSector.GetMapa().TraceLineMoveConMovilidadYEsquivables(tvector2, _vDestPos, _pPared.pSector, _TipoMovilidad, ref _ppDestSec, ref _vDestPos, _pFlagsExtraTest, null);
+		_pPared.pSector.GetMapa().TraceLineMoveConMovilidadYEsquivables(posPie, _vDestPos, _pPared.pSector, _TipoMovilidad, ref _ppDestSec, ref _vDestPos, _pFlagsExtraTest, null);
 		return _ppDestSec != null;
 	}
 
 	public static TPared DameLaParedDelSectorQueLindaConElOtroSector(TSector pSectorQueContienePared, TSector pElOtroSector)
 	{
 		TPared result = null;
-		int num = pSectorQueContienePared.GetNumParedes();
+		int numRestantes = pSectorQueContienePared.GetNumParedes();
 		TPared[] paredes = pSectorQueContienePared.GetParedes();
-		int num2 = 0;
-		while (num > 0 && result == null)
+		int i = 0;
+		while (numRestantes > 0 && result == null)
 		{
-			if (paredes[num2].pOtroSector != null && paredes[num2].pOtroSector == pElOtroSector)
+			if (paredes[i].pOtroSector != null && paredes[i].pOtroSector == pElOtroSector)
 			{
-				result = paredes[num2];
+				result = paredes[i];
 			}
-			num2++;
-			num--;
+			i++;
+			numRestantes--;
 		}
 		return result;
 	}
 
 	public static void EncaraHacia(CBicho pBichoAEncarar, CBicho pBichoHacia)
 	{
-		TVector3 vect;
-		vect = default(TVector3);
-		GlobalMembers.SubVector(ref vect, pBichoHacia.GetPos(), pBichoAEncarar.GetPos());
-		TAngulo tangulo;
-		tangulo = default(TAngulo);
-		tangulo.SetFromVector(vect.x, vect.y);
-		pBichoAEncarar.GetMotor().Gira(tangulo);
+		TVector3 vDireccion;
+		vDireccion = default(TVector3);
+		GlobalMembers.SubVector(ref vDireccion, pBichoHacia.GetPos(), pBichoAEncarar.GetPos());
+		TAngulo angDireccion;
+		angDireccion = default(TAngulo);
+		angDireccion.SetFromVector(vDireccion.x, vDireccion.y);
+		pBichoAEncarar.GetMotor().Gira(angDireccion);
 	}
 
 	public static bool SonPosicionesEquivalentes(TDescriptorPosicion DescPos1, TDescriptorPosicion DescPos2)
@@ -171,72 +171,72 @@ public partial class Misc
 
 	public static TDescriptorPosicion CalculaPosRespecto(TDescriptorPosicion DescPos, TAngulo Angulo, float fDistDest, TAngulo AngDest)
 	{
-		TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
-		TVector3 vect;
-		vect = default(TVector3);
+		TDescriptorPosicion descPosResultado = new TDescriptorPosicion();
+		TVector3 vRetroceso;
+		vRetroceso = default(TVector3);
 		// SetSuma changes AngDest, the caller's angle, into the absolute direction.
 		AngDest.SetSuma(AngDest, Angulo);
-		tdescriptorPosicion.Posicion = new TVector3(AngDest.Cos(), AngDest.Sin(), 0f);
-		GlobalMembers.AddScaledVector(ref tdescriptorPosicion.Posicion, DescPos.Posicion, tdescriptorPosicion.Posicion, fDistDest);
+		descPosResultado.Posicion = new TVector3(AngDest.Cos(), AngDest.Sin(), 0f);
+		GlobalMembers.AddScaledVector(ref descPosResultado.Posicion, DescPos.Posicion, descPosResultado.Posicion, fDistDest);
 		CMapa mapa = DescPos.pSector.GetMapa();
 		TSector pSectorRes = null;
 		// When the trace is blocked, the end point is stepped 1 unit back toward the origin so it
 		// does not sit on the obstacle. pSectorRes is still taken from the trace.
-		if (!mapa.TraceLineMove(DescPos.Posicion, tdescriptorPosicion.Posicion, DescPos.pSector, 10f, 10f, ref pSectorRes, ref tdescriptorPosicion.Posicion))
+		if (!mapa.TraceLineMove(DescPos.Posicion, descPosResultado.Posicion, DescPos.pSector, 10f, 10f, ref pSectorRes, ref descPosResultado.Posicion))
 		{
-			GlobalMembers.SubVector(ref vect, tdescriptorPosicion.Posicion, DescPos.Posicion);
-			GlobalMembers.NormalizeVector(ref vect);
-			GlobalMembers.ScaleVector(ref vect, vect, 1f);
-			GlobalMembers.SubVector(ref tdescriptorPosicion.Posicion, tdescriptorPosicion.Posicion, vect);
+			GlobalMembers.SubVector(ref vRetroceso, descPosResultado.Posicion, DescPos.Posicion);
+			GlobalMembers.NormalizeVector(ref vRetroceso);
+			GlobalMembers.ScaleVector(ref vRetroceso, vRetroceso, 1f);
+			GlobalMembers.SubVector(ref descPosResultado.Posicion, descPosResultado.Posicion, vRetroceso);
 		}
-		tdescriptorPosicion.pSector = pSectorRes;
-		return tdescriptorPosicion;
+		descPosResultado.pSector = pSectorRes;
+		return descPosResultado;
 	}
 
 	public static TDescriptorPosicion CalcPosRespectoMasAllaDePunto(TDescriptorPosicion DescPosOrig, TDescriptorPosicion DescPosDest, float fDistMasAlla)
 	{
-		TDescriptorPosicion tdescriptorPosicion = new TDescriptorPosicion();
-		TVector3 vect;
-		vect = default(TVector3);
-		GlobalMembers.SubVector(ref vect, DescPosDest.Posicion, DescPosOrig.Posicion);
-		GlobalMembers.NormalizeVector(ref vect);
+		TDescriptorPosicion descPosResultado = new TDescriptorPosicion();
+		TVector3 vDireccion;
+		vDireccion = default(TVector3);
+		GlobalMembers.SubVector(ref vDireccion, DescPosDest.Posicion, DescPosOrig.Posicion);
+		GlobalMembers.NormalizeVector(ref vDireccion);
 		// The point lies fDistMasAlla past the destination, along the line from the origin through
 		// it. If the origin equals the destination, the direction cannot be normalised.
-		GlobalMembers.AddScaledVector(ref tdescriptorPosicion.Posicion, DescPosDest.Posicion, vect, fDistMasAlla);
+		GlobalMembers.AddScaledVector(ref descPosResultado.Posicion, DescPosDest.Posicion, vDireccion, fDistMasAlla);
 		CMapa mapa = DescPosDest.pSector.GetMapa();
 		// When no sector contains the point, the sector above it is tried. The height is snapped
 		// only if one of the two is found.
-		TSector tsector = mapa.FindSector3D(tdescriptorPosicion.Posicion);
-		if (tsector == null)
+		TSector tSectorPunto = mapa.FindSector3D(descPosResultado.Posicion);
+		if (tSectorPunto == null)
 		{
-			tsector = mapa.FindSector3DPorEncima(tdescriptorPosicion.Posicion);
+			tSectorPunto = mapa.FindSector3DPorEncima(descPosResultado.Posicion);
 		}
-		if (tsector != null)
+		if (tSectorPunto != null)
 		{
-			tdescriptorPosicion.Posicion.z = tsector.GetAltura(tdescriptorPosicion.Posicion);
+			descPosResultado.Posicion.z = tSectorPunto.GetAltura(descPosResultado.Posicion);
 		}
-		TSector tsector2 = null;
-		if (!mapa.TraceLineMove(DescPosDest.Posicion, tdescriptorPosicion.Posicion, DescPosDest.pSector, 10f, 10f, ref tsector2, ref tdescriptorPosicion.Posicion))
+		TSector tSectorFinal = null;
+		if (!mapa.TraceLineMove(DescPosDest.Posicion, descPosResultado.Posicion, DescPosDest.pSector, 10f, 10f, ref tSectorFinal, ref descPosResultado.Posicion))
 		{
-			TVector3 vect2;
-			vect2 = default(TVector3);
-			GlobalMembers.SubVector(ref vect2, DescPosDest.Posicion, tdescriptorPosicion.Posicion);
-			GlobalMembers.NormalizeVector(ref vect2);
+			TVector3 vRetroceso;
+			vRetroceso = default(TVector3);
+			GlobalMembers.SubVector(ref vRetroceso, DescPosDest.Posicion, descPosResultado.Posicion);
+			GlobalMembers.NormalizeVector(ref vRetroceso);
 			// The blocked end point is moved 1 unit back toward the destination, and its sector
 			// and height are then looked up again.
-			GlobalMembers.AddScaledVector(ref tdescriptorPosicion.Posicion, tdescriptorPosicion.Posicion, vect2, 1f);
-			tsector2 = mapa.FindSector3D(tdescriptorPosicion.Posicion);
-			if (tsector2 == null)
+			GlobalMembers.AddScaledVector(ref descPosResultado.Posicion, descPosResultado.Posicion, vRetroceso, 1f);
+			tSectorFinal = mapa.FindSector3D(descPosResultado.Posicion);
+			if (tSectorFinal == null)
 			{
-				tsector2 = mapa.FindSector3DPorEncima(tdescriptorPosicion.Posicion);
+				tSectorFinal = mapa.FindSector3DPorEncima(descPosResultado.Posicion);
 			}
-			if (tsector2 != null)
+			if (tSectorFinal != null)
 			{
-				tdescriptorPosicion.Posicion.z = tsector2.GetAltura(tdescriptorPosicion.Posicion);
+				descPosResultado.Posicion.z = tSectorFinal.GetAltura(descPosResultado.Posicion);
 			}
 		}
-		tdescriptorPosicion.pSector = tsector2;
-		return tdescriptorPosicion;
+		descPosResultado.pSector = tSectorFinal;
+		return descPosResultado;
 	}
 
 	/// <summary>
@@ -257,10 +257,10 @@ public partial class Misc
 			else
 			{
 				TSector pSectorRes = null;
-				TVector3 tvector = default(TVector3);
-				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref tvector, TTipoMovilidad.TMOV_ALIADO, 0U))
+				TVector3 posValida = default(TVector3);
+				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref posValida, TTipoMovilidad.TMOV_ALIADO, 0U))
 				{
-					DescPosCalc.Posicion = tvector;
+					DescPosCalc.Posicion = posValida;
 					DescPosCalc.pSector = pSectorRes;
 					result = true;
 				}
@@ -287,10 +287,10 @@ public partial class Misc
 			else
 			{
 				TSector pSectorRes = null;
-				TVector3 tvector = default(TVector3);
-				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref tvector, Movilidad, FlagsMovimiento))
+				TVector3 posValida = default(TVector3);
+				if (CSEC.PuntoValidoMasCercano(DescPosDest.Posicion, DescPosDest.pSector, pBicho, ref pSectorRes, ref posValida, Movilidad, FlagsMovimiento))
 				{
-					DescPosCalc.Posicion = tvector;
+					DescPosCalc.Posicion = posValida;
 					DescPosCalc.pSector = pSectorRes;
 					result = true;
 				}
@@ -301,19 +301,19 @@ public partial class Misc
 
 	public static int PonDummyEnVentana(CBicho pBicho, CBicho pBichoTransfer)
 	{
-		int num = 0;
+		int result = 0;
 		if (pBicho == null || pBicho.GetDummy() == null || pBichoTransfer == null)
 		{
-			num = 1;
+			result = 1;
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			TInfoVentana tinfoVentana = (TInfoVentana)pBichoTransfer.GetInfoEspecial();
 			if (tinfoVentana == null || !tinfoVentana.IsOk())
 			{
-				num = 1;
+				result = 1;
 			}
-			if (num == 0)
+			if (result == 0)
 			{
 				pBicho.GetDummy().ReposicionaEnVentana(tinfoVentana);
 				Globals.g_pMundo.ActivaDummy(pBicho.GetDummy());
@@ -324,7 +324,7 @@ public partial class Misc
 				pBicho.GetDummy().AddWindowMask(tinfoVentana);
 			}
 		}
-		return num;
+		return result;
 	}
 
 	public static void QuitaDummyDeVentana(CBicho pBicho)
@@ -347,19 +347,19 @@ public partial class Misc
 	/// </summary>
 	public static int PonDummyEnPuerta(CBicho pBicho, CBicho pBichoTransfer)
 	{
-		int num = 0;
+		int result = 0;
 		if (pBicho == null || pBicho.GetDummy() == null || pBichoTransfer == null)
 		{
-			num = 1;
+			result = 1;
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			TInfoPuerta tinfoPuerta = (TInfoPuerta)pBichoTransfer.GetInfoEspecial();
 			if (tinfoPuerta == null || !tinfoPuerta.IsOk())
 			{
-				num = 1;
+				result = 1;
 			}
-			if (num == 0)
+			if (result == 0)
 			{
 				pBicho.GetDummy().ReposicionaEnPuerta(tinfoPuerta);
 				Globals.g_pMundo.ActivaDummy(pBicho.GetDummy());
@@ -369,7 +369,7 @@ public partial class Misc
 				}
 			}
 		}
-		return num;
+		return result;
 	}
 
 	public static void QuitaDummyDePuerta(CBicho pBicho)
@@ -526,7 +526,7 @@ public partial class Misc
 	public static void GestionaCamaraAlTransferir(CBicho pBicho, CBicho pTransfer, bool bDesdeAsomado = false)
 	{
 		TAngulo giroActual = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
+		TAngulo angGiro = Misc.GetGiroVisorActual();
 		TAngulo angulo = pBicho.GetAngulo();
 		bool forzaAnguloCamara = false;
 		TAngulo anguloForzado;
@@ -578,12 +578,12 @@ public partial class Misc
 		{
 			// The camera keeps its angle relative to the transfer: the turn from the transfer's
 			// angle to the new angle is added to the current viewer rotation.
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(giroActual, angulo));
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(giroActual, angulo));
 		}
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
 			bool moving_player_camera = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado().Contains(descPosCam.Posicion);
-			Misc.TransicionCamara(descPosCam, pBicho.GetDescPos_INSTANCE(), tangulo, pBicho.GetAngulo(), pTransfer, moving_player_camera, false, forzaAnguloCamara, anguloForzado);
+			Misc.TransicionCamara(descPosCam, pBicho.GetDescPos_INSTANCE(), angGiro, pBicho.GetAngulo(), pTransfer, moving_player_camera, false, forzaAnguloCamara, anguloForzado);
 		}
 	}
 
@@ -591,20 +591,20 @@ public partial class Misc
 	{
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			TAngulo tangulo = Misc.GetGiroVisorActual();
+			TAngulo angGiro = Misc.GetGiroVisorActual();
 			TElementoTransfer ultimoElementoTransferPasado = pBicho.GetUltimoElementoTransferPasado();
 			if (ultimoElementoTransferPasado != null && ultimoElementoTransferPasado.pSectorAutoTransfer != null)
 			{
 				CAutoTransfers.TATInfo autoTransferInfo = Globals.g_pMundo.GetAutoTransferInfo(ultimoElementoTransferPasado.pSectorAutoTransfer);
 				if (autoTransferInfo != null)
 				{
-					tangulo.CopyFrom(AngOrig);
-					TAngulo tangulo2 = autoTransferInfo.GetAnguloOrigen();
+					angGiro.CopyFrom(AngOrig);
+					TAngulo angOrigen = autoTransferInfo.GetAnguloOrigen();
 					// The origin angle is turned 180 degrees before the turn to the destination
 					// angle is computed. A passage whose origin and destination angles are
 					// opposite therefore adds no camera turn.
-					tangulo2.SetSuma(tangulo2, TAngulo.c_180_Ang);
-					tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(tangulo2, autoTransferInfo.GetAnguloDestino()));
+					angOrigen.SetSuma(angOrigen, TAngulo.c_180_Ang);
+					angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angOrigen, autoTransferInfo.GetAnguloDestino()));
 				}
 			}
 			TDescriptorPosicion pPosOrig = pBicho.GetpDescPos();
@@ -612,16 +612,16 @@ public partial class Misc
 			{
 				pPosOrig = pBicho.GetBichoHabitaculoEnElQueEsta().GetpDescPos();
 			}
-			Misc.TransicionCamara(DescPosOrig, pPosOrig, tangulo, pBicho.GetAngulo(), null, true, true, false);
+			Misc.TransicionCamara(DescPosOrig, pPosOrig, angGiro, pBicho.GetAngulo(), null, true, true, false);
 		}
 	}
 
 	public static void GestionaCamaraAlSumergir(CBicho pBicho, TDescriptorPosicion DescPosOrig, TAngulo AngOrig)
 	{
-		TAngulo tangulo = Misc.GetGiroVisorActual();
+		TAngulo angGiro = Misc.GetGiroVisorActual();
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(DescPosOrig, pBicho.GetDescPos_INSTANCE(), tangulo, pBicho.GetAngulo(), null, true, true, false);
+			Misc.TransicionCamara(DescPosOrig, pBicho.GetDescPos_INSTANCE(), angGiro, pBicho.GetAngulo(), null, true, true, false);
 		}
 	}
 
@@ -633,55 +633,55 @@ public partial class Misc
 	public static void GestionaCamaraAlAsomarAVentana(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorVentana()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorVentana()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorVentana(), tangulo, pBicho.GetAnguloMirandoPorVentana(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorVentana(), angGiro, pBicho.GetAnguloMirandoPorVentana(), pTransfer, false, true, false);
 		}
 	}
 
 	public static void GestionaCamaraAlAsomarAPuerta(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorPuerta()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorPuerta()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorPuerta(), tangulo, pBicho.GetAnguloMirandoPorPuerta(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorPuerta(), angGiro, pBicho.GetAnguloMirandoPorPuerta(), pTransfer, false, true, false);
 		}
 	}
 
 	public static void GestionaCamaraAlAsomarAEscala(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorEscala()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorEscala()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorEscala(), tangulo, pBicho.GetAnguloMirandoPorEscala(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorEscala(), angGiro, pBicho.GetAnguloMirandoPorEscala(), pTransfer, false, true, false);
 		}
 	}
 
 	public static void GestionaCamaraAlAsomarAAccesoEscala(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorAccesoEscala()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorAccesoEscala()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorAccesoEscala(), tangulo, pBicho.GetAnguloMirandoPorAccesoEscala(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorAccesoEscala(), angGiro, pBicho.GetAnguloMirandoPorAccesoEscala(), pTransfer, false, true, false);
 		}
 	}
 
 	public static void GestionaCamaraAlAsomarAGancho(CBicho pBicho, CBicho pTransfer)
 	{
 		TAngulo angulo = pTransfer.GetAngulo();
-		TAngulo tangulo = Misc.GetGiroVisorActual();
-		tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorGancho()));
+		TAngulo angGiro = Misc.GetGiroVisorActual();
+		angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pBicho.GetAnguloMirandoPorGancho()));
 		if (Misc.TestBichoEsElActivo(pBicho))
 		{
-			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorGancho(), tangulo, pBicho.GetAnguloMirandoPorGancho(), pTransfer, false, true, false);
+			Misc.TransicionCamara(pTransfer.GetDescPos_INSTANCE(), pBicho.GetPosALaQueMiroPorGancho(), angGiro, pBicho.GetAnguloMirandoPorGancho(), pTransfer, false, true, false);
 		}
 	}
 
@@ -697,9 +697,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo angulo = pBicho.GetAnguloMirandoPorVentana();
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorVentana(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorVentana(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
@@ -713,9 +713,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo anguloDeTransferHermanoDePuerta = Misc.GetAnguloDeTransferHermanoDePuerta(pTransfer);
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(anguloDeTransferHermanoDePuerta, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorPuerta(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(anguloDeTransferHermanoDePuerta, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorPuerta(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
@@ -729,9 +729,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo angulo = pBicho.GetAnguloMirandoPorEscala();
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorEscala(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorEscala(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
@@ -745,9 +745,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo angulo = pBicho.GetAnguloMirandoPorAccesoEscala();
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorAccesoEscala(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorAccesoEscala(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
@@ -761,9 +761,9 @@ public partial class Misc
 				return;
 			}
 			TAngulo angulo = pBicho.GetAnguloMirandoPorGancho();
-			TAngulo tangulo = Misc.GetGiroVisorActual();
-			tangulo.SetSuma(tangulo, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
-			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorGancho(), pBicho.GetDescPos_INSTANCE(), tangulo, pTransfer.GetAngulo(), null, false, true, false);
+			TAngulo angGiro = Misc.GetGiroVisorActual();
+			angGiro.SetSuma(angGiro, Misc.GetAnguloTransformador(angulo, pTransfer.GetAngulo()));
+			Misc.TransicionCamara(pBicho.GetPosALaQueMiroPorGancho(), pBicho.GetDescPos_INSTANCE(), angGiro, pTransfer.GetAngulo(), null, false, true, false);
 		}
 	}
 
@@ -776,13 +776,13 @@ public partial class Misc
 	{
 		TDescriptorPosicion tdescriptorPosicion = Misc.GetDescPosBichoParaCamara(pBicho);
 		CVentanaVisorMundo ventanaVisorMundoSeleccionado = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado();
-		TAngulo tangulo;
-		tangulo = default(TAngulo);
-		tangulo.Set(ventanaVisorMundoSeleccionado.GetGiro());
-		TAngulo tangulo2;
-		tangulo2 = default(TAngulo);
-		tangulo2.Set(ventanaVisorMundoSeleccionado.GetInclinacion());
-		if (!Misc.CentraVisorEnPosicionYendo(tdescriptorPosicion, tangulo, tangulo2))
+		TAngulo angGiro;
+		angGiro = default(TAngulo);
+		angGiro.Set(ventanaVisorMundoSeleccionado.GetGiro());
+		TAngulo angInclinacion;
+		angInclinacion = default(TAngulo);
+		angInclinacion.Set(ventanaVisorMundoSeleccionado.GetInclinacion());
+		if (!Misc.CentraVisorEnPosicionYendo(tdescriptorPosicion, angGiro, angInclinacion))
 		{
 			CSubInterfaz subInterfaz = Misc.GetSubInterfaz(pBicho);
 			TInfoCamaraAsociada infoCamaraAsociada = null;
@@ -791,26 +791,26 @@ public partial class Misc
 				infoCamaraAsociada = subInterfaz.GetInfoCamaraAsociada();
 			}
 			int escenarioAPartirDeSectorYCogePadreSiLoTiene = Misc.GetEscenarioAPartirDeSectorYCogePadreSiLoTiene(tdescriptorPosicion.pSector);
-			bool flag = true;
-			if (flag && iAntSector != -1 && escenarioAPartirDeSectorYCogePadreSiLoTiene == iAntSector)
+			bool centrarEnBicho = true;
+			if (centrarEnBicho && iAntSector != -1 && escenarioAPartirDeSectorYCogePadreSiLoTiene == iAntSector)
 			{
-				flag = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, tangulo, tangulo2, false, false);
+				centrarEnBicho = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, angGiro, angInclinacion, false, false);
 			}
-			if (flag && infoCamaraAsociada != null)
+			if (centrarEnBicho && infoCamaraAsociada != null)
 			{
-				flag = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, TAngulo.MakeAnguloGrados(infoCamaraAsociada.fGiro), TAngulo.MakeAnguloGrados(infoCamaraAsociada.fInclinacion), false, false);
+				centrarEnBicho = !Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, TAngulo.MakeAnguloGrados(infoCamaraAsociada.fGiro), TAngulo.MakeAnguloGrados(infoCamaraAsociada.fInclinacion), false, false);
 			}
-			if (flag)
+			if (centrarEnBicho)
 			{
 				if (Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(tdescriptorPosicion.pSector.GetIndiceEscenario()) != null)
 				{
-					Misc.SeleccionaGiroEInclinacionDesdeDondeSeVeLaPosicionEnEscenario2D(tdescriptorPosicion, ref tangulo, ref tangulo2);
+					Misc.SeleccionaGiroEInclinacionDesdeDondeSeVeLaPosicionEnEscenario2D(tdescriptorPosicion, ref angGiro, ref angInclinacion);
 				}
 				else
 				{
-					Misc.SeleccionaGiroEInclinacionPredefinidosDesdeDondeSeVeLaPosicionEnEscenario3D(tdescriptorPosicion, ref tangulo, ref tangulo2);
+					Misc.SeleccionaGiroEInclinacionPredefinidosDesdeDondeSeVeLaPosicionEnEscenario3D(tdescriptorPosicion, ref angGiro, ref angInclinacion);
 				}
-				Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, tangulo, tangulo2, false, true);
+				Misc.CentraVisorEnPosicion(pBicho.GetDescPos_INSTANCE(), tdescriptorPosicion, angGiro, angInclinacion, false, true);
 			}
 		}
 	}
