@@ -21,10 +21,10 @@ public class TAUT_InfoDisparo
       TipoDisparo = (TAUT_TipoDisparo)_pRW.savType((byte)TipoDisparo);
       // Both target pointers are saved even when only one is in use; the field order is the save
       // format.
-      pBichoObjetivo = (CBicho)_pRW.savPtr( pBichoObjetivo );
-      pDummyObjetivo = (CDummy)_pRW.savPtr( pDummyObjetivo );
+      pBichoObjetivo = _pRW.savPtr( pBichoObjetivo );
+      pDummyObjetivo = _pRW.savPtr( pDummyObjetivo );
       DescPosObjetivo.Serialise(_pRW);
-      bHabitaculo = _pRW.savType( (bool)bHabitaculo );
+      bHabitaculo = _pRW.savType( bHabitaculo );
       iEscenarioObjetivo =   _pRW.savType( iEscenarioObjetivo );
     }
     return iERR;
@@ -48,8 +48,8 @@ public class TAUT_InfoOrigen
   {
     int iERR = Base.RET_OK;
         
-    pBichoOrigen = (CBicho)_pRW.savPtr( pBichoOrigen );
-    bAsomadoOrigen = _pRW.savType( (bool)bAsomadoOrigen );
+    pBichoOrigen = _pRW.savPtr( pBichoOrigen );
+    bAsomadoOrigen = _pRW.savType( bAsomadoOrigen );
     DescPosOrigen.Serialise(_pRW);
     iEscenarioOrigen =   _pRW.savType( iEscenarioOrigen );
 

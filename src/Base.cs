@@ -161,7 +161,7 @@ public static class Base
 
     public static uint STR2FLI(char a, char b, char c, char d)
     {
-        return (uint)(((uint)a << 24) | ((uint)b << 16) | ((uint)c << 8) | (d));
+        return (((uint)a << 24) | ((uint)b << 16) | ((uint)c << 8) | (d));
     }
 
     /// <summary>

@@ -652,7 +652,7 @@ public class CASSentidos : ISavRWSerialise {
                 TPistaInfo pInfo = (TPistaInfo)pBichoPistaAct.GetInfoEspecial();
                 TPistaInfo.TItemHistorial pItem = pInfo.GetInfoBicho(pBichoBuscado);
                 if (pItem != null) {
-                    uint uNumID = (uint)pItem.GetIDList();
+                    uint uNumID = pItem.GetIDList();
                     if (pInfo.GetNumPuntosPorID(uNumID) > 0) {
                         if (pItem.CuantoHaceQuePaso() < nTiempoSinVerAlBichoBuscado )
                             pBichoPista = pBichoPistaAct;
@@ -892,7 +892,7 @@ public class CASSentidos : ISavRWSerialise {
                 break;
             case TMensaje.MSG_COLISION_DINAMICA: {
                     CBicho pBicho = (CBicho)objParam;
-                    if (   ((uint)pBicho.GetTipoBando() == TipoBando.TBA_ALIADO) 
+                    if (   (pBicho.GetTipoBando() == TipoBando.TBA_ALIADO) 
                         && (pBicho.GetFlagsVisibilidad().IsSet(VIS_HABITACION))
                         && !Globals.g_pJuego.IsInvisiblePorAlemanes()
                         && (pBicho != m_pBichoAIgnorar)
@@ -2396,7 +2396,7 @@ public class CASSentidos : ISavRWSerialise {
             if (ms_TblEventos[(int)pSensacion.Evento].iPrioridad < ms_TblEventos[(int)TEvento.EV_OIR_DISPARO].iPrioridad) {
                 // A shot from a COOP-side shooter who is under cover is ignored while cover
                 // applies. A target resolved to a walrus never produces the event.
-                if ((!((uint)pSonLog.pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO)) || 
+                if ((!(pSonLog.pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALIADO)) || 
                     (!EstaACubiertoYHaceCaso(pSonLog.pBicho))) {
                     CTargetVisto TargetVistoOido = new CTargetVisto();
                     ConvierteSonidoDisparoATargetVisto(pSonLog, TargetVistoOido);
@@ -2839,11 +2839,11 @@ public class CASSentidos : ISavRWSerialise {
     /// </summary>
     public void ConvierteSonidoDisparoATargetVisto(TMiTSonLog SonLog, CTargetVisto pTargetVistoOido) {
         pTargetVistoOido.Init();
-        if ((uint)SonLog.pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALEMAN) {
+        if (SonLog.pBicho.GetTipoBandoInicial() == TipoBando.TBA_ALEMAN) {
 
             TMsgDimeLoQueHaces Resp = new TMsgDimeLoQueHaces();
             SonLog.pBicho.RecibeMensaje((int)TMensaje.MSG_DIME_LO_QUE_HACES, Resp);
-            switch ((TMsgDimeLoQueHaces.TEstado)Resp.Estado) {
+            switch (Resp.Estado) {
                 case TMsgDimeLoQueHaces.TEstado.ST_NINGUNO:
                     break;
                 case TMsgDimeLoQueHaces.TEstado.ST_APUNTANDO_BICHO:

@@ -533,11 +533,11 @@ public class CAUAcuchillar : CAcUsuario
 		{
 			if ( EnemigoDebeSerAcuchilladoAbajo () )
 			{
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR_D_A;
+				m_uNumSecuencia = TSec.SEC_HNA_APUNALAR_D_A;
 			}
 			else
 			{
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR_D;
+				m_uNumSecuencia = TSec.SEC_HNA_APUNALAR_D;
 			}
 		}
 		else
@@ -546,11 +546,11 @@ public class CAUAcuchillar : CAcUsuario
 			{
 				// Stab sequences: standing or low-cover poses use the D variants, and a gagged,
 				// stunned, lying or crouching target uses the A variants.
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR_A;;
+				m_uNumSecuencia = TSec.SEC_HNA_APUNALAR_A;;
 			}
 			else
 			{
-				m_uNumSecuencia = (uint) TSec.SEC_HNA_APUNALAR;
+				m_uNumSecuencia = TSec.SEC_HNA_APUNALAR;
 			}
 		}
 		return m_uNumSecuencia;
@@ -666,7 +666,7 @@ public class CAUAcuchillar : CAcUsuario
 
 		m_pComporUsuario.EnganchaBichoParaAnimacion ( m_pBichoAcuchillable );
 
-		m_uNumSecuencia = (uint) TSec.SEC_HNA_DEGOLLAR;
+		m_uNumSecuencia = TSec.SEC_HNA_DEGOLLAR;
 		TAngulo anguloRel = m_pComporUsuario.GetAnguloRelativoASecuencia ( m_uNumSecuencia );
 
 		TAngulo angulo = new TAngulo ();

@@ -443,10 +443,10 @@ public class CAUApostarse : CAcUsuario
 		{
 			// The read and write order must match exactly between saving and loading.
 			m_uEstado = pRW.savType(m_uEstado);
-			m_pBichoAPorElQueVoy = (CBicho)pRW.savPtr(m_pBichoAPorElQueVoy);
-			m_pDummyAPorElQueVoy = (CDummy)pRW.savPtr(m_pDummyAPorElQueVoy);
-			m_pAnimalAtacante = (CBicho)pRW.savPtr(m_pAnimalAtacante);
-			m_pArmaEnUso = (CBicho)pRW.savPtr(m_pArmaEnUso);
+			m_pBichoAPorElQueVoy = pRW.savPtr(m_pBichoAPorElQueVoy);
+			m_pDummyAPorElQueVoy = pRW.savPtr(m_pDummyAPorElQueVoy);
+			m_pAnimalAtacante = pRW.savPtr(m_pAnimalAtacante);
+			m_pArmaEnUso = pRW.savPtr(m_pArmaEnUso);
 			m_PosEnergumenoAPorElQueVoy.Serialise(pRW);
 			m_DescPosEncaramiento.Serialise(pRW);
 			m_bEncaraDespuesDeDesenfundar = pRW.savType(m_bEncaraDespuesDeDesenfundar);

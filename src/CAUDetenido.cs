@@ -454,8 +454,8 @@ public class CAUDetenido : CAcUsuario
         m_pBicho.GetDummy().GetFlagsVisibilidad().Clear((int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO);
         // The jailed character is made invulnerable and incapacitated so it cannot be hurt or act
         // once inside.
-        m_pBicho.GetFlags().Set((uint)CBicho.TFlags.FL_NO_RECIBE_IMPACTOS_DE_BALA);
+        m_pBicho.GetFlags().Set(CBicho.TFlags.FL_NO_RECIBE_IMPACTOS_DE_BALA);
         m_pBicho.PonFlagIncapacitado();
-        m_pBicho.GetFlagsCursor().Set((uint)CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
+        m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
     }
 }

@@ -237,7 +237,7 @@ public class CAUDispararMetralleta : CAcUsuario
 
     if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_METRALLETA))
     {
-      pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_METRALLETA);
+      pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_METRALLETA);
     }
 
     // Any active state, including drawing and holstering, shows the ally as ready to fire on the

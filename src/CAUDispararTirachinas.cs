@@ -230,8 +230,8 @@ public class CAUDispararTirachinas : CAcUsuario
       
       // Pointers go through savPtr so the referenced creature and object are resolved again on
       // load rather than stored as raw references.
-      m_pBichoADisparar = (CBicho) _pRW.savPtr(m_pBichoADisparar);
-      m_pDummyADisparar = (CDummy) _pRW.savPtr(m_pDummyADisparar);
+      m_pBichoADisparar = _pRW.savPtr(m_pBichoADisparar);
+      m_pDummyADisparar = _pRW.savPtr(m_pDummyADisparar);
       m_PosADisparar.Serialise(_pRW);
     }
     return(0);

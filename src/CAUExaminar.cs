@@ -169,7 +169,7 @@ public class CAUExaminar : CAcUsuario
 	public override void IniciaDesactivacion(TMotivoDesactivacion Motivo = TMotivoDesactivacion.FIN_ACCION) 
 	{
 		//Informar de que acaba la acción
-		if( (int)Motivo != 0 )
+		if( Motivo != 0 )
 			m_pComporUsuario.Para();
 
 		// Si estoy examinando le digo que ha terminado esto

@@ -153,13 +153,13 @@ public class CAUInterrogar : CAcUsuario
 		base.RellenaInfoAliado(pInfoAliado);
 		if(m_uEstado == TEstado.INTERROGANDO)
 		{
-			pInfoAliado.FlagsGenerales.Set((uint)TInfoAliado.FL_INTERROGANDO);
+			pInfoAliado.FlagsGenerales.Set(TInfoAliado.FL_INTERROGANDO);
 		}
 		// The ability to launch the question is offered until a matching trigger arrives, even
 		// while the action is inactive.
 		if(m_bLaPreguntaHaSidoContestada==false)
 		{
-			pInfoAliado.FlagsPuedo.Set((uint)TInfoAliado.FL_PUEDO_INTERROGAR);
+			pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_INTERROGAR);
 		}
 	}
 
@@ -200,7 +200,7 @@ public class CAUInterrogar : CAcUsuario
 	{
 		if(m_pBichoAInterrogar!=null)
 		{
-			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MURIENDO))
+			if(!m_pBichoAInterrogar.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_MURIENDO))
 			{
 				// Each tick rechecks the target: if it is missing, about to die, or no longer
 				// interrogable, the action ends instead of walking on.
@@ -238,7 +238,7 @@ public class CAUInterrogar : CAcUsuario
 	{
 		if(m_pBichoAInterrogar!=null)
 		{
-			if(!m_pBichoAInterrogar.GetFlags().IsSet((uint)CBicho.TFlags.FL_BICHO_MURIENDO))
+			if(!m_pBichoAInterrogar.GetFlags().IsSet(CBicho.TFlags.FL_BICHO_MURIENDO))
 			{
 				if(m_pBichoAInterrogar.GetFlagsCursor().IsSet(CBicho.TFlagsCursor.FL_CUR_INTERROGABLE))
 				{

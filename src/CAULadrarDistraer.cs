@@ -113,7 +113,7 @@ public class CAULadrarDistraer : CAcUsuario
 	public override IdAU.Val		GetId() { return IdAU.Val.ID_AU_LADRAR_DISTRAER; }
 	public override	void			RellenaInfoAliado(TInfoAliado pInfoAliado)
 	{
-		pInfoAliado.FlagsPuedo.Set((uint)TInfoAliado.FL_PUEDO_LADRAR);
+		pInfoAliado.FlagsPuedo.Set(TInfoAliado.FL_PUEDO_LADRAR);
 	}
 
 	public override int 			Serialise(ISavRW _pRW)

@@ -143,7 +143,7 @@ public class CAULanzallamas : CAcUsuario {
 			m_bPendienteDisparar = false;
 			m_pComporUsuario.ActivaIniciativaPropia(false);
 			PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
-			PrimSonidos.PlaySonidoFisicoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
+			PrimSonidos.PlaySonidoFisicoEscenario(Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
 			// The flame object is kept for reuse and only taken out of the active lists;
 			// DisparaLanzallamas creates it once and then just re-inserts it.
 			if (m_pBichoLlama != null) {
@@ -265,7 +265,7 @@ public class CAULanzallamas : CAcUsuario {
 		if ((m_pLanzallamas != null) && (m_bDisparando)) {
 			if (m_bDisparando) {
 				PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
-				PrimSonidos.PlaySonidoFisicoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
+				PrimSonidos.PlaySonidoFisicoEscenario(Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
 				Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
 			}
 			if (m_pBicho.GetDummy() != null) {
@@ -306,7 +306,7 @@ public class CAULanzallamas : CAcUsuario {
 				// the flame from the active lists before the holster animation starts.
 				if (m_bDisparando) {
 					PrimSonidos.StopSonidoFisicoBuclado(m_uIdSonido);
-					PrimSonidos.PlaySonidoFisicoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
+					PrimSonidos.PlaySonidoFisicoEscenario(Base.STR2FLI('L', 'L', 'A', '2'), m_pBicho.m_nEscenario, 0.75f);
 					Globals.g_pMundo.SacaBichoDeListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
 				}
 				m_bDisparando = false;
@@ -329,7 +329,7 @@ public class CAULanzallamas : CAcUsuario {
 					// Facing is only accepted toward a sector in the character's scenario or, when
 					// the dummy is active, the dummy's scenario, such as one seen through a
 					// window.
-					if ((pOrdenUsuario.u.Pos.pSector != null) && ((pOrdenUsuario.u.Pos.pSector.GetIndiceEscenario() == m_pBicho.m_nEscenario) || ((m_pBicho.GetDummy() != null) && (m_pBicho.GetDummy().EstaActivo()) && (pOrdenUsuario.u.Pos.pSector.GetIndiceEscenario() == (int)m_pBicho.GetDummy().GetEscenario())))) {
+					if ((pOrdenUsuario.u.Pos.pSector != null) && ((pOrdenUsuario.u.Pos.pSector.GetIndiceEscenario() == m_pBicho.m_nEscenario) || ((m_pBicho.GetDummy() != null) && (m_pBicho.GetDummy().EstaActivo()) && (pOrdenUsuario.u.Pos.pSector.GetIndiceEscenario() == m_pBicho.GetDummy().GetEscenario())))) {
 						m_pComporUsuario.EncaraHaciaPosicion(pOrdenUsuario.u.Pos);
 						m_Estado = TEstado.ST_ENCARANDO;
 					}
@@ -339,7 +339,7 @@ public class CAULanzallamas : CAcUsuario {
 					if (pOrdenUsuario.u.Pos.pSector != null) {
 						// While drawing the character turns but the state is kept, so the draw
 						// completion is still detected.
-						if ((pOrdenUsuario.u.Pos.pSector.GetIndiceEscenario() == m_pBicho.m_nEscenario) || ((m_pBicho.GetDummy() != null) && (m_pBicho.GetDummy().EstaActivo()) && (pOrdenUsuario.u.Pos.pSector.GetIndiceEscenario() == (int)m_pBicho.GetDummy().GetEscenario()))) {
+						if ((pOrdenUsuario.u.Pos.pSector.GetIndiceEscenario() == m_pBicho.m_nEscenario) || ((m_pBicho.GetDummy() != null) && (m_pBicho.GetDummy().EstaActivo()) && (pOrdenUsuario.u.Pos.pSector.GetIndiceEscenario() == m_pBicho.GetDummy().GetEscenario()))) {
 							m_pComporUsuario.EncaraHaciaPosicion(pOrdenUsuario.u.Pos);
 						}
 					}
@@ -459,12 +459,12 @@ public class CAULanzallamas : CAcUsuario {
 				TAngulo Angulo = m_pBicho.GetDummy().GetAngulo();
 				m_pBichoLlama.Teleport(m_pBicho.GetDummy().GetPos(), Angulo, (uint)m_pBicho.GetEscenarioAlQueMiroPorVentana(), m_pBicho.GetDummy().GetSector(), true);
 				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
-				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario((uint)Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
+				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario(Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
 			} else {
 				TAngulo Angulo = m_pBicho.GetAngulo();
 				m_pBichoLlama.Teleport(m_pBicho.GetPos(), Angulo, (uint)m_pBicho.m_nEscenario, m_pBicho.GetSector(), true);
 				Globals.g_pMundo.MeteBichoEnListas(m_pBichoLlama, CMundo.TTipoListaBicho.TL_ACTIVOS_QUE_COMEN, true);
-				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario((uint) Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
+				m_uIdSonido = PrimSonidos.PlaySonidoFisicoBucladoEscenario(Base.STR2FLI('L', 'L', 'A', '1'), m_pBicho.m_nEscenario, 0.75f);
 			}
 		}
 	}

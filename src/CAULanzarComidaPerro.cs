@@ -89,12 +89,12 @@ public class CAULanzarComidaPerro : CAcUsuario
         // The two flags are independent, so a character carrying both kinds reports both.
         if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_COMIDA_PERRO))
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_COMIDAPERRO);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_COMIDAPERRO);
         }
 
         if (m_pBicho.CompruebaHayAlgunBichoDeTipo(TipoBicho.TPB_COMIDA_PERRO_NARCOTIZADA))
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_COMIDA_PERRO_NARCOTIZADA);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_COMIDA_PERRO_NARCOTIZADA);
         }
     }
 
@@ -423,11 +423,11 @@ public class CAULanzarComidaPerro : CAcUsuario
         // sequence is checked.
         if (m_pBicho.EstaAgachado())
         {
-            uSec = (uint)TSecuencia.SEC_LANZAR_COMIDA_PERRO_SUELO;
+            uSec = TSecuencia.SEC_LANZAR_COMIDA_PERRO_SUELO;
         }
         else
         {
-            uSec = (uint)TSecuencia.SEC_LANZAR_COMIDA_PERRO;
+            uSec = TSecuencia.SEC_LANZAR_COMIDA_PERRO;
         }
         return uSec;
     }

@@ -149,7 +149,7 @@ public class CAULanzarCuchillo : CAcUsuario
         pInfoAliado.uNumCuchillos = (uint)numCuchillos;
         if (numCuchillos > 0)
         {
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_CUCHILLO);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_CUCHILLO);
         }
     }
 

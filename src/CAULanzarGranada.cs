@@ -222,21 +222,21 @@ public class CAULanzarGranada : CAcUsuario
         if (pGranada != null)
         {
             pInfoAliado.uNumGranadas = ((TInfoGranada)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_GRANADA);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_GRANADA);
         }
         // Tiene bombas de gas
         pGranada = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOMBA_GAS, null);
         if (pGranada != null)
         {
             pInfoAliado.uNumBombasGas = ((TInfoBombaGas)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA_GAS);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_BOMBA_GAS);
         }
         // Tiene bombas de humo
         pGranada = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_BOMBA_HUMO, null);
         if (pGranada != null)
         {
             pInfoAliado.uNumBotesHumo = ((TInfoBombaHumo)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA_HUMO);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_BOMBA_HUMO);
 
         }
         // Tiene molotovs
@@ -244,7 +244,7 @@ public class CAULanzarGranada : CAcUsuario
         if (pGranada != null)
         {
             pInfoAliado.uNumMolotovs = ((TInfoMolotov)pGranada.GetInfoEspecial()).uNumeroGranadas;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_MOLOTOV);
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_MOLOTOV);
 
         }
     }
@@ -337,7 +337,7 @@ public class CAULanzarGranada : CAcUsuario
 
             m_bTransferible = _pRW.savType(m_bTransferible);
             m_bPonerDramatica = _pRW.savType(m_bPonerDramatica);
-            m_pBichoTransfer = (CBicho)_pRW.savPtr(m_pBichoTransfer);
+            m_pBichoTransfer = _pRW.savPtr(m_pBichoTransfer);
         }
 
         return 0;

@@ -151,7 +151,7 @@ public class CAULanzarMolotov : CAcUsuario
             // the inventory.
             if (pContenedor.GetNumBichosDeTipo(TipoBicho.TPB_MOLOTOV) != 0)
                 if (m_uEstado != (int)TEstado.E_LANZANDO)
-                    pInfoAliado.FlagsLleva.SetFlagNum((uint)(TInfoAliado.FL_LLEVA_MOLOTOV));
+                    pInfoAliado.FlagsLleva.SetFlagNum((TInfoAliado.FL_LLEVA_MOLOTOV));
         }
     }
 

@@ -112,7 +112,7 @@ public class CAULanzarTabaco : CAcUsuario
             TInfoTabaco pInfoTabaco = (TInfoTabaco)pTabaco.GetInfoEspecial();
             // Shows the pack's unit count so the panel can display how many cigarettes are left.
             pInfoAliado.uNumPaquetesTabaco = pInfoTabaco.uNumUnidades;
-            pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_TABACO); //Flags para que pinte el icono correspondiente a este bicho,LLeva tabaco,muñeco, etc
+            pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_TABACO); //Flags para que pinte el icono correspondiente a este bicho,LLeva tabaco,muñeco, etc
         }
     }
 

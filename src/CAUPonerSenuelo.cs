@@ -173,8 +173,8 @@ public class CAUPonerSenuelo : CAcUsuario
 			// The save order is state as a byte, decoy pointer, dropped flag, then drop position.
 			// Loading must read in that same order.
 			m_uEstado = (TEstado)_pRW.savType((byte)m_uEstado);
-			m_pSenuelo = (CBicho)_pRW.savPtr(m_pSenuelo);
-			m_bSoltado = (bool)_pRW.savType(m_bSoltado);
+			m_pSenuelo = _pRW.savPtr(m_pSenuelo);
+			m_bSoltado = _pRW.savType(m_bSoltado);
 			m_PosDondeSoltar.Serialise(_pRW);
 		}
 

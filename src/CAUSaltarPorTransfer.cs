@@ -264,7 +264,7 @@ public class CAUSaltarPorTransfer : CAcUsuario
 			// Field order and types here set the save format; reading and writing must stay in
 			// this exact order. The state is stored as a byte.
 			m_uEstado = (TEstado)_pRW.savType((byte)m_uEstado);
-			m_pTransfer = (CBicho)_pRW.savPtr(m_pTransfer);
+			m_pTransfer = _pRW.savPtr(m_pTransfer);
 			m_iEscenarioInicio = _pRW.savType(m_iEscenarioInicio);
 			m_bMeHanVisto = _pRW.savType(m_bMeHanVisto);
 			m_bPuedoSaltarAFachada = _pRW.savType(m_bPuedoSaltarAFachada);

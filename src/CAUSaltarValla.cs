@@ -209,7 +209,7 @@ public class CAUSaltarValla : CAcUsuario
 		if( p_OrdenUsuario.u.InfoVallaInteresante.pValla != null )
 		{
 			m_pComporUsuario.ActivaIniciativaPropia				( true							);
-			m_pValla											= (CBicho)p_OrdenUsuario.u.InfoVallaInteresante.pValla;
+			m_pValla											= p_OrdenUsuario.u.InfoVallaInteresante.pValla;
 
 			bool bEsCorriendo									= p_OrdenUsuario.m_Modo == TOrdenUsuario.Modo.Val.CORRE;
 			// Veo hacia donde tengo "accesible" la valla.

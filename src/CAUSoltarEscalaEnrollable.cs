@@ -183,7 +183,7 @@ public class CAUSoltarEscalaEnrollable : CAcUsuario
 
     public override bool CompruebaEstasActiva()
     {
-        return (((int)m_uEstado != (int)TEstado.INACTIVA));
+        return ((m_uEstado != (int)TEstado.INACTIVA));
     }
     public override void RellenaInfoAliado(TInfoAliado pInfoAliado)
     {

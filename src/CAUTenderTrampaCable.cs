@@ -136,7 +136,7 @@ public class CAUTenderTrampaCable : CAcUsuario
 
     public override bool CompruebaEstasActiva()
     {
-        return (((int)m_uEstado != (int)TEstado.INACTIVA));
+        return ((m_uEstado != (int)TEstado.INACTIVA));
     }
 
     public override bool CompruebaPuedesSerDesactivada()

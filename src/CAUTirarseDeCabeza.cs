@@ -380,7 +380,7 @@ public class CAUTirarseDeCabeza : CAcUsuario
 				bCorriendo = true;
 			}
 
-			m_pTrampolin = (CBicho)(pOrdenUsuario.u.pBicho);
+			m_pTrampolin = (pOrdenUsuario.u.pBicho);
 
 			if (m_pTrampolin != null)
 			{

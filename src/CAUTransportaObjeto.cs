@@ -228,8 +228,8 @@ public class CAUTransportaObjeto : CAcUsuario
 		if (IsOk())
 		{
 			m_uEstado = (TEstado)_pRW.savType((byte)m_uEstado);
-			m_pObjeto = (CBicho)_pRW.savPtr(m_pObjeto);
-			m_pTransferAlQueVoy = (CBicho)_pRW.savPtr(m_pTransferAlQueVoy);
+			m_pObjeto = _pRW.savPtr(m_pObjeto);
+			m_pTransferAlQueVoy = _pRW.savPtr(m_pTransferAlQueVoy);
 		}
 		return 0;
 	}

@@ -403,7 +403,7 @@ public class CAUTreparPared : CAcUsuario
 		if (m_bConVentanaDramatica)
 		{
 			Globals.g_pJuego.GetGestorVentanasVisor().GetGestorVentanaDramatica().DejoDeUtilizarLaVentanaDramatica(m_iVentana);
-			TInfoVentana pInfoV = (TInfoVentana)((TInfoVentana)m_pVentana.GetInfoEspecial());
+			TInfoVentana pInfoV = ((TInfoVentana)m_pVentana.GetInfoEspecial());
 			pInfoV.DejoDeBloquearte();
 			CDescEscenario sInferiorSubjMirar = Misc.GetDescEscenarioSiNOEsMirarEnSubjetiva(pInfoV.GetEscenarioDestino());
 			if (sInferiorSubjMirar != null)

@@ -215,8 +215,8 @@ public class CAUUsarAsientoArtillero : CAcUsuario {
 			// The state is stored as a byte, so TEstado must stay within 0..255. Field order must
 			// match between save and load.
 			m_Estado                = (TEstado)		_pRW.savType((byte)m_Estado);
-			m_pAsiento              = (CBicho)      _pRW.savPtr( m_pAsiento );
-			m_bEstaSentado          = (bool)		_pRW.savType( m_bEstaSentado );
+			m_pAsiento              = _pRW.savPtr( m_pAsiento );
+			m_bEstaSentado          = _pRW.savType( m_bEstaSentado );
 		}
 
 		return 0;

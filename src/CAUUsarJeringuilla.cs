@@ -178,7 +178,7 @@ public class CAUUsarJeringuilla : CAcUsuario
                 // The null test repeats the outer check, so the cast result is used without a
                 // further check. uNumDosis assumes the syringe info is a TInfoJeringuilla.
                 TInfoJeringuilla pInfoJeringuilla = jeringuilla != null ? (TInfoJeringuilla)jeringuilla.GetInfoEspecial() : null;
-                pInfoAliado.uNumDosis     = (uint)pInfoJeringuilla.iNumDosis; 
+                pInfoAliado.uNumDosis     = pInfoJeringuilla.iNumDosis; 
                 pInfoAliado.uNumAmpollas  = (uint)pContenedor.GetNumBichosDeTipo( TipoBicho.TPB_AMPOLLA);
             }
         }

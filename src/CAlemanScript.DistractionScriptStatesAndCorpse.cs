@@ -616,7 +616,7 @@ public partial class CAlemanScript : CCompor
             DescPosOjos.Posicion.z += m_pBicho.GetVolColision().GetAltura();
             // The guard is marked to stop on sight only when the killer's position is not visible
             // from the eyes at the start of the walk.
-            m_bParaSiLoVeriasATC = !TestVisibilidad.TestVisibilidadPosicion(DescPosOjos, DescPosAsesino.Posicion, (CBicho)null, (CBicho)null);
+            m_bParaSiLoVeriasATC = !TestVisibilidad.TestVisibilidadPosicion(DescPosOjos, DescPosAsesino.Posicion, null, null);
             m_pVigilador.AproxVistaAPuntoSiempre(DescPosAsesino, 73u);
             m_bAproxVistaATC = true;
         }

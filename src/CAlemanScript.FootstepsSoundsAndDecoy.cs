@@ -63,7 +63,7 @@ public partial class CAlemanScript : CCompor
 		// request is stored in the *Res fields and the sense data is copied, so the state can be
 		// entered later.
 		TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-		if((int)AlSaRet != 0)
+		if(AlSaRet != 0)
 		{
 			AplazaEstado_In_AtendiendoPisadas(AlSaRet, SensaPisada);
 			return;
@@ -326,7 +326,7 @@ public partial class CAlemanScript : CCompor
 	private void PonEnEstado_In_AtendiendoYendoASonido(TMiTSonLog SonLog)
 	{
 		TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-		if((int)AlSaRet != 0)
+		if(AlSaRet != 0)
 		{
 			AplazarEstado_In_AtendiendoYendoASonido(AlSaRet, SonLog);
 			return;
@@ -774,7 +774,7 @@ public partial class CAlemanScript : CCompor
 	private void PonEnEstado_In_AtendiendoSenuelo(TMiTSonLog SonLog)
 	{
 		TAlSaRet AlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NULO);
-		if((int)AlSaRet != 0)
+		if(AlSaRet != 0)
 		{
 			AplazaEstado_In_AtendiendoSenuelo(AlSaRet, SonLog);
 			return;

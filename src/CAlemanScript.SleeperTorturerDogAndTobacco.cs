@@ -889,9 +889,9 @@ public partial class CAlemanScript : CCompor
         SetSubEstadoIn(TSubEstadoIndep.SSTI_ATT_COGIENDO_TABACO);
         PonSecuenciaAle(330, false);
 
-        m_iTimerInATT = (int)m_pGestorAnimPeaton.GetNumFramesSecuencia(330);
+        m_iTimerInATT = m_pGestorAnimPeaton.GetNumFramesSecuencia(330);
 
-        m_iTimerInATT_MarcaTiempo = (int)m_pGestorAnimPeaton.GetFrameMarcaDeTiempo(330);
+        m_iTimerInATT_MarcaTiempo = m_pGestorAnimPeaton.GetFrameMarcaDeTiempo(330);
         // A sequence without a time mark reports -1; this is stored as 0 so the mark is treated as
         // the first frame.
         if (m_iTimerInATT_MarcaTiempo == -1) m_iTimerInATT_MarcaTiempo = 0;

@@ -445,7 +445,7 @@ public partial class CAlemanScript : CCompor
             // The first step starts the trip motion. The per-tick run waits for the motor to
             // finish before the guard lies down.
             uint uSigEstado = ECTC_CAYENDO_DE_PIE;
-            PasaEstadoCTC((uint)uSigEstado);
+            PasaEstadoCTC(uSigEstado);
         }
     }
 
@@ -548,7 +548,7 @@ public partial class CAlemanScript : CCompor
                 {
                     m_pBicho.GetMotor().Para();
                     uint uSigEstado = ECTC_EN_SUELO;
-                    PasaEstadoCTC((uint)uSigEstado);
+                    PasaEstadoCTC(uSigEstado);
                 }
                 break;
             case ECTC_EN_SUELO:
@@ -557,7 +557,7 @@ public partial class CAlemanScript : CCompor
                     if (m_uTimerCTC == 0 || (m_uFlagsCTC & FCTC_LEVANTATE_Y_ANDA) != 0)
                     {
                         uint uSigEstado = ECTC_LEVANTANDOME;
-                        PasaEstadoCTC((uint)uSigEstado);
+                        PasaEstadoCTC(uSigEstado);
                     }
                     break;
                 }
@@ -567,7 +567,7 @@ public partial class CAlemanScript : CCompor
                     {
                         m_uFlags &= ~FLAG_ALEMAN_SORPRENDIDO_POR_VISUAL;
                         uint uSigEstado = ECTC_MIRANDO_A_LOS_LADOS;
-                        PasaEstadoCTC((uint)uSigEstado);
+                        PasaEstadoCTC(uSigEstado);
                     }
                     break;
                 }

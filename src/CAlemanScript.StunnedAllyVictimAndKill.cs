@@ -214,7 +214,7 @@ public partial class CAlemanScript : CCompor
         // A nonzero result means the current state still has to finish leaving. The request is
         // stored in the Res fields and replayed after that intermediate step, so the target is
         // copied there instead of being applied now.
-        if ((int)tAlSaRet != 0)
+        if (tAlSaRet != 0)
         {
             AplazaEstado_In_AtendiendoAlemanAtontado(tAlSaRet, BichoVisto);
             return;
@@ -390,7 +390,7 @@ public partial class CAlemanScript : CCompor
     private void PonEnEstado_In_AtendiendoVictima(TBichoVisto BichoTarget)
     {
         TAlSaRet tAlSaRet = AlSalirDelEstado();
-        if ((int)tAlSaRet != 0)
+        if (tAlSaRet != 0)
         {
             AplazaEstado_In_AtendiendoVictima(tAlSaRet, BichoTarget);
             return;
@@ -527,7 +527,7 @@ public partial class CAlemanScript : CCompor
         // The guard leaves the previous state without holstering, so a weapon that is already
         // drawn can fire straight away.
         TAlSaRet tAlSaRet = AlSalirDelEstado(TFlagAlSalir.FL_ALS_NO_ENFUNDA);
-        if ((int)tAlSaRet != 0)
+        if (tAlSaRet != 0)
         {
             AplazaEstado_In_DisparandoMata(tAlSaRet, pBicho, bContinuaConScript);
             return;
