@@ -432,7 +432,7 @@ public partial class CAlemanScript : CCompor
                     {
                         CMsb msb = infoMsb.GetMsb();
                         pBichoTrajeInicial = new CBicho();
-                        pBichoTrajeInicial.Init(msb, (CBicho)null);
+                        pBichoTrajeInicial.Init(msb, null);
 
                         // Meterlo (momentaneamente) en el mundo
                         Globals.g_pMundo.MeteBichoEnMundo(pBichoTrajeInicial);
@@ -614,7 +614,7 @@ public partial class CAlemanScript : CCompor
     {
         if (m_szToolTip.Length > 0)
         {
-            m_pBicho.SetToolTip((uint)(Base.Str2Fli(m_szToolTip)));
+            m_pBicho.SetToolTip((Base.Str2Fli(m_szToolTip)));
         }
         else if (m_szAniInicial.Length > 0)
         {

@@ -809,7 +809,7 @@ public partial class CAlemanScript : CCompor
 			}
 			break;
 		case TMensaje.MSG_ERES_GASEADO:
-			PonEnModo_Atontado((uint)(msgTypeContainer?.m_uint ?? 0));
+			PonEnModo_Atontado((msgTypeContainer?.m_uint ?? 0));
 			break;
 		case TMensaje.MSG_HAS_SIDO_EXAMINADO_POR_UN_ALEMAN:
 			SueltaObjetosImportantes();

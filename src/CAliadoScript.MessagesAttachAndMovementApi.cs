@@ -892,12 +892,12 @@ public partial class CAliadoScript: CCompor
         { 
             // An id of 0 means no action matches the verb, and null is returned.
             IdAS.Val ID = BuscaASPorVerbo(pOrdenUsuario.m_Verbo);
-            if((int)ID != 0)
+            if(ID != 0)
             {
                 for (LinkedListNode<CAcScript> pNode = m_ListaAcScript.realList.First; pNode != null; pNode = pNode.Next)
                 {
                     CAcScript pAcScript = pNode.Value;
-                    if (pAcScript.GetId() == (IdAS.Val)ID)
+                    if (pAcScript.GetId() == ID)
                     {
                         return pAcScript;
                     }
@@ -924,7 +924,7 @@ public partial class CAliadoScript: CCompor
         for (LinkedListNode<CAcScript> pNode = m_ListaAcScript.realList.First; pNode != null; pNode = pNode.Next)
         {
             CAcScript pAcScript = pNode.Value;
-            if (pAcScript.GetId() == (IdAS.Val)ID)
+            if (pAcScript.GetId() == ID)
             {
                 return pAcScript;
             }

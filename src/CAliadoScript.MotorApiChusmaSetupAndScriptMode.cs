@@ -616,7 +616,7 @@ public partial class CAliadoScript : CCompor
 				tipoBicho = (TipoBicho)defChusmaPorNombre.pArma.uTipoBichoArma;
 				// Weapon type 0 means no weapon. Bit 512 again suppresses inventory creation, but
 				// Attach still receives the type.
-				if ((int)tipoBicho != 0 && (this.m_uFlagsChusma & 512U) == 0U)
+				if (tipoBicho != 0 && (this.m_uFlagsChusma & 512U) == 0U)
 				{
 					CBicho pNueva = null;
 					ArmaInventario.CreaArmaEnInventario(this.m_pBicho, ArmaInventario.ARMINV_TPBArma_2_IdArma(this.m_pBicho, tipoBicho, tdescApariencia.bEsJapo, true), tdescApariencia.bEsJapo, ref pNueva, true);

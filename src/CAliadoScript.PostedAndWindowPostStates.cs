@@ -655,7 +655,7 @@ public partial class CAliadoScript : CCompor
 		// The counter is reset to 0 on entry and to 50 before the return to the window. At 0 the
 		// soldier exposes itself after 26 ticks; at 50 it continues at once.
 		this.m_nTiempo_STI_APOSTADO_VENTANA++;
-		if ((long)this.m_nTiempo_STI_APOSTADO_VENTANA > 25L)
+		if (this.m_nTiempo_STI_APOSTADO_VENTANA > 25L)
 		{
 			if (this.m_TargetVisto_STI_APOSTADO_VENTANA.GetBichoAunqueSeaDummy() != null)
 			{

@@ -341,7 +341,7 @@ public partial class CAliadoScript : CCompor
 			// This is the next cough delay: the random part plus the length of sequence 555. For
 			// example, if the random part is 120 and the sequence has 80 frames, the ally coughs
 			// again after 200 ticks.
-			m_nTiempoSec_STI_RYAN_RETORCIENDOSE_DE_DOLOR = (int)((long)m_pRandom.GetRandUnsigned(200u, 0u) + m_pGestorAnim.GetNumFramesSecuencia(555u));
+			m_nTiempoSec_STI_RYAN_RETORCIENDOSE_DE_DOLOR = (int)(m_pRandom.GetRandUnsigned(200u, 0u) + m_pGestorAnim.GetNumFramesSecuencia(555u));
 			Globals.g_pJuego.GetSupraInterfaz().PlaySonidoESAEspecial(m_pBicho, TTiposSonidosEspeciales.TS_SMITH_TOSE);
 		}
 		else
@@ -376,7 +376,7 @@ public partial class CAliadoScript : CCompor
 			if (m_pGestorAnim.GetEstado() != CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO)
 			{
 				PonSecuencia(584u);
-				m_nTiempoSec_STI_RYAN_SIENDO_CURADO = (int)m_pGestorAnim.GetNumFramesSecuencia(584u);
+				m_nTiempoSec_STI_RYAN_SIENDO_CURADO = m_pGestorAnim.GetNumFramesSecuencia(584u);
 			}
 		}
 		else if (m_nTiempoSec_STI_RYAN_SIENDO_CURADO == 0)
@@ -702,7 +702,7 @@ public partial class CAliadoScript : CCompor
 		m_pBicho.GetMotor().SetVariacionModoAndar(5u);
 		// The first escape point that has a sector and accepts a walking route is used. The loop
 		// stops at the first CE_OK.
-		int iNumPuntosHuida = ((Globals.g_pMundo.GetGestorPuntosHuidaDisimulo() != null) ? ((int)Globals.g_pMundo.GetGestorPuntosHuidaDisimulo().GetNumPuntosHuida()) : 0);
+		int iNumPuntosHuida = ((Globals.g_pMundo.GetGestorPuntosHuidaDisimulo() != null) ? (Globals.g_pMundo.GetGestorPuntosHuidaDisimulo().GetNumPuntosHuida()) : 0);
 		bool bPuntoHuidaValido = false;
 		if (iNumPuntosHuida != 0 && Globals.g_pMundo.GetGestorPuntosHuidaDisimulo() != null)
 		{

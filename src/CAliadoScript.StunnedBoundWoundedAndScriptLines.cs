@@ -688,17 +688,17 @@ public partial class CAliadoScript : CCompor
                         // Animation names are turned into sequence indices here. The casts follow
                         // the behaviour of ENUMSEC_FindByName and do not check for an unknown
                         // name.
-                        this.m_pAnimCostumbrista.uAnim1 = (uint)CInfoAnim.ENUMSEC_FindByName(this.m_pSigueScript.LineaAct_GetAni1_Costumbrista(), false);
+                        this.m_pAnimCostumbrista.uAnim1 = CInfoAnim.ENUMSEC_FindByName(this.m_pSigueScript.LineaAct_GetAni1_Costumbrista(), false);
                         this.m_pAnimCostumbrista.uMinVecesAnim1 = (uint)this.m_pSigueScript.LineaAct_GetTime1Ani1_Costumbrista();
                         this.m_pAnimCostumbrista.uMaxVecesAnim1 = (uint)this.m_pSigueScript.LineaAct_GetTime2Ani1_Costumbrista();
                         this.m_pAnimCostumbrista.bHayTran1 = this.m_pSigueScript.LineaAct_HayTransicion1_Costumbrista();
-                        this.m_pAnimCostumbrista.uTran1 = (uint)CInfoAnim.ENUMSEC_FindByName(this.m_pSigueScript.LineaAct_GetTransicion1_Costumbrista(), false);
+                        this.m_pAnimCostumbrista.uTran1 = CInfoAnim.ENUMSEC_FindByName(this.m_pSigueScript.LineaAct_GetTransicion1_Costumbrista(), false);
                         this.m_pAnimCostumbrista.bHayAnim2 = this.m_pSigueScript.LineaAct_HayAni2_Costumbrista();
-                        this.m_pAnimCostumbrista.uAnim2 = (uint)CInfoAnim.ENUMSEC_FindByName(this.m_pSigueScript.LineaAct_GetAni2_Costumbrista(), false);
+                        this.m_pAnimCostumbrista.uAnim2 = CInfoAnim.ENUMSEC_FindByName(this.m_pSigueScript.LineaAct_GetAni2_Costumbrista(), false);
                         this.m_pAnimCostumbrista.uMinVecesAnim2 = (uint)this.m_pSigueScript.LineaAct_GetTime1Ani2_Costumbrista();
                         this.m_pAnimCostumbrista.uMaxVecesAnim2 = (uint)this.m_pSigueScript.LineaAct_GetTime2Ani2_Costumbrista();
                         this.m_pAnimCostumbrista.bHayTran2 = this.m_pSigueScript.LineaAct_HayTransicion2_Costumbrista();
-                        this.m_pAnimCostumbrista.uTran2 = (uint)CInfoAnim.ENUMSEC_FindByName(this.m_pSigueScript.LineaAct_GetTransicion2_Costumbrista(), false);
+                        this.m_pAnimCostumbrista.uTran2 = CInfoAnim.ENUMSEC_FindByName(this.m_pSigueScript.LineaAct_GetTransicion2_Costumbrista(), false);
                         this.PonEnEstado_STS_PON_ANIM_COSTUMBRISTA();
                     }
 

@@ -692,7 +692,7 @@ public class CAnimador : ISavRWSerialise
 			if (m_nSecuenciaAct != uint.MaxValue && m_pInfoAnim.GetTieneSecuencia(m_nSecuenciaAct))
 			{
 				int iLongitudSec = m_pInfoAnim.GetSecuencia(m_nSecuenciaAct).iLongitudSec;
-				SetSecuenciaNumero(m_nSecuenciaAct, (float)iLongitudSec * fFrameNormalizado);
+				SetSecuenciaNumero(m_nSecuenciaAct, iLongitudSec * fFrameNormalizado);
 				bSecuenciaRecuperada = true;
 				if (m_pCtrlAnim != null && m_pCtrlAnim.GetControladorAnimacion3d() != null)
 				{
@@ -1553,7 +1553,7 @@ public class CAnimador : ISavRWSerialise
 			}
 			else
 			{
-				result = (int)((float)secuencia.iLongitudSec - secuencia.fFrameEmpieza + 1f);
+				result = (int)(secuencia.iLongitudSec - secuencia.fFrameEmpieza + 1f);
 				if (result < 1)
 				{
 					result = 1;
@@ -1585,7 +1585,7 @@ public class CAnimador : ISavRWSerialise
 			}
 			else
 			{
-				result = (int)((float)secuencia.iLongitudSec - secuencia.fFrameEmpieza + 1f);
+				result = (int)(secuencia.iLongitudSec - secuencia.fFrameEmpieza + 1f);
 				if (result < 1)
 				{
 					result = 1;
@@ -2484,7 +2484,7 @@ public class CAnimador : ISavRWSerialise
 				fUltimoFrame -= fFramesAvance;
 				if (fUltimoFrame < 0f)
 				{
-					fUltimoFrame += (float)m_pCtrlAnim.GetFotogramas();
+					fUltimoFrame += m_pCtrlAnim.GetFotogramas();
 				}
 			}
 			float fDespuesDeAvanzar = GetFotogramaActual();
@@ -3192,7 +3192,7 @@ public class CAnimador : ISavRWSerialise
 	private void LanzarSonidoFrameSecuenciaAct(float fLastFrame)
 	{
 		float fFrameActual = GetFotogramaActual();
-		float fFrameAnterior = (float)(int)(fLastFrame + 0.5f);
+		float fFrameAnterior = (int)(fLastFrame + 0.5f);
 		if (m_pSectorAct != null && m_pSecuenciaAct != null && m_pSecuenciaAct.TieneSonidos())
 		{
 			for (uint uSonido = 0u; uSonido < m_pSecuenciaAct.uCantSonidos; uSonido++)
@@ -3206,7 +3206,7 @@ public class CAnimador : ISavRWSerialise
 				}
 				else
 				{
-					bToca = (fFrameSonido >= fFrameAnterior && fFrameSonido <= (float)GetLongitudSecActual()) || fFrameSonido < fFrameActual;
+					bToca = (fFrameSonido >= fFrameAnterior && fFrameSonido <= GetLongitudSecActual()) || fFrameSonido < fFrameActual;
 				}
 				if (!bToca)
 				{
@@ -3237,11 +3237,11 @@ public class CAnimador : ISavRWSerialise
 			{
 				// Footsteps without a wrap only fire on an exact match with the rounded previous
 				// frame, not on any frame in the range.
-				bTocaPaso = (float)marcaPasos.uFrame == fFrameAnterior && (float)marcaPasos.uFrame < fFrameActual;
+				bTocaPaso = marcaPasos.uFrame == fFrameAnterior && marcaPasos.uFrame < fFrameActual;
 			}
 			else
 			{
-				bTocaPaso = (float)marcaPasos.uFrame >= fFrameAnterior || (float)marcaPasos.uFrame < fFrameActual;
+				bTocaPaso = marcaPasos.uFrame >= fFrameAnterior || marcaPasos.uFrame < fFrameActual;
 			}
 			if (bTocaPaso)
 			{
@@ -3301,7 +3301,7 @@ public class CAnimador : ISavRWSerialise
 		if (m_pBichoPadreEnganchadoAvance != null && m_pBichoPadreEnganchadoAvance.GetAnimador() != null)
 		{
 			int secuenciaAsociada = AsociacionSecuencias.GetSecuenciaAsociada(m_pBichoPadreEnganchadoAvance.GetAnimador().GetNumSecActual());
-			if (secuenciaAsociada != -1 && (long)secuenciaAsociada != GetNumSecActual())
+			if (secuenciaAsociada != -1 && secuenciaAsociada != GetNumSecActual())
 			{
 				LanzaNumSecMirarTransicion((uint)secuenciaAsociada, bHayInfoTransPorTabla: false, bConTransicion: false, 0u, bSincronizada: true);
 			}

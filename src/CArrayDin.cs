@@ -41,7 +41,7 @@ public class CArrayDin<Tipo> where Tipo : new() {
                 // Correcto siguiente
                 this.m_uDisponibles = (uNum);
                 // A growth step of zero is stored as 1, so Add can always make room.
-                this.m_uAmpliacion = (uint)((uAmpliacion) > 0 ? (uAmpliacion) : (1));
+                this.m_uAmpliacion = ((uAmpliacion) > 0 ? (uAmpliacion) : (1));
                 this.m_bOk = true;
             }
 
@@ -51,7 +51,7 @@ public class CArrayDin<Tipo> where Tipo : new() {
             // growth branch.
             this.m_pDatos = null;
             this.m_uDisponibles = (uNum);
-            this.m_uAmpliacion = (uint)((uAmpliacion) > 0 ? (uAmpliacion) : (1));
+            this.m_uAmpliacion = ((uAmpliacion) > 0 ? (uAmpliacion) : (1));
             this.m_bOk = true;
         }
         return (this.m_bOk); // true o false por no poder asignar uNum=1

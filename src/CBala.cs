@@ -138,25 +138,25 @@ public abstract class CBala
 			// cleared defaults.
 			BorraVars();
 		}
-		m_bOk = (bool)_pRW.savType(m_bOk);
+		m_bOk = _pRW.savType(m_bOk);
 		// Only an OK bullet writes its fields; the read order must match the write order exactly.
 		if ( m_bOk ) 
 		{
-			m_pBichoDisparador = (CBicho) _pRW.savPtr( m_pBichoDisparador );
-			m_vec3PosDestino = (TVector3) _pRW.savType(m_vec3PosDestino);
-			m_pSectorDestino = (TSector) _pRW.savPtr(m_pSectorDestino);
-			m_bStarted = (bool)_pRW.savType(m_bStarted);
+			m_pBichoDisparador = _pRW.savPtr( m_pBichoDisparador );
+			m_vec3PosDestino = _pRW.savType(m_vec3PosDestino);
+			m_pSectorDestino = _pRW.savPtr(m_pSectorDestino);
+			m_bStarted = _pRW.savType(m_bStarted);
 
-			m_bFinished = (bool)_pRW.savType(m_bFinished);
-			m_uTiempoDeVida = (uint)_pRW.savType(m_uTiempoDeVida);
+			m_bFinished = _pRW.savType(m_bFinished);
+			m_uTiempoDeVida = _pRW.savType(m_uTiempoDeVida);
 
-			m_bHacenDanio = (bool)_pRW.savType(m_bHacenDanio);
-			m_bYaHaImpactado = (bool)_pRW.savType(m_bYaHaImpactado);
+			m_bHacenDanio = _pRW.savType(m_bHacenDanio);
+			m_bYaHaImpactado = _pRW.savType(m_bYaHaImpactado);
 
-			m_iEscenario = (int)_pRW.savType(m_iEscenario);	
-			m_bDisparaUnDummy = (bool)_pRW.savType(m_bDisparaUnDummy);
-			m_bDanioEspecifico = (bool)_pRW.savType(m_bDanioEspecifico);
-			m_uCantidadDanio = (uint)_pRW.savType(m_uCantidadDanio);
+			m_iEscenario = _pRW.savType(m_iEscenario);	
+			m_bDisparaUnDummy = _pRW.savType(m_bDisparaUnDummy);
+			m_bDanioEspecifico = _pRW.savType(m_bDanioEspecifico);
+			m_uCantidadDanio = _pRW.savType(m_uCantidadDanio);
 		}	
 		return 0;
 	}

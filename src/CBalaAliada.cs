@@ -207,7 +207,7 @@ public class CBalaAliada : CBala
 		if (IsOk() && iRetVal == 0)
 		{
 			m_TipoImpacto = (CImpacto.TTipoImpacto)_pRW.savType((byte)(m_TipoImpacto));
-			m_uContadorTiempo = (uint)_pRW.savType(m_uContadorTiempo);
+			m_uContadorTiempo = _pRW.savType(m_uContadorTiempo);
 		}
 
 		return iRetVal;

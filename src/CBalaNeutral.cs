@@ -196,7 +196,7 @@ public class CBalaNeutral : CBala
 		if (IsOk())
 		{
 			m_TipoImpacto = (CImpacto.TTipoImpacto) _pRW.savType((byte)(m_TipoImpacto));
-			m_uContadorTiempo = (uint)_pRW.savType(m_uContadorTiempo);
+			m_uContadorTiempo = _pRW.savType(m_uContadorTiempo);
 		}
 
 		return 0;

@@ -56,7 +56,7 @@ public partial class CBicho:  CReceptorMensajes
       else
       {
 	// se comprueban relaciones entre el contenedor en el que se está y el bando del bicho
-	CBicho pBichoPadre = (CBicho)(this.m_pBichoContenedorEnElQueEsta) ;
+	CBicho pBichoPadre = (this.m_pBichoContenedorEnElQueEsta) ;
 		
 	if (pBichoPadre != null)
 	{
@@ -366,7 +366,7 @@ public partial class CBicho:  CReceptorMensajes
     {
       m_pCuadricula.SacaBicho(pBichoATransferir) ;
     }
-    CCuadriculaInv pInv = (CCuadriculaInv)(pDestino.GetCuadricula()) ;
+    CCuadriculaInv pInv = (pDestino.GetCuadricula()) ;
     if (pInv != null)
     {
       // The insertion result is ignored; callers pick x, y and rotation beforehand, as the

@@ -103,7 +103,7 @@ public partial class CBicho : CReceptorMensajes
                 case (int)CZonaSeleccion.ZONASELECCION_CHARCO:
                     CZonaSelCharco pCharco = (CZonaSelCharco)m_pZonaSeleccion;
                     // A puddle is drawn as a cylinder of height 1 around its radius.
-                    m_pAnimadorSilueta.Init(m_nEscenario, (float)pCharco.GetRadio(), 1.0f, DUMMY_SILUETA_VIRTUAL);
+                    m_pAnimadorSilueta.Init(m_nEscenario, pCharco.GetRadio(), 1.0f, DUMMY_SILUETA_VIRTUAL);
                     m_pAnimadorSilueta.SetPosicion(vPos);
                     m_pAnimadorSilueta.SetAngulo(Ang);
                     bEsSilueta = true;

@@ -506,7 +506,7 @@ public partial class CBicho : CReceptorMensajes
         if (iRetWin == Base.RET_OK)
         {
             // Si téngo ficha técnica en tabla info, me olvido de HTIP
-            m_iHTip = (uint)(GetTipoBandoInicial() == TipoBando.TBA_ALIADO ? TablaInfo.FindFLIPorToken(GetToken()) : 0);
+            m_iHTip = (GetTipoBandoInicial() == TipoBando.TBA_ALIADO ? TablaInfo.FindFLIPorToken(GetToken()) : 0);
             if (m_iHTip == 0)
             {
                 string pStr = "";

@@ -85,14 +85,14 @@ public class CBinaryDataBuffer
     {
         int uTam = 4;
         uint iRet = m_buffer.FetchU32(m_uPosCursor);
-        m_uPosCursor += (int)uTam;
+        m_uPosCursor += uTam;
         return (int)iRet;
     }
     public ushort GetWord()
     {
         int uTam = 2;
         ushort wRet = m_buffer.FetchU16(m_uPosCursor);
-        m_uPosCursor += (int)uTam;
+        m_uPosCursor += uTam;
         return wRet;
     }
     public Byte GetByte()
@@ -100,7 +100,7 @@ public class CBinaryDataBuffer
         int uTam = 1;
         Byte cRet;
         cRet = m_buffer.FetchU8(m_uPosCursor);
-        m_uPosCursor += (int)uTam;
+        m_uPosCursor += uTam;
         return cRet;
     }
     public bool GetBool()
@@ -108,7 +108,7 @@ public class CBinaryDataBuffer
         int uTam = 1;
         Byte cRet;
         cRet = m_buffer.FetchU8(m_uPosCursor);
-        m_uPosCursor += (int)uTam;
+        m_uPosCursor += uTam;
         return ((cRet != 0) ? true : false);
     }
     /// <summary>
@@ -148,7 +148,7 @@ public class CBinaryDataBuffer
         int uTam = 4;
 
         m_buffer.PutU32(m_uPosCursor, (uint)iDato);
-        m_uPosCursor += (int)uTam;
+        m_uPosCursor += uTam;
         AjustaCantBytesUsados();
     }
     public void AddWord(ushort wDato)
@@ -156,7 +156,7 @@ public class CBinaryDataBuffer
         int uTam = 2;
 
         m_buffer.PutU16(m_uPosCursor, wDato);
-        m_uPosCursor += (int)uTam;
+        m_uPosCursor += uTam;
         AjustaCantBytesUsados();
     }
     public void AddByte(Byte cDato)
@@ -164,7 +164,7 @@ public class CBinaryDataBuffer
         int uTam = 1;
 
         m_buffer.PutU8(m_uPosCursor, cDato);
-        m_uPosCursor += (int)uTam;
+        m_uPosCursor += uTam;
         AjustaCantBytesUsados();
     }
     public void AddBool(bool bDato)
@@ -172,7 +172,7 @@ public class CBinaryDataBuffer
         int uTam = 1;
 
         m_buffer.PutU8(m_uPosCursor, (Byte)(bDato ? 1 : 0));
-        m_uPosCursor += (int)uTam;
+        m_uPosCursor += uTam;
         AjustaCantBytesUsados();
     }
 

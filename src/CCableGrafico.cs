@@ -139,8 +139,8 @@ public class CCableGrafico : ISavRWSerialise
 			this.m_iEscenario = _pRW.savType(this.m_iEscenario);
 			this.m_nVisualDinamicos = _pRW.savType(this.m_nVisualDinamicos);
 			this.m_nVisualDinamicosSombra = _pRW.savType(this.m_nVisualDinamicosSombra);
-			this.m_pSecOrigen = (TSector)_pRW.savPtr(this.m_pSecOrigen);
-			this.m_pSecOrigenSombra = (TSector)_pRW.savPtr(this.m_pSecOrigenSombra);
+			this.m_pSecOrigen = _pRW.savPtr(this.m_pSecOrigen);
+			this.m_pSecOrigenSombra = _pRW.savPtr(this.m_pSecOrigenSombra);
 			if (_pRW.m_header.IsVersionOrLaater(1195461939u))
 			{
 				this.m_bIsCable = _pRW.savType(this.m_bIsCable);

@@ -67,7 +67,7 @@ public class CInterpolador
 		// move. Distance 90 over 30 ticks gives max speed 3, threshold 0.9 and slow-down zone 15.
 		if (m_nTicks == 0)
 		{
-			m_fMaxVel = distancia / (float)m_nTicksTotales;
+			m_fMaxVel = distancia / m_nTicksTotales;
 			if (m_fMaxVel < m_fMinMaxVel)
 			{
 				m_fMaxVel = m_fMinMaxVel;
@@ -261,7 +261,7 @@ public class CInterpoladorPosCentradoVisor
 		float velMaxima = 0f;
 		// Unlike the scalar interpolator, limits are recomputed every tick from the remaining
 		// ticks. The bound to 1..1000 keeps the divisor positive after the planned ticks run out.
-		float inversaTicks = (float)(m_nTicksTotales - m_nTicks);
+		float inversaTicks = (m_nTicksTotales - m_nTicks);
 		inversaTicks = CInterpolador.Bound(inversaTicks, 1f, 1000f);
 		inversaTicks = 1f / inversaTicks;
 		m_fMaxVel = distancia * inversaTicks;

@@ -14,7 +14,7 @@ public class CCamaraEscenarioVisual {
         m_pEscenario = pEscenario;
         // The default tilt is 90 degrees with no rotation and the pivot at the origin.
         m_giro.SetZero(); m_inclinacion.SetGrados(90);
-        GlobalMembers.SetVector(ref m_vPivote, (float)0, (float)0);
+        GlobalMembers.SetVector(ref m_vPivote, 0, 0);
         this.m_flags = (0);
         this.m_nMascarasVolumen = (0);
         this.m_paMascarasVolumen = null;

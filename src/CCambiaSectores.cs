@@ -200,7 +200,7 @@ public class CCambiaSectores : ISavRWSerialise
 	{
 		public int Serialise(ISavRW _pRW)
 		{
-			this.pSec = (TSector)_pRW.savPtr(this.pSec);
+			this.pSec = _pRW.savPtr(this.pSec);
 			this.uFlags = _pRW.savType(this.uFlags);
 			return 0;
 		}

@@ -648,8 +648,8 @@ public class CCargadorMundoSectores
 					uint uNumElems = aParser.ReadUint();
 
 					TVectorI2 _DimXY = default(TVectorI2);
-					_DimXY.x = (int)aParser.ReadInt();
-					_DimXY.y = (int)aParser.ReadInt();
+					_DimXY.x = aParser.ReadInt();
+					_DimXY.y = aParser.ReadInt();
 
 					TSector[] paSectorSet = null;
 					if (sectorSetDimStored != 0)
@@ -664,8 +664,8 @@ public class CCargadorMundoSectores
 					if (nRetVal == 0)
 					{
 						TablaHashShort<TSector> pTablaHash = pHashSector.GetRejilla();
-						pTablaHash.iDimX = (int)_DimXY.x;
-						pTablaHash.iDimY = (int)_DimXY.y;
+						pTablaHash.iDimX = _DimXY.x;
+						pTablaHash.iDimY = _DimXY.y;
 						pTablaHash.bRellena = true;
 
 						if(sectorSetDimStored != 0)
@@ -734,8 +734,8 @@ public class CCargadorMundoSectores
 					{
 						// The friction-line grid gets the same dimensions with every cell empty.
 						TablaHashShort<CLineaRoce> pTablaHashLineasRoce = pHashSector.GetpRejillaLineasRoce();
-						pTablaHashLineasRoce.iDimX = (int)_DimXY.x;
-						pTablaHashLineasRoce.iDimY = (int)_DimXY.y;
+						pTablaHashLineasRoce.iDimX = _DimXY.x;
+						pTablaHashLineasRoce.iDimY = _DimXY.y;
 						pTablaHashLineasRoce.bRellena = true;
 
 						pTablaHashLineasRoce.ppCeldas = new CeldaHashShort<CLineaRoce>[_DimXY.y][];

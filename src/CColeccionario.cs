@@ -96,7 +96,7 @@ public class CColeccionario
 		{
 			LiberaVars();
 		}
-		return (IsOk()) ? (int)(0) : (int)(1);
+		return (IsOk()) ? (0) : (1);
 	}
 	public void Run()
 	{
@@ -304,7 +304,7 @@ public class CColeccionario
 				}
 			}	
 		}
-		return (IsOk()) ? (int)(0) : (int)(1);
+		return (IsOk()) ? (0) : (1);
 	}
 	public bool HayColeccionario()
 	{
@@ -326,7 +326,7 @@ public class CColeccionario
 		m_pResourceLibrary=new CGraphicsResourceLibrary();
 		m_pResourceLibraryChichis=new CGraphicsResourceLibrary();
 		// Returns 0 when both libraries exist and 1 otherwise.
-		int iRet=((m_pResourceLibrary!=null) && (m_pResourceLibraryChichis!=null))?(int)0:(int)1;
+		int iRet=((m_pResourceLibrary!=null) && (m_pResourceLibraryChichis!=null))?0:1;
 		if (iRet==0)
 		{
 			m_pResourceLibrary.Init("DATA\\INTERFAZ\\COLECCIONARIO.GRL");
@@ -455,7 +455,7 @@ public class CColeccionario
 			}
 		}
 
-		return (IsOk() ) ? (int)(0) : (int)(1);
+		return (IsOk() ) ? (0) : (1);
 	}
 	/// <summary>
 	/// Defaults are set first, so a piece with missing keys is left unavailable with no bitmap and
@@ -499,7 +499,7 @@ public class CColeccionario
 		{
 			iRet=1;
 		}
-		return (IsOk()) ? (int)(0) : (int)(1);
+		return (IsOk()) ? (0) : (1);
 	}
 	private void PintarChichiNabos(CRenderContext prc)
 	{
@@ -514,7 +514,7 @@ public class CColeccionario
 	/// </summary>
 	private int CalcCent1De1(int iWBot,int WVent)
 	{
-		int iRes=(int)(WVent-iWBot)/2;
+		int iRes=(WVent-iWBot)/2;
 		if (iRes<0) 
 			iRes=0;
 		return iRes;

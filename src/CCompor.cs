@@ -44,7 +44,7 @@ public class CCompor
 		End();
 		BorraVars();
 		m_bOk=true;
-		return (m_bOk)?(int)(0):(int)(1);
+		return (m_bOk)?(0):(1);
 	}
 	/// <summary>
 	/// Attaching a part that already has a CBicho fails and keeps the first one. Detach must come
@@ -127,7 +127,7 @@ public class CCompor
 		// Carga el Bicho propietario
 		m_pBicho=_pRW.savPtr(m_pBicho);
 		}
-		return (int)0;
+		return 0;
 	}
 	private void BorraVars()
 	{

@@ -431,7 +431,7 @@ public class CComporAsiento : CCompor
             m_pBicho.SetTipoBicho(TipoBicho.TPB_ASIENTO, m_Info);
 
             // TG_VOID (0) leaves no impact handler, so none is serialised.
-            if ((int)m_TipoGestor != 0)
+            if (m_TipoGestor != 0)
             {
                 switch (m_TipoGestor)
                 {

@@ -492,7 +492,7 @@ public class CComporAsientoEscondite : CCompor
 			while (!borrado && !cLinkedListIterator.IsAtEnd)
 			{
 				// Compares by reference and removes only the first matching entry.
-				if ((object)((TInfoAsientoEscondite.TItemHistorial)cLinkedListIterator).pBicho == (object)pBichoASacar)
+				if (((TInfoAsientoEscondite.TItemHistorial)cLinkedListIterator).pBicho == pBichoASacar)
 				{
 					cLinkedListIterator.BorraAct();
 					borrado = true;

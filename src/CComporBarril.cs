@@ -61,8 +61,8 @@ public class CComporBarril : CCompor
       case TMensaje.MSG_DEJO_DE_LLEVARTE:
         if (m_pBichoQueMeLleva == null)
           break;
-        m_pBichoQueMeLleva = (CBicho) null;
-        m_pBicho.SetBichoRemolqueEnElQueEsta((CBicho) null);
+        m_pBichoQueMeLleva = null;
+        m_pBicho.SetBichoRemolqueEnElQueEsta(null);
         m_pBicho.Anim_SetSecLibre(4U, 0.0f, 1f);
         m_pBicho.Anim_Quieto(true);
         this.InsertaEnRejillaHash();
@@ -84,7 +84,7 @@ public class CComporBarril : CCompor
     int result = base.Attach(pBicho);
     if (result == 0)
     {
-      m_pBicho.SetTipoBicho(TipoBicho.TPB_BARRIL, (object) null);
+      m_pBicho.SetTipoBicho(TipoBicho.TPB_BARRIL, null);
       m_pBicho.GetFlagsCogible().Set(65536U);
       m_pBicho.GetFlagsCursor().Set(2U);
       m_pBicho.Anim_Quieto(true);
@@ -95,7 +95,7 @@ public class CComporBarril : CCompor
 
   public override void Detach() => base.Detach();
 
-  public void BorraVars() => m_pBichoQueMeLleva = (CBicho) null;
+  public void BorraVars() => m_pBichoQueMeLleva = null;
 
   public void LiberaVars()
   {

@@ -43,9 +43,9 @@ public class CComporBazooka : CCompor
       m_Info.uNumUnidades = 1U;
     // The value 32000 is exempt from the ammo cap and also hides the counter in
     // GetFraseNumeritoEnCuad.
-    if (m_Info.uNumBalas == 32000U || m_Info.uNumBalas <= (uint) TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho()))
+    if (m_Info.uNumBalas == 32000U || m_Info.uNumBalas <= TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho()))
       return;
-    m_Info.uNumBalas = (uint) TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho());
+    m_Info.uNumBalas = TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho());
   }
 
   public override void End()
@@ -60,7 +60,7 @@ public class CComporBazooka : CCompor
   {
     if (base.Attach(pBicho) == 0)
     {
-      m_pBicho.SetTipoBicho(TipoBicho.TPB_BAZOOKA, (object) m_Info);
+      m_pBicho.SetTipoBicho(TipoBicho.TPB_BAZOOKA, m_Info);
       m_pBicho.GetFlagsCogible().Set(8208U);
     }
     // Returns 0 even when the base Attach fails.
@@ -69,7 +69,7 @@ public class CComporBazooka : CCompor
 
   public override void Detach()
   {
-    m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, (object) null);
+    m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, null);
     m_pBicho.GetFlagsCogible().Clear(8192U);
     base.Detach();
   }
@@ -94,13 +94,13 @@ public class CComporBazooka : CCompor
     if (m_Info.uNumBalas != 32000U)
     {
       // Example: 2 of 3 units and 4 of 10 rounds give "2/3     4/10      ".
-      pszNum = string.Format((IFormatProvider) CultureInfo.InvariantCulture, "{0:D}/{1:D}     {2}{3:D}/{4:D}      ", new object[5]
+      pszNum = string.Format(CultureInfo.InvariantCulture, "{0:D}/{1:D}     {2}{3:D}/{4:D}      ", new object[5]
       {
-        (object) m_Info.uNumUnidades,
-        (object) TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(m_pBicho.GetTipoBicho()),
-        (object) (m_Info.uNumBalas == 0U ? "" : ""),
-        (object) m_Info.uNumBalas,
-        (object) TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho())
+        m_Info.uNumUnidades,
+        TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(m_pBicho.GetTipoBicho()),
+        (m_Info.uNumBalas == 0U ? "" : ""),
+        m_Info.uNumBalas,
+        TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho())
       });
       numeritoEnCuad = true;
     }
@@ -116,7 +116,7 @@ public class CComporBazooka : CCompor
     {
       m_Info.Serialise(_pRW);
       if (_pRW.IsReading())
-        m_pBicho.SetTipoBicho(TipoBicho.TPB_BAZOOKA, (object) m_Info);
+        m_pBicho.SetTipoBicho(TipoBicho.TPB_BAZOOKA, m_Info);
     }
     return 0;
   }

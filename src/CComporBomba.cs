@@ -143,7 +143,7 @@ public class CComporBomba : CCompor
     PrimSonidos.PreloadSonido(Base.STR2FLI('E', 'X', 'P', 'L'));
     PrimSonidos.PreloadSonido(Base.STR2FLI('T', 'C', 'T', 'C'));
     // The integer division happens before the float cast. A delay of 45 gives 45/20 = 2.0.
-    this.m_fFactorPegote = (float) (this.m_uTotalTimer / MAX_CONTADOR);
+    this.m_fFactorPegote = (this.m_uTotalTimer / MAX_CONTADOR);
     if (result != 0)
       this.LiberaVars();
     return result;
@@ -162,7 +162,7 @@ public class CComporBomba : CCompor
   {
     base.Attach(pBicho);
     // Type 7 is used when activable and 6 otherwise. The same choice is repeated after loading.
-    m_pBicho.SetTipoBicho((TipoBicho) (this.m_Info.GetActivable() ? 7 : 6), (object) this.m_Info);
+    m_pBicho.SetTipoBicho((TipoBicho) (this.m_Info.GetActivable() ? 7 : 6), this.m_Info);
     m_pBicho.GetFlagsCogible().Set(4U);
     m_pBicho.GetFlagsCursor().Set(2U);
     return 0;
@@ -170,7 +170,7 @@ public class CComporBomba : CCompor
 
   public override void Detach()
   {
-    m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, (object) 0);
+    m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, 0);
     m_pBicho.GetFlagsCogible().Clear(4U);
     this.DesactivaBomba();
     base.Detach();
@@ -217,7 +217,7 @@ public class CComporBomba : CCompor
         if (this.m_Info.GetBichoTrampa() == null)
           break;
         // Activation is passed on to the linked trap with message 192.
-        this.m_Info.GetBichoTrampa().RecibeMensaje(192, (object) null);
+        this.m_Info.GetBichoTrampa().RecibeMensaje(192, null);
         break;
       case TMensaje.MSG_EXPLOTA_BOMBA_EXPLOTA:
         this.ActivaBomba();
@@ -231,11 +231,11 @@ public class CComporBomba : CCompor
       case TMensaje.MSG_TE_PONGO_EN_TRAMPA:
         // When the trap is replaced, the old trap receives message 188 with this bicho.
         if (this.m_Info.GetBichoTrampa() != null)
-          this.m_Info.GetBichoTrampa().RecibeMensaje(188, (object) this.m_pBicho);
+          this.m_Info.GetBichoTrampa().RecibeMensaje(188, this.m_pBicho);
         this.m_Info.SetBichoTrampa((CBicho) uParam);
         break;
       case TMensaje.MSG_TE_QUITO_DE_TRAMPA:
-        this.m_Info.SetBichoTrampa((CBicho) null);
+        this.m_Info.SetBichoTrampa(null);
         break;
       case TMensaje.MSG_ERES_IMPACTADO:
         if (Misc.TestDebeExplosionarPorImpacto(m_pBicho, (TMsgImpacto) uParam))
@@ -243,7 +243,7 @@ public class CComporBomba : CCompor
           // Zeroing the timer makes the activated path explode too, not just the pending flag.
           this.m_bExplotaYa = true;
           if (this.m_Info.GetBichoTrampa() != null)
-            this.m_Info.GetBichoTrampa().RecibeMensaje(192, (object) 0);
+            this.m_Info.GetBichoTrampa().RecibeMensaje(192, 0);
           this.m_uTimer = 0U;
           break;
         }
@@ -267,7 +267,7 @@ public class CComporBomba : CCompor
     CBicho enElQueEsta = m_pBicho.GetBichoContenedorEnElQueEsta();
     // A container of bando 1 is told with message 206 that the bomb inside is armed.
     if (enElQueEsta != null && (int) enElQueEsta.GetTipoBando() == 1)
-      enElQueEsta.RecibeMensaje(206, (object) m_pBicho);
+      enElQueEsta.RecibeMensaje(206, m_pBicho);
     Globals.g_pMundo.HazBichoInteresanteParaEjecucion(m_pBicho);
   }
 
@@ -350,7 +350,7 @@ public class CComporBomba : CCompor
   {
     // Example: with a factor of 2 and a timer of 9, 9/2 = 4.5 becomes 4, plus 1 gives 5. The
     // result is capped at 20.
-    int expresion = (int) ((float) this.m_uTimer / this.m_fFactorPegote) + 1;
+    int expresion = (int) (this.m_uTimer / this.m_fFactorPegote) + 1;
     if (expresion > (int) MAX_CONTADOR)
       expresion = (int) MAX_CONTADOR;
     m_pBicho.Anim_SetPegoteExpresion(expresion);
@@ -380,7 +380,7 @@ public class CComporBomba : CCompor
       this.m_szTrozos = _pRW.savStandardSerialise(this.m_szTrozos);
       // The type and info pointer are restored after loading to match the loaded activable flag.
       if (_pRW.IsReading())
-        m_pBicho.SetTipoBicho((TipoBicho) (this.m_Info.GetActivable() ? 7 : 6), (object) this.m_Info);
+        m_pBicho.SetTipoBicho((TipoBicho) (this.m_Info.GetActivable() ? 7 : 6), this.m_Info);
     }
     return 0;
   }

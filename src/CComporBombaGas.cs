@@ -132,7 +132,7 @@ public class CComporBombaGas : CCompor
         int iResultado = base.Attach(pBicho);
         if (iResultado == Base.RET_OK) {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_BOMBA_GAS, m_Info);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_BOMBA); // Me puedo meter en una tramp
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_BOMBA); // Me puedo meter en una tramp
         }
         return iResultado;
     }
