@@ -118,7 +118,7 @@ public class CComporBombaRetardo : CCompor
     public override void PostInit() {
         // Subscribes this object to its explosion event, which MSG_TRIGGER then delivers. With no
         // event configured, id 0 is registered.
-        Globals.g_pMundo.GetIntendencia().Registra(this.m_uFliEventoQueMeHaceExplotar, (CReceptorMensajes)m_pBicho);
+        Globals.g_pMundo.GetIntendencia().Registra(this.m_uFliEventoQueMeHaceExplotar, m_pBicho);
     }
     public void BorraVars() {
         m_Info.bBombaActivada = false;

@@ -704,7 +704,7 @@ public class CComporBombillaMovil : CCompor {
             this.m_bHaySiguienteCurva = (this.m_uCurrSegmento != 0U);
         }
         if (this.m_bHaySiguienteCurva) {
-            this.m_uNextSegmento = (uint)(this.m_bIncremento ? (this.m_uCurrSegmento + 1U) : (this.m_uCurrSegmento - 1U));
+            this.m_uNextSegmento = (this.m_bIncremento ? (this.m_uCurrSegmento + 1U) : (this.m_uCurrSegmento - 1U));
         }
         if (this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n1 != null && this.m_aSegmentosRuta[(int)this.m_uCurrSegmento].n4 != null) {
             if (this.m_bIncremento) {
@@ -793,7 +793,7 @@ public class CComporBombillaMovil : CCompor {
                         longAcumulada += longCurva;
                     }
                 }
-                iSegmento = (uint)(bSentidoDefectoCurvaGlobal ? (iSegmento + 1U) : (iSegmento - 1U));
+                iSegmento = (bSentidoDefectoCurvaGlobal ? (iSegmento + 1U) : (iSegmento - 1U));
             }
         }
         return result;

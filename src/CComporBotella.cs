@@ -172,7 +172,7 @@ public class CComporBotella : CCompor
 			// variables propias
 			m_iHTipBotellaNormal = _pRW.savType(m_iHTipBotellaNormal);
 			m_iHTipBotellaNarcotizada = _pRW.savType(m_iHTipBotellaNarcotizada);
-			m_iTimerBotella = (int)_pRW.savType(m_iTimerBotella);
+			m_iTimerBotella = _pRW.savType(m_iTimerBotella);
 		}
 
 		// Ok

@@ -109,7 +109,7 @@ public class CComporCargador : CCompor
         if (iResult == 0)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_CARGADOR, m_InfoCargador);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_CARGADOR);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_CARGADOR);
         }
         return iResult;
     }

@@ -44,7 +44,7 @@ public class CComporCepo : CCompor
         // The base result is ignored; this always returns 0 and uses m_pBicho straight away.
         base.Attach(pBicho);
         m_pBicho.SetTipoBicho(TipoBicho.TPB_CEPO, null);
-        m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_GENERICO);
+        m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
         // marcamos la forma de hacer el puntero que es de objeto soltado
         SpriteInstance pSpriteInstance = m_pBicho.GetAnimador2d() != null ? m_pBicho.GetAnimador2d().GetSpriteInstance() : null;
         if (pSpriteInstance != null)

@@ -618,13 +618,13 @@ public class CComporCocodrilo : CCompor
 		int paso = 0;
 		int signo = -1;
 		bool lineaLibre = false;
-		while (!lineaLibre && (long)intentos < 18L)
+		while (!lineaLibre && intentos < 18L)
 		{
 			TVector3 desplazamiento = default(TVector3);
 			TAngulo desvio = default(TAngulo);
 			// The offsets are cumulative. The heading moves 0, +10, −20, +30 and so on, giving net
 			// angles 0, +10, −10, +20, −20.
-			desvio.SetGrados(10f * (float)(paso * signo));
+			desvio.SetGrados(10f * (paso * signo));
 			signo *= -1;
 			paso++;
 			rumbo.SetSuma(rumbo, desvio);

@@ -45,7 +45,7 @@ public class CComporComidaPeces : CCompor
 		int result = base.Attach(pBicho);
 		if (result == Base.RET_OK)
 		{
-			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PECES, (object)m_InfoComidaPeces);
+			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PECES, m_InfoComidaPeces);
 			m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
 		}
 		return result;
@@ -78,7 +78,7 @@ public class CComporComidaPeces : CCompor
 		{
 			m_InfoComidaPeces.Serialise(_pRW);
 			// Re-registered after loading so the type info points at the restored use count.
-			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PECES, (object)m_InfoComidaPeces);
+			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PECES, m_InfoComidaPeces);
 		}
 		return 0;
 	}

@@ -125,7 +125,7 @@ public class CComporComidaPerro : CCompor
 		case TMensaje.MSG_TE_HE_NARCOTIZADO:
 			m_bNarcotizada = true;
 			m_pBicho.GetAnimador2d().SetSecuencia(SEC_NARCOTIZADA, 0f);
-			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO_NARCOTIZADA, (object)m_Info);
+			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO_NARCOTIZADA, m_Info);
 			break;
 		case TMensaje.MSG_TE_LANZO:
 		{
@@ -171,7 +171,7 @@ public class CComporComidaPerro : CCompor
 		int result = base.Attach(pBicho);
 		if (result == 0)
 		{
-			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO, (object)m_Info);
+			m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO, m_Info);
 			m_pBicho.GetFlagsVisibilidad().Set(23);
 			m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
 			m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_NARCOTIZABLE);
@@ -259,11 +259,11 @@ public class CComporComidaPerro : CCompor
 			{
 				if (m_bNarcotizada)
 				{
-					m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO_NARCOTIZADA, (object)m_Info);
+					m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO_NARCOTIZADA, m_Info);
 				}
 				else
 				{
-					m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO, (object)m_Info);
+					m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO, m_Info);
 				}
 			}
 		}
@@ -281,7 +281,7 @@ public class CComporComidaPerro : CCompor
 			m_pBicho.GetAnimador2d().SetSecuencia(SEC_NORMAL, 0f);
 		}
 		m_bNarcotizada = false;
-		m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO, (object)m_Info);
+		m_pBicho.SetTipoBicho(TipoBicho.TPB_COMIDA_PERRO, m_Info);
 		m_Info.iNumBocados = m_iNumBocadosOriginal;
 		m_Info.iTiempoPudrirse = m_iTiempoPudrirseOriginal;
 		if (m_pBichoEnElQueEstaba != null)

@@ -25,7 +25,7 @@ public class CComporConductorPatrullera : CCompor
     /// them; the moving states test fewer, so a patrol-start event stays latched there until one of
     /// those two states runs.
     /// </summary>
-    private const uint F_HAY_ALGUN_EVENTO = (uint)(F_EV_INICIA_PATRULLA_NORMAL | F_EV_VIGILA_PUNTO | F_EV_ALIADO_VISTO);
+    private const uint F_HAY_ALGUN_EVENTO = (F_EV_INICIA_PATRULLA_NORMAL | F_EV_VIGILA_PUNTO | F_EV_ALIADO_VISTO);
     /// <summary>
     /// The high bits record what the boat was doing before it stopped to shoot or search.
     /// EstadoAPoner reads them to pick the state to resume; they are kept apart from the low event

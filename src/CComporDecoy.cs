@@ -55,7 +55,7 @@ public class CComporDecoy : CCompor
         // m_Info is passed by reference, so later changes to bRoto and bEncendido show through the
         // object's type info without calling SetTipoBicho again.
         m_pBicho.SetTipoBicho(TipoBicho.TPB_SENUELO, m_Info);
-        m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_SENUELO);
+        m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_SENUELO);
         MoveToBackground();
         return 0;
     }
@@ -63,7 +63,7 @@ public class CComporDecoy : CCompor
     public override void Detach()
     {
         m_pBicho.SetTipoBicho(TipoBicho.TPB_NULL, 0);
-        m_pBicho.GetFlagsCogible().Clear((uint)CBicho.TFlagsCoger.FC_SENUELO);
+        m_pBicho.GetFlagsCogible().Clear(CBicho.TFlagsCoger.FC_SENUELO);
         base.Detach();
     }
     

@@ -1526,7 +1526,7 @@ public partial class CComporDoberman : CCompor
         // Coger un punto entre la nueva y la vieja
         if (m_pBicho.GetSector().GetMapa().TraceLineMoveConMovilidadYEsquivables(m_pBicho.GetPos(),
             v3Direccion, m_pBicho.GetSector(), TTipoMovilidad.TMOV_ALIADO,
-            ref ppSector, ref pv3Pos, (CFlagYVal)null, (CBicho)null))
+            ref ppSector, ref pv3Pos, null, null))
         {
             // No he encontrado obstáculos
             pv3Pos = v3Direccion;
@@ -1668,7 +1668,7 @@ public partial class CComporDoberman : CCompor
             // The other sounds carry only a position.
             if (pSonLog.uTipoSonido == 15)    // Veo comida
             {
-                CBicho pBicho = (CBicho)(pSonLog.pBicho);
+                CBicho pBicho = (pSonLog.pBicho);
 
                 TDescriptorPosicion DescPos = new TDescriptorPosicion();
                 DescPos.Posicion = pSonLog.Posicion;

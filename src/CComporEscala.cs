@@ -900,7 +900,7 @@ public class CComporEscala : CCompor
                 // Frames scale with height over the deploy speed. Example: 30 animation frames
                 // leave 28 real ones; with fAltura 200 that is 28*200/817.63 = 6.85, truncated to
                 // 6, plus one gives 7.
-                m_uFrameMaximoDeDesenrollamiento = (uint)(((float)(iTiempoRealDesenrollado) * m_Info.fAltura) / fFrame1) + 1;
+                m_uFrameMaximoDeDesenrollamiento = (uint)(((iTiempoRealDesenrollado) * m_Info.fAltura) / fFrame1) + 1;
             }
 
             // Keeps the unroll frame below the animation length so the timer set next stays inside
@@ -912,7 +912,7 @@ public class CComporEscala : CCompor
 
             // Adds back the two skipped start frames; the run loop counts this down to
             // m_uEndTimer, which is zero.
-            m_uTimerAnim = (uint)(m_uFrameMaximoDeDesenrollamiento + FRAME_INICIO_DESPLEGADO_REAL); /* LE QUITAMOS LOS 2 PRIMEROS FRAMES DE LA ANIM ... */
+            m_uTimerAnim = (m_uFrameMaximoDeDesenrollamiento + FRAME_INICIO_DESPLEGADO_REAL); /* LE QUITAMOS LOS 2 PRIMEROS FRAMES DE LA ANIM ... */
             m_uEndTimer = 0;
             if (m_Info.EsSabana()) /* FIJO LA ALTURA DE LOS VOLRENDER PARA QUE SE DIBUJE EN LA PROFUNIDAD BUENA */
             {
@@ -985,10 +985,10 @@ public class CComporEscala : CCompor
                 iFrame = (int)ACT_ESCALA_GENERICO;
             }
             /* PONGO LA ANIMACION AL REVÉS (EXCEPTO EN LAS SABANAS QUE NO ESTA AL REVÉS) */
-            m_uTimerAnim = (uint)(m_uFrameMaximoDeDesenrollamiento + FRAME_INICIO_DESPLEGADO_REAL); /* LE QUITAMOS LOS 2 PRIMEROS FRAMES DE LA ANIM ...*/
+            m_uTimerAnim = (m_uFrameMaximoDeDesenrollamiento + FRAME_INICIO_DESPLEGADO_REAL); /* LE QUITAMOS LOS 2 PRIMEROS FRAMES DE LA ANIM ...*/
             m_uEndTimer = 0;
             // Plays the sequence from the last unrolled frame at speed -1, towards the start.
-            m_pBicho.Anim_SetSecLibre((uint)iFrame, (float)(m_uTimerAnim - 1), -1);
+            m_pBicho.Anim_SetSecLibre((uint)iFrame, (m_uTimerAnim - 1), -1);
             if (m_Info.bDibujarComoNoPreferente) 
             {
                 m_pBicho.GetAnimador().Anim_SetVisualComoNoPreferente();
@@ -1090,13 +1090,13 @@ public class CComporEscala : CCompor
             int iTiempoRealDesenrollado = ((int)m_uTimerAnim - (int)FRAME_INICIO_DESPLEGADO_REAL);
 
             /* FRAMES DE DESENROLLAMIENTO DE LA ESCALA */
-            m_uFrameMaximoDeDesenrollamiento = (uint)(((float)(iTiempoRealDesenrollado) * m_Info.fAltura) / fFrame1) + 1;
+            m_uFrameMaximoDeDesenrollamiento = (uint)(((iTiempoRealDesenrollado) * m_Info.fAltura) / fFrame1) + 1;
             if (m_uFrameMaximoDeDesenrollamiento > (m_uTimerAnim - 1))
             {
                 m_uFrameMaximoDeDesenrollamiento = m_uTimerAnim - 1;
             }
 
-            m_uTimerAnim = (uint)(m_uFrameMaximoDeDesenrollamiento + FRAME_INICIO_DESPLEGADO_REAL); /* LE QUITAMOS LOS 2 PRIMEROS FRAMES DE LA ANIM ... */
+            m_uTimerAnim = (m_uFrameMaximoDeDesenrollamiento + FRAME_INICIO_DESPLEGADO_REAL); /* LE QUITAMOS LOS 2 PRIMEROS FRAMES DE LA ANIM ... */
             m_uEndTimer = 0;
             /* FIJO LA ALTURA DE LOS VOLRENDER PARA QUE SE DIBUJE EN LA PROFUNIDAD BUENA */
             m_pBicho.Anim_SetAlturaVolRender(m_Info.fAltura);
@@ -1159,9 +1159,9 @@ public class CComporEscala : CCompor
             }
 
             /* PONGO LA ANIMACION AL REVÉS (EXCEPTO EN LAS SABANAS QUE NO ESTA AL REVÉS) */
-            m_uTimerAnim = (uint)(m_uFrameMaximoDeDesenrollamiento + FRAME_INICIO_DESPLEGADO_REAL); /* LE QUITAMOS LOS 2 PRIMEROS FRAMES DE LA ANIM ... */
+            m_uTimerAnim = (m_uFrameMaximoDeDesenrollamiento + FRAME_INICIO_DESPLEGADO_REAL); /* LE QUITAMOS LOS 2 PRIMEROS FRAMES DE LA ANIM ... */
             m_uEndTimer = 0;
-            m_pBicho.Anim_SetSecLibre((uint)iFrame, (float)(m_uTimerAnim - 1), -1);
+            m_pBicho.Anim_SetSecLibre((uint)iFrame, (m_uTimerAnim - 1), -1);
             if (m_Info.bDibujarComoNoPreferente) 
             {
                 m_pBicho.GetAnimador().Anim_SetVisualComoNoPreferente();

@@ -487,7 +487,7 @@ public class CComporGancho:CCompor
 
 		    // The takedown starts this many frames into its sequence, counting back by the ticks
 		    // the hang lasted, so the rope retracts from where the hang left it.
-		    iFrame = (int)(m_pBicho.GetAnimador().GetLongitudSecuencia( uAnim ) - (long)m_uNumTicksParaColgarse);
+		    iFrame = (int)(m_pBicho.GetAnimador().GetLongitudSecuencia( uAnim ) - m_uNumTicksParaColgarse);
 
 		    // Si no existe la anim, colocamos de seguido
 		    m_bHayAnim = m_pBicho.GetAnimador().TieneSecuencia( uAnim );
@@ -930,13 +930,13 @@ public class CComporGancho:CCompor
                 // Forward clip shows a rope length proportional to the time left: with fAltura
                 // 160, the full duration gives 160 / 16 = 10 links, and half the duration left
                 // gives 5, so the rope shortens as the timer counts down.
-                m_clippedCount = (int)(m_Info.fAltura * m_uTimerAnim / (float)m_clipAnimDuration / ROPE_CHILD_HEIGHT);
+                m_clippedCount = (int)(m_Info.fAltura * m_uTimerAnim / m_clipAnimDuration / ROPE_CHILD_HEIGHT);
                 break;
             case ClipType.AnimBackward:
                 // Backward clip is the mirror image: it starts at 0 links and grows to fAltura /
                 // ROPE_CHILD_HEIGHT as m_uTimerAnim falls towards 0, e.g. 0, then 5, then 10 links
                 // for a height of 160.
-                m_clippedCount = (int)(m_Info.fAltura * (float)(m_clipAnimDuration - m_uTimerAnim) / (float)m_clipAnimDuration / ROPE_CHILD_HEIGHT);
+                m_clippedCount = (int)(m_Info.fAltura * (m_clipAnimDuration - m_uTimerAnim) / m_clipAnimDuration / ROPE_CHILD_HEIGHT);
                 break;
             case ClipType.Height:
                 // With a fixed height, the rope shows one link per 16 units of drop, truncated:

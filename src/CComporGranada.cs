@@ -133,7 +133,7 @@ public class CComporGranada : CCompor
         int iResultado = base.Attach(pBicho);
         if (iResultado == 0) {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_GRANADA, m_Info);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_BOMBA); // Me puedo meter en una trampa
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_BOMBA); // Me puedo meter en una trampa
         }
         return iResultado;
     }

@@ -474,7 +474,7 @@ public class CComporMorsa : CCompor
 				// Si un estímulo nos ha indicado que hay que retargetear, hay que
 				// volver a perseguirlo
 				if (bPerseguir) {
-					TTipoMovilidad t_movi = (TTipoMovilidad)
+					TTipoMovilidad t_movi = 
 					(m_pBicho.GetSector().EsTerrenoSubmarino() ? 
 					 TTipoMovilidad.TMOV_ALEMAN_ANFIBIO : 
 					 TTipoMovilidad.TMOV_ALEMAN);

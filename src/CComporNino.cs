@@ -860,7 +860,7 @@ public class CComporNino : CCompor {
 						// between two checks, plus MARGEN_DE_SEGURIDAD. With a radius of 100 and
 						// the default run speed this gives 100 + 5.5*5 + 100 = 227.5. It is
 						// squared so it can be compared with Mod2Vector without taking a root.
-						float fRadioAIntentarMasCerca = (BombaInfo.GetRadio() + (m_fVelCorrer * (float)PERIODO_COMPROBACION_ZONA_BOMBAS)) + MARGEN_DE_SEGURIDAD;
+						float fRadioAIntentarMasCerca = (BombaInfo.GetRadio() + (m_fVelCorrer * PERIODO_COMPROBACION_ZONA_BOMBAS)) + MARGEN_DE_SEGURIDAD;
 						fRadioAIntentarMasCerca *= fRadioAIntentarMasCerca;
 
 						float fMod2 = GlobalMembers.Mod2Vector(v3VectorDist);
@@ -1203,7 +1203,7 @@ public class CComporNino : CCompor {
 
 	private void SeleccionaPosicionCentroDeJuego() {
 		m_bJugarVueltasSentidoHorario = (m_Random.GetRandUnsigned(1, 0) != 0);
-		m_angIncAnguloJugandoVueltas.SetGrados((float)m_Random.GetRandUnsigned(20, 10));
+		m_angIncAnguloJugandoVueltas.SetGrados(m_Random.GetRandUnsigned(20, 10));
 		m_fRadioJugandoVueltas = m_Random.GetRandFloat(MAX_RADIO_JUGANDO_VUELTAS, MIN_RADIO_JUGANDO_VUELTAS);
 		m_nTipoPuntoDeCentroDeJuego = TTipoCentroJuego.CENTRO_JUEGO_NULO;
 		// Retries until a centre is valid. Options 1–2 need the misionero and options 3–4 need a

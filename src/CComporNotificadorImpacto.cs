@@ -70,13 +70,13 @@ public class CComporNotificadorImpacto : CCompor {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_NOTIFICADOR_IMPACTO, null);
             // Always marked as activatable; the optional flags below only add further cursor
             // states.
-            m_pBicho.GetFlagsCursor().Set((uint)CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
+            m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_INTERACTUABLE);
             if((m_uFlags & (uint)Flags.FL_BAJITO) != 0)
                 m_pBicho.SetEstadoFisico(CBicho.TEstadoFisico.FST_AGACHADO);
             if((m_uFlags & (uint)Flags.FL_ACUCHILLABLE) != 0)
-                m_pBicho.GetFlagsCursor().Set((uint)CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE);
+                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_ACUCHILLABLE);
             if((m_uFlags & (uint)Flags.FL_ATENAZABLE) != 0)
-                m_pBicho.GetFlagsCursor().Set((uint)CBicho.TFlagsCursor.FL_CUR_TENAZAS);
+                m_pBicho.GetFlagsCursor().Set(CBicho.TFlagsCursor.FL_CUR_TENAZAS);
         }
         return returnValue;
     }

@@ -418,7 +418,7 @@ public class CComporPajaro : CCompor
     {
         if (m_uEventoDestruccion != 0)
         {
-            Globals.g_pMundo.GetIntendencia().Registra(m_uEventoDestruccion, (CReceptorMensajes)m_pBicho);
+            Globals.g_pMundo.GetIntendencia().Registra(m_uEventoDestruccion, m_pBicho);
         }
     }
 
@@ -1070,7 +1070,7 @@ public class CComporPajaro : CCompor
         if (Desp1 >= (float)Velocidad)
         {
             // Siempre por debajo de la posible velocidad de desplazamiento
-            Velocidad = Desp1 / (float)(int)(Desp1 / Velocidad);
+            Velocidad = Desp1 / (int)(Desp1 / Velocidad);
 
             // Calcula el vector de desplazamiento con la nueva velocidad
             GlobalMembers.SubVector(ref Dir, PosDestino, PosInicio);		// Calcula la dirección

@@ -553,9 +553,9 @@ public class CComporPinguino : CCompor
 		for (int i = 0; i < conjBichos.Cuenta() && !bTarget; i++)
 		{
 			CBicho pBicho = conjBichos.GetpElem(i).pBicho;
-			if (pBicho != null && !((CBicho)pBicho).EstaMuertoOMuriendo())
+			if (pBicho != null && !(pBicho).EstaMuertoOMuriendo())
 			{
-				CBitArray flagsVis = ((CBicho)pBicho).GetFlagsVisibilidad();
+				CBitArray flagsVis = (pBicho).GetFlagsVisibilidad();
 				// These bits must match the ones set in PostInit, or the penguin will see
 				// creatures it never reacts to.
 				if (flagsVis.IsSet(1) ||

@@ -81,7 +81,7 @@ public class CComporPisada : CCompor
 	{
 		m_pBicho.SetTipoBicho(
 			TipoBicho.TPB_NULL,
-			(object)0);
+			0);
 
 		base.Detach();
 	}

@@ -82,7 +82,7 @@ public class CComporRifle : CCompor
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_RIFLE, m_Info);
 
-            m_pBicho.GetFlagsCogible().Set((UInt32)CBicho.TFlagsCoger.FC_ARMA);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_ARMA);
         }
         return iError;
     }
@@ -112,9 +112,9 @@ public class CComporRifle : CCompor
         {
             pszNum = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1:D}/{2:D}        {3:D}/{4:D}", 
                 (m_Info.uNumBalas == 0) ? "" : "" , (m_Info.uNumBalas),
-                (uint)(TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho())), 
+                (TablaCantidadesFusion.GetMaxNumMunicionTipoBicho(m_pBicho.GetTipoBicho())), 
                 (m_Info.uNumUnidades), 
-                (uint)(TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(m_pBicho.GetTipoBicho())));
+                (TablaCantidadesFusion.GetMaxNumFusionesTipoBicho(m_pBicho.GetTipoBicho())));
             bPorCulo = true;
         }
         return bPorCulo;

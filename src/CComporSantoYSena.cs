@@ -35,7 +35,7 @@ public class CComporSantoYSena : CCompor
         if ((iError = base.Attach(pBicho)) == 0)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_SANTO_Y_SENA, null);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_GENERICO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_GENERICO);
         }
         return iError;
     }

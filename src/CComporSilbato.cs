@@ -63,7 +63,7 @@ public class CSilbato : CCompor
         if(iRet == 0)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_SILBATO, m_InfoSilbato);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_SILBATO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_SILBATO);
         }
         
         return iRet;

@@ -65,7 +65,7 @@ public class CComporSoplete : CCompor
         if(iRet == 0)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_SOPLETE, m_InfoArma);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_SOPLETE);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_SOPLETE);
         }
 
         return iRet;

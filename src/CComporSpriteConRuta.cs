@@ -88,7 +88,7 @@ public class CComporSpriteConRuta : CCompor
     {
         m_pBicho.SetTipoBicho(TipoBicho.TPB_SPRITE_CON_RUTA, null);
         // The object registers for its FLI_EVENTO trigger so it can receive MSG_TRIGGER.
-        Globals.g_pMundo.GetIntendencia().Registra(m_uFliEvento, (CReceptorMensajes)m_pBicho);
+        Globals.g_pMundo.GetIntendencia().Registra(m_uFliEvento, m_pBicho);
     }
     
     public override void PostCarga()

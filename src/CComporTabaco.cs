@@ -155,7 +155,7 @@ public class CComporTabaco : CCompor
         if(iRet == 0)
         {
             m_pBicho.SetTipoBicho(TipoBicho.TPB_TABACO, m_InfoTabaco);
-            m_pBicho.GetFlagsCogible().Set((uint)CBicho.TFlagsCoger.FC_TABACO);
+            m_pBicho.GetFlagsCogible().Set(CBicho.TFlagsCoger.FC_TABACO);
             m_pBicho.GetFlagsVisibilidad().Set((int)CBicho.TFlagsVisibilidad.FL_VIS_TABACO);
         }
 

@@ -726,7 +726,7 @@ public class CComporTiburon : CCompor
         GlobalMembers.NormalizeVector(ref m_vecInerciaParaDerrape);
 
         m_pPathTool.Para();
-        m_pPathTool.Mueve(auxDescPos.pSector, auxDescPos.Posicion, fSpeed, TTipoMovilidad.TMOV_TIBURON, true, (uint)CCond.TMODIF_NO_AGUA, 0.0f, true);
+        m_pPathTool.Mueve(auxDescPos.pSector, auxDescPos.Posicion, fSpeed, TTipoMovilidad.TMOV_TIBURON, true, CCond.TMODIF_NO_AGUA, 0.0f, true);
 
     }
     private void RunGoTo()
@@ -796,7 +796,7 @@ public class CComporTiburon : CCompor
     }
     private bool DeboAtacar()
     {
-        return (m_pBichoVictima != null && m_uPrioridadActual > (uint)PRIORIDAD_ATAQUE);
+        return (m_pBichoVictima != null && m_uPrioridadActual > PRIORIDAD_ATAQUE);
     }
     private bool DeboAcosar()
     {
@@ -806,7 +806,7 @@ public class CComporTiburon : CCompor
     {
         // Attack continues only while priority is above corpse level, so a corpse (1) or a null
         // victim ends it.
-        return (m_pBichoVictima != null && !(m_uPrioridadActual > (uint)PRIORIDAD_CADAVER));
+        return (m_pBichoVictima != null && !(m_uPrioridadActual > PRIORIDAD_CADAVER));
     }
 
     // Atributos

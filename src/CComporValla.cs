@@ -33,8 +33,8 @@ public class TInfoValla
         bHaciaIzquierda = _pRW.savType(bHaciaIzquierda);
         bEsVallaEspecial = _pRW.savType(bEsVallaEspecial);
         // Sector and facade are saved as object references, not copied.
-        pSectorIni = (TSector)_pRW.savPtr(pSectorIni);
-        pFachadaDestino = (CFachada)_pRW.savPtr(pFachadaDestino);
+        pSectorIni = _pRW.savPtr(pSectorIni);
+        pFachadaDestino = _pRW.savPtr(pFachadaDestino);
         return 0;
     }
 }

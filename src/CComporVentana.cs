@@ -529,7 +529,7 @@ public class CComporVentana : CCompor
         public int Serialise(ISavRW _pRW)
         {
             iHaceCuanto = _pRW.savType(iHaceCuanto);
-            pBicho = (CBicho)_pRW.savPtr(pBicho);
+            pBicho = _pRW.savPtr(pBicho);
             return 0;
         }
     }

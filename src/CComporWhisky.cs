@@ -1000,7 +1000,7 @@ public class CComporWhisky : CCompor
                     PosicionDuenoOrg, PosicionDestinoTeorica, 
                     pSectorDuenoOrg, TTipoMovilidad.TMOV_ALIADO, 
                     ref pSectorFinal, 
-                    ref PosicionDuenoMovida, (CFlagYVal)null, 
+                    ref PosicionDuenoMovida, null, 
                     pBichoParaTestRayo);
                 //------------------------------//
                 ppSectorFinal = pSectorFinal;

@@ -306,7 +306,7 @@ public class CComporZeroMovil : CCompor
 		// once.
 		if (m_uEventoActivador != 0)
 		{
-			Globals.g_pMundo.GetIntendencia().Registra(m_uEventoActivador, (CReceptorMensajes)(CBicho)m_pBicho);
+			Globals.g_pMundo.GetIntendencia().Registra(m_uEventoActivador, m_pBicho);
 			m_uEstado = E_PARADO;
 		}
 		else
@@ -314,7 +314,7 @@ public class CComporZeroMovil : CCompor
 			ActivarAvion();
 		}
 		if (m_uEventoDesactivador != 0)
-			Globals.g_pMundo.GetIntendencia().Registra(m_uEventoDesactivador, (CReceptorMensajes)(CBicho)m_pBicho);
+			Globals.g_pMundo.GetIntendencia().Registra(m_uEventoDesactivador, m_pBicho);
 
         ApplyAbiBodges();
 	}
@@ -648,7 +648,7 @@ public class CComporZeroMovil : CCompor
         string szFichero = "DATA\\MISIONES\\";
 		szFichero += Globals.g_pJuego.GetDirMisionActualString();
 		szFichero += "\\";
-		szFichero += (String)"ZEROS.MSB";
+		szFichero += "ZEROS.MSB";
 	
         pMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(szFichero, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, null);
 

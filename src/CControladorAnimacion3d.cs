@@ -134,12 +134,12 @@ public class CControladorAnimacion3d
     {
         // Ticks become the cross-fade time in seconds; 10 ticks at 25 fps fade over 0.4 seconds.
         // The start frame is passed along, but Blend does not use it.
-        Blend(-1, pszAnim, false, (float)nTicks / FRAMERATE, fFotogramaInicial);
+        Blend(-1, pszAnim, false, nTicks / FRAMERATE, fFotogramaInicial);
         return 0;
     }
     public int SetTransicion(uint nSeq, uint nTicks, uint mov = 0, float fFotogramaInicial = -1, uint uSentido = 1)
     {
-        Blend((int)nSeq, false, (float)nTicks / FRAMERATE, fFotogramaInicial);
+        Blend((int)nSeq, false, nTicks / FRAMERATE, fFotogramaInicial);
         return 0;
     }
     public uint GetSentido()

@@ -1109,8 +1109,8 @@ public class CControladorLimites
 	public static void Ut_GetSizeVisorCoordMapa(ref TVector2 vSizeVisorResul, float fZoomActual, TVectorI2 vSizeVisorPixel)
 	{
 		float inversaZoom = 1f / fZoomActual;
-		vSizeVisorResul.x = (float)vSizeVisorPixel.x * inversaZoom;
-		vSizeVisorResul.y = (float)vSizeVisorPixel.y * inversaZoom;
+		vSizeVisorResul.x = vSizeVisorPixel.x * inversaZoom;
+		vSizeVisorResul.y = vSizeVisorPixel.y * inversaZoom;
 	}
 
 	/// <summary>
@@ -1120,15 +1120,15 @@ public class CControladorLimites
 	public static void Ut_GetPos_From_Center_to_LeftUp(ref TVector2 Result, TVector2 vPosCenter, float fZoom, TVectorI2 vSizeVisorPixel)
 	{
 		float inversaZoom = 1f / fZoom;
-		Result.x = vPosCenter.x - (float)vSizeVisorPixel.x * inversaZoom / 2f;
-		Result.y = vPosCenter.y - (float)vSizeVisorPixel.y * inversaZoom / 2f;
+		Result.x = vPosCenter.x - vSizeVisorPixel.x * inversaZoom / 2f;
+		Result.y = vPosCenter.y - vSizeVisorPixel.y * inversaZoom / 2f;
 	}
 
 	public static void Ut_GetPos_Inverse_From_Center_to_LeftUp(ref TVector2 Result, TVector2 vPosLeftUp, float fZoom, TVectorI2 vSizeVisorPixel)
 	{
 		float inversaZoom = 1f / fZoom;
-		Result.x = vPosLeftUp.x + (float)vSizeVisorPixel.x * inversaZoom / 2f;
-		Result.y = vPosLeftUp.y + (float)vSizeVisorPixel.y * inversaZoom / 2f;
+		Result.x = vPosLeftUp.x + vSizeVisorPixel.x * inversaZoom / 2f;
+		Result.y = vPosLeftUp.y + vSizeVisorPixel.y * inversaZoom / 2f;
 	}
 
 	/// <summary>

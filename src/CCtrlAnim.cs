@@ -56,7 +56,7 @@ public class CCtrlAnim
       int result = 0;
       this.End();
       this.BorraVars();
-      this.m_pControladorAnimacion3d = (CControladorAnimacion3d) null;
+      this.m_pControladorAnimacion3d = null;
       string str = pInfoAnim.GetFiGraf();
       this.m_sFiGraf = str.ToUpperInvariant();
       this.m_pControladorAnimacion3d = Globals.g_pMundo.GetGestorDatosAnimacion().CreaControladorAnimacion3d(this.m_sFiGraf);
@@ -739,7 +739,7 @@ public class CCtrlAnim
           this.m_paiTraduccionMateriales = new uint[iNumMateriales];
         // Identity first, so materials without a pair map to themselves. For example, 3 materials
         // with one pair old 1 to new 2 gives {0, 2, 2}.
-        for (uint index = 0; (long) index < (long) iNumMateriales; ++index)
+        for (uint index = 0; index < iNumMateriales; ++index)
           this.m_paiTraduccionMateriales[(int) index] = index;
         for (int index = 0; index < _iNumTraduccionMateriales; ++index)
         {
@@ -753,9 +753,9 @@ public class CCtrlAnim
       {
         if (this.m_paiTraduccionMateriales == null)
           return;
-        this.m_paiTraduccionMateriales = (uint[]) null;
+        this.m_paiTraduccionMateriales = null;
         this.m_iNumTraduccionMateriales = 0;
-        this.m_pControladorAnimacion3d.SetTraduccionMateriales((uint[]) null);
+        this.m_pControladorAnimacion3d.SetTraduccionMateriales(null);
       }
     }
 
@@ -763,12 +763,12 @@ public class CCtrlAnim
 
     public CFiltroInfoRotacional GetFiltro()
     {
-      return this.m_pFiltroAnimador != null ? this.m_pFiltroAnimador.GetFiltro() : (CFiltroInfoRotacional) null;
+      return this.m_pFiltroAnimador != null ? this.m_pFiltroAnimador.GetFiltro() : null;
     }
 
     public TFrame3d GetFrameData()
     {
-      TFrame3d tframe3d = (TFrame3d) null;
+      TFrame3d tframe3d = null;
       // While a representative range plays, the pose comes from the second controller instead of
       // the main one.
       if (this.m_pControladorAnimacion3d != null)
@@ -780,7 +780,7 @@ public class CCtrlAnim
 
     public string GetSeqName()
     {
-      return this.m_pControladorAnimacion3d != null ? this.m_pControladorAnimacion3d.GetSeqName() : (string) null;
+      return this.m_pControladorAnimacion3d != null ? this.m_pControladorAnimacion3d.GetSeqName() : null;
     }
 
     public uint GetSeqIdx() => this.m_pControladorAnimacion3d == null ? uint.MaxValue : this.m_pControladorAnimacion3d.GetSeqIdx();
@@ -861,8 +861,8 @@ public class CCtrlAnim
       bool bActivar = true;
       // For the sequence already playing, the range is used only if the main controller has not
       // yet reached its first representative frame.
-      if ((object) _pSeq == (object) _pSeqAct)
-        bActivar = (double) this.m_pControladorAnimacion3d.GetFotogramaActual() < (double) puFotogramaInicial;
+      if (_pSeq == _pSeqAct)
+        bActivar = (double) this.m_pControladorAnimacion3d.GetFotogramaActual() < puFotogramaInicial;
       if (!bActivar)
         return;
       if (this.m_SecRep.pController == null)
@@ -870,7 +870,7 @@ public class CCtrlAnim
       if (this.m_SecRep.pController == null)
         return;
       this.m_SecRep.iSecActual = (int) uNumSecEnAbi;
-      this.m_SecRep.fFrameActual = (float) puFotogramaInicial;
+      this.m_SecRep.fFrameActual = puFotogramaInicial;
       this.m_SecRep.pController.Init(_pDatosAnimacion3d);
       if (!this.m_SecRep.pController.IsOk())
         return;
@@ -1007,12 +1007,12 @@ public class CCtrlAnim
     private void BorraVars()
     {
       this.m_sFiGraf = "";
-      this.m_pControladorAnimacion3d = (CControladorAnimacion3d) null;
+      this.m_pControladorAnimacion3d = null;
       this.m_auNodosApagaObligatoriamente[0] = 0U;
       this.m_auNodosApagaObligatoriamente[1] = 0U;
       this.m_auNodosEnciendeObligatoriamente[0] = 0U;
       this.m_auNodosEnciendeObligatoriamente[1] = 0U;
-      this.m_paiTraduccionMateriales = (uint[]) null;
+      this.m_paiTraduccionMateriales = null;
       this.m_iNumTraduccionMateriales = 0;
       this.m_iGeometriaActual = -1;
       this.m_uAlturaAgua = 0U;
@@ -1024,12 +1024,12 @@ public class CCtrlAnim
         this.m_avVentanaMundo[index] = TVector3.Zero;
       this.m_vPosteMundo = TVector3.Zero;
       this.m_uRadioPoste = 0U;
-      this.m_pFiltroAnimador = (CFiltroAnimador) null;
+      this.m_pFiltroAnimador = null;
       this.m_bConSombra = false;
       this.m_bSombraActiva = true;
       this.m_bAOscuras = false;
       this.m_SecRep.bActiva = false;
-      this.m_SecRep.pController = (CControladorAnimacion3d) null;
+      this.m_SecRep.pController = null;
       this.m_SecRep.uDuracion = 0U;
       this.m_SecRep.iSecActual = 0;
       this.m_SecRep.fFrameActual = 0.0f;
@@ -1043,10 +1043,10 @@ public class CCtrlAnim
       if (this.m_pControladorAnimacion3d != null)
       {
         this.m_pControladorAnimacion3d.End();
-        this.m_pControladorAnimacion3d = (CControladorAnimacion3d) null;
+        this.m_pControladorAnimacion3d = null;
       }
-      this.m_paiTraduccionMateriales = (uint[]) null;
-      this.m_pFiltroAnimador = (CFiltroAnimador) null;
+      this.m_paiTraduccionMateriales = null;
+      this.m_pFiltroAnimador = null;
       this.m_sFiGraf = "";
       this.m_SecRep = new TSecuenciaRepresentativa();
     }

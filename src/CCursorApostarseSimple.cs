@@ -112,16 +112,16 @@ public class CCursorApostarseSimple : CCursorLogicoSimple {
 		if (pInfoAliado.FlagsPuedo.IsSet(TInfoAliado.FL_PUEDO_APOSTARME)) {
 			switch(pInfoAliado.UltimaArmaUsadaGD) {
 				case TTipoArma.ARMA_PISTOLA:
-					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_PISTOLA) && (pInfoAliado.uNumBalasPistola != 0);
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_PISTOLA) && (pInfoAliado.uNumBalasPistola != 0);
 					break;
 				case TTipoArma.ARMA_RIFLECORTO:
-					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_RIFLECORTO) && (pInfoAliado.uNumBalasRifleCorto != 0);
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_RIFLECORTO) && (pInfoAliado.uNumBalasRifleCorto != 0);
 					break;
 				case TTipoArma.ARMA_METRALLETA:
-					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_METRALLETA) && (pInfoAliado.uNumBalasMetralleta != 0);
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_METRALLETA) && (pInfoAliado.uNumBalasMetralleta != 0);
 					break;
 				case TTipoArma.ARMA_BAZOOKA:
-					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_BAZOOKA) && (pInfoAliado.uNumBalasBazooka != 0);
+					bPuede = pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_BAZOOKA) && (pInfoAliado.uNumBalasBazooka != 0);
 					break;
 			}
 		}

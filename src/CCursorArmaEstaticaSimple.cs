@@ -114,7 +114,7 @@ public class CCursorArmaEstaticaSimple : CCursorLogicoSimple {
 
             m_VerboDefecto = (TOrdenUsuario.Verbo.Val)_pRW.savType((byte)m_VerboDefecto);
 
-            m_uFlagsSensibilidad = (uint)_pRW.savType(m_uFlagsSensibilidad);
+            m_uFlagsSensibilidad = _pRW.savType(m_uFlagsSensibilidad);
         }
 
         return (retVal);
