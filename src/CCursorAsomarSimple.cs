@@ -200,7 +200,7 @@ using UnityEngine;
     
     public override bool CompruebaBotonDerechoDesactiva(CBicho pBichoManejable)
     {
-        TInfoAliado pInfoAliado = (TInfoAliado)pBichoManejable.GetInfoAliado();
+        TInfoAliado pInfoAliado = pBichoManejable.GetInfoAliado();
       
         // Right button cancels this cursor unless bit 128 of FlagsGenerales is set; a unit without
         // ally info always cancels.

@@ -166,7 +166,7 @@ public class CCursorPegarseABichoSimple : CCursorLogicoSimple
 		TInfoAliado pInfoAliado = pBichoManejable.GetInfoAliado();
 		// Right button is kept active only for an idle soldier that is not attached and lacks
 		// visibility flag 25.
-		if ((pInfoAliado != null) && (pInfoAliado.pBichoAlQueEstaPegado == null) && pInfoAliado.FlagsGenerales.IsSet((uint)TInfoAliado.FL_EN_MOVIMIENTO) && (!pBichoManejable.GetFlagsVisibilidad().IsSet(25)))
+		if ((pInfoAliado != null) && (pInfoAliado.pBichoAlQueEstaPegado == null) && pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO) && (!pBichoManejable.GetFlagsVisibilidad().IsSet(25)))
 		{
 			ret = false;
 		}

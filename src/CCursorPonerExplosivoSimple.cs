@@ -162,7 +162,7 @@ public class CCursorPonerExplosivoSimple : CCursorLogicoSimple
 		TInfoAliado pInfoAliado = pBichoSeleccionado.GetInfoAliado();
 		if (pInfoAliado != null)
 		{
-			if (pInfoAliado.FlagsGenerales.IsSet((uint)TInfoAliado.FL_EN_MOVIMIENTO))
+			if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 			{
 				ret = false;
 			}
@@ -210,7 +210,7 @@ public class CCursorPonerExplosivoSimple : CCursorLogicoSimple
 		{
 			case TEvInput.TTipo.RIGHTUNCLICK:
 				{
-					if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet((uint)TInfoAliado.FL_EN_MOVIMIENTO))
+					if (pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 					{
 						orden.m_Verbo = TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}

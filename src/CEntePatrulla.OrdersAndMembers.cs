@@ -140,14 +140,14 @@ public partial class CEntePatrulla : CEnte
 		float fSepY = GetSepY();
 		// Columns are centred on the director. With 3 columns and a separation of 2, fX runs -2,
 		// 0, 2.
-		float fX = -0.5f * (float)(GetCols() - 1) * this.GetSepX();
+		float fX = -0.5f * (GetCols() - 1) * this.GetSepX();
 		uint uCol = this.GetCols();
 		while(uCol-- != 0)
 		{
 			uint uRow = this.GetRows(uCol);
 			// Rows start farthest from the director and step closer by fSepY. With 2 rows and a
 			// separation of 1.5, fY is 3 then 1.5.
-			float fY = (float)uRow * this.GetSepY();
+			float fY = uRow * this.GetSepY();
 			while(uRow-- != 0)
 			{
 				PosicionaRespectoA(pBichoDirector, Orden.DescPos, fX, fY);
@@ -661,7 +661,7 @@ public partial class CEntePatrulla : CEnte
 		}
 		else
 		{
-			float fX = ((float)uCol - 0.5f * (GetCols() - 1)) * this.GetSepX();
+			float fX = (uCol - 0.5f * (GetCols() - 1)) * this.GetSepX();
 			PosicionaRespectoAPosicion(DescPos, GetpDescPosDirector(), GetAnguloDirector(), fX, 0.0f);
 			CorrigePosicionParaBicho(DescPos, GetBichoDirector());
 		}

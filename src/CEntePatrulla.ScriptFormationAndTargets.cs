@@ -357,7 +357,7 @@ public partial class CEntePatrulla : CEnte
          }
       }
 
-      if (pDescPosRes.pSector == null || !CSEC.SectorEsValido(pDescPosRes.pSector, (CBicho)(GetBichoDirector()), TTipoMovilidad.TMOV_ALIADO, 0))
+      if (pDescPosRes.pSector == null || !CSEC.SectorEsValido(pDescPosRes.pSector, (GetBichoDirector()), TTipoMovilidad.TMOV_ALIADO, 0))
       {
          pDescPosRes.CopyFrom(pDescPosOrig);
       }

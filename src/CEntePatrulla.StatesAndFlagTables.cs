@@ -779,7 +779,7 @@ public partial class CEntePatrulla : CEnte
 	// Metricla rollo vigilador
 	private static bool PatrulleroTieneMismoTarget(CPatrullero pPatrullero, CTargetVisto pTarget)
 	{
-		return (object)pPatrullero.GetBichoTarget() == (object)pTarget.GetBichoAunqueSeaDummy();
+		return pPatrullero.GetBichoTarget() == pTarget.GetBichoAunqueSeaDummy();
 	}
 
 	/// <summary>
@@ -800,7 +800,7 @@ public partial class CEntePatrulla : CEnte
 	/// </summary>
 	static bool ElementoEnVector(CBicho uElem, CBicho[] pVec, uint uCant)
 	{
-		while(uCant-- != 0 && (object)pVec[uCant] != (object)uElem);
+		while(uCant-- != 0 && pVec[uCant] != uElem);
 		return (uCant != uint.MaxValue);
 	}
 }

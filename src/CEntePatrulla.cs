@@ -930,11 +930,11 @@ public partial class CEntePatrulla : CEnte
 	public float VelocidadFormacion(float fDist)
 	{
 		fDist -= 50f;
-		if ((float)GetRows() + 1f <= 0f)
+		if (GetRows() + 1f <= 0f)
 		{
 			return 0f;
 		}
-		return ((fDist < 2f) ? 2f : fDist) / ((float)GetRows() + 1f);
+		return ((fDist < 2f) ? 2f : fDist) / (GetRows() + 1f);
 	}
 
 	public bool Detengo()
@@ -971,7 +971,7 @@ public partial class CEntePatrulla : CEnte
 	/// </summary>
 	public float CalculaSeparacion()
 	{
-		return 0.5f * ((float)GetCols() * GetSepX()) + 1f;
+		return 0.5f * (GetCols() * GetSepX()) + 1f;
 	}
 
 	/// <summary>

@@ -76,7 +76,7 @@ public class CEscenarioMundoVisual
 			m_paCamaras		= Arrays.NewArray<CCamaraEscenarioVisual>(nCamaras);
 			m_paCamaras3d	= Arrays.NewArray<CCamaraFondo3d>(nCamaras);
 			if (m_paCamaras == null) return 1;
-			m_nCamaras = (uint)nCamaras;
+			m_nCamaras = nCamaras;
 			m_paCamaras[0].SetTransformacion(TAngulo.c_ZeroAng, TAngulo.c_90_Ang, TVector2.Zero);
 			m_paCamaras[0].Init(this, 0);
 			
@@ -125,7 +125,7 @@ public class CEscenarioMundoVisual
 			m_paCamaras3d	= Arrays.NewArray<CCamaraFondo3d>(nCamara);
 			if (m_paCamaras3d != null)
 			{
-				m_nCamaras = (uint)nCamara;
+				m_nCamaras = nCamara;
 			}
 			else
 			{

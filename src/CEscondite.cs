@@ -264,7 +264,7 @@ public class CEscondite
         //Tenemos que calcular la posición de salida y el ángulo de salida que va a tener el CBicho cuando salga del pEscondite.
         bool bPuedesalir = false;
 
-        CVentanaVisorMundo pVisor = (CVentanaVisorMundo)Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado();
+        CVentanaVisorMundo pVisor = Globals.g_pJuego.GetGestorVentanasVisor().GetVisorMundoSeleccionado();
         if (pVisor.GetEscenario() == pEscondite.m_nEscenario)
         {
             TVector3 vPosDest = new TVector3();
@@ -311,7 +311,7 @@ public class CEscondite
                 TSector pSectorAc = pParedQueCruza.GetOtroSector();
                 TPared pParedGemela = pParedQueCruza.GetGemela();
 
-                if (pSectorAc != null && ((bool)CSEC.SectorEsValido(pSectorAc, pBichoASacar, TTipoMovilidad.TMOV_ALIADO, 0u) == true))
+                if (pSectorAc != null && (CSEC.SectorEsValido(pSectorAc, pBichoASacar, TTipoMovilidad.TMOV_ALIADO, 0u) == true))
                 {
                     DescPosSalida.pSector = pSectorAc;
                     DescPosSalida.Posicion.x = Posicion2dCruza.x;

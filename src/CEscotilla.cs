@@ -261,10 +261,10 @@ public class CEscotilla : CCompor
             }
             // The cap opens to a total of -1 over the opening phase; e.g. opening over 10 frames
             // adds -0.1 per tick.
-            this.m_fAngIncAbrir = -1f / (float)this.m_iTiempoAbriendo;
+            this.m_fAngIncAbrir = -1f / this.m_iTiempoAbriendo;
             // Closing adds back +1 over the closing phase; e.g. open at 20 and closing at 30 gives
             // +0.1 per tick, returning the angle to 0.
-            this.m_fAngIncCerrar = -(-1f / (float)(this.m_iTiempoCerrando - this.m_iTiempoAbierta));
+            this.m_fAngIncCerrar = -(-1f / (this.m_iTiempoCerrando - this.m_iTiempoAbierta));
         }
     }
 

@@ -34,7 +34,7 @@ public class CEstadoListas
     public void MeteEnListas(ushort usFlags)
     {
         //Pues eso, metemos en el estado de listas los flags que nos pasan por parámetro 
-        m_usFlagsListas |= (uint)usFlags;
+        m_usFlagsListas |= usFlags;
     }
     /// <summary>
     /// Only the given bits are cleared and the rest are kept.

@@ -564,7 +564,7 @@ public class CEvento : ISavRWSerialise
 		{
 			return false;
 		}
-		if (GetTipo() == cEvento.m_Tipo && (object)GetBicho() == (object)cEvento.GetBicho() && (object)GetDummy() == (object)cEvento.GetDummy())
+		if (GetTipo() == cEvento.m_Tipo && GetBicho() == cEvento.GetBicho() && GetDummy() == cEvento.GetDummy())
 		{
 			return !GetpDescPos().Equals(cEvento.GetpDescPos());
 		}

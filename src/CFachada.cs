@@ -1413,17 +1413,17 @@ public class CFachada : ISavRWSerialise
                             // whatever BAJO says.
                             if (HayAlgunaPuerta(cListaTemp))
                             {
-                                pidrectapi = (int)(m_pFachadaMap.CreaRectanguloHastaSuelo(lup, rdown));
+                                pidrectapi = (m_pFachadaMap.CreaRectanguloHastaSuelo(lup, rdown));
                             }
                             else
                             {
                                 if (bajo)
                                 {
-                                    pidrectapi = (int)(m_pFachadaMap.CreaRectanguloBajo(lup, rdown));
+                                    pidrectapi = (m_pFachadaMap.CreaRectanguloBajo(lup, rdown));
                                 }
                                 else
                                 {
-                                    pidrectapi = (int)(m_pFachadaMap.CreaRectangulo(lup, rdown));
+                                    pidrectapi = (m_pFachadaMap.CreaRectangulo(lup, rdown));
                                 }
                             }
                         }
@@ -1432,11 +1432,11 @@ public class CFachada : ISavRWSerialise
                     {
                         if (bajo)
                         {
-                            pidrectapi = (int)(m_pFachadaMap.CreaRectanguloBajo(lup, rdown));
+                            pidrectapi = (m_pFachadaMap.CreaRectanguloBajo(lup, rdown));
                         }
                         else
                         {
-                            pidrectapi = (int)(m_pFachadaMap.CreaRectangulo(lup, rdown));
+                            pidrectapi = (m_pFachadaMap.CreaRectangulo(lup, rdown));
                         }
                     }
                     if (pidrectapi != -1)
@@ -1703,7 +1703,7 @@ public class CFachada : ISavRWSerialise
             {
                 GlobalMembers.AddVector(ref m_vec3Centroide, m_vec3Centroide, m_paPuntos[i]);
             }
-            GlobalMembers.ScaleVector(ref m_vec3Centroide, m_vec3Centroide, (1.0f / (float)m_uNumPuntos));
+            GlobalMembers.ScaleVector(ref m_vec3Centroide, m_vec3Centroide, (1.0f / m_uNumPuntos));
         }
     }
     private void CalculaNormal()

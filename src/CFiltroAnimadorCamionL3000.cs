@@ -121,7 +121,7 @@ public class CFiltroAnimadorCamionL3000 : CFiltroAnimador
 
     public override CFiltroInfoRotacional GetFiltro()
     {
-        return (CFiltroInfoRotacional)m_pFiltroCamionL3000;
+        return m_pFiltroCamionL3000;
     }
 
     /// <summary>

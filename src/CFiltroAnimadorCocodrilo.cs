@@ -99,7 +99,7 @@ public class CFiltroAnimadorCocodrilo : CFiltroAnimador
 
     public override CFiltroInfoRotacional GetFiltro()
     {
-        return (CFiltroInfoRotacional)m_pFiltroCocodrilo;
+        return m_pFiltroCocodrilo;
     }
 
     public override void SetInclinacionAnimal(float fAngle)

@@ -65,7 +65,7 @@ public class CFiltroAnimadorElefante : CFiltroAnimador
 
     public override CFiltroInfoRotacional GetFiltro()
     {
-        return (CFiltroInfoRotacional)m_pFiltroElefante;
+        return m_pFiltroElefante;
     }
 
     /// <summary>

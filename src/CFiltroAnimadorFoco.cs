@@ -58,7 +58,7 @@ public class CFiltroAnimadorFoco : CFiltroAnimador
 
     public override CFiltroInfoRotacional GetFiltro()
     {
-        return (CFiltroInfoRotacional)m_pFiltroFoco;
+        return m_pFiltroFoco;
     }
 
     public override void SetInclinacionFoco(float fAngle)

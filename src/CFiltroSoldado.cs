@@ -538,7 +538,7 @@ public class CFiltroSoldado : CFiltroInfoRotacional
 	public override bool GetUnityJointModifier(int aJoint, ref Quaternion aRotation, ref Vector3 aTranslation)
 	{
 		aJoint -= 19;
-		if (aJoint == (long)this.m_nJointRaiz)
+		if (aJoint == this.m_nJointRaiz)
 		{
 			CFiltroSoldado.TInfoCaptura tInfoCaptura = this.m_aInfoJoints[(int)this.GetIndice((uint)aJoint)];
 			if ((tInfoCaptura.uFlags & 16u) != 0u && this.m_pModeloObjeto3DPadre != null)

@@ -165,9 +165,9 @@ public class CFinalMision : ISavRWSerialise
     {
         if (!this.m_bOk)
             return;
-        this.m_paBichosVip = (CFinalMision.TBichoVip[])null;
-        this.m_paMsgAcumulados = (uint[])null;
-        this.m_paTargets = (TBichoMasToken[])null;
+        this.m_paBichosVip = null;
+        this.m_paMsgAcumulados = null;
+        this.m_paTargets = null;
         this.m_bOk = false;
     }
 
@@ -186,7 +186,7 @@ public class CFinalMision : ISavRWSerialise
             return;
         for (uint index = 0; index < this.m_uCantTargets; ++index)
         {
-            if ((object)pBicho == (object)this.m_paTargets[(int)index].pb)
+            if (pBicho == this.m_paTargets[(int)index].pb)
                 ++this.m_uCantTargetsDestruidos;
         }
     }
@@ -414,7 +414,7 @@ public class CFinalMision : ISavRWSerialise
                 // Example: the pending message has 60 ticks left and the new one has a delay of
                 // 100. Both exceed 25, so the displaced message is shown right away instead of
                 // being queued.
-                if (this.m_iTiempoMsgRetardado > 25 && (int)this.m_aMensajes[(int)eMsg1].iRetardo > 25)
+                if (this.m_iTiempoMsgRetardado > 25 && this.m_aMensajes[(int)eMsg1].iRetardo > 25)
                     this.VisualizarMsg(this.m_uMsgRetardado);
                 else
                     this.SugerirAcumularMsg(this.m_uMsgRetardado);
@@ -429,7 +429,7 @@ public class CFinalMision : ISavRWSerialise
             return;
         // A delay greater than zero makes this the single pending delayed message, and Run shows
         // it later. A delay of zero shows it immediately.
-        if ((int)this.m_aMensajes[(int)eMsg1].iRetardo > 0)
+        if (this.m_aMensajes[(int)eMsg1].iRetardo > 0)
         {
             this.m_bHayMsgRetardado = true;
             this.m_iPrioridadMsgRetardado = (int)this.m_aMensajes[(int)eMsg1].Prioridad;
@@ -641,8 +641,8 @@ public class CFinalMision : ISavRWSerialise
         // One slot per message, so the deduplicated list in SugerirAcumularMsg cannot exceed the
         // array size.
         this.m_uTamArrayMsgAcumulados = 13U;
-        this.m_paBichosVip = (CFinalMision.TBichoVip[])null;
-        this.m_paTargets = (TBichoMasToken[])null;
+        this.m_paBichosVip = null;
+        this.m_paTargets = null;
         this.m_paMsgAcumulados = new uint[(int)this.m_uTamArrayMsgAcumulados];
         this.m_VehiculoHuida.Init();
         this.ResetMensajes();
@@ -654,7 +654,7 @@ public class CFinalMision : ISavRWSerialise
             this.m_aMensajes[(int)nPos].Reset((int)nPos);
     }
 
-    private bool HayZonaHuida() => (int)this.m_nZonaHuida != -1;
+    private bool HayZonaHuida() => this.m_nZonaHuida != -1;
 
     private enum TEstado
     {

@@ -8,7 +8,7 @@ public class CGameVisibilityBase
 {
 	public enum GAME_VISIBILITY_MASK
 	{
-		VIS_VISIBLE_EN_SCOPE_BIN = (int)CBicho.TFlagsVisibilidad.FL_VIS_ATONTADO,
-		VIS_FUERA_FASE = (int)CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA_PRISIONERO
+		VIS_VISIBLE_EN_SCOPE_BIN = CBicho.TFlagsVisibilidad.FL_VIS_ATONTADO,
+		VIS_FUERA_FASE = CBicho.TFlagsVisibilidad.FL_VIS_ALIADO_CHUSMA_PRISIONERO
 	}
 }

@@ -115,7 +115,7 @@ public class CGestorAnimCanionEstatico : ISavRWSerialise
 
         pszEstrAni = pMsb.FindKeyedStr("SEC_EXPLOTANDO", "");
         // Empty SEC_EXPLOTANDO keeps the max-value marker for no sequence.
-        m_uSecExplosion = (FLI)((pszEstrAni.Length == 0) ? FLI.MaxValue : CInfoAnim.ENUMSEC_FindByName(pszEstrAni, false));
+        m_uSecExplosion = ((pszEstrAni.Length == 0) ? FLI.MaxValue : CInfoAnim.ENUMSEC_FindByName(pszEstrAni, false));
 
         m_uFrameDePonerAni = (uint) pMsb.FindKeyedInt("FRAME_INICIO", 0);
         m_bOk = true;
@@ -248,7 +248,7 @@ public class CGestorAnimCanionEstatico : ISavRWSerialise
                 // A sequence without the MOV_CANION time mark returns the max value; firing then
                 // falls back to frame 1 and the forced path, so the shot is not held waiting for a
                 // mark that never comes.
-                if ((uint) FLI.MaxValue == m_uMarcaFrameInicioDisparo)
+                if (FLI.MaxValue == m_uMarcaFrameInicioDisparo)
                 {
                     m_uMarcaFrameInicioDisparo = 1;
                     m_bHacerDisparoPorCojones = true;
@@ -581,7 +581,7 @@ public class CGestorAnimCanionEstatico : ISavRWSerialise
         m_bHacerCambioAni = false;
         m_uFrameDePonerAni = 0;
         m_uCntrExplosionLlamas = 0;
-        m_uSecExplosion = (uint) FLI.MaxValue;
+        m_uSecExplosion = FLI.MaxValue;
         m_uCntrExplosionado = 0;
     }
 
@@ -976,7 +976,7 @@ public class CGestorAnimCanionEstatico : ISavRWSerialise
             m_uTicksTrasLaUltimaBala = 1000;
             // Truncated toward zero; with the default of 5 ticks and a factor below 0.2 the wait
             // becomes 0 and a round can leave every other tick.
-            m_uNumTicksActualAEsperar = (uint)((float)m_uNumTicksEntreBalaYBala * fFactor);
+            m_uNumTicksActualAEsperar = (uint)(m_uNumTicksEntreBalaYBala * fFactor);
 
         }
     }

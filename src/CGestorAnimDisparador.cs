@@ -188,7 +188,7 @@ public class CGestorAnimDisparador
 
         if (m_bOk)
         {
-            m_pBicho = (CBicho)_pRW.savPtr(m_pBicho);
+            m_pBicho = _pRW.savPtr(m_pBicho);
             // Stored as a single byte, so the enum must keep fewer than 256 values.
             m_uAnimacion = (TAnimacion)_pRW.savType((byte)m_uAnimacion);
             m_uTicksAvanzados = _pRW.savType(m_uTicksAvanzados);
@@ -311,7 +311,7 @@ public class CGestorAnimDisparador
             uint uLongitudSec = (uint)m_pBicho.Anim_GetLongitudSecuencia(uSecBicho);
 
             m_uTicksTotales = uLongitudSec;
-            m_pBicho.Anim_SetSecLibre(uSecBicho, bPlayFinal ? (float)(uLongitudSec - 1) : -1, 1);
+            m_pBicho.Anim_SetSecLibre(uSecBicho, bPlayFinal ? (uLongitudSec - 1) : -1, 1);
         }
     }
 
@@ -331,7 +331,7 @@ public class CGestorAnimDisparador
             {
                 uint uLongitudSec = (uint)pDummy.Anim_GetLongitudSecuencia(uSecDummy);
 
-                pDummy.Anim_SetSecLibre(uSecDummy, bPlayFinal ? (float)(uLongitudSec - 1) : -1);
+                pDummy.Anim_SetSecLibre(uSecDummy, bPlayFinal ? (uLongitudSec - 1) : -1);
             }
         }
     }
@@ -395,7 +395,7 @@ public class CGestorAnimDisparador
             }
             else
             {
-                m_pBicho.Anim_SetSecLibre(uSecBicho, bPlayFinal ? (float)(uLongitudSec - 1) : -1, 1);
+                m_pBicho.Anim_SetSecLibre(uSecBicho, bPlayFinal ? (uLongitudSec - 1) : -1, 1);
             }
         }
     }

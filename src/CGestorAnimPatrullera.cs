@@ -509,12 +509,12 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		// base^T0 = 1/(1-p) and the curve reaches p of its maximum at T0. Example: p = 0.9, T0 =
 		// 10 gives base ≈ 1.259, and after 10 ticks 1 - 1/10 = 0.9. m_uT0 of zero divides by zero,
 		// and m_fTantoPorUno*Max of 1 makes the log infinite.
-		m_fBaseFase0Longitudinal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoLongMax)) / (double)m_uT0);
-		m_fBaseFase0Transversal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoTransMax)) / (double)m_uT0);
+		m_fBaseFase0Longitudinal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoLongMax)) / m_uT0);
+		m_fBaseFase0Transversal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoTransMax)) / m_uT0);
 		// Phase 1 uses the span T1 - T0; with unsigned ticks, T1 below T0 wraps to a huge span and
 		// the base ends up near 1, so the fall-back phase goes almost flat.
-		m_fBaseFase1Longitudinal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoLongMax)) / (double)(m_uT1 - m_uT0));
-		m_fBaseFase1Transversal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoTransMax)) / (double)(m_uT1 - m_uT0));
+		m_fBaseFase1Longitudinal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoLongMax)) / (m_uT1 - m_uT0));
+		m_fBaseFase1Transversal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoTransMax)) / (m_uT1 - m_uT0));
 	}
 
 	public void Explosiona(TVector3 pPos, TSector pSector)
@@ -545,10 +545,10 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		m_fAnguloTransversalDisparo = 0f;
 		m_bRecibiendoImpacto = true;
 		m_uTDisparo = 0u;
-		m_fBaseFase0Longitudinal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoLongMax)) / (double)m_uT0);
-		m_fBaseFase0Transversal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoTransMax)) / (double)m_uT0);
-		m_fBaseFase1Longitudinal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoLongMax)) / (double)(m_uT1 - m_uT0));
-		m_fBaseFase1Transversal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoTransMax)) / (double)(m_uT1 - m_uT0));
+		m_fBaseFase0Longitudinal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoLongMax)) / m_uT0);
+		m_fBaseFase0Transversal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoTransMax)) / m_uT0);
+		m_fBaseFase1Longitudinal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoLongMax)) / (m_uT1 - m_uT0));
+		m_fBaseFase1Transversal = (float)Math.Pow(2.7182817459106445, Math.Log(1f / (1f - m_fTantoPorUnoTransMax)) / (m_uT1 - m_uT0));
 	}
 
 	public void AvisaPasajeroEntrando(bool bEsConductor, bool bConAnimacion = true)
@@ -1241,7 +1241,7 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		// Starts the counter far above any wait so the first bullet fires on the first firing
 		// tick.
 		m_uTicksTrasLaUltimaBala = 1000u;
-		m_uNumTicksActualAEsperar = (uint)((float)m_uNumTicksEntreBalaYBala * factorCadencia);
+		m_uNumTicksActualAEsperar = (uint)(m_uNumTicksEntreBalaYBala * factorCadencia);
 	}
 
 	private void SubRuns_Quieto()
@@ -1402,16 +1402,16 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		}
 		else if (t < m_uT1)
 		{
-			float exponente = (float)m_uT1 - tiempo;
+			float exponente = m_uT1 - tiempo;
 			float anguloBase = m_fAnguloLongitudinalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Longitudinal, exponente));
 			angulo = m_fMultiplicadorLongitudinal * anguloBase;
 		}
 		else if (t < m_uT2)
 		{
-			float tiempoFase2 = tiempo - (float)m_uT1;
+			float tiempoFase2 = tiempo - m_uT1;
 			// tiempoFase2 counts ticks since T1; m_fT2Angulo is the angle step per tick in radians for
 			// math.sin.
-			float anguloBase = (float)(0.0 - (double)math.sin(tiempoFase2 * m_fT2Angulo)) * (tiempoFase2 * (m_fAmplitudFinalLongitudinal - m_fAmplitudInicialLongitudinal) / (float)(m_uT2 - m_uT1) + m_fAmplitudInicialLongitudinal);
+			float anguloBase = (float)(0.0 - (double)math.sin(tiempoFase2 * m_fT2Angulo)) * (tiempoFase2 * (m_fAmplitudFinalLongitudinal - m_fAmplitudInicialLongitudinal) / (m_uT2 - m_uT1) + m_fAmplitudInicialLongitudinal);
 			angulo = m_fMultiplicadorLongitudinal * anguloBase;
 		}
 		else
@@ -1445,14 +1445,14 @@ public class CGestorAnimPatrullera : ISavRWSerialise
 		}
 		else if (t < m_uT1)
 		{
-			float exponente = (float)m_uT1 - tiempo;
+			float exponente = m_uT1 - tiempo;
 			float anguloBase = m_fAnguloTransversalMaximo * (1f - 1f / (float)Math.Pow(m_fBaseFase1Transversal, exponente));
 			angulo = m_fMultiplicadorTransversal * anguloBase;
 		}
 		else if (t < m_uT2)
 		{
-			float tiempoFase2 = tiempo - (float)m_uT1;
-			float anguloBase = (float)(0.0 - (double)math.sin(tiempoFase2 * m_fT2Angulo)) * (tiempoFase2 * (m_fAmplitudFinalTransversal - m_fAmplitudInicialTransversal) / (float)(m_uT2 - m_uT1) + m_fAmplitudInicialTransversal);
+			float tiempoFase2 = tiempo - m_uT1;
+			float anguloBase = (float)(0.0 - (double)math.sin(tiempoFase2 * m_fT2Angulo)) * (tiempoFase2 * (m_fAmplitudFinalTransversal - m_fAmplitudInicialTransversal) / (m_uT2 - m_uT1) + m_fAmplitudInicialTransversal);
 			angulo = m_fMultiplicadorTransversal * anguloBase;
 		}
 		else

@@ -566,16 +566,16 @@ public class CGestorAnimVehiculo : ISavRWSerialise
                 int animConducirHaciaAdelante = m_pBicho.GetHabitaculo().GetAnimConducirHaciaAdelante();
                 int animConducirHaciaAtras = m_pBicho.GetHabitaculo().GetAnimConducirHaciaAtras();
                 m_uFrameSonidoRemoEnAgua_HaciaAdelante =
-                    (uint)cBicho.GetAnimador().GetFrameMarcaTiempoNumSec((uint)animConducirHaciaAdelante,
+                    cBicho.GetAnimador().GetFrameMarcaTiempoNumSec((uint)animConducirHaciaAdelante,
                         "SONIDO_REMAR");
                 m_uFrameSonidoRemoEnAgua_HaciaAtras =
-                    (uint)cBicho.GetAnimador().GetFrameMarcaTiempoNumSec((uint)animConducirHaciaAtras,
+                    cBicho.GetAnimador().GetFrameMarcaTiempoNumSec((uint)animConducirHaciaAtras,
                         "SONIDO_REMAR");
                 m_uFrameChapuzonRemoEnAgua_HaciaAdelante =
-                    (uint)cBicho.GetAnimador().GetFrameMarcaTiempoNumSec((uint)animConducirHaciaAdelante,
+                    cBicho.GetAnimador().GetFrameMarcaTiempoNumSec((uint)animConducirHaciaAdelante,
                         "CHAPUZON_REMO");
                 m_uFrameChapuzonRemoEnAgua_HaciaAtras =
-                    (uint)cBicho.GetAnimador().GetFrameMarcaTiempoNumSec((uint)animConducirHaciaAtras,
+                    cBicho.GetAnimador().GetFrameMarcaTiempoNumSec((uint)animConducirHaciaAtras,
                         "CHAPUZON_REMO");
                 cBicho.GetAnimador()
                     .GetPosRelGenSecuencia((uint)animConducirHaciaAdelante, ref m_vecCylPosChapuzon_HaciaAdelante);

@@ -232,13 +232,13 @@ public class CGestorCMsb
 		bool bSacado = false;
 		for (int i=0; (i<MAXMSBLOAD) && (!bSacado); i++) {
 			// Compared by reference, so only the exact instance inserted is removed.
-			if((object)m_TablaMsbLoad[i] == (object)pInfo) {
+			if(m_TablaMsbLoad[i] == pInfo) {
 				m_TablaMsbLoad[i] = null;
 				bSacado = true;
 			}
 		}
 		// Clears the cache as well, so GetInfoCMsb never returns an unloaded info.
-		if ((object)pInfo == (object)m_pLastFound) {
+		if (pInfo == m_pLastFound) {
 			m_pLastFound = null;
 		}
 	}

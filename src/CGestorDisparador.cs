@@ -207,7 +207,7 @@ public class CGestorDisparador : ISavRWSerialise
                 {
                     // Si nos quitan el arma que llevamos seleccionada, la deseleccionamos
                     if (EstaArmado() && GetArmaActiva() != null &&
-                        (object)pBichoQuitado == (object)GetArmaActiva().GetBichoArma())
+                        pBichoQuitado == GetArmaActiva().GetBichoArma())
                     {
                         DeseleccionaArma();
                     }
@@ -232,7 +232,7 @@ public class CGestorDisparador : ISavRWSerialise
                     // A moved weapon is deselected only when CompruebaHayArmaValidaParaChusma
                     // reports no valid weapon. Taking a weapon away always deselects it.
                     if (!m_pBicho.CompruebaHayArmaValidaParaChusma() && EstaArmado() && GetArmaActiva() != null &&
-                        (object)pBichoMovido == (object)GetArmaActiva().GetBichoArma())
+                        pBichoMovido == GetArmaActiva().GetBichoArma())
                     {
                         DeseleccionaArma();
                     }
@@ -1264,8 +1264,8 @@ public class CGestorDisparador : ISavRWSerialise
         // Vista compartida de otro bicho
         if (!bRes && m_bVistaCompartida && m_pDCH != null && m_pDCH.TV.Asignado())
         {
-            if ((m_pBichoTarget != null && (object)m_pBichoTarget == (object)m_pDCH.TV.GetBicho()) ||
-                (m_pDummyTarget != null && (object)m_pDummyTarget == (object)m_pDCH.TV.GetDummy()))
+            if ((m_pBichoTarget != null && m_pBichoTarget == m_pDCH.TV.GetBicho()) ||
+                (m_pDummyTarget != null && m_pDummyTarget == m_pDCH.TV.GetDummy()))
             {
                 bRes = true;
             }

@@ -990,8 +990,8 @@ public class CGestorDisparadorAliado : ISavRWSerialise
         // When the ally is posted, the line-of-fire test is skipped. A round is fired only if
         // GastaBala finds ammunition. Without ammunition the round is still counted below, so the
         // burst always ends after 8 ticks.
-        if ((this.m_bApostado || SHOOT.Aliado_TestDisparaMetralletaPosDeOtroEscenario(this.m_pBicho, ZERO, (int) this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f)) && this.GastaBala())
-          SHOOT.Aliado_DisparaMetralletaPosDeOtroEscenario(this.m_pBicho, ZERO, (int) this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), this.m_bApostado ? 0u : 1u, 1f);
+        if ((this.m_bApostado || SHOOT.Aliado_TestDisparaMetralletaPosDeOtroEscenario(this.m_pBicho, ZERO, this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f)) && this.GastaBala())
+          SHOOT.Aliado_DisparaMetralletaPosDeOtroEscenario(this.m_pBicho, ZERO, this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), this.m_bApostado ? 0u : 1u, 1f);
       }
       else {
         float sin;
@@ -1321,22 +1321,22 @@ public class CGestorDisparadorAliado : ISavRWSerialise
       else if (this.m_pBicho.CompruebaEstaMirandoPorVentana()) {
         switch (this.m_ArmaActual) {
           case TTipoArma.ARMA_PISTOLA:
-            result = SHOOT.Aliado_TestDisparaPistolaPosDeOtroEscenario(this.m_pBicho, Posicion, (int) this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
+            result = SHOOT.Aliado_TestDisparaPistolaPosDeOtroEscenario(this.m_pBicho, Posicion, this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
             break;
           case TTipoArma.ARMA_RIFLECORTO:
-            result = SHOOT.Aliado_TestDisparaRiflePosDeOtroEscenario(this.m_pBicho, Posicion, (int) this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
+            result = SHOOT.Aliado_TestDisparaRiflePosDeOtroEscenario(this.m_pBicho, Posicion, this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
             break;
           case TTipoArma.ARMA_METRALLETA:
-            result = SHOOT.Aliado_TestDisparaMetralletaPosDeOtroEscenario(this.m_pBicho, Posicion, (int) this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
+            result = SHOOT.Aliado_TestDisparaMetralletaPosDeOtroEscenario(this.m_pBicho, Posicion, this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
             break;
           case TTipoArma.ARMA_ARPON:
-            result = SHOOT.Aliado_TestDisparaArponPosDeOtroEscenario(this.m_pBicho, Posicion, (int) this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
+            result = SHOOT.Aliado_TestDisparaArponPosDeOtroEscenario(this.m_pBicho, Posicion, this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
             break;
           case TTipoArma.ARMA_BAZOOKA:
-            result = SHOOT.Aliado_TestDisparaBazookaPosDeOtroEscenario(this.m_pBicho, Posicion, (int) this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
+            result = SHOOT.Aliado_TestDisparaBazookaPosDeOtroEscenario(this.m_pBicho, Posicion, this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
             break;
           case TTipoArma.ARMA_TIRACHINAS:
-            result = SHOOT.Aliado_TestDisparaPistolaPosDeOtroEscenario(this.m_pBicho, Posicion, (int) this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
+            result = SHOOT.Aliado_TestDisparaPistolaPosDeOtroEscenario(this.m_pBicho, Posicion, this.m_pBicho.GetEscenarioAlQueMiroPorVentana(), AlcancesAliados.GetAlcancePorAliado(IdAliado.GetIdAliadoPorBicho(this.m_pBicho)), 0u, 1f);
             break;
         }
       }

@@ -286,7 +286,7 @@ public class CGestorImpactosExacto : CGestorImpactosBase
 					{
 						TAlgoEsquivable pAlgoEsqCol = pImpactoStruct.DescPosOrigen.pSector.CalcAlgoEsquivableContenedorDePunto(pImpactoStruct.DescPosOrigen.Posicion);
 						if (pAlgoEsqCol != null)
-							bEsElPropioBicho = (pAlgoEsqCol.EsUnBicho() && ((object)pAlgoEsqCol.GetBicho() == (object)GetBicho()));
+							bEsElPropioBicho = (pAlgoEsqCol.EsUnBicho() && (pAlgoEsqCol.GetBicho() == GetBicho()));
 
 						// The origin is brought into vehicle space so it can be projected onto the
 						// collision volume, and the projection is then taken back to world space
@@ -359,8 +359,8 @@ public class CGestorImpactosExacto : CGestorImpactosBase
 		// 10 armour and 4 occupants gives 5 each, after rounding by adding 0.5 and truncating.
 		if ((info.iDano > m_iBlindaje) && (nNumOcupantesVivos > 0))
 		{
-			danoRealAMeter = (float)(info.iDano - m_iBlindaje);
-			dmgPorPax = (danoRealAMeter > 0) ? (danoRealAMeter / (float)nNumOcupantesVivos) : 0.0f;
+			danoRealAMeter = (info.iDano - m_iBlindaje);
+			dmgPorPax = (danoRealAMeter > 0) ? (danoRealAMeter / nNumOcupantesVivos) : 0.0f;
 			pImpactoParaJodar.Set(info.TipoImpacto);
 			pImpactoParaJodar.SetDano((int)(dmgPorPax + (0.5f)));
 
@@ -377,7 +377,7 @@ public class CGestorImpactosExacto : CGestorImpactosBase
 				pPaxActual = pHabitaculo.GetPasajeroActual();
 				// The driver is left out of this pass and handled last. Occupants who are already
 				// dead are taken off the count of those still to die.
-				if (((object)pPaxActual != (object)pPaxConductor) && (pPaxActual.pBicho.EstaMuertoOMuriendo() == false))
+				if ((pPaxActual != pPaxConductor) && (pPaxActual.pBicho.EstaMuertoOMuriendo() == false))
 				{
 					// Targets are gathered into a list first, so the passenger walk is over before
 					// any of them gets an impact.

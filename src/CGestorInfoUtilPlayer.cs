@@ -73,7 +73,7 @@ public class CGestorInfoUtilPlayer : ISavRWSerialise {
         while ( !m_CBicho_Iter.IsAtEnd && !bEncontrado )
         {
             // Compares by reference, so only the exact instance that was registered is removed.
-            if ( (object)(CBicho)m_CBicho_Iter == pBicho )
+            if ( (CBicho)m_CBicho_Iter == pBicho )
             {
                 m_CBicho_Iter.BorraAct ();
                 bEncontrado = true;

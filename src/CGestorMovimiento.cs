@@ -1087,7 +1087,7 @@ public class CGestorMovimiento : ISavRWSerialise {
 		// When the trace reports a clear line, the requested point is used; otherwise DescPosClip
 		// keeps whatever point the trace produced.
 		if( mna_BichoIr.GetSector().GetMapa().TraceLineMoveConMovilidadYEsquivables( DescPos.Posicion, v3PosPotencial, DescPos.pSector,
-				mna_Movilidad, ref DescPosClip.pSector, ref DescPosClip.Posicion, (CFlagYVal)null, (CBicho)null)) {
+				mna_Movilidad, ref DescPosClip.pSector, ref DescPosClip.Posicion, null, null)) {
 			DescPosClip.Posicion = v3PosPotencial;
 			}
 		return DescPosClip;
@@ -2236,7 +2236,7 @@ public class CGestorMovimiento : ISavRWSerialise {
 				// The speed is set so the path covers its length in about INTERVALO+2 = 8 ticks.
 				// For example, 40 units gives a speed of 5 per tick, which reaches the target just
 				// as the next recomputation takes place.
-				SetVelocidad( GetDistancia( DescPos, mna_Movilidad, mna_FlagsPathTool) / (float)(INTERVALO_ENTRE_MUEVES_PEGARSE_A_CULO+2));
+				SetVelocidad( GetDistancia( DescPos, mna_Movilidad, mna_FlagsPathTool) / (INTERVALO_ENTRE_MUEVES_PEGARSE_A_CULO+2));
 				Res = PrimVeADescPos();
 				}
 			if( Res == TPrimResult.SIGUIENTE) {
@@ -2296,7 +2296,7 @@ public class CGestorMovimiento : ISavRWSerialise {
 				break;
 			}
 		// Chequeo si me tengo que parar a la vista de un bicho.
-		if( (int)Res == 0) {
+		if( Res == 0) {
 			switch( m_pBicho.GetEstadoFisico()) {
 				case CBicho.TEstadoFisico.FST_ESCALANDO:
 				case CBicho.TEstadoFisico.FST_COGIENDO_ESCALA:
