@@ -795,7 +795,7 @@ public class CGestorPasajerosVehiculo : ISavRWSerialise
 		CLinkedListPtrIterator<TPasajeroEntrando> cLinkedListPtrIterator = new CLinkedListPtrIterator<TPasajeroEntrando>(this.m_ListaPasajerosEntrando, true);
 		while (!bEncontrado && !cLinkedListPtrIterator.IsAtEnd)
 		{
-			bEncontrado = ((object)((TPasajeroEntrando)cLinkedListPtrIterator).pBichoHuesped == (object)pPasajeroSalido.pBicho);
+			bEncontrado = (((TPasajeroEntrando)cLinkedListPtrIterator).pBichoHuesped == pPasajeroSalido.pBicho);
 			if (bEncontrado)
 			{
 				pPasajeroSalido.pBicho.GetUsaHab().AvisaFinSaliendo();

@@ -67,7 +67,7 @@ public class CGestorPisadasVistas
 	{
 		TPisadaInfo tpisadaInfo = (TPisadaInfo)pBichoPisada.GetInfoEspecial();
 		bool sinPropietario = this.m_pPropietarioQueSigue == null;
-		if (sinPropietario || (!sinPropietario && (object)tpisadaInfo.pBicho == (object)this.m_pPropietarioQueSigue))
+		if (sinPropietario || (!sinPropietario && tpisadaInfo.pBicho == this.m_pPropietarioQueSigue))
 		{
 			// While a footprint is held, only a strictly higher sequence replaces it, so an equal
 			// or older one never overwrites the current.

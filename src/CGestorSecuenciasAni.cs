@@ -657,7 +657,7 @@ public class CGestorSecuenciasAni
                         pSeqStr = pInfoAni.GetSeqByIdx(pSecuencia.uNumEnAbi);
                         if (pSeqStr != null)
                         {
-                            pSecuencia.fFrameEmpieza = (float)(pSeqStr.GetFotogramas());
+                            pSecuencia.fFrameEmpieza = (pSeqStr.GetFotogramas());
                         }
                     }
                 }

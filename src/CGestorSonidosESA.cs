@@ -65,7 +65,7 @@ public class CGestorSonidosESA
         CInfoCMsb infoMsb;
         string ruta = "DATA\\SONIDOS\\ESA\\";
         ruta += "ESA.MSB";
-        infoMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(ruta, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, (CGestorMacrosMsb)null);
+        infoMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(ruta, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, null);
         if (infoMsb != null)
         {
             CMsb msb = infoMsb.GetMsb();
@@ -237,7 +237,7 @@ public class CGestorSonidosESA
         }
         else if (m_pBichoAnterior != pBichoQueQuiereHablar)
         {
-            if (!bMultiSeleccion || (int)TS == 0)
+            if (!bMultiSeleccion || TS == 0)
             {
                 result = true;
             }

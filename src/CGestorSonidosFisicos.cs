@@ -873,7 +873,7 @@ public class CGestorSonidosFisicos : ISavRWSerialise
     {
         m_ListaDePreloads.Init();
 
-		for (int i=0; i<(int)TEntradaFli.s_aInfoFli.Length; ++i)
+		for (int i=0; i<TEntradaFli.s_aInfoFli.Length; ++i)
 		{
 			TEntradaFli.s_aInfoFli[i].bEstaPrecargado = false;
 		}
@@ -995,7 +995,7 @@ public class CGestorSonidosFisicos : ISavRWSerialise
 
 			string[] sValues = p_TStreamFull.sNameAndType.Split(',');
 			// Old saves without a volume name fall back to volume type 0.
-			OriginalGame.VolumeType eVolType = (OriginalGame.VolumeType)((sValues.Length > 1) ? CPreferencias.GetVolumeType(sValues[1]) : 0);
+			OriginalGame.VolumeType eVolType = ((sValues.Length > 1) ? CPreferencias.GetVolumeType(sValues[1]) : 0);
 
 			p_TStreamFull.uId = Globals.g_pGestorSonidosStream.PlayLoop(sValues[0], eVolType, fAuxVol, p_TStreamFull.uPosActual);
 

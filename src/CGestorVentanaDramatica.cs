@@ -643,7 +643,7 @@ public class CGestorVentanaDramatica : ISavRWSerialise {
 		bool bOut = m_InfoCompActUsandoVD.u.InfoBicho.pTarget != null;
 		bool bPrismaticos = m_InfoCompActUsandoVD.nUsoVD == CGestorVentanaDramatica.TUsoVD.UVD_MIRAR_POR_TRANSFER_PRISMATICOS;
 
-		pTipoMascaraVisor = (TipoMascaraVisor) (bPrismaticos ? TipoMascaraVisor.PRISMATICOS : TipoMascaraVisor.NONE);
+		pTipoMascaraVisor = (bPrismaticos ? TipoMascaraVisor.PRISMATICOS : TipoMascaraVisor.NONE);
 
 		if ( bOut ) {
 			switch ( m_InfoCompActUsandoVD.u.InfoBicho.pTarget.GetTipoBicho() ) {

@@ -39,7 +39,7 @@ public class TVictimaIgnorable : ISavRWSerialise
 	public bool BichoEsVictima(CBicho pBicho)
 	{
 		// Compares object identity, so only this exact unit instance matches.
-		return (object)pBicho == pVictima;
+		return pBicho == pVictima;
 	}
 
 	public int Serialise(ISavRW _pRW)

@@ -137,7 +137,7 @@ public class CGraphicVolume
     //-----------------------------------------------------------------------------
     public uint GetType()
     {
-        return (uint)(m_flags & TYPE_MASK);
+        return (m_flags & TYPE_MASK);
     }
     //-----------------------------------------------------------------------------
     //Name: CGraphicVolume::IsCapTilted/0

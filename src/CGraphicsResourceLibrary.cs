@@ -146,8 +146,8 @@ public class CGraphicsResourceLibrary
             //Obtener la información del bitmap
             pFactory.GetBitmapInfo(i, m_paBitmapInfos[i]);
             //Observar qué tipo de bitmap es
-            uint loTipo = (uint)(m_paBitmapInfos[i].flags & 0x0f /* BMP_TYPEMASK*/);
-            if (loTipo == (uint)CBitmap.FLAG_TYPE_RLE)
+            uint loTipo = (m_paBitmapInfos[i].flags & 0x0f /* BMP_TYPEMASK*/);
+            if (loTipo == CBitmap.FLAG_TYPE_RLE)
             {
                 m_nRLEBitmaps++;
             }
@@ -168,8 +168,8 @@ public class CGraphicsResourceLibrary
         // other type keep the default entry created by NewArray.
         for (i = 0; i < m_nTotalBitmaps; i++)
         {
-            uint loTipo = (uint)(m_paBitmapInfos[i].flags & 0x0f /* BMP_TYPEMASK*/);
-            if (loTipo == (uint)CBitmap.FLAG_TYPE_RLE)
+            uint loTipo = (m_paBitmapInfos[i].flags & 0x0f /* BMP_TYPEMASK*/);
+            if (loTipo == CBitmap.FLAG_TYPE_RLE)
             {
                 m_papBitmaps[i] = m_paRLEBitmaps[j++];
             }

@@ -280,13 +280,13 @@ public class CHabitaculo : ISavRWSerialise
                 {
                     // With a driver, the pick starts at the 2nd used seat. This assumes the driver
                     // sits in the first used seat, seat 0, so the driver is skipped.
-                    nPaso = (uint)(iNumPasajeros > 2 ? m_Random.GetRandUnsigned(iNumPasajeros, 2) : 2);
+                    nPaso = (iNumPasajeros > 2 ? m_Random.GetRandUnsigned(iNumPasajeros, 2) : 2);
                 }
                 else
                 {
                     // nPaso is a 1-based ordinal among used seats, not a seat index; for example
                     // nPaso 2 with seats 0 and 3 used returns seat 3.
-                    nPaso = (uint)(iNumPasajeros > 1 ? m_Random.GetRandUnsigned(iNumPasajeros, 1) : 1);
+                    nPaso = (iNumPasajeros > 1 ? m_Random.GetRandUnsigned(iNumPasajeros, 1) : 1);
                 }
                 uint iPaso = 1;
                 // Walks seats, not the passenger list, so the ordinal follows seat order.
@@ -311,7 +311,7 @@ public class CHabitaculo : ISavRWSerialise
         TPasajero pRet = null;
         if (iNumPasajeros > 0)
         {
-            uint nPaso = (uint)(iNumPasajeros > 1 ? m_Random.GetRandUnsigned(iNumPasajeros, 1) : 1);
+            uint nPaso = (iNumPasajeros > 1 ? m_Random.GetRandUnsigned(iNumPasajeros, 1) : 1);
             uint iPaso = 1;
             for (uint av = 0; pRet == null && av < m_nNumAsientos; av++)
             {
@@ -1037,16 +1037,16 @@ public class CHabitaculo : ISavRWSerialise
         if (pMsb != null)
         {
             string vcNombre = pMsb.FindKeyedStr("ANIM_CONDUCIR_HACIA_DELANTE", "");
-            m_iConducirHaciaDelante = (vcNombre.Length == 0) ? (int)-1 : (int)CInfoAnim.ENUMSEC_FindByName(vcNombre, false);
+            m_iConducirHaciaDelante = (vcNombre.Length == 0) ? -1 : (int)CInfoAnim.ENUMSEC_FindByName(vcNombre, false);
 
             vcNombre = pMsb.FindKeyedStr("ANIM_CONDUCIR_HACIA_ATRAS", "");
-            m_iConducirHaciaAtras = (vcNombre.Length == 0) ? (int)-1 : (int)CInfoAnim.ENUMSEC_FindByName(vcNombre, false);
+            m_iConducirHaciaAtras = (vcNombre.Length == 0) ? -1 : (int)CInfoAnim.ENUMSEC_FindByName(vcNombre, false);
 
             vcNombre = pMsb.FindKeyedStr("ANIM_CONDUCIR_HACIA_DELANTE_EN_AGUA", "");
-            m_iConducirHaciaDelanteEnAgua = (vcNombre.Length == 0) ? (int)-1 : (int)CInfoAnim.ENUMSEC_FindByName(vcNombre, false);
+            m_iConducirHaciaDelanteEnAgua = (vcNombre.Length == 0) ? -1 : (int)CInfoAnim.ENUMSEC_FindByName(vcNombre, false);
 
             vcNombre = pMsb.FindKeyedStr("ANIM_CONDUCIR_HACIA_ATRAS_EN_AGUA", "");
-            m_iConducirHaciaAtrasEnAgua = (vcNombre.Length == 0) ? (int)-1 : (int)CInfoAnim.ENUMSEC_FindByName(vcNombre, false);
+            m_iConducirHaciaAtrasEnAgua = (vcNombre.Length == 0) ? -1 : (int)CInfoAnim.ENUMSEC_FindByName(vcNombre, false);
         }
     }
     private void ReadFlags(CMsb pMsb)

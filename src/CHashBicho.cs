@@ -308,7 +308,7 @@ public class CHashBicho
 										// Removing the current item advances the iterator, so the
 										// iterator is stepped forward only when nothing was
 										// removed.
-										if ((CBicho)m_CBicho_Set_Iter == (CBicho)pBomba) {
+										if ((CBicho)m_CBicho_Set_Iter == pBomba) {
 											m_CBicho_Set_Iter.BorraAct();
 											
 											if (!bEliminada) bEliminada = true;
@@ -365,7 +365,7 @@ public class CHashBicho
 				
 				while(!m_CBicho_Set_Iter.IsAtEnd)
 				{
-					if ((CBicho)m_CBicho_Set_Iter == (CBicho)pBarril) {
+					if ((CBicho)m_CBicho_Set_Iter == pBarril) {
 						m_CBicho_Set_Iter.BorraAct();
 						// The count drops once per matching entry, so it stays in step with
 						// duplicate inserts.

@@ -35,10 +35,10 @@ public class CInformacionRenderFondo3d
 	public int Init(TMatrix3 mMatrix, TRect rRegEnMapa, bool bAdicional, float fMinZ, float fMaxZ, float fDeltaZenY, float fDeltaZenX, float fScalaBitmap)
 	{
 		End();
-		m_rRegEnMapa.x = (int)((float)rRegEnMapa.x * fScalaBitmap);
-		m_rRegEnMapa.y = (int)((float)rRegEnMapa.y * fScalaBitmap);
-		m_rRegEnMapa.w = (int)((float)rRegEnMapa.w * fScalaBitmap);
-		m_rRegEnMapa.h = (int)((float)rRegEnMapa.h * fScalaBitmap);
+		m_rRegEnMapa.x = (int)(rRegEnMapa.x * fScalaBitmap);
+		m_rRegEnMapa.y = (int)(rRegEnMapa.y * fScalaBitmap);
+		m_rRegEnMapa.w = (int)(rRegEnMapa.w * fScalaBitmap);
+		m_rRegEnMapa.h = (int)(rRegEnMapa.h * fScalaBitmap);
 		m_fMinZ = fMinZ;
 		m_fMaxZ = fMaxZ;
 		m_fScalaBitmap = fScalaBitmap;

@@ -138,7 +138,7 @@ public class CIntAlarma : ISavRWSerialise
 					{
 						// The volume counts down toward m_fVolumenFinal. For example, at tick 25
 						// of the fall it is 50 * 0.008 + 0.4 = 0.8.
-						float fVolumen2 = (float)(TIEMPO_BAJANDO_VOLUMEN - m_uTiempoTranscurrido) * m_fDiferencialVolumen + m_fVolumenFinal;
+						float fVolumen2 = (TIEMPO_BAJANDO_VOLUMEN - m_uTiempoTranscurrido) * m_fDiferencialVolumen + m_fVolumenFinal;
 						SetVolumen(fVolumen2);
 					}
 				}
@@ -170,7 +170,7 @@ public class CIntAlarma : ISavRWSerialise
 			// The fade runs linearly from m_fVolumenFinal to 0 over 50 ticks. If the volume had
 			// not started falling yet, m_fVolumenFinal can still be 0, and the fade is then silent
 			// from the start.
-			float fVolumen = (float)m_iTiempo / 50f * m_fVolumenFinal;
+			float fVolumen = m_iTiempo / 50f * m_fVolumenFinal;
 			SetVolumen(fVolumen);
 			if (m_iTiempo <= 0)
 			{

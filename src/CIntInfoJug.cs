@@ -485,9 +485,9 @@ public class CIntInfoJug : ISavRWSerialise
 		m_uCantInfos = _pRW.savType( m_uCantInfos );
 		m_uCantAccionPar = _pRW.savType( m_uCantAccionPar );
 		m_uCantSecuencias = _pRW.savType( m_uCantSecuencias );
-		m_paInfos = (TInfo[]) _pRW.savSerialiseArray( m_paInfos );
-		m_paSecuencias = (TSecuencia[]) _pRW.savSerialiseArray( m_paSecuencias );
-		m_paAccionPar = (CIntInfoJug.TAccionPar[]) _pRW.savSerialiseArray( m_paAccionPar );
+		m_paInfos = _pRW.savSerialiseArray( m_paInfos );
+		m_paSecuencias = _pRW.savSerialiseArray( m_paSecuencias );
+		m_paAccionPar = _pRW.savSerialiseArray( m_paAccionPar );
 		
 		return 0;
 	}

@@ -651,7 +651,7 @@ public class CIntendencia : ISavRWSerialise
 		    case Local.IL_TU05: m_pIntendenciaLocal = new CIntendencia_TU05(); break;
 		    case Local.IL_ITK: m_pIntendenciaLocal = new CIntendencia_ITK(); break;
 
-            default: m_pIntendenciaLocal = new CIntendenciaLocal(); uIdInt = (uint)this.m_pIntendenciaLocal.GetId(); break;
+            default: m_pIntendenciaLocal = new CIntendenciaLocal(); uIdInt = this.m_pIntendenciaLocal.GetId(); break;
 		}
 
 		if(m_pIntendenciaLocal!=null) iRes = 0;
@@ -680,7 +680,7 @@ public class CIntendencia : ISavRWSerialise
 		// created from that id before its own state is read.
 		if(_pRW.IsWriting())
 		{
-			_pRW.savType((uint)m_pIntendenciaLocal.GetId());
+			_pRW.savType(m_pIntendenciaLocal.GetId());
 
 			m_pIntendenciaLocal.Serialise(_pRW);
 		}

@@ -534,11 +534,11 @@ public partial class CInterfazInventario {
                             // branch.
                             if (TipoArma != TTipoArma.ARMA_NINGUNA &&
                                 Misc.EsArmaConMunicionLimitada(pObjeto.pBicho) &&
-                                TablaSeleccionCargadores.EstaPosEnZonaDeCargador((int)PosCursor.x,
-                                    (int)PosCursor.y, TipoArma)
+                                TablaSeleccionCargadores.EstaPosEnZonaDeCargador(PosCursor.x,
+                                    PosCursor.y, TipoArma)
                                 || Misc.EsUniforme(pObjeto.pBicho) &&
-                                TablaSeleccionCargadores.EstaPosEnZonaDeUniforme((int)PosCursor.x,
-                                    (int)PosCursor.y)) {
+                                TablaSeleccionCargadores.EstaPosEnZonaDeUniforme(PosCursor.x,
+                                    PosCursor.y)) {
                                 // The magazine request is sent first. The held object then becomes
                                 // whatever can be fused with the clicked one, and with nothing
                                 // fusable nothing is picked up and the fail sound plays.
@@ -2925,7 +2925,7 @@ public partial class CInterfazInventario {
         // follows it.
         if (Globals.g_pGestorAplicacion.UsaInterfazConsolas()) {
             m_CoordsObjetoSelConsolaEnDesplazamiento =
-                new TVectorI2((int)m_pObjetoArrastrado.coordx, (int)m_pObjetoArrastrado.coordy);
+                new TVectorI2(m_pObjetoArrastrado.coordx, m_pObjetoArrastrado.coordy);
             m_pVCuadriculaDuena.ObjetoSelConsola(pObjetoAQuitar,
                 m_pVCuadriculaDuena.CuadriculaAVentana(m_CoordsObjetoSelConsolaEnDesplazamiento));
             m_pObjetoSelConsola = m_pObjetoArrastrado;

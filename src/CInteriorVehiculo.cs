@@ -304,8 +304,8 @@ public class CInteriorVehiculo : CCompor
 		{
 			m_iTiempoCerrando = m_iTiempoAbierta + 1;
 		}
-		m_fAngIncAbrir = ANG_RECORRIDO_TAPA / (float)m_iTiempoAbriendo;
-		m_fAngIncCerrar = -(ANG_RECORRIDO_TAPA / (float)(m_iTiempoCerrando - m_iTiempoAbierta));
+		m_fAngIncAbrir = ANG_RECORRIDO_TAPA / m_iTiempoAbriendo;
+		m_fAngIncCerrar = -(ANG_RECORRIDO_TAPA / (m_iTiempoCerrando - m_iTiempoAbierta));
 	}
 
 	private void Run_TapaTanque()

@@ -85,11 +85,11 @@ public class CItemSimple
         }
         // The valid flag is saved first. The remaining fields exist in the save only when the flag
         // is set.
-        m_bOk = (bool)_pRW.savType(m_bOk);
+        m_bOk = _pRW.savType(m_bOk);
         if (m_bOk)
         {
-            m_bActivo = (bool)_pRW.savType(m_bActivo);
-            m_sToken = (string)_pRW.savStandardSerialise(m_sToken);
+            m_bActivo = _pRW.savType(m_bActivo);
+            m_sToken = _pRW.savStandardSerialise(m_sToken);
             // Ids are stored as bytes, so their values must fit 0 to 255.
             m_IdItem = (IdItemSimple.Val)_pRW.savType((byte)m_IdItem);
             m_IdElem = (IdElem.Val)_pRW.savType((byte)m_IdElem);

@@ -645,79 +645,79 @@ public class CMapeadorInput
 
         //Teclado
         // Los dos que cambian son id de la aplicacion y nombre fuera. El resto del sistema.
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_UP), "UP", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(38));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_DOWN), "DOWN", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(40));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_LEFT), "LEFT", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(37));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_RIGHT), "RIGHT", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(39));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_HOME), "HOME", TTipoEventoInput.TEI_TECLADO, true, false, (uint)(36));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_END), "END", TTipoEventoInput.TEI_TECLADO, true, false, (uint)(35));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_RETURN), "ENTER", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(13));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_PRIOR), "PAGEUP", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(33));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_NEXT), "PAGEDOWN", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(34));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_UP), "UP", TTipoEventoInput.TEI_TECLADO, false, false, (38));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_DOWN), "DOWN", TTipoEventoInput.TEI_TECLADO, false, false, (40));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_LEFT), "LEFT", TTipoEventoInput.TEI_TECLADO, false, false, (37));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_RIGHT), "RIGHT", TTipoEventoInput.TEI_TECLADO, false, false, (39));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_HOME), "HOME", TTipoEventoInput.TEI_TECLADO, true, false, (36));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_END), "END", TTipoEventoInput.TEI_TECLADO, true, false, (35));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_RETURN), "ENTER", TTipoEventoInput.TEI_TECLADO, false, false, (13));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_PRIOR), "PAGEUP", TTipoEventoInput.TEI_TECLADO, false, true, (33));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_NEXT), "PAGEDOWN", TTipoEventoInput.TEI_TECLADO, false, true, (34));
 
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_R_SUPER_O), "SUPER_O", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(220));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_TAB), "TAB", TTipoEventoInput.TEI_TECLADO, true, false, (uint)(9));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ESC), "ESC", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(27));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SPACE), "SPACE", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(32));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_PAUSE), "PAUSE", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(19));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_EGNE), "EGNE", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(192));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_R_SUPER_O), "SUPER_O", TTipoEventoInput.TEI_TECLADO, false, true, (220));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_TAB), "TAB", TTipoEventoInput.TEI_TECLADO, true, false, (9));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ESC), "ESC", TTipoEventoInput.TEI_TECLADO, false, false, (27));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SPACE), "SPACE", TTipoEventoInput.TEI_TECLADO, false, false, (32));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_PAUSE), "PAUSE", TTipoEventoInput.TEI_TECLADO, false, true, (19));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_EGNE), "EGNE", TTipoEventoInput.TEI_TECLADO, false, true, (192));
 
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SHIFT), "SHIFT", TTipoEventoInput.TEI_TECLADO, true, false, (uint)(16));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CONTROL), "CONTROL", TTipoEventoInput.TEI_TECLADO, true, false, (uint)(17));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ALT), "ALT", TTipoEventoInput.TEI_TECLADO, true, false, (uint)(18));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ADD), "ADD", TTipoEventoInput.TEI_TECLADO, true, false, (uint)(107));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SUB), "SUB", TTipoEventoInput.TEI_TECLADO, true, false, (uint)(109));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_MULTIPLY), "MULTIPLY", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(106));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_DIVIDE), "DIVIDE", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(111));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SHIFT), "SHIFT", TTipoEventoInput.TEI_TECLADO, true, false, (16));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CONTROL), "CONTROL", TTipoEventoInput.TEI_TECLADO, true, false, (17));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ALT), "ALT", TTipoEventoInput.TEI_TECLADO, true, false, (18));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ADD), "ADD", TTipoEventoInput.TEI_TECLADO, true, false, (107));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SUB), "SUB", TTipoEventoInput.TEI_TECLADO, true, false, (109));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_MULTIPLY), "MULTIPLY", TTipoEventoInput.TEI_TECLADO, false, false, (106));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_DIVIDE), "DIVIDE", TTipoEventoInput.TEI_TECLADO, false, false, (111));
 
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F1), "F1", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(112));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F2), "F2", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(113));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F3), "F3", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(114));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F4), "F4", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(115));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F5), "F5", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(116));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F6), "F6", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(117));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F7), "F7", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(118));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F8), "F8", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(119));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F9), "F9", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(120));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F10), "F10", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(121));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F11), "F11", TTipoEventoInput.TEI_TECLADO, false, false, (uint)(122));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F12), "F12", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(123));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_0), "0", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(48));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_1), "1", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(49));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_2), "2", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(50));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_3), "3", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(51));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_4), "4", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(52));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_5), "5", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(53));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_6), "6", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(54));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_7), "7", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(55));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_8), "8", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(56));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_9), "9", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(57));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_A), "A", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(65));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_B), "B", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(66));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_C), "C", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(67));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_D), "D", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(68));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_E), "E", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(69));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F), "F", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(70));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_G), "G", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(71));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_H), "H", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(72));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_I), "I", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(73));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_J), "J", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(74));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_K), "K", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(75));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_L), "L", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(76));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_M), "M", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(77));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_N), "N", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(78));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_O), "O", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(79));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_P), "P", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(80));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_Q), "Q", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(81));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_R), "R", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(82));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_S), "S", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(83));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_T), "T", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(84));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_U), "U", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(85));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_V), "V", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(86));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_W), "W", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(87));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_X), "X", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(88));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_Y), "Y", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(89));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_Z), "Z", TTipoEventoInput.TEI_TECLADO, false, true, (uint)(90));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F1), "F1", TTipoEventoInput.TEI_TECLADO, false, true, (112));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F2), "F2", TTipoEventoInput.TEI_TECLADO, false, true, (113));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F3), "F3", TTipoEventoInput.TEI_TECLADO, false, true, (114));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F4), "F4", TTipoEventoInput.TEI_TECLADO, false, true, (115));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F5), "F5", TTipoEventoInput.TEI_TECLADO, false, true, (116));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F6), "F6", TTipoEventoInput.TEI_TECLADO, false, true, (117));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F7), "F7", TTipoEventoInput.TEI_TECLADO, false, true, (118));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F8), "F8", TTipoEventoInput.TEI_TECLADO, false, true, (119));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F9), "F9", TTipoEventoInput.TEI_TECLADO, false, true, (120));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F10), "F10", TTipoEventoInput.TEI_TECLADO, false, false, (121));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F11), "F11", TTipoEventoInput.TEI_TECLADO, false, false, (122));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F12), "F12", TTipoEventoInput.TEI_TECLADO, false, true, (123));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_0), "0", TTipoEventoInput.TEI_TECLADO, false, true, (48));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_1), "1", TTipoEventoInput.TEI_TECLADO, false, true, (49));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_2), "2", TTipoEventoInput.TEI_TECLADO, false, true, (50));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_3), "3", TTipoEventoInput.TEI_TECLADO, false, true, (51));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_4), "4", TTipoEventoInput.TEI_TECLADO, false, true, (52));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_5), "5", TTipoEventoInput.TEI_TECLADO, false, true, (53));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_6), "6", TTipoEventoInput.TEI_TECLADO, false, true, (54));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_7), "7", TTipoEventoInput.TEI_TECLADO, false, true, (55));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_8), "8", TTipoEventoInput.TEI_TECLADO, false, true, (56));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_9), "9", TTipoEventoInput.TEI_TECLADO, false, true, (57));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_A), "A", TTipoEventoInput.TEI_TECLADO, false, true, (65));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_B), "B", TTipoEventoInput.TEI_TECLADO, false, true, (66));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_C), "C", TTipoEventoInput.TEI_TECLADO, false, true, (67));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_D), "D", TTipoEventoInput.TEI_TECLADO, false, true, (68));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_E), "E", TTipoEventoInput.TEI_TECLADO, false, true, (69));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_F), "F", TTipoEventoInput.TEI_TECLADO, false, true, (70));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_G), "G", TTipoEventoInput.TEI_TECLADO, false, true, (71));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_H), "H", TTipoEventoInput.TEI_TECLADO, false, true, (72));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_I), "I", TTipoEventoInput.TEI_TECLADO, false, true, (73));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_J), "J", TTipoEventoInput.TEI_TECLADO, false, true, (74));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_K), "K", TTipoEventoInput.TEI_TECLADO, false, true, (75));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_L), "L", TTipoEventoInput.TEI_TECLADO, false, true, (76));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_M), "M", TTipoEventoInput.TEI_TECLADO, false, true, (77));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_N), "N", TTipoEventoInput.TEI_TECLADO, false, true, (78));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_O), "O", TTipoEventoInput.TEI_TECLADO, false, true, (79));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_P), "P", TTipoEventoInput.TEI_TECLADO, false, true, (80));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_Q), "Q", TTipoEventoInput.TEI_TECLADO, false, true, (81));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_R), "R", TTipoEventoInput.TEI_TECLADO, false, true, (82));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_S), "S", TTipoEventoInput.TEI_TECLADO, false, true, (83));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_T), "T", TTipoEventoInput.TEI_TECLADO, false, true, (84));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_U), "U", TTipoEventoInput.TEI_TECLADO, false, true, (85));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_V), "V", TTipoEventoInput.TEI_TECLADO, false, true, (86));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_W), "W", TTipoEventoInput.TEI_TECLADO, false, true, (87));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_X), "X", TTipoEventoInput.TEI_TECLADO, false, true, (88));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_Y), "Y", TTipoEventoInput.TEI_TECLADO, false, true, (89));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_Z), "Z", TTipoEventoInput.TEI_TECLADO, false, true, (90));
 
         //Mouse
         Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_CLICK_MIDDLE), "BMIDDLE", TTipoEventoInput.TEI_MOUSE, false, false, (uint)(TBotonCodeMouse.MOU_BMIDDLE));
@@ -728,11 +728,11 @@ public class CMapeadorInput
 
         // Wheel and button-release events have code 0 and are message-only, so they are only
         // reached through event mapping, never by polling.
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ROTACION_RUED_ARRIBA), "RUP", TTipoEventoInput.TEI_MOUSE, false, true, (uint)(0));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ROTACION_RUED_ABAJO), "RDOWN", TTipoEventoInput.TEI_MOUSE, false, true, (uint)(0));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ROTACION_RUED_ARRIBA), "RUP", TTipoEventoInput.TEI_MOUSE, false, true, (0));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_ROTACION_RUED_ABAJO), "RDOWN", TTipoEventoInput.TEI_MOUSE, false, true, (0));
 
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SOLTAR_BRIGHT), "UBRIGHT", TTipoEventoInput.TEI_MOUSE, false, true, (uint)(0));
-        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SOLTAR_BLEFT), "UBLEFT", TTipoEventoInput.TEI_MOUSE, false, true, (uint)(0));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SOLTAR_BRIGHT), "UBRIGHT", TTipoEventoInput.TEI_MOUSE, false, true, (0));
+        Init_InitElemento((uint)(TEvInput.TCODE_INPUT.TECI_SOLTAR_BLEFT), "UBLEFT", TTipoEventoInput.TEI_MOUSE, false, true, (0));
 
         ComprobarQueTablaEventosEsteCorrecta();
     }
@@ -783,7 +783,7 @@ public class CMapeadorInput
 
         if (infoMsb == null)
         {
-            return (int)(Base.RET_FAIL);
+            return (Base.RET_FAIL);
         }
 
         // Obtenemos el MSB del infoMsb

@@ -63,8 +63,8 @@ public class CMaterial_GestorMateriales
 		m_uCheckSum = 0u;
 		// Texture coordinates use 4 fractional bits, so 256 pixels span (255 << 4) = 4080. A size
 		// of 0 wraps the uint subtraction.
-		m_vDimensionesParaTextura.x = (float)((m_uAncho - 1) << 4);
-		m_vDimensionesParaTextura.y = (float)((m_uAlto - 1) << 4);
+		m_vDimensionesParaTextura.x = ((m_uAncho - 1) << 4);
+		m_vDimensionesParaTextura.y = ((m_uAlto - 1) << 4);
 		return 0;
 	}
 

@@ -3581,7 +3581,7 @@ public class CMotor
                 //Como la nueva posición y el nuevo ángulo me los acaban de proceder de un algoritmo que busca paredes colisionadas ó
                 // que las evita ó por donde el bicho se saldría del sector correspodiente, confiamos en K del framework 3D.
                 bEncontrado = (ppNuevoSector.GetMapa().TraceLineMoveConEsquivablesCriteria(pNuevaPos, NuevaPosMas, ppNuevoSector, GetMaxSubida(), GetMaxBajada(),
-                    m_pFCriterioSectorValido, m_pBicho, (TAlgoEsquivable)null));
+                    m_pFCriterioSectorValido, m_pBicho, null));
 
                 if (bEncontrado)
                 {

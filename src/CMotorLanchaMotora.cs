@@ -164,7 +164,7 @@ public class CMotorLanchaMotora : CMotor {
             // Several pushes in one tick are averaged, not summed. For example, three impulses
             // adding up to (3, 0) become (1, 0). Averaging is only done when the count is above
             // zero, which avoids dividing by zero.
-            GlobalMembers.ScaleVector(ref m_Impulso, m_Impulso, ( 1.0f / (float) m_uNumImpulsos));
+            GlobalMembers.ScaleVector(ref m_Impulso, m_Impulso, ( 1.0f / m_uNumImpulsos));
         }
 
         if (EstaActivo()) {

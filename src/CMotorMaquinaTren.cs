@@ -221,7 +221,7 @@ public class CMotorMaquinaTren : CMotor
         // against units whose collision type is lower than this one's; equal or higher types never
         // block.
         bool iRes = (pOtroVolumen != null) && (pOtroBicho.GetSector() != null) && (m_pBicho.GetSector() != null)
-                            && ((object)pOtroBicho.GetSector().GetMapa() == (object)m_pBicho.GetSector().GetMapa())
+                            && (pOtroBicho.GetSector().GetMapa() == m_pBicho.GetSector().GetMapa())
                              && (pOtroBicho.GetTipoColision() < m_pBicho.GetTipoColision())
                              && CVolColision.SiIntersecaPuntualConVolumen(EstEstDin.Posicion, pOtroVolumen,
                                                                          PosicionOtro, AnguloOtro);

@@ -281,7 +281,7 @@ public class CMotorMina : CMotor
         // no collision-type filter, so any unit with a volume on the same map can block.
         return (((pOtroBicho.GetSector() != null) && (m_pBicho.GetSector() != null)
                             && (pOtroVolumen != null)
-                            && ((object)pOtroBicho.GetSector().GetMapa() == (object)m_pBicho.GetSector().GetMapa())
+                            && (pOtroBicho.GetSector().GetMapa() == m_pBicho.GetSector().GetMapa())
                              && CVolColision.SiIntersecanVolumenes(m_pBicho.GetVolColision(),
                                           EstEstDin.Posicion,
                                           EstEstDin.Ang,

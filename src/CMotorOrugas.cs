@@ -187,7 +187,7 @@ public class CMotorOrugas : CMotor
 			// The impulses received this frame are summed in RecibeImpulso, so dividing by their
 			// count turns the sum into an average. For example, two pushes adding up to (4, 2)
 			// become (2, 1).
-			GlobalMembers.ScaleVector(ref this.m_Impulso, this.m_Impulso, 1.0f / (float)(m_uNumImpulsos));
+			GlobalMembers.ScaleVector(ref this.m_Impulso, this.m_Impulso, 1.0f / (m_uNumImpulsos));
 		}
 
 		//Si el motor no esta "durmiendo", se calcula el estado para el proximo frame del juego

@@ -154,7 +154,7 @@ public partial class CMotorPeaton : CMotor
     {
         // A wall index of -1 means no specific stretch is targeted. Otherwise the index must be
         // within the count of passable stretches before any movement is attempted.
-        if(m_pParedARebasar.pConjuntoTramosPasables != null && (m_iTramoARebasar == -1 || (int)m_pParedARebasar.pConjuntoTramosPasables.Cuenta() > m_iTramoARebasar))
+        if(m_pParedARebasar.pConjuntoTramosPasables != null && (m_iTramoARebasar == -1 || m_pParedARebasar.pConjuntoTramosPasables.Cuenta() > m_iTramoARebasar))
         {
             TEstadoEstaticoDinamico EstAnterior = m_EstadoEstaticoDinamico;
             m_Destino = m_SubDestinosEsquivarVehiculos.GetPrimero();

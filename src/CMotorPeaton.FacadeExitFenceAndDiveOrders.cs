@@ -180,7 +180,7 @@ public partial class CMotorPeaton : CMotor {
 						uint frame = m_pBicho.Anim_GetFrameMarcaTiempo(687u, null);
 						// The precalculated step spreads 24 units along the facade normal over the
 						// frame returned for that animation mark.
-						GlobalMembers.ScaleVector(ref m_PasoPrecalculado, vNormal, 1.0F / (float)frame);
+						GlobalMembers.ScaleVector(ref m_PasoPrecalculado, vNormal, 1.0F / frame);
 						m_fZBaseSalto = m_pBicho.m_DescPos.Posicion.z;
 						// The horizontal reach is the distance to the edge plus the 12 of
 						// separation. The arc drops 24.42 and clears 35.99.

@@ -319,7 +319,7 @@ public partial class CMotorPeaton : CMotor {
                         uint longAnimSaltoDesdeAgua = m_pBicho.Anim_GetFrameMarcaTiempo(225u, null);
                         // The travel is split evenly over the frame count of sequence 225 to give
                         // a per-frame step. A count of zero would make the division blow up.
-                        GlobalMembers.ScaleVector(ref m_PasoPrecalculado, finalizadorAnim, 1f / (float)longAnimSaltoDesdeAgua);
+                        GlobalMembers.ScaleVector(ref m_PasoPrecalculado, finalizadorAnim, 1f / longAnimSaltoDesdeAgua);
                         m_fZBaseSalto = m_pBicho.m_DescPos.Posicion.z;
                         // The parabola's peak height is a quarter of 67.82, taken as negative, and
                         // 35.99 is passed along with it.

@@ -79,7 +79,7 @@ public partial class CMotorPeaton : CMotor
                     // used for UTR_DERRIBAR carries door information.
                     TInfoPuerta infoEspecial = (TInfoPuerta)pBicho.GetInfoEspecial();
                     PrimSonidos.PlaySonidoLogico(Base.STR2FLI('D', 'P', 'D', 'E'), this.m_pBicho.m_DescPos.Posicion, this.m_pBicho.GetSector(), this.m_pBicho);
-                    pBicho.RecibeMensaje((int)TMensaje.MSG_TE_DERRIBO, (object)null);
+                    pBicho.RecibeMensaje((int)TMensaje.MSG_TE_DERRIBO, null);
                     this.m_EstadoEstaticoDinamico.Ang = infoEspecial.GetAnguloDestino();
                     this.m_EstadoEstaticoDinamico.Posicion = infoEspecial.GetPosDestino();
                     this.m_EstadoEstaticoDinamico.pSector = infoEspecial.GetSectorDestino();
@@ -189,7 +189,7 @@ public partial class CMotorPeaton : CMotor
         if (this.m_ModoHorizontalMotor != CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO)
             return;
         if (this.m_bPrimerNodoDeRuta && this.m_pBicho.GetAnimador().GetModoAvanceActual() == TModoAvance.MA_NORMAL)
-            this.PonSecuenciaLibre((ushort)563, -1);
+            this.PonSecuenciaLibre(563, -1);
     }
 
     /// <summary>
@@ -305,7 +305,7 @@ public partial class CMotorPeaton : CMotor
         this.GestionaCambioDeModoDeAvance_AnimalTorsionable();
         if (this.m_ModoHorizontalMotor != CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_NADANDO || !this.m_bPrimerNodoDeRuta || this.m_pBicho.GetAnimador().GetModoAvanceActual() != TModoAvance.MA_NORMAL)
             return;
-        this.PonSecuenciaLibre((ushort)563, -1);
+        this.PonSecuenciaLibre(563, -1);
     }
 
     /// <summary>
@@ -376,7 +376,7 @@ public partial class CMotorPeaton : CMotor
         this.m_PasoPrecalculado = this.m_VecVelocidad;
         GlobalMembers.NormalizeVector(ref this.m_PasoPrecalculado);
         GlobalMembers.ScaleVector(ref this.m_VecVelocidad, this.m_PasoPrecalculado, 4.27f);
-        this.PonSecuenciaLibre((ushort)32, 0);
+        this.PonSecuenciaLibre(32, 0);
         this.m_uTimerFrenando = 20U;
     }
     /// <summary>
@@ -450,7 +450,7 @@ public partial class CMotorPeaton : CMotor
         this.m_PasoPrecalculado = this.m_EstadoEstaticoDinamico.VecVel;
         GlobalMembers.NormalizeVector(ref this.m_PasoPrecalculado);
         GlobalMembers.ScaleVector(ref this.m_EstadoEstaticoDinamico.VecVel, this.m_PasoPrecalculado, 4.27f);
-        this.PonSecuenciaLibre((ushort)32, 0);
+        this.PonSecuenciaLibre(32, 0);
         this.m_uTimerFrenando = 20U;
     }
     /// <summary>

@@ -63,7 +63,7 @@ public partial class CMotorPeaton : CMotor
                         // Spreads the sequence's vertical offset evenly over the climb-up ticks;
                         // for example an offset of 30 over 15 ticks gives 2 per tick, applied by
                         // the climb-up state each tick.
-                        m_fVelZ = vectorCyl.Altura / (float)m_uTimerAnim;
+                        m_fVelZ = vectorCyl.Altura / m_uTimerAnim;
                     }
                 }
                 else
@@ -387,7 +387,7 @@ public partial class CMotorPeaton : CMotor
         float fSubida = Math.Abs(-67.82f);
         // The fixed rise of 67.82 is spread over the ticks before the mark, so with 25 such ticks
         // each tick adds about 2.71 to z; a mark equal to the timer would divide by zero.
-        m_fVelZ = fSubida / (float)(m_uTimerAnim - m_uTickMarcaTiempo);
+        m_fVelZ = fSubida / (m_uTimerAnim - m_uTickMarcaTiempo);
     }
 
     private void SubRunSTIN_ENCARAMANDOSE_ESCALAR_GANCHO()

@@ -126,7 +126,7 @@ public partial class CMotorPeaton : CMotor
                     // Spreads the approach over the frames up to animation mark 225. That count is
                     // a divisor, so it is assumed to be nonzero.
                     uint dwFrames = m_pBicho.Anim_GetFrameMarcaTiempo(225u);
-                    GlobalMembers.ScaleVector(ref m_PasoPrecalculado, VecDeseado, 1f / (float)dwFrames);
+                    GlobalMembers.ScaleVector(ref m_PasoPrecalculado, VecDeseado, 1f / dwFrames);
                     m_fZBaseSalto = m_pBicho.m_DescPos.Posicion.z;
                     // The jump arc covers fDistAEstaPared horizontally. It has a drop of -67.82/4
                     // = -16.955 and the value 35.99.
@@ -736,7 +736,7 @@ public partial class CMotorPeaton : CMotor
                     // The approach is spread over the frames up to animation mark 246, which must
                     // be nonzero.
                     uint dwFrames = m_pBicho.Anim_GetFrameMarcaTiempo(246u);
-                    GlobalMembers.ScaleVector(ref m_PasoPrecalculado, VecDeseado, 1f / (float)dwFrames);
+                    GlobalMembers.ScaleVector(ref m_PasoPrecalculado, VecDeseado, 1f / dwFrames);
                     m_fZBaseSalto = m_pBicho.m_DescPos.Posicion.z;
                     CalculaParabola(fDistAEstaPared, (0f - (math.abs(-67.82f) / 4f)), 35.99f, ref m_fAParabola, ref m_fBParabola);
                 }
