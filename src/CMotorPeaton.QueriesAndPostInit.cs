@@ -499,11 +499,11 @@ public partial class CMotorPeaton : CMotor
 				    break;
 			    case TTipoElementoEnTejado.ELEMENTO_VALLA:
 					CBicho pValla = _pRW.savPtr((CBicho)null);
-					m_pElementoEnTejado = (System.Object)pValla;
+					m_pElementoEnTejado = pValla;
 				    break;
 			    case TTipoElementoEnTejado.ELEMENTO_CANALON:
 					CCable pCanalon = _pRW.savPtr((CCable)null);
-                    m_pElementoEnTejado = (System.Object)pCanalon;
+                    m_pElementoEnTejado = pCanalon;
 				    break;
 			    case TTipoElementoEnTejado.ELEMENTO_SALIDA:
 				    m_pElementoEnTejado = null;

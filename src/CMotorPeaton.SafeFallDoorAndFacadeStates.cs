@@ -737,7 +737,7 @@ public partial class CMotorPeaton : CMotor
         // from.
         m_PasoPrecalculado = m_EstadoEstaticoDinamico.VecVel;
         GlobalMembers.NormalizeVector(ref m_PasoPrecalculado);
-        GlobalMembers.ScaleVector(ref m_EstadoEstaticoDinamico.VecVel, m_PasoPrecalculado, (float)VELOCIDAD_INICIAL_DE_FRENADO);
+        GlobalMembers.ScaleVector(ref m_EstadoEstaticoDinamico.VecVel, m_PasoPrecalculado, VELOCIDAD_INICIAL_DE_FRENADO);
     }
 
     // SetEstadoSTIN_QUIETO_FACHADA

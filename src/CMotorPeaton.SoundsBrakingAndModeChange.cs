@@ -290,13 +290,13 @@ public partial class CMotorPeaton : CMotor
 		 // This is the sum of an arithmetic series: n frames whose speed starts at 3 and changes
 		 // by the increment each frame, so total = n*(start + inc*(n-1)/2). With n=20 that is
 		 // 20*(3 + inc*9.5).
-		 fDistanciaFrenada=(float)uFrames*(3.0f+INCREMENTO_DE_VELOCIDAD_DURANTE_FRENADO_NADANDO*(float)(uFrames-1)*0.5f);
+		 fDistanciaFrenada=uFrames*(3.0f+INCREMENTO_DE_VELOCIDAD_DURANTE_FRENADO_NADANDO*(uFrames-1)*0.5f);
 		 break;
 	   case CMotorPeaton.ModoHorizontalMotor.MODO_HORIZONTAL_MOTOR_ANDANDO:
 		 uFrames=20;
 		 // Same series as swimming, but starting from VELOCIDAD_INICIAL_DE_FRENADO. For example,
 		 // with start 10 and increment -0.5 over 20 frames: 20*(10 - 0.5*9.5) = 105.
-		 fDistanciaFrenada=(float)uFrames*(VELOCIDAD_INICIAL_DE_FRENADO+INCREMENTO_DE_VELOCIDAD_DURANTE_FRENADO*(float)(uFrames-1)*0.5f);
+		 fDistanciaFrenada=uFrames*(VELOCIDAD_INICIAL_DE_FRENADO+INCREMENTO_DE_VELOCIDAD_DURANTE_FRENADO*(uFrames-1)*0.5f);
 		 break;
 	   }
 	   return fDistanciaFrenada;

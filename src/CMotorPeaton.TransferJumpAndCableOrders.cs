@@ -983,9 +983,9 @@ public partial class CMotorPeaton : CMotor
 					// The horizontal step per timer tick is the distance divided by m_uTimerAnim,
 					// read after the water-jump state is set. For example, a distance of 16.72
 					// over a timer of 8 gives 2.09 per tick.
-					m_PasoPrecalculado.x = (AngDestino.Cos()*VecRelGen.Dist) / ((float)
+					m_PasoPrecalculado.x = (AngDestino.Cos()*VecRelGen.Dist) / (
 						m_uTimerAnim);
-					m_PasoPrecalculado.y = (AngDestino.Sin()*VecRelGen.Dist) / ((float)
+					m_PasoPrecalculado.y = (AngDestino.Sin()*VecRelGen.Dist) / (
 						m_uTimerAnim);
 
 					m_fZBaseSalto = m_EstadoEstaticoDinamico.Posicion.z;
@@ -1077,7 +1077,7 @@ public partial class CMotorPeaton : CMotor
 					// The turn speed spreads the remaining angle over the length of sequence 263.
 					// For example, 90 degrees over 30 frames gives 3 degrees per frame.
 					float fGradosPorFrame = m_AngDeseado.GetDistancia(m_pBicho.
-											GetAngulo()).GetGrados() / (float)m_pBicho.Anim_GetLongitudSecuencia(263);
+											GetAngulo()).GetGrados() / m_pBicho.Anim_GetLongitudSecuencia(263);
 
 					SetVelGiro(TAngulo.MakeAnguloGrados(fGradosPorFrame));
 

@@ -1104,7 +1104,7 @@ public partial class CMotorPeaton : CMotor
             {
                 // Moves the character first, then starts and finishes the mode change in the same
                 // call, so no crouch transition is animated.
-                this.m_pBicho.Transfer((int)iEscenarioAgacharse, Pos, pSector);
+                this.m_pBicho.Transfer(iEscenarioAgacharse, Pos, pSector);
                 this.m_EstadoEstaticoDinamico.Posicion = Pos;
                 this.m_EstadoEstaticoDinamico.pSector = pSector;
                 this.ConfirmaEstaticoDinamicoLineal();

@@ -336,7 +336,7 @@ public partial class CMotorRailes : CMotor
                 {
                     // Moving to the edge already being travelled, or to an edge not leaving this
                     // node, fails.
-                    if( ((object)m_EstadoRailes.pArista != (object)pDestArista) && 
+                    if( (m_EstadoRailes.pArista != pDestArista) && 
                         (ConectaConArista(pNodo,  pDestArista)) )
                     {
                         m_iDestArista = (int) pDestArista.uId; 

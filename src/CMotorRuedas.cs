@@ -987,7 +987,7 @@ public class CMotorRuedas : CMotor
         // volume, and the same map as this one before the volume test runs.
         return  pOtroBicho.GetSector() != null &&   // Comprobamos que el otro bicho pertenece a un mapa
                 pCol != null &&                     // para que tenga volumen colisionable.
-                (object)pOtroBicho.GetSector().GetMapa() == (object)m_pBicho.GetSector().GetMapa() &&   // El otro bicho y el receptor deben estar en el mismo mapa, tambien.
+                pOtroBicho.GetSector().GetMapa() == m_pBicho.GetSector().GetMapa() &&   // El otro bicho y el receptor deben estar en el mismo mapa, tambien.
                 CVolColision.SiIntersecanVolumenes( m_pBicho.GetVolColision(), EstEstDin.Posicion, EstEstDin.Ang,
                 pCol, PosicionOtro, AnguloOtro );
     }

@@ -1650,7 +1650,7 @@ public class CMuerte : ISavRWSerialise
 		if (pBichoEnemigo != null)
 		{
 			// A killer with no GEL is treated as logic state 0.
-			CGestorEstadosLogicos.TEstadoLogico uEstadoLogico = (CGestorEstadosLogicos.TEstadoLogico)(pBichoEnemigo.GetGEL() != null ? pBichoEnemigo.GetGEL().GetEstadoLogico() : 0u);
+			CGestorEstadosLogicos.TEstadoLogico uEstadoLogico = (pBichoEnemigo.GetGEL() != null ? pBichoEnemigo.GetGEL().GetEstadoLogico() : 0u);
 
 			if (uEstadoLogico == CGestorEstadosLogicos.TEstadoLogico.EL_TUMBADO || uEstadoLogico == CGestorEstadosLogicos.TEstadoLogico.EL_AGACHADO)
 			{

@@ -749,7 +749,7 @@ public partial class CMundo
     /// </summary>
     public int Init_split0(int RetVal)
     {
-        UnityEngine.Debug.Log((object)"[LoadGame] Split 0");
+        UnityEngine.Debug.Log("[LoadGame] Split 0");
         if (RetVal == 0)
         {
             string szFichero = "DATA\\PARAMETRICA\\";
@@ -757,7 +757,7 @@ public partial class CMundo
             // fails to load is skipped silently, and RetVal stays 0.
             string szParametrica = m_pMsb_Mis.FindKeyedStr("PARAMETRICA_CHUSMA", "CHUSMA.DAT");
             szFichero += szParametrica;
-            CInfoCMsb pInfoMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(szFichero, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, (CGestorMacrosMsb)null);
+            CInfoCMsb pInfoMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(szFichero, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, null);
             if (pInfoMsb != null)
             {
                 params_ch.Init(pInfoMsb.GetMsb());
@@ -843,7 +843,7 @@ public partial class CMundo
     {
         if (RetVal == 0)
         {
-            UnityEngine.Debug.Log((object)"[LoadGame] Split 1");
+            UnityEngine.Debug.Log("[LoadGame] Split 1");
             
             bool oneFingerIneedable = m_pMsb_Mis.FindKeyedBool("ENCOMBATE", false);
             m_bEnCombate = oneFingerIneedable;
@@ -864,7 +864,7 @@ public partial class CMundo
     {
         if (RetVal == 0)
         {
-            UnityEngine.Debug.Log((object)"[LoadGame] Split 2");
+            UnityEngine.Debug.Log("[LoadGame] Split 2");
             Globals.g_pBarraProgreso.SetIndicePorDefecto(CBarraProgreso.InternalEnum.CM_ESCENARIOS);
             // The return value of Init_Escenarios becomes the RetVal of this step.
             RetVal = Init_Escenarios(m_pMsb_Mis.FindKey("ESCENARIOS"), m_pMsb_Bas != null ? m_pMsb_Bas.FindKey("ESCENARIOS") : null, m_pszDirectorio, m_pMsb_Mis.FindKey("ESPECIAL_ESCENARIOS"));
@@ -875,7 +875,7 @@ public partial class CMundo
 
     public int Init_split3(int RetVal)
     {
-        UnityEngine.Debug.Log((object)"[LoadGame] Split 3");
+        UnityEngine.Debug.Log("[LoadGame] Split 3");
         if (RetVal == 0)
         {
             // The per-scenario character manager is sized from the scenario count. It must

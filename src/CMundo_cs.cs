@@ -598,7 +598,7 @@ public partial class CMundo
 
       // The counts are written before the objects so that, on load, the bichos and entes tables
       // can be sized before any pointer to them is resolved.
-      uint uCantBichos = _pRW.savType((uint)m_Bichos.Cuenta());
+      uint uCantBichos = _pRW.savType(m_Bichos.Cuenta());
 
       if (_pRW.IsReading())
       {
@@ -606,7 +606,7 @@ public partial class CMundo
         m_pSavBichos.Init((int)uCantBichos);
       }
 
-      uint uCantEntes = _pRW.savType((uint)m_Entes.Cuenta());
+      uint uCantEntes = _pRW.savType(m_Entes.Cuenta());
 
       if (_pRW.IsReading())
       {

@@ -153,7 +153,7 @@ public CPathFollow()
     {
         CMotor.TEstado enmEstado;
         UInt32 nIndiceNodoActual = 0, uNumLinksDelCamino = 0;
-        m_bSeguimiento3D = ((Flags & (UInt32)Flag.FLG_SEGUIMIENTO3D) != 0);
+        m_bSeguimiento3D = ((Flags & Flag.FLG_SEGUIMIENTO3D) != 0);
         if (m_bSeguimiento3D)
         {
             // Resets the 3D cursor so that the first height target is computed from the initial
@@ -171,12 +171,12 @@ public CPathFollow()
                 ResetFollowing();
                 m_nCurrLink = 0;
                 m_bOrdenDeCambio = false;
-                m_bMovimientoFluido = (Flags & (UInt32)Flag.FLG_MOVIMIENTO_FLUIDO) != 0;
-                m_bUsaInmersiones = (Flags & (UInt32)Flag.FLG_USA_INERSIONES) != 0;
-                m_bUsaRutaCambioAModoAgachado = (Flags & (UInt32)Flag.FLG_AGACHATE_ANTE_SECTORES_SOLOAGACHADO) != 0;
-                m_bEncaramienosIniciales = (Flags & (UInt32)Flag.FLG_ENCARA_NODO_INICIAL) != 0;
-                m_bPasarPorDebajoDePuerta = (Flags & (UInt32)Flag.FLG_PASA_POR_DEBAJO_DE_PUERTAS) != 0;
-                m_bATodaHostia = (Flags & (UInt32)Flag.FLG_VA_A_TODA_HOSTIA) != 0;
+                m_bMovimientoFluido = (Flags & Flag.FLG_MOVIMIENTO_FLUIDO) != 0;
+                m_bUsaInmersiones = (Flags & Flag.FLG_USA_INERSIONES) != 0;
+                m_bUsaRutaCambioAModoAgachado = (Flags & Flag.FLG_AGACHATE_ANTE_SECTORES_SOLOAGACHADO) != 0;
+                m_bEncaramienosIniciales = (Flags & Flag.FLG_ENCARA_NODO_INICIAL) != 0;
+                m_bPasarPorDebajoDePuerta = (Flags & Flag.FLG_PASA_POR_DEBAJO_DE_PUERTAS) != 0;
+                m_bATodaHostia = (Flags & Flag.FLG_VA_A_TODA_HOSTIA) != 0;
                 // A path marked with the stop flag first halts the motor before any order is
                 // given.
                 if (m_pGeometricPath.GetFlagParada())
@@ -511,7 +511,7 @@ public CPathFollow()
         }
         else
         {
-            pCurr = m_pGeometricPath.GetpLink((UInt32)m_nCurrLink - 1).DestNode; //destNode
+            pCurr = m_pGeometricPath.GetpLink(m_nCurrLink - 1).DestNode; //destNode
             m_nCurrNodeIndex = m_nCurrLink;
         }
 
@@ -568,7 +568,7 @@ public CPathFollow()
         TVector3 vec3End;
         vec3End = new TVector3();
 
-        TNodeLink pLink = m_pGeometricPath.GetnLinks() != 0 ? m_pGeometricPath.GetpLink((UInt32)m_pGeometricPath.GetnLinks() - 1) : null;
+        TNodeLink pLink = m_pGeometricPath.GetnLinks() != 0 ? m_pGeometricPath.GetpLink(m_pGeometricPath.GetnLinks() - 1) : null;
         if ((pLink != null) && (pLink.DestNode.IsSector()) && (pLink.DestNode.bHayCambio))
         {
             if (m_bUsaInmersiones || m_bUsaRutaCambioAModoAgachado)

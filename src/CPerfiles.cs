@@ -430,7 +430,7 @@ public class CPerfiles
   // CargaFicheroPerfiles
   //----------------------
   private int CargaFicheroPerfiles() {
-    int iResult = (int)2;
+    int iResult = 2;
 
     // Returns 2 on a bad header and 1 on zero users or a failed user. Either result makes Init
     // create a default user.
@@ -445,17 +445,17 @@ public class CPerfiles
       return 2;
     }
     m_iLastUserId = (int)aByteBufferParser.ReadUint();
-    m_uDificultad = (uint)aByteBufferParser.ReadUint();
+    m_uDificultad = aByteBufferParser.ReadUint();
     uUsers = aByteBufferParser.ReadUint();
     // With zero users the breadcrumbs are not read, and Init then adds the default user.
     if(uUsers == 0) {
-      return (int)1;
+      return 1;
     }
     
     // Leemos los usuarios
     for(uint i = 0 ; (i < uUsers) && (iResult == 0) ; i++) {
       if (!CargaUsuario(aByteBufferParser)) {
-        iResult = (int)1;
+        iResult = 1;
       }
     }
 

@@ -128,7 +128,7 @@ public class CPuertaCorrediza : CCompor {
     GlobalMembers.NormalizeVector(ref m_vVelA);
     // Per-frame velocity is distance over frame count. Example: 20 units in VEL_REC 10 gives 2
     // units per frame. VEL_REC must be non-zero or this divides by zero.
-    GlobalMembers.ScaleVector(ref m_vVelA, m_vVelA, m_fDistRec / (float)m_uNumFrames);
+    GlobalMembers.ScaleVector(ref m_vVelA, m_vVelA, m_fDistRec / m_uNumFrames);
     if( m_bDoble ) {
       // The second leaf moves opposite to the first, so the two leaves part from the middle.
       GlobalMembers.ScaleVector(ref m_vVelB, m_vVelA, -1.0f);
@@ -191,11 +191,11 @@ public class CPuertaCorrediza : CCompor {
       GlobalMembers.ScaleVector(ref m_vVelB, m_vVelB, -1.0f);
 
       TVector3 vInc = m_vVelA;
-      GlobalMembers.ScaleVector(ref vInc, m_vVelA, (float)m_uNumFrames);
+      GlobalMembers.ScaleVector(ref vInc, m_vVelA, m_uNumFrames);
 
       mueve_volumenes( pMapa, m_pAnim_A, m_pVolCol_A, m_vPosA, vInc ); // Ponemos los volumenes en su sitio
       if( m_bDoble ) {
-        GlobalMembers.ScaleVector(ref vInc, m_vVelB, (float)m_uNumFrames);
+        GlobalMembers.ScaleVector(ref vInc, m_vVelB, m_uNumFrames);
         mueve_volumenes( pMapa, m_pAnim_B, m_pVolCol_B, m_vPosB, vInc );
       }
     }
@@ -804,7 +804,7 @@ public class CPuertaCorrediza : CCompor {
           TSector pSecSolido = (TSector)m_iSecsDebajoAbierta_Iter;
           TSector pSecEscape = (TSector)m_iSecsEscapeAbierta_Iter;
           // Each solid sector is registered with its matching escape sector, in list order.
-          Globals.g_pMundo.RegistraSectorConBichos(pSecSolido, pSecEscape, (uint)(m_bHojasOclusoras ? TSECS.TSEC_OCCLUDER : TSECS.TSEC_NOTHING), TSECS.TSEC_NOTRANSITABLE);
+          Globals.g_pMundo.RegistraSectorConBichos(pSecSolido, pSecEscape, (m_bHojasOclusoras ? TSECS.TSEC_OCCLUDER : TSECS.TSEC_NOTHING), TSECS.TSEC_NOTRANSITABLE);
           m_iSecsDebajoAbierta_Iter++;
           m_iSecsEscapeAbierta_Iter++;
         }
@@ -821,7 +821,7 @@ public class CPuertaCorrediza : CCompor {
         {
           TSector pSecSolido = (TSector)m_iSecsDebajoAbierta_Iter;
           TSector pSecEscape = (TSector)m_iSecsEscapeAbierta_Iter;
-          Globals.g_pMundo.RegistraSectorConBichos(pSecSolido, pSecEscape, (uint)(m_bHojasOclusoras ? TSECS.TSEC_OCCLUDER : TSECS.TSEC_NOTHING), TSECS.TSEC_NOTRANSITABLE);
+          Globals.g_pMundo.RegistraSectorConBichos(pSecSolido, pSecEscape, (m_bHojasOclusoras ? TSECS.TSEC_OCCLUDER : TSECS.TSEC_NOTHING), TSECS.TSEC_NOTRANSITABLE);
           m_iSecsDebajoAbierta_Iter++;
           m_iSecsEscapeAbierta_Iter++;
         }

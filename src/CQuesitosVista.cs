@@ -1123,7 +1123,7 @@ public class CQuesitosVista
 	{
 		pQuesitoDst.uProf = 2U;
 		pQuesitoDst.pSector = pSector;
-		pQuesitoDst.iVertex = (int)pSector.GetNumParedes();
+		pQuesitoDst.iVertex = pSector.GetNumParedes();
 		for (uint i = 0U; i < pSector.GetNumParedes(); i += 1U)
 		{
 			TVector2 coords = pSector.GetPared(i).pV0.Coords;
@@ -1792,9 +1792,9 @@ public class CQuesitosVista
 		{
 			double u = numerador / denominador;
 			pdU = u;
-			pvecRay.x = pvecObs.x + (float)((double)pvecRay.x * u);
-			pvecRay.y = pvecObs.y + (float)((double)pvecRay.y * u);
-			pvecRay.z = pvecObs.z + (float)((double)pvecRay.z * u);
+			pvecRay.x = pvecObs.x + (float)(pvecRay.x * u);
+			pvecRay.y = pvecObs.y + (float)(pvecRay.y * u);
+			pvecRay.z = pvecObs.z + (float)(pvecRay.z * u);
 		}
 		return paralelo;
 	}
@@ -2167,7 +2167,7 @@ public class CQuesitosVista
 			{
 				GlobalMembers.AddVector(ref vector, vector, pElem.aVertices[j]);
 			}
-			GlobalMembers.ScaleVector(ref vector, vector, 1f / (float)j);
+			GlobalMembers.ScaleVector(ref vector, vector, 1f / j);
 			vector.z += 50f;
 			if (!pSector.GetMapa().TraceLineVisible(pvecObs, vector, pSector))
 			{

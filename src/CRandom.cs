@@ -28,8 +28,8 @@ public class CRandom : ISavRWSerialise
         if (pString != null)
         {
             // Si pasan una cadena de control.
-            for (int i = 0; i < (int)pString.Length; i++)
-                m_uSeed = (UInt32)(((m_uSeed << 7) * (UInt32)pString[i])) ^ 0xBACABEFA;
+            for (int i = 0; i < pString.Length; i++)
+                m_uSeed = (((m_uSeed << 7) * pString[i])) ^ 0xBACABEFA;
         }
 
         m_bOk = true;
@@ -71,7 +71,7 @@ public class CRandom : ISavRWSerialise
     public float GetRandFloat(float fMax, float fMin)
     {
         // GetRand can equal GetRandMax, so fMax itself can be returned.
-        return (fMin + (fMax - fMin) * ((float)GetRand()) / ((float)GetRandMax()));
+        return (fMin + (fMax - fMin) * (GetRand()) / (GetRandMax()));
     }
 
     public TAngulo GetRandAngulo(TAngulo aMax, TAngulo aMin)

@@ -32,7 +32,7 @@ public class CRenderSurface
     /// <summary>
     /// Every color maps to 0.
     /// </summary>
-    public uint MakeColor(byte r, byte g, byte b) => (uint)0;
+    public uint MakeColor(byte r, byte g, byte b) => 0;
 
     public bool IsCompatible(CRenderSurface pOther) => true;
 

@@ -106,7 +106,7 @@ public class CSEC
 					CVolColision.CalcVelEscapeCilindroDeVolumenConSectorValido(ref vEscape, descPos, 1f,
 																			pVolCol, new TUbicacionVolumenMundo(pAlgoEsq.GetPosicion(), pAlgoEsq.GetAngulo()),
 																			1f,
-																			_tTipoMovilidad, (CFlagYVal) null, ref pDestSecEsquivado);
+																			_tTipoMovilidad, null, ref pDestSecEsquivado);
 					if (pDestSecEsquivado != null)
 					{
 						_DestPos.x += vEscape.x;

@@ -996,17 +996,17 @@ public class CScore : ISavRWSerialise
         byte result = byte.MaxValue;
         if (m_auBaremo[1] > m_auBaremo[0])
         {
-            float paso = (float)(m_auBaremo[1] - m_auBaremo[0]) / 5f;
+            float paso = (m_auBaremo[1] - m_auBaremo[0]) / 5f;
             if (paso > 0f)
             {
                 // Both operands are widened to long before subtracting so that a count below the
                 // lower threshold gives a negative quotient instead of wrapping around as
                 // unsigned; the clamp below then lifts it to 1.
-                int medallas = (int)((float)((long)(ulong)uSacado - (long)(ulong)m_auBaremo[0]) / paso);
+                int medallas = (int)(((long)(ulong)uSacado - (long)(ulong)m_auBaremo[0]) / paso);
                 // Float division can land just under 5 (for example 4.999) when the count equals
                 // the five-medal threshold exactly. Results within DIFERENCIA_CONFIANZA of 5 are
                 // rounded up so that case still earns the full five.
-                if (Math.Abs(5f - (float)((long)(ulong)uSacado - (long)(ulong)m_auBaremo[0]) / paso) < DIFERENCIA_CONFIANZA)
+                if (Math.Abs(5f - ((long)(ulong)uSacado - (long)(ulong)m_auBaremo[0]) / paso) < DIFERENCIA_CONFIANZA)
                 {
                     medallas = 5;
                 }
@@ -1018,14 +1018,14 @@ public class CScore : ISavRWSerialise
         }
         else if (m_auBaremo[1] < m_auBaremo[0])
         {
-            float paso = (float)(m_auBaremo[0] - m_auBaremo[1]) / 5f;
+            float paso = (m_auBaremo[0] - m_auBaremo[1]) / 5f;
             if (paso > 0f)
             {
                 // This is the mirror of the branch above for thresholds where fewer is better,
                 // such as damage taken or times seen. The distance is measured down from the
                 // one-medal value.
-                int medallas = (int)((float)((long)(ulong)m_auBaremo[0] - (long)(ulong)uSacado) / paso);
-                if (Math.Abs(5f - (float)((long)(ulong)m_auBaremo[0] - (long)(ulong)uSacado) / paso) < DIFERENCIA_CONFIANZA)
+                int medallas = (int)(((long)(ulong)m_auBaremo[0] - (long)(ulong)uSacado) / paso);
+                if (Math.Abs(5f - ((long)(ulong)m_auBaremo[0] - (long)(ulong)uSacado) / paso) < DIFERENCIA_CONFIANZA)
                 {
                     medallas = 5;
                 }

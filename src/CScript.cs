@@ -928,7 +928,7 @@ public class CScript
 				TDescGrupoPar pDesc=GetDescLinea(i).DescGrupoPar;
 				for(uint j=0;j<pDesc.uCantParametros && idError==0;j++)
 				{
-					if((uint)pDesc.aTiposParametros[j]==TTipoParScript.TPS_ETIQUETA_SALTO)
+					if(pDesc.aTiposParametros[j]==TTipoParScript.TPS_ETIQUETA_SALTO)
 					{
 						TDatoSimpleScript_Etiqueta pD=DataSimpleScript.DSConv_Etiqueta(GetDatoParLinea(i,j));
 						if(!Base.EqualStringNoCase(pD.GetNombre(),"_ETIQUETA_NULA_"))

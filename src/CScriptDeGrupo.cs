@@ -610,7 +610,7 @@ public class CScriptDeGrupo
                 uint uTamLinea;
 
                 //Metemos el token final de linea si es la ultima linea
-                uTamLinea = (n == (uTam - 1)) ? (uint)(pMsb.GetNumIndexed() - nP_aux[n]) : (uint)(nP_aux[n + 1] - nP_aux[n] - 1);
+                uTamLinea = (n == (uTam - 1)) ? (uint)(pMsb.GetNumIndexed() - nP_aux[n]) : (nP_aux[n + 1] - nP_aux[n] - 1);
                 // Llamada a init_linea
                 nReturn = Init_Linea(pMsb, n, nP_aux[n], uTamLinea);
             }

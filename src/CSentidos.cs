@@ -596,7 +596,7 @@ public class CSentidos
 				// An event is only dropped when type, character and dummy all match an ignored one
 				// and the position descriptors differ. An identical event at the same position is
 				// kept.
-				if (cevento.GetTipo() == cevento2.GetTipo() && object.ReferenceEquals(cevento.GetBicho(), cevento2.GetBicho()) && object.ReferenceEquals(cevento.GetDummy(), cevento2.GetDummy()) && !cevento.GetpDescPos().Equals((object)cevento2.GetpDescPos()))
+				if (cevento.GetTipo() == cevento2.GetTipo() && object.ReferenceEquals(cevento.GetBicho(), cevento2.GetBicho()) && object.ReferenceEquals(cevento.GetDummy(), cevento2.GetDummy()) && !cevento.GetpDescPos().Equals(cevento2.GetpDescPos()))
 				{
 					ignorado = true;
 				}
@@ -782,7 +782,7 @@ public class CSentidos
 			_pRW.SavSerialisePtrList(this.m_llCadaveresVistos);
 			this.m_GestorPisadasVistas.Serialise(_pRW);
 			this.m_uPrioridadIgnorada = _pRW.savType(this.m_uPrioridadIgnorada);
-			this.m_abIgnoro = (bool[])_pRW.savStandardSerialise(this.m_abIgnoro);
+			this.m_abIgnoro = _pRW.savStandardSerialise(this.m_abIgnoro);
 		}
 		return 0;
 	}

@@ -940,7 +940,7 @@ public class CSubInterfazMochila : CSubInterfaz
 	/// </summary>
 	public override TAngulo GetDeltaAngGiro()
 	{
-		return TAngulo.MakeAnguloGrados((float)m_iDespRatonX * -0.2f);
+		return TAngulo.MakeAnguloGrados(m_iDespRatonX * -0.2f);
 	}
 
 	/// <summary>
@@ -948,7 +948,7 @@ public class CSubInterfazMochila : CSubInterfaz
 	/// </summary>
 	public override TAngulo GetDeltaAngInclinacion()
 	{
-		return TAngulo.MakeAnguloGrados((float)m_iDespRatonY * 0.2f);
+		return TAngulo.MakeAnguloGrados(m_iDespRatonY * 0.2f);
 	}
 
 	public override void NotificaMeAsomoAEscenario2D()

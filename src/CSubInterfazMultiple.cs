@@ -493,7 +493,7 @@ public class CSubInterfazMultiple : CSubInterfaz
 
     public override void MandaOrden(TOrdenUsuario pOrden, bool bDesactivarItem=false)
     {
-        pOrden.IdMaquina = (uint)(Globals.g_pInfoJuegoParticular.GetMiIdParticular());
+        pOrden.IdMaquina = (Globals.g_pInfoJuegoParticular.GetMiIdParticular());
         m_CBicho_Iterator.Set(m_ListaBichosSel, true);
 
         // The vehicle table is cleared on every call, so the rule of one teleport per vehicle
@@ -552,7 +552,7 @@ public class CSubInterfazMultiple : CSubInterfaz
 
     public override void MandaOrdenABichoSeleccionado(TOrdenUsuario pOrden, CBicho pBichoSeleccionado)
     {
-        pOrden.IdMaquina = (uint)(Globals.g_pInfoJuegoParticular.GetMiIdParticular());
+        pOrden.IdMaquina = (Globals.g_pInfoJuegoParticular.GetMiIdParticular());
         Globals.g_pJuego.SendOrdenUsuario(pBichoSeleccionado, pOrden);
     }
 
@@ -894,7 +894,7 @@ public class CSubInterfazMultiple : CSubInterfaz
                 }
                 else
                 {
-                    Int32 nInfoBichos = _pRW.savType((Int32)0);
+                    Int32 nInfoBichos = _pRW.savType(0);
                     for (Int32 i = 0; i < nInfoBichos && iRetError == 0; ++i)
                     {
                         TInfoBichoSel pInfoBicho = new TInfoBichoSel();
@@ -906,15 +906,15 @@ public class CSubInterfazMultiple : CSubInterfaz
             
             m_bGestionarCambioDeCamara = _pRW.savType(m_bGestionarCambioDeCamara);
             m_iEscenarioSumergirse = _pRW.savType(m_iEscenarioSumergirse);
-            m_pBichoQueMandaEnCambioDeCamara = (CBicho)_pRW.savPtr(m_pBichoQueMandaEnCambioDeCamara);
+            m_pBichoQueMandaEnCambioDeCamara = _pRW.savPtr(m_pBichoQueMandaEnCambioDeCamara);
             // MiSav stores the items and the active item between the camera leader and the driver
             // fields, so it must stay in this position.
             MiSav(_pRW);
 
-            m_pBichoConductor = (CBicho)_pRW.savPtr(m_pBichoConductor);
+            m_pBichoConductor = _pRW.savPtr(m_pBichoConductor);
             m_iEscenarioDelQueMandaEnCambioCamara = _pRW.savType(m_iEscenarioDelQueMandaEnCambioCamara);
 
-            m_pBichoEscogidoPorVolutadPropiaParaCamara = (CBicho)_pRW.savPtr(m_pBichoEscogidoPorVolutadPropiaParaCamara);
+            m_pBichoEscogidoPorVolutadPropiaParaCamara = _pRW.savPtr(m_pBichoEscogidoPorVolutadPropiaParaCamara);
             m_iEscenarioEscogidoPorVolutadPropiaParaCamara = _pRW.savType(m_iEscenarioEscogidoPorVolutadPropiaParaCamara);
             if (iRetError != 0)
             {
@@ -1311,7 +1311,7 @@ public class CSubInterfazMultiple : CSubInterfaz
                         else if (pElemTransfer.pSectorAutoTransfer != null)
                         {
                             CAutoTransfers.TATInfo pATInfo = Globals.g_pMundo.GetAutoTransferInfo(pElemTransfer.pSectorAutoTransfer);
-                            iEscenarioOrigen = (int)pElemTransfer.pSectorAutoTransfer.GetIndiceEscenario();
+                            iEscenarioOrigen = pElemTransfer.pSectorAutoTransfer.GetIndiceEscenario();
                             iEscenarioDestino = pATInfo.GetEscenarioDestino();
                         }
                     }
@@ -1462,7 +1462,7 @@ public class CSubInterfazMultiple : CSubInterfaz
                         else if (pElemTransfer.pSectorAutoTransfer != null)
                         {
                             CAutoTransfers.TATInfo pATInfo = Globals.g_pMundo.GetAutoTransferInfo(pElemTransfer.pSectorAutoTransfer);
-                            iEscenarioOrigen = (int)pElemTransfer.pSectorAutoTransfer.GetIndiceEscenario();
+                            iEscenarioOrigen = pElemTransfer.pSectorAutoTransfer.GetIndiceEscenario();
                             iEscenarioDestino = pATInfo.GetEscenarioDestino();
                         }
                     }
@@ -2022,7 +2022,7 @@ public class CSubInterfazMultiple : CSubInterfaz
     private int CargaItems(ISavRW _pRW)
     {
         int iRetError = 0;
-        Int32 nItems = (Int32)_pRW.savType((Int32)0);
+        Int32 nItems = _pRW.savType(0);
         for (Int32 i = 0; i < nItems && iRetError == 0; ++i)
         {
             CItemMulti pItem = TablaItems.CreaItemMultiPorId((IdItemMulti.Val)_pRW.savType((byte)0));
@@ -2127,7 +2127,7 @@ public class CSubInterfazMultiple : CSubInterfaz
             int iRetError = 0;
 
             // The field order must match between reading and writing.
-            pBichoSel = (CBicho)_pRW.savPtr(pBichoSel);
+            pBichoSel = _pRW.savPtr(pBichoSel);
             bRecienSumergido = _pRW.savType(bRecienSumergido);
             bRecienEmergido = _pRW.savType(bRecienEmergido);
             iEscenario = _pRW.savType(iEscenario);

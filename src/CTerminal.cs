@@ -73,7 +73,7 @@ public class CTerminal {
         if ( m_pmsbInterfaz == null )
         {
             string cPath = string.Format(CultureInfo.InvariantCulture, "{0}{1}", "DATA\\INTERFAZ\\", "INTERFAZ.MSB");
-            m_pInfoMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(cPath, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, (CGestorMacrosMsb)null);
+            m_pInfoMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(cPath, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, null);
 
             if ( m_pInfoMsb != null ) {
 				m_pmsbInterfaz = m_pInfoMsb.GetMsb();
@@ -399,7 +399,7 @@ public class CTerminal {
 		// i must be a multi control of that owner.
 		for ( int iDueno = 12; iDueno >= 0; iDueno-- ) {
 			for (int i = 165; i >= 0; i--) {
-				if ( (int)m_aIdSelecMulti[ iDueno ][ i ] != 0 ) {
+				if ( m_aIdSelecMulti[ iDueno ][ i ] != 0 ) {
 					((CControlTerminalMulti)FindControl(iDueno, (IdElem.Val)i )).Restaura(FindControl(iDueno, m_aIdSelecMulti[ iDueno ][ i ]));
 				}
 			}

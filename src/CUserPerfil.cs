@@ -362,7 +362,7 @@ public class CUserPerfil
     }
     m_CInfoMision_Iter.End();
 
-    aParser.WriteUint((uint)NUM_TIPOS_BICHO);
+    aParser.WriteUint(NUM_TIPOS_BICHO);
     for(int i = 0; i < NUM_TIPOS_BICHO; i++) {
       aParser.WriteByte(m_aTiposBichoExplicados[i] ? (byte)1 : (byte)0);
     }

@@ -186,8 +186,8 @@ public class CValla {
         m_fOrientacion = _pRW.savType(m_fOrientacion);
         m_Animador.Serialise(_pRW);
         m_VolColision.Serialise(_pRW);
-        m_pSector = (TSector)_pRW.savPtr(m_pSector);
-        m_pBicho = (CBicho)_pRW.savPtr(m_pBicho);
+        m_pSector = _pRW.savPtr(m_pSector);
+        m_pBicho = _pRW.savPtr(m_pBicho);
         return 0;
     }
 }

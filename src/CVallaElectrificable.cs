@@ -69,7 +69,7 @@ public class CVallaElectrificable : CCompor
         }
 
         // Arreglar sectores
-        int iIdMapaSectores = (int)pMsb.FindKeyedInt("ESC", 0);
+        int iIdMapaSectores = pMsb.FindKeyedInt("ESC", 0);
         CMapa pMap = Globals.g_pMundo.GetMundoSectores().GetMapa((uint)iIdMapaSectores);
         if (iRes == 0)
         {
@@ -114,7 +114,7 @@ public class CVallaElectrificable : CCompor
 
         // The same m_Info object is handed to the creature, so other code reading it sees cut and
         // live changes immediately.
-        _pBicho.SetTipoBicho(TipoBicho.TPB_VALLA_ELECTRIFICABLE, (object)m_Info);
+        _pBicho.SetTipoBicho(TipoBicho.TPB_VALLA_ELECTRIFICABLE, m_Info);
 
         _pBicho.GetFlagsUsable().Set(TUser.TUSER_ALLOW_CUT);     // ||| Flags de selección
         _pBicho.GetFlagsCursor().Set(TCursor.TCURSOR_ALLOW_SEL_BICHO);
@@ -388,7 +388,7 @@ public class CVallaElectrificable : CCompor
                         TChispa pChispa = new TChispa();
                         if (pChispa != null)
                         {
-                            pChispa.uID = (uint)i;
+                            pChispa.uID = i;
                             pChispa.bVisible = false;
                             pChispa.uTiempoVida = TIEMPO_VIDA_CHISPA;
                             pChispa.uTiempoAparicion = uTiempoAparicion;
@@ -745,7 +745,7 @@ public class CVallaElectrificable : CCompor
             {
                 // Posteriores comprobaciones, como SolUnMovimientoHabilPoder2, a acceden al comportamiento mediante el Bicho
                 //  Tengo que protegerme de proceder en caso que no lo recupere al no estar asignado uno a cuestas
-                m_pBicho.SetTipoBicho(TipoBicho.TPB_VALLA_ELECTRIFICABLE, (object)m_Info);
+                m_pBicho.SetTipoBicho(TipoBicho.TPB_VALLA_ELECTRIFICABLE, m_Info);
 
                 if (m_Info.bElectrica == true)
                     init_particulas();

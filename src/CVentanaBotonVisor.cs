@@ -91,7 +91,7 @@ CVentanaVisorMundo.TIdBotonVisorMundo IdBotonVisor,
 
                     //% dentro del botón? entonces se ejecuta el comportamiento
                     //% pero sólo si no hay GUI activo y estamos en el estado normal.
-                    if ((int)Modo == 0 && Contiene(pEvInput.Mouse.x, pEvInput.Mouse.y))
+                    if (Modo == 0 && Contiene(pEvInput.Mouse.x, pEvInput.Mouse.y))
                     {
                         m_pVentanaVisorMundo.NotificaPulsadoBotonVisor(m_IdBotonVisor);
                     }
@@ -108,7 +108,7 @@ CVentanaVisorMundo.TIdBotonVisorMundo IdBotonVisor,
 
                     //% dentro del botón? entonces se ejecuta el comportamiento
                     //% pero sólo si no hay GUI activo y estamos en el estado normal.
-                    if ((int)Modo == 0 && Contiene(pEvInput.Mouse.x, pEvInput.Mouse.y))
+                    if (Modo == 0 && Contiene(pEvInput.Mouse.x, pEvInput.Mouse.y))
                     {
                         m_pVentanaVisorMundo.NotificaPulsadoBotonVisor(m_IdBotonVisor);
                     }

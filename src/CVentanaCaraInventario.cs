@@ -48,7 +48,7 @@ public class CVentanaCaraInventario : V_CVentana
         V_SetRect(Rect);
 
         // Solo hay vídeos de caras para amigos
-        if ((int)IdAliado.GetIdAliadoPorBicho(m_pPropietario) != 0 &&
+        if (IdAliado.GetIdAliadoPorBicho(m_pPropietario) != 0 &&
         IdAliado.GetIdAliadoPorBicho(m_pPropietario) != IdAliado.Val.ID_CHUSMA)
         {
             // The player is created only for allies other than ID_CHUSMA. Every other member of
@@ -61,7 +61,7 @@ public class CVentanaCaraInventario : V_CVentana
             if ((m_pPropietario.GetVidaActual() <= 0) && ((Dificultad.GetNivelDificultadActual() != 0)) &&
             IdAliado.GetIdAliadoPorBicho(m_pPropietario) != IdAliado.Val.ID_WHISKY)
             {
-                m_pVisorSecuencias.PedirSecuencia(11, (int)0, true, 0);
+                m_pVisorSecuencias.PedirSecuencia(11, 0, true, 0);
             }
             else
             {

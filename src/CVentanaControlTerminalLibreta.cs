@@ -331,7 +331,7 @@ public class CVentanaControlTerminalLibreta : CVentanaControlTerminal
                         {
                             // The grey level pulses with the counter advanced in
                             // InitBichoEntryParsing, and only while flash flag 2 is on.
-                            float gris = (float)m_ColorObjetosInteresantes / 255f;
+                            float gris = m_ColorObjetosInteresantes / 255f;
                             m_bichoEntry.m_color = new Color(gris, gris, gris);
                         }
                         else

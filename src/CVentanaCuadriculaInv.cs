@@ -199,11 +199,11 @@ public class CVentanaCuadriculaInv : V_CVentana
 		{
 			m_pObjetoAjeno.CopyFrom(pObjeto);
 			m_PosObjetoAjeno = PosObj;
-			Debug.Log((object)("[DEV] ObjetoAjenoSobreCuadricula --> " + PosObj.x + " , " + PosObj.y));
+			Debug.Log(("[DEV] ObjetoAjenoSobreCuadricula --> " + PosObj.x + " , " + PosObj.y));
 		}
 		else
 		{
-			Debug.Log((object)"[DEV] ObjetoAjenoSobreCuadricula --> NULL");
+			Debug.Log("[DEV] ObjetoAjenoSobreCuadricula --> NULL");
 			m_pObjetoAjeno.pBicho = null;
 		}
 	}

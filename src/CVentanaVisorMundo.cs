@@ -1459,7 +1459,7 @@ public class CVentanaVisorMundo : V_CVentana
 						CTransformacionVisor transformationNext = GetTransformacionVisor();
 						TVector2 v2OldMapCenter = default(TVector2);
 						Goto(vCenter, fZoom);
-						transformationNext.VisorAMapa(ref v2OldMapCenter, new TVector2((float)m_RectVisorMundo.w / 2f, (float)m_RectVisorMundo.h / 2f));
+						transformationNext.VisorAMapa(ref v2OldMapCenter, new TVector2(m_RectVisorMundo.w / 2f, m_RectVisorMundo.h / 2f));
 						TVector2 v2FinalMapCenter = default(TVector2);
 						m_pVisorMundo.GetTransformacionMundo().MundoAMapa(ref v2FinalMapCenter, vCenter);
 						m_pCtrlLimites.Goto(v2FinalMapCenter, fZoom, true);
@@ -2168,7 +2168,7 @@ public class CVentanaVisorMundo : V_CVentana
 					}
 					else
 					{
-						m_pVisorMundo.VisorAMundo(ref pvResult, new TVector2((float)m_RectVisorMundo.w / 2f, (float)m_RectVisorMundo.h / 2f), 0f);
+						m_pVisorMundo.VisorAMundo(ref pvResult, new TVector2(m_RectVisorMundo.w / 2f, m_RectVisorMundo.h / 2f), 0f);
 					}
 				}
 				else

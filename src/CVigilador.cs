@@ -655,7 +655,7 @@ public class CVigilador : ISavRWSerialise
 		}
 		// With shared vision, a target counts as seen when the shared data is tracking the same
 		// character, even if this character cannot see it.
-		if (!result && pTarget != null && m_bVistaCompartida && m_pDCH != null && m_pDCH.TV.Asignado() && (object)m_pDCH.TV.GetBichoAunqueSeaDummy() == (object)pTarget.GetBichoAunqueSeaDummy())
+		if (!result && pTarget != null && m_bVistaCompartida && m_pDCH != null && m_pDCH.TV.Asignado() && m_pDCH.TV.GetBichoAunqueSeaDummy() == pTarget.GetBichoAunqueSeaDummy())
 		{
 			result = true;
 		}
@@ -768,7 +768,7 @@ public class CVigilador : ISavRWSerialise
 		// whole degrees. Example: a delta of 3° over 100 ticks with stops at +45/-45 gives a span
 		// of 90, so 300 % 180 = 120. A span under 0.5° truncates the divisor to 0, and the integer
 		// modulo then throws DivideByZeroException.
-		float fAvance = (int)(m_AngDelta.GetGrados() * (float)iTicks) % (int)(fAmplitud * 2f);
+		float fAvance = (int)(m_AngDelta.GetGrados() * iTicks) % (int)(fAmplitud * 2f);
 		float fDeseado = m_AngDeseado.GetGrados();
 		float fCabeza = m_AngCabeza.GetGrados();
 		bool bPositivo = true;

@@ -181,7 +181,7 @@ public class CVisorMundo
                 if (this.m_pVisorYUV != null && this.m_pVisorYUV.GetSizeVista(ref tvectorI, this.m_pMundo.GetEscenario(), (uint)this.m_pMundo.GetCamaraIndex(this.m_pCamara), 1f))
                 {
                     float escala = 1f;
-                    GlobalMembers.SetRect(ref pRectVisor, 0, 0, (int)((float)tvectorI.x * escala), (int)((float)tvectorI.y * escala));
+                    GlobalMembers.SetRect(ref pRectVisor, 0, 0, (int)(tvectorI.x * escala), (int)(tvectorI.y * escala));
                     return;
                 }
                 GlobalMembers.SetRect(ref pRectVisor, 0, 0, 0, 0);
@@ -223,7 +223,7 @@ public class CVisorMundo
     public void GetCentroEnMundo(ref TVector3 vCentro)
     {
         // The centre is projected at height 0.
-        this.VisorAMundo(ref vCentro, new TVector2((float)this.m_vSize.x / 2f, (float)this.m_vSize.y / 2f), 0f);
+        this.VisorAMundo(ref vCentro, new TVector2(this.m_vSize.x / 2f, this.m_vSize.y / 2f), 0f);
     }
 
     /// <summary>
@@ -648,7 +648,7 @@ public class CVisorMundo
             CCamaraEscenarioVisual camara = mundo.GetCamara(uCamara);
             // The tilt is fixed at 40 degrees and the pivot at zero, whatever the real camera
             // uses.
-            info.giro = TAngulo.MakeAnguloGrados(90f * (float)uCamara);
+            info.giro = TAngulo.MakeAnguloGrados(90f * uCamara);
             info.inclinacion = TAngulo.MakeAnguloGrados(40f);
             info.pTransformacion.Init(info.giro, info.inclinacion, TVector2.Zero);
             anObject.GenerarComparable(uCamara, info);
@@ -690,7 +690,7 @@ public class CVisorMundo
         {
             List<float> indices = new List<float>();
             CCamaraEscenarioVisual camara = mundo.GetCamara(uCamara);
-            info.giro = TAngulo.MakeAnguloGrados(90f * (float)uCamara);
+            info.giro = TAngulo.MakeAnguloGrados(90f * uCamara);
             info.inclinacion = TAngulo.MakeAnguloGrados(40f);
             info.pTransformacion.Init(info.giro, info.inclinacion, TVector2.Zero);
             CComparableVolume volumenObjeto = new CComparableVolume();

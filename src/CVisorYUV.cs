@@ -216,8 +216,8 @@ public class CVisorYUV
 			m_fYPos = fYPos * m_fZoomVista;
 			int xIni = (int)Mathf.Floor(m_fXPos);
 			int yIni = (int)Mathf.Floor(m_fYPos);
-			int xFin = (int)Math.Ceiling(m_fXPos + (float)GetAncho() * m_fInvRatioZoom);
-			int yFin = (int)Math.Ceiling(m_fYPos + (float)GetAlto() * m_fInvRatioZoom);
+			int xFin = (int)Math.Ceiling(m_fXPos + GetAncho() * m_fInvRatioZoom);
+			int yFin = (int)Math.Ceiling(m_fYPos + GetAlto() * m_fInvRatioZoom);
 			m_iBloque64Xi = xIni >> 6;
 			m_iBloque64Yi = yIni >> 6;
 			m_iBloque64Xf = xFin >> 6;
@@ -380,8 +380,8 @@ public class CVisorYUV
 		bool result = true;
 		if (IsOk())
 		{
-			vPosEnMapa.x = (float)(int)Mathf.Floor(vPosOrig.x * m_fZoomVista) * m_fInvZoomVista;
-			vPosEnMapa.y = (float)(int)Mathf.Floor(vPosOrig.y * m_fZoomVista) * m_fInvZoomVista;
+			vPosEnMapa.x = (int)Mathf.Floor(vPosOrig.x * m_fZoomVista) * m_fInvZoomVista;
+			vPosEnMapa.y = (int)Mathf.Floor(vPosOrig.y * m_fZoomVista) * m_fInvZoomVista;
 		}
 		else
 		{

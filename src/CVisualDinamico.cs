@@ -236,7 +236,7 @@ public class CVisualDinamico {
 		}
 		m_papVisualesGraficos = maxVisualesGraficos > 0 ? new CVisualGrafico[maxVisualesGraficos] : null;
 
-		m_maxVisualesGraficos = m_papVisualesGraficos != null ? maxVisualesGraficos : (uint)0;
+		m_maxVisualesGraficos = m_papVisualesGraficos != null ? maxVisualesGraficos : 0;
 		return m_maxVisualesGraficos != maxVisualesGraficos ? 1 : 0;
 	}
 

@@ -1781,7 +1781,7 @@ public class CVolColision
 				GlobalMembers.AddVector(ref centro, centro, polyMundo.GetVertex(i));
 			}
 			// The vertex average is used as the centre. It is not the area centroid.
-			GlobalMembers.ScaleVector(ref centro, centro, 1f / (float)polyMundo.GetNEdges());
+			GlobalMembers.ScaleVector(ref centro, centro, 1f / polyMundo.GetNEdges());
 			if (sentidoHorario && sentidoAntihorario)
 			{
 				TVector2 normal = default(TVector2);
@@ -1867,7 +1867,7 @@ public class CVolColision
 			{
 				GlobalMembers.AddVector(ref centro, centro, polyMundo.GetVertex(i));
 			}
-			GlobalMembers.ScaleVector(ref centro, centro, 1f / (float)polyMundo.GetNEdges());
+			GlobalMembers.ScaleVector(ref centro, centro, 1f / polyMundo.GetNEdges());
 			int idxVerticeSiguiente = (iEdgeIni == (int)(polyMundo.GetNEdges() - 1u)) ? 0 : (iEdgeIni + 1);
 			if (bClockwise)
 			{

@@ -59,7 +59,7 @@ public class CZonaSelCharco : CZonaSeleccion
 	{
 		CPolygon2_Static cPolygon2_Static = new CPolygon2_Static();
 		bool poly2dMapa = this.GetPoly2dMapa(pTrans, cPolygon2_Static);
-		TVector2 v = new TVector2((float)_PosMapaPunto.x, (float)_PosMapaPunto.y);
+		TVector2 v = new TVector2(_PosMapaPunto.x, _PosMapaPunto.y);
 		return poly2dMapa && cPolygon2_Static.IsInside(v);
 	}
 	/// <summary>
@@ -98,11 +98,11 @@ public class CZonaSelCharco : CZonaSeleccion
 		TAngulo tAngulo = default(TAngulo);
 		for (int i = 0; i < 4; i++)
 		{
-			tAngulo.SetGrados(90f * (float)i);
+			tAngulo.SetGrados(90f * i);
 			float fSin;
 			float fCos;
 			tAngulo.SinCos(out fSin, out fCos);
-			TVector3 tVector = new TVector3(fCos * (float)this.m_iRadioSeleccion, fSin * (float)this.m_iRadioSeleccion, 0f);
+			TVector3 tVector = new TVector3(fCos * this.m_iRadioSeleccion, fSin * this.m_iRadioSeleccion, 0f);
 			GlobalMembers.AddVector(ref tVector, tVector, this.m_Pos);
 			pTabla[i] = tVector;
 		}
@@ -146,13 +146,13 @@ public class CZonaSelCharco : CZonaSeleccion
 		for (int i = 0; i < 20; i++)
 		{
 			TAngulo tAngulo = default(TAngulo);
-			tAngulo.SetGrados(18f * (float)i);
+			tAngulo.SetGrados(18f * i);
 			TVector3 tVector = default(TVector3);
 			float fSin;
 			float fCos;
 			tAngulo.SinCos(out fSin, out fCos);
-			tVector.x = fCos * (float)this.m_iRadioSeleccion;
-			tVector.y = fSin * (float)this.m_iRadioSeleccion;
+			tVector.x = fCos * this.m_iRadioSeleccion;
+			tVector.y = fSin * this.m_iRadioSeleccion;
 			tVector.z = 0f;
 			GlobalMembers.AddVector(ref tVector, tVector, this.m_Pos);
 			this.PuntoDelanteNearPlane(pTrans, tVector, ref pPuntoMapa);
@@ -175,12 +175,12 @@ public class CZonaSelCharco : CZonaSeleccion
 		for (int i = 0; i < numVertices; i++)
 		{
 			TAngulo tAngulo = default(TAngulo);
-			tAngulo.SetGrados(360f / (float)numVertices * (float)i);
+			tAngulo.SetGrados(360f / numVertices * i);
 			float fSin;
 			float fCos;
 			tAngulo.SinCos(out fSin, out fCos);
-			tVector.x = fCos * (float)this.m_iRadioSeleccion;
-			tVector.y = fSin * (float)this.m_iRadioSeleccion;
+			tVector.x = fCos * this.m_iRadioSeleccion;
+			tVector.y = fSin * this.m_iRadioSeleccion;
 			tVector.z = 0f;
 			puntosOutline[i].Set(tVector.x, tVector.z, tVector.y);
 			puntosOutline[i] *= (worldScale * outlineScale);
