@@ -111,7 +111,7 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 	{
 		CPolygon2_Static cPolygon2_Static = new CPolygon2_Static();
 		bool poly2dMapa = this.GetPoly2dMapa(pTrans, cPolygon2_Static);
-		TVector2 v = new TVector2((float)_PosMapaPunto.x, (float)_PosMapaPunto.y);
+		TVector2 v = new TVector2(_PosMapaPunto.x, _PosMapaPunto.y);
 		return poly2dMapa && cPolygon2_Static.IsInside(v);
 	}
 	/// <summary>
@@ -165,12 +165,12 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 		// The >>1 halves with integer rounding toward minus infinity, so odd sizes lose a unit.
 		// For example, a width of 7 gives half-widths of ±3, a span of 6.
 		aEsquinas[0].x = -(float)(this.m_iAnchoZona >> 1);
-		aEsquinas[0].y = (float)(this.m_iAltoZona >> 1);
+		aEsquinas[0].y = (this.m_iAltoZona >> 1);
 		aEsquinas[0].z = 0f;
-		aEsquinas[1].x = (float)(this.m_iAnchoZona >> 1);
-		aEsquinas[1].y = (float)(this.m_iAltoZona >> 1);
+		aEsquinas[1].x = (this.m_iAnchoZona >> 1);
+		aEsquinas[1].y = (this.m_iAltoZona >> 1);
 		aEsquinas[1].z = 0f;
-		aEsquinas[2].x = (float)(this.m_iAnchoZona >> 1);
+		aEsquinas[2].x = (this.m_iAnchoZona >> 1);
 		aEsquinas[2].y = -(float)(this.m_iAltoZona >> 1);
 		aEsquinas[2].z = 0f;
 		aEsquinas[3].x = -(float)(this.m_iAnchoZona >> 1);
@@ -211,12 +211,12 @@ public class CZonaSelCharcoRectangular : CZonaSeleccion
 		this.m_angAnguloZona.SinCos(out fSin, out fCos);
 		pPoly.Init(4U);
 		aEsquinas[0].x = -(float)(this.m_iAnchoZona >> 1);
-		aEsquinas[0].y = (float)(this.m_iAltoZona >> 1);
+		aEsquinas[0].y = (this.m_iAltoZona >> 1);
 		aEsquinas[0].z = 0f;
-		aEsquinas[1].x = (float)(this.m_iAnchoZona >> 1);
-		aEsquinas[1].y = (float)(this.m_iAltoZona >> 1);
+		aEsquinas[1].x = (this.m_iAnchoZona >> 1);
+		aEsquinas[1].y = (this.m_iAltoZona >> 1);
 		aEsquinas[1].z = 0f;
-		aEsquinas[2].x = (float)(this.m_iAnchoZona >> 1);
+		aEsquinas[2].x = (this.m_iAnchoZona >> 1);
 		aEsquinas[2].y = -(float)(this.m_iAltoZona >> 1);
 		aEsquinas[2].z = 0f;
 		aEsquinas[3].x = -(float)(this.m_iAnchoZona >> 1);

@@ -161,12 +161,12 @@ public class CZonaSelCircularVertical : CZonaSeleccion
         m_angAnguloZona.SinCos(out var sen, out var cs);
         for (int i = 0; i < 4; i++)
         {
-            angulo.SetGrados(90f * (float)i);
+            angulo.SetGrados(90f * i);
             angulo.SinCos(out var sen2, out var cs2);
             // Example: radius 10, tilt 0, i = 1 gives the offset (0, 0, 10) from m_Pos.
-            v.x = cs2 * (float)m_iRadioZona * cs;
+            v.x = cs2 * m_iRadioZona * cs;
             v.y = 0f;
-            v.z = sen2 * (float)m_iRadioZona;
+            v.z = sen2 * m_iRadioZona;
             GlobalMembers.AddVector(ref v, v, m_Pos);
             pTabla[i] = v;
         }
@@ -202,12 +202,12 @@ public class CZonaSelCircularVertical : CZonaSeleccion
         for (int i = 0; i < 20; i++)
         {
             TAngulo angulo = default(TAngulo);
-            angulo.SetGrados(18f * (float)i);
+            angulo.SetGrados(18f * i);
             angulo.SinCos(out var sen2, out var cs2);
             TVector3 vector = default(TVector3);
-            vector.x = (float)m_iRadioZona * cs2;
+            vector.x = m_iRadioZona * cs2;
             vector.y = 0f;
-            vector.z = (float)m_iRadioZona * sen2;
+            vector.z = m_iRadioZona * sen2;
             float x = vector.x;
             // Rotates the circle point about z by the zone angle; y is 0 before this, so y becomes
             // x * sen.

@@ -277,7 +277,7 @@ public class CZonaSelLinExtru : CZonaSeleccion
         
         bool bInvertido = this.m_bOcultarCuandoInvertido && CZonaSeleccion.s_Poly_Temp1.GetVertex(0u).x > CZonaSeleccion.s_Poly_Temp1.GetVertex(2u).x;
         
-        TVector2 u = new TVector2((float)_PosMapaPunto.x, (float)_PosMapaPunto.y);
+        TVector2 u = new TVector2(_PosMapaPunto.x, _PosMapaPunto.y);
         
         bool result = !bInvertido & bPolyOk && CZonaSeleccion.s_Poly_Temp1.IsInside(u);
         

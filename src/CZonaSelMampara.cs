@@ -106,7 +106,7 @@ public class CZonaSelMampara : CZonaSeleccion
         
         bool vistaDeEspaldas = !this.m_bReversible && CZonaSeleccion.s_Poly_Temp1.GetVertex(0u).x > CZonaSeleccion.s_Poly_Temp1.GetVertex(1u).x;
         
-        TVector2 u = new TVector2((float)_PosMapaPunto.x, (float)_PosMapaPunto.y);
+        TVector2 u = new TVector2(_PosMapaPunto.x, _PosMapaPunto.y);
         
         bool result = !vistaDeEspaldas && CZonaSeleccion.s_Poly_Temp1.IsInside(u);
         

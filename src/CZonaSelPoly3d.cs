@@ -156,7 +156,7 @@ public class CZonaSelPoly3d : CZonaSeleccion
         
         bool hayContorno = this.GetPoly2dContorno(pTrans, CZonaSeleccion.s_Poly_Temp1);
         
-        TVector2 u = new TVector2((float)_PosMapaPunto.x, (float)_PosMapaPunto.y);
+        TVector2 u = new TVector2(_PosMapaPunto.x, _PosMapaPunto.y);
         
         bool result = hayContorno && CZonaSeleccion.s_Poly_Temp1.IsInside(u);
         

@@ -834,8 +834,8 @@ public class CZonaSelPolysAPelo : CZonaSeleccion
                 }
                 // Average of the vertices; a polygon with no vertices would divide by zero and
                 // give NaN.
-                V2MedioPoly.x /= (float)(pPolyActual.GetNVertices());
-                V2MedioPoly.y /= (float)(pPolyActual.GetNVertices());
+                V2MedioPoly.x /= (pPolyActual.GetNVertices());
+                V2MedioPoly.y /= (pPolyActual.GetNVertices());
             }
 
             for (i = 0; i < m_iCantVistas; i++)

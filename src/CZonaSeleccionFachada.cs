@@ -297,7 +297,7 @@ public class CZonaSeleccionFachada : CZonaSeleccion
             GlobalMembers.AddVector(ref pCentro, pCentro, pFachada.GetPunto(i));
         }
 
-        GlobalMembers.ScaleVector(ref pCentro, pCentro, 1f / (float)numPuntos);
+        GlobalMembers.ScaleVector(ref pCentro, pCentro, 1f / numPuntos);
         for (uint i = 0u; i < numPuntos; i++)
         {
             GlobalMembers.SubVector(ref v, pFachada.GetPunto(i), pCentro);

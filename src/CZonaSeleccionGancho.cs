@@ -134,8 +134,8 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 			if (tInfoGancho.EstaColgado())
 			{
 				bool poly2dMapa = this.GetPoly2dMapa(pTrans, CZonaSeleccion.s_Poly_Temp1);
-				tVector.x = (float)_PosMapaPunto.x;
-				tVector.y = (float)_PosMapaPunto.y;
+				tVector.x = _PosMapaPunto.x;
+				tVector.y = _PosMapaPunto.y;
 				// A failed projection counts as a miss, even if a stale polygon would contain the
 				// point.
 				result = (poly2dMapa && CZonaSeleccion.s_Poly_Temp1.IsInside(tVector));
@@ -182,8 +182,8 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 		{
 			// The return value is ignored: the hanging-mode polygon builders always return true.
 			this.GetPoly2dMapa(pTrans, CZonaSeleccion.s_Poly_Temp1);
-			tVector.x = (float)_PosMapaPunto.x;
-			tVector.y = (float)_PosMapaPunto.y;
+			tVector.x = _PosMapaPunto.x;
+			tVector.y = _PosMapaPunto.y;
 			if (CZonaSeleccion.s_Poly_Temp1.IsInside(tVector))
 			{
 				if (this.EstaPorDetras(pTrans, CZonaSeleccion.s_Poly_Temp1))
@@ -241,10 +241,10 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 			{
 				pPoly.Init(4U);
 				tRect = this.GetRect(pTrans);
-				pPoly.SetVertex(0U, new TVector2((float)tRect.x, (float)tRect.y));
-				pPoly.SetVertex(1U, new TVector2((float)(tRect.x + tRect.w), (float)tRect.y));
-				pPoly.SetVertex(2U, new TVector2((float)(tRect.x + tRect.w), (float)(tRect.y + tRect.h)));
-				pPoly.SetVertex(3U, new TVector2((float)tRect.x, (float)(tRect.y + tRect.h)));
+				pPoly.SetVertex(0U, new TVector2(tRect.x, tRect.y));
+				pPoly.SetVertex(1U, new TVector2((tRect.x + tRect.w), tRect.y));
+				pPoly.SetVertex(2U, new TVector2((tRect.x + tRect.w), (tRect.y + tRect.h)));
+				pPoly.SetVertex(3U, new TVector2(tRect.x, (tRect.y + tRect.h)));
 			}
 		}
 		return result;
@@ -293,7 +293,7 @@ public class CZonaSeleccionGancho : CZonaSeleccion
 		puntosMundo[3].z = this.m_Pos.z + this.m_fRadio_ModoNoColgado + this.m_fAltura_ModoNoColgado;
 		for (byte b = 0; b < 4; b += 1)
 		{
-			pTrans.MundoAMapa(ref puntosMapa[(int)b], puntosMundo[(int)b]);
+			pTrans.MundoAMapa(ref puntosMapa[b], puntosMundo[b]);
 		}
 		result.x = (int)math.floor(puntosMapa[3].x);
 		result.y = (int)math.floor(puntosMapa[3].y);

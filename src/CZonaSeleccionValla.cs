@@ -234,7 +234,7 @@ public class CZonaSeleccionValla : CZonaSeleccion
 
         do
         {
-            uiIndWork = (uint)(((uiIndWork == 3) ? 0 : uiIndWork + 1));
+            uiIndWork = (((uiIndWork == 3) ? 0 : uiIndWork + 1));
             uiCantVerts += 1;
         } while (uiIndWork != uiIndMax);
 
@@ -246,13 +246,13 @@ public class CZonaSeleccionValla : CZonaSeleccion
         do
         {
             pPolyDest.SetVertex(uiIndWorkCount++, paPoS[uiIndWork]);
-            uiIndWork = (uint)(((uiIndWork == 3) ? 0 : uiIndWork + 1));
+            uiIndWork = (((uiIndWork == 3) ? 0 : uiIndWork + 1));
         } while (uiIndWork != uiIndMax);
 
 
         pPolyDest.SetVertex(uiIndWorkCount++, paPoS[uiIndWork]);
 
-        uint uiIndWorkNext = (uint)(uiIndWork == 3 ? 0 : uiIndWork + 1);
+        uint uiIndWorkNext = (uiIndWork == 3 ? 0 : uiIndWork + 1);
 
         // If the corner after max is directly above or below it, the top walk starts there. This
         // keeps the vertical edge from folding back.
@@ -266,7 +266,7 @@ public class CZonaSeleccionValla : CZonaSeleccion
         for (uiIndVert = 0; uiIndVert < uiCantVerts; uiIndVert++)
         {
             pPolyDest.SetVertex(uiIndWorkCount++, paPM[uiIndWork]);
-            uiIndWork = (uint)(((uiIndWork == 3) ? 0 : uiIndWork + 1));
+            uiIndWork = (((uiIndWork == 3) ? 0 : uiIndWork + 1));
         }
 
         return true;

@@ -35,7 +35,7 @@ public class CZonaPerdida
         CMsb cMsb = pMsb.FindKey("PUNTOS");
         if (cMsb != null)
         {
-            m_nCantidadDePuntos = (int)cMsb.GetNumIndexed();
+            m_nCantidadDePuntos = cMsb.GetNumIndexed();
             m_pv3Puntos = new TVector3[m_nCantidadDePuntos];
             if (m_pv3Puntos == null)
             {
@@ -126,7 +126,7 @@ public class CZonasPerdidas
         BorraVars();
         if (pMsb != null && pMsb.GetNumIndexed() > 0)
         {
-            m_nCantZonasPerdida = (int)pMsb.GetNumIndexed();
+            m_nCantZonasPerdida = pMsb.GetNumIndexed();
             m_pZonaPerdida = Arrays.NewArray<CZonaPerdida>(m_nCantZonasPerdida);
             if (m_pZonaPerdida == null)
             {

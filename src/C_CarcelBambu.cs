@@ -314,7 +314,7 @@ public class C_CarcelBambu : CCompor
                     {
                         m_pBicho.GetAnimador().Anim_SetVisualComoNoPreferente();
 
-                        int iNumEscenarioDestino = (int)g_pMundo.CalcEscenarioDestinoBuceo(m_pBicho.GetSector());
+                        int iNumEscenarioDestino = g_pMundo.CalcEscenarioDestinoBuceo(m_pBicho.GetSector());
                         TSector pDestino = g_pMundo.GetMundoSectores().GetMapa((uint)iNumEscenarioDestino).FindSector3D(m_pBicho.m_DescPos.Posicion);
                         // Moves the cage to the diving destination scenario. The new floor height
                         // is read after the transfer, so it comes from the new sector.

@@ -144,7 +144,7 @@ public class CMotorZodiac : CMotor
 			// This runs before the state calculation, so every Calcula* method sees the averaged
 			// push. LimpiaImpulsos at the end of Run resets the count to zero, so the divisor is
 			// never zero here.
-			GlobalMembers.ScaleVector( ref m_Impulso, m_Impulso, 1.0f/((float)m_uNumImpulsos) );
+			GlobalMembers.ScaleVector( ref m_Impulso, m_Impulso, 1.0f/(m_uNumImpulsos) );
 		}
 
 		if ( EstaActivo() )
@@ -815,7 +815,7 @@ public class CMotorZodiac : CMotor
         return pOtroBicho.GetSector() != null
             && m_pBicho.GetSector() != null
             && VolColisionOtroBicho != null
-            && (object)pOtroBicho.GetSector().GetMapa() == (object)m_pBicho.GetSector().GetMapa()
+            && pOtroBicho.GetSector().GetMapa() == m_pBicho.GetSector().GetMapa()
             && CVolColision.SiIntersecanVolumenes(m_pBicho.GetVolColision(),
             EstEstDin.Posicion, EstEstDin.Ang,
             VolColisionOtroBicho, PosicionOtro, AnguloOtro);

@@ -39,7 +39,7 @@ public class ColorMonoCache : MonoBehaviour
     {
         // The alpha is ORed in, so it must already be shifted into the top byte and the colour's
         // top byte should be zero.
-        aColour = (UInt32)(aColour | aAlpha);
+        aColour = (aColour | aAlpha);
 			byte cBlue  = (byte)(aColour        & 0xFF);
 			byte cGreen = (byte)((aColour >> 8)  & 0xFF);
 			byte cRed   = (byte)((aColour >> 16) & 0xFF);

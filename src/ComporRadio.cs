@@ -483,8 +483,8 @@ public class CComporRadio : CCompor
         CIntendencia pIntendencia = Globals.g_pMundo.GetIntendencia();
         // Registers the owning creature to receive MSG_TRIGGER for the two events that change the
         // phase.
-        pIntendencia.Registra(m_uEventoCodigosCogidos, (CReceptorMensajes)m_pBicho);
-        pIntendencia.Registra(m_uEventoHuidaTerminada, (CReceptorMensajes)m_pBicho);
+        pIntendencia.Registra(m_uEventoCodigosCogidos, m_pBicho);
+        pIntendencia.Registra(m_uEventoHuidaTerminada, m_pBicho);
 
         m_bRunInicioEjecutado = true;
     }

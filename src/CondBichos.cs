@@ -537,7 +537,7 @@ public class CCondLineaVisibilidad : CCondicion
     protected override void RunDerivada()
     {
         // No units are passed, so the test is between the two fixed points only.
-        bool bHayVision = TestVisibilidad.TestVisibilidadPosicion(m_Pos1, m_Pos2.Posicion, (CBicho)null, (CBicho)null);
+        bool bHayVision = TestVisibilidad.TestVisibilidadPosicion(m_Pos1, m_Pos2.Posicion, null, null);
         SetCumpliendoseSegunDerivada(bHayVision);
     }
 

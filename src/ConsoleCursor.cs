@@ -34,8 +34,8 @@ public class ConsoleCursor : MonoBehaviour
 
 		// Scales to game resolution, e.g. x 960 of width 1920 with GAME_RESOLUTION_X 800 gives
 		// 400; the int cast truncates.
-		ConsoleCursor.fakeMouseX = (int)((float)Globals.GAME_RESOLUTION_X * mx);
-		ConsoleCursor.fakeMouseY = (int)((float)Globals.GAME_RESOLUTION_Y * my);
+		ConsoleCursor.fakeMouseX = (int)(Globals.GAME_RESOLUTION_X * mx);
+		ConsoleCursor.fakeMouseY = (int)(Globals.GAME_RESOLUTION_Y * my);
 
 		Globals.g_pGestorEventos.EvMouseMove(ConsoleCursor.fakeMouseX, ConsoleCursor.fakeMouseY);
 	}
@@ -49,8 +49,8 @@ public class ConsoleCursor : MonoBehaviour
 		float my = screenPos.y / Screen.height;
 		my = 1 - my; //Inverimos el eje
 
-		ConsoleCursor.fakeMouseX = (int)((float)Globals.GAME_RESOLUTION_X * mx);
-		ConsoleCursor.fakeMouseY = (int)((float)Globals.GAME_RESOLUTION_Y * my);
+		ConsoleCursor.fakeMouseX = (int)(Globals.GAME_RESOLUTION_X * mx);
+		ConsoleCursor.fakeMouseY = (int)(Globals.GAME_RESOLUTION_Y * my);
 
 		Globals.g_pGestorEventos.EvMouseMove(ConsoleCursor.fakeMouseX, ConsoleCursor.fakeMouseY);
 	}

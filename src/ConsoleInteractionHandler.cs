@@ -467,7 +467,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
             var sPared = interestingWall.pFachada;
             if(sPared != null)
             {
-                for(int i = 0; i < (int)TablasConsolas.GetNumPosiblesUsables(); ++i)
+                for(int i = 0; i < TablasConsolas.GetNumPosiblesUsables(); ++i)
                 {
                     var sActionInfo = TablasConsolas.GetInfoUsableSiValidoPorIndice(i, 0, 0, 0);
                     if (sActionInfo == null)
@@ -539,7 +539,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
             CBicho valla = InterestingFence.pValla;
             if (valla != null)
             {
-                for (int i = 0; i < (int)TablasConsolas.GetNumPosiblesUsables(); ++i)
+                for (int i = 0; i < TablasConsolas.GetNumPosiblesUsables(); ++i)
                 {
                     var sActionInfo = TablasConsolas.GetInfoUsableSiValidoPorIndice(i, valla.GetFlagsCursor().GetVal(), valla.GetFlagsCogible().GetVal(), valla.GetFlagsUsable().GetVal());
 
@@ -592,7 +592,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         CheckSelectedObjectActions(currentCharacter, otherBicho, ref actionNames, ref possibleActions, ref infoBichos, ref overrideOrdens);
 
         //check normal context action
-        for (int i = 0; i < (int)TablasConsolas.GetNumPosiblesUsables(); ++i)
+        for (int i = 0; i < TablasConsolas.GetNumPosiblesUsables(); ++i)
         {
             var sActionInfo = TablasConsolas.GetInfoUsableSiValidoPorIndice(i, otherBicho.GetFlagsCursor().GetVal(), otherBicho.GetFlagsCogible().GetVal(), otherBicho.GetFlagsUsable().GetVal());
             if (sActionInfo != null)
@@ -1150,7 +1150,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
         // point. Example: 3 actions at 32 px rows give 32 * 3.5 = 112 px above the screen point.
         // The count includes names skipped in the loop, so hidden EXAMINA/ASOMATE rows still add
         // height.
-        mainRectTransform.anchoredPosition = new Vector2 (screenPos.x, screenPos.y + actionMenuItemHeight * ((float)actionNames.Count + 0.5f));
+        mainRectTransform.anchoredPosition = new Vector2 (screenPos.x, screenPos.y + actionMenuItemHeight * (actionNames.Count + 0.5f));
         LeanTween.cancel(actionOverlay);
         LeanTween.scale(actionOverlay, new Vector3(0.3f, 0.3f, 0.3f), 0.01f).setOnComplete(() =>
         {
@@ -2673,7 +2673,7 @@ public class ConsoleInteractionHandler : MonoBehaviour
             
             float scaleFactor = aCanvas.scaleFactor;
             Vector2 screenPos = new Vector2(scaleFactor != 0 ? generalInteractionPos.x / scaleFactor : generalInteractionPos.x, scaleFactor != 0 ? generalInteractionPos.y / scaleFactor : generalInteractionPos.y);
-            actionOverlay.transform.parent.GetComponent<RectTransform>().anchoredPosition = new Vector2 (screenPos.x, screenPos.y + actionMenuItemHeight * ((float)actionNames.Count + 0.5f));
+            actionOverlay.transform.parent.GetComponent<RectTransform>().anchoredPosition = new Vector2 (screenPos.x, screenPos.y + actionMenuItemHeight * (actionNames.Count + 0.5f));
 
         }
     }

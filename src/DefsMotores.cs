@@ -184,7 +184,7 @@ public class DefsMotores
 				// The landing sector is not walkable, so a long ray of 1000 units is traced onward
 				// to find the wall where it can be left. The hit distance then scales this same
 				// 1000-length vector, so that distance is read as a fraction of the ray.
-				GlobalMembers.ScaleVector( ref VecNormal, VecNormal, (float)(1000) );
+				GlobalMembers.ScaleVector( ref VecNormal, VecNormal, (1000) );
 	
 				PosAux = PosPared;
 				PosPared.x += VecNormal.x;
@@ -536,7 +536,7 @@ public class TDescriptorPosicion : ISavRWSerialise
 		// The same method both reads and writes; the assignments take the loaded values back when
 		// reading.
 		Posicion = _pRW.savType(Posicion);
-		pSector = (TSector)_pRW.savPtr( pSector );
+		pSector = _pRW.savPtr( pSector );
 
 		return 0;
 	}

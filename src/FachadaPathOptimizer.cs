@@ -282,7 +282,7 @@ public static class FachadaPathOptimizer
         if (uNumElementosNuevo > s_uNumSegmentosParedAlocados)
         {
             s_aSegmentosPared = null;
-            s_aSegmentosPared = Arrays.NewArray<TSegmentoParedUnion>((uint)uNumElementosNuevo);
+            s_aSegmentosPared = Arrays.NewArray<TSegmentoParedUnion>(uNumElementosNuevo);
             if (s_aSegmentosPared!=null)
             {
                 s_uNumSegmentosParedAlocados = uNumElementosNuevo;

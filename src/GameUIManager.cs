@@ -83,11 +83,11 @@ public class GameUIManager : MonoBehaviour
         // A connected controller that is also in use selects the console HUD; anything else gets
         // the desktop HUD.
         if (InputManager.isControllerConnected() && InputManager.ControllerInUse) {
-			m_hudInstance = (GameObject)Instantiate (s_instance.m_hudPrefabConsole, new Vector3 (0, 0, 0), Quaternion.identity);
+			m_hudInstance = Instantiate (s_instance.m_hudPrefabConsole, new Vector3 (0, 0, 0), Quaternion.identity);
 			m_activeHudType = HudType.CONSOLE;
             if (skipButtons != null) skipButtons[0].SetActive(true);
         } else {
-			m_hudInstance = (GameObject)Instantiate (s_instance.m_hudPrefabDesktop, new Vector3 (0, 0, 0), Quaternion.identity);
+			m_hudInstance = Instantiate (s_instance.m_hudPrefabDesktop, new Vector3 (0, 0, 0), Quaternion.identity);
 			m_activeHudType = HudType.DESKTOP;
             if (skipButtons != null) skipButtons[1].SetActive(true);
         }
@@ -138,7 +138,7 @@ public class GameUIManager : MonoBehaviour
         if (s_instance.m_hudInstance != null) {
             DestroyImmediate(s_instance.m_hudInstance);
         }
-        s_instance.m_hudInstance = (GameObject)Instantiate(isConsoleHud ? s_instance.m_hudPrefabConsole : s_instance.m_hudPrefabDesktop, new Vector3(0, 0, 0), Quaternion.identity);
+        s_instance.m_hudInstance = Instantiate(isConsoleHud ? s_instance.m_hudPrefabConsole : s_instance.m_hudPrefabDesktop, new Vector3(0, 0, 0), Quaternion.identity);
 
         if (s_instance.skipButtons != null) {
             foreach(GameObject gobj in s_instance.skipButtons) {
@@ -204,7 +204,7 @@ public class GameUIManager : MonoBehaviour
         yield return new WaitUntil(() => Globals.g_pGestorAplicacion.GetTipoModoActivo() == CGestorAplicacion.TModo.MODO_JUEGO);
         if (InputManager.ControllerInUse) {
             DestroyImmediate(s_instance.m_hudInstance);
-            s_instance.m_hudInstance = (GameObject)Instantiate(s_instance.m_hudPrefabConsole, new Vector3(0, 0, 0), Quaternion.identity);
+            s_instance.m_hudInstance = Instantiate(s_instance.m_hudPrefabConsole, new Vector3(0, 0, 0), Quaternion.identity);
             s_instance.m_hudInstance.GetComponent<HudComponents>().m_mainCanvas.worldCamera = s_instance.m_UICamera;
             s_instance.m_hudInstance.gameObject.GetComponentInChildren<Canvas>();
         }

@@ -781,7 +781,7 @@ public static class Geometry
         }
         else
         {
-            int ret = (int)g2d_isc_intersects;
+            int ret = g2d_isc_intersects;
 
             if( start_code == 0 ) ret |= g2d_isc_start_point_contained;
             if( end_code == 0 ) ret |= g2d_isc_end_point_contained;
@@ -907,12 +907,12 @@ public static class Geometry
 
         if( (start_code&end_code) != 0 )
         {
-            return (int)g2d_isc_no_contact;
+            return g2d_isc_no_contact;
         }
 
         if( (start_code | end_code) == 0 )
         {
-            return (int)(g2d_isc_start_point_contained | g2d_isc_end_point_contained | g2d_isc_intersects);
+            return (g2d_isc_start_point_contained | g2d_isc_end_point_contained | g2d_isc_intersects);
         }
 
         // Walking the corners from (minx,miny) anticlockwise: each sum gives the line's side at
@@ -1004,7 +1004,7 @@ public static class Geometry
 
         if( icode != 0 )
         {
-            ret = (int)g2d_isc_intersects;
+            ret = g2d_isc_intersects;
 
             if( start_code == 0 ) ret |= g2d_isc_start_point_contained;
             if( end_code == 0 ) ret |= g2d_isc_end_point_contained;
@@ -1187,7 +1187,7 @@ public static class Geometry
 
       // Always reports only the intersects flag; start/end containment has no meaning for an
       // unbounded line.
-      return (int)g2d_isc_intersects;
+      return g2d_isc_intersects;
     }
 
     /*=========================================================================
@@ -1254,11 +1254,11 @@ public static class Geometry
 		{
 			if( pc2 < r2 )
 			{
-				return (int)(g2d_isc_start_point_contained|g2d_isc_end_point_contained|g2d_isc_intersects);
+				return (g2d_isc_start_point_contained|g2d_isc_end_point_contained|g2d_isc_intersects);
 			}
 			else
 			{
-				return (int)g2d_isc_no_contact;
+				return g2d_isc_no_contact;
 			}
 		}
 
@@ -1266,7 +1266,7 @@ public static class Geometry
       // tangency counts as no contact.
       if( pdr2k + s <= 0 )
       {
-        return (int) g2d_isc_no_contact;
+        return g2d_isc_no_contact;
       }
 
       // Parameter of the closest approach to the centre; roots are t±d.
@@ -1280,10 +1280,10 @@ public static class Geometry
       if( t2 < 0.0 || t1 >= 1.0 )
       {
         /* Both points are out */
-        return (int) g2d_isc_no_contact;
+        return g2d_isc_no_contact;
       }
 
-      int n = (int)g2d_isc_intersects;
+      int n = g2d_isc_intersects;
 
       // First crossing before 0 means the segment starts inside the circle.
       if( t1 < 0 ) n |= g2d_isc_start_point_contained;
@@ -1318,11 +1318,11 @@ public static class Geometry
 		{
 			if( pc2 < r2 )
 			{
-				return (int)(g2d_isc_start_point_contained|g2d_isc_end_point_contained|g2d_isc_intersects);
+				return (g2d_isc_start_point_contained|g2d_isc_end_point_contained|g2d_isc_intersects);
 			}
 			else
 			{
-				return (int)g2d_isc_no_contact;
+				return g2d_isc_no_contact;
 			}
 		}
 
@@ -1332,7 +1332,7 @@ public static class Geometry
 
         if( pdr2k + s <= 0 )
         {
-            return (int) g2d_isc_no_contact;
+            return g2d_isc_no_contact;
         }
 
         double t = -cd * k;
@@ -1343,10 +1343,10 @@ public static class Geometry
         if( t2 < 0.0 || t1 >= 1.0 )
         {
             /* Both points are out */
-            return (int) g2d_isc_no_contact;
+            return g2d_isc_no_contact;
         }
 
-        int n = (int)g2d_isc_intersects;
+        int n = g2d_isc_intersects;
 
         if( t1 < 0 ) n |= g2d_isc_start_point_contained;
         if( t2 > 1.0 ) n |= g2d_isc_end_point_contained;
@@ -1882,7 +1882,7 @@ public static class Geometry
 	        return 1;
         }
 
-        return ( int ) g2d_isc_no_contact;
+        return g2d_isc_no_contact;
 
     }
 

@@ -190,11 +190,11 @@ public class CCarcel : ISavRWSerialise
       // names to resolve again.
       m_szTokenCarcel = _pRW.savStandardSerialise( m_szTokenCarcel );
 
-      m_pPosPatrulla = (CPosicion)_pRW.savPtr(m_pPosPatrulla);
+      m_pPosPatrulla = _pRW.savPtr(m_pPosPatrulla);
 
       for( int a=0;a<8;a++ )
       {
-       m_apConjuntoPosiciones[a] =  (CPosicion)_pRW.savPtr(m_apConjuntoPosiciones[a]);
+       m_apConjuntoPosiciones[a] =  _pRW.savPtr(m_apConjuntoPosiciones[a]);
       }
    }
  

@@ -361,7 +361,7 @@ public class CGestorImpactosEnergia : CGestorImpactosBase
 			//=== Controlo la división por cero ===
 			fDanioPorPasajero =
 				(fDanioSobrante > 0.0f) ?
-				fDanioSobrante / (float) uiNumPasajeros :
+				fDanioSobrante / uiNumPasajeros :
 				0.0f;
 
 			// Construyo la estructura del mensaje

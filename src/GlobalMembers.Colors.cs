@@ -50,7 +50,7 @@ public static partial class GlobalMembers
 		uint r = 0, g = 0, b = 0;
 
 		GE_GetColor(color, ColorSpaceSrc, ref r, ref g, ref b);
-		color = (uint)GE_MakeColor(r, g, b, ColorSpaceDest);
+		color = GE_MakeColor(r, g, b, ColorSpaceDest);
 
 		return color;
 	}

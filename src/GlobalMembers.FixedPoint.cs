@@ -10,8 +10,8 @@ public static partial class GlobalMembers
 	public static int GE_UFIX_MUL(uint in0, int in1)
 	{
 		float a, b;
-		b = (float)in0 / 65536f;
-		a = (float)in1 / 65536f;
+		b = in0 / 65536f;
+		a = in1 / 65536f;
 		return (int)(b * a * 65536f);
 	}
 

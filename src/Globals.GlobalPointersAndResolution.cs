@@ -117,11 +117,11 @@ public static class Globals
             int c = aString[i];
             // Only a to z are upper-cased. Other letters keep their case.
             if (c >= 'a' && c <= 'z') c -= 32;
-            hashTemp = ((hashTemp << 5) + hashTemp) ^ (int)c;
+            hashTemp = ((hashTemp << 5) + hashTemp) ^ c;
             i++;
             c = aString[i];
             if (c >= 'a' && c <= 'z') c -= 32;
-            hashTemp2 = ((hashTemp2 << 5) + hashTemp2) ^ (int)c;
+            hashTemp2 = ((hashTemp2 << 5) + hashTemp2) ^ c;
         }
 
         // For an odd length, the last character goes into the first accumulator.
@@ -129,7 +129,7 @@ public static class Globals
         {
             int c = aString[aString.Length - 1];
             if (c >= 'a' && c <= 'z') c -= 32;
-            hashTemp = ((hashTemp << 5) + hashTemp) ^ (int)c;
+            hashTemp = ((hashTemp << 5) + hashTemp) ^ c;
         }
         // Arithmetic wraps on overflow. Stored hashes depend on this exact formula.
         return hashTemp + hashTemp2 * 1566083941; // !! Don't change this hash algorithm unless you validate the changes

@@ -338,7 +338,7 @@ public class CInfoCMsbBin : CInfoCMsb
     /// references.
     /// </summary>
     public override bool IsYours(CMsb pMsb) {
-        return m_msbLookup.ContainsKey((CMsb)pMsb);
+        return m_msbLookup.ContainsKey(pMsb);
     }
 
     /// <summary>
@@ -617,11 +617,11 @@ public class CInfoParamMacroMsb {
         TItemParam pItem;
 
         // Leemos el '<' del principio de la especificacin de mscara....
-        int iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
+        int iToken = pTokenizer.ReadToken(ref pacCad, CTokenizer.MAXLENTOKEN);
         if (iToken != CTokenizer.TOKEN_OPEN_MACRO_BLOCK)
             return 1;
 
-        iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
+        iToken = pTokenizer.ReadToken(ref pacCad, CTokenizer.MAXLENTOKEN);
         if(iToken != CTokenizer.TOKEN_VALUE)
             return 1;
 
@@ -644,7 +644,7 @@ public class CInfoParamMacroMsb {
         }
 
         // Leemos el cierre de mascara
-        iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
+        iToken = pTokenizer.ReadToken(ref pacCad, CTokenizer.MAXLENTOKEN);
         if(iSalir == 0 && iToken != CTokenizer.TOKEN_CLOSE_MACRO_BLOCK)
         {
             iSalir=1;
@@ -665,7 +665,7 @@ public class CInfoParamMacroMsb {
         CCadenaDinamica pCad;
 
         // Leemos el id....
-        iToken = pTokenizer.ReadToken(ref pacCad, (uint)CTokenizer.MAXLENTOKEN);
+        iToken = pTokenizer.ReadToken(ref pacCad, CTokenizer.MAXLENTOKEN);
         
         if(iToken == CTokenizer.TOKEN_VALUE)
         {

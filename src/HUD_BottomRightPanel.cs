@@ -339,7 +339,7 @@ public class HUD_BottomRightPanel : MonoBehaviour
         if (_bDisponibleEsfuerzo)
         {
             this.m_filleBarImage.sprite = this.m_redFillBarImage;
-            this.m_filleBarImage.fillAmount = 0.01f * (float)_iPorcentajeEsfuerzo;
+            this.m_filleBarImage.fillAmount = 0.01f * _iPorcentajeEsfuerzo;
             if (this.m_fillBarParentObject)
             {
                 if (!this.m_fillBarParentObject.activeSelf)
@@ -353,7 +353,7 @@ public class HUD_BottomRightPanel : MonoBehaviour
         else if (_bDisponibleOxigeno)
         {
             this.m_filleBarImage.sprite = this.m_greenFillBarImage;
-            this.m_filleBarImage.fillAmount = 0.01f * (float)_iPorcentajeOxigeno;
+            this.m_filleBarImage.fillAmount = 0.01f * _iPorcentajeOxigeno;
             if (this.m_fillBarParentObject)
             {
                 if (!this.m_fillBarParentObject.activeSelf)
@@ -367,7 +367,7 @@ public class HUD_BottomRightPanel : MonoBehaviour
         else if (_bDisponibleResistencia)
         {
             this.m_filleBarImage.sprite = this.m_blueFillBarImage;
-            this.m_filleBarImage.fillAmount = 0.01f * (float)_iPorcentajeResistencia;
+            this.m_filleBarImage.fillAmount = 0.01f * _iPorcentajeResistencia;
             if (this.m_fillBarParentObject)
             {
                 if (!this.m_fillBarParentObject.activeSelf)

@@ -205,7 +205,7 @@ public class HUD_CharacterWheelHandler : MonoBehaviour
         LeanTween.move(wheelRectTransform, isDocked ? Vector3.zero : startPos, menuTransitionTime).setEase(LeanTweenType.easeOutCirc);
         // isDocked still holds the state from before this call: a docked wheel fades in from 0 to
         // 1, an open one fades out. The flag is flipped at the end of the method.
-        LeanTween.value(gameObject, (float)(isDocked ? 0 : 1), (float)(isDocked ? 1 : 0), menuTransitionTime)
+        LeanTween.value(gameObject, (isDocked ? 0 : 1), (isDocked ? 1 : 0), menuTransitionTime)
             .setOnUpdate((value) => {
                 canvasGroup.alpha = value;
                 ringSpriteRenderer.color = new Color(255, 255, 255, value);

@@ -568,7 +568,7 @@ public class HUD_Inventory : MonoBehaviour
 					bonusItem.gameObject.GetComponent<UIShiny>().Play(fromStart: true);
 				}
 				LeanTween.color(bonusItem.gameObject.GetComponent<RectTransform>(), Color.clear, 0.3f).setDelay(0.15f);
-				LeanTween.size(bonusItem.gameObject.GetComponent<RectTransform>(), new Vector2(113f, 97f), 0.3f).setEaseOutSine().setOnComplete((Action)delegate
+				LeanTween.size(bonusItem.gameObject.GetComponent<RectTransform>(), new Vector2(113f, 97f), 0.3f).setEaseOutSine().setOnComplete(delegate
 				{
 					aPanel.SyncInventoryItems();
 					colectingBonusBook = false;
@@ -975,7 +975,7 @@ public class HUD_Inventory : MonoBehaviour
 				m_lastMoveToPanel.SyncInventoryItems();
 				// Pulse to 1.25x over 0.25 s, then back to 1x over 0.25 s. The second lookup runs
 				// after the delay, against the instance present at that moment.
-				LeanTween.scale(m_lastMoveToPanel.FindInventoryItemInstance(itemToScale).gameObject, Vector3.one * 1.25f, 0.25f).setEase(LeanTweenType.easeInBack).setOnComplete((Action)delegate
+				LeanTween.scale(m_lastMoveToPanel.FindInventoryItemInstance(itemToScale).gameObject, Vector3.one * 1.25f, 0.25f).setEase(LeanTweenType.easeInBack).setOnComplete(delegate
 				{
 					LeanTween.scale(m_lastMoveToPanel.FindInventoryItemInstance((itemToScale)).gameObject, Vector3.one, 0.25f).setEase(LeanTweenType.easeOutQuad);
 				});

@@ -509,8 +509,8 @@ public class HUD_InventoryPanel : MonoBehaviour
 		Vector2Int gridPos = aItem.GetGridPos();
 		Vector2Int gridSize = aItem.GetGridSize();
 		Vector3 posAtGridRef = GetPosAtGridRef(new Vector2Int(gridPos.x, gridPos.y));
-		posAtGridRef.x += (float)(this.m_tileSize / 2 * (gridSize.x - 1));
-		posAtGridRef.y -= (float)(this.m_tileSize / 2 * (gridSize.y - 1));
+		posAtGridRef.x += (this.m_tileSize / 2 * (gridSize.x - 1));
+		posAtGridRef.y -= (this.m_tileSize / 2 * (gridSize.y - 1));
 		return new Vector3(posAtGridRef.x, posAtGridRef.y, 0f);
 	}
 
@@ -585,7 +585,7 @@ public class HUD_InventoryPanel : MonoBehaviour
 		GameObject tilePrefab = HUD_Inventory.Instance().getTilePrefab();
 		// Offset that centres the grid on the parent. For 4 columns at size 85: x = -(4 * 42 - 42)
 		// = -126, so the columns sit at -126, -41, 44, 129.
-		Vector3 vector = new Vector3((float)(-(float)(m_gridSizeX * (this.m_tileSize / 2) - this.m_tileSize / 2)), (float)(m_gridSizeY * (this.m_tileSize / 2) - this.m_tileSize / 2), 0f);
+		Vector3 vector = new Vector3((float)(-(float)(m_gridSizeX * (this.m_tileSize / 2) - this.m_tileSize / 2)), (m_gridSizeY * (this.m_tileSize / 2) - this.m_tileSize / 2), 0f);
 		for (int i = 0; i < m_gridSizeY; i++)
 		{
 			for (int j = 0; j < m_gridSizeX; j++)
@@ -594,7 +594,7 @@ public class HUD_InventoryPanel : MonoBehaviour
 				// Concatenated row and column digits; names are not unique once a dimension
 				// reaches 10.
 				gameObject.transform.name = i.ToString() + j.ToString();
-				Vector3 b = new Vector3((float)(this.m_tileSize * j), (float)(-(float)this.m_tileSize * i), 0f);
+				Vector3 b = new Vector3((this.m_tileSize * j), (float)(-(float)this.m_tileSize * i), 0f);
 				b += vector;
 				gameObject.transform.localPosition = b;
 				gameObject.GetComponent<InventoryTile>().setGridRef(new Vector2Int(j, i));

@@ -375,7 +375,7 @@ public class CHashSector
 		int i,j;
 		TVector2 PuntoInicialCelda=new TVector2(), PuntoFinalCelda=new TVector2();
 		// Room for one start point per wall of the sector.
-		TVector2[] Paredes=new TVector2[(int)pSector.GetNumParedes()];
+		TVector2[] Paredes=new TVector2[pSector.GetNumParedes()];
 
 		for(i=0; i<pSector.GetNumParedes(); i++)
 		{
@@ -394,7 +394,7 @@ public class CHashSector
 
 				// A cell overlapped only by the AABB gets nothing; the sector polygon itself must
 				// touch the cell's box.
-				if(Intersecciones.IntersecaBoxPoly(PuntoInicialCelda, PuntoFinalCelda, Paredes, (int)pSector.GetNumParedes()))
+				if(Intersecciones.IntersecaBoxPoly(PuntoInicialCelda, PuntoFinalCelda, Paredes, pSector.GetNumParedes()))
 				{
 					m_Rejilla.GetCelda((uint)i,(uint)j).InsertaElem(pSector);
 				}

@@ -114,7 +114,7 @@ public class HudComponents : MonoBehaviour
 
 	public static bool HasInstance()
 	{
-		if ((UnityEngine.Object)s_instance == (UnityEngine.Object)null)
+		if (s_instance == null)
 		{
 			return false;
 		}
@@ -184,7 +184,7 @@ public class HudComponents : MonoBehaviour
 		Vector2 position = Input.mousePosition;
 		// Measured in screen pixels; an overflow past the right edge pulls the tooltip left by
 		// that much.
-		float xCorrection = ((position.x + tooltip.rect.width * scaleFactor > (float)Screen.width) ? (position.x + tooltip.rect.width * scaleFactor - (float)Screen.width) : 0f);
+		float xCorrection = ((position.x + tooltip.rect.width * scaleFactor > Screen.width) ? (position.x + tooltip.rect.width * scaleFactor - Screen.width) : 0f);
 		float x = position.x / scaleFactor - xCorrection / scaleFactor;
 		float y = position.y / scaleFactor;
 		tooltip.anchoredPosition = new Vector2(x, y);
@@ -275,7 +275,7 @@ public class HudComponents : MonoBehaviour
 			{
 				return;
 			}
-			LeanTween.scale(clockUI, new Vector3(1.1f, 1.1f, 1.1f), 0.25f).setOnComplete((Action)delegate
+			LeanTween.scale(clockUI, new Vector3(1.1f, 1.1f, 1.1f), 0.25f).setOnComplete(delegate
 			{
 				LeanTween.scale(clockUI, Vector3.one, 0.25f);
 			});

@@ -231,7 +231,7 @@ public class IdentificacionAni
         {
             pDescApariencia.IdArma = IdArma.Val.ARMA_NULO;
             // 2 is outside the 0 (Allied) and 1 (German) values used in the tables.
-            pDescApariencia.uTipoBando = (uint)2;
+            pDescApariencia.uTipoBando = 2;
         }
 
         public static void AniIdentif_SetDescArma(TDescApariencia pDescApariencia, IdArma.Val IdArma)

@@ -100,7 +100,7 @@ public partial class Misc
 				// Flips between 0 and 1 on every test, so tries alternate preferred+offset and
 				// preferred-offset; the offset grows by 20 degrees only on the minus step, giving
 				// 0, -0, +20, -20, +40...
-				nContVueltasGrados ^= (byte)1;
+				nContVueltasGrados ^= 1;
 			}
 		}
 	}
