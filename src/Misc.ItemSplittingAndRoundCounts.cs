@@ -189,7 +189,7 @@ public partial class Misc
                 }
                 else
                 {
-                  pInfoCargador.uNumBalas = (uint)pInfoArma.uNumBalas;
+                  pInfoCargador.uNumBalas = pInfoArma.uNumBalas;
                   pInfoArma.uNumBalas = 0;
                 }
               }
@@ -744,7 +744,7 @@ public partial class Misc
         TInfoJeringuilla pInfoJeringuilla = (TInfoJeringuilla)pBichoUnidado.GetInfoEspecial();
         if (pInfoJeringuilla != null)
         {
-          uSuNumero = (uint)pInfoJeringuilla.iNumDosis;
+          uSuNumero = pInfoJeringuilla.iNumDosis;
         }
       break;
       case TipoBicho.TPB_AMPOLLA:
@@ -765,7 +765,7 @@ public partial class Misc
         TInfoBotiquin pInfoBotiquin = (TInfoBotiquin)pBichoUnidado.GetInfoEspecial();
         if (pInfoBotiquin != null)
         {
-          uSuNumero = (uint)pInfoBotiquin.iCantDeDosis;
+          uSuNumero = pInfoBotiquin.iCantDeDosis;
         }
       break;
     }

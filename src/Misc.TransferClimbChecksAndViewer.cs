@@ -172,7 +172,7 @@ public partial class Misc
 		{
 			// The comparison is by reference. Only the two windows at the ends of the cable the
 			// ally hangs from qualify.
-			if ((object)pVentana == (object)pCable.GetVentanaFinal() || (object)pVentana == (object)pCable.GetVentanaInicial())
+			if (pVentana == pCable.GetVentanaFinal() || pVentana == pCable.GetVentanaInicial())
 			{
 				if (!pInfoVentana.EsSoloParaCanijos() || pManejable.GetFlags().IsSet(1024u))
 				{
@@ -762,7 +762,7 @@ public partial class Misc
 
 		// The two arguments may come in either order, and one of them must be the narcotics. The
 		// same item twice gives false.
-		if (pBicho != null && pBichoAComparar != null && ((object)pBicho != (object)pBichoAComparar))
+		if (pBicho != null && pBichoAComparar != null && (pBicho != pBichoAComparar))
 		{
 			if (pBicho.GetTipoBicho() == TipoBicho.TPB_NARCOTICOS)
 			{

@@ -731,7 +731,7 @@ public partial class Misc
         if (pInfoGancho.EstaColgadoAVentana()){
           // The camera uses the sibling of the window the hook hangs from. When there is none, the
           // outputs are left unchanged.
-          CBicho pVentana = (CBicho)((TInfoVentana)(pInfoGancho.GetVentanaALaQueEstaColgado().GetInfoEspecial())).GetHermano();
+          CBicho pVentana = ((TInfoVentana)(pInfoGancho.GetVentanaALaQueEstaColgado().GetInfoEspecial())).GetHermano();
           if (pVentana!=null){
             pDescPos.Posicion = pVentana.GetPos();
             pDescPos.pSector  = pVentana.GetSector();

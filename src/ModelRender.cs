@@ -488,7 +488,7 @@ public class ModelRender : MonoBehaviour, OutlineRenderObject
 		m_propertiesDirty = true;
 		// Height over 64 gives the scale: 32 gives 0.5 and 64 up to 121 clamps to 1. From 122 the
 		// value drops back, reaching 0 at 128 and above; 125 gives (2 - 1.953) * 10, about 0.47.
-		float scale = (float)aHeight / 64f;
+		float scale = aHeight / 64f;
 		if (scale > 1.9f)
 		{
 			scale = (2f - Mathf.Min(scale, 2f)) * 10f;

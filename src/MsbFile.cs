@@ -15,7 +15,7 @@ public class MsbFile
         {
             string str = cMsb2.GetStr();
             string pszFichero = pszDirectoryName + str;
-            CInfoCMsb cInfoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(pszFichero, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, (CGestorMacrosMsb)null);
+            CInfoCMsb cInfoCMsb = Globals.g_pGestorCMsb.LoadMsbDesdeFichero(pszFichero, CSistemaFicheros.TTipoAcceso.TA_INSTALLATION_RELATIVE, null);
             if (cInfoCMsb != null)
             {
                 CMsb msb = cInfoCMsb.GetMsb();

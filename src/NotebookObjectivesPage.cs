@@ -339,7 +339,7 @@ public class NotebookObjectivesPage : NotebookPage
 
     private void SpawnCheckBox(float xPos, float yPos, List<RectTransform> listToPass)
     {
-        RectTransform newCheckbox = (RectTransform)Instantiate(checkBox, transform);
+        RectTransform newCheckbox = Instantiate(checkBox, transform);
         // The checkbox is drawn 5 units below the text baseline.
         newCheckbox.anchoredPosition = new Vector2(xPos, yPos - 5);
         listToPass.Add(newCheckbox);
@@ -362,7 +362,7 @@ public class NotebookObjectivesPage : NotebookPage
         newSize = page.textInfo.lineCount - prev;
         if (newSize == 0)
             newSize = 1;
-        RectTransform newButton = (RectTransform)Instantiate(buttonPrefab, transform);
+        RectTransform newButton = Instantiate(buttonPrefab, transform);
         newButton.anchoredPosition = new Vector2(xPos, worldPosit1.y + 10);
         newButton.sizeDelta = new Vector2(newButton.sizeDelta.x, (newSize * 30));
         Button newButtonButton = newButton.GetComponent<Button>();
@@ -372,7 +372,7 @@ public class NotebookObjectivesPage : NotebookPage
         textInteractButtons.Add(newButtonButton);
         // Triggers are kept at the same index as their buttons. Gamepad navigation indexes both
         // lists with one value.
-        EventTrigger trigger = (EventTrigger)newButtonButton.GetComponent<EventTrigger>();
+        EventTrigger trigger = newButtonButton.GetComponent<EventTrigger>();
         textInteractTriggers.Add(trigger);
         AddEventTriggers(newButton.GetComponent<EventTrigger>(), EventTriggerType.PointerEnter, true, objectiveText);
         AddEventTriggers(newButton.GetComponent<EventTrigger>(), EventTriggerType.PointerExit, false, objectiveText);

@@ -1715,7 +1715,7 @@ public class OriginalGame : MonoBehaviour {
 	{
 		Vector2 minCorner = Vector2.Min(screenPosition1, screenPosition2);
 		Vector2 maxCorner = Vector2.Max(screenPosition1, screenPosition2);
-		return Rect.MinMaxRect(minCorner.x, (float) Screen.height - minCorner.y, maxCorner.x, (float) Screen.height - maxCorner.y);
+		return Rect.MinMaxRect(minCorner.x, Screen.height - minCorner.y, maxCorner.x, Screen.height - maxCorner.y);
 	}
 
     public static GameDefaultPrefs DefaultPrefs()

@@ -70,7 +70,7 @@ public static class PathManager
 
         while ((!bFound) && (i < s_nNumberOfPathTools))
         {
-            bFound = ((object)s_papPathToolList[i] == (object)ppDestPathTool);
+            bFound = (s_papPathToolList[i] == ppDestPathTool);
             if (bFound)
             {
                 // When the last slot itself is removed, only the count drops.

@@ -881,7 +881,7 @@ public static class PathOptimizer
         // Counts as water only when the sector is aquatic and the character is swimming; a null
         // sector leaves the state undefined.
         TTerrenoActual pAcutalTerrain =
-            (TTerrenoActual)
+            
             (pBicho.GetSector() != null
                 ? (pBicho.GetSector().EsTerrenoAcuatico() &&
                    pBicho.GetEstadoFisico() == CBicho.TEstadoFisico.FST_NADANDO

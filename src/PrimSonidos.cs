@@ -413,7 +413,7 @@ public class PrimSonidos
 		// physical id is discarded.
 		if (PlaySonidoLogico(uFli, pPos, pSector, pBicho))
 		{
-			string pszNombreSonidoBicho = ( pBicho != null ) ? (string)pBicho.GetToken() : null;
+			string pszNombreSonidoBicho = ( pBicho != null ) ? pBicho.GetToken() : null;
 			// pSector must be non-null here because its scenario index is read without a check.
 			// pBicho may be null, in which case no token is passed as the sound id.
 			PrimSonidos.PlaySonidoFisicoPos(uFli,pPos,pSector.GetIndiceEscenario(),pszNombreSonidoBicho,fVol );

@@ -70,8 +70,8 @@ public class RalleliaGameStats : UnityEngine.MonoBehaviour
         // Average.
         if (numTimings > 0)
         {
-            m_gpuFrameTime /= (double)numTimings;
-            m_cpuFrameTime /= (double)numTimings;
+            m_gpuFrameTime /= numTimings;
+            m_cpuFrameTime /= numTimings;
         }
     }    
 }

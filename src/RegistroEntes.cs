@@ -10,17 +10,17 @@ public class RegistroEntes
     {
         // Linear scan in table order, so with duplicate names the first row wins; returns null
         // when no name matches.
-        for (uint i = 0U; (ulong)i < (ulong)((long)RegistroEntes.TablaRegistroCEnte.Length); ++i)
+        for (uint i = 0U; i < (ulong)((long)RegistroEntes.TablaRegistroCEnte.Length); ++i)
         {
             if (Base.strcmp(RegistroEntes.TablaRegistroCEnte[(int)i].Nombre, pszNombre) == 0)
                 return RegistroEntes.TablaRegistroCEnte[(int)i];
         }
-        return (RegistroEntes.TipoRegistroCEnte)null;
+        return null;
     }
 
     public static CEnte CreaEnte(string pszNombre)
     {
-        CEnte cente = (CEnte)null;
+        CEnte cente = null;
         // An unknown name yields null here, and the method then returns null without constructing
         // anything.
         RegistroEntes.TipoRegistroCEnte centeCenteEnte = RegistroEntes.GetRegistro_CEnte(pszNombre);
@@ -41,12 +41,12 @@ public class RegistroEntes
     public static string GetTipoEnte(CEnte pObj)
     {
         Type type = pObj.GetType();
-        for (uint index = 0U; (ulong)index < (ulong)((long)RegistroEntes.TablaRegistroCEnte.Length); ++index)
+        for (uint index = 0U; index < (ulong)((long)RegistroEntes.TablaRegistroCEnte.Length); ++index)
         {
             if (RegistroEntes.TablaRegistroCEnte[(int)index].VMT == type)
                 return RegistroEntes.TablaRegistroCEnte[(int)index].Nombre;
         }
-        return (string)null;
+        return null;
     }
 
     /// <summary>
@@ -54,9 +54,9 @@ public class RegistroEntes
     /// </summary>
     public static string GetNombreEnte(uint iNum)
     {
-        if ((long)iNum < (long)RegistroEntes.TablaRegistroCEnte.Length)
+        if (iNum < RegistroEntes.TablaRegistroCEnte.Length)
             return RegistroEntes.TablaRegistroCEnte[(int)iNum].Nombre;
-        return (string)null;
+        return null;
     }
 
     public static uint GetCantEnte()
@@ -70,7 +70,7 @@ public class RegistroEntes
     /// </summary>
     public static void InicializaTablaRegistroEnte()
     {
-        for (uint index = 0U; (ulong)index < (ulong)((long)RegistroEntes.TablaRegistroCEnte.Length); ++index)
+        for (uint index = 0U; index < (ulong)((long)RegistroEntes.TablaRegistroCEnte.Length); ++index)
         {
             CEnte cente = RegistroEntes.TablaRegistroCEnte[(int)index].ctorFuncion();
             RegistroEntes.TablaRegistroCEnte[(int)index].VMT = cente.GetType();
@@ -93,7 +93,7 @@ public class RegistroEntes
 
     private static CEnte ConstructorCasteado_CEnte()
     {
-        return (CEnte)new CEnte();
+        return new CEnte();
     }
 
     private static CEntePatrulla Constructor_CEntePatrulla()
@@ -103,7 +103,7 @@ public class RegistroEntes
 
     private static CEnte ConstructorCasteado_CEntePatrulla()
     {
-        return (CEnte)new CEntePatrulla();
+        return new CEntePatrulla();
     }
 
     public class TipoRegistroCEnte

@@ -11,12 +11,12 @@ public class RegistroFiltrosAnimador
     /// </summary>
     public static RegistroFiltrosAnimador.TipoRegistroCFiltroAnimador GetRegistro_CFiltroAnimador(string pszNombre)
     {
-        for (uint i = 0U; (ulong)i < (ulong)((long)RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length); ++i)
+        for (uint i = 0U; i < (ulong)((long)RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length); ++i)
         {
             if (Base.strcmp(RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)i].Nombre, pszNombre) == 0)
                 return RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)i];
         }
-        return (RegistroFiltrosAnimador.TipoRegistroCFiltroAnimador)null;
+        return null;
     }
 
     /// <summary>
@@ -25,7 +25,7 @@ public class RegistroFiltrosAnimador
     /// </summary>
     public static CFiltroAnimador CreaFiltroAnimador(string pszNombre)
     {
-        CFiltroAnimador cfiltroAnimador = (CFiltroAnimador)null;
+        CFiltroAnimador cfiltroAnimador = null;
         RegistroFiltrosAnimador.TipoRegistroCFiltroAnimador filtroAnimador = RegistroFiltrosAnimador.GetRegistro_CFiltroAnimador(pszNombre);
         if (filtroAnimador != null)
         {
@@ -42,12 +42,12 @@ public class RegistroFiltrosAnimador
     public static string GetTipoFiltroAnimador(CFiltroAnimador pObj)
     {
         Type type = pObj.GetType();
-        for (uint index = 0U; (ulong)index < (ulong)((long)RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length); ++index)
+        for (uint index = 0U; index < (ulong)((long)RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length); ++index)
         {
             if (RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)index].VMT == type)
                 return RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)index].Nombre;
         }
-        return (string)null;
+        return null;
     }
 
     /// <summary>
@@ -55,9 +55,9 @@ public class RegistroFiltrosAnimador
     /// </summary>
     public static string GetNombreFiltroAnimador(uint iNum)
     {
-        if ((long)iNum < (long)RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length)
+        if (iNum < RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length)
             return RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)iNum].Nombre;
-        return (string)null;
+        return null;
     }
 
     public static uint GetCantFiltroAnimador()
@@ -71,7 +71,7 @@ public class RegistroFiltrosAnimador
     /// </summary>
     public static void InicializaTablaRegistroFiltroAnimador()
     {
-        for (uint index = 0U; (ulong)index < (ulong)((long)RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length); ++index)
+        for (uint index = 0U; index < (ulong)((long)RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador.Length); ++index)
         {
             CFiltroAnimador cfiltroAnimador = RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)index].ctorFuncion();
             RegistroFiltrosAnimador.TablaRegistroCFiltroAnimador[(int)index].VMT = cfiltroAnimador.GetType();
@@ -119,7 +119,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorHumano()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorHumano();
+        return new CFiltroAnimadorHumano();
     }
 
     private static CFiltroAnimadorWillis Constructor_CFiltroAnimadorWillis()
@@ -129,7 +129,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorWillis()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorWillis();
+        return new CFiltroAnimadorWillis();
     }
 
     private static CFiltroAnimadorCamionL3000 Constructor_CFiltroAnimadorCamionL3000()
@@ -139,7 +139,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorCamionL3000()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorCamionL3000();
+        return new CFiltroAnimadorCamionL3000();
     }
 
     private static CFiltroAnimadorCamionJapo Constructor_CFiltroAnimadorCamionJapo()
@@ -149,7 +149,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorCamionJapo()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorCamionJapo();
+        return new CFiltroAnimadorCamionJapo();
     }
 
     private static CFiltroAnimadorPanzer3 Constructor_CFiltroAnimadorPanzer3()
@@ -159,7 +159,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorPanzer3()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorPanzer3();
+        return new CFiltroAnimadorPanzer3();
     }
 
     private static CFiltroAnimadorTiger Constructor_CFiltroAnimadorTiger()
@@ -169,7 +169,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorTiger()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorTiger();
+        return new CFiltroAnimadorTiger();
     }
 
     private static CFiltroAnimadorTanke97 Constructor_CFiltroAnimadorTanke97()
@@ -179,7 +179,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorTanke97()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorTanke97();
+        return new CFiltroAnimadorTanke97();
     }
 
     private static CFiltroAnimadorPatrullera Constructor_CFiltroAnimadorPatrullera()
@@ -189,7 +189,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorPatrullera()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorPatrullera();
+        return new CFiltroAnimadorPatrullera();
     }
 
     private static CFiltroAnimadorBarcaza Constructor_CFiltroAnimadorBarcaza()
@@ -199,7 +199,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorBarcaza()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorBarcaza();
+        return new CFiltroAnimadorBarcaza();
     }
 
     private static CFiltroAnimadorT18 Constructor_CFiltroAnimadorT18()
@@ -209,7 +209,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorT18()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorT18();
+        return new CFiltroAnimadorT18();
     }
 
     private static CFiltroAnimadorTiburon Constructor_CFiltroAnimadorTiburon()
@@ -219,7 +219,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorTiburon()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorTiburon();
+        return new CFiltroAnimadorTiburon();
     }
 
     private static CFiltroAnimadorMorsa Constructor_CFiltroAnimadorMorsa()
@@ -229,7 +229,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorMorsa()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorMorsa();
+        return new CFiltroAnimadorMorsa();
     }
 
     private static CFiltroAnimadorCocodrilo Constructor_CFiltroAnimadorCocodrilo()
@@ -239,7 +239,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorCocodrilo()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorCocodrilo();
+        return new CFiltroAnimadorCocodrilo();
     }
 
     private static CFiltroAnimadorElefante Constructor_CFiltroAnimadorElefante()
@@ -249,7 +249,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorElefante()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorElefante();
+        return new CFiltroAnimadorElefante();
     }
 
     private static CFiltroAnimadorCaballo Constructor_CFiltroAnimadorCaballo()
@@ -259,7 +259,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorCaballo()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorCaballo();
+        return new CFiltroAnimadorCaballo();
     }
 
     private static CFiltroAnimadorSDK Constructor_CFiltroAnimadorSDK()
@@ -269,7 +269,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorSDK()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorSDK();
+        return new CFiltroAnimadorSDK();
     }
 
     private static CFiltroAnimadorFoco Constructor_CFiltroAnimadorFoco()
@@ -279,7 +279,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorFoco()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorFoco();
+        return new CFiltroAnimadorFoco();
     }
 
     private static CFiltroAnimadorLanchaMotora Constructor_CFiltroAnimadorLanchaMotora()
@@ -289,7 +289,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorLanchaMotora()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorLanchaMotora();
+        return new CFiltroAnimadorLanchaMotora();
     }
 
     private static CFiltroAnimadorZodiak Constructor_CFiltroAnimadorZodiak()
@@ -299,7 +299,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorZodiak()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorZodiak();
+        return new CFiltroAnimadorZodiak();
     }
 
     private static CFiltroAnimadorAnfibio Constructor_CFiltroAnimadorAnfibio()
@@ -309,7 +309,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorAnfibio()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorAnfibio();
+        return new CFiltroAnimadorAnfibio();
     }
 
     private static CFiltroAnimadorAscensor Constructor_CFiltroAnimadorAscensor()
@@ -319,7 +319,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorAscensor()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorAscensor();
+        return new CFiltroAnimadorAscensor();
     }
 
     private static CFiltroAnimadorAvionCaza Constructor_CFiltroAnimadorAvionCaza()
@@ -329,7 +329,7 @@ public class RegistroFiltrosAnimador
 
     private static CFiltroAnimador ConstructorCasteado_CFiltroAnimadorAvionCaza()
     {
-        return (CFiltroAnimador)new CFiltroAnimadorAvionCaza();
+        return new CFiltroAnimadorAvionCaza();
     }
 
     /// <summary>

@@ -88,7 +88,7 @@ public class SoltadorObjetos
 		}
 		TAngulo incremento = TAngulo.MakeAnguloGrados(10f);
 		bool bSumar = true;
-		for (uint intento = 0u; (float)intento < 36f && !result; intento++)
+		for (uint intento = 0u; intento < 36f && !result; intento++)
 		{
 			angulo.SinCos(out var pSinAng, out var pCosAng);
 			pPosSuelta.x = pBicho.GetPos().x + pCosAng * fRadio;
@@ -149,7 +149,7 @@ public class SoltadorObjetos
 		TSector pSector = null;
 		bool bEnAgua = false;
 		bool bSumar = true;
-		for (uint intento = 0u; (float)intento < 36f && !bEnAgua; intento++)
+		for (uint intento = 0u; intento < 36f && !bEnAgua; intento++)
 		{
 			angulo.SinCos(out var pSinAng, out var pCosAng);
 			pPosSuelta2.x = pBicho.GetPos().x + pCosAng * fRadio;
@@ -210,7 +210,7 @@ public class SoltadorObjetos
 		TSector pSector = null;
 		bool bEnSeco = false;
 		bool bSumar = true;
-		for (uint intento = 0u; (float)intento < 36f && !bEnSeco; intento++)
+		for (uint intento = 0u; intento < 36f && !bEnSeco; intento++)
 		{
 			angulo.SinCos(out var pSinAng, out var pCosAng);
 			pPosSuelta2.x = pBicho.GetPos().x + pCosAng * fRadio;
@@ -266,7 +266,7 @@ public class SoltadorObjetos
 		}
 		TAngulo incremento = TAngulo.MakeAnguloGrados(10f);
 		bool bSumar = true;
-		for (uint intento = 0u; (float)intento < 36f && !result; intento++)
+		for (uint intento = 0u; intento < 36f && !result; intento++)
 		{
 			angulo.SinCos(out var pSinAng, out var pCosAng);
 			pPosSuelta.x = pBicho.GetPos().x + pCosAng * fRadio;
@@ -309,7 +309,7 @@ public class SoltadorObjetos
 		}
 		TAngulo incremento = TAngulo.MakeAnguloGrados(10f);
 		bool bSumar = true;
-		for (uint intento = 0u; (float)intento < 36f && !result; intento++)
+		for (uint intento = 0u; intento < 36f && !result; intento++)
 		{
 			angulo.SinCos(out var pSinAng, out var pCosAng);
 			pPosSuelta.x = pBicho.GetPos().x + pCosAng * fRadio;
@@ -364,7 +364,7 @@ public class SoltadorObjetos
 		// When pVolColObjeto is null, pObjeto must be non-null and have a volume. This method does
 		// not check that itself.
 		CVolColision volObjeto = ((pVolColObjeto != null) ? pVolColObjeto : pObjeto.GetVolColision());
-		for (uint intento = 0u; (float)intento < 36f && !bEnAguaProfunda; intento++)
+		for (uint intento = 0u; intento < 36f && !bEnAguaProfunda; intento++)
 		{
 			angulo.SinCos(out var pSinAng, out var pCosAng);
 			pPosSuelta2.x = pBicho.GetPos().x + pCosAng * fRadio;
@@ -627,7 +627,7 @@ public class SoltadorObjetos
 						TAngulo incremento = TAngulo.MakeAnguloGrados(10f);
 						bool bSumar = true;
 						float fRadioBusqueda = radio;
-						for (uint intento = 0u; (float)intento < 36f && !bSueltaValida; intento++)
+						for (uint intento = 0u; intento < 36f && !bSueltaValida; intento++)
 						{
 							angulo.SinCos(out var pSinAng, out var pCosAng);
 							posSoltar.Posicion.x = PosDondeQuieroSoltarElBicho.Posicion.x + pCosAng * fRadioBusqueda;
@@ -670,7 +670,7 @@ public class SoltadorObjetos
 					// The standing distance leaves room for both volumes plus the caller's extra
 					// gap.
 					float fDistancia = fRadioObjeto + fSeparacionExtra + pBicho.GetVolColision().GetRadioMaximo2DVolumen();
-					for (uint intentoIr = 0u; (float)intentoIr < 36f && !bPosIrValida; intentoIr++)
+					for (uint intentoIr = 0u; intentoIr < 36f && !bPosIrValida; intentoIr++)
 					{
 						anguloIr.SinCos(out var pSinAng2, out var pCosAng2);
 						posIr.Posicion.x = posSoltar.Posicion.x + pCosAng2 * fDistancia;

@@ -457,7 +457,7 @@ public class SpriteInstance : OutlineRenderObject
 	/// </summary>
 	public void SetOutlineGradient(int aHeight)
 	{
-		float scale = (float)aHeight / 64f;
+		float scale = aHeight / 64f;
 		if (scale > 1.9f)
 		{
 			scale = (2f - Mathf.Min(scale, 2f)) * 10f;

@@ -79,11 +79,11 @@ public struct TAngulo
     public void SetFromVector(float x, float y) => SetRadianes(math.atan2(y, x));
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public void SetSuma(TAngulo a, TAngulo b) => m_uiValor = (uint)(a.m_uiValor + b.m_uiValor);
+    public void SetSuma(TAngulo a, TAngulo b) => m_uiValor = (a.m_uiValor + b.m_uiValor);
 
     // NOTA:Solo para valores pequeños, para los visuales especialmente.
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public void SetResta(TAngulo a, TAngulo b) => m_uiValor = (uint)(a.m_uiValor - b.m_uiValor);
+    public void SetResta(TAngulo a, TAngulo b) => m_uiValor = (a.m_uiValor - b.m_uiValor);
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public void SetDiv(uint ulDiv) => m_uiValor /= ulDiv;
@@ -119,7 +119,7 @@ public struct TAngulo
     {
         // Half a turn maps to itself, because 0 - 2^31 wraps back to 2^31.
         if (m_uiValor >= sc_ANG_180)
-            m_uiValor = (uint)(0 - m_uiValor);
+            m_uiValor = (0 - m_uiValor);
     }
 
     /// <summary>
@@ -202,7 +202,7 @@ public struct TAngulo
             if (AngDistancia.m_uiValor == sc_ANG_180)
                 AngDistancia.m_uiValor = 0x7FFFFFFF;
             else
-                AngDistancia.m_uiValor = (uint)(0 - AngDistancia.m_uiValor);
+                AngDistancia.m_uiValor = (0 - AngDistancia.m_uiValor);
         }
 
         return AngDistancia;

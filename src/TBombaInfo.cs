@@ -88,7 +88,7 @@ public class TBombaInfo : IInventoryItem
   {
     this.Flags.ClearAll();
     this.fRadio = 0.0f;
-    this.TrampaAsociada = (CBicho) null;
+    this.TrampaAsociada = null;
     this.uPosicion = 0U;
     this.uNumUnidades = 1U;
   }
@@ -101,7 +101,7 @@ public class TBombaInfo : IInventoryItem
     this.uNumUnidades = _pRW.savType(this.uNumUnidades);
     this.fRadio = _pRW.savType(this.fRadio);
     // The trap link is saved as a pointer, so it is resolved through the save system.
-    this.TrampaAsociada = (CBicho) _pRW.savPtr(this.TrampaAsociada);
+    this.TrampaAsociada = _pRW.savPtr(this.TrampaAsociada);
     this.m_fFactorPegote = _pRW.savType(this.m_fFactorPegote);
     return 0;
   }

@@ -156,7 +156,7 @@ public class CRemolque : ISavRWSerialise
         if (m_ListaBichosLlevados.EstaInsertado(pInfoBichoLlevado))
         {
             CBicho pBicho = pInfoBichoLlevado.pBicho;
-            Globals.g_pMundo.MeteBichoEnListas(pBicho, (uint)pInfoBichoLlevado.EstadoActualEnListas.GetFlags());
+            Globals.g_pMundo.MeteBichoEnListas(pBicho, pInfoBichoLlevado.EstadoActualEnListas.GetFlags());
 
             pBicho.SetBichoRemolqueEnElQueEsta(null);
             if (!m_ListaBichosLlevados.Saca(pInfoBichoLlevado)) res |= 1;
@@ -212,7 +212,7 @@ public class CRemolque : ISavRWSerialise
         if (m_ListaBichosLlevados.EstaInsertado(pInfoBichoLlevado))
         {
             CBicho pBicho = pInfoBichoLlevado.pBicho;
-            Globals.g_pMundo.MeteBichoEnListas(pBicho, (uint)(pInfoBichoLlevado.EstadoActualEnListas.GetFlags()));
+            Globals.g_pMundo.MeteBichoEnListas(pBicho, (pInfoBichoLlevado.EstadoActualEnListas.GetFlags()));
 
             pBicho.SetBichoRemolqueEnElQueEsta(null);
             pBicho.Transfer(iEscenario, Pos, pSector);

@@ -5,7 +5,7 @@ public class TCambiosNumMinas : ISavRWSerialise
 {
 	public int Serialise(ISavRW _pRW)
 	{
-		this.pSec = (TSector)_pRW.savPtr(this.pSec);
+		this.pSec = _pRW.savPtr(this.pSec);
 		this.uNumMinas = _pRW.savType(this.uNumMinas);
 		return 0;
 	}

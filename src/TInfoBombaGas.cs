@@ -10,7 +10,7 @@ public class TInfoBombaGas
   /// </summary>
   public int Serialise(ISavRW _pRW)
   {
-    this.pTrampaCable = (CBicho) _pRW.savPtr(this.pTrampaCable);
+    this.pTrampaCable = _pRW.savPtr(this.pTrampaCable);
     this.uNumeroGranadas = _pRW.savType(this.uNumeroGranadas);
     return 0;
   }

@@ -148,7 +148,7 @@ public class TOrden
             (ord1.DescPos.memcmp(ord2.DescPos) == 0) &&
             (ord1.fVel == ord2.fVel) &&
             (ord1.bCorriendo == ord2.bCorriendo) &&
-            ((object)ord1.pBicho == (object)ord2.pBicho) &&
+            (ord1.pBicho == ord2.pBicho) &&
             (ord1.Target.memcmp(ord2.Target) == 0) &&
             (ord1.Pose.memcmp(ord2.Pose) == 0) &&
             (ord1.iValor == ord2.iValor))
@@ -363,7 +363,7 @@ public class TOrden
              ( fVel == anOther.fVel) &&
              ( bCorriendo == anOther.bCorriendo) &&
              ( iValor == anOther.iValor ) &&
-             ( (object)pBicho == (object)anOther.pBicho ) &&
+             ( pBicho == anOther.pBicho ) &&
              ( Target.memcmp(anOther.Target) == 0 ) &&
              ( Pose.memcmp(anOther.Pose) == 0 ) ) 
         {

@@ -25,7 +25,7 @@ public partial class TOrdenUsuario
     {
         m_Modo = Modo.Val.ANDA;
         m_Verbo = Verbo.Val.V_NULO;
-        IdMaquina = (uint)0;
+        IdMaquina = 0;
     }
     public static void FindFuncionGrabaCargaOrdenPorVerbo(
         Verbo.Val Verbo,
@@ -33,6 +33,6 @@ public partial class TOrdenUsuario
     {
         // An invalid verb leaves the delegate null, so callers must check it before saving or
         // loading.
-        FuncionDeGrabaCarga = TOrdenUsuario.VerboValido(Verbo) ? new FuncionDeGrabaCargaDelegate(TOrdenUsuario.GrabaCargaOrden) : (FuncionDeGrabaCargaDelegate) null;
+        FuncionDeGrabaCarga = TOrdenUsuario.VerboValido(Verbo) ? new FuncionDeGrabaCargaDelegate(TOrdenUsuario.GrabaCargaOrden) : null;
     }
 }

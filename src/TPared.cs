@@ -607,7 +607,7 @@ public class TPared : ISavRWSerialise
     // Devuelve el punto más cercano en sentido xy a la pared, limitado a sus extremos.
     public static void ProyectaPosSobrePared( TVector3 Pos, TPared pPared, ref TVector2 pPosFinal)
     {
-	    float fLambda = (float)0;
+	    float fLambda = 0;
     	
 	    // Halla punto de pared mas cercano
 	    Geometry.geom2d_project_point_on_line(Pos.x, Pos.y, pPared.GetCoordInicial().x, pPared.GetCoordInicial().y, pPared.VecPared.x, pPared.VecPared.y, ref fLambda);

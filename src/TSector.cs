@@ -317,7 +317,7 @@ public class TSector
     public TPared GetSiguientePared(TPared pPared)
     {
         uint idxPar = (uint)GetNumPared(pPared);
-        if ((long)idxPar == (long)GetNumParedes() - 1) return GetPared(0);
+        if (idxPar == (long)GetNumParedes() - 1) return GetPared(0);
         else return GetPared(idxPar + 1);
     }
 
@@ -697,15 +697,15 @@ public class TSector
         {
             // Edges are built from the previous vertex to the current one, so the walk starts with
             // the last vertex as "previous".
-            float xPar0 = GetPared((uint)((int)GetNumParedes() - 1)).GetCoordInicial().x;
-            float yPar0 = GetPared((uint)((int)GetNumParedes() - 1)).GetCoordInicial().y;
+            float xPar0 = GetPared((uint)(GetNumParedes() - 1)).GetCoordInicial().x;
+            float yPar0 = GetPared((uint)(GetNumParedes() - 1)).GetCoordInicial().y;
             uint j;
             for (i = 0; i < GetNumParedes() && !Retval; ++i)
             {
                 TPared p1 = GetPared(i);
                 float xIni = p1.GetCoordInicial().x, yIni = p1.GetCoordInicial().y;
-                float x2 = pOtroSector.GetPared((uint)((int)pOtroSector.GetNumParedes() - 1)).GetCoordInicial().x;
-                float y2 = pOtroSector.GetPared((uint)((int)pOtroSector.GetNumParedes() - 1)).GetCoordInicial().y;
+                float x2 = pOtroSector.GetPared((uint)(pOtroSector.GetNumParedes() - 1)).GetCoordInicial().x;
+                float y2 = pOtroSector.GetPared((uint)(pOtroSector.GetNumParedes() - 1)).GetCoordInicial().y;
                 for (j = 0; j < pOtroSector.GetNumParedes() && !Retval; ++j)
                 {
                     TPared p2 = pOtroSector.GetPared(j);
@@ -836,7 +836,7 @@ public class TSector
     {
         TAngulo Ang = new TAngulo();
         Ang.SetGrados((m_VelCorriente & 63) * 360f / 64f);
-        float uIntensidad = (float)(m_VelCorriente >> 6);
+        float uIntensidad = (m_VelCorriente >> 6);
         VelCorriente.x = Ang.Cos() * uIntensidad;
         VelCorriente.y = Ang.Sin() * uIntensidad;
     }

@@ -1175,7 +1175,7 @@ public static class TablasConsolas
 			TInfoAliado infoAliado = pBicho.GetInfoAliado();
 			// Only the windows at either end of the cable the soldier hangs from qualify. The
 			// comparison is by reference.
-			if (infoAliado.pCableDelQueCuelgo != null && ((object)pTarget == infoAliado.pCableDelQueCuelgo.GetVentanaFinal() || (object)pTarget == infoAliado.pCableDelQueCuelgo.GetVentanaInicial()))
+			if (infoAliado.pCableDelQueCuelgo != null && (pTarget == infoAliado.pCableDelQueCuelgo.GetVentanaFinal() || pTarget == infoAliado.pCableDelQueCuelgo.GetVentanaInicial()))
 			{
 				result = true;
 			}

@@ -118,7 +118,7 @@ public class TableAU
   /// </summary>
   public static string FindTokenAUPorId(IdAU.Val anId)
   {
-    string tokenAuPorId = (string) null;
+    string tokenAuPorId = null;
     // The unsigned cast folds the range check into one comparison: a negative id becomes a huge
     // uint and fails, so both negatives and ids at or past Length return null.
     if ((uint) anId < (uint) TableAU.s_azTablaAUs.Length)

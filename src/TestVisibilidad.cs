@@ -121,7 +121,7 @@ public class TestVisibilidad
 					TVolColEspecial tVolColEspecial = (TVolColEspecial)cLinkedListIterator;
 					// A special volume counts only if it occludes and either of its sectors lies
 					// on the viewer's map.
-					if (!tVolColEspecial.EsOclusor() || ((tVolColEspecial.pSector == null || (object)tVolColEspecial.pSector.GetMapa() != (object)mapa) && (tVolColEspecial.pSectorSecundario == null || (object)tVolColEspecial.pSectorSecundario.GetMapa() != (object)mapa)))
+					if (!tVolColEspecial.EsOclusor() || ((tVolColEspecial.pSector == null || tVolColEspecial.pSector.GetMapa() != mapa) && (tVolColEspecial.pSectorSecundario == null || tVolColEspecial.pSectorSecundario.GetMapa() != mapa)))
 					{
 						continue;
 					}
@@ -165,7 +165,7 @@ public class TestVisibilidad
 				for (CLinkedListIterator<TVolColEspecial> cLinkedListIterator = s_TVolColEspecial_iter; visible && !cLinkedListIterator.IsAtEnd; cLinkedListIterator++)
 				{
 					TVolColEspecial tVolColEspecial = (TVolColEspecial)cLinkedListIterator;
-					if (!tVolColEspecial.EsOclusor() || ((tVolColEspecial.pSector == null || (object)tVolColEspecial.pSector.GetMapa() != (object)mapa) && (tVolColEspecial.pSectorSecundario == null || (object)tVolColEspecial.pSectorSecundario.GetMapa() != (object)mapa)))
+					if (!tVolColEspecial.EsOclusor() || ((tVolColEspecial.pSector == null || tVolColEspecial.pSector.GetMapa() != mapa) && (tVolColEspecial.pSectorSecundario == null || tVolColEspecial.pSectorSecundario.GetMapa() != mapa)))
 					{
 						continue;
 					}

@@ -24,8 +24,8 @@ public class TPasajeroEntrando : ISavRWSerialise
 	{
 		// Host and passenger are saved as pointers so they are restored to the same objects after
 		// loading; the field order below is the save format.
-		pBichoAnfitrion = (CBicho) _pRW.savPtr( pBichoAnfitrion );
-		pBichoHuesped = (CBicho) _pRW.savPtr( pBichoHuesped );
+		pBichoAnfitrion = _pRW.savPtr( pBichoAnfitrion );
+		pBichoHuesped = _pRW.savPtr( pBichoHuesped );
 		uAsientoPasajero = _pRW.savType( uAsientoPasajero );
 		uNumTicksPasados = _pRW.savType( uNumTicksPasados );
 		uNumTicksRestante = _pRW.savType( uNumTicksRestante );
@@ -60,7 +60,7 @@ public class TPasajeroSaliendo : ISavRWSerialise
 	public int Serialise( ISavRW _pRW )
 	{
 		// Field order is the save format and must match between save and load.
-		pBicho = (CBicho) _pRW.savPtr( pBicho );
+		pBicho = _pRW.savPtr( pBicho );
 		uAsientoQueOcupaba = _pRW.savType( uAsientoQueOcupaba );
 		vec3PosFinal = _pRW.savType( vec3PosFinal );
 		angAnguloFinal = _pRW.savType( angAnguloFinal );
@@ -96,7 +96,7 @@ public class TInfoPasajeroRecienSalido
 	public int Serialise( ISavRW _pRW )
 	{
 		// Saved in declaration order; new fields must be appended to keep older saves readable.
-		pBicho = (CBicho) _pRW.savPtr( pBicho );
+		pBicho = _pRW.savPtr( pBicho );
 		bEstabaEntrando = _pRW.savType( bEstabaEntrando );
 		bEstabaConduciendo = _pRW.savType( bEstabaConduciendo );
 		uAsientoQueOcupaba = _pRW.savType( uAsientoQueOcupaba );

@@ -300,7 +300,7 @@ public class ViewConstructor : MonoBehaviour
     {
         if (m_lightingObject != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)m_lightingObject);
+            UnityEngine.Object.Destroy(m_lightingObject);
             m_lightingObject = null;
         }
 
@@ -314,7 +314,7 @@ public class ViewConstructor : MonoBehaviour
     {
         if (m_lightingObject != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)m_lightingObject);
+            UnityEngine.Object.Destroy(m_lightingObject);
         }
         // A newer instantiate result replaces any earlier lighting object, so overlapping loads
         // leave only the last one.

@@ -94,11 +94,11 @@ public enum TAspectoFacial	{F_ASP_NORMAL,F_ASP_AHOGADO,F_ASP_CONGELADO,F_ASP_HER
 /// </summary>
 public enum TAspectosCaras3D
 {
-	ASPECTO_CARA_NORMAL = (int)TAspectoFacial.F_ASP_NORMAL,
-	ASPECTO_CARA_AHOGADO = (int)TAspectoFacial.F_ASP_AHOGADO,
-	ASPECTO_CARA_CONGELADO = (int)TAspectoFacial.F_ASP_CONGELADO,
-	ASPECTO_CARA_HERIDO = (int)TAspectoFacial.F_ASP_HERIDO,
-	ASPECTO_CARA_MUY_HERIDO = (int)TAspectoFacial.F_ASP_MUY_HERIDO,
+	ASPECTO_CARA_NORMAL = TAspectoFacial.F_ASP_NORMAL,
+	ASPECTO_CARA_AHOGADO = TAspectoFacial.F_ASP_AHOGADO,
+	ASPECTO_CARA_CONGELADO = TAspectoFacial.F_ASP_CONGELADO,
+	ASPECTO_CARA_HERIDO = TAspectoFacial.F_ASP_HERIDO,
+	ASPECTO_CARA_MUY_HERIDO = TAspectoFacial.F_ASP_MUY_HERIDO,
 
 	/// <summary>
 	/// Takes the value after ASPECTO_CARA_MUY_HERIDO, so it equals 5, the count of face looks.

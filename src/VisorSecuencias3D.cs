@@ -257,7 +257,7 @@ public class CVisorSecuencias3D
                     // A new animation on the same face gets FRAMES_TRANSICION (5) blend frames; a
                     // new face or a repeat of the same animation starts with none.
                     if (pPet.Secuencia.IdSec3D == IdSecuenciaAnt && pPet.Secuencia.IdAnimacion != IdAnimacionAnt)
-                        this.m_pSecuenciaActiva.uFramesTransicion = (uint)FRAMES_TRANSICION;
+                        this.m_pSecuenciaActiva.uFramesTransicion = FRAMES_TRANSICION;
                     else
                         this.m_pSecuenciaActiva.uFramesTransicion = 0;
                     IdAliado.Val _IdCharacter = TablaAnimsCarasInterfaz.GetCharacterIdFromFaceId((TIdSecuencia3D)this.m_pSecuenciaActiva.IdSec3D);

@@ -485,7 +485,7 @@ public partial class CMotorRailes
         (
         	(pOtroBicho.GetSector() != null) &&
         	(pOtroBicho_VolColision != null) &&
-        	((object)pOtroBicho.GetSector().GetMapa() == (object)m_pBicho.GetSector().GetMapa()) &&
+        	(pOtroBicho.GetSector().GetMapa() == m_pBicho.GetSector().GetMapa()) &&
         	(CVolColision.SiIntersecanVolumenes(m_pBicho.GetVolColision(), EstEstDin.Posicion, EstEstDin.Ang, 
         		pOtroBicho_VolColision, PosicionOtro, AnguloOtro))
         )

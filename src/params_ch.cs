@@ -162,13 +162,13 @@ public class params_ch
     /// </summary>
     private static TABLA_SHOOT[] TablaShoot = new TABLA_SHOOT[]
     {
-        new TABLA_SHOOT{ ID=(uint)11, szID = STR_SHOOT_PISTOLA },
-        new TABLA_SHOOT{ ID=(uint)12, szID = STR_SHOOT_FUSIL },
-        new TABLA_SHOOT{ ID=(uint)56, szID = STR_SHOOT_METRALLETA },
-        new TABLA_SHOOT{ ID=(uint)13, szID = STR_SHOOT_RIFLE_FRANCO },
-        new TABLA_SHOOT{ ID=(uint)61, szID = STR_SHOOT_ARPON },
-        new TABLA_SHOOT{ ID=(uint)36, szID = STR_SHOOT_BAZOOKA },
-        new TABLA_SHOOT{ ID=(uint)92, szID = STR_SHOOT_GRANADA }
+        new TABLA_SHOOT{ ID=11, szID = STR_SHOOT_PISTOLA },
+        new TABLA_SHOOT{ ID=12, szID = STR_SHOOT_FUSIL },
+        new TABLA_SHOOT{ ID=56, szID = STR_SHOOT_METRALLETA },
+        new TABLA_SHOOT{ ID=13, szID = STR_SHOOT_RIFLE_FRANCO },
+        new TABLA_SHOOT{ ID=61, szID = STR_SHOOT_ARPON },
+        new TABLA_SHOOT{ ID=36, szID = STR_SHOOT_BAZOOKA },
+        new TABLA_SHOOT{ ID=92, szID = STR_SHOOT_GRANADA }
     };
 
     /// <summary>

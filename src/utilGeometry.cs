@@ -908,7 +908,7 @@ public class UtilGeometry
     /// </summary>
     public static void GEOM_CalcPlano(float Alfa, float Beta, float fAltura, ref float pDestA, ref float pDestB, ref float pDestC)
     {
-        float PI_2 = (float)Mathf.PI / 2.0f;
+        float PI_2 = Mathf.PI / 2.0f;
         // Cos(PI/2 - x) equals Sin(x), so fGamma is atan(sin Beta / sin Alfa). Its range in [0,
         // PI/2] weights the X slope by (PI/2 - fGamma)/(PI/2) and the Y slope by fGamma/(PI/2).
         float fGamma = Mathf.Atan(Mathf.Cos(PI_2 - Beta) / Mathf.Cos(PI_2 - Alfa));
@@ -928,7 +928,7 @@ public class UtilGeometry
         float fModAB, fPI_2;
 
         normalAB = new TVector3();
-        fPI_2 = (float)Mathf.PI / 2.0f;
+        fPI_2 = Mathf.PI / 2.0f;
 
         normalAB.x = A;
         normalAB.y = B;

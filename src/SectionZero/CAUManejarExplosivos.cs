@@ -166,23 +166,23 @@ namespace SectionZero
 		{
 			base.RellenaInfoAliado(pInfoAliado);
 			pInfoAliado.uNumBombas = m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_BOMBA);
-			pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA, pInfoAliado.uNumBombas !=0);
+			pInfoAliado.FlagsLleva.ActualizarFlagNum(TInfoAliado.FL_LLEVA_BOMBA, pInfoAliado.uNumBombas !=0);
 			
 			pInfoAliado.uNumBombasAct = m_pBicho.GetNumBichosDeTipo(TipoBicho.TPB_BOMBA_ACT);
-			pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)TInfoAliado.FL_LLEVA_BOMBA_ACT, pInfoAliado.uNumBombasAct !=0);
+			pInfoAliado.FlagsLleva.ActualizarFlagNum(TInfoAliado.FL_LLEVA_BOMBA_ACT, pInfoAliado.uNumBombasAct !=0);
 			
 			CBicho pBicho  = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_MINA, null);
 			if (pBicho != null)
 			{
 			  pInfoAliado.uNumMinas = ((TBombaInfo) pBicho.GetInfoEspecial()).GetNumUnidades();
-				pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)TInfoAliado.FL_LLEVA_MINA, pInfoAliado.uNumMinas !=0);
+				pInfoAliado.FlagsLleva.ActualizarFlagNum(TInfoAliado.FL_LLEVA_MINA, pInfoAliado.uNumMinas !=0);
 			}
 
 			pBicho = m_pBicho.GetContenedor().GetBichoDeTipo(TipoBicho.TPB_MINACONTRACARRO, null);
 			if (pBicho != null)
 			{
 			  pInfoAliado.uNumMinasContraCarro = ((TBombaInfo) pBicho.GetInfoEspecial()).GetNumUnidades();
-				pInfoAliado.FlagsLleva.ActualizarFlagNum((uint)TInfoAliado.FL_LLEVA_MINACONTRACARRO, pInfoAliado.uNumMinasContraCarro !=0);
+				pInfoAliado.FlagsLleva.ActualizarFlagNum(TInfoAliado.FL_LLEVA_MINACONTRACARRO, pInfoAliado.uNumMinasContraCarro !=0);
 			}
 
 		  ActivadorSenueloActivo(pInfoAliado);
@@ -645,14 +645,14 @@ namespace SectionZero
 			if (pInfoActivador != null && pInfoActivador.pSenuelo != null)
 			  pDecoyInfo = ((TDecoyInfo) (pInfoActivador.pSenuelo).GetInfoEspecial());
 
-			if (pInfoAliado.FlagsLleva.IsSetFlagNum((uint)TInfoAliado.FL_LLEVA_ACTIVADOR_SENUELO))
+			if (pInfoAliado.FlagsLleva.IsSetFlagNum(TInfoAliado.FL_LLEVA_ACTIVADOR_SENUELO))
 			{
-				if (pInfoAliado.FlagsGenerales.IsSet((uint)TInfoAliado.FL_SENUELO_ON) &&
+				if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_SENUELO_ON) &&
 					pDecoyInfo != null && !pDecoyInfo.bRoto)
 				{
 					bActiva = true;
 				}
-				else if (pInfoAliado.FlagsGenerales.IsSet((uint)TInfoAliado.FL_SENUELO_OFF) ||
+				else if (pInfoAliado.FlagsGenerales.IsSet(TInfoAliado.FL_SENUELO_OFF) ||
 				pDecoyInfo != null && pDecoyInfo.bRoto)
 				{
 					bActiva = true;

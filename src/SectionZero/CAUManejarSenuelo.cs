@@ -145,7 +145,7 @@ namespace SectionZero
 	  CBicho pSenaloid = m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ACTIVADOR);
 	  if (pSenaloid != null)
       {
-		pInfoAliado.FlagsLleva.SetFlagNum((uint)TInfoAliado.FL_LLEVA_ACTIVADOR_SENUELO);
+		pInfoAliado.FlagsLleva.SetFlagNum(TInfoAliado.FL_LLEVA_ACTIVADOR_SENUELO);
         TInfoActivador pInfoActivador = (TInfoActivador) pSenaloid.GetInfoEspecial();
         // The far flag is cleared only when the decoy lies loose in the scene.
         if (pInfoActivador.pSenuelo != null && pInfoActivador.pSenuelo.GetBichoContenedorEnElQueEsta() == null)
