@@ -58,9 +58,9 @@ public class CMAAvisoIntendencia : CModoAplicacion
                 GameUIManager.ActivateMissionInfoMenu();
                 break;
             case IdAvisoIntendencia.MISIONFRACASADA:
-            case IdAvisoIntendencia.SCORE:
                 GameUIManager.ActivateMissionFailedMenu();
                 break;
+            case IdAvisoIntendencia.SCORE:
             case IdAvisoIntendencia.MISIONCOMPLETA:
                 GameUIManager.ActivateScoreMenu();
                 break;
