@@ -547,7 +547,7 @@ public partial class CMotorPeaton : CMotor
                         float fDist2Fin = GlobalMembers.Dist2Vector(m_pBicho.m_DescPos.Posicion, m_pCable.GetPosFin());
                         // The cable is crossed starting from whichever end is nearer, and the
                         // facing angle points from that end toward the other.
-                        m_bPasaCableReverse = fDist2Ini < fDist2Fin;
+                        m_bPasaCableReverse = fDist2Ini > fDist2Fin;
                         if (m_bPasaCableReverse)
                         {
                             m_AngDeseado.SetAtan2(m_pCable.GetPosIni().y - m_pCable.GetPosFin().y, m_pCable.GetPosIni().x - m_pCable.GetPosFin().x);
