@@ -507,11 +507,11 @@ public class CPatrullajeRail : ISavRWSerialise
 	{
 		if (m_bEventoLlegado)
 		{
-			EjecutaSiguienteEscala();
-			// The flag is cleared after advancing, so an event arriving during the next step's
-			// setup is lost.
+			// The flag and awaited event are cleared before advancing, so a next event-wait step
+			// keeps the event id it sets.
 			m_bEventoLlegado = false;
 			m_uEventoEsperado = 0u;
+			EjecutaSiguienteEscala();
 		}
 	}
 
