@@ -65,7 +65,7 @@ public class CCursorCepoSimple : CCursorLogicoSimple
 			switch(pInfoPulsacion.pEvInput.Tipo)
 			{
 				case TEvInput.TTipo.RIGHTUNCLICK:
-					if(pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
+					if(pBichoSeleccionado.GetInfoAliado()!=null && pBichoSeleccionado.GetInfoAliado().FlagsGenerales.IsSet(TInfoAliado.FL_EN_MOVIMIENTO))
 					{
 						orden.m_Verbo=TOrdenUsuario.Verbo.Val.V_DEJA_DE_IR;
 					}
