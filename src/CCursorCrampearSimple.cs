@@ -92,6 +92,7 @@ public class CCursorCrampearSimple : CCursorLogicoSimple
 				if (EsSensibleAArea(pAreaBajoCursor, pBichoSeleccionado))
 				{
 					bEncimaArea = true;
+					nCursor = CursorGrafico.Val.ESCALAR;
 				}
 			}
 
@@ -105,8 +106,8 @@ public class CCursorCrampearSimple : CCursorLogicoSimple
 				CFachada pFachada = PuedeSalirPorEstaFachadaOAdyacentes(pBichoSeleccionado, pDescPosCursor,
 																		  ref PosEncimaZonaSalida);
 
-				// A sensitive area keeps the DEFECTO cursor here, not SALIR_FACHADA; the click
-				// still produces a climb order for it.
+				// A sensitive area shows ESCALAR above and skips this search, matching the climb
+				// order its click produces.
 				if (pFachada != null)
 				{
 					// Cursor de salir de fachada
