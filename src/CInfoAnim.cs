@@ -962,8 +962,8 @@ public class CInfoAnim
     //Devuelve si tiene el Aspecto
     public bool TieneAspecto(TipoAspecto Aspecto)
     {
-        return (Aspecto < TipoAspecto.ASPECTO_NASPECTOS && m_pTablaAspectos.aOffTraducciones[(int)Aspecto] != -1) ||
-            (m_pTablaAspectos.aGeometrias[(int)Aspecto] != -1);
+        return m_pTablaAspectos != null && Aspecto < TipoAspecto.ASPECTO_NASPECTOS && (m_pTablaAspectos.aOffTraducciones[(int)Aspecto] != -1 ||
+            m_pTablaAspectos.aGeometrias[(int)Aspecto] != -1);
     }
 
     /// <summary>
