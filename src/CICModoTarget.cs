@@ -271,7 +271,7 @@ public class CICModoTarget
 			{
 				if(this.BichoTargetEsValido(pBicho))
 				{
-					// Target is one reused object, so each Inserta must store its own copy;
+					// Each Inserta stores Target itself, so a new Target follows every Inserta;
 					// otherwise every entry would end up as the last bicho or dummy found.
 					Target.pBicho = pBicho;
 					TAngulo AngBichoRel = new TAngulo();
@@ -281,6 +281,7 @@ public class CICModoTarget
 					// it is the value kept with each target for sorting.
 					Target.AngRel.SetResta(this.m_pBicho.GetAngulo(), AngBichoRel);
 					this.m_ListaTargets.Inserta(Target);
+					Target = new TTarget();
 				}
 			}
 		}
@@ -300,6 +301,7 @@ public class CICModoTarget
 					AngDummyRel.SetAtan2(pDummy.GetPos().y - this.m_pBicho.GetPos().y, pDummy.GetPos().x - this.m_pBicho.GetPos().x);
 					Target.AngRel.SetResta(this.m_pBicho.GetAngulo(), AngDummyRel);
 					this.m_ListaTargets.Inserta(Target);
+					Target = new TTarget();
 				}
 			}
 		}
