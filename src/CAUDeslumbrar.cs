@@ -140,8 +140,12 @@ public class CAUDeslumbrar : CAcUsuario
 	private void Run_Girando()
 	{
 		CGestorMovimiento.TEstadoEjec estadoMovimiento = this.m_pComporUsuario.GetEstadoMovimiento();
-		// Whatever the turn's outcome, the action ends after this single tick. The dazzle message
-		// is sent only if the turn completed and a mirror with info is still carried.
+		// The action waits while the turn is still executing, then ends whatever its outcome. The
+		// dazzle message is sent only if the turn completed and a mirror with info is still carried.
+		if (estadoMovimiento == CGestorMovimiento.TEstadoEjec.STE_EJECUTANDO)
+		{
+			return;
+		}
 		if (estadoMovimiento == CGestorMovimiento.TEstadoEjec.STE_CUMPLIDO)
 		{
 			CBicho cBicho = this.m_pBicho.BuscaBichoEnInventarioDeTipo(TipoBicho.TPB_ESPEJO);
