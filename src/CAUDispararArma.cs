@@ -199,6 +199,10 @@ public class CAUDispararArma : CAcUsuario
         // ESPERANDO_ENFUNDADO, it is not restarted.
         if (m_uEstado != TEstado.ENFUNDANDO)
 		{
+			// With the targets cleared a facing state has nothing left to face, so it drops to
+			// still aiming, as after a shot; that is the state kept if holstering is not allowed.
+			if (m_uEstado == TEstado.ENCARANDO_BICHO || m_uEstado == TEstado.ENCARANDO_DUMMY || m_uEstado == TEstado.ENCARANDO_POSICION)
+				m_uEstado = TEstado.QUIETO_APUNTANDO;
 			if (m_uEstado != TEstado.ESPERANDO_ENFUNDADO)
 				Pri_EnfundaArma();
 			return;
