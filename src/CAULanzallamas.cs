@@ -533,9 +533,10 @@ public class CAULanzallamas : CAcUsuario {
 		if (Convert.ToString(m_pBicho.GetToken()).Length + 3 <= DefineConstants.MAX_LONG_TOKEN) {
 			Token = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}_L", m_pBicho.GetToken());
 		} else {
-			Token = Base.ChangeCharacter(Token, DefineConstants.MAX_LONG_TOKEN-3, '_');
+			// A longer token is cut so that "_L" ends it within the maximum length.
+			Token = Base.ChangeCharacter(Convert.ToString(m_pBicho.GetToken()), DefineConstants.MAX_LONG_TOKEN-3, '_');
 			Token = Base.ChangeCharacter(Token, DefineConstants.MAX_LONG_TOKEN-2, 'L');
-			Token = Base.ChangeCharacter(Token, DefineConstants.MAX_LONG_TOKEN-1, '\0');
+			Token = Token.Substring(0, DefineConstants.MAX_LONG_TOKEN-1);
 		}
 		// Numbers are formatted with the invariant culture so the decimal separator is always a
 		// dot when the description is parsed.
