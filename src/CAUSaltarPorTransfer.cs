@@ -607,6 +607,8 @@ public class CAUSaltarPorTransfer : CAcUsuario
 		else if (TIVActual.TieneCable() && m_bPuedoSaltarACable)
 		{
 			m_pBicho.GetMotor().SaltaPorTransferHastaCable(m_pTransfer);
+			m_uEstado = TEstado.SALTANDO_POR_TRANSFER;
+			m_pBicho.SetEstoyCambiandoDeEscenario(bEstoy: true, nEscenarioFinSalto);
 			// Only while the character has not been flagged as seen since this order started does
 			// it drop out of list 4, and only if it is in that list.
 			if (!m_bMeHanVisto && (m_pBicho.GetFlagsListas() & 4u) != 0)
