@@ -305,11 +305,11 @@ public partial class CAlemanScript : CCompor
             // Pero si no estamos en el mismo escenario, sí hay que enfundar.
             if (m_pBicho.m_nEscenario == DescPos.pSector.GetIndiceEscenario() && m_pBicho.CompruebaEstaMirandoPorVentana() == true)
             {
-                FlagAlSalir = TFlagAlSalir.FL_ALS_NULO;
+                FlagAlSalir = TFlagAlSalir.FL_ALS_NO_ENFUNDA;
             }
             else
             {
-                FlagAlSalir = TFlagAlSalir.FL_ALS_NO_ENFUNDA;
+                FlagAlSalir = TFlagAlSalir.FL_ALS_NULO;
             }
 
             TAlSaRet AlSaRet = AlSalirDelEstado(FlagAlSalir);
