@@ -18,9 +18,9 @@ public partial class CAlemanScript : CCompor
             case TSubEstadoIndep.SSTI_AIP_YENDO_A_PUNTO:
                 m_pVigilador.Escanear();
                 // Destinations are drawn and removed from the set until one gives a route. A
-                // failed attempt whose route is shorter than MIN_LONGITUD_PERMITIDA ends the loop
-                // and leaves him only in the new substate, while a longer one stops the movement
-                // and tries the next destination.
+                // route found (VeAPunto returns 0) that is shorter than MIN_LONGITUD_PERMITIDA is
+                // kept and ends the loop, while a longer one stops the movement and tries the next
+                // destination.
                 while (m_ConjuntoDestinosAIP.Cuenta() > 0 && !bSoloFijarEstado)
                 {
                     TDescriptorPosicion DescPos = SeleccionaYSacaPosicion(m_ConjuntoDestinosAIP, m_pBicho);

@@ -270,8 +270,8 @@ public partial class CAliadoScript : CCompor
             }
         }
 
-        // BUSCA_AMIGOS has no timer. It ends once the look-around helper stops being in its NULO
-        // state, and the ally then goes idle.
+        // BUSCA_AMIGOS has no timer. It ends once the look-around helper is no longer running, and
+        // the ally then goes idle.
         if (bSalirseDelEstado == true)
         {
 		    if (m_pVigilador != null && m_pVigilador.GetEstadoPublico() != CVigilador.TEstadoPublico.STP_EJECUTANDO)
