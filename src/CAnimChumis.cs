@@ -214,16 +214,16 @@ public class CAnimChumis : ISavRWSerialise
     /// A null or empty name picks sequence 0 but keeps the stored name. A later load then restores
     /// the previous name.
     /// </summary>
-    public void SetSecuencia(string _pszSecuencia)
+    public void SetSecuencia(string _pszSecuencia, float _fFotogramaInicial = -1)
     {
         if (!string.IsNullOrEmpty(_pszSecuencia))
         {
             m_szSecuencia = _pszSecuencia;
-            m_pCtrlAnim3D.SetSecuencia(_pszSecuencia, -1, 1);
+            m_pCtrlAnim3D.SetSecuencia(_pszSecuencia, _fFotogramaInicial, 1);
         }
         else
         {
-            m_pCtrlAnim3D.SetSecuencia(0, -1, 1);
+            m_pCtrlAnim3D.SetSecuencia(0, _fFotogramaInicial, 1);
         }
 
     }

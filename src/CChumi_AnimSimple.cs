@@ -62,7 +62,7 @@ public class CChumi_AnimSimple : CChuminada
             iRet = m_Animador.InitVolCilindro(_iradio, _ialtura);
             m_Animador.SetPosicion(_posicion);
             m_Animador.SetAngulo(_ang);
-            m_Animador.SetSecuencia(_pszseq);
+            m_Animador.SetSecuencia(_pszseq, _fframeinicial);
             bOk = true;
         }
         return bOk;
