@@ -169,16 +169,18 @@ public class CComporZeroMovil : CCompor
 	{
 		int OK = Base.RET_OK;
 
-		// The starting move is only set up when the base Attach fails. A successful Attach skips
-		// this block.
-		if (base.Attach(_pBicho) == Base.RET_FAIL)
+		// The starting move is only set up when the base Attach succeeds. A failed Attach skips
+		// this block and returns the failure.
+		if (base.Attach(_pBicho) == Base.RET_OK)
 		{
 			m_pBicho.SetTipoBicho(TipoBicho.TPB_ZEROMOVIL, null);
 			m_iIndMovActual = 0;
 			IniMovimiento(null, m_aMovimientosZero[m_iIndMovActual]);
 
 			m_pBicho.SetPintable(false);
-
+		}
+		else
+		{
 			OK = Base.RET_FAIL;
 		}
 
