@@ -955,6 +955,7 @@ public class CSigueScript : ISavRWSerialise
 				{
 					this.m_pCjtoVarScript.SetDatoAVar(i, cDatoScript, 0u);
 				}
+				this.m_CDatoScript_Iter++;
 			}
 			this.m_CDatoScript_Iter.End();
 		}
