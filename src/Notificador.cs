@@ -709,9 +709,9 @@ public class COperCambiaFlagIntendencia : COperacion
 
 		if (IsOk())
 		{
-			// m_IndFL is not saved, so after a load it stays at -1 from BorraVars.
 			m_uIdFlag = _pRW.savType(m_uIdFlag);
 			m_bSetFlag = _pRW.savType(m_bSetFlag);
+			m_IndFL = _pRW.savType(m_IndFL);
 		}
 		return 0;
 
