@@ -866,12 +866,16 @@ public class CMapeadorInput
                                 if (nRes == Base.RET_OK)
                                 {
                                     uIndEv = GetIndiceEventoConPrefijo(pszEvComb);
+                                    if (uIndEv == UInt32.MaxValue)
+                                    {
+                                        nRes = Base.RET_FAIL;
+                                    }
                                 }
                                 pCombTecla.auIndEv[m] = uIndEv;
-                                TInfoEventoInput pInfoEv = GetInfoEv(uIndEv);
 
                                 if (nRes == Base.RET_OK)
                                 {
+                                    TInfoEventoInput pInfoEv = GetInfoEv(uIndEv);
                                     // Éste evento estará contenido en los eventos que traduce a JVKeys
                                     pInfoEv.SetJVKeys.AddSiNoYa(uIndJVKey); // Podría estar repetido...
                                 }
@@ -940,7 +944,7 @@ public class CMapeadorInput
     /// <summary>
     /// The first four characters pick the type and the rest is the event name, matched without
     /// case. For example KEY_F5 gives the type TECLADO and the name F5. A name shorter than four
-    /// characters makes Substring throw.
+    /// characters has no type and is not found.
     /// </summary>
     private uint GetIndiceEventoConPrefijo(string pszNombre)
     {
@@ -948,7 +952,7 @@ public class CMapeadorInput
         uint uIndRes = UInt32.MaxValue;
 
         // Algunos comparamos las dos primeras letras y otros con "MOU_" son 4...
-        string pszPrefijo = pszNombre.Substring(0, (int)(TAM_PREFIJO_TIPO_EVENTO_INPUT));
+        string pszPrefijo = (pszNombre.Length >= TAM_PREFIJO_TIPO_EVENTO_INPUT) ? pszNombre.Substring(0, (int)(TAM_PREFIJO_TIPO_EVENTO_INPUT)) : pszNombre;
         for (uint i = 0U; i < (uint)(TTipoEventoInput.CANT_TIPOS_EVENTO_INPUT) && (Tipo == TTipoEventoInput.TEI_DESCONOCIDO); ++i)
         {
             if (Base.EqualStringNoCase(m_aInfoTipoEventoInput[i].pszPrefijo, pszPrefijo)) //Dos primeras letras (K de Keyboard) o Tres (MOU de Mouse)
