@@ -286,7 +286,7 @@ namespace SectionZero
 		void Run_Desactivando()
 		{
 		  // Any animation state other than running counts as finished. If the explosive can no
-		  // longer be defused, the state stays DESACTIVANDO.
+		  // longer be defused, the action ends without defusing it.
 		  if (m_pComporUsuario.GetEstadoAnim() != CGestorAnimPeaton.TEstadoEjecucion.STE_EJECUTANDO)
 		  {
 			if (Misc.CompruebaPuedeDesactivarBomba(m_pExplosivo, m_pBicho))
@@ -295,6 +295,10 @@ namespace SectionZero
 			  m_uEstado = TEstado.DESACTIVADO;
 			  PlaySonidoESA(m_pBicho, TTiposSonidos.TS_ORDEN_CUMPLIDA);
 
+			  IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
+			}
+			else
+			{
 			  IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 			}
 		  }
