@@ -601,9 +601,13 @@ public class CAUDispararBazooka : CAcUsuario
         // changed. If they now fail, the state stays in facing and is re-checked every tick.
         if (Pri_CompruebaPuedeDisparar() && TieneBalas())
         {
-            m_uEstado = TEstado.DISPARANDO_BICHO;
-            m_pBicho.ActivaIniciativaPropia(true);
-            m_pComporUsuario.GDisparoDisparaABicho(m_pBichoADisparar);
+            if (m_pComporUsuario.GDisparoDisparaABicho(m_pBichoADisparar) == CComporDisparoPlayer.TEstDisparo.EDP_DISPARANDO)
+            {
+                m_uEstado = TEstado.DISPARANDO_BICHO;
+                m_pBicho.ActivaIniciativaPropia(true);
+            }
+            else
+                m_uEstado = TEstado.QUIETO_APUNTANDO;
             // The targets are cleared right after firing, so Run_Desenfundando cannot replay this
             // shot.
             ReseteaValoresDisparo();
@@ -614,8 +618,10 @@ public class CAUDispararBazooka : CAcUsuario
     {
         if (Pri_CompruebaPuedeDisparar() && TieneBalas())
         {
-            m_uEstado = TEstado.DISPARANDO_DUMMY;
-            m_pComporUsuario.GDisparoDisparaADummy(m_pDummyADisparar);
+            if (m_pComporUsuario.GDisparoDisparaADummy(m_pDummyADisparar) == CComporDisparoPlayer.TEstDisparo.EDP_DISPARANDO)
+                m_uEstado = TEstado.DISPARANDO_DUMMY;
+            else
+                m_uEstado = TEstado.QUIETO_APUNTANDO;
             ReseteaValoresDisparo();
         }
     }
@@ -624,8 +630,10 @@ public class CAUDispararBazooka : CAcUsuario
     {
         if (Pri_CompruebaPuedeDisparar() && TieneBalas())
         {
-            m_uEstado = TEstado.DISPARANDO_POSICION;
-            m_pComporUsuario.GDisparoDisparaAPosicion(m_PosADisparar);
+            if (m_pComporUsuario.GDisparoDisparaAPosicion(m_PosADisparar) == CComporDisparoPlayer.TEstDisparo.EDP_DISPARANDO)
+                m_uEstado = TEstado.DISPARANDO_POSICION;
+            else
+                m_uEstado = TEstado.QUIETO_APUNTANDO;
             ReseteaValoresDisparo();
         }
     }
