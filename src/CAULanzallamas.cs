@@ -277,6 +277,11 @@ public class CAULanzallamas : CAcUsuario {
 			}
 			m_bDisparando = false;
 			m_Estado = TEstado.ST_PREPARADO;
+			// A holster order queued while the burst was finishing is carried out now.
+			if (m_bPendienteEnfundar) {
+				m_bPendienteEnfundar = false;
+				GestionaEnfundaLanzallamas();
+			}
 		}
 	}
 	private void GestionaDejaDispararLanzallamasConRetraso() {
