@@ -381,15 +381,15 @@ public class CAUSaltarPorTransfer : CAcUsuario
 				{
 					break;
 				}
-				// A hook on the sibling window ends the action, but the checks below still run, so
-				// IniciaDesactivacion can be called twice in one frame.
+				// The landing is told apart in the same order and with the same capabilities as
+				// SaltaPorTransfer chose it, so exactly one branch below runs.
 				CBicho pOtroTransfer = pInfoTransfer.GetHermano();
 				TInfoVentana pInfoOtroTransfer = (TInfoVentana)pOtroTransfer?.GetInfoEspecial();
-				if (pInfoOtroTransfer != null && pInfoOtroTransfer.TieneGancho())
+				if (pInfoOtroTransfer != null && pInfoOtroTransfer.TieneGancho() && m_bPuedoSaltarAGancho)
 				{
 					IniciaDesactivacion();
 				}
-				if (pInfoTransfer.TieneEscalaDesenrollable())
+				else if (pInfoTransfer.TieneEscalaDesenrollable() && m_bPuedoSaltarAEscala)
 				{
 					IniciaDesactivacion();
 				}
