@@ -52,8 +52,7 @@ public class AddressablesLists : MonoBehaviour
         {
             Debug.Log("[ADDRESSABLE] release clips");
 
-            // --- El primero esta duplicado, no es un problema
-            for (int i = 1; i < s_audioClips.Count; ++i)
+            for (int i = 0; i < s_audioClips.Count; ++i)
             {
                 AddressableHelper.Release(s_audioClips[i].name);
                 // The helper count is decremented before the handle is released, while the clip
