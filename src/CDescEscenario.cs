@@ -1839,8 +1839,8 @@ public class CDescEscenario : ISavRWSerialise
 
         }
         // Load never sets the ready flag itself. Init must have been called first, or this returns
-        // KO even when every step worked.
-        if (!IsOk())
+        // KO even when every step worked; a failed step also returns KO.
+        if (!IsOk() || iError != Base.RET_OK)
             return Base.RET_FAIL;
 
         return Base.RET_OK;
