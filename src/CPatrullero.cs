@@ -598,8 +598,8 @@ public class CPatrullero : CCompor
 	        }
 
             // Being stunned, pushed and gassed all enter ST_Atontado. The only difference is
-            // m_bEmpujado, which picks the 64x animations and the push duration. A stun is ignored
-            // while tied, but a push is not.
+            // m_bEmpujado, which picks the 64x animations and the push duration. All three are
+            // ignored while tied, as EntraEnAtontado does nothing then.
             case TMensaje.MSG_ERES_ATONTADO:
 	        {
                 // Los atadiller no se pueden atontar.
@@ -615,19 +615,25 @@ public class CPatrullero : CCompor
 
             case TMensaje.MSG_TE_EMPUJO:
 	        {
-                m_bEmpujado = true;
-                SalDelEstadoActual();
-                EntraEnAtontado();
-                m_Estado = TEstado.ST_Atontado;
+                if (m_Estado != TEstado.ST_AtadoYAmordazado) 
+                {
+                    m_bEmpujado = true;
+                    SalDelEstadoActual();
+                    EntraEnAtontado();
+                    m_Estado = TEstado.ST_Atontado;
+                }
 		        break;
             }
 
             case TMensaje.MSG_ERES_GASEADO:
 	        {
-                m_bEmpujado = false;
-		        SalDelEstadoActual();
-                EntraEnAtontado();
-                m_Estado = TEstado.ST_Atontado;
+                if (m_Estado != TEstado.ST_AtadoYAmordazado) 
+                {
+                    m_bEmpujado = false;
+		            SalDelEstadoActual();
+                    EntraEnAtontado();
+                    m_Estado = TEstado.ST_Atontado;
+                }
 		        break;
             }
             
@@ -3400,7 +3406,7 @@ public class CPatrullero : CCompor
 		    Msg.pBicho = m_pBicho;
 		    Msg.pImpacto = Impacto;
 		    Msg.DescPosOrigen.CopyFrom(m_pBicho.GetDescPos_INSTANCE());
-		    pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, Impacto);
+		    pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, Msg);
 	    }
     }
 
