@@ -755,7 +755,7 @@ public partial class CMundo
                 salvaje.Set(CImpacto.TTipoImpacto.IMPACTO_SALVAJE);
 
                 TMsgImpacto data = new TMsgImpacto();
-                // The impact sent carries default data; the local salvaje is built but never sent.
+                data.pImpacto = salvaje;
                 bicho.RecibeMensaje(5, data);//BMSG_IMPACTO
                 if (bHacerDesaparecerCadaveres)
                 {
