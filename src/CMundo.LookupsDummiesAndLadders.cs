@@ -721,9 +721,9 @@ public partial class CMundo
 
 	public bool IsOverFlow_ResetVisitaBichos()
 	{
-		// Returns true while the facade counter, not the character counter, is below
-		// uint.MaxValue, so the branch in ResetVisitaBichos follows m_uNumeroVisitaFachada.
-		return m_uNumeroVisitaFachada < uint.MaxValue;
+		// Returns true while the character counter is below uint.MaxValue, so the next round can
+		// take the next number; at the maximum the full reset runs instead.
+		return m_uNumeroVisitaBichos < uint.MaxValue;
 	}
 
 	public CGestorSonidosLogicos GetpSonidosLogicos()
