@@ -733,10 +733,10 @@ public partial class CAlemanScript : CCompor
 
     private void SubRun_In_AtendiendoPerro_FijandoVistaEnPerro()
     {
-        // A positive timer means the first check. If the dog is visible, the timer drops to 50 and
-        // he keeps watching; if not, he leaves. A zero or negative timer counts down and waits for
-        // the watcher to finish.
-        if (m_iTimer_InAPD > 0)
+        // While the timer is positive it counts down, and he leaves early if the watcher finishes.
+        // When it runs out: if the dog is still visible, he keeps watching 50 more ticks; if not,
+        // he leaves.
+        if (m_iTimer_InAPD <= 0)
         {
             if (VeoTargetAhora(m_TargetVistoPerro_InATD))
             {
