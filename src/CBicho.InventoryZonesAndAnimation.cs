@@ -446,13 +446,23 @@ public partial class CBicho:  CReceptorMensajes
   public void TransfiereTodoLoQuePuedasAOtroInventario(CBicho pDestino)
   {
     uint uNumChilds = this.GetNumBichosContenidos() ;
+    // The items are listed once before the loop: an item that does not fit stays in the
+    // container, so each pass takes the next listed item rather than the first one again.
+    System.Collections.Generic.List<CBicho> aBichos = new System.Collections.Generic.List<CBicho>() ;
+    foreach (TInfoBichoContenido pInfoBicho in this.GetContenedor().GetListaBichosContenidos().realList)
+    {
+      if ((pInfoBicho.uFlags & (uint)TInfoBichoContenido.TFlags.FL_ESTA_DE_VIAJE) == 0u)
+      {
+        aBichos.Add(pInfoBicho.pBicho) ;
+      }
+    }
 	  
     // The count is taken once before the loop because each successful transfer shrinks the
     // container; a post-decrement test on a uint stops cleanly at zero without wrapping.
-    for ( ; uNumChilds-- != 0; )
+    for (int i = 0 ; uNumChilds-- != 0; i++)
     {
-      // sacas el bicho 0 hasta que no tengas
-      this.TransfiereAOtroInventario(this.GetContenedor().GetPrimerBicho(), pDestino) ;
+      // each listed item in turn, whether or not the one before it fitted
+      this.TransfiereAOtroInventario(aBichos[i], pDestino) ;
     }
   }
 
