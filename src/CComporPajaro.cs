@@ -967,9 +967,10 @@ public class CComporPajaro : CCompor
             m_TRutaPajaro[numRuta].Cantidad = 0;
 
             int i = 0;
+            bool bRutaAcabada = false;
             // The counter i advances only on move points. Wait and trigger entries attach to the
             // preceding point, so a wait or trigger before the first point is dropped.
-            while (i < Cantidad)
+            while (i < Cantidad && !bRutaAcabada)
             {
                 // Descriptor de posición de pajarito
                 CEscala pEscalapajaro = pRuta.GetEscala(EstadoRuta);
@@ -1024,11 +1025,19 @@ public class CComporPajaro : CCompor
                         }
                         break;
                     case CRuta.TAccionAlAvanzar.TA_RUTA_FINAL:
+                        continue;
+                    // A route that stops or exits has no step after this one: the step just read
+                    // is stored as any other, and the read ends there.
                     case CRuta.TAccionAlAvanzar.TA_EXIT:
                     case CRuta.TAccionAlAvanzar.TA_STOPPED:
-                        continue;
+                        bRutaAcabada = true;
+                        goto case CRuta.TAccionAlAvanzar.TA_SEGUIR;
                 }
             }
+            // A route read to its end was not wrapped round, so every point written counts, waits
+            // or not.
+            if (bRutaAcabada)
+                m_TRutaPajaro[numRuta].Cantidad = i;
         }
         else
         {
