@@ -14,6 +14,8 @@ public class CFiltroAnimadorHumano : CFiltroAnimador
 	float				m_fAngleInclinacionHumanoEnVehiculo_Beta;
 	float				m_fAngleEncorvamientoPiernas;
 	float				m_fAngleEncorvamientoBrazos;
+	float				m_fInclinacionMultiplePiernas;
+	float				m_fInclinacionMultipleTronco;
 	bool				m_bCabezaCapturada;
 	TVector3								m_v3EjeZ;
 	TAngulo									m_AnguloGiroEjeZ;
@@ -220,9 +222,10 @@ public class CFiltroAnimadorHumano : CFiltroAnimador
 		}
 		
 		m_pFiltroSoldado.SetInclinacionMultiple(fInclinacionPiernas, fInclinacionTronco);
+		m_fInclinacionMultiplePiernas = fInclinacionPiernas;
+		m_fInclinacionMultipleTronco = fInclinacionTronco;
 		
-		// Only the single lean angle is reset here. The leg and trunk values go to the filter and
-		// are not kept in fields.
+		// The single lean angle is reset here. The leg and trunk values are kept for miSav.
 		m_fAngleInclinacionHumano = 0;
 	}
 
@@ -301,6 +304,9 @@ public class CFiltroAnimadorHumano : CFiltroAnimador
 		
 		m_fAngleEncorvamientoPiernas = 0;
 		m_fAngleEncorvamientoBrazos = 0;
+
+		m_fInclinacionMultiplePiernas = 0;
+		m_fInclinacionMultipleTronco = 0;
 	}
 
 	void LiberaVars()
@@ -335,6 +341,8 @@ public class CFiltroAnimadorHumano : CFiltroAnimador
 			m_bCabezaCapturada = _pRW.savType(m_bCabezaCapturada);
 			m_v3EjeZ = _pRW.savType(m_v3EjeZ);
 			m_AnguloGiroEjeZ = _pRW.savType(m_AnguloGiroEjeZ);
+			m_fInclinacionMultiplePiernas = _pRW.savType(m_fInclinacionMultiplePiernas);
+			m_fInclinacionMultipleTronco = _pRW.savType(m_fInclinacionMultipleTronco);
 
 			// miSav runs after every field is loaded, because it rebuilds the filter from them.
 			iRes = miSav(_pRW);
@@ -367,6 +375,10 @@ public class CFiltroAnimadorHumano : CFiltroAnimador
 			if (m_FlagsModificadoresFiltro.IsSet((uint)TFlagsModificadoresFiltro.FMF_INCLINACIONENVEHICULO))
 			{
 				m_pFiltroSoldado.SetInclinacionEnVehiculo(m_fAngleInclinacionHumanoEnVehiculo_Alfa, m_fAngleInclinacionHumanoEnVehiculo_Beta);
+			}
+			if (m_FlagsModificadoresFiltro.IsSet((uint)TFlagsModificadoresFiltro.FMF_INCLINACIONMULTIPLE))
+			{
+				m_pFiltroSoldado.SetInclinacionMultiple(m_fInclinacionMultiplePiernas, m_fInclinacionMultipleTronco);
 			}
 			if (m_FlagsModificadoresFiltro.IsSet((uint)TFlagsModificadoresFiltro.FMF_ENCORVAMIENTO))
 			{
