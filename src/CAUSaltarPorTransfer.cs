@@ -443,6 +443,7 @@ public class CAUSaltarPorTransfer : CAcUsuario
 		{
 			m_iEscenarioInicio = m_pBicho.m_nEscenario;
 			Misc.GestionaCamaraAlTransferir(m_pBicho, m_pTransfer, bDesdeAsomado: false);
+			m_pBicho.SetEstoyCambiandoDeEscenario(bEstoy: false, 0);
 		}
 		EstadoMotor = m_pBicho.GetMotor().GetEstado();
 		switch (EstadoMotor)
