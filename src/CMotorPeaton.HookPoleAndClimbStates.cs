@@ -16,7 +16,7 @@ public partial class CMotorPeaton : CMotor
         {
             if (m_bSubiendo)
             {
-                if (tInfoGancho.EstaColgadoAVentana())
+                if (tInfoGancho != null && tInfoGancho.EstaColgadoAVentana())
                 {
                     // Within 2 units of the destination counts as arrived; the position is then
                     // snapped so the next state starts exactly at the target height.
@@ -315,6 +315,7 @@ public partial class CMotorPeaton : CMotor
                     PonSecuenciaLibre(581u, 0);
                     SetSumergirse(bSum: true);
                     SetEstadoSTIN_CAYENDO();
+                    tInfoGancho.DecNumBichosSubiendo();
                 }
                 else
                 {
@@ -325,8 +326,8 @@ public partial class CMotorPeaton : CMotor
                     SetEstadoSTIN_PUNTOALCANZADO();
                     SetAnimModoHorizontalParado();
                     DaOrdenPorCumplida();
-                    // The hook's climbing count drops only on a normal landing; the falling branch
-                    // leaves it as it is.
+                    // The creature has left the hook, so the hook's climbing count drops here as in
+                    // the falling branch.
                     tInfoGancho.DecNumBichosSubiendo();
                 }
                 m_bApartableInterno = true;
