@@ -466,6 +466,7 @@ namespace SectionZero
 			  }
 			  else
 			  {
+				Misc.PonBichoDeInventarioNoTransferiblePorUso(m_pBicho, m_pExplosivo.GetTipoBicho(), false);
 				PonerEfectoNegacion(m_pBicho, TTiposSonidos.TS_NEGACION);
 				IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 			  }
@@ -473,6 +474,7 @@ namespace SectionZero
 			}
 			else
 			{
+			  Misc.PonBichoDeInventarioNoTransferiblePorUso(m_pBicho, m_pExplosivo.GetTipoBicho(), false);
 			  PonerEfectoNegacion(m_pBicho, TTiposSonidos.TS_NEGACION);
 			  IniciaDesactivacion(TMotivoDesactivacion.FIN_ACCION);
 			}
@@ -620,6 +622,11 @@ namespace SectionZero
 			  m_pComporUsuario.ActivaFramesRepresentativos(SEC_SOLTAR);
 			  PonExplosivo();
 			}
+			break;
+		  // An explosive still on its way to be placed is made transferable again.
+		  case TEstado.YENDO_A_PONER_EXPLOSIVO:
+		  case TEstado.GIRANDO_PARA_PONER_EXPLOSIVO:
+			Misc.PonBichoDeInventarioNoTransferiblePorUso(m_pBicho, m_pExplosivo.GetTipoBicho(), false);
 			break;
 		  }
 
