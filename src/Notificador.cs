@@ -300,6 +300,16 @@ public class CNotificador : ISavRWSerialise
     /// <param name="pInfoEv"></param>
     void PropagarEvento(uint Ev, TInfoEspecial pInfoEv)
     {
+        // An event with REPETIR false is marked as launched before it propagates. This blocks
+        // every later launch, including one made from inside a handler.
+        if (pInfoEv != null)
+        {
+            if (!pInfoEv.bRepetir)
+            {
+                pInfoEv.bYaLanzado = true;
+            }
+        }
+
         // A local iterator is used here, so handlers that call Registra, EstaRegistrado or
         // DesRegistra do not move this loop's position.
         CLinkedListPtrIterator<TRegItem> iTReg = new CLinkedListPtrIterator<TRegItem>(m_Receptores, true);
@@ -346,16 +356,6 @@ public class CNotificador : ISavRWSerialise
         Globals.g_pJuego.GetSupraInterfaz().RecibeEventoIntendencia(Ev);
         // Al gestor de briefings
         Globals.g_pJuego.GetGestorBriefings().RecibeEvento(Ev);
-
-        // An event with REPETIR false is marked as launched only after it has fully propagated.
-        // This blocks every later launch, including one made from inside a handler.
-        if (pInfoEv != null)
-        {
-            if (!pInfoEv.bRepetir)
-            {
-                pInfoEv.bYaLanzado = true;
-            }
-        }
 
     }
 
@@ -695,7 +695,7 @@ public class COperCambiaFlagIntendencia : COperacion
         }
         else
         {
-            m_Flag.SetFlagNum(m_IndFL);
+            m_Flag.ActualizarFlagNum(m_IndFL, m_bSetFlag);
         }
     }
 
@@ -753,7 +753,8 @@ public class COperMataBicho : COperacion
 	}
 	public override void Exec()
 	{
-		// The unit is looked up by token on the first Exec and then cached.
+		// The unit is looked up by token on the first Exec and then cached. If no unit has the
+		// token, nothing is sent.
 		if (m_pBicho == null)
 		{
 			m_pBicho = Globals.g_pMundo.GetBichoPorToken(m_szTokenBicho, true);
@@ -763,7 +764,10 @@ public class COperMataBicho : COperacion
 		pImp.Set(CImpacto.TTipoImpacto.IMPACTO_SALVAJE);
 		TMsgImpacto MsgImp = new TMsgImpacto();
 		MsgImp.pImpacto = pImp;
-		m_pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, MsgImp);
+		if (m_pBicho != null)
+		{
+			m_pBicho.RecibeMensaje((int)TMensaje.MSG_ERES_IMPACTADO, MsgImp);
+		}
 	}
 
 	public override int Serialise(ISavRW _pRW)
