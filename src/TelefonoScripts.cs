@@ -581,13 +581,19 @@ public class CComporTelefono : CCompor
                 break;
             case TEstado.CON_TIO_LLAMADA_ERRONEA:
                 m_InfoTelefono.bOcupado = false;
-                m_pBichoAlQueLlaman.RecibeMensaje((int)TMensaje.MSG_BICHO_TERMINA_EL_TELEFONO, null);
+                if (m_pBichoAlQueLlaman != null)
+                {
+                    m_pBichoAlQueLlaman.RecibeMensaje((int)TMensaje.MSG_BICHO_TERMINA_EL_TELEFONO, null);
+                }
                 break;
             case TEstado.CON_TIO_LLAMADA_BUENA:
                 m_InfoTelefono.bOcupado = false;
                 // Only a right call ends by sending the character to the configured spot. Every
                 // other ending just tells the character the call is over.
-                m_pBichoAlQueLlaman.RecibeMensaje((int)TMensaje.MSG_BICHO_SALE_Y_MANDA_A_POS, m_PosALaQueMandar);
+                if (m_pBichoAlQueLlaman != null)
+                {
+                    m_pBichoAlQueLlaman.RecibeMensaje((int)TMensaje.MSG_BICHO_SALE_Y_MANDA_A_POS, m_PosALaQueMandar);
+                }
                 break;
             default:
                 break;
