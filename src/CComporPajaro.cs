@@ -483,6 +483,8 @@ public class CComporPajaro : CCompor
 
             m_bPrimerCambioSecuencia = _pRW.savType(m_bPrimerCambioSecuencia);			// Secuencia a lanzar para salir de la de parado
 
+            m_uEventoDestruccion = _pRW.savType(m_uEventoDestruccion);			// Evento que borra el pajarito
+
             // Estructuras
             m_TTipoSonidoPajaro.Serialise(_pRW);
 
@@ -1005,11 +1007,11 @@ public class CComporPajaro : CCompor
                                         {
                                             // Ir a la escala anterior
                                             m_TRutaPajaro[numRuta].DatosEscalasRuta[i - 1].Espera = ptAcc.iTiempo;
-                                            // Lowering the count here means the stored Cantidad
-                                            // can end below the number of points written, for
-                                            // every wait found.
-                                            m_TRutaPajaro[numRuta].Cantidad--;		// esperar no cuenta como escala de ruta
                                         }
+                                        // A wait is no point: it lowers the number of points
+                                        // left to read, so the read ends at the route's last
+                                        // point instead of reading round its wrap.
+                                        Cantidad--;		// esperar no cuenta como escala de ruta
                                     }
                                     break;
                                 case CEscala.TVerbo.V_LANZAR_TRIGGER:
@@ -1019,6 +1021,8 @@ public class CComporPajaro : CCompor
                                             CEscala.TAcc_LanzarTrigger ptAcc = (CEscala.TAcc_LanzarTrigger)pEscalapajaro.m_pAccion;
                                             m_TRutaPajaro[numRuta].DatosEscalasRuta[i - 1].uFliEvento = ptAcc.uTrigger;
                                         }
+                                        // Nor is a trigger a point of the route.
+                                        Cantidad--;
                                     }
                                     break;
                             }
@@ -1034,8 +1038,8 @@ public class CComporPajaro : CCompor
                         goto case CRuta.TAccionAlAvanzar.TA_SEGUIR;
                 }
             }
-            // A route read to its end was not wrapped round, so every point written counts, waits
-            // or not.
+            // The count is the number of points written, for a route that stops or exits as for
+            // any other.
             if (bRutaAcabada)
                 m_TRutaPajaro[numRuta].Cantidad = i;
         }
@@ -1207,9 +1211,9 @@ public class CComporPajaro : CCompor
         // Aplicar pendiente a vector de llegada
         if (QueHago.Pendiente != 0.0f)
         {
-            // The height comes from the slope times the target's horizontal distance from the map
-            // origin, not from the bird. The rotation below also turns about the origin.
-            Altura = QueHago.Pendiente * GlobalMembers.ModVectorXY(m_EscalaDestino.DescPosicion.Posicion);
+            // The height rises from the bird's own by the slope times the target's horizontal
+            // distance from the bird. The rotation below turns about the map origin.
+            Altura = m_pBicho.GetPos().z + QueHago.Pendiente * GlobalMembers.DistVectorXY(m_EscalaDestino.DescPosicion.Posicion, m_pBicho.GetPos());
             DestinoAlturado=new TVector3(m_EscalaDestino.DescPosicion.Posicion.x,
                                          m_EscalaDestino.DescPosicion.Posicion.y,
                                          Altura);
