@@ -2062,8 +2062,8 @@ public class CVolColision
 
 	/// <summary>
 	/// The vector points from this cylinder toward the other one, scaled to the other's radius. It
-	/// is zeroed when the centres coincide or when the squared distance exceeds the radius, which
-	/// compares a squared value with a plain one. fRadioCili and fDistanciaSeparacion are not used.
+	/// is zeroed when the centres coincide or lie farther apart than that radius. fRadioCili and
+	/// fDistanciaSeparacion are not used.
 	/// </summary>
 	public static void CalcVelEscapeCilindroDeVolumenCilindrico(ref TVector2 pVelEscape, TVector3 PosCili, float fRadioCili, CVolColisionCilindro VolOtroCili, TVector3 PosOtroCili, float fDistanciaSeparacion)
 	{
@@ -2071,7 +2071,7 @@ public class CVolColision
 		pVelEscape.y = PosOtroCili.y - PosCili.y;
 		float mod2 = GlobalMembers.Mod2Vector(pVelEscape);
 		float radio = VolOtroCili.GetRadio();
-		if (Math.Abs(mod2) <= 1.0000001E-06f || mod2 > radio)
+		if (Math.Abs(mod2) <= 1.0000001E-06f || mod2 > radio * radio)
 		{
 			GlobalMembers.SetVector(ref pVelEscape, 0f, 0f);
 			return;
