@@ -43,6 +43,7 @@ public class CVistaTriangular : CVista
 			else
 			{
 				m_AmplitudRango = TAngulo.c_60_Ang;
+				m_VelGiroCabeza = TAngulo.MakeAnguloGrados(VELOCIDAD_GIRO_CABEZA);
 			}
 			m_bEscenarioNocturno = false;
 
@@ -1488,14 +1489,15 @@ public class CVistaTriangular : CVista
 
 		if (pBichoVentana != null && pBichoVentana.GetTipoBicho() == TipoBicho.TPB_VENTANA && pBichoVentana.GetInfoEspecial() != null)
 		{
-			// The window's sibling is used without a null check here.
 			pBichoVentana = ((TInfoVentana)pBichoVentana.GetInfoEspecial()).GetHermano();
-
-			TAngulo AngDif = new TAngulo();
-			AngDif.SetAtan2(_OrigenVista.DescPos.Posicion.y - pBichoVentana.m_DescPos.Posicion.y, _OrigenVista.DescPos.Posicion.x - pBichoVentana.m_DescPos.Posicion.x);
-			if (AngDif.GetDistancia(pBichoVentana.GetAngulo()).EsMayorQue(TAngulo.MakeAnguloGrados(40.0f)))
+			if (pBichoVentana != null)
 			{
-				bRes = false;
+				TAngulo AngDif = new TAngulo();
+				AngDif.SetAtan2(_OrigenVista.DescPos.Posicion.y - pBichoVentana.m_DescPos.Posicion.y, _OrigenVista.DescPos.Posicion.x - pBichoVentana.m_DescPos.Posicion.x);
+				if (AngDif.GetDistancia(pBichoVentana.GetAngulo()).EsMayorQue(TAngulo.MakeAnguloGrados(40.0f)))
+				{
+					bRes = false;
+				}
 			}
 		}
 		return bRes;
