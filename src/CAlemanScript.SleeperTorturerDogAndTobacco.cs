@@ -821,11 +821,12 @@ public partial class CAlemanScript : CCompor
             }
             else
             {
-                PonTrazaNaranja(m_pBichoTabaco, TICKS_TRAZA_NARANJA_DESVANECIENTE);
+                PonTrazaNaranja(_pBichoTabaco, TICKS_TRAZA_NARANJA_DESVANECIENTE);
                 // A guard who cannot leave his post shrugs and ignores decoy sounds for a while,
                 // so the same cigarette does not retrigger him right away.
                 m_pSentidos.SetTiempoIgnorarEvento(CASSentidos.TEvento.EV_OIR_SENUELO, NUM_TICKS_IGNORANDO_TRAS_ENCOGER_HOMBROS);
                 PonEnModo_Independiente(TEstadoIndep.STI_ENCOGIENDO_HOMBROS);
+                return;
             }
 
             if (bContinuaNormal == false)
