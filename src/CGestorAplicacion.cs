@@ -412,6 +412,7 @@ public class CGestorAplicacion {
     }
 
     public void PeticionIrAVerJPG(string pszJPG) {
+        m_pMAVerJPG.SetFile(pszJPG);
         m_pPeticion = new CPeticionSimple(TModo.MODO_VERJPG);
     }
 
