@@ -171,6 +171,8 @@ public class UnitySerializer {
 	}
 
 	~UnitySerializer() {
+		// A serializer that was never closed is dropped unwritten: only an explicit Close writes its file.
+		m_filename = null;
 		Close();
 	}
 
